@@ -1,0 +1,757 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Editor.BLL;
+using Editor.BLL.Factory;
+using Editor.BLL.Validate;
+using Editor.Domain;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
+using Editor.Domain.SQL;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
+using Editor.DalSQLite.Basic;
+using Editor.DalInterface.EditorDB;
+using Editor.DalSQLite.EditorDB;
+using Pro.Common;
+using Pro.Common.Enum;
+using Pro.Common.File;
+using Editor.Domain.IdEntity;
+
+namespace Editor.BLL.EditorDB
+{
+    /// <summary>
+    /// 计划直接操作
+    /// </summary>
+    public partial class BPlan
+    {
+        #region 成员
+        #region 修改名称
+
+        /// <summary>
+        /// 修改名称
+        /// </summary>
+        /// <param name="aComm"></param>
+        /// <param name="aKey"></param>
+        /// <param name="aSelectedUuid"></param>
+        /// <param name="aData"></param>
+        /// <returns></returns>
+        public static bool EditName(TaskCommand aComm, DBKey aKey,
+            List<long> aSelectedUuid, string aData)
+        {
+            // Every batch editor follows the same pattern: it opens one transaction, makes its
+            // changes, and then either commits the database followed by the caches, or rolls back.
+            // The writer is released in the finally block.
+            DBHelper _DBHelper = new DBHelper(aKey);
+            _DBHelper.BeginTransaction();
+            TreeNodeFactory _TreeAgent = new TreeNodeFactory(aKey);
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            try
+            {
+                if (aComm.IsCancel) return false;
+                // UUID has to stay in column 0 and DataState in column 1, because the reader below
+                // reads them by ordinal position.
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_UpdateTime,TableName=MPlan.TableName}};
+                var _UpdateColumns = new string[]{JW_Plan.ColumnName_Name,JW_Plan.ColumnName_DataState,JW_Plan.ColumnName_LocalStatus,
+                        JW_Plan.ColumnName_UpdateTime,JW_Plan.ColumnName_UpdateStatus,};
+               string aValidColumn = JW_Plan.ColumnName_Name;
+                //验证
+                ValidResult _ValidResult = PlanNameValidate.Validate(aData);
+                LocalStatusModel _LocalStatusModel = null;
+                if (_ValidResult.IsError)
+                {
+                    _LocalStatusModel = new LocalStatusModel();
+                    _LocalStatusModel.ColumnName = aValidColumn;
+                    _LocalStatusModel.ErrorCode = _ValidResult.ErrorCode;
+                }
+                var _UpdateTime = DateTime.Now;
+                int _TaskTotalCount = aSelectedUuid.Count; int _TaskCurrentCount = 0;
+                bool _TaskResult = true;//子任务执行结果标记，任何一个子任务执行失败记为false。
+                // The selected UUIDs are split into chunks of EditorConfig.TaskCount, and each
+                // chunk is handled in parallel on the one transaction connection. For example, 250
+                // UUIDs with a TaskCount of 100 give three chunks: 100, 100 and 50.
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aSelectedUuidTask =>
+                {
+                    // Each worker checks cancellation and the shared failure flag before it starts
+                    // its chunk. Once any worker has set _TaskResult to false, the rest stop
+                    // early, and the whole batch is rolled back below.
+                    if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
+                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
+                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
+                    // Every worker points the shared factories and PlanDal at the same transaction
+                    // connection, so all writes land in the single transaction opened above.
+                    _TreeStatus.Conn = _TreeAgent.Conn = _DBHelper.Conn;
+                    PlanDal.Conn = _DBHelper.Conn;
+                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    {
+                        while (_DataReader.Read())
+                        {
+                            if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; break; }
+                            // When a column is null, the UUID falls back to 0.
+                            long _UUID = DBNull.Value != _DataReader[0] ? Convert.ToInt64(_DataReader[0]) : 0;
+                            // When DataState is null, the default here is 100. The other batch
+                            // editors default to 200.
+                            int _State = DBNull.Value != _DataReader[1] ? Convert.ToInt32(_DataReader[1]) : 100;
+                            // Every row reassigns the shared _UpdateColumns, so the array a row
+                            // ends up with depends on what the rows before it produced. The
+                            // negative-word methods keep the base array unchanged and use a local
+                            // _CurrColumns for each row instead.
+                            _UpdateColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_Name);
+                            DataStatus.SetUpdate(aData, _UpdateColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State);
+
+                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
+                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _UpdateColumns);
+                            // Only the name value, aData, is written; _LocalStatusModel is built
+                            // above but is not passed to SetUpdate or to this call.
+                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), aData);
+                            _TreeAgent.ComplexUpdate(_UpdateColumns, aData, _UUID, _UpSql, 2);
+                            _TreeStatus.Add(_UUID);
+
+                            // The counter is shared across parallel workers, so it is incremented
+                            // through a ref helper and not with ++. The value passed to
+                            // ReportValue can then reach _TaskTotalCount but not go past it.
+                            Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
+
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
+                        }
+                    }
+                });
+                // The duplicate check runs inside the transaction, after every rename is written,
+                // and only when EditorConfig.IgnoreRepeatCheck is 0.
+                if (EditorConfig.IgnoreRepeatCheck == 0)
+                {
+                    RepeatValid(_DBHelper.Conn);
+                }
+                // The check comes after RepeatValid has run, so a cancel or failure still rolls
+                // back any changes RepeatValid made on the same connection.
+                if (aComm.IsCancel || !_TaskResult)
+                {
+                    _DBHelper.Rollback(); return false;
+                }
+                // The database commits first. The tree and edit-status caches are committed only
+                // after that, so they never show changes that were rolled back.
+                _DBHelper.Commit();_TreeAgent.Commit();_TreeStatus.Commit();
+                return true;
+            }
+            catch (Exception e)
+            {
+                _DBHelper.Rollback();
+                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                return false;
+            }
+            finally
+            {
+                // ReleaseWriter runs on every path, including the early return on cancel. The
+                // early return before the try body sits after BeginTransaction and skips Rollback,
+                // so the writer is released but the transaction is neither committed nor rolled
+                // back.
+                _DBHelper.ReleaseWriter();
+            }
+        }
+        #endregion
+        #region 修改时间范围
+
+        /// <summary>
+        /// 修改结束时间
+        /// </summary>
+        /// <param name="aComm"></param>
+        /// <param name="aKey"></param>
+        /// <param name="aSelectedUuid"></param>
+        /// <param name="aData"></param>
+        /// <returns></returns>
+        public static bool EditEndDate(TaskCommand aComm, DBKey aKey,
+            List<long> aSelectedUuid, DateTime aData)
+        {
+            DBHelper _DBHelper = new DBHelper(aKey);
+            _DBHelper.BeginTransaction();
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            try
+            {
+                if (aComm.IsCancel) return false;
+                // The column order matters: UUID is read at index 0 and DataState at index 2.
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(23992),TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_UpdateTime,TableName=MPlan.TableName}};
+                var _UpdateColumns = new string[]{JW_Plan.ColumnName_EndDate,JW_Plan.ColumnName_DataState,
+                       JW_Plan.ColumnName_UpdateTime,JW_Plan.ColumnName_UpdateStatus,};
+                //修改
+                var _UpdateTime = DateTime.Now;
+                int _TaskTotalCount = aSelectedUuid.Count; int _TaskCurrentCount = 0;
+                bool _TaskResult = true;//子任务执行结果标记，任何一个子任务执行失败记为false。
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aSelectedUuidTask =>
+                {
+                    if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
+                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
+                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
+                    _TreeStatus.Conn = _DBHelper.Conn;
+                    PlanDal.Conn = _DBHelper.Conn;
+                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    {
+                        while (_DataReader.Read())
+                        {
+                            if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; break; }
+                            long _UUID = DBNull.Value != _DataReader[0] ? Convert.ToInt64(_DataReader[0]) : 0;
+                            // Column 2 is DataState here, because this select puts an extra column
+                            // at index 1.
+                            int _State = DBNull.Value != _DataReader[2] ? Convert.ToInt32(_DataReader[2]) : 200;
+            
+                            _UpdateColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_EndDate);
+                            DataStatus.SetUpdate(aData, _UpdateColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State);
+
+                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
+                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _UpdateColumns);
+                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), aData);
+                            _TreeStatus.Add(_UUID);
+
+                            Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
+
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
+                        }
+                    }
+                });
+                if (aComm.IsCancel || !_TaskResult)
+                {
+                    _DBHelper.Rollback(); return false;
+                }
+                _DBHelper.Commit(); _TreeStatus.Commit();
+                return true;
+            }
+            catch (Exception e)
+            {
+                _DBHelper.Rollback();
+                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                return false;
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+            }
+        }
+        #endregion
+        #region 设备类型
+
+        /// <summary>
+        /// 修改设备类型
+        /// </summary>
+        /// <param name="aComm"></param>
+        /// <param name="aKey"></param>
+        /// <param name="aSelectedUuid"></param>
+        /// <param name="aData"></param>
+        /// <returns></returns>
+        public static bool EditPlanDeviceType(TaskCommand aComm, DBKey aKey,
+            List<long> aSelectedUuid, EPlanDeviceType aData)
+        {
+            DBHelper _DBHelper = new DBHelper(aKey);
+            _DBHelper.BeginTransaction();
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            try
+            {
+                if (aComm.IsCancel) return false;
+                // This select has only two columns, so DataState is at index 1.
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
+                         new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName}};
+                // Unlike the other editors, UpdateTime is not in the update column list, even
+                // though _UpdateTime is still passed to SetUpdate.
+                var _UpdateColumns = new string[]{JW_Plan.ColumnName_PlanDeviceType,
+                        JW_Plan.ColumnName_DataState,JW_Plan.ColumnName_UpdateStatus,};
+                //修改
+                var _UpdateTime = DateTime.Now;
+                int _TaskTotalCount = aSelectedUuid.Count; int _TaskCurrentCount = 0;
+                bool _TaskResult = true;//子任务执行结果标记，任何一个子任务执行失败记为false。
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aSelectedUuidTask =>
+                {
+                    if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
+                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
+                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
+                    _TreeStatus.Conn = _DBHelper.Conn;
+                    PlanDal.Conn = _DBHelper.Conn;
+                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    {
+                        while (_DataReader.Read())
+                        {
+                            if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; break; }
+                            long _UUID = DBNull.Value != _DataReader[0] ? Convert.ToInt64(_DataReader[0]) : 0;
+                            int _State = DBNull.Value != _DataReader[1] ? Convert.ToInt32(_DataReader[1]) : 200;
+                            _UpdateColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_PlanDeviceType);
+                            DataStatus.SetUpdate(aData, _UpdateColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State); 
+
+                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
+                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _UpdateColumns);
+                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), aData);
+                            _TreeStatus.Add(_UUID);
+
+                            Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
+                        }
+                    }
+                });
+                if (aComm.IsCancel || !_TaskResult)
+                {
+                    _DBHelper.Rollback(); return false;
+                }
+                _DBHelper.Commit(); _TreeStatus.Commit();
+                return true;
+            }
+            catch (Exception e)
+            {
+                _DBHelper.Rollback();
+                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                return false;
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+            }
+        }
+        #endregion
+        #region 否定词
+
+        /// <summary>
+        /// 区分否定词
+        /// </summary>
+        /// <param name="aKey"></param>
+        /// <param name="aSelectedUuid"></param>
+        /// <param name="oNegative"></param>
+        /// <param name="oExactNegative"></param>
+        public static void GetSameNegativeWord(DBKey aKey, List<long> aSelectedUuid,
+            out List<long> oNegative, out List<long> oExactNegative)
+        {
+            // The outputs start as empty lists, so callers get non-null lists on every path,
+            // including empty input and exceptions.
+            oNegative = new List<long>();
+            oExactNegative = new List<long>();
+            try
+            {
+                // Each output list is the union of the ids across the selected plans, with
+                // duplicates removed.
+                var _Negative = new List<long>();
+                var _ExactNegative = new List<long>();
+                if (aSelectedUuid == null || aSelectedUuid.Count == 0)
+                {
+                    return;
+                }
+                List<SqlColumn> _SqlColumns = new List<SqlColumn>() 
+                { 
+                    new SqlColumn() { ColumnName = JW_Plan.ColumnName_Negative }, 
+                    new SqlColumn() { ColumnName = JW_Plan.ColumnName_ExactNegative } 
+                };
+                bool _first = true;
+                foreach (var _SelectKey in TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount))
+                {
+                    List<SqlWhere> _SqlWheres = new List<SqlWhere>();
+                    SqlWhere _SqlWhere = PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _SelectKey);
+                    _SqlWheres.Add(_SqlWhere);
+                    GetDataReader(aKey, _SqlWheres, null, null, dr =>
+                    {
+                        // Once the first row has been read, an empty result on both sides means
+                        // there is nothing left to collect, so the rows after it are skipped.
+                        if (!_first && _Negative.Count == 0 && _ExactNegative.Count == 0) return;
+                        _first = false;
+                        // A null column adds nothing. A non-null column must hold a JSON array of
+                        // longs.
+                        var _Negative1 = DBNull.Value == dr[0] ? null : (string)dr[0];
+                        if (_Negative1 != null)
+                        {
+                            var _NegativeList = MyJsonConvert.DeserializeObject<List<long>>(_Negative1);
+                            foreach (var item in _NegativeList)
+                            {
+                                // Contains is a linear search, so merging the lists costs
+                                // quadratic time in the number of distinct ids.
+                                if (_Negative.Contains(item))
+                                    continue;
+                                _Negative.Add(item);
+                            }
+                        }
+                        var _ExactNegative1 = DBNull.Value == dr[1] ? null : (string)dr[1];
+                        if (_ExactNegative1 != null)
+                        {
+                            var _ExactNegativeList = MyJsonConvert.DeserializeObject<List<long>>(_ExactNegative1);
+                            foreach (var item in _ExactNegativeList)
+                            {
+                                if (_ExactNegative.Contains(item))
+                                    continue;
+                                _ExactNegative.Add(item);
+                            }
+                        }
+                    }, _SqlColumns.ToArray());
+                    // When the word lists are empty after a chunk, the remaining chunks are not
+                    // read at all.
+                    if (_Negative.Count == 0 && _ExactNegative.Count == 0)
+                    {
+                        break;
+                    }
+                }
+                // The outputs are set only on success. If an exception occurs they stay as the
+                // empty lists created at the top.
+                oNegative = _Negative;
+                oExactNegative = _ExactNegative;
+            }
+            catch (Exception e)
+            {
+                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+            }
+        }
+
+        /// <summary>
+        /// 批量替换否定词
+        /// </summary>
+        /// <param name="aComm"></param>
+        /// <param name="aKey"></param>
+        /// <param name="aSelectedUuid"></param>
+        /// <param name="aData"></param>
+        /// <returns></returns>
+        private static bool ReplaceAllNegativeWords(TaskCommand aComm, DBKey aKey,
+            List<long> aSelectedUuid, NegativeWordModel aData)
+        {
+            DBHelper _DBHelper = new DBHelper(aKey);
+            _DBHelper.BeginTransaction();
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            try
+            {
+                if (aComm.IsCancel) return false;
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_UpdateTime,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_Negative,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_ExactNegative,TableName=MPlan.TableName}};
+                var _UpdateColumns = new string[]{JW_Plan.ColumnName_Negative,StringTable.StringTable.GetString(27370),
+                        JW_Plan.ColumnName_ExactNegative,StringTable.StringTable.GetString(27400),
+                        JW_Plan.ColumnName_DataState,JW_Plan.ColumnName_UpdateTime,JW_Plan.ColumnName_UpdateStatus};
+                var _UpdateTime = DateTime.Now;
+                int _TaskTotalCount = aSelectedUuid.Count; int _TaskCurrentCount = 0;
+                bool _TaskResult = true;//子任务执行结果标记，任何一个子任务执行失败记为false。
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aSelectedUuidTask =>
+                {
+                    if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
+                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
+                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
+                    _TreeStatus.Conn = _DBHelper.Conn;
+                    PlanDal.Conn = _DBHelper.Conn;
+                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    {
+                        while (_DataReader.Read())
+                        {
+                            if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; break; }
+                            long _UUID = DBNull.Value != _DataReader[0] ? Convert.ToInt64(_DataReader[0]) : 0;
+                            int _State = DBNull.Value != _DataReader[1] ? Convert.ToInt32(_DataReader[1]) : 200;
+                            // Here the column list is built per row into _CurrColumns, so the
+                            // shared _UpdateColumns template stays the same for every row and
+                            // every worker.
+                            var _CurrColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_Negative,
+                                JW_Plan.ColumnName_ExactNegative);
+                            DataStatus.SetUpdate(aData, _CurrColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State);
+
+                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
+                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _CurrColumns);
+                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), aData);
+                            _TreeStatus.Add(_UUID);
+
+                            Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
+
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
+                        }
+                    }
+                });
+                // A cancel or a failed worker discards everything, and SaveNewWord is not reached.
+                if (aComm.IsCancel || !_TaskResult)
+                {
+                    _DBHelper.Rollback(); return false;
+                }
+                // Any new negative words are saved on the same connection before the commit, so
+                // they are kept or discarded together with the plan updates.
+                NegativeWordFactory.SaveNewWord(aKey, _DBHelper.Conn);
+                _DBHelper.Commit();
+                _TreeStatus.Commit();
+                return true;
+            }
+            catch (Exception e)
+            {
+                _DBHelper.Rollback();
+                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                return false;
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+            }
+        }
+
+        /// <summary>
+        /// 修改否定词
+        /// </summary>
+        /// <param name="aComm"></param>
+        /// <param name="aKey"></param>
+        /// <param name="aSelectedUuid"></param>
+        /// <param name="aData"></param>
+        /// <returns></returns>
+        private static bool ReplaceNegativeWords(TaskCommand aComm, DBKey aKey,
+            List<long> aSelectedUuid, NegativeWordModel aData)
+        {
+            DBHelper _DBHelper = new DBHelper(aKey);
+            _DBHelper.BeginTransaction();
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            try
+            {
+                if (aComm.IsCancel) return false;
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_UpdateTime,TableName=MPlan.TableName}};
+                var _UpdateColumns = new string[]{JW_Plan.ColumnName_Negative,StringTable.StringTable.GetString(27370),
+                        JW_Plan.ColumnName_ExactNegative,StringTable.StringTable.GetString(27400),
+                        JW_Plan.ColumnName_DataState,JW_Plan.ColumnName_UpdateTime,JW_Plan.ColumnName_UpdateStatus,};
+                //否定词替换
+                string strReplaceNegative = "";
+                int _NegativeCount = 0;
+                // A null or empty replacement list leaves the JSON string empty and the count at
+                // 0.
+                if (aData.ReplaceNegative != null && aData.ReplaceNegative.Count > 0)
+                {
+                    // Sorting first means the same set of ids always serializes to the same JSON,
+                    // whatever order the caller gave them in. Note that this sorts the caller's
+                    // list in place.
+                    aData.ReplaceNegative.Sort();
+                    strReplaceNegative = JsonHelper.SerializeObject(aData.ReplaceNegative);
+                    _NegativeCount = aData.ReplaceNegative.Count();
+                }
+                string strReplaceExactNegative = "";
+                int _ExactNegativeCount = 0;
+                if (aData.ReplaceExactNegative != null && aData.ReplaceExactNegative.Count > 0)
+                {
+                    aData.ReplaceExactNegative.Sort();
+                    strReplaceExactNegative = JsonHelper.SerializeObject(aData.ReplaceExactNegative);
+                    _ExactNegativeCount = aData.ReplaceExactNegative.Count();
+                }
+                string aValidColumn = JW_Plan.ColumnName_Negative;
+                // The two lists are validated once, before the loop. The same result, or null when
+                // there is no error, is applied to every selected plan.
+                ValidResult _ValidResult = PlanNegativeValidate.Validate(aKey, aData.ReplaceNegative, aData.ReplaceExactNegative);
+                LocalStatusModel _LocalStatusModel = null;
+                if (_ValidResult.IsError)
+                {
+                    _LocalStatusModel = new LocalStatusModel();
+                    _LocalStatusModel.ColumnName = aValidColumn;
+                    _LocalStatusModel.ErrorCode = _ValidResult.ErrorCode;
+                }
+                var _UpdateTime = DateTime.Now;
+                int _TaskTotalCount = aSelectedUuid.Count; int _TaskCurrentCount = 0;
+                bool _TaskResult = true;//子任务执行结果标记，任何一个子任务执行失败记为false。
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aSelectedUuidTask =>
+                {
+                    if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
+                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
+                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
+                    _TreeStatus.Conn = _DBHelper.Conn;
+                    PlanDal.Conn = _DBHelper.Conn;
+                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    {
+                        while (_DataReader.Read())
+                        {
+                            if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; break; }
+                            long _UUID = DBNull.Value != _DataReader[0] ? Convert.ToInt64(_DataReader[0]) : 0;
+                            int _State = DBNull.Value != _DataReader[1] ? Convert.ToInt32(_DataReader[1]) : 200;
+                            // The extra names are built from ColumnName_Negative with prefixes
+                            // "ex", "re" and "reex". They are passed so that GetDataUpdateColumns
+                            // takes all four negative-word variants into account.
+                            var _CurrColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_Negative
+                                , "ex" + JW_Plan.ColumnName_Negative, "re" + JW_Plan.ColumnName_Negative, "reex" + JW_Plan.ColumnName_Negative);
+                            DataStatus.SetUpdate(_LocalStatusModel, _CurrColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State); 
+                         
+                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
+                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _CurrColumns);
+                            // The prepared JSON strings and counts are shared by every row. They
+                            // are computed once above, outside the parallel loop.
+                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), _LocalStatusModel, strReplaceNegative, _NegativeCount, strReplaceExactNegative, _ExactNegativeCount);
+                            _TreeStatus.Add(_UUID);
+
+                            Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
+
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
+                        }
+                    }
+                });
+                if (aComm.IsCancel || !_TaskResult)
+                {
+                    _DBHelper.Rollback(); return false;
+                }
+                // SaveNewWord runs after the rollback check, so it only runs for a batch that
+                // completed.
+                NegativeWordFactory.SaveNewWord(aKey, _DBHelper.Conn);
+                _DBHelper.Commit();
+                _TreeStatus.Commit();
+                return true;
+            }
+            catch (Exception e)
+            {
+                _DBHelper.Rollback();
+                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                return false;
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+            }
+        }
+        #endregion
+        #region 增删改备
+
+        /// <summary>
+        /// 增加一条新记录
+        /// </summary>
+        /// <param name="aComm"></param>
+        /// <param name="aKey"></param>
+        /// <param name="aData"></param>
+        /// <returns></returns>
+        public static bool Add(TaskCommand aComm, DBKey aKey, MPlan aData)
+        {
+            // Add writes a single plan, so progress is reported as 1 of 1.
+            DBHelper _DBHelper = new DBHelper(aKey);
+            _DBHelper.BeginTransaction();
+            GridIndexFactory _GridAgent = new GridIndexFactory(aKey);
+            TreeNodeFactory _TreeAgent = new TreeNodeFactory(aKey);
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+
+            try
+            {
+                if (aComm.IsCancel) return false;
+                int _TaskTotalCount = 1;
+                int _Current = 0;
+                // This builds the insert command on the transaction connection, so the new row is
+                // part of the same transaction as the grid, tree and status entries.
+                DbCommand _Comm = PlanDal.GetInsertCommand(_DBHelper.Conn);
+
+                PlanDal.SetParameter(_Comm, aData);
+                PlanDal.ExecuteNonQuery(_Comm);
+                // The value -1 is the parent passed for a plan node, both here and in the tree
+                // entry on the next line.
+                _GridAgent.Add(EDataType.PLAN, -1, aData.UUID);
+                _TreeAgent.Add(EDataType.PLAN, -1, aData.UUID, 0, aData.Name, aData.Pause);
+                _TreeStatus.Add(EDataType.PLAN, aData.UUID);
+                Pro.Common.MyTools.CountIncrement(ref _Current);
+                aComm.ReportValue(_Current, _TaskTotalCount, null);
+                // The duplicate check runs after the insert, so the new plan is included in the
+                // check.
+                if (EditorConfig.IgnoreRepeatCheck == 0)
+                {
+                    RepeatValid(_DBHelper.Conn);
+                }
+
+                NegativeWordFactory.SaveNewWord(aKey, _DBHelper.Conn);
+                _DBHelper.Commit();
+                _GridAgent.Commit();
+                _TreeAgent.Commit();
+                _TreeStatus.Commit();
+                return true;
+            }
+            catch (Exception e)
+            {
+                _DBHelper.Rollback();
+                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                return false;
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+            }
+        }
+
+        /// <summary>
+        /// 批量还原
+        /// </summary>
+        /// <param name="aComm"></param>
+        /// <param name="aKey"></param>
+        /// <param name="aSelectUuids"></param>
+        /// <param name="_aRestoreSubset">是否还原子集</param>
+        public static bool Restore(TaskCommand aComm, DBKey aKey, List<long> aSelectUuids, bool _aRestoreSubset)
+        {
+            DBHelper _DBHelper = new DBHelper(aKey);
+            _DBHelper.BeginTransaction();
+            GridIndexFactory _GridAgent = new GridIndexFactory(aKey);
+            TreeNodeFactory _TreeAgent = new TreeNodeFactory(aKey);
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            try
+            {
+                if (aComm.IsCancel) return false;
+                // The reader uses UUID at index 0 and the tag UUID at index 2.
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(102754),TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(102696),TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(27308),TableName=MPlan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(27334),TableName=MPlan.TableName}};
+                int _TaskTotalCount = aSelectUuids.Count;
+                int _TaskCurrentCount = 0;
+                bool _TaskResult = true;//子任务执行结果标记，任何一个子任务执行失败记为false。
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectUuids, EditorConfig.TaskCount), aSelectedUuidTask =>
+                {
+                    if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
+                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
+                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
+                    _TreeAgent.Conn = _GridAgent.Conn = _DBHelper.Conn;
+                    _TreeStatus.Conn = _DBHelper.Conn;
+                    PlanDal.Conn = _DBHelper.Conn;
+                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    {
+                        while (_DataReader.Read())
+                        {
+                            if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; break; }
+                            long aUUID = DBNull.Value != _DataReader[0] ? Convert.ToInt64(_DataReader[0]) : 0;
+                            long aTagUUID = DBNull.Value != _DataReader[2] ? Convert.ToInt64(_DataReader[2]) : 0;
+                            // The tree node and the grid index are restored before the optional
+                            // subset restore, and the edit status is recorded after it.
+                            _TreeAgent.Restore(2, aUUID, aTagUUID);
+                            _GridAgent.Restore(2, aUUID);
+                            if (_aRestoreSubset)
+                            {
+                                List<long> _SelectPlanUuids = new List<long>() { aUUID };
+                                // This opens its own call with aKey while the outer transaction is
+                                // still open. That call is not covered by the outer rollback, and
+                                // its return value is ignored.
+                                BPlanGroup.RestorePlanGroupUnDo(aComm, aKey, _SelectPlanUuids);
+                            }
+
+                            _TreeStatus.Add(2, aUUID);
+                            Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
+                        }
+                    }
+                });
+                if (EditorConfig.IgnoreRepeatCheck == 0)
+                {
+                    RepeatValid(_DBHelper.Conn);
+                }
+                // A cancel or failure after RepeatValid rolls back the restores, and none of the
+                // caches are committed.
+                if (aComm.IsCancel || !_TaskResult)
+                {
+                    _DBHelper.Rollback(); return false;
+                }
+                _DBHelper.Commit();
+                _GridAgent.Commit();_TreeAgent.Commit();_TreeStatus.Commit();
+                return true;
+            }
+            catch (Exception e)
+            {
+                _DBHelper.Rollback();
+                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                return false;
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+            }
+        }
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,353 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using CsvHelper;
+using Editor.BLL.ImportExport.Export;
+using Editor.Domain;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Common.Import;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Pro.Common;
+using Pro.Common.Assert;
+using Editor.Domain.Common.StringCache;
+using Editor.Domain.Platform;
+using Pro.QH360API.EditorServer;
+using Pro.QH360API.EditorServer.KeywordChange.Bean;
+using Privonex.MainSDK;
+
+namespace Editor.BLL.ImportExport.Import
+{
+    public partial class CsvImportQH360
+    {
+        #region 方法
+
+        private void CheckCsvFile()
+        {
+            try
+            {
+                string filePath = _importSelectResult.CsvPath;
+                // The encoding must be detected before the first line is read, or the header test
+                // below may fail to match the Chinese column names.
+                Encoding = MyTools.GetFileType(filePath);
+
+                string str = "";
+                using (StreamReader sr = new StreamReader(filePath, Encoding))
+                {
+                    // For an empty file ReadLine returns null, so Contains throws. The error is
+                    // logged and header keeps its previous value.
+                    str = sr.ReadLine();
+                }
+
+                // A first line that contains the ID column means the export includes IDs. Any
+                // other first line is treated as the plain keyword layout.
+                if (str.Contains("关键词ID"))
+                {
+                    header = "关键词ID";
+                }
+                else
+                {
+                    header = "关键词";
+                }
+            }
+            catch (Exception ex)
+            {
+                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+            }
+        }
+
+        private EDataType GetKeywordLine(CsvReader csvReader)
+        {
+            EDataType result;
+            try
+            {
+                #region 行数据类型判断
+                // The checks run in a fixed order and the first type whose key column is non-empty
+                // wins. Several types share the same key column name, so moving a block changes
+                // how rows are classified.
+                if (HeaderRepository.ContainsKey(EDataType.keyword) && HeaderRepository[EDataType.keyword].ContainsKey("关键词"))
+                {
+                    var index = HeaderRepository[EDataType.keyword]["关键词"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.keyword;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.keywordid) && HeaderRepository[EDataType.keywordid].ContainsKey("关键词"))
+                {
+                    var index = HeaderRepository[EDataType.keywordid]["关键词"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.keywordid;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.price) && HeaderRepository[EDataType.price].ContainsKey("关键词"))
+                {
+                    var index = HeaderRepository[EDataType.price]["关键词"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.price;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.priceid) && HeaderRepository[EDataType.priceid].ContainsKey("价格ID"))
+                {
+                    var index = HeaderRepository[EDataType.priceid]["价格ID"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.priceid;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.content) && HeaderRepository[EDataType.content].ContainsKey("价格ID"))
+                {
+                    var index = HeaderRepository[EDataType.content]["价格ID"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.content;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.contentid) && HeaderRepository[EDataType.contentid].ContainsKey("价格ID"))
+                {
+                    var index = HeaderRepository[EDataType.contentid]["价格ID"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.contentid;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.upfpath) && HeaderRepository[EDataType.upfpath].ContainsKey("关键词"))
+                {
+                    var index = HeaderRepository[EDataType.upfpath]["关键词"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.upfpath;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.upfpathtype) && HeaderRepository[EDataType.upfpathtype].ContainsKey("PC跳转链接"))
+                {
+                    var index = HeaderRepository[EDataType.upfpathtype]["PC跳转链接"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.upfpathtype;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.adschannel) && HeaderRepository[EDataType.adschannel].ContainsKey("投放通路"))
+                {
+                    var index = HeaderRepository[EDataType.adschannel]["投放通路"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.adschannel;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.adendtime) && HeaderRepository[EDataType.adendtime].ContainsKey("展现时间段"))
+                {
+                    var index = HeaderRepository[EDataType.adendtime]["展现时间段"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.adendtime;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.adchannelsplit) && HeaderRepository[EDataType.adchannelsplit].ContainsKey("计费模式"))
+                {
+                    var index = HeaderRepository[EDataType.adchannelsplit]["计费模式"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.adchannelsplit;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.adscreenpath) && HeaderRepository[EDataType.adscreenpath].ContainsKey("创意显示url"))
+                {
+                    var index = HeaderRepository[EDataType.adscreenpath]["创意显示url"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.adscreenpath;
+                    }
+                }
+
+                if (HeaderRepository.ContainsKey(EDataType.adpctitle) && HeaderRepository[EDataType.adpctitle].ContainsKey("创意显示url"))
+                {
+                    var index = HeaderRepository[EDataType.adpctitle]["创意显示url"].Index;
+                    if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
+                    {
+                        return EDataType.adpctitle;
+                    }
+                }
+
+                // No known column held data, so the row has no recognised type.
+                result = EDataType.None;
+
+                #endregion
+            }
+            catch (Exception ex)
+            {
+                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                result = EDataType.None;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 保存错误信息
+        /// </summary>
+        /// <param name="line">行号</param>
+        /// <param name="column">列名</param>
+        private ImportErrorModel GetError(int line, string column, string data, string desc)
+        {
+
+            // Column, data and description all go through sr.GetReference, while the line number
+            // is stored as given.
+            return (new ImportErrorModel
+            {
+                Line = line,
+                Column = sr.GetReference(column),
+                Data = sr.GetReference(data),
+                Desc = sr.GetReference(desc)
+            });
+        }
+
+        private void UrlCheck(ref string url)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(url) && !url.StartsWith("http://") && !url.StartsWith("https://"))
+                {
+                    url = "http://" + url;
+                }
+            }
+            catch (Exception ex)
+            {
+                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+            }
+        }
+
+        /// <summary>
+        /// A null name is ignored. An existing entry with the same name is overwritten, so the last
+        /// plan seen wins.
+        /// </summary>
+        private void SetPlan(string name, MPlan plan)
+        {
+            if (name != null)
+            {
+                lock (PlanDictionary)
+                {
+                    PlanDictionary[name] = plan;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns null when the name is null or not cached.
+        /// </summary>
+        private MPlan GetPlan(string name)
+        {
+            MPlan result = null;
+            if (name!=null)
+            {
+                lock (PlanDictionary)
+                {
+                    PlanDictionary.TryGetValue(name, out result);
+                }
+            }
+            return result;
+        }
+        
+        /// <summary>
+        /// Groups are keyed by plan name, then group name. The same group name under different
+        /// plans gives separate entries.
+        /// </summary>
+        private void SetGroup(string pname, string name, MGroup group)
+        {
+            if (pname != null && name != null)
+            {
+                // The lock makes the check-and-create step atomic. Without it, two threads could
+                // each create an inner dictionary for the same plan, and one group would be lost.
+                lock (GroupDictionary)
+                {
+                    if (!GroupDictionary.ContainsKey(pname))
+                    {
+                        GroupDictionary[pname] = new ConcurrentDictionary<string, MGroup>();
+                    }
+                    GroupDictionary[pname][name] = group;
+                }
+            }
+        }
+
+        private MGroup GetGroup(string pname, string name)
+        {
+            MGroup result= null;
+            // An empty group name returns null even though SetGroup accepts it.
+            if (!string.IsNullOrEmpty(name))
+            {
+                lock (GroupDictionary)
+                {
+                    if (GroupDictionary.ContainsKey(pname))
+                    {
+                        GroupDictionary[pname].TryGetValue(name, out result);
+                    }
+                }
+            }
+            return result;
+        }
+        
+        /// <summary>
+        /// 缓存对象
+        /// </summary>
+        /// <param name="package"></param>
+        private void SetPackageQueue(ImportPackageModel package)
+        {
+            if (_rowsQuenue != null)
+            {
+                // Back-pressure. While the queue holds more than EditorConfig.QueueMaxCount
+                // packages, the producer polls every millisecond until the consumer drains it
+                // below the limit or the task is cancelled. Check and add are separate steps, so
+                // concurrent producers can push the count slightly past the limit.
+                if (_rowsQuenue.Count > EditorConfig.QueueMaxCount)
+                {
+                    while (true)
+                    {
+                        if (_taskCmd.IsCancel)
+                        {
+                            break;
+                        }
+
+                        if (_rowsQuenue.Count <= EditorConfig.QueueMaxCount)
+                        {
+                            break;
+                        }
+                        System.Threading.Thread.Sleep(1);
+                    }
+                }
+
+                // After cancellation the package is dropped instead of queued. If _rowsQuenue is
+                // null, every package is dropped.
+                if (_taskCmd.IsCancel)
+                {
+                    return;
+                }
+
+                _rowsQuenue.Add(package);
+            }
+        }
+
+        /// <summary>
+        /// Reader errors are only logged here.
+        /// </summary>
+        private void ErrorHandler(Exception exception, ICsvReader csvReader)
+        {
+            AppServices2.ServiceLocator.GetInstance().Print.Error(exception);
+        }
+
+        #endregion 
+    }
+}

@@ -1,0 +1,714 @@
+using Editor.BLL.EditorDB;
+using Editor.BLL.Upload;
+using Editor.BLL.Utility;
+using Editor.DalSQLite.Online;
+using Editor.Domain;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Common.Utility;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
+using Editor.Domain.Common.Upload;
+using Editor.Domain.SQL.Model;
+using Pro.Common;
+using Pro.Common.DB;
+using Pro.Common.IO;
+using Pro.Launcher.DBKernel;
+using Pro.Launcher.RunEnv;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+
+
+namespace Editor.BLL.Online.Upload
+{
+    public partial class UploadCheckData
+    {
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void LoadMobileSublinks(List<SqlWhere> where)
+        {
+            try
+            {
+				var _HasPermission = this.Permission_AdvancedCreative();
+                var _DataType = EUploadDataType.MobileShortSublinks;
+				var _SqlColumn = new SqlColumn[] {
+										new SqlColumn { ColumnName = _MStat.PlanID },
+										new SqlColumn { ColumnName = _MStat.GroupID },
+										new SqlColumn { ColumnName = _MStat.KeywordID },
+										new SqlColumn { ColumnName = _MAccount.UserID },
+										new SqlColumn { ColumnName = _MAccount.UserName },
+										new SqlColumn { ColumnName = _MAccount.ConnectMode },
+										new SqlColumn { ColumnName = _MAccount.AccessModel }
+									};
+                // Each row is validated as it streams from the reader. An exception stops the
+                // remaining rows, but error items already added stay in
+                // MobileShortSublinksUploadTip.
+                BMobileShortSublinks.GetDataReader(taskCommand.Key, where, null, null, reader =>
+                {
+                    while (reader.Read())
+                    {
+                        var item = new MMobileShortSublinks().CreateObject(reader);
+                        var checkResult = ValidateMobileSublink(_DataType, item, out var errortemp);
+                        // Only failed rows are recorded. On the exception path errorItem may still
+                        // be null or only partly filled, and it is added as it stands.
+                        if (!checkResult)
+                        {
+                            MobileShortSublinksUploadTip.AddCheckErrorItem(errortemp);
+                        }
+                    }
+                    // The callback always reports true, even when rows failed validation. Failures
+                    // are reported only through the tip collection.
+                    return true;
+                }, _SqlColumn);
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        private bool ValidateMobileSublink(EUploadDataType dataType, MMobileShortSublinks item, out UploadCheckErrorItem errorItem)
+        {
+            errorItem = null;
+            try
+            {
+                // When validation is ignored, every row passes and errorItem stays null.
+                if (EditorConfig.IgnoreValidate == 1)
+                {
+                    return true;
+                }
+
+                var exitFlag = false;
+
+                #region 冲突错误
+
+                // The item is created before any check runs, so a passing row also leaves a
+                // non-null errorItem. Callers must decide by the return value, not by whether
+                // errorItem is null.
+                errorItem = new UploadCheckErrorItem();
+                errorItem.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
+                // For sublinks the name is the fixed data-type text, not a value from the row.
+                // This differs from phones.
+                errorItem.Name = stringReference.GetReference(EUploadDataType.MobileShortSublinks.GetAttachBinderData());
+
+				// exitFlag is still false at this point; the test keeps the same shape as the
+				// later checks, where it does matter.
+				if (!exitFlag && item.ConflictsStatus != 0)
+                {
+                    errorItem.Code = item.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.ConflictsStatus).Message);
+                    exitFlag = true;
+                }
+
+                #endregion
+
+                #region 重复错误
+
+                if (!exitFlag && item.RepeatStatus != 0)
+                {
+                    errorItem.Code = item.RepeatStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.RepeatStatus).Message);
+                    exitFlag = true;
+                }
+
+                #endregion
+
+				#region 本地错误
+
+				// LocalStatus holds a serialized list. A null or empty string, or a list that
+				// deserializes to null or empty, counts as no local error.
+				if (!exitFlag && !string.IsNullOrEmpty(item.LocalStatus))
+				{
+                    var _ErrorModelList = item.LocalStatus.Deserialize < List<LocalStatusModel>>();
+                    if (_ErrorModelList != null && _ErrorModelList.Count > 0)
+                    {
+                        // Only the first entry's code is reported. Any further local errors on the
+                        // row are dropped.
+                        errorItem.Code = _ErrorModelList[0].ErrorCode;
+                        errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(_ErrorModelList[0].ErrorCode).Message);
+                        exitFlag = true;
+                    }
+				}
+
+                #endregion
+
+                if (exitFlag)
+                {
+                    return false;
+                }
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+                // A validation exception counts as a failure, so the row is reported rather than
+                // passing silently.
+                return false;
+            }
+        }
+		
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void CheckIdsInBatches(List<long> shortGuidsIds)
+        {
+            try
+            {
+                CollectSublinkParentKeys(shortGuidsIds);
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(shortGuidsIds, EditorConfig.TaskCount);
+
+                // Batches run concurrently. If one throws, Parallel.ForEach stops starting new
+                // batches and rethrows an AggregateException, which is logged below. Any remaining
+                // batches are then not checked.
+                Parallel.ForEach(taskSplit,(collection)=>
+				{
+					CheckMobileSublinkBatch(collection);
+				});
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        private  void CollectSublinkParentKeys(List<long> shortGuidIds)
+        {
+            try
+            {
+                // ConcurrentDictionary serves as a thread-safe set, because the reader callbacks
+                // of several batches add to it at the same time. The values are unused.
+                var _DicParentGroup = new ConcurrentDictionary<long, long>();
+                var _DicParentPlan = new ConcurrentDictionary<long, long>();
+
+
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(shortGuidIds, EditorConfig.TaskCount);
+                // The order of these columns fixes the ordinal reads below: 0 is keyword, 1 is
+                // plan, 2 is group. Reordering this array without changing the reads would swap
+                // IDs.
+                var _SqlColumn = new SqlColumn[]
+                {
+                        new SqlColumn{ColumnName=_MStat.KeywordID},
+                        new SqlColumn{ColumnName=_MStat.PlanID},
+                        new SqlColumn{ColumnName=_MStat.GroupID}
+                };
+
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    var _SqlWhere = new List<SqlWhere> {
+                                        new SqlWhere{ ColumnName=_MStat.MobileShortSublinksID, ColumnValue=string.Join(",",collection)}
+                                    };
+
+
+                    BStat.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
+                                                    {
+                                                        while (reader.Read())
+                                                        {
+                                                            // A NULL column is read as 0, so 0 can end up in the
+                                                            // key sets and be passed to the audits.
+                                                            var keywordId = reader.IsDBNull(0) ? 0 : reader.GetInt64(0);
+                                                            var planId = reader.IsDBNull(1) ? 0 : reader.GetInt64(1);
+                                                            var groupId = reader.IsDBNull(2) ? 0 : reader.GetInt64(2);
+
+                                                            // Two threads can both pass ContainsKey. TryAdd then
+                                                            // simply returns false for the loser, so no
+                                                            // duplicate key is stored.
+                                                            if (!_DicParentGroup.ContainsKey(groupId)) _DicParentGroup.TryAdd(groupId, 0);
+                                                            if (!_DicParentPlan.ContainsKey(planId)) _DicParentPlan.TryAdd(planId, 0);
+                                                        }
+                                                        return true;
+                                                    }, _SqlColumn);
+                });
+
+                // This runs only after every batch has finished, so each audit receives the
+                // complete distinct set. An empty set skips the call.
+                if (_DicParentPlan != null && _DicParentPlan.Count > 0) DotDataPlanAudit(_DicParentPlan.Keys.ToList());
+                if (_DicParentGroup != null && _DicParentGroup.Count > 0) DotDataGroupAudit(_DicParentGroup.Keys.ToList());
+
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+		
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void ProcessPlanBatches(List<long> mobileShortGuidsIds)
+        {
+            try
+            {
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(mobileShortGuidsIds, EditorConfig.TaskCount);
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    DotDataMobileShortSublinksConflictProcessChildTasks(collection);
+                });
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void ProcessGroupBatches(List<long> linkIds)
+        {
+            try
+            {
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(linkIds, EditorConfig.TaskCount);
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    AggregationLinkUpload(collection);
+                });
+                
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+	
+	[MethodImplAttribute(MethodImplOptions.NoInlining)]
+	private  void LoadShortGuides(List<SqlWhere> where)
+        {
+            try
+            {
+				var _HasPermission = this.Permission_AdvancedCreative();
+                var _DataType = EUploadDataType.ShortGuides;
+				var _SqlColumn = new SqlColumn[] {
+										new SqlColumn { ColumnName = _MStat.PlanID },
+										new SqlColumn { ColumnName = _MStat.GroupID },
+										new SqlColumn { ColumnName = _MStat.KeywordID },
+										new SqlColumn { ColumnName = _MAccount.UserID },
+										new SqlColumn { ColumnName = _MAccount.UserName },
+										new SqlColumn { ColumnName = _MAccount.ConnectMode },
+										new SqlColumn { ColumnName = _MAccount.AccessModel }
+									};
+                // Same streaming pattern as the sublink loader. Failures go to
+                // ShortGuidesUploadTip.
+                BShortGuides.GetDataReader(taskCommand.Key, where, null, null, reader =>
+                {
+                    while (reader.Read())
+                    {
+                        var item = new MShortGuides().CreateObject(reader);
+                        var checkResult = ValidateShortGuide(_DataType, item, out var errortemp);
+                        if (!checkResult)
+                        {
+                            ShortGuidesUploadTip.AddCheckErrorItem(errortemp);
+                        }
+                    }
+                    return true;
+                }, _SqlColumn);
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        private bool ValidateShortGuide(EUploadDataType dataType, MShortGuides item, out UploadCheckErrorItem errorItem)
+        {
+            errorItem = null;
+            try
+            {
+                if (EditorConfig.IgnoreValidate == 1)
+                {
+                    return true;
+                }
+
+                var exitFlag = false;
+
+                #region 冲突错误
+
+                errorItem = new UploadCheckErrorItem();
+                errorItem.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
+                errorItem.Name = stringReference.GetReference(EUploadDataType.ShortGuides.GetAttachBinderData());
+
+				if (!exitFlag && item.ConflictsStatus != 0)
+                {
+                    errorItem.Code = item.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.ConflictsStatus).Message);
+                    exitFlag = true;
+                }
+
+                #endregion
+
+                #region 重复错误
+
+                if (!exitFlag && item.RepeatStatus != 0)
+                {
+                    errorItem.Code = item.RepeatStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.RepeatStatus).Message);
+                    exitFlag = true;
+                }
+
+                #endregion
+
+				#region 本地错误
+
+				if (!exitFlag && !string.IsNullOrEmpty(item.LocalStatus))
+				{
+                    var _ErrorModelList = item.LocalStatus.Deserialize < List<LocalStatusModel>>();
+                    if (_ErrorModelList != null && _ErrorModelList.Count > 0)
+                    {
+                        errorItem.Code = _ErrorModelList[0].ErrorCode;
+                        errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(_ErrorModelList[0].ErrorCode).Message);
+                        exitFlag = true;
+                    }
+				}
+
+                #endregion
+
+                if (exitFlag)
+                {
+                    return false;
+                }
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+                return false;
+            }
+        }
+		
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void CheckGuideParentBatches(List<long> shortGuidsIds)
+        {
+            try
+            {
+                CollectGuideParentKeys(shortGuidsIds);
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(shortGuidsIds, EditorConfig.TaskCount);
+
+                Parallel.ForEach(taskSplit,(collection)=>
+				{
+					CheckShortGuideBatch(collection);
+				});
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        private  void CollectGuideParentKeys(List<long> shortGuidIds)
+        {
+            try
+            {
+                var _DicParentGroup = new ConcurrentDictionary<long, long>();
+                var _DicParentPlan = new ConcurrentDictionary<long, long>();
+
+
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(shortGuidIds, EditorConfig.TaskCount);
+                var _SqlColumn = new SqlColumn[]
+                {
+                        new SqlColumn{ColumnName=_MStat.KeywordID},
+                        new SqlColumn{ColumnName=_MStat.PlanID},
+                        new SqlColumn{ColumnName=_MStat.GroupID}
+                };
+
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    var _SqlWhere = new List<SqlWhere> {
+                                        new SqlWhere{ ColumnName=_MStat.ShortGuideID, ColumnValue=string.Join(",",collection)}
+                                    };
+
+
+                    // Column ordinals 0, 1 and 2 follow the _SqlColumn order above.
+                    BStat.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
+                                                    {
+                                                        while (reader.Read())
+                                                        {
+                                                            var keywordId = reader.IsDBNull(0) ? 0 : reader.GetInt64(0);
+                                                            var planId = reader.IsDBNull(1) ? 0 : reader.GetInt64(1);
+                                                            var groupId = reader.IsDBNull(2) ? 0 : reader.GetInt64(2);
+
+                                                            // The ContainsKey and TryAdd race between batches is
+                                                            // harmless, because TryAdd keeps the first entry.
+                                                            if (!_DicParentGroup.ContainsKey(groupId)) _DicParentGroup.TryAdd(groupId, 0);
+                                                            if (!_DicParentPlan.ContainsKey(planId)) _DicParentPlan.TryAdd(planId, 0);
+                                                        }
+                                                        return true;
+                                                    }, _SqlColumn);
+                });
+
+                // Audits run once, after all batches finish, on the distinct IDs. 0 is included
+                // when any column was NULL.
+                if (_DicParentPlan != null && _DicParentPlan.Count > 0) DotDataPlanAudit(_DicParentPlan.Keys.ToList());
+                if (_DicParentGroup != null && _DicParentGroup.Count > 0) DotDataGroupAudit(_DicParentGroup.Keys.ToList());
+
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+		
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void ProcessGuideLinkBatches(List<long> mobileShortGuidsIds)
+        {
+            try
+            {
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(mobileShortGuidsIds, EditorConfig.TaskCount);
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    DotDataShortGuidesConflictProcessChildTasks(collection);
+                });
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void ProcessGuideStatusBatches(List<long> linkIds)
+        {
+            try
+            {
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(linkIds, EditorConfig.TaskCount);
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    ShortGuideAggregationLinkUpload(collection);
+                });
+                
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+		
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void LoadPhones(List<SqlWhere> where)
+        {
+            try
+            {
+                var _DataType = EUploadDataType.Phone;
+				// Phones also read IsMobile. The column list is passed with the query, so the
+				// phone row model is built from this set.
+				var _SqlColumn = new SqlColumn[] {
+										new SqlColumn { ColumnName = _MStat.PlanID },
+										new SqlColumn { ColumnName = _MStat.GroupID },
+										new SqlColumn { ColumnName = _MStat.KeywordID },
+										new SqlColumn { ColumnName = _MAccount.UserID },
+										new SqlColumn { ColumnName = _MPhone.IsMobile },
+										new SqlColumn { ColumnName = _MAccount.UserName },
+										new SqlColumn { ColumnName = _MAccount.ConnectMode },
+										new SqlColumn { ColumnName = _MAccount.AccessModel }
+									};
+                BPhone.GetDataReader(taskCommand.Key, where, null, null, reader =>
+                {
+                    while (reader.Read())
+                    {
+                        var item = new MPhone().CreateObject(reader);
+                        // Failed phones go to PhoneUploadTip. An exception while reading stops the
+                        // remaining rows.
+                        var checkResult = ValidatePhone(_DataType, item, out var errortemp);
+                        if (!checkResult)
+                        {
+                            PhoneUploadTip.AddCheckErrorItem(errortemp);
+                        }
+                    }
+                    return true;
+                }, _SqlColumn);
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        private bool ValidatePhone(EUploadDataType dataType, MPhone item, out UploadCheckErrorItem errorItem)
+        {
+            errorItem = null;
+            try
+            {
+                if (EditorConfig.IgnoreValidate == 1)
+                {
+                    return true;
+                }
+
+                var exitFlag = false;
+
+                #region 冲突错误
+
+                errorItem = new UploadCheckErrorItem();
+                errorItem.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
+                // item.Num is used as the display name, so a null number yields whatever
+                // GetReference returns for null.
+                errorItem.Name = stringReference.GetReference(item.Num);
+
+				if (!exitFlag && item.ConflictsStatus != 0)
+                {
+                    errorItem.Code = item.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.ConflictsStatus).Message);
+                    exitFlag = true;
+                }
+
+                #endregion
+
+                #region 重复错误
+
+                if (!exitFlag && item.RepeatStatus != 0)
+                {
+                    errorItem.Code = item.RepeatStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.RepeatStatus).Message);
+                    exitFlag = true;
+                }
+
+                #endregion
+
+				#region 本地错误
+
+				if (!exitFlag && !string.IsNullOrEmpty(item.LocalStatus))
+				{
+                    var _ErrorModelList = item.LocalStatus.Deserialize < List<LocalStatusModel>>();
+                    if (_ErrorModelList != null && _ErrorModelList.Count > 0)
+                    {
+                        errorItem.Code = _ErrorModelList[0].ErrorCode;
+                        errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(_ErrorModelList[0].ErrorCode).Message);
+                        exitFlag = true;
+                    }
+				}
+
+                #endregion
+
+                if (exitFlag)
+                {
+                    return false;
+                }
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+                return false;
+            }
+        }
+		
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void CheckSublinkParentBatches(List<long> phoneId)
+        {
+            try
+            {
+                CollectSublinkGroupKeys(phoneId);
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(phoneId, EditorConfig.TaskCount);
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    CheckPhoneBatch(collection);
+                });
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+		
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void CollectSublinkGroupKeys(List<long> phoneId)
+        {
+            try
+            {
+                var _DicParentGroup = new ConcurrentDictionary<long, long>();
+                var _DicParentPlan = new ConcurrentDictionary<long, long>();
+
+
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(phoneId, EditorConfig.TaskCount);
+                var _SqlColumn = new SqlColumn[]
+                {
+                        new SqlColumn{ColumnName=_MStat.KeywordID},
+                        new SqlColumn{ColumnName=_MStat.PlanID},
+                        new SqlColumn{ColumnName=_MStat.GroupID}
+                };
+
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    var _SqlWhere = new List<SqlWhere> {
+                                        new SqlWhere{ ColumnName=_MStat.PhoneID, ColumnValue=string.Join(",",collection)}
+                                    };
+
+
+                    // Each batch issues its own query. The results are merged only through the
+                    // concurrent sets.
+                    BStat.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
+                                                    {
+                                                        while (reader.Read())
+                                                        {
+                                                            var keywordId = reader.IsDBNull(0) ? 0 : reader.GetInt64(0);
+                                                            var planId = reader.IsDBNull(1) ? 0 : reader.GetInt64(1);
+                                                            var groupId = reader.IsDBNull(2) ? 0 : reader.GetInt64(2);
+
+                                                            if (!_DicParentGroup.ContainsKey(groupId)) _DicParentGroup.TryAdd(groupId, 0);
+                                                            if (!_DicParentPlan.ContainsKey(planId)) _DicParentPlan.TryAdd(planId, 0);
+                                                        }
+                                                        return true;
+                                                    }, _SqlColumn);
+                });
+
+                // Audits receive the complete distinct sets after all batches finish. Empty sets
+                // skip the call.
+                if (_DicParentPlan != null && _DicParentPlan.Count > 0) DotDataPlanAudit(_DicParentPlan.Keys.ToList());
+                if (_DicParentGroup != null && _DicParentGroup.Count > 0) DotDataGroupAudit(_DicParentGroup.Keys.ToList());
+
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+		
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void ProcessPhoneBatches(List<long> phoneId)
+        {
+            try
+            {
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(phoneId, EditorConfig.TaskCount);
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    DotDataPhoneConflictProcessChildTasks(collection);
+                });
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		private  void ProcessPhoneStatusBatches(List<long> phoneId)
+        {
+            try
+            {
+                var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(phoneId, EditorConfig.TaskCount);
+
+                Parallel.ForEach(taskSplit, (collection) =>
+                {
+                    DotDataPhoneStatusProcessChildTasks(collection);
+                });
+            }
+            catch (Exception e)
+            {
+                SystemEnv.Instance.Print.Error(e);
+            }
+        }
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+using Editor.Domain;
+using Editor.BLL.Factory;
+using Pro.Common.Request;
+using Editor.Domain.Error;
+using Editor.Domain.Common;
+using Editor.Domain.Config;
+using Editor.BLL.EditorDB;
+using Privonex.MainSDK.Config;
+using Pro.QH360API.Model.Request.FengWuRequest;
+using System.Web;
+using Pro.Common;
+using Editor.Domain.Enum;
+using Bootstrap2;
+
+namespace Editor.BLL.Validate
+{
+	public class PlanRegionValidate
+	{
+		/// <summary>
+		/// Null, empty or whitespace-only regions are rejected with 90602. Any other string passes,
+		/// because its content is not parsed here.
+		/// </summary>
+		public static ValidResult Validate(string aValue)
+		{
+			try
+			{
+				if (EditorConfig.IgnoreValidate == 1)
+				{
+					return ErrorManager.GetValidationResult();
+				}
+
+				if (string.IsNullOrEmpty(aValue) || string.IsNullOrEmpty(aValue.Trim()))
+				{
+					return ErrorManager.GetValidationResult(90602);
+				}
+			}
+			catch (Exception e)
+			{
+				ServiceLocator.GetLogParent().Print.Error(e);
+			}
+
+			return ErrorManager.GetValidationResult();
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Editor.Domain.CommEnum
+{
+    /// <summary>
+    /// Value type of a batch-edit column, used to parse the entered text.
+    /// </summary>
+    public enum EBatchColumnDataType
+    {
+        String,
+        Int,
+        Double,
+        Enum
+    }
+}

@@ -1,0 +1,13 @@
+using Pro.Common;
+
+namespace Editor.Domain.CommEnum
+{
+    /// <summary>
+    /// Creative tier: extended (EExpandIdea) or senior (ESeniorIdea).
+    /// </summary>
+    public enum IdeaLevelType
+    {
+        ExpandIdea,
+        SeniorIdea
+    }
+}

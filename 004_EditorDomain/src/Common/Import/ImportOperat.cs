@@ -1,0 +1,12 @@
+namespace Editor.Domain.Common.Import
+{
+    public enum ImportOperat
+    {
+        /// <summary>
+        /// Import mode: upsert, insert only, or update only.
+        /// </summary>
+        InsertUpdate,
+        Insert,
+        Update
+    }
+}

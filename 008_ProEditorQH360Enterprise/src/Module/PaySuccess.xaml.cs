@@ -1,0 +1,48 @@
+using Pro.ExControls.Windows;
+using System;
+using System.Management;
+using System.Net.NetworkInformation;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using Privonex.MainSDK;
+using Pro.Common;
+using Pro.Launcher.Comm;
+using Pro.PlatformQH360;
+using Pro.QH360API.Core;
+using Pro.QH360API.Model.Request;
+using Pro.QH360API.Model.Response;
+using Pro.QH360API.Service;
+
+namespace Pro.EditorQH360Enterprise.Module
+{
+    /// <summary>
+    /// PaySuccess.xaml 的交互逻辑
+    /// </summary>
+    public partial class PaySuccess : PopupWindow
+    {
+        /// <summary>
+        /// Held as a field only; nothing in this class reads or writes it after construction.
+        /// </summary>
+        string mContent = string.Empty;
+        /// <summary>
+        /// Popup with a single close button; any exception from Close is logged rather than
+        /// propagated to the caller.
+        /// </summary>
+        public PaySuccess()
+        {
+            InitializeComponent();
+            this.Button_Close.Click += (a, b) =>
+            {
+                try
+                {
+                    this.Close();
+                }
+                catch (Exception ex)
+                {
+                    Manager.MianManager.Main.Log.Print.Error("关闭了!!!!", ex);
+                }
+            };
+        }
+    }
+}
