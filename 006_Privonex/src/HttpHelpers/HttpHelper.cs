@@ -21,7 +21,7 @@ namespace HttpHelpers
         {
             System.Net.ServicePointManager.Expect100Continue = true;
            
-            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls;
+            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
             System.Net.ServicePointManager.ServerCertificateValidationCallback = new
           RemoteCertificateValidationCallback(ValidateServerCertificate);
 

@@ -1,6 +1,8 @@
+using AppConstants;
 using Privonex.Startup.Common;
 using Privonex.Startup.Common.HttpRequest.Enum;
 using Privonex.Startup.Model;
+using Privonex.Startup.MyEnum;
 using System;
 
 namespace ServiceClients
@@ -10,6 +12,10 @@ namespace ServiceClients
     /// </summary>
     class ConfigService : Privonex.Startup.Service.ParentService
     {
+        internal ConfigService() : base(AppConfig.ServerUrl, EServiceType.soft)
+        {
+        }
+
         /// <summary>
         /// 请求静态配置
         /// </summary>

@@ -6,6 +6,7 @@ using Privonex.Startup.Common;
 using Privonex.Startup.Log;
 using System.Diagnostics;
 using AppConstants;
+using Pro.Common.FileHelper;
 
 namespace Privonex.Startup.BLL
 {

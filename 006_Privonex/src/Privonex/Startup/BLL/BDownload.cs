@@ -102,7 +102,7 @@ namespace Privonex.Startup.BLL
         {
             try
             {
-                if (e.Stage == RequestEventType.HandlerStage.Res_Opened)
+                if (e.Stage == RequestEventType.HandlerStage.Begin)
                 {
                     if (!Directory.Exists(AppConfig.DataFilePath))
                     {
@@ -112,7 +112,7 @@ namespace Privonex.Startup.BLL
                     tempFilePath = Path.Combine(AppConfig.DataFilePath, configItem.UpdateTag);
                     fs = new FileStream(tempFilePath, FileMode.Create);
                 }
-                else if (e.Stage == RequestEventType.HandlerStage.Res_Receiving)
+                else if (e.Stage == RequestEventType.HandlerStage.Receive)
                 {
                     fs.Write(e.Buffer, 0, e.Offset);
 
@@ -123,7 +123,7 @@ namespace Privonex.Startup.BLL
                         progressValue += 0.01;
                     }
                 }
-                else if (e.Stage == RequestEventType.HandlerStage.Res_Ended)
+                else if (e.Stage == RequestEventType.HandlerStage.End)
                 {
                     if (DownloadCallback != null)
                     {
@@ -132,7 +132,7 @@ namespace Privonex.Startup.BLL
                     fs.Close();
                     fs.Dispose();
                 }
-                else if (e.Stage == RequestEventType.HandlerStage.Res_Error)
+                else if (e.Stage == RequestEventType.HandlerStage.Error)
                 {
                     fs.Close();
                 }

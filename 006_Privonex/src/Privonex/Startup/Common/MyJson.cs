@@ -1,6 +1,6 @@
 using Privonex.Startup.Log;
 using System;
-using System.Web.Script.Serialization;
+using Newtonsoft.Json;
 
 namespace Privonex.Startup.Common
 {
@@ -15,8 +15,7 @@ namespace Privonex.Startup.Common
                     return "";
                 }
 
-                var js = new JavaScriptSerializer();
-                return js.Serialize(value);
+                return JsonConvert.SerializeObject(value);
             }
             catch (Exception ex)
             {
@@ -35,8 +34,7 @@ namespace Privonex.Startup.Common
                     return default(T);
                 }
 
-                var js = new JavaScriptSerializer();
-                ts = js.Deserialize<T>(value);
+                ts = JsonConvert.DeserializeObject<T>(value);
             }
             catch (Exception ex)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using Newtonsoft.Json;
 
 namespace Privonex.Startup.Model
 {
@@ -26,7 +27,7 @@ namespace Privonex.Startup.Model
         /// <summary>
         /// 版本
         /// </summary>
-        [System.Web.Script.Serialization.ScriptIgnore]
+        [JsonIgnore]
         [XmlIgnore]
         internal string Version { get; set; }
 
@@ -34,7 +35,7 @@ namespace Privonex.Startup.Model
         /// Version and Hash are skipped by both serializers and are internal, so they are only set
         /// at runtime inside this assembly.
         /// </summary>
-        [System.Web.Script.Serialization.ScriptIgnore]
+        [JsonIgnore]
         [XmlIgnore]
         internal string Hash { get; set; }
     }

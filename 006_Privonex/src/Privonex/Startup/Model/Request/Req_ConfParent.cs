@@ -1,6 +1,3 @@
-using System.Xml.Serialization;
-using System.Web.Script.Serialization;
-
 namespace Privonex.Startup.Model.Request
 {
     /// <summary>

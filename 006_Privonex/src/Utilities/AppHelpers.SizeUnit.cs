@@ -1,0 +1,16 @@
+namespace Utilities
+{
+    internal partial class AppHelpers
+    {
+        /// <summary>
+        /// 文件大小单位
+        /// </summary>
+        internal enum SizeUnit
+        {
+            B,
+            K,
+            M,
+            G
+        }
+    }
+}
