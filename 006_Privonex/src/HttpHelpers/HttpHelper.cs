@@ -231,7 +231,7 @@ namespace HttpHelpers
                         byte[] buf = new byte[512];
                         int count = dataStream.Read(buf, 0, 512); //частями по 512 байт
                         handlerEvent.Buffer = buf;
-                        handlerEvent.BytesRead = 0;
+                        handlerEvent.BytesRead = count;
                         handlerEvent.Offset = count;
                         handler(handlerEvent);
 
