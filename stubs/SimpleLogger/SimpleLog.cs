@@ -20,8 +20,6 @@ namespace SimpleLogger
         public enum Severity
         {
             Info,
-            Warning,
-            Error,
             Exception
         }
 
@@ -68,7 +66,7 @@ namespace SimpleLogger
         /// <summary>
         /// 当前日志文件的完整路径
         /// </summary>
-        public static string FileName
+        private static string FileName
         {
             get
             {
