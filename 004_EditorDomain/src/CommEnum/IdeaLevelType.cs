@@ -1,5 +1,3 @@
-using Pro.Common;
-
 namespace Editor.Domain.CommEnum
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using Editor.Domain.CommEnum;
 using Editor.Domain.Setting;
 
 namespace Editor.Domain.Config

@@ -1,4 +1,3 @@
-using System;
 using Pro.Common;
 
 namespace Editor.Domain.SQL.Enum

@@ -1,0 +1,11 @@
+// Stand-in for the Privonex sign-in SDK (an outside service that can't be had here): only the members the callers use.
+
+namespace Privonex.MainSDK.Models
+{
+    /// <summary>
+    /// 产品权限集合
+    /// </summary>
+    public class ResPermissions
+    {
+    }
+}
