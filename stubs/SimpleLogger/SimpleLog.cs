@@ -1,11 +1,11 @@
 // Stand-in for the outside logging library SimpleLogger (class SimpleLog), which is not on NuGet.
 // Only the members the launcher calls (Privonex.Startup.Log.MyLog): SetLogFile, Log(message), Log(exception), Severity.
-// It writes real log lines to a daily file in the folder given to SetLogFile.
+// It writes real log lines to a daily file in the folder given to SetLogFile; the launcher passes null for every
+// naming and format argument, so the file is always Log_{yyyy_MM_dd}.log in UTF-8, appended to.
 
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Text;
 
 namespace SimpleLogger
 {
@@ -25,53 +25,17 @@ namespace SimpleLogger
 
         private static readonly object _Lock = new object();
         private static string _LogDir = AppDomain.CurrentDomain.BaseDirectory;
-        private static string _Prefix = "Log_";
-        private static string _Suffix = string.Empty;
-        private static string _Extension = "log";
-        private static string _DateFormat = "yyyy_MM_dd";
-        private static string _TimeFormat = "yyyy-MM-dd HH:mm:ss.fff";
-        private static Encoding _Encoding = new UTF8Encoding(false);
-        private static bool _Append = true;
-        private static string _FileName;
 
         /// <summary>
-        /// 设置日志文件；为 null 的参数取默认值。文件名为 {前缀}{日期}{后缀}.{扩展名}，除非给出固定文件名。
+        /// 设置日志目录（其余参数调用方均传 null/默认值）
         /// </summary>
         public static void SetLogFile(string aLogDir, string aPrefix, string aSuffix, string aExtension, string aDateFormat,
-            string aTimeFormat, Encoding aEncoding, bool aWriteStartMessage, bool aAppend, string aFileName)
+            string aTimeFormat, System.Text.Encoding aEncoding, bool aWriteStartMessage, bool aAppend, string aFileName)
         {
-            lock (_Lock)
-            {
-                _LogDir = aLogDir ?? AppDomain.CurrentDomain.BaseDirectory;
-                _Prefix = aPrefix ?? "Log_";
-                _Suffix = aSuffix ?? string.Empty;
-                _Extension = aExtension ?? "log";
-                _DateFormat = aDateFormat ?? "yyyy_MM_dd";
-                _TimeFormat = aTimeFormat ?? "yyyy-MM-dd HH:mm:ss.fff";
-                _Encoding = aEncoding ?? new UTF8Encoding(false);
-                _Append = aAppend;
-                _FileName = aFileName;
-                Directory.CreateDirectory(_LogDir);
-                if (!_Append && File.Exists(FileName))
-                {
-                    File.Delete(FileName);
-                }
-            }
+            _LogDir = aLogDir ?? AppDomain.CurrentDomain.BaseDirectory;
             if (aWriteStartMessage)
             {
                 Log("Log started", Severity.Info, false, 0);
-            }
-        }
-
-        /// <summary>
-        /// 当前日志文件的完整路径
-        /// </summary>
-        private static string FileName
-        {
-            get
-            {
-                string _Name = _FileName ?? (_Prefix + DateTime.Now.ToString(_DateFormat) + _Suffix + "." + _Extension);
-                return Path.Combine(_LogDir, _Name);
             }
         }
 
@@ -80,8 +44,7 @@ namespace SimpleLogger
         /// </summary>
         public static void Log(string aMessage, Severity aSeverity, bool aShowCaller, int aFramesToSkip)
         {
-            string _Caller = aShowCaller ? GetCaller(aFramesToSkip) : null;
-            Write(aSeverity, _Caller, aMessage);
+            Write(aSeverity, aShowCaller ? GetCaller(aFramesToSkip) : null, aMessage);
         }
 
         /// <summary>
@@ -89,12 +52,10 @@ namespace SimpleLogger
         /// </summary>
         public static void Log(Exception aException, bool aShowCaller, int aFramesToSkip)
         {
-            if (aException == null)
+            if (aException != null)
             {
-                return;
+                Write(Severity.Exception, aShowCaller ? GetCaller(aFramesToSkip) : null, aException.ToString());
             }
-            string _Caller = aShowCaller ? GetCaller(aFramesToSkip) : null;
-            Write(Severity.Exception, _Caller, aException.ToString());
         }
 
         private static string GetCaller(int aFramesToSkip)
@@ -106,12 +67,12 @@ namespace SimpleLogger
 
         private static void Write(Severity aSeverity, string aCaller, string aText)
         {
-            string _Line = DateTime.Now.ToString(_TimeFormat) + " [" + aSeverity + "] "
+            string _Line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + aSeverity + "] "
                 + (string.IsNullOrEmpty(aCaller) ? string.Empty : aCaller + ": ") + aText + Environment.NewLine;
             lock (_Lock)
             {
                 Directory.CreateDirectory(_LogDir);
-                File.AppendAllText(FileName, _Line, _Encoding);
+                File.AppendAllText(Path.Combine(_LogDir, "Log_" + DateTime.Now.ToString("yyyy_MM_dd") + ".log"), _Line);
             }
         }
     }
