@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace Pro.ExControls.Windows
+{
+    /// <summary>
+    /// 主窗口基类
+    /// </summary>
+    public class ProWindow : Window
+    {
+    }
+}
