@@ -58,6 +58,14 @@ namespace Pro.ExControls.Controls
         {
             base.OnApplyTemplate();
             _Popup = GetTemplateChild("PART_Popup") as Popup;
+            ToggleButton _Toggle = GetTemplateChild("PART_Toggle") as ToggleButton;
+            if (_Popup != null && _Toggle != null)
+            {
+                // While the drop-down is open the toggle takes no clicks, so the click that closes
+                // the drop-down does not open it again at once.
+                _Popup.Opened += (aSender, e) => _Toggle.IsHitTestVisible = false;
+                _Popup.Closed += (aSender, e) => _Toggle.IsHitTestVisible = true;
+            }
         }
         #endregion
     }
