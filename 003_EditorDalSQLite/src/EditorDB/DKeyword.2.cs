@@ -74,7 +74,7 @@ namespace Editor.DalSQLite.EditorDB
             // The timestamp is taken when the command is built, not when it runs.
             list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(1180), MyTools.CurrentDateTime()));
             DbCommand command = new SQLiteCommand {
-                Connection = aConn,
+                Connection = (SQLiteConnection)aConn,
                 CommandText = builder.ToString()
             };
             command.Parameters.AddRange(list.ToArray());
@@ -103,7 +103,7 @@ namespace Editor.DalSQLite.EditorDB
             // aIndexs binds an empty string.
             list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(3106), string.Join(StringTable.SqlTextLookup.Get(358), aIndexs)));
             DbCommand command = new SQLiteCommand {
-                Connection = aConn,
+                Connection = (SQLiteConnection)aConn,
                 CommandText = builder.ToString()
             };
             command.Parameters.AddRange(list.ToArray());

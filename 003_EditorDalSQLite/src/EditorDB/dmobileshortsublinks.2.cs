@@ -3,8 +3,6 @@ using System.Text;
 using System.Data.Common;
 using System.Data.SQLite;
 using Editor.Domain.EditorDB;
-using Editor.Domain;
-using Editor.Domain.Basic;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
 using Pro.Common;

@@ -29,16 +29,16 @@ namespace Editor.DalSQLite.Manager
             // throws NotFound.
             switch (aKey.GetDBType())
             {
-                case Editor.Domain.CommEnum.EDBType.DB_DATA:
+                case Editor.Domain.CommEnum.EDBType.EditorDB:
                     lTemplatePath = EditorConfig.EditorDBTemplatePath;
                     break;
-                case Editor.Domain.CommEnum.EDBType.DB_REPORT:
+                case Editor.Domain.CommEnum.EDBType.EditorReport:
                     lTemplatePath = EditorConfig.EditorReportTemplatePath;
                     break;
-                case Editor.Domain.CommEnum.EDBType.DB_USER:
+                case Editor.Domain.CommEnum.EDBType.EditorUser:
                     lTemplatePath = EditorConfig.EditorUserTemplatePath;
                     break;
-                case Editor.Domain.CommEnum.EDBType.DB_LOG:
+                case Editor.Domain.CommEnum.EDBType.EditorLog:
                     lTemplatePath = EditorConfig.EditorLogTemplatePath;
                     break;
                 default:
@@ -85,15 +85,15 @@ namespace Editor.DalSQLite.Manager
             string l_RelativePath = "";
             switch (aKey.GetDBType())
             {
-                case Editor.Domain.CommEnum.EDBType.DB_DATA:
+                case Editor.Domain.CommEnum.EDBType.EditorDB:
                     return Path.Combine(EditorConfig.EditorDBDataPath, aKey.GetName() + @".db");
-                case Editor.Domain.CommEnum.EDBType.DB_REPORT:
+                case Editor.Domain.CommEnum.EDBType.EditorReport:
                     return Path.Combine(EditorConfig.EditorReportDataPath, aKey.GetName() + @".db");
-                case Editor.Domain.CommEnum.EDBType.DB_USER:
+                case Editor.Domain.CommEnum.EDBType.EditorUser:
                     // User databases are named by type, not by key name, so all DB_USER keys share
                     // one file.
                     return Path.Combine(EditorConfig.EditorUserDataPath, aKey.GetDBType() + @".db");
-                case Editor.Domain.CommEnum.EDBType.DB_LOG:
+                case Editor.Domain.CommEnum.EDBType.EditorLog:
                     return Path.Combine(EditorConfig.EditorLogDataPath, aKey.GetName() + @".db");
                 default:
                     break;

@@ -1,3 +1,5 @@
+using Editor.Domain.CommEnum;
+
 namespace Editor.Domain.Common
 {
     /// <summary>
@@ -11,8 +13,37 @@ namespace Editor.Domain.Common
         public static string UserIndex { get; set; }
 
         /// <summary>
+        /// 数据库类型
+        /// </summary>
+        public EDBType DBType { get; set; }
+
+        /// <summary>
         /// 账户标识
         /// </summary>
         public string Key { get; set; }
+
+        /// <summary>
+        /// 获得数据库类型
+        /// </summary>
+        public EDBType GetDBType()
+        {
+            return this.DBType;
+        }
+
+        /// <summary>
+        /// 获得数据库名（账户标识）
+        /// </summary>
+        public string GetName()
+        {
+            return this.Key;
+        }
+
+        /// <summary>
+        /// 数据库key：类型_账户标识
+        /// </summary>
+        public override string ToString()
+        {
+            return this.DBType + "_" + this.Key;
+        }
     }
 }

@@ -1,0 +1,1 @@
+-- EditorLog 数据库模板的表结构（Template/EditorLog.zip 由此生成）

@@ -1,0 +1,1 @@
+-- EditorUser 数据库模板的表结构（Template/EditorUser.zip 由此生成）

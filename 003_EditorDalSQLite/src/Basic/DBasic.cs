@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.SQLite;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using Editor.DalInterface.Basic;
+using Editor.DalSQLite.Manager;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
+
+namespace Editor.DalSQLite.Basic
+{
+    /// <summary>
+    /// 单表数据访问的公共实现：表名与列取自 Editor.Domain.EditorDB.JW_表名（D表名 对应 JW_表名），
+    /// 值一律以参数传入
+    /// </summary>
+    public abstract class DBasic : IBasic
+    {
+        private static readonly Regex _PlainName = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*$");
+
+        private static readonly Dictionary<ESqlSearchSign, string> _Comparers = new Dictionary<ESqlSearchSign, string>
+        {
+            { ESqlSearchSign.Equal, "=" }, { ESqlSearchSign.UnEqual, "<>" }, { ESqlSearchSign.Greater, ">" },
+            { ESqlSearchSign.Lesser, "<" }, { ESqlSearchSign.GreaterEqual, ">=" }, { ESqlSearchSign.LesserEqual, "<=" },
+            { ESqlSearchSign.Like, "LIKE" }, { ESqlSearchSign.NotLike, "NOT LIKE" },
+        };
+
+        /// <summary>
+        /// 表名
+        /// </summary>
+        protected readonly string _TableName;
+
+        /// <summary>
+        /// 全部列（按 JW_ 类中的顺序）
+        /// </summary>
+        protected readonly string[] _Columns;
+
+        protected DBasic()
+        {
+            Type _JW = typeof(Editor.Domain.EditorDB.JW_Plan).Assembly.GetType("Editor.Domain.EditorDB.JW_" + this.GetType().Name.Substring(1), true);
+            List<string> _Names = _JW.GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(aField => aField.IsLiteral && aField.FieldType == typeof(string))
+                .Select(aField => (string)aField.GetRawConstantValue()).ToList();
+            _TableName = _Names[0];
+            _Columns = _Names.Skip(1).ToArray();
+        }
+
+        #region 生成命令
+        public DbCommand GetInsertCommand(DbConnection aConn)
+        {
+            return this.GetWriteCommand(aConn, "INSERT");
+        }
+
+        public DbCommand GetReplaceCommand(DbConnection aConn)
+        {
+            return this.GetWriteCommand(aConn, "REPLACE");
+        }
+
+        public DbCommand GetDeleteCommand(DbConnection aConn, List<SqlWhere> aWheres)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            _Comm.CommandText = "DELETE FROM " + Quote(_TableName) + this.WhereText(_Comm, aWheres, null);
+            return _Comm;
+        }
+
+        public DbCommand GetUpdateCommand(DbConnection aConn, List<SqlWhere> aWheres, params string[] aValueColumns)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            foreach (string _Column in aValueColumns)
+            {
+                AddParameter(_Comm, _Column, null);
+            }
+            _Comm.CommandText = "UPDATE " + Quote(_TableName) + " SET "
+                + string.Join(", ", aValueColumns.Select(aColumn => Quote(aColumn) + " = @" + aColumn))
+                + this.WhereText(_Comm, aWheres, null);
+            return _Comm;
+        }
+
+        public DbCommand GetSelectCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            StringBuilder _Sql = new StringBuilder("SELECT ");
+            _Sql.Append(aColumns == null || aColumns.Length == 0 ? "*" : string.Join(", ", aColumns.Select(aColumn => Quote(aColumn.TableName, aColumn.ColumnName))));
+            _Sql.Append(" FROM ").Append(Quote(_TableName));
+            _Sql.Append(this.WhereText(_Comm, aWheres, aGroups));
+            if (aSorts != null && aSorts.Count > 0)
+            {
+                _Sql.Append(" ORDER BY ").Append(string.Join(", ", aSorts.Select(aSort => Quote(aSort.TableName, aSort.ColumnName) + (aSort.Order == ESqlOrder.Desc ? " DESC" : " ASC"))));
+            }
+            _Comm.CommandText = _Sql.ToString();
+            return _Comm;
+        }
+        #endregion
+
+        #region 条件
+        public SqlWhere GetWhereEqual(ESqlConnectionSign aSign, string aColumn, object aValue)
+        {
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Equal, ColumnName = aColumn, Value = aValue };
+        }
+
+        public SqlWhere GetWhereContain(ESqlConnectionSign aSign, string aColumn, List<long> aValues)
+        {
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Contain, ColumnName = aColumn, Values = aValues };
+        }
+        #endregion
+
+        #region 参数
+        public void SetParameter(DbCommand aComm, object aModel)
+        {
+            this.SetParameter(aComm, aModel, _Columns);
+        }
+
+        public void SetParameter(DbCommand aComm, object aModel, string[] aColumns)
+        {
+            foreach (string _Column in aColumns)
+            {
+                PropertyInfo _Property = aModel.GetType().GetProperty(_Column);
+                this.SetParameter(aComm, _Column, _Property == null ? null : _Property.GetValue(aModel));
+            }
+        }
+
+        public void SetParameter(DbCommand aComm, string aColumn, object aValue)
+        {
+            string _Name = "@" + aColumn;
+            if (!aComm.Parameters.Contains(_Name))
+            {
+                AddParameter(aComm, aColumn, null);
+            }
+            // 枚举按整数存
+            aComm.Parameters[_Name].Value = aValue == null ? DBNull.Value : (aValue is Enum ? Convert.ToInt64(aValue) : aValue);
+        }
+        #endregion
+
+        #region 执行
+        public int ExecuteNonQuery(DbCommand aComm)
+        {
+            return aComm.ExecuteNonQuery();
+        }
+
+        public DbDataReader ExecuteReader(DbCommand aComm)
+        {
+            DbDataReader _Reader = aComm.ExecuteReader();
+            DataReaderManager.Add(aComm.Connection.ConnectionString, _Reader);
+            return _Reader;
+        }
+
+        public object ExecuteScalar(DbCommand aComm)
+        {
+            return aComm.ExecuteScalar();
+        }
+        #endregion
+
+        #region 内部
+        private DbCommand GetWriteCommand(DbConnection aConn, string aVerb)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            foreach (string _Column in _Columns)
+            {
+                AddParameter(_Comm, _Column, null);
+            }
+            _Comm.CommandText = aVerb + " INTO " + Quote(_TableName) + " (" + string.Join(", ", _Columns.Select(aColumn => Quote(aColumn)))
+                + ") VALUES (" + string.Join(", ", _Columns.Select(aColumn => "@" + aColumn)) + ")";
+            return _Comm;
+        }
+
+        /// <summary>
+        /// WHERE 子句：条件按各自的连接方式相连，每个条件组加括号后以 AND 相连；值都成参数 @w序号
+        /// </summary>
+        private string WhereText(DbCommand aComm, List<SqlWhere> aWheres, List<SqlGroup> aGroups)
+        {
+            List<string> _Parts = new List<string>();
+            string _Conditions = this.ConditionText(aComm, aWheres);
+            if (_Conditions.Length > 0)
+            {
+                _Parts.Add("(" + _Conditions + ")");
+            }
+            if (aGroups != null)
+            {
+                foreach (SqlGroup _Group in aGroups)
+                {
+                    string _GroupText = this.ConditionText(aComm, _Group.DBWheres);
+                    if (_GroupText.Length > 0)
+                    {
+                        _Parts.Add("(" + _GroupText + ")");
+                    }
+                }
+            }
+            return _Parts.Count == 0 ? string.Empty : " WHERE " + string.Join(" AND ", _Parts);
+        }
+
+        private string ConditionText(DbCommand aComm, List<SqlWhere> aWheres)
+        {
+            StringBuilder _Sql = new StringBuilder();
+            if (aWheres == null)
+            {
+                return string.Empty;
+            }
+            foreach (SqlWhere _Where in aWheres)
+            {
+                if (_Sql.Length > 0)
+                {
+                    _Sql.Append(_Where.ConnectionSign == ESqlConnectionSign.OR ? " OR " : " AND ");
+                }
+                string _Column = Quote(_Where.TableName, _Where.ColumnName);
+                switch (_Where.SearchSign)
+                {
+                    case ESqlSearchSign.Contain:
+                    case ESqlSearchSign.NotContain:
+                        List<string> _Names = _Where.Values.Select(aValue => NewWhereParameter(aComm, aValue)).ToList();
+                        _Sql.Append(_Column + (_Where.SearchSign == ESqlSearchSign.NotContain ? " NOT IN (" : " IN (") + string.Join(", ", _Names) + ")");
+                        break;
+                    case ESqlSearchSign.IsNull:
+                        _Sql.Append(_Column + " IS NULL");
+                        break;
+                    case ESqlSearchSign.NotNull:
+                        _Sql.Append(_Column + " IS NOT NULL");
+                        break;
+                    default:
+                        _Sql.Append(_Column + " " + _Comparers[_Where.SearchSign] + " " + NewWhereParameter(aComm, _Where.Value is Enum ? Convert.ToInt64(_Where.Value) : _Where.Value));
+                        break;
+                }
+            }
+            return _Sql.ToString();
+        }
+
+        private static string NewWhereParameter(DbCommand aComm, object aValue)
+        {
+            string _Name = "w" + aComm.Parameters.Count;
+            AddParameter(aComm, _Name, aValue);
+            return "@" + _Name;
+        }
+
+        private static DbCommand NewCommand(DbConnection aConn)
+        {
+            return new SQLiteCommand() { Connection = (SQLiteConnection)aConn };
+        }
+
+        private static void AddParameter(DbCommand aComm, string aColumn, object aValue)
+        {
+            aComm.Parameters.Add(new SQLiteParameter("@" + aColumn, aValue ?? DBNull.Value));
+        }
+
+        private static string Quote(string aName)
+        {
+            return _PlainName.IsMatch(aName) ? "\"" + aName + "\"" : aName;
+        }
+
+        private static string Quote(string aTable, string aName)
+        {
+            return string.IsNullOrEmpty(aTable) ? Quote(aName) : Quote(aTable) + "." + Quote(aName);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Data.Common;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
+
+namespace Editor.DalInterface.Basic
+{
+    /// <summary>
+    /// 单表数据访问：生成命令、设置参数、执行
+    /// </summary>
+    public interface IBasic
+    {
+        #region 生成命令
+        DbCommand GetInsertCommand(DbConnection aConn);
+
+        DbCommand GetReplaceCommand(DbConnection aConn);
+
+        DbCommand GetDeleteCommand(DbConnection aConn, List<SqlWhere> aWheres);
+
+        DbCommand GetUpdateCommand(DbConnection aConn, List<SqlWhere> aWheres, params string[] aValueColumns);
+
+        DbCommand GetSelectCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns);
+        #endregion
+
+        #region 条件
+        SqlWhere GetWhereEqual(ESqlConnectionSign aSign, string aColumn, object aValue);
+
+        SqlWhere GetWhereContain(ESqlConnectionSign aSign, string aColumn, List<long> aValues);
+        #endregion
+
+        #region 参数
+        void SetParameter(DbCommand aComm, object aModel);
+
+        void SetParameter(DbCommand aComm, object aModel, string[] aColumns);
+
+        void SetParameter(DbCommand aComm, string aColumn, object aValue);
+        #endregion
+
+        #region 执行
+        int ExecuteNonQuery(DbCommand aComm);
+
+        DbDataReader ExecuteReader(DbCommand aComm);
+
+        object ExecuteScalar(DbCommand aComm);
+        #endregion
+    }
+}

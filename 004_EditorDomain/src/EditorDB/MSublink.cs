@@ -1,0 +1,70 @@
+using System;
+using Editor.Domain.CommEnum;
+using Pro.Common;
+
+namespace Editor.Domain.EditorDB
+{
+    /// <summary>
+    /// 子链（表 JW_Sublink 的一行）
+    /// </summary>
+    public class MSublink
+    {
+        #region 列
+        public long UUID { get; set; }
+        public long ID { get; set; }
+        public long PlanUUID { get; set; }
+        public long PlanID { get; set; }
+        public long GroupUUID { get; set; }
+        public long GroupID { get; set; }
+        public EConflictsStatus ConflictsStatus { get; set; }
+        public int RepeatStatus { get; set; }
+        public EOnlineStatus OnlineStatus { get; set; }
+        public string LocalStatus { get; set; }
+        public ETagType Tag { get; set; }
+        public ETagType TagBak { get; set; }
+        public string DescUrl { get; set; }
+        public string DescUrlBak { get; set; }
+        public string Desc { get; set; }
+        public string DescBak { get; set; }
+        public EPostionType Position { get; set; }
+        public EPostionType PositionBak { get; set; }
+        public EDeviceType DeviceType { get; set; }
+        public EDeviceType DeviceTypeBak { get; set; }
+        public EPause Pause { get; set; }
+        public EPause PauseBak { get; set; }
+        public string Repeat { get; set; }
+        public string RepeatBak { get; set; }
+        public DateTime SublinkCreateTime { get; set; }
+        public DateTime LastUpdateTime { get; set; }
+        #endregion
+
+        #region 读库赋值
+        public void SqlSetUUID(object aValue) { this.UUID = MyConvert.ToLong(aValue); }
+        public void SqlSetID(object aValue) { this.ID = MyConvert.ToLong(aValue); }
+        public void SqlSetPlanUUID(object aValue) { this.PlanUUID = MyConvert.ToLong(aValue); }
+        public void SqlSetPlanID(object aValue) { this.PlanID = MyConvert.ToLong(aValue); }
+        public void SqlSetGroupUUID(object aValue) { this.GroupUUID = MyConvert.ToLong(aValue); }
+        public void SqlSetGroupID(object aValue) { this.GroupID = MyConvert.ToLong(aValue); }
+        public void SqlSetConflictsStatus(object aValue) { this.ConflictsStatus = (EConflictsStatus)MyConvert.ToInt(aValue); }
+        public void SqlSetRepeatStatus(object aValue) { this.RepeatStatus = MyConvert.ToInt(aValue); }
+        public void SqlSetOnlineStatus(object aValue) { this.OnlineStatus = (EOnlineStatus)MyConvert.ToInt(aValue); }
+        public void SqlSetLocalStatus(object aValue) { this.LocalStatus = MyConvert.ToStr(aValue); }
+        public void SqlSetTag(object aValue) { this.Tag = (ETagType)MyConvert.ToInt(aValue); }
+        public void SqlSetTagBak(object aValue) { this.TagBak = (ETagType)MyConvert.ToInt(aValue); }
+        public void SqlSetDescUrl(object aValue) { this.DescUrl = MyConvert.ToStr(aValue); }
+        public void SqlSetDescUrlBak(object aValue) { this.DescUrlBak = MyConvert.ToStr(aValue); }
+        public void SqlSetDesc(object aValue) { this.Desc = MyConvert.ToStr(aValue); }
+        public void SqlSetDescBak(object aValue) { this.DescBak = MyConvert.ToStr(aValue); }
+        public void SqlSetPosition(object aValue) { this.Position = (EPostionType)MyConvert.ToInt(aValue); }
+        public void SqlSetPositionBak(object aValue) { this.PositionBak = (EPostionType)MyConvert.ToInt(aValue); }
+        public void SqlSetDeviceType(object aValue) { this.DeviceType = (EDeviceType)MyConvert.ToInt(aValue); }
+        public void SqlSetDeviceTypeBak(object aValue) { this.DeviceTypeBak = (EDeviceType)MyConvert.ToInt(aValue); }
+        public void SqlSetPause(object aValue) { this.Pause = (EPause)MyConvert.ToInt(aValue); }
+        public void SqlSetPauseBak(object aValue) { this.PauseBak = (EPause)MyConvert.ToInt(aValue); }
+        public void SqlSetRepeat(object aValue) { this.Repeat = MyConvert.ToStr(aValue); }
+        public void SqlSetRepeatBak(object aValue) { this.RepeatBak = MyConvert.ToStr(aValue); }
+        public void SqlSetSublinkCreateTime(object aValue) { this.SublinkCreateTime = MyConvert.ToDateTime(aValue); }
+        public void SqlSetLastUpdateTime(object aValue) { this.LastUpdateTime = MyConvert.ToDateTime(aValue); }
+        #endregion
+    }
+}

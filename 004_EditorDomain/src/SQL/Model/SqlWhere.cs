@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using Editor.Domain.SQL.Enum;
+
+namespace Editor.Domain.SQL.Model
+{
+    /// <summary>
+    /// 查询条件
+    /// </summary>
+    public class SqlWhere
+    {
+        /// <summary>
+        /// 与前一条件的连接方式
+        /// </summary>
+        public ESqlConnectionSign ConnectionSign { get; set; }
+
+        /// <summary>
+        /// 比较方式
+        /// </summary>
+        public ESqlSearchSign SearchSign { get; set; }
+
+        /// <summary>
+        /// 表名，空时不加前缀
+        /// </summary>
+        public string TableName { get; set; }
+
+        /// <summary>
+        /// 列名
+        /// </summary>
+        public string ColumnName { get; set; }
+
+        /// <summary>
+        /// 比较值
+        /// </summary>
+        public object Value { get; set; }
+
+        /// <summary>
+        /// 包含/不包含的值列表
+        /// </summary>
+        public List<long> Values { get; set; }
+    }
+}

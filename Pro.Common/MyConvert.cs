@@ -1,0 +1,44 @@
+using System;
+
+namespace Pro.Common
+{
+    /// <summary>
+    /// 数据库值转换：空值（null、DBNull）与转换失败都得类型的默认值
+    /// </summary>
+    public static class MyConvert
+    {
+        public static long ToLong(object aValue)
+        {
+            try { return IsNull(aValue) ? 0L : Convert.ToInt64(aValue); }
+            catch (FormatException) { return 0L; }
+        }
+
+        public static int ToInt(object aValue)
+        {
+            try { return IsNull(aValue) ? 0 : Convert.ToInt32(aValue); }
+            catch (FormatException) { return 0; }
+        }
+
+        public static double ToDouble(object aValue)
+        {
+            try { return IsNull(aValue) ? 0d : Convert.ToDouble(aValue); }
+            catch (FormatException) { return 0d; }
+        }
+
+        public static DateTime ToDateTime(object aValue)
+        {
+            try { return IsNull(aValue) ? DateTime.MinValue : Convert.ToDateTime(aValue); }
+            catch (FormatException) { return DateTime.MinValue; }
+        }
+
+        public static string ToStr(object aValue)
+        {
+            return IsNull(aValue) ? null : aValue.ToString();
+        }
+
+        private static bool IsNull(object aValue)
+        {
+            return aValue == null || aValue == DBNull.Value;
+        }
+    }
+}
