@@ -245,12 +245,12 @@ namespace Editor.BLL.EditorDB
                     // condition over all of them.
                     if (aIndexs.Count == 1)
                     {
-                        var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, MAccount.EMember.UUID.ToStr(), aIndexs[0]);
+                        var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, JW_Account.UUID, aIndexs[0]);
                         temp.Add(item);
                     }
                     else
                     {
-                        var item = _Dm.GetWhereContain(ESqlConnectionSign.And, MAccount.EMember.UUID.ToStr(), aIndexs);
+                        var item = _Dm.GetWhereContain(ESqlConnectionSign.And, JW_Account.UUID, aIndexs);
                         temp.Add(item);
                     }
                 }
@@ -287,7 +287,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Updates one column of the single row whose UUID equals aIndex.
                 List<global::Editor.Domain.SQL.Model.SqlWhere> temp = new List<SqlWhere>();
-                var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, MAccount.EMember.UUID.ToStr(), aIndex);
+                var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, JW_Account.UUID, aIndex);
                 temp.Add(item);
                 //===========BEGIN:初始化参数
                 var Comm = _Dm.GetUpdateCommand(aConn, temp, aValueColumn);
@@ -324,7 +324,7 @@ namespace Editor.BLL.EditorDB
 			try
 			{
                 List<global::Editor.Domain.SQL.Model.SqlWhere> temp = new List<SqlWhere>();
-                var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, MAccount.EMember.UUID.ToStr(), aUUID);
+                var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, JW_Account.UUID, aUUID);
                 temp.Add(item);
                 List<MAccount> list = new List<MAccount>();
 				// aColumns limits the selected columns. ReaderToModel then fills only those
@@ -536,34 +536,34 @@ namespace Editor.BLL.EditorDB
                 if (aColumns == null || aColumns.Length == 0)
                 {
                     //===========BEGIN:注入属性
-                    aTargetModel.SqlSetUUID(aReader[MAccount.EMember.UUID.ToStr()]);
-                    aTargetModel.SqlSetID(aReader[MAccount.EMember.ID.ToStr()]);
-                    aTargetModel.SqlSetLocalStatus(aReader[MAccount.EMember.LocalStatus.ToStr()]);
-                    aTargetModel.SqlSetOnlineStatus(aReader[MAccount.EMember.OnlineStatus.ToStr()]);
-                    aTargetModel.SqlSetChildStatus(aReader[MAccount.EMember.ChildStatus.ToStr()]);
-                    aTargetModel.SqlSetTag(aReader[MAccount.EMember.Tag.ToStr()]);
-                    aTargetModel.SqlSetTagBak(aReader[MAccount.EMember.TagBak.ToStr()]);
-                    aTargetModel.SqlSetBudget(aReader[MAccount.EMember.Budget.ToStr()]);
-                    aTargetModel.SqlSetBudgetBak(aReader[MAccount.EMember.BudgetBak.ToStr()]);
-                    aTargetModel.SqlSetMvBudget(aReader[MAccount.EMember.MvBudget.ToStr()]);
-                    aTargetModel.SqlSetMvBudgetBak(aReader[MAccount.EMember.MvBudgetBak.ToStr()]);
-                    aTargetModel.SqlSetExcludeIps(aReader[MAccount.EMember.ExcludeIps.ToStr()]);
-                    aTargetModel.SqlSetExcludeIpsBak(aReader[MAccount.EMember.ExcludeIpsBak.ToStr()]);
-                    aTargetModel.SqlSetName(aReader[MAccount.EMember.Name.ToStr()]);
-                    aTargetModel.SqlSetEmail(aReader[MAccount.EMember.Email.ToStr()]);
-                    aTargetModel.SqlSetCategory(aReader[MAccount.EMember.Category.ToStr()]);
-                    aTargetModel.SqlSetComName(aReader[MAccount.EMember.ComName.ToStr()]);
-                    aTargetModel.SqlSetIndustry1(aReader[MAccount.EMember.Industry1.ToStr()]);
-                    aTargetModel.SqlSetIndustry2(aReader[MAccount.EMember.Industry2.ToStr()]);
-                    aTargetModel.SqlSetBalance(aReader[MAccount.EMember.Balance.ToStr()]);
-                    aTargetModel.SqlSetResources(aReader[MAccount.EMember.Resources.ToStr()]);
-                    aTargetModel.SqlSetDomain(aReader[MAccount.EMember.Domain.ToStr()]);
-                    aTargetModel.SqlSetMobileDomain(aReader[MAccount.EMember.MobileDomain.ToStr()]);
-                    aTargetModel.SqlSetLastUpdateTime(aReader[MAccount.EMember.LastUpdateTime.ToStr()]);
-                    aTargetModel.SqlSetAllowDevice(aReader[MAccount.EMember.AllowDevice.ToStr()]);
-                    aTargetModel.SqlSetIsMedical(aReader[MAccount.EMember.IsMedical.ToStr()]);
-                    aTargetModel.SqlSetAppBudget(aReader[MAccount.EMember.AppBudget.ToStr()]);
-                    aTargetModel.SqlSetAppBudgetBak(aReader[MAccount.EMember.AppBudgetBak.ToStr()]);
+                    aTargetModel.SqlSetUUID(aReader[JW_Account.UUID]);
+                    aTargetModel.SqlSetID(aReader[JW_Account.ID]);
+                    aTargetModel.SqlSetLocalStatus(aReader[JW_Account.LocalStatus]);
+                    aTargetModel.SqlSetOnlineStatus(aReader[JW_Account.OnlineStatus]);
+                    aTargetModel.SqlSetChildStatus(aReader[JW_Account.ChildStatus]);
+                    aTargetModel.SqlSetTag(aReader[JW_Account.Tag]);
+                    aTargetModel.SqlSetTagBak(aReader[JW_Account.TagBak]);
+                    aTargetModel.SqlSetBudget(aReader[JW_Account.Budget]);
+                    aTargetModel.SqlSetBudgetBak(aReader[JW_Account.BudgetBak]);
+                    aTargetModel.SqlSetMvBudget(aReader[JW_Account.MvBudget]);
+                    aTargetModel.SqlSetMvBudgetBak(aReader[JW_Account.MvBudgetBak]);
+                    aTargetModel.SqlSetExcludeIps(aReader[JW_Account.ExcludeIps]);
+                    aTargetModel.SqlSetExcludeIpsBak(aReader[JW_Account.ExcludeIpsBak]);
+                    aTargetModel.SqlSetName(aReader[JW_Account.Name]);
+                    aTargetModel.SqlSetEmail(aReader[JW_Account.Email]);
+                    aTargetModel.SqlSetCategory(aReader[JW_Account.Category]);
+                    aTargetModel.SqlSetComName(aReader[JW_Account.ComName]);
+                    aTargetModel.SqlSetIndustry1(aReader[JW_Account.Industry1]);
+                    aTargetModel.SqlSetIndustry2(aReader[JW_Account.Industry2]);
+                    aTargetModel.SqlSetBalance(aReader[JW_Account.Balance]);
+                    aTargetModel.SqlSetResources(aReader[JW_Account.Resources]);
+                    aTargetModel.SqlSetDomain(aReader[JW_Account.Domain]);
+                    aTargetModel.SqlSetMobileDomain(aReader[JW_Account.MobileDomain]);
+                    aTargetModel.SqlSetLastUpdateTime(aReader[JW_Account.LastUpdateTime]);
+                    aTargetModel.SqlSetAllowDevice(aReader[JW_Account.AllowDevice]);
+                    aTargetModel.SqlSetIsMedical(aReader[JW_Account.IsMedical]);
+                    aTargetModel.SqlSetAppBudget(aReader[JW_Account.AppBudget]);
+                    aTargetModel.SqlSetAppBudgetBak(aReader[JW_Account.AppBudgetBak]);
                     //===========END:注入属性
                 }
                 else
@@ -947,7 +947,7 @@ namespace Editor.BLL.EditorDB
             {
                 //===========BEGIN:初始化Where条件
                 List<SqlWhere> temp = new List<SqlWhere>();
-                SqlWhere item = _Dm.GetWhereEqual(ESqlConnectionSign.And, MAccount.EMember.ID.ToStr(), aAccountID);
+                SqlWhere item = _Dm.GetWhereEqual(ESqlConnectionSign.And, JW_Account.ID, aAccountID);
                 temp.Add(item);
                 //===========END:初始化Where条件
                 List<MAccount> list = new List<MAccount>();
@@ -993,7 +993,7 @@ namespace Editor.BLL.EditorDB
                 long uid = MyConvert.ToLong(aKey.Key);
                 //===========BEGIN:初始化Where条件
                 List<SqlWhere> temp = new List<SqlWhere>();
-                SqlWhere item = _Dm.GetWhereEqual(ESqlConnectionSign.And, MAccount.EMember.ID.ToStr(), uid);
+                SqlWhere item = _Dm.GetWhereEqual(ESqlConnectionSign.And, JW_Account.ID, uid);
                 temp.Add(item);
                 //===========END:初始化Where条件
                 List<MAccount> list = new List<MAccount>();
@@ -1086,9 +1086,9 @@ namespace Editor.BLL.EditorDB
                     aColumns = new List<string>() 
 					{ 
 				 
-						MAccount.EMember.Budget.ToStr(),
+						JW_Account.Budget,
 
-						MAccount.EMember.ExcludeIps.ToStr(),
+						JW_Account.ExcludeIps,
  
 					};
 
@@ -1329,9 +1329,9 @@ namespace Editor.BLL.EditorDB
                 model.TagBak = global::Editor.Domain.CommEnum.ETagType.Default;
 
                 model.Balance = aInfoModel.balance;
-                columns.Add(MAccount.EMember.Balance.ToStr());
+                columns.Add(JW_Account.Balance);
                 model.Budget = aInfoModel.budget;
-                columns.Add(MAccount.EMember.Budget.ToStr());
+                columns.Add(JW_Account.Budget);
 
                 // The domain is stored as a JSON array string. For example, "A.com,B.com" becomes
                 // ["a.com","b.com"], and "a.com" becomes ["a.com"]. A null or empty value is
@@ -1355,7 +1355,7 @@ namespace Editor.BLL.EditorDB
                     }
                 }
                 model.Domain = rDomain;
-                columns.Add(MAccount.EMember.Domain.ToStr());
+                columns.Add(JW_Account.Domain);
                 
                 string rMobileDomain = aInfoModel.allowMobileDomain;
                 if (!string.IsNullOrEmpty(rMobileDomain))
@@ -1395,31 +1395,31 @@ namespace Editor.BLL.EditorDB
                     rMobileDomain = Editor.Domain.Common.JsonHelper.SerializeObject(resultList);
                 }
                 model.MobileDomain = rMobileDomain;
-                columns.Add(MAccount.EMember.MobileDomain.ToStr());
+                columns.Add(JW_Account.MobileDomain);
 
                 // The platform's numeric status is cast straight to the enum, so values outside
                 // the enum are stored as they arrive.
                 model.OnlineStatus = (global::Editor.Domain.CommEnum.EOnlineStatus)aInfoModel.status;
-                columns.Add(MAccount.EMember.OnlineStatus.ToStr());
+                columns.Add(JW_Account.OnlineStatus);
 
                 model.ID = aInfoModel.uid;
-                columns.Add(MAccount.EMember.ID.ToStr());
+                columns.Add(JW_Account.ID);
 
                 model.Name = aInfoModel.userName;
-                columns.Add(MAccount.EMember.Name.ToStr());
+                columns.Add(JW_Account.Name);
 
                 model.ComName = aInfoModel.companyName;
-                columns.Add(MAccount.EMember.ComName.ToStr());
+                columns.Add(JW_Account.ComName);
 
                 model.Industry1 = aInfoModel.industry1;
-                columns.Add(MAccount.EMember.Industry1.ToStr());
+                columns.Add(JW_Account.Industry1);
                 model.Industry2 = aInfoModel.industry2;
-                columns.Add(MAccount.EMember.Industry2.ToStr());
+                columns.Add(JW_Account.Industry2);
 
                 model.AllowDevice = aInfoModel.allowDevice;
-                columns.Add(MAccount.EMember.AllowDevice.ToStr());
+                columns.Add(JW_Account.AllowDevice);
                 model.IsMedical = (EIsMedical)aInfoModel.isMedical;
-                columns.Add(MAccount.EMember.IsMedical.ToStr());
+                columns.Add(JW_Account.IsMedical);
 
                 // The allowed-domain lists are pushed to the factory before the database write.
                 // They are pushed even if the write later fails.
@@ -1437,7 +1437,7 @@ namespace Editor.BLL.EditorDB
                     model.UUID = temp_last[0].UUID;
 
                     List<global::Editor.Domain.SQL.Model.SqlWhere> where = new List<SqlWhere>();
-                    var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, MAccount.EMember.UUID.ToStr(), model.UUID);
+                    var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, JW_Account.UUID, model.UUID);
                     where.Add(item);
                     // Only the columns gathered above are written. Tag, TagBak and the budget
                     // backups of the existing row stay as they were.
@@ -1581,11 +1581,11 @@ namespace Editor.BLL.EditorDB
 
                 string[] targetColumn = new string[]
 				{
-				  MAccount.EMember.Budget.ToStr(),
-				  MAccount.EMember.BudgetBak.ToStr(),
-                  MAccount.EMember.Tag.ToStr(),
-                  MAccount.EMember.LocalStatus.ToStr(),
-                  MAccount.EMember.LastUpdateTime.ToStr()
+				  JW_Account.Budget,
+				  JW_Account.BudgetBak,
+                  JW_Account.Tag,
+                  JW_Account.LocalStatus,
+                  JW_Account.LastUpdateTime
 				};
 
                 // One timestamp is shared by all rows updated in this call.
@@ -1644,7 +1644,7 @@ namespace Editor.BLL.EditorDB
                             //===========END:设置部分值
 
                             //===========BEGIN:设置参数
-                            _Dm.SetParameter(Comm2, MAccount.EMember.UUID.ToStr(), model.UUID);
+                            _Dm.SetParameter(Comm2, JW_Account.UUID, model.UUID);
                             _Dm.SetParameter(Comm2, model, targetColumn);
                             //===========END:设置参数
                             //===========BEGIN:执行SQL
@@ -1654,7 +1654,7 @@ namespace Editor.BLL.EditorDB
                             if (global::Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                             {
                                 //===========BEGIN:设置参数
-                                _Dm.SetParameter(Comm3, MAccount.EMember.UUID.ToStr(), 0);
+                                _Dm.SetParameter(Comm3, JW_Account.UUID, 0);
                                 //===========END:设置参数
                                 //===========BEGIN:执行SQL
                                 _Dm.ExecuteNonQuery(Comm3);
@@ -1795,11 +1795,11 @@ namespace Editor.BLL.EditorDB
 
                 string[] targetColumn = new string[]
 				{
-				  MAccount.EMember.ExcludeIps.ToStr(),
-				  MAccount.EMember.ExcludeIpsBak.ToStr(),
-                  MAccount.EMember.Tag.ToStr(),
-                  MAccount.EMember.LocalStatus.ToStr(),
-                  MAccount.EMember.LastUpdateTime.ToStr()
+				  JW_Account.ExcludeIps,
+				  JW_Account.ExcludeIpsBak,
+                  JW_Account.Tag,
+                  JW_Account.LocalStatus,
+                  JW_Account.LastUpdateTime
 				};
 
                 var dateTime = DateTime.Now;
@@ -1847,7 +1847,7 @@ namespace Editor.BLL.EditorDB
                             //===========END:设置部分值
 
                             //===========BEGIN:设置参数
-                            _Dm.SetParameter(Comm2, MAccount.EMember.UUID.ToStr(), model.UUID);
+                            _Dm.SetParameter(Comm2, JW_Account.UUID, model.UUID);
                             _Dm.SetParameter(Comm2, model, targetColumn);
                             //===========END:设置参数
                             //===========BEGIN:执行SQL
@@ -1857,7 +1857,7 @@ namespace Editor.BLL.EditorDB
                             if (global::Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                             {
                                 //===========BEGIN:设置参数
-                                _Dm.SetParameter(Comm3, MAccount.EMember.UUID.ToStr(), 0);
+                                _Dm.SetParameter(Comm3, JW_Account.UUID, 0);
                                 //===========END:设置参数
                                 //===========BEGIN:执行SQL
                                 _Dm.ExecuteNonQuery(Comm3);
@@ -1941,7 +1941,7 @@ namespace Editor.BLL.EditorDB
                 //===========BEGIN:Where条件
                 List<SqlWhere> temp = new List<SqlWhere>();
                 // Rows are selected by account ID, and the ID is parsed from the database key.
-                var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, MAccount.EMember.ID.ToStr(), MyConvert.ToLong(aKey.Key));
+                var item = _Dm.GetWhereEqual(ESqlConnectionSign.And, JW_Account.ID, MyConvert.ToLong(aKey.Key));
                 temp.Add(item);
                 //===========END:Where条件
                 //===========BEGIN:初始化参数

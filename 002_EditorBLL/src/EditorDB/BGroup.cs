@@ -19,11 +19,9 @@ namespace Editor.BLL.EditorDB
     public partial class BGroup
     {
         /// <summary>
-        /// Every method reads this field, so it must be assigned before first use. While it is null
-        /// each call throws NullReferenceException, which the catch logs and turns into the
-        /// fallback value.
+        /// 数据访问对象，取自 DalFactory，所有方法共用
         /// </summary>
-        private static IGroup groupDal = null;
+        private static IGroup groupDal = Factory.DalFactory.EditorDB.Group;
 
 
         #region 基础CURD操作
@@ -182,12 +180,12 @@ namespace Editor.BLL.EditorDB
                     // condition over the whole list.
                     if (aIndexs.Count == 1)
                     {
-                        SqlWhere _Where = groupDal.GetWhereEqual(ESqlConnectionSign.And, MGroup.AttName_Index, aIndexs[0]);
+                        SqlWhere _Where = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, aIndexs[0]);
                         _Wheres.Add(_Where);
                     }
                     else
                     {
-                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, MGroup.AttName_Index, aIndexs);
+                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aIndexs);
                         _Wheres.Add(_Where);
                     }
                 }
@@ -213,7 +211,7 @@ namespace Editor.BLL.EditorDB
             {
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
 
-                SqlWhere _Where = groupDal.GetWhereEqual(ESqlConnectionSign.And, MGroup.AttName_Index, aIndex);
+                SqlWhere _Where = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, aIndex);
                 _Wheres.Add(_Where);
 
                 DbCommand _Comm = groupDal.GetUpdateCommand(aConn, _Wheres, aValueColumn);
@@ -239,7 +237,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> _Where = new List<SqlWhere>();
-                SqlWhere Wheres = groupDal.GetWhereEqual(ESqlConnectionSign.And, MGroup.AttName_Index, aUUID);
+                SqlWhere Wheres = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, aUUID);
                 _Where.Add(Wheres);
                 List<MGroup> Groups = new List<MGroup>();
                 DbCommand _Comm = groupDal.GetSelectCommand(aConn, _Where, null, null, aColumns);
@@ -288,7 +286,7 @@ namespace Editor.BLL.EditorDB
             {
                 SqlColumn _Column = new SqlColumn()//查询条数:使用Index列
                 {
-                    ColumnName = MGroup.AttName_Index,
+                    ColumnName = JW_Group.UUID,
                 };
                 DbCommand _Comm = groupDal.GetSelectCommand(aConn, aWheres, null, null, _Column);
                 return MyConvert.ToInt(groupDal.ExecuteScalar(_Comm));

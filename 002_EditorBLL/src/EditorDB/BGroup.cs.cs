@@ -20,38 +20,38 @@ namespace Editor.BLL.EditorDB
 				// after it keep their old values.
 				if ((aColumns == null) || (aColumns.Length == 0)) // 如果列数组为空,则按照旧的方式读取全部列
 				{
-					aTargetModel.SqlSetUUID(aReader[JW_Group.CONFIG.UUID]);
-					aTargetModel.SqlSetID(aReader[JW_Group.CONFIG.ID]);
-					aTargetModel.SqlSetPlanUUID(aReader[JW_Group.CONFIG.PlanUUID]);
-					aTargetModel.SqlSetPlanID(aReader[JW_Group.CONFIG.PlanID]);
-					aTargetModel.SqlSetLocalStatus(aReader[JW_Group.CONFIG.LocalStatus]);
-					aTargetModel.SqlSetOnlineStatus(aReader[JW_Group.CONFIG.OnlineStatus]);
-					aTargetModel.SqlSetRepeatStatus(aReader[JW_Group.CONFIG.RepeatStatus]);
-					aTargetModel.SqlSetConflictsStatus(aReader[JW_Group.CONFIG.ConflictsStatus]);
-					aTargetModel.SqlSetChildStatus(aReader[JW_Group.CONFIG.ChildStatus]);
-					aTargetModel.SqlSetTag(aReader[JW_Group.CONFIG.Tag]);
-					aTargetModel.SqlSetTagBak(aReader[JW_Group.CONFIG.TagBak]);
-					aTargetModel.SqlSetPause(aReader[JW_Group.CONFIG.Pause]);
-					aTargetModel.SqlSetPauseBak(aReader[JW_Group.CONFIG.PauseBak]);
-					aTargetModel.SqlSetRepeat(aReader[JW_Group.CONFIG.Repeat]);
-					aTargetModel.SqlSetRepeatBak(aReader[JW_Group.CONFIG.RepeatBak]);
-					aTargetModel.SqlSetName(aReader[JW_Group.CONFIG.Name]);
-					aTargetModel.SqlSetNameBak(aReader[JW_Group.CONFIG.NameBak]);
-					aTargetModel.SqlSetPinYin(aReader[JW_Group.CONFIG.PinYin]);
-					aTargetModel.SqlSetPinYinBak(aReader[JW_Group.CONFIG.PinYinBak]);
-					aTargetModel.SqlSetPrice(aReader[JW_Group.CONFIG.Price]);
-					aTargetModel.SqlSetPriceBak(aReader[JW_Group.CONFIG.PriceBak]);
-					aTargetModel.SqlSetNegative(aReader[JW_Group.CONFIG.Negative]);
-					aTargetModel.SqlSetNegativeBak(aReader[JW_Group.CONFIG.NegativeBak]);
-					aTargetModel.SqlSetExactNegative(aReader[JW_Group.CONFIG.ExactNegative]);
-					aTargetModel.SqlSetExactNegativeBak(aReader[JW_Group.CONFIG.ExactNegativeBak]);
-					aTargetModel.SqlSetNegativeCount(aReader[JW_Group.CONFIG.NegativeCount]);
-					aTargetModel.SqlSetExactNegativeCount(aReader[JW_Group.CONFIG.ExactNegativeCount]);
-					aTargetModel.SqlSetImageIDs(aReader[JW_Group.CONFIG.ImageIDs]);
-					aTargetModel.SqlSetImageCounts(aReader[JW_Group.CONFIG.ImageCounts]);
-					aTargetModel.SqlSetImagePCCount(aReader[JW_Group.CONFIG.ImagePCCount]);
-					aTargetModel.SqlSetImageMobileCount(aReader[JW_Group.CONFIG.ImageMobileCount]);
-					aTargetModel.SqlSetLastUpdateTime(aReader[JW_Group.CONFIG.LastUpdateTime]);
+					aTargetModel.SqlSetUUID(aReader[JW_Group.UUID]);
+					aTargetModel.SqlSetID(aReader[JW_Group.ID]);
+					aTargetModel.SqlSetPlanUUID(aReader[JW_Group.PlanUUID]);
+					aTargetModel.SqlSetPlanID(aReader[JW_Group.PlanID]);
+					aTargetModel.SqlSetLocalStatus(aReader[JW_Group.LocalStatus]);
+					aTargetModel.SqlSetOnlineStatus(aReader[JW_Group.OnlineStatus]);
+					aTargetModel.SqlSetRepeatStatus(aReader[JW_Group.RepeatStatus]);
+					aTargetModel.SqlSetConflictsStatus(aReader[JW_Group.ConflictsStatus]);
+					aTargetModel.SqlSetChildStatus(aReader[JW_Group.ChildStatus]);
+					aTargetModel.SqlSetTag(aReader[JW_Group.Tag]);
+					aTargetModel.SqlSetTagBak(aReader[JW_Group.TagBak]);
+					aTargetModel.SqlSetPause(aReader[JW_Group.Pause]);
+					aTargetModel.SqlSetPauseBak(aReader[JW_Group.PauseBak]);
+					aTargetModel.SqlSetRepeat(aReader[JW_Group.Repeat]);
+					aTargetModel.SqlSetRepeatBak(aReader[JW_Group.RepeatBak]);
+					aTargetModel.SqlSetName(aReader[JW_Group.Name]);
+					aTargetModel.SqlSetNameBak(aReader[JW_Group.NameBak]);
+					aTargetModel.SqlSetPinYin(aReader[JW_Group.PinYin]);
+					aTargetModel.SqlSetPinYinBak(aReader[JW_Group.PinYinBak]);
+					aTargetModel.SqlSetPrice(aReader[JW_Group.Price]);
+					aTargetModel.SqlSetPriceBak(aReader[JW_Group.PriceBak]);
+					aTargetModel.SqlSetNegative(aReader[JW_Group.Negative]);
+					aTargetModel.SqlSetNegativeBak(aReader[JW_Group.NegativeBak]);
+					aTargetModel.SqlSetExactNegative(aReader[JW_Group.ExactNegative]);
+					aTargetModel.SqlSetExactNegativeBak(aReader[JW_Group.ExactNegativeBak]);
+					aTargetModel.SqlSetNegativeCount(aReader[JW_Group.NegativeCount]);
+					aTargetModel.SqlSetExactNegativeCount(aReader[JW_Group.ExactNegativeCount]);
+					aTargetModel.SqlSetImageIDs(aReader[JW_Group.ImageIDs]);
+					aTargetModel.SqlSetImageCounts(aReader[JW_Group.ImageCounts]);
+					aTargetModel.SqlSetImagePCCount(aReader[JW_Group.ImagePCCount]);
+					aTargetModel.SqlSetImageMobileCount(aReader[JW_Group.ImageMobileCount]);
+					aTargetModel.SqlSetLastUpdateTime(aReader[JW_Group.LastUpdateTime]);
 				}
 				else
 				{
@@ -67,100 +67,100 @@ namespace Editor.BLL.EditorDB
 						// again, and column order does not matter.
 						switch (tmpColumn.ColumnName)
 						{
-							case JW_Group.CONFIG.UUID:
+							case JW_Group.UUID:
 								aTargetModel.SqlSetUUID(tmpValue);
 								break;
-							case JW_Group.CONFIG.ID:
+							case JW_Group.ID:
 								aTargetModel.SqlSetID(tmpValue);
 								break;
-							case JW_Group.CONFIG.PlanUUID:
+							case JW_Group.PlanUUID:
 								aTargetModel.SqlSetPlanUUID(tmpValue);
 								break;
-							case JW_Group.CONFIG.PlanID:
+							case JW_Group.PlanID:
 								aTargetModel.SqlSetPlanID(tmpValue);
 								break;
-							case JW_Group.CONFIG.LocalStatus:
+							case JW_Group.LocalStatus:
 								aTargetModel.SqlSetLocalStatus(tmpValue);
 								break;
-							case JW_Group.CONFIG.OnlineStatus:
+							case JW_Group.OnlineStatus:
 								aTargetModel.SqlSetOnlineStatus(tmpValue);
 								break;
-							case JW_Group.CONFIG.RepeatStatus:
+							case JW_Group.RepeatStatus:
 								aTargetModel.SqlSetRepeatStatus(tmpValue);
 								break;
-							case JW_Group.CONFIG.ConflictsStatus:
+							case JW_Group.ConflictsStatus:
 								aTargetModel.SqlSetConflictsStatus(tmpValue);
 								break;
-							case JW_Group.CONFIG.ChildStatus:
+							case JW_Group.ChildStatus:
 								aTargetModel.SqlSetChildStatus(tmpValue);
 								break;
-							case JW_Group.CONFIG.Tag:
+							case JW_Group.Tag:
 								aTargetModel.SqlSetTag(tmpValue);
 								break;
-							case JW_Group.CONFIG.TagBak:
+							case JW_Group.TagBak:
 								aTargetModel.SqlSetTagBak(tmpValue);
 								break;
-							case JW_Group.CONFIG.Pause:
+							case JW_Group.Pause:
 								aTargetModel.SqlSetPause(tmpValue);
 								break;
-							case JW_Group.CONFIG.PauseBak:
+							case JW_Group.PauseBak:
 								aTargetModel.SqlSetPauseBak(tmpValue);
 								break;
-							case JW_Group.CONFIG.Repeat:
+							case JW_Group.Repeat:
 								aTargetModel.SqlSetRepeat(tmpValue);
 								break;
-							case JW_Group.CONFIG.RepeatBak:
+							case JW_Group.RepeatBak:
 								aTargetModel.SqlSetRepeatBak(tmpValue);
 								break;
-							case JW_Group.CONFIG.Name:
+							case JW_Group.Name:
 								aTargetModel.SqlSetName(tmpValue);
 								break;
-							case JW_Group.CONFIG.NameBak:
+							case JW_Group.NameBak:
 								aTargetModel.SqlSetNameBak(tmpValue);
 								break;
-							case JW_Group.CONFIG.PinYin:
+							case JW_Group.PinYin:
 								aTargetModel.SqlSetPinYin(tmpValue);
 								break;
-							case JW_Group.CONFIG.PinYinBak:
+							case JW_Group.PinYinBak:
 								aTargetModel.SqlSetPinYinBak(tmpValue);
 								break;
-							case JW_Group.CONFIG.Price:
+							case JW_Group.Price:
 								aTargetModel.SqlSetPrice(tmpValue);
 								break;
-							case JW_Group.CONFIG.PriceBak:
+							case JW_Group.PriceBak:
 								aTargetModel.SqlSetPriceBak(tmpValue);
 								break;
-							case JW_Group.CONFIG.Negative:
+							case JW_Group.Negative:
 								aTargetModel.SqlSetNegative(tmpValue);
 								break;
-							case JW_Group.CONFIG.NegativeBak:
+							case JW_Group.NegativeBak:
 								aTargetModel.SqlSetNegativeBak(tmpValue);
 								break;
-							case JW_Group.CONFIG.ExactNegative:
+							case JW_Group.ExactNegative:
 								aTargetModel.SqlSetExactNegative(tmpValue);
 								break;
-							case JW_Group.CONFIG.ExactNegativeBak:
+							case JW_Group.ExactNegativeBak:
 								aTargetModel.SqlSetExactNegativeBak(tmpValue);
 								break;
-							case JW_Group.CONFIG.NegativeCount:
+							case JW_Group.NegativeCount:
 								aTargetModel.SqlSetNegativeCount(tmpValue);
 								break;
-							case JW_Group.CONFIG.ExactNegativeCount:
+							case JW_Group.ExactNegativeCount:
 								aTargetModel.SqlSetExactNegativeCount(tmpValue);
 								break;
-							case JW_Group.CONFIG.ImageIDs:
+							case JW_Group.ImageIDs:
 								aTargetModel.SqlSetImageIDs(tmpValue);
 								break;
-							case JW_Group.CONFIG.ImageCounts:
+							case JW_Group.ImageCounts:
 								aTargetModel.SqlSetImageCounts(tmpValue);
 								break;
-							case JW_Group.CONFIG.ImagePCCount:
+							case JW_Group.ImagePCCount:
 								aTargetModel.SqlSetImagePCCount(tmpValue);
 								break;
-							case JW_Group.CONFIG.ImageMobileCount:
+							case JW_Group.ImageMobileCount:
 								aTargetModel.SqlSetImageMobileCount(tmpValue);
 								break;
-							case JW_Group.CONFIG.LastUpdateTime:
+							case JW_Group.LastUpdateTime:
 								aTargetModel.SqlSetLastUpdateTime(tmpValue);
 								break;
 							default:
@@ -194,16 +194,16 @@ namespace Editor.BLL.EditorDB
 				aSource.UUID = Editor.BLL.Factory.GuidFactory.GetGuid(aKey);
 				aSource.ID = 0;
 				aSource.LocalStatus = string.Empty;
-				aSource.OnlineStatus = Editor.Domain.CommEnum.EOnlineStatus.Empty;
+				aSource.OnlineStatus = Editor.Domain.CommEnum.EOnlineStatus.None;
 				aSource.RepeatStatus = 0;
 				aSource.ConflictsStatus = 0;
-				aSource.ChildStatus = Editor.Domain.CommEnum.EChildStatus.None;
-				aSource.Tag = Editor.Domain.CommEnum.ETagType.None;
-				aSource.TagBak = Editor.Domain.CommEnum.ETagType.None;
+				aSource.ChildStatus = Editor.Domain.CommEnum.EChildStatus.Default;
+				aSource.Tag = Editor.Domain.CommEnum.ETagType.Default;
+				aSource.TagBak = Editor.Domain.CommEnum.ETagType.Default;
 				// Tag, TagBak, Pause and PauseBak are set to the same values so that they start
 				// out matching.
-				aSource.Pause = Editor.Domain.CommEnum.EPause.StartUp;
-				aSource.PauseBak = Editor.Domain.CommEnum.EPause.StartUp;
+				aSource.Pause = Editor.Domain.CommEnum.EPause.enable;
+				aSource.PauseBak = Editor.Domain.CommEnum.EPause.enable;
 
 				aSource.ImageIDs = string.Empty;
 				aSource.ImageCounts = 0;

@@ -229,16 +229,16 @@ namespace Editor.BLL.EditorDB
                 aSource.ID = 0;
                 aSource.ConflictsStatus = 0;
                 aSource.RepeatStatus = 0;
-                aSource.OnlineStatus = EOnlineStatus.UnReleased;
-                aSource.MobileOnlineStatus = EOnlineStatus.MobileUnReleased;
+                aSource.OnlineStatus = EOnlineStatus.None;
+                aSource.MobileOnlineStatus = EOnlineStatus.None;
                 aSource.LocalStatus = string.Empty;
-                aSource.Tag = ETagType.Normal;
+                aSource.Tag = ETagType.Default;
                 // The Bak copies start equal to the current values for Tag and Pause. All other
                 // Bak fields, along with Title, descriptions, URLs, plan and group references,
                 // Repeat and IsMedical, are left as the caller set them.
-                aSource.TagBak = ETagType.Normal;
-                aSource.Pause = EPause.Normal;
-                aSource.PauseBak = EPause.Normal;
+                aSource.TagBak = ETagType.Default;
+                aSource.Pause = EPause.enable;
+                aSource.PauseBak = EPause.enable;
                 // Local time from DateTime.Now, not UTC.
                 aSource.LastUpdateTime = DateTime.Now;
             }

@@ -19,11 +19,9 @@ namespace Editor.BLL.EditorDB
         #region 变量
 
         /// <summary>
-        /// Every method dereferences ideaDal, so a call made while it is null throws
-        /// NullReferenceException, which is caught, logged, and turned into that method's failure
-        /// value.
+        /// 数据访问对象，取自 DalFactory，所有方法共用
         /// </summary>
-        private static IIdea ideaDal = null;
+        private static IIdea ideaDal = Factory.DalFactory.EditorDB.Idea;
         #endregion
 
         #region 增，改，删
@@ -190,12 +188,12 @@ namespace Editor.BLL.EditorDB
                     // contain condition over the whole list.
                     if (aIndexs.Count == 1)
                     {
-                        SqlWhere _Where = ideaDal.GetWhereEqual(ESqlConnectionSign.And, MIdea.cIndex, aIndexs[0]);
+                        SqlWhere _Where = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.UUID, aIndexs[0]);
                         _Wheres.Add(_Where);
                     }
                     else
                     {
-                        SqlWhere _Where = ideaDal.GetWhereContain(ESqlConnectionSign.And, MIdea.cIndex, aIndexs);
+                        SqlWhere _Where = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, aIndexs);
                         _Wheres.Add(_Where);
                     }
                 }
@@ -225,7 +223,7 @@ namespace Editor.BLL.EditorDB
             {
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
                 // This matches exactly one index value, so the count is normally 0 or 1.
-                SqlWhere _Where = ideaDal.GetWhereEqual(ESqlConnectionSign.And, MIdea.cIndex, aIndex);
+                SqlWhere _Where = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.UUID, aIndex);
                 _Wheres.Add(_Where);
 
                 DbCommand _Comm = ideaDal.GetUpdateCommand(aConn, _Wheres, aValueColumn);
@@ -253,7 +251,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
-                SqlWhere _Where = ideaDal.GetWhereEqual(ESqlConnectionSign.And, MIdea.cIndex, aUUID);
+                SqlWhere _Where = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.UUID, aUUID);
                 _Wheres.Add(_Where);
 
                 var _List = new List<MIdea>();

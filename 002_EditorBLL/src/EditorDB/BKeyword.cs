@@ -7,7 +7,6 @@ namespace Editor.BLL.EditorDB {
   using Pro.Common;
 
   using Editor.Domain;
-  using Editor.Domain.Basic;
   using Editor.Domain.EditorDB;
   using Editor.DalInterface.EditorDB;
   using Editor.Domain.SQL.Enum;
@@ -20,7 +19,7 @@ namespace Editor.BLL.EditorDB {
     /// <summary>
     /// Created once when the class is first used and shared by every call below.
     /// </summary>
-    private static IKeyword keywordDal = DalFactory.GetIKeyword();
+    private static IKeyword keywordDal = Factory.DalFactory.EditorDB.Keyword;
 
     /// <summary>
     /// 插入数据
@@ -160,11 +159,11 @@ namespace Editor.BLL.EditorDB {
           // One index uses an equality test; two or more use a single containment test over the
           // whole list.
           if (aIndexs.Count == 1) {
-            SqlWhere oD = keywordDal.GetWhereEqual( ESqlConnectionSign.And, MKeyword.oPKIndex, aIndexs[0]);
+            SqlWhere oD = keywordDal.GetWhereEqual( ESqlConnectionSign.And, JW_Keyword.UUID, aIndexs[0]);
             oWhere.Add(oD);
           }
           else {
-            SqlWhere oD = keywordDal.GetWhereContain( ESqlConnectionSign.And, MKeyword.oPKIndex, aIndexs);
+            SqlWhere oD = keywordDal.GetWhereContain( ESqlConnectionSign.And, JW_Keyword.UUID, aIndexs);
             oWhere.Add(oD);
           }
         }
@@ -187,7 +186,7 @@ namespace Editor.BLL.EditorDB {
     public static int Update(DbConnection aConn, long aIndex, object aValue, string aValueColumn) {
       try {
         List<SqlWhere> oWhere = new List<SqlWhere>();
-        SqlWhere oD = keywordDal.GetWhereEqual( ESqlConnectionSign.And, MKeyword.oPKIndex, aIndex);
+        SqlWhere oD = keywordDal.GetWhereEqual( ESqlConnectionSign.And, JW_Keyword.UUID, aIndex);
         oWhere.Add(oD);
         DbCommand oDbCommand = keywordDal.GetUpdateCommand(aConn, oWhere, aValueColumn);
         keywordDal.SetParameter(oDbCommand, aValueColumn, aValue);
@@ -208,7 +207,7 @@ namespace Editor.BLL.EditorDB {
     public static MKeyword GetByIndex(DbConnection aConn, long aUUID, params SqlColumn[] aColumns) {
       try {
         List<SqlWhere> oWheres = new List<SqlWhere>();
-        SqlWhere oW = keywordDal.GetWhereEqual( ESqlConnectionSign.And, MKeyword.oPKIndex, aUUID);
+        SqlWhere oW = keywordDal.GetWhereEqual( ESqlConnectionSign.And, JW_Keyword.UUID, aUUID);
         oWheres.Add(oW);
 
 

@@ -6,7 +6,6 @@ using Bootstrap2;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
 using Editor.DalInterface;
-using Editor.Domain.TSQL.Model;
 
 namespace Editor.BLL.EditorDB
 {
@@ -39,86 +38,86 @@ namespace Editor.BLL.EditorDB
                     // Fields are set one at a time in this order. If a read throws on, say, the
                     // tenth column, the first nine setters have already run and the model is left
                     // partly filled, with the failure only logged.
-                    aTargetModel.SqlSetUUID(aReader[JW_Links.FIELD_UUID]);
-                    aTargetModel.SqlSetID(aReader[JW_Links.FIELD_ID]);
-                    aTargetModel.SqlSetPlanUUID(aReader[JW_Links.FIELD_PLAN_UUID]);
-                    aTargetModel.SqlSetPlanID(aReader[JW_Links.FIELD_PLAN_ID]);
-                    aTargetModel.SqlSetGroupUUID(aReader[JW_Links.FIELD_GROUP_UUID]);
-                    aTargetModel.SqlSetGroupID(aReader[JW_Links.FIELD_GROUP_ID]);
-                    aTargetModel.SqlSetConflictsStatus(aReader[JW_Links.FIELD_CONFLICTS_STATUS]);
-                    aTargetModel.SqlSetRepeatStatus(aReader[JW_Links.FIELD_REPEAT_STATUS]);
-                    aTargetModel.SqlSetOnlineStatus(aReader[JW_Links.FIELD_ONLINE_STATUS]);
-                    aTargetModel.SqlSetLocalStatus(aReader[JW_Links.FIELD_LOCAL_STATUS]);
-                    aTargetModel.SqlSetTag(aReader[JW_Links.FIELD_TAG]);
-                    aTargetModel.SqlSetTagBak(aReader[JW_Links.FIELD_TAG_BAK]);
-                    aTargetModel.SqlSetPause(aReader[JW_Links.FIELD_PAUSE]);
-                    aTargetModel.SqlSetPauseBak(aReader[JW_Links.FIELD_PAUSE_BAK]);
-                    aTargetModel.SqlSetRepeat(aReader[JW_Links.FIELD_REPEAT]);
-                    aTargetModel.SqlSetRepeatBak(aReader[JW_Links.FIELD_REPEAT_BAK]);
+                    aTargetModel.SqlSetUUID(aReader[JW_Links.UUID]);
+                    aTargetModel.SqlSetID(aReader[JW_Links.ID]);
+                    aTargetModel.SqlSetPlanUUID(aReader[JW_Links.PlanUUID]);
+                    aTargetModel.SqlSetPlanID(aReader[JW_Links.PlanID]);
+                    aTargetModel.SqlSetGroupUUID(aReader[JW_Links.GroupUUID]);
+                    aTargetModel.SqlSetGroupID(aReader[JW_Links.GroupID]);
+                    aTargetModel.SqlSetConflictsStatus(aReader[JW_Links.ConflictsStatus]);
+                    aTargetModel.SqlSetRepeatStatus(aReader[JW_Links.RepeatStatus]);
+                    aTargetModel.SqlSetOnlineStatus(aReader[JW_Links.OnlineStatus]);
+                    aTargetModel.SqlSetLocalStatus(aReader[JW_Links.LocalStatus]);
+                    aTargetModel.SqlSetTag(aReader[JW_Links.Tag]);
+                    aTargetModel.SqlSetTagBak(aReader[JW_Links.TagBak]);
+                    aTargetModel.SqlSetPause(aReader[JW_Links.Pause]);
+                    aTargetModel.SqlSetPauseBak(aReader[JW_Links.PauseBak]);
+                    aTargetModel.SqlSetRepeat(aReader[JW_Links.Repeat]);
+                    aTargetModel.SqlSetRepeatBak(aReader[JW_Links.RepeatBak]);
                     // Slots 1 to 10 each carry six columns, the Dece, Text and Url values and
                     // their Bak copies. That makes 60 of the 78 columns read in this branch.
-                    aTargetModel.SqlSetDece1(aReader[JW_Links.FIELD_DECE1]);
-                    aTargetModel.SqlSetDece1Bak(aReader[JW_Links.FIELD_DECE1_BAK]);
-                    aTargetModel.SqlSetText1(aReader[JW_Links.FIELD_TEXT1]);
-                    aTargetModel.SqlSetText1Bak(aReader[JW_Links.FIELD_TEXT1_BAK]);
-                    aTargetModel.SqlSetUrl1(aReader[JW_Links.FIELD_URL1]);
-                    aTargetModel.SqlSetUrl1Bak(aReader[JW_Links.FIELD_URL1_BAK]);
-                    aTargetModel.SqlSetDece2(aReader[JW_Links.FIELD_DECE2]);
-                    aTargetModel.SqlSetDece2Bak(aReader[JW_Links.FIELD_DECE2_BAK]);
-                    aTargetModel.SqlSetText2(aReader[JW_Links.FIELD_TEXT2]);
-                    aTargetModel.SqlSetText2Bak(aReader[JW_Links.FIELD_TEXT2_BAK]);
-                    aTargetModel.SqlSetUrl2(aReader[JW_Links.FIELD_URL2]);
-                    aTargetModel.SqlSetUrl2Bak(aReader[JW_Links.FIELD_URL2_BAK]);
-                    aTargetModel.SqlSetDece3(aReader[JW_Links.FIELD_DECE3]);
-                    aTargetModel.SqlSetDece3Bak(aReader[JW_Links.FIELD_DECE3_BAK]);
-                    aTargetModel.SqlSetText3(aReader[JW_Links.FIELD_TEXT3]);
-                    aTargetModel.SqlSetText3Bak(aReader[JW_Links.FIELD_TEXT3_BAK]);
-                    aTargetModel.SqlSetUrl3(aReader[JW_Links.FIELD_URL3]);
-                    aTargetModel.SqlSetUrl3Bak(aReader[JW_Links.FIELD_URL3_BAK]);
-                    aTargetModel.SqlSetDece4(aReader[JW_Links.FIELD_DECE4]);
-                    aTargetModel.SqlSetDece4Bak(aReader[JW_Links.FIELD_DECE4_BAK]);
-                    aTargetModel.SqlSetText4(aReader[JW_Links.FIELD_TEXT4]);
-                    aTargetModel.SqlSetText4Bak(aReader[JW_Links.FIELD_TEXT4_BAK]);
-                    aTargetModel.SqlSetUrl4(aReader[JW_Links.FIELD_URL4]);
-                    aTargetModel.SqlSetUrl4Bak(aReader[JW_Links.FIELD_URL4_BAK]);
-                    aTargetModel.SqlSetDece5(aReader[JW_Links.FIELD_DECE5]);
-                    aTargetModel.SqlSetDece5Bak(aReader[JW_Links.FIELD_DECE5_BAK]);
-                    aTargetModel.SqlSetText5(aReader[JW_Links.FIELD_TEXT5]);
-                    aTargetModel.SqlSetText5Bak(aReader[JW_Links.FIELD_TEXT5_BAK]);
-                    aTargetModel.SqlSetUrl5(aReader[JW_Links.FIELD_URL5]);
-                    aTargetModel.SqlSetUrl5Bak(aReader[JW_Links.FIELD_URL5_BAK]);
-                    aTargetModel.SqlSetDece6(aReader[JW_Links.FIELD_DECE6]);
-                    aTargetModel.SqlSetDece6Bak(aReader[JW_Links.FIELD_DECE6_BAK]);
-                    aTargetModel.SqlSetText6(aReader[JW_Links.FIELD_TEXT6]);
-                    aTargetModel.SqlSetText6Bak(aReader[JW_Links.FIELD_TEXT6_BAK]);
-                    aTargetModel.SqlSetUrl6(aReader[JW_Links.FIELD_URL6]);
-                    aTargetModel.SqlSetUrl6Bak(aReader[JW_Links.FIELD_URL6_BAK]);
-                    aTargetModel.SqlSetDece7(aReader[JW_Links.FIELD_DECE7]);
-                    aTargetModel.SqlSetDece7Bak(aReader[JW_Links.FIELD_DECE7_BAK]);
-                    aTargetModel.SqlSetText7(aReader[JW_Links.FIELD_TEXT7]);
-                    aTargetModel.SqlSetText7Bak(aReader[JW_Links.FIELD_TEXT7_BAK]);
-                    aTargetModel.SqlSetUrl7(aReader[JW_Links.FIELD_URL7]);
-                    aTargetModel.SqlSetUrl7Bak(aReader[JW_Links.FIELD_URL7_BAK]);
-                    aTargetModel.SqlSetDece8(aReader[JW_Links.FIELD_DECE8]);
-                    aTargetModel.SqlSetDece8Bak(aReader[JW_Links.FIELD_DECE8_BAK]);
-                    aTargetModel.SqlSetText8(aReader[JW_Links.FIELD_TEXT8]);
-                    aTargetModel.SqlSetText8Bak(aReader[JW_Links.FIELD_TEXT8_BAK]);
-                    aTargetModel.SqlSetUrl8(aReader[JW_Links.FIELD_URL8]);
-                    aTargetModel.SqlSetUrl8Bak(aReader[JW_Links.FIELD_URL8_BAK]);
-                    aTargetModel.SqlSetDece9(aReader[JW_Links.FIELD_DECE9]);
-                    aTargetModel.SqlSetDece9Bak(aReader[JW_Links.FIELD_DECE9_BAK]);
-                    aTargetModel.SqlSetText9(aReader[JW_Links.FIELD_TEXT9]);
-                    aTargetModel.SqlSetText9Bak(aReader[JW_Links.FIELD_TEXT9_BAK]);
-                    aTargetModel.SqlSetUrl9(aReader[JW_Links.FIELD_URL9]);
-                    aTargetModel.SqlSetUrl9Bak(aReader[JW_Links.FIELD_URL9_BAK]);
-                    aTargetModel.SqlSetDece10(aReader[JW_Links.FIELD_DECE10]);
-                    aTargetModel.SqlSetDece10Bak(aReader[JW_Links.FIELD_DECE10_BAK]);
-                    aTargetModel.SqlSetText10(aReader[JW_Links.FIELD_TEXT10]);
-                    aTargetModel.SqlSetText10Bak(aReader[JW_Links.FIELD_TEXT10_BAK]);
-                    aTargetModel.SqlSetUrl10(aReader[JW_Links.FIELD_URL10]);
-                    aTargetModel.SqlSetUrl10Bak(aReader[JW_Links.FIELD_URL10_BAK]);
-                    aTargetModel.SqlSetCause(aReader[JW_Links.FIELD_CAUSE]);
-                    aTargetModel.SqlSetLastUpdateTime(aReader[JW_Links.FIELD_LAST_UPDATE_TIME]);
+                    aTargetModel.SqlSetDece1(aReader[JW_Links.Dece1]);
+                    aTargetModel.SqlSetDece1Bak(aReader[JW_Links.Dece1Bak]);
+                    aTargetModel.SqlSetText1(aReader[JW_Links.Text1]);
+                    aTargetModel.SqlSetText1Bak(aReader[JW_Links.Text1Bak]);
+                    aTargetModel.SqlSetUrl1(aReader[JW_Links.Url1]);
+                    aTargetModel.SqlSetUrl1Bak(aReader[JW_Links.Url1Bak]);
+                    aTargetModel.SqlSetDece2(aReader[JW_Links.Dece2]);
+                    aTargetModel.SqlSetDece2Bak(aReader[JW_Links.Dece2Bak]);
+                    aTargetModel.SqlSetText2(aReader[JW_Links.Text2]);
+                    aTargetModel.SqlSetText2Bak(aReader[JW_Links.Text2Bak]);
+                    aTargetModel.SqlSetUrl2(aReader[JW_Links.Url2]);
+                    aTargetModel.SqlSetUrl2Bak(aReader[JW_Links.Url2Bak]);
+                    aTargetModel.SqlSetDece3(aReader[JW_Links.Dece3]);
+                    aTargetModel.SqlSetDece3Bak(aReader[JW_Links.Dece3Bak]);
+                    aTargetModel.SqlSetText3(aReader[JW_Links.Text3]);
+                    aTargetModel.SqlSetText3Bak(aReader[JW_Links.Text3Bak]);
+                    aTargetModel.SqlSetUrl3(aReader[JW_Links.Url3]);
+                    aTargetModel.SqlSetUrl3Bak(aReader[JW_Links.Url3Bak]);
+                    aTargetModel.SqlSetDece4(aReader[JW_Links.Dece4]);
+                    aTargetModel.SqlSetDece4Bak(aReader[JW_Links.Dece4Bak]);
+                    aTargetModel.SqlSetText4(aReader[JW_Links.Text4]);
+                    aTargetModel.SqlSetText4Bak(aReader[JW_Links.Text4Bak]);
+                    aTargetModel.SqlSetUrl4(aReader[JW_Links.Url4]);
+                    aTargetModel.SqlSetUrl4Bak(aReader[JW_Links.Url4Bak]);
+                    aTargetModel.SqlSetDece5(aReader[JW_Links.Dece5]);
+                    aTargetModel.SqlSetDece5Bak(aReader[JW_Links.Dece5Bak]);
+                    aTargetModel.SqlSetText5(aReader[JW_Links.Text5]);
+                    aTargetModel.SqlSetText5Bak(aReader[JW_Links.Text5Bak]);
+                    aTargetModel.SqlSetUrl5(aReader[JW_Links.Url5]);
+                    aTargetModel.SqlSetUrl5Bak(aReader[JW_Links.Url5Bak]);
+                    aTargetModel.SqlSetDece6(aReader[JW_Links.Dece6]);
+                    aTargetModel.SqlSetDece6Bak(aReader[JW_Links.Dece6Bak]);
+                    aTargetModel.SqlSetText6(aReader[JW_Links.Text6]);
+                    aTargetModel.SqlSetText6Bak(aReader[JW_Links.Text6Bak]);
+                    aTargetModel.SqlSetUrl6(aReader[JW_Links.Url6]);
+                    aTargetModel.SqlSetUrl6Bak(aReader[JW_Links.Url6Bak]);
+                    aTargetModel.SqlSetDece7(aReader[JW_Links.Dece7]);
+                    aTargetModel.SqlSetDece7Bak(aReader[JW_Links.Dece7Bak]);
+                    aTargetModel.SqlSetText7(aReader[JW_Links.Text7]);
+                    aTargetModel.SqlSetText7Bak(aReader[JW_Links.Text7Bak]);
+                    aTargetModel.SqlSetUrl7(aReader[JW_Links.Url7]);
+                    aTargetModel.SqlSetUrl7Bak(aReader[JW_Links.Url7Bak]);
+                    aTargetModel.SqlSetDece8(aReader[JW_Links.Dece8]);
+                    aTargetModel.SqlSetDece8Bak(aReader[JW_Links.Dece8Bak]);
+                    aTargetModel.SqlSetText8(aReader[JW_Links.Text8]);
+                    aTargetModel.SqlSetText8Bak(aReader[JW_Links.Text8Bak]);
+                    aTargetModel.SqlSetUrl8(aReader[JW_Links.Url8]);
+                    aTargetModel.SqlSetUrl8Bak(aReader[JW_Links.Url8Bak]);
+                    aTargetModel.SqlSetDece9(aReader[JW_Links.Dece9]);
+                    aTargetModel.SqlSetDece9Bak(aReader[JW_Links.Dece9Bak]);
+                    aTargetModel.SqlSetText9(aReader[JW_Links.Text9]);
+                    aTargetModel.SqlSetText9Bak(aReader[JW_Links.Text9Bak]);
+                    aTargetModel.SqlSetUrl9(aReader[JW_Links.Url9]);
+                    aTargetModel.SqlSetUrl9Bak(aReader[JW_Links.Url9Bak]);
+                    aTargetModel.SqlSetDece10(aReader[JW_Links.Dece10]);
+                    aTargetModel.SqlSetDece10Bak(aReader[JW_Links.Dece10Bak]);
+                    aTargetModel.SqlSetText10(aReader[JW_Links.Text10]);
+                    aTargetModel.SqlSetText10Bak(aReader[JW_Links.Text10Bak]);
+                    aTargetModel.SqlSetUrl10(aReader[JW_Links.Url10]);
+                    aTargetModel.SqlSetUrl10Bak(aReader[JW_Links.Url10Bak]);
+                    aTargetModel.SqlSetCause(aReader[JW_Links.Cause]);
+                    aTargetModel.SqlSetLastUpdateTime(aReader[JW_Links.LastUpdateTime]);
                 }
                 else
                 {
@@ -141,238 +140,238 @@ namespace Editor.BLL.EditorDB
                         // above, or the two paths fill different sets.
                         switch (itColumn.ColumnName)
                         {
-                            case JW_Links.FIELD_UUID:
+                            case JW_Links.UUID:
                                 aTargetModel.SqlSetUUID(itValue);
                                 break;
-                            case JW_Links.FIELD_ID:
+                            case JW_Links.ID:
                                 aTargetModel.SqlSetID(itValue);
                                 break;
-                            case JW_Links.FIELD_PLAN_UUID:
+                            case JW_Links.PlanUUID:
                                 aTargetModel.SqlSetPlanUUID(itValue);
                                 break;
-                            case JW_Links.FIELD_PLAN_ID:
+                            case JW_Links.PlanID:
                                 aTargetModel.SqlSetPlanID(itValue);
                                 break;
-                            case JW_Links.FIELD_GROUP_UUID:
+                            case JW_Links.GroupUUID:
                                 aTargetModel.SqlSetGroupUUID(itValue);
                                 break;
-                            case JW_Links.FIELD_GROUP_ID:
+                            case JW_Links.GroupID:
                                 aTargetModel.SqlSetGroupID(itValue);
                                 break;
-                            case JW_Links.FIELD_CONFLICTS_STATUS:
+                            case JW_Links.ConflictsStatus:
                                 aTargetModel.SqlSetConflictsStatus(itValue);
                                 break;
-                            case JW_Links.FIELD_REPEAT_STATUS:
+                            case JW_Links.RepeatStatus:
                                 aTargetModel.SqlSetRepeatStatus(itValue);
                                 break;
-                            case JW_Links.FIELD_ONLINE_STATUS:
+                            case JW_Links.OnlineStatus:
                                 aTargetModel.SqlSetOnlineStatus(itValue);
                                 break;
-                            case JW_Links.FIELD_LOCAL_STATUS:
+                            case JW_Links.LocalStatus:
                                 aTargetModel.SqlSetLocalStatus(itValue);
                                 break;
-                            case JW_Links.FIELD_TAG:
+                            case JW_Links.Tag:
                                 aTargetModel.SqlSetTag(itValue);
                                 break;
-                            case JW_Links.FIELD_TAG_BAK:
+                            case JW_Links.TagBak:
                                 aTargetModel.SqlSetTagBak(itValue);
                                 break;
-                            case JW_Links.FIELD_PAUSE:
+                            case JW_Links.Pause:
                                 aTargetModel.SqlSetPause(itValue);
                                 break;
-                            case JW_Links.FIELD_PAUSE_BAK:                              
+                            case JW_Links.PauseBak:                              
                                 aTargetModel.SqlSetPauseBak(itValue);
                                 break;     
-                            case JW_Links.FIELD_REPEAT:
+                            case JW_Links.Repeat:
                                 aTargetModel.SqlSetRepeat(itValue);
                                 break;
-                            case JW_Links.FIELD_REPEAT_BAK:
+                            case JW_Links.RepeatBak:
                                 aTargetModel.SqlSetRepeatBak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE1:
+                            case JW_Links.Dece1:
                                 aTargetModel.SqlSetDece1(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE1_BAK:
+                            case JW_Links.Dece1Bak:
                                 aTargetModel.SqlSetDece1Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT1:
+                            case JW_Links.Text1:
                                 aTargetModel.SqlSetText1(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT1_BAK:
+                            case JW_Links.Text1Bak:
                                 aTargetModel.SqlSetText1Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL1:
+                            case JW_Links.Url1:
                                 aTargetModel.SqlSetUrl1(itValue);
                                 break;
-                            case JW_Links.FIELD_URL1_BAK:
+                            case JW_Links.Url1Bak:
                                 aTargetModel.SqlSetUrl1Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE2:
+                            case JW_Links.Dece2:
                                 aTargetModel.SqlSetDece2(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE2_BAK:
+                            case JW_Links.Dece2Bak:
                                 aTargetModel.SqlSetDece2Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT2:
+                            case JW_Links.Text2:
                                 aTargetModel.SqlSetText2(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT2_BAK:
+                            case JW_Links.Text2Bak:
                                 aTargetModel.SqlSetText2Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL2:
+                            case JW_Links.Url2:
                                 aTargetModel.SqlSetUrl2(itValue);
                                 break;
-                            case JW_Links.FIELD_URL2_BAK:
+                            case JW_Links.Url2Bak:
                                 aTargetModel.SqlSetUrl2Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE3:
+                            case JW_Links.Dece3:
                                 aTargetModel.SqlSetDece3(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE3_BAK:
+                            case JW_Links.Dece3Bak:
                                 aTargetModel.SqlSetDece3Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT3:
+                            case JW_Links.Text3:
                                 aTargetModel.SqlSetText3(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT3_BAK:
+                            case JW_Links.Text3Bak:
                                 aTargetModel.SqlSetText3Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL3:
+                            case JW_Links.Url3:
                                 aTargetModel.SqlSetUrl3(itValue);
                                 break;
-                            case JW_Links.FIELD_URL3_BAK:
+                            case JW_Links.Url3Bak:
                                 aTargetModel.SqlSetUrl3Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE4:
+                            case JW_Links.Dece4:
                                 aTargetModel.SqlSetDece4(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE4_BAK:
+                            case JW_Links.Dece4Bak:
                                 aTargetModel.SqlSetDece4Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT4:
+                            case JW_Links.Text4:
                                 aTargetModel.SqlSetText4(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT4_BAK:
+                            case JW_Links.Text4Bak:
                                 aTargetModel.SqlSetText4Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL4:
+                            case JW_Links.Url4:
                                 aTargetModel.SqlSetUrl4(itValue);
                                 break;
-                            case JW_Links.FIELD_URL4_BAK:
+                            case JW_Links.Url4Bak:
                                 aTargetModel.SqlSetUrl4Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE5:
+                            case JW_Links.Dece5:
                                 aTargetModel.SqlSetDece5(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE5_BAK:
+                            case JW_Links.Dece5Bak:
                                 aTargetModel.SqlSetDece5Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT5:
+                            case JW_Links.Text5:
                                 aTargetModel.SqlSetText5(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT5_BAK:
+                            case JW_Links.Text5Bak:
                                 aTargetModel.SqlSetText5Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL5:
+                            case JW_Links.Url5:
                                 aTargetModel.SqlSetUrl5(itValue);
                                 break;
-                            case JW_Links.FIELD_URL5_BAK:
+                            case JW_Links.Url5Bak:
                                 aTargetModel.SqlSetUrl5Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE6:
+                            case JW_Links.Dece6:
                                 aTargetModel.SqlSetDece6(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE6_BAK:
+                            case JW_Links.Dece6Bak:
                                 aTargetModel.SqlSetDece6Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT6:
+                            case JW_Links.Text6:
                                 aTargetModel.SqlSetText6(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT6_BAK:
+                            case JW_Links.Text6Bak:
                                 aTargetModel.SqlSetText6Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL6:
+                            case JW_Links.Url6:
                                 aTargetModel.SqlSetUrl6(itValue);
                                 break;
-                            case JW_Links.FIELD_URL6_BAK:
+                            case JW_Links.Url6Bak:
                                 aTargetModel.SqlSetUrl6Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE7:
+                            case JW_Links.Dece7:
                                 aTargetModel.SqlSetDece7(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE7_BAK:
+                            case JW_Links.Dece7Bak:
                                 aTargetModel.SqlSetDece7Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT7:
+                            case JW_Links.Text7:
                                 aTargetModel.SqlSetText7(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT7_BAK:
+                            case JW_Links.Text7Bak:
                                 aTargetModel.SqlSetText7Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL7:
+                            case JW_Links.Url7:
                                 aTargetModel.SqlSetUrl7(itValue);
                                 break;
-                            case JW_Links.FIELD_URL7_BAK:
+                            case JW_Links.Url7Bak:
                                 aTargetModel.SqlSetUrl7Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE8:
+                            case JW_Links.Dece8:
                                 aTargetModel.SqlSetDece8(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE8_BAK:
+                            case JW_Links.Dece8Bak:
                                 aTargetModel.SqlSetDece8Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT8:
+                            case JW_Links.Text8:
                                 aTargetModel.SqlSetText8(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT8_BAK:
+                            case JW_Links.Text8Bak:
                                 aTargetModel.SqlSetText8Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL8:
+                            case JW_Links.Url8:
                                 aTargetModel.SqlSetUrl8(itValue);
                                 break;
-                            case JW_Links.FIELD_URL8_BAK:
+                            case JW_Links.Url8Bak:
                                 aTargetModel.SqlSetUrl8Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE9:
+                            case JW_Links.Dece9:
                                 aTargetModel.SqlSetDece9(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE9_BAK:
+                            case JW_Links.Dece9Bak:
                                 aTargetModel.SqlSetDece9Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT9:
+                            case JW_Links.Text9:
                                 aTargetModel.SqlSetText9(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT9_BAK:
+                            case JW_Links.Text9Bak:
                                 aTargetModel.SqlSetText9Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL9:
+                            case JW_Links.Url9:
                                 aTargetModel.SqlSetUrl9(itValue);
                                 break;
-                            case JW_Links.FIELD_URL9_BAK:
+                            case JW_Links.Url9Bak:
                                 aTargetModel.SqlSetUrl9Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE10:
+                            case JW_Links.Dece10:
                                 aTargetModel.SqlSetDece10(itValue);
                                 break;
-                            case JW_Links.FIELD_DECE10_BAK:
+                            case JW_Links.Dece10Bak:
                                 aTargetModel.SqlSetDece10Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT10:
+                            case JW_Links.Text10:
                                 aTargetModel.SqlSetText10(itValue);
                                 break;
-                            case JW_Links.FIELD_TEXT10_BAK:
+                            case JW_Links.Text10Bak:
                                 aTargetModel.SqlSetText10Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_URL10:
+                            case JW_Links.Url10:
                                 aTargetModel.SqlSetUrl10(itValue);
                                 break;
-                            case JW_Links.FIELD_URL10_BAK:
+                            case JW_Links.Url10Bak:
                                 aTargetModel.SqlSetUrl10Bak(itValue);
                                 break;
-                            case JW_Links.FIELD_CAUSE: 
+                            case JW_Links.Cause: 
                                 aTargetModel.SqlSetCause(itValue);
                                 break;
-                            case JW_Links.FIELD_LAST_UPDATE_TIME:
+                            case JW_Links.LastUpdateTime:
                                 aTargetModel.SqlSetLastUpdateTime(itValue);
                                 break;
 

@@ -9,7 +9,7 @@ using Pro.Common;
 
 namespace Editor.BLL.EditorDB {
     public partial class BLinks {
-        private static Editor.DalInterface.EditorDB.ILinks linksDal;
+        private static Editor.DalInterface.EditorDB.ILinks linksDal = Factory.DalFactory.EditorDB.Links;
 
         /// <summary>
         /// Returns the summed affected-row count, or -1 after logging any failure. One insert

@@ -6,7 +6,6 @@ using Bootstrap2;
 using Editor.Domain.SQL.Model;
 using Editor.DalSQLite;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Model;
 using Editor.DalInterface;
 
 namespace Editor.BLL.EditorDB

@@ -14,10 +14,10 @@ namespace Editor.BLL.EditorDB
     public partial class BMobileShortSublinks
     {
         /// <summary>
-        /// The data-access service is resolved once when the type initializes and is shared by
-        /// every static method here.
+        /// The data-access object is taken from DalFactory when the type initializes and is shared
+        /// by every static method here.
         /// </summary>
-        private static IMobileShortSublinks MobileShortSublinksDal = Pro.Launcher.ServiceLauncher.GetLoadedService<IMobileShortSublinks>();
+        private static IMobileShortSublinks MobileShortSublinksDal = Factory.DalFactory.EditorDB.MobileShortSublinks;
         #region 写入
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -87,7 +87,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -109,7 +109,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -149,7 +149,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -170,7 +170,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -191,12 +191,12 @@ namespace Editor.BLL.EditorDB
                     // condition over the whole list.
                     if (aIndexs.Count == 1)
                     {
-                        SqlWhere _WhereA = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.AND, MMobileShortSublinks.JFN_Index, aIndexs[0]);
+                        SqlWhere _WhereA = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aIndexs[0]);
                         _Wheres.Add(_WhereA);
                     }
                     else
                     {
-                        SqlWhere _WhereA = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.AND, MMobileShortSublinks.JFN_Index, aIndexs);
+                        SqlWhere _WhereA = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aIndexs);
                         _Wheres.Add(_WhereA);
                     }
                 }
@@ -207,7 +207,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -220,7 +220,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
-                SqlWhere _WhereA = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.AND, MMobileShortSublinks.JFN_Index, aIndex);
+                SqlWhere _WhereA = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aIndex);
                 _Wheres.Add(_WhereA);
 
                 DbCommand _Comm = MobileShortSublinksDal.GetUpdateCommand(aConn, _Wheres, aValueColumn);
@@ -229,7 +229,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -246,7 +246,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
-                SqlWhere _WhereA = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.AND, MMobileShortSublinks.JFN_Index, aUUID);
+                SqlWhere _WhereA = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aUUID);
                 _Wheres.Add(_WhereA);
 
                 List<MMobileShortSublinks> reVal = new List<MMobileShortSublinks>();
@@ -279,7 +279,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -300,7 +300,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 // On error this returns 0, which looks the same as a count of no rows.
                 return 0;
             }
@@ -334,7 +334,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -351,7 +351,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -378,7 +378,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -400,7 +400,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Launcher.ServiceLauncher.GetLoadedService<Pro.Common.ILog.ILogHandle>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 

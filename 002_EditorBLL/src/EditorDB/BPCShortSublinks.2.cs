@@ -347,7 +347,7 @@ namespace Editor.BLL.EditorDB
 			catch( System.Exception ex ){
 				// The exception is not rethrown. Callers cannot tell a failed or partial copy from
 				// a complete one.
-				Bootstrap2.ServiceLocator.GetLogger().Print.Error( ex ) ;
+				Bootstrap2.ServiceLocator.GetLogParent().Print.Error( ex ) ;
 			}
 		}
 	#endregion

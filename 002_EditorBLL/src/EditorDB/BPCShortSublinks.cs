@@ -12,10 +12,9 @@ namespace Editor.BLL.EditorDB
     public partial class BPCShortSublinks
     {
         /// <summary>
-        /// Every method calls through dal, so it must be assigned before first use. A null dal
-        /// surfaces as a logged exception and the method's failure value.
+        /// 数据访问对象，取自 DalFactory，所有方法共用
         /// </summary>
-        private static IPCShortSublinks dal = null;
+        private static IPCShortSublinks dal = Factory.DalFactory.EditorDB.PCShortSublinks;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int Insert(DbConnection aConn, List<MPCShortSublinks> aList)
         {
@@ -136,12 +135,12 @@ namespace Editor.BLL.EditorDB
                     // condition. Both are on the same column as the other by-id methods.
                     if (1 == aIndexs.Count)
                     {
-                        SqlWhere where = dal.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(12488), aIndexs[0]);
+                        SqlWhere where = dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aIndexs[0]);
                         wheres.Add(where);
                     }
                     else
                     {
-                        SqlWhere where = dal.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.GetString(12488), aIndexs);
+                        SqlWhere where = dal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aIndexs);
                         wheres.Add(where);
                     }
                 }
@@ -162,7 +161,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> wheres = new List<SqlWhere>();
-                SqlWhere where = dal.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(12488), aIndex);
+                SqlWhere where = dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aIndex);
                 wheres.Add(where);
                 DbCommand cmd = dal.GetUpdateCommand(aConn, wheres, aValueColumn);
                 dal.SetParameter(cmd, aValueColumn, aValue);
@@ -183,7 +182,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> wheres = new List<SqlWhere>();
-                SqlWhere where = dal.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(12488), aUUID);
+                SqlWhere where = dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUID);
                 wheres.Add(where);
 
                 List<MPCShortSublinks> Models = new List<MPCShortSublinks>();

@@ -18,7 +18,7 @@ namespace Editor.BLL.EditorDB
 		/// <summary>
 		/// One shared DAL instance, created when the type is first used, serves every method here.
 		/// </summary>
-		private static IPhone phoneDal = ExtDal.Instance_Phone;
+		private static IPhone phoneDal = Factory.DalFactory.EditorDB.Phone;
 		#region 基本操作
 		/// <summary>
 		/// 插入数据
@@ -187,12 +187,12 @@ namespace Editor.BLL.EditorDB
 					// condition over the whole list.
 					if (aIndexs.Count == 1)
 					{
-						SqlWhere w = phoneDal.GetWhereEqual(ESqlConnectionSign.AND, ConstData.JW_Phone.UUID, aIndexs[0]);
+						SqlWhere w = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.UUID, aIndexs[0]);
 						_Wheres.Add(w);
 					}
 					else
 					{
-						SqlWhere w = phoneDal.GetWhereContain(ESqlConnectionSign.AND, ConstData.JW_Phone.UUID, aIndexs);
+						SqlWhere w = phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, aIndexs);
 						_Wheres.Add(w);
 					}
 				}
@@ -223,7 +223,7 @@ namespace Editor.BLL.EditorDB
 			try
 			{
 				List<SqlWhere> _Wheres = new List<SqlWhere>();
-				SqlWhere w = phoneDal.GetWhereEqual(ESqlConnectionSign.AND, ConstData.JW_Phone.UUID, aIndex);
+				SqlWhere w = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.UUID, aIndex);
 				_Wheres.Add(w);
 
 				DbCommand _Comm = phoneDal.GetUpdateCommand(aConn, _Wheres, aValueColumn);
@@ -251,7 +251,7 @@ namespace Editor.BLL.EditorDB
 			try
 			{
 				List<SqlWhere> _Wheres = new List<SqlWhere>();
-				SqlWhere w = phoneDal.GetWhereEqual(ESqlConnectionSign.AND, ConstData.JW_Phone.UUID, aUUID);
+				SqlWhere w = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.UUID, aUUID);
 				_Wheres.Add(w);
 				List<MPhone> _Models = new List<MPhone>();
 				DbCommand _Comm = phoneDal.GetSelectCommand(aConn, _Wheres, null, null, aColumns);
@@ -457,25 +457,25 @@ namespace Editor.BLL.EditorDB
 				{
 					// With no column list every mapped column is read by name, so the result set
 					// must hold all nineteen columns or the indexer throws.
-					aTargetModel.SqlSetUUID(aReader[ConstData.JW_Phone.UUID]);
-					aTargetModel.SqlSetID(aReader[ConstData.JW_Phone.ID]);
-					aTargetModel.SqlSetPlanUUID(aReader[ConstData.JW_Phone.PlanUUID]);
-					aTargetModel.SqlSetPlanID(aReader[ConstData.JW_Phone.PlanID]);
-					aTargetModel.SqlSetGroupUUID(aReader[ConstData.JW_Phone.GroupUUID]);
-					aTargetModel.SqlSetGroupID(aReader[ConstData.JW_Phone.GroupID]);
-					aTargetModel.SqlSetConflictsStatus(aReader[ConstData.JW_Phone.ConflictsStatus]);
-					aTargetModel.SqlSetRepeatStatus(aReader[ConstData.JW_Phone.RepeatStatus]);
-					aTargetModel.SqlSetOnlineStatus(aReader[ConstData.JW_Phone.OnlineStatus]);
-					aTargetModel.SqlSetLocalStatus(aReader[ConstData.JW_Phone.LocalStatus]);
-					aTargetModel.SqlSetTag(aReader[ConstData.JW_Phone.Tag]);
-					aTargetModel.SqlSetTagBak(aReader[ConstData.JW_Phone.TagBak]);
-					aTargetModel.SqlSetNum(aReader[ConstData.JW_Phone.Num]);
-					aTargetModel.SqlSetNumBak(aReader[ConstData.JW_Phone.NumBak]);
-					aTargetModel.SqlSetPause(aReader[ConstData.JW_Phone.Pause]);
-					aTargetModel.SqlSetPauseBak(aReader[ConstData.JW_Phone.PauseBak]);
-					aTargetModel.SqlSetRepeat(aReader[ConstData.JW_Phone.Repeat]);
-					aTargetModel.SqlSetRepeatBak(aReader[ConstData.JW_Phone.RepeatBak]);
-					aTargetModel.SqlSetLastUpdateTime(aReader[ConstData.JW_Phone.LastUpdateTime]);
+					aTargetModel.SqlSetUUID(aReader[JW_Phone.UUID]);
+					aTargetModel.SqlSetID(aReader[JW_Phone.ID]);
+					aTargetModel.SqlSetPlanUUID(aReader[JW_Phone.PlanUUID]);
+					aTargetModel.SqlSetPlanID(aReader[JW_Phone.PlanID]);
+					aTargetModel.SqlSetGroupUUID(aReader[JW_Phone.GroupUUID]);
+					aTargetModel.SqlSetGroupID(aReader[JW_Phone.GroupID]);
+					aTargetModel.SqlSetConflictsStatus(aReader[JW_Phone.ConflictsStatus]);
+					aTargetModel.SqlSetRepeatStatus(aReader[JW_Phone.RepeatStatus]);
+					aTargetModel.SqlSetOnlineStatus(aReader[JW_Phone.OnlineStatus]);
+					aTargetModel.SqlSetLocalStatus(aReader[JW_Phone.LocalStatus]);
+					aTargetModel.SqlSetTag(aReader[JW_Phone.Tag]);
+					aTargetModel.SqlSetTagBak(aReader[JW_Phone.TagBak]);
+					aTargetModel.SqlSetNum(aReader[JW_Phone.Num]);
+					aTargetModel.SqlSetNumBak(aReader[JW_Phone.NumBak]);
+					aTargetModel.SqlSetPause(aReader[JW_Phone.Pause]);
+					aTargetModel.SqlSetPauseBak(aReader[JW_Phone.PauseBak]);
+					aTargetModel.SqlSetRepeat(aReader[JW_Phone.Repeat]);
+					aTargetModel.SqlSetRepeatBak(aReader[JW_Phone.RepeatBak]);
+					aTargetModel.SqlSetLastUpdateTime(aReader[JW_Phone.LastUpdateTime]);
 				}
 				else
 				{
@@ -487,25 +487,25 @@ namespace Editor.BLL.EditorDB
 						o = aReader[a.ColumnName];
 						switch (a.ColumnName)
 						{
-							case ConstData.JW_Phone.UUID: aTargetModel.SqlSetUUID(o); break;
-							case ConstData.JW_Phone.ID: aTargetModel.SqlSetID(o); break;
-							case ConstData.JW_Phone.PlanUUID: aTargetModel.SqlSetPlanUUID(o); break;
-							case ConstData.JW_Phone.PlanID: aTargetModel.SqlSetPlanID(o); break;
-							case ConstData.JW_Phone.GroupUUID: aTargetModel.SqlSetGroupUUID(o); break;
-							case ConstData.JW_Phone.GroupID: aTargetModel.SqlSetGroupID(o); break;
-							case ConstData.JW_Phone.ConflictsStatus: aTargetModel.SqlSetConflictsStatus(o); break;
-							case ConstData.JW_Phone.RepeatStatus: aTargetModel.SqlSetRepeatStatus(o); break;
-							case ConstData.JW_Phone.OnlineStatus: aTargetModel.SqlSetOnlineStatus(o); break;
-							case ConstData.JW_Phone.LocalStatus: aTargetModel.SqlSetLocalStatus(o); break;
-							case ConstData.JW_Phone.Tag: aTargetModel.SqlSetTag(o); break;
-							case ConstData.JW_Phone.TagBak: aTargetModel.SqlSetTagBak(o); break;
-							case ConstData.JW_Phone.Num: aTargetModel.SqlSetNum(o); break;
-							case ConstData.JW_Phone.NumBak: aTargetModel.SqlSetNumBak(o); break;
-							case ConstData.JW_Phone.Pause: aTargetModel.SqlSetPause(o); break;
-							case ConstData.JW_Phone.PauseBak: aTargetModel.SqlSetPauseBak(o); break;
-							case ConstData.JW_Phone.Repeat: aTargetModel.SqlSetRepeat(o); break;
-							case ConstData.JW_Phone.RepeatBak: aTargetModel.SqlSetRepeatBak(o); break;
-							case ConstData.JW_Phone.LastUpdateTime: aTargetModel.SqlSetLastUpdateTime(o); break;
+							case JW_Phone.UUID: aTargetModel.SqlSetUUID(o); break;
+							case JW_Phone.ID: aTargetModel.SqlSetID(o); break;
+							case JW_Phone.PlanUUID: aTargetModel.SqlSetPlanUUID(o); break;
+							case JW_Phone.PlanID: aTargetModel.SqlSetPlanID(o); break;
+							case JW_Phone.GroupUUID: aTargetModel.SqlSetGroupUUID(o); break;
+							case JW_Phone.GroupID: aTargetModel.SqlSetGroupID(o); break;
+							case JW_Phone.ConflictsStatus: aTargetModel.SqlSetConflictsStatus(o); break;
+							case JW_Phone.RepeatStatus: aTargetModel.SqlSetRepeatStatus(o); break;
+							case JW_Phone.OnlineStatus: aTargetModel.SqlSetOnlineStatus(o); break;
+							case JW_Phone.LocalStatus: aTargetModel.SqlSetLocalStatus(o); break;
+							case JW_Phone.Tag: aTargetModel.SqlSetTag(o); break;
+							case JW_Phone.TagBak: aTargetModel.SqlSetTagBak(o); break;
+							case JW_Phone.Num: aTargetModel.SqlSetNum(o); break;
+							case JW_Phone.NumBak: aTargetModel.SqlSetNumBak(o); break;
+							case JW_Phone.Pause: aTargetModel.SqlSetPause(o); break;
+							case JW_Phone.PauseBak: aTargetModel.SqlSetPauseBak(o); break;
+							case JW_Phone.Repeat: aTargetModel.SqlSetRepeat(o); break;
+							case JW_Phone.RepeatBak: aTargetModel.SqlSetRepeatBak(o); break;
+							case JW_Phone.LastUpdateTime: aTargetModel.SqlSetLastUpdateTime(o); break;
 						}
 					}
 				}
@@ -537,14 +537,14 @@ namespace Editor.BLL.EditorDB
 				aSource.ID = 0;
 				aSource.ConflictsStatus = 0;
 				aSource.RepeatStatus = 0;
-				aSource.OnlineStatus = EOnlineStatus.ENAC;
+				aSource.OnlineStatus = EOnlineStatus.None;
 				aSource.LocalStatus = String.Empty;
 				// Each value and its backup start equal, so a new record shows no change against
 				// its backup.
-				aSource.Tag = ETagType.TagTitle; 	// 标签
-				aSource.TagBak = ETagType.TagTitle; 	// 标签备份
-				aSource.Pause = EPause.Yes; 	// 停机
-				aSource.PauseBak = EPause.Yes; 	// 停机备份
+				aSource.Tag = ETagType.Default; 	// 标签
+				aSource.TagBak = ETagType.Default; 	// 标签备份
+				aSource.Pause = EPause.pause; 	// 停机
+				aSource.PauseBak = EPause.pause; 	// 停机备份
 				// Local time, not UTC.
 				aSource.LastUpdateTime = DateTime.Now;
 			}

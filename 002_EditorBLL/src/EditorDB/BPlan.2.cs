@@ -5,18 +5,10 @@ using Editor.Domain.SQL;
 
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
-using Editor.Domain.T_Sync;
 using Editor.BLL.EditorDB;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.SQL.WhereString;
-using Editor.Domain.SQL.Union;
-using Editor.Domain.SQL.Multi;
-using Editor.Domain.SQL.Contion;
-using Editor.Domain.SQL.Paging.Client;
-using Editor.Domain.CommonDAL;
 
 using Editor.Domain.CommEnum;
-using Editor.BLL.Common.TPLINQ;
 namespace Editor.BLL.EditorDB
 {
     public partial class BPlan
@@ -277,16 +269,16 @@ namespace Editor.BLL.EditorDB
 
                     // LocalStatus is reset to an empty string rather than null.
                     aSource.LocalStatus = String.Empty;
-                    aSource.OnlineStatus = EOnlineStatus.未上传;
+                    aSource.OnlineStatus = EOnlineStatus.None;
                     aSource.RepeatStatus = 0;
                     aSource.ConflictsStatus = 0;
-                    aSource.ChildStatus = EChildStatus.正常;
+                    aSource.ChildStatus = EChildStatus.Default;
                     // Tag and TagBak, and Pause and PauseBak below, start equal, so a new plan's
                     // current and Bak values begin in agreement.
-                    aSource.Tag = ETagType.创建;
-                    aSource.TagBak = ETagType.创建;
-                    aSource.Pause = EPause.启用;
-                    aSource.PauseBak = EPause.启用;
+                    aSource.Tag = ETagType.Add;
+                    aSource.TagBak = ETagType.Add;
+                    aSource.Pause = EPause.enable;
+                    aSource.PauseBak = EPause.enable;
                     // This is local time, not UTC, so it matches other DateTime.Now values but not
                     // UTC timestamps.
                     aSource.LastUpdateTime = DateTime.Now;

@@ -9,7 +9,7 @@ namespace Editor.BLL.EditorDB
 {
     public partial class BPlan
     {
-        private static IPlan PlanDal = Editor.DalSQLite.EditorDB.DPlan.Instance;
+        private static IPlan PlanDal = Factory.DalFactory.EditorDB.Plan;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int Insert(DbConnection aConn, List<MPlan> aList)
@@ -140,12 +140,12 @@ namespace Editor.BLL.EditorDB
                     {
                         // AND only joins this condition to others; with one condition in the list
                         // it has no effect on the match.
-                        Domain.SQL.Model.SqlWhere where = PlanDal.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.AND, MPlan.C_UUID, aIndexs[0]);
+                        Domain.SQL.Model.SqlWhere where = PlanDal.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Plan.UUID, aIndexs[0]);
                         wheres.Add(where);
                     }
                     else
                     {
-                        Domain.SQL.Model.SqlWhere where = PlanDal.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.AND, MPlan.C_UUID, aIndexs);
+                        Domain.SQL.Model.SqlWhere where = PlanDal.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Plan.UUID, aIndexs);
                         wheres.Add(where);
                     }
                 }
@@ -171,7 +171,7 @@ namespace Editor.BLL.EditorDB
                 List<Domain.SQL.Model.SqlWhere> wheres = new List<Domain.SQL.Model.SqlWhere>();
                 // Updates only the record whose C_UUID equals aIndex. The returned row count is 0
                 // when no such record exists.
-                Domain.SQL.Model.SqlWhere where = PlanDal.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.AND, MPlan.C_UUID, aIndex);
+                Domain.SQL.Model.SqlWhere where = PlanDal.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Plan.UUID, aIndex);
                 wheres.Add(where);
 
                 DbCommand _Comm = PlanDal.GetUpdateCommand(aConn, wheres, new string[] { aValueColumn });
@@ -193,7 +193,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<Domain.SQL.Model.SqlWhere> wheres = new List<Domain.SQL.Model.SqlWhere>();
-                Domain.SQL.Model.SqlWhere where = PlanDal.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.AND, MPlan.C_UUID, aUUID);
+                Domain.SQL.Model.SqlWhere where = PlanDal.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Plan.UUID, aUUID);
                 wheres.Add(where);
                 List<MPlan> ret = new List<MPlan>();
                 DbCommand _Comm = PlanDal.GetSelectCommand(aConn, wheres, null, null, aColumns);

@@ -2,7 +2,7 @@ namespace Editor.BLL.EditorDB
 {
     using Bootstrap2;
     using Editor.BLL.Factory;
-    using Editor.DalInterface;
+    using Editor.Domain.SQL.Enum;
     using Editor.DalInterface.Basic;
     using Editor.DalInterface.EditorDB;
     using Editor.Domain.CommEnum;
@@ -14,9 +14,6 @@ namespace Editor.BLL.EditorDB
     using System.Collections.Generic;
     using System.Data.Common;
     using System.Runtime.CompilerServices;
-    using Editor.Domain.CommClass;
-    using Privonex.Tracking;
-    using Editor.Comm;
 
     /// <summary>
     /// Static data access for plan report rows. Every method logs and swallows exceptions and
@@ -155,11 +152,11 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> iWhereList = new List<SqlWhere>();
-                SqlWhere iWhereA = iRepository.GetWhereEqual(ESqlConnectionSign.且, MPlanRpt._ID, aID);
+                SqlWhere iWhereA = iRepository.GetWhereEqual(ESqlConnectionSign.And, JW_PlanRpt.ID, aID);
                 iWhereList.Add(iWhereA);
-                SqlWhere iWhereB = iRepository.GetWhereEqual(ESqlConnectionSign.且, MPlanRpt._ID, aID);
+                SqlWhere iWhereB = iRepository.GetWhereEqual(ESqlConnectionSign.And, JW_PlanRpt.ReportDate, aReportDate);
                 iWhereList.Add(iWhereB);
-                SqlWhere iWhereC = iRepository.GetWhereEqual(ESqlConnectionSign.且, MPlanRpt._ID, aID);
+                SqlWhere iWhereC = iRepository.GetWhereEqual(ESqlConnectionSign.And, JW_PlanRpt.DeviceType, aDeviceType);
                 iWhereList.Add(iWhereC);
 
                 List<MPlanRpt> iList = new List<MPlanRpt>();
@@ -333,15 +330,15 @@ namespace Editor.BLL.EditorDB
                 // set.
                 if (aColumns == null || aColumns.Length == 0)
                 {
-                    aTargetModel.SqlSetID(aReader[MPlanRpt._ID]);
-                    aTargetModel.SqlSetClick(aReader[MPlanRpt._Click]);
-                    aTargetModel.SqlSetCost(aReader[MPlanRpt._Cost]);
-                    aTargetModel.SqlSetImpression(aReader[MPlanRpt._Impression]);
-                    aTargetModel.SqlSetCpc(aReader[MPlanRpt._Cpc]);
-                    aTargetModel.SqlSetCtr(aReader[MPlanRpt._Ctr]);
-                    aTargetModel.SqlSetReportDate(aReader[MPlanRpt._ReportDate]);
-                    aTargetModel.SqlSetDeviceType(aReader[MPlanRpt._DeviceType]);
-                    aTargetModel.SqlSetLastUpdateTime(aReader[MPlanRpt._LastUpdateTime]);
+                    aTargetModel.SqlSetID(aReader[JW_PlanRpt.ID]);
+                    aTargetModel.SqlSetClick(aReader[JW_PlanRpt.Click]);
+                    aTargetModel.SqlSetCost(aReader[JW_PlanRpt.Cost]);
+                    aTargetModel.SqlSetImpression(aReader[JW_PlanRpt.Impression]);
+                    aTargetModel.SqlSetCpc(aReader[JW_PlanRpt.Cpc]);
+                    aTargetModel.SqlSetCtr(aReader[JW_PlanRpt.Ctr]);
+                    aTargetModel.SqlSetReportDate(aReader[JW_PlanRpt.ReportDate]);
+                    aTargetModel.SqlSetDeviceType(aReader[JW_PlanRpt.DeviceType]);
+                    aTargetModel.SqlSetLastUpdateTime(aReader[JW_PlanRpt.LastUpdateTime]);
                 }
                 else
                 {
@@ -354,31 +351,31 @@ namespace Editor.BLL.EditorDB
                         iV = aReader[iColumn.ColumnName];
                         switch (iColumn.ColumnName)
                         {
-                            case MPlanRpt._ID:
+                            case JW_PlanRpt.ID:
                                 aTargetModel.SqlSetID(iV);
                                 break;
-                            case MPlanRpt._Click:
+                            case JW_PlanRpt.Click:
                                 aTargetModel.SqlSetClick(iV);
                                 break;
-                            case MPlanRpt._Cost:
+                            case JW_PlanRpt.Cost:
                                 aTargetModel.SqlSetCost(iV);
                                 break;
-                            case MPlanRpt._Impression:
+                            case JW_PlanRpt.Impression:
                                 aTargetModel.SqlSetImpression(iV);
                                 break;
-                            case MPlanRpt._Cpc:
+                            case JW_PlanRpt.Cpc:
                                 aTargetModel.SqlSetCpc(iV);
                                 break;
-                            case MPlanRpt._Ctr:
+                            case JW_PlanRpt.Ctr:
                                 aTargetModel.SqlSetCtr(iV);
                                 break;
-                            case MPlanRpt._ReportDate:
+                            case JW_PlanRpt.ReportDate:
                                 aTargetModel.SqlSetReportDate(iV);
                                 break;
-                            case MPlanRpt._DeviceType:
+                            case JW_PlanRpt.DeviceType:
                                 aTargetModel.SqlSetDeviceType(iV);
                                 break;
-                            case MPlanRpt._LastUpdateTime:
+                            case JW_PlanRpt.LastUpdateTime:
                                 aTargetModel.SqlSetLastUpdateTime(iV);
                                 break;
                             default:
@@ -439,31 +436,31 @@ namespace Editor.BLL.EditorDB
                     {
                         switch (iColumn)
                         {
-                            case MPlanRpt._ID:
+                            case JW_PlanRpt.ID:
                                 aSource.ID = aValue.ID;
                                 break;
-                            case MPlanRpt._Click:
+                            case JW_PlanRpt.Click:
                                 aSource.Click = aValue.Click;
                                 break;
-                            case MPlanRpt._Cost:
+                            case JW_PlanRpt.Cost:
                                 aSource.Cost = aValue.Cost;
                                 break;
-                            case MPlanRpt._Impression:
+                            case JW_PlanRpt.Impression:
                                 aSource.Impression = aValue.Impression;
                                 break;
-                            case MPlanRpt._Cpc:
+                            case JW_PlanRpt.Cpc:
                                 aSource.Cpc = aValue.Cpc;
                                 break;
-                            case MPlanRpt._Ctr:
+                            case JW_PlanRpt.Ctr:
                                 aSource.Ctr = aValue.Ctr;
                                 break;
-                            case MPlanRpt._ReportDate:
+                            case JW_PlanRpt.ReportDate:
                                 aSource.ReportDate = aValue.ReportDate;
                                 break;
-                            case MPlanRpt._DeviceType:
+                            case JW_PlanRpt.DeviceType:
                                 aSource.DeviceType = aValue.DeviceType;
                                 break;
-                            case MPlanRpt._LastUpdateTime:
+                            case JW_PlanRpt.LastUpdateTime:
                                 aSource.LastUpdateTime = aValue.LastUpdateTime;
                                 break;
                             default:

@@ -1,26 +1,15 @@
 using Editor.Domain.EditorDB;
 using System;
-using Editor.DalFactory;
 using System.Data;
 using System.Data.Common;
 using System.Windows;
 using System.Windows.Controls;
 using Editor.Domain.Common;
-using jw_library;
 using Editor.Domain.Config;
-using Pro.Common.ATMLogic.Tool;
-using Pro.ATMManager;
-using Editor.Domain.SQL.DB;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.CommEnum;
 using Pro.QH360API;
-using Editor.Domain.EditorModelEntity;
-using Editor.BLL.Static;
-using Pro.Common.ATMLogic;
-using Pro.Common.Print;
 using Editor.BLL.Factory;
-using Privonex.Tracking.API;
-using Editor.BLL.Factory.Ad;
 
 namespace Editor.BLL.EditorDB
 {
@@ -48,32 +37,32 @@ namespace Editor.BLL.EditorDB
                 // missing one throws and the remaining setters never run.
                 if (aColumns == null || aColumns.Length == 0)
                 {
-                    aTargetModel.SqlSetUUID(aReader[JW_Sublink.fUUID]);
-                    aTargetModel.SqlSetID(aReader[JW_Sublink.fID]);
-                    aTargetModel.SqlSetPlanUUID(aReader[JW_Sublink.fPlanUUID]);
-                    aTargetModel.SqlSetPlanID(aReader[JW_Sublink.fPlanID]);
-                    aTargetModel.SqlSetGroupUUID(aReader[JW_Sublink.fGroupUUID]);
-                    aTargetModel.SqlSetGroupID(aReader[JW_Sublink.fGroupID]);
-                    aTargetModel.SqlSetConflictsStatus(aReader[JW_Sublink.fConflictsStatus]);
-                    aTargetModel.SqlSetRepeatStatus(aReader[JW_Sublink.fRepeatStatus]);
-                    aTargetModel.SqlSetOnlineStatus(aReader[JW_Sublink.fOnlineStatus]);
-                    aTargetModel.SqlSetLocalStatus(aReader[JW_Sublink.fLocalStatus]);
-                    aTargetModel.SqlSetTag(aReader[JW_Sublink.fTag]);
-                    aTargetModel.SqlSetTagBak(aReader[JW_Sublink.fTagBak]);
-                    aTargetModel.SqlSetDescUrl(aReader[JW_Sublink.fDescUrl]);
-                    aTargetModel.SqlSetDescUrlBak(aReader[JW_Sublink.fDescUrlBak]);
-                    aTargetModel.SqlSetDesc(aReader[JW_Sublink.fDesc]);
-                    aTargetModel.SqlSetDescBak(aReader[JW_Sublink.fDescBak]);
-                    aTargetModel.SqlSetPosition(aReader[JW_Sublink.fPosition]);
-                    aTargetModel.SqlSetPositionBak(aReader[JW_Sublink.fPositionBak]);
-                    aTargetModel.SqlSetDeviceType(aReader[JW_Sublink.fDeviceType]);
-                    aTargetModel.SqlSetDeviceTypeBak(aReader[JW_Sublink.fDeviceTypeBak]);
-                    aTargetModel.SqlSetPause(aReader[JW_Sublink.fPause]);
-                    aTargetModel.SqlSetPauseBak(aReader[JW_Sublink.fPauseBak]);
-                    aTargetModel.SqlSetRepeat(aReader[JW_Sublink.fRepeat]);
-                    aTargetModel.SqlSetRepeatBak(aReader[JW_Sublink.fRepeatBak]);
-                    aTargetModel.SqlSetSublinkCreateTime(aReader[JW_Sublink.fSublinkCreateTime]);
-                    aTargetModel.SqlSetLastUpdateTime(aReader[JW_Sublink.fLastUpdateTime]);
+                    aTargetModel.SqlSetUUID(aReader[JW_Sublink.UUID]);
+                    aTargetModel.SqlSetID(aReader[JW_Sublink.ID]);
+                    aTargetModel.SqlSetPlanUUID(aReader[JW_Sublink.PlanUUID]);
+                    aTargetModel.SqlSetPlanID(aReader[JW_Sublink.PlanID]);
+                    aTargetModel.SqlSetGroupUUID(aReader[JW_Sublink.GroupUUID]);
+                    aTargetModel.SqlSetGroupID(aReader[JW_Sublink.GroupID]);
+                    aTargetModel.SqlSetConflictsStatus(aReader[JW_Sublink.ConflictsStatus]);
+                    aTargetModel.SqlSetRepeatStatus(aReader[JW_Sublink.RepeatStatus]);
+                    aTargetModel.SqlSetOnlineStatus(aReader[JW_Sublink.OnlineStatus]);
+                    aTargetModel.SqlSetLocalStatus(aReader[JW_Sublink.LocalStatus]);
+                    aTargetModel.SqlSetTag(aReader[JW_Sublink.Tag]);
+                    aTargetModel.SqlSetTagBak(aReader[JW_Sublink.TagBak]);
+                    aTargetModel.SqlSetDescUrl(aReader[JW_Sublink.DescUrl]);
+                    aTargetModel.SqlSetDescUrlBak(aReader[JW_Sublink.DescUrlBak]);
+                    aTargetModel.SqlSetDesc(aReader[JW_Sublink.Desc]);
+                    aTargetModel.SqlSetDescBak(aReader[JW_Sublink.DescBak]);
+                    aTargetModel.SqlSetPosition(aReader[JW_Sublink.Position]);
+                    aTargetModel.SqlSetPositionBak(aReader[JW_Sublink.PositionBak]);
+                    aTargetModel.SqlSetDeviceType(aReader[JW_Sublink.DeviceType]);
+                    aTargetModel.SqlSetDeviceTypeBak(aReader[JW_Sublink.DeviceTypeBak]);
+                    aTargetModel.SqlSetPause(aReader[JW_Sublink.Pause]);
+                    aTargetModel.SqlSetPauseBak(aReader[JW_Sublink.PauseBak]);
+                    aTargetModel.SqlSetRepeat(aReader[JW_Sublink.Repeat]);
+                    aTargetModel.SqlSetRepeatBak(aReader[JW_Sublink.RepeatBak]);
+                    aTargetModel.SqlSetSublinkCreateTime(aReader[JW_Sublink.SublinkCreateTime]);
+                    aTargetModel.SqlSetLastUpdateTime(aReader[JW_Sublink.LastUpdateTime]);
                     // Return here so the per-column loop below does not run in full-row mode.
                     return;
                 }
@@ -90,82 +79,82 @@ namespace Editor.BLL.EditorDB
 
                     switch (item.ColumnName)
                     {
-                        case JW_Sublink.fUUID:
+                        case JW_Sublink.UUID:
                             aTargetModel.SqlSetUUID(aValue);
                             break;
-                        case JW_Sublink.fID:
+                        case JW_Sublink.ID:
                             aTargetModel.SqlSetID(aValue);
                             break;
-                        case JW_Sublink.fPlanUUID:
+                        case JW_Sublink.PlanUUID:
                             aTargetModel.SqlSetPlanUUID(aValue);
                             break;
-                        case JW_Sublink.fPlanID:
+                        case JW_Sublink.PlanID:
                             aTargetModel.SqlSetPlanID(aValue);
                             break;
-                        case JW_Sublink.fGroupUUID:
+                        case JW_Sublink.GroupUUID:
                             aTargetModel.SqlSetGroupUUID(aValue);
                             break;
-                        case JW_Sublink.fGroupID:
+                        case JW_Sublink.GroupID:
                             aTargetModel.SqlSetGroupID(aValue);
                             break;
-                        case JW_Sublink.fConflictsStatus:
+                        case JW_Sublink.ConflictsStatus:
                             aTargetModel.SqlSetConflictsStatus(aValue);
                             break;
-                        case JW_Sublink.fRepeatStatus:
+                        case JW_Sublink.RepeatStatus:
                             aTargetModel.SqlSetRepeatStatus(aValue);
                             break;
-                        case JW_Sublink.fOnlineStatus:
+                        case JW_Sublink.OnlineStatus:
                             aTargetModel.SqlSetOnlineStatus(aValue);
                             break;
-                        case JW_Sublink.fLocalStatus:
+                        case JW_Sublink.LocalStatus:
                             aTargetModel.SqlSetLocalStatus(aValue);
                             break;
-                        case JW_Sublink.fTag:
+                        case JW_Sublink.Tag:
                             aTargetModel.SqlSetTag(aValue);
                             break;
-                        case JW_Sublink.fTagBak:
+                        case JW_Sublink.TagBak:
                             aTargetModel.SqlSetTagBak(aValue);
                             break;
-                        case JW_Sublink.fDescUrl:
+                        case JW_Sublink.DescUrl:
                             aTargetModel.SqlSetDescUrl(aValue);
                             break;
-                        case JW_Sublink.fDescUrlBak:
+                        case JW_Sublink.DescUrlBak:
                             aTargetModel.SqlSetDescUrlBak(aValue);
                             break;
-                        case JW_Sublink.fDesc:
+                        case JW_Sublink.Desc:
                             aTargetModel.SqlSetDesc(aValue);
                             break;
-                        case JW_Sublink.fDescBak:
+                        case JW_Sublink.DescBak:
                             aTargetModel.SqlSetDescBak(aValue);
                             break;
-                        case JW_Sublink.fPosition:
+                        case JW_Sublink.Position:
                             aTargetModel.SqlSetPosition(aValue);
                             break;
-                        case JW_Sublink.fPositionBak:
+                        case JW_Sublink.PositionBak:
                             aTargetModel.SqlSetPositionBak(aValue);
                             break;
-                        case JW_Sublink.fDeviceType:
+                        case JW_Sublink.DeviceType:
                             aTargetModel.SqlSetDeviceType(aValue);
                             break;
-                        case JW_Sublink.fDeviceTypeBak:
+                        case JW_Sublink.DeviceTypeBak:
                             aTargetModel.SqlSetDeviceTypeBak(aValue);
                             break;
-                        case JW_Sublink.fPause:
+                        case JW_Sublink.Pause:
                             aTargetModel.SqlSetPause(aValue);
                             break;
-                        case JW_Sublink.fPauseBak:
+                        case JW_Sublink.PauseBak:
                             aTargetModel.SqlSetPauseBak(aValue);
                             break;
-                        case JW_Sublink.fRepeat:
+                        case JW_Sublink.Repeat:
                             aTargetModel.SqlSetRepeat(aValue);
                             break;
-                        case JW_Sublink.fRepeatBak:
+                        case JW_Sublink.RepeatBak:
                             aTargetModel.SqlSetRepeatBak(aValue);
                             break;
-                        case JW_Sublink.fSublinkCreateTime:
+                        case JW_Sublink.SublinkCreateTime:
                             aTargetModel.SqlSetSublinkCreateTime(aValue);
                             break;
-                        case JW_Sublink.fLastUpdateTime:
+                        case JW_Sublink.LastUpdateTime:
                             aTargetModel.SqlSetLastUpdateTime(aValue);
                             break;
                     }
@@ -175,7 +164,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Not rethrown: the caller gets no signal, and fields set before the failure keep
                 // their new values.
-                Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         /// <summary>
@@ -196,15 +185,15 @@ namespace Editor.BLL.EditorDB
                 aSource.ID = 0;
                 aSource.ConflictsStatus = 0;
                 aSource.RepeatStatus = 0;
-                aSource.OnlineStatus = EOnlineStatus.UnAudited;
+                aSource.OnlineStatus = EOnlineStatus.None;
                 aSource.LocalStatus = string.Empty;
-                aSource.Tag = ETagType.None;
+                aSource.Tag = ETagType.Default;
                 // TagBak is set to the same value as Tag, so the new record starts with its
                 // current and Bak values equal.
-                aSource.TagBak = ETagType.None;
-                aSource.Pause = EPause.Off;
+                aSource.TagBak = ETagType.Default;
+                aSource.Pause = EPause.enable;
                 // PauseBak is set to match Pause, in the same way as the tag pair above.
-                aSource.PauseBak = EPause.Off;
+                aSource.PauseBak = EPause.enable;
                 // Local time, read twice, so the two timestamps can differ slightly.
                 aSource.SublinkCreateTime = DateTime.Now;
                 aSource.LastUpdateTime = DateTime.Now;
@@ -212,7 +201,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion

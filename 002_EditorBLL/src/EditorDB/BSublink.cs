@@ -11,11 +11,9 @@ namespace Editor.BLL.EditorDB
     public partial class BSublink
     {
         /// <summary>
-        /// Resolved once per type from the table keyed by the MSublink type name. The "as" cast
-        /// yields null for a non-ISublink entry, and every method below then fails inside its try
-        /// and returns its neutral result.
+        /// Resolved once per type from DalFactory and shared by every method below.
         /// </summary>
-        static ISublink sublinkDal = InstanceTable.Tables[typeof(MSublink).Name] as ISublink;
+        static ISublink sublinkDal = Factory.DalFactory.EditorDB.Sublink;
 
         #region 增
         /// <summary>
@@ -184,12 +182,12 @@ namespace Editor.BLL.EditorDB
                     // condition, both on the link ID field.
                     if (aIndexs.Count == 1)
                     {
-                        var w = sublinkDal.GetWhereEqual(ESqlConnectionSign.AND, MSublink.JW_LinkID.IDField, aIndexs[0]);
+                        var w = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.UUID, aIndexs[0]);
                         wheres.Add(w);
                     }
                     else
                     {
-                        var w = sublinkDal.GetWhereContain(ESqlConnectionSign.AND, MSublink.JW_LinkID.IDField, aIndexs);
+                        var w = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aIndexs);
                         wheres.Add(w);
                     }
                 }
@@ -220,7 +218,7 @@ namespace Editor.BLL.EditorDB
                 var wheres = new List<SqlWhere>();
 
                 // Limits the update to rows whose link ID field equals aIndex.
-                var w = sublinkDal.GetWhereEqual(ESqlConnectionSign.AND, MSublink.JW_LinkID.IDField, aIndex);
+                var w = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.UUID, aIndex);
                 wheres.Add(w);
 
                 var command = sublinkDal.GetUpdateCommand(aConn, wheres, new string[] { aValueColumn });
@@ -250,7 +248,7 @@ namespace Editor.BLL.EditorDB
                 var wheres = new List<SqlWhere>();
 
                 // The lookup is by the link ID field, whatever the parameter name says.
-                var w = sublinkDal.GetWhereEqual(ESqlConnectionSign.AND, MSublink.JW_LinkID.IDField, aUUID);
+                var w = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.UUID, aUUID);
                 wheres.Add(w);
                 var datas = new List<MSublink>();
                 var command = sublinkDal.GetSelectCommand(aConn, wheres, null, null, aColumns);

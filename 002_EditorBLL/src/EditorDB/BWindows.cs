@@ -4,7 +4,6 @@ using System.Data.Common;
 using System.Text;
 using System.Runtime.CompilerServices;
 using Pro.Common;
-using log4net;
 using Editor.DalInterface.Basic;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
@@ -17,7 +16,7 @@ namespace Editor.BLL.EditorDB
     public partial class BWindows
     {
         // 接口对象
-        private static Editor.DalInterface.EditorDB.IWindows windowsDal;
+        private static Editor.DalInterface.EditorDB.IWindows windowsDal = Factory.DalFactory.EditorDB.Windows;
         /// <summary>
         /// 插入指定的实体列表中的记录，成功时返回对应插入的记录行数。
         /// <para>注意：插入后所有实体对象在物理层中的环境都将丢失，如果还要使用请重新读取。</para> 

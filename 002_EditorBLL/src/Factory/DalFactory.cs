@@ -1,0 +1,44 @@
+using Editor.DalInterface.EditorDB;
+using Editor.DalInterface.Manager;
+using Editor.DalSQLite.EditorDB;
+using Editor.DalSQLite.Manager;
+
+namespace Editor.BLL.Factory
+{
+    /// <summary>
+    /// 数据访问对象工厂：每表一个共用的 DAL，连接与锁的管理器各一个
+    /// </summary>
+    public static class DalFactory
+    {
+        /// <summary>
+        /// 账户数据库的各表
+        /// </summary>
+        public static class EditorDB
+        {
+            public static readonly IAccount Account = new DAccount();
+            public static readonly IPlan Plan = new DPlan();
+            public static readonly IGroup Group = new DGroup();
+            public static readonly IKeyword Keyword = new DKeyword();
+            public static readonly IIdea Idea = new DIdea();
+            public static readonly ISublink Sublink = new DSublink();
+            public static readonly IPhone Phone = new DPhone();
+            public static readonly IWindows Windows = new DWindows();
+            public static readonly IGuides Guides = new DGuides();
+            public static readonly IShortGuides ShortGuides = new DShortGuides();
+            public static readonly ILists Lists = new DLists();
+            public static readonly ILinks Links = new DLinks();
+            public static readonly IMobileShortSublinks MobileShortSublinks = new DMobileShortSublinks();
+            public static readonly IPCShortSublinks PCShortSublinks = new DPCShortSublinks();
+            public static readonly IPlanRpt PlanRpt = new DPlanRpt();
+        }
+
+        /// <summary>
+        /// 连接与读写锁
+        /// </summary>
+        public static class DBManager
+        {
+            public static readonly IDBConnManager DBConn = new DBConnManager();
+            public static readonly IDBLockManager DBLock = new DBLockManager();
+        }
+    }
+}
