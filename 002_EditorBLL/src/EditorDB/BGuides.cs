@@ -4,9 +4,6 @@ using Pro.QH360API.Model.Request.FengWuRequest;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using System.Security.Cryptography;
-using System.Windows;
-using System.Windows.Controls;
 
 
 namespace Editor.BLL.EditorDB
@@ -15,7 +12,7 @@ namespace Editor.BLL.EditorDB
     /// Static converter from the editor's MGuides record to the outside service's guide blocks. The
     /// result always holds exactly three blocks in order 1, 2, 3, or is null when anything throws.
     /// </summary>
-    public class BGuides
+    public partial class BGuides
     {
         #region 转换
         /// <summary>
@@ -185,7 +182,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any failure ends up here, including a null aValue or a null Modfs. The error is
                 // logged, not rethrown.
-                AppGlobal.GCom.YY.Print.Error("BGuides：ConvertToAPIModel", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("BGuides：ConvertToAPIModel", ex);
                 // Callers must check for null. Change entries added before the failure stay in
                 // aValue.Modfs even though no blocks are returned.
                 return null;

@@ -13,7 +13,7 @@ namespace Editor.BLL.EditorDB
     /// entry to aValue.Modfs for every field that differs from its Bak copy, so the input is
     /// changed as well as read.
     /// </summary>
-    public class BShortGuides
+    public partial class BShortGuides
     {
         /// <summary>
         /// Groups one and two are always in the result, even when every field in them is empty.
@@ -80,41 +80,41 @@ namespace Editor.BLL.EditorDB
                 if (aValue.Title1 != aValue.Title1Bak)
                 {
                     // The column key is the current method's name, ConvertToAPIModel, plus "_"
-                    // plus the ModfColumnName member. Renaming this method changes every recorded
+                    // plus the JW_ShortGuides column name. Renaming this method changes every recorded
                     // key.
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Title1Bak, ColumnAfter = aValue.Title1, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Title1 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Title1Bak, ColumnAfter = aValue.Title1, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Title1 });
                 }
                 if (aValue.Text11 != aValue.Text11Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text11Bak, ColumnAfter = aValue.Text11, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text11 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text11Bak, ColumnAfter = aValue.Text11, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text11 });
                 }
                 if (aValue.Url11 != aValue.Url11Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url11Bak, ColumnAfter = aValue.Url11, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url11 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url11Bak, ColumnAfter = aValue.Url11, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url11 });
                 }
                 if (aValue.Text12 != aValue.Text12Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text12Bak, ColumnAfter = aValue.Text12, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text12 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text12Bak, ColumnAfter = aValue.Text12, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text12 });
                 }
                 if (aValue.Url12 != aValue.Url12Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url12Bak, ColumnAfter = aValue.Url12, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url12 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url12Bak, ColumnAfter = aValue.Url12, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url12 });
                 }
                 if (aValue.Text13 != aValue.Text13Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text13Bak, ColumnAfter = aValue.Text13, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text13 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text13Bak, ColumnAfter = aValue.Text13, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text13 });
                 }
                 if (aValue.Url13 != aValue.Url13Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url13Bak, ColumnAfter = aValue.Url13, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url13 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url13Bak, ColumnAfter = aValue.Url13, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url13 });
                 }
                 if (aValue.Text14 != aValue.Text14Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text14Bak, ColumnAfter = aValue.Text14, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text14 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text14Bak, ColumnAfter = aValue.Text14, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text14 });
                 }
                 if (aValue.Url14 != aValue.Url14Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url14Bak, ColumnAfter = aValue.Url14, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url14 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url14Bak, ColumnAfter = aValue.Url14, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url14 });
                 }
                 // Group one is added after its change entries, but the order of Modfs entries is
                 // fixed by the order of the checks, not by this Add.
@@ -164,39 +164,39 @@ namespace Editor.BLL.EditorDB
                 // always sent.
                 if (aValue.Title2 != aValue.Title2Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Title2Bak, ColumnAfter = aValue.Title2, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Title2 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Title2Bak, ColumnAfter = aValue.Title2, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Title2 });
                 }
                 if (aValue.Text21 != aValue.Text21Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text21Bak, ColumnAfter = aValue.Text21, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text21 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text21Bak, ColumnAfter = aValue.Text21, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text21 });
                 }
                 if (aValue.Url21 != aValue.Url21Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url21Bak, ColumnAfter = aValue.Url21, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url21 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url21Bak, ColumnAfter = aValue.Url21, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url21 });
                 }
                 if (aValue.Text22 != aValue.Text22Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text22Bak, ColumnAfter = aValue.Text22, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text22 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text22Bak, ColumnAfter = aValue.Text22, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text22 });
                 }
                 if (aValue.Url22 != aValue.Url22Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url22Bak, ColumnAfter = aValue.Url22, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url22 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url22Bak, ColumnAfter = aValue.Url22, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url22 });
                 }
                 if (aValue.Text23 != aValue.Text23Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text23Bak, ColumnAfter = aValue.Text23, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text23 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text23Bak, ColumnAfter = aValue.Text23, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text23 });
                 }
                 if (aValue.Url23 != aValue.Url23Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url23Bak, ColumnAfter = aValue.Url23, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url23 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url23Bak, ColumnAfter = aValue.Url23, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url23 });
                 }
                 if (aValue.Text24 != aValue.Text24Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text24Bak, ColumnAfter = aValue.Text24, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text24 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text24Bak, ColumnAfter = aValue.Text24, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text24 });
                 }
                 if (aValue.Url24 != aValue.Url24Bak)
                 {
-                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url24Bak, ColumnAfter = aValue.Url24, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url24 });
+                    aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url24Bak, ColumnAfter = aValue.Url24, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url24 });
                 }
                 // The check that follows decides groups three and four together. It looks at every
                 // text and url of both groups but at neither title, so a title alone never causes
@@ -254,39 +254,39 @@ namespace Editor.BLL.EditorDB
                     // even though the Bak values differ.
                     if (aValue.Title3 != aValue.Title3Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Title3Bak, ColumnAfter = aValue.Title3, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Title3 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Title3Bak, ColumnAfter = aValue.Title3, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Title3 });
                     }
                     if (aValue.Text31 != aValue.Text31Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text31Bak, ColumnAfter = aValue.Text31, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text31 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text31Bak, ColumnAfter = aValue.Text31, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text31 });
                     }
                     if (aValue.Url31 != aValue.Url31Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url31Bak, ColumnAfter = aValue.Url31, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url31 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url31Bak, ColumnAfter = aValue.Url31, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url31 });
                     }
                     if (aValue.Text32 != aValue.Text32Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text32Bak, ColumnAfter = aValue.Text32, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text32 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text32Bak, ColumnAfter = aValue.Text32, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text32 });
                     }
                     if (aValue.Url32 != aValue.Url32Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url32Bak, ColumnAfter = aValue.Url32, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url32 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url32Bak, ColumnAfter = aValue.Url32, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url32 });
                     }
                     if (aValue.Text33 != aValue.Text33Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text33Bak, ColumnAfter = aValue.Text33, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text33 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text33Bak, ColumnAfter = aValue.Text33, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text33 });
                     }
                     if (aValue.Url33 != aValue.Url33Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url33Bak, ColumnAfter = aValue.Url33, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url33 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url33Bak, ColumnAfter = aValue.Url33, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url33 });
                     }
                     if (aValue.Text34 != aValue.Text34Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text34Bak, ColumnAfter = aValue.Text34, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text34 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text34Bak, ColumnAfter = aValue.Text34, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text34 });
                     }
                     if (aValue.Url34 != aValue.Url34Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url34Bak, ColumnAfter = aValue.Url34, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url34 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url34Bak, ColumnAfter = aValue.Url34, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url34 });
                     }
                     // Group three always precedes group four, so the service sees them in
                     // positions three and four.
@@ -333,42 +333,42 @@ namespace Editor.BLL.EditorDB
                     }
 
                     // Same Bak comparison and key format as the other groups, with the group
-                    // number carried only in the ModfColumnName member.
+                    // number carried only in the JW_ShortGuides column name.
                     if (aValue.Title4 != aValue.Title4Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Title4Bak, ColumnAfter = aValue.Title4, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Title4 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Title4Bak, ColumnAfter = aValue.Title4, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Title4 });
                     }
                     if (aValue.Text41 != aValue.Text41Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text41Bak, ColumnAfter = aValue.Text41, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text41 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text41Bak, ColumnAfter = aValue.Text41, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text41 });
                     }
                     if (aValue.Url41 != aValue.Url41Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url41Bak, ColumnAfter = aValue.Url41, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url41 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url41Bak, ColumnAfter = aValue.Url41, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url41 });
                     }
                     if (aValue.Text42 != aValue.Text42Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text42Bak, ColumnAfter = aValue.Text42, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text42 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text42Bak, ColumnAfter = aValue.Text42, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text42 });
                     }
                     if (aValue.Url42 != aValue.Url42Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url42Bak, ColumnAfter = aValue.Url42, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url42 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url42Bak, ColumnAfter = aValue.Url42, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url42 });
                     }
                     if (aValue.Text43 != aValue.Text43Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text43Bak, ColumnAfter = aValue.Text43, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text43 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text43Bak, ColumnAfter = aValue.Text43, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text43 });
                     }
                     if (aValue.Url43 != aValue.Url43Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url43Bak, ColumnAfter = aValue.Url43, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url43 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url43Bak, ColumnAfter = aValue.Url43, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url43 });
                     }
                     if (aValue.Text44 != aValue.Text44Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text44Bak, ColumnAfter = aValue.Text44, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Text44 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Text44Bak, ColumnAfter = aValue.Text44, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Text44 });
                     }
                     if (aValue.Url44 != aValue.Url44Bak)
                     {
-                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url44Bak, ColumnAfter = aValue.Url44, Column = MethodInfo.GetCurrentMethod().Name + @"_" + ModfColumnName.Url44 });
+                        aValue.Modfs.Add(new Domain.Common.ModfColumn { ColumnBefore = aValue.Url44Bak, ColumnAfter = aValue.Url44, Column = MethodInfo.GetCurrentMethod().Name + @"_" + JW_ShortGuides.Url44 });
                     }
 
                     // After this the result holds either two groups or four, never three.
@@ -383,7 +383,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Entries appended to Modfs before the exception are not removed. The input can be
                 // left with a partial change list while the method returns null.
-                LogHelper.GetLogHelper().Print.Error("模型转换出现异常!", e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("模型转换出现异常!", e);
             }
             // Reached only after an exception. A successful call always returns a non-null list
             // with at least two groups.
