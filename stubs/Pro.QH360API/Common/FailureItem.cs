@@ -1,4 +1,4 @@
-// Stand-in for the ad platform's API client (an outside service that can't be had here): only the members the callers use.
+// Stand-in for the ad platform's API client (an outside service that can't be had here): the failure of one item or of a call.
 
 namespace Pro.QH360API.Common
 {
@@ -7,6 +7,11 @@ namespace Pro.QH360API.Common
     /// </summary>
     public class FailureItem
     {
+        /// <summary>
+        /// 失败对象的ID（没有时为0）
+        /// </summary>
+        public long id { get; set; }
+
         public long code { get; set; }
 
         public string desc { get; set; }
