@@ -43,15 +43,13 @@ namespace Pro.QH360API.Common
         }
 
         /// <summary>
-        /// 投放时段：一周中的一天及其小时
+        /// 投放时段：一周中的一天（1-7）及其24个小时的投放标记
         /// </summary>
         public class ScheduleType
         {
-            public int weekDay { get; set; }
+            public int week { get; set; }
 
-            public string startHour { get; set; }
-
-            public string endHour { get; set; }
+            public int[] hour { get; set; }
         }
     }
 }

@@ -44,7 +44,11 @@ namespace Pro.QH360API.Services
                     industry1 = tData.industry1,
                     industry2 = tData.industry2,
                     allowDevice = tData.allowDevice,
-                    isMedical = tData.isMedical
+                    isMedical = tData.isMedical,
+                    agency = tData.agency,
+                    category = tData.category,
+                    email = tData.email,
+                    resources = tData.resources
                 };
                 tRes.Data = JsonConvert.SerializeObject(tInfo);
                 return false;

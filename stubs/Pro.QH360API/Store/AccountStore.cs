@@ -51,6 +51,14 @@ namespace Pro.QH360API.Store
 
         public int isMedical { get; set; }
 
+        public string agency { get; set; }
+
+        public string category { get; set; }
+
+        public string email { get; set; }
+
+        public string resources { get; set; }
+
         public List<string> excludeIpList { get; set; } = new List<string>();
 
         /// <summary>

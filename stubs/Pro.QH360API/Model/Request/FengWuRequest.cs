@@ -99,7 +99,11 @@ namespace Pro.QH360API.Model.Request.FengWuRequest
 
         public string description { get; set; }
 
-        public List<LinksType> links { get; set; } = new List<LinksType>();
+        public string text { get; set; }
+
+        public string url { get; set; }
+
+        public string clicktitle { get; set; }
     }
 
     public class SublinksType

@@ -42,6 +42,14 @@ namespace Pro.QH360API.Model.Response.AccountResponse
         public string allowDevice { get; set; }
 
         public int isMedical { get; set; }
+
+        public string agency { get; set; }
+
+        public string category { get; set; }
+
+        public string email { get; set; }
+
+        public string resources { get; set; }
     }
 
     /// <summary>
