@@ -2,7 +2,14 @@
 
 namespace Privonex.MainSDK
 {
+    /// <summary>
+    /// 帐户所属平台
+    /// </summary>
     public enum EPlatform
     {
+        QH360,
+        Enterprise,
+        Office,
+        百度
     }
 }

@@ -2,8 +2,17 @@
 
 namespace Privonex.MainSDK
 {
+    /// <summary>
+    /// 产品的用户类型
+    /// </summary>
     public enum EProductUserType
     {
-        EditorNormal
+        EditorNormal,
+        VAS,
+        System,
+        InsideUser,
+        GoodIds,
+        EnterpriseUser,
+        AgencyUser
     }
 }

@@ -2,8 +2,13 @@
 
 namespace Privonex.MainSDK.Enums
 {
+    /// <summary>
+    /// 登录方式
+    /// </summary>
     public enum ELogonWayType
     {
-        UserPassword
+        Logon_None,
+        UserPassword,
+        WebClient
     }
 }

@@ -2,8 +2,12 @@
 
 namespace Privonex.MainSDK.Enums
 {
+    /// <summary>
+    /// 产品目录类型
+    /// </summary>
     public enum EProductPathType
     {
+        Setup,
         Product
     }
 }

@@ -1,0 +1,8 @@
+// Stand-in for the Privonex sign-in SDK (an outside service that can't be had here): only the members the callers use.
+
+namespace Privonex.MainSDK.Api
+{
+    public class WeixinService
+    {
+    }
+}

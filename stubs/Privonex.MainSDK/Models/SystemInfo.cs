@@ -1,0 +1,9 @@
+// Stand-in for the Privonex sign-in SDK (an outside service that can't be had here): only the members the callers use.
+
+
+namespace Privonex.MainSDK.Models
+{
+    public class SystemInfo
+    {
+    }
+}
