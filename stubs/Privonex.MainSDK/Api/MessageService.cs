@@ -1,8 +1,39 @@
 // Stand-in for the Privonex sign-in SDK (an outside service that can't be had here): only the members the callers use.
+using Privonex.MainSDK.Models;
 
 namespace Privonex.MainSDK.Api
 {
-    public class MessageService
+    /// <summary>
+    /// 消息服务：支付状态
+    /// </summary>
+    public class MessageService : ServiceBase
     {
+        /// <summary>
+        /// 订单是否已付：只有 Grants.PaidOrders 里的订单算已付（默认没有），其余答“未支付”
+        /// </summary>
+        public Result<object> PaymentState(PaymentState aRequest)
+        {
+            return AsUser<object>((aData, aUser) =>
+            {
+                if (aRequest == null || string.IsNullOrEmpty(aRequest.uniqueid))
+                {
+                    return Result<object>.Fail(EResutStatus.Failure, CodeInvalid, "订单号为空");
+                }
+                bool _Paid;
+                lock (Grants.PaidOrders)
+                {
+                    _Paid = Grants.PaidOrders.Contains(aRequest.uniqueid);
+                    if (_Paid && aRequest.removeId)
+                    {
+                        Grants.PaidOrders.Remove(aRequest.uniqueid);
+                    }
+                }
+                if (!_Paid)
+                {
+                    return Result<object>.Fail(EResutStatus.Warn, CodeNoPermission, "未支付");
+                }
+                return Result<object>.Ok(aRequest.uniqueid);
+            });
+        }
     }
 }

@@ -41,5 +41,38 @@ namespace Privonex.MainSDK.Config
             }
             set { userFile = value; }
         }
+
+        /// <summary>
+        /// 环境变量名：版本配置服务（stubs/UpdateServer）的地址
+        /// </summary>
+        public const string SoftServerVariable = "PRIVONEX_SDK_SOFT_SERVER";
+
+        /// <summary>
+        /// 默认的版本配置服务地址（与启动程序的更新服务相同）
+        /// </summary>
+        public const string DefaultSoftServer = "http://127.0.0.1:18080/";
+
+        private static string softServer = null;
+
+        /// <summary>
+        /// 版本配置服务：环境变量 PRIVONEX_SDK_SOFT_SERVER，未设时为 http://127.0.0.1:18080/
+        /// </summary>
+        public static string SoftServer
+        {
+            get
+            {
+                string _Url = softServer;
+                if (string.IsNullOrEmpty(_Url))
+                {
+                    _Url = Environment.GetEnvironmentVariable(SoftServerVariable);
+                }
+                if (string.IsNullOrEmpty(_Url))
+                {
+                    _Url = DefaultSoftServer;
+                }
+                return _Url.EndsWith("/") ? _Url : _Url + "/";
+            }
+            set { softServer = value; }
+        }
     }
 }

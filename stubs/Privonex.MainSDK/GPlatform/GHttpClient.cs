@@ -2,7 +2,18 @@
 
 namespace Privonex.MainSDK.GPlatform
 {
+    /// <summary>
+    /// 平台请求
+    /// </summary>
     public static class GHttpClient
     {
+        /// <summary>
+        /// 请求的终端（PC 或移动）
+        /// </summary>
+        public enum HttpType
+        {
+            PCHost,
+            MobileHost
+        }
     }
 }

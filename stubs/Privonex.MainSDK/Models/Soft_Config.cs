@@ -7,8 +7,8 @@ namespace Privonex.MainSDK.Models
     /// </summary>
     public class Soft_Config
     {
-        public long vc { get; set; }
+        public string vc { get; set; }
 
-        public long vcl { get; set; }
+        public string vcl { get; set; }
     }
 }

@@ -11,13 +11,13 @@ namespace Privonex.MainSDK.Models
 
         public int pid { get; set; }
 
-        public int mid { get; set; }
+        public string mid { get; set; }
 
-        public int fid { get; set; }
+        public string fid { get; set; }
 
-        public int cid { get; set; }
+        public string cid { get; set; }
 
-        public int osid { get; set; }
+        public string osid { get; set; }
 
         public string sv { get; set; }
     }
