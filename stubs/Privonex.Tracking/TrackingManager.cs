@@ -38,7 +38,7 @@ namespace Privonex.Tracking
         /// <summary>
         /// 点击（新版）
         /// </summary>
-        public static void ClickV2(EModuleCodeV2 aModule, long aCode, string aLabel, string aExt = "", EDepth aDepth = EDepth.DEPTH_0)
+        public static void ClickV2(EModuleCodeV2 aModule, long aCode, string aLabel = "", string aExt = "", EDepth aDepth = EDepth.DEPTH_0)
         {
             TrackingLog.Write("ClickV2", string.Format("uid={0} module={1} code={2} label={3} ext={4} depth={5}", userId, aModule, aCode, aLabel, aExt, aDepth));
         }
@@ -46,7 +46,7 @@ namespace Privonex.Tracking
         /// <summary>
         /// 展示（新版）
         /// </summary>
-        public static void ShowV2(EModuleCodeV2 aModule, long aCode, string aLabel, string aExt = "", EDepth aDepth = EDepth.DEPTH_0)
+        public static void ShowV2(EModuleCodeV2 aModule, long aCode, string aLabel = "", string aExt = "", EDepth aDepth = EDepth.DEPTH_0)
         {
             TrackingLog.Write("ShowV2", string.Format("uid={0} module={1} code={2} label={3} ext={4} depth={5}", userId, aModule, aCode, aLabel, aExt, aDepth));
         }

@@ -9,7 +9,7 @@ namespace Privonex.MainSDK.Api
     public class MessageService : ServiceBase
     {
         /// <summary>
-        /// 订单是否已付：只有 Grants.PaidOrders 里的订单算已付（默认没有），其余答“未支付”
+        /// 订单是否已付：只有本进程下过、且在 Grants.PaidOrders 里的订单算已付（默认没有），其余答“未支付”；removeId 的旧订单丢弃
         /// </summary>
         public Result<object> PaymentState(PaymentState aRequest)
         {
@@ -19,14 +19,19 @@ namespace Privonex.MainSDK.Api
                 {
                     return Result<object>.Fail(EResutStatus.Failure, CodeInvalid, "订单号为空");
                 }
+                long _Owner;
+                if (!string.IsNullOrEmpty(aRequest.removeId) && aRequest.removeId != aRequest.uniqueid)
+                {
+                    UserService.Orders.TryRemove(aRequest.removeId, out _Owner);
+                }
+                if (!UserService.Orders.TryGetValue(aRequest.uniqueid, out _Owner) || _Owner != aUser.Id)
+                {
+                    return Result<object>.Fail(EResutStatus.Failure, CodeInvalid, "订单不存在");
+                }
                 bool _Paid;
                 lock (Grants.PaidOrders)
                 {
                     _Paid = Grants.PaidOrders.Contains(aRequest.uniqueid);
-                    if (_Paid && aRequest.removeId)
-                    {
-                        Grants.PaidOrders.Remove(aRequest.uniqueid);
-                    }
                 }
                 if (!_Paid)
                 {

@@ -21,6 +21,11 @@ namespace Privonex.MainSDK.Api
         /// </summary>
         private static readonly ConcurrentDictionary<string, string> smsCodes = new ConcurrentDictionary<string, string>();
 
+        /// <summary>
+        /// 下过的订单（订单号 → 用户号），付款与否只看 Grants.PaidOrders
+        /// </summary>
+        internal static readonly ConcurrentDictionary<string, long> Orders = new ConcurrentDictionary<string, long>();
+
         #region 登录
         /// <summary>
         /// 用本地用户文件登录：文件或用户不存在、密码不对时拒绝
@@ -320,7 +325,7 @@ namespace Privonex.MainSDK.Api
         }
 
         /// <summary>
-        /// 商品（用户文件的 Goods），按商品号、产品号或商品号列表（逗号分隔）
+        /// 商品（用户文件的 Goods），按商品号、产品号或商品号列表
         /// </summary>
         public Result<List<ResUserGetGoods>> GetGoods(UserGetGoods aRequest)
         {
@@ -335,10 +340,9 @@ namespace Privonex.MainSDK.Api
                 {
                     _Goods = _Goods.Where(c => c.ProId == aRequest.proid);
                 }
-                if (aRequest != null && !string.IsNullOrEmpty(aRequest.goodids))
+                if (aRequest != null && aRequest.goodids != null && aRequest.goodids.Count > 0)
                 {
-                    HashSet<string> _Ids = new HashSet<string>(aRequest.goodids.Split(new char[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries));
-                    _Goods = _Goods.Where(c => _Ids.Contains(c.GoodsId.ToString()));
+                    _Goods = _Goods.Where(c => aRequest.goodids.Contains(c.GoodsId));
                 }
                 return Result<List<ResUserGetGoods>>.Ok(_Goods.Select(c => c.ToRes()).ToList());
             });
@@ -356,6 +360,7 @@ namespace Privonex.MainSDK.Api
                     return Result<ResUserPayment>.Fail(EResutStatus.Failure, CodeInvalid, "商品不存在");
                 }
                 string _OrderId = Guid.NewGuid().ToString("N");
+                Orders[_OrderId] = aUser.Id;
                 SdkLog.Write(string.Format("下单（未付）：用户 {0} 商品 {1} 金额 {2} 订单 {3}", aUser.UName, aPayment.goodsid, aPayment.price, _OrderId));
                 return Result<ResUserPayment>.Ok(new ResUserPayment() { uniqueid = _OrderId, code_url = "order:" + _OrderId });
             });

@@ -3,12 +3,12 @@
 namespace Privonex.MainSDK.Models
 {
     /// <summary>
-    /// 支付状态查询
+    /// 支付状态查询（removeId 要丢弃的上一张订单）
     /// </summary>
     public class PaymentState
     {
         public string uniqueid { get; set; }
 
-        public bool removeId { get; set; }
+        public string removeId { get; set; }
     }
 }

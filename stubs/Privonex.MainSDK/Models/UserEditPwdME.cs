@@ -3,7 +3,7 @@
 namespace Privonex.MainSDK.Models
 {
     /// <summary>
-    /// 用手机验证码改密码
+    /// 用手机验证码改密码（T 用户类型）
     /// </summary>
     public class UserEditPwdME
     {
@@ -13,6 +13,6 @@ namespace Privonex.MainSDK.Models
 
         public string Pwd { get; set; }
 
-        public ESmsType T { get; set; }
+        public EProductUserType T { get; set; }
     }
 }

@@ -1,9 +1,10 @@
 // Stand-in for the Privonex sign-in SDK (an outside service that can't be had here): only the members the callers use.
+using System.Collections.Generic;
 
 namespace Privonex.MainSDK.Models
 {
     /// <summary>
-    /// 商品查询（按商品、产品或商品列表）
+    /// 商品查询（按商品号、产品号或商品号列表）
     /// </summary>
     public class UserGetGoods
     {
@@ -11,6 +12,6 @@ namespace Privonex.MainSDK.Models
 
         public int proid { get; set; }
 
-        public string goodids { get; set; }
+        public List<int> goodids { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace Privonex.MainSDK.Models.Soft
     {
         public string tn { get; set; }
 
-        public int pt { get; set; }
+        public EProduct pt { get; set; }
 
         public string ds { get; set; }
 

@@ -1,7 +1,8 @@
 // Stand-in for the Privonex sign-in SDK (an outside service that can't be had here): only the members the callers use.
+using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Models;
 
-namespace Privonex.MainSDK.Api
+namespace Privonex.MainSDK
 {
     /// <summary>
     /// 服务的静态入口

@@ -1,8 +1,9 @@
 // Stand-in for the Privonex sign-in SDK (an outside service that can't be had here): only the members the callers use.
 using System.Collections.Generic;
+using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Models;
 
-namespace Privonex.MainSDK.Api
+namespace Privonex.MainSDK
 {
     /// <summary>
     /// 帐户绑定的静态入口
