@@ -7,9 +7,9 @@ namespace Privonex.AdSDK
     /// </summary>
     public static class AdConfig
     {
-        public static long UserId { get; private set; }
+        internal static long UserId { get; private set; }
 
-        public static string Version { get; private set; }
+        internal static string Version { get; private set; }
 
         public static void Initialize(long aUserId, string aVersion)
         {

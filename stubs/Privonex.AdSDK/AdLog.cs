@@ -7,7 +7,7 @@ namespace Privonex.AdSDK
     /// <summary>
     /// 替身的日志：只写到 Trace
     /// </summary>
-    public static class AdLog
+    internal static class AdLog
     {
         public static void Write(string aMessage)
         {

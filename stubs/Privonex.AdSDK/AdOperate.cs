@@ -11,7 +11,7 @@ namespace Privonex.AdSDK
     {
         public static void Stats(Res_Ad_Conf aConf, Res_Ad_Get aData, EStatsType aType)
         {
-            AdLog.Write(string.Format("Stats display={0} action={1} type={2}", aConf == null ? 0 : aConf.DisplayID, aData == null ? 0 : aData.action, aType));
+            AdLog.Write(string.Format("Stats action={0} type={1}", aData == null ? 0 : aData.action, aType));
         }
     }
 }

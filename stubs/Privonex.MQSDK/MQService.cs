@@ -11,13 +11,13 @@ namespace Privonex.MQSDK
     /// </summary>
     public static class MQService
     {
-        public static long UserId { get; private set; }
+        internal static long UserId { get; private set; }
 
-        public static EProduct Product { get; private set; }
+        internal static EProduct Product { get; private set; }
 
-        public static string Version { get; private set; }
+        internal static string Version { get; private set; }
 
-        public static Action<Res_Task_Info> TaskReceived { get; private set; }
+        internal static Action<Res_Task_Info> TaskReceived { get; private set; }
 
         public static void Initialize(long aUserId, EProduct aProduct, string aVersion, Action<Res_Task_Info> aTaskReceived)
         {

@@ -39,12 +39,12 @@ namespace Privonex.MainSDK
             return Header.Falures[0].Mess ?? string.Empty;
         }
 
-        public static Result<T> Ok(T aBody)
+        internal static Result<T> Ok(T aBody)
         {
             return new Result<T>() { Status = EResutStatus.Success, Body = aBody, Header = new ResutHeader() { Status = EResutStatus.Success } };
         }
 
-        public static Result<T> Fail(EResutStatus aStatus, int aCode, string aMess)
+        internal static Result<T> Fail(EResutStatus aStatus, int aCode, string aMess)
         {
             Result<T> _Result = new Result<T>();
             _Result.SetErro(aStatus, aCode, aMess);

@@ -20,12 +20,12 @@ namespace Privonex.MainSDK
         /// <summary>
         /// 登录用户的编号，未登录时为 0
         /// </summary>
-        public long UserId
+        internal long UserId
         {
             get { lock (sessionLock) { return user == null ? 0 : user.Id; } }
         }
 
-        public bool IsLogon
+        internal bool IsLogon
         {
             get { return UserId != 0; }
         }

@@ -8,7 +8,7 @@ namespace Privonex.Tracking
     /// <summary>
     /// 统计的去处：写到 Trace，并留最近的记录（不发往任何地方）
     /// </summary>
-    public static class TrackingLog
+    internal static class TrackingLog
     {
         /// <summary>
         /// 最多留的记录数

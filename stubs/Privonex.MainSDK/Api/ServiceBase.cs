@@ -38,7 +38,7 @@ namespace Privonex.MainSDK.Api
         /// <summary>
         /// 以登录用户的身份读文件并执行；未登录、文件缺失、用户不在文件中都返回失败
         /// </summary>
-        protected static Result<T> AsUser<T>(Func<StoreData, StoreUser, Result<T>> aAction)
+        internal static Result<T> AsUser<T>(Func<StoreData, StoreUser, Result<T>> aAction)
         {
             try
             {
@@ -68,7 +68,7 @@ namespace Privonex.MainSDK.Api
         /// <summary>
         /// 以登录用户的身份改文件；aAction 在文件锁内执行，返回 null 表示成功并写回
         /// </summary>
-        protected static Result<T> ChangeAsUser<T>(Func<StoreData, StoreUser, Result<T>> aAction)
+        internal static Result<T> ChangeAsUser<T>(Func<StoreData, StoreUser, Result<T>> aAction)
         {
             Result<T> _Result = null;
             Result<T> _Check = AsUser<T>((aData, aUser) => Result<T>.Ok(default(T)));

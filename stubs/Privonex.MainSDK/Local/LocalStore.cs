@@ -14,7 +14,7 @@ namespace Privonex.MainSDK.Local
     /// <summary>
     /// 本地用户文件（SdkSettings.UserFile）的读写；每次调用都重新读文件
     /// </summary>
-    public static class LocalStore
+    internal static class LocalStore
     {
         private static readonly object fileLock = new object();
 

@@ -7,7 +7,7 @@ namespace Privonex.MainSDK.Local
     /// <summary>
     /// 替身的日志：只写到 Trace
     /// </summary>
-    public static class SdkLog
+    internal static class SdkLog
     {
         public static void Write(string aMessage)
         {

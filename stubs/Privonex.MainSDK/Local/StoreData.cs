@@ -8,7 +8,7 @@ namespace Privonex.MainSDK.Local
     /// <summary>
     /// 本地用户文件的内容
     /// </summary>
-    public class StoreData
+    internal class StoreData
     {
         public List<StoreUser> Users { get; set; } = new List<StoreUser>();
 
@@ -40,7 +40,7 @@ namespace Privonex.MainSDK.Local
     /// <summary>
     /// 一个用户
     /// </summary>
-    public class StoreUser
+    internal class StoreUser
     {
         public long Id { get; set; }
 
@@ -71,7 +71,7 @@ namespace Privonex.MainSDK.Local
     /// <summary>
     /// 一个帐户
     /// </summary>
-    public class StoreAccount
+    internal class StoreAccount
     {
         public long AccID { get; set; }
 
@@ -115,7 +115,7 @@ namespace Privonex.MainSDK.Local
     /// <summary>
     /// 商品目录的一项
     /// </summary>
-    public class StoreGoods
+    internal class StoreGoods
     {
         public int GoodsId { get; set; }
 

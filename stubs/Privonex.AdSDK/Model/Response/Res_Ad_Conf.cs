@@ -7,6 +7,5 @@ namespace Privonex.AdSDK.Model.Response
     /// </summary>
     public class Res_Ad_Conf
     {
-        public long DisplayID { get; set; }
     }
 }
