@@ -7,7 +7,7 @@ using Privonex.MainSDK.Models;
 namespace Privonex.MainSDK.Api
 {
     /// <summary>
-    /// 帐户服务：令牌、帐户资料、登录名与密码（都存在登录用户的帐户记录里）
+    /// 帐户服务：令牌、公司与行业、登录名与密码（都在登录用户的帐户记录里），上报的资料
     /// </summary>
     public class AccountService : ServiceBase
     {
@@ -29,7 +29,7 @@ namespace Privonex.MainSDK.Api
         }
 
         /// <summary>
-        /// 所问帐户上报过的资料
+        /// 所问帐户的公司与行业（用户文件里帐户记录的 CompanyName/Industry1/Industry2）
         /// </summary>
         public Result<List<ResDJInfo>> DianjingInfo(AccountDJInfo aRequest)
         {
@@ -39,8 +39,8 @@ namespace Privonex.MainSDK.Api
                 {
                     return Result<List<ResDJInfo>>.Fail(EResutStatus.Failure, CodeInvalid, "请求无效");
                 }
-                List<ResDJInfo> _List = aUser.Accounts.Where(c => aRequest.Accids.Contains(c.AccID) && c.Info != null)
-                    .Select(c => new ResDJInfo() { aid = c.AccID, company = c.Info.c, industry1 = c.Info.i1, industry2 = c.Info.i2 }).ToList();
+                List<ResDJInfo> _List = aUser.Accounts.Where(c => aRequest.Accids.Contains(c.AccID))
+                    .Select(c => new ResDJInfo() { aid = c.AccID, company = c.CompanyName, industry1 = c.Industry1, industry2 = c.Industry2 }).ToList();
                 return Result<List<ResDJInfo>>.Ok(_List);
             });
         }
@@ -64,18 +64,21 @@ namespace Privonex.MainSDK.Api
         }
 
         /// <summary>
-        /// 上报帐户资料
+        /// 上报帐户资料：记在登录用户的 Reports 里（只留最近的 StoreUser.MaxReports 条）
         /// </summary>
         public Result<object> SetDingjingInfo(DJ_Info aInfo)
         {
             return ChangeAsUser<object>((aData, aUser) =>
             {
-                StoreAccount _Account = aInfo == null ? null : aUser.Accounts.FirstOrDefault(c => c.AccID == aInfo.a);
-                if (_Account == null)
+                if (aInfo == null)
                 {
-                    return Result<object>.Fail(EResutStatus.Failure, CodeInvalid, "帐户未绑定");
+                    return Result<object>.Fail(EResutStatus.Failure, CodeInvalid, "资料为空");
                 }
-                _Account.Info = aInfo;
+                aUser.Reports.Add(aInfo);
+                if (aUser.Reports.Count > StoreUser.MaxReports)
+                {
+                    aUser.Reports.RemoveRange(0, aUser.Reports.Count - StoreUser.MaxReports);
+                }
                 return Result<object>.Ok(null);
             });
         }

@@ -66,6 +66,13 @@ namespace Privonex.MainSDK.Local
         public List<StoreAccount> History { get; set; } = new List<StoreAccount>();
 
         public List<ResUserAgent> Agents { get; set; } = new List<ResUserAgent>();
+
+        /// <summary>
+        /// 上报过的帐户资料（最近的在后，最多 MaxReports 条）
+        /// </summary>
+        public List<DJ_Info> Reports { get; set; } = new List<DJ_Info>();
+
+        public const int MaxReports = 100;
     }
 
     /// <summary>
@@ -91,10 +98,11 @@ namespace Privonex.MainSDK.Local
 
         public string PA_Name { get; set; }
 
-        /// <summary>
-        /// 上报的帐户资料
-        /// </summary>
-        public DJ_Info Info { get; set; }
+        public string CompanyName { get; set; }
+
+        public string Industry1 { get; set; }
+
+        public string Industry2 { get; set; }
 
         public ResGetAccList ToRes()
         {
@@ -107,7 +115,7 @@ namespace Privonex.MainSDK.Local
                 Platform = Platform,
                 PA_ID = PA_ID,
                 PA_Name = PA_Name,
-                QH360Data = new QH360AttachData() { IsCloud = 1 }
+                QH360Data = new QH360AttachData() { IsCloud = 1, CompanyName = CompanyName, Industry1 = Industry1, Industry2 = Industry2 }
             };
         }
     }

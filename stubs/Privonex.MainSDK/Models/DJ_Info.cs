@@ -3,34 +3,34 @@
 namespace Privonex.MainSDK.Models
 {
     /// <summary>
-    /// 上报帐户资料（a 帐户，c 公司，i1/i2 行业，bu/mbu/ad/amd 预算，ba 余额，s 状态，e 邮箱，cn 联系人，r 资源）
+    /// 上报的帐户资料（a 代理，ad/amd PC/移动允许的域名，ba 余额，bu/mbu PC/移动预算，c 类别，cn 公司，e 邮箱，i1/i2 行业，r 资源，s 状态）
     /// </summary>
     public class DJ_Info
     {
-        public long a { get; set; }
+        public string a { get; set; }
+
+        public string ad { get; set; }
+
+        public string amd { get; set; }
+
+        public double ba { get; set; }
+
+        public double bu { get; set; }
 
         public string c { get; set; }
 
         public string cn { get; set; }
 
+        public string e { get; set; }
+
         public string i1 { get; set; }
 
         public string i2 { get; set; }
 
-        public double bu { get; set; }
-
         public double mbu { get; set; }
 
-        public double ad { get; set; }
-
-        public double amd { get; set; }
-
-        public double ba { get; set; }
+        public string r { get; set; }
 
         public int s { get; set; }
-
-        public string e { get; set; }
-
-        public string r { get; set; }
     }
 }
