@@ -27,11 +27,6 @@ namespace Privonex.MainSDK.Local
         public List<SoftCenterItem> SoftCenter { get; set; } = new List<SoftCenterItem>();
 
         /// <summary>
-        /// 版本配置，按配置名
-        /// </summary>
-        public Dictionary<string, Soft_Config> Configs { get; set; } = new Dictionary<string, Soft_Config>();
-
-        /// <summary>
         /// 应用设置，按 EAppDianjingInfo 名
         /// </summary>
         public Dictionary<string, ResSoftDianjing> AppSettings { get; set; } = new Dictionary<string, ResSoftDianjing>();
