@@ -2,7 +2,6 @@ using Editor.Domain.SQL.Model;
 using Editor.Domain.SQL.Enum;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data.Common;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Common;
@@ -10,7 +9,6 @@ using Editor.Domain.EditorLog;
 using System.Threading.Tasks;
 using Editor.Domain.Error;
 using System.Runtime.CompilerServices;
-using Editor.Domain.EditorLog.Base;
 using Editor.Domain.CommEnum;
 using Pro.Common;
 
@@ -72,7 +70,7 @@ namespace Editor.BLL.EditorDB
 			}
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 // -1 is never a real row count, so callers can tell failure apart from zero rows.
                 return -1;
             }
@@ -117,7 +115,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -145,7 +143,7 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception ex)
 			{
-				global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 				return -1;
 			}
 		}
@@ -187,7 +185,7 @@ namespace Editor.BLL.EditorDB
             }
 			catch (Exception ex)
 			{
-				global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 				return -1;
 			}
 		}
@@ -219,7 +217,7 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception ex)
 			{
-				global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 				return -1;
 			}
 		}
@@ -268,7 +266,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -303,7 +301,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
         }
@@ -350,7 +348,7 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception ex)
 			{
-				global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
 			}
 		}
@@ -377,7 +375,7 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception ex)
 			{
-				global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 				return 0;
 			}
 		}
@@ -419,7 +417,7 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception ex)
 			{
-				global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
 			}
 		}
@@ -449,7 +447,7 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception ex)
 			{
-				global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 				return null;
 			}
 		}
@@ -484,7 +482,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -512,7 +510,7 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception ex)
 			{
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 			}
 		}
 
@@ -673,7 +671,7 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception ex)
 			{
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 			}
 		}
 		#endregion
@@ -698,9 +696,9 @@ namespace Editor.BLL.EditorDB
                     aSource.ID = 0;
                     aSource.LocalStatus = string.Empty;
                     aSource.OnlineStatus = EOnlineStatus.None;
-                    aSource.ChildStatus = EChildStatus.None;
-                    aSource.Tag = global::Editor.Domain.CommEnum.ETagType.Normal;
-                    aSource.TagBak = global::Editor.Domain.CommEnum.ETagType.Normal;
+                    aSource.ChildStatus = EChildStatus.Default;
+                    aSource.Tag = global::Editor.Domain.CommEnum.ETagType.Default;
+                    aSource.TagBak = global::Editor.Domain.CommEnum.ETagType.Default;
                     aSource.Name = string.Empty;
                     aSource.Email = string.Empty;
                     aSource.Category = string.Empty;
@@ -712,13 +710,13 @@ namespace Editor.BLL.EditorDB
                     aSource.Domain = string.Empty;
                     aSource.MobileDomain = string.Empty;
                     aSource.LastUpdateTime = DateTime.Now;
-                    aSource.AllowDevice = 0;
-                    aSource.IsMedical = EIsMedical.UnCertificate;
+                    aSource.AllowDevice = "0";
+                    aSource.IsMedical = EIsMedical.Ordinary;
                 }
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -833,7 +831,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -859,7 +857,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         
@@ -885,7 +883,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -927,7 +925,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -973,7 +971,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -1019,7 +1017,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -1055,14 +1053,14 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 });
 
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1079,7 +1077,7 @@ namespace Editor.BLL.EditorDB
             {
                 if (global::Editor.Domain.Config.EditorConfig.IgnoreValidate == 1)
                     return ValidationResultList;// 不进行验证
-                if (aItem == null || aItem.Tag == global::Editor.Domain.CommEnum.ETagType.Destroy)
+                if (aItem == null || aItem.Tag == global::Editor.Domain.CommEnum.ETagType.Delete)
                     return ValidationResultList;// 非创建/编辑的对象
                 // A null or empty column list means validate both known columns.
                 if (aColumns == null || aColumns.Count == 0)
@@ -1149,7 +1147,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 });
 
@@ -1157,7 +1155,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return ValidationResultList;
         }
@@ -1183,7 +1181,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1204,7 +1202,7 @@ namespace Editor.BLL.EditorDB
                 // A null key returns a failure result without calling the platform.
                 if (aKey == null)
                 {
-                    mResult.Status = Pro.QH360API.Common.ResultStatus.FAIELD;
+                    mResult.Status = Pro.QH360API.Common.ResultStatus.Failure;
                     mResult.Failures = new List<Pro.QH360API.Common.FailureItem>()
                     {
                         new Pro.QH360API.Common.FailureItem()
@@ -1220,7 +1218,7 @@ namespace Editor.BLL.EditorDB
 
                 if (authHeader == null)
                 {
-                    mResult.Status = Pro.QH360API.Common.ResultStatus.FAIELD;
+                    mResult.Status = Pro.QH360API.Common.ResultStatus.Failure;
                     mResult.Failures = new List<Pro.QH360API.Common.FailureItem>()
                     {
                         new Pro.QH360API.Common.FailureItem()
@@ -1242,8 +1240,8 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 // Any exception is turned into a failure result with a user-facing retry message.
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error("账户数据Reset配额数据的操作过程出现假异常，这将影响核心的业务：", ex);
-                mResult.Status = Pro.QH360API.Common.ResultStatus.FAIELD;
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("账户数据Reset配额数据的操作过程出现假异常，这将影响核心的业务：", ex);
+                mResult.Status = Pro.QH360API.Common.ResultStatus.Failure;
                 mResult.Failures = new List<Pro.QH360API.Common.FailureItem>()
                 {
                     new Pro.QH360API.Common.FailureItem()
@@ -1278,7 +1276,7 @@ namespace Editor.BLL.EditorDB
                 Pro.QH360API.Common.APIResult result = mService.getInfo(out resultModel);
                 // A failed or empty response is returned without notifying listeners and without
                 // saving.
-                if (result.Status != Pro.QH360API.Common.ResultStatus.SUCCEED || resultModel == null)
+                if (result.Status != Pro.QH360API.Common.ResultStatus.Success || resultModel == null)
                 {
                     return result;
                 }
@@ -1293,14 +1291,14 @@ namespace Editor.BLL.EditorDB
                 if (aIsSave)
                 {
                     // The result is saved to the SQLite database named by the account ID.
-                    SaveAccountInfo(new DBKey() { DBType = global::Editor.Domain.CommEnum.EDBType.Sqlite, Key = aID.ToString() }, resultModel);
+                    SaveAccountInfo(new DBKey() { DBType = global::Editor.Domain.CommEnum.EDBType.EditorDB, Key = aID.ToString() }, resultModel);
                 }
 
                 return result;
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -1452,7 +1450,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1494,7 +1492,7 @@ namespace Editor.BLL.EditorDB
                     {
                         // A failed write is rolled back, so a later call will try again.
                         helper.Rollback();
-                        global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                     finally
                     {
@@ -1504,7 +1502,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1520,7 +1518,7 @@ namespace Editor.BLL.EditorDB
             //===========BEGIN:调用接口
             Pro.QH360API.Common.APIResult mResult = new Pro.QH360API.Common.APIResult()
             {
-                Status = Pro.QH360API.Common.ResultStatus.FAIELD,
+                Status = Pro.QH360API.Common.ResultStatus.Failure,
                 Failures = new List<Pro.QH360API.Common.FailureItem>() 
                     {
                         new Pro.QH360API.Common.FailureItem()
@@ -1540,7 +1538,7 @@ namespace Editor.BLL.EditorDB
                 {
                     mResult = new Pro.QH360API.Common.APIResult()
                     {
-                        Status = Pro.QH360API.Common.ResultStatus.FAIELD,
+                        Status = Pro.QH360API.Common.ResultStatus.Failure,
                         Failures = new List<Pro.QH360API.Common.FailureItem>() 
                         {
                             new Pro.QH360API.Common.FailureItem()
@@ -1555,14 +1553,14 @@ namespace Editor.BLL.EditorDB
                 Pro.QH360API.Services.AccountService mService = new Pro.QH360API.Services.AccountService(authHeader);
                 Pro.QH360API.Model.Response.AccountResponse.UpdateBudgetType mData = null;
                 mResult = mService.updateBudget(aData, out mData);
-                if (mResult.Status != Pro.QH360API.Common.ResultStatus.SUCCEED)
+                if (mResult.Status != Pro.QH360API.Common.ResultStatus.Success)
                 {
                     return mResult;
                 }
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error("【接口出错】从服务器更新总体预算信息时出错：", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("【接口出错】从服务器更新总体预算信息时出错：", ex);
                 return mResult;
             }
             //===========END:调用接口
@@ -1611,7 +1609,7 @@ namespace Editor.BLL.EditorDB
                             // edited. Other tags, such as an existing Change, are kept.
                             if (model.Tag == global::Editor.Domain.CommEnum.ETagType.Default)
                             {
-                                model.Tag = global::Editor.Domain.CommEnum.ETagType.Change;
+                                model.Tag = global::Editor.Domain.CommEnum.ETagType.Update;
                             }
                             //===========END:读取对象
 
@@ -1624,7 +1622,7 @@ namespace Editor.BLL.EditorDB
                             {
                                 aLog = new MDetailsLog();
                                 aLog.OperationAfter = model.Budget.ToString();
-                                aLog.OperationType = global::Editor.Domain.CommEnum.ETagType.Change.GetAttachBinderData();
+                                aLog.OperationType = global::Editor.Domain.CommEnum.ETagType.Update.GetAttachBinderData();
                                 aLog.OperationContent = "账户总体预算";
                                 aLog.OperationBrfore = model.BudgetBak.ToString();
                                 aLog.DataName = model.Name;
@@ -1667,7 +1665,7 @@ namespace Editor.BLL.EditorDB
                 // the budget change.
                 helper.Commit();
 
-                mResult.Status = Pro.QH360API.Common.ResultStatus.SUCCEED;
+                mResult.Status = Pro.QH360API.Common.ResultStatus.Success;
 
                 //===========BEGIN:记录操作日志
                 try
@@ -1677,7 +1675,7 @@ namespace Editor.BLL.EditorDB
                     {
                         // The log goes to the UserLog database that belongs to the same account
                         // key.
-                        DBKey eLogKey = new DBKey() { DBType = global::Editor.Domain.CommEnum.EDBType.UserLog, Key = aKey.Key };
+                        DBKey eLogKey = new DBKey() { DBType = global::Editor.Domain.CommEnum.EDBType.EditorLog, Key = aKey.Key };
                         MOperationLog aModel = new MOperationLog() { UUID = Factory.GuidFactory.GetEditorLogGuid(eLogKey), LogData = string.Format("设置{0}", aBeginLogData), Function = global::Editor.Domain.CommEnum.EFunctionType.Platform, AccountName = aAccountName };
                         var aLogQueue = new Factory.CsvLogHelper(eLogKey, aModel.UUID.ToString(), setting.IsRecordOperationLog, "");
                         // aLog is null when no row changed its budget. In that case only the
@@ -1692,7 +1690,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception exLog)
                 {
-                    global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error("账户数据Online修改过程日志记录的假异常，这将影响核心的业务：", exLog);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error("账户数据Online修改过程日志记录的假异常，这将影响核心的业务：", exLog);
                 }
                 //===========END:记录操作日志
 
@@ -1703,10 +1701,10 @@ namespace Editor.BLL.EditorDB
                 // After the platform has already accepted the change, a local failure rolls back
                 // only the local data. The platform keeps the new value.
                 helper.Rollback();
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 mResult = new Pro.QH360API.Common.APIResult()
                 {
-                    Status = Pro.QH360API.Common.ResultStatus.FAIELD,
+                    Status = Pro.QH360API.Common.ResultStatus.Failure,
                     Failures = new List<Pro.QH360API.Common.FailureItem>() 
                         {
                             new Pro.QH360API.Common.FailureItem()
@@ -1735,7 +1733,7 @@ namespace Editor.BLL.EditorDB
             //===========BEGIN:调用接口
             Pro.QH360API.Common.APIResult mResult = new Pro.QH360API.Common.APIResult()
             {
-                Status = Pro.QH360API.Common.ResultStatus.FAIELD,
+                Status = Pro.QH360API.Common.ResultStatus.Failure,
                 Failures = new List<Pro.QH360API.Common.FailureItem>() 
                     {
                         new Pro.QH360API.Common.FailureItem()
@@ -1752,7 +1750,7 @@ namespace Editor.BLL.EditorDB
                 {
                     mResult = new Pro.QH360API.Common.APIResult()
                     {
-                        Status = Pro.QH360API.Common.ResultStatus.FAIELD,
+                        Status = Pro.QH360API.Common.ResultStatus.Failure,
                         Failures = new List<Pro.QH360API.Common.FailureItem>() 
                         {
                             new Pro.QH360API.Common.FailureItem()
@@ -1769,14 +1767,14 @@ namespace Editor.BLL.EditorDB
                 // The platform call happens first. Local rows are rewritten only after this
                 // returns SUCCEED.
                 mResult = mService.updateExcludeIp(aData, out mData);
-                if (mResult.Status != Pro.QH360API.Common.ResultStatus.SUCCEED)
+                if (mResult.Status != Pro.QH360API.Common.ResultStatus.Success)
                 {
                     return mResult;
                 }
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error("【接口出错】从服务器更新账户IP排除信息时出错：", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("【接口出错】从服务器更新账户IP排除信息时出错：", ex);
                 return mResult;
             }
             //===========END:调用接口
@@ -1823,13 +1821,13 @@ namespace Editor.BLL.EditorDB
                             // A Default tag becomes Change, matching the budget edit.
                             if (model.Tag == global::Editor.Domain.CommEnum.ETagType.Default)
                             {
-                                model.Tag = global::Editor.Domain.CommEnum.ETagType.Change;
+                                model.Tag = global::Editor.Domain.CommEnum.ETagType.Update;
                             }
                             //===========END:读取对象
 
                             aLog = new MDetailsLog();
                             aLog.OperationAfter = model.ExcludeIps;
-                            aLog.OperationType = global::Editor.Domain.CommEnum.ETagType.Change.GetAttachBinderData();
+                            aLog.OperationType = global::Editor.Domain.CommEnum.ETagType.Update.GetAttachBinderData();
                             aLog.OperationContent = "账户IP排除";
                             aLog.OperationBrfore = model.ExcludeIpsBak;
                             aLog.DataName = model.Name;
@@ -1868,14 +1866,14 @@ namespace Editor.BLL.EditorDB
                 // The commit comes before logging, so a log failure does not undo the change.
                 helper.Commit();
 
-                mResult.Status = Pro.QH360API.Common.ResultStatus.SUCCEED;
+                mResult.Status = Pro.QH360API.Common.ResultStatus.Success;
                 //===========BEGIN:记录操作日志
                 try
                 {
                     Pro.Launcher.AppBidSettingItem setting = Pro.Launcher.AppSystemConfig.GetAppSetting();
                     if (setting.IsRecordOperationLog == true)
                     {
-                        DBKey eLogKey = new DBKey() { DBType = global::Editor.Domain.CommEnum.EDBType.UserLog, Key = aKey.Key };
+                        DBKey eLogKey = new DBKey() { DBType = global::Editor.Domain.CommEnum.EDBType.EditorLog, Key = aKey.Key };
                         MOperationLog aModel = new MOperationLog() { UUID = Factory.GuidFactory.GetEditorLogGuid(eLogKey), LogData = "设置IP排除", Function = global::Editor.Domain.CommEnum.EFunctionType.Platform, AccountName = aAccountName };
                         var aLogQueue = new Factory.CsvLogHelper(eLogKey, aModel.UUID.ToString(), setting.IsRecordOperationLog, "");
                         aLogQueue.AddWriteTask(aLog);
@@ -1885,7 +1883,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception exLog)
                 {
-                    global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error("账户数据Online修改过程日志记录的假异常，这将影响核心的业务：", exLog);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error("账户数据Online修改过程日志记录的假异常，这将影响核心的业务：", exLog);
                 }
                 //===========END:记录操作日志
                 return mResult;
@@ -1893,10 +1891,10 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 helper.Rollback();
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 mResult = new Pro.QH360API.Common.APIResult()
                 {
-                    Status = Pro.QH360API.Common.ResultStatus.FAIELD,
+                    Status = Pro.QH360API.Common.ResultStatus.Failure,
                     Failures = new List<Pro.QH360API.Common.FailureItem>() 
                         {
                             new Pro.QH360API.Common.FailureItem()
@@ -1954,7 +1952,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 // The error is logged first, then the rollback runs. false means nothing was
                 // committed.
                 helper.Rollback();
@@ -1988,7 +1986,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                global::Editor.Domain.Common._LogSystemFactory.Factory.GetLogSystem().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return -1;
             }
 		}

@@ -31,7 +31,7 @@ namespace Editor.BLL.Factory
             {
                 // Any error is logged and turned into null, so callers only need to check for
                 // null.
-                Global.Instance.Print.Error(exce);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exce);
                 return null;
             }
         }
@@ -59,7 +59,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception exce)
             {
-                Global.Instance.Print.Error(exce);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exce);
                 return null;
             }
         }

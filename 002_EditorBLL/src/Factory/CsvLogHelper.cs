@@ -84,7 +84,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -303,7 +303,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                Pro.Common.ILog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -495,7 +495,7 @@ namespace Editor.BLL.Factory
             catch (Exception ex)
             {
                 //记录日志
-                Pro.Common.ILog.Print.Error(" Editor.BLL.Factory.CsvLogHelper.AddWriteTask:", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(" Editor.BLL.Factory.CsvLogHelper.AddWriteTask:", ex);
                 
             }
         }
@@ -516,7 +516,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error("Editor.BLL.Factory.CsvLogHelper.AddWriteTask:", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("Editor.BLL.Factory.CsvLogHelper.AddWriteTask:", ex);
             }
         }
 
@@ -533,7 +533,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error(" Editor.BLL.Factory.CsvLogHelper.StarWriteWordk:", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(" Editor.BLL.Factory.CsvLogHelper.StarWriteWordk:", ex);
             }
 
         }
@@ -555,7 +555,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
         }
@@ -599,7 +599,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error("Editor.BLL.Factory.CsvLogHelper.BuildNewFileName:", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("Editor.BLL.Factory.CsvLogHelper.BuildNewFileName:", ex);
                 // A null return tells WriteCsv to stop, so the consumer ends and nothing is
                 // written.
                 return null;
@@ -635,7 +635,7 @@ namespace Editor.BLL.Factory
             catch (Exception ex)
             {
                 isSuccessed = false;
-                ILog.Print.Error("Editor.BLL.Factory.CsvLogHelper.writerecord:", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("Editor.BLL.Factory.CsvLogHelper.writerecord:", ex);
             }
             return isSuccessed;
         }
@@ -673,7 +673,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error("Editor.BLL.Factory.DataToDataTable.CreateData", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("Editor.BLL.Factory.DataToDataTable.CreateData", ex);
                 return null;
             }
         }
@@ -716,7 +716,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -732,7 +732,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         /// <summary>
@@ -797,7 +797,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error("Editor.BLL.Factory.CsvLogHelper.WiteCsvModel:", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("Editor.BLL.Factory.CsvLogHelper.WiteCsvModel:", ex);
             }
         }
 
@@ -855,7 +855,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ILog.Print.Error("Editor.BLL.Factory.CsvLogHelper.WiteCsvModel:", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("Editor.BLL.Factory.CsvLogHelper.WiteCsvModel:", ex);
             }
         }
 

@@ -33,6 +33,14 @@ namespace Editor.BLL.Factory
         }
 
         /// <summary>
+        /// 操作日志数据库的表
+        /// </summary>
+        public static class EditorLog
+        {
+            public static readonly IOperationLog OperationLog = new DOperationLog();
+        }
+
+        /// <summary>
         /// 连接与读写锁
         /// </summary>
         public static class DBManager

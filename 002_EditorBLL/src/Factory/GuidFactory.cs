@@ -15,5 +15,13 @@ namespace Editor.BLL.Factory
         {
             return Interlocked.Increment(ref _Last);
         }
+
+        /// <summary>
+        /// 操作日志库的新 UUID（与 GetGuid 同一序列）
+        /// </summary>
+        public static long GetEditorLogGuid(DBKey aKey)
+        {
+            return Interlocked.Increment(ref _Last);
+        }
     }
 }

@@ -1,20 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Editor.Domain;
-using Editor.BLL.Factory;
-using Pro.Common.Request;
 using System.Text.RegularExpressions;
 using Editor.Domain.Error;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
-using Editor.BLL.EditorDB;
-using Privonex.MainSDK.Config;
-using Pro.QH360API.Model.Request.FengWuRequest;
-using System.Web;
-using Pro.Common;
-using Editor.Domain.Enum;
-using Editor.BLL.MainSDK;
-using Pro.QH360API.Model.Request;
 using Bootstrap2;
 
 namespace Editor.BLL.Validate

@@ -169,7 +169,7 @@ namespace Editor.DalSQLite.Basic
         /// <summary>
         /// WHERE 子句：条件按各自的连接方式相连，每个条件组加括号后以 AND 相连；值都成参数 @w序号
         /// </summary>
-        private string WhereText(DbCommand aComm, List<SqlWhere> aWheres, List<SqlGroup> aGroups)
+        protected string WhereText(DbCommand aComm, List<SqlWhere> aWheres, List<SqlGroup> aGroups)
         {
             List<string> _Parts = new List<string>();
             string _Conditions = this.ConditionText(aComm, aWheres);
@@ -233,12 +233,12 @@ namespace Editor.DalSQLite.Basic
             return "@" + _Name;
         }
 
-        private static DbCommand NewCommand(DbConnection aConn)
+        protected static DbCommand NewCommand(DbConnection aConn)
         {
             return new SQLiteCommand() { Connection = (SQLiteConnection)aConn };
         }
 
-        private static void AddParameter(DbCommand aComm, string aColumn, object aValue)
+        protected static void AddParameter(DbCommand aComm, string aColumn, object aValue)
         {
             aComm.Parameters.Add(new SQLiteParameter("@" + aColumn, aValue ?? DBNull.Value));
         }

@@ -10,6 +10,8 @@ namespace Editor.Domain.CommEnum
         [AttachBinderData("上传")]
         Upload = 1,
         [AttachBinderData("下载")]
-        Download = 2
+        Download = 2,
+        [AttachBinderData("平台")]
+        Platform = 3
     }
 }

@@ -46,6 +46,18 @@ namespace Editor.Domain.CommEnum
         [AttachBinderData("凤舞移动短子链")]
         MobileShortSublinks= 17,
         [AttachBinderData("凤舞短导航")]
-        ShortGuides= 18
+        ShortGuides= 18,
+        // 以下成员是 CsvLogHelper 的分支所用的另一种数据分类，本编辑器不产生
+        AdGroup = 19,
+        Ad = 20,
+        AdPlan = 21,
+        AdKeyword = 22,
+        AdCreative = 23,
+        ProductionManagement = 24,
+        Combination = 25,
+        ComponentFont = 26,
+        ElementTuple = 27,
+        Promp = 28,
+        Team = 29
     }
 }

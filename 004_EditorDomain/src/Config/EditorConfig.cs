@@ -32,6 +32,7 @@ namespace Editor.Domain.Config
         public static int IgnoreValidate = 0;           // 忽略实体校验：单次任务只执行一次
         public static int IgnoreTagCheck = 0;           // 忽略关键词下划线校验：单次任务只执行一次
         public static int IgnoreRepeatCheck = 0;        // 忽略关键词重复性校验：单次任务只执行一次
+        public static string IPRegex = @"^((25[0-5]|2[0-4]\d|1?\d?\d)\.){3}(25[0-5]|2[0-4]\d|1?\d?\d)$";  // 排除IP的格式：IPv4 地址
         /// <summary>
         /// 0 shows the left tree normally and 1 skips updating its status.
         /// </summary>

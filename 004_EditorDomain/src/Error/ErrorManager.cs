@@ -22,5 +22,21 @@ namespace Editor.Domain.Error
             string _Message;
             return _Messages.TryGetValue(aCode, out _Message) ? _Message : "";
         }
+
+        /// <summary>
+        /// 校验通过的结果
+        /// </summary>
+        public static ValidResult GetValidationResult()
+        {
+            return new ValidResult();
+        }
+
+        /// <summary>
+        /// 带错误码的校验结果
+        /// </summary>
+        public static ValidResult GetValidationResult(long aCode)
+        {
+            return new ValidResult() { IsError = true, ErrorCode = aCode };
+        }
     }
 }

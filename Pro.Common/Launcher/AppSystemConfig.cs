@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using Pro.Common.FileHelper;
+
+namespace Pro.Launcher
+{
+    /// <summary>
+    /// 软件设置：读自设置文件（INI，节 [AppSetting]）
+    /// </summary>
+    public static class AppSystemConfig
+    {
+        private const string Section = "AppSetting";
+
+        /// <summary>
+        /// 设置文件，默认为程序目录下的 AppSetting.ini
+        /// </summary>
+        public static string SettingFile { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppSetting.ini");
+
+        /// <summary>
+        /// 读取当前设置（文件或键不存在时为默认值）
+        /// </summary>
+        public static AppBidSettingItem GetAppSetting()
+        {
+            IniFileHelper _Ini = new IniFileHelper(SettingFile);
+            return new AppBidSettingItem()
+            {
+                IsRecordOperationLog = _Ini.ReadBool(Section, "IsRecordOperationLog", false)
+            };
+        }
+    }
+
+    /// <summary>
+    /// 软件设置项
+    /// </summary>
+    public class AppBidSettingItem
+    {
+        /// <summary>
+        /// 是否记录操作日志
+        /// </summary>
+        public bool IsRecordOperationLog { get; set; }
+    }
+}
