@@ -12,6 +12,9 @@ using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
+using Privonex.MainSDK.Models;
+using Pro.QH360API.Common;
+using Pro.QH360API.Store;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -158,6 +161,59 @@ namespace Enterprise.Tests
             Assert.True(OnOtherThread(() => { bool _Got = _Locks.AcquireReader(this._Key, 50); _Locks.ReleaseReader(this._Key); return _Got; }));
             Assert.False(OnOtherThread(() => _Locks.AcquireWriter(this._Key, 50)));
             _Locks.ReleaseReader(this._Key);
+        }
+
+        /// <summary>
+        /// An account on the platform (the stand-in's store under the temp folder) that the host has bound with its token,
+        /// as the main program hands its accounts to the editor through AccountManager.GetAccountByID.
+        /// </summary>
+        private DBKey BindAccount(long aID)
+        {
+            APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
+            AccountStore.Save(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", companyName = "co", budget = 300, balance = 12.5, status = 1, allowDomain = "A.com,b.com", allowMobileDomain = "m.com,360.cn", industry1 = "i1" });
+            AccountManager.GetAccountByID = aAccID => aAccID == aID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
+            return new DBKey() { DBType = EDBType.EditorDB, Key = aID.ToString() };
+        }
+
+        [Fact]
+        public void Account_GetAccountInfo_SavesPlatformInfoIntoAccountDatabase()
+        {
+            DBKey _Key = this.BindAccount(7001);
+            try
+            {
+                Assert.Equal(ResultStatus.Success, BAccount.GetAccountInfo(7001).Status);
+                MAccount _Row = BAccount.GetByAccountID(_Key);
+                Assert.Equal("acc", _Row.Name);
+                Assert.Equal("co", _Row.ComName);
+                Assert.Equal(300, _Row.Budget);
+                Assert.Equal(12.5, _Row.Balance);
+                Assert.Equal("[\"a.com\",\"b.com\"]", _Row.Domain);
+                Assert.Equal("[\"m.com\"]", _Row.MobileDomain);
+            }
+            finally
+            {
+                DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
+            }
+        }
+
+        [Fact]
+        public void Account_EditBudgetOnline_PlatformChangesAndLocalRowFollows()
+        {
+            DBKey _Key = this.BindAccount(7002);
+            try
+            {
+                BAccount.GetAccountInfo(7002);
+                Assert.Equal(ResultStatus.Success, BAccount.EditBudgetOnline(_Key, 500).Status);
+                Assert.Equal(500, AccountStore.Load(7002).budget);
+                MAccount _Row = BAccount.GetByAccountID(_Key);
+                Assert.Equal(500, _Row.Budget);
+                Assert.Equal(500, _Row.BudgetBak);
+                Assert.Equal(ETagType.Default, _Row.Tag);
+            }
+            finally
+            {
+                DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
+            }
         }
     }
 }
