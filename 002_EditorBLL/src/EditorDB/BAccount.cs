@@ -1067,7 +1067,7 @@ namespace Editor.BLL.EditorDB
         /// <summary>
         /// Validates only the columns that have a validator here, Budget and ExcludeIps. Any other
         /// column name yields no result. The returned list is never null: it is empty when
-        /// validation is switched off, the item is null or tagged Destroy, or nothing failed.
+        /// validation is switched off, the item is null or tagged Delete, or nothing failed.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<ValidResult> ToValid(Editor.Domain.Common.DBKey aKey, MAccount aItem, List<string> aColumns, bool aValidAll)
@@ -1605,8 +1605,8 @@ namespace Editor.BLL.EditorDB
                             MAccount model = new MAccount();
                             ReaderToModel(Reader, model);
                             aAccountName = model.Name;
-                            // A row still tagged Default is marked Change, so it is recognised as
-                            // edited. Other tags, such as an existing Change, are kept.
+                            // A row still tagged Default is marked Update, so it is recognised as
+                            // edited. Other tags, such as an existing Update, are kept.
                             if (model.Tag == global::Editor.Domain.CommEnum.ETagType.Default)
                             {
                                 model.Tag = global::Editor.Domain.CommEnum.ETagType.Update;
@@ -1765,7 +1765,7 @@ namespace Editor.BLL.EditorDB
                 Pro.QH360API.Services.AccountService mService = new Pro.QH360API.Services.AccountService(authHeader);
                 Pro.QH360API.Model.Response.AccountResponse.UpdateExcludeIpType mData = null;
                 // The platform call happens first. Local rows are rewritten only after this
-                // returns SUCCEED.
+                // returns Success.
                 mResult = mService.updateExcludeIp(aData, out mData);
                 if (mResult.Status != Pro.QH360API.Common.ResultStatus.Success)
                 {
@@ -1818,7 +1818,7 @@ namespace Editor.BLL.EditorDB
                             MAccount model = new MAccount();
                             ReaderToModel(Reader, model);
                             aAccountName = model.Name;
-                            // A Default tag becomes Change, matching the budget edit.
+                            // A Default tag becomes Update, matching the budget edit.
                             if (model.Tag == global::Editor.Domain.CommEnum.ETagType.Default)
                             {
                                 model.Tag = global::Editor.Domain.CommEnum.ETagType.Update;
