@@ -8,7 +8,7 @@ using Pro.QH360API.Model.Response.ReportResponse;
 using Pro.QH360API.Model.Request.ReportRequest;
 using Pro.QH360API.Common;
 using Pro.Common;
-using Report.Model.Log;
+using Report.Bll.Log;
 
 namespace Report.Bll.ReportDownload
 {
@@ -52,23 +52,23 @@ namespace Report.Bll.ReportDownload
                 switch (aDeviceType)
                 {
                     case DeviceType.All:
-                        dailyType.type = ReportDeviceType.all.ToString();
+                        dailyType.type = ReportDeviceType.All.ToString();
                         break;
-                    case DeviceType.Computer:
-                        dailyType.type = ReportDeviceType.pc.ToString();
+                    case DeviceType.PC:
+                        dailyType.type = ReportDeviceType.PC.ToString();
                         break;
-                    case DeviceType.Moblie:
-                        dailyType.type = ReportDeviceType.mobile.ToString();
+                    case DeviceType.Mobile:
+                        dailyType.type = ReportDeviceType.Mobile.ToString();
                         break;
                     default:
-                        dailyType.type = ReportDeviceType.all.ToString();;
+                        dailyType.type = ReportDeviceType.All.ToString();;
                         break;
                 }
                 Pro.QH360API.Model.Response.ReportResponse.AccountDailyType datailyType = null;
                 api_result = repService.accountDaily(dailyType, out datailyType);
                 // Null means a failed call, a missing response or an empty day list alike; callers
                 // cannot tell these apart.
-                if (api_result.Status == ResultStatus.success && datailyType != null
+                if (api_result.Status == ResultStatus.Success && datailyType != null
                     && datailyType.dailyList != null && datailyType.dailyList.Count > 0)
                 {
                     List<MAccountRpt> rlt = new List<MAccountRpt>();
@@ -112,7 +112,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                MyLog.Log.Print.Error(ex);
+                BllLog.Bll.Print.Error(ex);
                 return null;
             }
         }

@@ -61,10 +61,10 @@ namespace Report.Bll.ReportDownload
                     return;
                 }
                 mCommand = aCommand;
-                mQH360Session = BLLManager.AuthHeaderFactory.GetAuthHeaderByID(key.Key);
+                mQH360Session = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(key.Key);
                 // The database key is built from the account ID of the auth header, not from the
                 // command key. All locks, connections and date lookups use this key.
-                mQH360Key = new DBKey() { DBType = EDBType.QH360, Key = mQH360Session.accountID };
+                mQH360Key = new DBKey() { DBType = EDBType.Report, Key = mQH360Session.accountID };
                 mRSService = new ReportService(mQH360Session);
             }
             catch (Exception ex)
@@ -312,7 +312,7 @@ namespace Report.Bll.ReportDownload
                     // The count call gives the number of pages. Each page from 1 to totalPage is
                     // then fetched in parallel. When there are no pages, or the status is not ok,
                     // nothing is written for that range.
-                    if (this.mRSService.groupCount(aCondition, out aData).Status == ResultStatus.ok && aData.totalPage > 0)
+                    if (this.mRSService.groupCount(aCondition, out aData).Status == ResultStatus.Success && aData.totalPage > 0)
                     {
                         List<int> pages = new List<int>();
                         for (int page = 1; page <= aData.totalPage; page++)
@@ -331,7 +331,7 @@ namespace Report.Bll.ReportDownload
                                 aCondition_Group.page = _page;
 
                                 Pro.QH360API.Model.Response.ReportResponse.GroupType aData_Group;
-                                if (this.mRSService.group(aCondition_Group, out aData_Group).Status == ResultStatus.ok && aData_Group != null && aData_Group.groupList != null && aData_Group.groupList.Count > 0)
+                                if (this.mRSService.group(aCondition_Group, out aData_Group).Status == ResultStatus.Success && aData_Group != null && aData_Group.groupList != null && aData_Group.groupList.Count > 0)
                                 {
                                     DownloadGroup(DeviceType.PC, aData_Group.groupList);
                                 }
@@ -380,11 +380,11 @@ namespace Report.Bll.ReportDownload
                     GroupCountType aCondition = new GroupCountType();
                     aCondition.startDate = date.Key.ToString("yyyy-MM-dd");
                     aCondition.endDate = date.Value.ToString("yyyy-MM-dd");
-                    aCondition.type = ReportDeviceType.MOBILE.ToString();
+                    aCondition.type = ReportDeviceType.Mobile.ToString();
 
                     ReportCountType aData;
                     // Page numbers start at 1. A totalPage of 0 means no data for this range.
-                    if (this.mRSService.groupCount(aCondition, out aData).Status == ResultStatus.ok && aData.totalPage > 0)
+                    if (this.mRSService.groupCount(aCondition, out aData).Status == ResultStatus.Success && aData.totalPage > 0)
                     {
                         List<int> pages = new List<int>();
                         for (int page = 1; page <= aData.totalPage; page++)
@@ -398,11 +398,11 @@ namespace Report.Bll.ReportDownload
                                 GroupType aCondition_Group = new GroupType();
                                 aCondition_Group.startDate = date.Key.ToString("yyyy-MM-dd");
                                 aCondition_Group.endDate = date.Value.ToString("yyyy-MM-dd");
-                                aCondition_Group.type = ReportDeviceType.MOBILE.ToString();
+                                aCondition_Group.type = ReportDeviceType.Mobile.ToString();
                                 aCondition_Group.page = _page;
 
                                 Pro.QH360API.Model.Response.ReportResponse.GroupType aData_Group;
-                                if (this.mRSService.group(aCondition_Group, out aData_Group).Status == ResultStatus.ok && aData_Group != null && aData_Group.groupList != null && aData_Group.groupList.Count > 0)
+                                if (this.mRSService.group(aCondition_Group, out aData_Group).Status == ResultStatus.Success && aData_Group != null && aData_Group.groupList != null && aData_Group.groupList.Count > 0)
                                 {
                                     DownloadGroup(DeviceType.Mobile, aData_Group.groupList);
                                 }
@@ -447,7 +447,7 @@ namespace Report.Bll.ReportDownload
                 ReportCountType aData;
                 // Each page of today's data is fetched in parallel. Rows dated today are stored
                 // under 1900-01-01 by GetDbEntity.
-                if (this.mRSService.groupNowCount(aCondition, out aData).Status == ResultStatus.ok && aData.totalPage > 0)
+                if (this.mRSService.groupNowCount(aCondition, out aData).Status == ResultStatus.Success && aData.totalPage > 0)
                 {
                     List<int> pages = new List<int>();
                     for (int page = 1; page <= aData.totalPage; page++)
@@ -462,7 +462,7 @@ namespace Report.Bll.ReportDownload
                             aCondition_GroupNow.type = ReportDeviceType.PC.ToString();
                             aCondition_GroupNow.page = _page;
                             Pro.QH360API.Model.Response.ReportResponse.GroupType aData_GroupNow;
-                            if (this.mRSService.groupNow(aCondition_GroupNow, out aData_GroupNow).Status == ResultStatus.ok && aData_GroupNow != null && aData_GroupNow.groupList != null && aData_GroupNow.groupList.Count > 0)
+                            if (this.mRSService.groupNow(aCondition_GroupNow, out aData_GroupNow).Status == ResultStatus.Success && aData_GroupNow != null && aData_GroupNow.groupList != null && aData_GroupNow.groupList.Count > 0)
                             {
                                 DownloadGroup(DeviceType.PC, aData_GroupNow.groupList);
                             }
@@ -476,7 +476,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::Report.Model.Log.MyLog.Log.Print.Error(Ci18n.Langlanguage.BLL_ReportDownload_GroupReport_GEC_PCError, ex);
+                global::BllLog.Bll.Print.Error(Ci18n.Langlanguage.BLL_ReportDownload_GroupReport_GEC_PCError, ex);
             }
         }
 
@@ -495,11 +495,11 @@ namespace Report.Bll.ReportDownload
                 List<DateTime> aDicDate = new List<DateTime>();
 
                 GroupNowCountType aCondition = new GroupNowCountType();
-                aCondition.type = ReportDeviceType.MOBILE.ToString();
+                aCondition.type = ReportDeviceType.Mobile.ToString();
 
                 ReportCountType aData;
                 // Same flow as the PC real-time download, but with the MOBILE type.
-                if (this.mRSService.groupNowCount(aCondition, out aData).Status == ResultStatus.ok && aData.totalPage > 0)
+                if (this.mRSService.groupNowCount(aCondition, out aData).Status == ResultStatus.Success && aData.totalPage > 0)
                 {
                     List<int> pages = new List<int>();
                     for (int page = 1; page <= aData.totalPage; page++)
@@ -511,11 +511,11 @@ namespace Report.Bll.ReportDownload
                         try
                         {
                             GroupNowType aCondition_GroupNow = new GroupNowType();
-                            aCondition_GroupNow.type = ReportDeviceType.MOBILE.ToString();
+                            aCondition_GroupNow.type = ReportDeviceType.Mobile.ToString();
                             aCondition_GroupNow.page = _page;
 
                             Pro.QH360API.Model.Response.ReportResponse.GroupType aData_GroupNow;
-                            if (this.mRSService.groupNow(aCondition_GroupNow, out aData_GroupNow).Status == ResultStatus.ok && aData_GroupNow != null && aData_GroupNow.groupList != null && aData_GroupNow.groupList.Count > 0)
+                            if (this.mRSService.groupNow(aCondition_GroupNow, out aData_GroupNow).Status == ResultStatus.Success && aData_GroupNow != null && aData_GroupNow.groupList != null && aData_GroupNow.groupList.Count > 0)
                             {
                                 DownloadGroup(DeviceType.Mobile, aData_GroupNow.groupList);
                             }
@@ -529,7 +529,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::Report.Model.Log.MyLog.Log.Print.Error(Ci18n.Langlanguage.BLL_ReportDownload_GroupReport_GEC_MobileError, ex);
+                global::BllLog.Bll.Print.Error(Ci18n.Langlanguage.BLL_ReportDownload_GroupReport_GEC_MobileError, ex);
             }
         }
 
@@ -781,7 +781,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::Report.Model.Log.MyLog.Log.Print.Error(ex);
+                global::BllLog.Bll.Print.Error(ex);
 
                 // On error this returns null rather than an empty dictionary.
                 return null;

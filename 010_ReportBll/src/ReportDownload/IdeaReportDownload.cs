@@ -1,4 +1,3 @@
-using log4net;
 using Pro.QH360API.Common;
 using Pro.QH360API.Model.Request.ReportRequest;
 using Pro.QH360API.Model.Response.ReportResponse;
@@ -227,8 +226,8 @@ namespace Report.Bll.ReportDownload
                         //电脑端1-网页端2(数据库2-手机)
                         var arrs = new MReportDay[]
                         {
-                            new MReportDay(){RDateTime = sStart, RType = (short) DeviceType.WebApp},
-                            new MReportDay(){RDateTime = sStart, RType = (short) DeviceType.MobileApp}
+                            new MReportDay(){RDateTime = sStart, RType = (short) DeviceType.PC},
+                            new MReportDay(){RDateTime = sStart, RType = (short) DeviceType.Mobile}
                         };
                         foreach (var model in arrs)
                         {
@@ -269,7 +268,7 @@ namespace Report.Bll.ReportDownload
                 var ds = new Dictionary<DateTime, DateTime>();
                 // Only date ranges with no stored creative rows for this device are requested. A
                 // day that already has data is skipped, not refreshed.
-                var td = CalcDate(_dbKey, aStartDate, aEndDate, 0, DeviceType.WebApp);
+                var td = CalcDate(_dbKey, aStartDate, aEndDate, 0, DeviceType.PC);
                 Parallel.ForEach(td, date =>
                 {
                     if (CheckCancel())
@@ -312,16 +311,16 @@ namespace Report.Bll.ReportDownload
                                 var result1 = _reportService.creative(req, out resp1);
                                 if (result1.Status != ResultStatus.Success)
                                 {
-                                    // A failed page is reported as ReportOrCount.Normal, while a
+                                    // A failed page is reported as ReportOrCount.Report, while a
                                     // failed or empty page count is reported as
                                     // ReportOrCount.Count.
-                                    RaiseAPIFailure(result1, DeviceType.WebApp, ReportOrCount.Normal);
+                                    RaiseAPIFailure(result1, DeviceType.PC, ReportOrCount.Report);
                                     LogFailure(result1);
                                     return;
                                 }
                                 if (resp1 != null && resp1.creativeList != null && resp1.creativeList.Count > 0)
                                 {
-                                    WriteIdeaList(DeviceType.WebApp, resp1.creativeList);
+                                    WriteIdeaList(DeviceType.PC, resp1.creativeList);
                                 }
 
                             }
@@ -334,7 +333,7 @@ namespace Report.Bll.ReportDownload
                         // ranges go on.
                         return;
                     }
-                    RaiseAPIFailure(result, DeviceType.WebApp, ReportOrCount.Count);
+                    RaiseAPIFailure(result, DeviceType.PC, ReportOrCount.Count);
                     LogFailure(result);
                 });
             }
@@ -353,9 +352,9 @@ namespace Report.Bll.ReportDownload
             try
             {
                 var ds = new Dictionary<DateTime, DateTime>();
-                // Gaps are looked up with DeviceType.WebApp even though this downloads mobile
+                // Gaps are looked up with DeviceType.PC even though this downloads mobile
                 // data, so mobile gaps follow the PC rows stored for those days.
-                var td = CalcDate(_dbKey, aStartDate, aEndDate, 0, DeviceType.WebApp);
+                var td = CalcDate(_dbKey, aStartDate, aEndDate, 0, DeviceType.PC);
                 Parallel.ForEach(td, date =>
                 {
                     if (CheckCancel())
@@ -394,13 +393,13 @@ namespace Report.Bll.ReportDownload
                                 var result1 = _reportService.creative(req, out resp1);
                                 if (result1.Status != ResultStatus.Success)
                                 {
-                                    RaiseAPIFailure(result1, DeviceType.MobileApp, ReportOrCount.Normal);
+                                    RaiseAPIFailure(result1, DeviceType.Mobile, ReportOrCount.Report);
                                     LogFailure(result1);
                                     return;
                                 }
                                 if (resp1 != null && resp1.creativeList != null && resp1.creativeList.Count > 0)
                                 {
-                                    WriteIdeaList(DeviceType.MobileApp, resp1.creativeList);
+                                    WriteIdeaList(DeviceType.Mobile, resp1.creativeList);
                                 }
 
                             }
@@ -411,7 +410,7 @@ namespace Report.Bll.ReportDownload
                         });
                         return;
                     }
-                    RaiseAPIFailure(result, DeviceType.MobileApp, ReportOrCount.Count);
+                    RaiseAPIFailure(result, DeviceType.Mobile, ReportOrCount.Count);
                     LogFailure(result);
                 });
             }
@@ -461,7 +460,7 @@ namespace Report.Bll.ReportDownload
                             {
                                 if (resp != null && resp.creativeList != null && resp.creativeList.Count > 0)
                                 {
-                                    WriteIdeaList(DeviceType.WebApp, resp.creativeList);
+                                    WriteIdeaList(DeviceType.PC, resp.creativeList);
                                 }
                             }
                         }
@@ -475,7 +474,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::Report.Model.Log.MyLog.Log.Print.Error("PC端实时下载错误", ex);
+                global::BllLog.Bll.Print.Error("PC端实时下载错误", ex);
             }
         }
 
@@ -515,7 +514,7 @@ namespace Report.Bll.ReportDownload
                             {
                                 if (resp != null && resp.creativeList != null && resp.creativeList.Count > 0)
                                 {
-                                    WriteIdeaList(DeviceType.MobileApp, resp.creativeList);
+                                    WriteIdeaList(DeviceType.Mobile, resp.creativeList);
                                 }
                             }
                         }
@@ -529,7 +528,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::Report.Model.Log.MyLog.Log.Print.Error("Mobile端实时下载错误", ex);
+                global::BllLog.Bll.Print.Error("Mobile端实时下载错误", ex);
             }
         }
         /// <summary>
@@ -616,7 +615,7 @@ namespace Report.Bll.ReportDownload
                 var where = new List<SqlWhere>();
                 // This deletes only rows dated exactly 2000-01-01; real report dates are kept. Any
                 // failure here is swallowed, and the download goes on.
-                var w = BLLFactory.IdeaRpt.GetWhereEqual(ESqlConnectionSign.Null, nameof(MIdeaRpt.RDate), Pro.Common.MyConvert.ToDateTime("2000-01-01"));
+                var w = BLLFactory.IdeaRpt.GetWhereEqual(ESqlConnectionSign.And, nameof(MIdeaRpt.RDate), Pro.Common.MyConvert.ToDateTime("2000-01-01"));
                 where.Add(w);
                 var command = BLLFactory.IdeaRpt.GetDeleteCommand(_connection, where);
                 ((IBasic)BLLFactory.IdeaRpt).ExecuteNonQuery(command);
@@ -652,11 +651,11 @@ namespace Report.Bll.ReportDownload
                 var oldDictionary = new Dictionary<DateTime, DateTime>();
                 var oldCost = new Dictionary<DateTime, DateTime>();
                 var where = new List<SqlWhere>();
-                var w3 = BLLFactory.IdeaRpt.GetWhereBetweenAnd(ESqlConnectionSign.Null, nameof(MIdeaRpt.RDate), aStartDate,
+                var w3 = BLLFactory.IdeaRpt.GetWhereBetweenAnd(ESqlConnectionSign.And, nameof(MIdeaRpt.RDate), aStartDate,
                     aEndDate);
                 where.Add(w3);
                 //PC(0)，MOBILE(1)
-                var w4 = BLLFactory.IdeaRpt.GetWhereEqual(ESqlConnectionSign.Null, nameof(MIdeaRpt.RType), (short)aDeviceType);
+                var w4 = BLLFactory.IdeaRpt.GetWhereEqual(ESqlConnectionSign.And, nameof(MIdeaRpt.RType), (short)aDeviceType);
                 where.Add(w4);
                 var oldCostList = BIdeaRpt.GetList(aDbKey, where, null, null,
                     new SqlColumn[] { new SqlColumn() { ColumnName = nameof(MIdeaRpt.RDate) } });
@@ -727,7 +726,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::Report.Model.Log.MyLog.Log.Print.Error(ex);
+                global::BllLog.Bll.Print.Error(ex);
                 // On error this returns null; the Parallel.ForEach in the callers then throws, and
                 // their outer catch logs it.
                 return null;

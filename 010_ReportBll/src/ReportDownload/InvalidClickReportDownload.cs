@@ -8,8 +8,6 @@ using System.Threading.Tasks;
 using Report.Model;
 using Report.Model.Common;
 using Report.Model.CommEnum;
-using Report.Model.Log;
-using Report.Model.QHExportReport;
 using Report.Model.SQL.Enum;
 using Report.Model.SQL.Model;
 using Pro.QH360API.Services;
@@ -56,8 +54,8 @@ namespace Report.Bll.ReportDownload
                 task = taskCommand;
                 // The database key and ReportService both come from this header's accountID, so
                 // the header must be resolved first.
-                authHeader = BLLManager.AuthHeaderFactory.GetAuthHeaderByID(tkey.Key);//权限信息
-                m_PKDBKey = new DBKey { DBType = EDBType.InvalidClickReportDatabase, Key = authHeader.accountID };//主键信息
+                authHeader = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(tkey.Key);//权限信息
+                m_PKDBKey = new DBKey { DBType = EDBType.Report, Key = authHeader.accountID };//主键信息
                 _ReportService = new ReportService(authHeader);
             }
             catch (Exception e)
@@ -354,7 +352,7 @@ namespace Report.Bll.ReportDownload
                     ReportCountType _ReportCountType;
                     // The count call comes first and gives totalPage. Pages are numbered from 1 to
                     // totalPage inclusive, and a failed count or zero pages skips the range.
-                    if (_ReportService.invalidClickCount(_InvalidClickCountType, out _ReportCountType).Status == ResultStatus.SUCCESS)
+                    if (_ReportService.invalidClickCount(_InvalidClickCountType, out _ReportCountType).Status == ResultStatus.Success)
                     {
                         if (_ReportCountType.totalPage > 0)
                         {
@@ -376,7 +374,7 @@ namespace Report.Bll.ReportDownload
                                     _InvalidClickType.page = _page;
 
                                     Pro.QH360API.Model.Response.ReportResponse.InvalidClickType _InvalidClickReport;
-                                    if (_ReportService.invalidClick(_InvalidClickType, out _InvalidClickReport).Status == ResultStatus.SUCCESS)
+                                    if (_ReportService.invalidClick(_InvalidClickType, out _InvalidClickReport).Status == ResultStatus.Success)
                                     {
                                         if (_InvalidClickReport != null && _InvalidClickReport.invalidClickList != null && _InvalidClickReport.invalidClickList.Count > 0)
                                         {
@@ -444,7 +442,7 @@ namespace Report.Bll.ReportDownload
                     ReportCountType _ReportCountType;
                     // The count call gives totalPage first. Pages are requested from 1 to
                     // totalPage, and a failed count or zero pages fetches nothing.
-                    if (_ReportService.invalidClickCount(_InvalidClickCountType, out _ReportCountType).Status == ResultStatus.SUCCESS)
+                    if (_ReportService.invalidClickCount(_InvalidClickCountType, out _ReportCountType).Status == ResultStatus.Success)
                     {
                         if (_ReportCountType.totalPage > 0)
                         {
@@ -465,7 +463,7 @@ namespace Report.Bll.ReportDownload
                                     _InvalidClickType.page = _page;
 
                                     Pro.QH360API.Model.Response.ReportResponse.InvalidClickType _InvalidClickReport;
-                                    if (_ReportService.invalidClick(_InvalidClickType, out _InvalidClickReport).Status == ResultStatus.SUCCESS)
+                                    if (_ReportService.invalidClick(_InvalidClickType, out _InvalidClickReport).Status == ResultStatus.Success)
                                     {
                                         if (_InvalidClickReport != null && _InvalidClickReport.invalidClickList != null && _InvalidClickReport.invalidClickList.Count > 0)
                                         {
@@ -510,7 +508,7 @@ namespace Report.Bll.ReportDownload
                 ReportCountType _ReportCountType;
                 // The live endpoints take no dates. They return today's figures, which
                 // ConvertModel stores under the marker date.
-                if (_ReportService.invalidClickNowCount(_InvalidClickCountType, out _ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.invalidClickNowCount(_InvalidClickCountType, out _ReportCountType).Status == ResultStatus.Success)
                 {
                     if (_ReportCountType.totalPage > 0)
                     {
@@ -530,7 +528,7 @@ namespace Report.Bll.ReportDownload
                                 _InvalidClickType.page = _page;
 
                                 Pro.QH360API.Model.Response.ReportResponse.InvalidClickType _InvalidClickReport;
-                                if (_ReportService.invalidClickNow(_InvalidClickType, out _InvalidClickReport).Status == ResultStatus.SUCCESS)
+                                if (_ReportService.invalidClickNow(_InvalidClickType, out _InvalidClickReport).Status == ResultStatus.Success)
                                 {
                                     if (_InvalidClickReport != null && _InvalidClickReport.invalidClickList != null && _InvalidClickReport.invalidClickList.Count > 0)
                                     {
@@ -550,7 +548,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception e)
             {
-                MyLog.Log.Print.Error("DownloadInvalidClickNow_PC", e);
+                BllLog.Bll.Print.Error("DownloadInvalidClickNow_PC", e);
             }
         }
         //当天数据下载  移动
@@ -566,7 +564,7 @@ namespace Report.Bll.ReportDownload
                 ReportCountType _ReportCountType;
                 // The live count gives totalPage first. Pages 1 to totalPage are then fetched in
                 // parallel, and zero pages fetches nothing.
-                if (_ReportService.invalidClickNowCount(_InvalidClickCountType, out _ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.invalidClickNowCount(_InvalidClickCountType, out _ReportCountType).Status == ResultStatus.Success)
                 {
                     if (_ReportCountType.totalPage > 0)
                     {
@@ -586,7 +584,7 @@ namespace Report.Bll.ReportDownload
                                 _InvalidClickType.page = _page;
 
                                 Pro.QH360API.Model.Response.ReportResponse.InvalidClickType _InvalidClickReport;
-                                if (_ReportService.invalidClickNow(_InvalidClickType, out _InvalidClickReport).Status == ResultStatus.SUCCESS)
+                                if (_ReportService.invalidClickNow(_InvalidClickType, out _InvalidClickReport).Status == ResultStatus.Success)
                                 {
                                     if (_InvalidClickReport != null && _InvalidClickReport.invalidClickList != null && _InvalidClickReport.invalidClickList.Count > 0)
                                     {
@@ -604,7 +602,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception e)
             {
-                MyLog.Log.Print.Error("DownloadInvalidClickNow_PC", e);
+                BllLog.Bll.Print.Error("DownloadInvalidClickNow_PC", e);
             }
         }
 
@@ -727,10 +725,10 @@ namespace Report.Bll.ReportDownload
 
                 // The stored rows are read only for this device type and date span, and only the
                 // RDate column is fetched.
-                SqlWhere WhereBetweenAnd = BLLFactory.InvalidClick.GetWhereBetweenAnd(ESqlConnectionSign.AND, "RDate", _TeadDate, _EndDate);
+                SqlWhere WhereBetweenAnd = BLLFactory.InvalidClick.GetWhereBetweenAnd(ESqlConnectionSign.And, "RDate", _TeadDate, _EndDate);
                 _ListWhere.Add(WhereBetweenAnd);
 
-                SqlWhere WhereEqual = BLLFactory.InvalidClick.GetWhereEqual(ESqlConnectionSign.AND, "RType", (short)_devType);
+                SqlWhere WhereEqual = BLLFactory.InvalidClick.GetWhereEqual(ESqlConnectionSign.And, "RType", (short)_devType);
                 _ListWhere.Add(WhereEqual);
 
                 List<MInvalidClick> _Model = Bll.InvalidClickReport.BInvalidClick.GetList(_PKDBKey, _ListWhere, null, null, new SqlColumn { ColumnName = "RDate" });
@@ -800,7 +798,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception e)
             {
-                MyLog.Log.Print.Error(e);
+                BllLog.Bll.Print.Error(e);
                 // A failure returns null rather than an empty dictionary.
                 return null;
             }
@@ -817,7 +815,7 @@ namespace Report.Bll.ReportDownload
 
                 // This matches only the marker date ConvertModel gives today's rows. Historical
                 // rows keep their own dates and are never deleted here.
-                var where11 = BLLFactory.InvalidClick.GetWhereEqual(ESqlConnectionSign.AND, "RDate", MyConvert.ToDateTime(""));
+                var where11 = BLLFactory.InvalidClick.GetWhereEqual(ESqlConnectionSign.And, "RDate", MyConvert.ToDateTime(""));
                 _ListWhereAll.Add(where11);
 
                 var delCmd = BLLFactory.InvalidClick.GetDeleteCommand(m_Conn, _ListWhereAll);

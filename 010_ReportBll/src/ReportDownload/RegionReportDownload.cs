@@ -3,16 +3,11 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using Report.Bll.Log;
-using Report.Bll.ReportDownload.Device.Base;
-using Report.Bll.ReceiptManager;
 using Pro.Common;
 using Report.Model;
 using Report.Model.CommEnum;
 using Report.Model.Common;
-using Report.Model.ConfigXML;
 using Report.Model.ReportDB;
-using Report.Model.SysDB;
-using Report.Bll.BllHelper;
 using Report.Model.SQL.Model;
 using Pro.QH360API.Model.Request;
 using Pro.QH360API.Services;
@@ -87,8 +82,8 @@ namespace Report.Bll.ReportDownload
                 this.taskCommand = taskCommand;
                 // The account id from the auth header, not the key passed in, becomes the DBKey
                 // used for locking, connections and queries.
-                this.authHeader = BLLManager.AuthHeaderFactory.GetAuthHeaderByID(_key.Key);
-                this.key = new DBKey() { DBType = EDBType.Account, Key = this.authHeader.accountID };
+                this.authHeader = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(_key.Key);
+                this.key = new DBKey() { DBType = EDBType.Report, Key = this.authHeader.accountID };
 
                 _ReportService = new ReportService(this.authHeader);
             }
@@ -413,7 +408,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                Model.Log.MyLog.Log.Print.Error(ex);
+                Model.Log.BllLog.Bll.Print.Error(ex);
                 // A failure returns null; the caller then iterates nothing, so no days are fetched
                 // for that device.
                 return null;
@@ -450,11 +445,11 @@ namespace Report.Bll.ReportDownload
                 }
                 ReportRequest.RegionNowCountType regionNowCountType = new ReportRequest.RegionNowCountType();
                 regionNowCountType.type = ReportDeviceType.PC.ToString();
-                regionNowCountType.level = ReportLevel.ACCOUNT.ToString();
+                regionNowCountType.level = ReportLevel.account.ToString();
                 ReportResponse.ReportCountType reportCountType;
                 Result result = _ReportService.regionNowCount(regionNowCountType, out reportCountType);
                 // totalPage is the page count, and pages are numbered from 1.
-                if (result.Status == ResultStatus.OK && reportCountType.totalPage > 0)
+                if (result.Status == ResultStatus.Success && reportCountType.totalPage > 0)
                 {
                     List<int> lstPages = new List<int>() { };
                     for (int i = 1; i <= reportCountType.totalPage; i++)
@@ -469,12 +464,12 @@ namespace Report.Bll.ReportDownload
                         try
                         {
                             ReportRequest.RegionNowType regionNowType = new ReportRequest.RegionNowType();
-                            regionNowType.level = ReportLevel.ACCOUNT.ToString();
+                            regionNowType.level = ReportLevel.account.ToString();
                             regionNowType.type = ReportDeviceType.PC.ToString();
                             regionNowType.page = page;
                             ReportResponse.RegionType regionResponse;
                             Result pageResult = _ReportService.regionNow(regionNowType, out regionResponse);
-                            if (pageResult.Status == ResultStatus.OK)
+                            if (pageResult.Status == ResultStatus.Success)
                             {
                                 if (regionResponse != null)
                                 {
@@ -500,7 +495,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                Model.Log.MyLog.Log.Print.Error(Name._28210, ex);
+                Model.Log.BllLog.Bll.Print.Error(Name._28210, ex);
             }
         }
         /// <summary>
@@ -516,10 +511,10 @@ namespace Report.Bll.ReportDownload
                 }
                 ReportRequest.RegionNowCountType regionNowCountType = new ReportRequest.RegionNowCountType();
                 regionNowCountType.type = ReportDeviceType.Mobile.ToString();
-                regionNowCountType.level = ReportLevel.ACCOUNT.ToString();
+                regionNowCountType.level = ReportLevel.account.ToString();
                 ReportResponse.ReportCountType reportCountType;
                 Result result = _ReportService.regionNowCount(regionNowCountType, out reportCountType);
-                if (result.Status == ResultStatus.OK && reportCountType.totalPage > 0)
+                if (result.Status == ResultStatus.Success && reportCountType.totalPage > 0)
                 {
                     List<int> lstPages = new List<int>() { };
                     for (int i = 1; i <= reportCountType.totalPage; i++)
@@ -532,12 +527,12 @@ namespace Report.Bll.ReportDownload
                         try
                         {
                             ReportRequest.RegionNowType regionNowType = new ReportRequest.RegionNowType();
-                            regionNowType.level = ReportLevel.ACCOUNT.ToString();
+                            regionNowType.level = ReportLevel.account.ToString();
                             regionNowType.type = ReportDeviceType.Mobile.ToString();
                             regionNowType.page = page;
                             ReportResponse.RegionType regionResponse;
                             Result pageResult = _ReportService.regionNow(regionNowType, out regionResponse);
-                            if (pageResult.Status == ResultStatus.OK)
+                            if (pageResult.Status == ResultStatus.Success)
                             {
                                 if (regionResponse != null)
                                 {
@@ -561,7 +556,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                Model.Log.MyLog.Log.Print.Error(Name._28210, ex);
+                Model.Log.BllLog.Bll.Print.Error(Name._28210, ex);
             }
         }
         #endregion
@@ -743,11 +738,11 @@ namespace Report.Bll.ReportDownload
                       region.startDate = date.Key.ToString(ReportDataConfigKeys.DATE_FORMAT_HandleData);
                       region.endDate = date.Value.ToString(ReportDataConfigKeys.DATE_FORMAT_HandleData);
                       region.type = reportDeviceType.ToString();
-                      region.level = ReportLevel.ACCOUNT.ToString();
+                      region.level = ReportLevel.account.ToString();
 
                       ReportResponse.ReportCountType reportCountType;
                       Result result = _ReportService.regionCount(region, out reportCountType);
-                      if (result.Status == ResultStatus.OK && reportCountType.totalPage > 0)
+                      if (result.Status == ResultStatus.Success && reportCountType.totalPage > 0)
                       {
                           List<int> lstPages = new List<int>() { };
                           for (int i = 1; i <= reportCountType.totalPage; i++)
@@ -762,11 +757,11 @@ namespace Report.Bll.ReportDownload
                                     region2.startDate = date.Key.ToString(ReportDataConfigKeys.DATE_FORMAT_HandleData);
                                     region2.endDate = date.Value.ToString(ReportDataConfigKeys.DATE_FORMAT_HandleData);
                                     region2.type = reportDeviceType.ToString();
-                                    region2.level = ReportLevel.ACCOUNT.ToString();
+                                    region2.level = ReportLevel.account.ToString();
                                     region2.page = _page;
                                     ReportResponse.RegionType regionResponse;
                                     Result pageResult = _ReportService.region(region2, out regionResponse);
-                                    if (pageResult.Status == ResultStatus.OK)
+                                    if (pageResult.Status == ResultStatus.Success)
                                     {
                                         if (regionResponse != null)
                                         {

@@ -13,7 +13,6 @@ using Report.Bll.Log;
 using Report.DataInterface.Basic;
 using Report.Model;
 using Report.Model.Common;
-using Report.Model.Log;
 using Report.Model.ReportDB;
 using Report.Model.SQL.Enum;
 using Report.Model.SQL.Model;
@@ -71,7 +70,7 @@ namespace Report.Bll.ReportDownload
                     return;
                 }
                 this._Command = aCommand;
-                APIAuthHeader _APIAuthHeader = BLLManager.AuthHeaderFactory.GetAuthHeaderByID(aCommand.Key.Key);
+                APIAuthHeader _APIAuthHeader = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(aCommand.Key.Key);
                 this._DBKey = new DBKey();
                 this._DBKey.DBType = Model.CommEnum.EDBType.Report;
                 this._DBKey.Key = aCommand.Key.Key;
@@ -80,7 +79,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception _Exception)
             {
-                MyLog.Log.Print.Error("SublinkReportDownload.SublinkReportDownload,异常！", _Exception);
+                BllLog.Bll.Print.Error("SublinkReportDownload.SublinkReportDownload,异常！", _Exception);
                 return;
             }
         }
@@ -144,7 +143,7 @@ namespace Report.Bll.ReportDownload
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 // Selects rows stored under the marker date built from strKey. GetEntity gives
                 // same-day rows that marker date, so this clears the previous run's same-day rows.
-                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.AND, BLLManager.BLLFactory.SublinkRpt.RDateTime, this.strKey);
+                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, BLLManager.BLLFactory.SublinkRpt.RDateTime, this.strKey);
                 wheres.Add(where);
 
                 List<MSublinkRpt> _lst = Bll.ReportDB.BSublink.GetList(this._DBKey, wheres, null, null, new SqlColumn[]{
@@ -273,7 +272,7 @@ namespace Report.Bll.ReportDownload
                                 RDateTime=i,  RType=(long)DeviceType.PC
                             }
                             , new MReportDay(){
-                                RDateTime=i,  RType=(long)DeviceType.Move
+                                RDateTime=i,  RType=(long)DeviceType.Mobile
                             }                        
                         })
                         {
@@ -345,7 +344,7 @@ namespace Report.Bll.ReportDownload
                     // First asks for the page count, then fetches pages 1 through totalPage in
                     // parallel. A successful count with zero pages is reported as a Count failure.
                     var aResult = this._rptSvr.sublinkCount(_SublinkCountType, out _ReportCountType);
-                    if (aResult.Status == ResultStatus.SUCCESS)
+                    if (aResult.Status == ResultStatus.Success)
                     {
                         if (_ReportCountType.totalPage > 0)
                         {
@@ -366,7 +365,7 @@ namespace Report.Bll.ReportDownload
                                     _SublinkType.page = _page;
                                     Pro.QH360API.Model.Response.ReportResponse.SublinkType _ResultType;
                                     var aResult2 = this._rptSvr.sublink(_SublinkType, out _ResultType);
-                                    if (aResult2.Status == ResultStatus.SUCCESS)
+                                    if (aResult2.Status == ResultStatus.Success)
                                     {
                                         if (_ResultType != null && _ResultType.sublinkList != null && _ResultType.sublinkList.Count > 0)
                                         {
@@ -424,7 +423,7 @@ namespace Report.Bll.ReportDownload
 
                 foreach (var dItemDate in _TmpDictionary)
                 {
-                    dicDate = this.Download(this._DBKey, dItemDate.Key, dItemDate.Value, 0, DeviceType.Move);
+                    dicDate = this.Download(this._DBKey, dItemDate.Key, dItemDate.Value, 0, DeviceType.Mobile);
                 }
 
                 #endregion
@@ -447,7 +446,7 @@ namespace Report.Bll.ReportDownload
                     var aResult = this._rptSvr.sublinkCount(_SublinkCountType, out _ReportCountType);
                     #endregion
                     #region 2、获取日志信息
-                    if (aResult.Status == ResultStatus.SUCCESS)
+                    if (aResult.Status == ResultStatus.Success)
                     {
                         if (_ReportCountType.totalPage > 0)
                         {
@@ -469,16 +468,16 @@ namespace Report.Bll.ReportDownload
                                     _SublinkType.page = _page;
                                     Pro.QH360API.Model.Response.ReportResponse.SublinkType _ResultType;
                                     var aResult2 = this._rptSvr.sublink(_SublinkType, out _ResultType);
-                                    if (aResult2.Status == ResultStatus.SUCCESS)
+                                    if (aResult2.Status == ResultStatus.Success)
                                     {
                                         if (_ResultType != null && _ResultType.sublinkList != null && _ResultType.sublinkList.Count > 0)
                                         {
-                                            this.InsertData(DeviceType.Move, _ResultType.sublinkList);
+                                            this.InsertData(DeviceType.Mobile, _ResultType.sublinkList);
                                         }
                                     }
                                     else
                                     {
-                                        this.OnAPIFailureCallBack(aResult2, DeviceType.Move, ReportOrCount.Report);
+                                        this.OnAPIFailureCallBack(aResult2, DeviceType.Mobile, ReportOrCount.Report);
                                         this.ApiFailure(aResult2);
                                     }
                                 }
@@ -491,13 +490,13 @@ namespace Report.Bll.ReportDownload
                         }
                         else
                         {
-                            this.OnAPIFailureCallBack(aResult, DeviceType.Move, ReportOrCount.Count);
+                            this.OnAPIFailureCallBack(aResult, DeviceType.Mobile, ReportOrCount.Count);
                             this.ApiFailure(aResult);
                         }
                     }
                     else
                     {
-                        this.OnAPIFailureCallBack(aResult, DeviceType.Move, ReportOrCount.Count);
+                        this.OnAPIFailureCallBack(aResult, DeviceType.Mobile, ReportOrCount.Count);
                         this.ApiFailure(aResult);
                     }
                     #endregion
@@ -530,7 +529,7 @@ namespace Report.Bll.ReportDownload
                 // The live endpoints take no dates; they always return the platform's current-day
                 // data.
                 var aResult = this._rptSvr.sublinkNowCount(_SublinkNowCountType, out _ResultType2);
-                if (aResult.Status == ResultStatus.SUCCESS)
+                if (aResult.Status == ResultStatus.Success)
                 {
                     if (_ResultType2.totalPage > 0)
                     {
@@ -549,7 +548,7 @@ namespace Report.Bll.ReportDownload
                                 _SublinkType.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.SublinkType _ResultType;
                                 var aResult2 = this._rptSvr.sublinkNow(_SublinkType, out _ResultType);
-                                if (aResult2.Status == ResultStatus.SUCCESS)
+                                if (aResult2.Status == ResultStatus.Success)
                                 {
                                     if (_ResultType != null && _ResultType.sublinkList != null && _ResultType.sublinkList.Count > 0)
                                     {
@@ -568,7 +567,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception _Exception)
             {
-                MyLog.Log.Print.Error("SitePlanReportDownload.DownloadIdeaNow_PC,异常！", _Exception);
+                BllLog.Bll.Print.Error("SitePlanReportDownload.DownloadIdeaNow_PC,异常！", _Exception);
             }
         }
         /// <summary>
@@ -588,7 +587,7 @@ namespace Report.Bll.ReportDownload
                 _SublinkNowCountType.level = ReportLevel.Sublink.ToString();
                 ReportCountType _ResultType2;
                 var aResult = this._rptSvr.sublinkNowCount(_SublinkNowCountType, out _ResultType2);
-                if (aResult.Status == ResultStatus.SUCCESS)
+                if (aResult.Status == ResultStatus.Success)
                 {
                     if (_ResultType2.totalPage > 0)
                     {
@@ -608,11 +607,11 @@ namespace Report.Bll.ReportDownload
                                 _SublinkType.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.SublinkType _ResultType;
                                 var aResult2 = this._rptSvr.sublinkNow(_SublinkType, out _ResultType);
-                                if (aResult2.Status == ResultStatus.SUCCESS)
+                                if (aResult2.Status == ResultStatus.Success)
                                 {
                                     if (_ResultType != null && _ResultType.sublinkList != null && _ResultType.sublinkList.Count > 0)
                                     {
-                                        this.InsertData(DeviceType.Move, _ResultType.sublinkList);
+                                        this.InsertData(DeviceType.Mobile, _ResultType.sublinkList);
                                     }
                                 }
                             }
@@ -628,7 +627,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception _Exception)
             {
-                MyLog.Log.Print.Error("SitePlanReportDownload.DownloadIdeaNow_Mobile,异常！", _Exception);
+                BllLog.Bll.Print.Error("SitePlanReportDownload.DownloadIdeaNow_Mobile,异常！", _Exception);
             }
         }
         /// <summary>
@@ -777,9 +776,9 @@ namespace Report.Bll.ReportDownload
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 // Finds the dates already stored for this device in the range. Their presence
                 // counts as "cached", however many rows each date has.
-                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereBetweenAnd(ESqlConnectionSign.AND, BLLManager.BLLFactory.SublinkRpt.RDateTime, aStartDate, aEndDate);
+                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereBetweenAnd(ESqlConnectionSign.And, BLLManager.BLLFactory.SublinkRpt.RDateTime, aStartDate, aEndDate);
                 wheres.Add(where);
-                SqlWhere where2 = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.AND, BLLManager.BLLFactory.SublinkRpt.RType, (short)_type);
+                SqlWhere where2 = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, BLLManager.BLLFactory.SublinkRpt.RType, (short)_type);
                 wheres.Add(where2);
                 List<MSublinkRpt> _lstEntities = Bll.ReportDB.BSublink.GetList(aDBKey, wheres, null, null, new SqlColumn[]{
                     new SqlColumn(){ ColumnName=BLLManager.BLLFactory.SublinkRpt.RDateTime}
@@ -842,7 +841,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception _Exception)
             {
-                MyLog.Log.Print.Error(_Exception);
+                BllLog.Bll.Print.Error(_Exception);
                 // Returns null on failure, not an empty dictionary. Callers must handle null.
                 return null;
             }
@@ -856,7 +855,7 @@ namespace Report.Bll.ReportDownload
             try
             {
                 List<SqlWhere> wheres = new List<SqlWhere>();
-                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.AND, BLLManager.BLLFactory.SublinkRpt.RDateTime, MyConvert.ToDateTime(this.strKey, ""));
+                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, BLLManager.BLLFactory.SublinkRpt.RDateTime, MyConvert.ToDateTime(this.strKey, ""));
                 wheres.Add(where);
                 DbCommand cm = BLLManager.BLLFactory.SublinkRpt.GetDeleteCommand(this._Conn, wheres);
                 ((IBasic)Bll.BLLManager.BLLFactory.SublinkRpt).ExecuteNonQuery(cm);

@@ -37,4 +37,14 @@ namespace Pro.QH360API.Common
         Mobile,
         All
     }
+
+    /// <summary>
+    /// 报告级别（请求中的 level 值）
+    /// </summary>
+    public enum ReportLevel
+    {
+        account,
+        creative,
+        Sublink
+    }
 }

@@ -143,7 +143,7 @@ namespace Pro.QH360API.Services
                     {
                         List<Row> tGroup = g.ToList();
                         TItem tItem = aMake(tGroup);
-                        tItem.date = tGroup[0].Figure.date;
+                        tItem.date = DateTime.ParseExact(tGroup[0].Figure.date, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                         tItem.views = tGroup.Sum(r => r.Figure.views);
                         tItem.clicks = tGroup.Sum(r => r.Figure.clicks);
                         tItem.totalCost = Math.Round(tGroup.Sum(r => r.Figure.totalCost), 2);

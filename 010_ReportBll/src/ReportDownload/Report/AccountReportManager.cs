@@ -5,16 +5,12 @@ using System.Data.Common;
 using Report.Model;
 using Pro.QH360API.Model.Request;
 using Pro.Common;
-using Report.Model.Entity;
 using System.Threading.Tasks;
-using Report.DataSqlite.SQL.Helper;
 using Report.Bll.BCommons;
 using Report.Bll.Log;
 using Report.Model.Common;
-using Report.Model.Log;
 using Report.Model.ReportDB;
 using Report.Model.SQL.Model;
-using Report.DataInterface.DBManager;
 using Report.Bll.BLLManager;
 using Report.Bll.ReportDB;
 using Report.Model.SQL.Enum;
@@ -59,12 +55,12 @@ namespace Report.Bll.ReportDownload.Report
                     return;
                 }
                 this.taskCommand = taskCommand;
-                APIAuthHeader header = BLLManager.AuthHeaderFactory.GetAuthHeaderByID(dbKey.Key);
+                APIAuthHeader header = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(dbKey.Key);
                 // Statistics are stored in the report database keyed by the service's accountID,
                 // not by the key the task came with.
                 this.dbKey = new DBKey
                 {
-                    DBType = CommEnum.EDBType.Report,
+                    DBType = Model.CommEnum.EDBType.Report,
                     Key = header.accountID,
                 };
                 _service = new ReportService(header);
@@ -255,12 +251,12 @@ namespace Report.Bll.ReportDownload.Report
                         Pro.QH360API.Model.Request.ReportRequest.AccountDailyType parameter = new Pro.QH360API.Model.Request.ReportRequest.AccountDailyType();
                         parameter.startDate = dic.Key.ToString(Format.DateStr);
                         parameter.endDate = dic.Value.ToString(Format.DateStr);
-                        parameter.type = ReportDeviceType.pc.ToString();
+                        parameter.type = ReportDeviceType.PC.ToString();
                         Pro.QH360API.Model.Response.ReportResponse.AccountDailyType response;
-                        // An Ok status with an empty or null dailyList saves nothing and raises no
+                        // A Success status with an empty or null dailyList saves nothing and raises no
                         // failure.
                         var result = _service.accountDaily(parameter, out response);
-                        if (result.Status == ResultStatus.Ok)
+                        if (result.Status == ResultStatus.Success)
                         {
                             if (response != null && response.dailyList != null && response.dailyList.Count > 0)
                             {
@@ -319,11 +315,10 @@ namespace Report.Bll.ReportDownload.Report
                         Pro.QH360API.Model.Request.ReportRequest.AccountDailyType parameter = new Pro.QH360API.Model.Request.ReportRequest.AccountDailyType();
                         parameter.startDate = dic.Key.ToString(Format.DateStr);
                         parameter.endDate = dic.Value.ToString(Format.DateStr);
-                        // On the service side, mobile is requested as the wap type.
-                        parameter.type = ReportDeviceType.wap.ToString();
+                        parameter.type = ReportDeviceType.Mobile.ToString();
                         Pro.QH360API.Model.Response.ReportResponse.AccountDailyType response;
                         var result = _service.accountDaily(parameter, out response);
-                        if (result.Status == ResultStatus.Ok)
+                        if (result.Status == ResultStatus.Success)
                         {
                             if (response != null && response.dailyList != null && response.dailyList.Count > 0)
                             {
@@ -425,7 +420,7 @@ namespace Report.Bll.ReportDownload.Report
                 MAccountRpt obj = new MAccountRpt();
                 // AccountID comes from the report-database key, which the constructor took from
                 // the auth header's accountID.
-                obj.AccountID = this.dbKey.Key.ToInt64();
+                obj.AccountID = MyConvert.ToLong(this.dbKey.Key);
                 obj.RDate = item.date;
                 // Today's figures are still changing, so they are stored under the MinDate
                 // placeholder. DeleteCurrentDayAccountRpt removes that row at the start of each
@@ -560,7 +555,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                MyLog.Log.Print.Error(ex);
+                BllLog.Bll.Print.Error(ex);
                 return null;
             }
         }

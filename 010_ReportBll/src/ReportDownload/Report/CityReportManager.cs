@@ -11,7 +11,6 @@ using Report.Model.SQL;
 using Report.Model.SQL.Model;
 using Report.Model.SQL.Enum;
 using System.Threading.Tasks;
-using Report.Model.Log;
 using Report.DataInterface.Basic;
 using Pro.Common;
 using Pro.QH360API.Services;
@@ -63,10 +62,10 @@ namespace Report.Bll.ReportDownload.Report
                     return;
                 }
                 _TaskCommand = taskCommand;
-                APIAuthHeader auth = BLLManager.AuthHeaderFactory.GetAuthHeaderByID(dbkey.Key);
+                APIAuthHeader auth = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(dbkey.Key);
                 // The database key is rebuilt from the auth header's account ID, so rows go to the
                 // account database and not to the one named by taskCommand.Key.
-                _db = new DBKey() { DBType = EDBType.Account, Key = auth.accountID};
+                _db = new DBKey() { DBType = EDBType.Report, Key = auth.accountID};
                 _api = new ReportService(auth);
             }
             catch (Exception e)
@@ -285,7 +284,7 @@ namespace Report.Bll.ReportDownload.Report
                     // Gives the page count for the range. result is read only when the status is
                     // Completion.
                     APIResult apiStatusResult = _api.cityCount(cityTypeParam, out result);
-                    if (apiStatusResult.Status == ResultStatus.Completion && result.totalPage > 0)
+                    if (apiStatusResult.Status == ResultStatus.Success && result.totalPage > 0)
                     {
                         List<int> ls = new List<int>();
                         for (int i = 1; i <= result.totalPage; i++)
@@ -311,7 +310,7 @@ namespace Report.Bll.ReportDownload.Report
                                 cityParam.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.CityType cityresult;
                                 APIResult cityAPIStatusResult = _api.city(cityParam, out cityresult);
-                                if (cityAPIStatusResult.Status == ResultStatus.Completion && cityresult != null && cityresult.cityList != null && cityresult.cityList.Count > 0)
+                                if (cityAPIStatusResult.Status == ResultStatus.Success && cityresult != null && cityresult.cityList != null && cityresult.cityList.Count > 0)
                                 {
                                     AnalysisJson(DeviceType.PC, cityresult.cityList);
                                 }
@@ -358,7 +357,7 @@ namespace Report.Bll.ReportDownload.Report
                     cityTypeParam.type = ReportDeviceType.Mobile.ToString();
                     ReportCountType result;
                     APIResult apiStatusResult = _api.cityCount(cityTypeParam, out result);
-                    if (apiStatusResult.Status == ResultStatus.Completion && result.totalPage > 0)
+                    if (apiStatusResult.Status == ResultStatus.Success && result.totalPage > 0)
                     {
                         List<int> ls = new List<int>();
                         for (int i = 1; i <= result.totalPage; i++)
@@ -381,7 +380,7 @@ namespace Report.Bll.ReportDownload.Report
                                 cityParam.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.CityType cityresult;
                                 APIResult cityAPIStatusResult = _api.city(cityParam, out cityresult);
-                                if (cityAPIStatusResult.Status == ResultStatus.Completion && cityresult != null && cityresult.cityList != null && cityresult.cityList.Count > 0)
+                                if (cityAPIStatusResult.Status == ResultStatus.Success && cityresult != null && cityresult.cityList != null && cityresult.cityList.Count > 0)
                                 {
                                     AnalysisJson(DeviceType.Mobile, cityresult.cityList);
                                 }
@@ -421,7 +420,7 @@ namespace Report.Bll.ReportDownload.Report
                 // The real-time report takes no dates and is not filtered by GetBatchDates, so it
                 // is fetched on every run that reaches it.
                 APIResult apiStatusResult = _api.cityNowCount(cityTypeParam, out result);
-                if (apiStatusResult.Status == ResultStatus.Completion && result.totalPage > 0)
+                if (apiStatusResult.Status == ResultStatus.Success && result.totalPage > 0)
                 {
                     List<int> ls = new List<int>();
                     for (int i = 1; i <= result.totalPage; i++)
@@ -439,7 +438,7 @@ namespace Report.Bll.ReportDownload.Report
                             cityNowType.page = _page;
                             Pro.QH360API.Model.Response.ReportResponse.CityNowType cityresult;
                             APIResult cityAPIStatusResult = _api.cityNow(cityNowType, out cityresult);
-                            if (cityAPIStatusResult.Status == ResultStatus.Completion && cityresult != null && cityresult.cityNowList != null && cityresult.cityNowList.Count > 0)
+                            if (cityAPIStatusResult.Status == ResultStatus.Success && cityresult != null && cityresult.cityNowList != null && cityresult.cityNowList.Count > 0)
                             {
                                 AnalysisJson(DeviceType.PC, cityresult.cityNowList);
                             }
@@ -454,7 +453,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception e)
             {
-                MyLog.Log.Print.Error("PC端,按照地域进行统计接口报异常：", e);
+                BllLog.Bll.Print.Error("PC端,按照地域进行统计接口报异常：", e);
             }
         }
 
@@ -474,7 +473,7 @@ namespace Report.Bll.ReportDownload.Report
                 cityTypeParam.type = ReportDeviceType.Mobile.ToString();
                 ReportCountType result;
                 APIResult apiStatusResult = _api.cityNowCount(cityTypeParam, out result);
-                if (apiStatusResult.Status == ResultStatus.Completion && result.totalPage > 0)
+                if (apiStatusResult.Status == ResultStatus.Success && result.totalPage > 0)
                 {
                     List<int> ls = new List<int>();
                     for (int i = 1; i <= result.totalPage; i++)
@@ -490,7 +489,7 @@ namespace Report.Bll.ReportDownload.Report
                             cityNowType.page = _page;
                             Pro.QH360API.Model.Response.ReportResponse.CityNowType cityresult;
                             APIResult cityAPIStatusResult = _api.cityNow(cityNowType, out cityresult);
-                            if (cityAPIStatusResult.Status == ResultStatus.Completion && cityresult != null && cityresult.cityNowList != null && cityresult.cityNowList.Count > 0)
+                            if (cityAPIStatusResult.Status == ResultStatus.Success && cityresult != null && cityresult.cityNowList != null && cityresult.cityNowList.Count > 0)
                             {
                                 AnalysisJson(DeviceType.Mobile, cityresult.cityNowList);
                             }
@@ -505,7 +504,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception e)
             {
-                MyLog.Log.Print.Error("手机端按照地域进行统计接口报异常:", e);
+                BllLog.Bll.Print.Error("手机端按照地域进行统计接口报异常:", e);
             }
         }
 
@@ -519,7 +518,7 @@ namespace Report.Bll.ReportDownload.Report
                 List<SqlWhere> listWheres = new List<SqlWhere>();
                 // MinDate is the date SetJson gives today's rows, so this delete only touches the
                 // real-time snapshot.
-                SqlWhere where = BLLManager.BLLFactory.CityReport.GetWhereEqual(ESqlConnectionSign.AND, MReportDay.__.RDate, Pro.Common.MyConvert.ToDateTime(Pro.Common.MyTools.MinDate));
+                SqlWhere where = BLLManager.BLLFactory.CityReport.GetWhereEqual(ESqlConnectionSign.And, MReportDay.__.RDate, Pro.Common.MyConvert.ToDateTime(Pro.Common.MyTools.MinDate));
                 listWheres.Add(where);
                 DbCommand dbCommand = BLLManager.BLLFactory.CityReport.GetDeleteCommand(_con, listWheres);
                 ((IBasic)BLLManager.BLLFactory.CityReport).ExecuteNonQuery(dbCommand);
@@ -687,10 +686,10 @@ namespace Report.Bll.ReportDownload.Report
 
                 List<SqlWhere> listWhere = new List<SqlWhere>();
                 //日期范围
-                SqlWhere where1 = BLLManager.BLLFactory.CityReport.GetWhereBetweenAnd(ESqlConnectionSign.AND, MReportDay.__.RDate, aStartDate, aEndDate);
+                SqlWhere where1 = BLLManager.BLLFactory.CityReport.GetWhereBetweenAnd(ESqlConnectionSign.And, MReportDay.__.RDate, aStartDate, aEndDate);
                 listWhere.Add(where1);
                 //传入类型
-                SqlWhere where3 = BLLManager.BLLFactory.CityReport.GetWhereEqual(ESqlConnectionSign.AND, MReportCityCampaignGroup.__.RType, (short)aType);
+                SqlWhere where3 = BLLManager.BLLFactory.CityReport.GetWhereEqual(ESqlConnectionSign.And, MReportCityCampaignGroup.__.RType, (short)aType);
                 listWhere.Add(where3);
                 // Only the RDate column is read. Its values are the days already stored for this
                 // device.
@@ -756,7 +755,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception e)
             {
-                MyLog.Log.Print.Error(e);
+                BllLog.Bll.Print.Error(e);
             }
             return null;
         }

@@ -14,14 +14,11 @@ using Pro.QH360API.Services;
 using Pro.QH360API.Common;
 using Pro.QH360API.Model.Response;
 using Report.Bll.Log;
-using Report.DataInterface.ExceptionProcess;
 using Report.DataInterface.Basic;
 using Report.Model.Common;
 using Report.Model.SQL;
 using Report.Model.SQL.Model;
 using Report.Model.SQL.Enum;
-using Report.Model.Log.MyLog;
-using Pro.Common.Helper;
 using KeywordCountType = Pro.QH360API.Model.Request.ReportRequest.KeywordCountType;
 using KeywordNowCountType = Pro.QH360API.Model.Request.ReportRequest.KeywordNowCountType;
 using KeywordNowType = Pro.QH360API.Model.Request.ReportRequest.KeywordNowType;
@@ -88,7 +85,7 @@ namespace Report.Bll.ReportDownload.Report
                 var authHeader = AuthHeaderFactory.GetAuthHeaderByID(Key.Key);
                 // The local database is keyed by the account id from the auth header, not by the
                 // task's key.
-                _key = new DBKey() { DBType = EDBType.SQLite, Key = authHeader.accountID };
+                _key = new DBKey() { DBType = EDBType.Report, Key = authHeader.accountID };
                 _service = new ReportService(authHeader);
             }
             catch (Exception ex)
@@ -333,11 +330,11 @@ namespace Report.Bll.ReportDownload.Report
                     KeywordCountType _KeywordCount = new KeywordCountType();
                     _KeywordCount.startDate = ADate.ToString(DataFormat.ShortDate);
                     _KeywordCount.endDate = ADate.ToString(DataFormat.ShortDate);
-                    _KeywordCount.type = ReportDeviceType.computer.ToString();
+                    _KeywordCount.type = ReportDeviceType.PC.ToString();
                     _KeywordCount.level = ReportLevel.account.ToString();
                     ReportCountType _KeywordCountRT = null;
                     var result = _service.keywordCount(_KeywordCount, out _KeywordCountRT);
-                    if (result.Status == ResultStatus.SUCCESS && _KeywordCountRT.totalPage > 0)
+                    if (result.Status == ResultStatus.Success && _KeywordCountRT.totalPage > 0)
                     {
                         List<int> lstint = new List<int>();
                         ///通过COUNT条数量获取多少页数据
@@ -352,13 +349,13 @@ namespace Report.Bll.ReportDownload.Report
                                 RequestKeywordType _Keyword = new RequestKeywordType();
                                 _Keyword.startDate = ADate.ToString(DataFormat.ShortDate);
                                 _Keyword.endDate = ADate.ToString(DataFormat.ShortDate);
-                                _Keyword.type = ReportDeviceType.computer.ToString();
+                                _Keyword.type = ReportDeviceType.PC.ToString();
                                 _Keyword.level = ReportLevel.account.ToString();
                                 _Keyword.page = _page;
 
                                 ResponseKeywordType _KeywordRT = null;
                                 var result2 = _service.keyword(_Keyword, out _KeywordRT);
-                                if (result2.Status == ResultStatus.SUCCESS)
+                                if (result2.Status == ResultStatus.Success)
                                 {
                                     if (_KeywordRT != null && _KeywordRT.keywordList != null && _KeywordRT.keywordList.Count > 0)
                                     {
@@ -370,7 +367,7 @@ namespace Report.Bll.ReportDownload.Report
                                 {
                                     // A failed page is reported and logged, and the remaining
                                     // pages of the same day are still requested.
-                                    ApiFailureCallBack(result2, DeviceType.PC, ReportOrCount.Data);
+                                    ApiFailureCallBack(result2, DeviceType.PC, ReportOrCount.Report);
                                     OutAPError(result2);
                                 }
                             }
@@ -426,11 +423,11 @@ namespace Report.Bll.ReportDownload.Report
                     KeywordCountType _KeywordCount = new KeywordCountType();
                     _KeywordCount.startDate = ADate.ToString(DataFormat.ShortDate);
                     _KeywordCount.endDate = ADate.ToString(DataFormat.ShortDate);
-                    _KeywordCount.type = ReportDeviceType.mobile.ToString();
+                    _KeywordCount.type = ReportDeviceType.Mobile.ToString();
                     _KeywordCount.level = ReportLevel.account.ToString();
                     ReportCountType _KeywordCountRT = null;
                     var result = _service.keywordCount(_KeywordCount, out _KeywordCountRT);
-                    if (result.Status == ResultStatus.SUCCESS && _KeywordCountRT.totalPage > 0)
+                    if (result.Status == ResultStatus.Success && _KeywordCountRT.totalPage > 0)
                     {
                         List<int> lstint = new List<int>();
                         ///通过COUNT条数量获取多少页数据
@@ -445,13 +442,13 @@ namespace Report.Bll.ReportDownload.Report
                                 RequestKeywordType _Keyword = new RequestKeywordType();
                                 _Keyword.startDate = ADate.ToString(DataFormat.ShortDate);
                                 _Keyword.endDate = ADate.ToString(DataFormat.ShortDate);
-                                _Keyword.type = ReportDeviceType.mobile.ToString();
+                                _Keyword.type = ReportDeviceType.Mobile.ToString();
                                 _Keyword.level = ReportLevel.account.ToString();
                                 _Keyword.page = _page;
 
                                 ResponseKeywordType _KeywordRT = null;
                                 var result2 = _service.keyword(_Keyword, out _KeywordRT);
-                                if (result2.Status == ResultStatus.SUCCESS)
+                                if (result2.Status == ResultStatus.Success)
                                 {
                                     if (_KeywordRT != null && _KeywordRT.keywordList != null && _KeywordRT.keywordList.Count > 0)
                                     {
@@ -460,7 +457,7 @@ namespace Report.Bll.ReportDownload.Report
                                 }
                                 else
                                 {
-                                    ApiFailureCallBack(result2, DeviceType.Mobile, ReportOrCount.Data);
+                                    ApiFailureCallBack(result2, DeviceType.Mobile, ReportOrCount.Report);
                                     OutAPError(result2);
                                 }
                             }
@@ -495,11 +492,11 @@ namespace Report.Bll.ReportDownload.Report
                     return;
                 }
                 KeywordNowCountType keywordNowCountType = new KeywordNowCountType();
-                keywordNowCountType.type = ReportDeviceType.computer.ToString();
+                keywordNowCountType.type = ReportDeviceType.PC.ToString();
                 keywordNowCountType.level = ReportLevel.account.ToString();
                 ReportCountType reportCountType = null;
                 var result = _service.keywordNowCount(keywordNowCountType, out reportCountType);
-                if (result.Status == ResultStatus.SUCCESS && reportCountType.totalPage > 0)
+                if (result.Status == ResultStatus.Success && reportCountType.totalPage > 0)
                 {
                     List<int> lstint = new List<int>();
                     ///通过COUNT条数量获取多少页数据
@@ -515,13 +512,13 @@ namespace Report.Bll.ReportDownload.Report
                         try
                         {
                             KeywordNowType keywordNowType = new KeywordNowType();
-                            keywordNowType.type = ReportDeviceType.computer.ToString();
+                            keywordNowType.type = ReportDeviceType.PC.ToString();
                             keywordNowType.level = ReportLevel.account.ToString();
                             keywordNowType.page = _page;
 
                             ResponseKeywordType keywordType = null;
                             var result2 = _service.keywordNow(keywordNowType, out keywordType);
-                            if (result2.Status == ResultStatus.SUCCESS)
+                            if (result2.Status == ResultStatus.Success)
                             {
                                 if (keywordType != null && keywordType.keywordList != null && keywordType.keywordList.Count > 0)
                                 {
@@ -538,7 +535,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                global::Report.Model.Log.MyLog.Log.Print.Error("下载当天客户端关键词数据错误", ex);
+                global::BllLog.Bll.Print.Error("下载当天客户端关键词数据错误", ex);
             }
         }
         /// <summary>
@@ -553,11 +550,11 @@ namespace Report.Bll.ReportDownload.Report
                     return;
                 }
                 KeywordNowCountType keywordNowCountType = new KeywordNowCountType();
-                keywordNowCountType.type = ReportDeviceType.mobile.ToString();
+                keywordNowCountType.type = ReportDeviceType.Mobile.ToString();
                 keywordNowCountType.level = ReportLevel.account.ToString();
                 ReportCountType reportCountType = null;
                 var result = _service.keywordNowCount(keywordNowCountType, out reportCountType);
-                if (result.Status == ResultStatus.SUCCESS && reportCountType.totalPage > 0)
+                if (result.Status == ResultStatus.Success && reportCountType.totalPage > 0)
                 {
                     List<int> lstint = new List<int>();
                     ///通过COUNT条数量获取多少页数据
@@ -571,13 +568,13 @@ namespace Report.Bll.ReportDownload.Report
                         try
                         {
                             KeywordNowType keywordNowType = new KeywordNowType();
-                            keywordNowType.type = ReportDeviceType.mobile.ToString();
+                            keywordNowType.type = ReportDeviceType.Mobile.ToString();
                             keywordNowType.level = ReportLevel.account.ToString();
                             keywordNowType.page = _page;
 
                             ResponseKeywordType keywordType = null;
                             var result2 = _service.keywordNow(keywordNowType, out keywordType);
-                            if (result2.Status == ResultStatus.SUCCESS)
+                            if (result2.Status == ResultStatus.Success)
                             {
                                 if (keywordType != null && keywordType.keywordList != null && keywordType.keywordList.Count > 0)
                                 {
@@ -594,7 +591,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                global::Report.Model.Log.MyLog.Log.Print.Error("下载当天客户端关键词数据错误", ex);
+                global::BllLog.Bll.Print.Error("下载当天客户端关键词数据错误", ex);
             }
         }
 
@@ -725,7 +722,7 @@ namespace Report.Bll.ReportDownload.Report
             try
             {
                 List<SqlWhere> listWhere = new List<SqlWhere>();
-                SqlWhere where = BLLFactory.Keyword.GetWhereEqual(ESqlConnectionSign.AND, Pro.Common.MyTools.SQL_COLUMN_RDate, MyConvert.ToDateTime(Pro.Common.MyTools.SQL_BLANK_DATETIME, ""));
+                SqlWhere where = BLLFactory.Keyword.GetWhereEqual(ESqlConnectionSign.And, Pro.Common.MyTools.SQL_COLUMN_RDate, MyConvert.ToDateTime(Pro.Common.MyTools.SQL_BLANK_DATETIME, ""));
                 listWhere.Add(where);
                 DbCommand _cmd = BLLFactory.Keyword.GetDeleteCommand(_con, listWhere);
                 ((IBasic)BLLFactory.Keyword).ExecuteNonQuery(_cmd);
@@ -744,17 +741,17 @@ namespace Report.Bll.ReportDownload.Report
 
             SqlWhere sqlWhere = new SqlWhere();
             sqlWhere.ColumnName = Pro.Common.MyTools.SQL_COLUMN_RDate;
-            sqlWhere.Connection = ESqlConnectionSign.AND;
+            sqlWhere.Connection = ESqlConnectionSign.And;
             sqlWhere.Search = ESqlSearchSign.Between;
             sqlWhere.Value = new object[] { aStartDate, aEndDate };
             listWhere.Add(sqlWhere);
 
-            if (aDeviceType == DeviceType.ALL)
+            if (aDeviceType == DeviceType.All)
             {
                 SqlWhere sqlWhereRType = new SqlWhere();
                 sqlWhereRType.ColumnName = Pro.Common.MyTools.SQL_COLUMN_RType;
-                sqlWhereRType.Connection = ESqlConnectionSign.AND;
-                sqlWhereRType.Search = ESqlSearchSign.InEnd;
+                sqlWhereRType.Connection = ESqlConnectionSign.And;
+                sqlWhereRType.Search = ESqlSearchSign.IN;
                 sqlWhereRType.Value = new object[] { (short)DeviceType.PC, (short)DeviceType.Mobile };
                 listWhere.Add(sqlWhereRType);
             }
@@ -762,7 +759,7 @@ namespace Report.Bll.ReportDownload.Report
             {
                 SqlWhere sqlWhereRType = new SqlWhere();
                 sqlWhereRType.ColumnName = Pro.Common.MyTools.SQL_COLUMN_RType;
-                sqlWhereRType.Connection = ESqlConnectionSign.AND;
+                sqlWhereRType.Connection = ESqlConnectionSign.And;
                 sqlWhereRType.Search = ESqlSearchSign.Equal;
                 sqlWhereRType.Value = (short)aDeviceType;
                 listWhere.Add(sqlWhereRType);
@@ -806,9 +803,9 @@ namespace Report.Bll.ReportDownload.Report
 
                 //查询制定日期内的数据
                 List<SqlWhere> listWhere = new List<SqlWhere>();
-                SqlWhere whereABetween = BLLFactory.Keyword.GetWhereBetweenAnd(ESqlConnectionSign.AND, Pro.Common.MyTools.SQL_COLUMN_RDate, aStartDate, aEndDate);
+                SqlWhere whereABetween = BLLFactory.Keyword.GetWhereBetweenAnd(ESqlConnectionSign.And, Pro.Common.MyTools.SQL_COLUMN_RDate, aStartDate, aEndDate);
                 listWhere.Add(whereABetween);
-                SqlWhere whereRType = BLLFactory.Keyword.GetWhereEqual(ESqlConnectionSign.AND, Pro.Common.MyTools.SQL_COLUMN_RType, (short)aType);
+                SqlWhere whereRType = BLLFactory.Keyword.GetWhereEqual(ESqlConnectionSign.And, Pro.Common.MyTools.SQL_COLUMN_RType, (short)aType);
                 listWhere.Add(whereRType);
 
                 // Only the RDate column is read, and any stored row for a day and device marks
@@ -879,7 +876,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                global::Report.Model.Log.MyLog.Log.Print.Error(ex);
+                global::BllLog.Bll.Print.Error(ex);
                 // Null on failure, so a caller that enumerates the result ends in its own catch.
                 return null;
             }
@@ -909,11 +906,11 @@ namespace Report.Bll.ReportDownload.Report
                     KeywordCountType _KeywordCount = new KeywordCountType();
                     _KeywordCount.startDate = date.Key.ToString(DataFormat.ShortDate);
                     _KeywordCount.endDate = date.Value.ToString(DataFormat.ShortDate);
-                    _KeywordCount.type = ReportDeviceType.mobile.ToString();
+                    _KeywordCount.type = ReportDeviceType.Mobile.ToString();
                     _KeywordCount.level = ReportLevel.account.ToString();
                     ReportCountType _KeywordCountRT = null;
                     var result = _service.keywordCount(_KeywordCount, out _KeywordCountRT);
-                    if (result.Status == ResultStatus.SUCCESS && _KeywordCountRT.totalPage > 0)
+                    if (result.Status == ResultStatus.Success && _KeywordCountRT.totalPage > 0)
                     {
                         List<int> lstint = new List<int>();
                         ///通过COUNT条数量获取多少页数据
@@ -930,13 +927,13 @@ namespace Report.Bll.ReportDownload.Report
                                 RequestKeywordType _Keyword = new RequestKeywordType();
                                 _Keyword.startDate = date.Key.ToString(DataFormat.ShortDate);
                                 _Keyword.endDate = date.Value.ToString(DataFormat.ShortDate);
-                                _Keyword.type = ReportDeviceType.mobile.ToString();
+                                _Keyword.type = ReportDeviceType.Mobile.ToString();
                                 _Keyword.level = ReportLevel.account.ToString();
                                 _Keyword.page = _page;
 
                                 ResponseKeywordType _KeywordRT = null;
                                 var result2 = _service.keyword(_Keyword, out _KeywordRT);
-                                if (result2.Status == ResultStatus.SUCCESS)
+                                if (result2.Status == ResultStatus.Success)
                                 {
                                     if (_KeywordRT != null && _KeywordRT.keywordList != null && _KeywordRT.keywordList.Count > 0)
                                     {
@@ -945,7 +942,7 @@ namespace Report.Bll.ReportDownload.Report
                                 }
                                 else
                                 {
-                                    ApiFailureCallBack(result2, DeviceType.Mobile, ReportOrCount.Data);
+                                    ApiFailureCallBack(result2, DeviceType.Mobile, ReportOrCount.Report);
                                     OutAPError(result2);
                                 }
                             }

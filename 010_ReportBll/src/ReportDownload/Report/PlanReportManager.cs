@@ -50,7 +50,7 @@ namespace Report.Bll.ReportDownload.Report
 
                 mDBKey = new global::Report.Model.Common.DBKey()
                 {
-                    DBType = CommEnum.EDBType.Account,
+                    DBType = CommEnum.EDBType.Report,
                     Key = authHeader.accountID,
                 };
 
@@ -254,12 +254,12 @@ namespace Report.Bll.ReportDownload.Report
                     CampaignCountType _DataCountRequest = new CampaignCountType();
                     _DataCountRequest.startDate = date.Key.ToString("yyyy-MM-dd");
                     _DataCountRequest.endDate = date.Value.ToString("yyyy-MM-dd");
-                    _DataCountRequest.type = ReportDeviceType.pc.ToString();
+                    _DataCountRequest.type = ReportDeviceType.PC.ToString();
                     ReportCountType dataCount;
                     var _result = service.campaignCount(_DataCountRequest, out dataCount);
                     // When the count call succeeds but reports 0 pages, the code falls through and
                     // raises the failure callback as a count failure even though the status is ok.
-                    if (_result.Status == ResultStatus.ok && dataCount.totalPage > 0)
+                    if (_result.Status == ResultStatus.Success && dataCount.totalPage > 0)
                     {
                         //生成页码集合
                         List<int> _pageList = new List<int>();
@@ -275,11 +275,11 @@ namespace Report.Bll.ReportDownload.Report
                                 CampaignRequest _DataRequest = new CampaignRequest();
                                 _DataRequest.startDate = date.Key.ToString("yyyy-MM-dd");
                                 _DataRequest.endDate = date.Value.ToString("yyyy-MM-dd");
-                                _DataRequest.type = ReportDeviceType.pc.ToString();
+                                _DataRequest.type = ReportDeviceType.PC.ToString();
                                 _DataRequest.page = _page;
                                 CampaignResponse data;
                                 var _result2 = service.campaign(_DataRequest, out data);
-                                if (_result2.Status == ResultStatus.ok)
+                                if (_result2.Status == ResultStatus.Success)
                                 {
                                     if (data != null && data.campaignList != null && data.campaignList.Count > 0)
                                     {
@@ -288,7 +288,7 @@ namespace Report.Bll.ReportDownload.Report
                                 }
                                 else
                                 {
-                                    OnAPIFailureCallBack(_result2, DeviceType.PC, ReportOrCount.report);
+                                    OnAPIFailureCallBack(_result2, DeviceType.PC, ReportOrCount.Report);
                                     // A failed page is reported and logged, but the other pages
                                     // still go on.
                                     Log(_result2);
@@ -303,7 +303,7 @@ namespace Report.Bll.ReportDownload.Report
                         // this only ends the current date range.
                         return;
                     }
-                    OnAPIFailureCallBack(_result, DeviceType.PC, ReportOrCount.count);
+                    OnAPIFailureCallBack(_result, DeviceType.PC, ReportOrCount.Count);
                     Log(_result);
                 });
             }
@@ -330,10 +330,10 @@ namespace Report.Bll.ReportDownload.Report
                     CampaignCountType _DataCountRequest = new CampaignCountType();
                     _DataCountRequest.startDate = date.Key.ToString("yyyy-MM-dd");
                     _DataCountRequest.endDate = date.Value.ToString("yyyy-MM-dd");
-                    _DataCountRequest.type = ReportDeviceType.mobile.ToString();
+                    _DataCountRequest.type = ReportDeviceType.Mobile.ToString();
                     ReportCountType dataCount;
                     var _result = service.campaignCount(_DataCountRequest, out dataCount);
-                    if (_result.Status == ResultStatus.ok && dataCount.totalPage > 0)
+                    if (_result.Status == ResultStatus.Success && dataCount.totalPage > 0)
                     {
                         //生成页码集合
                         List<int> _pageList = new List<int>();
@@ -349,11 +349,11 @@ namespace Report.Bll.ReportDownload.Report
                                 CampaignRequest _DataRequest = new CampaignRequest();
                                 _DataRequest.startDate = date.Key.ToString("yyyy-MM-dd");
                                 _DataRequest.endDate = date.Value.ToString("yyyy-MM-dd");
-                                _DataRequest.type = ReportDeviceType.mobile.ToString();
+                                _DataRequest.type = ReportDeviceType.Mobile.ToString();
                                 _DataRequest.page = _page;
                                 CampaignResponse data;
                                 var _result2 = service.campaign(_DataRequest, out data);
-                                if (_result2.Status == ResultStatus.ok)
+                                if (_result2.Status == ResultStatus.Success)
                                 {
                                     if (data != null && data.campaignList != null && data.campaignList.Count > 0)
                                     {
@@ -362,7 +362,7 @@ namespace Report.Bll.ReportDownload.Report
                                 }
                                 else
                                 {
-                                    OnAPIFailureCallBack(_result2, DeviceType.Mobile, ReportOrCount.report);
+                                    OnAPIFailureCallBack(_result2, DeviceType.Mobile, ReportOrCount.Report);
                                     Log(_result2);
                                 }
                             }
@@ -375,7 +375,7 @@ namespace Report.Bll.ReportDownload.Report
                         // this only ends the current date range.
                         return;
                     }
-                    OnAPIFailureCallBack(_result, DeviceType.Mobile, ReportOrCount.count);
+                    OnAPIFailureCallBack(_result, DeviceType.Mobile, ReportOrCount.Count);
                     Log(_result);
                 });
             }
@@ -395,12 +395,12 @@ namespace Report.Bll.ReportDownload.Report
                 if (IsCancel())
                     return;
                 CampaignNowCountType _DataCountRequest = new CampaignNowCountType();
-                _DataCountRequest.type = ReportDeviceType.pc.ToString();
+                _DataCountRequest.type = ReportDeviceType.PC.ToString();
                 ReportCountType dataCount;
                 // Unlike the dated download, a failed count or page call here raises no callback
                 // and writes no failure log; the failure is silently ignored.
                 var _result = service.campaignNowCount(_DataCountRequest, out dataCount);
-                if (_result.Status == ResultStatus.ok)
+                if (_result.Status == ResultStatus.Success)
                 {
                     if (dataCount.totalPage > 0)
                     {
@@ -416,11 +416,11 @@ namespace Report.Bll.ReportDownload.Report
                             try
                             {
                                 CampaignNowType _DataRequest = new CampaignNowType();
-                                _DataRequest.type = ReportDeviceType.pc.ToString();
+                                _DataRequest.type = ReportDeviceType.PC.ToString();
                                 _DataRequest.page = _page;
                                 CampaignResponse data;
                                 var _result2 = service.campaignNow(_DataRequest, out data);
-                                if (_result2.Status == ResultStatus.ok)
+                                if (_result2.Status == ResultStatus.Success)
                                 {
                                     if (data != null && data.campaignList != null && data.campaignList.Count > 0)
                                     {
@@ -438,7 +438,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                Model.Log.MyLog.Log.Print.Error(MyTools.ResourceManager("0810200003"), ex);
+                Model.Log.BllLog.Bll.Print.Error(MyTools.ResourceManager("0810200003"), ex);
             }
         }
 
@@ -452,12 +452,12 @@ namespace Report.Bll.ReportDownload.Report
                 if (IsCancel())
                     return;
                 CampaignNowCountType _DataCountRequest = new CampaignNowCountType();
-                _DataCountRequest.type = ReportDeviceType.mobile.ToString();
+                _DataCountRequest.type = ReportDeviceType.Mobile.ToString();
                 ReportCountType dataCount;
                 // Same flow as DownloadPlanNow_PC, but for the mobile device type; failures here
                 // are not reported either.
                 var _result = service.campaignNowCount(_DataCountRequest, out dataCount);
-                if (_result.Status == ResultStatus.ok)
+                if (_result.Status == ResultStatus.Success)
                 {
                     if (dataCount.totalPage > 0)
                     {
@@ -473,11 +473,11 @@ namespace Report.Bll.ReportDownload.Report
                             try
                             {
                                 CampaignNowType _DataRequest = new CampaignNowType();
-                                _DataRequest.type = ReportDeviceType.mobile.ToString();
+                                _DataRequest.type = ReportDeviceType.Mobile.ToString();
                                 _DataRequest.page = _page;
                                 CampaignResponse data;
                                 var _result2 = service.campaignNow(_DataRequest, out data);
-                                if (_result2.Status == ResultStatus.ok)
+                                if (_result2.Status == ResultStatus.Success)
                                 {
                                     if (data != null && data.campaignList != null && data.campaignList.Count > 0)
                                     {
@@ -495,7 +495,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                Model.Log.MyLog.Log.Print.Error(MyTools.ResourceManager("0810200003"), ex);
+                Model.Log.BllLog.Bll.Print.Error(MyTools.ResourceManager("0810200003"), ex);
             }
         }
 
@@ -595,7 +595,7 @@ namespace Report.Bll.ReportDownload.Report
             try
             {
                 List<SqlWhere> whereList = new List<SqlWhere>();
-                SqlWhere where = BLLFactory.Plan.GetWhereEqual(ESqlConnectionSign.AND,
+                SqlWhere where = BLLFactory.Plan.GetWhereEqual(ESqlConnectionSign.And,
                     TablePlan.RDateColumn(), MyConvert.ToDateTime("2000-01-01 00:00:00", ""));
                 whereList.Add(where);
 
@@ -618,7 +618,7 @@ namespace Report.Bll.ReportDownload.Report
             List<SqlWhere> whereList = new List<SqlWhere>();
             SqlWhere where = new SqlWhere();
             where.ColumnName = TablePlan.RDateColumn();
-            where.Connection = ESqlConnectionSign.AND;
+            where.Connection = ESqlConnectionSign.And;
             where.Search = ESqlSearchSign.Between;
             where.Value = (new object[] { aStartDate, aEndDate });
             whereList.Add(where);
@@ -627,7 +627,7 @@ namespace Report.Bll.ReportDownload.Report
             {
                 SqlWhere where2 = new SqlWhere();
                 where2.ColumnName = TablePlan.RTypeColumn();
-                where2.Connection = ESqlConnectionSign.AND;
+                where2.Connection = ESqlConnectionSign.And;
                 where2.Search = ESqlSearchSign.IN;
                 where2.Value = (new object[] { (short)DeviceType.PC, (short)DeviceType.Mobile });
                 whereList.Add(where2);
@@ -636,7 +636,7 @@ namespace Report.Bll.ReportDownload.Report
             {
                 SqlWhere where2 = new SqlWhere();
                 where2.ColumnName = TablePlan.RTypeColumn();
-                where2.Connection = ESqlConnectionSign.AND;
+                where2.Connection = ESqlConnectionSign.And;
                 where2.Search = ESqlSearchSign.Equal;
                 where2.Value = ((short)aType);
                 whereList.Add(where2);
@@ -678,10 +678,10 @@ namespace Report.Bll.ReportDownload.Report
                 Dictionary<DateTime, DateTime> dicDate2 = new Dictionary<DateTime, DateTime>();
                 Dictionary<DateTime, DateTime> dicPlan = new Dictionary<DateTime, DateTime>();
                 List<SqlWhere> whereList = new List<SqlWhere>();
-                var wDBWhere = BLLFactory.Plan.GetWhereBetweenAnd(ESqlConnectionSign.AND, TablePlan.RDateColumn(), aStartDate, aEndDate);
+                var wDBWhere = BLLFactory.Plan.GetWhereBetweenAnd(ESqlConnectionSign.And, TablePlan.RDateColumn(), aStartDate, aEndDate);
                 whereList.Add(wDBWhere);
 
-                var wDBWhere2 = BLLFactory.Plan.GetWhereEqual(ESqlConnectionSign.AND, TablePlan.RTypeColumn(), (short)deviceType);
+                var wDBWhere2 = BLLFactory.Plan.GetWhereEqual(ESqlConnectionSign.And, TablePlan.RTypeColumn(), (short)deviceType);
                 whereList.Add(wDBWhere2);
 
                 // Builds a set of the days that already have rows for this device; only the RDate
@@ -747,7 +747,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                Model.Log.MyLog.Log.Print.Error(ex);
+                Model.Log.BllLog.Bll.Print.Error(ex);
                 // On failure this returns null, which makes Parallel.ForEach throw in the caller;
                 // that exception is caught and logged there.
                 return null;

@@ -10,7 +10,6 @@ using Pro.Common;
 using Report.DataInterface.Basic;
 using Report.Bll.BLLManager;
 using Report.Bll.Log;
-using Report.Bll.QuerywordReport;
 using Report.Model;
 using Report.Model.SQL.Model;
 using Report.Model.SQL.Enum;
@@ -309,7 +308,7 @@ namespace Report.Bll.ReportDownload.Report
                 {
                     startDate = aStartDate.ToString("yyyy-MM-dd"),
                     endDate = aEndDate.ToString("yyyy-MM-dd"),
-                    type = ReportDeviceType.MOBILE.ToString()
+                    type = ReportDeviceType.Mobile.ToString()
                 };
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType _ReportCountType;
@@ -334,7 +333,7 @@ namespace Report.Bll.ReportDownload.Report
                             {
                                 startDate = aStartDate.ToString("yyyy-MM-dd"),
                                 endDate = aEndDate.ToString("yyyy-MM-dd"),
-                                type = ReportDeviceType.MOBILE.ToString(),
+                                type = ReportDeviceType.Mobile.ToString(),
                                 page = _page
                             };
 
@@ -347,12 +346,12 @@ namespace Report.Bll.ReportDownload.Report
                                 if (clientReportResponse != null && clientReportResponse.querywordList != null && clientReportResponse.querywordList.Count > 0)
                                 {
                                     //写入数据
-                                    QuerywordCRUD(DeviceType.MOBILE, clientReportResponse.querywordList, aStartDate, aEndDate);
+                                    QuerywordCRUD(DeviceType.Mobile, clientReportResponse.querywordList, aStartDate, aEndDate);
                                 }
                             }
                             else
                             {
-                                OnAPIFailureCallBack(_result, DeviceType.MOBILE, ReportOrCount.Report);
+                                OnAPIFailureCallBack(_result, DeviceType.Mobile, ReportOrCount.Report);
                                 PrintAPIFailureMessage(_result);
                             }
                         }
@@ -364,7 +363,7 @@ namespace Report.Bll.ReportDownload.Report
                 }
                 else
                 {
-                    OnAPIFailureCallBack(result, DeviceType.MOBILE, ReportOrCount.Count);
+                    OnAPIFailureCallBack(result, DeviceType.Mobile, ReportOrCount.Count);
                     PrintAPIFailureMessage(result);
                 }
             }

@@ -52,10 +52,10 @@ namespace Report.Bll.ReportDownload.Report
                     return;
                 }
                 //初始化授权时间间隔
-                var _apiAuth = Bll.BLLManager.AuthHeaderFactory.GetAuthHeaderByID(_key.Key);
+                var _apiAuth = Bll.Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(_key.Key);
                 // The account ID doubles as the database key, so the lock, the connection and the
                 // AccountID column on every row all refer to this one account.
-                mNetworkKeyInfo = new DBKey() { DBType = Model.CommEnum.EDBType.Sqlite, Key = _apiAuth.accountID };
+                mNetworkKeyInfo = new DBKey() { DBType = Model.CommEnum.EDBType.Report, Key = _apiAuth.accountID };
                 mReportService = new ReportService(_apiAuth);
             }
             catch (Exception ex)
@@ -241,7 +241,7 @@ namespace Report.Bll.ReportDownload.Report
                     // The count request returns totalPage. This decides how many page requests
                     // follow, numbered from 1.
                     var _result = mReportService.querywordCount(_querywordType, out _reportTotalCount);
-                    if (_result.Status == ResultStatus.OK && _reportTotalCount.totalPage > 0)
+                    if (_result.Status == ResultStatus.Success && _reportTotalCount.totalPage > 0)
                     {
 
                         List<int> _AllPage = new List<int>();
@@ -263,7 +263,7 @@ namespace Report.Bll.ReportDownload.Report
                                 _queryword.page = pageIndex;
                                 Pro.QH360API.Model.Response.ReportResponse.QuerywordType _reportTotal = null;
                                 var _resultList = mReportService.queryword(_queryword, out _reportTotal);
-                                if (_resultList.Status == ResultStatus.OK)
+                                if (_resultList.Status == ResultStatus.Success)
                                 {
                                     if (_reportTotal != null && _reportTotal.querywordList != null && _reportTotal.querywordList.Count > 0)
                                     {
@@ -342,7 +342,7 @@ namespace Report.Bll.ReportDownload.Report
 
                     ReportCountType _reportTotalCount = null;
                     var _result = mReportService.querywordCount(_querywordType, out _reportTotalCount);
-                    if (_result.Status == ResultStatus.OK && _reportTotalCount.totalPage > 0)
+                    if (_result.Status == ResultStatus.Success && _reportTotalCount.totalPage > 0)
                     {
 
                         List<int> _AllPage = new List<int>();
@@ -362,7 +362,7 @@ namespace Report.Bll.ReportDownload.Report
                                 _queryword.page = pageIndex;
                                 Pro.QH360API.Model.Response.ReportResponse.QuerywordType _reportTotal = null;
                                 var _resultList = mReportService.queryword(_queryword, out _reportTotal);
-                                if (_resultList.Status == ResultStatus.OK)
+                                if (_resultList.Status == ResultStatus.Success)
                                 {
                                     if (_reportTotal != null && _reportTotal.querywordList != null && _reportTotal.querywordList.Count > 0)
                                     {
@@ -564,7 +564,7 @@ namespace Report.Bll.ReportDownload.Report
                 List<Model.SQL.Model.SqlWhere> mWhere = new List<Model.SQL.Model.SqlWhere>();
                 // The filter uses the raw arguments, which may still carry a time of day. The loop
                 // below compares the date part only.
-                Model.SQL.Model.SqlWhere mDateTimeWhere = Bll.BLLManager.BLLFactory.ReportDay.GetWhereBetweenAnd(Model.SQL.Enum.ESqlConnectionSign.AND, "RDate", aStartDate, aEndDate);
+                Model.SQL.Model.SqlWhere mDateTimeWhere = Bll.BLLManager.BLLFactory.ReportDay.GetWhereBetweenAnd(Model.SQL.Enum.ESqlConnectionSign.And, "RDate", aStartDate, aEndDate);
                 mWhere.Add(mDateTimeWhere);
 
                 //可下载时间
@@ -627,7 +627,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                Model.Log.MyLog.Log.Print.Error(ex);
+                Model.Log.BllLog.Bll.Print.Error(ex);
                 // Null means the lookup failed. StartMission treats null the same as an empty
                 // result and downloads nothing.
                 return null;

@@ -1,5 +1,6 @@
 // Stand-in for the ad platform's API client: the report service's response models.
 
+using System;
 using System.Collections.Generic;
 
 namespace Pro.QH360API.Model.Response.ReportResponse
@@ -19,7 +20,7 @@ namespace Pro.QH360API.Model.Response.ReportResponse
     /// </summary>
     public class ReportItemBase
     {
-        public string date { get; set; }
+        public DateTime date { get; set; }
 
         public long views { get; set; }
 
