@@ -11,3 +11,187 @@ CREATE TABLE "JW_PlanRpt" (
     "LastUpdateTime" DATETIME,
     PRIMARY KEY ("ID", "ReportDate", "DeviceType")
 );
+
+-- 报告客户端的报告表（Report.Bll 的 BLLFactory；每账户一个文件）
+CREATE TABLE "AccountRpt" (
+    "AccountID" INTEGER,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    PRIMARY KEY ("AccountID", "RDate", "RType")
+);
+CREATE TABLE "PlanRpt" (
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    PRIMARY KEY ("PlanID", "RDate", "RType")
+);
+CREATE TABLE "GroupRpt" (
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    PRIMARY KEY ("GroupID", "RDate", "RType")
+);
+CREATE TABLE "IdeaRpt" (
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "IdeaID" INTEGER,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    PRIMARY KEY ("IdeaID", "RDate", "RType")
+);
+CREATE TABLE "KeywordRpt" (
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "KeywordID" INTEGER,
+    "KeywordName" TEXT,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    "RAvgPosition" REAL,
+    "RmAvgPosition" REAL,
+    PRIMARY KEY ("KeywordID", "RDate", "RType")
+);
+CREATE TABLE "queryword" (
+    "ID" INTEGER,
+    "ReportUuid" TEXT,
+    "AccountID" INTEGER,
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "IdeaID" INTEGER,
+    "IdeaName" TEXT,
+    "Keyword" TEXT,
+    "Queryword" TEXT,
+    "TriggerType" TEXT,
+    "RStartDate" DATETIME,
+    "REndDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    PRIMARY KEY ("ID")
+);
+CREATE TABLE "SingleQueryword" (
+    "ID" INTEGER,
+    "ReportUuid" TEXT,
+    "AccountID" INTEGER,
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "IdeaID" INTEGER,
+    "IdeaName" TEXT,
+    "Keyword" TEXT,
+    "Queryword" TEXT,
+    "TriggerType" TEXT,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    PRIMARY KEY ("ID")
+);
+CREATE TABLE "AccountRegion" (
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "RegionID" INTEGER,
+    "RegionName" TEXT,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    PRIMARY KEY ("PlanID", "GroupID", "RegionID", "RDate", "RType")
+);
+CREATE TABLE "CityReport" (
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "CityID" INTEGER,
+    "CityName" TEXT,
+    "ProvinceName" TEXT,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    PRIMARY KEY ("PlanID", "GroupID", "CityID", "RDate", "RType")
+);
+CREATE TABLE "SublinkRpt" (
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "SublinkID" INTEGER,
+    "Description" TEXT,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "RCost" REAL,
+    "RImpression" INTEGER,
+    "RClick" INTEGER,
+    "RCpc" REAL,
+    "RCtr" INTEGER,
+    PRIMARY KEY ("SublinkID", "RDate", "RType")
+);
+CREATE TABLE "InvalidClick" (
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "RDate" DATETIME,
+    "RType" INTEGER,
+    "Clicks" INTEGER,
+    "InvalidClicks" INTEGER,
+    "InvalidCost" REAL,
+    "InvalidCtr" INTEGER,
+    PRIMARY KEY ("PlanID", "GroupID", "RDate", "RType")
+);
+CREATE TABLE "ReportDay" (
+    "RDateTime" DATETIME,
+    "RType" INTEGER,
+    PRIMARY KEY ("RDateTime", "RType")
+);

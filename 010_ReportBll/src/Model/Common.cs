@@ -33,6 +33,11 @@ namespace Report.Model.Common
 
         public bool IsCancel { get; set; }
 
+        /// <summary>
+        /// 任务已结束
+        /// </summary>
+        public bool IsComplate { get; set; }
+
         public void ReportValue(double aCurrent, double aMax, object aData = null)
         {
             if (this.ReportValueEvent != null)

@@ -476,7 +476,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::BllLog.Bll.Print.Error(Ci18n.Langlanguage.BLL_ReportDownload_GroupReport_GEC_PCError, ex);
+                global::Report.Bll.Log.BllLog.Bll.Print.Error(Ci18n.Langlanguage.BLL_ReportDownload_GroupReport_GEC_PCError, ex);
             }
         }
 
@@ -529,7 +529,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::BllLog.Bll.Print.Error(Ci18n.Langlanguage.BLL_ReportDownload_GroupReport_GEC_MobileError, ex);
+                global::Report.Bll.Log.BllLog.Bll.Print.Error(Ci18n.Langlanguage.BLL_ReportDownload_GroupReport_GEC_MobileError, ex);
             }
         }
 
@@ -781,7 +781,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::BllLog.Bll.Print.Error(ex);
+                global::Report.Bll.Log.BllLog.Bll.Print.Error(ex);
 
                 // On error this returns null rather than an empty dictionary.
                 return null;

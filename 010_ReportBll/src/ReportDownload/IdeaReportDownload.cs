@@ -50,7 +50,7 @@ namespace Report.Bll.ReportDownload
                 _command = aCommand;
                 // The auth header and the DB key both come from the same command key, so reports
                 // are written to the DB of the account they were fetched for.
-                var serviceInfo = AuthHeaderFactory.GetAuthHeaderByID(aCommand.Key.Key);
+                var serviceInfo = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(aCommand.Key.Key);
                 _dbKey = new DBKey();
                 _dbKey.DBType = EDBType.Report;
                 _dbKey.Key = aCommand.Key.Key;
@@ -474,7 +474,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::BllLog.Bll.Print.Error("PC端实时下载错误", ex);
+                global::Report.Bll.Log.BllLog.Bll.Print.Error("PC端实时下载错误", ex);
             }
         }
 
@@ -528,7 +528,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::BllLog.Bll.Print.Error("Mobile端实时下载错误", ex);
+                global::Report.Bll.Log.BllLog.Bll.Print.Error("Mobile端实时下载错误", ex);
             }
         }
         /// <summary>
@@ -726,7 +726,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                global::BllLog.Bll.Print.Error(ex);
+                global::Report.Bll.Log.BllLog.Bll.Print.Error(ex);
                 // On error this returns null; the Parallel.ForEach in the callers then throws, and
                 // their outer catch logs it.
                 return null;

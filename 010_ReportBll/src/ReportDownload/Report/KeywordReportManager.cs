@@ -82,7 +82,7 @@ namespace Report.Bll.ReportDownload.Report
 
                 _taskCommand = taskCommand;
 
-                var authHeader = AuthHeaderFactory.GetAuthHeaderByID(Key.Key);
+                var authHeader = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(Key.Key);
                 // The local database is keyed by the account id from the auth header, not by the
                 // task's key.
                 _key = new DBKey() { DBType = EDBType.Report, Key = authHeader.accountID };
@@ -535,7 +535,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                global::BllLog.Bll.Print.Error("下载当天客户端关键词数据错误", ex);
+                global::Report.Bll.Log.BllLog.Bll.Print.Error("下载当天客户端关键词数据错误", ex);
             }
         }
         /// <summary>
@@ -591,7 +591,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                global::BllLog.Bll.Print.Error("下载当天客户端关键词数据错误", ex);
+                global::Report.Bll.Log.BllLog.Bll.Print.Error("下载当天客户端关键词数据错误", ex);
             }
         }
 
@@ -876,7 +876,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                global::BllLog.Bll.Print.Error(ex);
+                global::Report.Bll.Log.BllLog.Bll.Print.Error(ex);
                 // Null on failure, so a caller that enumerates the result ends in its own catch.
                 return null;
             }

@@ -46,7 +46,7 @@ namespace Report.Bll.ReportDownload.Report
 
                 this.taskCommand = taskCommand;
 
-                APIAuthHeader authHeader = AuthHeaderFactory.GetAuthHeaderByID(key.Key);
+                APIAuthHeader authHeader = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(key.Key);
 
                 mDBKey = new global::Report.Model.Common.DBKey()
                 {

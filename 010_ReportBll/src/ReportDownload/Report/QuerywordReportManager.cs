@@ -55,10 +55,10 @@ namespace Report.Bll.ReportDownload.Report
                     return;
                 }
 
-                Pro.QH360API.Common.APIAuthHeader apiFac = AuthHeaderFactory.GetAuthHeaderByID(dbKey.Key);
+                Pro.QH360API.Common.APIAuthHeader apiFac = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(dbKey.Key);
                 // Every read and write of this instance goes to database 6, keyed by the account
                 // ID taken from the auth header.
-                _DBKey = new DBKey() { DBType = Model.CommEnum.EDBType.数据库6, Key = apiFac.accountID };
+                _DBKey = new DBKey() { DBType = Model.CommEnum.EDBType.Report, Key = apiFac.accountID };
                 _ReportService = new ReportService(apiFac);
             }
             catch (Exception ex)
@@ -209,7 +209,7 @@ namespace Report.Bll.ReportDownload.Report
                 APIResult result = _ReportService.querywordCount(aClientReportRequest, out _ReportCountType);
                 // The callback fires with ReportOrCount.Count whenever the count call fails. It
                 // also fires when the call succeeds but reports zero pages.
-                if (result.Status == ResultStatus.请求处理成功 && _ReportCountType.totalPage > 0)
+                if (result.Status == ResultStatus.Success && _ReportCountType.totalPage > 0)
                 {
                     List<int> listPage = new List<int>();
                     // Pages are 1-based and inclusive. For example, totalPage 3 requests pages 1,
@@ -237,7 +237,7 @@ namespace Report.Bll.ReportDownload.Report
                             //获取PC数据
                             APIResult _result = _ReportService.queryword(_ClientReportRequest, out clientReportResponse);
 
-                            if (_result.Status == ResultStatus.请求处理成功)
+                            if (_result.Status == ResultStatus.Success)
                             {
                                 if (clientReportResponse != null && clientReportResponse.querywordList != null && clientReportResponse.querywordList.Count > 0)
                                 {
@@ -316,7 +316,7 @@ namespace Report.Bll.ReportDownload.Report
                 APIResult result = _ReportService.querywordCount(aClientReportRequest, out _ReportCountType);
                 // Same rules as the PC path: a failed count, or a count with zero pages, raises
                 // the callback with ReportOrCount.Count.
-                if (result.Status == ResultStatus.请求处理成功 && _ReportCountType.totalPage > 0)
+                if (result.Status == ResultStatus.Success && _ReportCountType.totalPage > 0)
                 {
                     List<int> listPage = new List<int>();
                     for (int i = 1; i <= _ReportCountType.totalPage; i++)
@@ -341,7 +341,7 @@ namespace Report.Bll.ReportDownload.Report
                             //获取移动端数据
                             APIResult _result = _ReportService.queryword(_ClientReportRequest, out clientReportResponse);
 
-                            if (_result.Status == ResultStatus.请求处理成功)
+                            if (_result.Status == ResultStatus.Success)
                             {
                                 if (clientReportResponse != null && clientReportResponse.querywordList != null && clientReportResponse.querywordList.Count > 0)
                                 {
