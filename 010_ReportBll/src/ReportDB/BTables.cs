@@ -81,3 +81,13 @@ namespace Report.Bll.InvalidClickReport
     {
     }
 }
+
+namespace Report.Bll.PlanReport
+{
+    /// <summary>
+    /// 推广计划报告
+    /// </summary>
+    public class BPlan : BReport<MPlan>
+    {
+    }
+}

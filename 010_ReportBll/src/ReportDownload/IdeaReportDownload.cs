@@ -276,8 +276,8 @@ namespace Report.Bll.ReportDownload
                         return;
                     }
                     var areq = new CreativeCountType();
-                    areq.startDate = date.Key.ToString(LString.TimeLong);
-                    areq.endDate = date.Value.ToString(LString.TimeLong);
+                    areq.startDate = date.Key.ToString(Format.DateStr);
+                    areq.endDate = date.Value.ToString(Format.DateStr);
                     areq.type = ReportDeviceType.PC.ToString();
                     areq.level = ReportLevel.creative.ToString();
                     APIResult result;
@@ -301,8 +301,8 @@ namespace Report.Bll.ReportDownload
                             {
                                 var req = new Pro.QH360API.Model.Request.ReportRequest.CreativeType()
                                 {
-                                    startDate = date.Key.ToString(LString.TimeLong),
-                                    endDate = date.Value.ToString(LString.TimeLong),
+                                    startDate = date.Key.ToString(Format.DateStr),
+                                    endDate = date.Value.ToString(Format.DateStr),
                                     type = ReportDeviceType.PC.ToString(),
                                     level = ReportLevel.creative.ToString(),
                                     page = _page
@@ -362,8 +362,8 @@ namespace Report.Bll.ReportDownload
                         return;
                     }
                     var areq = new CreativeCountType();
-                    areq.startDate = date.Key.ToString(LString.TimeLong);
-                    areq.endDate = date.Value.ToString(LString.TimeLong);
+                    areq.startDate = date.Key.ToString(Format.DateStr);
+                    areq.endDate = date.Value.ToString(Format.DateStr);
                     areq.type = ReportDeviceType.Mobile.ToString();
                     areq.level = ReportLevel.creative.ToString();
                     ReportCountType resp;
@@ -383,8 +383,8 @@ namespace Report.Bll.ReportDownload
                                 //请求获取当前日期的数据
                                 var req = new Pro.QH360API.Model.Request.ReportRequest.CreativeType()
                                 {
-                                    startDate = date.Key.ToString(LString.TimeLong),
-                                    endDate = date.Value.ToString(LString.TimeLong),
+                                    startDate = date.Key.ToString(Format.DateStr),
+                                    endDate = date.Value.ToString(Format.DateStr),
                                     type = ReportDeviceType.Mobile.ToString(),
                                     level = ReportLevel.creative.ToString(),
                                     page = _page

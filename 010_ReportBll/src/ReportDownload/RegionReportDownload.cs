@@ -408,7 +408,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                Model.Log.BllLog.Bll.Print.Error(ex);
+                BllLog.Bll.Print.Error(ex);
                 // A failure returns null; the caller then iterates nothing, so no days are fetched
                 // for that device.
                 return null;
@@ -495,7 +495,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                Model.Log.BllLog.Bll.Print.Error(Name._28210, ex);
+                BllLog.Bll.Print.Error(Name._28210, ex);
             }
         }
         /// <summary>
@@ -556,7 +556,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                Model.Log.BllLog.Bll.Print.Error(Name._28210, ex);
+                BllLog.Bll.Print.Error(Name._28210, ex);
             }
         }
         #endregion

@@ -143,11 +143,11 @@ namespace Report.Bll.ReportDownload
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 // Selects rows stored under the marker date built from strKey. GetEntity gives
                 // same-day rows that marker date, so this clears the previous run's same-day rows.
-                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, BLLManager.BLLFactory.SublinkRpt.RDateTime, this.strKey);
+                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, nameof(MSublinkRpt.RDate), this.strKey);
                 wheres.Add(where);
 
                 List<MSublinkRpt> _lst = Bll.ReportDB.BSublink.GetList(this._DBKey, wheres, null, null, new SqlColumn[]{
-                    new SqlColumn(){ ColumnName=BLLManager.BLLFactory.SublinkRpt.ID}, new SqlColumn(){ ColumnName=BLLManager.BLLFactory.SublinkRpt.RDateTime}
+                    new SqlColumn(){ ColumnName=nameof(MSublinkRpt.SublinkID)}, new SqlColumn(){ ColumnName=nameof(MSublinkRpt.RDate)}
                 });
                 if (_lst != null && _lst.Count > 0)
                 {
@@ -776,12 +776,12 @@ namespace Report.Bll.ReportDownload
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 // Finds the dates already stored for this device in the range. Their presence
                 // counts as "cached", however many rows each date has.
-                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereBetweenAnd(ESqlConnectionSign.And, BLLManager.BLLFactory.SublinkRpt.RDateTime, aStartDate, aEndDate);
+                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereBetweenAnd(ESqlConnectionSign.And, nameof(MSublinkRpt.RDate), aStartDate, aEndDate);
                 wheres.Add(where);
-                SqlWhere where2 = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, BLLManager.BLLFactory.SublinkRpt.RType, (short)_type);
+                SqlWhere where2 = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, nameof(MSublinkRpt.RType), (short)_type);
                 wheres.Add(where2);
                 List<MSublinkRpt> _lstEntities = Bll.ReportDB.BSublink.GetList(aDBKey, wheres, null, null, new SqlColumn[]{
-                    new SqlColumn(){ ColumnName=BLLManager.BLLFactory.SublinkRpt.RDateTime}
+                    new SqlColumn(){ ColumnName=nameof(MSublinkRpt.RDate)}
                 });
 
                 if (_lstEntities != null && _lstEntities.Count > 0)
@@ -855,7 +855,7 @@ namespace Report.Bll.ReportDownload
             try
             {
                 List<SqlWhere> wheres = new List<SqlWhere>();
-                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, BLLManager.BLLFactory.SublinkRpt.RDateTime, MyConvert.ToDateTime(this.strKey, ""));
+                SqlWhere where = BLLManager.BLLFactory.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, nameof(MSublinkRpt.RDate), MyConvert.ToDateTime(this.strKey, ""));
                 wheres.Add(where);
                 DbCommand cm = BLLManager.BLLFactory.SublinkRpt.GetDeleteCommand(this._Conn, wheres);
                 ((IBasic)Bll.BLLManager.BLLFactory.SublinkRpt).ExecuteNonQuery(cm);

@@ -328,8 +328,8 @@ namespace Report.Bll.ReportDownload.Report
                     }
 
                     KeywordCountType _KeywordCount = new KeywordCountType();
-                    _KeywordCount.startDate = ADate.ToString(DataFormat.ShortDate);
-                    _KeywordCount.endDate = ADate.ToString(DataFormat.ShortDate);
+                    _KeywordCount.startDate = ADate.ToString(Format.ShortDate);
+                    _KeywordCount.endDate = ADate.ToString(Format.ShortDate);
                     _KeywordCount.type = ReportDeviceType.PC.ToString();
                     _KeywordCount.level = ReportLevel.account.ToString();
                     ReportCountType _KeywordCountRT = null;
@@ -347,8 +347,8 @@ namespace Report.Bll.ReportDownload.Report
                             try
                             {
                                 RequestKeywordType _Keyword = new RequestKeywordType();
-                                _Keyword.startDate = ADate.ToString(DataFormat.ShortDate);
-                                _Keyword.endDate = ADate.ToString(DataFormat.ShortDate);
+                                _Keyword.startDate = ADate.ToString(Format.ShortDate);
+                                _Keyword.endDate = ADate.ToString(Format.ShortDate);
                                 _Keyword.type = ReportDeviceType.PC.ToString();
                                 _Keyword.level = ReportLevel.account.ToString();
                                 _Keyword.page = _page;
@@ -421,8 +421,8 @@ namespace Report.Bll.ReportDownload.Report
                     }
 
                     KeywordCountType _KeywordCount = new KeywordCountType();
-                    _KeywordCount.startDate = ADate.ToString(DataFormat.ShortDate);
-                    _KeywordCount.endDate = ADate.ToString(DataFormat.ShortDate);
+                    _KeywordCount.startDate = ADate.ToString(Format.ShortDate);
+                    _KeywordCount.endDate = ADate.ToString(Format.ShortDate);
                     _KeywordCount.type = ReportDeviceType.Mobile.ToString();
                     _KeywordCount.level = ReportLevel.account.ToString();
                     ReportCountType _KeywordCountRT = null;
@@ -440,8 +440,8 @@ namespace Report.Bll.ReportDownload.Report
                             try
                             {
                                 RequestKeywordType _Keyword = new RequestKeywordType();
-                                _Keyword.startDate = ADate.ToString(DataFormat.ShortDate);
-                                _Keyword.endDate = ADate.ToString(DataFormat.ShortDate);
+                                _Keyword.startDate = ADate.ToString(Format.ShortDate);
+                                _Keyword.endDate = ADate.ToString(Format.ShortDate);
                                 _Keyword.type = ReportDeviceType.Mobile.ToString();
                                 _Keyword.level = ReportLevel.account.ToString();
                                 _Keyword.page = _page;
@@ -671,8 +671,8 @@ namespace Report.Bll.ReportDownload.Report
                 }
 
                 mk.RType = (short)aType;
-                mk.RAvgPosition = aItem.avgPosition.ToDouble();
-                mk.RmAvgPosition = aItem.mavgPosition.ToDouble();
+                mk.RAvgPosition = MyConvert.ToDouble(aItem.avgPosition);
+                mk.RmAvgPosition = MyConvert.ToDouble(aItem.mavgPosition);
                 // The cost is formatted with FORMATE_COST and parsed back, so the stored value
                 // carries only the precision of that format.
                 mk.RCost = MyConvert.ToDouble(aItem.totalCost.ToString(Pro.Common.MyTools.FORMATE_COST));
@@ -904,8 +904,8 @@ namespace Report.Bll.ReportDownload.Report
                     }
 
                     KeywordCountType _KeywordCount = new KeywordCountType();
-                    _KeywordCount.startDate = date.Key.ToString(DataFormat.ShortDate);
-                    _KeywordCount.endDate = date.Value.ToString(DataFormat.ShortDate);
+                    _KeywordCount.startDate = date.Key.ToString(Format.ShortDate);
+                    _KeywordCount.endDate = date.Value.ToString(Format.ShortDate);
                     _KeywordCount.type = ReportDeviceType.Mobile.ToString();
                     _KeywordCount.level = ReportLevel.account.ToString();
                     ReportCountType _KeywordCountRT = null;
@@ -925,8 +925,8 @@ namespace Report.Bll.ReportDownload.Report
                             try
                             {
                                 RequestKeywordType _Keyword = new RequestKeywordType();
-                                _Keyword.startDate = date.Key.ToString(DataFormat.ShortDate);
-                                _Keyword.endDate = date.Value.ToString(DataFormat.ShortDate);
+                                _Keyword.startDate = date.Key.ToString(Format.ShortDate);
+                                _Keyword.endDate = date.Value.ToString(Format.ShortDate);
                                 _Keyword.type = ReportDeviceType.Mobile.ToString();
                                 _Keyword.level = ReportLevel.account.ToString();
                                 _Keyword.page = _page;

@@ -50,7 +50,7 @@ namespace Report.Bll.ReportDownload.Report
 
                 mDBKey = new global::Report.Model.Common.DBKey()
                 {
-                    DBType = CommEnum.EDBType.Report,
+                    DBType = Model.CommEnum.EDBType.Report,
                     Key = authHeader.accountID,
                 };
 
@@ -438,7 +438,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                Model.Log.BllLog.Bll.Print.Error(MyTools.ResourceManager("0810200003"), ex);
+                BllLog.Bll.Print.Error(MyTools.ResourceManager("0810200003"), ex);
             }
         }
 
@@ -495,7 +495,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                Model.Log.BllLog.Bll.Print.Error(MyTools.ResourceManager("0810200003"), ex);
+                BllLog.Bll.Print.Error(MyTools.ResourceManager("0810200003"), ex);
             }
         }
 
@@ -596,7 +596,7 @@ namespace Report.Bll.ReportDownload.Report
             {
                 List<SqlWhere> whereList = new List<SqlWhere>();
                 SqlWhere where = BLLFactory.Plan.GetWhereEqual(ESqlConnectionSign.And,
-                    TablePlan.RDateColumn(), MyConvert.ToDateTime("2000-01-01 00:00:00", ""));
+                    nameof(MPlan.RDate), MyConvert.ToDateTime("2000-01-01 00:00:00", ""));
                 whereList.Add(where);
 
                 // Uses the shared transactional connection, so the delete is undone if Download
@@ -617,7 +617,7 @@ namespace Report.Bll.ReportDownload.Report
         {
             List<SqlWhere> whereList = new List<SqlWhere>();
             SqlWhere where = new SqlWhere();
-            where.ColumnName = TablePlan.RDateColumn();
+            where.ColumnName = nameof(MPlan.RDate);
             where.Connection = ESqlConnectionSign.And;
             where.Search = ESqlSearchSign.Between;
             where.Value = (new object[] { aStartDate, aEndDate });
@@ -626,7 +626,7 @@ namespace Report.Bll.ReportDownload.Report
             if (aType == DeviceType.All)
             {
                 SqlWhere where2 = new SqlWhere();
-                where2.ColumnName = TablePlan.RTypeColumn();
+                where2.ColumnName = nameof(MPlan.RType);
                 where2.Connection = ESqlConnectionSign.And;
                 where2.Search = ESqlSearchSign.IN;
                 where2.Value = (new object[] { (short)DeviceType.PC, (short)DeviceType.Mobile });
@@ -635,7 +635,7 @@ namespace Report.Bll.ReportDownload.Report
             else
             {
                 SqlWhere where2 = new SqlWhere();
-                where2.ColumnName = TablePlan.RTypeColumn();
+                where2.ColumnName = nameof(MPlan.RType);
                 where2.Connection = ESqlConnectionSign.And;
                 where2.Search = ESqlSearchSign.Equal;
                 where2.Value = ((short)aType);
@@ -678,15 +678,15 @@ namespace Report.Bll.ReportDownload.Report
                 Dictionary<DateTime, DateTime> dicDate2 = new Dictionary<DateTime, DateTime>();
                 Dictionary<DateTime, DateTime> dicPlan = new Dictionary<DateTime, DateTime>();
                 List<SqlWhere> whereList = new List<SqlWhere>();
-                var wDBWhere = BLLFactory.Plan.GetWhereBetweenAnd(ESqlConnectionSign.And, TablePlan.RDateColumn(), aStartDate, aEndDate);
+                var wDBWhere = BLLFactory.Plan.GetWhereBetweenAnd(ESqlConnectionSign.And, nameof(MPlan.RDate), aStartDate, aEndDate);
                 whereList.Add(wDBWhere);
 
-                var wDBWhere2 = BLLFactory.Plan.GetWhereEqual(ESqlConnectionSign.And, TablePlan.RTypeColumn(), (short)deviceType);
+                var wDBWhere2 = BLLFactory.Plan.GetWhereEqual(ESqlConnectionSign.And, nameof(MPlan.RType), (short)deviceType);
                 whereList.Add(wDBWhere2);
 
                 // Builds a set of the days that already have rows for this device; only the RDate
                 // key is used.
-                List<MPlan> mDatas = MyPageReport.GetPlanReport(aKey, whereList);
+                List<MPlan> mDatas = PlanReport.BPlan.GetList(aKey, whereList, null, null);
                 if (mDatas != null && mDatas.Count > 0)
                 {
                     foreach (MPlan item in mDatas)
@@ -747,7 +747,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                Model.Log.BllLog.Bll.Print.Error(ex);
+                BllLog.Bll.Print.Error(ex);
                 // On failure this returns null, which makes Parallel.ForEach throw in the caller;
                 // that exception is caught and logged there.
                 return null;

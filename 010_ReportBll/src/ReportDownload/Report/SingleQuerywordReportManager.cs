@@ -52,7 +52,7 @@ namespace Report.Bll.ReportDownload.Report
                     return;
                 }
                 //初始化授权时间间隔
-                var _apiAuth = Bll.Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(_key.Key);
+                var _apiAuth = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(_key.Key);
                 // The account ID doubles as the database key, so the lock, the connection and the
                 // AccountID column on every row all refer to this one account.
                 mNetworkKeyInfo = new DBKey() { DBType = Model.CommEnum.EDBType.Report, Key = _apiAuth.accountID };
@@ -627,7 +627,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                Model.Log.BllLog.Bll.Print.Error(ex);
+                BllLog.Bll.Print.Error(ex);
                 // Null means the lookup failed. StartMission treats null the same as an empty
                 // result and downloads nothing.
                 return null;
