@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SQLite;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Report.DataInterface.Basic;
@@ -67,7 +68,7 @@ namespace Report.Bll.ReportDB
             foreach (PropertyInfo _Property in _Properties)
             {
                 object _Value = _Property.GetValue(aModel);
-                SetValue(aComm, "@" + _Property.Name, _Value is Enum ? Convert.ToInt64(_Value) : _Value);
+                SetValue(aComm, "@" + _Property.Name, _Value);
             }
         }
 
@@ -146,7 +147,7 @@ namespace Report.Bll.ReportDB
             {
                 aComm.Parameters.Add(new SQLiteParameter(aName));
             }
-            aComm.Parameters[aName].Value = aValue ?? DBNull.Value;
+            aComm.Parameters[aName].Value = DbValue(aValue);
         }
 
         /// <summary>
@@ -183,8 +184,24 @@ namespace Report.Bll.ReportDB
         private static string NewParameter(DbCommand aComm, object aValue)
         {
             string _Name = "@w" + aComm.Parameters.Count;
-            aComm.Parameters.Add(new SQLiteParameter(_Name, aValue is Enum ? Convert.ToInt64(aValue) : aValue ?? DBNull.Value));
+            aComm.Parameters.Add(new SQLiteParameter(_Name, DbValue(aValue)));
             return _Name;
+        }
+
+        /// <summary>
+        /// 枚举按整数存；报告的日期一律按 yyyy-MM-dd 存（与 DateTimeKind、时刻无关），比较与范围查询才一致
+        /// </summary>
+        private static object DbValue(object aValue)
+        {
+            if (aValue is Enum)
+            {
+                return Convert.ToInt64(aValue);
+            }
+            if (aValue is DateTime)
+            {
+                return ((DateTime)aValue).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            }
+            return aValue ?? DBNull.Value;
         }
         #endregion
     }
