@@ -1,6 +1,3 @@
-using System.Windows;
-using System.Windows.Controls;
-
 namespace Report.ExControls.Controls.Date
 {
     /// <summary>

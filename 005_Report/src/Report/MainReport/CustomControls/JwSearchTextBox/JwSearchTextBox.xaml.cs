@@ -1,7 +1,3 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Markup;
-
 namespace Report.MainReport.CustomControls.JwSearchTextBox
 {
     /// <summary>
