@@ -20,6 +20,15 @@ namespace Report.Model.SQL.Enum
         Between,
         IN
     }
+
+    /// <summary>
+    /// 排序方向
+    /// </summary>
+    public enum ESqlOrder
+    {
+        Asc,
+        Desc
+    }
 }
 
 namespace Report.Model.SQL.Model
@@ -44,5 +53,19 @@ namespace Report.Model.SQL.Model
     public class SqlColumn
     {
         public string ColumnName { get; set; }
+
+        public string TableName { get; set; }
+    }
+
+    /// <summary>
+    /// 排序的列
+    /// </summary>
+    public class SqlSort
+    {
+        public string ColumnName { get; set; }
+
+        public string TableName { get; set; }
+
+        public ESqlOrder Order { get; set; }
     }
 }

@@ -12,18 +12,18 @@ namespace Report.Bll.BLLManager
     /// </summary>
     public static class BLLFactory
     {
-        public static readonly DReport<MAccountRpt> AccountRpt = new DReport<MAccountRpt>("AccountRpt");
-        public static readonly DReport<MPlan> Plan = new DReport<MPlan>("PlanRpt");
-        public static readonly DReport<MGroup> Group = new DReport<MGroup>("GroupRpt");
-        public static readonly DReport<MIdeaRpt> IdeaRpt = new DReport<MIdeaRpt>("IdeaRpt");
-        public static readonly DReport<MKeyword> Keyword = new DReport<MKeyword>("KeywordRpt");
-        public static readonly DReport<MQueryword> Queryword = new DReport<MQueryword>("queryword");
-        public static readonly DReport<MSingleQueryword> SingleQueryword = new DReport<MSingleQueryword>("SingleQueryword");
-        public static readonly DReport<MAccountRegion> AccountRegion = new DReport<MAccountRegion>("AccountRegion");
-        public static readonly DReport<MCityReport> CityReport = new DReport<MCityReport>("CityReport");
-        public static readonly DReport<MSublinkRpt> SublinkRpt = new DReport<MSublinkRpt>("SublinkRpt");
-        public static readonly DReport<MInvalidClick> InvalidClick = new DReport<MInvalidClick>("InvalidClick");
-        public static readonly DReport<MReportDay> ReportDay = new DReport<MReportDay>("ReportDay");
+        public static readonly DReport<MAccountRpt> AccountRpt = new DReport<MAccountRpt>(MAccountRpt.TableName);
+        public static readonly DReport<MPlan> Plan = new DReport<MPlan>(MPlan.TableName);
+        public static readonly DReport<MGroup> Group = new DReport<MGroup>(MGroup.TableName);
+        public static readonly DReport<MIdeaRpt> IdeaRpt = new DReport<MIdeaRpt>(MIdeaRpt.TableName);
+        public static readonly DReport<MKeyword> Keyword = new DReport<MKeyword>(MKeyword.TableName);
+        public static readonly DReport<MQueryword> Queryword = new DReport<MQueryword>(MQueryword.TableName);
+        public static readonly DReport<MSingleQueryword> SingleQueryword = new DReport<MSingleQueryword>(MSingleQueryword.TableName);
+        public static readonly DReport<MAccountRegion> AccountRegion = new DReport<MAccountRegion>(MAccountRegion.TableName);
+        public static readonly DReport<MCityReport> CityReport = new DReport<MCityReport>(MCityReport.TableName);
+        public static readonly DReport<MSublinkRpt> SublinkRpt = new DReport<MSublinkRpt>(MSublinkRpt.TableName);
+        public static readonly DReport<MInvalidClick> InvalidClick = new DReport<MInvalidClick>(MInvalidClick.TableName);
+        public static readonly DReport<MReportDay> ReportDay = new DReport<MReportDay>(MReportDay.TableName);
 
         /// <summary>
         /// 实体对应的表

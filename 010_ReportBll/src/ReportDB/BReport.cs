@@ -14,7 +14,7 @@ namespace Report.Bll.ReportDB
         /// <summary>
         /// 按条件读取；出错时返回 null
         /// </summary>
-        public static List<T> GetList(DBKey aKey, List<SqlWhere> aWheres, List<SqlColumn> aOrderBy, int? aTop, params SqlColumn[] aColumns)
+        public static List<T> GetList(DBKey aKey, List<SqlWhere> aWheres, List<SqlSort> aOrderBy, int? aTop, params SqlColumn[] aColumns)
         {
             try
             {

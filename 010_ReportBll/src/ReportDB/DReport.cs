@@ -104,12 +104,12 @@ namespace Report.Bll.ReportDB
         /// <summary>
         /// 按条件读取；aColumns 为空时读全部列，aTop 为最多行数
         /// </summary>
-        public List<T> GetList(DbConnection aConn, List<SqlWhere> aWheres, List<SqlColumn> aOrderBy, int? aTop, params SqlColumn[] aColumns)
+        public List<T> GetList(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aOrderBy, int? aTop, params SqlColumn[] aColumns)
         {
             DbCommand _Comm = NewCommand(aConn);
             string _Columns = aColumns == null || aColumns.Length == 0 ? "*" : string.Join(", ", aColumns.Select(aColumn => "\"" + aColumn.ColumnName + "\""));
             _Comm.CommandText = "SELECT " + _Columns + " FROM \"" + _TableName + "\"" + WhereText(_Comm, aWheres)
-                + (aOrderBy == null || aOrderBy.Count == 0 ? "" : " ORDER BY " + string.Join(", ", aOrderBy.Select(aColumn => "\"" + aColumn.ColumnName + "\"")))
+                + (aOrderBy == null || aOrderBy.Count == 0 ? "" : " ORDER BY " + string.Join(", ", aOrderBy.Select(aSort => "\"" + aSort.ColumnName + "\"" + (aSort.Order == ESqlOrder.Desc ? " DESC" : " ASC"))))
                 + (aTop.HasValue ? " LIMIT " + aTop.Value : "");
             List<T> _List = new List<T>();
             using (_Comm)

@@ -8,6 +8,8 @@ namespace Report.Model.ReportDB
     /// </summary>
     public class MAccountRpt
     {
+        public const string TableName = "AccountRpt";
+
         public long AccountID { get; set; }
 
         public DateTime RDate { get; set; }
@@ -30,6 +32,8 @@ namespace Report.Model.ReportDB
 
     public class MPlan
     {
+        public const string TableName = "PlanRpt";
+
         public long PlanID { get; set; }
 
         public string PlanName { get; set; }
@@ -51,6 +55,8 @@ namespace Report.Model.ReportDB
 
     public class MGroup
     {
+        public const string TableName = "GroupRpt";
+
         public long PlanID { get; set; }
 
         public string PlanName { get; set; }
@@ -76,6 +82,8 @@ namespace Report.Model.ReportDB
 
     public class MIdeaRpt
     {
+        public const string TableName = "IdeaRpt";
+
         public long PlanID { get; set; }
 
         public string PlanName { get; set; }
@@ -103,6 +111,8 @@ namespace Report.Model.ReportDB
 
     public class MKeyword
     {
+        public const string TableName = "KeywordRpt";
+
         public long PlanID { get; set; }
 
         public string PlanName { get; set; }
@@ -136,6 +146,8 @@ namespace Report.Model.ReportDB
 
     public class MQueryword
     {
+        public const string TableName = "queryword";
+
         public long ID { get; set; }
 
         public string ReportUuid { get; set; }
@@ -179,6 +191,8 @@ namespace Report.Model.ReportDB
 
     public class MSingleQueryword
     {
+        public const string TableName = "SingleQueryword";
+
         public long ID { get; set; }
 
         public string ReportUuid { get; set; }
@@ -220,6 +234,8 @@ namespace Report.Model.ReportDB
 
     public class MAccountRegion
     {
+        public const string TableName = "AccountRegion";
+
         public long PlanID { get; set; }
 
         public string PlanName { get; set; }
@@ -249,6 +265,8 @@ namespace Report.Model.ReportDB
 
     public class MCityReport
     {
+        public const string TableName = "CityReport";
+
         public long PlanID { get; set; }
 
         public string PlanName { get; set; }
@@ -280,6 +298,8 @@ namespace Report.Model.ReportDB
 
     public class MSublinkRpt
     {
+        public const string TableName = "SublinkRpt";
+
         public long PlanID { get; set; }
 
         public string PlanName { get; set; }
@@ -309,6 +329,8 @@ namespace Report.Model.ReportDB
 
     public class MInvalidClick
     {
+        public const string TableName = "InvalidClick";
+
         public long PlanID { get; set; }
 
         public string PlanName { get; set; }
@@ -335,8 +357,18 @@ namespace Report.Model.ReportDB
     /// </summary>
     public class MReportDay
     {
+        public const string TableName = "ReportDay";
+
         public DateTime RDateTime { get; set; }
 
         public long RType { get; set; }
+    }
+
+    /// <summary>
+    /// 凤舞（扩展创意）报告：没有下载它的代码，只有表名
+    /// </summary>
+    public class MFengwuRpt
+    {
+        public const string TableName = "FengwuRpt";
     }
 }

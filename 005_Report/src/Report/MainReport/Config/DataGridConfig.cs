@@ -36,17 +36,17 @@ namespace Report.MainReport.Config
             {
                 // A single descending sort entry. All column objects in this class use
                 // MAccountRpt.TableName, and new entries should use it too.
-                Account.DefaultSort = new List<SqlSort>() { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x26e8), Order = ESqlOrder.Desc, TableName = MAccountRpt.TableName } };
+                Account.DefaultSort = new List<SqlSort>() { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x26e8), Order = ESqlOrder.Desc, TableName = MAccountRpt.TableName } };
                 Account.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MAccountRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8a00), TableName = MAccountRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x304c), TableName = MAccountRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14a6), TableName = MAccountRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14b4), TableName = MAccountRpt.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MAccountRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8a00), TableName = MAccountRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x304c), TableName = MAccountRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14a6), TableName = MAccountRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14b4), TableName = MAccountRpt.TableName }
                 };
-                Account.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MAccountRpt.TableName };
-                Account.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                Account.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MAccountRpt.TableName };
+                Account.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             /// <summary>
@@ -90,17 +90,17 @@ namespace Report.MainReport.Config
             [MethodImpl(MethodImplOptions.NoInlining)]
             static AccountRegion()
             {
-                AccountRegion.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8a16), Order = ESqlOrder.Desc, TableName = MAccountRegion.TableName } };
+                AccountRegion.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x8a16), Order = ESqlOrder.Desc, TableName = MAccountRegion.TableName } };
                 AccountRegion.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MAccountRegion.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14b4), TableName = MAccountRegion.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8a2a), TableName = MAccountRegion.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), TableName = MAccountRegion.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b86), TableName = MAccountRegion.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MAccountRegion.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14b4), TableName = MAccountRegion.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8a2a), TableName = MAccountRegion.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b72), TableName = MAccountRegion.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b86), TableName = MAccountRegion.TableName }
                 };
-                AccountRegion.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MAccountRegion.TableName };
-                AccountRegion.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                AccountRegion.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MAccountRegion.TableName };
+                AccountRegion.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -126,19 +126,19 @@ namespace Report.MainReport.Config
             static CityReport()
             {
                 // Sorts descending on key 0x8a42, a key no other report here sorts on.
-                CityReport.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8a42), Order = ESqlOrder.Desc, TableName = MCityReport.TableName } };
+                CityReport.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x8a42), Order = ESqlOrder.Desc, TableName = MCityReport.TableName } };
                 CityReport.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MCityReport.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14a6), TableName = MCityReport.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14b4), TableName = MCityReport.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8a52), TableName = MCityReport.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8a66), TableName = MCityReport.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), TableName = MCityReport.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b86), TableName = MCityReport.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MCityReport.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14a6), TableName = MCityReport.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14b4), TableName = MCityReport.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8a52), TableName = MCityReport.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8a66), TableName = MCityReport.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b72), TableName = MCityReport.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b86), TableName = MCityReport.TableName }
                 };
-                CityReport.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MCityReport.TableName };
-                CityReport.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                CityReport.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MCityReport.TableName };
+                CityReport.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -166,18 +166,18 @@ namespace Report.MainReport.Config
             {
                 // Plan shares this sort key 0x2b12, while Group, Creative, Keyword, Sublink,
                 // Queryword, SingleQueryword and Fengwu sort on 0x2b72.
-                InvalidateReport.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b12), Order = ESqlOrder.Desc, TableName = MInvalidClick.TableName } };
+                InvalidateReport.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x2b12), Order = ESqlOrder.Desc, TableName = MInvalidClick.TableName } };
                 InvalidateReport.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MInvalidClick.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14b4), TableName = MInvalidClick.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), TableName = MInvalidClick.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b86), TableName = MInvalidClick.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MInvalidClick.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14b4), TableName = MInvalidClick.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b72), TableName = MInvalidClick.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b86), TableName = MInvalidClick.TableName }
                 };
-                InvalidateReport.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MInvalidClick.TableName };
+                InvalidateReport.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MInvalidClick.TableName };
                 // These four report columns share no key with the five-entry list the other
                 // reports use, so code must not assume one column set across all reports.
-                InvalidateReport.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x7610), Resources.ResourceStrings.JGy52pZGDF(0x7620), Resources.ResourceStrings.JGy52pZGDF(0x7658), Resources.ResourceStrings.JGy52pZGDF(0x8a82) };
+                InvalidateReport.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x7610), StringTable.StringTable.GetString(0x7620), StringTable.StringTable.GetString(0x7658), StringTable.StringTable.GetString(0x8a82) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -202,15 +202,15 @@ namespace Report.MainReport.Config
             [MethodImpl(MethodImplOptions.NoInlining)]
             static Plan()
             {
-                Plan.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b12), Order = ESqlOrder.Desc, TableName = MPlan.TableName } };
+                Plan.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x2b12), Order = ESqlOrder.Desc, TableName = MPlan.TableName } };
                 Plan.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MPlan.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), TableName = MPlan.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14b4), TableName = MPlan.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MPlan.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b72), TableName = MPlan.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14b4), TableName = MPlan.TableName }
                 };
-                Plan.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MPlan.TableName };
-                Plan.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                Plan.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MPlan.TableName };
+                Plan.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -236,16 +236,16 @@ namespace Report.MainReport.Config
             static Group()
             {
                 // Key 0x2b72 is the sort key here, and it is not among this report's grid columns.
-                Group.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), Order = ESqlOrder.Desc, TableName = MGroup.TableName } };
+                Group.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x2b72), Order = ESqlOrder.Desc, TableName = MGroup.TableName } };
                 Group.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MGroup.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b12), TableName = MGroup.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b22), TableName = MGroup.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14b4), TableName = MGroup.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MGroup.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b12), TableName = MGroup.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b22), TableName = MGroup.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14b4), TableName = MGroup.TableName }
                 };
-                Group.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MGroup.TableName };
-                Group.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                Group.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MGroup.TableName };
+                Group.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -271,17 +271,17 @@ namespace Report.MainReport.Config
             [MethodImpl(MethodImplOptions.NoInlining)]
             static Creative()
             {
-                Creative.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), Order = ESqlOrder.Desc, TableName = MIdeaRpt.TableName } };
+                Creative.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x2b72), Order = ESqlOrder.Desc, TableName = MIdeaRpt.TableName } };
                 Creative.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MIdeaRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b12), TableName = MIdeaRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b22), TableName = MIdeaRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8a9a), TableName = MIdeaRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14b4), TableName = MIdeaRpt.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MIdeaRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b12), TableName = MIdeaRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b22), TableName = MIdeaRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8a9a), TableName = MIdeaRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14b4), TableName = MIdeaRpt.TableName }
                 };
-                Creative.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MIdeaRpt.TableName };
-                Creative.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                Creative.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MIdeaRpt.TableName };
+                Creative.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -307,19 +307,19 @@ namespace Report.MainReport.Config
             [MethodImpl(MethodImplOptions.NoInlining)]
             static Keyword()
             {
-                Keyword.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), Order = ESqlOrder.Desc, TableName = MKeyword.TableName } };
+                Keyword.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x2b72), Order = ESqlOrder.Desc, TableName = MKeyword.TableName } };
                 Keyword.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MKeyword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b12), TableName = MKeyword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b22), TableName = MKeyword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8aaa), TableName = MKeyword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14b4), TableName = MKeyword.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MKeyword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b12), TableName = MKeyword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b22), TableName = MKeyword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8aaa), TableName = MKeyword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14b4), TableName = MKeyword.TableName }
                 };
-                Keyword.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MKeyword.TableName };
+                Keyword.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MKeyword.TableName };
                 // The first five keys match the list the other reports use, in the same order; the
                 // two extra keys come after them.
-                Keyword.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8), Resources.ResourceStrings.JGy52pZGDF(0x8ac0), Resources.ResourceStrings.JGy52pZGDF(0x8adc) };
+                Keyword.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8), StringTable.StringTable.GetString(0x8ac0), StringTable.StringTable.GetString(0x8adc) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -345,16 +345,16 @@ namespace Report.MainReport.Config
             [MethodImpl(MethodImplOptions.NoInlining)]
             static Sublink()
             {
-                Sublink.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), Order = ESqlOrder.Desc, TableName = MSublinkRpt.TableName } };
+                Sublink.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x2b72), Order = ESqlOrder.Desc, TableName = MSublinkRpt.TableName } };
                 Sublink.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MSublinkRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b12), TableName = MSublinkRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b22), TableName = MSublinkRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8afa), TableName = MSublinkRpt.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MSublinkRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b12), TableName = MSublinkRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b22), TableName = MSublinkRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8afa), TableName = MSublinkRpt.TableName }
                 };
-                Sublink.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MSublinkRpt.TableName };
-                Sublink.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                Sublink.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MSublinkRpt.TableName };
+                Sublink.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -380,14 +380,14 @@ namespace Report.MainReport.Config
             [MethodImpl(MethodImplOptions.NoInlining)]
             static Queryword()
             {
-                Queryword.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), Order = ESqlOrder.Desc, TableName = MQueryword.TableName } };
+                Queryword.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x2b72), Order = ESqlOrder.Desc, TableName = MQueryword.TableName } };
                 // An empty list, not null, so a loop over GridShowColumns for this report runs
                 // zero times instead of throwing.
                 Queryword.GridShowColumns = new List<SqlColumn>();
                 // Unlike the other reports, this index column uses key 0x8b10 rather than 0x89f8,
                 // the same key SingleQueryword uses.
-                Queryword.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8b10), TableName = MQueryword.TableName };
-                Queryword.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                Queryword.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8b10), TableName = MQueryword.TableName };
+                Queryword.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -413,20 +413,20 @@ namespace Report.MainReport.Config
             [MethodImpl(MethodImplOptions.NoInlining)]
             static SingleQueryword()
             {
-                SingleQueryword.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), Order = ESqlOrder.Desc, TableName = MSingleQueryword.TableName } };
+                SingleQueryword.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x2b72), Order = ESqlOrder.Desc, TableName = MSingleQueryword.TableName } };
                 SingleQueryword.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8b10), TableName = MSingleQueryword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8b18), TableName = MSingleQueryword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8a00), TableName = MSingleQueryword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x304c), TableName = MSingleQueryword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b12), TableName = MSingleQueryword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b22), TableName = MSingleQueryword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8a9a), TableName = MSingleQueryword.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x14b4), TableName = MSingleQueryword.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8b10), TableName = MSingleQueryword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8b18), TableName = MSingleQueryword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8a00), TableName = MSingleQueryword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x304c), TableName = MSingleQueryword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b12), TableName = MSingleQueryword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b22), TableName = MSingleQueryword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8a9a), TableName = MSingleQueryword.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x14b4), TableName = MSingleQueryword.TableName }
                 };
-                SingleQueryword.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x8b10), TableName = MSingleQueryword.TableName };
-                SingleQueryword.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                SingleQueryword.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x8b10), TableName = MSingleQueryword.TableName };
+                SingleQueryword.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -452,15 +452,15 @@ namespace Report.MainReport.Config
             static Fengwu()
             {
                 // Sorts descending on key 0x2b72, like the other reports from Group onward.
-                Fengwu.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b72), Order = ESqlOrder.Desc, TableName = MFengwuRpt.TableName } };
+                Fengwu.DefaultSort = new List<SqlSort> { new SqlSort { ColumnName = StringTable.StringTable.GetString(0x2b72), Order = ESqlOrder.Desc, TableName = MFengwuRpt.TableName } };
                 Fengwu.GridShowColumns = new List<SqlColumn>
                 {
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MFengwuRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b12), TableName = MFengwuRpt.TableName },
-                    new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x2b22), TableName = MFengwuRpt.TableName }
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MFengwuRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b12), TableName = MFengwuRpt.TableName },
+                    new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x2b22), TableName = MFengwuRpt.TableName }
                 };
-                Fengwu.IndexColumn = new SqlColumn { ColumnName = Resources.ResourceStrings.JGy52pZGDF(0x89f8), TableName = MFengwuRpt.TableName };
-                Fengwu.ReportColumns = new List<string> { Resources.ResourceStrings.JGy52pZGDF(0x2702), Resources.ResourceStrings.JGy52pZGDF(0x60e8), Resources.ResourceStrings.JGy52pZGDF(0x89a6), Resources.ResourceStrings.JGy52pZGDF(0x897e), Resources.ResourceStrings.JGy52pZGDF(0x26e8) };
+                Fengwu.IndexColumn = new SqlColumn { ColumnName = StringTable.StringTable.GetString(0x89f8), TableName = MFengwuRpt.TableName };
+                Fengwu.ReportColumns = new List<string> { StringTable.StringTable.GetString(0x2702), StringTable.StringTable.GetString(0x60e8), StringTable.StringTable.GetString(0x89a6), StringTable.StringTable.GetString(0x897e), StringTable.StringTable.GetString(0x26e8) };
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
