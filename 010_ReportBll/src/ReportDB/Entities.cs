@@ -1,5 +1,4 @@
 using System;
-using Report.Model;
 
 namespace Report.Model.ReportDB
 {

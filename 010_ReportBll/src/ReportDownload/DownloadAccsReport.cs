@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Report.Model;
 using Report.Model.ReportDB;
 using Pro.QH360API.Services;
 using Pro.QH360API.Model.Response.ReportResponse;
-using Pro.QH360API.Model.Request.ReportRequest;
 using Pro.QH360API.Common;
 using Pro.Common;
 using Report.Bll.Log;

@@ -12,7 +12,6 @@ using Report.Bll.GroupReport;
 using System.Data.Common;
 using Pro.QH360API.Model.Request.ReportRequest;
 using Pro.Common;
-using Report.DataInterface.Basic;
 using Report.Model.CommEnum;
 using Report.Model.SQL.Model;
 using Report.Model.SQL.Enum;

@@ -9,7 +9,6 @@ using Report.Model.CommEnum;
 using Report.Model.Common;
 using Report.Model.ReportDB;
 using Report.Model.SQL.Model;
-using Pro.QH360API.Model.Request;
 using Pro.QH360API.Services;
 using Pro.QH360API.Common;
 using ReportResponse = Pro.QH360API.Model.Response.ReportResponse;

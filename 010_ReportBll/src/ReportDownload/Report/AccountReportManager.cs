@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Pro.QH360API.Model.Request.ReportRequest;
 using System.Data.Common;
 using Report.Model;
-using Pro.QH360API.Model.Request;
 using Pro.Common;
 using System.Threading.Tasks;
 using Report.Bll.BCommons;

@@ -7,7 +7,6 @@ using Report.Model.Common;
 using Report.Model;
 using Report.Model.CommEnum;
 using Report.Model.ReportDB;
-using Report.Model.SQL;
 using Report.Model.SQL.Model;
 using Report.Model.SQL.Enum;
 using System.Threading.Tasks;

@@ -6,11 +6,9 @@ using Pro.QH360API.Model.Request.ReportRequest;
 using Pro.QH360API.Common;
 using Report.Model.ReportDB;
 using Pro.QH360API.Model.Response.ReportResponse;
-using Report.DataInterface.Basic;
 using System.Threading.Tasks;
 using Report.Model.Common;
 using System.Data.Common;
-using System.Collections.Concurrent;
 using Report.Model;
 using Report.Bll.Log;
 
