@@ -5,14 +5,10 @@ using Pro.QH360API.Services;
 using Pro.QH360API.Common;
 using Pro.QH360API.Model.Request.ReportRequest;
 using System.Threading.Tasks;
-using System.Windows;
 using Pro.Common;
-using Report.DataInterface.Basic;
 using Report.Bll.BLLManager;
 using Report.Bll.Log;
-using Report.Bll.QuerywordReport;
 using Report.Model;
-using Report.Model.SQL.Model;
 using Report.Model.SQL.Enum;
 using Report.Model.Common;
 using Report.Model.ReportDB;
@@ -56,10 +52,10 @@ namespace Report.Bll.ReportDownload.Report
                     return;
                 }
 
-                Pro.QH360API.Common.APIAuthHeader apiFac = AuthHeaderFactory.GetAuthHeaderByID(dbKey.Key);
+                Pro.QH360API.Common.APIAuthHeader apiFac = Editor.BLL.Factory.AuthHeaderFactory.GetAuthHeaderByID(dbKey.Key);
                 // Every read and write of this instance goes to database 6, keyed by the account
                 // ID taken from the auth header.
-                _DBKey = new DBKey() { DBType = Model.CommEnum.EDBType.数据库6, Key = apiFac.accountID };
+                _DBKey = new DBKey() { DBType = Model.CommEnum.EDBType.Report, Key = apiFac.accountID };
                 _ReportService = new ReportService(apiFac);
             }
             catch (Exception ex)
@@ -210,7 +206,7 @@ namespace Report.Bll.ReportDownload.Report
                 APIResult result = _ReportService.querywordCount(aClientReportRequest, out _ReportCountType);
                 // The callback fires with ReportOrCount.Count whenever the count call fails. It
                 // also fires when the call succeeds but reports zero pages.
-                if (result.Status == ResultStatus.请求处理成功 && _ReportCountType.totalPage > 0)
+                if (result.Status == ResultStatus.Success && _ReportCountType.totalPage > 0)
                 {
                     List<int> listPage = new List<int>();
                     // Pages are 1-based and inclusive. For example, totalPage 3 requests pages 1,
@@ -238,7 +234,7 @@ namespace Report.Bll.ReportDownload.Report
                             //获取PC数据
                             APIResult _result = _ReportService.queryword(_ClientReportRequest, out clientReportResponse);
 
-                            if (_result.Status == ResultStatus.请求处理成功)
+                            if (_result.Status == ResultStatus.Success)
                             {
                                 if (clientReportResponse != null && clientReportResponse.querywordList != null && clientReportResponse.querywordList.Count > 0)
                                 {
@@ -309,7 +305,7 @@ namespace Report.Bll.ReportDownload.Report
                 {
                     startDate = aStartDate.ToString("yyyy-MM-dd"),
                     endDate = aEndDate.ToString("yyyy-MM-dd"),
-                    type = ReportDeviceType.MOBILE.ToString()
+                    type = ReportDeviceType.Mobile.ToString()
                 };
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType _ReportCountType;
@@ -317,7 +313,7 @@ namespace Report.Bll.ReportDownload.Report
                 APIResult result = _ReportService.querywordCount(aClientReportRequest, out _ReportCountType);
                 // Same rules as the PC path: a failed count, or a count with zero pages, raises
                 // the callback with ReportOrCount.Count.
-                if (result.Status == ResultStatus.请求处理成功 && _ReportCountType.totalPage > 0)
+                if (result.Status == ResultStatus.Success && _ReportCountType.totalPage > 0)
                 {
                     List<int> listPage = new List<int>();
                     for (int i = 1; i <= _ReportCountType.totalPage; i++)
@@ -334,7 +330,7 @@ namespace Report.Bll.ReportDownload.Report
                             {
                                 startDate = aStartDate.ToString("yyyy-MM-dd"),
                                 endDate = aEndDate.ToString("yyyy-MM-dd"),
-                                type = ReportDeviceType.MOBILE.ToString(),
+                                type = ReportDeviceType.Mobile.ToString(),
                                 page = _page
                             };
 
@@ -342,17 +338,17 @@ namespace Report.Bll.ReportDownload.Report
                             //获取移动端数据
                             APIResult _result = _ReportService.queryword(_ClientReportRequest, out clientReportResponse);
 
-                            if (_result.Status == ResultStatus.请求处理成功)
+                            if (_result.Status == ResultStatus.Success)
                             {
                                 if (clientReportResponse != null && clientReportResponse.querywordList != null && clientReportResponse.querywordList.Count > 0)
                                 {
                                     //写入数据
-                                    QuerywordCRUD(DeviceType.MOBILE, clientReportResponse.querywordList, aStartDate, aEndDate);
+                                    QuerywordCRUD(DeviceType.Mobile, clientReportResponse.querywordList, aStartDate, aEndDate);
                                 }
                             }
                             else
                             {
-                                OnAPIFailureCallBack(_result, DeviceType.MOBILE, ReportOrCount.Report);
+                                OnAPIFailureCallBack(_result, DeviceType.Mobile, ReportOrCount.Report);
                                 PrintAPIFailureMessage(_result);
                             }
                         }
@@ -364,7 +360,7 @@ namespace Report.Bll.ReportDownload.Report
                 }
                 else
                 {
-                    OnAPIFailureCallBack(result, DeviceType.MOBILE, ReportOrCount.Count);
+                    OnAPIFailureCallBack(result, DeviceType.Mobile, ReportOrCount.Count);
                     PrintAPIFailureMessage(result);
                 }
             }
