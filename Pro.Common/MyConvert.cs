@@ -19,6 +19,12 @@ namespace Pro.Common
             catch (FormatException) { return 0; }
         }
 
+        public static short ToShort(object aValue)
+        {
+            try { return IsNull(aValue) ? (short)0 : Convert.ToInt16(aValue); }
+            catch (FormatException) { return 0; }
+        }
+
         public static double ToDouble(object aValue)
         {
             try { return IsNull(aValue) ? 0d : Convert.ToDouble(aValue); }

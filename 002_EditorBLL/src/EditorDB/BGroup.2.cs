@@ -410,12 +410,12 @@ namespace Editor.BLL.EditorDB
                 // condition.
                 if (aUUIDs.Count == 1)
                 {
-                    var wUUID = groupDal.GetWhereEqual(ESqlConnectionSign.NULL, MGroup.Table.UUID, aUUIDs[0]);
+                    var wUUID = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, aUUIDs[0]);
                     Wheres.Add(wUUID);
                 }
                 else
                 {
-                    var wUUID = groupDal.GetWhereContain(ESqlConnectionSign.NULL, MGroup.Table.UUID, aUUIDs);
+                    var wUUID = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aUUIDs);
                     Wheres.Add(wUUID);
                 }
                 return GetList(aKey, Wheres, null, null, aColumns);
@@ -450,12 +450,12 @@ namespace Editor.BLL.EditorDB
                 // A single ID uses an equality condition, and several IDs use a contain condition.
                 if (aUUIDs.Count == 1)
                 {
-                    var wUUID = groupDal.GetWhereEqual(ESqlConnectionSign.NULL, MGroup.Table.ID, aUUIDs[0]);
+                    var wUUID = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.ID, aUUIDs[0]);
                     Wheres.Add(wUUID);
                 }
                 else
                 {
-                    var wUUID = groupDal.GetWhereContain(ESqlConnectionSign.NULL, MGroup.Table.ID, aUUIDs);
+                    var wUUID = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.ID, aUUIDs);
                     Wheres.Add(wUUID);
                 }
                 return GetList(aKey, Wheres, null, null, aColumns);
@@ -499,12 +499,12 @@ namespace Editor.BLL.EditorDB
                             // union command has to return them. If it does not, the reader throws
                             // and the method returns null. A database NULL leaves PName or PPause
                             // at its default.
-                            значение = dr[SPlan.Table.Name];
+                            значение = dr["PName"];
                             if (DBNull.Value != значение)
                             {
                                 ModelItem.PName = значение.ToString();
                             }
-                            значение = dr[SPlan.Table.Pause];
+                            значение = dr["PPause"];
                             if (DBNull.Value != значение)
                             {
                                 // The pause value is read as a short and widened to int before the

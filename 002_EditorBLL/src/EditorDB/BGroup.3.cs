@@ -4,18 +4,13 @@ namespace Editor.BLL.EditorDB
     using Editor.DalInterface.Basic;
     using Editor.DalInterface.EditorDB;
     using Pro.Common;
-    using Pro.Common.Helper;
     using Editor.BLL.Factory;
-    using Editor.BLL.Sys;
     using Editor.Domain;
     using Editor.Domain.Common;
-    using Editor.Domain.Common.EnumHelper;
-    using Editor.Domain.Common.Json;
     using Editor.Domain.Common.Report;
     using Editor.Domain.CommEnum;
     using Editor.Domain.EditorDB;
     using Editor.Domain.SQL.Model;
-    using Editor.Domain.Tree;
     using System;
     using System.Collections.Generic;
     using System.Data.Common;
@@ -40,12 +35,12 @@ namespace Editor.BLL.EditorDB
                 // filter.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere item = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, "t.GID", aUUIDs[0]);
+                    SqlWhere item = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group.UUID, aUUIDs[0]);
                     wheres.Add(item);
                 }
                 else
                 {
-                    SqlWhere item = groupDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, "t.GID", aUUIDs);
+                    SqlWhere item = groupDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group.UUID, aUUIDs);
                     wheres.Add(item);
                 }
                 return GetListUnion(aKey, wheres, null, null, aColumns);
@@ -149,12 +144,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere item = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, "t.GID", aUUIDs[0]);
+                    SqlWhere item = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group.UUID, aUUIDs[0]);
                     wheres.Add(item);
                 }
                 else
                 {
-                    SqlWhere item = groupDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, "t.GID", aUUIDs);
+                    SqlWhere item = groupDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group.UUID, aUUIDs);
                     wheres.Add(item);
                 }
                 return GetListFull(aKey, wheres, aRecordReportFilter, null, null, aColumns);
@@ -176,7 +171,7 @@ namespace Editor.BLL.EditorDB
                 // Only GID is selected, with no where, sort or group, so every row's id is
                 // returned.
                 SqlColumn item = new SqlColumn {
-                    ColumnName = "GID"
+                    ColumnName = JW_Group.ID
                 };
                 DbCommand cmd = groupDal.GetSelectCommand(helper.Conn, null, null, null, new SqlColumn[] { item });
                 using (DbDataReader reader = groupDal.ExecuteReader(cmd))
@@ -185,7 +180,7 @@ namespace Editor.BLL.EditorDB
                     {
                         while (reader.Read())
                         {
-                            long num = MyConvert.ToLong(reader["GID"]);
+                            long num = MyConvert.ToLong(reader[JW_Group.ID]);
                             list.Add(num);
                         }
                     }
@@ -216,7 +211,7 @@ namespace Editor.BLL.EditorDB
                     Key = aAccountID.ToString()
                 };
                 List<SqlWhere> wheres = new List<SqlWhere>();
-                SqlWhere item = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, "GID", ID);
+                SqlWhere item = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group.ID, ID);
                 wheres.Add(item);
                 List<MGroup> listUnion = GetListUnion(key, wheres, null, null, null);
                 // Only the first matching row is used.

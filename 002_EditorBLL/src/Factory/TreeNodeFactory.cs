@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.CommEnum;
 using Pro.Common;
 using Editor.Domain.Common;
@@ -68,7 +68,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -89,7 +89,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -105,7 +105,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -126,7 +126,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -142,7 +142,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -157,7 +157,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -177,7 +177,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -193,7 +193,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -212,7 +212,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         
@@ -232,7 +232,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -248,7 +248,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -269,7 +269,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -288,7 +288,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 

@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SQLite;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using Editor.DalInterface.Basic;
 using Editor.DalSQLite.Manager;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
@@ -81,10 +84,62 @@ namespace Editor.DalSQLite.Basic
 
         public DbCommand GetSelectCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns)
         {
+            return this.GetSelectFromCommand(aConn, Quote(_TableName), new string[0], aWheres, aSorts, aGroups, aColumns);
+        }
+
+        /// <summary>
+        /// 调用方给出的 SQL 文本与参数
+        /// </summary>
+        public DbCommand GetCustomCommand(DbConnection aConn, string aSql, DbParameter[] aParameters)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            _Comm.CommandText = aSql;
+            if (aParameters != null)
+            {
+                _Comm.Parameters.AddRange(aParameters);
+            }
+            return _Comm;
+        }
+
+        /// <summary>
+        /// 带上级名称的查询：计划名 PName、计划暂停 PPause（有 PlanUUID 列的表），
+        /// 单元名 GName、单元暂停 GPause（有 GroupUUID 列的表）；其余同 GetSelectCommand
+        /// </summary>
+        public DbCommand GetSelectUnionCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns)
+        {
+            List<string> _Extra = new List<string>();
+            return this.GetSelectFromCommand(aConn, this.UnionSource(_Extra), _Extra.ToArray(), aWheres, aSorts, aGroups, aColumns);
+        }
+
+        /// <summary>
+        /// 带上级名称与报表数据的查询：报表库（同名的 EditorReport 库，附加为 rpt）中
+        /// JW_表名Rpt 按 ID 汇总日期范围内（设备为 All 时不分设备）的展示、点击、消费，
+        /// 得 RImpression、RClick、RCost、RCpc、RCtr
+        /// </summary>
+        public DbCommand GetSelectFullCommand(DbConnection aConn, DateTime aStartDate, DateTime aEndDate, EDeviceType aDeviceType, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns)
+        {
+            AttachReport(aConn);
+            List<string> _Extra = new List<string>();
+            string _Source = this.UnionSource(_Extra) + " LEFT JOIN (SELECT \"ID\" AS RID, SUM(\"Impression\") AS RImpression, SUM(\"Click\") AS RClick, SUM(\"Cost\") AS RCost,"
+                + " CASE WHEN SUM(\"Click\") > 0 THEN SUM(\"Cost\") / SUM(\"Click\") END AS RCpc,"
+                + " CASE WHEN SUM(\"Impression\") > 0 THEN SUM(\"Click\") * 1.0 / SUM(\"Impression\") END AS RCtr"
+                + " FROM rpt." + Quote(_TableName + "Rpt") + " WHERE \"ReportDate\" >= @rStart AND \"ReportDate\" <= @rEnd AND (@rDevice = @rAll OR \"DeviceType\" = @rDevice)"
+                + " GROUP BY \"ID\") AS R ON R.RID = " + Quote(_TableName) + ".\"ID\"";
+            _Extra.AddRange(new string[] { "RImpression", "RClick", "RCost", "RCpc", "RCtr" });
+            DbCommand _Comm = this.GetSelectFromCommand(aConn, _Source, _Extra.ToArray(), aWheres, aSorts, aGroups, aColumns);
+            AddParameter(_Comm, "rStart", aStartDate.Date);
+            AddParameter(_Comm, "rEnd", aEndDate.Date);
+            AddParameter(_Comm, "rDevice", (long)aDeviceType);
+            AddParameter(_Comm, "rAll", (long)EDeviceType.All);
+            return _Comm;
+        }
+
+        private DbCommand GetSelectFromCommand(DbConnection aConn, string aSource, string[] aExtra, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, SqlColumn[] aColumns)
+        {
             DbCommand _Comm = NewCommand(aConn);
             StringBuilder _Sql = new StringBuilder("SELECT ");
-            _Sql.Append(aColumns == null || aColumns.Length == 0 ? "*" : string.Join(", ", aColumns.Select(aColumn => Quote(aColumn.TableName, aColumn.ColumnName))));
-            _Sql.Append(" FROM ").Append(Quote(_TableName));
+            _Sql.Append(aColumns == null || aColumns.Length == 0 ? "*" : string.Join(", ", aColumns.Select(aColumn => Quote(aColumn.TableName, aColumn.ColumnName)).Concat(aExtra)));
+            _Sql.Append(" FROM ").Append(aSource);
             _Sql.Append(this.WhereText(_Comm, aWheres, aGroups));
             if (aSorts != null && aSorts.Count > 0)
             {
@@ -92,6 +147,66 @@ namespace Editor.DalSQLite.Basic
             }
             _Comm.CommandText = _Sql.ToString();
             return _Comm;
+        }
+
+        /// <summary>
+        /// 本表连同上级名称的子查询，以本表名为别名（列名与表名限定都照旧可用）
+        /// </summary>
+        private string UnionSource(List<string> aExtra)
+        {
+            bool _HasPlan = _Columns.Contains("PlanUUID");
+            bool _HasGroup = _Columns.Contains("GroupUUID");
+            if (!_HasPlan)
+            {
+                return Quote(_TableName);
+            }
+            StringBuilder _Sql = new StringBuilder("(SELECT t.*, p.\"Name\" AS PName, p.\"Pause\" AS PPause");
+            aExtra.AddRange(new string[] { "PName", "PPause" });
+            if (_HasGroup)
+            {
+                _Sql.Append(", g.\"Name\" AS GName, g.\"Pause\" AS GPause");
+                aExtra.AddRange(new string[] { "GName", "GPause" });
+            }
+            _Sql.Append(" FROM ").Append(Quote(_TableName)).Append(" AS t LEFT JOIN \"JW_Plan\" AS p ON p.\"UUID\" = t.\"PlanUUID\"");
+            if (_HasGroup)
+            {
+                _Sql.Append(" LEFT JOIN \"JW_Group\" AS g ON g.\"UUID\" = t.\"GroupUUID\"");
+            }
+            return _Sql.Append(") AS ").Append(Quote(_TableName)).ToString();
+        }
+
+        /// <summary>
+        /// 把同一账户的报表库附加为 rpt（已附加则不再附加；库文件不在则由模板建立）
+        /// </summary>
+        private static void AttachReport(DbConnection aConn)
+        {
+            string _MainPath = null;
+            using (DbCommand _List = NewCommand(aConn))
+            {
+                _List.CommandText = "PRAGMA database_list";
+                using (DbDataReader _Reader = _List.ExecuteReader())
+                {
+                    while (_Reader.Read())
+                    {
+                        if (_Reader.GetString(1) == "rpt")
+                        {
+                            return;
+                        }
+                        if (_Reader.GetString(1) == "main")
+                        {
+                            _MainPath = _Reader.GetString(2);
+                        }
+                    }
+                }
+            }
+            DBKey _ReportKey = new DBKey() { DBType = EDBType.EditorReport, Key = Path.GetFileNameWithoutExtension(_MainPath) };
+            DBFileManager.InitDatabase(_ReportKey);
+            using (DbCommand _Attach = NewCommand(aConn))
+            {
+                _Attach.CommandText = "ATTACH DATABASE @path AS rpt";
+                AddParameter(_Attach, "path", DBFileManager.GetDatabasePath(_ReportKey));
+                _Attach.ExecuteNonQuery();
+            }
         }
         #endregion
 

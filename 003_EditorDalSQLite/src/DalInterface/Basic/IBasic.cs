@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using Editor.Domain.CommEnum;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
@@ -20,6 +22,12 @@ namespace Editor.DalInterface.Basic
         DbCommand GetUpdateCommand(DbConnection aConn, List<SqlWhere> aWheres, params string[] aValueColumns);
 
         DbCommand GetSelectCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns);
+
+        DbCommand GetCustomCommand(DbConnection aConn, string aSql, DbParameter[] aParameters);
+
+        DbCommand GetSelectUnionCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns);
+
+        DbCommand GetSelectFullCommand(DbConnection aConn, DateTime aStartDate, DateTime aEndDate, EDeviceType aDeviceType, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns);
         #endregion
 
         #region 条件
