@@ -7,7 +7,7 @@ namespace Pro.Common
     /// </summary>
     public static class MyConvert
     {
-        public static long ToLong(object aValue)
+        public static long ToLong(this object aValue)
         {
             try { return IsNull(aValue) ? 0L : Convert.ToInt64(aValue); }
             catch (FormatException) { return 0L; }

@@ -23,6 +23,7 @@ namespace Enterprise.Tests
     /// The editor's local account databases: open/create from the template, rows through the B-classes, locking.
     /// Every database lives under a temp folder (EditorConfig.SysBaseFilePath).
     /// </summary>
+    [Collection("EditorDb")]
     public class EditorDbTests : IDisposable
     {
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "editordb-" + Guid.NewGuid().ToString("N"));

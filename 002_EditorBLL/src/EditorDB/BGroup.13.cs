@@ -1,6 +1,4 @@
 using Pro.Common;
-using Pro.Common.Auth;
-using Pro.Common.Expression;
 using Editor.BLL.Factory;
 using Editor.Domain.EditorDB;
 using Editor.Domain.CommEnum;
@@ -9,7 +7,6 @@ using Editor.Domain.Config;
 using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.SQL.Model.EditorDB;
 using Editor.DalInterface.Basic;
 using Editor.DalInterface.EditorDB;
 using System;

@@ -13,7 +13,6 @@ namespace Editor.BLL.EditorDB
 	using Editor.Domain.CommEnum;
 	using Editor.BLL.Factory;
 	using Pro.Common;
-	using AppServices2;
 	
 	public partial class BGroup
 	{

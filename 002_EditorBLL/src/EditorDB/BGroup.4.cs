@@ -6,7 +6,6 @@ using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
-using AppServices2;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;

@@ -8,7 +8,6 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 
-using AppServices2;
 using Pro.Common;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;

@@ -7,7 +7,6 @@ using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
-using Editor.Domain.SQL.Factory;
 using Editor.Domain.SQL.Model;
 using System;
 using System.Collections.Concurrent;

@@ -15,7 +15,6 @@ using Pro.Common;
 using Editor.Domain.Error;
 using Editor.BLL.Validate;
 using Editor.Domain.Config;
-using AppServices2;
 
 namespace Editor.BLL.EditorDB
 {

@@ -8,27 +8,17 @@ using System.Runtime.CompilerServices;
 
 using Editor.Domain.SQL.Model;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Common;
 
-using Editor.Domain.EditorPlan;
 using Editor.Domain.Common;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
 
-using Editor.Domain.SQL.Helper;
-using Editor.Domain.WKT.Helper;
-using Editor.Domain.Plan;
 using Editor.BLL.Factory;
 
-using Editor.Domain.PGSQL;
-using Editor.Domain.Help.ImportExport.Common;
 using Editor.Domain.Config;
 using Privonex.MainSDK;
-using Editor.Domain.Tracking.History;
 using Pro.Common;
-using Editor.BLL.Inner;
 
-using Editor.Domain.Dal;
 
 namespace Editor.BLL.EditorDB
 {

@@ -11,10 +11,8 @@ using Editor.Domain.Config;
 using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.Log;
 using Pro.QH360API.Model;
 using Editor.BLL.EditorLog;
-using log4net;
 
 namespace Editor.BLL.EditorDB
 {

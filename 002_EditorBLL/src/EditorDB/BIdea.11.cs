@@ -8,7 +8,6 @@ using System.Data.Common;
 using System.Text.RegularExpressions;
 using System.Collections.Concurrent;
 using Pro.Common;
-using Pro.CsvToModelHelper;
 using Editor.Domain;
 using Editor.Domain.Error;
 using Editor.Domain.CommEnum;
@@ -21,14 +20,6 @@ using Editor.BLL.Factory;
 using Editor.BLL.Validate;
 using Editor.DalInterface.EditorDB;
 using Editor.Domain.EditorDB;
-using Editor.Domain.EditorDB.FG;
-using Editor.DalInterface.SysDB;
-using Editor.Domain.SysDB;
-using Editor.Domain.SysDB.FG;
-using Editor.Domain.Server;
-using Editor.DalInterface.OnLine;
-using Editor.Domain.OnLine;
-using Editor.Domain.OnLine.FG;
 
 namespace Editor.BLL.EditorDB
 {

@@ -47,106 +47,106 @@ namespace Editor.BLL.EditorDB
                     {
                         switch (item)
                         {
-                            case SqlColumn.UUID:
+                            case JW_Idea.UUID:
                                 aSource.UUID = aValue.UUID;
                                 break;
-                            case SqlColumn.ID:
+                            case JW_Idea.ID:
                                 aSource.ID = aValue.ID;
                                 break;
-                            case SqlColumn.PlanUUID:
+                            case JW_Idea.PlanUUID:
                                 aSource.PlanUUID = aValue.PlanUUID;
                                 break;
-                            case SqlColumn.PlanID:
+                            case JW_Idea.PlanID:
                                 aSource.PlanID = aValue.PlanID;
                                 break;
-                            case SqlColumn.GroupUUID:
+                            case JW_Idea.GroupUUID:
                                 aSource.GroupUUID = aValue.GroupUUID;
                                 break;
-                            case SqlColumn.GroupID:
+                            case JW_Idea.GroupID:
                                 aSource.GroupID = aValue.GroupID;
                                 break;
-                            case SqlColumn.ConflictsStatus:
+                            case JW_Idea.ConflictsStatus:
                                 aSource.ConflictsStatus = aValue.ConflictsStatus;
                                 break;
-                            case SqlColumn.RepeatStatus:
+                            case JW_Idea.RepeatStatus:
                                 aSource.RepeatStatus = aValue.RepeatStatus;
                                 break;
-                            case SqlColumn.OnlineStatus:
+                            case JW_Idea.OnlineStatus:
                                 aSource.OnlineStatus = aValue.OnlineStatus;
                                 break;
-                            case SqlColumn.MobileOnlineStatus:
+                            case JW_Idea.MobileOnlineStatus:
                                 aSource.MobileOnlineStatus = aValue.MobileOnlineStatus;
                                 break;
-                            case SqlColumn.LocalStatus:
+                            case JW_Idea.LocalStatus:
                                 aSource.LocalStatus = aValue.LocalStatus;
                                 break;
-                            case SqlColumn.Tag:
+                            case JW_Idea.Tag:
                                 aSource.Tag = aValue.Tag;
                                 break;
-                            case SqlColumn.TagBak:
+                            case JW_Idea.TagBak:
                                 aSource.TagBak = aValue.TagBak;
                                 break;
-                            case SqlColumn.Title:
+                            case JW_Idea.Title:
                                 aSource.Title = aValue.Title;
                                 break;
-                            case SqlColumn.TitleBak:
+                            case JW_Idea.TitleBak:
                                 aSource.TitleBak = aValue.TitleBak;
                                 break;
-                            case SqlColumn.Desc1:
+                            case JW_Idea.Desc1:
                                 aSource.Desc1 = aValue.Desc1;
                                 break;
-                            case SqlColumn.Desc1Bak:
+                            case JW_Idea.Desc1Bak:
                                 aSource.Desc1Bak = aValue.Desc1Bak;
                                 break;
-                            case SqlColumn.Desc2:
+                            case JW_Idea.Desc2:
                                 aSource.Desc2 = aValue.Desc2;
                                 break;
-                            case SqlColumn.Desc2Bak:
+                            case JW_Idea.Desc2Bak:
                                 aSource.Desc2Bak = aValue.Desc2Bak;
                                 break;
-                            case SqlColumn.MobileVisitUrl:
+                            case JW_Idea.MobileVisitUrl:
                                 aSource.MobileVisitUrl = aValue.MobileVisitUrl;
                                 break;
-                            case SqlColumn.MobileVisitUrlBak:
+                            case JW_Idea.MobileVisitUrlBak:
                                 aSource.MobileVisitUrlBak = aValue.MobileVisitUrlBak;
                                 break;
-                            case SqlColumn.VisitUrl:
+                            case JW_Idea.VisitUrl:
                                 aSource.VisitUrl = aValue.VisitUrl;
                                 break;
-                            case SqlColumn.VisitUrlBak:
+                            case JW_Idea.VisitUrlBak:
                                 aSource.VisitUrlBak = aValue.VisitUrlBak;
                                 break;
-                            case SqlColumn.MobileShowUrl:
+                            case JW_Idea.MobileShowUrl:
                                 aSource.MobileShowUrl = aValue.MobileShowUrl;
                                 break;
-                            case SqlColumn.MobileShowUrlBak:
+                            case JW_Idea.MobileShowUrlBak:
                                 aSource.MobileShowUrlBak = aValue.MobileShowUrlBak;
                                 break;
-                            case SqlColumn.ShowUrl:
+                            case JW_Idea.ShowUrl:
                                 aSource.ShowUrl = aValue.ShowUrl;
                                 break;
-                            case SqlColumn.ShowUrlBak:
+                            case JW_Idea.ShowUrlBak:
                                 aSource.ShowUrlBak = aValue.ShowUrlBak;
                                 break;
-                            case SqlColumn.Pause:
+                            case JW_Idea.Pause:
                                 aSource.Pause = aValue.Pause;
                                 break;
-                            case SqlColumn.PauseBak:
+                            case JW_Idea.PauseBak:
                                 aSource.PauseBak = aValue.PauseBak;
                                 break;
-                            case SqlColumn.Repeat:
+                            case JW_Idea.Repeat:
                                 aSource.Repeat = aValue.Repeat;
                                 break;
-                            case SqlColumn.RepeatBak:
+                            case JW_Idea.RepeatBak:
                                 aSource.RepeatBak = aValue.RepeatBak;
                                 break;
-                            case SqlColumn.LastUpdateTime:
+                            case JW_Idea.LastUpdateTime:
                                 aSource.LastUpdateTime = aValue.LastUpdateTime;
                                 break;
-                            case SqlColumn.IsMedical:
+                            case JW_Idea.IsMedical:
                                 aSource.IsMedical = aValue.IsMedical;
                                 break;
-                            case SqlColumn.IsMedicalBak:
+                            case JW_Idea.IsMedicalBak:
                                 aSource.IsMedicalBak = aValue.IsMedicalBak;
                                 break;
                         }
@@ -422,12 +422,12 @@ namespace Editor.BLL.EditorDB
                 // condition. Both select the same rows.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.And, SqlColumn.UUID, aUUIDs[0]);
+                    SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.UUID, aUUIDs[0]);
                     aWheres.Add(aWhereEqual);
                 }
                 else
                 {
-                    SqlWhere aWhereContain = ideaDal.GetWhereContain(ESqlConnectionSign.And, SqlColumn.UUID, aUUIDs);
+                    SqlWhere aWhereContain = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, aUUIDs);
                     aWheres.Add(aWhereContain);
                 }
                 // No sort is passed, so rows come back in database order, not in the order of

@@ -17,7 +17,6 @@ using Editor.DalSQLite;
 using Pro.Common;
 using Editor.BLL.Factory;
 using Editor.Domain.SQL.Enum;
-using Pro.Common.Helper;
 using Pro.QH360API.Model;
 
 namespace Editor.BLL.EditorDB

@@ -1,16 +1,11 @@
-using Editor.DalFactory;
 using Editor.Domain.Common;
-using Editor.Domain.Tools;
 using Editor.Domain.Error;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
-using Pro.Framework;
-using SCore;
 using Editor.Domain.Config;
 using Editor.BLL.Validate;
 using Editor.BLL.Factory;
-using AppServices2;
 using System.Collections.Concurrent;
 using System.Data.Common;
 using System.Linq;

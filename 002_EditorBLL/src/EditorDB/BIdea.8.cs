@@ -5,7 +5,6 @@ using Editor.Domain.Config;
 using Editor.Domain.Common;
 using Editor.Domain;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Constant;
 using System.Text.RegularExpressions;
 using System.Linq;
 using System.Threading.Tasks;

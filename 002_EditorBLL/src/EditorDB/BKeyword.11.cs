@@ -4,25 +4,16 @@ using System.Data.Common;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Controls;
-using AppServices2;
 using Editor.BLL.Factory;
 using Editor.DalInterface;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Json;
-using Editor.Domain.Pro.TXT;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Frame.ViewModel;
-using Editor.SpaceInit;
 using Pro.Common;
 using Editor.Domain;
-using Editor.Domain.SQLite;
-using Pro.QHPlatfrom.QHSoji.QHSojiDomain.WordDomain;
-using Editor.Domain.EditorDB.Frame;
-using Editor.Domain.SQL.Frame;
 
 namespace Editor.BLL.EditorDB
 {

@@ -6,18 +6,14 @@ using System.Data.Common;
 using System.Collections.Concurrent;
 
 using Pro.Common;
-using AppServices2;
 using Editor.BLL.Factory;
-using Editor.BLL.CheckRank;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
-using Editor.Domain.Common.Quote;
 using Editor.Domain.SQL;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Config;
-using Editor.BLL.GridIndex;
 
 namespace Editor.BLL.EditorDB
 {

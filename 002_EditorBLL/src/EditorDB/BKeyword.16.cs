@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using Editor.BLL.Edit;
 using Editor.BLL.Factory;
-using Editor.BLL.Valid;
 using Editor.Domain;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
@@ -17,7 +15,6 @@ using Editor.Domain.SQL.Enum;
 using Pro.Common;
 using Editor.BLL.Validate;
 using Editor.Domain.Config;
-using Editor.BLL.Structure;
 
 namespace Editor.BLL.EditorDB
 {

@@ -16,8 +16,6 @@ using Editor.Domain.SQL.Enum;
 using Editor.Domain.EditorDB;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Error;
-using ConditionBuilding;
-using AppServices2;
 
 namespace Editor.BLL.EditorDB
 {

@@ -7,14 +7,12 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Editor.BLL.Factory;
-using Editor.BLL.PublicBridge;
 using Editor.BLL.Validate;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
-using Editor.Domain.SQL.Condition;
 using Editor.Domain.SQL.Model;
 
 namespace Editor.BLL.EditorDB

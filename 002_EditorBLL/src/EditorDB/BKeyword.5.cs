@@ -10,22 +10,15 @@ using System.Threading;
 using System.Threading.Tasks;
 using Editor.BLL.Factory;
 using Editor.BLL.Validate;
-using Editor.Domain.BurstData;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
-using Editor.Domain.MainTree;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.DalInterface.CommDB;
 using Editor.DalInterface.EditorDB;
-using Editor.DalInterface.Repaire;
-using Editor.DalInterface.RPT;
 using Pro.Common;
-using Pro.Common.CheckRankApi;
-using Editor.BLL.CheckRank;
 
 namespace Editor.BLL.EditorDB
 {

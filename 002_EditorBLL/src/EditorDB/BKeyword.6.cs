@@ -1,16 +1,13 @@
-using AppServices2;
 using Editor.BLL.Factory;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Report;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Enum;
 using Editor.Domain.Setting;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
-using Pro.Common.ProException;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -19,8 +16,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Editor.DalInterface.EditorDB;
-using Editor.Domain.Enum.EditorDB;
-using Pro.Common.ProData;
 
 
 namespace Editor.BLL.EditorDB

@@ -13,7 +13,6 @@ using System.Data.Common;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
-using Editor.BLL.SubLogical;
 using System.Text.RegularExpressions;
 
 namespace Editor.BLL.EditorDB

@@ -1,4 +1,3 @@
-using AppServices2;
 using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
 using Editor.DalInterface.EditorDB;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Editor.DalFactory;
 using Editor.DalInterface;
 using Editor.DalInterface.Basic;
 using Editor.DalSQLite;

@@ -11,7 +11,6 @@ using Editor.DalInterface.Basic;
 using System.Data.Common;
 using Editor.Domain.Config;
 using Pro.Common;
-using AppServices2;
 
 namespace Editor.BLL.EditorDB
 {

@@ -10,12 +10,10 @@ using Editor.Domain.SQL.Enum;
 using System.Data.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Error;
-using Editor.BLL.EditorDB.LocalStatus;
 using Editor.BLL.Validate;
 using Editor.BLL.Factory;
 using Pro.Common;
 using Editor.Domain.Config;
-using Editor.BLL.Common;
 
 namespace Editor.BLL.EditorDB
 {

@@ -4,7 +4,6 @@ using Editor.Domain.Config;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Error;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Constant;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Editor.DalInterface.EditorDB;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Text.RegularExpressions;
-using AppServices2;
 using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
 using Editor.Domain.Common;

@@ -7,17 +7,14 @@ using System.Threading.Tasks;
 
 using Pro.Common;
 
-using AppServices2;
 using Editor.DalInterface;
 using Editor.DalSQLite;
 using Editor.Domain;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.Error;
-using Editor.Domain.HaoGenerate;
 using Editor.Domain.CommEnum;
 using Editor.BLL.Factory;
-using Editor.Domain.CommFunc;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;

@@ -9,18 +9,12 @@ using Editor.DalInterface;
 using Editor.DalInterface.Basic;
 using Editor.Domain.SQL;
 using Editor.Domain.SQL.Enum;
-using Editor.Domain.Common.Module;
 using Editor.Domain.Common.Report;
 using Pro.Common;
 using Editor.Domain.SQL.Model;
 using System.Runtime.CompilerServices;
-using Editor.Domain.Common.Res;
-using Editor.Domain.Common.Element;
 using System.Windows;
-using Editor.Domain.Common.Task;
 using System.Collections.Concurrent;
-using Editor.Domain.EditorDB.View;
-using Editor.Domain.EditorDBReport;
 using Editor.Domain;
 
 namespace Editor.BLL.EditorDB
@@ -88,12 +82,12 @@ namespace Editor.BLL.EditorDB
                 // Either way, only plans whose UUID is in the list are returned.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, MPlan.FN_UUID, aUUIDs[0]);
+                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs[0]);
                     wheres.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, MPlan.FN_UUID, aUUIDs);
+                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs);
                     wheres.Add(aWhere);
                 }
                 // The inner overload logs its own errors and returns null. This catch only covers
@@ -120,12 +114,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 if (aIDs.Count == 1)
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, MPlan.FN_ID, aIDs[0]);
+                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, JW_Plan.ID, aIDs[0]);
                     wheres.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, MPlan.FN_ID, aIDs);
+                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, JW_Plan.ID, aIDs);
                     wheres.Add(aWhere);
                 }
                 List<long> ms = new List<long>();
@@ -133,7 +127,7 @@ namespace Editor.BLL.EditorDB
                 DBHelper helper = new DBHelper(aKey);
                 // Only the UUID column is selected, so the reader holds no other fields.
                 DbCommand cmd = PlanDal.GetSelectCommand(helper.Conn, wheres, null, null,
-                    new SqlColumn() { ColumnName = MPlan.FN_UUID, TableName = JW_Plan.TableName }
+                    new SqlColumn() { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName }
                     );
                 using (DbDataReader dr = (PlanDal as IBasic).ExecuteReader(cmd))
                 {
@@ -143,7 +137,7 @@ namespace Editor.BLL.EditorDB
                         {
                             // Rows whose UUID is NULL are skipped, so the result can be shorter
                             // than aIDs. Its order follows the reader, not the order of aIDs.
-                            object value = dr[MPlan.FN_UUID];
+                            object value = dr[JW_Plan.UUID];
                             if (value != DBNull.Value)
                             {
                                 ms.Add(value.ToLong());
@@ -208,12 +202,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, MPlan.FN_UUID, aUUIDs[0]);
+                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs[0]);
                     wheres.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, MPlan.FN_UUID, aUUIDs);
+                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs);
                     wheres.Add(aWhere);
                 }
                 return GetListUnion(aKey, wheres, null, null, aColumns);
@@ -312,12 +306,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, MPlan.FN_UUID, aUUIDs[0]);
+                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs[0]);
                     wheres.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, MPlan.FN_UUID, aUUIDs);
+                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs);
                     wheres.Add(aWhere);
                 }
                 return GetListFull(aKey, wheres, aRecordReportFilter, null, null, aColumns);

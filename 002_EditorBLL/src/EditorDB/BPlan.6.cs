@@ -7,16 +7,11 @@ using Editor.Domain.Error;
 using Editor.Domain.CommEnum;
 
 using Editor.Domain.Common;
-using Editor.Domain.BLLEnum;
 using Editor.Domain.EditorDB;
 using Editor.BLL.Factory;
-using Editor.DalSQLite.Factory;
 using Editor.Domain.SQL.Model;
 using Editor.BLL.Validate;
 using Editor.Domain.Config;
-using HB.FrameWork;
-using JiShuZhongXin;
-using AppServices2;
 
 namespace Editor.BLL.EditorDB
 {

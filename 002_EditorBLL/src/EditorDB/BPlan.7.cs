@@ -21,9 +21,6 @@ using Editor.DalSQLite.Basic;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.EditorDB;
 using Pro.Common;
-using Pro.Common.Enum;
-using Pro.Common.File;
-using Editor.Domain.IdEntity;
 
 namespace Editor.BLL.EditorDB
 {

@@ -3,20 +3,12 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using AppServices2;
 using Editor.BLL.Factory;
-using Editor.BLL.NodeEdit;
-using Editor.Domain.Assist;
-using Editor.Domain.CodeChannel;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Assist;
-using Editor.Domain.SQL.EditorDB;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.Tree;
-using Jw.Common.Comm;
 
 namespace Editor.BLL.EditorDB
 {

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Common.Report;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Model;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The editor's business classes over an account database: grid loading with parent names and report figures.
+    /// Shares the static database paths with EditorDbTests, so it runs in the same collection.
+    /// </summary>
+    [Collection("EditorDb")]
+    public class EditorEditTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "editoredit-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
+        private readonly DbConnection _Conn;
+
+        public EditorEditTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+        }
+
+        public void Dispose()
+        {
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            DalFactory.DBManager.DBConn.DeleteDatabase(new DBKey() { DBType = EDBType.EditorReport, Key = this._Key.Key });
+            Directory.Delete(this._Dir, true);
+        }
+
+        [Fact]
+        public void GroupGridLoadData_KeepsCallerOrder_AndCarriesPlanNameAndPause()
+        {
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, Name = "plan", Pause = EPause.pause } });
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 10, PlanUUID = 1, Name = "g10" }, new MGroup() { UUID = 11, PlanUUID = 1, Name = "g11" } });
+
+            List<object> _Rows = BGroup.GridLoadData(this._Key, new List<long>() { 11, 10 }, new GridReportFilter(), new SqlColumn[] { new SqlColumn() { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName }, new SqlColumn() { ColumnName = JW_Group.Name, TableName = JW_Group.TableName } });
+
+            Assert.Equal(new[] { "g11", "g10" }, _Rows.ConvertAll(aRow => ((MGroup)aRow).Name));
+            Assert.All(_Rows, aRow => Assert.Equal("plan", ((MGroup)aRow).PName));
+            Assert.All(_Rows, aRow => Assert.Equal(EPause.pause, ((MGroup)aRow).PPause));
+        }
+
+        [Fact]
+        public void PlanGetListFull_SumsReportFiguresInDateRangeAndDevice()
+        {
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 501, Name = "p1" }, new MPlan() { UUID = 2, ID = 502, Name = "p2" } });
+            DbConnection _Report = DalFactory.DBManager.DBConn.GetConn(new DBKey() { DBType = EDBType.EditorReport, Key = this._Key.Key });
+            BPlanRpt.Insert(_Report, new List<MPlanRpt>()
+            {
+                new MPlanRpt() { ID = 501, ReportDate = new DateTime(2024, 5, 1), DeviceType = EDeviceType.PC, Click = 2, Impression = 10, Cost = 3 },
+                new MPlanRpt() { ID = 501, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC, Click = 4, Impression = 30, Cost = 9 },
+                new MPlanRpt() { ID = 501, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.Mobile, Click = 100, Impression = 100, Cost = 100 },
+                new MPlanRpt() { ID = 501, ReportDate = new DateTime(2024, 5, 3), DeviceType = EDeviceType.PC, Click = 100, Impression = 100, Cost = 100 },
+            });
+            GridReportFilter _Filter = new GridReportFilter() { IsShowReport = true, StartDate = new DateTime(2024, 5, 1), EndDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC };
+
+            List<MPlan> _Plans = BPlan.GetListFull(this._Key, new List<long>() { 1, 2 }, _Filter);
+
+            MPlan _P1 = _Plans.Find(aPlan => aPlan.UUID == 1);
+            Assert.Equal(6, _P1.RClick);
+            Assert.Equal(40, _P1.RImpression);
+            Assert.Equal(12, _P1.RCost);
+            Assert.Equal(2, _P1.RCpc);
+            Assert.Equal(0.15, _P1.RCtr, 6);
+            Assert.Equal(0, _Plans.Find(aPlan => aPlan.UUID == 2).RClick);
+        }
+    }
+}
