@@ -9,6 +9,7 @@ using Editor.Domain.Common;
 using Editor.Domain.Common.Report;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
 using Editor.Domain.SQL.Model;
 using Xunit;
 
@@ -49,6 +50,38 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "g11", "g10" }, _Rows.ConvertAll(aRow => ((MGroup)aRow).Name));
             Assert.All(_Rows, aRow => Assert.Equal("plan", ((MGroup)aRow).PName));
             Assert.All(_Rows, aRow => Assert.Equal(EPause.pause, ((MGroup)aRow).PPause));
+        }
+
+        [Fact]
+        public void PhoneGridLoadData_CarriesPlanAndGroupNames()
+        {
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, Name = "plan" } });
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 10, PlanUUID = 1, Name = "group", Pause = EPause.pause } });
+            BPhone.Insert(this._Conn, new List<MPhone>() { new MPhone() { UUID = 20, PlanUUID = 1, GroupUUID = 10, Num = "400" } });
+
+            MPhone _Phone = (MPhone)BPhone.GridLoadData(this._Key, new List<long>() { 20 }, new GridReportFilter(), new SqlColumn[] { new SqlColumn() { ColumnName = JW_Phone.UUID, TableName = JW_Phone.TableName }, new SqlColumn() { ColumnName = JW_Phone.Num, TableName = JW_Phone.TableName } })[0];
+
+            Assert.Equal("400", _Phone.Num);
+            Assert.Equal("plan", _Phone.PName);
+            Assert.Equal("group", _Phone.GName);
+            Assert.Equal(EPause.pause, _Phone.GPause);
+        }
+
+        [Fact]
+        public void MobileShortSublinksToValid_RejectsTooFewLinksAndForeignDomain()
+        {
+            MMobileShortSublinks _Row = new MMobileShortSublinks() { UUID = 30, Text1 = "abcd1", Url1 = "http://a.example.com/1", Text2 = "abcd2", Url2 = "http://example.com/2", Text3 = "abcd3", Url3 = "example.com/3" };
+            List<ValidResult> _Few = BMobileShortSublinks.ToValid(this._Key, _Row);
+            Assert.Equal(15001, Assert.Single(_Few).ErrorCode);
+            Assert.Equal(30, _Few[0].UUID);
+
+            _Row.Text4 = "abcd4";
+            _Row.Url4 = "http://other.org/4";
+            Assert.Empty(BMobileShortSublinks.ToValid(this._Key, _Row));
+            AllowDomainFactory.SetAllowDomain(this._Key, new List<string>() { "example.com" }, null);
+            Assert.Equal(11004, Assert.Single(BMobileShortSublinks.ToValid(this._Key, _Row)).ErrorCode);
+            _Row.Url4 = "https://www.EXAMPLE.com/4";
+            Assert.Empty(BMobileShortSublinks.ToValid(this._Key, _Row));
         }
 
         [Fact]

@@ -6,11 +6,9 @@ namespace Editor.BLL.EditorDB
     using Editor.Domain.Common;
     using Editor.Domain.Config;
     using Editor.Domain.EditorDB;
-    using Editor.Domain.Forms;
     using Editor.Domain.SQL.Enum;
     using Editor.Domain.SQL.Model;
     using Pro.Common;
-    using Pro.Common.Extensions;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

@@ -1,21 +1,12 @@
-using Editor.BLL.Tag;
-using Editor.DalInterface.Usr;
 using Pro.Common;
-using Editor.Domain.Check;
-using Editor.Domain.Collections;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
-using Editor.Domain.EditorSearch;
-using Editor.Domain.EditorUsr;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.Usr;
-using Editor.DalSQLite.SQL;
 using Editor.DalInterface.Basic;
 using Editor.DalInterface.EditorDB;
-using Editor.DalInterface.EditorUsr;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -25,10 +16,6 @@ using System.Data;
 using System.Data.Common;
 using Editor.BLL.Factory;
 using Editor.Domain;
-using Editor.DalInterface.Task;
-using log4net;
-using Editor.BLL.Project;
-using Editor.Domain.Project;
 
 namespace Editor.BLL.EditorDB
 {

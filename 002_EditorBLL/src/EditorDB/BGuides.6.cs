@@ -12,7 +12,6 @@ using Pro.Common;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Error;
-using AppServices2;
 
 namespace Editor.BLL.EditorDB
 {

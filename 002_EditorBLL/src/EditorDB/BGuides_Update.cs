@@ -1,4 +1,3 @@
-using Editor.DalFactory;
 using Pro.Common;
 using System;
 using System.Collections.Generic;
@@ -10,8 +9,6 @@ using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.Tool;
-using Editor.DalInterface.Tool;
 
 namespace Editor.BLL.EditorDB
 {

@@ -3,7 +3,6 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.Tree;
 using Editor.DalInterface.EditorDB;
 using System;
 using System.Collections.Generic;
@@ -13,22 +12,14 @@ using System.Windows.Controls;
 using System.Linq;
 using System.Diagnostics;
 using Pro.Common;
-using Pro.Launcher.Common;
 using System.Text.RegularExpressions;
 using Editor.Domain.Config;
 using Editor.Domain.Common;
-using Pro.PlatformQH360;
 using Editor.Domain.EditorDB;
 using System.Web;
-using Editor.Domain.SQL.Basic;
-using Editor.Domain.LanguageCustomize;
-using Editor.Domain.TerminologyBase;
-using Editor.Domain.Tools;
 using Editor.DalSQLite.EditorDB;
-using Editor.Domain.QH360;
 using System.Windows.Media.Animation;
 using Editor.DalSQLite.Basic;
-using Editor.Domain.Tracking;
 
 namespace Editor.BLL.EditorDB
 {

@@ -12,14 +12,12 @@ using Editor.Domain;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
-using Editor.Domain.Control;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
 using Pro.Launcher;
-using Pro.QH360API.UtilityAPI;
 
 namespace Editor.BLL.EditorDB
 {

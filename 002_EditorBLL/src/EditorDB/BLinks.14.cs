@@ -14,7 +14,6 @@ using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Editor.BLL.Factory;
 using Pro.Common;
-using ConditionBuilding;
 using Bootstrap2;
 
 #endregion

@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using AppServices2;
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.EditorDB;
@@ -16,7 +15,6 @@ using Editor.Domain.EditorDB;
 using Editor.Domain.SQL;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.Common.CheckHelper;
 
 
 

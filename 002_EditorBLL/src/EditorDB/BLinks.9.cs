@@ -6,14 +6,12 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Bootstrap2;
-using Editor.AutoTranslate;
 using Editor.BLL.Factory;
 using Editor.DalSQLite.EditorDB;
 using Editor.Domain;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
-using Editor.Domain.decode;
 using Editor.Domain.EditorDB;
 using Pro.Common;
 

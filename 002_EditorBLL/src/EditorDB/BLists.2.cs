@@ -9,7 +9,6 @@ using Editor.Domain.EditorDB;
 using Editor.DalInterface.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.Structs;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;

@@ -6,7 +6,6 @@ using Editor.Domain.SQL.Model;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Pro.Launcher.Constant;
 using Pro.Common;
 using System.Linq;
 using Editor.Domain.Config;

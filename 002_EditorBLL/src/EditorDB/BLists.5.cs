@@ -4,11 +4,9 @@ using Editor.Domain.EditorDB;
 using System.Data.Common;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.Common;
-using Editor.Domain.ViewModel;
 using Editor.BLL.Factory;
 using Pro.Common;
 using Editor.Domain.CommEnum;
-using Editor.Domain.Tree;
 using Editor.DalInterface.Basic;
 using System.Linq;
 

@@ -12,7 +12,6 @@ using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using AppServices2;
 
 namespace Editor.BLL.EditorDB
 {

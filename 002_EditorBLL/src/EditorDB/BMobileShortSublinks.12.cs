@@ -13,7 +13,6 @@ using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Pro.Common;
 using Editor.Domain.Error;
-using AppServices2;
 
 namespace Editor.BLL.EditorDB
 {

@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using Bootstrap2;
 using Editor.BLL.Factory;
-using Editor.DalInterface.Helper;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;

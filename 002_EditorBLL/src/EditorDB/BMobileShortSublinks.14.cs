@@ -1,14 +1,11 @@
 using Bootstrap2;
-using ConditionBuilding;
 using Editor.DalInterface.Basic;
-using Editor.DalInterface.SQL;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
-using Editor.Domain.SQL.Helper;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
 using System;

@@ -1,9 +1,7 @@
 using Editor.Domain.CommEnum;
-using Editor.Domain.CommModel;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Report;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Interface;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Editor.DalInterface.EditorDB;
@@ -13,7 +11,6 @@ using System;
 using System.Collections.Concurrent;
 using Editor.BLL.Factory;
 using Editor.Domain.SQL;
-using Editor.BLL.ViewModel.Report;
 using System.Runtime.CompilerServices;
 using Pro.Common;
 using Bootstrap2;

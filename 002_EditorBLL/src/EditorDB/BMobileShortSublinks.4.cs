@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading.Tasks;
-using AppServices2;
+using Bootstrap2;
 using Editor.BLL.Factory;
-using Editor.BLL.FormatValue;
 using Editor.BLL.Validate;
 using Editor.DalInterface;
 using Editor.DalInterface.EditorDB;
@@ -12,15 +11,12 @@ using Editor.DalSQLite.EditorDB;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.EditorDB.Info;
 using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.User;
 using Pro.Common;
 using Pro.QH360API.Model.Request.FengWuRequest;
 using Editor.Domain.CommEnum;
-using Pro.Common.Exception;
 
 namespace Editor.BLL.EditorDB
 {
@@ -45,7 +41,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -71,11 +67,11 @@ namespace Editor.BLL.EditorDB
                     // Three equality filters joined by AND: the repeat value, the plan key and the
                     // group key. Column names come from the string table, so changing those
                     // entries changes the query.
-                    SqlWhere whereTagType = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(102716), aRepeat);
+                    SqlWhere whereTagType = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(102716), aRepeat);
                     sqlWheres.Add(whereTagType);
-                    SqlWhere wherePlanUuid = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(19130), aPlanUuid);
+                    SqlWhere wherePlanUuid = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19130), aPlanUuid);
                     sqlWheres.Add(wherePlanUuid);
-                    SqlWhere whereGroupUuid = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(19108), aGroupUuid);
+                    SqlWhere whereGroupUuid = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19108), aGroupUuid);
                     sqlWheres.Add(whereGroupUuid);
 
                     // The requested column names are bound to this table; an empty aColumns passes
@@ -111,13 +107,13 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -143,7 +139,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -223,7 +219,7 @@ namespace Editor.BLL.EditorDB
             {
                 // An exception is logged and whatever was collected so far is returned, so a
                 // failure can look like a pass.
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -270,7 +266,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -300,7 +296,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -382,7 +378,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any failure is logged and null is returned, so callers must handle null as well
                 // as an empty model.
-                ServiceLocator.GetLogger().Print.Error("BMobileShortSublinks.ConvertToDBModel()", ex);
+                ServiceLocator.GetLogParent().Print.Error("BMobileShortSublinks.ConvertToDBModel()", ex);
                 return null;
             }
         }
@@ -614,7 +610,7 @@ namespace Editor.BLL.EditorDB
             {
                 // The log tag here names ConvertToDBModel although this is ConvertToAPIModel, so
                 // search logs by that text for both methods.
-                ServiceLocator.GetLogger().Print.Error("BMobileShortSublinks.ConvertToDBModel()", ex);
+                ServiceLocator.GetLogParent().Print.Error("BMobileShortSublinks.ConvertToDBModel()", ex);
                 return null;
             }
         }

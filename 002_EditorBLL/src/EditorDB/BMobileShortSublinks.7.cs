@@ -1,5 +1,4 @@
 using System;
-using Editor.DalInterface.Factory; 
 using System.Collections.Generic;
 using Editor.Domain.EditorDB;
 using System.Collections.Concurrent;
@@ -11,11 +10,7 @@ using Editor.Domain.Common;
 using Editor.Domain.Config;
 using CsvHelper;
 using CsvHelper.Configuration;
-using Pro.Common.Powerful;
 using Editor.Domain.CommEnum;
-using Editor.BLL.ExportExcel;
-using log4net;
-using Editor.BLL.ImportExcel;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;

@@ -1,13 +1,9 @@
 using Bootstrap2;
-using Editor.BLL.Common;
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.ExtModel;
-using Editor.Domain.Model;
-using Editor.Domain.Value;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using Editor.Domain.EditorDB;
 using Editor.Domain.Common;
 using Editor.Domain;
 using Bootstrap2;
-using Editor.BLL.Wap;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using Editor.Domain.Config;

@@ -1,17 +1,14 @@
 using Editor.DalInterface.Basic;
 using Pro.Common;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Enum;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.MGRResult;
 using Editor.Domain.Config;
 using Editor.Domain.CommEnum;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Editor.Domain.Common;
-using Editor.Domain.ExtModel;
 using Editor.Domain.Error;
 using System.Web;
 

@@ -12,7 +12,6 @@ using Pro.Common;
 
 using Editor.Domain.Config;
 using Editor.Domain.SQL.Model;
-using Editor.DalInterface.DalSQLite;
 
 using DomainDB = Editor.Domain.EditorDB;
 using DomainCommon = Editor.Domain.Common;

@@ -3,21 +3,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Text;
-using Editor.BLL.Basic;
-using Editor.BLL.Common;
 using Editor.DalInterface.Basic;
-using Editor.Domain.AdPlat.Enum;
-using Editor.Domain.CommandTask;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Enum;
 using Editor.Domain.Error;
-using Editor.Domain.KeyWord.Enum;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.SQL.Parameter;
 using Pro.Common;
 
 namespace Editor.BLL.EditorDB

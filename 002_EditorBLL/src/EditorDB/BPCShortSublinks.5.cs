@@ -1,6 +1,5 @@
 namespace Editor.BLL.EditorDB
 {
-    using Editor.BLL.EditorDB.Basic;
     using Editor.BLL.Factory;
     using Editor.DalInterface.EditorDB;
     using Editor.Domain.CommEnum;

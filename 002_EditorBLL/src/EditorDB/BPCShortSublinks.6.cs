@@ -12,12 +12,10 @@ using System.Threading.Tasks;
 using Editor.Domain.SQL.Model;
 using Editor.BLL.Factory;
 
-using Editor.Domain.Base;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
-using Editor.Domain.SQL.Helper;
 using Editor.Domain.CommEnum;
 
 using IDataBase = Editor.DalInterface.Basic.IBasic;

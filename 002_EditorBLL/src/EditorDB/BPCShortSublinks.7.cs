@@ -9,12 +9,10 @@ using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
 using Editor.DalInterface.EditorDB;
-using Editor.Domain.Exceptions;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
 using Editor.BLL.Factory;
-using Editor.BLL.Resouce;
 using Editor.Domain;
 using Editor.Domain.Config;
 

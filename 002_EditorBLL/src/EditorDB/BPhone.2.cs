@@ -297,12 +297,12 @@ namespace Editor.BLL.EditorDB
                 // id set.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere item = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.EColumn.UUID.ToString(), aUUIDs[0]);
+                    SqlWhere item = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.UUID, aUUIDs[0]);
                     list.Add(item);
                 }
                 else
                 {
-                    SqlWhere item2 = phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.EColumn.UUID.ToString(), aUUIDs);
+                    SqlWhere item2 = phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, aUUIDs);
                     list.Add(item2);
                 }
                 return GetList(aKey, list, null, null, aColumns);
@@ -383,12 +383,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> list = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere item = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.EColumn.UUID.ToString(), aUUIDs[0]);
+                    SqlWhere item = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.UUID, aUUIDs[0]);
                     list.Add(item);
                 }
                 else
                 {
-                    SqlWhere item2 = phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.EColumn.UUID.ToString(), aUUIDs);
+                    SqlWhere item2 = phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, aUUIDs);
                     list.Add(item2);
                 }
                 return GetListUnion(aKey, list, null, null, aColumns);
@@ -499,12 +499,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> list = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere item = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.EColumn.UUID.ToString(), aUUIDs[0]);
+                    SqlWhere item = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.UUID, aUUIDs[0]);
                     list.Add(item);
                 }
                 else
                 {
-                    SqlWhere item2 = phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.EColumn.UUID.ToString(), aUUIDs);
+                    SqlWhere item2 = phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, aUUIDs);
                     list.Add(item2);
                 }
                 // aRecordReportFilter must not be null. Its StartDate, EndDate and DeviceType are

@@ -8,11 +8,9 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.BLL.Basic;
 using Editor.BLL.Factory;
 using Editor.Domain.EditorDB;
 using Editor.DalInterface.EditorDB;
-using Pro.Common.Plugin;
 using System.Text.RegularExpressions;
 
 namespace Editor.BLL.EditorDB

@@ -1,4 +1,3 @@
-using AppServices2;
 using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
 using Editor.DalInterface.EditorDB;
@@ -8,7 +7,6 @@ using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Interface;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using System;

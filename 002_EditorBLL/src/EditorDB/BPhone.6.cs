@@ -14,7 +14,6 @@ using Editor.Domain.SQL;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.CommEnum;
-using Editor.BLL.EditorDB.Interface;
 
 namespace Editor.BLL.EditorDB
 {

@@ -9,13 +9,10 @@ using System.Collections.Concurrent;
 
 
 using Pro.Common;
-using Editor.DalInterface.Factory;
-using Editor.Domain.Language;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.Error;
-using Editor.Domain.SystemDB;
 
 using Editor.Domain.CommEnum;
 using Editor.Domain.SQL.Enum;

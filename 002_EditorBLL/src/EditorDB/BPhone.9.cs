@@ -8,13 +8,10 @@ using Editor.Domain.Common;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Pro.Launcher;
-using Editor.DBBase;
 using Editor.Domain.EditorDB;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite;
 using Editor.DalSQLite.EditorDB;
-using Editor.Domain.Basic.AppException;
-using Editor.BLL.Method;
 using Editor.BLL.Factory;
 using Pro.Common;
 

@@ -6,7 +6,6 @@ using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
-using EditorConverUtils.Util;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

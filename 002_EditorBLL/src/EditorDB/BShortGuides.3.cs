@@ -5,7 +5,6 @@ using System.Linq;
 using System.Data.Common;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
-using AppServices2;
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
 using Editor.Domain.CommEnum;

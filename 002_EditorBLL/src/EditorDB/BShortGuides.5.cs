@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Collections.Generic;
 using System.Data.Common;
-using AppServices2;
 using Pro.Common;
 using Editor.BLL.Factory;
 using Editor.Domain.Config;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Data.Common;
-using AppServices2;
-using ConditionBuilding;
 using Pro.Common;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.SQL.Enum;

@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using System.Data.OleDb;
 using Editor.Domain.EditorDB;
 using Editor.DalInterface.EditorDB;
-using Editor.Domain.DataSet;
 using System.Data.Common;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.SQL.Enum;
-using Editor.Dal.SQLiteAccess;
-using Editor.Domain.DataRow;
 using System.Collections.Concurrent;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Report;
 using Pro.Common;
 using Editor.BLL.Factory;
-using Pro.Common.WPF;
 using Editor.Domain.CommEnum;
 using Bootstrap2;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
-using AppServices2;
 using Editor.Domain.Config;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;

@@ -7,7 +7,6 @@ using Editor.Domain.EditorDB;
 using Editor.Domain.CommEnum;
 using Pro.Common;
 using Editor.Domain.Config;
-using AppServices2;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

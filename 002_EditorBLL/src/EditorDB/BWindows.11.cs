@@ -4,22 +4,15 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using Editor.BLL.Factory;
-using Editor.BLL.Factory.AdvOper;
-using Editor.BLL.Interface;
 using Editor.Domain.Common;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
 using Editor.Domain.Config;
 using Editor.Domain.CommEnum;
-using Editor.Domain.CommStatus;
 using Editor.Domain;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
-using Editor.BLL.Basic;
-using Editor.BLL.Common;
-using Editor.Domain.Account;
-using Editor.DalFactory;
 using Editor.DalInterface;
 
 namespace Editor.BLL.EditorDB

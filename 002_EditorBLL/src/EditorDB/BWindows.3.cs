@@ -10,21 +10,15 @@ using Editor.Domain.Common;
 using Editor.Domain.Common.Report;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.Runtime;
 using Editor.Domain.CommEnum;
-using Editor.Domain.Result;
 using Editor.Domain.Error;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Report;
 
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
 using Editor.BLL.Validate;
-using Editor.BLL.EditorReport;
 
-using Pro.Launcher._Log;
-using Editor.Domain.Power;
 using Bootstrap2;
 
 namespace Editor.BLL.EditorDB

@@ -2,7 +2,6 @@ using Editor.BLL.Factory;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Common;
 using Editor.Domain.SQL.Model;
 using Pro.QH360API.Model.Request.FengWuRequest;
 using System;

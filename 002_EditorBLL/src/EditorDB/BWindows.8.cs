@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
 using Editor.Domain.Common;
-using Editor.Domain.Common.State;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;

@@ -18,5 +18,14 @@ namespace Editor.BLL.Factory
             _PCDomains[aKey.Key] = aPCDomains ?? new List<string>();
             _MobileDomains[aKey.Key] = aMobileDomains ?? new List<string>();
         }
+
+        /// <summary>
+        /// 账户的 PC 推广域名（未设置为 null）
+        /// </summary>
+        public static List<string> GetPCAllowDomain(DBKey aKey)
+        {
+            List<string> _Domains;
+            return _PCDomains.TryGetValue(aKey.Key, out _Domains) ? _Domains : null;
+        }
     }
 }

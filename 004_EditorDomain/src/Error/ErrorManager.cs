@@ -36,7 +36,7 @@ namespace Editor.Domain.Error
         /// </summary>
         public static ValidResult GetValidationResult(long aCode)
         {
-            return new ValidResult() { IsError = true, ErrorCode = aCode };
+            return new ValidResult() { IsError = true, ErrorCode = aCode, Message = GetErrorMessage(aCode) };
         }
     }
 }

@@ -24,5 +24,10 @@ namespace Editor.Domain.Error
         /// 被校验的列
         /// </summary>
         public string ColumnName { get; set; }
+
+        /// <summary>
+        /// 错误说明（取自错误码表）
+        /// </summary>
+        public string Message { get; set; }
     }
 }
