@@ -25,6 +25,14 @@ namespace Pro.Common
         }
 
         /// <summary>
+        /// 计数加一（多线程安全）
+        /// </summary>
+        public static int CountIncrement(ref int aCount)
+        {
+            return System.Threading.Interlocked.Increment(ref aCount);
+        }
+
+        /// <summary>
         /// 地址的主机是否属于给定域名之一（等于该域名或为其子域名，不分大小写）；
         /// 不带协议的地址按 http:// 解析，解析不了的地址不属于任何域名
         /// </summary>

@@ -21,16 +21,16 @@ namespace Editor.BLL.EditorDB
                 // A new identifier is drawn for the given database key.
                 aSource.UUID = Factory.GuidFactory.GetGuid(aKey);
                 aSource.ID = 0;
-                aSource.ConflictsStatus = (int)Editor.Domain.CommEnum.EConflictsStatus.Normal;
+                aSource.ConflictsStatus = Editor.Domain.CommEnum.EConflictsStatus.Default;
                 aSource.RepeatStatus = (int)Editor.Domain.CommEnum.ERepeatStatus.Normal;
                 // New records start as waiting for upload.
-                aSource.OnlineStatus = Domain.CommEnum.EOnlineStatus.WaitUpload;
+                aSource.OnlineStatus = Domain.CommEnum.EOnlineStatus.None;
                 aSource.LocalStatus = string.Empty;
-                aSource.Tag = Domain.CommEnum.ETagType.Normal;
+                aSource.Tag = Domain.CommEnum.ETagType.Default;
                 // Backup tag and pause start equal to the current values.
-                aSource.TagBak = Domain.CommEnum.ETagType.Normal;
-                aSource.Pause = Domain.CommEnum.EPause.Normal;
-                aSource.PauseBak = Domain.CommEnum.EPause.Normal;
+                aSource.TagBak = Domain.CommEnum.ETagType.Default;
+                aSource.Pause = Domain.CommEnum.EPause.enable;
+                aSource.PauseBak = Domain.CommEnum.EPause.enable;
                 aSource.Cause = string.Empty;
                 aSource.LastUpdateTime = DateTime.Now;
 
