@@ -33,6 +33,21 @@ namespace Pro.Common
         }
 
         /// <summary>
+        /// 是否为带主机的 http/https 地址（不带协议的按 http:// 解析）
+        /// </summary>
+        public static bool IsValidUrl(string aUrl)
+        {
+            if (string.IsNullOrWhiteSpace(aUrl))
+            {
+                return false;
+            }
+            string _Url = aUrl.Trim();
+            Uri _Uri;
+            return Uri.TryCreate(_Url.Contains("://") ? _Url : "http://" + _Url, UriKind.Absolute, out _Uri)
+                && (_Uri.Scheme == Uri.UriSchemeHttp || _Uri.Scheme == Uri.UriSchemeHttps) && _Uri.Host.Contains(".");
+        }
+
+        /// <summary>
         /// 地址的主机是否属于给定域名之一（等于该域名或为其子域名，不分大小写）；
         /// 不带协议的地址按 http:// 解析，解析不了的地址不属于任何域名
         /// </summary>

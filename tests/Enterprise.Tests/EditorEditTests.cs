@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using Editor.BLL.EditorDB;
+using Editor.BLL.Validate;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
@@ -82,6 +83,17 @@ namespace Enterprise.Tests
             Assert.Equal(11004, Assert.Single(BMobileShortSublinks.ToValid(this._Key, _Row)).ErrorCode);
             _Row.Url4 = "https://www.EXAMPLE.com/4";
             Assert.Empty(BMobileShortSublinks.ToValid(this._Key, _Row));
+        }
+
+        [Fact]
+        public void IdeaMobileVisitUrlValidate_UsesMobileDomainsAndRejectsNonUrl()
+        {
+            AllowDomainFactory.SetAllowDomain(this._Key, new List<string>() { "pc.com" }, new List<string>() { "m.example.com" });
+            Assert.False(IdeaMobileVisitUrlValidate.Validate(this._Key, "http://m.example.com/a").IsError);
+            Assert.Equal(10410, IdeaMobileVisitUrlValidate.Validate(this._Key, "http://pc.com/a").ErrorCode);
+
+            AllowDomainFactory.SetAllowDomain(this._Key, null, null);
+            Assert.Equal(1003, IdeaMobileVisitUrlValidate.Validate(this._Key, "not a url").ErrorCode);
         }
 
         [Fact]

@@ -27,5 +27,14 @@ namespace Editor.BLL.Factory
             List<string> _Domains;
             return _PCDomains.TryGetValue(aKey.Key, out _Domains) ? _Domains : null;
         }
+
+        /// <summary>
+        /// 账户的移动推广域名（未设置为 null）
+        /// </summary>
+        public static List<string> GetMobileAllowDomain(DBKey aKey)
+        {
+            List<string> _Domains;
+            return _MobileDomains.TryGetValue(aKey.Key, out _Domains) ? _Domains : null;
+        }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Editor.Domain;
 using Editor.BLL.Factory;
-using Pro.Common.Request;
 using System.Text.RegularExpressions;
 using Editor.Domain.Error;
 using Editor.Domain.Common;
@@ -12,8 +11,6 @@ using Privonex.MainSDK.Config;
 using Pro.QH360API.Model.Request.FengWuRequest;
 using System.Web;
 using Pro.Common;
-using Editor.Domain.Enum;
-using Editor.BLL.MainSDK;
 using Pro.QH360API.Model.Request;
 
 namespace Editor.BLL.Validate

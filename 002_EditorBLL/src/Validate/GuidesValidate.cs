@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Editor.Domain;
 using Editor.BLL.Factory;
-using Pro.Common.Request;
 using Editor.Domain.Error;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
@@ -14,8 +13,6 @@ using Privonex.MainSDK.Config;
 using Pro.QH360API.Model.Request.FengWuRequest;
 using System.Web;
 using Pro.Common;
-using Editor.Domain.Enum;
-using Editor.BLL.MainSDK;
 using Pro.QH360API.Model.Request;
 using Bootstrap2;
 

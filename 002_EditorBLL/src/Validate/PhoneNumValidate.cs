@@ -61,7 +61,7 @@ namespace Editor.BLL.Validate
             {
                 // A thrown exception is logged, then falls through to the same no-code result as a
                 // pass.
-                ServiceLocator.GetLogger().Print.Error(xException);
+                ServiceLocator.GetLogParent().Print.Error(xException);
             }
 
             return ErrorManager.GetValidationResult();

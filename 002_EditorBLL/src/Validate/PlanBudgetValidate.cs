@@ -42,7 +42,7 @@ namespace Editor.BLL.Validate
             catch (Exception xException)
             {
                 // After logging, the exception falls through to the no-code result, as if valid.
-                ServiceLocator.GetLogger().Print.Error(xException);
+                ServiceLocator.GetLogParent().Print.Error(xException);
             }
 
             return ErrorManager.GetValidationResult();

@@ -1,4 +1,3 @@
-using Editor.DalInterface.Interface;
 using Editor.Domain.Config;
 using Editor.Domain.Error;
 using Pro.Common;
@@ -37,7 +36,7 @@ namespace Editor.BLL.Validate
             }
             catch (Exception ex)
             {
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return ErrorManager.GetValidationResult();
@@ -96,7 +95,7 @@ namespace Editor.BLL.Validate
             }
             catch (Exception ex)
             {
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return ErrorManager.GetValidationResult();

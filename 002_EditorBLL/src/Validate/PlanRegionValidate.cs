@@ -1,7 +1,6 @@
 using System;
 using Editor.Domain;
 using Editor.BLL.Factory;
-using Pro.Common.Request;
 using Editor.Domain.Error;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
@@ -10,7 +9,6 @@ using Privonex.MainSDK.Config;
 using Pro.QH360API.Model.Request.FengWuRequest;
 using System.Web;
 using Pro.Common;
-using Editor.Domain.Enum;
 using Bootstrap2;
 
 namespace Editor.BLL.Validate

@@ -1,4 +1,3 @@
-using Editor.DalInterface.Interface;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.Error;
@@ -52,7 +51,7 @@ namespace Editor.BLL.Validate
             }
             catch (Exception ex)
             {
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return ErrorManager.GetValidationResult();

@@ -1,4 +1,3 @@
-using Editor.DalInterface.Interface;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
@@ -53,7 +52,7 @@ namespace Editor.BLL.Validate
             }
             catch (Exception ex)
             {
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return ErrorManager.GetValidationResult();
