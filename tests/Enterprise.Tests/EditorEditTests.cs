@@ -107,6 +107,7 @@ namespace Enterprise.Tests
                 new MPlanRpt() { ID = 501, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC, Click = 4, Impression = 30, Cost = 9 },
                 new MPlanRpt() { ID = 501, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.Mobile, Click = 100, Impression = 100, Cost = 100 },
                 new MPlanRpt() { ID = 501, ReportDate = new DateTime(2024, 5, 3), DeviceType = EDeviceType.PC, Click = 100, Impression = 100, Cost = 100 },
+                new MPlanRpt() { ID = 501, ReportDate = new DateTime(2023, 5, 2), DeviceType = EDeviceType.PC, Click = 100, Impression = 100, Cost = 100 },
             });
             GridReportFilter _Filter = new GridReportFilter() { IsShowReport = true, StartDate = new DateTime(2024, 5, 1), EndDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC };
 
