@@ -229,13 +229,13 @@ namespace Editor.BLL.EditorDB
                 // select the same rows.
                 if (aUUIDs.Count == 1)//批量更新选择一个时性能优化
                 {
-                    var iWhere = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.Space, EMobileShortSublinks.UUID.ToString(), aUUIDs[0]);
+                    var iWhere = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aUUIDs[0]);
                     iWheres.Add(iWhere);
                 }
                 else
                 {
 
-                    var iWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Space, EMobileShortSublinks.UUID.ToString(), aUUIDs);
+                    var iWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aUUIDs);
                     iWheres.Add(iWhere);
                 }
                 // No sort or grouping is passed, so rows come back in whatever order the database
@@ -271,15 +271,15 @@ namespace Editor.BLL.EditorDB
                             // The union command must select the plan and group name and pause
                             // columns under these static names. Each one is copied only when it is
                             // not DBNull, so the model keeps its defaults for missing parents.
-                            value = iReader[MMobileShortSublinks.PNameStatic];
+                            value = iReader[DBName.FN_PName];
                             if (value != System.DBNull.Value) { iResult.PName = value.ToString(); }
-                            value = iReader[MMobileShortSublinks.PPauseStatic];
+                            value = iReader[DBName.FN_PPause];
                             // Pause is stored as a small integer and cast to EPause. Values
                             // outside the enum are kept as they are, without any check.
                             if (value != System.DBNull.Value) { iResult.PPause = (EPause)MyConvert.ToShort(value); }
-                            value = iReader[MMobileShortSublinks.GNameStatic];
+                            value = iReader[DBName.FN_GName];
                             if (value != System.DBNull.Value) { iResult.GName = value.ToString(); }
-                            value = iReader[MMobileShortSublinks.GPauseStatic];
+                            value = iReader[DBName.FN_GPause];
                             if (value != System.DBNull.Value) { iResult.GPause = (EPause)MyConvert.ToShort(value); }
 
                             // This runs last so the view values see every field copied from the
@@ -306,13 +306,13 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> iWheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)//批量更新选择一个时性能优化
                 {
-                    var iWhere = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.Space, EMobileShortSublinks.UUID.ToString(), aUUIDs[0]);
+                    var iWhere = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aUUIDs[0]);
                     iWheres.Add(iWhere);
                 }
                 else
                 {
 
-                    var iWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Space, EMobileShortSublinks.UUID.ToString(), aUUIDs);
+                    var iWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aUUIDs);
                     iWheres.Add(iWhere);
                 }
                 return GetListUnion(aKey, iWheres, null, null, aColumns);
@@ -343,26 +343,26 @@ namespace Editor.BLL.EditorDB
                             MMobileShortSublinks iResult = new MMobileShortSublinks();
                             ReaderToModel(iReader, iResult, aColumns);
                             object value = null;
-                            value = iReader[MMobileShortSublinks.PNameStatic];
+                            value = iReader[DBName.FN_PName];
                             if (value != System.DBNull.Value) { iResult.PName = value.ToString(); }
-                            value = iReader[MMobileShortSublinks.PPauseStatic];
+                            value = iReader[DBName.FN_PPause];
                             if (value != System.DBNull.Value) { iResult.PPause = (EPause)MyConvert.ToShort(value); }
-                            value = iReader[MMobileShortSublinks.GNameStatic];
+                            value = iReader[DBName.FN_GName];
                             if (value != System.DBNull.Value) { iResult.GName = value.ToString(); }
-                            value = iReader[MMobileShortSublinks.GPauseStatic];
+                            value = iReader[DBName.FN_GPause];
                             if (value != System.DBNull.Value) { iResult.GPause = (EPause)MyConvert.ToShort(value); }
-                            value = iReader[MJWReport.CTRStatic];
+                            value = iReader[DBName.FN_RCtr];
                             if (value != System.DBNull.Value) { iResult.RCtr = MyConvert.ToDouble(value); }
-                            value = iReader[MJWReport.ImpressionStatic];
+                            value = iReader[DBName.FN_RImpression];
                             // The unboxing cast accepts only a boxed 64-bit integer. Any other
                             // numeric type throws, and the whole call then returns null instead of
                             // a partial list.
                             if (value != System.DBNull.Value) { iResult.RImpression = (long)value; }
-                            value = iReader[MJWReport.ClickStatic];
+                            value = iReader[DBName.FN_RClick];
                             if (value != System.DBNull.Value) { iResult.RClick = (long)value; }
-                            value = iReader[MJWReport.CPCStatic];
+                            value = iReader[DBName.FN_RCpc];
                             if (value != System.DBNull.Value) { iResult.RCpc = MyConvert.ToDouble(value); }
-                            value = iReader[MJWReport.CostStatic];
+                            value = iReader[DBName.FN_RCost];
                             if (value != System.DBNull.Value) { iResult.RCost = MyConvert.ToDouble(value); }
 
                             // This runs after the report figures are set, so derived display
@@ -389,13 +389,13 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> iWheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)//批量更新选择一个时性能优化
                 {
-                    var iWhere = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.Space, EMobileShortSublinks.UUID.ToString(), aUUIDs[0]);
+                    var iWhere = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aUUIDs[0]);
                     iWheres.Add(iWhere);
                 }
                 else
                 {
 
-                    var iWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Space, EMobileShortSublinks.UUID.ToString(), aUUIDs);
+                    var iWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aUUIDs);
                     iWheres.Add(iWhere);
                 }
                 return GetListFull(aKey, iWheres, aRecordReportFilter, null, null, aColumns);

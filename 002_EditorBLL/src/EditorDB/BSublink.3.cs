@@ -35,132 +35,132 @@ namespace Editor.BLL.EditorDB
 				{
 					foreach (string _Item in aValueColumns)
 					{
-						if (_Item == MSublink.C_UUID)
+						if (_Item == JW_Sublink.UUID)
 						{
 							aSource.UUID = aValue.UUID;
 							continue;
 						}
-						if (_Item == MSublink.C_ID)
+						if (_Item == JW_Sublink.ID)
 						{
 							aSource.ID = aValue.ID;
 							continue;
 						}
-						if (_Item == MSublink.C_F_PlanUUID)
+						if (_Item == JW_Sublink.PlanUUID)
 						{
 							aSource.PlanUUID = aValue.PlanUUID;
 							continue;
 						}
-						if (_Item == MSublink.C_F_PlanID)
+						if (_Item == JW_Sublink.PlanID)
 						{
 							aSource.PlanID = aValue.PlanID;
 							continue;
 						}
-						if (_Item == MSublink.C_F_GroupUUID)
+						if (_Item == JW_Sublink.GroupUUID)
 						{
 							aSource.GroupUUID = aValue.GroupUUID;
 							continue;
 						}
-						if (_Item == MSublink.C_F_GroupID)
+						if (_Item == JW_Sublink.GroupID)
 						{
 							aSource.GroupID = aValue.GroupID;
 							continue;
 						}
-						if (_Item == MSublink.C_ConflictsStatus)
+						if (_Item == JW_Sublink.ConflictsStatus)
 						{
 							aSource.ConflictsStatus = aValue.ConflictsStatus;
 							continue;
 						}
-						if (_Item == MSublink.C_RepeatStatus)
+						if (_Item == JW_Sublink.RepeatStatus)
 						{
 							aSource.RepeatStatus = aValue.RepeatStatus;
 							continue;
 						}
-						if (_Item == MSublink.C_OnlineStatus)
+						if (_Item == JW_Sublink.OnlineStatus)
 						{
 							aSource.OnlineStatus = aValue.OnlineStatus;
 							continue;
 						}
-						if (_Item == MSublink.C_LocalStatus)
+						if (_Item == JW_Sublink.LocalStatus)
 						{
 							aSource.LocalStatus = aValue.LocalStatus;
 							continue;
 						}
-						if (_Item == MSublink.C_Tag)
+						if (_Item == JW_Sublink.Tag)
 						{
 							aSource.Tag = aValue.Tag;
 							continue;
 						}
-						if (_Item == MSublink.C_P_TagBak)
+						if (_Item == JW_Sublink.TagBak)
 						{
 							aSource.TagBak = aValue.TagBak;
 							continue;
 						}
-						if (_Item == MSublink.C_DescUrl)
+						if (_Item == JW_Sublink.DescUrl)
 						{
 							aSource.DescUrl = aValue.DescUrl;
 							continue;
 						}
-						if (_Item == MSublink.C_P_DescUrlBak)
+						if (_Item == JW_Sublink.DescUrlBak)
 						{
 							aSource.DescUrlBak = aValue.DescUrlBak;
 							continue;
 						}
-						if (_Item == MSublink.C_Desc)
+						if (_Item == JW_Sublink.Desc)
 						{
 							aSource.Desc = aValue.Desc;
 							continue;
 						}
-						if (_Item == MSublink.C_P_DescBak)
+						if (_Item == JW_Sublink.DescBak)
 						{
 							aSource.DescBak = aValue.DescBak;
 							continue;
 						}
-						if (_Item == MSublink.C_Position)
+						if (_Item == JW_Sublink.Position)
 						{
 							aSource.Position = aValue.Position;
 							continue;
 						}
-						if (_Item == MSublink.C_P_PositionBak)
+						if (_Item == JW_Sublink.PositionBak)
 						{
 							aSource.PositionBak = aValue.PositionBak;
 							continue;
 						}
-						if (_Item == MSublink.C_DeviceType)
+						if (_Item == JW_Sublink.DeviceType)
 						{
 							aSource.DeviceType = aValue.DeviceType;
 							continue;
 						}
-						if (_Item == MSublink.C_P_DeviceTypeBak)
+						if (_Item == JW_Sublink.DeviceTypeBak)
 						{
 							aSource.DeviceTypeBak = aValue.DeviceTypeBak;
 							continue;
 						}
-						if (_Item == MSublink.C_Pause)
+						if (_Item == JW_Sublink.Pause)
 						{
 							aSource.Pause = aValue.Pause;
 							continue;
 						}
-						if (_Item == MSublink.C_P_PauseBak)
+						if (_Item == JW_Sublink.PauseBak)
 						{
 							aSource.PauseBak = aValue.PauseBak;
 							continue;
 						}
-						if (_Item == MSublink.C_Repeat)
+						if (_Item == JW_Sublink.Repeat)
 						{
 							aSource.Repeat = aValue.Repeat;
 							continue;
 						}
-						if (_Item == MSublink.C_RepeatBak)
+						if (_Item == JW_Sublink.RepeatBak)
 						{
 							aSource.RepeatBak = aValue.RepeatBak;
 							continue;
 						}
-						if (_Item == MSublink.C_SublinkCreateTime)
+						if (_Item == JW_Sublink.SublinkCreateTime)
 						{
 							aSource.SublinkCreateTime = aValue.SublinkCreateTime;
 							continue;
 						}
-						if (_Item == MSublink.C_LastUpdateTime)
+						if (_Item == JW_Sublink.LastUpdateTime)
 						{
 							aSource.LastUpdateTime = aValue.LastUpdateTime;
 							continue;
@@ -370,12 +370,12 @@ namespace Editor.BLL.EditorDB
 				// over the whole list.
 				if (aUUIDs.Count == 1)
 				{
-					SqlWhere _Where = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, MSublink.C_UUID, aUUIDs[0]);
+					SqlWhere _Where = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs[0]);
 					_Wheres.Add(_Where);
 				}
 				else
 				{
-					SqlWhere _Where = sublinkDal.GetWhereContain(ESqlConnectionSign.And, MSublink.C_UUID, aUUIDs);
+					SqlWhere _Where = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
 					_Wheres.Add(_Where);
 				}
 				return GetList(aKey, _Wheres, null, null, aColumns);
@@ -414,22 +414,22 @@ namespace Editor.BLL.EditorDB
 							// MPlan.C_ID, MPlan.C_Pause, MGroup.C_ID and MGroup.C_Pause. If one is
 							// missing, the indexer throws and the whole call returns null. A
 							// DBNull leaves the matching model field at its default.
-							_Obj = _Reader[MPlan.C_ID];
+							_Obj = _Reader[DBName.FN_PName];
 							if (_Obj != DBNull.Value)
 							{
 								_Module.PName = _Obj.ToString();
 							}
-							_Obj = _Reader[MPlan.C_Pause];
+							_Obj = _Reader[DBName.FN_PPause];
 							if (_Obj != DBNull.Value)
 							{
 								_Module.PPause = (EPause)MyConvert.ToInt(_Obj);
 							}
-							_Obj = _Reader[MGroup.C_ID];
+							_Obj = _Reader[DBName.FN_GName];
 							if (_Obj != DBNull.Value)
 							{
 								_Module.GName = _Obj.ToString();
 							}
-							_Obj = _Reader[MGroup.C_Pause];
+							_Obj = _Reader[DBName.FN_GPause];
 							if (_Obj != DBNull.Value)
 							{
 								_Module.GPause = (EPause)MyConvert.ToInt(_Obj);
@@ -463,12 +463,12 @@ namespace Editor.BLL.EditorDB
 				List<SqlWhere> _Wheres = new List<SqlWhere>();
 				if (aUUIDs.Count == 1)
 				{
-					SqlWhere _Where = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, MSublink.C_UUID, aUUIDs[0]);
+					SqlWhere _Where = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs[0]);
 					_Wheres.Add(_Where);
 				}
 				else
 				{
-					SqlWhere _Where = sublinkDal.GetWhereContain(ESqlConnectionSign.And, MSublink.C_UUID, aUUIDs);
+					SqlWhere _Where = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
 					_Wheres.Add(_Where);
 				}
 				return GetListUnion(aKey, _Wheres, null, null, aColumns);

@@ -1,10 +1,14 @@
 namespace Editor.Domain.EditorDB
 {
     /// <summary>
-    /// 表格视图中报表数据列的列名（查询结果中的别名，不是表的列）
+    /// 表格视图中上级名称与报表数据列的列名（查询结果中的别名，不是表的列）
     /// </summary>
     public static class DBName
     {
+        public const string FN_PName = "PName";
+        public const string FN_PPause = "PPause";
+        public const string FN_GName = "GName";
+        public const string FN_GPause = "GPause";
         public const string FN_RImpression = "RImpression";
         public const string FN_RClick = "RClick";
         public const string FN_RCost = "RCost";
