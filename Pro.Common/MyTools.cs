@@ -25,14 +25,6 @@ namespace Pro.Common
         }
 
         /// <summary>
-        /// 计数加一（多线程安全）
-        /// </summary>
-        public static int CountIncrement(ref int aCount)
-        {
-            return System.Threading.Interlocked.Increment(ref aCount);
-        }
-
-        /// <summary>
         /// 是否为带主机的 http/https 地址（不带协议的按 http:// 解析）
         /// </summary>
         public static bool IsValidUrl(string aUrl)

@@ -14,18 +14,5 @@ namespace Editor.Domain.Common
         /// 进度提示文字
         /// </summary>
         public string TaskTips { get; set; }
-
-        /// <summary>
-        /// 进度通知（任务、当前数、总数、附带消息）
-        /// </summary>
-        public event System.Action<TaskCommand, double, double, object> ReportValueEvent;
-
-        /// <summary>
-        /// 报告进度
-        /// </summary>
-        public void ReportValue(double aValue, double aTotal, object aMessage)
-        {
-            this.ReportValueEvent?.Invoke(this, aValue, aTotal, aMessage);
-        }
     }
 }
