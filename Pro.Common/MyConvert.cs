@@ -7,7 +7,7 @@ namespace Pro.Common
     /// </summary>
     public static class MyConvert
     {
-        public static long ToLong(object aValue)
+        public static long ToLong(this object aValue)
         {
             try { return IsNull(aValue) ? 0L : Convert.ToInt64(aValue); }
             catch (FormatException) { return 0L; }
@@ -16,6 +16,12 @@ namespace Pro.Common
         public static int ToInt(object aValue)
         {
             try { return IsNull(aValue) ? 0 : Convert.ToInt32(aValue); }
+            catch (FormatException) { return 0; }
+        }
+
+        public static short ToShort(object aValue)
+        {
+            try { return IsNull(aValue) ? (short)0 : Convert.ToInt16(aValue); }
             catch (FormatException) { return 0; }
         }
 
