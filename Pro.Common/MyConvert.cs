@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Pro.Common
 {
@@ -35,6 +36,19 @@ namespace Pro.Common
         {
             try { return IsNull(aValue) ? DateTime.MinValue : Convert.ToDateTime(aValue); }
             catch (FormatException) { return DateTime.MinValue; }
+        }
+
+        /// <summary>
+        /// 按格式转换日期：值已是日期时原样返回；格式为空时按通常的日期文本转换
+        /// </summary>
+        public static DateTime ToDateTime(object aValue, string aFormat)
+        {
+            if (aValue is DateTime || string.IsNullOrEmpty(aFormat))
+            {
+                return ToDateTime(aValue);
+            }
+            DateTime _Date;
+            return IsNull(aValue) || !DateTime.TryParseExact(aValue.ToString(), aFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out _Date) ? DateTime.MinValue : _Date;
         }
 
         public static string ToStr(object aValue)

@@ -9,6 +9,37 @@ namespace Pro.Common
     public static class MyTools
     {
         /// <summary>
+        /// 点击率存为整数时乘的倍数（万分之一）
+        /// </summary>
+        public const int CtrMultiples = 10000;
+
+        /// <summary>
+        /// 当天实时报告数据存放的日期
+        /// </summary>
+        public const string MinDate = "1900-01-01";
+
+        /// <summary>
+        /// 报告请求的日期格式
+        /// </summary>
+        public const string FormatData = "yyyy-MM-dd";
+
+        /// <summary>
+        /// 由新 Guid 得到的长整数 ID
+        /// </summary>
+        public static long GuidToLongID()
+        {
+            return BitConverter.ToInt64(Guid.NewGuid().ToByteArray(), 0);
+        }
+
+        /// <summary>
+        /// 按编号取资源文本：资源表不在代码里，返回编号本身（同 StringTable）
+        /// </summary>
+        public static string ResourceManager(string aCode)
+        {
+            return aCode;
+        }
+
+        /// <summary>
         /// 新的 Guid 字符串
         /// </summary>
         public static string NewGuid()

@@ -50,6 +50,11 @@ namespace Pro.Common.Log
             this.Write(LogLevel.Error, aEx == null ? "" : aEx.ToString());
         }
 
+        public void Error(string aMessage)
+        {
+            this.Write(LogLevel.Error, aMessage);
+        }
+
         public void Error(string aMessage, Exception aEx)
         {
             this.Write(LogLevel.Error, aMessage + (aEx == null ? "" : Environment.NewLine + aEx));
