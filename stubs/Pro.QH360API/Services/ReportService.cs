@@ -1,6 +1,7 @@
 // Stand-in for the ad platform's API client: the report service, answering from the figures held in the
 // local store. Keyword figures make the account, plan, group, keyword, search-word, region, city and
-// invalid-click reports; creative and sublink figures make their own reports. Pages hold 500 rows.
+// invalid-click reports; creative and sublink figures make their own reports. Pages hold 500 rows. The search-word
+// report sums the whole range (one row per keyword and search word); the others give a row per day.
 
 using System;
 using System.Collections.Generic;
@@ -70,10 +71,20 @@ namespace Pro.QH360API.Services
             }
         }
 
+        /// <summary>
+        /// 请求的日期：yyyy-MM-dd 或 yyyyMMdd，一律换成 yyyy-MM-dd
+        /// </summary>
+        private static string Day(string aDate)
+        {
+            DateTime tDate;
+            return DateTime.TryParseExact(aDate ?? "", new[] { "yyyy-MM-dd", "yyyyMMdd" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out tDate)
+                ? tDate.ToString("yyyy-MM-dd") : (aDate ?? "");
+        }
+
         private static List<Row> Rows(AccountData aData, ReportRequestBase aRequest, bool aNow, Source aSource)
         {
-            string tStart = aNow ? DateTime.Now.ToString("yyyy-MM-dd") : (aRequest.startDate ?? "");
-            string tEnd = aNow ? tStart : (string.IsNullOrEmpty(aRequest.endDate) ? tStart : aRequest.endDate);
+            string tStart = aNow ? DateTime.Now.ToString("yyyy-MM-dd") : Day(aRequest.startDate);
+            string tEnd = aNow ? tStart : (string.IsNullOrEmpty(aRequest.endDate) ? tStart : Day(aRequest.endDate));
             string tDevice = Device(aRequest.type);
             List<Row> tRows = new List<Row>();
             foreach (FigureItem tFigure in aData.figures)
@@ -124,7 +135,7 @@ namespace Pro.QH360API.Services
         /// <summary>
         /// 按键分组合计，排序后取请求的页；aCountOnly 时只算页数
         /// </summary>
-        private APIResult Query<TItem>(ReportRequestBase aRequest, bool aNow, Source aSource, Func<Row, string> aKey, Func<List<Row>, TItem> aMake, out List<TItem> aItems, out Res.ReportCountType aCount) where TItem : Res.ReportItemBase
+        private APIResult Query<TItem>(ReportRequestBase aRequest, bool aNow, Source aSource, Func<Row, string> aKey, Func<List<Row>, TItem> aMake, out List<TItem> aItems, out Res.ReportCountType aCount, bool aPerDay = true) where TItem : Res.ReportItemBase
         {
             List<TItem> tItems = null;
             Res.ReportCountType tCount = null;
@@ -137,7 +148,7 @@ namespace Pro.QH360API.Services
                 }
                 List<TItem> tAll = Rows(tData, aRequest, aNow, aSource)
                     .Where(r => aKey(r) != null)
-                    .GroupBy(r => r.Figure.date + "|" + aKey(r))
+                    .GroupBy(r => (aPerDay ? r.Figure.date : "") + "|" + aKey(r))
                     .OrderBy(g => g.Key, StringComparer.Ordinal)
                     .Select(g =>
                     {
@@ -159,10 +170,10 @@ namespace Pro.QH360API.Services
             return tResult;
         }
 
-        private APIResult Count<TItem>(ReportRequestBase aRequest, bool aNow, Source aSource, Func<Row, string> aKey, Func<List<Row>, TItem> aMake, out Res.ReportCountType aResponse) where TItem : Res.ReportItemBase
+        private APIResult Count<TItem>(ReportRequestBase aRequest, bool aNow, Source aSource, Func<Row, string> aKey, Func<List<Row>, TItem> aMake, out Res.ReportCountType aResponse, bool aPerDay = true) where TItem : Res.ReportItemBase
         {
             List<TItem> tItems;
-            return Query(aRequest, aNow, aSource, aKey, aMake, out tItems, out aResponse);
+            return Query(aRequest, aNow, aSource, aKey, aMake, out tItems, out aResponse, aPerDay);
         }
 
         private static T Fill<T>(T aItem, List<Row> aRows) where T : Res.CampaignItem
@@ -365,14 +376,14 @@ namespace Pro.QH360API.Services
         {
             List<Res.QuerywordItem> tItems;
             Res.ReportCountType tCount;
-            APIResult tResult = Query(aRequest, false, Source.Keyword, mQuerywordKey, mQuerywordMake, out tItems, out tCount);
+            APIResult tResult = Query(aRequest, false, Source.Keyword, mQuerywordKey, mQuerywordMake, out tItems, out tCount, false);
             aResponse = tItems == null ? null : new Res.QuerywordType() { querywordList = tItems };
             return tResult;
         }
 
         public APIResult querywordCount(QuerywordCountType aRequest, out Res.ReportCountType aResponse)
         {
-            return Count(aRequest, false, Source.Keyword, mQuerywordKey, mQuerywordMake, out aResponse);
+            return Count(aRequest, false, Source.Keyword, mQuerywordKey, mQuerywordMake, out aResponse, false);
         }
 
         #endregion

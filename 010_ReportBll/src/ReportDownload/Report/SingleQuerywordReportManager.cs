@@ -562,11 +562,11 @@ namespace Report.Bll.ReportDownload.Report
                 List<Model.SQL.Model.SqlWhere> mWhere = new List<Model.SQL.Model.SqlWhere>();
                 // The filter uses the raw arguments, which may still carry a time of day. The loop
                 // below compares the date part only.
-                Model.SQL.Model.SqlWhere mDateTimeWhere = Bll.BLLManager.BLLFactory.ReportDay.GetWhereBetweenAnd(Model.SQL.Enum.ESqlConnectionSign.And, "RDate", aStartDate, aEndDate);
+                Model.SQL.Model.SqlWhere mDateTimeWhere = Bll.BLLManager.BLLFactory.ReportDay.GetWhereBetweenAnd(Model.SQL.Enum.ESqlConnectionSign.And, "RDateTime", aStartDate, aEndDate);
                 mWhere.Add(mDateTimeWhere);
 
                 //可下载时间
-                List<MReportDay> _DownList = Bll.ReportDB.BReportDay.GetList(aNetworkKeyInfo, mWhere, null, null, new Model.SQL.Model.SqlColumn[] { new Model.SQL.Model.SqlColumn { ColumnName = "RDate" } });
+                List<MReportDay> _DownList = Bll.ReportDB.BReportDay.GetList(aNetworkKeyInfo, mWhere, null, null, new Model.SQL.Model.SqlColumn[] { new Model.SQL.Model.SqlColumn { ColumnName = "RDateTime" } });
                 if (_DownList != null && _DownList.Count > 0)
                 {
                     foreach (var item in _DownList)
