@@ -323,7 +323,7 @@ namespace Report.Bll.ReportDownload
                             // A failure on one page is logged and the remaining pages still run.
                             try
                             {
-                                GroupType aCondition_Group = new GroupType();
+                                Pro.QH360API.Model.Request.ReportRequest.GroupType aCondition_Group = new Pro.QH360API.Model.Request.ReportRequest.GroupType();
                                 aCondition_Group.startDate = date.Key.ToString("yyyy-MM-dd");
                                 aCondition_Group.endDate = date.Value.ToString("yyyy-MM-dd");
                                 aCondition_Group.type = ReportDeviceType.PC.ToString();
@@ -394,7 +394,7 @@ namespace Report.Bll.ReportDownload
                         {
                             try
                             {
-                                GroupType aCondition_Group = new GroupType();
+                                Pro.QH360API.Model.Request.ReportRequest.GroupType aCondition_Group = new Pro.QH360API.Model.Request.ReportRequest.GroupType();
                                 aCondition_Group.startDate = date.Key.ToString("yyyy-MM-dd");
                                 aCondition_Group.endDate = date.Value.ToString("yyyy-MM-dd");
                                 aCondition_Group.type = ReportDeviceType.Mobile.ToString();
