@@ -10,7 +10,6 @@ using Pro.QH360API.Model.Response.ReportResponse;
 using Report.Bll.BLLManager;
 using System.Data.Common;
 using Pro.Common;
-using Report.DataInterface;
 using Report.Bll.Log;
 using Report.Model.ReportDB;
 using Report.Model.SQL.Model;

@@ -9,7 +9,6 @@ using Pro.Common;
 using Report.Bll.BLLManager;
 using Report.Bll.Log;
 using Report.Model;
-using Report.Model.SQL.Enum;
 using Report.Model.Common;
 using Report.Model.ReportDB;
 using System.Data.Common;
