@@ -108,6 +108,20 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void PlanReport_ReachesBackNinetyDaysAtMost()
+        {
+            DateTime _Oldest = DateTime.Today.AddDays(-89);
+            Seed((_Oldest.AddDays(-5), "pc", 100, 1, 1), (_Oldest.AddDays(-1), "pc", 100, 2, 2), (_Oldest, "pc", 100, 3, 3));
+
+            new PlanReportManager(NewTask()).StartMission(_Oldest.AddDays(-6), _Oldest.AddDays(-4));
+            Assert.Empty(BReport<MPlan>.GetList(this._Key, null, null, null));
+
+            new PlanReportManager(NewTask()).StartMission(_Oldest.AddDays(-6), _Oldest);
+            MPlan _Row = Assert.Single(BReport<MPlan>.GetList(this._Key, null, null, null));
+            Assert.Equal((_Oldest, 11L, "plan", 3L), (_Row.RDate, _Row.PlanID, _Row.PlanName, _Row.RClick));
+        }
+
+        [Fact]
         public void SingleQueryword_DaysInTheDownloadLogAreNotFetchedAgain()
         {
             DateTime _Day1 = DateTime.Today.AddDays(-5);
