@@ -43,7 +43,7 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
-        /// The account's figures in the store: one keyword, each figure (date, device, views, clicks, cost)
+        /// The account's figures in the store: one keyword and search word, each figure (date, device, views, clicks, cost)
         /// </summary>
         private static void Seed(params (DateTime Date, string Device, long Views, long Clicks, double Cost)[] aFigures)
         {
@@ -52,7 +52,7 @@ namespace Enterprise.Tests
             _Data.objects["campaign"] = new List<Newtonsoft.Json.Linq.JObject>() { Newtonsoft.Json.Linq.JObject.FromObject(new { id = 11, name = "plan" }) };
             _Data.objects["group"] = new List<Newtonsoft.Json.Linq.JObject>() { Newtonsoft.Json.Linq.JObject.FromObject(new { id = 12, campaignId = 11, name = "group" }) };
             _Data.objects["keyword"] = new List<Newtonsoft.Json.Linq.JObject>() { Newtonsoft.Json.Linq.JObject.FromObject(new { id = 13, campaignId = 11, groupId = 12, word = "w" }) };
-            _Data.figures = aFigures.Select(aFigure => new FigureItem() { date = aFigure.Date.ToString("yyyy-MM-dd"), device = aFigure.Device, keywordId = 13, views = aFigure.Views, clicks = aFigure.Clicks, totalCost = aFigure.Cost }).ToList();
+            _Data.figures = aFigures.Select(aFigure => new FigureItem() { date = aFigure.Date.ToString("yyyy-MM-dd"), device = aFigure.Device, keywordId = 13, queryword = "q", views = aFigure.Views, clicks = aFigure.Clicks, totalCost = aFigure.Cost }).ToList();
             AccountStore.Save(_Data);
         }
 
@@ -125,11 +125,7 @@ namespace Enterprise.Tests
         public void SingleQueryword_DaysInTheDownloadLogAreNotFetchedAgain()
         {
             DateTime _Day1 = DateTime.Today.AddDays(-5);
-            AccountData _Data;
             Seed((_Day1, "pc", 100, 1, 1));
-            _Data = AccountStore.Load(AccountID);
-            _Data.figures[0].queryword = "q";
-            AccountStore.Save(_Data);
 
             new SingleQuerywordReportManager(NewTask()).StartMission(_Day1, _Day1);
             new SingleQuerywordReportManager(NewTask()).StartMission(_Day1, _Day1);
