@@ -334,16 +334,19 @@ namespace Editor.DalSQLite.Basic
                         _Sql.Append(_Column + " IS NOT NULL");
                         break;
                     default:
-                        _Sql.Append(_Column + " " + _Comparers[_Where.SearchSign] + " " + NewWhereParameter(aComm, _Where.Value is Enum ? Convert.ToInt64(_Where.Value) : _Where.Value));
+                        _Sql.Append(_Column + " " + _Comparers[_Where.SearchSign] + " " + NewWhereParameter(aComm, _Where.Value is Enum ? Convert.ToInt64(_Where.Value) : _Where.Value, _Where.ColumnName));
                         break;
                 }
             }
             return _Sql.ToString();
         }
 
-        private static string NewWhereParameter(DbCommand aComm, object aValue)
+        /// <summary>
+        /// 条件参数以列名命名（列名可作参数名且尚未占用时），调用方可按列名用 SetParameter 重设条件值；否则为 w序号
+        /// </summary>
+        private static string NewWhereParameter(DbCommand aComm, object aValue, string aColumn = null)
         {
-            string _Name = "w" + aComm.Parameters.Count;
+            string _Name = (aColumn != null && _PlainName.IsMatch(aColumn) && !aComm.Parameters.Contains("@" + aColumn)) ? aColumn : "w" + aComm.Parameters.Count;
             AddParameter(aComm, _Name, aValue);
             return "@" + _Name;
         }

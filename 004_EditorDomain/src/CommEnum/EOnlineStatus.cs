@@ -400,6 +400,24 @@ namespace Editor.Domain.CommEnum
         [AttachBinderData("重新提交审核中")]
         FengWu_Repending = 804,
 
+        /// <summary>
+        /// 非投放状态
+        /// </summary>
+        [AttachBinderData("非投放状态")]
+        FengWu_NotDelivering = 805,
+
+        /// <summary>
+        /// 待投放
+        /// </summary>
+        [AttachBinderData("待投放")]
+        FengWu_Waiting = 806,
+
+        /// <summary>
+        /// 计划未投放
+        /// </summary>
+        [AttachBinderData("计划未投放")]
+        FengWu_PlanNotDelivering = 807,
+
         #endregion 凤舞状态
 
         #region 图库状态

@@ -1,18 +1,56 @@
+using System;
+
 namespace Editor.Domain.Common
 {
     /// <summary>
-    /// 后台任务的控制：取消标记与进度提示
+    /// 后台任务的控制：账户key、取消标记与进度提示
     /// </summary>
     public class TaskCommand
     {
+        /// <summary>
+        /// 进度变化（任务，当前值，最大值，附带数据）
+        /// </summary>
+        public event Action<TaskCommand, double, double, object> ReportValueEvent;
+
+        /// <summary>
+        /// 消息（任务，消息）
+        /// </summary>
+        public event Action<TaskCommand, object> ReportMessageEvent;
+
+        /// <summary>
+        /// 任务所属的数据库（账户）
+        /// </summary>
+        public DBKey Key { get; set; }
+
         /// <summary>
         /// 是否已取消
         /// </summary>
         public bool IsCancel { get; set; }
 
         /// <summary>
+        /// 任务已结束
+        /// </summary>
+        public bool IsComplate { get; set; }
+
+        /// <summary>
         /// 进度提示文字
         /// </summary>
         public string TaskTips { get; set; }
+
+        public void ReportValue(double aCurrent, double aMax, object aData = null)
+        {
+            if (this.ReportValueEvent != null)
+            {
+                this.ReportValueEvent(this, aCurrent, aMax, aData);
+            }
+        }
+
+        public void ReportMessage(object aMessage)
+        {
+            if (this.ReportMessageEvent != null)
+            {
+                this.ReportMessageEvent(this, aMessage);
+            }
+        }
     }
 }

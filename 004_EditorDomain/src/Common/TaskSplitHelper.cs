@@ -19,5 +19,22 @@ namespace Editor.Domain.Common
             }
             return _Result;
         }
+
+        /// <summary>
+        /// 轮流分到至多 aGroupCount 份（项数少于份数时每份一项）
+        /// </summary>
+        public static List<List<T>> SplitCollectionsByGroup(List<T> aList, int aGroupCount)
+        {
+            List<List<T>> _Result = new List<List<T>>();
+            for (int _Index = 0; _Index < aList.Count; _Index++)
+            {
+                if (_Index < aGroupCount)
+                {
+                    _Result.Add(new List<T>());
+                }
+                _Result[_Index % aGroupCount].Add(aList[_Index]);
+            }
+            return _Result;
+        }
     }
 }

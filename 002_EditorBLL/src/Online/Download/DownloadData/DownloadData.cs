@@ -7,13 +7,10 @@ using Editor.Domain.Common.Download;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Setting;
 using Privonex.MainSDK;
-using Privonex.MainSDK.Api;
-using Privonex.MainSDK.Models.Req;
 using Privonex.Tracking;
 using Privonex.Tracking.model;
 using Pro.Common;
 using Pro.Common.FileHelper;
-using Pro.Common.Tools;
 using Pro.QH360API.Common;
 using Pro.QH360API.Services;
 using System;
@@ -165,7 +162,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -198,7 +195,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -225,7 +222,7 @@ namespace Editor.BLL.Online.Download.DownloadData
                 // Runs on the background progress thread until Download's finally sets the step to
                 // Sucess, or until the task is cancelled or completed. The overall bar is out of
                 // 70.
-                while (this.currentStep != DownloadReportValueStep.Sucess)
+                while (this.currentStep != DownloadReportValueStep.Complate)
                 {
                     if (this.task.IsCancel || this.task.IsComplate)
                     {
@@ -260,7 +257,7 @@ namespace Editor.BLL.Online.Download.DownloadData
                         // ordinal 5, it would start at 60 and end at 60 + 20 = 80, so the overall
                         // value can pass the 70 maximum unless the enum values differ.
                         tStepStartValue = (int)tStep * 10;
-                        if (tStep == DownloadReportValueStep.WriteData)
+                        if (tStep == DownloadReportValueStep.SaveData)
                         {
                             tStepStartValue += 10;
                         }
@@ -299,7 +296,7 @@ namespace Editor.BLL.Online.Download.DownloadData
                         }
                         this.totalCurrentValue = tStepStartValue + this.stepCurrentValue;
                     }
-                    else if (tStep == DownloadReportValueStep.WriteData)
+                    else if (tStep == DownloadReportValueStep.SaveData)
                     {
                         // WriteData progress comes from the DataCollector callback. For example,
                         // 300 written of 1200 gives 20 × 0.25 = 5. The zero check prevents a
@@ -320,7 +317,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -357,7 +354,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
@@ -401,7 +398,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return tStr.ToString();
         }
@@ -434,46 +431,46 @@ namespace Editor.BLL.Online.Download.DownloadData
                 //连接账户API
                 if (!ConnectAccount("连接账户API。", tUid))
                 {
-                    return EDownloadResult.Faild;
+                    return EDownloadResult.Fail;
                 }
 
                 //创建任务
                 if (!CreateTask("创建任务"))
                 {
-                    return EDownloadResult.Faild;
+                    return EDownloadResult.Fail;
                 }
 
                 // currentStep is only advanced at these points. Connecting and creating the task
                 // both stay in the initial step on the progress bar.
-                this.currentStep = DownloadReportValueStep.GetAccount;
+                this.currentStep = DownloadReportValueStep.CreateTask;
                 //获取账户信息
                 if (!GetFileUrl("获取账户信息"))
                 {
-                    return EDownloadResult.Faild;
+                    return EDownloadResult.Fail;
                 }
 
-                this.currentStep = DownloadReportValueStep.GetList;
+                this.currentStep = DownloadReportValueStep.CreateData;
                 //获取文件
                 if (!GetFileState("获取文件信息"))
                 {
-                    return EDownloadResult.Faild;
+                    return EDownloadResult.Fail;
                 }
                 TrackingManager.Click(EModuleCode.更新, 111, "文件信息", EDepth.文件列表, JsonHelper.SerializeObject(this.fileState));
 
-                this.currentStep = DownloadReportValueStep.DownLoadFile;
+                this.currentStep = DownloadReportValueStep.DownloadFile;
                 //下载文件
                 if (!DownloadFile("开始下载文件"))
                 {
-                    return EDownloadResult.Faild;
+                    return EDownloadResult.Fail;
                 }
 
                 // 解压数据
                 if (!UnzipFile("开始解压文件"))
                 {
-                    return EDownloadResult.Faild;
+                    return EDownloadResult.Fail;
                 }
 
-                this.currentStep = DownloadReportValueStep.WriteData;
+                this.currentStep = DownloadReportValueStep.SaveData;
                 //写入表
                 bool tWriteResult = WriteData();
 
@@ -485,7 +482,7 @@ namespace Editor.BLL.Online.Download.DownloadData
 
                 if (!tWriteResult)
                 {
-                    return EDownloadResult.Error;
+                    return EDownloadResult.Fail;
                 }
 
                 // The statistics, saved settings and tracking calls each only do work for a full
@@ -499,25 +496,25 @@ namespace Editor.BLL.Online.Download.DownloadData
 
                 // Forces the bar to its final full value, because the progress thread stops as
                 // soon as it sees Sucess and may not have shown the last update.
-                this.currentStep = DownloadReportValueStep.Sucess;
+                this.currentStep = DownloadReportValueStep.Complate;
                 DownloadReportValueModel tValueModel3 = new DownloadReportValueModel();
-                tValueModel3.Step = DownloadReportValueStep.WriteData;
+                tValueModel3.Step = DownloadReportValueStep.SaveData;
                 tValueModel3.StepCurrentValue = 20;
                 tValueModel3.StepMaxValue = 20;
                 ReportValue(70, 70, tValueModel3);
 
-                return EDownloadResult.Sucess;
+                return EDownloadResult.Success;
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
-                return EDownloadResult.Error;
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                return EDownloadResult.Fail;
             }
             finally
             {
                 // Always set, even on failure or exception, so the progress thread's loop ends and
                 // the thread can exit.
-                this.currentStep = DownloadReportValueStep.Sucess;
+                this.currentStep = DownloadReportValueStep.Complate;
             }
         }
 
@@ -594,7 +591,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 this.ReportMessage(tStepName, "失败：", ex.Message, Brushes.Red);
                 return false;
             }
@@ -627,7 +624,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 this.ReportMessage(tStepName, "失败：", ex.Message, Brushes.Red);
                 return false;
             }
@@ -680,8 +677,8 @@ namespace Editor.BLL.Online.Download.DownloadData
                 {
                     MAccount tAccount = new MAccount();
                     BAccount.SetAddDefault(aKey, tAccount);
-                    tAccount.Tag = ETagType.None;
-                    tAccount.TagBak = ETagType.None;
+                    tAccount.Tag = ETagType.Default;
+                    tAccount.TagBak = ETagType.Default;
                     tAccount.Balance = tInfo.balance;
 
                     // Allowed domains are stored as a lowercased JSON string array. A value with
@@ -775,12 +772,12 @@ namespace Editor.BLL.Online.Download.DownloadData
                 }
                 catch (Exception ex)
                 {
-                    GetLog.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -802,7 +799,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error("DeleteDownloadFileError!", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("DeleteDownloadFileError!", ex);
             }
 
             this.ReportMessage(aStepName, "", "", null);
@@ -848,7 +845,7 @@ namespace Editor.BLL.Online.Download.DownloadData
                     }
                     catch (Exception ex)
                     {
-                        GetLog.Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 }
 
@@ -921,7 +918,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 this.ReportMessage(tStepName, "失败：", ex.Message, null);
                 return false;
             }
@@ -947,7 +944,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 this.ReportMessage(tStepName, "失败：", ex.Message, null);
             }
         }
@@ -987,7 +984,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 this.ReportMessage(tStepName, "失败：", ex.Message, Brushes.Red);
                 return false;
             }
@@ -1010,7 +1007,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             // succeeded first. Its callback drives both the WriteData progress and the per-type
             // counts.
             DataCollector tCollector = new DataCollector(this.task, this.selectInfo, this.dataFilePath, new Action<double, double, EDataType>(this.OnDataSaved));
-            return tCollector.MauDWcygU7();
+            return tCollector.Collect();
         }
 
         /// <summary>
@@ -1057,7 +1054,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 this.ReportMessage(tStepName, "失败：", ex.Message, Brushes.Red);
                 return false;
@@ -1165,7 +1162,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 this.ReportMessage(tStepName, "失败：", ex.Message, null);
                 return false;
             }
@@ -1195,7 +1192,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1211,7 +1208,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1225,7 +1222,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             {
                 // Usage statistics are sent only for a full download of the whole account. Data
                 // types that were never saved stay at the model's default value.
-                if (this.selectInfo.Type == DownloadType.FullDown && this.selectInfo.IsAllAccount)
+                if (this.selectInfo.Type == DownloadType.Data && this.selectInfo.IsAllAccount)
                 {
                     StatService tProxy = new StatService();
                     AccountDataCount tModel = new AccountDataCount();
@@ -1233,56 +1230,56 @@ namespace Editor.BLL.Online.Download.DownloadData
                     tModel.Platform = EPlatform.百度;
                     tModel.ProName = EditorConfig.EditType.ToString();
 
-                    if (dataCounts.ContainsKey(EDataType.关键词))
+                    if (dataCounts.ContainsKey(EDataType.Plan))
                     {
-                        tModel.P = dataCounts[EDataType.关键词].Count;
+                        tModel.P = dataCounts[EDataType.Plan].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.创意))
+                    if (dataCounts.ContainsKey(EDataType.Group))
                     {
-                        tModel.G = dataCounts[EDataType.创意].Count;
+                        tModel.G = dataCounts[EDataType.Group].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.否定词))
+                    if (dataCounts.ContainsKey(EDataType.Keyword))
                     {
-                        tModel.K = dataCounts[EDataType.否定词].Count;
+                        tModel.K = dataCounts[EDataType.Keyword].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.计划))
+                    if (dataCounts.ContainsKey(EDataType.Idea))
                     {
-                        tModel.I = dataCounts[EDataType.计划].Count;
+                        tModel.I = dataCounts[EDataType.Idea].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.封禁网站))
+                    if (dataCounts.ContainsKey(EDataType.Windows))
                     {
-                        tModel.F_W = dataCounts[EDataType.封禁网站].Count;
+                        tModel.F_W = dataCounts[EDataType.Windows].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.封禁关键词))
+                    if (dataCounts.ContainsKey(EDataType.Guides))
                     {
-                        tModel.F_G = dataCounts[EDataType.封禁关键词].Count;
+                        tModel.F_G = dataCounts[EDataType.Guides].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.封禁列表指定移动媒体关键词))
+                    if (dataCounts.ContainsKey(EDataType.Lists))
                     {
-                        tModel.F_Lis = dataCounts[EDataType.封禁列表指定移动媒体关键词].Count;
+                        tModel.F_Lis = dataCounts[EDataType.Lists].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.封禁列表指定网站关键词))
+                    if (dataCounts.ContainsKey(EDataType.Links))
                     {
-                        tModel.F_Lin = dataCounts[EDataType.封禁列表指定网站关键词].Count;
+                        tModel.F_Lin = dataCounts[EDataType.Links].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.考核保护PC创意))
+                    if (dataCounts.ContainsKey(EDataType.PCShortSublinks))
                     {
-                        tModel.F_PCSS = dataCounts[EDataType.考核保护PC创意].Count;
+                        tModel.F_PCSS = dataCounts[EDataType.PCShortSublinks].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.考核保护M创意))
+                    if (dataCounts.ContainsKey(EDataType.MobileShortSublinks))
                     {
-                        tModel.F_MSS = dataCounts[EDataType.考核保护M创意].Count;
+                        tModel.F_MSS = dataCounts[EDataType.MobileShortSublinks].Count;
                     }
-                    if (dataCounts.ContainsKey(EDataType.考核保护关键词))
+                    if (dataCounts.ContainsKey(EDataType.ShortGuides))
                     {
-                        tModel.F_SG = dataCounts[EDataType.考核保护关键词].Count;
+                        tModel.F_SG = dataCounts[EDataType.ShortGuides].Count;
                     }
                     tProxy.AccData(tModel);
                 }
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error("AccountDataCountSaveError!", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("AccountDataCountSaveError!", ex);
             }
         }
 
@@ -1294,7 +1291,7 @@ namespace Editor.BLL.Online.Download.DownloadData
         {
             try
             {
-                if (this.selectInfo.Type == DownloadType.FullDown && this.selectInfo.IsAllAccount)
+                if (this.selectInfo.Type == DownloadType.Data && this.selectInfo.IsAllAccount)
                 {
                     IniFileHelper tIni = new IniFileHelper(EditorConfig.AppSettingFilePath);
                     if (tIni == null)
@@ -1315,7 +1312,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error("DownloadSettingSaveError!", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("DownloadSettingSaveError!", ex);
             }
         }
 
@@ -1327,7 +1324,7 @@ namespace Editor.BLL.Online.Download.DownloadData
         {
             try
             {
-                if (this.selectInfo.Type == DownloadType.FullDown && this.selectInfo.IsAllAccount && dataCounts.Count > 0)
+                if (this.selectInfo.Type == DownloadType.Data && this.selectInfo.IsAllAccount && dataCounts.Count > 0)
                 {
                     StringBuilder tStr = new StringBuilder();
                     foreach (var item in dataCounts)
@@ -1341,7 +1338,7 @@ namespace Editor.BLL.Online.Download.DownloadData
             }
             catch (Exception ex)
             {
-                GetLog.Print.Error("DownloadDataCountError!", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("DownloadDataCountError!", ex);
             }
         }
 

@@ -7,8 +7,6 @@ using Editor.Domain.Common;
 using System.Threading.Tasks;
 using Editor.BLL.Factory;
 using Editor.Domain.EditorDB;
-using Editor.Domain.CommData;
-using Editor.Domain.Common.Tennessine;
 using Editor.Domain.Common.Download;
 using Editor.Domain.Config;
 using Editor.Domain.SQL.Model;
@@ -18,7 +16,6 @@ using Pro.QH360API.Services;
 using Pro.QH360API.Model.Request.FengWuRequest;
 using Pro.QH360API.Model.Response.FengWuResponse;
 using Editor.Domain.CommEnum;
-using AppServices2;
 
 namespace Editor.BLL.Online.Download.DownloadQuality
 {
@@ -50,7 +47,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }  
             catch (Exception Ex)
             {
-                ServiceLocator.GetLogger().Print.Error(Ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(Ex);
             }
         }
 
@@ -224,7 +221,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         if (oWindowCmd == null)
                                                         {
                                                             List<SqlWhere> oWhereList = new List<SqlWhere>();
-                                                            SqlWhere oWhere = DalFactory.EditorDB.Windows.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, "JW_Windows_ID", 0L);
+                                                            SqlWhere oWhere = DalFactory.EditorDB.Windows.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Windows.ID, 0L);
                                                             oWhereList.Add(oWhere);
                                                             string[] UpdateFields = { "OnlineStatus", "Cause" };
                                                             oWindowCmd = DalFactory.EditorDB.Windows.GetUpdateCommand(this.mConn, oWhereList, UpdateFields);
@@ -235,7 +232,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         oWin.OnlineStatus = GetEOnlineStatus(fengwu.status);
                                                         oWin.Cause = fengwu.cause;
 
-                                                        DalFactory.EditorDB.Windows.SetParameter(cmd, "JW_Windows_ID", oWin.ID);
+                                                        DalFactory.EditorDB.Windows.SetParameter(cmd, JW_Windows.ID, oWin.ID);
                                                         DalFactory.EditorDB.Windows.SetParameter(cmd, "OnlineStatus", (int)oWin.OnlineStatus);
                                                         DalFactory.EditorDB.Windows.SetParameter(cmd, "Cause", oWin.Cause);
 
@@ -245,7 +242,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         if (oGuideCmd == null)
                                                         {
                                                             List<SqlWhere> oWhereList = new List<SqlWhere>();
-                                                            SqlWhere oWhere = DalFactory.EditorDB.Guides.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, "JW_Guides_ID", 0L);
+                                                            SqlWhere oWhere = DalFactory.EditorDB.Guides.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Guides.ID, 0L);
                                                             oWhereList.Add(oWhere);
                                                             string[] UpdateFields = { "OnlineStatus", "Cause" };
                                                             oGuideCmd = DalFactory.EditorDB.Guides.GetUpdateCommand(this.mConn, oWhereList, UpdateFields);
@@ -256,7 +253,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         oGud.OnlineStatus = GetEOnlineStatus(fengwu.status);
                                                         oGud.Cause = fengwu.cause;
 
-                                                        DalFactory.EditorDB.Guides.SetParameter(cmd, "JW_Guides_ID", oGud.ID);
+                                                        DalFactory.EditorDB.Guides.SetParameter(cmd, JW_Guides.ID, oGud.ID);
                                                         DalFactory.EditorDB.Guides.SetParameter(cmd, "OnlineStatus", (int)oGud.OnlineStatus);
                                                         DalFactory.EditorDB.Guides.SetParameter(cmd, "Cause", oGud.Cause);
 
@@ -266,7 +263,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         if (oListCmd == null)
                                                         {
                                                             List<SqlWhere> oWhereList = new List<SqlWhere>();
-                                                            SqlWhere oWhere = DalFactory.EditorDB.Lists.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, "JW_Lists_ID", 0L);
+                                                            SqlWhere oWhere = DalFactory.EditorDB.Lists.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Lists.ID, 0L);
                                                             oWhereList.Add(oWhere);
                                                             string[] UpdateFields = { "OnlineStatus", "Cause" };
                                                             oListCmd = DalFactory.EditorDB.Lists.GetUpdateCommand(this.mConn, oWhereList, UpdateFields);
@@ -277,7 +274,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         oList.OnlineStatus = GetEOnlineStatus(fengwu.status);
                                                         oList.Cause = fengwu.cause;
 
-                                                        DalFactory.EditorDB.Lists.SetParameter(cmd, "JW_Lists_ID", oList.ID);
+                                                        DalFactory.EditorDB.Lists.SetParameter(cmd, JW_Lists.ID, oList.ID);
                                                         DalFactory.EditorDB.Lists.SetParameter(cmd, "OnlineStatus", (int)oList.OnlineStatus);
                                                         DalFactory.EditorDB.Lists.SetParameter(cmd, "Cause", oList.Cause);
 
@@ -287,7 +284,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         if (oLinkCmd == null)
                                                         {
                                                             List<SqlWhere> oWhereList = new List<SqlWhere>();
-                                                            SqlWhere oWhere = DalFactory.EditorDB.Links.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, "JW_Links_ID", 0L);
+                                                            SqlWhere oWhere = DalFactory.EditorDB.Links.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Links.ID, 0L);
                                                             oWhereList.Add(oWhere);
                                                             string[] UpdateFields = { "OnlineStatus", "Cause" };
                                                             oLinkCmd = DalFactory.EditorDB.Links.GetUpdateCommand(this.mConn, oWhereList, UpdateFields);
@@ -298,7 +295,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         oLink.OnlineStatus = GetEOnlineStatus(fengwu.status);
                                                         oLink.Cause = fengwu.cause;
 
-                                                        DalFactory.EditorDB.Links.SetParameter(cmd, "JW_Links_ID", oLink.ID);
+                                                        DalFactory.EditorDB.Links.SetParameter(cmd, JW_Links.ID, oLink.ID);
                                                         DalFactory.EditorDB.Links.SetParameter(cmd, "OnlineStatus", (int)oLink.OnlineStatus);
                                                         DalFactory.EditorDB.Links.SetParameter(cmd, "Cause", oLink.Cause);
 
@@ -308,7 +305,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         if (oShortGuideCmd == null)
                                                         {
                                                             List<SqlWhere> oWhereList = new List<SqlWhere>();
-                                                            SqlWhere oWhere = DalFactory.EditorDB.ShortGuides.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, "JW_ShortGuides_ID", 0L);
+                                                            SqlWhere oWhere = DalFactory.EditorDB.ShortGuides.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, JW_ShortGuides.ID, 0L);
                                                             oWhereList.Add(oWhere);
                                                             string[] UpdateFields = { "OnlineStatus", "Cause" };
                                                             oShortGuideCmd = DalFactory.EditorDB.ShortGuides.GetUpdateCommand(this.mConn, oWhereList, UpdateFields);
@@ -319,7 +316,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         oShort.OnlineStatus = GetEOnlineStatus(fengwu.status);
                                                         oShort.Cause = fengwu.cause;
 
-                                                        DalFactory.EditorDB.ShortGuides.SetParameter(cmd, "JW_ShortGuides_ID", oShort.ID);
+                                                        DalFactory.EditorDB.ShortGuides.SetParameter(cmd, JW_ShortGuides.ID, oShort.ID);
                                                         DalFactory.EditorDB.ShortGuides.SetParameter(cmd, "OnlineStatus", (int)oShort.OnlineStatus);
                                                         DalFactory.EditorDB.ShortGuides.SetParameter(cmd, "Cause", oShort.Cause);
 
@@ -329,7 +326,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         if (oPCShortSubCmd == null)
                                                         {
                                                             List<SqlWhere> oWhereList = new List<SqlWhere>();
-                                                            SqlWhere oWhere = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, "JW_PCShortSublinks_ID", 0L);
+                                                            SqlWhere oWhere = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.And, JW_PCShortSublinks.ID, 0L);
                                                             oWhereList.Add(oWhere);
                                                             string[] UpdateFields = { "OnlineStatus", "Cause" };
                                                             oPCShortSubCmd = DalFactory.EditorDB.PCShortSublinks.GetUpdateCommand(this.mConn, oWhereList, UpdateFields);
@@ -340,7 +337,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                         oPCShort.OnlineStatus = GetEOnlineStatus(fengwu.status);
                                                         oPCShort.Cause = fengwu.cause;
 
-                                                        DalFactory.EditorDB.PCShortSublinks.SetParameter(cmd, "JW_PCShortSublinks_ID", oPCShort.ID);
+                                                        DalFactory.EditorDB.PCShortSublinks.SetParameter(cmd, JW_PCShortSublinks.ID, oPCShort.ID);
                                                         DalFactory.EditorDB.PCShortSublinks.SetParameter(cmd, "OnlineStatus", (int)oPCShort.OnlineStatus);
                                                         DalFactory.EditorDB.PCShortSublinks.SetParameter(cmd, "Cause", oPCShort.Cause);
 
@@ -371,7 +368,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                     }  
                     catch (Exception Ex)
                     {
-                        ServiceLocator.GetLogger().Print.Error(Ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(Ex);
                         downloadResult = false;
                     }
                 });
@@ -380,7 +377,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -392,17 +389,17 @@ namespace Editor.BLL.Online.Download.DownloadQuality
         private EOnlineStatus GetEOnlineStatus(string fengwuStatus){
             switch(fengwuStatus){
                 case "0":
-                    return EOnlineStatus.非投放状态;
+                    return EOnlineStatus.FengWu_NotDelivering;
                 case "1":
-                    return EOnlineStatus.投放中;
+                    return EOnlineStatus.FengWu_Effective;
                 case "2":
-                    return EOnlineStatus.暂停投放;
+                    return EOnlineStatus.FengWu_Pause;
                 case "3":
-                    return EOnlineStatus.待投放;
+                    return EOnlineStatus.FengWu_Waiting;
                 case "4":
-                    return EOnlineStatus.计划未投放;
+                    return EOnlineStatus.FengWu_PlanNotDelivering;
                 default:
-                    return EOnlineStatus.非投放状态;
+                    return EOnlineStatus.FengWu_NotDelivering;
             }
         }
     }
