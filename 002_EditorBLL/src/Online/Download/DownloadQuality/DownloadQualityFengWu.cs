@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Common;
-using Pro.Common;
 using Editor.Domain.Common;
 using System.Threading.Tasks;
 using Editor.BLL.Factory;
@@ -13,7 +12,6 @@ using Editor.Domain.SQL.Model;
 using Pro.QH360API;
 using Pro.QH360API.Common;
 using Pro.QH360API.Services;
-using Pro.QH360API.Model.Request.FengWuRequest;
 using Pro.QH360API.Model.Response.FengWuResponse;
 using Editor.Domain.CommEnum;
 
