@@ -161,21 +161,29 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void QualityFengWu_Download_SetsOnlineStatusOfTheLocalExtensionAds()
+        public void QualityFengWu_Download_SetsOnlineStatusOfTheLocalExtensionAdsOfEveryPlan()
         {
+            // Forty window ads in each plan's group (the plans are fetched in parallel), one short sublink ad in plan 1.
             FengWuService _FengWu = new FengWuService(this._Header);
-            long _Group1 = (long)AccountStore.Load(AccID).List("group").Find(g => (string)g["name"] == "g1")["id"];
-            FengWuResponse.AddType _Window, _Sublinks;
-            _FengWu.add(new FengWuRequest.AddItemType() { groupIdList = new List<long>() { _Group1 }, status = "2", windows = "[]" }, out _Window);
-            _FengWu.add(new FengWuRequest.AddItemType() { groupIdList = new List<long>() { _Group1 }, status = "1", sublinks = "[]" }, out _Sublinks);
             System.Data.Common.DbConnection _Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
-            BWindows.Insert(_Conn, new List<MWindows>() { new MWindows() { UUID = 1, ID = _Window.success[0].id }, new MWindows() { UUID = 2, ID = 5 } });
+            List<MWindows> _Local = new List<MWindows>() { new MWindows() { UUID = 1, ID = 5 } };
+            foreach (Newtonsoft.Json.Linq.JObject _Group in AccountStore.Load(AccID).List("group"))
+            {
+                FengWuResponse.AddType _Windows;
+                _FengWu.add(new FengWuRequest.AddItemType() { groupIdList = new List<long>(new long[40]).ConvertAll(i => (long)_Group["id"]), status = "2", windows = "[]" }, out _Windows);
+                _Local.AddRange(_Windows.success.ConvertAll(w => new MWindows() { UUID = w.id, ID = w.id }));
+            }
+            BWindows.Insert(_Conn, _Local);
+            long _Group1 = (long)AccountStore.Load(AccID).List("group").Find(g => (string)g["name"] == "g1")["id"];
+            FengWuResponse.AddType _Sublinks;
+            _FengWu.add(new FengWuRequest.AddItemType() { groupIdList = new List<long>() { _Group1 }, status = "1", sublinks = "[]" }, out _Sublinks);
             BPCShortSublinks.Insert(_Conn, new List<MPCShortSublinks>() { new MPCShortSublinks() { UUID = 3, ID = _Sublinks.success[0].id } });
 
             Assert.True(new DownloadQualityFengWu(this.NewTask(), _Conn, new DownloadSelectInfo(), new List<long>() { this._Plan1, this._Plan2 }, null).Download());
 
-            List<MWindows> _Windows = BWindows.GetList(_Conn, null, new List<SqlSort>() { new SqlSort() { ColumnName = JW_Windows.UUID, Order = ESqlOrder.Asc } }, null);
-            Assert.Equal(new[] { EOnlineStatus.FengWu_Pause, default(EOnlineStatus) }, _Windows.ConvertAll(w => w.OnlineStatus));
+            List<MWindows> _Windows2 = BWindows.GetList(_Conn, null, null, null);
+            Assert.Equal(80, _Windows2.FindAll(w => w.OnlineStatus == EOnlineStatus.FengWu_Pause).Count);
+            Assert.Equal(default(EOnlineStatus), _Windows2.Find(w => w.ID == 5).OnlineStatus);
             Assert.Equal(EOnlineStatus.FengWu_Effective, BPCShortSublinks.GetList(_Conn, null, null, null)[0].OnlineStatus);
         }
     }

@@ -212,7 +212,9 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                                                 DbCommand cmd = null;
                                                 // adType is lower-cased before matching, so the
                                                 // OnlineType constants are compared against the
-                                                // lower-case form.
+                                                // lower-case form. The parallel groups share these
+                                                // commands and the connection, so they write in turn.
+                                                lock (this.mConn)
                                                 switch (fengwu.adType.ToLower())
                                                 {
                                                     case OnlineType.Windows://窗口扩展
