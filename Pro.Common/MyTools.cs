@@ -97,5 +97,21 @@ namespace Pro.Common
             }
             return false;
         }
+
+        /// <summary>
+        /// 文件大小的文字（B、KB、MB、GB，保留两位小数）
+        /// </summary>
+        public static string GetFileSizeStr(long aSize)
+        {
+            string[] _Units = { "B", "KB", "MB", "GB" };
+            double _Size = aSize;
+            int _Unit = 0;
+            while (_Size >= 1024 && _Unit < _Units.Length - 1)
+            {
+                _Size /= 1024;
+                _Unit++;
+            }
+            return _Size.ToString("0.##") + _Units[_Unit];
+        }
     }
 }

@@ -13,6 +13,7 @@ using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Privonex.MainSDK.Models;
+using Pro.Common.Tools;
 using Pro.QH360API.Common;
 using Pro.QH360API.Services;
 using Pro.QH360API.Model.Response.AccountResponse;

@@ -11,6 +11,7 @@ using Privonex.Tracking;
 using Privonex.Tracking.model;
 using Pro.Common;
 using Pro.Common.FileHelper;
+using Pro.Common.Tools;
 using Pro.QH360API.Common;
 using Pro.QH360API.Services;
 using System;

@@ -3,7 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 
-namespace Editor.BLL.Online.Download
+namespace Pro.Common.Tools
 {
     /// <summary>
     /// 解压 zip / gzip 文件
@@ -27,7 +27,7 @@ namespace Editor.BLL.Online.Download
             }
             catch (Exception ex)
             {
-                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                System.Diagnostics.Trace.TraceError(ex.ToString());
                 return false;
             }
         }
@@ -50,7 +50,7 @@ namespace Editor.BLL.Online.Download
             }
             catch (Exception ex)
             {
-                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                System.Diagnostics.Trace.TraceError(ex.ToString());
                 return false;
             }
         }

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 
-namespace Editor.BLL.Online.Download
+namespace Pro.Common.Tools
 {
     /// <summary>
     /// 文件类型
@@ -64,7 +64,7 @@ namespace Editor.BLL.Online.Download
             }
             catch (Exception ex)
             {
-                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                System.Diagnostics.Trace.TraceError(ex.ToString());
             }
             return FileExtension.CustomError;
         }
