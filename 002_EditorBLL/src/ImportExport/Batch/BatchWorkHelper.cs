@@ -2,7 +2,6 @@ using Editor.Domain.CommEnum;
 using Pro.Common;
 using System;
 using System.Collections.Concurrent;
-using System.Linq;
 
 namespace Editor.BLL.ImportExport.Batch
 {
@@ -84,7 +83,7 @@ namespace Editor.BLL.ImportExport.Batch
         /// </summary>
         internal EPause GetPauseState(string c)
         {
-            EPause d = EPause.Run;
+            EPause d = EPause.enable;
             if (_pauseMap.ContainsKey(c))
             {
                 d = _pauseMap[c];
@@ -93,11 +92,11 @@ namespace Editor.BLL.ImportExport.Batch
             {
                 if (c.Contains("暂停"))
                 {
-                    d = EPause.Pause;
+                    d = EPause.pause;
                 }
                 else
                 {
-                    d = EPause.Run;
+                    d = EPause.enable;
                 }
                 _pauseMap[c] = d;
             }
@@ -110,7 +109,7 @@ namespace Editor.BLL.ImportExport.Batch
         /// </summary>
         internal EMatchType GetMatchType(string c)
         {
-            EMatchType d = EMatchType.Exact;
+            EMatchType d = EMatchType.exact;
             if (_matchMap.ContainsKey(c))
             {
                 d = _matchMap[c];
@@ -119,19 +118,19 @@ namespace Editor.BLL.ImportExport.Batch
             {
                 if (c.Contains("精确"))
                 {
-                    d = EMatchType.Exact;
+                    d = EMatchType.exact;
                 }
                 else if (c.Contains("短语"))
                 {
-                    d = EMatchType.Phrase;
+                    d = EMatchType.phrase;
                 }
                 else if (c.Contains("智能"))
                 {
-                    d = EMatchType.Smart;
+                    d = EMatchType.phrase_intelligence;
                 }
                 else if (c.Contains("广泛"))
                 {
-                    d = EMatchType.Brand;
+                    d = EMatchType.broad;
                 }
                 _matchMap[c] = d;
             }

@@ -1,7 +1,5 @@
 namespace Editor.BLL.ImportExport.Export
 {
-    using Pro.Common;
-    using Pro.Launcher;
     using System.Collections.Generic;
 
     public partial class ExportColumnSource
