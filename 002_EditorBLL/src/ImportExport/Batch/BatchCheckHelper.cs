@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Batch;
 using Editor.Domain.Common.Import;
@@ -61,7 +61,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("GetPrice", ex);
+                ServiceLocator.GetLogParent().Print.Error("GetPrice", ex);
             }
             return strPrice;
         }
@@ -92,7 +92,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("GetPause", ex);
+                ServiceLocator.GetLogParent().Print.Error("GetPause", ex);
             }
             return result;
         }
@@ -132,7 +132,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("GetMatchType", ex);
+                ServiceLocator.GetLogParent().Print.Error("GetMatchType", ex);
             }
             return result;
         }
@@ -151,7 +151,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("GetText", ex);
+                ServiceLocator.GetLogParent().Print.Error("GetText", ex);
                 return "";
             }
         }
@@ -174,7 +174,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("UpdateIgnoreCheck", ex);
+                ServiceLocator.GetLogParent().Print.Error("UpdateIgnoreCheck", ex);
                 return true;
             }
         }
@@ -193,7 +193,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("HttpCheck", ex);
+                ServiceLocator.GetLogParent().Print.Error("HttpCheck", ex);
             }
         }
 

@@ -9,7 +9,7 @@ using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.Domain.Common.StringCache;
 using System.Text.RegularExpressions;
-using AppServices2;
+using Bootstrap2;
 
 namespace Editor.BLL.ImportExport.Batch
 {
@@ -101,7 +101,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.Instance.Print.Error((object)"BatchCheckSelect 001 ", e);
+                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 001 ", e);
             }
         }
 
@@ -134,7 +134,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.Instance.Print.Error((object)"BatchCheckSelect 004 ", e);
+                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 004 ", e);
             }
 
             return oResult;
@@ -224,7 +224,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.Instance.Print.Error((object)"BatchCheckSelect 005 ", e);
+                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 005 ", e);
             }
 
             return oResult;
@@ -365,7 +365,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.Instance.Print.Error((object)"BatchCheckSelect 005 ", e);
+                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 005 ", e);
                 // A null result marks a line that failed. The caller still counts the step and
                 // passes the null on to progress.
                 return null;
@@ -443,7 +443,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.Instance.Print.Error((object)"BatchCheckSelect 006 ", e);
+                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 006 ", e);
             }
 
             return oResult;
@@ -504,13 +504,13 @@ namespace Editor.BLL.ImportExport.Batch
                         }
                         else
                         {
-                            ServiceLocator.Instance.Print.Error((object)"推广组未找到祖父计划");
+                            ServiceLocator.GetLogParent().Print.Error((object)"推广组未找到祖父计划");
                             return null;
                         }
                     }
                     else
                     {
-                        ServiceLocator.Instance.Print.Error((object)"推广组未找到祖父计划");
+                        ServiceLocator.GetLogParent().Print.Error((object)"推广组未找到祖父计划");
                         return null;
                     }
 
@@ -599,7 +599,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.Instance.Print.Error((object)"BatchCheckSelect 006 ", e);
+                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 006 ", e);
                 return null;
             }
         }
@@ -675,7 +675,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.Instance.Print.Error((object)"BatchCheckSelect 007 ", e);
+                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 007 ", e);
             }
 
             return oResult;
@@ -737,13 +737,13 @@ namespace Editor.BLL.ImportExport.Batch
                         }
                         else
                         {
-                            ServiceLocator.Instance.Print.Error((object)"父推广组未找到祖父计划");
+                            ServiceLocator.GetLogParent().Print.Error((object)"父推广组未找到祖父计划");
                             return null;
                         }
                     }
                     else
                     {
-                        ServiceLocator.Instance.Print.Error((object)"父推广组未找到祖父计划");
+                        ServiceLocator.GetLogParent().Print.Error((object)"父推广组未找到祖父计划");
                         return null;
                     }
 
@@ -856,7 +856,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.Instance.Print.Error((object)"BatchCheckSelect 007 ", e);
+                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 007 ", e);
                 return null;
             }
         }
@@ -882,7 +882,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.Instance.Print.Error((object)"BatchCheckSelect 002 ", e);
+                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 002 ", e);
             }
         }
     }

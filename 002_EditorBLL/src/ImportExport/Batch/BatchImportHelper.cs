@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using AppServices2;
+using Bootstrap2;
 using Editor.DalInterface.ImportExport.Batch;
 using Pro.Common;
 using Editor.Domain.Common.Keyword;
@@ -71,7 +71,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("Import", ex);
+                ServiceLocator.GetLogParent().Print.Error("Import", ex);
                 result.Result = false;
                 result.Message = ex.Message;
                 return result;
@@ -101,7 +101,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return ex.Message;
             }
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data.Common;
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.CommEnum;
 using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
@@ -233,7 +233,7 @@ namespace Editor.BLL.ImportExport.Batch
                 // their own exceptions and return false, so this catch mainly covers the setup and
                 // commit steps.
                 _DBHelp.Rollback();
-                ServiceLocator.GetLogger().Print.Error("批量修改-批量修改出错:", ex);
+                ServiceLocator.GetLogParent().Print.Error("批量修改-批量修改出错:", ex);
                 return false;
             }
             finally
@@ -428,7 +428,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("批量修改-替换推广组出错:", ex);
+                ServiceLocator.GetLogParent().Print.Error("批量修改-替换推广组出错:", ex);
                 return false;
             }
         }
@@ -625,7 +625,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("批量修改-修改推广组项目出错:", ex);
+                ServiceLocator.GetLogParent().Print.Error("批量修改-修改推广组项目出错:", ex);
                 return false;
             }
         }
@@ -871,7 +871,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("批量修改-替换创意出错:", ex);
+                ServiceLocator.GetLogParent().Print.Error("批量修改-替换创意出错:", ex);
                 return false;
             }
         }
@@ -1091,7 +1091,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("批量修改-修改创意项目出错:", ex);
+                ServiceLocator.GetLogParent().Print.Error("批量修改-修改创意项目出错:", ex);
                 return false;
             }
         }
@@ -1302,7 +1302,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("批量修改-替换关键词出错:", ex);
+                ServiceLocator.GetLogParent().Print.Error("批量修改-替换关键词出错:", ex);
                 return false;
             }
         }
@@ -1523,7 +1523,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("批量修改-修改关键词项目出错:", ex);
+                ServiceLocator.GetLogParent().Print.Error("批量修改-修改关键词项目出错:", ex);
                 return false;
             }
         }
@@ -1619,7 +1619,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("批量修改-创建计划出错:", ex);
+                ServiceLocator.GetLogParent().Print.Error("批量修改-创建计划出错:", ex);
                 return false;
             }
         }
@@ -1743,7 +1743,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error("批量修改-计划如果已经完成验重则将计划改成待验重出错:", ex);
+                ServiceLocator.GetLogParent().Print.Error("批量修改-计划如果已经完成验重则将计划改成待验重出错:", ex);
                 return false;
             }
         }

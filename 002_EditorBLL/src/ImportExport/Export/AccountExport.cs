@@ -15,7 +15,6 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using log4net;
 using Pro.Common;
 
 namespace Editor.BLL.ImportExport.Export

@@ -222,7 +222,7 @@ namespace Editor.BLL.ImportExport.Export
             catch (Exception ex)
             {
                 // Any failure is logged, and the day contributes nothing to the export.
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return "";
             }
         }
@@ -269,7 +269,7 @@ namespace Editor.BLL.ImportExport.Export
             catch (Exception ex)
             {
                 // Unreadable JSON is logged and exported as an empty cell.
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return "";
             }
         }
@@ -326,7 +326,7 @@ namespace Editor.BLL.ImportExport.Export
             {
                 // On failure the result stays empty. Regions already collected in defReg are not
                 // returned.
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return tmpResult;
         }
@@ -384,7 +384,7 @@ namespace Editor.BLL.ImportExport.Export
             {
                 // Parse failures are logged, and the result is whatever text had been built so
                 // far.
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return tmpResult;
         }
@@ -496,7 +496,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -591,7 +591,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Text;
 using Editor.Domain.Common.StringCache;
-using AppServices2;
+using Bootstrap2;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 
@@ -93,7 +93,7 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         // ID查询条件
                         List<SqlWhere> Piwh = new List<SqlWhere>();
-                        SqlWhere wh0 = DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.AND, "ID", _IDList);
+                        SqlWhere wh0 = DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, "ID", _IDList);
                         Piwh.Add(wh0);
 
                         DbCommand Pcmd = null;
@@ -144,14 +144,14 @@ namespace Editor.BLL.ImportExport.Export
                     }
                     catch (Exception ex)
                     {
-                        ServiceLocator.GetLogger().Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 }
                 return true;
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -178,7 +178,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

@@ -11,7 +11,7 @@ using System.Text;
 using System.Windows.Threading;
 using Editor.Domain.Common.Export;
 using Editor.Domain.Common.StringCache;
-using AppServices2;
+using Bootstrap2;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 
@@ -119,7 +119,7 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         // ID查询条件
                         List<SqlWhere> Piwh = new List<SqlWhere>();
-                        SqlWhere wh0 = DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.AND, "ID", _IDList);
+                        SqlWhere wh0 = DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, "ID", _IDList);
                         Piwh.Add(wh0);
 
                         DbCommand Pcmd = null;
@@ -195,7 +195,7 @@ namespace Editor.BLL.ImportExport.Export
                     }
                     catch (Exception ex)
                     {
-                        ServiceLocator.GetLogger().Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 }
 
@@ -203,7 +203,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -252,7 +252,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

@@ -182,7 +182,7 @@ namespace Editor.BLL.ImportExport.Export
                         keywordColumn.AddRange(ExportColumnConfig.Keyword_Basic);
                         ideaColumn.AddRange(ExportColumnConfig.Idea_Basic);
                         break;
-                    case EExportSelectType.Full:
+                    case EExportSelectType.All:
                         groupColumn.AddRange(ExportColumnConfig.Group_All);
                         keywordColumn.AddRange(ExportColumnConfig.Keyword_All);
                         ideaColumn.AddRange(ExportColumnConfig.Idea_All);

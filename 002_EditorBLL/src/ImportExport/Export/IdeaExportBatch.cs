@@ -116,7 +116,7 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         //where
                         List<SqlWhere> _SqlWhere = new List<SqlWhere>();
-                        var in1 = Factory.DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.At, MIdea.cName, _SplitIDS);
+                        var in1 = Factory.DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.And, MIdea.cName, _SplitIDS);
                         _SqlWhere.Add(in1);
 
                         System.Data.Common.DbCommand _selectcmd = null;

@@ -21,7 +21,7 @@ using Editor.Domain.Page;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using AppServices2;
+using Bootstrap2;
 
 
 namespace Editor.BLL.ImportExport.Export
@@ -96,7 +96,7 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         //查询条件
                         List<SqlWhere> _Where = new List<SqlWhere>();
-                        SqlWhere _WhereOne = Editor.BLL.Factory.DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.AND,
+                        SqlWhere _WhereOne = Editor.BLL.Factory.DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And,
                             StringTable.StringTable.GetString(12488), _Scope);
                         _Where.Add(_WhereOne);
 
@@ -146,7 +146,7 @@ namespace Editor.BLL.ImportExport.Export
                     }
                     catch (Exception _Ex)
                     {
-                        ServiceLocator.GetLogger().Print.Error(_Ex);
+                        ServiceLocator.GetLogParent().Print.Error(_Ex);
                     }
                 }
 
@@ -155,7 +155,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception _Ex)
             {
-                ServiceLocator.GetLogger().Print.Error(_Ex);
+                ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return false;
             }
         }
@@ -179,7 +179,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception _Ex)
             {
-                ServiceLocator.GetLogger().Print.Error(_Ex);
+                ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return null;
             }
         }

@@ -135,7 +135,7 @@ namespace Editor.BLL.ImportExport.Export
                         return false;
                     }
                     System.Threading.Thread.Sleep(1);
-                    Editor.Domain.Common.DoEventHelper.DoEvent();
+                    Pro.Common.DoEventHelper.DoEvent();
                 }
 
                 // A cancellation during the wait gives false, even if every row was queued.
@@ -230,7 +230,7 @@ namespace Editor.BLL.ImportExport.Export
                 {
                     //where
                     List<SqlWhere> _SqlWhere = new List<SqlWhere>();
-                    var in1 = Factory.DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.At, MKeyword.cName, _SplitIDS);
+                    var in1 = Factory.DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, MKeyword.cName, _SplitIDS);
                     _SqlWhere.Add(in1);
 
                     System.Data.Common.DbCommand _selectcmd = null;

@@ -136,7 +136,7 @@ namespace Editor.BLL.ImportExport.Export
                     {
 
                         List<SqlWhere> sqlWhere = new List<SqlWhere>();
-                        SqlWhere idWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.AND, TSDialog_JW_MobileShortSublinks.CL_PlanId, aGidCollections);
+                        SqlWhere idWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And, TSDialog_JW_MobileShortSublinks.CL_PlanId, aGidCollections);
                         sqlWhere.Add(idWhere);
 
                         DbCommand cmd = null;

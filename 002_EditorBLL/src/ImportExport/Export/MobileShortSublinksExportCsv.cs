@@ -231,7 +231,7 @@ namespace Editor.BLL.ImportExport.Export
                 foreach (List<Int64> aGidCollections in _TasksIdCollections)
                 {
                     List<SqlWhere> sqlWhere = new List<SqlWhere>();
-                    SqlWhere idWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.AND, TSDialog_JW_MobileShortSublinks.CL_PlanId, aGidCollections);
+                    SqlWhere idWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And, TSDialog_JW_MobileShortSublinks.CL_PlanId, aGidCollections);
                     sqlWhere.Add(idWhere);
 
                     DbCommand cmd = null;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Text;
 using System.Windows.Threading;
-using AppServices2;
+using Bootstrap2;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.Domain.Common;
@@ -219,7 +219,7 @@ namespace Editor.BLL.ImportExport.Export
                     }
                     catch (Exception e)
                     {
-                        ServiceLocator.GetLogger().Print.Error(e);
+                        ServiceLocator.GetLogParent().Print.Error(e);
                     }
                 }
 
@@ -228,7 +228,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -283,7 +283,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return null;
             }
         }

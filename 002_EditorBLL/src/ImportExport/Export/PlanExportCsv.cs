@@ -253,7 +253,7 @@ namespace Editor.BLL.ImportExport.Export
                             IdeaColumnList.AddRange(ExportColumnConfig.Idea_Basic);
                             break;
                         }
-                    case EExportSelectType.ALL:
+                    case EExportSelectType.All:
                         {
                             PlanColumnList.AddRange(ExportColumnConfig.Plan_All);
                             GroupColumnList.AddRange(ExportColumnConfig.Group_All);

@@ -255,14 +255,14 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         // A failed batch is only logged; the loop goes on with the next batch and
                         // the method still returns true.
-                        Bootstrap2.ServiceLocator.GetLogger().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 }
                 return true;
             }
             catch (Exception ex)
             {
-                Bootstrap2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -318,7 +318,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception ex)
             {
-                Bootstrap2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

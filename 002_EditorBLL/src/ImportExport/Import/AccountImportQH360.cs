@@ -140,7 +140,7 @@ namespace Editor.BLL.ImportExport.Import
             catch (Exception ex)
             {
                 // A failure here is only logged, so the instance can exist with its fields unset.
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -171,7 +171,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 // An error raised outside the per-plan handling is returned as a failed result
                 // with its message.
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return new ImportResult { Result = false, Message = ex.Message };
             }
         }
@@ -273,7 +273,7 @@ namespace Editor.BLL.ImportExport.Import
                 _Result.Result = false;
                 _Result.Message = ex.Message;
                 _Helper.Rollback();
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return _Result;
             }
             finally
@@ -374,7 +374,7 @@ namespace Editor.BLL.ImportExport.Import
                     }
                     catch (Exception ex)
                     {
-                        AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 }
 
@@ -385,7 +385,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _Result.Result = false;
                 _Result.Message = ex.Message;
                 return _Result;
@@ -453,7 +453,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -552,7 +552,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -681,7 +681,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -748,7 +748,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -844,7 +844,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -935,7 +935,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -1001,7 +1001,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -1095,7 +1095,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -1194,7 +1194,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -1261,7 +1261,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -1352,7 +1352,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -1416,7 +1416,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -1485,7 +1485,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -1548,7 +1548,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -1614,7 +1614,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -1677,7 +1677,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -1743,7 +1743,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -1806,7 +1806,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -1872,7 +1872,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -1935,7 +1935,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -2001,7 +2001,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -2074,7 +2074,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -2140,7 +2140,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -2203,7 +2203,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -2269,7 +2269,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -2332,7 +2332,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -2398,7 +2398,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -2461,7 +2461,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -2527,7 +2527,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ImportReport.isError = true;
                 _ImportReport.ErrorData = GetImportError(ex.Message);
                 return _ImportReport;
@@ -2615,7 +2615,7 @@ namespace Editor.BLL.ImportExport.Import
             catch (Exception ex)
             {
                 // A failure clears the negatives for this row rather than stopping the import.
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return "";
             }
 
@@ -2646,7 +2646,7 @@ namespace Editor.BLL.ImportExport.Import
             catch (Exception ex)
             {
                 _Count = 0;
-                AppServices2.ServiceLocator.Instance().Print.Error("否定词转换失败", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("否定词转换失败", ex);
             }
             return _Count;
         }
@@ -2685,7 +2685,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -2719,7 +2719,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.Instance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             // On failure this returns 0. That value replaces the initial 1 in _AllGroupCount and
