@@ -2556,7 +2556,7 @@ namespace Editor.BLL.ImportExport.Import
                 //最新的否定词id列表
                 List<long> _NewNegativeList = new List<long>();
                 //[9,10,11]
-                List<long> _DeserializeNegative = Pro.Common.MyJson.Deserialize<List<long>>(aSourceNegative);
+                List<long> _DeserializeNegative = JsonHelper.Deserialize<List<long>>(aSourceNegative);
                 if (_DeserializeNegative != null && _DeserializeNegative.Count > 0)
                 {
                     //原始否定词列表，从内存判断是否已经获得最新否定词列表
