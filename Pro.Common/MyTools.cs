@@ -40,14 +40,6 @@ namespace Pro.Common
         }
 
         /// <summary>
-        /// 计数加一（多线程安全）
-        /// </summary>
-        public static int CountIncrement(ref int aCount)
-        {
-            return System.Threading.Interlocked.Increment(ref aCount);
-        }
-
-        /// <summary>
         /// 新的 Guid 字符串
         /// </summary>
         public static string NewGuid()
