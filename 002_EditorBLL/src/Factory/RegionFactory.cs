@@ -79,7 +79,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
             }
         }
 
@@ -95,7 +95,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
             }
         }
 
@@ -126,7 +126,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
             }
         }
 
@@ -146,7 +146,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
                 return null;
             }
         }
@@ -167,7 +167,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
                 return null;
             }
         }
@@ -185,7 +185,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
                 return null;
             }
         }
@@ -201,7 +201,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
                 return null;
             }
         }
@@ -218,7 +218,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
                 return null;
             }
         }

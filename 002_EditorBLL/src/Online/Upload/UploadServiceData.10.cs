@@ -1,4 +1,3 @@
-using Editor.BLL.Online.Upload.ModelConvert;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,12 +9,8 @@ using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Pro.Common;
 using Editor.BLL.EditorDB;
-using Editor.Domain.Common.UserStruct;
 using Editor.BLL.Factory;
-using Editor.BLL.Online.Upload.DataUploader;
 using Editor.Domain.Common.StringCache;
-using Pro.QH360API.Model.Request;
-using Pro.QH360API.Model.Response;
 using Pro.QH360API.Common;
 using Pro.QH360API.Services;
 using AddItemType = Pro.QH360API.Model.Request.FengWuRequest.AddItemType;
@@ -403,12 +398,12 @@ namespace Editor.BLL.Online.Upload
                         continue;
                     }
                     AddSuccessItem(ref uploadResult, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                    csvLogHelper.AddWriteTask(item, EUploadDataType.ShortGuides, ETagType.InsertOrUpdate);
+                    csvLogHelper.AddWriteTask(item, EUploadDataType.ShortGuides, ETagType.Update);
                 }
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return uploadResult;
@@ -431,9 +426,9 @@ namespace Editor.BLL.Online.Upload
                 // short_guides is always valid JSON.
                 List<ShortGuidesType> data = BShortGuides.ConvertToAPIModel(lib);
                 if (data != null && data.Count > 0)
-                    item.short_guides = MyJson.SerializeObject(data);
+                    item.short_guides = JsonHelper.SerializeObject(data);
                 else
-                    item.short_guides = MyJson.SerializeObject(new List<ShortGuidesType>());
+                    item.short_guides = JsonHelper.SerializeObject(new List<ShortGuidesType>());
 
                 item.status = GetPause(lib.Pause);
                 return item;
@@ -441,7 +436,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
 
@@ -477,7 +472,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
 
@@ -521,7 +516,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
 
@@ -552,7 +547,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
         }
@@ -583,7 +578,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
         }
@@ -612,7 +607,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -642,7 +637,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return parts;
         }
@@ -655,26 +650,26 @@ namespace Editor.BLL.Online.Upload
             {
                 if (string.IsNullOrEmpty(schedule))
                 {
-                    desc = StringTable.StringTable.U31vgAkuxF(21434);
+                    desc = StringTable.StringTable.GetString(21434);
                 }
                 else
                 {
                     int hash = schedule.GetHashCode();
                     if (hash == DafaultValueConfig.ScheduleAllHashCode)
                     {
-                        desc = StringTable.StringTable.U31vgAkuxF(21448);
+                        desc = StringTable.StringTable.GetString(21448);
                     }
                     else if (hash == DafaultValueConfig.ScheduleWorkDayHashCode)
                     {
-                        desc = StringTable.StringTable.U31vgAkuxF(21460);
+                        desc = StringTable.StringTable.GetString(21460);
                     }
                     else if (hash == DafaultValueConfig.ScheduleWeekendHashCode)
                     {
-                        desc = StringTable.StringTable.U31vgAkuxF(21470);
+                        desc = StringTable.StringTable.GetString(21470);
                     }
                     else if (hash == DafaultValueConfig.ScheduleNoneHashCode)
                     {
-                        desc = StringTable.StringTable.U31vgAkuxF(21434);
+                        desc = StringTable.StringTable.GetString(21434);
                     }
                     else
                     {
@@ -689,7 +684,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return desc;
         }
@@ -703,25 +698,25 @@ namespace Editor.BLL.Online.Upload
                 switch (schedule.week)
                 {
                     case 1:
-                        dayName = StringTable.StringTable.U31vgAkuxF(21478);
+                        dayName = StringTable.StringTable.GetString(21478);
                         break;
                     case 2:
-                        dayName = StringTable.StringTable.U31vgAkuxF(21488);
+                        dayName = StringTable.StringTable.GetString(21488);
                         break;
                     case 3:
-                        dayName = StringTable.StringTable.U31vgAkuxF(21498);
+                        dayName = StringTable.StringTable.GetString(21498);
                         break;
                     case 4:
-                        dayName = StringTable.StringTable.U31vgAkuxF(21508);
+                        dayName = StringTable.StringTable.GetString(21508);
                         break;
                     case 5:
-                        dayName = StringTable.StringTable.U31vgAkuxF(21518);
+                        dayName = StringTable.StringTable.GetString(21518);
                         break;
                     case 6:
-                        dayName = StringTable.StringTable.U31vgAkuxF(21528);
+                        dayName = StringTable.StringTable.GetString(21528);
                         break;
                     case 7:
-                        dayName = StringTable.StringTable.U31vgAkuxF(21538);
+                        dayName = StringTable.StringTable.GetString(21538);
                         break;
                 }
 
@@ -743,23 +738,23 @@ namespace Editor.BLL.Online.Upload
                 // indices are printed as the range. For example, a run starting at index 8 with
                 // the next stop marker at index 18 prints 8 and 18. A run that reaches the end of
                 // the string uses hours.Length as its end.
-                if (hours.Contains(StringTable.StringTable.U31vgAkuxF(21548)))
+                if (hours.Contains(StringTable.StringTable.GetString(21548)))
                 {
                     // The loop stops when no further start marker is found, or when end reaches
                     // 24, which is the end of a 24-flag day.
                     while (end < 24)
                     {
-                        start = hours.IndexOf(StringTable.StringTable.U31vgAkuxF(21554), end);
+                        start = hours.IndexOf(StringTable.StringTable.GetString(21554), end);
                         if (start > -1)
                         {
-                            end = hours.IndexOf(StringTable.StringTable.U31vgAkuxF(21548), start);
+                            end = hours.IndexOf(StringTable.StringTable.GetString(21548), start);
                             if (end == -1)
                             {
                                 end = hours.Length;
                             }
                             if (end > -1)
                             {
-                                result = result + dayName + start + StringTable.StringTable.U31vgAkuxF(21560) + end + StringTable.StringTable.U31vgAkuxF(21566);
+                                result = result + dayName + start + StringTable.StringTable.GetString(21560) + end + StringTable.StringTable.GetString(21566);
                             }
                             else
                             {
@@ -774,13 +769,13 @@ namespace Editor.BLL.Online.Upload
                 }
                 else
                 {
-                    result = dayName + StringTable.StringTable.U31vgAkuxF(21574);
+                    result = dayName + StringTable.StringTable.GetString(21574);
                 }
                 return result;
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return "";
             }
         }
@@ -793,7 +788,7 @@ namespace Editor.BLL.Online.Upload
                 List<long> ids = JsonHelper.Deserialize<List<long>>(idsJson);
                 if (ids == null || ids.Count == 0)
                 {
-                    return StringTable.StringTable.U31vgAkuxF(21590);
+                    return StringTable.StringTable.GetString(21590);
                 }
                 string names = string.Empty;
                 foreach (long id in ids)
@@ -802,7 +797,7 @@ namespace Editor.BLL.Online.Upload
                     // leading or trailing separator.
                     if (!string.IsNullOrEmpty(names))
                     {
-                        names += StringTable.StringTable.U31vgAkuxF(21600);
+                        names += StringTable.StringTable.GetString(21600);
                     }
                     names += NegativeWordFactory.GetNegativeWord(dbKey, id);
                 }
@@ -810,7 +805,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return "";
             }
         }
@@ -821,13 +816,13 @@ namespace Editor.BLL.Online.Upload
             string desc = "";
             try
             {
-                if (regionJson == StringTable.StringTable.U31vgAkuxF(21606))
+                if (regionJson == StringTable.StringTable.GetString(21606))
                 {
-                    desc = StringTable.StringTable.U31vgAkuxF(21616);
+                    desc = StringTable.StringTable.GetString(21616);
                 }
                 else if (string.IsNullOrEmpty(regionJson))
                 {
-                    desc = StringTable.StringTable.U31vgAkuxF(21628);
+                    desc = StringTable.StringTable.GetString(21628);
                 }
                 else
                 {
@@ -848,7 +843,7 @@ namespace Editor.BLL.Online.Upload
                         {
                             if (!string.IsNullOrEmpty(names))
                             {
-                                names += StringTable.StringTable.U31vgAkuxF(21600);
+                                names += StringTable.StringTable.GetString(21600);
                             }
                             names += region.areaname;
                         }
@@ -859,9 +854,9 @@ namespace Editor.BLL.Online.Upload
                             {
                                 if (!string.IsNullOrEmpty(names))
                                 {
-                                    names += StringTable.StringTable.U31vgAkuxF(21600);
+                                    names += StringTable.StringTable.GetString(21600);
                                 }
-                                names += string.Format(StringTable.StringTable.U31vgAkuxF(21642), parent.areaname, region.areaname);
+                                names += string.Format(StringTable.StringTable.GetString(21642), parent.areaname, region.areaname);
                             }
                         }
                     }
@@ -871,7 +866,7 @@ namespace Editor.BLL.Online.Upload
             catch (Exception ex)
             {
                 // A malformed JSON value logs the error and returns an empty description.
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return desc;
         }

@@ -5,19 +5,15 @@ using Editor.Domain.Common.Upload;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Pro.QH360API.Common;
-using Pro.QH360API.Common.APICommon;
-using Pro.QH360API.Model.Request;
+using static Pro.QH360API.Common.APICommon;
+using GroupRequest = Pro.QH360API.Model.Request.GroupRequest;
 using Pro.QH360API.Model.Request.CampaignRequest;
-using Pro.QH360API.Model.Response;
+using GroupResponse = Pro.QH360API.Model.Response.GroupResponse;
 using Pro.QH360API.Services;
-using QH360API.Common.Logger;
-using Customer = Pro.QH360API.Model.Response.CampaignResponse.Customer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BudgetType = Pro.QH360API.Model.Response.CampaignResponse.BudgetType;
 using MPlan = Editor.Domain.EditorDB.MPlan;
-using Pause = Editor.Domain.EditorDB.Pause;
 using Pro.Common;
 using Editor.Domain.CommEnum;
 
@@ -88,16 +84,16 @@ namespace Editor.BLL.Online.Upload
                 //8.	开始日期
                 if (!plan.StartDate.Date.Equals(plan.StartDateBak.Date))
                 {
-                    obj.startDate = MyConvert.DateTimeToStringN(plan.StartDate);
+                    obj.startDate = plan.StartDate.ToString(MyTools.FormatData);
                     plan.Modfs.Add(new ModfColumn()
-                    { ColumnBefore = MyConvert.DateTimeToStringN(plan.StartDateBak), ColumnAfter = obj.startDate, Column = ResourceCommon.STR_ModfColumn_StartDate });
+                    { ColumnBefore = plan.StartDateBak.ToString(MyTools.FormatData), ColumnAfter = obj.startDate, Column = ResourceCommon.STR_ModfColumn_StartDate });
                 }
                 //9.	结束日期
                 if (!plan.EndDate.Date.Equals(plan.EndDateBak.Date))
                 {
-                    obj.endDate = MyConvert.DateTimeToStringN(plan.EndDate);
+                    obj.endDate = plan.EndDate.ToString(MyTools.FormatData);
                     plan.Modfs.Add(new ModfColumn()
-                    { ColumnBefore = MyConvert.DateTimeToStringN(plan.EndDateBak), ColumnAfter = obj.endDate, Column = ResourceCommon.STR_ModfColumn_EndDate });
+                    { ColumnBefore = plan.EndDateBak.ToString(MyTools.FormatData), ColumnAfter = obj.endDate, Column = ResourceCommon.STR_ModfColumn_EndDate });
                 }
                 //10.	地域
                 if (plan.Regions != plan.RegionsBak)
@@ -273,14 +269,14 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Logger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return null;
         }
 
         internal UploadDataResult UploadGroupCreate(MGroup value)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Adgroup);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Group);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -295,16 +291,16 @@ namespace Editor.BLL.Online.Upload
                 }
                 else
                 {
-                    apiResult.Status = ResultStatus.Failed_Local;
+                    apiResult.Status = ResultStatus.Failure;
                 }
 
-                if (apiResult.Status == ResultStatus.SUCCESS)
+                if (apiResult.Status == ResultStatus.Success)
                 {
                     // The id returned by the platform overwrites the local ID, so later success
                     // reporting and CSV logging use the online id.
                     data.ID = replydata.id;
                     AddSuccessItem(ref result, data.UUID, data.ID, value.PlanUUID, value.PlanID, -1, -1);
-                    csvLogHelper.AddWriteTask(data, EUploadDataType.Adgroup, ETagType.Add);
+                    csvLogHelper.AddWriteTask(data, EUploadDataType.Group, ETagType.Add);
                 }
                 else
                 {
@@ -318,7 +314,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Logger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return result;
@@ -326,7 +322,7 @@ namespace Editor.BLL.Online.Upload
 
         internal UploadDataResult UploadGroupDelete(MGroup value)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Adgroup);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Group);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -342,13 +338,13 @@ namespace Editor.BLL.Online.Upload
                 }
                 else
                 {
-                    apiResult.Status = ResultStatus.Failed_Local;
+                    apiResult.Status = ResultStatus.Failure;
                 }
 
-                if (apiResult.Status == ResultStatus.SUCCESS)
+                if (apiResult.Status == ResultStatus.Success)
                 {
                     AddSuccessItem(ref result, data.UUID, data.ID, value.PlanUUID, value.PlanID, -1, -1);
-                    csvLogHelper.AddWriteTask(data, EUploadDataType.Adgroup, ETagType.Delete);
+                    csvLogHelper.AddWriteTask(data, EUploadDataType.Group, ETagType.Delete);
                 }
                 else
                 {
@@ -362,7 +358,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Logger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return result;
@@ -370,7 +366,7 @@ namespace Editor.BLL.Online.Upload
 
         internal UploadDataResult UploadGroupUpdate(MGroup value)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Adgroup);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Group);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -385,15 +381,15 @@ namespace Editor.BLL.Online.Upload
                 }
                 else
                 {
-                    apiResult.Status = ResultStatus.Failed_Local;
+                    apiResult.Status = ResultStatus.Failure;
                 }
 
                 // NoSuccess is treated like SUCCESS here, unlike create and delete, so such an
                 // update is still reported as uploaded and written to the CSV log.
-                if (apiResult.Status == ResultStatus.SUCCESS || apiResult.Status == ResultStatus.NoSuccess)
+                if (apiResult.Status == ResultStatus.Success || apiResult.Status == ResultStatus.PartialSuccess)
                 {
                     AddSuccessItem(ref result, data.UUID, data.ID, value.PlanUUID, value.PlanID, -1, -1);
-                    csvLogHelper.AddWriteTask(data, EUploadDataType.Adgroup, ETagType.Update);
+                    csvLogHelper.AddWriteTask(data, EUploadDataType.Group, ETagType.Update);
                 }
                 else
                 {
@@ -407,7 +403,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Logger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return result;
@@ -419,7 +415,7 @@ namespace Editor.BLL.Online.Upload
         /// <returns></returns>
         internal UploadDataResult BatchUploadGroupUpdate(List<MGroup> values)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Adgroup);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Group);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -481,7 +477,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 AddSuccessItem(ref result, item.UUID, item.ID, item.PlanUUID, item.PlanID
                                     , -1, -1);
-                                csvLogHelper.AddWriteTask(item, EUploadDataType.Adgroup, ETagType.Update);
+                                csvLogHelper.AddWriteTask(item, EUploadDataType.Group, ETagType.Update);
                             }
                         }
                     }
@@ -498,7 +494,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Logger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return result;
@@ -506,7 +502,7 @@ namespace Editor.BLL.Online.Upload
 
         internal UploadDataResult BatchUploadGroupCreate(List<MGroup> values)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Adgroup);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Group);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -561,7 +557,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 id.ID = bakid;
                                 AddSuccessItem(ref result, id.UUID, id.ID, id.PlanUUID, id.PlanID, -1, -1);
-                                csvLogHelper.AddWriteTask(id, EUploadDataType.Adgroup, ETagType.Add);
+                                csvLogHelper.AddWriteTask(id, EUploadDataType.Group, ETagType.Add);
                             }
                         }
                     }
@@ -578,7 +574,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Logger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return result;

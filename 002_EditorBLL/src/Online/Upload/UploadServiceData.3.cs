@@ -103,7 +103,7 @@ namespace Editor.BLL.Online.Upload
                 return graddtype;
             #endregion
             }
-            catch (Exception ex) { Editor.Domain.Config.MyLogger.GetInstance().Print.Error(ex); return null; }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); return null; }
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace Editor.BLL.Online.Upload
                 return lstgraddtype;
             #endregion
             }
-            catch (Exception ex) { Editor.Domain.Config.MyLogger.GetInstance().Print.Error(ex); return null; }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); return null; }
         }
 
         /// <summary>
@@ -151,18 +151,18 @@ namespace Editor.BLL.Online.Upload
                 if (group.Price != group.PriceBak)
                 {
                     grupdatetype.price = group.Price;
-                    group.Modfs.Add(new ModfColumn() { ColumnBefore = group.PriceBak.ToString(), ColumnAfter = group.Price.ToString(), Column = I18N_CONST.Price() });
+                    group.Modfs.Add(new ModfColumn() { ColumnBefore = group.PriceBak.ToString(), ColumnAfter = group.Price.ToString(), Column = ResourceCommon.STR_ModfColumn_Price });
                 }
                 if (group.Pause != group.PauseBak)
                 {
                     grupdatetype.status = GetPause(group.Pause);
-                    group.Modfs.Add(new ModfColumn() { ColumnBefore = GetPauseDes(group.PauseBak), ColumnAfter = GetPauseDes(group.Pause), Column = I18N_CONST.Pause() });
+                    group.Modfs.Add(new ModfColumn() { ColumnBefore = GetPauseDes(group.PauseBak), ColumnAfter = GetPauseDes(group.Pause), Column = ResourceCommon.STR_ModfColumn_Status });
                 }
 
                 if (group.Name != group.NameBak)
                 {
                     grupdatetype.name = group.Name;
-                    group.Modfs.Add(new ModfColumn() { ColumnBefore = group.NameBak, ColumnAfter = group.Name, Column = I18N_CONST.Gname() });
+                    group.Modfs.Add(new ModfColumn() { ColumnBefore = group.NameBak, ColumnAfter = group.Name, Column = ResourceCommon.STR_ModfColumn_Name });
                 }
 
                 // If either negative-word field changed, both lists are sent, because one
@@ -174,7 +174,7 @@ namespace Editor.BLL.Online.Upload
                     if (string.IsNullOrEmpty(group.ExactNegative))
                     {
                         grupdatetype.negativeWords.exact = new List<string>();
-                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.ExactNegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.ExactNegative), Column = I18N_CONST.GroupPreciseWord() });
+                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.ExactNegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.ExactNegative), Column = ResourceCommon.STR_ModfColumn_Exact_Negative });
                     }
                     else
                     {
@@ -197,18 +197,18 @@ namespace Editor.BLL.Online.Upload
                             this.negativeWordCache[group.ExactNegative] = list;
                             grupdatetype.negativeWords.exact = list;
                         }
-                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.ExactNegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.ExactNegative), Column = I18N_CONST.GroupPreciseWord() });
+                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.ExactNegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.ExactNegative), Column = ResourceCommon.STR_ModfColumn_Exact_Negative });
                     }
 
                     if (string.IsNullOrEmpty(group.Negative))
                     {
                         grupdatetype.negativeWords.phrase = new List<string>();
-                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.NegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.Negative), Column = I18N_CONST.GroupBroadWords() });
+                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.NegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.Negative), Column = ResourceCommon.STR_ModfColumn_Negative });
                     }
                     else if (this.negativeWordCache.ContainsKey(group.Negative))
                     {
                         grupdatetype.negativeWords.phrase = this.negativeWordCache[group.Negative];
-                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.NegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.Negative), Column = I18N_CONST.GroupBroadWords() });
+                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.NegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.Negative), Column = ResourceCommon.STR_ModfColumn_Negative });
                     }
                     else
                     {
@@ -224,14 +224,14 @@ namespace Editor.BLL.Online.Upload
                         }
                         this.negativeWordCache[group.Negative] = list;
                         grupdatetype.negativeWords.phrase = list;
-                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.NegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.Negative), Column = I18N_CONST.GroupBroadWords() });
+                        group.Modfs.Add(new ModfColumn() { ColumnBefore = NegativeWordNames(this.dbKey, group.NegativeBak), ColumnAfter = NegativeWordNames(this.dbKey, group.Negative), Column = ResourceCommon.STR_ModfColumn_Negative });
                     }
                 }
 
                 return grupdatetype;
             #endregion
             }
-            catch (Exception ex) { Editor.Domain.Config.MyLogger.GetInstance().Print.Error(ex); return null; }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); return null; }
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace Editor.BLL.Online.Upload
                 return lstgrUpdatetype;
             #endregion
             }
-            catch (Exception ex) { Editor.Domain.Config.MyLogger.GetInstance().Print.Error(ex); return null; }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); return null; }
         }
         #endregion
 
@@ -270,7 +270,7 @@ namespace Editor.BLL.Online.Upload
         {
             // Created before the try so that whatever has been recorded is still returned if an
             // exception is logged.
-            UploadDataResult uploadDataResult = new UploadDataResult(CommEnum.EUploadDataType.KEYWORD);
+            UploadDataResult uploadDataResult = new UploadDataResult(CommEnum.EUploadDataType.Keyword);
             #region try
             try
             {
@@ -335,7 +335,7 @@ namespace Editor.BLL.Online.Upload
                             // and deletes address it.
                             item.ID = id;
                             AddSuccessItem(ref uploadDataResult, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                            this.csvLogHelper.AddWriteTask<MKeyword>(item, CommEnum.EUploadDataType.KEYWORD, CommEnum.ETagType.增);
+                            this.csvLogHelper.AddWriteTask<MKeyword>(item, CommEnum.EUploadDataType.Keyword, CommEnum.ETagType.Add);
                         }
                     }
                     #endregion
@@ -354,13 +354,13 @@ namespace Editor.BLL.Online.Upload
                 }
             #endregion
             }
-            catch (Exception ex) { Editor.Domain.Config.MyLogger.GetInstance().Print.Error(ex); }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); }
             return uploadDataResult;
         }
 
         internal UploadDataResult DeleteKeywords(List<MKeyword> lstmkeyword)
         {
-            UploadDataResult uploadDataResult = new UploadDataResult(CommEnum.EUploadDataType.KEYWORD);
+            UploadDataResult uploadDataResult = new UploadDataResult(CommEnum.EUploadDataType.Keyword);
             #region try
             try
             {
@@ -377,12 +377,12 @@ namespace Editor.BLL.Online.Upload
                     apiresult = keywordservices.deleteByIdList(lstkeyworkId, out keywordDelete);
                     // Deletion is all or nothing: success marks every keyword deleted, anything
                     // else marks every keyword failed with the first failure reason.
-                    if (apiresult.Status == ResultStatus.SUCCESS)
+                    if (apiresult.Status == ResultStatus.Success)
                     {
                         foreach (var item in lstkeyword)
                         {
                             AddSuccessItem(ref uploadDataResult, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                            this.csvLogHelper.AddWriteTask<MKeyword>(item, CommEnum.EUploadDataType.KEYWORD, CommEnum.ETagType.删);
+                            this.csvLogHelper.AddWriteTask<MKeyword>(item, CommEnum.EUploadDataType.Keyword, CommEnum.ETagType.Delete);
                         }
                     }
                     else
@@ -410,13 +410,13 @@ namespace Editor.BLL.Online.Upload
                 }
             #endregion
             }
-            catch (Exception ex) { Editor.Domain.Config.MyLogger.GetInstance().Print.Error(ex); }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); }
             return uploadDataResult;
         }
 
         internal UploadDataResult UpdateKeywords(List<MKeyword> lstmkeyword)
         {
-            UploadDataResult uploadDataResult = new UploadDataResult(CommEnum.EUploadDataType.KEYWORD);
+            UploadDataResult uploadDataResult = new UploadDataResult(CommEnum.EUploadDataType.Keyword);
             #region try
             try
             {
@@ -445,7 +445,7 @@ namespace Editor.BLL.Online.Upload
                         apiresult = keywordservices.update(lstkeyworUpdatetype, out keywordupdate, OnlineConfig.UploadTryTime);
                         // A null response or FAIL status treats the whole batch as failed, and all
                         // keywords share the first reported failure, if any.
-                        if (keywordupdate == null || apiresult.Status == ResultStatus.FAIL)
+                        if (keywordupdate == null || apiresult.Status == ResultStatus.Failure)
                         {
                             #region 失败处理
                             FailureItem failureitem = null;
@@ -470,7 +470,7 @@ namespace Editor.BLL.Online.Upload
                             // failKeywordIds holds the IDs the server rejected, despite the local
                             // name; an empty or null list means every keyword in temp was updated
                             // and falls through to the success loop below.
-                            var success = MyJson.Deserialize<List<long>>(keywordupdate.failKeywordIds);
+                            var success = JsonHelper.Deserialize<List<long>>(keywordupdate.failKeywordIds);
                             if (success != null && success.Count > 0)
                             {
                                 ConcurrentDictionary<long, MKeyword> faildIndex = new ConcurrentDictionary<long, MKeyword>();
@@ -525,13 +525,13 @@ namespace Editor.BLL.Online.Upload
                     if (!dicId.ContainsKey(item.ID))
                     {
                         AddSuccessItem(ref uploadDataResult, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                        this.csvLogHelper.AddWriteTask<MKeyword>(item, CommEnum.EUploadDataType.KEYWORD, CommEnum.ETagType.改);
+                        this.csvLogHelper.AddWriteTask<MKeyword>(item, CommEnum.EUploadDataType.Keyword, CommEnum.ETagType.Update);
                     }
                 }
                 #endregion
             #endregion
             }
-            catch (Exception ex) { Editor.Domain.Config.MyLogger.GetInstance().Print.Error(ex); }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); }
             return uploadDataResult;
         }
 
@@ -561,7 +561,7 @@ namespace Editor.BLL.Online.Upload
                 return lstkeyworaddtype;
             #endregion
             }
-            catch (Exception ex) { Editor.Domain.Config.MyLogger.GetInstance().Print.Error(ex); return null; }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); return null; }
         }
 
         /// <summary>
@@ -587,29 +587,29 @@ namespace Editor.BLL.Online.Upload
                     if (item.Pause != item.PauseBak)
                     {
                         keyworUpdatetype.status = GetPause(item.Pause);
-                        item.Modfs.Add(new ModfColumn() { ColumnBefore = GetPauseDes(item.PauseBak), ColumnAfter = GetPauseDes(item.Pause), Column = I18N_CONST.Pause() });
+                        item.Modfs.Add(new ModfColumn() { ColumnBefore = GetPauseDes(item.PauseBak), ColumnAfter = GetPauseDes(item.Pause), Column = ResourceCommon.STR_ModfColumn_Status });
                     }
                     if (item.MatchType != item.MatchTypeBak)
                     {
                         keyworUpdatetype.matchType = GetMatchType(item.MatchType);
-                        item.Modfs.Add(new ModfColumn() { ColumnBefore = GetMatchTypeDes(item.MatchTypeBak), ColumnAfter = GetMatchTypeDes(item.MatchType), Column = I18N_CONST.MatchLst() });
+                        item.Modfs.Add(new ModfColumn() { ColumnBefore = GetMatchTypeDes(item.MatchTypeBak), ColumnAfter = GetMatchTypeDes(item.MatchType), Column = ResourceCommon.STR_ModfColumn_MatchType });
                     }
                     if (item.MobileVisitUrl != item.MobileVisitUrlBak)
                     {
                         keyworUpdatetype.mobileUrl = item.MobileVisitUrl;
                         // The history entry takes the new value from the request object, which
                         // matches MobileVisitUrl because it was just copied from it.
-                        item.Modfs.Add(new ModfColumn() { ColumnBefore = item.MobileVisitUrlBak, ColumnAfter = keyworUpdatetype.mobileUrl, Column = I18N_CONST.MobileUrl() });
+                        item.Modfs.Add(new ModfColumn() { ColumnBefore = item.MobileVisitUrlBak, ColumnAfter = keyworUpdatetype.mobileUrl, Column = ResourceCommon.STR_ModfColumn_MobileVisitUrl });
                     }
                     if (item.Price != item.PriceBak)
                     {
                         keyworUpdatetype.price = item.Price;
-                        item.Modfs.Add(new ModfColumn() { ColumnBefore = item.PriceBak.ToString(), ColumnAfter = item.Price.ToString(), Column = I18N_CONST.Price() });
+                        item.Modfs.Add(new ModfColumn() { ColumnBefore = item.PriceBak.ToString(), ColumnAfter = item.Price.ToString(), Column = ResourceCommon.STR_ModfColumn_Price });
                     }
                     if (item.VisitUrl != item.VisitUrlBak)
                     {
                         keyworUpdatetype.url = item.VisitUrl;
-                        item.Modfs.Add(new ModfColumn() { ColumnBefore = item.VisitUrlBak, ColumnAfter = item.VisitUrl, Column = I18N_CONST.PcVisitUrl() });
+                        item.Modfs.Add(new ModfColumn() { ColumnBefore = item.VisitUrlBak, ColumnAfter = item.VisitUrl, Column = ResourceCommon.STR_ModfColumn_VisitUrl });
                     }
                     #endregion
 
@@ -618,7 +618,7 @@ namespace Editor.BLL.Online.Upload
                 return lstkeyworUpdatetype;
             #endregion
             }
-            catch (Exception ex) { Editor.Domain.Config.MyLogger.GetInstance().Print.Error(ex); return null; }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); return null; }
         }
         #endregion
         #endregion

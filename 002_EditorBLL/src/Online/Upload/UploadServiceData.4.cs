@@ -44,7 +44,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -143,7 +143,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // The exception is logged, and the result is returned with whatever items were
                 // recorded before the throw.
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -179,7 +179,7 @@ namespace Editor.BLL.Online.Upload
                             AddSuccessItem(ref result, im.UUID, im.ID, im.PlanUUID, im.PlanID, im.GroupUUID, im.GroupID);
 
                             //写ID回填任务
-                            csvLogHelper.AddWriteTask(im, EUploadDataType.Idea, ETagType.Del);
+                            csvLogHelper.AddWriteTask(im, EUploadDataType.Idea, ETagType.Delete);
                         }
                     }
                     else
@@ -206,7 +206,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -250,7 +250,7 @@ namespace Editor.BLL.Online.Upload
                         apiRes = service.update(types, out setRes, Editor.Domain.Config.OnlineConfig.UploadTryTime);
                         // A null response or an OtherErrors status means the whole update batch
                         // failed.
-                        if (null == setRes || apiRes.Status == ResultStatus.OtherErrors)
+                        if (null == setRes || apiRes.Status == ResultStatus.Exception)
                         {
                             //全部失败
                             FailureItem fault = null;
@@ -274,7 +274,7 @@ namespace Editor.BLL.Online.Upload
                             // failCreativeIds comes back as a JSON array of IDs. Each failed ID is
                             // paired with apiRes.Failures by the same index i, so the nth failed
                             // ID gets the nth failure when one exists.
-                            List<long> failIds = MyJson.Deserialize<List<long>>(setRes.failCreativeIds);
+                            List<long> failIds = JsonHelper.Deserialize<List<long>>(setRes.failCreativeIds);
                             if (failIds != null && failIds.Count > 0)
                             {
                                 ConcurrentDictionary<long, MIdea> failDataDic = new ConcurrentDictionary<long, MIdea>();
@@ -313,13 +313,13 @@ namespace Editor.BLL.Online.Upload
                         AddSuccessItem(ref result, im.UUID, im.ID, im.PlanUUID, im.PlanID, im.GroupUUID, im.GroupID);
 
                         //写ID回填任务
-                        csvLogHelper.AddWriteTask(im, EUploadDataType.Idea, ETagType.Set);
+                        csvLogHelper.AddWriteTask(im, EUploadDataType.Idea, ETagType.Update);
                     }
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -366,7 +366,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -398,7 +398,7 @@ namespace Editor.BLL.Online.Upload
                         {
                             ColumnBefore = GetPauseDes(im.PauseBak),
                             ColumnAfter = GetPauseDes(im.Pause),
-                            Column = Lang.Pause
+                            Column = ResourceCommon.STR_ModfColumn_Status
                         });
                     }
                     if (im.IsMedical != im.IsMedicalBak)
@@ -408,7 +408,7 @@ namespace Editor.BLL.Online.Upload
                         {
                             ColumnBefore = im.IsMedicalBak.GetAttachBinderData(),
                             ColumnAfter = im.IsMedical.GetAttachBinderData(),
-                            Column = Lang.Pause
+                            Column = ResourceCommon.STR_ModfColumn_Status
                         });
                     }
                     if (im.Title != im.TitleBak)
@@ -418,7 +418,7 @@ namespace Editor.BLL.Online.Upload
                         {
                             ColumnBefore = im.TitleBak,
                             ColumnAfter = im.Title,
-                            Column = Lang.Title
+                            Column = ResourceCommon.STR_ModfColumn_Title
                         });
                     }
                     // Desc1 carries two descriptions packed into one string, so a change to either
@@ -436,7 +436,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 ColumnBefore = im.Desc1Bak,
                                 ColumnAfter = im.Desc1,
-                                Column = Lang.Desc1
+                                Column = ResourceCommon.STR_ModfColumn_Desc1
                             });
                         }
                         if (im.Desc2 != im.Desc2Bak)
@@ -445,7 +445,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 ColumnBefore = im.Desc2Bak,
                                 ColumnAfter = im.Desc2,
-                                Column = Lang.Desc2
+                                Column = ResourceCommon.STR_ModfColumn_Desc2
                             });
                         }
                     }
@@ -456,7 +456,7 @@ namespace Editor.BLL.Online.Upload
                         {
                             ColumnBefore = im.VisitUrlBak,
                             ColumnAfter = im.VisitUrl,
-                            Column = Lang.VisitUrl
+                            Column = ResourceCommon.STR_ModfColumn_VisitUrl
                         });
                     }
                     if (im.ShowUrl != im.ShowUrlBak)
@@ -466,7 +466,7 @@ namespace Editor.BLL.Online.Upload
                         {
                             ColumnBefore = im.ShowUrlBak,
                             ColumnAfter = im.ShowUrl,
-                            Column = Lang.ShowUrl
+                            Column = ResourceCommon.STR_ModfColumn_ShowUrl
                         });
                     }
                     if (im.MobileVisitUrl != im.MobileVisitUrlBak)
@@ -476,7 +476,7 @@ namespace Editor.BLL.Online.Upload
                         {
                             ColumnBefore = im.MobileVisitUrlBak,
                             ColumnAfter = im.MobileVisitUrl,
-                            Column = Lang.MobileVisitUrl
+                            Column = ResourceCommon.STR_ModfColumn_MobileVisitUrl
                         });
                     }
                     if (im.MobileShowUrl != im.MobileShowUrlBak)
@@ -486,7 +486,7 @@ namespace Editor.BLL.Online.Upload
                         {
                             ColumnBefore = im.MobileShowUrlBak,
                             ColumnAfter = im.MobileShowUrl,
-                            Column = Lang.MobileShowUrl
+                            Column = ResourceCommon.STR_ModfColumn_MobileShowUrl
                         });
                     }
                     types.Add(type);
@@ -495,7 +495,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -523,7 +523,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -546,7 +546,7 @@ namespace Editor.BLL.Online.Upload
 
                 List<MSublink> serviceData = modfs;
 
-                List<Pro.QH360API.Model.Request.SublinkRequest.AddSublinkItemType> addTypes = _SAdd(serviceData);
+                List<Pro.QH360API.Model.Request.SublinkRequest.AddSublinkItemType> addTypes = BuildAddSublinkItems(serviceData);
                 if (addTypes != null && addTypes.Count > 0)
                 {
                     Pro.QH360API.Model.Response.SublinkResponse.AddType addRes = null;
@@ -608,7 +608,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -639,7 +639,7 @@ namespace Editor.BLL.Online.Upload
                             AddSuccessItem(ref result, sub.UUID, sub.ID, sub.PlanUUID, sub.PlanID, sub.GroupUUID, sub.GroupID);
 
                             //写ID回填任务
-                            csvLogHelper.AddWriteTask(sub, EUploadDataType.Sublink, ETagType.Del);
+                            csvLogHelper.AddWriteTask(sub, EUploadDataType.Sublink, ETagType.Delete);
 
                         }
                     }
@@ -668,7 +668,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }

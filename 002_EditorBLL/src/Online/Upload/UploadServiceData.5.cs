@@ -5,7 +5,6 @@ using Pro.Common;
 using Pro.QH360API;
 using Pro.QH360API.Common;
 using Editor.Domain.EditorDB;
-using Pro.QH360API.Model.Request;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
@@ -36,7 +35,7 @@ namespace Editor.BLL.Online.Upload
         {
             // The whole batch is deleted with one call, so the outcome is all-or-nothing. Either
             // every phone is logged as deleted or every phone gets the same first failure detail.
-            UploadDataResult result = new UploadDataResult(EUploadDataType.PhoneData);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Phone);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -58,7 +57,7 @@ namespace Editor.BLL.Online.Upload
                         foreach (MPhone phoneData in phoneDataList)
                         {
                             AddSuccessItem(ref result, phoneData.UUID, phoneData.ID, phoneData.PlanUUID, phoneData.PlanID, phoneData.GroupUUID, phoneData.GroupID);
-                            csvLogHelper.AddWriteTask<MPhone>(phoneData, EUploadDataType.PhoneData, ETagType.Delete);
+                            csvLogHelper.AddWriteTask<MPhone>(phoneData, EUploadDataType.Phone, ETagType.Delete);
                         }
                     }
                     else
@@ -89,7 +88,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // Exceptions are logged and swallowed. Whatever was added to result before the
                 // throw is still returned, so the result may cover only part of the input.
-                LogHelper.LogClient.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -101,7 +100,7 @@ namespace Editor.BLL.Online.Upload
         /// <returns></returns>
         internal UploadDataResult UpdatePhoneData(List<MPhone> mPhones)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.PhoneData);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Phone);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -130,7 +129,7 @@ namespace Editor.BLL.Online.Upload
                         #region 失败信息
                         // A missing response body is treated like an outright failure, so the
                         // whole batch is marked failed even if the status says otherwise.
-                        if (resultData == null || apiResult.Status == ResultStatus.Fail)
+                        if (resultData == null || apiResult.Status == ResultStatus.Failure)
                         {
                             FailureItem failureItem = null;
                             if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -154,7 +153,7 @@ namespace Editor.BLL.Online.Upload
                             // The platform reports per-item failures as a JSON list of phone ids
                             // inside the response, separate from the call status. Only those ids
                             // are marked failed, so the rest of the batch still counts as updated.
-                            List<long> mWindowsIDsFail = MyJson.Deserialize<List<long>>(resultData.failMobileSublinkPhoneIds);
+                            List<long> mWindowsIDsFail = JsonHelper.Deserialize<List<long>>(resultData.failMobileSublinkPhoneIds);
                             if (mWindowsIDsFail != null && mWindowsIDsFail.Count > 0)
                             {
                                 ConcurrentDictionary<long, MPhone> phoneDataDict = new ConcurrentDictionary<long, MPhone>();
@@ -197,14 +196,14 @@ namespace Editor.BLL.Online.Upload
                     if (failDict.ContainsKey(phoneData.ID) == false)
                     {
                         AddSuccessItem(ref result, phoneData.UUID, phoneData.ID, phoneData.PlanUUID, phoneData.PlanID, phoneData.GroupUUID, phoneData.GroupID);
-                        csvLogHelper.AddWriteTask<MPhone>(phoneData, EUploadDataType.PhoneData, ETagType.Update);
+                        csvLogHelper.AddWriteTask<MPhone>(phoneData, EUploadDataType.Phone, ETagType.Update);
                     }
                 }
                 #endregion
             }
             catch (Exception ex)
             {
-                LogHelper.LogClient.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -237,7 +236,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.LogClient.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
 
@@ -283,7 +282,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.LogClient.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -311,7 +310,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.LogClient.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -330,7 +329,7 @@ namespace Editor.BLL.Online.Upload
         {
             // Micro-site adds are sent one item per call, so one item failing does not affect the
             // others.
-            UploadDataResult result = new UploadDataResult(EUploadDataType.AgentUrl);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Windows);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -353,7 +352,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 failureItem = apiResult.Failures[0];
                             }
-                            AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.AgentUrl), failureItem);
+                            AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.Windows), failureItem);
                         }
                         else
                         {
@@ -369,7 +368,7 @@ namespace Editor.BLL.Online.Upload
                                 failureTemp.code = (long)dataResult.failures[0].code;
                                 failureTemp.desc = dataResult.failures[0].type;
                                 failureTemp.message = dataResult.failures[0].message;
-                                AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.AgentUrl), failureTemp);
+                                AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.Windows), failureTemp);
                             }
                             if (dataResult.success != null && dataResult.success.Count > 0)
                             {
@@ -378,19 +377,19 @@ namespace Editor.BLL.Online.Upload
                                 // does the CSV add log.
                                 item.ID = dataResult.success[0].id;
                                 AddSuccessItem(ref result, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                                csvLogHelper.AddWriteTask<MWindows>(item, EUploadDataType.AgentUrl, ETagType.Add);
+                                csvLogHelper.AddWriteTask<MWindows>(item, EUploadDataType.Windows, ETagType.Add);
                             }
                         }
                     }
                     else
                     {
-                        AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.AgentUrl), null);
+                        AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.Windows), null);
                     }
                 }
             }
             catch (Exception ex)
             {
-                LogHelper.LogClient.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -404,7 +403,7 @@ namespace Editor.BLL.Online.Upload
         {
             // Deleting a micro-site means switching its status to off, not removing it. The whole
             // list goes in one status call, so the batch succeeds or fails as a unit.
-            UploadDataResult result = new UploadDataResult(EUploadDataType.AgentUrl);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Windows);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -418,7 +417,7 @@ namespace Editor.BLL.Online.Upload
                     apiResult = fengWuService.updateStatusByIdList(updateStatus, out resultObj);
                     // A missing response body counts as a failure for every item, the same as a
                     // failed status.
-                    if (resultObj == null || apiResult.Status == ResultStatus.Fail)
+                    if (resultObj == null || apiResult.Status == ResultStatus.Failure)
                     {
                         FailureItem failureItem = null;
                         if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -433,7 +432,7 @@ namespace Editor.BLL.Online.Upload
 
                         foreach (var item in mWindowss)
                         {
-                            AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.AgentUrl), failureItem);
+                            AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.Windows), failureItem);
                         }
                     }
                 }
@@ -442,7 +441,7 @@ namespace Editor.BLL.Online.Upload
                     foreach (var item in mWindowss)
                     {
                         failDict[item.ID] = item.ID;
-                        AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.AgentUrl), null);
+                        AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.Windows), null);
                     }
                 }
 
@@ -452,13 +451,13 @@ namespace Editor.BLL.Online.Upload
                     if (failDict.ContainsKey(item.ID) == false)
                     {
                         AddSuccessItem(ref result, item.UUID, item.ID,item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                        csvLogHelper.AddWriteTask<MWindows>(item, EUploadDataType.AgentUrl, ETagType.Delete);
+                        csvLogHelper.AddWriteTask<MWindows>(item, EUploadDataType.Windows, ETagType.Delete);
                     }
                 }
             }
             catch (Exception ex)
             {
-                LogHelper.LogClient.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -473,7 +472,7 @@ namespace Editor.BLL.Online.Upload
             // Content changes are sent first and status changes second. An item whose content
             // update failed is kept out of the status call, so it cannot be left half-applied with
             // only its status changed.
-            UploadDataResult result = new UploadDataResult(EUploadDataType.AgentUrl);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Windows);
             try
             {
 
@@ -568,7 +567,7 @@ namespace Editor.BLL.Online.Upload
                         #region
                         // When the call fails or there is no body, all sent items fail together
                         // with the first API failure.
-                        if (postResult == null || apiResult.Status == ResultStatus.Fail)
+                        if (postResult == null || apiResult.Status == ResultStatus.Failure)
                         {
                             FailureItem failureItem = null;
                             if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -581,7 +580,7 @@ namespace Editor.BLL.Online.Upload
                             }
                             foreach (MWindows mWindows in updateMWindowss)
                             {
-                                AddFailureItem(ref result, mWindows.UUID, GetFWType(EUploadDataType.AgentUrl), failureItem);
+                                AddFailureItem(ref result, mWindows.UUID, GetFWType(EUploadDataType.Windows), failureItem);
                             }
                         }
                         else if (postResult.failures != null && postResult.failures.Count > 0)
@@ -607,7 +606,7 @@ namespace Editor.BLL.Online.Upload
                                 // Recording the failure here keeps the item out of the status step
                                 // below.
                                 failDict[mWindows.ID] = mWindows.ID;
-                                AddFailureItem(ref result, mWindows.UUID, GetFWType(EUploadDataType.AgentUrl), failureItem);
+                                AddFailureItem(ref result, mWindows.UUID, GetFWType(EUploadDataType.Windows), failureItem);
                             }
                         }
                         #endregion
@@ -636,7 +635,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         Pro.QH360API.Model.Response.FengWuResponse.UpdateStatusByIdListType resultObj = null;
                         apiResult = fengWuService.updateStatusByIdList(pauseData, out resultObj);
-                        if (resultObj == null || apiResult.Status == ResultStatus.Fail)
+                        if (resultObj == null || apiResult.Status == ResultStatus.Failure)
                         {
                             FailureItem failureItem = null;
                             if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -649,7 +648,7 @@ namespace Editor.BLL.Online.Upload
                             }
                             foreach (MWindows mWindows in pauseMWindows)
                             {
-                                AddFailureItem(ref result, mWindows.UUID, GetFWType(EUploadDataType.AgentUrl), failureItem);
+                                AddFailureItem(ref result, mWindows.UUID, GetFWType(EUploadDataType.Windows), failureItem);
                             }
                         }
                     }
@@ -663,14 +662,14 @@ namespace Editor.BLL.Online.Upload
                     if (failDict.ContainsKey(item.ID) == false)
                     {
                         AddSuccessItem(ref result, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                        csvLogHelper.AddWriteTask<MWindows>(item, EUploadDataType.AgentUrl, ETagType.Update);
+                        csvLogHelper.AddWriteTask<MWindows>(item, EUploadDataType.Windows, ETagType.Update);
                     }
                 }
             }
             catch (Exception ex)
             {
                 // Exceptions are logged and swallowed, and the partly filled result is returned.
-                LogHelper.LogClient.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }

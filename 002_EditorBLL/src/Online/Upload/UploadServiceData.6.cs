@@ -75,11 +75,11 @@ namespace Editor.BLL.Online.Upload
                     }
                     // The windows are sent as a JSON string inside the add request. An empty model
                     // list is still serialized as an empty JSON array rather than left null.
-                    type.windows = MyJson.SerializeObject(list);
+                    type.windows = JsonHelper.SerializeObject(list);
                 }
                 else
                 {
-                    type.windows = MyJson.SerializeObject(new List<WindowsType>());
+                    type.windows = JsonHelper.SerializeObject(new List<WindowsType>());
                 }
                 // Status comes from the local pause flag, so a new window is created already
                 // paused or running.
@@ -88,7 +88,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
             // Any exception, such as an unreadable image file, is logged and turned into a null
             // result instead of being passed on to the caller.
@@ -154,7 +154,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
             return null;
         }
@@ -196,7 +196,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
             return null;
         }
@@ -268,7 +268,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
             return result;
         }
@@ -334,7 +334,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
             return result;
         }
@@ -792,7 +792,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
             return result;
         }

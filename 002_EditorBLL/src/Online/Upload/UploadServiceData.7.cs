@@ -7,7 +7,6 @@ using Editor.Domain.Common.Upload;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.ViewModel;
 using Pro.Common;
 using Pro.QH360API;
 using Pro.QH360API.Common;
@@ -15,7 +14,6 @@ using Pro.QH360API.Model.Request.FengWuRequest;
 using Pro.QH360API.Model.Response.FengWuResponse;
 using Pro.QH360API.Services;
 using Editor.Domain.Common;
-using Editor.BLL.TaskThread;
 using Editor.BLL.Factory;
 using UpdateStatusByIdListType = Pro.QH360API.Model.Request.FengWuRequest.UpdateStatusByIdListType;
 using UpdateStatusByIdListResult = Pro.QH360API.Model.Response.FengWuResponse.UpdateStatusByIdListType;
@@ -62,7 +60,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // Conversion errors are logged and turned into null rather than thrown, so one bad
                 // item does not stop a batch.
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -92,7 +90,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -128,7 +126,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -212,7 +210,7 @@ namespace Editor.BLL.Online.Upload
             catch (Exception ex)
             {
                 //日志
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return resultR;
         }
@@ -294,7 +292,7 @@ namespace Editor.BLL.Online.Upload
             catch (Exception ex)
             {
                 //日志
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return resultR;
         }
@@ -569,7 +567,7 @@ namespace Editor.BLL.Online.Upload
             catch (Exception ex)
             {
                 //日志
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return resultR;
         }
@@ -609,7 +607,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -638,7 +636,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -673,7 +671,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -745,7 +743,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Editor.Domain.Common.EnvClass.GetMyLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return resultR;
         }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Pro.QH360API.Common;
-using Pro.QH360API.Model.Response;
-using Pro.QH360API.Model.Request;
+using FengWuResponse = Pro.QH360API.Model.Response.FengWuResponse;
+using FengWuRequest = Pro.QH360API.Model.Request.FengWuRequest;
 using Pro.QH360API.Services;
 using Pro.Common;
 using System.Runtime.CompilerServices;
@@ -14,8 +14,6 @@ using System.Collections.Concurrent;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
-using Pro.PlatformQH360.QHClient;
-using Pro.QH360API.Common.BaseModel;
 
 namespace Editor.BLL.Online.Upload
 {

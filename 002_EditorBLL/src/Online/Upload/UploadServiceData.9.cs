@@ -3,23 +3,14 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
-using Editor.BLL.Factory.Global;
-using Editor.BLL.Factory.PE;
-using Editor.BLL.Offline.Menu.Fs;
-using Editor.BLL.Offline.Upload;
 using Editor.DalInterface.EditorDB;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Msg;
-using Editor.Domain.ServiceReal;
-using Editor.Domain.ServiceReal.Read;
-using Privonex.MainSDK.Utils;
 using Privonex.Tracking;
 using Pro.Common;
-using Pro.Common.File;
 using Pro.QH360API.Common;
 using Pro.QH360API.Model.Request.FengWuRequest;
 using Pro.QH360API.Model.Response.FengWuResponse;
@@ -225,7 +216,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exc)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exc);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exc);
             }
             return result;
         }
@@ -265,7 +256,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exc)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exc);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exc);
                 return null;
             }
 
@@ -296,7 +287,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exc)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exc);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exc);
                 return null;
             }
         }
@@ -335,7 +326,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exc)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exc);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exc);
                 return null;
             }
         }
@@ -412,7 +403,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exc)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exc);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exc);
             }
             return result;
         }
@@ -492,7 +483,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exc)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(exc);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exc);
             }
             return result;
         }

@@ -10,9 +10,8 @@ using Editor.Domain.Common.Upload;
 using Editor.Domain.CommEnum;
 using Editor.BLL.Factory;
 using Editor.Domain.Common;
-using Pro.QH360API.Model.Request;
-using Pro.QH360API.Model.Response;
-using AppServices2;
+using FengWuRequest = Pro.QH360API.Model.Request.FengWuRequest;
+using FengWuResponse = Pro.QH360API.Model.Response.FengWuResponse;
 using Editor.BLL.EditorDB;
 
 
@@ -264,7 +263,7 @@ namespace Editor.BLL.Online.Upload
                 // Errors are logged and swallowed. The caller gets whatever the result holds at
                 // this point, so items never reached are reported neither as success nor as
                 // failure.
-                ServiceLocator.Using().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -305,7 +304,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.Using().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -340,7 +339,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.Using().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -380,7 +379,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.Using().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -453,7 +452,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.Using().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -531,7 +530,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.Using().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }

@@ -7,13 +7,15 @@ using System.Collections.Concurrent;
 using Pro.QH360API.Common;
 using Pro.Common;
 using Pro.QH360API.Services;
-using Pro.QH360API.Model.Request;
-using Pro.QH360API.Model.Response;
+using CampaignRequest = Pro.QH360API.Model.Request.CampaignRequest;
+using AccountResponse = Pro.QH360API.Model.Response.AccountResponse;
+using CampaignResponse = Pro.QH360API.Model.Response.CampaignResponse;
 using Editor.BLL.Factory;
 using Editor.Domain.EditorDB;
 using Editor.Domain.CommEnum;
-using Pro.QH360API.Common.APICommon;
+using static Pro.QH360API.Common.APICommon;
 using Editor.Domain.Common.Upload;
+using StringCache = Editor.Domain.Common.StringCache;
 namespace Editor.BLL.Online.Upload
 {
     /// <summary>
@@ -84,7 +86,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error("线上数据GetDes出错", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("线上数据GetDes出错", ex);
                 return string.Empty;
             }
         }
@@ -130,7 +132,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error("线上数据GetDes出错", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("线上数据GetDes出错", ex);
                 return string.Empty;
             }
         }
@@ -175,7 +177,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error("线上数据GetDes出错", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("线上数据GetDes出错", ex);
                 return string.Empty;
             }
         }
@@ -220,7 +222,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error("线上数据GetDes出错", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("线上数据GetDes出错", ex);
                 return string.Empty;
             }
         }
@@ -270,7 +272,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error("线上数据GetDes出错", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("线上数据GetDes出错", ex);
                 return string.Empty;
             }
         }
@@ -293,7 +295,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error("线上数据GetDes出错", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("线上数据GetDes出错", ex);
                 return string.Empty;
             }
         }
@@ -340,14 +342,14 @@ namespace Editor.BLL.Online.Upload
                 }
                 // A failed budget update skips the exclude-IP update, and the budget failure is
                 // reported.
-                if (apistatus.Status == ResultStatus.Success || apistatus.Status == ResultStatus.Information)
+                if (apistatus.Status == ResultStatus.Success || apistatus.Status == ResultStatus.PartialSuccess)
                 {
                     AccountResponse.UpdateExcludeIpType responseType = null;
                     apistatus = service.updateExcludeIp(c.ExcludeIps, out responseType);
                 }
                 // Information counts as success here, as it does for campaign updates. Add and
                 // delete accept only Success.
-                if (apistatus.Status == ResultStatus.Success || apistatus.Status == ResultStatus.Information)
+                if (apistatus.Status == ResultStatus.Success || apistatus.Status == ResultStatus.PartialSuccess)
                 {
                     //上传成功
                     AddSuccessItem(ref result, c.UUID, c.ID,-1,-1,-1,-1);
@@ -366,7 +368,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 // Exceptions are recorded as work errors against id 0, so the account result
                 // always carries an outcome.
@@ -382,7 +384,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult AddPlan(MPlan c)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Campaign);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Plan);
 
             try
             {
@@ -406,7 +408,7 @@ namespace Editor.BLL.Online.Upload
                     plan.ID = responsetype.id;
                     AddSuccessItem(ref result, plan.UUID, plan.ID,-1,-1,-1,-1);
 
-                    csvLogHelper.AddWriteTask(plan, EUploadDataType.Campaign,  ETagType.FWAdd);
+                    csvLogHelper.AddWriteTask(plan, EUploadDataType.Plan,  ETagType.Add);
                 }
                 else
                 {
@@ -420,7 +422,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -431,7 +433,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult DeletePlan(MPlan c)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Campaign);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Plan);
             try
             {
                 APIResult apistatus = new APIResult();
@@ -451,7 +453,7 @@ namespace Editor.BLL.Online.Upload
                 if (apistatus.Status == ResultStatus.Success)
                 {
                     AddSuccessItem(ref result, plan.UUID, plan.ID,-1,-1,-1,-1);
-                    csvLogHelper.AddWriteTask(plan, EUploadDataType.Campaign, ETagType.FWDelete);
+                    csvLogHelper.AddWriteTask(plan, EUploadDataType.Plan, ETagType.Delete);
                 }
                 else
                 {
@@ -465,7 +467,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -477,7 +479,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult UpdatePlan(MPlan c)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Campaign);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Plan);
             try
             {
                 APIResult apistatus = new APIResult();
@@ -494,11 +496,11 @@ namespace Editor.BLL.Online.Upload
                 {
                     apistatus.Status = ResultStatus.Exception;
                 }
-                if (apistatus.Status == ResultStatus.Success || apistatus.Status == ResultStatus.Information)
+                if (apistatus.Status == ResultStatus.Success || apistatus.Status == ResultStatus.PartialSuccess)
                 {
                     //修改成功
                     AddSuccessItem(ref result, plan.UUID, plan.ID,-1,-1,-1,-1);
-                    csvLogHelper.AddWriteTask(plan, EUploadDataType.Campaign, ETagType.FWUpdate);
+                    csvLogHelper.AddWriteTask(plan, EUploadDataType.Plan, ETagType.Update);
                 }
                 else
                 {
@@ -512,7 +514,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -537,17 +539,17 @@ namespace Editor.BLL.Online.Upload
                 type.name = c.Name;
                 type.mobilePriceRate = c.PriceRatio;
                 type.searchIntention = GetSearchIntention(c.SearchIntention);
-                type.startDate = MyConvert.DateTimeToString(c.StartDate);
-                type.endDate = MyConvert.DateTimeToStringN(c.EndDate);
+                type.startDate = c.StartDate.ToString(MyTools.FormatData);
+                type.endDate = c.EndDate.ToString(MyTools.FormatData);
                 // A region equal to the None constant is sent as an empty string, not as the
                 // constant itself.
-                type.region = c.Regions == EZhiLianConstant.None ? string.Empty : c.Regions;
+                type.region = c.Regions == ResourceCommon.STR_NonCharacter ? string.Empty : c.Regions;
                 type.device = (int)c.DeviceType;
                 if (string.IsNullOrEmpty(c.Schedule))
                 {
                     // A plan with no schedule of its own is sent the default schedule instead of
                     // an empty list.
-                    type.schedule = JsonHelper.Deserialize<List<ScheduleType>>( EZhiLianConstant.DefaultSchedule);
+                    type.schedule = JsonHelper.Deserialize<List<ScheduleType>>( ResourceCommon.STR_J_000_24);
                 }
                 else if (scheduleCache.ContainsKey(c.Schedule))
                 {
@@ -628,7 +630,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogHelper.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

@@ -9,8 +9,6 @@ using Editor.Domain.Common.Upload;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SyncMainData.SubmintPcGroup;
-using GlobalLog;
 using Pro.QH360API.Common;
 using SublinkRequest = Pro.QH360API.Model.Request.SublinkRequest;
 using Pro.QH360API.Model.Request.MobileRequest;
@@ -34,7 +32,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult UploadSublinks(List<MSublink> models)
         {
-            UploadDataResult progress = new UploadDataResult(EUploadDataType.子链配置);
+            UploadDataResult progress = new UploadDataResult(EUploadDataType.Sublink);
 
             try
             {
@@ -66,7 +64,7 @@ namespace Editor.BLL.Online.Upload
                         apiResult = service.update(items, out updated, OnlineConfig.UploadTryTime);
                         // A null response or an Error status means the whole batch failed, even if
                         // some items were applied.
-                        if (updated == null || apiResult.Status == ResultStatus.Error)
+                        if (updated == null || apiResult.Status == ResultStatus.Failure)
                         {
                             FailureItem failItem = null;
                             if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -92,7 +90,7 @@ namespace Editor.BLL.Online.Upload
                             // When the call succeeds, failKeywordIds is a JSON list of the IDs the
                             // platform rejected. A null or empty list means every item in the
                             // batch went through.
-                            var failIds = MyJson.Deserialize<List<long>>(updated.failKeywordIds);
+                            var failIds = JsonHelper.Deserialize<List<long>>(updated.failKeywordIds);
                             if (failIds != null && failIds.Count > 0)
                             {
                                 ConcurrentDictionary<long, MSublink> dicIdToModel = new ConcurrentDictionary<long, MSublink>();
@@ -136,13 +134,13 @@ namespace Editor.BLL.Online.Upload
                     if (!uploadedIds.ContainsKey(add.ID))
                     {
                         AddSuccessItem(ref progress, add.UUID, add.ID, add.PlanUUID, add.PlanID, add.GroupUUID, add.GroupID);
-                        csvLogHelper.AddWriteTask(add, EUploadDataType.子链配置, ETagType.Sublink);
+                        csvLogHelper.AddWriteTask(add, EUploadDataType.Sublink, ETagType.Update);
                     }
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return progress;
         }
@@ -169,7 +167,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return null;
         }
@@ -195,7 +193,7 @@ namespace Editor.BLL.Online.Upload
                         ModfColumn modfClm = new ModfColumn();
                         modfClm.ColumnBefore = GetPauseDes(model.PauseBak);
                         modfClm.ColumnAfter = GetPauseDes(model.Pause);
-                        modfClm.Column = GlobalDictionary.BusinessColumn.SublinkStatus;
+                        modfClm.Column = ResourceCommon.STR_ModfColumn_Status;
                         model.Modfs.Add(modfClm);
                     }
                     if (model.DescUrl != model.DescUrlBak)
@@ -205,7 +203,7 @@ namespace Editor.BLL.Online.Upload
                         ModfColumn modfClm = new ModfColumn();
                         modfClm.ColumnBefore = model.DescUrlBak;
                         modfClm.ColumnAfter = model.DescUrl;
-                        modfClm.Column = GlobalDictionary.BusinessColumn.Sublink;
+                        modfClm.Column = ResourceCommon.STR_ModfColumn_Sublink;
                         model.Modfs.Add(modfClm);
                     }
                     if (model.Desc != model.DescBak)
@@ -215,7 +213,7 @@ namespace Editor.BLL.Online.Upload
                         ModfColumn modfClm = new ModfColumn();
                         modfClm.ColumnBefore = model.DescBak;
                         modfClm.ColumnAfter = model.Desc;
-                        modfClm.Column = GlobalDictionary.BusinessColumn.SublinkDesc;
+                        modfClm.Column = ResourceCommon.STR_ModfColumn_SublinkDesc;
                         model.Modfs.Add(modfClm);
                     }
                     items.Add(item);
@@ -224,7 +222,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return null;
         }
@@ -248,7 +246,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return null;
         }
@@ -259,7 +257,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult AddMobileSublinks(List<MSublink> models)
         {
-            UploadDataResult progress = new UploadDataResult(EUploadDataType.手机子链配置);
+            UploadDataResult progress = new UploadDataResult(EUploadDataType.MobileSublink);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -335,7 +333,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return progress;
         }
@@ -344,7 +342,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult DeleteMobileSublinks(List<MSublink> models)
         {
-            UploadDataResult progress = new UploadDataResult(EUploadDataType.手机子链配置);
+            UploadDataResult progress = new UploadDataResult(EUploadDataType.MobileSublink);
 
             try
             {
@@ -359,7 +357,7 @@ namespace Editor.BLL.Online.Upload
                     // Unlike the other calls, this one is sent without the retry count from
                     // OnlineConfig.
                     apiResult = service.deleteSublinkByIdList(ids, out resultData);
-                    if (apiResult.Status == ResultStatus.AllSuccess)
+                    if (apiResult.Status == ResultStatus.Success)
                     {
                         foreach (var deletedModel in deletedModels)
                         {
@@ -390,7 +388,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return progress;
@@ -400,7 +398,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult UpdateMobileSublinks(List<MSublink> models)
         {
-            UploadDataResult progress = new UploadDataResult(EUploadDataType.手机子链配置);
+            UploadDataResult progress = new UploadDataResult(EUploadDataType.MobileSublink);
 
             try
             {
@@ -428,7 +426,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         UpdateSublinkType updated = null;
                         apiResult = service.updateSublink(items, out updated, OnlineConfig.UploadTryTime);
-                        if (updated == null || apiResult.Status == ResultStatus.Error)
+                        if (updated == null || apiResult.Status == ResultStatus.Failure)
                         {
                             FailureItem failItem = null;
                             if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -449,7 +447,7 @@ namespace Editor.BLL.Online.Upload
                         else
                         {
                             // A null or empty list means the whole batch succeeded.
-                            var failIds = MyJson.Deserialize<List<long>>(updated.failMobileSublinkIds);
+                            var failIds = JsonHelper.Deserialize<List<long>>(updated.failMobileSublinkIds);
                             if (failIds != null && failIds.Count > 0)
                             {
                                 ConcurrentDictionary<long, MSublink> dicIdToModel = new ConcurrentDictionary<long, MSublink>();
@@ -491,7 +489,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return progress;
         }
@@ -517,7 +515,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return null;
         }
@@ -554,7 +552,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return null;
@@ -579,7 +577,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return null;
@@ -591,7 +589,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult AddMobilePhones(List<MPhone> models)
         {
-            UploadDataResult progress = new UploadDataResult(EUploadDataType.电话号码配置);
+            UploadDataResult progress = new UploadDataResult(EUploadDataType.Phone);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -642,7 +640,7 @@ namespace Editor.BLL.Online.Upload
                                 // local copy carries the online ID.
                                 addedModel.ID = newId;
                                 AddSuccessItem(ref progress, addedModel.UUID, addedModel.ID, addedModel.PlanUUID, addedModel.PlanID, addedModel.GroupUUID, addedModel.GroupID);
-                                csvLogHelper.AddWriteTask(addedModel, EUploadDataType.电话号码配置, ETagType.Phone);
+                                csvLogHelper.AddWriteTask(addedModel, EUploadDataType.Phone, ETagType.Add);
                             }
                         }
                     }
@@ -657,7 +655,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return progress;
         }

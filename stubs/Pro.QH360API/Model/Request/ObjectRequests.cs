@@ -271,4 +271,18 @@ namespace Pro.QH360API.Model.Request.MobileRequest
 
         public string phone { get; set; }
     }
+
+    public class UpdateSublinkStatusItemType
+    {
+        public long id { get; set; }
+
+        public string status { get; set; }
+    }
+
+    public class UpdatePhoneStatusItemType
+    {
+        public long id { get; set; }
+
+        public string status { get; set; }
+    }
 }
