@@ -147,5 +147,24 @@ namespace Enterprise.Tests
             Assert.Equal(ServiceBase.CodeParentNotFound, _Words.ErrorItems[0].Code);
             Assert.Equal(34, Assert.Single(_Words.SuccessItems).UUID);
         }
+            [Fact]
+        public void KeywordUpdateReportsTheRefusedOneAndDeleteRemovesTheRestOnline()
+        {
+            UploadServiceData _Service = this.NewService();
+            long _PlanId = Assert.Single(_Service.AddPlan(NewPlan(15, "p-kw")).SuccessItems).ID;
+            long _GroupId = Assert.Single(_Service.UploadGroupCreate(new MGroup() { UUID = 25, PlanID = _PlanId, Name = "g", Price = 1, Pause = EPause.enable }).SuccessItems).ID;
+            long _WordId = Assert.Single(_Service.AddKeywords(new List<MKeyword>() { new MKeyword() { UUID = 35, GroupID = _GroupId, Word = "w", MatchType = EMatchType.exact, Price = 1, Pause = EPause.enable } }).SuccessItems).ID;
+
+            // The changed price goes out; a keyword the platform doesn't hold is matched to its failure.
+            MKeyword _Changed = new MKeyword() { UUID = 35, ID = _WordId, Word = "w", MatchType = EMatchType.exact, MatchTypeBak = EMatchType.exact, Price = 4, PriceBak = 1, Pause = EPause.enable };
+            MKeyword _Gone = new MKeyword() { UUID = 36, ID = 999999, Word = "gone", Price = 2, PriceBak = 1 };
+            UploadDataResult _Update = _Service.UpdateKeywords(new List<MKeyword>() { _Changed, _Gone });
+            Assert.Equal(35, Assert.Single(_Update.SuccessItems).UUID);
+            Assert.Equal(36, Assert.Single(_Update.ErrorItems).Uuid);
+            Assert.Equal(4, (double)this.Online("keyword", _WordId)["price"]);
+
+            Assert.Single(_Service.DeleteKeywords(new List<MKeyword>() { _Changed }).SuccessItems);
+            Assert.Null(this.Online("keyword", _WordId));
+        }
     }
 }
