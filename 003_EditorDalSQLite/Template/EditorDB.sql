@@ -810,3 +810,8 @@ CREATE TABLE "JW_Lists" (
     "Cause" TEXT,
     "LastUpdateTime" DATETIME
 );
+
+CREATE TABLE "JW_NegativeWord" (
+    "ID" INTEGER PRIMARY KEY,
+    "Word" TEXT
+);

@@ -113,10 +113,21 @@ namespace Enterprise.Tests
             _Changed.StartDateBak = _Changed.StartDate;
             _Changed.EndDateBak = _Changed.EndDate;
             _Changed.Tag = ETagType.Update;
+            using (var _Comm = new DBHelper(this._Key).Conn.CreateCommand())
+            {
+                _Comm.CommandText = "INSERT INTO JW_NegativeWord (ID, Word) VALUES (7, 'cheap'), (8, 'free')";
+                _Comm.ExecuteNonQuery();
+            }
+            _Changed.Negative = "[7]";
+            _Changed.NegativeBak = "[]";
+            _Changed.ExactNegative = "[8]";
+            _Changed.ExactNegativeBak = "[]";
             Assert.Single(_Service.UpdatePlan(_Changed).SuccessItems);
             JObject _Online = this.Online("campaign", _Id);
             Assert.Equal("p-new", (string)_Online["name"]);
             Assert.Equal(250, (double)_Online["budget"]);
+            Assert.Equal("cheap", (string)_Online["negativeWords"]["phrase"][0]);
+            Assert.Equal("free", (string)_Online["negativeWords"]["exact"][0]);
 
             _Changed.Tag = ETagType.Delete;
             Assert.Single(_Service.DeletePlan(_Changed).SuccessItems);

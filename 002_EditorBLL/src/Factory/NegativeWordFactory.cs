@@ -1,19 +1,37 @@
+using System;
+using System.Data.Common;
 using Editor.Domain.Common;
 
 namespace Editor.BLL.Factory
 {
     /// <summary>
-    /// 否定词库：计划、组的否定词列保存词库中的ID，上传时按ID取词
+    /// 否定词库：计划、组的否定词列保存词库（JW_NegativeWord）中的ID，上传时按ID取词
     /// </summary>
     public static class NegativeWordFactory
     {
         /// <summary>
-        /// 取账户词库中ID对应的否定词。账户数据库中没有否定词库（模板不含此表），
-        /// 所以任何ID都没有对应的词，答 null；调用方丢弃没有词的ID。
+        /// 取账户词库中ID对应的否定词；没有时答 null，调用方丢弃没有词的ID
         /// </summary>
         public static string GetNegativeWord(DBKey aKey, long aID)
         {
-            return null;
+            try
+            {
+                DBHelper _Helper = new DBHelper(aKey);
+                using (DbCommand _Comm = _Helper.Conn.CreateCommand())
+                {
+                    _Comm.CommandText = "SELECT Word FROM JW_NegativeWord WHERE ID = @ID";
+                    DbParameter _Param = _Comm.CreateParameter();
+                    _Param.ParameterName = "@ID";
+                    _Param.Value = aID;
+                    _Comm.Parameters.Add(_Param);
+                    return _Comm.ExecuteScalar() as string;
+                }
+            }
+            catch (Exception ex)
+            {
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                return null;
+            }
         }
     }
 }

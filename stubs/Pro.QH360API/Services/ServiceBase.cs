@@ -2,7 +2,6 @@
 // against the local store, quota, failures, the result notification).
 
 using System;
-using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
