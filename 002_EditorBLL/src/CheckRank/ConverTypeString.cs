@@ -1,6 +1,5 @@
 using Editor.Domain.CommEnum;
 using Pro.Common;
-using Pro.QH360API.Model;
 using Pro.QH360API.Model.Response.ToolResponse;
 using System;
 namespace Editor.BLL.CheckRank
@@ -16,13 +15,13 @@ namespace Editor.BLL.CheckRank
             try
             {
 
-                EPostionType aposType = EPostionType.NoPosition;
+                EPostionType aposType = EPostionType.None;
                 int arank = 0;
                 // Slots are checked in the order left, right, bottom, and the first one with a
                 // positive ranking wins. A ranking of 0 or less counts as not placed.
                 if (aRealTimeRank.left != null && aRealTimeRank.left.ranking > 0)
                 {
-                    aposType = EPostionType.LeftPosition;
+                    aposType = EPostionType.Left;
                     arank = aRealTimeRank.left.ranking;
                 }
                 else if (aRealTimeRank.right != null && aRealTimeRank.right.ranking > 0)
@@ -39,7 +38,7 @@ namespace Editor.BLL.CheckRank
                 }
                 else
                 {
-                    aposType = EPostionType.NoPosition;
+                    aposType = EPostionType.None;
                 }
                
                 // Mobile results use the fixed labels in ConvertType. Other types take the label
@@ -59,7 +58,7 @@ namespace Editor.BLL.CheckRank
             }
             catch (Exception ex)
             {
-                App.Container.Resolve<LogHelper>().Print.Error("GetRankByResultAPI", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("GetRankByResultAPI", ex);
                 // Returns null on failure, while ConvertType returns an empty string. Callers
                 // store whichever comes back.
                 return null;
@@ -78,13 +77,13 @@ namespace Editor.BLL.CheckRank
                 string xresult = apos.ToString();
                 switch (apos.ToString())
                 {
-                    case "LeftPosition":
+                    case "Left":
                         xresult = "左";
                         break;
                     case "Right":
                         xresult = "右";
                         break;
-                    case "NoPosition":
+                    case "None":
                         xresult = "";
                         break;
                     case "Rightbottompost":
@@ -99,7 +98,7 @@ namespace Editor.BLL.CheckRank
             }
             catch (Exception ex)
             {
-                App.Container.Resolve<LogHelper>().Print.Error("ConvertType", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("ConvertType", ex);
                 return "";
             }
         }

@@ -2,6 +2,7 @@
 // creatives, sublinks, mobile sublinks and phones) applying add/update/delete to the local store.
 
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 using Pro.QH360API.Common;
 using CampaignRequest = Pro.QH360API.Model.Request.CampaignRequest;
 using CampaignResponse = Pro.QH360API.Model.Response.CampaignResponse;
@@ -224,6 +225,32 @@ namespace Pro.QH360API.Services
             {
                 tResponse = new KeywordResponse.DeleteByIdListType() { affectedRecords = DeleteMany(tRes, tData, "keyword", aIds) };
                 return true;
+            });
+            aResponse = tResponse;
+            return tResult;
+        }
+
+        /// <summary>
+        /// 按ID获取关键词信息（存储中的字段与价格）；不存在的ID记为失败项
+        /// </summary>
+        public APIResult getInfoByIdList(List<long> aIds, out KeywordResponse.GetInfoByIdListType aResponse)
+        {
+            KeywordResponse.GetInfoByIdListType tResponse = null;
+            APIResult tResult = Run((tData, tRes) =>
+            {
+                List<KeywordResponse.KeywordInfoType> tList = new List<KeywordResponse.KeywordInfoType>();
+                Batch(tRes, aIds, tId =>
+                {
+                    JObject tStored = tData.Find("keyword", tId);
+                    if (tStored == null)
+                    {
+                        return Fail(tId, CodeNotFound, "keyword 不存在：" + tId);
+                    }
+                    tList.Add(tStored.ToObject<KeywordResponse.KeywordInfoType>());
+                    return null;
+                });
+                tResponse = new KeywordResponse.GetInfoByIdListType() { keywordList = tList };
+                return false;
             });
             aResponse = tResponse;
             return tResult;

@@ -8,4 +8,24 @@ namespace Pro.QH360API.Model.Response.ToolResponse
     public class ResetQuota
     {
     }
+
+    /// <summary>
+    /// 实时排名查询的结果：左侧、右侧、底部各一个位置，没有展现的位置为空
+    /// </summary>
+    public class RealTimeQueryResultType
+    {
+        public RankingType left { get; set; }
+
+        public RankingType right { get; set; }
+
+        public RankingType bottom { get; set; }
+    }
+
+    /// <summary>
+    /// 一个位置上的名次
+    /// </summary>
+    public class RankingType
+    {
+        public int ranking { get; set; }
+    }
 }
