@@ -6,17 +6,11 @@ using System.Threading.Tasks;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
-using Editor.BLL.EditorDB;
 using Editor.Domain.EditorDB;
 using Pro.QH360API.Common;
 using Editor.BLL.Factory;
 using Pro.QH360API.Services;
-using Pro.QH360API.Model;
-using Pro.QH360API.Common.Logger;
-using Pro.Launcher.Models;
-using Editor.Domain.SQL;
 using Pro.Common;
-using Pro.QH360API.Model.Request.KeywordRequest;
 using Pro.QH360API.Model.Request.ToolRequest;
 using Pro.QH360API.Model.Response.KeywordResponse;
 
@@ -58,7 +52,7 @@ namespace Editor.BLL.CheckRank
             try
             {
                 //查出价
-                if (aQueryType == EQueryType.Rank_Price || aQueryType == EQueryType.Price_Query)
+                if (aQueryType == EQueryType.QueryAll || aQueryType == EQueryType.QueryPrice)
                 {
                     // Keyword IDs are sent five per request. For example, 12 IDs become batches of
                     // 5, 5 and 2.
@@ -92,7 +86,7 @@ namespace Editor.BLL.CheckRank
                         }
                         QueryActuality.QueryPrice(aComm, aDbkey, keyIDList);
                         //区分返回进度和信息显示
-                        if (aQueryType == EQueryType.Rank_Price)
+                        if (aQueryType == EQueryType.QueryAll)
                         {
                             // In a combined run the total is twice the keyword count, because
                             // price entries and rank entries each count once toward it.
@@ -110,7 +104,7 @@ namespace Editor.BLL.CheckRank
 
                 }
                 //查排名
-                if (aQueryType == EQueryType.Rank_Price || aQueryType == EQueryType.Rank_Query)
+                if (aQueryType == EQueryType.QueryAll || aQueryType == EQueryType.QueryRank)
                 {
                     // The rank phase starts only after every price batch has finished, so the
                     // price count in its progress already sits at its final value.
@@ -124,7 +118,7 @@ namespace Editor.BLL.CheckRank
                         //查询排名
                         QueryActuality.QueryKeyWord(aComm, aDbkey, keyword);
                         //区分返回进度和信息显示
-                        if (aQueryType == EQueryType.Rank_Price)
+                        if (aQueryType == EQueryType.QueryAll)
                         {
                             // The progress count reads shared dictionaries, so parallel workers
                             // may report values out of order.
@@ -141,7 +135,7 @@ namespace Editor.BLL.CheckRank
                     });
                 }
                 //将排名出价整理到一个类中
-                if (aQueryType == EQueryType.Rank_Price)
+                if (aQueryType == EQueryType.QueryAll)
                 {
                     //计算出价
                     foreach (var item in IDResultPriceDit)
@@ -169,7 +163,7 @@ namespace Editor.BLL.CheckRank
             }
             catch (Exception ex)
             {
-                App.Container.Resolve<LogHelper>().Print.Error("QueryPriceRank", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("QueryPriceRank", ex);
                 return false;
             }
         }
@@ -284,7 +278,7 @@ namespace Editor.BLL.CheckRank
             }
             catch (Exception ex)
             {
-                App.Container.Resolve<LogHelper>().Print.Error("QueryPrice", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("QueryPrice", ex);
                 return false;
             }
 
@@ -319,8 +313,7 @@ namespace Editor.BLL.CheckRank
                 QueryResult aResult = new QueryResult();
                 aResult.KeyWordid = aKeyWord.KeywordId;
                 aResult.RankRegion = aKeyWord.Region;
-                // The mobile query runs before the PC query. The PC failure path writes to the Mo
-                // error fields, so its message can overwrite the mobile one.
+                // The mobile query runs before the PC query.
                 QueryRank(c, d, aRealTimeRank, aResult);
                 QueryRank(c, d, aRealTimeRankPC, aResult);
                 // The result is added even when both queries fail, so the rank count moves forward
@@ -330,7 +323,7 @@ namespace Editor.BLL.CheckRank
             }
             catch (Exception ex)
             {
-                App.Container.Resolve<LogHelper>().Print.Error("QueryKeyWord", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("QueryKeyWord", ex);
                 return false;
             }
         }
@@ -363,17 +356,15 @@ namespace Editor.BLL.CheckRank
                         {
                             aResult.MoErrormsg = aObjectResult.Failures[0].message;
                             aResult.MoStatus = false;
-                            // On a mobile failure, the error collection stores the message under
-                            // the PC fields.
                             if (IDResultErrorDit.ContainsKey(aResult.KeyWordid))
                             {
-                                IDResultErrorDit[aResult.KeyWordid].PCErrormsg = aObjectResult.Failures[0].message;
+                                IDResultErrorDit[aResult.KeyWordid].MoErrormsg = aObjectResult.Failures[0].message;
                             }
                             else
                             {
                                 QueryResult aQueryErrorResult = new QueryResult();
-                                aQueryErrorResult.PCErrormsg = aObjectResult.Failures[0].message;
-                                aQueryErrorResult.PCStatus = false;
+                                aQueryErrorResult.MoErrormsg = aObjectResult.Failures[0].message;
+                                aQueryErrorResult.MoStatus = false;
                                 IDResultErrorDit.TryAdd(aResult.KeyWordid, aQueryErrorResult);
                             }
                         }
@@ -399,21 +390,19 @@ namespace Editor.BLL.CheckRank
                     {
                         if (aObjectResult.Failures != null && aObjectResult.Failures.Count > 0)
                         {
-                            // On a PC failure, the message goes to the Mo fields on both the
-                            // result and the error entry.
-                            aResult.MoErrormsg = aObjectResult.Failures[0].message;
+                            aResult.PCErrormsg = aObjectResult.Failures[0].message;
                             if (IDResultErrorDit.ContainsKey(aResult.KeyWordid))
                             {
-                                IDResultErrorDit[aResult.KeyWordid].MoErrormsg = aObjectResult.Failures[0].message;
+                                IDResultErrorDit[aResult.KeyWordid].PCErrormsg = aObjectResult.Failures[0].message;
                             }
                             else
                             {
                                 QueryResult aQueryErrorResult = new QueryResult();
-                                aQueryErrorResult.MoErrormsg = aObjectResult.Failures[0].message;
-                                aQueryErrorResult.MoStatus = false;
+                                aQueryErrorResult.PCErrormsg = aObjectResult.Failures[0].message;
+                                aQueryErrorResult.PCStatus = false;
                                 IDResultErrorDit.TryAdd(aResult.KeyWordid, aQueryErrorResult);
                             }
-                            aResult.MoStatus = false;
+                            aResult.PCStatus = false;
                         }
                         else
                         {
@@ -429,7 +418,7 @@ namespace Editor.BLL.CheckRank
             }
             catch (Exception ex)
             {
-                App.Container.Resolve<LogHelper>().Print.Error("QueryKeyWord", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("QueryKeyWord", ex);
                 return false;
             }
         }
@@ -454,15 +443,13 @@ namespace Editor.BLL.CheckRank
                 List<long> KeyOrdIDArray = new List<long>();
                 foreach (var Keyo in lstKeyWord)
                 {
-                    // Assumes every row returned is a JW_Keyword. Any other type throws, which is
-                    // caught and leads to a null return.
-                    KeyOrdIDArray.Add(((JW_Keyword)Keyo).ID);
+                    KeyOrdIDArray.Add(Keyo.ID);
                 }
                 return KeyOrdIDArray;
             }
             catch (Exception ex)
             {
-                App.Container.Resolve<LogHelper>().Print.Error("GetIDByUUID", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("GetIDByUUID", ex);
                 return null;
             }
         }

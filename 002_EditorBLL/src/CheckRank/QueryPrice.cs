@@ -8,7 +8,6 @@ using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
-using Pro.Common;
 using Pro.QH360API.Common;
 using Pro.QH360API.Model.Response.KeywordResponse;
 
@@ -35,8 +34,8 @@ namespace Editor.BLL.CheckRank
             try
             {
                 SqlColumn[] cols = {
-                                        new SqlColumn(){ColumnName = JW_Keyword.C_UUID, TableName = JW_Keyword.TABLE_NAME },
-                                       new SqlColumn(){ColumnName = JW_Keyword.C_ID, TableName = JW_Keyword.TABLE_NAME }
+                                        new SqlColumn(){ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName },
+                                       new SqlColumn(){ColumnName = JW_Keyword.ID, TableName = JW_Keyword.TableName }
                                    };
                 // Returning false here is the same result as a failure logged below.
                 if (aComm.IsCancel)
@@ -59,7 +58,7 @@ namespace Editor.BLL.CheckRank
             }
             catch (Exception e)
             {
-                Log4Debug.Print.Error("【QueryPrice】error", e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("【QueryPrice】error", e);
                 return false;
             }
         }
@@ -113,7 +112,7 @@ namespace Editor.BLL.CheckRank
             }
             catch (Exception e)
             {
-                Log4Debug.Print.Error("【QueryPrice】QueryPrice error", e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("【QueryPrice】QueryPrice error", e);
                 return false;
             }
         }
@@ -156,7 +155,7 @@ namespace Editor.BLL.CheckRank
             }
             catch (Exception e)
             {
-                Log4Debug.Print.Error("【QueryPrice】queryResult error", e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("【QueryPrice】queryResult error", e);
                 return null;
             }
         }
