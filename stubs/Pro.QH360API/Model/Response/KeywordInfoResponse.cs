@@ -14,23 +14,11 @@ namespace Pro.QH360API.Model.Response.KeywordResponse
     }
 
     /// <summary>
-    /// 关键词信息：存储中的关键词字段，价格字段没有时为空
+    /// 关键词信息：ID 与存储中的价格，价格没有时为空
     /// </summary>
     public class KeywordInfoType
     {
         public long id { get; set; }
-
-        public long groupId { get; set; }
-
-        public long campaignId { get; set; }
-
-        public string word { get; set; }
-
-        public string status { get; set; }
-
-        public string matchType { get; set; }
-
-        public double? price { get; set; }
 
         /// <summary>
         /// 计算机左侧首位出价
