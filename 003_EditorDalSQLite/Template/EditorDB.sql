@@ -815,3 +815,76 @@ CREATE TABLE "JW_NegativeWord" (
     "ID" INTEGER PRIMARY KEY,
     "Word" TEXT
 );
+
+-- 编辑器报告（BEditorReport 写入，表格加载按日期与设备汇总），已下载日期记于 JW_LogRpt
+CREATE TABLE "JW_PlanRpt" (
+    "ID" INTEGER,
+    "ReportDate" DATETIME,
+    "DeviceType" INTEGER,
+    "Click" INTEGER,
+    "Cost" REAL,
+    "Impression" INTEGER,
+    "Cpc" REAL,
+    "Ctr" REAL,
+    "LastUpdateTime" DATETIME,
+    PRIMARY KEY ("ID", "ReportDate", "DeviceType")
+);
+
+CREATE TABLE "JW_GroupRpt" (
+    "ID" INTEGER,
+    "ReportDate" DATETIME,
+    "DeviceType" INTEGER,
+    "Click" INTEGER,
+    "Cost" REAL,
+    "Impression" INTEGER,
+    "Cpc" REAL,
+    "Ctr" REAL,
+    "LastUpdateTime" DATETIME,
+    PRIMARY KEY ("ID", "ReportDate", "DeviceType")
+);
+
+CREATE TABLE "JW_IdeaRpt" (
+    "ID" INTEGER,
+    "ReportDate" DATETIME,
+    "DeviceType" INTEGER,
+    "Click" INTEGER,
+    "Cost" REAL,
+    "Impression" INTEGER,
+    "Cpc" REAL,
+    "Ctr" REAL,
+    "LastUpdateTime" DATETIME,
+    PRIMARY KEY ("ID", "ReportDate", "DeviceType")
+);
+
+CREATE TABLE "JW_KeywordRpt" (
+    "ID" INTEGER,
+    "ReportDate" DATETIME,
+    "DeviceType" INTEGER,
+    "Click" INTEGER,
+    "Cost" REAL,
+    "Impression" INTEGER,
+    "Cpc" REAL,
+    "Ctr" REAL,
+    "AvgPosition" INTEGER,
+    "MobileAvgPosition" INTEGER,
+    "LastUpdateTime" DATETIME,
+    PRIMARY KEY ("ID", "ReportDate", "DeviceType")
+);
+
+CREATE TABLE "JW_SublinkRpt" (
+    "ID" INTEGER,
+    "ReportDate" DATETIME,
+    "DeviceType" INTEGER,
+    "Click" INTEGER,
+    "Cost" REAL,
+    "Impression" INTEGER,
+    "Cpc" REAL,
+    "Ctr" REAL,
+    "LastUpdateTime" DATETIME,
+    PRIMARY KEY ("ID", "ReportDate", "DeviceType")
+);
+
+CREATE TABLE "JW_LogRpt" (
+    "ReportDate" DATETIME PRIMARY KEY,
+    "Status" INTEGER
+);

@@ -1,17 +1,4 @@
 -- EditorReport 数据库模板的表结构（Template/EditorReport.zip 由此生成）
-CREATE TABLE "JW_PlanRpt" (
-    "ID" INTEGER,
-    "ReportDate" DATETIME,
-    "DeviceType" INTEGER,
-    "Click" INTEGER,
-    "Cost" REAL,
-    "Impression" INTEGER,
-    "Cpc" REAL,
-    "Ctr" REAL,
-    "LastUpdateTime" DATETIME,
-    PRIMARY KEY ("ID", "ReportDate", "DeviceType")
-);
-
 -- 报告客户端的报告表（Report.Bll 的 BLLFactory；每账户一个文件）
 CREATE TABLE "AccountRpt" (
     "AccountID" INTEGER,
@@ -194,4 +181,80 @@ CREATE TABLE "ReportDay" (
     "RDateTime" DATETIME,
     "RType" INTEGER,
     PRIMARY KEY ("RDateTime", "RType")
+);
+
+-- 编辑器的账户报告（BAccountReport 写入），下载记录记于 JW_LogRpt
+CREATE TABLE "JW_LogRpt" (
+    "ReportDate" DATETIME PRIMARY KEY,
+    "Status" INTEGER
+);
+
+CREATE TABLE "JW_AccountDailyRpt" (
+    "ReportDate" DATETIME,
+    "DeviceType" INTEGER,
+    "Click" INTEGER,
+    "Cost" REAL,
+    "Impression" INTEGER,
+    "Cpc" REAL,
+    "Ctr" REAL,
+    "LastUpdateTime" DATETIME,
+    PRIMARY KEY ("ReportDate", "DeviceType")
+);
+
+CREATE TABLE "JW_KeywordRpt" (
+    "ID" INTEGER,
+    "ReportDate" DATETIME,
+    "DeviceType" INTEGER,
+    "Word" TEXT,
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "Click" INTEGER,
+    "Cost" REAL,
+    "Impression" INTEGER,
+    "Cpc" REAL,
+    "Ctr" REAL,
+    "AvgPosition" INTEGER,
+    "MobileAvgPosition" INTEGER,
+    "LastUpdateTime" DATETIME,
+    PRIMARY KEY ("ID", "ReportDate", "DeviceType")
+);
+
+CREATE TABLE "JW_QuerywordRpt" (
+    "ReportDate" DATETIME,
+    "DeviceType" INTEGER,
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "IdeaID" INTEGER,
+    "IdeaTitle" TEXT,
+    "Keyword" TEXT,
+    "Queryword" TEXT,
+    "TriggerType" INTEGER,
+    "Click" INTEGER,
+    "Cost" REAL,
+    "Impression" INTEGER,
+    "Cpc" REAL,
+    "Ctr" REAL,
+    "LastUpdateTime" DATETIME,
+    PRIMARY KEY ("ReportDate", "DeviceType", "GroupID", "IdeaID", "Keyword", "Queryword", "TriggerType")
+);
+
+CREATE TABLE "JW_RegionRpt" (
+    "ReportDate" DATETIME,
+    "DeviceType" INTEGER,
+    "RegionID" INTEGER,
+    "PlanID" INTEGER,
+    "PlanName" TEXT,
+    "GroupID" INTEGER,
+    "GroupName" TEXT,
+    "Click" INTEGER,
+    "Cost" REAL,
+    "Impression" INTEGER,
+    "Cpc" REAL,
+    "Ctr" REAL,
+    "LastUpdateTime" DATETIME,
+    PRIMARY KEY ("ReportDate", "DeviceType", "RegionID", "GroupID")
 );

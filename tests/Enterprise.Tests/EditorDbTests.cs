@@ -130,22 +130,14 @@ namespace Enterprise.Tests
         [Fact]
         public void PlanRpt_GetByIndex_MatchesIdDateAndDevice()
         {
-            DbConnection _Conn = DalFactory.DBManager.DBConn.GetConn(new DBKey() { DBType = EDBType.EditorReport, Key = this._Key.Key });
-            try
+            Assert.Equal(3, BPlanRpt.Insert(this._Conn, new List<MPlanRpt>()
             {
-                Assert.Equal(3, BPlanRpt.Insert(_Conn, new List<MPlanRpt>()
-                {
-                    new MPlanRpt() { ID = 1, ReportDate = new DateTime(2024, 5, 1), DeviceType = EDeviceType.PC, Click = 1 },
-                    new MPlanRpt() { ID = 1, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC, Click = 2 },
-                    new MPlanRpt() { ID = 1, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.Mobile, Click = 3 },
-                }));
-                Assert.Equal(3, BPlanRpt.GetByIndex(_Conn, 1, new DateTime(2024, 5, 2), EDeviceType.Mobile).Click);
-                Assert.Equal(2, BPlanRpt.GetByIndex(_Conn, 1, new DateTime(2024, 5, 2), EDeviceType.PC).Click);
-            }
-            finally
-            {
-                DalFactory.DBManager.DBConn.DeleteDatabase(new DBKey() { DBType = EDBType.EditorReport, Key = this._Key.Key });
-            }
+                new MPlanRpt() { ID = 1, ReportDate = new DateTime(2024, 5, 1), DeviceType = EDeviceType.PC, Click = 1 },
+                new MPlanRpt() { ID = 1, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC, Click = 2 },
+                new MPlanRpt() { ID = 1, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.Mobile, Click = 3 },
+            }));
+            Assert.Equal(3, BPlanRpt.GetByIndex(this._Conn, 1, new DateTime(2024, 5, 2), EDeviceType.Mobile).Click);
+            Assert.Equal(2, BPlanRpt.GetByIndex(this._Conn, 1, new DateTime(2024, 5, 2), EDeviceType.PC).Click);
         }
 
         [Fact]

@@ -36,7 +36,6 @@ namespace Enterprise.Tests
         public void Dispose()
         {
             DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            DalFactory.DBManager.DBConn.DeleteDatabase(new DBKey() { DBType = EDBType.EditorReport, Key = this._Key.Key });
             Directory.Delete(this._Dir, true);
         }
 
@@ -100,8 +99,7 @@ namespace Enterprise.Tests
         public void PlanGetListFull_SumsReportFiguresInDateRangeAndDevice()
         {
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 501, Name = "p1" }, new MPlan() { UUID = 2, ID = 502, Name = "p2" } });
-            DbConnection _Report = DalFactory.DBManager.DBConn.GetConn(new DBKey() { DBType = EDBType.EditorReport, Key = this._Key.Key });
-            BPlanRpt.Insert(_Report, new List<MPlanRpt>()
+            BPlanRpt.Insert(this._Conn, new List<MPlanRpt>()
             {
                 new MPlanRpt() { ID = 501, ReportDate = new DateTime(2024, 5, 1), DeviceType = EDeviceType.PC, Click = 2, Impression = 10, Cost = 3 },
                 new MPlanRpt() { ID = 501, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC, Click = 4, Impression = 30, Cost = 9 },

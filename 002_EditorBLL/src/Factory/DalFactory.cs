@@ -30,6 +30,22 @@ namespace Editor.BLL.Factory
             public static readonly IMobileShortSublinks MobileShortSublinks = new DMobileShortSublinks();
             public static readonly IPCShortSublinks PCShortSublinks = new DPCShortSublinks();
             public static readonly IPlanRpt PlanRpt = new DPlanRpt();
+            public static readonly IGroupRpt GroupRpt = new DGroupRpt();
+            public static readonly IIdeaRpt IdeaRpt = new DIdeaRpt();
+            public static readonly IKeywordRpt KeywordRpt = new DKeywordRpt();
+            public static readonly ISublinkRpt SublinkRpt = new DSublinkRpt();
+            public static readonly ILogRpt LogRpt = new DLogRpt();
+        }
+
+        /// <summary>
+        /// 报告数据库中编辑器账户报告的各表
+        /// </summary>
+        public static class EditorReport
+        {
+            public static readonly Editor.DalInterface.EditorReport.IAccountDailyRpt AccountDailyRpt = new Editor.DalSQLite.EditorReport.DAccountDailyRpt();
+            public static readonly Editor.DalInterface.EditorReport.IKeywordRpt KeywordRpt = new Editor.DalSQLite.EditorReport.DKeywordRpt();
+            public static readonly Editor.DalInterface.EditorReport.IQuerywordRpt QuerywordRpt = new Editor.DalSQLite.EditorReport.DQuerywordRpt();
+            public static readonly Editor.DalInterface.EditorReport.IRegionRpt RegionRpt = new Editor.DalSQLite.EditorReport.DRegionRpt();
         }
 
         /// <summary>

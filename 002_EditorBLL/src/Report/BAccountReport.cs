@@ -26,18 +26,13 @@ using QuerywordTypeResponse = Pro.QH360API.Model.Response.ReportResponse.Querywo
 using QuerywordItem = Pro.QH360API.Model.Response.ReportResponse.QuerywordItem;
 using RegionTypeResponse = Pro.QH360API.Model.Response.ReportResponse.RegionType;
 using RegionItem = Pro.QH360API.Model.Response.ReportResponse.RegionItem;
-using Editor.Domain;
 using Editor.Domain.Common;
 using Pro.QH360API.Services;
 using Pro.QH360API.Common;
 using System.Threading.Tasks;
-using Pro.Common.Helper;
 using Editor.BLL.Factory;
 using Editor.BLL.EditorDB;
-using Editor.DalInterface;
 using Pro.Common;
-using Editor.Domain.SQL.Model;
-using Editor.BLL.EditorReport;
 using Editor.Domain.EditorReport;
 
 namespace Editor.BLL.Report
@@ -85,7 +80,7 @@ namespace Editor.BLL.Report
             // The report tables live in a per-account SQLite file, so the key is the account key
             // with the SQLite type.
             mKey = new DBKey();
-            mKey.DBType = CommEnum.EDBType.SQLite;
+            mKey.DBType = CommEnum.EDBType.EditorReport;
             mKey.Key = aComm.Key.Key;
         }
 
@@ -161,7 +156,7 @@ namespace Editor.BLL.Report
             catch (Exception ex)
             {
                 // This only logs; the transaction itself is handled inside Download(Dictionary).
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -221,7 +216,7 @@ namespace Editor.BLL.Report
                         {
                             // The account figures still use the dated endpoint with today's dates;
                             // the live keyword and region calls take no dates.
-                            NewParallel.Invoke(() => this.DownloadAccountDaily_PC(_DateTime.Key, _DateTime.Value),
+                            Parallel.Invoke(() => this.DownloadAccountDaily_PC(_DateTime.Key, _DateTime.Value),
                                                () => this.DownloadAccountDaily_Mobile(_DateTime.Key, _DateTime.Value),
                                                () => this.DownloadKeywordNow_PC(),
                                                () => this.DownloadKeywordNow_Mobile(),
@@ -232,7 +227,7 @@ namespace Editor.BLL.Report
                         {
                             // The start is today but the end is another day, so the dated
                             // historical endpoints are used.
-                            NewParallel.Invoke(() => this.DownloadAccountDaily_PC(_DateTime.Key, _DateTime.Value),
+                            Parallel.Invoke(() => this.DownloadAccountDaily_PC(_DateTime.Key, _DateTime.Value),
                                                () => this.DownloadAccountDaily_Mobile(_DateTime.Key, _DateTime.Value),
                                                () => this.DownloadKeyword_PC(_DateTime.Key, _DateTime.Value),                                              
                                                () => this.DownloadKeyword_Mobile(_DateTime.Key, _DateTime.Value),
@@ -247,7 +242,7 @@ namespace Editor.BLL.Report
                     {
                         // Historical range: all eight report kinds are fetched at once, PC and
                         // mobile separately. Invoke returns only when every worker has finished.
-                        NewParallel.Invoke(() => this.DownloadAccountDaily_PC(_DateTime.Key, _DateTime.Value),
+                        Parallel.Invoke(() => this.DownloadAccountDaily_PC(_DateTime.Key, _DateTime.Value),
                                            () => this.DownloadAccountDaily_Mobile(_DateTime.Key, _DateTime.Value),
                                            () => this.DownloadKeyword_PC(_DateTime.Key, _DateTime.Value),
                                            () => this.DownloadKeyword_Mobile(_DateTime.Key, _DateTime.Value),
@@ -290,7 +285,7 @@ namespace Editor.BLL.Report
 
                 // A worker failure is logged inside that worker and does not reach this catch.
                 // Only failures in the orchestration itself cause a rollback here.
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
@@ -328,7 +323,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -365,12 +360,12 @@ namespace Editor.BLL.Report
                 // to the service.
                 _Type.startDate = aStartDate.ToString(StringDefine.DateConvertFormat);
                 _Type.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
-                _Type.type = ReportDeviceType.pc.ToString();
+                _Type.type = ReportDeviceType.PC.ToString();
 
                 AccountDailyTypeResponse _Response;
                 // Saving happens only on a success status with a non-empty list. Any failure
                 // status is dropped without logging.
-                if (_Service.accountDaily(_Type, out _Response).Status == QHResultCode.success && _Response != null && _Response.dailyList != null && _Response.dailyList.Count > 0)
+                if (_Service.accountDaily(_Type, out _Response).Status == QHResultCode.Success && _Response != null && _Response.dailyList != null && _Response.dailyList.Count > 0)
                 {
                     //保存到数据库
                     SaveAccountDaily(EDeviceType.PC, _Response.dailyList);
@@ -378,12 +373,12 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 // Progress is reported as finished workers out of Num, not as rows saved.
                 mComm.ReportValue(TotleCount, Num, null);
             }
@@ -415,10 +410,10 @@ namespace Editor.BLL.Report
                 AccountDailyType _Type = new AccountDailyType();
                 _Type.startDate = aStartDate.ToString(StringDefine.DateConvertFormat);
                 _Type.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
-                _Type.type = ReportDeviceType.mobile.ToString();
+                _Type.type = ReportDeviceType.Mobile.ToString();
 
                 AccountDailyTypeResponse _Response;
-                if (_Service.accountDaily(_Type, out _Response).Status == QHResultCode.success && _Response != null && _Response.dailyList != null && _Response.dailyList.Count > 0)
+                if (_Service.accountDaily(_Type, out _Response).Status == QHResultCode.Success && _Response != null && _Response.dailyList != null && _Response.dailyList.Count > 0)
                 {
                     //保存到数据库
                     SaveAccountDaily(EDeviceType.Mobile, _Response.dailyList);
@@ -426,12 +421,12 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
         }
@@ -483,7 +478,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -536,7 +531,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -571,14 +566,14 @@ namespace Editor.BLL.Report
                 KeywordCountType _Type = new KeywordCountType();
                 _Type.startDate = aStartDate.ToString(StringDefine.DateConvertFormat);
                 _Type.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
-                _Type.type = ReportDeviceType.pc.ToString();
+                _Type.type = ReportDeviceType.PC.ToString();
                 // The account level asks for keyword rows across the whole account.
                 _Type.level = ReportLevel.account.ToString();
 
                 ReportCountType _Response;
                 // A count result with no pages means no rows, so nothing is fetched. The count
                 // response is not checked for null here.
-                if (_Service.keywordCount(_Type, out _Response).Status == QHResultCode.success && _Response.totalPage > 0)
+                if (_Service.keywordCount(_Type, out _Response).Status == QHResultCode.Success && _Response.totalPage > 0)
                 {
                     //判断是一次获取还是分批获取
                     if (_Response.totalNumber < 10000)
@@ -598,12 +593,12 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
 
@@ -636,11 +631,11 @@ namespace Editor.BLL.Report
                 KeywordCountType _Type = new KeywordCountType();
                 _Type.startDate = aStartDate.ToString(StringDefine.DateConvertFormat);
                 _Type.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
-                _Type.type = ReportDeviceType.mobile.ToString();
+                _Type.type = ReportDeviceType.Mobile.ToString();
                 _Type.level = ReportLevel.account.ToString();
 
                 ReportCountType _Response;
-                if (_Service.keywordCount(_Type, out _Response).Status == QHResultCode.success && _Response.totalPage > 0)
+                if (_Service.keywordCount(_Type, out _Response).Status == QHResultCode.Success && _Response.totalPage > 0)
                 {
                     //判断是一次获取还是分批获取
                     if (_Response.totalNumber < 10000)
@@ -658,12 +653,12 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
 
@@ -692,12 +687,12 @@ namespace Editor.BLL.Report
                 // The page count comes from the live count call, so pages line up with the live
                 // listing.
                 KeywordNowCountType _Count = new KeywordNowCountType();
-                _Count.type = ReportDeviceType.pc.ToString();
+                _Count.type = ReportDeviceType.PC.ToString();
                 _Count.level = ReportLevel.account.ToString();
                 ReportService _ReportService = new ReportService(mBase);
                 ReportCountType _response;
                 // This method has no finally block, so it never bumps the progress count.
-                if (_ReportService.keywordNowCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                if (_ReportService.keywordNowCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                 {
 
                     //分批拉取
@@ -715,13 +710,13 @@ namespace Editor.BLL.Report
                         try
                         {
                             KeywordNowType _Type = new KeywordNowType();
-                            _Type.type = ReportDeviceType.pc.ToString();
+                            _Type.type = ReportDeviceType.PC.ToString();
                             _Type.level = ReportLevel.account.ToString();
                             _Type.page = _page;
 
                             KeywordTypeResponse _KeywordResponse;
                             // An empty or failed page is skipped without logging.
-                            if (_ReportService.keywordNow(_Type, out _KeywordResponse).Status == QHResultCode.success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
+                            if (_ReportService.keywordNow(_Type, out _KeywordResponse).Status == QHResultCode.Success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveKeyword(EDeviceType.PC, _KeywordResponse.keywordList);
@@ -730,7 +725,7 @@ namespace Editor.BLL.Report
                         catch (Exception ex)
                         {
 
-                            Common.Log.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     });
                 }
@@ -738,7 +733,7 @@ namespace Editor.BLL.Report
             catch (Exception ex)
             {
                 // The message text names PC.
-                Common.Log.Print.Error("拉取实时关键词数据 PC出现异常：", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("拉取实时关键词数据 PC出现异常：", ex);
             }
 
         }
@@ -764,11 +759,11 @@ namespace Editor.BLL.Report
                 }
 
                 KeywordNowCountType _Count = new KeywordNowCountType();
-                _Count.type = ReportDeviceType.mobile.ToString();
+                _Count.type = ReportDeviceType.Mobile.ToString();
                 _Count.level = ReportLevel.account.ToString();
                 ReportService _ReportService = new ReportService(mBase);
                 ReportCountType _response;
-                if (_ReportService.keywordNowCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                if (_ReportService.keywordNowCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                 {
 
                     //分批拉取
@@ -782,12 +777,12 @@ namespace Editor.BLL.Report
                         try
                         {
                             KeywordNowType _Type = new KeywordNowType();
-                            _Type.type = ReportDeviceType.mobile.ToString();
+                            _Type.type = ReportDeviceType.Mobile.ToString();
                             _Type.level = ReportLevel.account.ToString();
                             _Type.page = _page;
 
                             KeywordTypeResponse _KeywordResponse;
-                            if (_ReportService.keywordNow(_Type, out _KeywordResponse).Status == QHResultCode.success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
+                            if (_ReportService.keywordNow(_Type, out _KeywordResponse).Status == QHResultCode.Success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveKeyword(EDeviceType.Mobile, _KeywordResponse.keywordList);
@@ -796,7 +791,7 @@ namespace Editor.BLL.Report
                         catch (Exception ex)
                         {
 
-                            Common.Log.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     });
                 }
@@ -804,7 +799,7 @@ namespace Editor.BLL.Report
             catch (Exception ex)
             {
                 // The message text says PC even though this method handles mobile.
-                Common.Log.Print.Error("拉取实时关键词数据 PC出现异常：", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("拉取实时关键词数据 PC出现异常：", ex);
             }
 
         }
@@ -831,14 +826,14 @@ namespace Editor.BLL.Report
                 }
 
                 // Defaults to pc, so any device value other than PC or Mobile is requested as pc.
-                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.pc;
+                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.PC;
                 switch (aDeviceType)
                 {
                     case EDeviceType.PC:
-                        _ReportDeviceType = ReportDeviceType.pc;
+                        _ReportDeviceType = ReportDeviceType.PC;
                         break;
                     case EDeviceType.Mobile:
-                        _ReportDeviceType = ReportDeviceType.mobile;
+                        _ReportDeviceType = ReportDeviceType.Mobile;
                         break;
                 }
 
@@ -851,7 +846,7 @@ namespace Editor.BLL.Report
 
                 ReportCountType _response;
                 // The page total comes from this fresh count rather than from the caller's count.
-                if (_Service.keywordCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                if (_Service.keywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -875,7 +870,7 @@ namespace Editor.BLL.Report
                             _Type.page = _page;
 
                             KeywordTypeResponse _KeywordResponse;
-                            if (_Service.keyword(_Type, out _KeywordResponse).Status == QHResultCode.success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
+                            if (_Service.keyword(_Type, out _KeywordResponse).Status == QHResultCode.Success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveKeyword(aDeviceType, _KeywordResponse.keywordList);
@@ -884,19 +879,19 @@ namespace Editor.BLL.Report
                         catch (Exception ex)
                         {
 
-                            Common.Log.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     });
                 }
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 // This also bumps progress, on top of the worker that called it.
                 mComm.ReportValue(TotleCount, Num, null);
             }
@@ -925,14 +920,14 @@ namespace Editor.BLL.Report
                 }
 
                 // Any device value other than PC or Mobile falls back to pc.
-                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.pc;
+                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.PC;
                 switch (aDeviceType)
                 {
                     case EDeviceType.PC:
-                        _ReportDeviceType = ReportDeviceType.pc;
+                        _ReportDeviceType = ReportDeviceType.PC;
                         break;
                     case EDeviceType.Mobile:
-                        _ReportDeviceType = ReportDeviceType.mobile;
+                        _ReportDeviceType = ReportDeviceType.Mobile;
                         break;
                 }
 
@@ -957,7 +952,7 @@ namespace Editor.BLL.Report
                     // A new service instance is made for each day.
                     ReportService _Service = new ReportService(mBase);
                     ReportCountType _response;
-                    if (_Service.keywordCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                    if (_Service.keywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                     {
                         // Pages are fetched one at a time in order, so this path makes one request
                         // at a time.
@@ -975,7 +970,7 @@ namespace Editor.BLL.Report
                                 _Type.page = _page;
 
                                 KeywordTypeResponse _KeywordResponse;
-                                if (_Service.keyword(_Type, out _KeywordResponse).Status == QHResultCode.success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
+                                if (_Service.keyword(_Type, out _KeywordResponse).Status == QHResultCode.Success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
                                 {
                                     //保存到数据库
                                     SaveKeyword(aDeviceType, _KeywordResponse.keywordList);
@@ -983,7 +978,7 @@ namespace Editor.BLL.Report
                             }
                             catch (Exception ex)
                             {
-                                Common.Log.Print.Error(ex);
+                                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             }
                         }
                     }
@@ -991,12 +986,12 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 // This also bumps progress, on top of the calling worker.
                 mComm.ReportValue(TotleCount, Num, null);
             }
@@ -1045,7 +1040,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1119,7 +1114,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -1157,10 +1152,10 @@ namespace Editor.BLL.Report
                 _Type.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
                 // The search-term count call has no level setting, unlike the keyword and region
                 // calls.
-                _Type.type = ReportDeviceType.pc.ToString();
+                _Type.type = ReportDeviceType.PC.ToString();
 
                 ReportCountType _Response;
-                if (_Service.querywordCount(_Type, out _Response).Status == QHResultCode.success && _Response.totalPage > 0)
+                if (_Service.querywordCount(_Type, out _Response).Status == QHResultCode.Success && _Response.totalPage > 0)
                 {
                     //判断是一次获取还是分批获取
                     if (_Response.totalNumber < 10000)
@@ -1177,12 +1172,12 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
         }
@@ -1213,10 +1208,10 @@ namespace Editor.BLL.Report
                 QuerywordCountType _Type = new QuerywordCountType();
                 _Type.startDate = aStartDate.ToString(StringDefine.DateConvertFormat);
                 _Type.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
-                _Type.type = ReportDeviceType.mobile.ToString();
+                _Type.type = ReportDeviceType.Mobile.ToString();
 
                 ReportCountType _Response;
-                if (_Service.querywordCount(_Type, out _Response).Status == QHResultCode.success && _Response.totalPage > 0)
+                if (_Service.querywordCount(_Type, out _Response).Status == QHResultCode.Success && _Response.totalPage > 0)
                 {
                     //判断是一次获取还是分批获取
                     if (_Response.totalNumber < 10000)
@@ -1233,12 +1228,12 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
         }
@@ -1265,14 +1260,14 @@ namespace Editor.BLL.Report
                     return;
                 }
 
-                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.pc;
+                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.PC;
                 switch (aDeviceType)
                 {
                     case EDeviceType.PC:
-                        _ReportDeviceType = ReportDeviceType.pc;
+                        _ReportDeviceType = ReportDeviceType.PC;
                         break;
                     case EDeviceType.Mobile:
-                        _ReportDeviceType = ReportDeviceType.mobile;
+                        _ReportDeviceType = ReportDeviceType.Mobile;
                         break;
                 }
 
@@ -1286,7 +1281,7 @@ namespace Editor.BLL.Report
                 ReportCountType _response;
                 // The count response is used without a null check; an exception here is caught and
                 // logged below.
-                if (_Service.querywordCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                if (_Service.querywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                 {
 
                     //分批拉取
@@ -1307,7 +1302,7 @@ namespace Editor.BLL.Report
                             _Type.page = _page;
 
                             QuerywordTypeResponse _QuerywordResponse;
-                            if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
+                            if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.Success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveQueryword(aDeviceType, aEndDate, _QuerywordResponse.querywordList);
@@ -1316,19 +1311,19 @@ namespace Editor.BLL.Report
                         catch (Exception ex)
                         {
 
-                            Common.Log.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     });
                 }
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
         }
@@ -1355,14 +1350,14 @@ namespace Editor.BLL.Report
                     return;
                 }
 
-                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.pc;
+                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.PC;
                 switch (aDeviceType)
                 {
                     case EDeviceType.PC:
-                        _ReportDeviceType = ReportDeviceType.pc;
+                        _ReportDeviceType = ReportDeviceType.PC;
                         break;
                     case EDeviceType.Mobile:
-                        _ReportDeviceType = ReportDeviceType.mobile;
+                        _ReportDeviceType = ReportDeviceType.Mobile;
                         break;
                 }
 
@@ -1373,7 +1368,7 @@ namespace Editor.BLL.Report
 
                 ReportService _Service = new ReportService(mBase);
                 ReportCountType _response;
-                if (_Service.querywordCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                if (_Service.querywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                 {
                     // Both branches send the same requests; only the concurrency is different.
                     if (isParallel)
@@ -1395,7 +1390,7 @@ namespace Editor.BLL.Report
                                 _Type.page = _page;
 
                                 QuerywordTypeResponse _QuerywordResponse;
-                                if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
+                                if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.Success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
                                 {
                                     //保存到数据库
                                     SaveQueryword(aDeviceType, aEndDate, _QuerywordResponse.querywordList);
@@ -1403,7 +1398,7 @@ namespace Editor.BLL.Report
                             }
                             catch (Exception ex)
                             {
-                                Common.Log.Print.Error(ex);
+                                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             }
                         });
 
@@ -1422,7 +1417,7 @@ namespace Editor.BLL.Report
                                 _Type.page = _page;
 
                                 QuerywordTypeResponse _QuerywordResponse;
-                                if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
+                                if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.Success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
                                 {
                                     //保存到数据库
                                     SaveQueryword(aDeviceType, aEndDate, _QuerywordResponse.querywordList);
@@ -1431,7 +1426,7 @@ namespace Editor.BLL.Report
                             catch (Exception ex)
                             {
 
-                                Common.Log.Print.Error(ex);
+                                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             }
                         }
                     }
@@ -1440,12 +1435,12 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
         }
@@ -1493,7 +1488,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1550,7 +1545,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -1578,14 +1573,14 @@ namespace Editor.BLL.Report
                     return;
                 }
 
-                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.pc;
+                Pro.QH360API.Common.ReportDeviceType _ReportDeviceType = ReportDeviceType.PC;
                 switch (aDeviceType)
                 {
                     case EDeviceType.PC:
-                        _ReportDeviceType = ReportDeviceType.pc;
+                        _ReportDeviceType = ReportDeviceType.PC;
                         break;
                     case EDeviceType.Mobile:
-                        _ReportDeviceType = ReportDeviceType.mobile;
+                        _ReportDeviceType = ReportDeviceType.Mobile;
                         break;
                 }
 
@@ -1606,7 +1601,7 @@ namespace Editor.BLL.Report
                     // A new service instance is made for each day.
                     ReportService _Service = new ReportService(mBase);
                     ReportCountType _response;
-                    if (_Service.querywordCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                    if (_Service.querywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                     {
                         // Sequential pages make only one request at a time for the large ranges.
                         for (int _page = 1; _page <= _response.totalPage; _page++)
@@ -1620,7 +1615,7 @@ namespace Editor.BLL.Report
                                 _Type.page = _page;
 
                                 QuerywordTypeResponse _QuerywordResponse;
-                                if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
+                                if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.Success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
                                 {
                                     //保存到数据库
                                     SaveQueryword(aDeviceType, _Date, _QuerywordResponse.querywordList);
@@ -1629,7 +1624,7 @@ namespace Editor.BLL.Report
                             catch (Exception ex)
                             {
 
-                                Common.Log.Print.Error(ex);
+                                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             }
                         }
                     }
@@ -1637,12 +1632,12 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
         }
@@ -1678,13 +1673,13 @@ namespace Editor.BLL.Report
                 RegionCountType _Count = new RegionCountType();
                 _Count.startDate = aStartDate.ToString(StringDefine.DateConvertFormat);
                 _Count.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
-                _Count.type = ReportDeviceType.pc.ToString();
+                _Count.type = ReportDeviceType.PC.ToString();
                 // Regions are requested at account level.
                 _Count.level = ReportLevel.account.ToString();
                 ReportCountType _response;
                 // No pages means nothing is fetched; the worker still counts as done through the
                 // finally block.
-                if (_ReportService.regionCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                if (_ReportService.regionCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -1703,13 +1698,13 @@ namespace Editor.BLL.Report
                             RegionType _Type = new RegionType();
                             _Type.startDate = aStartDate.ToString(StringDefine.DateConvertFormat);
                             _Type.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
-                            _Type.type = ReportDeviceType.pc.ToString();
+                            _Type.type = ReportDeviceType.PC.ToString();
                             _Type.level = ReportLevel.account.ToString();
                             _Type.page = _page;
 
                             RegionTypeResponse _RegionResponse;
                             // Failed or empty pages are skipped without logging.
-                            if (_ReportService.region(_Type, out _RegionResponse).Status == QHResultCode.success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
+                            if (_ReportService.region(_Type, out _RegionResponse).Status == QHResultCode.Success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveRegion(EDeviceType.PC, _RegionResponse.regionList);
@@ -1718,19 +1713,19 @@ namespace Editor.BLL.Report
                         catch (Exception ex)
                         {
 
-                            Common.Log.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     });
                 }
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
         }
@@ -1761,10 +1756,10 @@ namespace Editor.BLL.Report
                 RegionCountType _Count = new RegionCountType();
                 _Count.startDate = aStartDate.ToString(StringDefine.DateConvertFormat);
                 _Count.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
-                _Count.type = ReportDeviceType.mobile.ToString();
+                _Count.type = ReportDeviceType.Mobile.ToString();
                 _Count.level = ReportLevel.account.ToString();
                 ReportCountType _response;
-                if (_ReportService.regionCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                if (_ReportService.regionCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -1779,12 +1774,12 @@ namespace Editor.BLL.Report
                             RegionType _Type = new RegionType();
                             _Type.startDate = aStartDate.ToString(StringDefine.DateConvertFormat);
                             _Type.endDate = aEndDate.ToString(StringDefine.DateConvertFormat);
-                            _Type.type = ReportDeviceType.mobile.ToString();
+                            _Type.type = ReportDeviceType.Mobile.ToString();
                             _Type.level = ReportLevel.account.ToString();
                             _Type.page = _page;
 
                             RegionTypeResponse _RegionResponse;
-                            if (_ReportService.region(_Type, out _RegionResponse).Status == QHResultCode.success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
+                            if (_ReportService.region(_Type, out _RegionResponse).Status == QHResultCode.Success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveRegion(EDeviceType.Mobile, _RegionResponse.regionList);
@@ -1792,19 +1787,19 @@ namespace Editor.BLL.Report
                         }
                         catch (Exception ex)
                         {
-                            Common.Log.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     });
                 }
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 //更新进度
-                MyTools.CountIncrement(ref TotleCount);
+                System.Threading.Interlocked.Increment(ref TotleCount);
                 mComm.ReportValue(TotleCount, Num, null);
             }
         }
@@ -1832,11 +1827,11 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(mBase);
 
                 RegionNowCountType _Count = new RegionNowCountType();
-                _Count.type = ReportDeviceType.pc.ToString();
+                _Count.type = ReportDeviceType.PC.ToString();
                 _Count.level = ReportLevel.account.ToString();
                 ReportCountType _response;
                 // The page total comes from the live count call.
-                if (_ReportService.regionNowCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                if (_ReportService.regionNowCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -1852,11 +1847,11 @@ namespace Editor.BLL.Report
                         {
                             RegionNowType _Type = new RegionNowType();
                             _Type.level = ReportLevel.account.ToString();
-                            _Type.type = ReportDeviceType.pc.ToString();
+                            _Type.type = ReportDeviceType.PC.ToString();
                             _Type.page = _page;
 
                             RegionTypeResponse _RegionResponse;
-                            if (_ReportService.regionNow(_Type, out _RegionResponse).Status == QHResultCode.success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
+                            if (_ReportService.regionNow(_Type, out _RegionResponse).Status == QHResultCode.Success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveRegion(EDeviceType.PC, _RegionResponse.regionList);
@@ -1864,7 +1859,7 @@ namespace Editor.BLL.Report
                         }
                         catch (Exception ex)
                         {
-                            Common.Log.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     });
                 }
@@ -1873,7 +1868,7 @@ namespace Editor.BLL.Report
             catch (Exception ex)
             {
                 // This only logs; the transaction is still committed unless a cancel is seen.
-                Common.Log.Print.Error("拉取实时地域数据，所以的推广渠道的概览信息 出现异常：", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("拉取实时地域数据，所以的推广渠道的概览信息 出现异常：", ex);
             }
         }
 
@@ -1901,10 +1896,10 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(mBase);
 
                 RegionNowCountType _Count = new RegionNowCountType();
-                _Count.type = ReportDeviceType.mobile.ToString();
+                _Count.type = ReportDeviceType.Mobile.ToString();
                 _Count.level = ReportLevel.account.ToString();
                 ReportCountType _response;
-                if (_ReportService.regionNowCount(_Count, out _response).Status == QHResultCode.success && _response.totalPage > 0)
+                if (_ReportService.regionNowCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -1918,11 +1913,11 @@ namespace Editor.BLL.Report
                         {
                             RegionNowType _Type = new RegionNowType();
                             _Type.level = ReportLevel.account.ToString();
-                            _Type.type = ReportDeviceType.mobile.ToString();
+                            _Type.type = ReportDeviceType.Mobile.ToString();
                             _Type.page = _page;
 
                             RegionTypeResponse _RegionResponse;
-                            if (_ReportService.regionNow(_Type, out _RegionResponse).Status == QHResultCode.success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
+                            if (_ReportService.regionNow(_Type, out _RegionResponse).Status == QHResultCode.Success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveRegion(EDeviceType.Mobile, _RegionResponse.regionList);
@@ -1930,14 +1925,14 @@ namespace Editor.BLL.Report
                         }
                         catch (Exception ex)
                         {
-                            Common.Log.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     });
                 }
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error("拉取实时地域数据，所以的推广渠道的概览信息 出现异常：", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("拉取实时地域数据，所以的推广渠道的概览信息 出现异常：", ex);
             }
         }
 
@@ -1981,7 +1976,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -2035,7 +2030,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Pro.QH360API.Common;
 using Pro.QH360API.Services;
-using Pro.Launcher;
 using Pro.Common;
-using Pro.QH360API.Model.Request.ReportRequest;
-using Pro.QH360API.Model.Response.ReportResponse;
 using Editor.Domain.EditorDB;
 using Editor.Domain.CommEnum;
 using Editor.Domain.SQL.Enum;
@@ -194,7 +191,7 @@ namespace Editor.BLL.Report
                 // catch blocks below do not reach here; failures there are only logged, and the
                 // batch still commits.
                 m_db.Rollback();
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
@@ -262,7 +259,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
         }
@@ -299,14 +296,14 @@ namespace Editor.BLL.Report
                 // dropped.
                 __KeywordCountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                 __KeywordCountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                __KeywordCountType.type = ReportDeviceType.CP.ToString();
-                __KeywordCountType.level = ReportLevel.KEYWORD.ToString();
+                __KeywordCountType.type = ReportDeviceType.PC.ToString();
+                __KeywordCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
                 // A failed count call, or a successful one reporting zero pages, skips the
                 // download but still raises progress in the finally block.
-                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -316,11 +313,11 @@ namespace Editor.BLL.Report
                         // one-day queries.
                         if (__ReportCountType.totalNumber < 10000)
                         {
-                            Download_Keyword(aStartDate, aEndDate, EDeviceType.Computer);
+                            Download_Keyword(aStartDate, aEndDate, EDeviceType.PC);
                         }
                         else
                         {
-                            Download_Keyword_Async(aStartDate, aEndDate, EDeviceType.Computer);
+                            Download_Keyword_Async(aStartDate, aEndDate, EDeviceType.PC);
                         }
                     }
                 }
@@ -328,13 +325,13 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 // Runs even on an early return or an exception, so the progress bar still moves
                 // forward for this task.
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -363,12 +360,12 @@ namespace Editor.BLL.Report
                 Pro.QH360API.Model.Request.ReportRequest.KeywordCountType __KeywordCountType = new Pro.QH360API.Model.Request.ReportRequest.KeywordCountType();
                 __KeywordCountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                 __KeywordCountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                __KeywordCountType.type = ReportDeviceType.MOBILE.ToString();
-                __KeywordCountType.level = ReportLevel.KEYWORD.ToString();
+                __KeywordCountType.type = ReportDeviceType.Mobile.ToString();
+                __KeywordCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -386,11 +383,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -415,12 +412,12 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.KeywordNowCountType __KeywordCountType = new Pro.QH360API.Model.Request.ReportRequest.KeywordNowCountType();
-                __KeywordCountType.type = ReportDeviceType.CP.ToString();
-                __KeywordCountType.level = ReportLevel.KEYWORD.ToString();
+                __KeywordCountType.type = ReportDeviceType.PC.ToString();
+                __KeywordCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -444,8 +441,8 @@ namespace Editor.BLL.Report
                                     try
                                     {
                                         Pro.QH360API.Model.Request.ReportRequest.KeywordNowType __KeywordType = new Pro.QH360API.Model.Request.ReportRequest.KeywordNowType();
-                                        __KeywordType.type = ReportDeviceType.CP.ToString();
-                                        __KeywordType.level = ReportLevel.KEYWORD.ToString();
+                                        __KeywordType.type = ReportDeviceType.PC.ToString();
+                                        __KeywordType.level = ReportLevel.keyword.ToString();
                                         __KeywordType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
@@ -453,17 +450,17 @@ namespace Editor.BLL.Report
                                         // A page is saved only when the call succeeded and
                                         // returned a non-empty keyword list. An empty page is
                                         // skipped silently.
-                                        if (_ReportService.keywordNow(__KeywordType, out __Keyword).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.keywordNow(__KeywordType, out __Keyword).Status == ResultStatus.Success
                                           && null != __Keyword
                                             && null != __Keyword.keywordList
                                             && __Keyword.keywordList.Count > 0)
                                         {
-                                            Save_Keyword_List(EDeviceType.Computer, __Keyword.keywordList);
+                                            Save_Keyword_List(EDeviceType.PC, __Keyword.keywordList);
                                         }
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -476,7 +473,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载关键字当前报表(电脑端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载关键字当前报表(电脑端)失败***", ex);
             }
         }
 
@@ -500,12 +497,12 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.KeywordNowCountType __KeywordCountType = new Pro.QH360API.Model.Request.ReportRequest.KeywordNowCountType();
-                __KeywordCountType.type = ReportDeviceType.MOBILE.ToString();
-                __KeywordCountType.level = ReportLevel.KEYWORD.ToString();
+                __KeywordCountType.type = ReportDeviceType.Mobile.ToString();
+                __KeywordCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -521,13 +518,13 @@ namespace Editor.BLL.Report
                                     try
                                     {
                                         Pro.QH360API.Model.Request.ReportRequest.KeywordNowType __KeywordType = new Pro.QH360API.Model.Request.ReportRequest.KeywordNowType();
-                                        __KeywordType.type = ReportDeviceType.MOBILE.ToString();
-                                        __KeywordType.level = ReportLevel.KEYWORD.ToString();
+                                        __KeywordType.type = ReportDeviceType.Mobile.ToString();
+                                        __KeywordType.level = ReportLevel.keyword.ToString();
                                         __KeywordType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
 
-                                        if (_ReportService.keywordNow(__KeywordType, out __Keyword).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.keywordNow(__KeywordType, out __Keyword).Status == ResultStatus.Success
                                             && null != __Keyword
                                             && null != __Keyword.keywordList
                                             && __Keyword.keywordList.Count > 0)
@@ -537,7 +534,7 @@ namespace Editor.BLL.Report
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -550,7 +547,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载关键字当前报表(电脑端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载关键字当前报表(电脑端)失败***", ex);
             }
         }
 
@@ -575,14 +572,14 @@ namespace Editor.BLL.Report
                 }
 
                 // Computer is the default. Any device value other than Mobile is sent as CP.
-                ReportDeviceType _ReportDeviceType = ReportDeviceType.CP;
+                ReportDeviceType _ReportDeviceType = ReportDeviceType.PC;
                 switch (aDeviceType)
                 {
-                    case EDeviceType.Computer:
-                        _ReportDeviceType = ReportDeviceType.CP;
+                    case EDeviceType.PC:
+                        _ReportDeviceType = ReportDeviceType.PC;
                         break;
                     case EDeviceType.Mobile:
-                        _ReportDeviceType = ReportDeviceType.MOBILE;
+                        _ReportDeviceType = ReportDeviceType.Mobile;
                         break;
                 }
 
@@ -594,11 +591,11 @@ namespace Editor.BLL.Report
                 __KeywordCountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                 __KeywordCountType.endDate = aEndDate.ToString("yyyy-MM-dd");
                 __KeywordCountType.type = _ReportDeviceType.ToString();
-                __KeywordCountType.level = ReportLevel.KEYWORD.ToString();
+                __KeywordCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -619,13 +616,13 @@ namespace Editor.BLL.Report
                                         __KeywordType.startDate = aStartDate.ToString("yyyy-MM-dd");
                                         __KeywordType.endDate = aEndDate.ToString("yyyy-MM-dd");
                                         __KeywordType.type = _ReportDeviceType.ToString();
-                                        __KeywordType.level = ReportLevel.KEYWORD.ToString();
+                                        __KeywordType.level = ReportLevel.keyword.ToString();
                                         __KeywordType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
 
 
-                                        if (_ReportService.keyword(__KeywordType, out __Keyword).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.keyword(__KeywordType, out __Keyword).Status == ResultStatus.Success
                                              && null != __Keyword
                                             && null != __Keyword.keywordList
                                             && __Keyword.keywordList.Count > 0)
@@ -635,7 +632,7 @@ namespace Editor.BLL.Report
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                          );
@@ -648,13 +645,13 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 // Raises progress once more for this inner download. This comes on top of the
                 // raise made by the public method that called it.
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -678,14 +675,14 @@ namespace Editor.BLL.Report
                     return;
                 }
 
-                ReportDeviceType _ReportDeviceType = ReportDeviceType.CP;
+                ReportDeviceType _ReportDeviceType = ReportDeviceType.PC;
                 switch (aDeviceType)
                 {
-                    case EDeviceType.Computer:
-                        _ReportDeviceType = ReportDeviceType.CP;
+                    case EDeviceType.PC:
+                        _ReportDeviceType = ReportDeviceType.PC;
                         break;
                     case EDeviceType.Mobile:
-                        _ReportDeviceType = ReportDeviceType.MOBILE;
+                        _ReportDeviceType = ReportDeviceType.Mobile;
                         break;
                 }
 
@@ -709,11 +706,11 @@ namespace Editor.BLL.Report
                     __KeywordCountType.startDate = item.ToString("yyyy-MM-dd");
                     __KeywordCountType.endDate = item.ToString("yyyy-MM-dd");
                     __KeywordCountType.type = _ReportDeviceType.ToString();
-                    __KeywordCountType.level = ReportLevel.KEYWORD.ToString();
+                    __KeywordCountType.level = ReportLevel.keyword.ToString();
 
 
                     Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                    if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                    if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
                     {
                         if (__ReportCountType.totalPage > 0)
                         {
@@ -727,12 +724,12 @@ namespace Editor.BLL.Report
                                     __KeywordType.startDate = item.ToString("yyyy-MM-dd");
                                     __KeywordType.endDate = item.ToString("yyyy-MM-dd");
                                     __KeywordType.type = _ReportDeviceType.ToString();
-                                    __KeywordType.level = ReportLevel.KEYWORD.ToString();
+                                    __KeywordType.level = ReportLevel.keyword.ToString();
                                     __KeywordType.page = tmpPage;
 
                                     Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
 
-                                    if (_ReportService.keyword(__KeywordType, out __Keyword).Status == ResultStatus.SUCCESS
+                                    if (_ReportService.keyword(__KeywordType, out __Keyword).Status == ResultStatus.Success
                                         && null != __Keyword
                                         && null != __Keyword.keywordList
                                         && __Keyword.keywordList.Count > 0)
@@ -742,7 +739,7 @@ namespace Editor.BLL.Report
                                 }
                                 catch (Exception ex)
                                 {
-                                    Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                 }
                             }
 
@@ -754,11 +751,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -803,7 +800,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -857,7 +854,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
 
@@ -873,7 +870,7 @@ namespace Editor.BLL.Report
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
 
-                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.KeywordRpt.GetWhereEqual(ESqlConnectionSign.and, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
+                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.KeywordRpt.GetWhereEqual(ESqlConnectionSign.And, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
                 wherelist.Add(mSqlWhere);
 
                 DbCommand deleteComm = Editor.BLL.Factory.DalFactory.EditorDB.KeywordRpt.GetDeleteCommand(m_db.Conn, wherelist);
@@ -883,7 +880,7 @@ namespace Editor.BLL.Report
             {
                 // A failure is only logged. The downloads then still run on top of the old live
                 // rows.
-                Pro.Launcher.LogStorage.Io.Print.Error("==删除当日关键字报表失败==", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("==删除当日关键字报表失败==", ex);
             }
         }
         #endregion
@@ -949,15 +946,15 @@ namespace Editor.BLL.Report
                     Pro.QH360API.Model.Request.ReportRequest.CreativeCountType __CreativeCountType = new Pro.QH360API.Model.Request.ReportRequest.CreativeCountType();
                     __CreativeCountType.startDate = _StartDate.ToString("yyyy-MM-dd");
                     __CreativeCountType.endDate = _EndDate.ToString("yyyy-MM-dd");
-                    __CreativeCountType.type = ReportDeviceType.CP.ToString();
+                    __CreativeCountType.type = ReportDeviceType.PC.ToString();
                     // The creative request is sent with the keyword level, the same as the keyword
                     // report.
-                    __CreativeCountType.level = ReportLevel.KEYWORD.ToString();
+                    __CreativeCountType.level = ReportLevel.keyword.ToString();
 
 
                     Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
 
-                    if (_ReportService.creativeCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                    if (_ReportService.creativeCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
                     {
                         if (__ReportCountType.totalPage > 0)
                         {
@@ -978,24 +975,24 @@ namespace Editor.BLL.Report
                                     Pro.QH360API.Model.Request.ReportRequest.CreativeType __CreativeType = new Pro.QH360API.Model.Request.ReportRequest.CreativeType();
                                     __CreativeType.startDate = _StartDate.ToString("yyyy-MM-dd");
                                     __CreativeType.endDate = _EndDate.ToString("yyyy-MM-dd");
-                                    __CreativeType.type = ReportDeviceType.CP.ToString();
-                                    __CreativeType.level = ReportLevel.KEYWORD.ToString();
+                                    __CreativeType.type = ReportDeviceType.PC.ToString();
+                                    __CreativeType.level = ReportLevel.keyword.ToString();
                                     __CreativeType.page = _page;
 
                                     Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
 
-                                    if (_ReportService.creative(__CreativeType, out __Creative).Status == ResultStatus.SUCCESS
+                                    if (_ReportService.creative(__CreativeType, out __Creative).Status == ResultStatus.Success
                                                  && null != __Creative
                                                     && null != __Creative.creativeList
                                                     && __Creative.creativeList.Count > 0)
                                     {
-                                        Save_Creative_List(EDeviceType.Computer, __Creative.creativeList);
+                                        Save_Creative_List(EDeviceType.PC, __Creative.creativeList);
                                     }
 
                                 }
                                 catch (Exception ex)
                                 {
-                                    Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                 }
                             }
                           );
@@ -1007,11 +1004,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -1066,12 +1063,12 @@ namespace Editor.BLL.Report
                     Pro.QH360API.Model.Request.ReportRequest.CreativeCountType __CreativeCountType = new Pro.QH360API.Model.Request.ReportRequest.CreativeCountType();
                     __CreativeCountType.startDate = _StartDate.ToString("yyyy-MM-dd");
                     __CreativeCountType.endDate = _EndDate.ToString("yyyy-MM-dd");
-                    __CreativeCountType.type = ReportDeviceType.MOBILE.ToString();
-                    __CreativeCountType.level = ReportLevel.KEYWORD.ToString();
+                    __CreativeCountType.type = ReportDeviceType.Mobile.ToString();
+                    __CreativeCountType.level = ReportLevel.keyword.ToString();
 
 
                     Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                    if (_ReportService.creativeCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                    if (_ReportService.creativeCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
                     {
                         if (__ReportCountType.totalPage > 0)
                         {
@@ -1090,13 +1087,13 @@ namespace Editor.BLL.Report
                                     Pro.QH360API.Model.Request.ReportRequest.CreativeType __CreativeType = new Pro.QH360API.Model.Request.ReportRequest.CreativeType();
                                     __CreativeType.startDate = _StartDate.ToString("yyyy-MM-dd");
                                     __CreativeType.endDate = _EndDate.ToString("yyyy-MM-dd");
-                                    __CreativeType.type = ReportDeviceType.MOBILE.ToString();
-                                    __CreativeType.level = ReportLevel.KEYWORD.ToString();
+                                    __CreativeType.type = ReportDeviceType.Mobile.ToString();
+                                    __CreativeType.level = ReportLevel.keyword.ToString();
                                     __CreativeType.page = _page;
 
                                     Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
 
-                                    if (_ReportService.creative(__CreativeType, out __Creative).Status == ResultStatus.SUCCESS
+                                    if (_ReportService.creative(__CreativeType, out __Creative).Status == ResultStatus.Success
                                                  && null != __Creative
                                                     && null != __Creative.creativeList
                                                     && __Creative.creativeList.Count > 0)
@@ -1107,7 +1104,7 @@ namespace Editor.BLL.Report
                                 }
                                 catch (Exception ex)
                                 {
-                                    Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                 }
                             }
                           );
@@ -1119,11 +1116,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -1148,12 +1145,12 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.CreativeNowCountType __CreativeCountType = new Pro.QH360API.Model.Request.ReportRequest.CreativeNowCountType();
-                __CreativeCountType.type = ReportDeviceType.CP.ToString();
-                __CreativeCountType.level = ReportLevel.KEYWORD.ToString();
+                __CreativeCountType.type = ReportDeviceType.PC.ToString();
+                __CreativeCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1170,21 +1167,21 @@ namespace Editor.BLL.Report
                             try
                             {
                                 Pro.QH360API.Model.Request.ReportRequest.CreativeNowType __CreativeType = new Pro.QH360API.Model.Request.ReportRequest.CreativeNowType();
-                                __CreativeType.type = ReportDeviceType.CP.ToString();
-                                __CreativeType.level = ReportLevel.KEYWORD.ToString();
+                                __CreativeType.type = ReportDeviceType.PC.ToString();
+                                __CreativeType.level = ReportLevel.keyword.ToString();
                                 __CreativeType.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
-                                if (_ReportService.creativeNow(__CreativeType, out __Creative).Status == ResultStatus.SUCCESS
+                                if (_ReportService.creativeNow(__CreativeType, out __Creative).Status == ResultStatus.Success
                                     && null != __Creative
                                     && null != __Creative.creativeList
                                     && __Creative.creativeList.Count > 0)
                                 {
-                                    Save_Creative_List(EDeviceType.Computer, __Creative.creativeList);
+                                    Save_Creative_List(EDeviceType.PC, __Creative.creativeList);
                                 }
                             }
                             catch (Exception ex)
                             {
-                                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             }
                         }
                       );
@@ -1194,7 +1191,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载当前创意报表(电脑端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载当前创意报表(电脑端)失败***", ex);
             }
         }
 
@@ -1218,12 +1215,12 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.CreativeNowCountType __CreativeCountType = new Pro.QH360API.Model.Request.ReportRequest.CreativeNowCountType();
-                __CreativeCountType.type = ReportDeviceType.MOBILE.ToString();
-                __CreativeCountType.level = ReportLevel.KEYWORD.ToString();
+                __CreativeCountType.type = ReportDeviceType.Mobile.ToString();
+                __CreativeCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1240,11 +1237,11 @@ namespace Editor.BLL.Report
                             try
                             {
                                 Pro.QH360API.Model.Request.ReportRequest.CreativeNowType __CreativeType = new Pro.QH360API.Model.Request.ReportRequest.CreativeNowType();
-                                __CreativeType.type = ReportDeviceType.MOBILE.ToString();
-                                __CreativeType.level = ReportLevel.KEYWORD.ToString();
+                                __CreativeType.type = ReportDeviceType.Mobile.ToString();
+                                __CreativeType.level = ReportLevel.keyword.ToString();
                                 __CreativeType.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
-                                if (_ReportService.creativeNow(__CreativeType, out __Creative).Status == ResultStatus.SUCCESS
+                                if (_ReportService.creativeNow(__CreativeType, out __Creative).Status == ResultStatus.Success
                                     && null != __Creative
                                     && null != __Creative.creativeList
                                     && __Creative.creativeList.Count > 0)
@@ -1254,7 +1251,7 @@ namespace Editor.BLL.Report
                             }
                             catch (Exception ex)
                             {
-                                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             }
                         }
                       );
@@ -1264,7 +1261,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载当前创意报表(电脑端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载当前创意报表(电脑端)失败***", ex);
             }
         }
 
@@ -1301,7 +1298,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1349,7 +1346,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -1364,7 +1361,7 @@ namespace Editor.BLL.Report
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
 
-                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.IdeaRpt.GetWhereEqual(ESqlConnectionSign.and, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
+                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.IdeaRpt.GetWhereEqual(ESqlConnectionSign.And, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
                 wherelist.Add(mSqlWhere);
 
                 DbCommand deleteComm = Editor.BLL.Factory.DalFactory.EditorDB.IdeaRpt.GetDeleteCommand(m_db.Conn, wherelist);
@@ -1372,7 +1369,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("==删除当日创意报表失败==", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("==删除当日创意报表失败==", ex);
             }
         }
 
@@ -1404,11 +1401,11 @@ namespace Editor.BLL.Report
                 Pro.QH360API.Model.Request.ReportRequest.GroupCountType __GroupCountType = new Pro.QH360API.Model.Request.ReportRequest.GroupCountType();
                 __GroupCountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                 __GroupCountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                __GroupCountType.type = ReportDeviceType.CP.ToString();
+                __GroupCountType.type = ReportDeviceType.PC.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupCount(__GroupCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.groupCount(__GroupCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1428,22 +1425,22 @@ namespace Editor.BLL.Report
                                         Pro.QH360API.Model.Request.ReportRequest.GroupType __GroupType = new Pro.QH360API.Model.Request.ReportRequest.GroupType();
                                         __GroupType.startDate = aStartDate.ToString("yyyy-MM-dd");
                                         __GroupType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                                        __GroupType.type = ReportDeviceType.CP.ToString();
+                                        __GroupType.type = ReportDeviceType.PC.ToString();
                                         __GroupType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
 
-                                        if (_ReportService.group(__GroupType, out __Group).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.group(__GroupType, out __Group).Status == ResultStatus.Success
                                                 && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
                                         {
-                                            Save_Group_List(EDeviceType.Computer, __Group.groupList);
+                                            Save_Group_List(EDeviceType.PC, __Group.groupList);
                                         }
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -1456,11 +1453,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -1489,11 +1486,11 @@ namespace Editor.BLL.Report
                 Pro.QH360API.Model.Request.ReportRequest.GroupCountType __GroupCountType = new Pro.QH360API.Model.Request.ReportRequest.GroupCountType();
                 __GroupCountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                 __GroupCountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                __GroupCountType.type = ReportDeviceType.MOBILE.ToString();
+                __GroupCountType.type = ReportDeviceType.Mobile.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupCount(__GroupCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.groupCount(__GroupCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1510,12 +1507,12 @@ namespace Editor.BLL.Report
                                         Pro.QH360API.Model.Request.ReportRequest.GroupType __GroupType = new Pro.QH360API.Model.Request.ReportRequest.GroupType();
                                         __GroupType.startDate = aStartDate.ToString("yyyy-MM-dd");
                                         __GroupType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                                        __GroupType.type = ReportDeviceType.MOBILE.ToString();
+                                        __GroupType.type = ReportDeviceType.Mobile.ToString();
                                         __GroupType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
 
-                                        if (_ReportService.group(__GroupType, out __Group).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.group(__GroupType, out __Group).Status == ResultStatus.Success
                                                 && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1525,7 +1522,7 @@ namespace Editor.BLL.Report
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -1538,11 +1535,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -1567,11 +1564,11 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.GroupNowCountType __GroupNowCountType = new Pro.QH360API.Model.Request.ReportRequest.GroupNowCountType();
-                __GroupNowCountType.type = ReportDeviceType.CP.ToString();
+                __GroupNowCountType.type = ReportDeviceType.PC.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1586,21 +1583,21 @@ namespace Editor.BLL.Report
                                     try
                                     {
                                         Pro.QH360API.Model.Request.ReportRequest.GroupNowType __GroupType = new Pro.QH360API.Model.Request.ReportRequest.GroupNowType();
-                                        __GroupType.type = ReportDeviceType.CP.ToString();
+                                        __GroupType.type = ReportDeviceType.PC.ToString();
                                         __GroupType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
-                                        if (_ReportService.groupNow(__GroupType, out __Group).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.groupNow(__GroupType, out __Group).Status == ResultStatus.Success
                                            && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
                                         {
-                                            Save_Group_List(EDeviceType.Computer, __Group.groupList);
+                                            Save_Group_List(EDeviceType.PC, __Group.groupList);
                                         }
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -1613,7 +1610,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载推广组报表(电脑端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载推广组报表(电脑端)失败***", ex);
             }
         }
 
@@ -1637,11 +1634,11 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.GroupNowCountType __GroupNowCountType = new Pro.QH360API.Model.Request.ReportRequest.GroupNowCountType();
-                __GroupNowCountType.type = ReportDeviceType.MOBILE.ToString();
+                __GroupNowCountType.type = ReportDeviceType.Mobile.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1656,11 +1653,11 @@ namespace Editor.BLL.Report
                                     try
                                     {
                                         Pro.QH360API.Model.Request.ReportRequest.GroupNowType __GroupType = new Pro.QH360API.Model.Request.ReportRequest.GroupNowType();
-                                        __GroupType.type = ReportDeviceType.MOBILE.ToString();
+                                        __GroupType.type = ReportDeviceType.Mobile.ToString();
                                         __GroupType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
-                                        if (_ReportService.groupNow(__GroupType, out __Group).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.groupNow(__GroupType, out __Group).Status == ResultStatus.Success
                                            && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1670,7 +1667,7 @@ namespace Editor.BLL.Report
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -1683,7 +1680,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载推广组报表(电脑端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载推广组报表(电脑端)失败***", ex);
             }
         }
 
@@ -1723,7 +1720,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1776,7 +1773,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -1791,7 +1788,7 @@ namespace Editor.BLL.Report
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
 
-                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.GroupRpt.GetWhereEqual(ESqlConnectionSign.and, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
+                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.GroupRpt.GetWhereEqual(ESqlConnectionSign.And, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
                 wherelist.Add(mSqlWhere);
 
                 DbCommand deleteComm = Editor.BLL.Factory.DalFactory.EditorDB.GroupRpt.GetDeleteCommand(m_db.Conn, wherelist);
@@ -1799,7 +1796,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("==删除当日推广组报表失败==", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("==删除当日推广组报表失败==", ex);
             }
         }
         #endregion
@@ -1830,13 +1827,13 @@ namespace Editor.BLL.Report
                 Pro.QH360API.Model.Request.ReportRequest.CampaignCountType __CampaignCountType = new Pro.QH360API.Model.Request.ReportRequest.CampaignCountType();
                 __CampaignCountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                 __CampaignCountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                __CampaignCountType.type = ReportDeviceType.CP.ToString();
+                __CampaignCountType.type = ReportDeviceType.PC.ToString();
 
 
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignCount(__CampaignCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.campaignCount(__CampaignCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1855,22 +1852,22 @@ namespace Editor.BLL.Report
                                         Pro.QH360API.Model.Request.ReportRequest.CampaignType __CampaignType = new Pro.QH360API.Model.Request.ReportRequest.CampaignType();
                                         __CampaignType.startDate = aStartDate.ToString("yyyy-MM-dd");
                                         __CampaignType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                                        __CampaignType.type = ReportDeviceType.CP.ToString();
+                                        __CampaignType.type = ReportDeviceType.PC.ToString();
                                         __CampaignType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaign(__CampaignType, out __Campaign).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.campaign(__CampaignType, out __Campaign).Status == ResultStatus.Success
                                                 && null != __Campaign
                                             && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
                                         {
-                                            Save_Plan_List(EDeviceType.Computer, __Campaign.campaignList);
+                                            Save_Plan_List(EDeviceType.PC, __Campaign.campaignList);
                                         }
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -1883,11 +1880,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -1916,10 +1913,10 @@ namespace Editor.BLL.Report
                 Pro.QH360API.Model.Request.ReportRequest.CampaignCountType __CampaignCountType = new Pro.QH360API.Model.Request.ReportRequest.CampaignCountType();
                 __CampaignCountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                 __CampaignCountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                __CampaignCountType.type = ReportDeviceType.MOBILE.ToString();
+                __CampaignCountType.type = ReportDeviceType.Mobile.ToString();
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignCount(__CampaignCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.campaignCount(__CampaignCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1936,12 +1933,12 @@ namespace Editor.BLL.Report
                                         Pro.QH360API.Model.Request.ReportRequest.CampaignType __CampaignType = new Pro.QH360API.Model.Request.ReportRequest.CampaignType();
                                         __CampaignType.startDate = aStartDate.ToString("yyyy-MM-dd");
                                         __CampaignType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                                        __CampaignType.type = ReportDeviceType.MOBILE.ToString();
+                                        __CampaignType.type = ReportDeviceType.Mobile.ToString();
                                         __CampaignType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaign(__CampaignType, out __Campaign).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.campaign(__CampaignType, out __Campaign).Status == ResultStatus.Success
                                                 && null != __Campaign
                                             && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -1951,7 +1948,7 @@ namespace Editor.BLL.Report
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -1964,11 +1961,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -1993,11 +1990,11 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.CampaignNowCountType __CampaignNowCountType = new Pro.QH360API.Model.Request.ReportRequest.CampaignNowCountType();
-                __CampaignNowCountType.type = ReportDeviceType.CP.ToString();
+                __CampaignNowCountType.type = ReportDeviceType.PC.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2012,22 +2009,22 @@ namespace Editor.BLL.Report
                                     try
                                     {
                                         Pro.QH360API.Model.Request.ReportRequest.CampaignNowType __CampaignType = new Pro.QH360API.Model.Request.ReportRequest.CampaignNowType();
-                                        __CampaignType.type = ReportDeviceType.CP.ToString();
+                                        __CampaignType.type = ReportDeviceType.PC.ToString();
                                         __CampaignType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaignNow(__CampaignType, out __Campaign).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.campaignNow(__CampaignType, out __Campaign).Status == ResultStatus.Success
                                                 && null != __Campaign
                                             && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
                                         {
-                                            Save_Plan_List(EDeviceType.Computer, __Campaign.campaignList);
+                                            Save_Plan_List(EDeviceType.PC, __Campaign.campaignList);
                                         }
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -2040,7 +2037,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载推广计划报表(电脑端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载推广计划报表(电脑端)失败***", ex);
             }
         }
 
@@ -2064,11 +2061,11 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.CampaignNowCountType __CampaignNowCountType = new Pro.QH360API.Model.Request.ReportRequest.CampaignNowCountType();
-                __CampaignNowCountType.type = ReportDeviceType.MOBILE.ToString();
+                __CampaignNowCountType.type = ReportDeviceType.Mobile.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2083,12 +2080,12 @@ namespace Editor.BLL.Report
                                     try
                                     {
                                         Pro.QH360API.Model.Request.ReportRequest.CampaignNowType __CampaignType = new Pro.QH360API.Model.Request.ReportRequest.CampaignNowType();
-                                        __CampaignType.type = ReportDeviceType.MOBILE.ToString();
+                                        __CampaignType.type = ReportDeviceType.Mobile.ToString();
                                         __CampaignType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaignNow(__CampaignType, out __Campaign).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.campaignNow(__CampaignType, out __Campaign).Status == ResultStatus.Success
                                                 && null != __Campaign
                                               && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -2098,7 +2095,7 @@ namespace Editor.BLL.Report
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -2111,7 +2108,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载推广计划报表(电脑端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载推广计划报表(电脑端)失败***", ex);
             }
         }
 
@@ -2151,7 +2148,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -2204,7 +2201,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -2219,7 +2216,7 @@ namespace Editor.BLL.Report
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
 
-                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.PlanRpt.GetWhereEqual(ESqlConnectionSign.and, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
+                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.PlanRpt.GetWhereEqual(ESqlConnectionSign.And, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
                 wherelist.Add(mSqlWhere);
 
                 DbCommand deleteComm = Editor.BLL.Factory.DalFactory.EditorDB.PlanRpt.GetDeleteCommand(m_db.Conn, wherelist);
@@ -2227,7 +2224,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("==删除当日推广计划报表失败==", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("==删除当日推广计划报表失败==", ex);
             }
         }
         #endregion
@@ -2259,11 +2256,11 @@ namespace Editor.BLL.Report
                 Pro.QH360API.Model.Request.ReportRequest.SublinkCountType __SublinkCountType = new Pro.QH360API.Model.Request.ReportRequest.SublinkCountType();
                 __SublinkCountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                 __SublinkCountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                __SublinkCountType.level = ReportLevel.KEYWORD.ToString();
+                __SublinkCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2282,23 +2279,23 @@ namespace Editor.BLL.Report
                                         Pro.QH360API.Model.Request.ReportRequest.SublinkType __AccountType = new Pro.QH360API.Model.Request.ReportRequest.SublinkType();
                                         __AccountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                                         __AccountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                                        __AccountType.type = ReportDeviceType.CP.ToString();
-                                        __AccountType.level = ReportLevel.KEYWORD.ToString();
+                                        __AccountType.type = ReportDeviceType.PC.ToString();
+                                        __AccountType.level = ReportLevel.keyword.ToString();
                                         __AccountType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Account;
 
-                                        if (_ReportService.sublink(__AccountType, out __Account).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.sublink(__AccountType, out __Account).Status == ResultStatus.Success
                                                 && null != __Account
                                             && null != __Account.sublinkList
                                             && __Account.sublinkList.Count > 0)
                                         {
-                                            Save_Sublink_List(EDeviceType.Computer, __Account.sublinkList);
+                                            Save_Sublink_List(EDeviceType.PC, __Account.sublinkList);
                                         }
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                                    );
@@ -2311,11 +2308,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -2344,11 +2341,11 @@ namespace Editor.BLL.Report
                 Pro.QH360API.Model.Request.ReportRequest.SublinkCountType __SublinkCountType = new Pro.QH360API.Model.Request.ReportRequest.SublinkCountType();
                 __SublinkCountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                 __SublinkCountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                __SublinkCountType.level = ReportLevel.KEYWORD.ToString();
+                __SublinkCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2365,13 +2362,13 @@ namespace Editor.BLL.Report
                                         Pro.QH360API.Model.Request.ReportRequest.SublinkType __AccountType = new Pro.QH360API.Model.Request.ReportRequest.SublinkType();
                                         __AccountType.startDate = aStartDate.ToString("yyyy-MM-dd");
                                         __AccountType.endDate = aEndDate.ToString("yyyy-MM-dd");
-                                        __AccountType.type = ReportDeviceType.MOBILE.ToString();
-                                        __AccountType.level = ReportLevel.KEYWORD.ToString();
+                                        __AccountType.type = ReportDeviceType.Mobile.ToString();
+                                        __AccountType.level = ReportLevel.keyword.ToString();
                                         __AccountType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Account;
 
-                                        if (_ReportService.sublink(__AccountType, out __Account).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.sublink(__AccountType, out __Account).Status == ResultStatus.Success
                                                 && null != __Account
                                             && null != __Account.sublinkList
                                             && __Account.sublinkList.Count > 0)
@@ -2381,7 +2378,7 @@ namespace Editor.BLL.Report
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                                    );
@@ -2394,11 +2391,11 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                MyTools.CountIncrement(ref this.m_DownloadCount);
+                System.Threading.Interlocked.Increment(ref this.m_DownloadCount);
                 task.ReportValue(this.m_DownloadCount, this.m_TotalCount);
             }
         }
@@ -2423,12 +2420,12 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.SublinkNowCountType __SublinkNowCountType = new Pro.QH360API.Model.Request.ReportRequest.SublinkNowCountType();
-                __SublinkNowCountType.type = ReportDeviceType.CP.ToString();
-                __SublinkNowCountType.level = ReportLevel.KEYWORD.ToString();
+                __SublinkNowCountType.type = ReportDeviceType.PC.ToString();
+                __SublinkNowCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2443,23 +2440,23 @@ namespace Editor.BLL.Report
                                     try
                                     {
                                         Pro.QH360API.Model.Request.ReportRequest.SublinkNowType __SublinkType = new Pro.QH360API.Model.Request.ReportRequest.SublinkNowType();
-                                        __SublinkType.level = ReportLevel.KEYWORD.ToString();
-                                        __SublinkType.type = ReportDeviceType.CP.ToString();
+                                        __SublinkType.level = ReportLevel.keyword.ToString();
+                                        __SublinkType.type = ReportDeviceType.PC.ToString();
                                         __SublinkType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Sublink;
 
-                                        if (_ReportService.sublinkNow(__SublinkType, out __Sublink).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.sublinkNow(__SublinkType, out __Sublink).Status == ResultStatus.Success
                                                 && null != __Sublink
                                               && null != __Sublink.sublinkList
                                             && __Sublink.sublinkList.Count > 0)
                                         {
-                                            Save_Sublink_List(EDeviceType.Computer, __Sublink.sublinkList);
+                                            Save_Sublink_List(EDeviceType.PC, __Sublink.sublinkList);
                                         }
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -2472,7 +2469,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载外链报表(电脑端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载外链报表(电脑端)失败***", ex);
             }
         }
 
@@ -2496,12 +2493,12 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(m_APIAuthHeader);
 
                 Pro.QH360API.Model.Request.ReportRequest.SublinkNowCountType __SublinkNowCountType = new Pro.QH360API.Model.Request.ReportRequest.SublinkNowCountType();
-                __SublinkNowCountType.type = ReportDeviceType.MOBILE.ToString();
-                __SublinkNowCountType.level = ReportLevel.KEYWORD.ToString();
+                __SublinkNowCountType.type = ReportDeviceType.Mobile.ToString();
+                __SublinkNowCountType.level = ReportLevel.keyword.ToString();
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType).Status == ResultStatus.SUCCESS)
+                if (_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType).Status == ResultStatus.Success)
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2516,13 +2513,13 @@ namespace Editor.BLL.Report
                                     try
                                     {
                                         Pro.QH360API.Model.Request.ReportRequest.SublinkNowType __SublinkType = new Pro.QH360API.Model.Request.ReportRequest.SublinkNowType();
-                                        __SublinkType.level = ReportLevel.KEYWORD.ToString();
-                                        __SublinkType.type = ReportDeviceType.MOBILE.ToString();
+                                        __SublinkType.level = ReportLevel.keyword.ToString();
+                                        __SublinkType.type = ReportDeviceType.Mobile.ToString();
                                         __SublinkType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Sublink;
 
-                                        if (_ReportService.sublinkNow(__SublinkType, out __Sublink).Status == ResultStatus.SUCCESS
+                                        if (_ReportService.sublinkNow(__SublinkType, out __Sublink).Status == ResultStatus.Success
                                                 && null != __Sublink
                                               && null != __Sublink.sublinkList
                                             && __Sublink.sublinkList.Count > 0)
@@ -2532,7 +2529,7 @@ namespace Editor.BLL.Report
                                     }
                                     catch (Exception ex)
                                     {
-                                        Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                     }
                                 }
                         );
@@ -2545,7 +2542,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("***下载外链报表(移动端)失败***", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("***下载外链报表(移动端)失败***", ex);
             }
         }
 
@@ -2585,7 +2582,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -2633,7 +2630,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -2648,7 +2645,7 @@ namespace Editor.BLL.Report
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
 
-                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.SublinkRpt.GetWhereEqual(ESqlConnectionSign.and, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
+                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.SublinkRpt.GetWhereEqual(ESqlConnectionSign.And, "ReportDate", MyConvert.ToDateTime("1900-1-1", ""));
                 wherelist.Add(mSqlWhere);
 
                 DbCommand deleteComm = Editor.BLL.Factory.DalFactory.EditorDB.SublinkRpt.GetDeleteCommand(m_db.Conn, wherelist);
@@ -2656,7 +2653,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("==删除当日外链计划报表失败==", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("==删除当日外链计划报表失败==", ex);
             }
         }
         #endregion
@@ -2683,7 +2680,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error("==异步方式下载==", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("==异步方式下载==", ex);
             }
 
         }
@@ -2732,7 +2729,7 @@ namespace Editor.BLL.Report
                 //读取本地已经下载的
                 List<SqlWhere> where = new List<SqlWhere>();
                 // The log query uses the bounds as passed in, including any time of day.
-                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.LogRpt.GetWhereBetweenAnd(ESqlConnectionSign.and, "ReportDate", aStartDate, aEndDate);
+                SqlWhere mSqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.LogRpt.GetWhereBetweenAnd(ESqlConnectionSign.And, "ReportDate", aStartDate, aEndDate);
                 where.Add(mSqlWhere);
                 // The log is read through a separate helper that is not part of any DownLoad
                 // transaction.
@@ -2809,7 +2806,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogStorage.Io.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SQLite;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -10,15 +9,14 @@ using System.Text.RegularExpressions;
 using Editor.DalInterface.Basic;
 using Editor.DalSQLite.Manager;
 using Editor.Domain.CommEnum;
-using Editor.Domain.Common;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
 namespace Editor.DalSQLite.Basic
 {
     /// <summary>
-    /// 单表数据访问的公共实现：表名与列取自 Editor.Domain.EditorDB.JW_表名（D表名 对应 JW_表名），
-    /// 值一律以参数传入
+    /// 单表数据访问的公共实现：表名与列取自 Editor.Domain.库.JW_表名（Editor.DalSQLite.库.D表名 对应
+    /// Editor.Domain.库.JW_表名），值一律以参数传入
     /// </summary>
     public abstract class DBasic : IBasic
     {
@@ -43,7 +41,7 @@ namespace Editor.DalSQLite.Basic
 
         protected DBasic()
         {
-            Type _JW = typeof(Editor.Domain.EditorDB.JW_Plan).Assembly.GetType("Editor.Domain.EditorDB.JW_" + this.GetType().Name.Substring(1), true);
+            Type _JW = typeof(Editor.Domain.EditorDB.JW_Plan).Assembly.GetType("Editor.Domain." + this.GetType().Namespace.Substring("Editor.DalSQLite.".Length) + ".JW_" + this.GetType().Name.Substring(1), true);
             List<string> _Names = _JW.GetFields(BindingFlags.Public | BindingFlags.Static)
                 .Where(aField => aField.IsLiteral && aField.FieldType == typeof(string))
                 .Select(aField => (string)aField.GetRawConstantValue()).ToList();
@@ -112,18 +110,16 @@ namespace Editor.DalSQLite.Basic
         }
 
         /// <summary>
-        /// 带上级名称与报表数据的查询：报表库（同名的 EditorReport 库，附加为 rpt）中
-        /// JW_表名Rpt 按 ID 汇总日期范围内（设备为 All 时不分设备）的展示、点击、消费，
-        /// 得 RImpression、RClick、RCost、RCpc、RCtr
+        /// 带上级名称与报表数据的查询：同库的 JW_表名Rpt 按 ID 汇总日期范围内（设备为 All 时不分设备）
+        /// 的展示、点击、消费，得 RImpression、RClick、RCost、RCpc、RCtr
         /// </summary>
         public DbCommand GetSelectFullCommand(DbConnection aConn, DateTime aStartDate, DateTime aEndDate, EDeviceType aDeviceType, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns)
         {
-            AttachReport(aConn);
             List<string> _Extra = new List<string>();
             string _Source = this.UnionSource(_Extra) + " LEFT JOIN (SELECT \"ID\" AS RID, SUM(\"Impression\") AS RImpression, SUM(\"Click\") AS RClick, SUM(\"Cost\") AS RCost,"
                 + " CASE WHEN SUM(\"Click\") > 0 THEN SUM(\"Cost\") / SUM(\"Click\") END AS RCpc,"
                 + " CASE WHEN SUM(\"Impression\") > 0 THEN SUM(\"Click\") * 1.0 / SUM(\"Impression\") END AS RCtr"
-                + " FROM rpt." + Quote(_TableName + "Rpt") + " WHERE \"ReportDate\" >= @rStart AND \"ReportDate\" <= @rEnd AND (@rDevice = @rAll OR \"DeviceType\" = @rDevice)"
+                + " FROM " + Quote(_TableName + "Rpt") + " WHERE \"ReportDate\" >= @rStart AND \"ReportDate\" <= @rEnd AND (@rDevice = @rAll OR \"DeviceType\" = @rDevice)"
                 + " GROUP BY \"ID\") AS R ON R.RID = " + Quote(_TableName) + ".\"ID\"";
             _Extra.AddRange(new string[] { "RImpression", "RClick", "RCost", "RCpc", "RCtr" });
             DbCommand _Comm = this.GetSelectFromCommand(aConn, _Source, _Extra.ToArray(), aWheres, aSorts, aGroups, aColumns);
@@ -174,40 +170,6 @@ namespace Editor.DalSQLite.Basic
             }
             return _Sql.Append(") AS ").Append(Quote(_TableName)).ToString();
         }
-
-        /// <summary>
-        /// 把同一账户的报表库附加为 rpt（已附加则不再附加；库文件不在则由模板建立）
-        /// </summary>
-        private static void AttachReport(DbConnection aConn)
-        {
-            string _MainPath = null;
-            using (DbCommand _List = NewCommand(aConn))
-            {
-                _List.CommandText = "PRAGMA database_list";
-                using (DbDataReader _Reader = _List.ExecuteReader())
-                {
-                    while (_Reader.Read())
-                    {
-                        if (_Reader.GetString(1) == "rpt")
-                        {
-                            return;
-                        }
-                        if (_Reader.GetString(1) == "main")
-                        {
-                            _MainPath = _Reader.GetString(2);
-                        }
-                    }
-                }
-            }
-            DBKey _ReportKey = new DBKey() { DBType = EDBType.EditorReport, Key = Path.GetFileNameWithoutExtension(_MainPath) };
-            DBFileManager.InitDatabase(_ReportKey);
-            using (DbCommand _Attach = NewCommand(aConn))
-            {
-                _Attach.CommandText = "ATTACH DATABASE @path AS rpt";
-                AddParameter(_Attach, "path", DBFileManager.GetDatabasePath(_ReportKey));
-                _Attach.ExecuteNonQuery();
-            }
-        }
         #endregion
 
         #region 条件
@@ -219,6 +181,11 @@ namespace Editor.DalSQLite.Basic
         public SqlWhere GetWhereContain(ESqlConnectionSign aSign, string aColumn, List<long> aValues)
         {
             return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Contain, ColumnName = aColumn, Values = aValues };
+        }
+
+        public SqlWhere GetWhereBetweenAnd(ESqlConnectionSign aSign, string aColumn, object aStartValue, object aEndValue)
+        {
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.BetweenAnd, ColumnName = aColumn, Value = aStartValue, EndValue = aEndValue };
         }
         #endregion
 
@@ -326,6 +293,9 @@ namespace Editor.DalSQLite.Basic
                     case ESqlSearchSign.NotContain:
                         List<string> _Names = _Where.Values.Select(aValue => NewWhereParameter(aComm, aValue)).ToList();
                         _Sql.Append(_Column + (_Where.SearchSign == ESqlSearchSign.NotContain ? " NOT IN (" : " IN (") + string.Join(", ", _Names) + ")");
+                        break;
+                    case ESqlSearchSign.BetweenAnd:
+                        _Sql.Append(_Column + " BETWEEN " + NewWhereParameter(aComm, _Where.Value) + " AND " + NewWhereParameter(aComm, _Where.EndValue));
                         break;
                     case ESqlSearchSign.IsNull:
                         _Sql.Append(_Column + " IS NULL");

@@ -22,6 +22,14 @@ namespace Editor.Domain.CommEnum
         Phrase_intelligence,
 
         [AttachBinderData("广泛")]
-        Broad = 3
+        Broad = 3,
+
+        /// <summary>
+        /// 搜索词报告的触发来源
+        /// </summary>
+        SearchEngine,
+        Compare,
+        Browser,
+        Other
     }
 }

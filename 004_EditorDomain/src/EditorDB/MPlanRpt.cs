@@ -13,9 +13,9 @@ namespace Editor.Domain.EditorDB
         public long ID { get; set; }
         public DateTime ReportDate { get; set; }
         public EDeviceType DeviceType { get; set; }
-        public int Click { get; set; }
+        public long Click { get; set; }
         public double Cost { get; set; }
-        public int Impression { get; set; }
+        public long Impression { get; set; }
         public double Cpc { get; set; }
         public double Ctr { get; set; }
         public DateTime LastUpdateTime { get; set; }
@@ -25,9 +25,9 @@ namespace Editor.Domain.EditorDB
         public void SqlSetID(object aValue) { this.ID = MyConvert.ToLong(aValue); }
         public void SqlSetReportDate(object aValue) { this.ReportDate = MyConvert.ToDateTime(aValue); }
         public void SqlSetDeviceType(object aValue) { this.DeviceType = (EDeviceType)MyConvert.ToInt(aValue); }
-        public void SqlSetClick(object aValue) { this.Click = MyConvert.ToInt(aValue); }
+        public void SqlSetClick(object aValue) { this.Click = MyConvert.ToLong(aValue); }
         public void SqlSetCost(object aValue) { this.Cost = MyConvert.ToDouble(aValue); }
-        public void SqlSetImpression(object aValue) { this.Impression = MyConvert.ToInt(aValue); }
+        public void SqlSetImpression(object aValue) { this.Impression = MyConvert.ToLong(aValue); }
         public void SqlSetCpc(object aValue) { this.Cpc = MyConvert.ToDouble(aValue); }
         public void SqlSetCtr(object aValue) { this.Ctr = MyConvert.ToDouble(aValue); }
         public void SqlSetLastUpdateTime(object aValue) { this.LastUpdateTime = MyConvert.ToDateTime(aValue); }

@@ -45,6 +45,7 @@ namespace Pro.QH360API.Common
     {
         account,
         creative,
-        Sublink
+        Sublink,
+        keyword
     }
 }

@@ -34,6 +34,8 @@ namespace Editor.DalInterface.Basic
         SqlWhere GetWhereEqual(ESqlConnectionSign aSign, string aColumn, object aValue);
 
         SqlWhere GetWhereContain(ESqlConnectionSign aSign, string aColumn, List<long> aValues);
+
+        SqlWhere GetWhereBetweenAnd(ESqlConnectionSign aSign, string aColumn, object aStartValue, object aEndValue);
         #endregion
 
         #region 参数

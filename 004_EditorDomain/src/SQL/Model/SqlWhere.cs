@@ -34,6 +34,11 @@ namespace Editor.Domain.SQL.Model
         public object Value { get; set; }
 
         /// <summary>
+        /// 某某之间的上限值
+        /// </summary>
+        public object EndValue { get; set; }
+
+        /// <summary>
         /// 包含/不包含的值列表
         /// </summary>
         public List<long> Values { get; set; }

@@ -1,0 +1,11 @@
+using Editor.DalInterface.Basic;
+
+namespace Editor.DalInterface.EditorReport
+{
+    /// <summary>
+    /// 表 JW_RegionRpt（报告数据库）的数据访问
+    /// </summary>
+    public interface IRegionRpt : IBasic
+    {
+    }
+}

@@ -1,0 +1,27 @@
+namespace Editor.Domain.EditorReport
+{
+    /// <summary>
+    /// 账户关键词报告：表名与列名
+    /// </summary>
+    public static class JW_KeywordRpt
+    {
+        public const string TableName = "JW_KeywordRpt";
+
+        public const string ID = "ID";
+        public const string ReportDate = "ReportDate";
+        public const string DeviceType = "DeviceType";
+        public const string Word = "Word";
+        public const string PlanID = "PlanID";
+        public const string PlanName = "PlanName";
+        public const string GroupID = "GroupID";
+        public const string GroupName = "GroupName";
+        public const string Click = "Click";
+        public const string Cost = "Cost";
+        public const string Impression = "Impression";
+        public const string Cpc = "Cpc";
+        public const string Ctr = "Ctr";
+        public const string AvgPosition = "AvgPosition";
+        public const string MobileAvgPosition = "MobileAvgPosition";
+        public const string LastUpdateTime = "LastUpdateTime";
+    }
+}
