@@ -212,7 +212,7 @@ namespace Editor.DalSQLite.Basic
                 AddParameter(aComm, aColumn, null);
             }
             // 枚举按整数存
-            aComm.Parameters[_Name].Value = aValue == null ? DBNull.Value : (aValue is Enum ? Convert.ToInt64(aValue) : aValue);
+            aComm.Parameters[_Name].Value = aValue == null ? DBNull.Value : (aValue is Enum ? Convert.ToInt64(aValue) : PlainDate(aValue));
         }
         #endregion
 
@@ -328,7 +328,15 @@ namespace Editor.DalSQLite.Basic
 
         protected static void AddParameter(DbCommand aComm, string aColumn, object aValue)
         {
-            aComm.Parameters.Add(new SQLiteParameter("@" + aColumn, aValue ?? DBNull.Value));
+            aComm.Parameters.Add(new SQLiteParameter("@" + aColumn, PlainDate(aValue) ?? DBNull.Value));
+        }
+
+        /// <summary>
+        /// 日期一律不带时区存入、比较（本地时间与未指定时间写出的文本相同）
+        /// </summary>
+        private static object PlainDate(object aValue)
+        {
+            return aValue is DateTime ? DateTime.SpecifyKind((DateTime)aValue, DateTimeKind.Unspecified) : aValue;
         }
 
         private static string Quote(string aName)
