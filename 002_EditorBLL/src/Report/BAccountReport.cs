@@ -77,8 +77,8 @@ namespace Editor.BLL.Report
             // instead of the constructor failing.
             mBase = AuthHeaderFactory.GetAuthHeaderByID(aComm.Key.Key);
 
-            // The report tables live in a per-account SQLite file, so the key is the account key
-            // with the SQLite type.
+            // The report tables live in the per-account report database, so the key is the account key
+            // with the report database type.
             mKey = new DBKey();
             mKey.DBType = CommEnum.EDBType.EditorReport;
             mKey.Key = aComm.Key.Key;
