@@ -433,8 +433,8 @@ namespace Editor.BLL.CheckRank
             try
             {
                 SqlColumn[] aSqlColumns = new SqlColumn[]{
-                     new SqlColumn(){ColumnName="ID",TableName="keyword_z"},
-                     new SqlColumn(){ColumnName="Keyword",TableName="keyword_z"}
+                     new SqlColumn(){ColumnName=JW_Keyword.ID,TableName=JW_Keyword.TableName},
+                     new SqlColumn(){ColumnName=JW_Keyword.Word,TableName=JW_Keyword.TableName}
 
                 };
                 // IDs come from a database lookup by UUID, so UUIDs with no matching row are

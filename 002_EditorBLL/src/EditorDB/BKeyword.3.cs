@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Pro.Common;
 using Bootstrap2;
-using Editor.DalInterface.EditorDB;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Report;
@@ -91,12 +89,12 @@ namespace Editor.BLL.EditorDB
                 // One id becomes an equality test, and several become a contain test.
                 if (aUUIDs.Count == 1)
                 {
-                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, UUID, aUUIDs[0]);
+                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, aUUIDs[0]);
                     lWheres.Add(lWhere);
                 }
                 else
                 {
-                    var lWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, UUID, aUUIDs);
+                    var lWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, aUUIDs);
                     lWheres.Add(lWhere);
                 }
                 var lResult = GetList(aKey, lWheres, null, null, aColumns);
@@ -121,12 +119,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> lWheres = new List<SqlWhere>();
                 if (aIDs.Count == 1)
                 {
-                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, ID, aIDs[0]);
+                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.ID, aIDs[0]);
                     lWheres.Add(lWhere);
                 }
                 else
                 {
-                    var lWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, ID, aIDs);
+                    var lWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.ID, aIDs);
                     lWheres.Add(lWhere);
                 }
                 var lResult = GetListUnion(aKey, lWheres, null, null, aColumns);
@@ -160,40 +158,40 @@ namespace Editor.BLL.EditorDB
                             // The joined plan and group columns are read by name whatever aColumns
                             // holds, so the union command must always return them. A missing name
                             // makes the reader throw, and the whole call then returns null.
-                            lValue = oReader[PName];
+                            lValue = oReader[DBName.FN_PName];
                             // DBNull leaves the property at the model's default value.
                             if (lValue != DBNull.Value)
                             {
                                 lModel.PName = lValue.ToString();
                             }
-                            lValue = oReader[PPause];
+                            lValue = oReader[DBName.FN_PPause];
                             if (lValue != DBNull.Value)
                             {
                                 // The value is narrowed to short before it becomes EPause, so the
                                 // stored number must fit in a short.
                                 lModel.PPause = (EPause)(Int32)(MyConvert.ToShort(lValue));
                             }
-                            lValue = oReader[PPriceRatio];
+                            lValue = oReader[DBName.FN_PPriceRatio];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.PPriceRatio = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[GPrice];
+                            lValue = oReader[DBName.FN_GPrice];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.GPrice = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[MobilePrice];
+                            lValue = oReader[DBName.FN_MobilePrice];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.MobilePrice = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[GName];
+                            lValue = oReader[DBName.FN_GName];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.GName = lValue.ToString();
                             }
-                            lValue = oReader[GPause];
+                            lValue = oReader[DBName.FN_GPause];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.GPause = (EPause)(Int32)(MyConvert.ToShort(lValue));
@@ -224,12 +222,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> lWheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, UUID, aUUIDs[0]);
+                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, aUUIDs[0]);
                     lWheres.Add(lWhere);
                 }
                 else
                 {
-                    var lWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, UUID, aUUIDs);
+                    var lWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, aUUIDs);
                     lWheres.Add(lWhere);
                 }
                 var lResult = GetListUnion(aKey, lWheres, null, null, aColumns);
@@ -261,37 +259,37 @@ namespace Editor.BLL.EditorDB
                             ReaderToModel(oReader, lModel, aColumns);
                             object lValue = null;
                             #region Union
-                            lValue = oReader[PName];
+                            lValue = oReader[DBName.FN_PName];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.PName = lValue.ToString();
                             }
-                            lValue = oReader[PPause];
+                            lValue = oReader[DBName.FN_PPause];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.PPause = (EPause)(Int32)(MyConvert.ToShort(lValue));
                             }
-                            lValue = oReader[PPriceRatio];
+                            lValue = oReader[DBName.FN_PPriceRatio];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.PPriceRatio = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[GPrice];
+                            lValue = oReader[DBName.FN_GPrice];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.GPrice = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[MobilePrice];
+                            lValue = oReader[DBName.FN_MobilePrice];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.MobilePrice = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[GName];
+                            lValue = oReader[DBName.FN_GName];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.GName = lValue.ToString();
                             }
-                            lValue = oReader[GPause];
+                            lValue = oReader[DBName.FN_GPause];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.GPause = (EPause)(Int32)(MyConvert.ToShort(lValue));
@@ -301,12 +299,12 @@ namespace Editor.BLL.EditorDB
                             #region Full
                             // Report columns are read by name in the same way, so every full
                             // command must include them.
-                            lValue = oReader[RCtr];
+                            lValue = oReader[DBName.FN_RCtr];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.RCtr = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[RImpression];
+                            lValue = oReader[DBName.FN_RImpression];
                             if (lValue != DBNull.Value)
                             {
                                 // This is a direct unbox, so the value must be boxed exactly as
@@ -314,27 +312,27 @@ namespace Editor.BLL.EditorDB
                                 // unlike the double fields that go through MyConvert.
                                 lModel.RImpression = (Int64)lValue;
                             }
-                            lValue = oReader[RClick];
+                            lValue = oReader[DBName.FN_RClick];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.RClick = (Int64)lValue;
                             }
-                            lValue = oReader[RMobileAvgPosition];
+                            lValue = oReader[DBName.FN_RMobileAvgPosition];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.RMobileAvgPosition = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[RAvgPosition];
+                            lValue = oReader[DBName.FN_RAvgPosition];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.RAvgPosition = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[RCpc];
+                            lValue = oReader[DBName.FN_RCpc];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.RCpc = MyConvert.ToDouble(lValue);
                             }
-                            lValue = oReader[RCost];
+                            lValue = oReader[DBName.FN_RCost];
                             if (lValue != DBNull.Value)
                             {
                                 lModel.RCost = MyConvert.ToDouble(lValue);
@@ -364,12 +362,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> lWheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, UUID, aUUIDs[0]);
+                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, aUUIDs[0]);
                     lWheres.Add(lWhere);
                 }
                 else
                 {
-                    var lWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, UUID, aUUIDs);
+                    var lWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, aUUIDs);
                     lWheres.Add(lWhere);
                 }
                 var lResult = GetListFull(aKey, lWheres, aRecordReportFilter, null, null, aColumns);
@@ -470,11 +468,11 @@ namespace Editor.BLL.EditorDB
                 try
                 {
                     List<SqlWhere> lWheres = new List<SqlWhere>();
-                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, Repeat, aRepeat);
+                    var lWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.Repeat, aRepeat);
                     lWheres.Add(lWhere);
-                    var lWhere2 = keywordDal.GetWhereEqual(ESqlConnectionSign.And, PlanUuid, aPlanUuid);
+                    var lWhere2 = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.PlanUUID, aPlanUuid);
                     lWheres.Add(lWhere2);
-                    var lWhere3 = keywordDal.GetWhereEqual(ESqlConnectionSign.And, GroupUuid, aGroupUuid);
+                    var lWhere3 = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.GroupUUID, aGroupUuid);
                     lWheres.Add(lWhere3);
                     List<SqlColumn> lOutputFields = new List<SqlColumn>();
                     foreach (var oCol in aColumns)
@@ -538,7 +536,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aColumns == null || aColumns.Count == 0) { return false; }
-                if (aColumns.Contains(Keyword))
+                if (aColumns.Contains(JW_Keyword.Word))
                 {
                     return true;
                 }

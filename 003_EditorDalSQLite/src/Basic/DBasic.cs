@@ -111,7 +111,8 @@ namespace Editor.DalSQLite.Basic
 
         /// <summary>
         /// 带上级名称与报表数据的查询：同库的 JW_表名Rpt 按 ID 汇总日期范围内（设备为 All 时不分设备）
-        /// 的展示、点击、消费，得 RImpression、RClick、RCost、RCpc、RCtr
+        /// 的展示、点击、消费，得 RImpression、RClick、RCost、RCpc、RCtr；关键词另有平均排名
+        /// RAvgPosition、RMobileAvgPosition（各日平均排名的平均）
         /// </summary>
         public DbCommand GetSelectFullCommand(DbConnection aConn, DateTime aStartDate, DateTime aEndDate, EDeviceType aDeviceType, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns)
         {
@@ -119,9 +120,14 @@ namespace Editor.DalSQLite.Basic
             string _Source = this.UnionSource(_Extra) + " LEFT JOIN (SELECT \"ID\" AS RID, SUM(\"Impression\") AS RImpression, SUM(\"Click\") AS RClick, SUM(\"Cost\") AS RCost,"
                 + " CASE WHEN SUM(\"Click\") > 0 THEN SUM(\"Cost\") / SUM(\"Click\") END AS RCpc,"
                 + " CASE WHEN SUM(\"Impression\") > 0 THEN SUM(\"Click\") * 1.0 / SUM(\"Impression\") END AS RCtr"
+                + (this.HasBid ? ", AVG(\"AvgPosition\") AS RAvgPosition, AVG(\"MobileAvgPosition\") AS RMobileAvgPosition" : "")
                 + " FROM " + Quote(_TableName + "Rpt") + " WHERE \"ReportDate\" >= @rStart AND \"ReportDate\" <= @rEnd AND (@rDevice = @rAll OR \"DeviceType\" = @rDevice)"
                 + " GROUP BY \"ID\") AS R ON R.RID = " + Quote(_TableName) + ".\"ID\"";
             _Extra.AddRange(new string[] { "RImpression", "RClick", "RCost", "RCpc", "RCtr" });
+            if (this.HasBid)
+            {
+                _Extra.AddRange(new string[] { "RAvgPosition", "RMobileAvgPosition" });
+            }
             DbCommand _Comm = this.GetSelectFromCommand(aConn, _Source, _Extra.ToArray(), aWheres, aSorts, aGroups, aColumns);
             AddParameter(_Comm, "rStart", aStartDate.Date);
             AddParameter(_Comm, "rEnd", aEndDate.Date);
@@ -146,6 +152,15 @@ namespace Editor.DalSQLite.Basic
         }
 
         /// <summary>
+        /// 有单元与出价的表（关键词）：连同计划的移动出价比例 PPriceRatio（百分数）、单元出价 GPrice
+        /// 与移动出价 MobilePrice（出价 × PPriceRatio / 100）
+        /// </summary>
+        private bool HasBid
+        {
+            get { return _Columns.Contains("GroupUUID") && _Columns.Contains("Price"); }
+        }
+
+        /// <summary>
         /// 本表连同上级名称的子查询，以本表名为别名（列名与表名限定都照旧可用）
         /// </summary>
         private string UnionSource(List<string> aExtra)
@@ -162,6 +177,11 @@ namespace Editor.DalSQLite.Basic
             {
                 _Sql.Append(", g.\"Name\" AS GName, g.\"Pause\" AS GPause");
                 aExtra.AddRange(new string[] { "GName", "GPause" });
+            }
+            if (this.HasBid)
+            {
+                _Sql.Append(", p.\"PriceRatio\" AS PPriceRatio, g.\"Price\" AS GPrice, t.\"Price\" * p.\"PriceRatio\" / 100 AS MobilePrice");
+                aExtra.AddRange(new string[] { "PPriceRatio", "GPrice", "MobilePrice" });
             }
             _Sql.Append(" FROM ").Append(Quote(_TableName)).Append(" AS t LEFT JOIN \"JW_Plan\" AS p ON p.\"UUID\" = t.\"PlanUUID\"");
             if (_HasGroup)

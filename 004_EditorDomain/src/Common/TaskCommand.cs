@@ -52,5 +52,17 @@ namespace Editor.Domain.Common
                 this.ReportMessageEvent(this, aMessage);
             }
         }
+
+        /// <summary>
+        /// 结束任务（结果或发送者、附带数据、消息、进度），随后 IsComplate 为真
+        /// </summary>
+        public void Complate(object sender, object aData = null, string msg = null, int progres = 0)
+        {
+            this.IsComplate = true;
+            if (msg != null)
+            {
+                this.ReportMessage(msg);
+            }
+        }
     }
 }
