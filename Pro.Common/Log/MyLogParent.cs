@@ -60,6 +60,11 @@ namespace Pro.Common.Log
             this.Write(LogLevel.Error, aMessage + (aEx == null ? "" : Environment.NewLine + aEx));
         }
 
+        public void Error(int aCode, Exception aEx)
+        {
+            this.Error(aCode.ToString(), aEx);
+        }
+
         private void Write(LogLevel aLevel, string aText)
         {
             if (aLevel < this._Level)

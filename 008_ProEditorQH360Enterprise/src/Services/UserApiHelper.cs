@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using Privonex.MainSDK;
 using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Models;
-using Privonex.MainSDK.Models.Req;
 
 namespace Pro.EditorQH360Enterprise.Services
 {
@@ -29,7 +28,7 @@ namespace Pro.EditorQH360Enterprise.Services
 				// message, so callers can rely on the Status alone to prompt for a new login.
 				if (info.Status == EResutStatus.Unauthorized)
 				{
-					AppRuntime.Current.Log.Print.Error(StringTable.Get(7380));
+					Log.Print.Error(StringTable.StringTable.Get(7380));
 					return new Result<ResGetInfo>
 					{
 						Status = EResutStatus.Unauthorized,
@@ -39,7 +38,7 @@ namespace Pro.EditorQH360Enterprise.Services
 							{
 								new ResutHeader.ResutFalure
 								{
-									Mess = StringTable.Get(7380)
+									Mess = StringTable.StringTable.Get(7380)
 								}
 							}
 						}
@@ -47,7 +46,7 @@ namespace Pro.EditorQH360Enterprise.Services
 				}
 				// Falls back to a default message when the server gives no failure entry or gives
 				// one with an empty message; the code stays 0 in that case.
-				string text = StringTable.Get(7406);
+				string text = StringTable.StringTable.Get(7406);
 				long code = 0L;
 				if (info.Header != null && info.Header.Falures != null && info.Header.Falures.Length != 0)
 				{
@@ -59,12 +58,12 @@ namespace Pro.EditorQH360Enterprise.Services
 						text = info.Header.Falures[0].Mess;
 					}
 				}
-				AppRuntime.Current.Log.Print.Error(text);
+				Log.Print.Error(text);
 				// Anything other than Success or Unauthorized is reported as Fail, so callers see
 				// one status for all server-side rejections.
 				return new Result<ResGetInfo>
 				{
-					Status = EResutStatus.Fail,
+					Status = EResutStatus.Failure,
 					Header = new ResutHeader
 					{
 						Falures = new ResutHeader.ResutFalure[1]
@@ -82,7 +81,7 @@ namespace Pro.EditorQH360Enterprise.Services
 			{
 				// The exception is logged in full, but only its Message reaches the caller, with
 				// code 0.
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7426), ex);
+				Log.Print.Error(StringTable.StringTable.Get(7426), ex);
 				return new Result<ResGetInfo>
 				{
 					Status = EResutStatus.Error,
@@ -118,7 +117,7 @@ namespace Pro.EditorQH360Enterprise.Services
 				{
 					// The logged text differs from the one placed in the result, which reuses the
 					// entry shared by the other methods' unauthorised branches.
-					AppRuntime.Current.Log.Print.Error(StringTable.Get(7452));
+					Log.Print.Error(StringTable.StringTable.Get(7452));
 					return new Result<List<ResPermissions>>
 					{
 						Status = EResutStatus.Unauthorized,
@@ -128,7 +127,7 @@ namespace Pro.EditorQH360Enterprise.Services
 							{
 								new ResutHeader.ResutFalure
 								{
-									Mess = StringTable.Get(7380)
+									Mess = StringTable.StringTable.Get(7380)
 								}
 							}
 						}
@@ -148,10 +147,10 @@ namespace Pro.EditorQH360Enterprise.Services
 					}
 				}
 				// The prefix appears only in the log; the result carries just the server text.
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7492) + text);
+				Log.Print.Error(StringTable.StringTable.Get(7492) + text);
 				return new Result<List<ResPermissions>>
 				{
-					Status = EResutStatus.Fail,
+					Status = EResutStatus.Failure,
 					Header = new ResutHeader
 					{
 						Falures = new ResutHeader.ResutFalure[1]
@@ -167,7 +166,7 @@ namespace Pro.EditorQH360Enterprise.Services
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7492), ex);
+				Log.Print.Error(StringTable.StringTable.Get(7492), ex);
 				return new Result<List<ResPermissions>>
 				{
 					Status = EResutStatus.Error,
@@ -198,7 +197,7 @@ namespace Pro.EditorQH360Enterprise.Services
 				}
 				if (accList.Status == EResutStatus.Unauthorized)
 				{
-					AppRuntime.Current.Log.Print.Error(StringTable.Get(7380));
+					Log.Print.Error(StringTable.StringTable.Get(7380));
 					return new Result<List<ResGetAccList>>
 					{
 						Status = EResutStatus.Unauthorized,
@@ -208,13 +207,13 @@ namespace Pro.EditorQH360Enterprise.Services
 							{
 								new ResutHeader.ResutFalure
 								{
-									Mess = StringTable.Get(7380)
+									Mess = StringTable.StringTable.Get(7380)
 								}
 							}
 						}
 					};
 				}
-				string text = StringTable.Get(7510);
+				string text = StringTable.StringTable.Get(7510);
 				long code = 0L;
 				if (accList.Header != null && accList.Header.Falures != null && accList.Header.Falures.Length != 0)
 				{
@@ -224,10 +223,10 @@ namespace Pro.EditorQH360Enterprise.Services
 						text = accList.Header.Falures[0].Mess;
 					}
 				}
-				AppRuntime.Current.Log.Print.Error(text);
+				Log.Print.Error(text);
 				return new Result<List<ResGetAccList>>
 				{
-					Status = EResutStatus.Fail,
+					Status = EResutStatus.Failure,
 					Header = new ResutHeader
 					{
 						Falures = new ResutHeader.ResutFalure[1]
@@ -243,7 +242,7 @@ namespace Pro.EditorQH360Enterprise.Services
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7530), ex);
+				Log.Print.Error(StringTable.StringTable.Get(7530), ex);
 				return new Result<List<ResGetAccList>>
 				{
 					Status = EResutStatus.Error,
@@ -274,7 +273,7 @@ namespace Pro.EditorQH360Enterprise.Services
 				}
 				if (accListHistory.Status == EResutStatus.Unauthorized)
 				{
-					AppRuntime.Current.Log.Print.Error(StringTable.Get(7380));
+					Log.Print.Error(StringTable.StringTable.Get(7380));
 					return new Result<List<ResGetAccList>>
 					{
 						Status = EResutStatus.Unauthorized,
@@ -284,13 +283,13 @@ namespace Pro.EditorQH360Enterprise.Services
 							{
 								new ResutHeader.ResutFalure
 								{
-									Mess = StringTable.Get(7380)
+									Mess = StringTable.StringTable.Get(7380)
 								}
 							}
 						}
 					};
 				}
-				string text = StringTable.Get(7556);
+				string text = StringTable.StringTable.Get(7556);
 				long code = 0L;
 				if (accListHistory.Header != null && accListHistory.Header.Falures != null && accListHistory.Header.Falures.Length != 0)
 				{
@@ -300,10 +299,10 @@ namespace Pro.EditorQH360Enterprise.Services
 						text = accListHistory.Header.Falures[0].Mess;
 					}
 				}
-				AppRuntime.Current.Log.Print.Error(text);
+				Log.Print.Error(text);
 				return new Result<List<ResGetAccList>>
 				{
-					Status = EResutStatus.Fail,
+					Status = EResutStatus.Failure,
 					Header = new ResutHeader
 					{
 						Falures = new ResutHeader.ResutFalure[1]
@@ -319,7 +318,7 @@ namespace Pro.EditorQH360Enterprise.Services
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7580), ex);
+				Log.Print.Error(StringTable.StringTable.Get(7580), ex);
 				return new Result<List<ResGetAccList>>
 				{
 					Status = EResutStatus.Error,
@@ -351,7 +350,7 @@ namespace Pro.EditorQH360Enterprise.Services
 				}
 				if (result.Status == EResutStatus.Unauthorized)
 				{
-					AppRuntime.Current.Log.Print.Error(StringTable.Get(7380));
+					Log.Print.Error(StringTable.StringTable.Get(7380));
 					return new Result<ResGetAccList>
 					{
 						Status = EResutStatus.Unauthorized,
@@ -361,13 +360,13 @@ namespace Pro.EditorQH360Enterprise.Services
 							{
 								new ResutHeader.ResutFalure
 								{
-									Mess = StringTable.Get(7380)
+									Mess = StringTable.StringTable.Get(7380)
 								}
 							}
 						}
 					};
 				}
-				string text = StringTable.Get(7620);
+				string text = StringTable.StringTable.Get(7620);
 				long code = 0L;
 				if (result.Header != null && result.Header.Falures != null && result.Header.Falures.Length != 0)
 				{
@@ -378,21 +377,21 @@ namespace Pro.EditorQH360Enterprise.Services
 					// original code is still returned unchanged in the result.
 					if (failureCode == 10007)
 					{
-						text = StringTable.Get(7670);
+						text = StringTable.StringTable.Get(7670);
 					}
 					else if (failureCode == 90401)
 					{
-						text = StringTable.Get(7636);
+						text = StringTable.StringTable.Get(7636);
 					}
 					else if (!string.IsNullOrEmpty(result.Header.Falures[0].Mess))
 					{
 						text = result.Header.Falures[0].Mess;
 					}
 				}
-				AppRuntime.Current.Log.Print.Error(text);
+				Log.Print.Error(text);
 				return new Result<ResGetAccList>
 				{
-					Status = EResutStatus.Fail,
+					Status = EResutStatus.Failure,
 					Header = new ResutHeader
 					{
 						Falures = new ResutHeader.ResutFalure[1]
@@ -408,7 +407,7 @@ namespace Pro.EditorQH360Enterprise.Services
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7690), ex);
+				Log.Print.Error(StringTable.StringTable.Get(7690), ex);
 				return new Result<ResGetAccList>
 				{
 					Status = EResutStatus.Error,
@@ -438,7 +437,7 @@ namespace Pro.EditorQH360Enterprise.Services
 				}
 				if (result.Status == EResutStatus.Unauthorized)
 				{
-					AppRuntime.Current.Log.Print.Error(StringTable.Get(7380));
+					Log.Print.Error(StringTable.StringTable.Get(7380));
 					return new Result<List<ResGetAccList>>
 					{
 						Status = EResutStatus.Unauthorized,
@@ -448,14 +447,14 @@ namespace Pro.EditorQH360Enterprise.Services
 							{
 								new ResutHeader.ResutFalure
 								{
-									Mess = StringTable.Get(7380)
+									Mess = StringTable.StringTable.Get(7380)
 								}
 							}
 						}
 					};
 				}
 				// The default failure text is the same entry used by AddAccount.
-				string text = StringTable.Get(7620);
+				string text = StringTable.StringTable.Get(7620);
 				long code = 0L;
 				if (result.Header != null && result.Header.Falures != null && result.Header.Falures.Length != 0)
 				{
@@ -465,17 +464,17 @@ namespace Pro.EditorQH360Enterprise.Services
 					// server message passes through.
 					if (failureCode == 10007)
 					{
-						text = StringTable.Get(7670);
+						text = StringTable.StringTable.Get(7670);
 					}
 					else if (!string.IsNullOrEmpty(result.Header.Falures[0].Mess))
 					{
 						text = result.Header.Falures[0].Mess;
 					}
 				}
-				AppRuntime.Current.Log.Print.Error(text);
+				Log.Print.Error(text);
 				return new Result<List<ResGetAccList>>
 				{
-					Status = EResutStatus.Fail,
+					Status = EResutStatus.Failure,
 					Header = new ResutHeader
 					{
 						Falures = new ResutHeader.ResutFalure[1]
@@ -491,7 +490,7 @@ namespace Pro.EditorQH360Enterprise.Services
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7714), ex);
+				Log.Print.Error(StringTable.StringTable.Get(7714), ex);
 				return new Result<List<ResGetAccList>>
 				{
 					Status = EResutStatus.Error,
@@ -523,7 +522,7 @@ namespace Pro.EditorQH360Enterprise.Services
 				}
 				if (result.Status == EResutStatus.Unauthorized)
 				{
-					AppRuntime.Current.Log.Print.Error(StringTable.Get(7380));
+					Log.Print.Error(StringTable.StringTable.Get(7380));
 					return new Result<object>
 					{
 						Status = EResutStatus.Unauthorized,
@@ -533,13 +532,13 @@ namespace Pro.EditorQH360Enterprise.Services
 							{
 								new ResutHeader.ResutFalure
 								{
-									Mess = StringTable.Get(7380)
+									Mess = StringTable.StringTable.Get(7380)
 								}
 							}
 						}
 					};
 				}
-				string text = StringTable.Get(7748);
+				string text = StringTable.StringTable.Get(7748);
 				long code = 0L;
 				if (result.Header != null && result.Header.Falures != null && result.Header.Falures.Length != 0)
 				{
@@ -549,10 +548,10 @@ namespace Pro.EditorQH360Enterprise.Services
 						text = result.Header.Falures[0].Mess;
 					}
 				}
-				AppRuntime.Current.Log.Print.Error(text);
+				Log.Print.Error(text);
 				return new Result<object>
 				{
-					Status = EResutStatus.Fail,
+					Status = EResutStatus.Failure,
 					Header = new ResutHeader
 					{
 						Falures = new ResutHeader.ResutFalure[1]
@@ -568,7 +567,7 @@ namespace Pro.EditorQH360Enterprise.Services
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7764), ex);
+				Log.Print.Error(StringTable.StringTable.Get(7764), ex);
 				return new Result<object>
 				{
 					Status = EResutStatus.Error,
@@ -598,7 +597,7 @@ namespace Pro.EditorQH360Enterprise.Services
 				}
 				if (result.Status == EResutStatus.Unauthorized)
 				{
-					AppRuntime.Current.Log.Print.Error(StringTable.Get(7380));
+					Log.Print.Error(StringTable.StringTable.Get(7380));
 					return new Result<object>
 					{
 						Status = EResutStatus.Unauthorized,
@@ -608,13 +607,13 @@ namespace Pro.EditorQH360Enterprise.Services
 							{
 								new ResutHeader.ResutFalure
 								{
-									Mess = StringTable.Get(7380)
+									Mess = StringTable.StringTable.Get(7380)
 								}
 							}
 						}
 					};
 				}
-				string text = StringTable.Get(7790);
+				string text = StringTable.StringTable.Get(7790);
 				long code = 0L;
 				// Unlike the other methods, this condition also requires a non-empty message, so a
 				// failure that carries a code but no message is returned with code 0 and the
@@ -627,10 +626,10 @@ namespace Pro.EditorQH360Enterprise.Services
 						text = result.Header.Falures[0].Mess;
 					}
 				}
-				AppRuntime.Current.Log.Print.Error(text);
+				Log.Print.Error(text);
 				return new Result<object>
 				{
-					Status = EResutStatus.Fail,
+					Status = EResutStatus.Failure,
 					Header = new ResutHeader
 					{
 						Falures = new ResutHeader.ResutFalure[1]
@@ -646,7 +645,7 @@ namespace Pro.EditorQH360Enterprise.Services
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7806), ex);
+				Log.Print.Error(StringTable.StringTable.Get(7806), ex);
 				return new Result<object>
 				{
 					Status = EResutStatus.Error,
@@ -686,7 +685,7 @@ namespace Pro.EditorQH360Enterprise.Services
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current.Log.Print.Error(StringTable.Get(7838), ex);
+				Log.Print.Error(StringTable.StringTable.Get(7838), ex);
 				return false;
 			}
 		}

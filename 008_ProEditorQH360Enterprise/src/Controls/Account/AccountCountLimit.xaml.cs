@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Pro.EditorQH360Enterprise.Manager;
 using System.Diagnostics;
 
 namespace Pro.EditorQH360Enterprise.Controls.Account
@@ -29,7 +28,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
         {
             try
             {
-                Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.直通车模拟器IMP, 6, "账户管理-添加限制", Privonex.Tracking.EDepth.First, "");
+                Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.直通车模拟器IMP, 6, "账户管理-添加限制", Privonex.Tracking.EDepth.Level1, "");
                 // AccTotal is the QH360 sub-account limit shown in the message; if reading it
                 // throws, the error is logged and the buttons are left without handlers.
                 int lCount = _info.GetPerByPT(Privonex.MainSDK.EPlatform.QH360).AccTotal;
@@ -50,7 +49,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
 
         private void Button_Add_Click(object sender, RoutedEventArgs e)
         {
-            Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.直通车模拟器IMP, 7, "账户管理-添加限制-立即提升", Privonex.Tracking.EDepth.First, "");
+            Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.直通车模拟器IMP, 7, "账户管理-添加限制-立即提升", Privonex.Tracking.EDepth.Level1, "");
             // Opens the upgrade page in the default browser, with the user name formatted into the
             // pay URL; the dialog stays open.
             System.Diagnostics.Process.Start(string.Format(Privonex.AdSDK.URL.sURL.PayURL, Privonex.MainSDK.SUser.SUserInfo.GetUName("001")));
