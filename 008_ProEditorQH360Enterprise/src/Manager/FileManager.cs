@@ -1,13 +1,6 @@
 using System;
 using System.IO;
 using System.Diagnostics;
-using System.Windows;
-using Privonex.MainSDK;
-using Pro.KERNAL.LOGGER;
-using Pro.QH360API;
-using Privonex.MainSDK.Models;
-using Pro.PlatformQH360;
-using Pro.QH360API.QueryParams;
 
 namespace Pro.EditorQH360Enterprise.Manager
 {
@@ -68,7 +61,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ILog.Print.Error("OpenOfficerQQ:", ex);
+                Log.Print.Error("OpenOfficerQQ:", ex);
             }
 
         }
@@ -95,7 +88,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ILog.Print.Error("OpenFilePath:", ex);
+                Log.Print.Error("OpenFilePath:", ex);
             }
 
         }
