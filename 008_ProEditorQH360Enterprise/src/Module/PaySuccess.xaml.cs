@@ -1,18 +1,5 @@
 using Pro.ExControls.Windows;
 using System;
-using System.Management;
-using System.Net.NetworkInformation;
-using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using Privonex.MainSDK;
-using Pro.Common;
-using Pro.Launcher.Comm;
-using Pro.PlatformQH360;
-using Pro.QH360API.Core;
-using Pro.QH360API.Model.Request;
-using Pro.QH360API.Model.Response;
-using Pro.QH360API.Service;
 
 namespace Pro.EditorQH360Enterprise.Module
 {
@@ -40,7 +27,7 @@ namespace Pro.EditorQH360Enterprise.Module
                 }
                 catch (Exception ex)
                 {
-                    Manager.MianManager.Main.Log.Print.Error("关闭了!!!!", ex);
+                    Log.Print.Error("关闭了!!!!", ex);
                 }
             };
         }
