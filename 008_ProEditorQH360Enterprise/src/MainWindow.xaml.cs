@@ -168,7 +168,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -206,12 +206,12 @@ namespace Pro.EditorQH360Enterprise
                         {
                             TrackingManager.Click(EModuleCode.点睛, 10000, "AppSettingDianjing", default(EDepth), result.Header.Falures[0].Mess);
                         }
-                        MLogConfig.Log.Print.Error("AppSettingDianjing");
+                        Log.Print.Error("AppSettingDianjing");
                     }
                 }
                 catch (Exception ex)
                 {
-                    MLogConfig.Log.Print.Error("AppSettingDianjing", ex);
+                    Log.Print.Error("AppSettingDianjing", ex);
                 }
 
                 UploadSetting uploadSetting = EditorSettingManager.LoadUploadSetting();
@@ -308,7 +308,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -338,7 +338,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("AccountGetInfoCallback", ex);
+                Log.Print.Error("AccountGetInfoCallback", ex);
             }
         }
 
@@ -389,7 +389,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -512,7 +512,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
                 Result<ResGetInfo> errorResult = new Result<ResGetInfo>();
                 errorResult.Status = EResutStatus.Error;
                 ResutHeader errorHeader = new ResutHeader();
@@ -544,7 +544,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("LoadingLogin", ex);
+                Log.Print.Error("LoadingLogin", ex);
                 InvokeHelper.Invoke(this, delegate ()
                 {
                     MessageDialog.Show("登录异常");
@@ -579,7 +579,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("Button_Support_Click", ex);
+                Log.Print.Error("Button_Support_Click", ex);
             }
         }
 
@@ -597,7 +597,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -677,7 +677,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("Window_Closing", ex);
+                Log.Print.Error("Window_Closing", ex);
             }
             finally
             {
@@ -709,7 +709,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("RefreshWindow", ex);
+                Log.Print.Error("RefreshWindow", ex);
             }
         }
 
@@ -745,7 +745,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -774,7 +774,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -793,7 +793,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
         private void Button_EditorAda_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -810,7 +810,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
 
         }
@@ -828,7 +828,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
 
         }
@@ -846,7 +846,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -868,7 +868,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("Button_Legal_Click", ex);
+                Log.Print.Error("Button_Legal_Click", ex);
             }
         }
 
@@ -892,7 +892,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("Button_AppStore_Click", ex);
+                Log.Print.Error("Button_AppStore_Click", ex);
             }
         }
 
@@ -925,7 +925,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("SystemMenu_Set_Change", ex);
+                Log.Print.Error("SystemMenu_Set_Change", ex);
             }
         }
         #endregion
@@ -988,7 +988,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("MenuItem_Exit_Click", ex);
+                Log.Print.Error("MenuItem_Exit_Click", ex);
             }
         }
 
@@ -1016,7 +1016,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("notifyIcon1Show", ex);
+                Log.Print.Error("notifyIcon1Show", ex);
             }
         }
         private void notifyIcon1_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -1053,7 +1053,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("RefreshUserInfo", ex);
+                Log.Print.Error("RefreshUserInfo", ex);
             }
             finally
             {
@@ -1084,7 +1084,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("初始化编辑器目录文件丢失", ex);
+                Log.Print.Error("初始化编辑器目录文件丢失", ex);
             }
         }
 
@@ -1107,7 +1107,7 @@ namespace Pro.EditorQH360Enterprise
                 }
                 catch (Exception ex)
                 {
-                    MLogConfig.Log.Print.Error("EditorSyncManager", ex);
+                    Log.Print.Error("EditorSyncManager", ex);
                 }
             });
         }
@@ -1150,7 +1150,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("QueryThread", ex);
+                Log.Print.Error("QueryThread", ex);
             }
         }
 
@@ -1199,7 +1199,7 @@ namespace Pro.EditorQH360Enterprise
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("QueryWw", ex);
+                Log.Print.Error("QueryWw", ex);
             }
         }
 
@@ -1226,7 +1226,7 @@ namespace Pro.EditorQH360Enterprise
                         // another attempt.
                         if (!FolderCompression.UncompressFile(AppDomain.CurrentDomain.BaseDirectory, cacheFile, true))
                         {
-                            MLogConfig.Log.Print.Error("本地存库 默认缓存完毕 但是删除文件错误");
+                            Log.Print.Error("本地存库 默认缓存完毕 但是删除文件错误");
                             return;
                         }
                         try
@@ -1235,19 +1235,19 @@ namespace Pro.EditorQH360Enterprise
                         }
                         catch (Exception deleteEx)
                         {
-                            MLogConfig.Log.Print.Error("本地存库 默认缓存完毕 但是删除文件错误", deleteEx);
+                            Log.Print.Error("本地存库 默认缓存完毕 但是删除文件错误", deleteEx);
                         }
                     }
                     catch (Exception uncompressEx)
                     {
-                        MLogConfig.Log.Print.Error("本地存库 默认缓存完毕 但是删除文件错误", uncompressEx);
+                        Log.Print.Error("本地存库 默认缓存完毕 但是删除文件错误", uncompressEx);
                         return;
                     }
                 }
             }
             catch (Exception ex)
             {
-                MLogConfig.Log.Print.Error("本地存库 默认缓存错误", ex);
+                Log.Print.Error("本地存库 默认缓存错误", ex);
             }
         }
     }

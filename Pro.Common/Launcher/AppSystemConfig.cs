@@ -24,8 +24,22 @@ namespace Pro.Launcher
             IniFileHelper _Ini = new IniFileHelper(SettingFile);
             return new AppBidSettingItem()
             {
-                IsRecordOperationLog = _Ini.ReadBool(Section, "IsRecordOperationLog", false)
+                IsRecordOperationLog = _Ini.ReadBool(Section, "IsRecordOperationLog", false),
+                TipsValue = _Ini.ReadBool(Section, "TipsValue", true),
+                MinimizeValue = _Ini.ReadBool(Section, "MinimizeValue", false),
+                ExitValue = _Ini.ReadBool(Section, "ExitValue", false)
             };
+        }
+
+        /// <summary>
+        /// 保存关闭方式设置
+        /// </summary>
+        public static void SetAppSetting(AppBidSettingItem aSetting)
+        {
+            IniFileHelper _Ini = new IniFileHelper(SettingFile);
+            _Ini.WriteString(Section, "TipsValue", aSetting.TipsValue.ToString());
+            _Ini.WriteString(Section, "MinimizeValue", aSetting.MinimizeValue.ToString());
+            _Ini.WriteString(Section, "ExitValue", aSetting.ExitValue.ToString());
         }
     }
 
@@ -38,5 +52,20 @@ namespace Pro.Launcher
         /// 是否记录操作日志
         /// </summary>
         public bool IsRecordOperationLog { get; set; }
+
+        /// <summary>
+        /// 关闭时是否提示
+        /// </summary>
+        public bool TipsValue { get; set; }
+
+        /// <summary>
+        /// 关闭时最小化到托盘
+        /// </summary>
+        public bool MinimizeValue { get; set; }
+
+        /// <summary>
+        /// 关闭时退出程序
+        /// </summary>
+        public bool ExitValue { get; set; }
     }
 }

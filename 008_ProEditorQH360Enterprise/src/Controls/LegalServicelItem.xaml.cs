@@ -213,7 +213,7 @@ namespace Pro.EditorQH360Enterprise.Controls
             {
                 // The exception is logged and swallowed so a bad catalogue entry leaves the card
                 // partly filled instead of escaping a UI event handler.
-                AppBase.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -316,7 +316,7 @@ namespace Pro.EditorQH360Enterprise.Controls
             {
                 // Failures from tracking or from opening the dialog are logged and swallowed, so a
                 // click never takes down the page.
-                AppBase.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
         /// <summary>
@@ -404,7 +404,7 @@ namespace Pro.EditorQH360Enterprise.Controls
             catch (Exception exp)
             {
                 // Any exception from tracking or from OpenLegalQQ ends up here and is only logged.
-                AppBase.Log.Print.Error("关闭窗口时异常：OpenLegalQQ:", exp);
+                Log.Print.Error("关闭窗口时异常：OpenLegalQQ:", exp);
             }
         }
 

@@ -94,7 +94,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error("", ex);
+                Log.Print.Error("", ex);
                 return false;
             }
         }
@@ -131,7 +131,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error("", ex);
+                Log.Print.Error("", ex);
             }
         }
         /// <summary>
@@ -152,7 +152,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
                 // An exception is reported as logged out, never as unknown.
                 return false;
             }
@@ -175,7 +175,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
         #endregion
@@ -476,7 +476,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error("", ex);
+                Log.Print.Error("", ex);
                 return new CheckLoginResult()
                 {
                     ResultType = LoginResultType.Error
@@ -683,7 +683,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error("", ex);
+                Log.Print.Error("", ex);
                 return new CheckLoginResult()
                 {
                     ResultType = LoginResultType.Error
@@ -815,7 +815,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error("", ex);
+                Log.Print.Error("", ex);
                 return new CheckLoginResult()
                 {
                     ResultType = LoginResultType.Error
@@ -880,7 +880,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                         _LoginResult_.Failures = new List<FailureItem>() {
                                     new FailureItem(){message = ex.Message }
                                 };
-                        ClientLog.Instance.Log.Print.Error(ex);
+                        Log.Print.Error(ex);
                     }
                 }, DispatcherPriority.Normal);
 
@@ -929,7 +929,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
 
                 _LoginResult.Message = ex.Message;
                 _LoginResult.Result = false;
@@ -972,7 +972,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                         _LoginResult_.Failures = new List<FailureItem>() {
                                     new FailureItem(){message = ex.Message }
                                 };
-                        ClientLog.Instance.Log.Print.Error(ex);
+                        Log.Print.Error(ex);
                     }
                 }, DispatcherPriority.Normal);
 
@@ -1028,7 +1028,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
 
                 _LoginResult.Message = ex.Message;
                 _LoginResult.Result = false;
@@ -1182,7 +1182,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
 
                 _Result.Status = ResultStatus.Error;
                 _Result.Failures = new List<FailureItem>();
@@ -1328,7 +1328,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
 
                 _Result.Status = ResultStatus.Error;
                 _Result.Failures = new List<FailureItem>();
@@ -1382,7 +1382,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                         {
                             // A picker that throws is logged and then handled like a cancel,
                             // because the result flag stays false.
-                            ClientLog.Instance.Log.Print.Error(ex);
+                            Log.Print.Error(ex);
                         }
                     }, DispatcherPriority.Normal);
 
@@ -1404,7 +1404,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
 
                 _Result.Status = ResultStatus.Error;
                 _Result.Failures = new List<FailureItem>();
@@ -1498,7 +1498,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
 
                 _LoginResult.Message = ex.Message;
                 _LoginResult.Result = false;
@@ -1615,7 +1615,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
 
                 _LoginResult.Message = ex.Message;
                 _LoginResult.Result = false;
@@ -1679,7 +1679,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error(ex);
+                Log.Print.Error(ex);
 
                 _LoginResult.Message = ex.Message;
                 _LoginResult.Result = false;
@@ -1712,7 +1712,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
+                Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
             }
         }
 
@@ -1763,13 +1763,13 @@ namespace Pro.EditorQH360Enterprise.Manager
                     }
                     catch (Exception ex)
                     {
-                        ClientLog.Instance.Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
+                        Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
                     }
                 });
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
+                Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
             }
         }
 
@@ -1801,7 +1801,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 }
                 catch (Exception ex)
                 {
-                    ClientLog.Instance.Log.Print.Error("", ex);
+                    Log.Print.Error("", ex);
                 }
             });
         }
@@ -1829,13 +1829,13 @@ namespace Pro.EditorQH360Enterprise.Manager
                     }
                     catch (Exception ex)
                     {
-                        ClientLog.Instance.Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
+                        Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
                     }
                 }), DispatcherPriority.Background);
             }
             catch (Exception ex)
             {
-                ClientLog.Instance.Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
+                Log.Print.Error("通知写入令牌至JAVA服务失败！", ex);
             }
         }
 

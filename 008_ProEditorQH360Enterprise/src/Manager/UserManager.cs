@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.IO;
 using System.Drawing;
 using System.Windows.Media.Imaging;
-using Pro.PlatformQH360;
 using Privonex.AdSDK.Model;
 using System.Windows.Threading;
 using Editor.Domain;
@@ -20,7 +19,6 @@ using Editor.BLL.EditorUser;
 using Pro.QH360API.Model.Response;
 using Editor.Domain.EditorUser;
 using Privonex.Tracking.model;
-using Privonex.MainSDK.Models.Req;
 using Privonex.MainSDK.Models.Soft;
 using ZXing;
 using System.Windows;
@@ -99,7 +97,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 result.Status = EResutStatus.Success;
                 return result;
             }
-            catch (Exception ex) { Log.Print.Error("初始化帐户异常", ex); return new Result<object>() { Status = EResutStatus.ErroProgram, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
+            catch (Exception ex) { Log.Print.Error("初始化帐户异常", ex); return new Result<object>() { Status = EResutStatus.Error, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
         }
         private static Result<List<ResGetAccList>> GetBindeds()
         {
@@ -230,7 +228,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 result.Status = EResutStatus.Success;
                 return result;
             }
-            catch (Exception ex) { Log.Print.Error("获取绑定帐户异", ex); return new Result<List<ResGetAccList>>() { Status = EResutStatus.ErroProgram, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
+            catch (Exception ex) { Log.Print.Error("获取绑定帐户异", ex); return new Result<List<ResGetAccList>>() { Status = EResutStatus.Error, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
 
         }
         private static Result<List<ResGetAccList>> GetLocalAccountBinded()
@@ -264,7 +262,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 result.Status = EResutStatus.Success;
                 return result;
             }
-            catch (Exception ex) { Log.Print.Error("获取绑定帐户异", ex); return new Result<List<ResGetAccList>>() { Status = EResutStatus.ErroProgram, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
+            catch (Exception ex) { Log.Print.Error("获取绑定帐户异", ex); return new Result<List<ResGetAccList>>() { Status = EResutStatus.Error, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
 
         }
         /// <summary>
@@ -350,7 +348,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 result.Status = EResutStatus.Success;
                 return result;
             }
-            catch (Exception ex) { Log.Print.Error("获取权限出现错误", ex); return new Result<object>() { Status = EResutStatus.ErroProgram, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
+            catch (Exception ex) { Log.Print.Error("获取权限出现错误", ex); return new Result<object>() { Status = EResutStatus.Error, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
         }
         /// <summary>
         /// 初始化用户信息
@@ -370,7 +368,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 result.Status = EResutStatus.Success;
                 return result;
             }
-            catch (Exception ex) { Log.Print.Error("获取权限出现错误", ex); return new Result<object>() { Status = EResutStatus.ErroProgram, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
+            catch (Exception ex) { Log.Print.Error("获取权限出现错误", ex); return new Result<object>() { Status = EResutStatus.Error, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } }; }
         }
         #region 初始化应用
         private static bool isToInitialization = false;
@@ -416,7 +414,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             catch (Exception ex)
             {
                 Log.Print.Error(ex);
-                return new Result<object>() { Status = EResutStatus.ErroProgram, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } };
+                return new Result<object>() { Status = EResutStatus.Error, Header = new ResutHeader() { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure() { Mess = ex.Message } } } };
             }
 
 
@@ -802,7 +800,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                     }
                 }
                 // The same ID list is sent under the older event code and the newer V2 code.
-                TrackingManager.Click(EModuleCode.Account, 10, Pro.Common.MyJson.SerializeObject(bindedCount), EDepth.Normal);
+                TrackingManager.Click(EModuleCode.Account, 10, Pro.Common.MyJson.SerializeObject(bindedCount), EDepth.DEPTH_0);
                 TrackingManager.ClickV2(EModuleCodeV2.Tool, 3001000, Pro.Common.MyJson.SerializeObject(bindedCount), "");
                 // Each group is reported twice: the serialized ID list and, under the next code,
                 // its count as text.

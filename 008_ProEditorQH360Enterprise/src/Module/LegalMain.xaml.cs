@@ -27,7 +27,7 @@ namespace Pro.EditorQH360Enterprise.Module
                 }
                 catch (Exception ex)
                 {
-                    MianManager.Main.Log.Print.Error(ex);
+                    Log.Print.Error(ex);
                 }
             };
         }

@@ -53,7 +53,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(CommonConstant.LogTrackingException, ex);
+                Log.Print.Error(CommonConstant.LogTrackingException, ex);
             }
         }
     }

@@ -35,7 +35,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -91,7 +91,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
 
         }
@@ -107,7 +107,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -119,7 +119,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -136,7 +136,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -151,7 +151,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error("ShowAddCustomerAccount", ex);
+                Log.Print.Error("ShowAddCustomerAccount", ex);
             }
         }
 
@@ -166,7 +166,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error("ShowAddCustomerAccount", ex);
+                Log.Print.Error("ShowAddCustomerAccount", ex);
             }
         }
 
@@ -181,7 +181,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
     }

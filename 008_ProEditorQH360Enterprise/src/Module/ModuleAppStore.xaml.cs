@@ -29,7 +29,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                MianManager.Main.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -56,7 +56,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                MianManager.Main.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
     }

@@ -61,12 +61,12 @@ namespace Pro.EditorQH360Enterprise.Module
                     if (permissionBid == null)
                     {
                         permissionBid = new PermissionBid();
-                        MianManager.Main.Log.Print.Error("在登陆返回用户权限信息中，没有获取指定产品模块的权限值 " + EProduct.Bidding);
+                        Log.Print.Error("在登陆返回用户权限信息中，没有获取指定产品模块的权限值 " + EProduct.Bidding);
                     }
                 }
                 else 
                 {
-                    MianManager.Main.Log.Print.Error("在登陆返回用户权限信息中，没有获取指定产品模块的权限值 " + EProduct.Bidding);
+                    Log.Print.Error("在登陆返回用户权限信息中，没有获取指定产品模块的权限值 " + EProduct.Bidding);
                 }
 
                 // Must run after the permissions are resolved, because the engine is seeded with
@@ -93,7 +93,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                MianManager.Main.Log.Print.Error("控件初始化失败", ex);
+                Log.Print.Error("控件初始化失败", ex);
             }
         }
 
@@ -110,7 +110,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                MianManager.Main.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 

@@ -96,7 +96,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -121,7 +121,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
     }

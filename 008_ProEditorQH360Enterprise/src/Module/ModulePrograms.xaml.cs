@@ -31,7 +31,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error("InitCloud", ex);
+                Log.Print.Error("InitCloud", ex);
             }
         }
     }

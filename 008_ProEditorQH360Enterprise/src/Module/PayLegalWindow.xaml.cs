@@ -160,7 +160,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error(ex);
+                Log.Print.Error(ex);
             }
             finally
             {
@@ -203,7 +203,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("错误：支付计时器异常", ex);
+                Log.Print.Error("错误：支付计时器异常", ex);
             }
             finally
             {
@@ -254,7 +254,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("支持完成查看详情异常", ex);
+                Log.Print.Error("支持完成查看详情异常", ex);
             }
         }
         /// <summary>
@@ -281,7 +281,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("联系客服异常", ex);
+                Log.Print.Error("联系客服异常", ex);
             }
         }
         /// <summary>
@@ -347,7 +347,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("", ex);
+                Log.Print.Error("", ex);
             }
         }
         /// <summary>
@@ -394,7 +394,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("点击查看详情异常", ex);
+                Log.Print.Error("点击查看详情异常", ex);
             }
         }
         #region 支付身份
@@ -431,7 +431,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("初始化支付窗口异常", ex);
+                Log.Print.Error("初始化支付窗口异常", ex);
             }
         }
         /// <summary>
@@ -450,7 +450,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("加载商品信息异常", ex);
+                Log.Print.Error("加载商品信息异常", ex);
             }
         }
         /// <summary>
@@ -478,7 +478,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("加载商品信息异常", ex);
+                Log.Print.Error("加载商品信息异常", ex);
             }
         }
         /// <summary>
@@ -551,7 +551,7 @@ namespace Pro.EditorQH360Enterprise.Module
                 }
                 catch (Exception ex)
                 {
-                    Editor.BLL.Common.LogManager.Print.Error("创建二维码线程异常", ex);
+                    Log.Print.Error("创建二维码线程异常", ex);
                 }
             }
         }
@@ -612,7 +612,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("检查付款状态失败！", ex);
+                Log.Print.Error("检查付款状态失败！", ex);
             }
         }
         /// <summary>
@@ -660,7 +660,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("创建二维码图片失败！", ex);
+                Log.Print.Error("创建二维码图片失败！", ex);
             }
         }
         /// <summary>
@@ -678,7 +678,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("更新二维码状态异常", ex);
+                Log.Print.Error("更新二维码状态异常", ex);
             }
         }
         /// <summary>
@@ -707,7 +707,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("更新二维码状态异常", ex);
+                Log.Print.Error("更新二维码状态异常", ex);
             }
         }
         /// <summary>
@@ -744,14 +744,14 @@ namespace Pro.EditorQH360Enterprise.Module
                         }
                         // A null result or an empty error text is logged as a timeout.
                         msg = string.IsNullOrEmpty(msg) ? "请求超时" : msg;
-                        Editor.BLL.Common.LogManager.Print.Error("创建二维码超时" + msg);
+                        Log.Print.Error("创建二维码超时" + msg);
                         Thread.Sleep(10);
                     }
                 }
             }
             catch (Exception e)
             {
-                Editor.BLL.Common.LogManager.Print.Error("提交支付数据失败！", e);
+                Log.Print.Error("提交支付数据失败！", e);
             }
             return ret;
         }
@@ -785,7 +785,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("更新提示信息失败！", ex);
+                Log.Print.Error("更新提示信息失败！", ex);
             }
         }
         /// <summary>
@@ -848,7 +848,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("显示二维码异常", ex);
+                Log.Print.Error("显示二维码异常", ex);
                 return false;
             }
         }
@@ -878,7 +878,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("关闭图片异常", ex);
+                Log.Print.Error("关闭图片异常", ex);
                 return null;
             }
         }
@@ -910,7 +910,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error(ex);
+                Log.Print.Error(ex);
             }
             return builder.ToString();
         }
@@ -936,7 +936,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("关闭窗口异常", ex);
+                Log.Print.Error("关闭窗口异常", ex);
             }
         }
         /// <summary>

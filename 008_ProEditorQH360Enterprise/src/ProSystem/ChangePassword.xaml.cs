@@ -59,7 +59,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                ConfigManager.Log.Print.Error("ChangePassword:Init", ex);
+                Log.Print.Error("ChangePassword:Init", ex);
             }
         }
 
@@ -173,7 +173,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
                     }
                     catch (Exception ex)
                     {
-                        ConfigManager.Log.Print.Error( "线程ChangePwd：", ex);
+                        Log.Print.Error( "线程ChangePwd：", ex);
                     }
                     finally
                     {
@@ -189,7 +189,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                ConfigManager.Log.Print.Error("BtnOk_Click", ex);
+                Log.Print.Error("BtnOk_Click", ex);
             }
         }
         private void Button_SendSMS_Click(object sender, RoutedEventArgs e)
@@ -223,7 +223,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
                     }
                     catch (Exception ex)
                     {
-                        ConfigManager.Log.Print.Error( "线程获取验证码：", ex);
+                        Log.Print.Error( "线程获取验证码：", ex);
                         Dispatcher.Invoke(new Action(() =>
                         {
                             Label_Error.Content = "获取验证码失败，请重试";
@@ -236,7 +236,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                ConfigManager.Log.Print.Error("BtnGetPhoneCode_Click", ex);
+                Log.Print.Error("BtnGetPhoneCode_Click", ex);
             }
         }
 
@@ -269,7 +269,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
                     }
                     else
                     {
-                        ConfigManager.Log.Print.Error("SendSms：ChangePwd:" + strPhone + " 返回空");
+                        Log.Print.Error("SendSms：ChangePwd:" + strPhone + " 返回空");
                         strError = "获取验证码失败，请重试";
                         return false;
                     }
@@ -290,11 +290,11 @@ namespace Pro.EditorQH360Enterprise.ProSystem
                         {
                             strError = "获取验证码失败，请重试";
                         }
-                        ConfigManager.Log.Print.Error("SendSms：ChangePwd:" + strPhone + ":" + info.Header.Falures[0].Code + ":" + info.Header.Falures[0].Mess);
+                        Log.Print.Error("SendSms：ChangePwd:" + strPhone + ":" + info.Header.Falures[0].Code + ":" + info.Header.Falures[0].Mess);
                     }
                     else
                     {
-                        ConfigManager.Log.Print.Error("SendSms：ChangePwd:" + strPhone + " 失败" + info.Status);
+                        Log.Print.Error("SendSms：ChangePwd:" + strPhone + " 失败" + info.Status);
                     }
                     return false;
                 }
@@ -303,7 +303,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             catch (Exception ex)
             {
                 strError = "获取验证码失败，请重试";
-                ConfigManager.Log.Print.Error("GetPhoneCode", ex);
+                Log.Print.Error("GetPhoneCode", ex);
                 return false;
             }
         }
@@ -339,11 +339,11 @@ namespace Pro.EditorQH360Enterprise.ProSystem
                 {
                     if (info.Header != null && info.Header.Falures != null && info.Header.Falures.Length > 0)
                     {
-                        ConfigManager.Log.Print.Error("ChangePwd:Phone:" + strPhone + ":" + info.Header.Falures[0].Code + ":" + info.Header.Falures[0].Mess);
+                        Log.Print.Error("ChangePwd:Phone:" + strPhone + ":" + info.Header.Falures[0].Code + ":" + info.Header.Falures[0].Mess);
                     }
                     else
                     {
-                        ConfigManager.Log.Print.Error("ChangePwd:Phone:" + strPhone);
+                        Log.Print.Error("ChangePwd:Phone:" + strPhone);
                     }
                     return false;
                 }
@@ -351,7 +351,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                ConfigManager.Log.Print.Error("ChangePwd", ex);
+                Log.Print.Error("ChangePwd", ex);
                 return false;
             }
         }

@@ -59,7 +59,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                ConfigManager.Log.Print.Error("Button_Update_Click", ex);
+                Log.Print.Error("Button_Update_Click", ex);
             }
         }
         /// <summary>
@@ -73,7 +73,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                ConfigManager.Log.Print.Error("Button_Online_Click", ex);
+                Log.Print.Error("Button_Online_Click", ex);
             }
         }
        /// <summary>

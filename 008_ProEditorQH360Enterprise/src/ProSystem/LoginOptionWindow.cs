@@ -74,7 +74,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("保存设置出现错误：", ex);
+                Log.Print.Error("保存设置出现错误：", ex);
             }
         }
         /// <summary>
@@ -112,7 +112,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("创建或删除开机启动快捷方式出现错误：", ex);
+                Log.Print.Error("创建或删除开机启动快捷方式出现错误：", ex);
             }
         }
         /// <summary>
@@ -175,7 +175,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("加载设置出现错误：", ex);
+                Log.Print.Error("加载设置出现错误：", ex);
             }
         }
     }

@@ -89,7 +89,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("加载设置出现错误：", ex);
+                Log.Print.Error("加载设置出现错误：", ex);
             }
         }
 
@@ -154,7 +154,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("保存设置出现错误：", ex);
+                Log.Print.Error("保存设置出现错误：", ex);
             }
         }
         /// <summary>
@@ -188,7 +188,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("创建或删除开机启动快捷方式出现错误：", ex);
+                Log.Print.Error("创建或删除开机启动快捷方式出现错误：", ex);
             }
         }
         /// <summary>

@@ -51,7 +51,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("保存设置出现错误：", ex);
+                Log.Print.Error("保存设置出现错误：", ex);
             }
         }
     }

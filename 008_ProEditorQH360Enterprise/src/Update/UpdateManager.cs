@@ -287,7 +287,7 @@ namespace Pro.EditorQH360Enterprise.Update
 
                 Privonex.MainSDK.Api.SoftService service = new SoftService();
                 var result = service.Config(new Privonex.MainSDK.Models.ReqConfig { t = _configName });
-                if (result.Status != Privonex.MainSDK.EResutStatus.Ok)
+                if (result.Status != Privonex.MainSDK.EResutStatus.Success)
                 {
                     Log.Print.Error("获取更新配置失败");
                 }

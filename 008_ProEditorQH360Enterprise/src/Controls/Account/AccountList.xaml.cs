@@ -83,7 +83,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("SetRecordCount", ex);
+                Log.Print.Error("SetRecordCount", ex);
             }
         }
 
@@ -113,7 +113,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("GridClearMateInfo", ex);
+                Log.Print.Error("GridClearMateInfo", ex);
             }
         }
         /// <summary>
@@ -131,7 +131,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
         /// <summary>
@@ -164,7 +164,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
         /// <summary>
@@ -181,7 +181,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error(ex);
+                Log.Print.Error(ex);
 
             }
         }
@@ -252,7 +252,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("VMForAccount_GridButtonClick", ex);
+                Log.Print.Error("VMForAccount_GridButtonClick", ex);
             }
         }
 
@@ -264,7 +264,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -306,7 +306,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -328,7 +328,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -442,7 +442,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("VMForAccountInit", ex);
+                Log.Print.Error("VMForAccountInit", ex);
             }
         }
 
@@ -505,7 +505,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("NeedLoadData", ex);
+                Log.Print.Error("NeedLoadData", ex);
             }
         }
 
@@ -623,7 +623,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("ReloadCommonAndRemark", ex);
+                Log.Print.Error("ReloadCommonAndRemark", ex);
             }
         }
 
@@ -681,7 +681,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("IsMatchSearch", ex);
+                Log.Print.Error("IsMatchSearch", ex);
                 return false;
             }
         }
@@ -712,7 +712,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("BindGridData", ex);
+                Log.Print.Error("BindGridData", ex);
             }
         }
 
@@ -742,7 +742,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Page_TabControl_Report_SelectionChanged", ex);
+                Log.Print.Error("Page_TabControl_Report_SelectionChanged", ex);
             }
         }
 
@@ -765,7 +765,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("AccountList_Loaded", ex);
+                Log.Print.Error("AccountList_Loaded", ex);
             }
         }
 
@@ -777,7 +777,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -789,7 +789,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
         }
 
@@ -836,7 +836,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_Remark_Click", ex);
+                Log.Print.Error("Button_Remark_Click", ex);
             }
         }
 
@@ -858,7 +858,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_Login_Click", ex);
+                Log.Print.Error("Button_Login_Click", ex);
             }
         }
         /// <summary>
@@ -876,7 +876,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_NewLogin_Click", ex);
+                Log.Print.Error("Button_NewLogin_Click", ex);
             }
         }
         /// <summary>
@@ -893,7 +893,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_Agent_Click", ex);
+                Log.Print.Error("Button_Agent_Click", ex);
             }
         }
         #endregion
@@ -963,7 +963,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                         }
                         catch (Exception ex)
                         {
-                            App.Model.Log.Print.Error(ex);
+                            Log.Print.Error(ex);
                         }
                         finally
                         {
@@ -984,7 +984,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("VMForAccount_DeleteAccount", ex);
+                Log.Print.Error("VMForAccount_DeleteAccount", ex);
             }
         }
         #endregion
@@ -1022,7 +1022,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_Relogin_Click", ex);
+                Log.Print.Error("Button_Relogin_Click", ex);
             }
         }
         #endregion
@@ -1091,14 +1091,14 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                                 }
                                 catch (Exception ex)
                                 {
-                                    App.Model.Log.Print.Error(ex);
+                                    Log.Print.Error(ex);
                                 }
                             }
                             System.Threading.Thread.Sleep(1);
                         }
                         catch (Exception ex)
                         {
-                            App.Model.Log.Print.Error(ex);
+                            Log.Print.Error(ex);
                         }
                         finally
                         {
@@ -1115,7 +1115,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_Refresh_Click", ex);
+                Log.Print.Error("Button_Refresh_Click", ex);
             }
         }
         #endregion
@@ -1156,7 +1156,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_SetCommon_Click", ex);
+                Log.Print.Error("Button_SetCommon_Click", ex);
             }
         }
         /// <summary>
@@ -1195,7 +1195,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_NotCommon_Click", ex);
+                Log.Print.Error("Button_NotCommon_Click", ex);
             }
         }
 
@@ -1274,7 +1274,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_Column_Click±£´æÉèÖÃÊ§°Ü", ex);
+                Log.Print.Error("Button_Column_Click±£´æÉèÖÃÊ§°Ü", ex);
             }
         }
         #endregion
@@ -1326,7 +1326,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_Report_Click", ex);
+                Log.Print.Error("Button_Report_Click", ex);
             }
 
         }
@@ -1480,7 +1480,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                         }
                         catch (Exception ex)
                         {
-                            App.Model.Log.Print.Error(ex);
+                            Log.Print.Error(ex);
                         }
                         finally
                         {
@@ -1501,7 +1501,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("ÕûÌåÊý¾Ýµ¼³öÊ§°Ü", ex);
+                Log.Print.Error("ÕûÌåÊý¾Ýµ¼³öÊ§°Ü", ex);
             }
         }
         private void Button_ExportDaily_Click(object sender, RoutedEventArgs e)
@@ -1791,7 +1791,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                         }
                         catch (Exception ex)
                         {
-                            App.Model.Log.Print.Error(ex);
+                            Log.Print.Error(ex);
                         }
                         finally
                         {
@@ -1810,7 +1810,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("ÕûÌåÊý¾Ýµ¼³öÊ§°Ü", ex);
+                Log.Print.Error("ÕûÌåÊý¾Ýµ¼³öÊ§°Ü", ex);
             }
         }
 
@@ -1838,7 +1838,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("Button_OperationLog_Click", ex);
+                Log.Print.Error("Button_OperationLog_Click", ex);
             }
         }
         #endregion
@@ -1897,7 +1897,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("GetDateRange", ex);
+                Log.Print.Error("GetDateRange", ex);
                 return null;
             }
         }
@@ -1927,7 +1927,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("GetSelectModel", ex);
+                Log.Print.Error("GetSelectModel", ex);
                 return null;
             }
         }
@@ -1951,7 +1951,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("HeartbeatUpdateQH360Data", ex);
+                Log.Print.Error("HeartbeatUpdateQH360Data", ex);
             }
         }
         /// <summary>
@@ -1983,7 +1983,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("HeartbeatUpdateQH360Data", ex);
+                Log.Print.Error("HeartbeatUpdateQH360Data", ex);
             }
         }
         /// <summary>
@@ -2102,7 +2102,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("HeartbeatUpdateQH360DataReport", ex);
+                Log.Print.Error("HeartbeatUpdateQH360DataReport", ex);
             }
         }
         /// <summary>
@@ -2150,7 +2150,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             catch (Exception ex)
             {
 
-                App.Model.Log.Print.Error("UpdateIsQH360DataRelevance", ex);
+                Log.Print.Error("UpdateIsQH360DataRelevance", ex);
             }
         }
 
@@ -2221,7 +2221,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                             }
                             catch (Exception ex)
                             {
-                                App.Model.Log.Print.Error("LoadAccountReport", ex);
+                                Log.Print.Error("LoadAccountReport", ex);
                             }
                             finally
                             {
@@ -2248,7 +2248,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("LoadAccountReport", ex);
+                Log.Print.Error("LoadAccountReport", ex);
             }
         }
 
@@ -2316,13 +2316,13 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                             }
                             catch (Exception ex)
                             {
-                                App.Model.Log.Print.Error("Button_Report_Click", ex);
+                                Log.Print.Error("Button_Report_Click", ex);
                             }
                         });
                     }
                     catch (Exception ex)
                     {
-                        App.Model.Log.Print.Error(ex);
+                        Log.Print.Error(ex);
                     }
                     finally
                     {
@@ -2468,7 +2468,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("UpdateAccounts", ex);
+                Log.Print.Error("UpdateAccounts", ex);
             }
         }
 
@@ -2505,7 +2505,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("RemoveAccounts", ex);
+                Log.Print.Error("RemoveAccounts", ex);
             }
         }
 
@@ -2530,7 +2530,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("UpdateAccount", ex);
+                Log.Print.Error("UpdateAccount", ex);
             }
         }
 
@@ -2560,7 +2560,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("UpdateAccountStatus", ex);
+                Log.Print.Error("UpdateAccountStatus", ex);
             }
         }
 
@@ -2588,7 +2588,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("UpdateAccount", ex);
+                Log.Print.Error("UpdateAccount", ex);
             }
         }
         #endregion
@@ -2662,13 +2662,13 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                     }
                     catch (Exception ex)
                     {
-                        App.Model.Log.Print.Error("ReloadIfNeeded_NeedReload", ex);
+                        Log.Print.Error("ReloadIfNeeded_NeedReload", ex);
                     }
                 }));
             }
             catch (Exception ex)
             {
-                App.Model.Log.Print.Error("ReloadIfNeeded", ex);
+                Log.Print.Error("ReloadIfNeeded", ex);
             }
         }
     }

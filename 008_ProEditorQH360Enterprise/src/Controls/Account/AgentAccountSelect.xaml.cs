@@ -101,7 +101,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             catch (Exception ex)
             {
 
-                Pro.Log.Print.Error("加载客户数据", ex);
+                Log.Print.Error("加载客户数据", ex);
             }
         }
 

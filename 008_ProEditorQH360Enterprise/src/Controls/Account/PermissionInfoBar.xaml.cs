@@ -33,7 +33,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error("Init Error", ex);
+                Log.Print.Error("Init Error", ex);
             }
         }
 
@@ -55,7 +55,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error("PermissionInfo Payment ERROR", ex);
+                Log.Print.Error("PermissionInfo Payment ERROR", ex);
             }
         }
 
@@ -69,7 +69,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error("PermissionInfo ViewDetail ERROR", ex);
+                Log.Print.Error("PermissionInfo ViewDetail ERROR", ex);
             }
         }
 
@@ -86,7 +86,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error("PermissionInfo link ERROR", ex);
+                Log.Print.Error("PermissionInfo link ERROR", ex);
             }
         }
 
@@ -115,7 +115,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error(ee);
+                Log.Print.Error(ee);
             }
         }
 
@@ -145,7 +145,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error("PermissionInfo ERROR", ee);
+                Log.Print.Error("PermissionInfo ERROR", ee);
             }
         }
     }

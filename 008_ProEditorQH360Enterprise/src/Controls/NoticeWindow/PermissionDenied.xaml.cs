@@ -70,7 +70,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                nLog.Log.Print.Error("错误日志", ex);
+                Log.Print.Error("错误日志", ex);
             }
         }
         private void OnContactClick(object sender, RoutedEventArgs e)
@@ -133,7 +133,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                nLog.Log.Print.Error($@"{GetType().FullName}.{nameof(OnClickPay)}=>", ex);
+                Log.Print.Error($@"{GetType().FullName}.{nameof(OnClickPay)}=>", ex);
             }
         }
 

@@ -91,7 +91,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("支付窗口初始化报错", ex);
+                Log.Print.Error("支付窗口初始化报错", ex);
             }
         }
         /// <summary>
@@ -109,7 +109,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("支付选项初始化报错", ex);
+                Log.Print.Error("支付选项初始化报错", ex);
             }
         }
         /// <summary>
@@ -179,7 +179,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                 }
                 catch (Exception ex)
                 {
-                    log.Print.Error("我的页面支付检查队列报错", ex);
+                    Log.Print.Error("我的页面支付检查队列报错", ex);
                 }
             }
         }
@@ -241,7 +241,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("我的页面支付检查状态报错", ex);
+                Log.Print.Error("我的页面支付检查状态报错", ex);
             }
         }
 
@@ -289,7 +289,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception e1)
             {
-                log.Print.Error("购买会员按钮界面关闭", e1);
+                Log.Print.Error("购买会员按钮界面关闭", e1);
             }
         }
         #endregion
@@ -314,7 +314,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                 }
                 catch (Exception ex)
                 {
-                    log.Print.Error("", ex);
+                    Log.Print.Error("", ex);
                 }
             });
         }
@@ -372,7 +372,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("", ex);
+                Log.Print.Error("", ex);
             }
         }
         /// <summary>
@@ -397,7 +397,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("", ex);
+                Log.Print.Error("", ex);
             }
         }
         /// <summary>
@@ -467,7 +467,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("生成二维码：报错", ex);
+                Log.Print.Error("生成二维码：报错", ex);
                 return false;
             }
             return true;
@@ -496,7 +496,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("Cbitmap2BitmapImage二维码报错", ex);
+                Log.Print.Error("Cbitmap2BitmapImage二维码报错", ex);
                 return null;
             }
         }
@@ -520,7 +520,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
             return result.ToString();
         }
@@ -554,7 +554,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("VIP支付状态检查总超时（10分钟）报错", ex);
+                Log.Print.Error("VIP支付状态检查总超时（10分钟）报错", ex);
             }
             finally
             {
@@ -662,7 +662,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("支付选项初始化报错", ex);
+                Log.Print.Error("支付选项初始化报错", ex);
             }
 
         }
@@ -718,7 +718,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("刷新VIP支付状态报错", ex);
+                Log.Print.Error("刷新VIP支付状态报错", ex);
             }
         }
         /// <summary>
@@ -747,7 +747,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("刷新VIP支付状态报错", ex);
+                Log.Print.Error("刷新VIP支付状态报错", ex);
             }
         }
         /// <summary>
@@ -780,7 +780,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error("显示支付状态报错", ex);
+                Log.Print.Error("显示支付状态报错", ex);
             }
         }
         /// <summary>
@@ -811,13 +811,13 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                         aError = paymentResult.GetFirstErroMsg();
                     if (string.IsNullOrEmpty(aError))
                         aError = "API_500";
-                    log.Print.Error("API_500:支付动作：报错" + aError);
+                    Log.Print.Error("API_500:支付动作：报错" + aError);
                     System.Threading.Thread.Sleep(10);
                 }
             }
             catch (Exception ex)
             {
-                log.Print.Error("支付动作：报错", ex);
+                Log.Print.Error("支付动作：报错", ex);
             }
             return paymentResult;
         }
@@ -876,7 +876,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
             }
             catch (Exception ex)
             {
-                log.Print.Error(ex);
+                Log.Print.Error(ex);
             }
             finally
             {

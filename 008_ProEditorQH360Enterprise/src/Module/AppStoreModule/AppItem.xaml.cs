@@ -249,7 +249,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 						}
 						catch (Exception ex)
 						{
-							Pro.Logging.Log.Print.Error("Button_DownLoad_Click", ex);
+							Log.Print.Error("Button_DownLoad_Click", ex);
 						}
 					}
 					else
@@ -286,7 +286,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("Button_DownLoad_Click", ex);
+				Log.Print.Error("Button_DownLoad_Click", ex);
 			}
 		}
 
@@ -302,7 +302,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("InvokeHelper.Invoke", ex);
+				Log.Print.Error("InvokeHelper.Invoke", ex);
 			}
 		}
 
@@ -340,7 +340,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 				{
 					Button_DownLoad.IsEnabled = true;
 				}));
-				Pro.Logging.Log.Print.Error("DownLoadApp", ex);
+				Log.Print.Error("DownLoadApp", ex);
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("InstallAppFile", ex);
+				Log.Print.Error("InstallAppFile", ex);
 			}
 		}
 
@@ -488,7 +488,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("DownLoadFile", ex);
+				Log.Print.Error("DownLoadFile", ex);
 				return false;
 			}
 			finally
@@ -534,7 +534,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("GetUserTemp", ex);
+				Log.Print.Error("GetUserTemp", ex);
 				return new List<MUserTemp>();
 			}
 		}
@@ -571,7 +571,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("GetMyLoginWebUrlDecr Error!" + ex.Message);
+				Log.Print.Error("GetMyLoginWebUrlDecr Error!" + ex.Message);
 				string myLoginWebUrl2 = MyJson.SerializeObject(new MPlatLoginInfo
 				{
 					un = "",
@@ -639,7 +639,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("OpenInnerWebProcess", ex);
+				Log.Print.Error("OpenInnerWebProcess", ex);
 				return false;
 			}
 		}
@@ -680,7 +680,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error(ex);
+				Log.Print.Error(ex);
 				return false;
 			}
 		}
@@ -719,7 +719,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("SendToRunningBrowser", ex);
+				Log.Print.Error("SendToRunningBrowser", ex);
 				return false;
 			}
 		}
@@ -821,7 +821,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("GetAppFullPath", ex);
+				Log.Print.Error("GetAppFullPath", ex);
 				return string.Empty;
 			}
 		}
@@ -864,7 +864,7 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 			}
 			catch (Exception ex)
 			{
-				Pro.Logging.Log.Print.Error("GetMyRegValue", ex);
+				Log.Print.Error("GetMyRegValue", ex);
 				return null;
 			}
 		}

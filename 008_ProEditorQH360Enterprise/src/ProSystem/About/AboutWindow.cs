@@ -140,7 +140,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem.About
 
                 catch (Exception ex)
                 {
-                    Pro.KERNAL.LOGGER.ILog.Print.Error("Load Error:", ex);
+                    Log.Print.Error("Load Error:", ex);
                 }
             };
         }

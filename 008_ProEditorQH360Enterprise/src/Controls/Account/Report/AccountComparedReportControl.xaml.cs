@@ -40,7 +40,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error("Init ERROR", ee);
+                Log.Print.Error("Init ERROR", ee);
             }
         }
 
@@ -63,7 +63,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error(ee);
+                Log.Print.Error(ee);
             }
             finally
             {
@@ -88,7 +88,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error(ee);
+                Log.Print.Error(ee);
             }
         }
         /// <summary>
@@ -113,7 +113,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error("AccountComparedReportControl Reload Error", ee);
+                Log.Print.Error("AccountComparedReportControl Reload Error", ee);
             }
         }
 
@@ -174,7 +174,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error("AccountComparedReportControl ToUpdateAccountReport ERROR", ex);
+                Log.Print.Error("AccountComparedReportControl ToUpdateAccountReport ERROR", ex);
             }
         }
     }

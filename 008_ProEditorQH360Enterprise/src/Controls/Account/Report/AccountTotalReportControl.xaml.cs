@@ -41,7 +41,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error("Init Error", ee);
+                Log.Print.Error("Init Error", ee);
             }
         }
 
@@ -64,7 +64,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error(ee);
+                Log.Print.Error(ee);
             }
             finally
             {
@@ -89,7 +89,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error(ee);
+                Log.Print.Error(ee);
             }
         }
 
@@ -114,7 +114,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error("AccountTotalReportControl Reload Error", ee);
+                Log.Print.Error("AccountTotalReportControl Reload Error", ee);
             }
         }
 
@@ -174,7 +174,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error("AccountXYSReportControl ToUpdateAccountReport ERROR", ex);
+                Log.Print.Error("AccountXYSReportControl ToUpdateAccountReport ERROR", ex);
             }
         }
     }
