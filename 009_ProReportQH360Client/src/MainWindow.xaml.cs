@@ -335,7 +335,7 @@ namespace Pro.ReportQH360Client
         {
             // The status starts as Failed, so any path that does not reach success reports
             // failure.
-            PlatLoading.ELoginUserStatus _ReturnStatus = PlatLoading.ELoginUserStatus.Failed;
+            PlatLoading.ELoginUserStatus _ReturnStatus = PlatLoading.ELoginUserStatus.Failure;
             try
             {
                 Result<ResGetInfo> iResult = InitializeLogon(UserManager.CurrrentUser);
@@ -344,7 +344,7 @@ namespace Pro.ReportQH360Client
                     InvokeHelper.Invoke(this, new System.Action(() =>
                     {
                         MessageDialog.Show("用户登录初始化失败!");
-                        _ReturnStatus = PlatLoading.ELoginUserStatus.Failed;
+                        _ReturnStatus = PlatLoading.ELoginUserStatus.Failure;
                     }));
                     return _ReturnStatus;
                 }
@@ -356,7 +356,7 @@ namespace Pro.ReportQH360Client
                 InvokeHelper.Invoke(this, new System.Action(() =>
                 {
                     MessageDialog.Show("用户登录初始化失败!");
-                    _ReturnStatus = PlatLoading.ELoginUserStatus.Failed;
+                    _ReturnStatus = PlatLoading.ELoginUserStatus.Failure;
                 }));
             }
             return _ReturnStatus;
