@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Pro.Common;
 using Pro.Common.FileHelper;
 
 namespace Pro.Launcher
@@ -27,19 +28,30 @@ namespace Pro.Launcher
                 IsRecordOperationLog = _Ini.ReadBool(Section, "IsRecordOperationLog", false),
                 TipsValue = _Ini.ReadBool(Section, "TipsValue", true),
                 MinimizeValue = _Ini.ReadBool(Section, "MinimizeValue", false),
-                ExitValue = _Ini.ReadBool(Section, "ExitValue", false)
+                ExitValue = _Ini.ReadBool(Section, "ExitValue", false),
+                IsAutoSystemStart = _Ini.ReadBool(Section, "IsAutoSystemStart", false),
+                IsAutoLogin = _Ini.ReadBool(Section, "IsAutoLogin", false),
+                IsRememberPWD = _Ini.ReadBool(Section, "IsRememberPWD", false),
+                IsProxyOpen = _Ini.ReadBool(Section, "IsProxyOpen", false),
+                SecurityProtocolType = MyConvert.ToInt(_Ini.ReadString(Section, "SecurityProtocolType", "3"))
             };
         }
 
         /// <summary>
-        /// 保存关闭方式设置
+        /// 保存设置
         /// </summary>
         public static void SetAppSetting(AppBidSettingItem aSetting)
         {
             IniFileHelper _Ini = new IniFileHelper(SettingFile);
+            _Ini.WriteString(Section, "IsRecordOperationLog", aSetting.IsRecordOperationLog.ToString());
             _Ini.WriteString(Section, "TipsValue", aSetting.TipsValue.ToString());
             _Ini.WriteString(Section, "MinimizeValue", aSetting.MinimizeValue.ToString());
             _Ini.WriteString(Section, "ExitValue", aSetting.ExitValue.ToString());
+            _Ini.WriteString(Section, "IsAutoSystemStart", aSetting.IsAutoSystemStart.ToString());
+            _Ini.WriteString(Section, "IsAutoLogin", aSetting.IsAutoLogin.ToString());
+            _Ini.WriteString(Section, "IsRememberPWD", aSetting.IsRememberPWD.ToString());
+            _Ini.WriteString(Section, "IsProxyOpen", aSetting.IsProxyOpen.ToString());
+            _Ini.WriteString(Section, "SecurityProtocolType", aSetting.SecurityProtocolType.ToString());
         }
     }
 
@@ -67,5 +79,20 @@ namespace Pro.Launcher
         /// 关闭时退出程序
         /// </summary>
         public bool ExitValue { get; set; }
+
+        /// <summary>开机启动</summary>
+        public bool IsAutoSystemStart { get; set; }
+
+        /// <summary>自动登录</summary>
+        public bool IsAutoLogin { get; set; }
+
+        /// <summary>记住密码</summary>
+        public bool IsRememberPWD { get; set; }
+
+        /// <summary>使用系统代理</summary>
+        public bool IsProxyOpen { get; set; }
+
+        /// <summary>安全协议（3 为系统默认）</summary>
+        public int SecurityProtocolType { get; set; } = 3;
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using Privonex.Tracking;
 using Privonex.Tracking.model;
-using log4net;
 using Pro.Common;
 using Pro.EditorQH360Enterprise.Controls;
 using Pro.EditorQH360Enterprise.Manager;

@@ -1,5 +1,4 @@
 using Pro.Common;
-using log4net;
 using Pro.Launcher;
 using System;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Windows.Controls;
-using System.Windows.Forms;
 using Pro.EditorQH360Enterprise.Config;
 
 namespace Pro.EditorQH360Enterprise.ProSystem

@@ -1,5 +1,4 @@
 using Pro.Common;
-using log4net;
 using Pro.Launcher;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,8 @@
 using Pro.Common;
-using log4net;
 using Pro.Launcher;
 using System;
 using System.Security.Cryptography;
 using System.Windows.Controls;
-using System.Windows.Forms;
 using Pro.EditorQH360Enterprise.Config;
 
 namespace Pro.EditorQH360Enterprise.ProSystem

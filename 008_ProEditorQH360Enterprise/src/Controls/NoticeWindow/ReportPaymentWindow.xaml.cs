@@ -5,7 +5,6 @@ using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Models;
 using Privonex.Tracking;
 using Privonex.Tracking.model;
-using log4net;
 using Pro.EditorQH360Enterprise.Common;
 using Pro.EditorQH360Enterprise.Manager;
 using Pro.ExControls.Windows;
