@@ -17,7 +17,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Editor.Domain;
 using Editor.Domain.Common;
-using FontAwesome.WPF;
 using Privonex.MainSDK;
 using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Models;

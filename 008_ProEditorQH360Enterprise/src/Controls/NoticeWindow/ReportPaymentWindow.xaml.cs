@@ -1,5 +1,4 @@
 using Editor.Domain.Common;
-using FontAwesome.WPF;
 using Privonex.MainSDK;
 using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Models;
