@@ -302,17 +302,17 @@ namespace Pro.EditorQH360Enterprise.Module
         /// <param name="e"></param>
         private void Image_Close_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007000L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007000L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             if (!ReturnResult)
             {
                 if (MessageDialog.Show("是否继续支付？", "支付窗口", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-                    Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007003L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+                    Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007003L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
                     TimeOutState();
                 }
                 else
                 {
-                    Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007002L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+                    Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007002L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
                 }
             }
             else
@@ -357,7 +357,7 @@ namespace Pro.EditorQH360Enterprise.Module
         /// <param name="e"></param>
         private void RadioButton_Price_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
-            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2003000L, "支付提示对话框.支付宝.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2003000L, "支付提示对话框.支付宝.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             CreateQRCodeV2();
         }
         /// <summary>
@@ -367,7 +367,7 @@ namespace Pro.EditorQH360Enterprise.Module
         /// <param name="e"></param>
         private void RadioButton_WX_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
-            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2005000L, "支付提示对话框.微信.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2005000L, "支付提示对话框.微信.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             CreateQRCodeV2();
         }
         /// <summary>
@@ -377,7 +377,7 @@ namespace Pro.EditorQH360Enterprise.Module
         /// <param name="e"></param>
         private void RadioButton_ZFB_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
-            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2006000L, "支付提示对话框.无需支付.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2006000L, "支付提示对话框.无需支付.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             CreateQRCodeV2();
         }
         /// <summary>
@@ -405,8 +405,8 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             try
             {
-                Privonex.Tracking.TrackingManager.ShowV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2001000L, sourceDesc, "", Privonex.Tracking.EDepth.One);
-                Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.支付, 176L, sourceDesc, Privonex.Tracking.EDepth.One, "");
+                Privonex.Tracking.TrackingManager.ShowV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2001000L, sourceDesc, "", Privonex.Tracking.EDepth.Level1);
+                Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.支付, 176L, sourceDesc, Privonex.Tracking.EDepth.Level1, "");
                 // Only one worker thread per window. All QR requests are serialized through
                 // _PaymentTaskQueue.
                 if (_ThreadCreatwQRCode == null)
@@ -585,7 +585,7 @@ namespace Pro.EditorQH360Enterprise.Module
                         {
                             MianManager.RefreshPermission();
                             _UpdateMessage("");
-                            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付登录, 2002001L, this.sourceDesc + "支付登录.微信支付完成.支付完成", "", Privonex.Tracking.EDepth.One);
+                            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付登录, 2002001L, this.sourceDesc + "支付登录.微信支付完成.支付完成", "", Privonex.Tracking.EDepth.Level1);
                             Editor.Domain.Common.InvokeHelper.Invoke(this, ShowPaySuccess, DispatcherPriority.Normal);
 
                             // ReturnResult is set before the countdown starts, so a close click
@@ -720,7 +720,7 @@ namespace Pro.EditorQH360Enterprise.Module
             // Starts as Failed, so if no attempt succeeds, or the service throws, the caller gets
             // a non-success result rather than null.
             Privonex.MainSDK.Result<Privonex.MainSDK.Models.ResUserPayment> ret = new Privonex.MainSDK.Result<Privonex.MainSDK.Models.ResUserPayment> 
-            { Status = Privonex.MainSDK.EResutStatus.Failed };
+            { Status = Privonex.MainSDK.EResutStatus.Failure };
             try
             {
                 Privonex.MainSDK.Api.UserService service = new Privonex.MainSDK.Api.UserService();
@@ -969,11 +969,11 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             if (RadioButton_WX.IsChecked == true)
             {
-                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2008000L, "支付提示对话框.微信支付成功.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2008000L, "支付提示对话框.微信支付成功.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             }
             else
             {
-                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2008000L, "支付提示对话框.支付宝支付成功.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2008000L, "支付提示对话框.支付宝支付成功.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             }
             Button_Refresh.Visibility = Visibility.Collapsed;
             Image_QRCode.Visibility = Visibility.Collapsed;

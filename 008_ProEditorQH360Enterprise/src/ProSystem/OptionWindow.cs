@@ -169,7 +169,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
                     // The path must match CheckAutoStart, or the checkbox will not reflect the
                     // shortcut.
                     string shortcut = Environment.GetFolderPath(Environment.SpecialFolder.Startup) + @"\" + ProductConfig.ProductName + ".lnk";
-                    Pro.Common.Helper.FileHelper.ShortCutHelper helper = new Common.Helper.FileHelper.ShortCutHelper();
+                    Pro.Common.Helper.FileHelper.ShortCutHelper helper = new Pro.Common.Helper.FileHelper.ShortCutHelper();
                     helper.Path = System.Windows.Forms.Application.ExecutablePath.ToString();
                     helper.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
                     helper.Arguments = "";

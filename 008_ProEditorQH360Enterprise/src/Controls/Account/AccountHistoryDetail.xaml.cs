@@ -77,7 +77,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 var lResult = Bll.Api.AccountAPI.AccountSrv.GetHistroyAccount();
                 // On a failed status or empty body the history grid stays empty and the Added and
                 // UnAdd labels are never set.
-                if (lResult.Status != Privonex.MainSDK.EResutStatus.成功 || lResult.Body == null)
+                if (lResult.Status != Privonex.MainSDK.EResutStatus.Success || lResult.Body == null)
                 {
                     Log.Print.Error("获取历史账户失败：" + lResult.Status);
                     return;

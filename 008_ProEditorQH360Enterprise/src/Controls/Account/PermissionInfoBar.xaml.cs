@@ -43,7 +43,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             {
                 // The tracking call shares the try block with the dialog, so if it throws, the
                 // payment window never opens.
-                TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.qh360enterprise_Bid, 1016000L, "", "", Privonex.Tracking.EDepth.未知);
+                TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.qh360enterprise_Bid, 1016000L, "", "", Privonex.Tracking.EDepth.DEPTH_0);
                 PaymentWindow paymentWindow = new PaymentWindow("账户信息") { Owner = MianManager.Main, WindowStartupLocation = WindowStartupLocation.CenterOwner };
                 paymentWindow.ShowDialog();
                 // This is read only after the modal dialog closes. PaymentComplate runs only when
@@ -63,7 +63,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
         {
             try
             {
-                TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.qh360enterprise_Bid, 1015000L, "", "", Privonex.Tracking.EDepth.未知);
+                TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.qh360enterprise_Bid, 1015000L, "", "", Privonex.Tracking.EDepth.DEPTH_0);
                 AccountHistoryDetail accountHistoryDetail = new AccountHistoryDetail() { Owner = MianManager.Main, WindowStartupLocation = WindowStartupLocation.CenterOwner };
                 accountHistoryDetail.ShowDialog();
             }
@@ -81,7 +81,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
         {
             try
             {
-                TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.qh360enterprise_Bid, 1014000L, "", "", Privonex.Tracking.EDepth.未知);
+                TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.qh360enterprise_Bid, 1014000L, "", "", Privonex.Tracking.EDepth.DEPTH_0);
                 System.Diagnostics.Process.Start("https://code.so.com/trialword");
             }
             catch (Exception ex)
@@ -99,8 +99,8 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             {
                 // Left slots = AccTotal - Acc. For example, 10 - 3 shows 7, while 5 - 8 would give
                 // -3 and is shown as 0.
-                int maxCount = UserManager.CurrrentUser.GetPerByPT(Privonex.MainSDK.EPlatform.qh360推广).AccTotal;
-                int count = UserManager.CurrrentUser.GetPerByPT(Privonex.MainSDK.EPlatform.qh360推广).Acc;
+                int maxCount = UserManager.CurrrentUser.GetPerByPT(Privonex.MainSDK.EPlatform.QH360).AccTotal;
+                int count = UserManager.CurrrentUser.GetPerByPT(Privonex.MainSDK.EPlatform.QH360).Acc;
                 int leftCount = maxCount - count;
                 if (leftCount <= 0) leftCount = 0;
                 // Marshals the label update onto the control's UI thread, so this method may be

@@ -179,7 +179,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                         goodsRequest.goodid = 117001;
 
                         var apiResult = userService.GetGoods(goodsRequest);
-                        if (apiResult.Status == EResutStatus.OK && apiResult.Body != null && apiResult.Body.Count > 0)
+                        if (apiResult.Status == EResutStatus.Success && apiResult.Body != null && apiResult.Body.Count > 0)
                         {
                             //关闭加载
                             ShowMessage("");
@@ -266,7 +266,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                             continue;
                         }
 
-                        if (apiResult.Status == EResutStatus.OK && apiResult.Body != null)
+                        if (apiResult.Status == EResutStatus.Success && apiResult.Body != null)
                         {
                             ResUserPayment obj = apiResult.Body;
                             if (paymentTask.TaskState != taskCode)
@@ -351,7 +351,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                         return;
                     }
 
-                    if (stateResult.Status == EResutStatus.OK)
+                    if (stateResult.Status == EResutStatus.Success)
                     {
                         if (a_PaymentState.TaskState == taskCode)
                         {
@@ -576,7 +576,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                 {
                     var timeout = RequestTimeout + (i * 1000);
                     apiResult = userService.Payment(aPaymentTask.Payment, timeout);
-                    if (apiResult != null && apiResult.Status == EResutStatus.OK)
+                    if (apiResult != null && apiResult.Status == EResutStatus.Success)
                     {
                         break;
                     }

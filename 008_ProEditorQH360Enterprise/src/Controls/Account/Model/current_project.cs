@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
-using Editor.Domain.EditorDB;
+using Report.Model.ReportDB;
 using Pro.EditorQH360Enterprise.Manager;
-using nyjeuVgTB7knf6ID5Y.kuLAFtkwvI0yY21YyF;
 
 namespace Pro.EditorQH360Enterprise.Controls.Account.Model
 {
@@ -233,7 +232,7 @@ namespace Pro.EditorQH360Enterprise.Common
             set
             {
                 name = value;
-                NotifyPropertyChanged(lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(6492));
+                NotifyPropertyChanged(StringTable.StringTable.Get(6492));
             }
         }
 
@@ -246,7 +245,7 @@ namespace Pro.EditorQH360Enterprise.Common
             set
             {
                 selectStatus = value;
-                NotifyPropertyChanged(lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(28476));
+                NotifyPropertyChanged(StringTable.StringTable.Get(28476));
             }
         }
 
@@ -259,7 +258,7 @@ namespace Pro.EditorQH360Enterprise.Common
             set
             {
                 proSelected = value;
-                NotifyPropertyChanged(lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(27508));
+                NotifyPropertyChanged(StringTable.StringTable.Get(27508));
             }
         }
 
@@ -348,7 +347,7 @@ namespace Pro.EditorQH360Enterprise.Common
                 // Created on first read if absent, so every access to this property may touch the
                 // disk, and a failure from Directory.CreateDirectory reaches the caller because
                 // nothing here catches it.
-                return EnsureDirectory(Path.Combine(ProgramPath, lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(6540)));
+                return EnsureDirectory(Path.Combine(ProgramPath, StringTable.StringTable.Get(6540)));
             }
         }
 
@@ -359,7 +358,7 @@ namespace Pro.EditorQH360Enterprise.Common
                 // Depends on UserDataBasePath, which the static constructor sets before any member
                 // of this class is used; assigning UserDataBasePath later moves where the temp
                 // folder is created.
-                return EnsureDirectory(Path.Combine(UserDataBasePath, lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(6550)));
+                return EnsureDirectory(Path.Combine(UserDataBasePath, StringTable.StringTable.Get(6550)));
             }
         }
 
@@ -367,7 +366,7 @@ namespace Pro.EditorQH360Enterprise.Common
         {
             try
             {
-                string url = lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(25532);
+                string url = StringTable.StringTable.Get(25532);
                 // Starts from the fallback address and only replaces it when the support list
                 // holds an entry whose group name matches, so a missing or empty list still opens
                 // a page.
@@ -376,7 +375,7 @@ namespace Pro.EditorQH360Enterprise.Common
                     // Find returns the first match only; a null gname in any entry throws inside
                     // the lambda and is caught below, so the fallback page is not opened in that
                     // case either.
-                    Privonex.MainSDK.Models.Soft.AboutData aboutData = UserManager.SoftAboutUs.Find((Privonex.MainSDK.Models.Soft.AboutData c) => c.gname.ToLower() == lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(6018));
+                    Privonex.MainSDK.Models.Soft.AboutData aboutData = UserManager.SoftAboutUs.Find((Privonex.MainSDK.Models.Soft.AboutData c) => c.gname.ToLower() == StringTable.StringTable.Get(6018));
                     if (aboutData != null && aboutData.list != null && aboutData.list.Count > 0)
                     {
                         // Only the first link of the matched group is used; later links are
@@ -388,7 +387,7 @@ namespace Pro.EditorQH360Enterprise.Common
             }
             catch (Exception ex)
             {
-                Log.Print.Error(lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(6672), ex);
+                Log.Print.Error(StringTable.StringTable.Get(6672), ex);
             }
         }
 
@@ -401,13 +400,13 @@ namespace Pro.EditorQH360Enterprise.Common
                 // throws and is logged instead of opening the fallback page.
                 if (text == string.Empty)
                 {
-                    text = lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(25532);
+                    text = StringTable.StringTable.Get(25532);
                 }
                 Process.Start(text);
             }
             catch (Exception ex)
             {
-                Log.Print.Error(lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(28504), ex);
+                Log.Print.Error(StringTable.StringTable.Get(28504), ex);
             }
         }
 
@@ -423,14 +422,14 @@ namespace Pro.EditorQH360Enterprise.Common
                 // A path containing the marker string is started without the Directory.Exists
                 // check, so it may be a file or another target the shell can open; anything else
                 // must be an existing folder or nothing happens.
-                if (strpath.IndexOf(lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(6006)) >= 0 || Directory.Exists(strpath))
+                if (strpath.IndexOf(StringTable.StringTable.Get(6006)) >= 0 || Directory.Exists(strpath))
                 {
                     Process.Start(strpath);
                 }
             }
             catch (Exception ex)
             {
-                Log.Print.Error(lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(6702), ex);
+                Log.Print.Error(StringTable.StringTable.Get(6702), ex);
             }
         }
 
@@ -452,7 +451,7 @@ namespace Pro.EditorQH360Enterprise.Common
         /// </summary>
         static OpenFileHelper()
         {
-            UserDataBasePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, lchRaQxYqlYwod7lrZ.fHUitIbsh8bSI7NdYZ.roocBpaYEx(1650));
+            UserDataBasePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.StringTable.Get(1650));
             ProgramPath = AppDomain.CurrentDomain.BaseDirectory;
         }
     }

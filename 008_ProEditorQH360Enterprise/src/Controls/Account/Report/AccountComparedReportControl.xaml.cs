@@ -17,7 +17,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
         /// lock_data guards dataS and dataSID, and Lock_Reload guards chart calls. The tick always
         /// takes lock_data before Lock_Reload, so keep that order anywhere both are held.
         /// </summary>
-        private object Lock_Reload = Common.MyTools.NewGuid(), lock_data = Common.MyTools.NewGuid();
+        private object Lock_Reload = Pro.Common.MyTools.NewGuid(), lock_data = Pro.Common.MyTools.NewGuid();
         private List<ResGetAccList> dataS = new List<ResGetAccList>();
         private List<long> dataSID = new List<long>();
         private System.Windows.Threading.DispatcherTimer timer = null;

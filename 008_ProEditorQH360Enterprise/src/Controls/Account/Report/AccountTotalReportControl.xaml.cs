@@ -18,7 +18,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
         /// tick nests Lock_Reload inside lock_data, so any new code holding both must use that
         /// order.
         /// </summary>
-        private object Lock_Reload = Common.MyTools.NewGuid(), lock_data = Common.MyTools.NewGuid();
+        private object Lock_Reload = Pro.Common.MyTools.NewGuid(), lock_data = Pro.Common.MyTools.NewGuid();
         private List<ResGetAccList> dataS = new List<ResGetAccList>();
         private List<long> dataSID = new List<long>();
         private System.Windows.Threading.DispatcherTimer timer = null;
