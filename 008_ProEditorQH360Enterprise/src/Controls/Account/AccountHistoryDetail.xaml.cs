@@ -74,7 +74,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
         {
             try
             {
-                var lResult = Bll.Api.AccountAPI.AccountSrv.GetHistroyAccount();
+                var lResult = Services.UserApiHelper.GetAccountHistory();
                 // On a failed status or empty body the history grid stays empty and the Added and
                 // UnAdd labels are never set.
                 if (lResult.Status != Privonex.MainSDK.EResutStatus.Success || lResult.Body == null)
