@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using Privonex.Tracking;
 using Privonex.Tracking.model;
-using log4net;
 using Pro.Common;
 using Pro.EditorQH360Enterprise.Controls;
 using Pro.EditorQH360Enterprise.Manager;
@@ -53,7 +52,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                JwDebug.Log.Print.Error(CommonConstant.LogTrackingException, ex);
+                Log.Print.Error(CommonConstant.LogTrackingException, ex);
             }
         }
     }

@@ -160,7 +160,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error(ex);
+                Log.Print.Error(ex);
             }
             finally
             {
@@ -203,7 +203,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("错误：支付计时器异常", ex);
+                Log.Print.Error("错误：支付计时器异常", ex);
             }
             finally
             {
@@ -254,7 +254,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("支持完成查看详情异常", ex);
+                Log.Print.Error("支持完成查看详情异常", ex);
             }
         }
         /// <summary>
@@ -281,7 +281,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("联系客服异常", ex);
+                Log.Print.Error("联系客服异常", ex);
             }
         }
         /// <summary>
@@ -302,17 +302,17 @@ namespace Pro.EditorQH360Enterprise.Module
         /// <param name="e"></param>
         private void Image_Close_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007000L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007000L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             if (!ReturnResult)
             {
                 if (MessageDialog.Show("是否继续支付？", "支付窗口", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-                    Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007003L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+                    Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007003L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
                     TimeOutState();
                 }
                 else
                 {
-                    Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007002L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+                    Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2007002L, "支付提示对话框.关闭.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
                 }
             }
             else
@@ -347,7 +347,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("", ex);
+                Log.Print.Error("", ex);
             }
         }
         /// <summary>
@@ -357,7 +357,7 @@ namespace Pro.EditorQH360Enterprise.Module
         /// <param name="e"></param>
         private void RadioButton_Price_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
-            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2003000L, "支付提示对话框.支付宝.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2003000L, "支付提示对话框.支付宝.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             CreateQRCodeV2();
         }
         /// <summary>
@@ -367,7 +367,7 @@ namespace Pro.EditorQH360Enterprise.Module
         /// <param name="e"></param>
         private void RadioButton_WX_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
-            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2005000L, "支付提示对话框.微信.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2005000L, "支付提示对话框.微信.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             CreateQRCodeV2();
         }
         /// <summary>
@@ -377,7 +377,7 @@ namespace Pro.EditorQH360Enterprise.Module
         /// <param name="e"></param>
         private void RadioButton_ZFB_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
-            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2006000L, "支付提示对话框.无需支付.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2006000L, "支付提示对话框.无需支付.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             CreateQRCodeV2();
         }
         /// <summary>
@@ -394,7 +394,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("点击查看详情异常", ex);
+                Log.Print.Error("点击查看详情异常", ex);
             }
         }
         #region 支付身份
@@ -405,8 +405,8 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             try
             {
-                Privonex.Tracking.TrackingManager.ShowV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2001000L, sourceDesc, "", Privonex.Tracking.EDepth.One);
-                Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.支付, 176L, sourceDesc, Privonex.Tracking.EDepth.One, "");
+                Privonex.Tracking.TrackingManager.ShowV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2001000L, sourceDesc, "", Privonex.Tracking.EDepth.Level1);
+                Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.支付, 176L, sourceDesc, Privonex.Tracking.EDepth.Level1, "");
                 // Only one worker thread per window. All QR requests are serialized through
                 // _PaymentTaskQueue.
                 if (_ThreadCreatwQRCode == null)
@@ -431,7 +431,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("初始化支付窗口异常", ex);
+                Log.Print.Error("初始化支付窗口异常", ex);
             }
         }
         /// <summary>
@@ -450,7 +450,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("加载商品信息异常", ex);
+                Log.Print.Error("加载商品信息异常", ex);
             }
         }
         /// <summary>
@@ -478,7 +478,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("加载商品信息异常", ex);
+                Log.Print.Error("加载商品信息异常", ex);
             }
         }
         /// <summary>
@@ -551,7 +551,7 @@ namespace Pro.EditorQH360Enterprise.Module
                 }
                 catch (Exception ex)
                 {
-                    Editor.BLL.Common.LogManager.Print.Error("创建二维码线程异常", ex);
+                    Log.Print.Error("创建二维码线程异常", ex);
                 }
             }
         }
@@ -585,7 +585,7 @@ namespace Pro.EditorQH360Enterprise.Module
                         {
                             MianManager.RefreshPermission();
                             _UpdateMessage("");
-                            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付登录, 2002001L, this.sourceDesc + "支付登录.微信支付完成.支付完成", "", Privonex.Tracking.EDepth.One);
+                            Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付登录, 2002001L, this.sourceDesc + "支付登录.微信支付完成.支付完成", "", Privonex.Tracking.EDepth.Level1);
                             Editor.Domain.Common.InvokeHelper.Invoke(this, ShowPaySuccess, DispatcherPriority.Normal);
 
                             // ReturnResult is set before the countdown starts, so a close click
@@ -612,7 +612,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("检查付款状态失败！", ex);
+                Log.Print.Error("检查付款状态失败！", ex);
             }
         }
         /// <summary>
@@ -660,7 +660,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("创建二维码图片失败！", ex);
+                Log.Print.Error("创建二维码图片失败！", ex);
             }
         }
         /// <summary>
@@ -678,7 +678,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("更新二维码状态异常", ex);
+                Log.Print.Error("更新二维码状态异常", ex);
             }
         }
         /// <summary>
@@ -707,7 +707,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("更新二维码状态异常", ex);
+                Log.Print.Error("更新二维码状态异常", ex);
             }
         }
         /// <summary>
@@ -720,7 +720,7 @@ namespace Pro.EditorQH360Enterprise.Module
             // Starts as Failed, so if no attempt succeeds, or the service throws, the caller gets
             // a non-success result rather than null.
             Privonex.MainSDK.Result<Privonex.MainSDK.Models.ResUserPayment> ret = new Privonex.MainSDK.Result<Privonex.MainSDK.Models.ResUserPayment> 
-            { Status = Privonex.MainSDK.EResutStatus.Failed };
+            { Status = Privonex.MainSDK.EResutStatus.Failure };
             try
             {
                 Privonex.MainSDK.Api.UserService service = new Privonex.MainSDK.Api.UserService();
@@ -744,14 +744,14 @@ namespace Pro.EditorQH360Enterprise.Module
                         }
                         // A null result or an empty error text is logged as a timeout.
                         msg = string.IsNullOrEmpty(msg) ? "请求超时" : msg;
-                        Editor.BLL.Common.LogManager.Print.Error("创建二维码超时" + msg);
+                        Log.Print.Error("创建二维码超时" + msg);
                         Thread.Sleep(10);
                     }
                 }
             }
             catch (Exception e)
             {
-                Editor.BLL.Common.LogManager.Print.Error("提交支付数据失败！", e);
+                Log.Print.Error("提交支付数据失败！", e);
             }
             return ret;
         }
@@ -785,7 +785,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("更新提示信息失败！", ex);
+                Log.Print.Error("更新提示信息失败！", ex);
             }
         }
         /// <summary>
@@ -848,7 +848,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("显示二维码异常", ex);
+                Log.Print.Error("显示二维码异常", ex);
                 return false;
             }
         }
@@ -878,7 +878,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("关闭图片异常", ex);
+                Log.Print.Error("关闭图片异常", ex);
                 return null;
             }
         }
@@ -910,7 +910,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error(ex);
+                Log.Print.Error(ex);
             }
             return builder.ToString();
         }
@@ -936,7 +936,7 @@ namespace Pro.EditorQH360Enterprise.Module
             }
             catch (Exception ex)
             {
-                Editor.BLL.Common.LogManager.Print.Error("关闭窗口异常", ex);
+                Log.Print.Error("关闭窗口异常", ex);
             }
         }
         /// <summary>
@@ -969,11 +969,11 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             if (RadioButton_WX.IsChecked == true)
             {
-                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2008000L, "支付提示对话框.微信支付成功.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2008000L, "支付提示对话框.微信支付成功.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             }
             else
             {
-                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2008000L, "支付提示对话框.支付宝支付成功.支付提示对话框", "", Privonex.Tracking.EDepth.One);
+                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.支付提示, 2008000L, "支付提示对话框.支付宝支付成功.支付提示对话框", "", Privonex.Tracking.EDepth.Level1);
             }
             Button_Refresh.Visibility = Visibility.Collapsed;
             Image_QRCode.Visibility = Visibility.Collapsed;

@@ -1,5 +1,4 @@
 using Pro.Common;
-using log4net;
 using Pro.Launcher;
 using System;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Windows.Controls;
-using System.Windows.Forms;
 using Pro.EditorQH360Enterprise.Config;
 
 namespace Pro.EditorQH360Enterprise.ProSystem
@@ -74,7 +72,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("保存设置出现错误：", ex);
+                Log.Print.Error("保存设置出现错误：", ex);
             }
         }
         /// <summary>
@@ -90,7 +88,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
                     // The path must match CheckAutoStart exactly, or the checkbox will not reflect
                     // the shortcut created here.
                     string shortcut = System.Environment.GetFolderPath(Environment.SpecialFolder.Startup) + @"\" + ProductConfig.ProductName + ".lnk";
-                    Pro.Common.Helper.FileHelper.ShortCutHelper helper = new Common.Helper.FileHelper.ShortCutHelper();
+                    Pro.Common.Helper.FileHelper.ShortCutHelper helper = new Pro.Common.Helper.FileHelper.ShortCutHelper();
                     helper.Path = System.Windows.Forms.Application.ExecutablePath.ToString();
                     helper.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
                     helper.Arguments = "";
@@ -112,7 +110,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("创建或删除开机启动快捷方式出现错误：", ex);
+                Log.Print.Error("创建或删除开机启动快捷方式出现错误：", ex);
             }
         }
         /// <summary>
@@ -175,7 +173,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("加载设置出现错误：", ex);
+                Log.Print.Error("加载设置出现错误：", ex);
             }
         }
     }

@@ -1,5 +1,4 @@
 using Pro.Common;
-using log4net;
 using Pro.Launcher;
 using System;
 using System.Collections.Generic;
@@ -89,7 +88,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("加载设置出现错误：", ex);
+                Log.Print.Error("加载设置出现错误：", ex);
             }
         }
 
@@ -154,7 +153,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("保存设置出现错误：", ex);
+                Log.Print.Error("保存设置出现错误：", ex);
             }
         }
         /// <summary>
@@ -170,7 +169,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
                     // The path must match CheckAutoStart, or the checkbox will not reflect the
                     // shortcut.
                     string shortcut = Environment.GetFolderPath(Environment.SpecialFolder.Startup) + @"\" + ProductConfig.ProductName + ".lnk";
-                    Pro.Common.Helper.FileHelper.ShortCutHelper helper = new Common.Helper.FileHelper.ShortCutHelper();
+                    Pro.Common.Helper.FileHelper.ShortCutHelper helper = new Pro.Common.Helper.FileHelper.ShortCutHelper();
                     helper.Path = System.Windows.Forms.Application.ExecutablePath.ToString();
                     helper.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
                     helper.Arguments = "";
@@ -188,7 +187,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("创建或删除开机启动快捷方式出现错误：", ex);
+                Log.Print.Error("创建或删除开机启动快捷方式出现错误：", ex);
             }
         }
         /// <summary>

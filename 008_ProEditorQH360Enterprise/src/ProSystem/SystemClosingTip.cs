@@ -1,10 +1,8 @@
 using Pro.Common;
-using log4net;
 using Pro.Launcher;
 using System;
 using System.Security.Cryptography;
 using System.Windows.Controls;
-using System.Windows.Forms;
 using Pro.EditorQH360Enterprise.Config;
 
 namespace Pro.EditorQH360Enterprise.ProSystem
@@ -51,7 +49,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             }
             catch (Exception ex)
             {
-                LogContext.Instance.Log.Print.Error("保存设置出现错误：", ex);
+                Log.Print.Error("保存设置出现错误：", ex);
             }
         }
     }

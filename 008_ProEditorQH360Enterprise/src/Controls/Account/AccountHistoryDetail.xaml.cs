@@ -74,10 +74,10 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
         {
             try
             {
-                var lResult = Bll.Api.AccountAPI.AccountSrv.GetHistroyAccount();
+                var lResult = Services.UserApiHelper.GetAccountHistory();
                 // On a failed status or empty body the history grid stays empty and the Added and
                 // UnAdd labels are never set.
-                if (lResult.Status != Privonex.MainSDK.EResutStatus.成功 || lResult.Body == null)
+                if (lResult.Status != Privonex.MainSDK.EResutStatus.Success || lResult.Body == null)
                 {
                     Log.Print.Error("获取历史账户失败：" + lResult.Status);
                     return;

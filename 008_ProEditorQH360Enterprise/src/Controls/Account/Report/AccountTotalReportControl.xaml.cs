@@ -18,7 +18,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
         /// tick nests Lock_Reload inside lock_data, so any new code holding both must use that
         /// order.
         /// </summary>
-        private object Lock_Reload = Common.MyTools.NewGuid(), lock_data = Common.MyTools.NewGuid();
+        private object Lock_Reload = Pro.Common.MyTools.NewGuid(), lock_data = Pro.Common.MyTools.NewGuid();
         private List<ResGetAccList> dataS = new List<ResGetAccList>();
         private List<long> dataSID = new List<long>();
         private System.Windows.Threading.DispatcherTimer timer = null;
@@ -41,7 +41,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error("Init Error", ee);
+                Log.Print.Error("Init Error", ee);
             }
         }
 
@@ -64,7 +64,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error(ee);
+                Log.Print.Error(ee);
             }
             finally
             {
@@ -89,7 +89,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error(ee);
+                Log.Print.Error(ee);
             }
         }
 
@@ -114,7 +114,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ee)
             {
-                Common.Log.Print.Error("AccountTotalReportControl Reload Error", ee);
+                Log.Print.Error("AccountTotalReportControl Reload Error", ee);
             }
         }
 
@@ -174,7 +174,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             }
             catch (Exception ex)
             {
-                Common.Log.Print.Error("AccountXYSReportControl ToUpdateAccountReport ERROR", ex);
+                Log.Print.Error("AccountXYSReportControl ToUpdateAccountReport ERROR", ex);
             }
         }
     }
