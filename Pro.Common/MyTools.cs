@@ -113,5 +113,13 @@ namespace Pro.Common
             }
             return _Size.ToString("0.##") + _Units[_Unit];
         }
+
+        /// <summary>
+        /// 重复标记：由判断重复的各字段值连成，值相同的行标记相同
+        /// </summary>
+        public static string GetRepeatTag(params string[] aValues)
+        {
+            return string.Join("\t", aValues);
+        }
     }
 }

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Editor.BLL.CheckRank;
 using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.EditorDB;
 using Newtonsoft.Json.Linq;
 using Privonex.MainSDK.Models;
 using Pro.Common;
@@ -34,6 +38,7 @@ namespace Enterprise.Tests
 
         public void Dispose()
         {
+            QueryActuality.ClearDictionary();
             AccountManager.GetAccountByID = null;
             Directory.Delete(this._Dir, true);
         }
@@ -85,6 +90,62 @@ namespace Enterprise.Tests
             // not placed: the position's own text on PC, nothing on mobile
             Assert.Equal("无", RankText("nowhere", PublicEnum.PC));
             Assert.Equal("", RankText("nowhere", PublicEnum.MOBILE));
+        }
+
+        private static TaskCommand Task()
+        {
+            return new TaskCommand() { Key = new DBKey() { DBType = EDBType.EditorDB, Key = AccID.ToString() } };
+        }
+
+        [Fact]
+        public void QueryPriceRank_GathersPricesAndBothRanksOfAStoredKeyword()
+        {
+            this.SeedKeyword(41, "roses", "{\"left\":{\"ranking\":1}}", "{\"right\":{\"ranking\":2}}");
+            AccountStore.Use(AccID, true, aData =>
+            {
+                JObject _Keyword = aData.List("keyword").Find(aItem => (long)aItem["id"] == 41);
+                _Keyword["pcLeftPrice"] = 2.5;
+                _Keyword["pcLowestPrice"] = 0.4;
+                return true;
+            });
+            TaskCommand _Task = Task();
+
+            Assert.True(QueryActuality.QueryPriceRank(_Task, _Task.Key, new List<MKeywordRank>() { new MKeywordRank() { KeywordId = 41, Keyword = "roses", Region = "北京" } }, EQueryType.QueryAll));
+
+            QueryResult _Result = QueryActuality.IDResultRankDit[41];
+            Assert.Equal("左1", _Result.ResultPC);
+            Assert.Equal("右2", _Result.ResultMobile);
+            Assert.True(_Result.PCStatus && _Result.MoStatus && _Result.PriceStatus);
+            Assert.Equal("北京", _Result.RankRegion);
+            Assert.Equal(2.5, _Result.MQueryPrice.PCLeftPrice);
+            // a price the platform does not give is taken as 0
+            Assert.Equal(0.0, _Result.MQueryPrice.PCLeftThreePrice);
+            Assert.Equal(0.4, _Result.MQueryPrice.PCLowestPrice);
+        }
+
+        [Fact]
+        public void QueryPriceRank_PCFailureIsRecordedUnderPCAndKeepsTheMobileRank()
+        {
+            this.SeedKeyword(42, "tulips", "{\"left\":{\"ranking\":1}}", "{\"left\":{\"ranking\":3}}");
+            // one call left today: the mobile query (first) is answered, the PC query is refused
+            AccountStore.Use(AccID, true, aData =>
+            {
+                aData.quotaDate = DateTime.Now.ToString("yyyy-MM-dd");
+                aData.quotaUsed = APIConfig.DailyQuota - 1;
+                return true;
+            });
+            TaskCommand _Task = Task();
+
+            QueryActuality.QueryPriceRank(_Task, _Task.Key, new List<MKeywordRank>() { new MKeywordRank() { KeywordId = 42, Keyword = "tulips" } }, EQueryType.QueryRank);
+
+            QueryResult _Result = QueryActuality.IDResultRankDit[42];
+            Assert.True(_Result.MoStatus);
+            Assert.Equal("左3", _Result.ResultMobile);
+            Assert.Null(_Result.MoErrormsg);
+            Assert.False(_Result.PCStatus);
+            Assert.NotNull(_Result.PCErrormsg);
+            Assert.Equal(_Result.PCErrormsg, QueryActuality.IDResultErrorDit[42].PCErrormsg);
+            Assert.Null(QueryActuality.IDResultErrorDit[42].MoErrormsg);
         }
     }
 }

@@ -119,5 +119,37 @@ namespace Enterprise.Tests
             Assert.Equal(0.15, _P1.RCtr, 6);
             Assert.Equal(0, _Plans.Find(aPlan => aPlan.UUID == 2).RClick);
         }
+
+        [Fact]
+        public void KeywordGetListFull_CarriesParentNamesBidsAndAveragePositions()
+        {
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, Name = "plan", Pause = EPause.pause, PriceRatio = 80 } });
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 10, PlanUUID = 1, Name = "group", Price = 1.5 } });
+            BKeyword.Insert(this._Conn, new List<MKeyword>() { new MKeyword() { UUID = 20, ID = 701, PlanUUID = 1, GroupUUID = 10, Word = "kw", Price = 2 } });
+            using (DbCommand _Replace = DalFactory.EditorDB.KeywordRpt.GetReplaceCommand(this._Conn))
+            {
+                foreach (MKeywordRpt _Row in new[]
+                {
+                    new MKeywordRpt() { ID = 701, ReportDate = new DateTime(2024, 5, 1), DeviceType = EDeviceType.PC, Click = 1, Impression = 10, Cost = 2, AvgPosition = 2 },
+                    new MKeywordRpt() { ID = 701, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC, Click = 1, Impression = 10, Cost = 2, AvgPosition = 4 },
+                })
+                {
+                    DalFactory.EditorDB.KeywordRpt.SetParameter(_Replace, _Row);
+                    _Replace.ExecuteNonQuery();
+                }
+            }
+            GridReportFilter _Filter = new GridReportFilter() { IsShowReport = true, StartDate = new DateTime(2024, 5, 1), EndDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC };
+
+            MKeyword _Keyword = BKeyword.GetListFull(this._Key, new List<long>() { 20 }, _Filter, new SqlColumn() { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName })[0];
+
+            Assert.Equal("plan", _Keyword.PName);
+            Assert.Equal(EPause.pause, _Keyword.PPause);
+            Assert.Equal("group", _Keyword.GName);
+            Assert.Equal(1.5, _Keyword.GPrice);
+            Assert.Equal(80, _Keyword.PPriceRatio);
+            Assert.Equal(1.6, _Keyword.MobilePrice, 6);
+            Assert.Equal(2, _Keyword.RClick);
+            Assert.Equal(3, _Keyword.RAvgPosition);
+        }
     }
 }
