@@ -57,6 +57,14 @@ namespace Editor.BLL.Factory
         }
 
         /// <summary>
+        /// 编辑器用户数据库的表
+        /// </summary>
+        public static class EditorUser
+        {
+            public static readonly Editor.DalInterface.EditorUser.IUser User = new Editor.DalSQLite.EditorUser.DUser();
+        }
+
+        /// <summary>
         /// 连接与读写锁
         /// </summary>
         public static class DBManager
