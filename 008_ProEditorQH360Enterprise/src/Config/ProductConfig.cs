@@ -2,7 +2,6 @@ using Privonex.MainSDK;
 using Privonex.MainSDK.Enums;
 using Pro.Common;
 using Pro.Launcher;
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;

@@ -12,16 +12,13 @@ using System.Threading.Tasks;
 using System.IO;
 using System.Drawing;
 using System.Windows.Media.Imaging;
-using Privonex.AdSDK.Model;
 using System.Windows.Threading;
-using Editor.Domain;
 using Editor.BLL.EditorUser;
 using Pro.QH360API.Model.Response;
-using Editor.Domain.EditorUser;
+using Pro.PlatformQH360;
 using Privonex.Tracking.model;
 using Privonex.MainSDK.Models.Soft;
 using ZXing;
-using System.Windows;
 namespace Pro.EditorQH360Enterprise.Manager
 {
     public class UserManager
