@@ -13,7 +13,6 @@ using System.IO;
 using System.Drawing;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Editor.BLL.EditorUser;
 using Pro.QH360API.Model.Response;
 using Pro.PlatformQH360;
 using Privonex.Tracking.model;

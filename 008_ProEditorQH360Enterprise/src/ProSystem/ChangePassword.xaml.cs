@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Threading;
 using System.Windows.Threading;
 using Privonex.MainSDK;

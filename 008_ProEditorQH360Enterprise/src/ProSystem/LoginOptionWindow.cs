@@ -3,7 +3,6 @@ using Pro.Launcher;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Security.Cryptography;
 using System.Windows.Controls;
 using Pro.EditorQH360Enterprise.Config;

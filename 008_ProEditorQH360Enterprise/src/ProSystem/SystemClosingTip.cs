@@ -1,7 +1,5 @@
-using Pro.Common;
 using Pro.Launcher;
 using System;
-using System.Security.Cryptography;
 using System.Windows.Controls;
 using Pro.EditorQH360Enterprise.Config;
 

@@ -1,7 +1,5 @@
 using System;
-using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using System.Diagnostics;
 
 namespace Pro.EditorQH360Enterprise.Controls.Account

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Documents;
 using Pro.EditorQH360Enterprise.Manager;
 using Privonex.MainSDK.Models;

@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Controls;
 namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
 {

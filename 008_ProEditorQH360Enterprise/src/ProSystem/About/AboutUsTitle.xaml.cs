@@ -2,7 +2,6 @@ using Pro.UtilHelper.Logs;
 using System;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using static Privonex.MainSDK.Models.Soft.AboutData;
 using Privonex.MainSDK.Models.Soft;
 
 namespace Pro.EditorQH360Enterprise.ProSystem.About
