@@ -12,6 +12,8 @@ namespace Editor.Domain.CommEnum
         [AttachBinderData("已开始")]
         Start,
         [AttachBinderData("已结束")]
-        End
+        End,
+        [AttachBinderData("已取消")]
+        Cancel
     }
 }

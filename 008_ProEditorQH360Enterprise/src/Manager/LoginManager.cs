@@ -1484,7 +1484,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                     // tells the account view the account is invalid.
                     SetLoginStatus(aAccountID, false);
                     _RUser.QH360Data.OnlineStatus = (int)ClientStatus.AuthFailure;
-                    SyncNotifyAccountStatus(_RUser.AccID, Editor.Domain.CommEnum.EOnlineStatus.AccountInvalid);
+                    SyncNotifyAccountStatus(_RUser.AccID, Editor.Domain.CommEnum.EOnlineStatus.TokenExpire);
                     if (_Response.Header.Falures != null
                     && _Response.Header.Falures.Length > 0)
                     {
@@ -1601,7 +1601,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                             {
                                 SetLoginStatus(item.AccID, false);
                                 item.QH360Data.OnlineStatus = (int)ClientStatus.AuthFailure;
-                                SyncNotifyAccountStatus(item.AccID, Editor.Domain.CommEnum.EOnlineStatus.AccountInvalid);
+                                SyncNotifyAccountStatus(item.AccID, Editor.Domain.CommEnum.EOnlineStatus.TokenExpire);
                             }
                         }
                     }

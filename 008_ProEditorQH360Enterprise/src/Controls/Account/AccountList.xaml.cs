@@ -1040,7 +1040,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 // A Refresh click while a refresh is running does not start another one. It only
                 // offers to cancel, and the worker checks the flag before each account, so the
                 // account in progress still finishes.
-                if (CRefreshStatus != ETaskStatus.None)
+                if (CRefreshStatus != ETaskStatus.NotStart)
                 {
                     if (MessageDialog.Show("ÊÇ·ñ¾ö¶¨È¡Ïûµ±Ç°²Ù×÷£¿", "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
@@ -1051,7 +1051,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 List<AccountItemViewModel> _SelectModels = GetSelectModel();
                 if (_SelectModels == null || _SelectModels.Count == 0)
                 {
-                    CRefreshStatus = ETaskStatus.None;
+                    CRefreshStatus = ETaskStatus.NotStart;
                     return;
                 }
 
@@ -1069,7 +1069,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                             // As with reports, the Loading state is set on the pool thread. The
                             // finally block resets it to None through the dispatcher, so the
                             // button is usable again even after an exception.
-                            CRefreshStatus = ETaskStatus.Loading;
+                            CRefreshStatus = ETaskStatus.Start;
                             System.Threading.Thread.Sleep(1);
                             foreach (AccountItemViewModel aSelect in _SelectModels)
                             {
@@ -1105,7 +1105,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
 
                             InvokeHelper.Invoke(Button_Refresh, () =>
                             {
-                                CRefreshStatus = ETaskStatus.None;
+                                CRefreshStatus = ETaskStatus.NotStart;
                                 TextBlock_Refresh_Default.Visibility = System.Windows.Visibility.Visible;
                                 TextBlock_Refresh_Count.Visibility = System.Windows.Visibility.Collapsed;
                             });
@@ -1286,7 +1286,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 Privonex.Tracking.TrackingManager.ClickV2(EModuleCodeV2.QH360, 1011000, "", "", Privonex.Tracking.EDepth.DEPTH_0);
                 // The same cancel-or-ignore rule as Refresh, keyed on CReportStatus. The dialog
                 // blocks the UI thread while the workers keep running.
-                if (CReportStatus != ETaskStatus.None)
+                if (CReportStatus != ETaskStatus.NotStart)
                 {
                     if (MessageDialog.Show("ÊÇ·ñ¾ö¶¨È¡Ïûµ±Ç°²Ù×÷£¿", "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
@@ -1317,7 +1317,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 {
                     // This resets CRefreshStatus even though the report path uses CReportStatus.
                     // CReportStatus is still None here, because nothing has started yet.
-                    CRefreshStatus = ETaskStatus.None;
+                    CRefreshStatus = ETaskStatus.NotStart;
                     return;
                 }
                 ReportDateRangeModel aReportDateRangeModel = aSelectReportDate.ReturnData;
@@ -2262,12 +2262,12 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
         {
             if (aSelectModels == null || aSelectModels.Count == 0)
             {
-                CRefreshStatus = ETaskStatus.None;
+                CRefreshStatus = ETaskStatus.NotStart;
                 return;
             }
             if (aReportDateRangeModel == null)
             {
-                CRefreshStatus = ETaskStatus.None;
+                CRefreshStatus = ETaskStatus.NotStart;
                 return;
             }
             int count = 0;
@@ -2283,7 +2283,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                         // The status is set inside the worker, not before it is queued. A second
                         // click in the short gap before the worker starts still sees None and
                         // starts a second load.
-                        CReportStatus = ETaskStatus.Loading;
+                        CReportStatus = ETaskStatus.Start;
                         // Each Parallel.ForEach body calls LoadAccountReport, which queues one
                         // more pool item and then spins. A large selection can therefore hold
                         // about two pool threads per row while it runs.
@@ -2331,7 +2331,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                         // chart toggle on and pushes the fresh data into both report tabs.
                         InvokeHelper.Invoke(Button_Report, () =>
                         {
-                            CReportStatus = ETaskStatus.None;
+                            CReportStatus = ETaskStatus.NotStart;
                             Button_BindLog.IsChecked = true;
                             TextBlock_Report_Default.Visibility = System.Windows.Visibility.Visible;
                             TextBlock_Report_Count.Visibility = System.Windows.Visibility.Collapsed;
