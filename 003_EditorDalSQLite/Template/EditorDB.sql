@@ -816,6 +816,12 @@ CREATE TABLE "JW_NegativeWord" (
     "Word" TEXT
 );
 
+-- 图片库：单元 ImageIDs 列中的图片ID与图片状态
+CREATE TABLE "JW_Image" (
+    "ID" INTEGER PRIMARY KEY,
+    "OnlineStatus" INTEGER
+);
+
 -- 编辑器报告（BEditorReport 写入，表格加载按日期与设备汇总），已下载日期记于 JW_LogRpt
 CREATE TABLE "JW_PlanRpt" (
     "ID" INTEGER,

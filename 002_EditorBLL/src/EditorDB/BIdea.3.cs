@@ -11,8 +11,6 @@ using Editor.Domain.Common;
 using Editor.Domain.Common.Report;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.SQL.Enum;
-using Editor.DalInterface.Basic;
-using Editor.DalInterface.EditorDB;
 using Editor.BLL.Factory;
 
 #endregion

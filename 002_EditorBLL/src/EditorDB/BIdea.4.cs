@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
@@ -11,13 +10,11 @@ using Editor.Domain.Common.Report;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
 
-using Editor.DalInterface.EditorDB;
 
-using Editor.DalSQLite;
 using Pro.Common;
 using Editor.BLL.Factory;
 using Editor.Domain.SQL.Enum;
-using Pro.QH360API.Model;
+using Bootstrap2;
 
 namespace Editor.BLL.EditorDB
 {
@@ -100,7 +97,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 // Any failure returns null instead of a partial list. Callers must tell null (an
                 // error) apart from an empty list (no input).
                 return null;
@@ -131,12 +128,12 @@ namespace Editor.BLL.EditorDB
                 
                 // The account ID becomes the key that selects the PC database for that account.
                 DBKey aKey = new DBKey();
-                aKey.DBType = EDBType.PC;
+                aKey.DBType = EDBType.EditorDB;
                 aKey.Key =accountID.ToString();
 
                
                 List<SqlWhere> aWheres = new List<SqlWhere>();
-                SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Idea.FieldID, ID);
+                SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.ID, ID);
                 aWheres.Add(aWhereEqual);
 
                 // Only the first matching row is copied. The idea ID is the filter, so at most one
@@ -156,7 +153,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 // An error yields null, the same result as "not found", so callers cannot tell the
                 // two apart.
                 aMC = null;
@@ -315,7 +312,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 // A failure on any row discards every row read so far and returns null.
                 return null;
             }
@@ -345,12 +342,12 @@ namespace Editor.BLL.EditorDB
                 // list returns an empty result before any query is built.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Idea.FieldID, aUUIDs[0]);
+                    SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.UUID, aUUIDs[0]);
                     aWheres.Add(aWhereEqual);
                 }
                 else
                 {
-                    SqlWhere aWhereContain = ideaDal.GetWhereContain(ESqlConnectionSign.AND, JW_Idea.FieldID, aUUIDs);
+                    SqlWhere aWhereContain = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, aUUIDs);
                     aWheres.Add(aWhereContain);
                 }
                 // The column filter is passed through unchanged. Column names must carry the table
@@ -359,7 +356,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return null;
             }
         }
@@ -485,12 +482,12 @@ namespace Editor.BLL.EditorDB
 
                             // The report columns follow the same pattern. DBNull, meaning no
                             // report rows in the range, leaves the figure at its default.
-                            o = aReader["ACtr"];
+                            o = aReader[DBName.FN_RCtr];
                             if (o != DBNull.Value)
                             {
                                 aM.RCtr = MyConvert.ToDouble(o);
                             }
-                            o = aReader["AImpression"];
+                            o = aReader[DBName.FN_RImpression];
                             if (o != DBNull.Value)
                             {
                                 // AImpression and AClick are cast directly to Int64. A column that
@@ -498,17 +495,17 @@ namespace Editor.BLL.EditorDB
                                 // fields read through MyConvert.
                                 aM.RImpression = (Int64)o;
                             }
-                            o = aReader["AClick"];
+                            o = aReader[DBName.FN_RClick];
                             if (o != DBNull.Value)
                             {
                                 aM.RClick = (Int64)o;
                             }
-                            o = aReader["AAvgClickPrice"];
+                            o = aReader[DBName.FN_RCpc];
                             if (o != DBNull.Value)
                             {
                                 aM.RCpc = MyConvert.ToDouble(o);
                             }
-                            o = aReader["ACost"];
+                            o = aReader[DBName.FN_RCost];
                             if (o != DBNull.Value)
                             {
                                 aM.RCost = MyConvert.ToDouble(o);
@@ -523,7 +520,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return null;
             }
         }
@@ -551,19 +548,19 @@ namespace Editor.BLL.EditorDB
                 // included. An empty ID list never reaches the report filter.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Idea.FieldID, aUUIDs[0]);
+                    SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.UUID, aUUIDs[0]);
                     aWheres.Add(aWhereEqual);
                 }
                 else
                 {
-                    SqlWhere aWhereContain = ideaDal.GetWhereContain(ESqlConnectionSign.AND, JW_Idea.FieldID, aUUIDs);
+                    SqlWhere aWhereContain = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, aUUIDs);
                     aWheres.Add(aWhereContain);
                 }
                 return BIdea.GetListFull(aKey, aWheres, aRecordReportFilter, null, null, aColumns);
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return null;
             }
         }
@@ -595,7 +592,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
         #endregion
@@ -607,7 +604,7 @@ namespace Editor.BLL.EditorDB
         /// <para>BIdea.GetDataReaderUnion(DBKey.MyDB, SqlWhere, null, null, new TestCallBack());</para>
         /// <para>在TestCallBack类中实现IDbDataReaderCallBack接口需要覆盖的方法DoCallback</para>>
         /// <para>对其中aDbDataReader作逐条处理</para>
-        /// <para>举例：SqlWhere = new List<SqlWhere> { ideaDal.GetWhereLikeStr(ESqlConnectionSign.AND, JW_Idea0.FieldName, txtName.Text, true) }; </para>
+        /// <para>举例：SqlWhere = new List<SqlWhere> { ideaDal.GetWhereLikeStr(ESqlConnectionSign.And, JW_Idea0.FieldName, txtName.Text, true) }; </para>
         /// </summary>
         /// <param name="aKey">数据库连接参数</param>
         /// <param name="aWheres">筛选条件</param>
@@ -627,7 +624,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
         #endregion
@@ -639,7 +636,7 @@ namespace Editor.BLL.EditorDB
         /// <para>BIdea.GetDataReaderFull(DBKey.MyDB, SqlWhere, null, null, new TestCallBack());</para>
         /// <para>在TestCallBack类中实现IDbDataReaderCallBack接口需要覆盖的方法DoCallback</para>>
         /// <para>对其中aDbDataReader作逐条处理</para>
-        /// <para>举例：SqlWhere = new List<SqlWhere> { ideaDal.GetWhereLikeStr(ESqlConnectionSign.AND, JW_Idea0.FieldName, txtName.Text, true) }; </para>
+        /// <para>举例：SqlWhere = new List<SqlWhere> { ideaDal.GetWhereLikeStr(ESqlConnectionSign.And, JW_Idea0.FieldName, txtName.Text, true) }; </para>
         /// </summary>
         /// <param name="aKey">数据库连接参数</param>
         /// <param name="aWheres">筛选条件</param>
@@ -661,7 +658,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
         #endregion
@@ -687,7 +684,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return null;
             }
         }
@@ -714,13 +711,13 @@ namespace Editor.BLL.EditorDB
                 try
                 {
                     List<SqlWhere> aWheres = new List<SqlWhere>();
-                    SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Idea.FieldRepeat, aRepeat);
+                    SqlWhere aWhereEqual = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.Repeat, aRepeat);
                     aWheres.Add(aWhereEqual);
 
-                    SqlWhere aW1 = ideaDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Idea.FieldUnitUUID, aPlanUuid);
+                    SqlWhere aW1 = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.PlanUUID, aPlanUuid);
                     aWheres.Add(aW1);
 
-                    SqlWhere aW2 = ideaDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Idea.FieldGroupUUID, aGroupUuid);
+                    SqlWhere aW2 = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.GroupUUID, aGroupUuid);
                     aWheres.Add(aW2);
 
                     List<SqlColumn> aSqlColumnList = new List<SqlColumn>();
@@ -763,13 +760,13 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception e)
                 {
-                    StaticLog.Print.Error(e);
+                    ServiceLocator.GetLogParent().Print.Error(e);
                     return null;
                 }
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return null;
             }
         }
@@ -798,7 +795,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                StaticLog.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
         #endregion

@@ -101,7 +101,8 @@ namespace Editor.DalSQLite.Basic
 
         /// <summary>
         /// 带上级名称的查询：计划名 PName、计划暂停 PPause（有 PlanUUID 列的表），
-        /// 单元名 GName、单元暂停 GPause（有 GroupUUID 列的表）；其余同 GetSelectCommand
+        /// 单元名 GName、单元暂停 GPause（有 GroupUUID 列的表），创意另有单元的图片ID IImages 与图片数
+        /// IGImages、IGPCImages、IGMobileImages；其余同 GetSelectCommand
         /// </summary>
         public DbCommand GetSelectUnionCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns)
         {
@@ -177,6 +178,11 @@ namespace Editor.DalSQLite.Basic
             {
                 _Sql.Append(", g.\"Name\" AS GName, g.\"Pause\" AS GPause");
                 aExtra.AddRange(new string[] { "GName", "GPause" });
+            }
+            if (_TableName == "JW_Idea")
+            {
+                _Sql.Append(", g.\"ImageIDs\" AS IImages, g.\"ImageCounts\" AS IGImages, g.\"ImagePCCount\" AS IGPCImages, g.\"ImageMobileCount\" AS IGMobileImages");
+                aExtra.AddRange(new string[] { "IImages", "IGImages", "IGPCImages", "IGMobileImages" });
             }
             if (this.HasBid)
             {
