@@ -151,5 +151,62 @@ namespace Enterprise.Tests
             Assert.Equal(2, _Keyword.RClick);
             Assert.Equal(3, _Keyword.RAvgPosition);
         }
+
+        [Fact]
+        public void IdeaGridLoadData_CarriesParentNamesGroupImagesAndReportFigures()
+        {
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, Name = "plan", Pause = EPause.pause } });
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 10, PlanUUID = 1, Name = "group", ImageIDs = "[7]", ImageCounts = 3, ImagePCCount = 2 } });
+            BIdea.Insert(this._Conn, new List<MIdea>() { new MIdea() { UUID = 20, ID = 801, PlanUUID = 1, GroupUUID = 10, Title = "t20" }, new MIdea() { UUID = 21, ID = 802, PlanUUID = 1, GroupUUID = 10, Title = "t21" } });
+            using (DbCommand _Image = this._Conn.CreateCommand())
+            {
+                _Image.CommandText = "INSERT INTO JW_Image (ID, OnlineStatus) VALUES (7, " + (int)EOnlineStatus.TokenExpire + ")";
+                _Image.ExecuteNonQuery();
+            }
+            using (DbCommand _Replace = DalFactory.EditorDB.IdeaRpt.GetReplaceCommand(this._Conn))
+            {
+                DalFactory.EditorDB.IdeaRpt.SetParameter(_Replace, new MIdeaRpt() { ID = 801, ReportDate = new DateTime(2024, 5, 1), DeviceType = EDeviceType.PC, Click = 2, Impression = 10, Cost = 3 });
+                _Replace.ExecuteNonQuery();
+            }
+            GridReportFilter _Filter = new GridReportFilter() { IsShowReport = true, StartDate = new DateTime(2024, 5, 1), EndDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC };
+
+            List<object> _Rows = BIdea.GridLoadData(this._Key, new List<long>() { 21, 20 }, _Filter, new SqlColumn[] { new SqlColumn() { ColumnName = JW_Idea.UUID, TableName = JW_Idea.TableName } });
+
+            Assert.Equal(new long[] { 21, 20 }, _Rows.ConvertAll(aRow => ((MIdea)aRow).UUID));
+            MIdea _Idea = (MIdea)_Rows[1];
+            Assert.Equal("plan", _Idea.PName);
+            Assert.Equal(EPause.pause, _Idea.PPause);
+            Assert.Equal("group", _Idea.GName);
+            Assert.Equal("0 / 3", _Idea.VGroupImages);
+            Assert.Equal("2", _Idea.VGroupPCImages);
+            Assert.Equal("登录授权过期", _Idea.VImageState);
+            Assert.Equal(2, _Idea.RClick);
+            Assert.Equal(10, _Idea.RImpression);
+            Assert.Equal(1.5, _Idea.RCpc);
+            Assert.Equal(0, ((MIdea)_Rows[0]).RClick);
+        }
+
+        [Fact]
+        public void SublinkGridLoadData_CarriesParentNamesAndReportFigures()
+        {
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, Name = "plan" } });
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 10, PlanUUID = 1, Name = "group", Pause = EPause.pause } });
+            BSublink.Insert(this._Conn, new List<MSublink>() { new MSublink() { UUID = 30, ID = 901, PlanUUID = 1, GroupUUID = 10, Desc = "s30" } });
+            using (DbCommand _Replace = DalFactory.EditorDB.SublinkRpt.GetReplaceCommand(this._Conn))
+            {
+                DalFactory.EditorDB.SublinkRpt.SetParameter(_Replace, new MSublinkRpt() { ID = 901, ReportDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.Mobile, Click = 1, Impression = 4, Cost = 2 });
+                _Replace.ExecuteNonQuery();
+            }
+            GridReportFilter _Filter = new GridReportFilter() { IsShowReport = true, StartDate = new DateTime(2024, 5, 1), EndDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.All };
+
+            MSublink _Sublink = (MSublink)BSublink.GridLoadData(this._Key, new List<long>() { 30 }, _Filter, new SqlColumn[] { new SqlColumn() { ColumnName = JW_Sublink.UUID, TableName = JW_Sublink.TableName }, new SqlColumn() { ColumnName = JW_Sublink.Desc, TableName = JW_Sublink.TableName } })[0];
+
+            Assert.Equal("s30", _Sublink.Desc);
+            Assert.Equal("plan", _Sublink.PName);
+            Assert.Equal("group", _Sublink.GName);
+            Assert.Equal(EPause.pause, _Sublink.GPause);
+            Assert.Equal(1, _Sublink.RClick);
+            Assert.Equal(0.25, _Sublink.RCtr, 6);
+        }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.OleDb;
 using Editor.Domain.EditorDB;
-using Editor.DalInterface.EditorDB;
 using System.Data.Common;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.SQL.Enum;
