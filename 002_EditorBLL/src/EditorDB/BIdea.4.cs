@@ -604,7 +604,7 @@ namespace Editor.BLL.EditorDB
         /// <para>BIdea.GetDataReaderUnion(DBKey.MyDB, SqlWhere, null, null, new TestCallBack());</para>
         /// <para>在TestCallBack类中实现IDbDataReaderCallBack接口需要覆盖的方法DoCallback</para>>
         /// <para>对其中aDbDataReader作逐条处理</para>
-        /// <para>举例：SqlWhere = new List<SqlWhere> { ideaDal.GetWhereLikeStr(ESqlConnectionSign.And, JW_Idea0.FieldName, txtName.Text, true) }; </para>
+        /// <para>举例：SqlWhere = new List<SqlWhere> { ideaDal.GetWhereLikeStr(ESqlConnectionSign.AND, JW_Idea0.FieldName, txtName.Text, true) }; </para>
         /// </summary>
         /// <param name="aKey">数据库连接参数</param>
         /// <param name="aWheres">筛选条件</param>
@@ -636,7 +636,7 @@ namespace Editor.BLL.EditorDB
         /// <para>BIdea.GetDataReaderFull(DBKey.MyDB, SqlWhere, null, null, new TestCallBack());</para>
         /// <para>在TestCallBack类中实现IDbDataReaderCallBack接口需要覆盖的方法DoCallback</para>>
         /// <para>对其中aDbDataReader作逐条处理</para>
-        /// <para>举例：SqlWhere = new List<SqlWhere> { ideaDal.GetWhereLikeStr(ESqlConnectionSign.And, JW_Idea0.FieldName, txtName.Text, true) }; </para>
+        /// <para>举例：SqlWhere = new List<SqlWhere> { ideaDal.GetWhereLikeStr(ESqlConnectionSign.AND, JW_Idea0.FieldName, txtName.Text, true) }; </para>
         /// </summary>
         /// <param name="aKey">数据库连接参数</param>
         /// <param name="aWheres">筛选条件</param>
