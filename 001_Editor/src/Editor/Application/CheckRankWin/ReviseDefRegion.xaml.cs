@@ -5,9 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using Editor.Domain.Common;
-using Pro.QH360API.Common;
-using Ijk1HIgkWYIH61EAbn;
-using weeIRNU8mOgTUp2hCq;
+using Editor.Application.Logging;
 
 namespace Editor.Application.CheckRankWin
 {
@@ -41,10 +39,10 @@ namespace Editor.Application.CheckRankWin
         {
             try
             {
-                ComboBox_Region.SelectedValuePath = StringPool.Get(62936);
-                ComboBox_Region.DisplayMemberPath = StringPool.Get(62956);
-                ComboBox_RegionCity.SelectedValuePath = StringPool.Get(62936);
-                ComboBox_RegionCity.DisplayMemberPath = StringPool.Get(62956);
+                ComboBox_Region.SelectedValuePath = StringTable.StringTable.Get(62936);
+                ComboBox_Region.DisplayMemberPath = StringTable.StringTable.Get(62956);
+                ComboBox_RegionCity.SelectedValuePath = StringTable.StringTable.Get(62936);
+                ComboBox_RegionCity.DisplayMemberPath = StringTable.StringTable.Get(62956);
                 Button_Finish.Click += Button_Finish_OnClick;
                 // The handler is attached before the province box is filled, so setting
                 // SelectedIndex later also loads the city list.
@@ -59,7 +57,7 @@ namespace Editor.Application.CheckRankWin
             }
             catch (Exception ex)
             {
-                AppGlobal.BigLog.Print.Error(StringPool.Get(22578), ex);
+                EditorLogger.Logger.Print.Error(StringTable.StringTable.Get(22578), ex);
             }
         }
 
@@ -81,7 +79,7 @@ namespace Editor.Application.CheckRankWin
                         // appears as a province.
                         if (OneRegion != RegionBiddingManager.AllRegionItem)
                         {
-                            if (OneRegion.arealevel == StringPool.Get(13204))
+                            if (OneRegion.arealevel == StringTable.StringTable.Get(13204))
                             {
                                 MRegionProvinceItem item = new MRegionProvinceItem();
                                 item.ProvinceItem = OneRegion;
@@ -107,7 +105,7 @@ namespace Editor.Application.CheckRankWin
                         MRegionCodeItem mRegionCodeItem = new MRegionCodeItem();
                         mRegionCodeItem = RegionBiddingManager.GetRegionItemByCode(item.ToString());
 
-                        if (mRegionCodeItem.arealevel == StringPool.Get(63528))
+                        if (mRegionCodeItem.arealevel == StringTable.StringTable.Get(63528))
                         {
                             // The first city of a province creates the entry; later cities of the
                             // same province are appended to it.
@@ -127,7 +125,7 @@ namespace Editor.Application.CheckRankWin
 
                         // A province code replaces any entry built from its individual cities, so
                         // listing a province and one of its cities gives the full city list.
-                        if (mRegionCodeItem.arealevel == StringPool.Get(13204))
+                        if (mRegionCodeItem.arealevel == StringTable.StringTable.Get(13204))
                         {
                             MRegionProvinceItem provinceItem = new MRegionProvinceItem();
                             provinceItem.ProvinceItem = mRegionCodeItem;
@@ -154,7 +152,7 @@ namespace Editor.Application.CheckRankWin
             }
             catch (Exception ex)
             {
-                AppGlobal.BigLog.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -176,7 +174,7 @@ namespace Editor.Application.CheckRankWin
             }
             catch (Exception ex)
             {
-                AppGlobal.BigLog.Print.Error(StringPool.Get(64642), ex);
+                EditorLogger.Logger.Print.Error(StringTable.StringTable.Get(64642), ex);
             }
         }
 
@@ -198,7 +196,7 @@ namespace Editor.Application.CheckRankWin
             catch (Exception ex)
             {
 
-                AppGlobal.BigLog.Print.Error(StringPool.Get(64672), ex);
+                EditorLogger.Logger.Print.Error(StringTable.StringTable.Get(64672), ex);
             }
         }
 
@@ -217,7 +215,7 @@ namespace Editor.Application.CheckRankWin
             catch (Exception ex)
             {
 
-                AppGlobal.BigLog.Print.Error(StringPool.Get(64734),ex);
+                EditorLogger.Logger.Print.Error(StringTable.StringTable.Get(64734),ex);
             }
         }
         #endregion
