@@ -1,26 +1,8 @@
-using Editor.Application.CleverData;
-using Editor.Application.DataBase;
-using Editor.Application.Involved;
+using Editor.Application.Logging;
 using Editor.Application.Manager;
-using Editor.Application.Properties;
-using Editor.Application.Views.AchievementCenter;
-using Editor.BLL.IService;
-using Editor.BLL.Service;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
-using Editor.Domain.Operate;
-using Pro.Domain;
-using Pro.ExControls.Controls;
-using Pro.ExControls.DataGrid;
 using Pro.ExControls.Windows;
-using Pro.Extend.Adadd.Request;
-using Pro.Extend.Adgroup.Request;
-using Pro.Extend.Campaign.Request;
-using Pro.Extend.Creative.Request;
-using Pro.Extend.Keyword.Request;
-using Pro.Extend.Sublink.Request;
-using Pro.Extend.Userlocation.Request;
-using Pro.Framework.API.Enttity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using Pro.Common.FileHelper;
-using Pro.Common.Helper;
 using System.IO;
 using Pro.Common;
 using System.Text.RegularExpressions;
@@ -106,7 +87,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("初始化URL跳转失败", ex);
+                EditorLogger.Logger.Print.Error("初始化URL跳转失败", ex);
             }
         }
         #region 布局设置
@@ -136,7 +117,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("设置控件数据失败", ex);
+                EditorLogger.Logger.Print.Error("设置控件数据失败", ex);
             }
         }
         /// <summary>
@@ -175,7 +156,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("设置控件界面数据", ex);
+                EditorLogger.Logger.Print.Error("设置控件界面数据", ex);
             }
         }
         /// <summary>
@@ -221,7 +202,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("添加跟踪条件动态面板", ex);
+                EditorLogger.Logger.Print.Error("添加跟踪条件动态面板", ex);
             }
         }
         /// <summary>
@@ -256,7 +237,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("", ex);
+                EditorLogger.Logger.Print.Error("", ex);
             }
 
         }
@@ -283,7 +264,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("", ex);
+                EditorLogger.Logger.Print.Error("", ex);
             }
         }
         #endregion
@@ -311,7 +292,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("添加跳转URL字符串", ex);
+                EditorLogger.Logger.Print.Error("添加跳转URL字符串", ex);
                 return null;
             }
         }
@@ -326,7 +307,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("初始化跳转URL字符串", ex);
+                EditorLogger.Logger.Print.Error("初始化跳转URL字符串", ex);
             }
         }
         /// <summary>
@@ -413,7 +394,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("重定向URL字符串", ex);
+                EditorLogger.Logger.Print.Error("重定向URL字符串", ex);
                 // When building fails, the preview is cleared instead of left showing an outdated
                 // address.
                 TextBlock_Preview.Text = string.Empty;
@@ -456,7 +437,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("设置团队追踪", ex);
+                EditorLogger.Logger.Print.Error("设置团队追踪", ex);
             }
         }
         /// <summary>
@@ -470,16 +451,16 @@ namespace Editor.Application.Operate.Advanced
             {
                 switch (a)
                 {
-                    case EDataType.PlanInfo: { ComboBox_TarGet.ItemsSource = CommonDataSource.IdeaURLTrackSource; break; }
+                    case EDataType.Idea: { ComboBox_TarGet.ItemsSource = CommonDataSource.IdeaURLTrackSource; break; }
                     case EDataType.Keyword: { ComboBox_TarGet.ItemsSource = CommonDataSource.KeywordURLTrackSource; break; }
-                    case EDataType.SublinkInfo: { ComboBox_TarGet.ItemsSource = CommonDataSource.SublinkURLTrackSource; break; }
-                    case EDataType.WindowInfo: { ComboBox_TarGet.ItemsSource = CommonDataSource.WindowsURLTrackSource; break; }
-                    case EDataType.GuideInfo: { ComboBox_TarGet.ItemsSource = CommonDataSource.GuidesURLTrackSource; break; }
-                    case EDataType.SmartListInfo: { ComboBox_TarGet.ItemsSource = CommonDataSource.ListsURLTrackSource; break; }
-                    case EDataType.LinkPack: { ComboBox_TarGet.ItemsSource = CommonDataSource.LinksURLTrackSource; break; }
-                    case EDataType.PCShortLinksInfo: { ComboBox_TarGet.ItemsSource = CommonDataSource.PCShortSublinksURLTrackSource; break; }//PC短链 
-                    case EDataType.MobileShortLinksInfo: { ComboBox_TarGet.ItemsSource = CommonDataSource.MobileShortSublinksURLTrackSource; break; }//移动短链
-                    case EDataType.ShortGuidesInfo: { ComboBox_TarGet.ItemsSource = CommonDataSource.ShortGuidesURLTrackSource; break; }//短链定投
+                    case EDataType.Sublink: { ComboBox_TarGet.ItemsSource = CommonDataSource.SublinkURLTrackSource; break; }
+                    case EDataType.Windows: { ComboBox_TarGet.ItemsSource = CommonDataSource.WindowsURLTrackSource; break; }
+                    case EDataType.Guides: { ComboBox_TarGet.ItemsSource = CommonDataSource.GuidesURLTrackSource; break; }
+                    case EDataType.Lists: { ComboBox_TarGet.ItemsSource = CommonDataSource.ListsURLTrackSource; break; }
+                    case EDataType.Links: { ComboBox_TarGet.ItemsSource = CommonDataSource.LinksURLTrackSource; break; }
+                    case EDataType.PCShortSublinks: { ComboBox_TarGet.ItemsSource = CommonDataSource.PCShortSublinksURLTrackSource; break; }//PC短链 
+                    case EDataType.MobileShortSublinks: { ComboBox_TarGet.ItemsSource = CommonDataSource.MobileShortSublinksURLTrackSource; break; }//移动短链
+                    case EDataType.ShortGuides: { ComboBox_TarGet.ItemsSource = CommonDataSource.ShortGuidesURLTrackSource; break; }//短链定投
                 }
                 // Keyword data shows the keyword check box and hides the creative one; every other
                 // type does the opposite.
@@ -520,7 +501,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("按不同类型显示对应下拉筛选失败", ex);
+                EditorLogger.Logger.Print.Error("按不同类型显示对应下拉筛选失败", ex);
             }
         }
         private MConditionTemplate GetMConditionTemplate()
@@ -533,7 +514,7 @@ namespace Editor.Application.Operate.Advanced
                 MConditionTemplate template = Combobox_Template.SelectedItem as MConditionTemplate;
                 template.TargetURL.Clear();
                 template.Conditionitems.Clear();
-                template.URLModel.URLOpt = RdButton_ReplaceURL.IsChecked == true ? EURLEditOpt.URLSetProgram : EURLEditOpt.URLSetPostURL;
+                template.URLModel.URLOpt = RdButton_ReplaceURL.IsChecked == true ? EURLEditOpt.URL : EURLEditOpt.Append;
                 template.URLModel.Coloums = ComboBox_TarGet.SelectedValue as List<string>;
                 template.TargetURL.Append(TextBox_UlrInputBox.Text);
                 template.IsTransCode = Tglbtn_TransCode.IsChecked.Value;
@@ -585,7 +566,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("获取redirect模板", ex);
+                EditorLogger.Logger.Print.Error("获取redirect模板", ex);
                 return null;
             }
         }
@@ -605,18 +586,18 @@ namespace Editor.Application.Operate.Advanced
                 if (templates.Count < 1)
                 {
                     MConditionTemplate everyMc = new MConditionTemplate();
-                    everyMc.TanplateName = Resources.ManualPreview;
+                    everyMc.TanplateName = Properties.Resources.ManualPreview;
                     // Section names are the data type followed by the template name, e.g. the type
                     // name plus the KeyTemplate resource plus 1 to 5. GetTemplate reads these same
                     // names, in this same order.
-                    everyMc.Section = _DataType.ToString() + Resources.ManualPreview;
+                    everyMc.Section = _DataType.ToString() + Properties.Resources.ManualPreview;
                     everyMc.IsTransCode = true;
                     templates.Add(everyMc);
                     // i is incremented inside the initializer, so the templates are numbered 1 to
                     // 5, not 0 to 4.
                     for (int i = 0; i < 5;)
                     {
-                        MConditionTemplate item = new MConditionTemplate() { TanplateName = Resources.KeyTemplate + (++i), Section = _DataType.ToString() + Resources.KeyTemplate + i, IsTransCode = true };
+                        MConditionTemplate item = new MConditionTemplate() { TanplateName = Properties.Resources.KeyTemplate + (++i), Section = _DataType.ToString() + Properties.Resources.KeyTemplate + i, IsTransCode = true };
                         templates.Add(item);
                         MConditionItem useItem = new MConditionItem();
                         // Each numbered template starts with one empty item; AddCondition skips it
@@ -635,7 +616,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("加载跳转模板错误", ex);
+                EditorLogger.Logger.Print.Error("加载跳转模板错误", ex);
             }
         }
 
@@ -656,7 +637,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("显示URL替换符号", ex);
+                EditorLogger.Logger.Print.Error("显示URL替换符号", ex);
             }
         }
         /// <summary>
@@ -673,7 +654,7 @@ namespace Editor.Application.Operate.Advanced
                 if (template == null) return;
                 // The manual-preview entry cannot be saved as a template, so its save button is
                 // hidden.
-                if (template.TanplateName == Resources.ManualPreview)
+                if (template.TanplateName == Properties.Resources.ManualPreview)
                 {
                     Button_SaveTemplate.Visibility = Visibility.Hidden;
                 }
@@ -689,7 +670,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("显示模板控件", ex);
+                EditorLogger.Logger.Print.Error("显示模板控件", ex);
             }
         }
         /// <summary>
@@ -710,16 +691,16 @@ namespace Editor.Application.Operate.Advanced
                 }
                 if (ChickTemplate(new List<MConditionTemplate>() { condition }))
                 {
-                    MessageDialog.Show(Resources.SaveSuccess, Resources.Message, MessageBoxButton.OK);
+                    MessageDialog.Show(Properties.Resources.SaveSuccess, Properties.Resources.Message, MessageBoxButton.OK);
                 }
                 else
                 {
-                    MessageDialog.Show(Resources.SaveFailed, Resources.Message, MessageBoxButton.OK);
+                    MessageDialog.Show(Properties.Resources.SaveFailed, Properties.Resources.Message, MessageBoxButton.OK);
                 }
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("点击保存模板错误", ex);
+                EditorLogger.Logger.Print.Error("点击保存模板错误", ex);
             }
         }
         /// <summary>
@@ -752,7 +733,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("控件加载错误", ex);
+                EditorLogger.Logger.Print.Error("控件加载错误", ex);
             }
         }
 
@@ -774,7 +755,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("关闭窗口错误", ex);
+                EditorLogger.Logger.Print.Error("关闭窗口错误", ex);
             }
         }
 
@@ -795,7 +776,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("取消", ex);
+                EditorLogger.Logger.Print.Error("取消", ex);
             }
         }
 
@@ -825,7 +806,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("点击确认", ex);
+                EditorLogger.Logger.Print.Error("点击确认", ex);
             }
         }
 
@@ -837,7 +818,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("URL文本输入完成", ex);
+                EditorLogger.Logger.Print.Error("URL文本输入完成", ex);
             }
         }
 
@@ -850,7 +831,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("刷新追踪URL", ex);
+                EditorLogger.Logger.Print.Error("刷新追踪URL", ex);
             }
         }
         private void CheckBox_ClickID_Click(object sender, RoutedEventArgs e)
@@ -862,7 +843,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("刷新追踪URL", ex);
+                EditorLogger.Logger.Print.Error("刷新追踪URL", ex);
             }
         }
         /// <summary>
@@ -889,7 +870,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("替换和后续URL", ex);
+                EditorLogger.Logger.Print.Error("替换和后续URL", ex);
             }
         }
 
@@ -922,7 +903,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("保存indoc模板", ex);
+                EditorLogger.Logger.Print.Error("保存indoc模板", ex);
                 return false;
             }
         }
@@ -946,10 +927,10 @@ namespace Editor.Application.Operate.Advanced
                 {
                     var iniFileHelper = new IniFileHelper(ss);
                     StringCollection sections = new StringCollection();
-                    sections.Add(_DataType.ToString() + Resources.ManualPreview);
+                    sections.Add(_DataType.ToString() + Properties.Resources.ManualPreview);
                     for (int j = 0; j < 5;)
                     {
-                        sections.Add(_DataType.ToString() + Resources.KeyTemplate + (++j));
+                        sections.Add(_DataType.ToString() + Properties.Resources.KeyTemplate + (++j));
                     }
                     if (sections.Count > 0)
                     {
@@ -973,7 +954,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("读取bbsm模板", ex);
+                EditorLogger.Logger.Print.Error("读取bbsm模板", ex);
                 return null;
             }
         }
@@ -997,7 +978,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("窗体实例化", ex);
+                EditorLogger.Logger.Print.Error("窗体实例化", ex);
                 return null;
             }
         }
@@ -1025,7 +1006,7 @@ namespace Editor.Application.Operate.Advanced
             }
             catch (Exception ex)
             {
-                ConsoleManage.WriteLineError("文件路径出错", ex);
+                EditorLogger.Logger.Print.Error("文件路径出错", ex);
                 return null;
             }
         }

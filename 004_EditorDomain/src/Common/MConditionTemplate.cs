@@ -1,0 +1,77 @@
+using Editor.Domain.CommEnum;
+using System.Collections.Generic;
+using System.Text;
+
+namespace Editor.Domain.Common
+{
+    /// <summary>
+    /// 追踪URL模板
+    /// </summary>
+    public class MConditionTemplate
+    {
+        /// <summary>
+        /// 模板名称
+        /// </summary>
+        public string TanplateName { get; set; }
+
+        /// <summary>
+        /// 模板在 ini 文件中的节名
+        /// </summary>
+        public string Section { get; set; }
+
+        /// <summary>
+        /// 是否转码
+        /// </summary>
+        public bool IsTransCode { get; set; }
+
+        /// <summary>
+        /// 是否含系统参数
+        /// </summary>
+        public bool SystemCheck { get; set; }
+
+        /// <summary>
+        /// 追踪条件
+        /// </summary>
+        public List<MConditionItem> Conditionitems { get; set; } = new List<MConditionItem>();
+
+        /// <summary>
+        /// 目标URL
+        /// </summary>
+        public StringBuilder TargetURL { get; set; } = new StringBuilder();
+
+        /// <summary>
+        /// URL修改方式与应用的列
+        /// </summary>
+        public MURLEditModel URLModel { get; set; } = new MURLEditModel();
+    }
+
+    /// <summary>
+    /// 追踪条件项：参数名、参数值、参数类型
+    /// </summary>
+    public class MConditionItem
+    {
+        public string ParameterName { get; set; } = string.Empty;
+
+        public string ParameterValue { get; set; } = string.Empty;
+
+        public MConditionType ParameterType { get; set; } = new MConditionType();
+    }
+
+    /// <summary>
+    /// 追踪参数类型
+    /// </summary>
+    public class MConditionType
+    {
+        public ETrackSpellType SpellType { get; set; }
+    }
+
+    /// <summary>
+    /// URL修改方式与应用的列
+    /// </summary>
+    public class MURLEditModel
+    {
+        public EURLEditOpt URLOpt { get; set; }
+
+        public List<string> Coloums { get; set; }
+    }
+}
