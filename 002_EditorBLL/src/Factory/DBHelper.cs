@@ -35,6 +35,22 @@ namespace Editor.BLL.Factory
             this._Tran = this.Conn.BeginTransaction();
         }
 
+        /// <summary>
+        /// 在共用连接上执行带一个参数的查询，返回第一行第一列（没有行时为 null）
+        /// </summary>
+        public object ExecuteScalar(string aSql, string aParamName, object aValue)
+        {
+            using (DbCommand _Comm = this.Conn.CreateCommand())
+            {
+                _Comm.CommandText = aSql;
+                DbParameter _Param = _Comm.CreateParameter();
+                _Param.ParameterName = aParamName;
+                _Param.Value = aValue;
+                _Comm.Parameters.Add(_Param);
+                return _Comm.ExecuteScalar();
+            }
+        }
+
         public void Commit()
         {
             this._Tran.Commit();

@@ -1,5 +1,4 @@
 using System;
-using System.Data.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
@@ -19,21 +18,12 @@ namespace Editor.BLL.Factory
         {
             try
             {
-                DBHelper _Helper = new DBHelper(aKey);
-                using (DbCommand _Comm = _Helper.Conn.CreateCommand())
+                object _Value = new DBHelper(aKey).ExecuteScalar("SELECT OnlineStatus FROM JW_Image WHERE ID = @ID", "@ID", aID);
+                if (_Value == null)
                 {
-                    _Comm.CommandText = "SELECT OnlineStatus FROM JW_Image WHERE ID = @ID";
-                    DbParameter _Param = _Comm.CreateParameter();
-                    _Param.ParameterName = "@ID";
-                    _Param.Value = aID;
-                    _Comm.Parameters.Add(_Param);
-                    object _Value = _Comm.ExecuteScalar();
-                    if (_Value == null)
-                    {
-                        return null;
-                    }
-                    return new MImage() { OnlineStatus = (EOnlineStatus)MyConvert.ToInt(_Value) };
+                    return null;
                 }
+                return new MImage() { OnlineStatus = (EOnlineStatus)MyConvert.ToInt(_Value) };
             }
             catch (Exception ex)
             {

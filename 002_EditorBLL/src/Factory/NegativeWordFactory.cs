@@ -1,5 +1,4 @@
 using System;
-using System.Data.Common;
 using Editor.Domain.Common;
 
 namespace Editor.BLL.Factory
@@ -16,16 +15,7 @@ namespace Editor.BLL.Factory
         {
             try
             {
-                DBHelper _Helper = new DBHelper(aKey);
-                using (DbCommand _Comm = _Helper.Conn.CreateCommand())
-                {
-                    _Comm.CommandText = "SELECT Word FROM JW_NegativeWord WHERE ID = @ID";
-                    DbParameter _Param = _Comm.CreateParameter();
-                    _Param.ParameterName = "@ID";
-                    _Param.Value = aID;
-                    _Comm.Parameters.Add(_Param);
-                    return _Comm.ExecuteScalar() as string;
-                }
+                return new DBHelper(aKey).ExecuteScalar("SELECT Word FROM JW_NegativeWord WHERE ID = @ID", "@ID", aID) as string;
             }
             catch (Exception ex)
             {
