@@ -3,7 +3,7 @@
 using System;
 using System.Text;
 using System.Web;
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Pro.Common.Tools;
@@ -26,24 +26,24 @@ namespace ConditionBuilding
         {
             try
             {
-                // Only the Condition and NoCondition modes produce output; any other URLOpt leaves
+                // Only the Append and URL modes produce output; any other URLOpt leaves
                 // the builder untouched.
-                if (template.URLModel.URLOpt == EURLEditOpt.Condition)
+                if (template.URLModel.URLOpt == EURLEditOpt.Append)
                 {
-                    // Condition mode clears the builder first, so whatever URL text it held is
+                    // Append mode clears the builder first, so whatever URL text it held is
                     // replaced by the bare query text, with no leading '?'.
                     RebuildConditions(template, value, builder);
                 }
-                if (template.URLModel.URLOpt == EURLEditOpt.NoCondition)
+                if (template.URLModel.URLOpt == EURLEditOpt.URL)
                 {
-                    // NoCondition mode keeps the existing builder text and appends the query after
+                    // URL (replace) mode keeps the existing builder text and appends the query after
                     // it.
                     AppendConditions(template, value, builder);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.instance()
+                ServiceLocator.GetLogParent()
                     .Print.Error("【BLL-object:object-ParaCConditionTemplateERA03()】处理异常！", ex);
             }
         }
@@ -189,7 +189,7 @@ namespace ConditionBuilding
             }
             catch (Exception ex)
             {
-                ServiceLocator.instance()
+                ServiceLocator.GetLogParent()
                     .Print.Error("【BLL--object:object-ParaCConditionTemplateERA03()】处理异常！", ex);
             }
         }
@@ -311,7 +311,7 @@ namespace ConditionBuilding
             }
             catch (Exception ex)
             {
-                ServiceLocator.instance()
+                ServiceLocator.GetLogParent()
                     .Print.Error("【BLL--object:object-ParaCConditionTemplateRFZw()】处理异常！", ex);
             }
         }

@@ -28,7 +28,7 @@ namespace Editor.BLL.Factory
                 return;
             }
             IsFirstLoad = false;
-            SetTemplateFilterSource(EDataType.Campaign);
+            SetTemplateFilterSource(EDataType.Plan);
             SetTemplateFilterSource(EDataType.Group);
             SetTemplateFilterSource(EDataType.Keyword);
             SetTemplateFilterSource(EDataType.Idea);
@@ -38,7 +38,7 @@ namespace Editor.BLL.Factory
             SetTemplateFilterSource(EDataType.Guides);
             SetTemplateFilterSource(EDataType.Lists);
             SetTemplateFilterSource(EDataType.Links);
-            SetTemplateFilterSource(EDataType.ShortPCSublinks);
+            SetTemplateFilterSource(EDataType.PCShortSublinks);
             SetTemplateFilterSource(EDataType.ShortGuides);
         }
 
@@ -80,7 +80,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception exce)
             {
-                Global.Instance.Print.Error("读取筛选器模板时,发生错误 *_*", exce);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("读取筛选器模板时,发生错误 *_*", exce);
             }
             return result;
         }
@@ -103,12 +103,12 @@ namespace Editor.BLL.Factory
                         {
                             Text = adSearch.Name,
                             AdSearch = adSearch,
-                            Value = ETemplateSearch.Custom
+                            Value = ETemplateSearch.CustomTemplate
                         };
                         // Types with no case here are read but nothing is added.
                         switch (aDataType)
                         {
-                            case EDataType.Campaign:
+                            case EDataType.Plan:
                                 // The shared lists are bound to WPF controls and must be changed
                                 // on the UI thread, so each Add is marshalled through
                                 // Application.Current.
@@ -141,10 +141,10 @@ namespace Editor.BLL.Factory
                             case EDataType.Links:
                                 InvokeHelper.Invoke(Application.Current, () => { CommonDataSource.LinksSearchSource.Add(dataSource); });
                                 break;
-                            case EDataType.ShortPCSublinks:
+                            case EDataType.PCShortSublinks:
                                 InvokeHelper.Invoke(Application.Current, () => { CommonDataSource.PCShortSublinksSearchSource.Add(dataSource); });
                                 break;
-                            case EDataType.ShortMobileSublinks:
+                            case EDataType.MobileShortSublinks:
                                 InvokeHelper.Invoke(Application.Current, () => { CommonDataSource.MobileShortSublinksSearchSource.Add(dataSource); });
                                 break;
                             case EDataType.ShortGuides:
@@ -156,7 +156,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception exce)
             {
-                Global.Instance.Print.Error("设置筛选器模板时,发生错误 *_*", exce);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("设置筛选器模板时,发生错误 *_*", exce);
             }
 
         }
@@ -190,7 +190,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception exce)
             {
-                Global.Instance.Print.Error("写入筛选器模板文件时,发生错误 *_*", exce);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("写入筛选器模板文件时,发生错误 *_*", exce);
             }
             return true;
         }

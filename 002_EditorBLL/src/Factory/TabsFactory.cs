@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Editor.Domain.Common;
-using Editor.Domain.CtrlDB;
 using Editor.Domain.EditorDB;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -40,7 +39,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
             }
         }
         public static void Load(DBKey aKey)
@@ -61,7 +60,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
             }
             finally
             {
@@ -87,7 +86,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
             }
             finally
             {
@@ -101,7 +100,7 @@ namespace Editor.BLL.Factory
             {
                 if (aKey == null || string.IsNullOrEmpty(aKey.ToString()))
                 {
-                    EditorApp.I.Print.Error("TabsFactory GetTabs DBKey 为 null ！");
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error("TabsFactory GetTabs DBKey 为 null ！");
                     return false;
                 }
                 Preload(aKey);
@@ -118,7 +117,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
                 return false;
             }
         }
@@ -129,7 +128,7 @@ namespace Editor.BLL.Factory
             {
                 if (aKey == null || string.IsNullOrEmpty(aKey.ToString()))
                 {
-                    EditorApp.I.Print.Error("TabsFactory GetTabs DBKey 为 null ！");
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error("TabsFactory GetTabs DBKey 为 null ！");
                     return null;
                 }
                 Preload(aKey);
@@ -149,7 +148,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
                 return null;
             }
         }
@@ -160,7 +159,7 @@ namespace Editor.BLL.Factory
             {
                 if (aKey == null || string.IsNullOrEmpty(aKey.ToString()))
                 {
-                    EditorApp.I.Print.Error("TabsFactory GetTabs DBKey 为 null ！");
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error("TabsFactory GetTabs DBKey 为 null ！");
                     // Returns null for an invalid key and for a failed lookup, never an empty
                     // list, so callers cannot tell the two apart.
                     return null;
@@ -182,7 +181,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error("TabsFactory GetTabs", ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("TabsFactory GetTabs", ee);
                 return null;
             }
         }
@@ -192,7 +191,7 @@ namespace Editor.BLL.Factory
             {
                 if (aKey == null || string.IsNullOrEmpty(aKey.ToString()))
                 {
-                    EditorApp.I.Print.Error("TabsFactory GetTabs DBKey 为 null ！");
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error("TabsFactory GetTabs DBKey 为 null ！");
                     // 0 is the "not found" and error value for both UUID lookups.
                     return 0;
                 }
@@ -206,7 +205,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
                 return 0;
             }
         }
@@ -216,7 +215,7 @@ namespace Editor.BLL.Factory
             {
                 if (aKey == null || string.IsNullOrEmpty(aKey.ToString()))
                 {
-                    EditorApp.I.Print.Error("TabsFactory GetTabs DBKey 为 null ！");
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error("TabsFactory GetTabs DBKey 为 null ！");
                     return 0;
                 }
                 Preload(aKey);
@@ -229,7 +228,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error("TabsFactory GetTabByKeywordID", ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("TabsFactory GetTabByKeywordID", ee);
                 return 0;
             }
         }
@@ -243,7 +242,7 @@ namespace Editor.BLL.Factory
             {
                 if (aKey == null || string.IsNullOrEmpty(aKey.ToString()))
                 {
-                    EditorApp.I.Print.Error("TabsFactory GetTabs DBKey 为 null ！");
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error("TabsFactory GetTabs DBKey 为 null ！");
                     return;
                 }
                 Preload(aKey);
@@ -256,7 +255,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
             }
         }
 
@@ -266,7 +265,7 @@ namespace Editor.BLL.Factory
             {
                 if (aKey == null || string.IsNullOrEmpty(aKey.ToString()))
                 {
-                    EditorApp.I.Print.Error("TabsFactory GetTabs DBKey 为 null ！");
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error("TabsFactory GetTabs DBKey 为 null ！");
                     return;
                 }
                 Preload(aKey);
@@ -279,7 +278,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ee)
             {
-                EditorApp.I.Print.Error(ee);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ee);
             }
         }
     }

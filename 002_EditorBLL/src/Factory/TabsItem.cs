@@ -1,4 +1,4 @@
-using AppServices2;
+using Bootstrap2;
 using Editor.BLL.EditorDB;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
@@ -68,7 +68,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -125,7 +125,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -153,13 +153,13 @@ namespace Editor.BLL.Factory
                         tmpResult = false;
                         // The stack trace goes into the log to show which caller asked for an
                         // unknown UUID.
-                        ServiceLocator.Factory().Print.Error(aUUID + "|分组不存在: " + new System.Diagnostics.StackTrace().ToString());
+                        ServiceLocator.GetLogParent().Print.Error(aUUID + "|分组不存在: " + new System.Diagnostics.StackTrace().ToString());
                     }
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return tmpResult;
@@ -206,7 +206,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return 0;
             }
         }
@@ -242,7 +242,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error("根据keywordid获取分组错误", ex);
+                ServiceLocator.GetLogParent().Print.Error("根据keywordid获取分组错误", ex);
                 return 0;
             }
         }
@@ -269,7 +269,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error("获取分组信息错误", ex);
+                ServiceLocator.GetLogParent().Print.Error("获取分组信息错误", ex);
                 oAllTabs = null;
             }
 
@@ -313,7 +313,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -349,7 +349,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }

@@ -1,4 +1,4 @@
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Pro.Common;
@@ -45,7 +45,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error("下载图片失败", ex);
+                ServiceLocator.GetLogParent().Print.Error("下载图片失败", ex);
                 return "";
             }
         }

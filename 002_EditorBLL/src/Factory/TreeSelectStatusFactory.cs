@@ -1,4 +1,4 @@
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.Common;
 using Pro.Common;
 using System;
@@ -79,7 +79,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -123,7 +123,7 @@ namespace Editor.BLL.Factory
             }
             catch (Exception ex)
             {
-                ServiceLocator.Factory().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }

@@ -36,9 +36,9 @@ namespace Editor.BLL.Validate
 			return null;
 		}
 
-		private static string WildMsg = ErrorManager.GetMessage(1306);
+		private static string WildMsg = ErrorManager.GetErrorMessage(1306);
 
-		private static string SplitMsg = ErrorManager.GetMessage(1304);
+		private static string SplitMsg = ErrorManager.GetErrorMessage(1304);
 		
 		private static string PhraseRegex = EditorConfig.PhraseRegex;
 

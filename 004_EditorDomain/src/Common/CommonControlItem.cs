@@ -8,5 +8,10 @@ namespace Editor.Domain.Common
         public string Text { get; set; }
 
         public object Value { get; set; }
+
+        /// <summary>
+        /// 自定义筛选模板（仅筛选下拉的自定义项）
+        /// </summary>
+        public MAdSearch AdSearch { get; set; }
     }
 }

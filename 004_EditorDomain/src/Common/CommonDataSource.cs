@@ -95,5 +95,48 @@ namespace Editor.Domain.Common
         }
 
         #endregion
+
+        #region 筛选下拉
+
+        public static ObservableCollection<CommonControlItem> PlanSearchSource = SearchSource();
+
+        public static ObservableCollection<CommonControlItem> GroupSearchSource = SearchSource(ETemplateSearch.EffectiveKeywordEmpty, ETemplateSearch.KeywordEmpty, ETemplateSearch.EffectiveIdeaEmpty, ETemplateSearch.IdeaEmpty);
+
+        public static ObservableCollection<CommonControlItem> KeywordSearchSource = SearchSource(ETemplateSearch.KeywordRepeatAccount, ETemplateSearch.KeywordRepeatPlan, ETemplateSearch.KeywordRepeatGroup);
+
+        public static ObservableCollection<CommonControlItem> IdeaSearchSource = SearchSource(ETemplateSearch.NoWildcards);
+
+        public static ObservableCollection<CommonControlItem> SublinkSearchSource = SearchSource();
+
+        public static ObservableCollection<CommonControlItem> PhoneSearchSource = SearchSource();
+
+        public static ObservableCollection<CommonControlItem> WindowsSearchSource = SearchSource();
+
+        public static ObservableCollection<CommonControlItem> GuidesSearchSource = SearchSource();
+
+        public static ObservableCollection<CommonControlItem> ListsSearchSource = SearchSource();
+
+        public static ObservableCollection<CommonControlItem> LinksSearchSource = SearchSource();
+
+        public static ObservableCollection<CommonControlItem> PCShortSublinksSearchSource = SearchSource();
+
+        public static ObservableCollection<CommonControlItem> MobileShortSublinksSearchSource = SearchSource();
+
+        public static ObservableCollection<CommonControlItem> ShortGuidesSearchSource = SearchSource();
+
+        /// <summary>
+        /// 各类型共有的预设筛选（全部、未发布、含子级未发布、有错误）加上该类型自己的；自定义模板由 AdvancedFilterFactory 追加
+        /// </summary>
+        private static ObservableCollection<CommonControlItem> SearchSource(params ETemplateSearch[] aOwn)
+        {
+            ObservableCollection<CommonControlItem> _source = new ObservableCollection<CommonControlItem>();
+            foreach (ETemplateSearch _type in new[] { ETemplateSearch.All, ETemplateSearch.UnUpload, ETemplateSearch.UnUploadWithChild, ETemplateSearch.Error }.Concat(aOwn))
+            {
+                _source.Add(new CommonControlItem() { Text = _type.GetAttachBinderData(), Value = _type });
+            }
+            return _source;
+        }
+
+        #endregion
     }
 }

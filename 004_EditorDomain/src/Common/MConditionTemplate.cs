@@ -63,6 +63,11 @@ namespace Editor.Domain.Common
     public class MConditionType
     {
         public ETrackSpellType SpellType { get; set; }
+
+        /// <summary>
+        /// 取值的列：@GroupName 推广组名、@ParentName 计划名、@DictionaryName 关键词
+        /// </summary>
+        public string ColumnName { get; set; }
     }
 
     /// <summary>
