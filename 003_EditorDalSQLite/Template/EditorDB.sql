@@ -894,3 +894,11 @@ CREATE TABLE "JW_LogRpt" (
     "ReportDate" DATETIME PRIMARY KEY,
     "Status" INTEGER
 );
+
+-- 关键词分组（TabsFactory 缓存）：分组名与其下关键词ID（json 数组）
+CREATE TABLE "JW_Tabs" (
+    "UUID" INTEGER PRIMARY KEY,
+    "ID" INTEGER,
+    "TabsName" TEXT,
+    "KeywordIDs" TEXT
+);

@@ -86,6 +86,37 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void KeywordTabs_MembershipIsStoredAndSurvivesReload()
+        {
+            long _Tab = TabsFactory.GetTabsUUID(this._Key, " 品牌词 ");
+            TabsFactory.SaveNewKeywordID(this._Key, _Tab, 100, this._Conn);
+            TabsFactory.SaveNewKeywordID(this._Key, _Tab, 101, this._Conn);
+            TabsFactory.RemoveKeywordID(this._Key, _Tab, 100, this._Conn);
+            TabsFactory.Clear(this._Key);
+
+            Assert.Equal(_Tab, TabsFactory.GetTabsUUID(this._Key, "品牌词"));
+            Assert.Equal(_Tab, TabsFactory.GetTabByKeywordID(this._Key, 101));
+            Assert.Equal(0, TabsFactory.GetTabByKeywordID(this._Key, 100));
+            Assert.Equal(_Tab + 1, TabsFactory.GetTabsUUID(this._Key, "竞品词"));
+            TabsFactory.Clear(this._Key);
+        }
+
+        [Fact]
+        public void DownloadImage_KeepsOneLocalCopyPerUrl()
+        {
+            string _Source = Path.Combine(this._Dir, "source.png");
+            Directory.CreateDirectory(this._Dir);
+            File.WriteAllBytes(_Source, new byte[] { 1, 2, 3 });
+            string _Url = new Uri(_Source).AbsoluteUri;
+
+            string _Local = TempImageFactory.DownloadImage(this._Key, _Url);
+
+            Assert.StartsWith(Path.Combine(EditorConfig.TemplateImagePath, this._Key.Key), _Local);
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(_Local));
+            Assert.Equal(_Local, TempImageFactory.DownloadImage(this._Key, _Url));
+        }
+
+        [Fact]
         public void SearchTemplate_WrittenPerUserAndTypeIsReadBack()
         {
             string _OldUser = DBKey.UserIndex;
