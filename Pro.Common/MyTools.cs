@@ -121,5 +121,13 @@ namespace Pro.Common
         {
             return string.Join("\t", aValues);
         }
+
+        /// <summary>
+        /// 多线程共用的计数加一
+        /// </summary>
+        public static int CountIncrement(ref int aCount)
+        {
+            return System.Threading.Interlocked.Increment(ref aCount);
+        }
     }
 }

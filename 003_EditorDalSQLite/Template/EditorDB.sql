@@ -107,6 +107,8 @@ CREATE TABLE "JW_Group" (
     "ImageCounts" INTEGER,
     "ImagePCCount" INTEGER,
     "ImageMobileCount" INTEGER,
+    "ImageSucced" INTEGER,
+    "ImageFailed" INTEGER,
     "LastUpdateTime" DATETIME
 );
 CREATE TABLE "JW_Keyword" (
@@ -819,7 +821,9 @@ CREATE TABLE "JW_NegativeWord" (
 -- 图片库：单元 ImageIDs 列中的图片ID与图片状态
 CREATE TABLE "JW_Image" (
     "ID" INTEGER PRIMARY KEY,
-    "OnlineStatus" INTEGER
+    "Type" INTEGER,
+    "OnlineStatus" INTEGER,
+    "UpdateTIme" DATETIME
 );
 
 -- 编辑器报告（BEditorReport 写入，表格加载按日期与设备汇总），已下载日期记于 JW_LogRpt
@@ -893,4 +897,26 @@ CREATE TABLE "JW_SublinkRpt" (
 CREATE TABLE "JW_LogRpt" (
     "ReportDate" DATETIME PRIMARY KEY,
     "Status" INTEGER
+);
+
+-- 库的版本（UpdateDBHelper 读 app_version，升级后存入新版本）与描述表（升级命令 20180413/20180419 清空、重置）
+CREATE TABLE "t_basic_info" (
+    "key" TEXT PRIMARY KEY,
+    "content" TEXT
+);
+INSERT INTO "t_basic_info" ("key", "content") VALUES ('app_version', '30.10.09.701.20181123.0');
+CREATE TABLE "t_basic_ideaDesc" (
+    "key" TEXT PRIMARY KEY,
+    "content" TEXT,
+    "status" INTEGER
+);
+CREATE TABLE "t_basic_wordDesc" (
+    "key" TEXT PRIMARY KEY,
+    "content" TEXT,
+    "status" INTEGER
+);
+CREATE TABLE "t_basic_unitDesc" (
+    "key" TEXT PRIMARY KEY,
+    "content" TEXT,
+    "status" INTEGER
 );

@@ -258,3 +258,10 @@ CREATE TABLE "JW_RegionRpt" (
     "LastUpdateTime" DATETIME,
     PRIMARY KEY ("ReportDate", "DeviceType", "RegionID", "GroupID")
 );
+
+-- 库的版本（UpdateDBHelper 读 app_version，升级后存入新版本）
+CREATE TABLE "t_basic_info" (
+    "key" TEXT PRIMARY KEY,
+    "content" TEXT
+);
+INSERT INTO "t_basic_info" ("key", "content") VALUES ('app_version', '30.10.09.701.20170831.0');

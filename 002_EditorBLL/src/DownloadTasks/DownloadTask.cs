@@ -68,7 +68,7 @@ namespace DownloadTasks
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -130,7 +130,7 @@ namespace DownloadTasks
 
                     Pro.QH360API.Model.Response.PicHouseResponse.getPictureList result = null;
 
-                    if (picservice.getPicList(param, out result).Status != Pro.QH360API.Common.ResultStatus.Open || result == null)
+                    if (picservice.getPicList(param, out result).Status != Pro.QH360API.Common.ResultStatus.Success || result == null)
                     {
                         this.ReportMessage(_ItemTitle, "下载列表出错！");
                         return false;
@@ -220,10 +220,10 @@ namespace DownloadTasks
 
                         // A failed status with no failure details is not treated as an error here,
                         // and the batch simply saves nothing.
-                        if (result.Status == ResultStatus.Failed && result.Failures != null && result.Failures.Count > 0)
+                        if (result.Status == ResultStatus.Failure && result.Failures != null && result.Failures.Count > 0)
                         {
                             downloadResult = false;
-                            AppServices2.ServiceLocator.GetLogger().Print.Error(result.Failures[0].message);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(result.Failures[0].message);
                             return;
                         }
 
@@ -233,7 +233,7 @@ namespace DownloadTasks
                             return;
                         }
 
-                        if (result.Status == ResultStatus.Open && getPro != null && getPro.pictureList != null && getPro.pictureList.Count > 0)
+                        if (result.Status == ResultStatus.Success && getPro != null && getPro.pictureList != null && getPro.pictureList.Count > 0)
                         {
                             foreach (var group in getPro.pictureList.GroupBy(p => p.groupId))
                             {
@@ -263,14 +263,14 @@ namespace DownloadTasks
                                     List<Editor.Domain.SQL.Model.SqlWhere> sqlWheres = new List<Editor.Domain.SQL.Model.SqlWhere>();
                                     // Both updates share the same GroupID condition, so the id
                                     // list and its count are written for the same row.
-                                    Editor.Domain.SQL.Model.SqlWhere whereEqual = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, "GroupID", group.Key);
+                                    Editor.Domain.SQL.Model.SqlWhere whereEqual = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_Group.ID, group.Key);
                                     sqlWheres.Add(whereEqual);
 
                                     // The JSON id list and its count are written in two separate
                                     // statements. A cancel or failure between them can leave the
                                     // two out of step.
-                                    Editor.BLL.EditorDB.BGroup.Update(this._vConn, sqlWheres, imgids, "ImageIDList");
-                                    Editor.BLL.EditorDB.BGroup.Update(this._vConn, sqlWheres, totalImgCount, "ImageCountNumber");
+                                    Editor.BLL.EditorDB.BGroup.Update(this._vConn, sqlWheres, imgids, Editor.Domain.EditorDB.JW_Group.ImageIDs);
+                                    Editor.BLL.EditorDB.BGroup.Update(this._vConn, sqlWheres, totalImgCount, Editor.Domain.EditorDB.JW_Group.ImageCounts);
 
                                     Editor.BLL.EditorDB.BImage.SaveGroupAndPicRelation(this._TaskCommand, findlist);
                                 }
@@ -304,7 +304,7 @@ namespace DownloadTasks
                     }
                     catch (Exception ex)
                     {
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 });
 
@@ -314,7 +314,7 @@ namespace DownloadTasks
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
 
@@ -374,7 +374,7 @@ namespace DownloadTasks
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return imagelist;
@@ -399,7 +399,7 @@ namespace DownloadTasks
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }

@@ -35,6 +35,7 @@ namespace Editor.BLL.Factory
             public static readonly IKeywordRpt KeywordRpt = new DKeywordRpt();
             public static readonly ISublinkRpt SublinkRpt = new DSublinkRpt();
             public static readonly ILogRpt LogRpt = new DLogRpt();
+            public static readonly IImage Image = new DImage();
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
@@ -24,6 +26,31 @@ namespace Editor.BLL.Factory
                     return null;
                 }
                 return new MImage() { OnlineStatus = (EOnlineStatus)MyConvert.ToInt(_Value) };
+            }
+            catch (Exception ex)
+            {
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// 账户图片库中全部图片的ID；出错时答 null
+        /// </summary>
+        public static List<long> GetAllImageIDs(DBKey aKey)
+        {
+            try
+            {
+                List<long> _IDs = new List<long>();
+                DbCommand _Comm = DalFactory.EditorDB.Image.GetCustomCommand(new DBHelper(aKey).Conn, "SELECT ID FROM JW_Image", null);
+                using (DbDataReader _Reader = DalFactory.EditorDB.Image.ExecuteReader(_Comm))
+                {
+                    while (_Reader.Read())
+                    {
+                        _IDs.Add(_Reader.GetInt64(0));
+                    }
+                }
+                return _IDs;
             }
             catch (Exception ex)
             {

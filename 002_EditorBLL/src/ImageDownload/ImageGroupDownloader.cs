@@ -11,13 +11,10 @@ using Pro.Common;
 using Editor.Domain.SQL.Enum;
 using Pro.QH360API.Common;
 using Pro.QH360API.Services;
-using Editor.DalInterface.SQL;
 using Pro.QH360API.Model.Request.GroupRequest;
 using Pro.QH360API.Model.Response.GroupResponse;
 using System.Data.Common;
 using System.Data;
-using Pro.QH360API.Model.Request.IdeaRequest;
-using Pro.QH360API.Model.Response.IdeaResponse;
 using Pro.QH360API.Model.Request.PicRequest;
 using Pro.QH360API.Model.Response.PicHouseResponse;
 using Pro.QH360API.Model.Request.KeywordRequest;
@@ -67,7 +64,7 @@ namespace ImageDownload
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogManager.CreateLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -125,10 +122,10 @@ namespace ImageDownload
                         var _res = agp.getPicListByGroupId(GroupList, out _getPiclistByGroupIdItem);
                         // A failed lookup marks the whole run false and skips this chunk. Its
                         // groups are then not counted in progress.
-                        if (_res.Status == ResultStatus.Failures && _res.Failures != null && _res.Failures.Count > 0)
+                        if (_res.Status == ResultStatus.Failure && _res.Failures != null && _res.Failures.Count > 0)
                         {//查询失败
                             downloadResult = false;
-                            Pro.Launcher.LogManager.CreateLog().Print.Error(_res.Failures[0].message);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_res.Failures[0].message);
                             return;
                         }
                         if (command.IsCancel == true)
@@ -170,15 +167,15 @@ namespace ImageDownload
                                 var _whereList = new List<SqlWhere>();
                                 // Every update below is limited to the row whose group id equals
                                 // this group key.
-                                SqlWhere _where = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.EDITOR__, SQLFieldName.FieldGroupID, itemPic.Key);
+                                SqlWhere _where = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_Group.ID, itemPic.Key);
                                 _whereList.Add(_where);
                                 // Four column updates are written one after another: the picture
                                 // id list as JSON, the total, the successes and the failures. The
                                 // group-to-picture relation is saved after them.
-                                Editor.BLL.EditorDB.BGroup.Update(con, _whereList, _str, SQLFieldName.Group_PicIdsSrc);
-                                Editor.BLL.EditorDB.BGroup.Update(con, _whereList, _realcount, SQLFieldName.Group_PicCountSrc);
-                                Editor.BLL.EditorDB.BGroup.Update(con, _whereList, _Succed, SQLFieldName.Group_PicSucced);
-                                Editor.BLL.EditorDB.BGroup.Update(con, _whereList, _Failed, SQLFieldName.Group_PicFailed);
+                                Editor.BLL.EditorDB.BGroup.Update(con, _whereList, _str, Editor.Domain.EditorDB.JW_Group.ImageIDs);
+                                Editor.BLL.EditorDB.BGroup.Update(con, _whereList, _realcount, Editor.Domain.EditorDB.JW_Group.ImageCounts);
+                                Editor.BLL.EditorDB.BGroup.Update(con, _whereList, _Succed, Editor.Domain.EditorDB.JW_Group.ImageSucced);
+                                Editor.BLL.EditorDB.BGroup.Update(con, _whereList, _Failed, Editor.Domain.EditorDB.JW_Group.ImageFailed);
                                 Editor.BLL.EditorDB.BImage.SaveGroupAndPicRelation(command, GroupRelationObj);
                             }
                         }
@@ -206,7 +203,7 @@ namespace ImageDownload
                     }
                     catch (Exception epp)
                     {
-                        Pro.Launcher.LogManager.CreateLog().Print.Error(epp);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(epp);
                     }
                 });
 
@@ -217,7 +214,7 @@ namespace ImageDownload
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogManager.CreateLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -312,7 +309,7 @@ namespace ImageDownload
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogManager.CreateLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 downloadResult = false;
             }
             return downloadResult;
@@ -350,7 +347,7 @@ namespace ImageDownload
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogManager.CreateLog().Print.Error("图片返回解析返回出错", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("图片返回解析返回出错", ex);
                 return null;
             }
         }
@@ -379,7 +376,7 @@ namespace ImageDownload
             }
             catch (Exception ex)
             {
-                Pro.Launcher.LogManager.CreateLog().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion

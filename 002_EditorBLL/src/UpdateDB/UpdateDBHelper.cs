@@ -10,7 +10,7 @@ using Editor.BLL.Factory;
 using Editor.BLL.UpdateDB.Command;
 using System.IO;
 using Editor.Domain.CommEnum;
-using Editor.DalInterface.Interface;
+using Bootstrap2;
 
 namespace Editor.BLL.UpdateDB
 {
@@ -51,7 +51,7 @@ namespace Editor.BLL.UpdateDB
             }
             catch (Exception ex)
             {
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -81,7 +81,7 @@ namespace Editor.BLL.UpdateDB
             }
             catch (Exception ex)
             {
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -113,7 +113,7 @@ namespace Editor.BLL.UpdateDB
                     }
                     catch (Exception ex)
                     {
-                        Container.Instance.GetTableInstance().Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 });
 
@@ -121,7 +121,7 @@ namespace Editor.BLL.UpdateDB
             }
             catch (Exception ex)
             {
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -144,6 +144,7 @@ namespace Editor.BLL.UpdateDB
                 string dbVersion = GetDBVersion(aAccount);  //存储内容的表存入的版本 
 
                 List<IUpdateCommand> updateCommands = new List<IUpdateCommand>();
+                string newVersion = dbVersion;  //升级后存入的版本
 
                 //遍历需要更新的命令
                 foreach (KeyValuePair<string, IUpdateCommand> item in GetUpdateCommands(aAccount))
@@ -152,6 +153,8 @@ namespace Editor.BLL.UpdateDB
                     if (UPdateDBVersion(item.Key, dbVersion) > 0)
                     {
                         updateCommands.Add(item.Value);
+                        if (UPdateDBVersion(item.Key, newVersion) > 0)
+                            newVersion = item.Key;
                     }
                 }
 
@@ -159,19 +162,20 @@ namespace Editor.BLL.UpdateDB
                 if (updateCommands.Count == 0)
                     return true;
 
-                // All pending commands for one file run in a single transaction, so a failure
-                // leaves that file at its old version.
-                return UpdateDBExecute(aAccount, updateCommands);
+                // All pending commands for one file, and the newest of their versions stored as
+                // app_version, run in a single transaction, so a failure leaves that file at its
+                // old version.
+                return UpdateDBExecute(aAccount, updateCommands, newVersion);
             }
             catch (Exception ex)
             {
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static bool UpdateDBExecute(DBKey aAccount, List<IUpdateCommand> aUpdateCommands)
+        private static bool UpdateDBExecute(DBKey aAccount, List<IUpdateCommand> aUpdateCommands, string aVersion)
         {
             //开启事务
             DBHelper dbHelper = new DBHelper(aAccount);
@@ -196,6 +200,14 @@ namespace Editor.BLL.UpdateDB
                     }
                 }
 
+                //存入升级后的版本
+                commm.CommandText = "REPLACE INTO t_basic_info (key, content) VALUES ('app_version', @content)";
+                var versionParam = commm.CreateParameter();
+                versionParam.ParameterName = "@content";
+                versionParam.Value = aVersion;
+                commm.Parameters.Add(versionParam);
+                commm.ExecuteNonQuery();
+
                 dbHelper.Commit();
 
                 return true;
@@ -205,8 +217,12 @@ namespace Editor.BLL.UpdateDB
                 // Rollback undoes every statement from all commands for this file, not just the
                 // failing one.
                 dbHelper.Rollback();
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
+            }
+            finally
+            {
+                dbHelper.ReleaseWriter();
             }
         }
 
@@ -225,7 +241,7 @@ namespace Editor.BLL.UpdateDB
                 // every entry newer than it is applied, but that oldest entry itself is not.
                 if (valObj == null || String.IsNullOrEmpty(valObj.ToString()))
                 {
-                    Container.Instance.GetTableInstance().Print.Error(aAccount.ToString() + ": 数据库里面app_version不存在！");
+                    ServiceLocator.GetLogParent().Print.Error(aAccount.ToString() + ": 数据库里面app_version不存在！");
                     return "30.10.09.701.20170831.0";
                 }
 
@@ -233,7 +249,7 @@ namespace Editor.BLL.UpdateDB
             }
             catch (Exception ex)
             {
-                Container.Instance.GetTableInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return "30.10.09.701.20170831.0";
             }
         }
@@ -245,12 +261,17 @@ namespace Editor.BLL.UpdateDB
             // entry is never applied.
             if (String.IsNullOrEmpty(aUpdateVersion) || String.IsNullOrEmpty(aDBVersion)) return 0;
 
-            // Version accepts 2 to 4 numeric parts. A string with more parts, like the six-part
-            // keys in UpdateVersion, throws here. The exception propagates to the caller's catch,
-            // which returns false for that file.
-            Version v1 = new Version(aUpdateVersion);
-            Version v2 = new Version(aDBVersion);
-            return v1.CompareTo(v2);
+            // The versions have six numeric parts ("30.10.09.701.20180413.0"), more than
+            // System.Version takes, so they are compared part by part as numbers; a missing part
+            // counts as 0.
+            long[] v1 = aUpdateVersion.Split('.').Select(long.Parse).ToArray();
+            long[] v2 = aDBVersion.Split('.').Select(long.Parse).ToArray();
+            for (int i = 0; i < Math.Max(v1.Length, v2.Length); i++)
+            {
+                int compare = (i < v1.Length ? v1[i] : 0).CompareTo(i < v2.Length ? v2[i] : 0);
+                if (compare != 0) return compare;
+            }
+            return 0;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -38,6 +38,8 @@ namespace Editor.Domain.EditorDB
         public const string ImageCounts = "ImageCounts";
         public const string ImagePCCount = "ImagePCCount";
         public const string ImageMobileCount = "ImageMobileCount";
+        public const string ImageSucced = "ImageSucced";
+        public const string ImageFailed = "ImageFailed";
         public const string LastUpdateTime = "LastUpdateTime";
     }
 }

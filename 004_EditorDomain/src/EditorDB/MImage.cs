@@ -1,3 +1,4 @@
+using System;
 using Editor.Domain.CommEnum;
 
 namespace Editor.Domain.EditorDB
@@ -7,6 +8,15 @@ namespace Editor.Domain.EditorDB
     /// </summary>
     public class MImage
     {
+        public long ID { get; set; }
+
+        /// <summary>
+        /// 0 色块，1 图片
+        /// </summary>
+        public short Type { get; set; }
+
         public EOnlineStatus OnlineStatus { get; set; }
+
+        public DateTime UpdateTIme { get; set; }
     }
 }

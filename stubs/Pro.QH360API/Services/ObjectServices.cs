@@ -183,6 +183,42 @@ namespace Pro.QH360API.Services
             aResponse = tResponse;
             return tResult;
         }
+
+        /// <summary>
+        /// 各组所挂的图片：组的 picIds 中在图片库里的图片；不存在的组ID记为失败项
+        /// </summary>
+        public APIResult getPicListByGroupId(List<long> aGroupIds, out GroupResponse.getPiclistByGroupId aResponse)
+        {
+            GroupResponse.getPiclistByGroupId tResponse = null;
+            APIResult tResult = Run((tData, tRes) =>
+            {
+                List<GroupResponse.Image> tList = new List<GroupResponse.Image>();
+                Batch(tRes, aGroupIds, tId =>
+                {
+                    JObject tGroup = tData.Find("group", tId);
+                    if (tGroup == null)
+                    {
+                        return Fail(tId, CodeNotFound, "group 不存在：" + tId);
+                    }
+                    foreach (long tPicId in (tGroup["picIds"] as JArray ?? new JArray()).Values<long>())
+                    {
+                        JObject tPicture = tData.Find("picture", tPicId);
+                        if (tPicture != null)
+                        {
+                            GroupResponse.Image tImage = tPicture.ToObject<GroupResponse.Image>();
+                            tImage.picId = tPicId;
+                            tImage.groupId = tId;
+                            tList.Add(tImage);
+                        }
+                    }
+                    return null;
+                });
+                tResponse = new GroupResponse.getPiclistByGroupId() { pictureList = tList };
+                return false;
+            });
+            aResponse = tResponse;
+            return tResult;
+        }
     }
 
     /// <summary>

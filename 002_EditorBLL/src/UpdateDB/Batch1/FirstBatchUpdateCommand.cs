@@ -2,7 +2,7 @@
 
 using System;
 using System.Collections.Generic;
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.Common;
 
 #endregion
@@ -48,7 +48,7 @@ namespace UpdateDb.Batch1
                 // Building a literal list is not expected to throw; if it does, the error is
                 // logged and null is returned, so the caller must treat null as "no commands" and
                 // not as an empty batch.
-                ServiceLocator.instance().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return null;
             }
         }

@@ -2,7 +2,7 @@
 
 using System;
 using System.Collections.Generic;
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.Common;
 
 #endregion
@@ -25,7 +25,7 @@ namespace UpdateDb.Batch2
             {
                 return new List<string>
                 {
-                    "CREATE TABLE tblSuiteComposite(SuiteCompositeId INTEGER PRIMARY KEY  NOT NULL , Account VARCHAR, SuiteCloneId INTEGER, SuiteCompositeName VARCHAR, GroupId INTEGER, Remark VARCHAR, Version INTEGERDEFAULT 1)",
+                    "CREATE TABLE tblSuiteComposite(SuiteCompositeId INTEGER PRIMARY KEY  NOT NULL , Account VARCHAR, SuiteCloneId INTEGER, SuiteCompositeName VARCHAR, GroupId INTEGER, Remark VARCHAR, Version INTEGER DEFAULT 1)",
                     "CREATE TABLE tblSuiteTrack(SuiteTrackId INTEGER PRIMARY KEY  AUTOINCREMENT  NOT NULL , SuiteCompositeId INTEGER REFERENCES tblSuiteComposite(SuiteCompositeId), SuiteTrackName VARCHAR, SortNumber INTEGER, Remark VARCHAR, Version INTEGER)",
                     "CREATE TABLE tblSuiteCompositeSpeed(SuiteCompositeId INTEGER PRIMARY KEY  NOT NULL , DeviceType INTEGER, IntervalTime INTEGER, IsRandom INTEGER, Version INTEGER)",
                     "CREATE TABLE tblSuiteCompositeSpeedItem(Id INTEGER PRIMARY KEY  NOT NULL , SuiteCompositeId INTEGER, TimeStart INTEGER, TimeEnd INTEGER, IntervalMin INTEGER, IntervalMax INTEGER)",
@@ -38,7 +38,7 @@ namespace UpdateDb.Batch2
             {
                 // On failure the error is logged and null is returned instead of a list, so
                 // callers have to check for null before running the commands.
-                ServiceLocator.instance().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return null;
             }
         }

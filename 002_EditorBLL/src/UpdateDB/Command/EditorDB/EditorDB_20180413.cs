@@ -31,7 +31,7 @@ namespace Editor.BLL.UpdateDB.Command.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Common.Container.Instance.GetTableInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

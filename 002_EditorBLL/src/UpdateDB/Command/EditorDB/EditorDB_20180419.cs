@@ -26,7 +26,7 @@ namespace Editor.BLL.UpdateDB.Command.EditorDB
             }
             catch (Exception ex)
             {
-                Pro.Common.Container.Instance.GetTableInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

@@ -21,7 +21,7 @@ namespace Editor.BLL.UpdateDB.Command.EditorReport
             }
             catch (Exception ex)
             {
-                Pro.Common.Container.Instance.GetTableInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 // A null return is treated as "no statements" by UpdateDBExecute.
                 return null;
             }

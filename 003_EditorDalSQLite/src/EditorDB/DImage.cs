@@ -1,0 +1,12 @@
+using Editor.DalInterface.EditorDB;
+using Editor.DalSQLite.Basic;
+
+namespace Editor.DalSQLite.EditorDB
+{
+    /// <summary>
+    /// 表 JW_Image 的数据访问（SQLite）
+    /// </summary>
+    public class DImage : DBasic, IImage
+    {
+    }
+}
