@@ -90,6 +90,20 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void FailingUpgrade_RollsBackToTheOldVersion()
+        {
+            // Stored as 2018-03-01 but already holding the picture columns: adding them again fails.
+            Scalar("UPDATE t_basic_info SET content = '30.10.09.701.20180301.0' WHERE key = 'app_version'");
+            Scalar("INSERT INTO t_basic_ideaDesc (key, content, status) VALUES ('a', 'old', 0)");
+
+            Assert.False(UpdateDBHelper.ToUpdateDB(new ResGetAccList() { AccID = AccID }));
+
+            Assert.Equal("30.10.09.701.20180301.0", Scalar("SELECT content FROM t_basic_info WHERE key = 'app_version'"));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM t_basic_ideaDesc"));
+            Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM sqlite_master WHERE name = 'tblSuiteComposite'"));
+        }
+
+        [Fact]
         public void GroupPictures_Downloaded_ShowInCreativeGrid()
         {
             // Online: a group with two of the account's three pictures.
