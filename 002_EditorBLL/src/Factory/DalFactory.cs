@@ -36,6 +36,7 @@ namespace Editor.BLL.Factory
             public static readonly ISublinkRpt SublinkRpt = new DSublinkRpt();
             public static readonly ILogRpt LogRpt = new DLogRpt();
             public static readonly ITabs Tabs = new DTabs();
+            public static readonly IImage Image = new DImage();
         }
 
         /// <summary>
