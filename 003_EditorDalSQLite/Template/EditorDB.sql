@@ -217,7 +217,9 @@ CREATE TABLE "JW_Sublink" (
     "Repeat" TEXT,
     "RepeatBak" TEXT,
     "SublinkCreateTime" DATETIME,
-    "LastUpdateTime" DATETIME
+    "LastUpdateTime" DATETIME,
+    "DefTag" INTEGER DEFAULT 0,
+    "UpdateTag" INTEGER DEFAULT 0
 );
 CREATE TABLE "JW_Phone" (
     "UUID" INTEGER PRIMARY KEY,

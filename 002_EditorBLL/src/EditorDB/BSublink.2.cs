@@ -157,6 +157,12 @@ namespace Editor.BLL.EditorDB
                         case JW_Sublink.LastUpdateTime:
                             aTargetModel.SqlSetLastUpdateTime(aValue);
                             break;
+                        case JW_Sublink.DefTag:
+                            aTargetModel.SqlSetDefTag(aValue);
+                            break;
+                        case JW_Sublink.UpdateTag:
+                            aTargetModel.SqlSetUpdateTag(aValue);
+                            break;
                     }
                 }
             }

@@ -16,6 +16,8 @@ using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using System.Data.Common;
 using System.Linq;
+using Bootstrap2;
+using Editor.Domain.Helper;
 
 namespace Editor.BLL.EditorDB
 {
@@ -55,32 +57,32 @@ namespace Editor.BLL.EditorDB
                             // The plan and group fields and the report figures come from joined
                             // columns. Each field stays at its default when the column is NULL,
                             // for example when there is no report row in the date range.
-                            columnValue = myReader[MSublink.AName_PName];
+                            columnValue = myReader[DBName.FN_PName];
                             if (columnValue != DBNull.Value)
                             {
                                 aItem.PName = columnValue.ToString();
                             }
-                            columnValue = myReader[MSublink.AName_PPause];
+                            columnValue = myReader[DBName.FN_PPause];
                             if (columnValue != DBNull.Value)
                             {
                                 aItem.PPause = (EPause)(int)MyConvert.ToShort(columnValue);
                             }
-                            columnValue = myReader[MSublink.AName_GName];
+                            columnValue = myReader[DBName.FN_GName];
                             if (columnValue != DBNull.Value)
                             {
                                 aItem.GName = columnValue.ToString();
                             }
-                            columnValue = myReader[MSublink.AName_GPause];
+                            columnValue = myReader[DBName.FN_GPause];
                             if (columnValue != DBNull.Value)
                             {
                                 aItem.GPause = (EPause)(int)MyConvert.ToShort(columnValue);
                             }
-                            columnValue = myReader[MSublink.AName_RCtr];
+                            columnValue = myReader[DBName.FN_RCtr];
                             if (columnValue != DBNull.Value)
                             {
                                 aItem.RCtr = MyConvert.ToDouble(columnValue);
                             }
-                            columnValue = myReader[MSublink.AName_RImpression];
+                            columnValue = myReader[DBName.FN_RImpression];
                             if (columnValue != DBNull.Value)
                             {
                                 // This is a direct unboxing, so the column value must already be a
@@ -88,17 +90,17 @@ namespace Editor.BLL.EditorDB
                                 // returns null.
                                 aItem.RImpression = (long)columnValue;
                             }
-                            columnValue = myReader[MSublink.AName_RClick];
+                            columnValue = myReader[DBName.FN_RClick];
                             if (columnValue != DBNull.Value)
                             {
                                 aItem.RClick = (long)columnValue;
                             }
-                            columnValue = myReader[MSublink.AName_RCpc];
+                            columnValue = myReader[DBName.FN_RCpc];
                             if (columnValue != DBNull.Value)
                             {
                                 aItem.RCpc = MyConvert.ToDouble(columnValue);
                             }
-                            columnValue = myReader[MSublink.AName_RCost];
+                            columnValue = myReader[DBName.FN_RCost];
                             if (columnValue != DBNull.Value)
                             {
                                 aItem.RCost = MyConvert.ToDouble(columnValue);
@@ -117,7 +119,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any failure gives null instead of a partial list, so callers must tell null
                 // apart from an empty result.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -146,19 +148,19 @@ namespace Editor.BLL.EditorDB
                 // joined to the query with AND.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere where = sublinkDal.GetWhereEqual(ESqlConnectionSign.AND, Editor.Domain.EditorDB.JW_Sublink.AName_UUID, aUUIDs[0]);
+                    SqlWhere where = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs[0]);
                     wheres.Add(where);
                 }
                 else
                 {
-                    SqlWhere where = sublinkDal.GetWhereContain(ESqlConnectionSign.AND, Editor.Domain.EditorDB.JW_Sublink.AName_UUID, aUUIDs);
+                    SqlWhere where = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
                     wheres.Add(where);
                 }
                 return GetListFull(aKey, wheres, aRecordReportFilter, null, null, aColumns);
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -181,7 +183,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -194,7 +196,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -207,7 +209,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -227,7 +229,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -251,11 +253,11 @@ namespace Editor.BLL.EditorDB
                     // All three conditions are joined with AND, so a match needs the same repeat
                     // value, plan and group.
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where = sublinkDal.GetWhereEqual(ESqlConnectionSign.AND, Editor.Domain.EditorDB.JW_Sublink.AName_Repeat, aRepeat);
+                    SqlWhere where = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.Repeat, aRepeat);
                     wheres.Add(where);
-                    SqlWhere where1 = sublinkDal.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(19130), aPlanUuid);
+                    SqlWhere where1 = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19130), aPlanUuid);
                     wheres.Add(where1);
-                    SqlWhere where2 = sublinkDal.GetWhereEqual(ESqlConnectionSign.AND, Editor.Domain.EditorDB.JW_Sublink.AName_GroupID, aGroupUuid);
+                    SqlWhere where2 = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.GroupUUID, aGroupUuid);
                     wheres.Add(where2);
                     List<SqlColumn> columns = new List<SqlColumn>();
                     // Each requested column name is qualified with the sublink table, so a column
@@ -265,7 +267,7 @@ namespace Editor.BLL.EditorDB
                         columns.Add(new SqlColumn
                         {
                             ColumnName = c,
-                            TableName = Editor.Domain.EditorDB.JW_Sublink.TableName
+                            TableName = JW_Sublink.TableName
                         });
                     }
                     List<MSublink> result = new List<MSublink>();
@@ -296,13 +298,13 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -326,11 +328,11 @@ namespace Editor.BLL.EditorDB
                 // The SQLite key is built from the account id, so each account reads its own
                 // database file.
                 DBKey aKey = new DBKey();
-                aKey.DBType = EDBType.SQLLiteDB;
+                aKey.DBType = EDBType.EditorDB;
                 aKey.Key = accountID.ToString();
                 var result = new List<CommonSublinkModel>();
                 var wheres = new List<SqlWhere>();
-                var where = sublinkDal.GetWhereEqual(ESqlConnectionSign.AND, Editor.Domain.EditorDB.JW_Sublink.AName_ID, ID);
+                var where = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.ID, ID);
                 wheres.Add(where);
                 List<MSublink> list = BSublink.GetList(aKey, wheres, null, null, null);
                 // Only the first match is used if the ID matches several rows.
@@ -349,7 +351,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -373,7 +375,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -396,7 +398,7 @@ namespace Editor.BLL.EditorDB
                 }
                 // Only the description name feeds the repeat tag, so an edit to any other column
                 // leaves Repeat unchanged.
-                if (aColumns.Contains(Editor.Domain.EditorDB.JW_Sublink.AName_DName))
+                if (aColumns.Contains(JW_Sublink.Desc))
                 {
                     return true;
                 }
@@ -404,7 +406,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return true;
             }
         }
@@ -426,7 +428,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -440,7 +442,7 @@ namespace Editor.BLL.EditorDB
             {
                 // When the global ignore flag is set, every item passes with no results, including
                 // items that would otherwise fail.
-                if (EditorConfig.IgnoreValidate == (int)EMBoolean.True)
+                if (EditorConfig.IgnoreValidate == 1)
                 {
                     return ValidationResultList;
                 }
@@ -456,8 +458,8 @@ namespace Editor.BLL.EditorDB
                 {
                     aColumns = new List<string>()
                     {
-                        Editor.Domain.EditorDB.JW_Sublink.AName_DName,
-                        Editor.Domain.EditorDB.JW_Sublink.AName_DUrl,
+                        JW_Sublink.Desc,
+                        JW_Sublink.DescUrl,
                     };
                 }
 				
@@ -467,16 +469,21 @@ namespace Editor.BLL.EditorDB
                 // errors from several columns.
                 Parallel.ForEach(aColumns, c =>
                 {
+                    ValidResult _Result = null;
                     switch (c)
                     {
-                        case Editor.Domain.EditorDB.JW_Sublink.AName_DName:
-                            // ValidationResultList is a plain List that is appended to from
-                            // parallel iterations.
-                            ValidationResultList.AddRange(SublinkDescNameValidate.Validate(aKey, aItem.Desc, true));
+                        case JW_Sublink.Desc:
+                            _Result = SublinkDescValidate.Validate(aItem.DeviceType, aItem.Desc);
                             break;
-                        case Editor.Domain.EditorDB.JW_Sublink.AName_DUrl:
-                            ValidationResultList.AddRange(SublinkDescUrlValidate.Validate(aKey, aItem.Desc, true));
+                        case JW_Sublink.DescUrl:
+                            _Result = SublinkDescUrlValidate.Validate(aKey, aItem.DescUrl);
                             break;
+                    }
+                    // ValidationResultList is a plain List that is appended to from parallel
+                    // iterations; only failed checks are kept.
+                    if (_Result != null && _Result.IsError)
+                    {
+                        ValidationResultList.Add(_Result);
                     }
                     if (!aValidAll && ValidationResultList.Count > 0)
                     {
@@ -487,7 +494,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return ValidationResultList;
         }
@@ -501,7 +508,7 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
-                if (EditorConfig.IgnoreValidate == (int)EMBoolean.True)
+                if (EditorConfig.IgnoreValidate == 1)
                 {
                     return;
                 }
@@ -518,7 +525,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -531,7 +538,7 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
-                if (EditorConfig.IgnoreValidate == (int)EMBoolean.True)
+                if (EditorConfig.IgnoreValidate == 1)
                 {
                     return;
                 }
@@ -547,7 +554,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -571,7 +578,7 @@ namespace Editor.BLL.EditorDB
                 // marked Cover. All other rows are marked New before they are written back.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aIndexs, EditorConfig.TaskCount), (tt) =>
                 {
-                    List<MSublink> updatelist = GetListFull(aConn, tt, null, null, null);
+                    List<MSublink> updatelist = GetListFull(aConn, tt);
                     List<long> uuids = new List<long>();
                     // An empty chunk returns before the Delete lookup, so GetWhereContain never
                     // gets an empty UUID list.
@@ -590,8 +597,8 @@ namespace Editor.BLL.EditorDB
                     var totalwheres = new List<SqlWhere>();
                     // Both conditions are joined with AND, so only rows in this chunk that are
                     // tagged Delete are counted.
-                    var totalwhere1 = sublinkDal.GetWhereEqual(ESqlConnectionSign.AND, Editor.Domain.EditorDB.JW_Sublink.AName_Tag, (int)ETagType.Delete);
-                    var totalwhere2 = sublinkDal.GetWhereContain(ESqlConnectionSign.AND, Editor.Domain.EditorDB.JW_Sublink.AName_UUID, uuids);
+                    var totalwhere1 = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.Tag, (int)ETagType.Delete);
+                    var totalwhere2 = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, uuids);
                     totalwheres.Add(totalwhere1);
                     totalwheres.Add(totalwhere2);
 
@@ -622,7 +629,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -656,38 +663,38 @@ namespace Editor.BLL.EditorDB
                     {
                         new SqlColumn
                         {
-                            ColumnName=Editor.Domain.EditorDB.JW_Sublink.AName_UUID,
-                            TableName=Editor.Domain.EditorDB.JW_Sublink.TableName
+                            ColumnName=JW_Sublink.UUID,
+                            TableName=JW_Sublink.TableName
                         },
                         new SqlColumn
                         {
-                            ColumnName=Editor.Domain.EditorDB.JW_Sublink.AName_GroupID,
-                            TableName=Editor.Domain.EditorDB.JW_Sublink.TableName
+                            ColumnName=JW_Sublink.GroupUUID,
+                            TableName=JW_Sublink.TableName
                         },
                         new SqlColumn
                         {
-                            ColumnName=Editor.Domain.EditorDB.JW_Sublink.AName_CID,
-                            TableName=Editor.Domain.EditorDB.JW_Sublink.TableName
+                            ColumnName=JW_Sublink.GroupUUID,
+                            TableName=JW_Sublink.TableName
                         },
                         new SqlColumn
                         {
-                            ColumnName=Editor.Domain.EditorDB.JW_Sublink.AName_TagTime,
-                            TableName=Editor.Domain.EditorDB.JW_Sublink.TableName
+                            ColumnName=JW_Sublink.LastUpdateTime,
+                            TableName=JW_Sublink.TableName
                         },
                         new SqlColumn
                         {
-                            ColumnName=Editor.Domain.EditorDB.JW_Sublink.AName_Tag,
-                            TableName=Editor.Domain.EditorDB.JW_Sublink.TableName
+                            ColumnName=JW_Sublink.Tag,
+                            TableName=JW_Sublink.TableName
                         }
                     };
 
                 var _UpdateColumns = new string[]
                     {
-                        Editor.Domain.EditorDB.JW_Sublink.AName_DName,
-                        Editor.Domain.EditorDB.JW_Sublink.AName_CID,
-                        Editor.Domain.EditorDB.JW_Sublink.AName_Repeat,
-                        Editor.Domain.EditorDB.JW_Sublink.AName_TagTime,
-                        Editor.Domain.EditorDB.JW_Sublink.AName_DefTag
+                        JW_Sublink.Desc,
+                        JW_Sublink.GroupUUID,
+                        JW_Sublink.Repeat,
+                        JW_Sublink.LastUpdateTime,
+                        JW_Sublink.DefTag
                     };
 
                 var _ParentDic = new ConcurrentDictionary<long, long>();
@@ -721,24 +728,24 @@ namespace Editor.BLL.EditorDB
 
                     foreach (var g in innerList)
                     {
-                        long beforeRepeat = g.Repeat;
+                        string beforeRepeat = g.Repeat;
 
                         // Local rows are changed only while they still hold the default
                         // description, with Tag Update or Local and DefTag Default. Any other
                         // local row is skipped, but its CID is still queued for the repeat check.
-                        if (Editor.Domain.Common.EditorUtils.IsLocalId(g.ID))//规则,对应AName_DName
+                        if (EditorUtils.IsLocalId(g.ID))//规则,对应AName_DName
                         {
-                            if ((g.Tag == ETagType.Update || g.Tag == ETagType.Local) && g.DefTag == (long)EUserDefTag.Default)
+                            if ((g.Tag == ETagType.Update || g.Tag == ETagType.Add) && g.DefTag == (long)EUserDefTag.Default)
                             {
                                 //这边为了界面显示设置为修改（ETagType.Update），不是真正的插入数据库
                                 g.Tag = ETagType.Update;
                                 g.DefTag = (long)EUserDefTag.New;
                                 g.Desc = aData;
                                 UpdateRepeat(g);
-                                result = UpdateByColumns(_DBHelper.CurrentTransaction, g, _UpdateColumns);
+                                result = UpdateByColumns(_DBHelper.Conn, g, _UpdateColumns);
                                 // The local id is recorded only when the current product type has
                                 // a default value for the sublink description.
-                                if (Editor.Domain.Helper.DefaultValueTypeHelper.CurrentProductTypeValueKeyHasThisDefValue(new List<EDefaultValueType> { EDefaultValueType.SublinkDName }))
+                                if (DefaultValueTypeHelper.CurrentProductTypeValueKeyHasThisDefValue(new List<EDefaultValueType> { EDefaultValueType.SublinkDName }))
                                 {
                                     BOption.SetSubLocalId(g.UUID);
                                 }
@@ -752,19 +759,19 @@ namespace Editor.BLL.EditorDB
                             if (g.UpdateTag != (long)ERetUpdateTag.Redundancy)
                             {
                                 g.Tag = ETagType.Update;
-                                g.TagTime = MyTime.GetCountDate();
+                                g.LastUpdateTime = DateTime.Now;
                                 g.UpdateTag = (long)ERetUpdateTag.Redundancy;
                             }
                             g.DefTag = (long)EUserDefTag.New;
                             g.Desc = aData;
                             UpdateRepeat(g);
-                            result = UpdateByColumns(_DBHelper.CurrentTransaction, g, _UpdateColumns);
+                            result = UpdateByColumns(_DBHelper.Conn, g, _UpdateColumns);
                         }
 
                         // Each row's CID is collected once, as the ConcurrentDictionary drops
                         // duplicates, for the description repeat check that runs after all chunks
                         // finish.
-                        _ParentDic.TryAdd(g.CID, g.CID);
+                        _ParentDic.TryAdd(g.GroupUUID, g.GroupUUID);
                     }
                     // result holds only the count from the last updated row. If that last row was
                     // a local row that was skipped, the count is 0 and the whole batch fails.
@@ -799,7 +806,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -825,35 +832,35 @@ namespace Editor.BLL.EditorDB
                     {
                         new SqlColumn
                         {
-                            ColumnName=Editor.Domain.EditorDB.JW_Sublink.AName_UUID,
-                            TableName=Editor.Domain.EditorDB.JW_Sublink.TableName
+                            ColumnName=JW_Sublink.UUID,
+                            TableName=JW_Sublink.TableName
                         },
                         new SqlColumn
                         {
-                            ColumnName=Editor.Domain.EditorDB.JW_Sublink.AName_GroupID,
-                            TableName=Editor.Domain.EditorDB.JW_Sublink.TableName
+                            ColumnName=JW_Sublink.GroupUUID,
+                            TableName=JW_Sublink.TableName
                         },
                         new SqlColumn
                         {
-                            ColumnName=Editor.Domain.EditorDB.JW_Sublink.AName_CID,
-                            TableName=Editor.Domain.EditorDB.JW_Sublink.TableName
+                            ColumnName=JW_Sublink.GroupUUID,
+                            TableName=JW_Sublink.TableName
                         },
                         new SqlColumn
                         {
-                            ColumnName=Editor.Domain.EditorDB.JW_Sublink.AName_TagTime,
-                            TableName=Editor.Domain.EditorDB.JW_Sublink.TableName
+                            ColumnName=JW_Sublink.LastUpdateTime,
+                            TableName=JW_Sublink.TableName
                         }
                     };
 
                 var _UpdateColumns = new string[]
                     {
-                        Editor.Domain.EditorDB.JW_Sublink.AName_DUrl,
-                        Editor.Domain.EditorDB.JW_Sublink.AName_CID,
-                        Editor.Domain.EditorDB.JW_Sublink.AName_TagTime,
-                        Editor.Domain.EditorDB.JW_Sublink.AName_DefTag
+                        JW_Sublink.DescUrl,
+                        JW_Sublink.GroupUUID,
+                        JW_Sublink.LastUpdateTime,
+                        JW_Sublink.DefTag
                     };
 
-                string ValidColumn = Editor.Domain.EditorDB.JW_Sublink.AName_DUrl;
+                string ValidColumn = JW_Sublink.DescUrl;
                 // The new value is checked once for the whole batch, before any row is touched,
                 // and the result is kept in errorModel.
                 var validResult = SublinkDescUrlValidate.Validate(aKey, aData);
@@ -892,24 +899,22 @@ namespace Editor.BLL.EditorDB
                         // Only rows with a server-side ID get an update stamp. Local rows are
                         // rewritten with the same columns but keep their Tag, TagTime and
                         // UpdateTag.
-                        if (!Editor.Domain.Common.EditorUtils.IsLocalId(g.ID))
+                        if (!EditorUtils.IsLocalId(g.ID))
                         {
                             if (g.UpdateTag != (long)ERetUpdateTag.Redundancy)
                             {
                                 g.Tag = ETagType.Update;
-                                g.TagTime = MyTime.GetCountDate();
+                                g.LastUpdateTime = DateTime.Now;
                                 g.UpdateTag = (long)ERetUpdateTag.Redundancy;
                             }
                         }
-                        // This path assigns Desc and recomputes Repeat just as EditDesc does, but
-                        // the update list holds DUrl, not DName or Repeat, so only the columns
-                        // named there are written.
+                        // The new URL goes into DescUrl, the column the update list writes.
                         g.DefTag = (long)EUserDefTag.New;
-                        g.Desc = aData;
+                        g.DescUrl = aData;
                         UpdateRepeat(g);
                         // result keeps only the last row's count, so the chunk check after the
                         // loop sees only whether the final update wrote a row.
-                        result = UpdateByColumns(_DBHelper.CurrentTransaction, g, _UpdateColumns);
+                        result = UpdateByColumns(_DBHelper.Conn, g, _UpdateColumns);
                     }
                     // A chunk whose last update wrote nothing clears _TaskResult. The other chunks
                     // that are still running stop at their next check, and the whole batch is
@@ -940,7 +945,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

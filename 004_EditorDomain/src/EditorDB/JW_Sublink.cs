@@ -33,5 +33,7 @@ namespace Editor.Domain.EditorDB
         public const string RepeatBak = "RepeatBak";
         public const string SublinkCreateTime = "SublinkCreateTime";
         public const string LastUpdateTime = "LastUpdateTime";
+        public const string DefTag = "DefTag";
+        public const string UpdateTag = "UpdateTag";
     }
 }

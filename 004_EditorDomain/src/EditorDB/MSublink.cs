@@ -36,6 +36,8 @@ namespace Editor.Domain.EditorDB
         public string RepeatBak { get; set; }
         public DateTime SublinkCreateTime { get; set; }
         public DateTime LastUpdateTime { get; set; }
+        public long DefTag { get; set; }
+        public long UpdateTag { get; set; }
         #endregion
 
         #region 表格视图（上级名称与报表数据，不入库）
@@ -84,6 +86,8 @@ namespace Editor.Domain.EditorDB
         public void SqlSetRepeatBak(object aValue) { this.RepeatBak = MyConvert.ToStr(aValue); }
         public void SqlSetSublinkCreateTime(object aValue) { this.SublinkCreateTime = MyConvert.ToDateTime(aValue); }
         public void SqlSetLastUpdateTime(object aValue) { this.LastUpdateTime = MyConvert.ToDateTime(aValue); }
+        public void SqlSetDefTag(object aValue) { this.DefTag = MyConvert.ToLong(aValue); }
+        public void SqlSetUpdateTag(object aValue) { this.UpdateTag = MyConvert.ToLong(aValue); }
         #endregion
     }
 }
