@@ -24,6 +24,16 @@ namespace Pro.Common
         public const string FormatData = "yyyy-MM-dd";
 
         /// <summary>
+        /// 报告花费保存的格式（四位小数）
+        /// </summary>
+        public const string FORMATE_COST = "0.0000";
+
+        /// <summary>
+        /// 数据写入本地库失败时的日志文字
+        /// </summary>
+        public const string DATA_SQLLITE_SAVE_ERROR = "数据保存到本地数据库失败";
+
+        /// <summary>
         /// 由新 Guid 得到的长整数 ID
         /// </summary>
         public static long GuidToLongID()

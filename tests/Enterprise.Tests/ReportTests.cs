@@ -7,7 +7,9 @@ using Editor.Domain.Config;
 using Privonex.MainSDK.Models;
 using Pro.QH360API.Common;
 using Pro.QH360API.Store;
+using Editor.BLL.EditorDB;
 using Report.Bll.ReportDB;
+using Report.Bll.ReportDownload;
 using Report.Bll.ReportDownload.Report;
 using Report.Model;
 using Report.Model.CommEnum;
@@ -39,6 +41,7 @@ namespace Enterprise.Tests
         public void Dispose()
         {
             DalFactory.DBManager.DBConn.DeleteDatabase(new EditorKey() { DBType = Editor.Domain.CommEnum.EDBType.EditorReport, Key = AccountID.ToString() });
+            DalFactory.DBManager.DBConn.DeleteDatabase(new EditorKey() { DBType = Editor.Domain.CommEnum.EDBType.EditorDB, Key = AccountID.ToString() });
             Directory.Delete(this._Dir, true);
         }
 
@@ -47,13 +50,26 @@ namespace Enterprise.Tests
         /// </summary>
         private static void Seed(params (DateTime Date, string Device, long Views, long Clicks, double Cost)[] aFigures)
         {
+            SeedFigures(aFigures.Select(aFigure => new FigureItem() { date = aFigure.Date.ToString("yyyy-MM-dd"), device = aFigure.Device, keywordId = 13, queryword = "q", views = aFigure.Views, clicks = aFigure.Clicks, totalCost = aFigure.Cost }).ToArray());
+        }
+
+        /// <summary>
+        /// The same account objects with the given figures (keyword 13 unless a figure names another)
+        /// </summary>
+        private static void SeedFigures(params FigureItem[] aFigures)
+        {
             AccountData _Data = AccountStore.Load(AccountID);
             _Data.accessToken = "tok";
             _Data.objects["campaign"] = new List<Newtonsoft.Json.Linq.JObject>() { Newtonsoft.Json.Linq.JObject.FromObject(new { id = 11, name = "plan" }) };
             _Data.objects["group"] = new List<Newtonsoft.Json.Linq.JObject>() { Newtonsoft.Json.Linq.JObject.FromObject(new { id = 12, campaignId = 11, name = "group" }) };
             _Data.objects["keyword"] = new List<Newtonsoft.Json.Linq.JObject>() { Newtonsoft.Json.Linq.JObject.FromObject(new { id = 13, campaignId = 11, groupId = 12, word = "w" }) };
-            _Data.figures = aFigures.Select(aFigure => new FigureItem() { date = aFigure.Date.ToString("yyyy-MM-dd"), device = aFigure.Device, keywordId = 13, queryword = "q", views = aFigure.Views, clicks = aFigure.Clicks, totalCost = aFigure.Cost }).ToList();
+            _Data.figures = aFigures.ToList();
             AccountStore.Save(_Data);
+        }
+
+        private static FigureItem Figure(DateTime aDate, string aDevice, long aClicks)
+        {
+            return new FigureItem() { date = aDate.ToString("yyyy-MM-dd"), device = aDevice, keywordId = 13, views = 100, clicks = aClicks, totalCost = aClicks };
         }
 
         private static TaskCommand NewTask()
@@ -132,6 +148,99 @@ namespace Enterprise.Tests
 
             MSingleQueryword _Row = Assert.Single(BReport<MSingleQueryword>.GetList(this._Key, null, null, null));
             Assert.Equal(("q", "w", _Day1, 1L), (_Row.Queryword, _Row.Keyword, _Row.RDate, _Row.RClick));
+        }
+
+        [Fact]
+        public void KeywordReport_StartMission_StoresPcAndMobileApart()
+        {
+            DateTime _Day1 = DateTime.Today.AddDays(-5);
+            Seed((_Day1, "pc", 200, 5, 10), (_Day1, "mobile", 100, 2, 3));
+
+            new KeywordReportManager(NewTask()).StartMission(_Day1, _Day1);
+
+            List<MKeyword> _Rows = BReport<MKeyword>.GetList(this._Key, null, null, null).OrderBy(aRow => aRow.RType).ToList();
+            Assert.Equal(2, _Rows.Count);
+            Assert.Equal((13L, "w", 11L, "plan", 12L, "group", _Day1, (long)DeviceType.PC, 5L, 2d, 250L), (_Rows[0].KeywordID, _Rows[0].KeywordName, _Rows[0].PlanID, _Rows[0].PlanName, _Rows[0].GroupID, _Rows[0].GroupName, _Rows[0].RDate, _Rows[0].RType, _Rows[0].RClick, _Rows[0].RCpc, _Rows[0].RCtr));
+            Assert.Equal(((long)DeviceType.Mobile, 100L, 2L, 3d), (_Rows[1].RType, _Rows[1].RImpression, _Rows[1].RClick, _Rows[1].RCost));
+        }
+
+        [Fact]
+        public void RegionReport_StartMission_StoresEachRegionPerDevice()
+        {
+            DateTime _Day1 = DateTime.Today.AddDays(-5);
+            FigureItem _Pc = Figure(_Day1, "pc", 4), _Pc2 = Figure(_Day1, "pc", 1), _Mobile = Figure(_Day1, "mobile", 2);
+            (_Pc.regionId, _Pc.regionName, _Pc2.regionId, _Pc2.regionName, _Mobile.regionId, _Mobile.regionName) = (1, "a", 1, "a", 2, "b");
+            SeedFigures(_Pc, _Pc2, _Mobile);
+
+            new RegionReportDownload(NewTask()).StartMission(_Day1, _Day1);
+
+            List<MAccountRegion> _Rows = BReport<MAccountRegion>.GetList(this._Key, null, null, null).OrderBy(aRow => aRow.RType).ToList();
+            Assert.Equal(new[] { (1L, (long)DeviceType.PC, 11L, 12L, "group", 5L, _Day1), (2L, (long)DeviceType.Mobile, 11L, 12L, "group", 2L, _Day1) },
+                _Rows.Select(aRow => (aRow.RegionID, aRow.RType, aRow.PlanID, aRow.GroupID, aRow.GroupName, aRow.RClick, aRow.RDate)));
+        }
+
+        [Fact]
+        public void CityReport_StartMission_StoresEachCityPerDevice()
+        {
+            DateTime _Day1 = DateTime.Today.AddDays(-5);
+            FigureItem _Pc = Figure(_Day1, "pc", 4), _Mobile = Figure(_Day1, "mobile", 2);
+            (_Pc.cityId, _Pc.cityName, _Pc.provinceName, _Mobile.cityId, _Mobile.cityName, _Mobile.provinceName) = (101, "c1", "p1", 101, "c1", "p1");
+            SeedFigures(_Pc, _Mobile);
+
+            new CityReportManager(NewTask()).StartMission(_Day1, _Day1);
+
+            List<MCityReport> _Rows = BReport<MCityReport>.GetList(this._Key, null, null, null).OrderBy(aRow => aRow.RType).ToList();
+            Assert.Equal(new[] { (101L, "c1", "p1", (long)DeviceType.PC, "plan", 4L), (101L, "c1", "p1", (long)DeviceType.Mobile, "plan", 2L) },
+                _Rows.Select(aRow => (aRow.CityID, aRow.CityName, aRow.ProvinceName, aRow.RType, aRow.PlanName, aRow.RClick)));
+        }
+
+        [Fact]
+        public void CityReport_CitiesWithoutIdTakeTheirProvinceCode()
+        {
+            DateTime _Day1 = DateTime.Today.AddDays(-5);
+            FigureItem _Other = Figure(_Day1, "pc", 1), _Abroad = Figure(_Day1, "pc", 2), _Unlisted = Figure(_Day1, "pc", 3), _Unknown = Figure(_Day1, "pc", 4);
+            (_Other.cityName, _Other.provinceName, _Abroad.cityName, _Abroad.provinceName) = ("其他", "天津", "x", "海外");
+            (_Unlisted.cityName, _Unlisted.provinceName, _Unknown.cityName, _Unknown.provinceName) = ("y", "北京", "z", "nowhere");
+            SeedFigures(_Other, _Abroad, _Unlisted, _Unknown);
+
+            new CityReportManager(NewTask()).StartMission(_Day1, _Day1);
+
+            Assert.Equal(new[] { (1L, "y"), (2000L, "其他"), (99999L, "x") },
+                BReport<MCityReport>.GetList(this._Key, null, null, null).Select(aRow => (aRow.CityID, aRow.CityName)).OrderBy(aRow => aRow.CityID));
+        }
+
+        [Fact]
+        public void KeywordReport_DayStoredForOneDeviceIsFetchedForTheOtherOnly()
+        {
+            DateTime _Day1 = DateTime.Today.AddDays(-5);
+            SeedFigures(Figure(_Day1, "pc", 1));
+            new KeywordReportManager(NewTask()).StartMission(_Day1, _Day1);
+
+            SeedFigures(Figure(_Day1, "pc", 9), Figure(_Day1, "mobile", 4));
+            new KeywordReportManager(NewTask()).StartMission(_Day1, _Day1);
+
+            Assert.Equal(new[] { ((long)DeviceType.PC, 1L), ((long)DeviceType.Mobile, 4L) },
+                BReport<MKeyword>.GetList(this._Key, null, null, null).OrderBy(aRow => aRow.RType).Select(aRow => (aRow.RType, aRow.RClick)));
+        }
+
+        [Fact]
+        public void KeywordReport_NamesThePlatformLacksComeFromTheEditorGroupElseUnlabeled()
+        {
+            DateTime _Day1 = DateTime.Today.AddDays(-5);
+            AccountData _Data = AccountStore.Load(AccountID);
+            _Data.accessToken = "tok";
+            _Data.objects["keyword"] = new List<Newtonsoft.Json.Linq.JObject>() { Newtonsoft.Json.Linq.JObject.FromObject(new { id = 14, campaignId = 21, groupId = 22, word = "known" }), Newtonsoft.Json.Linq.JObject.FromObject(new { id = 15, campaignId = 21, groupId = 23, word = "unknown" }) };
+            _Data.figures = new List<FigureItem>() { Figure(_Day1, "pc", 1), Figure(_Day1, "pc", 2) };
+            (_Data.figures[0].keywordId, _Data.figures[1].keywordId) = (14, 15);
+            AccountStore.Save(_Data);
+            System.Data.Common.DbConnection _Editor = DalFactory.DBManager.DBConn.GetConn(new EditorKey() { DBType = Editor.Domain.CommEnum.EDBType.EditorDB, Key = AccountID.ToString() });
+            BPlan.Insert(_Editor, new List<Editor.Domain.EditorDB.MPlan>() { new Editor.Domain.EditorDB.MPlan() { UUID = 1, ID = 21, Name = "eplan" } });
+            BGroup.Insert(_Editor, new List<Editor.Domain.EditorDB.MGroup>() { new Editor.Domain.EditorDB.MGroup() { UUID = 2, ID = 22, PlanUUID = 1, Name = "egroup" } });
+
+            new KeywordReportManager(NewTask()).StartMission(_Day1, _Day1);
+
+            Assert.Equal(new[] { (14L, "eplan", "egroup"), (15L, "未标记", "未标记") },
+                BReport<MKeyword>.GetList(this._Key, null, null, null).OrderBy(aRow => aRow.KeywordID).Select(aRow => (aRow.KeywordID, aRow.PlanName, aRow.GroupName)));
         }
     }
 }

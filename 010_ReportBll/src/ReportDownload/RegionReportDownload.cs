@@ -11,6 +11,7 @@ using Report.Model.ReportDB;
 using Report.Model.SQL.Model;
 using Pro.QH360API.Services;
 using Pro.QH360API.Common;
+using ReportRequest = Pro.QH360API.Model.Request.ReportRequest;
 using ReportResponse = Pro.QH360API.Model.Response.ReportResponse;
 using Report.Bll.ReportDownload.Report;
 using System.Threading.Tasks;
@@ -175,7 +176,7 @@ namespace Report.Bll.ReportDownload
             {
                 // Only the date runs that ReportHelper reports as missing are passed on; null or
                 // empty means nothing to fetch.
-                Dictionary<DateTime, DateTime> dicDate = ReportHelper.QueryTime_List(key, aStartdate, aEnddate, 0);
+                Dictionary<DateTime, DateTime> dicDate = ReportHelper.GetDate(key, aStartdate, aEnddate, 0);
 
                 if (dicDate != null && dicDate.Count > 0)
                 {
@@ -446,7 +447,7 @@ namespace Report.Bll.ReportDownload
                 regionNowCountType.type = ReportDeviceType.PC.ToString();
                 regionNowCountType.level = ReportLevel.account.ToString();
                 ReportResponse.ReportCountType reportCountType;
-                Result result = _ReportService.regionNowCount(regionNowCountType, out reportCountType);
+                APIResult result = _ReportService.regionNowCount(regionNowCountType, out reportCountType);
                 // totalPage is the page count, and pages are numbered from 1.
                 if (result.Status == ResultStatus.Success && reportCountType.totalPage > 0)
                 {
@@ -467,7 +468,7 @@ namespace Report.Bll.ReportDownload
                             regionNowType.type = ReportDeviceType.PC.ToString();
                             regionNowType.page = page;
                             ReportResponse.RegionType regionResponse;
-                            Result pageResult = _ReportService.regionNow(regionNowType, out regionResponse);
+                            APIResult pageResult = _ReportService.regionNow(regionNowType, out regionResponse);
                             if (pageResult.Status == ResultStatus.Success)
                             {
                                 if (regionResponse != null)
@@ -512,7 +513,7 @@ namespace Report.Bll.ReportDownload
                 regionNowCountType.type = ReportDeviceType.Mobile.ToString();
                 regionNowCountType.level = ReportLevel.account.ToString();
                 ReportResponse.ReportCountType reportCountType;
-                Result result = _ReportService.regionNowCount(regionNowCountType, out reportCountType);
+                APIResult result = _ReportService.regionNowCount(regionNowCountType, out reportCountType);
                 if (result.Status == ResultStatus.Success && reportCountType.totalPage > 0)
                 {
                     List<int> lstPages = new List<int>() { };
@@ -530,7 +531,7 @@ namespace Report.Bll.ReportDownload
                             regionNowType.type = ReportDeviceType.Mobile.ToString();
                             regionNowType.page = page;
                             ReportResponse.RegionType regionResponse;
-                            Result pageResult = _ReportService.regionNow(regionNowType, out regionResponse);
+                            APIResult pageResult = _ReportService.regionNow(regionNowType, out regionResponse);
                             if (pageResult.Status == ResultStatus.Success)
                             {
                                 if (regionResponse != null)
@@ -740,7 +741,7 @@ namespace Report.Bll.ReportDownload
                       region.level = ReportLevel.account.ToString();
 
                       ReportResponse.ReportCountType reportCountType;
-                      Result result = _ReportService.regionCount(region, out reportCountType);
+                      APIResult result = _ReportService.regionCount(region, out reportCountType);
                       if (result.Status == ResultStatus.Success && reportCountType.totalPage > 0)
                       {
                           List<int> lstPages = new List<int>() { };
@@ -759,7 +760,7 @@ namespace Report.Bll.ReportDownload
                                     region2.level = ReportLevel.account.ToString();
                                     region2.page = _page;
                                     ReportResponse.RegionType regionResponse;
-                                    Result pageResult = _ReportService.region(region2, out regionResponse);
+                                    APIResult pageResult = _ReportService.region(region2, out regionResponse);
                                     if (pageResult.Status == ResultStatus.Success)
                                     {
                                         if (regionResponse != null)

@@ -390,10 +390,10 @@ namespace Pro.QH360API.Services
 
         #region 地域
 
-        private static readonly Func<Row, string> mRegionKey = r => (r.Figure.regionId == 0 && string.IsNullOrEmpty(r.Figure.regionName)) ? null : r.Figure.regionId + "|" + r.Figure.regionName;
+        private static readonly Func<Row, string> mRegionKey = r => (r.Figure.regionId == 0 && string.IsNullOrEmpty(r.Figure.regionName)) ? null : r.GroupId + "|" + r.Figure.regionId + "|" + r.Figure.regionName;
         private static readonly Func<List<Row>, Res.RegionItem> mRegionMake = r =>
         {
-            Res.RegionItem tItem = new Res.RegionItem();
+            Res.RegionItem tItem = Fill(new Res.RegionItem(), r);
             tItem.regionId = r[0].Figure.regionId;
             tItem.regionName = r[0].Figure.regionName;
             tItem.type = r[0].Figure.device;

@@ -17,6 +17,7 @@ using Pro.QH360API.Common;
 using Pro.QH360API.Model.Request.ReportRequest;
 using Pro.QH360API.Model.Response.ReportResponse;
 using Pro.QH360API.Model;
+using RegionItem = Editor.Domain.Common.RegionItem;
 
 namespace Report.Bll.ReportDownload.Report
 {
@@ -517,7 +518,7 @@ namespace Report.Bll.ReportDownload.Report
                 List<SqlWhere> listWheres = new List<SqlWhere>();
                 // MinDate is the date SetJson gives today's rows, so this delete only touches the
                 // real-time snapshot.
-                SqlWhere where = BLLManager.BLLFactory.CityReport.GetWhereEqual(ESqlConnectionSign.And, MReportDay.__.RDate, Pro.Common.MyConvert.ToDateTime(Pro.Common.MyTools.MinDate));
+                SqlWhere where = BLLManager.BLLFactory.CityReport.GetWhereEqual(ESqlConnectionSign.And, ReportDataConfigKeys.RDATE, Pro.Common.MyConvert.ToDateTime(Pro.Common.MyTools.MinDate));
                 listWheres.Add(where);
                 DbCommand dbCommand = BLLManager.BLLFactory.CityReport.GetDeleteCommand(_con, listWheres);
                 ((IBasic)BLLManager.BLLFactory.CityReport).ExecuteNonQuery(dbCommand);
@@ -685,14 +686,14 @@ namespace Report.Bll.ReportDownload.Report
 
                 List<SqlWhere> listWhere = new List<SqlWhere>();
                 //日期范围
-                SqlWhere where1 = BLLManager.BLLFactory.CityReport.GetWhereBetweenAnd(ESqlConnectionSign.And, MReportDay.__.RDate, aStartDate, aEndDate);
+                SqlWhere where1 = BLLManager.BLLFactory.CityReport.GetWhereBetweenAnd(ESqlConnectionSign.And, ReportDataConfigKeys.RDATE, aStartDate, aEndDate);
                 listWhere.Add(where1);
                 //传入类型
-                SqlWhere where3 = BLLManager.BLLFactory.CityReport.GetWhereEqual(ESqlConnectionSign.And, MReportCityCampaignGroup.__.RType, (short)aType);
+                SqlWhere where3 = BLLManager.BLLFactory.CityReport.GetWhereEqual(ESqlConnectionSign.And, ReportDataConfigKeys.RTYPE, (short)aType);
                 listWhere.Add(where3);
                 // Only the RDate column is read. Its values are the days already stored for this
                 // device.
-                List<MCityReport> cDevice = RegionReport.BCityReport.GetList(aDbKey, listWhere, null, null, new SqlColumn[] { new SqlColumn() { ColumnName = MReportCityCampaignGroup.__.RDate } });
+                List<MCityReport> cDevice = RegionReport.BCityReport.GetList(aDbKey, listWhere, null, null, new SqlColumn[] { new SqlColumn() { ColumnName = ReportDataConfigKeys.RDATE } });
 
                 if (cDevice != null && cDevice.Count > 0)
                 {

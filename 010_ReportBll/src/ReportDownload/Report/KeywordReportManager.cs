@@ -65,7 +65,7 @@ namespace Report.Bll.ReportDownload.Report
         public KeywordReportManager(TaskCommand taskCommand = null)
         {
             // This default is used for plan and group names that cannot be found.
-            BlabelStr = EnumExtensions.ToStringEx(ELabelID.UnLabled);
+            BlabelStr = ELabelID.UnLabled.GetAttachBinderData();
             try
             {
                 // taskCommand must be non-null and have a non-null Key. Otherwise the constructor
@@ -664,7 +664,7 @@ namespace Report.Bll.ReportDownload.Report
                     // FillEmptyData can then delete them on the next run, so live figures are
                     // replaced each time and are never taken for a finished day that
                     // ValidateNewData_Keyword would skip.
-                    mk.RDate = MyConvert.ToDateTime(Pro.Common.MyTools.SQL_BLANK_DATETIME, "");
+                    mk.RDate = MyConvert.ToDateTime(Pro.Common.MyTools.MinDate, "");
                 }
 
                 mk.RType = (short)aType;
@@ -719,7 +719,7 @@ namespace Report.Bll.ReportDownload.Report
             try
             {
                 List<SqlWhere> listWhere = new List<SqlWhere>();
-                SqlWhere where = BLLFactory.Keyword.GetWhereEqual(ESqlConnectionSign.And, Pro.Common.MyTools.SQL_COLUMN_RDate, MyConvert.ToDateTime(Pro.Common.MyTools.SQL_BLANK_DATETIME, ""));
+                SqlWhere where = BLLFactory.Keyword.GetWhereEqual(ESqlConnectionSign.And, ReportDataConfigKeys.RDATE, MyConvert.ToDateTime(Pro.Common.MyTools.MinDate, ""));
                 listWhere.Add(where);
                 DbCommand _cmd = BLLFactory.Keyword.GetDeleteCommand(_con, listWhere);
                 ((IBasic)BLLFactory.Keyword).ExecuteNonQuery(_cmd);
@@ -737,7 +737,7 @@ namespace Report.Bll.ReportDownload.Report
             List<SqlWhere> listWhere = new List<SqlWhere>();
 
             SqlWhere sqlWhere = new SqlWhere();
-            sqlWhere.ColumnName = Pro.Common.MyTools.SQL_COLUMN_RDate;
+            sqlWhere.ColumnName = ReportDataConfigKeys.RDATE;
             sqlWhere.Connection = ESqlConnectionSign.And;
             sqlWhere.Search = ESqlSearchSign.Between;
             sqlWhere.Value = new object[] { aStartDate, aEndDate };
@@ -746,7 +746,7 @@ namespace Report.Bll.ReportDownload.Report
             if (aDeviceType == DeviceType.All)
             {
                 SqlWhere sqlWhereRType = new SqlWhere();
-                sqlWhereRType.ColumnName = Pro.Common.MyTools.SQL_COLUMN_RType;
+                sqlWhereRType.ColumnName = ReportDataConfigKeys.RTYPE;
                 sqlWhereRType.Connection = ESqlConnectionSign.And;
                 sqlWhereRType.Search = ESqlSearchSign.IN;
                 sqlWhereRType.Value = new object[] { (short)DeviceType.PC, (short)DeviceType.Mobile };
@@ -755,7 +755,7 @@ namespace Report.Bll.ReportDownload.Report
             else
             {
                 SqlWhere sqlWhereRType = new SqlWhere();
-                sqlWhereRType.ColumnName = Pro.Common.MyTools.SQL_COLUMN_RType;
+                sqlWhereRType.ColumnName = ReportDataConfigKeys.RTYPE;
                 sqlWhereRType.Connection = ESqlConnectionSign.And;
                 sqlWhereRType.Search = ESqlSearchSign.Equal;
                 sqlWhereRType.Value = (short)aDeviceType;
@@ -800,14 +800,14 @@ namespace Report.Bll.ReportDownload.Report
 
                 //查询制定日期内的数据
                 List<SqlWhere> listWhere = new List<SqlWhere>();
-                SqlWhere whereABetween = BLLFactory.Keyword.GetWhereBetweenAnd(ESqlConnectionSign.And, Pro.Common.MyTools.SQL_COLUMN_RDate, aStartDate, aEndDate);
+                SqlWhere whereABetween = BLLFactory.Keyword.GetWhereBetweenAnd(ESqlConnectionSign.And, ReportDataConfigKeys.RDATE, aStartDate, aEndDate);
                 listWhere.Add(whereABetween);
-                SqlWhere whereRType = BLLFactory.Keyword.GetWhereEqual(ESqlConnectionSign.And, Pro.Common.MyTools.SQL_COLUMN_RType, (short)aType);
+                SqlWhere whereRType = BLLFactory.Keyword.GetWhereEqual(ESqlConnectionSign.And, ReportDataConfigKeys.RTYPE, (short)aType);
                 listWhere.Add(whereRType);
 
                 // Only the RDate column is read, and any stored row for a day and device marks
                 // that day as present.
-                List<MKeyword> allSource = KeywordReport.BKeyword.GetList(aKey, listWhere, null, null, new SqlColumn[] { new SqlColumn() { ColumnName = Pro.Common.MyTools.SQL_COLUMN_RDate } });
+                List<MKeyword> allSource = KeywordReport.BKeyword.GetList(aKey, listWhere, null, null, new SqlColumn[] { new SqlColumn() { ColumnName = ReportDataConfigKeys.RDATE } });
                 //添加空数据日期
                 if (allSource != null && allSource.Count > 0)
                 {
