@@ -121,5 +121,21 @@ namespace Pro.Common
         {
             return string.Join("\t", aValues);
         }
+
+        /// <summary>
+        /// 计数加一（并行任务共用的计数），返回加后的值
+        /// </summary>
+        public static int CountIncrement(ref int aCount)
+        {
+            return System.Threading.Interlocked.Increment(ref aCount);
+        }
+
+        /// <summary>
+        /// 计数加一（并行任务共用的计数），返回加后的值
+        /// </summary>
+        public static long CountIncrement(ref long aCount)
+        {
+            return System.Threading.Interlocked.Increment(ref aCount);
+        }
     }
 }

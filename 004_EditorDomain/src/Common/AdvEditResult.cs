@@ -1,0 +1,23 @@
+namespace Editor.Domain.Common
+{
+    /// <summary>
+    /// 高级编辑（文字、URL、价格等批量编辑）的结果
+    /// </summary>
+    public class AdvEditResult
+    {
+        /// <summary>
+        /// 编辑是否完成（事务已提交）
+        /// </summary>
+        public bool Result;
+
+        /// <summary>
+        /// 成功编辑的行数（并行任务中以 MyTools.CountIncrement(ref SuccessCount) 累加，故为字段）
+        /// </summary>
+        public int SuccessCount;
+
+        /// <summary>
+        /// 未编辑的行数
+        /// </summary>
+        public int FailCount;
+    }
+}

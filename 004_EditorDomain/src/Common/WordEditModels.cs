@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using Editor.Domain.CommEnum;
+
+namespace Editor.Domain.Common
+{
+    /// <summary>
+    /// 文字编辑的公共部分：编辑的列，是否只备份
+    /// </summary>
+    public abstract class WordEditModelBase
+    {
+        /// <summary>
+        /// 编辑的列（列名）
+        /// </summary>
+        public List<string> Coloums { get; set; }
+
+        /// <summary>
+        /// 只写入备份列（已删除的行总是只备份）
+        /// </summary>
+        public bool NeedBackup { get; set; }
+    }
+
+    /// <summary>
+    /// 文字替换
+    /// </summary>
+    public class WordReplaceEditModel : WordEditModelBase
+    {
+        /// <summary>
+        /// 查找的文字
+        /// </summary>
+        public string FindString { get; set; }
+
+        /// <summary>
+        /// 替换成的文字
+        /// </summary>
+        public string ReplaceString { get; set; }
+
+        /// <summary>
+        /// 区分大小写、全字匹配
+        /// </summary>
+        public EWordReplaceOpt ROpt { get; set; }
+    }
+
+    /// <summary>
+    /// 文字插入
+    /// </summary>
+    public class WordInsertEditModel : WordEditModelBase
+    {
+        /// <summary>
+        /// 插入的文字
+        /// </summary>
+        public string InsertString { get; set; }
+
+        /// <summary>
+        /// 插入位置：开头、结尾或两端
+        /// </summary>
+        public EWordInsertPost Post { get; set; }
+
+        /// <summary>
+        /// 跳过空值
+        /// </summary>
+        public bool IsSkipNull { get; set; }
+    }
+
+    /// <summary>
+    /// 文字统一设置
+    /// </summary>
+    public class WordCommonEditModel : WordEditModelBase
+    {
+        /// <summary>
+        /// 统一设置成的文字
+        /// </summary>
+        public string CommonString { get; set; }
+
+        /// <summary>
+        /// 跳过空值
+        /// </summary>
+        public bool IsSkipNull { get; set; }
+    }
+
+    /// <summary>
+    /// 文字删除（清空所选列）
+    /// </summary>
+    public class WordDeleteEditModel : WordEditModelBase
+    {
+    }
+}
