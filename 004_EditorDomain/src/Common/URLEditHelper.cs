@@ -1,0 +1,84 @@
+using System;
+using Editor.Domain.CommEnum;
+
+namespace Editor.Domain.Common
+{
+    /// <summary>
+    /// URL 批量编辑一个值：整体替换、追加、设置参数（URL 中的 name=value）或删除
+    /// </summary>
+    public static class URLEditHelper
+    {
+        /// <summary>
+        /// 编辑显示 URL 等不带协议头的值
+        /// </summary>
+        public static URLEditResult URLEdit(string aUrl, URLEditModel aModel)
+        {
+            string _Url = aUrl ?? "";
+            string _Text = aModel.URL ?? "";
+            string _New;
+            switch (aModel.URLOpt)
+            {
+                case EURLEditOpt.URL:
+                    _New = _Text;
+                    break;
+                case EURLEditOpt.Append:
+                    _New = _Url + _Text;
+                    break;
+                case EURLEditOpt.Parameter:
+                    _New = SetParameter(_Url, _Text);
+                    break;
+                default:
+                    _New = "";
+                    break;
+            }
+            return new URLEditResult { Result = _New != _Url, NewValue = _New };
+        }
+
+        /// <summary>
+        /// 编辑访问 URL：整体替换时新值不带协议头则沿用原值的协议头；追加的参数以 ? 或 &amp; 接上
+        /// </summary>
+        public static URLEditResult URLEditHttp(string aUrl, URLEditModel aModel)
+        {
+            string _Url = aUrl ?? "";
+            string _Text = aModel.URL ?? "";
+            if (aModel.URLOpt == EURLEditOpt.URL)
+            {
+                string _New = WordEditHelper.KeepScheme(_Url, _Text);
+                return new URLEditResult { Result = _New != _Url, NewValue = _New };
+            }
+            if (aModel.URLOpt == EURLEditOpt.Append && _Text.Length > 0 && "?&".IndexOf(_Text[0]) >= 0)
+            {
+                string _New = _Url + (_Url.Contains("?") ? "&" : "?") + _Text.Substring(1);
+                return new URLEditResult { Result = _New != _Url, NewValue = _New };
+            }
+            return URLEdit(aUrl, aModel);
+        }
+
+        /// <summary>
+        /// 设置查询参数 name=value：已有同名参数则替换其值，否则追加
+        /// </summary>
+        private static string SetParameter(string aUrl, string aParameter)
+        {
+            int _Eq = aParameter.IndexOf('=');
+            if (_Eq <= 0)
+            {
+                return aUrl;
+            }
+            string _Name = aParameter.Substring(0, _Eq);
+            int _Query = aUrl.IndexOf('?');
+            if (_Query >= 0)
+            {
+                string[] _Pairs = aUrl.Substring(_Query + 1).Split('&');
+                for (int i = 0; i < _Pairs.Length; i++)
+                {
+                    if (_Pairs[i] == _Name || _Pairs[i].StartsWith(_Name + "=", StringComparison.Ordinal))
+                    {
+                        _Pairs[i] = aParameter;
+                        return aUrl.Substring(0, _Query + 1) + string.Join("&", _Pairs);
+                    }
+                }
+            }
+            return aUrl + (_Query >= 0 ? "&" : "?") + aParameter;
+        }
+    }
+}
