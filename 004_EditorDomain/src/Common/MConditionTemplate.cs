@@ -73,5 +73,10 @@ namespace Editor.Domain.Common
         public EURLEditOpt URLOpt { get; set; }
 
         public List<string> Coloums { get; set; }
+
+        /// <summary>
+        /// 为当前行生成的追踪参数（查询串，不带 ?），由应用模板的一方逐行写入
+        /// </summary>
+        public string URLString { get; set; }
     }
 }

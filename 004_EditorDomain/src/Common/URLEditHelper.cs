@@ -48,10 +48,51 @@ namespace Editor.Domain.Common
             }
             if (aModel.URLOpt == EURLEditOpt.Append && _Text.Length > 0 && "?&".IndexOf(_Text[0]) >= 0)
             {
-                string _New = _Url + (_Url.Contains("?") ? "&" : "?") + _Text.Substring(1);
+                string _New = SetParameterText(_Url, _Url.IndexOf('?'), _Text.Substring(1));
                 return new URLEditResult { Result = _New != _Url, NewValue = _New };
             }
             return URLEdit(aUrl, aModel);
+        }
+
+        /// <summary>
+        /// 应用追踪 URL 模板：模板的 URLModel.URLString 为本行的追踪参数；URL 方式替换原有查询串，Append 方式接在其后。空 URL 不变
+        /// </summary>
+        public static URLEditResult URLEditHttp(string aUrl, MConditionTemplate aTemplate)
+        {
+            string _Url = aUrl ?? "";
+            string _Query = aTemplate.URLModel.URLString ?? "";
+            if (_Url.Length == 0)
+            {
+                return new URLEditResult { Result = false, NewValue = aUrl };
+            }
+            int _Mark = _Url.IndexOf('?');
+            string _New;
+            if (aTemplate.URLModel.URLOpt == EURLEditOpt.URL)
+            {
+                string _Base = _Mark >= 0 ? _Url.Substring(0, _Mark) : _Url;
+                _New = _Query.Length > 0 ? _Base + "?" + _Query : _Base;
+            }
+            else if (_Query.Length == 0)
+            {
+                _New = _Url;
+            }
+            else
+            {
+                _New = SetParameterText(_Url, _Mark, _Query);
+            }
+            return new URLEditResult { Result = _New != _Url, NewValue = _New };
+        }
+
+        /// <summary>
+        /// 把参数文本接到 URL 的查询串之后（没有查询串时以 ? 开始）
+        /// </summary>
+        private static string SetParameterText(string aUrl, int aMark, string aText)
+        {
+            if (aMark < 0)
+            {
+                return aUrl + "?" + aText;
+            }
+            return aUrl.EndsWith("?") || aUrl.EndsWith("&") ? aUrl + aText : aUrl + "&" + aText;
         }
 
         /// <summary>
@@ -78,7 +119,7 @@ namespace Editor.Domain.Common
                     }
                 }
             }
-            return aUrl + (_Query >= 0 ? "&" : "?") + aParameter;
+            return SetParameterText(aUrl, _Query, aParameter);
         }
     }
 }
