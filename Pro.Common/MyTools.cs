@@ -139,5 +139,13 @@ namespace Pro.Common
         {
             return System.Threading.Interlocked.Increment(ref aCount);
         }
+
+        /// <summary>
+        /// 多线程共用的计数加一
+        /// </summary>
+        public static long CountIncrement(ref long aCount)
+        {
+            return System.Threading.Interlocked.Increment(ref aCount);
+        }
     }
 }
