@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Privonex.MainSDK.Models;
 using Pro.QH360API.Common;
 
@@ -23,5 +24,10 @@ namespace Editor.BLL.Factory
         /// 取得账户信息后通知宿主
         /// </summary>
         public static Action<APIResult> NotifyGetInfo;
+
+        /// <summary>
+        /// 取宿主的全部账户
+        /// </summary>
+        public static Func<List<ResGetAccList>> GetAccountList;
     }
 }

@@ -312,6 +312,11 @@ namespace Editor.DalSQLite.Basic
                 {
                     _Sql.Append(_Where.ConnectionSign == ESqlConnectionSign.OR ? " OR " : " AND ");
                 }
+                if (_Where.Group != null)
+                {
+                    _Sql.Append("(" + this.ConditionText(aComm, _Where.Group) + ")");
+                    continue;
+                }
                 string _Column = Quote(_Where.TableName, _Where.ColumnName);
                 switch (_Where.SearchSign)
                 {

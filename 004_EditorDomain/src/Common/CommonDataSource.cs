@@ -1,5 +1,6 @@
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Enum;
 using Pro.Common;
 using System;
 using System.Collections.Generic;
@@ -92,6 +93,32 @@ namespace Editor.Domain.Common
                 .Where(f => f.IsLiteral && f.Name.Contains("Url") && !f.Name.EndsWith("Bak"))
                 .Select(f => (string)f.GetRawConstantValue()).ToList();
             return new ObservableCollection<URLTrackItem>() { new URLTrackItem() { Text = aType.GetAttachBinderData(), Coloums = _columns } };
+        }
+
+        #endregion
+
+        #region 表头筛选
+
+        /// <summary>
+        /// 表头筛选可选的比较方式
+        /// </summary>
+        public static List<ESqlSearchSign> HeaderSearchSign = new List<ESqlSearchSign>()
+        {
+            ESqlSearchSign.Like, ESqlSearchSign.Equal, ESqlSearchSign.Greater, ESqlSearchSign.Lesser, ESqlSearchSign.BetweenAnd
+        };
+
+        /// <summary>
+        /// 操作日志的功能
+        /// </summary>
+        public static ObservableCollection<CommonControlItem> OperationFunction = EnumSource<EFunctionType>();
+
+        /// <summary>
+        /// 枚举的全部成员：显示文本为其 AttachBinderData，值为成员本身
+        /// </summary>
+        private static ObservableCollection<CommonControlItem> EnumSource<T>() where T : struct, Enum
+        {
+            return new ObservableCollection<CommonControlItem>(Enum.GetValues(typeof(T)).Cast<T>()
+                .Select(aValue => new CommonControlItem() { Text = aValue.GetAttachBinderData(), Value = aValue }));
         }
 
         #endregion

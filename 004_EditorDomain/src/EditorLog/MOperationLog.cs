@@ -23,5 +23,16 @@ namespace Editor.Domain.EditorLog
         /// 账户名
         /// </summary>
         public string AccountName { get; set; }
+
+        /// <summary>
+        /// 把本行的值复制到 aTarget（表格刷新时更新已显示的行）
+        /// </summary>
+        public void Copy(MOperationLog aTarget)
+        {
+            aTarget.UUID = this.UUID;
+            aTarget.LogData = this.LogData;
+            aTarget.Function = this.Function;
+            aTarget.AccountName = this.AccountName;
+        }
     }
 }

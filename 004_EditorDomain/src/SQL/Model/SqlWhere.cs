@@ -42,5 +42,10 @@ namespace Editor.Domain.SQL.Model
         /// 包含/不包含的值列表
         /// </summary>
         public List<long> Values { get; set; }
+
+        /// <summary>
+        /// 括号内的一组条件（不为空时取代本条件的列与值，如多行搜索的“或”）
+        /// </summary>
+        public List<SqlWhere> Group { get; set; }
     }
 }

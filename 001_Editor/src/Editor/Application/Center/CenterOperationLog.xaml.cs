@@ -1,10 +1,9 @@
+using Editor.Application.Logging;
 using Privonex.Tracking;
 using Privonex.Tracking.model;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using weeIRNU8mOgTUp2hCq;
-using Ijk1HIgkWYIH61EAbn;
 
 namespace Editor.Application.Center
 {
@@ -32,7 +31,7 @@ namespace Editor.Application.Center
         {
             try
             {
-                TrackingManager.ClickV2(EModuleCodeV2.CenterTab, 2034002L, StringPool.Get(64906), "", EDepth.Full);
+                TrackingManager.ClickV2(EModuleCodeV2.CenterTab, 2034002L, StringTable.StringTable.Get(64906), "", EDepth.Full);
                 Button button = sender as Button;
                 if (OpenCsv != null)
                 {
@@ -43,7 +42,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                AppGlobal.BigLog.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 

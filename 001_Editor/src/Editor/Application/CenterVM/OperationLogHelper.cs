@@ -1,20 +1,18 @@
 using Editor.Application.Center;
 using Editor.Application.Center.Convert;
 using Editor.Application.CustomControls.CustomDataGrid;
+using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.BLL.EditorLog;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Filter;
-using Editor.Domain.Common.TaskQueue;
 using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
 using Editor.Domain.EditorLog;
-using Editor.Domain.EditorLog.Base;
-using Editor.Domain.EditorLog.ReportEntity;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
-using Pro.ExControls.Language;
 using Pro.ExControls.UserControls.Filter;
 using System;
 using System.Collections.Generic;
@@ -135,7 +133,7 @@ namespace Editor.Application.CenterVM
                     }
                     catch (Exception ex)
                     {
-                        AppHelper.ExceptionLog().Print.Error(ex);
+                        EditorLogger.Logger.Print.Error(ex);
                     }
                 };
 
@@ -172,7 +170,7 @@ namespace Editor.Application.CenterVM
             }
             catch (Exception ex)
             {
-                AppHelper.ExceptionLog().Print.Error("清空日志失败", ex);
+                EditorLogger.Logger.Print.Error("清空日志失败", ex);
             }
         }
 
@@ -205,7 +203,7 @@ namespace Editor.Application.CenterVM
             }
             catch (Exception ex)
             {
-                AppHelper.ExceptionLog().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -230,19 +228,19 @@ namespace Editor.Application.CenterVM
                 SqlWhere sqlWhere = new SqlWhere();
                 sqlWhere.ColumnName = "Del";
                 sqlWhere.TableName = JW_OperationLog.TableName;
-                sqlWhere.Connection = ESqlConnectionSign.And;
+                sqlWhere.ConnectionSign = ESqlConnectionSign.And;
 
                 List<SqlWhere> filterWheres = new List<SqlWhere>();
                 // The filter conditions come from the shared filter manager for log data, so
                 // header filters, the text search and clear-all all reach the query through it.
-                filterWheres = FilterManager.GetFilterLogSql(EDataType.LogData);
+                filterWheres = FilterManager.GetFilterSql(EDataType.EditorLog);
                 DataGridCompare.CompareSqlWhere(Filte_OldCondition, filterWheres);
 
                 this.DataGridHelper.ToLoadBindingDataIndex(dBKey, filterWheres, SortSqlFilter);
             }
             catch (Exception ex)
             {
-                AppHelper.ExceptionLog().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -253,7 +251,7 @@ namespace Editor.Application.CenterVM
         /// </summary>
         public void FilterClear()
         {
-            FilterManager.CloseAll(EDataType.LogData);
+            FilterManager.CloseAll(EDataType.EditorLog);
             
             // Clearing all filters first empties the manager, so the reload queued here runs
             // without any conditions.
@@ -268,13 +266,13 @@ namespace Editor.Application.CenterVM
         /// </summary>
         private void Filter_FilterHeaderClose(string arg)
         {
-            FilterManager.CloseHeaderSearch(EDataType.LogData, arg);
+            FilterManager.CloseHeaderSearch(EDataType.EditorLog, arg);
             SetFilterSqlIndex(Filter_DBKey);
         }
 
         private void Filter_FilterTextClose()
         {
-            FilterManager.CloseTextSearch(EDataType.LogData);
+            FilterManager.CloseTextSearch(EDataType.EditorLog);
             SetFilterSqlIndex(Filter_DBKey);
         }
 
@@ -290,7 +288,7 @@ namespace Editor.Application.CenterVM
             }
             catch (Exception ex)
             {
-                AppHelper.ExceptionLog().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -306,7 +304,7 @@ namespace Editor.Application.CenterVM
             }
             catch (Exception ex)
             {
-                AppHelper.ExceptionLog().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -321,7 +319,7 @@ namespace Editor.Application.CenterVM
             }
             catch (Exception ex)
             {
-                AppHelper.ExceptionLog().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -347,7 +345,7 @@ namespace Editor.Application.CenterVM
                 search.TableName = JW_OperationLog.TableName;
             }
             search.SearchName = arg1;
-            search.SearchType = EDataType.Enum;
+            search.SearchType = EDataType.EditorLog;
             search.SearchSign = searchSign;
             search.ValueList = new List<object>();
             search.TextList = new List<string>();
@@ -370,13 +368,13 @@ namespace Editor.Application.CenterVM
                         rName = string.Format("{0} > {1}", arg5, search.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.Less:
+                case ESqlSearchSign.Lesser:
                     if (search.ValueList.Count >= 1)
                     {
                         rName = string.Format("{0} < {1}", arg5, search.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.Between:
+                case ESqlSearchSign.BetweenAnd:
                     // Between needs two values, so a range with only one value leaves the label
                     // empty. Greater and Less need only the first value.
                     if (search.ValueList.Count > 1)
@@ -407,7 +405,7 @@ namespace Editor.Application.CenterVM
             this.MyControl.Filter_LabelControl.FilterHeaderContext(arg1, rName);
 
             //当前是否存在
-            FilterManager.SetHeaderLogSearch(EDataType.LogData, hSerch, arg1, rName);
+            FilterManager.SetHeaderSearch(EDataType.EditorLog, hSerch, arg1, rName);
             SetFilterSqlIndex(Filter_DBKey);
         }
 
@@ -493,7 +491,7 @@ namespace Editor.Application.CenterVM
             }
             catch (Exception ex)
             {
-                AppHelper.ExceptionLog().Print.Error("筛选失败", ex);
+                EditorLogger.Logger.Print.Error("筛选失败", ex);
             }
         }
         #endregion 筛选
@@ -521,7 +519,7 @@ namespace Editor.Application.CenterVM
                 {
                     // The file is passed to the shell, so it opens in whatever program is
                     // associated with .csv files.
-                    Process.Start(StatisticsPath);
+                    Process.Start(new ProcessStartInfo(StatisticsPath) { UseShellExecute = true });
                 }
                 else
                 {
@@ -530,7 +528,7 @@ namespace Editor.Application.CenterVM
             }
             catch (Exception ex)
             {
-                AppHelper.ExceptionLog().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
     }

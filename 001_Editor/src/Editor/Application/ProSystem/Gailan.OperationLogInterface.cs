@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using Editor.Application.Logging;
 using Pro.ExControls.Windows;
 using Privonex.Tracking;
-using Pro.Common.Utils;
 using Privonex.Tracking.model;
 using Editor.Application.ViewModels;
 using Editor.Domain.Config;
@@ -141,7 +140,7 @@ namespace Pro.EditorShenmaEnterprise.ProSystem
                 // A fresh key is built rather than editing the shared one, so the object passed to
                 // the constructor is left untouched.
                 DBKey _DBKey = new DBKey();
-                _DBKey.DBType = Editor.Domain.CommEnum.EDBType.PlatformQH;
+                _DBKey.DBType = Editor.Domain.CommEnum.EDBType.EditorLog;
                 _DBKey.Key = _Account.AccountID.ToString();
                 this._DBKey = _DBKey;
 
