@@ -5,6 +5,7 @@ using System.Linq;
 using Editor.Application.Center;
 using Editor.Application.Center.Convert;
 using Editor.Application.CustomControls.CustomDataGrid;
+using Editor.Application.MainWindow;
 using Editor.Application.Manager;
 using Editor.BLL.EditorDB;
 using Editor.BLL.EditorLog;
@@ -12,9 +13,12 @@ using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Filter;
+using Editor.Domain.Common.Report;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.EditorLog;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 using Privonex.MainSDK.Models;
 using Pro.ExControls.UserControls.Filter;
 using Pro.Launcher;
@@ -116,6 +120,110 @@ namespace Enterprise.Tests
 
             FilterManager.CloseAll(EDataType.EditorLog);
             Assert.Equal(3, _Pager.LoadIndex(_LogKey, FilterManager.GetFilterSql(EDataType.EditorLog), null));
+        }
+
+        /// <summary>
+        /// An account database with two plans and five groups (names g1..g5, g2 and g4 paused).
+        /// </summary>
+        private DBKey NewAccount(long aID)
+        {
+            DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = aID.ToString() };
+            this._Keys.Add(_Key);
+            System.Data.Common.DbConnection _Conn = DalFactory.DBManager.DBConn.GetConn(_Key);
+            BPlan.Insert(_Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 11, Name = "p1" }, new MPlan() { UUID = 2, ID = 12, Name = "p2", Pause = EPause.pause } });
+            BGroup.Insert(_Conn, Enumerable.Range(1, 5).Select(i => new MGroup() { UUID = 10 + i, ID = 100 + i, PlanUUID = i <= 3 ? 1 : 2, Name = "g" + i, Pause = i % 2 == 0 ? EPause.pause : EPause.enable }).ToList());
+            return _Key;
+        }
+
+        [Fact]
+        public void GroupGrid_LoadsFiltersSearchesSortsAndPages()
+        {
+            DBKey _Key = this.NewAccount(8201);
+            GridReportFilter _Report = new GridReportFilter() { IsShowReport = false };
+            DataGridPager _Pager = new DataGridPager()
+            {
+                GridSelectIndexCommand = (aKey, aWheres, aSorts, aColumn) => BGroup.GridSelectIndexCommand(aKey, _Report, aWheres, aSorts, aColumn),
+                GridLoadData = (aKey, aIndexes, aColumns) => BGroup.GridLoadData(aKey, aIndexes, _Report, aColumns),
+                ShowColumns = DataGridConfig.Group.GridShowColumns.ToArray(),
+                IndexColumn = DataGridConfig.Group.IndexColumn,
+                DefaultSorts = DataGridConfig.Group.DefaultSort,
+                PageSize = 2,
+            };
+            Assert.Equal(5, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.Group), null));
+            List<MGroup> _Page = _Pager.LoadPage(2).Cast<MGroup>().ToList();
+            Assert.Equal(new[] { "g3", "g4" }, _Page.Select(aGroup => aGroup.Name));
+            Assert.Equal("p1", _Page[0].PName);
+            Assert.Equal(new[] { "g4", "g5" }, _Pager.LoadPage(9).Cast<MGroup>().Select(aGroup => aGroup.Name));
+
+            // A header filter on the pause column (a union column of the grid is named without table) and a name search.
+            _Pager.SetSelect(15, true);
+            FilterManager.SetHeaderSearch(EDataType.Group, new MHeaderSearch()
+            {
+                SearchItems = new List<MHeaderSearchItem>() { new MHeaderSearchItem() { TableName = JW_Group.TableName, SearchName = JW_Group.Pause, SearchSign = ESqlSearchSign.Equal, ValueList = new List<object>() { EPause.enable } } }
+            }, JW_Group.Pause, "");
+            FilterManager.SetTextSearch(EDataType.Group, new List<string>() { "g1", "g5", "g2" }, true);
+            Assert.Equal(2, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.Group), null));
+            Assert.Equal(new List<long>() { 15 }, _Pager.GetSelected());
+
+            // Sorted by the parent plan's name (a union column), then the group's name, descending.
+            FilterManager.CloseAll(EDataType.Group);
+            List<SqlSort> _Sorts = new List<SqlSort>()
+            {
+                new SqlSort() { ColumnName = "PName", Order = ESqlOrder.Desc },
+                new SqlSort() { TableName = JW_Group.TableName, ColumnName = JW_Group.Name, Order = ESqlOrder.Desc },
+            };
+            Assert.Equal(5, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.Group), _Sorts));
+            Assert.Equal(new List<long>() { 15, 14, 13, 12, 11 }, _Pager.GetIndexAll());
+
+            // Rows added and deleted by an edit; the deleted row leaves the selection.
+            _Pager.AddDelete(new List<long>() { 16 }, new List<long>() { 15 });
+            Assert.Equal(new List<long>() { 14, 13, 12, 11, 16 }, _Pager.GetIndexAll());
+            Assert.Empty(_Pager.GetSelected());
+        }
+
+        [Fact]
+        public void OpenAccount_BuildsTreeAndShowsPlansGrid()
+        {
+            DBKey _Key = this.NewAccount(8301);
+            MainManager.F_Editor_AddAccount(new List<ResGetAccList>() { new ResGetAccList() { AccID = 8301, AccName = "acc8301" } });
+            DBKey _Shown = null;
+            Action<DBKey> _Display = aKey => _Shown = aKey;
+            MainManager.DisplayCenter += _Display;
+            try
+            {
+                MainManager.OpenAccount(8301);
+            }
+            finally
+            {
+                MainManager.DisplayCenter -= _Display;
+                MainManager.F_Editor_DeleteAccount(new List<long>() { 8301 });
+            }
+            Assert.Equal("8301", _Shown.Key);
+            Assert.Equal(EDBType.EditorDB, _Shown.DBType);
+            Assert.Equal("acc8301", MainManager.Tree.Root.Name);
+            Assert.Equal(new[] { "p1", "p2" }, MainManager.Tree.Root.Children.Select(aNode => aNode.Name));
+            Assert.Equal(new[] { "g4", "g5" }, MainManager.Tree.Find(2).Children.Select(aNode => aNode.Name));
+
+            // Tree changes an edit commits through TreeNodeFactory; another account's are ignored.
+            MainManager.Tree.Add(_Key, new TreeFactoryAddModel() { UUID = 16, ItemType = EDataType.Group, Name = "g6", ParentIndex = 2 });
+            MainManager.Tree.Add(new DBKey() { DBType = EDBType.EditorDB, Key = "1" }, new TreeFactoryAddModel() { UUID = 17, ItemType = EDataType.Group, Name = "x", ParentIndex = 2 });
+            MainManager.Tree.Remove(_Key, 1);
+            MainManager.Tree.UpdateName(_Key, new TreeUpdateNameModel() { Index = 2, Name = "p2b" });
+            Assert.Equal("p2b", MainManager.Tree.Root.Children.Single().Name);
+            Assert.Equal(new[] { "g4", "g5", "g6" }, MainManager.Tree.Find(2).Children.Select(aNode => aNode.Name));
+            Assert.Null(MainManager.Tree.Find(11));
+
+            // The plans' grid as the plan screen binds it.
+            GridReportFilter _Report = new GridReportFilter() { IsShowReport = false };
+            DataGridPager _Pager = new DataGridPager()
+            {
+                GridSelectIndexCommand = (aKey, aWheres, aSorts, aColumn) => BPlan.GridSelectIndexCommand(aKey, _Report, aWheres, aSorts, aColumn),
+                GridLoadData = (aKey, aIndexes, aColumns) => BPlan.GridLoadData(aKey, aIndexes, _Report, aColumns),
+                IndexColumn = DataGridConfig.Plan.IndexColumn,
+                DefaultSorts = DataGridConfig.Plan.DefaultSort,
+            };
+            Assert.Equal(2, _Pager.LoadIndex(_Shown, FilterManager.GetFilterSql(EDataType.Plan), null));
+            Assert.Equal(new[] { "p1", "p2" }, _Pager.LoadPage(0).Cast<MPlan>().Select(aPlan => aPlan.Name));
         }
     }
 }

@@ -112,13 +112,93 @@ namespace Editor.Domain.Common
         /// </summary>
         public static ObservableCollection<CommonControlItem> OperationFunction = EnumSource<EFunctionType>();
 
+        #endregion
+
+        #region 表头筛选的选项
+
+        public static ObservableCollection<CommonControlItem> PauseSource = EnumSource(EPause.enable, EPause.pause);
+
+        public static ObservableCollection<CommonControlItem> TagSource = EnumSource<ETagType>();
+
+        public static ObservableCollection<CommonControlItem> DeviceTypeSource = EnumSource(EDeviceType.PC, EDeviceType.Mobile);
+
+        public static ObservableCollection<CommonControlItem> MatchTypeSource = EnumSource(EMatchType.exact, EMatchType.phrase, EMatchType.broad, EMatchType.phrase_intelligence);
+
+        public static ObservableCollection<CommonControlItem> IdeaIsMedicalStatus = EnumSource<EIsMedical>();
+
+        public static ObservableCollection<CommonControlItem> PlanOnlineStatus = OnlineStatusSource(200, 299);
+
+        public static ObservableCollection<CommonControlItem> GroupOnlineStatus = OnlineStatusSource(300, 399);
+
+        public static ObservableCollection<CommonControlItem> KeywordOnlineStatus = OnlineStatusSource(400, 449);
+
+        public static ObservableCollection<CommonControlItem> KeywordMobileOnlineStatus = OnlineStatusSource(450, 499);
+
+        public static ObservableCollection<CommonControlItem> IdeaOnlineStatus = OnlineStatusSource(500, 549);
+
+        public static ObservableCollection<CommonControlItem> IdeaMobileOnlineStatus = OnlineStatusSource(550, 599);
+
+        public static ObservableCollection<CommonControlItem> SublinkOnlineStatus = OnlineStatusSource(600, 699);
+
+        public static ObservableCollection<CommonControlItem> PhoneOnlineStatus = OnlineStatusSource(700, 799);
+
+        public static ObservableCollection<CommonControlItem> FengWuOnlineStatus = OnlineStatusSource(800, 899);
+
         /// <summary>
-        /// 枚举的全部成员：显示文本为其 AttachBinderData，值为成员本身
+        /// 枚举成员（不给成员为全部成员）：显示文本为其 AttachBinderData，值为成员本身
         /// </summary>
-        private static ObservableCollection<CommonControlItem> EnumSource<T>() where T : struct, Enum
+        private static ObservableCollection<CommonControlItem> EnumSource<T>(params T[] aValues) where T : struct, Enum
         {
-            return new ObservableCollection<CommonControlItem>(Enum.GetValues(typeof(T)).Cast<T>()
-                .Select(aValue => new CommonControlItem() { Text = aValue.GetAttachBinderData(), Value = aValue }));
+            aValues = aValues.Length == 0 ? Enum.GetValues(typeof(T)).Cast<T>().ToArray() : aValues;
+            return new ObservableCollection<CommonControlItem>(aValues.Select(aValue => new CommonControlItem() { Text = aValue.GetAttachBinderData(), Value = aValue }));
+        }
+
+        /// <summary>
+        /// 一类对象的投放状态（EOnlineStatus 中该类的编号段）
+        /// </summary>
+        private static ObservableCollection<CommonControlItem> OnlineStatusSource(int aFrom, int aTo)
+        {
+            return EnumSource(Enum.GetValues(typeof(EOnlineStatus)).Cast<EOnlineStatus>().Where(aValue => (int)aValue >= aFrom && (int)aValue <= aTo).ToArray());
+        }
+
+        #endregion
+
+        #region 快速搜索（模板搜索）
+
+        public static ObservableCollection<CommonControlItem> PlanSearchSource = TemplateSource(true);
+
+        public static ObservableCollection<CommonControlItem> GroupSearchSource = TemplateSource(true);
+
+        public static ObservableCollection<CommonControlItem> IdeaSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> KeywordSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> SublinkSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> PhoneSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> WindowsSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> GuidesSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> ListsSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> LinksSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> PCShortSublinksSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> MobileShortSublinksSearchSource = TemplateSource(false);
+
+        public static ObservableCollection<CommonControlItem> ShortGuidesSearchSource = TemplateSource(false);
+
+        /// <summary>
+        /// 全部数据、未发布的数据（计划与推广组另有含子级修改）、有错误的数据
+        /// </summary>
+        private static ObservableCollection<CommonControlItem> TemplateSource(bool aHasChild)
+        {
+            return aHasChild
+                ? EnumSource(ETemplateSearch.All, ETemplateSearch.UnUpload, ETemplateSearch.UnUploadWithChild, ETemplateSearch.Error)
+                : EnumSource(ETemplateSearch.All, ETemplateSearch.UnUpload, ETemplateSearch.Error);
         }
 
         #endregion

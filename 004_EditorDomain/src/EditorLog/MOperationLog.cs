@@ -25,14 +25,14 @@ namespace Editor.Domain.EditorLog
         public string AccountName { get; set; }
 
         /// <summary>
-        /// 把本行的值复制到 aTarget（表格刷新时更新已显示的行）
+        /// 取 aSource 的值（表格刷新时更新已显示的行）
         /// </summary>
-        public void Copy(MOperationLog aTarget)
+        public void Copy(MOperationLog aSource)
         {
-            aTarget.UUID = this.UUID;
-            aTarget.LogData = this.LogData;
-            aTarget.Function = this.Function;
-            aTarget.AccountName = this.AccountName;
+            this.UUID = aSource.UUID;
+            this.LogData = aSource.LogData;
+            this.Function = aSource.Function;
+            this.AccountName = aSource.AccountName;
         }
     }
 }

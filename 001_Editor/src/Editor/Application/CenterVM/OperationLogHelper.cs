@@ -7,6 +7,7 @@ using Editor.BLL.EditorLog;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Filter;
+using Editor.Domain.Common.TaskQueue;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.EditorLog;

@@ -45,7 +45,7 @@ namespace Editor.Application.CustomControls.CustomDataGrid
         #region 回调
 
         /// <summary>
-        /// 把第一行的值复制到第二行（刷新已显示的行）
+        /// 第一行（已显示的行）取第二行（新载入的行）的值
         /// </summary>
         public Action<object, object> GridCopyItem;
 
@@ -256,7 +256,7 @@ namespace Editor.Application.CustomControls.CustomDataGrid
                     object _Old;
                     if (this.GridCopyItem != null && _Shown.TryGetValue(this.Pager.GetIndex(_Row), out _Old))
                     {
-                        this.GridCopyItem(_Row, _Old);
+                        this.GridCopyItem(_Old, _Row);
                         _Item = _Old;
                     }
                     this.GridSetSelectValue?.Invoke(_Item, this.Pager.IsSelected(this.Pager.GetIndex(_Item)));

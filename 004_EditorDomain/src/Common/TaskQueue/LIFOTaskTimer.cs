@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace Editor.Domain.Common
+namespace Editor.Domain.Common.TaskQueue
 {
     /// <summary>
     /// 后进先出任务的状态：参数与是否已被后来的任务取消

@@ -1,0 +1,167 @@
+using Editor.Application.Logging;
+using Editor.Application.Manager;
+using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Privonex.MainSDK.Models;
+using Pro.Common;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Editor.Application.MainWindow
+{
+    /// <summary>
+    /// 编辑器窗口（主程序的 ModuleEditor 承载）：左侧账户选择与账户树，右侧每个表格一页
+    /// </summary>
+    public class EditorWindow : UserControl
+    {
+        private readonly ComboBox mAccounts = new ComboBox() { DisplayMemberPath = nameof(ResGetAccList.AccName), Margin = new Thickness(0, 0, 0, 4) };
+
+        private readonly TreeView mTree = new TreeView();
+
+        private readonly TabControl mTabs = new TabControl();
+
+        /// <summary>
+        /// 各页的显示（按库显示，null 为清空）
+        /// </summary>
+        private readonly List<Action<DBKey>> mDisplays = new List<Action<DBKey>>();
+
+        public EditorWindow()
+        {
+            Grid _Root = new Grid();
+            _Root.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(240) });
+            _Root.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
+            DockPanel _Left = new DockPanel() { Margin = new Thickness(0, 0, 4, 0) };
+            DockPanel.SetDock(this.mAccounts, Dock.Top);
+            _Left.Children.Add(this.mAccounts);
+            _Left.Children.Add(this.mTree);
+            _Root.Children.Add(_Left);
+            Grid.SetColumn(this.mTabs, 1);
+            _Root.Children.Add(this.mTabs);
+            this.Content = _Root;
+
+            this.AddCenters();
+            this.mAccounts.SelectionChanged += this.Accounts_SelectionChanged;
+            this.Loaded += this.EditorWindow_Loaded;
+
+            MainManager.AccountsChanged += () => this.Dispatcher.BeginInvoke(new Action(this.ShowAccounts));
+            MainManager.Tree.Changed += () => this.Dispatcher.BeginInvoke(new Action(this.ShowTree));
+            MainManager.SelectTreeItem += aUUID => this.Dispatcher.BeginInvoke(new Action(() => this.SelectNode(aUUID)));
+            MainManager.DisplayCenter += aKey => this.Dispatcher.BeginInvoke(new Action(() => this.mDisplays.ForEach(aDisplay => aDisplay(aKey))));
+            TreeNodeFactory.TreeAddFun = (aKey, aModel) => this.Dispatcher.Invoke(() => MainManager.Tree.Add(aKey, aModel));
+            TreeNodeFactory.TreeRemoveFun = (aKey, aUUID) => this.Dispatcher.Invoke(() => MainManager.Tree.Remove(aKey, aUUID));
+            TreeNodeFactory.TreeUpdateNameFun = (aKey, aModel) => this.Dispatcher.Invoke(() => MainManager.Tree.UpdateName(aKey, aModel));
+            TreeNodeFactory.TreeUpdatePauseFun = (aKey, aModel) => this.Dispatcher.Invoke(() => MainManager.Tree.UpdatePause(aKey, aModel));
+        }
+
+        /// <summary>
+        /// 各表格页（在构建中的 Center 页）
+        /// </summary>
+        private void AddCenters()
+        {
+        }
+
+        private void AddCenter(string aHeader, UIElement aControl, Action<DBKey> aDisplay)
+        {
+            this.mTabs.Items.Add(new TabItem() { Header = aHeader, Content = aControl });
+            this.mDisplays.Add(aDisplay);
+        }
+
+        private void EditorWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                HotkeyManager.LoadConfig("");
+                if (MainManager.Accounts.Count == 0 && AccountManager.GetAccountList != null)
+                {
+                    MainManager.F_Editor_AddAccount(AccountManager.GetAccountList());
+                }
+                this.ShowAccounts();
+            }
+            catch (Exception ex)
+            {
+                EditorLogger.Logger.Print.Error(ex);
+            }
+        }
+
+        private void Accounts_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            try
+            {
+                ResGetAccList _Account = this.mAccounts.SelectedItem as ResGetAccList;
+                if (_Account != null && (MainManager.CurrentKey == null || MainManager.CurrentKey.Key != _Account.AccID.ToString()))
+                {
+                    long _ID = _Account.AccID;
+                    System.Threading.Tasks.Task.Run(() => MainManager.OpenAccount(_ID));
+                }
+            }
+            catch (Exception ex)
+            {
+                EditorLogger.Logger.Print.Error(ex);
+            }
+        }
+
+        private void ShowAccounts()
+        {
+            this.mAccounts.ItemsSource = MainManager.Accounts.ToList();
+            this.mAccounts.SelectedItem = MainManager.Accounts.FirstOrDefault(aItem => MainManager.CurrentKey != null && aItem.AccID.ToString() == MainManager.CurrentKey.Key);
+        }
+
+        #region 树
+
+        private void ShowTree()
+        {
+            this.mTree.Items.Clear();
+            if (MainManager.CurrentKey != null && MainManager.Tree.Root != null)
+            {
+                this.mTree.Items.Add(NewItem(MainManager.Tree.Root));
+            }
+        }
+
+        private static TreeViewItem NewItem(AccountTreeNode aNode)
+        {
+            TreeViewItem _Item = new TreeViewItem() { Header = aNode.Pause == EPause.pause ? aNode.Name + " (" + aNode.Pause.GetAttachBinderData() + ")" : aNode.Name, Tag = aNode, IsExpanded = aNode.ItemType == EDataType.Account };
+            foreach (AccountTreeNode _Child in aNode.Children.ToList())
+            {
+                _Item.Items.Add(NewItem(_Child));
+            }
+            return _Item;
+        }
+
+        private void SelectNode(long aUUID)
+        {
+            TreeViewItem _Item = FindItem(this.mTree.Items, aUUID);
+            if (_Item != null)
+            {
+                for (TreeViewItem _Parent = _Item.Parent as TreeViewItem; _Parent != null; _Parent = _Parent.Parent as TreeViewItem)
+                {
+                    _Parent.IsExpanded = true;
+                }
+                _Item.IsSelected = true;
+                _Item.BringIntoView();
+            }
+        }
+
+        private static TreeViewItem FindItem(ItemCollection aItems, long aUUID)
+        {
+            foreach (TreeViewItem _Item in aItems)
+            {
+                if (((AccountTreeNode)_Item.Tag).UUID == aUUID && ((AccountTreeNode)_Item.Tag).ItemType != EDataType.Account)
+                {
+                    return _Item;
+                }
+                TreeViewItem _Found = FindItem(_Item.Items, aUUID);
+                if (_Found != null)
+                {
+                    return _Found;
+                }
+            }
+            return null;
+        }
+
+        #endregion
+    }
+}
