@@ -225,5 +225,28 @@ namespace Enterprise.Tests
             Assert.Equal(2, _Pager.LoadIndex(_Shown, FilterManager.GetFilterSql(EDataType.Plan), null));
             Assert.Equal(new[] { "p1", "p2" }, _Pager.LoadPage(0).Cast<MPlan>().Select(aPlan => aPlan.Name));
         }
+
+        [Fact]
+        public void AccountTab_ReadsAccountRowAndDownloadedDailyReport()
+        {
+            DBKey _Key = this.BindAccount(8401);
+            this._Keys.Add(new DBKey() { DBType = EDBType.EditorReport, Key = "8401" });
+            AccountData _Data = AccountStore.Load(8401);
+            DateTime _Day = DateTime.Today.AddDays(-3);
+            _Data.objects["keyword"] = new List<Newtonsoft.Json.Linq.JObject>() { Newtonsoft.Json.Linq.JObject.FromObject(new { id = 13, word = "w" }) };
+            _Data.figures = new List<FigureItem>()
+            {
+                new FigureItem() { date = _Day.ToString("yyyy-MM-dd"), device = "mobile", keywordId = 13, views = 100, clicks = 2, totalCost = 3 },
+                new FigureItem() { date = _Day.ToString("yyyy-MM-dd"), device = "pc", keywordId = 13, views = 200, clicks = 5, totalCost = 10 },
+            };
+            AccountStore.Save(_Data);
+            BAccount.GetAccountInfo(8401);
+            Assert.Equal("acc", BAccount.GetByAccountID(_Key).Name);
+
+            new Editor.BLL.Report.BAccountReport(new TaskCommand() { Key = _Key }).Download(_Day, _Day);
+            List<Editor.Domain.EditorReport.MAccountDailyRpt> _Rows = Editor.BLL.Report.BAccountReport.GetDailyList(_Key);
+            Assert.Equal(new[] { (EDeviceType.PC, 5L, 2d), (EDeviceType.Mobile, 2L, 1.5d) }, _Rows.Select(aRow => (aRow.DeviceType, aRow.Click, aRow.Cpc)));
+            Assert.All(_Rows, aRow => Assert.Equal(_Day, aRow.ReportDate));
+        }
     }
 }

@@ -2063,6 +2063,49 @@ namespace Editor.BLL.Report
 
         #endregion
 
+        #region 读取
+
+        /// <summary>
+        /// 账户的每日报告（报告库 JW_AccountDailyRpt，按日期、设备排序；失败为空列表）
+        /// </summary>
+        public static List<MAccountDailyRpt> GetDailyList(DBKey aAccountKey)
+        {
+            List<MAccountDailyRpt> _Result = new List<MAccountDailyRpt>();
+            try
+            {
+                DBHelper _Helper = new DBHelper(new DBKey() { DBType = CommEnum.EDBType.EditorReport, Key = aAccountKey.Key });
+                List<Editor.Domain.SQL.Model.SqlSort> _Sorts = new List<Editor.Domain.SQL.Model.SqlSort>()
+                {
+                    new Editor.Domain.SQL.Model.SqlSort() { ColumnName = "ReportDate", Order = Editor.Domain.SQL.Enum.ESqlOrder.Asc },
+                    new Editor.Domain.SQL.Model.SqlSort() { ColumnName = "DeviceType", Order = Editor.Domain.SQL.Enum.ESqlOrder.Asc },
+                };
+                using (DbCommand _Comm = DalFactory.EditorReport.AccountDailyRpt.GetSelectCommand(_Helper.Conn, null, _Sorts, null))
+                using (DbDataReader _Reader = DalFactory.EditorReport.AccountDailyRpt.ExecuteReader(_Comm))
+                {
+                    while (_Reader.Read())
+                    {
+                        _Result.Add(new MAccountDailyRpt()
+                        {
+                            ReportDate = Convert.ToDateTime(_Reader["ReportDate"]),
+                            DeviceType = (EDeviceType)Convert.ToInt32(_Reader["DeviceType"]),
+                            Click = MyConvert.ToLong(_Reader["Click"]),
+                            Cost = MyConvert.ToDouble(_Reader["Cost"]),
+                            Impression = MyConvert.ToLong(_Reader["Impression"]),
+                            Cpc = MyConvert.ToDouble(_Reader["Cpc"]),
+                            Ctr = MyConvert.ToDouble(_Reader["Ctr"]),
+                        });
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+            }
+            return _Result;
+        }
+
+        #endregion
+
     }
 
 }

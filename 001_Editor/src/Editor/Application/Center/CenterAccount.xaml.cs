@@ -4,13 +4,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using Editor.Application.Commands;
 using Editor.Application.Operate.ActionPanel;
 using Editor.Application.Operate.EditPanel;
 using Editor.Application.Operate.Report;
-using Editor.Domain.Business.CenterModel;
 using System.Windows.Input;
 using Editor.Domain.Common;
+using Editor.Application.Logging;
 
 namespace Editor.Application.Center
 {
@@ -62,7 +61,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogHelper.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -81,7 +80,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogHelper.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -112,7 +111,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogHelper.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -124,7 +123,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogHelper.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -147,7 +146,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogHelper.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #region
@@ -237,7 +236,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogHelper.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion 操作

@@ -1,3 +1,4 @@
+using Editor.Application.Center;
 using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.BLL.Factory;
@@ -62,6 +63,9 @@ namespace Editor.Application.MainWindow
         /// </summary>
         private void AddCenters()
         {
+            CenterAccount _Account = new CenterAccount();
+            CenterAccountHelper _AccountHelper = new CenterAccountHelper(_Account);
+            this.AddCenter(EDataType.Account.GetAttachBinderData(), _Account, _AccountHelper.ToDisplayCenter);
         }
 
         private void AddCenter(string aHeader, UIElement aControl, Action<DBKey> aDisplay)
