@@ -73,10 +73,10 @@ namespace Enterprise.Tests
         [Fact]
         public void OperationLog_BudgetEditsListedNewestFirst_FilteredAndPaged()
         {
-            DBKey _Key = BindAccount(8101);
+            DBKey _Key = BindAccount(61101);
             AppSystemConfig.SettingFile = Path.Combine(this._Dir, "AppSetting.ini");
             AppSystemConfig.SetAppSetting(new AppBidSettingItem() { IsRecordOperationLog = true });
-            BAccount.GetAccountInfo(8101);
+            BAccount.GetAccountInfo(61101);
             foreach (double _Budget in new double[] { 500, 600, 700 })
             {
                 Assert.Equal(ResultStatus.Success, BAccount.EditBudgetOnline(_Key, _Budget).Status);
@@ -138,7 +138,7 @@ namespace Enterprise.Tests
         [Fact]
         public void GroupGrid_LoadsFiltersSearchesSortsAndPages()
         {
-            DBKey _Key = this.NewAccount(8201);
+            DBKey _Key = this.NewAccount(61201);
             GridReportFilter _Report = new GridReportFilter() { IsShowReport = false };
             DataGridPager _Pager = new DataGridPager()
             {
@@ -184,21 +184,21 @@ namespace Enterprise.Tests
         [Fact]
         public void OpenAccount_BuildsTreeAndShowsPlansGrid()
         {
-            DBKey _Key = this.NewAccount(8301);
-            MainManager.F_Editor_AddAccount(new List<ResGetAccList>() { new ResGetAccList() { AccID = 8301, AccName = "acc8301" } });
+            DBKey _Key = this.NewAccount(61301);
+            MainManager.F_Editor_AddAccount(new List<ResGetAccList>() { new ResGetAccList() { AccID = 61301, AccName = "acc8301" } });
             DBKey _Shown = null;
             Action<DBKey> _Display = aKey => _Shown = aKey;
             MainManager.DisplayCenter += _Display;
             try
             {
-                MainManager.OpenAccount(8301);
+                MainManager.OpenAccount(61301);
             }
             finally
             {
                 MainManager.DisplayCenter -= _Display;
-                MainManager.F_Editor_DeleteAccount(new List<long>() { 8301 });
+                MainManager.F_Editor_DeleteAccount(new List<long>() { 61301 });
             }
-            Assert.Equal("8301", _Shown.Key);
+            Assert.Equal("61301", _Shown.Key);
             Assert.Equal(EDBType.EditorDB, _Shown.DBType);
             Assert.Equal("acc8301", MainManager.Tree.Root.Name);
             Assert.Equal(new[] { "p1", "p2" }, MainManager.Tree.Root.Children.Select(aNode => aNode.Name));
@@ -229,9 +229,9 @@ namespace Enterprise.Tests
         [Fact]
         public void AccountTab_ReadsAccountRowAndDownloadedDailyReport()
         {
-            DBKey _Key = this.BindAccount(8401);
-            this._Keys.Add(new DBKey() { DBType = EDBType.EditorReport, Key = "8401" });
-            AccountData _Data = AccountStore.Load(8401);
+            DBKey _Key = this.BindAccount(61401);
+            this._Keys.Add(new DBKey() { DBType = EDBType.EditorReport, Key = "61401" });
+            AccountData _Data = AccountStore.Load(61401);
             DateTime _Day = DateTime.Today.AddDays(-3);
             _Data.objects["keyword"] = new List<Newtonsoft.Json.Linq.JObject>() { Newtonsoft.Json.Linq.JObject.FromObject(new { id = 13, word = "w" }) };
             _Data.figures = new List<FigureItem>()
@@ -240,7 +240,7 @@ namespace Enterprise.Tests
                 new FigureItem() { date = _Day.ToString("yyyy-MM-dd"), device = "pc", keywordId = 13, views = 200, clicks = 5, totalCost = 10 },
             };
             AccountStore.Save(_Data);
-            BAccount.GetAccountInfo(8401);
+            BAccount.GetAccountInfo(61401);
             Assert.Equal("acc", BAccount.GetByAccountID(_Key).Name);
 
             new Editor.BLL.Report.BAccountReport(new TaskCommand() { Key = _Key }).Download(_Day, _Day);

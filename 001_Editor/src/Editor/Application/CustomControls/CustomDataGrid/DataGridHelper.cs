@@ -244,7 +244,7 @@ namespace Editor.Application.CustomControls.CustomDataGrid
             {
                 if (this.mGrid.ActualHeight > 0)
                 {
-                    this.Pager.PageSize = Math.Max(1, (int)(this.mGrid.ActualHeight / Math.Max(this.mGrid.MinRowHeight, 24)) - 1);
+                    this.Pager.PageSize = GridPaging.PageSize(this.mGrid);
                 }
                 List<object> _Rows = this.Pager.LoadPage(aStart);
                 Dictionary<long, object> _Shown = this.mRows.ToDictionary(aRow => this.Pager.GetIndex(aRow));
@@ -280,14 +280,7 @@ namespace Editor.Application.CustomControls.CustomDataGrid
 
         private void UpdateScrollBar()
         {
-            if (this.mScrollBar == null)
-            {
-                return;
-            }
-            this.mScrollBar.Maximum = Math.Max(0, this.Pager.IndexCount - this.Pager.PageSize);
-            this.mScrollBar.ViewportSize = this.Pager.PageSize;
-            this.mScrollBar.LargeChange = this.Pager.PageSize;
-            this.mScrollBar.Value = this.Pager.PageStart;
+            GridPaging.SetScrollBar(this.mScrollBar, this.Pager.IndexCount, this.Pager.PageSize, this.Pager.PageStart);
         }
 
         #endregion
@@ -377,15 +370,8 @@ namespace Editor.Application.CustomControls.CustomDataGrid
             e.Handled = true;
             try
             {
-                DataGridColumn _Column = e.Column;
-                ListSortDirection? _Direction = _Column.SortDirection == null ? ListSortDirection.Ascending
-                    : _Column.SortDirection == ListSortDirection.Ascending ? ListSortDirection.Descending : (ListSortDirection?)null;
-                foreach (DataGridColumn _Other in this.mGrid.Columns)
-                {
-                    _Other.SortDirection = null;
-                }
-                _Column.SortDirection = _Direction;
-                string _Name = string.IsNullOrEmpty(_Column.SortMemberPath) ? Convert.ToString(_Column.Header) : _Column.SortMemberPath;
+                ListSortDirection? _Direction = GridPaging.NextSort(this.mGrid, e.Column);
+                string _Name = string.IsNullOrEmpty(e.Column.SortMemberPath) ? Convert.ToString(e.Column.Header) : e.Column.SortMemberPath;
                 this.GridSortBindingDataIndex?.Invoke(_Direction == null ? null : _Name, _Direction);
             }
             catch (Exception ex)
@@ -409,5 +395,43 @@ namespace Editor.Application.CustomControls.CustomDataGrid
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// 分页表格共用：一页的行数、滚动条、表头排序方向的轮换（升序、降序、取消）
+    /// </summary>
+    internal static class GridPaging
+    {
+        public static int PageSize(DataGrid aGrid)
+        {
+            return Math.Max(1, (int)(aGrid.ActualHeight / Math.Max(aGrid.MinRowHeight, 24)) - 1);
+        }
+
+        public static void SetScrollBar(ScrollBar aScrollBar, int aCount, int aPageSize, int aStart)
+        {
+            if (aScrollBar == null)
+            {
+                return;
+            }
+            aScrollBar.Maximum = Math.Max(0, aCount - aPageSize);
+            aScrollBar.ViewportSize = aPageSize;
+            aScrollBar.LargeChange = aPageSize;
+            aScrollBar.Value = aStart;
+        }
+
+        /// <summary>
+        /// 该列的下一个排序方向（其余列取消排序）
+        /// </summary>
+        public static ListSortDirection? NextSort(DataGrid aGrid, DataGridColumn aColumn)
+        {
+            ListSortDirection? _Direction = aColumn.SortDirection == null ? ListSortDirection.Ascending
+                : aColumn.SortDirection == ListSortDirection.Ascending ? ListSortDirection.Descending : (ListSortDirection?)null;
+            foreach (DataGridColumn _Other in aGrid.Columns)
+            {
+                _Other.SortDirection = null;
+            }
+            aColumn.SortDirection = _Direction;
+            return _Direction;
+        }
     }
 }

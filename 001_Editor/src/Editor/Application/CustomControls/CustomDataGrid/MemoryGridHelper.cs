@@ -151,7 +151,7 @@ namespace Editor.Application.CustomControls.CustomDataGrid
         {
             try
             {
-                int _Size = Math.Max(1, (int)(this.mGrid.ActualHeight / Math.Max(this.mGrid.MinRowHeight, 24)) - 1);
+                int _Size = GridPaging.PageSize(this.mGrid);
                 this.mStart = Math.Max(0, Math.Min(aStart, this.mDatas.Count - _Size));
                 List<T> _Page = this.mDatas.Skip(this.mStart).Take(_Size).ToList();
                 this.mSelecting = true;
@@ -167,13 +167,7 @@ namespace Editor.Application.CustomControls.CustomDataGrid
                     this.mGrid.SelectedItems.Add(_Row);
                 }
                 this.mSelecting = false;
-                if (this.mScrollBar != null)
-                {
-                    this.mScrollBar.Maximum = Math.Max(0, this.mDatas.Count - _Size);
-                    this.mScrollBar.ViewportSize = _Size;
-                    this.mScrollBar.LargeChange = _Size;
-                    this.mScrollBar.Value = this.mStart;
-                }
+                GridPaging.SetScrollBar(this.mScrollBar, this.mDatas.Count, _Size, this.mStart);
             }
             catch (Exception ex)
             {
@@ -204,15 +198,8 @@ namespace Editor.Application.CustomControls.CustomDataGrid
         private void Grid_Sorting(object sender, DataGridSortingEventArgs e)
         {
             e.Handled = true;
-            DataGridColumn _Column = e.Column;
-            ListSortDirection? _Direction = _Column.SortDirection == null ? ListSortDirection.Ascending
-                : _Column.SortDirection == ListSortDirection.Ascending ? ListSortDirection.Descending : (ListSortDirection?)null;
-            foreach (DataGridColumn _Other in this.mGrid.Columns)
-            {
-                _Other.SortDirection = null;
-            }
-            _Column.SortDirection = _Direction;
-            this.GridSortBindingDataIndex?.Invoke(_Direction == null ? null : _Column.SortMemberPath, _Direction);
+            ListSortDirection? _Direction = GridPaging.NextSort(this.mGrid, e.Column);
+            this.GridSortBindingDataIndex?.Invoke(_Direction == null ? null : e.Column.SortMemberPath, _Direction);
         }
 
         private void Grid_ButtonClick(object sender, RoutedEventArgs e)
