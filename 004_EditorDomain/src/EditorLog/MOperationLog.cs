@@ -23,5 +23,16 @@ namespace Editor.Domain.EditorLog
         /// 账户名
         /// </summary>
         public string AccountName { get; set; }
+
+        /// <summary>
+        /// 取 aSource 的值（表格刷新时更新已显示的行）
+        /// </summary>
+        public void Copy(MOperationLog aSource)
+        {
+            this.UUID = aSource.UUID;
+            this.LogData = aSource.LogData;
+            this.Function = aSource.Function;
+            this.AccountName = aSource.AccountName;
+        }
     }
 }
