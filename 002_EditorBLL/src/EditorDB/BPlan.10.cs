@@ -1,3 +1,4 @@
+using Bootstrap2;
 using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
 using Editor.DalInterface.EditorDB;
@@ -39,7 +40,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.AND, JW_Plan._Key.Uuid, taskUuid);
+                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.AND, JW_Plan.UUID, taskUuid);
                     wheres.Add(where);
 
                     DbCommand selectComm = PlanDal.GetSelectCommand(Context._DBHelper.Conn, wheres, null, null, _SelectColumns);
@@ -96,13 +97,13 @@ namespace Editor.BLL.EditorDB
                                 modelExist.LastUpdateTime = _UpdateTime;
 
                                 // 执行修改
-                                ((IBasic)PlanDal).SetParameter(updateComm, JW_Plan._Key.Uuid, modelExist.UUID);
+                                ((IBasic)PlanDal).SetParameter(updateComm, JW_Plan.UUID, modelExist.UUID);
                                 PlanDal.SetParameter(updateComm, modelExist, _UpdateColumns);
                                 ((IBasic)PlanDal).ExecuteNonQuery(updateComm);
                                 // The default tag is written only when tag checking is enabled.
                                 if (Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)PlanDal).SetParameter(defaultTagComm, JW_Plan._Key.Uuid, modelExist.UUID);
+                                    ((IBasic)PlanDal).SetParameter(defaultTagComm, JW_Plan.UUID, modelExist.UUID);
                                     ((IBasic)PlanDal).ExecuteNonQuery(defaultTagComm);
                                 }
                                 // The tree marks each plan as edited only after its update has
@@ -117,7 +118,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception e)
                 {
-                    ServiceLocator.GetLog().Print.Error(e);
+                    ServiceLocator.GetLogParent().Print.Error(e);
                     // A failure clears the shared flag so every remaining batch stops.
                     _TaskResult = false;
                 }
@@ -186,7 +187,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> wheres = new List<SqlWhere>();
                     // The batch selects only the plans whose UUID is in taskUuid. An empty list
                     // means no row matches and nothing is changed.
-                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.AND, JW_Plan._Key.Uuid, taskUuid);
+                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.AND, JW_Plan.UUID, taskUuid);
                     wheres.Add(where);
 
                     DbCommand selectComm = PlanDal.GetSelectCommand(Context._DBHelper.Conn, wheres, null, null, _SelectColumns);
@@ -316,7 +317,7 @@ namespace Editor.BLL.EditorDB
                                     strSchedule = JsonHelper.SerializeObject(plans);
 
                                 //检查错误
-                                scope.ValidColumn = JW_Plan._Key.Schedule;
+                                scope.ValidColumn = JW_Plan.Schedule;
                                 // Validation runs on the merged result, so an error flag shows the
                                 // state after this edit, not before it.
                                 ValidResult result = PlanScheduleValidate.Validate(strSchedule);
@@ -370,7 +371,7 @@ namespace Editor.BLL.EditorDB
                                 modelExist.LastUpdateTime = _UpdateTime;
 
                                 // 执行修改
-                                ((IBasic)PlanDal).SetParameter(updateComm, JW_Plan._Key.Uuid, modelExist.UUID);
+                                ((IBasic)PlanDal).SetParameter(updateComm, JW_Plan.UUID, modelExist.UUID);
                                 PlanDal.SetParameter(updateComm, modelExist, _UpdateColumns);
 
                                 ((IBasic)PlanDal).ExecuteNonQuery(updateComm);
@@ -379,7 +380,7 @@ namespace Editor.BLL.EditorDB
                                 // same UUID.
                                 if (Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)PlanDal).SetParameter(defaultTagComm, JW_Plan._Key.Uuid, modelExist.UUID);
+                                    ((IBasic)PlanDal).SetParameter(defaultTagComm, JW_Plan.UUID, modelExist.UUID);
                                     ((IBasic)PlanDal).ExecuteNonQuery(defaultTagComm);
                                 }
                                 Context._TreeStatus.Add(Domain.CommEnum.EDataType.Plan, modelExist.UUID);  //树添加编辑状态
@@ -394,7 +395,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception e)
                 {
-                    ServiceLocator.GetLog().Print.Error(e);
+                    ServiceLocator.GetLogParent().Print.Error(e);
                     // Any exception ends this batch and clears the shared result flag, so every
                     // later batch returns at its first check.
                     _TaskResult = false;
@@ -449,22 +450,22 @@ namespace Editor.BLL.EditorDB
             {
                 // Matches status entries that belong to either the schedule or the daily budget
                 // column.
-                return e.ColumnName == JW_Plan._Key.Schedule || e.ColumnName == JW_Plan._Key.DayBudget;
+                return e.ColumnName == JW_Plan.Schedule || e.ColumnName == JW_Plan.Budget;
             }
 
             internal bool IsPlanStatusEntryCheck(LocalStatusModel e)
             {
-                return e.ColumnName == JW_Plan._Key.Schedule || e.ColumnName == JW_Plan._Key.DayBudget;
+                return e.ColumnName == JW_Plan.Schedule || e.ColumnName == JW_Plan.Budget;
             }
 
             internal bool IsPlanStatusEntryVerify(LocalStatusModel e)
             {
-                return e.ColumnName == JW_Plan._Key.Schedule || e.ColumnName == JW_Plan._Key.DayBudget;
+                return e.ColumnName == JW_Plan.Schedule || e.ColumnName == JW_Plan.Budget;
             }
 
             internal bool IsPlanStatusEntryConfirm(LocalStatusModel e)
             {
-                return e.ColumnName == JW_Plan._Key.Schedule || e.ColumnName == JW_Plan._Key.DayBudget;
+                return e.ColumnName == JW_Plan.Schedule || e.ColumnName == JW_Plan.Budget;
             }
         }
         #endregion
@@ -512,7 +513,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.AND, JW_Plan._Key.Uuid, taskUuid);
+                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.AND, JW_Plan.UUID, taskUuid);
                     wheres.Add(where);
 
                     DbCommand selectComm = PlanDal.GetSelectCommand(Context._DBHelper.Conn, wheres, null, null, _SelectColumns);
@@ -569,12 +570,12 @@ namespace Editor.BLL.EditorDB
                                 modelExist.LastUpdateTime = _UpdateTime;
 
                                 // 执行修改
-                                ((IBasic)PlanDal).SetParameter(updateComm, JW_Plan._Key.Uuid, modelExist.UUID);
+                                ((IBasic)PlanDal).SetParameter(updateComm, JW_Plan.UUID, modelExist.UUID);
                                 PlanDal.SetParameter(updateComm, modelExist, _UpdateColumns);
                                 ((IBasic)PlanDal).ExecuteNonQuery(updateComm);
                                 if (Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)PlanDal).SetParameter(defaultTagComm, JW_Plan._Key.Uuid, modelExist.UUID);
+                                    ((IBasic)PlanDal).SetParameter(defaultTagComm, JW_Plan.UUID, modelExist.UUID);
                                     ((IBasic)PlanDal).ExecuteNonQuery(defaultTagComm);
                                 }
                                 Context._TreeStatus.Add(Domain.CommEnum.EDataType.Plan, modelExist.UUID);  //树添加编辑状态
@@ -589,7 +590,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // The exception is logged and the shared flag cleared, so the remaining
                     // batches skip their work.
-                    ServiceLocator.GetLog().Print.Error(e);
+                    ServiceLocator.GetLogParent().Print.Error(e);
                     _TaskResult = false;
                 }
             }

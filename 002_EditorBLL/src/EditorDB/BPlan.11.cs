@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -254,7 +255,7 @@ namespace Editor.BLL.EditorDB
                         // The error is logged and the flag set instead of rethrowing, so the outer
                         // task loop keeps running, but the flag makes every later callback return
                         // at once.
-                        AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
 
@@ -386,7 +387,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
 
@@ -518,7 +519,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
 

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using Editor.Domain.Common;
@@ -145,7 +146,7 @@ namespace Editor.BLL.EditorDB
                     // Any exception is logged and the shared result flag is cleared; it is not
                     // rethrown. Later batches then return at once, and the caller has to check
                     // _TaskResult to learn the run failed.
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                     return;
                 }
@@ -257,7 +258,7 @@ namespace Editor.BLL.EditorDB
                 catch (Exception ex)
                 {
                     // A failure clears _TaskResult, which stops every remaining batch of this run.
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                     return;
                 }
@@ -357,7 +358,7 @@ namespace Editor.BLL.EditorDB
                 catch (Exception ex)
                 {
                     // Errors are logged, not thrown; the cleared flag ends the remaining batches.
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                     return;
                 }
@@ -452,7 +453,7 @@ namespace Editor.BLL.EditorDB
                 catch (Exception ex)
                 {
                     // The error is logged and the shared flag cleared so later batches do nothing.
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                     return;
                 }

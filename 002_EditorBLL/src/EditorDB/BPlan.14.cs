@@ -1,3 +1,4 @@
+using Bootstrap2;
 using Editor.BLL.Factory;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
@@ -133,7 +134,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Errors are logged and only flip _TaskResult; the exception is not rethrown,
                     // so the caller must check the flag.
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -223,7 +224,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -415,7 +416,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -508,7 +509,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

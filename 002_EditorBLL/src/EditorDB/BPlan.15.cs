@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -114,7 +115,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     taskResult = false;
                 }
             });
@@ -123,7 +124,7 @@ namespace Editor.BLL.EditorDB
         /// <summary>
         /// 相似项编辑(高级编辑器使用)
         /// </summary>
-        public static EEditResult BackupTextSimilarity(TaskCommand aComm, DBKey aKey, WordReplaceEditModel aData)
+        public static AdvEditResult BackupTextSimilarity(TaskCommand aComm, DBKey aKey, WordReplaceEditModel aData)
         {
             DBHelper dbHelper;
             GridIndexFactory gridAgent;
@@ -276,7 +277,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     taskResult = false;
                 }
             });
@@ -289,7 +290,7 @@ namespace Editor.BLL.EditorDB
         /// <summary>
         /// 相似项编辑(高级编辑器使用)
         /// </summary>
-        public static EEditResult BackupTextSimilarity(TaskCommand aComm, DBKey aKey, WordInsertEditModel aData)
+        public static AdvEditResult BackupTextSimilarity(TaskCommand aComm, DBKey aKey, WordInsertEditModel aData)
         {
             DBHelper dbHelper;
             GridIndexFactory gridAgent;
@@ -416,7 +417,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     taskResult = false;
                 }
             });
@@ -427,7 +428,7 @@ namespace Editor.BLL.EditorDB
         /// <summary>
         /// 相似项编辑(高级编辑器使用)
         /// </summary>
-        public static EEditResult BackupTextSimilarity(TaskCommand aComm, DBKey aKey, WordDeleteEditModel aData)
+        public static AdvEditResult BackupTextSimilarity(TaskCommand aComm, DBKey aKey, WordDeleteEditModel aData)
         {
             DBHelper dbHelper;
             GridIndexFactory gridAgent;
@@ -554,7 +555,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     taskResult = false;
                 }
             });

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -268,7 +269,7 @@ namespace Editor.BLL.EditorDB
                     {
                         // Exceptions are logged and swallowed; the caller still gets the partial
                         // result with no failure flag.
-                        ServiceLocator.GetLogger().Print.Error(e);
+                        ServiceLocator.GetLogParent().Print.Error(e);
                         _TaskResult = false;
                     }
                 }),
@@ -482,7 +483,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception e)
                     {
-                        ServiceLocator.GetLogger().Print.Error(e);
+                        ServiceLocator.GetLogParent().Print.Error(e);
                         _TaskResult = false;
                     }
                 }),
@@ -622,7 +623,7 @@ namespace Editor.BLL.EditorDB
                     {
                         // An exception stops the paste midway; rows already copied stay in the
                         // database.
-                        ServiceLocator.GetLogger().Print.Error(e);
+                        ServiceLocator.GetLogParent().Print.Error(e);
                         _TaskResult = false;
                     }
                 }),

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -49,7 +50,7 @@ namespace Editor.BLL.EditorDB
                         switch (vSearchType)
                         {
                             //标题
-                            case TreeViewSearchType.SearchTitle:
+                            case TreeViewSearchType.Text:
                                 // The title value is read as an object and turned into text with
                                 // ToString(). A null value or an empty string adds no condition.
                                 // The text is trimmed only after that check, so a title of spaces
@@ -64,7 +65,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             //状态
-                            case TreeViewSearchType.SearchOnlineStatus:
+                            case TreeViewSearchType.Pause:
                                 // This value is cast straight to EPause. Anything stored under
                                 // this key that is not an EPause, or a boxed type that unboxes to
                                 // it, throws here. The exception is caught and logged, and no
@@ -80,7 +81,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             //投放推广状态
-                            case TreeViewSearchType.SearchOthers:
+                            case TreeViewSearchType.OnlineStatus:
                                 // The "as EOnlineStatus?" cast gives null for a missing value and
                                 // for any value of another type, so in both cases no condition is
                                 // added.
@@ -424,7 +425,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Logging goes through the service locator. If the logger itself throws, that
                 // exception leaves this method.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(tEx);
+                ServiceLocator.GetLogParent().Print.Error(tEx);
             }
 
             #endregion
@@ -474,7 +475,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Unlike GetPlanSearchWheres, this method returns null on failure, so callers must
                 // handle a null condition.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(tEx);
+                ServiceLocator.GetLogParent().Print.Error(tEx);
                 return null;
             }
             #endregion

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using Editor.DalInterface.EditorDB;
 using Editor.Domain.EditorDB;
 using System;
@@ -40,7 +41,7 @@ namespace Editor.BLL.EditorDB
                 try
                 {
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere re = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.Field_Repeat, aRepeat);
+                    SqlWhere re = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.Repeat, aRepeat);
                     whereList.Add(re);
                     List<SqlColumn> columnList = new List<SqlColumn>();
                     foreach (var item in aColumns)
@@ -76,13 +77,13 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -118,7 +119,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -138,7 +139,7 @@ namespace Editor.BLL.EditorDB
                 {
                     return false;
                 }
-                if (aColumns.Contains(JW_Plan.Field_Name))
+                if (aColumns.Contains(JW_Plan.Name))
                 {
                     return true;
                 }
@@ -146,7 +147,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 // On an exception this returns true, so the repeat tag is recomputed rather than
                 // left possibly stale.
                 return true;
@@ -179,7 +180,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -213,7 +214,7 @@ namespace Editor.BLL.EditorDB
                 // With no columns given, the full set of plan fields is checked.
                 if (aColumns == null || aColumns.Count == 0)
                 {
-                    aColumns = new List<string>() { JW_Plan.Field_Campaign, JW_Plan.Field_Name, JW_Plan.Field_StartDate, JW_Plan.Field_EndDate, JW_Plan.Field_ScheduleType, JW_Plan.Field_Schedule, JW_Plan.Field_RegionType };
+                    aColumns = new List<string>() { JW_Plan.ID, JW_Plan.Name, JW_Plan.StartDate, JW_Plan.EndDate, JW_Plan.ScheduleType, JW_Plan.Schedule, JW_Plan.RegionType };
                 }
                 // needBreak and verified are plain locals shared across the parallel workers
                 // without synchronization. What each date check sees depends on whether the Name
@@ -233,13 +234,13 @@ namespace Editor.BLL.EditorDB
                         FormValidateFactory aFac = new FormValidateFactory();
                         switch (column)
                         {
-                            case Editor.Domain.EditorDB.JW_Plan.Field_Campaign:
+                            case Editor.Domain.EditorDB.JW_Plan.ID:
                                 {
                                     result = (ValidResult)aFac.ValidateValue(EVlidateType.BigInt, (string)Convert.ChangeType(aItem.Campaign, typeof(string)), true).Data;
 
                                     break;
                                 }
-                            case Editor.Domain.EditorDB.JW_Plan.Field_Name:
+                            case Editor.Domain.EditorDB.JW_Plan.Name:
                                 {
                                     // The campaign id is passed as context, so the length check
                                     // and the uniqueness check below apply to names within that
@@ -270,7 +271,7 @@ namespace Editor.BLL.EditorDB
                                     }
                                     break;
                                 }
-                            case Editor.Domain.EditorDB.JW_Plan.Field_StartDate:
+                            case Editor.Domain.EditorDB.JW_Plan.StartDate:
                                 {
                                     result = (ValidResult)aFac.ValidateValue(EVlidateType.Date, ((DateTime)Convert.ChangeType(aItem.StartDate, typeof(DateTime))).ToString("yyyy-MM-dd"), true).Data;
 
@@ -292,7 +293,7 @@ namespace Editor.BLL.EditorDB
                                     }
                                     break;
                                 }
-                            case Editor.Domain.EditorDB.JW_Plan.Field_EndDate:
+                            case Editor.Domain.EditorDB.JW_Plan.EndDate:
                                 {
                                     result = (ValidResult)aFac.ValidateValue(EVlidateType.Date, ((DateTime)Convert.ChangeType(aItem.EndDate, typeof(DateTime))).ToString("yyyy-MM-dd"), true).Data;
 
@@ -320,17 +321,17 @@ namespace Editor.BLL.EditorDB
                                     }
                                     break;
                                 }
-                            case Editor.Domain.EditorDB.JW_Plan.Field_ScheduleType:
+                            case Editor.Domain.EditorDB.JW_Plan.ScheduleType:
                                 {
                                     result = (ValidResult)aFac.ValidateValue(EVlidateType.Int, ((EPlanScheduleType)Convert.ChangeType(aItem.ScheduleType, typeof(EPlanScheduleType))).ToString("d"), true).Data;
                                     break;
                                 }
-                            case Editor.Domain.EditorDB.JW_Plan.Field_Schedule:
+                            case Editor.Domain.EditorDB.JW_Plan.Schedule:
                                 {
                                     result = (ValidResult)aFac.ValidateValue(EVlidateType.PlanSchedule, (string)Convert.ChangeType(aItem.Schedule, typeof(string)), true, true, aItem.ScheduleType).Data;
                                     break;
                                 }
-                            case Editor.Domain.EditorDB.JW_Plan.Field_RegionType:
+                            case Editor.Domain.EditorDB.JW_Plan.RegionType:
                                 {
                                     // The region type is cast through the schedule-type enum only
                                     // to get its numeric text with "d"; the enum's names play no
@@ -362,7 +363,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return ValidationResultList;
         }
@@ -388,7 +389,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -403,7 +404,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }   
         }
 
@@ -440,18 +441,18 @@ namespace Editor.BLL.EditorDB
                     sign += ")";
                     StringBuilder sb = new StringBuilder();
                     sb.Append(" update " + JW_Plan.TableName + " ");
-                    sb.Append(" set " + JW_Plan.Field_DefaultRegion + " = ");
+                    sb.Append(" set " + JW_Plan.DefaultRegion + " = ");
                     // Each default flag is 1 when the plan has no value of its own: an empty
                     // campaign region, an empty campaign schedule, or a device preference of All.
                     sb.Append(" case when Length(CampaignRegion) = 0 then 1 else 0 end ");
 
-                    sb.Append(" ,  " + JW_Plan.Field_DefaultSchedule + " = ");
+                    sb.Append(" ,  " + JW_Plan.DefaultSchedule + " = ");
                     sb.Append(" case when Length(CampaignSchedule) = 0 then 1 else 0 end ");
 
-                    sb.Append(" ,  " + JW_Plan.Field_DefaultDevice + " =  ");
-                    sb.Append(" case when " + JW_Plan.Field_DevicePrefer + "= " + (int)EPlanDevice.All + " then 1 else 0 end ");
+                    sb.Append(" ,  " + JW_Plan.DefaultDevice + " =  ");
+                    sb.Append(" case when " + JW_Plan.DeviceType + "= " + (int)EPlanDevice.All + " then 1 else 0 end ");
                     sb.Append(" where ");
-                    sb.Append(" " + JW_Plan.Field_UUID + " in " + sign + " ");
+                    sb.Append(" " + JW_Plan.UUID + " in " + sign + " ");
 
                     DbCommand command = PlanDal.CreateCommand(sb.ToString(), aConn);
                     PlanDal.ExecuteNonQuery(command);
@@ -460,7 +461,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -533,7 +534,7 @@ namespace Editor.BLL.EditorDB
                                 errormessage = Editor.Domain.Common.APIFailureHelper.GetFailureMessage(res.Failures);
                                 String strErrorMessage = Domain.Error.ErrorManager.GetErrorMessage(((int)res.ResultCode).ToString());
                                 resultCode = (int)res.ResultCode;
-                                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(String.Format("Code:{0}  Message:{1}", resultCode, strErrorMessage));
+                                ServiceLocator.GetLogParent().Print.Error(String.Format("Code:{0}  Message:{1}", resultCode, strErrorMessage));
                             }
                         }
                     });
@@ -549,7 +550,7 @@ namespace Editor.BLL.EditorDB
                         errormessage = Editor.Domain.Common.APIFailureHelper.GetFailureMessage(aResult.Failures);
                         String strErrorMessage = Domain.Error.ErrorManager.GetErrorMessage(((int)aResult.ResultCode).ToString());
                         resultCode = (int)aResult.ResultCode;
-                        Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(String.Format("Code:{0}  Message:{1}", resultCode, strErrorMessage));
+                        ServiceLocator.GetLogParent().Print.Error(String.Format("Code:{0}  Message:{1}", resultCode, strErrorMessage));
                     }
                 }
                 // This path is reached when the account call failed or returned no campaign ids.
@@ -562,7 +563,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 error = ex.Message;
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -585,8 +586,8 @@ namespace Editor.BLL.EditorDB
                     return "";
                 }
                 List<SqlColumn> listColumn = new List<SqlColumn>();
-                listColumn.Add(new SqlColumn() { ColumnName = JW_Plan.Field_ScheduleType });
-                listColumn.Add(new SqlColumn() { ColumnName = JW_Plan.Field_UUID });
+                listColumn.Add(new SqlColumn() { ColumnName = JW_Plan.ScheduleType });
+                listColumn.Add(new SqlColumn() { ColumnName = JW_Plan.UUID });
                 // first is set inside the loop but never read.
                 bool first = true;
                 var _AllSchedule = new List<PlanScheduleModel>();
@@ -596,7 +597,7 @@ namespace Editor.BLL.EditorDB
                 foreach (var item in TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, Domain.Config.EditorConfig.TaskCount))
                 {
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere re = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.Field_UUID, item);
+                    SqlWhere re = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, item);
                     whereList.Add(re);
                     GetDataReader(aKey, whereList, null, null, ((reader) => {
                         try
@@ -610,11 +611,11 @@ namespace Editor.BLL.EditorDB
                                 bool timeInterval = false;
                                 var res = new PlanScheduleModel();
 
-                                scheduletype = reader[JW_Plan.Field_ScheduleType].ToString();
+                                scheduletype = reader[JW_Plan.ScheduleType].ToString();
                                 // The schedule text passed to GetScheduleModel comes from the UUID
                                 // column, because only ScheduleType and UUID are selected. IdList
                                 // removes duplicate uuids within one chunk.
-                                schedule = reader[JW_Plan.Field_UUID].ToString();
+                                schedule = reader[JW_Plan.UUID].ToString();
 
                                 if (!string.IsNullOrEmpty(scheduletype))
                                 {
@@ -666,7 +667,7 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     }), listColumn.ToArray());
                     if (_AllSchedule.Count == 0)
@@ -682,7 +683,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error("获取最终排期数组错误:", ex);
+                ServiceLocator.GetLogParent().Print.Error("获取最终排期数组错误:", ex);
                 return "";
             }
         }
@@ -706,7 +707,7 @@ namespace Editor.BLL.EditorDB
                     return "";
                 }
                 List<SqlColumn> listColumn = new List<SqlColumn>();
-                listColumn.Add(new SqlColumn() { ColumnName = JW_Plan.Field_CampaignRegion });
+                listColumn.Add(new SqlColumn() { ColumnName = JW_Plan.Regions });
 
                 List<long> _AllRegion = new List<long>();
                 // Only province-level areas count toward "all regions". A region list counts as
@@ -725,7 +726,7 @@ namespace Editor.BLL.EditorDB
                 foreach (var item in TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, Domain.Config.EditorConfig.TaskCount))
                 {
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere re = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.Field_UUID, item);
+                    SqlWhere re = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, item);
                     whereList.Add(re);
                     GetDataReader(aKey, whereList, null, null, ((reader) =>
                     {
@@ -737,7 +738,7 @@ namespace Editor.BLL.EditorDB
                             while (reader.Read())
                             {
 
-                                regionstring = reader[JW_Plan.Field_CampaignRegion].ToString();
+                                regionstring = reader[JW_Plan.Regions].ToString();
                                 // The region text is used both as an integer id for duplicate
                                 // checks and as a JSON list of area codes. Text that fails
                                 // Convert.ToInt32 throws, and the exception is logged for the
@@ -761,7 +762,7 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                     }), listColumn.ToArray());
                     if (_Region.Count == 0)
@@ -797,7 +798,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error("获取计划地域错误:", ex);
+                ServiceLocator.GetLogParent().Print.Error("获取计划地域错误:", ex);
                 return "";
             }
         }
@@ -826,13 +827,13 @@ namespace Editor.BLL.EditorDB
                 }
                 SqlColumn[] _SelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                             {
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Field_UUID, TableName = JW_Plan.TableName },
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Field_Tag, TableName = JW_Plan.TableName },
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Field_Version, TableName = JW_Plan.TableName }
+                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName },
+                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Version, TableName = JW_Plan.TableName }
                             };
 
-                String[] _UpdateColumns = new String[] { JW_Plan.Field_Budget, JW_Plan.Field_Tag, JW_Plan.Field_Version, JW_Plan.Field_UpdateTime };
-                String ValidColumn = Editor.Domain.EditorDB.JW_Plan.Field_Budget;
+                String[] _UpdateColumns = new String[] { JW_Plan.Budget, JW_Plan.Tag, JW_Plan.Version, JW_Plan.LastUpdateTime };
+                String ValidColumn = Editor.Domain.EditorDB.JW_Plan.Budget;
                 // The budget is validated once for all plans. An invalid budget is still written,
                 // with the error stored in each plan's LocalStatus.
                 Editor.Domain.Error.ValidResult validResult = Validate.PlanBudgetValidate.Validate(aData);
@@ -869,7 +870,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere re = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.Field_UUID, item);
+                    SqlWhere re = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, item);
                     whereList.Add(re);
 
                     // 在本地生成数据
@@ -912,7 +913,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     switch (column)
                                     {
-                                        case Editor.Domain.EditorDB.JW_Plan.Field_Budget:
+                                        case Editor.Domain.EditorDB.JW_Plan.Budget:
                                             {
                                                 item1.Budget = aData;
                                                 break;
@@ -940,13 +941,13 @@ namespace Editor.BLL.EditorDB
                                 return;
                             }
                             _MapUpdate.Clear();
-                            _MapUpdate.Add(JW_Plan.Field_Budget, model.Budget);
-                            _MapUpdate.Add(JW_Plan.Field_Tag, model.Tag.ToString("d"));
-                            _MapUpdate.Add(JW_Plan.Field_Version, model.Version.ToString());
+                            _MapUpdate.Add(JW_Plan.Budget, model.Budget);
+                            _MapUpdate.Add(JW_Plan.Tag, model.Tag.ToString("d"));
+                            _MapUpdate.Add(JW_Plan.Version, model.Version.ToString());
                             // The update time is stored as text with milliseconds.
-                            _MapUpdate.Add(JW_Plan.Field_UpdateTime, model.UpdateTime.ToString("yyyy-MM-dd HH:mm:ss.fff"));
+                            _MapUpdate.Add(JW_Plan.LastUpdateTime, model.UpdateTime.ToString("yyyy-MM-dd HH:mm:ss.fff"));
 
-                            SqlWhere whrUUID = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.Field_UUID, model.UUID);
+                            SqlWhere whrUUID = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, model.UUID);
                             // Any failed row update marks the whole task as failed. At the end the
                             // whole transaction is rolled back, including chunks that already
                             // succeeded.
@@ -994,7 +995,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -1045,13 +1046,13 @@ namespace Editor.BLL.EditorDB
                 }
                 SqlColumn[] _SelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                             {
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Field_UUID, TableName = JW_Plan.TableName },
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Field_Tag, TableName = JW_Plan.TableName },
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Field_Version, TableName = JW_Plan.TableName },
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Field_Schedule, TableName = JW_Plan.TableName }
+                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName },
+                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Version, TableName = JW_Plan.TableName },
+                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Schedule, TableName = JW_Plan.TableName }
                             };
 
-                String[] _UpdateColumns = new String[] { JW_Plan.Field_Schedule, JW_Plan.Field_Tag, JW_Plan.Field_Version, JW_Plan.Field_UpdateTime };
+                String[] _UpdateColumns = new String[] { JW_Plan.Schedule, JW_Plan.Tag, JW_Plan.Version, JW_Plan.LastUpdateTime };
                 DateTime UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
                 int _TaskCurrentCount = 0;
@@ -1070,7 +1071,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere re = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.Field_UUID, item);
+                    SqlWhere re = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, item);
                     whereList.Add(re);
 
                     // 在本地生成数据
@@ -1105,7 +1106,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     switch (column)
                                     {
-                                        case Editor.Domain.EditorDB.JW_Plan.Field_Schedule:
+                                        case Editor.Domain.EditorDB.JW_Plan.Schedule:
                                             {
                                                 // An empty schedule, or a schedule of "0", becomes
                                                 // an empty string: the plan then has no schedule of
@@ -1207,12 +1208,12 @@ namespace Editor.BLL.EditorDB
                                 return;
                             }
                             _MapUpdate.Clear();
-                            _MapUpdate.Add(JW_Plan.Field_Schedule, planModel.Schedule);
-                            _MapUpdate.Add(JW_Plan.Field_Tag, planModel.Tag.ToString("d"));
-                            _MapUpdate.Add(JW_Plan.Field_Version, planModel.Version.ToString());
-                            _MapUpdate.Add(JW_Plan.Field_UpdateTime, planModel.UpdateTime.ToString("yyyy-MM-dd HH:mm:ss.fff"));
+                            _MapUpdate.Add(JW_Plan.Schedule, planModel.Schedule);
+                            _MapUpdate.Add(JW_Plan.Tag, planModel.Tag.ToString("d"));
+                            _MapUpdate.Add(JW_Plan.Version, planModel.Version.ToString());
+                            _MapUpdate.Add(JW_Plan.LastUpdateTime, planModel.UpdateTime.ToString("yyyy-MM-dd HH:mm:ss.fff"));
 
-                            SqlWhere whrUUID = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.Field_UUID, planModel.UUID);
+                            SqlWhere whrUUID = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, planModel.UUID);
                             if (GetDataExecuteNonQuery(_DBHelper.Conn, _MapUpdate, new SqlWhere[] { whrUUID }) == false)
                             {
                                 _TaskResult = false;
@@ -1253,7 +1254,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Editor.Domain.ErrorLog.LogCenter.Instance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,12 +46,12 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
 
-                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.Struct.UUID.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.StartDate.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.MarkStatus.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.CheckStatus.Name, TableName = JW_Plan.TableName } };
+                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.StartDate, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.LocalStatus, TableName = JW_Plan.TableName } };
 
-                string[] _UpdateColumns = { JW_Plan.Struct.StartDate.Name, JW_Plan.Struct.MarkStatus.Name, JW_Plan.Struct.CheckStatus.Name, JW_Plan.Struct.ModifyDate.Name };
+                string[] _UpdateColumns = { JW_Plan.StartDate, JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime };
 
                 // One timestamp is taken for the whole batch, so every edited row gets the same
                 // ModifyDate.
@@ -75,18 +76,12 @@ namespace Editor.BLL.EditorDB
                         }
                         #endregion
 
-                        #region 检查并自动补齐缺失树节点
-                        // The tree node must exist before UpdateTagNode marks it as edited below,
-                        // so the fill has to come first.
-                        _TreeStatus.CheckAndAutoFill(_Uuid);
-                        #endregion
-
                         #region 验证
 
                         // MarkStatus and CheckStatus are read per row because the new status
                         // values are derived from each row's current values. Dropping them from
                         // _SelectColumns would feed default values into SetSettingEditStatus.
-                        JW_Plan _Detail = _DBHelper.QueryFirst<JW_Plan>(_SelectColumns, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        MPlan _Detail = GetByIndex(_DBHelper.Conn, _Uuid, _SelectColumns);
 
                         #endregion
 
@@ -96,17 +91,17 @@ namespace Editor.BLL.EditorDB
                         // Values are given in the same order as _UpdateColumns: start date, mark
                         // status, check status, modify date.
                         _UpdateGroup.Value = new object[] { aData,
-                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.MarkStatus),
-                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.CheckStatus),
+                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.Tag),
+                                                            _Detail.LocalStatus,
                                                            _UpdateTime};
                         #endregion
 
                         #region 更新记录
-                        _DBHelper.Update(JW_Plan.TableName, _UpdateGroup, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        Update(_DBHelper.Conn, _Uuid, _UpdateGroup);
                         #endregion
 
                         #region 更新标记
-                        _TreeStatus.UpdateTagNode(_Uuid, TreeStatus.HasEdited);
+                        _TreeStatus.Add(EDataType.Plan, _Uuid);
                         #endregion
                     }
                     #region 任务进度报告
@@ -118,7 +113,7 @@ namespace Editor.BLL.EditorDB
                     // The cast truncates, so 1 of 3 done reports 33. An empty selection never
                     // reaches this line because there is no chunk to run, so the division by zero
                     // cannot occur.
-                    aComm.ProgressPercentage = (Int32)(_FinishCount * 100.0 / _TaskTotalCount);
+                    aComm.ReportValue(_FinishCount, _TaskTotalCount);
                     #endregion
                 });
 
@@ -145,7 +140,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -200,12 +195,12 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
 
-                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.Struct.UUID.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.MarkStatus.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.CheckStatus.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.ExcludeRegion.Name, TableName = JW_Plan.TableName }};
+                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.LocalStatus, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.Regions, TableName = JW_Plan.TableName }};
 
-                string[] _UpdateColumns = { JW_Plan.Struct.ExcludeRegion.Name, JW_Plan.Struct.MarkStatus.Name, JW_Plan.Struct.CheckStatus.Name, JW_Plan.Struct.ModifyDate.Name };
+                string[] _UpdateColumns = { JW_Plan.Regions, JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime };
 
                 // One timestamp is shared by all rows of this batch.
                 DateTime _UpdateTime = DateTime.Now;
@@ -248,13 +243,9 @@ namespace Editor.BLL.EditorDB
                         }
                         #endregion
 
-                        #region 检查并自动补齐缺失树节点
-                        _TreeStatus.CheckAndAutoFill(_Uuid);
-                        #endregion
-
                         #region 验证
 
-                        JW_Plan _Detail = _DBHelper.QueryFirst<JW_Plan>(_SelectColumns, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        MPlan _Detail = GetByIndex(_DBHelper.Conn, _Uuid, _SelectColumns);
 
                         #endregion
 
@@ -264,22 +255,22 @@ namespace Editor.BLL.EditorDB
                         // A fresh array is built for each row from the shared list, which is only
                         // read inside the loop.
                         _UpdateGroup.Value = new object[] {  _AllRegion.ToArray(),
-                                                             EditorStatusHelper.SetSettingEditStatus(_Detail.MarkStatus),
-                                                             EditorStatusHelper.SetSettingEditStatus(_Detail.CheckStatus),
+                                                             EditorStatusHelper.SetSettingEditStatus(_Detail.Tag),
+                                                             _Detail.LocalStatus,
                                                             _UpdateTime};
                         #endregion
 
                         #region 更新记录
-                        _DBHelper.Update(JW_Plan.TableName, _UpdateGroup, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        Update(_DBHelper.Conn, _Uuid, _UpdateGroup);
                         #endregion
 
                         #region 更新标记
-                        _TreeStatus.UpdateTagNode(_Uuid, TreeStatus.HasEdited);
+                        _TreeStatus.Add(EDataType.Plan, _Uuid);
                         #endregion
                     }
                     #region 任务进度报告
                     Int32 _FinishCount = Interlocked.Add(ref _TaskCurrentCount, _GUuidPageSplit.Count);
-                    aComm.ProgressPercentage = (Int32)(_FinishCount * 100.0 / _TaskTotalCount);
+                    aComm.ReportValue(_FinishCount, _TaskTotalCount);
                     #endregion
                 });
 
@@ -301,7 +292,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -331,11 +322,11 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
 
-                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.Struct.UUID.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.MarkStatus.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.CheckStatus.Name, TableName = JW_Plan.TableName }};
+                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.LocalStatus, TableName = JW_Plan.TableName }};
 
-                string[] _UpdateColumns = { JW_Plan.Struct.ExcludeRegion.Name, JW_Plan.Struct.MarkStatus.Name, JW_Plan.Struct.CheckStatus.Name, JW_Plan.Struct.ModifyDate.Name };
+                string[] _UpdateColumns = { JW_Plan.Regions, JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime };
 
                 #region 区域处理
 
@@ -353,7 +344,7 @@ namespace Editor.BLL.EditorDB
                 {
                     ReplaceContent = aData.ReplaceRegion;
                 }
-                String ValidColumn = JW_Plan.Struct.ExcludeRegion.Name;
+                String ValidColumn = JW_Plan.Regions;
                 // Validation runs once on the replacement text before any row is touched, since
                 // every plan receives the same value.
                 ValidResult _ValidResult = PlanRegionValidate.Validate(ReplaceContent); //计划投放地域合法性校验
@@ -387,13 +378,9 @@ namespace Editor.BLL.EditorDB
                         }
                         #endregion
 
-                        #region 检查并自动补齐缺失树节点
-                        _TreeStatus.CheckAndAutoFill(_Uuid);
-                        #endregion
-
                         #region 验证
 
-                        JW_Plan _Detail = _DBHelper.QueryFirst<JW_Plan>(_SelectColumns, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        MPlan _Detail = GetByIndex(_DBHelper.Conn, _Uuid, _SelectColumns);
 
                         #endregion
 
@@ -403,22 +390,22 @@ namespace Editor.BLL.EditorDB
                         // Every selected plan receives the same replacement text. MarkStatus and
                         // CheckStatus are derived per row from that row's own values.
                         _UpdateGroup.Value = new object[] { strReplaceContent,
-                                                             EditorStatusHelper.SetSettingEditStatus(_Detail.MarkStatus),
-                                                             EditorStatusHelper.SetSettingEditStatus(_Detail.CheckStatus),
+                                                             EditorStatusHelper.SetSettingEditStatus(_Detail.Tag),
+                                                             _Detail.LocalStatus,
                                                             _UpdateTime};
                         #endregion
 
                         #region 更新记录
-                        _DBHelper.Update(JW_Plan.TableName, _UpdateGroup, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        Update(_DBHelper.Conn, _Uuid, _UpdateGroup);
                         #endregion
 
                         #region 更新标记
-                        _TreeStatus.UpdateTagNode(_Uuid, TreeStatus.HasEdited);
+                        _TreeStatus.Add(EDataType.Plan, _Uuid);
                         #endregion
                     }
                     #region 任务进度报告
                     Int32 _FinishCount = Interlocked.Add(ref _TaskCurrentCount, _GUuidPageSplit.Count);
-                    aComm.ProgressPercentage = (Int32)(_FinishCount * 100.0 / _TaskTotalCount);
+                    aComm.ReportValue(_FinishCount, _TaskTotalCount);
                     #endregion
                 });
 
@@ -440,7 +427,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -472,14 +459,14 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
 
-                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.Struct.UUID.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.MarkStatus.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.CheckStatus.Name, TableName = JW_Plan.TableName }};
+                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.LocalStatus, TableName = JW_Plan.TableName }};
 
-                string[] _UpdateColumns = { JW_Plan.Struct.TDPriceRatio.Name, JW_Plan.Struct.MarkStatus.Name, JW_Plan.Struct.CheckStatus.Name, JW_Plan.Struct.ModifyDate.Name };
+                string[] _UpdateColumns = { JW_Plan.PriceRatio, JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime };
 
                 #region 增加数据有效性校验
-                String ValidColumn = JW_Plan.Struct.TDPriceRatio.Name;
+                String ValidColumn = JW_Plan.PriceRatio;
                 // The ratio is validated once, because the same value is written to every selected
                 // plan.
                 ValidResult _ValidResult = PlanPriceRatioValidate.Validate(aData); //溢价系数合法性校验
@@ -511,13 +498,9 @@ namespace Editor.BLL.EditorDB
                         }
                         #endregion
 
-                        #region 检查并自动补齐缺失树节点
-                        _TreeStatus.CheckAndAutoFill(_Uuid);
-                        #endregion
-
                         #region 验证
 
-                        JW_Plan _Detail = _DBHelper.QueryFirst<JW_Plan>(_SelectColumns, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        MPlan _Detail = GetByIndex(_DBHelper.Conn, _Uuid, _SelectColumns);
 
                         #endregion
 
@@ -527,22 +510,22 @@ namespace Editor.BLL.EditorDB
                         // Value order matches _UpdateColumns: ratio, mark status, check status,
                         // modify date.
                         _UpdateGroup.Value = new object[] { aData,
-                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.MarkStatus),
-                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.CheckStatus),
+                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.Tag),
+                                                            _Detail.LocalStatus,
                                                             _UpdateTime};
                         #endregion
 
                         #region 更新记录
-                        _DBHelper.Update(JW_Plan.TableName, _UpdateGroup, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        Update(_DBHelper.Conn, _Uuid, _UpdateGroup);
                         #endregion
 
                         #region 更新标记
-                        _TreeStatus.UpdateTagNode(_Uuid, TreeStatus.HasEdited);
+                        _TreeStatus.Add(EDataType.Plan, _Uuid);
                         #endregion
                     }
                     #region 任务进度报告
                     Int32 _FinishCount = Interlocked.Add(ref _TaskCurrentCount, _GUuidPageSplit.Count);
-                    aComm.ProgressPercentage = (Int32)(_FinishCount * 100.0 / _TaskTotalCount);
+                    aComm.ReportValue(_FinishCount, _TaskTotalCount);
                     #endregion
                 });
 
@@ -564,7 +547,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -598,10 +581,10 @@ namespace Editor.BLL.EditorDB
 
                 // Only MarkStatus is selected because this edit updates MarkStatus but not
                 // CheckStatus.
-                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.Struct.UUID.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.MarkStatus.Name, TableName = JW_Plan.TableName }};
+                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName }};
 
-                string[] _UpdateColumns = { JW_Plan.Struct.ETarPack.Name, JW_Plan.Struct.MarkStatus.Name, JW_Plan.Struct.ModifyDate.Name };
+                string[] _UpdateColumns = { JW_Plan.Precise, JW_Plan.Tag, JW_Plan.LastUpdateTime };
 
                 DateTime _UpdateTime = DateTime.Now;
 
@@ -621,13 +604,9 @@ namespace Editor.BLL.EditorDB
                         }
                         #endregion
 
-                        #region 检查并自动补齐缺失树节点
-                        _TreeStatus.CheckAndAutoFill(_Uuid);
-                        #endregion
-
                         #region 验证
 
-                        JW_Plan _Detail = _DBHelper.QueryFirst<JW_Plan>(_SelectColumns, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        MPlan _Detail = GetByIndex(_DBHelper.Conn, _Uuid, _SelectColumns);
 
                         #endregion
 
@@ -637,21 +616,21 @@ namespace Editor.BLL.EditorDB
                         // Value order matches _UpdateColumns, which has three entries here:
                         // targeting, mark status, modify date.
                         _UpdateGroup.Value = new object[] { aData,
-                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.MarkStatus),
+                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.Tag),
                                                             _UpdateTime};
                         #endregion
 
                         #region 更新记录
-                        _DBHelper.Update(JW_Plan.TableName, _UpdateGroup, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        Update(_DBHelper.Conn, _Uuid, _UpdateGroup);
                         #endregion
 
                         #region 更新标记
-                        _TreeStatus.UpdateTagNode(_Uuid, TreeStatus.HasEdited);
+                        _TreeStatus.Add(EDataType.Plan, _Uuid);
                         #endregion
                     }
                     #region 任务进度报告
                     Int32 _FinishCount = Interlocked.Add(ref _TaskCurrentCount, _GUuidPageSplit.Count);
-                    aComm.ProgressPercentage = (Int32)(_FinishCount * 100.0 / _TaskTotalCount);
+                    aComm.ReportValue(_FinishCount, _TaskTotalCount);
                     #endregion
                 });
 
@@ -673,7 +652,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -708,10 +687,10 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
 
-                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.Struct.UUID.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.MarkStatus.Name, TableName = JW_Plan.TableName }};
+                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName }};
 
-                string[] _UpdateColumns = { JW_Plan.Struct.PausePlat.Name, JW_Plan.Struct.MarkStatus.Name, JW_Plan.Struct.ModifyDate.Name };
+                string[] _UpdateColumns = { JW_Plan.Pause, JW_Plan.Tag, JW_Plan.LastUpdateTime };
 
                 DateTime _UpdateTime = DateTime.Now;
 
@@ -731,13 +710,9 @@ namespace Editor.BLL.EditorDB
                         }
                         #endregion
 
-                        #region 检查并自动补齐缺失树节点
-                        _TreeStatus.CheckAndAutoFill(_Uuid);
-                        #endregion
-
                         #region 验证
 
-                        JW_Plan _Detail = _DBHelper.QueryFirst<JW_Plan>(_SelectColumns, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        MPlan _Detail = GetByIndex(_DBHelper.Conn, _Uuid, _SelectColumns);
 
                         #endregion
 
@@ -747,39 +722,25 @@ namespace Editor.BLL.EditorDB
                         // Value order matches _UpdateColumns: pause times, mark status, modify
                         // date.
                         _UpdateGroup.Value = new object[] { aData,
-                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.MarkStatus),
+                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.Tag),
                                                             _UpdateTime};
                         #endregion
 
                         #region 更新记录
-                        _DBHelper.Update(JW_Plan.TableName, _UpdateGroup, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        Update(_DBHelper.Conn, _Uuid, _UpdateGroup);
                         #endregion
 
                         #region 更新标记
-                        _TreeStatus.UpdateTagNode(_Uuid, TreeStatus.HasEdited);
+                        _TreeStatus.Add(EDataType.Plan, _Uuid);
                         #endregion
 
-                        #region 数据慢编辑标记
-                        // A TdPacket of 2, 5 or 11 maps to the RangCount, HighCount or FloatCount
-                        // source type for the current account. Any other value leaves the node's
-                        // source type unchanged.
-                        if (2 == _Detail.TdPacket)
-                        {
-                            _TreeAgent.EditSourceType(_Uuid, (Int32)ENodeSourceType.RangCount, Convert.ToInt64(AccountFactory.AccountId));
-                        }
-                        else if (5 == _Detail.TdPacket)
-                        {
-                            _TreeAgent.EditSourceType(_Uuid, (Int32)ENodeSourceType.HighCount, Convert.ToInt64(AccountFactory.AccountId));
-                        }
-                        else if (11 == _Detail.TdPacket)
-                        {
-                            _TreeAgent.EditSourceType(_Uuid, (Int32)ENodeSourceType.FloatCount, Convert.ToInt64(AccountFactory.AccountId));
-                        }
+                        #region 树节点暂停状态
+                        _TreeAgent.UpdatePause(_Uuid, aData);
                         #endregion
                     }
                     #region 任务进度报告
                     Int32 _FinishCount = Interlocked.Add(ref _TaskCurrentCount, _GUuidPageSplit.Count);
-                    aComm.ProgressPercentage = (Int32)(_FinishCount * 100.0 / _TaskTotalCount);
+                    aComm.ReportValue(_FinishCount, _TaskTotalCount);
                     #endregion
                 });
 
@@ -804,7 +765,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -838,10 +799,10 @@ namespace Editor.BLL.EditorDB
 
                 // Only MarkStatus is selected because search intent edits leave CheckStatus
                 // unchanged.
-                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.Struct.UUID.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.MarkStatus.Name, TableName = JW_Plan.TableName }};
+                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName }};
 
-                string[] _UpdateColumns = { JW_Plan.Struct.SearchIntention.Name, JW_Plan.Struct.MarkStatus.Name, JW_Plan.Struct.ModifyDate.Name };
+                string[] _UpdateColumns = { JW_Plan.SearchIntention, JW_Plan.Tag, JW_Plan.LastUpdateTime };
 
                 DateTime _UpdateTime = DateTime.Now;
 
@@ -861,13 +822,9 @@ namespace Editor.BLL.EditorDB
                         }
                         #endregion
 
-                        #region 检查并自动补齐缺失树节点
-                        _TreeStatus.CheckAndAutoFill(_Uuid);
-                        #endregion
-
                         #region 验证
 
-                        JW_Plan _Detail = _DBHelper.QueryFirst<JW_Plan>(_SelectColumns, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        MPlan _Detail = GetByIndex(_DBHelper.Conn, _Uuid, _SelectColumns);
 
                         #endregion
 
@@ -877,21 +834,21 @@ namespace Editor.BLL.EditorDB
                         // Value order matches _UpdateColumns: search intent, mark status, modify
                         // date.
                         _UpdateGroup.Value = new object[] { aData,
-                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.MarkStatus),
+                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.Tag),
                                                             _UpdateTime};
                         #endregion
 
                         #region 更新记录
-                        _DBHelper.Update(JW_Plan.TableName, _UpdateGroup, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        Update(_DBHelper.Conn, _Uuid, _UpdateGroup);
                         #endregion
 
                         #region 更新标记
-                        _TreeStatus.UpdateTagNode(_Uuid, TreeStatus.HasEdited);
+                        _TreeStatus.Add(EDataType.Plan, _Uuid);
                         #endregion
                     }
                     #region 任务进度报告
                     Int32 _FinishCount = Interlocked.Add(ref _TaskCurrentCount, _GUuidPageSplit.Count);
-                    aComm.ProgressPercentage = (Int32)(_FinishCount * 100.0 / _TaskTotalCount);
+                    aComm.ReportValue(_FinishCount, _TaskTotalCount);
                     #endregion
                 });
 
@@ -913,7 +870,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -961,11 +918,11 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
 
-                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.Struct.UUID.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.MarkStatus.Name, TableName = JW_Plan.TableName },
-                                               new SqlColumn { ColumnName = JW_Plan.Struct.CheckStatus.Name, TableName = JW_Plan.TableName }};
+                SqlColumn[] _SelectColumns = { new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName },
+                                               new SqlColumn { ColumnName = JW_Plan.LocalStatus, TableName = JW_Plan.TableName }};
 
-                string[] _UpdateColumns = { JW_Plan.Struct.ReplaceSchedule.Name, JW_Plan.Struct.MarkStatus.Name, JW_Plan.Struct.CheckStatus.Name, JW_Plan.Struct.ModifyDate.Name };
+                string[] _UpdateColumns = { JW_Plan.Schedule, JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime };
 
                 #region 序列化排期信息
                 String strReplaceSchedule = "";
@@ -979,16 +936,16 @@ namespace Editor.BLL.EditorDB
                     // place.
                     aData.ReplaceSchedule.Sort((t, y) =>
                     {
-                        int n = t.WeekDay - y.WeekDay;
+                        int n = t.week - y.week;
                         if (n != 0) return n;
-                        else return t.ScheduleIndex - y.ScheduleIndex;
+                        else return 0;
                     });
                     strReplaceSchedule = JsonHelper.SerializeObject(aData.ReplaceSchedule);
                 }
                 #endregion
 
                 #region 增加数据有效性校验
-                String ValidColumn = JW_Plan.Struct.ReplaceSchedule.Name;
+                String ValidColumn = JW_Plan.Schedule;
                 // The serialized string is what gets validated and stored, so validation sees
                 // exactly the stored form.
                 ValidResult _ValidResult = PlanScheduleValidate.Validate(strReplaceSchedule);
@@ -1021,13 +978,9 @@ namespace Editor.BLL.EditorDB
                         }
                         #endregion
 
-                        #region 检查并自动补齐缺失树节点
-                        _TreeStatus.CheckAndAutoFill(_Uuid);
-                        #endregion
-
                         #region 验证
 
-                        JW_Plan _Detail = _DBHelper.QueryFirst<JW_Plan>(_SelectColumns, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        MPlan _Detail = GetByIndex(_DBHelper.Conn, _Uuid, _SelectColumns);
 
                         #endregion
 
@@ -1036,22 +989,22 @@ namespace Editor.BLL.EditorDB
                         _UpdateGroup.Column = _UpdateColumns;
                         // Every selected plan receives the same serialized schedule.
                         _UpdateGroup.Value = new object[] { strReplaceSchedule,
-                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.MarkStatus),
-                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.CheckStatus),
+                                                            EditorStatusHelper.SetSettingEditStatus(_Detail.Tag),
+                                                            _Detail.LocalStatus,
                                                             _UpdateTime};
                         #endregion
 
                         #region 更新记录
-                        _DBHelper.Update(JW_Plan.TableName, _UpdateGroup, new SqlQueryCondition[] { JW_Plan.Struct.UUID == _Uuid });
+                        Update(_DBHelper.Conn, _Uuid, _UpdateGroup);
                         #endregion
 
                         #region 更新标记
-                        _TreeStatus.UpdateTagNode(_Uuid, TreeStatus.HasEdited);
+                        _TreeStatus.Add(EDataType.Plan, _Uuid);
                         #endregion
                     }
                     #region 任务进度报告
                     Int32 _FinishCount = Interlocked.Add(ref _TaskCurrentCount, _GUuidPageSplit.Count);
-                    aComm.ProgressPercentage = (Int32)(_FinishCount * 100.0 / _TaskTotalCount);
+                    aComm.ReportValue(_FinishCount, _TaskTotalCount);
                     #endregion
                 });
 
@@ -1075,7 +1028,7 @@ namespace Editor.BLL.EditorDB
                 // A failure in any chunk rolls back the whole schedule edit, and the method
                 // returns false.
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

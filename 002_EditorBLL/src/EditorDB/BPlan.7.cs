@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -55,12 +56,12 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
                 // UUID has to stay in column 0 and DataState in column 1, because the reader below
                 // reads them by ordinal position.
-                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_UpdateTime,TableName=MPlan.TableName}};
-                var _UpdateColumns = new string[]{JW_Plan.ColumnName_Name,JW_Plan.ColumnName_DataState,JW_Plan.ColumnName_LocalStatus,
-                        JW_Plan.ColumnName_UpdateTime,JW_Plan.ColumnName_UpdateStatus,};
-               string aValidColumn = JW_Plan.ColumnName_Name;
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.UUID,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.Tag,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.LastUpdateTime,TableName=JW_Plan.TableName}};
+                var _UpdateColumns = new string[]{JW_Plan.Name,JW_Plan.Tag,JW_Plan.LocalStatus,
+                        JW_Plan.LastUpdateTime};
+               string aValidColumn = JW_Plan.Name;
                 //验证
                 ValidResult _ValidResult = PlanNameValidate.Validate(aData);
                 LocalStatusModel _LocalStatusModel = null;
@@ -82,13 +83,10 @@ namespace Editor.BLL.EditorDB
                     // its chunk. Once any worker has set _TaskResult to false, the rest stop
                     // early, and the whole batch is rolled back below.
                     if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
-                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
-                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
-                    // Every worker points the shared factories and PlanDal at the same transaction
-                    // connection, so all writes land in the single transaction opened above.
-                    _TreeStatus.Conn = _TreeAgent.Conn = _DBHelper.Conn;
-                    PlanDal.Conn = _DBHelper.Conn;
-                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    // Every worker uses the transaction connection, so all writes land in the
+                    // single transaction opened above.
+                    var _Sql = PlanDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aSelectedUuidTask) }, null, null, _SelectColumns);
+                    using (var _DataReader = PlanDal.ExecuteReader(_Sql))
                     {
                         while (_DataReader.Read())
                         {
@@ -102,16 +100,9 @@ namespace Editor.BLL.EditorDB
                             // ends up with depends on what the rows before it produced. The
                             // negative-word methods keep the base array unchanged and use a local
                             // _CurrColumns for each row instead.
-                            _UpdateColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_Name);
-                            DataStatus.SetUpdate(aData, _UpdateColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State);
-
-                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
-                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _UpdateColumns);
-                            // Only the name value, aData, is written; _LocalStatusModel is built
-                            // above but is not passed to SetUpdate or to this call.
-                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), aData);
-                            _TreeAgent.ComplexUpdate(_UpdateColumns, aData, _UUID, _UpSql, 2);
-                            _TreeStatus.Add(_UUID);
+                            Update(_DBHelper.Conn, _UUID, new SqlUpdateGroup { Column = new[] { JW_Plan.Name, JW_Plan.Tag, JW_Plan.LastUpdateTime }, Value = new object[] { aData, EditorStatusHelper.SetSettingEditStatus((ETagType)_State), _UpdateTime } });
+                            _TreeAgent.UpdateName(_UUID, aData);
+                            _TreeStatus.Add(EDataType.Plan, _UUID);
 
                             // The counter is shared across parallel workers, so it is incremented
                             // through a ref helper and not with ++. The value passed to
@@ -142,7 +133,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -175,12 +166,12 @@ namespace Editor.BLL.EditorDB
             {
                 if (aComm.IsCancel) return false;
                 // The column order matters: UUID is read at index 0 and DataState at index 2.
-                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(23992),TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_UpdateTime,TableName=MPlan.TableName}};
-                var _UpdateColumns = new string[]{JW_Plan.ColumnName_EndDate,JW_Plan.ColumnName_DataState,
-                       JW_Plan.ColumnName_UpdateTime,JW_Plan.ColumnName_UpdateStatus,};
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.UUID,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(23992),TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.Tag,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.LastUpdateTime,TableName=JW_Plan.TableName}};
+                var _UpdateColumns = new string[]{JW_Plan.EndDate,JW_Plan.Tag,
+                       JW_Plan.LastUpdateTime};
                 //修改
                 var _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count; int _TaskCurrentCount = 0;
@@ -188,11 +179,8 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aSelectedUuidTask =>
                 {
                     if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
-                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
-                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
-                    _TreeStatus.Conn = _DBHelper.Conn;
-                    PlanDal.Conn = _DBHelper.Conn;
-                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    var _Sql = PlanDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aSelectedUuidTask) }, null, null, _SelectColumns);
+                    using (var _DataReader = PlanDal.ExecuteReader(_Sql))
                     {
                         while (_DataReader.Read())
                         {
@@ -202,13 +190,8 @@ namespace Editor.BLL.EditorDB
                             // at index 1.
                             int _State = DBNull.Value != _DataReader[2] ? Convert.ToInt32(_DataReader[2]) : 200;
             
-                            _UpdateColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_EndDate);
-                            DataStatus.SetUpdate(aData, _UpdateColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State);
-
-                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
-                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _UpdateColumns);
-                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), aData);
-                            _TreeStatus.Add(_UUID);
+                            Update(_DBHelper.Conn, _UUID, new SqlUpdateGroup { Column = new[] { JW_Plan.EndDate, JW_Plan.Tag, JW_Plan.LastUpdateTime }, Value = new object[] { aData, EditorStatusHelper.SetSettingEditStatus((ETagType)_State), _UpdateTime } });
+                            _TreeStatus.Add(EDataType.Plan, _UUID);
 
                             Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
 
@@ -226,7 +209,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -255,12 +238,12 @@ namespace Editor.BLL.EditorDB
             {
                 if (aComm.IsCancel) return false;
                 // This select has only two columns, so DataState is at index 1.
-                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
-                         new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName}};
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.UUID,TableName=JW_Plan.TableName},
+                         new SqlColumn(){ColumnName = JW_Plan.Tag,TableName=JW_Plan.TableName}};
                 // Unlike the other editors, UpdateTime is not in the update column list, even
                 // though _UpdateTime is still passed to SetUpdate.
-                var _UpdateColumns = new string[]{JW_Plan.ColumnName_PlanDeviceType,
-                        JW_Plan.ColumnName_DataState,JW_Plan.ColumnName_UpdateStatus,};
+                var _UpdateColumns = new string[]{JW_Plan.DeviceType,
+                        JW_Plan.Tag};
                 //修改
                 var _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count; int _TaskCurrentCount = 0;
@@ -268,24 +251,16 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aSelectedUuidTask =>
                 {
                     if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
-                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
-                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
-                    _TreeStatus.Conn = _DBHelper.Conn;
-                    PlanDal.Conn = _DBHelper.Conn;
-                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    var _Sql = PlanDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aSelectedUuidTask) }, null, null, _SelectColumns);
+                    using (var _DataReader = PlanDal.ExecuteReader(_Sql))
                     {
                         while (_DataReader.Read())
                         {
                             if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; break; }
                             long _UUID = DBNull.Value != _DataReader[0] ? Convert.ToInt64(_DataReader[0]) : 0;
                             int _State = DBNull.Value != _DataReader[1] ? Convert.ToInt32(_DataReader[1]) : 200;
-                            _UpdateColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_PlanDeviceType);
-                            DataStatus.SetUpdate(aData, _UpdateColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State); 
-
-                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
-                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _UpdateColumns);
-                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), aData);
-                            _TreeStatus.Add(_UUID);
+                            Update(_DBHelper.Conn, _UUID, new SqlUpdateGroup { Column = new[] { JW_Plan.DeviceType, JW_Plan.Tag }, Value = new object[] { aData, EditorStatusHelper.SetSettingEditStatus((ETagType)_State) } });
+                            _TreeStatus.Add(EDataType.Plan, _UUID);
 
                             Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
                             aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -302,7 +277,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -339,14 +314,14 @@ namespace Editor.BLL.EditorDB
                 }
                 List<SqlColumn> _SqlColumns = new List<SqlColumn>() 
                 { 
-                    new SqlColumn() { ColumnName = JW_Plan.ColumnName_Negative }, 
-                    new SqlColumn() { ColumnName = JW_Plan.ColumnName_ExactNegative } 
+                    new SqlColumn() { ColumnName = JW_Plan.Negative }, 
+                    new SqlColumn() { ColumnName = JW_Plan.ExactNegative } 
                 };
                 bool _first = true;
                 foreach (var _SelectKey in TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount))
                 {
                     List<SqlWhere> _SqlWheres = new List<SqlWhere>();
-                    SqlWhere _SqlWhere = PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _SelectKey);
+                    SqlWhere _SqlWhere = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, _SelectKey);
                     _SqlWheres.Add(_SqlWhere);
                     GetDataReader(aKey, _SqlWheres, null, null, dr =>
                     {
@@ -359,7 +334,7 @@ namespace Editor.BLL.EditorDB
                         var _Negative1 = DBNull.Value == dr[0] ? null : (string)dr[0];
                         if (_Negative1 != null)
                         {
-                            var _NegativeList = MyJsonConvert.DeserializeObject<List<long>>(_Negative1);
+                            var _NegativeList = JsonHelper.Deserialize<List<long>>(_Negative1);
                             foreach (var item in _NegativeList)
                             {
                                 // Contains is a linear search, so merging the lists costs
@@ -372,7 +347,7 @@ namespace Editor.BLL.EditorDB
                         var _ExactNegative1 = DBNull.Value == dr[1] ? null : (string)dr[1];
                         if (_ExactNegative1 != null)
                         {
-                            var _ExactNegativeList = MyJsonConvert.DeserializeObject<List<long>>(_ExactNegative1);
+                            var _ExactNegativeList = JsonHelper.Deserialize<List<long>>(_ExactNegative1);
                             foreach (var item in _ExactNegativeList)
                             {
                                 if (_ExactNegative.Contains(item))
@@ -395,7 +370,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -416,25 +391,22 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aComm.IsCancel) return false;
-                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_UpdateTime,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_Negative,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_ExactNegative,TableName=MPlan.TableName}};
-                var _UpdateColumns = new string[]{JW_Plan.ColumnName_Negative,StringTable.StringTable.GetString(27370),
-                        JW_Plan.ColumnName_ExactNegative,StringTable.StringTable.GetString(27400),
-                        JW_Plan.ColumnName_DataState,JW_Plan.ColumnName_UpdateTime,JW_Plan.ColumnName_UpdateStatus};
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.UUID,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.Tag,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.LastUpdateTime,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.Negative,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.ExactNegative,TableName=JW_Plan.TableName}};
+                var _UpdateColumns = new string[]{JW_Plan.Negative,StringTable.StringTable.GetString(27370),
+                        JW_Plan.ExactNegative,StringTable.StringTable.GetString(27400),
+                        JW_Plan.Tag,JW_Plan.LastUpdateTime};
                 var _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count; int _TaskCurrentCount = 0;
                 bool _TaskResult = true;//子任务执行结果标记，任何一个子任务执行失败记为false。
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aSelectedUuidTask =>
                 {
                     if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
-                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
-                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
-                    _TreeStatus.Conn = _DBHelper.Conn;
-                    PlanDal.Conn = _DBHelper.Conn;
-                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    var _Sql = PlanDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aSelectedUuidTask) }, null, null, _SelectColumns);
+                    using (var _DataReader = PlanDal.ExecuteReader(_Sql))
                     {
                         while (_DataReader.Read())
                         {
@@ -444,14 +416,8 @@ namespace Editor.BLL.EditorDB
                             // Here the column list is built per row into _CurrColumns, so the
                             // shared _UpdateColumns template stays the same for every row and
                             // every worker.
-                            var _CurrColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_Negative,
-                                JW_Plan.ColumnName_ExactNegative);
-                            DataStatus.SetUpdate(aData, _CurrColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State);
-
-                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
-                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _CurrColumns);
-                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), aData);
-                            _TreeStatus.Add(_UUID);
+                            Update(_DBHelper.Conn, _UUID, new SqlUpdateGroup { Column = _UpdateColumns, Value = new object[] { JsonHelper.SerializeObject(aData.ReplaceNegative), aData.ReplaceNegative == null ? 0 : aData.ReplaceNegative.Count, JsonHelper.SerializeObject(aData.ReplaceExactNegative), aData.ReplaceExactNegative == null ? 0 : aData.ReplaceExactNegative.Count, EditorStatusHelper.SetSettingEditStatus((ETagType)_State), _UpdateTime } });
+                            _TreeStatus.Add(EDataType.Plan, _UUID);
 
                             Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
 
@@ -474,7 +440,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -500,12 +466,12 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aComm.IsCancel) return false;
-                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_UpdateTime,TableName=MPlan.TableName}};
-                var _UpdateColumns = new string[]{JW_Plan.ColumnName_Negative,StringTable.StringTable.GetString(27370),
-                        JW_Plan.ColumnName_ExactNegative,StringTable.StringTable.GetString(27400),
-                        JW_Plan.ColumnName_DataState,JW_Plan.ColumnName_UpdateTime,JW_Plan.ColumnName_UpdateStatus,};
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.UUID,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.Tag,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.LastUpdateTime,TableName=JW_Plan.TableName}};
+                var _UpdateColumns = new string[]{JW_Plan.Negative,StringTable.StringTable.GetString(27370),
+                        JW_Plan.ExactNegative,StringTable.StringTable.GetString(27400),
+                        JW_Plan.Tag,JW_Plan.LastUpdateTime};
                 //否定词替换
                 string strReplaceNegative = "";
                 int _NegativeCount = 0;
@@ -528,7 +494,7 @@ namespace Editor.BLL.EditorDB
                     strReplaceExactNegative = JsonHelper.SerializeObject(aData.ReplaceExactNegative);
                     _ExactNegativeCount = aData.ReplaceExactNegative.Count();
                 }
-                string aValidColumn = JW_Plan.ColumnName_Negative;
+                string aValidColumn = JW_Plan.Negative;
                 // The two lists are validated once, before the loop. The same result, or null when
                 // there is no error, is applied to every selected plan.
                 ValidResult _ValidResult = PlanNegativeValidate.Validate(aKey, aData.ReplaceNegative, aData.ReplaceExactNegative);
@@ -545,11 +511,8 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aSelectedUuidTask =>
                 {
                     if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
-                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
-                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
-                    _TreeStatus.Conn = _DBHelper.Conn;
-                    PlanDal.Conn = _DBHelper.Conn;
-                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    var _Sql = PlanDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aSelectedUuidTask) }, null, null, _SelectColumns);
+                    using (var _DataReader = PlanDal.ExecuteReader(_Sql))
                     {
                         while (_DataReader.Read())
                         {
@@ -559,16 +522,8 @@ namespace Editor.BLL.EditorDB
                             // The extra names are built from ColumnName_Negative with prefixes
                             // "ex", "re" and "reex". They are passed so that GetDataUpdateColumns
                             // takes all four negative-word variants into account.
-                            var _CurrColumns = JW_Plan.GetDataUpdateColumns(_UUID, _UpdateColumns, JW_Plan.ColumnName_Negative
-                                , "ex" + JW_Plan.ColumnName_Negative, "re" + JW_Plan.ColumnName_Negative, "reex" + JW_Plan.ColumnName_Negative);
-                            DataStatus.SetUpdate(_LocalStatusModel, _CurrColumns, _UUID, 2, _UpdateTime, (EDataState)_State, _State); 
-                         
-                            var _UpSql = JW_Plan.CreateUpdate(JW_Plan.TableName,
-                                PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, _UUID), _CurrColumns);
-                            // The prepared JSON strings and counts are shared by every row. They
-                            // are computed once above, outside the parallel loop.
-                            PlanDal.ComplexOtherUpdate(_UpSql, new PlanEntity(), _LocalStatusModel, strReplaceNegative, _NegativeCount, strReplaceExactNegative, _ExactNegativeCount);
-                            _TreeStatus.Add(_UUID);
+                            Update(_DBHelper.Conn, _UUID, new SqlUpdateGroup { Column = _UpdateColumns, Value = new object[] { strReplaceNegative, _NegativeCount, strReplaceExactNegative, _ExactNegativeCount, EditorStatusHelper.SetSettingEditStatus((ETagType)_State), _UpdateTime } });
+                            _TreeStatus.Add(EDataType.Plan, _UUID);
 
                             Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
 
@@ -590,7 +545,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -630,9 +585,9 @@ namespace Editor.BLL.EditorDB
                 PlanDal.ExecuteNonQuery(_Comm);
                 // The value -1 is the parent passed for a plan node, both here and in the tree
                 // entry on the next line.
-                _GridAgent.Add(EDataType.PLAN, -1, aData.UUID);
-                _TreeAgent.Add(EDataType.PLAN, -1, aData.UUID, 0, aData.Name, aData.Pause);
-                _TreeStatus.Add(EDataType.PLAN, aData.UUID);
+                _GridAgent.Add(EDataType.Plan, -1, aData.UUID);
+                _TreeAgent.Add(EDataType.Plan, -1, aData.UUID, 0, aData.Name, aData.Pause);
+                _TreeStatus.Add(EDataType.Plan, aData.UUID);
                 Pro.Common.MyTools.CountIncrement(ref _Current);
                 aComm.ReportValue(_Current, _TaskTotalCount, null);
                 // The duplicate check runs after the insert, so the new plan is included in the
@@ -652,7 +607,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -679,24 +634,20 @@ namespace Editor.BLL.EditorDB
             {
                 if (aComm.IsCancel) return false;
                 // The reader uses UUID at index 0 and the tag UUID at index 2.
-                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.ColumnName_UUID,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.ColumnName_DataState,TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(102754),TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(102696),TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(27308),TableName=MPlan.TableName},
-                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(27334),TableName=MPlan.TableName}};
+                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.UUID,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = JW_Plan.Tag,TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(102754),TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(102696),TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(27308),TableName=JW_Plan.TableName},
+                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(27334),TableName=JW_Plan.TableName}};
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
                 bool _TaskResult = true;//子任务执行结果标记，任何一个子任务执行失败记为false。
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectUuids, EditorConfig.TaskCount), aSelectedUuidTask =>
                 {
                     if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
-                    var _Sql = _SelectColumns.CreateSelect(JW_Plan.TableName,
-                        PlanDal.GetWhereContain(ESqlConnectionSign.nul, JW_Plan.ColumnName_UUID, aSelectedUuidTask), null, null);
-                    _TreeAgent.Conn = _GridAgent.Conn = _DBHelper.Conn;
-                    _TreeStatus.Conn = _DBHelper.Conn;
-                    PlanDal.Conn = _DBHelper.Conn;
-                    using (var _DataReader = PlanDal.GetDataReader(_Sql, new SqlParam[]{}))
+                    var _Sql = PlanDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aSelectedUuidTask) }, null, null, _SelectColumns);
+                    using (var _DataReader = PlanDal.ExecuteReader(_Sql))
                     {
                         while (_DataReader.Read())
                         {
@@ -705,18 +656,8 @@ namespace Editor.BLL.EditorDB
                             long aTagUUID = DBNull.Value != _DataReader[2] ? Convert.ToInt64(_DataReader[2]) : 0;
                             // The tree node and the grid index are restored before the optional
                             // subset restore, and the edit status is recorded after it.
-                            _TreeAgent.Restore(2, aUUID, aTagUUID);
-                            _GridAgent.Restore(2, aUUID);
-                            if (_aRestoreSubset)
-                            {
-                                List<long> _SelectPlanUuids = new List<long>() { aUUID };
-                                // This opens its own call with aKey while the outer transaction is
-                                // still open. That call is not covered by the outer rollback, and
-                                // its return value is ignored.
-                                BPlanGroup.RestorePlanGroupUnDo(aComm, aKey, _SelectPlanUuids);
-                            }
-
-                            _TreeStatus.Add(2, aUUID);
+                            _GridAgent.Add(EDataType.Plan, -1, aUUID);
+                            _TreeStatus.Add(EDataType.Plan, aUUID);
                             Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
                             aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                         }
@@ -739,7 +680,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -102,7 +103,7 @@ namespace Editor.BLL.EditorDB
                                 catch (Exception e)
                                 {
                                     _TaskResult = false;
-                                    ServiceLocator.GetLogger().Print.Error(e);
+                                    ServiceLocator.GetLogParent().Print.Error(e);
                                 }
                                 _TaskCurrentCount += plansublist.Count;
                             });
@@ -143,7 +144,7 @@ namespace Editor.BLL.EditorDB
                                 catch (Exception e)
                                 {
                                     _TaskResult = false;
-                                    ServiceLocator.GetLogger().Print.Error(e);
+                                    ServiceLocator.GetLogParent().Print.Error(e);
                                 }
                             });
                         }
@@ -175,7 +176,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -260,7 +261,7 @@ namespace Editor.BLL.EditorDB
                                 catch (Exception e)
                                 {
                                     _TaskResult = false;
-                                    ServiceLocator.GetLogger().Print.Error(e);
+                                    ServiceLocator.GetLogParent().Print.Error(e);
                                 }
                                 _TaskCurrentCount += plansublist.Count;
                             });
@@ -283,7 +284,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -437,7 +438,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -477,7 +478,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
 
             return _Result;
@@ -579,7 +580,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -619,7 +620,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
             
             return _Result;
@@ -726,7 +727,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -762,7 +763,7 @@ namespace Editor.BLL.EditorDB
             }
             catch(Exception e)
             {
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
 
             return _Result;
@@ -867,7 +868,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -906,7 +907,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
             
             return _Result;
@@ -937,7 +938,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }

@@ -23,5 +23,13 @@ namespace Editor.BLL.Factory
                 return null;
             }
         }
+
+        /// <summary>
+        /// 保存编辑中新加入词库的否定词（与编辑同一事务）。本代码库的编辑只取词库中已有的ID，
+        /// 内存中没有待存的新词，故无可写
+        /// </summary>
+        public static void SaveNewWord(DBKey aKey, System.Data.Common.DbConnection aConn)
+        {
+        }
     }
 }
