@@ -370,30 +370,6 @@ namespace Editor.BLL.EditorDB
 
 
         /// <summary>
-        /// 重复性检测
-        /// </summary>
-        /// <param name="aConn"></param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void RepeatValid(DbConnection aConn)
-        {
-            try
-            {
-                if (Domain.Config.EditorConfig.IgnoreValidate == 1)
-                {
-                    return;
-                }
-                // The duplicate check is done entirely by the command PlanDal builds; this method
-                // only runs it and ignores the affected-row count.
-                DbCommand command = PlanDal.GetRepeatValidCommand(aConn);
-                PlanDal.ExecuteNonQuery(command);
-            }
-            catch (Exception ex)
-            {
-                ServiceLocator.GetLogParent().Print.Error(ex);
-            }
-        }
-
-        /// <summary>
         /// 冲突性检测
         /// </summary>
         /// <param name="aConn"></param>

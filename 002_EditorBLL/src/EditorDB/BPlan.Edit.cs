@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Runtime.CompilerServices;
+using Bootstrap2;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
@@ -24,6 +26,30 @@ namespace Editor.BLL.EditorDB
                 PlanDal.SetParameter(_Comm, aUpdate.Column[i], aUpdate.Value[i]);
             }
             return PlanDal.ExecuteNonQuery(_Comm);
+        }
+
+        /// <summary>
+        /// 重复性检测
+        /// </summary>
+        /// <param name="aConn"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void RepeatValid(DbConnection aConn)
+        {
+            try
+            {
+                if (Domain.Config.EditorConfig.IgnoreValidate == 1)
+                {
+                    return;
+                }
+                // The duplicate check is done entirely by the command PlanDal builds; this method
+                // only runs it and ignores the affected-row count.
+                DbCommand command = PlanDal.GetRepeatValidCommand(aConn);
+                PlanDal.ExecuteNonQuery(command);
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.GetLogParent().Print.Error(ex);
+            }
         }
     }
 }

@@ -1,5 +1,7 @@
+using System.Data.Common;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
+using Editor.Domain.CommEnum;
 
 namespace Editor.DalSQLite.EditorDB
 {
@@ -8,5 +10,13 @@ namespace Editor.DalSQLite.EditorDB
     /// </summary>
     public class DPlan : DBasic, IPlan
     {
+        public DbCommand GetRepeatValidCommand(DbConnection aConn)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            _Comm.CommandText = "UPDATE \"JW_Plan\" SET \"RepeatStatus\" = CASE WHEN \"Tag\" <> @Delete AND EXISTS (SELECT 1 FROM \"JW_Plan\" AS p"
+                + " WHERE p.\"Repeat\" = \"JW_Plan\".\"Repeat\" AND p.\"UUID\" <> \"JW_Plan\".\"UUID\" AND p.\"Tag\" <> @Delete) THEN 1 ELSE 0 END";
+            AddParameter(_Comm, "Delete", (int)ETagType.Delete);
+            return _Comm;
+        }
     }
 }

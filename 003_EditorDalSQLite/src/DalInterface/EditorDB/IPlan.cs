@@ -1,3 +1,4 @@
+using System.Data.Common;
 using Editor.DalInterface.Basic;
 
 namespace Editor.DalInterface.EditorDB
@@ -7,5 +8,9 @@ namespace Editor.DalInterface.EditorDB
     /// </summary>
     public interface IPlan : IBasic
     {
+        /// <summary>
+        /// 重复检测命令：未删除的计划中 Repeat 相同者 RepeatStatus 为 1，其余为 0
+        /// </summary>
+        DbCommand GetRepeatValidCommand(DbConnection aConn);
     }
 }

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The plan edits of BPlan as the plan screens call them, over an account database in a temp folder.
+    /// </summary>
+    [Collection("EditorDb")]
+    public class PlanEditTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "planedit-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
+        private readonly DbConnection _Conn;
+        private readonly ConcurrentBag<Tuple<EDataType, long>> _TreeStatus = new ConcurrentBag<Tuple<EDataType, long>>();
+
+        public PlanEditTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            TreeEditStatusFactory.TreeEditStatusFun = (aKey, aType, aIndex) => { if (aKey == this._Key) this._TreeStatus.Add(Tuple.Create(aType, aIndex)); };
+            BPlan.Insert(this._Conn, new List<MPlan>()
+            {
+                new MPlan() { UUID = 1, Name = "p1", Tag = ETagType.Default, Pause = EPause.enable, PriceRatio = 100 },
+                new MPlan() { UUID = 2, Name = "p2", Tag = ETagType.Add, Pause = EPause.enable, PriceRatio = 100 },
+            });
+        }
+
+        public void Dispose()
+        {
+            TreeEditStatusFactory.TreeEditStatusFun = null;
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            Directory.Delete(this._Dir, true);
+        }
+
+        private MPlan Row(long aUUID)
+        {
+            return BPlan.GetByIndex(this._Conn, aUUID);
+        }
+
+        [Fact]
+        public void EditPause_SetsPauseTagsChangedRowsAndMarksTreeNodes()
+        {
+            List<TreeUpdatePauseModel> _Paused = new List<TreeUpdatePauseModel>();
+            TreeNodeFactory.TreeUpdatePauseFun = (aKey, aModel) => { if (aKey == this._Key) lock (_Paused) _Paused.Add(aModel); };
+            try
+            {
+                Assert.True(BPlan.EditPause(new TaskCommand(), this._Key, new List<long>() { 1, 2 }, EPause.pause));
+            }
+            finally
+            {
+                TreeNodeFactory.TreeUpdatePauseFun = null;
+            }
+
+            Assert.Equal(EPause.pause, Row(1).Pause);
+            Assert.Equal(EPause.pause, Row(2).Pause);
+            Assert.Equal(ETagType.Update, Row(1).Tag);
+            Assert.Equal(ETagType.Add, Row(2).Tag);
+            Assert.Contains(Tuple.Create(EDataType.Plan, 1L), this._TreeStatus);
+            Assert.Contains(Tuple.Create(EDataType.Plan, 2L), this._TreeStatus);
+            Assert.Equal(2, _Paused.FindAll(aModel => aModel.Pause == EPause.pause).Count);
+        }
+
+        [Fact]
+        public void FieldEdits_WritePriceRatioRegionsPreciseAndSearchIntention()
+        {
+            TaskCommand _Comm = new TaskCommand();
+            List<long> _Plans = new List<long>() { 1 };
+
+            Assert.True(BPlan.EditPriceRatio(_Comm, this._Key, _Plans, 150));
+            Assert.True(BPlan.EditRegions(_Comm, this._Key, _Plans, new PlanRegionEditModel() { EditType = PlanEditType.Replace, ReplaceRegion = "[1,2]" }));
+            Assert.True(BPlan.EditPrecise(_Comm, this._Key, _Plans, EPrecise.open));
+            Assert.True(BPlan.EditSearchIntention(_Comm, this._Key, _Plans, ESearchIntention.open));
+            Assert.True(BPlan.EditName(_Comm, this._Key, _Plans, "renamed"));
+
+            MPlan _Row = Row(1);
+            Assert.Equal(150, _Row.PriceRatio);
+            Assert.Equal("[1,2]", _Row.Regions);
+            Assert.Equal(EPrecise.open, _Row.Precise);
+            Assert.Equal(ESearchIntention.open, _Row.SearchIntention);
+            Assert.Equal("renamed", _Row.Name);
+            Assert.Equal(ETagType.Update, _Row.Tag);
+            Assert.Equal(100, Row(2).PriceRatio);
+        }
+
+        [Fact]
+        public void Add_InsertsPlanAnnouncesGridAndTreeRows_AndRepeatValidFlagsSameNames()
+        {
+            List<GridIndexItem> _Grid = new List<GridIndexItem>();
+            List<TreeFactoryAddModel> _Tree = new List<TreeFactoryAddModel>();
+            GridIndexFactory.GridAddFun = (aKey, aItem) => { if (aKey == this._Key) _Grid.Add(aItem); };
+            TreeNodeFactory.TreeAddFun = (aKey, aItem) => { if (aKey == this._Key) _Tree.Add(aItem); };
+            try
+            {
+                BPlan.Update(this._Conn, 1, "dup", JW_Plan.Repeat);
+                Assert.True(BPlan.Add(new TaskCommand(), this._Key, new MPlan() { UUID = 3, Name = "P1", Repeat = "dup", Tag = ETagType.Add }));
+            }
+            finally
+            {
+                GridIndexFactory.GridAddFun = null;
+                TreeNodeFactory.TreeAddFun = null;
+            }
+
+            Assert.Equal("P1", Row(3).Name);
+            Assert.Equal(3, Assert.Single(_Grid).Index);
+            Assert.Equal(EDataType.Plan, _Grid[0].DataType);
+            Assert.Equal("P1", Assert.Single(_Tree).Name);
+            Assert.Contains(Tuple.Create(EDataType.Plan, 3L), this._TreeStatus);
+            Assert.Equal(1, Row(1).RepeatStatus);
+            Assert.Equal(1, Row(3).RepeatStatus);
+            Assert.Equal(0, Row(2).RepeatStatus);
+
+            // a deleted plan no longer counts as a repeat
+            BPlan.Update(this._Conn, 3, ETagType.Delete, JW_Plan.Tag);
+            BPlan.RepeatValid(this._Conn);
+            Assert.Equal(0, Row(1).RepeatStatus);
+        }
+
+        [Fact]
+        public void CancelDuringEdit_RollsBackRowsAlreadyWritten()
+        {
+            TaskCommand _Comm = new TaskCommand();
+            _Comm.ReportValueEvent += (aComm, aCurrent, aMax, aData) => aComm.IsCancel = true;
+
+            Assert.False(BPlan.EditPriceRatio(_Comm, this._Key, new List<long>() { 1, 2 }, 200));
+
+            Assert.Equal(100, Row(1).PriceRatio);
+            Assert.Equal(ETagType.Default, Row(1).Tag);
+            Assert.Empty(this._TreeStatus);
+        }
+    }
+}
