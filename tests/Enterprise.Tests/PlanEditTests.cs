@@ -9,6 +9,7 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -137,6 +138,47 @@ namespace Enterprise.Tests
             Assert.Equal(100, Row(1).PriceRatio);
             Assert.Equal(ETagType.Default, Row(1).Tag);
             Assert.Empty(this._TreeStatus);
+        }
+
+        [Fact]
+        public void BudgetAndScheduleEdits_WriteChangedPlansOnly()
+        {
+            TaskCommand _Comm = new TaskCommand();
+            BPlan.Update(this._Conn, new List<long>() { 1, 2 }, DafaultValueConfig.ScheduleAll, JW_Plan.Schedule);
+
+            Assert.True(BPlan.EditBudget(_Comm, this._Key, new List<long>() { 1, 2 }, 500));
+            Assert.True(BPlan.EditSchedule(_Comm, this._Key, new List<long>() { 1 }, new ScheduleEditModel()
+            {
+                EditType = PlanEditType.All,
+                ReplaceSchedule = new List<PlanScheduleModel>() { new PlanScheduleModel() { week = 6, hour = new int[24] }, new PlanScheduleModel() { week = 1, hour = new int[] { 1 } } }
+            }));
+
+            Assert.Equal(500, Row(1).Budget);
+            Assert.Equal(ETagType.Update, Row(1).Tag);
+            // as written, a plan being added keeps its budget and schedule
+            Assert.Equal(0, Row(2).Budget);
+            List<PlanScheduleModel> _Days = JsonHelper.Deserialize<List<PlanScheduleModel>>(Row(1).Schedule);
+            Assert.Equal(new[] { 1, 2, 3, 4, 5, 7 }, _Days.ConvertAll(aDay => aDay.week));
+            Assert.Contains(Tuple.Create(EDataType.Plan, 1L), this._TreeStatus);
+
+            Assert.True(BPlan.EditSchedule(_Comm, this._Key, new List<long>() { 1 }, new ScheduleEditModel() { EditType = PlanEditType.Clear }));
+            Assert.Equal("", Row(1).Schedule);
+        }
+
+        [Fact]
+        public void ToValid_ReportsEachFaultyColumnWithItsRule()
+        {
+            MPlan _Plan = new MPlan() { UUID = 1, Name = " ", Schedule = "", StartDate = DateTime.Today, EndDate = DateTime.Today, Tag = ETagType.Update };
+
+            List<ValidResult> _Results = BPlan.ToValid(this._Key, _Plan, null, true);
+
+            Assert.Equal(2, _Results.Count);
+            Assert.Equal(1010, _Results.Find(aResult => aResult.ColumnName == JW_Plan.Name).ErrorCode);
+            Assert.Equal(30603, _Results.Find(aResult => aResult.ColumnName == JW_Plan.Schedule).ErrorCode);
+
+            _Plan.Name = "plan";
+            _Plan.Schedule = DafaultValueConfig.ScheduleAll;
+            Assert.Empty(BPlan.ToValid(this._Key, _Plan, null, true));
         }
     }
 }

@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Editor.Domain.Error;
 using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
@@ -124,37 +125,6 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 检测是否需要更新Repeat
-        /// </summary>
-        /// <param name="aColumns"></param>
-        /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool NeedRepeat(List<string> aColumns)
-        {
-            try
-            {
-                // Only a change to the name affects the repeat tag, so an empty or null column
-                // list never triggers a repeat update.
-                if (aColumns == null || aColumns.Count == 0)
-                {
-                    return false;
-                }
-                if (aColumns.Contains(JW_Plan.Name))
-                {
-                    return true;
-                }
-                return false;
-            }
-            catch (Exception ex)
-            {
-                ServiceLocator.GetLogParent().Print.Error(ex);
-                // On an exception this returns true, so the repeat tag is recomputed rather than
-                // left possibly stale.
-                return true;
-            }
-        }
-
-        /// <summary>
         /// 更新Repeat
         /// </summary>
         /// <param name="aSource"></param>
@@ -195,7 +165,7 @@ namespace Editor.BLL.EditorDB
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<ValidResult> ToValid(Editor.Domain.Common.DBKey aKey, MPlan aItem, List<string> aColumns, bool aValidAll)
         {
-            // Column checks run in parallel but all add to this one plain List. The order of
+            // Column checks run in parallel and add to this one List under a lock. The order of
             // results is not fixed and follows whichever thread finishes first.
             List<ValidResult> ValidationResultList = new List<ValidResult>();
             try
@@ -207,14 +177,14 @@ namespace Editor.BLL.EditorDB
                     return ValidationResultList;
                 }
                 // Deleted plans are never validated, and a null item gives the same empty result.
-                if (aItem == null || aItem.Tag == Domain.CommEnum.ETagType.Deleted)
+                if (aItem == null || aItem.Tag == Domain.CommEnum.ETagType.Delete)
                 {
                     return ValidationResultList;
                 }
                 // With no columns given, the full set of plan fields is checked.
                 if (aColumns == null || aColumns.Count == 0)
                 {
-                    aColumns = new List<string>() { JW_Plan.ID, JW_Plan.Name, JW_Plan.StartDate, JW_Plan.EndDate, JW_Plan.ScheduleType, JW_Plan.Schedule, JW_Plan.RegionType };
+                    aColumns = new List<string>() { JW_Plan.ID, JW_Plan.Name, JW_Plan.StartDate, JW_Plan.EndDate, JW_Plan.Schedule };
                 }
                 // needBreak and verified are plain locals shared across the parallel workers
                 // without synchronization. What each date check sees depends on whether the Name
@@ -236,7 +206,7 @@ namespace Editor.BLL.EditorDB
                         {
                             case Editor.Domain.EditorDB.JW_Plan.ID:
                                 {
-                                    result = (ValidResult)aFac.ValidateValue(EVlidateType.BigInt, (string)Convert.ChangeType(aItem.Campaign, typeof(string)), true).Data;
+                                    result = (ValidResult)aFac.ValidateValue(EVlidateType.BigInt, (string)Convert.ChangeType(aItem.ID, typeof(string)), true).Data;
 
                                     break;
                                 }
@@ -245,10 +215,10 @@ namespace Editor.BLL.EditorDB
                                     // The campaign id is passed as context, so the length check
                                     // and the uniqueness check below apply to names within that
                                     // campaign.
-                                    result = (ValidResult)aFac.ValidateValue(EVlidateType.Varchar128, (string)Convert.ChangeType(aItem.Name, typeof(string)), true, aItem.Campaign).Data;
+                                    result = (ValidResult)aFac.ValidateValue(EVlidateType.Varchar128, (string)Convert.ChangeType(aItem.Name, typeof(string)), true, aItem.ID).Data;
                                     if (!result.IsError)
                                     {
-                                        result = (ValidResult)aFac.ValidateValue(EVlidateType.Unique, (string)Convert.ChangeType(aItem.Name, typeof(string)), true, aItem.Campaign).Data;
+                                        result = (ValidResult)aFac.ValidateValue(EVlidateType.Unique, (string)Convert.ChangeType(aItem.Name, typeof(string)), true, aItem.ID).Data;
                                     }
                                     // In single-field mode, a valid name sets needBreak. Workers
                                     // that have not started yet then skip their columns, and the
@@ -321,22 +291,9 @@ namespace Editor.BLL.EditorDB
                                     }
                                     break;
                                 }
-                            case Editor.Domain.EditorDB.JW_Plan.ScheduleType:
-                                {
-                                    result = (ValidResult)aFac.ValidateValue(EVlidateType.Int, ((EPlanScheduleType)Convert.ChangeType(aItem.ScheduleType, typeof(EPlanScheduleType))).ToString("d"), true).Data;
-                                    break;
-                                }
                             case Editor.Domain.EditorDB.JW_Plan.Schedule:
                                 {
-                                    result = (ValidResult)aFac.ValidateValue(EVlidateType.PlanSchedule, (string)Convert.ChangeType(aItem.Schedule, typeof(string)), true, true, aItem.ScheduleType).Data;
-                                    break;
-                                }
-                            case Editor.Domain.EditorDB.JW_Plan.RegionType:
-                                {
-                                    // The region type is cast through the schedule-type enum only
-                                    // to get its numeric text with "d"; the enum's names play no
-                                    // part in this check.
-                                    result = (ValidResult)aFac.ValidateValue(EVlidateType.Int, ((EPlanScheduleType)Convert.ChangeType(aItem.RegionType, typeof(EPlanScheduleType))).ToString("d"), true).Data;
+                                    result = (ValidResult)aFac.ValidateValue(EVlidateType.PlanSchedule, (string)Convert.ChangeType(aItem.Schedule, typeof(string)), true, true).Data;
                                     break;
                                 }
                             default:
@@ -347,15 +304,18 @@ namespace Editor.BLL.EditorDB
                         result.ColumnName = column;
                         // For plans that are being added, every column result is returned,
                         // including passing ones. For other plans only errors are returned.
-                        if (aItem.Tag == Editor.Domain.CommEnum.ETagType.Adding)
+                        lock (ValidationResultList)
                         {
-                            ValidationResultList.Add(result);
-                        }
-                        else
-                        {
-                            if (result.IsError)
+                            if (aItem.Tag == Editor.Domain.CommEnum.ETagType.Add)
                             {
                                 ValidationResultList.Add(result);
+                            }
+                            else
+                            {
+                                if (result.IsError)
+                                {
+                                    ValidationResultList.Add(result);
+                                }
                             }
                         }
                     }
@@ -426,11 +386,11 @@ namespace Editor.BLL.EditorDB
                     sb.Append(" case when Length(CampaignSchedule) = 0 then 1 else 0 end ");
 
                     sb.Append(" ,  " + JW_Plan.DefaultDevice + " =  ");
-                    sb.Append(" case when " + JW_Plan.DeviceType + "= " + (int)EPlanDevice.All + " then 1 else 0 end ");
+                    sb.Append(" case when " + JW_Plan.DeviceType + "= " + (int)EPlanDeviceType.All + " then 1 else 0 end ");
                     sb.Append(" where ");
                     sb.Append(" " + JW_Plan.UUID + " in " + sign + " ");
 
-                    DbCommand command = PlanDal.CreateCommand(sb.ToString(), aConn);
+                    DbCommand command = PlanDal.GetCustomCommand(aConn, sb.ToString(), null);
                     PlanDal.ExecuteNonQuery(command);
 
                 });
@@ -466,7 +426,7 @@ namespace Editor.BLL.EditorDB
                 // getCampaignIdList is called once; if it fails or returns no ids, the else branch
                 // reports the failure.
                 Pro.QH360API.Common.APIResult aResult = apiAccount.getCampaignIdList(out CampaignIdList);
-                if (aResult.Status == Pro.QH360API.Common.ResultStatus.OK && CampaignIdList.campaignIdList != null && CampaignIdList.campaignIdList.Count > 0)
+                if (aResult.Status == Pro.QH360API.Common.ResultStatus.Success && CampaignIdList.campaignIdList != null && CampaignIdList.campaignIdList.Count > 0)
                 {
                     camgainIDs = new List<long>();
                     camgainIDs.AddRange(CampaignIdList.campaignIdList);
@@ -482,7 +442,7 @@ namespace Editor.BLL.EditorDB
                     {
                         Pro.QH360API.Model.Response.CampaignResponse.PlanInfoResponseType aResultPlan = null;
                         APIResult res = apiCam.getPlanInfo(out aResultPlan, item);
-                        if (res.Status == ResultStatus.OK && aResultPlan.CampaignPlanInfoList != null)
+                        if (res.Status == ResultStatus.Success && aResultPlan.CampaignPlanInfoList != null)
                         {
                             for (int i = 0; i < aResultPlan.CampaignPlanInfoList.CampaignPlanInfo.Count; i++)
                             {
@@ -495,7 +455,7 @@ namespace Editor.BLL.EditorDB
                                     if (item1.SIStatus.ToLower() == "active")
                                     {
                                         MPlan newplan = new MPlan();
-                                        newplan.Campaign = item1.CampaignId;
+                                        newplan.ID = item1.CampaignId;
                                         newplan.Name = item1.CampaignName;
                                         newplan.Repeat = Pro.Common.MyTools.GetRepeatTag(item1.CampaignName.ToLower());
                                         plansOnline.Add(newplan);
@@ -508,7 +468,7 @@ namespace Editor.BLL.EditorDB
                             if (res.Failures != null)
                             {
                                 errormessage = Editor.Domain.Common.APIFailureHelper.GetFailureMessage(res.Failures);
-                                String strErrorMessage = Domain.Error.ErrorManager.GetErrorMessage(((int)res.ResultCode).ToString());
+                                String strErrorMessage = Domain.Error.ErrorManager.GetErrorMessage(res.ResultCode);
                                 resultCode = (int)res.ResultCode;
                                 ServiceLocator.GetLogParent().Print.Error(String.Format("Code:{0}  Message:{1}", resultCode, strErrorMessage));
                             }
@@ -524,7 +484,7 @@ namespace Editor.BLL.EditorDB
                     if (aResult.Failures != null)
                     {
                         errormessage = Editor.Domain.Common.APIFailureHelper.GetFailureMessage(aResult.Failures);
-                        String strErrorMessage = Domain.Error.ErrorManager.GetErrorMessage(((int)aResult.ResultCode).ToString());
+                        String strErrorMessage = Domain.Error.ErrorManager.GetErrorMessage(aResult.ResultCode);
                         resultCode = (int)aResult.ResultCode;
                         ServiceLocator.GetLogParent().Print.Error(String.Format("Code:{0}  Message:{1}", resultCode, strErrorMessage));
                     }
@@ -804,11 +764,10 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] _SelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                             {
                                 new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName },
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Version, TableName = JW_Plan.TableName }
+                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName }
                             };
 
-                String[] _UpdateColumns = new String[] { JW_Plan.Budget, JW_Plan.Tag, JW_Plan.Version, JW_Plan.LastUpdateTime };
+                String[] _UpdateColumns = new String[] { JW_Plan.Budget, JW_Plan.Tag, JW_Plan.LastUpdateTime };
                 String ValidColumn = Editor.Domain.EditorDB.JW_Plan.Budget;
                 // The budget is validated once for all plans. An invalid budget is still written,
                 // with the error stored in each plan's LocalStatus.
@@ -850,7 +809,8 @@ namespace Editor.BLL.EditorDB
                     whereList.Add(re);
 
                     // 在本地生成数据
-                    bool result = GetDataReader(aKey, whereList, null, null, ((DbDataReader reader) =>
+                    bool result = true;
+                    GetDataReader(aKey, whereList, null, null, ((DbDataReader reader) =>
                     {
                         List<MPlan> listModels = new List<MPlan>();
                         #region ** 从原始数据中取出 计算所需要的数据**
@@ -870,20 +830,17 @@ namespace Editor.BLL.EditorDB
                             // Only plans tagged Normal or Updated are changed. Plans that are
                             // being added or deleted are skipped, and they still count toward
                             // progress.
-                            if (item1.Tag == Editor.Domain.CommEnum.ETagType.Normal || item1.Tag == Editor.Domain.CommEnum.ETagType.Updated)
+                            if (item1.Tag == Editor.Domain.CommEnum.ETagType.Default || item1.Tag == Editor.Domain.CommEnum.ETagType.Update)
                             {
-                                item1.Tag = Domain.CommEnum.ETagType.Updated; // 更新数据 更新TAG
-                                // Every edit raises the version by one and marks the plan Updated.
-                                item1.Version = item1.Version + 1; // 更新数据 更新VERSION
-                                item1.UpdateTime = System.DateTime.Now;
-                                item1.ToDelete = false;
-                                item1.LocalStatus = _ErrorModel;
+                                item1.Tag = Domain.CommEnum.ETagType.Update; // 更新数据 更新TAG
+                                item1.LastUpdateTime = System.DateTime.Now;
+                                item1.LocalStatus = _ErrorModel == null ? "" : JsonHelper.SerializeObject(new List<LocalStatusModel> { _ErrorModel });
 
                                 _MapUpdate.Clear();
                                 // The update time set just above is replaced by the single time
                                 // taken at the start, so every plan in this edit gets the same
                                 // timestamp.
-                                item1.UpdateTime = UpdateTime;
+                                item1.LastUpdateTime = UpdateTime;
                                 // 从原始数据中 复制相关字段
                                 foreach (var column in _UpdateColumns)
                                 {
@@ -919,9 +876,8 @@ namespace Editor.BLL.EditorDB
                             _MapUpdate.Clear();
                             _MapUpdate.Add(JW_Plan.Budget, model.Budget);
                             _MapUpdate.Add(JW_Plan.Tag, model.Tag.ToString("d"));
-                            _MapUpdate.Add(JW_Plan.Version, model.Version.ToString());
                             // The update time is stored as text with milliseconds.
-                            _MapUpdate.Add(JW_Plan.LastUpdateTime, model.UpdateTime.ToString("yyyy-MM-dd HH:mm:ss.fff"));
+                            _MapUpdate.Add(JW_Plan.LastUpdateTime, model.LastUpdateTime.ToString("yyyy-MM-dd HH:mm:ss.fff"));
 
                             SqlWhere whrUUID = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, model.UUID);
                             // Any failed row update marks the whole task as failed. At the end the
@@ -936,7 +892,7 @@ namespace Editor.BLL.EditorDB
                             // Each changed plan marks its campaign node as Updated in the tree
                             // status. These marks are applied only by _TreeStatus.Commit after the
                             // database commit succeeds.
-                            _TreeStatus.GetUpdateListModified(model.Campaign).Tag = ((int)Domain.CommEnum.ETreeStatus.Updated).ToString("d");
+                            _TreeStatus.Add(EDataType.Plan, model.UUID);
 
                             if (aComm.IsCancel)
                             {
@@ -954,7 +910,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     _TaskCurrentCount = _TaskCurrentCount + item.Count;
-                    aComm.Persent = (double)_TaskCurrentCount / (double)_TaskTotalCount;
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
                 // All-or-nothing: a cancel or any failure rolls back every chunk's writes.
                 if (aComm.IsCancel || !_TaskResult)
@@ -994,7 +950,7 @@ namespace Editor.BLL.EditorDB
             switch (aData.EditType)
             {
                 case PlanEditType.All: return EditScheduleAll(aComm, aKey, aSelectedUuid, aData);
-                case PlanEditType.Clear: return EditScheduleClear(aComm, aKey, aSelectedUuid, aData);
+                case PlanEditType.Clear: return EditReplaceSchedule(aComm, aKey, aSelectedUuid, new ScheduleEditModel() { EditType = PlanEditType.Clear });
                 default: return false;
             }
         }
@@ -1024,11 +980,10 @@ namespace Editor.BLL.EditorDB
                             {
                                 new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName },
                                 new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName },
-                                new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Version, TableName = JW_Plan.TableName },
                                 new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = JW_Plan.Schedule, TableName = JW_Plan.TableName }
                             };
 
-                String[] _UpdateColumns = new String[] { JW_Plan.Schedule, JW_Plan.Tag, JW_Plan.Version, JW_Plan.LastUpdateTime };
+                String[] _UpdateColumns = new String[] { JW_Plan.Schedule, JW_Plan.Tag, JW_Plan.LastUpdateTime };
                 DateTime UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
                 int _TaskCurrentCount = 0;
@@ -1051,7 +1006,8 @@ namespace Editor.BLL.EditorDB
                     whereList.Add(re);
 
                     // 在本地生成数据
-                    bool result = GetDataReader(aKey, whereList, null, null, ((DbDataReader reader) =>
+                    bool result = true;
+                    GetDataReader(aKey, whereList, null, null, ((DbDataReader reader) =>
                     {
                         List<MPlan> listModels = new List<MPlan>();
                         #region ** 从原始数据中取出 计算所需要的数据**
@@ -1065,18 +1021,16 @@ namespace Editor.BLL.EditorDB
                             ReaderToModel(reader, item1, _SelectColumns);
                             #region ** 根据操作确定数据来源**
 
-                            if (item1.Tag == Editor.Domain.CommEnum.ETagType.Normal || item1.Tag == Editor.Domain.CommEnum.ETagType.Updated)
+                            if (item1.Tag == Editor.Domain.CommEnum.ETagType.Default || item1.Tag == Editor.Domain.CommEnum.ETagType.Update)
                             {
-                                item1.Tag = Domain.CommEnum.ETagType.Updated; // 更新数据 更新TAG
-                                item1.Version = item1.Version + 1; // 更新数据 更新VERSION
-                                item1.UpdateTime = System.DateTime.Now;
-                                item1.ToDelete = false;
+                                item1.Tag = Domain.CommEnum.ETagType.Update; // 更新数据 更新TAG
+                                item1.LastUpdateTime = System.DateTime.Now;
                                 // A schedule edit clears any stored local error status on the
                                 // plan.
                                 item1.LocalStatus = null;
 
                                 _MapUpdate.Clear();
-                                item1.UpdateTime = UpdateTime;
+                                item1.LastUpdateTime = UpdateTime;
                                 // 从原始数据中 复制相关字段
                                 foreach (var column in _UpdateColumns)
                                 {
@@ -1088,11 +1042,10 @@ namespace Editor.BLL.EditorDB
                                                 // an empty string: the plan then has no schedule of
                                                 // its own.
                                                 if (item1.Schedule != null && item1.Schedule != "" && item1.Schedule != "0") {
-                                                    ScheduleModel model = new ScheduleModel();
-                                                    model.Reset();
+                                                    List<PlanScheduleModel> model = new List<PlanScheduleModel>();
                                                     if (item1.Schedule != null && item1.Schedule.Trim() != "" && item1.Schedule.Trim() != "0")
                                                     {
-                                                        var model1 = GetScheduleModel(item1.Schedule, true, Domain.CommEnum.EScheduleNeed.WeeklyTimeArray);
+                                                        var model1 = JsonHelper.Deserialize<List<PlanScheduleModel>>(item1.Schedule);
 
                                                         if (model1 != null)
                                                         {
@@ -1105,27 +1058,27 @@ namespace Editor.BLL.EditorDB
                                                             continue;
                                                         }
                                                     }
-                                                    List<Pro.QH360API.Model.Response.CampaignResponse.ScheduleInfo> listAdd = model.ScheduleInfo.ToList();
-                                                    var sches = aData.ScheduleInfo;
+                                                    List<PlanScheduleModel> listAdd = model.ToList();
+                                                    var sches = aData.ReplaceSchedule;
                                                     for (int i = 0; i < sches.Count; i++)
                                                     {
                                                         var itemSche = sches[i];
                                                         if (itemSche != null)
                                                         {
-                                                            var week = itemSche.SchID;
+                                                            var week = itemSche.week;
                                                             #region ** 不选中时步骤**
                                                             // Each weekday in the edit that is not checked
                                                             // removes all of that day's entries from the plan's
                                                             // schedule. Days that are checked keep their
                                                             // existing time lists; nothing is added.
-                                                            if (itemSche.iIsChecked == false)
+                                                            if (itemSche.hour == null || !itemSche.hour.Contains(1))
                                                             {
                                                                 for (int j = listAdd.Count - 1; j >= 0; j--)
                                                                 {
                                                                     var itemAdd = listAdd[j];
                                                                     if (itemAdd != null)
                                                                     {
-                                                                        if (itemAdd.Week.ID == week)
+                                                                        if (itemAdd.week == week)
                                                                         {
                                                                             listAdd.Remove(itemAdd);
                                                                         }
@@ -1143,17 +1096,17 @@ namespace Editor.BLL.EditorDB
                                                         // with no ranges would mean the whole day, so
                                                         // keeping it would widen the schedule.
                                                         var itemAdd = listAdd[j];
-                                                        if (itemAdd.SchTimeList == null || itemAdd.SchTimeList.SchTimeInfo == null || itemAdd.SchTimeList.SchTimeInfo.Count == 0)
+                                                        if (itemAdd.hour == null || !itemAdd.hour.Contains(1))
                                                         {
                                                             listAdd.Remove(itemAdd);
                                                         }
                                                     }
-                                                    model.ScheduleInfo = listAdd.ToArray();
+                                                    model = listAdd;
                                                     // The pruned model is turned back into schedule
                                                     // text. If every day was removed, the result is
                                                     // whatever CovertModelToSchedule produces for an
                                                     // empty model.
-                                                    item1.Schedule = Editor.BLL.ScheduleConvert.CovertModelToSchedule(model);
+                                                    item1.Schedule = JsonHelper.SerializeObject(model);
                                                 }
                                                 else
                                                 {
@@ -1186,8 +1139,7 @@ namespace Editor.BLL.EditorDB
                             _MapUpdate.Clear();
                             _MapUpdate.Add(JW_Plan.Schedule, planModel.Schedule);
                             _MapUpdate.Add(JW_Plan.Tag, planModel.Tag.ToString("d"));
-                            _MapUpdate.Add(JW_Plan.Version, planModel.Version.ToString());
-                            _MapUpdate.Add(JW_Plan.LastUpdateTime, planModel.UpdateTime.ToString("yyyy-MM-dd HH:mm:ss.fff"));
+                            _MapUpdate.Add(JW_Plan.LastUpdateTime, planModel.LastUpdateTime.ToString("yyyy-MM-dd HH:mm:ss.fff"));
 
                             SqlWhere whrUUID = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, planModel.UUID);
                             if (GetDataExecuteNonQuery(_DBHelper.Conn, _MapUpdate, new SqlWhere[] { whrUUID }) == false)
@@ -1196,7 +1148,7 @@ namespace Editor.BLL.EditorDB
                                 return;
                             }
 
-                            _TreeStatus.GetUpdateListModified(planModel.Campaign).Tag = ((int)Domain.CommEnum.ETreeStatus.Updated).ToString("d");
+                            _TreeStatus.Add(EDataType.Plan, planModel.UUID);
 
                             if (aComm.IsCancel)
                             {
@@ -1214,7 +1166,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     _TaskCurrentCount = _TaskCurrentCount + item.Count;
-                    aComm.Persent = (double)_TaskCurrentCount / (double)_TaskTotalCount;
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
                 // A cancel or any failed chunk rolls back every schedule write, so no plan is left
                 // half-edited.

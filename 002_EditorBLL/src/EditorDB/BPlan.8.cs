@@ -9,6 +9,7 @@ using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
 namespace Editor.BLL.EditorDB
@@ -36,9 +37,9 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
                 var _SelectColumns = new SqlColumn[] {
-                new SqlColumn(){ColumnName = JW_Plan.TABLE_CONILD, TableName = JW_Plan.TableName} ,
-                new SqlColumn(){ColumnName = JW_Plan.TABLE_STATUS, TableName = JW_Plan.TableName}};
-                var _UpdateColumns = new string[] { JW_Plan.TABLE_STATUS, JW_Plan.RUVersion };
+                new SqlColumn(){ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName} ,
+                new SqlColumn(){ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName}};
+                var _UpdateColumns = new string[] { JW_Plan.Tag };
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
                 bool _TaskResult = true;
@@ -52,7 +53,7 @@ namespace Editor.BLL.EditorDB
                         // The plans are fetched using only the first uuid of the chunk, and each
                         // selected uuid is then looked up in the returned list. A uuid missing
                         // from that list fails the whole operation rather than being skipped.
-                        var _DataModel = DALEditorPlan.GetPlanModel_new(_DBHelper.Conn, _DBHelper.Tran, _SelectColumns, "uuid", list[0]);
+                        var _DataModel = GetList(_DBHelper.Conn, list, _SelectColumns);
                         // A null or empty result fails the whole batch. The flag is shared by all
                         // tasks, and any task may set it to false but none sets it back to true.
                         if (_DataModel == null || _DataModel.Count == 0)
@@ -65,7 +66,7 @@ namespace Editor.BLL.EditorDB
                             // Each chunk is split again, into pieces of list.Count / TaskCount
                             // uuids. For example, a chunk of 100 with a TaskCount of 10 becomes 10
                             // pieces of 10.
-                            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, list.Count / EditorConfig.TaskCount), plansublist =>
+                            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, Math.Max(1, list.Count / EditorConfig.TaskCount)), plansublist =>
                             {
                                 try
                                 {
@@ -81,7 +82,7 @@ namespace Editor.BLL.EditorDB
                                             // The selected uuid is matched against the rows
                                             // already loaded for this chunk, so this loop makes no
                                             // further queries.
-                                            var _MPlan = _DataModel.Find(t => t.Uuid == plan);
+                                            var _MPlan = _DataModel.Find(t => t.UUID == plan);
                                             if (_MPlan != null)
                                             {
                                                 // Several sub-tasks add to the same list at once,
@@ -128,15 +129,15 @@ namespace Editor.BLL.EditorDB
                                             // Every other plan is kept and marked DEL_FORC with
                                             // the current RUVersion, so the deletion is recorded
                                             // as a change to that row.
-                                            if (_MPlan.Status == (int)PlanStatus.NONE)
+                                            if (_MPlan.Tag == ETagType.Add)
                                             {
-                                                DALEditorPlan.PlanPhysicalDel(_DBHelper.Conn, _DBHelper.Tran, _MPlan.Uuid);
+                                                Delete(_DBHelper.Conn, new List<SqlWhere> { PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, _MPlan.UUID) });
                                             }
                                             else
                                             {
-                                                _MPlan.Status = (int)PlanStatus.DEL_FORC;
-                                                _MPlan.RUVersion = _DBHelper.RUVersionID;
-                                                DALEditorPlan.UpdateStatusAndVersion(_DBHelper.Conn, _DBHelper.Tran, _MPlan);
+                                                _MPlan.Tag = ETagType.Delete;
+                                                _MPlan.Tag = EditorStatusHelper.SetSettingEditStatus(_MPlan.Tag);
+                                                UpdateByColumns(_DBHelper.Conn, _MPlan, _UpdateColumns);
                                             }
                                         }
                                     }
@@ -206,11 +207,9 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
                 var _SelectColumns = new SqlColumn[] {
-                new SqlColumn(){ColumnName = JW_Plan.TABLE_CONILD, TableName = JW_Plan.TableName} ,
-                new SqlColumn(){ColumnName = JW_Plan.TABLE_PARENT, TableName = JW_Plan.TableName},
-                new SqlColumn(){ColumnName = JW_Plan.TABLE_H_ORDER, TableName = JW_Plan.TableName},
-                new SqlColumn(){ColumnName = JW_Plan.TABLE_STATUS, TableName = JW_Plan.TableName}};
-                var _UpdateColumns = new string[] { JW_Plan.TABLE_STATUS, JW_Plan.RUVersion };
+                new SqlColumn(){ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName} ,
+                new SqlColumn(){ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName}};
+                var _UpdateColumns = new string[] { JW_Plan.Tag };
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
                 bool _TaskResult = true;
@@ -218,14 +217,14 @@ namespace Editor.BLL.EditorDB
                 {
                     if (list.Count > 0)
                     {
-                        var _DataModel = DALEditorPlan.GetPlanModel_new(_DBHelper.Conn, _DBHelper.Tran, _SelectColumns, "uuid", list[0]);
+                        var _DataModel = GetList(_DBHelper.Conn, list, _SelectColumns);
                         if (_DataModel == null || _DataModel.Count == 0)
                         {
                             _TaskResult = false;
                         }
                         else
                         {
-                            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, list.Count / EditorConfig.TaskCount), plansublist =>
+                            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, Math.Max(1, list.Count / EditorConfig.TaskCount)), plansublist =>
                             {
                                 try
                                 {
@@ -242,17 +241,17 @@ namespace Editor.BLL.EditorDB
                                         }
                                         else
                                         {
-                                            if (plansublist.Contains(_MPlan.Uuid))
+                                            if (plansublist.Contains(_MPlan.UUID))
                                             {
                                                 // Only plans with a negative status are rewritten to
                                                 // DEL_FORC. Plans with zero or positive status are
                                                 // left untouched.
-                                                if (_MPlan.Status < 0)
+                                                if ((int)_MPlan.Tag < 0)
                                                 {
 
-                                                    _MPlan.Status = (int)PlanStatus.DEL_FORC;
-                                                    _MPlan.RUVersion = _DBHelper.RUVersionID;
-                                                    DALEditorPlan.UpdateStatusAndVersion(_DBHelper.Conn, _DBHelper.Tran, _MPlan);
+                                                    _MPlan.Tag = ETagType.Delete;
+                                                    _MPlan.Tag = EditorStatusHelper.SetSettingEditStatus(_MPlan.Tag);
+                                                    UpdateByColumns(_DBHelper.Conn, _MPlan, _UpdateColumns);
                                                 }
                                             }
                                         }
@@ -314,11 +313,11 @@ namespace Editor.BLL.EditorDB
                 // The time, update-time and version columns are always written. The backup-name
                 // column is added only when a repeat check or a backup is needed, and the edited
                 // columns come last.
-                var _UpdateColumns = new List<string> { JW_Plan.RUTime, JW_UPDATE_TIME, JW_Plan.RUVersion };
+                var _UpdateColumns = new List<string> { JW_Plan.LastUpdateTime, JW_Plan.Tag };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Plan.TABLE_BAK_NAME);
+                    _UpdateColumns.Add(JW_Plan.NameBak);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
                 Regex _Regex = null;
@@ -329,20 +328,20 @@ namespace Editor.BLL.EditorDB
                 // word, so the replacement also consumes those spaces.
                 switch (aData.ROpt)
                 {
-                    case EWordReplaceOpt.CaseSensitive:
+                    case EWordReplaceOpt.Case:
                         _RegexOptions = System.Text.RegularExpressions.RegexOptions.None;
                         break;
-                    case EWordReplaceOpt.WholeWordCase:
+                    case EWordReplaceOpt.MatchWord:
                         // Whole-word matching wraps the raw text in anchors without escaping it.
                         // Any regex metacharacters in the find string therefore keep their regex
                         // meaning.
                         _FindString = @"(^|\s)" + _FindString + @"(\s|$)";
                         break;
-                    case EWordReplaceOpt.WholeWordIgnoreCase:
+                    case EWordReplaceOpt.Both:
                         _RegexOptions = System.Text.RegularExpressions.RegexOptions.None;
                         _FindString = @"(^|\s)" + _FindString + @"(\s|$)";
                         break;
-                    case EWordReplaceOpt.Regular:
+                    case EWordReplaceOpt.None:
                         _RegexOptions = System.Text.RegularExpressions.RegexOptions.IgnoreCase;
                         break;
                     default:
@@ -361,12 +360,9 @@ namespace Editor.BLL.EditorDB
                 {
                     if (list.Count > 0)
                     {
-                        var _DataModel = DALEditorPlan.GetPlanModel(_DBHelper.Conn, _DBHelper.Tran, JW_Plan.WHERE_MATCH_UUID, list);
+                        var _DataModel = GetList(_DBHelper.Conn, list);
                         Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, EditorConfig.TaskCount), sublist =>
                             {
-                                // Each sub-task makes its own DALEditorPlan instance, so no
-                                // instance state is shared across threads.
-                                var _DALDal = new DALEditorPlan();
                                 foreach (var uuid in sublist)
                                 {
                                     if (aComm.IsCancel)
@@ -385,20 +381,20 @@ namespace Editor.BLL.EditorDB
                                             // losing increments.
                                             Interlocked.Add(ref _TaskCurrentCount, 100);
                                         }
-                                        var _MPlan = _DataModel.Find(t => t.Uuid == uuid);
+                                        var _MPlan = _DataModel.Find(t => t.UUID == uuid);
                                         // A plan that is missing, or whose status NeedDeal
                                         // rejects, fails the whole batch. A plan that passes but
                                         // yields no change is simply not written.
-                                        if (_MPlan != null && NeedDeal(_MPlan.Status))
+                                        if (_MPlan != null && NeedDeal(_MPlan.Tag))
                                         {
 
                                             bool _NeedUpdate = ReplaceInName(_MPlan, _Regex, aData);
 
                                             if (_NeedUpdate)
                                             {
-                                                _MPlan.RUVersion = _DBHelper.RUVersionID;
-                                                _MPlan.RUTime = _UpdateTime;
-                                                _DALDal.Update(_MPlan, _DBHelper.Conn, _DBHelper.Tran, _UpdateColumns.ToArray());
+                                                _MPlan.Tag = EditorStatusHelper.SetSettingEditStatus(_MPlan.Tag);
+                                                _MPlan.LastUpdateTime = _UpdateTime;
+                                                UpdateByColumns(_DBHelper.Conn, _MPlan, _UpdateColumns.ToArray());
                                             }
                                         }
                                         else
@@ -462,7 +458,7 @@ namespace Editor.BLL.EditorDB
                 // through the update column list, but here they only pass through the loop.
                 foreach (var col in aEdit.Coloums)
                 {
-                    if (col == JW_Plan.TABLE_TITLE)
+                    if (col == JW_Plan.Name)
                     {
                         // The helper reports through Result whether anything changed. The plan is
                         // marked for update only then, so rows with no match are not rewritten.
@@ -501,11 +497,11 @@ namespace Editor.BLL.EditorDB
                     _EditResult.Result = false;
                     return _EditResult;
                 }
-                var _UpdateColumns = new List<string> { JW_Plan.RUTime, JW_UPDATE_TIME, JW_Plan.RUVersion };
+                var _UpdateColumns = new List<string> { JW_Plan.LastUpdateTime, JW_Plan.Tag };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Plan.TABLE_BAK_NAME);
+                    _UpdateColumns.Add(JW_Plan.NameBak);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _UpdateTime = DateTime.Now;
@@ -516,10 +512,9 @@ namespace Editor.BLL.EditorDB
                 {
                     if (list.Count > 0)
                     {
-                        var _DataModel = DALEditorPlan.GetPlanModel(_DBHelper.Conn, _DBHelper.Tran, JW_Plan.WHERE_MATCH_UUID, list);
-                        Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, list.Count / EditorConfig.TaskCount), sublist =>
+                        var _DataModel = GetList(_DBHelper.Conn, list);
+                        Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, Math.Max(1, list.Count / EditorConfig.TaskCount)), sublist =>
                         {
-                            var _DALDal = new DALEditorPlan();
                             foreach (var uuid in sublist)
                             {
                                 if (aComm.IsCancel)
@@ -533,17 +528,17 @@ namespace Editor.BLL.EditorDB
                                     {
                                         Interlocked.Add(ref _TaskCurrentCount, 100);
                                     }
-                                    var _MPlan = _DataModel.Find(t => t.Uuid == uuid);
-                                    if (_MPlan != null && NeedDeal(_MPlan.Status))
+                                    var _MPlan = _DataModel.Find(t => t.UUID == uuid);
+                                    if (_MPlan != null && NeedDeal(_MPlan.Tag))
                                     {
 
                                         bool _NeedUpdate = InsertIntoName(_MPlan, aData);
 
                                         if (_NeedUpdate)
                                         {
-                                            _MPlan.RUVersion = _DBHelper.RUVersionID;
-                                            _MPlan.RUTime = _UpdateTime;
-                                            _DALDal.Update(_MPlan, _DBHelper.Conn, _DBHelper.Tran, _UpdateColumns.ToArray());
+                                            _MPlan.Tag = EditorStatusHelper.SetSettingEditStatus(_MPlan.Tag);
+                                            _MPlan.LastUpdateTime = _UpdateTime;
+                                            UpdateByColumns(_DBHelper.Conn, _MPlan, _UpdateColumns.ToArray());
                                         }
                                     }
                                     else
@@ -601,7 +596,7 @@ namespace Editor.BLL.EditorDB
 
                 foreach (var col in aEdit.Coloums)
                 {
-                    if (col == JW_Plan.TABLE_TITLE)
+                    if (col == JW_Plan.Name)
                     {
                         // When IsSkipNull is set, a null or empty name is left as it is. Otherwise
                         // the insert is attempted even on an empty name.
@@ -643,11 +638,11 @@ namespace Editor.BLL.EditorDB
                     _EditResult.Result = false;
                     return _EditResult;
                 }
-                var _UpdateColumns = new List<string> { JW_Plan.RUTime, JW_UPDATE_TIME, JW_Plan.RUVersion };
+                var _UpdateColumns = new List<string> { JW_Plan.LastUpdateTime, JW_Plan.Tag };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Plan.TABLE_BAK_NAME);
+                    _UpdateColumns.Add(JW_Plan.NameBak);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _UpdateTime = DateTime.Now;
@@ -658,10 +653,9 @@ namespace Editor.BLL.EditorDB
                 {
                     if (list.Count > 0)
                     {
-                        var _DataModel = DALEditorPlan.GetPlanModel(_DBHelper.Conn, _DBHelper.Tran, JW_Plan.WHERE_MATCH_UUID, list);
-                        System.Threading.Tasks.Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, list.Count / EditorConfig.TaskCount), sublist =>
+                        var _DataModel = GetList(_DBHelper.Conn, list);
+                        System.Threading.Tasks.Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, Math.Max(1, list.Count / EditorConfig.TaskCount)), sublist =>
                         {
-                            var _DALDal = new DALEditorPlan();
                             foreach (var uuid in sublist)
                             {
                                 if (aComm.IsCancel)
@@ -675,17 +669,17 @@ namespace Editor.BLL.EditorDB
                                     {
                                         Interlocked.Add(ref _TaskCurrentCount, 100);
                                     }
-                                    var _MPlan = _DataModel.Find(t => t.Uuid == uuid);
-                                    if (_MPlan != null && NeedDeal(_MPlan.Status))
+                                    var _MPlan = _DataModel.Find(t => t.UUID == uuid);
+                                    if (_MPlan != null && NeedDeal(_MPlan.Tag))
                                     {
 
                                         bool _NeedUpdate = ClearName(_MPlan, aData);
 
                                         if (_NeedUpdate)
                                         {
-                                            _MPlan.RUVersion = _DBHelper.RUVersionID;
-                                            _MPlan.RUTime = _UpdateTime;
-                                            _DALDal.Update(_MPlan, _DBHelper.Conn, _DBHelper.Tran, _UpdateColumns.ToArray());
+                                            _MPlan.Tag = EditorStatusHelper.SetSettingEditStatus(_MPlan.Tag);
+                                            _MPlan.LastUpdateTime = _UpdateTime;
+                                            UpdateByColumns(_DBHelper.Conn, _MPlan, _UpdateColumns.ToArray());
                                         }
                                     }
                                     else
@@ -748,7 +742,7 @@ namespace Editor.BLL.EditorDB
 
                 foreach (var col in aEdit.Coloums)
                 {
-                    if (col == JW_Plan.TABLE_TITLE)
+                    if (col == JW_Plan.Name)
                     {
                         // An already empty or null name counts as unchanged, so clearing it again
                         // causes no write.
@@ -787,11 +781,11 @@ namespace Editor.BLL.EditorDB
                     _EditResult.Result = false;
                     return _EditResult;
                 }
-                var _UpdateColumns = new List<string> { JW_Plan.RUTime, JW_UPDATE_TIME, JW_Plan.RUVersion };
+                var _UpdateColumns = new List<string> { JW_Plan.LastUpdateTime, JW_Plan.Tag };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Plan.TABLE_BAK_NAME);
+                    _UpdateColumns.Add(JW_Plan.NameBak);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _UpdateTime = DateTime.Now;
@@ -802,13 +796,12 @@ namespace Editor.BLL.EditorDB
                 {
                     if (list.Count > 0)
                     {
-                        var _DataModel = DALEditorPlan.GetPlanModel(_DBHelper.Conn, _DBHelper.Tran, JW_Plan.WHERE_MATCH_UUID, list);
+                        var _DataModel = GetList(_DBHelper.Conn, list);
                         // This chunk is split by TaskCount, while WordInsert and WordDelete split
                         // by list.Count / TaskCount. Both split into sub-lists processed in
                         // parallel.
                         System.Threading.Tasks.Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(list, EditorConfig.TaskCount), sublist =>
                         {
-                            var _DALDal = new DALEditorPlan();
                             foreach (var uuid in sublist)
                             {
                                 if (aComm.IsCancel)
@@ -822,16 +815,16 @@ namespace Editor.BLL.EditorDB
                                     {
                                         Interlocked.Add(ref _TaskCurrentCount, 100);
                                     }
-                                    var _MPlan = _DataModel.Find(t => t.Uuid == uuid);
-                                    if (_MPlan != null && NeedDeal(_MPlan.Status))
+                                    var _MPlan = _DataModel.Find(t => t.UUID == uuid);
+                                    if (_MPlan != null && NeedDeal(_MPlan.Tag))
                                     {
                                         bool _NeedUpdate = CommonEditName(_MPlan, aData);
 
                                         if (_NeedUpdate)
                                         {
-                                            _MPlan.RUVersion = _DBHelper.RUVersionID;
-                                            _MPlan.RUTime = _UpdateTime;
-                                            _DALDal.Update(_MPlan, _DBHelper.Conn, _DBHelper.Tran, _UpdateColumns.ToArray());
+                                            _MPlan.Tag = EditorStatusHelper.SetSettingEditStatus(_MPlan.Tag);
+                                            _MPlan.LastUpdateTime = _UpdateTime;
+                                            UpdateByColumns(_DBHelper.Conn, _MPlan, _UpdateColumns.ToArray());
                                         }
                                     }
                                     else
@@ -889,7 +882,7 @@ namespace Editor.BLL.EditorDB
 
                 foreach (var col in aEdit.Coloums)
                 {
-                    if (col == JW_Plan.TABLE_TITLE)
+                    if (col == JW_Plan.Name)
                     {
                         // This follows the same skip rule as inserting: empty names are edited
                         // only when IsSkipNull is false.

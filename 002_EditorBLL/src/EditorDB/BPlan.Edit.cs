@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
 using Bootstrap2;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
@@ -50,6 +52,90 @@ namespace Editor.BLL.EditorDB
             {
                 ServiceLocator.GetLogParent().Print.Error(ex);
             }
+        }
+
+        /// <summary>
+        /// 检测是否需要更新Repeat
+        /// </summary>
+        /// <param name="aColumns"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool NeedRepeat(List<string> aColumns)
+        {
+            try
+            {
+                // Only a change to the name affects the repeat tag, so an empty or null column
+                // list never triggers a repeat update.
+                if (aColumns == null || aColumns.Count == 0)
+                {
+                    return false;
+                }
+                if (aColumns.Contains(JW_Plan.Name))
+                {
+                    return true;
+                }
+                return false;
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.GetLogParent().Print.Error(ex);
+                // On an exception this returns true, so the repeat tag is recomputed rather than
+                // left possibly stale.
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// 在给定连接上按UUID列表查询（不给列时取全部列）
+        /// </summary>
+        public static List<MPlan> GetList(DbConnection aConn, List<long> aUUIDs, params SqlColumn[] aColumns)
+        {
+            List<SqlWhere> _Wheres = new List<SqlWhere> { PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs) };
+            return GetList(aConn, _Wheres, null, null, aColumns);
+        }
+
+        /// <summary>
+        /// 按UUID修改一行的指定字段，返回影响行数（-1 为失败）
+        /// </summary>
+        public static int UpdateByColumns(DbConnection aConn, MPlan aItem, params string[] aColumns)
+        {
+            List<SqlWhere> _Wheres = new List<SqlWhere> { PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aItem.UUID) };
+            return Update(aConn, _Wheres, new List<MPlan> { aItem }, aColumns);
+        }
+
+        /// <summary>
+        /// 计划是否可编辑：已删除的计划不再编辑
+        /// </summary>
+        private static bool NeedDeal(ETagType aTag)
+        {
+            return aTag != ETagType.Delete;
+        }
+
+        /// <summary>
+        /// 一次修改的列与值（预算、排期编辑逐行清空后重填）
+        /// </summary>
+        private static Dictionary<string, object> _MapUpdate = new Dictionary<string, object>();
+
+        /// <summary>
+        /// 按条件修改 aMap 中的列为其值；改到行时为真
+        /// </summary>
+        private static bool GetDataExecuteNonQuery(DbConnection aConn, Dictionary<string, object> aMap, SqlWhere[] aWheres)
+        {
+            string[] _Columns = new List<string>(aMap.Keys).ToArray();
+            DbCommand _Comm = PlanDal.GetUpdateCommand(aConn, new List<SqlWhere>(aWheres), _Columns);
+            foreach (string _Column in _Columns)
+            {
+                PlanDal.SetParameter(_Comm, _Column, aMap[_Column]);
+            }
+            return PlanDal.ExecuteNonQuery(_Comm) > 0;
+        }
+
+        /// <summary>
+        /// 解析计划的投放时段文本（Schedule 列的 JSON）；不能解析时为 null
+        /// </summary>
+        private static List<PlanScheduleModel> GetScheduleModel(string aSchedule, bool aTimeInterval, EScheduleNeed aNeed)
+        {
+            return JsonHelper.Deserialize<List<PlanScheduleModel>>(aSchedule);
         }
     }
 }

@@ -15,5 +15,13 @@ namespace Editor.Domain.Config
         public static readonly int ScheduleWorkDayHashCode = ScheduleWorkDay.GetHashCode();
         public static readonly int ScheduleWeekendHashCode = ScheduleWeekend.GetHashCode();
         public static readonly int ScheduleNoneHashCode = ScheduleNone.GetHashCode();
+
+        /// <summary>
+        /// 新计划的结束日期：不设结束日期（空日期）
+        /// </summary>
+        public static System.DateTime DafaultEndTime()
+        {
+            return System.DateTime.Parse(Pro.Common.MyTools.MinDate, System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 }

@@ -51,5 +51,13 @@ namespace Editor.Domain.EditorDB
         public const string DeviceType = "DeviceType";
         public const string DeviceTypeBak = "DeviceTypeBak";
         public const string LastUpdateTime = "LastUpdateTime";
+
+        // 另一套表结构的默认值标记列：BPlan.UpdateDefaultTag 的给定 SQL 用它们，本模板没有这些列。
+        // 不是常量，DBasic 不把它们当作本表的列
+        public static readonly string DefaultRegion = "DefaultRegion";
+        public static readonly string DefaultSchedule = "DefaultSchedule";
+        public static readonly string DefaultDevice = "DefaultDevice";
+        // 同上：BPlan.GetSchedule 所读的时段类型列
+        public static readonly string ScheduleType = "ScheduleType";
     }
 }

@@ -1,3 +1,5 @@
+using System.Text.Json.Serialization;
+
 namespace Editor.Domain.EditorDB
 {
     /// <summary>
@@ -8,5 +10,15 @@ namespace Editor.Domain.EditorDB
         public int week { get; set; }
 
         public int[] hour { get; set; }
+
+        // 以下三项只用于 BPlan.GetSchedule 的结果，为空时不写出，计划 Schedule 列的形式不变
+        [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+        public int? ScheduleType { get; set; }
+
+        [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+        public int? BaseScheduleType { get; set; }
+
+        [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+        public object Schedule { get; set; }
     }
 }

@@ -77,6 +77,21 @@ namespace Pro.QH360API.Services
             return tResult;
         }
 
+        /// <summary>
+        /// 账户下全部计划的ID
+        /// </summary>
+        public APIResult getCampaignIdList(out GetCampaignIdListType aResponse)
+        {
+            GetCampaignIdListType tResponse = null;
+            APIResult tResult = Run((tData, tRes) =>
+            {
+                tResponse = new GetCampaignIdListType() { campaignIdList = tData.List("campaign").Select(o => (long)o["id"]).ToList() };
+                return false;
+            });
+            aResponse = tResponse;
+            return tResult;
+        }
+
         public APIResult getExcludeIp(out GetExcludeIpType aResponse)
         {
             GetExcludeIpType tResponse = null;

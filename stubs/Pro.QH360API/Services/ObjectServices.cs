@@ -64,6 +64,30 @@ namespace Pro.QH360API.Services
             return tResult;
         }
 
+        /// <summary>
+        /// 按ID取计划的名称与状态；存储中没有的ID不列出
+        /// </summary>
+        public APIResult getPlanInfo(out CampaignResponse.PlanInfoResponseType aResponse, List<long> aIds)
+        {
+            CampaignResponse.PlanInfoResponseType tResponse = null;
+            APIResult tResult = Run((tData, tRes) =>
+            {
+                List<CampaignResponse.CampaignPlanInfo> tList = new List<CampaignResponse.CampaignPlanInfo>();
+                foreach (long tId in aIds)
+                {
+                    JObject tStored = tData.Find("campaign", tId);
+                    if (tStored != null)
+                    {
+                        tList.Add(new CampaignResponse.CampaignPlanInfo() { CampaignId = tId, CampaignName = (string)tStored["name"], SIStatus = (string)tStored["status"] });
+                    }
+                }
+                tResponse = new CampaignResponse.PlanInfoResponseType() { CampaignPlanInfoList = new CampaignResponse.CampaignPlanInfoListType() { CampaignPlanInfo = tList } };
+                return false;
+            });
+            aResponse = tResponse;
+            return tResult;
+        }
+
         public APIResult deleteById(long aId, out CampaignResponse.DeleteByIdType aResponse)
         {
             CampaignResponse.DeleteByIdType tResponse = null;

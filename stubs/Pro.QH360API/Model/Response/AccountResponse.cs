@@ -108,4 +108,12 @@ namespace Pro.QH360API.Model.Response.AccountResponse
 
         public string accessToken { get; set; }
     }
+
+    /// <summary>
+    /// 账户下全部计划的ID
+    /// </summary>
+    public class GetCampaignIdListType
+    {
+        public List<long> campaignIdList { get; set; }
+    }
 }

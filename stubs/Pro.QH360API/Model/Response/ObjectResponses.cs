@@ -20,6 +20,31 @@ namespace Pro.QH360API.Model.Response.CampaignResponse
     {
         public int affectedRecords { get; set; }
     }
+
+    /// <summary>
+    /// 计划的基本信息
+    /// </summary>
+    public class PlanInfoResponseType
+    {
+        public CampaignPlanInfoListType CampaignPlanInfoList { get; set; }
+    }
+
+    public class CampaignPlanInfoListType
+    {
+        public System.Collections.Generic.List<CampaignPlanInfo> CampaignPlanInfo { get; set; }
+    }
+
+    public class CampaignPlanInfo
+    {
+        public long CampaignId { get; set; }
+
+        public string CampaignName { get; set; }
+
+        /// <summary>
+        /// 计划状态（存储中的 status）
+        /// </summary>
+        public string SIStatus { get; set; }
+    }
 }
 
 namespace Pro.QH360API.Model.Response.GroupResponse
