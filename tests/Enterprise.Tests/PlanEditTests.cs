@@ -180,5 +180,49 @@ namespace Enterprise.Tests
             _Plan.Schedule = DafaultValueConfig.ScheduleAll;
             Assert.Empty(BPlan.ToValid(this._Key, _Plan, null, true));
         }
+
+        [Fact]
+        public void Delete_RemovesNewPlansAndTagsOthersDeleted()
+        {
+            Assert.True(BPlan.Delete(new TaskCommand(), this._Key, new List<long>() { 1, 2 }));
+
+            Assert.Equal(ETagType.Delete, Row(1).Tag);
+            Assert.Null(Row(2));
+        }
+
+        [Fact]
+        public void WordReplace_ReplacesInNames_WholeWordOptionsKeepTheirCase()
+        {
+            BPlan.Update(this._Conn, 1, "Plan a", JW_Plan.Name);
+            BPlan.Update(this._Conn, 2, "plan b", JW_Plan.Name);
+            List<long> _Plans = new List<long>() { 1, 2 };
+            WordReplaceEditModel _Edit = new WordReplaceEditModel() { Coloums = new List<string>() { JW_Plan.Name }, FindString = "plan", ReplaceString = "x", ROpt = EWordReplaceOpt.Both };
+
+            Assert.True(BPlan.WordReplace(new TaskCommand(), this._Key, _Plans, _Edit).Result);
+            Assert.Equal("Plan a", Row(1).Name);
+            Assert.Equal("xb", Row(2).Name);
+            Assert.Equal(ETagType.Default, Row(1).Tag);
+
+            _Edit.ROpt = EWordReplaceOpt.MatchWord;
+            Assert.True(BPlan.WordReplace(new TaskCommand(), this._Key, _Plans, _Edit).Result);
+            Assert.Equal("xa", Row(1).Name);
+            Assert.Equal(ETagType.Update, Row(1).Tag);
+        }
+
+        [Fact]
+        public void PasteCopy_RechecksNameAndRegions_AndTagsPlans()
+        {
+            BPlan.Update(this._Conn, 1, " ", JW_Plan.Name);
+            BPlan.Update(this._Conn, 1, "[-1,5]", JW_Plan.Regions);
+
+            Assert.True(BPlan.Paste(new TaskCommand(), this._Key, new CopyCutPasteModel() { Indexs = new List<long>() { 1 }, EditType = CopyCutPasteType.Copy }));
+
+            MPlan _Row = Row(1);
+            Assert.Equal("[5,-1]", _Row.Regions);
+            Assert.Equal(ETagType.Update, _Row.Tag);
+            LocalStatusModel _Status = Assert.Single(JsonHelper.Deserialize<List<LocalStatusModel>>(_Row.LocalStatus));
+            Assert.Equal(JW_Plan.Name, _Status.ColumnName);
+            Assert.Equal(1010, _Status.ErrorCode);
+        }
     }
 }

@@ -46,9 +46,9 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
 
-                var _SelectColumns = new[] { new SqlColumn() { ColumnName = "NameJHUG2auYh1z8", TableName = JW_Plan.TableName }, new SqlColumn() { ColumnName = "NegativeJHUG2auYh1z8", TableName = JW_Plan.TableName }, 
-                    new SqlColumn() { ColumnName = "RegionsJHUG2auYh1z8", TableName = JW_Plan.TableName } };
-                var _UpdateColumns = new[] { "RegionsJHUG2auYh1z8", "TagJHUG2auYh1z8" };
+                var _SelectColumns = new[] { new SqlColumn() { ColumnName = JW_Plan.Name, TableName = JW_Plan.TableName }, new SqlColumn() { ColumnName = JW_Plan.Negative, TableName = JW_Plan.TableName }, 
+                    new SqlColumn() { ColumnName = JW_Plan.Regions, TableName = JW_Plan.TableName } };
+                var _UpdateColumns = new[] { JW_Plan.Regions, JW_Plan.Tag, JW_Plan.LocalStatus };
 
                 var _TaskTotalCount = e.Indexs.Count;
                 var _TaskCurrentCount = 0;
@@ -66,56 +66,50 @@ namespace Editor.BLL.EditorDB
 
                            Predicate<LocalStatusModel> isNegativeEmpty = (item) =>
                            {
-                               return item.Action == ETreeEditStatus.Error && item.ErrorContext.ColumnName == "NegativeJHUG2auYh1z8" && item.ErrorContext.ErrorType == EError.Empty;
+                               return item.ErrorCode != 0 && item.ColumnName == JW_Plan.Negative;
                            };
-                           var plans = _DBHelper.ReadValues<MPlan>(_SelectColumns, taskUuid);
+                           var plans = GetList(_DBHelper.Conn, taskUuid);
                            foreach (var plan in plans)
                            {
                                // Use the plan's current status unless it is already an error on
                                // the name column. In every other case, fetch the status recorded
                                // for the name column itself.
-                               _ErrorModel = _GridAgent.GetModelByUUid(JW_Plan.TableName, plan.UUID);
+                               _ErrorModel = GetLocalStatus(plan, null);
                                if (_ErrorModel != null)
                                {
                                    bool skip = false;
-                                   if (_ErrorModel.Action == ETreeEditStatus.Error)
+                                   if (_ErrorModel.ErrorCode != 0)
                                    {
-                                       if (_ErrorModel.ErrorContext.ColumnName == "NameJHUG2auYh1z8")
+                                       if (_ErrorModel.ColumnName == JW_Plan.Name)
                                        {
                                            skip = true;
                                        }
                                    }
                                    if (!skip)
                                    {
-                                       _ErrorModel = _GridAgent.GetModelByUUidAndColumn(JW_Plan.TableName, plan.UUID, "NameJHUG2auYh1z8");
+                                       _ErrorModel = GetLocalStatus(plan, JW_Plan.Name);
                                    }
                                }
 
-                               // The pasted name is the stored name plus the paste suffix, and the
-                               // name check is run on that value.
-                               plan.NameExt = plan.Name + ProConvert.ToString(Global.PasteMultiple);
-
                                // The name is validated only when no error is already recorded for
                                // it, so an existing name error is kept as it is.
-                               if (_ErrorModel == null || !_ErrorModel.Action.Equals(ETreeEditStatus.Error))
+                               if (_ErrorModel == null || _ErrorModel.ErrorCode == 0)
                                {
-                                   ValidColumn = "NameJHUG2auYh1z8";
+                                   ValidColumn = JW_Plan.Name;
                                    // A null result means the value passed. Its entries are removed
                                    // from the grid cache, the tree and the edit status. Otherwise
                                    // all three record the error, and the grid keeps the repeat
                                    // count.
-                                   ValidResult v = PlanNameValidate.Validate(plan.NameExt);
-                                   if (v == null)
+                                   ValidResult v = PlanNameValidate.Validate(plan.Name);
+                                   if (!v.IsError)
                                    {
-                                       _GridAgent.DeleteCacheByColumn(plan, ValidColumn);
-                                       _TreeAgent.Delete(plan, ValidColumn);
-                                       _TreeStatus.Delete(plan, ValidColumn);
+                                       DeleteLocalStatus(plan, ValidColumn);
+                                       _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                    }
                                    else
                                    {
-                                       _GridAgent.UpdateCacheByColumn(plan, ValidColumn, v.CountRepeated, _UpdateTime);
-                                       _TreeAgent.UpdateNodeByColumn(plan, ValidColumn);
-                                       _TreeStatus.UpdateNodeByColumn(plan, ValidColumn);
+                                       UpdateLocalStatus(plan, ValidColumn, v);
+                                       _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                    }
                                }
 
@@ -125,9 +119,9 @@ namespace Editor.BLL.EditorDB
                                    bool skip = false;
                                    // Skip the check when the plan already has an Empty error on
                                    // the negative column, so that error is not recorded twice.
-                                   if (_ErrorModel == null || !_ErrorModel.Action.Equals(ETreeEditStatus.Error))
+                                   if (_ErrorModel == null || _ErrorModel.ErrorCode == 0)
                                    {
-                                       var Errors = _GridAgent.GetModelOfPlan(plan.UUID);
+                                       var Errors = GetLocalStatusList(plan);
                                        if (Errors.Exists(isNegativeEmpty))
                                        {
                                            skip = true;
@@ -135,19 +129,17 @@ namespace Editor.BLL.EditorDB
                                    }
                                    if (!skip)
                                    {
-                                       ValidColumn = "NegativeJHUG2auYh1z8";
+                                       ValidColumn = JW_Plan.Negative;
                                        ValidResult v = PlanNegativeValidate.Validate(d, plan.Negative, plan.ExactNegative);
-                                       if (v == null)
+                                       if (!v.IsError)
                                        {
-                                           _GridAgent.DeleteCacheByColumn(plan, ValidColumn);
-                                           _TreeAgent.Delete(plan, ValidColumn);
-                                           _TreeStatus.Delete(plan, ValidColumn);
+                                           DeleteLocalStatus(plan, ValidColumn);
+                                           _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                        }
                                        else
                                        {
-                                           _GridAgent.UpdateCacheByColumn(plan, ValidColumn, v.CountRepeated, _UpdateTime);
-                                           _TreeAgent.UpdateNodeByColumn(plan, ValidColumn);
-                                           _TreeStatus.UpdateNodeByColumn(plan, ValidColumn);
+                                           UpdateLocalStatus(plan, ValidColumn, v);
+                                           _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                        }
                                    }
                                }
@@ -158,13 +150,13 @@ namespace Editor.BLL.EditorDB
                                    // and clears any region error.
                                    if (!plan.Regions.Equals(unChoseArea))
                                    {
-                                       ValidColumn = "RegionsJHUG2auYh1z8";
+                                       ValidColumn = JW_Plan.Regions;
                                        // The stored value is a JSON list of area codes. If it does
                                        // not parse, the list stays null and Regions is left
                                        // unchanged.
                                        var areas = JsonHelper.Deserialize<List<long>>(plan.Regions);
                                        if (areas != null)
-                                           foreach (var areaCode in areas)
+                                           foreach (var areaCode in areas.ToList())
                                            {
                                                var areaItem = RegionFactory.GetRegionByAreaCode(areaCode);
                                                // A level-0 area is removed. It is appended back at
@@ -192,7 +184,7 @@ namespace Editor.BLL.EditorDB
                                            }
                                            else
                                            {
-                                               plan.Regions = JsonHelper.Serialize(areas);
+                                               plan.Regions = JsonHelper.SerializeObject(areas);
                                            }
                                        }
 
@@ -208,17 +200,15 @@ namespace Editor.BLL.EditorDB
                                            else if (EditorConfig.IgnoreRepeatCheck == 0)
                                            {
                                                var v = PlanRegionValidate.Validate(plan.Regions);
-                                               if (v == null)
+                                               if (!v.IsError)
                                                {
-                                                   _GridAgent.DeleteCacheByColumn(plan, ValidColumn);
-                                                   _TreeAgent.Delete(plan, ValidColumn);
-                                                   _TreeStatus.Delete(plan, ValidColumn);
+                                                   DeleteLocalStatus(plan, ValidColumn);
+                                                   _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                                }
                                                else
                                                {
-                                                   _GridAgent.UpdateCacheByColumn(plan, ValidColumn, v.CountRepeated, _UpdateTime);
-                                                   _TreeAgent.UpdateNodeByColumn(plan, ValidColumn);
-                                                   _TreeStatus.UpdateNodeByColumn(plan, ValidColumn);
+                                                   UpdateLocalStatus(plan, ValidColumn, v);
+                                                   _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                                }
                                            }
                                        }
@@ -227,46 +217,24 @@ namespace Editor.BLL.EditorDB
                                            // A region validation failure is only logged. The plan
                                            // is still tagged and written, and the batch does not
                                            // fail.
-                                           LocalCommon.Print.Warn(Err);
+                                           ServiceLocator.GetLogParent().Print.Error(Err);
                                        }
                                    }
                                    else
                                    {
                                        plan.Regions = unChoseArea;
-                                       ValidColumn = "RegionsJHUG2auYh1z8";
-                                       _GridAgent.DeleteCacheByColumn(plan, ValidColumn);
-                                       _TreeAgent.Delete(plan, ValidColumn);
-                                       _TreeStatus.Delete(plan, ValidColumn);
+                                       ValidColumn = JW_Plan.Regions;
+                                       DeleteLocalStatus(plan, ValidColumn);
+                                       _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                    }
                                }
 
                                // Every plan read in the batch is marked as modified, whatever the
                                // checks above found.
-                               plan.Tag = ETagType.S5;
-                           }
-                           // Only the first plan of each batch gets a focus value. The value is
-                           // taken from the batch's position in e.Indexs. For example, a batch
-                           // whose first UUID is at position 3 takes FocusValue[2] and appends a
-                           // space and the paste letter. Position 0 takes FocusValue[0] as it is.
-                           if (e.FocusValue != null && e.FocusValue.Count > e.Indexs.IndexOf(taskUuid.First()))
-                           {
-                               if (e.Indexs.IndexOf(taskUuid.First()) == 0)
-                               {
-                                   plans.First().NameExt = plans.First().FocusValue = ProConvert.ToString(e.FocusValue[e.Indexs.IndexOf(taskUuid.First())]);
-                               }
-                               else
-                               {
-                                   plans.First().NameExt = plans.First().FocusValue = (ProConvert.ToString(e.FocusValue[e.Indexs.IndexOf(taskUuid.First()) - 1]) + " " + Global.PasteMultipleLetter);
-                               }
-                           }
-                           // The focus value is cut to PlanDal.FocusLength characters. With a
-                           // limit of 20, a 25-character value keeps its first 20 characters.
-                           if (plans.First().FocusValue.Length > PlanDal.FocusLength)
-                           {
-                               plans.First().FocusValue = plans.First().FocusValue.Substring(0, Convert.ToInt32(PlanDal.FocusLength));
+                               plan.Tag = EditorStatusHelper.SetSettingEditStatus(plan.Tag);
                            }
                            // The write is keyed by UUID and covers only Regions and Tag.
-                           _DBHelper.Update<MPlan, JW_Plan>(plans, _UpdateColumns, (m) => { return m.UUID; });
+                           plans.ForEach(m => UpdateByColumns(_DBHelper.Conn, m, _UpdateColumns));
                            // Batches finish concurrently, so the shared counter is incremented
                            // under a lock. For example, with 250 UUIDs and two finished batches of
                            // 100, the counter is 200.
@@ -274,12 +242,7 @@ namespace Editor.BLL.EditorDB
                            {
                                _TaskCurrentCount += taskUuid.Count;
                            }
-                           if (c.IsReportProgress)
-                           {
-                               // The counter is read outside the lock, so a report may already
-                               // include batches that finished after this one.
-                               _DBHelper.ReportProgress(c, _TaskTotalCount, _TaskCurrentCount, ProConvert.ToLong(_GridAgent.Repeated), _GridAgent.Invalid);
-                           }
+                           c.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                        }
                        catch (Exception)
                        {
@@ -318,7 +281,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception, including the wrapped batch failure, rolls back the whole paste,
                 // and the method returns false.
                 _DBHelper.Rollback();
-                LocalCommon.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -347,9 +310,9 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
 
-                var _SelectColumns = new[] { new SqlColumn() { ColumnName = "NameJHUG2auYh1z8", TableName = JW_Plan.TableName }, new SqlColumn() { ColumnName = "NegativeJHUG2auYh1z8", TableName = JW_Plan.TableName }, 
-                    new SqlColumn() { ColumnName = "RegionsJHUG2auYh1z8", TableName = JW_Plan.TableName } };
-                var _UpdateColumns = new[] { "RegionsJHUG2auYh1z8", "TagJHUG2auYh1z8" };
+                var _SelectColumns = new[] { new SqlColumn() { ColumnName = JW_Plan.Name, TableName = JW_Plan.TableName }, new SqlColumn() { ColumnName = JW_Plan.Negative, TableName = JW_Plan.TableName }, 
+                    new SqlColumn() { ColumnName = JW_Plan.Regions, TableName = JW_Plan.TableName } };
+                var _UpdateColumns = new[] { JW_Plan.Regions, JW_Plan.Tag, JW_Plan.LocalStatus };
 
                 var _TaskTotalCount = e.Indexs.Count;
                 var _TaskCurrentCount = 0;
@@ -366,9 +329,9 @@ namespace Editor.BLL.EditorDB
 
                         Predicate<LocalStatusModel> isNegativeEmpty = (item) =>
                         {
-                            return item.Action == ETreeEditStatus.Error && item.ErrorContext.ColumnName == "NegativeJHUG2auYh1z8" && item.ErrorContext.ErrorType == EError.Empty;
+                            return item.ErrorCode != 0 && item.ColumnName == JW_Plan.Negative;
                         };
-                        var plans = _DBHelper.ReadValues<MPlan>(_SelectColumns, taskUuid);
+                        var plans = GetList(_DBHelper.Conn, taskUuid);
                         foreach (var plan in plans)
                         {
                             // For a cut, negative keywords are handled only when the column is not
@@ -378,27 +341,27 @@ namespace Editor.BLL.EditorDB
                                 // Use the plan's current status unless it is already a
                                 // negative-column error. Otherwise, fetch the status recorded for
                                 // the negative column.
-                                _ErrorModel = _GridAgent.GetModelByUUid(JW_Plan.TableName, plan.UUID);
+                                _ErrorModel = GetLocalStatus(plan, null);
                                 if (_ErrorModel != null)
                                 {
                                     bool skip = false;
-                                    if (_ErrorModel.Action == ETreeEditStatus.Error)
+                                    if (_ErrorModel.ErrorCode != 0)
                                     {
-                                        if (_ErrorModel.ErrorContext.ColumnName == "NegativeJHUG2auYh1z8")
+                                        if (_ErrorModel.ColumnName == JW_Plan.Negative)
                                         {
                                             skip = true;
                                         }
                                     }
                                     if (!skip)
                                     {
-                                        _ErrorModel = _GridAgent.GetModelByUUidAndColumn(JW_Plan.TableName, plan.UUID, "NegativeJHUG2auYh1z8");
+                                        _ErrorModel = GetLocalStatus(plan, JW_Plan.Negative);
                                     }
                                 }
                                 // No check runs when a negative error is already recorded.
-                                if (string.IsNullOrEmpty(plan.Negative) && (_ErrorModel == null || !_ErrorModel.Action.Equals(ETreeEditStatus.Error)))
+                                if (string.IsNullOrEmpty(plan.Negative) && (_ErrorModel == null || _ErrorModel.ErrorCode == 0))
                                 {
                                     bool skip = false;
-                                    var Errors = _GridAgent.GetModelOfPlan(plan.UUID);
+                                    var Errors = GetLocalStatusList(plan);
                                     // An Empty error already on the negative column also skips the
                                     // check, so it is not recorded twice.
                                     if (Errors.Exists(isNegativeEmpty))
@@ -407,19 +370,17 @@ namespace Editor.BLL.EditorDB
                                     }
                                     if (!skip)
                                     {
-                                        ValidColumn = "NegativeJHUG2auYh1z8";
+                                        ValidColumn = JW_Plan.Negative;
                                         ValidResult v = PlanNegativeValidate.Validate(d, plan.Negative, plan.ExactNegative);
-                                        if (v == null)
+                                        if (!v.IsError)
                                         {
-                                            _GridAgent.DeleteCacheByColumn(plan, ValidColumn);
-                                            _TreeAgent.Delete(plan, ValidColumn);
-                                            _TreeStatus.Delete(plan, ValidColumn);
+                                            DeleteLocalStatus(plan, ValidColumn);
+                                            _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                         }
                                         else
                                         {
-                                            _GridAgent.UpdateCacheByColumn(plan, ValidColumn, v.CountRepeated, _UpdateTime);
-                                            _TreeAgent.UpdateNodeByColumn(plan, ValidColumn);
-                                            _TreeStatus.UpdateNodeByColumn(plan, ValidColumn);
+                                            UpdateLocalStatus(plan, ValidColumn, v);
+                                            _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                         }
                                     }
                                 }
@@ -430,35 +391,35 @@ namespace Editor.BLL.EditorDB
                             {
                                 // The status lookup mirrors the negative step, with the regions
                                 // column in place of the negative column.
-                                _ErrorModel = _GridAgent.GetModelByUUid(JW_Plan.TableName, plan.UUID);
+                                _ErrorModel = GetLocalStatus(plan, null);
                                 if (_ErrorModel != null)
                                 {
                                     bool skip = false;
-                                    if (_ErrorModel.Action == ETreeEditStatus.Error)
+                                    if (_ErrorModel.ErrorCode != 0)
                                     {
-                                        if (_ErrorModel.ErrorContext.ColumnName == "RegionsJHUG2auYh1z8")
+                                        if (_ErrorModel.ColumnName == JW_Plan.Regions)
                                         {
                                             skip = true;
                                         }
                                     }
                                     if (!skip)
                                     {
-                                        _ErrorModel = _GridAgent.GetModelByUUidAndColumn(JW_Plan.TableName, plan.UUID, "RegionsJHUG2auYh1z8");
+                                        _ErrorModel = GetLocalStatus(plan, JW_Plan.Regions);
                                     }
                                 }
                                 // Unlike the copy paste, an existing region error skips the whole
                                 // region step, including the normalisation.
-                                if (_ErrorModel == null || !_ErrorModel.Action.Equals(ETreeEditStatus.Error))
+                                if (_ErrorModel == null || _ErrorModel.ErrorCode == 0)
                                 {
                                     if (!plan.Regions.Equals(unChoseArea))
                                     {
-                                        ValidColumn = "RegionsJHUG2auYh1z8";
+                                        ValidColumn = JW_Plan.Regions;
                                         var areas = JsonHelper.Deserialize<List<long>>(plan.Regions);
                                         // A level-0 area is removed and is appended back only when
                                         // its parent is absent. For example, [10, 3], where 10 is
                                         // a child of 3, becomes [3].
                                         if (areas != null)
-                                            foreach (var areaCode in areas)
+                                            foreach (var areaCode in areas.ToList())
                                             {
                                                 var areaItem = RegionFactory.GetRegionByAreaCode(areaCode);
                                                 if (areaItem != null && areaItem.arealevel == 0)
@@ -479,7 +440,7 @@ namespace Editor.BLL.EditorDB
                                             }
                                             else
                                             {
-                                                plan.Regions = JsonHelper.Serialize(areas);
+                                                plan.Regions = JsonHelper.SerializeObject(areas);
                                             }
                                         }
 
@@ -493,17 +454,15 @@ namespace Editor.BLL.EditorDB
                                             else if (EditorConfig.IgnoreRepeatCheck == 0)
                                             {
                                                 var v = PlanRegionValidate.Validate(plan.Regions);
-                                                if (v == null)
+                                                if (!v.IsError)
                                                 {
-                                                    _GridAgent.DeleteCacheByColumn(plan, ValidColumn);
-                                                    _TreeAgent.Delete(plan, ValidColumn);
-                                                    _TreeStatus.Delete(plan, ValidColumn);
+                                                    DeleteLocalStatus(plan, ValidColumn);
+                                                    _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                                 }
                                                 else
                                                 {
-                                                    _GridAgent.UpdateCacheByColumn(plan, ValidColumn, v.CountRepeated, _UpdateTime);
-                                                    _TreeAgent.UpdateNodeByColumn(plan, ValidColumn);
-                                                    _TreeStatus.UpdateNodeByColumn(plan, ValidColumn);
+                                                    UpdateLocalStatus(plan, ValidColumn, v);
+                                                    _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                                 }
                                             }
                                         }
@@ -511,35 +470,31 @@ namespace Editor.BLL.EditorDB
                                         {
                                             // A region validation failure is only logged, and the
                                             // plan is still written.
-                                            LocalCommon.Print.Warn(Err);
+                                            ServiceLocator.GetLogParent().Print.Error(Err);
                                         }
                                     }
                                     else
                                     {
                                         plan.Regions = unChoseArea;
-                                        ValidColumn = "RegionsJHUG2auYh1z8";
-                                        _GridAgent.DeleteCacheByColumn(plan, ValidColumn);
-                                        _TreeAgent.Delete(plan, ValidColumn);
-                                        _TreeStatus.Delete(plan, ValidColumn);
+                                        ValidColumn = JW_Plan.Regions;
+                                        DeleteLocalStatus(plan, ValidColumn);
+                                        _TreeStatus.Add(EDataType.Plan, plan.UUID);
                                     }
                                 }
                             }
 
                             // Each plan read in the batch is marked as modified.
-                            plan.Tag = ETagType.S5;
+                            plan.Tag = EditorStatusHelper.SetSettingEditStatus(plan.Tag);
                         }
                         // Only Regions and Tag are written, keyed by UUID.
-                        _DBHelper.Update<MPlan, JW_Plan>(plans, _UpdateColumns, (m) => { return m.UUID; });
+                        plans.ForEach(m => UpdateByColumns(_DBHelper.Conn, m, _UpdateColumns));
                         // The shared progress counter is incremented under a lock because batches
                         // finish concurrently.
                         lock (c)
                         {
                             _TaskCurrentCount += taskUuid.Count;
                         }
-                        if (c.IsReportProgress)
-                        {
-                            _DBHelper.ReportProgress(c, _TaskTotalCount, _TaskCurrentCount, ProConvert.ToLong(_GridAgent.Repeated), _GridAgent.Invalid);
-                        }
+                        c.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                     catch (Exception ex)
                     {
@@ -547,7 +502,7 @@ namespace Editor.BLL.EditorDB
                         // batches keep running. The flag alone triggers the rollback after the
                         // loop.
                         _TaskResult = false;
-                        LocalCommon.Print.Warn(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                     finally { }
                 });
@@ -577,7 +532,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception in the setup, the duplicate check or the commits rolls back the
                 // whole paste.
                 _DBHelper.Rollback();
-                LocalCommon.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

@@ -6,6 +6,7 @@ using Bootstrap2;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
@@ -136,6 +137,48 @@ namespace Editor.BLL.EditorDB
         private static List<PlanScheduleModel> GetScheduleModel(string aSchedule, bool aTimeInterval, EScheduleNeed aNeed)
         {
             return JsonHelper.Deserialize<List<PlanScheduleModel>>(aSchedule);
+        }
+
+        /// <summary>
+        /// 未选地域（计划不限地域时 Regions 列为空）
+        /// </summary>
+        private const string unChoseArea = "";
+
+        /// <summary>
+        /// 行的本地校验状态（LocalStatus 列，LocalStatusModel 的 JSON 列表）
+        /// </summary>
+        private static List<LocalStatusModel> GetLocalStatusList(MPlan aPlan)
+        {
+            return JsonHelper.Deserialize<List<LocalStatusModel>>(aPlan.LocalStatus) ?? new List<LocalStatusModel>();
+        }
+
+        /// <summary>
+        /// 行中某列的校验状态（不给列时为第一项）；没有时为 null
+        /// </summary>
+        private static LocalStatusModel GetLocalStatus(MPlan aPlan, string aColumn)
+        {
+            return GetLocalStatusList(aPlan).Find(aItem => aColumn == null || aItem.ColumnName == aColumn);
+        }
+
+        /// <summary>
+        /// 去掉行中某列的校验错误
+        /// </summary>
+        private static void DeleteLocalStatus(MPlan aPlan, string aColumn)
+        {
+            List<LocalStatusModel> _List = GetLocalStatusList(aPlan);
+            _List.RemoveAll(aItem => aItem.ColumnName == aColumn);
+            aPlan.LocalStatus = _List.Count == 0 ? "" : JsonHelper.SerializeObject(_List);
+        }
+
+        /// <summary>
+        /// 记下行中某列的校验错误（替换该列原有的）
+        /// </summary>
+        private static void UpdateLocalStatus(MPlan aPlan, string aColumn, ValidResult aResult)
+        {
+            List<LocalStatusModel> _List = GetLocalStatusList(aPlan);
+            _List.RemoveAll(aItem => aItem.ColumnName == aColumn);
+            _List.Add(new LocalStatusModel() { ColumnName = aColumn, ErrorCode = aResult.ErrorCode, ErrorInfo = aResult.Message });
+            aPlan.LocalStatus = JsonHelper.SerializeObject(_List);
         }
     }
 }
