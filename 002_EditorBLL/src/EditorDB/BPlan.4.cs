@@ -318,9 +318,8 @@ namespace Editor.BLL.EditorDB
                                         }
                                         break;
                                     //含有与部署推广链接
-                                    case EDataType.Link:
-                                        // EDataType.Link maps to the table JW_Links. The enum name
-                                        // and the table name differ here.
+                                    case EDataType.Links:
+                                        // EDataType.Links maps to the table JW_Links.
                                         switch (tSearchOverExist.ExistStatus)
                                         {
                                             //不含有
@@ -342,7 +341,7 @@ namespace Editor.BLL.EditorDB
                                         }
                                         break;
                                     //含有与部署推广创意精简子链
-                                    case EDataType.ShortSublinks:
+                                    case EDataType.PCShortSublinks:
                                         // EDataType.ShortSublinks maps to JW_PCShortSublinks, not
                                         // to JW_Sublink. The two types test different tables.
                                         switch (tSearchOverExist.ExistStatus)
@@ -366,7 +365,7 @@ namespace Editor.BLL.EditorDB
                                         }
                                         break;
                                     //含有与部署推广创意精简子链(M)
-                                    case EDataType.MShortSublinks:
+                                    case EDataType.MobileShortSublinks:
                                         // EDataType.MShortSublinks maps to JW_MobileShortSublinks,
                                         // which is separate from the table used by ShortSublinks.
                                         switch (tSearchOverExist.ExistStatus)

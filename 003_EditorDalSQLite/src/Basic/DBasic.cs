@@ -329,6 +329,10 @@ namespace Editor.DalSQLite.Basic
                     case ESqlSearchSign.NotNull:
                         _Sql.Append(_Column + " IS NOT NULL");
                         break;
+                    case ESqlSearchSign.Custom:
+                        // 调用方给出的条件文本
+                        _Sql.Append("(" + _Where.Value + ")");
+                        break;
                     default:
                         _Sql.Append(_Column + " " + _Comparers[_Where.SearchSign] + " " + NewWhereParameter(aComm, _Where.Value is Enum ? Convert.ToInt64(_Where.Value) : _Where.Value, _Where.ColumnName));
                         break;

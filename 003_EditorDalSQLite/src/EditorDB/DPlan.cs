@@ -2,6 +2,8 @@ using System.Data.Common;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
 using Editor.Domain.CommEnum;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 
 namespace Editor.DalSQLite.EditorDB
 {
@@ -17,6 +19,16 @@ namespace Editor.DalSQLite.EditorDB
                 + " WHERE p.\"Repeat\" = \"JW_Plan\".\"Repeat\" AND p.\"UUID\" <> \"JW_Plan\".\"UUID\" AND p.\"Tag\" <> @Delete) THEN 1 ELSE 0 END";
             AddParameter(_Comm, "Delete", (int)ETagType.Delete);
             return _Comm;
+        }
+
+        public SqlWhere GetWhereLike(ESqlConnectionSign aSign, string aColumn, string aValue)
+        {
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Like, ColumnName = aColumn, Value = "%" + aValue + "%" };
+        }
+
+        public SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql)
+        {
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Custom, Value = aSql };
         }
     }
 }

@@ -1,5 +1,7 @@
 using System.Data.Common;
 using Editor.DalInterface.Basic;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 
 namespace Editor.DalInterface.EditorDB
 {
@@ -12,5 +14,15 @@ namespace Editor.DalInterface.EditorDB
         /// 重复检测命令：未删除的计划中 Repeat 相同者 RepeatStatus 为 1，其余为 0
         /// </summary>
         DbCommand GetRepeatValidCommand(DbConnection aConn);
+
+        /// <summary>
+        /// 列含有某段文字（LIKE %文字%）
+        /// </summary>
+        SqlWhere GetWhereLike(ESqlConnectionSign aSign, string aColumn, string aValue);
+
+        /// <summary>
+        /// 调用方给出的条件文本
+        /// </summary>
+        SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql);
     }
 }
