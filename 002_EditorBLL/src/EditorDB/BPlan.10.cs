@@ -40,7 +40,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.AND, JW_Plan.UUID, taskUuid);
+                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     wheres.Add(where);
 
                     DbCommand selectComm = PlanDal.GetSelectCommand(Context._DBHelper.Conn, wheres, null, null, _SelectColumns);
@@ -187,7 +187,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> wheres = new List<SqlWhere>();
                     // The batch selects only the plans whose UUID is in taskUuid. An empty list
                     // means no row matches and nothing is changed.
-                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.AND, JW_Plan.UUID, taskUuid);
+                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     wheres.Add(where);
 
                     DbCommand selectComm = PlanDal.GetSelectCommand(Context._DBHelper.Conn, wheres, null, null, _SelectColumns);
@@ -513,7 +513,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.AND, JW_Plan.UUID, taskUuid);
+                    SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     wheres.Add(where);
 
                     DbCommand selectComm = PlanDal.GetSelectCommand(Context._DBHelper.Conn, wheres, null, null, _SelectColumns);

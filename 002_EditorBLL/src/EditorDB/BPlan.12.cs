@@ -38,7 +38,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _Wheres = new List<SqlWhere>();
                     // One query loads every plan in the batch through an IN-style condition on
                     // UUID, which avoids a separate read for each plan.
-                    SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, CPlan.UUID, taskUuid);
+                    SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _Wheres.Add(_WhereUuid);
                     //执行查询
                     DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(Context._DBHelper.Conn, _Wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
@@ -105,9 +105,9 @@ namespace Editor.BLL.EditorDB
                                     _Model.LocalStatus = JsonHelper.SerializeObject(_StatusList);
                                 }
                                 //原未标记数据，批量修改后 标记为标记
-                                if (_Model.Tag == ETagType.未标记)
+                                if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.标记;
+                                    _Model.Tag = ETagType.Update;
                                 }
                                 //重新设置待修改的值
                                 _Model.PriceRatio = Context.aData;
@@ -115,7 +115,7 @@ namespace Editor.BLL.EditorDB
                                 // all of them show one edit time.
                                 _Model.LastUpdateTime = _UpdateTime;
                                 //修改数据
-                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, CPlan.UUID, _Model.UUID);
+                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
                                 // The UUID parameter is set first and then the value columns; the
                                 // update touches only the columns listed in _UpdateColumns.
                                 BPlan.PlanDal.SetParameter(updateCommand, _Model, _UpdateColumns);
@@ -124,12 +124,12 @@ namespace Editor.BLL.EditorDB
                                 //重新读取状态(节点状态为已标记)
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, CPlan.UUID, _Model.UUID);
+                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
                                     ((IBasic)BPlan.PlanDal).ExecuteNonQuery(defaultCommand);
                                 }
                                 // Records the plan as edited so the tree can show its changed
                                 // state once the batch ends.
-                                Context._TreeStatus.Add(EDataType.E库计划, _Model.UUID);
+                                Context._TreeStatus.Add(EDataType.Plan, _Model.UUID);
 
                                 //更新进度值
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -206,7 +206,7 @@ namespace Editor.BLL.EditorDB
 
                     //生成查询条件
                     List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, CPlan.UUID, taskUuid);
+                    SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _Wheres.Add(_WhereUuid);
                     //执行查询
                     DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(PreciseState._DBHelper.Conn, _Wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
@@ -228,25 +228,25 @@ namespace Editor.BLL.EditorDB
                                 MPlan _Model = new MPlan();
                                 BPlan.ReaderToModel(reader, _Model, _SelectColumns);
                                 //原未标记数据，批量修改后 标记为标记
-                                if (_Model.Tag == ETagType.未标记)
+                                if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.标记;
+                                    _Model.Tag = ETagType.Update;
                                 }
                                 //重新设置待修改的值
                                 _Model.Precise = PreciseState.aData;
                                 _Model.LastUpdateTime = _UpdateTime;
                                 //修改数据
-                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, CPlan.UUID, _Model.UUID);
+                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
                                 BPlan.PlanDal.SetParameter(updateCommand, _Model, _UpdateColumns);
                                 ((IBasic)BPlan.PlanDal).ExecuteNonQuery(updateCommand);
 
                                 //重新读取状态(节点状态为已标记)
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, CPlan.UUID, _Model.UUID);
+                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
                                     ((IBasic)BPlan.PlanDal).ExecuteNonQuery(defaultCommand);
                                 }
-                                PreciseState._TreeStatus.Add(EDataType.E库计划, _Model.UUID);
+                                PreciseState._TreeStatus.Add(EDataType.Plan, _Model.UUID);
 
                                 //更新进度值
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -301,7 +301,7 @@ namespace Editor.BLL.EditorDB
 
                     //生成查询条件
                     List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, CPlan.UUID, taskUuid);
+                    SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _Wheres.Add(_WhereUuid);
                     //执行查询
                     DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(PauseState._DBHelper.Conn, _Wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
@@ -323,22 +323,22 @@ namespace Editor.BLL.EditorDB
                                 MPlan _Model = new MPlan();
                                 BPlan.ReaderToModel(reader, _Model, _SelectColumns);
                                 //原未标记数据，批量修改后 标记为标记
-                                if (_Model.Tag == ETagType.未标记)
+                                if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.标记;
+                                    _Model.Tag = ETagType.Update;
                                 }
                                 //重新设置待修改的值
                                 _Model.Pause = PauseState.aData;
                                 _Model.LastUpdateTime = _UpdateTime;
                                 //修改数据
-                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, CPlan.UUID, _Model.UUID);
+                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
                                 BPlan.PlanDal.SetParameter(updateCommand, _Model, _UpdateColumns);
                                 ((IBasic)BPlan.PlanDal).ExecuteNonQuery(updateCommand);
 
                                 //重新读取状态(节点状态为已标记)
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, CPlan.UUID, _Model.UUID);
+                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
                                     ((IBasic)BPlan.PlanDal).ExecuteNonQuery(defaultCommand);
                                 }
                                 //重载暂停节点
@@ -346,7 +346,7 @@ namespace Editor.BLL.EditorDB
                                 // The pause node is refreshed before the edit is recorded, and
                                 // only after the row has been written, so the tree shows only
                                 // stored values.
-                                PauseState._TreeStatus.Add(EDataType.E库计划, _Model.UUID);
+                                PauseState._TreeStatus.Add(EDataType.Plan, _Model.UUID);
 
                                 //更新进度值
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -400,7 +400,7 @@ namespace Editor.BLL.EditorDB
 
                     //生成查询条件
                     List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, CPlan.UUID, taskUuid);
+                    SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _Wheres.Add(_WhereUuid);
                     //执行查询
                     DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(SearchState._DBHelper.Conn, _Wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
@@ -422,26 +422,26 @@ namespace Editor.BLL.EditorDB
                                 MPlan _Model = new MPlan();
                                 BPlan.ReaderToModel(reader, _Model, _SelectColumns);
                                 //原未标记数据，批量修改后 标记为标记
-                                if (_Model.Tag == ETagType.未标记)
+                                if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.标记;
+                                    _Model.Tag = ETagType.Update;
                                 }
                                 //重新设置待修改的值
                                 _Model.SearchIntention = SearchState.aData;
                                 _Model.LastUpdateTime = _UpdateTime;
                                 
                                 //修改数据
-                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, CPlan.UUID, _Model.UUID);
+                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
                                 BPlan.PlanDal.SetParameter(updateCommand, _Model, _UpdateColumns);
                                 ((IBasic)BPlan.PlanDal).ExecuteNonQuery(updateCommand);
 
                                 //重新读取状态(节点状态为已标记)
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, CPlan.UUID, _Model.UUID);
+                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
                                     ((IBasic)BPlan.PlanDal).ExecuteNonQuery(defaultCommand);
                                 }
-                                SearchState._TreeStatus.Add(EDataType.E库计划, _Model.UUID);
+                                SearchState._TreeStatus.Add(EDataType.Plan, _Model.UUID);
 
                                 //更新进度值
                                 MyTools.CountIncrement(ref _TaskCurrentCount);

@@ -39,7 +39,7 @@ namespace Editor.BLL.EditorDB
                         return;
 
                     List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                    SqlWhere whreUUid = PlanDal.GetWhereContain(ESqlConnectionSign.AND, EPlan.UUID, taskUuid);
+                    SqlWhere whreUUid = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     sqlWhereList.Add(whreUUid);
 
                     DbCommand selCmd = PlanDal.GetSelectCommand(NegativeState._DBHelper.Conn, sqlWhereList, null, null, _SelectColumns);
@@ -110,7 +110,7 @@ namespace Editor.BLL.EditorDB
                                 if (exactNegative != null)
                                     exactNegative = exactNegative.Distinct().ToList();
 
-                                string validColumn = StringTable.StringTable.U31vgAkuxF(24148);
+                                string validColumn = StringTable.StringTable.GetString(24148);
                                 // Both lists are validated together against NegativeState.aKey, so
                                 // a single error entry covers the pair.
                                 ValidResult validResult = PlanNegativeValidate.Validate(NegativeState.aKey, negative, exactNegative);
@@ -150,7 +150,7 @@ namespace Editor.BLL.EditorDB
                                     dataModel.LocalStatus = JsonHelper.SerializeObject(localError);
                                 // Only an untouched row is promoted to Add; a tag already set on
                                 // the row is left as it is.
-                                if (dataModel.Tag == ETagType.None)
+                                if (dataModel.Tag == ETagType.Default)
                                     dataModel.Tag = ETagType.Add;
 
                                 string negativeJsontring = "";
@@ -181,7 +181,7 @@ namespace Editor.BLL.EditorDB
                                 dataModel.LastUpdateTime = _UpdateTime;
                                 // The key parameter is set separately from the column values,
                                 // because the update command was built without a row id.
-                                PlanDal.SetParameter(updCmd, EPlan.UUID, dataModel.UUID);
+                                PlanDal.SetParameter(updCmd, JW_Plan.UUID, dataModel.UUID);
                                 PlanDal.SetParameter(updCmd, dataModel, _UpdateColumns);
                                 PlanDal.ExecuteNonQuery(updCmd);
 
@@ -189,7 +189,7 @@ namespace Editor.BLL.EditorDB
                                 // checking is enabled (IgnoreTagCheck == 0).
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    PlanDal.SetParameter(tagCmd, EPlan.UUID, dataModel.UUID);
+                                    PlanDal.SetParameter(tagCmd, JW_Plan.UUID, dataModel.UUID);
                                     PlanDal.ExecuteNonQuery(tagCmd);
                                 }
 
@@ -250,7 +250,7 @@ namespace Editor.BLL.EditorDB
                         return;
 
                     List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                    SqlWhere whreUUid = PlanDal.GetWhereContain(ESqlConnectionSign.AND, EPlan.UUID, taskUuid);
+                    SqlWhere whreUUid = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     sqlWhereList.Add(whreUUid);
                     DbCommand selCmd = PlanDal.GetSelectCommand(Context._DBHelper.Conn, sqlWhereList, null, null, _SelectColumns);
                     DbCommand updCmd = PlanDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
@@ -288,7 +288,7 @@ namespace Editor.BLL.EditorDB
                                     dataModel.LocalStatus = "";
                                 else
                                     dataModel.LocalStatus = JsonHelper.SerializeObject(localError);
-                                if (dataModel.Tag == ETagType.None)
+                                if (dataModel.Tag == ETagType.Default)
                                     dataModel.Tag = ETagType.Add;
 
                                 // The strings and counts are taken as given. They are not sorted,
@@ -299,13 +299,13 @@ namespace Editor.BLL.EditorDB
                                 dataModel.ExactNegative = strReplaceExactNegative;
                                 dataModel.ExactNegativeCount = _ExactNegativeCount;
                                 dataModel.LastUpdateTime = _UpdateTime;
-                                PlanDal.SetParameter(updCmd, EPlan.UUID, dataModel.UUID);
+                                PlanDal.SetParameter(updCmd, JW_Plan.UUID, dataModel.UUID);
                                 PlanDal.SetParameter(updCmd, dataModel, _UpdateColumns);
                                 PlanDal.ExecuteNonQuery(updCmd);
 
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    PlanDal.SetParameter(tagCmd, EPlan.UUID, dataModel.UUID);
+                                    PlanDal.SetParameter(tagCmd, JW_Plan.UUID, dataModel.UUID);
                                     PlanDal.ExecuteNonQuery(tagCmd);
                                 }
 
@@ -360,7 +360,7 @@ namespace Editor.BLL.EditorDB
                         return;
 
                     List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                    SqlWhere whreUUid = PlanDal.GetWhereContain(ESqlConnectionSign.AND, EPlan.UUID, taskUuid);
+                    SqlWhere whreUUid = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     sqlWhereList.Add(whreUUid);
 
                     DbCommand selCmd = PlanDal.GetSelectCommand(Context._DBHelper.Conn, sqlWhereList, null, null, _SelectColumns);
@@ -397,19 +397,19 @@ namespace Editor.BLL.EditorDB
                                     dataModel.LocalStatus = "";
                                 else
                                     dataModel.LocalStatus = JsonHelper.SerializeObject(localError);
-                                if (dataModel.Tag == ETagType.None)
+                                if (dataModel.Tag == ETagType.Default)
                                     dataModel.Tag = ETagType.Add;
                                 // The name is set before UpdateRepeat, which receives the model
                                 // with its new name.
                                 dataModel.Name = Context.aData;
                                 UpdateRepeat(dataModel);
                                 dataModel.LastUpdateTime = _UpdateTime;
-                                PlanDal.SetParameter(updCmd, EPlan.UUID, dataModel.UUID);
+                                PlanDal.SetParameter(updCmd, JW_Plan.UUID, dataModel.UUID);
                                 PlanDal.SetParameter(updCmd, dataModel, _UpdateColumns);
                                 PlanDal.ExecuteNonQuery(updCmd);
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    PlanDal.SetParameter(tagCmd, EPlan.UUID, dataModel.UUID);
+                                    PlanDal.SetParameter(tagCmd, JW_Plan.UUID, dataModel.UUID);
                                     PlanDal.ExecuteNonQuery(tagCmd);
                                 }
 
