@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Data.Common;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
 using Editor.Domain.CommEnum;
+using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
@@ -29,6 +31,28 @@ namespace Editor.DalSQLite.EditorDB
         public SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql)
         {
             return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Custom, Value = aSql };
+        }
+
+        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
+        {
+            DbCommand _Comm = GetUpdateCommand(aConn, new List<SqlWhere>(), aValueColumns);
+            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
+            SetParameter(_Comm, "UUID", aUUID);
+            return _Comm;
+        }
+
+        /// <summary>
+        /// 默认值标记列（JW_Plan.DefaultRegion 等）不在本模板中，执行时失败，与 BPlan.UpdateDefaultTag 相同
+        /// </summary>
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            _Comm.CommandText = "UPDATE \"JW_Plan\" SET \"" + JW_Plan.DefaultRegion + "\" = CASE WHEN Length(\"Regions\") = 0 THEN 1 ELSE 0 END, \""
+                + JW_Plan.DefaultSchedule + "\" = CASE WHEN Length(\"Schedule\") = 0 THEN 1 ELSE 0 END, \""
+                + JW_Plan.DefaultDevice + "\" = CASE WHEN \"DeviceType\" = @All THEN 1 ELSE 0 END WHERE \"UUID\" = @UUID";
+            AddParameter(_Comm, "All", (int)EPlanDeviceType.All);
+            AddParameter(_Comm, "UUID", aUUID);
+            return _Comm;
         }
     }
 }

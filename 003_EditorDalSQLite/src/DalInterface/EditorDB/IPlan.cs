@@ -24,5 +24,15 @@ namespace Editor.DalInterface.EditorDB
         /// 调用方给出的条件文本
         /// </summary>
         SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql);
+
+        /// <summary>
+        /// 按UUID修改一行的指定列；条件参数 @UUID，调用方逐行用 SetParameter(命令, "UUID", 值) 重设
+        /// </summary>
+        DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns);
+
+        /// <summary>
+        /// 按UUID写一个计划的默认值标记（同 BPlan.UpdateDefaultTag）；条件参数 @UUID
+        /// </summary>
+        DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID);
     }
 }
