@@ -92,6 +92,10 @@ namespace Enterprise.Tests
             Assert.Equal("renamed", _Row.Name);
             Assert.Equal(ETagType.Update, _Row.Tag);
             Assert.Equal(100, Row(2).PriceRatio);
+
+            // append: every large area, as the JSON list the other region edits write
+            Assert.True(BPlan.EditRegions(_Comm, this._Key, new List<long>() { 2 }, new PlanRegionEditModel() { EditType = PlanEditType.Append }));
+            Assert.Equal("[-1,-2,-3,-4,-5,-6,-7,-8]", Row(2).Regions);
         }
 
         [Fact]

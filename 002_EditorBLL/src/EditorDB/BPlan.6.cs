@@ -252,9 +252,9 @@ namespace Editor.BLL.EditorDB
                         #region 构造修改内容
                         SqlUpdateGroup _UpdateGroup = new SqlUpdateGroup();
                         _UpdateGroup.Column = _UpdateColumns;
-                        // A fresh array is built for each row from the shared list, which is only
-                        // read inside the loop.
-                        _UpdateGroup.Value = new object[] {  _AllRegion.ToArray(),
+                        // The shared list, only read inside the loop, is written as its JSON text,
+                        // the form the other region edits store.
+                        _UpdateGroup.Value = new object[] {  JsonHelper.SerializeObject(_AllRegion),
                                                              EditorStatusHelper.SetSettingEditStatus(_Detail.Tag),
                                                              _Detail.LocalStatus,
                                                             _UpdateTime};
