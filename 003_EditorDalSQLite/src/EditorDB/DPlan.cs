@@ -1,5 +1,11 @@
+using System.Collections.Generic;
+using System.Data.Common;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
+using Editor.Domain.CommEnum;
+using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 
 namespace Editor.DalSQLite.EditorDB
 {
@@ -8,5 +14,45 @@ namespace Editor.DalSQLite.EditorDB
     /// </summary>
     public class DPlan : DBasic, IPlan
     {
+        public DbCommand GetRepeatValidCommand(DbConnection aConn)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            _Comm.CommandText = "UPDATE \"JW_Plan\" SET \"RepeatStatus\" = CASE WHEN \"Tag\" <> @Delete AND EXISTS (SELECT 1 FROM \"JW_Plan\" AS p"
+                + " WHERE p.\"Repeat\" = \"JW_Plan\".\"Repeat\" AND p.\"UUID\" <> \"JW_Plan\".\"UUID\" AND p.\"Tag\" <> @Delete) THEN 1 ELSE 0 END";
+            AddParameter(_Comm, "Delete", (int)ETagType.Delete);
+            return _Comm;
+        }
+
+        public SqlWhere GetWhereLike(ESqlConnectionSign aSign, string aColumn, string aValue)
+        {
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Like, ColumnName = aColumn, Value = "%" + aValue + "%" };
+        }
+
+        public SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql)
+        {
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Custom, Value = aSql };
+        }
+
+        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
+        {
+            DbCommand _Comm = GetUpdateCommand(aConn, new List<SqlWhere>(), aValueColumns);
+            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
+            SetParameter(_Comm, "UUID", aUUID);
+            return _Comm;
+        }
+
+        /// <summary>
+        /// 默认值标记列（JW_Plan.DefaultRegion 等）不在本模板中，执行时失败，与 BPlan.UpdateDefaultTag 相同
+        /// </summary>
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            _Comm.CommandText = "UPDATE \"JW_Plan\" SET \"" + JW_Plan.DefaultRegion + "\" = CASE WHEN Length(\"Regions\") = 0 THEN 1 ELSE 0 END, \""
+                + JW_Plan.DefaultSchedule + "\" = CASE WHEN Length(\"Schedule\") = 0 THEN 1 ELSE 0 END, \""
+                + JW_Plan.DefaultDevice + "\" = CASE WHEN \"DeviceType\" = @All THEN 1 ELSE 0 END WHERE \"UUID\" = @UUID";
+            AddParameter(_Comm, "All", (int)EPlanDeviceType.All);
+            AddParameter(_Comm, "UUID", aUUID);
+            return _Comm;
+        }
     }
 }
