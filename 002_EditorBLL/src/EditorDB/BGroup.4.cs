@@ -1,4 +1,4 @@
-using CsvHelper;
+using Bootstrap2;
 using System.Data.Common;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
@@ -42,7 +42,7 @@ namespace Editor.BLL.EditorDB
                     {
                         switch (searchType)
                         {
-                            case TreeViewSearchType.NAME:
+                            case TreeViewSearchType.Text:
                                 {
                                     //名称
                                     object objName = model.Search[searchType];
@@ -52,12 +52,12 @@ namespace Editor.BLL.EditorDB
                                     // condition on an empty string.
                                     if (objName != null && !string.IsNullOrEmpty(objName.ToString()))
                                     {
-                                        SqlWhere where = groupDal.GetWhereLike(ESqlConnectionSign.AND, JW_Group.G_Name, objName.ToString().Trim());
+                                        SqlWhere where = groupDal.GetWhereLike(ESqlConnectionSign.And, JW_Group.Name, objName.ToString().Trim());
                                         ret.Add(where);
                                     }
                                 }
                                 break;
-                            case TreeViewSearchType.PAUSE:
+                            case TreeViewSearchType.Pause:
                                 {
                                     object objPause = model.Search[searchType];
                                     if (objPause != null)
@@ -66,23 +66,23 @@ namespace Editor.BLL.EditorDB
                                         // of another type throws here, is logged below, and leaves
                                         // only the conditions added before it.
                                         EPause ePause = (EPause)objPause;
-                                        SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Group.G_Pause, ePause);
+                                        SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.Pause, ePause);
                                         ret.Add(where);
                                     }
                                 }
                                 break;
-                            case TreeViewSearchType.NETSTATE:
+                            case TreeViewSearchType.OnlineStatus:
                                 {
                                     if ((EOnlineStatus)model.Search[searchType] != null)
                                     {
-                                        EOnlineStatus eOnLine = EOnlineStatus.Online;
-                                        SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Group.G_Status, eOnLine);
+                                        EOnlineStatus eOnLine = EOnlineStatus.Group_Effective;
+                                        SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.OnlineStatus, eOnLine);
                                         ret.Add(where);
 
                                     }
                                 }
                                 break;
-                            case TreeViewSearchType.EXIST:
+                            case TreeViewSearchType.Exist:
                                 {
                                     //是否存在子数据
                                     TreeViewSearchExist searchExist = model.Search[searchType] as TreeViewSearchExist;
@@ -112,7 +112,7 @@ namespace Editor.BLL.EditorDB
                                             // this string.
                                             string sql = prefix + childTable + StringTable.StringTable.Get(103212) + childTable
                                                 + StringTable.StringTable.Get(103232) + JW_Group.TableName + StringTable.StringTable.Get(103270);
-                                            SqlWhere where = groupDal.GetWhereCustom(ESqlConnectionSign.AND, sql);
+                                            SqlWhere where = groupDal.GetWhereCustom(ESqlConnectionSign.And, sql);
                                             ret.Add(where);
                                         }
                                     }
@@ -130,7 +130,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Errors are logged and not rethrown, so a bad search value never stops the tree
                 // from loading.
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return ret;
         }
@@ -185,21 +185,21 @@ namespace Editor.BLL.EditorDB
                 if (aIndexs == null || aIndexs.Count == 0)
                 {
                     //null 返回-1 查询不到任何结果
-                    return groupDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Group.G_UUID, -1);
+                    return groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, -1);
                 }
                 else if (aIndexs.Count == 1)
                 {
                     // A single index uses equality instead of a one-element contain list.
-                    return groupDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Group.G_UUID, aIndexs[0]);
+                    return groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, aIndexs[0]);
                 }
                 else
                 {
-                    return groupDal.GetWhereContain(ESqlConnectionSign.AND, JW_Group.G_UUID, aIndexs);
+                    return groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aIndexs);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             // Null is returned only when building the condition threw.
@@ -227,10 +227,10 @@ namespace Editor.BLL.EditorDB
 
                     // A group is identified by its plan together with its repeat day, and both
                     // conditions must hold.
-                    SqlWhere where0 = groupDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Group.G_Repeat, aRepeat);
+                    SqlWhere where0 = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.Repeat, aRepeat);
                     sqlWheres.Add(where0);
 
-                    SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Group.G_Plan, aPlanUuid);
+                    SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, aPlanUuid);
                     sqlWheres.Add(where);
 
                     List<SqlColumn> sqlColumns = new List<SqlColumn>();
@@ -277,13 +277,13 @@ namespace Editor.BLL.EditorDB
                 {
                     // The inner handler runs while dbHelper is still in scope. The outer one
                     // covers failures in creating the DBHelper itself.
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }

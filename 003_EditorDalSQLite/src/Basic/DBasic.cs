@@ -213,6 +213,16 @@ namespace Editor.DalSQLite.Basic
         {
             return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.BetweenAnd, ColumnName = aColumn, Value = aStartValue, EndValue = aEndValue };
         }
+
+        public SqlWhere GetWhereLike(ESqlConnectionSign aSign, string aColumn, string aValue)
+        {
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Like, ColumnName = aColumn, Value = "%" + aValue + "%" };
+        }
+
+        public SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql)
+        {
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.None, Value = aSql };
+        }
         #endregion
 
         #region 参数
@@ -328,6 +338,9 @@ namespace Editor.DalSQLite.Basic
                         break;
                     case ESqlSearchSign.NotNull:
                         _Sql.Append(_Column + " IS NOT NULL");
+                        break;
+                    case ESqlSearchSign.None:
+                        _Sql.Append("(" + _Where.Value + ")");
                         break;
                     default:
                         _Sql.Append(_Column + " " + _Comparers[_Where.SearchSign] + " " + NewWhereParameter(aComm, _Where.Value is Enum ? Convert.ToInt64(_Where.Value) : _Where.Value, _Where.ColumnName));

@@ -36,6 +36,12 @@ namespace Editor.DalInterface.Basic
         SqlWhere GetWhereContain(ESqlConnectionSign aSign, string aColumn, List<long> aValues);
 
         SqlWhere GetWhereBetweenAnd(ESqlConnectionSign aSign, string aColumn, object aStartValue, object aEndValue);
+
+        /// <summary>列包含给定文字（LIKE %文字%）</summary>
+        SqlWhere GetWhereLike(ESqlConnectionSign aSign, string aColumn, string aValue);
+
+        /// <summary>调用方给出的整段条件语句</summary>
+        SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql);
         #endregion
 
         #region 参数
