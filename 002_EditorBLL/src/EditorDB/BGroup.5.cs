@@ -21,6 +21,7 @@ using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.EditorDB;
 using Editor.BLL.Factory;
 using Editor.BLL.Validate;
+using Bootstrap2;
 
 namespace Editor.BLL.EditorDB
 {
@@ -51,11 +52,11 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _SqlWheres = new List<SqlWhere>();
                     // Only the Uuid column is selected, so reader column 0 is always the group
                     // Uuid.
-                    SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, groupDal.GetColumnName(_Uuid => _Uuid.PlanUuid), aPlanUuids);
+                    SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.PlanUUID, aPlanUuids);
                     _SqlWheres.Add(_Where);
                     List<SqlColumn> _SelectAttr = new List<SqlColumn>
                     {
-                        new SqlColumn() {ColumnName = groupDal.GetColumnName(_Uuid => _Uuid.Uuid), TableName = JW_Group.TableName}
+                        new SqlColumn() {ColumnName = JW_Group.UUID, TableName = JW_Group.TableName}
                     };
                     DbCommand cmd = groupDal.GetSelectCommand(_DBHelper.Conn, _SqlWheres, null, null, _SelectAttr.ToArray());
                     using (DbDataReader _DataReader = groupDal.ExecuteReader(cmd))
@@ -77,13 +78,13 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -108,11 +109,11 @@ namespace Editor.BLL.EditorDB
                 {
                     List<SqlWhere> _SqlWheres = new List<SqlWhere>();
                     // Only ID is selected, so reader column 0 is the group ID.
-                    SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, groupDal.GetColumnName(_Uuid => _Uuid.PlanID), aPlanIds);
+                    SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.PlanID, aPlanIds);
                     _SqlWheres.Add(_Where);
                     List<SqlColumn> _SelectAttr = new List<SqlColumn>
                     {
-                        new SqlColumn() {ColumnName = groupDal.GetColumnName(_Uuid => _Uuid.ID), TableName = JW_Group.TableName}
+                        new SqlColumn() {ColumnName = JW_Group.ID, TableName = JW_Group.TableName}
                     };
                     DbCommand cmd = groupDal.GetSelectCommand(_DBHelper.Conn, _SqlWheres, null, null, _SelectAttr.ToArray());
                     using (DbDataReader _DataReader = groupDal.ExecuteReader(cmd))
@@ -132,13 +133,13 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -170,7 +171,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -193,7 +194,7 @@ namespace Editor.BLL.EditorDB
                 }
                 // Column keys use the "table_column" form, built from JW_Group.TableName, an
                 // underscore and the column name.
-                if (aColumns.Contains(JW_Group.TableName + "_" + JW_Group.CName_Name))
+                if (aColumns.Contains(JW_Group.TableName + "_" + JW_Group.Name))
                 {
                     return true;
                 }
@@ -201,7 +202,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 // On failure this answers true, so the caller runs the check rather than skipping
                 // it.
                 return true;
@@ -235,7 +236,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -271,9 +272,9 @@ namespace Editor.BLL.EditorDB
                     //属性为空，验证全部
                     aColumns = new List<string>
                     {
-                         JW_Group.TableName+"_"+JW_Group.CName_ReplaceNegative,
-                         JW_Group.TableName+"_"+JW_Group.CName_Name,
-                         JW_Group.TableName+"_"+JW_Group.CName_Price
+                         JW_Group.TableName+"_"+JW_Group.Negative,
+                         JW_Group.TableName+"_"+JW_Group.Name,
+                         JW_Group.TableName+"_"+JW_Group.Price
                     };
                 }
                 #region 验证名称
@@ -285,10 +286,10 @@ namespace Editor.BLL.EditorDB
                 {
                     switch (_Column)
                     {
-                        // This literal must equal JW_Group.TableName + "_" + JW_Group.CName_Name,
+                        // This literal must equal JW_Group.TableName + "_" + JW_Group.Name,
                         // or the name branch never runs.
                         case "JW_Group_Name":
-                            if (aValidAll || MyList.OneInAnother(aColumns, JW_Group.CName_Name, JW_Group.CName_Repeat))
+                            if (aValidAll || aColumns.Contains(JW_Group.TableName + "_" + JW_Group.Name) || aColumns.Contains(JW_Group.TableName + "_" + JW_Group.Repeat))
                             {
                                 // needBreak lets the format check on the name run at most once per
                                 // call.
@@ -317,8 +318,8 @@ namespace Editor.BLL.EditorDB
                                     if (aItem.PlanID == 0)
                                     {
                                         //获取单元
-                                        aItem.PlanID = (long)DPlan.GetValue(aKey, JW_Group.CName_ID, new List<SqlWhere>
-                                                                {groupDal.GetWhereEqual(_Uuid => _Uuid.PlanUuid, aItem.PlanUuid)},aConn:null);
+                                        MPlan _Plan = BPlan.GetByIndex(aKey, aItem.PlanUUID, new SqlColumn { ColumnName = JW_Plan.ID, TableName = JW_Plan.TableName });
+                                        aItem.PlanID = _Plan == null ? 0 : _Plan.ID;
                                     }
                                     // Repeat checks need a known plan. The check within the plan
                                     // runs first. The check across the whole user library runs
@@ -328,7 +329,7 @@ namespace Editor.BLL.EditorDB
                                     {
                                         //生成计划内重复词
                                         WordRepeatValidate _ValidateResult = GroupNameValidate.ValidateRepeat(aKey, aItem.Name,
-                                                                        JW_Group.CName_ID, aItem.PlanID, _UuidToAdd: new HashSet<long>() { aItem.Uuid });
+                                                                        JW_Group.PlanID, aItem.PlanID, _UuidToAdd: new HashSet<long>() { aItem.UUID });
                                         if (_ValidateResult.IsError)
                                         {
                                             ValidationResultList.Add(_ValidateResult);
@@ -337,7 +338,7 @@ namespace Editor.BLL.EditorDB
                                         {
                                             //生成完整库内重复词
                                             _ValidateResult = GroupNameValidate.ValidateRepeat(aKey, aItem.Name,
-                                                                        JW_Group.CName_UserID, aKey.Uid, _UuidToAdd: new HashSet<long>() { aItem.Uuid });
+                                                                        null, 0, _UuidToAdd: new HashSet<long>() { aItem.UUID });
                                             if (_ValidateResult.IsError)
                                             {
                                                 ValidationResultList.Add(_ValidateResult);
@@ -365,7 +366,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
             // Results gathered before an exception are still returned.
             return ValidationResultList;
@@ -393,31 +394,16 @@ namespace Editor.BLL.EditorDB
                 }
                 // Parent Uuids are split into chunks sized by EditorConfig.TaskCount. Each chunk
                 // is rebuilt in parallel on the shared connection aConn.
-                List<long>[] _ParentUuidSplitArray = TaskSplitHelper<long>.SplitCollectionsByPer(aParentUuids, EditorConfig.TaskCount);
+                var _ParentUuidSplitArray = TaskSplitHelper<long>.SplitCollectionsByPer(aParentUuids, EditorConfig.TaskCount);
                 Parallel.ForEach(_ParentUuidSplitArray, _ParentUuidSplit =>
                 {
-                    // Each chunk gets its own filter, keyed on the "table_column" repeat column,
-                    // plus the tag-updated filter from HasRepeatDal.
-                    SqlWhere _SqlWhere = groupDal.GetWhereContain(
-                        JW_Group.TableName + "_" + JW_Group.CName_Repeat,
-                        _ParentUuidSplit);
-                    SqlWhere _SqlWhere2 = HasRepeatDal.GetTagUpdatedWhere(groupDal.DBInfo);
-                    //生成重复词索引
-                    RepeatFactory.Build(
-                                    groupDal.DBInfo,
-                                    aConn,
-                                    JW_Group.TableName,
-                                    JW_Group.TableName + "_" + JW_Group.CName_Name,
-                                    JW_Group.TableName + "_" + JW_Group.CName_HasRepeat,
-                                    JW_Group.TableName + "_" + JW_Group.CName_Repeat,
-                                    _SqlWhere,
-                                    _SqlWhere2,
-                                    _ParentUuidSplit);
+                    // Each chunk is recomputed per plan: groups of one plan with the same repeat value are marked.
+                    GroupNameValidate.RepeatVaild(aConn, _ParentUuidSplit);
                 });
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -444,16 +430,16 @@ namespace Editor.BLL.EditorDB
                 #endregion
 
                 //分片多任务重复词构建
-                List<long>[] _IndexSplitArray = TaskSplitHelper<long>.SplitCollectionsByPer(aIndexs, EditorConfig.TaskCount);
+                var _IndexSplitArray = TaskSplitHelper<long>.SplitCollectionsByPer(aIndexs, EditorConfig.TaskCount);
                 // Chunks by TaskCount and rebuilds each chunk in parallel on the same connection.
                 Parallel.ForEach(_IndexSplitArray, _IndexSplit =>
                 {
-                    HasRepeatFactory.BuildForGroupUpdate(groupDal.DBInfo, aConn, _IndexSplit);
+                    groupDal.ExecuteNonQuery(groupDal.GetDefaultTagCommand(aConn, _IndexSplit));
                 });
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -486,21 +472,20 @@ namespace Editor.BLL.EditorDB
                 }
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.Uuid), TableName = JW_Group.TableName},
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.Repeat), TableName = JW_Group.TableName},
-                    new SqlColumn() { ColumnName = groupDal.GetColumnName(_Model => _Model.PlanID), TableName = JW_Group.TableName },
-                    new SqlColumn() {ColumnName =groupDal.GetColumnName(_Model=>_Model.PlanUuid), TableName = JW_Group.TableName}
+                    new SqlColumn() {ColumnName = JW_Group.UUID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.Repeat, TableName = JW_Group.TableName},
+                    new SqlColumn() { ColumnName = JW_Group.PlanID, TableName = JW_Group.TableName },
+                    new SqlColumn() {ColumnName =JW_Group.PlanUUID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.Tag, TableName = JW_Group.TableName}
                 };
                 // Every updated row also gets its PlanID, PlanUuid and a modify time.
                 string[] _UpdateColumns = new string[]
                         {
-                            JW_Group.TableName+"_"+JW_Group.CName_Name,
-                            JW_Group.TableName+"_"+JW_Group.CName_Repeat,
-                            JW_Group.TableName+"_"+JW_Group.CName_PlanID,
-                            JW_Group.TableName+"_"+JW_Group.CName_PlanUuid,
-                            JW_Group.TableName+"_"+JW_Group.CName_ModifyTime
+                            JW_Group.Name,
+                            JW_Group.Repeat,
+                            JW_Group.LastUpdateTime
                         };
-                string ValidColumn = JW_Group.TableName + "_" + JW_Group.CName_Name;
+                string ValidColumn = JW_Group.TableName + "_" + JW_Group.Name;
                 
                 #endregion
                 #region 验证组名
@@ -539,11 +524,11 @@ namespace Editor.BLL.EditorDB
                     {
                         return;
                     }
-                    SqlWhere _SqlWhere = groupDal.GetWhereContain(_Model => _Model.Uuid, _UuidSplit);
+                    List<SqlWhere> _SqlWhere = new List<SqlWhere> { groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, _UuidSplit) };
                     DbCommand selectCmd = groupDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null, _SelectColumns);
                     // One update command is built per chunk and reused for each row, with only the
                     // Uuid condition changing.
-                    DbCommand cmdUpdate = groupDal.GetUpdateCommand(aData, _UpdateTime, _UpdateColumns);
+                    object[] _UpdateValues = { aData, MyTools.GetRepeatTag(aData == null ? null : aData.ToLower()), _UpdateTime };
                     using (DbDataReader _Reader = groupDal.ExecuteReader(selectCmd))
                     {
                         if (_Reader != null)
@@ -579,9 +564,8 @@ namespace Editor.BLL.EditorDB
                                     _PlanUuid = (long)obj3;
                                 }
                                 #endregion
-                                cmdUpdate = groupDal.AddParameters(cmdUpdate,
-                                    new SqlWhere() { ColumnName = groupDal.GetColumnName(_Model => _Model.Uuid), Comparison = ESqlComparison.Equal, Values = _Uuid });
-                                int _LineNo = groupDal.ExecuteNonQuery(cmdUpdate);
+                                int _LineNo = UpdateValues(_UpdateColumns, _UpdateValues, groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _Uuid), _DBHelper.Conn);
+                                Update(_DBHelper.Conn, _Uuid, EditedTag((ETagType)MyConvert.ToInt(_Reader[JW_Group.Tag])), JW_Group.Tag);
                                 // A negative count marks the batch as failed. That stops this
                                 // chunk, and the whole transaction is rolled back after the loop.
                                 if (_LineNo < 0)
@@ -589,17 +573,9 @@ namespace Editor.BLL.EditorDB
                                     _TaskResult = false;
                                     return;
                                 }
-                                _ParentDic.TryAdd(_PlanId, _PlanId);
+                                _ParentDic.TryAdd(_PlanUuid, _PlanUuid);
                                 #region 插入修改日志
-                                _TreeStatus.SetRowStatusUpdate(
-                                                             _LineNo,
-                                                             JW_Group.TableName,
-                                                             _Uuid,
-                                                             EnumTreeStatusReason.Edited,
-                                                             _Repeat,
-                                                             aData,
-                                                             _PlanId,
-                                                             _PlanUuid);
+                                _TreeStatus.Add(EDataType.Group, _PlanUuid);
                                 #endregion
                             }
                         }
@@ -608,7 +584,7 @@ namespace Editor.BLL.EditorDB
                     Interlocked.Add(ref _TaskCurrentCount, _UuidSplit.Count);
                     // Progress counts selected Uuids, not updated rows, so it reaches 100 when all
                     // chunks finish even if some Uuids matched no row.
-                    aComm.ReportProgress((int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
                 #endregion
                 #region 如果产生了重复词构建重复词计算
@@ -638,7 +614,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -684,21 +660,20 @@ namespace Editor.BLL.EditorDB
                 }
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.Uuid), TableName = JW_Group.TableName},
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.PlanID), TableName = JW_Group.TableName},
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.PlanUuid), TableName = JW_Group.TableName},
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.ReplaceNegative), TableName = JW_Group.TableName},
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.ReplaceExactNegative), TableName = JW_Group.TableName}
+                    new SqlColumn() {ColumnName = JW_Group.UUID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.PlanID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.Negative, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.ExactNegative, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.Tag, TableName = JW_Group.TableName}
                 };
                 string[] _UpdateColumns = new string[]
                         {
-                            JW_Group.TableName+"_"+JW_Group.CName_ReplaceNegative,
-                            JW_Group.TableName+"_"+JW_Group.CName_ReplaceExactNegative,
-                            JW_Group.TableName+"_"+JW_Group.CName_ReplaceNegativeCount,
-                            JW_Group.TableName+"_"+JW_Group.CName_ReplaceExactNegativeCount,
-                            JW_Group.TableName+"_"+JW_Group.CName_PlanID,
-                            JW_Group.TableName+"_"+JW_Group.CName_PlanUuid,
-                            JW_Group.TableName+"_"+JW_Group.CName_ModifyTime
+                            JW_Group.Negative,
+                            JW_Group.ExactNegative,
+                            JW_Group.NegativeCount,
+                            JW_Group.ExactNegativeCount,
+                            JW_Group.LastUpdateTime
                         };
                 #endregion
 
@@ -717,12 +692,12 @@ namespace Editor.BLL.EditorDB
                     {
                         return;
                     }
-                    SqlWhere _SqlWhere = groupDal.GetWhereContain(_Model => _Model.Uuid, _UuidSplit);
+                    List<SqlWhere> _SqlWhere = new List<SqlWhere> { groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, _UuidSplit) };
                     DbCommand selectCmd = groupDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null, _SelectColumns);
                     // The serialized strings and counts are taken from the model as they are, with
                     // no sorting or counting done here.
-                    DbCommand cmdUpdate = groupDal.GetUpdateCommand(aData.ReplaceNegativeStr, aData.ReplaceExactNegativeStr,
-                        aData.ReplaceNegativeCount, aData.ReplaceExactNegativeCount, _UpdateTime, _UpdateColumns);
+                    object[] _UpdateValues = { NegativeText(aData.ReplaceNegative), NegativeText(aData.ReplaceExactNegative),
+                        aData.ReplaceNegative == null ? 0 : aData.ReplaceNegative.Count, aData.ReplaceExactNegative == null ? 0 : aData.ReplaceExactNegative.Count, _UpdateTime };
                     using (DbDataReader _Reader = groupDal.ExecuteReader(selectCmd))
                     {
                         if (_Reader != null)
@@ -760,9 +735,8 @@ namespace Editor.BLL.EditorDB
                                     _ReplaceExactNegative = obj5.ToString();
                                 }
                                 #endregion
-                                cmdUpdate = groupDal.AddParameters(cmdUpdate,
-                                    new SqlWhere() { ColumnName = groupDal.GetColumnName(_Model => _Model.Uuid), Comparison = ESqlComparison.Equal, Values = _Uuid });
-                                int _LineNo = groupDal.ExecuteNonQuery(cmdUpdate);
+                                int _LineNo = UpdateValues(_UpdateColumns, _UpdateValues, groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _Uuid), _DBHelper.Conn);
+                                Update(_DBHelper.Conn, _Uuid, EditedTag((ETagType)MyConvert.ToInt(_Reader[JW_Group.Tag])), JW_Group.Tag);
                                 if (_LineNo < 0)
                                 {
                                     _TaskResult = false;
@@ -771,22 +745,14 @@ namespace Editor.BLL.EditorDB
                                 #region 插入修改日志
                                 // No old or new values are logged for negative-word edits, only
                                 // the row, plan and line count.
-                                _TreeStatus.SetRowStatusUpdate(
-                                                             _LineNo,
-                                                             JW_Group.TableName,
-                                                             _Uuid,
-                                                             EnumTreeStatusReason.Edited,
-                                                             "",
-                                                             "",
-                                                             _PlanId,
-                                                             _PlanUuid);
+                                _TreeStatus.Add(EDataType.Group, _PlanUuid);
                                 #endregion
                             }
                         }
                     }
                     //微任务结束 增加已完成数量
                     Interlocked.Add(ref _TaskCurrentCount, _UuidSplit.Count);
-                    aComm.ReportProgress((int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
                 #endregion
 
@@ -810,7 +776,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -844,19 +810,18 @@ namespace Editor.BLL.EditorDB
                 }
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.Uuid), TableName = JW_Group.TableName},
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.PlanID), TableName = JW_Group.TableName},
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.PlanUuid), TableName = JW_Group.TableName}
+                    new SqlColumn() {ColumnName = JW_Group.UUID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.PlanID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.Tag, TableName = JW_Group.TableName}
                 };
                 string[] _UpdateColumns = new string[]
                         {
-                            JW_Group.TableName+"_"+JW_Group.CName_ReplaceNegative,
-                            JW_Group.TableName+"_"+JW_Group.CName_ReplaceExactNegative,
-                            JW_Group.TableName+"_"+JW_Group.CName_ReplaceNegativeCount,
-                            JW_Group.TableName+"_"+JW_Group.CName_ReplaceExactNegativeCount,
-                            JW_Group.TableName+"_"+JW_Group.CName_PlanID,
-                            JW_Group.TableName+"_"+JW_Group.CName_PlanUuid,
-                            JW_Group.TableName+"_"+JW_Group.CName_ModifyTime
+                            JW_Group.Negative,
+                            JW_Group.ExactNegative,
+                            JW_Group.NegativeCount,
+                            JW_Group.ExactNegativeCount,
+                            JW_Group.LastUpdateTime
                         };
                 #endregion
                 #region 序列化否词
@@ -884,7 +849,7 @@ namespace Editor.BLL.EditorDB
                 #region 验证单否
                 // Both lists are validated together, after serialization.
                 ValidResult _ErrorResult = GroupNegativeValidate.Validate(aKey, aData.ReplaceNegative, aData.ReplaceExactNegative);
-                string ValidColumn = JW_Group.TableName + "_" + JW_Group.CName_ReplaceNegative;
+                string ValidColumn = JW_Group.TableName + "_" + JW_Group.Negative;
                 LocalStatusModel _ErrorModel = null;
                 if (_ErrorResult.IsError)
                 {
@@ -909,11 +874,11 @@ namespace Editor.BLL.EditorDB
                     {
                         return;
                     }
-                    SqlWhere _SqlWhere = groupDal.GetWhereContain(_Model => _Model.Uuid, _UuidSplit);
+                    List<SqlWhere> _SqlWhere = new List<SqlWhere> { groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, _UuidSplit) };
                     DbCommand selectCmd = groupDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null, _SelectColumns);
                     // The same serialized values and counts are written to every selected row.
-                    DbCommand cmdUpdate = groupDal.GetUpdateCommand(strReplaceNegative, strReplaceExactNegative,
-                        _ReplaceNegativeCount, _ReplaceExactNegativeCount, _UpdateTime, _UpdateColumns);
+                    object[] _UpdateValues = { strReplaceNegative, strReplaceExactNegative,
+                        _ReplaceNegativeCount, _ReplaceExactNegativeCount, _UpdateTime };
                     using (DbDataReader _Reader = groupDal.ExecuteReader(selectCmd))
                     {
                         if (_Reader != null)
@@ -939,31 +904,22 @@ namespace Editor.BLL.EditorDB
                                     _PlanUuid = (long)obj3;
                                 }
                                 #endregion
-                                cmdUpdate = groupDal.AddParameters(cmdUpdate,
-                                    new SqlWhere() { ColumnName = groupDal.GetColumnName(_Model => _Model.Uuid), Comparison = ESqlComparison.Equal, Values = _Uuid });
-                                int _LineNo = groupDal.ExecuteNonQuery(cmdUpdate);
+                                int _LineNo = UpdateValues(_UpdateColumns, _UpdateValues, groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _Uuid), _DBHelper.Conn);
+                                Update(_DBHelper.Conn, _Uuid, EditedTag((ETagType)MyConvert.ToInt(_Reader[JW_Group.Tag])), JW_Group.Tag);
                                 if (_LineNo < 0)
                                 {
                                     _TaskResult = false;
                                     return;
                                 }
                                 #region 插入修改日志
-                                _TreeStatus.SetRowStatusUpdate(
-                                                             _LineNo,
-                                                             JW_Group.TableName,
-                                                             _Uuid,
-                                                             EnumTreeStatusReason.Edited,
-                                                             "",
-                                                             "",
-                                                             _PlanId,
-                                                             _PlanUuid);
+                                _TreeStatus.Add(EDataType.Group, _PlanUuid);
                                 #endregion
                             }
                         }
                     }
                     //微任务结束 增加已完成数量
                     Interlocked.Add(ref _TaskCurrentCount, _UuidSplit.Count);
-                    aComm.ReportProgress((int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
                 #endregion
 
@@ -986,7 +942,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -1020,18 +976,17 @@ namespace Editor.BLL.EditorDB
                 }
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.Uuid), TableName = JW_Group.TableName},
-                    new SqlColumn() {ColumnName =groupDal.GetColumnName(_Model=>_Model.PlanID), TableName = JW_Group.TableName},
-                    new SqlColumn() {ColumnName = groupDal.GetColumnName(_Model=>_Model.PlanUuid), TableName = JW_Group.TableName}
+                    new SqlColumn() {ColumnName = JW_Group.UUID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName =JW_Group.PlanID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName},
+                    new SqlColumn() {ColumnName = JW_Group.Tag, TableName = JW_Group.TableName}
                 };
                 string[] _UpdateColumns = new string[]
                         {
-                            JW_Group.TableName+"_"+JW_Group.CName_Price,
-                            JW_Group.TableName+"_"+JW_Group.CName_PlanID,
-                            JW_Group.TableName+"_"+JW_Group.CName_PlanUuid,
-                            JW_Group.TableName+"_"+JW_Group.CName_ModifyTime
+                            JW_Group.Price,
+                            JW_Group.LastUpdateTime
                         };
-                string ValidColumn = JW_Group.TableName + "_" + JW_Group.CName_Price;
+                string ValidColumn = JW_Group.TableName + "_" + JW_Group.Price;
                 #endregion
 
                 #region 构建索引
@@ -1059,10 +1014,10 @@ namespace Editor.BLL.EditorDB
                     {
                         return;
                     }
-                    SqlWhere _SqlWhere = groupDal.GetWhereContain(_Model => _Model.Uuid, _UuidSplit);
+                    List<SqlWhere> _SqlWhere = new List<SqlWhere> { groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, _UuidSplit) };
                     DbCommand selectCmd = groupDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null, _SelectColumns);
                     // One command per chunk, reused per row with only the Uuid condition changing.
-                    DbCommand cmdUpdate = groupDal.GetUpdateCommand(aData,_UpdateTime,_UpdateColumns);
+                    object[] _UpdateValues = { aData,_UpdateTime };
                     using (DbDataReader _Reader = groupDal.ExecuteReader(selectCmd))
                     {
                         if (_Reader != null)
@@ -1088,9 +1043,8 @@ namespace Editor.BLL.EditorDB
                                     _PlanUuid = (long)obj3;
                                 }
                                 #endregion
-                                cmdUpdate = groupDal.AddParameters(cmdUpdate,
-                                    new SqlWhere() { ColumnName = groupDal.GetColumnName(_Model => _Model.Uuid), Comparison = ESqlComparison.Equal, Values = _Uuid });
-                                int _LineNo = groupDal.ExecuteNonQuery(cmdUpdate);
+                                int _LineNo = UpdateValues(_UpdateColumns, _UpdateValues, groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _Uuid), _DBHelper.Conn);
+                                Update(_DBHelper.Conn, _Uuid, EditedTag((ETagType)MyConvert.ToInt(_Reader[JW_Group.Tag])), JW_Group.Tag);
                                 // A negative count stops this chunk and makes the whole batch roll
                                 // back after the loop.
                                 if (_LineNo < 0)
@@ -1099,22 +1053,14 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 }
                                 #region 插入修改日志
-                                _TreeStatus.SetRowStatusUpdate(
-                                                             _LineNo,
-                                                             JW_Group.TableName,
-                                                             _Uuid,
-                                                             EnumTreeStatusReason.Edited,
-                                                             "",
-                                                             "",
-                                                             _PlanId,
-                                                             _PlanUuid);
+                                _TreeStatus.Add(EDataType.Group, _PlanUuid);
                                 #endregion
                             }
                         }
                     }
                     //微任务结束 增加已完成数量
                     Interlocked.Add(ref _TaskCurrentCount, _UuidSplit.Count);
-                    aComm.ReportProgress((int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
                 #endregion
                 #region 提交数据
@@ -1133,7 +1079,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

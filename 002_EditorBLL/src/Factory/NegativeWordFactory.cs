@@ -1,4 +1,5 @@
 using System;
+using System.Data.Common;
 using Editor.Domain.Common;
 
 namespace Editor.BLL.Factory
@@ -22,6 +23,12 @@ namespace Editor.BLL.Factory
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
+        }
+            /// <summary>
+        /// 保存编辑中新建的否词。否词按ID直接读写账户的否词库 JW_NegativeWord，本类不缓存未保存的词，提交前无词待存
+        /// </summary>
+        public static void SaveNewWord(DBKey aKey, DbConnection aConn)
+        {
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Data.Common;
 using Editor.DalInterface.Basic;
 
 namespace Editor.DalInterface.EditorDB
@@ -7,5 +9,14 @@ namespace Editor.DalInterface.EditorDB
     /// </summary>
     public interface IGroup : IBasic
     {
+        /// <summary>
+        /// 按UUID还原默认标签（参数 UUID 由调用方按行设置）
+        /// </summary>
+        DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID);
+
+        /// <summary>
+        /// 这些单元中标签为修改且各备份列未变的行：标签改为无修改
+        /// </summary>
+        DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs);
     }
 }

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Pro.Common;
+using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
+
+namespace Editor.BLL.EditorDB
+{
+    /// <summary>
+    /// 单元表：批量编辑（BGroup.5 至 BGroup.17）所用的按 UUID 读写
+    /// </summary>
+    public partial class BGroup
+    {
+        /// <summary>
+        /// 在给定连接上按UUID列表查询
+        /// </summary>
+        public static List<MGroup> GetListFull(DbConnection aConn, List<long> aUUIDs, params SqlColumn[] aColumns)
+        {
+            List<SqlWhere> _Wheres = new List<SqlWhere> { groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aUUIDs) };
+            return GetList(aConn, _Wheres, null, null, aColumns) ?? new List<MGroup>();
+        }
+
+        /// <summary>
+        /// 单元表的列
+        /// </summary>
+        public static SqlColumn[] GroupColumns(params string[] aNames)
+        {
+            return aNames.Select(aName => new SqlColumn { ColumnName = aName, TableName = JW_Group.TableName }).ToArray();
+        }
+
+        /// <summary>
+        /// 按条件把各列改为给定的值（列与值一一对应），返回影响行数
+        /// </summary>
+        public static int UpdateValues(string[] aColumns, object[] aValues, SqlWhere aWhere, DbConnection aConn)
+        {
+            DbCommand _Comm = groupDal.GetUpdateCommand(aConn, new List<SqlWhere> { aWhere }, aColumns);
+            for (int i = 0; i < aColumns.Length; i++)
+            {
+                groupDal.SetParameter(_Comm, aColumns[i], aValues[i]);
+            }
+            return groupDal.ExecuteNonQuery(_Comm);
+        }
+
+        /// <summary>
+        /// 按UUID修改一行的指定字段，返回影响行数
+        /// </summary>
+        public static int UpdateByColumns(DbConnection aConn, MGroup aItem, params string[] aColumns)
+        {
+            List<SqlWhere> _Wheres = new List<SqlWhere> { groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, aItem.UUID) };
+            return Update(aConn, _Wheres, new List<MGroup> { aItem }, aColumns);
+        }
+
+        /// <summary>
+        /// 否词ID列表存为 json 数组，空列表存空串
+        /// </summary>
+        public static string NegativeText(List<long> aIds)
+        {
+            return aIds == null || aIds.Count == 0 ? "" : JsonHelper.SerializeObject(aIds);
+        }
+
+        /// <summary>
+        /// 编辑后的标识：新增的行仍为新增，其它行为修改
+        /// </summary>
+        public static ETagType EditedTag(ETagType aTag)
+        {
+            return aTag == ETagType.Add ? ETagType.Add : ETagType.Update;
+        }
+    }
+}

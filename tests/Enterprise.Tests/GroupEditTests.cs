@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The group edits of BGroup as the editor's screens call them, over an account database in a temp folder.
+    /// Shares the static database paths and factory callbacks with EditorDbTests, so it runs in the same collection.
+    /// </summary>
+    [Collection("EditorDb")]
+    public class GroupEditTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "groupedit-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
+        private readonly DbConnection _Conn;
+        private readonly List<Tuple<EDataType, long>> _TreeStatus = new List<Tuple<EDataType, long>>();
+
+        public GroupEditTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            TreeEditStatusFactory.TreeEditStatusFun = (aKey, aType, aParent) => { lock (this._TreeStatus) { this._TreeStatus.Add(Tuple.Create(aType, aParent)); } };
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 101, Name = "plan" }, new MPlan() { UUID = 2, ID = 102, Name = "plan2" } });
+            BGroup.Insert(this._Conn, new List<MGroup>()
+            {
+                new MGroup() { UUID = 10, ID = 1010, PlanUUID = 1, PlanID = 101, Name = "g10", Repeat = "g10", Tag = ETagType.Default },
+                new MGroup() { UUID = 11, ID = 1011, PlanUUID = 1, PlanID = 101, Name = "g11", Repeat = "g11", Tag = ETagType.Default },
+                new MGroup() { UUID = 12, PlanUUID = 1, Name = "g12", Repeat = "g12", Tag = ETagType.Add },
+            });
+        }
+
+        public void Dispose()
+        {
+            TreeEditStatusFactory.TreeEditStatusFun = null;
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            Directory.Delete(this._Dir, true);
+        }
+
+        private TaskCommand Task()
+        {
+            return new TaskCommand() { Key = this._Key };
+        }
+
+        private MGroup Row(long aUUID)
+        {
+            return BGroup.GetByIndex(this._Conn, aUUID);
+        }
+
+        [Fact]
+        public void EditNamePriceNegative_WriteRowsMarkThemModifiedAndTellTheTree()
+        {
+            Assert.True(BGroup.EditName(this.Task(), this._Key, new List<long>() { 10, 12 }, "Same"));
+            Assert.True(BGroup.EditPrice(this.Task(), this._Key, new List<long>() { 10 }, 1.5));
+            Assert.True(BGroup.EditNegativeWord(this.Task(), this._Key, new List<long>() { 11 }, new NegativeWordModel() { ReplaceNegative = new List<long>() { 7, 8 }, ReplaceExactNegative = new List<long>() { 9 } }));
+
+            MGroup _G10 = this.Row(10), _G11 = this.Row(11), _G12 = this.Row(12);
+            Assert.Equal("Same", _G10.Name);
+            Assert.Equal(1.5, _G10.Price);
+            Assert.Equal(ETagType.Update, _G10.Tag);
+            Assert.Equal(ETagType.Add, _G12.Tag);
+            Assert.Equal("[7,8]", _G11.Negative);
+            Assert.Equal(2, _G11.NegativeCount);
+            Assert.Equal(1, _G11.ExactNegativeCount);
+            Assert.Equal(ETagType.Update, _G11.Tag);
+            // Both renamed groups now share a name in plan 1: the repeat check marks them, the untouched one not.
+            Assert.Equal(1, _G10.RepeatStatus);
+            Assert.Equal(1, _G12.RepeatStatus);
+            Assert.Equal(0, _G11.RepeatStatus);
+            Assert.Contains(Tuple.Create(EDataType.Group, 1L), this._TreeStatus);
+        }
+    }
+}
