@@ -32,12 +32,14 @@ namespace Enterprise.Tests
             this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             TreeEditStatusFactory.TreeEditStatusFun = (aKey, aType, aParent) => { lock (this._TreeStatus) { this._TreeStatus.Add(Tuple.Create(aType, aParent)); } };
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 101, Name = "plan" }, new MPlan() { UUID = 2, ID = 102, Name = "plan2" } });
-            BGroup.Insert(this._Conn, new List<MGroup>()
+            List<MGroup> _Groups = new List<MGroup>()
             {
                 new MGroup() { UUID = 10, ID = 1010, PlanUUID = 1, PlanID = 101, Name = "g10", Repeat = "g10", Tag = ETagType.Default },
                 new MGroup() { UUID = 11, ID = 1011, PlanUUID = 1, PlanID = 101, Name = "g11", Repeat = "g11", Tag = ETagType.Default },
                 new MGroup() { UUID = 12, PlanUUID = 1, Name = "g12", Repeat = "g12", Tag = ETagType.Add },
-            });
+            };
+            _Groups.ForEach(BGroup.UpdateBak);
+            BGroup.Insert(this._Conn, _Groups);
         }
 
         public void Dispose()
@@ -78,6 +80,47 @@ namespace Enterprise.Tests
             Assert.Equal(1, _G12.RepeatStatus);
             Assert.Equal(0, _G11.RepeatStatus);
             Assert.Contains(Tuple.Create(EDataType.Group, 1L), this._TreeStatus);
+        }
+            [Fact]
+        public void PauseAddDeleteRestore_SetTagsAndTellGridAndTree()
+        {
+            List<long> _GridAdded = new List<long>(), _GridDeleted = new List<long>();
+            GridIndexFactory.GridAddFun = (aKey, aItem) => _GridAdded.Add(aItem.Index);
+            GridIndexFactory.GridDeleteFun = (aKey, aItem) => _GridDeleted.Add(aItem.Index);
+            try
+            {
+                Assert.True(BGroup.EditPause(this.Task(), this._Key, new List<long>() { 10, 12 }, EPause.pause));
+                Assert.Equal(EPause.pause, this.Row(10).Pause);
+                Assert.Equal(ETagType.Update, this.Row(10).Tag);
+                Assert.Equal(ETagType.Add, this.Row(12).Tag);
+                Assert.True(BGroup.EditPause(this.Task(), this._Key, new List<long>() { 10 }, EPause.enable));
+                Assert.Equal(EPause.enable, this.Row(10).Pause);
+
+                List<long> _Added;
+                Assert.True(BGroup.Add(this.Task(), this._Key, new List<long>() { 1, 2 }, new MGroup() { Name = "new", Price = 2 }, out _Added));
+                Assert.Equal(2, _Added.Distinct().Count());
+                MGroup _New = this.Row(_Added[1]);
+                Assert.Equal(ETagType.Add, _New.Tag);
+                Assert.Equal("new", _New.Name);
+                Assert.Equal(new[] { 1L, 2L }, _Added.Select(aUuid => this.Row(aUuid).PlanUUID).OrderBy(aPlan => aPlan));
+                Assert.Equal(_Added, _GridAdded);
+
+                // A downloaded group is only marked deleted; a new one is removed at once. Both leave the grid.
+                Assert.True(BGroup.Delete(this.Task(), this._Key, new List<long>() { 11, _Added[0] }));
+                Assert.Equal(ETagType.Delete, this.Row(11).Tag);
+                Assert.Null(this.Row(_Added[0]));
+                Assert.Equal(new[] { 11L, _Added[0] }.OrderBy(a => a), _GridDeleted.OrderBy(a => a));
+
+                // Restoring the deleted group brings it back unmodified, into the grid again.
+                Assert.True(BGroup.Restore(this.Task(), this._Key, new List<long>() { 11 }));
+                Assert.Equal(ETagType.Default, this.Row(11).Tag);
+                Assert.Contains(11L, _GridAdded);
+            }
+            finally
+            {
+                GridIndexFactory.GridAddFun = null;
+                GridIndexFactory.GridDeleteFun = null;
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Bootstrap2;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading.Tasks;
@@ -185,7 +186,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     // Clearing the flag also stops any other RestoreTasks call that shares this
                     // scope.
                     _TaskResult = false;

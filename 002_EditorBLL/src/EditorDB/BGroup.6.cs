@@ -1,6 +1,7 @@
 using Editor.DalInterface.EditorDB;
 using Pro.Common;
 using System;
+using Bootstrap2;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -43,13 +44,13 @@ namespace Editor.BLL.EditorDB
                 // The backup columns must be read here because the non-delete branch rebuilds
                 // name, pause and negative counts only from them.
                 SqlColumn[] _SelectColumns = { 
-                new SqlColumn{ColumnName = JW_Group._UUID, TableName = JW_Group.TableName}, 
-                new SqlColumn{ColumnName = JW_Group._PLANUUID, TableName = JW_Group.TableName}, 
-                new SqlColumn{ColumnName = JW_Group._TAG, TableName = JW_Group.TableName},
-                new SqlColumn{ColumnName = JW_Group._NAMEBAK, TableName = JW_Group.TableName},
-                new SqlColumn{ColumnName = JW_Group._PAUSEBAK, TableName = JW_Group.TableName},
-                new SqlColumn{ColumnName = JW_Group._NEGATIVEBAK, TableName = JW_Group.TableName},
-                new SqlColumn{ColumnName = JW_Group._EXACTNEGATIVEBAK, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.UUID, TableName = JW_Group.TableName}, 
+                new SqlColumn{ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName}, 
+                new SqlColumn{ColumnName = JW_Group.Tag, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.NameBak, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.PauseBak, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.NegativeBak, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.ExactNegativeBak, TableName = JW_Group.TableName},
                     
                 };
 
@@ -58,7 +59,7 @@ namespace Editor.BLL.EditorDB
                 var _Dic = new ConcurrentDictionary<long, long>(); //用于判断否定词问题
 
                 var _Where = new List<SqlWhere>();
-                var _WhereEdit = groupDal.GetWhereEqual(ESqlConnectionSign._And, JW_Group._PLANUUID, aUuid);
+                var _WhereEdit = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, aUuid);
                 _Where.Add(_WhereEdit);
                 var _SelectCmd = groupDal.GetSelectCommand(aConn, _Where, null, null, _SelectColumns);
                 // The restore and delete commands are built once with placeholder arguments. Each
@@ -93,19 +94,21 @@ namespace Editor.BLL.EditorDB
                                 // Child records are re-parented in the grid index before the group
                                 // row itself is deleted. All eleven child kinds run at once and
                                 // are independent of each other.
+                                GroupRestoreItem _Item = NewRestoreItem(aComm, aConn, aKey, aGridAgent, aTreeStatus, _Model.UUID);
                                 Parallel.Invoke(
-                                    () => RestoreKeywordParent(aGridAgent, _Model.UUID),
-                                    () => RestoreIdeaParent(aGridAgent, _Model.UUID),
-                                    () => RestorePhoneParent(aGridAgent, _Model.UUID),
-                                    () => RestoreWindowsParent(aGridAgent, _Model.UUID),
-                                    () => RestoreGuidesParent(aGridAgent, _Model.UUID),
-                                    () => RestoreListsParent(aGridAgent, _Model.UUID),
-                                    () => RestoreLinksParent(aGridAgent, _Model.UUID),
-                                    () => RestorePCShortSublinksParent(aGridAgent, _Model.UUID),
-                                    () => RestoreMobileShortSublinksParent(aGridAgent, _Model.UUID),
-                                    () => RestoreShortGuidesParent(aGridAgent, _Model.UUID),
-                                    () => RestoreSublinkParent(aGridAgent, _Model.UUID));
-                                groupDal.SetParameter(_DeleteCmd, JW_Group._UUID, _Model.UUID);
+                                    _Item.RestoreKeywordParent,
+                                    _Item.RestoreIdeaParent,
+                                    _Item.RestorePhoneParent,
+                                    _Item.RestoreWindowsParent,
+                                    _Item.RestoreGuidesParent,
+                                    _Item.RestoreListsParent,
+                                    _Item.RestoreLinksParent,
+                                    _Item.RestorePCShortSublinksParent,
+                                    _Item.RestoreMobileShortSublinksParent,
+                                    _Item.RestoreShortGuidesParent,
+                                    _Item.RestoreSublinkParent);
+                                if (!_Item.Result._TaskResult) return false;
+                                groupDal.SetParameter(_DeleteCmd, JW_Group.UUID, _Model.UUID);
                                 groupDal.ExecuteNonQuery(_DeleteCmd);
                             }
                             else
@@ -120,18 +123,20 @@ namespace Editor.BLL.EditorDB
                                 // they are.
                                 if (_aRestoreSubset) 
                                 {
+                                    GroupRestoreItem _Item = NewRestoreItem(aComm, aConn, aKey, aGridAgent, aTreeStatus, _Model.UUID);
                                     Parallel.Invoke(
-                                    () => RestoreKeywordParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestoreIdeaParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestorePhoneParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestoreWindowsParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestoreGuidesParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestoreListsParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestoreLinksParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestorePCShortSublinksParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestoreMobileShortSublinksParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestoreShortGuidesParentFromHolder(aGridAgent, _Model.UUID),
-                                    () => RestoreSublinkParentFromHolder(aGridAgent, _Model.UUID));
+                                        _Item.RestoreKeywordParentFromHolder,
+                                        _Item.RestoreIdeaParentFromHolder,
+                                        _Item.RestorePhoneParentFromHolder,
+                                        _Item.RestoreWindowsParentFromHolder,
+                                        _Item.RestoreGuidesParentFromHolder,
+                                        _Item.RestoreListsParentFromHolder,
+                                        _Item.RestoreLinksParentFromHolder,
+                                        _Item.RestorePCShortSublinksParentFromHolder,
+                                        _Item.RestoreMobileShortSublinksParentFromHolder,
+                                        _Item.RestoreShortGuidesParentFromHolder,
+                                        _Item.RestoreSublinkParentFromHolder);
+                                    if (!_Item.Result._TaskResult) return false;
                                 }
 
                                 // Counts come from the JSON id list in the backup. For example, a
@@ -140,14 +145,14 @@ namespace Editor.BLL.EditorDB
                                 int _aNegativeCount = 0;
                                 var _negative = JsonHelper.Deserialize<List<long>>(_Model.NegativeBak);
                                 if(_negative != null)  _aNegativeCount = _negative.Count;
-                                groupDal.SetParameter(_RestoreCmd, JW_Group._TOTALCOUNTNEGATIVE, _aNegativeCount);
+                                groupDal.SetParameter(_RestoreCmd, JW_Group.NegativeCount, _aNegativeCount);
 
                                 int _aExactNegativeCount = 0;
                                 var _exactNegative = JsonHelper.Deserialize<List<long>>(_Model.ExactNegativeBak);
                                 if(_exactNegative != null)  _aExactNegativeCount = _exactNegative.Count;
-                                groupDal.SetParameter(_RestoreCmd, JW_Group._TOTALCOUNTEXACTNEGATIVE, _aExactNegativeCount);
+                                groupDal.SetParameter(_RestoreCmd, JW_Group.ExactNegativeCount, _aExactNegativeCount);
 
-                                groupDal.SetParameter(_RestoreCmd, JW_Group._UUID, _Model.UUID);
+                                groupDal.SetParameter(_RestoreCmd, JW_Group.UUID, _Model.UUID);
                                 groupDal.ExecuteNonQuery(_RestoreCmd);
                             }
 
@@ -172,7 +177,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 // Every exception is logged and turned into false. The caller decides on rollback.
-                PrintH.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -201,11 +206,11 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] _SelectColumns = { 
-                    new SqlColumn { ColumnName = JW_Group._UUID, TableName = JW_Group.TableName },
-                    new SqlColumn { ColumnName = JW_Group._PLANUUID, TableName = JW_Group.TableName },
-                    new SqlColumn { ColumnName = JW_Group._TAG, TableName = JW_Group.TableName },
+                    new SqlColumn { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName },
+                    new SqlColumn { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName },
+                    new SqlColumn { ColumnName = JW_Group.Tag, TableName = JW_Group.TableName },
                 };
-                string[] _UpdateColumns = { JW_Group._ISPAUSE, JW_Group._TAG, JW_Group._UPDATETIME };
+                string[] _UpdateColumns = { JW_Group.Pause, JW_Group.Tag, JW_Group.LastUpdateTime };
 
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -227,26 +232,26 @@ namespace Editor.BLL.EditorDB
                     try
                     {
                         List<SqlWhere> _Where = new List<SqlWhere>();
-                        SqlWhere _WhereEdit = groupDal.GetWhereContain(ESqlConnectionSign._And, JW_Group._UUID, _List);
+                        SqlWhere _WhereEdit = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, _List);
                         _Where.Add(_WhereEdit);
 
-                        GetDataReader(aKey, _Where, null, null, _DataReader =>
+                        ReadRows(groupDal, _DBHelper.Conn, _Where, _DataReader =>
                         {
                             var _Model = new MGroup();
-                            _Model.UUID = _DataReader.GetInt64(_DataReader.GetOrdinal(JW_Group._UUID));
-                            _Model.PlanUUID = _DataReader.GetInt64(_DataReader.GetOrdinal(JW_Group._PLANUUID));
-                            var _Tag = _DataReader.GetInt32(_DataReader.GetOrdinal(JW_Group._TAG));
+                            _Model.UUID = MyConvert.ToLong(_DataReader[JW_Group.UUID]);
+                            _Model.PlanUUID = MyConvert.ToLong(_DataReader[JW_Group.PlanUUID]);
+                            var _Tag = MyConvert.ToInt(_DataReader[JW_Group.Tag]);
 
                             // Groups already tagged Delete are left untouched and are not counted
                             // in tree status.
                             if (_Tag == (int)ETagType.Delete)
                                 return;
 
-                            SqlWhere _UpdateWhere = new SqlWhere() { ColumnName = JW_Group._UUID, Value = _Model.UUID, ConnectionSign = ESqlConnectionSign._And, SignComparer = ESqlComparer._Equal, IsParameter = true };
+                            SqlWhere _UpdateWhere = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _Model.UUID);
 
                             // A group still tagged Add keeps that tag so it is still treated as
                             // new. Every other group becomes Edit.
-                            object[] _UpdateValues = { (int)aData, _Tag == (int)ETagType.Add ? (int)ETagType.Add : (int)ETagType.Edit, _UpdateTime };
+                            object[] _UpdateValues = { (int)aData, _Tag == (int)ETagType.Add ? (int)ETagType.Add : (int)ETagType.Update, _UpdateTime };
                             UpdateValues(_UpdateColumns, _UpdateValues, _UpdateWhere, _DBHelper.Conn);
                             
                             _TreeAgent.UpdatePause(_Model.UUID, aData);
@@ -266,10 +271,7 @@ namespace Editor.BLL.EditorDB
                     // example, 2500 ids with a TaskCount of 1000 report 0.4, 0.8 and then 1.0 in
                     // whichever order the batches finish.
                     Interlocked.Add(ref _TaskCurrentCount, _List.Count);
-                    aComm.SetProgress(_TaskCurrentCount * 1.0f / _TaskTotalCount);
-                    var _Rate = (float)_TaskCurrentCount / _TaskTotalCount;
-                    // IsRun turns false once the rate reaches 1.0.
-                    aComm.SetResult(new Result { IsAuto = false, Data = new { TotalCount = _TaskTotalCount, CurrentCount = _TaskCurrentCount, Rate = _Rate, IsRun = (_Rate < 1.0f) } });
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 // Cancelled or failed batches discard the whole transaction, and the tree
@@ -291,7 +293,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                PrintH.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -324,8 +326,8 @@ namespace Editor.BLL.EditorDB
 
                 if (aSelectedUuid == null || aSelectedUuid.Count == 0) return;
 
-                SqlColumn[] _SelectColumns = new SqlColumn[]{new SqlColumn { ColumnName = JW_Group._NEGATIVEBAK},
-                        new SqlColumn { ColumnName = JW_Group._EXACTNEGATIVEBAK}};
+                SqlColumn[] _SelectColumns = new SqlColumn[]{new SqlColumn { ColumnName = JW_Group.NegativeBak},
+                        new SqlColumn { ColumnName = JW_Group.ExactNegativeBak}};
 
                 // The first row read seeds the result. Each later row intersects with it, so only
                 // ids present in every selected group survive. For example, [1,2,3] and [2,3,4]
@@ -336,13 +338,13 @@ namespace Editor.BLL.EditorDB
                 foreach (var aList in TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount))
                 {
                     var _Where = new List<SqlWhere>();
-                    var _WhereEdit = groupDal.GetWhereContain(ESqlConnectionSign._And, JW_Group._UUID, aList);
+                    var _WhereEdit = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aList);
                     _Where.Add(_WhereEdit);
 
-                    GetDataReader(aKey, _Where, null, null, _DataReader =>
+                    ReadRows(groupDal, new DBHelper(aKey).Conn, _Where, _DataReader =>
                     {
-                        var _aNegativeBak = _DataReader.GetStringNull(_DataReader.GetOrdinal(JW_Group._NEGATIVEBAK));
-                        var _aExactNegativeBak = _DataReader.GetStringNull(_DataReader.GetOrdinal(JW_Group._EXACTNEGATIVEBAK));
+                        var _aNegativeBak = MyConvert.ToStr(_DataReader[JW_Group.NegativeBak]);
+                        var _aExactNegativeBak = MyConvert.ToStr(_DataReader[JW_Group.ExactNegativeBak]);
 
                         var _NegativeList = JsonHelper.Deserialize<List<long>>(_aNegativeBak);
                         var _ExactNegativeList = JsonHelper.Deserialize<List<long>>(_aExactNegativeBak);
@@ -383,7 +385,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                PrintH.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -408,16 +410,18 @@ namespace Editor.BLL.EditorDB
 
                 if (aSelectedUuid == null || aSelectedUuid.Count == 0) return;
 
-                SqlColumn[] _SelectColumns = _SelectColumns = new SqlColumn[]{new SqlColumn { ColumnName = JW_Grid._IMAGEUUID }};
+                SqlColumn[] _SelectColumns = new SqlColumn[]{new SqlColumn { ColumnName = "GID" }};
 
                 var _First = true;
 
                 // Batches here use a fixed size of 10000 ids instead of EditorConfig.TaskCount.
                 foreach (var aList in TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, 10000))
                 {
-                    GetImageDataReader(aKey,aList, null, null, _DataReader =>
+                    GetImageDataReader(aKey,aList, null, null, _Reader =>
                     {
-                        var _ImageUUID = _DataReader.GetInt64(_DataReader.GetOrdinal(JW_Grid._IMAGEUUID));
+                      while (_Reader.Read())
+                      {
+                        var _ImageUUID = MyConvert.ToLong(_Reader[_SelectColumns[0].ColumnName]);
 
                         if (_First){
                             _aImages.Add(_ImageUUID);
@@ -430,7 +434,7 @@ namespace Editor.BLL.EditorDB
 
                             _aImages = _aImages.Intersect(_Image).ToList();
                         }
-
+                      }
                     }, _SelectColumns);
 
                     // Reading stops once the running result is empty.
@@ -442,7 +446,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                PrintH.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -477,8 +481,8 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] _ParentSelectColumns = { 
-                    new SqlColumn { ColumnName = JW_Plan._UUID, TableName = JW_Plan.TableName }, 
-                    new SqlColumn { ColumnName = JW_Plan._TAG, TableName = JW_Plan.TableName } };
+                    new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName }, 
+                    new SqlColumn { ColumnName = JW_Plan.Tag, TableName = JW_Plan.TableName } };
 
                 // Plans that received a group are used later for the duplicate check.
                 var _ParentDic = new ConcurrentDictionary<long, long>();
@@ -501,19 +505,19 @@ namespace Editor.BLL.EditorDB
                     {
                         // Each parent UUID in the batch is read from the plan table. Only plans
                         // that exist produce a row and therefore a new group.
-                        GetDataReader(aKey, _List, _ParentSelectColumns, null, null, _DataReader =>
+                        ReadRows(DalFactory.EditorDB.Plan, _DBHelper.Conn, new List<SqlWhere> { DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, _List) }, _DataReader =>
                         {
-                            var _PlanUUID = _DataReader.GetInt64(_DataReader.GetOrdinal(JW_Plan._UUID));
+                            var _PlanUUID = MyConvert.ToLong(_DataReader[JW_Plan.UUID]);
 
-                            var _Group = aData;
+                            var _Group = JsonHelper.Deserialize<MGroup>(JsonHelper.SerializeObject(aData));
                             _Group.PlanUUID = _PlanUUID;
 
                             // The row is uploaded first, then the group is added to the grid
                             // index, the tree and the plan's edit status.
                             Upload(aComm, _Group, EDataType.Group, aKey, _DBHelper, _GridAgent);
 
-                            _GridAgent.Add(EDataType.Group, _Group.UUID);
-                            _TreeAgent.Add(EDataType.Group, _Group.UUID, _PlanUUID, _Group.IsPause == EPause.Yes, _Group.Name);
+                            _GridAgent.Add(EDataType.Group, _PlanUUID, _Group.UUID);
+                            _TreeAgent.Add(EDataType.Group, _PlanUUID, _Group.UUID, _Group.ID, _Group.Name, _Group.Pause);
                             _TreeStatus.Add(EDataType.Group, _PlanUUID);
 
                             _ParentDic[_PlanUUID] = _PlanUUID;
@@ -523,19 +527,17 @@ namespace Editor.BLL.EditorDB
                             {
                                 _AddUuids.Add(_Group.UUID);
                             }
-                        });
+                        }, _ParentSelectColumns);
                     }
                     catch (Exception ex)
                     {
-                        PrintH.Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                         return;
                     }
 
                     Interlocked.Add(ref _TaskCurrentCount, _List.Count);
-                    aComm.SetProgress(_TaskCurrentCount * 1.0f / _TaskTotalCount);
-                    var _Rate = (float)_TaskCurrentCount / _TaskTotalCount;
-                    aComm.SetResult(new Result { IsAuto = false, Data = new { TotalCount = _TaskTotalCount, CurrentCount = _TaskCurrentCount, Rate = _Rate, IsRun = (_Rate < 1.0f) } });
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 // The duplicate check runs before the cancel test, inside the still-open
@@ -571,7 +573,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                PrintH.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -609,13 +611,16 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] _SelectColumns = { 
-                new SqlColumn{ColumnName = JW_Group._UUID, TableName = JW_Group.TableName}, 
-                new SqlColumn{ColumnName = JW_Group._PLANUUID, TableName = JW_Group.TableName}, 
-                new SqlColumn{ColumnName = JW_Group._TAG, TableName = JW_Group.TableName},
-                new SqlColumn{ColumnName = JW_Group._NAMEBAK, TableName = JW_Group.TableName},
-                new SqlColumn{ColumnName = JW_Group._PAUSEBAK, TableName = JW_Group.TableName},
-                new SqlColumn{ColumnName = JW_Group._NEGATIVEBAK, TableName = JW_Group.TableName},
-                new SqlColumn{ColumnName = JW_Group._EXACTNEGATIVEBAK, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.UUID, TableName = JW_Group.TableName}, 
+                new SqlColumn{ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName}, 
+                new SqlColumn{ColumnName = JW_Group.Tag, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.NameBak, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.PauseBak, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.NegativeBak, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.ExactNegativeBak, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.ID, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.Name, TableName = JW_Group.TableName},
+                new SqlColumn{ColumnName = JW_Group.Pause, TableName = JW_Group.TableName},
                 };
 
 
@@ -647,24 +652,17 @@ namespace Editor.BLL.EditorDB
                         #endregion
 
                         var where = new List<SqlWhere>();
-                        where.Add(new SqlWhere
-                        {
-                            ColumnName = JW_Group._UUID,
-                            Value = _List,
-                            SignComparer = ESqlComparer._Contain,
-                            ConnectionSign = ESqlConnectionSign._And,
-                            IsParameter = true
-                        });
-                        GetDataReader(aKey, where, null, null, _DataReader =>
+                        where.Add(groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, _List));
+                        ReadRows(groupDal, _DBHelper.Conn, where, _DataReader =>
                         {
                             var _UpdateTime = DateTime.Now;
 
-                            var _Tag = _DataReader.GetInt32(_DataReader.GetOrdinal(JW_Group._TAG));
+                            var _Tag = MyConvert.ToInt(_DataReader[JW_Group.Tag]);
 
-                            var _UUID = _DataReader.GetInt64(_DataReader.GetOrdinal(JW_Group._UUID));
-                            var _PlanUUID = _DataReader.GetInt64(_DataReader.GetOrdinal(JW_Group._PLANUUID));
-                            var _NameBak = _DataReader.GetStringNull(_DataReader.GetOrdinal(JW_Group._NAMEBAK));
-                            var _IsPauseBak = _DataReader.GetInt32(_DataReader.GetOrdinal(JW_Group._PAUSEBAK));
+                            var _UUID = MyConvert.ToLong(_DataReader[JW_Group.UUID]);
+                            var _PlanUUID = MyConvert.ToLong(_DataReader[JW_Group.PlanUUID]);
+                            var _NameBak = MyConvert.ToStr(_DataReader[JW_Group.NameBak]);
+                            var _IsPauseBak = MyConvert.ToInt(_DataReader[JW_Group.PauseBak]);
 
                             // A deleted group only gets its tag changed, to Add, and is put back
                             // in the grid index and the tree. Its other columns are left as they
@@ -673,15 +671,16 @@ namespace Editor.BLL.EditorDB
                             {
                                 #region 恢复
 
-                                //原对象是删除，则只改变Tag
-                                SqlWhere _UpdateWhere = new SqlWhere() { ColumnName = JW_Group._UUID, Value = _UUID, ConnectionSign = ESqlConnectionSign._And, SignComparer = ESqlComparer._Equal, IsParameter = true };
+                                //原对象是删除，则只改变Tag：仍与备份相同的行回到默认标签，其它为修改
+                                SqlWhere _UpdateWhere = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _UUID);
 
-                                string[] _UpdateColumns = { JW_Group._TAG, JW_Group._UPDATETIME };
-                                object[] _UpdateValues = { (int)ETagType.Add, _UpdateTime };
+                                string[] _UpdateColumns = { JW_Group.Tag, JW_Group.LastUpdateTime };
+                                object[] _UpdateValues = { (int)ETagType.Update, _UpdateTime };
                                 UpdateValues(_UpdateColumns, _UpdateValues, _UpdateWhere, _DBHelper.Conn);
+                                groupDal.ExecuteNonQuery(groupDal.GetDefaultTagCommand(_DBHelper.Conn, _UUID));
 
-                                _GridAgent.Cancel_Delete(EDataType.Group, _UUID, _UpdateTime);
-                                _TreeAgent.Add(EDataType.Group, _UUID, _PlanUUID);
+                                _GridAgent.Add(EDataType.Group, _PlanUUID, _UUID);
+                                _TreeAgent.Add(EDataType.Group, _PlanUUID, _UUID, MyConvert.ToLong(_DataReader[JW_Group.ID]), MyConvert.ToStr(_DataReader[JW_Group.Name]), (EPause)MyConvert.ToInt(_DataReader[JW_Group.Pause]));
                                 #endregion
                             }
                             else
@@ -689,11 +688,11 @@ namespace Editor.BLL.EditorDB
                                 #region 非批量恢复
                                 //非删除对象在恢复时必须把备份值挨个恢复出来
 
-                                string[] _UpdateColumns = { JW_Group._NAME, JW_Group._ISPAUSE, JW_Group._UPDATETIME };
+                                string[] _UpdateColumns = { JW_Group.Name, JW_Group.Pause, JW_Group.LastUpdateTime };
                                 // The pause backup is written back as a raw int and cast to EPause
                                 // for the tree, so both hold the same value.
                                 object[] _UpdateValues = { _NameBak, _IsPauseBak, _UpdateTime };
-                                SqlWhere _UpdateWhere = new SqlWhere() { ColumnName = JW_Group._UUID, Value = _UUID, ConnectionSign = ESqlConnectionSign._And, SignComparer = ESqlComparer._Equal, IsParameter = true };
+                                SqlWhere _UpdateWhere = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _UUID);
                                 UpdateValues(_UpdateColumns, _UpdateValues, _UpdateWhere, _DBHelper.Conn);
                                 _TreeAgent.UpdateName(_UUID, _NameBak);
                                 _TreeAgent.UpdatePause(_UUID, (EPause)_IsPauseBak);
@@ -703,18 +702,20 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // Children come back from the holder only for a subset
                                     // restore, as in ApplyGroupRestore.
+                                    GroupRestoreItem _Item = NewRestoreItem(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, _UUID);
                                     Parallel.Invoke(
-                                    () => RestoreKeywordParentFromHolder(_GridAgent, _UUID),
-                                    () => RestoreIdeaParentFromHolder(_GridAgent, _UUID),
-                                    () => RestorePhoneParentFromHolder(_GridAgent, _UUID),
-                                    () => RestoreWindowsParentFromHolder(_GridAgent, _UUID),
-                                    () => RestoreGuidesParentFromHolder(_GridAgent, _UUID),
-                                    () => RestoreListsParentFromHolder(_GridAgent, _UUID),
-                                    () => RestoreLinksParentFromHolder(_GridAgent, _UUID),
-                                    () => RestorePCShortSublinksParentFromHolder(_GridAgent, _UUID),
-                                    () => RestoreMobileShortSublinksParentFromHolder(_GridAgent, _UUID),
-                                    () => RestoreShortGuidesParentFromHolder(_GridAgent, _UUID),
-                                    () => RestoreSublinkParentFromHolder(_GridAgent, _UUID));
+                                        _Item.RestoreKeywordParentFromHolder,
+                                        _Item.RestoreIdeaParentFromHolder,
+                                        _Item.RestorePhoneParentFromHolder,
+                                        _Item.RestoreWindowsParentFromHolder,
+                                        _Item.RestoreGuidesParentFromHolder,
+                                        _Item.RestoreListsParentFromHolder,
+                                        _Item.RestoreLinksParentFromHolder,
+                                        _Item.RestorePCShortSublinksParentFromHolder,
+                                        _Item.RestoreMobileShortSublinksParentFromHolder,
+                                        _Item.RestoreShortGuidesParentFromHolder,
+                                        _Item.RestoreSublinkParentFromHolder);
+                                    if (!_Item.Result._TaskResult) _TaskResult = false;
                                 }
                                 #endregion
                             }
@@ -728,15 +729,13 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        PrintH.Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                         return;
                     }
 
                     Interlocked.Add(ref _TaskCurrentCount, _List.Count);
-                    aComm.SetProgress(_TaskCurrentCount * 1.0f / _TaskTotalCount);
-                    var _Rate = (float)_TaskCurrentCount / _TaskTotalCount;
-                    aComm.SetResult(new Result { IsAuto = false, Data = new { TotalCount = _TaskTotalCount, CurrentCount = _TaskCurrentCount, Rate = _Rate, IsRun = (_Rate < 1.0f) } });
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 //处理否定词
@@ -766,7 +765,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                PrintH.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -798,12 +797,12 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] _SelectColumns = {
-                    new SqlColumn{ColumnName = JW_Group._UUID, TableName = JW_Group.TableName},
-                    new SqlColumn{ColumnName = JW_Group._PLANUUID, TableName = JW_Group.TableName},
-                    new SqlColumn{ColumnName = JW_Group._TAG, TableName = JW_Group.TableName}
+                    new SqlColumn{ColumnName = JW_Group.UUID, TableName = JW_Group.TableName},
+                    new SqlColumn{ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName},
+                    new SqlColumn{ColumnName = JW_Group.Tag, TableName = JW_Group.TableName}
                 };
 
-                string[] _UpdateColumns = { JW_Group._TAG, JW_Group._UPDATETIME };
+                string[] _UpdateColumns = { JW_Group.Tag, JW_Group.LastUpdateTime };
 
                 var _ParentDic = new ConcurrentDictionary<long, long>(); //用于判断否定词问题
 
@@ -828,10 +827,10 @@ namespace Editor.BLL.EditorDB
 
                         #endregion
 
-                        SqlWhere _EditWhere = groupDal.GetWhereContain(ESqlConnectionSign._And, JW_Group._UUID, _List);                               //必须接收一个返回值，因为Connectionsign必须为And
+                        SqlWhere _EditWhere = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, _List);                               //必须接收一个返回值，因为Connectionsign必须为And
                         var _Where = new List<SqlWhere> { _EditWhere };
 
-                        GetDataReader(aKey, _Where, null, null, _DataReader =>
+                        ReadRows(groupDal, _DBHelper.Conn, _Where, _DataReader =>
                         {
                             #region 检验
 
@@ -845,11 +844,11 @@ namespace Editor.BLL.EditorDB
 
                             #endregion
 
-                            var _UUID = _DataReader.GetInt64(_DataReader.GetOrdinal(JW_Group._UUID));
-                            var _PlanUUID = _DataReader.GetInt64(_DataReader.GetOrdinal(JW_Group._PLANUUID));
-                            var _Tag = _DataReader.GetInt32(_DataReader.GetOrdinal(JW_Group._TAG));
+                            var _UUID = MyConvert.ToLong(_DataReader[JW_Group.UUID]);
+                            var _PlanUUID = MyConvert.ToLong(_DataReader[JW_Group.PlanUUID]);
+                            var _Tag = MyConvert.ToInt(_DataReader[JW_Group.Tag]);
 
-                            SqlWhere _UpdateWhere = new SqlWhere() { ColumnName = JW_Group._UUID, Value = _UUID, ConnectionSign = ESqlConnectionSign._And, SignComparer = ESqlComparer._Equal, IsParameter = true };
+                            SqlWhere _UpdateWhere = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _UUID);
 
                             // A group tagged Add has nothing to keep a deleted state for. Its
                             // children are re-parented in the grid index and the row is removed.
@@ -858,23 +857,25 @@ namespace Editor.BLL.EditorDB
                                 _GridAgent.Delete(EDataType.Group, _UUID);
                                 _TreeAgent.Remove(_UUID);
 
+                                GroupRestoreItem _Item = NewRestoreItem(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, _UUID);
                                 Parallel.Invoke(
-                                    () => RestoreKeywordParent(_GridAgent, _UUID),
-                                    () => RestoreIdeaParent(_GridAgent, _UUID),
-                                    () => RestorePhoneParent(_GridAgent, _UUID),
-                                    () => RestoreWindowsParent(_GridAgent, _UUID),
-                                    () => RestoreGuidesParent(_GridAgent, _UUID),
-                                    () => RestoreListsParent(_GridAgent, _UUID),
-                                    () => RestoreLinksParent(_GridAgent, _UUID),
-                                    () => RestorePCShortSublinksParent(_GridAgent, _UUID),
-                                    () => RestoreMobileShortSublinksParent(_GridAgent, _UUID),
-                                    () => RestoreShortGuidesParent(_GridAgent, _UUID),
-                                    () => RestoreSublinkParent(_GridAgent, _UUID));
+                                    _Item.RestoreKeywordParent,
+                                    _Item.RestoreIdeaParent,
+                                    _Item.RestorePhoneParent,
+                                    _Item.RestoreWindowsParent,
+                                    _Item.RestoreGuidesParent,
+                                    _Item.RestoreListsParent,
+                                    _Item.RestoreLinksParent,
+                                    _Item.RestorePCShortSublinksParent,
+                                    _Item.RestoreMobileShortSublinksParent,
+                                    _Item.RestoreShortGuidesParent,
+                                    _Item.RestoreSublinkParent);
+                                if (!_Item.Result._TaskResult) _TaskResult = false;
 
                                 // A fresh delete command is built per row because rows from
                                 // parallel batches can reach here at the same time.
                                 var _DeleteCmd = groupDal.GetDeleteCommand(_DBHelper.Conn, 0L);
-                                groupDal.SetParameter(_DeleteCmd, JW_Group._UUID, _UUID);
+                                groupDal.SetParameter(_DeleteCmd, JW_Group.UUID, _UUID);
                                 groupDal.ExecuteNonQuery(_DeleteCmd);
                             }
                             else
@@ -892,15 +893,13 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        PrintH.Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                         return;
                     }
 
                     Interlocked.Add(ref _TaskCurrentCount, _List.Count);
-                    aComm.SetProgress(_TaskCurrentCount * 1.0f / _TaskTotalCount);
-                    var _Rate = (float)_TaskCurrentCount / _TaskTotalCount;
-                    aComm.SetResult(new Result { IsAuto = false, Data = new { TotalCount = _TaskTotalCount, CurrentCount = _TaskCurrentCount, Rate = _Rate, IsRun = (_Rate < 1.0f) } });
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 //处理否定词
@@ -929,7 +928,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                PrintH.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

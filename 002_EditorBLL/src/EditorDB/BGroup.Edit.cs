@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using Editor.BLL.Factory;
+using Editor.DalInterface.Basic;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Pro.Common;
@@ -23,6 +25,41 @@ namespace Editor.BLL.EditorDB
         {
             List<SqlWhere> _Wheres = new List<SqlWhere> { groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aUUIDs) };
             return GetList(aConn, _Wheres, null, null, aColumns) ?? new List<MGroup>();
+        }
+
+        /// <summary>
+        /// 逐行读取查询结果（异常交给调用方）
+        /// </summary>
+        public static void ReadRows(IBasic aDal, DbConnection aConn, List<SqlWhere> aWheres, Action<DbDataReader> aRow, params SqlColumn[] aColumns)
+        {
+            using (DbDataReader _Reader = aDal.ExecuteReader(aDal.GetSelectCommand(aConn, aWheres, null, null, aColumns)))
+            {
+                while (_Reader.Read())
+                {
+                    aRow(_Reader);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 新建一个单元：补新增的默认值（新UUID、无ID），标为新增，算出重复值后写入
+        /// </summary>
+        private static void Upload(TaskCommand aComm, MGroup aGroup, EDataType aType, DBKey aKey, DBHelper aDBHelper, GridIndexFactory aGridAgent)
+        {
+            SetAddDefault(aKey, aGroup);
+            aGroup.Tag = ETagType.Add;
+            UpdateRepeat(aGroup);
+            UpdateBak(aGroup);
+            Insert(aDBHelper.Conn, new List<MGroup> { aGroup });
+        }
+
+        /// <summary>
+        /// 单元下各类数据随单元恢复或删除（BGroup.11 的 GroupRestoreItem）
+        /// </summary>
+        private static GroupRestoreItem NewRestoreItem(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
+        {
+            RestoreGroupContext _Context = new RestoreGroupContext { aComm = aComm, aConn = aConn, aKey = aKey, aGridAgent = aGridAgent, aTreeStatus = aTreeStatus };
+            return new GroupRestoreItem { model = new MGroup { UUID = aUUID }, Result = new RestoreGroupState { _TaskResult = true, Context = _Context } };
         }
 
         /// <summary>

@@ -80,6 +80,20 @@ namespace Editor.DalSQLite.Basic
             return _Comm;
         }
 
+        public DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, Dictionary<string, object> aNewValues)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            foreach (KeyValuePair<string, object> _Value in aNewValues)
+            {
+                AddParameter(_Comm, _Value.Key, _Value.Value is Enum ? Convert.ToInt64(_Value.Value) : _Value.Value);
+            }
+            AddParameter(_Comm, "SourceUUID", aSourceUUID);
+            _Comm.CommandText = "INSERT INTO " + Quote(_TableName) + " (" + string.Join(", ", _Columns.Select(aColumn => Quote(aColumn))) + ") SELECT "
+                + string.Join(", ", _Columns.Select(aColumn => aNewValues.ContainsKey(aColumn) ? "@" + aColumn : Quote(aColumn)))
+                + " FROM " + Quote(_TableName) + " WHERE \"UUID\" = @SourceUUID";
+            return _Comm;
+        }
+
         public DbCommand GetSelectCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns)
         {
             return this.GetSelectFromCommand(aConn, Quote(_TableName), new string[0], aWheres, aSorts, aGroups, aColumns);

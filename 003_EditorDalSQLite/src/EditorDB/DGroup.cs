@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
@@ -33,6 +34,43 @@ namespace Editor.DalSQLite.EditorDB
             DbCommand _Comm = this.NewDefaultTagCommand(aConn);
             _Comm.CommandText += " AND " + this.WhereText(_Comm, new List<SqlWhere>() { this.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aIndexs) }, null).Substring(" WHERE ".Length);
             return _Comm;
+        }
+
+        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
+        {
+            DbCommand _Comm = this.GetUpdateCommand(aConn, null, aValueColumns);
+            AddParameter(_Comm, JW_Group.UUID, aUUID);
+            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
+
+        public DbCommand GetDeleteCommand(DbConnection aConn, long aUUID)
+        {
+            DbCommand _Comm = this.GetDeleteCommand(aConn, null);
+            AddParameter(_Comm, JW_Group.UUID, aUUID);
+            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
+
+        public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID, int aNegativeCount, int aExactNegativeCount)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            AddParameter(_Comm, JW_Group.UUID, aUUID);
+            AddParameter(_Comm, JW_Group.NegativeCount, aNegativeCount);
+            AddParameter(_Comm, JW_Group.ExactNegativeCount, aExactNegativeCount);
+            _Comm.CommandText = "UPDATE \"JW_Group\" SET \"Tag\" = \"TagBak\", "
+                + string.Join(", ", _BakColumns.Select(aColumn => "\"" + aColumn + "\" = \"" + aColumn + "Bak\""))
+                + ", \"NegativeCount\" = @NegativeCount, \"ExactNegativeCount\" = @ExactNegativeCount WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
+
+        public DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewPlanUUID, long aNewPlanID, long aNewUUID)
+        {
+            return this.GetCopyCommand(aConn, aSourceUUID, new Dictionary<string, object>
+            {
+                { JW_Group.UUID, aNewUUID }, { JW_Group.ID, 0L }, { JW_Group.PlanUUID, aNewPlanUUID }, { JW_Group.PlanID, aNewPlanID },
+                { JW_Group.Tag, ETagType.Add }, { JW_Group.TagBak, ETagType.Add }, { JW_Group.LastUpdateTime, DateTime.Now }
+            });
         }
 
         /// <summary>

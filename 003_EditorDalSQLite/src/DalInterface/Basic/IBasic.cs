@@ -28,6 +28,9 @@ namespace Editor.DalInterface.Basic
         DbCommand GetSelectUnionCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns);
 
         DbCommand GetSelectFullCommand(DbConnection aConn, DateTime aStartDate, DateTime aEndDate, EDeviceType aDeviceType, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns);
+
+        /// <summary>复制一行（按UUID）：aNewValues 中的列取给定值，其余列取原行的值</summary>
+        DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, Dictionary<string, object> aNewValues);
         #endregion
 
         #region 条件
