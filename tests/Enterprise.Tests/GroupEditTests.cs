@@ -10,6 +10,8 @@ using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -121,6 +123,40 @@ namespace Enterprise.Tests
                 GridIndexFactory.GridAddFun = null;
                 GridIndexFactory.GridDeleteFun = null;
             }
+        }
+            [Fact]
+        public void PasteIntoAnotherPlan_CopiesOrMovesTheGroups()
+        {
+            Assert.True(BGroup.Paste(this.Task(), this._Key, new List<long>() { 2 }, new CopyCutPasteModel() { EditType = CopyCutPasteType.Copy, Indexs = new List<long>() { 10 } }));
+            List<MGroup> _InPlan2 = BGroup.GetList(this._Conn, new List<SqlWhere>() { DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, 2L) }, null, null);
+            MGroup _Copy = Assert.Single(_InPlan2);
+            Assert.NotEqual(10, _Copy.UUID);
+            Assert.Equal(("g10", 102L, ETagType.Add), (_Copy.Name, _Copy.PlanID, _Copy.Tag));
+            Assert.Equal(1L, this.Row(10).PlanUUID);
+
+            Assert.True(BGroup.Paste(this.Task(), this._Key, new List<long>() { 2 }, new CopyCutPasteModel() { EditType = CopyCutPasteType.Cut, Indexs = new List<long>() { 11 } }));
+            MGroup _Moved = this.Row(11);
+            Assert.Equal((2L, 102L, ETagType.Update), (_Moved.PlanUUID, _Moved.PlanID, _Moved.Tag));
+            Assert.Contains(Tuple.Create(EDataType.Group, 2L), this._TreeStatus);
+        }
+
+        [Fact]
+        public void DeleteReAdd_AddsACopyWithItsChildrenAndDeletesTheOriginal()
+        {
+            BPhone.Insert(this._Conn, new List<MPhone>() { new MPhone() { UUID = 20, PlanUUID = 1, GroupUUID = 10, Num = "400", Tag = ETagType.Default } });
+
+            Assert.True(BGroup.DeleteReAdd(this.Task(), this._Key, new List<long>() { 10, 12 }));
+
+            Assert.Equal(ETagType.Delete, this.Row(10).Tag);
+            Assert.Null(this.Row(12));
+            List<MGroup> _Copies = BGroup.GetList(this._Conn, new List<SqlWhere>() { DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, JW_Group.Tag, ETagType.Add) }, null, null);
+            Assert.Equal(new[] { "g10", "g12" }, _Copies.Select(aGroup => aGroup.Name).OrderBy(aName => aName));
+            MGroup _Copy10 = _Copies.Single(aGroup => aGroup.Name == "g10");
+            Assert.Equal(0, _Copy10.ID);
+            List<MPhone> _Phones = BPhone.GetList(this._Conn, null, null, null);
+            Assert.Equal(ETagType.Delete, _Phones.Single(aPhone => aPhone.UUID == 20).Tag);
+            MPhone _PhoneCopy = _Phones.Single(aPhone => aPhone.UUID != 20);
+            Assert.Equal((_Copy10.UUID, "400", ETagType.Add), (_PhoneCopy.GroupUUID, _PhoneCopy.Num, _PhoneCopy.Tag));
         }
     }
 }

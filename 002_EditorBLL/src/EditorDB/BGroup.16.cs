@@ -1,6 +1,7 @@
 namespace Editor.BLL.EditorDB
 {
 	using System;
+using Bootstrap2;
 	using System.Collections.Concurrent;
 	using System.Data.Common;
 	using System.Collections.Generic;
@@ -43,11 +44,11 @@ namespace Editor.BLL.EditorDB
 
 			// All groups of the source plan aParentUUID are selected. Each one is copied under the
 			// target plan along with its children.
-			SqlWhere SelectWhere1 = BGroup.GetWherePlanUUID(ESqlConnectionSign.And, aParentUUID);
+			SqlWhere SelectWhere1 = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, aParentUUID);
 			SelectWheres.Add(SelectWhere1);
 
-			DbCommand SelectComm = BGroup.GetSelectCommand(aConn, SelectWheres, null, null);
-			using (DbDataReader _Reader = BGroup.ExecuteReader(SelectComm))
+			DbCommand SelectComm = groupDal.GetSelectCommand(aConn, SelectWheres, null, null);
+			using (DbDataReader _Reader = groupDal.ExecuteReader(SelectComm))
 			{
 				if (_Reader != null)
 				{
@@ -69,8 +70,8 @@ namespace Editor.BLL.EditorDB
 						Int64 _newGuid = GuidFactory.GetGuid(aKey);
 						// The copy is placed under aNewPlanUUID/aNewPlanID, and model.UUID names
 						// the source row to copy.
-						DbCommand InsertComm = BGroup.GetCopyCommand(aConn, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid);
-						BGroup.ExecuteNonQuery(InsertComm);
+						DbCommand InsertComm = groupDal.GetCopyCommand(aConn, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid);
+						groupDal.ExecuteNonQuery(InsertComm);
 						
 						// The grid index records the new group under the target plan. The tree
 						// status entry is keyed only by the plan.
@@ -82,17 +83,17 @@ namespace Editor.BLL.EditorDB
 						// checks _TaskResult before it starts, so after a failure any branch not
 						// yet started is skipped, but a branch already running still finishes.
 						Parallel.Invoke(
-							()=>{if (_TaskResult == true && !BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
-							()=>{if (_TaskResult == true && !BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;}
+							()=>{if (_TaskResult == true && !BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;},
+							()=>{if (_TaskResult == true && !BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;}
 							);
 					}
 				}
@@ -126,11 +127,11 @@ namespace Editor.BLL.EditorDB
 
 			// Same selection as Paste. Only the child pastes differ, running one after another on
 			// the calling thread.
-			SqlWhere SelectWhere1 = BGroup.GetWherePlanUUID(ESqlConnectionSign.And, aParentUUID);
+			SqlWhere SelectWhere1 = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, aParentUUID);
 			SelectWheres.Add(SelectWhere1);
 
-			DbCommand SelectComm = BGroup.GetSelectCommand(aConn, SelectWheres, null, null);
-			using (DbDataReader _Reader = BGroup.ExecuteReader(SelectComm))
+			DbCommand SelectComm = groupDal.GetSelectCommand(aConn, SelectWheres, null, null);
+			using (DbDataReader _Reader = groupDal.ExecuteReader(SelectComm))
 			{
 				if (_Reader != null)
 				{
@@ -143,8 +144,8 @@ namespace Editor.BLL.EditorDB
 						MGroup model = new MGroup();
 						BGroup.ReaderToModel(_Reader, model);
 						Int64 _newGuid = GuidFactory.GetGuid(aKey);
-						DbCommand InsertComm = BGroup.GetCopyCommand(aConn, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid);
-						BGroup.ExecuteNonQuery(InsertComm);
+						DbCommand InsertComm = groupDal.GetCopyCommand(aConn, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid);
+						groupDal.ExecuteNonQuery(InsertComm);
 						
 						aGridAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid);
 						aTreeStatus.Add(EDataType.Group, aNewPlanUUID);
@@ -152,17 +153,17 @@ namespace Editor.BLL.EditorDB
 						// The children are pasted one after another, in this fixed order. After
 						// the first one returns false, every later line skips its call, and the
 						// while loop stops before the next group.
-						if (_TaskResult == true && !BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
-						if (_TaskResult == true && !BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
+						if (_TaskResult == true && !BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0)) _TaskResult = false;
 
 					}
 				}
@@ -220,10 +221,10 @@ namespace Editor.BLL.EditorDB
 					aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
 					continue;
 				}
-				SqlWhere SelectWhere1 = BGroup.GetWerePlanUUIDEQ(ESqlConnectionSign.And, _Pair.Key);
+				SqlWhere SelectWhere1 = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, _Pair.Key);
 				SelectWheres.Add(SelectWhere1);
-				DbCommand SelectComm = BGroup.GetSelectCommand(aConn, SelectWheres, null, null, aSelectColumns);
-				using (DbDataReader _Reader = BGroup.ExecuteReader(SelectComm))
+				DbCommand SelectComm = groupDal.GetSelectCommand(aConn, SelectWheres, null, null, aSelectColumns);
+				using (DbDataReader _Reader = groupDal.ExecuteReader(SelectComm))
 				{
 					if (_Reader != null)
 					{
@@ -238,22 +239,22 @@ namespace Editor.BLL.EditorDB
 							Int64 _newGuid = GuidFactory.GetGuid(aKey);
 							// The pair value is passed as both the plan UUID and the plan ID of
 							// the new group. The child pastes below get 0 for the plan ID.
-							DbCommand InsertComm = BGroup.GetCopyCommand(aConn, model.UUID, _Pair.Value, _Pair.Value, _newGuid);
-							BGroup.ExecuteNonQuery(InsertComm);
+							DbCommand InsertComm = groupDal.GetCopyCommand(aConn, model.UUID, _Pair.Value, _Pair.Value, _newGuid);
+							groupDal.ExecuteNonQuery(InsertComm);
 							aGridAgent.Add(EDataType.Group, _Pair.Value, _newGuid);
-							aTreeAgent.Add(EDataType.Group, _Pair.Value, _newGuid, 0, model.Name, EPause.None);
+							aTreeAgent.Add(EDataType.Group, _Pair.Value, _newGuid, 0, model.Name, EPause.enable);
 							Parallel.Invoke(
-								()=>{if (_TaskResult == true && !BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
-								()=>{if (_TaskResult == true && !BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;}
+								()=>{if (_TaskResult == true && !BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+								()=>{if (_TaskResult == true && !BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;}
 								);
 							// The loop drains aParentDic, so a key written here is taken up again
 							// in a later pass. Each such pass also raises _TaskCurrentCount, which
@@ -309,7 +310,7 @@ namespace Editor.BLL.EditorDB
 
 				// The contains-style where is given a list holding one UUID, so only groups of
 				// aParentUUID are selected.
-				SqlWhere SelectWhere1 = groupDal.GetWhereContain(ESqlConnectionSign.And, FormatFactory.AppendColumn(ColumnName.PlanUUID), taskUuid);
+				SqlWhere SelectWhere1 = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.PlanUUID, taskUuid);
 				SelectWheres.Add(SelectWhere1);
 				DbCommand SelectComm = groupDal.GetSelectCommand(aConn, SelectWheres, null, null, aSelectColumns);
 				using (DbDataReader _Reader = groupDal.ExecuteReader(SelectComm))
@@ -332,7 +333,7 @@ namespace Editor.BLL.EditorDB
 							aGridAgent.Add(EDataType.Group, aParentPlan.UUID, _newGuid);
 							// Unlike Paste and PasteSync, this overload also adds a visible tree
 							// node named after the source group, with no pause state.
-							aTreeAgent.Add(EDataType.Group, aParentPlan.UUID, _newGuid, 0, model.Name, EPause.None);
+							aTreeAgent.Add(EDataType.Group, aParentPlan.UUID, _newGuid, 0, model.Name, EPause.enable);
 							Parallel.Invoke(
 								()=>{if (_TaskResult == true && !BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
 									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
@@ -369,7 +370,7 @@ namespace Editor.BLL.EditorDB
 			{
 				// The log call runs before the result is set to false, so whatever the logger
 				// does, the method still returns false after an exception.
-				ServiceLocator.GetInstance().Print.Error(ex);
+				ServiceLocator.GetLogParent().Print.Error(ex);
 				_TaskResult = false;
 			}
 			return _TaskResult;
@@ -417,10 +418,10 @@ namespace Editor.BLL.EditorDB
 				if (aPlanUUIDDic.TryRemove(_Pair.Key, out _PairValue) == false) break;
 				// Here each key is a source plan, and every group of that plan is copied. All of
 				// them go under aParentPlan, whatever the pair value is.
-				SqlWhere SelectWhere1 = BGroup.GetWherePlanUUID(ESqlConnectionSign.And, _Pair.Key);
+				SqlWhere SelectWhere1 = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, _Pair.Key);
 				SelectWheres.Add(SelectWhere1);
-				DbCommand SelectComm = BGroup.GetSelectCommand(aConn, SelectWheres, null, null, aSelectColumns);
-				using (DbDataReader _Reader = BGroup.ExecuteReader(SelectComm))
+				DbCommand SelectComm = groupDal.GetSelectCommand(aConn, SelectWheres, null, null, aSelectColumns);
+				using (DbDataReader _Reader = groupDal.ExecuteReader(SelectComm))
 				{
 					if (_Reader != null)
 					{
@@ -433,34 +434,34 @@ namespace Editor.BLL.EditorDB
 							MGroup model = new MGroup();
 							BGroup.ReaderToModel(_Reader, model, aSelectColumns);
 							Int64 _newGuid = GuidFactory.GetGuid(aKey);
-							DbCommand InsertComm = BGroup.GetCopyCommand(aConn, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid);
-							BGroup.ExecuteNonQuery(InsertComm);
+							DbCommand InsertComm = groupDal.GetCopyCommand(aConn, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid);
+							groupDal.ExecuteNonQuery(InsertComm);
 
 							aGridAgent.Add(EDataType.Group, aParentPlan.UUID, _newGuid);
-							aTreeAgent.Add(EDataType.Group, aParentPlan.UUID, _newGuid, 0, model.Name, EPause.None);
+							aTreeAgent.Add(EDataType.Group, aParentPlan.UUID, _newGuid, 0, model.Name, EPause.enable);
 							Parallel.Invoke(
 								()=>{if (_TaskResult == true && !BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;}
+									CopyCutPasteType.Copy, model.UUID, aParentPlan.UUID, aParentPlan.ID, _newGuid, 0)) _TaskResult = false;}
 								);
 							_ParentDic[model.PlanUUID] = model.PlanUUID;
 							aTreeStatus.Add(EDataType.Group, aParentPlan.UUID);
@@ -512,10 +513,10 @@ namespace Editor.BLL.EditorDB
 				if (aParentDic.TryRemove(_Pair.Key, out _PairValue) == false) break;
 				// One key gives at most one copied group. Its target plan is the pair value, as in
 				// the dictionary overload of Paste_QH360.
-				SqlWhere SelectWhere1 = BGroup.GetWerePlanUUIDEQ(ESqlConnectionSign.And, _Pair.Key);
+				SqlWhere SelectWhere1 = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, _Pair.Key);
 				SelectWheres.Add(SelectWhere1);
-				DbCommand SelectComm = BGroup.GetSelectCommand(aConn, SelectWheres, null, null, aSelectColumns);
-				using (DbDataReader _Reader = BGroup.ExecuteReader(SelectComm))
+				DbCommand SelectComm = groupDal.GetSelectCommand(aConn, SelectWheres, null, null, aSelectColumns);
+				using (DbDataReader _Reader = groupDal.ExecuteReader(SelectComm))
 				{
 					if (_Reader != null)
 					{
@@ -526,34 +527,34 @@ namespace Editor.BLL.EditorDB
 							MGroup model = new MGroup();
 							BGroup.ReaderToModel(_Reader, model, aSelectColumns);
 							Int64 _newGuid = GuidFactory.GetGuid(aKey);
-							DbCommand InsertComm = BGroup.GetCopyCommand(aConn, model.UUID, _Pair.Value, _Pair.Value, _newGuid);
-							BGroup.ExecuteNonQuery(InsertComm);
+							DbCommand InsertComm = groupDal.GetCopyCommand(aConn, model.UUID, _Pair.Value, _Pair.Value, _newGuid);
+							groupDal.ExecuteNonQuery(InsertComm);
 							aGridAgent.Add(EDataType.Group, _Pair.Value, _newGuid);
-							aTreeAgent.Add(EDataType.Group, _Pair.Value, _newGuid, 0, model.Name, EPause.None);
+							aTreeAgent.Add(EDataType.Group, _Pair.Value, _newGuid, 0, model.Name, EPause.enable);
 
 							Parallel.Invoke(
 								()=>{if (_TaskResult == true && !BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus,
-									CopyCutPasteType.Cover, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;}
+									CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;}
 								);
 							// The source group UUID, not the new id, is collected, so the caller
 							// can tell which source groups were copied.

@@ -194,7 +194,7 @@ namespace Editor.BLL.EditorDB
                 }
                 // Column keys use the "table_column" form, built from JW_Group.TableName, an
                 // underscore and the column name.
-                if (aColumns.Contains(JW_Group.TableName + "_" + JW_Group.Name))
+                if (aColumns.Contains(JW_Group.Name))
                 {
                     return true;
                 }
@@ -272,9 +272,9 @@ namespace Editor.BLL.EditorDB
                     //属性为空，验证全部
                     aColumns = new List<string>
                     {
-                         JW_Group.TableName+"_"+JW_Group.Negative,
-                         JW_Group.TableName+"_"+JW_Group.Name,
-                         JW_Group.TableName+"_"+JW_Group.Price
+                         JW_Group.Negative,
+                         JW_Group.Name,
+                         JW_Group.Price
                     };
                 }
                 #region 验证名称
@@ -286,10 +286,9 @@ namespace Editor.BLL.EditorDB
                 {
                     switch (_Column)
                     {
-                        // This literal must equal JW_Group.TableName + "_" + JW_Group.Name,
-                        // or the name branch never runs.
-                        case "JW_Group_Name":
-                            if (aValidAll || aColumns.Contains(JW_Group.TableName + "_" + JW_Group.Name) || aColumns.Contains(JW_Group.TableName + "_" + JW_Group.Repeat))
+                        // Columns are named as in the table (JW_Group.Name), as the edits and imports pass them.
+                        case JW_Group.Name:
+                            if (aValidAll || aColumns.Contains(JW_Group.Name) || aColumns.Contains(JW_Group.Repeat))
                             {
                                 // needBreak lets the format check on the name run at most once per
                                 // call.
@@ -348,7 +347,7 @@ namespace Editor.BLL.EditorDB
                                 }
                             }
                             break;
-                        case "JW_Group_Price":
+                        case JW_Group.Price:
                             // Price is checked when all columns are requested or the price key is
                             // in the list.
                             if (aValidAll || aColumns.Contains(_Column))
@@ -485,7 +484,7 @@ namespace Editor.BLL.EditorDB
                             JW_Group.Repeat,
                             JW_Group.LastUpdateTime
                         };
-                string ValidColumn = JW_Group.TableName + "_" + JW_Group.Name;
+                string ValidColumn = JW_Group.Name;
                 
                 #endregion
                 #region 验证组名
@@ -849,7 +848,7 @@ namespace Editor.BLL.EditorDB
                 #region 验证单否
                 // Both lists are validated together, after serialization.
                 ValidResult _ErrorResult = GroupNegativeValidate.Validate(aKey, aData.ReplaceNegative, aData.ReplaceExactNegative);
-                string ValidColumn = JW_Group.TableName + "_" + JW_Group.Negative;
+                string ValidColumn = JW_Group.Negative;
                 LocalStatusModel _ErrorModel = null;
                 if (_ErrorResult.IsError)
                 {
@@ -986,7 +985,7 @@ namespace Editor.BLL.EditorDB
                             JW_Group.Price,
                             JW_Group.LastUpdateTime
                         };
-                string ValidColumn = JW_Group.TableName + "_" + JW_Group.Price;
+                string ValidColumn = JW_Group.Price;
                 #endregion
 
                 #region 构建索引

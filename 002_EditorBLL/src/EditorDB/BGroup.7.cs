@@ -9,6 +9,7 @@ using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using System;
+using Bootstrap2;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Editor.Domain.CommEnum;
@@ -42,7 +43,7 @@ namespace Editor.BLL.EditorDB
                 ConcurrentDictionary<Int64, Int64> tempTreeNodeIDDic = new ConcurrentDictionary<long, long>();
 
                 List<SqlWhere> whereList = new List<SqlWhere>();
-                SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.Nothing, JW_Group.PlanUUID, aPlanUUID);
+                SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, aPlanUUID);
                 whereList.Add(where);
                 DbCommand dbSelect = groupDal.GetSelectCommand(aConn, whereList, null, null, selectColumns);
 
@@ -70,19 +71,20 @@ namespace Editor.BLL.EditorDB
                                 aTreeAgent.Remove(model.UUID);
 
                                 //记录数据改动
+                                GroupRestoreItem _Item = NewRestoreItem(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID);
                                 Parallel.Invoke(
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Name", model.Name, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Name2", model.Name2, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Intro", model.Intro, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Actor", model.Actor, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Director", model.Director, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Area", model.Area, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Kind", model.Kind, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Year", model.Year, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "TrailerLinks", model.TrailerLinks, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "SortType", model.SortType, model),
-                                    () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Score", model.Score, model)
-                                );
+                                    _Item.RestoreKeywordParent,
+                                    _Item.RestoreIdeaParent,
+                                    _Item.RestorePhoneParent,
+                                    _Item.RestoreWindowsParent,
+                                    _Item.RestoreGuidesParent,
+                                    _Item.RestoreListsParent,
+                                    _Item.RestoreLinksParent,
+                                    _Item.RestorePCShortSublinksParent,
+                                    _Item.RestoreMobileShortSublinksParent,
+                                    _Item.RestoreShortGuidesParent,
+                                    _Item.RestoreSublinkParent);
+                                if (!_Item.Result._TaskResult) return false;
 
                                 //数据库删除
                                 groupDal.SetParameter(dbDelete, JW_Group.UUID, model.UUID);
@@ -92,7 +94,7 @@ namespace Editor.BLL.EditorDB
                             }
                             else
                             {
-                                model.Tag = ETagType.Remove;
+                                model.Tag = ETagType.Delete;
                                 model.LastUpdateTime = DateTime.Now;
 
                                 //数据库更新
@@ -123,7 +125,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Errors are logged and reported as false, not rethrown. The caller owns the
                 // transaction and must roll it back.
-                QH360API.Common.CLogHelper.CLog().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -153,8 +155,9 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] selectColumns = new SqlColumn[]{
                     new SqlColumn(){ColumnName = JW_Group.UUID,TableName = JW_Group.TableName},
                     new SqlColumn(){ColumnName = JW_Group.PlanUUID,TableName = JW_Group.TableName},
-                    new SqlColumn(){ColumnName = JW_Group.Chanel,TableName = JW_Group.TableName},
+                    new SqlColumn(){ColumnName = JW_Group.PlanID,TableName = JW_Group.TableName},
                     new SqlColumn(){ColumnName = JW_Group.Name,TableName = JW_Group.TableName},
+                    new SqlColumn(){ColumnName = JW_Group.Pause,TableName = JW_Group.TableName},
                     new SqlColumn(){ColumnName = JW_Group.Tag,TableName = JW_Group.TableName},
                 };
                 //更新的字段
@@ -176,7 +179,7 @@ namespace Editor.BLL.EditorDB
                     TaskResult = true;
 
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.Nothing, JW_Group.PlanUUID, i);
+                    SqlWhere where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, i);
                     whereList.Add(where);
                     DbCommand dbSelect = groupDal.GetSelectCommand(dbHelper.Conn, whereList, null, null, selectColumns);
 
@@ -193,28 +196,29 @@ namespace Editor.BLL.EditorDB
                                 if (aComm.IsCancel) return ;
                                 MGroup model = new MGroup();
                                 ReaderToModel(reader, model, selectColumns);
-                                //标记为删除的删除,没有标记的标记
+                                //重建：复制为新单元（新增），其下数据随之复制；原单元新增的物理删除，其它标为删除
+                                Int64 _newGuid = GuidFactory.GetGuid(aKey);
+                                groupDal.ExecuteNonQuery(groupDal.GetCopyCommand(dbHelper.Conn, model.UUID, model.PlanUUID, model.PlanID, _newGuid));
+                                gridAgent.Add(EDataType.Group, model.PlanUUID, _newGuid);
+                                treeAgent.Add(EDataType.Group, model.PlanUUID, _newGuid, 0, model.Name, model.Pause);
+                                //记录数据改动
+                                Parallel.Invoke(
+                                    () => { if (!BKeyword.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BIdea.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BPhone.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BWindows.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BGuides.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BLists.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BLinks.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BPCShortSublinks.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BMobileShortSublinks.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BShortGuides.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; },
+                                    () => { if (!BSublink.ParentDeleteReAdd(aComm, dbHelper.Conn, aKey, gridAgent, treeStatus, model.UUID, model.PlanUUID, _newGuid)) TaskResult = false; });
 
-                                //判断是否已经删除
-                                if (model.Tag == ETagType.Remove)
+                                if (model.Tag == ETagType.Add)
                                 {
                                     gridAgent.Delete(EDataType.Group, model.UUID);
                                     treeAgent.Remove(model.UUID);
-
-                                    //记录数据改动
-                                    Parallel.Invoke(
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "Name", model.Name, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "Name2", model.Name2, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "Intro", model.Intro, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "Actor", model.Actor, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "Director", model.Director, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "Area", model.Area, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "Kind", model.Kind, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "Year", model.Year, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "TrailerLinks", model.TrailerLinks, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "SortType", model.SortType, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group, "Score", model.Score, model)
-                                    );
 
                                     //数据库删除
                                     groupDal.SetParameter(dbDelete, JW_Group.UUID, model.UUID);
@@ -222,7 +226,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    model.Tag = ETagType.Remove;
+                                    model.Tag = ETagType.Delete;
                                     model.LastUpdateTime = DateTime.Now;
 
                                     //数据库更新
@@ -233,9 +237,7 @@ namespace Editor.BLL.EditorDB
 
                                 //记录下狗剧集UUID,记录其父节点的剧集
                                 tempTreeNodeIDDic[model.PlanUUID] = model.PlanUUID;
-                                // The status is recorded here as Series, while the other methods
-                                // use Group for the same parent key.
-                                treeStatus.Add(EDataType.Series, model.PlanUUID);
+                                treeStatus.Add(EDataType.Group, model.PlanUUID);
                             }
                     }
 
@@ -265,7 +267,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 dbHelper.Rollback();
-                QH360API.Common.CLogHelper.CLog().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -298,7 +300,7 @@ namespace Editor.BLL.EditorDB
                 ConcurrentDictionary<Int64, Int64> tempTreeNodeIDDic = new ConcurrentDictionary<long, long>();
 
                 List<SqlWhere> whereList = new List<SqlWhere>();
-                SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.Nothing, JW_Group.PlanUUID, aPlanUUID);
+                SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, aPlanUUID);
                 whereList.Add(where);
                 DbCommand dbSelect = groupDal.GetSelectCommand(aConn, whereList, null, null, selectColumns);
 
@@ -320,29 +322,30 @@ namespace Editor.BLL.EditorDB
 
                             // The copy is inserted before the source row is deleted or flagged,
                             // because the command reads that source row by its old UUID.
-                            DbCommand insert = groupDal.GetDeleteReAddCommand(aConn, model.UUID, aNewPlanUUID, 0, _newGuid);
+                            DbCommand insert = groupDal.GetCopyCommand(aConn, model.UUID, aNewPlanUUID, 0, _newGuid);
                             groupDal.ExecuteNonQuery(insert);
 
                             //新的数
                             aGridAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid);
                             // The new tree node starts with sequence 0 and the old name. Name is
                             // read only so the tree label can be set.
-                            aTreeAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid, 0, model.Name, EPause.Nothing);
+                            aTreeAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid, 0, model.Name, EPause.enable);
 
                             //记录数据改动
+                            Boolean _ChildResult = true;
                             Parallel.Invoke(
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Name", model.Name, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Name2", model.Name2, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Intro", model.Intro, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Actor", model.Actor, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Director", model.Director, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Area", model.Area, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Kind", model.Kind, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Year", model.Year, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "TrailerLinks", model.TrailerLinks, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "SortType", model.SortType, model),
-                                        () => New(aConn, EditHistorySqlData.ESqlKey.Group, "Score", model.Score, model)
-                                    );
+                                () => { if (!BKeyword.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BIdea.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BPhone.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BWindows.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BGuides.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BLists.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BLinks.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BPCShortSublinks.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BMobileShortSublinks.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BShortGuides.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; },
+                                () => { if (!BSublink.ParentDeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid)) _ChildResult = false; });
+                            if (!_ChildResult) return false;
 
                             //新增的直接删除,其余的标记删除
                             if (model.Tag == ETagType.Add)
@@ -357,7 +360,7 @@ namespace Editor.BLL.EditorDB
                             }
                             else
                             {
-                                model.Tag = ETagType.Remove;
+                                model.Tag = ETagType.Delete;
                                 model.LastUpdateTime = DateTime.Now;
 
                                 //数据库更新
@@ -383,7 +386,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                QH360API.Common.CLogHelper.CLog().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -412,12 +415,12 @@ namespace Editor.BLL.EditorDB
 
                 // Tag, Sequence and LastUpdateTime are always written. The chosen columns are
                 // added after them, so a column that appears in both lists is set twice.
-                List<String> _UpdateColumns = new List<string>() { JW_Group.Tag, JW_Group.Sequence, JW_Group.LastUpdateTime };
+                List<String> _UpdateColumns = new List<string>() { JW_Group.Tag, JW_Group.LastUpdateTime };
 
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup )
                 {
-                    _UpdateColumns.Add(JW_Group.CooletimeUUID);
+                    _UpdateColumns.Add(JW_Group.Repeat);
                 }
 
                 _UpdateColumns.AddRange(aData.Coloums);
@@ -431,10 +434,10 @@ namespace Editor.BLL.EditorDB
                 // option keeps the default case-insensitive match.
                 switch (aData.ROpt)
                 {
-                    case EWordReplaceOpt.ReUi: ro = RegexOptions.None; break;
-                    case EWordReplaceOpt.BeginOf: ms = "^" + ms + "$"; break;
-                    case EWordReplaceOpt.EndOf: ro = RegexOptions.None; ms = "^" + ms + "$"; break;
-                    case EWordReplaceOpt.NoReUi: ro = RegexOptions.IgnoreCase; break;
+                    case EWordReplaceOpt.Case: ro = RegexOptions.None; break;
+                    case EWordReplaceOpt.MatchWord: ms = "^" + ms + "$"; break;
+                    case EWordReplaceOpt.Both: ro = RegexOptions.None; ms = "^" + ms + "$"; break;
+                    case EWordReplaceOpt.None: ro = RegexOptions.IgnoreCase; break;
                 }
                 // FindString is used as a regular expression, not escaped, so characters like "."
                 // or "(" keep their regex meaning, and an invalid pattern throws into the catch
@@ -455,7 +458,7 @@ namespace Editor.BLL.EditorDB
 
                     List<SqlWhere> whereList = new List<SqlWhere>();
                     // Items here are group UUIDs, unlike DeleteReAdd, where they are plan UUIDs.
-                    SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.Nothing, JW_Group.UUID, i);
+                    SqlWhere where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, i);
                     whereList.Add(where);
                     DbCommand dbSelect = groupDal.GetSelectCommand(dbHelper.Conn, whereList, null, null);
 
@@ -467,17 +470,16 @@ namespace Editor.BLL.EditorDB
                             {
                                 if (aComm.IsCancel) return;
                                 MGroup model = new MGroup();
-                                ReaderToModel(reader, model, SqlColumn.GetAll());
+                                ReaderToModel(reader, model);
 
                                 Boolean _NeedUpdate = false;
                                 //是否需要备份COOL影视分类
-                                if ((_NeedRepeat || aData.NeedBackup) && model.CooletimeUUID == 0)
-                                {
-                                    model.CooletimeUUID = model.UUID;
-                                    _NeedUpdate = true;
-                                }
 
                                 Boolean _NeedWordEdit = ReplaceWordInName(model, _Regex, aData);
+                                if (_NeedWordEdit)
+                                {
+                                    UpdateRepeat(model);
+                                }
 
                                 //需要备份或者需要更新的才会判断
                                 if (_NeedRepeat || aData.NeedBackup || _NeedWordEdit)
@@ -491,26 +493,15 @@ namespace Editor.BLL.EditorDB
                                 if (_NeedWordEdit)
                                 {
                                     //记录数据改动
-                                    Parallel.Invoke(
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "Name", model.Name, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "Name2", model.Name2, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "Intro", model.Intro, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "Actor", model.Actor, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "Director", model.Director, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "Area", model.Area, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "Kind", model.Kind, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "Year", model.Year, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "TrailerLinks", model.TrailerLinks, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "SortType", model.SortType, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordRep, "Score", model.Score, model)
-                                    );
+                                    treeStatus.Add(EDataType.Group, model.PlanUUID);
+                                    treeAgent.UpdateName(model.UUID, model.Name);
                                 }
 
                                 // Rows where nothing changed are not written, so their Tag and
                                 // time are left as they were.
                                 if (_NeedUpdate || _NeedWordEdit)
                                 {
-                                    model.Tag = ETagType.Edit;
+                                    model.Tag = EditedTag(model.Tag);
                                     model.LastUpdateTime = _UpdateTime;
 
                                     //更新到数据库
@@ -548,7 +539,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 dbHelper.Rollback();
-                QH360API.Common.CLogHelper.CLog().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 result.Result = false; return result;
             }
             finally
@@ -586,7 +577,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                QH360API.Common.CLogHelper.CLog().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return Result;
         }
@@ -617,12 +608,12 @@ namespace Editor.BLL.EditorDB
 
                 // This is built the same way as in WordReplace, and the rules stated there apply
                 // here too.
-                List<String> _UpdateColumns = new List<string>() { JW_Group.Tag, JW_Group.Sequence, JW_Group.LastUpdateTime };
+                List<String> _UpdateColumns = new List<string>() { JW_Group.Tag, JW_Group.LastUpdateTime };
 
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup )
                 {
-                    _UpdateColumns.Add(JW_Group.CooletimeUUID);
+                    _UpdateColumns.Add(JW_Group.Repeat);
                 }
 
                 _UpdateColumns.AddRange(aData.Coloums);
@@ -640,7 +631,7 @@ namespace Editor.BLL.EditorDB
                     if (aComm.IsCancel || !TaskResult) return;
 
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.Nothing, JW_Group.UUID, i);
+                    SqlWhere where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, i);
                     whereList.Add(where);
                     DbCommand dbSelect = groupDal.GetSelectCommand(dbHelper.Conn, whereList, null, null);
 
@@ -651,19 +642,18 @@ namespace Editor.BLL.EditorDB
                             {
                                 if (aComm.IsCancel) return;
                                 MGroup model = new MGroup();
-                                ReaderToModel(reader, model, SqlColumn.GetAll());
+                                ReaderToModel(reader, model);
 
                                 Boolean _NeedUpdate = false;
                                 //是否需要备份COOL影视分类
-                                if ((_NeedRepeat || aData.NeedBackup) && model.CooletimeUUID == 0)
-                                {
-                                    model.CooletimeUUID = model.UUID;
-                                    _NeedUpdate = true;
-                                }
 
                                 // When IsSkipNull is set, an empty or null name is never changed.
                                 // Otherwise the helper decides what an empty name becomes.
                                 Boolean _NeedWordEdit = InsertWordInName(model, aData);
+                                if (_NeedWordEdit)
+                                {
+                                    UpdateRepeat(model);
+                                }
 
                                 //需要备份或者需要更新的才会判断
                                 if (_NeedRepeat || aData.NeedBackup || _NeedWordEdit)
@@ -674,24 +664,13 @@ namespace Editor.BLL.EditorDB
                                 if (_NeedWordEdit)
                                 {
                                     //记录数据改动
-                                    Parallel.Invoke(
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "Name", model.Name, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "Name2", model.Name2, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "Intro", model.Intro, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "Actor", model.Actor, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "Director", model.Director, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "Area", model.Area, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "Kind", model.Kind, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "Year", model.Year, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "TrailerLinks", model.TrailerLinks, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "SortType", model.SortType, model),
-                                        () => New(dbHelper.Conn, EditHistorySqlData.ESqlKey.Group_WordIns, "Score", model.Score, model)
-                                    );
+                                    treeStatus.Add(EDataType.Group, model.PlanUUID);
+                                    treeAgent.UpdateName(model.UUID, model.Name);
                                 }
 
                                 if (_NeedUpdate || _NeedWordEdit)
                                 {
-                                    model.Tag = ETagType.Edit;
+                                    model.Tag = EditedTag(model.Tag);
                                     model.LastUpdateTime = _UpdateTime;
 
                                     //更新到数据库
@@ -729,7 +708,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 dbHelper.Rollback();
-                QH360API.Common.CLogHelper.CLog().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 result.Result = false; return result;
             }
             finally
@@ -768,7 +747,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                QH360API.Common.CLogHelper.CLog().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return Result;
         }

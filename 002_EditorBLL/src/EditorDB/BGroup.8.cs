@@ -1,4 +1,5 @@
 using System;
+using Bootstrap2;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
@@ -52,17 +53,17 @@ namespace Editor.BLL.EditorDB
                 // for the duplicate check.
                 SqlColumn[] columns = new SqlColumn[]
                 {
-						new SqlColumn { ColumnName = JW_Group._UUID, TableName = JW_Group.TableName },
-						new SqlColumn { ColumnName = JW_Group._PlanUUID, TableName = JW_Group.TableName },
-						new SqlColumn { ColumnName = JW_Group._Name, TableName = JW_Group.TableName },
-						new SqlColumn { ColumnName = JW_Group._Tag, TableName = JW_Group.TableName },
+						new SqlColumn { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName },
+						new SqlColumn { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName },
+						new SqlColumn { ColumnName = JW_Group.Name, TableName = JW_Group.TableName },
+						new SqlColumn { ColumnName = JW_Group.Tag, TableName = JW_Group.TableName },
 
                 };
 
                 string[] updateColumns = new string[]
                 {
-						JW_Group._Tag,
-                        JW_Group._LastUpdateTime,
+						JW_Group.Tag,
+                        JW_Group.LastUpdateTime,
                 };
 
                 // The dictionary is used as a set of plan UUIDs whose groups changed. Writing key
@@ -71,7 +72,7 @@ namespace Editor.BLL.EditorDB
                 bool _TaskResult = true;
 
                 List<SqlWhere> wheres = new List<SqlWhere>();
-                SqlWhere where = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group._PlanUUID, aPlanUUID);
+                SqlWhere where = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group.PlanUUID, aPlanUUID);
                 wheres.Add(where);
 
                 // The update and delete commands are built once and reused for every row, with
@@ -109,7 +110,7 @@ namespace Editor.BLL.EditorDB
                             aGridAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid);
                             // The new tree node is added with level 0 and the paused state off,
                             // whatever the source group held.
-                            aTreeAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid, 0, model.Name, EPause.False);
+                            aTreeAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid, 0, model.Name, EPause.enable);
 
                             //添加编辑历史
                             aTreeStatus.Add(EDataType.Group, aNewPlanUUID);
@@ -120,67 +121,65 @@ namespace Editor.BLL.EditorDB
                             Parallel.Invoke(
                                 () =>
                                 {
-                                    PasteKeywords(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PasteIdeas(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PastePhones(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PasteWindows(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PasteGuides(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PasteLists(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PasteLinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PasteShortSublinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PasteMobileShortSublinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PasteShortGuides(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 },
                                 () =>
                                 {
-                                    PasteSublink(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                    BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                 }
 
                             );
 
-                            //模型被删除了
-                            if (model.Tag == ETagType.Delete)
+                            //剪切：新增的原单元物理删除，其它标为删除
+                            aGridAgent.Delete(EDataType.Group, model.UUID);
+                            aTreeAgent.Remove(model.UUID);
+                            if (model.Tag == ETagType.Add)
                             {
-                                aGridAgent.Delete(EDataType.Group, model.UUID);
-                                aTreeAgent.Remove(model.UUID);
-
-                                groupDal.SetParameter(deleteCmd, JW_Group._UUID, model.UUID);
+                                groupDal.SetParameter(deleteCmd, JW_Group.UUID, model.UUID);
                                 groupDal.ExecuteNonQuery(deleteCmd);
                             }
                             else
                             {
-                                //修改副本
-                                model.Tag = ETagType.Edit;
+                                model.Tag = ETagType.Delete;
                                 model.LastUpdateTime = DateTime.Now;
 
-                                groupDal.SetParameter(updateCmd, JW_Group._UUID, model.UUID);
+                                groupDal.SetParameter(updateCmd, JW_Group.UUID, model.UUID);
                                 groupDal.SetParameter(updateCmd, model, updateColumns);
                                 groupDal.ExecuteNonQuery(updateCmd);
                             }
@@ -204,7 +203,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Logs.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -230,16 +229,16 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] columns = new SqlColumn[]
                 {
-						new SqlColumn { ColumnName = JW_Group._UUID, TableName = JW_Group.TableName },
-						new SqlColumn { ColumnName = JW_Group._PlanUUID, TableName = JW_Group.TableName },
-						new SqlColumn { ColumnName = JW_Group._Name, TableName = JW_Group.TableName },
-						new SqlColumn { ColumnName = JW_Group._Tag, TableName = JW_Group.TableName },
+						new SqlColumn { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName },
+						new SqlColumn { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName },
+						new SqlColumn { ColumnName = JW_Group.Name, TableName = JW_Group.TableName },
+						new SqlColumn { ColumnName = JW_Group.Tag, TableName = JW_Group.TableName },
                 };
 
                 string[] updateColumns = new string[]
                 {
-						JW_Group._Tag,
-                        JW_Group._LastUpdateTime,
+						JW_Group.Tag,
+                        JW_Group.LastUpdateTime,
                 };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
@@ -247,7 +246,7 @@ namespace Editor.BLL.EditorDB
 
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 // aParentUUID is matched against the group's PlanUUID column.
-                SqlWhere where = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group._PlanUUID, aParentUUID);
+                SqlWhere where = groupDal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group.PlanUUID, aParentUUID);
                 wheres.Add(where);
 
                 DbCommand selectCmd = groupDal.GetSelectCommand(aConn, wheres, null, null, columns);
@@ -277,7 +276,7 @@ namespace Editor.BLL.EditorDB
 
                             //同步网格索引
                             aGridAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid);
-                            aTreeAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid, 0, model.Name, EPause.False);
+                            aTreeAgent.Add(EDataType.Group, aNewPlanUUID, _newGuid, 0, model.Name, EPause.enable);
 
                             //添加编辑历史
                             aTreeStatus.Add(EDataType.Group, aNewPlanUUID);
@@ -288,7 +287,7 @@ namespace Editor.BLL.EditorDB
                             Parallel.Invoke(
                                     () =>
                                     {
-                                        PasteKeywords(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BKeyword.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
@@ -296,43 +295,43 @@ namespace Editor.BLL.EditorDB
                                         // methods, and the PC short-sublink paste uses its own
                                         // method. They are not the methods called in
                                         // CopyGroupRows.
-                                        PasteIdea(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BIdea.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
-                                        PastePhone(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BPhone.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
-                                        PasteWindows(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BWindows.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
-                                        PasteGuides(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
-                                        PasteLists(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BLists.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
-                                        PasteLinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BLinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
-                                        PastePcShortSublinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BPCShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
-                                        PasteMobileShortSublinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BMobileShortSublinks.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
-                                        PasteShortGuides(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     },
                                     () =>
                                     {
-                                        PasteSublink(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID, aNewPlanUUID, _newGuid, aNewPlanID);
+                                        BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, aNewPlanUUID, aNewPlanID, _newGuid, 0);
                                     }
 
                                 );
@@ -351,7 +350,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Logs.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -379,9 +378,9 @@ namespace Editor.BLL.EditorDB
                 DBHelper dbHelper = new DBHelper(aKey);
                 SqlColumn[] columns = new SqlColumn[]
                 {
-                    new SqlColumn(){TableName = JW_Group.TableName,ColumnName = JW_Group._UUID},
-                    new SqlColumn(){TableName = JW_Group.TableName,ColumnName = JW_Group._Name},
-                    new SqlColumn(){TableName = JW_Group.TableName,ColumnName = JW_Group._Negative},
+                    new SqlColumn(){TableName = JW_Group.TableName,ColumnName = JW_Group.UUID},
+                    new SqlColumn(){TableName = JW_Group.TableName,ColumnName = JW_Group.Name},
+                    new SqlColumn(){TableName = JW_Group.TableName,ColumnName = JW_Group.Negative},
                 };
                 if (aTags != null && aTags.Count > 0)
                 {
@@ -392,10 +391,10 @@ namespace Editor.BLL.EditorDB
                     {
 
                         SqlWhere tagWhere = new SqlWhere();
-                        tagWhere.Connection = Editor.Domain.SQL.Enum.ESqlConnectionSign.And;
-                        tagWhere.Search = Editor.Domain.SQL.Enum.ESqlSearchSign.Up;
+                        tagWhere.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.And;
+                        tagWhere.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
                         tagWhere.Wheres = new List<SqlWhere>();
-                        AppendTagWheres(ref tagWhere, JW_Group.TableName, JW_Group._Negative, aTags);
+                        AppendTagWheres(ref tagWhere, JW_Group.TableName, JW_Group.Negative, aTags);
 
                         sqlWheres.Add(tagWhere);
 
@@ -407,7 +406,7 @@ namespace Editor.BLL.EditorDB
                         // match the stored text exactly. For example, ["a","b"] does not match a
                         // stored ["b","a"].
                         string imageId = MyJson.SerializeObject(aTags);
-                        SqlWhere timeWhere = new SqlWhere() { TableName = JW_Group.TableName, ColumnName = JW_Group._Negative.ToString(), Value = imageId, Connection = Editor.Domain.SQL.Enum.ESqlConnectionSign.And, Search = Editor.Domain.SQL.Enum.ESqlSearchSign.Equal };
+                        SqlWhere timeWhere = new SqlWhere() { TableName = JW_Group.TableName, ColumnName = JW_Group.Negative.ToString(), Value = imageId, ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.And, SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Equal };
                         sqlWheres.Add(timeWhere);
                     }
                 }
@@ -417,7 +416,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Logs.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return lst;
         }
@@ -427,8 +426,8 @@ namespace Editor.BLL.EditorDB
         {
             try{
                 sqlWhere.Wheres = new List<SqlWhere>();
-                sqlWhere.Search = Editor.Domain.SQL.Enum.ESqlSearchSign.Up;
-                sqlWhere.Connection = Editor.Domain.SQL.Enum.ESqlConnectionSign.And;
+                sqlWhere.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                sqlWhere.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.And;
 
                 // Above 500 tags, the LIKE clauses are split between two bracketed OR groups,
                 // which are then added side by side. The first group takes tags 1 to 499 (i < 500)
@@ -437,37 +436,37 @@ namespace Editor.BLL.EditorDB
                 {
                     SqlWhere tWhere1 = new SqlWhere();
                     tWhere1.Wheres = new List<SqlWhere>();
-                    tWhere1.Search = Editor.Domain.SQL.Enum.ESqlSearchSign.Up;
-                    tWhere1.Connection = Editor.Domain.SQL.Enum.ESqlConnectionSign.Or;
+                    tWhere1.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                    tWhere1.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
                     SqlWhere tWhere2 = new SqlWhere();
                     tWhere2.Wheres = new List<SqlWhere>();
-                    tWhere2.Search = Editor.Domain.SQL.Enum.ESqlSearchSign.Up;
-                    tWhere2.Connection = Editor.Domain.SQL.Enum.ESqlConnectionSign.Or;
+                    tWhere2.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                    tWhere2.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
                     // i counts from 1, because it is incremented before the test.
                     int i = 0;
                     foreach (string tag in aTags)
                     {
                         i++;
                         SqlWhere tagWhere = new SqlWhere();
-                        tagWhere.Connection = Editor.Domain.SQL.Enum.ESqlConnectionSign.Or;
+                        tagWhere.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
                         tagWhere.ColumnName = aColumn;
                         tagWhere.TableName = aTable;
-                        tagWhere.Search = Editor.Domain.SQL.Enum.ESqlSearchSign.Like;
+                        tagWhere.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Like;
                         // Each tag is trimmed and wrapped in % so it matches anywhere in the
                         // column. An empty or all-space tag becomes "%%", which matches every
                         // non-null value.
                         tagWhere.Value = "%" + tag.Trim() + "%";
                         if (i < 500)
                         {
-                            tWhere1.Search = Editor.Domain.SQL.Enum.ESqlSearchSign.Up;
-                            tWhere1.Connection = Editor.Domain.SQL.Enum.ESqlConnectionSign.Or;
+                            tWhere1.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                            tWhere1.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
                             tWhere1.Wheres.Add(tagWhere);
                         }
                         else
                         {
 
-                            tWhere2.Search = Editor.Domain.SQL.Enum.ESqlSearchSign.Up;
-                            tWhere2.Connection = Editor.Domain.SQL.Enum.ESqlConnectionSign.Or;
+                            tWhere2.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                            tWhere2.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
                             tWhere2.Wheres.Add(tagWhere);
                         }
                     }
@@ -484,17 +483,17 @@ namespace Editor.BLL.EditorDB
                     foreach (string tag in aTags)
                     {
                         SqlWhere tagWhere = new SqlWhere();
-                        tagWhere.Connection = Editor.Domain.SQL.Enum.ESqlConnectionSign.Or;
+                        tagWhere.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
                         tagWhere.ColumnName = aColumn;
                         tagWhere.TableName = aTable;
-                        tagWhere.Search = Editor.Domain.SQL.Enum.ESqlSearchSign.Like;
+                        tagWhere.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Like;
                         tagWhere.Value = "%" + tag.Trim() + "%";
                         sqlWhere.Wheres.Add(tagWhere);
                     }
                 }
             }
             catch(Exception ex){
-                Logs.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using Bootstrap2;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -16,7 +17,7 @@ using System.Collections.Concurrent;
 using Editor.BLL.Factory;
 
 using Editor.Domain.Config;
-using Privonex.MainSDK;
+using Editor.Domain.CommEnum;
 using Pro.Common;
 
 
@@ -56,17 +57,13 @@ namespace Editor.BLL.EditorDB
                 // These bookkeeping columns are read and written on every row, whichever data
                 // columns the caller picked.
                 var _UpdateColumns = new List<string>()
-                    { 
-                        JW_Restriction.UPDATEATTRIBUTE, 
-                        JW_Restriction.REFRESHFLAG ,
-                        JW_Group.UF7DDE014F4D41A619815FE0ABD98F9C7
-                    };
+                    { JW_Group.Tag, JW_Group.LastUpdateTime };
                 // UP_AD joins the column list only when a duplicate check or backup is wanted.
                 // Otherwise it is neither loaded nor saved.
                 var _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Restriction.UP_AD);
+                    _UpdateColumns.Add(JW_Group.Repeat);
                 }
                 // The caller's data columns are added after the fixed ones. The same list is used
                 // both to load and to save each group.
@@ -93,28 +90,27 @@ namespace Editor.BLL.EditorDB
                             // check, so a few more rows may be written before all of them halt.
                             if (aComm.IsCancel || !_TaskResult) { return; }
 
-                            var _EditGroup = BGroup.GetByIndex(_DBHelper.Conn, _CurrentUUID, _UpdateColumns.ToArray());
+                            var _EditGroup = BGroup.GetByIndex(_DBHelper.Conn, _CurrentUUID, GroupColumns(_UpdateColumns.Concat(new[] { JW_Group.UUID, JW_Group.PlanUUID }).ToArray()));
                             // A UUID with no row is skipped and does not count as a failure.
                             if (null == _EditGroup) { continue; }
                             // The geometry is taken before the edit so the grid index can move the
                             // entry from its old rectangle.
-                            var _Old_Rect = _EditGroup.GetMGeometry();
 
                             var _IsEdit = ClearNameColumn(_EditGroup, aData);
 
                             // Groups the edit leaves unchanged are not saved, indexed or counted.
                             if (!_IsEdit) { continue; }
 
-                            _EditGroup.UpdateTime = _UpdateTime;
+                            _EditGroup.LastUpdateTime = _UpdateTime;
                             // Both counters drop by one on each row that is actually edited.
-                            _EditGroup.UP_AD = _EditGroup.UP_AD - 1;
-                            _EditGroup.UF7DDE014F4D41A619815FE0ABD98F9C7 = _EditGroup.UF7DDE014F4D41A619815FE0ABD98F9C7 - 1;
+                            UpdateRepeat(_EditGroup);
+                            _EditGroup.Tag = EditedTag(_EditGroup.Tag);
 
-                            _GridAgent.Edit(_EditGroup, _Old_Rect);
+                            _TreeStatus.Add(EDataType.Group, _EditGroup.PlanUUID);
                             // The plan is recorded before the save. If the save fails, the whole
                             // job rolls back anyway.
                             _ParentDic.TryAdd(_EditGroup.PlanUUID, _EditGroup.PlanUUID);
-                            var _EditedGroup = _EditGroup.UpdateItem(_DBHelper.Conn, _UpdateColumns.ToArray());
+                            var _EditedGroup = UpdateByColumns(_DBHelper.Conn, _EditGroup, _UpdateColumns.ToArray());
                             // Zero affected rows marks the whole job as failed, and the job then
                             // rolls back below.
                             if (_EditedGroup <= 0)
@@ -124,9 +120,9 @@ namespace Editor.BLL.EditorDB
                             }
 
                             // A value of 0 for the ignore flag means the tree node is updated.
-                            if (EditorConfig.IgnoreTreeNodeUpdate == 0)
+                            if (EditorConfig.IgnoreTreeStatusUpdate == 0)
                             {
-                                _TreeAgent.Edit(_EditGroup);
+                                _TreeAgent.UpdateName(_EditGroup.UUID, _EditGroup.Name);
                             }
 
                             Interlocked.Increment(ref _TaskCurrentCount);
@@ -170,7 +166,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any exception rolls back the whole job and reports false instead of throwing.
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -192,13 +188,13 @@ namespace Editor.BLL.EditorDB
                 foreach (var _Column in aData.Coloums)
                 {
                     // An empty or null name counts as no edit, so that row is not saved.
-                    if (_Column == JW_Group.NAME && !string.IsNullOrEmpty(aEditGroup.Name))
+                    if (_Column == JW_Group.Name && !string.IsNullOrEmpty(aEditGroup.Name))
                     {
                         aEditGroup.Name = ""; _IsEdit = true;
                     }
                 }
             }
-            catch (Exception ex) { AppServices2.ServiceLocator.GetLogger().Print.Error(ex); }
+            catch (Exception ex) { ServiceLocator.GetLogParent().Print.Error(ex); }
 
             // If an exception is thrown, it is logged and any change made so far is still
             // reported.
@@ -232,15 +228,11 @@ namespace Editor.BLL.EditorDB
                 }
 
                 var _UpdateColumns = new List<string>()
-                    { 
-                        JW_Restriction.UPDATEATTRIBUTE, 
-                        JW_Restriction.REFRESHFLAG ,
-                        JW_Group.UF7DDE014F4D41A619815FE0ABD98F9C7
-                    };
+                    { JW_Group.Tag, JW_Group.LastUpdateTime };
                 var _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Restriction.UP_AD);
+                    _UpdateColumns.Add(JW_Group.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -258,9 +250,8 @@ namespace Editor.BLL.EditorDB
                         {
                             if (aComm.IsCancel || !_TaskResult) { return; }
 
-                            var _EditGroup = BGroup.GetByIndex(_DBHelper.Conn, _CurrentUUID, _UpdateColumns.ToArray());
+                            var _EditGroup = BGroup.GetByIndex(_DBHelper.Conn, _CurrentUUID, GroupColumns(_UpdateColumns.Concat(new[] { JW_Group.UUID, JW_Group.PlanUUID }).ToArray()));
                             if (null == _EditGroup) { continue; }
-                            var _Old_Rect = _EditGroup.GetMGeometry();
 
                             // ApplyCommonWordEdit decides whether the row is saved. A false result
                             // leaves the row untouched.
@@ -268,22 +259,22 @@ namespace Editor.BLL.EditorDB
 
                             if (!_IsEdit) { continue; }
 
-                            _EditGroup.UpdateTime = _UpdateTime;
-                            _EditGroup.UP_AD = _EditGroup.UP_AD - 1;
-                            _EditGroup.UF7DDE014F4D41A619815FE0ABD98F9C7 = _EditGroup.UF7DDE014F4D41A619815FE0ABD98F9C7 - 1;
+                            _EditGroup.LastUpdateTime = _UpdateTime;
+                            UpdateRepeat(_EditGroup);
+                            _EditGroup.Tag = EditedTag(_EditGroup.Tag);
 
-                            _GridAgent.Edit(_EditGroup, _Old_Rect);
+                            _TreeStatus.Add(EDataType.Group, _EditGroup.PlanUUID);
                             _ParentDic.TryAdd(_EditGroup.PlanUUID, _EditGroup.PlanUUID);
-                            var _EditedGroup = _EditGroup.UpdateItem(_DBHelper.Conn, _UpdateColumns.ToArray());
+                            var _EditedGroup = UpdateByColumns(_DBHelper.Conn, _EditGroup, _UpdateColumns.ToArray());
                             if (_EditedGroup <= 0)
                             {
                                 _TaskResult = false;
                                 return;
                             }
 
-                            if (EditorConfig.IgnoreTreeNodeUpdate == 0)
+                            if (EditorConfig.IgnoreTreeStatusUpdate == 0)
                             {
-                                _TreeAgent.Edit(_EditGroup);
+                                _TreeAgent.UpdateName(_EditGroup.UUID, _EditGroup.Name);
                             }
 
                             Interlocked.Increment(ref _TaskCurrentCount);
@@ -318,7 +309,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -337,7 +328,7 @@ namespace Editor.BLL.EditorDB
             {
                 foreach (var _Column in aData.Coloums)
                 {
-                    if (_Column == JW_Group.NAME)
+                    if (_Column == JW_Group.Name)
                     {
                         // With IsSkipNull set, empty names are skipped. Without it, empty names
                         // are passed to WordEditCommon too.
@@ -354,7 +345,7 @@ namespace Editor.BLL.EditorDB
                     }
                 }
             }
-            catch (Exception ex) { AppServices2.ServiceLocator.GetLogger().Print.Error(ex); }
+            catch (Exception ex) { ServiceLocator.GetLogParent().Print.Error(ex); }
 
             // Exceptions are logged, and the flag reflects only edits made before the throw.
             return _IsEdit;
@@ -389,23 +380,16 @@ namespace Editor.BLL.EditorDB
                     { 
                         new SqlColumn{ ColumnName = JW_Group.UUID
                             , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Group.PLANUUID
+                        new SqlColumn{ ColumnName = JW_Group.PlanUUID
                             , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Restriction.UPDATEATTRIBUTE
-                            , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Restriction.REFRESHFLAG
-                            , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Group.PRICE
+                        new SqlColumn{ ColumnName = JW_Group.Tag, TableName = JW_Group.TableName},
+                        new SqlColumn{ ColumnName = JW_Group.Price
                             , TableName = JW_Group.TableName},
                    };
-                // PRICE is saved together with the restriction columns and
-                // UF7DDE014F4D41A619815FE0ABD98F9C7.
+                // The price is saved together with the tag and the edit time.
                 var _UpdateColumns = new string[]
                     { 
-                        JW_Group.PRICE,
-                        JW_Restriction.UPDATEATTRIBUTE,
-                        JW_Restriction.REFRESHFLAG ,
-                        JW_Group.UF7DDE014F4D41A619815FE0ABD98F9C7
+                        JW_Group.Price, JW_Group.Tag, JW_Group.LastUpdateTime
                     };
 
                 var _UpdateTime = DateTime.Now;
@@ -428,9 +412,11 @@ namespace Editor.BLL.EditorDB
                             if (_EditGroup.Price == aData.Price) { Interlocked.Increment(ref _TaskCurrentCount); continue; }
                            
                             _EditGroup.Price = aData.Price;
-                            _EditGroup.UpdateTime = _UpdateTime;
+                            _EditGroup.LastUpdateTime = _UpdateTime;
+                            _EditGroup.Tag = EditedTag(_EditGroup.Tag);
+                            _TreeStatus.Add(EDataType.Group, _EditGroup.PlanUUID);
 
-                            var _EditedGroup = _EditGroup.UpdateItem(_DBHelper.Conn, _UpdateColumns.ToArray());
+                            var _EditedGroup = UpdateByColumns(_DBHelper.Conn, _EditGroup, _UpdateColumns.ToArray());
                             if (_EditedGroup <= 0)
                             {
                                 _TaskResult = false;
@@ -457,7 +443,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -499,7 +485,7 @@ namespace Editor.BLL.EditorDB
             {
                 // This only logs. The inner paste methods do their own rollback and writer
                 // release.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -525,21 +511,17 @@ namespace Editor.BLL.EditorDB
                     { 
                         new SqlColumn{ ColumnName = JW_Group.UUID
                             , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Group.PLANUUID
+                        new SqlColumn{ ColumnName = JW_Group.PlanUUID
                             , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Group.ACTIVITYDATE
+                        new SqlColumn{ ColumnName = JW_Group.ID, TableName = JW_Group.TableName},
+                        new SqlColumn{ ColumnName = JW_Group.Name
                             , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Group.NAME
-                            , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Restriction.UPDATEATTRIBUTE
-                            , TableName = JW_Group.TableName},
+                        new SqlColumn{ ColumnName = JW_Group.Tag, TableName = JW_Group.TableName},
+                        new SqlColumn{ ColumnName = JW_Group.Pause, TableName = JW_Group.TableName},
                    };
 
                 var _UpdateColumns = new string[]
-                    { 
-                        JW_Restriction.UPDATEATTRIBUTE,
-                        JW_Group.UF7DDE014F4D41A619815FE0ABD98F9C7
-                    };
+                    { JW_Group.PlanUUID, JW_Group.PlanID, JW_Group.Tag, JW_Group.LastUpdateTime };
 
                 var _ParentDic = new ConcurrentDictionary<long, long>();
 
@@ -569,26 +551,17 @@ namespace Editor.BLL.EditorDB
                                 if (null == _InsertGroup) { continue; }
                                 var _Old_UUID = _InsertGroup.UUID;
 
-                                // Sync runs before PlanUUID and the date or zone are set, so those
-                                // assignments override whatever Sync copies.
-                                _InsertGroup.Sync(_ParentPlan);
+                                // The group takes the target plan's UUID and ID.
+                                _InsertGroup.PlanID = _ParentPlan.ID;
 
                                 _InsertGroup.PlanUUID = _ParentPlan.UUID;
-                                // An ActivityDate of "0" keeps the date and takes the plan's work
-                                // zone instead. Any other date is replaced with the plan's
-                                // NeedDate.
-                                if (_InsertGroup.ActivityDate != "0")
-                                {
-                                    _InsertGroup.ActivityDate = _ParentPlan.NeedDate;
-                                }
-                                else
-                                {
-                                    _InsertGroup.TakingZoneID = _ParentPlan.NeedWorkZoneId;
-                                }
+                                // A moved group is marked modified (a new one stays new).
+                                _InsertGroup.Tag = EditedTag(_InsertGroup.Tag);
+                                _InsertGroup.LastUpdateTime = DateTime.Now;
 
                                 // The cut moves the existing row by updating it, and no new row is
                                 // inserted.
-                                var _EditedNum = _InsertGroup.UpdateItem(_DBHelper.Conn, _UpdateColumns.ToArray());
+                                var _EditedNum = UpdateByColumns(_DBHelper.Conn, _InsertGroup, _UpdateColumns.ToArray());
                                 if (_EditedNum <= 0)
                                 {
                                     _TaskResult = false;
@@ -598,8 +571,9 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // The grid entry is added under the target plan's ID, not its
                                     // UUID.
-                                    _GridAgent.Insert(_InsertGroup, _ParentPlan.ID);
-                                    _TreeAgent.Insert(_InsertGroup);
+                                    _GridAgent.Add(EDataType.Group, _ParentPlan.UUID, _InsertGroup.UUID);
+                                    _TreeAgent.Add(EDataType.Group, _ParentPlan.UUID, _InsertGroup.UUID, _InsertGroup.ID, _InsertGroup.Name, _InsertGroup.Pause);
+                                    _TreeStatus.Add(EDataType.Group, _ParentPlan.UUID);
                                     _ParentDic.TryAdd(_InsertGroup.PlanUUID, _InsertGroup.PlanUUID);
 
                                 }
@@ -632,7 +606,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -662,14 +636,13 @@ namespace Editor.BLL.EditorDB
                     { 
                         new SqlColumn{ ColumnName = JW_Group.UUID
                             , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Group.PLANUUID
+                        new SqlColumn{ ColumnName = JW_Group.PlanUUID
                             , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Group.ACTIVITYDATE
+                        new SqlColumn{ ColumnName = JW_Group.ID, TableName = JW_Group.TableName},
+                        new SqlColumn{ ColumnName = JW_Group.Name
                             , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Group.NAME
-                            , TableName = JW_Group.TableName},
-                        new SqlColumn{ ColumnName = JW_Restriction.UPDATEATTRIBUTE
-                            , TableName = JW_Group.TableName},
+                        new SqlColumn{ ColumnName = JW_Group.Tag, TableName = JW_Group.TableName},
+                        new SqlColumn{ ColumnName = JW_Group.Pause, TableName = JW_Group.TableName},
                    };
 
                 var _ParentDic = new ConcurrentDictionary<long, long>();
@@ -699,12 +672,13 @@ namespace Editor.BLL.EditorDB
                                 if (null == _InsertGroup) { continue; }
                                 var _Old_UUID = _InsertGroup.UUID;
 
-                                _InsertGroup.Sync(_ParentPlan);
+                                _InsertGroup.PlanID = _ParentPlan.ID;
 
                                 _InsertGroup.PlanUUID = _ParentPlan.UUID;
                                 // Insert adds a new row instead of changing the source. Zero
                                 // inserted rows fails the whole paste.
-                                var _InsertedNum = _InsertGroup.Insert(_DBHelper.Conn);
+                                _InsertGroup.UUID = GuidFactory.GetGuid(aKey);
+                                var _InsertedNum = groupDal.ExecuteNonQuery(groupDal.GetCopyCommand(_DBHelper.Conn, _Old_UUID, _ParentPlan.UUID, _ParentPlan.ID, _InsertGroup.UUID));
                                 if (_InsertedNum <= 0)
                                 {
                                     _TaskResult = false;
@@ -713,8 +687,9 @@ namespace Editor.BLL.EditorDB
                                 else
                                 {
                                     // Index entries are added only after the insert succeeds.
-                                    _GridAgent.Insert(_InsertGroup, _ParentPlan.ID);
-                                    _TreeAgent.Insert(_InsertGroup);
+                                    _GridAgent.Add(EDataType.Group, _ParentPlan.UUID, _InsertGroup.UUID);
+                                    _TreeAgent.Add(EDataType.Group, _ParentPlan.UUID, _InsertGroup.UUID, _InsertGroup.ID, _InsertGroup.Name, _InsertGroup.Pause);
+                                    _TreeStatus.Add(EDataType.Group, _ParentPlan.UUID);
 
                                     _ParentDic.TryAdd(_InsertGroup.PlanUUID, _InsertGroup.PlanUUID);
                                 }
@@ -747,7 +722,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -788,7 +763,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }

@@ -235,7 +235,7 @@ namespace Editor.DalSQLite.Basic
 
         public SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql)
         {
-            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.None, Value = aSql };
+            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Custom, Value = aSql };
         }
         #endregion
 
@@ -353,8 +353,11 @@ namespace Editor.DalSQLite.Basic
                     case ESqlSearchSign.NotNull:
                         _Sql.Append(_Column + " IS NOT NULL");
                         break;
-                    case ESqlSearchSign.None:
+                    case ESqlSearchSign.Custom:
                         _Sql.Append("(" + _Where.Value + ")");
+                        break;
+                    case ESqlSearchSign.Bracket:
+                        _Sql.Append("(" + this.ConditionText(aComm, _Where.Wheres) + ")");
                         break;
                     default:
                         _Sql.Append(_Column + " " + _Comparers[_Where.SearchSign] + " " + NewWhereParameter(aComm, _Where.Value is Enum ? Convert.ToInt64(_Where.Value) : _Where.Value, _Where.ColumnName));

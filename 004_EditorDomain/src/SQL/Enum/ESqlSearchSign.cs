@@ -86,6 +86,11 @@ namespace Editor.Domain.SQL.Enum
         /// 自定义
         /// </summary>
         [AttachBinderData("自定义")]
-        Custom
+        Custom,
+        /// <summary>
+        /// 括号内的一组条件（SqlWhere.Wheres）
+        /// </summary>
+        [AttachBinderData("一组条件")]
+        Bracket
     }
 }

@@ -42,5 +42,10 @@ namespace Editor.Domain.SQL.Model
         /// 包含/不包含的值列表
         /// </summary>
         public List<long> Values { get; set; }
+
+        /// <summary>
+        /// 括号内的一组条件（SearchSign 为 Bracket 时）
+        /// </summary>
+        public List<SqlWhere> Wheres { get; set; }
     }
 }
