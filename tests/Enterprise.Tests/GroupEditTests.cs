@@ -158,5 +158,35 @@ namespace Enterprise.Tests
             MPhone _PhoneCopy = _Phones.Single(aPhone => aPhone.UUID != 20);
             Assert.Equal((_Copy10.UUID, "400", ETagType.Add), (_PhoneCopy.GroupUUID, _PhoneCopy.Num, _PhoneCopy.Tag));
         }
+            [Fact]
+        public void ToValid_ReportsTheFaultyRowsRule_AndANameRepeatedInThePlan()
+        {
+            Assert.Equal(new long[] { 1020, 40501 }, BGroup.ToValid(this._Key, new MGroup() { UUID = 30, PlanUUID = 1, Name = " ", Price = 0.1 }, null, true).Select(aResult => aResult.ErrorCode).OrderBy(aCode => aCode));
+            Assert.Equal(40401, Assert.Single(BGroup.ToValid(this._Key, new MGroup() { UUID = 30, PlanUUID = 1, Name = "ok", Price = 1000 }, new List<string>() { JW_Group.Price }, true)).ErrorCode);
+            Assert.Empty(BGroup.ToValid(this._Key, new MGroup() { UUID = 30, PlanUUID = 1, Name = "ok", Price = 1 }, null, true));
+
+            // Another group of plan 1 already holds the name (case aside); the row itself does not count.
+            WordRepeatValidate _Repeat = Assert.IsType<WordRepeatValidate>(Assert.Single(BGroup.ToValid(this._Key, new MGroup() { UUID = 30, PlanUUID = 1, Name = "G11", Price = 1 }, null, true)));
+            Assert.Equal(new List<long>() { 11 }, _Repeat.RepeatUUIDs);
+            Assert.Empty(BGroup.ToValid(this._Key, new MGroup() { UUID = 11, PlanUUID = 1, Name = "G11", Price = 1 }, null, true));
+        }
+
+        [Fact]
+        public void CancelMidTask_RollsTheWholeEditBack()
+        {
+            int _TaskCount = EditorConfig.TaskCount;
+            EditorConfig.TaskCount = 1;
+            try
+            {
+                TaskCommand _Task = this.Task();
+                _Task.ReportValueEvent += (aTask, aCurrent, aMax, aData) => aTask.IsCancel = true;
+                Assert.False(BGroup.EditPrice(_Task, this._Key, new List<long>() { 10, 11, 12 }, 5));
+                Assert.All(new long[] { 10, 11, 12 }, aUuid => Assert.Equal(0.3, this.Row(aUuid).Price));
+            }
+            finally
+            {
+                EditorConfig.TaskCount = _TaskCount;
+            }
+        }
     }
 }
