@@ -1,4 +1,5 @@
 using System;
+using Bootstrap2;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
@@ -221,7 +222,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 // A row with a Normal tag is marked for download so the change is
                                 // picked up later. Other tags are left as they are.
-                                if (_UpdateData.Tag == ETagType.Normal)
+                                if (_UpdateData.Tag == ETagType.Default)
                                 {
                                     _UpdateData.Tag = ETagType.Download;
                                 }
@@ -314,7 +315,7 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(_Reader, _UpdateData, _SelectColumns);
                                 // This follows the same tag promotion as HighCheck, so a paused or
                                 // resumed group is also marked for download.
-                                if (_UpdateData.Tag == ETagType.Normal)
+                                if (_UpdateData.Tag == ETagType.Default)
                                 {
                                     _UpdateData.Tag = ETagType.Download;
                                 }
@@ -354,7 +355,7 @@ namespace Editor.BLL.EditorDB
         /// <param name="_Conn_BGroup"></param>
         /// <param name="_AllRemoveImageID"></param>
         /// <returns></returns>
-        public bool CheckHasSinkImage(IDbConnNative _Conn_BGroup, List<long> _AllRemoveImageID)
+        public bool CheckHasSinkImage(DbConnection _Conn_BGroup, List<long> _AllRemoveImageID)
         {
             // With no IDs to check there is nothing to match, so the database is not read and the
             // result is false.
@@ -366,8 +367,8 @@ namespace Editor.BLL.EditorDB
             List<long> _Images = new List<long>();
             List<SqlWhere> _sqlWheres = new List<SqlWhere>();
             _sqlWheres.Add(_Image.NotNull(ESqlConnectionSign.BracketOpenAnd));
-            _sqlWheres.Add(_PriceLimitImage.NotNull(ESqlConnectionSign.Or));
-            _sqlWheres.Add(_PriceLimitImage.Empty(ESqlConnectionSign.Or, false, EBracketClose.Close));
+            _sqlWheres.Add(_PriceLimitImage.NotNull(ESqlConnectionSign.OR));
+            _sqlWheres.Add(_PriceLimitImage.Empty(ESqlConnectionSign.OR, false, EBracketClose.Close));
             // The filter selects rows where the image column is not null and the price-limit image
             // column is either not null or not empty, with the OR pair kept inside one bracket.
             GetDataReader(_Conn_BGroup, _sqlWheres, null, null, _Reader =>
@@ -433,7 +434,7 @@ namespace Editor.BLL.EditorDB
         /// <param name="_Conn_BGroup"></param>
         /// <param name="_AllRemoveImageID"></param>
         /// <returns></returns>
-        public bool CheckHasSinkImages(IDbConnNative _Conn_BGroup, List<long> _AllRemoveImageID)
+        public bool CheckHasSinkImages(DbConnection _Conn_BGroup, List<long> _AllRemoveImageID)
         {
             if (_AllRemoveImageID.Count == 0)
             {
@@ -446,7 +447,7 @@ namespace Editor.BLL.EditorDB
             // The filter matches rows where either the negative or the exact-negative column is
             // not null, with the two conditions joined by OR inside one bracket.
             _sqlWheres.Add(BGroup._Negative.NotNull(ESqlConnectionSign.BracketOpenAnd));
-            _sqlWheres.Add(BGroup._ExactNegative.NotNull(ESqlConnectionSign.Or, EBracketClose.Close));
+            _sqlWheres.Add(BGroup._ExactNegative.NotNull(ESqlConnectionSign.OR, EBracketClose.Close));
             GetDataReader(_Conn_BGroup, _sqlWheres, null, null, reader =>
             {
                 List<long> tempNegative = new List<long>();

@@ -1,4 +1,5 @@
 using System;
+using Bootstrap2;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -74,7 +75,7 @@ namespace Editor.BLL.EditorDB
                     // Only the groups in this batch are selected, by an IN-style match on the UUID
                     // column.
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where = BGroup.groupDal.GetWhereContain(ESqlConnectionSign.Null, JW_Group.UUIDColName, taskUuid);
+                    SqlWhere where = BGroup.groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
                     wheres.Add(where);
 
                     DbCommand cmd = BGroup.groupDal.GetSelectCommand(Shared._DBHelper.Conn, wheres, null, null, _SelectColumns);
@@ -112,7 +113,7 @@ namespace Editor.BLL.EditorDB
                                 // BeDeleted means the group was already marked deleted, so this
                                 // pass removes it physically. Any other tag means it is kept as a
                                 // re-appended row.
-                                if (row.model.Tag == ETagType.BeDeleted)
+                                if (row.model.Tag == ETagType.Add)
                                 {
                                     // The grid index and tree node go first, so the UI no longer
                                     // shows a group whose children are being removed.
@@ -135,16 +136,16 @@ namespace Editor.BLL.EditorDB
                                         row.DeleteShortGuidesParent,
                                         row.DeleteSublinkParent);
 
-                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToDelete, JW_Group.UUIDColName, row.model.UUID);
+                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToDelete, JW_Group.UUID, row.model.UUID);
                                     ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmdToDelete);
                                 }
                                 else
                                 {
                                     // A kept group is marked Append with the current time. Only
                                     // _UpdateColumns are written back.
-                                    row.model.Tag = ETagType.Append;
+                                    row.model.Tag = ETagType.Delete;
                                     row.model.LastUpdateTime = DateTime.Now;
-                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToMark, JW_Group.UUIDColName, row.model.UUID);
+                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToMark, JW_Group.UUID, row.model.UUID);
                                     BGroup.groupDal.SetParameter(cmdToMark, row.model, _UpdateColumns);
                                     ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmdToMark);
                                 }
@@ -166,7 +167,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Any exception is logged and turns the whole run into a failure. The reader
                     // is still disposed by the using block.
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -196,7 +197,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeleteIdeaParent()
             {
-                if (Task._TaskResult && !BIdea.DeleteIdeasByGroup(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BIdea.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -204,7 +205,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeletePhoneParent()
             {
-                if (Task._TaskResult && !BPhone.DeleteInGroup(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BPhone.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -212,7 +213,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeleteWindowsParent()
             {
-                if (Task._TaskResult && !BWindows.ParentMarkRemoved(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BWindows.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -220,7 +221,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeleteGuidesParent()
             {
-                if (Task._TaskResult && !BGuides.SoftDeleteParent(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BGuides.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -228,7 +229,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeleteListsParent()
             {
-                if (Task._TaskResult && !BLists.RecycleOrDeleteRows(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BLists.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -236,7 +237,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeleteLinksParent()
             {
-                if (Task._TaskResult && !BLinks.ParentDeleteOrMark(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BLinks.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -244,7 +245,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeletePcShortSublinksParent()
             {
-                if (Task._TaskResult && !BPCShortSublinks.DeleteByParent(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BPCShortSublinks.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -252,7 +253,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeleteMobileShortSublinksParent()
             {
-                if (Task._TaskResult && !BMobileShortSublinks.MarkOrDeleteRecord(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BMobileShortSublinks.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -268,7 +269,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeleteSublinkParent()
             {
-                if (Task._TaskResult && !BSublink.DeleteByParent(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BSublink.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -319,7 +320,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanIdeaParent()
             {
-                if (Task._TaskResult && !BIdea.DeleteIdeasByGroup(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BIdea.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -327,7 +328,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanPhoneParent()
             {
-                if (Task._TaskResult && !BPhone.DeleteInGroup(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BPhone.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -335,7 +336,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanWindowsParent()
             {
-                if (Task._TaskResult && !BWindows.ParentMarkRemoved(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BWindows.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -343,7 +344,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanGuidesParent()
             {
-                if (Task._TaskResult && !BGuides.SoftDeleteParent(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BGuides.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -351,7 +352,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanListsParent()
             {
-                if (Task._TaskResult && !BLists.RecycleOrDeleteRows(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BLists.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -359,7 +360,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanLinksParent()
             {
-                if (Task._TaskResult && !BLinks.ParentDeleteOrMark(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BLinks.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -367,7 +368,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanPcShortSublinksParent()
             {
-                if (Task._TaskResult && !BPCShortSublinks.DeleteByParent(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BPCShortSublinks.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -375,7 +376,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanMobileShortSublinksParent()
             {
-                if (Task._TaskResult && !BMobileShortSublinks.MarkOrDeleteRecord(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BMobileShortSublinks.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -391,7 +392,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanSublinkParent()
             {
-                if (Task._TaskResult && !BSublink.DeleteByParent(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BSublink.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -446,7 +447,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where = BGroup.groupDal.GetWhereContain(ESqlConnectionSign.Null, JW_Group.UUIDColName, taskUuid);
+                    SqlWhere where = BGroup.groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
                     wheres.Add(where);
 
                     DbCommand cmd = BGroup.groupDal.GetSelectCommand(Args._DBHelper.Conn, wheres, null, null, _SelectColumns);
@@ -481,14 +482,14 @@ namespace Editor.BLL.EditorDB
 
                                 // This inserts the copy under the new UUID, in the same plan,
                                 // before any child is moved.
-                                DbCommand cmd1 = BGroup.groupDal.GetDeleteReAddCommand(Args._DBHelper.Conn, row.model.UUID, row.model.PlanUUID, row.model.PlanID, row._newGuid);
+                                DbCommand cmd1 = BGroup.groupDal.GetCopyCommand(Args._DBHelper.Conn, row.model.UUID, row.model.PlanUUID, row.model.PlanID, row._newGuid);
                                 ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmd1);
 
                                 // The new group is indexed and shown under the same plan with
                                 // pause state Normal, before its children are re-added in
                                 // parallel.
                                 Args._GridAgent.Add(EDataType.Group, row.model.PlanUUID, row._newGuid);
-                                Args._TreeAgent.Add(EDataType.Group, row.model.PlanUUID, row._newGuid, 0, row.model.Name, EPause.Normal);
+                                Args._TreeAgent.Add(EDataType.Group, row.model.PlanUUID, row._newGuid, 0, row.model.Name, EPause.enable);
 
                                 // Each child kind is moved from model.UUID to _newGuid in
                                 // parallel. All of them finish before the old group row is
@@ -502,25 +503,25 @@ namespace Editor.BLL.EditorDB
                                     row.ReAddListsParent,
                                     row.ReAddLinksParent,
                                     row.ReAddPcShortSublinksParent,
-                                    row.ReAddMobileShortSublinksParent,
-                                    row.ReAddShortGuidesParent,
-                                    row.ReAddSublinkParent);
+                                    row.ReAddMobileShortSublinks,
+                                    row.ReAddShortGuides,
+                                    row.ReAddSublinks);
 
                                 // The old row follows the same rule as a plain delete: BeDeleted
                                 // rows are removed, and all others are kept and marked Append.
-                                if (row.model.Tag == ETagType.BeDeleted)
+                                if (row.model.Tag == ETagType.Add)
                                 {
                                     Args._GridAgent.Delete(EDataType.Group, row.model.UUID);
                                     Args._TreeAgent.Remove(row.model.UUID);
 
-                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToDelete, JW_Group.UUIDColName, row.model.UUID);
+                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToDelete, JW_Group.UUID, row.model.UUID);
                                     ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmdToDelete);
                                 }
                                 else
                                 {
-                                    row.model.Tag = ETagType.Append;
+                                    row.model.Tag = ETagType.Delete;
                                     row.model.LastUpdateTime = DateTime.Now;
-                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToMark, JW_Group.UUIDColName, row.model.UUID);
+                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToMark, JW_Group.UUID, row.model.UUID);
                                     BGroup.groupDal.SetParameter(cmdToMark, row.model, _UpdateColumns);
                                     ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmdToMark);
                                 }
@@ -538,7 +539,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Exceptions are logged and fail the run. Rows already re-added stay as they
                     // are.
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

@@ -10,6 +10,7 @@ using Editor.Domain.SQL.Model;
 using Editor.DalInterface.Basic;
 using Editor.DalInterface.EditorDB;
 using System;
+using Bootstrap2;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
@@ -376,9 +377,9 @@ namespace Editor.BLL.EditorDB
 
                             // Only Normal rows become Modify. Any other tag, such as one for a row
                             // that was never uploaded, is kept as it is.
-                            if (group.Tag == ETagType.Normal)
+                            if (group.Tag == ETagType.Default)
                             {
-                                group.Tag = ETagType.Modify;
+                                group.Tag = ETagType.Update;
                             }
 
                             // The parent plans are collected so they can be handled after the run.
@@ -435,7 +436,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    global::AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using Bootstrap2;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -174,10 +175,10 @@ namespace Editor.BLL.EditorDB
                                 {
                                     _Entity.LocalStatus = JsonHelper.SerializeObject(_NowStatus);
                                 }
-                                // An edited group loses the 某审核结果 tag and goes back to 默认初始值.
-                                if (_Entity.Tag == ETagType.某审核结果)
+                                // An unchanged (default) group becomes modified when edited.
+                                if (_Entity.Tag == ETagType.Default)
                                 {
-                                    _Entity.Tag = ETagType.默认初始值;
+                                    _Entity.Tag = ETagType.Update;
                                 }
                                 if (_NeedRepeat || Owner.aData.NeedBackup)
                                 {
@@ -212,8 +213,8 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // A backup copy is a new group, so it needs its own grid index
                                     // and tree node under its plan.
-                                    Owner._GridAgent.Add(EDataType.组, _Entity.PlanUUID, _Entity.UUID);
-                                    Owner._TreeAgent.Add(EDataType.组, _Entity.PlanUUID, _Entity.UUID, 0, _Entity.Name, _Entity.Pause);
+                                    Owner._GridAgent.Add(EDataType.Group, _Entity.PlanUUID, _Entity.UUID);
+                                    Owner._TreeAgent.Add(EDataType.Group, _Entity.PlanUUID, _Entity.UUID, 0, _Entity.Name, _Entity.Pause);
                                 }
                                 else if (Owner.aData.Coloums.Contains(StringTable.StringTable.GetString(19308)))
                                 {
@@ -222,7 +223,7 @@ namespace Editor.BLL.EditorDB
                                     Owner._TreeAgent.UpdateName(_Entity.UUID, _Entity.Name);
                                 }
                                 // Marks the plan's tree status for every group that was written.
-                                Owner._TreeStatus.Add(EDataType.组, _Entity.PlanUUID);
+                                Owner._TreeStatus.Add(EDataType.Group, _Entity.PlanUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Owner.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                                 // Only written rows count as successes; skipped rows advance
@@ -419,9 +420,9 @@ namespace Editor.BLL.EditorDB
                                 {
                                     _Entity.LocalStatus = JsonHelper.SerializeObject(_NowStatus);
                                 }
-                                if (_Entity.Tag == ETagType.某审核结果)
+                                if (_Entity.Tag == ETagType.Default)
                                 {
-                                    _Entity.Tag = ETagType.默认初始值;
+                                    _Entity.Tag = ETagType.Update;
                                 }
                                 // Records the plan only when groups were repeated or copied.
                                 if (_NeedRepeat || Context.aData.NeedBackup)
@@ -448,14 +449,14 @@ namespace Editor.BLL.EditorDB
                                 }
                                 if (Context.aData.NeedBackup)
                                 {
-                                    Context._GridAgent.Add(EDataType.组, _Entity.PlanUUID, _Entity.UUID);
-                                    Context._TreeAgent.Add(EDataType.组, _Entity.PlanUUID, _Entity.UUID, 0, _Entity.Name, _Entity.Pause);
+                                    Context._GridAgent.Add(EDataType.Group, _Entity.PlanUUID, _Entity.UUID);
+                                    Context._TreeAgent.Add(EDataType.Group, _Entity.PlanUUID, _Entity.UUID, 0, _Entity.Name, _Entity.Pause);
                                 }
                                 else if (Context.aData.Coloums.Contains(StringTable.StringTable.GetString(19308)))
                                 {
                                     Context._TreeAgent.UpdateName(_Entity.UUID, _Entity.Name);
                                 }
-                                Context._TreeStatus.Add(EDataType.组, _Entity.PlanUUID);
+                                Context._TreeStatus.Add(EDataType.Group, _Entity.PlanUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                                 MyTools.CountIncrement(ref Context._EditResult.SuccessCount);

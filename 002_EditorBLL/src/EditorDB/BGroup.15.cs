@@ -1,5 +1,6 @@
 using Pro.Common;
 using System;
+using Bootstrap2;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -45,7 +46,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _WhereList = new List<SqlWhere>();
-                    SqlWhere _SqlWhereLeft = groupDal.GetWhereContain(ESqlConnectionSign.AND, MPlan.Const.UUID, taskUuid);
+                    SqlWhere _SqlWhereLeft = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _WhereList.Add(_SqlWhereLeft);
 
                     DbCommand _SqlQueryCommand = groupDal.GetSelectCommand(Owner._DBHelper.Conn, _WhereList, null, null, null);
@@ -84,7 +85,7 @@ namespace Editor.BLL.EditorDB
 
                                 // Rows this check rejects still advance the progress count, so the
                                 // bar can reach the total. They are not counted in SuccessCount.
-                                if (!iCjZixnY0W(_Model, Owner.aData))
+                                if (!ApplyCommonWordEdit(_Model, Owner.aData))
                                 {
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     Owner.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -139,7 +140,7 @@ namespace Editor.BLL.EditorDB
                                         // On new errors, entries matching Owner.buo are removed
                                         // before the fresh errors are appended. Without this, an
                                         // error reported by an earlier save would be listed twice.
-                                        _ExistLocalStatus.RemoveAll(Owner.buo);
+                                        _ExistLocalStatus.RemoveAll(Owner.IsCommonEditColumn);
                                     }
                                     _ExistLocalStatus.AddRange(_LocalStatus);
                                 }
@@ -150,7 +151,7 @@ namespace Editor.BLL.EditorDB
                                         // When there are no new errors, only entries matching
                                         // Owner.bup are cleared. Errors that this save did not
                                         // check stay stored.
-                                        _ExistLocalStatus.RemoveAll(Owner.bup);
+                                        _ExistLocalStatus.RemoveAll(Owner.IsCommonEditColumnMatch);
                                     }
                                 }
 
@@ -169,7 +170,7 @@ namespace Editor.BLL.EditorDB
                                 // they are, so a locally added group keeps counting as an add.
                                 if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.Modify;
+                                    _Model.Tag = ETagType.Update;
                                 }
 
                                 // Parents are recorded only when rows are inserted or when repeat
@@ -187,7 +188,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    groupDal.SetParameter(_SqlSaveCommand, MGroup.Const.UUID, _Model.UUID);
+                                    groupDal.SetParameter(_SqlSaveCommand, JW_Group.UUID, _Model.UUID);
                                     groupDal.SetParameter(_SqlSaveCommand, _Model, _UpdateColumns.ToArray());
                                     groupDal.ExecuteNonQuery(_SqlSaveCommand);
 
@@ -196,7 +197,7 @@ namespace Editor.BLL.EditorDB
                                     // that it sees the tag just written.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        groupDal.SetParameter(_SqlDefaultTagCommand, MGroup.Const.UUID, _Model.UUID);
+                                        groupDal.SetParameter(_SqlDefaultTagCommand, JW_Group.UUID, _Model.UUID);
                                         groupDal.ExecuteNonQuery(_SqlDefaultTagCommand);
                                     }
                                 }
@@ -209,7 +210,7 @@ namespace Editor.BLL.EditorDB
                                     //树节点索引
                                     Owner._TreeAgent.Add(EDataType.Group, _Model.PlanUUID, _Model.UUID, 0, _Model.Name, _Model.Pause);
                                 }
-                                else if (Owner.aData.Coloums.Contains(MGroup.Const.Name))
+                                else if (Owner.aData.Coloums.Contains(JW_Group.Name))
                                 {
                                     //修改计划树中节点名称
                                     Owner._TreeAgent.UpdateName(_Model.UUID, _Model.Name);
@@ -225,7 +226,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Sys.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -278,7 +279,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _WhereList = new List<SqlWhere>();
-                    SqlWhere _SqlWhereLeft = groupDal.GetWhereContain(ESqlConnectionSign.AND, MPlan.Const.UUID, taskUuid);
+                    SqlWhere _SqlWhereLeft = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _WhereList.Add(_SqlWhereLeft);
 
                     DbCommand _SqlQueryCommand = groupDal.GetSelectCommand(EditContext._DBHelper.Conn, _WhereList, null, null, _SelectColumns);
@@ -309,12 +310,11 @@ namespace Editor.BLL.EditorDB
 
                                 ReaderToModel(_Reader, _Model, _SelectColumns);
 
-                                // The new price is worked out from the stored price and the edit
-                                // settings, then checked on its own. Only the Price column is
+                                // The new price is the edit's price, then checked on its own. Only the Price column is
                                 // validated here.
-                                _Model.Price = PriceEditHelper.GetPrice(_Model.Price, EditContext.aData);
+                                _Model.Price = EditContext.aData.Price;
 
-                                _Filter.ValidColumn = MGroup.Const.Price;
+                                _Filter.ValidColumn = JW_Group.Price;
                                 ValidResult _ValidResult = GroupPriceValidate.Validate(_Model.Price);
 
                                 LocalStatusModel _LocalStatus = null;
@@ -360,18 +360,18 @@ namespace Editor.BLL.EditorDB
 
                                 if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.Modify;
+                                    _Model.Tag = ETagType.Update;
                                 }
 
                                 _Model.LastUpdateTime = _UpdateTime;
 
-                                groupDal.SetParameter(_SqlUpdateCommand, MGroup.Const.UUID, _Model.UUID);
+                                groupDal.SetParameter(_SqlUpdateCommand, JW_Group.UUID, _Model.UUID);
                                 groupDal.SetParameter(_SqlUpdateCommand, _Model, _UpdateColumns);
                                 groupDal.ExecuteNonQuery(_SqlUpdateCommand);
 
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    groupDal.SetParameter(_SqlDefaultTagCommand, MGroup.Const.UUID, _Model.UUID);
+                                    groupDal.SetParameter(_SqlDefaultTagCommand, JW_Group.UUID, _Model.UUID);
                                     groupDal.ExecuteNonQuery(_SqlDefaultTagCommand);
                                 }
 
@@ -385,7 +385,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Sys.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -471,7 +471,7 @@ namespace Editor.BLL.EditorDB
                     var _Conn = BatchContext.PasteContext._DBHelper.Conn;
 
                     List<SqlWhere> _WhereList = new List<SqlWhere>();
-                    SqlWhere _SqlWhereLeft = groupDal.GetWhereContain(ESqlConnectionSign.AND, MPlan.Const.UUID, taskUuid);
+                    SqlWhere _SqlWhereLeft = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _WhereList.Add(_SqlWhereLeft);
 
                     DbCommand _SqlQueryCommand = groupDal.GetSelectCommand(_Conn, _WhereList, null, null, BatchContext._SelectColumns);
@@ -517,7 +517,7 @@ namespace Editor.BLL.EditorDB
                                 BatchContext.PasteContext._GridAgent.Add(EDataType.Group, _ParentPlan.UUID, _Item._newGuid);
 
                                 //树节点索引
-                                BatchContext.PasteContext._TreeAgent.Add(EDataType.Group, _ParentPlan.UUID, _Item._newGuid, 0, _Item.model.Name, EPause.Enabled);
+                                BatchContext.PasteContext._TreeAgent.Add(EDataType.Group, _ParentPlan.UUID, _Item._newGuid, 0, _Item.model.Name, EPause.enable);
 
                                 BatchContext.PasteContext._TreeStatus.Add(EDataType.Group, _ParentPlan.UUID);
 
@@ -554,7 +554,7 @@ namespace Editor.BLL.EditorDB
                                     BatchContext.PasteContext._TreeAgent.Remove(_Item.model.UUID);
 
                                     //数据
-                                    groupDal.SetParameter(_SqlDeleteCommand, MGroup.Const.UUID, _Item.model.UUID);
+                                    groupDal.SetParameter(_SqlDeleteCommand, JW_Group.UUID, _Item.model.UUID);
                                     groupDal.ExecuteNonQuery(_SqlDeleteCommand);
                                 }
                                 else
@@ -565,7 +565,7 @@ namespace Editor.BLL.EditorDB
                                     _Item.model.LastUpdateTime = DateTime.Now;
 
                                     //修改
-                                    groupDal.SetParameter(_SqlUpdateCommand, MGroup.Const.UUID, _Item.model.UUID);
+                                    groupDal.SetParameter(_SqlUpdateCommand, JW_Group.UUID, _Item.model.UUID);
                                     groupDal.SetParameter(_SqlUpdateCommand, _Item.model, BatchContext._UpdateColumns);
                                     groupDal.ExecuteNonQuery(_SqlUpdateCommand);
                                 }
@@ -588,7 +588,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Sys.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     BatchContext._TaskResult = false;
                 }
             }

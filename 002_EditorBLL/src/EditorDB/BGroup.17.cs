@@ -16,7 +16,7 @@ namespace Editor.BLL.EditorDB
             {
                 // The && short-circuits: once _TaskResult is false, ParentPaste is not called at
                 // all, so a failed task writes no further rows for this group.
-                if (Context._TaskResult && !BIdea.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BIdea.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     // Only a false result from ParentPaste clears the shared flag; because the
                     // flag lives on Context, not on this row, one failure here marks the whole
@@ -27,7 +27,7 @@ namespace Editor.BLL.EditorDB
 
             internal void PastePhone()
             {
-                if (Context._TaskResult && !BPhone.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BPhone.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     Context._TaskResult = false;
                 }
@@ -35,7 +35,7 @@ namespace Editor.BLL.EditorDB
 
             internal void PasteWindows()
             {
-                if (Context._TaskResult && !BWindows.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BWindows.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     Context._TaskResult = false;
                 }
@@ -43,7 +43,7 @@ namespace Editor.BLL.EditorDB
 
             internal void PasteGuides()
             {
-                if (Context._TaskResult && !BGuides.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BGuides.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     Context._TaskResult = false;
                 }
@@ -51,7 +51,7 @@ namespace Editor.BLL.EditorDB
 
             internal void PasteLists()
             {
-                if (Context._TaskResult && !BLists.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BLists.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     Context._TaskResult = false;
                 }
@@ -59,7 +59,7 @@ namespace Editor.BLL.EditorDB
 
             internal void PasteLinks()
             {
-                if (Context._TaskResult && !BLinks.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BLinks.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     Context._TaskResult = false;
                 }
@@ -67,7 +67,7 @@ namespace Editor.BLL.EditorDB
 
             internal void PastePcShortSublinks()
             {
-                if (Context._TaskResult && !BPCShortSublinks.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BPCShortSublinks.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     Context._TaskResult = false;
                 }
@@ -75,7 +75,7 @@ namespace Editor.BLL.EditorDB
 
             internal void PasteMobileShortSublinks()
             {
-                if (Context._TaskResult && !BMobileShortSublinks.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BMobileShortSublinks.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     Context._TaskResult = false;
                 }
@@ -83,7 +83,7 @@ namespace Editor.BLL.EditorDB
 
             internal void PasteShortGuides()
             {
-                if (Context._TaskResult && !BShortGuides.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BShortGuides.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     Context._TaskResult = false;
                 }
@@ -93,7 +93,7 @@ namespace Editor.BLL.EditorDB
             {
                 // The last child kind follows the same guard, so if any earlier paste failed,
                 // sublinks are not copied either.
-                if (Context._TaskResult && !BSublink.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, ((JW_Group)model).UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
+                if (Context._TaskResult && !BSublink.ParentPaste(Context.Context.aComm, Context.Context.aConn, Context.Context.aKey, Context.Context.aGridAgent, Context.Context.aTreeStatus, CopyCutPasteType.Copy, model.UUID, Context.Context.aNewPlanUUID, Context.Context.aNewPlanID, _newGuid, 0L))
                 {
                     Context._TaskResult = false;
                 }

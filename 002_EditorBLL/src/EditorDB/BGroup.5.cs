@@ -280,8 +280,8 @@ namespace Editor.BLL.EditorDB
                 #region 验证名称
                 bool needBreak = false;
                 bool verified = false; //验证重复词标记
-                // Columns are handled on parallel workers. Only the name and price keys have
-                // cases, so any other key does nothing.
+                // Columns are handled on parallel workers, which add to the result list under its
+                // lock. Only the name and price keys have cases, so any other key does nothing.
                 Parallel.ForEach(aColumns, _Column =>
                 {
                     switch (_Column)
@@ -298,7 +298,7 @@ namespace Editor.BLL.EditorDB
                                     ValidResult _Result = GroupNameValidate.Validate(aItem.Name);
                                     if (_Result.IsError)
                                     {
-                                        ValidationResultList.Add(_Result);
+                                        lock (ValidationResultList) { ValidationResultList.Add(_Result); }
                                     }
                                     else
                                     {
@@ -331,7 +331,7 @@ namespace Editor.BLL.EditorDB
                                                                         JW_Group.PlanID, aItem.PlanID, _UuidToAdd: new HashSet<long>() { aItem.UUID });
                                         if (_ValidateResult.IsError)
                                         {
-                                            ValidationResultList.Add(_ValidateResult);
+                                            lock (ValidationResultList) { ValidationResultList.Add(_ValidateResult); }
                                         }
                                         else
                                         {
@@ -340,7 +340,7 @@ namespace Editor.BLL.EditorDB
                                                                         null, 0, _UuidToAdd: new HashSet<long>() { aItem.UUID });
                                             if (_ValidateResult.IsError)
                                             {
-                                                ValidationResultList.Add(_ValidateResult);
+                                                lock (ValidationResultList) { ValidationResultList.Add(_ValidateResult); }
                                             }
                                         }
                                     }
@@ -355,7 +355,7 @@ namespace Editor.BLL.EditorDB
                                 ValidResult _Result = GroupPriceValidate.Validate(aItem.Price);
                                 if (_Result.IsError)
                                 {
-                                    ValidationResultList.Add(_Result);
+                                    lock (ValidationResultList) { ValidationResultList.Add(_Result); }
                                 }
                             }
                             break;

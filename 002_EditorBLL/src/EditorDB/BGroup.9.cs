@@ -1,5 +1,6 @@
 using Editor.Domain.EditorDB;
 using System;
+using Bootstrap2;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -32,7 +33,7 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             // Tag is not in this select list, so ReaderToModel leaves group.Tag at the MGroup
             // default, and the Tag check below sees that default rather than the stored value.
-            SqlColumn[] _SelectColumns = new SqlColumn[] { EditorTables.JW_Group._UUID, EditorTables.JW_Group._Negative, EditorTables.JW_Group._ExactNegative, EditorTables.JW_Group._PlanUUID, EditorTables.JW_Group._LocalStatus };
+            SqlColumn[] _SelectColumns = new SqlColumn[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.Negative, EditorTables.JW_Group._ExactNegative, EditorTables.JW_Group.PlanUUID, EditorTables.JW_Group._LocalStatus };
             // All eight input lists are replaced with empty lists when null, so later code can
             // read Count and call Contains without null checks. Note that this writes back into
             // the caller's aData.
@@ -71,7 +72,7 @@ namespace Editor.BLL.EditorDB
             // Columns written back per row. The same list feeds SetParameter(group,
             // _UpdateColumns), so any column added here must also be set on the MGroup before the
             // update runs.
-            string[] _UpdateColumns = new string[] { EditorTables.JW_Group._UUID, EditorTables.JW_Group._Negative, EditorTables.JW_Group._ExactNegative, EditorTables.JW_Group._NegativeCount, EditorTables.JW_Group._ExactNegativeCount, EditorTables.JW_Group._Tag, EditorTables.JW_Group._LocalStatus, EditorTables.JW_Group._LastUpdateTime };
+            string[] _UpdateColumns = new string[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.Negative, EditorTables.JW_Group._ExactNegative, EditorTables.JW_Group._NegativeCount, EditorTables.JW_Group._ExactNegativeCount, EditorTables.JW_Group.Tag, EditorTables.JW_Group._LocalStatus, EditorTables.JW_Group.LastUpdateTime };
             // One timestamp taken before the loop, so every row touched by this batch shares the
             // same LastUpdateTime.
             DateTime _UpdateTime = DateTime.Now;
@@ -122,7 +123,7 @@ namespace Editor.BLL.EditorDB
                             if (_ErrorResult.Error == ValidResult.RepeatError)
                             {
                                 _ErrorModel = new LocalStatusModel();
-                                _ErrorModel.ColumnName = EditorTables.JW_Group._Negative;
+                                _ErrorModel.ColumnName = EditorTables.JW_Group.Negative;
                                 _ErrorModel.ErrorCode = _ErrorResult.ErrorCode;
                             }
                         }
@@ -150,7 +151,7 @@ namespace Editor.BLL.EditorDB
                         try
                         {
                             List<SqlWhere> _Wheres = new List<SqlWhere>();
-                            SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.AND, EditorTables.JW_Group._UUID, taskUuid);
+                            SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, EditorTables.JW_Group.UUID, taskUuid);
 
                             _Wheres.Add(_Where);
                             DbCommand _DbSelectCommand = groupDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
@@ -190,13 +191,13 @@ namespace Editor.BLL.EditorDB
                                             }
                                             else
                                             {
-                                                _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group._Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
+                                                _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group.Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
                                             }
                                             _OldErrorList.Add(_ErrorModel);
                                         }
                                         else if (_OldErrorList != null)
                                         {
-                                            _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group._Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
+                                            _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group.Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
                                         }
                                         // An empty error list is stored as "" rather than "[]", so
                                         // the absence of errors has a single representation.
@@ -211,16 +212,16 @@ namespace Editor.BLL.EditorDB
                                         // Only rows in the None state move to UPDATE, so rows
                                         // already tagged, for example as new, keep their tag and
                                         // are uploaded under it.
-                                        if (group.Tag == ETagType.None)
+                                        if (group.Tag == ETagType.Default)
                                         {
-                                            group.Tag = ETagType.UPDATE;//修改状态
+                                            group.Tag = ETagType.Update;//修改状态
                                         }
                                         group.Negative = strReplaceNegative;
                                         group.ExactNegative = strReplaceExactNegative;
                                         group.NegativeCount = _ReplaceNegativeCount;
                                         group.ExactNegativeCount = _ReplaceExactNegativeCount;
                                         group.LastUpdateTime = _UpdateTime;
-                                        groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group._UUID, group.UUID);
+                                        groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group.UUID, group.UUID);
                                         groupDal.SetParameter(_DbUpdateCommand, group, _UpdateColumns);
                                         groupDal.ExecuteNonQuery(_DbUpdateCommand);
                                         // When IgnoreTagCheck is 0, the default-tag command runs
@@ -228,7 +229,7 @@ namespace Editor.BLL.EditorDB
                                         // update so it sees the row as written.
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
-                                            groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group._UUID, group.UUID);
+                                            groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group.UUID, group.UUID);
                                             groupDal.ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         // Records the parent plan so the tree view can refresh it.
@@ -243,7 +244,7 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            ServiceLocator.GetInstance().Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
@@ -273,7 +274,7 @@ namespace Editor.BLL.EditorDB
                         try
                         {
                             List<SqlWhere> _Wheres = new List<SqlWhere>();
-                            SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.AND, EditorTables.JW_Group._UUID, taskUuid);
+                            SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, EditorTables.JW_Group.UUID, taskUuid);
 
                             _Wheres.Add(_Where);
                             DbCommand _DbSelectCommand = groupDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
@@ -302,7 +303,7 @@ namespace Editor.BLL.EditorDB
                                         // replaces with an empty list.
                                         List<long> _OldNegative = JsonHelper.Deserialize<List<long>>(group.Negative);
                                         List<long> _OldExactNegative = JsonHelper.Deserialize<List<long>>(group.ExactNegative);
-                                        string _ErrorColumn = EditorTables.JW_Group._Negative;
+                                        string _ErrorColumn = EditorTables.JW_Group.Negative;
                                         ValidResult _ErrorResult = null;
                                         LocalStatusModel _ErrorModel = null;
 
@@ -383,13 +384,13 @@ namespace Editor.BLL.EditorDB
                                             }
                                             else
                                             {
-                                                _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group._Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
+                                                _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group.Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
                                             }
                                             _OldErrorList.Add(_ErrorModel);
                                         }
                                         else if (_OldErrorList != null)
                                         {
-                                            _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group._Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
+                                            _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group.Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
                                         }
                                         if (_OldErrorList == null || _OldErrorList.Count == 0)
                                         {
@@ -400,9 +401,9 @@ namespace Editor.BLL.EditorDB
                                             group.LocalStatus = JsonHelper.SerializeObject(_OldErrorList);
                                         }
 
-                                        if (group.Tag == ETagType.None)
+                                        if (group.Tag == ETagType.Default)
                                         {
-                                            group.Tag = ETagType.UPDATE;//修改状态
+                                            group.Tag = ETagType.Update;//修改状态
                                         }
                                         string strNegative = "";
                                         int negativeCount = 0;
@@ -428,12 +429,12 @@ namespace Editor.BLL.EditorDB
                                         group.NegativeCount = negativeCount;
                                         group.ExactNegativeCount = exactNegativeCount;
                                         group.LastUpdateTime = _UpdateTime;
-                                        groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group._UUID, group.UUID);
+                                        groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group.UUID, group.UUID);
                                         groupDal.SetParameter(_DbUpdateCommand, group, _UpdateColumns);
                                         groupDal.ExecuteNonQuery(_DbUpdateCommand);
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
-                                            groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group._UUID, group.UUID);
+                                            groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group.UUID, group.UUID);
                                             groupDal.ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         _TreeStatus.Add(EDataType.Group, group.PlanUUID);
@@ -445,7 +446,7 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            ServiceLocator.GetInstance().Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
@@ -461,9 +462,9 @@ namespace Editor.BLL.EditorDB
             // Sets both the PC and mobile bid of every group in aComm.Tasks to aData and clears
             // their bid errors. No validation of the value is done here.
             bool _TaskResult = true;
-            SqlColumn[] _SelectColumns = new SqlColumn[] { EditorTables.JW_Group._UUID, EditorTables.JW_Group._PlanUUID, EditorTables.JW_Group._LocalStatus };
+            SqlColumn[] _SelectColumns = new SqlColumn[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.PlanUUID, EditorTables.JW_Group._LocalStatus };
 
-            string[] _UpdateColumns = new string[] { EditorTables.JW_Group._UUID, EditorTables.JW_Group._Price, EditorTables.JW_Group._PriceMobile, EditorTables.JW_Group._Tag, EditorTables.JW_Group._LocalStatus, EditorTables.JW_Group._LastUpdateTime };
+            string[] _UpdateColumns = new string[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group._Price, EditorTables.JW_Group._PriceMobile, EditorTables.JW_Group.Tag, EditorTables.JW_Group._LocalStatus, EditorTables.JW_Group.LastUpdateTime };
             DateTime _UpdateTime = DateTime.Now;
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = aComm.Tasks == null ? 0 : aComm.Tasks.Count();
@@ -487,7 +488,7 @@ namespace Editor.BLL.EditorDB
                     try
                     {
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.AND, EditorTables.JW_Group._UUID, taskUuid);
+                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, EditorTables.JW_Group.UUID, taskUuid);
 
                         _Wheres.Add(_Where);
                         DbCommand _DbSelectCommand = groupDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
@@ -525,19 +526,19 @@ namespace Editor.BLL.EditorDB
                                     {
                                         group.LocalStatus = JsonHelper.SerializeObject(_OldErrorList);
                                     }
-                                    if (group.Tag == ETagType.None)
+                                    if (group.Tag == ETagType.Default)
                                     {
-                                        group.Tag = ETagType.UPDATE;//修改状态
+                                        group.Tag = ETagType.Update;//修改状态
                                     }
                                     group.Price = aData;
                                     group.PriceMobile = aData;
                                     group.LastUpdateTime = _UpdateTime;
-                                    groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group._UUID, group.UUID);
+                                    groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group.UUID, group.UUID);
                                     groupDal.SetParameter(_DbUpdateCommand, group, _UpdateColumns);
                                     groupDal.ExecuteNonQuery(_DbUpdateCommand);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group._UUID, group.UUID);
+                                        groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group.UUID, group.UUID);
                                         groupDal.ExecuteNonQuery(_DefaultTagCommand);
                                     }
                                     _TreeStatus.Add(EDataType.Group, group.PlanUUID);
@@ -549,7 +550,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        ServiceLocator.GetInstance().Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 }
@@ -563,15 +564,15 @@ namespace Editor.BLL.EditorDB
             // Gives every group in aComm.Tasks the same name aData. The repeat check runs once for
             // the batch, and each row's Name errors are replaced.
             bool _TaskResult = true;
-            SqlColumn[] _SelectColumns = new SqlColumn[] { EditorTables.JW_Group._UUID, EditorTables.JW_Group._PlanUUID, EditorTables.JW_Group._LocalStatus };
-            string[] _UpdateColumns = new string[] { EditorTables.JW_Group._UUID, EditorTables.JW_Group._Name, EditorTables.JW_Group._Tag, EditorTables.JW_Group._LocalStatus, EditorTables.JW_Group._LastUpdateTime };
+            SqlColumn[] _SelectColumns = new SqlColumn[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.PlanUUID, EditorTables.JW_Group._LocalStatus };
+            string[] _UpdateColumns = new string[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.Name, EditorTables.JW_Group.Tag, EditorTables.JW_Group._LocalStatus, EditorTables.JW_Group.LastUpdateTime };
             DateTime _UpdateTime = DateTime.Now;
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = aComm.Tasks == null ? 0 : aComm.Tasks.Count();
             if (aComm.Tasks != null)
             {
-                string ValidColumn = EditorTables.JW_Group._Name;
+                string ValidColumn = EditorTables.JW_Group.Name;
                 LocalStatusModel _ErrorModel = null;
                 //检查是否重复
                 ErrorModel _ErrorResult = NameValidate.Validate(_DBHelper, aData);
@@ -602,7 +603,7 @@ namespace Editor.BLL.EditorDB
                     try
                     {
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.AND, EditorTables.JW_Group._UUID, taskUuid);
+                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, EditorTables.JW_Group.UUID, taskUuid);
 
                         _Wheres.Add(_Where);
                         DbCommand _DbSelectCommand = groupDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
@@ -653,9 +654,9 @@ namespace Editor.BLL.EditorDB
                                     {
                                         group.LocalStatus = JsonHelper.SerializeObject(_OldErrorList);
                                     }
-                                    if (group.Tag == ETagType.None)
+                                    if (group.Tag == ETagType.Default)
                                     {
-                                        group.Tag = ETagType.UPDATE;//修改状态
+                                        group.Tag = ETagType.Update;//修改状态
                                     }
                                     group.Name = aData;
                                     //处理重复否定词标志
@@ -664,12 +665,12 @@ namespace Editor.BLL.EditorDB
                                     // in this method.
                                     _ParentDic[group.PlanUUID] = group.PlanUUID;
                                     group.LastUpdateTime = _UpdateTime;
-                                    groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group._UUID, group.UUID);
+                                    groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group.UUID, group.UUID);
                                     groupDal.SetParameter(_DbUpdateCommand, group, _UpdateColumns);
                                     groupDal.ExecuteNonQuery(_DbUpdateCommand);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group._UUID, group.UUID);
+                                        groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group.UUID, group.UUID);
                                         groupDal.ExecuteNonQuery(_DefaultTagCommand);
                                     }
                                     // The tree node's label is updated immediately, before the
@@ -685,7 +686,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        ServiceLocator.GetInstance().Print.Error(ex);
+                        ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 }

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Concurrent;
+using System.Data.Common;
 using Editor.BLL.Factory;
 using Editor.Domain.Common;
+using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
 
 namespace Editor.BLL.EditorDB
@@ -35,6 +38,81 @@ namespace Editor.BLL.EditorDB
             public ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             public int _TaskCurrentCount;
             public int _TaskTotalCount;
+        }
+
+        /// <summary>
+        /// 单元复制到计划下的参数（BGroup.17 的 CopyBatchRow）
+        /// </summary>
+        private sealed class CopyBatchArgs
+        {
+            public TaskCommand aComm;
+            public DbConnection aConn;
+            public DBKey aKey;
+            public GridIndexFactory aGridAgent;
+            public TreeEditStatusFactory aTreeStatus;
+            public long aNewPlanUUID;
+            public long aNewPlanID;
+        }
+
+        /// <summary>
+        /// 单元复制任务的结果
+        /// </summary>
+        private sealed class CopyBatchState
+        {
+            public bool _TaskResult = true;
+            public CopyBatchArgs Context;
+        }
+
+        /// <summary>
+        /// 复制的一个单元：原单元与新单元的UUID
+        /// </summary>
+        private sealed partial class CopyBatchRow
+        {
+            public CopyBatchState Context;
+            public MGroup model;
+            public long _newGuid;
+        }
+
+        /// <summary>
+        /// 剪切到计划下的一个单元：其余几类子数据随之粘贴（BGroup.15 的 GroupPasteItem 只写了前六类）
+        /// </summary>
+        private sealed partial class GroupPasteItem
+        {
+            internal void PasteLinks()
+            {
+                this.PasteChildren(BLinks.ParentPaste);
+            }
+
+            internal void PasteShortSublinks()
+            {
+                this.PasteChildren(BPCShortSublinks.ParentPaste);
+            }
+
+            internal void PasteMobileShortSublinks()
+            {
+                this.PasteChildren(BMobileShortSublinks.ParentPaste);
+            }
+
+            internal void PasteShortGuides()
+            {
+                this.PasteChildren(BShortGuides.ParentPaste);
+            }
+
+            internal void PasteSublink()
+            {
+                this.PasteChildren(BSublink.ParentPaste);
+            }
+
+            private void PasteChildren(Func<TaskCommand, DbConnection, DBKey, GridIndexFactory, TreeEditStatusFactory, CopyCutPasteType, long, long, long, long, long, bool> aParentPaste)
+            {
+                PasteContext _Context = ItemsContext.BatchContext.PasteContext;
+                if (ItemsContext.BatchContext._TaskResult
+                    && !aParentPaste(_Context.aComm, _Context._DBHelper.Conn, _Context.aKey, _Context._GridAgent, _Context._TreeStatus,
+                        CopyCutPasteType.Cut, model.UUID, ItemsContext._ParentPlan.UUID, ItemsContext._ParentPlan.ID, _newGuid, 0))
+                {
+                    ItemsContext.BatchContext._TaskResult = false;
+                }
+            }
         }
     }
 }
