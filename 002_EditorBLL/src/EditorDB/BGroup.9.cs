@@ -33,7 +33,7 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             // Tag is not in this select list, so ReaderToModel leaves group.Tag at the MGroup
             // default, and the Tag check below sees that default rather than the stored value.
-            SqlColumn[] _SelectColumns = new SqlColumn[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.Negative, EditorTables.JW_Group._ExactNegative, EditorTables.JW_Group.PlanUUID, EditorTables.JW_Group._LocalStatus };
+            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.UUID, JW_Group.Negative, JW_Group.ExactNegative, JW_Group.PlanUUID, JW_Group.LocalStatus);
             // All eight input lists are replaced with empty lists when null, so later code can
             // read Count and call Contains without null checks. Note that this writes back into
             // the caller's aData.
@@ -45,13 +45,13 @@ namespace Editor.BLL.EditorDB
             {
                 aData.CommonNegativeDelete = new List<long>();
             }
-            if (aData.ExactNegativeAdd == null)
+            if (aData.CommonExactNegativeAdd == null)
             {
-                aData.ExactNegativeAdd = new List<long>();
+                aData.CommonExactNegativeAdd = new List<long>();
             }
-            if (aData.ExactNegativeDelete == null)
+            if (aData.CommonExactNegativeDelete == null)
             {
-                aData.ExactNegativeDelete = new List<long>();
+                aData.CommonExactNegativeDelete = new List<long>();
             }
             if (aData.CommonExactNegativeAdd == null)
             {
@@ -72,7 +72,7 @@ namespace Editor.BLL.EditorDB
             // Columns written back per row. The same list feeds SetParameter(group,
             // _UpdateColumns), so any column added here must also be set on the MGroup before the
             // update runs.
-            string[] _UpdateColumns = new string[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.Negative, EditorTables.JW_Group._ExactNegative, EditorTables.JW_Group._NegativeCount, EditorTables.JW_Group._ExactNegativeCount, EditorTables.JW_Group.Tag, EditorTables.JW_Group._LocalStatus, EditorTables.JW_Group.LastUpdateTime };
+            string[] _UpdateColumns = new string[] { JW_Group.UUID, JW_Group.Negative, JW_Group.ExactNegative, JW_Group.NegativeCount, JW_Group.ExactNegativeCount, JW_Group.Tag, JW_Group.LocalStatus, JW_Group.LastUpdateTime };
             // One timestamp taken before the loop, so every row touched by this batch shares the
             // same LastUpdateTime.
             DateTime _UpdateTime = DateTime.Now;
@@ -114,16 +114,16 @@ namespace Editor.BLL.EditorDB
                     // lists.
                     if (aData.ReplaceNegative != null || aData.ReplaceExactNegative != null)
                     {
-                        ErrorModel _ErrorResult = NegativeValidate.ValidateList(_DBHelper, aData.ReplaceNegative, aData.ReplaceExactNegative);
+                        ValidResult _ErrorResult = GroupNegativeValidate.Validate(aKey, aData.ReplaceNegative, aData.ReplaceExactNegative);
                         if (_ErrorResult != null)
                         {
                             // Only a repeat error is recorded on rows. Any other validation result
                             // leaves _ErrorModel null, and that clears earlier negative errors on
                             // each row.
-                            if (_ErrorResult.Error == ValidResult.RepeatError)
+                            if (_ErrorResult.IsError)
                             {
                                 _ErrorModel = new LocalStatusModel();
-                                _ErrorModel.ColumnName = EditorTables.JW_Group.Negative;
+                                _ErrorModel.ColumnName = JW_Group.Negative;
                                 _ErrorModel.ErrorCode = _ErrorResult.ErrorCode;
                             }
                         }
@@ -146,12 +146,12 @@ namespace Editor.BLL.EditorDB
                         // Each task is selected by its own single-UUID where clause, so one
                         // failing task is caught on its own and sets _TaskResult to false, which
                         // stops the rest.
-                        List<long> taskUuid = new List<long>() { it.SearchUUID };
+                        List<long> taskUuid = new List<long>() { it };
 
                         try
                         {
                             List<SqlWhere> _Wheres = new List<SqlWhere>();
-                            SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, EditorTables.JW_Group.UUID, taskUuid);
+                            SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
 
                             _Wheres.Add(_Where);
                             DbCommand _DbSelectCommand = groupDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
@@ -191,13 +191,13 @@ namespace Editor.BLL.EditorDB
                                             }
                                             else
                                             {
-                                                _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group.Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
+                                                _OldErrorList.RemoveAll(e => e.ColumnName == JW_Group.Negative || e.ColumnName == JW_Group.ExactNegative);
                                             }
                                             _OldErrorList.Add(_ErrorModel);
                                         }
                                         else if (_OldErrorList != null)
                                         {
-                                            _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group.Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
+                                            _OldErrorList.RemoveAll(e => e.ColumnName == JW_Group.Negative || e.ColumnName == JW_Group.ExactNegative);
                                         }
                                         // An empty error list is stored as "" rather than "[]", so
                                         // the absence of errors has a single representation.
@@ -221,7 +221,7 @@ namespace Editor.BLL.EditorDB
                                         group.NegativeCount = _ReplaceNegativeCount;
                                         group.ExactNegativeCount = _ReplaceExactNegativeCount;
                                         group.LastUpdateTime = _UpdateTime;
-                                        groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group.UUID, group.UUID);
+                                        groupDal.SetParameter(_DbUpdateCommand, JW_Group.UUID, group.UUID);
                                         groupDal.SetParameter(_DbUpdateCommand, group, _UpdateColumns);
                                         groupDal.ExecuteNonQuery(_DbUpdateCommand);
                                         // When IgnoreTagCheck is 0, the default-tag command runs
@@ -229,7 +229,7 @@ namespace Editor.BLL.EditorDB
                                         // update so it sees the row as written.
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
-                                            groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group.UUID, group.UUID);
+                                            groupDal.SetParameter(_DefaultTagCommand, JW_Group.UUID, group.UUID);
                                             groupDal.ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         // Records the parent plan so the tree view can refresh it.
@@ -269,12 +269,12 @@ namespace Editor.BLL.EditorDB
                             break;
                         }
 
-                        List<long> taskUuid = new List<long>() { it.SearchUUID };
+                        List<long> taskUuid = new List<long>() { it };
 
                         try
                         {
                             List<SqlWhere> _Wheres = new List<SqlWhere>();
-                            SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, EditorTables.JW_Group.UUID, taskUuid);
+                            SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
 
                             _Wheres.Add(_Where);
                             DbCommand _DbSelectCommand = groupDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
@@ -303,12 +303,12 @@ namespace Editor.BLL.EditorDB
                                         // replaces with an empty list.
                                         List<long> _OldNegative = JsonHelper.Deserialize<List<long>>(group.Negative);
                                         List<long> _OldExactNegative = JsonHelper.Deserialize<List<long>>(group.ExactNegative);
-                                        string _ErrorColumn = EditorTables.JW_Group.Negative;
+                                        string _ErrorColumn = JW_Group.Negative;
                                         ValidResult _ErrorResult = null;
                                         LocalStatusModel _ErrorModel = null;
 
 
-                                        if (aData.EditType == PlanEditType.Addition)
+                                        if (aData.EditType == PlanEditType.Append)
                                         {
                                             if (_OldNegative == null)
                                             {
@@ -339,7 +339,7 @@ namespace Editor.BLL.EditorDB
                                         // Deduplicates after the merge so a word that was already
                                         // stored and also added is counted once.
                                         _OldNegative = _OldNegative.Distinct().ToList();
-                                        if (aData.ExactEditType == PlanEditType.Addition)
+                                        if (aData.ExactEditType == PlanEditType.Append)
                                         {
                                             if (_OldExactNegative == null)
                                             {
@@ -384,13 +384,13 @@ namespace Editor.BLL.EditorDB
                                             }
                                             else
                                             {
-                                                _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group.Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
+                                                _OldErrorList.RemoveAll(e => e.ColumnName == JW_Group.Negative || e.ColumnName == JW_Group.ExactNegative);
                                             }
                                             _OldErrorList.Add(_ErrorModel);
                                         }
                                         else if (_OldErrorList != null)
                                         {
-                                            _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group.Negative || e.ColumnName == EditorTables.JW_Group._ExactNegative);
+                                            _OldErrorList.RemoveAll(e => e.ColumnName == JW_Group.Negative || e.ColumnName == JW_Group.ExactNegative);
                                         }
                                         if (_OldErrorList == null || _OldErrorList.Count == 0)
                                         {
@@ -429,12 +429,12 @@ namespace Editor.BLL.EditorDB
                                         group.NegativeCount = negativeCount;
                                         group.ExactNegativeCount = exactNegativeCount;
                                         group.LastUpdateTime = _UpdateTime;
-                                        groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group.UUID, group.UUID);
+                                        groupDal.SetParameter(_DbUpdateCommand, JW_Group.UUID, group.UUID);
                                         groupDal.SetParameter(_DbUpdateCommand, group, _UpdateColumns);
                                         groupDal.ExecuteNonQuery(_DbUpdateCommand);
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
-                                            groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group.UUID, group.UUID);
+                                            groupDal.SetParameter(_DefaultTagCommand, JW_Group.UUID, group.UUID);
                                             groupDal.ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         _TreeStatus.Add(EDataType.Group, group.PlanUUID);
@@ -462,9 +462,9 @@ namespace Editor.BLL.EditorDB
             // Sets both the PC and mobile bid of every group in aComm.Tasks to aData and clears
             // their bid errors. No validation of the value is done here.
             bool _TaskResult = true;
-            SqlColumn[] _SelectColumns = new SqlColumn[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.PlanUUID, EditorTables.JW_Group._LocalStatus };
+            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.UUID, JW_Group.PlanUUID, JW_Group.LocalStatus);
 
-            string[] _UpdateColumns = new string[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group._Price, EditorTables.JW_Group._PriceMobile, EditorTables.JW_Group.Tag, EditorTables.JW_Group._LocalStatus, EditorTables.JW_Group.LastUpdateTime };
+            string[] _UpdateColumns = new string[] { JW_Group.UUID, JW_Group.Price, JW_Group.Tag, JW_Group.LocalStatus, JW_Group.LastUpdateTime };
             DateTime _UpdateTime = DateTime.Now;
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = aComm.Tasks == null ? 0 : aComm.Tasks.Count();
@@ -488,7 +488,7 @@ namespace Editor.BLL.EditorDB
                     try
                     {
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, EditorTables.JW_Group.UUID, taskUuid);
+                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
 
                         _Wheres.Add(_Where);
                         DbCommand _DbSelectCommand = groupDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
@@ -516,7 +516,7 @@ namespace Editor.BLL.EditorDB
                                     // are kept.
                                     if (_OldErrorList != null)
                                     {
-                                        _OldErrorList.RemoveAll(e => e.ColumnName == EditorTables.JW_Group._Price || e.ColumnName == EditorTables.JW_Group._PriceMobile);
+                                        _OldErrorList.RemoveAll(e => e.ColumnName == JW_Group.Price);
                                     }
                                     if (_OldErrorList == null || _OldErrorList.Count == 0)
                                     {
@@ -531,14 +531,13 @@ namespace Editor.BLL.EditorDB
                                         group.Tag = ETagType.Update;//修改状态
                                     }
                                     group.Price = aData;
-                                    group.PriceMobile = aData;
                                     group.LastUpdateTime = _UpdateTime;
-                                    groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group.UUID, group.UUID);
+                                    groupDal.SetParameter(_DbUpdateCommand, JW_Group.UUID, group.UUID);
                                     groupDal.SetParameter(_DbUpdateCommand, group, _UpdateColumns);
                                     groupDal.ExecuteNonQuery(_DbUpdateCommand);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group.UUID, group.UUID);
+                                        groupDal.SetParameter(_DefaultTagCommand, JW_Group.UUID, group.UUID);
                                         groupDal.ExecuteNonQuery(_DefaultTagCommand);
                                     }
                                     _TreeStatus.Add(EDataType.Group, group.PlanUUID);
@@ -564,25 +563,26 @@ namespace Editor.BLL.EditorDB
             // Gives every group in aComm.Tasks the same name aData. The repeat check runs once for
             // the batch, and each row's Name errors are replaced.
             bool _TaskResult = true;
-            SqlColumn[] _SelectColumns = new SqlColumn[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.PlanUUID, EditorTables.JW_Group._LocalStatus };
-            string[] _UpdateColumns = new string[] { EditorTables.JW_Group.UUID, EditorTables.JW_Group.Name, EditorTables.JW_Group.Tag, EditorTables.JW_Group._LocalStatus, EditorTables.JW_Group.LastUpdateTime };
+            TreeNodeFactory _TreeAgent = new TreeNodeFactory(aComm.Key);
+            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.UUID, JW_Group.PlanUUID, JW_Group.LocalStatus);
+            string[] _UpdateColumns = new string[] { JW_Group.UUID, JW_Group.Name, JW_Group.Tag, JW_Group.LocalStatus, JW_Group.LastUpdateTime };
             DateTime _UpdateTime = DateTime.Now;
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = aComm.Tasks == null ? 0 : aComm.Tasks.Count();
             if (aComm.Tasks != null)
             {
-                string ValidColumn = EditorTables.JW_Group.Name;
+                string ValidColumn = JW_Group.Name;
                 LocalStatusModel _ErrorModel = null;
                 //检查是否重复
-                ErrorModel _ErrorResult = NameValidate.Validate(_DBHelper, aData);
+                ValidResult _ErrorResult = GroupNameValidate.Validate(aData);
                 if (_ErrorResult != null)
                 {
-                    if (_ErrorResult.Error == ValidResult.RepeatError)
+                    if (_ErrorResult.IsError)
                     {
                         _ErrorModel = new LocalStatusModel();
                         _ErrorModel.ColumnName = ValidColumn;
-                        _ErrorModel.ErrorCode = Editor.Domain.RemoteDict.EDictError.E012002;
+                        _ErrorModel.ErrorCode = _ErrorResult.ErrorCode;
                     }
                 }
                 foreach (var it in aComm.Tasks)
@@ -603,7 +603,7 @@ namespace Editor.BLL.EditorDB
                     try
                     {
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, EditorTables.JW_Group.UUID, taskUuid);
+                        SqlWhere _Where = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
 
                         _Wheres.Add(_Where);
                         DbCommand _DbSelectCommand = groupDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
@@ -665,18 +665,18 @@ namespace Editor.BLL.EditorDB
                                     // in this method.
                                     _ParentDic[group.PlanUUID] = group.PlanUUID;
                                     group.LastUpdateTime = _UpdateTime;
-                                    groupDal.SetParameter(_DbUpdateCommand, EditorTables.JW_Group.UUID, group.UUID);
+                                    groupDal.SetParameter(_DbUpdateCommand, JW_Group.UUID, group.UUID);
                                     groupDal.SetParameter(_DbUpdateCommand, group, _UpdateColumns);
                                     groupDal.ExecuteNonQuery(_DbUpdateCommand);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        groupDal.SetParameter(_DefaultTagCommand, EditorTables.JW_Group.UUID, group.UUID);
+                                        groupDal.SetParameter(_DefaultTagCommand, JW_Group.UUID, group.UUID);
                                         groupDal.ExecuteNonQuery(_DefaultTagCommand);
                                     }
                                     // The tree node's label is updated immediately, before the
                                     // tree status refresh, so the new name is shown without a full
                                     // reload.
-                                    aComm.TreeAgent.UpdateName(group.UUID, group.Name);
+                                    _TreeAgent.UpdateName(group.UUID, group.Name);
                                     _TreeStatus.Add(EDataType.Group, group.PlanUUID);
                                     Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -691,6 +691,7 @@ namespace Editor.BLL.EditorDB
                     }
                 }
             }
+            _TreeAgent.Commit();
         }
     }
 }

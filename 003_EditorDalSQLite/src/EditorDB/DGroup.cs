@@ -39,7 +39,11 @@ namespace Editor.DalSQLite.EditorDB
         public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
         {
             DbCommand _Comm = this.GetUpdateCommand(aConn, null, aValueColumns);
-            AddParameter(_Comm, JW_Group.UUID, aUUID);
+            // UUID 也在所改的列中时，SET 与 WHERE 共用一个参数
+            if (!_Comm.Parameters.Contains("@" + JW_Group.UUID))
+            {
+                AddParameter(_Comm, JW_Group.UUID, aUUID);
+            }
             _Comm.CommandText += " WHERE \"UUID\" = @UUID";
             return _Comm;
         }

@@ -46,5 +46,10 @@ namespace Editor.Domain.Common
         /// 统一删除的精确否定词
         /// </summary>
         public List<long> CommonExactNegativeDelete { get; set; }
+
+        /// <summary>
+        /// 逐条编辑的行（UUID）
+        /// </summary>
+        public List<long> TaskList { get; set; }
     }
 }

@@ -37,6 +37,16 @@ namespace Editor.Domain.Common
         /// </summary>
         public string TaskTips { get; set; }
 
+        /// <summary>
+        /// 逐条处理的行（UUID），批量编辑按它们一条条改
+        /// </summary>
+        public System.Collections.Generic.List<long> Tasks { get; set; }
+
+        /// <summary>
+        /// 任务是否还可取消（开始写入后置为 false，界面据此停用取消）
+        /// </summary>
+        public bool Cancelable { get; set; } = true;
+
         public void ReportValue(double aCurrent, double aMax, object aData = null)
         {
             if (this.ReportValueEvent != null)
