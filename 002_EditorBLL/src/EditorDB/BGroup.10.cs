@@ -37,10 +37,10 @@ namespace Editor.BLL.EditorDB
                 return false;
             }
             bool _TaskResult = true;
-            int _TaskCurrentCount = 0, _TaskTotalCount = aKey.TotalCount;
+            int _TaskCurrentCount = 0, _TaskTotalCount = (aComm.Tasks == null ? 0 : aComm.Tasks.Count);
             List<long> _AddUuids = new List<long>();
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
-            SqlColumn[] _ParentSelectColumns = new SqlColumn[] { BPlan._PlanUUID, BPlan._PlanID };
+            SqlColumn[] _ParentSelectColumns = new SqlColumn[] { new SqlColumn { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName }, new SqlColumn { ColumnName = JW_Plan.ID, TableName = JW_Plan.TableName } };
             // The batch is marked non-cancelable once inserts begin. The IsCancel checks inside
             // the loop still stop further rows if cancellation was already flagged.
             aComm.Cancelable = false;
@@ -63,7 +63,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _sqlWheres = new List<SqlWhere>();
                     // taskUuid is a plan UUID here. Each plan row it matches gets one new group
                     // copied from aData.
-                    SqlWhere _sqlWhere = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, BPlan._PlanUUID.Col.Name, taskUuid);
+                    SqlWhere _sqlWhere = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _sqlWheres.Add(_sqlWhere);
                     // One insert command is built per task and reused for every matching plan row,
                     // with its parameters reset on each row.
@@ -83,9 +83,9 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 }
                                 MGroup _LInsertData = new MGroup();
-                                _LInsertData.BaseCopy(aData);
-                                _LInsertData.PlanID = MyConvert.ToLong(_Reader[BPlan._PlanID.Col.Name]);
-                                _LInsertData.PlanUUID = MyConvert.ToLong(_Reader[BPlan._PlanUUID.Col.Name]);
+                                _LInsertData = CopyOf(aData);
+                                _LInsertData.PlanID = MyConvert.ToLong(_Reader[JW_Plan.ID]);
+                                _LInsertData.PlanUUID = MyConvert.ToLong(_Reader[JW_Plan.UUID]);
                                 // ID is zeroed and a fresh UUID is generated so the copy never
                                 // carries aData's identity. A local group starts without a server
                                 // ID.
@@ -114,7 +114,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _Exce)
                 {
-                    LogManager.Instance.Print.Error(_Exce);
+                    ServiceLocator.GetLogParent().Print.Error(_Exce);
                     _TaskResult = false;
                 }
             });
@@ -134,23 +134,23 @@ namespace Editor.BLL.EditorDB
                 return false;
             }
             // An undefined enum value rejects the whole batch before any row is touched.
-            if (!aData.IsDefined())
+            if (!Enum.IsDefined(aData.GetType(), aData))
             {
                 return false;
             }
             bool _TaskResult = true;
-            int _TaskCurrentCount = 0, _TaskTotalCount = aKey.TotalCount;
-            SqlColumn[] _SelectColumns = new SqlColumn[] { _ID, _PlanUUID, _UUID, _LastUpdateTime, _Download, _Tag, _LocalStatus };
+            int _TaskCurrentCount = 0, _TaskTotalCount = (aComm.Tasks == null ? 0 : aComm.Tasks.Count);
+            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.ID, JW_Group.PlanUUID, JW_Group.UUID, JW_Group.LastUpdateTime, JW_Group.Tag, JW_Group.LocalStatus);
             // The update writes the Pause and LastUpdateTime columns, while Price is set on the
             // model but is not among the updated columns.
-            string[] _UpdateColumns = new string[] { _Pause.Col.Name, _LastUpdateTime.Col.Name };
-            string ValidColumn = Enum<EPrice>.GetName(EPrice.High);
+            string[] _UpdateColumns = new string[] { JW_Group.Pause, JW_Group.LastUpdateTime };
+            string ValidColumn = Enum.GetName(typeof(EPrice), EPrice.High);
             LocalStatusModel _ErrorModel = null;
             // Normal clears the high-price status entry. Any other defined value replaces it with
             // a failure entry that shows the price's display name.
             if (aData != EPrice.Normal)
             {
-                _ErrorModel = new LocalStatusModel { ColumnName = ValidColumn, ColumnDisplayName = CLanguage.Instance.高价验证失败, ErrorInfo = aData.GetDisplayName() };
+                _ErrorModel = new LocalStatusModel { ColumnName = ValidColumn, ColumnDisplayName = ValidColumn, ErrorInfo = aData.GetAttachBinderData() };
             }
             // One timestamp is taken for the whole batch, so every row changed in this run has the
             // same LastUpdateTime.
@@ -170,7 +170,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> _sqlWheres = new List<SqlWhere>();
-                    SqlWhere _sqlWhere = groupDal.GetWhereContain(ESqlConnectionSign.And, _UUID.Col.Name, taskUuid);
+                    SqlWhere _sqlWhere = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
                     _sqlWheres.Add(_sqlWhere);
                     DbCommand _selectComm = groupDal.GetSelectCommand(_DBHelper.Conn, _sqlWheres, null, null, _SelectColumns);
                     DbCommand _UpdateComm = groupDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
@@ -224,20 +224,20 @@ namespace Editor.BLL.EditorDB
                                 // picked up later. Other tags are left as they are.
                                 if (_UpdateData.Tag == ETagType.Default)
                                 {
-                                    _UpdateData.Tag = ETagType.Download;
+                                    _UpdateData.Tag = ETagType.Update;
                                 }
-                                _UpdateData.Price = aData;
+                                _UpdateData.Price = (int)aData;
                                 _UpdateData.LastUpdateTime = _UpdateTime;
                                 // The UUID parameter selects the target row, and the column
                                 // parameters are taken from the modified model.
-                                groupDal.SetParameter(_UpdateComm, _UUID.Col.Name, _UpdateData.UUID);
+                                groupDal.SetParameter(_UpdateComm, JW_Group.UUID, _UpdateData.UUID);
                                 groupDal.SetParameter(_UpdateComm, _UpdateData, _UpdateColumns);
                                 groupDal.ExecuteNonQuery(_UpdateComm);
                                 // The default-tag command runs after the column update only when
                                 // IgnoreTagCheck is 0.
                                 if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    groupDal.SetParameter(_UpdateTagComm, _UUID.Col.Name, _UpdateData.UUID);
+                                    groupDal.SetParameter(_UpdateTagComm, JW_Group.UUID, _UpdateData.UUID);
                                     groupDal.ExecuteNonQuery(_UpdateTagComm);
                                 }
                                 _TreeStatus.Add(EDataType.Group, _UpdateData.PlanUUID);
@@ -249,7 +249,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _Exce)
                 {
-                    LogManager.Instance.Print.Error(_Exce);
+                    ServiceLocator.GetLogParent().Print.Error(_Exce);
                     _TaskResult = false;
                 }
             });
@@ -268,14 +268,14 @@ namespace Editor.BLL.EditorDB
             {
                 return false;
             }
-            if (!aData.IsDefined())
+            if (!Enum.IsDefined(aData.GetType(), aData))
             {
                 return false;
             }
             bool _TaskResult = true;
-            int _TaskCurrentCount = 0, _TaskTotalCount = aKey.TotalCount;
-            SqlColumn[] _SelectColumns = new SqlColumn[] { _ID, _PlanUUID, _UUID, _LastUpdateTime, _Download, _Tag };
-            string[] _UpdateColumns = new string[] { _Pause.Col.Name, _LastUpdateTime.Col.Name };
+            int _TaskCurrentCount = 0, _TaskTotalCount = (aComm.Tasks == null ? 0 : aComm.Tasks.Count);
+            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.ID, JW_Group.PlanUUID, JW_Group.UUID, JW_Group.LastUpdateTime, JW_Group.Tag);
+            string[] _UpdateColumns = new string[] { JW_Group.Pause, JW_Group.LastUpdateTime };
             DateTime _UpdateTime = DateTime.Now;
             aComm.Cancelable = false;
             aComm.ReportValue(0, _TaskTotalCount, null);
@@ -292,7 +292,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> _sqlWheres = new List<SqlWhere>();
-                    SqlWhere _sqlWhere = groupDal.GetWhereContain(ESqlConnectionSign.And, _UUID.Col.Name, taskUuid);
+                    SqlWhere _sqlWhere = groupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
                     _sqlWheres.Add(_sqlWhere);
                     DbCommand _selectComm = groupDal.GetSelectCommand(_DBHelper.Conn, _sqlWheres, null, null, _SelectColumns);
                     DbCommand _UpdateComm = groupDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
@@ -317,16 +317,16 @@ namespace Editor.BLL.EditorDB
                                 // resumed group is also marked for download.
                                 if (_UpdateData.Tag == ETagType.Default)
                                 {
-                                    _UpdateData.Tag = ETagType.Download;
+                                    _UpdateData.Tag = ETagType.Update;
                                 }
                                 _UpdateData.Pause = aData;
                                 _UpdateData.LastUpdateTime = _UpdateTime;
-                                groupDal.SetParameter(_UpdateComm, _UUID.Col.Name, _UpdateData.UUID);
+                                groupDal.SetParameter(_UpdateComm, JW_Group.UUID, _UpdateData.UUID);
                                 groupDal.SetParameter(_UpdateComm, _UpdateData, _UpdateColumns);
                                 groupDal.ExecuteNonQuery(_UpdateComm);
                                 if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    groupDal.SetParameter(_UpdateTagComm, _UUID.Col.Name, _UpdateData.UUID);
+                                    groupDal.SetParameter(_UpdateTagComm, JW_Group.UUID, _UpdateData.UUID);
                                     groupDal.ExecuteNonQuery(_UpdateTagComm);
                                 }
                                 // The tree's pause state is updated for each row after the
@@ -342,7 +342,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _Exce)
                 {
-                    LogManager.Instance.Print.Error(_Exce);
+                    ServiceLocator.GetLogParent().Print.Error(_Exce);
                     _TaskResult = false;
                 }
             });
@@ -366,9 +366,7 @@ namespace Editor.BLL.EditorDB
             bool first = true;
             List<long> _Images = new List<long>();
             List<SqlWhere> _sqlWheres = new List<SqlWhere>();
-            _sqlWheres.Add(_Image.NotNull(ESqlConnectionSign.BracketOpenAnd));
-            _sqlWheres.Add(_PriceLimitImage.NotNull(ESqlConnectionSign.OR));
-            _sqlWheres.Add(_PriceLimitImage.Empty(ESqlConnectionSign.OR, false, EBracketClose.Close));
+            _sqlWheres.Add(new SqlWhere { ConnectionSign = ESqlConnectionSign.And, SearchSign = ESqlSearchSign.NotNull, ColumnName = JW_Group.ImageIDs });
             // The filter selects rows where the image column is not null and the price-limit image
             // column is either not null or not empty, with the OR pair kept inside one bracket.
             GetDataReader(_Conn_BGroup, _sqlWheres, null, null, _Reader =>
@@ -380,7 +378,7 @@ namespace Editor.BLL.EditorDB
                     // not parsed, because no intersection can grow back.
                     if ((_Images.Count != 0) || first)
                     {
-                        string _ImageString = _Reader[_Image.Col.Name].ToString();
+                        string _ImageString = _Reader[JW_Group.ImageIDs].ToString();
                         if (!String.IsNullOrEmpty(_ImageString) && !_ImageString.Equals("[]"))
                         {
                             _tempIds = MyJson.Deserialize<List<long>>(_ImageString);
@@ -422,7 +420,7 @@ namespace Editor.BLL.EditorDB
             {
                 if (_Images.Contains(_LRemoveImageID))
                 {
-                    MonitorCommon.Instance.SetNewData(ELocalStatus.CheckHasSinkImage, _LRemoveImageID, _LRemoveImageID.ToString(), string.Format("{0}-{1}", CLanguage.Instance.SubPrice_招商价有下调下的原创图片UUID, _LRemoveImageID));
+                    ServiceLocator.GetLogParent().Print.Error(_LRemoveImageID.ToString());
                     return true;
                 }
             }
@@ -446,8 +444,16 @@ namespace Editor.BLL.EditorDB
             List<SqlWhere> _sqlWheres = new List<SqlWhere>();
             // The filter matches rows where either the negative or the exact-negative column is
             // not null, with the two conditions joined by OR inside one bracket.
-            _sqlWheres.Add(BGroup._Negative.NotNull(ESqlConnectionSign.BracketOpenAnd));
-            _sqlWheres.Add(BGroup._ExactNegative.NotNull(ESqlConnectionSign.OR, EBracketClose.Close));
+            _sqlWheres.Add(new SqlWhere
+            {
+                ConnectionSign = ESqlConnectionSign.And,
+                SearchSign = ESqlSearchSign.Bracket,
+                Wheres = new List<SqlWhere>
+                {
+                    new SqlWhere { ConnectionSign = ESqlConnectionSign.And, SearchSign = ESqlSearchSign.NotNull, ColumnName = JW_Group.Negative },
+                    new SqlWhere { ConnectionSign = ESqlConnectionSign.OR, SearchSign = ESqlSearchSign.NotNull, ColumnName = JW_Group.ExactNegative }
+                }
+            });
             GetDataReader(_Conn_BGroup, _sqlWheres, null, null, reader =>
             {
                 List<long> tempNegative = new List<long>();
@@ -460,7 +466,7 @@ namespace Editor.BLL.EditorDB
                     // both are plain bool expressions.
                     if (_Negative.Count != 0 | first)
                     {
-                        string _NString = reader[BGroup._Negative.Col.Name].ToString();
+                        string _NString = reader[JW_Group.Negative].ToString();
                         if (!string.IsNullOrEmpty(_NString))
                         {
                             tempNegative = JsonHelper.Deserialize<List<long>>(_NString);
@@ -488,7 +494,7 @@ namespace Editor.BLL.EditorDB
                     //精确定向
                     if (_ExactNegative.Count != 0 | first)
                     {
-                        string _ENString = reader[BGroup._ExactNegative.Col.Name].ToString();
+                        string _ENString = reader[JW_Group.ExactNegative].ToString();
                         if (!string.IsNullOrEmpty(_ENString))
                         {
                             tempExactNegative = JsonHelper.Deserialize<List<long>>(_ENString);
@@ -528,12 +534,12 @@ namespace Editor.BLL.EditorDB
             {
                 if (_Negative.Contains(_LRemoveImageID))
                 {
-                    MonitorCommon.Instance.SetNewData(ELocalStatus.CheckHasSinkImage, _LRemoveImageID, _LRemoveImageID.ToString(), string.Format("{0}-{1}", CLanguage.Instance.SubPrice_招商价有下调下的原创图片UUID, _LRemoveImageID));
+                    ServiceLocator.GetLogParent().Print.Error(_LRemoveImageID.ToString());
                     return true;
                 }
                 if (_ExactNegative.Contains(_LRemoveImageID))
                 {
-                    MonitorCommon.Instance.SetNewData(ELocalStatus.CheckHasSinkImage, _LRemoveImageID, _LRemoveImageID.ToString(), string.Format("{0}-{1}", CLanguage.Instance.SubPrice_招商价有下调下的原创图片UUID, _LRemoveImageID));
+                    ServiceLocator.GetLogParent().Print.Error(_LRemoveImageID.ToString());
                     return true;
                 }
             }

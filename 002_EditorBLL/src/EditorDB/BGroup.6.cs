@@ -509,7 +509,7 @@ namespace Editor.BLL.EditorDB
                         {
                             var _PlanUUID = MyConvert.ToLong(_DataReader[JW_Plan.UUID]);
 
-                            var _Group = JsonHelper.Deserialize<MGroup>(JsonHelper.SerializeObject(aData));
+                            var _Group = CopyOf(aData);
                             _Group.PlanUUID = _PlanUUID;
 
                             // The row is uploaded first, then the group is added to the grid

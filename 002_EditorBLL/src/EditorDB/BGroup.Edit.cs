@@ -63,6 +63,14 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 单元的一份副本（各字段相同的新对象）
+        /// </summary>
+        private static MGroup CopyOf(MGroup aSource)
+        {
+            return JsonHelper.Deserialize<MGroup>(JsonHelper.SerializeObject(aSource));
+        }
+
+        /// <summary>
         /// 单元表的列
         /// </summary>
         public static SqlColumn[] GroupColumns(params string[] aNames)

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Data.Common;
 using Editor.BLL.Factory;
 using Editor.Domain.Common;
+using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
 
@@ -114,5 +117,52 @@ namespace Editor.BLL.EditorDB
                 }
             }
         }
+
+        #region 批量操作实现（BGroup.10 的实例方法）所用的任务状态
+
+        /// <summary>
+        /// 一次批量操作的连接与事务
+        /// </summary>
+        private DBHelper _DBHelper;
+
+        /// <summary>
+        /// 表格索引的变化
+        /// </summary>
+        private GridIndexFactory _GridAgent;
+
+        /// <summary>
+        /// 树节点的变化
+        /// </summary>
+        private TreeNodeFactory _TreeAgent;
+
+        /// <summary>
+        /// 树节点编辑状态
+        /// </summary>
+        private TreeEditStatusFactory _TreeStatus;
+
+        /// <summary>
+        /// 在一个账户上做批量操作的实例：连接（事务由调用方开始、提交）与各状态的收集
+        /// </summary>
+        public BGroup(DBKey aKey)
+        {
+            this._DBHelper = new DBHelper(aKey);
+            this._GridAgent = new GridIndexFactory(aKey);
+            this._TreeAgent = new TreeNodeFactory(aKey);
+            this._TreeStatus = new TreeEditStatusFactory(aKey);
+        }
+
+        /// <summary>
+        /// 任务的各行（TaskCommand.Tasks）按 EditorConfig.TaskCount 分批，并行交给 aTask
+        /// </summary>
+        private static void EachTask(TaskCommand aComm, DBKey aKey, Action<List<long>> aTask)
+        {
+            if (aComm.Tasks == null || aComm.Tasks.Count == 0)
+            {
+                return;
+            }
+            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aComm.Tasks, EditorConfig.TaskCount), aTask);
+        }
+
+        #endregion
     }
 }
