@@ -188,5 +188,20 @@ namespace Enterprise.Tests
                 EditorConfig.TaskCount = _TaskCount;
             }
         }
+            [Fact]
+        public void DeletingANewGroup_RemovesItsNewChildren_WhileADownloadedGroupKeepsThem()
+        {
+            BPhone.Insert(this._Conn, new List<MPhone>()
+            {
+                new MPhone() { UUID = 21, PlanUUID = 1, GroupUUID = 12, Num = "new", Tag = ETagType.Add },
+                new MPhone() { UUID = 22, PlanUUID = 1, GroupUUID = 11, Num = "old", Tag = ETagType.Default },
+            });
+
+            Assert.True(BGroup.Delete(this.Task(), this._Key, new List<long>() { 11, 12 }));
+
+            Assert.Equal(new long[] { 22 }, BPhone.GetList(this._Conn, null, null, null).Select(aPhone => aPhone.UUID));
+            Assert.Null(this.Row(12));
+            Assert.Equal(ETagType.Delete, this.Row(11).Tag);
+        }
     }
 }

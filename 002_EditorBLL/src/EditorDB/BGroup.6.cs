@@ -94,20 +94,7 @@ namespace Editor.BLL.EditorDB
                                 // Child records are re-parented in the grid index before the group
                                 // row itself is deleted. All eleven child kinds run at once and
                                 // are independent of each other.
-                                GroupRestoreItem _Item = NewRestoreItem(aComm, aConn, aKey, aGridAgent, aTreeStatus, _Model.UUID);
-                                Parallel.Invoke(
-                                    _Item.RestoreKeywordParent,
-                                    _Item.RestoreIdeaParent,
-                                    _Item.RestorePhoneParent,
-                                    _Item.RestoreWindowsParent,
-                                    _Item.RestoreGuidesParent,
-                                    _Item.RestoreListsParent,
-                                    _Item.RestoreLinksParent,
-                                    _Item.RestorePCShortSublinksParent,
-                                    _Item.RestoreMobileShortSublinksParent,
-                                    _Item.RestoreShortGuidesParent,
-                                    _Item.RestoreSublinkParent);
-                                if (!_Item.Result._TaskResult) return false;
+                                if (!RestoreChildren(aComm, aConn, aKey, aGridAgent, aTreeStatus, _Model.UUID)) return false;
                                 groupDal.SetParameter(_DeleteCmd, JW_Group.UUID, _Model.UUID);
                                 groupDal.ExecuteNonQuery(_DeleteCmd);
                             }
@@ -123,20 +110,7 @@ namespace Editor.BLL.EditorDB
                                 // they are.
                                 if (_aRestoreSubset) 
                                 {
-                                    GroupRestoreItem _Item = NewRestoreItem(aComm, aConn, aKey, aGridAgent, aTreeStatus, _Model.UUID);
-                                    Parallel.Invoke(
-                                        _Item.RestoreKeywordParentFromHolder,
-                                        _Item.RestoreIdeaParentFromHolder,
-                                        _Item.RestorePhoneParentFromHolder,
-                                        _Item.RestoreWindowsParentFromHolder,
-                                        _Item.RestoreGuidesParentFromHolder,
-                                        _Item.RestoreListsParentFromHolder,
-                                        _Item.RestoreLinksParentFromHolder,
-                                        _Item.RestorePCShortSublinksParentFromHolder,
-                                        _Item.RestoreMobileShortSublinksParentFromHolder,
-                                        _Item.RestoreShortGuidesParentFromHolder,
-                                        _Item.RestoreSublinkParentFromHolder);
-                                    if (!_Item.Result._TaskResult) return false;
+                                    if (!RestoreChildren(aComm, aConn, aKey, aGridAgent, aTreeStatus, _Model.UUID, true)) return false;
                                 }
 
                                 // Counts come from the JSON id list in the backup. For example, a
@@ -702,20 +676,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // Children come back from the holder only for a subset
                                     // restore, as in ApplyGroupRestore.
-                                    GroupRestoreItem _Item = NewRestoreItem(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, _UUID);
-                                    Parallel.Invoke(
-                                        _Item.RestoreKeywordParentFromHolder,
-                                        _Item.RestoreIdeaParentFromHolder,
-                                        _Item.RestorePhoneParentFromHolder,
-                                        _Item.RestoreWindowsParentFromHolder,
-                                        _Item.RestoreGuidesParentFromHolder,
-                                        _Item.RestoreListsParentFromHolder,
-                                        _Item.RestoreLinksParentFromHolder,
-                                        _Item.RestorePCShortSublinksParentFromHolder,
-                                        _Item.RestoreMobileShortSublinksParentFromHolder,
-                                        _Item.RestoreShortGuidesParentFromHolder,
-                                        _Item.RestoreSublinkParentFromHolder);
-                                    if (!_Item.Result._TaskResult) _TaskResult = false;
+                                    if (!RestoreChildren(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, _UUID, true)) _TaskResult = false;
                                 }
                                 #endregion
                             }
@@ -857,20 +818,7 @@ namespace Editor.BLL.EditorDB
                                 _GridAgent.Delete(EDataType.Group, _UUID);
                                 _TreeAgent.Remove(_UUID);
 
-                                GroupRestoreItem _Item = NewRestoreItem(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, _UUID);
-                                Parallel.Invoke(
-                                    _Item.RestoreKeywordParent,
-                                    _Item.RestoreIdeaParent,
-                                    _Item.RestorePhoneParent,
-                                    _Item.RestoreWindowsParent,
-                                    _Item.RestoreGuidesParent,
-                                    _Item.RestoreListsParent,
-                                    _Item.RestoreLinksParent,
-                                    _Item.RestorePCShortSublinksParent,
-                                    _Item.RestoreMobileShortSublinksParent,
-                                    _Item.RestoreShortGuidesParent,
-                                    _Item.RestoreSublinkParent);
-                                if (!_Item.Result._TaskResult) _TaskResult = false;
+                                if (!RestoreChildren(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, _UUID)) _TaskResult = false;
 
                                 // A fresh delete command is built per row because rows from
                                 // parallel batches can reach here at the same time.

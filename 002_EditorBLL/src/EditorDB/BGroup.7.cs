@@ -71,20 +71,7 @@ namespace Editor.BLL.EditorDB
                                 aTreeAgent.Remove(model.UUID);
 
                                 //记录数据改动
-                                GroupRestoreItem _Item = NewRestoreItem(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID);
-                                Parallel.Invoke(
-                                    _Item.RestoreKeywordParent,
-                                    _Item.RestoreIdeaParent,
-                                    _Item.RestorePhoneParent,
-                                    _Item.RestoreWindowsParent,
-                                    _Item.RestoreGuidesParent,
-                                    _Item.RestoreListsParent,
-                                    _Item.RestoreLinksParent,
-                                    _Item.RestorePCShortSublinksParent,
-                                    _Item.RestoreMobileShortSublinksParent,
-                                    _Item.RestoreShortGuidesParent,
-                                    _Item.RestoreSublinkParent);
-                                if (!_Item.Result._TaskResult) return false;
+                                if (!RestoreChildren(aComm, aConn, aKey, aGridAgent, aTreeStatus, model.UUID)) return false;
 
                                 //数据库删除
                                 groupDal.SetParameter(dbDelete, JW_Group.UUID, model.UUID);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using System.Threading.Tasks;
 using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
 using Editor.Domain.CommEnum;
@@ -54,12 +55,43 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 单元下各类数据随单元恢复或删除（BGroup.11 的 GroupRestoreItem）
+        /// 单元下各类数据随单元恢复或删除（BGroup.11 的 GroupRestoreItem 各类并行）；返回是否都成功
         /// </summary>
-        private static GroupRestoreItem NewRestoreItem(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
+        private static bool RestoreChildren(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID, bool aFromHolder = false)
         {
             RestoreGroupContext _Context = new RestoreGroupContext { aComm = aComm, aConn = aConn, aKey = aKey, aGridAgent = aGridAgent, aTreeStatus = aTreeStatus };
-            return new GroupRestoreItem { model = new MGroup { UUID = aUUID }, Result = new RestoreGroupState { _TaskResult = true, Context = _Context } };
+            GroupRestoreItem _Item = new GroupRestoreItem { model = new MGroup { UUID = aUUID }, Result = new RestoreGroupState { _TaskResult = true, Context = _Context } };
+            if (aFromHolder)
+            {
+                Parallel.Invoke(
+                    _Item.RestoreKeywordParentFromHolder,
+                    _Item.RestoreIdeaParentFromHolder,
+                    _Item.RestorePhoneParentFromHolder,
+                    _Item.RestoreWindowsParentFromHolder,
+                    _Item.RestoreGuidesParentFromHolder,
+                    _Item.RestoreListsParentFromHolder,
+                    _Item.RestoreLinksParentFromHolder,
+                    _Item.RestorePCShortSublinksParentFromHolder,
+                    _Item.RestoreMobileShortSublinksParentFromHolder,
+                    _Item.RestoreShortGuidesParentFromHolder,
+                    _Item.RestoreSublinkParentFromHolder);
+            }
+            else
+            {
+                Parallel.Invoke(
+                    _Item.RestoreKeywordParent,
+                    _Item.RestoreIdeaParent,
+                    _Item.RestorePhoneParent,
+                    _Item.RestoreWindowsParent,
+                    _Item.RestoreGuidesParent,
+                    _Item.RestoreListsParent,
+                    _Item.RestoreLinksParent,
+                    _Item.RestorePCShortSublinksParent,
+                    _Item.RestoreMobileShortSublinksParent,
+                    _Item.RestoreShortGuidesParent,
+                    _Item.RestoreSublinkParent);
+            }
+            return _Item.Result._TaskResult;
         }
 
         /// <summary>
