@@ -638,9 +638,9 @@ namespace Editor.BLL.EditorDB
                             var _NameBak = MyConvert.ToStr(_DataReader[JW_Group.NameBak]);
                             var _IsPauseBak = MyConvert.ToInt(_DataReader[JW_Group.PauseBak]);
 
-                            // A deleted group only gets its tag changed, to Add, and is put back
-                            // in the grid index and the tree. Its other columns are left as they
-                            // are.
+                            // A deleted group only gets its tag changed back (default, or modified
+                            // where it differs from its backups) and is put back in the grid index
+                            // and the tree. Its other columns are left as they are.
                             if (_Tag == (int)ETagType.Delete)
                             {
                                 #region 恢复

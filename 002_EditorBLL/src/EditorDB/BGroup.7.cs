@@ -154,8 +154,8 @@ namespace Editor.BLL.EditorDB
                 Int32 TaskCurrentCount = 0;
                 Boolean TaskResult = true;
 
-                // Each item is a plan UUID, and its groups are selected by PlanUUID. The batches
-                // run in parallel on one shared connection and transaction.
+                // Each item is a group UUID; each group is copied as a new one and the original
+                // deleted. The batches run in parallel on one shared connection and transaction.
                 Parallel.ForEach(TaskSplitHelper<Int64>.SplitCollectionsByPer(aSelectUuids, EditorConfig.TaskCount), i =>
                 {
                     // A batch that starts after a cancel skips its work, and the check after the
@@ -270,7 +270,7 @@ namespace Editor.BLL.EditorDB
         {
             // The move gives each group a new UUID under the new plan instead of updating
             // PlanUUID. The old row then follows the same rule as a delete: it is removed if
-            // tagged Add and tagged Remove otherwise.
+            // tagged Add and tagged deleted otherwise.
             try
             {
                 if (aComm.IsCancel) return false;

@@ -36,9 +36,9 @@ namespace Editor.BLL.EditorDB
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool CopyGroupRows(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeNodeFactory aTreeAgent, TreeEditStatusFactory aTreeStatus, long aPlanUUID, long aNewPlanUUID, long aNewPlanID)
         {
-            // Copies every group of plan aPlanUUID into the new plan, along with its child items.
-            // It returns false on cancel or on any exception and true otherwise. Groups already
-            // copied before a cancel or failure stay in the new plan.
+            // Moves (cuts) every group of plan aPlanUUID into the new plan: each is copied with its
+            // child items and the source is deleted. It returns false on cancel or on any exception
+            // and true otherwise. Groups already copied before a cancel or failure stay in the new plan.
             try
             {
                 //验证
@@ -216,7 +216,7 @@ namespace Editor.BLL.EditorDB
         private static bool CopyGroupRowsBatch(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeNodeFactory aTreeAgent, TreeEditStatusFactory aTreeStatus, long aParentUUID, long aNewPlanUUID, long aNewPlanID)
         {
             // Copies groups whose PlanUUID equals aParentUUID into the new plan, with the same
-            // child pastes. Unlike CopyGroupRows, source rows are left untouched, and only the
+            // child pastes. Unlike CopyGroupRows (the cut), source rows are left untouched, and only the
             // target plan is queued for the duplicate check.
             try
             {
