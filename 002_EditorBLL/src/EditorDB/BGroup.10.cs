@@ -447,8 +447,8 @@ namespace Editor.BLL.EditorDB
             _sqlWheres.Add(new SqlWhere
             {
                 ConnectionSign = ESqlConnectionSign.And,
-                SearchSign = ESqlSearchSign.Bracket,
-                Wheres = new List<SqlWhere>
+                SearchSign = ESqlSearchSign.None,
+                Group = new List<SqlWhere>
                 {
                     new SqlWhere { ConnectionSign = ESqlConnectionSign.And, SearchSign = ESqlSearchSign.NotNull, ColumnName = JW_Group.Negative },
                     new SqlWhere { ConnectionSign = ESqlConnectionSign.OR, SearchSign = ESqlSearchSign.NotNull, ColumnName = JW_Group.ExactNegative }

@@ -392,8 +392,8 @@ namespace Editor.BLL.EditorDB
 
                         SqlWhere tagWhere = new SqlWhere();
                         tagWhere.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.And;
-                        tagWhere.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
-                        tagWhere.Wheres = new List<SqlWhere>();
+                        tagWhere.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.None;
+                        tagWhere.Group = new List<SqlWhere>();
                         AppendTagWheres(ref tagWhere, JW_Group.TableName, JW_Group.Negative, aTags);
 
                         sqlWheres.Add(tagWhere);
@@ -425,8 +425,8 @@ namespace Editor.BLL.EditorDB
         private  static void AppendTagWheres(ref SqlWhere sqlWhere, string aTable, string aColumn, List<string> aTags)
         {
             try{
-                sqlWhere.Wheres = new List<SqlWhere>();
-                sqlWhere.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                sqlWhere.Group = new List<SqlWhere>();
+                sqlWhere.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.None;
                 sqlWhere.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.And;
 
                 // Above 500 tags, the LIKE clauses are split between two bracketed OR groups,
@@ -435,12 +435,12 @@ namespace Editor.BLL.EditorDB
                 if (aTags.Count > 500)
                 {
                     SqlWhere tWhere1 = new SqlWhere();
-                    tWhere1.Wheres = new List<SqlWhere>();
-                    tWhere1.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                    tWhere1.Group = new List<SqlWhere>();
+                    tWhere1.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.None;
                     tWhere1.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
                     SqlWhere tWhere2 = new SqlWhere();
-                    tWhere2.Wheres = new List<SqlWhere>();
-                    tWhere2.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                    tWhere2.Group = new List<SqlWhere>();
+                    tWhere2.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.None;
                     tWhere2.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
                     // i counts from 1, because it is incremented before the test.
                     int i = 0;
@@ -458,23 +458,23 @@ namespace Editor.BLL.EditorDB
                         tagWhere.Value = "%" + tag.Trim() + "%";
                         if (i < 500)
                         {
-                            tWhere1.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                            tWhere1.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.None;
                             tWhere1.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
-                            tWhere1.Wheres.Add(tagWhere);
+                            tWhere1.Group.Add(tagWhere);
                         }
                         else
                         {
 
-                            tWhere2.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Bracket;
+                            tWhere2.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.None;
                             tWhere2.ConnectionSign = Editor.Domain.SQL.Enum.ESqlConnectionSign.OR;
-                            tWhere2.Wheres.Add(tagWhere);
+                            tWhere2.Group.Add(tagWhere);
                         }
                     }
 
                     // tWhere2 is added even when it is empty.
-                    sqlWhere.Wheres.Add(tWhere1);
+                    sqlWhere.Group.Add(tWhere1);
 
-                    sqlWhere.Wheres.Add(tWhere2);
+                    sqlWhere.Group.Add(tWhere2);
                 }
                 else
                 {
@@ -488,7 +488,7 @@ namespace Editor.BLL.EditorDB
                         tagWhere.TableName = aTable;
                         tagWhere.SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Like;
                         tagWhere.Value = "%" + tag.Trim() + "%";
-                        sqlWhere.Wheres.Add(tagWhere);
+                        sqlWhere.Group.Add(tagWhere);
                     }
                 }
             }

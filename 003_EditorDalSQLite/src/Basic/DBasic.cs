@@ -336,6 +336,11 @@ namespace Editor.DalSQLite.Basic
                 {
                     _Sql.Append(_Where.ConnectionSign == ESqlConnectionSign.OR ? " OR " : " AND ");
                 }
+                if (_Where.Group != null)
+                {
+                    _Sql.Append("(" + this.ConditionText(aComm, _Where.Group) + ")");
+                    continue;
+                }
                 string _Column = Quote(_Where.TableName, _Where.ColumnName);
                 switch (_Where.SearchSign)
                 {
@@ -355,9 +360,6 @@ namespace Editor.DalSQLite.Basic
                         break;
                     case ESqlSearchSign.Custom:
                         _Sql.Append("(" + _Where.Value + ")");
-                        break;
-                    case ESqlSearchSign.Bracket:
-                        _Sql.Append("(" + this.ConditionText(aComm, _Where.Wheres) + ")");
                         break;
                     default:
                         _Sql.Append(_Column + " " + _Comparers[_Where.SearchSign] + " " + NewWhereParameter(aComm, _Where.Value is Enum ? Convert.ToInt64(_Where.Value) : _Where.Value, _Where.ColumnName));

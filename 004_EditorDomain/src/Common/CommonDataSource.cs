@@ -1,5 +1,6 @@
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Enum;
 using Pro.Common;
 using System;
 using System.Collections.Generic;
@@ -96,6 +97,72 @@ namespace Editor.Domain.Common
 
         #endregion
 
+        #region 表头筛选
+
+        /// <summary>
+        /// 表头筛选可选的比较方式
+        /// </summary>
+        public static List<ESqlSearchSign> HeaderSearchSign = new List<ESqlSearchSign>()
+        {
+            ESqlSearchSign.Like, ESqlSearchSign.Equal, ESqlSearchSign.Greater, ESqlSearchSign.Lesser, ESqlSearchSign.BetweenAnd
+        };
+
+        /// <summary>
+        /// 操作日志的功能
+        /// </summary>
+        public static ObservableCollection<CommonControlItem> OperationFunction = EnumSource<EFunctionType>();
+
+        #endregion
+
+        #region 表头筛选的选项
+
+        public static ObservableCollection<CommonControlItem> PauseSource = EnumSource(EPause.enable, EPause.pause);
+
+        public static ObservableCollection<CommonControlItem> TagSource = EnumSource<ETagType>();
+
+        public static ObservableCollection<CommonControlItem> DeviceTypeSource = EnumSource(EDeviceType.PC, EDeviceType.Mobile);
+
+        public static ObservableCollection<CommonControlItem> MatchTypeSource = EnumSource(EMatchType.exact, EMatchType.phrase, EMatchType.broad, EMatchType.phrase_intelligence);
+
+        public static ObservableCollection<CommonControlItem> IdeaIsMedicalStatus = EnumSource<EIsMedical>();
+
+        public static ObservableCollection<CommonControlItem> PlanOnlineStatus = OnlineStatusSource(200, 299);
+
+        public static ObservableCollection<CommonControlItem> GroupOnlineStatus = OnlineStatusSource(300, 399);
+
+        public static ObservableCollection<CommonControlItem> KeywordOnlineStatus = OnlineStatusSource(400, 449);
+
+        public static ObservableCollection<CommonControlItem> KeywordMobileOnlineStatus = OnlineStatusSource(450, 499);
+
+        public static ObservableCollection<CommonControlItem> IdeaOnlineStatus = OnlineStatusSource(500, 549);
+
+        public static ObservableCollection<CommonControlItem> IdeaMobileOnlineStatus = OnlineStatusSource(550, 599);
+
+        public static ObservableCollection<CommonControlItem> SublinkOnlineStatus = OnlineStatusSource(600, 699);
+
+        public static ObservableCollection<CommonControlItem> PhoneOnlineStatus = OnlineStatusSource(700, 799);
+
+        public static ObservableCollection<CommonControlItem> FengWuOnlineStatus = OnlineStatusSource(800, 899);
+
+        /// <summary>
+        /// 枚举成员（不给成员为全部成员）：显示文本为其 AttachBinderData，值为成员本身
+        /// </summary>
+        private static ObservableCollection<CommonControlItem> EnumSource<T>(params T[] aValues) where T : struct, Enum
+        {
+            aValues = aValues.Length == 0 ? Enum.GetValues(typeof(T)).Cast<T>().ToArray() : aValues;
+            return new ObservableCollection<CommonControlItem>(aValues.Select(aValue => new CommonControlItem() { Text = aValue.GetAttachBinderData(), Value = aValue }));
+        }
+
+        /// <summary>
+        /// 一类对象的投放状态（EOnlineStatus 中该类的编号段）
+        /// </summary>
+        private static ObservableCollection<CommonControlItem> OnlineStatusSource(int aFrom, int aTo)
+        {
+            return EnumSource(Enum.GetValues(typeof(EOnlineStatus)).Cast<EOnlineStatus>().Where(aValue => (int)aValue >= aFrom && (int)aValue <= aTo).ToArray());
+        }
+
+        #endregion
+
         #region 筛选下拉
 
         public static ObservableCollection<CommonControlItem> PlanSearchSource = SearchSource();
@@ -129,12 +196,7 @@ namespace Editor.Domain.Common
         /// </summary>
         private static ObservableCollection<CommonControlItem> SearchSource(params ETemplateSearch[] aOwn)
         {
-            ObservableCollection<CommonControlItem> _source = new ObservableCollection<CommonControlItem>();
-            foreach (ETemplateSearch _type in new[] { ETemplateSearch.All, ETemplateSearch.UnUpload, ETemplateSearch.UnUploadWithChild, ETemplateSearch.Error }.Concat(aOwn))
-            {
-                _source.Add(new CommonControlItem() { Text = _type.GetAttachBinderData(), Value = _type });
-            }
-            return _source;
+            return EnumSource(new[] { ETemplateSearch.All, ETemplateSearch.UnUpload, ETemplateSearch.UnUploadWithChild, ETemplateSearch.Error }.Concat(aOwn).ToArray());
         }
 
         #endregion

@@ -44,8 +44,8 @@ namespace Editor.Domain.SQL.Model
         public List<long> Values { get; set; }
 
         /// <summary>
-        /// 括号内的一组条件（SearchSign 为 Bracket 时）
+        /// 括号内的一组条件（不为空时取代本条件的列与值，如多行搜索的“或”）
         /// </summary>
-        public List<SqlWhere> Wheres { get; set; }
+        public List<SqlWhere> Group { get; set; }
     }
 }
