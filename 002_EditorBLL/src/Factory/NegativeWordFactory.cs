@@ -1,5 +1,4 @@
 using System;
-using System.Data.Common;
 using Editor.Domain.Common;
 
 namespace Editor.BLL.Factory
@@ -24,10 +23,12 @@ namespace Editor.BLL.Factory
                 return null;
             }
         }
-            /// <summary>
-        /// 保存编辑中新建的否词。否词按ID直接读写账户的否词库 JW_NegativeWord，本类不缓存未保存的词，提交前无词待存
+
+        /// <summary>
+        /// 保存编辑中新加入词库的否定词（与编辑同一事务）。本代码库的编辑只取词库中已有的ID，
+        /// 内存中没有待存的新词，故无可写
         /// </summary>
-        public static void SaveNewWord(DBKey aKey, DbConnection aConn)
+        public static void SaveNewWord(DBKey aKey, System.Data.Common.DbConnection aConn)
         {
         }
     }

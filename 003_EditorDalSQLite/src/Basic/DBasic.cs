@@ -359,6 +359,7 @@ namespace Editor.DalSQLite.Basic
                         _Sql.Append(_Column + " IS NOT NULL");
                         break;
                     case ESqlSearchSign.Custom:
+                        // 调用方给出的条件文本
                         _Sql.Append("(" + _Where.Value + ")");
                         break;
                     default:

@@ -3,10 +3,13 @@ using System.Collections.Generic;
 namespace Editor.Domain.Common
 {
     /// <summary>
-    /// 树查询任务：每个查询类型对应一个查询值（名称、暂停状态、在线状态、子数据是否存在）
+    /// 树节点上的查询条件（BPlan/BGroup 的 Get*SearchWheres 按条件类型取值）
     /// </summary>
     public class TreeViewSearchTask
     {
-        public Dictionary<TreeViewSearchType, object> Search { get; set; } = new Dictionary<TreeViewSearchType, object>();
+        /// <summary>
+        /// 条件类型 → 条件值（标题文字、EPause、EOnlineStatus 或 TreeViewSearchExist）
+        /// </summary>
+        public Dictionary<TreeViewSearchType, object> Search = new Dictionary<TreeViewSearchType, object>();
     }
 }
