@@ -28,6 +28,9 @@ namespace Editor.DalInterface.Basic
         DbCommand GetSelectUnionCommand(DbConnection aConn, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns);
 
         DbCommand GetSelectFullCommand(DbConnection aConn, DateTime aStartDate, DateTime aEndDate, EDeviceType aDeviceType, List<SqlWhere> aWheres, List<SqlSort> aSorts, List<SqlGroup> aGroups, params SqlColumn[] aColumns);
+
+        /// <summary>复制一行（按UUID）：aNewValues 中的列取给定值，其余列取原行的值</summary>
+        DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, Dictionary<string, object> aNewValues);
         #endregion
 
         #region 条件
@@ -36,6 +39,12 @@ namespace Editor.DalInterface.Basic
         SqlWhere GetWhereContain(ESqlConnectionSign aSign, string aColumn, List<long> aValues);
 
         SqlWhere GetWhereBetweenAnd(ESqlConnectionSign aSign, string aColumn, object aStartValue, object aEndValue);
+
+        /// <summary>列包含给定文字（LIKE %文字%）</summary>
+        SqlWhere GetWhereLike(ESqlConnectionSign aSign, string aColumn, string aValue);
+
+        /// <summary>调用方给出的整段条件语句</summary>
+        SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql);
         #endregion
 
         #region 参数
