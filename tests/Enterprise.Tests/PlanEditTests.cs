@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
+using System.Linq;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
@@ -10,6 +11,8 @@ using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -227,6 +230,66 @@ namespace Enterprise.Tests
             LocalStatusModel _Status = Assert.Single(JsonHelper.Deserialize<List<LocalStatusModel>>(_Row.LocalStatus));
             Assert.Equal(JW_Plan.Name, _Status.ColumnName);
             Assert.Equal(1010, _Status.ErrorCode);
+        }
+    
+        private void InsertGroupWithPhones(long aPlanUUID, long aGroupUUID, params MPhone[] aPhones)
+        {
+            MGroup _Group = new MGroup() { UUID = aGroupUUID, PlanUUID = aPlanUUID, Name = "g", Repeat = "g", Tag = ETagType.Default };
+            BGroup.UpdateBak(_Group);
+            BGroup.Insert(this._Conn, new List<MGroup>() { _Group });
+            BPhone.Insert(this._Conn, aPhones.ToList());
+        }
+
+        [Fact]
+        public void Restore_BringsADeletedPlanBackWithItsGroupAndChildren_AndRemovesANewPlan()
+        {
+            BPlan.Update(this._Conn, 1, "p1", JW_Plan.NameBak);
+            this.InsertGroupWithPhones(1, 10, new MPhone() { UUID = 20, PlanUUID = 1, GroupUUID = 10, Num = "400", Tag = ETagType.Delete, TagBak = ETagType.Default },
+                new MPhone() { UUID = 21, PlanUUID = 1, GroupUUID = 10, Num = "401", Tag = ETagType.Add });
+            BGroup.Update(this._Conn, 10, "changed", JW_Group.Name);
+            Assert.True(BPlan.Delete(new TaskCommand(), this._Key, new List<long>() { 1 }));
+            BPlan.Update(this._Conn, 1, "changed", JW_Plan.Name);
+
+            Assert.True(BPlan.Restore(new TaskCommand(), this._Key, new List<long>() { 1, 2 }, true));
+
+            Assert.Equal((ETagType.Default, "p1"), (Row(1).Tag, Row(1).Name));
+            Assert.Null(Row(2));
+            Assert.Equal("g", BGroup.GetByIndex(this._Conn, 10).Name);
+            MPhone _Phone = Assert.Single(BPhone.GetList(this._Conn, null, null, null));
+            Assert.Equal((20L, ETagType.Default), (_Phone.UUID, _Phone.Tag));
+        }
+
+        [Fact]
+        public void LocalPaste_CopiesPlansWithGroupsAndChildrenAsNew_AndCutsTheSources()
+        {
+            this.InsertGroupWithPhones(1, 10, new MPhone() { UUID = 20, PlanUUID = 1, GroupUUID = 10, Num = "400", Tag = ETagType.Default });
+            List<long> _GridAdded = new List<long>();
+            GridIndexFactory.GridAddFun = (aKey, aItem) => { if (aKey == this._Key) lock (_GridAdded) _GridAdded.Add(aItem.Index); };
+            DBHelper _DBHelper = new DBHelper(this._Key);
+            _DBHelper.BeginTransaction();
+            try
+            {
+                GridIndexFactory _Grid = new GridIndexFactory(this._Key);
+                Assert.True(BPlan.LocalPasteDataRequest(new TaskCommand(), _DBHelper, this._Key, new List<long>() { 1, 2 }, _Grid, new TreeNodeFactory(this._Key), new TreeEditStatusFactory(this._Key)));
+                _DBHelper.Commit();
+                _Grid.Commit();
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+                GridIndexFactory.GridAddFun = null;
+            }
+
+            Assert.Equal(ETagType.Delete, Row(1).Tag);
+            Assert.Null(Row(2));
+            List<MPlan> _Copies = BPlan.GetList(this._Conn, new List<SqlWhere>() { DalFactory.EditorDB.Plan.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.Tag, ETagType.Add) }, null, null);
+            Assert.Equal(new[] { "p1", "p2" }, _Copies.Select(aPlan => aPlan.Name).OrderBy(aName => aName));
+            long _Copy1 = _Copies.Single(aPlan => aPlan.Name == "p1").UUID;
+            MGroup _Group = BGroup.GetList(this._Conn, null, null, null).Single(aGroup => aGroup.PlanUUID == _Copy1);
+            Assert.Equal((ETagType.Add, ETagType.Delete), (_Group.Tag, BGroup.GetByIndex(this._Conn, 10).Tag));
+            MPhone _Phone = BPhone.GetList(this._Conn, null, null, null).Single(aPhone => aPhone.UUID != 20);
+            Assert.Equal((_Group.UUID, "400", ETagType.Add), (_Phone.GroupUUID, _Phone.Num, _Phone.Tag));
+            Assert.Contains(_Copy1, _GridAdded);
         }
     }
 }

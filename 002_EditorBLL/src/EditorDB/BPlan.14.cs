@@ -44,7 +44,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel)
                         return;
                     List<SqlWhere> wList = new List<SqlWhere>();
-                    var w = PlanDal.GetWhereContain(ESqlConnectionSign.And, ModelConvertHelper<MPlan>.ColumnUUID, taskUuid);
+                    var w = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     wList.Add(w);
                     var cmd = PlanDal.GetSelectCommand(Context._DBHelper.Conn, wList, null, null, _SelectColumns);
                     // The update and default-tag commands are built once and reused for every row,
@@ -68,10 +68,10 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(reader, model, _SelectColumns);
                                 // The error is recorded under the BeginDate column name, while the
                                 // value written below is EndDate.
-                                string ValidColumn = SqlColumns.BeginDate;
+                                string ValidColumn = JW_Plan.StartDate;
                                 // The same Context.aData value is validated for every row, so
                                 // within one call every plan gets the same result.
-                                var vResult = ValidationService.EndDateValidation.Validate(Context.aData);
+                                var vResult = DateChecks.EndDateValidation.Validate(Context.aData);
                                 LocalStatusModel localStatusCN = null;
                                 if (vResult.IsError)
                                 {
@@ -105,20 +105,20 @@ namespace Editor.BLL.EditorDB
                                 else
                                     model.LocalStatus = JsonHelper.SerializeObject(lsList);
                                 // Plans in any other tag state keep their tag; only untouched
-                                // plans are moved to PendingUpdate, so the change is picked up
+                                // plans are moved to Update, so the change is picked up
                                 // later.
                                 if (model.Tag == ETagType.Default)
-                                    model.Tag = ETagType.PendingUpdate;
+                                    model.Tag = ETagType.Update;
                                 model.EndDate = Context.aData;
                                 model.LastUpdateTime = _UpdateTime;
-                                PlanDal.SetParameter(uCmd, SqlColumns.UUID, model.UUID);
+                                PlanDal.SetParameter(uCmd, JW_Plan.UUID, model.UUID);
                                 PlanDal.SetParameter(uCmd, model, _UpdateColumns);
                                 PlanDal.ExecuteNonQuery(uCmd);
                                 // With the check enabled, the default-tag command runs after the
                                 // update, using the same UUID parameter set on this row.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    PlanDal.SetParameter(defaultTagCommand, SqlColumns.UUID, model.UUID);
+                                    PlanDal.SetParameter(defaultTagCommand, JW_Plan.UUID, model.UUID);
                                     PlanDal.ExecuteNonQuery(defaultTagCommand);
                                 }
                                 // The tree is told about every changed plan so its edit markers
@@ -176,7 +176,7 @@ namespace Editor.BLL.EditorDB
                     if (Owner.aComm.IsCancel)
                         return;
                     List<SqlWhere> wList = new List<SqlWhere>();
-                    var w = PlanDal.GetWhereContain(ESqlConnectionSign.And, ModelConvertHelper<MPlan>.ColumnUUID, taskUuid);
+                    var w = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     wList.Add(w);
                     var cmd = PlanDal.GetSelectCommand(Owner._DBHelper.Conn, wList, null, null, _SelectColumns);
                     var uCmd = PlanDal.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns);
@@ -193,9 +193,9 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 var model = new MPlan();
                                 ReaderToModel(reader, model, _SelectColumns);
-                                // Only rows whose tag is Deleted go on to the update; all other
+                                // Only rows whose tag is Add go on to the update; all other
                                 // rows are still counted, so progress reaches the total.
-                                if (model.Tag != ETagType.Deleted)
+                                if (model.Tag != ETagType.Add)
                                 {
                                     // The counter is advanced for skipped rows too, keeping
                                     // _TaskCurrentCount in line with _TaskTotalCount.
@@ -204,15 +204,15 @@ namespace Editor.BLL.EditorDB
                                     continue;
                                 }
                                 if (model.Tag == ETagType.Default)
-                                    model.Tag = ETagType.PendingUpdate;
+                                    model.Tag = ETagType.Update;
                                 model.DeviceType = Owner.aData;
                                 model.LastUpdateTime = _UpdateTime;
-                                PlanDal.SetParameter(uCmd, SqlColumns.UUID, model.UUID);
+                                PlanDal.SetParameter(uCmd, JW_Plan.UUID, model.UUID);
                                 PlanDal.SetParameter(uCmd, model, _UpdateColumns);
                                 PlanDal.ExecuteNonQuery(uCmd);
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    PlanDal.SetParameter(defaultTagCommand, SqlColumns.UUID, model.UUID);
+                                    PlanDal.SetParameter(defaultTagCommand, JW_Plan.UUID, model.UUID);
                                     PlanDal.ExecuteNonQuery(defaultTagCommand);
                                 }
                                 Owner._TreeStatus.Add(EDataType.Plan, model.UUID);
@@ -262,7 +262,7 @@ namespace Editor.BLL.EditorDB
                     // later row can make it non-empty.
                     if (_Negative.Count != 0 || first)
                     {
-                        string strNegative = reader[ModelConvertHelper<MPlan>.ColumnNegative].ToString();
+                        string strNegative = reader[JW_Plan.Negative].ToString();
                         if (!string.IsNullOrEmpty(strNegative))
                             tempNegative = JsonHelper.Deserialize<List<long>>(strNegative);
                         else
@@ -282,7 +282,7 @@ namespace Editor.BLL.EditorDB
                     }
                     if (_ExactNegative.Count != 0 || first)
                     {
-                        string strExactNegative = reader[ModelConvertHelper<MPlan>.ColumnExactNegative].ToString();
+                        string strExactNegative = reader[JW_Plan.ExactNegative].ToString();
                         if (!string.IsNullOrEmpty(strExactNegative))
                             tempExactNegative = JsonHelper.Deserialize<List<long>>(strExactNegative);
                         else
@@ -338,7 +338,7 @@ namespace Editor.BLL.EditorDB
             public RestoreTaskContext Owner;
 
             /// <summary>
-            /// Restores one batch of plans: a Deleted plan is removed, and any other plan is reset
+            /// Restores one batch of plans: a new plan (tagged Add) is removed, and any other plan is reset
             /// from its backup values.
             /// </summary>
             internal void ExecuteRestore(List<long> taskUuid)
@@ -350,7 +350,7 @@ namespace Editor.BLL.EditorDB
                     if (Owner.aComm.IsCancel)
                         return;
                     List<SqlWhere> wList = new List<SqlWhere>();
-                    var w = PlanDal.GetWhereContain(ESqlConnectionSign.And, ModelConvertHelper<MPlan>.ColumnUUID, taskUuid);
+                    var w = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     wList.Add(w);
                     var cmd = PlanDal.GetSelectCommand(Owner._DBHelper.Conn, wList, null, null, _SelectColumns);
                     var restoreCommand = PlanDal.GetRestoreCommand(Owner._DBHelper.Conn, 0, 0, 0);
@@ -367,17 +367,17 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 var model = new MPlan();
                                 ReaderToModel(reader, model, _SelectColumns);
-                                // A Deleted plan is removed from the grid and the tree and its
+                                // A new plan (tagged Add) is removed from the grid and the tree and its
                                 // groups are handled before its own row is deleted. The row delete
                                 // still runs if the group step fails; the failure only clears
                                 // _TaskResult.
-                                if (model.Tag == ETagType.Deleted)
+                                if (model.Tag == ETagType.Add)
                                 {
                                     Owner._GridAgent.Delete(EDataType.Plan, model.UUID);
                                     Owner._TreeAgent.Remove(model.UUID);
                                     if (!BGroup.ApplyGroupRestore(Owner.aComm, Owner._DBHelper.Conn, Owner.aKey, Owner._GridAgent, Owner._TreeAgent, Owner._TreeStatus, model.UUID, false))
                                         _TaskResult = false;
-                                    PlanDal.SetParameter(deleteCommand, SqlColumns.UUID, model.UUID);
+                                    PlanDal.SetParameter(deleteCommand, JW_Plan.UUID, model.UUID);
                                     PlanDal.ExecuteNonQuery(deleteCommand);
                                 }
                                 else
@@ -404,7 +404,7 @@ namespace Editor.BLL.EditorDB
                                         _TaskResult = false;
                                     // The UUID parameter is set last, after the count parameters,
                                     // and the command then runs once for this plan.
-                                    PlanDal.SetParameter(restoreCommand, SqlColumns.UUID, model.UUID);
+                                    PlanDal.SetParameter(restoreCommand, JW_Plan.UUID, model.UUID);
                                     PlanDal.ExecuteNonQuery(restoreCommand);
                                 }
                                 Owner._TreeStatus.Add(EDataType.Plan, model.UUID);
@@ -447,8 +447,8 @@ namespace Editor.BLL.EditorDB
             public DeleteTaskContext Owner;
 
             /// <summary>
-            /// Marks one batch of plans for deletion, or removes a plan right away if it is already
-            /// tagged Deleted.
+            /// Marks one batch of plans for deletion, or removes a plan right away if it is
+            /// tagged Add (new).
             /// </summary>
             internal void ExecuteDelete(List<long> taskUuid)
             {
@@ -459,7 +459,7 @@ namespace Editor.BLL.EditorDB
                     if (Owner.aComm.IsCancel)
                         return;
                     List<SqlWhere> wList = new List<SqlWhere>();
-                    var w = PlanDal.GetWhereContain(ESqlConnectionSign.And, ModelConvertHelper<MPlan>.ColumnUUID, taskUuid);
+                    var w = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     wList.Add(w);
                     var cmd = PlanDal.GetSelectCommand(Owner._DBHelper.Conn, wList, null, null, _SelectColumns);
                     var uCmd = PlanDal.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns);
@@ -476,25 +476,25 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 var model = new MPlan();
                                 ReaderToModel(reader, model, _SelectColumns);
-                                // A plan already tagged Deleted is removed outright, together with
+                                // A plan tagged Add (new, never uploaded) is removed outright, together with
                                 // its groups and its grid and tree entries. Any other plan is only
-                                // tagged PendingDeleted and keeps its row.
-                                if (model.Tag == ETagType.Deleted)
+                                // tagged Delete and keeps its row.
+                                if (model.Tag == ETagType.Add)
                                 {
                                     Owner._GridAgent.Delete(EDataType.Plan, model.UUID);
                                     Owner._TreeAgent.Remove(model.UUID);
                                     if (!BGroup.DeleteGroupsByPlan(Owner.aComm, Owner._DBHelper.Conn, Owner.aKey, Owner._GridAgent, Owner._TreeAgent, Owner._TreeStatus, model.UUID))
                                         _TaskResult = false;
-                                    PlanDal.SetParameter(deleteCommand, SqlColumns.UUID, model.UUID);
+                                    PlanDal.SetParameter(deleteCommand, JW_Plan.UUID, model.UUID);
                                     PlanDal.ExecuteNonQuery(deleteCommand);
                                 }
                                 else
                                 {
-                                    model.Tag = ETagType.PendingDeleted;
+                                    model.Tag = ETagType.Delete;
                                     // The local clock is used here, not the shared _UpdateTime, so
                                     // plans in one batch can get different timestamps.
                                     model.LastUpdateTime = DateTime.Now;
-                                    PlanDal.SetParameter(uCmd, SqlColumns.UUID, model.UUID);
+                                    PlanDal.SetParameter(uCmd, JW_Plan.UUID, model.UUID);
                                     PlanDal.SetParameter(uCmd, model, _UpdateColumns);
                                     PlanDal.ExecuteNonQuery(uCmd);
                                 }

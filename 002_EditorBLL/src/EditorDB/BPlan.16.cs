@@ -74,7 +74,7 @@ namespace Editor.BLL.EditorDB
                         #region Parepare
 
                         List<SqlWhere> selWheres = new List<SqlWhere>();
-                        SqlWhere selWhere = PlanDal.GetWhereContain(ESqlConnectionSign.AND, GetIBasic().UniqueKey, taskUuid);
+                        SqlWhere selWhere = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                         selWheres.Add(selWhere);
 
                         var selectCommand = PlanDal.GetSelectCommand(_DBHelper.Conn, selWheres, null, null, null);
@@ -82,10 +82,10 @@ namespace Editor.BLL.EditorDB
                         // With backup the row is written as a new insert from the whole model;
                         // without it only UpdateColumns are written to the existing row, keyed by
                         // the unique key.
-                        var updateCommand = aData.NeedBackup ? PlanDal.GetInsertCommand(_DBHelper.Conn) : PlanDal.GetUpdateCommand(_DBHelper.Conn, 0, aData.UpdateColumns.ToArray());
+                        var updateCommand = aData.NeedBackup ? PlanDal.GetInsertCommand(_DBHelper.Conn) : PlanDal.GetUpdateCommand(_DBHelper.Conn, 0, WordEditColumns(aData).ToArray());
                         var defaultTagCommand = PlanDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
 
-                        var updateColumns = aData.UpdateColumns;
+                        var updateColumns = WordEditColumns(aData);
 
                         #endregion
 
@@ -93,7 +93,7 @@ namespace Editor.BLL.EditorDB
 
                         // Repeat values are recomputed only when a repeat type is chosen and the
                         // file's repeat level is at least that type.
-                        bool repeatNeedUpdate = ((aData.RepeatType > ERepeatType.Not) && (aKey.FileRepeat >= aData.RepeatType));
+                        bool repeatNeedUpdate = NeedRepeat(aData.Coloums);
 
                         // Taken once so every row in this batch gets the same LastUpdateTime.
                         DateTime updateTime = DateTime.Now;
@@ -120,7 +120,7 @@ namespace Editor.BLL.EditorDB
 
                                 // Rows that do not match the replace filter still advance the
                                 // progress count but are not written or counted as a success.
-                                if (!CheckReplaceRepeat(model, aData))
+                                if (!CommonEditName(model, aData))
                                 {
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -213,7 +213,7 @@ namespace Editor.BLL.EditorDB
 
                                 // Only Normal rows become Edit; other tags such as a new or
                                 // deleted mark are left as they are.
-                                if (model.Tag == ETagType.Normal) { model.Tag = ETagType.Edit; }
+                                if (model.Tag == ETagType.Default) { model.Tag = ETagType.Update; }
 
                                 if (aData.NeedBackup)
                                 {
@@ -224,7 +224,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // The key parameter must be set as well as the column values,
                                     // because the update command is keyed by the unique key.
-                                    PlanDal.SetParameter(updateCommand, GetIBasic().UniqueKey, model.UUID);
+                                    PlanDal.SetParameter(updateCommand, JW_Plan.UUID, model.UUID);
                                     PlanDal.SetParameter(updateCommand, model, updateColumns.ToArray());
                                     PlanDal.ExecuteNonQuery(updateCommand);
 
@@ -232,7 +232,7 @@ namespace Editor.BLL.EditorDB
                                     // and only on the non-backup path.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        PlanDal.SetParameter(defaultTagCommand, GetIBasic().UniqueKey, model.UUID);
+                                        PlanDal.SetParameter(defaultTagCommand, JW_Plan.UUID, model.UUID);
                                         PlanDal.ExecuteNonQuery(defaultTagCommand);
                                     }
                                 }
@@ -245,17 +245,17 @@ namespace Editor.BLL.EditorDB
                                     // A backup insert creates a new row, so it is added to the
                                     // grid and tree; a plain edit only needs the tree name
                                     // refreshed when the name column changed.
-                                    _GridAgent.Add(EDataType.PackingData, -1, model.UUID);
-                                    _TreeAgent.Add(EDataType.PackingData, -1, model.UUID, 0, model.Name, model.Pause);
+                                    _GridAgent.Add(EDataType.Plan, -1, model.UUID);
+                                    _TreeAgent.Add(EDataType.Plan, -1, model.UUID, 0, model.Name, model.Pause);
                                 }
-                                else if (aData.Coloums.Contains(MPlan._ColumnName))
+                                else if (aData.Coloums.Contains(JW_Plan.Name))
                                 {
                                     _TreeAgent.UpdateName(model.UUID, model.Name);
                                 }
 
                                 // Every written row is marked in the tree edit status, on both
                                 // paths.
-                                _TreeStatus.Add(EDataType.PackingData, model.UUID);
+                                _TreeStatus.Add(EDataType.Plan, model.UUID);
 
                                 # endregion
 
@@ -313,21 +313,21 @@ namespace Editor.BLL.EditorDB
                         #region Parepare
 
                         List<SqlWhere> selWheres = new List<SqlWhere>();
-                        SqlWhere selWhere = PlanDal.GetWhereContain(ESqlConnectionSign.AND, GetIBasic().UniqueKey, taskUuid);
+                        SqlWhere selWhere = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                         selWheres.Add(selWhere);
 
                         var selectCommand = PlanDal.GetSelectCommand(_DBHelper.Conn, selWheres, null, null, null);
 
-                        var updateCommand = aData.NeedBackup ? PlanDal.GetInsertCommand(_DBHelper.Conn) : PlanDal.GetUpdateCommand(_DBHelper.Conn, 0, aData.UpdateColumns.ToArray());
+                        var updateCommand = aData.NeedBackup ? PlanDal.GetInsertCommand(_DBHelper.Conn) : PlanDal.GetUpdateCommand(_DBHelper.Conn, 0, WordEditColumns(aData).ToArray());
                         var defaultTagCommand = PlanDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
 
-                        var updateColumns = aData.UpdateColumns;
+                        var updateColumns = WordEditColumns(aData);
 
                         #endregion
 
                         #region Time
 
-                        bool repeatNeedUpdate = ((aData.RepeatType > ERepeatType.Not) && (aKey.FileRepeat >= aData.RepeatType));
+                        bool repeatNeedUpdate = NeedRepeat(aData.Coloums);
 
                         DateTime updateTime = DateTime.Now;
 
@@ -349,7 +349,7 @@ namespace Editor.BLL.EditorDB
 
                                 // Rows that do not match the delimiter filter are skipped but
                                 // still counted for progress.
-                                if (!CheckReplaceBorder(model, aData))
+                                if (!CommonEditName(model, aData))
                                 {
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -434,7 +434,7 @@ namespace Editor.BLL.EditorDB
 
                                 #endregion
 
-                                if (model.Tag == ETagType.Normal) { model.Tag = ETagType.Edit; }
+                                if (model.Tag == ETagType.Default) { model.Tag = ETagType.Update; }
 
                                 if (aData.NeedBackup)
                                 {
@@ -445,13 +445,13 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // The update is keyed by unique key, so it must be bound
                                     // before the column values are executed.
-                                    PlanDal.SetParameter(updateCommand, GetIBasic().UniqueKey, model.UUID);
+                                    PlanDal.SetParameter(updateCommand, JW_Plan.UUID, model.UUID);
                                     PlanDal.SetParameter(updateCommand, model, updateColumns.ToArray());
                                     PlanDal.ExecuteNonQuery(updateCommand);
 
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        PlanDal.SetParameter(defaultTagCommand, GetIBasic().UniqueKey, model.UUID);
+                                        PlanDal.SetParameter(defaultTagCommand, JW_Plan.UUID, model.UUID);
                                         PlanDal.ExecuteNonQuery(defaultTagCommand);
                                     }
                                 }
@@ -463,15 +463,15 @@ namespace Editor.BLL.EditorDB
                                 // rows that were saved.
                                 if (aData.NeedBackup)
                                 {
-                                    _GridAgent.Add(EDataType.PackingData, -1, model.UUID);
-                                    _TreeAgent.Add(EDataType.PackingData, -1, model.UUID, 0, model.Name, model.Pause);
+                                    _GridAgent.Add(EDataType.Plan, -1, model.UUID);
+                                    _TreeAgent.Add(EDataType.Plan, -1, model.UUID, 0, model.Name, model.Pause);
                                 }
-                                else if (aData.Coloums.Contains(MPlan._ColumnName))
+                                else if (aData.Coloums.Contains(JW_Plan.Name))
                                 {
                                     _TreeAgent.UpdateName(model.UUID, model.Name);
                                 }
 
-                                _TreeStatus.Add(EDataType.PackingData, model.UUID);
+                                _TreeStatus.Add(EDataType.Plan, model.UUID);
 
                                 #endregion
 
@@ -521,21 +521,21 @@ namespace Editor.BLL.EditorDB
 
                         #region Parepare
 
-                        // With TreeContainEmbedData set to 1 only CopyColumns are read, and
-                        // ReaderToModel must be given the same column list to map them.
-                        SqlColumn[] selColumns = EditorConfig.TreeContainEmbedData == 1 ? MPlan.CopyColumns : null;
+                        // All columns are read (the setting TreeContainEmbedData and the list
+                        // MPlan.CopyColumns that narrowed it are declared nowhere).
+                        SqlColumn[] selColumns = null;
 
                         List<SqlWhere> selWheres = new List<SqlWhere>();
                         // Unlike the edit methods, the clipboard list is passed directly here,
                         // even when it holds a single id.
-                        SqlWhere selWhere = PlanDal.GetWhereContain(ESqlConnectionSign.AND, GetIBasic().UniqueKey, clipBoardList);
+                        SqlWhere selWhere = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, clipBoardList);
                         selWheres.Add(selWhere);
 
                         var selectCommand = PlanDal.GetSelectCommand(_DBHelper.Conn, selWheres, null, null, selColumns);
 
                         // The source row only gets its Tag and LastUpdateTime changed; UUID is
                         // included as the key column.
-                        var updateColumns = new string[] { MPlan._UUID, MPlan._Tag, MPlan._LastUpdateTime };
+                        var updateColumns = new string[] { JW_Plan.UUID, JW_Plan.Tag, JW_Plan.LastUpdateTime };
                         var updateCommand = PlanDal.GetUpdateCommand(_DBHelper.Conn, 0, updateColumns);
 
                         var deleteCommand = PlanDal.GetDeleteCommand(_DBHelper.Conn, 0);
@@ -569,46 +569,45 @@ namespace Editor.BLL.EditorDB
 
                                 #region Tree & Grid
 
-                                _GridAgent.Add(EDataType.PackingData, -1, newGuid);
-                                _TreeAgent.Add(EDataType.PackingData, -1, newGuid, 0, model.Name, EPause.Actived);
+                                _GridAgent.Add(EDataType.Plan, -1, newGuid);
+                                _TreeAgent.Add(EDataType.Plan, -1, newGuid, 0, model.Name, EPause.enable);
                                 // Status is recorded with -1 rather than the new id.
-                                _TreeStatus.Add(EDataType.PackingData, -1);
+                                _TreeStatus.Add(EDataType.Plan, -1);
 
                                 // Child groups are copied from the old plan to the new one; a
                                 // failure marks the result false but the loop keeps going and the
                                 // source row is still updated or deleted below.
                                 if (!BGroup.ParentPaste(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeAgent, _TreeStatus,
-                                                                                             CopyCutPasteType.Paste, model.UUID, newGuid, 0))
+                                                                                             CopyCutPasteType.Cut, model.UUID, newGuid, 0))
                                 {
                                     // Failure is only flagged here; later rows still run because
                                     // the check at the loop top stops only at the next row.
                                     _TaskResult = false;
                                 }
 
-                                // A source marked Delete is removed from grid, tree and database
-                                // after its copy is made, which turns the paste into a move for
-                                // that row.
-                                if (model.Tag == ETagType.Delete)
+                                // The paste is a move: a new source (tagged Add, never uploaded)
+                                // is removed from grid, tree and database after its copy is made.
+                                if (model.Tag == ETagType.Add)
                                 {
-                                    _GridAgent.Delete(EDataType.PackingData, model.UUID);
+                                    _GridAgent.Delete(EDataType.Plan, model.UUID);
                                     _TreeAgent.Remove(model.UUID);
 
-                                    PlanDal.SetParameter(deleteCommand, GetIBasic().UniqueKey, model.UUID);
+                                    PlanDal.SetParameter(deleteCommand, JW_Plan.UUID, model.UUID);
                                     PlanDal.ExecuteNonQuery(deleteCommand);
                                 }
                                 else
                                 {
-                                    // Other sources are reset, then saved through the three-column
-                                    // update.
-                                    model.Tag = ETagType.Reset;
+                                    // Other sources are tagged deleted, then saved through the
+                                    // three-column update.
+                                    model.Tag = ETagType.Delete;
                                     model.LastUpdateTime = DateTime.Now;
 
-                                    PlanDal.SetParameter(updateCommand, GetIBasic().UniqueKey, model.UUID);
+                                    PlanDal.SetParameter(updateCommand, JW_Plan.UUID, model.UUID);
                                     PlanDal.SetParameter(updateCommand, model, updateColumns);
                                     PlanDal.ExecuteNonQuery(updateCommand);
                                 }
 
-                                _TreeStatus.Add(EDataType.PackingData, -1);
+                                _TreeStatus.Add(EDataType.Plan, -1);
 
                                 #endregion
 

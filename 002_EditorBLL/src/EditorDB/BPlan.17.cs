@@ -38,7 +38,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> iWhereList = new List<SqlWhere>();
-                    SqlWhere iWhere = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.且, MPlan._UUID, taskUuid);
+                    SqlWhere iWhere = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     iWhereList.Add(iWhere);
                     DbCommand iCmd = BPlan.PlanDal.GetSelectCommand(DeleteContext._DBHelper.Conn, iWhereList, null, null, _SelectColumns);
                     using (DbDataReader iReader = ((IBasic)BPlan.PlanDal).ExecuteReader(iCmd))
@@ -66,11 +66,11 @@ namespace Editor.BLL.EditorDB
                                 DbCommand iCopyCmd = BPlan.PlanDal.GetCopyCommand(DeleteContext._DBHelper.Conn, iPlan.UUID, iNewUuid);
                                 ((IBasic)BPlan.PlanDal).ExecuteNonQuery(iCopyCmd);
                                 DeleteContext._GridAgent.Add(EDataType.Plan, -1L, iNewUuid);
-                                DeleteContext._TreeAgent.Add(EDataType.Plan, -1L, iNewUuid, 0L, iPlan.Name, EPause.启用);
+                                DeleteContext._TreeAgent.Add(EDataType.Plan, -1L, iNewUuid, 0L, iPlan.Name, EPause.enable);
                                 // A failed group paste only marks the task failed. This plan is
                                 // still counted and reported, and the loop ends at the next row's
                                 // check.
-                                if (!BGroup.ParentPaste(DeleteContext.aComm, DeleteContext._DBHelper.Conn, DeleteContext.aKey, DeleteContext._GridAgent, DeleteContext._TreeAgent, DeleteContext._TreeStatus, CopyCutPasteType.复制到, iPlan.UUID, iNewUuid, 0L))
+                                if (!BGroup.ParentPaste(DeleteContext.aComm, DeleteContext._DBHelper.Conn, DeleteContext.aKey, DeleteContext._GridAgent, DeleteContext._TreeAgent, DeleteContext._TreeStatus, CopyCutPasteType.Copy, iPlan.UUID, iNewUuid, 0L))
                                 {
                                     _TaskResult = false;
                                 }

@@ -633,36 +633,17 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aComm.IsCancel) return false;
-                // The reader uses UUID at index 0 and the tag UUID at index 2.
-                var _SelectColumns = new SqlColumn[]{new SqlColumn(){ColumnName = JW_Plan.UUID,TableName=JW_Plan.TableName},
-                        new SqlColumn(){ColumnName = JW_Plan.Tag,TableName=JW_Plan.TableName},
-                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(102754),TableName=JW_Plan.TableName},
-                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(102696),TableName=JW_Plan.TableName},
-                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(27308),TableName=JW_Plan.TableName},
-                        new SqlColumn(){ColumnName = StringTable.StringTable.GetString(27334),TableName=JW_Plan.TableName}};
-                int _TaskTotalCount = aSelectUuids.Count;
-                int _TaskCurrentCount = 0;
-                bool _TaskResult = true;//子任务执行结果标记，任何一个子任务执行失败记为false。
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectUuids, EditorConfig.TaskCount), aSelectedUuidTask =>
+                // Each chunk runs BPlan.14's restore worker: a new plan is removed with its
+                // groups, any other gets its tag and columns back from the backups (its groups
+                // and their children too when _aRestoreSubset is set).
+                var _Worker = new RestoreTaskWorker()
                 {
-                    if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; return; }
-                    var _Sql = PlanDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aSelectedUuidTask) }, null, null, _SelectColumns);
-                    using (var _DataReader = PlanDal.ExecuteReader(_Sql))
-                    {
-                        while (_DataReader.Read())
-                        {
-                            if (aComm.IsCancel || !_TaskResult) { _TaskResult = false; break; }
-                            long aUUID = DBNull.Value != _DataReader[0] ? Convert.ToInt64(_DataReader[0]) : 0;
-                            long aTagUUID = DBNull.Value != _DataReader[2] ? Convert.ToInt64(_DataReader[2]) : 0;
-                            // The tree node and the grid index are restored before the optional
-                            // subset restore, and the edit status is recorded after it.
-                            _GridAgent.Add(EDataType.Plan, -1, aUUID);
-                            _TreeStatus.Add(EDataType.Plan, aUUID);
-                            Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
-                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
-                        }
-                    }
-                });
+                    _TaskResult = true,
+                    _TaskTotalCount = aSelectUuids.Count,
+                    Owner = new RestoreTaskContext() { aComm = aComm, _DBHelper = _DBHelper, _GridAgent = _GridAgent, _TreeAgent = _TreeAgent, aKey = aKey, _TreeStatus = _TreeStatus, _aRestoreSubset = _aRestoreSubset }
+                };
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectUuids, EditorConfig.TaskCount), _Worker.ExecuteRestore);
+                bool _TaskResult = _Worker._TaskResult;
                 if (EditorConfig.IgnoreRepeatCheck == 0)
                 {
                     RepeatValid(_DBHelper.Conn);

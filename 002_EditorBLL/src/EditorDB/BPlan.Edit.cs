@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Bootstrap2;
 using Editor.Domain.CommEnum;
@@ -179,6 +180,41 @@ namespace Editor.BLL.EditorDB
             _List.RemoveAll(aItem => aItem.ColumnName == aColumn);
             _List.Add(new LocalStatusModel() { ColumnName = aColumn, ErrorCode = aResult.ErrorCode, ErrorInfo = aResult.Message });
             aPlan.LocalStatus = JsonHelper.SerializeObject(_List);
+        }
+    
+        /// <summary>
+        /// 各列写入其备份列
+        /// </summary>
+        public static void UpdateBak(MPlan aSource)
+        {
+            if (aSource == null)
+                return;
+            aSource.TagBak = aSource.Tag;
+            aSource.PauseBak = aSource.Pause;
+            aSource.RepeatBak = aSource.Repeat;
+            aSource.NameBak = aSource.Name;
+            aSource.PinYinBak = aSource.PinYin;
+            aSource.BudgetBak = aSource.Budget;
+            aSource.RegionsBak = aSource.Regions;
+            aSource.SearchIntentionBak = aSource.SearchIntention;
+            aSource.PreciseBak = aSource.Precise;
+            aSource.ScheduleBak = aSource.Schedule;
+            aSource.StartDateBak = aSource.StartDate;
+            aSource.EndDateBak = aSource.EndDate;
+            aSource.ExtendAdTypeBak = aSource.ExtendAdType;
+            aSource.PriceRatioBak = aSource.PriceRatio;
+            aSource.NegativeBak = aSource.Negative;
+            aSource.ExactNegativeBak = aSource.ExactNegative;
+            aSource.DeviceTypeBak = aSource.DeviceType;
+        }
+
+        /// <summary>
+        /// 文字编辑所写的列：编辑的列、重复标记、本地状态、标签与修改时间
+        /// </summary>
+        public static List<string> WordEditColumns(WordEditModelBase aData)
+        {
+            var _Columns = new List<string>(aData.Coloums) { JW_Plan.Repeat, JW_Plan.LocalStatus, JW_Plan.Tag, JW_Plan.LastUpdateTime };
+            return _Columns.Distinct().ToList();
         }
     }
 }

@@ -7,7 +7,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// BPlan.10/BPlan.12 中预算、溢价系数批量任务类的字段（两个任务类的另一半）
+    /// BPlan.10/BPlan.12 中预算、溢价系数批量任务类的字段，BPlan.17 中复制粘贴任务类的字段（各任务类的另一半）
     /// </summary>
     public partial class BPlan
     {
@@ -48,6 +48,18 @@ namespace Editor.BLL.EditorDB
             public int _TaskCurrentCount;
             public int _TaskTotalCount;
             public NumberEditState Context;
+        }
+
+        /// <summary>
+        /// 复制粘贴计划（BPlan.17）：参数为 BPlan.14 的批量删除任务参数（同样的连接、键、表格、树与树状态）
+        /// </summary>
+        private sealed partial class PasteCutTaskState
+        {
+            public bool _TaskResult;
+            public SqlColumn[] _SelectColumns;
+            public int _TaskCurrentCount;
+            public int _TaskTotalCount;
+            public DeleteTaskContext DeleteContext;
         }
     }
 }

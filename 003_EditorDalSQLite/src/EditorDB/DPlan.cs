@@ -1,10 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data.Common;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
 namespace Editor.DalSQLite.EditorDB
@@ -23,14 +24,38 @@ namespace Editor.DalSQLite.EditorDB
             return _Comm;
         }
 
-        public SqlWhere GetWhereLike(ESqlConnectionSign aSign, string aColumn, string aValue)
+        /// <summary>
+        /// 有备份的列
+        /// </summary>
+        private static readonly string[] _BakColumns = { JW_Plan.Pause, JW_Plan.Repeat, JW_Plan.Name, JW_Plan.PinYin, JW_Plan.Budget, JW_Plan.Regions, JW_Plan.SearchIntention,
+            JW_Plan.Precise, JW_Plan.Schedule, JW_Plan.StartDate, JW_Plan.EndDate, JW_Plan.ExtendAdType, JW_Plan.PriceRatio, JW_Plan.Negative, JW_Plan.ExactNegative, JW_Plan.DeviceType };
+
+        public DbCommand GetDeleteCommand(DbConnection aConn, long aUUID)
         {
-            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Like, ColumnName = aColumn, Value = "%" + aValue + "%" };
+            DbCommand _Comm = this.GetDeleteCommand(aConn, null);
+            AddParameter(_Comm, JW_Plan.UUID, aUUID);
+            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
+            return _Comm;
         }
 
-        public SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql)
+        public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID, int aNegativeCount, int aExactNegativeCount)
         {
-            return new SqlWhere() { ConnectionSign = aSign, SearchSign = ESqlSearchSign.Custom, Value = aSql };
+            DbCommand _Comm = NewCommand(aConn);
+            AddParameter(_Comm, JW_Plan.UUID, aUUID);
+            AddParameter(_Comm, JW_Plan.NegativeCount, aNegativeCount);
+            AddParameter(_Comm, JW_Plan.ExactNegativeCount, aExactNegativeCount);
+            _Comm.CommandText = "UPDATE \"JW_Plan\" SET \"Tag\" = \"TagBak\", "
+                + string.Join(", ", _BakColumns.Select(aColumn => "\"" + aColumn + "\" = \"" + aColumn + "Bak\""))
+                + ", \"NegativeCount\" = @NegativeCount, \"ExactNegativeCount\" = @ExactNegativeCount WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
+
+        public DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewUUID)
+        {
+            return this.GetCopyCommand(aConn, aSourceUUID, new Dictionary<string, object>
+            {
+                { JW_Plan.UUID, aNewUUID }, { JW_Plan.ID, 0L }, { JW_Plan.Tag, ETagType.Add }, { JW_Plan.TagBak, ETagType.Add }, { JW_Plan.LastUpdateTime, DateTime.Now }
+            });
         }
 
         public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)

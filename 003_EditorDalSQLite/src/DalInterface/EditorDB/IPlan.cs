@@ -1,7 +1,5 @@
 using System.Data.Common;
 using Editor.DalInterface.Basic;
-using Editor.Domain.SQL.Enum;
-using Editor.Domain.SQL.Model;
 
 namespace Editor.DalInterface.EditorDB
 {
@@ -16,16 +14,6 @@ namespace Editor.DalInterface.EditorDB
         DbCommand GetRepeatValidCommand(DbConnection aConn);
 
         /// <summary>
-        /// 列含有某段文字（LIKE %文字%）
-        /// </summary>
-        SqlWhere GetWhereLike(ESqlConnectionSign aSign, string aColumn, string aValue);
-
-        /// <summary>
-        /// 调用方给出的条件文本
-        /// </summary>
-        SqlWhere GetWhereCustom(ESqlConnectionSign aSign, string aSql);
-
-        /// <summary>
         /// 按UUID修改一行的指定列；条件参数 @UUID，调用方逐行用 SetParameter(命令, "UUID", 值) 重设
         /// </summary>
         DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns);
@@ -34,5 +22,20 @@ namespace Editor.DalInterface.EditorDB
         /// 按UUID写一个计划的默认值标记（同 BPlan.UpdateDefaultTag）；条件参数 @UUID
         /// </summary>
         DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID);
+
+        /// <summary>
+        /// 按UUID删除一个计划；条件参数 @UUID
+        /// </summary>
+        DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
+
+        /// <summary>
+        /// 按UUID还原一个计划：标签与各备份列还原，否定词个数为给出的值；参数 @UUID、@NegativeCount、@ExactNegativeCount
+        /// </summary>
+        DbCommand GetRestoreCommand(DbConnection aConn, long aUUID, int aNegativeCount, int aExactNegativeCount);
+
+        /// <summary>
+        /// 以新UUID复制一个计划为新增行（ID 为 0，标签为新增）
+        /// </summary>
+        DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewUUID);
     }
 }
