@@ -34,14 +34,15 @@ namespace Editor.BLL.EditorDB
 
 
             SqlColumn[] _SelectColumns = new SqlColumn[]{
-           new SqlColumn(AuthorityConfig.ALLNULL,"UUID"),
-           new SqlColumn(AuthorityConfig.ALLNULL,"Region"),
-           new SqlColumn(AuthorityConfig.ALLNULL,"LocalStatus")
+           new SqlColumn(JW_Plan.UUID, JW_Plan.TableName),
+           new SqlColumn(JW_Plan.Tag, JW_Plan.TableName),
+           new SqlColumn(JW_Plan.Regions, JW_Plan.TableName),
+           new SqlColumn(JW_Plan.LocalStatus, JW_Plan.TableName)
          };
 
-            string[] _UpdateColumns = "Region,LocalStatus,Tag,LastUpdateTime".Split(',');
+            string[] _UpdateColumns = { JW_Plan.Regions, JW_Plan.LocalStatus, JW_Plan.Tag, JW_Plan.LastUpdateTime };
 
-            List<long> _AllRegion = Factory.RegionFactory.GetRegionAll.Select(x => x.areacode).ToList();
+            List<long> _AllRegion = Factory.RegionFactory.GetAllRegion().Select(x => x.areacode).ToList();
 
             // One timestamp is shared by every row in the run, so all rows changed together carry
             // the same LastUpdateTime.
@@ -52,7 +53,7 @@ namespace Editor.BLL.EditorDB
 
             #region 更新计划
 
-            SelectFactory.UpdateTaskForIEnumerableString((int)ESqlConnectionSign.NotIn, aData.CommonPlanAll, aComm, (aTask) =>
+            SelectFactory.UpdateTaskForIEnumerableString(aData.CommonPlanAll, aComm, (aTask) =>
             {
                 SelectFactory.GetCountAndTotalCount(aTask, out _TaskCurrentCount, out _TaskTotalCount);
 
@@ -60,7 +61,7 @@ namespace Editor.BLL.EditorDB
                 // where the batch ends.
                 long lastTaskUuid = aTask.Max(t => t);
 
-                SelectFactory.SelectTaskForIEnumerableString((int)ESqlConnectionSign.NotIn, aData.CommonPlanAll, (taskUuid) =>
+                SelectFactory.SelectTaskForIEnumerableString(aData.CommonPlanAll, (taskUuid) =>
                 {
                     try
                     {
@@ -72,7 +73,7 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) { return; }
 
                         List<SqlWhere> wheres = new List<SqlWhere>();
-                        SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.In, "UUID", taskUuid);
+                        SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                         wheres.Add(where);
                         DbCommand selectCmd = PlanDal.GetSelectCommand(_DBHelper.Conn, wheres, null, null, _SelectColumns);
                         // The update and tag commands are built once per batch with a placeholder
@@ -197,7 +198,7 @@ namespace Editor.BLL.EditorDB
 
                                     // Only an unmodified row is moved to Modify; any other tag,
                                     // for example one for a newly added row, is left as it is.
-                                    if (model.Tag == ETagType.NotModify) { model.Tag = ETagType.Modify; }
+                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.Update; }
 
                                     string strReplaceRegion = "";
                                     if (lstRegions != null && lstRegions.Count > 0)
@@ -216,14 +217,14 @@ namespace Editor.BLL.EditorDB
                                         // and the marker is saved; with [1, 2] the list is saved.
                                         if (exceptRegions == null || exceptRegions.Count() == 0)
                                         {
-                                            strReplaceRegion = AuthorityConfig.ALLNULL_CharValue_NEG1;
+                                            strReplaceRegion = unChoseArea;
                                         }
                                     }
 
                                     model.Regions = strReplaceRegion;
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    ((IBasic)PlanDal).SetParameter(updateCmd, "UUID", model.UUID);
+                                    ((IBasic)PlanDal).SetParameter(updateCmd, JW_Plan.UUID, model.UUID);
                                     // The values are written in the order of _UpdateColumns, so
                                     // this array and the model fields set above must stay in step.
                                     PlanDal.SetParameter(updateCmd, model, _UpdateColumns);
@@ -233,7 +234,7 @@ namespace Editor.BLL.EditorDB
                                     // any other value skips it.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((IBasic)PlanDal).SetParameter(tagCmd, "UUID", model.UUID);
+                                        ((IBasic)PlanDal).SetParameter(tagCmd, JW_Plan.UUID, model.UUID);
                                         ((IBasic)PlanDal).ExecuteNonQuery(tagCmd);
                                     }
 
@@ -276,12 +277,13 @@ namespace Editor.BLL.EditorDB
         {
 
             SqlColumn[] _SelectColumns = new SqlColumn[]{
-           new SqlColumn(AuthorityConfig.ALLNULL,"UUID"),
-           new SqlColumn(AuthorityConfig.ALLNULL,"Region"),
-           new SqlColumn(AuthorityConfig.ALLNULL,"LocalStatus")
+           new SqlColumn(JW_Plan.UUID, JW_Plan.TableName),
+           new SqlColumn(JW_Plan.Tag, JW_Plan.TableName),
+           new SqlColumn(JW_Plan.Regions, JW_Plan.TableName),
+           new SqlColumn(JW_Plan.LocalStatus, JW_Plan.TableName)
          };
 
-            string[] _UpdateColumns = "Region,LocalStatus,Tag,LastUpdateTime".Split(',');
+            string[] _UpdateColumns = { JW_Plan.Regions, JW_Plan.LocalStatus, JW_Plan.Tag, JW_Plan.LastUpdateTime };
 
             const string ValidColumn = "Regions";
             // The new value is taken as given and written to every row unchanged, with no
@@ -303,13 +305,13 @@ namespace Editor.BLL.EditorDB
 
             #region 更新计划
 
-            SelectFactory.UpdateTaskForIEnumerableString((int)ESqlConnectionSign.NotIn, aData.CommonPlanAll, aComm, (aTask) =>
+            SelectFactory.UpdateTaskForIEnumerableString(aData.CommonPlanAll, aComm, (aTask) =>
             {
                 SelectFactory.GetCountAndTotalCount(aTask, out _TaskCurrentCount, out _TaskTotalCount);
 
                 long lastTaskUuid = aTask.Max(t => t);
 
-                SelectFactory.SelectTaskForIEnumerableString((int)ESqlConnectionSign.NotIn, aData.CommonPlanAll, (taskUuid) =>
+                SelectFactory.SelectTaskForIEnumerableString(aData.CommonPlanAll, (taskUuid) =>
                 {
                     try
                     {
@@ -317,7 +319,7 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) { return; }
 
                         List<SqlWhere> wheres = new List<SqlWhere>();
-                        SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.In, "UUID", taskUuid);
+                        SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                         wheres.Add(where);
                         DbCommand selectCmd = PlanDal.GetSelectCommand(_DBHelper.Conn, wheres, null, null, _SelectColumns);
                         DbCommand updateCmd = PlanDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
@@ -360,18 +362,18 @@ namespace Editor.BLL.EditorDB
                                         model.LocalStatus = JsonHelper.SerializeObject(jw_local);
                                     }
 
-                                    if (model.Tag == ETagType.NotModify) { model.Tag = ETagType.Modify; }
+                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.Update; }
 
                                     model.Regions = strReplaceRegion;
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    ((IBasic)PlanDal).SetParameter(updateCmd, "UUID", model.UUID);
+                                    ((IBasic)PlanDal).SetParameter(updateCmd, JW_Plan.UUID, model.UUID);
                                     PlanDal.SetParameter(updateCmd, model, _UpdateColumns);
                                     ((IBasic)PlanDal).ExecuteNonQuery(updateCmd);
 
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((IBasic)PlanDal).SetParameter(tagCmd, "UUID", model.UUID);
+                                        ((IBasic)PlanDal).SetParameter(tagCmd, JW_Plan.UUID, model.UUID);
                                         ((IBasic)PlanDal).ExecuteNonQuery(tagCmd);
                                     }
 
@@ -403,16 +405,17 @@ namespace Editor.BLL.EditorDB
         /// Sets the same start date on each selected plan and records a StartDate error per row
         /// when the date fails validation.
         /// </summary>
-        public void UpdateStartDate(TaskCommand aComm, Factory.DBHelper _DBHelper, double aData, Factory.TreeEditStatusFactory _TreeStatus)
+        public void UpdateStartDate(TaskCommand aComm, Factory.DBHelper _DBHelper, DateTime aData, Factory.TreeEditStatusFactory _TreeStatus)
         {
 
             SqlColumn[] _SelectColumns = new SqlColumn[]{
-           new SqlColumn(AuthorityConfig.ALLNULL,"UUID"),
-           new SqlColumn(AuthorityConfig.ALLNULL,"StartDate"),
-           new SqlColumn(AuthorityConfig.ALLNULL,"LocalStatus")
+           new SqlColumn(JW_Plan.UUID, JW_Plan.TableName),
+           new SqlColumn(JW_Plan.Tag, JW_Plan.TableName),
+           new SqlColumn(JW_Plan.StartDate, JW_Plan.TableName),
+           new SqlColumn(JW_Plan.LocalStatus, JW_Plan.TableName)
          };
 
-            string[] _UpdateColumns = "StartDate,LocalStatus,Tag,LastUpdateTime".Split(',');
+            string[] _UpdateColumns = { JW_Plan.StartDate, JW_Plan.LocalStatus, JW_Plan.Tag, JW_Plan.LastUpdateTime };
 
             DateTime _UpdateTime = DateTime.Now;
             bool _TaskResult = true;
@@ -421,13 +424,13 @@ namespace Editor.BLL.EditorDB
 
             #region 更新计划
 
-            SelectFactory.UpdateTaskForIEnumerableString((int)ESqlConnectionSign.NotIn, aData.ToString(), aComm, (aTask) =>
+            SelectFactory.UpdateTaskForIEnumerableString(aData.ToString(), aComm, (aTask) =>
             {
                 SelectFactory.GetCountAndTotalCount(aTask, out _TaskCurrentCount, out _TaskTotalCount);
 
                 long lastTaskUuid = aTask.Max(t => t);
 
-                SelectFactory.SelectTaskForIEnumerableString((int)ESqlConnectionSign.NotIn, aData.ToString(), (taskUuid) =>
+                SelectFactory.SelectTaskForIEnumerableString(aData.ToString(), (taskUuid) =>
                 {
                     try
                     {
@@ -435,7 +438,7 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) { return; }
 
                         List<SqlWhere> wheres = new List<SqlWhere>();
-                        SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.In, "UUID", taskUuid);
+                        SqlWhere where = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                         wheres.Add(where);
                         DbCommand selectCmd = PlanDal.GetSelectCommand(_DBHelper.Conn, wheres, null, null, _SelectColumns);
                         DbCommand updateCmd = PlanDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
@@ -491,19 +494,19 @@ namespace Editor.BLL.EditorDB
                                         model.LocalStatus = JsonHelper.SerializeObject(jw_local);
                                     }
 
-                                    if (model.Tag == ETagType.NotModify) { model.Tag = ETagType.Modify; }
+                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.Update; }
                                     // The date is written even when it fails validation; the error
                                     // entry in LocalStatus is what marks it as invalid.
                                     model.StartDate = aData;
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    ((IBasic)PlanDal).SetParameter(updateCmd, "UUID", model.UUID);
+                                    ((IBasic)PlanDal).SetParameter(updateCmd, JW_Plan.UUID, model.UUID);
                                     PlanDal.SetParameter(updateCmd, model, _UpdateColumns);
                                     ((IBasic)PlanDal).ExecuteNonQuery(updateCmd);
 
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((IBasic)PlanDal).SetParameter(tagCmd, "UUID", model.UUID);
+                                        ((IBasic)PlanDal).SetParameter(tagCmd, JW_Plan.UUID, model.UUID);
                                         ((IBasic)PlanDal).ExecuteNonQuery(tagCmd);
                                     }
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Editor.Domain.Common
 {
     /// <summary>
@@ -19,5 +21,20 @@ namespace Editor.Domain.Common
         /// 追加的地域（计划地域列的文本）
         /// </summary>
         public string Region { get; set; }
+
+        /// <summary>
+        /// 统一编辑的计划（UUID 列表的文本，见 SelectFactory）
+        /// </summary>
+        public string CommonPlanAll { get; set; }
+
+        /// <summary>
+        /// 统一编辑：增加的地域代码
+        /// </summary>
+        public List<long> CommonRegionAdd { get; set; }
+
+        /// <summary>
+        /// 统一编辑：去掉的地域代码
+        /// </summary>
+        public List<long> CommonRegionDelete { get; set; }
     }
 }
