@@ -4,8 +4,10 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
+using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
@@ -29,16 +31,15 @@ namespace Editor.BLL.EditorDB
             TreeNodeFactory treeAgent;
             TreeEditStatusFactory treeStatus;
             var clientResult = ClientFactory.Check(aKey, out dbHelper, out gridAgent, out treeAgent, out treeStatus);
-            if (!clientResult._Result)
+            if (!clientResult.Result)
             {
                 return;
             }
             // Only these three columns are read, so the other fields of oreMod keep their
             // defaults. The re-add command copies the row by uuid instead of from this model.
-            SqlColumn[] selectColumns = { SqlColumnFactory.First(Factory.PlanFactory.D.IdMap, true), SqlColumnFactory.First(Factory.PlanFactory.D.UpdateTime, true), SqlColumnFactory.First(Factory.PlanFactory.D.Uuid, true) };
-            // Only IdMap and UpdateTime are written back to the source row. Tag and LastUpdateTime
-            // are changed on the model, so they have to map to these columns to be saved.
-            string[] updateColumns = { Factory.PlanFactory.D.IdMap, Factory.PlanFactory.D.UpdateTime };
+            SqlColumn[] selectColumns = { new SqlColumn(JW_Plan.Tag, JW_Plan.TableName), new SqlColumn(JW_Plan.LastUpdateTime, JW_Plan.TableName), new SqlColumn(JW_Plan.UUID, JW_Plan.TableName) };
+            // Only Tag and LastUpdateTime are written back to the source row.
+            string[] updateColumns = { JW_Plan.Tag, JW_Plan.LastUpdateTime };
             int taskCurrentCount = 0;
             int taskTotalCount = taskUuid.Count(); ;
             bool taskResult = true;
@@ -46,14 +47,14 @@ namespace Editor.BLL.EditorDB
             // Each worker gets a batch of uuids and runs this block. taskResult and the counters
             // are shared across workers. A failure in one batch makes the others stop at their
             // next check, but rows already written stay written.
-            sqlExecuteAgent.ExecuteActionBlock(taskUuid, aComm.ThreadCount, aComm, taskUuidList =>
+            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(taskUuid, EditorConfig.TaskCount), taskUuidList =>
             {
                 try
                 {
                     if (!taskResult) return;
                     if (aComm.IsCancel) return;
                     List<SqlWhere> sqlWheres = new List<SqlWhere>();
-                    var aWhere = PlanDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Or, Factory.PlanFactory.D.Uuid, taskUuidList);
+                    var aWhere = PlanDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.OR, JW_Plan.UUID, taskUuidList);
                     sqlWheres.Add(aWhere);
                     var aSelect = PlanDal.GetSelectCommand(dbHelper.Conn, sqlWheres, null, null, selectColumns);
                     var aUpdate = PlanDal.GetUpdateCommand(dbHelper.Conn, 0, updateColumns);
@@ -70,34 +71,33 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(rd, oreMod, selectColumns);
                                 #region 重新添加数据
                                 long desUuid = GuidFactory.GetGuid(aKey);
-                                // The command name says it deletes and re-adds the row from the
-                                // old uuid under the new one. The new uuid is registered in the
+                                // The row is copied under the new uuid as a new plan. The new uuid is registered in the
                                 // grid and tree only after that command has run.
-                                var aInsertCom = PlanDal.GetDeleteReAddCommand(dbHelper.Conn, oreMod.UUID, desUuid);
+                                var aInsertCom = PlanDal.GetCopyCommand(dbHelper.Conn, oreMod.UUID, desUuid);
                                 PlanDal.ExecuteNonQuery(aInsertCom);
                                 gridAgent.Add(Domain.CommEnum.EDataType.Plan, -1, desUuid);
-                                treeAgent.Add(Domain.CommEnum.EDataType.Plan, -1, desUuid, 0, oreMod.Name, Domain.CommEnum.EPause.Enable);
+                                treeAgent.Add(Domain.CommEnum.EDataType.Plan, -1, desUuid, 0, oreMod.Name, Domain.CommEnum.EPause.enable);
                                 // A false result from re-adding the groups marks the whole run as
                                 // failed. The plan row and the grid and tree entries for the new
                                 // uuid have already been added at this point and are kept.
                                 if (!BGroup.ReAddGroupsToPlan(aComm, dbHelper.Conn, aKey, gridAgent, treeAgent, treeStatus, oreMod.UUID, desUuid)) taskResult = false;
                                 #endregion
                                 #region 更新原数据
-                                // A source row already tagged Del is removed outright, from the
+                                // A new source row (tagged Add) is removed outright, from the
                                 // grid, the tree and the table. Any other row is kept and tagged
-                                // Reset with a fresh update time.
-                                if (oreMod.Tag == Domain.CommEnum.ETagType.Del)
+                                // Delete with a fresh update time.
+                                if (oreMod.Tag == Domain.CommEnum.ETagType.Add)
                                 {
                                     gridAgent.Delete(Domain.CommEnum.EDataType.Plan, oreMod.UUID);
                                     treeAgent.Remove(oreMod.UUID);
-                                    PlanDal.SetParameter(aDelete, PlanFactory.D.Uuid, oreMod.UUID);
+                                    PlanDal.SetParameter(aDelete, JW_Plan.UUID, oreMod.UUID);
                                     PlanDal.ExecuteNonQuery(aDelete);
                                 }
                                 else
                                 {
-                                    oreMod.Tag = Domain.CommEnum.ETagType.Reset;
+                                    oreMod.Tag = Domain.CommEnum.ETagType.Delete;
                                     oreMod.LastUpdateTime = DateTime.Now;
-                                    PlanDal.SetParameter(aUpdate, PlanFactory.D.Uuid, oreMod.UUID);
+                                    PlanDal.SetParameter(aUpdate, JW_Plan.UUID, oreMod.UUID);
                                     PlanDal.SetParameter(aUpdate, oreMod, updateColumns);
                                     PlanDal.ExecuteNonQuery(aUpdate);
                                 }
@@ -131,38 +131,37 @@ namespace Editor.BLL.EditorDB
             TreeNodeFactory treeAgent;
             TreeEditStatusFactory treeStatus;
             var clientResult = ClientFactory.Check(aKey, out dbHelper, out gridAgent, out treeAgent, out treeStatus);
-            if (!clientResult._Result)
+            if (!clientResult.Result)
             {
                 return clientResult;
             }
             int taskCurrentCount = 0;
-            int taskTotalCount = sqlExecuteAgent.ExecuteScalarInt(aKey.LoginName, aKey.SvrType, dbHelper.Conn, PlanFactory.S.Count(), null);
+            int taskTotalCount = GetCount(dbHelper.Conn, null);
             bool taskResult = true;
             // The pattern is compiled once from the user's text, so an invalid pattern throws
             // here, before any row is touched.
-            Regex regex = new Regex(aData.OldText, aData.RegexOptions);
+            Regex regex = new Regex(aData.FindString, aData.ROpt == EWordReplaceOpt.Case || aData.ROpt == EWordReplaceOpt.Both ? RegexOptions.None : RegexOptions.IgnoreCase);
             // Uuid is put first so the update command keys on it and the edited columns follow.
             // This mutates the caller's list, so calling twice with the same model inserts Uuid
             // twice.
-            aData.Coloums.Insert(0, PlanFactory.D.Uuid);
-            // Name and IdMap are the columns UpdateRepeat is tied to, so it runs only when one of
-            // them is being edited.
-            bool needRepeat = aData.Coloums.Contains(PlanFactory.D.Name) || aData.Coloums.Contains(PlanFactory.D.IdMap);
-            List<string> updateColumns = aData.Coloums.ToList();
+            aData.Coloums.Insert(0, JW_Plan.UUID);
+            // UpdateRepeat runs only when the name is being edited.
+            bool needRepeat = NeedRepeat(aData.Coloums);
+            List<string> updateColumns = WordEditColumns(aData);
             var updateTime = DateTime.Now;
             AdvEditResult editResult = new AdvEditResult();
             aComm.ReportValue(taskCurrentCount, taskTotalCount);
-            // The total row count drives the batching, and each call receives one batch of uuids.
+            // All plans of the account are edited, and each call receives one batch of uuids.
             // taskTotalCount is also the progress denominator: a plan counts once whether or not
             // it matched.
-            sqlExecuteAgent.ExecuteActionBlock(taskTotalCount, aComm.ThreadCount, aComm, taskUuid =>
+            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(GetList(dbHelper.Conn, (List<SqlWhere>)null, null, null, new SqlColumn(JW_Plan.UUID, JW_Plan.TableName)).Select(aPlan => aPlan.UUID).ToList(), EditorConfig.TaskCount), taskUuid =>
             {
                 try
                 {
                     if (!taskResult) return;
                     if (aComm.IsCancel) return;
                     List<SqlWhere> sqlWheres = new List<SqlWhere>();
-                    var aWhere = PlanDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Or, PlanFactory.D.Uuid, taskUuid);
+                    var aWhere = PlanDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.OR, JW_Plan.UUID, taskUuid);
                     sqlWheres.Add(aWhere);
                     var aSelect = PlanDal.GetSelectCommand(dbHelper.Conn, sqlWheres, null, null, null);
                     DbCommand aInsert;
@@ -181,7 +180,7 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(rd, oreMod, null);
                                 // A row where nothing matched still advances progress, but it is
                                 // not written, tagged or counted as a success.
-                                if (!RepalceAll(oreMod, regex, aData))
+                                if (!ReplaceInName(oreMod, regex, aData))
                                 {
                                     MyTools.CountIncrement(ref taskCurrentCount);
                                     aComm.ReportValue(taskCurrentCount, taskTotalCount);
@@ -230,10 +229,10 @@ namespace Editor.BLL.EditorDB
                                 else if (locales != null) locales.RemoveAll(e => aData.Coloums.Contains(e.ColumnName));
                                 if (locales == null || locales.Count == 0) oreMod.LocalStatus = "";
                                 else oreMod.LocalStatus = JsonHelper.SerializeObject(locales);
-                                // Only an untagged row becomes Add. Rows that already carry a tag
+                                // Only an unchanged row becomes modified. Rows that already carry a tag
                                 // keep it.
-                                if (oreMod.Tag == Domain.CommEnum.ETagType.None)
-                                    oreMod.Tag = Domain.CommEnum.ETagType.Add;
+                                if (oreMod.Tag == Domain.CommEnum.ETagType.Default)
+                                    oreMod.Tag = Domain.CommEnum.ETagType.Update;
                                 if (aData.NeedBackup)
                                 {
                                     PlanDal.SetParameter(aInsert, oreMod);
@@ -241,14 +240,14 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    PlanDal.SetParameter(aInsert, PlanFactory.D.Uuid, oreMod.UUID);
+                                    PlanDal.SetParameter(aInsert, JW_Plan.UUID, oreMod.UUID);
                                     PlanDal.SetParameter(aInsert, oreMod, updateColumns.ToArray());
                                     PlanDal.ExecuteNonQuery(aInsert);
                                     // When tag checking is on, the default-tag command runs after
                                     // every in-place update. It is never run on the backup insert.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        PlanDal.SetParameter(aDefaultTag, PlanFactory.D.Uuid, oreMod.UUID);
+                                        PlanDal.SetParameter(aDefaultTag, JW_Plan.UUID, oreMod.UUID);
                                         PlanDal.ExecuteNonQuery(aDefaultTag);
                                     }
                                 }
@@ -260,7 +259,7 @@ namespace Editor.BLL.EditorDB
                                     gridAgent.Add(Domain.CommEnum.EDataType.Plan, -1, oreMod.UUID);
                                     treeAgent.Add(Domain.CommEnum.EDataType.Plan, -1, oreMod.UUID, 0, oreMod.Name, oreMod.Pause);
                                 }
-                                else if (aData.Coloums.Contains(PlanFactory.D.Name))
+                                else if (aData.Coloums.Contains(JW_Plan.Name))
                                 {
                                     treeAgent.UpdateName(oreMod.UUID, oreMod.Name);
                                 }
@@ -283,7 +282,7 @@ namespace Editor.BLL.EditorDB
             });
             // A cancelled run still reports success if nothing failed. The caller has to check
             // IsCancel separately.
-            editResult._Result = taskResult;
+            editResult.Result = taskResult;
             return editResult;
         }
 
@@ -297,29 +296,29 @@ namespace Editor.BLL.EditorDB
             TreeNodeFactory treeAgent;
             TreeEditStatusFactory treeStatus;
             var clientResult = ClientFactory.Check(aKey, out dbHelper, out gridAgent, out treeAgent, out treeStatus);
-            if (!clientResult._Result)
+            if (!clientResult.Result)
             {
                 return clientResult;
             }
             int taskCurrentCount = 0;
-            int taskTotalCount = sqlExecuteAgent.ExecuteScalarInt(aKey.LoginName, aKey.SvrType, dbHelper.Conn, PlanFactory.S.Count(), null);
+            int taskTotalCount = GetCount(dbHelper.Conn, null);
             bool taskResult = true;
             // As in the replace variant, Uuid is placed first in the caller's column list for the
             // update command. Repeat calls with the same model accumulate further Uuid entries.
-            aData.Coloums.Insert(0, PlanFactory.D.Uuid);
-            bool needRepeat = aData.Coloums.Contains(PlanFactory.D.Name) || aData.Coloums.Contains(PlanFactory.D.IdMap);
-            List<string> updateColumns = aData.Coloums.ToList();
+            aData.Coloums.Insert(0, JW_Plan.UUID);
+            bool needRepeat = NeedRepeat(aData.Coloums);
+            List<string> updateColumns = WordEditColumns(aData);
             var updateTime = DateTime.Now;
             AdvEditResult editResult = new AdvEditResult();
             aComm.ReportValue(taskCurrentCount, taskTotalCount);
-            sqlExecuteAgent.ExecuteActionBlock(taskTotalCount, aComm.ThreadCount, aComm, taskUuid =>
+            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(GetList(dbHelper.Conn, (List<SqlWhere>)null, null, null, new SqlColumn(JW_Plan.UUID, JW_Plan.TableName)).Select(aPlan => aPlan.UUID).ToList(), EditorConfig.TaskCount), taskUuid =>
             {
                 try
                 {
                     if (!taskResult) return;
                     if (aComm.IsCancel) return;
                     List<SqlWhere> sqlWheres = new List<SqlWhere>();
-                    var aWhere = PlanDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Or, PlanFactory.D.Uuid, taskUuid);
+                    var aWhere = PlanDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.OR, JW_Plan.UUID, taskUuid);
                     sqlWheres.Add(aWhere);
                     var aSelect = PlanDal.GetSelectCommand(dbHelper.Conn, sqlWheres, null, null, null);
                     DbCommand aInsert;
@@ -338,7 +337,7 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(rd, oreMod, null);
                                 // InsertAll returns false when the row is unchanged. Such rows are
                                 // skipped after their progress is counted.
-                                if (!InsertAll(oreMod, aData))
+                                if (!InsertIntoName(oreMod, aData))
                                 {
                                     MyTools.CountIncrement(ref taskCurrentCount);
                                     aComm.ReportValue(taskCurrentCount, taskTotalCount);
@@ -378,10 +377,10 @@ namespace Editor.BLL.EditorDB
                                 else if (locales != null) locales.RemoveAll(e => aData.Coloums.Contains(e.ColumnName));
                                 if (locales == null || locales.Count == 0) oreMod.LocalStatus = "";
                                 else oreMod.LocalStatus = JsonHelper.SerializeObject(locales);
-                                // Every edited row that was untagged is marked Add, the same way
+                                // Every edited row that was unchanged is marked modified, the same way
                                 // in all three edit modes.
-                                if (oreMod.Tag == Domain.CommEnum.ETagType.None)
-                                    oreMod.Tag = Domain.CommEnum.ETagType.Add;
+                                if (oreMod.Tag == Domain.CommEnum.ETagType.Default)
+                                    oreMod.Tag = Domain.CommEnum.ETagType.Update;
                                 if (aData.NeedBackup)
                                 {
                                     PlanDal.SetParameter(aInsert, oreMod);
@@ -389,12 +388,12 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    PlanDal.SetParameter(aInsert, PlanFactory.D.Uuid, oreMod.UUID);
+                                    PlanDal.SetParameter(aInsert, JW_Plan.UUID, oreMod.UUID);
                                     PlanDal.SetParameter(aInsert, oreMod, updateColumns.ToArray());
                                     PlanDal.ExecuteNonQuery(aInsert);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        PlanDal.SetParameter(aDefaultTag, PlanFactory.D.Uuid, oreMod.UUID);
+                                        PlanDal.SetParameter(aDefaultTag, JW_Plan.UUID, oreMod.UUID);
                                         PlanDal.ExecuteNonQuery(aDefaultTag);
                                     }
                                 }
@@ -403,7 +402,7 @@ namespace Editor.BLL.EditorDB
                                     gridAgent.Add(Domain.CommEnum.EDataType.Plan, -1, oreMod.UUID);
                                     treeAgent.Add(Domain.CommEnum.EDataType.Plan, -1, oreMod.UUID, 0, oreMod.Name, oreMod.Pause);
                                 }
-                                else if (aData.Coloums.Contains(PlanFactory.D.Name))
+                                else if (aData.Coloums.Contains(JW_Plan.Name))
                                 {
                                     treeAgent.UpdateName(oreMod.UUID, oreMod.Name);
                                 }
@@ -421,7 +420,7 @@ namespace Editor.BLL.EditorDB
                     taskResult = false;
                 }
             });
-            editResult._Result = taskResult;
+            editResult.Result = taskResult;
             return editResult;
         }
 
@@ -435,29 +434,29 @@ namespace Editor.BLL.EditorDB
             TreeNodeFactory treeAgent;
             TreeEditStatusFactory treeStatus;
             var clientResult = ClientFactory.Check(aKey, out dbHelper, out gridAgent, out treeAgent, out treeStatus);
-            if (!clientResult._Result)
+            if (!clientResult.Result)
             {
                 return clientResult;
             }
             int taskCurrentCount = 0;
-            int taskTotalCount = sqlExecuteAgent.ExecuteScalarInt(aKey.LoginName, aKey.SvrType, dbHelper.Conn, PlanFactory.S.Count(), null);
+            int taskTotalCount = GetCount(dbHelper.Conn, null);
             bool taskResult = true;
             // The delete variant follows the same order as replace and insert: edit, validate,
             // merge local status, tag, write, and then refresh the grid and tree.
-            aData.Coloums.Insert(0, PlanFactory.D.Uuid);
-            bool needRepeat = aData.Coloums.Contains(PlanFactory.D.Name) || aData.Coloums.Contains(PlanFactory.D.IdMap);
-            List<string> updateColumns = aData.Coloums.ToList();
+            aData.Coloums.Insert(0, JW_Plan.UUID);
+            bool needRepeat = NeedRepeat(aData.Coloums);
+            List<string> updateColumns = WordEditColumns(aData);
             var updateTime = DateTime.Now;
             AdvEditResult editResult = new AdvEditResult();
             aComm.ReportValue(taskCurrentCount, taskTotalCount);
-            sqlExecuteAgent.ExecuteActionBlock(taskTotalCount, aComm.ThreadCount, aComm, taskUuid =>
+            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(GetList(dbHelper.Conn, (List<SqlWhere>)null, null, null, new SqlColumn(JW_Plan.UUID, JW_Plan.TableName)).Select(aPlan => aPlan.UUID).ToList(), EditorConfig.TaskCount), taskUuid =>
             {
                 try
                 {
                     if (!taskResult) return;
                     if (aComm.IsCancel) return;
                     List<SqlWhere> sqlWheres = new List<SqlWhere>();
-                    var aWhere = PlanDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Or, PlanFactory.D.Uuid, taskUuid);
+                    var aWhere = PlanDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.OR, JW_Plan.UUID, taskUuid);
                     sqlWheres.Add(aWhere);
                     var aSelect = PlanDal.GetSelectCommand(dbHelper.Conn, sqlWheres, null, null, null);
                     DbCommand aInsert;
@@ -476,7 +475,7 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(rd, oreMod, null);
                                 // Rows from which nothing was deleted are counted for progress and
                                 // then skipped.
-                                if (!DeleteAll(oreMod, aData))
+                                if (!ClearName(oreMod, aData))
                                 {
                                     MyTools.CountIncrement(ref taskCurrentCount);
                                     aComm.ReportValue(taskCurrentCount, taskTotalCount);
@@ -516,8 +515,8 @@ namespace Editor.BLL.EditorDB
                                 else if (locales != null) locales.RemoveAll(e => aData.Coloums.Contains(e.ColumnName));
                                 if (locales == null || locales.Count == 0) oreMod.LocalStatus = "";
                                 else oreMod.LocalStatus = JsonHelper.SerializeObject(locales);
-                                if (oreMod.Tag == Domain.CommEnum.ETagType.None)
-                                    oreMod.Tag = Domain.CommEnum.ETagType.Add;
+                                if (oreMod.Tag == Domain.CommEnum.ETagType.Default)
+                                    oreMod.Tag = Domain.CommEnum.ETagType.Update;
                                 if (aData.NeedBackup)
                                 {
                                     PlanDal.SetParameter(aInsert, oreMod);
@@ -525,14 +524,14 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    PlanDal.SetParameter(aInsert, PlanFactory.D.Uuid, oreMod.UUID);
+                                    PlanDal.SetParameter(aInsert, JW_Plan.UUID, oreMod.UUID);
                                     PlanDal.SetParameter(aInsert, oreMod, updateColumns.ToArray());
                                     PlanDal.ExecuteNonQuery(aInsert);
                                     // IgnoreTagCheck set to 0 means the default tag is reapplied
                                     // after each in-place write.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        PlanDal.SetParameter(aDefaultTag, PlanFactory.D.Uuid, oreMod.UUID);
+                                        PlanDal.SetParameter(aDefaultTag, JW_Plan.UUID, oreMod.UUID);
                                         PlanDal.ExecuteNonQuery(aDefaultTag);
                                     }
                                 }
@@ -541,7 +540,7 @@ namespace Editor.BLL.EditorDB
                                     gridAgent.Add(Domain.CommEnum.EDataType.Plan, -1, oreMod.UUID);
                                     treeAgent.Add(Domain.CommEnum.EDataType.Plan, -1, oreMod.UUID, 0, oreMod.Name, oreMod.Pause);
                                 }
-                                else if (aData.Coloums.Contains(PlanFactory.D.Name))
+                                else if (aData.Coloums.Contains(JW_Plan.Name))
                                 {
                                     treeAgent.UpdateName(oreMod.UUID, oreMod.Name);
                                 }
@@ -560,7 +559,7 @@ namespace Editor.BLL.EditorDB
                 }
             });
             // The result reflects only whether an exception occurred in any worker.
-            editResult._Result = taskResult;
+            editResult.Result = taskResult;
             return editResult;
         }
     }
