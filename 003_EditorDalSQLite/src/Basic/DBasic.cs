@@ -67,6 +67,32 @@ namespace Editor.DalSQLite.Basic
             return _Comm;
         }
 
+        /// <summary>
+        /// 按UUID还原一行：标签与所给各列取其备份列（列名加 Bak），否定词个数为给出的值；参数 @UUID、@NegativeCount、@ExactNegativeCount
+        /// </summary>
+        protected DbCommand GetRestoreCommand(DbConnection aConn, long aUUID, int aNegativeCount, int aExactNegativeCount, string[] aBakColumns)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            AddParameter(_Comm, "UUID", aUUID);
+            AddParameter(_Comm, "NegativeCount", aNegativeCount);
+            AddParameter(_Comm, "ExactNegativeCount", aExactNegativeCount);
+            _Comm.CommandText = "UPDATE " + Quote(_TableName) + " SET \"Tag\" = \"TagBak\", "
+                + string.Join(", ", aBakColumns.Select(aColumn => Quote(aColumn) + " = " + Quote(aColumn + "Bak")))
+                + ", \"NegativeCount\" = @NegativeCount, \"ExactNegativeCount\" = @ExactNegativeCount WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
+
+        /// <summary>
+        /// 按UUID删除一行；条件参数 @UUID
+        /// </summary>
+        public DbCommand GetDeleteCommand(DbConnection aConn, long aUUID)
+        {
+            DbCommand _Comm = this.GetDeleteCommand(aConn, null);
+            AddParameter(_Comm, "UUID", aUUID);
+            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
+
         public DbCommand GetUpdateCommand(DbConnection aConn, List<SqlWhere> aWheres, params string[] aValueColumns)
         {
             DbCommand _Comm = NewCommand(aConn);

@@ -48,24 +48,9 @@ namespace Editor.DalSQLite.EditorDB
             return _Comm;
         }
 
-        public DbCommand GetDeleteCommand(DbConnection aConn, long aUUID)
-        {
-            DbCommand _Comm = this.GetDeleteCommand(aConn, null);
-            AddParameter(_Comm, JW_Group.UUID, aUUID);
-            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
-            return _Comm;
-        }
-
         public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID, int aNegativeCount, int aExactNegativeCount)
         {
-            DbCommand _Comm = NewCommand(aConn);
-            AddParameter(_Comm, JW_Group.UUID, aUUID);
-            AddParameter(_Comm, JW_Group.NegativeCount, aNegativeCount);
-            AddParameter(_Comm, JW_Group.ExactNegativeCount, aExactNegativeCount);
-            _Comm.CommandText = "UPDATE \"JW_Group\" SET \"Tag\" = \"TagBak\", "
-                + string.Join(", ", _BakColumns.Select(aColumn => "\"" + aColumn + "\" = \"" + aColumn + "Bak\""))
-                + ", \"NegativeCount\" = @NegativeCount, \"ExactNegativeCount\" = @ExactNegativeCount WHERE \"UUID\" = @UUID";
-            return _Comm;
+            return this.GetRestoreCommand(aConn, aUUID, aNegativeCount, aExactNegativeCount, _BakColumns);
         }
 
         public DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewPlanUUID, long aNewPlanID, long aNewUUID)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data.Common;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
@@ -30,24 +29,9 @@ namespace Editor.DalSQLite.EditorDB
         private static readonly string[] _BakColumns = { JW_Plan.Pause, JW_Plan.Repeat, JW_Plan.Name, JW_Plan.PinYin, JW_Plan.Budget, JW_Plan.Regions, JW_Plan.SearchIntention,
             JW_Plan.Precise, JW_Plan.Schedule, JW_Plan.StartDate, JW_Plan.EndDate, JW_Plan.ExtendAdType, JW_Plan.PriceRatio, JW_Plan.Negative, JW_Plan.ExactNegative, JW_Plan.DeviceType };
 
-        public DbCommand GetDeleteCommand(DbConnection aConn, long aUUID)
-        {
-            DbCommand _Comm = this.GetDeleteCommand(aConn, null);
-            AddParameter(_Comm, JW_Plan.UUID, aUUID);
-            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
-            return _Comm;
-        }
-
         public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID, int aNegativeCount, int aExactNegativeCount)
         {
-            DbCommand _Comm = NewCommand(aConn);
-            AddParameter(_Comm, JW_Plan.UUID, aUUID);
-            AddParameter(_Comm, JW_Plan.NegativeCount, aNegativeCount);
-            AddParameter(_Comm, JW_Plan.ExactNegativeCount, aExactNegativeCount);
-            _Comm.CommandText = "UPDATE \"JW_Plan\" SET \"Tag\" = \"TagBak\", "
-                + string.Join(", ", _BakColumns.Select(aColumn => "\"" + aColumn + "\" = \"" + aColumn + "Bak\""))
-                + ", \"NegativeCount\" = @NegativeCount, \"ExactNegativeCount\" = @ExactNegativeCount WHERE \"UUID\" = @UUID";
-            return _Comm;
+            return this.GetRestoreCommand(aConn, aUUID, aNegativeCount, aExactNegativeCount, _BakColumns);
         }
 
         public DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewUUID)
