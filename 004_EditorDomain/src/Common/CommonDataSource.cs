@@ -114,6 +114,51 @@ namespace Editor.Domain.Common
 
         #endregion
 
+        #region 计划表格
+
+        /// <summary>
+        /// 计划表格可筛选的列（表头文字即 CenterPlan 的列头）；CenterPlanHelper 按位置取各列的筛选方式：
+        /// 0 文字、1 投放状态、2 暂停、3-4 整数、5 日期、6-12 数值、13 文字、14 编辑标签；12 的数值列表格不显示（表头为空，不打开筛选）
+        /// </summary>
+        public static List<GridColumnItem> PlanMainColumn = new List<GridColumnItem>()
+        {
+            new GridColumnItem("计划名称", JW_Plan.Name, JW_Plan.TableName),
+            new GridColumnItem("投放", JW_Plan.OnlineStatus, JW_Plan.TableName),
+            new GridColumnItem("暂停", JW_Plan.Pause, JW_Plan.TableName),
+            new GridColumnItem("计划ID", JW_Plan.ID, JW_Plan.TableName),
+            new GridColumnItem("出价比例", JW_Plan.PriceRatio, JW_Plan.TableName),
+            new GridColumnItem("开始时间", JW_Plan.StartDate, JW_Plan.TableName),
+            new GridColumnItem("预算", JW_Plan.Budget, JW_Plan.TableName),
+            new GridColumnItem("点击率", "RCtr", ""),
+            new GridColumnItem("消费", "RCost", ""),
+            new GridColumnItem("点击均价", "RCpc", ""),
+            new GridColumnItem("展现", "RImpression", ""),
+            new GridColumnItem("点击", "RClick", ""),
+            new GridColumnItem(string.Empty, JW_Plan.NegativeCount, JW_Plan.TableName),
+            new GridColumnItem("地域", JW_Plan.Regions, JW_Plan.TableName),
+            new GridColumnItem("标签", JW_Plan.Tag, JW_Plan.TableName),
+        };
+
+        #endregion
+
+        #region 快捷键（HotkeyManager 的键，Setting\Hotkey.json 中按这些名字设置）
+
+        public const string PlanDefault_Copy = "PlanDefault_Copy";
+
+        public const string PlanDefault_Paste = "PlanDefault_Paste";
+
+        public const string PlanDefault_Upload = "PlanDefault_Upload";
+
+        public const string PlanDefault_Delete = "PlanDefault_Delete";
+
+        public const string PlanDefault_Restore = "PlanDefault_Restore";
+
+        public const string PlanDefault_LowLevel = "PlanDefault_LowLevel";
+
+        public const string PlanDefault_AllSelect = "PlanDefault_AllSelect";
+
+        #endregion
+
         #region 表头筛选的选项
 
         public static ObservableCollection<CommonControlItem> PauseSource = EnumSource(EPause.enable, EPause.pause);

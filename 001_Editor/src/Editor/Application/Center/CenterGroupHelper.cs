@@ -24,12 +24,12 @@ using Pro.ExControls.AttachedProperty;
 using Editor.Application.AppSystem;
 using Editor.Domain.CommEnum;
 using Editor.Application.Search;
-using Editor.Application.Operate.Add;
 using Editor.Application.Operate.ActionPanel;
 using Editor.Application.Operate.EditPanel;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.BLL.EditorDB;
 using Editor.Application.Manager;
+using Editor.Application.Logging;
 using Editor.Domain.Config;
 using Editor.BLL.Factory;
 
@@ -127,7 +127,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -148,7 +148,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -178,7 +178,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -201,7 +201,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -224,7 +224,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -346,7 +346,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -417,7 +417,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -454,7 +454,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -476,7 +476,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
  
@@ -493,7 +493,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -510,7 +510,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -593,7 +593,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error("设置显示列项", ex);
+                EditorLogger.Logger.Print.Error("设置显示列项", ex);
             }
         }
 
@@ -611,7 +611,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error("保存显示列宽", ex);
+                EditorLogger.Logger.Print.Error("保存显示列宽", ex);
             }
         }
 
@@ -649,7 +649,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -814,7 +814,7 @@ namespace Editor.Application.Center
                                         // values is present: one for Empty and NotEmpty, two for
                                         // Between, and at least one otherwise. If the values are
                                         // missing, the label stays empty.
-                                        case ESqlSearchSign.Empty:
+                                        case ESqlSearchSign.IsNull:
                                             {
                                                 if (((List<object>)bean.ValueList).Count >= 1)
                                                 {
@@ -822,7 +822,7 @@ namespace Editor.Application.Center
                                                 }
                                             }
                                             break;
-                                        case ESqlSearchSign.NotEmpty:
+                                        case ESqlSearchSign.NotNull:
                                             {
                                                 if (((List<object>)bean.ValueList).Count >= 1)
                                                 {
@@ -830,7 +830,7 @@ namespace Editor.Application.Center
                                                 }
                                             }
                                             break;
-                                        case ESqlSearchSign.Between:
+                                        case ESqlSearchSign.BetweenAnd:
                                             {
                                                 if (((List<object>)bean.ValueList).Count > 1)
                                                 {
@@ -943,7 +943,7 @@ namespace Editor.Application.Center
                                     case "jw_tagname":
                                         {
                                             this.mPFilter.FilterItemSource = Convert.HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.TagSource);
-                                            this.mPFilter.Popup(EditorDB.JW_Group.JW_Tag.ToString(), SearchTitle, btn, FilterEnum.EditStateFilter, 0, true);
+                                            this.mPFilter.Popup(JW_Group.Tag, SearchTitle, btn, FilterEnum.EditStateFilter, 0, true);
                                         }
                                         break;
                                 }
@@ -951,7 +951,7 @@ namespace Editor.Application.Center
                         }
                         catch (Exception ex)
                         {
-                            MainManager.Print.Error(ex);
+                            EditorLogger.Logger.Print.Error(ex);
                         }
                     }));
                 #endregion
@@ -970,7 +970,7 @@ namespace Editor.Application.Center
                     }
                     catch (Exception ex)
                     {
-                        MainManager.Print.Error("下拉框回调函数", ex);
+                        EditorLogger.Logger.Print.Error("下拉框回调函数", ex);
                     }
                 };
                 #endregion
@@ -998,69 +998,69 @@ namespace Editor.Application.Center
 
                 // Each hotkey is bound only when a hotkey model is configured for it. Otherwise,
                 // the command stays unbound and only the menu item works.
-                item = HotkeyManager.GetHotkey(sqccpRdA3U2Jya0dXtLWPx.aEwK3Wb9OEbqxyi4NW6(46952));
+                item = HotkeyManager.GetHotkey(StringTable.StringTable.GetString(46952));
                 if (item != null)
                 {
-                    this.mView.uibtnCommand_SelectAll.Command = OnSelectAllCommand;
-                    this.mView.uibtnCommand_SelectAll.Executed += OnSelectAllCommandExecuted;
-                    this.mView.uibtnBinding_SelectAll.Key = item.Key;
-                    this.mView.uibtnBinding_SelectAll.Modifiers = item.Modifier;
-                    this.mView.uibtnBinding_SelectAll.Command = this.mView.uibtnCommand_SelectAll.Command;
+                    this.mView.CommandBinding_SelectAll.Command = OnSelectAllCommand;
+                    this.mView.CommandBinding_SelectAll.Executed += OnSelectAllCommandExecuted;
+                    this.mView.KeyBinding_SelectAll.Key = item.Key;
+                    this.mView.KeyBinding_SelectAll.Modifiers = item.Modifier;
+                    this.mView.KeyBinding_SelectAll.Command = this.mView.CommandBinding_SelectAll.Command;
                 }
 
-                item = HotkeyManager.GetHotkey(sqccpRdA3U2Jya0dXtLWPx.aEwK3Wb9OEbqxyi4NW6(46974));
+                item = HotkeyManager.GetHotkey(StringTable.StringTable.GetString(46974));
                 if (item != null)
                 {
-                    this.mView.uibtnCommand_Add.Command = OnAddUpdateCommand;
-                    this.mView.uibtnCommand_Add.Executed += OnAddCommandExecuted;
-                    this.mView.uibtnBinding_Add.Key = item.Key;
-                    this.mView.uibtnBinding_Add.Modifiers = item.Modifier;
-                    this.mView.uibtnBinding_Add.Command = this.mView.uibtnCommand_Add.Command;
+                    this.mView.CommandBinding_Add.Command = OnAddUpdateCommand;
+                    this.mView.CommandBinding_Add.Executed += OnAddCommandExecuted;
+                    this.mView.KeyBinding_Add.Key = item.Key;
+                    this.mView.KeyBinding_Add.Modifiers = item.Modifier;
+                    this.mView.KeyBinding_Add.Command = this.mView.CommandBinding_Add.Command;
                 }
-                item = HotkeyManager.GetHotkey(sqccpRdA3U2Jya0dXtLWPx.aEwK3Wb9OEbqxyi4NW6(46984));
+                item = HotkeyManager.GetHotkey(StringTable.StringTable.GetString(46984));
                 if (item != null)
                 {
-                    this.mView.uibtnCommand_Delete.Command = OnDeleteUpdateCommand;
-                    this.mView.uibtnCommand_Delete.Executed += OnDeleteCommandExecuted;
-                    this.mView.uibtnBinding_Delete.Key = item.Key;
-                    this.mView.uibtnBinding_Delete.Modifiers = item.Modifier;
-                    this.mView.uibtnBinding_Delete.Command = this.mView.uibtnCommand_Delete.Command;
+                    this.mView.CommandBinding_Delete.Command = OnDeleteUpdateCommand;
+                    this.mView.CommandBinding_Delete.Executed += OnDeleteCommandExecuted;
+                    this.mView.KeyBinding_Delete.Key = item.Key;
+                    this.mView.KeyBinding_Delete.Modifiers = item.Modifier;
+                    this.mView.KeyBinding_Delete.Command = this.mView.CommandBinding_Delete.Command;
                 }
-                item = HotkeyManager.GetHotkey(sqccpRdA3U2Jya0dXtLWPx.aEwK3Wb9OEbqxyi4NW6(47000));
+                item = HotkeyManager.GetHotkey(StringTable.StringTable.GetString(47000));
                 if (item != null)
                 {
-                    this.mView.uibtnCommand_Restore.Command = OnRestoreUpdateCommand;
-                    this.mView.uibtnCommand_Restore.Executed += OnRestoreCommandExecuted;
-                    this.mView.uibtnBinding_Restore.Key = item.Key;
-                    this.mView.uibtnBinding_Restore.Modifiers = item.Modifier;
-                    this.mView.uibtnBinding_Restore.Command = this.mView.uibtnCommand_Restore.Command;
+                    this.mView.CommandBinding_Restore.Command = OnRestoreUpdateCommand;
+                    this.mView.CommandBinding_Restore.Executed += OnRestoreCommandExecuted;
+                    this.mView.KeyBinding_Restore.Key = item.Key;
+                    this.mView.KeyBinding_Restore.Modifiers = item.Modifier;
+                    this.mView.KeyBinding_Restore.Command = this.mView.CommandBinding_Restore.Command;
                 }
-                item = HotkeyManager.GetHotkey(sqccpRdA3U2Jya0dXtLWPx.aEwK3Wb9OEbqxyi4NW6(47018));
+                item = HotkeyManager.GetHotkey(StringTable.StringTable.GetString(47018));
                 if (item != null)
                 {
-                    this.mView.uibtnCommand_Copy.Command = OnCopyUpdateCommand;
-                    this.mView.uibtnCommand_Copy.Executed += OnCopyCommandExecuted;
-                    this.mView.uibtnBinding_Copy.Key = item.Key;
-                    this.mView.uibtnBinding_Copy.Modifiers = item.Modifier;
-                    this.mView.uibtnBinding_Copy.Command = this.mView.uibtnCommand_Copy.Command;
+                    this.mView.CommandBinding_Copy.Command = OnCopyUpdateCommand;
+                    this.mView.CommandBinding_Copy.Executed += OnCopyCommandExecuted;
+                    this.mView.KeyBinding_Copy.Key = item.Key;
+                    this.mView.KeyBinding_Copy.Modifiers = item.Modifier;
+                    this.mView.KeyBinding_Copy.Command = this.mView.CommandBinding_Copy.Command;
                 }
-                item = HotkeyManager.GetHotkey(sqccpRdA3U2Jya0dXtLWPx.aEwK3Wb9OEbqxyi4NW6(47030));
+                item = HotkeyManager.GetHotkey(StringTable.StringTable.GetString(47030));
                 if (item != null)
                 {
-                    this.mView.uibtnCommand_Paste.Command = OnPasteUpdateCommand;
-                    this.mView.uibtnCommand_Paste.Executed += OnPasteCommandExecuted;
-                    this.mView.uibtnBinding_Paste.Key = item.Key;
-                    this.mView.uibtnBinding_Paste.Modifiers = item.Modifier;
-                    this.mView.uibtnBinding_Paste.Command = this.mView.uibtnCommand_Paste.Command;
+                    this.mView.CommandBinding_Paste.Command = OnPasteUpdateCommand;
+                    this.mView.CommandBinding_Paste.Executed += OnPasteCommandExecuted;
+                    this.mView.KeyBinding_Paste.Key = item.Key;
+                    this.mView.KeyBinding_Paste.Modifiers = item.Modifier;
+                    this.mView.KeyBinding_Paste.Command = this.mView.CommandBinding_Paste.Command;
                 }
-                item = HotkeyManager.GetHotkey(sqccpRdA3U2Jya0dXtLWPx.aEwK3Wb9OEbqxyi4NW6(47044));
+                item = HotkeyManager.GetHotkey(StringTable.StringTable.GetString(47044));
                 if (item != null)
                 {
-                    this.mView.uibtnCommand_Cut.Command = OnCutUpdateCommand;
-                    this.mView.uibtnCommand_Cut.Executed += OnCutCommandExecuted;
-                    this.mView.uibtnBinding_Cut.Key = item.Key;
-                    this.mView.uibtnBinding_Cut.Modifiers = item.Modifier;
-                    this.mView.uibtnBinding_Cut.Command = this.mView.uibtnCommand_Cut.Command;
+                    this.mView.CommandBinding_Cut.Command = OnCutUpdateCommand;
+                    this.mView.CommandBinding_Cut.Executed += OnCutCommandExecuted;
+                    this.mView.KeyBinding_Cut.Key = item.Key;
+                    this.mView.KeyBinding_Cut.Modifiers = item.Modifier;
+                    this.mView.KeyBinding_Cut.Command = this.mView.CommandBinding_Cut.Command;
                 }
 
                 #endregion
@@ -1098,7 +1098,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1153,7 +1153,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1170,7 +1170,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1187,7 +1187,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1204,7 +1204,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1221,7 +1221,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1238,7 +1238,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1255,7 +1255,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1275,7 +1275,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1292,7 +1292,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1309,7 +1309,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1326,7 +1326,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1405,7 +1405,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1426,7 +1426,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1443,7 +1443,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1460,7 +1460,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1477,7 +1477,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1494,7 +1494,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1511,7 +1511,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1528,7 +1528,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1545,7 +1545,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1560,7 +1560,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1577,7 +1577,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1609,7 +1609,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1651,7 +1651,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1698,7 +1698,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1715,12 +1715,12 @@ namespace Editor.Application.Center
                 if (item != null)
                 {
                     // Double-clicking selects the same group in the tree on the left.
-                    MainManager.ToSelectTreeItem(((JW_Group)item).UUID);
+                    MainManager.ToSelectTreeItem(item.UUID);
                 }
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1743,7 +1743,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1790,7 +1790,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1820,7 +1820,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1861,13 +1861,13 @@ namespace Editor.Application.Center
                     if (a == "DisplayName")
                     {
                         item = new SqlSort();
-                        item.ColumnName = EditorDB.JW_Group.JW_Name.ToString();
+                        item.ColumnName = JW_Group.Name;
                         item.Order = order;
                         item.TableName = JW_Group.TableName;
                         sReportMenuSort.Add(item);
 
                         item = new SqlSort();
-                        item.ColumnName = EditorDB.JW_Group.ID.ToString();
+                        item.ColumnName = JW_Group.ID;
                         item.Order = order;
                         item.TableName = JW_Group.TableName;
                         sReportMenuSort.Add(item);
@@ -1898,7 +1898,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1917,7 +1917,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1932,7 +1932,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1957,7 +1957,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1976,7 +1976,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                MainManager.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 

@@ -13,7 +13,7 @@ using System.Windows.Threading;
 using Editor.Application.Center.Convert;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.Application.Manager;
-using Editor.Application.Operate.Add;
+using Editor.Application.Logging;
 using Editor.Application.Operate.ActionPanel;
 using Editor.Application.Operate.EditPanel;
 using Editor.Application.Search;
@@ -21,7 +21,6 @@ using Editor.Application.AppSystem;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
-using Editor.Domain.Common.FieldCompare;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Config;
 using Editor.Domain.SQL.Enum;
@@ -247,80 +246,80 @@ namespace Editor.Application.Center
                 // shortcut stays inactive, but its menu item still works.
                 if (aModel != null)
                 {
-                    mControl.HotKeyMainCopy.Command = mCopyCommand;
-                    mControl.HotKeyMainCopy.Executed += ToMenuCopyCommand;
-                    mControl.HotKeyCopy.Key = aModel.Key;
-                    mControl.HotKeyCopy.Modifiers = aModel.Modifier;
+                    mControl.CommandBinding_Copy.Command = mCopyCommand;
+                    mControl.CommandBinding_Copy.Executed += ToMenuCopyCommand;
+                    mControl.KeyBinding_Copy.Key = aModel.Key;
+                    mControl.KeyBinding_Copy.Modifiers = aModel.Modifier;
                     // The key binding and the command binding share one RoutedCommand instance.
                     // Pressing the keys raises the command, and its Executed handler does the
                     // work.
-                    mControl.HotKeyCopy.Command = mControl.HotKeyMainCopy.Command;
+                    mControl.KeyBinding_Copy.Command = mControl.CommandBinding_Copy.Command;
                 }
                 #endregion
                 #region 粘贴
                 aModel = HotkeyManager.GetHotkey(CommonDataSource.PlanDefault_Paste);
                 if (aModel != null)
                 {
-                    mControl.hKMainPaster.Command = mPasteCommand;
-                    mControl.hKMainPaster.Executed += ToMenuPasterCommand;
-                    mControl.hKPaster.Key = aModel.Key;
-                    mControl.hKPaster.Modifiers = aModel.Modifier;
-                    mControl.hKPaster.Command = mControl.hKMainPaster.Command;
+                    mControl.CommandBinding_Paste.Command = mPasteCommand;
+                    mControl.CommandBinding_Paste.Executed += ToMenuPasterCommand;
+                    mControl.KeyBinding_Paste.Key = aModel.Key;
+                    mControl.KeyBinding_Paste.Modifiers = aModel.Modifier;
+                    mControl.KeyBinding_Paste.Command = mControl.CommandBinding_Paste.Command;
                 }
                 #endregion
                 #region 上载
                 aModel = HotkeyManager.GetHotkey(CommonDataSource.PlanDefault_Upload);
                 if (aModel != null)
                 {
-                    mControl.htMainUpload.Command = mUploadCommand;
-                    mControl.htMainUpload.Executed += ToMenuUploadCommand;
-                    mControl.htUpload.Key = aModel.Key;
-                    mControl.htUpload.Modifiers = aModel.Modifier;
-                    mControl.htUpload.Command = mControl.htMainUpload.Command;
+                    mControl.CommandBinding_Upload.Command = mUploadCommand;
+                    mControl.CommandBinding_Upload.Executed += ToMenuUploadCommand;
+                    mControl.KeyBinding_Upload.Key = aModel.Key;
+                    mControl.KeyBinding_Upload.Modifiers = aModel.Modifier;
+                    mControl.KeyBinding_Upload.Command = mControl.CommandBinding_Upload.Command;
                 }
                 #endregion
                 #region 删除
                 aModel = HotkeyManager.GetHotkey(CommonDataSource.PlanDefault_Delete);
                 if (aModel != null)
                 {
-                    mControl.htMainDelete.Command = mDeleteCommand;
-                    mControl.htMainDelete.Executed += ToMenuDeleteCommand;
-                    mControl.htDelete.Key = aModel.Key;
-                    mControl.htDelete.Modifiers = aModel.Modifier;
-                    mControl.htDelete.Command = mControl.htMainDelete.Command;
+                    mControl.CommandBinding_Delete.Command = mDeleteCommand;
+                    mControl.CommandBinding_Delete.Executed += ToMenuDeleteCommand;
+                    mControl.KeyBinding_Delete.Key = aModel.Key;
+                    mControl.KeyBinding_Delete.Modifiers = aModel.Modifier;
+                    mControl.KeyBinding_Delete.Command = mControl.CommandBinding_Delete.Command;
                 }
                 #endregion
                 #region 还原
                 aModel = HotkeyManager.GetHotkey(CommonDataSource.PlanDefault_Restore);
                 if (aModel != null)
                 {
-                    mControl.htMainRestore.Command = mRestoreCommand;
-                    mControl.htMainRestore.Executed += ToMenuRestoreExecuted;
-                    mControl.htRestore.Key = aModel.Key;
-                    mControl.htRestore.Modifiers = aModel.Modifier;
-                    mControl.htRestore.Command = mControl.htMainRestore.Command;
+                    mControl.CommandBinding_Restore.Command = mRestoreCommand;
+                    mControl.CommandBinding_Restore.Executed += ToMenuRestoreExecuted;
+                    mControl.KeyBinding_Restore.Key = aModel.Key;
+                    mControl.KeyBinding_Restore.Modifiers = aModel.Modifier;
+                    mControl.KeyBinding_Restore.Command = mControl.CommandBinding_Restore.Command;
                 }
                 #endregion
                 #region 低优先级
                 aModel = HotkeyManager.GetHotkey(CommonDataSource.PlanDefault_LowLevel);
                 if (aModel != null)
                 {
-                    mControl.htMainLowLevel.Command = mLowLevelCommand;
-                    mControl.htMainLowLevel.Executed += ToMenuLowLevelExecuted;
-                    mControl.htLowLevel.Key = aModel.Key;
-                    mControl.htLowLevel.Modifiers = aModel.Modifier;
-                    mControl.htLowLevel.Command = mControl.htMainLowLevel.Command;
+                    mControl.CommandBinding_LowLevel.Command = mLowLevelCommand;
+                    mControl.CommandBinding_LowLevel.Executed += ToMenuLowLevelExecuted;
+                    mControl.KeyBinding_LowLevel.Key = aModel.Key;
+                    mControl.KeyBinding_LowLevel.Modifiers = aModel.Modifier;
+                    mControl.KeyBinding_LowLevel.Command = mControl.CommandBinding_LowLevel.Command;
                 }
                 #endregion 
                 #region 全选
                 aModel = HotkeyManager.GetHotkey(CommonDataSource.PlanDefault_AllSelect);
                 if (aModel != null)
                 {
-                    mControl.htMainAllSelect.Command = mSelectAllCommand;
-                    mControl.htMainAllSelect.Executed += ToMenuSelectAllExecuted;
-                    mControl.htAllSelect.Key = aModel.Key;
-                    mControl.htAllSelect.Modifiers = aModel.Modifier;
-                    mControl.htAllSelect.Command = mControl.htMainAllSelect.Command;
+                    mControl.CommandBinding_SelectAll.Command = mSelectAllCommand;
+                    mControl.CommandBinding_SelectAll.Executed += ToMenuSelectAllExecuted;
+                    mControl.KeyBinding_SelectAll.Key = aModel.Key;
+                    mControl.KeyBinding_SelectAll.Modifiers = aModel.Modifier;
+                    mControl.KeyBinding_SelectAll.Command = mControl.CommandBinding_SelectAll.Command;
                 }
                 #endregion
                 #endregion
@@ -337,7 +336,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -392,7 +391,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -406,7 +405,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -421,7 +420,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -435,7 +434,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -450,7 +449,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -465,7 +464,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -480,7 +479,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -495,7 +494,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -510,7 +509,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -528,7 +527,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -542,7 +541,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -556,7 +555,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -570,7 +569,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -620,76 +619,76 @@ namespace Editor.Application.Center
                         // Text filters need their comparison signs set before the popup opens.
                         // Enum filters need their item list set instead.
                         mPopupFilter.FilterSignSource = HeaderSearchFilterConvert.SearchSignToHeaderSign(CommonDataSource.HeaderSearchSign);
-                        mPopupFilter.Popup(EFilterKey.Unknown.ToString(), aTitle, Tb, FilterEnum.TextFilter, 2);
+                        mPopupFilter.Popup(EFilterKey.Unknown.ToString(), CommonDataSource.PlanMainColumn[0].SqlColumn.ColumnName, Tb, FilterEnum.TextFilter, 2);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[1].FieldHeader)
                     {
                         mPopupFilter.FilterItemSource = HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.PlanOnlineStatus);
-                        mPopupFilter.Popup(EFilterKey.Enum1.ToString(), aTitle, Tb, FilterEnum.EnumFilter, 2);
+                        mPopupFilter.Popup(EFilterKey.Enum1.ToString(), CommonDataSource.PlanMainColumn[1].SqlColumn.ColumnName, Tb, FilterEnum.EnumFilter, 2);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[2].FieldHeader)
                     {
                         mPopupFilter.FilterItemSource = HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.PauseSource);
-                        mPopupFilter.Popup(EFilterKey.EnumUnknown.ToString(), aTitle, Tb, FilterEnum.EnumFilter, 2);
+                        mPopupFilter.Popup(EFilterKey.EnumUnknown.ToString(), CommonDataSource.PlanMainColumn[2].SqlColumn.ColumnName, Tb, FilterEnum.EnumFilter, 2);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[3].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.Uint1.ToString(), aTitle, Tb, FilterEnum.DigitFilter, 2);
+                        mPopupFilter.Popup(EFilterKey.Uint1.ToString(), CommonDataSource.PlanMainColumn[3].SqlColumn.ColumnName, Tb, FilterEnum.DigitFilter, 2);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[4].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.Int1.ToString(), aTitle, Tb, FilterEnum.DigitFilter, 2);
+                        mPopupFilter.Popup(EFilterKey.Int1.ToString(), CommonDataSource.PlanMainColumn[4].SqlColumn.ColumnName, Tb, FilterEnum.DigitFilter, 2);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[5].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.Time1.ToString(), aTitle, Tb, FilterEnum.DateFilter, 2);
+                        mPopupFilter.Popup(EFilterKey.Time1.ToString(), CommonDataSource.PlanMainColumn[5].SqlColumn.ColumnName, Tb, FilterEnum.DateFilter, 2);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[6].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.Float1.ToString(), aTitle, Tb, FilterEnum.DigitFilter, 2);
+                        mPopupFilter.Popup(EFilterKey.Float1.ToString(), CommonDataSource.PlanMainColumn[6].SqlColumn.ColumnName, Tb, FilterEnum.DigitFilter, 2);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[7].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.Decimal1.ToString(), aTitle, Tb, FilterEnum.DigitFilter, 0);
+                        mPopupFilter.Popup(EFilterKey.Decimal1.ToString(), CommonDataSource.PlanMainColumn[7].SqlColumn.ColumnName, Tb, FilterEnum.DigitFilter, 0);
                     }
 
                     else if (aTitle == CommonDataSource.PlanMainColumn[8].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.yuan1.ToString(), aTitle, Tb, FilterEnum.DigitFilter,  0);
+                        mPopupFilter.Popup(EFilterKey.yuan1.ToString(), CommonDataSource.PlanMainColumn[8].SqlColumn.ColumnName, Tb, FilterEnum.DigitFilter,  0);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[9].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.fen1.ToString(), aTitle, Tb, FilterEnum.DigitFilter,  0);
+                        mPopupFilter.Popup(EFilterKey.fen1.ToString(), CommonDataSource.PlanMainColumn[9].SqlColumn.ColumnName, Tb, FilterEnum.DigitFilter,  0);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[10].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.liang1.ToString(), aTitle, Tb, FilterEnum.DigitFilter,  0);
+                        mPopupFilter.Popup(EFilterKey.liang1.ToString(), CommonDataSource.PlanMainColumn[10].SqlColumn.ColumnName, Tb, FilterEnum.DigitFilter,  0);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[11].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.count1.ToString(), aTitle, Tb, FilterEnum.DigitFilter,  0);
+                        mPopupFilter.Popup(EFilterKey.count1.ToString(), CommonDataSource.PlanMainColumn[11].SqlColumn.ColumnName, Tb, FilterEnum.DigitFilter,  0);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[12].FieldHeader)
                     {
-                        mPopupFilter.Popup(EFilterKey.price1.ToString(), aTitle, Tb, FilterEnum.DigitFilter,  0);
+                        mPopupFilter.Popup(EFilterKey.price1.ToString(), CommonDataSource.PlanMainColumn[12].SqlColumn.ColumnName, Tb, FilterEnum.DigitFilter,  0);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[13].FieldHeader)
                     {
                         mPopupFilter.FilterSignSource = HeaderSearchFilterConvert.SearchSignToHeaderSign(CommonDataSource.HeaderSearchSign);
-                        mPopupFilter.Popup(EFilterKey.Carrier.ToString(), aTitle, Tb, FilterEnum.TextFilter, 2);
+                        mPopupFilter.Popup(EFilterKey.Carrier.ToString(), CommonDataSource.PlanMainColumn[13].SqlColumn.ColumnName, Tb, FilterEnum.TextFilter, 2);
                     }
                     else if (aTitle == CommonDataSource.PlanMainColumn[14].FieldHeader)
                     {
                         mPopupFilter.FilterItemSource = HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.TagSource);
                         // Only this column passes the extra true flag, together with the
                         // edit-state item source.
-                        mPopupFilter.Popup(EFilterKey.EditState.ToString(), aTitle, Tb, FilterEnum.EditStateFilter, 0, true);
+                        mPopupFilter.Popup(EFilterKey.EditState.ToString(), CommonDataSource.PlanMainColumn[14].SqlColumn.ColumnName, Tb, FilterEnum.EditStateFilter, 0, true);
                     }
                 }
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -706,7 +705,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -720,7 +719,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -746,7 +745,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -766,7 +765,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -798,7 +797,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -820,7 +819,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -846,7 +845,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -866,7 +865,7 @@ namespace Editor.Application.Center
                         return;
                     }
                     //外部强制改变需要加载状态
-                    DBKey aKey = (aState.TaskParam[0]) as DBKey;
+                    DBKey aKey = ((object[])aState.TaskParam)[0] as DBKey;
                     bool IsAllLoad = false;
                     // The flag is consumed here, so a single SetNeedReload causes exactly one full
                     // reload.
@@ -951,7 +950,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1020,7 +1019,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1056,7 +1055,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1071,7 +1070,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1087,11 +1086,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.OniJoaZXsb();
+                mActionHelper.DirectUpload(false);
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1101,11 +1100,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.ga7Jep0CDS();
+                mActionHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1120,7 +1119,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1134,7 +1133,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1148,7 +1147,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1214,7 +1213,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1241,7 +1240,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1324,7 +1323,7 @@ namespace Editor.Application.Center
             string aStr = "";
             switch (aSearchSign)
             {
-                case ESqlSearchSign.SmallerThanN:
+                case ESqlSearchSign.Lesser:
                     {
                         // Single-value comparisons need at least one value. Otherwise the label
                         // stays empty but the filter is still saved.
@@ -1334,7 +1333,7 @@ namespace Editor.Application.Center
                         }
                         break;
                     }
-                case ESqlSearchSign.BiggerThanN:
+                case ESqlSearchSign.Greater:
                     {
                         if (aHeadItem.ValueList.Count >= 1)
                         {
@@ -1342,7 +1341,7 @@ namespace Editor.Application.Center
                         }
                         break;
                     }
-                case ESqlSearchSign.Between:
+                case ESqlSearchSign.BetweenAnd:
                     {
                         // Between needs two values. For example, 10 and 20 give the label "title
                         // 大于10 并且小于20".
@@ -1416,7 +1415,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1432,7 +1431,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error("ToComboBoxSearchChanged 高级搜索出错", ex);
+                EditorLogger.Logger.Print.Error("ToComboBoxSearchChanged 高级搜索出错", ex);
             }
         }
         #endregion
@@ -1454,7 +1453,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1473,7 +1472,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1490,7 +1489,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1543,7 +1542,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1572,7 +1571,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1611,13 +1610,13 @@ namespace Editor.Application.Center
                     if (aPath == CommonDataSource.PlanMainColumn[14].SqlColumn.ColumnName)
                     {
                         SqlSort BSave = new SqlSort();
-                        BSave.ColumnName = MPlan.FSBSave;
+                        BSave.ColumnName = JW_Plan.Tag;
                         BSave.Order = aOrder;
                         BSave.TableName = JW_Plan.TableName;
                         mHeaderSorts.Add(BSave);
 
                         SqlSort BCreate = new SqlSort();
-                        BCreate.ColumnName = MPlan.FSBCreate;
+                        BCreate.ColumnName = JW_Plan.ID;
                         BCreate.Order = aOrder;
                         BCreate.TableName = JW_Plan.TableName;
                         mHeaderSorts.Add(BCreate);
@@ -1645,7 +1644,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1664,7 +1663,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1678,7 +1677,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1692,7 +1691,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1712,7 +1711,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1726,11 +1725,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.qSKJkUviJX();
+                mActionHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1744,7 +1743,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1755,11 +1754,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.ga7Jep0CDS();
+                mActionHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1770,11 +1769,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.AtoJPNfbYY();
+                mActionHelper.DirectDelete();
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1784,11 +1783,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.qAUJdQQL5I();
+                mActionHelper.DirectDeleteReAdd();
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1798,11 +1797,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.cYEJ5y6HjD();
+                mActionHelper.DirectExport();
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1812,11 +1811,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.j0DJ3YHGey();
+                mActionHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1830,7 +1829,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1844,7 +1843,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1859,7 +1858,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1870,13 +1869,13 @@ namespace Editor.Application.Center
         {
             try
             {                
-                mActionHelper.fvLJLJ8X4p(false);
+                mActionHelper.DirectUpload(false);
             }
             catch (Exception ex)
             {
                 // Errors are only logged here, so a failed upload shows no message from this
                 // class.
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1975,7 +1974,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error("CenterPlanHelper.Button_Column_Click 列设置出错！", ex);
+                EditorLogger.Logger.Print.Error("CenterPlanHelper.Button_Column_Click 列设置出错！", ex);
             }
         }
 
@@ -1994,7 +1993,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error("CenterPlanHelper.ToSaveHeaderItem 列设置出错！", ex);
+                EditorLogger.Logger.Print.Error("CenterPlanHelper.ToSaveHeaderItem 列设置出错！", ex);
             }
         }
 
@@ -2036,7 +2035,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Log.yVm2hJF1c().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 

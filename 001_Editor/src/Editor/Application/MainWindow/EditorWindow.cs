@@ -66,6 +66,12 @@ namespace Editor.Application.MainWindow
             CenterAccount _Account = new CenterAccount();
             CenterAccountHelper _AccountHelper = new CenterAccountHelper(_Account);
             this.AddCenter(EDataType.Account.GetAttachBinderData(), _Account, _AccountHelper.ToDisplayCenter);
+            CenterPlan _Plan = new CenterPlan();
+            CenterPlanHelper _PlanHelper = new CenterPlanHelper(_Plan);
+            this.AddCenter(EDataType.Plan.GetAttachBinderData(), _Plan, _PlanHelper.ToDisplayCenter);
+            CenterGroup _Group = new CenterGroup();
+            CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
+            this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
         }
 
         private void AddCenter(string aHeader, UIElement aControl, Action<DBKey> aDisplay)

@@ -1,0 +1,225 @@
+using Editor.Application.Logging;
+using Editor.Application.Manager;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Pro.Common;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Editor.Application.Operate.ActionPanel
+{
+    /// <summary>
+    /// 计划、组页的操作栏：复制、剪切、粘贴、删除、删除后重新添加、还原、上传、导出（文字同表格右键菜单）
+    /// </summary>
+    public class ObjectAction : UserControl
+    {
+        public Button Button_Copy { get; } = NewButton("复制");
+
+        public Button Button_Cut { get; } = NewButton("剪切");
+
+        public Button Button_Paste { get; } = NewButton("粘贴");
+
+        public Button Button_Delete { get; } = NewButton("删除");
+
+        public Button Button_DeleteReAdd { get; } = NewButton("删除后重新添加");
+
+        public Button Button_Restore { get; } = NewButton("还原");
+
+        public Button Button_Upload { get; } = NewButton("上传");
+
+        public Button Button_Export { get; } = NewButton("导出");
+
+        public ObjectAction()
+        {
+            StackPanel _Panel = new StackPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 4, 0, 4) };
+            foreach (Button _Button in new Button[] { this.Button_Copy, this.Button_Cut, this.Button_Paste, this.Button_Delete, this.Button_DeleteReAdd, this.Button_Restore, this.Button_Upload, this.Button_Export })
+            {
+                _Panel.Children.Add(_Button);
+            }
+            this.Content = _Panel;
+        }
+
+        private static Button NewButton(string aText)
+        {
+            return new Button() { Content = aText, Padding = new Thickness(8, 2, 8, 2), Margin = new Thickness(0, 0, 4, 0) };
+        }
+    }
+
+    /// <summary>
+    /// 操作栏的处理：取当前账户与选中行，在后台交给 <see cref="ObjectActionWork"/>，完成后各页重新显示
+    /// </summary>
+    public class ObjectActionHelper
+    {
+        private readonly ObjectAction mControl;
+
+        private readonly ObjectActionWork mWork;
+
+        /// <summary>
+        /// 选中行的 UUID
+        /// </summary>
+        public Func<List<long>> GetSelectedUuid { get; set; }
+
+        /// <summary>
+        /// 表格中全部行的 UUID
+        /// </summary>
+        public Func<List<long>> GetAllUuid { get; set; }
+
+        /// <summary>
+        /// 当前显示的账户
+        /// </summary>
+        public Func<DBKey> GetKey { get; set; }
+
+        public ObjectActionHelper(ObjectAction aControl, ObjectActionWork aWork)
+        {
+            this.mControl = aControl;
+            this.mWork = aWork;
+            this.mControl.Button_Copy.Click += (a, e) => this.DirectCopy();
+            this.mControl.Button_Cut.Click += (a, e) => this.DirectCut();
+            this.mControl.Button_Paste.Click += (a, e) => this.DirectPaste();
+            this.mControl.Button_Delete.Click += (a, e) => this.DirectDelete();
+            this.mControl.Button_DeleteReAdd.Click += (a, e) => this.DirectDeleteReAdd();
+            this.mControl.Button_Restore.Click += (a, e) => this.Restore();
+            this.mControl.Button_Upload.Click += (a, e) => this.DirectUpload(false);
+            this.mControl.Button_Export.Click += (a, e) => this.DirectExport();
+        }
+
+        public void DirectCopy()
+        {
+            this.mWork.Copy(this.Selected(), CopyCutPasteType.Copy);
+        }
+
+        public void DirectCut()
+        {
+            this.mWork.Copy(this.Selected(), CopyCutPasteType.Cut);
+        }
+
+        public void DirectPaste()
+        {
+            this.Run(this.mWork.Paste);
+        }
+
+        public void DirectAdd()
+        {
+            this.Run(this.mWork.Add);
+        }
+
+        public void DirectDelete()
+        {
+            this.Run(this.mWork.Delete);
+        }
+
+        public void DirectDeleteReAdd()
+        {
+            this.Run(this.mWork.DeleteReAdd);
+        }
+
+        public void Restore()
+        {
+            this.Run(this.mWork.Restore);
+        }
+
+        /// <summary>
+        /// 上传：上传检查（UploadCheckData、UploadCheck）尚未在构建中，只记日志
+        /// </summary>
+        public void DirectUpload(bool aAll)
+        {
+            EditorLogger.Logger.Print.Error(new NotSupportedException("upload: " + this.mWork.DataType));
+        }
+
+        /// <summary>
+        /// 导出：导出类（ExportHelper、各对象的 ExportClipboard）尚未在构建中，只记日志
+        /// </summary>
+        public void DirectExport()
+        {
+            EditorLogger.Logger.Print.Error(new NotSupportedException("export: " + this.mWork.DataType));
+        }
+
+        private List<long> Selected()
+        {
+            return this.GetSelectedUuid == null ? new List<long>() : this.GetSelectedUuid() ?? new List<long>();
+        }
+
+        private void Run(Func<TaskCommand, List<long>, bool> aWork)
+        {
+            DBKey _Key = this.GetKey == null ? null : this.GetKey();
+            if (_Key == null)
+            {
+                return;
+            }
+            List<long> _Selected = this.Selected();
+            this.mControl.IsEnabled = false;
+            Task.Run(() =>
+            {
+                try
+                {
+                    aWork(new TaskCommand() { Key = _Key }, _Selected);
+                    MainManager.ToDisplayCenter(_Key);
+                }
+                catch (Exception ex)
+                {
+                    EditorLogger.Logger.Print.Error(ex);
+                }
+                InvokeHelper.Invoke(this.mControl, () => this.mControl.IsEnabled = true);
+            });
+        }
+    }
+
+    /// <summary>
+    /// 操作栏的非界面部分：复制/剪切记下的行（每种对象一份），以及粘贴、新建、删除、删除后重新添加、还原，
+    /// 各交给对象的 B 类（<see cref="GroupActionWork"/>、<see cref="PlanActionWork"/>）
+    /// </summary>
+    public abstract class ObjectActionWork
+    {
+        private static readonly Dictionary<EDataType, CopyCutPasteModel> sClipboard = new Dictionary<EDataType, CopyCutPasteModel>();
+
+        public abstract EDataType DataType { get; }
+
+        /// <summary>
+        /// 记下复制或剪切的行（没有选中行时不变）
+        /// </summary>
+        public void Copy(List<long> aSelected, CopyCutPasteType aType)
+        {
+            if (aSelected == null || aSelected.Count == 0)
+            {
+                return;
+            }
+            lock (sClipboard)
+            {
+                sClipboard[this.DataType] = new CopyCutPasteModel() { Indexs = new List<long>(aSelected), EditType = aType };
+            }
+        }
+
+        /// <summary>
+        /// 记下的复制或剪切；剪切粘贴一次后清除（源行已删）
+        /// </summary>
+        protected CopyCutPasteModel TakeClipboard()
+        {
+            lock (sClipboard)
+            {
+                CopyCutPasteModel _Data;
+                if (!sClipboard.TryGetValue(this.DataType, out _Data))
+                {
+                    return null;
+                }
+                if (_Data.EditType == CopyCutPasteType.Cut)
+                {
+                    sClipboard.Remove(this.DataType);
+                }
+                return _Data;
+            }
+        }
+
+        public abstract bool Paste(TaskCommand aComm, List<long> aSelected);
+
+        public abstract bool Add(TaskCommand aComm, List<long> aSelected);
+
+        public abstract bool Delete(TaskCommand aComm, List<long> aSelected);
+
+        public abstract bool DeleteReAdd(TaskCommand aComm, List<long> aSelected);
+
+        public abstract bool Restore(TaskCommand aComm, List<long> aSelected);
+    }
+}
