@@ -6,6 +6,7 @@ using Editor.Application.Center;
 using Editor.Application.Center.Convert;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.Application.MainWindow;
+using Editor.Application.Operate.EditPanel;
 using Editor.Application.Manager;
 using Editor.BLL.EditorDB;
 using Editor.BLL.EditorLog;
@@ -179,6 +180,60 @@ namespace Enterprise.Tests
             _Pager.AddDelete(new List<long>() { 16 }, new List<long>() { 15 });
             Assert.Equal(new List<long>() { 14, 13, 12, 11, 16 }, _Pager.GetIndexAll());
             Assert.Empty(_Pager.GetSelected());
+        }
+
+        [Fact]
+        public void PlanGrid_LoadsHeaderFilteredAndSearchedPages()
+        {
+            DBKey _Key = this.NewAccount(61501);
+            BPlan.Insert(DalFactory.DBManager.DBConn.GetConn(_Key), new List<MPlan>() { new MPlan() { UUID = 3, Name = "p3" }, new MPlan() { UUID = 4, Name = "q4", Pause = EPause.pause }, new MPlan() { UUID = 5, Name = "q5" } });
+            GridReportFilter _Report = new GridReportFilter() { IsShowReport = false };
+            DataGridPager _Pager = new DataGridPager()
+            {
+                GridSelectIndexCommand = (aKey, aWheres, aSorts, aColumn) => BPlan.GridSelectIndexCommand(aKey, _Report, aWheres, aSorts, aColumn),
+                GridLoadData = (aKey, aIndexes, aColumns) => BPlan.GridLoadData(aKey, aIndexes, _Report, aColumns),
+                ShowColumns = DataGridConfig.Plan.GridShowColumns.ToArray(),
+                IndexColumn = DataGridConfig.Plan.IndexColumn,
+                DefaultSorts = DataGridConfig.Plan.DefaultSort,
+                PageSize = 2,
+            };
+            Assert.Equal(5, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.Plan), null));
+            Assert.Equal(new[] { "p3", "q4" }, _Pager.LoadPage(2).Cast<MPlan>().Select(aPlan => aPlan.Name));
+
+            // The pause column's header filter as CenterPlanHelper keys it (the column of PlanMainColumn[2]), then a search.
+            GridColumnItem _Pause = CommonDataSource.PlanMainColumn[2];
+            Assert.Equal(JW_Plan.Pause, _Pause.SqlColumn.ColumnName);
+            FilterManager.SetHeaderSearch(EDataType.Plan, new MHeaderSearch()
+            {
+                SearchItems = new List<MHeaderSearchItem>() { new MHeaderSearchItem() { TableName = JW_Plan.TableName, SearchName = _Pause.SqlColumn.ColumnName, SearchType = EDataType.Plan, SearchSign = ESqlSearchSign.Equal, ValueList = new List<object>() { EPause.pause } } }
+            }, _Pause.SqlColumn.ColumnName, "");
+            Assert.Equal(2, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.Plan), null));
+            FilterManager.SetTextSearch(EDataType.Plan, new List<string>() { "q" }, false);
+            Assert.Equal(1, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.Plan), null));
+            Assert.Equal(new[] { "q4" }, _Pager.LoadPage(0).Cast<MPlan>().Select(aPlan => aPlan.Name));
+        }
+
+        [Fact]
+        public void PlanEditPanel_AppliesBudgetToChosenRowsOnly()
+        {
+            DBKey _Key = this.NewAccount(61601);
+            PlanEditWork _Work = new PlanEditWork();
+            Assert.False(_Work.EditNumber(new TaskCommand() { Key = _Key }, new List<long>() { 1 }, "abc"));
+            Assert.True(_Work.EditNumber(new TaskCommand() { Key = _Key }, new List<long>() { 1 }, "350.5"));
+            Assert.Equal(350.5, _Work.Load(_Key, 1).Number);
+            Assert.Equal(0, _Work.Load(_Key, 2).Number);
+            Assert.Equal(ETagType.Update, BPlan.GetByIndex(_Key, 1).Tag);
+        }
+
+        [Fact]
+        public void GroupEditPanel_AppliesPriceToChosenRowsOnly()
+        {
+            DBKey _Key = this.NewAccount(61701);
+            GroupEditWork _Work = new GroupEditWork();
+            Assert.True(_Work.EditNumber(new TaskCommand() { Key = _Key }, new List<long>() { 11, 14 }, "1.5"));
+            Assert.Equal(new[] { 1.5, 0.3, 0.3, 1.5, 0.3 }, BGroup.GetList(_Key, new List<long>() { 11, 12, 13, 14, 15 }).OrderBy(aGroup => aGroup.UUID).Select(aGroup => aGroup.Price));
+            Assert.Equal("g4", _Work.Load(_Key, 14).Name);
+            Assert.Equal(EPause.pause, _Work.Load(_Key, 14).Pause);
         }
 
         [Fact]
