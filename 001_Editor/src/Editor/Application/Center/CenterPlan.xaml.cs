@@ -6,6 +6,7 @@ namespace Editor.Application.Center
         {
             // Named elements such as CenterPlanGrid are null until this runs.
             InitializeComponent();
+            this.DataContext = new ViewModels.CenterPlanViewModel();
         }
     }
 }
