@@ -145,24 +145,30 @@ namespace Editor.Application.Operate.ActionPanel
         private void Run(Func<TaskCommand, List<long>, bool> aWork)
         {
             DBKey _Key = this.GetKey == null ? null : this.GetKey();
-            if (_Key == null)
+            if (_Key != null)
             {
-                return;
+                RunAndRedisplay(this.mControl, _Key, this.Selected(), aWork);
             }
-            List<long> _Selected = this.Selected();
-            this.mControl.IsEnabled = false;
+        }
+
+        /// <summary>
+        /// 在后台对选中行做 aWork（操作栏与编辑栏共用），期间停用控件，完成后各页重新显示该账户
+        /// </summary>
+        internal static void RunAndRedisplay(UIElement aControl, DBKey aKey, List<long> aSelected, Func<TaskCommand, List<long>, bool> aWork)
+        {
+            aControl.IsEnabled = false;
             Task.Run(() =>
             {
                 try
                 {
-                    aWork(new TaskCommand() { Key = _Key }, _Selected);
-                    MainManager.ToDisplayCenter(_Key);
+                    aWork(new TaskCommand() { Key = aKey }, aSelected);
+                    MainManager.ToDisplayCenter(aKey);
                 }
                 catch (Exception ex)
                 {
                     EditorLogger.Logger.Print.Error(ex);
                 }
-                InvokeHelper.Invoke(this.mControl, () => this.mControl.IsEnabled = true);
+                InvokeHelper.Invoke(aControl, () => aControl.IsEnabled = true);
             });
         }
     }

@@ -1,11 +1,8 @@
-using Editor.Application.Logging;
-using Editor.Application.Manager;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -122,20 +119,7 @@ namespace Editor.Application.Operate.EditPanel
             {
                 return;
             }
-            this.mControl.IsEnabled = false;
-            Task.Run(() =>
-            {
-                try
-                {
-                    aEdit(new TaskCommand() { Key = _Key }, _Selected);
-                    MainManager.ToDisplayCenter(_Key);
-                }
-                catch (Exception ex)
-                {
-                    EditorLogger.Logger.Print.Error(ex);
-                }
-                InvokeHelper.Invoke(this.mControl, () => this.mControl.IsEnabled = true);
-            });
+            ActionPanel.ObjectActionHelper.RunAndRedisplay(this.mControl, _Key, _Selected, aEdit);
         }
     }
 
