@@ -192,8 +192,6 @@ namespace Editor.BLL.EditorDB
                 {
                     return false;
                 }
-                // Column keys use the "table_column" form, built from JW_Group.TableName, an
-                // underscore and the column name.
                 if (aColumns.Contains(JW_Group.Name))
                 {
                     return true;
