@@ -6,7 +6,7 @@ namespace Pro.Common
     /// <summary>
     /// 常用小工具
     /// </summary>
-    public static class MyTools
+    public static partial class MyTools
     {
         /// <summary>
         /// 点击率存为整数时乘的倍数（万分之一）

@@ -169,7 +169,7 @@ namespace Editor.BLL.EditorDB
                     // empty list.
                     lModels.Sort(delegate(MPCShortSublinks x, MPCShortSublinks y)
                     {
-                        return lDicPost[x.uuid].CompareTo(lDicPost[y.uuid]);
+                        return lDicPost[x.UUID].CompareTo(lDicPost[y.UUID]);
                     });
                     foreach (MPCShortSublinks lModel in lModels)
                     {
@@ -195,11 +195,11 @@ namespace Editor.BLL.EditorDB
                 // selected. On failure, null is returned rather than an exception.
                 if (!aRecordReportFilter.IsShowReport)
                 {
-                    lCommand = KXQ1jemlEr.GetSelectUnionCommand(lDBHelper.Conn, aWheres, aSorts, null, aIndexColumn);
+                    lCommand = dal.GetSelectUnionCommand(lDBHelper.Conn, aWheres, aSorts, null, aIndexColumn);
                 }
                 else
                 {
-                    lCommand = KXQ1jemlEr.GetSelectFullCommand(lDBHelper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, null, aIndexColumn);
+                    lCommand = dal.GetSelectFullCommand(lDBHelper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, null, aIndexColumn);
                 }
                 return lCommand;
             }
@@ -226,10 +226,10 @@ namespace Editor.BLL.EditorDB
             {
                 List<MPCShortSublinks> lResultModelList = new List<MPCShortSublinks>();
                 DBHelper lDBHelper = new DBHelper(aKey);
-                DbCommand lCommand = KXQ1jemlEr.GetSelectCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns);
+                DbCommand lCommand = dal.GetSelectCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns);
                 // The using block disposes the reader on every path, including when ReaderToModel
                 // throws.
-                using (DbDataReader lDataReader = ((IBasic)KXQ1jemlEr).ExecuteReader(lCommand))
+                using (DbDataReader lDataReader = ((IBasic)dal).ExecuteReader(lCommand))
                 {
                     // A null reader yields an empty list, not null.
                     if (lDataReader != null)
@@ -268,12 +268,12 @@ namespace Editor.BLL.EditorDB
                 // GetListFull and should stay the same in all three.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere lSqlWhereId = KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs[0]);
+                    SqlWhere lSqlWhereId = dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs[0]);
                     lWheres.Add(lSqlWhereId);
                 }
                 else
                 {
-                    SqlWhere lSqlWhere = KXQ1jemlEr.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
+                    SqlWhere lSqlWhere = dal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
                     lWheres.Add(lSqlWhere);
                 }
                 return GetList(aKey, lWheres, null, null, aColumns);
@@ -301,8 +301,8 @@ namespace Editor.BLL.EditorDB
             {
                 List<MPCShortSublinks> lResultModelList = new List<MPCShortSublinks>();
                 DBHelper lDBHelper = new DBHelper(aKey);
-                DbCommand lCommand = KXQ1jemlEr.GetSelectUnionCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns);
-                using (DbDataReader lDataReader = ((IBasic)KXQ1jemlEr).ExecuteReader(lCommand))
+                DbCommand lCommand = dal.GetSelectUnionCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns);
+                using (DbDataReader lDataReader = ((IBasic)dal).ExecuteReader(lCommand))
                 {
                     if (lDataReader != null)
                     {
@@ -361,12 +361,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> lWheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere lSqlWhereId = KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs[0]);
+                    SqlWhere lSqlWhereId = dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs[0]);
                     lWheres.Add(lSqlWhereId);
                 }
                 else
                 {
-                    SqlWhere lSqlWhere = KXQ1jemlEr.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
+                    SqlWhere lSqlWhere = dal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
                     lWheres.Add(lSqlWhere);
                 }
                 // Passes no sort or grouping, so the caller sees rows in whatever order the
@@ -399,8 +399,8 @@ namespace Editor.BLL.EditorDB
                 DBHelper lDBHelper = new DBHelper(aKey);
                 // The date range and device type come from aRecordReportFilter, which must not be
                 // null. Otherwise the call logs and returns null.
-                DbCommand lCommand = KXQ1jemlEr.GetSelectFullCommand(lDBHelper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, aGroups, aColumns);
-                using (DbDataReader lDataReader = ((IBasic)KXQ1jemlEr).ExecuteReader(lCommand))
+                DbCommand lCommand = dal.GetSelectFullCommand(lDBHelper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, aGroups, aColumns);
+                using (DbDataReader lDataReader = ((IBasic)dal).ExecuteReader(lCommand))
                 {
                     if (lDataReader != null)
                     {
@@ -485,12 +485,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> lWheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere lSqlWhereId = KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs[0]);
+                    SqlWhere lSqlWhereId = dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs[0]);
                     lWheres.Add(lSqlWhereId);
                 }
                 else
                 {
-                    SqlWhere lSqlWhere = KXQ1jemlEr.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
+                    SqlWhere lSqlWhere = dal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
                     lWheres.Add(lSqlWhere);
                 }
                 // No sort or grouping is passed, so GridLoadData restores request order itself.
@@ -520,7 +520,7 @@ namespace Editor.BLL.EditorDB
                 // If building the command throws, the error is only logged and aCallback is never
                 // invoked.
                 DBHelper lDBHelper = new DBHelper(aKey);
-                GetDataReader(KXQ1jemlEr.GetSelectCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns), aCallback);
+                GetDataReader(dal.GetSelectCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns), aCallback);
             }
             catch (Exception ex)
             {
@@ -545,7 +545,7 @@ namespace Editor.BLL.EditorDB
                 // Same as GetDataReader: if building the command throws, the error is logged and
                 // aCallback is not invoked.
                 DBHelper lDBHelper = new DBHelper(aKey);
-                GetDataReader(KXQ1jemlEr.GetSelectUnionCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns), aCallback);
+                GetDataReader(dal.GetSelectUnionCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns), aCallback);
             }
             catch (Exception ex)
             {
@@ -571,7 +571,7 @@ namespace Editor.BLL.EditorDB
                 // A null aRecordReportFilter throws here, and the error is only logged, so
                 // aCallback is not invoked.
                 DBHelper lDBHelper = new DBHelper(aKey);
-                GetDataReader(KXQ1jemlEr.GetSelectFullCommand(lDBHelper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, aGroups, aColumns), aCallback);
+                GetDataReader(dal.GetSelectFullCommand(lDBHelper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, aGroups, aColumns), aCallback);
             }
             catch (Exception ex)
             {

@@ -44,7 +44,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -69,11 +69,11 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> OprWheres = new List<SqlWhere>();
                     // Filters on the repeat marker, plan and creative group together; all three
                     // conditions are joined with AND.
-                    SqlWhere OprWhere1 = KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(102716), aRepeat);
+                    SqlWhere OprWhere1 = dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(102716), aRepeat);
                     OprWheres.Add(OprWhere1);
-                    SqlWhere OprWhere2 = KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(19130), aPlanUuid);
+                    SqlWhere OprWhere2 = dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19130), aPlanUuid);
                     OprWheres.Add(OprWhere2);
-                    SqlWhere OprWhere3 = KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.GetString(19108), aGroupUuid);
+                    SqlWhere OprWhere3 = dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19108), aGroupUuid);
                     OprWheres.Add(OprWhere3);
                     List<SqlColumn> OprColumns = new List<SqlColumn>();
                     // Every requested name is read from this record's own table. Passing no names
@@ -81,8 +81,8 @@ namespace Editor.BLL.EditorDB
                     // GetSelectCommand.
                     foreach (string OprField in aColumns) { OprColumns.Add(new SqlColumn { ColumnName = OprField, TableName = JW_PCShortSublinks.TableName }); }
                     List<MPCShortSublinks> OprReturns = new List<MPCShortSublinks>();
-                    DbCommand OprCmd = KXQ1jemlEr.GetSelectCommand(OprHelper.Conn, OprWheres, null, null, OprColumns.ToArray());
-                    using (DbDataReader OprReader = KXQ1jemlEr.ExecuteReader(OprCmd))
+                    DbCommand OprCmd = dal.GetSelectCommand(OprHelper.Conn, OprWheres, null, null, OprColumns.ToArray());
+                    using (DbDataReader OprReader = dal.ExecuteReader(OprCmd))
                     {
                         // A null reader is treated the same as no matching rows and ends in a null
                         // return.
@@ -115,13 +115,13 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -145,7 +145,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -195,7 +195,7 @@ namespace Editor.BLL.EditorDB
                 }
                 // A null item or one tagged for deletion is not validated and yields an empty
                 // list.
-                if (aItem == null || aItem.Tag == ETagType.DELETE)
+                if (aItem == null || aItem.Tag == ETagType.Delete)
                 {
                     return OprReturns;
                 }
@@ -216,7 +216,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return OprReturns;
         }
@@ -257,7 +257,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         /// <summary>
@@ -286,7 +286,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -365,7 +365,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any exception while mapping is logged and swallowed, so callers must handle a
                 // null result as well as an empty record.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(StringTable.StringTable.GetString(104718), ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(StringTable.StringTable.GetString(104718), ex);
                 return null;
             }
         }
@@ -490,7 +490,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(StringTable.StringTable.GetString(105958), ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(StringTable.StringTable.GetString(105958), ex);
                 return null;
             }
         }
