@@ -34,11 +34,11 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return false; }
                 SqlColumn[] _SelectColumns =
                 {
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldGroupUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldTag, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.UUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.GroupUUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.Tag, TableName = JW_PCShortSublinks.TableName },
                 };
-                string[] _UpdateColumns = { JW_PCShortSublinks.FieldPause, JW_PCShortSublinks.FieldTag, JW_PCShortSublinks.FieldLastUpdateTime };
+                string[] _UpdateColumns = { JW_PCShortSublinks.Pause, JW_PCShortSublinks.Tag, JW_PCShortSublinks.LastUpdateTime };
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
                 int _TaskCurrentCount = 0;
@@ -47,14 +47,13 @@ namespace Editor.BLL.EditorDB
                 {
                     if (!_TaskResult || aComm.IsCancel) { return; }
                     {
-                        DbConnection _Conn = _DBHelper.GetConnection();
+                        DbConnection _Conn = _DBHelper.Conn;
                         List<SqlWhere> _WhereParameters = new List<SqlWhere>();
-                        SqlWhere _SelectedUuid = KXQ1jemlEr.GetWhereIn(ESqlConnectionSign.And, JW_PCShortSublinks.FieldUUID, aTask);
+                        SqlWhere _SelectedUuid = dal.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, aTask);
                         _WhereParameters.Add(_SelectedUuid);
-                        DbCommand _SelectCmd = KXQ1jemlEr.GetSelectCommand(_Conn, _WhereParameters, null, null, _SelectColumns);
-                        DbCommand _UpdateCmd = KXQ1jemlEr.GetUpdateCommand(_Conn, 0, _UpdateColumns);
-                        DbCommand _DeleteCmd = KXQ1jemlEr.GetDeleteCommand(_Conn, 0);
-                        using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(_SelectCmd))
+                        DbCommand _SelectCmd = dal.GetSelectCommand(_Conn, _WhereParameters, null, null, _SelectColumns);
+                        DbCommand _UpdateCmd = dal.GetUpdateCommand(_Conn, 0, _UpdateColumns);
+                        using (DbDataReader reader = dal.ExecuteReader(_SelectCmd))
                         {
                             if(reader != null)
                             {
@@ -63,25 +62,22 @@ namespace Editor.BLL.EditorDB
                                     if (aComm.IsCancel) { return; }
                                     MPCShortSublinks PCShortSublinks = new MPCShortSublinks();
                                     ReaderToModel(reader, PCShortSublinks, _SelectColumns);
-                                    if (PCShortSublinks.Tag == ETagType.Add)
+                                    // 新增的行仍为新增，其余标为修改
+                                    if (PCShortSublinks.Tag != ETagType.Add)
                                     {
-                                        KXQ1jemlEr.SetParameter(_DeleteCmd, JW_PCShortSublinks.FieldUUID, PCShortSublinks.UUID);
-                                        KXQ1jemlEr.ExecuteNonQuery(_DeleteCmd);
+                                        PCShortSublinks.Tag = ETagType.Update;
                                     }
-                                    else
-                                    {
-                                        PCShortSublinks.Pause = aData;
-                                        PCShortSublinks.LastUpdateTime = _UpdateTime;
-                                        KXQ1jemlEr.SetParameter(_UpdateCmd, JW_PCShortSublinks.FieldUUID, PCShortSublinks.UUID);
-                                        KXQ1jemlEr.SetParameter(_UpdateCmd, PCShortSublinks, _UpdateColumns);
-                                        KXQ1jemlEr.ExecuteNonQuery(_UpdateCmd);
-                                    }
+                                    PCShortSublinks.Pause = aData;
+                                    PCShortSublinks.LastUpdateTime = _UpdateTime;
+                                    dal.SetParameter(_UpdateCmd, JW_PCShortSublinks.UUID, PCShortSublinks.UUID);
+                                    dal.SetParameter(_UpdateCmd, PCShortSublinks, _UpdateColumns);
+                                    dal.ExecuteNonQuery(_UpdateCmd);
                                     _TreeStatus.Add(EDataType.PCShortSublinks, PCShortSublinks.GroupUUID);
                                 }
                             }
                         }
                         Interlocked.Add(ref _TaskCurrentCount, aTask.Count);
-                        aComm.UpdateMessageAndProgress(string.Format(Resources.PBTaskWarn.CopyCount, _TaskCurrentCount, _TaskTotalCount), (int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 if (aComm.IsCancel || !_TaskResult) { _DBHelper.Rollback(); return false; }
@@ -95,7 +91,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -116,7 +112,7 @@ namespace Editor.BLL.EditorDB
                 #region -- 多线程操作数据 --
                 if (aComm.IsCancel) { return false; }
 
-                List<string> _UpdateColumns = new List<string>() { aColumn, JW_PCShortSublinks.FieldTag, JW_PCShortSublinks.FieldMark, JW_PCShortSublinks.FieldLastUpdateTime };
+                string[] _UpdateColumns = new string[] { aColumn, JW_PCShortSublinks.Tag, JW_PCShortSublinks.LastUpdateTime };
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
                 int _TaskCurrentCount = 0;
@@ -125,50 +121,28 @@ namespace Editor.BLL.EditorDB
                 {
                     if (!_TaskResult || aComm.IsCancel) { return; }
                     {
-                        DbConnection _Conn = _DBHelper.GetConnection();
+                        DbConnection _Conn = _DBHelper.Conn;
                         foreach (long pselectuuid in aTask)
                         {
                             if (aComm.IsCancel) { return; }
-                            MPCShortSublinks _OldModel = GetModel(_Conn, 0, pselectuuid);
+                            MPCShortSublinks _OldModel = GetList(_Conn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, pselectuuid) }, null, null)?.FirstOrDefault();
+                            if (_OldModel == null) { continue; }
                             MPCShortSublinks _NewModel = _OldModel.Clone() as MPCShortSublinks;
-                            _NewModel.Pause = EPause.NoDetect;
-                            switch (aColumn)
-                            {
-                                case JW_PCShortSublinks.FieldPCPackageUUID:
-                                    _NewModel.PCPackageUUID = Convert.ToInt64(aData);
-                                    break;
-                                case JW_PCShortSublinks.FieldPCPackageName:
-                                    _NewModel.PCPackageName = aData;
-                                    break;
-                                case JW_PCShortSublinks.FieldPCPackageTitle:
-                                    _NewModel.PCPackageTitle = aData;
-                                    break;
-                                case JW_PCShortSublinks.FieldPCPackageDescShort:
-                                    _NewModel.PCPackageDescShort = aData;
-                                    break;
-                                case JW_PCShortSublinks.FieldPCPackageVersionCode:
-                                    _NewModel.PCPackageVersionCode = Convert.ToInt32(aData);
-                                    break;
-                                case JW_PCShortSublinks.FieldPCPackageFileSize:
-                                    _NewModel.PCPackageFileSize = Convert.ToInt64(aData);
-                                    break;
-                                case JW_PCShortSublinks.FieldMD5:
-                                    _NewModel.MD5 = aData;
-                                    break;
-                                case JW_PCShortSublinks.FieldURL:
-                                    _NewModel.URL = aData;
-                                    break;
-                                case JW_PCShortSublinks.FieldReserve:
-                                    _NewModel.Reserve = Convert.ToInt32(aData);
-                                    break;
-                            }
+                            // aColumn 为本表的一个文字或地址列（Text1..Text10、Url1..Url10）
+                            typeof(MPCShortSublinks).GetProperty(aColumn).SetValue(_NewModel, aData);
                             _NewModel.LastUpdateTime = _UpdateTime;
-                            _NewModel.Mark = EMark.EditData;
-                            UpdateModel(_Conn, 0, _OldModel, _NewModel, _UpdateColumns);
+                            // 新增的行仍为新增，其余标为修改
+                            if (_NewModel.Tag != ETagType.Add)
+                            {
+                                _NewModel.Tag = ETagType.Update;
+                            }
+                            DbCommand _UpdateCmd = dal.GetUpdateCommand(_Conn, _NewModel.UUID, _UpdateColumns);
+                            dal.SetParameter(_UpdateCmd, _NewModel, _UpdateColumns);
+                            dal.ExecuteNonQuery(_UpdateCmd);
                             _TreeStatus.Add(EDataType.PCShortSublinks, _NewModel.GroupUUID);
                         }
                         Interlocked.Add(ref _TaskCurrentCount, aTask.Count);
-                        aComm.UpdateMessageAndProgress(string.Format(Resources.PBTaskWarn.CopyCount, _TaskCurrentCount, _TaskTotalCount), (int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 if (aComm.IsCancel || !_TaskResult) { _DBHelper.Rollback(); return false; }
@@ -182,7 +156,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -201,6 +175,7 @@ namespace Editor.BLL.EditorDB
             _DBHelper.BeginTransaction();
             GridIndexFactory _GridAgent = new GridIndexFactory(aKey);
             TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            IGroup _GroupDal = DalFactory.EditorDB.Group;
             #endregion
             try
             {
@@ -208,10 +183,10 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return false; }
                 SqlColumn[] _ParentSelectColumns =
                 {
-                    new SqlColumn(){ ColumnName = JW_Group.FieldUUID, TableName = JW_Group.TableName },
-                    new SqlColumn(){ ColumnName = JW_Group.FieldPcOrPhone, TableName = JW_Group.TableName },
-                    new SqlColumn(){ ColumnName = JW_Group.FieldPlatformVersion, TableName = JW_Group.TableName },
-                    new SqlColumn(){ ColumnName = JW_Group.FieldEGroupType, TableName = JW_Group.TableName }
+                    new SqlColumn(){ ColumnName = JW_Group.UUID, TableName = JW_Group.TableName },
+                    new SqlColumn(){ ColumnName = JW_Group.ID, TableName = JW_Group.TableName },
+                    new SqlColumn(){ ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName },
+                    new SqlColumn(){ ColumnName = JW_Group.PlanID, TableName = JW_Group.TableName }
                 };
                 int _TaskTotalCount = aParents.Count;
                 int _TaskCurrentCount = 0;
@@ -220,13 +195,13 @@ namespace Editor.BLL.EditorDB
                 {
                     if (!_TaskResult || aComm.IsCancel) { return; }
                     {
-                        DbConnection _Conn = _DBHelper.GetConnection();
+                        DbConnection _Conn = _DBHelper.Conn;
                         List<SqlWhere> _WhereParameters = new List<SqlWhere>();
-                        SqlWhere _SelectedUuid = KXQ1jemlEr.GetWhereIn(ESqlConnectionSign.And, JW_Group.FieldUUID, aTask);
+                        SqlWhere _SelectedUuid = _GroupDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aTask);
                         _WhereParameters.Add(_SelectedUuid);
-                        DbCommand _SelectCmd = KXQ1jemlEr.GetSelectCommand(_Conn, _WhereParameters, null, null, _ParentSelectColumns);
-                        DbCommand _AddCmd = GetAddCommand(_Conn, aData.AttachType);
-                        using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(_SelectCmd))
+                        DbCommand _SelectCmd = _GroupDal.GetSelectCommand(_Conn, _WhereParameters, null, null, _ParentSelectColumns);
+                        DbCommand _AddCmd = dal.GetInsertCommand(_Conn);
+                        using (DbDataReader reader = _GroupDal.ExecuteReader(_SelectCmd))
                         {
                             if (reader != null)
                             {
@@ -234,37 +209,26 @@ namespace Editor.BLL.EditorDB
                                 {
                                     if (aComm.IsCancel) { return; }
                                     MGroup _mParent = new MGroup();
-                                    ReaderToModel(reader, _mParent, _ParentSelectColumns);
+                                    BGroup.ReaderToModel(reader, _mParent, _ParentSelectColumns);
+                                    // 每个单元一份拷贝，各有新UUID，标为新增
                                     MPCShortSublinks _mData = aData.Clone() as MPCShortSublinks;
+                                    SetAddDefault(aKey, _mData);
+                                    _mData.Tag = ETagType.Add;
                                     _mData.LastUpdateTime = DateTime.Now;
+                                    _mData.PlanUUID = _mParent.PlanUUID;
+                                    _mData.PlanID = _mParent.PlanID;
                                     _mData.GroupUUID = _mParent.UUID;
-                                    _mData.PCPackageTitle = $"{_mParent.UUID}_0_";
-                                    _mData.PCPackageUUID = 0;
-                                    if (_mParent.EGroupType == EGroupType.PcPackGroup && _PCOrPhone_IsChild(_mParent.PcOrPhone))
-                                    {
-                                        _mData.Type = (int)EPCPackageType.Enterprise;
-                                    }
-                                    else if (_mParent.EGroupType == EGroupType.ChromePlugGroup)
-                                    {
-                                        _mData.Type = (int)EPCPackageType.Google;
-                                    }
-                                    else if (_mParent.EGroupType == EGroupType.FirefoxPlugGroup)
-                                    {
-                                        _mData.Type = (int)EPCPackageType.Firefox;
-                                    }
-                                    else
-                                    {
-                                        _mData.Type = (int)EPCPackageType.Pc;
-                                    }
-                                    KXQ1jemlEr.SetParameter(_AddCmd,_mData,null);
-                                    KXQ1jemlEr.ExecuteNonQuery(_AddCmd);
+                                    _mData.GroupID = _mParent.ID;
+                                    UpdateBak(_mData);
+                                    dal.SetParameter(_AddCmd, _mData);
+                                    dal.ExecuteNonQuery(_AddCmd);
                                     _TreeStatus.Add(EDataType.Group, _mParent.UUID);
-                                    _GridAgent.Add(EDataType.PCShortSublinks, _mData);
+                                    _GridAgent.Add(EDataType.PCShortSublinks, _mParent.UUID, _mData.UUID);
                                 }
                             }
                         }
                         Interlocked.Add(ref _TaskCurrentCount, aTask.Count);
-                        aComm.UpdateMessageAndProgress(string.Format(Resources.PBTaskWarn.CopyCount, _TaskCurrentCount, _TaskTotalCount), (int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 if (aComm.IsCancel || !_TaskResult) { _DBHelper.Rollback(); return false; }
@@ -279,7 +243,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -303,9 +267,9 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return false; }
                 SqlColumn[] _SelectColumns =
                 {
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldGroupUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldTag, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.UUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.GroupUUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.Tag, TableName = JW_PCShortSublinks.TableName },
                 };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 int _TaskTotalCount = aSelectUuids.Count;
@@ -315,14 +279,14 @@ namespace Editor.BLL.EditorDB
                 {
                     if (!_TaskResult || aComm.IsCancel) { return; }
                     {
-                        DbConnection _Conn = _DBHelper.GetConnection();
+                        DbConnection _Conn = _DBHelper.Conn;
                         List<SqlWhere> _WhereParameters = new List<SqlWhere>();
-                        SqlWhere _SelectedUuid = KXQ1jemlEr.GetWhereIn(ESqlConnectionSign.And, JW_PCShortSublinks.FieldUUID, aTask);
+                        SqlWhere _SelectedUuid = dal.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, aTask);
                         _WhereParameters.Add(_SelectedUuid);
-                        DbCommand _SelectCmd = KXQ1jemlEr.GetSelectCommand(_Conn, _WhereParameters, null, null, _SelectColumns);
-                        DbCommand _RestoreCmd = KXQ1jemlEr.GetRestoreCommand(_Conn, 0);
-                        DbCommand _DeleteCmd = KXQ1jemlEr.GetDeleteCommand(_Conn, 0);
-                        using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(_SelectCmd))
+                        DbCommand _SelectCmd = dal.GetSelectCommand(_Conn, _WhereParameters, null, null, _SelectColumns);
+                        DbCommand _RestoreCmd = dal.GetRestoreCommand(_Conn, 0);
+                        DbCommand _DeleteCmd = dal.GetDeleteCommand(_Conn, 0);
+                        using (DbDataReader reader = dal.ExecuteReader(_SelectCmd))
                         {
                             if (reader != null)
                             {
@@ -334,13 +298,13 @@ namespace Editor.BLL.EditorDB
                                     if (_mData.Tag == ETagType.Add)
                                     {
                                         _GridAgent.Delete(EDataType.PCShortSublinks, _mData.UUID);
-                                        KXQ1jemlEr.SetParameter(_DeleteCmd, JW_PCShortSublinks.FieldUUID, _mData.UUID);
-                                        KXQ1jemlEr.ExecuteNonQuery(_DeleteCmd);
+                                        dal.SetParameter(_DeleteCmd, JW_PCShortSublinks.UUID, _mData.UUID);
+                                        dal.ExecuteNonQuery(_DeleteCmd);
                                     }
                                     else
                                     {
-                                        KXQ1jemlEr.SetParameter(_RestoreCmd, JW_PCShortSublinks.FieldUUID, _mData.UUID);
-                                        KXQ1jemlEr.ExecuteNonQuery(_RestoreCmd);
+                                        dal.SetParameter(_RestoreCmd, JW_PCShortSublinks.UUID, _mData.UUID);
+                                        dal.ExecuteNonQuery(_RestoreCmd);
                                     }
                                     _ParentDic[_mData.GroupUUID] = _mData.GroupUUID;
                                     _TreeStatus.Add(EDataType.PCShortSublinks, _mData.GroupUUID);
@@ -348,7 +312,7 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                         Interlocked.Add(ref _TaskCurrentCount, aTask.Count);
-                        aComm.UpdateMessageAndProgress(string.Format(Resources.PBTaskWarn.CopyCount, _TaskCurrentCount, _TaskTotalCount), (int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0) RepeatValid(_DBHelper.Conn, _ParentDic.Keys.ToList());
@@ -364,7 +328,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -380,18 +344,18 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return false; }
                 SqlColumn[] _SelectColumns =
                 {
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldGroupUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldTag, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.UUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.GroupUUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.Tag, TableName = JW_PCShortSublinks.TableName },
                 };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> _WhereParameters = new List<SqlWhere>();
-                SqlWhere _SelectedUuid = KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.FieldGroupUUID, aUUID);
+                SqlWhere _SelectedUuid = dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.GroupUUID, aUUID);
                 _WhereParameters.Add(_SelectedUuid);
-                DbCommand _SelectCmd = KXQ1jemlEr.GetSelectCommand(aConn, _WhereParameters, null, null, _SelectColumns);
-                DbCommand _RestoreCmd = KXQ1jemlEr.GetRestoreCommand(aConn, 0);
-                DbCommand _DeleteCmd = KXQ1jemlEr.GetDeleteCommand(aConn, 0);
-                using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(_SelectCmd))
+                DbCommand _SelectCmd = dal.GetSelectCommand(aConn, _WhereParameters, null, null, _SelectColumns);
+                DbCommand _RestoreCmd = dal.GetRestoreCommand(aConn, 0);
+                DbCommand _DeleteCmd = dal.GetDeleteCommand(aConn, 0);
+                using (DbDataReader reader = dal.ExecuteReader(_SelectCmd))
                 {
                     if (reader != null)
                     {
@@ -403,13 +367,13 @@ namespace Editor.BLL.EditorDB
                             if (_mData.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.PCShortSublinks, _mData.UUID);
-                                KXQ1jemlEr.SetParameter(_DeleteCmd, JW_PCShortSublinks.FieldUUID, _mData.UUID);
-                                KXQ1jemlEr.ExecuteNonQuery(_DeleteCmd);
+                                dal.SetParameter(_DeleteCmd, JW_PCShortSublinks.UUID, _mData.UUID);
+                                dal.ExecuteNonQuery(_DeleteCmd);
                             }
                             else
                             {
-                                KXQ1jemlEr.SetParameter(_RestoreCmd, JW_PCShortSublinks.FieldUUID, _mData.UUID);
-                                KXQ1jemlEr.ExecuteNonQuery(_RestoreCmd);
+                                dal.SetParameter(_RestoreCmd, JW_PCShortSublinks.UUID, _mData.UUID);
+                                dal.ExecuteNonQuery(_RestoreCmd);
                             }
                             _ParentDic[_mData.GroupUUID] = _mData.GroupUUID;
                             aTreeStatus.Add(EDataType.PCShortSublinks, _mData.GroupUUID);
@@ -421,7 +385,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -441,11 +405,11 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return false; }
                 SqlColumn[] _SelectColumns =
                 {
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldGroupUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldTag, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.UUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.GroupUUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.Tag, TableName = JW_PCShortSublinks.TableName },
                 };
-                string[] _UpdateColumns = { JW_PCShortSublinks.FieldTag, JW_PCShortSublinks.FieldLastUpdateTime };
+                string[] _UpdateColumns = { JW_PCShortSublinks.Tag, JW_PCShortSublinks.LastUpdateTime };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
@@ -454,14 +418,14 @@ namespace Editor.BLL.EditorDB
                 {
                     if (!_TaskResult || aComm.IsCancel) { return; }
                     {
-                        DbConnection _Conn = _DBHelper.GetConnection();
+                        DbConnection _Conn = _DBHelper.Conn;
                         List<SqlWhere> _WhereParameters = new List<SqlWhere>();
-                        SqlWhere _SelectedUuid = KXQ1jemlEr.GetWhereIn(ESqlConnectionSign.And, JW_PCShortSublinks.FieldUUID, aTask);
+                        SqlWhere _SelectedUuid = dal.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, aTask);
                         _WhereParameters.Add(_SelectedUuid);
-                        DbCommand _SelectCmd = KXQ1jemlEr.GetSelectCommand(_Conn, _WhereParameters, null, null, _SelectColumns);
-                        DbCommand _UpdateCmd = KXQ1jemlEr.GetUpdateCommand(_Conn, 0, _UpdateColumns);
-                        DbCommand _DeleteCmd = KXQ1jemlEr.GetDeleteCommand(_Conn, 0);
-                        using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(_SelectCmd))
+                        DbCommand _SelectCmd = dal.GetSelectCommand(_Conn, _WhereParameters, null, null, _SelectColumns);
+                        DbCommand _UpdateCmd = dal.GetUpdateCommand(_Conn, 0, _UpdateColumns);
+                        DbCommand _DeleteCmd = dal.GetDeleteCommand(_Conn, 0);
+                        using (DbDataReader reader = dal.ExecuteReader(_SelectCmd))
                         {
                             if (reader != null)
                             {
@@ -473,16 +437,16 @@ namespace Editor.BLL.EditorDB
                                     if (_mData.Tag == ETagType.Add)
                                     {
                                         _GridAgent.Delete(EDataType.PCShortSublinks, _mData.UUID);
-                                        KXQ1jemlEr.SetParameter(_DeleteCmd, JW_PCShortSublinks.FieldUUID, _mData.UUID);
-                                        KXQ1jemlEr.ExecuteNonQuery(_DeleteCmd);
+                                        dal.SetParameter(_DeleteCmd, JW_PCShortSublinks.UUID, _mData.UUID);
+                                        dal.ExecuteNonQuery(_DeleteCmd);
                                     }
                                     else
                                     {
                                         _mData.Tag = ETagType.Delete;
                                         _mData.LastUpdateTime = DateTime.Now;
-                                        KXQ1jemlEr.SetParameter(_UpdateCmd, JW_PCShortSublinks.FieldUUID, _mData.UUID);
-                                        KXQ1jemlEr.SetParameter(_UpdateCmd, _mData, _UpdateColumns);
-                                        KXQ1jemlEr.ExecuteNonQuery(_UpdateCmd);
+                                        dal.SetParameter(_UpdateCmd, JW_PCShortSublinks.UUID, _mData.UUID);
+                                        dal.SetParameter(_UpdateCmd, _mData, _UpdateColumns);
+                                        dal.ExecuteNonQuery(_UpdateCmd);
                                     }
                                     _ParentDic[_mData.GroupUUID] = _mData.GroupUUID;
                                     _TreeStatus.Add(EDataType.PCShortSublinks, _mData.GroupUUID);
@@ -490,7 +454,7 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                         Interlocked.Add(ref _TaskCurrentCount, aTask.Count);
-                        aComm.UpdateMessageAndProgress(string.Format(Resources.PBTaskWarn.CopyCount, _TaskCurrentCount, _TaskTotalCount), (int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0) RepeatValid(_DBHelper.Conn, _ParentDic.Keys.ToList());
@@ -506,7 +470,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -522,19 +486,19 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return false; }
                 SqlColumn[] _SelectColumns =
                 {
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldGroupUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldTag, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.UUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.GroupUUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.Tag, TableName = JW_PCShortSublinks.TableName },
                 };
-                string[] _UpdateColumns = { JW_PCShortSublinks.FieldTag, JW_PCShortSublinks.FieldLastUpdateTime };
+                string[] _UpdateColumns = { JW_PCShortSublinks.Tag, JW_PCShortSublinks.LastUpdateTime };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> _WhereParameters = new List<SqlWhere>();
-                SqlWhere _SelectedUuid = KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.FieldGroupUUID, aUUID);
+                SqlWhere _SelectedUuid = dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.GroupUUID, aUUID);
                 _WhereParameters.Add(_SelectedUuid);
-                DbCommand _SelectCmd = KXQ1jemlEr.GetSelectCommand(aConn, _WhereParameters, null, null, _SelectColumns);
-                DbCommand _UpdateCmd = KXQ1jemlEr.GetUpdateCommand(aConn, 0, _UpdateColumns);
-                DbCommand _DeleteCmd = KXQ1jemlEr.GetDeleteCommand(aConn, 0);
-                using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(_SelectCmd))
+                DbCommand _SelectCmd = dal.GetSelectCommand(aConn, _WhereParameters, null, null, _SelectColumns);
+                DbCommand _UpdateCmd = dal.GetUpdateCommand(aConn, 0, _UpdateColumns);
+                DbCommand _DeleteCmd = dal.GetDeleteCommand(aConn, 0);
+                using (DbDataReader reader = dal.ExecuteReader(_SelectCmd))
                 {
                     if (reader != null)
                     {
@@ -546,16 +510,16 @@ namespace Editor.BLL.EditorDB
                             if (_mData.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.PCShortSublinks, _mData.UUID);
-                                KXQ1jemlEr.SetParameter(_DeleteCmd, JW_PCShortSublinks.FieldUUID, _mData.UUID);
-                                KXQ1jemlEr.ExecuteNonQuery(_DeleteCmd);
+                                dal.SetParameter(_DeleteCmd, JW_PCShortSublinks.UUID, _mData.UUID);
+                                dal.ExecuteNonQuery(_DeleteCmd);
                             }
                             else
                             {
                                 _mData.Tag = ETagType.Delete;
                                 _mData.LastUpdateTime = DateTime.Now;
-                                KXQ1jemlEr.SetParameter(_UpdateCmd, JW_PCShortSublinks.FieldUUID, _mData.UUID);
-                                KXQ1jemlEr.SetParameter(_UpdateCmd, _mData, _UpdateColumns);
-                                KXQ1jemlEr.ExecuteNonQuery(_UpdateCmd);
+                                dal.SetParameter(_UpdateCmd, JW_PCShortSublinks.UUID, _mData.UUID);
+                                dal.SetParameter(_UpdateCmd, _mData, _UpdateColumns);
+                                dal.ExecuteNonQuery(_UpdateCmd);
                             }
                             _ParentDic[_mData.GroupUUID] = _mData.GroupUUID;
                             aTreeStatus.Add(EDataType.PCShortSublinks, _mData.GroupUUID);
@@ -568,7 +532,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -588,15 +552,12 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return false; }
                 SqlColumn[] _SelectColumns =
                 {
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldPCPackageTitle, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldType, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldGroupUUID, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldMark, TableName = JW_PCShortSublinks.TableName },
-                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.FieldTag, TableName = JW_PCShortSublinks.TableName }
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.UUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.GroupUUID, TableName = JW_PCShortSublinks.TableName },
+                    new SqlColumn(){ ColumnName = JW_PCShortSublinks.Tag, TableName = JW_PCShortSublinks.TableName }
 
                 };
-                string[] _UpdateColumns = new string[] { JW_PCShortSublinks.FieldTag, JW_PCShortSublinks.FieldLastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_PCShortSublinks.Tag, JW_PCShortSublinks.LastUpdateTime };
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
                 bool _TaskResult = true;
@@ -604,13 +565,13 @@ namespace Editor.BLL.EditorDB
                 {
                     if (!_TaskResult || aComm.IsCancel) { return; }
                     {
-                        DbConnection _Conn = _DBHelper.GetConnection();
+                        DbConnection _Conn = _DBHelper.Conn;
                         List<SqlWhere> _WhereParameters = new List<SqlWhere>();
-                        SqlWhere _SelectedUuid = KXQ1jemlEr.GetWhereIn(ESqlConnectionSign.And, JW_PCShortSublinks.FieldUUID, aTask);
+                        SqlWhere _SelectedUuid = dal.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, aTask);
                         _WhereParameters.Add(_SelectedUuid);
-                        DbCommand _SelectCmd = KXQ1jemlEr.GetSelectCommand(_Conn, _WhereParameters, null, null, _SelectColumns);
-                        DbCommand _UpdateCmd = KXQ1jemlEr.GetUpdateCommand(_Conn, 0, _UpdateColumns);
-                        using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(_SelectCmd))
+                        DbCommand _SelectCmd = dal.GetSelectCommand(_Conn, _WhereParameters, null, null, _SelectColumns);
+                        DbCommand _UpdateCmd = dal.GetUpdateCommand(_Conn, 0, _UpdateColumns);
+                        using (DbDataReader reader = dal.ExecuteReader(_SelectCmd))
                         {
                             if (reader != null)
                             {
@@ -621,18 +582,18 @@ namespace Editor.BLL.EditorDB
                                     ReaderToModel(reader, _mData, _SelectColumns);
                                     if (_mData.Tag == ETagType.Delete)
                                     {
-                                        _mData.Tag = ETagType.Equal;
+                                        _mData.Tag = ETagType.Default;
                                         _mData.LastUpdateTime = DateTime.Now;
-                                        KXQ1jemlEr.SetParameter(_UpdateCmd, JW_PCShortSublinks.FieldUUID, _mData.UUID);
-                                        KXQ1jemlEr.SetParameter(_UpdateCmd, _mData, _UpdateColumns);
-                                        KXQ1jemlEr.ExecuteNonQuery(_UpdateCmd);
+                                        dal.SetParameter(_UpdateCmd, JW_PCShortSublinks.UUID, _mData.UUID);
+                                        dal.SetParameter(_UpdateCmd, _mData, _UpdateColumns);
+                                        dal.ExecuteNonQuery(_UpdateCmd);
                                         _TreeStatus.Add(EDataType.PCShortSublinks, _mData.GroupUUID);
                                     }
                                 }
                             }
                         }
                         Interlocked.Add(ref _TaskCurrentCount, aTask.Count);
-                        aComm.UpdateMessageAndProgress(string.Format(Resources.PBTaskWarn.CopyCount, _TaskCurrentCount, _TaskTotalCount), (int)((double)_TaskCurrentCount / (double)_TaskTotalCount * 100));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 if (aComm.IsCancel || !_TaskResult) { _DBHelper.Rollback(); return false; }
@@ -647,7 +608,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

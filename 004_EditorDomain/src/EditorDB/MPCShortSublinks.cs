@@ -94,6 +94,16 @@ namespace Editor.Domain.EditorDB
         public void SetViewValue()
         {
         }
+
+        /// <summary>
+        /// 本行各属性的一份拷贝
+        /// </summary>
+        public object Clone()
+        {
+            MPCShortSublinks _Copy = new MPCShortSublinks();
+            Editor.Domain.Common.ModelCopy.CopyProperties(this, _Copy);
+            return _Copy;
+        }
         #endregion
 
         #region 读库赋值

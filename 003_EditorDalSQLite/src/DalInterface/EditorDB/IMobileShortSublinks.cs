@@ -1,3 +1,4 @@
+using System.Data.Common;
 using Editor.DalInterface.Basic;
 
 namespace Editor.DalInterface.EditorDB
@@ -7,5 +8,19 @@ namespace Editor.DalInterface.EditorDB
     /// </summary>
     public interface IMobileShortSublinks : IBasic
     {
+        /// <summary>
+        /// 按UUID删除一行；条件参数 @UUID
+        /// </summary>
+        DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
+
+        /// <summary>
+        /// 按UUID改所给各列；条件参数 @UUID
+        /// </summary>
+        DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns);
+
+        /// <summary>
+        /// 按UUID还原：标签、暂停与各文字、地址取其备份列；条件参数 @UUID
+        /// </summary>
+        DbCommand GetRestoreCommand(DbConnection aConn, long aUUID);
     }
 }

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The PC and mobile short-sublink edits of BPCShortSublinks/BMobileShortSublinks as their screens call them,
+    /// over an account database in a temp folder (online ids 24001–24099).
+    /// </summary>
+    [Collection("EditorDb")]
+    public class ShortSublinkEditTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "shortsublinkedit-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
+        private readonly DbConnection _Conn;
+
+        public ShortSublinkEditTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 1, ID = 24001, PlanUUID = 5, PlanID = 24002, Name = "g" } });
+        }
+
+        public void Dispose()
+        {
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            Directory.Delete(this._Dir, true);
+        }
+
+        /// <summary>
+        /// One row of a short-sublink table read with the test's own SQL: Tag, Pause, Text1, GroupUUID, PlanID (null when gone)
+        /// </summary>
+        private object[] Row(string aTable, long aUUID)
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "SELECT Tag, Pause, Text1, GroupUUID, PlanID FROM " + aTable + " WHERE UUID = " + aUUID;
+                using (DbDataReader _Reader = _Comm.ExecuteReader())
+                {
+                    if (!_Reader.Read()) { return null; }
+                    object[] _Values = new object[5];
+                    _Reader.GetValues(_Values);
+                    return _Values;
+                }
+            }
+        }
+
+        private long NewUUID(string aTable)
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "SELECT UUID FROM " + aTable + " WHERE GroupUUID = 1";
+                return Convert.ToInt64(_Comm.ExecuteScalar());
+            }
+        }
+
+        private void InsertPC(long aUUID, ETagType aTag)
+        {
+            MPCShortSublinks _Row = new MPCShortSublinks() { UUID = aUUID, ID = aTag == ETagType.Add ? 0 : 24010 + aUUID, GroupUUID = 2, Tag = aTag, TagBak = ETagType.Default, Text1 = "old", Text1Bak = "old" };
+            BPCShortSublinks.Insert(this._Conn, new List<MPCShortSublinks>() { _Row });
+        }
+
+        [Fact]
+        public void PCAdd_WritesANewRowUnderEachGroup()
+        {
+            Assert.True(BPCShortSublinks.Add(new TaskCommand(), this._Key, new List<long>() { 1 }, new MPCShortSublinks() { Text1 = "abcd", Url1 = "http://a.com" }));
+
+            object[] _Row = Row(JW_PCShortSublinks.TableName, NewUUID(JW_PCShortSublinks.TableName));
+            Assert.Equal((long)ETagType.Add, Convert.ToInt64(_Row[0]));
+            Assert.Equal("abcd", _Row[2]);
+            Assert.Equal(24002L, Convert.ToInt64(_Row[4]));
+        }
+
+        [Fact]
+        public void PCEdits_SetTextAndPauseAndTagDownloadedRowsModified()
+        {
+            InsertPC(11, ETagType.Default);
+            InsertPC(12, ETagType.Add);
+
+            Assert.True(BPCShortSublinks.EditDefault(new TaskCommand(), this._Key, new List<long>() { 11, 12 }, "new", JW_PCShortSublinks.Text1));
+            Assert.True(BPCShortSublinks.EditPause(new TaskCommand(), this._Key, new List<long>() { 11, 12 }, EPause.pause));
+
+            Assert.Equal(new object[] { (long)ETagType.Update, (long)EPause.pause, "new" }, Row(JW_PCShortSublinks.TableName, 11)[..3]);
+            Assert.Equal(new object[] { (long)ETagType.Add, (long)EPause.pause, "new" }, Row(JW_PCShortSublinks.TableName, 12)[..3]);
+        }
+
+        [Fact]
+        public void PCDeleteAndRestore_RemoveNewRowsAndBringBackDownloadedOnes()
+        {
+            InsertPC(21, ETagType.Default);
+            InsertPC(22, ETagType.Add);
+            BPCShortSublinks.EditDefault(new TaskCommand(), this._Key, new List<long>() { 21 }, "changed", JW_PCShortSublinks.Text1);
+
+            Assert.True(BPCShortSublinks.Delete(new TaskCommand(), this._Key, new List<long>() { 21, 22 }));
+            Assert.Equal((long)ETagType.Delete, Convert.ToInt64(Row(JW_PCShortSublinks.TableName, 21)[0]));
+            Assert.Null(Row(JW_PCShortSublinks.TableName, 22));
+
+            Assert.True(BPCShortSublinks.Restore(new TaskCommand(), this._Key, new List<long>() { 21 }));
+            object[] _Row = Row(JW_PCShortSublinks.TableName, 21);
+            Assert.Equal((long)ETagType.Default, Convert.ToInt64(_Row[0]));
+            Assert.Equal("old", _Row[2]);
+        }
+
+        [Fact]
+        public void PCToValid_ReportsTooFewLinksAndAForeignDomain()
+        {
+            MPCShortSublinks _Row = new MPCShortSublinks() { UUID = 31, Text1 = "abcd1", Url1 = "http://a.com/1", Text2 = "abcd2", Url2 = "http://a.com/2", Text3 = "abcd3", Url3 = "http://a.com/3" };
+            Assert.Equal(15001, Assert.Single(BPCShortSublinks.ToValid(this._Key, _Row)).ErrorCode);
+
+            _Row.Text4 = "abcd4";
+            _Row.Url4 = "http://b.com/4";
+            AllowDomainFactory.SetAllowDomain(this._Key, new List<string>() { "a.com" }, null);
+            try
+            {
+                Assert.Equal(11004, Assert.Single(BPCShortSublinks.ToValid(this._Key, _Row)).ErrorCode);
+            }
+            finally
+            {
+                AllowDomainFactory.SetAllowDomain(this._Key, null, null);
+            }
+        }
+    }
+}
