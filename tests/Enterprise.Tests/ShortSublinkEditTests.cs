@@ -111,6 +111,43 @@ namespace Enterprise.Tests
             Assert.Equal("old", _Row[2]);
         }
 
+        private void InsertMobile(long aUUID, ETagType aTag)
+        {
+            MMobileShortSublinks _Row = new MMobileShortSublinks() { UUID = aUUID, ID = aTag == ETagType.Add ? 0 : 24050 + aUUID, GroupUUID = 2, Tag = aTag, TagBak = ETagType.Default, Text1 = "old", Text1Bak = "old" };
+            BMobileShortSublinks.Insert(this._Conn, new List<MMobileShortSublinks>() { _Row });
+        }
+
+        [Fact]
+        public void MobileAdd_WritesANewRowUnderTheGroupWithItsValidationStatus()
+        {
+            Assert.True(BMobileShortSublinks.Add(new TaskCommand(), this._Key, new List<long>() { 1 }, new MMobileShortSublinks() { Text1 = "abcd", Url1 = "http://a.com" }));
+
+            long _UUID = NewUUID(JW_MobileShortSublinks.TableName);
+            object[] _Row = Row(JW_MobileShortSublinks.TableName, _UUID);
+            Assert.Equal((long)ETagType.Add, Convert.ToInt64(_Row[0]));
+            Assert.Equal("abcd", _Row[2]);
+            Assert.Equal(24002L, Convert.ToInt64(_Row[4]));
+            // one link of the four to ten the platform needs
+            Assert.Contains("15001", BMobileShortSublinks.GetByIndex(this._Conn, _UUID).LocalStatus);
+        }
+
+        [Fact]
+        public void MobileDeleteAndRestore_RemoveNewRowsAndBringBackDownloadedOnes()
+        {
+            InsertMobile(41, ETagType.Default);
+            InsertMobile(42, ETagType.Add);
+            BMobileShortSublinks.Update(this._Conn, 41L, "changed", JW_MobileShortSublinks.Text1);
+
+            Assert.True(BMobileShortSublinks.Delete(new TaskCommand(), this._Key, new List<long>() { 41, 42 }));
+            Assert.Equal((long)ETagType.Delete, Convert.ToInt64(Row(JW_MobileShortSublinks.TableName, 41)[0]));
+            Assert.Null(Row(JW_MobileShortSublinks.TableName, 42));
+
+            Assert.True(BMobileShortSublinks.Restore(new TaskCommand(), this._Key, new List<long>() { 41 }));
+            object[] _Row = Row(JW_MobileShortSublinks.TableName, 41);
+            Assert.Equal((long)ETagType.Default, Convert.ToInt64(_Row[0]));
+            Assert.Equal("old", _Row[2]);
+        }
+
         [Fact]
         public void PCToValid_ReportsTooFewLinksAndAForeignDomain()
         {

@@ -42,13 +42,13 @@ namespace Editor.BLL.EditorDB
                 // their defaults, and the update writes only the columns listed below.
                 Editor.Domain.SQL.Model.SqlColumn[] _SelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                 {
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_PackageUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.GroupUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
                 };
                 // The update writes the column named by the string table entry, Tag and
                 // LastUpdateTime. Nothing else in the row changes.
-                string[] _UpdateColumns = new string[] { StringTable.StringTable.U31vgAkuxF(23806), Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_LastUpdateTime };
+                string[] _UpdateColumns = new string[] { StringTable.StringTable.GetString(23806), Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, Editor.Domain.EditorDB.JW_MobileShortSublinks.LastUpdateTime };
                 // One timestamp is taken for the whole call, so every row edited together gets the
                 // same LastUpdateTime.
                 DateTime _UpdateTime = DateTime.Now;
@@ -78,11 +78,10 @@ namespace Editor.BLL.EditorDB
                         DbDataReader _DataReader = null;
                         try
                         {
-                            // Each item opens its own connection. _Time is passed by ref and
-                            // handed back at release, so the two calls must stay paired in the
-                            // finally.
-                            _Conn = SQLiteDbHelper.GetOpenedSqliteConnection(_DBKey, ref _Time);
-                            _SelectCommand = MobileShortSublinksDal.GetSelectCommand(_Conn, new List<SqlWhere> { MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _UUID) }, null, null, _SelectColumns);
+                            // Every item works on the helper's connection, inside its
+                            // transaction.
+                            _Conn = _DBHelper.Conn;
+                            _SelectCommand = MobileShortSublinksDal.GetSelectCommand(_Conn, new List<SqlWhere> { MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _UUID) }, null, null, _SelectColumns);
                             _UpdateCommand = MobileShortSublinksDal.GetUpdateCommand(_Conn, _UUID, _UpdateColumns);
                             _DataReader = MobileShortSublinksDal.ExecuteReader(_SelectCommand);
                             // A UUID with no row is skipped quietly, with no error and no update.
@@ -95,12 +94,12 @@ namespace Editor.BLL.EditorDB
                                         break;
                                     }
                                     Editor.Domain.EditorDB.MMobileShortSublinks _Data = new Editor.Domain.EditorDB.MMobileShortSublinks();
-                                    MobileShortSublinksDal.DataReader2Model(_DataReader, _Data, _SelectColumns);
+                                    ReaderToModel(_DataReader, _Data, _SelectColumns);
                                     _Data.Pause = aData;
                                     _Data.LastUpdateTime = _UpdateTime;
                                     // The UUID parameter is bound before the column values, which
                                     // match the _UpdateColumns list.
-                                    MobileShortSublinksDal.SetParameter(_UpdateCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _Data.UUID);
+                                    MobileShortSublinksDal.SetParameter(_UpdateCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _Data.UUID);
                                     MobileShortSublinksDal.SetParameter(_UpdateCommand, _Data, _UpdateColumns);
                                     MobileShortSublinksDal.ExecuteNonQuery(_UpdateCommand);
                                 }
@@ -111,23 +110,22 @@ namespace Editor.BLL.EditorDB
                             // The exception is logged and the shared flag is cleared, not
                             // rethrown. The whole call then rolls back after the loop.
                             _TaskResult = false;
-                            Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                         }
                         finally
                         {
-                            // The reader and commands are disposed before the connection goes back
-                            // through ReleaseSqlDataReader.
+                            // The reader and commands are disposed; the connection stays the
+                            // helper's.
                             _DataReader?.Close();
                             _DataReader?.Dispose();
                             _SelectCommand?.Dispose();
                             _UpdateCommand?.Dispose();
-                            SQLiteDbHelper.ReleaseSqlDataReader(_Conn, _Time);
                         }
                         // Increment is interlocked because several batches count at once.
                         // ProgressChanged is called from worker threads, not from the caller's
                         // thread.
                         System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                        aComm.ProgressChanged(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 // Work is all-or-nothing. One failed item or a cancellation rolls back every
@@ -147,7 +145,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _Ex)
             {
                 _DBHelper.Rollback();
-                Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return false;
             }
             finally
@@ -178,7 +176,7 @@ namespace Editor.BLL.EditorDB
                 }
                 // Besides the chosen column, the update rewrites Tag, the column named by the
                 // string table entry and LastUpdateTime.
-                List<string> _UpdateColumns = new List<string>() { aColumn, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, StringTable.StringTable.U31vgAkuxF(19160), Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_LastUpdateTime };
+                List<string> _UpdateColumns = new List<string>() { aColumn, Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, StringTable.StringTable.GetString(19160), Editor.Domain.EditorDB.JW_MobileShortSublinks.LastUpdateTime };
                 // This is one timestamp for the whole batch, as in EditPause.
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -200,27 +198,26 @@ namespace Editor.BLL.EditorDB
                         {
                             // The model is loaded through the transaction helper, so the values
                             // bound below for the other update columns come from the stored row.
-                            Editor.Domain.EditorDB.MMobileShortSublinks _Data = _DBHelper.GetModelByUUID<Editor.Domain.EditorDB.MMobileShortSublinks>(_UUID);
-                            _Conn = SQLiteDbHelper.GetOpenedSqliteConnection(_DBKey, ref _Time);
-                            _Command  = MobileShortSublinksDal.GetUpdateCommand(_Conn, _Data.UUID, _UpdateColumns);
+                            Editor.Domain.EditorDB.MMobileShortSublinks _Data = GetByIndex(_DBHelper.Conn, _UUID);
+                            _Conn = _DBHelper.Conn;
+                            _Command  = MobileShortSublinksDal.GetUpdateCommand(_Conn, _Data.UUID, _UpdateColumns.ToArray());
                             // The target column's parameter is set straight from aData, not from
                             // the model.
                             MobileShortSublinksDal.SetParameter(_Command, aColumn, aData);
-                            MobileShortSublinksDal.SetParameter(_Command, _Data, _UpdateColumns);
+                            MobileShortSublinksDal.SetParameter(_Command, _Data, _UpdateColumns.ToArray());
                             MobileShortSublinksDal.ExecuteNonQuery(_Command);
                         }
                         catch (Exception _Ex)
                         {
                             _TaskResult = false;
-                            Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                         }
                         finally
                         {
                             _Command?.Dispose();
-                            SQLiteDbHelper.ReleaseSqlDataReader(_Conn, _Time);
                         }
                         System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                        aComm.ProgressChanged(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 // As in EditPause, any failure or cancellation discards every row changed in this
@@ -237,7 +234,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _Ex)
             {
                 _DBHelper.Rollback();
-                Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return false;
             }
             finally
@@ -271,10 +268,10 @@ namespace Editor.BLL.EditorDB
                 }
                 Editor.Domain.SQL.Model.SqlColumn[] _ParentSelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                 {
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_Group.Field_UUID, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_Group.Field_TotalChildCount, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_Group.Field_IndexWeight, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_Group.Field_ChildCount, TableName = Editor.Domain.EditorDB.JW_Group.TableName }
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_Group.UUID, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_Group.ID, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_Group.PlanUUID, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_Group.PlanID, TableName = Editor.Domain.EditorDB.JW_Group.TableName }
                 };
                 // Progress here counts parent groups, not the records added under them.
                 int _TaskTotalCount = aParents.Count;
@@ -310,25 +307,25 @@ namespace Editor.BLL.EditorDB
                                     // id from the open transaction, which is released only if it
                                     // commits.
                                     _Sub.UUID = 0;
-                                    if (_Sub.IsGenerateUUIDWhenNew) _Sub.UUID = _DBHelper.GetNextUuidNotCommit();
-                                    ValidateEntityProperty(_Sub);
+                                    if (_Sub.IsGenerateUUIDWhenNew) _Sub.UUID = GuidFactory.GetGuid(aKey);
+                                    ValidateEntityProperty(aKey, _Sub);
                                     // Top-level items are stored with GroupUUID 0. The grid entry
                                     // is added with -1 as its last argument.
                                     _Sub.GroupUUID = 0;
-                                    _GridAgent.Add(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, _Sub.UUID, _Sub.PackageUUID, _Sub.GroupUUID, -1);//添加状态
-                                    _TreeStatus.Add(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, 0, true);
+                                    _GridAgent.Add(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, _Sub.GroupUUID, _Sub.UUID);//添加状态
+                                    _TreeStatus.Add(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, 0);
                                 }
                             }
                             else
                             {
-                                _Conn = SQLiteDbHelper.GetOpenedSqliteConnection(_DBKey, ref _Time);
-                                _ParentCommand = _DalIGroup.GetSelectCommand(_Conn, _DalIGroup.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_Group.Field_UUID, _Uuid), null, null, _ParentSelectColumns);
-                                _Command = _DalIGroup.GetUpdateCommand(_Conn, 0L, Editor.Domain.EditorDB.JW_Group.Field_ChildCount, Editor.Domain.EditorDB.JW_Group.Field_IndexWeight, Editor.Domain.EditorDB.JW_Group.Field_TotalChildCount);
+                                _Conn = _DBHelper.Conn;
+                                _ParentCommand = _DalIGroup.GetSelectCommand(_Conn, new List<SqlWhere> { _DalIGroup.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_Group.UUID, _Uuid) }, null, null, _ParentSelectColumns);
+                                _Command = MobileShortSublinksDal.GetInsertCommand(_Conn);
                                 // For a real group, CommonAddEdit reads the group with
                                 // _ParentCommand and writes it back through _Command, which covers
                                 // child count, index weight and total child count. A null result
                                 // counts as failure and ends this batch.
-                                _Parent = CommonAddEdit<Editor.Domain.EditorDB.MGroup>(_ParentCommand, _Command, _Uuid, ref _Data, null);
+                                _Parent = CommonAddEdit<Editor.Domain.EditorDB.MGroup>(_ParentCommand, _Command, _Uuid, ref _Data, aKey, _ParentSelectColumns, _GridAgent, _TreeStatus);
                                 if (_Parent == null)
                                 {
                                     _TaskResult = false;
@@ -339,16 +336,15 @@ namespace Editor.BLL.EditorDB
                         catch (Exception _Ex)
                         {
                             _TaskResult = false;
-                            Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                         }
                         finally
                         {
                             _Command?.Dispose();
                             _ParentCommand?.Dispose();
-                            SQLiteDbHelper.ReleaseSqlDataReader(_Conn, _Time);
                         }
                         System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                        aComm.ProgressChanged(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                     
                 });
@@ -367,7 +363,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _Ex)
             {
                 _DBHelper.Rollback();
-                Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return false;
             }
             finally
@@ -398,9 +394,9 @@ namespace Editor.BLL.EditorDB
                 }
                 Editor.Domain.SQL.Model.SqlColumn[] _SelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                 {
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_PackageUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.GroupUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
                 };
                 // Restore collects affected groups so that only those are re-checked for
                 // duplicates.
@@ -425,8 +421,8 @@ namespace Editor.BLL.EditorDB
                         DbDataReader _DataReader = null;
                         try
                         {
-                            _Conn = SQLiteDbHelper.GetOpenedSqliteConnection(_DBKey, ref _Time);
-                            _SelectCommand = MobileShortSublinksDal.GetSelectCommand(_Conn, new List<SqlWhere> { MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _UUID) }, null, null, _SelectColumns);
+                            _Conn = _DBHelper.Conn;
+                            _SelectCommand = MobileShortSublinksDal.GetSelectCommand(_Conn, new List<SqlWhere> { MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _UUID) }, null, null, _SelectColumns);
                             _RestoreCommand = MobileShortSublinksDal.GetRestoreCommand(_Conn, _UUID);
                             _DeleteCommand = MobileShortSublinksDal.GetDeleteCommand(_Conn, _UUID);
                             _DataReader = MobileShortSublinksDal.ExecuteReader(_SelectCommand);
@@ -438,15 +434,15 @@ namespace Editor.BLL.EditorDB
                                 // nothing to go back to. Restoring it removes the row outright and
                                 // drops it from the grid index. Any other tag runs the restore
                                 // command instead.
-                                if (_Data.Tag == Editor.Domain.CommEnum.ETagType.NEW)
+                                if (_Data.Tag == Editor.Domain.CommEnum.ETagType.Add)
                                 {
                                     _GridAgent.Delete(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, _Data.UUID);
-                                    MobileShortSublinksDal.SetParameter(_DeleteCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _Data.UUID);
+                                    MobileShortSublinksDal.SetParameter(_DeleteCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _Data.UUID);
                                     MobileShortSublinksDal.ExecuteNonQuery(_DeleteCommand);
                                 }
                                 else
                                 {
-                                    MobileShortSublinksDal.SetParameter(_RestoreCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _Data.UUID);
+                                    MobileShortSublinksDal.SetParameter(_RestoreCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _Data.UUID);
                                     MobileShortSublinksDal.ExecuteNonQuery(_RestoreCommand);
                                 }
                                 // The dictionary serves as a concurrent set of the groups touched.
@@ -459,7 +455,7 @@ namespace Editor.BLL.EditorDB
                         catch (Exception _Ex)
                         {
                             _TaskResult = false;
-                            Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                         }
                         finally
                         {
@@ -468,10 +464,9 @@ namespace Editor.BLL.EditorDB
                             _SelectCommand?.Dispose();
                             _RestoreCommand?.Dispose();
                             _DeleteCommand?.Dispose();
-                            SQLiteDbHelper.ReleaseSqlDataReader(_Conn, _Time);
                         }
                         System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                        aComm.ProgressChanged(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 // The duplicate re-check runs before the result is tested. It uses the
@@ -499,7 +494,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _Ex)
             {
                 _DBHelper.Rollback();
-                Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return false;
             }
             finally
@@ -530,15 +525,15 @@ namespace Editor.BLL.EditorDB
                 }
                 Editor.Domain.SQL.Model.SqlColumn[] _SelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                 {
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_PackageUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.GroupUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
                 };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
                 // It selects every row whose PackageUUID equals aUUID, so all children of that
                 // package are restored together.
-                SqlWhere _Where = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_PackageUUID, aUUID);
+                SqlWhere _Where = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.GroupUUID, aUUID);
                 _Wheres.Add(_Where);
                 DbCommand _SelectCommand = MobileShortSublinksDal.GetSelectCommand(aConn, _Wheres, null, null, _SelectColumns);
                 // The commands are built with UUID 0 and re-pointed at each row through the UUID
@@ -560,15 +555,15 @@ namespace Editor.BLL.EditorDB
                             Editor.Domain.EditorDB.MMobileShortSublinks _Data = new Editor.Domain.EditorDB.MMobileShortSublinks();
                             ReaderToModel(_DataReader, _Data, _SelectColumns);
                             // NEW rows are removed and all others are restored, as in Restore.
-                            if (_Data.Tag == Editor.Domain.CommEnum.ETagType.NEW)
+                            if (_Data.Tag == Editor.Domain.CommEnum.ETagType.Add)
                             {
                                 aGridAgent.Delete(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, _Data.UUID);
-                                MobileShortSublinksDal.SetParameter(_DeleteCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _Data.UUID);
+                                MobileShortSublinksDal.SetParameter(_DeleteCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _Data.UUID);
                                 MobileShortSublinksDal.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                MobileShortSublinksDal.SetParameter(_RestoreCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _Data.UUID);
+                                MobileShortSublinksDal.SetParameter(_RestoreCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _Data.UUID);
                                 MobileShortSublinksDal.ExecuteNonQuery(_RestoreCommand);
                             }
                             _ParentDic[_Data.GroupUUID] = _Data.GroupUUID;
@@ -586,7 +581,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _Ex)
             {
-                Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return false;
             }
         }
@@ -613,13 +608,13 @@ namespace Editor.BLL.EditorDB
                 }
                 Editor.Domain.SQL.Model.SqlColumn[] _SelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                 {
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_PackageUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.GroupUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
                 };
                 // A soft delete touches only Tag and LastUpdateTime, so the rest of the row is
                 // kept for a later restore.
-                string[] _UpdateColumns = new string[] { Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_LastUpdateTime  }; //删除的修改字段
+                string[] _UpdateColumns = new string[] { Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, Editor.Domain.EditorDB.JW_MobileShortSublinks.LastUpdateTime  }; //删除的修改字段
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
                 bool _TaskResult = true;
@@ -641,8 +636,8 @@ namespace Editor.BLL.EditorDB
                         DbDataReader _DataReader = null;
                         try
                         {
-                            _Conn = SQLiteDbHelper.GetOpenedSqliteConnection(_DBKey, ref _Time);
-                            _SelectCommand = MobileShortSublinksDal.GetSelectCommand(_Conn, new List<SqlWhere> { MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _UUID) }, null, null, _SelectColumns);
+                            _Conn = _DBHelper.Conn;
+                            _SelectCommand = MobileShortSublinksDal.GetSelectCommand(_Conn, new List<SqlWhere> { MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _UUID) }, null, null, _SelectColumns);
                             _UpdateCommand = MobileShortSublinksDal.GetUpdateCommand(_Conn, _UUID, _UpdateColumns);
                             _DeleteCommand = MobileShortSublinksDal.GetDeleteCommand(_Conn, _UUID);
                             _DataReader = (DbDataReader)MobileShortSublinksDal.ExecuteReader(_SelectCommand);
@@ -655,14 +650,14 @@ namespace Editor.BLL.EditorDB
                                         break;
                                     }
                                     Editor.Domain.EditorDB.MMobileShortSublinks _Data = new Editor.Domain.EditorDB.MMobileShortSublinks();
-                                    MobileShortSublinksDal.DataReader2Model(_DataReader, _Data, _SelectColumns);
+                                    ReaderToModel(_DataReader, _Data, _SelectColumns);
                                     // A NEW row is removed physically and from the grid index. Any
                                     // other row is only tagged DEL with a fresh LastUpdateTime,
                                     // which is what lets Restore bring it back later.
-                                    if (_Data.Tag == Editor.Domain.CommEnum.ETagType.NEW)
+                                    if (_Data.Tag == Editor.Domain.CommEnum.ETagType.Add)
                                     {
                                         _GridAgent.Delete(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, _Data.UUID);
-                                        MobileShortSublinksDal.SetParameter(_DeleteCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _Data.UUID);
+                                        MobileShortSublinksDal.SetParameter(_DeleteCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _Data.UUID);
                                         MobileShortSublinksDal.ExecuteNonQuery(_DeleteCommand);
                                     }
                                     else
@@ -670,9 +665,9 @@ namespace Editor.BLL.EditorDB
                                         // Each soft-deleted row takes its own DateTime.Now. Unlike
                                         // EditPause, rows deleted in one call can therefore carry
                                         // slightly different times.
-                                        _Data.Tag = Editor.Domain.CommEnum.ETagType.DEL;
+                                        _Data.Tag = Editor.Domain.CommEnum.ETagType.Delete;
                                         _Data.LastUpdateTime = DateTime.Now;
-                                        MobileShortSublinksDal.SetParameter(_UpdateCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _Data.UUID);
+                                        MobileShortSublinksDal.SetParameter(_UpdateCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _Data.UUID);
                                         MobileShortSublinksDal.SetParameter(_UpdateCommand, _Data, _UpdateColumns);
                                         MobileShortSublinksDal.ExecuteNonQuery(_UpdateCommand);
                                     }
@@ -686,7 +681,7 @@ namespace Editor.BLL.EditorDB
                         catch (Exception _Ex)
                         {
                             _TaskResult = false;
-                            Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                         }
                         finally
                         {
@@ -694,10 +689,9 @@ namespace Editor.BLL.EditorDB
                             _DataReader?.Dispose();
                             _UpdateCommand?.Dispose();
                             _DeleteCommand?.Dispose();
-                            SQLiteDbHelper.ReleaseSqlDataReader(_Conn, _Time);
                         }
                         System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                        aComm.ProgressChanged(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 // The duplicate re-check runs inside the transaction, before the result is tested,
@@ -719,7 +713,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _Ex)
             {
                 _DBHelper.Rollback();
-                Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return false;
             }
             finally
@@ -750,16 +744,16 @@ namespace Editor.BLL.EditorDB
                 }
                 Editor.Domain.SQL.Model.SqlColumn[] _SelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                 {
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_PackageUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.GroupUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
                 };
-                string[] _UpdateColumns = new string[] { Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_LastUpdateTime  }; //删除的修改字段
+                string[] _UpdateColumns = new string[] { Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, Editor.Domain.EditorDB.JW_MobileShortSublinks.LastUpdateTime  }; //删除的修改字段
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
                 // It selects all rows belonging to package aUUID, which are then removed or
                 // soft-deleted as a group.
-                SqlWhere _Where = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_PackageUUID, aUUID);
+                SqlWhere _Where = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.GroupUUID, aUUID);
                 _Wheres.Add(_Where);
                 DbCommand _SelectCommand = MobileShortSublinksDal.GetSelectCommand(aConn, _Wheres, null, null, _SelectColumns);
                 // The commands are built with UUID 0 and bound to each row's UUID inside the loop.
@@ -779,17 +773,17 @@ namespace Editor.BLL.EditorDB
                             ReaderToModel(_DataReader, _Data, _SelectColumns);
                             // NEW rows are removed physically and from the grid. Others are tagged
                             // DEL with the current time.
-                            if (_Data.Tag == Editor.Domain.CommEnum.ETagType.NEW)
+                            if (_Data.Tag == Editor.Domain.CommEnum.ETagType.Add)
                             {
                                 aGridAgent.Delete(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, _Data.UUID);
-                                MobileShortSublinksDal.SetParameter(_DeleteCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _Data.UUID);
+                                MobileShortSublinksDal.SetParameter(_DeleteCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _Data.UUID);
                                 MobileShortSublinksDal.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                _Data.Tag = Editor.Domain.CommEnum.ETagType.DEL;
+                                _Data.Tag = Editor.Domain.CommEnum.ETagType.Delete;
                                 _Data.LastUpdateTime = DateTime.Now;
-                                MobileShortSublinksDal.SetParameter(_UpdateCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, _Data.UUID);
+                                MobileShortSublinksDal.SetParameter(_UpdateCommand, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _Data.UUID);
                                 MobileShortSublinksDal.SetParameter(_UpdateCommand, _Data, _UpdateColumns);
                                 MobileShortSublinksDal.ExecuteNonQuery(_UpdateCommand);
                             }
@@ -814,7 +808,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _Ex)
             {
-                Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return false;
             }
         }
@@ -843,15 +837,13 @@ namespace Editor.BLL.EditorDB
                 // UUID and tag.
                 Editor.Domain.SQL.Model.SqlColumn[] _SelectColumns = new Editor.Domain.SQL.Model.SqlColumn[]
                 {
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_GroupUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_IndexWeight, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_PackageUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_PackageWeight, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
-                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.GroupUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.GroupUUID, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName },
+                    new Editor.Domain.SQL.Model.SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, TableName = Editor.Domain.EditorDB.JW_MobileShortSublinks.TableName }
                 };
                 // Only Tag and LastUpdateTime are listed for update here.
-                string[] _UpdateColumns = new string[] { Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_Tag, Editor.Domain.EditorDB.JW_MobileShortSublinks.Field_LastUpdateTime  };
+                string[] _UpdateColumns = new string[] { Editor.Domain.EditorDB.JW_MobileShortSublinks.Tag, Editor.Domain.EditorDB.JW_MobileShortSublinks.LastUpdateTime  };
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
                 bool _TaskResult = true;
@@ -874,7 +866,7 @@ namespace Editor.BLL.EditorDB
                         }
                         // Progress advances only for UUIDs the overload handled successfully.
                         System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                        aComm.ProgressChanged(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 // One failed UUID rolls back the re-add of every other UUID in the call.
@@ -892,7 +884,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _Ex)
             {
                 _DBHelper.Rollback();
-                Editor.Domain.Log.Editor.GetInstance().Print.Error(_Ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Ex);
                 return false;
             }
             finally

@@ -94,6 +94,16 @@ namespace Editor.Domain.EditorDB
         public void SetViewValue()
         {
         }
+
+        /// <summary>
+        /// 不在单元下新增（单元 UUID 为 0）时一并登记的各行（不入库）
+        /// </summary>
+        public List<MMobileShortSublinks> NeeValidationList { get; set; } = new List<MMobileShortSublinks>();
+
+        /// <summary>
+        /// 不在单元下新增时是否给此行取新的 UUID（不入库）
+        /// </summary>
+        public bool IsGenerateUUIDWhenNew { get; set; }
         #endregion
 
         #region 读库赋值
