@@ -132,6 +132,20 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void MobileWordEdits_InsertIntoAndClearTheChosenColumnsAndTagDownloadedRowsModified()
+        {
+            InsertMobile(43, ETagType.Default);
+            InsertMobile(44, ETagType.Add);
+
+            Assert.True(BMobileShortSublinks.WordInsert(new TaskCommand(), this._Key, new List<long>() { 43, 44 }, new WordInsertEditModel() { Coloums = new List<string>() { JW_MobileShortSublinks.Text1 }, InsertString = "x", Post = EWordInsertPost.End }).Result);
+            Assert.Equal(new object[] { (long)ETagType.Update, "oldx" }, new[] { Row(JW_MobileShortSublinks.TableName, 43)[0], Row(JW_MobileShortSublinks.TableName, 43)[2] });
+            Assert.Equal(new object[] { (long)ETagType.Add, "oldx" }, new[] { Row(JW_MobileShortSublinks.TableName, 44)[0], Row(JW_MobileShortSublinks.TableName, 44)[2] });
+
+            Assert.True(BMobileShortSublinks.WordDelete(new TaskCommand(), this._Key, new List<long>() { 43 }, new WordDeleteEditModel() { Coloums = new List<string>() { JW_MobileShortSublinks.Text1 } }).Result);
+            Assert.Equal("", Row(JW_MobileShortSublinks.TableName, 43)[2]);
+        }
+
+        [Fact]
         public void MobileDeleteAndRestore_RemoveNewRowsAndBringBackDownloadedOnes()
         {
             InsertMobile(41, ETagType.Default);

@@ -2,6 +2,7 @@ using Bootstrap2;
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
 using Editor.Domain.Common;
+using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using System;
@@ -42,13 +43,13 @@ namespace Editor.BLL.EditorDB
                 // Index, enable flag and update time are always written. ParentIndex is added when
                 // the duplicate check or the backup needs it. The chosen columns are then appended
                 // as given.
-                var _UpdateColumns = new List<string>() { "Cis_FileIndex", "Cis_Enable", "Cis_UpdateTime" };
+                var _UpdateColumns = new List<string>() { JW_MobileShortSublinks.UUID, JW_MobileShortSublinks.Tag, JW_MobileShortSublinks.LastUpdateTime };
                 #region 修改重复验证字段
 
                 var _NeedRepeat = NeedRepeat(aData.Coloums);
 
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add("Cis_ParentIndex");
+                    _UpdateColumns.Add(JW_MobileShortSublinks.GroupUUID);
 
                 #endregion
                 _UpdateColumns.AddRange(aData.Coloums);
@@ -76,7 +77,7 @@ namespace Editor.BLL.EditorDB
                         // pause clears.
                         if (aComm.IsPause) { while (aComm.IsPause) { System.Threading.Thread.Sleep(10); } }
 
-                        var _Model = DB.GetModelByKey<MMobileShortSublinks>(_DBHelper.Conn, item);
+                        var _Model = GetByIndex(_DBHelper.Conn, item);
 
                         // Only rows where at least one chosen column changed are written.
                         // Unchanged rows just count as progress.
@@ -85,56 +86,45 @@ namespace Editor.BLL.EditorDB
                         {
                             // Progress is advanced on every exit from a row, including failures,
                             // so it tracks rows handled rather than rows changed.
-                            aComm.PassCurrentCount = ++_TaskCurrentCount;
+                            aComm.ReportValue(++_TaskCurrentCount, _TaskTotalCount);
                             continue;
                         }
 
                         // Only edited rows register their parent for the duplicate check.
                         if (_NeedRepeat || aData.NeedBackup)
                         {
-                            if (!_ParentDic.ContainsKey(_Model.ParentIndex))
-                                _ParentDic.TryAdd(_Model.ParentIndex, 0);
+                            if (!_ParentDic.ContainsKey(_Model.GroupUUID))
+                                _ParentDic.TryAdd(_Model.GroupUUID, 0);
                         }
 
-                        _Model.Enable = 1;
+                        // 新增的行仍为新增，其余标为修改
+                        if (_Model.Tag != ETagType.Add)
+                            _Model.Tag = ETagType.Update;
+                        _Model.LastUpdateTime = _UpdateTime;
 
-                        var _UpdateResult = DB.UpOrderByIndex(_DBHelper.Conn, _Model, _UpdateColumns);
+                        var _UpdateResult = UpdateModel(_DBHelper.Conn, _Model, _UpdateColumns);
                         // An update that affects no row counts as failure, which stops the batch
                         // and leads to the rollback.
                         if (_UpdateResult <= 0)
                         {
                             _TaskResult = false;
-                            aComm.PassCurrentCount = ++_TaskCurrentCount;
+                            aComm.ReportValue(++_TaskCurrentCount, _TaskTotalCount);
                             continue;
                         }
 
                         if (aData.NeedBackup)
                         {
-                            // The backup receives the model after the edit and the shared batch
-                            // timestamp. A null result counts as failure.
-                            var _GridModel = _GridAgent.AddGridIndex(_DBHelper.Conn, _Model.GroupIndex, _Model.ParentIndex, _Model.FileIndex, _UpdateTime, _Model);
-                            if (_GridModel == null)
-                            {
-                                _TaskResult = false;
-                                aComm.PassCurrentCount = ++_TaskCurrentCount;
-                                continue;
-                            }
+                            // The edited row is registered with the grid under its group.
+                            _GridAgent.Add(EDataType.MobileShortSublinks, _Model.GroupUUID, _Model.UUID);
                         }
 
                         if (true)
                         {
-                            // Marks the row's FileIndex as an edited key file under its group. A
-                            // false result fails the batch.
-                            var _TreeStatusResult = _TreeStatus.AddModel(_DBHelper.Conn, _Model.GroupIndex, new List<long>() { _Model.FileIndex }, (int)TreeEditStatusType.KeyFile);
-                            if (!_TreeStatusResult)
-                            {
-                                _TaskResult = false;
-                                aComm.PassCurrentCount = ++_TaskCurrentCount;
-                                continue;
-                            }
+                            // Marks the row's group as having edited children.
+                            _TreeStatus.Add(EDataType.MobileShortSublinks, _Model.GroupUUID);
                         }
 
-                        aComm.PassCurrentCount = ++_TaskCurrentCount;
+                        aComm.ReportValue(++_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
 
@@ -459,13 +449,13 @@ namespace Editor.BLL.EditorDB
                     return _EditResult;
                 }
 
-                var _UpdateColumns = new List<string>() { "Cis_FileIndex", "Cis_Enable", "Cis_UpdateTime" };
+                var _UpdateColumns = new List<string>() { JW_MobileShortSublinks.UUID, JW_MobileShortSublinks.Tag, JW_MobileShortSublinks.LastUpdateTime };
                 #region 修改重复验证字段
 
                 var _NeedRepeat = NeedRepeat(aData.Coloums);
 
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add("Cis_ParentIndex");
+                    _UpdateColumns.Add(JW_MobileShortSublinks.GroupUUID);
 
                 #endregion
                 _UpdateColumns.AddRange(aData.Coloums);
@@ -486,59 +476,49 @@ namespace Editor.BLL.EditorDB
                         if (!_TaskResult || aComm.IsCancel) return;
                         if (aComm.IsPause) { while (aComm.IsPause) { System.Threading.Thread.Sleep(10); } }
 
-                        var _Model = DB.GetModelByKey<JW_MobileShortSublinks>(_DBHelper.Conn, item);
+                        var _Model = GetByIndex(_DBHelper.Conn, item);
 
                         // Clears the chosen columns of the row and returns whether anything
                         // changed. Unchanged rows are not written.
-                        var _IsEdit = WordDelete(_Model, aData);
+                        var _IsEdit = ApplyWordDeleteEdits(_Model, aData);
                         if (!_IsEdit)
                         {
-                            aComm.PassCurrentCount = ++_TaskCurrentCount;
+                            aComm.ReportValue(++_TaskCurrentCount, _TaskTotalCount);
                             continue;
                         }
 
                         if (_NeedRepeat || aData.NeedBackup)
                         {
-                            if (!_ParentDic.ContainsKey(_Model.ParentIndex))
-                                _ParentDic.TryAdd(_Model.ParentIndex, 0);
+                            if (!_ParentDic.ContainsKey(_Model.GroupUUID))
+                                _ParentDic.TryAdd(_Model.GroupUUID, 0);
                         }
 
-                        _Model.Enable = 1;
+                        // 新增的行仍为新增，其余标为修改
+                        if (_Model.Tag != ETagType.Add)
+                            _Model.Tag = ETagType.Update;
+                        _Model.LastUpdateTime = _UpdateTime;
 
                         // Zero affected rows counts as failure and leads to the rollback below.
-                        var _UpdateResult = DB.UpOrderByIndex(_DBHelper.Conn, _Model, _UpdateColumns);
+                        var _UpdateResult = UpdateModel(_DBHelper.Conn, _Model, _UpdateColumns);
                         if (_UpdateResult <= 0)
                         {
                             _TaskResult = false;
-                            aComm.PassCurrentCount = ++_TaskCurrentCount;
+                            aComm.ReportValue(++_TaskCurrentCount, _TaskTotalCount);
                             continue;
                         }
 
                         if (aData.NeedBackup)
                         {
-                            // The backup receives the edited model and the shared batch timestamp.
-                            // A null result fails the batch.
-                            var _GridModel = _GridAgent.AddGridIndex(_DBHelper.Conn, _Model.GroupIndex, _Model.ParentIndex, _Model.FileIndex, _UpdateTime, _Model);
-                            if (_GridModel == null)
-                            {
-                                _TaskResult = false;
-                                aComm.PassCurrentCount = ++_TaskCurrentCount;
-                                continue;
-                            }
+                            // The edited row is registered with the grid under its group.
+                            _GridAgent.Add(EDataType.MobileShortSublinks, _Model.GroupUUID, _Model.UUID);
                         }
 
                         if (true)
                         {
-                            var _TreeStatusResult = _TreeStatus.AddModel(_DBHelper.Conn, _Model.GroupIndex, new List<long>() { _Model.FileIndex }, (int)TreeEditStatusType.KeyFile);
-                            if (!_TreeStatusResult)
-                            {
-                                _TaskResult = false;
-                                aComm.PassCurrentCount = ++_TaskCurrentCount;
-                                continue;
-                            }
+                            _TreeStatus.Add(EDataType.MobileShortSublinks, _Model.GroupUUID);
                         }
 
-                        aComm.PassCurrentCount = ++_TaskCurrentCount;
+                        aComm.ReportValue(++_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
 

@@ -94,5 +94,32 @@ namespace Editor.BLL.EditorDB
             aTreeStatus.Add(EDataType.MobileShortSublinks, _Old.GroupUUID);
             return _Done;
         }
+        /// <summary>
+        /// 按UUID改一行的所给各列，返回改到的行数
+        /// </summary>
+        private static int UpdateModel(DbConnection aConn, MMobileShortSublinks aModel, List<string> aColumns)
+        {
+            DbCommand _Comm = MobileShortSublinksDal.GetUpdateCommand(aConn, aModel.UUID, aColumns.ToArray());
+            MobileShortSublinksDal.SetParameter(_Comm, aModel, aColumns.ToArray());
+            return MobileShortSublinksDal.ExecuteNonQuery(_Comm);
+        }
+
+        /// <summary>
+        /// 清空所选的文字与地址列，返回是否有列改变（已空的列不算）
+        /// </summary>
+        private static bool ApplyWordDeleteEdits(MMobileShortSublinks aModel, WordDeleteEditModel aData)
+        {
+            bool _IsEdit = false;
+            foreach (string _Column in aData.Coloums)
+            {
+                System.Reflection.PropertyInfo _Property = typeof(MMobileShortSublinks).GetProperty(_Column);
+                if (_Property != null && _Property.PropertyType == typeof(string) && !string.IsNullOrEmpty((string)_Property.GetValue(aModel)))
+                {
+                    _Property.SetValue(aModel, string.Empty);
+                    _IsEdit = true;
+                }
+            }
+            return _IsEdit;
+        }
     }
 }

@@ -28,6 +28,11 @@ namespace Editor.Domain.Common
         public bool IsCancel { get; set; }
 
         /// <summary>
+        /// 是否已暂停（批量编辑在暂停时等待）
+        /// </summary>
+        public bool IsPause { get; set; }
+
+        /// <summary>
         /// 任务已结束
         /// </summary>
         public bool IsComplate { get; set; }
