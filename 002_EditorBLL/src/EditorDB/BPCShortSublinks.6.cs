@@ -48,9 +48,9 @@ namespace Editor.BLL.EditorDB
 
 
                 var _UpdateColumns = new List<string>()
-                    { StringTable.StringTable.U31vgAkuxF(19150),
-                          StringTable.StringTable.U31vgAkuxF(19160),
-                          StringTable.StringTable.U31vgAkuxF(27668) };
+                    { StringTable.StringTable.GetString(19150),
+                          StringTable.StringTable.GetString(19160),
+                          StringTable.StringTable.GetString(27668) };
 
                 if (aData.Coloums != null)
                 {
@@ -84,17 +84,17 @@ namespace Editor.BLL.EditorDB
                         // Each selected id gets its own update command over the same column list.
                         // The column list is the three fixed columns followed by any caller
                         // columns.
-                        var _UpdateCommand = KXQ1jemlEr.GetUpdateCommand(aconn.Conn, aSelectedid, _UpdateColumns.ToArray());
+                        var _UpdateCommand = dal.GetUpdateCommand(aconn.Conn, aSelectedid, _UpdateColumns.ToArray());
 
                         var dic = aData.ToDic();
                         // The tag and update-time values are written after ToDic, so they always
                         // replace whatever the edit model carries for those two columns. Every
                         // edited row is therefore marked Update with one shared timestamp.
-                        dic[StringTable.StringTable.U31vgAkuxF(19150)] = ETagType.Update;
-                        dic[StringTable.StringTable.U31vgAkuxF(27668)] = _UpdateTime;
+                        dic[StringTable.StringTable.GetString(19150)] = ETagType.Update;
+                        dic[StringTable.StringTable.GetString(27668)] = _UpdateTime;
 
-                        KXQ1jemlEr.SetParameter(_UpdateCommand, dic, _UpdateColumns.ToArray());
-                        KXQ1jemlEr.ExecuteNonQuery(_UpdateCommand);
+                        dal.SetParameter(_UpdateCommand, dic, _UpdateColumns.ToArray());
+                        dal.ExecuteNonQuery(_UpdateCommand);
                         
                         // The tree status records the group from the edit model, not the group
                         // each record currently belongs to.
@@ -102,7 +102,7 @@ namespace Editor.BLL.EditorDB
 
                         //任务进度
                         Interlocked.Increment(ref _TaskCurrentCount);
-                        TaskProgress.UpdateEditProgress(aComm.TaskUUID, _TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 
@@ -126,7 +126,7 @@ namespace Editor.BLL.EditorDB
             {
                 aconn.Rollback();
 
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
 
                 return _EditResult;
@@ -142,117 +142,6 @@ namespace Editor.BLL.EditorDB
         #endregion
 
         #region 父分组批量操作 快速删除数据
-
-        /// <summary>
-        /// 父分组批量操作，将关键词移出旧的分组
-        /// </summary>
-        /// <param name="aComm">任务对象</param>
-        /// <param name="aConn">数据库链接</param>
-        /// <param name="aKey">数据库密钥</param>
-        /// <param name="aGridAgent">数据分组处理</param>
-        /// <param name="aTreeStatus">树状结构状态</param>
-        /// <param name="aOldGroupUUID">选中分组Uuid</param>
-        /// <param name="aNewPlanUUID">选中计划Uuid</param>
-        /// <param name="aNewGroupUUID">选中分组Uuid</param>
-        /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool ParentDeleteReAdd(TaskCommand aComm, DbConnection aConn, DBKey aKey,
-             GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus,
-             long aOldGroupUUID, long aNewPlanUUID, long aNewGroupUUID)
-        {
-            //检查变量
-
-            try
-            {
-                if (aComm.IsCancel) { return false; }
-
-                var _SelectColumns = new List<SqlColumn>()
-                    { new SqlColumn(){ColumnName=StringTable.StringTable.U31vgAkuxF(12488), TableName=JW_PCShortSublinks.TableName},
-                      new SqlColumn(){ColumnName=StringTable.StringTable.U31vgAkuxF(19108), TableName=JW_PCShortSublinks.TableName},
-                      new SqlColumn(){ColumnName=StringTable.StringTable.U31vgAkuxF(19150), TableName=JW_PCShortSublinks.TableName}};
-                var _UpdateColumns = new List<string>()
-                    { StringTable.StringTable.U31vgAkuxF(19150), StringTable.StringTable.U31vgAkuxF(27668) };
-
-                var _ParentDic = new ConcurrentDictionary<long, long>();
-
-                var _DBWheres = new List<SqlWhere>() {
-                  KXQ1jemlEr.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.Empty,StringTable.StringTable.U31vgAkuxF(19108),aOldGroupUUID) };
-
-                var _SelectCommand = KXQ1jemlEr.GetSelectCommand(aConn, _DBWheres, null, null, _SelectColumns.ToArray());
-                // The update and delete commands are built once with a placeholder id of 0. The
-                // real id is bound per row through SetParameter before each run.
-                var _DeleteCommand = KXQ1jemlEr.GetUpdateCommand(aConn, 0, _UpdateColumns.ToArray());
-                var _DeleteByUUidCommand = KXQ1jemlEr.GetDeleteCommand(aConn, 0);
-                
-                using (DbDataReader _Reader = KXQ1jemlEr.ExecuteReader(_SelectCommand))
-                {
-                    while (_Reader != null && _Reader.Read())
-                    {
-                        // On cancel this method returns false without rolling back. The caller
-                        // owns the connection and the transaction and must undo the work itself.
-                        if (aComm.IsCancel) { return false; }
-
-                        var _Model = new MPCShortSublinks();
-                        ReaderToModel(_Reader, _Model, _SelectColumns.ToArray());
-
-                        //占坑
-                        var _NewUUidId = GuidFactory.GetGuid(aKey);
-
-                        var _CopyCommand = KXQ1jemlEr.GetDeleteReAddCommand(aConn, _Model.UUID, aNewPlanUUID, 0,
-                                aNewGroupUUID, 0, _NewUUidId);
-
-                        KXQ1jemlEr.ExecuteNonQuery(_CopyCommand);
-
-                        //添加分组索引
-                        aGridAgent.Add(EDataType.PCShortSublinks, aNewGroupUUID, _NewUUidId);
-
-                        // A record tagged Added exists only locally, so it is removed outright
-                        // together with its grid index entry. Any other record is kept and tagged
-                        // QuickDeled, so the deletion can still be carried out later.
-                        if (_Model.Tag == ETagType.Added)
-                        {
-                            //如果本身就是新加的直接删除（那么索引也无所谓）       
-
-                            aGridAgent.Delete(EDataType.PCShortSublinks, _Model.UUID);
-                           
-                            KXQ1jemlEr.SetParameter(_DeleteByUUidCommand, StringTable.StringTable.U31vgAkuxF(12488), _Model.UUID);
-                            KXQ1jemlEr.ExecuteNonQuery(_DeleteByUUidCommand);
-                        }
-                        else
-                        {
-                            //删除已有的设置为快速删除  
-                            _Model.Tag = ETagType.QuickDeled;
-                            _Model.LastUpdateTime = DateTime.Now;
-
-                            KXQ1jemlEr.SetParameter(_DeleteCommand, StringTable.StringTable.U31vgAkuxF(12488), _Model.UUID);
-                            KXQ1jemlEr.SetParameter(_DeleteCommand, _Model, _UpdateColumns.ToArray());
-                            KXQ1jemlEr.ExecuteNonQuery(_DeleteCommand);
-
-                        }
-
-                        // The dictionary is used as a set of the source group ids whose records
-                        // changed. Repeated records of one group write the same key, so each group
-                        // is checked for duplicates only once.
-                        _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
-
-                        //添加已经改变的在线分组（树状结构）
-                        aTreeStatus.Add(EDataType.PCShortSublinks, _Model.GroupUUID);
-
-                    }
-                }
-
-                //执行重复检查，因为批量操作，将葶执行结构的前外逻辑移除
-                if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
-                    RepeatValid(aConn, _ParentDic.Keys.ToList());
-
-                return true;
-            }
-            catch (Exception ex)
-            {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
-                return false;
-            }
-        }
 
         #endregion
 
@@ -282,7 +171,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {              
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -323,7 +212,7 @@ namespace Editor.BLL.EditorDB
                     }
                     // The target group is loaded once per target. Its plan and group ids are then
                     // stamped on every copy made into it.
-                    MBGroup _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, guuid, new SqlColumn[0]);
+                    MGroup _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, guuid, new SqlColumn[0]);
                     // The source ids are split again for each target group, so every group
                     // receives a full copy of the selection.
                     var _Tasks = TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount);
@@ -334,19 +223,19 @@ namespace Editor.BLL.EditorDB
                             return;
                         }
                         var _SelectColumns = new SqlColumn[] { new SqlColumn {
-                            ColumnName = StringTable.StringTable.U31vgAkuxF(12488),
+                            ColumnName = StringTable.StringTable.GetString(12488),
                             TableName = JW_PCShortSublinks.TableName } };
                         var list = new List<SqlWhere>();
                         foreach (var local in source)
                         {
                             // The ids of one chunk are joined with OR in a single group, so one
                             // select per chunk fetches all of that chunk's rows.
-                            list.Add(KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.Or, StringTable.StringTable.U31vgAkuxF(12488), local));
+                            list.Add(dal.GetWhereEqual(ESqlConnectionSign.OR, StringTable.StringTable.GetString(12488), local));
                         }
                         var list2 = new List<SqlGroup>();
                         list2.Add(new SqlGroup { DBWheres = list });
-                        DbCommand sc = KXQ1jemlEr.GetSelectCommand(_DBHelper.Conn, null, null, list2, _SelectColumns);
-                        using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(sc))
+                        DbCommand sc = dal.GetSelectCommand(_DBHelper.Conn, null, null, list2, _SelectColumns);
+                        using (DbDataReader reader = dal.ExecuteReader(sc))
                         {
                             // The loop also stops as soon as another chunk has set the shared
                             // result flag to false.
@@ -364,13 +253,13 @@ namespace Editor.BLL.EditorDB
                                     var aModel = new MPCShortSublinks();
                                     ReaderToModel(reader, aModel, _SelectColumns);
                                     var guid = GuidFactory.GetGuid(aKey);
-                                    var aFast = KXQ1jemlEr.GetCopyCommand(_DBHelper.Conn, aModel.UUID, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, guid);
-                                    KXQ1jemlEr.ExecuteNonQuery(aFast);
+                                    var aFast = dal.GetCopyCommand(_DBHelper.Conn, aModel.UUID, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, guid);
+                                    dal.ExecuteNonQuery(aFast);
                                     _GridAgent.Add(EDataType.PCShortSublinks, _ParentGroup.UUID, guid);
                                     _TreeStatus.Add(EDataType.PCShortSublinks, _ParentGroup.UUID);
                                     _ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
                                     Interlocked.Increment(ref _TaskCurrentCount);
-                                    TaskProgress.UpdateEditProgress(aComm.TaskUUID, _TaskTotalCount, _TaskCurrentCount);
+                                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                                 }
                             }
                         }
@@ -399,7 +288,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception exception)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
             finally
@@ -433,19 +322,19 @@ namespace Editor.BLL.EditorDB
                 // source row be either deleted or flagged, and let its old group be marked as
                 // changed.
                 var _SelectColumns = new SqlColumn[]{ new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(12488), 
+                    ColumnName = StringTable.StringTable.GetString(12488), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(19130), 
+                    ColumnName = StringTable.StringTable.GetString(19130), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(21660), 
+                    ColumnName = StringTable.StringTable.GetString(21660), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(19108), 
+                    ColumnName = StringTable.StringTable.GetString(19108), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(21676), 
+                    ColumnName = StringTable.StringTable.GetString(21676), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(19150), 
+                    ColumnName = StringTable.StringTable.GetString(19150), 
                     TableName = JW_PCShortSublinks.TableName } };
-                var _UpdateColumns = new string[] { StringTable.StringTable.U31vgAkuxF(19150), StringTable.StringTable.U31vgAkuxF(27668) };
+                var _UpdateColumns = new string[] { StringTable.StringTable.GetString(19150), StringTable.StringTable.GetString(27668) };
                 var _ParentDic = new ConcurrentDictionary<long, long>();
                 // The total counts one step per source id per target group. When a cut runs into
                 // several groups, the same source row is read again for each group.
@@ -458,7 +347,7 @@ namespace Editor.BLL.EditorDB
                     {
                         break;
                     }
-                    MBGroup _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, guuid, new SqlColumn[0]);
+                    MGroup _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, guuid, new SqlColumn[0]);
                     var _Tasks = TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount);
                     Parallel.ForEach(_Tasks, source =>
                     {
@@ -469,16 +358,16 @@ namespace Editor.BLL.EditorDB
                         var list = new List<SqlWhere>();
                         foreach (var local in source)
                         {
-                            list.Add(KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.Or, StringTable.StringTable.U31vgAkuxF(12488), local));
+                            list.Add(dal.GetWhereEqual(ESqlConnectionSign.OR, StringTable.StringTable.GetString(12488), local));
                         }
                         var list2 = new List<SqlGroup>();
                         list2.Add(new SqlGroup { DBWheres = list });
-                        DbCommand sc = KXQ1jemlEr.GetSelectCommand(_DBHelper.Conn, null, null, list2, _SelectColumns);
+                        DbCommand sc = dal.GetSelectCommand(_DBHelper.Conn, null, null, list2, _SelectColumns);
                         // The update and delete commands are built per chunk with placeholder id 0
                         // and rebound for each row.
-                        DbCommand uc = KXQ1jemlEr.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
-                        DbCommand dc = KXQ1jemlEr.GetDeleteCommand(_DBHelper.Conn, 0L);
-                        using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(sc))
+                        DbCommand uc = dal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                        DbCommand dc = dal.GetDeleteCommand(_DBHelper.Conn, 0L);
+                        using (DbDataReader reader = dal.ExecuteReader(sc))
                         {
                             while (reader != null && _TaskResult && reader.Read())
                             {
@@ -491,34 +380,34 @@ namespace Editor.BLL.EditorDB
                                     var aModel = new MPCShortSublinks();
                                     ReaderToModel(reader, aModel, _SelectColumns);
                                     var guid = GuidFactory.GetGuid(aKey);
-                                    var aFast = KXQ1jemlEr.GetCopyCommand(_DBHelper.Conn, aModel.UUID, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, guid);
-                                    KXQ1jemlEr.ExecuteNonQuery(aFast);
+                                    var aFast = dal.GetCopyCommand(_DBHelper.Conn, aModel.UUID, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, guid);
+                                    dal.ExecuteNonQuery(aFast);
                                     _GridAgent.Add(EDataType.PCShortSublinks, _ParentGroup.UUID, guid);
                                     _TreeStatus.Add(EDataType.PCShortSublinks, _ParentGroup.UUID);
                                     _ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
                                     // The cut follows the same rule as ParentDeleteReAdd. Locally
                                     // added sources are deleted; other sources are flagged
                                     // QuickDeled.
-                                    if (aModel.Tag == ETagType.Added)
+                                    if (aModel.Tag == ETagType.Add)
                                     {
                                         _GridAgent.Delete(EDataType.PCShortSublinks, aModel.UUID);
-                                        KXQ1jemlEr.SetParameter(dc, StringTable.StringTable.U31vgAkuxF(12488), aModel.UUID);
-                                        KXQ1jemlEr.ExecuteNonQuery(dc);
+                                        dal.SetParameter(dc, StringTable.StringTable.GetString(12488), aModel.UUID);
+                                        dal.ExecuteNonQuery(dc);
                                     }
                                     else
                                     {
-                                        aModel.Tag = ETagType.QuickDeled;
+                                        aModel.Tag = ETagType.Delete;
                                         aModel.LastUpdateTime = DateTime.Now;
-                                        KXQ1jemlEr.SetParameter(uc, StringTable.StringTable.U31vgAkuxF(12488), aModel.UUID);
-                                        KXQ1jemlEr.SetParameter(uc, aModel, _UpdateColumns);
-                                        KXQ1jemlEr.ExecuteNonQuery(uc);
+                                        dal.SetParameter(uc, StringTable.StringTable.GetString(12488), aModel.UUID);
+                                        dal.SetParameter(uc, aModel, _UpdateColumns);
+                                        dal.ExecuteNonQuery(uc);
                                     }
                                     // Both the target group and the source group are marked
                                     // changed and checked for duplicates, since a cut alters both.
                                     _TreeStatus.Add(EDataType.PCShortSublinks, aModel.GroupUUID);
                                     _ParentDic[aModel.GroupUUID] = aModel.GroupUUID;
                                     Interlocked.Increment(ref _TaskCurrentCount);
-                                    TaskProgress.UpdateEditProgress(aComm.TaskUUID, _TaskTotalCount, _TaskCurrentCount);
+                                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                                 }
                             }
                         }
@@ -541,53 +430,12 @@ namespace Editor.BLL.EditorDB
             catch (Exception exception)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
             finally
             {
                 _DBHelper.ReleaseWriter();
-            }
-        }
-
-        /// <summary>
-        /// 快速粘贴
-        /// </summary>
-        /// <param name="aComm"></param>
-        /// <param name="aConn"></param>
-        /// <param name="aKey"></param>
-        /// <param name="aGridAgent"></param>
-        /// <param name="aTreeStatus"></param>
-        /// <param name="aEditType"></param>
-        /// <param name="aOldGroupUUID"></param>
-        /// <param name="aNewGroupUUID"></param>
-        /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool ParentPaste(TaskCommand aComm, DbConnection aConn, DBKey aKey,
-            GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus,
-            CopyCutPasteType aEditType, long aOldGroupUUID,
-            long aNewPlanUUID, long aNewPlanID,
-            long aNewGroupUUID, long aNewGroupID)
-        {
-            //检查变量
-            try
-            {
-                if (aComm.IsCancel) { return false; }
-
-                switch (aEditType)
-                {
-                    case CopyCutPasteType.Copy:
-                        return CopyParentSublinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
-                    case CopyCutPasteType.Cut:
-                        return CutParentSublinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);                        
-                    default:
-                        return true;
-                }
-            }
-            catch (Exception ex)
-            {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
-                return false;
             }
         }
 
@@ -615,27 +463,27 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
                 var _SelectColumns = new SqlColumn[]{ new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(12488), 
+                    ColumnName = StringTable.StringTable.GetString(12488), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(19130), 
+                    ColumnName = StringTable.StringTable.GetString(19130), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(21660), 
+                    ColumnName = StringTable.StringTable.GetString(21660), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(19108), 
+                    ColumnName = StringTable.StringTable.GetString(19108), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(21676), 
+                    ColumnName = StringTable.StringTable.GetString(21676), 
                     TableName = JW_PCShortSublinks.TableName }, new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(19150), 
+                    ColumnName = StringTable.StringTable.GetString(19150), 
                     TableName = JW_PCShortSublinks.TableName } };
-                var _UpdateColumns = new string[] { StringTable.StringTable.U31vgAkuxF(19150), StringTable.StringTable.U31vgAkuxF(27668) };
+                var _UpdateColumns = new string[] { StringTable.StringTable.GetString(19150), StringTable.StringTable.GetString(27668) };
                 var _ParentDic = new ConcurrentDictionary<long, long>();
                 // Every record of the old group is selected in one query, so the whole group is
                 // moved, not a chosen subset.
-                var list = new List<SqlWhere> { KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.Empty, StringTable.StringTable.U31vgAkuxF(19108), aOldGroupUUID) };
-                DbCommand sc = KXQ1jemlEr.GetSelectCommand(aConn, list, null, null, _SelectColumns);
-                DbCommand uc = KXQ1jemlEr.GetUpdateCommand(aConn, 0L, _UpdateColumns);
-                DbCommand dc = KXQ1jemlEr.GetDeleteCommand(aConn, 0L);
-                using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(sc))
+                var list = new List<SqlWhere> { dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19108), aOldGroupUUID) };
+                DbCommand sc = dal.GetSelectCommand(aConn, list, null, null, _SelectColumns);
+                DbCommand uc = dal.GetUpdateCommand(aConn, 0L, _UpdateColumns);
+                DbCommand dc = dal.GetDeleteCommand(aConn, 0L);
+                using (DbDataReader reader = dal.ExecuteReader(sc))
                 {
                     while (reader != null && reader.Read())
                     {
@@ -646,27 +494,27 @@ namespace Editor.BLL.EditorDB
                         var aModel = new MPCShortSublinks();
                         ReaderToModel(reader, aModel, _SelectColumns);
                         var guid = GuidFactory.GetGuid(aKey);
-                        var aFast = KXQ1jemlEr.GetCopyCommand(aConn, aModel.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, guid);
-                        KXQ1jemlEr.ExecuteNonQuery(aFast);
+                        var aFast = dal.GetCopyCommand(aConn, aModel.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, guid);
+                        dal.ExecuteNonQuery(aFast);
                         aGridAgent.Add(EDataType.PCShortSublinks, aNewGroupUUID, guid);
                         aTreeStatus.Add(EDataType.PCShortSublinks, aNewGroupUUID);
                         // The target group is recorded for the duplicate check together with each
                         // source group added later in the loop.
                         _ParentDic[aNewGroupUUID] = aNewGroupUUID;
-                        if (aModel.Tag == ETagType.Added)
+                        if (aModel.Tag == ETagType.Add)
                         {
                             aGridAgent.Delete(EDataType.PCShortSublinks, aModel.UUID);
                             
-                            KXQ1jemlEr.SetParameter(dc, StringTable.StringTable.U31vgAkuxF(12488), aModel.UUID);
-                            KXQ1jemlEr.ExecuteNonQuery(dc);
+                            dal.SetParameter(dc, StringTable.StringTable.GetString(12488), aModel.UUID);
+                            dal.ExecuteNonQuery(dc);
                         }
                         else
                         {
-                            aModel.Tag = ETagType.QuickDeled;
+                            aModel.Tag = ETagType.Delete;
                             aModel.LastUpdateTime = DateTime.Now;
-                            KXQ1jemlEr.SetParameter(uc, StringTable.StringTable.U31vgAkuxF(12488), aModel.UUID);
-                            KXQ1jemlEr.SetParameter(uc, aModel, _UpdateColumns);
-                            KXQ1jemlEr.ExecuteNonQuery(uc);
+                            dal.SetParameter(uc, StringTable.StringTable.GetString(12488), aModel.UUID);
+                            dal.SetParameter(uc, aModel, _UpdateColumns);
+                            dal.ExecuteNonQuery(uc);
                         }
                         aTreeStatus.Add(EDataType.PCShortSublinks, aModel.GroupUUID);
                         _ParentDic[aModel.GroupUUID] = aModel.GroupUUID;
@@ -686,7 +534,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -717,12 +565,12 @@ namespace Editor.BLL.EditorDB
                 // Only the id is read, because the copy command takes all other values from the
                 // source row itself. Source rows are left as they are.
                 var _SelectColumns = new SqlColumn[]{ new SqlColumn{ 
-                    ColumnName = StringTable.StringTable.U31vgAkuxF(12488), TableName = 
+                    ColumnName = StringTable.StringTable.GetString(12488), TableName = 
                     JW_PCShortSublinks.TableName } };
                 var _ParentDic = new ConcurrentDictionary<long, long>();
-                var list = new List<SqlWhere> { KXQ1jemlEr.GetWhereEqual(ESqlConnectionSign.Empty, StringTable.StringTable.U31vgAkuxF(19108), aOldGroupUUID) };
-                DbCommand sc = KXQ1jemlEr.GetSelectCommand(aConn, list, null, null, _SelectColumns);
-                using (DbDataReader reader = KXQ1jemlEr.ExecuteReader(sc))
+                var list = new List<SqlWhere> { dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19108), aOldGroupUUID) };
+                DbCommand sc = dal.GetSelectCommand(aConn, list, null, null, _SelectColumns);
+                using (DbDataReader reader = dal.ExecuteReader(sc))
                 {
                     while (reader != null && reader.Read())
                     {
@@ -733,8 +581,8 @@ namespace Editor.BLL.EditorDB
                         var aModel = new MPCShortSublinks();
                         ReaderToModel(reader, aModel, _SelectColumns);
                         var guid = GuidFactory.GetGuid(aKey);
-                        var aFast = KXQ1jemlEr.GetCopyCommand(aConn, aModel.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, guid);
-                        KXQ1jemlEr.ExecuteNonQuery(aFast);
+                        var aFast = dal.GetCopyCommand(aConn, aModel.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, guid);
+                        dal.ExecuteNonQuery(aFast);
                         aGridAgent.Add(EDataType.PCShortSublinks, aNewGroupUUID, guid);
                         aTreeStatus.Add(EDataType.PCShortSublinks, aNewGroupUUID);
                         // Only the target group is checked for duplicates, because a copy leaves
@@ -756,7 +604,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }

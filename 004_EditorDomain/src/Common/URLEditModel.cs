@@ -27,5 +27,23 @@ namespace Editor.Domain.Common
         /// 新的 URL，或追加的内容
         /// </summary>
         public string URL { get; set; }
+
+        /// <summary>
+        /// 所编辑行的单元（树状态按它标记）
+        /// </summary>
+        public long GroupUUID { get; set; }
+
+        /// <summary>
+        /// 所选各列的新值：每列取 URL
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, object> ToDic()
+        {
+            System.Collections.Generic.Dictionary<string, object> _Values = new System.Collections.Generic.Dictionary<string, object>();
+            foreach (string _Column in this.Coloums ?? new List<string>())
+            {
+                _Values[_Column] = this.URL;
+            }
+            return _Values;
+        }
     }
 }

@@ -22,5 +22,15 @@ namespace Editor.DalInterface.EditorDB
         /// 按UUID还原：标签、暂停与各文字、地址取其备份列；条件参数 @UUID
         /// </summary>
         DbCommand GetRestoreCommand(DbConnection aConn, long aUUID);
+
+        /// <summary>
+        /// 按列名给出的值设置命令参数（只设所给各列，字典中没有的列为空）
+        /// </summary>
+        void SetParameter(DbCommand aComm, System.Collections.Generic.Dictionary<string, object> aValues, string[] aColumns);
+
+        /// <summary>
+        /// 复制一行为新增的行（新UUID，无ID，新的计划与单元）
+        /// </summary>
+        DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewPlanUUID, long aNewPlanID, long aNewGroupUUID, long aNewGroupID, long aNewUUID);
     }
 }
