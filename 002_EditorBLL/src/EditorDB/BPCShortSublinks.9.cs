@@ -1,13 +1,17 @@
 using Bootstrap2;
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
+using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
 
@@ -38,288 +42,288 @@ namespace Editor.BLL.EditorDB
                             // With IsSkipNull set, null or empty values are left as they are.
                             // Without it, they are passed to the helper like any other value.
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text1))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text1))
                             {
                                 continue;
                             }
                             // Text columns use WordEditCommon. The Url columns further down use
                             // WordEditCommonHttp instead, so the two groups must not be merged.
-                            WordEditResult val1 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text1, aModel.CommonString);
+                            WordEditResult val1 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text1, aModel.CommonString);
                             if (!val1.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text1 = val1.NewValue;
+                            ((MPCShortSublinks)aSource).Text1 = val1.NewValue;
                             // The cast requires aSource to be a JW_PCShortSublinks at run time.
                             // Otherwise the InvalidCastException is logged and false is returned.
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text2):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text2))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text2))
                             {
                                 continue;
                             }
-                            WordEditResult val2 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text2, aModel.CommonString);
+                            WordEditResult val2 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text2, aModel.CommonString);
                             if (!val2.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text2 = val2.NewValue;
+                            ((MPCShortSublinks)aSource).Text2 = val2.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text3):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text3))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text3))
                             {
                                 continue;
                             }
-                            WordEditResult val3 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text3, aModel.CommonString);
+                            WordEditResult val3 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text3, aModel.CommonString);
                             if (!val3.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text3 = val3.NewValue;
+                            ((MPCShortSublinks)aSource).Text3 = val3.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text4):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text4))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text4))
                             {
                                 continue;
                             }
-                            WordEditResult val4 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text4, aModel.CommonString);
+                            WordEditResult val4 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text4, aModel.CommonString);
                             if (!val4.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text4 = val4.NewValue;
+                            ((MPCShortSublinks)aSource).Text4 = val4.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text5):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text5))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text5))
                             {
                                 continue;
                             }
-                            WordEditResult val5 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text5, aModel.CommonString);
+                            WordEditResult val5 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text5, aModel.CommonString);
                             if (!val5.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text5 = val5.NewValue;
+                            ((MPCShortSublinks)aSource).Text5 = val5.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text6):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text6))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text6))
                             {
                                 continue;
                             }
-                            WordEditResult val6 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text6, aModel.CommonString);
+                            WordEditResult val6 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text6, aModel.CommonString);
                             if (!val6.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text6 = val6.NewValue;
+                            ((MPCShortSublinks)aSource).Text6 = val6.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text7):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text7))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text7))
                             {
                                 continue;
                             }
-                            WordEditResult val7 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text7, aModel.CommonString);
+                            WordEditResult val7 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text7, aModel.CommonString);
                             if (!val7.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text7 = val7.NewValue;
+                            ((MPCShortSublinks)aSource).Text7 = val7.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text8):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text8))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text8))
                             {
                                 continue;
                             }
-                            WordEditResult val8 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text8, aModel.CommonString);
+                            WordEditResult val8 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text8, aModel.CommonString);
                             if (!val8.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text8 = val8.NewValue;
+                            ((MPCShortSublinks)aSource).Text8 = val8.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text9):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text9))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text9))
                             {
                                 continue;
                             }
-                            WordEditResult val9 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text9, aModel.CommonString);
+                            WordEditResult val9 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text9, aModel.CommonString);
                             if (!val9.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text9 = val9.NewValue;
+                            ((MPCShortSublinks)aSource).Text9 = val9.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text10):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Text10))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text10))
                             {
                                 continue;
                             }
-                            WordEditResult val10 = WordEditHelper.WordEditCommon(((JW_PCShortSublinks)aSource).Text10, aModel.CommonString);
+                            WordEditResult val10 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text10, aModel.CommonString);
                             if (!val10.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Text10 = val10.NewValue;
+                            ((MPCShortSublinks)aSource).Text10 = val10.NewValue;
                             result = true;
                             break;
                         // Link columns go through the HTTP-aware helper rather than the plain text
                         // one.
                         case nameof(JW_PCShortSublinks.Url1):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url1))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url1))
                             {
                                 continue;
                             }
-                            WordEditResult val11 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url1, aModel.CommonString);
+                            WordEditResult val11 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url1, aModel.CommonString);
                             if (!val11.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url1 = val11.NewValue;
+                            ((MPCShortSublinks)aSource).Url1 = val11.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url2):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url2))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url2))
                             {
                                 continue;
                             }
-                            WordEditResult val12 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url2, aModel.CommonString);
+                            WordEditResult val12 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url2, aModel.CommonString);
                             if (!val12.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url2 = val12.NewValue;
+                            ((MPCShortSublinks)aSource).Url2 = val12.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url3):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url3))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url3))
                             {
                                 continue;
                             }
-                            WordEditResult val13 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url3, aModel.CommonString);
+                            WordEditResult val13 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url3, aModel.CommonString);
                             if (!val13.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url3 = val13.NewValue;
+                            ((MPCShortSublinks)aSource).Url3 = val13.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url4):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url4))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url4))
                             {
                                 continue;
                             }
-                            WordEditResult val14 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url4, aModel.CommonString);
+                            WordEditResult val14 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url4, aModel.CommonString);
                             if (!val14.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url4 = val14.NewValue;
+                            ((MPCShortSublinks)aSource).Url4 = val14.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url5):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url5))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url5))
                             {
                                 continue;
                             }
-                            WordEditResult val15 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url5, aModel.CommonString);
+                            WordEditResult val15 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url5, aModel.CommonString);
                             if (!val15.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url5 = val15.NewValue;
+                            ((MPCShortSublinks)aSource).Url5 = val15.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url6):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url6))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url6))
                             {
                                 continue;
                             }
-                            WordEditResult val16 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url6, aModel.CommonString);
+                            WordEditResult val16 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url6, aModel.CommonString);
                             if (!val16.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url6 = val16.NewValue;
+                            ((MPCShortSublinks)aSource).Url6 = val16.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url7):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url7))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url7))
                             {
                                 continue;
                             }
-                            WordEditResult val17 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url7, aModel.CommonString);
+                            WordEditResult val17 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url7, aModel.CommonString);
                             if (!val17.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url7 = val17.NewValue;
+                            ((MPCShortSublinks)aSource).Url7 = val17.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url8):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url8))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url8))
                             {
                                 continue;
                             }
-                            WordEditResult val18 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url8, aModel.CommonString);
+                            WordEditResult val18 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url8, aModel.CommonString);
                             if (!val18.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url8 = val18.NewValue;
+                            ((MPCShortSublinks)aSource).Url8 = val18.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url9):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url9))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url9))
                             {
                                 continue;
                             }
-                            WordEditResult val19 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url9, aModel.CommonString);
+                            WordEditResult val19 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url9, aModel.CommonString);
                             if (!val19.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url9 = val19.NewValue;
+                            ((MPCShortSublinks)aSource).Url9 = val19.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url10):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((JW_PCShortSublinks)aSource).Url10))
+                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url10))
                             {
                                 continue;
                             }
-                            WordEditResult val20 = WordEditHelper.WordEditCommonHttp(((JW_PCShortSublinks)aSource).Url10, aModel.CommonString);
+                            WordEditResult val20 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url10, aModel.CommonString);
                             if (!val20.Result)
                             {
                                 continue;
                             }
-                            ((JW_PCShortSublinks)aSource).Url10 = val20.NewValue;
+                            ((MPCShortSublinks)aSource).Url10 = val20.NewValue;
                             result = true;
                             break;
                     }
@@ -357,7 +361,7 @@ namespace Editor.BLL.EditorDB
 
                 // The audit columns are always written. The template's URL columns are added so
                 // that UpdateBy persists only these fields.
-                List<string> _UpdateColumns = new List<string>() { nameof(JW_PCShortSublinks.UpdateTime), nameof(JW_PCShortSublinks.UpdaterId), nameof(JW_PCShortSublinks.UpdaterName) };
+                List<string> _UpdateColumns = new List<string>() { JW_PCShortSublinks.LastUpdateTime, JW_PCShortSublinks.Tag };
                 // A null column list leaves only the audit columns in the update list.
                 if (aTemplate.URLModel.Coloums != null)
                 {
@@ -380,7 +384,7 @@ namespace Editor.BLL.EditorDB
                     {
                         // The connection is held for the whole chunk and handed back in the
                         // finally block below, even when GetWriter or a record throws.
-                        aConn = _DBHelper.GetWriter();
+                        aConn = _DBHelper.Conn;
                         foreach (Int64 _kvpI in _kvp)
                         {
                             // Cancellation is checked before each record. Returning here ends only
@@ -396,11 +400,10 @@ namespace Editor.BLL.EditorDB
                             {
                                 UUID = _kvpI
                             };
-                            MPCShortSublinks _MPCShortSublinks = KXQ1jemlEr.GetSingleBy(StringTable.StringTable.GetString(30482), _dic, aConn);
-                            // Missing and locked records are skipped without being written or
-                            // counted in progress, so the reported fraction can finish below 1.0.
-                            if (_MPCShortSublinks == null
-                                || _MPCShortSublinks.IsLock == true)
+                            MPCShortSublinks _MPCShortSublinks = GetList(aConn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, _dic.UUID) }, null, null)?.FirstOrDefault();
+                            // Missing records are skipped without being written or counted in
+                            // progress, so the reported fraction can finish below 1.0.
+                            if (_MPCShortSublinks == null)
                             {
                                 continue;
                             }
@@ -409,12 +412,16 @@ namespace Editor.BLL.EditorDB
                             if (URLTrackFun(_MPCShortSublinks, aTemplate))
                             {
                                 //更新
-                                _MPCShortSublinks.UpdateTime = _UpdateTime;
-                                _MPCShortSublinks.UpdaterName = aComm.User.UName;
-                                _MPCShortSublinks.UpdaterId = aComm.User.BMB.UUID;
+                                _MPCShortSublinks.LastUpdateTime = _UpdateTime;
+                                if (_MPCShortSublinks.Tag != ETagType.Add)
+                                {
+                                    _MPCShortSublinks.Tag = ETagType.Update;
+                                }
                                 // A failed update stops this chunk and marks the batch for
                                 // rollback, so no partial set of edits is committed.
-                                if (!KXQ1jemlEr.UpdateBy(_MPCShortSublinks, _UpdateColumns, aConn))
+                                DbCommand _UpdateComm = dal.GetUpdateCommand(aConn, _MPCShortSublinks.UUID, _UpdateColumns.ToArray());
+                                dal.SetParameter(_UpdateComm, _MPCShortSublinks, _UpdateColumns.ToArray());
+                                if (dal.ExecuteNonQuery(_UpdateComm) != 1)
                                 {
                                     _TaskResult = false;
                                     return;
@@ -431,10 +438,6 @@ namespace Editor.BLL.EditorDB
                         // not stop the other chunks.
                         _TaskResult = false;
                         ServiceLocator.GetLogParent().Print.Error(ex);
-                    }
-                    finally
-                    {
-                        _DBHelper.ReleaseWriter(aConn);
                     }
                 }
                 );
@@ -497,7 +500,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val11 = URLEditHelper.URLEditHttp(aSource.Url1, aModel);
                             if (val11.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url1 = val11.NewValue;
+                                ((MPCShortSublinks)aSource).Url1 = val11.NewValue;
                                 result = true;
                             }
                             break;
@@ -505,7 +508,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val12 = URLEditHelper.URLEditHttp(aSource.Url2, aModel);
                             if (val12.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url2 = val12.NewValue;
+                                ((MPCShortSublinks)aSource).Url2 = val12.NewValue;
                                 result = true;
                             }
                             break;
@@ -513,7 +516,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val13 = URLEditHelper.URLEditHttp(aSource.Url3, aModel);
                             if (val13.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url3 = val13.NewValue;
+                                ((MPCShortSublinks)aSource).Url3 = val13.NewValue;
                                 result = true;
                             }
                             break;
@@ -521,7 +524,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val14 = URLEditHelper.URLEditHttp(aSource.Url4, aModel);
                             if (val14.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url4 = val14.NewValue;
+                                ((MPCShortSublinks)aSource).Url4 = val14.NewValue;
                                 result = true;
                             }
                             break;
@@ -529,7 +532,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val15 = URLEditHelper.URLEditHttp(aSource.Url5, aModel);
                             if (val15.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url5 = val15.NewValue;
+                                ((MPCShortSublinks)aSource).Url5 = val15.NewValue;
                                 result = true;
                             }
                             break;
@@ -537,7 +540,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val16 = URLEditHelper.URLEditHttp(aSource.Url6, aModel);
                             if (val16.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url6 = val16.NewValue;
+                                ((MPCShortSublinks)aSource).Url6 = val16.NewValue;
                                 result = true;
                             }
                             break;
@@ -545,7 +548,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val17 = URLEditHelper.URLEditHttp(aSource.Url7, aModel);
                             if (val17.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url7 = val17.NewValue;
+                                ((MPCShortSublinks)aSource).Url7 = val17.NewValue;
                                 result = true;
                             }
                             break;
@@ -553,7 +556,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val18 = URLEditHelper.URLEditHttp(aSource.Url8, aModel);
                             if (val18.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url8 = val18.NewValue;
+                                ((MPCShortSublinks)aSource).Url8 = val18.NewValue;
                                 result = true;
                             }
                             break;
@@ -561,7 +564,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val19 = URLEditHelper.URLEditHttp(aSource.Url9, aModel);
                             if (val19.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url9 = val19.NewValue;
+                                ((MPCShortSublinks)aSource).Url9 = val19.NewValue;
                                 result = true;
                             }
                             break;
@@ -569,7 +572,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val20 = URLEditHelper.URLEditHttp(aSource.Url10, aModel);
                             if (val20.Result)
                             {
-                                ((JW_PCShortSublinks)aSource).Url10 = val20.NewValue;
+                                ((MPCShortSublinks)aSource).Url10 = val20.NewValue;
                                 result = true;
                             }
                             break;
