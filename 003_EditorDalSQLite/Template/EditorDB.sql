@@ -191,7 +191,8 @@ CREATE TABLE "JW_Idea" (
     "RepeatBak" TEXT,
     "LastUpdateTime" DATETIME,
     "IsMedical" INTEGER,
-    "IsMedicalBak" INTEGER
+    "IsMedicalBak" INTEGER,
+    "SrcUUID" INTEGER
 );
 CREATE TABLE "JW_Sublink" (
     "UUID" INTEGER PRIMARY KEY,

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using Editor.BLL.Factory;
@@ -62,7 +63,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Errors are logged, not rethrown, so a failure mid-loop returns whatever Result
                 // held and keeps any address already rewritten.
-                LogHelper.Log.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return Result;
         }

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,19 +60,19 @@ namespace Editor.BLL.EditorDB
                 var _TaskTotalCount = aUuid.Count;
                 var _SelectColumns = new SqlColumn[]
                 {
-                    我.Column(_Idea.ID_Column_Name),
-                    我.Column(_Idea.UUID_Column_Name),
-                    我.Column(_Idea.GroupID_Column_Name),
-                    我.Column(_Idea.GroupUUID_Column_Name),
-                    我.Column(_Idea.LocalStatus_Column_Name),
-                    我.Column(_Idea.Tag_Column_Name)
+                    IdeaColumn(JW_Idea.ID),
+                    IdeaColumn(JW_Idea.UUID),
+                    IdeaColumn(JW_Idea.GroupID),
+                    IdeaColumn(JW_Idea.GroupUUID),
+                    IdeaColumn(JW_Idea.LocalStatus),
+                    IdeaColumn(JW_Idea.Tag)
                 };
                 var _UpdateColumns = new string[]
                 {
-                    _Idea.LocalStatus_Column_Name,
-                    _Idea.Tag_Column_Name,
-                    _Idea.MobileShowUrl_Column_Name,
-                    _Idea.LastUpdateTime_Column_Name
+                    JW_Idea.LocalStatus,
+                    JW_Idea.Tag,
+                    JW_Idea.MobileShowUrl,
+                    JW_Idea.LastUpdateTime
                 };
                 var _UpdateTime = DateTime.Now;
                 #endregion
@@ -100,8 +101,8 @@ namespace Editor.BLL.EditorDB
                             {
                                 // Each worker gets only its own slice of ids from
                                 // TaskHelper.Warehouse and reads just those rows.
-                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.Null
-                                    , _Idea.UUID_Column_Name, taskUuid);
+                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.And
+                                    , JW_Idea.UUID, taskUuid);
                                 //添加
                                 _Wheres.Add(_Where);
                             }
@@ -134,7 +135,7 @@ namespace Editor.BLL.EditorDB
                                         #endregion
 
                                         #region 验证
-                                        var _ValidColumn = _Idea.MobileShowUrl_Column_Name;
+                                        var _ValidColumn = JW_Idea.MobileShowUrl;
                                         // The value is validated once per row even though it is
                                         // the same for every row, so every row in the batch gets
                                         // the same result and the same error entry.
@@ -189,7 +190,7 @@ namespace Editor.BLL.EditorDB
                                         #region 设置
                                         // A row whose tag is still None is marked Artificial when
                                         // edited by hand; rows that already have a tag keep it.
-                                        if (_NewData.Tag == ETagType.None)
+                                        if (_NewData.Tag == ETagType.Default)
                                         {
                                             _NewData.Tag = ETagType.Artificial;
                                         }
@@ -200,7 +201,7 @@ namespace Editor.BLL.EditorDB
                                         _NewData.LastUpdateTime = _UpdateTime;
                                         //参数设置
                                         ideaDal.SetParameter(_UpdateComm,
-                                            _Idea.UUID_Column_Name, _NewData.UUID);
+                                            JW_Idea.UUID, _NewData.UUID);
                                         // The UUID is set first as the key of the update, then the
                                         // four update columns are filled from the model. The ID
                                         // column is read but not written back.
@@ -213,7 +214,7 @@ namespace Editor.BLL.EditorDB
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
                                             ideaDal.SetParameter(_TagComm,
-                                                _Idea.UUID_Column_Name, _NewData.UUID);
+                                                JW_Idea.UUID, _NewData.UUID);
                                             ideaDal.ExecuteNonQuery(_TagComm);
                                         }
 
@@ -282,19 +283,19 @@ namespace Editor.BLL.EditorDB
                 var _TaskTotalCount = aUuid.Count;
                 var _SelectColumns = new SqlColumn[]
                 {
-                    我.Column(_Idea.ID_Column_Name),
-                    我.Column(_Idea.UUID_Column_Name),
-                    我.Column(_Idea.GroupID_Column_Name),
-                    我.Column(_Idea.GroupUUID_Column_Name),
-                    我.Column(_Idea.LocalStatus_Column_Name),
-                    我.Column(_Idea.Tag_Column_Name)
+                    IdeaColumn(JW_Idea.ID),
+                    IdeaColumn(JW_Idea.UUID),
+                    IdeaColumn(JW_Idea.GroupID),
+                    IdeaColumn(JW_Idea.GroupUUID),
+                    IdeaColumn(JW_Idea.LocalStatus),
+                    IdeaColumn(JW_Idea.Tag)
                 };
                 var _UpdateColumns = new string[]
                 {
-                    _Idea.LocalStatus_Column_Name,
-                    _Idea.Tag_Column_Name,
-                    _Idea.MobileVisitUrl_Column_Name,
-                    _Idea.LastUpdateTime_Column_Name
+                    JW_Idea.LocalStatus,
+                    JW_Idea.Tag,
+                    JW_Idea.MobileVisitUrl,
+                    JW_Idea.LastUpdateTime
                 };
                 var _UpdateTime = DateTime.Now;
                 #endregion
@@ -319,8 +320,8 @@ namespace Editor.BLL.EditorDB
                             ///条件
                             var _Wheres = new List<SqlWhere>();
                             {
-                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.Null
-                                    , _Idea.UUID_Column_Name, taskUuid);
+                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.And
+                                    , JW_Idea.UUID, taskUuid);
                                 //添加
                                 _Wheres.Add(_Where);
                             }
@@ -355,7 +356,7 @@ namespace Editor.BLL.EditorDB
                                         // Errors are recorded under the mobile visit link column,
                                         // so they do not replace errors stored for the display
                                         // link.
-                                        var _ValidColumn = _Idea.MobileVisitUrl_Column_Name;
+                                        var _ValidColumn = JW_Idea.MobileVisitUrl;
                                         var _Validate =
                                             IdeaMobileVisitUrlValidate.Validate(
                                             aKey, aData);
@@ -399,7 +400,7 @@ namespace Editor.BLL.EditorDB
                                         #endregion
 
                                         #region 设置
-                                        if (_NewData.Tag == ETagType.None)
+                                        if (_NewData.Tag == ETagType.Default)
                                         {
                                             _NewData.Tag = ETagType.Artificial;
                                         }
@@ -407,7 +408,7 @@ namespace Editor.BLL.EditorDB
                                         _NewData.LastUpdateTime = _UpdateTime;
                                         //参数设置
                                         ideaDal.SetParameter(_UpdateComm,
-                                            _Idea.UUID_Column_Name, _NewData.UUID);
+                                            JW_Idea.UUID, _NewData.UUID);
                                         ideaDal.SetParameter(_UpdateComm, _NewData,
                                             _UpdateColumns);
                                         ideaDal.ExecuteNonQuery(_UpdateComm);
@@ -417,7 +418,7 @@ namespace Editor.BLL.EditorDB
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
                                             ideaDal.SetParameter(_TagComm,
-                                                _Idea.UUID_Column_Name, _NewData.UUID);
+                                                JW_Idea.UUID, _NewData.UUID);
                                             ideaDal.ExecuteNonQuery(_TagComm);
                                         }
 
@@ -484,17 +485,17 @@ namespace Editor.BLL.EditorDB
                 // LocalStatus is left out of the read because this edit never changes it.
                 var _SelectColumns = new SqlColumn[]
                 {
-                    我.Column(_Idea.ID_Column_Name),
-                    我.Column(_Idea.UUID_Column_Name),
-                    我.Column(_Idea.GroupID_Column_Name),
-                    我.Column(_Idea.GroupUUID_Column_Name),
-                    我.Column(_Idea.Tag_Column_Name)
+                    IdeaColumn(JW_Idea.ID),
+                    IdeaColumn(JW_Idea.UUID),
+                    IdeaColumn(JW_Idea.GroupID),
+                    IdeaColumn(JW_Idea.GroupUUID),
+                    IdeaColumn(JW_Idea.Tag)
                 };
                 var _UpdateColumns = new string[]
                 {
-                    _Idea.Tag_Column_Name,
-                    _Idea.IsMedical_Column_Name,
-                    _Idea.LastUpdateTime_Column_Name
+                    JW_Idea.Tag,
+                    JW_Idea.IsMedical,
+                    JW_Idea.LastUpdateTime
                 };
                 var _UpdateTime = DateTime.Now;
                 #endregion
@@ -519,8 +520,8 @@ namespace Editor.BLL.EditorDB
                             ///条件
                             var _Wheres = new List<SqlWhere>();
                             {
-                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.Null
-                                    , _Idea.UUID_Column_Name, taskUuid);
+                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.And
+                                    , JW_Idea.UUID, taskUuid);
                                 //添加
                                 _Wheres.Add(_Where);
                             }
@@ -552,7 +553,7 @@ namespace Editor.BLL.EditorDB
                                         #endregion
 
                                         #region 设置
-                                        if (_NewData.Tag == ETagType.None)
+                                        if (_NewData.Tag == ETagType.Default)
                                         {
                                             _NewData.Tag = ETagType.Artificial;
                                         }
@@ -562,7 +563,7 @@ namespace Editor.BLL.EditorDB
                                         _NewData.LastUpdateTime = _UpdateTime;
                                         //参数设置
                                         ideaDal.SetParameter(_UpdateComm,
-                                            _Idea.UUID_Column_Name, _NewData.UUID);
+                                            JW_Idea.UUID, _NewData.UUID);
                                         ideaDal.SetParameter(_UpdateComm, _NewData,
                                             _UpdateColumns);
                                         ideaDal.ExecuteNonQuery(_UpdateComm);
@@ -572,7 +573,7 @@ namespace Editor.BLL.EditorDB
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
                                             ideaDal.SetParameter(_TagComm,
-                                                _Idea.UUID_Column_Name, _NewData.UUID);
+                                                JW_Idea.UUID, _NewData.UUID);
                                             ideaDal.ExecuteNonQuery(_TagComm);
                                         }
 
@@ -642,8 +643,8 @@ namespace Editor.BLL.EditorDB
                 // needs both the group keys and the plan keys.
                 var _ParentSelectColumns = new SqlColumn[]
                 {
-                    我.Column(_Group.PlanID_Column_Name),
-                    我.Column(_Group.PlanUUID_Column_Name)
+                    IdeaColumn(_Group.PlanID_Column_Name),
+                    IdeaColumn(_Group.PlanUUID_Column_Name)
                 };
                 #endregion
                 //插入任务
@@ -668,7 +669,7 @@ namespace Editor.BLL.EditorDB
                             var _Wheres = new List<SqlWhere>();
                             {
                                 var _Where = DalFactory.EditorDB.Group.GetWhereContain(
-                                    ESqlConnectionSign.Null,
+                                    ESqlConnectionSign.And,
                                     _Group.UUID_Column_Name, taskUuid);
                                 //添加
                                 _Wheres.Add(_Where);

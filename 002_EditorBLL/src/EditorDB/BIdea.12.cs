@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -32,7 +33,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> aUpdateWheres = new List<SqlWhere>();
-                    SqlWhere eUpdateItem = ideaDal.GetWhereContain(ESqlConnectionSign.Comma, DataAccess.F_UUID, taskUuid);
+                    SqlWhere eUpdateItem = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, taskUuid);
                     aUpdateWheres.Add(eUpdateItem);
 
                     DbCommand aUpdateSelectCommand = ideaDal.GetSelectCommand(Context._DBHelper.Conn, aUpdateWheres, null, null, _SelectColumns);
@@ -69,12 +70,12 @@ namespace Editor.BLL.EditorDB
                                 if (entity.Tag == ETagType.Add)
                                 {
                                     Context._GridAgent.Delete(EDataType.Idea, entity.UUID);
-                                    ideaDal.SetParameter(aDeleteComand, DataAccess.F_UUID, entity.UUID);
+                                    ideaDal.SetParameter(aDeleteComand, JW_Idea.UUID, entity.UUID);
                                     ideaDal.ExecuteNonQuery(aDeleteComand);
                                 }
                                 else
                                 {
-                                    ideaDal.SetParameter(aRestoreComand, DataAccess.F_UUID, entity.UUID);
+                                    ideaDal.SetParameter(aRestoreComand, JW_Idea.UUID, entity.UUID);
                                     ideaDal.ExecuteNonQuery(aRestoreComand);
                                 }
 
@@ -96,7 +97,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetCommon().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -137,7 +138,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> aUpdateWheres = new List<SqlWhere>();
-                    SqlWhere eUpdateItem = ideaDal.GetWhereContain(ESqlConnectionSign.Comma, DataAccess.F_UUID, taskUuid);
+                    SqlWhere eUpdateItem = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, taskUuid);
                     aUpdateWheres.Add(eUpdateItem);
 
                     DbCommand aUpdateSelectCommand = ideaDal.GetSelectCommand(Context._DBHelper.Conn, aUpdateWheres, null, null, _SelectColumns);
@@ -169,7 +170,7 @@ namespace Editor.BLL.EditorDB
                                 if (entity.Tag == ETagType.Add)
                                 {
                                     Context._GridAgent.Delete(EDataType.Idea, entity.UUID);
-                                    ideaDal.SetParameter(aDeleteComand, DataAccess.F_UUID, entity.UUID);
+                                    ideaDal.SetParameter(aDeleteComand, JW_Idea.UUID, entity.UUID);
                                     ideaDal.ExecuteNonQuery(aDeleteComand);
                                 }
                                 else
@@ -180,7 +181,7 @@ namespace Editor.BLL.EditorDB
                                     // and time columns, or the soft delete is not stored.
                                     entity.Tag = ETagType.Delete;
                                     entity.LastUpdateTime = DateTime.Now;
-                                    ideaDal.SetParameter(aUpdateComand, DataAccess.F_UUID, entity.UUID);
+                                    ideaDal.SetParameter(aUpdateComand, JW_Idea.UUID, entity.UUID);
                                     ideaDal.SetParameter(aUpdateComand, entity, _UpdateColumns);
                                     ideaDal.ExecuteNonQuery(aUpdateComand);
                                 }
@@ -196,7 +197,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetCommon().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -240,7 +241,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> aUpdateWheres = new List<SqlWhere>();
-                    SqlWhere eUpdateItem = ideaDal.GetWhereContain(ESqlConnectionSign.Comma, DataAccess.F_UUID, taskUuid);
+                    SqlWhere eUpdateItem = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, taskUuid);
                     aUpdateWheres.Add(eUpdateItem);
 
                     DbCommand aUpdateSelectCommand = ideaDal.GetSelectCommand(Context._DBHelper.Conn, aUpdateWheres, null, null, _SelectColumns);
@@ -270,7 +271,7 @@ namespace Editor.BLL.EditorDB
                                 // its own UUID, distinct from the UUID of the record being
                                 // removed.
                                 long guid = GuidFactory.GetGuid(Context.aKey);
-                                DbCommand aDeleteReAddCommand = ideaDal.GetDeleteReAddCommand(Context._DBHelper.Conn, entity.UUID, entity.PlanUUID, entity.PlanID, entity.GroupUUID, entity.GroupID, guid);
+                                DbCommand aDeleteReAddCommand = ideaDal.GetCopyCommand(Context._DBHelper.Conn, entity.UUID, entity.PlanUUID, entity.PlanID, entity.GroupUUID, entity.GroupID, guid);
                                 ideaDal.ExecuteNonQuery(aDeleteReAddCommand);
                                 // The new copy is registered in the grid index under the same
                                 // group before the old record is removed or tagged, so the group
@@ -284,14 +285,14 @@ namespace Editor.BLL.EditorDB
                                 if (entity.Tag == ETagType.Add)
                                 {
                                     Context._GridAgent.Delete(EDataType.Idea, entity.UUID);
-                                    ideaDal.SetParameter(aDeleteComand, DataAccess.F_UUID, entity.UUID);
+                                    ideaDal.SetParameter(aDeleteComand, JW_Idea.UUID, entity.UUID);
                                     ideaDal.ExecuteNonQuery(aDeleteComand);
                                 }
                                 else
                                 {
                                     entity.Tag = ETagType.Delete;
                                     entity.LastUpdateTime = DateTime.Now;
-                                    ideaDal.SetParameter(aUpdateComand, DataAccess.F_UUID, entity.UUID);
+                                    ideaDal.SetParameter(aUpdateComand, JW_Idea.UUID, entity.UUID);
                                     ideaDal.SetParameter(aUpdateComand, entity, _UpdateColumns);
                                     ideaDal.ExecuteNonQuery(aUpdateComand);
                                 }
@@ -306,7 +307,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetCommon().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -359,7 +360,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> aUpdateWheres = new List<SqlWhere>();
-                    SqlWhere eUpdateItem = ideaDal.GetWhereContain(ESqlConnectionSign.Comma, DataAccess.F_UUID, taskUuid);
+                    SqlWhere eUpdateItem = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, taskUuid);
                     aUpdateWheres.Add(eUpdateItem);
 
                     DbCommand aUpdateSelectCommand = ideaDal.GetSelectCommand(Context._DBHelper.Conn, aUpdateWheres, null, null, _SelectColumns);
@@ -465,9 +466,9 @@ namespace Editor.BLL.EditorDB
                                 }
                                 // An untagged record becomes Normal once edited, so it no longer
                                 // counts as untouched; Add and Delete tags are left as they are.
-                                if (entity.Tag == ETagType.None)
+                                if (entity.Tag == ETagType.Default)
                                 {
-                                    entity.Tag = ETagType.Normal;
+                                    entity.Tag = ETagType.Default;
                                 }
 
                                 // All records in one edit share a single timestamp, taken once in
@@ -475,7 +476,7 @@ namespace Editor.BLL.EditorDB
                                 // for each record.
                                 entity.LastUpdateTime = _UpdateTime;
 
-                                ideaDal.SetParameter(aUpdateComand, DataAccess.F_UUID, entity.UUID);
+                                ideaDal.SetParameter(aUpdateComand, JW_Idea.UUID, entity.UUID);
                                 ideaDal.SetParameter(aUpdateComand, entity, _UpdateColumns.ToArray());
                                 ideaDal.ExecuteNonQuery(aUpdateComand);
                                 // The default-tag command runs only while
@@ -483,7 +484,7 @@ namespace Editor.BLL.EditorDB
                                 // set above is the one stored.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ideaDal.SetParameter(aTagComand, DataAccess.F_UUID, entity.UUID);
+                                    ideaDal.SetParameter(aTagComand, JW_Idea.UUID, entity.UUID);
                                     ideaDal.ExecuteNonQuery(aTagComand);
                                 }
 
@@ -500,7 +501,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetCommon().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

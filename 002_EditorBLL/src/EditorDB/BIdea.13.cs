@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -44,20 +45,20 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             // Repeat handling and the parent-group bookkeeping only run when the repeat column is
             // among the edited columns.
-            bool _NeedRepeat = aData.Coloums.Contains(JW_Idea.S_RepeatField);
+            bool _NeedRepeat = aData.Coloums.Contains(JW_Idea.Repeat);
             DateTime _UpdateTime = DateTime.Now;
             // Adding the last-update-time column here mutates the caller's column list, so a
             // second call with the same model will already contain it.
-            if (aData.Coloums.Contains(JW_Idea.S_ContentField))
+            if (aData.Coloums.Contains(JW_Idea.Content))
             {
                 //如果是内容，则修改时间更新
-                aData.Coloums.Add(JW_Idea.S_LastUpdateTimeField);
+                aData.Coloums.Add(JW_Idea.LastUpdateTime);
             }
             // The written column set is the edited columns plus LocalStatus and Tag, which are
             // recomputed for every row; validation below still checks only the caller's columns.
             List<string> _UpdateColumns = new List<string>(aData.Coloums);
-            _UpdateColumns.Add(JW_Idea.S_LocalStatusField);
-            _UpdateColumns.Add(JW_Idea.S_TagField);
+            _UpdateColumns.Add(JW_Idea.LocalStatus);
+            _UpdateColumns.Add(JW_Idea.Tag);
             // Keyed by group UUID so each parent group is recorded once however many of its
             // creatives change; concurrent because the task action may run from the query task as
             // well as this thread.
@@ -82,7 +83,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _ListWhere = new List<SqlWhere>();
                     // One OR-joined condition selects every creative in the batch; an empty batch
                     // yields whatever this condition gives for an empty list.
-                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.Or, JW_Idea.S_UUIDField, taskUuid);
+                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.OR, JW_Idea.UUID, taskUuid);
                     _ListWhere.Add(_SqlWhere);
                     DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere);
                     DbCommand _UpdateCommand;
@@ -199,7 +200,7 @@ namespace Editor.BLL.EditorDB
                                 // pending sync tags are kept.
                                 if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.Updated;
+                                    _Model.Tag = ETagType.Update;
                                 }
                                 // Groups are collected here so SetGridParentBakAdd can handle each
                                 // affected parent once at the end.
@@ -216,14 +217,14 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // The UUID parameter is set separately from the column values
                                     // because it drives the WHERE of the update.
-                                    ideaDal.SetParameter(_UpdateCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                    ideaDal.SetParameter(_UpdateCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
                                     ideaDal.ExecuteNonQuery(_UpdateCommand);
                                     // Unless tag checking is switched off, a second command runs
                                     // after the update so the stored tag can be adjusted in SQL.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ideaDal.SetParameter(_DefaultTagCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                        ideaDal.SetParameter(_DefaultTagCommand, JW_Idea.UUID, _Model.UUID);
                                         ideaDal.ExecuteNonQuery(_DefaultTagCommand);
                                     }
                                 }
@@ -398,12 +399,12 @@ namespace Editor.BLL.EditorDB
             // must not be written back in full.
             SqlColumn[] _SelectColumns = new[]
                 {
-                new SqlColumn(JW_Idea.S_UUIDField), new SqlColumn(JW_Idea.S_LocalIDField), new SqlColumn(JW_Idea.S_HistoryTimeField),
-                new SqlColumn(JW_Idea.S_GroupUUIDField), new SqlColumn(JW_Idea.S_TagField), new SqlColumn(JW_Idea.S_SynLockField)
+                new SqlColumn(JW_Idea.UUID), new SqlColumn(JW_Idea.LocalID), new SqlColumn(JW_Idea.HistoryTime),
+                new SqlColumn(JW_Idea.GroupUUID), new SqlColumn(JW_Idea.Tag), new SqlColumn(JW_Idea.SynLock)
             };
             // The move updates only the group, tag and last-update time, leaving the content
             // untouched.
-            string[] _UpdateColumns = new string[] { JW_Idea.S_GroupUUIDField, JW_Idea.S_TagField, JW_Idea.S_LastUpdateTimeField };
+            string[] _UpdateColumns = new string[] { JW_Idea.GroupUUID, JW_Idea.Tag, JW_Idea.LastUpdateTime };
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             Action<List<long>> _TaskAction = taskUuid =>
             {
@@ -419,7 +420,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _ListWhere = new List<SqlWhere>();
-                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.Or, JW_Idea.S_UUIDField, taskUuid);
+                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.OR, JW_Idea.UUID, taskUuid);
                     _ListWhere.Add(_SqlWhere);
                     DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere, null, null, _SelectColumns);
                     DbCommand _UpdateCommand = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
@@ -462,7 +463,7 @@ namespace Editor.BLL.EditorDB
                                     // The grid index entry is removed before the row itself so the
                                     // index does not point at a deleted UUID.
                                     _GridAgent.Delete(EDataType.Idea, _Model.UUID);
-                                    ideaDal.SetParameter(_DeleteCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                    ideaDal.SetParameter(_DeleteCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.ExecuteNonQuery(_DeleteCommand);
                                 }
                                 else
@@ -470,7 +471,7 @@ namespace Editor.BLL.EditorDB
                                     //修改标志=移动，所属分组有变化
                                     _Model.Tag = ETagType.Move;
                                     _Model.LastUpdateTime = DateTime.Now;
-                                    ideaDal.SetParameter(_UpdateCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                    ideaDal.SetParameter(_UpdateCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
                                     ideaDal.ExecuteNonQuery(_UpdateCommand);
                                 }
@@ -543,14 +544,14 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             DateTime _UpdateTime = DateTime.Now;
             // As in SetMulti, this adds to the template's own column list.
-            if (aTemplate.URLModel.Coloums.Contains(JW_Idea.S_ContentField))
+            if (aTemplate.URLModel.Coloums.Contains(JW_Idea.Content))
             {
                 //如果是内容，则修改时间更新
-                aTemplate.URLModel.Coloums.Add(JW_Idea.S_LastUpdateTimeField);
+                aTemplate.URLModel.Coloums.Add(JW_Idea.LastUpdateTime);
             }
             List<string> _UpdateColumns = new List<string>(aTemplate.URLModel.Coloums);
-            _UpdateColumns.Add(JW_Idea.S_LocalStatusField);
-            _UpdateColumns.Add(JW_Idea.S_TagField);
+            _UpdateColumns.Add(JW_Idea.LocalStatus);
+            _UpdateColumns.Add(JW_Idea.Tag);
             // Works like SetMulti without the NeedBackup and repeat paths: every selected row is
             // revalidated and written back.
             Action<List<long>> _TaskAction = taskUuid =>
@@ -567,7 +568,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _ListWhere = new List<SqlWhere>();
-                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.Or, JW_Idea.S_UUIDField, taskUuid);
+                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.OR, JW_Idea.UUID, taskUuid);
                     _ListWhere.Add(_SqlWhere);
                     DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere);
                     DbCommand _UpdateCommand = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
@@ -636,15 +637,15 @@ namespace Editor.BLL.EditorDB
                                 _Model.LastUpdateTime = _UpdateTime;
                                 if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.Updated;
+                                    _Model.Tag = ETagType.Update;
                                 }
 
-                                ideaDal.SetParameter(_UpdateCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                ideaDal.SetParameter(_UpdateCommand, JW_Idea.UUID, _Model.UUID);
                                 ideaDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
                                 ideaDal.ExecuteNonQuery(_UpdateCommand);
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ideaDal.SetParameter(_DefaultTagCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                    ideaDal.SetParameter(_DefaultTagCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.ExecuteNonQuery(_DefaultTagCommand);
                                 }
                                 _TreeStatus.Add(EDataType.Idea, _Model.GroupUUID);

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using Editor.DalInterface.Basic;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
@@ -51,12 +52,12 @@ namespace Editor.BLL.EditorDB
 
                     #region 读取数据
                     List<Domain.SQL.Model.SqlWhere> _wh = new List<Domain.SQL.Model.SqlWhere>();
-                    Domain.SQL.Model.SqlWhere _whereUUID = BIdea.ideaDal.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_Idea.UUIDFiled, taskUuid);
+                    Domain.SQL.Model.SqlWhere _whereUUID = BIdea.ideaDal.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_Idea.UUID, taskUuid);
                     _wh.Add(_whereUUID);
 
                     // The index comments mark the column order that ReaderToModel fills.
                     Domain.SQL.Model.SqlColumn[] sqlColumns = new Domain.SQL.Model.SqlColumn[]{
-                                                                new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.UUIDFiled},        //0
+                                                                new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.UUID},        //0
                                                                 new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.PNameFiled},        //1
                                                                 new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.GNameFiled},        //2
                                                                 new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.Editor_Modify_Flag_1_Filed},        //3
@@ -64,7 +65,7 @@ namespace Editor.BLL.EditorDB
                                                             };
 
                     IBasic _iBasic = BIdea.ideaDal;
-                    System.Data.Common.DbCommand comm = BIdea.ideaDal.GetSelectUnionComm(TemplateContext._DBHelper.Conn, _wh, null, null);
+                    System.Data.Common.DbCommand comm = BIdea.ideaDal.GetSelectUnionCommand(TemplateContext._DBHelper.Conn, _wh, null, null);
                     // The update and tag commands are built once per batch with 0 as a placeholder
                     // key; the real UUID is bound per row before each execute.
                     System.Data.Common.DbCommand commUpdate = BIdea.ideaDal.GetUpdateCommand(TemplateContext._DBHelper.Conn, 0, _UpdateColumns.ToArray());
@@ -201,17 +202,17 @@ namespace Editor.BLL.EditorDB
                                 // unchanged.
                                 if (_Idea.Tag == ETagType.Default)
                                 {
-                                    _Idea.Tag = ETagType.Modify;
+                                    _Idea.Tag = ETagType.Update;
                                 }
                                 // All rows in the run share one update time.
                                 _Idea.LastUpdateTime = _UpdateTime;
-                                _iBasic.SetParameter(commUpdate, Domain.EditorDB.JW_Idea.UUIDFiled, _Idea.UUID);
+                                _iBasic.SetParameter(commUpdate, Domain.EditorDB.JW_Idea.UUID, _Idea.UUID);
                                 BIdea.ideaDal.SetParameter(commUpdate, _Idea, _UpdateColumns.ToArray());
                                 _iBasic.ExecuteNonQuery(commUpdate);
                                 // The tag command runs only when IgnoreTagCheck is 0.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    _iBasic.SetParameter(commTag, Domain.EditorDB.JW_Idea.UUIDFiled, _Idea.UUID);
+                                    _iBasic.SetParameter(commTag, Domain.EditorDB.JW_Idea.UUID, _Idea.UUID);
                                     _iBasic.ExecuteNonQuery(commTag);
                                 }
                                 // Records the group as changed so its tree status can be
@@ -232,7 +233,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Any error is logged and the run is marked failed. Later rows and batches
                     // stop, and rows already saved stay saved.
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

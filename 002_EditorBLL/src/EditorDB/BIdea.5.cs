@@ -1,3 +1,4 @@
+using Bootstrap2;
 using Editor.Domain.Common;
 using Editor.Domain.Error;
 using Editor.Domain.EditorDB;
@@ -42,9 +43,9 @@ namespace Editor.BLL.EditorDB
                 //同表校验修改的字段
                 List<string> RepeatColumns = new List<string>()
                 {
-                    "Title",
-                    "Desc1",
-                    "Desc2"
+                    JW_Idea.Title,
+                    JW_Idea.Desc1,
+                    JW_Idea.Desc2
                 };
 
                 // One edited column among Title, Desc1 or Desc2 is enough to need the duplicate
@@ -58,7 +59,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return true;
             }
         }
@@ -83,7 +84,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Errors are logged and swallowed, so the caller gets no sign that the Repeat tag
                 // was not refreshed.
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -123,13 +124,13 @@ namespace Editor.BLL.EditorDB
                     // A null or empty column list means all seven creative fields are checked.
                     aColumns = new List<string>()
                     {
-                        "Title",
-                        "Desc1",
-                        "Desc2",
-                        "ShowURL",
-                        "VisitURL",
-                        "HrefVisitUrl",
-                        "HrefShowUrl"
+                        JW_Idea.Title,
+                        JW_Idea.Desc1,
+                        JW_Idea.Desc2,
+                        JW_Idea.ShowUrl,
+                        JW_Idea.VisitUrl,
+                        JW_Idea.MobileVisitUrl,
+                        JW_Idea.MobileShowUrl
                     };
                 }
 
@@ -143,45 +144,45 @@ namespace Editor.BLL.EditorDB
 
                     switch (column)
                     {
-                        case "Title":
+                        case JW_Idea.Title:
 
                             mValidationResult = IdeaTitleValidate.Validate(aItem.Title);
 
                             break;
 
-                        case "Desc1":
+                        case JW_Idea.Desc1:
 
                             mValidationResult = IdeaDesc1Validate.Validate(aItem.Desc1);
 
                             break;
 
-                        case "Desc2":
+                        case JW_Idea.Desc2:
 
                             mValidationResult = IdeaDesc2Validate.Validate(aItem.Desc2);
 
                             break;
 
-                        case "VisitURL":
+                        case JW_Idea.VisitUrl:
 
-                            mValidationResult = IdeaVisitURLValidate.Validate(aKey, aItem.VisitURL);
-
-                            break;
-
-                        case "ShowURL":
-
-                            mValidationResult = IdeaShowURLValidate.Validate(aKey, aItem.ShowURL);
+                            mValidationResult = IdeaVisitURLValidate.Validate(aKey, aItem.VisitUrl);
 
                             break;
 
-                        case "HrefVisitUrl":
+                        case JW_Idea.ShowUrl:
 
-                            mValidationResult = IdeaHrefVisitUrlValidate.Validate(aKey, aItem.HrefVisitUrl);
+                            mValidationResult = IdeaShowURLValidate.Validate(aKey, aItem.ShowUrl);
 
                             break;
 
-                        case "HrefShowUrl":
+                        case JW_Idea.MobileVisitUrl:
 
-                            mValidationResult = IdeaHrefShowUrlValidate.Validate(aKey, aItem.HrefShowUrl);
+                            mValidationResult = IdeaMobileVisitUrlValidate.Validate(aKey, aItem.MobileVisitUrl);
+
+                            break;
+
+                        case JW_Idea.MobileShowUrl:
+
+                            mValidationResult = IdeaMobileShowUrlValidate.Validate(aKey, aItem.MobileShowUrl);
 
                             break;
                     }
@@ -214,7 +215,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any exception, including one raised inside the parallel loop, is logged, and
                 // whatever results were collected so far are still returned.
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return ValidationResultList;
@@ -258,14 +259,14 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(aParentUuids, (uuid) =>
                 {
                     //获取子节点中符合检查要求的项
-                    var mItemList = DBIdea.GetConflictValidList(aConn, uuid);
+                    var mItemList = GetConflictValidList(aConn, uuid);
 
                     //バラパラなし
                     if (mItemList == null || mItemList.Count == 0)
                     {
                         // A parent with no items that qualify for the check gets the バラ100003
                         // status under the Idea parent, and nothing else is checked for it.
-                        DBEditStatus.InsertErrorStatus(aConn, uuid, EValidError.バラ100003, EValidParent.Idea);
+                        InsertErrorStatus(aConn, uuid, EValidError.Balance100003, EValidParent.Idea);
 
                         return;
                     }
@@ -286,7 +287,7 @@ namespace Editor.BLL.EditorDB
                     // symbol. Only when exactly one item has it in each of the four fields is the
                     // group treated as a promotion URL group. For example, counts of 1, 1, 1 and 2
                     // keep the balance check.
-                    var mPromotionUrlItemList = mItemList.Where(item => item.VisitURL.Contains(BConst.SymbolHalfCurly)).ToList();
+                    var mPromotionUrlItemList = mItemList.Where(item => item.VisitUrl.Contains(BConst.SymbolHalfCurly)).ToList();
 
                     var mTitleItemList = mItemList.Where(item => item.Title.Contains(BConst.SymbolHalfCurly)).ToList();
 
@@ -316,7 +317,7 @@ namespace Editor.BLL.EditorDB
                         {
                             // The first result in this combined list decides the error code. URL
                             // results come first, then Title, Desc1 and Desc2.
-                            errorValidResultList = IdeaBalanceValidate.Validate(item.VisitURL, item.ShowURL);
+                            errorValidResultList = IdeaBalanceValidate.Validate(item.VisitUrl, item.ShowUrl);
 
                             errorValidResultList.AddRange(IdeaBalanceTitleValidate.Validate(item.Title));
 
@@ -335,18 +336,18 @@ namespace Editor.BLL.EditorDB
                             // The code is used only if it appears in the configured list.
                             // Otherwise the enum default comes back and matches no case, so the
                             // current code is kept.
-                            var error = EditorConfig.UseErrorCodeList.FirstOrDefault(b => b == errorValidResultList[0].ErrorCode);
+                            var error = EditorConfig.UseErrorCodeList.FirstOrDefault(b => (long)b == errorValidResultList[0].ErrorCode);
 
                             // Precedence is 100001 over 100002 over 100003 and 100004. The last
                             // two are taken only while the code is still the plain Error value.
                             switch (error)
                             {
-                                case EValidError.バラ100001:
+                                case EValidError.Balance100001:
 
-                                    eValidError = EValidError.バラ100001;
+                                    eValidError = EValidError.Balance100001;
 
                                     //同层规则校验与DLL申请函数取反前的检查
-                                    var mIdea = DBIdea.Select(aConn, item.uuid);
+                                    var mIdea = GetByIndex(aConn, item.UUID);
 
                                     // A missing item ends the check for this parent with no status
                                     // row written.
@@ -355,9 +356,9 @@ namespace Editor.BLL.EditorDB
                                         return;
                                     }
 
-                                    int showCount = MyTools.GetShowURLBurstCount(mIdea.VisitURL, mIdea.Title, mIdea.Desc1, mIdea.Desc2);
+                                    int showCount = GetShowURLBurstCount(mIdea.VisitUrl, mIdea.Title, mIdea.Desc1, mIdea.Desc2);
 
-                                    int visitCount = MyTools.GetVisitURLBurstCount(mIdea.VisitURL, mIdea.Title, mIdea.Desc1, mIdea.Desc2);
+                                    int visitCount = GetVisitURLBurstCount(mIdea.VisitUrl, mIdea.Title, mIdea.Desc1, mIdea.Desc2);
 
                                     // An extra row is written only when both counts are equal.
                                     // Equal counts of 0 or 2 give バラ100005, and any other equal
@@ -367,39 +368,39 @@ namespace Editor.BLL.EditorDB
                                     {
                                         if (showCount == 0 || showCount == 2)
                                         {
-                                            DBEditStatus.InsertErrorStatus(aConn, uuid, EValidError.バラ100005, EValidParent.Idea);
+                                            InsertErrorStatus(aConn, uuid, EValidError.Balance100005, EValidParent.Idea);
                                         }
                                         else
                                         {
-                                            DBEditStatus.InsertErrorStatus(aConn, uuid, eValidError, EValidParent.Idea);
+                                            InsertErrorStatus(aConn, uuid, eValidError, EValidParent.Idea);
                                         }
                                     }
 
                                     break;
 
-                                case EValidError.バラ100002:
+                                case EValidError.Balance100002:
 
-                                    if (eValidError != EValidError.バラ100001)
+                                    if (eValidError != EValidError.Balance100001)
                                     {
-                                        eValidError = EValidError.バラ100002;
+                                        eValidError = EValidError.Balance100002;
                                     }
 
                                     break;
 
-                                case EValidError.バラ100003:
+                                case EValidError.Balance100003:
 
                                     if (eValidError == EValidError.Error)
                                     {
-                                        eValidError = EValidError.バラ100003;
+                                        eValidError = EValidError.Balance100003;
                                     }
 
                                     break;
 
-                                case EValidError.バラ100004:
+                                case EValidError.Balance100004:
 
                                     if (eValidError == EValidError.Error)
                                     {
-                                        eValidError = EValidError.バラ100004;
+                                        eValidError = EValidError.Balance100004;
                                     }
 
                                     break;
@@ -407,14 +408,14 @@ namespace Editor.BLL.EditorDB
 
                             // Once 100001 or 100002 is reached, no later item can change the
                             // result, so the loop stops.
-                            if (eValidError == EValidError.バラ100001 || eValidError == EValidError.バラ100002)
+                            if (eValidError == EValidError.Balance100001 || eValidError == EValidError.Balance100002)
                             {
                                 break;
                             }
                         }
 
                         //插入默认标记
-                        DBEditStatus.InsertErrorStatus(aConn, uuid, eValidError, eValidParent);
+                        InsertErrorStatus(aConn, uuid, eValidError, eValidParent);
 
                         #endregion
                     }
@@ -433,7 +434,7 @@ namespace Editor.BLL.EditorDB
 
                         // Only the URL pair is checked on this path. Title and description rules
                         // are not applied.
-                        errorValidResultList = IdeaBalanceValidate.Validate(item.VisitURL, item.ShowURL);
+                        errorValidResultList = IdeaBalanceValidate.Validate(item.VisitUrl, item.ShowUrl);
 
                         if (errorValidResultList == null || errorValidResultList.Count == 0)
                         {
@@ -442,24 +443,24 @@ namespace Editor.BLL.EditorDB
 
                         // As above, a code missing from the configured list matches no case and
                         // leaves the current code unchanged.
-                        var error = EditorConfig.UseErrorCodeList.FirstOrDefault(b => b == errorValidResultList[0].ErrorCode);
+                        var error = EditorConfig.UseErrorCodeList.FirstOrDefault(b => (long)b == errorValidResultList[0].ErrorCode);
 
                         switch (error)
                         {
-                            case EValidError.バラ100001:
+                            case EValidError.Balance100001:
 
-                                eValidError = EValidError.バラ100001;
+                                eValidError = EValidError.Balance100001;
 
-                                var mIdea = DBIdea.Select(aConn, item.uuid);
+                                var mIdea = GetByIndex(aConn, item.UUID);
 
                                 if (mIdea == null)
                                 {
                                     return;
                                 }
 
-                                int showCount = MyTools.GetShowURLBurstCount(mIdea.VisitURL, mIdea.Title, mIdea.Desc1, mIdea.Desc2);
+                                int showCount = GetShowURLBurstCount(mIdea.VisitUrl, mIdea.Title, mIdea.Desc1, mIdea.Desc2);
 
-                                int visitCount = MyTools.GetVisitURLBurstCount(mIdea.VisitURL, mIdea.Title, mIdea.Desc1, mIdea.Desc2);
+                                int visitCount = GetVisitURLBurstCount(mIdea.VisitUrl, mIdea.Title, mIdea.Desc1, mIdea.Desc2);
 
                                 if (visitCount == showCount)
                                 {
@@ -467,21 +468,21 @@ namespace Editor.BLL.EditorDB
                                     {
                                         // Same count rule as the balance path, but the row is
                                         // written under the promotion URL parent kind.
-                                        DBEditStatus.InsertErrorStatus(aConn, uuid, EValidError.バラ100005, EValidParent.IdeaPromotionUrl);
+                                        InsertErrorStatus(aConn, uuid, EValidError.Balance100005, EValidParent.IdeaPromotionUrl);
                                     }
                                     else
                                     {
-                                        DBEditStatus.InsertErrorStatus(aConn, uuid, eValidError, EValidParent.IdeaPromotionUrl);
+                                        InsertErrorStatus(aConn, uuid, eValidError, EValidParent.IdeaPromotionUrl);
                                     }
                                 }
 
                                 break;
 
-                            case EValidError.バラ100002:
+                            case EValidError.Balance100002:
 
-                                if (eValidError != EValidError.バラ100001)
+                                if (eValidError != EValidError.Balance100001)
                                 {
-                                    eValidError = EValidError.バラ100002;
+                                    eValidError = EValidError.Balance100002;
                                 }
 
                                 break;
@@ -489,7 +490,7 @@ namespace Editor.BLL.EditorDB
 
                         // The parent always gets this row here, unless one of the early returns
                         // above was taken.
-                        DBEditStatus.InsertErrorStatus(aConn, uuid, eValidError, eValidParent);
+                        InsertErrorStatus(aConn, uuid, eValidError, eValidParent);
 
                         #endregion
                     }
@@ -499,7 +500,7 @@ namespace Editor.BLL.EditorDB
             {
                 // An exception from any parent ends the whole check and is only logged. Rows
                 // already written for other parents stay in place.
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -541,26 +542,26 @@ namespace Editor.BLL.EditorDB
                 // repeat tag from all three.
                 var _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn {ColumnName = "uuid",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "AccountId",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Tag",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Modified",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Title",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Desc1",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Desc2",TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.UUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.GroupUUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Tag,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.LocalStatus,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Title,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Desc1,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Desc2,TableName =JW_Idea.TableName},
                 };
 
                 // Repeat is written along with Title because the tag depends on the title text.
                 var _UpdateColumns = new string[]
                 {
-                    "Title",
-                    "Tag",
-                    "Repeat",
-                    "Modified",
-                    "UpdateTime"
+                    JW_Idea.Title,
+                    JW_Idea.Tag,
+                    JW_Idea.Repeat,
+                    JW_Idea.LocalStatus,
+                    JW_Idea.LastUpdateTime
                 };
 
-                var ValidColumn = "Title";
+                var ValidColumn = JW_Idea.Title;
 
                 #endregion
 
@@ -624,11 +625,11 @@ namespace Editor.BLL.EditorDB
                        }
 
                        //SQL流水线作业
-                       var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, null);
+                       var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, _DBHelper.Conn);
 
                        #region 更新数据
 
-                       var _UpdateResult = DBIdea.UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
+                       var _UpdateResult = UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
 
                          delegate (MIdea obj)
                          {
@@ -645,15 +646,15 @@ namespace Editor.BLL.EditorDB
 
                              // This records which column was edited and validated for the
                              // temporary status row.
-                             obj.Previous = new ClassPrevious()
+                             var _Previous = new ClassPrevious()
                              {
                                  ValidColumn = ValidColumn,
-                                 EditColumn = "Title"
+                                 EditColumn = JW_Idea.Title
                              };
 
                              #region 更新后处理
 
-                             DBIdea.OnChanging(_PipLine, obj, aData,
+                             OnChanging(_PipLine, obj, aData,
                                  (a, data) =>
                                  {
                                      // The setter applies the new value, and the second callback
@@ -662,22 +663,22 @@ namespace Editor.BLL.EditorDB
                                  },
                                  (mdoel) =>
                                  {
-                                     mdoel.UpdateTime = _UpdateTime;
+                                     mdoel.LastUpdateTime = _UpdateTime;
                                  });
 
                              // The ad group is recorded so that the check after the loop runs for
                              // each group once.
-                             if (_ParentDic.ContainsKey(obj.AdGroupId) == false)
+                             if (_ParentDic.ContainsKey(obj.GroupUUID) == false)
                              {
-                                 _ParentDic.TryAdd(obj.AdGroupId, obj.AdGroupId);
+                                 _ParentDic.TryAdd(obj.GroupUUID, obj.GroupUUID);
                              }
 
                              #region 校验反射
 
-                             if (obj.Previous != null)
+                             if (_Previous != null)
                              {
                                  //插入临时验证信息
-                                 DBEditStatus.InsertTempAddItem(_PipLine.Conn, obj.uuid, _UpdateTime, _ErrorModel, obj.Previous);
+                                 InsertTempAddItem(obj, _ErrorModel, _Previous);
                              }
 
                              #endregion
@@ -688,7 +689,7 @@ namespace Editor.BLL.EditorDB
 
                              // Marks this item's title as edited in the local tree. It takes
                              // effect only if the tree commit below is reached.
-                             _TreeStatus.SetBit(_OneSelect, EditLevel.Idea, EditColumn.Title, true);
+                             _TreeStatus.Add(EDataType.Idea, obj.GroupUUID);
 
                              #endregion
 
@@ -699,11 +700,10 @@ namespace Editor.BLL.EditorDB
                        if (_UpdateResult >= 0)
                        {
                            //进度条控制
-                           _TaskCurrentCount += 1;
+                           MyTools.CountIncrement(ref _TaskCurrentCount);
                            // Progress is done over total, for example 250 of 1000 gives 0.25 and
                            // the message 【250/1000】.
-                           aComm.Ratio = _TaskCurrentCount * 1.0 / _TaskTotalCount;
-                           aComm.Msg = "【" + _TaskCurrentCount + "/" + _TaskTotalCount + "】";
+                           aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                        }
                        else
                        {
@@ -758,7 +758,7 @@ namespace Editor.BLL.EditorDB
             {
                 // An exception rolls back the batch and is logged, and the caller only sees false.
                 _DBHelper.Rollback();
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -795,24 +795,24 @@ namespace Editor.BLL.EditorDB
                 // title below and the repeat tag uses all three fields.
                 var _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn {ColumnName = "uuid",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "AccountId",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Tag",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Modified",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Title",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Desc1",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Desc2",TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.UUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.GroupUUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Tag,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.LocalStatus,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Title,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Desc1,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Desc2,TableName =JW_Idea.TableName},
                 };
 
                 // Repeat is written along with Desc1 because the tag depends on the description
                 // text.
                 var _UpdateColumns = new string[]
                 {
-                    "Desc1",
-                    "Tag",
-                    "Repeat",
-                    "Modified",
-                    "UpdateTime"
+                    JW_Idea.Desc1,
+                    JW_Idea.Tag,
+                    JW_Idea.Repeat,
+                    JW_Idea.LocalStatus,
+                    JW_Idea.LastUpdateTime
                 };
 
                 #endregion
@@ -854,11 +854,11 @@ namespace Editor.BLL.EditorDB
                         }
 
                         //SQL流水线作业
-                        var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, null);
+                        var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, _DBHelper.Conn);
 
                         #region 更新数据
 
-                        var _UpdateResult = DBIdea.UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
+                        var _UpdateResult = UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
 
                             delegate (MIdea obj)
                             {
@@ -877,51 +877,51 @@ namespace Editor.BLL.EditorDB
 
                                 // The cross-table check builds the Previous record from the ad
                                 // group, the current title and the new Desc1 text.
-                                obj.Previous = BePromotionIdea.CheckUpdateDesc1(_PipLine.Conn
-                                    , obj.AdGroupId, obj.Title, aData, _UpdateTime);
+                                var _Previous = CheckUpdateDesc1(_PipLine.Conn
+                                    , obj.GroupUUID, obj.Title, aData, _UpdateTime);
 
                                 // A null result returns -1, which fails the whole batch and rolls
                                 // it back.
-                                if (obj.Previous == null)
+                                if (_Previous == null)
                                 {
                                     return -1;
                                 }
 
                                 // If the title in the returned record fails the length check, the
                                 // whole batch fails and is rolled back.
-                                if (MyTools.CheckLengthValid(obj.Previous.Title) == false)
+                                if (CheckLengthValid(_Previous.Title) == false)
                                 {
                                     return -1;
                                 }
 
                                 //当前项更新
-                                obj.Previous.EditColumn = "Desc1";
+                                _Previous.EditColumn = JW_Idea.Desc1;
 
                                 #endregion
 
                                 #region 更新后处理
 
-                                DBIdea.OnChanging(_PipLine, obj, aData,
+                                OnChanging(_PipLine, obj, aData,
                                     (a, data) =>
                                     {
                                         a.Desc1 = data;
                                     },
                                     (mdoel) =>
                                     {
-                                        mdoel.UpdateTime = _UpdateTime;
+                                        mdoel.LastUpdateTime = _UpdateTime;
                                     });
 
-                                if (_ParentDic.ContainsKey(obj.AdGroupId) == false)
+                                if (_ParentDic.ContainsKey(obj.GroupUUID) == false)
                                 {
-                                    _ParentDic.TryAdd(obj.AdGroupId, obj.AdGroupId);
+                                    _ParentDic.TryAdd(obj.GroupUUID, obj.GroupUUID);
                                 }
 
                                 #region 校验反射
 
-                                if (obj.Previous != null)
+                                if (_Previous != null)
                                 {
                                     //插入临时验证信息
-                                    DBEditStatus.InsertTempAddItem(_PipLine.Conn, obj.uuid, _UpdateTime, null, obj.Previous);
+                                    InsertTempAddItem(obj, null, _Previous);
                                 }
 
                                 #endregion
@@ -930,7 +930,7 @@ namespace Editor.BLL.EditorDB
 
                                 #region 更新本地状态树
 
-                                _TreeStatus.SetBit(_OneSelect, EditLevel.Idea, EditColumn.Desc1, true);
+                                _TreeStatus.Add(EDataType.Idea, obj.GroupUUID);
 
                                 #endregion
 
@@ -940,9 +940,8 @@ namespace Editor.BLL.EditorDB
                         if (_UpdateResult >= 0)
                         {
                             //进度条控制
-                            _TaskCurrentCount += 1;
-                            aComm.Ratio = _TaskCurrentCount * 1.0 / _TaskTotalCount;
-                            aComm.Msg = "【" + _TaskCurrentCount + "/" + _TaskTotalCount + "】";
+                            MyTools.CountIncrement(ref _TaskCurrentCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                         }
                         else
                         {
@@ -992,7 +991,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -1028,27 +1027,27 @@ namespace Editor.BLL.EditorDB
 
                 var _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn {ColumnName = "uuid",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "AccountId",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Tag",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Modified",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Title",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Desc1",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Desc2",TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.UUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.GroupUUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Tag,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.LocalStatus,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Title,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Desc1,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Desc2,TableName =JW_Idea.TableName},
                 };
 
                 // Repeat is written along with Desc2 because the tag depends on the second
                 // description.
                 var _UpdateColumns = new string[]
                 {
-                    "Desc2",
-                    "Tag",
-                    "Repeat",
-                    "Modified",
-                    "UpdateTime"
+                    JW_Idea.Desc2,
+                    JW_Idea.Tag,
+                    JW_Idea.Repeat,
+                    JW_Idea.LocalStatus,
+                    JW_Idea.LastUpdateTime
                 };
 
-                var ValidColumn = "Desc2";
+                var ValidColumn = JW_Idea.Desc2;
 
                 #endregion
 
@@ -1106,11 +1105,11 @@ namespace Editor.BLL.EditorDB
                         }
 
                         //SQL流水线作业
-                        var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, null);
+                        var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, _DBHelper.Conn);
 
                         #region 更新数据
 
-                        var _UpdateResult = DBIdea.UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
+                        var _UpdateResult = UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
 
                             delegate (MIdea obj)
                             {
@@ -1125,35 +1124,35 @@ namespace Editor.BLL.EditorDB
 
                                 #endregion
 
-                                obj.Previous = new ClassPrevious()
+                                var _Previous = new ClassPrevious()
                                 {
                                     ValidColumn = ValidColumn,
-                                    EditColumn = "Desc2"
+                                    EditColumn = JW_Idea.Desc2
                                 };
 
                                 #region 更新后处理
 
-                                DBIdea.OnChanging(_PipLine, obj, aData,
+                                OnChanging(_PipLine, obj, aData,
                                     (a, data) =>
                                     {
                                         a.Desc2 = data;
                                     },
                                     (mdoel) =>
                                     {
-                                        mdoel.UpdateTime = _UpdateTime;
+                                        mdoel.LastUpdateTime = _UpdateTime;
                                     });
 
-                                if (_ParentDic.ContainsKey(obj.AdGroupId) == false)
+                                if (_ParentDic.ContainsKey(obj.GroupUUID) == false)
                                 {
-                                    _ParentDic.TryAdd(obj.AdGroupId, obj.AdGroupId);
+                                    _ParentDic.TryAdd(obj.GroupUUID, obj.GroupUUID);
                                 }
 
                                 #region 校验反射
 
-                                if (obj.Previous != null)
+                                if (_Previous != null)
                                 {
                                     //插入临时验证信息
-                                    DBEditStatus.InsertTempAddItem(_PipLine.Conn, obj.uuid, _UpdateTime, _ErrorModel, obj.Previous);
+                                    InsertTempAddItem(obj, _ErrorModel, _Previous);
                                 }
 
                                 #endregion
@@ -1162,7 +1161,7 @@ namespace Editor.BLL.EditorDB
 
                                 #region 更新本地状态树
 
-                                _TreeStatus.SetBit(_OneSelect, EditLevel.Idea, EditColumn.Desc2, true);
+                                _TreeStatus.Add(EDataType.Idea, obj.GroupUUID);
 
                                 #endregion
 
@@ -1172,9 +1171,8 @@ namespace Editor.BLL.EditorDB
                         if (_UpdateResult >= 0)
                         {
                             //进度条控制
-                            _TaskCurrentCount += 1;
-                            aComm.Ratio = _TaskCurrentCount * 1.0 / _TaskTotalCount;
-                            aComm.Msg = "【" + _TaskCurrentCount + "/" + _TaskTotalCount + "】";
+                            MyTools.CountIncrement(ref _TaskCurrentCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                         }
                         else
                         {
@@ -1223,7 +1221,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -1261,23 +1259,23 @@ namespace Editor.BLL.EditorDB
                 // tag.
                 var _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn {ColumnName = "uuid",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "AccountId",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Tag",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Modified",TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.UUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.GroupUUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Tag,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.LocalStatus,TableName =JW_Idea.TableName},
                 };
 
                 // Repeat is left out because URLs do not feed the repeat tag. Ad groups are not
                 // collected either, so no duplicate check follows a URL edit.
                 var _UpdateColumns = new string[]
                 {
-                    "VisitURL",
-                    "Tag",
-                    "Modified",
-                    "UpdateTime"
+                    JW_Idea.VisitUrl,
+                    JW_Idea.Tag,
+                    JW_Idea.LocalStatus,
+                    JW_Idea.LastUpdateTime
                 };
 
-                var ValidColumn = "VisitURL";
+                var ValidColumn = JW_Idea.VisitUrl;
 
                 #endregion
 
@@ -1333,11 +1331,11 @@ namespace Editor.BLL.EditorDB
                         }
 
                         //SQL流水线作业
-                        var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, null);
+                        var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, _DBHelper.Conn);
 
                         #region 更新数据
 
-                        var _UpdateResult = DBIdea.UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
+                        var _UpdateResult = UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
 
                             delegate (MIdea obj)
                             {
@@ -1345,7 +1343,7 @@ namespace Editor.BLL.EditorDB
 
                                 // An unchanged URL returns 0. It counts as progress and writes no
                                 // status row.
-                                if (aData == obj.VisitURL)
+                                if (aData == obj.VisitUrl)
                                 {
                                     return 0;
                                 }
@@ -1354,31 +1352,31 @@ namespace Editor.BLL.EditorDB
 
                                 // The ad group id is carried in the record so that later checks
                                 // can find the group this URL belongs to.
-                                obj.Previous = new ClassPrevious()
+                                var _Previous = new ClassPrevious()
                                 {
                                     ValidColumn = ValidColumn,
-                                    EditColumn = "VisitURL",
-                                    AdGroupId = obj.AdGroupId
+                                    EditColumn = JW_Idea.VisitUrl,
+                                    AdGroupId = obj.GroupUUID
                                 };
 
                                 #region 更新后处理
 
-                                DBIdea.OnChanging(_PipLine, obj, aData,
+                                OnChanging(_PipLine, obj, aData,
                                     (a, data) =>
                                     {
-                                        a.VisitURL = data;
+                                        a.VisitUrl = data;
                                     },
                                     (mdoel) =>
                                     {
-                                        mdoel.UpdateTime = _UpdateTime;
+                                        mdoel.LastUpdateTime = _UpdateTime;
                                     });
 
                                 #region 校验反射
 
-                                if (obj.Previous != null)
+                                if (_Previous != null)
                                 {
                                     //插入临时验证信息
-                                    DBEditStatus.InsertTempAddItem(_PipLine.Conn, obj.uuid, _UpdateTime, _ErrorModel, obj.Previous);
+                                    InsertTempAddItem(obj, _ErrorModel, _Previous);
                                 }
 
                                 #endregion
@@ -1387,7 +1385,7 @@ namespace Editor.BLL.EditorDB
 
                                 #region 更新本地状态树
 
-                                _TreeStatus.SetBit(_OneSelect, EditLevel.Idea, EditColumn.VisitURL, true);
+                                _TreeStatus.Add(EDataType.Idea, obj.GroupUUID);
 
                                 #endregion
 
@@ -1397,9 +1395,8 @@ namespace Editor.BLL.EditorDB
                         if (_UpdateResult >= 0)
                         {
                             //进度条控制
-                            _TaskCurrentCount += 1;
-                            aComm.Ratio = _TaskCurrentCount * 1.0 / _TaskTotalCount;
-                            aComm.Msg = "【" + _TaskCurrentCount + "/" + _TaskTotalCount + "】";
+                            MyTools.CountIncrement(ref _TaskCurrentCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                         }
                         else
                         {
@@ -1438,7 +1435,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -1476,21 +1473,21 @@ namespace Editor.BLL.EditorDB
                 // tag.
                 var _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn {ColumnName = "uuid",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "AccountId",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Tag",TableName =JW_Idea.TableName},
-                    new SqlColumn {ColumnName = "Modified",TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.UUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.GroupUUID,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.Tag,TableName =JW_Idea.TableName},
+                    new SqlColumn {ColumnName = JW_Idea.LocalStatus,TableName =JW_Idea.TableName},
                 };
 
                 var _UpdateColumns = new string[]
                 {
-                    "ShowURL",
-                    "Tag",
-                    "Modified",
-                    "UpdateTime"
+                    JW_Idea.ShowUrl,
+                    JW_Idea.Tag,
+                    JW_Idea.LocalStatus,
+                    JW_Idea.LastUpdateTime
                 };
 
-                var ValidColumn = "ShowURL";
+                var ValidColumn = JW_Idea.ShowUrl;
 
                 #endregion
 
@@ -1546,11 +1543,11 @@ namespace Editor.BLL.EditorDB
                         }
 
                         //SQL流水线作业
-                        var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, null);
+                        var _PipLine = new SqlPipeLine<MIdea>(_SelectColumns, _DBHelper.Conn);
 
                         #region 更新数据
 
-                        var _UpdateResult = DBIdea.UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
+                        var _UpdateResult = UpdateModel(_PipLine, _OneSelect, _UpdateColumns, null, null, null,
 
                             delegate (MIdea obj)
                             {
@@ -1558,7 +1555,7 @@ namespace Editor.BLL.EditorDB
 
                                 // An unchanged display URL returns 0. It counts as progress and
                                 // writes no status row.
-                                if (aData == obj.ShowURL)
+                                if (aData == obj.ShowUrl)
                                 {
                                     return 0;
                                 }
@@ -1567,31 +1564,31 @@ namespace Editor.BLL.EditorDB
 
                                 // The ad group id is carried in the record, as for the landing
                                 // URL.
-                                obj.Previous = new ClassPrevious()
+                                var _Previous = new ClassPrevious()
                                 {
                                     ValidColumn = ValidColumn,
-                                    EditColumn = "ShowURL",
-                                    AdGroupId = obj.AdGroupId,
+                                    EditColumn = JW_Idea.ShowUrl,
+                                    AdGroupId = obj.GroupUUID,
                                 };
 
                                 #region 更新后处理
 
-                                DBIdea.OnChanging(_PipLine, obj, aData,
+                                OnChanging(_PipLine, obj, aData,
                                     (a, data) =>
                                     {
-                                        a.ShowURL = data;
+                                        a.ShowUrl = data;
                                     },
                                     (mdoel) =>
                                     {
-                                        mdoel.UpdateTime = _UpdateTime;
+                                        mdoel.LastUpdateTime = _UpdateTime;
                                     });
 
                                 #region 校验反射
 
-                                if (obj.Previous != null)
+                                if (_Previous != null)
                                 {
                                     //插入临时验证信息
-                                    DBEditStatus.InsertTempAddItem(_PipLine.Conn, obj.uuid, _UpdateTime, _ErrorModel, obj.Previous);
+                                    InsertTempAddItem(obj, _ErrorModel, _Previous);
                                 }
 
                                 #endregion
@@ -1600,7 +1597,7 @@ namespace Editor.BLL.EditorDB
 
                                 #region 更新本地状态树
 
-                                _TreeStatus.SetBit(_OneSelect, EditLevel.Idea, EditColumn.ShowURL, true);
+                                _TreeStatus.Add(EDataType.Idea, obj.GroupUUID);
 
                                 #endregion
 
@@ -1610,9 +1607,8 @@ namespace Editor.BLL.EditorDB
                         if (_UpdateResult >= 0)
                         {
                             //进度条控制
-                            _TaskCurrentCount += 1;
-                            aComm.Ratio = _TaskCurrentCount * 1.0 / _TaskTotalCount;
-                            aComm.Msg = "【" + _TaskCurrentCount + "/" + _TaskTotalCount + "】";
+                            MyTools.CountIncrement(ref _TaskCurrentCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                         }
                         else
                         {
@@ -1651,7 +1647,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

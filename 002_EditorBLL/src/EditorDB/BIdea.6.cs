@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
@@ -55,14 +56,14 @@ namespace Editor.BLL.EditorDB
                 if (_PMI.Owner.aComm.IsCancel == false)
                 {
                     _PMI._SelectColumns = new SqlColumn[]{
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_Extend, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
+                    new SqlColumn { ColumnName = JW_Idea.UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.Tag, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
 
                     _PMI._UpdateColumns = new string[]{
-                    Editor.Domain.EditorDB.JW_Idea.M_Pause,
-                    Editor.Domain.EditorDB.JW_Idea.M_Extend,
-                    Editor.Domain.EditorDB.JW_Idea.M_UpdateTime};
+                    JW_Idea.Pause,
+                    JW_Idea.Tag,
+                    JW_Idea.LastUpdateTime};
 
                     // One timestamp is taken before the batches start, so every row in this edit
                     // gets the same update time whichever batch writes it.
@@ -104,7 +105,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception, whether from a batch or from the commit, rolls back the shared
                 // transaction; the error is logged and reported as false rather than rethrown.
                 _PM._DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -144,19 +145,19 @@ namespace Editor.BLL.EditorDB
                 if (_PMI.Owner.aComm.IsCancel == false)
                 {
                     _PMI._SelectColumns = new SqlColumn[]{
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_Extend, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.Tag, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
                     new SqlColumn { ColumnName = StringTable.StringTable.Get(19160), TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_MobileLinkShow, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_MobileLinkVisit, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
+                    new SqlColumn { ColumnName = JW_Idea.MobileShowUrl, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.MobileVisitUrl, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
 
 
                     _PMI._UpdateColumns = new string[]{
-                    Editor.Domain.EditorDB.JW_Idea.M_MobileLinkShow, 
-                    Editor.Domain.EditorDB.JW_Idea.M_Extend,
+                    JW_Idea.MobileShowUrl, 
+                    JW_Idea.Tag,
                     StringTable.StringTable.Get(19160),
-                    Editor.Domain.EditorDB.JW_Idea.M_UpdateTime};
+                    JW_Idea.LastUpdateTime};
 
                     _PMI._UpdateTime = DateTime.Now;
 
@@ -185,7 +186,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _PM._DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -223,19 +224,19 @@ namespace Editor.BLL.EditorDB
                 if (_PMI.Parent.aComm.IsCancel == false)
                 {
                     _PMI._SelectColumns = new SqlColumn[]{
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_Extend, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.Tag, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
                     new SqlColumn { ColumnName = StringTable.StringTable.Get(19160), TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_MobileLinkVisit, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_MobileLinkVisit, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
+                    new SqlColumn { ColumnName = JW_Idea.MobileVisitUrl, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.MobileVisitUrl, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
 
 
                     _PMI._UpdateColumns = new string[]{
-                    Editor.Domain.EditorDB.JW_Idea.M_MobileLinkVisit, 
-                    Editor.Domain.EditorDB.JW_Idea.M_Extend,
+                    JW_Idea.MobileVisitUrl, 
+                    JW_Idea.Tag,
                     StringTable.StringTable.Get(19160),
-                    Editor.Domain.EditorDB.JW_Idea.M_UpdateTime};
+                    JW_Idea.LastUpdateTime};
 
                     _PMI._UpdateTime = DateTime.Now;
 
@@ -263,7 +264,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _PM._DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -302,14 +303,14 @@ namespace Editor.BLL.EditorDB
                 if (_PMI.Parent.aComm.IsCancel == false)
                 {
                     _PMI._SelectColumns = new SqlColumn[]{
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_Extend, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
+                    new SqlColumn { ColumnName = JW_Idea.UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.Tag, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
 
                     _PMI._UpdateColumns = new string[]{
-                    Editor.Domain.EditorDB.JW_Idea.M_IsMedical,
-                    Editor.Domain.EditorDB.JW_Idea.M_Extend,
-                    Editor.Domain.EditorDB.JW_Idea.M_UpdateTime};
+                    JW_Idea.IsMedical,
+                    JW_Idea.Tag,
+                    JW_Idea.LastUpdateTime};
 
                     _PMI._UpdateTime = DateTime.Now;
 
@@ -337,7 +338,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _PM._DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -378,10 +379,11 @@ namespace Editor.BLL.EditorDB
                 if (_PMC.Source.aComm.IsCancel == false)
                 {
                     _PMC._ParentSelectColumns = new SqlColumn[]{
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Group.M_UUID, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Group.M_Merge, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Group.M_Name, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Group.M_Extra, TableName = Editor.Domain.EditorDB.JW_Group.TableName } };
+                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Group.UUID, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
+                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Group.PlanUUID, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
+                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Group.Name, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
+                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Group.PlanID, TableName = Editor.Domain.EditorDB.JW_Group.TableName },
+                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Group.ID, TableName = Editor.Domain.EditorDB.JW_Group.TableName } };
 
                     _PMC._TaskTotalCount = aParents.Count;
                     _PMC._TaskCurrentCount = 0;
@@ -411,7 +413,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _PM._DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -445,9 +447,9 @@ namespace Editor.BLL.EditorDB
                 if (_PMI.Context.aComm.IsCancel == false)
                 {
                     _PMI._SelectColumns = new SqlColumn[]{
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_Extend, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
+                    new SqlColumn { ColumnName = JW_Idea.UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.Tag, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
 
                     _PMI._ParentDic = new ConcurrentDictionary<long, long>();
 
@@ -491,7 +493,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _PM._DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -522,17 +524,17 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel == false)
                 {
                     SqlColumn[] _SelectColumns = new SqlColumn[]{
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_Extend, TableName = Editor.Domain.EditorDB.JW_Idea.TableName } };
+                    new SqlColumn { ColumnName = JW_Idea.UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.Tag, TableName = Editor.Domain.EditorDB.JW_Idea.TableName } };
 
                     ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                     List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    SqlWhere _ParentWhere = ideaDal.GetWhereEqual(ESqlConnectionSign.None, Editor.Domain.EditorDB.JW_Idea.M_GroupUUID, aUUID);
+                    SqlWhere _ParentWhere = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.GroupUUID, aUUID);
                     _Wheres.Add(_ParentWhere);
 
-                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(aConn, _Wheres, null, null, columnNames: _SelectColumns);
+                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(aConn, _Wheres, null, null, _SelectColumns);
                     DbCommand _UpdateCommand = ideaDal.GetRestoreCommand(aConn, 0);
                     DbCommand _DeleteCommand = ideaDal.GetDeleteCommand(aConn, 0);
 
@@ -556,16 +558,16 @@ namespace Editor.BLL.EditorDB
                                 // child is restored in place. Both commands are prepared once
                                 // before the loop and only their UUID parameter is rebound per
                                 // row.
-                                if (_Model.Tag == ETagType.Ignore)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     aGridAgent.Delete(EDataType.Idea, _Model.UUID);
 
-                                    ideaDal.SetParameter(_DeleteCommand, Editor.Domain.EditorDB.JW_Idea.M_UUID, _Model.UUID);
+                                    ideaDal.SetParameter(_DeleteCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.ExecuteNonQuery(_DeleteCommand);
                                 }
                                 else
                                 {
-                                    ideaDal.SetParameter(_UpdateCommand, Editor.Domain.EditorDB.JW_Idea.M_UUID, _Model.UUID);
+                                    ideaDal.SetParameter(_UpdateCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.ExecuteNonQuery(_UpdateCommand);
                                 }
 
@@ -599,7 +601,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -629,13 +631,13 @@ namespace Editor.BLL.EditorDB
                 if (_PMI.Context.aComm.IsCancel == false)
                 {
                     _PMI._SelectColumns = new SqlColumn[]{
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
-                    new SqlColumn { ColumnName = Editor.Domain.EditorDB.JW_Idea.M_Extend, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
+                    new SqlColumn { ColumnName = JW_Idea.UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.GroupUUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName },
+                    new SqlColumn { ColumnName = JW_Idea.Tag, TableName = Editor.Domain.EditorDB.JW_Idea.TableName }};
 
                     _PMI._UpdateColumns = new string[]{
-                    Editor.Domain.EditorDB.JW_Idea.M_Extend,
-                    Editor.Domain.EditorDB.JW_Idea.M_UpdateTime};
+                    JW_Idea.Tag,
+                    JW_Idea.LastUpdateTime};
 
                     _PMI._ParentDic = new ConcurrentDictionary<long, long>();
 
@@ -671,7 +673,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _PM._DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

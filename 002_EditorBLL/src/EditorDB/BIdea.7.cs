@@ -1,3 +1,4 @@
+using Bootstrap2;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
@@ -49,18 +50,16 @@ namespace Editor.BLL.EditorDB
                 //------------SQLCommand创建-----------------//
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]{
-                    new SqlColumn{ColumnName=MIdea.FN_UUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_PlanUUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_PlanName,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_GroupUUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_GroupName,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_Tag,TableName=MIdea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.UUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.PlanUUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.GroupUUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.Tag,TableName=JW_Idea.TableName},
                 };
                 // A soft delete rewrites only the tag and the timestamp. The plan and group
                 // columns are read only to fill the model.
                 string[] _UpdateColumns = new string[] {
-                        MIdea.FN_Tag,
-                        MIdea.FN_LastUpdateTime
+                        JW_Idea.Tag,
+                        JW_Idea.LastUpdateTime
                     };
 
                 int _TaskTotalCount = aSelectUuids.Count;
@@ -73,14 +72,14 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectUuids, EditorConfig.TaskCount), (aUuidList) =>
                 {
                     //更新语句
-                    DbCommand _Update = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                    DbCommand _Update = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                     DbCommand _Delete = ideaDal.GetDeleteCommand(_DBHelper.Conn, 0);
 
                     //查询语句
                     List<SqlWhere> _SelectWhereList = new List<SqlWhere>();
                     // Each chunk selects only its own ids, so a row is visited at most once,
                     // unless the same id appears twice in the input list.
-                    SqlWhere _SelectWhere = ideaDal.GetWhereIn(ESqlConnectionSign.And, MIdea.FN_UUID, aUuidList.Cast<object>().ToList());
+                    SqlWhere _SelectWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, aUuidList);
                     _SelectWhereList.Add(_SelectWhere);
 
                     using (var reader = ideaDal.ExecuteReader(ideaDal.GetSelectCommand(_DBHelper.Conn, _SelectWhereList, null, null, _SelectColumns)))
@@ -107,7 +106,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     _GridAgent.Delete(EDataType.Idea, _OldModel.UUID);
 
-                                    ideaDal.SetParameter(_Delete, MIdea.FN_UUID, _OldModel.UUID);
+                                    ideaDal.SetParameter(_Delete, JW_Idea.UUID, _OldModel.UUID);
                                     ideaDal.ExecuteNonQuery(_Delete);
                                 }
                                 else
@@ -115,7 +114,7 @@ namespace Editor.BLL.EditorDB
                                     _OldModel.Tag = ETagType.Delete;
                                     _OldModel.LastUpdateTime = DateTime.Now;
 
-                                    ideaDal.SetParameter(_Update, MIdea.FN_UUID, _OldModel.UUID);
+                                    ideaDal.SetParameter(_Update, JW_Idea.UUID, _OldModel.UUID);
 
                                     ideaDal.SetParameter(_Update, _OldModel, _UpdateColumns);
                                     ideaDal.ExecuteNonQuery(_Update);
@@ -151,7 +150,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                ProManager.Instance.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 return false;
             }
@@ -165,7 +164,7 @@ namespace Editor.BLL.EditorDB
         /// This runs inside the caller's connection and transaction and never commits or rolls
         /// back. The caller decides the outcome from the returned flag.
         /// </summary>
-        internal static bool DeleteIdeasByGroup(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aGroupUUID)
+        public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aGroupUUID)
         {
             try
             {
@@ -180,20 +179,20 @@ namespace Editor.BLL.EditorDB
                 //------------SQLCommand创建-----------------//
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]{
-                    new SqlColumn{ColumnName=MIdea.FN_UUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_GroupUUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_Tag,TableName=MIdea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.UUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.GroupUUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.Tag,TableName=JW_Idea.TableName},
                 };
                 string[] _UpdateColumns = new string[] {
-                        MIdea.FN_Tag,
-                        MIdea.FN_LastUpdateTime
+                        JW_Idea.Tag,
+                        JW_Idea.LastUpdateTime
                     };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> _WhereList = new List<SqlWhere>();
                 // Every row read matches aGroupUUID, so at most one group key is ever collected
                 // below.
-                SqlWhere _Where_GroupUUID = ideaDal.GetWhereEqual(ESqlConnectionSign.And, MIdea.FN_GroupUUID, aGroupUUID);
+                SqlWhere _Where_GroupUUID = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.GroupUUID, aGroupUUID);
                 _WhereList.Add(_Where_GroupUUID);
                 //更新语句
                 DbCommand _SelectReader = ideaDal.GetSelectCommand(aConn, _WhereList, null, null, _SelectColumns);
@@ -219,7 +218,7 @@ namespace Editor.BLL.EditorDB
                             {
                                 aGridAgent.Delete(EDataType.Idea, _OldModel.UUID);
 
-                                ideaDal.SetParameter(_Delete, MIdea.FN_UUID, _OldModel.UUID);
+                                ideaDal.SetParameter(_Delete, JW_Idea.UUID, _OldModel.UUID);
                                 ideaDal.ExecuteNonQuery(_Delete);
                             }
                             else
@@ -227,7 +226,7 @@ namespace Editor.BLL.EditorDB
                                 _OldModel.Tag = ETagType.Delete;
                                 _OldModel.LastUpdateTime = DateTime.Now;
 
-                                ideaDal.SetParameter(_Update, MIdea.FN_UUID, _OldModel.UUID);
+                                ideaDal.SetParameter(_Update, JW_Idea.UUID, _OldModel.UUID);
 
                                 ideaDal.SetParameter(_Update, _OldModel, _UpdateColumns);
                                 ideaDal.ExecuteNonQuery(_Update);
@@ -254,7 +253,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Errors are logged and reported as false, not rethrown, so the caller has to
                 // check the result.
-                ProManager.Instance.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -267,7 +266,7 @@ namespace Editor.BLL.EditorDB
             long aOldGroupUUID, long aNewPlanUUID, long aNewGroupUUID)
         {
             // Each creative in the old group is copied under the new plan and group with a fresh
-            // id. The old row is then removed or tagged Delete, like in DeleteIdeasByGroup.
+            // id. The old row is then removed or tagged Delete, like in ParentDelete.
             try
             {
                 //----------命令取消-------------//
@@ -279,20 +278,20 @@ namespace Editor.BLL.EditorDB
                 //------------SQLCommand创建-----------------//
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]{
-                    new SqlColumn{ColumnName=MIdea.FN_UUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_GroupUUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_Tag,TableName=MIdea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.UUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.GroupUUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.Tag,TableName=JW_Idea.TableName},
                 };
                 string[] _UpdateColumns = new string[] {
-                        MIdea.FN_Tag,
-                        MIdea.FN_LastUpdateTime
+                        JW_Idea.Tag,
+                        JW_Idea.LastUpdateTime
                     };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> _WhereList = new List<SqlWhere>();
                 // Rows are selected by the old group. The copies land under aNewGroupUUID, so they
                 // are never read again by this same query.
-                SqlWhere _Where_OldGroupUUID = ideaDal.GetWhereEqual(ESqlConnectionSign.And, MIdea.FN_GroupUUID, aOldGroupUUID);
+                SqlWhere _Where_OldGroupUUID = ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.GroupUUID, aOldGroupUUID);
                 _WhereList.Add(_Where_OldGroupUUID);
 
                 //更新语句
@@ -319,7 +318,7 @@ namespace Editor.BLL.EditorDB
 
                             // The copy is written before the old row is deleted. If the order were
                             // reversed, the copy would have no source row to read from.
-                            DbCommand _AddCopyDelete = ideaDal.GetDeleteReAddCommand(aConn, _OldModel.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, _GuidAdd);
+                            DbCommand _AddCopyDelete = ideaDal.GetCopyCommand(aConn, _OldModel.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, _GuidAdd);
                             ideaDal.ExecuteNonQuery(_AddCopyDelete);
                             // The grid index gains the copy under the new group before the old
                             // entry is dropped.
@@ -329,7 +328,7 @@ namespace Editor.BLL.EditorDB
                             {
                                 aGridAgent.Delete(EDataType.Idea, _OldModel.UUID);
 
-                                ideaDal.SetParameter(_Delete, MIdea.FN_UUID, _OldModel.UUID);
+                                ideaDal.SetParameter(_Delete, JW_Idea.UUID, _OldModel.UUID);
                                 ideaDal.ExecuteNonQuery(_Delete);
                             }
                             else
@@ -337,7 +336,7 @@ namespace Editor.BLL.EditorDB
                                 _OldModel.Tag = ETagType.Delete;
                                 _OldModel.LastUpdateTime = DateTime.Now;
 
-                                ideaDal.SetParameter(_Update, MIdea.FN_UUID, _OldModel.UUID);
+                                ideaDal.SetParameter(_Update, JW_Idea.UUID, _OldModel.UUID);
 
                                 ideaDal.SetParameter(_Update, _OldModel, _UpdateColumns);
                                 ideaDal.ExecuteNonQuery(_Update);
@@ -361,7 +360,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                ProManager.Instance.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 return false;
             }
@@ -394,22 +393,22 @@ namespace Editor.BLL.EditorDB
                 //------------SQLCommand创建-----------------//
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]{
-                    new SqlColumn{ColumnName=MIdea.FN_UUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_GroupUUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_Tag,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_SrcUUID,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_VisitUrl,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_ShowUrl,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_MobileVisitUrl,TableName=MIdea.TableName},
-                    new SqlColumn{ColumnName=MIdea.FN_MobileShowUrl,TableName=MIdea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.UUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.GroupUUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.Tag,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.SrcUUID,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.VisitUrl,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.ShowUrl,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.MobileVisitUrl,TableName=JW_Idea.TableName},
+                    new SqlColumn{ColumnName=JW_Idea.MobileShowUrl,TableName=JW_Idea.TableName},
                 };
 
                 // Tag, SrcUUID and the timestamp are always written, because any edit may change
                 // the tracking state.
                 List<string> _UpdateColumns = new List<string>() {
-                    MIdea.FN_Tag,
-                    MIdea.FN_SrcUUID,
-                    MIdea.FN_LastUpdateTime
+                    JW_Idea.Tag,
+                    JW_Idea.SrcUUID,
+                    JW_Idea.LastUpdateTime
                 };
                 // The user-selected URL columns are appended only when given. The update command
                 // then writes exactly these columns.
@@ -429,11 +428,11 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (aUuidList) =>
                 {
                     //实例化更新语法
-                    DbCommand _DbCommand_Update = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                    DbCommand _DbCommand_Update = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
 
                     //查询语句
                     List<SqlWhere> _SelectWhereList = new List<SqlWhere>();
-                    SqlWhere _SelectWhere = ideaDal.GetWhereIn(ESqlConnectionSign.And, MIdea.FN_UUID, aUuidList.Cast<object>().ToList());
+                    SqlWhere _SelectWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, aUuidList);
                     _SelectWhereList.Add(_SelectWhere);
 
                     using (var reader = ideaDal.ExecuteReader(ideaDal.GetSelectCommand(_DBHelper.Conn, _SelectWhereList, null, null, _SelectColumns)))
@@ -464,8 +463,7 @@ namespace Editor.BLL.EditorDB
                                     // Interlocked keeps the shared counter exact across chunks.
                                     // The value copied to aComm may lag slightly behind a
                                     // concurrent increment.
-                                    aComm.CurrentCount = _TaskCurrentCount;
-                                    aComm.OnChange();
+                                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
 
                                     // A row tagged Add keeps that tag, since it is still a pure
                                     // addition. Any other row becomes Edit, with SrcUUID pointing
@@ -473,14 +471,14 @@ namespace Editor.BLL.EditorDB
                                     if (_OldModel.Tag != ETagType.Add)
                                     {
                                         _OldModel.SrcUUID = _OldModel.UUID;
-                                        _OldModel.Tag = ETagType.Edit;
+                                        _OldModel.Tag = ETagType.Update;
                                     }
 
                                     _OldModel.LastUpdateTime = _UpdateTime;
 
-                                    ideaDal.SetParameter(_DbCommand_Update, MIdea.FN_UUID, _OldModel.UUID);
+                                    ideaDal.SetParameter(_DbCommand_Update, JW_Idea.UUID, _OldModel.UUID);
 
-                                    ideaDal.SetParameter(_DbCommand_Update, _OldModel, _UpdateColumns);
+                                    ideaDal.SetParameter(_DbCommand_Update, _OldModel, _UpdateColumns.ToArray());
                                     ideaDal.ExecuteNonQuery(_DbCommand_Update);
 
                                     _TreeStatus.Add(EDataType.Idea, _OldModel.GroupUUID);
@@ -508,7 +506,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                ProManager.Instance.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 _EditResult.Result = false;
                 return _EditResult;
@@ -532,7 +530,7 @@ namespace Editor.BLL.EditorDB
                 {
                     switch (item)
                     {
-                        case MIdea.FN_ShowUrl:
+                        case JW_Idea.ShowUrl:
                             // With IsSkipNull set, a null or empty URL is left alone. Without it,
                             // the helper also gets empty values.
                             if (!aModel.IsSkipNull || !string.IsNullOrEmpty(aSource.ShowUrl))
@@ -550,7 +548,7 @@ namespace Editor.BLL.EditorDB
                                 }
                             }
                             break;
-                        case MIdea.FN_VisitUrl:
+                        case JW_Idea.VisitUrl:
                             if (!aModel.IsSkipNull || !string.IsNullOrEmpty(aSource.VisitUrl))
                             {
                                 
@@ -562,7 +560,7 @@ namespace Editor.BLL.EditorDB
                                 }
                             }
                             break;
-                        case MIdea.FN_MobileShowUrl:
+                        case JW_Idea.MobileShowUrl:
                             if (!aModel.IsSkipNull || !string.IsNullOrEmpty(aSource.MobileShowUrl))
                             {
                                 
@@ -574,7 +572,7 @@ namespace Editor.BLL.EditorDB
                                 }
                             }
                             break;
-                        case MIdea.FN_MobileVisitUrl:
+                        case JW_Idea.MobileVisitUrl:
                             if (!aModel.IsSkipNull || !string.IsNullOrEmpty(aSource.MobileVisitUrl))
                             {
                                 
@@ -594,7 +592,7 @@ namespace Editor.BLL.EditorDB
             {
                 // An exception is logged and swallowed. Columns edited before it stay changed in
                 // aSource, and the flag reflects them.
-                ProManager.Instance.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
             return _Result;
         }
@@ -626,9 +624,9 @@ namespace Editor.BLL.EditorDB
 
                 //需要更新的列
                 List<string> _UpdateColumns = new List<string>() {
-                    MIdea.FN_Tag,
-                    MIdea.FN_SrcUUID,
-                    MIdea.FN_LastUpdateTime
+                    JW_Idea.Tag,
+                    JW_Idea.SrcUUID,
+                    JW_Idea.LastUpdateTime
                 };
 
                 // The group column is written back, unchanged, whenever a duplicate check or a
@@ -636,7 +634,7 @@ namespace Editor.BLL.EditorDB
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);//是否需要重复性验证
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(MIdea.FN_GroupUUID);
+                    _UpdateColumns.Add(JW_Idea.GroupUUID);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -650,15 +648,15 @@ namespace Editor.BLL.EditorDB
                 RegexOptions _RegOpt = RegexOptions.IgnoreCase;
                 switch (aData.ROpt)
                 {
-                    case EWordReplaceOpt.CaseSensitive:
+                    case EWordReplaceOpt.Case:
                         _RegOpt = RegexOptions.None;
                         break;
-                    case EWordReplaceOpt.WholeWord:
+                    case EWordReplaceOpt.MatchWord:
                         // FindString goes into the pattern as given, so regex metacharacters keep
                         // their meaning. With word boundaries, "car" matches "car" but not "cart".
                         _FindString = @"\b" + _FindString + @"\b";
                         break;
-                    case EWordReplaceOpt.WholeWordAndCaseSensitive:
+                    case EWordReplaceOpt.Both:
                         _RegOpt = RegexOptions.None;
                         _FindString = @"\b" + _FindString + @"\b";
                         break;
@@ -677,16 +675,16 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (aUuidList) =>
                 {
                     //实例化更新语法
-                    DbCommand _DbCommand_Update = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                    DbCommand _DbCommand_Update = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
 
                     //查询语句
                     List<SqlWhere> _SelectWhereList = new List<SqlWhere>();
-                    SqlWhere _SelectWhere = ideaDal.GetWhereIn(ESqlConnectionSign.And, MIdea.FN_UUID, aUuidList.Cast<object>().ToList());
+                    SqlWhere _SelectWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, aUuidList);
                     _SelectWhereList.Add(_SelectWhere);
 
                     // All columns are selected, because the replacement may touch any column in
                     // aData.Coloums.
-                    var DBReader = ideaDal.ExecuteReader(ideaDal.GetSelectCommand(_DBHelper.Conn, _SelectWhereList));
+                    var DBReader = ideaDal.ExecuteReader(ideaDal.GetSelectCommand(_DBHelper.Conn, _SelectWhereList, null, null));
                     {
                         while (DBReader.Read())
                         {
@@ -702,19 +700,18 @@ namespace Editor.BLL.EditorDB
                             ReaderToModel(DBReader, _OldModel);
 
                             //修改数据
-                            bool _IsEdit = WordReplaceFun(aData, _Regex, _OldModel);
+                            bool _IsEdit = ReplaceWords(_OldModel, _Regex, aData);
 
                             if (_IsEdit)
                             {
                                 //进度计数器
                                 Interlocked.Increment(ref _TaskCurrentCount);
-                                aComm.CurrentCount = _TaskCurrentCount;
-                                aComm.OnChange();
+                                aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
 
                                 if (_OldModel.Tag != ETagType.Add)
                                 {
                                     _OldModel.SrcUUID = _OldModel.UUID;
-                                    _OldModel.Tag = ETagType.Edit;
+                                    _OldModel.Tag = ETagType.Update;
                                 }
 
                                 if (_NeedRepeat || aData.NeedBackup)
@@ -729,16 +726,16 @@ namespace Editor.BLL.EditorDB
 
                                 _OldModel.LastUpdateTime = _UpdateTime;
 
-                                ideaDal.SetParameter(_DbCommand_Update, MIdea.FN_UUID, _OldModel.UUID);
+                                ideaDal.SetParameter(_DbCommand_Update, JW_Idea.UUID, _OldModel.UUID);
 
-                                ideaDal.SetParameter(_DbCommand_Update, _OldModel, _UpdateColumns);
+                                ideaDal.SetParameter(_DbCommand_Update, _OldModel, _UpdateColumns.ToArray());
                                 ideaDal.ExecuteNonQuery(_DbCommand_Update);
 
                                 if (aData.NeedBackup)
                                 {
                                     // The edited row is added to the grid index only when a backup
                                     // was requested.
-                                    _GridAgent.Add(EDataType.Idea, _OldModel.UUID);
+                                    _GridAgent.Add(EDataType.Idea, _OldModel.GroupUUID, _OldModel.UUID);
                                 }
                                 _TreeStatus.Add(EDataType.Idea, _OldModel.GroupUUID);
                             }
@@ -778,7 +775,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                ProManager.Instance.Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
                 _EditResult.Result = false;
                 return _EditResult;
             }

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using Editor.BLL.Factory;
@@ -5,6 +6,7 @@ using Editor.Domain.Config;
 using Editor.Domain.Common;
 using Editor.Domain;
 using Editor.Domain.EditorDB;
+using Editor.Domain.CommEnum;
 using System.Text.RegularExpressions;
 using System.Linq;
 using System.Threading.Tasks;
@@ -109,7 +111,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
             return isChange;
         }
@@ -141,17 +143,17 @@ namespace Editor.BLL.EditorDB
                     _EditResult.Result = false;
                     return _EditResult;
                 }
-                // The version columns are always written. ParentUuid is added when a duplicate
+                // The tag and time columns are always written. GroupUUID is added when a duplicate
                 // check or backup is needed, and then the edited field names follow, so the column
                 // names must match the names used in the switch statements.
-                var _UpdateColumns = new List<string> { "Version", "VersionDate", "VersionUser" };
+                var _UpdateColumns = new List<string> { JW_Idea.Tag, JW_Idea.LastUpdateTime };
                 var _NeedRepeat = NeedRepeat(aData.Coloums);//得到哪些字段重复
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add("ParentUuid");
+                    _UpdateColumns.Add(JW_Idea.GroupUUID);
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _ParentDic = new ConcurrentDictionary<long, long>();//存储父节点
                 // The timestamp is taken once, so every row edited in this run carries the same
-                // VersionDate.
+                // LastUpdateTime.
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
                 int _TaskCurrentCount = 0;
@@ -169,7 +171,7 @@ namespace Editor.BLL.EditorDB
                     // The total count, current count and result flag are passed by reference so
                     // that EditUpdate can report progress and failure for the whole run and can
                     // check aComm for cancellation.
-                    EditUpdate(_IdCollection, (_Item) =>
+                    EditUpdate(_DBHelper.Conn, _IdCollection, (_Item) =>
                     {
                         isChange = BIdea.InsertWords(_Item, aData);
                         // When a duplicate check or a backup is needed, every selected row gets
@@ -182,22 +184,21 @@ namespace Editor.BLL.EditorDB
                         {
                             #region MainDB
                             #region UpdateVersion
-                            _Item.Version++;
-                            _Item.VersionDate = _UpdateTime;
-                            _Item.VersionUser = aKey.UserName;
+                            _Item.Tag = BGroup.EditedTag(_Item.Tag);
+                            _Item.LastUpdateTime = _UpdateTime;
                             #endregion
-                            DAL.EditorDB.DIdea.UpdateData(_DBHelper.Conn, _Item, _UpdateColumns);
+                            UpdateByColumns(_DBHelper.Conn, _Item, _UpdateColumns.ToArray());
                             #endregion
                             #region Record Update Idea
-                            _GridAgent.UpdateChangeReocrd(_Item.Uuid, EditType.Update, nameof(MIdea));
+                            _GridAgent.Add(EDataType.Idea, _Item.GroupUUID, _Item.UUID);
                             #endregion
                             #region Record Parent for Repeat Valid 
                             // Parents are collected once each, so RepeatValid checks each parent
                             // group only once, however many selected rows share it.
                             // ConcurrentDictionary is used because several partitions add to it at
                             // the same time; the key and value are both the parent id.
-                            if ((_NeedRepeat || aData.NeedBackup) && !_ParentDic.ContainsKey(_Item.ParentUuid))
-                                _ParentDic.TryAdd(_Item.ParentUuid, _Item.ParentUuid);
+                            if ((_NeedRepeat || aData.NeedBackup) && !_ParentDic.ContainsKey(_Item.GroupUUID))
+                                _ParentDic.TryAdd(_Item.GroupUUID, _Item.GroupUUID);
                             #endregion
                         }
                     }
@@ -249,7 +250,7 @@ namespace Editor.BLL.EditorDB
                 // here. Parallel.ForEach wraps exceptions thrown by its workers in an
                 // AggregateException. The whole run is rolled back and reported as failed.
                 _DBHelper.Rollback();//错误撤回
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -360,7 +361,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
             return isChange;
         }
@@ -386,10 +387,10 @@ namespace Editor.BLL.EditorDB
                     _EditResult.Result = false;
                     return _EditResult;
                 }
-                var _UpdateColumns = new List<string> { "Version", "VersionDate", "VersionUser" };
+                var _UpdateColumns = new List<string> { JW_Idea.Tag, JW_Idea.LastUpdateTime };
                 var _NeedRepeat = NeedRepeat(aData.Coloums);//得到哪些字段重复
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add("ParentUuid");
+                    _UpdateColumns.Add(JW_Idea.GroupUUID);
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _ParentDic = new ConcurrentDictionary<long, long>();//存储父节点
                 DateTime _UpdateTime = DateTime.Now;
@@ -403,7 +404,7 @@ namespace Editor.BLL.EditorDB
                     #region Variable Define
                     Boolean isChange;
                     #endregion
-                    EditUpdate(_IdCollection, (_Item) =>
+                    EditUpdate(_DBHelper.Conn, _IdCollection, (_Item) =>
                     {
                         isChange = BIdea.ClearWords(_Item, aData);
                         if (_NeedRepeat || aData.NeedBackup)//对于未修改单也需要更新其Version,VersionUser,VersionDate
@@ -412,18 +413,17 @@ namespace Editor.BLL.EditorDB
                         {
                             #region MainDB
                             #region UpdateVersion
-                            _Item.Version++;
-                            _Item.VersionDate = _UpdateTime;
-                            _Item.VersionUser = aKey.UserName;
+                            _Item.Tag = BGroup.EditedTag(_Item.Tag);
+                            _Item.LastUpdateTime = _UpdateTime;
                             #endregion
-                            DAL.EditorDB.DIdea.UpdateData(_DBHelper.Conn, _Item, _UpdateColumns);
+                            UpdateByColumns(_DBHelper.Conn, _Item, _UpdateColumns.ToArray());
                             #endregion
                             #region Record Update Idea
-                            _GridAgent.UpdateChangeReocrd(_Item.Uuid, EditType.Update, nameof(MIdea));
+                            _GridAgent.Add(EDataType.Idea, _Item.GroupUUID, _Item.UUID);
                             #endregion
                             #region Record Parent for Repeat Valid 
-                            if ((_NeedRepeat || aData.NeedBackup) && !_ParentDic.ContainsKey(_Item.ParentUuid))
-                                _ParentDic.TryAdd(_Item.ParentUuid, _Item.ParentUuid);
+                            if ((_NeedRepeat || aData.NeedBackup) && !_ParentDic.ContainsKey(_Item.GroupUUID))
+                                _ParentDic.TryAdd(_Item.GroupUUID, _Item.GroupUUID);
                             #endregion
                         }
                     }
@@ -459,7 +459,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();//错误撤回
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -544,7 +544,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
             return isChange;
         }
@@ -570,10 +570,10 @@ namespace Editor.BLL.EditorDB
                     _EditResult.Result = false;
                     return _EditResult;
                 }
-                var _UpdateColumns = new List<string> { "Version", "VersionDate", "VersionUser" };
+                var _UpdateColumns = new List<string> { JW_Idea.Tag, JW_Idea.LastUpdateTime };
                 var _NeedRepeat = NeedRepeat(aData.Coloums);//得到哪些字段重复
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add("ParentUuid");
+                    _UpdateColumns.Add(JW_Idea.GroupUUID);
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _ParentDic = new ConcurrentDictionary<long, long>();//存储父节点
                 DateTime _UpdateTime = DateTime.Now;
@@ -587,27 +587,26 @@ namespace Editor.BLL.EditorDB
                     #region Variable Define
                     Boolean isChange;
                     #endregion
-                    EditUpdate(_IdCollection, (_Item) =>
+                    EditUpdate(_DBHelper.Conn, _IdCollection, (_Item) =>
                     {
-                        isChange = BIdea.CommonWords(_Item, aData);
+                        isChange = BIdea.ApplyWordEdits(_Item, aData);
                         if (_NeedRepeat || aData.NeedBackup)//对于未修改单也需要更新其Version,VersionUser,VersionDate
                             isChange = true;//该遍历为强行置位
                         if (isChange)
                         {
                             #region MainDB
                             #region UpdateVersion
-                            _Item.Version++;
-                            _Item.VersionDate = _UpdateTime;
-                            _Item.VersionUser = aKey.UserName;
+                            _Item.Tag = BGroup.EditedTag(_Item.Tag);
+                            _Item.LastUpdateTime = _UpdateTime;
                             #endregion
-                            DAL.EditorDB.DIdea.UpdateData(_DBHelper.Conn, _Item, _UpdateColumns);
+                            UpdateByColumns(_DBHelper.Conn, _Item, _UpdateColumns.ToArray());
                             #endregion
                             #region Record Update Idea
-                            _GridAgent.UpdateChangeReocrd(_Item.Uuid, EditType.Update, nameof(MIdea));
+                            _GridAgent.Add(EDataType.Idea, _Item.GroupUUID, _Item.UUID);
                             #endregion
                             #region Record Parent for Repeat Valid 
-                            if ((_NeedRepeat || aData.NeedBackup) && !_ParentDic.ContainsKey(_Item.ParentUuid))
-                                _ParentDic.TryAdd(_Item.ParentUuid, _Item.ParentUuid);
+                            if ((_NeedRepeat || aData.NeedBackup) && !_ParentDic.ContainsKey(_Item.GroupUUID))
+                                _ParentDic.TryAdd(_Item.GroupUUID, _Item.GroupUUID);
                             #endregion
                         }
                     }
@@ -643,7 +642,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();//错误撤回
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }

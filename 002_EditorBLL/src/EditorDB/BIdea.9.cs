@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -160,7 +161,7 @@ namespace Editor.BLL.EditorDB
             {
                 // An exception stops the remaining columns. Edits already applied stay on the
                 // model, and HasEdit reflects only those applied edits.
-                AppServices2.ServiceLocator.GetInstance().Print.Error(Exp);
+                ServiceLocator.GetLogParent().Print.Error(Exp);
             }
 
             return HasEdit;
@@ -191,7 +192,7 @@ namespace Editor.BLL.EditorDB
                 // Edit types other than OnlyCopy and Cut return true with no changes made.
                 switch (aData.EditType)
                 {
-                    case CopyCutPasteType.OnlyCopy:
+                    case CopyCutPasteType.Copy:
                         return PasteCopiedGroups(aComm, aKey, aNewGroupUUIDList, aData);
                     case CopyCutPasteType.Cut:
                         return PasteCutGroups(aComm, aKey, aNewGroupUUIDList, aData);
@@ -200,7 +201,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception Exp)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(Exp);
+                ServiceLocator.GetLogParent().Print.Error(Exp);
                 return false;
             }
         }
@@ -235,14 +236,11 @@ namespace Editor.BLL.EditorDB
                 {                        
                     new SqlColumn() { ColumnName = "UUID",TableName=JW_Idea.TableName },
                     new SqlColumn() { ColumnName = "Tag",TableName=JW_Idea.TableName },
-                    new SqlColumn() { ColumnName = "TagDesc",TableName=JW_Idea.TableName },
-                    new SqlColumn() { ColumnName = "Sequence",TableName=JW_Idea.TableName },
-                    new SqlColumn() { ColumnName = "TagSequence",TableName=JW_Idea.TableName },
                     new SqlColumn() { ColumnName = "GroupUUID",TableName=JW_Idea.TableName },
                 };
                 string[] _UpdateColumns = new string[] 
                 { 
-                    "GroupUUID", "LastUpdateTime"                    
+                    "GroupUUID", "LastUpdateTime", "PlanUUID", "PlanID", "GroupID"
                 };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
@@ -272,7 +270,6 @@ namespace Editor.BLL.EditorDB
                         // The update targets row 0 as a placeholder. The real UUID is bound per
                         // row before each execution.
                         var Command = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                        var Command1 = ideaDal.GetSelectCommand(_DBHelper.Conn, null, null, null, null, _SelectColumns);
 
                         foreach (var id in uuids)
                         {
@@ -281,31 +278,20 @@ namespace Editor.BLL.EditorDB
                                 break;
                             }
                             Interlocked.Increment(ref _TaskCurrentCount);
-                            MIdea aModel = null;
-                            if (ideaDal.SelectUUID(Command1, id, out aModel))
+                            MIdea aModel = GetByIndex(_DBHelper.Conn, id, _SelectColumns);
+                            if (aModel != null)
                             {
                                 long OldGroupUUID = aModel.GroupUUID;
 
                                 aModel.GroupUUID = newgroup;
-                                // Only positional pastes assign Sequence. Each idea takes the
-                                // current StartSequence, and the start then advances by
-                                // DragSequence. For example, a start of 10 with a step of 2 gives
-                                // 10, 12, 14. The value is shared across all parallel partitions,
-                                // so the order of the numbers depends on scheduling.
-                                if (aData.GroupEditType == GroupEditType.GroupPosition)
-                                {
-                                    // Sequence is set as a parameter only on this path. The update
-                                    // command was built with only GroupUUID and LastUpdateTime as
-                                    // columns.
-                                    aModel.Sequence = (int)aData.StartSequence;
-                                    ideaDal.SetParameter(Command, "Sequence", aModel.Sequence);
-                                    aData.StartSequence = aData.StartSequence + aData.DragSequence;
-                                }
                                 aModel.LastUpdateTime = DateTime.Now;
 
                                 ideaDal.SetParameter(Command, "UUID", aModel.UUID);
                                 ideaDal.SetParameter(Command, "GroupUUID", aModel.GroupUUID);
                                 ideaDal.SetParameter(Command, "LastUpdateTime", aModel.LastUpdateTime);
+                                ideaDal.SetParameter(Command, "PlanUUID", parentGroup == null ? -1 : parentGroup.PlanUUID);
+                                ideaDal.SetParameter(Command, "PlanID", parentGroup == null ? -1 : parentGroup.PlanID);
+                                ideaDal.SetParameter(Command, "GroupID", parentGroup == null ? -1 : parentGroup.ID);
                                 ideaDal.ExecuteNonQuery(Command);
 
                                 //切换父ID
@@ -314,8 +300,8 @@ namespace Editor.BLL.EditorDB
                                     //新父ID修改子ID列表
                                     if (parentGroup != null)
                                     {
-                                        _GridAgent.Add(EDataType.Idea, parentGroup.Index, aModel.UUID);
-                                        _TreeStatus.Add(EDataType.Idea, parentGroup.Index);
+                                        _GridAgent.Add(EDataType.Idea, parentGroup.UUID, aModel.UUID);
+                                        _TreeStatus.Add(EDataType.Idea, parentGroup.UUID);
                                         _ParentDic[aModel.GroupUUID] = aModel.GroupUUID;
                                     }
                                     else//顶层父ID
@@ -326,12 +312,12 @@ namespace Editor.BLL.EditorDB
                                     }
 
                                     //新父 改为 旧父
-                                    var oldGroup = BGroup.GetByUUID(_DBHelper.Conn, OldGroupUUID);
+                                    var oldGroup = BGroup.GetByIndex(_DBHelper.Conn, OldGroupUUID);
                                     if (oldGroup != null)
                                     {
                                         _GridAgent.Delete(EDataType.Idea, aModel.UUID);
-                                        _GridAgent.Add(EDataType.Idea, oldGroup.Index, aModel.UUID);
-                                        _TreeStatus.Add(EDataType.Idea, oldGroup.Index);
+                                        _GridAgent.Add(EDataType.Idea, oldGroup.UUID, aModel.UUID);
+                                        _TreeStatus.Add(EDataType.Idea, oldGroup.UUID);
                                         _ParentDic[OldGroupUUID] = OldGroupUUID;
                                     }
                                     else//顶层父ID
@@ -373,7 +359,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception Exp)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(Exp);
+                ServiceLocator.GetLogParent().Print.Error(Exp);
                 return false;
             }
             finally
@@ -424,8 +410,8 @@ namespace Editor.BLL.EditorDB
 
                     var parentGroup = BGroup.GetByIndex(_DBHelper.Conn, newgroup);
 
-                    // Each id in aData.Indexs is a source group UUID here, not an idea. All ideas
-                    // under that group are copied into newgroup.
+                    // Each id in aData.Indexs is a copied creative; it is copied into newgroup
+                    // under a new UUID.
                     Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount), (Ids) =>
                     {
                         if (!_TaskResult || aComm.IsCancel)
@@ -443,20 +429,16 @@ namespace Editor.BLL.EditorDB
                             // A false result from any group stops that partition and clears
                             // _TaskResult. Other partitions check the flag before they start, and
                             // the whole paste is then rolled back.
-                            if (!ParentPaste(
-                                aComm,
-                                _DBHelper.Conn,
-                                aKey,
-                                _GridAgent,
-                                _TreeStatus,
-                                CopyCutPasteType.OnlyCopy, id,
-                                aData.PlanUUID,
-                                aData.PlanID,
-                                newgroup, parentGroup == null ? -1 : parentGroup.ID))
+                            if (parentGroup == null)
                             {
                                 _TaskResult = false;
                                 break;
                             }
+                            long _NewUuid = GuidFactory.GetGuid(aKey);
+                            ideaDal.ExecuteNonQuery(ideaDal.GetCopyCommand(_DBHelper.Conn, id, parentGroup.PlanUUID, parentGroup.PlanID, newgroup, parentGroup.ID, _NewUuid));
+                            _GridAgent.Add(EDataType.Idea, newgroup, _NewUuid);
+                            _TreeStatus.Add(EDataType.Idea, newgroup);
+                            _ParentDic[newgroup] = newgroup;
                         }
                     });
                 }
@@ -483,7 +465,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception Exp)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(Exp);
+                ServiceLocator.GetLogParent().Print.Error(Exp);
                 return false;
             }
             finally
@@ -524,7 +506,7 @@ namespace Editor.BLL.EditorDB
                 // without doing anything.
                 switch (aEditType)
                 {
-                    case CopyCutPasteType.OnlyCopy:
+                    case CopyCutPasteType.Copy:
                         return CopyIdeasToParent(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
                     case CopyCutPasteType.Cut:
                         return CutIdeasToParent(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
@@ -533,7 +515,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception Exp)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(Exp);
+                ServiceLocator.GetLogParent().Print.Error(Exp);
                 return false;
             }
         }
@@ -557,14 +539,11 @@ namespace Editor.BLL.EditorDB
                 {                        
                     new SqlColumn() { ColumnName = "UUID",TableName=JW_Idea.TableName },
                     new SqlColumn() { ColumnName = "Tag",TableName=JW_Idea.TableName },
-                    new SqlColumn() { ColumnName = "TagDesc",TableName=JW_Idea.TableName },
-                    new SqlColumn() { ColumnName = "Sequence",TableName=JW_Idea.TableName },
-                    new SqlColumn() { ColumnName = "TagSequence",TableName=JW_Idea.TableName },
                     new SqlColumn() { ColumnName = "GroupUUID",TableName=JW_Idea.TableName },
                 };
                 string[] _UpdateColumns = new string[] 
                 { 
-                    "GroupUUID", "LastUpdateTime"                    
+                    "GroupUUID", "LastUpdateTime", "Tag"
                 };
 
 
@@ -609,11 +588,10 @@ namespace Editor.BLL.EditorDB
                             aTreeStatus.Add(EDataType.Idea, aNewGroupUUID);
                             _ParentDic[aNewGroupUUID] = aNewGroupUUID;
 
-                            // Rows whose Tag is InValid are deleted outright, along with their
-                            // grid index entry. Every other source row is kept, tagged Update and
-                            // has its group and time rewritten. Either way a copy with a fresh
+                            // A source row still tagged Add is deleted outright, along with its
+                            // grid index entry. Every other source row is kept and tagged Delete. Either way a copy with a fresh
                             // UUID was already inserted into the target group above.
-                            if (Model.Tag == ETagType.InValid)
+                            if (Model.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.Idea, Model.UUID);
                                 ideaDal.SetParameter(Command2, "UUID", Model.UUID);
@@ -621,7 +599,7 @@ namespace Editor.BLL.EditorDB
                             }
                             else//修改状态
                             {
-                                Model.Tag = ETagType.Update;
+                                Model.Tag = ETagType.Delete;
                                 Model.LastUpdateTime = DateTime.Now;
 
                                 ideaDal.SetParameter(Command, "UUID", Model.UUID);
@@ -647,7 +625,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception Exp)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(Exp);
+                ServiceLocator.GetLogParent().Print.Error(Exp);
                 return false;
             }
         }
@@ -727,7 +705,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception Exp)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(Exp);
+                ServiceLocator.GetLogParent().Print.Error(Exp);
                 return false;
             }
         }
@@ -765,9 +743,8 @@ namespace Editor.BLL.EditorDB
                 }
 
                 List<string> _UpdateColumns = new List<string> {   
-                    "LastupdateTime",  
-                    "ErrorCode",
-                    "GroupUUID" ,               
+                    "LastUpdateTime",  
+                    "Tag",
                 };
 
                 // The template's own columns are appended after the three fixed ones. When Coloums
@@ -793,8 +770,7 @@ namespace Editor.BLL.EditorDB
 
                     // Each partition builds its own select and update commands for the shared
                     // connection.
-                    var Command1 = ideaDal.GetSelectCommand(_DBHelper.Conn);
-                    var Command2 = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                    var Command2 = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns.ToArray());
                     foreach (var id in Ids)
                     {
                         if (aComm.IsCancel)
@@ -802,41 +778,23 @@ namespace Editor.BLL.EditorDB
                             break;
                         }
                         Interlocked.Increment(ref _TaskCurrentCount);
-                        MIdea aModel;
-                        if (ideaDal.SelectUUID(Command1, id, out aModel))
+                        MIdea aModel = GetByIndex(_DBHelper.Conn, id);
+                        if (aModel != null)
                         {
-                            // A row is rewritten unless it is tagged InValid. An InValid row is
-                            // still rewritten when its ErrorCode is -1. All other InValid rows are
-                            // left untouched in the database but still get their tree status
-                            // marked.
-                            if (aModel.Tag != ETagType.InValid || aModel.ErrorCode == -1)
+                            // A row is rewritten unless it is deleted; it is tagged modified (a new
+                            // row stays new).
+                            if (aModel.Tag != ETagType.Delete && URLTrackFun(aModel, aTemplate))
                             {
                                 aModel.LastUpdateTime = _UpdateTime;
-
-                                // GroupUUID is listed in the update columns, so every rewritten
-                                // row is stored with -1 here. The tree status mark below then
-                                // reads the -1 for rewritten rows and the stored group for skipped
-                                // rows.
-                                aModel.GroupUUID = -1;
-
-                                aModel.ErrorCode = 0;
-
-                                if (aTemplate.URLModel.Success)
-                                {
-                                    // URLs are regenerated only when the URL model reports
-                                    // Success. Otherwise the row is still written with the new
-                                    // time, ErrorCode 0 and GroupUUID, and the template columns
-                                    // are written back with the values just read.
-                                    BTemplate.GetUrl(aModel, aTemplate.Template, aTemplate.URLServerCount1, aTemplate.URLModel);
-                                }
+                                aModel.Tag = BGroup.EditedTag(aModel.Tag);
 
                                 ideaDal.SetParameter(Command2, "UUID", aModel.UUID);
-                                ideaDal.SetParameter(Command2, aModel, _UpdateColumns);
+                                ideaDal.SetParameter(Command2, aModel, _UpdateColumns.ToArray());
                                 ideaDal.ExecuteNonQuery(Command2);
                             }
-                            // The third argument is true only on this path. The row's tree node is
-                            // marked whether or not the row was rewritten above.
-                            _TreeStatus.Add(EDataType.Idea, aModel.GroupUUID, true);
+                            // The row's tree node is marked whether or not the row was rewritten
+                            // above.
+                            _TreeStatus.Add(EDataType.Idea, aModel.GroupUUID);
                         }
                     }
                 });
@@ -860,7 +818,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception Exp)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(Exp);
+                ServiceLocator.GetLogParent().Print.Error(Exp);
                 _EditResult.Result = false;
                 return _EditResult;
             }

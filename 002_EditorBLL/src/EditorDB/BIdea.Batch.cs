@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Data.Common;
 using System.Collections.Generic;

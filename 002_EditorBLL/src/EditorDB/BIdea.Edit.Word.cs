@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -152,10 +153,10 @@ namespace Editor.BLL.EditorDB
                                     tModel.LocalStatus = JsonHelper.SerializeObject(tStatus);
                                 }
                                 //修改标记信息
-                                if (tModel.Tag == ETagType.None)
+                                if (tModel.Tag == ETagType.Default)
                                 {
                                     // Only an untagged record becomes Edit; any other tag is kept.
-                                    tModel.Tag = ETagType.Edit;
+                                    tModel.Tag = ETagType.Update;
                                 }
                                 if (tNeedRepeat || aData.NeedBackup)
                                 {
@@ -328,9 +329,9 @@ namespace Editor.BLL.EditorDB
                                     tModel.LocalStatus = JsonHelper.SerializeObject(tStatus);
                                 }
                                 //修改标记信息
-                                if (tModel.Tag == ETagType.None)
+                                if (tModel.Tag == ETagType.Default)
                                 {
-                                    tModel.Tag = ETagType.Edit;
+                                    tModel.Tag = ETagType.Update;
                                 }
                                 if (tNeedRepeat || aData.NeedBackup)
                                 {
@@ -503,10 +504,10 @@ namespace Editor.BLL.EditorDB
                                     tModel.LocalStatus = JsonHelper.SerializeObject(tStatus);
                                 }
                                 //修改标记信息
-                                if (tModel.Tag == ETagType.None)
+                                if (tModel.Tag == ETagType.Default)
                                 {
                                     // An existing non-None tag is left unchanged.
-                                    tModel.Tag = ETagType.Edit;
+                                    tModel.Tag = ETagType.Update;
                                 }
                                 if (tNeedRepeat || aData.NeedBackup)
                                 {

@@ -34,6 +34,7 @@ namespace Editor.Domain.Config
         public static int IgnoreRepeatCheck = 0;        // 忽略关键词重复性校验：单次任务只执行一次
         public static string IPRegex = @"^((25[0-5]|2[0-4]\d|1?\d?\d)\.){3}(25[0-5]|2[0-4]\d|1?\d?\d)$";  // 排除IP的格式：IPv4 地址
         public static string PhraseRegex = @"^[^{]*\}|\{[^}]*\{|\{\}";  // 标题通配符写法错误：先闭后开、未闭又开、空通配符
+        public static System.Collections.Generic.List<Editor.Domain.Error.EValidError> UseErrorCodeList = new System.Collections.Generic.List<Editor.Domain.Error.EValidError> { Editor.Domain.Error.EValidError.Balance100001, Editor.Domain.Error.EValidError.Balance100002, Editor.Domain.Error.EValidError.Balance100003, Editor.Domain.Error.EValidError.Balance100004 };  // 创意均衡校验所用的错误码
         /// <summary>
         /// 0 shows the left tree normally and 1 skips updating its status.
         /// </summary>

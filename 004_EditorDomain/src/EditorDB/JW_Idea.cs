@@ -41,5 +41,6 @@ namespace Editor.Domain.EditorDB
         public const string LastUpdateTime = "LastUpdateTime";
         public const string IsMedical = "IsMedical";
         public const string IsMedicalBak = "IsMedicalBak";
+        public const string SrcUUID = "SrcUUID";
     }
 }

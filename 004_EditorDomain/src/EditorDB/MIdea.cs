@@ -44,6 +44,10 @@ namespace Editor.Domain.EditorDB
         public DateTime LastUpdateTime { get; set; }
         public EIsMedical IsMedical { get; set; }
         public EIsMedical IsMedicalBak { get; set; }
+        /// <summary>
+        /// 修改来源（本地编辑时记为本行的UUID）
+        /// </summary>
+        public long SrcUUID { get; set; }
         #endregion
 
         #region 表格视图（上级名称、单元图片与报表数据，不入库）

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using System.Text;
+using Bootstrap2;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
+using Editor.BLL.Validate;
+using Pro.Common;
+
+namespace Editor.BLL.EditorDB
+{
+    /// <summary>
+    /// 创意的本地编辑（BIdea.5 至 BIdea.14）所用的按 UUID 读写
+    /// </summary>
+    public static partial class BIdea
+    {
+        /// <summary>
+        /// 按UUID修改一行的指定字段，返回影响行数
+        /// </summary>
+        public static int UpdateByColumns(DbConnection aConn, MIdea aItem, params string[] aColumns)
+        {
+            List<SqlWhere> _Wheres = new List<SqlWhere> { ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.UUID, aItem.UUID) };
+            return Update(aConn, _Wheres, new List<MIdea> { aItem }, aColumns);
+        }
+
+        /// <summary>
+        /// 读出一批创意的全部列，逐行交给 aEdit；各批共用进度与结果（出错时结果为假）
+        /// </summary>
+        private static void EditUpdate(DbConnection aConn, List<long> aUuids, Action<MIdea> aEdit, ref int aTotalCount, ref int aCurrentCount, ref bool aResult, TaskCommand aComm)
+        {
+            try
+            {
+                if (!aResult || aComm.IsCancel)
+                {
+                    return;
+                }
+                List<SqlWhere> _Wheres = new List<SqlWhere> { ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, aUuids) };
+                foreach (MIdea _Item in GetList(aConn, _Wheres, null, null))
+                {
+                    if (!aResult || aComm.IsCancel)
+                    {
+                        return;
+                    }
+                    aEdit(_Item);
+                    MyTools.CountIncrement(ref aCurrentCount);
+                    aComm.ReportValue(aCurrentCount, aTotalCount, null);
+                }
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.GetLogParent().Print.Error(ex);
+                aResult = false;
+            }
+        }
+        /// <summary>
+        /// 逐行修改的读写：所读的列与所用的连接
+        /// </summary>
+        private sealed class SqlPipeLine<T>
+        {
+            public SqlPipeLine(SqlColumn[] aColumns, DbConnection aConn)
+            {
+                this.Columns = aColumns;
+                this.Conn = aConn;
+            }
+
+            public SqlColumn[] Columns { get; private set; }
+
+            public DbConnection Conn { get; private set; }
+        }
+
+        /// <summary>
+        /// 修改所记的校验信息：校验的列、编辑的列、校验所用的标题、校验错误与所在单元
+        /// </summary>
+        private sealed class ClassPrevious
+        {
+            public string ValidColumn;
+            public string EditColumn;
+            public string Title;
+            public LocalStatusModel Error;
+            public long AdGroupId;
+        }
+
+        /// <summary>
+        /// 读出一行（所读的列），交给 aChange：返回 1 时写入所给的列；返回 aChange 的结果，出错为 -1
+        /// </summary>
+        private static int UpdateModel(SqlPipeLine<MIdea> aPipe, long aUuid, string[] aUpdateColumns, object aWheres, object aSorts, object aGroups, Func<MIdea, int> aChange)
+        {
+            try
+            {
+                MIdea _Item = GetByIndex(aPipe.Conn, aUuid, aPipe.Columns);
+                if (_Item == null)
+                {
+                    return 0;
+                }
+                int _Result = aChange(_Item);
+                if (_Result == 1)
+                {
+                    UpdateByColumns(aPipe.Conn, _Item, aUpdateColumns);
+                }
+                return _Result;
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.GetLogParent().Print.Error(ex);
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// 写入新值与修改时间，标为修改（新增的仍为新增），重算重复值
+        /// </summary>
+        private static void OnChanging(SqlPipeLine<MIdea> aPipe, MIdea aItem, string aData, Action<MIdea, string> aSet, Action<MIdea> aStamp)
+        {
+            aSet(aItem, aData);
+            aStamp(aItem);
+            aItem.Tag = BGroup.EditedTag(aItem.Tag);
+            UpdateRepeat(aItem);
+        }
+
+        /// <summary>
+        /// 行的本地校验状态中，所编辑的列换为这次的校验错误（没有错误时去掉）
+        /// </summary>
+        private static void InsertTempAddItem(MIdea aItem, LocalStatusModel aError, ClassPrevious aPrevious)
+        {
+            List<LocalStatusModel> _List = JsonHelper.Deserialize<List<LocalStatusModel>>(aItem.LocalStatus) ?? new List<LocalStatusModel>();
+            _List.RemoveAll(aStatus => aStatus.ColumnName == aPrevious.EditColumn || aStatus.ColumnName == aPrevious.ValidColumn);
+            LocalStatusModel _Error = aError ?? aPrevious.Error;
+            if (_Error != null)
+            {
+                _List.Add(_Error);
+            }
+            aItem.LocalStatus = _List.Count == 0 ? "" : JsonHelper.SerializeObject(_List);
+        }
+
+        /// <summary>
+        /// 改描述1前的检查：校验新描述1，记下行的标题
+        /// </summary>
+        private static ClassPrevious CheckUpdateDesc1(DbConnection aConn, long aGroupUuid, string aTitle, string aDesc1, DateTime aUpdateTime)
+        {
+            ValidResult _Valid = IdeaDesc1Validate.Validate(aDesc1);
+            return new ClassPrevious
+            {
+                ValidColumn = JW_Idea.Desc1,
+                Title = aTitle,
+                Error = _Valid.IsError ? new LocalStatusModel { ColumnName = JW_Idea.Desc1, ErrorCode = _Valid.ErrorCode, ErrorInfo = _Valid.Message } : null
+            };
+        }
+
+        /// <summary>
+        /// 标题长度在 100 字节（50 个汉字）以内
+        /// </summary>
+        private static bool CheckLengthValid(string aText)
+        {
+            return Encoding.Default.GetByteCount(aText ?? "") <= 100;
+        }
+
+        /// <summary>
+        /// 单元下未删除的创意（均衡校验所查）
+        /// </summary>
+        private static List<MIdea> GetConflictValidList(DbConnection aConn, long aGroupUuid)
+        {
+            List<SqlWhere> _Wheres = new List<SqlWhere>
+            {
+                ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.GroupUUID, aGroupUuid),
+                new SqlWhere { ConnectionSign = ESqlConnectionSign.And, SearchSign = ESqlSearchSign.UnEqual, ColumnName = JW_Idea.Tag, Value = (int)ETagType.Delete }
+            };
+            return (GetList(aConn, _Wheres, null, null) ?? new List<MIdea>()).Select(aItem => { aItem.Title = aItem.Title ?? ""; aItem.Desc1 = aItem.Desc1 ?? ""; aItem.Desc2 = aItem.Desc2 ?? ""; aItem.VisitUrl = aItem.VisitUrl ?? ""; return aItem; }).ToList();
+        }
+
+        /// <summary>
+        /// 均衡校验的结果写入单元的冲突状态
+        /// </summary>
+        private static void InsertErrorStatus(DbConnection aConn, long aGroupUuid, EValidError aError, EValidParent aParent)
+        {
+            BGroup.Update(aConn, new List<long> { aGroupUuid }, (int)aError, JW_Group.ConflictsStatus);
+        }
+
+        /// <summary>
+        /// 半角花括号（通配符的开头）
+        /// </summary>
+        private static class BConst
+        {
+            public const string SymbolHalfCurly = "{";
+        }
+
+        /// <summary>
+        /// 标题与两行描述中通配符的个数
+        /// </summary>
+        private static int GetShowURLBurstCount(string aVisitUrl, string aTitle, string aDesc1, string aDesc2)
+        {
+            return ((aTitle ?? "") + (aDesc1 ?? "") + (aDesc2 ?? "")).Count(aChar => aChar == '{');
+        }
+
+        /// <summary>
+        /// 访问链接中通配符的个数
+        /// </summary>
+        private static int GetVisitURLBurstCount(string aVisitUrl, string aTitle, string aDesc1, string aDesc2)
+        {
+            return (aVisitUrl ?? "").Count(aChar => aChar == '{');
+        }
+    }
+}
