@@ -202,7 +202,10 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    ValidationResultList.Add(mValidationResult);
+                    lock (ValidationResultList)
+                    {
+                        ValidationResultList.Add(mValidationResult);
+                    }
 
                     //是否只要检查一个
                     if (!aValidAll)

@@ -634,7 +634,7 @@ namespace Editor.BLL.EditorDB
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);//是否需要重复性验证
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Idea.GroupUUID);
+                    _UpdateColumns.AddRange(new[] { JW_Idea.GroupUUID, JW_Idea.Repeat });
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -724,6 +724,7 @@ namespace Editor.BLL.EditorDB
                                     }
                                 }
 
+                                UpdateRepeat(_OldModel);
                                 _OldModel.LastUpdateTime = _UpdateTime;
 
                                 ideaDal.SetParameter(_DbCommand_Update, JW_Idea.UUID, _OldModel.UUID);

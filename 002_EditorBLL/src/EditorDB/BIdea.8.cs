@@ -149,7 +149,7 @@ namespace Editor.BLL.EditorDB
                 var _UpdateColumns = new List<string> { JW_Idea.Tag, JW_Idea.LastUpdateTime };
                 var _NeedRepeat = NeedRepeat(aData.Coloums);//得到哪些字段重复
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add(JW_Idea.GroupUUID);
+                    _UpdateColumns.AddRange(new[] { JW_Idea.GroupUUID, JW_Idea.Repeat });
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _ParentDic = new ConcurrentDictionary<long, long>();//存储父节点
                 // The timestamp is taken once, so every row edited in this run carries the same
@@ -185,6 +185,7 @@ namespace Editor.BLL.EditorDB
                             #region MainDB
                             #region UpdateVersion
                             _Item.Tag = BGroup.EditedTag(_Item.Tag);
+                            UpdateRepeat(_Item);
                             _Item.LastUpdateTime = _UpdateTime;
                             #endregion
                             UpdateByColumns(_DBHelper.Conn, _Item, _UpdateColumns.ToArray());
@@ -390,7 +391,7 @@ namespace Editor.BLL.EditorDB
                 var _UpdateColumns = new List<string> { JW_Idea.Tag, JW_Idea.LastUpdateTime };
                 var _NeedRepeat = NeedRepeat(aData.Coloums);//得到哪些字段重复
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add(JW_Idea.GroupUUID);
+                    _UpdateColumns.AddRange(new[] { JW_Idea.GroupUUID, JW_Idea.Repeat });
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _ParentDic = new ConcurrentDictionary<long, long>();//存储父节点
                 DateTime _UpdateTime = DateTime.Now;
@@ -414,6 +415,7 @@ namespace Editor.BLL.EditorDB
                             #region MainDB
                             #region UpdateVersion
                             _Item.Tag = BGroup.EditedTag(_Item.Tag);
+                            UpdateRepeat(_Item);
                             _Item.LastUpdateTime = _UpdateTime;
                             #endregion
                             UpdateByColumns(_DBHelper.Conn, _Item, _UpdateColumns.ToArray());
@@ -573,7 +575,7 @@ namespace Editor.BLL.EditorDB
                 var _UpdateColumns = new List<string> { JW_Idea.Tag, JW_Idea.LastUpdateTime };
                 var _NeedRepeat = NeedRepeat(aData.Coloums);//得到哪些字段重复
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add(JW_Idea.GroupUUID);
+                    _UpdateColumns.AddRange(new[] { JW_Idea.GroupUUID, JW_Idea.Repeat });
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _ParentDic = new ConcurrentDictionary<long, long>();//存储父节点
                 DateTime _UpdateTime = DateTime.Now;
@@ -597,6 +599,7 @@ namespace Editor.BLL.EditorDB
                             #region MainDB
                             #region UpdateVersion
                             _Item.Tag = BGroup.EditedTag(_Item.Tag);
+                            UpdateRepeat(_Item);
                             _Item.LastUpdateTime = _UpdateTime;
                             #endregion
                             UpdateByColumns(_DBHelper.Conn, _Item, _UpdateColumns.ToArray());

@@ -37,13 +37,13 @@ namespace Editor.BLL.EditorDB
             bool HasEdit = false;
             try
             {
-                // Columns are matched by their display names. An unknown name is ignored. A
+                // Columns are matched by their column names. An unknown name is ignored. A
                 // repeated name applies the edit again to the already edited value.
                 foreach (string column in Fun.Coloums)
                 {
                     switch (column)
                     {
-                        case "标题":
+                        case JW_Idea.Title:
                             // When IsSkipNull is set, a null or empty field is skipped, and the
                             // loop moves on to the next column.
                             if (Fun.IsSkipNull)
@@ -62,7 +62,7 @@ namespace Editor.BLL.EditorDB
                                 HasEdit = true;
                             }
                             break;
-                        case "详情1":
+                        case JW_Idea.Desc1:
                             if (Fun.IsSkipNull)
                             {
                                 if (string.IsNullOrEmpty(aModel.Desc1))
@@ -77,7 +77,7 @@ namespace Editor.BLL.EditorDB
                                 HasEdit = true;
                             }
                             break;
-                        case "详情2":
+                        case JW_Idea.Desc2:
                             if (Fun.IsSkipNull)
                             {
                                 if (string.IsNullOrEmpty(aModel.Desc2))
@@ -92,7 +92,7 @@ namespace Editor.BLL.EditorDB
                                 HasEdit = true;
                             }
                             break;
-                        case "访问链接":
+                        case JW_Idea.VisitUrl:
                             if (Fun.IsSkipNull)
                             {
                                 if (string.IsNullOrEmpty(aModel.VisitUrl))
@@ -109,7 +109,7 @@ namespace Editor.BLL.EditorDB
                                 HasEdit = true;
                             }
                             break;
-                        case "移动访问链接":
+                        case JW_Idea.MobileVisitUrl:
                             if (Fun.IsSkipNull)
                             {
                                 if (string.IsNullOrEmpty(aModel.MobileVisitUrl))
@@ -124,7 +124,7 @@ namespace Editor.BLL.EditorDB
                                 HasEdit = true;
                             }
                             break;
-                        case "落地页":
+                        case JW_Idea.ShowUrl:
                             if (Fun.IsSkipNull)
                             {
                                 if (string.IsNullOrEmpty(aModel.ShowUrl))
@@ -139,7 +139,7 @@ namespace Editor.BLL.EditorDB
                                 HasEdit = true;
                             }
                             break;
-                        case "移动落地页":
+                        case JW_Idea.MobileShowUrl:
                             if (Fun.IsSkipNull)
                             {
                                 if (string.IsNullOrEmpty(aModel.MobileShowUrl))
