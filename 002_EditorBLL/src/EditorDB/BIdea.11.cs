@@ -8,6 +8,7 @@ using System.Data.OleDb;
 using System.Data.Common;
 using System.Text.RegularExpressions;
 using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using Pro.Common;
 using Editor.Domain;
 using Editor.Domain.Error;
@@ -44,12 +45,12 @@ namespace Editor.BLL.EditorDB
             // worker stops at its next check. The method still returns true in that case, because
             // the flag is never read after the workers finish.
             var _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aKey);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             try
             {
                 #region 验证
-                if (_DBHelper.Open(aKey) == false)
+                if (_DBHelper.Conn == null)
                 {
                     return false;
                 }
@@ -192,7 +193,7 @@ namespace Editor.BLL.EditorDB
                                         // edited by hand; rows that already have a tag keep it.
                                         if (_NewData.Tag == ETagType.Default)
                                         {
-                                            _NewData.Tag = ETagType.Artificial;
+                                            _NewData.Tag = ETagType.Update;
                                         }
                                         _NewData.MobileShowUrl = aData;
                                         // All rows in one call share the timestamp taken before
@@ -234,18 +235,19 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            LH000.Log.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
                 );
                 //多线程处理
-                TaskHelper.Warehouse(_TaskAct, aUuid, _DBHelper, aComm);
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aUuid, EditorConfig.TaskCount), _TaskAct);
+                _TreeStatus.Commit();
                 return true;
             }
             catch (Exception ex)
             {
-                aComm.Exception(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -253,7 +255,7 @@ namespace Editor.BLL.EditorDB
                 // Runs on every path, including the early return when the connection fails to
                 // open. It runs only after Warehouse returns, so the workers must be done with the
                 // connection by then.
-                _DBHelper.Close();
+                _DBHelper.ReleaseWriter();
             }
         }
         #endregion
@@ -270,12 +272,12 @@ namespace Editor.BLL.EditorDB
             // Same flow as the mobile display link edit, but it validates and writes the mobile
             // visit link column.
             var _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aKey);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             try
             {
                 #region 验证
-                if (_DBHelper.Open(aKey) == false)
+                if (_DBHelper.Conn == null)
                 {
                     return false;
                 }
@@ -402,7 +404,7 @@ namespace Editor.BLL.EditorDB
                                         #region 设置
                                         if (_NewData.Tag == ETagType.Default)
                                         {
-                                            _NewData.Tag = ETagType.Artificial;
+                                            _NewData.Tag = ETagType.Update;
                                         }
                                         _NewData.MobileVisitUrl = aData;
                                         _NewData.LastUpdateTime = _UpdateTime;
@@ -438,23 +440,24 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            LH000.Log.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
                 );
                 //多线程处理
-                TaskHelper.Warehouse(_TaskAct, aUuid, _DBHelper, aComm);
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aUuid, EditorConfig.TaskCount), _TaskAct);
+                _TreeStatus.Commit();
                 return true;
             }
             catch (Exception ex)
             {
-                aComm.Exception(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
             {
-                _DBHelper.Close();
+                _DBHelper.ReleaseWriter();
             }
         }
         #endregion
@@ -471,12 +474,12 @@ namespace Editor.BLL.EditorDB
             // Same flow as the link edits, but with no validation step: LocalStatus is neither
             // read nor written, so existing error entries on the row stay as they are.
             var _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aKey);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             try
             {
                 #region 验证
-                if (_DBHelper.Open(aKey) == false)
+                if (_DBHelper.Conn == null)
                 {
                     return false;
                 }
@@ -555,7 +558,7 @@ namespace Editor.BLL.EditorDB
                                         #region 设置
                                         if (_NewData.Tag == ETagType.Default)
                                         {
-                                            _NewData.Tag = ETagType.Artificial;
+                                            _NewData.Tag = ETagType.Update;
                                         }
                                         // The enum value is stored as given, with no validation
                                         // and no error recording.
@@ -593,23 +596,24 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            LH000.Log.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
                 );
                 //多线程处理
-                TaskHelper.Warehouse(_TaskAct, aUuid, _DBHelper, aComm);
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aUuid, EditorConfig.TaskCount), _TaskAct);
+                _TreeStatus.Commit();
                 return true;
             }
             catch (Exception ex)
             {
-                aComm.Exception(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
             {
-                _DBHelper.Close();
+                _DBHelper.ReleaseWriter();
             }
         }
         #endregion
@@ -625,13 +629,13 @@ namespace Editor.BLL.EditorDB
         {
             // Creates one copy of aData under every group whose UUID is in aParentUuid.
             var _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _GridAgent = new GridIndexFactory();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aKey);
+            var _GridAgent = new GridIndexFactory(aKey);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             try
             {
                 #region 验证
-                if (_DBHelper.Open(aKey) == false)
+                if (_DBHelper.Conn == null)
                 {
                     return false;
                 }
@@ -643,8 +647,10 @@ namespace Editor.BLL.EditorDB
                 // needs both the group keys and the plan keys.
                 var _ParentSelectColumns = new SqlColumn[]
                 {
-                    IdeaColumn(_Group.PlanID_Column_Name),
-                    IdeaColumn(_Group.PlanUUID_Column_Name)
+                    BGroup.GroupColumns(JW_Group.PlanID)[0],
+                    BGroup.GroupColumns(JW_Group.PlanUUID)[0],
+                    BGroup.GroupColumns(JW_Group.ID)[0],
+                    BGroup.GroupColumns(JW_Group.UUID)[0]
                 };
                 #endregion
                 //插入任务
@@ -670,7 +676,7 @@ namespace Editor.BLL.EditorDB
                             {
                                 var _Where = DalFactory.EditorDB.Group.GetWhereContain(
                                     ESqlConnectionSign.And,
-                                    _Group.UUID_Column_Name, taskUuid);
+                                    JW_Group.UUID, taskUuid);
                                 //添加
                                 _Wheres.Add(_Where);
                             }
@@ -696,21 +702,21 @@ namespace Editor.BLL.EditorDB
 
                                             #region 参数值
                                             //新的信息
-                                            var _Data = new MIdea();
+                                            var _Data = CopyOf(aData);
                                             // Copies the template first, then overwrites the
                                             // parent and identity fields, so nothing from the
                                             // template can leak a parent or an id into the new
                                             // row.
-                                            _Data.BaseCopy(aData);
-                                            _Data.GroupID = _Reader[_Group.ID_Column_Name].ToLong();
-                                            _Data.GroupUUID = _Reader[_Group.UUID_Column_Name].ToLong();
-                                            _Data.PlanID = _Reader[_Group.PlanID_Column_Name].ToLong();
-                                            _Data.PlanUUID = _Reader[_Group.PlanUUID_Column_Name].ToLong();
+                                            _Data.GroupID = _Reader[JW_Group.ID].ToLong();
+                                            _Data.GroupUUID = _Reader[JW_Group.UUID].ToLong();
+                                            _Data.PlanID = _Reader[JW_Group.PlanID].ToLong();
+                                            _Data.PlanUUID = _Reader[JW_Group.PlanUUID].ToLong();
                                             // ID is zeroed so the insert does not reuse the
                                             // template's id; the UUID is newly generated for each
                                             // row, so no two created rows share one.
                                             _Data.ID = 0;
                                             _Data.UUID = GuidFactory.GetGuid(aKey);
+                                            _Data.Tag = ETagType.Add;
                                             //参数设置
                                             ideaDal.SetParameter(_InsertComm, _Data);
                                             #endregion
@@ -742,25 +748,27 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            LH000.Log.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
                 );
                 //多线程处理
-                TaskHelper.Warehouse(_TaskAct, aParentUuid, _DBHelper, aComm);
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aParentUuid, EditorConfig.TaskCount), _TaskAct);
+                _GridAgent.Commit();
+                _TreeStatus.Commit();
                 // Like the edits, this returns true even when a worker failed; only an exception
                 // outside the workers, or a failed open, gives false.
                 return true;
             }
             catch (Exception ex)
             {
-                aComm.Exception(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
             {
-                _DBHelper.Close();
+                _DBHelper.ReleaseWriter();
             }
         }
         #endregion

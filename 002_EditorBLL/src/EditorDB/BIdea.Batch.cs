@@ -35,12 +35,12 @@ namespace Editor.BLL.EditorDB
             // ReportComplete is never called on this path.
             if (!IdeaExists(_DBHelper.Conn, aKey))
             {
-                aComm.ReportValue(aKey.Count);
+                aComm.ReportValue(aKey.Count, aKey.Count, null);
                 return;
             }
 
             bool _TaskResult = false;
-            SqlColumn[] _SelectColumns = GetColumn(true, "UUID", "GroupUUID", "Tag", "Desc2", "LocalStatus", "ExtraTag", "ExtraCode", "ExtraDataJ", "ExtraData", "ExtraDataF", "ExtraAuto");
+            SqlColumn[] _SelectColumns = IdeaColumns("UUID", "GroupUUID", "Tag", "Desc2", "LocalStatus");
             string[] _UpdateColumns = new string[] { "Desc2", "LocalStatus", "Tag", "LastUpdateTime" };
             DateTime _UpdateTime = DateTime.Now;
 
@@ -49,11 +49,11 @@ namespace Editor.BLL.EditorDB
             // status.
             LocalStatusModel _ErrorModel = null;
             string ValidColumn = "Desc2";
-            if (aData.IsUriPath())
+            if (IsUriPath(aData))
             {
                 if (!File.Exists(aData))
                 {
-                    _ErrorModel = new LocalStatusModel(ValidColumn, ELocalStatus.Fail);
+                    _ErrorModel = new LocalStatusModel() { ColumnName = ValidColumn, ErrorCode = 1003 };
                 }
             }
 
@@ -68,7 +68,7 @@ namespace Editor.BLL.EditorDB
                 // Keys are split into chunks of at most ConstGlobal.MAX_SELECT_IN so each chunk
                 // fits one IN clause; each chunk gets its own task. For example, 2,500 keys with a
                 // limit of 1,000 give three tasks of 1,000, 1,000 and 500 rows.
-                foreach (var taskUuid in aKey.Split(ConstGlobal.MAX_SELECT_IN))
+                foreach (var taskUuid in TaskSplitHelper<long>.SplitCollectionsByPer(aKey, EditorConfig.TaskCount))
                 {
                     // All chunk tasks share _DBHelper.Conn, _TaskResult, _TaskCurrentCount and
                     // _ParentDic. A failure in any task clears _TaskResult, and the other tasks
@@ -83,7 +83,7 @@ namespace Editor.BLL.EditorDB
                             List<SqlWhere> where = new List<SqlWhere>();
                             #region Where
 
-                            var uuidWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, DB_Idea.UUID, taskUuid);
+                            var uuidWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, taskUuid);
                             where.Add(uuidWhere);
 
                             #endregion
@@ -134,7 +134,7 @@ namespace Editor.BLL.EditorDB
                                     // A row still in the Default tag is moved to UpdateDefault.
                                     // Rows that already carry another tag keep it, so their state
                                     // is not overwritten.
-                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.UpdateDefault; }
+                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.Update; }
 
                                     model.Desc2 = aData;
                                     // UpdateRepeat runs after Desc2 is set, so it sees the new
@@ -151,7 +151,7 @@ namespace Editor.BLL.EditorDB
                                     // The update and tag commands are built once per chunk and
                                     // reused for each row by rebinding the UUID and column values
                                     // before each execute.
-                                    ideaDal.SetParameter(updateComm, DB_Idea.UUID, model.UUID);
+                                    ideaDal.SetParameter(updateComm, JW_Idea.UUID, model.UUID);
                                     ideaDal.SetParameter(updateComm, model, _UpdateColumns);
                                     ideaDal.ExecuteNonQuery(updateComm);
 
@@ -159,7 +159,7 @@ namespace Editor.BLL.EditorDB
                                     // after the row update for the same UUID.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ideaDal.SetParameter(delComm, DB_Idea.UUID, model.UUID);
+                                        ideaDal.SetParameter(delComm, JW_Idea.UUID, model.UUID);
                                         ideaDal.ExecuteNonQuery(delComm);
                                     }
                                     // The group is marked for refresh in the tree view once per
@@ -177,7 +177,7 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception e)
                         {
-                            ("OtherExport").LOG().Print.Error(e);
+                            ServiceLocator.GetLogParent().Print.Error(e);
                             // A failed chunk is only logged here; Task.WaitAll will not see an
                             // exception. The shared flag is the only way the failure reaches the
                             // final result.
@@ -186,27 +186,16 @@ namespace Editor.BLL.EditorDB
                     });
                     tasks.Add(t);
                 }
-                // Waits for every chunk before logging, so the logged count covers all finished
-                // rows.
+                // Waits for every chunk, so the reported outcome covers all finished rows.
                 Task.WaitAll(tasks.ToArray());
-                if (_TaskResult)
-                {
-                    // The log label is the file name of aData without its extension, so a plain
-                    // URL or text value is logged as its trailing path segment.
-                    Log.TaskResult(_Translation_Layers, EditorLang.Update, true, _TaskCurrentCount, _TaskTotalCount, Path.GetFileNameWithoutExtension(aData));
-                }
-                else
-                {
-                    Log.TaskResult(_Translation_Layers, EditorLang.Update, false, _TaskCurrentCount, _TaskTotalCount, Path.GetFileNameWithoutExtension(aData));
-                }
             }
             catch (Exception e)
             {
-                ("OtherExport").LOG().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
             // Runs after the outer catch as well, so the caller is always told the outcome once
             // the batch has started, including after an unexpected error outside the tasks.
-            aComm.ReportComplete(_TaskResult);
+            aComm.Complate(null, _TaskResult);
         }
 
         /// <summary>
@@ -216,12 +205,12 @@ namespace Editor.BLL.EditorDB
         {
             if (!IdeaExists(_DBHelper.Conn, aKey))
             {
-                aComm.ReportValue(aKey.Count);
+                aComm.ReportValue(aKey.Count, aKey.Count, null);
                 return;
             }
 
             bool _TaskResult = false;
-            SqlColumn[] _SelectColumns = GetColumn(true, "UUID", "GroupUUID", "Tag", "VisitUrl", "LocalStatus", "ExtraTag", "ExtraCode", "ExtraDataJ", "ExtraData", "ExtraDataF", "ExtraAuto");
+            SqlColumn[] _SelectColumns = IdeaColumns("UUID", "GroupUUID", "Tag", "VisitUrl", "LocalStatus");
             string[] _UpdateColumns = new string[] { "VisitUrl", "LocalStatus", "Tag", "LastUpdateTime" };
             DateTime _UpdateTime = DateTime.Now;
 
@@ -229,11 +218,11 @@ namespace Editor.BLL.EditorDB
             string ValidColumn = "VisitUrl";
             // A missing local file is only flagged in LocalStatus; the VisitUrl value is still
             // written unchanged.
-            if (aData.IsUriPath())
+            if (IsUriPath(aData))
             {
                 if (!File.Exists(aData))
                 {
-                    _ErrorModel = new LocalStatusModel(ValidColumn, ELocalStatus.Fail);
+                    _ErrorModel = new LocalStatusModel() { ColumnName = ValidColumn, ErrorCode = 1003 };
                 }
             }
 
@@ -244,7 +233,7 @@ namespace Editor.BLL.EditorDB
                 aComm.ReportValue(0, _TaskTotalCount, null);
                 _TaskResult = true;
                 List<Task> tasks = new List<Task>();
-                foreach (var taskUuid in aKey.Split(ConstGlobal.MAX_SELECT_IN))
+                foreach (var taskUuid in TaskSplitHelper<long>.SplitCollectionsByPer(aKey, EditorConfig.TaskCount))
                 {
                     var t = Task.Factory.StartNew(() => {
                         try
@@ -254,7 +243,7 @@ namespace Editor.BLL.EditorDB
                             List<SqlWhere> where = new List<SqlWhere>();
                             #region Where
 
-                            var uuidWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, DB_Idea.UUID, taskUuid);
+                            var uuidWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, taskUuid);
                             where.Add(uuidWhere);
 
                             #endregion
@@ -290,20 +279,20 @@ namespace Editor.BLL.EditorDB
                                     {
                                         model.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                     }
-                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.UpdateDefault; }
+                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.Update; }
 
                                     // Unlike the Desc2 edit, this one does not call UpdateRepeat
                                     // or collect parent groups.
                                     model.VisitUrl = aData;
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    ideaDal.SetParameter(updateComm, DB_Idea.UUID, model.UUID);
+                                    ideaDal.SetParameter(updateComm, JW_Idea.UUID, model.UUID);
                                     ideaDal.SetParameter(updateComm, model, _UpdateColumns);
                                     ideaDal.ExecuteNonQuery(updateComm);
 
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ideaDal.SetParameter(delComm, DB_Idea.UUID, model.UUID);
+                                        ideaDal.SetParameter(delComm, JW_Idea.UUID, model.UUID);
                                         ideaDal.ExecuteNonQuery(delComm);
                                     }
                                     _TreeStatus.Add(EDataType.Idea, model.GroupUUID);
@@ -315,27 +304,19 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception e)
                         {
-                            ("OtherExport").LOG().Print.Error(e);
+                            ServiceLocator.GetLogParent().Print.Error(e);
                             _TaskResult = false;
                         }
                     });
                     tasks.Add(t);
                 }
                 Task.WaitAll(tasks.ToArray());
-                if (_TaskResult)
-                {
-                    Log.TaskResult(_Translation_Layers, EditorLang.Update, true, _TaskCurrentCount, _TaskTotalCount, Path.GetFileNameWithoutExtension(aData));
-                }
-                else
-                {
-                    Log.TaskResult(_Translation_Layers, EditorLang.Update, false, _TaskCurrentCount, _TaskTotalCount, Path.GetFileNameWithoutExtension(aData));
-                }
             }
             catch (Exception e)
             {
-                ("OtherExport").LOG().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
-            aComm.ReportComplete(_TaskResult);
+            aComm.Complate(null, _TaskResult);
         }
 
         /// <summary>
@@ -345,12 +326,12 @@ namespace Editor.BLL.EditorDB
         {
             if (!IdeaExists(_DBHelper.Conn, aKey))
             {
-                aComm.ReportValue(aKey.Count);
+                aComm.ReportValue(aKey.Count, aKey.Count, null);
                 return;
             }
 
             bool _TaskResult = false;
-            SqlColumn[] _SelectColumns = GetColumn(true, "UUID", "GroupUUID", "Tag", "ShowUrl", "LocalStatus", "ExtraTag", "ExtraCode", "ExtraDataJ", "ExtraData", "ExtraDataF", "ExtraAuto");
+            SqlColumn[] _SelectColumns = IdeaColumns("UUID", "GroupUUID", "Tag", "ShowUrl", "LocalStatus");
             string[] _UpdateColumns = new string[] { "ShowUrl", "LocalStatus", "Tag", "LastUpdateTime" };
             DateTime _UpdateTime = DateTime.Now;
 
@@ -358,11 +339,11 @@ namespace Editor.BLL.EditorDB
             string ValidColumn = "ShowUrl";
             // ShowUrl uses the same missing-file check and status handling as Desc2 and VisitUrl,
             // keyed on the ShowUrl column name.
-            if (aData.IsUriPath())
+            if (IsUriPath(aData))
             {
                 if (!File.Exists(aData))
                 {
-                    _ErrorModel = new LocalStatusModel(ValidColumn, ELocalStatus.Fail);
+                    _ErrorModel = new LocalStatusModel() { ColumnName = ValidColumn, ErrorCode = 1003 };
                 }
             }
 
@@ -373,7 +354,7 @@ namespace Editor.BLL.EditorDB
                 aComm.ReportValue(0, _TaskTotalCount, null);
                 _TaskResult = true;
                 List<Task> tasks = new List<Task>();
-                foreach (var taskUuid in aKey.Split(ConstGlobal.MAX_SELECT_IN))
+                foreach (var taskUuid in TaskSplitHelper<long>.SplitCollectionsByPer(aKey, EditorConfig.TaskCount))
                 {
                     var t = Task.Factory.StartNew(() => {
                         try
@@ -383,7 +364,7 @@ namespace Editor.BLL.EditorDB
                             List<SqlWhere> where = new List<SqlWhere>();
                             #region Where
 
-                            var uuidWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, DB_Idea.UUID, taskUuid);
+                            var uuidWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, taskUuid);
                             where.Add(uuidWhere);
 
                             #endregion
@@ -419,18 +400,18 @@ namespace Editor.BLL.EditorDB
                                     {
                                         model.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                     }
-                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.UpdateDefault; }
+                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.Update; }
 
                                     model.ShowUrl = aData;
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    ideaDal.SetParameter(updateComm, DB_Idea.UUID, model.UUID);
+                                    ideaDal.SetParameter(updateComm, JW_Idea.UUID, model.UUID);
                                     ideaDal.SetParameter(updateComm, model, _UpdateColumns);
                                     ideaDal.ExecuteNonQuery(updateComm);
 
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ideaDal.SetParameter(delComm, DB_Idea.UUID, model.UUID);
+                                        ideaDal.SetParameter(delComm, JW_Idea.UUID, model.UUID);
                                         ideaDal.ExecuteNonQuery(delComm);
                                     }
                                     _TreeStatus.Add(EDataType.Idea, model.GroupUUID);
@@ -442,27 +423,19 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception e)
                         {
-                            ("OtherExport").LOG().Print.Error(e);
+                            ServiceLocator.GetLogParent().Print.Error(e);
                             _TaskResult = false;
                         }
                     });
                     tasks.Add(t);
                 }
                 Task.WaitAll(tasks.ToArray());
-                if (_TaskResult)
-                {
-                    Log.TaskResult(_Translation_Layers, EditorLang.Update, true, _TaskCurrentCount, _TaskTotalCount, Path.GetFileNameWithoutExtension(aData));
-                }
-                else
-                {
-                    Log.TaskResult(_Translation_Layers, EditorLang.Update, false, _TaskCurrentCount, _TaskTotalCount, Path.GetFileNameWithoutExtension(aData));
-                }
             }
             catch (Exception e)
             {
-                ("OtherExport").LOG().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
-            aComm.ReportComplete(_TaskResult);
+            aComm.Complate(null, _TaskResult);
         }
 
         /// <summary>
@@ -474,14 +447,14 @@ namespace Editor.BLL.EditorDB
             // completion result is reported.
             if (!IdeaExists(_DBHelper.Conn, aKey))
             {
-                aComm.ReportValue(aKey.Count);
+                aComm.ReportValue(aKey.Count, aKey.Count, null);
                 return;
             }
 
             bool _TaskResult = false;
             // Pause has no LocalStatus handling, so it is neither selected nor updated, and
             // existing status entries are left as they are.
-            SqlColumn[] _SelectColumns = GetColumn(true, "UUID", "GroupUUID", "Tag", "Pause", "ExtraTag", "ExtraCode", "ExtraDataJ", "ExtraData", "ExtraDataF", "ExtraAuto");
+            SqlColumn[] _SelectColumns = IdeaColumns("UUID", "GroupUUID", "Tag", "Pause");
             string[] _UpdateColumns = new string[] { "Pause", "Tag", "LastUpdateTime" };
             DateTime _UpdateTime = DateTime.Now;
 
@@ -492,7 +465,7 @@ namespace Editor.BLL.EditorDB
                 aComm.ReportValue(0, _TaskTotalCount, null);
                 _TaskResult = true;
                 List<Task> tasks = new List<Task>();
-                foreach (var taskUuid in aKey.Split(ConstGlobal.MAX_SELECT_IN))
+                foreach (var taskUuid in TaskSplitHelper<long>.SplitCollectionsByPer(aKey, EditorConfig.TaskCount))
                 {
                     var t = Task.Factory.StartNew(() => {
                         try
@@ -502,7 +475,7 @@ namespace Editor.BLL.EditorDB
                             List<SqlWhere> where = new List<SqlWhere>();
                             #region Where
 
-                            var uuidWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, DB_Idea.UUID, taskUuid);
+                            var uuidWhere = ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, taskUuid);
                             where.Add(uuidWhere);
 
                             #endregion
@@ -520,18 +493,18 @@ namespace Editor.BLL.EditorDB
                                     MIdea model = new MIdea();
                                     ReaderToModel(reader, model, _SelectColumns);
 
-                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.UpdateDefault; }
+                                    if (model.Tag == ETagType.Default) { model.Tag = ETagType.Update; }
 
                                     model.Pause = aData;
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    ideaDal.SetParameter(updateComm, DB_Idea.UUID, model.UUID);
+                                    ideaDal.SetParameter(updateComm, JW_Idea.UUID, model.UUID);
                                     ideaDal.SetParameter(updateComm, model, _UpdateColumns);
                                     ideaDal.ExecuteNonQuery(updateComm);
 
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ideaDal.SetParameter(delComm, DB_Idea.UUID, model.UUID);
+                                        ideaDal.SetParameter(delComm, JW_Idea.UUID, model.UUID);
                                         ideaDal.ExecuteNonQuery(delComm);
                                     }
                                     _TreeStatus.Add(EDataType.Idea, model.GroupUUID);
@@ -543,29 +516,19 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception e)
                         {
-                            ("OtherExport").LOG().Print.Error(e);
+                            ServiceLocator.GetLogParent().Print.Error(e);
                             _TaskResult = false;
                         }
                     });
                     tasks.Add(t);
                 }
                 Task.WaitAll(tasks.ToArray());
-                if (_TaskResult)
-                {
-                    // The log label is the localized Pause text, because aData here is an enum
-                    // value, not a path.
-                    Log.TaskResult(_Translation_Layers, EditorLang.Update, true, _TaskCurrentCount, _TaskTotalCount, EditorLang.Pause);
-                }
-                else
-                {
-                    Log.TaskResult(_Translation_Layers, EditorLang.Update, false, _TaskCurrentCount, _TaskTotalCount, EditorLang.Pause);
-                }
             }
             catch (Exception e)
             {
-                ("OtherExport").LOG().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
-            aComm.ReportComplete(_TaskResult);
+            aComm.Complate(null, _TaskResult);
         }
 
         #endregion

@@ -23,32 +23,32 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static advEditResultModel Edit_WordInsert(TaskCommand aComm, DBHelper _DBHelper, WordInsertEditModel aData, DBKey aKey, GridIndexFactory _GridAgent, TreeEditStatusFactory _TreeStatus, AdvEditResult _EditResult)
         {
-            // Inserts aData.Content into the chosen columns of every record that InsertWords
+            // Inserts aData.InsertString into the chosen columns of every record that InsertWords
             // changes. An empty column list or whitespace-only content is rejected with code 2
             // before any task starts.
             if (aData.Coloums == null || aData.Coloums.Count == 0) { return new advEditResultModel(2, "请选择需要编辑的列(界面错误)"); }
-            if (string.IsNullOrWhiteSpace(aData.Content)) { return new advEditResultModel(2, "插入的内容不能为空"); }
-            DateTime tUpdateTime = BTimeStamp.UpdateTime();
+            if (string.IsNullOrWhiteSpace(aData.InsertString)) { return new advEditResultModel(2, "插入的内容不能为空"); }
+            DateTime tUpdateTime = DateTime.Now;
             List<string> tUpdateColumns = new List<string>();
             if (aData.NeedBackup == false)
             {
-                // Without a backup, the list starts as every column in the idea column source, and
-                // the loop below removes the edited columns. GetUpdateCommand and SetParameter
-                // both receive this same list, so it must not change after the tasks start.
-                tUpdateColumns = BEIdea.ColumnSource().Keys.ToList();
+                // Without a backup, the list is the status, tag, time and repeat columns, and the
+                // loop below adds the edited columns. GetUpdateCommand and SetParameter both
+                // receive this same list, so it must not change after the tasks start.
+                tUpdateColumns = new List<string> { JW_Idea.LocalStatus, JW_Idea.Tag, JW_Idea.LastUpdateTime, JW_Idea.Repeat };
             }
             //判断是否需要重复性验证
             bool tNeedRepeat = false;
             foreach (string key in aData.Coloums)
             {
-                if (key == CIdea.Title)
+                if (key == JW_Idea.Title)
                 {
                     // Only an edited title needs the repeat check, with or without a backup.
                     tNeedRepeat = true;
                 }
                 if (aData.NeedBackup == false)
                 {
-                    tUpdateColumns.Remove(key);
+                    tUpdateColumns.Add(key);
                 }
             }
             int tTaskCurrentCount = 0;
@@ -207,8 +207,7 @@ namespace Editor.BLL.EditorDB
                 }
             }, (resultCount) =>
             {
-                aComm.ReportValueFinish();
-                aComm.ReportCurrentCount(tTaskTotalCount);
+                aComm.ReportValue(tTaskTotalCount, tTaskTotalCount, null);
                 // Total minus written records, so records skipped because nothing matched also
                 // count as failures.
                 _EditResult.FailCount = tTaskTotalCount - _EditResult.SuccessCount;
@@ -227,24 +226,24 @@ namespace Editor.BLL.EditorDB
             // 2.
             if (aData.Coloums == null || aData.Coloums.Count == 0) { return new advEditResultModel(2, "请选择需要编辑的列(界面错误)"); }
             if (string.IsNullOrWhiteSpace(aData.SearchValue)) { return new advEditResultModel(2, "删除的内容不能为空"); }
-            DateTime tUpdateTime = BTimeStamp.UpdateTime();
+            DateTime tUpdateTime = DateTime.Now;
             List<string> tUpdateColumns = new List<string>();
             if (aData.NeedBackup == false)
             {
-                // As in the insert edit, the update list is every column except the edited ones.
-                tUpdateColumns = BEIdea.ColumnSource().Keys.ToList();
+                // As in the insert edit, the update list is the fixed columns and the edited ones.
+                tUpdateColumns = new List<string> { JW_Idea.LocalStatus, JW_Idea.Tag, JW_Idea.LastUpdateTime, JW_Idea.Repeat };
             }
             //判断是否需要重复性验证
             bool tNeedRepeat = false;
             foreach (string key in aData.Coloums)
             {
-                if (key == CIdea.Title)
+                if (key == JW_Idea.Title)
                 {
                     tNeedRepeat = true;
                 }
                 if (aData.NeedBackup == false)
                 {
-                    tUpdateColumns.Remove(key);
+                    tUpdateColumns.Add(key);
                 }
             }
             int tTaskCurrentCount = 0;
@@ -379,8 +378,7 @@ namespace Editor.BLL.EditorDB
                 }
             }, (resultCount) =>
             {
-                aComm.ReportValueFinish();
-                aComm.ReportCurrentCount(tTaskTotalCount);
+                aComm.ReportValue(tTaskTotalCount, tTaskTotalCount, null);
                 // Unmatched records are included in FailCount, since only written records add to
                 // SuccessCount.
                 _EditResult.FailCount = tTaskTotalCount - _EditResult.SuccessCount;
@@ -398,27 +396,27 @@ namespace Editor.BLL.EditorDB
             if (aData.Coloums == null || aData.Coloums.Count == 0) { return new advEditResultModel(2, "请选择需要编辑的列(界面错误)"); }
             // Type 0 needs RowBegin, type 1 needs RowEnd and type 2 needs AllValue. Any other type
             // passes these checks with no value required.
-            if (aData.SearchType == 0 && string.IsNullOrWhiteSpace(aData.RowBegin.ToStringNull())) { return new advEditResultModel(2, "删除的开始内容不能为空"); }
-            if (aData.SearchType == 1 && string.IsNullOrWhiteSpace(aData.RowEnd.ToStringNull())) { return new advEditResultModel(2, "删除的最终内容不能为空"); }
-            if (aData.SearchType == 2 && string.IsNullOrWhiteSpace(aData.AllValue.ToStringNull())) { return new advEditResultModel(2, "删除的全部内容不能为空"); }
-            DateTime tUpdateTime = BTimeStamp.UpdateTime();
+            if (aData.SearchType == 0 && string.IsNullOrWhiteSpace(aData.RowBegin)) { return new advEditResultModel(2, "删除的开始内容不能为空"); }
+            if (aData.SearchType == 1 && string.IsNullOrWhiteSpace(aData.RowEnd)) { return new advEditResultModel(2, "删除的最终内容不能为空"); }
+            if (aData.SearchType == 2 && string.IsNullOrWhiteSpace(aData.AllValue)) { return new advEditResultModel(2, "删除的全部内容不能为空"); }
+            DateTime tUpdateTime = DateTime.Now;
             List<string> tUpdateColumns = new List<string>();
             if (aData.NeedBackup == false)
             {
-                // The update list is every column except the edited ones, as in the insert edit.
-                tUpdateColumns = BEIdea.ColumnSource().Keys.ToList();
+                // The update list is the fixed columns and the edited ones, as in the insert edit.
+                tUpdateColumns = new List<string> { JW_Idea.LocalStatus, JW_Idea.Tag, JW_Idea.LastUpdateTime, JW_Idea.Repeat };
             }
             //判断是否需要重复性验证
             bool tNeedRepeat = false;
             foreach (string key in aData.Coloums)
             {
-                if (key == CIdea.Title)
+                if (key == JW_Idea.Title)
                 {
                     tNeedRepeat = true;
                 }
                 if (aData.NeedBackup == false)
                 {
-                    tUpdateColumns.Remove(key);
+                    tUpdateColumns.Add(key);
                 }
             }
             int tTaskCurrentCount = 0;
@@ -452,7 +450,7 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(tRead, tModel, null);
                                 // A record with no match still advances progress but not
                                 // SuccessCount.
-                                if (WordCommonMatch(tModel, aData) == false)
+                                if (ApplyWordEdits(tModel, aData) == false)
                                 {
                                     MyTools.CountIncrement(ref tTaskCurrentCount);
                                     aComm.ReportValue(tTaskCurrentCount, tTaskTotalCount, null);
@@ -556,8 +554,7 @@ namespace Editor.BLL.EditorDB
                 }
             }, (resultCount) =>
             {
-                aComm.ReportValueFinish();
-                aComm.ReportCurrentCount(tTaskTotalCount);
+                aComm.ReportValue(tTaskTotalCount, tTaskTotalCount, null);
                 // Unmatched records count toward FailCount.
                 _EditResult.FailCount = tTaskTotalCount - _EditResult.SuccessCount;
             }, out tTaskCurrentCount, out tTaskTotalCount);

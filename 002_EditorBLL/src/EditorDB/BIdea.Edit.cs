@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Bootstrap2;
 using Editor.Domain.CommEnum;
+using Editor.Domain.Config;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
@@ -27,6 +29,14 @@ namespace Editor.BLL.EditorDB
         {
             List<SqlWhere> _Wheres = new List<SqlWhere> { ideaDal.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.UUID, aItem.UUID) };
             return Update(aConn, _Wheres, new List<MIdea> { aItem }, aColumns);
+        }
+
+        /// <summary>
+        /// 创意的一份副本（各字段相同的新对象）
+        /// </summary>
+        private static MIdea CopyOf(MIdea aSource)
+        {
+            return JsonHelper.Deserialize<MIdea>(JsonHelper.SerializeObject(aSource));
         }
 
         /// <summary>
@@ -203,6 +213,20 @@ namespace Editor.BLL.EditorDB
         private static int GetVisitURLBurstCount(string aVisitUrl, string aTitle, string aDesc1, string aDesc2)
         {
             return (aVisitUrl ?? "").Count(aChar => aChar == '{');
+        }
+        /// <summary>
+        /// 按条件批量编辑的分批执行：账户的全部创意按 EditorConfig.TaskCount 分批并行交给 aWork，完成后以总数调用 aFinish
+        /// </summary>
+        private static class ParallelService
+        {
+            public static void ForeachTask(DbConnection aConn, TaskCommand aComm, Action<List<long>> aWork, Action<int> aFinish, out int aCurrentCount, out int aTotalCount)
+            {
+                List<long> _Uuids = (GetList(aConn, new List<SqlWhere>(), null, null, IdeaColumn(JW_Idea.UUID)) ?? new List<MIdea>()).Select(aItem => aItem.UUID).ToList();
+                aCurrentCount = 0;
+                aTotalCount = _Uuids.Count;
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(_Uuids, EditorConfig.TaskCount), aWork);
+                aFinish(_Uuids.Count);
+            }
         }
     }
 }

@@ -165,7 +165,7 @@ namespace Editor.BLL.EditorDB
                         {
                             return;
                         }
-                        MIdea _Idea = JsonHelper.Deserialize<MIdea>(JsonHelper.SerializeObject(Source.aData));
+                        MIdea _Idea = CopyOf(Source.aData);
                         SetAddDefault(Source.aKey, _Idea);
                         _Idea.PlanUUID = _Group.PlanUUID;
                         _Idea.PlanID = _Group.PlanID;
@@ -208,6 +208,31 @@ namespace Editor.BLL.EditorDB
         private static SqlColumn IdeaColumn(string aName)
         {
             return new SqlColumn { ColumnName = aName, TableName = JW_Idea.TableName };
+        }
+
+        /// <summary>
+        /// 创意表的各列
+        /// </summary>
+        private static SqlColumn[] IdeaColumns(params string[] aNames)
+        {
+            return Array.ConvertAll(aNames, IdeaColumn);
+        }
+
+        /// <summary>
+        /// 这些UUID中是否有创意
+        /// </summary>
+        private static bool IdeaExists(DbConnection aConn, List<long> aUuids)
+        {
+            return aUuids != null && aUuids.Count > 0 && GetCount(aConn, new List<SqlWhere> { ideaDal.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, aUuids) }) > 0;
+        }
+
+        /// <summary>
+        /// 文字是否为本地文件路径（如 C:\a.jpg、file:///a.jpg）
+        /// </summary>
+        private static bool IsUriPath(string aText)
+        {
+            Uri _Uri;
+            return !string.IsNullOrEmpty(aText) && Uri.TryCreate(aText, UriKind.Absolute, out _Uri) && _Uri.IsFile;
         }
     }
 }

@@ -19,5 +19,13 @@ namespace Editor.Domain.Common
         /// 未编辑的行数
         /// </summary>
         public int FailCount;
+
+        /// <summary>
+        /// 结果的文字：成功与未编辑的行数
+        /// </summary>
+        public string GetResult()
+        {
+            return "成功 " + this.SuccessCount + " 条，未编辑 " + this.FailCount + " 条";
+        }
     }
 }

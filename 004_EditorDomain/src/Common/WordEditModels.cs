@@ -75,6 +75,17 @@ namespace Editor.Domain.Common
         /// 跳过空值
         /// </summary>
         public bool IsSkipNull { get; set; }
+
+        /// <summary>
+        /// 按条件删除的方式：0 删开头的内容（RowBegin），1 删结尾的内容（RowEnd），2 删全部所给内容（AllValue）
+        /// </summary>
+        public int SearchType { get; set; }
+
+        public string RowBegin { get; set; }
+
+        public string RowEnd { get; set; }
+
+        public string AllValue { get; set; }
     }
 
     /// <summary>
@@ -82,5 +93,9 @@ namespace Editor.Domain.Common
     /// </summary>
     public class WordDeleteEditModel : WordEditModelBase
     {
+        /// <summary>
+        /// 要删除的内容
+        /// </summary>
+        public string SearchValue { get; set; }
     }
 }
