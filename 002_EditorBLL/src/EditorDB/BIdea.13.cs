@@ -49,7 +49,7 @@ namespace Editor.BLL.EditorDB
             DateTime _UpdateTime = DateTime.Now;
             // Adding the last-update-time column here mutates the caller's column list, so a
             // second call with the same model will already contain it.
-            if (aData.Coloums.Contains(JW_Idea.Content))
+            if (aData.Coloums.Contains(JW_Idea.Title))
             {
                 //如果是内容，则修改时间更新
                 aData.Coloums.Add(JW_Idea.LastUpdateTime);
@@ -85,7 +85,7 @@ namespace Editor.BLL.EditorDB
                     // yields whatever this condition gives for an empty list.
                     SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.OR, JW_Idea.UUID, taskUuid);
                     _ListWhere.Add(_SqlWhere);
-                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere);
+                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere, null, null);
                     DbCommand _UpdateCommand;
                     // With NeedBackup each row is inserted as a full record; otherwise only the
                     // chosen columns are updated by UUID.
@@ -97,7 +97,7 @@ namespace Editor.BLL.EditorDB
                     {
                         _UpdateCommand = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                     }
-                    DbCommand _DefaultTagCommand = ideaDal.GetDefaultTagCommand(_DBHelper.Conn);
+                    DbCommand _DefaultTagCommand = ideaDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
                     using (DbDataReader reader = ideaDal.ExecuteReader(_SelectCommand))
                     {
                         if (reader != null)
@@ -247,7 +247,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.Instance.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             };
@@ -278,7 +278,7 @@ namespace Editor.BLL.EditorDB
             var _T = GetTaskUUIDsAsync(aKey, aComm, aData.AdvQueryParm, _TaskAction, aData.QueryCount);
             // Busy-waits until no command is using the connection and the query task is done. A
             // cancel returns at once and skips the parent bookkeeping.
-            while (_DBHelper.UsedCount > 0 || (_T != null && !_T.IsCompleted))
+            while (_T != null && !_T.IsCompleted)
             {
                 if (aComm.IsCancel)
                 {
@@ -287,7 +287,7 @@ namespace Editor.BLL.EditorDB
             }
             // Reached only when the run is neither cancelled nor stopped early by a failure in the
             // TaskItems loop.
-            SetGridParentBakAdd(aKey, _ParentDic);
+            SetGridParentBak(aKey, _ParentDic);
         }
         #endregion
 
@@ -345,7 +345,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.Instance.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             };
@@ -368,14 +368,14 @@ namespace Editor.BLL.EditorDB
                 }
             }
             var _T = GetTaskUUIDsAsync(aKey, aComm, aData.AdvQueryParm, _TaskAction, aData.QueryCount);
-            while (_DBHelper.UsedCount > 0 || (_T != null && !_T.IsCompleted))
+            while (_T != null && !_T.IsCompleted)
             {
                 if (aComm.IsCancel)
                 {
                     return;
                 }
             }
-            SetGridParentBakAdd(aKey, _ParentDic);
+            SetGridParentBak(aKey, _ParentDic);
         }
         #endregion
 
@@ -399,8 +399,7 @@ namespace Editor.BLL.EditorDB
             // must not be written back in full.
             SqlColumn[] _SelectColumns = new[]
                 {
-                new SqlColumn(JW_Idea.UUID), new SqlColumn(JW_Idea.LocalID), new SqlColumn(JW_Idea.HistoryTime),
-                new SqlColumn(JW_Idea.GroupUUID), new SqlColumn(JW_Idea.Tag), new SqlColumn(JW_Idea.SynLock)
+                new SqlColumn(JW_Idea.UUID), new SqlColumn(JW_Idea.GroupUUID), new SqlColumn(JW_Idea.Tag)
             };
             // The move updates only the group, tag and last-update time, leaving the content
             // untouched.
@@ -424,7 +423,7 @@ namespace Editor.BLL.EditorDB
                     _ListWhere.Add(_SqlWhere);
                     DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere, null, null, _SelectColumns);
                     DbCommand _UpdateCommand = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                    DbCommand _DeleteCommand = ideaDal.GetDeleteCommand(_DBHelper.Conn);
+                    DbCommand _DeleteCommand = ideaDal.GetDeleteCommand(_DBHelper.Conn, 0L);
                     using (DbDataReader reader = ideaDal.ExecuteReader(_SelectCommand))
                     {
                         if (reader != null)
@@ -469,7 +468,7 @@ namespace Editor.BLL.EditorDB
                                 else
                                 {
                                     //修改标志=移动，所属分组有变化
-                                    _Model.Tag = ETagType.Move;
+                                    _Model.Tag = ETagType.Delete;
                                     _Model.LastUpdateTime = DateTime.Now;
                                     ideaDal.SetParameter(_UpdateCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
@@ -488,7 +487,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.Instance.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             };
@@ -512,7 +511,7 @@ namespace Editor.BLL.EditorDB
                 }
             }
             var _T = GetTaskUUIDsAsync(aKey, aComm, aData.AdvQueryParm, _TaskAction, aData.QueryCount);
-            while (_DBHelper.UsedCount > 0 || (_T != null && !_T.IsCompleted))
+            while (_T != null && !_T.IsCompleted)
             {
                 if (aComm.IsCancel)
                 {
@@ -521,7 +520,7 @@ namespace Editor.BLL.EditorDB
             }
             // Moves end with the delete variant of the parent bookkeeping, unlike edit and copy,
             // which use the add variant.
-            SetGridParentBakDelete(aKey, _ParentDic);
+            SetGridParentBak(aKey, _ParentDic);
         }
         #endregion
 
@@ -544,7 +543,7 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             DateTime _UpdateTime = DateTime.Now;
             // As in SetMulti, this adds to the template's own column list.
-            if (aTemplate.URLModel.Coloums.Contains(JW_Idea.Content))
+            if (aTemplate.URLModel.Coloums.Contains(JW_Idea.Title))
             {
                 //如果是内容，则修改时间更新
                 aTemplate.URLModel.Coloums.Add(JW_Idea.LastUpdateTime);
@@ -570,9 +569,9 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _ListWhere = new List<SqlWhere>();
                     SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.OR, JW_Idea.UUID, taskUuid);
                     _ListWhere.Add(_SqlWhere);
-                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere);
+                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere, null, null);
                     DbCommand _UpdateCommand = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand _DefaultTagCommand = ideaDal.GetDefaultTagCommand(_DBHelper.Conn);
+                    DbCommand _DefaultTagCommand = ideaDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
                     using (DbDataReader reader = ideaDal.ExecuteReader(_SelectCommand))
                     {
                         if (reader != null)
@@ -659,7 +658,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.Instance.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             };
@@ -686,7 +685,7 @@ namespace Editor.BLL.EditorDB
             var _T = GetTaskUUIDsAsync(aKey, aComm, aTemplate.URLModel.AdvQueryParm, _TaskAction, aTemplate.URLModel.QueryCount);
             // No parent bookkeeping follows; the wait only keeps the method from returning before
             // the query-driven batches have finished or been cancelled.
-            while (_DBHelper.UsedCount > 0 || (_T != null && !_T.IsCompleted))
+            while (_T != null && !_T.IsCompleted)
             {
                 if (aComm.IsCancel)
                 {

@@ -55,17 +55,13 @@ namespace Editor.BLL.EditorDB
                     Domain.SQL.Model.SqlWhere _whereUUID = BIdea.ideaDal.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_Idea.UUID, taskUuid);
                     _wh.Add(_whereUUID);
 
-                    // The index comments mark the column order that ReaderToModel fills.
-                    Domain.SQL.Model.SqlColumn[] sqlColumns = new Domain.SQL.Model.SqlColumn[]{
-                                                                new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.UUID},        //0
-                                                                new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.PNameFiled},        //1
-                                                                new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.GNameFiled},        //2
-                                                                new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.Editor_Modify_Flag_1_Filed},        //3
-                                                                new Domain.SQL.Model.SqlColumn(){TableName = Domain.EditorDB.JW_Idea.TableName,ColumnName = Domain.EditorDB.JW_Idea.Energy1_RanFiled}
-                                                            };
+                    // The columns ReaderToModel fills: the key, tag, status, group and the two links the
+                    // template rewrites (the plan and group names are read by name below).
+                    Domain.SQL.Model.SqlColumn[] sqlColumns = IdeaColumns(Domain.EditorDB.JW_Idea.UUID, Domain.EditorDB.JW_Idea.Tag, Domain.EditorDB.JW_Idea.LocalStatus,
+                        Domain.EditorDB.JW_Idea.GroupUUID, Domain.EditorDB.JW_Idea.VisitUrl, Domain.EditorDB.JW_Idea.MobileVisitUrl);
 
                     IBasic _iBasic = BIdea.ideaDal;
-                    System.Data.Common.DbCommand comm = BIdea.ideaDal.GetSelectUnionCommand(TemplateContext._DBHelper.Conn, _wh, null, null);
+                    System.Data.Common.DbCommand comm = BIdea.ideaDal.GetSelectUnionCommand(TemplateContext._DBHelper.Conn, _wh, null, null, sqlColumns);
                     // The update and tag commands are built once per batch with 0 as a placeholder
                     // key; the real UUID is bound per row before each execute.
                     System.Data.Common.DbCommand commUpdate = BIdea.ideaDal.GetUpdateCommand(TemplateContext._DBHelper.Conn, 0, _UpdateColumns.ToArray());
@@ -94,7 +90,7 @@ namespace Editor.BLL.EditorDB
 
                                 Domain.EditorDB.MIdea _Template = new Domain.EditorDB.MIdea();
                                 BIdea.ReaderToModel(reader, _Template, sqlColumns);
-                                Domain.EditorDB.JW_Idea _Idea = _Template;
+                                Domain.EditorDB.MIdea _Idea = _Template;
 
                                 //去取关联字段赋值---------------------------------------------------------
                                 object _PName = new object();

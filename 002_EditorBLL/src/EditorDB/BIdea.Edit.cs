@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Bootstrap2;
+using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.Common;
@@ -226,6 +227,76 @@ namespace Editor.BLL.EditorDB
                 aTotalCount = _Uuids.Count;
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(_Uuids, EditorConfig.TaskCount), aWork);
                 aFinish(_Uuids.Count);
+            }
+        }
+        /// <summary>
+        /// 按条件批量编辑：在后台按查询条件取出创意的UUID（最多 aQueryCount 行，0 为不限），按 EditorConfig.TaskCount 分批交给 aAction；没有条件时不查询，返回 null
+        /// </summary>
+        private static Task GetTaskUUIDsAsync(DBKey aKey, TaskCommand aComm, List<SqlWhere> aWheres, Action<List<long>> aAction, int aQueryCount)
+        {
+            if (aWheres == null)
+            {
+                return null;
+            }
+            return Task.Run(() =>
+            {
+                List<long> _Uuids = (GetList(new DBHelper(aKey).Conn, aWheres, null, null, IdeaColumn(JW_Idea.UUID)) ?? new List<MIdea>()).Select(aItem => aItem.UUID).ToList();
+                if (aQueryCount > 0 && _Uuids.Count > aQueryCount)
+                {
+                    _Uuids = _Uuids.Take(aQueryCount).ToList();
+                }
+                foreach (List<long> _Batch in TaskSplitHelper<long>.SplitCollectionsByPer(_Uuids, EditorConfig.TaskCount))
+                {
+                    if (aComm.IsCancel)
+                    {
+                        return;
+                    }
+                    aAction(_Batch);
+                }
+            });
+        }
+
+        /// <summary>
+        /// 批量复制、移动、编辑后所涉单元的树状态
+        /// </summary>
+        private static void SetGridParentBak(DBKey aKey, System.Collections.Concurrent.ConcurrentDictionary<long, long> aParents)
+        {
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            foreach (long _Parent in aParents.Keys)
+            {
+                _TreeStatus.Add(EDataType.Idea, _Parent);
+            }
+            _TreeStatus.Commit();
+        }
+
+        /// <summary>
+        /// 按模板写追踪链接（BIdea.14 的各批）共用的数据：命令、数据库键、模板、连接、树状态、结果与按模板列筛本地状态
+        /// </summary>
+        private sealed class TemplateFilterContext
+        {
+            public TaskCommand aComm;
+            public DBKey aKey;
+            public MConditionTemplate aTemplate;
+            public DBHelper _DBHelper;
+            public TreeEditStatusFactory _TreeStatus;
+            public AdvEditResult _EditResult;
+            public Predicate<LocalStatusModel> RemovePredicate;
+            public Predicate<LocalStatusModel> AddPredicate;
+
+            /// <summary>
+            /// 本地状态项是否为模板所改的列（有新错误时先去掉）
+            /// </summary>
+            internal bool MatchesTemplateColumn(LocalStatusModel aStatus)
+            {
+                return this.aTemplate.URLModel.Coloums.Contains(aStatus.ColumnName);
+            }
+
+            /// <summary>
+            /// 本地状态项是否为模板所改的列（没有新错误时去掉）
+            /// </summary>
+            internal bool MatchesTemplateColumnAlt(LocalStatusModel aStatus)
+            {
+                return this.MatchesTemplateColumn(aStatus);
             }
         }
     }

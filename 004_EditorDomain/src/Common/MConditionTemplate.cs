@@ -43,6 +43,11 @@ namespace Editor.Domain.Common
         /// URL修改方式与应用的列
         /// </summary>
         public MURLEditModel URLModel { get; set; } = new MURLEditModel();
+
+        /// <summary>
+        /// 按条件批量编辑时直接给出的各批UUID
+        /// </summary>
+        public List<TaskItem> TaskItems { get; set; }
     }
 
     /// <summary>
@@ -83,5 +88,15 @@ namespace Editor.Domain.Common
         /// 为当前行生成的追踪参数（查询串，不带 ?），由应用模板的一方逐行写入
         /// </summary>
         public string URLString { get; set; }
+
+        /// <summary>
+        /// 按条件批量编辑的查询条件（为空时只编辑 TaskItems）
+        /// </summary>
+        public List<Editor.Domain.SQL.Model.SqlWhere> AdvQueryParm { get; set; }
+
+        /// <summary>
+        /// 按条件查询的最多行数（0 为不限）
+        /// </summary>
+        public int QueryCount { get; set; }
     }
 }

@@ -86,6 +86,21 @@ namespace Editor.Domain.Common
         public string RowEnd { get; set; }
 
         public string AllValue { get; set; }
+
+        /// <summary>
+        /// 按条件批量编辑时直接给出的各批UUID
+        /// </summary>
+        public List<TaskItem> TaskItems { get; set; }
+
+        /// <summary>
+        /// 按条件批量编辑的查询条件（为空时只编辑 TaskItems）
+        /// </summary>
+        public List<Editor.Domain.SQL.Model.SqlWhere> AdvQueryParm { get; set; }
+
+        /// <summary>
+        /// 按条件查询的最多行数（0 为不限）
+        /// </summary>
+        public int QueryCount { get; set; }
     }
 
     /// <summary>
