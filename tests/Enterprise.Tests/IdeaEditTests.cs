@@ -191,6 +191,22 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ImageSetting_ByKeyDescription2WithAMissingLocalFileRecordsItsError()
+        {
+            string _Missing = Path.Combine(this._Dir, "no-such-image.jpg");
+            BIdea.UpdateDesc2(this.Task(), new DBHelper(this._Key), new TreeEditStatusFactory(this._Key), _Missing, new List<long>() { 100 });
+            string _Image = Path.Combine(this._Dir, "image.jpg");
+            File.WriteAllText(_Image, "jpg");
+            BIdea.UpdateDesc2(this.Task(), new DBHelper(this._Key), new TreeEditStatusFactory(this._Key), _Image, new List<long>() { 101 });
+
+            Assert.Equal(_Missing, this.Value(100, JW_Idea.Desc2));
+            Assert.Equal((long)ETagType.Update, this.Value(100, JW_Idea.Tag));
+            Assert.Contains(JsonHelper.Deserialize<List<LocalStatusModel>>((string)this.Value(100, JW_Idea.LocalStatus)), aItem => aItem.ColumnName == JW_Idea.Desc2);
+            Assert.Equal(_Image, this.Value(101, JW_Idea.Desc2));
+            Assert.Equal("", this.Value(101, JW_Idea.LocalStatus));
+        }
+
+        [Fact]
         public void ToValid_ReportsEachFaultyColumnOfOneCreative()
         {
             MIdea _Faulty = new MIdea() { Title = " ", Desc1 = "fine", Desc2 = "ok", VisitUrl = "not a url", ShowUrl = "a.com", Tag = ETagType.Update };
