@@ -175,17 +175,19 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void WordEdits_ReplaceInsertAndClearTheChosenColumns()
+        public void WordEdits_ReplaceInsertClearAndSetTheChosenColumns()
         {
             Assert.True(BIdea.WordReplace(this.Task(), this._Key, new List<long>() { 100, 101 }, new WordReplaceEditModel() { Coloums = new List<string>() { JW_Idea.Desc1 }, FindString = "shoes", ReplaceString = "boots", ROpt = EWordReplaceOpt.None }).Result);
             Assert.True(BIdea.WordInsert(this.Task(), this._Key, new List<long>() { 100 }, new WordInsertEditModel() { Coloums = new List<string>() { JW_Idea.Title }, InsertString = "New ", Post = EWordInsertPost.Start }).Result);
             Assert.True(BIdea.WordDelete(this.Task(), this._Key, new List<long>() { 101 }, new WordDeleteEditModel() { Coloums = new List<string>() { JW_Idea.Desc2 } }).Result);
+            Assert.True(BIdea.WordCommon(this.Task(), this._Key, new List<long>() { 100 }, new WordCommonEditModel() { Coloums = new List<string>() { JW_Idea.ShowUrl }, CommonString = "b.com" }).Result);
 
             Assert.Equal("Cheap boots", this.Value(100, JW_Idea.Desc1));
             Assert.Equal("Good boots", this.Value(101, JW_Idea.Desc1));
             Assert.Equal("New Red {shoes}", this.Value(100, JW_Idea.Title));
             Assert.Equal("", this.Value(101, JW_Idea.Desc2));
             Assert.Equal("Fast", this.Value(100, JW_Idea.Desc2));
+            Assert.Equal("b.com", this.Value(100, JW_Idea.ShowUrl));
             Assert.Equal((long)ETagType.Update, this.Value(100, JW_Idea.Tag));
             Assert.Equal(MyTools.GetRepeatTag("New Red {shoes}", "Cheap boots", "Fast"), this.Value(100, JW_Idea.Repeat));
         }
@@ -204,6 +206,20 @@ namespace Enterprise.Tests
             Assert.Contains(JsonHelper.Deserialize<List<LocalStatusModel>>((string)this.Value(100, JW_Idea.LocalStatus)), aItem => aItem.ColumnName == JW_Idea.Desc2);
             Assert.Equal(_Image, this.Value(101, JW_Idea.Desc2));
             Assert.Equal("", this.Value(101, JW_Idea.LocalStatus));
+        }
+
+        [Fact]
+        public void GroupDeleteReAdd_CopiesTheGroupsCreativesAsNewAndRemovesTheOldOnes()
+        {
+            Assert.True(BGroup.DeleteReAdd(this.Task(), this._Key, new List<long>() { 10 }));
+            Assert.Null(this.Value(102, JW_Idea.UUID));
+            Assert.Equal((long)ETagType.Delete, this.Value(100, JW_Idea.Tag));
+            Assert.Equal((long)ETagType.Delete, this.Value(101, JW_Idea.Tag));
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "SELECT COUNT(*) FROM \"JW_Idea\" i JOIN \"JW_Group\" g ON g.\"UUID\" = i.\"GroupUUID\" WHERE g.\"UUID\" NOT IN (10, 11) AND i.\"Tag\" = " + (int)ETagType.Add + " AND i.\"ID\" = 0";
+                Assert.Equal(3L, _Comm.ExecuteScalar());
+            }
         }
 
         [Fact]
