@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Data.OleDb;
 using System.Data.Common;
 using System.Text.RegularExpressions;
 using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using Pro.Common;
 using Editor.Domain;
 using Editor.Domain.Error;
@@ -43,12 +45,12 @@ namespace Editor.BLL.EditorDB
             // worker stops at its next check. The method still returns true in that case, because
             // the flag is never read after the workers finish.
             var _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aKey);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             try
             {
                 #region 验证
-                if (_DBHelper.Open(aKey) == false)
+                if (_DBHelper.Conn == null)
                 {
                     return false;
                 }
@@ -59,19 +61,19 @@ namespace Editor.BLL.EditorDB
                 var _TaskTotalCount = aUuid.Count;
                 var _SelectColumns = new SqlColumn[]
                 {
-                    我.Column(_Idea.ID_Column_Name),
-                    我.Column(_Idea.UUID_Column_Name),
-                    我.Column(_Idea.GroupID_Column_Name),
-                    我.Column(_Idea.GroupUUID_Column_Name),
-                    我.Column(_Idea.LocalStatus_Column_Name),
-                    我.Column(_Idea.Tag_Column_Name)
+                    IdeaColumn(JW_Idea.ID),
+                    IdeaColumn(JW_Idea.UUID),
+                    IdeaColumn(JW_Idea.GroupID),
+                    IdeaColumn(JW_Idea.GroupUUID),
+                    IdeaColumn(JW_Idea.LocalStatus),
+                    IdeaColumn(JW_Idea.Tag)
                 };
                 var _UpdateColumns = new string[]
                 {
-                    _Idea.LocalStatus_Column_Name,
-                    _Idea.Tag_Column_Name,
-                    _Idea.MobileShowUrl_Column_Name,
-                    _Idea.LastUpdateTime_Column_Name
+                    JW_Idea.LocalStatus,
+                    JW_Idea.Tag,
+                    JW_Idea.MobileShowUrl,
+                    JW_Idea.LastUpdateTime
                 };
                 var _UpdateTime = DateTime.Now;
                 #endregion
@@ -100,8 +102,8 @@ namespace Editor.BLL.EditorDB
                             {
                                 // Each worker gets only its own slice of ids from
                                 // TaskHelper.Warehouse and reads just those rows.
-                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.Null
-                                    , _Idea.UUID_Column_Name, taskUuid);
+                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.And
+                                    , JW_Idea.UUID, taskUuid);
                                 //添加
                                 _Wheres.Add(_Where);
                             }
@@ -134,7 +136,7 @@ namespace Editor.BLL.EditorDB
                                         #endregion
 
                                         #region 验证
-                                        var _ValidColumn = _Idea.MobileShowUrl_Column_Name;
+                                        var _ValidColumn = JW_Idea.MobileShowUrl;
                                         // The value is validated once per row even though it is
                                         // the same for every row, so every row in the batch gets
                                         // the same result and the same error entry.
@@ -189,9 +191,9 @@ namespace Editor.BLL.EditorDB
                                         #region 设置
                                         // A row whose tag is still None is marked Artificial when
                                         // edited by hand; rows that already have a tag keep it.
-                                        if (_NewData.Tag == ETagType.None)
+                                        if (_NewData.Tag == ETagType.Default)
                                         {
-                                            _NewData.Tag = ETagType.Artificial;
+                                            _NewData.Tag = ETagType.Update;
                                         }
                                         _NewData.MobileShowUrl = aData;
                                         // All rows in one call share the timestamp taken before
@@ -200,7 +202,7 @@ namespace Editor.BLL.EditorDB
                                         _NewData.LastUpdateTime = _UpdateTime;
                                         //参数设置
                                         ideaDal.SetParameter(_UpdateComm,
-                                            _Idea.UUID_Column_Name, _NewData.UUID);
+                                            JW_Idea.UUID, _NewData.UUID);
                                         // The UUID is set first as the key of the update, then the
                                         // four update columns are filled from the model. The ID
                                         // column is read but not written back.
@@ -213,7 +215,7 @@ namespace Editor.BLL.EditorDB
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
                                             ideaDal.SetParameter(_TagComm,
-                                                _Idea.UUID_Column_Name, _NewData.UUID);
+                                                JW_Idea.UUID, _NewData.UUID);
                                             ideaDal.ExecuteNonQuery(_TagComm);
                                         }
 
@@ -233,18 +235,19 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            LH000.Log.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
                 );
                 //多线程处理
-                TaskHelper.Warehouse(_TaskAct, aUuid, _DBHelper, aComm);
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aUuid, EditorConfig.TaskCount), _TaskAct);
+                _TreeStatus.Commit();
                 return true;
             }
             catch (Exception ex)
             {
-                aComm.Exception(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -252,7 +255,7 @@ namespace Editor.BLL.EditorDB
                 // Runs on every path, including the early return when the connection fails to
                 // open. It runs only after Warehouse returns, so the workers must be done with the
                 // connection by then.
-                _DBHelper.Close();
+                _DBHelper.ReleaseWriter();
             }
         }
         #endregion
@@ -269,12 +272,12 @@ namespace Editor.BLL.EditorDB
             // Same flow as the mobile display link edit, but it validates and writes the mobile
             // visit link column.
             var _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aKey);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             try
             {
                 #region 验证
-                if (_DBHelper.Open(aKey) == false)
+                if (_DBHelper.Conn == null)
                 {
                     return false;
                 }
@@ -282,19 +285,19 @@ namespace Editor.BLL.EditorDB
                 var _TaskTotalCount = aUuid.Count;
                 var _SelectColumns = new SqlColumn[]
                 {
-                    我.Column(_Idea.ID_Column_Name),
-                    我.Column(_Idea.UUID_Column_Name),
-                    我.Column(_Idea.GroupID_Column_Name),
-                    我.Column(_Idea.GroupUUID_Column_Name),
-                    我.Column(_Idea.LocalStatus_Column_Name),
-                    我.Column(_Idea.Tag_Column_Name)
+                    IdeaColumn(JW_Idea.ID),
+                    IdeaColumn(JW_Idea.UUID),
+                    IdeaColumn(JW_Idea.GroupID),
+                    IdeaColumn(JW_Idea.GroupUUID),
+                    IdeaColumn(JW_Idea.LocalStatus),
+                    IdeaColumn(JW_Idea.Tag)
                 };
                 var _UpdateColumns = new string[]
                 {
-                    _Idea.LocalStatus_Column_Name,
-                    _Idea.Tag_Column_Name,
-                    _Idea.MobileVisitUrl_Column_Name,
-                    _Idea.LastUpdateTime_Column_Name
+                    JW_Idea.LocalStatus,
+                    JW_Idea.Tag,
+                    JW_Idea.MobileVisitUrl,
+                    JW_Idea.LastUpdateTime
                 };
                 var _UpdateTime = DateTime.Now;
                 #endregion
@@ -319,8 +322,8 @@ namespace Editor.BLL.EditorDB
                             ///条件
                             var _Wheres = new List<SqlWhere>();
                             {
-                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.Null
-                                    , _Idea.UUID_Column_Name, taskUuid);
+                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.And
+                                    , JW_Idea.UUID, taskUuid);
                                 //添加
                                 _Wheres.Add(_Where);
                             }
@@ -355,7 +358,7 @@ namespace Editor.BLL.EditorDB
                                         // Errors are recorded under the mobile visit link column,
                                         // so they do not replace errors stored for the display
                                         // link.
-                                        var _ValidColumn = _Idea.MobileVisitUrl_Column_Name;
+                                        var _ValidColumn = JW_Idea.MobileVisitUrl;
                                         var _Validate =
                                             IdeaMobileVisitUrlValidate.Validate(
                                             aKey, aData);
@@ -399,15 +402,15 @@ namespace Editor.BLL.EditorDB
                                         #endregion
 
                                         #region 设置
-                                        if (_NewData.Tag == ETagType.None)
+                                        if (_NewData.Tag == ETagType.Default)
                                         {
-                                            _NewData.Tag = ETagType.Artificial;
+                                            _NewData.Tag = ETagType.Update;
                                         }
                                         _NewData.MobileVisitUrl = aData;
                                         _NewData.LastUpdateTime = _UpdateTime;
                                         //参数设置
                                         ideaDal.SetParameter(_UpdateComm,
-                                            _Idea.UUID_Column_Name, _NewData.UUID);
+                                            JW_Idea.UUID, _NewData.UUID);
                                         ideaDal.SetParameter(_UpdateComm, _NewData,
                                             _UpdateColumns);
                                         ideaDal.ExecuteNonQuery(_UpdateComm);
@@ -417,7 +420,7 @@ namespace Editor.BLL.EditorDB
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
                                             ideaDal.SetParameter(_TagComm,
-                                                _Idea.UUID_Column_Name, _NewData.UUID);
+                                                JW_Idea.UUID, _NewData.UUID);
                                             ideaDal.ExecuteNonQuery(_TagComm);
                                         }
 
@@ -437,23 +440,24 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            LH000.Log.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
                 );
                 //多线程处理
-                TaskHelper.Warehouse(_TaskAct, aUuid, _DBHelper, aComm);
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aUuid, EditorConfig.TaskCount), _TaskAct);
+                _TreeStatus.Commit();
                 return true;
             }
             catch (Exception ex)
             {
-                aComm.Exception(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
             {
-                _DBHelper.Close();
+                _DBHelper.ReleaseWriter();
             }
         }
         #endregion
@@ -470,12 +474,12 @@ namespace Editor.BLL.EditorDB
             // Same flow as the link edits, but with no validation step: LocalStatus is neither
             // read nor written, so existing error entries on the row stay as they are.
             var _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aKey);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             try
             {
                 #region 验证
-                if (_DBHelper.Open(aKey) == false)
+                if (_DBHelper.Conn == null)
                 {
                     return false;
                 }
@@ -484,17 +488,17 @@ namespace Editor.BLL.EditorDB
                 // LocalStatus is left out of the read because this edit never changes it.
                 var _SelectColumns = new SqlColumn[]
                 {
-                    我.Column(_Idea.ID_Column_Name),
-                    我.Column(_Idea.UUID_Column_Name),
-                    我.Column(_Idea.GroupID_Column_Name),
-                    我.Column(_Idea.GroupUUID_Column_Name),
-                    我.Column(_Idea.Tag_Column_Name)
+                    IdeaColumn(JW_Idea.ID),
+                    IdeaColumn(JW_Idea.UUID),
+                    IdeaColumn(JW_Idea.GroupID),
+                    IdeaColumn(JW_Idea.GroupUUID),
+                    IdeaColumn(JW_Idea.Tag)
                 };
                 var _UpdateColumns = new string[]
                 {
-                    _Idea.Tag_Column_Name,
-                    _Idea.IsMedical_Column_Name,
-                    _Idea.LastUpdateTime_Column_Name
+                    JW_Idea.Tag,
+                    JW_Idea.IsMedical,
+                    JW_Idea.LastUpdateTime
                 };
                 var _UpdateTime = DateTime.Now;
                 #endregion
@@ -519,8 +523,8 @@ namespace Editor.BLL.EditorDB
                             ///条件
                             var _Wheres = new List<SqlWhere>();
                             {
-                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.Null
-                                    , _Idea.UUID_Column_Name, taskUuid);
+                                var _Where = ideaDal.GetWhereContain(ESqlConnectionSign.And
+                                    , JW_Idea.UUID, taskUuid);
                                 //添加
                                 _Wheres.Add(_Where);
                             }
@@ -552,9 +556,9 @@ namespace Editor.BLL.EditorDB
                                         #endregion
 
                                         #region 设置
-                                        if (_NewData.Tag == ETagType.None)
+                                        if (_NewData.Tag == ETagType.Default)
                                         {
-                                            _NewData.Tag = ETagType.Artificial;
+                                            _NewData.Tag = ETagType.Update;
                                         }
                                         // The enum value is stored as given, with no validation
                                         // and no error recording.
@@ -562,7 +566,7 @@ namespace Editor.BLL.EditorDB
                                         _NewData.LastUpdateTime = _UpdateTime;
                                         //参数设置
                                         ideaDal.SetParameter(_UpdateComm,
-                                            _Idea.UUID_Column_Name, _NewData.UUID);
+                                            JW_Idea.UUID, _NewData.UUID);
                                         ideaDal.SetParameter(_UpdateComm, _NewData,
                                             _UpdateColumns);
                                         ideaDal.ExecuteNonQuery(_UpdateComm);
@@ -572,7 +576,7 @@ namespace Editor.BLL.EditorDB
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
                                             ideaDal.SetParameter(_TagComm,
-                                                _Idea.UUID_Column_Name, _NewData.UUID);
+                                                JW_Idea.UUID, _NewData.UUID);
                                             ideaDal.ExecuteNonQuery(_TagComm);
                                         }
 
@@ -592,23 +596,24 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            LH000.Log.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
                 );
                 //多线程处理
-                TaskHelper.Warehouse(_TaskAct, aUuid, _DBHelper, aComm);
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aUuid, EditorConfig.TaskCount), _TaskAct);
+                _TreeStatus.Commit();
                 return true;
             }
             catch (Exception ex)
             {
-                aComm.Exception(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
             {
-                _DBHelper.Close();
+                _DBHelper.ReleaseWriter();
             }
         }
         #endregion
@@ -624,13 +629,13 @@ namespace Editor.BLL.EditorDB
         {
             // Creates one copy of aData under every group whose UUID is in aParentUuid.
             var _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _GridAgent = new GridIndexFactory();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aKey);
+            var _GridAgent = new GridIndexFactory(aKey);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             try
             {
                 #region 验证
-                if (_DBHelper.Open(aKey) == false)
+                if (_DBHelper.Conn == null)
                 {
                     return false;
                 }
@@ -642,8 +647,10 @@ namespace Editor.BLL.EditorDB
                 // needs both the group keys and the plan keys.
                 var _ParentSelectColumns = new SqlColumn[]
                 {
-                    我.Column(_Group.PlanID_Column_Name),
-                    我.Column(_Group.PlanUUID_Column_Name)
+                    BGroup.GroupColumns(JW_Group.PlanID)[0],
+                    BGroup.GroupColumns(JW_Group.PlanUUID)[0],
+                    BGroup.GroupColumns(JW_Group.ID)[0],
+                    BGroup.GroupColumns(JW_Group.UUID)[0]
                 };
                 #endregion
                 //插入任务
@@ -668,8 +675,8 @@ namespace Editor.BLL.EditorDB
                             var _Wheres = new List<SqlWhere>();
                             {
                                 var _Where = DalFactory.EditorDB.Group.GetWhereContain(
-                                    ESqlConnectionSign.Null,
-                                    _Group.UUID_Column_Name, taskUuid);
+                                    ESqlConnectionSign.And,
+                                    JW_Group.UUID, taskUuid);
                                 //添加
                                 _Wheres.Add(_Where);
                             }
@@ -695,21 +702,21 @@ namespace Editor.BLL.EditorDB
 
                                             #region 参数值
                                             //新的信息
-                                            var _Data = new MIdea();
+                                            var _Data = CopyOf(aData);
                                             // Copies the template first, then overwrites the
                                             // parent and identity fields, so nothing from the
                                             // template can leak a parent or an id into the new
                                             // row.
-                                            _Data.BaseCopy(aData);
-                                            _Data.GroupID = _Reader[_Group.ID_Column_Name].ToLong();
-                                            _Data.GroupUUID = _Reader[_Group.UUID_Column_Name].ToLong();
-                                            _Data.PlanID = _Reader[_Group.PlanID_Column_Name].ToLong();
-                                            _Data.PlanUUID = _Reader[_Group.PlanUUID_Column_Name].ToLong();
+                                            _Data.GroupID = _Reader[JW_Group.ID].ToLong();
+                                            _Data.GroupUUID = _Reader[JW_Group.UUID].ToLong();
+                                            _Data.PlanID = _Reader[JW_Group.PlanID].ToLong();
+                                            _Data.PlanUUID = _Reader[JW_Group.PlanUUID].ToLong();
                                             // ID is zeroed so the insert does not reuse the
                                             // template's id; the UUID is newly generated for each
                                             // row, so no two created rows share one.
                                             _Data.ID = 0;
                                             _Data.UUID = GuidFactory.GetGuid(aKey);
+                                            _Data.Tag = ETagType.Add;
                                             //参数设置
                                             ideaDal.SetParameter(_InsertComm, _Data);
                                             #endregion
@@ -741,25 +748,27 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            LH000.Log.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     }
                 );
                 //多线程处理
-                TaskHelper.Warehouse(_TaskAct, aParentUuid, _DBHelper, aComm);
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aParentUuid, EditorConfig.TaskCount), _TaskAct);
+                _GridAgent.Commit();
+                _TreeStatus.Commit();
                 // Like the edits, this returns true even when a worker failed; only an exception
                 // outside the workers, or a failed open, gives false.
                 return true;
             }
             catch (Exception ex)
             {
-                aComm.Exception(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
             {
-                _DBHelper.Close();
+                _DBHelper.ReleaseWriter();
             }
         }
         #endregion

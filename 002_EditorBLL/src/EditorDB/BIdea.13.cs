@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -44,20 +45,20 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             // Repeat handling and the parent-group bookkeeping only run when the repeat column is
             // among the edited columns.
-            bool _NeedRepeat = aData.Coloums.Contains(JW_Idea.S_RepeatField);
+            bool _NeedRepeat = aData.Coloums.Contains(JW_Idea.Repeat);
             DateTime _UpdateTime = DateTime.Now;
             // Adding the last-update-time column here mutates the caller's column list, so a
             // second call with the same model will already contain it.
-            if (aData.Coloums.Contains(JW_Idea.S_ContentField))
+            if (aData.Coloums.Contains(JW_Idea.Title))
             {
                 //如果是内容，则修改时间更新
-                aData.Coloums.Add(JW_Idea.S_LastUpdateTimeField);
+                aData.Coloums.Add(JW_Idea.LastUpdateTime);
             }
             // The written column set is the edited columns plus LocalStatus and Tag, which are
             // recomputed for every row; validation below still checks only the caller's columns.
             List<string> _UpdateColumns = new List<string>(aData.Coloums);
-            _UpdateColumns.Add(JW_Idea.S_LocalStatusField);
-            _UpdateColumns.Add(JW_Idea.S_TagField);
+            _UpdateColumns.Add(JW_Idea.LocalStatus);
+            _UpdateColumns.Add(JW_Idea.Tag);
             // Keyed by group UUID so each parent group is recorded once however many of its
             // creatives change; concurrent because the task action may run from the query task as
             // well as this thread.
@@ -82,9 +83,9 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _ListWhere = new List<SqlWhere>();
                     // One OR-joined condition selects every creative in the batch; an empty batch
                     // yields whatever this condition gives for an empty list.
-                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.Or, JW_Idea.S_UUIDField, taskUuid);
+                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.OR, JW_Idea.UUID, taskUuid);
                     _ListWhere.Add(_SqlWhere);
-                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere);
+                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere, null, null);
                     DbCommand _UpdateCommand;
                     // With NeedBackup each row is inserted as a full record; otherwise only the
                     // chosen columns are updated by UUID.
@@ -96,7 +97,7 @@ namespace Editor.BLL.EditorDB
                     {
                         _UpdateCommand = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                     }
-                    DbCommand _DefaultTagCommand = ideaDal.GetDefaultTagCommand(_DBHelper.Conn);
+                    DbCommand _DefaultTagCommand = ideaDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
                     using (DbDataReader reader = ideaDal.ExecuteReader(_SelectCommand))
                     {
                         if (reader != null)
@@ -199,7 +200,7 @@ namespace Editor.BLL.EditorDB
                                 // pending sync tags are kept.
                                 if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.Updated;
+                                    _Model.Tag = ETagType.Update;
                                 }
                                 // Groups are collected here so SetGridParentBakAdd can handle each
                                 // affected parent once at the end.
@@ -216,14 +217,14 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // The UUID parameter is set separately from the column values
                                     // because it drives the WHERE of the update.
-                                    ideaDal.SetParameter(_UpdateCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                    ideaDal.SetParameter(_UpdateCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
                                     ideaDal.ExecuteNonQuery(_UpdateCommand);
                                     // Unless tag checking is switched off, a second command runs
                                     // after the update so the stored tag can be adjusted in SQL.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ideaDal.SetParameter(_DefaultTagCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                        ideaDal.SetParameter(_DefaultTagCommand, JW_Idea.UUID, _Model.UUID);
                                         ideaDal.ExecuteNonQuery(_DefaultTagCommand);
                                     }
                                 }
@@ -246,7 +247,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.Instance.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             };
@@ -277,7 +278,7 @@ namespace Editor.BLL.EditorDB
             var _T = GetTaskUUIDsAsync(aKey, aComm, aData.AdvQueryParm, _TaskAction, aData.QueryCount);
             // Busy-waits until no command is using the connection and the query task is done. A
             // cancel returns at once and skips the parent bookkeeping.
-            while (_DBHelper.UsedCount > 0 || (_T != null && !_T.IsCompleted))
+            while (_T != null && !_T.IsCompleted)
             {
                 if (aComm.IsCancel)
                 {
@@ -286,7 +287,7 @@ namespace Editor.BLL.EditorDB
             }
             // Reached only when the run is neither cancelled nor stopped early by a failure in the
             // TaskItems loop.
-            SetGridParentBakAdd(aKey, _ParentDic);
+            SetGridParentBak(aKey, _ParentDic);
         }
         #endregion
 
@@ -344,7 +345,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.Instance.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             };
@@ -367,14 +368,14 @@ namespace Editor.BLL.EditorDB
                 }
             }
             var _T = GetTaskUUIDsAsync(aKey, aComm, aData.AdvQueryParm, _TaskAction, aData.QueryCount);
-            while (_DBHelper.UsedCount > 0 || (_T != null && !_T.IsCompleted))
+            while (_T != null && !_T.IsCompleted)
             {
                 if (aComm.IsCancel)
                 {
                     return;
                 }
             }
-            SetGridParentBakAdd(aKey, _ParentDic);
+            SetGridParentBak(aKey, _ParentDic);
         }
         #endregion
 
@@ -398,12 +399,11 @@ namespace Editor.BLL.EditorDB
             // must not be written back in full.
             SqlColumn[] _SelectColumns = new[]
                 {
-                new SqlColumn(JW_Idea.S_UUIDField), new SqlColumn(JW_Idea.S_LocalIDField), new SqlColumn(JW_Idea.S_HistoryTimeField),
-                new SqlColumn(JW_Idea.S_GroupUUIDField), new SqlColumn(JW_Idea.S_TagField), new SqlColumn(JW_Idea.S_SynLockField)
+                new SqlColumn(JW_Idea.UUID), new SqlColumn(JW_Idea.GroupUUID), new SqlColumn(JW_Idea.Tag)
             };
             // The move updates only the group, tag and last-update time, leaving the content
             // untouched.
-            string[] _UpdateColumns = new string[] { JW_Idea.S_GroupUUIDField, JW_Idea.S_TagField, JW_Idea.S_LastUpdateTimeField };
+            string[] _UpdateColumns = new string[] { JW_Idea.GroupUUID, JW_Idea.Tag, JW_Idea.LastUpdateTime };
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             Action<List<long>> _TaskAction = taskUuid =>
             {
@@ -419,11 +419,11 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _ListWhere = new List<SqlWhere>();
-                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.Or, JW_Idea.S_UUIDField, taskUuid);
+                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.OR, JW_Idea.UUID, taskUuid);
                     _ListWhere.Add(_SqlWhere);
                     DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere, null, null, _SelectColumns);
                     DbCommand _UpdateCommand = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                    DbCommand _DeleteCommand = ideaDal.GetDeleteCommand(_DBHelper.Conn);
+                    DbCommand _DeleteCommand = ideaDal.GetDeleteCommand(_DBHelper.Conn, 0L);
                     using (DbDataReader reader = ideaDal.ExecuteReader(_SelectCommand))
                     {
                         if (reader != null)
@@ -462,15 +462,15 @@ namespace Editor.BLL.EditorDB
                                     // The grid index entry is removed before the row itself so the
                                     // index does not point at a deleted UUID.
                                     _GridAgent.Delete(EDataType.Idea, _Model.UUID);
-                                    ideaDal.SetParameter(_DeleteCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                    ideaDal.SetParameter(_DeleteCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.ExecuteNonQuery(_DeleteCommand);
                                 }
                                 else
                                 {
                                     //修改标志=移动，所属分组有变化
-                                    _Model.Tag = ETagType.Move;
+                                    _Model.Tag = ETagType.Delete;
                                     _Model.LastUpdateTime = DateTime.Now;
-                                    ideaDal.SetParameter(_UpdateCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                    ideaDal.SetParameter(_UpdateCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
                                     ideaDal.ExecuteNonQuery(_UpdateCommand);
                                 }
@@ -487,7 +487,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.Instance.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             };
@@ -511,7 +511,7 @@ namespace Editor.BLL.EditorDB
                 }
             }
             var _T = GetTaskUUIDsAsync(aKey, aComm, aData.AdvQueryParm, _TaskAction, aData.QueryCount);
-            while (_DBHelper.UsedCount > 0 || (_T != null && !_T.IsCompleted))
+            while (_T != null && !_T.IsCompleted)
             {
                 if (aComm.IsCancel)
                 {
@@ -520,7 +520,7 @@ namespace Editor.BLL.EditorDB
             }
             // Moves end with the delete variant of the parent bookkeeping, unlike edit and copy,
             // which use the add variant.
-            SetGridParentBakDelete(aKey, _ParentDic);
+            SetGridParentBak(aKey, _ParentDic);
         }
         #endregion
 
@@ -543,14 +543,14 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             DateTime _UpdateTime = DateTime.Now;
             // As in SetMulti, this adds to the template's own column list.
-            if (aTemplate.URLModel.Coloums.Contains(JW_Idea.S_ContentField))
+            if (aTemplate.URLModel.Coloums.Contains(JW_Idea.Title))
             {
                 //如果是内容，则修改时间更新
-                aTemplate.URLModel.Coloums.Add(JW_Idea.S_LastUpdateTimeField);
+                aTemplate.URLModel.Coloums.Add(JW_Idea.LastUpdateTime);
             }
             List<string> _UpdateColumns = new List<string>(aTemplate.URLModel.Coloums);
-            _UpdateColumns.Add(JW_Idea.S_LocalStatusField);
-            _UpdateColumns.Add(JW_Idea.S_TagField);
+            _UpdateColumns.Add(JW_Idea.LocalStatus);
+            _UpdateColumns.Add(JW_Idea.Tag);
             // Works like SetMulti without the NeedBackup and repeat paths: every selected row is
             // revalidated and written back.
             Action<List<long>> _TaskAction = taskUuid =>
@@ -567,11 +567,11 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _ListWhere = new List<SqlWhere>();
-                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.Or, JW_Idea.S_UUIDField, taskUuid);
+                    SqlWhere _SqlWhere = ideaDal.GetWhereContain(ESqlConnectionSign.OR, JW_Idea.UUID, taskUuid);
                     _ListWhere.Add(_SqlWhere);
-                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere);
+                    DbCommand _SelectCommand = ideaDal.GetSelectCommand(_DBHelper.Conn, _ListWhere, null, null);
                     DbCommand _UpdateCommand = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand _DefaultTagCommand = ideaDal.GetDefaultTagCommand(_DBHelper.Conn);
+                    DbCommand _DefaultTagCommand = ideaDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
                     using (DbDataReader reader = ideaDal.ExecuteReader(_SelectCommand))
                     {
                         if (reader != null)
@@ -636,15 +636,15 @@ namespace Editor.BLL.EditorDB
                                 _Model.LastUpdateTime = _UpdateTime;
                                 if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.Updated;
+                                    _Model.Tag = ETagType.Update;
                                 }
 
-                                ideaDal.SetParameter(_UpdateCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                ideaDal.SetParameter(_UpdateCommand, JW_Idea.UUID, _Model.UUID);
                                 ideaDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
                                 ideaDal.ExecuteNonQuery(_UpdateCommand);
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ideaDal.SetParameter(_DefaultTagCommand, JW_Idea.S_UUIDField, _Model.UUID);
+                                    ideaDal.SetParameter(_DefaultTagCommand, JW_Idea.UUID, _Model.UUID);
                                     ideaDal.ExecuteNonQuery(_DefaultTagCommand);
                                 }
                                 _TreeStatus.Add(EDataType.Idea, _Model.GroupUUID);
@@ -658,7 +658,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.Instance.Print.Error(ex);
+                    ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             };
@@ -685,7 +685,7 @@ namespace Editor.BLL.EditorDB
             var _T = GetTaskUUIDsAsync(aKey, aComm, aTemplate.URLModel.AdvQueryParm, _TaskAction, aTemplate.URLModel.QueryCount);
             // No parent bookkeeping follows; the wait only keeps the method from returning before
             // the query-driven batches have finished or been cancelled.
-            while (_DBHelper.UsedCount > 0 || (_T != null && !_T.IsCompleted))
+            while (_T != null && !_T.IsCompleted)
             {
                 if (aComm.IsCancel)
                 {

@@ -75,6 +75,32 @@ namespace Editor.Domain.Common
         /// 跳过空值
         /// </summary>
         public bool IsSkipNull { get; set; }
+
+        /// <summary>
+        /// 按条件删除的方式：0 删开头的内容（RowBegin），1 删结尾的内容（RowEnd），2 删全部所给内容（AllValue）
+        /// </summary>
+        public int SearchType { get; set; }
+
+        public string RowBegin { get; set; }
+
+        public string RowEnd { get; set; }
+
+        public string AllValue { get; set; }
+
+        /// <summary>
+        /// 按条件批量编辑时直接给出的各批UUID
+        /// </summary>
+        public List<TaskItem> TaskItems { get; set; }
+
+        /// <summary>
+        /// 按条件批量编辑的查询条件（为空时只编辑 TaskItems）
+        /// </summary>
+        public List<Editor.Domain.SQL.Model.SqlWhere> AdvQueryParm { get; set; }
+
+        /// <summary>
+        /// 按条件查询的最多行数（0 为不限）
+        /// </summary>
+        public int QueryCount { get; set; }
     }
 
     /// <summary>
@@ -82,5 +108,9 @@ namespace Editor.Domain.Common
     /// </summary>
     public class WordDeleteEditModel : WordEditModelBase
     {
+        /// <summary>
+        /// 要删除的内容
+        /// </summary>
+        public string SearchValue { get; set; }
     }
 }
