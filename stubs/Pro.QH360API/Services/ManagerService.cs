@@ -55,11 +55,11 @@ namespace Pro.QH360API.Services
                 tResult.ResultCode = (int)CodeLoginFailed;
                 return tResult;
             }
-            aResponse = new ManagerLoginType() { customerList = new List<CustomerItem>() };
+            aResponse = new ManagerLoginType() { customerList = new List<ManagerLoginItem>() };
             foreach (long tUid in tManager.customers ?? new List<long>())
             {
                 AccountData tData = AccountStore.Use(tUid, false, d => d);
-                aResponse.customerList.Add(new CustomerItem() { uid = tUid, userName = tData.userName, accessToken = tData.accessToken });
+                aResponse.customerList.Add(new ManagerLoginItem() { uid = tUid, userName = tData.userName, accessToken = tData.accessToken });
             }
             return tResult;
         }

@@ -27,6 +27,11 @@ namespace Pro.QH360API.Store
 
         public string userName { get; set; }
 
+        /// <summary>
+        /// 账户登录（OAuthService.login）的密码；为空时不能登录
+        /// </summary>
+        public string password { get; set; }
+
         public string companyName { get; set; }
 
         public double balance { get; set; }

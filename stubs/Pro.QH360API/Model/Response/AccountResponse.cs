@@ -97,10 +97,10 @@ namespace Pro.QH360API.Model.Response.AccountResponse
     /// </summary>
     public class ManagerLoginType
     {
-        public List<CustomerItem> customerList { get; set; }
+        public List<ManagerLoginItem> customerList { get; set; }
     }
 
-    public class CustomerItem
+    public class ManagerLoginItem
     {
         public long uid { get; set; }
 
