@@ -259,6 +259,34 @@ CREATE TABLE "JW_RegionRpt" (
     PRIMARY KEY ("ReportDate", "DeviceType", "RegionID", "GroupID")
 );
 
+
+-- 报告客户端：创建报告的任务与生成的报告文件（Report.Model.MReportClient）
+CREATE TABLE "ReportTask" (
+    "TaskUuid" TEXT PRIMARY KEY,
+    "AccountID" INTEGER,
+    "FileExtension" INTEGER,
+    "FileName" TEXT,
+    "Remark" TEXT,
+    "ReportDetails" TEXT,
+    "ReportStartDate" DATETIME,
+    "ReportEndDate" DATETIME,
+    "TaskCreateTime" DATETIME,
+    "TaskStatus" INTEGER
+);
+CREATE TABLE "ReportFile" (
+    "FileUuid" TEXT PRIMARY KEY,
+    "AccountID" INTEGER,
+    "AccountName" TEXT,
+    "FileCreateTime" DATETIME,
+    "FileExtension" INTEGER,
+    "FileName" TEXT,
+    "FilePath" TEXT,
+    "FileStatus" INTEGER,
+    "ReportStartDate" DATETIME,
+    "ReportEndDate" DATETIME,
+    "ReportDetails" TEXT,
+    "ReportType" INTEGER
+);
 -- 库的版本（UpdateDBHelper 读 app_version，升级后存入新版本）
 CREATE TABLE "t_basic_info" (
     "key" TEXT PRIMARY KEY,

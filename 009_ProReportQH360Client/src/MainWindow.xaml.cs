@@ -2,13 +2,10 @@ using Privonex.MainSDK;
 using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Enums;
 using Privonex.MainSDK.Models;
-using Privonex.MainSDK.Models.Req;
-using Privonex.MainSDK.Models.Res;
 using Pro.Common;
 using Pro.ExControls.Windows;
 using Pro.Launcher;
 using Pro.QH360API.Common;
-using Editor.Application.Manager;
 using Editor.Domain.Config;
 using Editor.Domain.Setting;
 using Privonex.AdSDK;
@@ -18,8 +15,7 @@ using Pro.ReportQH360Client.Manager;
 using Pro.ReportQH360Client.Module;
 using Pro.ReportQH360Client.ProSystem;
 using Pro.ReportQH360Client.Update;
-using Report.ExControls.Windows;
-using Report.Model.Common;
+using Editor.Domain.Common;
 using Report.Model.Log;
 using Privonex.Tracking;
 using System;
@@ -76,15 +72,18 @@ namespace Pro.ReportQH360Client
                 switch (ProductConfig.LogonWayType)
                 {
                     //需要首页登录
-                    case ELogonWayType.Normal:
-                        PlatManagerLogin loginDlg = new PlatManagerLogin(ProductConfig.ProductType, EProductUserType.System, null);
+                    case ELogonWayType.UserPassword:
+                        PlatManagerLogin loginDlg = new PlatManagerLogin(ProductConfig.ProductType, EProductUserType.System, InitializeLogon);
                         loginDlg.ShowDialog();
-                        // The Normal path returns here. The report-right check and the system menu
-                        // handlers below are then not wired up by this constructor.
-                        return;
+                        if (loginDlg.ReturnResult.Status != EResutStatus.Success)
+                        {
+                            SystemMenu_Set_Exit(null, null);
+                            return;
+                        }
+                        break;
 
                     //跳过登录直接进入
-                    case ELogonWayType.Quick:
+                    case ELogonWayType.WebClient:
                         // The update check runs on a pool thread so it does not hold up the
                         // loading dialog.
                         System.Threading.ThreadPool.QueueUserWorkItem((obj) =>
@@ -250,7 +249,7 @@ namespace Pro.ReportQH360Client
         }
         private Result<ResGetInfo> InitializeLogon(ResGetInfo aUser)
         {
-            Result<ResGetInfo> _Result = new Result<ResGetInfo> { Status = EResutStatus.Fail };
+            Result<ResGetInfo> _Result = new Result<ResGetInfo> { Status = EResutStatus.Failure };
             try
             {
                 if (aUser != null)
@@ -265,7 +264,7 @@ namespace Pro.ReportQH360Client
                 Result<object> uResult = UserManager.ToInitialization();
                 // On failure the header of the user-data result is passed back, and the status
                 // stays Fail.
-                if (uResult.Status != EResutStatus.Succeed)
+                if (uResult.Status != EResutStatus.Success)
                 {
                     _Result.Header = uResult.Header;
                     return _Result;
@@ -286,7 +285,7 @@ namespace Pro.ReportQH360Client
                     }));
                     // The result carries the Exception status, so the loading dialog reports
                     // failure and the constructor exits the app.
-                    return new Result<ResGetInfo>() { Status = EResutStatus.Exception, Header = new ResutHeader { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure { Mess = "该账户已被占用!" } } } };
+                    return new Result<ResGetInfo>() { Status = EResutStatus.Error, Header = new ResutHeader { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure { Mess = "该账户已被占用!" } } } };
                 }
                 //初始化导航操作
                 InvokeHelper.InvokeOnCheck(this, new System.Action(() =>
@@ -321,13 +320,13 @@ namespace Pro.ReportQH360Client
                     MainWindow_Initialize();
                     this.Visibility = Visibility.Visible;
                 }));
-                _Result.Status = EResutStatus.Succeed;
+                _Result.Status = EResutStatus.Success;
                 _Result.Body = aUser;
             }
             catch (Exception ex)
             {
                 MyLog.Log.Print.Error(ex);
-                _Result = new Result<ResGetInfo>() { Status = EResutStatus.Exception, Header = new ResutHeader { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure { Mess = ex.Message } } } };
+                _Result = new Result<ResGetInfo>() { Status = EResutStatus.Error, Header = new ResutHeader { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure { Mess = ex.Message } } } };
             }
             return _Result;
         }
@@ -339,7 +338,7 @@ namespace Pro.ReportQH360Client
             try
             {
                 Result<ResGetInfo> iResult = InitializeLogon(UserManager.CurrrentUser);
-                if (iResult.Status != EResutStatus.Succeed)
+                if (iResult.Status != EResutStatus.Success)
                 {
                     InvokeHelper.Invoke(this, new System.Action(() =>
                     {
@@ -524,7 +523,7 @@ namespace Pro.ReportQH360Client
 
             System.Windows.Forms.ToolStripMenuItem _MenuToolStripItem3 = new System.Windows.Forms.ToolStripMenuItem();
             _MenuToolStripItem3.Text = "退出应用程序";
-            var imgStream = System.Windows.Application.GetResourceStream(new Uri("Resource/PluginResource/Exit.png", UriKind.Absolute));
+            var imgStream = System.Windows.Application.GetResourceStream(new Uri("Resource/PluginResource/Exit.png", UriKind.Relative));
             _MenuToolStripItem3.Image = System.Drawing.Image.FromStream(imgStream.Stream);
              _MenuToolStripItem3.Click += new EventHandler(_MenuItem3_Click);
             _contextMenu.Items.Add(_MenuToolStripItem3);

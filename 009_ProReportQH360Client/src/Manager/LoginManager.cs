@@ -1,16 +1,13 @@
 using Privonex.MainSDK;
 using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Models;
-using Privonex.MainSDK.Models.Req;
-using Privonex.MainSDK.Plats.QH360AccountSDK;
 using Pro.Common;
 using Pro.QH360API.Common;
-using Pro.QH360API.Common.Enums;
-using Pro.QH360API.Model;
 using Pro.QH360API.Model.Response.AccountResponse;
 using Pro.ReportQH360Client.Config;
 using Pro.PlatformQH360;
 using Pro.PlatformQH360.LoginWindow;
+using static Report.Model.Log.MyLog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -65,7 +62,7 @@ namespace Pro.ReportQH360Client.Manager
             ResGetAccList _User = UserManager.UserAccounts.Find(u => u.AccID == aID);
             if (_User == null)
             {
-                return new CheckLoginResult { ResultType = LoginResultType.CheckFailureLogin };
+                return new CheckLoginResult { ResultType = LoginResultType.Error };
             }
             // Accounts under the same agent name share one lock while a dialog is being shown, so
             // only one login window opens for them. Otherwise each account ID has its own lock.
@@ -108,7 +105,7 @@ namespace Pro.ReportQH360Client.Manager
                     }
                 }
             }
-            CheckLoginResult _CheckLoginResult = new CheckLoginResult { ResultType = LoginResultType.CheckFailureLogin, Data = _User };
+            CheckLoginResult _CheckLoginResult = new CheckLoginResult { ResultType = LoginResultType.Error, Data = _User };
             // Checks for the same key run one at a time, so a waiting caller reads the status the
             // first caller cached instead of repeating the login.
             lock (_LoginLockObj)
@@ -154,7 +151,7 @@ namespace Pro.ReportQH360Client.Manager
                 //在线登录
                 if (_LoginResultCheck != null && _LoginResultCheck == true)
                 {
-                    return new CheckLoginResult { ResultType = LoginResultType.CheckSuccessLogin, Data = _User };
+                    return new CheckLoginResult { ResultType = LoginResultType.Success, Data = _User };
                 }
                 //不是在线登录状态
                 else if (_LoginResultCheck == false)
@@ -169,21 +166,21 @@ namespace Pro.ReportQH360Client.Manager
                             // AccountChanged returns that account so the caller can switch to it.
                             if (aData.AccID == _User.AccID)
                             {
-                                return new CheckLoginResult { ResultType = LoginResultType.CheckSuccessLogin, Data = aData };
+                                return new CheckLoginResult { ResultType = LoginResultType.Success, Data = aData };
                             }
                             else
                             {
-                                return new CheckLoginResult { ResultType = LoginResultType.AccountChanged, Data = aData };
+                                return new CheckLoginResult { ResultType = LoginResultType.PasswordChanged, Data = aData };
                             }
                         }
                         else
                         {
-                            return new CheckLoginResult { ResultType = LoginResultType.CheckFailureLogin };
+                            return new CheckLoginResult { ResultType = LoginResultType.Error };
                         }
                     }
                     else
                     {
-                        return new CheckLoginResult { ResultType = LoginResultType.CheckFailureLogin };
+                        return new CheckLoginResult { ResultType = LoginResultType.Error };
                     }
                 }
                 //无状态信息
@@ -196,7 +193,7 @@ namespace Pro.ReportQH360Client.Manager
                 }
                 if (_LoginStatus.Result)
                 {
-                    return new CheckLoginResult { ResultType = LoginResultType.CheckSuccessLogin, Data = _User };
+                    return new CheckLoginResult { ResultType = LoginResultType.Success, Data = _User };
                 }
                 //点睛登录
                 _LoginStatus = ReLoadLoginStatus(_User.AccID);
@@ -205,7 +202,7 @@ namespace Pro.ReportQH360Client.Manager
                     // The list entry is read again because SyncNotification has just written the
                     // new token into it.
                     ResGetAccList aData = UserManager.UserAccounts.Find(u => u.AccID == _User.AccID);
-                    return new CheckLoginResult { ResultType = LoginResultType.CheckSuccessClickEagleLogin, Data = aData };
+                    return new CheckLoginResult { ResultType = LoginResultType.ChangeUser, Data = aData };
                 }
                 if (aShowDlg)
                 {
@@ -215,27 +212,27 @@ namespace Pro.ReportQH360Client.Manager
                     {
                         if (nData.AccID == _User.AccID)
                         {
-                            return new CheckLoginResult { ResultType = LoginResultType.CheckSuccessLogin, Data = nData };
+                            return new CheckLoginResult { ResultType = LoginResultType.Success, Data = nData };
                         }
                         else
                         {
-                            return new CheckLoginResult { ResultType = LoginResultType.AccountChanged, Data = nData };
+                            return new CheckLoginResult { ResultType = LoginResultType.PasswordChanged, Data = nData };
                         }
                     }
                     else
                     {
-                        return new CheckLoginResult { ResultType = LoginResultType.CheckFailureLogin };
+                        return new CheckLoginResult { ResultType = LoginResultType.Error };
                     }
                 }
                 else
                 {
-                    return new CheckLoginResult { ResultType = LoginResultType.CheckFailureLogin };
+                    return new CheckLoginResult { ResultType = LoginResultType.Error };
                 }
             }
             catch (Exception ex)
             {
                 Log.Print.Error("LoginManager CheckLoginStatus Exception", ex);
-                return new CheckLoginResult { ResultType = LoginResultType.CheckFailureLogin };
+                return new CheckLoginResult { ResultType = LoginResultType.Error };
             }
         }
         #endregion
@@ -276,7 +273,7 @@ namespace Pro.ReportQH360Client.Manager
                     {
                         // Exceptions raised by the window become an error result. The caller then
                         // always gets a LoginResult and never an exception from the dialog.
-                        _LoginResult1.Status = ResultStatus.Error;
+                        _LoginResult1.Status = ResultStatus.Failure;
                         _LoginResult1.Failures = new List<FailureItem> { new FailureItem { message = ex.Message } };
                         Log.Print.Error(ex);
                     }
@@ -388,7 +385,7 @@ namespace Pro.ReportQH360Client.Manager
                 // an empty failure item is returned.
                 if (_Result1.Status != EResutStatus.Success)
                 {
-                    _RResult.Status = ResultStatus.Error;
+                    _RResult.Status = ResultStatus.Failure;
                     _RResult.Failures = new List<FailureItem>();
                     FailureItem _Failes = new FailureItem();
                     if (_Result1.Header != null && _Result1.Header.Falures != null && _Result1.Header.Falures.Length > 0)
@@ -437,7 +434,7 @@ namespace Pro.ReportQH360Client.Manager
             catch (Exception ex)
             {
                 Log.Print.Error(ex);
-                _RResult.Status = ResultStatus.Error;
+                _RResult.Status = ResultStatus.Failure;
                 _RResult.Failures = new List<FailureItem>();
                 FailureItem _Failes = new FailureItem();
                 _Failes.code = 0;
@@ -471,7 +468,7 @@ namespace Pro.ReportQH360Client.Manager
                     // fails with code 5 and nothing is changed.
                     if (exist.QH360Data.IsCloud == 1)
                     {
-                        _RResult.Status = ResultStatus.Error;
+                        _RResult.Status = ResultStatus.Failure;
                         _RResult.Failures = new List<FailureItem>();
                         FailureItem _Failes1 = new FailureItem { code = 5, desc = "离线版与网络版无法互转, 登录失败" };
                         _RResult.Failures.Add(_Failes1);
@@ -502,7 +499,7 @@ namespace Pro.ReportQH360Client.Manager
                     }
                     else
                     {
-                        _RResult.Status = ResultStatus.Error;
+                        _RResult.Status = ResultStatus.Failure;
                         _RResult.Failures = new List<FailureItem>();
                         FailureItem _Failes = new FailureItem { code = 3, desc = "更新离线数据出错", message = "更新离线数据出错" };
                         _RResult.Failures.Add(_Failes);
@@ -545,7 +542,7 @@ namespace Pro.ReportQH360Client.Manager
                     }
                     else
                     {
-                        _RResult.Status = ResultStatus.Error;
+                        _RResult.Status = ResultStatus.Failure;
                         _RResult.Failures = new List<FailureItem>();
                         FailureItem _Failes = new FailureItem { code = 3, desc = "更新离线数据出错", message = "更新离线数据出错" };
                         _RResult.Failures.Add(_Failes);
@@ -556,7 +553,7 @@ namespace Pro.ReportQH360Client.Manager
             catch (Exception ex)
             {
                 Log.Print.Error(ex);
-                _RResult.Status = ResultStatus.Error;
+                _RResult.Status = ResultStatus.Failure;
                 _RResult.Failures = new List<FailureItem>();
                 FailureItem _Failes = new FailureItem();
                 _Failes.code = 0;

@@ -8,7 +8,11 @@ namespace Report.Model.CommEnum
         /// <summary>
         /// 报告数据库
         /// </summary>
-        Report
+        Report,
+        /// <summary>
+        /// 报告客户端的任务与文件（同一账户的报告数据库）
+        /// </summary>
+        ReportClientDB
     }
 }
 

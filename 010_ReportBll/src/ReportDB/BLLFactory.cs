@@ -24,6 +24,8 @@ namespace Report.Bll.BLLManager
         public static readonly DReport<MSublinkRpt> SublinkRpt = new DReport<MSublinkRpt>(MSublinkRpt.TableName);
         public static readonly DReport<MInvalidClick> InvalidClick = new DReport<MInvalidClick>(MInvalidClick.TableName);
         public static readonly DReport<MReportDay> ReportDay = new DReport<MReportDay>(MReportDay.TableName);
+        public static readonly DReport<Report.Model.MReportClient.MReportTask> ReportTask = new DReport<Report.Model.MReportClient.MReportTask>(Report.Model.MReportClient.MReportTask.TableName);
+        public static readonly DReport<Report.Model.MReportClient.MReportFile> ReportFile = new DReport<Report.Model.MReportClient.MReportFile>(Report.Model.MReportClient.MReportFile.TableName);
 
         /// <summary>
         /// 实体对应的表

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using Editor.BLL.Factory;
+using Editor.Domain.Config;
+using Newtonsoft.Json;
+using Privonex.MainSDK;
+using Privonex.MainSDK.Api;
+using Privonex.MainSDK.Config;
+using Privonex.MainSDK.Models;
+using Pro.PlatformQH360;
+using Pro.QH360API.Common;
+using Pro.QH360API.Store;
+using Pro.ReportQH360Client.Manager;
+using Report.Bll.BReportClient;
+using Report.Bll.BReportFactory.OptimizeReport;
+using Report.Bll.ReportDB;
+using Report.Model.Common;
+using Report.Model.CommonEnum;
+using Report.Model.Config;
+using Report.Model.MReportClient;
+using Report.Model.ReportDB;
+using Report.Model.SQL.Model;
+using Xunit;
+using EditorKey = Editor.Domain.Common.DBKey;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The report client (009) and the report creation it starts (010): a user of the sign-in stand-in's user file with
+    /// two bound accounts, each with figures in the ad platform stand-in's store (temp folder).
+    /// </summary>
+    [Collection("EditorDb")]
+    public class ReportClientTests : IDisposable
+    {
+        private static readonly long[] Accounts = { 27001, 27002 };
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "reportclient-" + Guid.NewGuid().ToString("N"));
+        private readonly DateTime _Start = DateTime.Today.AddDays(-7);
+
+        public ReportClientTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
+            Directory.CreateDirectory(this._Dir);
+            SdkSettings.UserFile = Path.Combine(this._Dir, "users.json");
+            ReportFileCreate.ReportFolder = Path.Combine(this._Dir, "ReportFile");
+            File.WriteAllText(SdkSettings.UserFile, JsonConvert.SerializeObject(new
+            {
+                Users = new[] { new { Id = 27000, UName = "reporter", PwdHash = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes("secret"))).ToLowerInvariant(),
+                    Accounts = Accounts.Select(aID => new { AccID = aID, AccName = "acc" + aID, AccessToken = "tok" + aID, Platform = "QH360" }) } }
+            }));
+            foreach (long _ID in Accounts)
+            {
+                AccountData _Data = new AccountData() { uid = _ID, userName = "acc" + _ID, accessToken = "tok" + _ID };
+                for (int i = -14; i < 0; i++)
+                {
+                    _Data.figures.Add(new FigureItem() { date = DateTime.Today.AddDays(i).ToString("yyyy-MM-dd"), device = "pc", keywordId = 1, views = 100, clicks = _ID - 27000, totalCost = 2 });
+                }
+                AccountStore.Save(_Data);
+            }
+        }
+
+        public void Dispose()
+        {
+            new UserService().Logout();
+            Grants.Permissions.Clear();
+            foreach (long _ID in Accounts)
+            {
+                DalFactory.DBManager.DBConn.DeleteDatabase(new EditorKey() { DBType = Editor.Domain.CommEnum.EDBType.EditorReport, Key = _ID.ToString() });
+            }
+            Directory.Delete(this._Dir, true);
+        }
+
+        private static OptimizeReportConfig Config(long aID, DateTime aStart, DateTime aEnd, FileExtension aExtension)
+        {
+            int _Days = (aEnd - aStart).Days + 1;
+            return new OptimizeReportConfig() { AccountID = aID, AccountName = "acc" + aID, CurrentStartDate = aStart, CurrentEndDate = aEnd, RelativeStartDate = aStart.AddDays(-_Days), RelativeEndDate = aEnd.AddDays(-_Days), Extension = aExtension, FileName = "report_" + aID + ".", IsTotalView = true, IsCostView = true, IsTopData = true };
+        }
+
+        private static List<MReportFile> Files(long aID)
+        {
+            return BReportFile.GetList(new DBKey() { DBType = Report.Model.CommEnum.EDBType.ReportClientDB, Key = aID.ToString() }, new List<SqlWhere>(), null, null);
+        }
+
+        [Fact]
+        public void SignIn_ThenCreateReportForTwoAccounts_DownloadsAndWritesTheFiles()
+        {
+            Assert.NotEqual(EResutStatus.Success, new UserService().Login("reporter", "wrong").Status);
+            Result<ResGetInfo> _Login = new UserService().Login("reporter", "secret");
+            Assert.Equal(EResutStatus.Success, _Login.Status);
+            UserManager.CurrrentUser = _Login.Body;
+            Assert.Equal(EResutStatus.Success, UserManager.ToInitialization().Status);
+            Assert.Equal(Accounts, Report.Bll.BLLManager.AccountManager.D_GetAccountList().Select(aAcc => aAcc.AccID).OrderBy(aID => aID));
+
+            foreach (long _ID in Accounts)
+            {
+                TaskMate _Mate = new TaskMate() { TaskUuid = Guid.NewGuid().ToString("N"), TaskAccountID = _ID, TaskReportConfig = Config(_ID, this._Start, this._Start.AddDays(6), _ID == 27001 ? FileExtension.xlsx : FileExtension.xls) };
+                Assert.True(new ReportFileCreate(new TaskCommand()).Create(_Mate));
+                Assert.Equal(ReportTaskState.Stop, _Mate.TaskState);
+
+                DBKey _Key = new DBKey() { DBType = Report.Model.CommEnum.EDBType.Report, Key = _ID.ToString() };
+                List<MAccountRpt> _Days = BAccountRpt.GetList(_Key, new List<SqlWhere>(), null, null);
+                Assert.Equal(14, _Days.Count(aDay => aDay.RType == Report.Model.DeviceType.PC && aDay.RClick == _ID - 27000));
+                MReportFile _File = Assert.Single(Files(_ID));
+                Assert.Equal((byte)2, _File.FileStatus);
+                Assert.True(File.Exists(_File.FilePath));
+            }
+            MReportFile _Xlsx = Files(27001).Single();
+            Assert.EndsWith("report_27001.xlsx", _Xlsx.FilePath);
+            using (ZipArchive _Zip = ZipFile.OpenRead(_Xlsx.FilePath))
+            using (StreamReader _Reader = new StreamReader(_Zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+            {
+                // the total view: 7 days of 100 views, 1 click and 2 cost a day, in both periods
+                Assert.Contains("<v>700</v></c><c><v>7</v></c><c><v>14</v></c><c><v>2</v></c>", _Reader.ReadToEnd());
+            }
+            Assert.Contains("<Row><Cell><Data ss:Type=\"String\">" + this._Start.ToString("yyyy-MM-dd") + "~" + this._Start.AddDays(6).ToString("yyyy-MM-dd") + "</Data></Cell><Cell><Data ss:Type=\"Number\">700</Data></Cell><Cell><Data ss:Type=\"Number\">14</Data></Cell>", File.ReadAllText(Files(27002).Single().FilePath));
+        }
+    }
+}
