@@ -45,6 +45,88 @@ namespace Report.Model.Common
                 this.ReportValueEvent(this, aCurrent, aMax, aData);
             }
         }
+
+        /// <summary>
+        /// 任务名称
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// 任务的工作（任务，参数）
+        /// </summary>
+        public Action<TaskCommand, object[]> Work { get; set; }
+
+        /// <summary>
+        /// 已取消（Cancel）
+        /// </summary>
+        public event Action<TaskCommand> CancelEvent;
+
+        /// <summary>
+        /// 已结束（任务，结果，信息，附带数据）
+        /// </summary>
+        public event Action<TaskCommand, bool?, string, object> CompleteEvent;
+
+        /// <summary>
+        /// 界面隐藏
+        /// </summary>
+        public event Action<TaskCommand> HiddenEvent;
+
+        /// <summary>
+        /// 消息（任务，消息）
+        /// </summary>
+        public event Action<TaskCommand, object> ReportMessageEvent;
+
+        /// <summary>
+        /// 在后台线程执行 Work
+        /// </summary>
+        public void AsynExcute(object[] aArgs)
+        {
+            System.Threading.Tasks.Task.Run(() => this.Work(this, aArgs));
+        }
+
+        /// <summary>
+        /// 结束任务（只通知一次）
+        /// </summary>
+        public void Complate(bool? aResult, object aData)
+        {
+            if (this.IsComplate)
+            {
+                return;
+            }
+            this.IsComplate = true;
+            if (this.CompleteEvent != null)
+            {
+                this.CompleteEvent(this, aResult, null, aData);
+            }
+        }
+
+        /// <summary>
+        /// 取消任务：工作在下一个检查点停下
+        /// </summary>
+        public void Cancel()
+        {
+            this.IsCancel = true;
+            if (this.CancelEvent != null)
+            {
+                this.CancelEvent(this);
+            }
+        }
+
+        public void Hidden()
+        {
+            if (this.HiddenEvent != null)
+            {
+                this.HiddenEvent(this);
+            }
+        }
+
+        public void ReportMessage(object aMessage)
+        {
+            if (this.ReportMessageEvent != null)
+            {
+                this.ReportMessageEvent(this, aMessage);
+            }
+        }
     }
 
     /// <summary>

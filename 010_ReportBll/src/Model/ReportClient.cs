@@ -40,6 +40,17 @@ namespace Report.Model.CommonEnum
     }
 
     /// <summary>
+    /// 后台任务的类型
+    /// </summary>
+    public enum ETaskType
+    {
+        /// <summary>
+        /// 报告进度的任务
+        /// </summary>
+        Progress
+    }
+
+    /// <summary>
     /// 报告任务表的状态
     /// </summary>
     public enum ETaskStatus

@@ -15,21 +15,22 @@ using Privonex.Tracking;
 using Privonex.Tracking.model;
 using Pro.Common;
 using Report.Bll;
-using Report.Bll.BLLManager;
+using Report.Model.ReportDB;
+using BLLManager = Report.Bll.BLLManager;
+using CommandManager = Report.MainReport.Manage.CommandManager;
 using Report.Bll.BReportClient;
 using Report.Bll.BReportFactory.OptimizeReport;
 using Report.Bll.PlanReport;
-using Report.ExControls.Windows;
+using Pro.ExControls.Windows;
 using Report.MainReport.Controls;
-using Report.MainReport.Log;
+using Report.Model.Log;
+using InvokeHelper = Editor.Domain.Common.InvokeHelper;
 using Report.MainReport.Manage;
 using Report.MainReport.Model;
-using Report.MainReport.Utils;
 using Report.MainReport.View;
 using Report.Model;
 using Report.Model.CommEnum;
 using Report.Model.Common;
-using Report.Model.Common.Exceptions;
 using Report.Model.CommonEnum;
 using Report.Model.Config;
 using Report.Model.MReportClient;
@@ -199,7 +200,7 @@ namespace Report.MainReport.Windows
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
             }
         }
         
@@ -225,7 +226,7 @@ namespace Report.MainReport.Windows
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
             }
         }
 
@@ -408,8 +409,8 @@ namespace Report.MainReport.Windows
             var loginStatus = BLLManager.AccountManager.CheckClientLoginStatus(mSelectAccount.VAccountID,true);
             // Creation continues only for these two login results. Any other result returns
             // without a message.
-            if (loginStatus.ResultType != Pro.PlatformQH360.LoginResultType.AccountInteraction &&
-                loginStatus.ResultType != Pro.PlatformQH360.LoginResultType.NoLogin)
+            if (loginStatus.ResultType != Pro.PlatformQH360.LoginResultType.Success &&
+                loginStatus.ResultType != Pro.PlatformQH360.LoginResultType.ChangeUser)
             {
                 return;
             }
@@ -454,7 +455,7 @@ namespace Report.MainReport.Windows
                     endRangDate = DateTime.Now.AddDays(-90);
                 }
                 var tt1 =
-                    GetDownloadDate(new DBKey() { DBType = EDBType.ReportDB, Key = mDBKey.Key }, defStart, endRangDate, 0);
+                    GetDownloadDate(new DBKey() { DBType = EDBType.Report, Key = mDBKey.Key }, defStart, endRangDate, 0);
                 StringBuilder sTimers = new StringBuilder();
                 if (tt1 != null && tt1.Count != 0)
                 {
@@ -502,7 +503,7 @@ namespace Report.MainReport.Windows
             task.AccountID = mSelectAccount.VAccountID;
             // The extension is stored in its bound numeric form, and the file row below reuses it
             // as a byte.
-            task.FileExtension = aFileType.GetAttachBinderData();
+            task.FileExtension = (int)aFileType;
             task.FileName = name;
             task.Remark = "";
 
@@ -582,7 +583,7 @@ namespace Report.MainReport.Windows
                 // also give false.
                 if (result <= 0)
                 {
-                    ReportLog.Report.Print.Error(@"添加任务失败");
+                    MyLog.Log.Print.Error(@"添加任务失败");
                     return false;
                 }
 
@@ -590,7 +591,7 @@ namespace Report.MainReport.Windows
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(@"添加任务失败：" + es);
+                MyLog.Log.Print.Error(@"添加任务失败：" + es);
                 return false;
             }
         }
@@ -609,7 +610,7 @@ namespace Report.MainReport.Windows
                 var myId = state.ToString();
                 var where1 = new SqlWhere();
                 where1.ColumnName = ToList<MReportTask>.GetName(e => e.TaskUuid);
-                where1.Connection = ESqlConnectionSign.ADD;
+                where1.Connection = ESqlConnectionSign.And;
                 where1.Search = ESqlSearchSign.Equal;
                 where1.Value = myId;
                 
@@ -617,12 +618,12 @@ namespace Report.MainReport.Windows
 
                 if (BReportTask.Delete(mDBKey, new List<SqlWhere>() {where1}) <= 0)
                 {
-                    ReportLog.Report.Print.Error(@"删除任务失败");
+                    MyLog.Log.Print.Error(@"删除任务失败");
                 }
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(@"删除任务失败：" + es);
+                MyLog.Log.Print.Error(@"删除任务失败：" + es);
             }
         }
         
@@ -638,7 +639,7 @@ namespace Report.MainReport.Windows
                     return false;
                 if (BReportFile.Insert(mDBKey, new List<MReportFile> {state}) <= 0)
                 {
-                    ReportLog.Report.Print.Error(@"添加失败");
+                    MyLog.Log.Print.Error(@"添加失败");
                     return false;
                 }
 
@@ -651,7 +652,7 @@ namespace Report.MainReport.Windows
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(@"添加失败：" + es);
+                MyLog.Log.Print.Error(@"添加失败：" + es);
                 return false;
             }
         }
@@ -766,7 +767,7 @@ namespace Report.MainReport.Windows
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
             }
         }
 
@@ -914,7 +915,7 @@ namespace Report.MainReport.Windows
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
                 // Marking the task cancelled makes OnReportValueEvent drop later progress.
                 aTask.IsCancel = true;
             }
@@ -943,7 +944,7 @@ namespace Report.MainReport.Windows
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
             }
         }
 
@@ -976,7 +977,7 @@ namespace Report.MainReport.Windows
             }
             catch (System.Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
             }
             finally
             {
@@ -1002,7 +1003,7 @@ namespace Report.MainReport.Windows
             }
             catch (System.Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
             }
         }
 
@@ -1034,7 +1035,7 @@ namespace Report.MainReport.Windows
             }
             catch (System.Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
             }
         }
 
@@ -1053,7 +1054,7 @@ namespace Report.MainReport.Windows
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
             }
         }
 
@@ -1069,7 +1070,7 @@ namespace Report.MainReport.Windows
             }
             catch (System.Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
             }
         }
         /// <summary>
@@ -1113,12 +1114,12 @@ namespace Report.MainReport.Windows
                 Dictionary<DateTime, DateTime> xUn3 = new Dictionary<DateTime, DateTime>();
 
                 //计划数据
-                SqlWhere where = BLLManager.BLLFactory.Plan.GetWhereBetweenAnd(ESqlConnectionSign.ADD,
+                SqlWhere where = BLLManager.BLLFactory.Plan.GetWhereBetweenAnd(ESqlConnectionSign.And,
                     ToList<MPlan>.GetName(d => d.RDate),aStartDate,aEndDate);
                 List<SqlWhere> otherWhere = new List<SqlWhere>();
                 otherWhere.Add(where);
-                SqlWhere where1 = BLLManager.BLLFactory.Plan.GetWhereEqual(ESqlConnectionSign.ADD,
-                    ToList<MPlan>.GetName(d => d.DeviceType), (short)deviceType);
+                SqlWhere where1 = BLLManager.BLLFactory.Plan.GetWhereEqual(ESqlConnectionSign.And,
+                    ToList<MPlan>.GetName(d => d.RType), (short)deviceType);
                 otherWhere.Add(where1);
 
                 List<MPlan> CostList = BPlan.GetList(aKey, otherWhere, null, null, new[]{ new SqlColumn()
@@ -1202,7 +1203,7 @@ namespace Report.MainReport.Windows
             }
             catch (Exception es)
             {
-                ReportLog.Report.Print.Error(es);
+                MyLog.Log.Print.Error(es);
                 return null;
             }
         }

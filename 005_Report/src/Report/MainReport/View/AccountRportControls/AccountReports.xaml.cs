@@ -20,10 +20,13 @@ using MyLog = Report.Model.Log.MyLog;
 using Report.MainReport.Manage;
 using Report.MainReport.Model.Export;
 using Report.MainReport.Controls;
-using Report.ExControls.Windows;
+using Pro.ExControls.Windows;
 using Report.MainReport.CustomControls.CustomControls.MemoryGrid;
 using Report.Model.Search;
 using Privonex.MainSDK.Models;
+using Report.Model.CommonEnum;
+using BLLManager = Report.Bll.BLLManager;
+using InvokeHelper = Editor.Domain.Common.InvokeHelper;
 
 namespace Report.MainReport.View.AccountRportControls
 {
@@ -228,7 +231,7 @@ namespace Report.MainReport.View.AccountRportControls
                 {
                     InvokeHelper.Invoke(this, () =>
                     {
-                        MessageDialog.Show(Application.Current.MainWindow, "NoData");
+                        MessageDialog.Show("NoData");
                     });
                     return;
                 }
@@ -378,7 +381,7 @@ namespace Report.MainReport.View.AccountRportControls
         }
 
         string mOrderBy = "ReportIndex";
-        ESqlOrder mOrderType = ESqlOrder.desc;
+        ESqlOrder mOrderType = ESqlOrder.Desc;
         void ToSortBindingDataIndex(string orderby, ListSortDirection? listSortDirection)
         {
             mOrderBy = orderby;
@@ -387,7 +390,7 @@ namespace Report.MainReport.View.AccountRportControls
                 // An empty key, sent when sorting is cleared, restores the default descending
                 // "ReportIndex" order.
                 mOrderBy = "ReportIndex";
-                mOrderType = ESqlOrder.desc;
+                mOrderType = ESqlOrder.Desc;
             }
             else
             {
@@ -395,18 +398,18 @@ namespace Report.MainReport.View.AccountRportControls
                 {
                     case ListSortDirection.Ascending:
                         {
-                            mOrderType = ESqlOrder.asc;
+                            mOrderType = ESqlOrder.Asc;
                         }
                         break;
                     case ListSortDirection.Descending:
                         {
-                            mOrderType = ESqlOrder.desc;
+                            mOrderType = ESqlOrder.Desc;
                         }
                         break;
                     // A null direction is treated as ascending.
                     default:
                         {
-                            mOrderType = ESqlOrder.asc;
+                            mOrderType = ESqlOrder.Asc;
                         }
                         break;
                 }
@@ -543,7 +546,7 @@ namespace Report.MainReport.View.AccountRportControls
                 {
 
                     int i = 1;
-                    if (mOrderType == ESqlOrder.desc)
+                    if (mOrderType == ESqlOrder.Desc)
                     {
                         i = -1;
                     }
