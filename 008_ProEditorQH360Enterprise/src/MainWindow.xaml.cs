@@ -21,8 +21,6 @@ using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Enums;
 using Privonex.MainSDK.Models;
 using Privonex.MainSDK.Models.DetailPermission;
-using Privonex.MainSDK.Models.Req;
-using Privonex.MainSDK.Models.Res;
 using Privonex.MainSDK.Models.Soft;
 using Privonex.MQSDK;
 using Privonex.MQSDK.Model.Response;
@@ -38,8 +36,10 @@ using Pro.EditorQH360Enterprise.ProSystem;
 using Pro.EditorQH360Enterprise.Update;
 using Pro.ExControls.Windows;
 using Pro.Launcher;
+using Privonex.Startup.Common;
 using Pro.QH360API.Common;
 using Pro.QH360API.Model.Response;
+using AccountResponse = Pro.QH360API.Model.Response.AccountResponse;
 
 namespace Pro.EditorQH360Enterprise
 {
@@ -108,7 +108,7 @@ namespace Pro.EditorQH360Enterprise
                 //登陆
                 switch (ProductConfig.LogonWayType)
                 {
-                    case ELogonWayType.Plat:
+                    case ELogonWayType.UserPassword:
                         {
                             // The old product type uses a separate login dialog and returns early.
                             // Ads, the system menu wiring and the DB cleanup thread below are then
@@ -364,7 +364,7 @@ namespace Pro.EditorQH360Enterprise
                                 account.QH360Data.OnlineStatus = 10000;
                                 if (MianManager.AccountModule != null)
                                 {
-                                    MianManager.AccountModule.UpdateOnlineStatus(account.AccID, EOnlineStatus.Offline);
+                                    MianManager.AccountModule.ChangeAccountLoginStatus(account.AccID, EOnlineStatus.TokenExpire);
                                 }
                             }
                         }
@@ -380,7 +380,7 @@ namespace Pro.EditorQH360Enterprise
                                 account.QH360Data.OnlineStatus = 10001;
                                 if (MianManager.AccountModule != null)
                                 {
-                                    MianManager.AccountModule.UpdateOnlineStatus(account.AccID, EOnlineStatus.Abnormal);
+                                    MianManager.AccountModule.ChangeAccountLoginStatus(account.AccID, EOnlineStatus.NotEnoughQuota);
                                 }
                             }
                         }
@@ -414,6 +414,8 @@ namespace Pro.EditorQH360Enterprise
                     result.Header = initResult.Header;
                     return result;
                 }
+                //升级用户各账户的本地数据库
+                Editor.BLL.UpdateDB.UpdateDBHelper.ToUpdateDB(UserManager.UserAccounts);
 
                 //单用户启动判断
                 bool singleResult = false;
@@ -759,7 +761,7 @@ namespace Pro.EditorQH360Enterprise
                 // module already exists. A newly created module loads on its own.
                 if (moduleAccount != null && moduleAccount.mAccountControl != null)
                 {
-                    moduleAccount.mAccountControl.UpdateAll();
+                    moduleAccount.mAccountControl.ReloadIfNeeded();
                 }
 
                 // Each module is created lazily on first selection and then reused. IsChecked is

@@ -33,6 +33,7 @@ namespace Pro.Launcher
                 IsAutoLogin = _Ini.ReadBool(Section, "IsAutoLogin", false),
                 IsRememberPWD = _Ini.ReadBool(Section, "IsRememberPWD", false),
                 IsProxyOpen = _Ini.ReadBool(Section, "IsProxyOpen", false),
+                IsAutoBidding = _Ini.ReadBool(Section, "IsAutoBidding", false),
                 SecurityProtocolType = MyConvert.ToInt(_Ini.ReadString(Section, "SecurityProtocolType", "3"))
             };
         }
@@ -51,6 +52,7 @@ namespace Pro.Launcher
             _Ini.WriteString(Section, "IsAutoLogin", aSetting.IsAutoLogin.ToString());
             _Ini.WriteString(Section, "IsRememberPWD", aSetting.IsRememberPWD.ToString());
             _Ini.WriteString(Section, "IsProxyOpen", aSetting.IsProxyOpen.ToString());
+            _Ini.WriteString(Section, "IsAutoBidding", aSetting.IsAutoBidding.ToString());
             _Ini.WriteString(Section, "SecurityProtocolType", aSetting.SecurityProtocolType.ToString());
         }
     }
@@ -91,6 +93,11 @@ namespace Pro.Launcher
 
         /// <summary>使用系统代理</summary>
         public bool IsProxyOpen { get; set; }
+
+        /// <summary>
+        /// 启动后自动出价
+        /// </summary>
+        public bool IsAutoBidding { get; set; }
 
         /// <summary>安全协议（3 为系统默认）</summary>
         public int SecurityProtocolType { get; set; } = 3;

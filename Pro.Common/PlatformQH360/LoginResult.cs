@@ -56,6 +56,18 @@ namespace Pro.PlatformQH360
         /// <summary>
         /// 登录框中登录了另一个账户，Data 为该账户
         /// </summary>
-        PasswordChanged
+        PasswordChanged,
+        /// <summary>
+        /// 账户已登录（主程序的登录管理不答此值，调用方按它比较）
+        /// </summary>
+        AlreadyLogin,
+        /// <summary>
+        /// 授权出错（主程序的登录管理不答此值，调用方按它比较）
+        /// </summary>
+        TokenError,
+        /// <summary>
+        /// 未登录（主程序的登录管理不答此值，调用方按它比较）
+        /// </summary>
+        NonLogin
     }
 }

@@ -7,7 +7,6 @@ using Pro.EditorQH360Enterprise.Common;
 using Pro.EditorQH360Enterprise.Manager;
 using Pro.EditorQH360Enterprise.Module;
 using Pro.EditorQH360Enterprise.Module.LegalModule;
-using QHListHandle;
 
 namespace Pro.EditorQH360Enterprise.Controls
 {
@@ -300,7 +299,7 @@ namespace Pro.EditorQH360Enterprise.Controls
                 // 2002000L is the code used for the buy click and 2001000L for the consult click.
                 // Each code belongs with its own set of labels, "a_pay_click_" for buy and
                 // "a_pay_refer_" for consult.
-                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.Legal, 2002000L, labelValue, "", Privonex.Tracking.EDepth.Sub);
+                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.Legal, 2002000L, labelValue, "", Privonex.Tracking.EDepth.Branch);
                 int productType = (int)ProductType;
                 // The dialog receives the product type as an int together with the same label that
                 // was just tracked.
@@ -398,7 +397,7 @@ namespace Pro.EditorQH360Enterprise.Controls
                 }
                 // The click is tracked before the chat opens, so it is recorded even if opening
                 // the chat throws.
-                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.Legal, 2001000L, labelValue, "", Privonex.Tracking.EDepth.Sub);
+                Privonex.Tracking.TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.Legal, 2001000L, labelValue, "", Privonex.Tracking.EDepth.Branch);
                 OpenFileHelper.OpenLegalQQ();
             }
             catch (Exception exp)

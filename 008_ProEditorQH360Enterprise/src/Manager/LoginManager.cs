@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 
 using System.Runtime.CompilerServices;
 
-using LogHelper;
 using Editor.Domain;
 using Editor.Domain.Common;
 using Editor.BLL;
@@ -26,11 +25,10 @@ using Pro.QH360API.Common;
 //外部接口对象
 using Privonex.MainSDK;
 using Privonex.MainSDK.Models;
-using Privonex.MainSDK.Models.Req;
 using Privonex.MainSDK.Api;
 
 using Editor.Application;
-using Editor.Application.AppData1;
+using EditorUser = Editor.BLL.EditorUser;
 using Privonex.MQSDK;
 
 
@@ -876,7 +874,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                     }
                     catch (Exception ex)
                     {
-                        _LoginResult_.Status = ResultStatus.Error;
+                        _LoginResult_.Status = ResultStatus.Failure;
                         _LoginResult_.Failures = new List<FailureItem>() {
                                     new FailureItem(){message = ex.Message }
                                 };
@@ -968,7 +966,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                     }
                     catch (Exception ex)
                     {
-                        _LoginResult_.Status = ResultStatus.Error;
+                        _LoginResult_.Status = ResultStatus.Failure;
                         _LoginResult_.Failures = new List<FailureItem>() {
                                     new FailureItem(){message = ex.Message }
                                 };
@@ -1123,9 +1121,9 @@ namespace Pro.EditorQH360Enterprise.Manager
                 Result<ResGetAccList> _Response = AccountManager.AddAccountDJ(_AccAdd);
 
                 //验证账户是否有效
-                if (_Response.Status != EResutStatus.Result_Succ)
+                if (_Response.Status != EResutStatus.Success)
                 {
-                    _Result.Status = ResultStatus.Error;
+                    _Result.Status = ResultStatus.Failure;
                     _Result.Failures = new List<FailureItem>();
 
                     FailureItem _Failures = new FailureItem();
@@ -1155,7 +1153,7 @@ namespace Pro.EditorQH360Enterprise.Manager
 
                     //清除缓存的账户信息
                     EditorUser.BUser.DeleteUserData(exist.AccID);
-                    MianManager.AccountModule.RemoveAccounts(new List<long>() { exist.AccID });
+                    MianManager.AccountModule.DeleteAccount(new List<long>() { exist.AccID });
                 }
 
                 _Result.Status = ResultStatus.Success;
@@ -1184,7 +1182,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             {
                 Log.Print.Error(ex);
 
-                _Result.Status = ResultStatus.Error;
+                _Result.Status = ResultStatus.Failure;
                 _Result.Failures = new List<FailureItem>();
 
                 FailureItem _Failures = new FailureItem();
@@ -1241,7 +1239,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                     //已是云账户，返回错误信息
                     if (exist.QH360Data.IsCloud == (int)CloudConfigEnum.OpenCloud)
                     {
-                        _Result.Status = ResultStatus.Error;
+                        _Result.Status = ResultStatus.Failure;
                         _Result.Failures = new List<FailureItem>();
                         var _Failures = new FailureItem() { code = 5, desc = "此账号曾云账户" };
                         _Result.Failures.Add(_Failures);
@@ -1276,7 +1274,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                     }
                     else
                     {
-                        _Result.Status = ResultStatus.Error;
+                        _Result.Status = ResultStatus.Failure;
                         _Result.Failures = new List<FailureItem>();
                         var _Failures = new FailureItem() { code = 3, desc = "保存失败", message = "插入单机用户失败!" };
                         _Result.Failures.Add(_Failures);
@@ -1317,7 +1315,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                     }
                     else
                     {
-                        _Result.Status = ResultStatus.Error;
+                        _Result.Status = ResultStatus.Failure;
                         _Result.Failures = new List<FailureItem>();
                         var _Failures = new FailureItem() { code = 3, desc = "保存失败", message = "插入单机用户失败!" };
                         _Result.Failures.Add(_Failures);
@@ -1330,7 +1328,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             {
                 Log.Print.Error(ex);
 
-                _Result.Status = ResultStatus.Error;
+                _Result.Status = ResultStatus.Failure;
                 _Result.Failures = new List<FailureItem>();
 
                 FailureItem _Failures = new FailureItem();
@@ -1406,7 +1404,7 @@ namespace Pro.EditorQH360Enterprise.Manager
             {
                 Log.Print.Error(ex);
 
-                _Result.Status = ResultStatus.Error;
+                _Result.Status = ResultStatus.Failure;
                 _Result.Failures = new List<FailureItem>();
 
                 FailureItem _Failures = new FailureItem();
@@ -1456,7 +1454,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 Result<List<ResDJToken>> _Response = _AccountService.DianjingTokens(_Request);
 
                 //服务请求成功
-                if (_Response.Status == EResutStatus.Result_Succ
+                if (_Response.Status == EResutStatus.Success
                     && _Response.Body != null)
                 {
                     var _AccountTokens = _Response.Body;
@@ -1523,7 +1521,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 _ReqAgent.Plat = EPlatform.Enterprise;
                 _ReqAgent.AgentId = aAgentID;
                 var _ResAgent = new UserService().GetAgent(_ReqAgent);
-                if (_ResAgent.Status == EResutStatus.Result_Succ
+                if (_ResAgent.Status == EResutStatus.Success
                     && _ResAgent.Body != null)
                 {
                     //验证管理员账户名
@@ -1757,7 +1755,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                             // Invoke moves the refresh onto the account view's thread. The null
                             // check covers a view that is absent or already closed.
                             if(MianManager.AccountModule!=null)
-                               MianManager.AccountModule.RefreshAccounts(aAccList);
+                               MianManager.AccountModule.AddAccount(aAccList);
                         }), DispatcherPriority.Normal);
 
                     }
@@ -1825,7 +1823,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                         // The view can be absent, and then the status change is dropped with no
                         // error.
                         if(MianManager.AccountModule!=null)
-                           MianManager.AccountModule.NotifyAccountStatus(aID, aStatus);
+                           MianManager.AccountModule.ChangeAccountLoginStatus(aID, aStatus);
                     }
                     catch (Exception ex)
                     {

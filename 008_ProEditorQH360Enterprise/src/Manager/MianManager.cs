@@ -13,9 +13,9 @@ using System.Windows.Threading;
 using Privonex.MainSDK;
 using Privonex.MainSDK.Models;
 using Editor.BLL.EditorUser;
-using Privonex.MainSDK.Models.Enum;
 using Editor.Domain;
 using Editor.Domain.EditorDB;
+using Report.Model.ReportDB;
 using Pro.Common;
 using Privonex.Tracking;
 using Privonex.Tracking.model;
@@ -23,13 +23,13 @@ using Pro.PlatformQH360;
 using Pro.EditorQH360Enterprise.Config;
 using Privonex.MainSDK.Models.DetailPermission;
 using Editor.Domain.CommEnum;
-using Pro.QH360API.Model.Request.AccountRequest;
 using Pro.QH360API.Model.Response.ReportResponse;
 using Pro.EditorQH360Enterprise.Controls.Account;
 using Pro.QH360API.Model.Response.AccountResponse;
 using Privonex.AdSDK;
 using Privonex.AdSDK.MyEnum;
 using Pro.Common.Helper;
+using ExAttachedProperty = Pro.Common.ExAttachedProperty;
 
 namespace Pro.EditorQH360Enterprise.Manager
 {
@@ -520,11 +520,11 @@ namespace Pro.EditorQH360Enterprise.Manager
                             }
                         }
 
-                        AccountModule.ReloadByOneData(_UserAccount);
+                        AccountModule.RefreshToken(_UserAccount);
                     }
                     else
                     {
-                        AccountModule.SetOnlineStatus(_UserAccount.AccID, EOnlineStatus.LoginFailed);
+                        AccountModule.ChangeAccountLoginStatus(_UserAccount.AccID, EOnlineStatus.TokenExpire);
                     }
                 }
             }
@@ -544,6 +544,27 @@ namespace Pro.EditorQH360Enterprise.Manager
                 UserManager.InitUserInfo();
             }
             catch( Exception ex)
+            {
+                Log.Print.Error(ex);
+            }
+        }
+
+        /// <summary>
+        /// 重新载入用户的账户（云端与本地），交给账户列表和各模块
+        /// </summary>
+        internal static void ReloadAccountList()
+        {
+            try
+            {
+                UserManager.InitAccounts();
+                List<ResGetAccList> _Accounts = new List<ResGetAccList>(UserManager.UserAccounts);
+                if (AccountModule != null)
+                {
+                    Editor.Domain.Common.InvokeHelper.Invoke(AccountModule, () => AccountModule.AddAccount(_Accounts));
+                }
+                D_AddAccount(_Accounts);
+            }
+            catch (Exception ex)
             {
                 Log.Print.Error(ex);
             }
@@ -625,7 +646,7 @@ namespace Pro.EditorQH360Enterprise.Manager
 
                                 if (AccountModule != null)
                                 {
-                                    AccountModule.ReloadByOneData(_UserAccount);
+                                    AccountModule.RefreshToken(_UserAccount);
                                 }
 
                                 if (D_Bidding_RefreshAccountInfo != null)
@@ -1023,7 +1044,7 @@ namespace Pro.EditorQH360Enterprise.Manager
 
                 if (AccountModule != null)
                 {
-                    AccountModule.DeleteByData(_NeedDeleteList);
+                    AccountModule.DeleteAccount(_NeedDeleteList);
                 }
 
                 return aResultList;
@@ -1207,8 +1228,8 @@ namespace Pro.EditorQH360Enterprise.Manager
                     case EDeviceType.PC:
                         aParam.type = ReportDeviceType.PC.ToString();
                         break;
-                    case EDeviceType.Phone:
-                        aParam.type = ReportDeviceType.Phone.ToString();
+                    case EDeviceType.Mobile:
+                        aParam.type = ReportDeviceType.Mobile.ToString();
                         break;
                     case EDeviceType.All:
                         aParam.type = ReportDeviceType.All.ToString();
@@ -1232,34 +1253,34 @@ namespace Pro.EditorQH360Enterprise.Manager
                     foreach (var aOnlyData in aResponse.dailyList)
                     {
                         var aRptModel = new MAccountRpt();
-                        aRptModel.ReportDate = aOnlyData.date;
-                        aRptModel.Impression = aOnlyData.views;
-                        aRptModel.Click = aOnlyData.clicks;
-                        aRptModel.Cost = aOnlyData.totalCost;
+                        aRptModel.RDate = aOnlyData.date;
+                        aRptModel.RImpression = aOnlyData.views;
+                        aRptModel.RClick = aOnlyData.clicks;
+                        aRptModel.RCost = aOnlyData.totalCost;
                         // A day with no views or no clicks gets Ctr 0 instead of dividing by zero.
                         // Otherwise the ratio is scaled by MyTools.CtrMultiples and cast to Int64,
                         // which truncates toward zero; with a multiple of 10000, 3 clicks over 200
                         // views gives 0.015 * 10000 = 150.
                         if (aOnlyData.clicks == 0 || aOnlyData.views == 0)
                         {
-                            aRptModel.Ctr = 0;
+                            aRptModel.RCtr = 0;
                         }
                         else
                         {
-                            aRptModel.Ctr = (Int64)(((double)aOnlyData.clicks / (double)aOnlyData.views) * MyTools.CtrMultiples);
+                            aRptModel.RCtr = (Int64)(((double)aOnlyData.clicks / (double)aOnlyData.views) * MyTools.CtrMultiples);
                         }
                         // Zero clicks would divide by zero, so Cpc is forced to 0; zero cost would
                         // give 0 anyway.
                         if (aOnlyData.clicks == 0 || aOnlyData.totalCost == 0)
                         {
-                            aRptModel.Cpc = 0;
+                            aRptModel.RCpc = 0;
                         }
                         else
                         {
                             // Cpc is totalCost divided by clicks using whatever arithmetic those
                             // fields' types give; if both are integers the result truncates, so
                             // 1000 over 3 clicks gives 333.
-                            aRptModel.Cpc = aOnlyData.totalCost / aOnlyData.clicks;
+                            aRptModel.RCpc = aOnlyData.totalCost / aOnlyData.clicks;
                         }
                         aList.Add(aRptModel);
                     }
@@ -1515,9 +1536,9 @@ namespace Pro.EditorQH360Enterprise.Manager
 
                 ResPermissions _QH360ReportPermission = null;
 
-                if (UserManager.CurrrentPermission.ContainsKey(EProduct.QH360_Report))
+                if (UserManager.CurrrentPermission.ContainsKey(EProduct.QH360Report))
                 {
-                    _QH360ReportPermission = UserManager.CurrrentPermission[EProduct.QH360_Report];
+                    _QH360ReportPermission = UserManager.CurrrentPermission[EProduct.QH360Report];
                 }
 
                 if (_QH360ReportPermission != null)

@@ -1,7 +1,6 @@
 using Editor.Application;
-using Pro.BidQH360.Client.Class;
-using Pro.BidQH360.Client.ExControls.Windows;
 using Pro.EditorQH360Enterprise.Manager;
+using Pro.ExControls.Windows;
 using System;
 using System.Reflection;
 using System.Windows;

@@ -5,7 +5,6 @@ using Privonex.Tracking.model;
 using Pro.Common;
 using Pro.EditorQH360Enterprise.Controls;
 using Pro.EditorQH360Enterprise.Manager;
-using Pro.QH360API.Util;
 
 namespace Pro.EditorQH360Enterprise.Module
 {
@@ -48,7 +47,7 @@ namespace Pro.EditorQH360Enterprise.Module
 
                 var key = tabItem.Tag.ToLong();
 
-                TrackingManager.ClickV2(EModuleCodeV2.LegalServiceTabSelectionChange, key, "", "", EDepth.Depth_0);
+                TrackingManager.ClickV2(EModuleCodeV2.LegalServiceTabSelectionChange, key, "", "", EDepth.DEPTH_0);
             }
             catch (Exception ex)
             {

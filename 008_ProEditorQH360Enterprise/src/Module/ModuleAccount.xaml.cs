@@ -62,7 +62,7 @@ namespace Pro.EditorQH360Enterprise.Module
                     }
                     else
                     {
-                        mAccountControl.ReLoadDataGrid(UserManager.UserAccounts);
+                        mAccountControl.UpdateAccounts(UserManager.UserAccounts);
                     }
 
                     // Both add buttons are set on every first load, whether or not initialization
@@ -87,7 +87,7 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             try
             {
-                mAccountControl.ReLoadDataGrid(accounts);
+                mAccountControl.UpdateAccounts(accounts);
             }
             catch (Exception ex)
             {
@@ -103,7 +103,7 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             try
             {
-                mAccountControl.DeleteByOids(pids);
+                mAccountControl.RemoveAccounts(pids);
             }
             catch (Exception ex)
             {
@@ -115,7 +115,7 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             try
             {
-                mAccountControl.RefreshToken(account);
+                mAccountControl.UpdateAccount(account);
             }
             catch (Exception ex)
             {
@@ -132,7 +132,7 @@ namespace Pro.EditorQH360Enterprise.Module
             // never reaches the caller.
             try
             {
-                mAccountControl.ChangeAccountLoginStatus(oid, onlineStatus);
+                mAccountControl.UpdateAccountStatus(oid, onlineStatus);
             }
             catch (Exception ex)
             {
@@ -147,7 +147,7 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             try
             {
-                mAccountControl.ShowAddCustomerAccount(isShowAddCustomerAccount);
+                mAccountControl.ModuleAddVisibility(isShowAddCustomerAccount);
             }
             catch (Exception ex)
             {
@@ -162,7 +162,7 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             try
             {
-                mAccountControl.ShowAddAgentAccount(isShowAddAgentAccount);
+                mAccountControl.ModuleAgentVisibility(isShowAddAgentAccount);
             }
             catch (Exception ex)
             {
@@ -177,7 +177,22 @@ namespace Pro.EditorQH360Enterprise.Module
         {
             try
             {
-                mAccountControl.ShowAccountManage();
+                MianManager.GotoAccountManage();
+            }
+            catch (Exception ex)
+            {
+                Log.Print.Error(ex);
+            }
+        }
+
+        /// <summary>
+        /// 付款完成后刷新权限信息栏
+        /// </summary>
+        internal void UpdateAccountCharge()
+        {
+            try
+            {
+                mAccountControl.UpdatePermissionStatus();
             }
             catch (Exception ex)
             {

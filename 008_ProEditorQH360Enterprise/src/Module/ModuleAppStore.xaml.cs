@@ -48,7 +48,7 @@ namespace Pro.EditorQH360Enterprise.Module
                     this.mAppStoreControl.Visibility = Visibility.Visible;
                     // If user initialisation did not succeed, the store stays visible but disabled
                     // so it cannot be used.
-                    if (UserManager.InitResult.Status != Privonex.MainSDK.EResutStatus.Sucessed)
+                    if (UserManager.InitResult.Status != Privonex.MainSDK.EResutStatus.Success)
                     {
                         this.mAppStoreControl.IsEnabled = false;
                     }

@@ -5,6 +5,7 @@ using Editor.BLL.Factory;
 using Editor.Domain.Config;
 using Pro.EditorQH360Enterprise.Config;
 using Pro.EditorQH360Enterprise.Manager;
+using Pro.EditorQH360Enterprise.Common;
 using EditorMainManager = Editor.Application.Manager.MainManager;
 
 namespace Pro.EditorQH360Enterprise.Module
@@ -54,9 +55,9 @@ namespace Pro.EditorQH360Enterprise.Module
                 // permission checks without depending on the host directly.
                 AccountManager.GetAccountList = MianManager.GetAccountList;
                 AccountManager.GotoAccountManage = MianManager.GotoAccountManage;
-                AccountManager.AccountRelogin = MianManager.AccountRelogin;
+                AccountManager.AccountRelogin = MianManager.RetryLoginAccount;
                 AccountManager.RefreshPermission = MianManager.RefreshPermission;
-                AccountManager.GetPermissionCallback = MianManager.GetPermission;
+                AccountManager.GetPermission = MianManager.GetPermission;
                 //展示支付窗口
                 AccountManager.ShowPaymentWindow = PaymentManager.ShowPaymentWindow;
                 //权限不足支付
@@ -66,7 +67,7 @@ namespace Pro.EditorQH360Enterprise.Module
                 AccountManager.ShowLeft7DaysWindow = PaymentManager.ShowLeft7DaysWindow;
 
                 AccountManager.NotifyGetInfo = MianManager.NotifyGetInfo;
-                AccountManager.RefreshUserInfo = MianManager.RefreshUserInfo;
+                AccountManager.RefreshUserInfo = MianManager.RefreshAccountInfo;
                 AccountManager.GetUserInfo = MianManager.GetUserInfo;
                 //刷新账号列表
                 AccountManager.ReloadAccountList = MianManager.ReloadAccountList;
@@ -79,7 +80,7 @@ namespace Pro.EditorQH360Enterprise.Module
                 AccountManager.GetLoginStatus = LoginManager.GetLoginStatus;
 
                 //添加QQ群
-                AccountManager.OpenOfficerQQ = MianManager.OpenOfficerGroupQQ;
+                AccountManager.OpenOfficerQQ = OpenFileHelper.OpenOfficerQQ;
                 //编辑器账户回调
                 MianManager.D_Editor_AddAccount = EditorMainManager.F_Editor_AddAccount;
                 // These assignments run the other way, so the host can push account changes into

@@ -48,7 +48,7 @@ namespace Pro.EditorQH360Enterprise.Module
                     this.mLegalControl.Visibility = Visibility.Visible;
                     // If user initialisation did not succeed, the legal content is shown but
                     // disabled.
-                    if (UserManager.InitResult.Status != Privonex.MainSDK.EResutStatus.Sucessed)
+                    if (UserManager.InitResult.Status != Privonex.MainSDK.EResutStatus.Success)
                     {
                         this.mLegalControl.IsEnabled = false;
                     }

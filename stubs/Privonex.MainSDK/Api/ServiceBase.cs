@@ -31,6 +31,11 @@ namespace Privonex.MainSDK.Api
         public const int CodeNoPermission = 1003;
 
         /// <summary>
+        /// 可绑定的帐户数已满（主程序按此码显示帐户数限制窗口）
+        /// </summary>
+        public const int CodeAccountLimit = 10007;
+
+        /// <summary>
         /// 替身里没有这项服务
         /// </summary>
         public const int CodeUnavailable = 1004;

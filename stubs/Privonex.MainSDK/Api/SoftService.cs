@@ -41,7 +41,7 @@ namespace Privonex.MainSDK.Api
                     }
                     using (JsonDocument _Record = JsonDocument.Parse(_Body.GetString()))
                     {
-                        return Result<Soft_Config>.Ok(new Soft_Config() { vc = ReadText(_Record.RootElement, "VersionCode"), vcl = ReadText(_Record.RootElement, "VersionCodeLast") });
+                        return Result<Soft_Config>.Ok(new Soft_Config() { vc = ReadText(_Record.RootElement, "VersionCode"), vcl = ReadText(_Record.RootElement, "VersionCodeLast"), url = ReadText(_Record.RootElement, "UpdateUrlPartial") });
                     }
                 }
             }

@@ -249,7 +249,7 @@ namespace Privonex.MainSDK.Api
             }
             if (!HasRoom(aUser, aAccount.Platform, 1))
             {
-                return Result<ResGetAccList>.Fail(EResutStatus.Failure, CodeNoPermission, "可绑定的帐户数已满");
+                return Result<ResGetAccList>.Fail(EResutStatus.Failure, CodeAccountLimit, "可绑定的帐户数已满");
             }
             StoreAccount _New = new StoreAccount() { AccID = aAccount.AccID, AccName = aAccount.AccName, LName = aAccount.LName, Pwd = aAccount.Pwd, Platform = aAccount.Platform, PT = aAccount.PT };
             aUser.Accounts.Add(_New);
@@ -266,7 +266,7 @@ namespace Privonex.MainSDK.Api
             int _NewCount = aAccounts.Accs.Count(c => !aUser.Accounts.Any(a => a.AccID == c.AccID && a.Platform == aAccounts.Platform));
             if (!HasRoom(aUser, aAccounts.Platform, _NewCount))
             {
-                return Result<List<ResGetAccList>>.Fail(EResutStatus.Failure, CodeNoPermission, "可绑定的帐户数已满");
+                return Result<List<ResGetAccList>>.Fail(EResutStatus.Failure, CodeAccountLimit, "可绑定的帐户数已满");
             }
             ResUserAgent _Agent = aUser.Agents.FirstOrDefault(c => c.PA_Name == aAccounts.AgentName);
             if (_Agent == null)

@@ -23,6 +23,7 @@ using Editor.Domain.CommEnum;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Pro.EditorQH360Enterprise.Controls.Account.Model;
 using Pro.EditorQH360Enterprise.Controls.Account.Report;
+using Report.Model.ReportDB;
 using System.Collections.ObjectModel;
 using CsvHelper;
 using System.IO;
@@ -99,7 +100,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
 
 
         private string CSortByColumnName = "Common";
-        private ESqlOrder CSqlOrder = ESqlOrder.DESC;
+        private ESqlOrder CSqlOrder = ESqlOrder.Desc;
 
 
         /// <summary>
@@ -198,20 +199,20 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             if (string.IsNullOrEmpty(CSortByColumnName))
             {
                 CSortByColumnName = "Common";
-                CSqlOrder = ESqlOrder.DESC;
+                CSqlOrder = ESqlOrder.Desc;
             }
             else
             {
                 switch (aListSortDirection)
                 {
                     case ListSortDirection.Ascending:
-                        CSqlOrder = ESqlOrder.ASC;
+                        CSqlOrder = ESqlOrder.Asc;
                         break;
                     case ListSortDirection.Descending:
-                        CSqlOrder = ESqlOrder.DESC;
+                        CSqlOrder = ESqlOrder.Desc;
                         break;
                     default:
-                        CSqlOrder = ESqlOrder.ASC;
+                        CSqlOrder = ESqlOrder.Asc;
                         break;
                 }
             }
@@ -491,7 +492,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 if (!string.IsNullOrEmpty(CSortByColumnName))
                 {
                     int aDirection = 1;
-                    if (CSqlOrder == ESqlOrder.DESC)
+                    if (CSqlOrder == ESqlOrder.Desc)
                     {
                         aDirection = -1;
                     }
@@ -1077,7 +1078,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                                 {
                                     if (CRefreshStatus == ETaskStatus.Cancel)
                                         break;
-                                    MianManager.a9JDWrcxd1(aSelect.AccountID);
+                                    MianManager.ReloadByDelay(aSelect.AccountID);
                                     System.Threading.Thread.Sleep(1);
                                     InvokeHelper.Invoke(Button_Refresh, () =>
                                     {
@@ -1620,7 +1621,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                                                         // freshly created AccountReportData may not, and any
                                                         // exception here is caught by the outer catch, which
                                                         // cuts off the file.
-                                                        MAccountRpt _MAccountRpt = _AccountReportData.SelectReport.Find(c => c.ReportDate.Date == _CurrentDate.Date);
+                                                        MAccountRpt _MAccountRpt = _AccountReportData.SelectReport.Find(c => c.RDate.Date == _CurrentDate.Date);
 
                                                         csv.WriteField(_Item.AccountID);
                                                         csv.WriteField(_Item.CompanyName);
@@ -1652,25 +1653,25 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                                                             // Zero cost, clicks or impressions are written as
                                                             // "-". The CPC column below still writes "0.00" in
                                                             // the zero case.
-                                                            if (_MAccountRpt.Cost != 0)
+                                                            if (_MAccountRpt.RCost != 0)
                                                             {
-                                                                csv.WriteField(_MAccountRpt.Cost.ToString("0.00"));
+                                                                csv.WriteField(_MAccountRpt.RCost.ToString("0.00"));
                                                             }
                                                             else
                                                             {
                                                                 csv.WriteField("-");
                                                             }
-                                                            if (_MAccountRpt.Click != 0)
+                                                            if (_MAccountRpt.RClick != 0)
                                                             {
-                                                                csv.WriteField(_MAccountRpt.Click.ToString());
+                                                                csv.WriteField(_MAccountRpt.RClick.ToString());
                                                             }
                                                             else
                                                             {
                                                                 csv.WriteField("-");
                                                             }
-                                                            if (_MAccountRpt.Impression != 0)
+                                                            if (_MAccountRpt.RImpression != 0)
                                                             {
-                                                                csv.WriteField(_MAccountRpt.Impression.ToString());
+                                                                csv.WriteField(_MAccountRpt.RImpression.ToString());
                                                             }
                                                             else
                                                             {
@@ -1678,18 +1679,18 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                                                             }
 
                                                             double _Cpc = 0;
-                                                            if (_MAccountRpt.Click == 0 || _MAccountRpt.Cost == 0)
+                                                            if (_MAccountRpt.RClick == 0 || _MAccountRpt.RCost == 0)
                                                             {
                                                                 _Cpc = 0;
                                                             }
                                                             else
                                                             {
-                                                                _Cpc = _MAccountRpt.Cost / _MAccountRpt.Click;
+                                                                _Cpc = _MAccountRpt.RCost / _MAccountRpt.RClick;
                                                             }
                                                             csv.WriteField(_Cpc.ToString("0.00"));
 
                                                             double _ctr = 0;
-                                                            if (_MAccountRpt.Click == 0 || _MAccountRpt.Impression == 0)
+                                                            if (_MAccountRpt.RClick == 0 || _MAccountRpt.RImpression == 0)
                                                             {
                                                                 _ctr = 0;
                                                             }
@@ -1699,7 +1700,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                                                                 // multiplied by MyTools.CtrMultiples and truncated
                                                                 // to long, which matches how RCtr is stored in
                                                                 // HeartbeatUpdateQH360DataReport.
-                                                                _ctr = (long)((double)_MAccountRpt.Click / (double)_MAccountRpt.Impression * Pro.Common.MyTools.CtrMultiples);
+                                                                _ctr = (long)((double)_MAccountRpt.RClick / (double)_MAccountRpt.RImpression * Pro.Common.MyTools.CtrMultiples);
                                                             }
 
                                                             string _value = "-";
@@ -1832,7 +1833,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 }
                 DBKey aDBKey = new DBKey();
                 aDBKey.Key = _SelectModels[0].AccountID.ToString();
-                aDBKey.DBType = EDBType.Account;
+                aDBKey.DBType = EDBType.EditorLog;
                 Privonex.Tracking.TrackingManager.ClickV2(EModuleCodeV2.QH360, 1018000, "OperationLog", "", Privonex.Tracking.EDepth.DEPTH_0);
                 new Pro.EditorShenmaEnterprise.ProSystem.OperationLogInterface(aDBKey) { Owner = System.Windows.Application.Current.MainWindow, WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog();
             }
@@ -2038,9 +2039,9 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                     {
                         foreach (var item in aAccountReportData.SelectReport)
                         {
-                            __model.RClick = __model.RClick + item.Click;
-                            __model.RCost = __model.RCost + item.Cost;
-                            __model.RImpression = __model.RImpression + item.Impression;
+                            __model.RClick = __model.RClick + item.RClick;
+                            __model.RCost = __model.RCost + item.RCost;
+                            __model.RImpression = __model.RImpression + item.RImpression;
 
                         }
                     }
@@ -2073,9 +2074,9 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                     {
                         foreach (var item in aAccountReportData.ComparedReport)
                         {
-                            __model.RClickCompared = __model.RClickCompared + item.Click;
-                            __model.RCostCompared = __model.RCostCompared + item.Cost;
-                            __model.RImpressionCompared = __model.RImpressionCompared + item.Impression;
+                            __model.RClickCompared = __model.RClickCompared + item.RClick;
+                            __model.RCostCompared = __model.RCostCompared + item.RCost;
+                            __model.RImpressionCompared = __model.RImpressionCompared + item.RImpression;
 
                         }
                     }
@@ -2463,7 +2464,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 List<long> existAccountIDs = __Value.ConvertAll(p => p.AccID);
                 if (existAccountIDs != null && existAccountIDs.Count > 0)
                 {
-                    MianManager.cUWDtUBgiX(existAccountIDs, true);
+                    MianManager.ReloadAccount(existAccountIDs, true);
                 }
             }
             catch (Exception ex)

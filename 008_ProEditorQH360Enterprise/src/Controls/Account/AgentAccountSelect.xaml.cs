@@ -10,17 +10,9 @@ using System.Windows.Threading;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.Domain.Common;
 using Pro.Common;
-using Pro.Common.Control;
-using Pro.Common.Model;
-using Pro.Common.Windows;
-using Pro.EditorQH360Enterprise.API;
 using Pro.EditorQH360Enterprise.Common;
-using Pro.EditorQH360Enterprise.Common.Helper;
-using Pro.EditorQH360Enterprise.Domain;
 using Pro.EditorQH360Enterprise.Manager;
 using Pro.ExControls.Windows;
-using Pro.ExControls.Windows.Message;
-using Pro.Launcher.Manager;
 using Pro.QH360API.Model.Response.AccountResponse;
 using Pro.PlatformQH360;
 using Editor.Application.Manager;
@@ -653,7 +645,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                     _Add.PT = Pro.EditorQH360Enterprise.Config.ProductConfig.ExecProductType;
                     _Add.Accs = _Temp;
                     Result<List<ResGetAccList>> _AddResult = UserAccComp.AddUserAccs(_Add);
-                    if (_AddResult.Status == EResutStatus.OK)
+                    if (_AddResult.Status == EResutStatus.Success)
                     {
                         if (_AddResult.Body!=null && _AddResult.Body.Count>0)
                         {

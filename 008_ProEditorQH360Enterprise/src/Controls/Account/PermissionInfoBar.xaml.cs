@@ -105,7 +105,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 if (leftCount <= 0) leftCount = 0;
                 // Marshals the label update onto the control's UI thread, so this method may be
                 // called from a worker thread.
-                Common.InvokeHelper.Invoke(Label_Count, () =>
+                Editor.Domain.Common.InvokeHelper.Invoke(Label_Count, () =>
                 {
                     Label_Count.Dispatcher.Invoke(new Action(() =>
                     {
@@ -129,7 +129,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 // The local check result alone decides both the label text and the button
                 // visibility.
                 bool _Result = PaymentManager.CheckLocalAccount(false);
-                Common.InvokeHelper.Invoke(Label_Count, () =>
+                Editor.Domain.Common.InvokeHelper.Invoke(Label_Count, () =>
                 {
                     if (_Result)
                     {

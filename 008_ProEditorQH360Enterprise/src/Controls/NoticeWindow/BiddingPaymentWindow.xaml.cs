@@ -14,7 +14,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using Pro.BidQH360.Client.Common;
 using Pro.BidQH360.Common;
-using Pro.Bidding;
 using Privonex.MainSDK.Api;
 using Privonex.MainSDK.Models;
 using Privonex.Tracking;
@@ -682,7 +681,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                 // Worked example: DisPrice 100 and DisYearPrice 960 give 960 / 1200 * 100 = 80,
                 // shown as "省 80.0 %". When DisPrice is 0 the value stays 100 so that the division
                 // is never by zero.
-                Positive = (tempGoods.DisYearPrice / (tempGoods.DisPrice * 12)) * 100;
+                Positive = (decimal)((tempGoods.DisYearPrice / (tempGoods.DisPrice * 12)) * 100);
             }
             // Building the payment also refreshes the price labels for the chosen edition. The
             // month option is hidden for goods without IsMP.

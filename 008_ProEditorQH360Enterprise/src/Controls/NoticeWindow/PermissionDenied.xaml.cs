@@ -1,5 +1,5 @@
 using Pro.EditorQH360Enterprise.Common;
-using Pro.EditorQH360Enterprise.Properties;
+using Pro.EditorQH360Enterprise.Manager;
 using Editor.Application.Manager;
 using Editor.BLL.Factory;
 using System;
@@ -102,7 +102,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                 // success, so the window stays open in every other case.
                 if (_isNeedPayCheck)
                 {
-                    if (CheckManager.CheckPayment())
+                    if (PaymentManager.CheckPayment())
                     {
                         if (AccountManager.ShowPaymentWindow != null)
                         {

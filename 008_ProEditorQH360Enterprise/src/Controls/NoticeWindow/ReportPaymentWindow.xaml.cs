@@ -788,7 +788,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
         /// <returns></returns>
         Result<ResUserPayment> UserPaymentAction(PaymentTaskModel a)
         {
-            Result<ResUserPayment> paymentResult = new Result<ResUserPayment> { Status = EResutStatus.API };
+            Result<ResUserPayment> paymentResult = new Result<ResUserPayment> { Status = EResutStatus.NetError };
             try
             {
                 UserService userService = new UserService();

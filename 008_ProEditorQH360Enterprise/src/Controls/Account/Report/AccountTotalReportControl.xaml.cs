@@ -81,7 +81,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             {
                 lock (this.Lock_Reload)
                 {
-                    Common.InvokeHelper.InvokeOnCheck(this, () =>
+                    Editor.Domain.Common.InvokeHelper.InvokeOnCheck(this, () =>
                     {
                         this.MyReport.ClearDataSource();
                     });
@@ -106,7 +106,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
                     {
                         return;
                     }
-                    Common.InvokeHelper.InvokeOnCheck(this, () =>
+                    Editor.Domain.Common.InvokeHelper.InvokeOnCheck(this, () =>
                     {
                         this.MyReport.UpdateReportSource(aData);
                     });

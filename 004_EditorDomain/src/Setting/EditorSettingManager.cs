@@ -1,0 +1,28 @@
+namespace Editor.Domain.Setting
+{
+    /// <summary>
+    /// 编辑器配置：忽略校验、报告界面可选账户数
+    /// </summary>
+    public class EditorConfigSetting
+    {
+        public int IgnoreValidate { get; set; }
+
+        public int ChosedAccount { get; set; } = 3;
+    }
+
+    /// <summary>
+    /// 编辑器的上传与配置设置（EditorSettingFilePath 下的 JSON 文件，与 SettingManager 同处）；没有文件时为 null
+    /// </summary>
+    public static class EditorSettingManager
+    {
+        public static UploadSetting LoadUploadSetting()
+        {
+            return SettingManager.Load<UploadSetting>("UploadSetting");
+        }
+
+        public static EditorConfigSetting LoadEditorConfigSetting()
+        {
+            return SettingManager.Load<EditorConfigSetting>("EditorConfigSetting");
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using System.Windows;
+using Privonex.MainSDK;
+using Privonex.MainSDK.Enums;
+using Pro.EditorQH360Enterprise.Config;
+
+namespace Pro.EditorQH360Enterprise
+{
+    /// <summary>
+    /// 主程序：设置本产品的类型与登录方式，然后启动 MainWindow（登录窗口、用户数据、各模块）
+    /// </summary>
+    public partial class App : Application
+    {
+        public App()
+        {
+            ProductConfig.LogonWayType = ELogonWayType.UserPassword;
+            ProductConfig.ProductUserType = EProductUserType.EnterpriseUser;
+            ProductConfig.ShellProductType = EProduct.EditorDianjing;
+            ProductConfig.ExecProductType = EProduct.EditorDianjing;
+            ProductConfig.EditType = EProduct.Editor;
+            ProductConfig.ContainProducts = new List<EProduct>() { EProduct.EditorDianjing, EProduct.Editor, EProduct.QH360Report, EProduct.QH360Assistant, EProduct.Bidding };
+        }
+    }
+}
