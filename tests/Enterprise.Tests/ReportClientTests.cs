@@ -15,6 +15,9 @@ using Pro.QH360API.Common;
 using Pro.QH360API.Store;
 using Pro.ReportQH360Client.Manager;
 using Report.Bll.BReportClient;
+using Report.MainReport.Command;
+using Report.Model.Search;
+using System.Threading;
 using Report.Bll.BReportFactory.OptimizeReport;
 using Report.Bll.ReportDB;
 using Report.Model.Common;
@@ -66,6 +69,7 @@ namespace Enterprise.Tests
         {
             new UserService().Logout();
             Grants.Permissions.Clear();
+            DalFactory.DBManager.DBConn.DeleteDatabase(new EditorKey() { DBType = Editor.Domain.CommEnum.EDBType.EditorUser, Key = Editor.Domain.CommEnum.EDBType.EditorUser.ToString() });
             foreach (long _ID in Accounts)
             {
                 DalFactory.DBManager.DBConn.DeleteDatabase(new EditorKey() { DBType = Editor.Domain.CommEnum.EDBType.EditorReport, Key = _ID.ToString() });
@@ -116,6 +120,69 @@ namespace Enterprise.Tests
                 Assert.Contains("<v>700</v></c><c><v>7</v></c><c><v>14</v></c><c><v>2</v></c>", _Reader.ReadToEnd());
             }
             Assert.Contains("<Row><Cell><Data ss:Type=\"String\">" + this._Start.ToString("yyyy-MM-dd") + "~" + this._Start.AddDays(6).ToString("yyyy-MM-dd") + "</Data></Cell><Cell><Data ss:Type=\"Number\">700</Data></Cell><Cell><Data ss:Type=\"Number\">14</Data></Cell>", File.ReadAllText(Files(27002).Single().FilePath));
+        }
+        private void SignIn()
+        {
+            UserManager.CurrrentUser = new UserService().Login("reporter", "secret").Body;
+            Assert.Equal(EResutStatus.Success, UserManager.ToInitialization().Status);
+        }
+
+        [Fact]
+        public void ReportPermission_OffUntilGranted_AndOffAgainOnceExpired()
+        {
+            this.SignIn();
+            Assert.False(UserManager.GetReportPermission().IsShowMonth);
+            Grants.Permissions.Add(new ResPermissions() { ProId = EProduct.QH360Report, EDate = DateTime.Now.AddDays(30) });
+            UserManager.InitPermissions();
+            PermissionConfig _Granted = UserManager.GetReportPermission();
+            Assert.True(_Granted.IsShowMonth && _Granted.IsShowWeek && _Granted.IsShowCustom && _Granted.IsShowAccountReport);
+            Grants.Permissions[0].EDate = DateTime.Now.AddDays(-1);
+            UserManager.InitPermissions();
+            Assert.False(UserManager.GetReportPermission().IsShowAccountReport);
+        }
+
+        [Fact]
+        public void CheckLoginStatus_StoreChecksTheToken_StaleOneTakenFromTheService_EmptyOrUnknownRefusedWithoutDialog()
+        {
+            this.SignIn();
+            Assert.Equal(LoginResultType.Success, LoginManager.CheckLoginStatus(27001, false).ResultType);
+            ResGetAccList _Stale = UserManager.UserAccounts.Find(aAcc => aAcc.AccID == 27002);
+            _Stale.AccessToken = "stale";
+            Assert.Equal(LoginResultType.ChangeUser, LoginManager.CheckLoginStatus(27002, false).ResultType);
+            Assert.Equal("tok27002", _Stale.AccessToken);
+            UserManager.UserAccounts.Find(aAcc => aAcc.AccID == 27001).AccessToken = "";
+            Assert.Equal(LoginResultType.Error, LoginManager.CheckLoginStatus(27001, false).ResultType);
+            Assert.Equal(LoginResultType.Error, LoginManager.CheckLoginStatus(27099, false).ResultType);
+        }
+
+        [Fact]
+        public void AccountAnalysis_DownloadsBothRangesOfEachChosenAccount()
+        {
+            this.SignIn();
+            DateFilter _Filter = new DateFilter() { CurrentDate = new DateRange() { StartDate = this._Start, EndDate = this._Start.AddDays(6) }, RefDate = new DateRange() { StartDate = this._Start.AddDays(-7), EndDate = this._Start.AddDays(-1) } };
+            Assert.False(ReportCommand.DownloadAccountsReport(new List<long>(), _Filter, Report.Model.DeviceType.All, aAccounts => { }));
+            List<ResGetAccList> _Done = null;
+            ManualResetEventSlim _Finished = new ManualResetEventSlim();
+            Assert.True(ReportCommand.DownloadAccountsReport(Accounts.ToList(), _Filter, Report.Model.DeviceType.All, aAccounts => { _Done = aAccounts; _Finished.Set(); }));
+            Assert.True(_Finished.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(Accounts, _Done.Select(aAcc => aAcc.AccID).OrderBy(aID => aID));
+            foreach (ResGetAccList _Account in _Done)
+            {
+                AccountReportData _Data = (AccountReportData)_Account.QH360Data.ReportData;
+                Assert.Equal((_Account.AccID - 27000) * 7, _Data.SelectReport.Sum(aDay => aDay.RClick));
+                Assert.Equal(7, _Data.ComparedReport.Count);
+            }
+        }
+
+        [Fact]
+        public void CreateReport_CancelledTask_WritesNoFileAndRecordsTheFailure()
+        {
+            this.SignIn();
+            TaskMate _Mate = new TaskMate() { TaskUuid = Guid.NewGuid().ToString("N"), TaskReportConfig = Config(27001, this._Start, this._Start.AddDays(6), FileExtension.xlsx) };
+            Assert.False(new ReportFileCreate(new TaskCommand() { IsCancel = true }).Create(_Mate));
+            MReportFile _File = Assert.Single(Files(27001));
+            Assert.Equal((byte)3, _File.FileStatus);
+            Assert.False(Directory.Exists(ReportFileCreate.ReportFolder));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Pro.ReportQH360Client.Manager
         /// <summary>
         /// 主窗口
         /// </summary>
-        public static System.Windows.Window Main;
+        public static MainWindow Main;
 
         /// <summary>
         /// 账户授权更新后的通知（账户ID，新授权）；报告客户端里只有 LoginManager 已更新的账户列表持有授权，默认不做什么

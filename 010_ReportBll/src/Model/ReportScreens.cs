@@ -44,16 +44,6 @@ namespace Report.Model.Search
 namespace Report.Model.ReportDB
 {
     /// <summary>
-    /// 账户本期与对比期的日报告（放在账户的 QH360Data.ReportData 中）
-    /// </summary>
-    public class AccountReportData
-    {
-        public List<MAccountRpt> SelectReport { get; set; }
-
-        public List<MAccountRpt> ComparedReport { get; set; }
-    }
-
-    /// <summary>
     /// 账户对比报告的一行：本期与对比期的合计
     /// </summary>
     public class VCompareAccounts : INotifyPropertyChanged

@@ -15,6 +15,16 @@ using Report.Model.Search;
 namespace Report.MainReport.Command
 {
     /// <summary>
+    /// 账户本期与对比期的日报告（放在账户的 QH360Data.ReportData 中；主程序的账户报告有它自己的一份，带日期范围）
+    /// </summary>
+    public class AccountReportData
+    {
+        public List<MAccountRpt> SelectReport { get; set; }
+
+        public List<MAccountRpt> ComparedReport { get; set; }
+    }
+
+    /// <summary>
     /// 账户分析报告的下载与导出
     /// </summary>
     public static class ReportCommand
