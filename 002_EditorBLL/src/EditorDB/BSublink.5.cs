@@ -6,6 +6,7 @@ using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
+using Pro.Common;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -31,12 +32,12 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 {
-                     new SqlColumn() { ColumnName = JW_Sublink._.UUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.ParentUUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.GroupUUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.UUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.Tag, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.GroupUUID, TableName = JW_Sublink.TableName },
                 };
 
-                string[] _UpdateColumns = new string[] { JW_Sublink._.Pause, JW_Sublink._.GroupUUID, JW_Sublink._.LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Sublink.Pause, JW_Sublink.GroupUUID, JW_Sublink.LastUpdateTime };
                 // One timestamp is taken for the whole run, so every row changed by this call
                 // carries the same LastUpdateTime.
                 DateTime _UpdateTime = DateTime.Now;
@@ -53,10 +54,8 @@ namespace Editor.BLL.EditorDB
                     if (aComm.IsCancel || !_TaskResult) { return; }
                     // The parameter and the command text are built once per batch, and the values
                     // are rebound for each row before it is executed.
-                    IDbDataParameter _ParameterUpdate = sublinkDal.GetUpdateParameter(((int)aData), _UpdateColumns);
-                    string _Update = sublinkDal.GetUpdateCommandText(_UpdateColumns);
                     List<SqlWhere> _SelectWheres = new List<SqlWhere>();
-                    SqlWhere _InWhere = sublinkDal.GetWhereIn(ESqlConnectionSign.And, JW_Sublink._.UUID, aUUIDs);
+                    SqlWhere _InWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
                     _SelectWheres.Add(_InWhere);
                     DbCommand _SelectCommand = sublinkDal.GetSelectCommand(_DBHelper.Conn, _SelectWheres, null, null, _SelectColumns);
                     using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectCommand))
@@ -72,17 +71,11 @@ namespace Editor.BLL.EditorDB
                                 if (aComm.IsCancel) { _TaskResult = false; break; }
                                 MSublink _DbModel = new MSublink();
                                 ReaderToModel(_Reader, _DbModel, _SelectColumns);
-                                // The row's own UUID is copied into GroupUUID, and GroupUUID is
-                                // one of the updated columns. After the update the tree is marked
-                                // under that same value.
-                                _DbModel.GroupUUID = _DbModel.UUID;
-                                _DbModel.Pause = (int)aData;
+                                _DbModel.Pause = aData;
                                 _DbModel.LastUpdateTime = _UpdateTime;
                                 {
-                                    if (_DBHelper.Conn != null) { aComm.UpdateProgress(_TaskTotalCount, _TaskCurrentCount++, _DBHelper.Conn.Database); }
-                                    else { aComm.UpdateProgress(_TaskTotalCount, _TaskCurrentCount++, Text._GetUpdateProgress); }
-                                    sublinkDal.SetParameter(_ParameterUpdate, _DbModel, _UpdateColumns);
-                                    sublinkDal.ExecuteNonQuery(_Update);
+                                    aComm.ReportValue(MyTools.CountIncrement(ref _TaskCurrentCount), _TaskTotalCount);
+                                    UpdateByColumns(_DBHelper.Conn, _DbModel, _UpdateColumns);
                                     // Every updated row marks its GroupUUID in the tree status.
                                     // Those marks are published only by _TreeStatus.Commit after a
                                     // successful commit.
@@ -109,7 +102,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _E)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetSDK().Print.Error(_E);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                 return false;
             }
             finally
@@ -134,10 +127,10 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _ParentSelectColumns = new SqlColumn[] 
                 {
-                     new SqlColumn() { ColumnName = JW_Group._.UUID, TableName = JW_Group.TableName },
-                     new SqlColumn() { ColumnName = JW_Group._.Name, TableName = JW_Group.TableName },
-                     new SqlColumn() { ColumnName = JW_Group._.Tag, TableName = JW_Group.TableName },
-                     new SqlColumn() { ColumnName = JW_Group._.Layer, TableName = JW_Group.TableName },
+                     new SqlColumn() { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName },
+                     new SqlColumn() { ColumnName = JW_Group.ID, TableName = JW_Group.TableName },
+                     new SqlColumn() { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName },
+                     new SqlColumn() { ColumnName = JW_Group.PlanID, TableName = JW_Group.TableName },
                 };
                 // The total is a product because each parent read gets one insert per item. If
                 // either list is empty the total is 0 and nothing is inserted.
@@ -150,65 +143,34 @@ namespace Editor.BLL.EditorDB
                 {
                     if (aComm.IsCancel || !_TaskResult) { return; }
                     MSublink _LocalData;
-                    DbCommand _InsertCommand = sublinkDal.GetInsertCommand(_DBHelper.Conn, aDatas);
-                    IDbDataParameter _ParameterInLink = sublinkDal.GetInsertParameter(_InsertCommand, _DBHelper.SqliteBase, aDatas);
-
-                    List<SqlWhere> _SelectWheres = new List<SqlWhere>();
-                    SqlWhere _InWhere = sublinkDal.GetWhereIn(ESqlConnectionSign.And, JW_Group._.UUID, aUUIDs);
-                    _SelectWheres.Add(_InWhere);
-
-                    // The parent groups are read through the grid agent's connection, while the
-                    // inserts go through _DBHelper.Conn.
-                    DbCommand _SelectCommand = _GridAgent.Conn.CreateCommand();
-                    _SelectCommand.CommandText = sublinkDal.GetSelectCommandText(_SelectWheres, null, _ParentSelectColumns);
-                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectCommand))
+                    // The parent groups are read on the same connection as the inserts.
+                    foreach (MGroup _Parent in BGroup.GetListFull(_DBHelper.Conn, aUUIDs, _ParentSelectColumns))
                     {
-                        if (_Reader != null)
+                        if (aComm.IsCancel) { _TaskResult = false; break; }
+                        foreach (var item in aDatas)
                         {
-                            while (_Reader.Read())
+                            // Each item starts from a fresh copy, so values set for one parent do
+                            // not carry over into the next.
+                            _LocalData = JsonHelper.Deserialize<MSublink>(JsonHelper.SerializeObject(item));
+                            SetAddDefault(aKey, _LocalData);
+                            _LocalData.PlanUUID = _Parent.PlanUUID;
+                            _LocalData.PlanID = _Parent.PlanID;
+                            _LocalData.GroupUUID = _Parent.UUID;
+                            _LocalData.GroupID = _Parent.ID;
+                            // New sublinks are inserted enabled and tagged new. Restore,
+                            // Delete and DeleteReAdd treat a new row as never saved and
+                            // remove it physically.
+                            _LocalData.Pause = EPause.enable;
+                            _LocalData.Tag = ETagType.Add;
+                            UpdateRepeat(_LocalData);
+                            UpdateBak(_LocalData);
                             {
-                                if (aComm.IsCancel) { _TaskResult = false; break; }
-                                MSublink _DbModel = new MSublink();
-                                ReaderToModel(_Reader, _DbModel, _ParentSelectColumns);
-
-                                // Ordinal 3 is Layer in _ParentSelectColumns (UUID, Name, Tag,
-                                // Layer). A parent with a null Layer is treated as layer 0, so its
-                                // child gets ParentLayer 1 and Layer 2.
-                                int ParentLayer = (_Reader.IsDBNull(3)) ? 0 : _Reader.GetInt32(3);
-                                foreach (var item in aDatas)
-                                {
-                                    // Each item starts from a fresh clone of the parent row. This
-                                    // keeps values set for one item from carrying over into the
-                                    // next.
-                                    _LocalData = (MSublink)_DbModel.Clone();
-                                    _LocalData.UUID = _DBHelper.GetUUID();
-                                    _LocalData.ParentTag = _DbModel.Tag;
-                                    _LocalData.ParentName = _DbModel.Name;
-                                    _LocalData.ParentUUID = _DbModel.UUID;
-                                    _LocalData.ParentLayer = ParentLayer + 1;
-                                    _LocalData.Layer = _LocalData.ParentLayer + 1;
-                                    _LocalData.UUID = item.UUID;
-                                    _LocalData.Name = item.Name;
-                                    _LocalData.UUID = _DBHelper.GetUUID();
-                                    _LocalData.IndexId = item.IndexId;
-                                    _LocalData.GroupUUID = _LocalData.UUID;
-                                    _LocalData.ParentLayer = ParentLayer + 1;
-                                    // New sublinks are inserted paused and tagged INIT. Restore,
-                                    // Delete and DeleteReAdd treat an INIT row as never saved and
-                                    // remove it physically.
-                                    _LocalData.Pause = (int)EPause.On;
-                                    _LocalData.Tag = ETagType.INIT;
-                                    {
-                                        if (_DBHelper.Conn != null) { aComm.UpdateProgress(_TaskTotalCount, _TaskCurrentCount++, _DBHelper.Conn.Database); }
-                                        else { aComm.UpdateProgress(_TaskTotalCount, _TaskCurrentCount++, Text._GetPlusProgress); }
-                                        sublinkDal.SetParameter(_ParameterInLink, _LocalData);
-                                        sublinkDal.ExecuteNonQuery(_InsertCommand);
-                                        // The grid index is keyed by the new UUID under its
-                                        // parent, so the grid can place the row without reloading.
-                                        _GridAgent.Add(EDataType.Sublink, _LocalData.UUID, _LocalData.ParentUUID);
-                                        _TreeStatus.Add(EDataType.Sublink, _LocalData.GroupUUID);
-                                    }
-                                }
+                                aComm.ReportValue(MyTools.CountIncrement(ref _TaskCurrentCount), _TaskTotalCount);
+                                Insert(_DBHelper.Conn, new List<MSublink> { _LocalData });
+                                // The grid index is keyed by the new UUID under its
+                                // parent, so the grid can place the row without reloading.
+                                _GridAgent.Add(EDataType.Sublink, _LocalData.GroupUUID, _LocalData.UUID);
+                                _TreeStatus.Add(EDataType.Sublink, _LocalData.GroupUUID);
                             }
                         }
                     }
@@ -227,7 +189,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _E)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetSDK().Print.Error(_E);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                 return false;
             }
             finally
@@ -249,9 +211,9 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 {
-                     new SqlColumn() { ColumnName = JW_Sublink._.UUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.ParentUUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.GroupUUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.UUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.Tag, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.GroupUUID, TableName = JW_Sublink.TableName },
                 };
 
                 // This is used as a concurrent set of the GroupUUIDs that were touched, so that
@@ -267,7 +229,7 @@ namespace Editor.BLL.EditorDB
                     if (aComm.IsCancel || !_TaskResult) { return; }
 
                     List<SqlWhere> _SelectWheres = new List<SqlWhere>();
-                    SqlWhere _InWhere = sublinkDal.GetWhereIn(ESqlConnectionSign.And, JW_Sublink._.UUID, aUUIDs);
+                    SqlWhere _InWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
                     _SelectWheres.Add(_InWhere);
                     DbCommand _SelectCommand = sublinkDal.GetSelectCommand(_DBHelper.Conn, _SelectWheres, null, null, _SelectColumns);
                     DbCommand _UpdateCommand = sublinkDal.GetRestoreCommand(_DBHelper.Conn, 0);
@@ -282,17 +244,17 @@ namespace Editor.BLL.EditorDB
                                 MSublink _DbModel = new MSublink();
                                 ReaderToModel(_Reader, _DbModel, _SelectColumns);
 
-                                // An INIT row is deleted outright, and its grid entry is dropped
+                                // A new row is deleted outright, and its grid entry is dropped
                                 // first so the grid never points at a removed row.
-                                if (_DbModel.Tag == ETagType.INIT)
+                                if (_DbModel.Tag == ETagType.Add)
                                 {
                                     _GridAgent.Delete(EDataType.Sublink, _DbModel.UUID);
-                                    sublinkDal.SetParameter(_DeleteCommand, JW_Sublink._.UUID, _DbModel.UUID);
+                                    sublinkDal.SetParameter(_DeleteCommand, JW_Sublink.UUID, _DbModel.UUID);
                                     sublinkDal.ExecuteNonQuery(_DeleteCommand);
                                 }
                                 else
                                 {
-                                    sublinkDal.SetParameter(_UpdateCommand, JW_Sublink._.UUID, _DbModel.UUID);
+                                    sublinkDal.SetParameter(_UpdateCommand, JW_Sublink.UUID, _DbModel.UUID);
                                     sublinkDal.ExecuteNonQuery(_UpdateCommand);
                                 }
                                 _ParentDic[_DbModel.GroupUUID] = _DbModel.GroupUUID;
@@ -322,7 +284,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _E)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetSDK().Print.Error(_E);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                 return false;
             }
             finally
@@ -340,16 +302,16 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 {
-                     new SqlColumn() { ColumnName = JW_Sublink._.UUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.ParentUUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.GroupUUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.UUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.Tag, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.GroupUUID, TableName = JW_Sublink.TableName },
                 };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> _SelectWheres = new List<SqlWhere>();
                 // The rows are chosen by ParentUUID equal to aUUID, so this covers every sublink
                 // under the one parent and not a selected list.
-                SqlWhere _InWhere = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink._.ParentUUID, aUUID);
+                SqlWhere _InWhere = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.GroupUUID, aUUID);
                 _SelectWheres.Add(_InWhere);
                 DbCommand _SelectCommand = sublinkDal.GetSelectCommand(aConn, _SelectWheres, null, null, _SelectColumns);
                 DbCommand _UpdateCommand = sublinkDal.GetRestoreCommand(aConn, 0);
@@ -366,15 +328,15 @@ namespace Editor.BLL.EditorDB
                             MSublink _DbModel = new MSublink();
                             ReaderToModel(_Reader, _DbModel, _SelectColumns);
 
-                            if (_DbModel.Tag == ETagType.INIT)
+                            if (_DbModel.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.Sublink, _DbModel.UUID);
-                                sublinkDal.SetParameter(_DeleteCommand, JW_Sublink._.UUID, _DbModel.UUID);
+                                sublinkDal.SetParameter(_DeleteCommand, JW_Sublink.UUID, _DbModel.UUID);
                                 sublinkDal.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                sublinkDal.SetParameter(_UpdateCommand, JW_Sublink._.UUID, _DbModel.UUID);
+                                sublinkDal.SetParameter(_UpdateCommand, JW_Sublink.UUID, _DbModel.UUID);
                                 sublinkDal.ExecuteNonQuery(_UpdateCommand);
                             }
                             _ParentDic[_DbModel.GroupUUID] = _DbModel.GroupUUID;
@@ -396,7 +358,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _E)
             {
-                AppServices2.ServiceLocator.GetSDK().Print.Error(_E);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                 return false;
             }
         }
@@ -413,14 +375,12 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return false; }
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 {
-                     new SqlColumn() { ColumnName = JW_Sublink._.UUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.ParentUUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.GroupUUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.UUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.Tag, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.GroupUUID, TableName = JW_Sublink.TableName },
                 };
 
-                // Only GroupUUID and LastUpdateTime are bound from the model, and the key is bound
-                // separately to the UUID parameter.
-                string[] _UpdateColumns = new string[] { JW_Sublink._.GroupUUID, JW_Sublink._.LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 int _TaskTotalCount = aSelectUuids.Count;
@@ -433,10 +393,9 @@ namespace Editor.BLL.EditorDB
                     if (aComm.IsCancel || !_TaskResult) { return; }
 
                     List<SqlWhere> _SelectWheres = new List<SqlWhere>();
-                    SqlWhere _InWhere = sublinkDal.GetWhereIn(ESqlConnectionSign.And, JW_Sublink._.UUID, aUUIDs);
+                    SqlWhere _InWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
                     _SelectWheres.Add(_InWhere);
                     DbCommand _SelectCommand = sublinkDal.GetSelectCommand(_DBHelper.Conn, _SelectWheres, null, null, _SelectColumns);
-                    DbCommand _UpdateCommand = sublinkDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand _DeleteCommand = sublinkDal.GetDeleteCommand(_DBHelper.Conn, 0);
 
                     using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectCommand))
@@ -449,21 +408,19 @@ namespace Editor.BLL.EditorDB
                                 MSublink _DbModel = new MSublink();
                                 ReaderToModel(_Reader, _DbModel, _SelectColumns);
 
-                                // INIT rows leave both the table and the grid. Other rows stay in
+                                // New rows leave both the table and the grid. Other rows stay in
                                 // the grid, because their deletion is shown as a tag change.
-                                if (_DbModel.Tag == ETagType.INIT)
+                                if (_DbModel.Tag == ETagType.Add)
                                 {
                                     _GridAgent.Delete(EDataType.Sublink, _DbModel.UUID);
-                                    sublinkDal.SetParameter(_DeleteCommand, JW_Sublink._.UUID, _DbModel.UUID);
+                                    sublinkDal.SetParameter(_DeleteCommand, JW_Sublink.UUID, _DbModel.UUID);
                                     sublinkDal.ExecuteNonQuery(_DeleteCommand);
                                 }
                                 else
                                 {
-                                    _DbModel.Tag = ETagType.DELETE;
+                                    _DbModel.Tag = ETagType.Delete;
                                     _DbModel.LastUpdateTime = DateTime.Now;
-                                    sublinkDal.SetParameter(_UpdateCommand, JW_Sublink._.UUID, _DbModel.UUID);
-                                    sublinkDal.SetParameter(_UpdateCommand, _DbModel, _UpdateColumns);
-                                    sublinkDal.ExecuteNonQuery(_UpdateCommand);
+                                    UpdateByColumns(_DBHelper.Conn, _DbModel, _UpdateColumns);
                                 }
                                 // Deleting a row can change which of the rows left in a group
                                 // count as duplicates, so the group is queued for the recheck.
@@ -492,7 +449,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _E)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetSDK().Print.Error(_E);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                 return false;
             }
             finally
@@ -510,19 +467,18 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 {
-                     new SqlColumn() { ColumnName = JW_Sublink._.UUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.ParentUUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.GroupUUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.UUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.Tag, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.GroupUUID, TableName = JW_Sublink.TableName },
                 };
 
-                string[] _UpdateColumns = new string[] { JW_Sublink._.GroupUUID, JW_Sublink._.LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> _SelectWheres = new List<SqlWhere>();
-                SqlWhere _InWhere = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink._.ParentUUID, aUUID);
+                SqlWhere _InWhere = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.GroupUUID, aUUID);
                 _SelectWheres.Add(_InWhere);
                 DbCommand _SelectCommand = sublinkDal.GetSelectCommand(aConn, _SelectWheres, null, null, _SelectColumns);
-                DbCommand _UpdateCommand = sublinkDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
                 DbCommand _DeleteCommand = sublinkDal.GetDeleteCommand(aConn, 0);
                 using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectCommand))
                 {
@@ -534,19 +490,17 @@ namespace Editor.BLL.EditorDB
                             MSublink _DbModel = new MSublink();
                             ReaderToModel(_Reader, _DbModel, _SelectColumns);
 
-                            if (_DbModel.Tag == ETagType.INIT)
+                            if (_DbModel.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.Sublink, _DbModel.UUID);
-                                sublinkDal.SetParameter(_DeleteCommand, JW_Sublink._.UUID, _DbModel.UUID);
+                                sublinkDal.SetParameter(_DeleteCommand, JW_Sublink.UUID, _DbModel.UUID);
                                 sublinkDal.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                _DbModel.Tag = ETagType.DELETE;
+                                _DbModel.Tag = ETagType.Delete;
                                 _DbModel.LastUpdateTime = DateTime.Now;
-                                sublinkDal.SetParameter(_UpdateCommand, JW_Sublink._.UUID, _DbModel.UUID);
-                                sublinkDal.SetParameter(_UpdateCommand, _DbModel, _UpdateColumns);
-                                sublinkDal.ExecuteNonQuery(_UpdateCommand);
+                                UpdateByColumns(aConn, _DbModel, _UpdateColumns);
                             }
                             _ParentDic[_DbModel.GroupUUID] = _DbModel.GroupUUID;
                             aTreeStatus.Add(EDataType.Sublink, _DbModel.GroupUUID);
@@ -564,7 +518,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _E)
             {
-                AppServices2.ServiceLocator.GetSDK().Print.Error(_E);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                 return false;
             }
         }
@@ -583,15 +537,12 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return false; }
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 {
-                     new SqlColumn() { ColumnName = JW_Sublink._.UUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.Tag, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.Layer, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.ParentUUID, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.Name, TableName = JW_Sublink.TableName },
-                     new SqlColumn() { ColumnName = JW_Sublink._.GroupUUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.UUID, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.Tag, TableName = JW_Sublink.TableName },
+                     new SqlColumn() { ColumnName = JW_Sublink.GroupUUID, TableName = JW_Sublink.TableName },
                 };
 
-                string[] _UpdateColumns = new string[] { JW_Sublink._.GroupUUID, JW_Sublink._.LastUpdateTime, };
+                string[] _UpdateColumns = new string[] { JW_Sublink.Tag, JW_Sublink.LastUpdateTime, };
 
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
@@ -601,20 +552,10 @@ namespace Editor.BLL.EditorDB
                 TaskSplitHelper<long>.SplitCollectionsByPer(aSelectUuids, EditorConfig.TaskCount), aUUIDs =>
                 {
                     if (aComm.IsCancel || !_TaskResult) { return; }
-                    // A block of group keys is issued for each batch and used to fill LayerIndex
-                    // for the rows inserted by that batch.
-                    GroupIndexer _Layerids = EditorConfig._Indexer.IssueGroupKeys(EditorConfig.TaskCount);
-
                     DbCommand _DeleteCommand = sublinkDal.GetDeleteCommand(_DBHelper.Conn, 0);
-                    DbCommand _UpdateCommand = sublinkDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                    // One insert row object and one set of parameters are reused for every row in
-                    // the batch. Each row overwrites them through Clone before they are bound.
-                    MSublink _InsertRow = new MSublink();
-                    DbCommand _InsertCommand = sublinkDal.GetInsertCommand(_DBHelper.Conn, _InsertRow);
-                    IDbDataParameter[] _ParameterInlink1 = sublinkDal.GetInsertParameter(_InsertCommand, _DBHelper.SqliteBase, _InsertRow);
 
                     List<SqlWhere> _SelectWheres = new List<SqlWhere>();
-                    SqlWhere _InWhere = sublinkDal.GetWhereIn(ESqlConnectionSign.And, JW_Sublink._.UUID, aUUIDs);
+                    SqlWhere _InWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
                     _SelectWheres.Add(_InWhere);
                     DbCommand _SelectCommand = sublinkDal.GetSelectCommand(_DBHelper.Conn, _SelectWheres, null, null, _SelectColumns);
                     using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectCommand))
@@ -628,47 +569,34 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(_Reader, _DbModel, _SelectColumns);
 
                                 {
-                                    _DbModel.Clone(_InsertRow);
-                                    _InsertRow.UUID = _DBHelper.GetUUID();
-                                    _InsertRow.ParentTag = _DbModel.Tag;
-                                    _InsertRow.ParentName = _DbModel.Name;
-                                    _InsertRow.ParentUUID = _DbModel.UUID;
-                                    // The new row sits one layer below the old one. An old row at
-                                    // Layer 2 gives ParentLayer 3 and Layer 4.
-                                    _InsertRow.ParentLayer = _DbModel.Layer + 1;
-                                    _InsertRow.Layer = _InsertRow.ParentLayer + 1;
-                                    _InsertRow.GroupUUID = _InsertRow.UUID;
-                                    _InsertRow.UUID = _DBHelper.GetUUID();
-                                    _InsertRow.LayerIndex = _Layerids.GetInt(_Reader.GetInt32(6));
-                                    _InsertRow.Pause = (int)EPause.On;
-                                    _InsertRow.Tag = ETagType.INIT;
+                                    // The new row is a copy of the old one under a new UUID, in the
+                                    // same group, enabled and tagged new (written before the old row
+                                    // goes, since it is copied from it).
+                                    long _NewUUID = GuidFactory.GetGuid(aKey);
+                                    sublinkDal.ExecuteNonQuery(sublinkDal.GetCopyCommand(_DBHelper.Conn, _DbModel.UUID, new Dictionary<string, object>
+                                    {
+                                        { JW_Sublink.UUID, _NewUUID }, { JW_Sublink.ID, 0L }, { JW_Sublink.Pause, EPause.enable },
+                                        { JW_Sublink.Tag, ETagType.Add }, { JW_Sublink.TagBak, ETagType.Add }, { JW_Sublink.LastUpdateTime, DateTime.Now }
+                                    }));
 
-                                    // The old row is removed or marked before the new row is
-                                    // inserted, so both changes land in the same transaction and
-                                    // either both stay or both roll back.
-                                    if (_DbModel.Tag == ETagType.INIT)
+                                    // Both changes land in the same transaction: either both stay
+                                    // or both roll back.
+                                    if (_DbModel.Tag == ETagType.Add)
                                     {
                                         _GridAgent.Delete(EDataType.Sublink, _DbModel.UUID);
-                                        sublinkDal.SetParameter(_DeleteCommand, JW_Sublink._.UUID, _DbModel.UUID);
+                                        sublinkDal.SetParameter(_DeleteCommand, JW_Sublink.UUID, _DbModel.UUID);
                                         sublinkDal.ExecuteNonQuery(_DeleteCommand);
                                     }
                                     else
                                     {
-                                        _DbModel.Tag = ETagType.DELETE;
+                                        _DbModel.Tag = ETagType.Delete;
                                         _DbModel.LastUpdateTime = DateTime.Now;
-                                        sublinkDal.SetParameter(_UpdateCommand, JW_Sublink._.UUID, _DbModel.UUID);
-                                        sublinkDal.SetParameter(_UpdateCommand, _DbModel, _UpdateColumns);
-                                        sublinkDal.ExecuteNonQuery(_UpdateCommand);
+                                        UpdateByColumns(_DBHelper.Conn, _DbModel, _UpdateColumns);
                                     }
-                                    {
-                                        sublinkDal.SetParameter(_ParameterInlink1, _InsertRow);
-                                        sublinkDal.ExecuteNonQuery(_InsertCommand);
-                                        // Only the inserted row is added to the grid and marked in
-                                        // the tree. The old row's grid entry is removed only when
-                                        // it was INIT.
-                                        _GridAgent.Add(EDataType.Sublink, _InsertRow.UUID, _InsertRow.ParentUUID);
-                                        _TreeStatus.Add(EDataType.Sublink, _InsertRow.GroupUUID);
-                                    }
+                                    // Only the new row is added to the grid and marked in the
+                                    // tree. The old row's grid entry is removed only when it was new.
+                                    _GridAgent.Add(EDataType.Sublink, _DbModel.GroupUUID, _NewUUID);
+                                    _TreeStatus.Add(EDataType.Sublink, _DbModel.GroupUUID);
                                 }
                             }
                         }
@@ -688,7 +616,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception _E)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetSDK().Print.Error(_E);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                 return false;
             }
             finally

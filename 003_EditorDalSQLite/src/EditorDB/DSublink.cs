@@ -1,5 +1,7 @@
+using System.Data.Common;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
+using Editor.Domain.EditorDB;
 
 namespace Editor.DalSQLite.EditorDB
 {
@@ -8,5 +10,14 @@ namespace Editor.DalSQLite.EditorDB
     /// </summary>
     public class DSublink : DBasic, ISublink
     {
+        private static readonly string[] _BakColumns = { JW_Sublink.DescUrl, JW_Sublink.Desc, JW_Sublink.Position, JW_Sublink.DeviceType, JW_Sublink.Pause, JW_Sublink.Repeat };
+
+        /// <summary>
+        /// 按UUID还原一行子链：标签与各列取其备份；参数 @UUID
+        /// </summary>
+        public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID)
+        {
+            return this.GetRestoreCommand(aConn, aUUID, _BakColumns);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Data.Common;
 using Editor.DalInterface.Basic;
 
 namespace Editor.DalInterface.EditorDB
@@ -7,5 +8,8 @@ namespace Editor.DalInterface.EditorDB
     /// </summary>
     public interface IPhone : IBasic
     {
+        DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
+
+        DbCommand GetRestoreCommand(DbConnection aConn, long aUUID);
     }
 }

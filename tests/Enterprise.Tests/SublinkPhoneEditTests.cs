@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The sublink (PC and mobile) and phone edits of BSublink and BPhone as the editor's screens call them, over an
+    /// account database in a temp folder; each edit is checked with the test's own SQL. Shares the static database paths
+    /// and factory callbacks with EditorDbTests, so it runs in the same collection. Account ids 23001-23099.
+    /// </summary>
+    [Collection("EditorDb")]
+    public class SublinkPhoneEditTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "sublinkedit-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
+        private readonly DbConnection _Conn;
+        private readonly List<long> _GridAdded = new List<long>(), _GridDeleted = new List<long>();
+
+        public SublinkPhoneEditTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            GridIndexFactory.GridAddFun = (aKey, aItem) => { if (aKey == this._Key) lock (this._GridAdded) this._GridAdded.Add(aItem.Index); };
+            GridIndexFactory.GridDeleteFun = (aKey, aItem) => { if (aKey == this._Key) lock (this._GridDeleted) this._GridDeleted.Add(aItem.Index); };
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 23001, Name = "plan" } });
+            BGroup.Insert(this._Conn, new List<MGroup>()
+            {
+                new MGroup() { UUID = 10, ID = 23010, PlanUUID = 1, PlanID = 23001, Name = "g10" },
+                new MGroup() { UUID = 11, ID = 23011, PlanUUID = 1, PlanID = 23001, Name = "g11" },
+            });
+            List<MSublink> _Sublinks = new List<MSublink>()
+            {
+                new MSublink() { UUID = 100, ID = 23003, PlanUUID = 1, PlanID = 23001, GroupUUID = 10, GroupID = 23010, Desc = "pc", DescUrl = "http://a.example.com/1", DeviceType = EDeviceType.PC },
+                new MSublink() { UUID = 101, ID = 23002, PlanUUID = 1, PlanID = 23001, GroupUUID = 10, GroupID = 23010, Desc = "mobile", DescUrl = "http://a.example.com/2", DeviceType = EDeviceType.Mobile },
+                new MSublink() { UUID = 102, PlanUUID = 1, PlanID = 23001, GroupUUID = 10, GroupID = 23010, Desc = "new", DescUrl = "http://a.example.com/3", Tag = ETagType.Add },
+            };
+            _Sublinks.ForEach(BSublink.UpdateBak);
+            BSublink.Insert(this._Conn, _Sublinks);
+        }
+
+        public void Dispose()
+        {
+            GridIndexFactory.GridAddFun = null;
+            GridIndexFactory.GridDeleteFun = null;
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            Directory.Delete(this._Dir, true);
+        }
+
+        private TaskCommand Task()
+        {
+            return new TaskCommand() { Key = this._Key };
+        }
+
+        /// <summary>
+        /// One row's columns by the test's own query (null when the row is gone)
+        /// </summary>
+        private object[] Query(string aTable, long aUUID, params string[] aColumns)
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "SELECT " + string.Join(", ", aColumns.Select(aColumn => "\"" + aColumn + "\"")) + " FROM \"" + aTable + "\" WHERE \"UUID\" = @UUID";
+                DbParameter _Param = _Comm.CreateParameter();
+                _Param.ParameterName = "@UUID";
+                _Param.Value = aUUID;
+                _Comm.Parameters.Add(_Param);
+                using (DbDataReader _Reader = _Comm.ExecuteReader())
+                {
+                    if (!_Reader.Read())
+                    {
+                        return null;
+                    }
+                    object[] _Values = new object[aColumns.Length];
+                    _Reader.GetValues(_Values);
+                    return _Values;
+                }
+            }
+        }
+
+        private long Count(string aTable, string aWhere)
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "SELECT COUNT(*) FROM \"" + aTable + "\" WHERE " + aWhere;
+                return Convert.ToInt64(_Comm.ExecuteScalar());
+            }
+        }
+
+        [Fact]
+        public void SublinkPauseAddDeleteRestore_WriteRowsAndTellTheGrid()
+        {
+            Assert.True(BSublink.EditPause(this.Task(), this._Key, new List<long>() { 100, 101 }, EPause.pause));
+            Assert.Equal(new object[] { (long)EPause.pause, 10L }, this.Query(JW_Sublink.TableName, 100, JW_Sublink.Pause, JW_Sublink.GroupUUID));
+            Assert.Equal((long)EPause.pause, this.Query(JW_Sublink.TableName, 101, JW_Sublink.Pause)[0]);
+            Assert.True(BSublink.EditPause(this.Task(), this._Key, new List<long>() { 101 }, EPause.enable));
+            Assert.Equal((long)EPause.enable, this.Query(JW_Sublink.TableName, 101, JW_Sublink.Pause)[0]);
+
+            // One new sublink per chosen group, tagged new, with the group's plan.
+            Assert.True(BSublink.Add(this.Task(), this._Key, new List<long>() { 10, 11 }, new List<MSublink>() { new MSublink() { Desc = "added", DescUrl = "http://a.example.com/4" } }));
+            Assert.Equal(1, this.Count(JW_Sublink.TableName, "\"Desc\" = 'added' AND \"GroupUUID\" = 11 AND \"PlanID\" = 23001 AND \"Tag\" = " + (int)ETagType.Add));
+            Assert.Equal(2, this._GridAdded.Count);
+
+            // A downloaded sublink is only marked deleted; a new one is removed at once.
+            Assert.True(BSublink.Delete(this.Task(), this._Key, new List<long>() { 100, 102 }));
+            Assert.Equal((long)ETagType.Delete, this.Query(JW_Sublink.TableName, 100, JW_Sublink.Tag)[0]);
+            Assert.Null(this.Query(JW_Sublink.TableName, 102, JW_Sublink.Tag));
+            Assert.Contains(102L, this._GridDeleted);
+
+            // The restore takes tag and columns back from their backups.
+            Assert.True(BSublink.Restore(this.Task(), this._Key, new List<long>() { 100 }));
+            Assert.Equal(new object[] { (long)ETagType.Default, (long)EPause.enable }, this.Query(JW_Sublink.TableName, 100, JW_Sublink.Tag, JW_Sublink.Pause));
+        }
+    }
+}
