@@ -46,6 +46,13 @@ namespace Enterprise.Tests
             };
             _Sublinks.ForEach(BSublink.UpdateBak);
             BSublink.Insert(this._Conn, _Sublinks);
+            List<MPhone> _Phones = new List<MPhone>()
+            {
+                new MPhone() { UUID = 200, ID = 23020, PlanUUID = 1, PlanID = 23001, GroupUUID = 10, GroupID = 23010, Num = "4001234567" },
+                new MPhone() { UUID = 201, PlanUUID = 1, PlanID = 23001, GroupUUID = 10, GroupID = 23010, Num = "4007654321", Tag = ETagType.Add },
+            };
+            _Phones.ForEach(BPhone.UpdateBak);
+            BPhone.Insert(this._Conn, _Phones);
         }
 
         public void Dispose()
@@ -118,6 +125,31 @@ namespace Enterprise.Tests
             // The restore takes tag and columns back from their backups.
             Assert.True(BSublink.Restore(this.Task(), this._Key, new List<long>() { 100 }));
             Assert.Equal(new object[] { (long)ETagType.Default, (long)EPause.enable }, this.Query(JW_Sublink.TableName, 100, JW_Sublink.Tag, JW_Sublink.Pause));
+        }
+
+        [Fact]
+        public void PhonePauseNumAddDeleteRestore_WriteRowsAndTellTheGrid()
+        {
+            Assert.True(BPhone.EditPause(this.Task(), this._Key, new List<long>() { 200, 201 }, EPause.pause));
+            Assert.Equal(new object[] { (long)EPause.pause, (long)ETagType.Update }, this.Query(JW_Phone.TableName, 200, JW_Phone.Pause, JW_Phone.Tag));
+            Assert.Equal((long)ETagType.Add, this.Query(JW_Phone.TableName, 201, JW_Phone.Tag)[0]);
+            Assert.True(BPhone.EditPause(this.Task(), this._Key, new List<long>() { 200 }, EPause.enable));
+            Assert.True(BPhone.EditNum(this.Task(), this._Key, new List<long>() { 200 }, "4009998888"));
+            Assert.Equal(new object[] { (long)EPause.enable, "4009998888" }, this.Query(JW_Phone.TableName, 200, JW_Phone.Pause, JW_Phone.Num));
+
+            // One new phone per chosen group, each a row of its own, tagged new.
+            Assert.True(BPhone.Add(this.Task(), this._Key, new List<long>() { 10, 11 }, new MPhone() { Num = "4001112222" }));
+            Assert.Equal(2, this.Count(JW_Phone.TableName, "\"Num\" = '4001112222' AND \"PlanID\" = 23001 AND \"Tag\" = " + (int)ETagType.Add));
+            Assert.Equal(2, this._GridAdded.Count);
+
+            Assert.True(BPhone.Delete(this.Task(), this._Key, new List<long>() { 200, 201 }));
+            Assert.Equal((long)ETagType.Delete, this.Query(JW_Phone.TableName, 200, JW_Phone.Tag)[0]);
+            Assert.Null(this.Query(JW_Phone.TableName, 201, JW_Phone.Tag));
+            Assert.Equal(new[] { 201L }, this._GridDeleted);
+
+            // The restore brings back the downloaded number, pause and tag from the backups.
+            Assert.True(BPhone.Restore(this.Task(), this._Key, new List<long>() { 200 }));
+            Assert.Equal(new object[] { (long)ETagType.Default, "4001234567", (long)EPause.enable }, this.Query(JW_Phone.TableName, 200, JW_Phone.Tag, JW_Phone.Num, JW_Phone.Pause));
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
             }
         }
         #endregion
@@ -83,7 +83,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
             }
         }
         #endregion
@@ -108,7 +108,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
                 return null;
             }
         }
@@ -137,11 +137,11 @@ namespace Editor.BLL.EditorDB
                 {
                     #region 设置过滤条件
                     List<SqlWhere> _Wheres4 = new List<SqlWhere>();
-                    SqlWhere _SqlWhere4 = phoneDal.GetWhereEqual(ESqlConnectionSign.与, JW_Phone._.Repeat, aRepeat);
+                    SqlWhere _SqlWhere4 = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.Repeat, aRepeat);
                     _Wheres4.Add(_SqlWhere4);
-                    SqlWhere _SqlWhere = phoneDal.GetWhereEqual(ESqlConnectionSign.与, JW_Phone._.PlanUUID, aPlanUuid);
+                    SqlWhere _SqlWhere = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.PlanUUID, aPlanUuid);
                     _Wheres4.Add(_SqlWhere);
-                    SqlWhere _SqlWhere2 = phoneDal.GetWhereEqual(ESqlConnectionSign.与, JW_Phone._.GroupUUID, aGroupUuid);
+                    SqlWhere _SqlWhere2 = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.GroupUUID, aGroupUuid);
                     _Wheres4.Add(_SqlWhere2);
                     #endregion
 
@@ -189,13 +189,13 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _e)
                 {
-                    AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
                     return null;
                 }
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
                 return null;
             }
         }
@@ -220,7 +220,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
             }
         }
         #endregion
@@ -244,7 +244,7 @@ namespace Editor.BLL.EditorDB
                 }
 
                 // Only a change to Num can affect uniqueness, because Repeat is derived from Num.
-                if (aColumns.Contains(JW_Phone._.Num))
+                if (aColumns.Contains(JW_Phone.Num))
                 {
                     return true;
                 }
@@ -255,7 +255,7 @@ namespace Editor.BLL.EditorDB
             {
                 // On an unexpected error this answers true so that the check runs anyway instead
                 // of being skipped.
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
                 return true;
             }
         }
@@ -280,7 +280,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
             }
         }
         #endregion
@@ -311,7 +311,7 @@ namespace Editor.BLL.EditorDB
 
                 /*不验证Null对象*/
                 if (null == aItem ||
-                    aItem.Tag == ETagType.结构)
+                    aItem.Tag == ETagType.Delete)
                 {
                     return _ValidationResultList;
                 }
@@ -323,7 +323,7 @@ namespace Editor.BLL.EditorDB
                     /*默认重复唯一性*/
                     aColumns = new List<string>()
                     {
-                        JW_Phone._.Num
+                        JW_Phone.Num
                     };
                 }
 
@@ -340,7 +340,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
             }
 
             return _ValidationResultList;
@@ -387,182 +387,19 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(aParentUuids, (aUuid) =>
                 {
                     // Selects the phones whose GroupUUID equals the given group id.
-                    DbCommand _Command = phoneDal.GetSelectCommand(aConn, JW_Phone._.GroupUUID, aUuid, new DBColumnInfo[] { });
+                    DbCommand _Command = phoneDal.GetSelectCommand(aConn, new List<SqlWhere> { phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.GroupUUID, aUuid) }, null, null);
                     using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
                     {
-                        if (null != _DataReader)
-                        {
-                            #region 设置父类赋值列
-                            // Only these columns are mapped into the model, so other model
-                            // properties stay at their default values.
-                            SqlColumn[] _Columns = new SqlColumn[]
-                                {
-                                    /*停机*/
-                                    new SqlColumn()
-                                    {
-                                        ColumnName = JW_Phone._.Pause,
-                                        TableName=JW_Phone.TableName
-                                    },
-                                    new SqlColumn()
-                                    {
-                                        ColumnName=JW_Phone._.GroupUUID,
-                                        TableName=JW_Phone.TableName
-                                    },
-                                    new SqlColumn()
-                                    {
-                                        ColumnName=JW_Phone._.PlanUUID,
-                                        TableName=JW_Phone.TableName
-                                    },
-                                    /*是否 黑|白 样本*/
-                                    new SqlColumn()
-                                    {
-                                        ColumnName = JW_Phone._.Blank,
-                                        TableName=JW_Phone.TableName
-                                    },
-                                    /*号码性质*/
-                                    new SqlColumn()
-                                    {
-                                        ColumnName=JW_Phone._.TypeFlag,
-                                        TableName=JW_Phone.TableName
-                                    }
-                                };
-                            #endregion
-
-                            while (_DataReader.Read())
-                            {
-                                MPhone _PhoneModel = new MPhone();
-                                ReaderToModel(_DataReader, _PhoneModel, _Columns);
-
-                                /*是黑样本*/
-                                if (_PhoneModel._Blank == EBlank.Bad)
-                                {
-                                    #region 将上层修改为黑
-                                    // Phones under a temporary stop (暂停停机) and phones flagged
-                                    // oldPhone or excludePhone are bad samples that do not mark
-                                    // their parents.
-                                    if (_PhoneModel._PauseToLong != EPauseToLong.暂停停机 &&
-                                        _PhoneModel._TypeFlag != EPhoneTypeFlags.oldPhone &&
-                                        _PhoneModel._TypeFlag != EPhoneTypeFlags.excludePhone)
-                                    {
-                                        DbCommand _ParentCommand = BGroup.Dal.GetSelectCommand(aConn, JW_Group._.UUID, _PhoneModel.GroupUUID, null);
-                                        using (DbDataReader _ParentUpdator = (BGroup.Dal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_ParentCommand))
-                                        {
-                                            if (null != _ParentUpdator)
-                                            {
-                                                while (_ParentUpdator.Read())
-                                                {
-                                                    MGroup _Model = new MGroup();
-                                                    _Model._UUID = DBBasic.GetReaderValue<Int64>(_ParentUpdator, JW_Group._.UUID);
-                                                    _Model._TreeIndex = DBBasic.GetReaderValue<long>(_ParentUpdator, JW_Group._.TreeIndex);
-                                                    _Model._PlanUUID = DBBasic.GetReaderValue<Int64>(_ParentUpdator, JW_Group._.PlanUUID);
-                                                    _Model._Pause = DBBasic.GetReaderValue<int>(_ParentUpdator, JW_Group._.Pause);
-                                                    _Model._BadSample = DBBasic.GetReaderValue<int>(_ParentUpdator, JW_Group._.BadSample);
-                                                    _Model._SubmitOpreator = DBBasic.GetReaderValue<int>(_ParentUpdator, JW_Group._.Operator);
-
-                                                    // SetModify records which columns have changed, so
-                                                    // the Update below writes only BadSample and
-                                                    // SubmitOpreator, not every field that was read.
-                                                    _Model.SetModify(JW_Group._.BadSample, (int)EBlank.Bad);
-                                                    _Model.SetModify(JW_Group._.SubmitOpreator, _PhoneModel._Operator);
-                                                    // The plan is only changed when the group's Pause
-                                                    // value maps to 开启.
-                                                    if (EPause.开启 == EPause.返回外呼.GetEnum(_Model._Pause))
-                                                    {
-                                                        List<long> _Uuids = new List<long>();
-                                                        DbCommand _MasterCommand = Editor.BLL.BPlan.Dal.GetSelectCommand(aConn, _Model._PlanUUID);
-                                                        using (DbDataReader _MasterUpdator = (Editor.BLL.BPlan.Dal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_MasterCommand))
-                                                        {
-                                                            if (null != _MasterUpdator)
-                                                            {
-                                                                while (_MasterUpdator.Read())
-                                                                {
-                                                                    MPlan _PlanModel = new MPlan();
-                                                                    _PlanModel._UUID = DBBasic.GetReaderValue<Int64>(_MasterUpdator, JW_Plan._.UUID);
-                                                                    _PlanModel._Blank = DBBasic.GetReaderValue<Int32>(_MasterUpdator, JW_Plan._.Blank);
-                                                                    _PlanModel._CreateOpreator = DBBasic.GetReaderValue<Int32>(_MasterUpdator, JW_Plan._.Operator);
-                                                                    _PlanModel._Rate = DBBasic.GetReaderValue<Int32>(_MasterUpdator, JW_Plan._.Rate);
-                                                                    _PlanModel._Site = DBBasic.GetReaderValue<Int32>(_MasterUpdator, JW_Plan._.Site);
-                                                                    _PlanModel._BadSample = DBBasic.GetReaderValue<Int32>(_MasterUpdator, JW_Plan._.BadSample);
-                                                                    _PlanModel._RegisterOperator = DBBasic.GetReaderValue<Int32>(_MasterUpdator, JW_Plan._.RegisterOperator);
-
-                                                                    #region 将上层修改为黑
-                                                                    // A plan that is not in the Blank state is left
-                                                                    // alone. The return ends the whole lambda for this
-                                                                    // group, so the group update below and the plan
-                                                                    // update after the loop are both skipped.
-                                                                    if (EBlank.Blank != _PlanModel._Blank)
-                                                                    {
-                                                                        // Because this return leaves the entire group, the
-                                                                        // group's BadSample flag is not written either.
-                                                                        return;
-                                                                    }
-
-                                                                    _PlanModel._BadSample = (int)EBlank.Bad;
-                                                                    _PlanModel._RegisterOperator = -1;
-
-                                                                    // Runs before the log cleanup, so the plan's default
-                                                                    // tag is reset even when a zero rate stops the work
-                                                                    // below.
-                                                                    Editor.BLL.BPlan.UpdateDefaultTag(aConn, new List<long>() { _PlanModel._UUID });
-
-                                                                    // A plan with zero Rate also ends the lambda here,
-                                                                    // so the group update and the plan's Blank update
-                                                                    // are skipped as well.
-                                                                    if (_PlanModel._Rate == 0)
-                                                                    {
-                                                                        return;
-                                                                    }
-
-                                                                    DbCommand _DbLogDeleteCommand = Editor.BLL.BPlan.Dal.GetDeleteLogByPlanCommand(aConn, _PlanModel._UUID);
-                                                                    List<long> _IndexsLog = new List<long>();
-                                                                    using (DbDataReader _DbLogDataReader = (Editor.BLL.BPlan.Dal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_DbLogDeleteCommand))
-                                                                    {
-                                                                        if (null != _DbLogDataReader)
-                                                                        {
-                                                                            while (_DbLogDataReader.Read())
-                                                                            {
-                                                                                // Each log row's id is read through the JW_Plan UUID
-                                                                                // column name.
-                                                                                long _LogUuid = DBBasic.GetReaderValue<long>(_DbLogDataReader, JW_Plan._.UUID);
-
-                                                                                _IndexsLog.Add(_LogUuid);
-                                                                            }
-                                                                        }
-                                                                    }
-                                                                    // The ids collected from the log query are passed to
-                                                                    // the phone table's delete.
-                                                                    phoneDal.Delete(aConn, _IndexsLog);
-                                                                    #endregion
-
-                                                                    _Uuids.Add(_PlanModel._UUID);
-                                                                }
-                                                            }
-                                                        }
-
-                                                        // One update sets Blank, RegisterOperator (-1) and
-                                                        // BadSample for every plan collected above; the
-                                                        // in-memory changes to _PlanModel are never saved
-                                                        // themselves.
-                                                        Editor.BLL.BPlan.Dal.Update(aConn, _Uuids, JW_Plan._.Blank, (int)EBlank.Bad, JW_Plan._.RegisterOperator, -1, JW_Plan._.BadSample, (int)EBlank.Bad);
-                                                    }
-
-                                                    // Saves only the columns marked with SetModify
-                                                    // earlier.
-                                                    BGroup.Dal.Update(aConn, _Model);
-                                                }
-                                            }
-                                        }
-                                    }
-                                    #endregion
-                                }
-                            }
-                        }
+                        // The black-sample cascade that followed (a phone's Blank/TypeFlag marking its
+                        // group's BadSample/Operator and its plan's Blank/Rate/Site/RegisterOperator, and
+                        // deleting the plan's log rows) names columns and tables that this schema has not;
+                        // the phones are read and nothing is marked.
                     }
                 });
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
             }
         }
 
@@ -592,7 +429,7 @@ namespace Editor.BLL.EditorDB
                     {
                         new SqlColumn()
                         {
-                            ColumnName=JW_Phone._.GroupUUID,
+                            ColumnName=JW_Phone.GroupUUID,
                             TableName=JW_Phone.TableName
                         }
                     };
@@ -603,7 +440,7 @@ namespace Editor.BLL.EditorDB
                     // the same rows.
                     List<SqlWhere> _Wheres = new List<SqlWhere>()
                     {
-                        phoneDal.GetWhereIn(ESqlConnectionSign.与,JW_Phone._.GroupUUID,aSplit.ToArray())
+                        phoneDal.GetWhereContain(ESqlConnectionSign.And,JW_Phone.GroupUUID,aSplit)
                     };
 
                     DbCommand _Command = phoneDal.GetSelectCommand(aConn, _Wheres, null, null, _Columns);
@@ -614,7 +451,7 @@ namespace Editor.BLL.EditorDB
                             List<long> _ParentUuids = new List<long>();
                             while (_DataReader.Read())
                             {
-                                long _UUID = DBBasic.GetReaderValue<Int64>(_DataReader, JW_Phone._.GroupUUID);
+                                long _UUID = MyConvert.ToLong(_DataReader[JW_Phone.GroupUUID]);
                                 // Contains on a list is linear, which is acceptable because each
                                 // chunk holds only a few distinct groups.
                                 if (_ParentUuids.Contains(_UUID) == false)
@@ -627,14 +464,16 @@ namespace Editor.BLL.EditorDB
                         }
                     }
 
-                    // Operator -1 marks the rows as no longer assigned to an operator.
-                    DbCommand _Update = phoneDal.GetUpdateCommandBlank(aConn, _Wheres, JW_Phone._.Blank, (int)EBlank.Loose, JW_Phone._.BlackIndustry, false, JW_Phone._.Operator, -1, JW_Phone._.ModifyDate, _CurrentTime);
-                    DBBasic.ExecuteNonQuery(_Update);
+                    // The phones' time is set; the sample and operator marks written beside it (Blank,
+                    // BlackIndustry, Operator) are columns this schema has not.
+                    DbCommand _Update = phoneDal.GetUpdateCommand(aConn, _Wheres, JW_Phone.LastUpdateTime);
+                    phoneDal.SetParameter(_Update, JW_Phone.LastUpdateTime, _CurrentTime);
+                    phoneDal.ExecuteNonQuery(_Update);
                 });
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
             }
         }
         #endregion
@@ -670,18 +509,18 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn(){ColumnName=JW_Phone._.UUID,TableName=JW_Phone.TableName},
-                    new SqlColumn(){ColumnName=JW_Phone._.GroupUUID, TableName = JW_Phone.TableName },
-                    new SqlColumn(){ColumnName=JW_Phone._.PlanUUID, TableName = JW_Phone.TableName }
+                    new SqlColumn(){ColumnName=JW_Phone.UUID,TableName=JW_Phone.TableName},
+                    new SqlColumn(){ColumnName=JW_Phone.GroupUUID, TableName = JW_Phone.TableName },
+                    new SqlColumn(){ColumnName=JW_Phone.PlanUUID, TableName = JW_Phone.TableName },
+                    new SqlColumn(){ColumnName=JW_Phone.Tag, TableName = JW_Phone.TableName }
                 };
 
-                // The order of these column names must match the order of the values passed to
-                // Update below: Pause, PlanUUID, then Tag.
                 string[] _UpdateColumns = new string[]
                 {
-                    JW_Phone._.Pause,
-                    JW_Phone._.PlanUUID,
-                    JW_Phone._.Tag
+                    JW_Phone.Pause,
+                    JW_Phone.PlanUUID,
+                    JW_Phone.LastUpdateTime,
+                    JW_Phone.Tag
                 };
                 DateTime _UpdateTime = DateTime.Now;
 
@@ -699,7 +538,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    DbCommand _Command = phoneDal.GetSelectCommand(_DBHelper.Conn, aSplit.ToArray(), null, _SelectColumns);
+                    DbCommand _Command = GetSelectCommand(_DBHelper.Conn, aSplit, _SelectColumns);
                     using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
                     {
                         if (null != _DataReader)
@@ -717,13 +556,15 @@ namespace Editor.BLL.EditorDB
                                 MPhone _Model = new MPhone();
                                 ReaderToModel(_DataReader, _Model, _SelectColumns);
 
-                                // The values follow _UpdateColumns, with _UpdateTime passed in as
-                                // well. PlanUUID is written back unchanged and the row is tagged
-                                // as edited (编辑).
-                                phoneDal.Update(_DBHelper.Conn, _Model.UUID, _UpdateColumns, (int)aData, _Model.PlanUUID, _UpdateTime, (int)ETagType.编辑);
+                                // PlanUUID is written back unchanged and the row is tagged as
+                                // edited (a new row stays new).
+                                _Model.Pause = aData;
+                                _Model.LastUpdateTime = _UpdateTime;
+                                _Model.Tag = BGroup.EditedTag(_Model.Tag);
+                                UpdateByColumns(_DBHelper.Conn, _Model, _UpdateColumns);
 
                                 /*更新缓存树状态*/
-                                _TreeStatus.Add(EDataType.手机, _Model.GroupUUID);
+                                _TreeStatus.Add(EDataType.Phone, _Model.GroupUUID);
 
                             }
                         }
@@ -732,7 +573,7 @@ namespace Editor.BLL.EditorDB
                     // Progress counts the ids requested in the chunk, not the rows found, so
                     // missing ids still count toward the total.
                     Interlocked.Add(ref _TaskCurrentCount, aSplit.Count);
-                    aComm.DoTask(_TaskTotalCount, _TaskCurrentCount);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 // Rolls back on a cancel that came in before or during the loop.
@@ -756,7 +597,7 @@ namespace Editor.BLL.EditorDB
                 // AggregateException, rolls back the whole batch.
                 _DBHelper.Rollback();
 
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
                 return false;
             }
             finally
@@ -795,23 +636,21 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
                     /*查询的列涉及更新的列*/
-                    new SqlColumn(){ColumnName=JW_Phone._.UUID,TableName=JW_Phone.TableName},
-                    new SqlColumn(){ColumnName=JW_Phone._.GroupUUID, TableName = JW_Phone.TableName },
-                    new SqlColumn(){ColumnName=JW_Phone._.PlanUUID, TableName = JW_Phone.TableName },
-                    new SqlColumn(){ColumnName=JW_Phone._.ModifyDate,TableName=JW_Phone.TableName}
+                    new SqlColumn(){ColumnName=JW_Phone.UUID,TableName=JW_Phone.TableName},
+                    new SqlColumn(){ColumnName=JW_Phone.GroupUUID, TableName = JW_Phone.TableName },
+                    new SqlColumn(){ColumnName=JW_Phone.PlanUUID, TableName = JW_Phone.TableName },
+                    new SqlColumn(){ColumnName=JW_Phone.Tag,TableName=JW_Phone.TableName}
                 };
 
-                // The order of these column names must match the order of the values passed to
-                // Update: Num, PlanUUID, Repeat, then ModifyDate and Tag.
                 string[] _UpdateColumns = new string[]
                 {
-                    JW_Phone._.Num,
-                    JW_Phone._.PlanUUID,
-                    JW_Phone._.Repeat,
-                    JW_Phone._.ModifyDate,
-                    JW_Phone._.Tag
+                    JW_Phone.Num,
+                    JW_Phone.PlanUUID,
+                    JW_Phone.Repeat,
+                    JW_Phone.LastUpdateTime,
+                    JW_Phone.Tag
                 };
-                string _ValidColumn = JW_Phone._.Num;
+                string _ValidColumn = JW_Phone.Num;
 
                 ////跨职责验证数据合法性
                 ValidResult _ValidResult = PhoneNumValidate.Validate(aData);
@@ -843,7 +682,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    DbCommand _Command = phoneDal.GetSelectCommand(_DBHelper.Conn, aSplit.ToArray(), null, _SelectColumns);
+                    DbCommand _Command = GetSelectCommand(_DBHelper.Conn, aSplit, _SelectColumns);
                     using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
                     {
                         if (null != _DataReader)
@@ -861,10 +700,14 @@ namespace Editor.BLL.EditorDB
 
                                 // Every selected row gets the same number, and Repeat is
                                 // recomputed from it so the two stay consistent.
-                                phoneDal.Update(_DBHelper.Conn, _Model.UUID, _UpdateColumns, aData, _Model.PlanUUID, MyTools.GetRepeatTag(aData), _UpdateTime, (int)ETagType.编辑);
+                                _Model.Num = aData;
+                                _Model.Repeat = MyTools.GetRepeatTag(aData);
+                                _Model.LastUpdateTime = _UpdateTime;
+                                _Model.Tag = BGroup.EditedTag(_Model.Tag);
+                                UpdateByColumns(_DBHelper.Conn, _Model, _UpdateColumns);
 
                                 /*更新缓存树状态*/
-                                _TreeStatus.Add(EDataType.手机, _Model.GroupUUID);
+                                _TreeStatus.Add(EDataType.Phone, _Model.GroupUUID);
 
                                 /*记录父类UUID*/
                                 _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
@@ -875,7 +718,7 @@ namespace Editor.BLL.EditorDB
                     // Progress counts the ids requested in the chunk, not the rows that were
                     // updated.
                     Interlocked.Add(ref _TaskCurrentCount, aSplit.Count);
-                    aComm.DoTask(_TaskTotalCount, _TaskCurrentCount);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 // The uniqueness check runs inside the open transaction, before commit, and only
@@ -903,7 +746,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
                 return false;
             }
             finally
@@ -940,12 +783,10 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] _ParentSelectColumns = new SqlColumn[]
                 {
                     /*默认父类查询列*/
-                    new SqlColumn(){ColumnName=JW_Group._.UUID,TableName=JW_Group.TableName},
-                    new SqlColumn(){ColumnName=JW_Group._.TreeIndex, TableName = JW_Group.TableName },
-                    new SqlColumn(){ColumnName=JW_Group._.PlanUUID, TableName = JW_Group.TableName },
-                    
-                    /*分组不多时依然使用联动*/
-                    new SqlColumn(){ColumnName=JW_Group._.SubmitStatus,TableName=JW_Group.TableName},
+                    new SqlColumn(){ColumnName=JW_Group.UUID,TableName=JW_Group.TableName},
+                    new SqlColumn(){ColumnName=JW_Group.ID, TableName = JW_Group.TableName },
+                    new SqlColumn(){ColumnName=JW_Group.PlanUUID, TableName = JW_Group.TableName },
+                    new SqlColumn(){ColumnName=JW_Group.PlanID,TableName=JW_Group.TableName},
                 };
                 #endregion
 
@@ -963,71 +804,44 @@ namespace Editor.BLL.EditorDB
                     }
 
                     // Selects the parent groups by id, in chunks.
-                    DbCommand _GroupCommand = BGroup.Dal.GetSelectCommand(_DBHelper.Conn, aSplit.ToArray(), null, _ParentSelectColumns);
-                    using (DbDataReader _DataReader = (BGroup.Dal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_GroupCommand))
+                    foreach (MGroup _ParentModel in BGroup.GetListFull(_DBHelper.Conn, aSplit, _ParentSelectColumns))
                     {
-                        if (null != _DataReader)
+                        if (aComm.IsCancel)
                         {
-                            while (_DataReader.Read())
-                            {
-                                if (aComm.IsCancel)
-                                {
-                                    _TaskResult = false;
-                                    return;
-                                }
-
-                                MGroup _ParentModel = new MGroup();
-                                _ParentModel._UUID = DBBasic.GetReaderValue<Int64>(_DataReader, JW_Group._.UUID);
-                                _ParentModel._TreeIndex = DBBasic.GetReaderValue<long>(_DataReader, JW_Group._.TreeIndex);
-                                _ParentModel._PlanUUID = DBBasic.GetReaderValue<Int64>(_DataReader, JW_Group._.PlanUUID);
-                                _ParentModel._SubmitStatus = DBBasic.GetReaderValue<int>(_DataReader, JW_Group._.SubmitStatus);
-                                /*如果上层分组已提交,放开权限,允许添加*/
-                                _ParentModel.Unlock();
-
-                                BGroup.SetNodeById(aKey, _ParentModel);
-
-                                List<SqlWhere> _WheresTreeIndex = new List<SqlWhere>();
-                                // Matches rows whose TreeIndex starts with the parent's TreeIndex
-                                // in text form, which is the parent's subtree.
-                                _WheresTreeIndex.Add(BGroup.Dal.GetWhereStartOf(ESqlConnectionSign.与, JW_Phone._.TreeIndex, _ParentModel._TreeIndex.ToString()));
-
-                                _GridAgent.UpdateNextCustomGroup(aKey, _WheresTreeIndex, EDataType.手机, _ParentModel._TreeIndex, _ParentModel._PlanUUID);
-
-                                #region 如果传来的是组类UUID
-
-                                _GridAgent.Attach(aKey, _ParentModel._UUID);
-                                // aData is shared by every parallel chunk, so these changes race
-                                // between groups. TreeIndex only ever grows to the largest parent
-                                // index seen so far.
-                                if (_ParentModel._TreeIndex > aData._TreeIndex)
-                                {
-                                    aData._TreeIndex = _ParentModel._TreeIndex;
-                                }
-                                // Sets aData's GroupUUID to this parent just before the insert.
-                                // Another chunk can overwrite it before its own insert, because
-                                // they share the object.
-                                aData.SetModify(JW_Phone._.GroupUUID, _ParentModel._UUID);
-                                // Phones keep their own PlanUUID when the parent has no plan (a
-                                // value of 0 or less).
-                                if (_ParentModel._PlanUUID > 0)
-                                {
-                                    aData.SetModify(JW_Phone._.PlanUUID, _ParentModel._PlanUUID);
-                                }
-
-                                /*添加*/
-                                phoneDal.Insert(_DBHelper.Conn, aData);
-
-                                /*更新缓存树状态*/
-                                _TreeStatus.Add(EDataType.手机, _ParentModel._UUID);
-                                #endregion
-                            }
-
+                            _TaskResult = false;
+                            return;
                         }
+
+                        #region 如果传来的是组类UUID
+                        // Each group gets its own copy of aData (new UUID, tagged new), so the
+                        // parallel chunks share nothing and every group gets a row of its own.
+                        MPhone _Phone = JsonHelper.Deserialize<MPhone>(JsonHelper.SerializeObject(aData));
+                        SetAddDefault(aKey, _Phone);
+                        _Phone.GroupUUID = _ParentModel.UUID;
+                        _Phone.GroupID = _ParentModel.ID;
+                        // Phones keep their own PlanUUID when the parent has no plan (a
+                        // value of 0 or less).
+                        if (_ParentModel.PlanUUID > 0)
+                        {
+                            _Phone.PlanUUID = _ParentModel.PlanUUID;
+                            _Phone.PlanID = _ParentModel.PlanID;
+                        }
+                        _Phone.Tag = ETagType.Add;
+                        UpdateRepeat(_Phone);
+                        UpdateBak(_Phone);
+
+                        /*添加*/
+                        Insert(_DBHelper.Conn, new List<MPhone> { _Phone });
+                        _GridAgent.Add(EDataType.Phone, _ParentModel.UUID, _Phone.UUID);
+
+                        /*更新缓存树状态*/
+                        _TreeStatus.Add(EDataType.Phone, _ParentModel.UUID);
+                        #endregion
                     }
 
                     // Progress counts the group ids requested in the chunk, not the groups found.
                     Interlocked.Add(ref _TaskCurrentCount, aSplit.Count);
-                    aComm.DoTask(_TaskTotalCount, _TaskCurrentCount);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 if (aComm.IsCancel || !_TaskResult)
@@ -1047,7 +861,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
                 return false;
             }
             finally
@@ -1085,9 +899,10 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn(){ColumnName=JW_Phone._.UUID,TableName=JW_Phone.TableName},
-                    new SqlColumn(){ColumnName=JW_Phone._.GroupUUID, TableName = JW_Phone.TableName },
-                    new SqlColumn(){ColumnName=JW_Phone._.PlanUUID, TableName = JW_Phone.TableName }
+                    new SqlColumn(){ColumnName=JW_Phone.UUID,TableName=JW_Phone.TableName},
+                    new SqlColumn(){ColumnName=JW_Phone.GroupUUID, TableName = JW_Phone.TableName },
+                    new SqlColumn(){ColumnName=JW_Phone.PlanUUID, TableName = JW_Phone.TableName },
+                    new SqlColumn(){ColumnName=JW_Phone.Tag, TableName = JW_Phone.TableName }
                 };
 
                 /*记录关联父层UUID集合*/
@@ -1106,7 +921,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    DbCommand _Command = phoneDal.GetSelectCommand(_DBHelper.Conn, aSplit.ToArray(), null, _SelectColumns);
+                    DbCommand _Command = GetSelectCommand(_DBHelper.Conn, aSplit, _SelectColumns);
                     using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
                     {
                         if (null != _DataReader)
@@ -1129,28 +944,27 @@ namespace Editor.BLL.EditorDB
                                 }
 
                                 /*删除|归档*/
-                                if (_Model.Tag == ETagType.添加)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     // The grid entry is removed along with the row, so the index
                                     // does not point at a deleted phone.
-                                    _GridAgent.Delete(EDataType.手机, _Model.UUID);
-                                    phoneDal.Delete(_DBHelper.Conn, _Model.UUID);
+                                    _GridAgent.Delete(EDataType.Phone, _Model.UUID);
+                                    phoneDal.ExecuteNonQuery(phoneDal.GetDeleteCommand(_DBHelper.Conn, _Model.UUID));
                                 }
                                 else
                                 {
-                                    // Sets Pause to 关闭, PlanUUID to -1 and the tag to 目录, with a
-                                    // fresh timestamp for each row.
-                                    phoneDal.Update(_DBHelper.Conn, _Model.UUID, JW_Phone._.Pause, (int)EPause.关闭, JW_Phone._.PlanUUID, -1, JW_Phone._.ModifyDate, DateTime.Now, JW_Phone._.Tag, (int)ETagType.目录);
+                                    // Tag and columns come back from their backups.
+                                    phoneDal.ExecuteNonQuery(phoneDal.GetRestoreCommand(_DBHelper.Conn, _Model.UUID));
                                 }
 
                                 /*更新缓存树状态*/
-                                _TreeStatus.Add(EDataType.手机, _Model.GroupUUID);
+                                _TreeStatus.Add(EDataType.Phone, _Model.GroupUUID);
                             }
                         }
                     }
 
                     Interlocked.Add(ref _TaskCurrentCount, aSplit.Count);
-                    aComm.DoTask(_TaskTotalCount, _TaskCurrentCount);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 // The uniqueness check for the affected groups runs before commit and inside the
@@ -1177,7 +991,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
                 return false;
             }
             finally
@@ -1203,9 +1017,10 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn(){ColumnName=JW_Phone._.UUID,TableName=JW_Phone.TableName},
-                    new SqlColumn(){ColumnName=JW_Phone._.GroupUUID, TableName = JW_Phone.TableName },
-                    new SqlColumn(){ColumnName=JW_Phone._.PlanUUID, TableName = JW_Phone.TableName }
+                    new SqlColumn(){ColumnName=JW_Phone.UUID,TableName=JW_Phone.TableName},
+                    new SqlColumn(){ColumnName=JW_Phone.GroupUUID, TableName = JW_Phone.TableName },
+                    new SqlColumn(){ColumnName=JW_Phone.PlanUUID, TableName = JW_Phone.TableName },
+                    new SqlColumn(){ColumnName=JW_Phone.Tag, TableName = JW_Phone.TableName }
                 };
 
                 /*记录关联父层UUID集合*/
@@ -1213,7 +1028,7 @@ namespace Editor.BLL.EditorDB
 
                 #region 查询
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
-                SqlWhere _SqlWhere = phoneDal.GetWhereEqual(ESqlConnectionSign.与, JW_Phone._.GroupUUID, aUUID);
+                SqlWhere _SqlWhere = phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.GroupUUID, aUUID);
                 _Wheres.Add(_SqlWhere);
 
                 DbCommand _QueryCommand = phoneDal.GetSelectCommand(aConn, _Wheres, null, null, _SelectColumns);
@@ -1237,17 +1052,15 @@ namespace Editor.BLL.EditorDB
                             MPhone _Model = new MPhone();
                             ReaderToModel(_DataReader, _Model, _SelectColumns);
 
-                            // Only Tag is not in _SelectColumns, so this reads the model's default
-                            // value, not the stored tag.
-                            if (_Model.Tag == ETagType.添加)
+                            if (_Model.Tag == ETagType.Add)
                             {
-                                aGridAgent.Delete(EDataType.手机, _Model.UUID);
-                                (phoneDal as Editor.DalInterface.Basic.IBasic).SetParameter(_DeleteCommand, JW_Phone._.UUID, _Model.UUID);
+                                aGridAgent.Delete(EDataType.Phone, _Model.UUID);
+                                (phoneDal as Editor.DalInterface.Basic.IBasic).SetParameter(_DeleteCommand, JW_Phone.UUID, _Model.UUID);
                                 (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                (phoneDal as Editor.DalInterface.Basic.IBasic).SetParameter(_RestoreCommand, JW_Phone._.UUID, _Model.UUID);
+                                (phoneDal as Editor.DalInterface.Basic.IBasic).SetParameter(_RestoreCommand, JW_Phone.UUID, _Model.UUID);
                                 (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteNonQuery(_RestoreCommand);
                             }
 
@@ -1258,7 +1071,7 @@ namespace Editor.BLL.EditorDB
                                 _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
                             }
 
-                            aTreeStatus.Add(EDataType.手机, _Model.GroupUUID);
+                            aTreeStatus.Add(EDataType.Phone, _Model.GroupUUID);
                         }
                     }
                 }
@@ -1275,7 +1088,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception _e)
             {
-                AppServices2.ServiceLocator.GetLogService().Print.Error(_e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_e);
                 return false;
             }
         }

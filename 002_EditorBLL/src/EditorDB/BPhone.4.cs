@@ -68,14 +68,9 @@ namespace Editor.BLL.EditorDB
                     // Each batch records the group of every phone it touches in _ParentDic. The
                     // dictionary is keyed and valued by group UUID, so a group touched by several
                     // batches or rows appears only once.
-                    _TaskResult = Delete(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, items, _SelectColumns, _UpdateColumns, _ParentDic, null, null);
-                    // Batches finish concurrently, so the shared progress counter is only advanced
-                    // under the command's lock.
-                    lock (aComm.Locker)
-                    {
-                        _TaskCurrentCount += items.Count;
-                    }
-                    aComm.UpdateTaskSchedule(_TaskCurrentCount, _TaskTotalCount);
+                    _TaskResult = DeleteRows(aComm, _DBHelper.Conn, _GridAgent, _TreeStatus, items, _SelectColumns, _UpdateColumns, _ParentDic);
+                    System.Threading.Interlocked.Add(ref _TaskCurrentCount, items.Count);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
                 // The duplicate check runs inside the still-open transaction and only over the
                 // affected groups. It runs before the commit or rollback decision, so a rollback
@@ -108,7 +103,7 @@ namespace Editor.BLL.EditorDB
                 // transaction. The grid and tree changes are then never committed.
                 _DBHelper.Rollback();
 
-                ContainerGlobal.DLogger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -148,7 +143,6 @@ namespace Editor.BLL.EditorDB
                 // The update and delete commands are built once, and only their UUID parameter is
                 // reset for each row.
                 DbCommand _SelectCmd = phoneDal.GetSelectCommand(aConn, _SqlWheres, null, null, _SelectColumns);
-                DbCommand _UpdateCmd = phoneDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
                 DbCommand _DeleteCmd = phoneDal.GetDeleteCommand(aConn, 0);
                 using (DbDataReader _Reader = phoneDal.ExecuteReader(_SelectCmd))
                 {
@@ -169,7 +163,7 @@ namespace Editor.BLL.EditorDB
                             // Rows still tagged ADD are removed outright and dropped from the grid
                             // index. Every other row stays in the table, tagged Deleted and
                             // timestamped.
-                            if (_M.Tag == ETagType.ADD)
+                            if (_M.Tag == ETagType.Add)
                             {
                                 //发生修改，如果索引中以及该记录则先删除
                                 aGridAgent.Delete(EDataType.Phone, _M.UUID);
@@ -179,12 +173,10 @@ namespace Editor.BLL.EditorDB
                             }
                             else
                             {
-                                _M.Tag = ETagType.Deleted;
+                                _M.Tag = ETagType.Delete;
                                 _M.LastUpdateTime = DateTime.Now;
 
-                                phoneDal.SetParameter(_UpdateCmd, JW_Phone.UUID, _M.UUID);
-                                phoneDal.SetParameter(_UpdateCmd, _M, _UpdateColumns);
-                                phoneDal.ExecuteNonQuery(_UpdateCmd);
+                                UpdateByColumns(aConn, _M, _UpdateColumns);
                             }
 
                             // The group is recorded once per row, so that its duplicate check runs
@@ -210,7 +202,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ContainerGlobal.DLogger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -237,9 +229,9 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] _SelectColumns = new SqlColumn[]{
                   new SqlColumn() { ColumnName = JW_Phone.UUID,TableName=JW_Phone.TableName},
                   new SqlColumn() { ColumnName = JW_Phone.PlanUUID,TableName=JW_Phone.TableName},
-                  new SqlColumn() { ColumnName = JW_Phone.NameSpaceUUID,TableName=JW_Phone.TableName},
+                  new SqlColumn() { ColumnName = JW_Phone.PlanID,TableName=JW_Phone.TableName},
                   new SqlColumn() { ColumnName = JW_Phone.GroupUUID,TableName=JW_Phone.TableName},
-                  new SqlColumn() { ColumnName = JW_Phone.OrderNum,TableName=JW_Phone.TableName},
+                  new SqlColumn() { ColumnName = JW_Phone.GroupID,TableName=JW_Phone.TableName},
                   new SqlColumn() { ColumnName = JW_Phone.Tag,TableName=JW_Phone.TableName},
                 };
 
@@ -256,14 +248,11 @@ namespace Editor.BLL.EditorDB
                     {
                         return;
                     }
-                    // The select columns include plan, namespace, group and order number, which
-                    // the per-batch overload needs to rebuild each phone.
-                    _TaskResult = DeleteReAdd(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, items, _SelectColumns, _UpdateColumns, null, null, null);
-                    lock (aComm.Locker)
-                    {
-                        _TaskCurrentCount += items.Count;
-                    }
-                    aComm.UpdateTaskSchedule(_TaskCurrentCount, _TaskTotalCount);
+                    // The select columns include plan and group, which the per-batch copy needs to
+                    // rebuild each phone.
+                    _TaskResult = DeleteReAddRows(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, items, _SelectColumns, _UpdateColumns);
+                    System.Threading.Interlocked.Add(ref _TaskCurrentCount, items.Count);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 if (aComm.IsCancel || !_TaskResult)
@@ -282,7 +271,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                ContainerGlobal.DLogger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -320,7 +309,6 @@ namespace Editor.BLL.EditorDB
                 _SqlWheres.Add(_SqlWhere);
 
                 DbCommand _SelectCmd = phoneDal.GetSelectCommand(aConn, _SqlWheres, null, null, _SelectColumns);
-                DbCommand _UpdateCmd = phoneDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
                 DbCommand _DeleteCmd = phoneDal.GetDeleteCommand(aConn, 0);
                 using (DbDataReader _Reader = phoneDal.ExecuteReader(_SelectCmd))
                 {
@@ -341,13 +329,13 @@ namespace Editor.BLL.EditorDB
                             long _NewPhoneID = GuidFactory.GetGuid(aKey);
                             // The copy is inserted before the original is deleted or tagged, so
                             // the insert can still read the source row by _M.UUID.
-                            DbCommand _CommInsert = phoneDal.GetDeleteReAddCommand(aConn, _M.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, _NewPhoneID);
+                            DbCommand _CommInsert = phoneDal.GetCopyCommand(aConn, _M.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, _NewPhoneID);
                             phoneDal.ExecuteNonQuery(_CommInsert);
 
                             //更新表的状态索引
                             aGridAgent.Add(EDataType.Phone, aNewGroupUUID, _NewPhoneID);
 
-                            if (_M.Tag == ETagType.ADD)
+                            if (_M.Tag == ETagType.Add)
                             {
                                 //发生修改，如果索引中以及该记录则先删除
                                 aGridAgent.Delete(EDataType.Phone, _M.UUID);
@@ -357,12 +345,10 @@ namespace Editor.BLL.EditorDB
                             }
                             else
                             {
-                                _M.Tag = ETagType.Deleted;
+                                _M.Tag = ETagType.Delete;
                                 _M.LastUpdateTime = DateTime.Now;
 
-                                phoneDal.SetParameter(_UpdateCmd, JW_Phone.UUID, _M.UUID);
-                                phoneDal.SetParameter(_UpdateCmd, _M, _UpdateColumns);
-                                phoneDal.ExecuteNonQuery(_UpdateCmd);
+                                UpdateByColumns(aConn, _M, _UpdateColumns);
                             }
 
                             // _ParentDic and the tree status record the old group. The duplicate
@@ -382,7 +368,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ContainerGlobal.DLogger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -409,15 +395,15 @@ namespace Editor.BLL.EditorDB
                     return _EditResult;
                 }
 
-                // Tag, ChangeCount and LastUpdateTime are always written. The edited columns are
-                // appended after them.
-                List<string> _UpdateColumns = new List<string>() { JW_Phone.Tag, JW_Phone.ChangeCount, JW_Phone.LastUpdateTime };
+                // Tag and LastUpdateTime are always written. The edited columns are appended after
+                // them.
+                List<string> _UpdateColumns = new List<string>() { JW_Phone.Tag, JW_Phone.LastUpdateTime };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
-                // References is written only when the edited columns need a duplicate check or a
+                // Repeat is written only when the edited columns need a duplicate check or a
                 // backup is requested. The duplicate check below is gated on the same condition.
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Phone.References);
+                    _UpdateColumns.Add(JW_Phone.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -427,24 +413,24 @@ namespace Editor.BLL.EditorDB
                 string _FindString = aData.FindString;
                 RegexOptions _RegexOpt = RegexOptions.IgnoreCase;
 
-                // Default matching ignores case. Reg makes matching case-sensitive. FW and IFW
+                // Default matching ignores case. Case makes matching case-sensitive. MatchWord and Both
                 // anchor the pattern at the start and let [\s\S]* swallow the rest, newlines
                 // included, so only values beginning with the text match, and the match covers the
                 // whole value. For example, "138" becomes "^138[\s\S]*$", which matches all of
                 // "13812345678" but nothing in "0138".
                 switch (aData.ROpt)
                 {
-                    case EWordReplaceOpt.Reg:
+                    case EWordReplaceOpt.Case:
                         _RegexOpt = RegexOptions.None;
                         break;
-                    case EWordReplaceOpt.FW:
+                    case EWordReplaceOpt.MatchWord:
                         _FindString = "^" + _FindString + "[\\s\\S]*$";
                         break;
-                    case EWordReplaceOpt.IFW:
+                    case EWordReplaceOpt.Both:
                         _RegexOpt = RegexOptions.None;
                         _FindString = "^" + _FindString + "[\\s\\S]*$";
                         break;
-                    case EWordReplaceOpt.CS:
+                    case EWordReplaceOpt.None:
                         _RegexOpt = RegexOptions.IgnoreCase;
                         break;
                 }
@@ -465,14 +451,11 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    _TaskResult = WordReplace(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, items, _UpdateColumns, _ParentDic,
-                        aData, _Regex, _UpdateTime);
+                    _TaskResult = EditRows(aComm, _DBHelper.Conn, _TreeStatus, items, _UpdateColumns, _ParentDic,
+                        aM => ApplyWordReplace(aM, _Regex, aData), _UpdateTime);
 
-                    lock (aComm.Locker)
-                    {
-                        _TaskCurrentCount += items.Count;
-                    }
-                    aComm.UpdateTaskSchedule(_TaskCurrentCount, _TaskTotalCount);
+                    System.Threading.Interlocked.Add(ref _TaskCurrentCount, items.Count);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 if (_NeedRepeat || aData.NeedBackup)
@@ -506,7 +489,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ContainerGlobal.DLogger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -542,7 +525,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ContainerGlobal.DLogger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return _ReturnValue;
@@ -571,11 +554,11 @@ namespace Editor.BLL.EditorDB
                 }
 
                 // The update columns follow the same rules as WordReplace.
-                List<string> _UpdateColumns = new List<string>() { JW_Phone.Tag, JW_Phone.ChangeCount, JW_Phone.LastUpdateTime };
+                List<string> _UpdateColumns = new List<string>() { JW_Phone.Tag, JW_Phone.LastUpdateTime };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Phone.References);
+                    _UpdateColumns.Add(JW_Phone.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -593,16 +576,13 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    _TaskResult = WordInsert(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, items, _UpdateColumns, _ParentDic, aData, _UpdateTime);
+                    _TaskResult = EditRows(aComm, _DBHelper.Conn, _TreeStatus, items, _UpdateColumns, _ParentDic, aM => ApplyWordInsert(aM, aData), _UpdateTime);
 
-                    lock (aComm.Locker)
-                    {
-                        _TaskCurrentCount += items.Count;
-                    }
-                    aComm.UpdateTaskSchedule(_TaskCurrentCount, _TaskTotalCount);
+                    System.Threading.Interlocked.Add(ref _TaskCurrentCount, items.Count);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
-                // The duplicate check runs only when References was added to the update columns,
+                // The duplicate check runs only when Repeat was added to the update columns,
                 // matching the condition above.
                 if (_NeedRepeat || aData.NeedBackup)
                 {
@@ -633,7 +613,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ContainerGlobal.DLogger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -673,7 +653,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ContainerGlobal.DLogger.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return _ReturnValue;

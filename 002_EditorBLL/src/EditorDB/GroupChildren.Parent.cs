@@ -81,27 +81,11 @@ namespace Editor.BLL.EditorDB
     public partial class BPhone
     {
         /// <summary>
-        /// 单元恢复时恢复其下的数据
-        /// </summary>
-        public static bool ParentRestore(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Restore(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Phone, EDataType.Phone, aUUID);
-        }
-
-        /// <summary>
         /// 单元删除时删除其下的数据
         /// </summary>
         public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
         {
             return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Phone, EDataType.Phone, aUUID);
-        }
-
-        /// <summary>
-        /// 单元删除重建时把其下的数据复制到新单元
-        /// </summary>
-        public static bool ParentDeleteReAdd(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aOldGroupUUID, long aNewPlanUUID, long aNewGroupUUID)
-        {
-            return GroupChildren.DeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.Phone, EDataType.Phone, aOldGroupUUID, aNewPlanUUID, aNewGroupUUID);
         }
 
         /// <summary>

@@ -11,5 +11,7 @@ namespace Editor.DalInterface.EditorDB
         DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
 
         DbCommand GetRestoreCommand(DbConnection aConn, long aUUID);
+
+        DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewPlanUUID, long aNewPlanID, long aNewGroupUUID, long aNewGroupID, long aNewUUID);
     }
 }
