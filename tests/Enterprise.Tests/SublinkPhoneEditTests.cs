@@ -128,6 +128,29 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void SublinkEditTextUrlAndPaste_WriteValuesAndCopyOrMoveRows()
+        {
+            // Text and URL of the PC and the mobile sublink; a downloaded row is marked modified.
+            Assert.True(BSublink.EditDesc(this.Task(), this._Key, new List<long>() { 100, 101 }, "text"));
+            Assert.Equal((long)ETagType.Update, this.Query(JW_Sublink.TableName, 100, JW_Sublink.Tag)[0]);
+            Assert.True(BSublink.EditDescUrl(this.Task(), this._Key, new List<long>() { 100, 101 }, "http://b.example.com/x"));
+            Assert.Equal(new object[] { "text", "http://b.example.com/x", (long)ETagType.Update }, this.Query(JW_Sublink.TableName, 100, JW_Sublink.Desc, JW_Sublink.DescUrl, JW_Sublink.Tag));
+            Assert.Equal(new object[] { "text", "http://b.example.com/x" }, this.Query(JW_Sublink.TableName, 101, JW_Sublink.Desc, JW_Sublink.DescUrl));
+
+            // Copy: a new row in group 11 with the source's values; the source stays.
+            Assert.True(BSublink.Paste(this.Task(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 101 }, EditType = CopyCutPasteType.Copy }));
+            Assert.Equal(1, this.Count(JW_Sublink.TableName, "\"GroupUUID\" = 11 AND \"GroupID\" = 23011 AND \"DeviceType\" = " + (int)EDeviceType.Mobile + " AND \"Tag\" = " + (int)ETagType.Add));
+            Assert.Equal((long)10, this.Query(JW_Sublink.TableName, 101, JW_Sublink.GroupUUID)[0]);
+
+            // Cut: the copy goes to group 11, a downloaded source is marked deleted, a new one removed.
+            Assert.True(BSublink.Paste(this.Task(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 100, 102 }, EditType = CopyCutPasteType.Cut }));
+            Assert.Equal((long)ETagType.Delete, this.Query(JW_Sublink.TableName, 100, JW_Sublink.Tag)[0]);
+            Assert.Null(this.Query(JW_Sublink.TableName, 102, JW_Sublink.Tag));
+            Assert.Equal(3, this.Count(JW_Sublink.TableName, "\"GroupUUID\" = 11"));
+            Assert.Contains(102L, this._GridDeleted);
+        }
+
+        [Fact]
         public void PhonePauseNumAddDeleteRestore_WriteRowsAndTellTheGrid()
         {
             Assert.True(BPhone.EditPause(this.Task(), this._Key, new List<long>() { 200, 201 }, EPause.pause));

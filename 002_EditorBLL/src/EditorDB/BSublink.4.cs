@@ -673,7 +673,7 @@ namespace Editor.BLL.EditorDB
                         },
                         new SqlColumn
                         {
-                            ColumnName=JW_Sublink.GroupUUID,
+                            ColumnName=JW_Sublink.ID,
                             TableName=JW_Sublink.TableName
                         },
                         new SqlColumn
@@ -694,6 +694,7 @@ namespace Editor.BLL.EditorDB
                         JW_Sublink.GroupUUID,
                         JW_Sublink.Repeat,
                         JW_Sublink.LastUpdateTime,
+                        JW_Sublink.Tag,
                         JW_Sublink.DefTag
                     };
 
@@ -842,12 +843,17 @@ namespace Editor.BLL.EditorDB
                         },
                         new SqlColumn
                         {
-                            ColumnName=JW_Sublink.GroupUUID,
+                            ColumnName=JW_Sublink.ID,
                             TableName=JW_Sublink.TableName
                         },
                         new SqlColumn
                         {
                             ColumnName=JW_Sublink.LastUpdateTime,
+                            TableName=JW_Sublink.TableName
+                        },
+                        new SqlColumn
+                        {
+                            ColumnName=JW_Sublink.Tag,
                             TableName=JW_Sublink.TableName
                         }
                     };
@@ -857,6 +863,7 @@ namespace Editor.BLL.EditorDB
                         JW_Sublink.DescUrl,
                         JW_Sublink.GroupUUID,
                         JW_Sublink.LastUpdateTime,
+                        JW_Sublink.Tag,
                         JW_Sublink.DefTag
                     };
 

@@ -45,14 +45,14 @@ namespace Editor.BLL.EditorDB
                     return _EditResult;
                 }
 
-                var _UpdateColumns = new List<string>() { EditorSublinkField.Tag, EditorSublinkField.UpdateTime, EditorSublinkField.LocalUpdateTime };
+                var _UpdateColumns = new List<string>() { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
-                // A repeat check needs Url in the update set, and so does a backup. So Url is
+                // A repeat check needs Repeat in the update set, and so does a backup. So Repeat is
                 // written whenever either applies, even if the user did not pick it.
                 var _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(EditorSublinkField.Url);
+                    _UpdateColumns.Add(JW_Sublink.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -80,8 +80,8 @@ namespace Editor.BLL.EditorDB
                             break;
                         }
 
-                        var _Ret = EditorSublink.SublinkWordCommon(aComm, _DBHelper, _GridAgent, _TreeStatus, _UUID
-                             , aData, _UpdateColumns, ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime);
+                        var _Ret = EditRow(aComm, _DBHelper, _TreeStatus, _UUID
+                             , _UpdateColumns, aM => ApplyCommonWordEdit(aM, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime);
                         // Each result overwrites the shared flag. A failure anywhere makes the
                         // whole batch roll back below.
                         _TaskResult = _Ret;
@@ -129,7 +129,7 @@ namespace Editor.BLL.EditorDB
                 // Rollback covers exceptions thrown by the parallel loop as well, since
                 // Parallel.ForEach rethrows them wrapped in an AggregateException.
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 _EditResult.Result = false;
                 return _EditResult;
@@ -159,7 +159,7 @@ namespace Editor.BLL.EditorDB
                     //switch other multi-column
                     switch (_Column)
                     {
-                        case EditorSublinkField.Desc:
+                        case JW_Sublink.Desc:
                             // With IsSkipNull set, a null or empty description is left alone
                             // instead of having the replacement applied to it.
                             if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Desc))
@@ -173,7 +173,7 @@ namespace Editor.BLL.EditorDB
                                 _IsUpdate = true;
                             }
                             break;
-                        case EditorSublinkField.DescUrl:
+                        case JW_Sublink.DescUrl:
                             if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.DescUrl))
                             {
                                 break;
@@ -197,7 +197,7 @@ namespace Editor.BLL.EditorDB
             {
                 // An exception is logged and swallowed. Changes already applied to the model by
                 // earlier columns remain, and their flag is still returned.
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return _IsUpdate;
@@ -234,7 +234,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -278,8 +278,8 @@ namespace Editor.BLL.EditorDB
                     {
                         break;
                     }
-                    // The target group is read once per group. Its LocaleUUID and LocaleID are
-                    // passed to every pasted item.
+                    // The target group is read once per group. Its plan and IDs are given to every
+                    // pasted item.
                     var _ParenGroup = BGroup.GetByIndex(_DBHelper.Conn, _ParentUUID);
 
                     Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount), _Parallel =>
@@ -287,15 +287,15 @@ namespace Editor.BLL.EditorDB
                          //查询字段
                          SqlColumn[] _SelectColumns = new SqlColumn[]
                          {
-                           new SqlColumn(){ColumnName=EditorSublinkField.UUID,TableName=JW_Sublink.TableName}
-                           ,new SqlColumn(){ColumnName=EditorSublinkField.Original,TableName=JW_Sublink.TableName}
-                           ,new SqlColumn(){ColumnName=EditorSublinkField.Desc,TableName=JW_Sublink.TableName}
-                            ,new SqlColumn(){ColumnName=EditorSublinkField.GroupUUID,TableName=JW_Sublink.TableName}
-                           ,new SqlColumn(){ColumnName=EditorSublinkField.Url,TableName=JW_Sublink.TableName}
-                           ,new SqlColumn(){ColumnName=EditorSublinkField.Tag,TableName=JW_Sublink.TableName}
+                           new SqlColumn(){ColumnName=JW_Sublink.UUID,TableName=JW_Sublink.TableName}
+                           ,new SqlColumn(){ColumnName=JW_Sublink.PlanUUID,TableName=JW_Sublink.TableName}
+                           ,new SqlColumn(){ColumnName=JW_Sublink.Desc,TableName=JW_Sublink.TableName}
+                            ,new SqlColumn(){ColumnName=JW_Sublink.GroupUUID,TableName=JW_Sublink.TableName}
+                           ,new SqlColumn(){ColumnName=JW_Sublink.DescUrl,TableName=JW_Sublink.TableName}
+                           ,new SqlColumn(){ColumnName=JW_Sublink.Tag,TableName=JW_Sublink.TableName}
                          };
 
-                         string[] _UpdateColumns = new string[] { EditorSublinkField.Tag, EditorSublinkField.LocalUpdateTime };
+                         string[] _UpdateColumns = new string[] { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                          foreach (long _CopyIndex in _Parallel)
                          {
@@ -303,12 +303,12 @@ namespace Editor.BLL.EditorDB
                              {
                                  break;
                              }
-                             var _CopyModel = EditorSublink.GetByIndex(_DBHelper.Conn, _CopyIndex, _SelectColumns);
+                             var _CopyModel = BSublink.GetByIndex(_DBHelper.Conn, _CopyIndex, _SelectColumns);
 
                              if (_CopyModel != null)
                              {
-                                 var _Ret = EditorSublink.ParentPaste(aComm, _DBHelper.Conn, _GridAgent, _TreeStatus, CopyCutPasteType.Copy
-                                 , _CopyModel, _CopyModel.Original, _ParenGroup.LocaleUUID, _ParenGroup.LocaleID, _ParentUUID, _UpdateColumns);
+                                 var _Ret = PasteRow(_DBHelper.Conn, aKey, _GridAgent, _TreeStatus, CopyCutPasteType.Copy
+                                 , _CopyModel, _ParenGroup);
                                  _TaskResult = _Ret;
                              }
                              else
@@ -349,7 +349,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -388,7 +388,7 @@ namespace Editor.BLL.EditorDB
                 //查询字段
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                  new SqlColumn(){ColumnName=EditorSublinkField.UUID,TableName=JW_Sublink.TableName}
+                  new SqlColumn(){ColumnName=JW_Sublink.UUID,TableName=JW_Sublink.TableName}
                 };
 
                 var _ParentDic = new ConcurrentDictionary<long, long>();
@@ -396,7 +396,7 @@ namespace Editor.BLL.EditorDB
                 // Selects every sublink of the old group by GroupUUID. Only the UUID is read,
                 // because the copy command duplicates the row on the database side.
                 List<SqlWhere> _SqlParams = new List<SqlWhere>();
-                var _AddParam = sublinkDal.GetWhereEqual(ESqlConnectionSign.For, EditorSublinkField.GroupUUID, aOldGroupUUID);
+                var _AddParam = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.GroupUUID, aOldGroupUUID);
                 _SqlParams.Add(_AddParam);
 
                 // If the reader comes back null, nothing is copied and the method still returns
@@ -446,7 +446,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -474,15 +474,15 @@ namespace Editor.BLL.EditorDB
                 //查询字段
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                  new SqlColumn(){ColumnName=EditorSublinkField.UUID,TableName=JW_Sublink.TableName}
-                  ,new SqlColumn(){ColumnName=EditorSublinkField.Original,TableName=JW_Sublink.TableName}
-                  ,new SqlColumn(){ColumnName=EditorSublinkField.Desc,TableName=JW_Sublink.TableName}
-                   ,new SqlColumn(){ColumnName=EditorSublinkField.GroupUUID,TableName=JW_Sublink.TableName}
-                  ,new SqlColumn(){ColumnName=EditorSublinkField.Url,TableName=JW_Sublink.TableName}
-                  ,new SqlColumn(){ColumnName=EditorSublinkField.Tag,TableName=JW_Sublink.TableName}
+                  new SqlColumn(){ColumnName=JW_Sublink.UUID,TableName=JW_Sublink.TableName}
+                  ,new SqlColumn(){ColumnName=JW_Sublink.PlanUUID,TableName=JW_Sublink.TableName}
+                  ,new SqlColumn(){ColumnName=JW_Sublink.Desc,TableName=JW_Sublink.TableName}
+                   ,new SqlColumn(){ColumnName=JW_Sublink.GroupUUID,TableName=JW_Sublink.TableName}
+                  ,new SqlColumn(){ColumnName=JW_Sublink.DescUrl,TableName=JW_Sublink.TableName}
+                  ,new SqlColumn(){ColumnName=JW_Sublink.Tag,TableName=JW_Sublink.TableName}
                 };
 
-                string[] _UpdateColumns = new string[] { EditorSublinkField.Tag, EditorSublinkField.LocalUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 var _ParentDic = new ConcurrentDictionary<long, long>();
 
@@ -506,11 +506,11 @@ namespace Editor.BLL.EditorDB
                             {
                                 break;
                             }
-                            var _CopyModel = EditorSublink.GetByIndex(_DBHelper.Conn, _CopyIndex, _SelectColumns);
+                            var _CopyModel = BSublink.GetByIndex(_DBHelper.Conn, _CopyIndex, _SelectColumns);
                             if (_CopyModel != null)
                             {
-                                var _Ret = EditorSublink.ParentPaste(aComm, _DBHelper.Conn, _GridAgent, _TreeStatus, CopyCutPasteType.Cut
-                                , _CopyModel, _CopyModel.Original, _ParenGroup.LocaleUUID, _ParenGroup.LocaleID, _ParentUUID, _UpdateColumns);
+                                var _Ret = PasteRow(_DBHelper.Conn, aKey, _GridAgent, _TreeStatus, CopyCutPasteType.Cut
+                                , _CopyModel, _ParenGroup);
                                 _TaskResult = _Ret;
                             }
                             else
@@ -546,7 +546,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -581,27 +581,26 @@ namespace Editor.BLL.EditorDB
                 //查询字段
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                  new SqlColumn(){ColumnName=EditorSublinkField.UUID,TableName=JW_Sublink.TableName}
-                  ,new SqlColumn(){ColumnName=EditorSublinkField.Original,TableName=JW_Sublink.TableName}
-                  ,new SqlColumn(){ColumnName=EditorSublinkField.Desc,TableName=JW_Sublink.TableName}
-                   ,new SqlColumn(){ColumnName=EditorSublinkField.GroupUUID,TableName=JW_Sublink.TableName}
-                  ,new SqlColumn(){ColumnName=EditorSublinkField.Url,TableName=JW_Sublink.TableName}
-                  ,new SqlColumn(){ColumnName=EditorSublinkField.Tag,TableName=JW_Sublink.TableName}
+                  new SqlColumn(){ColumnName=JW_Sublink.UUID,TableName=JW_Sublink.TableName}
+                  ,new SqlColumn(){ColumnName=JW_Sublink.PlanUUID,TableName=JW_Sublink.TableName}
+                  ,new SqlColumn(){ColumnName=JW_Sublink.Desc,TableName=JW_Sublink.TableName}
+                   ,new SqlColumn(){ColumnName=JW_Sublink.GroupUUID,TableName=JW_Sublink.TableName}
+                  ,new SqlColumn(){ColumnName=JW_Sublink.DescUrl,TableName=JW_Sublink.TableName}
+                  ,new SqlColumn(){ColumnName=JW_Sublink.Tag,TableName=JW_Sublink.TableName}
                };
 
-                string[] _UpdateColumns = new string[] { EditorSublinkField.Tag, EditorSublinkField.LocalUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 var _ParentDic = new ConcurrentDictionary<long, long>();
 
                 List<SqlWhere> _SqlParams = new List<SqlWhere>();
-                var _AddParam = sublinkDal.GetWhereEqual(ESqlConnectionSign.For, EditorSublinkField.GroupUUID, aOldGroupUUID);
+                var _AddParam = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.GroupUUID, aOldGroupUUID);
                 _SqlParams.Add(_AddParam);
 
                 DbCommand _SelectCommand = sublinkDal.GetSelectCommand(aConn, _SqlParams, null, null, _SelectColumns);
                 // The update and delete commands are built once, with a placeholder key of 0, and
                 // are re-parameterized for each row. This avoids rebuilding SQL inside the read
                 // loop.
-                DbCommand _UpdateCommand = sublinkDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
                 DbCommand _DeleteCommand = sublinkDal.GetDeleteCommand(aConn, 0);
 
                 using (var _Reader = sublinkDal.ExecuteReader(_SelectCommand))
@@ -629,24 +628,20 @@ namespace Editor.BLL.EditorDB
                             _ParentDic[aNewGroupUUID] = aNewGroupUUID;
 
                             // A row tagged Add is removed outright, and its grid index entry is
-                            // dropped too. Any other row is kept and only retagged as Update.
+                            // dropped too. Any other row is kept and tagged deleted.
                             if (_Model.Tag == ETagType.Add)
                             {
                                 //删除
                                 aGridAgent.Delete(EDataType.Sublink, _Model.UUID);
-                                sublinkDal.SetParameter(_DeleteCommand, EditorSublinkField.UUID, _Model.UUID);
+                                sublinkDal.SetParameter(_DeleteCommand, JW_Sublink.UUID, _Model.UUID);
                                 sublinkDal.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                //编辑更新说明为修改过
-                                _Model.Tag = ETagType.Update;
+                                // The moved row leaves its old group: it is marked deleted there.
+                                _Model.Tag = ETagType.Delete;
                                 _Model.LastUpdateTime = DateTime.Now;
-                                // The key parameter is set first. Then the Tag and LocalUpdateTime
-                                // values come from the model.
-                                sublinkDal.SetParameter(_UpdateCommand, EditorSublinkField.UUID, _Model.UUID);
-                                sublinkDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
-                                sublinkDal.ExecuteNonQuery(_UpdateCommand);
+                                UpdateByColumns(aConn, _Model, _UpdateColumns);
                             }
                             // Both the new and the old group are marked in tree status and in the
                             // repeat set, because a move changes both.
@@ -671,7 +666,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -716,7 +711,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -746,12 +741,12 @@ namespace Editor.BLL.EditorDB
                 // a "no change" message.
                 if (aComm.IsCancel)
                 {
-                    aComm.Complate(null, null, MessageCommon.Task_Canceled_NoChange);
+                    aComm.Complate(null, null, ETaskStatus.Cancel.GetAttachBinderData());
                     _EditResult.Result = false;
                     return _EditResult;
                 }
 
-                var _UpdateColumns = new List<string>() { EditorSublinkField.Tag, EditorSublinkField.UpdateTime, EditorSublinkField.LocalUpdateTime };
+                var _UpdateColumns = new List<string>() { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 // A null column list is allowed here. Only the fixed Tag and time columns are then
                 // written.
@@ -775,8 +770,8 @@ namespace Editor.BLL.EditorDB
                             break;
                         }
 
-                        var _Ret = EditorSublink.SublinkURLTrack(aComm, _DBHelper, _TreeStatus, _UUID
-                           , _UpdateColumns, aTemplate, ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime);
+                        var _Ret = EditRow(aComm, _DBHelper, _TreeStatus, _UUID
+                           , _UpdateColumns, aM => URLTrackFun(aM, aTemplate), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime);
                         _TaskResult = _Ret;
                     }
                 });
@@ -799,7 +794,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 _EditResult.Result = false;
                 return _EditResult;
@@ -829,7 +824,7 @@ namespace Editor.BLL.EditorDB
                     //switch other multi-column
                     switch (_Column)
                     {
-                        case EditorSublinkField.DescUrl:
+                        case JW_Sublink.DescUrl:
                             // The whole template is passed, so the URL helper applies the
                             // template's rules to the current DescUrl.
                             var _Result = URLEditHelper.URLEditHttp(aSource.DescUrl, aModel);
@@ -848,7 +843,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Errors are logged, not rethrown. A DescUrl already rewritten on the model stays
                 // rewritten.
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return _IsUpdate;

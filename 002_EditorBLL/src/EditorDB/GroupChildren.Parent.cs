@@ -351,13 +351,5 @@ namespace Editor.BLL.EditorDB
         {
             return GroupChildren.DeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.Sublink, EDataType.Sublink, aOldGroupUUID, aNewPlanUUID, aNewGroupUUID);
         }
-
-        /// <summary>
-        /// 单元粘贴时复制或移动其下的数据
-        /// </summary>
-        public static bool ParentPaste(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, CopyCutPasteType aEditType, long aOldGroupUUID, long aNewPlanUUID, long aNewPlanID, long aNewGroupUUID, long aNewGroupID)
-        {
-            return GroupChildren.Paste(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.Sublink, EDataType.Sublink, aEditType, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
-        }
     }
 }
