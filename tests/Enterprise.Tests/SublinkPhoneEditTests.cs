@@ -174,5 +174,24 @@ namespace Enterprise.Tests
             Assert.True(BPhone.Restore(this.Task(), this._Key, new List<long>() { 200 }));
             Assert.Equal(new object[] { (long)ETagType.Default, "4001234567", (long)EPause.enable }, this.Query(JW_Phone.TableName, 200, JW_Phone.Tag, JW_Phone.Num, JW_Phone.Pause));
         }
+
+        [Fact]
+        public void PhoneWordReplaceAndPaste_RewriteNumbersAndCopyOrMoveRows()
+        {
+            // The number's text edit through the advanced editor: only matching numbers change.
+            AdvEditResult _Result = BPhone.WordReplace(this.Task(), this._Key, new List<long>() { 200, 201 }, new WordReplaceEditModel() { Coloums = new List<string>() { JW_Phone.Num }, FindString = "400123", ReplaceString = "800123", ROpt = EWordReplaceOpt.None });
+            Assert.True(_Result.Result);
+            Assert.Equal(new object[] { "8001234567", (long)ETagType.Update }, this.Query(JW_Phone.TableName, 200, JW_Phone.Num, JW_Phone.Tag));
+            Assert.Equal("4007654321", this.Query(JW_Phone.TableName, 201, JW_Phone.Num)[0]);
+
+            // Copy into group 11 keeps the source; cut marks a downloaded source deleted and removes a new one.
+            Assert.True(BPhone.Paste(this.Task(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 200 }, EditType = CopyCutPasteType.Copy }));
+            Assert.Equal(1, this.Count(JW_Phone.TableName, "\"GroupUUID\" = 11 AND \"GroupID\" = 23011 AND \"Num\" = '8001234567' AND \"Tag\" = " + (int)ETagType.Add));
+            Assert.Equal((long)ETagType.Update, this.Query(JW_Phone.TableName, 200, JW_Phone.Tag)[0]);
+            Assert.True(BPhone.Paste(this.Task(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 200, 201 }, EditType = CopyCutPasteType.Cut }));
+            Assert.Equal((long)ETagType.Delete, this.Query(JW_Phone.TableName, 200, JW_Phone.Tag)[0]);
+            Assert.Null(this.Query(JW_Phone.TableName, 201, JW_Phone.Tag));
+            Assert.Equal(3, this.Count(JW_Phone.TableName, "\"GroupUUID\" = 11"));
+        }
     }
 }

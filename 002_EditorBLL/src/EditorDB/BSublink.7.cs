@@ -307,8 +307,9 @@ namespace Editor.BLL.EditorDB
 
                              if (_CopyModel != null)
                              {
-                                 var _Ret = PasteRow(_DBHelper.Conn, aKey, _GridAgent, _TreeStatus, CopyCutPasteType.Copy
-                                 , _CopyModel, _ParenGroup);
+                                 ChildRows.PasteRow(sublinkDal, EDataType.Sublink, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, CopyCutPasteType.Copy
+                                 , _CopyModel.UUID, _CopyModel.GroupUUID, _CopyModel.Tag, _ParenGroup);
+                                 var _Ret = true;
                                  _TaskResult = _Ret;
                              }
                              else
@@ -509,8 +510,9 @@ namespace Editor.BLL.EditorDB
                             var _CopyModel = BSublink.GetByIndex(_DBHelper.Conn, _CopyIndex, _SelectColumns);
                             if (_CopyModel != null)
                             {
-                                var _Ret = PasteRow(_DBHelper.Conn, aKey, _GridAgent, _TreeStatus, CopyCutPasteType.Cut
-                                , _CopyModel, _ParenGroup);
+                                ChildRows.PasteRow(sublinkDal, EDataType.Sublink, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, CopyCutPasteType.Cut
+                                , _CopyModel.UUID, _CopyModel.GroupUUID, _CopyModel.Tag, _ParenGroup);
+                                var _Ret = true;
                                 _TaskResult = _Ret;
                             }
                             else

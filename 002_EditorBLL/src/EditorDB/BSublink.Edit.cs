@@ -60,33 +60,6 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 一行子链粘贴到单元下（BSublink.7 的复制与剪切逐行调用）：复制为新增的新行；剪切则复制后原行新增的物理删除、其它标为删除
-        /// </summary>
-        private static bool PasteRow(DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, CopyCutPasteType aEditType, MSublink aSource, MGroup aNewGroup)
-        {
-            long _NewUUID = GuidFactory.GetGuid(aKey);
-            sublinkDal.ExecuteNonQuery(sublinkDal.GetCopyCommand(aConn, aSource.UUID, aNewGroup.PlanUUID, aNewGroup.PlanID, aNewGroup.UUID, aNewGroup.ID, _NewUUID));
-            aGridAgent.Add(EDataType.Sublink, aNewGroup.UUID, _NewUUID);
-            aTreeStatus.Add(EDataType.Sublink, aNewGroup.UUID);
-            if (aEditType == CopyCutPasteType.Cut)
-            {
-                aGridAgent.Delete(EDataType.Sublink, aSource.UUID);
-                if (aSource.Tag == ETagType.Add)
-                {
-                    sublinkDal.ExecuteNonQuery(sublinkDal.GetDeleteCommand(aConn, aSource.UUID));
-                }
-                else
-                {
-                    aSource.Tag = ETagType.Delete;
-                    aSource.LastUpdateTime = DateTime.Now;
-                    UpdateByColumns(aConn, aSource, JW_Sublink.Tag, JW_Sublink.LastUpdateTime);
-                }
-                aTreeStatus.Add(EDataType.Sublink, aSource.GroupUUID);
-            }
-            return true;
-        }
-
-        /// <summary>
         /// 一行子链的编辑（文本、网址与跟踪模板的编辑逐行调用）：aEdit 改了值时写回所给各列，标为修改（新增的仍为新增），重算重复值；计一次进度
         /// </summary>
         private static bool EditRow(TaskCommand aComm, DBHelper aDBHelper, TreeEditStatusFactory aTreeStatus, long aUUID, List<string> aUpdateColumns, Func<MSublink, bool> aEdit, ref int aCurrent, int aTotal, DateTime aUpdateTime)
