@@ -151,6 +151,14 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void SublinkToValid_ReportsOnlyTheFaultyUrl()
+        {
+            // The grid's check of a row: an empty address fails (1051), the description passes.
+            List<Editor.Domain.Error.ValidResult> _Errors = BSublink.ToValid(this._Key, new MSublink() { Desc = "abcdefghij", DescUrl = "", DeviceType = EDeviceType.PC }, null, true);
+            Assert.Equal(new long[] { 1051 }, _Errors.Select(aError => aError.ErrorCode));
+        }
+
+        [Fact]
         public void PhonePauseNumAddDeleteRestore_WriteRowsAndTellTheGrid()
         {
             Assert.True(BPhone.EditPause(this.Task(), this._Key, new List<long>() { 200, 201 }, EPause.pause));
