@@ -136,6 +136,9 @@ namespace Enterprise.Tests
             Assert.True(BSublink.EditDescUrl(this.Task(), this._Key, new List<long>() { 100, 101 }, "http://b.example.com/x"));
             Assert.Equal(new object[] { "text", "http://b.example.com/x", (long)ETagType.Update }, this.Query(JW_Sublink.TableName, 100, JW_Sublink.Desc, JW_Sublink.DescUrl, JW_Sublink.Tag));
             Assert.Equal(new object[] { "text", "http://b.example.com/x" }, this.Query(JW_Sublink.TableName, 101, JW_Sublink.Desc, JW_Sublink.DescUrl));
+            // The advanced editor's replace in the text of the chosen rows only.
+            Assert.True(BSublink.WordReplace(this.Task(), this._Key, new List<long>() { 101 }, new WordReplaceEditModel() { Coloums = new List<string>() { JW_Sublink.Desc }, FindString = "ex", ReplaceString = "X", ROpt = EWordReplaceOpt.None }).Result);
+            Assert.Equal(new object[] { "tXt", "text" }, new[] { this.Query(JW_Sublink.TableName, 101, JW_Sublink.Desc)[0], this.Query(JW_Sublink.TableName, 100, JW_Sublink.Desc)[0] });
 
             // Copy: a new row in group 11 with the source's values; the source stays.
             Assert.True(BSublink.Paste(this.Task(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 101 }, EditType = CopyCutPasteType.Copy }));

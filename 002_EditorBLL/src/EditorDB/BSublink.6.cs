@@ -54,18 +54,18 @@ namespace Editor.BLL.EditorDB
                     {
                         // Only UUID and Tag are read. ReaderToModel fills just these columns, so
                         // other fields of the model keep their defaults.
-                        ColumnName = JW_Sublink._Fields.UUID,
+                        ColumnName = JW_Sublink.UUID,
                         TableName = JW_Sublink.TableName
                     },
                     new SqlColumn()
                     {
-                        ColumnName = JW_Sublink._Fields.Tag,
+                        ColumnName = JW_Sublink.Tag,
                         TableName = JW_Sublink.TableName
                     }
                 };
 
                 //修改列
-                string[] qcu = new string[] { JW_Sublink._Fields.Tag, JW_Sublink._Fields.LastUpdateTime };
+                string[] qcu = new string[] { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 // Used as a set of parent ids. The key and value are the same, so a parent touched
                 // by many rows is kept once.
@@ -74,14 +74,13 @@ namespace Editor.BLL.EditorDB
                 //查询条件
                 List<SqlWhere> qw = new List<SqlWhere>();
                 // Every subsection under the old parent is moved, not just a selection.
-                SqlWhere wgroup = sublinkDal.GetWhereEqual(ESqlConnectionSign._And, JW_Sublink._Fields.GroupUUID, aOldGroupUUID);
+                SqlWhere wgroup = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.GroupUUID, aOldGroupUUID);
                 qw.Add(wgroup);
 
                 //生成对应数据库的SqlCommand
                 DbCommand selectcomm = sublinkDal.GetSelectCommand(aConn, qw, null, null, qc);
-                // The update and delete commands are built once and reused for every row. Only
-                // their parameters change per row.
-                DbCommand updatecomm = sublinkDal.GetUpdateCommand(aConn, 0, qcu);
+                // The delete command is built once and reused for every row. Only its parameter
+                // changes per row.
                 DbCommand deletecomm = sublinkDal.GetDeleteCommand(aConn, 0);
 
                 // The reader stays open while the same connection runs the delete, re-add and
@@ -104,40 +103,38 @@ namespace Editor.BLL.EditorDB
                             long backup = GuidFactory.GetGuid(aKey);
 
                             //删除在添加
-                            DbCommand deletereaddcomm = sublinkDal.GetDeleteReAddCommand(aConn, model.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, backup);
+                            DbCommand deletereaddcomm = sublinkDal.GetCopyCommand(aConn, model.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, backup);
                             // The copy under the new plan and parent is created first, carrying a
                             // fresh backup id. The old row is then deleted or re-tagged below.
                             sublinkDal.ExecuteNonQuery(deletereaddcomm);
 
                             //网格编辑状态:添加
-                            aGridAgent.Add(EDataType.小节, aNewGroupUUID, backup);
+                            aGridAgent.Add(EDataType.Sublink, aNewGroupUUID, backup);
 
                             // A row still tagged 新增 has never been saved elsewhere, so the old
                             // copy is removed outright. Any other row keeps its old copy, tagged
-                            // 移动.
-                            if (model.Tag == ETagType.新增)
+                            // deleted.
+                            if (model.Tag == ETagType.Add)
                             {
                                 //标记是新增状态,那么直接删除
-                                aGridAgent.Delete(EDataType.小节, model.UUID);
+                                aGridAgent.Delete(EDataType.Sublink, model.UUID);
 
                                 //数据删除
-                                sublinkDal.SetParameter(deletecomm, JW_Sublink._Fields.UUID, model.UUID);
+                                sublinkDal.SetParameter(deletecomm, JW_Sublink.UUID, model.UUID);
                                 // The grid entry is dropped before the row itself is deleted.
                                 sublinkDal.ExecuteNonQuery(deletecomm);
                             }
                             else
                             {
                                 //仅修改状态
-                                model.Tag = ETagType.移动;
+                                model.Tag = ETagType.Delete;
                                 // Stamped per row with the current time, so rows in one move can
                                 // carry slightly different times.
                                 model.LastUpdateTime = DateTime.Now;
 
                                 //数据更新
-                                sublinkDal.SetParameter(updatecomm, JW_Sublink._Fields.UUID, model.UUID);
                                 // Only the columns in qcu are written: Tag and LastUpdateTime.
-                                sublinkDal.SetParameter(updatecomm, model, qcu);
-                                sublinkDal.ExecuteNonQuery(updatecomm);
+                                UpdateByColumns(aConn, model, qcu);
                             }
 
                             // Records each parent that was touched, for the duplicate check after
@@ -145,7 +142,7 @@ namespace Editor.BLL.EditorDB
                             parentDic[model.GroupUUID] = model.GroupUUID;
 
                             //小节树的编辑状态
-                            aTreeStatus.Add(EDataType.小节, model.GroupUUID);
+                            aTreeStatus.Add(EDataType.Sublink, model.GroupUUID);
                         }
                     }
                 }
@@ -163,7 +160,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception err)
             {
                 // Logged and swallowed. The caller only sees false.
-                ServiceLocator.GetLogger().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
                 return false;
             }
         }
@@ -217,28 +214,28 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn()
                     {
-                        ColumnName = JW_Sublink._Fields.UUID,
+                        ColumnName = JW_Sublink.UUID,
                         TableName = JW_Sublink.TableName
                     },
                     new SqlColumn()
                     {
-                        ColumnName = JW_Sublink._Fields.Tag,
+                        ColumnName = JW_Sublink.Tag,
                         TableName = JW_Sublink.TableName
                     },
                     new SqlColumn()
                     {
-                        ColumnName = JW_Sublink._Fields.Backup,
+                        ColumnName = JW_Sublink.GroupUUID,
                         TableName = JW_Sublink.TableName
                     },
                     new SqlColumn()
                     {
-                        ColumnName = JW_Sublink._Fields.DescUrl,
+                        ColumnName = JW_Sublink.DescUrl,
                         TableName = JW_Sublink.TableName
                     }
                 };
 
                 //修改列
-                List<string> _UpdateColumns = new List<string> { JW_Sublink._Fields.Tag, JW_Sublink._Fields.Backup, JW_Sublink._Fields.LastUpdateTime };
+                List<string> _UpdateColumns = new List<string> { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
                 // Coloums may be null here. In that case only Tag, Backup and LastUpdateTime are
                 // written.
                 if (aData.Coloums != null)
@@ -263,133 +260,15 @@ namespace Editor.BLL.EditorDB
                 // chunk; the whole batch is stopped by the check after ForEach.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (lcp) =>
                 {
-                    #region 取消判断
-
-                    if (aComm.IsCancel == true)
-                        return;
-
-                    if (_TaskResult == false)
-                        return;
-                    #endregion
-
-                    #region 准备构建每个线程中执行的参数
-
-                    //查询条件
-                    List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    // Together with the next condition, this is joined with AND into a UUID range
-                    // bounded by the first and last ids of the chunk.
-                    SqlWhere _Where1 = new SqlWhere()
+                    foreach (long _UUID in lcp)
                     {
-                        FirstBracket = ESqlConnectionSign._Null,
-                        TableName = JW_Sublink.TableName,
-                        ColumnName = JW_Sublink._Fields.UUID,
-                        ColumnValueStart = lcp.First(),
-                        ColumnValueEnd = lcp.Last(),
-                        ColumnLogic = "<=",
-                        EndBracket = ESqlConnectionSign._Null,
-                        ESign = ESqlConnectionSign._And
-                    };
-                    SqlWhere _Where2 = new SqlWhere()
-                    {
-                        FirstBracket = ESqlConnectionSign._Null,
-                        TableName = JW_Sublink.TableName,
-                        ColumnName = JW_Sublink._Fields.UUID,
-                        ColumnValueStart = lcp.First(),
-                        ColumnValueEnd = lcp.Last(),
-                        ColumnLogic = ">=",
-                        EndBracket = ESqlConnectionSign._Null,
-                        ESign = ESqlConnectionSign._Null
-                    };
-                    // Both conditions must be added for the range to have both bounds.
-                    _Wheres.Add(_Where1);
-                    _Wheres.Add(_Where2);
-
-                    //生成对应数据库的SqlCommand
-                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
-                    // Commands are built inside each chunk because their parameters are reset for
-                    // every row. A command shared across workers would mix parameter values.
-                    DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(_DBHelper.Conn, -1, _UpdateColumns.ToArray());
-
-                    #endregion
-
-                    #region 执行并循环获取
-                    // Each chunk reads only its own UUID range and writes only rows from that
-                    // read.
-                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectComm))
-                    {
-                        if (_Reader != null)
-                        {
-                            while (_Reader.Read())
-                            {
-                                #region 取消判断
-
-                                // Checked per row, so a cancel stops a chunk midway. The rows it
-                                // has already written are then undone by the rollback after
-                                // ForEach.
-                                if (aComm.IsCancel == true)
-                                    return;
-
-                                if (_TaskResult == false)
-                                    return;
-
-                                #endregion
-
-                                //数据转实体类
-                                MSublink _Source = new MSublink();
-                                // Only the four columns in _SelectColumns are filled, which is
-                                // enough for the URL edit and the update.
-                                ReaderToModel(_Reader, _Source, _SelectColumns);
-                                #region 进行编辑方法
-                                // Rows whose URL is unchanged are neither written nor counted as
-                                // edited.
-                                if (URLEditFun(_Source, aData) == false)
-                                    continue;
-                                #endregion
-
-                                //备份
-                                long _Backup = _Source.Backup;
-                                // Whatever is set here, Backup ends up holding the value it was
-                                // read with.
-                                _Source.Backup = GuidFactory.GetGuid(aKey);
-
-                                //重定义更新
-                                _Source.Backup = _Backup;
-
-                                //修改状态
-                                if (_Source.Tag == ETagType.新增)
-                                    _Source.Tag = ETagType.新增;
-                                else
-                                    _Source.Tag = ETagType.修改;
-                                // Each row is stamped with the time it is written, not a single
-                                // batch time.
-                                _Source.LastUpdateTime = DateTime.Now;
-
-                                // The key parameter is set first, then the value parameters for
-                                // every update column.
-                                sublinkDal.SetParameter(_UpdateComm, JW_Sublink._Fields.UUID, _Source.UUID);
-                                sublinkDal.SetParameter(_UpdateComm, _Source, _UpdateColumns.ToArray());
-
-                                // Runs inside the shared transaction, so nothing is visible until
-                                // Commit.
-                                sublinkDal.ExecuteNonQuery(_UpdateComm);
-                            }
-                        }
+                        // Checked per row, so a cancel stops a chunk midway. The rows it has
+                        // already written are then undone by the rollback after ForEach.
+                        if (aComm.IsCancel == true || _TaskResult == false)
+                            return;
+                        // Rows whose value is unchanged are neither written nor marked.
+                        _TaskResult = EditRow(aComm, _DBHelper, _TreeStatus, _UUID, _UpdateColumns, aS => URLEditFun(aS, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime);
                     }
-                    #endregion
-
-                    #region 任务进度更新结果
-                    // Progress counts every id in a finished chunk, including ids that matched no
-                    // row or whose row was left unchanged. Example: chunks of 100 and 50 report
-                    // 100 then 150 of 150, in whichever order they finish.
-                    lock (_EditResult)
-                    {
-                        _TaskCurrentCount += lcp.Count;
-                        // Kept under the same lock as the counter, so progress reports never go
-                        // backwards.
-                        _EditResult.UpdateTaskProgress(aComm, _TaskTotalCount, _TaskCurrentCount);
-                    }
-
-                    #endregion
                 });
                 #endregion
 
@@ -420,7 +299,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception, including one thrown from a worker and wrapped by
                 // Parallel.ForEach, rolls back every chunk.
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
 
                 _EditResult.Result = false;
                 return _EditResult;
@@ -458,7 +337,7 @@ namespace Editor.BLL.EditorDB
                         #region 小节Url地址
                         // Only DescUrl is edited. Other column names fall through to default and
                         // are ignored.
-                        case JW_Sublink._Fields.DescUrl:
+                        case JW_Sublink.DescUrl:
                             {
                                 // With IsSkipNull set, empty or null URLs are left alone. Without
                                 // it they are passed to the helper too.
@@ -486,7 +365,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception err)
             {
-                ServiceLocator.GetLogger().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
             }
             // False means the caller writes nothing for this row.
             return _IsDataChange;
@@ -537,14 +416,14 @@ namespace Editor.BLL.EditorDB
                 #region 准备更新参数
 
                 //修改列
-                List<string> _UpdateColumns = new List<string> { JW_Sublink._Fields.Tag, JW_Sublink._Fields.Backup, JW_Sublink._Fields.LastUpdateTime };
+                List<string> _UpdateColumns = new List<string> { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 //判断网格状态备份
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
                 // IsLoadedGridStatus has to be in the update list; otherwise the false set on each
                 // row below would never reach the database.
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add(JW_Sublink._Fields.IsLoadedGridStatus);
+                    _UpdateColumns.Add(JW_Sublink.Repeat);
 
                 //添加修改列
                 _UpdateColumns.AddRange(aData.Coloums);
@@ -562,20 +441,20 @@ namespace Editor.BLL.EditorDB
                 switch (aData.ROpt)
                 {
                     // 原样 matches the pattern as given and is case-sensitive.
-                    case EWordReplaceOpt.原样:
+                    case EWordReplaceOpt.Case:
                         _ROpt = RegexOptions.None;
                         break;
-                    case EWordReplaceOpt.区分大小写:
+                    case EWordReplaceOpt.MatchWord:
                         // Appends a word boundary after the match only. Example: "ab" becomes
                         // "(ab)\b", which matches "ab" in "ab c" but not in "abc".
                         _FindString = @"(" + aData.FindString + @")\b";
                         break;
                     // Word-boundary pattern with case-sensitive matching.
-                    case EWordReplaceOpt.整词区分大小写:
+                    case EWordReplaceOpt.Both:
                         _ROpt = RegexOptions.None;
                         _FindString = @"(" + aData.FindString + @")\b";
                         break;
-                    case EWordReplaceOpt.不区分大小写:
+                    case EWordReplaceOpt.None:
                         _ROpt = RegexOptions.IgnoreCase;
                         break;
                     default:
@@ -604,149 +483,15 @@ namespace Editor.BLL.EditorDB
                 // the check after ForEach.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (lcp) =>
                 {
-                    #region 取消判断
-
-                    if (aComm.IsCancel == true)
-                        return;
-
-                    if (_TaskResult == false)
-                        return;
-                    #endregion
-
-                    #region 准备构建每个线程中执行的参数
-
-                    //查询条件
-                    List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    // Joined with the next condition by AND into a UUID range bounded by the
-                    // chunk's first and last ids.
-                    SqlWhere _Where1 = new SqlWhere()
+                    foreach (long _UUID in lcp)
                     {
-                        FirstBracket = ESqlConnectionSign._Null,
-                        TableName = JW_Sublink.TableName,
-                        ColumnName = JW_Sublink._Fields.UUID,
-                        ColumnValueStart = lcp.First(),
-                        ColumnValueEnd = lcp.Last(),
-                        ColumnLogic = "<=",
-                        EndBracket = ESqlConnectionSign._Null,
-                        ESign = ESqlConnectionSign._And
-                    };
-                    SqlWhere _Where2 = new SqlWhere()
-                    {
-                        FirstBracket = ESqlConnectionSign._Null,
-                        TableName = JW_Sublink.TableName,
-                        ColumnName = JW_Sublink._Fields.UUID,
-                        ColumnValueStart = lcp.First(),
-                        ColumnValueEnd = lcp.Last(),
-                        ColumnLogic = ">=",
-                        EndBracket = ESqlConnectionSign._Null,
-                        ESign = ESqlConnectionSign._Null
-                    };
-                    _Wheres.Add(_Where1);
-                    _Wheres.Add(_Where2);
-
-                    //生成对应数据库的SqlCommand
-                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null);
-                    // Built per chunk because its parameters are reset for every row.
-                    DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(_DBHelper.Conn, -1, _UpdateColumns.ToArray());
-
-                    #endregion
-
-                    #region 执行并循环获取
-                    // Each chunk reads its own UUID range and writes only rows from that read.
-                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectComm))
-                    {
-                        if (_Reader != null)
-                        {
-                            while (_Reader.Read())
-                            {
-                                #region 取消判断
-
-                                // A cancel stops the chunk midway. The rollback after ForEach
-                                // undoes its writes.
-                                if (aComm.IsCancel == true)
-                                    return;
-
-                                if (_TaskResult == false)
-                                    return;
-
-                                #endregion
-
-                                //数据转实体类
-                                MSublink _Source = new MSublink();
-                                ReaderToModel(_Reader, _Source);
-
-                                #region 进行编辑方法
-                                // Rows with no replacement are skipped entirely.
-                                if (ReplaceWordsInSublink(_Source, _Regex, aData) == false)
-                                    continue;
-                                #endregion
-
-                                //备份
-                                long _Backup = _Source.Backup;
-                                // A new backup id is drawn for the row. The branches below decide
-                                // whether it is kept.
-                                _Source.Backup = GuidFactory.GetGuid(aKey);
-
-                                //重定义更新
-                                if (aData.IsNeedUpdateRepeat)
-                                {
-                                    // When a checked column changed, the old backup id is kept,
-                                    // the row is flagged for a grid reload, and its parent is
-                                    // recorded for the duplicate check.
-                                    if (_NeedRepeat == true)
-                                    {
-                                        _Source.Backup = _Backup;
-                                        _Source.IsLoadedGridStatus = false;
-                                        _ParentDic[_Source.GroupUUID] = _Source.GroupUUID;
-                                    }
-
-                                    // The backup id equals the old one only when the branch above
-                                    // ran. Such a row records its parent but is not written.
-                                    if (_Source.Backup == _Backup)
-                                        continue;
-                                }
-                                else
-                                {
-                                    // Without IsNeedUpdateRepeat the row keeps its old backup id
-                                    // and is always written.
-                                    _Source.Backup = _Backup;
-                                }
-
-                                //修改状态
-                                if (_Source.Tag == ETagType.新增)
-                                    _Source.Tag = ETagType.新增;
-                                else
-                                    _Source.Tag = ETagType.修改;
-                                // Stamped per row at write time.
-                                _Source.LastUpdateTime = DateTime.Now;
-
-                                sublinkDal.SetParameter(_UpdateComm, JW_Sublink._Fields.UUID, _Source.UUID);
-                                sublinkDal.SetParameter(_UpdateComm, _Source, _UpdateColumns.ToArray());
-
-                                // Written inside the shared transaction.
-                                sublinkDal.ExecuteNonQuery(_UpdateComm);
-
-                                //生成网格
-                                if (aData.NeedBackup)
-                                    _GridAgent.Add(EDataType.小节, _Source.GroupUUID, _Source.Backup);
-
-                                // Called from several workers at once.
-                                _TreeStatus.Add(EDataType.小节, _Source.GroupUUID);
-                            }
-                        }
+                        // Checked per row, so a cancel stops a chunk midway. The rows it has
+                        // already written are then undone by the rollback after ForEach.
+                        if (aComm.IsCancel == true || _TaskResult == false)
+                            return;
+                        // Rows whose value is unchanged are neither written nor marked.
+                        _TaskResult = EditRow(aComm, _DBHelper, _TreeStatus, _UUID, _UpdateColumns, aS => ReplaceWordsInSublink(aS, _Regex, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime, _ParentDic);
                     }
-                    #endregion
-
-                    #region 任务进度更新结果
-                    // Progress counts every id in a finished chunk, whether or not its row
-                    // changed.
-                    lock (_EditResult)
-                    {
-                        _TaskCurrentCount += lcp.Count;
-                        _EditResult.UpdateTaskProgress(aComm, _TaskTotalCount, _TaskCurrentCount);
-                    }
-
-                    #endregion
                 });
                 #endregion
 
@@ -795,7 +540,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception, including one wrapped by Parallel.ForEach, rolls back every
                 // chunk.
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
 
                 _EditResult.Result = false;
                 return _EditResult;
@@ -835,7 +580,7 @@ namespace Editor.BLL.EditorDB
                         #region 小节内容
                         // Desc is passed to the helper even when it is empty; IsSkipNull is not
                         // consulted for replacement.
-                        case JW_Sublink._Fields.Desc:
+                        case JW_Sublink.Desc:
                             {
                                 WordEditResult _Result = WordEditHelper.WordEditReplace(aSource.Desc, _ReplaceString, aRegex);
                                 if (_Result.Result == true)
@@ -847,7 +592,7 @@ namespace Editor.BLL.EditorDB
                             break;
                         #endregion
                         #region 小节Url地址
-                        case JW_Sublink._Fields.DescUrl:
+                        case JW_Sublink.DescUrl:
                             {
                                 // DescUrl goes through the HTTP-aware variant of the replace
                                 // helper.
@@ -869,7 +614,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception err)
             {
-                ServiceLocator.GetLogger().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
             }
             // False tells the caller to skip the write.
             return _IsDataChange;
@@ -918,13 +663,13 @@ namespace Editor.BLL.EditorDB
                 #region 准备更新参数
 
                 //修改列
-                List<string> _UpdateColumns = new List<string> { JW_Sublink._Fields.Tag, JW_Sublink._Fields.Backup, JW_Sublink._Fields.LastUpdateTime };
+                List<string> _UpdateColumns = new List<string> { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 //判断网格状态备份
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
                 // Needed so the false written to IsLoadedGridStatus below is stored.
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add(JW_Sublink._Fields.IsLoadedGridStatus);
+                    _UpdateColumns.Add(JW_Sublink.Repeat);
 
                 //添加修改列
                 _UpdateColumns.AddRange(aData.Coloums);
@@ -950,144 +695,15 @@ namespace Editor.BLL.EditorDB
                 // A return inside the lambda ends only that chunk.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (lcp) =>
                 {
-                    #region 取消判断
-
-                    if (aComm.IsCancel == true)
-                        return;
-
-                    if (_TaskResult == false)
-                        return;
-                    #endregion
-
-                    #region 准备构建每个线程中执行的参数
-
-                    //查询条件
-                    List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    // Joined with the next condition by AND into a UUID range bounded by the
-                    // chunk's first and last ids.
-                    SqlWhere _Where1 = new SqlWhere()
+                    foreach (long _UUID in lcp)
                     {
-                        FirstBracket = ESqlConnectionSign._Null,
-                        TableName = JW_Sublink.TableName,
-                        ColumnName = JW_Sublink._Fields.UUID,
-                        ColumnValueStart = lcp.First(),
-                        ColumnValueEnd = lcp.Last(),
-                        ColumnLogic = "<=",
-                        EndBracket = ESqlConnectionSign._Null,
-                        ESign = ESqlConnectionSign._And
-                    };
-                    SqlWhere _Where2 = new SqlWhere()
-                    {
-                        FirstBracket = ESqlConnectionSign._Null,
-                        TableName = JW_Sublink.TableName,
-                        ColumnName = JW_Sublink._Fields.UUID,
-                        ColumnValueStart = lcp.First(),
-                        ColumnValueEnd = lcp.Last(),
-                        ColumnLogic = ">=",
-                        EndBracket = ESqlConnectionSign._Null,
-                        ESign = ESqlConnectionSign._Null
-                    };
-                    _Wheres.Add(_Where1);
-                    _Wheres.Add(_Where2);
-
-                    //生成对应数据库的SqlCommand
-                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null);
-                    // Built per chunk because its parameters are reset for every row.
-                    DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(_DBHelper.Conn, -1, _UpdateColumns.ToArray());
-
-                    #endregion
-
-                    #region 执行并循环获取
-                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectComm))
-                    {
-                        if (_Reader != null)
-                        {
-                            while (_Reader.Read())
-                            {
-                                #region 取消判断
-
-                                // A cancel stops the chunk midway. The rollback after ForEach
-                                // undoes its writes.
-                                if (aComm.IsCancel == true)
-                                    return;
-
-                                if (_TaskResult == false)
-                                    return;
-
-                                #endregion
-
-                                //数据转实体类
-                                MSublink _Source = new MSublink();
-                                ReaderToModel(_Reader, _Source);
-
-                                #region 进行编辑方法
-                                // Rows with nothing inserted are skipped.
-                                if (InsertWordsInSublink(_Source, aData) == false)
-                                    continue;
-                                #endregion
-
-                                //备份
-                                long _Backup = _Source.Backup;
-                                // A new backup id is drawn. The branches below decide whether it
-                                // is kept.
-                                _Source.Backup = GuidFactory.GetGuid(aKey);
-
-                                //重定义更新
-                                if (aData.IsNeedUpdateRepeat)
-                                {
-                                    // When a checked column changed, the old backup id is kept, a
-                                    // grid reload is flagged, and the parent is recorded.
-                                    if (_NeedRepeat == true)
-                                    {
-                                        _Source.Backup = _Backup;
-                                        _Source.IsLoadedGridStatus = false;
-                                        _ParentDic[_Source.GroupUUID] = _Source.GroupUUID;
-                                    }
-
-                                    // True only after the branch above. Such a row records its
-                                    // parent but is not written.
-                                    if (_Source.Backup == _Backup)
-                                        continue;
-
-                                }
-                                else
-                                {
-                                    // Without IsNeedUpdateRepeat the row keeps its old backup id
-                                    // and is always written.
-                                    _Source.Backup = _Backup;
-                                }
-                                //修改状态
-                                if (_Source.Tag == ETagType.新增)
-                                    _Source.Tag = ETagType.新增;
-                                else
-                                    _Source.Tag = ETagType.修改;
-                                _Source.LastUpdateTime = DateTime.Now;
-
-                                sublinkDal.SetParameter(_UpdateComm, JW_Sublink._Fields.UUID, _Source.UUID);
-                                sublinkDal.SetParameter(_UpdateComm, _Source, _UpdateColumns.ToArray());
-
-                                sublinkDal.ExecuteNonQuery(_UpdateComm);
-
-                                //生成网格
-                                if (aData.NeedBackup)
-                                    _GridAgent.Add(EDataType.小节, _Source.GroupUUID, _Source.Backup);
-
-                                _TreeStatus.Add(EDataType.小节, _Source.GroupUUID);
-                            }
-                        }
+                        // Checked per row, so a cancel stops a chunk midway. The rows it has
+                        // already written are then undone by the rollback after ForEach.
+                        if (aComm.IsCancel == true || _TaskResult == false)
+                            return;
+                        // Rows whose value is unchanged are neither written nor marked.
+                        _TaskResult = EditRow(aComm, _DBHelper, _TreeStatus, _UUID, _UpdateColumns, aS => InsertWordsInSublink(aS, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime, _ParentDic);
                     }
-                    #endregion
-
-                    #region 任务进度更新结果
-                    // Progress counts every id in a finished chunk, whether or not its row
-                    // changed.
-                    lock (_EditResult)
-                    {
-                        _TaskCurrentCount += lcp.Count;
-                        _EditResult.UpdateTaskProgress(aComm, _TaskTotalCount, _TaskCurrentCount);
-                    }
-
-                    #endregion
                 });
                 #endregion
 
@@ -1132,7 +748,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any exception rolls back every chunk.
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
 
                 _EditResult.Result = false;
                 return _EditResult;
@@ -1164,7 +780,7 @@ namespace Editor.BLL.EditorDB
                     switch (_Column)
                     {
                         #region 小节内容
-                        case JW_Sublink._Fields.Desc:
+                        case JW_Sublink.Desc:
                             {
                                 // With IsSkipNull, an empty Desc is skipped. The continue moves on
                                 // to the next column in the loop.
@@ -1183,7 +799,7 @@ namespace Editor.BLL.EditorDB
                             break;
                         #endregion
                         #region 小节Url地址
-                        case JW_Sublink._Fields.DescUrl:
+                        case JW_Sublink.DescUrl:
                             {
                                 // Same skip rule as for Desc, written as a positive condition.
                                 if (aModel.IsSkipNull == false || string.IsNullOrEmpty(aSource.DescUrl) == false)
@@ -1207,7 +823,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception err)
             {
-                ServiceLocator.GetLogger().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
             }
             return _IsDataChange;
         }
@@ -1254,13 +870,13 @@ namespace Editor.BLL.EditorDB
                 #region 准备更新参数
 
                 //修改列
-                List<string> _UpdateColumns = new List<string> { JW_Sublink._Fields.Tag, JW_Sublink._Fields.Backup, JW_Sublink._Fields.LastUpdateTime };
+                List<string> _UpdateColumns = new List<string> { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 //判断网格状态备份
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
                 // Needed so the false written to IsLoadedGridStatus below is stored.
                 if (_NeedRepeat || aData.NeedBackup)
-                    _UpdateColumns.Add(JW_Sublink._Fields.IsLoadedGridStatus);
+                    _UpdateColumns.Add(JW_Sublink.Repeat);
 
                 //添加修改列
                 _UpdateColumns.AddRange(aData.Coloums);
@@ -1286,143 +902,15 @@ namespace Editor.BLL.EditorDB
                 // A return inside the lambda ends only that chunk.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (lcp) =>
                 {
-                    #region 取消判断
-
-                    if (aComm.IsCancel == true)
-                        return;
-
-                    if (_TaskResult == false)
-                        return;
-                    #endregion
-
-                    #region 准备构建每个线程中执行的参数
-
-                    //查询条件
-                    List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    // Joined with the next condition by AND into a UUID range bounded by the
-                    // chunk's first and last ids.
-                    SqlWhere _Where1 = new SqlWhere()
+                    foreach (long _UUID in lcp)
                     {
-                        FirstBracket = ESqlConnectionSign._Null,
-                        TableName = JW_Sublink.TableName,
-                        ColumnName = JW_Sublink._Fields.UUID,
-                        ColumnValueStart = lcp.First(),
-                        ColumnValueEnd = lcp.Last(),
-                        ColumnLogic = "<=",
-                        EndBracket = ESqlConnectionSign._Null,
-                        ESign = ESqlConnectionSign._And
-                    };
-                    SqlWhere _Where2 = new SqlWhere()
-                    {
-                        FirstBracket = ESqlConnectionSign._Null,
-                        TableName = JW_Sublink.TableName,
-                        ColumnName = JW_Sublink._Fields.UUID,
-                        ColumnValueStart = lcp.First(),
-                        ColumnValueEnd = lcp.Last(),
-                        ColumnLogic = ">=",
-                        EndBracket = ESqlConnectionSign._Null,
-                        ESign = ESqlConnectionSign._Null
-                    };
-                    _Wheres.Add(_Where1);
-                    _Wheres.Add(_Where2);
-
-                    //生成对应数据库的SqlCommand
-                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null);
-                    // Built per chunk because its parameters are reset for every row.
-                    DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(_DBHelper.Conn, -1, _UpdateColumns.ToArray());
-
-                    #endregion
-
-                    #region 执行并循环获取
-                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectComm))
-                    {
-                        if (_Reader != null)
-                        {
-                            while (_Reader.Read())
-                            {
-                                #region 取消判断
-
-                                // A cancel stops the chunk midway. The rollback after ForEach
-                                // undoes its writes.
-                                if (aComm.IsCancel == true)
-                                    return;
-
-                                if (_TaskResult == false)
-                                    return;
-
-                                #endregion
-
-                                //数据转实体类
-                                MSublink _Source = new MSublink();
-                                ReaderToModel(_Reader, _Source);
-
-                                #region 进行编辑方法
-                                // Rows whose chosen columns were already empty are skipped.
-                                if (DeleteWordsInSublink(_Source, aData) == false)
-                                    continue;
-                                #endregion
-
-                                //备份
-                                long _Backup = _Source.Backup;
-                                // A new backup id is drawn. The branches below decide whether it
-                                // is kept.
-                                _Source.Backup = GuidFactory.GetGuid(aKey);
-
-                                //重定义更新
-                                if (aData.IsNeedUpdateRepeat)
-                                {
-                                    if (_NeedRepeat == true)
-                                    {
-                                        _Source.Backup = _Backup;
-                                        _Source.IsLoadedGridStatus = false;
-                                        _ParentDic[_Source.GroupUUID] = _Source.GroupUUID;
-                                    }
-
-                                    // True only after the checked-column branch. Such a row
-                                    // records its parent but is not written.
-                                    if (_Source.Backup == _Backup)
-                                        continue;
-
-                                }
-                                else
-                                {
-                                    // Without IsNeedUpdateRepeat the row keeps its old backup id
-                                    // and is always written.
-                                    _Source.Backup = _Backup;
-                                }
-                                //修改状态
-                                if (_Source.Tag == ETagType.新增)
-                                    _Source.Tag = ETagType.新增;
-                                else
-                                    _Source.Tag = ETagType.修改;
-                                _Source.LastUpdateTime = DateTime.Now;
-
-                                sublinkDal.SetParameter(_UpdateComm, JW_Sublink._Fields.UUID, _Source.UUID);
-                                sublinkDal.SetParameter(_UpdateComm, _Source, _UpdateColumns.ToArray());
-
-                                sublinkDal.ExecuteNonQuery(_UpdateComm);
-
-                                //生成网格
-                                if (aData.NeedBackup)
-                                    _GridAgent.Add(EDataType.小节, _Source.GroupUUID, _Source.Backup);
-
-                                _TreeStatus.Add(EDataType.小节, _Source.GroupUUID);
-                            }
-                        }
+                        // Checked per row, so a cancel stops a chunk midway. The rows it has
+                        // already written are then undone by the rollback after ForEach.
+                        if (aComm.IsCancel == true || _TaskResult == false)
+                            return;
+                        // Rows whose value is unchanged are neither written nor marked.
+                        _TaskResult = EditRow(aComm, _DBHelper, _TreeStatus, _UUID, _UpdateColumns, aS => DeleteWordsInSublink(aS, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime, _ParentDic);
                     }
-                    #endregion
-
-                    #region 任务进度更新结果
-
-                    // Progress counts every id in a finished chunk, whether or not its row
-                    // changed.
-                    lock (_EditResult)
-                    {
-                        _TaskCurrentCount += lcp.Count;
-                        _EditResult.UpdateTaskProgress(aComm, _TaskTotalCount, _TaskCurrentCount);
-                    }
-
-                    #endregion
                 });
                 #endregion
 
@@ -1467,7 +955,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any exception rolls back every chunk.
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
 
                 _EditResult.Result = false;
                 return _EditResult;
@@ -1499,7 +987,7 @@ namespace Editor.BLL.EditorDB
                     switch (_Column)
                     {
                         #region 小节内容
-                        case JW_Sublink._Fields.Desc:
+                        case JW_Sublink.Desc:
                             {
                                 // An empty or null Desc is left as it is and does not count as a
                                 // change. The continue moves on to the next column.
@@ -1513,7 +1001,7 @@ namespace Editor.BLL.EditorDB
                             break;
                         #endregion
                         #region 小节Url地址
-                        case JW_Sublink._Fields.DescUrl:
+                        case JW_Sublink.DescUrl:
                             {
                                 // Same rule as Desc: only a non-empty URL is cleared and counted.
                                 if (string.IsNullOrEmpty(aSource.DescUrl) == false)
@@ -1532,7 +1020,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception err)
             {
-                ServiceLocator.GetLogger().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
             }
             // False tells the caller to skip the write.
             return _IsDataChange;

@@ -333,15 +333,4 @@ namespace Editor.BLL.EditorDB
             return GroupChildren.Paste(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.ShortGuides, EDataType.ShortGuides, aEditType, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
         }
     }
-
-    public partial class BSublink
-    {
-        /// <summary>
-        /// 单元删除重建时把其下的数据复制到新单元
-        /// </summary>
-        public static bool ParentDeleteReAdd(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aOldGroupUUID, long aNewPlanUUID, long aNewGroupUUID)
-        {
-            return GroupChildren.DeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.Sublink, EDataType.Sublink, aOldGroupUUID, aNewPlanUUID, aNewGroupUUID);
-        }
-    }
 }
