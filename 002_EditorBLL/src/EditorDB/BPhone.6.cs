@@ -130,7 +130,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Program.LogSugar.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -151,14 +151,11 @@ namespace Editor.BLL.EditorDB
                 try
                 {
                     //创建命令
-                    DbCommand comm = phoneDal.GetConflictValidCommand(aConn, 0);
-
-                    phoneDal.SetParameter(comm, PhoneConfig.FK_ParentUuid, ParentUuid);
-                    phoneDal.ExecuteNonQuery(comm);
+                    ConflictValid(aConn, new List<long> { ParentUuid });
                 }
                 catch (Exception ex)
                 {
-                    Program.LogSugar.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -180,7 +177,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Program.LogSugar.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -285,7 +282,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Program.LogSugar.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -419,7 +416,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Program.LogSugar.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -489,7 +486,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Program.LogSugar.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -515,10 +512,7 @@ namespace Editor.BLL.EditorDB
                             return;
                         }
 
-                        MPhone model = new MPhone();
-                        // BaseCopy takes the field values from aData. The group and plan links are
-                        // then overwritten from the group row.
-                        model.BaseCopy(Parent.State.aData);
+                        MPhone model = JsonHelper.Deserialize<MPhone>(JsonHelper.SerializeObject(Parent.State.aData));
                         model.GroupID = MyConvert.ToLong(_Reader[StringTable.StringTable.Get(21694)]);
                         model.GroupUUID = MyConvert.ToLong(_Reader[StringTable.StringTable.Get(12488)]);
                         model.PlanID = MyConvert.ToLong(_Reader[StringTable.StringTable.Get(21660)]);
@@ -628,7 +622,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Program.LogSugar.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

@@ -76,7 +76,7 @@ namespace Editor.BLL.EditorDB
                                 MPhone _Model = new MPhone();
                                 ReaderToModel(_Reader, _Model, _SelectColumns);
 
-                                if (_Model.Tag == ETagType.NoUpload)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     Context._GridAgent.Delete(EDataType.Phone, _Model.UUID);
                                     phoneDal.SetParameter(_CmdDelete, StringTable.StringTable.GetString(12488), _Model.UUID);
@@ -101,7 +101,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _E)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(_E);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                     _TaskResult = false;
                 }
             }
@@ -164,11 +164,11 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(_Reader, _Model, _SelectColumns);
 
                                 long _NewUUID = GuidFactory.GetGuid(Context.aKey);
-                                DbCommand _CmdDeleteReAdd = phoneDal.GetDeleteReAddCommand(Context._DBHelper.Conn, _Model.UUID, _Model.PlanUUID, _Model.PlanID, _Model.GroupUUID, _Model.GroupID, _NewUUID);
+                                DbCommand _CmdDeleteReAdd = phoneDal.GetCopyCommand(Context._DBHelper.Conn, _Model.UUID, _Model.PlanUUID, _Model.PlanID, _Model.GroupUUID, _Model.GroupID, _NewUUID);
                                 phoneDal.ExecuteNonQuery(_CmdDeleteReAdd);
                                 Context._GridAgent.Add(EDataType.Phone, _Model.GroupUUID, _NewUUID);
 
-                                if (_Model.Tag == ETagType.NoUpload)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     Context._GridAgent.Delete(EDataType.Phone, _Model.UUID);
                                     phoneDal.SetParameter(_CmdDelete, StringTable.StringTable.GetString(12488), _Model.UUID);
@@ -192,7 +192,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _E)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(_E);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                     _TaskResult = false;
                 }
             }
@@ -358,7 +358,7 @@ namespace Editor.BLL.EditorDB
 
                                 if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.Modify;
+                                    _Model.Tag = ETagType.Update;
                                 }
                                 if (_NeedRepeat || Context.aData.NeedBackup)
                                 {
@@ -375,7 +375,7 @@ namespace Editor.BLL.EditorDB
                                     phoneDal.SetParameter(_CmdUpdate, StringTable.StringTable.GetString(12488), _Model.UUID);
                                     phoneDal.SetParameter(_CmdUpdate, _Model, _UpdateColumns.ToArray());
                                     phoneDal.ExecuteNonQuery(_CmdUpdate);
-                                    if (EditorConfig.IgnoreTagCheck == (int)ETrueFalse.False)
+                                    if (EditorConfig.IgnoreTagCheck == 0)
                                     {
                                         phoneDal.SetParameter(_CmdDefaultTag, StringTable.StringTable.GetString(12488), _Model.UUID);
                                         phoneDal.ExecuteNonQuery(_CmdDefaultTag);
@@ -398,7 +398,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _E)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(_E);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_E);
                     _TaskResult = false;
                 }
             }

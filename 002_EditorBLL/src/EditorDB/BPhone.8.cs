@@ -52,7 +52,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> xList = new List<SqlWhere>();
                     SqlWhere xWhere = BPhone.phoneDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     xList.Add(xWhere);
-                    DbCommand tSelect = BPhone.phoneDal.GetSelectCommand(Context._DBHelper.Conn, xList);
+                    DbCommand tSelect = BPhone.phoneDal.GetSelectCommand(Context._DBHelper.Conn, xList, null, null);
 
                     DbCommand tUpdate;
                     // With backup, the changed row is written as a new row by the insert command
@@ -198,7 +198,7 @@ namespace Editor.BLL.EditorDB
 
                                 // Only an untagged row is marked as updated; a row that already
                                 // has a tag keeps it.
-                                if (xModel.Tag == ETagType.None)
+                                if (xModel.Tag == ETagType.Default)
                                 {
                                     xModel.Tag = ETagType.Update;
                                 }
@@ -238,9 +238,9 @@ namespace Editor.BLL.EditorDB
                                 if (Context.aData.NeedBackup)
                                 {
                                     //GridIndexFactory
-                                    Context._GridAgent.Add(EDataType.PhoneData, xModel.GroupUUID, xModel.UUID);
+                                    Context._GridAgent.Add(EDataType.Phone, xModel.GroupUUID, xModel.UUID);
                                 }
-                                Context._TreeStatus.Add(EDataType.PhoneData, xModel.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Phone, xModel.GroupUUID);
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -255,7 +255,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // The exception is not rethrown. Setting _TaskResult to false makes this
                     // method and later calls on the worker stop at their next check.
-                    ServiceLocator.GetLogParent().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -328,7 +328,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> xList = new List<SqlWhere>();
                     SqlWhere xWhere = BPhone.phoneDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     xList.Add(xWhere);
-                    DbCommand tSelect = BPhone.phoneDal.GetSelectCommand(Context._DBHelper.Conn, xList);
+                    DbCommand tSelect = BPhone.phoneDal.GetSelectCommand(Context._DBHelper.Conn, xList, null, null);
 
                     DbCommand tUpdate;
                     // With backup the edited copy goes in as a new row; otherwise only
@@ -455,7 +455,7 @@ namespace Editor.BLL.EditorDB
 
                                 // An existing tag is kept; only an untagged row becomes an updated
                                 // one.
-                                if (xModel.Tag == ETagType.None)
+                                if (xModel.Tag == ETagType.Default)
                                 {
                                     xModel.Tag = ETagType.Update;
                                 }
@@ -491,9 +491,9 @@ namespace Editor.BLL.EditorDB
                                 if (Context.aData.NeedBackup)
                                 {
                                     //GridIndexFactory
-                                    Context._GridAgent.Add(EDataType.PhoneData, xModel.GroupUUID, xModel.UUID);
+                                    Context._GridAgent.Add(EDataType.Phone, xModel.GroupUUID, xModel.UUID);
                                 }
-                                Context._TreeStatus.Add(EDataType.PhoneData, xModel.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Phone, xModel.GroupUUID);
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -507,7 +507,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Logged rather than rethrown; the caller sees the failure only through
                     // _TaskResult.
-                    ServiceLocator.GetLogParent().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -580,7 +580,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> xList = new List<SqlWhere>();
                     SqlWhere xWhere = BPhone.phoneDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     xList.Add(xWhere);
-                    DbCommand tSelect = BPhone.phoneDal.GetSelectCommand(Context._DBHelper.Conn, xList);
+                    DbCommand tSelect = BPhone.phoneDal.GetSelectCommand(Context._DBHelper.Conn, xList, null, null);
 
                     DbCommand tUpdate;
                     // With backup the edited copy goes in as a new row; otherwise only
@@ -705,7 +705,7 @@ namespace Editor.BLL.EditorDB
                                     xModel.LocalStatus = JsonHelper.SerializeObject(xOldColumn);
                                 }
 
-                                if (xModel.Tag == ETagType.None)
+                                if (xModel.Tag == ETagType.Default)
                                 {
                                     xModel.Tag = ETagType.Update;
                                 }
@@ -741,9 +741,9 @@ namespace Editor.BLL.EditorDB
                                 if (Context.aData.NeedBackup)
                                 {
                                     //GridIndexFactory
-                                    Context._GridAgent.Add(EDataType.PhoneData, xModel.GroupUUID, xModel.UUID);
+                                    Context._GridAgent.Add(EDataType.Phone, xModel.GroupUUID, xModel.UUID);
                                 }
-                                Context._TreeStatus.Add(EDataType.PhoneData, xModel.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Phone, xModel.GroupUUID);
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -757,7 +757,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Logged rather than rethrown; the caller sees the failure only through
                     // _TaskResult.
-                    ServiceLocator.GetLogParent().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

@@ -51,7 +51,7 @@ namespace Editor.BLL.EditorDB
 				{
 					// Any exception ends the loop and marks the whole task as failed. It is not
 					// rethrown.
-					ServiceLocator.GetInstance().Print.Error(ex);
+					Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 					DeleteState._TaskResult = false;
 				}
 			}
@@ -135,7 +135,7 @@ namespace Editor.BLL.EditorDB
 							ColumnName = "Type"
 						}
 					};
-					DbCommand cmd = BSublink.sublinkDal.GetSelectUnionComm(Context._DBHelper.Conn, _SqlWhereLst, null, null);
+					DbCommand cmd = BSublink.sublinkDal.GetSelectUnionCommand(Context._DBHelper.Conn, _SqlWhereLst, null, null);
 					// Both commands are prepared once with a placeholder key of 0. Before each
 					// execution the real UUID is bound, so one command is reused for every row.
 					DbCommand updateCmd = BSublink.sublinkDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
@@ -176,7 +176,7 @@ namespace Editor.BLL.EditorDB
 									GName = sublink.GName,
 									PName = sublink.PName
 								};
-								ConditionStringBuilder.BuildConditions(Context.aTemplate, aParameterValue, TargetURL);
+								ConditionBuilding.ConditionStringBuilder.BuildConditions(Context.aTemplate, aParameterValue, TargetURL);
 								// The built URL is written back into the shared template, so
 								// URLTrackFun and ToValid see this row's URL. Rows are processed
 								// one at a time because of this.
@@ -246,11 +246,11 @@ namespace Editor.BLL.EditorDB
 									{
 										sublink.LocalStatus = JsonHelper.SerializeObject(JsonLocalStatusLst);
 									}
-									// An untagged row that passes URL re-validation is moved to
-									// Theory. Rows that already have a tag keep it.
-									if (sublink.Tag == ETagType.NoTag)
+									// An untagged row that passes URL re-validation is marked
+									// modified. Rows that already have a tag keep it.
+									if (sublink.Tag == ETagType.Default)
 									{
-										sublink.Tag = ETagType.Theory;
+										sublink.Tag = ETagType.Update;
 									}
 									sublink.LastUpdateTime = _UpdateTime;
 									BSublink.sublinkDal.SetParameter(updateCmd, "UUID", sublink.UUID);
@@ -274,7 +274,7 @@ namespace Editor.BLL.EditorDB
 				}
 				catch (Exception ex)
 				{
-					ServiceLocator.GetInstance().Print.Error(ex);
+					Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 					_TaskResult = false;
 				}
 			}

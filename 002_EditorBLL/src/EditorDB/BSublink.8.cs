@@ -110,7 +110,7 @@ namespace Editor.BLL.EditorDB
                   }
                }
             } catch (Exception ex) {
-               LogHelper.Instance.Print.Error(ex);
+               Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
          }
       }
@@ -128,16 +128,12 @@ namespace Editor.BLL.EditorDB
          internal void RunRepeatValidation(List<long> ParentUuidList)
          {
             try {
-               IBasic basic = sublinkDal;
                foreach (long parentUuid in ParentUuidList) {
-                  // A fresh command is built for each parent group and run once with that group's
-                  // UUID.
-                  DbCommand command = sublinkDal.GetRepeatValidCommand(aConn, 0);
-                  basic.SetParameter(command, "UUID", parentUuid);
-                  basic.ExecuteNonQuery(command);
+                  // The repeat check runs once for each parent group.
+                  RepeatValid(aConn, new List<long> { parentUuid });
                }
             } catch (Exception ex) {
-               LogHelper.Instance.Print.Error(ex);
+               Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
          }
       }
@@ -155,13 +151,10 @@ namespace Editor.BLL.EditorDB
          internal void RunConflictValidation(long ParentUuid)
          {
             try {
-               IBasic basic = sublinkDal;
                // The conflict check runs once for the single parent UUID it is given.
-               DbCommand command = sublinkDal.GetConflictValidCommand(aConn, 0);
-               basic.SetParameter(command, "UUID", ParentUuid);
-               basic.ExecuteNonQuery(command);
+               ConflictValid(aConn, new List<long> { ParentUuid });
             } catch (Exception ex) {
-               LogHelper.Instance.Print.Error(ex);
+               Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
          }
       }
@@ -185,7 +178,7 @@ namespace Editor.BLL.EditorDB
                DbCommand command = sublinkDal.GetDefaultTagCommand(aConn, aIndexs);
                basic.ExecuteNonQuery(command);
             } catch (Exception ex) {
-               LogHelper.Instance.Print.Error(ex);
+               Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
          }
       }
@@ -295,7 +288,7 @@ namespace Editor.BLL.EditorDB
                         }
                         // Editing a row tagged Del retags it Update. Any other tag is left
                         // unchanged.
-                        if (subModel.Tag == ETagType.Del) {
+                        if (subModel.Tag == ETagType.Delete) {
                            subModel.Tag = ETagType.Update;
                         }
                         subModel.Desc = Context.aData;
@@ -328,7 +321,7 @@ namespace Editor.BLL.EditorDB
                   }
                }
             } catch (Exception ex) {
-               LogHelper.Instance.Print.Error(ex);
+               Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                // Any failure clears _TaskResult. Later batches check it at entry and before each
                // row, so they stop without writing.
                _TaskResult = false;
@@ -428,7 +421,7 @@ namespace Editor.BLL.EditorDB
                         }else {
                            subModel.LocalStatus = JsonHelper.SerializeObject(localList);
                         }
-                        if (subModel.Tag == ETagType.Del) {
+                        if (subModel.Tag == ETagType.Delete) {
                            subModel.Tag = ETagType.Update;
                         }
                         // Unlike the description update, no repeat check is run and no parent
@@ -450,7 +443,7 @@ namespace Editor.BLL.EditorDB
                   }
                }
             } catch (Exception ex) {
-               LogHelper.Instance.Print.Error(ex);
+               Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                _TaskResult = false;
             }
          }
@@ -524,7 +517,7 @@ namespace Editor.BLL.EditorDB
                         ReaderToModel(reader, subModel, _SelectColumns);
                         // The pause update runs no validation and leaves LocalStatus unchanged.
                         // Only Tag, Pause and LastUpdateTime change.
-                        if (subModel.Tag == ETagType.Del) {
+                        if (subModel.Tag == ETagType.Delete) {
                            subModel.Tag = ETagType.Update;
                         }
                         subModel.Pause = Context.aData;
@@ -545,7 +538,7 @@ namespace Editor.BLL.EditorDB
                   }
                }
             } catch (Exception ex) {
-               LogHelper.Instance.Print.Error(ex);
+               Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                _TaskResult = false;
             }
          }

@@ -36,7 +36,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel) return;
                     List<SqlWhere> ListWhereNode = new List<SqlWhere>();
                     {
-                        SqlWhere w = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.NULL, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                        SqlWhere w = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         ListWhereNode.Add(w);
                     }
                     // The insert command is built once and handed to the reader callback, which
@@ -48,7 +48,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -79,12 +79,11 @@ namespace Editor.BLL.EditorDB
                         {
                             // A new model per template keeps each shared template unchanged, so
                             // the next group starts from the same values.
-                            MSublink ssz = new MSublink();
-                            ssz.BaseCopy(ss);
-                            ssz.GroupID = MyConvert.ToLong(_Reader[StringTable.StringTable.U31vgAkuxF(21694)]);
-                            ssz.GroupUUID = MyConvert.ToLong(_Reader[StringTable.StringTable.U31vgAkuxF(12488)]);
-                            ssz.PlanID = MyConvert.ToLong(_Reader[StringTable.StringTable.U31vgAkuxF(21660)]);
-                            ssz.PlanUUID = MyConvert.ToLong(_Reader[StringTable.StringTable.U31vgAkuxF(19130)]);
+                            MSublink ssz = JsonHelper.Deserialize<MSublink>(JsonHelper.SerializeObject(ss));
+                            ssz.GroupID = MyConvert.ToLong(_Reader[StringTable.StringTable.GetString(21694)]);
+                            ssz.GroupUUID = MyConvert.ToLong(_Reader[StringTable.StringTable.GetString(12488)]);
+                            ssz.PlanID = MyConvert.ToLong(_Reader[StringTable.StringTable.GetString(21660)]);
+                            ssz.PlanUUID = MyConvert.ToLong(_Reader[StringTable.StringTable.GetString(19130)]);
                             // ID is reset and a fresh UUID is taken from the key so the copy
                             // cannot carry over the template's identity.
                             ssz.ID = 0;
@@ -93,8 +92,8 @@ namespace Editor.BLL.EditorDB
                             sublinkDal.ExecuteNonQuery(_InsertComm);
                             // The grid index is told about the new row only after the insert has
                             // run, so an insert that throws leaves the index unchanged.
-                            Parent.Context._GridAgent.Add(EDataType.JWSUBLINK, ssz.GroupUUID, ssz.UUID);
-                            Parent.Context._TreeStatus.Add(EDataType.JWSUBLINK, ssz.GroupUUID);
+                            Parent.Context._GridAgent.Add(EDataType.Sublink, ssz.GroupUUID, ssz.UUID);
+                            Parent.Context._TreeStatus.Add(EDataType.Sublink, ssz.GroupUUID);
                             // The shared counter is raised through a ref helper because batches
                             // may run in parallel on the same task object; the total is the
                             // expected insert count.
@@ -136,7 +135,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel) return;
                     List<SqlWhere> ListWhereNode = new List<SqlWhere>();
                     {
-                        SqlWhere w = sublinkDal.GetWhereContain(ESqlConnectionSign.NULL, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                        SqlWhere w = sublinkDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         ListWhereNode.Add(w);
                     }
                     DbCommand _SelectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, ListWhereNode, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
@@ -160,21 +159,21 @@ namespace Editor.BLL.EditorDB
                                 // A row that was only ever added locally has nothing to go back
                                 // to, so it is deleted and its grid index entry dropped, not
                                 // restored.
-                                if (_TabNode.Tag == ETagType.新增)
+                                if (_TabNode.Tag == ETagType.Add)
                                 {
-                                    Context._GridAgent.Delete(EDataType.JWSUBLINK, _TabNode.UUID);
-                                    sublinkDal.SetParameter(_DeleteComm, StringTable.StringTable.U31vgAkuxF(12488), _TabNode.UUID);
+                                    Context._GridAgent.Delete(EDataType.Sublink, _TabNode.UUID);
+                                    sublinkDal.SetParameter(_DeleteComm, StringTable.StringTable.GetString(12488), _TabNode.UUID);
                                     sublinkDal.ExecuteNonQuery(_DeleteComm);
                                 }
                                 else
                                 {
-                                    sublinkDal.SetParameter(_RestoreComm, StringTable.StringTable.U31vgAkuxF(12488), _TabNode.UUID);
+                                    sublinkDal.SetParameter(_RestoreComm, StringTable.StringTable.GetString(12488), _TabNode.UUID);
                                     sublinkDal.ExecuteNonQuery(_RestoreComm);
                                 }
                                 // The dictionary is used as a set of touched group UUIDs, so a
                                 // group with several sublinks is recorded once.
                                 _ParentDic[_TabNode.GroupUUID] = _TabNode.GroupUUID;
-                                Context._TreeStatus.Add(EDataType.JWSUBLINK, _TabNode.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Sublink, _TabNode.GroupUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                             }
@@ -183,7 +182,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -192,6 +191,7 @@ namespace Editor.BLL.EditorDB
         private sealed class DeleteContext
         {
             public TaskCommand aComm;
+            public DBKey aKey;
             public DBHelper _DBHelper;
             public GridIndexFactory _GridAgent;
             public TreeEditStatusFactory _TreeStatus;
@@ -220,7 +220,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel) return;
                     List<SqlWhere> ListWhereNode = new List<SqlWhere>();
                     {
-                        SqlWhere w = sublinkDal.GetWhereContain(ESqlConnectionSign.NULL, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                        SqlWhere w = sublinkDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         ListWhereNode.Add(w);
                     }
                     DbCommand _SelectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, ListWhereNode, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
@@ -240,25 +240,25 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(_Reader, _TabNode, _SelectColumns);
                                 // A locally added row has no earlier copy to keep, so it is
                                 // deleted rather than marked.
-                                if (_TabNode.Tag == ETagType.新增)
+                                if (_TabNode.Tag == ETagType.Add)
                                 {
-                                    Context._GridAgent.Delete(EDataType.JWSUBLINK, _TabNode.UUID);
-                                    sublinkDal.SetParameter(_DeleteComm, StringTable.StringTable.U31vgAkuxF(12488), _TabNode.UUID);
+                                    Context._GridAgent.Delete(EDataType.Sublink, _TabNode.UUID);
+                                    sublinkDal.SetParameter(_DeleteComm, StringTable.StringTable.GetString(12488), _TabNode.UUID);
                                     sublinkDal.ExecuteNonQuery(_DeleteComm);
                                 }
                                 else
                                 {
-                                    _TabNode.Tag = ETagType.被删除;
+                                    _TabNode.Tag = ETagType.Delete;
                                     _TabNode.LastUpdateTime = DateTime.Now;
                                     // The key parameter is set first, then the column values; both
                                     // calls must happen before each run because the command is
                                     // reused across rows.
-                                    sublinkDal.SetParameter(_UpdateComm, StringTable.StringTable.U31vgAkuxF(12488), _TabNode.UUID);
+                                    sublinkDal.SetParameter(_UpdateComm, StringTable.StringTable.GetString(12488), _TabNode.UUID);
                                     sublinkDal.SetParameter(_UpdateComm, _TabNode, _UpdateColumns);
                                     sublinkDal.ExecuteNonQuery(_UpdateComm);
                                 }
                                 _ParentDic[_TabNode.GroupUUID] = _TabNode.GroupUUID;
-                                Context._TreeStatus.Add(EDataType.JWSUBLINK, _TabNode.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Sublink, _TabNode.GroupUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                             }
@@ -267,7 +267,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -304,7 +304,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel) return;
                     List<SqlWhere> ListWhereNode = new List<SqlWhere>();
                     {
-                        SqlWhere w = sublinkDal.GetWhereContain(ESqlConnectionSign.NULL, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                        SqlWhere w = sublinkDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         ListWhereNode.Add(w);
                     }
                     DbCommand _SelectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, ListWhereNode, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
@@ -326,29 +326,29 @@ namespace Editor.BLL.EditorDB
                                 // This command depends on the row's own UUIDs, so it is built once
                                 // per row instead of once per batch like the update and delete
                                 // commands.
-                                DbCommand _ReAddComm = sublinkDal.GetDeleteReAddCommand(Context._DBHelper.Conn, _TabNode.UUID, _TabNode.PlanUUID, _TabNode.PlanID, _TabNode.GroupUUID, _TabNode.GroupID, _NewUuid);
+                                DbCommand _ReAddComm = sublinkDal.GetCopyCommand(Context._DBHelper.Conn, _TabNode.UUID, _TabNode.PlanUUID, _TabNode.PlanID, _TabNode.GroupUUID, _TabNode.GroupID, _NewUuid);
                                 sublinkDal.ExecuteNonQuery(_ReAddComm);
                                 // The new UUID goes into the grid index before the old one is
                                 // removed, so the group keeps an index entry for the sublink the
                                 // whole time.
-                                Context._GridAgent.Add(EDataType.JWSUBLINK, _TabNode.GroupUUID, _NewUuid);
-                                if (_TabNode.Tag == ETagType.新增)
+                                Context._GridAgent.Add(EDataType.Sublink, _TabNode.GroupUUID, _NewUuid);
+                                if (_TabNode.Tag == ETagType.Add)
                                 {
-                                    Context._GridAgent.Delete(EDataType.JWSUBLINK, _TabNode.UUID);
-                                    sublinkDal.SetParameter(_DeleteComm, StringTable.StringTable.U31vgAkuxF(12488), _TabNode.UUID);
+                                    Context._GridAgent.Delete(EDataType.Sublink, _TabNode.UUID);
+                                    sublinkDal.SetParameter(_DeleteComm, StringTable.StringTable.GetString(12488), _TabNode.UUID);
                                     sublinkDal.ExecuteNonQuery(_DeleteComm);
                                 }
                                 else
                                 {
-                                    _TabNode.Tag = ETagType.被删除;
+                                    _TabNode.Tag = ETagType.Delete;
                                     _TabNode.LastUpdateTime = DateTime.Now;
-                                    sublinkDal.SetParameter(_UpdateComm, StringTable.StringTable.U31vgAkuxF(12488), _TabNode.UUID);
+                                    sublinkDal.SetParameter(_UpdateComm, StringTable.StringTable.GetString(12488), _TabNode.UUID);
                                     sublinkDal.SetParameter(_UpdateComm, _TabNode, _UpdateColumns);
                                     sublinkDal.ExecuteNonQuery(_UpdateComm);
                                 }
                                 // Unlike the delete and restore tasks, no parent dictionary is
                                 // kept here; only the tree edit status records the touched group.
-                                Context._TreeStatus.Add(EDataType.JWSUBLINK, _TabNode.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Sublink, _TabNode.GroupUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                             }
@@ -357,7 +357,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.Common;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
@@ -18,6 +19,21 @@ namespace Editor.DalSQLite.EditorDB
         public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID)
         {
             return this.GetRestoreCommand(aConn, aUUID, _BakColumns);
+        }
+
+        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
+        {
+            return this.GetUpdateCommandByUUID(aConn, aUUID, aValueColumns);
+        }
+
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
+        {
+            return this.GetDefaultTagCommand(aConn, aUUID, null, _BakColumns);
+        }
+
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs)
+        {
+            return this.GetDefaultTagCommand(aConn, 0, aIndexs, _BakColumns);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.Common;
 using Editor.DalInterface.Basic;
 
@@ -11,6 +12,12 @@ namespace Editor.DalInterface.EditorDB
         DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
 
         DbCommand GetRestoreCommand(DbConnection aConn, long aUUID);
+
+        DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns);
+
+        DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID);
+
+        DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs);
 
         DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewPlanUUID, long aNewPlanID, long aNewGroupUUID, long aNewGroupID, long aNewUUID);
     }
