@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Editor.BLL.Factory;
-using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 
 namespace Editor.BLL.EditorDB
@@ -40,17 +38,5 @@ namespace Editor.BLL.EditorDB
         {
             public Dictionary<long, int> dicpost = new Dictionary<long, int>();
         }
-    }
-
-    /// <summary>
-    /// 子链按单元批量转储（BSublink.10 的 BackupByGroup）的参数：片段里没有这个类
-    /// </summary>
-    public class GForAdvEdit
-    {
-        public DBKey aKey;
-        public TaskCommand aComm;
-        public GridIndexFactory aGridAgent;
-        public TreeEditStatusFactory aTreeStatus;
-        public MGroup aParent;
     }
 }
