@@ -104,5 +104,13 @@ namespace Editor.BLL.EditorDB
             }
             return DeleteRows(aComm, aConn, aGridAgent, aTreeStatus, aUUIDs, aSelectColumns, aUpdateColumns, new ConcurrentDictionary<long, long>());
         }
+
+        /// <summary>
+        /// 单元删除时删除其下的电话（BGroup 的删除调用）：即 BPhone.4 的按单元删除
+        /// </summary>
+        public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
+        {
+            return DeleteInGroup(aComm, aConn, aKey, aGridAgent, aTreeStatus, aUUID);
+        }
     }
 }

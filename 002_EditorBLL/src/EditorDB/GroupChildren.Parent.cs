@@ -78,17 +78,6 @@ namespace Editor.BLL.EditorDB
         }
     }
 
-    public partial class BPhone
-    {
-        /// <summary>
-        /// 单元删除时删除其下的数据
-        /// </summary>
-        public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Phone, EDataType.Phone, aUUID);
-        }
-    }
-
     public partial class BWindows
     {
         /// <summary>
