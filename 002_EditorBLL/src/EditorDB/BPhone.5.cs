@@ -307,27 +307,7 @@ namespace Editor.BLL.EditorDB
 						break;
 					}
 					MGroup _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, aNewGroupUUID);
-					// Each chosen phone is pasted into the group on the one transaction; a phone that
-					// is no longer there is skipped without failing the batch.
-					Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount), list =>
-					{
-						foreach (long item4 in list)
-						{
-							if (!_TaskResult || aComm.IsCancel)
-							{
-								break;
-							}
-							MPhone allCondtion2 = GetByIndex(_DBHelper.Conn, item4);
-							if (allCondtion2 == null)
-							{
-								continue;
-							}
-							ChildRows.PasteRow(phoneDal, EDataType.Phone, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, aData.EditType, allCondtion2.UUID, allCondtion2.GroupUUID, allCondtion2.Tag, _ParentGroup);
-							_ParentDic[allCondtion2.GroupUUID] = allCondtion2.GroupUUID;
-							_ParentDic[aNewGroupUUID] = aNewGroupUUID;
-							aComm.ReportValue(Interlocked.Increment(ref _TaskCurrentCount), _TaskTotalCount);
-						}
-					});
+					_TaskResult = PasteIntoGroup(aComm, aKey, _DBHelper, _GridAgent, _TreeStatus, aData, _ParentGroup, _ParentDic, () => aComm.ReportValue(Interlocked.Increment(ref _TaskCurrentCount), _TaskTotalCount));
 				}
 				if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
 				{
@@ -381,27 +361,7 @@ namespace Editor.BLL.EditorDB
 						break;
 					}
 					MGroup _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, aNewGroupUUID);
-					// Each chosen phone is pasted into the group on the one transaction; a phone that
-					// is no longer there is skipped without failing the batch.
-					Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount), list =>
-					{
-						foreach (long item4 in list)
-						{
-							if (!_TaskResult || aComm.IsCancel)
-							{
-								break;
-							}
-							MPhone allCondtion2 = GetByIndex(_DBHelper.Conn, item4);
-							if (allCondtion2 == null)
-							{
-								continue;
-							}
-							ChildRows.PasteRow(phoneDal, EDataType.Phone, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, aData.EditType, allCondtion2.UUID, allCondtion2.GroupUUID, allCondtion2.Tag, _ParentGroup);
-							_ParentDic[allCondtion2.GroupUUID] = allCondtion2.GroupUUID;
-							_ParentDic[aNewGroupUUID] = aNewGroupUUID;
-							aComm.ReportValue(Interlocked.Increment(ref _TaskCurrentCount), _TaskTotalCount);
-						}
-					});
+					_TaskResult = PasteIntoGroup(aComm, aKey, _DBHelper, _GridAgent, _TreeStatus, aData, _ParentGroup, _ParentDic, () => aComm.ReportValue(Interlocked.Increment(ref _TaskCurrentCount), _TaskTotalCount));
 				}
 				if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
 				{
