@@ -30,18 +30,6 @@ namespace Editor.DalSQLite.Basic
         }
 
         /// <summary>
-        /// 复制一行为新增的行：新UUID，无ID，新的计划与单元，标签与其备份为新增
-        /// </summary>
-        public DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewPlanUUID, long aNewPlanID, long aNewGroupUUID, long aNewGroupID, long aNewUUID)
-        {
-            return this.GetCopyCommand(aConn, aSourceUUID, new Dictionary<string, object>
-            {
-                { "UUID", aNewUUID }, { "ID", 0L }, { "PlanUUID", aNewPlanUUID }, { "PlanID", aNewPlanID }, { "GroupUUID", aNewGroupUUID }, { "GroupID", aNewGroupID },
-                { "Tag", Domain.CommEnum.ETagType.Add }, { "TagBak", Domain.CommEnum.ETagType.Add }, { "LastUpdateTime", System.DateTime.Now }
-            });
-        }
-
-        /// <summary>
         /// 按UUID还原一行：有备份列（列名加 Bak）的各列取回备份值，标签也在其中；条件参数 @UUID
         /// </summary>
         protected DbCommand GetRestoreFromBakCommand(DbConnection aConn, long aUUID)
