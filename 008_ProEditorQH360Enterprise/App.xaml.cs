@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.Windows;
-using Privonex.MainSDK;
-using Privonex.MainSDK.Enums;
 using Pro.EditorQH360Enterprise.Config;
 
 namespace Pro.EditorQH360Enterprise
@@ -13,12 +10,7 @@ namespace Pro.EditorQH360Enterprise
     {
         public App()
         {
-            ProductConfig.LogonWayType = ELogonWayType.UserPassword;
-            ProductConfig.ProductUserType = EProductUserType.EnterpriseUser;
-            ProductConfig.ShellProductType = EProduct.EditorDianjing;
-            ProductConfig.ExecProductType = EProduct.EditorDianjing;
-            ProductConfig.EditType = EProduct.Editor;
-            ProductConfig.ContainProducts = new List<EProduct>() { EProduct.EditorDianjing, EProduct.Editor, EProduct.QH360Report, EProduct.QH360Assistant, EProduct.Bidding };
+            ProductConfig.InitEnterprise();
         }
     }
 }

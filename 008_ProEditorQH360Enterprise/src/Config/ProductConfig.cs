@@ -86,6 +86,19 @@ namespace Pro.EditorQH360Enterprise.Config
 
         #endregion
 
+        /// <summary>
+        /// 本程序（企业版）的产品设置：外壳与执行产品为 EditorDianjing，编辑器为 Editor，用户名密码登录
+        /// </summary>
+        public static void InitEnterprise()
+        {
+            LogonWayType = ELogonWayType.UserPassword;
+            ProductUserType = EProductUserType.EnterpriseUser;
+            ShellProductType = EProduct.EditorDianjing;
+            ExecProductType = EProduct.EditorDianjing;
+            EditType = EProduct.Editor;
+            ContainProducts = new List<EProduct>() { EProduct.EditorDianjing, EProduct.Editor, EProduct.QH360Report, EProduct.QH360Assistant, EProduct.Bidding };
+        }
+
         /// <summary>程序运行类型</summary>
         public static string ProductPathIndex = EProductPathType.Setup.ToString();
 

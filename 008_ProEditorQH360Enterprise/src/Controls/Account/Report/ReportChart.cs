@@ -57,22 +57,6 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
         /// </summary>
         public abstract List<KeyValuePair<string, List<double>>> BuildSeries(List<AccountReportData> aReports);
 
-        /// <summary>
-        /// 各账户在 aRange 内逐日的消费合计（没有范围时为空）
-        /// </summary>
-        public static List<double> DailyCost(IEnumerable<List<MAccountRpt>> aReports, DateRange aRange)
-        {
-            List<double> _Values = new List<double>();
-            if (aRange == null)
-                return _Values;
-            List<MAccountRpt> _Rows = aReports.Where(c => c != null).SelectMany(c => c).ToList();
-            for (DateTime _Day = aRange.StartDte.Date; _Day <= aRange.EndDte.Date; _Day = _Day.AddDays(1))
-            {
-                _Values.Add(_Rows.Where(c => c.RDate.Date == _Day).Sum(c => c.RCost));
-            }
-            return _Values;
-        }
-
         private void Draw()
         {
             mCanvas.Children.Clear();
@@ -105,11 +89,63 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
     {
         public override List<KeyValuePair<string, List<double>>> BuildSeries(List<AccountReportData> aReports)
         {
-            DateRange _Range = Span(aReports.Select(c => c.SelectRange));
+            return ReportChartData.Total(aReports);
+        }
+    }
+
+    /// <summary>
+    /// 对比图：扫描期与对比期逐日消费的合计，按第几天对齐
+    /// </summary>
+    public class ComparedReportChart : ReportChartBase
+    {
+        public override List<KeyValuePair<string, List<double>>> BuildSeries(List<AccountReportData> aReports)
+        {
+            return ReportChartData.Compared(aReports);
+        }
+    }
+
+    /// <summary>
+    /// 图表的序列：各账户报告数据按日的消费合计
+    /// </summary>
+    public static class ReportChartData
+    {
+        /// <summary>
+        /// 合计图的序列：扫描期逐日消费
+        /// </summary>
+        public static List<KeyValuePair<string, List<double>>> Total(List<AccountReportData> aReports)
+        {
             return new List<KeyValuePair<string, List<double>>>()
             {
-                new KeyValuePair<string, List<double>>("消费", DailyCost(aReports.Select(c => c.SelectReport), _Range))
+                new KeyValuePair<string, List<double>>("消费", DailyCost(aReports.Select(c => c.SelectReport), Span(aReports.Select(c => c.SelectRange))))
             };
+        }
+
+        /// <summary>
+        /// 对比图的序列：扫描期与对比期逐日消费
+        /// </summary>
+        public static List<KeyValuePair<string, List<double>>> Compared(List<AccountReportData> aReports)
+        {
+            return new List<KeyValuePair<string, List<double>>>()
+            {
+                new KeyValuePair<string, List<double>>("扫描期消费", DailyCost(aReports.Select(c => c.SelectReport), Span(aReports.Select(c => c.SelectRange)))),
+                new KeyValuePair<string, List<double>>("对比期消费", DailyCost(aReports.Select(c => c.ComparedReport), Span(aReports.Select(c => c.ComparedRange))))
+            };
+        }
+
+        /// <summary>
+        /// 各账户在 aRange 内逐日的消费合计（没有范围时为空）
+        /// </summary>
+        public static List<double> DailyCost(IEnumerable<List<MAccountRpt>> aReports, DateRange aRange)
+        {
+            List<double> _Values = new List<double>();
+            if (aRange == null)
+                return _Values;
+            List<MAccountRpt> _Rows = aReports.Where(c => c != null).SelectMany(c => c).ToList();
+            for (DateTime _Day = aRange.StartDte.Date; _Day <= aRange.EndDte.Date; _Day = _Day.AddDays(1))
+            {
+                _Values.Add(_Rows.Where(c => c.RDate.Date == _Day).Sum(c => c.RCost));
+            }
+            return _Values;
         }
 
         /// <summary>
@@ -121,21 +157,6 @@ namespace Pro.EditorQH360Enterprise.Controls.Account.Report
             if (_Ranges.Count == 0)
                 return null;
             return new DateRange() { StartDte = _Ranges.Min(c => c.StartDte.Date), EndDte = _Ranges.Max(c => c.EndDte.Date) };
-        }
-    }
-
-    /// <summary>
-    /// 对比图：扫描期与对比期逐日消费的合计，按第几天对齐
-    /// </summary>
-    public class ComparedReportChart : ReportChartBase
-    {
-        public override List<KeyValuePair<string, List<double>>> BuildSeries(List<AccountReportData> aReports)
-        {
-            return new List<KeyValuePair<string, List<double>>>()
-            {
-                new KeyValuePair<string, List<double>>("扫描期消费", DailyCost(aReports.Select(c => c.SelectReport), TotalReportChart.Span(aReports.Select(c => c.SelectRange)))),
-                new KeyValuePair<string, List<double>>("对比期消费", DailyCost(aReports.Select(c => c.ComparedReport), TotalReportChart.Span(aReports.Select(c => c.ComparedRange))))
-            };
         }
     }
 }
