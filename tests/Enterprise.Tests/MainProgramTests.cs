@@ -26,7 +26,7 @@ using Pro.QH360API.Common;
 using Pro.QH360API.Model.Response.AccountResponse;
 using Pro.QH360API.Services;
 using Pro.QH360API.Store;
-using Report.Model.ReportDB;
+using MAccountRpt = Report.Model.ReportDB.MAccountRpt;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -51,6 +51,7 @@ namespace Enterprise.Tests
         public MainProgramTests()
         {
             Directory.CreateDirectory(this._Dir);
+            DeleteUserDatabase();
             EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
             SdkSettings.UserFile = Path.Combine(this._Dir, "users.json");
@@ -70,9 +71,19 @@ namespace Enterprise.Tests
             Grants.AccountLimits.Clear();
             Grants.PaidOrders.Clear();
             UserManager.CurrrentPermission = null;
-            Editor.BLL.Factory.DalFactory.DBManager.DBConn.DeleteDatabase(new DBKey() { DBType = EDBType.EditorUser, Key = EDBType.EditorUser.ToString() });
+            DeleteUserDatabase();
             DBKey.UserIndex = this._UserIndex;
             Directory.Delete(this._Dir, true);
+        }
+
+        /// <summary>
+        /// Drops the cached connection to the user's local-account database (its path follows the signed-in user).
+        /// </summary>
+        private static void DeleteUserDatabase()
+        {
+            DBKey _Key = new DBKey() { DBType = EDBType.EditorUser, Key = EDBType.EditorUser.ToString() };
+            Editor.BLL.Factory.DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
+            Editor.BLL.Factory.DalFactory.DBManager.DBConn.CloseConn(_Key);
         }
 
         private static string Sha256(string aText)

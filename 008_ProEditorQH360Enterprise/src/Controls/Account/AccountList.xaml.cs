@@ -23,7 +23,7 @@ using Editor.Domain.CommEnum;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Pro.EditorQH360Enterprise.Controls.Account.Model;
 using Pro.EditorQH360Enterprise.Controls.Account.Report;
-using Report.Model.ReportDB;
+using MAccountRpt = Report.Model.ReportDB.MAccountRpt;
 using System.Collections.ObjectModel;
 using CsvHelper;
 using System.IO;

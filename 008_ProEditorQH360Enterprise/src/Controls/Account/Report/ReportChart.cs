@@ -8,6 +8,7 @@ using System.Windows.Shapes;
 using Privonex.MainSDK.Models;
 using Pro.EditorQH360Enterprise.Controls.Account.Model;
 using Report.Model.ReportDB;
+using AccountReportData = Pro.EditorQH360Enterprise.Controls.Account.Model.AccountReportData;
 
 namespace Pro.EditorQH360Enterprise.Controls.Account.Report
 {
