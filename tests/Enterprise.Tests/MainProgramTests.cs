@@ -169,11 +169,12 @@ namespace Enterprise.Tests
             Assert.Equal("agent", _Customer.PA_Name);
             Assert.Equal(AccountStore.Load(AgentCustomerA).accessToken, _Customer.AccessToken);
 
-            // relogin: a signed-in account's token is accepted
+            // relogin: the account's token is checked with the platform and the account is then held as signed in
             ResGetAccList _Cloud = MianManager.GetAccountByOID(CloudID);
             _Cloud.AccessToken = PlatformLogin("cloud", "pw").access_token;
-            LoginManager.SetLoginStatus(CloudID, true);
+            Assert.Null(LoginManager.GetLoginStatus(CloudID));
             Assert.Equal(LoginResultType.Success, LoginManager.CheckLoginStatus(CloudID, false).ResultType);
+            Assert.True(LoginManager.GetLoginStatus(CloudID));
 
             // delete (ToDeleteAccount's server call; the rest of it tells the WPF modules): gone from the user's accounts
             object[] _Args = new object[] { new List<long>() { AgentCustomerB }, null };
