@@ -146,7 +146,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return _Result;
@@ -210,7 +210,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -233,7 +233,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -339,7 +339,7 @@ namespace Editor.BLL.EditorDB
 
                                 // Records the link's group so the tree can refresh it; this runs
                                 // once per updated link, so a group can be added more than once.
-                                Parent._TreeStatus.Add(EDataType.Link, _Item.GroupUUID);
+                                Parent._TreeStatus.Add(EDataType.Links, _Item.GroupUUID);
                                 // The counter is passed by reference so MyTools.CountIncrement
                                 // changes this field directly; the reported progress is then this
                                 // count against _TaskTotalCount, for example 3 of 10.
@@ -351,7 +351,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     // Any exception marks the whole pause edit as failed, which stops later
                     // batches through the check at the top of this method.
                     _TaskResult = false;

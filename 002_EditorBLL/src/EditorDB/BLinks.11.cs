@@ -49,7 +49,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> _WhereList = new List<SqlWhere>();
-                    SqlWhere _Where = linksDal.GetWhereContain(ESqlConnectionSign.AND, "UUID", taskUuid);
+                    SqlWhere _Where = linksDal.GetWhereContain(ESqlConnectionSign.And, "UUID", taskUuid);
                     _WhereList.Add(_Where);
                     // The three commands are built once per batch and reused for every row. Only
                     // their parameters are rebound inside the loop.
@@ -318,7 +318,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> _GroupWhereList = new List<SqlWhere>();
-                    SqlWhere _GroupWhereList1 = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.AND, "UUID", taskUuid);
+                    SqlWhere _GroupWhereList1 = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, "UUID", taskUuid);
                     _GroupWhereList.Add(_GroupWhereList1);
                     // The insert command is built once, before reading starts, so every callback
                     // row reuses it.

@@ -62,8 +62,8 @@ namespace Editor.BLL.EditorDB
                         // The grid index and tree status are updated only after the insert has
                         // run. If ExecuteNonQuery throws, the grid never lists a uuid that has no
                         // row.
-                        cnt.Arguments._GridAgent.Add(EDataType.Link, _Model.GroupUUID, _Model.UUID);
-                        cnt.Arguments._TreeStatus.Add(EDataType.Link, _Model.GroupUUID);
+                        cnt.Arguments._GridAgent.Add(EDataType.Links, _Model.GroupUUID, _Model.UUID);
+                        cnt.Arguments._TreeStatus.Add(EDataType.Links, _Model.GroupUUID);
 
                         // The counter is passed by ref because all batches add to one shared
                         // total, which is then reported as current out of total.
@@ -153,7 +153,7 @@ namespace Editor.BLL.EditorDB
                                 // dropped together with the row itself.
                                 if (_Model.Tag == ETagType.Delete)
                                 {
-                                    Context._GridAgent.Delete(EDataType.Link, _Model.UUID);
+                                    Context._GridAgent.Delete(EDataType.Links, _Model.UUID);
                                     linksDal.SetParameter(_DelComm, linksDal.UUID, _Model.UUID);
                                     linksDal.ExecuteNonQuery(_DelComm);
                                 }
@@ -167,7 +167,7 @@ namespace Editor.BLL.EditorDB
                                 // callers can refresh each parent once.
                                 _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
 
-                                Context._TreeStatus.Add(EDataType.Link, _Model.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Links, _Model.GroupUUID);
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -177,7 +177,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -249,7 +249,7 @@ namespace Editor.BLL.EditorDB
 
                                 if (_Model.Tag == ETagType.Delete)
                                 {
-                                    Context._GridAgent.Delete(EDataType.Link, _Model.UUID);
+                                    Context._GridAgent.Delete(EDataType.Links, _Model.UUID);
                                     linksDal.SetParameter(_DelComm, linksDal.UUID, _Model.UUID);
                                     linksDal.ExecuteNonQuery(_DelComm);
                                 }
@@ -269,7 +269,7 @@ namespace Editor.BLL.EditorDB
 
                                 _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
 
-                                Context._TreeStatus.Add(EDataType.Link, _Model.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Links, _Model.GroupUUID);
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -279,7 +279,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -360,11 +360,11 @@ namespace Editor.BLL.EditorDB
                                 // The new uuid is added to the grid before the old one is removed.
                                 // For a tagged row, the grid holds both entries for a short
                                 // moment.
-                                Context._GridAgent.Add(EDataType.Link, _Model.GroupUUID, newUUID);
+                                Context._GridAgent.Add(EDataType.Links, _Model.GroupUUID, newUUID);
 
                                 if (_Model.Tag == ETagType.Delete)
                                 {
-                                    Context._GridAgent.Delete(EDataType.Link, _Model.UUID);
+                                    Context._GridAgent.Delete(EDataType.Links, _Model.UUID);
                                     linksDal.SetParameter(_DelComm, linksDal.UUID, _Model.UUID);
                                     linksDal.ExecuteNonQuery(_DelComm);
                                 }
@@ -377,7 +377,7 @@ namespace Editor.BLL.EditorDB
                                     linksDal.ExecuteNonQuery(_UpdateComm);
                                 }
 
-                                Context._TreeStatus.Add(EDataType.Link, _Model.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Links, _Model.GroupUUID);
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -387,7 +387,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -472,13 +472,13 @@ namespace Editor.BLL.EditorDB
 
                                 // Both the target group and the source group are marked in the
                                 // tree, since both have changed.
-                                State.Context._GridAgent.Add(EDataType.Link, _ParentGroup.UUID, newUUID);
-                                State.Context._TreeStatus.Add(EDataType.Link, _ParentGroup.UUID);
+                                State.Context._GridAgent.Add(EDataType.Links, _ParentGroup.UUID, newUUID);
+                                State.Context._TreeStatus.Add(EDataType.Links, _ParentGroup.UUID);
                                 State._ParentDic[_Model.GroupUUID] = _ParentGroup.UUID;
 
                                 if (_Model.Tag == ETagType.Delete)
                                 {
-                                    State.Context._GridAgent.Delete(EDataType.Link, _Model.UUID);
+                                    State.Context._GridAgent.Delete(EDataType.Links, _Model.UUID);
                                     linksDal.SetParameter(_DelComm, linksDal.UUID, _Model.UUID);
                                     linksDal.ExecuteNonQuery(_DelComm);
                                 }
@@ -491,7 +491,7 @@ namespace Editor.BLL.EditorDB
                                     linksDal.ExecuteNonQuery(_UpdateComm);
                                 }
 
-                                State.Context._TreeStatus.Add(EDataType.Link, _Model.GroupUUID);
+                                State.Context._TreeStatus.Add(EDataType.Links, _Model.GroupUUID);
                                 State._ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
 
                                 MyTools.CountIncrement(ref State._TaskCurrentCount);
@@ -502,7 +502,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     State._TaskResult = false;
                 }
             }
@@ -560,8 +560,8 @@ namespace Editor.BLL.EditorDB
                                                    , newUUID);
                         linksDal.ExecuteNonQuery(_CopyComm);
 
-                        State.Context._GridAgent.Add(EDataType.Link, _ParentGroup.UUID, newUUID);
-                        State.Context._TreeStatus.Add(EDataType.Link, _ParentGroup.UUID);
+                        State.Context._GridAgent.Add(EDataType.Links, _ParentGroup.UUID, newUUID);
+                        State.Context._TreeStatus.Add(EDataType.Links, _ParentGroup.UUID);
                         // Only the target group is recorded here, because source groups are not
                         // touched.
                         State._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
@@ -572,7 +572,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     State._TaskResult = false;
                 }
             }

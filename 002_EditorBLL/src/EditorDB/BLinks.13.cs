@@ -223,7 +223,7 @@ namespace Editor.BLL.EditorDB
                                            }
                                            catch (Exception ex)
                                            {
-                                               ServiceLocator.GetLogParent().Print.Error(ex);
+                                               Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                                // A failing batch clears _TaskResult so that the
                                                // other batches stop at their next check, either
                                                // before the query or before the next row. Rows
@@ -458,7 +458,7 @@ namespace Editor.BLL.EditorDB
                                        }
                                        catch (Exception ex)
                                        {
-                                           ServiceLocator.GetLogParent().Print.Error(ex);
+                                           Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                            // A failure here also clears _TaskResult, which stops
                                            // the other batches and skips the empty-duplicate pass
                                            // that runs after the loop. Rows that were already
@@ -684,7 +684,7 @@ namespace Editor.BLL.EditorDB
                                        }
                                        catch (Exception ex)
                                        {
-                                           ServiceLocator.GetLogParent().Print.Error(ex);
+                                           Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                            // A failure here also clears _TaskResult, which stops
                                            // the other batches and skips the empty-duplicate pass
                                            // that runs after the loop. Rows that were already
@@ -893,7 +893,7 @@ namespace Editor.BLL.EditorDB
                                        }
                                        catch (Exception ex)
                                        {
-                                           ServiceLocator.GetLogParent().Print.Error(ex);
+                                           Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                            // A failure here also clears _TaskResult, which stops
                                            // the other batches and skips the empty-duplicate pass
                                            // that runs after the loop. Rows that were already

@@ -52,7 +52,7 @@ namespace Editor.BLL.EditorDB
                     // One OR-joined condition covers every UUID of the batch, so the whole batch
                     // is read by a single select.
                     var regUuidWhere = linksDal.GetWhereContain(
-                        ESqlConnectionSign.Or, nameof(MLinks.UUID),
+                        ESqlConnectionSign.OR, nameof(MLinks.UUID),
                         taskUuid);
                     sqlWheres.Add(regUuidWhere);
                     var cmdSelect = linksDal.GetSelectCommand(
@@ -251,14 +251,14 @@ namespace Editor.BLL.EditorDB
                                     // Grid entries are added only in backup mode, where the row
                                     // was inserted.
                                     Context._GridAgent.Add(
-                                        EDataType.Link,
+                                        EDataType.Links,
                                         IlinkModel.GroupUUID,
                                         IlinkModel.UUID);
                                 }
                                 // Every written row marks its group in the tree status, in both
                                 // modes.
                                 Context._TreeStatus.Add(
-                                    EDataType.Link,
+                                    EDataType.Links,
                                     IlinkModel.GroupUUID);
                                 // Progress and SuccessCount rise only after the writes returned; a
                                 // write that throws leaves both unchanged. With 1000 rows in
@@ -278,7 +278,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Rows written before the failure are kept; the false result stops the
                     // remaining rows and batches of this job.
-                    ServiceLocator.GetLogParent().Print.Error(exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                     _TaskResult = false;
                 }
             }
@@ -389,7 +389,7 @@ namespace Editor.BLL.EditorDB
                     //创建选择语句
                     var sqlWheres = new List<SqlWhere>();
                     var regUuidWhere = linksDal.GetWhereContain(
-                        ESqlConnectionSign.Or, nameof(MLinks.UUID),
+                        ESqlConnectionSign.OR, nameof(MLinks.UUID),
                         taskUuid);
                     sqlWheres.Add(regUuidWhere);
                     var cmdSelect = linksDal.GetSelectCommand(
@@ -562,12 +562,12 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // Grid entries exist only for inserted rows.
                                     Context._GridAgent.Add(
-                                        EDataType.Link,
+                                        EDataType.Links,
                                         IlinkModel.GroupUUID,
                                         IlinkModel.UUID);
                                 }
                                 Context._TreeStatus.Add(
-                                    EDataType.Link,
+                                    EDataType.Links,
                                     IlinkModel.GroupUUID);
                                 // Counted only after the writes returned without an exception.
                                 MyTools.CountIncrement(
@@ -582,7 +582,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception exception)
                 {
-                    ServiceLocator.GetLogParent().Print.Error(exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                     // The false result makes later rows and batches of this job return at once.
                     _TaskResult = false;
                 }
@@ -682,7 +682,7 @@ namespace Editor.BLL.EditorDB
                     //创建选择语句
                     var sqlWheres = new List<SqlWhere>();
                     var regUuidWhere = linksDal.GetWhereContain(
-                        ESqlConnectionSign.Or, nameof(MLinks.UUID),
+                        ESqlConnectionSign.OR, nameof(MLinks.UUID),
                         taskUuid);
                     sqlWheres.Add(regUuidWhere);
                     // The union select supplies PName and GName besides the link columns; the
@@ -837,7 +837,7 @@ namespace Editor.BLL.EditorDB
                                 // This job marks only the tree status; it adds no grid entries and
                                 // keeps no group set.
                                 Context._TreeStatus.Add(
-                                    EDataType.Link,
+                                    EDataType.Links,
                                     IlinkModel.GroupUUID);
                                 // Progress and SuccessCount rise only after the writes returned.
                                 MyTools.CountIncrement(
@@ -851,7 +851,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception exception)
                 {
-                    ServiceLocator.GetLogParent().Print.Error(exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                     // The false result makes later rows and batches of this job return at once.
                     _TaskResult = false;
                 }

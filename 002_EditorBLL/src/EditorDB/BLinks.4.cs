@@ -67,7 +67,7 @@ namespace Editor.BLL.EditorDB
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
       }
     }
 
@@ -118,7 +118,7 @@ namespace Editor.BLL.EditorDB
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
       }
     }
 
@@ -167,7 +167,7 @@ namespace Editor.BLL.EditorDB
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
       }
       return objectList;
     }
@@ -193,7 +193,7 @@ namespace Editor.BLL.EditorDB
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
         return (DbCommand) null;
       }
     }
@@ -228,7 +228,7 @@ namespace Editor.BLL.EditorDB
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
         return (List<MLinks>) null;
       }
     }
@@ -247,19 +247,19 @@ namespace Editor.BLL.EditorDB
         // One UUID uses an equality test. More than one uses a contain test on the same column.
         if (aUUIDs.Count == 1)
         {
-          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.Where, StringTable.StringTable.GetString(12488), (object) aUUIDs[0]);
+          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), (object) aUUIDs[0]);
           wheres.Add(whereEqual);
         }
         else
         {
-          SqlWhere whereContain = BLinks.linksDal.GetWhereContain(ESqlConnectionSign.Where, StringTable.StringTable.GetString(12488), aUUIDs);
+          SqlWhere whereContain = BLinks.linksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
           wheres.Add(whereContain);
         }
         return BLinks.GetList(aKey, wheres, (List<SqlSort>) null, (List<SqlGroup>) null, aColumns);
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
         return (List<MLinks>) null;
       }
     }
@@ -304,7 +304,7 @@ namespace Editor.BLL.EditorDB
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
         return (List<MLinks>) null;
       }
     }
@@ -321,19 +321,19 @@ namespace Editor.BLL.EditorDB
         List<SqlWhere> wheres = new List<SqlWhere>();
         if (aUUIDs.Count == 1)
         {
-          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.Where, StringTable.StringTable.GetString(12488), (object) aUUIDs[0]);
+          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), (object) aUUIDs[0]);
           wheres.Add(whereEqual);
         }
         else
         {
-          SqlWhere whereContain = BLinks.linksDal.GetWhereContain(ESqlConnectionSign.Where, StringTable.StringTable.GetString(12488), aUUIDs);
+          SqlWhere whereContain = BLinks.linksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
           wheres.Add(whereContain);
         }
         return BLinks.GetListUnion(aKey, wheres, (List<SqlSort>) null, (List<SqlGroup>) null, aColumns);
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
         return (List<MLinks>) null;
       }
     }
@@ -416,7 +416,7 @@ namespace Editor.BLL.EditorDB
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
         return (List<MLinks>) null;
       }
     }
@@ -433,19 +433,19 @@ namespace Editor.BLL.EditorDB
         List<SqlWhere> wheres = new List<SqlWhere>();
         if (aUUIDs.Count == 1)
         {
-          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.Where, StringTable.StringTable.GetString(12488), (object) aUUIDs[0]);
+          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), (object) aUUIDs[0]);
           wheres.Add(whereEqual);
         }
         else
         {
-          SqlWhere whereContain = BLinks.linksDal.GetWhereContain(ESqlConnectionSign.Where, StringTable.StringTable.GetString(12488), aUUIDs);
+          SqlWhere whereContain = BLinks.linksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
           wheres.Add(whereContain);
         }
         return BLinks.GetListFull(aKey, wheres, aRecordReportFilter, (List<SqlSort>) null, (List<SqlGroup>) null, aColumns);
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
         return (List<MLinks>) null;
       }
     }
@@ -464,7 +464,7 @@ namespace Editor.BLL.EditorDB
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
       }
     }
 
@@ -478,7 +478,7 @@ namespace Editor.BLL.EditorDB
       }
       catch (Exception ex)
       {
-        ServiceLocator.GetLogParent().Print.Error((object) ex);
+        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
       }
     }
   }

@@ -12,6 +12,7 @@ using Editor.DalInterface.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Pro.QH360API.Model.Request;
+using FengWuRequest = Pro.QH360API.Model.Request.FengWuRequest;
 using Pro.QH360API.Model.Response;
 using System;
 using System.Collections.Concurrent;
@@ -48,7 +49,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Injection.Resolve<IGlobalManager>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -68,7 +69,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Injection.Resolve<IGlobalManager>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 // Null means either that no row matched or that the lookup failed.
                 return null;
@@ -133,13 +134,13 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Injection.Resolve<IGlobalManager>().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                Injection.Resolve<IGlobalManager>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return null;
             }
@@ -162,7 +163,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Injection.Resolve<IGlobalManager>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -221,7 +222,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Injection.Resolve<IGlobalManager>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return list;
         }
@@ -298,7 +299,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Injection.Resolve<IGlobalManager>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -369,7 +370,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Injection.Resolve<IGlobalManager>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -455,7 +456,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Injection.Resolve<IGlobalManager>().Print.Error("ConvertToDBModel", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("ConvertToDBModel", ex);
                 // Failure returns null while empty input returns an empty model, so callers must
                 // tell the two apart.
                 return null;

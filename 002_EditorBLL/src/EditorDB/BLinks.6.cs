@@ -181,7 +181,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error("2222", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("2222", ex);
                 return null;
             }
         }
@@ -294,7 +294,7 @@ namespace Editor.BLL.EditorDB
                 // An exception from any worker reaches here wrapped by Parallel.ForEach, and the
                 // whole transaction is rolled back.
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -690,7 +690,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -812,7 +812,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

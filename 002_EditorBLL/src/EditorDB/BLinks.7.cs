@@ -154,7 +154,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                AppServices2.ServiceLocator.GetInstance().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
                 return false;
             }
             finally
@@ -268,7 +268,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exp)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
 
                 return false;
             }
@@ -393,7 +393,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                AppServices2.ServiceLocator.GetInstance().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
                 return false;
             }
             finally
@@ -514,7 +514,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exp)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
 
                 return false;
             }
@@ -640,7 +640,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                AppServices2.ServiceLocator.GetInstance().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
                 return false;
             }
             finally
@@ -766,7 +766,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exp)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
 
                 return false;
             }
@@ -805,7 +805,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exp)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
 
                 return false;
             }

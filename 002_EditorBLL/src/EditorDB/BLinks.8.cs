@@ -101,7 +101,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _Context._DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -164,7 +164,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _Context._DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -202,7 +202,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -250,8 +250,8 @@ namespace Editor.BLL.EditorDB
                             linksDal.ExecuteNonQuery(_CopyComm);
                             // The grid index and tree status are updated here but not committed.
                             // The caller owns their commit.
-                            aGridAgent.Add(Editor.Domain.CommEnum.EDataType.links, aNewGroupUUID, wLinksUUID);
-                            aTreeStatus.Add(Editor.Domain.CommEnum.EDataType.links, aNewGroupUUID);
+                            aGridAgent.Add(Editor.Domain.CommEnum.EDataType.Links, aNewGroupUUID, wLinksUUID);
+                            aTreeStatus.Add(Editor.Domain.CommEnum.EDataType.Links, aNewGroupUUID);
                             _PasteGroup[aNewGroupUUID] = aNewGroupUUID;
                         }
                     }
@@ -268,7 +268,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -324,14 +324,14 @@ namespace Editor.BLL.EditorDB
                             long wLinksUUID = Editor.BLL.Factory.GuidFactory.GetGuid(aKey);
                             DbCommand _CopyComm = linksDal.GetCopyCommand(aConn, _Link.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, wLinksUUID);
                             linksDal.ExecuteNonQuery(_CopyComm);
-                            aGridAgent.Add(Editor.Domain.CommEnum.EDataType.links, aNewGroupUUID, wLinksUUID);
-                            aTreeStatus.Add(Editor.Domain.CommEnum.EDataType.links, aNewGroupUUID);
+                            aGridAgent.Add(Editor.Domain.CommEnum.EDataType.Links, aNewGroupUUID, wLinksUUID);
+                            aTreeStatus.Add(Editor.Domain.CommEnum.EDataType.Links, aNewGroupUUID);
                             _PasteGroup[aNewGroupUUID] = aNewGroupUUID;
                             // A link tagged Add has never been synchronized, so its source row and
                             // grid entry are removed outright and no delete marker is kept.
                             if (_Link.Tag == Editor.Domain.CommEnum.ETagType.Add)
                             {//新增的，不用进行同步，直接删除
-                                aGridAgent.Delete(Editor.Domain.CommEnum.EDataType.links, _Link.UUID);
+                                aGridAgent.Delete(Editor.Domain.CommEnum.EDataType.Links, _Link.UUID);
                                 linksDal.SetParameter(_DeleteComm,"UUID",_Link.UUID);
                                 linksDal.ExecuteNonQuery(_DeleteComm);
                             }
@@ -349,7 +349,7 @@ namespace Editor.BLL.EditorDB
                                 linksDal.ExecuteNonQuery(_UpdateComm);
                             }
                             // The old group is marked too, because it lost a link.
-                            aTreeStatus.Add(Editor.Domain.CommEnum.EDataType.links, _Link.GroupUUID);
+                            aTreeStatus.Add(Editor.Domain.CommEnum.EDataType.Links, _Link.GroupUUID);
                             _PasteGroup[_Link.GroupUUID] = _Link.GroupUUID;//记录旧组，用于更新该文件夹的结构状态
                         }
                     }
@@ -368,7 +368,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -489,7 +489,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
 
                 return _EditResult;
@@ -666,7 +666,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return result;
             }
         }

@@ -218,7 +218,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception from setup, from a batch or from the commit lands here.
                 // Parallel.ForEach rethrows batch exceptions wrapped in an AggregateException.
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogParent().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
                 result.Result = false;                
                 return result;
             }
@@ -566,7 +566,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exp)
             {
-                ServiceLocator.GetLogParent().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
             }
             return Result;
         }
@@ -704,7 +704,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception exp)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogParent().Print.Error(exp);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
                 result.Result = false;
                 return result;
             }

@@ -79,7 +79,7 @@ namespace Editor.BLL.EditorDB
                             if (aComm.IsCancel) return;
 
                             List<SqlWhere> _Wheres = new List<SqlWhere>();
-                            var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.Or, JW_Windows._.UUID, taskUuid);
+                            var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows._.UUID, taskUuid);
                             _Wheres.Add(_Where);
 
                             // Only UUID, GroupUUID, GroupID and Tag are read. This is enough to
@@ -168,7 +168,7 @@ namespace Editor.BLL.EditorDB
                             // Any exception is logged and clears _TaskResult, which makes later
                             // batches return at their first check. Nothing here undoes rows
                             // already copied, deleted or retagged.
-                            AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     });
@@ -202,7 +202,7 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     });
@@ -268,7 +268,7 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) return;
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.Or, JW_Windows._.UUID, taskUuid);
+                        var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows._.UUID, taskUuid);
                         _Wheres.Add(_Where);
 
                         DbCommand _SelectCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, null);
@@ -371,7 +371,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 });
@@ -428,7 +428,7 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) return;
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.Or, JW_Windows._.UUID, taskUuid);
+                        var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows._.UUID, taskUuid);
                         _Wheres.Add(_Where);
 
                         DbCommand _SelectCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, null);
@@ -514,7 +514,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 });
@@ -586,7 +586,7 @@ namespace Editor.BLL.EditorDB
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
                         {
-                            var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.Or, JW_Windows._.UUID, taskUuid);
+                            var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows._.UUID, taskUuid);
                             _Wheres.Add(_Where);
                         }
                         // Only the columns that the replacement and the status merge use are read,
@@ -698,7 +698,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 });//Split

@@ -45,7 +45,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> whereList = new List<SqlWhere>();
                     // Selects every window row whose UUID is in taskUuid, with the conditions
                     // joined by OR.
-                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.Or, Domain.EditorDB.JW_Windows.CN_UUID, taskUuid);
+                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.OR, Domain.EditorDB.JW_Windows.UUID, taskUuid);
                     whereList.Add(keyWhere);
                     DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
                     DbCommand updateComm;
@@ -201,12 +201,12 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // The row is matched by its UUID. The key parameter is set
                                     // before the column values on the same reused command.
-                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                     windowsDal.SetParameter(updateComm, mModel, _UpdateColumns.ToArray());
                                     windowsDal.ExecuteNonQuery(updateComm);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                         windowsDal.ExecuteNonQuery(checkComm);
                                     }
                                 }
@@ -290,7 +290,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.Or, Domain.EditorDB.JW_Windows.CN_UUID, taskUuid);
+                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.OR, Domain.EditorDB.JW_Windows.UUID, taskUuid);
                     whereList.Add(keyWhere);
                     DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
                     DbCommand updateComm;
@@ -414,12 +414,12 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                     windowsDal.SetParameter(updateComm, mModel, _UpdateColumns.ToArray());
                                     windowsDal.ExecuteNonQuery(updateComm);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                         windowsDal.ExecuteNonQuery(checkComm);
                                     }
                                 }
@@ -496,7 +496,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.Or, Domain.EditorDB.JW_Windows.CN_UUID, taskUuid);
+                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.OR, Domain.EditorDB.JW_Windows.UUID, taskUuid);
                     whereList.Add(keyWhere);
                     DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
                     DbCommand updateComm;
@@ -620,12 +620,12 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                     windowsDal.SetParameter(updateComm, mModel, _UpdateColumns.ToArray());
                                     windowsDal.ExecuteNonQuery(updateComm);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                         windowsDal.ExecuteNonQuery(checkComm);
                                     }
                                 }

@@ -64,7 +64,7 @@ namespace Editor.BLL.EditorDB
                     aSource.Image4 = aSource.Image4Bak;
                 }
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); }
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace Editor.BLL.EditorDB
                 }
             }
             catch (Exception e1)
-            { ServiceLocator.GetLogParent().Print.Error(e1); }
+            { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); }
             return lresult;
         }
 
@@ -158,7 +158,7 @@ namespace Editor.BLL.EditorDB
                 }
                 return Command;
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
         }
 
         #region 【BWindows GetList】
@@ -204,7 +204,7 @@ namespace Editor.BLL.EditorDB
                 // was logged.
                 return lresult;
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
         }
 
         /// <summary>
@@ -226,22 +226,22 @@ namespace Editor.BLL.EditorDB
                 // condition on the same column. An empty or null list never reaches the database.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.AND
-                        , JW_Windows.CUUID
+                    SqlWhere aWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.And
+                        , JW_Windows.UUID
                         , aUUIDs[0]);
                     lData.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.AND
-                        , JW_Windows.CUUID
+                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And
+                        , JW_Windows.UUID
                         , aUUIDs);
                     lData.Add(aWhere);
                 }
                 // No sorting or grouping is applied, so the rows come back in database order.
                 return GetList(aKey, lData, null, null, aColumns);
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
         }
         #endregion 【BWindows GetList】
 
@@ -279,10 +279,10 @@ namespace Editor.BLL.EditorDB
                             // These parent columns are read by name whatever aColumns holds, so
                             // the union command must always select them. A DBNull leaves the model
                             // default in place.
-                            obj = Reader[JW_Windows.CP_MName]; if (obj != DBNull.Value) { avm.PName = obj.ToString(); }
-                            obj = Reader[JW_Windows.CP_MPause]; if (obj != DBNull.Value) { avm.PPause = (EPause)MyConvert.ToShort(obj); }
-                            obj = Reader[JW_Windows.CP_DName]; if (obj != DBNull.Value) { avm.GName = obj.ToString(); }
-                            obj = Reader[JW_Windows.CP_DPause]; if (obj != DBNull.Value) { avm.GPause = (EPause)MyConvert.ToShort(obj); }
+                            obj = Reader[DBName.FN_PName]; if (obj != DBNull.Value) { avm.PName = obj.ToString(); }
+                            obj = Reader[DBName.FN_PPause]; if (obj != DBNull.Value) { avm.PPause = (EPause)MyConvert.ToShort(obj); }
+                            obj = Reader[DBName.FN_GName]; if (obj != DBNull.Value) { avm.GName = obj.ToString(); }
+                            obj = Reader[DBName.FN_GPause]; if (obj != DBNull.Value) { avm.GPause = (EPause)MyConvert.ToShort(obj); }
 
                             avm.SetViewValue();
                             lresult.Add(avm);
@@ -291,7 +291,7 @@ namespace Editor.BLL.EditorDB
                 }
                 return lresult;
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
         }
 
         /// <summary>
@@ -314,22 +314,22 @@ namespace Editor.BLL.EditorDB
                 // returns an empty result without a query.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.AND
-                        , JW_Windows.CUUID
+                    SqlWhere aWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.And
+                        , JW_Windows.UUID
                         , aUUIDs[0]);
                     lData.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.AND
-                        , JW_Windows.CUUID
+                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And
+                        , JW_Windows.UUID
                         , aUUIDs);
 
                     lData.Add(aWhere);
                 }
                 return GetListUnion(aKey, lData, null, null, aColumns);
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
         }
         #endregion 【BWindows GetFullList】
 
@@ -369,21 +369,21 @@ namespace Editor.BLL.EditorDB
                             // As in GetListUnion, the parent name and pause columns are read
                             // regardless of aColumns, so the full command must always include
                             // them.
-                            obj = Reader[JW_Windows.CP_MName]; if (obj != DBNull.Value) { avm.PName = obj.ToString(); }
-                            obj = Reader[JW_Windows.CP_MPause]; if (obj != DBNull.Value) { avm.PPause = (EPause)MyConvert.ToShort(obj); }
-                            obj = Reader[JW_Windows.CP_DName]; if (obj != DBNull.Value) { avm.GName = obj.ToString(); }
-                            obj = Reader[JW_Windows.CP_DPause]; if (obj != DBNull.Value) { avm.GPause = (EPause)MyConvert.ToShort(obj); }
+                            obj = Reader[DBName.FN_PName]; if (obj != DBNull.Value) { avm.PName = obj.ToString(); }
+                            obj = Reader[DBName.FN_PPause]; if (obj != DBNull.Value) { avm.PPause = (EPause)MyConvert.ToShort(obj); }
+                            obj = Reader[DBName.FN_GName]; if (obj != DBNull.Value) { avm.GName = obj.ToString(); }
+                            obj = Reader[DBName.FN_GPause]; if (obj != DBNull.Value) { avm.GPause = (EPause)MyConvert.ToShort(obj); }
 
                             // 效果分析数据
-                            obj = Reader[JW_Windows.CReportCtr]; if (obj != DBNull.Value) { avm.RCtr = MyConvert.ToDouble(obj); }
+                            obj = Reader[DBName.FN_RCtr]; if (obj != DBNull.Value) { avm.RCtr = MyConvert.ToDouble(obj); }
                             // This is a direct unbox, so the column must come back as Int64, which
                             // is how SQLite integers are read. Any other boxed type throws, and
                             // the catch returns null for the whole list, not just this row.
-                            obj = Reader[JW_Windows.CReportImpression]; if (obj != DBNull.Value) { avm.RImpression = (long)obj; }
+                            obj = Reader[DBName.FN_RImpression]; if (obj != DBNull.Value) { avm.RImpression = (long)obj; }
                             // Same Int64 requirement as the impression column above.
-                            obj = Reader[JW_Windows.CReportClick]; if (obj != DBNull.Value) { avm.RClick = (long)obj; }
-                            obj = Reader[JW_Windows.CReportCpc]; if (obj != DBNull.Value) { avm.RCpc = MyConvert.ToDouble(obj); }
-                            obj = Reader[JW_Windows.CReportCost]; if (obj != DBNull.Value) { avm.RCost = MyConvert.ToDouble(obj); }
+                            obj = Reader[DBName.FN_RClick]; if (obj != DBNull.Value) { avm.RClick = (long)obj; }
+                            obj = Reader[DBName.FN_RCpc]; if (obj != DBNull.Value) { avm.RCpc = MyConvert.ToDouble(obj); }
+                            obj = Reader[DBName.FN_RCost]; if (obj != DBNull.Value) { avm.RCost = MyConvert.ToDouble(obj); }
 
                             avm.SetViewValue();
                             lresult.Add(avm);
@@ -392,7 +392,7 @@ namespace Editor.BLL.EditorDB
                 }
                 return lresult;
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
         }
 
         /// <summary>
@@ -416,22 +416,22 @@ namespace Editor.BLL.EditorDB
                 // through unchanged.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.AND
-                        , JW_Windows.CUUID
+                    SqlWhere aWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.And
+                        , JW_Windows.UUID
                         , aUUIDs[0]);
                     lData.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.AND
-                        , JW_Windows.CUUID
+                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And
+                        , JW_Windows.UUID
                         , aUUIDs);
 
                     lData.Add(aWhere);
                 }
                 return GetListFull(aKey, lData, aRecordReportFilter, null, null, aColumns);
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
         }
         #endregion 【BWindows GetFullList】
 
@@ -459,7 +459,7 @@ namespace Editor.BLL.EditorDB
                 // to the caller.
                 GetDataReader(Command, aCallback);
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); }
         }
 
         /// <summary>
@@ -483,7 +483,7 @@ namespace Editor.BLL.EditorDB
                     aSorts, aGroups, aColumns);
                 GetDataReader(Command, aCallback);
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); }
         }
 
         /// <summary>
@@ -511,7 +511,7 @@ namespace Editor.BLL.EditorDB
                         aSorts, aGroups, aColumns);
                 GetDataReader(Command, aCallback);
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); }
         }
         #endregion 【BWindows GetDataReader】
 
@@ -532,7 +532,7 @@ namespace Editor.BLL.EditorDB
 
                 return GetByIndex(dBHelper.Conn, aUUID, aColumns);
             }
-            catch (Exception e1) { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+            catch (Exception e1) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
         }
         #endregion 【BWindows GetByIndex UUID】
 
@@ -557,11 +557,11 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> lData = new List<SqlWhere>();
                     // A row must match the repeat number, the plan UUID and the group UUID, all
                     // joined with AND.
-                    SqlWhere swRepeat = windowsDal.GetWhereEqual(ESqlConnectionSign.AND, MWindows.CRepeat, aRepeat);
+                    SqlWhere swRepeat = windowsDal.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.Repeat, aRepeat);
                     lData.Add(swRepeat);
-                    SqlWhere swPlanUUID = windowsDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Windows.CMUUID, aPlanUuid);
+                    SqlWhere swPlanUUID = windowsDal.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.PlanUUID, aPlanUuid);
                     lData.Add(swPlanUUID);
-                    SqlWhere swGroupUUID = windowsDal.GetWhereEqual(ESqlConnectionSign.AND, JW_Windows.CDUUID, aGroupUuid);
+                    SqlWhere swGroupUUID = windowsDal.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.GroupUUID, aGroupUuid);
                     lData.Add(swGroupUUID);
                     List<SqlColumn> lcols = new List<SqlColumn>();
                     // Column names arrive as plain strings and are all bound to the windows table.
@@ -593,10 +593,10 @@ namespace Editor.BLL.EditorDB
                     return null;
                 }
                 catch (Exception e1)
-                { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+                { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
             }
             catch (Exception e1)
-            { ServiceLocator.GetLogParent().Print.Error(e1); return null; }
+            { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); return null; }
         }
         #endregion 【BWindows GetByDevice Device】
 
@@ -619,7 +619,7 @@ namespace Editor.BLL.EditorDB
                 }
             }
             catch (Exception e1)
-            { ServiceLocator.GetLogParent().Print.Error(e1); }
+            { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); }
         }
         #endregion 【BWindows SetAddDefault】
 
@@ -674,13 +674,13 @@ namespace Editor.BLL.EditorDB
                     VResult.UUID = aItem.UUID;
                     // The error is reported against this item's UUID and the name column,
                     // whichever field failed.
-                    VResult.ColumnName = JW_Windows.CName;
+                    VResult.ColumnName = JW_Windows.Title1;
                     lock(lresult)
                     { lresult.Add(VResult); }
                 }
             }
             catch (Exception e1)
-            { ServiceLocator.GetLogParent().Print.Error(e1); }
+            { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e1); }
             // An empty list also comes back when validation threw, because the exception is only
             // logged.
             return lresult;

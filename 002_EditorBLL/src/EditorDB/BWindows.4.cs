@@ -43,74 +43,62 @@ namespace Editor.BLL.EditorDB
                 {
                     // There are six title pairs (1-2, 1-3, 1-4, 2-3, 2-4, 3-4) and then the same
                     // six description pairs. Urls and images are not compared.
-                    int _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Title1Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Title2Column, JW_Windows.TableName)));
+                    int _Count = CountSameColumns(aConn, k, JW_Windows.Title1, JW_Windows.Title2);
                     if (_Count > 0)
                     {
                         throw new Exception("标题1中存在标题2的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Title1Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Title3Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Title1, JW_Windows.Title3);
                     if (_Count > 0)
                     {
                         throw new Exception("标题1中存在标题3的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Title1Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Title4Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Title1, JW_Windows.Title4);
                     if (_Count > 0)
                     {
                         throw new Exception("标题1中存在标题4的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Title2Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Title3Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Title2, JW_Windows.Title3);
                     if (_Count > 0)
                     {
                         throw new Exception("标题2中存在标题3的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Title2Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Title4Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Title2, JW_Windows.Title4);
                     if (_Count > 0)
                     {
                         throw new Exception("标题2中存在标题4的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Title3Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Title4Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Title3, JW_Windows.Title4);
                     if (_Count > 0)
                     {
                         throw new Exception("标题3中存在标题4的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Description1Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Description2Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Description1, JW_Windows.Description2);
                     if (_Count > 0)
                     {
                         throw new Exception("描述1中存在描述2的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Description1Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Description3Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Description1, JW_Windows.Description3);
                     if (_Count > 0)
                     {
                         throw new Exception("描述1中存在描述3的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Description1Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Description4Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Description1, JW_Windows.Description4);
                     if (_Count > 0)
                     {
                         throw new Exception("描述1中存在描述4的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Description2Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Description3Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Description2, JW_Windows.Description3);
                     if (_Count > 0)
                     {
                         throw new Exception("描述2中存在描述3的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Description2Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Description4Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Description2, JW_Windows.Description4);
                     if (_Count > 0)
                     {
                         throw new Exception("描述2中存在描述4的内容,uuid:" + k.ToString());
                     }
-                    _Count = SqlHelper.QueryCount(aConn, JW_Windows.TableName, DBKeyWords.WhereKeyWords, new SqlWhere(new SqlColumn(Description3Column, JW_Windows.TableName)),
-                        SqlLogical.Equal, new SqlWhere(new SqlColumn(Description4Column, JW_Windows.TableName)));
+                    _Count = CountSameColumns(aConn, k, JW_Windows.Description3, JW_Windows.Description4);
                     if (_Count > 0)
                     {
                         throw new Exception("描述3中存在描述4的内容,uuid:" + k.ToString());
@@ -122,7 +110,7 @@ namespace Editor.BLL.EditorDB
                 // Failures are logged here and not rethrown, so the caller cannot tell from this
                 // method whether a conflict was found. Exceptions raised inside Parallel.ForEach
                 // reach this block wrapped in an AggregateException.
-                ActiveConfig.Factory.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -142,7 +130,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ActiveConfig.Factory.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -197,7 +185,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ActiveConfig.Factory.Print.Error("BWindows.ConvertToDBModel", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("BWindows.ConvertToDBModel", ex);
                 return null;
             }
         }
@@ -231,7 +219,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Description1Bak,
                         ColumnAfter = aValue.Description1,
-                        Column = Description1Column
+                        Column = JW_Windows.Description1
                     });
                 }
                 if (aValue.Title1 != aValue.Title1Bak)
@@ -240,7 +228,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Title1Bak,
                         ColumnAfter = aValue.Title1,
-                        Column = Title1Column
+                        Column = JW_Windows.Title1
                     });
                 }
                 if (aValue.Url1Bak != aValue.Url1)
@@ -249,7 +237,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Url1Bak,
                         ColumnAfter = aValue.Url1,
-                        Column = Url1Column
+                        Column = JW_Windows.Url1
                     });
                 }
 
@@ -265,7 +253,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Description2Bak,
                         ColumnAfter = aValue.Description2,
-                        Column = Description2Column
+                        Column = JW_Windows.Description2
                     });
                 }
                 if (aValue.Title2 != aValue.Title2Bak)
@@ -274,7 +262,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Title2Bak,
                         ColumnAfter = aValue.Title2,
-                        Column = Title2Column
+                        Column = JW_Windows.Title2
                     });
                 }
                 if (aValue.Url2Bak != aValue.Url2)
@@ -283,7 +271,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Url2Bak,
                         ColumnAfter = aValue.Url2,
-                        Column = Url2Column
+                        Column = JW_Windows.Url2
                     });
                 }
 
@@ -299,7 +287,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Description3Bak,
                         ColumnAfter = aValue.Description3,
-                        Column = Description3Column
+                        Column = JW_Windows.Description3
                     });
                 }
                 if (aValue.Title3 != aValue.Title3Bak)
@@ -308,7 +296,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Title3Bak,
                         ColumnAfter = aValue.Title3,
-                        Column = Title3Column
+                        Column = JW_Windows.Title3
                     });
                 }
                 if (aValue.Url3Bak != aValue.Url3)
@@ -317,7 +305,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Url3Bak,
                         ColumnAfter = aValue.Url3,
-                        Column = Url3Column
+                        Column = JW_Windows.Url3
                     });
                 }
 
@@ -333,7 +321,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Description4Bak,
                         ColumnAfter = aValue.Description4,
-                        Column = Description4Column
+                        Column = JW_Windows.Description4
                     });
                 }
                 if (aValue.Title4 != aValue.Title4Bak)
@@ -342,7 +330,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Title4Bak,
                         ColumnAfter = aValue.Title4,
-                        Column = Title4Column
+                        Column = JW_Windows.Title4
                     });
                 }
                 if (aValue.Url4Bak != aValue.Url4)
@@ -351,7 +339,7 @@ namespace Editor.BLL.EditorDB
                     {
                         ColumnBefore = aValue.Url4Bak,
                         ColumnAfter = aValue.Url4,
-                        Column = Url4Column
+                        Column = JW_Windows.Url4
                     });
                 }
 
@@ -359,7 +347,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ActiveConfig.Factory.Print.Error("BWindows.ConvertToAPIModel", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("BWindows.ConvertToAPIModel", ex);
                 return null;
             }
         }
@@ -369,7 +357,7 @@ namespace Editor.BLL.EditorDB
         /// try block, the writer is released in finally, and a cancelled or failed run rolls back.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool EditPause(TaskCommand aComm, DBKey aKey, List<long> aSelectedUuid, CommEnum.EPause aData)
+        public static bool EditPause(TaskCommand aComm, DBKey aKey, List<long> aSelectedUuid, Domain.CommEnum.EPause aData)
         {
             // BeginTransaction is called outside the try block. If it throws, neither Rollback nor
             // ReleaseWriter runs for this call.
@@ -385,12 +373,12 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
                 var _SelectColumns = new SqlColumn[] {
-                    new SqlColumn() { ColumnName = UuidColumn, TableName = JW_Windows.TableName },
-                    new SqlColumn() { ColumnName = ParentIdColumn, TableName = JW_Windows.TableName },
-                    new SqlColumn() { ColumnName = NameColumn, TableName = JW_Windows.TableName }
+                    new SqlColumn() { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName },
+                    new SqlColumn() { ColumnName = JW_Windows.GroupUUID, TableName = JW_Windows.TableName },
+                    new SqlColumn() { ColumnName = JW_Windows.Title1, TableName = JW_Windows.TableName }
                 };
                 // These are the columns named for this update: pause, name and status.
-                string[] _UpdateColumns = new string[] { PauseColumn, NameColumn, StatusColumn };
+                string[] _UpdateColumns = new string[] { JW_Windows.Pause, JW_Windows.Title1, JW_Windows.Tag };
                 DateTime _UpdateTime = DateTime.Now;
 
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -402,7 +390,7 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (item) =>
                 {
                     _TaskCurrentCount = _TaskCurrentCount + item.Count;
-                    aComm.UpdateMessage("edit pausewindows in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
+                    aComm.ReportMessage("edit pausewindows in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
 
                     // Cancellation is checked per chunk. It only sets the flag, so chunks that are
                     // already running still finish before the rollback below.
@@ -429,7 +417,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any exception rolls back the whole selection. No partial result is kept.
                 _DBHelper.Rollback();
-                ActiveConfig.Factory.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -454,7 +442,7 @@ namespace Editor.BLL.EditorDB
                 {
                     return false;
                 }
-                List<string> _UpdateColumns = new List<String>() { aColumn, NameColumn, MofifyDateColumn, StatusColumn };
+                List<string> _UpdateColumns = new List<String>() { aColumn, JW_Windows.Title1, JW_Windows.LastUpdateTime, JW_Windows.Tag };
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
                 int _TaskCurrentCount = 0;
@@ -463,7 +451,7 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (item) =>
                 {
                     _TaskCurrentCount = _TaskCurrentCount + item.Count;
-                    aComm.UpdateMessage("edit windows default in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
+                    aComm.ReportMessage("edit windows default in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
 
                     if (aComm.IsCancel)
                     {
@@ -483,7 +471,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ActiveConfig.Factory.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -508,7 +496,7 @@ namespace Editor.BLL.EditorDB
                 {
                     return false;
                 }
-                List<string> _UpdateColumns = new List<string> { Title2Column, Title3Column, Title4Column, Description2Column, NameColumn, MofifyDateColumn, StatusColumn };
+                List<string> _UpdateColumns = new List<string> { JW_Windows.Title2, JW_Windows.Title3, JW_Windows.Title4, JW_Windows.Description2, JW_Windows.Title1, JW_Windows.LastUpdateTime, JW_Windows.Tag };
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
                 int _TaskCurrentCount = 0;
@@ -517,7 +505,7 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (item) =>
                 {
                     _TaskCurrentCount = _TaskCurrentCount + item.Count;
-                    aComm.UpdateMessage("edit windows delete in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
+                    aComm.ReportMessage("edit windows delete in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
 
                     if (aComm.IsCancel)
                     {
@@ -537,7 +525,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ActiveConfig.Factory.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -564,10 +552,7 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
                 var _ParentSelectColumns = new SqlColumn[] {
-                    new SqlColumn() { ColumnName = JW_Group.UuidColumn, TableName = JW_Group.TableName },
-                    new SqlColumn() { ColumnName = JW_Group.GTypeColumn, TableName = JW_Group.TableName },
-                    new SqlColumn() { ColumnName = JW_Group.ParentTypeColumn, TableName = JW_Group.TableName },
-                    new SqlColumn() { ColumnName = JW_Group.ChildTypeColumn, TableName = JW_Group.TableName }
+                    new SqlColumn() { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName }
                 };
 
                 int _TaskTotalCount = aParents.Count;
@@ -577,7 +562,7 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aParents, EditorConfig.TaskCount), (aUuids) =>
                 {
                     _TaskCurrentCount = _TaskCurrentCount + aUuids.Count;
-                    aComm.UpdateMessage("add windows in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
+                    aComm.ReportMessage("add windows in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
 
                     if (aComm.IsCancel)
                     {
@@ -600,7 +585,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ActiveConfig.Factory.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -623,9 +608,9 @@ namespace Editor.BLL.EditorDB
                     return false;
                 }
                 SqlColumn[] _SelectColumns = new SqlColumn[] {
-                    new SqlColumn() { ColumnName = UuidColumn, TableName = JW_Windows.TableName },
-                    new SqlColumn() { ColumnName = ParentIdColumn, TableName = JW_Windows.TableName },
-                    new SqlColumn() { ColumnName = NameColumn, TableName = JW_Windows.TableName }
+                    new SqlColumn() { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName },
+                    new SqlColumn() { ColumnName = JW_Windows.GroupUUID, TableName = JW_Windows.TableName },
+                    new SqlColumn() { ColumnName = JW_Windows.Title1, TableName = JW_Windows.TableName }
                 };
 
                 // This collects the parent ids of the restored rows. It is concurrent because it
@@ -638,7 +623,7 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectUuids, EditorConfig.TaskCount), (item) =>
                 {
                     _TaskCurrentCount = _TaskCurrentCount + item.Count;
-                    aComm.UpdateMessage("restore windows in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
+                    aComm.ReportMessage("restore windows in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
 
                     if (aComm.IsCancel)
                     {
@@ -668,7 +653,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ActiveConfig.Factory.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

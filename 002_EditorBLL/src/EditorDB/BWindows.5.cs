@@ -70,7 +70,7 @@ namespace Editor.BLL.EditorDB
                             ReaderToModel(Reader, Model, _SelectColumns);
                             if (Model.Tag == ETagType.Extend)
                             {
-                                aGridAgent.Delete(EDataType.Window, Model.UUID);
+                                aGridAgent.Delete(EDataType.Windows, Model.UUID);
                                 windowsDal.SetParameter(DeleteCmd, "UUID", Model.UUID);
                                 windowsDal.ExecuteNonQuery(DeleteCmd);
                             }
@@ -83,7 +83,7 @@ namespace Editor.BLL.EditorDB
                             // re-checked for duplicate names only once however many windows it
                             // holds.
                             ParentDic[Model.GroupUUID] = Model.GroupUUID;
-                            aTreeStatus.Add(EDataType.Window, Model.GroupUUID);
+                            aTreeStatus.Add(EDataType.Windows, Model.GroupUUID);
                         }
                     }
                 }
@@ -99,7 +99,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -185,7 +185,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception exception)
             {
                 DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
             finally
@@ -245,7 +245,7 @@ namespace Editor.BLL.EditorDB
                             // cannot be restored later the way marked rows can.
                             if (Model.Tag == ETagType.Extend)
                             {
-                                aGridAgent.Delete(EDataType.Window, Model.UUID);
+                                aGridAgent.Delete(EDataType.Windows, Model.UUID);
                                 windowsDal.SetParameter(DeleteCmd, "UUID", Model.UUID);
                                 windowsDal.ExecuteNonQuery(DeleteCmd);
                             }
@@ -258,7 +258,7 @@ namespace Editor.BLL.EditorDB
                                 windowsDal.ExecuteNonQuery(UpdateCmd);
                             }
                             ParentDic[Model.GroupUUID] = Model.GroupUUID;
-                            aTreeStatus.Add(EDataType.Window, Model.GroupUUID);
+                            aTreeStatus.Add(EDataType.Windows, Model.GroupUUID);
                         }
                     }
                 }
@@ -277,7 +277,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -355,7 +355,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception exception)
             {
                 DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
             finally
@@ -422,11 +422,11 @@ namespace Editor.BLL.EditorDB
                             // The new id is registered in the grid index under the new group; the
                             // old id is only dropped from the index when its row is deleted
                             // outright.
-                            aGridAgent.Add(EDataType.Window, aNewGroupUUID, NewUUId);
+                            aGridAgent.Add(EDataType.Windows, aNewGroupUUID, NewUUId);
 
                             if (Model.Tag == ETagType.Extend)
                             {
-                                aGridAgent.Delete(EDataType.Window, Model.UUID);
+                                aGridAgent.Delete(EDataType.Windows, Model.UUID);
                                 windowsDal.SetParameter(DeleteCmd, "UUID", Model.UUID);
                                 windowsDal.ExecuteNonQuery(DeleteCmd);
                             }
@@ -441,7 +441,7 @@ namespace Editor.BLL.EditorDB
                             // The old group is recorded, so the duplicate check runs on the group
                             // that lost windows, not on the new one.
                             ParentDic[Model.GroupUUID] = Model.GroupUUID;
-                            aTreeStatus.Add(EDataType.Window, Model.GroupUUID);
+                            aTreeStatus.Add(EDataType.Windows, Model.GroupUUID);
                         }
                     }
                 }
@@ -455,7 +455,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         } 
@@ -486,7 +486,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -598,7 +598,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception, including one from the duplicate check or from a parallel batch,
                 // undoes the whole transaction and is reported as false rather than thrown.
                 DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
             finally

@@ -145,7 +145,7 @@ namespace Editor.BLL.EditorDB
             {
                  // Logged, not rethrown. Fields cleared before the error stay cleared, and the
                  // result reflects them.
-                 ServiceLocator.GetLogParent().Print.Error(err);
+                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
             }
             return Result;
         }
@@ -247,7 +247,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception err)
                     {
-                        ServiceLocator.GetLogParent().Print.Error(err);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
                         _TaskResult = false;
                     }
                     finally
@@ -293,7 +293,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception err)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogParent().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -477,7 +477,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Logged and swallowed. Fields changed before the error stay changed, and the
                 // result still reports them, so the batch goes on.
-                ServiceLocator.GetLogParent().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
             }
             return Result;
         }
@@ -558,7 +558,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception err)
                     {
-                        ServiceLocator.GetLogParent().Print.Error(err);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
                         _TaskResult = false;
                     }
                     finally
@@ -583,7 +583,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception err)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetLogParent().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -644,7 +644,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception err)
             {
                 // Logged and swallowed. URLs changed before the error stay changed.
-                ServiceLocator.GetLogParent().Print.Error(err);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
             }
             return aResult;
         }

@@ -149,7 +149,7 @@ namespace Editor.BLL.EditorDB
 
                                 // The parent group is marked so its tree node can be refreshed;
                                 // the group is added once per row, not once per group.
-                                Context._TreeStatus.Add(EDataType.窗体, _Data.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Windows, _Data.GroupUUID);
 
                                 // The shared counter is raised through MyTools.CountIncrement, and
                                 // the total is read from the same state, so progress from all
@@ -163,7 +163,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -220,7 +220,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -258,10 +258,10 @@ namespace Editor.BLL.EditorDB
                         windowsDal.ExecuteNonQuery(_InsertComm);
                         // The grid index entry is added only after the insert has run, so it
                         // points only at rows that were written.
-                        Parent.Context._GridAgent.Add(EDataType.窗体, _NewData.GroupUUID, _NewData.UUID);
+                        Parent.Context._GridAgent.Add(EDataType.Windows, _NewData.GroupUUID, _NewData.UUID);
 
                         #region 统计分析
-                        Parent.Context._TreeStatus.Add(EDataType.窗体, _NewData.GroupUUID);
+                        Parent.Context._TreeStatus.Add(EDataType.Windows, _NewData.GroupUUID);
                         #endregion
 
                         MyTools.CountIncrement(ref Parent._TaskCurrentCount);
@@ -327,7 +327,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // The grid entry is dropped before the physical delete so the
                                     // index no longer lists a row that is about to vanish.
-                                    Context._GridAgent.Delete(EDataType.窗体, _Data.UUID);
+                                    Context._GridAgent.Delete(EDataType.Windows, _Data.UUID);
 
                                     windowsDal.SetParameter(_DeleteComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
                                     windowsDal.ExecuteNonQuery(_DeleteComm);
@@ -344,7 +344,7 @@ namespace Editor.BLL.EditorDB
                                 _ParentDic[_Data.GroupUUID] = _Data.GroupUUID;
 
                                 #region 统计分析
-                                Context._TreeStatus.Add(EDataType.窗体, _Data.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Windows, _Data.GroupUUID);
                                 #endregion
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -355,7 +355,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -417,7 +417,7 @@ namespace Editor.BLL.EditorDB
                                 #region 永久删除的数据直接物理删除
                                 if (_Data.Tag == ETagType._1删除)
                                 {
-                                    Context._GridAgent.Delete(EDataType.窗体, _Data.UUID);
+                                    Context._GridAgent.Delete(EDataType.Windows, _Data.UUID);
 
                                     windowsDal.SetParameter(_DeleteComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
                                     windowsDal.ExecuteNonQuery(_DeleteComm);
@@ -440,7 +440,7 @@ namespace Editor.BLL.EditorDB
                                 _ParentDic[_Data.GroupUUID] = _Data.GroupUUID;
 
                                 #region 统计分析
-                                Context._TreeStatus.Add(EDataType.窗体, _Data.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Windows, _Data.GroupUUID);
                                 #endregion
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -451,7 +451,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -522,14 +522,14 @@ namespace Editor.BLL.EditorDB
                                     _Data.GroupUUID, _Data.GroupID,
                                     vNewUUID);
                                 windowsDal.ExecuteNonQuery(_RestoreComm);
-                                Context._GridAgent.Add(EDataType.窗体, _Data.GroupUUID, vNewUUID);
+                                Context._GridAgent.Add(EDataType.Windows, _Data.GroupUUID, vNewUUID);
 
                                 #region 永久删除的数据直接物理删除
                                 // This runs after the copy, so a row tagged deleted is still
                                 // copied under the new id before the old row is removed.
                                 if (_Data.Tag == ETagType._1删除)
                                 {
-                                    Context._GridAgent.Delete(EDataType.窗体, _Data.UUID);
+                                    Context._GridAgent.Delete(EDataType.Windows, _Data.UUID);
 
                                     windowsDal.SetParameter(_DeleteComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
                                     windowsDal.ExecuteNonQuery(_DeleteComm);
@@ -548,7 +548,7 @@ namespace Editor.BLL.EditorDB
                                 #endregion
 
                                 #region 统计分析
-                                Context._TreeStatus.Add(EDataType.窗体, _Data.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Windows, _Data.GroupUUID);
                                 #endregion
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -559,7 +559,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

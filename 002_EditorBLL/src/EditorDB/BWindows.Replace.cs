@@ -178,7 +178,7 @@ namespace Editor.BLL.EditorDB
             {
                 // A failure in one field ends the loop, but the record keeps whatever fields were
                 // already changed.
-                ServiceLocator.GetLogParent().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return isChange;
@@ -374,7 +374,7 @@ namespace Editor.BLL.EditorDB
                     catch (Exception ex)
                     {
                         _TempResult = false;
-                        ServiceLocator.GetLogParent().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                     finally
                     {
@@ -462,7 +462,7 @@ namespace Editor.BLL.EditorDB
                 // only as a false result and a log entry.
                 _DBHelper.Rollback();
 
-                ServiceLocator.GetLogParent().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 _EditResult.Result = false;
                 return _EditResult;
@@ -683,7 +683,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetLogParent().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
 
             return isChange;
@@ -872,7 +872,7 @@ namespace Editor.BLL.EditorDB
                     catch (Exception ex)
                     {
                         _TempResult = false;
-                        ServiceLocator.GetLogParent().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                     finally
                     {
@@ -953,7 +953,7 @@ namespace Editor.BLL.EditorDB
                 // and a false result.
                 _DBHelper.Rollback();
 
-                ServiceLocator.GetLogParent().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 _EditResult.Result = false;
                 return _EditResult;

@@ -97,6 +97,25 @@ namespace Editor.Domain.EditorDB
         public DateTime LastUpdateTime { get; set; }
         #endregion
 
+        #region 表格视图（上级名称与报表数据，不入库）
+        public string PName { get; set; }
+        public EPause PPause { get; set; }
+        public string GName { get; set; }
+        public EPause GPause { get; set; }
+        public long RImpression { get; set; }
+        public long RClick { get; set; }
+        public double RCost { get; set; }
+        public double RCpc { get; set; }
+        public double RCtr { get; set; }
+
+        /// <summary>
+        /// 读库后设置表格显示值（本模型没有派生的显示列）
+        /// </summary>
+        public void SetViewValue()
+        {
+        }
+        #endregion
+
         #region 读库赋值
         public void SqlSetUUID(object aValue) { this.UUID = MyConvert.ToLong(aValue); }
         public void SqlSetID(object aValue) { this.ID = MyConvert.ToLong(aValue); }
