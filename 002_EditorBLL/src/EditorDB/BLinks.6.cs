@@ -1,6 +1,7 @@
 using Editor.DalSQLite.EditorDB;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 namespace Editor.BLL.EditorDB
@@ -217,7 +218,7 @@ namespace Editor.BLL.EditorDB
                 };
                 // Only these three columns are written back; any other field changed on the loaded
                 // object is not persisted.
-                var _UpdateColumns = new string[] { "Pause", "OperationType", "Modifed" };
+                var _UpdateColumns = new string[] { Domain.EditorDB.JW_Links.Pause, Domain.EditorDB.JW_Links.Tag, Domain.EditorDB.JW_Links.LastUpdateTime };
                 // One timestamp is taken for the whole batch, so every row edited in this call
                 // gets the same Modifed value.
                 var _UpdateTime = DateTime.Now;
@@ -238,7 +239,7 @@ namespace Editor.BLL.EditorDB
                         {
                             break;
                         }
-                        var _Links = _DBHelper.SelectOne<Domain.EditorDB.JW_Links>(_SelectColumns, Domain.EditorDB.JW_Links.UUID == aValue[i]);//获取对象
+                        var _Links = GetOne(_DBHelper.Conn, aValue[i]);//获取对象
                         // A selected UUID with no link row fails the entire batch; rows that were
                         // already updated are undone by the rollback.
                         if (_Links == null)
@@ -248,21 +249,21 @@ namespace Editor.BLL.EditorDB
                         }
                         // A row still marked 新增 keeps that mark so it is still treated as a new
                         // record; only existing rows become 修改, and that switch is logged.
-                        if (_Links.OperationType != Domain.CommEnum.EOperationType.新增)
+                        if (_Links.Tag != Domain.CommEnum.ETagType.Add)
                         {
-                            _Links.OperationType = Domain.CommEnum.EOperationType.修改;
-                            _Links.Modfs.Add(new Domain.Common.ModfColumn() { Column = nameof(Domain.EditorDB.JW_Links.OperationType), ColumnBefore = _Links.OperationTypeBak.ToString(), ColumnAfter = _Links.OperationType.ToString() });
+                            _Links.Tag = Domain.CommEnum.ETagType.Update;
+                            _Links.Modfs.Add(new Domain.Common.ModfColumn() { Column = Domain.EditorDB.JW_Links.Tag, ColumnBefore = _Links.TagBak.ToString(), ColumnAfter = _Links.Tag.ToString() });
                         }
                         // The Pause change is logged even when the new value equals the old one,
                         // so Modfs is never empty here and every row gets a log entry.
-                        _Links.Modfs.Add(new Domain.Common.ModfColumn() { Column = nameof(Domain.EditorDB.JW_Links.Pause), ColumnBefore = _Links.PauseBak.ToString(), ColumnAfter = aData.ToString() });
+                        _Links.Modfs.Add(new Domain.Common.ModfColumn() { Column = Domain.EditorDB.JW_Links.Pause, ColumnBefore = _Links.PauseBak.ToString(), ColumnAfter = aData.ToString() });
                         _Links.Pause = aData;
-                        _Links.Modifed = _UpdateTime.ToString("yyyy-MM-dd HH:mm:ss");
-                        if (_DBHelper.Update(_Links, _UpdateColumns))
+                        _Links.LastUpdateTime = _UpdateTime;
+                        if (UpdateByColumns(_DBHelper.Conn, _Links, _UpdateColumns) > 0)
                         {
                             if (_Links.Modfs.Count > 0)
                             {
-                                _TreeStatus.WriteLogLinks(_Links);
+                                _TreeStatus.Add(Domain.CommEnum.EDataType.Links, _Links.GroupUUID);
                             }
                             // The counter is updated with Interlocked because workers run
                             // concurrently; it is only a progress tally and does not decide
@@ -325,7 +326,7 @@ namespace Editor.BLL.EditorDB
                 }
                 // aColumn is used directly as both a selected column and an updated column name,
                 // so it must be one of the thirty field names the switch below accepts.
-                var _UpdateColumns = new List<string> { aColumn, "OperationType", "Modifed", "Modifed" };
+                var _UpdateColumns = new List<string> { aColumn, Domain.EditorDB.JW_Links.Tag, Domain.EditorDB.JW_Links.LastUpdateTime };
                 var _UpdateTime = DateTime.Now;
                 var _TaskTotalCount = aSelectedUuid.Count;
                 var _TaskCurrentCount = 0;
@@ -340,41 +341,26 @@ namespace Editor.BLL.EditorDB
                         {
                             break;
                         }
-                        // The selected UUIDs identify model cache rows, not link rows; the link
-                        // row is reached through UUID_Links.
-                        var _ModelCacheData = _DBHelper.SelectByUUID<Domain.EditorDB.JW_ModelCacheData>(aValue[i]);
-                        if (_ModelCacheData == null)
-                        {
-                            _TaskResult = false;
-                            break;
-                        }
-                        // A UUID_Links of 0 means the cache row has no link set, and it fails the
-                        // whole batch rather than being skipped.
-                        var _JW_Links_Check = _ModelCacheData.UUID_Links != 0;
+                        // The selected UUIDs are the link rows.
+                        // A UUID of 0 fails the whole batch rather than being skipped.
+                        var _JW_Links_Check = aValue[i] != 0;
                         if (!_JW_Links_Check)
                         {
                             _TaskResult = false;
                             break;
                         }
-                        // Only the edited column, Modfs and OperationType are loaded, so other
-                        // fields of _Data hold defaults and must not be written back.
-                        var _Data = _DBHelper.SelectOne<Domain.EditorDB.JW_Links>(new Domain.SQL.Model.SqlColumn[]
-                        {
-                            new Domain.SQL.Model.SqlColumn(){ColumnName = aColumn,TableName= Domain.EditorDB.JW_Links.TableName},
-                            new Domain.SQL.Model.SqlColumn(){ColumnName = "Modfs",TableName= Domain.EditorDB.JW_Links.TableName},
-                            new Domain.SQL.Model.SqlColumn(){ColumnName = "OperationType",TableName= Domain.EditorDB.JW_Links.TableName},
-                        },
-                        Domain.EditorDB.JW_Links.UUID == _ModelCacheData.UUID_Links);//获取对象
+                        var _Data = GetOne(_DBHelper.Conn, aValue[i]);//获取对象
                         // Rows still marked 新增 keep that mark; existing rows are switched to 修改
                         // and the switch is logged.
-                        if (_Data.OperationType != Domain.CommEnum.EOperationType.新增)
+                        if (_Data == null) { _TaskResult = false; break; }
+                        if (_Data.Tag != Domain.CommEnum.ETagType.Add)
                         {
-                            _Data.OperationType = Domain.CommEnum.EOperationType.修改;
+                            _Data.Tag = Domain.CommEnum.ETagType.Update;
                             _Data.Modfs.Add(new Domain.Common.ModfColumn()
                             {
-                                Column = nameof(Domain.EditorDB.JW_Links.OperationType),
-                                ColumnBefore = _Data.OperationTypeBak.ToString(),
-                                ColumnAfter = _Data.OperationType.ToString()
+                                Column = Domain.EditorDB.JW_Links.Tag,
+                                ColumnBefore = _Data.TagBak.ToString(),
+                                ColumnAfter = _Data.Tag.ToString()
                             });
                         }
                         // Each accepted name records before and after values from the Bak field
@@ -385,8 +371,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece1":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn()
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece1),
-                                    ColumnBefore = _Data.Dece1Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece1,
+                                    ColumnBefore = _Data.Dece1Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece1 = aData.ToString();
@@ -394,8 +380,8 @@ namespace Editor.BLL.EditorDB
                             case "Text1":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text1),
-                                    ColumnBefore = _Data.Text1Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text1,
+                                    ColumnBefore = _Data.Text1Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text1 = aData.ToString();
@@ -403,8 +389,8 @@ namespace Editor.BLL.EditorDB
                             case "Url1":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url1),
-                                    ColumnBefore = _Data.Url1Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url1,
+                                    ColumnBefore = _Data.Url1Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url1 = aData.ToString();
@@ -412,8 +398,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece2":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece2),
-                                    ColumnBefore = _Data.Dece2Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece2,
+                                    ColumnBefore = _Data.Dece2Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece2 = aData.ToString();
@@ -421,8 +407,8 @@ namespace Editor.BLL.EditorDB
                             case "Text2":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text2),
-                                    ColumnBefore = _Data.Text2Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text2,
+                                    ColumnBefore = _Data.Text2Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text2 = aData.ToString();
@@ -430,8 +416,8 @@ namespace Editor.BLL.EditorDB
                             case "Url2":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url2),
-                                    ColumnBefore = _Data.Url2Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url2,
+                                    ColumnBefore = _Data.Url2Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url2 = aData.ToString();
@@ -439,8 +425,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece3":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece3),
-                                    ColumnBefore = _Data.Dece3Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece3,
+                                    ColumnBefore = _Data.Dece3Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece3 = aData.ToString();
@@ -448,8 +434,8 @@ namespace Editor.BLL.EditorDB
                             case "Text3":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text3),
-                                    ColumnBefore = _Data.Text3Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text3,
+                                    ColumnBefore = _Data.Text3Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text3 = aData.ToString();
@@ -457,8 +443,8 @@ namespace Editor.BLL.EditorDB
                             case "Url3":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url3),
-                                    ColumnBefore = _Data.Url3Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url3,
+                                    ColumnBefore = _Data.Url3Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url3 = aData.ToString();
@@ -466,8 +452,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece4":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece4),
-                                    ColumnBefore = _Data.Dece4Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece4,
+                                    ColumnBefore = _Data.Dece4Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece4 = aData.ToString();
@@ -475,8 +461,8 @@ namespace Editor.BLL.EditorDB
                             case "Text4":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text4),
-                                    ColumnBefore = _Data.Text4Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text4,
+                                    ColumnBefore = _Data.Text4Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text4 = aData.ToString();
@@ -484,8 +470,8 @@ namespace Editor.BLL.EditorDB
                             case "Url4":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url4),
-                                    ColumnBefore = _Data.Url4Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url4,
+                                    ColumnBefore = _Data.Url4Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url4 = aData.ToString();
@@ -493,8 +479,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece5":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece5),
-                                    ColumnBefore = _Data.Dece5Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece5,
+                                    ColumnBefore = _Data.Dece5Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece5 = aData.ToString();
@@ -502,8 +488,8 @@ namespace Editor.BLL.EditorDB
                             case "Text5":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text5),
-                                    ColumnBefore = _Data.Text5Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text5,
+                                    ColumnBefore = _Data.Text5Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text5 = aData.ToString();
@@ -511,8 +497,8 @@ namespace Editor.BLL.EditorDB
                             case "Url5":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url5),
-                                    ColumnBefore = _Data.Url5Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url5,
+                                    ColumnBefore = _Data.Url5Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url5 = aData.ToString();
@@ -520,8 +506,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece6":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece6),
-                                    ColumnBefore = _Data.Dece6Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece6,
+                                    ColumnBefore = _Data.Dece6Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece6 = aData.ToString();
@@ -529,8 +515,8 @@ namespace Editor.BLL.EditorDB
                             case "Text6":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text6),
-                                    ColumnBefore = _Data.Text6Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text6,
+                                    ColumnBefore = _Data.Text6Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text6 = aData.ToString();
@@ -538,8 +524,8 @@ namespace Editor.BLL.EditorDB
                             case "Url6":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url6),
-                                    ColumnBefore = _Data.Url6Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url6,
+                                    ColumnBefore = _Data.Url6Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url6 = aData.ToString();
@@ -547,8 +533,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece7":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece7),
-                                    ColumnBefore = _Data.Dece7Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece7,
+                                    ColumnBefore = _Data.Dece7Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece7 = aData.ToString();
@@ -556,8 +542,8 @@ namespace Editor.BLL.EditorDB
                             case "Text7":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text7),
-                                    ColumnBefore = _Data.Text7Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text7,
+                                    ColumnBefore = _Data.Text7Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text7 = aData.ToString();
@@ -565,8 +551,8 @@ namespace Editor.BLL.EditorDB
                             case "Url7":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url7),
-                                    ColumnBefore = _Data.Url7Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url7,
+                                    ColumnBefore = _Data.Url7Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url7 = aData.ToString();
@@ -574,8 +560,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece8":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece8),
-                                    ColumnBefore = _Data.Dece8Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece8,
+                                    ColumnBefore = _Data.Dece8Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece8 = aData.ToString();
@@ -583,8 +569,8 @@ namespace Editor.BLL.EditorDB
                             case "Text8":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text8),
-                                    ColumnBefore = _Data.Text8Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text8,
+                                    ColumnBefore = _Data.Text8Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text8 = aData.ToString();
@@ -592,8 +578,8 @@ namespace Editor.BLL.EditorDB
                             case "Url8":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url8),
-                                    ColumnBefore = _Data.Url8Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url8,
+                                    ColumnBefore = _Data.Url8Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url8 = aData.ToString();
@@ -601,8 +587,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece9":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece9),
-                                    ColumnBefore = _Data.Dece9Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece9,
+                                    ColumnBefore = _Data.Dece9Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece9 = aData.ToString();
@@ -610,8 +596,8 @@ namespace Editor.BLL.EditorDB
                             case "Text9":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text9),
-                                    ColumnBefore = _Data.Text9Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text9,
+                                    ColumnBefore = _Data.Text9Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text9 = aData.ToString();
@@ -619,8 +605,8 @@ namespace Editor.BLL.EditorDB
                             case "Url9":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url9),
-                                    ColumnBefore = _Data.Url9Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url9,
+                                    ColumnBefore = _Data.Url9Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url9 = aData.ToString();
@@ -628,8 +614,8 @@ namespace Editor.BLL.EditorDB
                             case "Dece10":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Dece10),
-                                    ColumnBefore = _Data.Dece10Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Dece10,
+                                    ColumnBefore = _Data.Dece10Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Dece10 = aData.ToString();
@@ -637,8 +623,8 @@ namespace Editor.BLL.EditorDB
                             case "Text10":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Text10),
-                                    ColumnBefore = _Data.Text10Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Text10,
+                                    ColumnBefore = _Data.Text10Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Text10 = aData.ToString();
@@ -646,8 +632,8 @@ namespace Editor.BLL.EditorDB
                             case "Url10":
                                 _Data.Modfs.Add(new Domain.Common.ModfColumn
                                 {
-                                    Column = nameof(Domain.EditorDB.JW_Links.Url10),
-                                    ColumnBefore = _Data.Url10Bak.ToString(),
+                                    Column = Domain.EditorDB.JW_Links.Url10,
+                                    ColumnBefore = _Data.Url10Bak,
                                     ColumnAfter = aData.ToString()
                                 });
                                 _Data.Url10 = aData.ToString();
@@ -659,12 +645,12 @@ namespace Editor.BLL.EditorDB
                                 break;
                         }
                         // All rows in the batch share one timestamp taken before the loop.
-                        _Data.Modifed = _UpdateTime.ToString("yyyy-MM-dd HH:mm:ss");
-                        if (_DBHelper.Update(_Data, _UpdateColumns.ToArray()))
+                        _Data.LastUpdateTime = _UpdateTime;
+                        if (UpdateByColumns(_DBHelper.Conn, _Data, _UpdateColumns.ToArray()) > 0)
                         {
                             if (_Data.Modfs.Count > 0)
                             {
-                                _TreeStatus.WriteLogLinks(_Data);
+                                _TreeStatus.Add(Domain.CommEnum.EDataType.Links, _Data.GroupUUID);
                             }
                             System.Threading.Interlocked.Add(ref _TaskCurrentCount, 1);
                         }
@@ -727,9 +713,9 @@ namespace Editor.BLL.EditorDB
                 var _ParentSelectColumns = new Domain.SQL.Model.SqlColumn[]
                 {
                     new Domain.SQL.Model.SqlColumn(){ColumnName="UUID",TableName= Domain.EditorDB.JW_Group.TableName},
-                    new Domain.SQL.Model.SqlColumn(){ColumnName="NodeStructToken",TableName= Domain.EditorDB.JW_Group.TableName},
-                    new Domain.SQL.Model.SqlColumn(){ColumnName="Modifed",TableName= Domain.EditorDB.JW_Group.TableName},
-                    new Domain.SQL.Model.SqlColumn(){ColumnName="ChildDetailCount",TableName= Domain.EditorDB.JW_Group.TableName},
+                    new Domain.SQL.Model.SqlColumn(){ColumnName="PlanUUID",TableName= Domain.EditorDB.JW_Group.TableName},
+                    new Domain.SQL.Model.SqlColumn(){ColumnName="PlanID",TableName= Domain.EditorDB.JW_Group.TableName},
+                    new Domain.SQL.Model.SqlColumn(){ColumnName="ID",TableName= Domain.EditorDB.JW_Group.TableName},
                 };
                 var _TaskTotalCount = aParents.Count;
                 var _TaskCurrentCount = 0;
@@ -747,7 +733,7 @@ namespace Editor.BLL.EditorDB
                         {
                             break;
                         }
-                        var _Group = _DBHelper.SelectOne<Domain.EditorDB.JW_Group>(_ParentSelectColumns, Domain.EditorDB.JW_Group.UUID == aValue[i]);
+                        var _Group = BGroup.GetListFull(_DBHelper.Conn, new List<long> { aValue[i] }, _ParentSelectColumns).FirstOrDefault();
                         // A missing group fails the whole batch; inserts already made for other
                         // groups are undone by the rollback.
                         if (_Group == null)
@@ -757,7 +743,7 @@ namespace Editor.BLL.EditorDB
                         }
                         // Each group gets its own copy so that the UUID and parent token set below
                         // do not leak between rows or back into aData.
-                        var _Links = aData.Copy<Domain.EditorDB.MLinks, Domain.EditorDB.JW_Links>();
+                        var _Links = CopyOf(aData);
                         if (_Links == null)
                         {
                             _TaskResult = false;
@@ -765,27 +751,24 @@ namespace Editor.BLL.EditorDB
                         }
                         // The identifier comes from the shared helper, so it is unique within this
                         // transaction even across parallel workers.
-                        _Links.UUID = _DBHelper.GetNextID();
-                        // The new row inherits the group's NodeStructToken, which places it under
+                        _Links.UUID = Factory.GuidFactory.GetGuid(aKey);
+                        // The new row takes the group's plan and group ids, which place it under
                         // that group.
-                        _Links.NodeStructToken = _Group.NodeStructToken;
-                        _Links.ChildDetailCount = 0;
-                        _Links.Modifed = _UpdateTime.ToString("yyyy-MM-dd HH:mm:ss");
-                        _Links.Created = _UpdateTime.ToString("yyyy-MM-dd HH:mm:ss");
+                        _Links.PlanUUID = _Group.PlanUUID; _Links.PlanID = _Group.PlanID; _Links.GroupUUID = _Group.UUID; _Links.GroupID = _Group.ID;
+                        _Links.LastUpdateTime = _UpdateTime;
                         // Marking the row 新增 makes later edits keep it as new instead of switching
                         // it to 修改.
-                        _Links.OperationType = Domain.CommEnum.EOperationType.新增;
-                        if (_DBHelper.Insert(_Links))
+                        _Links.Tag = Domain.CommEnum.ETagType.Add;
+                        if (Insert(_DBHelper.Conn, new List<Domain.EditorDB.MLinks> { _Links }) > 0)
                         {
-                            // The parent's child count and Modifed value are kept in step with
+                            // The parent's update time is kept in step with
                             // each successful insert in the same transaction.
-                            _Group.ChildDetailCount++;
-                            _Group.Modifed = _UpdateTime.ToString("yyyy-MM-dd HH:mm:ss");
-                            _DBHelper.Update(_Group, new string[] { nameof(Domain.EditorDB.JW_Group.Modifed), nameof(Domain.EditorDB.JW_Group.ChildDetailCount) });
+                            _Group.LastUpdateTime = _UpdateTime;
+                            BGroup.UpdateByColumns(_DBHelper.Conn, _Group, Domain.EditorDB.JW_Group.LastUpdateTime);
                             // The grid index and add log are staged here and committed only after
                             // the database commit succeeds.
-                            _GridAgent.AddIndex(Domain.EditorDB.JW_Links.TableName, _Links.UUID);
-                            _TreeStatus.WriteLogAddLinks(_Links);
+                            _GridAgent.Add(Domain.CommEnum.EDataType.Links, _Links.GroupUUID, _Links.UUID);
+                            _TreeStatus.Add(Domain.CommEnum.EDataType.Links, _Links.GroupUUID);
                             System.Threading.Interlocked.Add(ref _TaskCurrentCount, 1);
                         }
                         else

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.BLL.Validate;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The extension ads' windows and links as their screens call BWindows/BLinks, over an account database in a temp folder.
+    /// </summary>
+    [Collection("EditorDb")]
+    public class WindowsLinksEditTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "winlinks-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
+        private readonly DbConnection _Conn;
+
+        public WindowsLinksEditTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 25001, ID = 25011, PlanUUID = 25002, PlanID = 25012, Name = "g", Repeat = "g", Tag = ETagType.Default } });
+        }
+
+        public void Dispose()
+        {
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            Directory.Delete(this._Dir, true);
+        }
+
+        private object Scalar(string aSql, long aUUID)
+        {
+            DbCommand _Comm = this._Conn.CreateCommand();
+            _Comm.CommandText = aSql;
+            DbParameter _Param = _Comm.CreateParameter();
+            _Param.ParameterName = "@UUID";
+            _Param.Value = aUUID;
+            _Comm.Parameters.Add(_Param);
+            return _Comm.ExecuteScalar();
+        }
+
+        private static MLinks Links(long aUUID, int aCount)
+        {
+            MLinks _Links = new MLinks() { UUID = aUUID, ID = aUUID + 100, PlanUUID = 25002, GroupUUID = 25001, Tag = ETagType.Default, Pause = EPause.enable };
+            for (int i = 1; i <= aCount; i++)
+            {
+                typeof(MLinks).GetProperty("Dece" + i).SetValue(_Links, "链接" + i);
+                typeof(MLinks).GetProperty("Text" + i).SetValue(_Links, "这是第" + i + "条链接的描述文字");
+                typeof(MLinks).GetProperty("Url" + i).SetValue(_Links, "http://www.example.com/" + i);
+            }
+            return _Links;
+        }
+
+        private static MWindows Windows(long aUUID)
+        {
+            MWindows _Windows = new MWindows() { UUID = aUUID, ID = aUUID + 100, PlanUUID = 25002, GroupUUID = 25001, Tag = ETagType.Default, Pause = EPause.enable };
+            for (int i = 1; i <= 4; i++)
+            {
+                typeof(MWindows).GetProperty("Title" + i).SetValue(_Windows, "标题" + i);
+                typeof(MWindows).GetProperty("Description" + i).SetValue(_Windows, "描述" + i);
+                typeof(MWindows).GetProperty("Url" + i).SetValue(_Windows, "http://www.example.com/w" + i);
+                typeof(MWindows).GetProperty("Image" + i).SetValue(_Windows, "img" + i);
+            }
+            return _Windows;
+        }
+
+        [Fact]
+        public void LinksAdd_InsertsOneNewLinkUnderEachChosenGroup()
+        {
+            Assert.True(BLinks.Add(new TaskCommand(), this._Key, new List<long>() { 25001 }, Links(0, 2)));
+
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Links WHERE GroupUUID = @UUID AND PlanUUID = 25002 AND Tag = 1 AND Dece2 = '链接2'", 25001));
+        }
+
+        [Fact]
+        public void LinksEditDefaultAndPause_WriteTheFieldPauseAndTagModified()
+        {
+            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25021, 2) });
+
+            Assert.True(BLinks.EditDefault(new TaskCommand(), this._Key, new List<long>() { 25021 }, "新描述", JW_Links.Dece1));
+            Assert.True(BLinks.EditPause(new TaskCommand(), this._Key, new List<long>() { 25021 }, EPause.pause));
+
+            Assert.Equal("新描述", Scalar("SELECT Dece1 FROM JW_Links WHERE UUID = @UUID", 25021));
+            Assert.Equal(1L, Scalar("SELECT Pause FROM JW_Links WHERE UUID = @UUID", 25021));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Links WHERE UUID = @UUID", 25021));
+        }
+
+        [Fact]
+        public void ConvertToAPIModel_BuildsThePayloadOfAStoredRow()
+        {
+            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25031, 3) });
+            BWindows.Insert(this._Conn, new List<MWindows>() { Windows(25032) });
+
+            MLinks _Links = BLinks.GetOne(this._Conn, 25031);
+            List<Pro.QH360API.Model.Request.FengWuRequest.LinksType> _LinksPayload = BLinks.ConvertToAPIModel(_Links);
+            List<Pro.QH360API.Model.Request.FengWuRequest.WindowsType> _WindowsPayload = BWindows.ConvertToAPIModel(BWindows.GetList(this._Key, new List<long>() { 25032 })[0]);
+
+            Assert.Equal(3, _LinksPayload.Count);
+            Assert.Equal("http://www.example.com/3", _LinksPayload[2].url);
+            Assert.Equal(4, _WindowsPayload.Count);
+            Assert.Equal("标题4", _WindowsPayload[3].title);
+            Assert.Equal("img2", _WindowsPayload[1].image);
+        }
+
+        [Fact]
+        public void Validate_RejectsAFaultyRowOfEachFamily()
+        {
+            Assert.False(LinksValidate.Validate(this._Key, Links(25041, 2)).IsError);
+            Assert.Equal(14002, LinksValidate.Validate(this._Key, Links(25042, 1)).ErrorCode);
+
+            MWindows _Windows = Windows(25043);
+            Assert.False(WindowsValidate.Validate(this._Key, _Windows).IsError);
+            _Windows.Image3 = "";
+            Assert.Equal(11005, WindowsValidate.Validate(this._Key, _Windows).ErrorCode);
+        }
+    }
+}
