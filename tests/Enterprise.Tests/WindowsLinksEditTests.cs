@@ -94,6 +94,40 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void WindowsAddDeleteRestore_RemoveNewRowsAndBringBackStoredOnesFromTheirBackups()
+        {
+            MWindows _Stored = Windows(25051);
+            _Stored.Title1Bak = "标题1";
+            _Stored.Title1 = "改过的标题";
+            _Stored.TagBak = ETagType.Default;
+            _Stored.Tag = ETagType.Update;
+            BWindows.Insert(this._Conn, new List<MWindows>() { _Stored });
+            Assert.True(BWindows.Add(new TaskCommand(), this._Key, new List<long>() { 25001 }, Windows(0)));
+            long _Added = (long)Scalar("SELECT UUID FROM JW_Windows WHERE GroupUUID = @UUID AND Tag = 1", 25001);
+
+            Assert.True(BWindows.Delete(new TaskCommand(), this._Key, new List<long>() { 25051, _Added }));
+            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25051));
+            Assert.Null(Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", _Added));
+
+            Assert.True(BWindows.Restore(new TaskCommand(), this._Key, new List<long>() { 25051 }));
+            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25051));
+            Assert.Equal("标题1", Scalar("SELECT Title1 FROM JW_Windows WHERE UUID = @UUID", 25051));
+        }
+
+        [Fact]
+        public void WindowsEditDefaultAndPause_WriteTheColumnAndTagModified()
+        {
+            BWindows.Insert(this._Conn, new List<MWindows>() { Windows(25061) });
+
+            Assert.True(BWindows.EditDefault(new TaskCommand(), this._Key, new List<long>() { 25061 }, "新标题", JW_Windows.Title2));
+            Assert.True(BWindows.EditPause(new TaskCommand(), this._Key, new List<long>() { 25061 }, EPause.pause));
+
+            Assert.Equal("新标题", Scalar("SELECT Title2 FROM JW_Windows WHERE UUID = @UUID", 25061));
+            Assert.Equal(1L, Scalar("SELECT Pause FROM JW_Windows WHERE UUID = @UUID", 25061));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25061));
+        }
+
+        [Fact]
         public void ConvertToAPIModel_BuildsThePayloadOfAStoredRow()
         {
             BLinks.Insert(this._Conn, new List<MLinks>() { Links(25031, 3) });

@@ -391,6 +391,7 @@ namespace Editor.BLL.EditorDB
                 {
                     _TaskCurrentCount = _TaskCurrentCount + item.Count;
                     aComm.ReportMessage("edit pausewindows in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
+                    if (!LocalEdit(aComm, _DBHelper.Conn, _TreeStatus, item, JW_Windows.Pause, aData)) { _TaskResult = false; }
 
                     // Cancellation is checked per chunk. It only sets the flag, so chunks that are
                     // already running still finish before the rollback below.
@@ -452,6 +453,7 @@ namespace Editor.BLL.EditorDB
                 {
                     _TaskCurrentCount = _TaskCurrentCount + item.Count;
                     aComm.ReportMessage("edit windows default in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
+                    if (!LocalEdit(aComm, _DBHelper.Conn, _TreeStatus, item, aColumn, aData)) { _TaskResult = false; }
 
                     if (aComm.IsCancel)
                     {
@@ -563,6 +565,7 @@ namespace Editor.BLL.EditorDB
                 {
                     _TaskCurrentCount = _TaskCurrentCount + aUuids.Count;
                     aComm.ReportMessage("add windows in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
+                    if (!LocalAdd(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, aUuids, aData)) { _TaskResult = false; }
 
                     if (aComm.IsCancel)
                     {
@@ -624,6 +627,7 @@ namespace Editor.BLL.EditorDB
                 {
                     _TaskCurrentCount = _TaskCurrentCount + item.Count;
                     aComm.ReportMessage("restore windows in progress " + _TaskCurrentCount + "/" + _TaskTotalCount);
+                    if (!LocalRestore(aComm, _DBHelper.Conn, _GridAgent, _TreeStatus, _ParentDic, item)) { _TaskResult = false; }
 
                     if (aComm.IsCancel)
                     {

@@ -25,7 +25,7 @@ namespace Editor.BLL.EditorDB
     {
         /// <summary>
         /// Restores every window under one parent group within the caller's connection and
-        /// transaction. Rows tagged Extend are deleted outright and dropped from the grid index
+        /// transaction. Rows tagged new (Add) are deleted outright and dropped from the grid index
         /// instead of restored. Returns false on cancel or on error; the caller owns commit and
         /// rollback.
         /// </summary>
@@ -42,7 +42,7 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 ConcurrentDictionary<Int64, Int64> ParentDic     = new ConcurrentDictionary<Int64, Int64>();
@@ -68,7 +68,7 @@ namespace Editor.BLL.EditorDB
 
                             var Model = new MWindows();
                             ReaderToModel(Reader, Model, _SelectColumns);
-                            if (Model.Tag == ETagType.Extend)
+                            if (Model.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.Windows, Model.UUID);
                                 windowsDal.SetParameter(DeleteCmd, "UUID", Model.UUID);
@@ -124,13 +124,13 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
                 Int32 _TaskTotalCount = 0;
@@ -161,7 +161,7 @@ namespace Editor.BLL.EditorDB
                     // reports 25. An empty selection makes the total zero, but then no batch runs
                     // and this line is never reached.
                     Int32 Per = (Int32)((_TaskCurrentCount * 1.0 / _TaskTotalCount) * 100);
-                    aComm.SpeedTask.Update(Per);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
@@ -195,12 +195,12 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// Marks every window under one parent as removed: Extend rows are deleted, all others get
+        /// Marks every window under one parent as removed: new (Add) rows are deleted, all others get
         /// Tag set to Delete and a fresh update time. Runs inside the caller's transaction and
         /// returns false on cancel or error.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Boolean ParentMarkRemoved(TaskCommand aComm, DbConnection aConn, DBKey aKey
+        internal static Boolean ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey
             , GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, Int64 aUUID)
         {
             try
@@ -211,13 +211,13 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
                 ConcurrentDictionary<Int64, Int64> ParentDic     = new ConcurrentDictionary<Int64, Int64>();
@@ -241,9 +241,9 @@ namespace Editor.BLL.EditorDB
                             var Model = new MWindows();
                             ReaderToModel(Reader, Model, _SelectColumns);
 
-                            // Extend rows are removed physically and from the grid index, so they
+                            // New (Add) rows are removed physically and from the grid index, so they
                             // cannot be restored later the way marked rows can.
-                            if (Model.Tag == ETagType.Extend)
+                            if (Model.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.Windows, Model.UUID);
                                 windowsDal.SetParameter(DeleteCmd, "UUID", Model.UUID);
@@ -302,17 +302,14 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] _SelectColumns = 
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Line",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Column",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "SchemeUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
                 Int32 _TaskTotalCount = 0;
@@ -336,7 +333,7 @@ namespace Editor.BLL.EditorDB
                     }
                     _TaskCurrentCount += aPerUuids.Count;
                     Int32 Per = (Int32)((_TaskCurrentCount * 1.0 / _TaskTotalCount) * 100);
-                    aComm.SpeedTask.Update(Per);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
                 if (aComm.IsCancel || !_TaskResult)
                 {
@@ -382,13 +379,13 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
                 ConcurrentDictionary<Int64, Int64> ParentDic     = new ConcurrentDictionary<Int64, Int64>();
@@ -416,15 +413,15 @@ namespace Editor.BLL.EditorDB
 
                             // The copy is written before the old row is deleted or marked, so the
                             // old row's data is still in place when the new row is built from it.
-                            DbCommand DeleteReAddCmd = windowsDal.GetDeleteReAddCommand(aConn,Model.UUID
-                                , aNewPlanUUID, 0, aNewGroupUUID, 0, NewUUId);
+                            DbCommand DeleteReAddCmd = windowsDal.GetCopyCommand(aConn, Model.UUID
+                                , CopyValues(aNewPlanUUID, 0, aNewGroupUUID, 0, NewUUId));
                             windowsDal.ExecuteNonQuery(DeleteReAddCmd);
                             // The new id is registered in the grid index under the new group; the
                             // old id is only dropped from the index when its row is deleted
                             // outright.
                             aGridAgent.Add(EDataType.Windows, aNewGroupUUID, NewUUId);
 
-                            if (Model.Tag == ETagType.Extend)
+                            if (Model.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.Windows, Model.UUID);
                                 windowsDal.SetParameter(DeleteCmd, "UUID", Model.UUID);
@@ -508,17 +505,14 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] _SelectColumns = 
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Line",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Column",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "SchemeUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
 
@@ -563,7 +557,7 @@ namespace Editor.BLL.EditorDB
                         }
                         _TaskCurrentCount += aPerUuids.Count;
                         Int32 Per = (Int32)((_TaskCurrentCount * 1.0 / _TaskTotalCount) * 100);
-                        aComm.SpeedTask.Update(Per);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
                     });
                 }

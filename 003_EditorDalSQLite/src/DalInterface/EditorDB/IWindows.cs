@@ -1,3 +1,4 @@
+using System.Data.Common;
 using Editor.DalInterface.Basic;
 
 namespace Editor.DalInterface.EditorDB
@@ -7,5 +8,10 @@ namespace Editor.DalInterface.EditorDB
     /// </summary>
     public interface IWindows : IBasic
     {
+        DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns);
+
+        DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
+
+        DbCommand GetRestoreCommand(DbConnection aConn, long aUUID);
     }
 }
