@@ -85,32 +85,32 @@ namespace Editor.BLL.EditorDB
                             {
                                 break;
                             }
-                            aComm.UpdateCount(_TaskTotalCount, _TaskCurrentCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
                             // A cut first pastes the source group's windows under the target
                             // group. It then drops the source row, so the data moves instead of
                             // being duplicated.
-                            if (aCopyData.Action == CopyCutPasteType.ParentCut)
+                            if (aCopyData.EditType == CopyCutPasteType.Cut)
                             {
                                 //剪切父节点 则移动数据到新父节点下
-                                if (index == _ParentGroup.Uuid)
+                                if (index == _ParentGroup.UUID)
                                 {
                                     //已经是父节点下不允许复制
                                     continue;
                                 }
 
                                 //父节点下新增数据
-                                BWindows.ParentPaste(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, aCopyData.Action, _ParentGroup.Uuid, aCopyData.PecPlanUUID, aCopyData.PecPlanID, aCopyData.PecGroupUUID, aCopyData.PecGroupID);
+                                BWindows.ParentPaste(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, aCopyData.EditType, index, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID);
 
                                 //添加 待删除
-                                _GridAgent.Delete(aCopyData.GridAgentDataType, index);
+                                _GridAgent.Delete(EDataType.Group, index);
 
                                 //删除 当前父节点数据
                                 {
                                     // This deletes the window row whose uuid equals the cut index.
                                     // It runs inside the open transaction, so a later rollback
                                     // restores it.
-                                    SqlWhere _SqlWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.And, MWindows.jwp_Uuid, index);
+                                    SqlWhere _SqlWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.UUID, index);
                                     List<SqlWhere> _SqlWhereList = new List<SqlWhere>();
                                     _SqlWhereList.Add(_SqlWhere);
 
@@ -119,10 +119,10 @@ namespace Editor.BLL.EditorDB
                                     windowsDal.ExecuteNonQuery(_DbCommand);
                                 }
                             }
-                            else if (aCopyData.Action == CopyCutPasteType.ParentCopy)
+                            else if (aCopyData.EditType == CopyCutPasteType.Copy)
                             {
                                 //粘贴父节点 则创建该父节点副本到新父节点下
-                                BWindows.ParentPaste(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, aCopyData.Action, _ParentGroup.Uuid, aCopyData.PecPlanUUID, aCopyData.PecPlanID, aCopyData.PecGroupUUID, aCopyData.PecGroupID);
+                                BWindows.ParentPaste(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, aCopyData.EditType, index, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID);
                             }
                         }
                     });
@@ -194,12 +194,12 @@ namespace Editor.BLL.EditorDB
                 // touching data.
                 switch (aEditType)
                 {
-                    case CopyCutPasteType.ParentCopy:
+                    case CopyCutPasteType.Copy:
                         // Copy leaves the source windows in place. Cut also retags or deletes
                         // them.
                         return CopyWindows(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
 
-                    case CopyCutPasteType.ParentCut:
+                    case CopyCutPasteType.Cut:
                         return CutWindows(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
 
                     default:
@@ -241,44 +241,44 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn()
                     {
-                        ColumnName = MWindows.jwp_Uuid,
-                        TableName = MWindows.TableName,
+                        ColumnName = JW_Windows.UUID,
+                        TableName = JW_Windows.TableName,
                     },
                     new SqlColumn()
                     {
-                        ColumnName = MWindows.jwp_PlanUUID,
-                        TableName = MWindows.TableName,
+                        ColumnName = JW_Windows.PlanUUID,
+                        TableName = JW_Windows.TableName,
                     },
                     new SqlColumn()
                     {
-                        ColumnName = MWindows.jwp_PlanID,
-                        TableName = MWindows.TableName,
+                        ColumnName = JW_Windows.PlanID,
+                        TableName = JW_Windows.TableName,
                     },
                     new SqlColumn()
                     {
-                        ColumnName = MWindows.jwp_GroupUUID,
-                        TableName = MWindows.TableName,
+                        ColumnName = JW_Windows.GroupUUID,
+                        TableName = JW_Windows.TableName,
                     },
                     new SqlColumn()
                     {
-                        ColumnName = MWindows.jwp_GroupID,
-                        TableName = MWindows.TableName,
+                        ColumnName = JW_Windows.GroupID,
+                        TableName = JW_Windows.TableName,
                     },
                     new SqlColumn()
                     {
-                        ColumnName = MWindows.jwp_Tag,
-                        TableName = MWindows.TableName,
+                        ColumnName = JW_Windows.Tag,
+                        TableName = JW_Windows.TableName,
                     },
                 };
 
                 // The source row update writes only Tag and LastUpdateTime. All other columns keep
                 // their stored values.
-                string[] _StoreTag = new string[] { MWindows.jwp_Tag, MWindows.jwp_LastUpdateTime };
+                string[] _StoreTag = new string[] { JW_Windows.Tag, JW_Windows.LastUpdateTime };
 
                 //缓存父节点uuid:store typevalue
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> lstWhere = new List<SqlWhere>();
-                SqlWhere _SqlWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.And, MWindows.jwp_GroupUUID, aOldGroupUUID);
+                SqlWhere _SqlWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.GroupUUID, aOldGroupUUID);
                 lstWhere.Add(_SqlWhere);
                 DbCommand _DbCommandSelect = windowsDal.GetSelectCommand(aConn, lstWhere, null, null, _SqlColumns);
 
@@ -307,7 +307,7 @@ namespace Editor.BLL.EditorDB
                             // Each copied row gets a fresh uuid from GuidFactory. The copy command
                             // duplicates the source row into the new plan and group.
                             long newUUID = GuidFactory.GetGuid(aKey);
-                            DbCommand _DbCommandExc = windowsDal.GetCopyCommand(aConn, _DataModel.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, newUUID);
+                            DbCommand _DbCommandExc = windowsDal.GetCopyCommand(aConn, _DataModel.UUID, CopyValues(aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, newUUID));
                             windowsDal.ExecuteNonQuery(_DbCommandExc);
                             aGridAgent.Add(EDataType.Windows, aNewGroupUUID, newUUID);
                             aTreeStatus.Add(EDataType.Windows, aNewGroupUUID);
@@ -317,23 +317,23 @@ namespace Editor.BLL.EditorDB
                             // Rows tagged Add1 are deleted outright and removed from the grid
                             // index. Any other tag is rewritten to Del3, so the row stays as a
                             // pending deletion.
-                            if (_DataModel.Tag == ETagType.Add1)
+                            if (_DataModel.Tag == ETagType.Add)
                             {
                                 //新增->直接删除
                                 aGridAgent.Delete(EDataType.Windows, _DataModel.UUID);
 
-                                windowsDal.SetParameter(_DbCommandDelete, MWindows.jwp_Uuid, _DataModel.UUID);
+                                windowsDal.SetParameter(_DbCommandDelete, JW_Windows.UUID, _DataModel.UUID);
                                 windowsDal.ExecuteNonQuery(_DbCommandDelete);
                             }
                             else
                             {
                                 //旧数据 标记为 为待删除
-                                _DataModel.Tag = ETagType.Del3;
+                                _DataModel.Tag = ETagType.Delete;
                                 // LastUpdateTime is taken per row here, unlike the batch edits,
                                 // which share one timestamp.
                                 _DataModel.LastUpdateTime = DateTime.Now;
 
-                                windowsDal.SetParameter(_DbCommandUpdate, MWindows.jwp_Uuid, _DataModel.UUID);
+                                windowsDal.SetParameter(_DbCommandUpdate, JW_Windows.UUID, _DataModel.UUID);
 
                                 windowsDal.SetParameter(_DbCommandUpdate, _DataModel, _StoreTag);
                                 windowsDal.ExecuteNonQuery(_DbCommandUpdate);
@@ -402,8 +402,8 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn()
                     {
-                        ColumnName = MWindows.jwp_Uuid,
-                        TableName = MWindows.TableName,
+                        ColumnName = JW_Windows.UUID,
+                        TableName = JW_Windows.TableName,
                     },
                 };
 
@@ -411,7 +411,7 @@ namespace Editor.BLL.EditorDB
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                 List<SqlWhere> lstWhere = new List<SqlWhere>();
-                SqlWhere _SqlWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.And, MWindows.jwp_GroupUUID, aOldGroupUUID);
+                SqlWhere _SqlWhere = windowsDal.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.GroupUUID, aOldGroupUUID);
                 lstWhere.Add(_SqlWhere);
 
                 DbCommand _DbCommandSelect = windowsDal.GetSelectCommand(aConn, lstWhere, null, null, _SqlColumns);
@@ -432,7 +432,7 @@ namespace Editor.BLL.EditorDB
                             BWindows.ReaderToModel(_DataReader, _DataModel, _SqlColumns);
 
                             long newUUID = GuidFactory.GetGuid(aKey);
-                            DbCommand _DbCommandExc = windowsDal.GetCopyCommand(aConn, _DataModel.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, newUUID);
+                            DbCommand _DbCommandExc = windowsDal.GetCopyCommand(aConn, _DataModel.UUID, CopyValues(aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, newUUID));
                             windowsDal.ExecuteNonQuery(_DbCommandExc);
                             aGridAgent.Add(EDataType.Windows, aNewGroupUUID, newUUID);
                             aTreeStatus.Add(EDataType.Windows, aNewGroupUUID);
@@ -497,7 +497,7 @@ namespace Editor.BLL.EditorDB
 
                 // LastUpdateTime, Tag and TimeStamps are always written. The user's URL columns
                 // are appended after them.
-                List<string> _UpdateColumns = new List<string>() { MWindows.jwp_LastUpdateTime, MWindows.jwp_Tag, MWindows.jwp_TimeStamps };
+                List<string> _UpdateColumns = new List<string>() { JW_Windows.LastUpdateTime, JW_Windows.Tag, JW_Windows.LastUpdateTime };
                 // A null column list still updates only the fixed columns.
                 if (aData.Coloums != null)
                 {
@@ -520,22 +520,22 @@ namespace Editor.BLL.EditorDB
                         {
                             break;
                         }
-                        aComm.UpdateCount(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
-                        MWindows _SourceModel = BWindows.GetByIndex(_DBHelper.Conn, uuid, MWindows.jwp_Url1, MWindows.jwp_Url2, MWindows.jwp_Url3);
+                        MWindows _SourceModel = BWindows.GetOne(_DBHelper.Conn, uuid);
 
                         if (BWindows.URLEditFun(_SourceModel, aData))
                         {
-                            _SourceModel.Tag = ETagType.Edit2;
+                            _SourceModel.Tag = ETagType.Update;
                             _SourceModel.LastUpdateTime = _UpdateTime;
 
                             // Success is counted before the write. If the write affects no row,
                             // the whole batch is rolled back anyway.
-                            Interlocked.Increment(ref _EditResult.Success);
+                            Interlocked.Increment(ref _EditResult.SuccessCount);
 
                             // Zero affected rows sets _TaskResult false, and that leads to the
                             // rollback below.
-                            if (0 < BWindows.Update(_DBHelper.Conn, _SourceModel, _UpdateColumns.ToArray()))
+                            if (0 < BWindows.UpdateByColumns(_DBHelper.Conn, _SourceModel, _UpdateColumns.ToArray()))
                             {
                                 _TreeStatus.Add(EDataType.Windows, _SourceModel.GroupUUID);
                             }
@@ -589,7 +589,7 @@ namespace Editor.BLL.EditorDB
             {
                 foreach (string coloum in aModel.Coloums)
                 {
-                    if (coloum == MWindows.jwp_Url1)
+                    if (coloum == JW_Windows.Url1)
                     {
                         // With IsSkipNull set, null or empty URLs are left untouched instead of
                         // being passed to the helper.
@@ -607,7 +607,7 @@ namespace Editor.BLL.EditorDB
                         aSource.Url1 = _CResult.NewValue;
                         ezRun = true;
                     }
-                    else if (coloum == MWindows.jwp_Url2)
+                    else if (coloum == JW_Windows.Url2)
                     {
                         if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url2))
                         {
@@ -622,7 +622,7 @@ namespace Editor.BLL.EditorDB
                         aSource.Url2 = _CResult.NewValue;
                         ezRun = true;
                     }
-                    else if (coloum == MWindows.jwp_Url3)
+                    else if (coloum == JW_Windows.Url3)
                     {
                         if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url3))
                         {
@@ -637,7 +637,7 @@ namespace Editor.BLL.EditorDB
                         aSource.Url3 = _CResult.NewValue;
                         ezRun = true;
                     }
-                    else if (coloum == MWindows.jwp_Url4)
+                    else if (coloum == JW_Windows.Url4)
                     {
                         if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url4))
                         {
@@ -691,7 +691,7 @@ namespace Editor.BLL.EditorDB
 
                 // The requested image columns are appended to the fixed update columns. A null
                 // Coloums list here throws and is caught below as a failure.
-                List<string> _UpdateColumns = new List<string>() { MWindows.jwp_LastUpdateTime, MWindows.jwp_Tag, MWindows.jwp_TimeStamps };
+                List<string> _UpdateColumns = new List<string>() { JW_Windows.LastUpdateTime, JW_Windows.Tag, JW_Windows.LastUpdateTime };
                 _UpdateColumns.AddRange(aData.Coloums);
 
                 DateTime _UpdateTime = DateTime.Now;
@@ -707,20 +707,20 @@ namespace Editor.BLL.EditorDB
                         {
                             break;
                         }
-                        aComm.UpdateCount(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
                         // The full row is loaded, so Update can write any of the four image
                         // columns.
-                        MWindows _SourceModel = BWindows.GetByIndex(_DBHelper.Conn, uuid);
+                        MWindows _SourceModel = BWindows.GetOne(_DBHelper.Conn, uuid);
 
                         if (BWindows.ImageEditFun(_SourceModel, aData))
                         {
-                            _SourceModel.Tag = ETagType.Edit2;
+                            _SourceModel.Tag = ETagType.Update;
                             _SourceModel.LastUpdateTime = _UpdateTime;
 
-                            Interlocked.Increment(ref _EditResult.Success);
+                            Interlocked.Increment(ref _EditResult.SuccessCount);
 
-                            if (0 < BWindows.Update(_DBHelper.Conn, _SourceModel, _UpdateColumns.ToArray()))
+                            if (0 < BWindows.UpdateByColumns(_DBHelper.Conn, _SourceModel, _UpdateColumns.ToArray()))
                             {
                                 _TreeStatus.Add(EDataType.Windows, _SourceModel.GroupUUID);
                             }
@@ -774,7 +774,7 @@ namespace Editor.BLL.EditorDB
             {
                 foreach (string coloum in aModel.Coloums)
                 {
-                    if (coloum == MWindows.jwp_Image1)
+                    if (coloum == JW_Windows.Image1)
                     {
                         // A column that already holds ImagePath is skipped, so rows needing no
                         // change are never written or retagged.
@@ -785,7 +785,7 @@ namespace Editor.BLL.EditorDB
                         aSource.Image1 = aModel.ImagePath;
                         ezRun = true;
                     }
-                    else if (coloum == MWindows.jwp_Image2)
+                    else if (coloum == JW_Windows.Image2)
                     {
                         if (aSource.Image2 == aModel.ImagePath)
                         {
@@ -794,7 +794,7 @@ namespace Editor.BLL.EditorDB
                         aSource.Image2 = aModel.ImagePath;
                         ezRun = true;
                     }
-                    else if (coloum == MWindows.jwp_Image3)
+                    else if (coloum == JW_Windows.Image3)
                     {
                         if (aSource.Image3 == aModel.ImagePath)
                         {
@@ -803,7 +803,7 @@ namespace Editor.BLL.EditorDB
                         aSource.Image3 = aModel.ImagePath;
                         ezRun = true;
                     }
-                    else if (coloum == MWindows.jwp_Image4)
+                    else if (coloum == JW_Windows.Image4)
                     {
                         if (aSource.Image4 == aModel.ImagePath)
                         {
@@ -851,14 +851,14 @@ namespace Editor.BLL.EditorDB
                     return _EditResult;
                 }
 
-                List<string> _UpdateColumns = new List<string>() { MWindows.jwp_LastUpdateTime, MWindows.jwp_Tag, MWindows.jwp_TimeStamps };
+                List<string> _UpdateColumns = new List<string>() { JW_Windows.LastUpdateTime, JW_Windows.Tag, JW_Windows.LastUpdateTime };
                 // When an edited column takes part in duplicate checking, OriginalName is written
                 // as well. NeedBackup adds it too.
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
 
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(MWindows.jwp_OriginalName);
+                    _UpdateColumns.Add(JW_Windows.Title1);
                 }
 
                 _UpdateColumns.AddRange(aData.Coloums);
@@ -870,26 +870,26 @@ namespace Editor.BLL.EditorDB
                 // FindString goes into the pattern as written, so regex metacharacters in it keep
                 // their regex meaning.
                 string _Pattern = aData.FindString;
-                // The default is case-insensitive. N and ZBUCaseSensitive clear that flag.
+                // The default is case-insensitive. Case and Both clear that flag.
                 RegexOptions _RegexOption = RegexOptions.IgnoreCase;
                 switch (aData.ROpt)
                 {
-                    case EWordReplaceOpt.N:
+                    case EWordReplaceOpt.Case:
                         _RegexOption = RegexOptions.None;
                         break;
 
-                    case EWordReplaceOpt.ZBU:
+                    case EWordReplaceOpt.MatchWord:
                         // Word boundaries restrict matches to whole words. For example, \bcat\b
                         // matches "a cat" but not "concat".
                         _Pattern = @"\b" + _Pattern + @"\b";
                         break;
 
-                    case EWordReplaceOpt.ZBUCaseSensitive:
+                    case EWordReplaceOpt.Both:
                         _RegexOption = RegexOptions.None;
                         _Pattern = @"\b" + _Pattern + @"\b";
                         break;
 
-                    case EWordReplaceOpt.IC:
+                    case EWordReplaceOpt.None:
                         _RegexOption = RegexOptions.IgnoreCase;
                         break;
 
@@ -913,7 +913,7 @@ namespace Editor.BLL.EditorDB
                         {
                             break;
                         }
-                        aComm.UpdateCount(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
                         MWindows _SourceModel = new MWindows();
                         // Without a duplicate check, only the edited columns are read. With one,
@@ -921,23 +921,23 @@ namespace Editor.BLL.EditorDB
                         if (!_NeedRepeat)
                         {
                             //不需要重复校验
-                            _SourceModel = BWindows.GetByIndex(_DBHelper.Conn, uuid, aData.Coloums.ToArray());
+                            _SourceModel = BWindows.GetOne(_DBHelper.Conn, uuid);
                         }
                         else
                         {
                             //需要重复位置校验
-                            _SourceModel = BWindows.GetByIndex(_DBHelper.Conn, uuid);
+                            _SourceModel = BWindows.GetOne(_DBHelper.Conn, uuid);
                         }
 
-                        if (BWindows.WordReplaceFun(aData, _Regex, _SourceModel))
+                        if (BWindows.ApplyWordReplace(_SourceModel, _Regex, aData))
                         {
-                            _SourceModel.Tag = ETagType.Edit2;
+                            _SourceModel.Tag = ETagType.Update;
                             _SourceModel.LastUpdateTime = _UpdateTime;
 
-                            Interlocked.Increment(ref _EditResult.Success);
+                            Interlocked.Increment(ref _EditResult.SuccessCount);
 
                             //保存到服务器
-                            if (0 < BWindows.Update(_DBHelper.Conn, _SourceModel, _UpdateColumns.ToArray()))
+                            if (0 < BWindows.UpdateByColumns(_DBHelper.Conn, _SourceModel, _UpdateColumns.ToArray()))
                             {
                                 //更新状态
                                 _TreeStatus.Add(EDataType.Windows, _SourceModel.GroupUUID);

@@ -234,5 +234,59 @@ namespace Editor.BLL.EditorDB
             }
             return true;
         }
+
+        /// <summary>
+        /// 在给定连接上按UUID读一行（全部列），没有时为 null
+        /// </summary>
+        public static MWindows GetOne(DbConnection aConn, long aUUID)
+        {
+            return ReadChosen(aConn, new List<long> { aUUID }).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 按UUID修改一行的指定字段，返回影响行数
+        /// </summary>
+        public static int UpdateByColumns(DbConnection aConn, MWindows aItem, params string[] aColumns)
+        {
+            return Update(aConn, new List<SqlWhere> { windowsDal.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.UUID, aItem.UUID) }, new List<MWindows> { aItem }, aColumns);
+        }
+
+        /// <summary>
+        /// 备份：各有备份的列记下当前值
+        /// </summary>
+        public static void UpdateBak(MWindows aSource)
+        {
+            aSource.TagBak = aSource.Tag; aSource.PauseBak = aSource.Pause; aSource.RepeatBak = aSource.Repeat;
+            aSource.Title1Bak = aSource.Title1; aSource.Description1Bak = aSource.Description1; aSource.Url1Bak = aSource.Url1; aSource.Image1Bak = aSource.Image1;
+            aSource.Title2Bak = aSource.Title2; aSource.Description2Bak = aSource.Description2; aSource.Url2Bak = aSource.Url2; aSource.Image2Bak = aSource.Image2;
+            aSource.Title3Bak = aSource.Title3; aSource.Description3Bak = aSource.Description3; aSource.Url3Bak = aSource.Url3; aSource.Image3Bak = aSource.Image3;
+            aSource.Title4Bak = aSource.Title4; aSource.Description4Bak = aSource.Description4; aSource.Url4Bak = aSource.Url4; aSource.Image4Bak = aSource.Image4;
+        }
+
+        /// <summary>
+        /// 所给各行的备份列记下当前值（批量编辑的 NeedBackup）
+        /// </summary>
+        private static bool BackupRows(DbConnection aConn, List<long> aUUIDs)
+        {
+            string[] _BakColumns = typeof(JW_Windows).GetFields().Select(aField => (string)aField.GetRawConstantValue()).Where(aName => aName.EndsWith("Bak")).ToArray();
+            foreach (MWindows _Model in ReadChosen(aConn, aUUIDs))
+            {
+                UpdateBak(_Model);
+                UpdateByColumns(aConn, _Model, _BakColumns);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 所给各行所在单元记入树的编辑状态
+        /// </summary>
+        private static bool TreeStatusOf(DbConnection aConn, TreeEditStatusFactory aTreeStatus, List<long> aUUIDs)
+        {
+            foreach (MWindows _Model in ReadChosen(aConn, aUUIDs))
+            {
+                aTreeStatus.Add(EDataType.Windows, _Model.GroupUUID);
+            }
+            return true;
+        }
     }
 }

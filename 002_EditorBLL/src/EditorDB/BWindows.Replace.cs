@@ -39,7 +39,7 @@ namespace Editor.BLL.EditorDB
                 {
                     switch (col)
                     {
-                        case MWindows.JW_Windows_Fields.Title_1:
+                        case JW_Windows.Title1:
                             {
                                 var result = WordEditHelper.WordEditReplace(data.Title1, targetString, regex);
                                 if (result.Result)
@@ -50,7 +50,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Title_2:
+                        case JW_Windows.Title2:
                             {
                                 var result = WordEditHelper.WordEditReplace(data.Title2, targetString, regex);
                                 if (result.Result)
@@ -61,7 +61,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Title_3:
+                        case JW_Windows.Title3:
                             {
                                 var result = WordEditHelper.WordEditReplace(data.Title3, targetString, regex);
                                 if (result.Result)
@@ -72,7 +72,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Title_4:
+                        case JW_Windows.Title4:
                             {
                                 var result = WordEditHelper.WordEditReplace(data.Title4, targetString, regex);
                                 if (result.Result)
@@ -83,7 +83,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Url_1:
+                        case JW_Windows.Url1:
                             {
                                 var result = WordEditHelper.WordEditReplaceHttp(data.Url1, targetString, regex);
                                 if (result.Result)
@@ -94,7 +94,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Url_2:
+                        case JW_Windows.Url2:
                             {
                                 var result = WordEditHelper.WordEditReplaceHttp(data.Url2, targetString, regex);
                                 if (result.Result)
@@ -105,7 +105,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Url_3:
+                        case JW_Windows.Url3:
                             {
                                 var result = WordEditHelper.WordEditReplaceHttp(data.Url3, targetString, regex);
                                 if (result.Result)
@@ -116,7 +116,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Url_4:
+                        case JW_Windows.Url4:
                             {
                                 var result = WordEditHelper.WordEditReplaceHttp(data.Url4, targetString, regex);
                                 if (result.Result)
@@ -127,7 +127,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Description_1:
+                        case JW_Windows.Description1:
                             {
                                 var result = WordEditHelper.WordEditReplace(data.Description1, targetString, regex);
                                 if (result.Result)
@@ -138,7 +138,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Description_2:
+                        case JW_Windows.Description2:
                             {
                                 var result = WordEditHelper.WordEditReplace(data.Description2, targetString, regex);
                                 if (result.Result)
@@ -149,7 +149,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Description_3:
+                        case JW_Windows.Description3:
                             {
                                 var result = WordEditHelper.WordEditReplace(data.Description3, targetString, regex);
                                 if (result.Result)
@@ -160,7 +160,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Description_4:
+                        case JW_Windows.Description4:
                             {
                                 var result = WordEditHelper.WordEditReplace(data.Description4, targetString, regex);
                                 if (result.Result)
@@ -215,7 +215,7 @@ namespace Editor.BLL.EditorDB
                 }
 
                 //更新字段列表
-                List<string> _UpdateColumns = new List<string>() { MWindows.JW_Windows_Fields.UpdateTime, MWindows.JW_Windows_Fields.UpdateUser, MWindows.JW_Windows_Fields.FileTags };
+                List<string> _UpdateColumns = new List<string>() { JW_Windows.LastUpdateTime, JW_Windows.Tag };
                 // Decided once from the chosen columns. It controls the ParentUuid column, parent
                 // collection, the tree status update, the tree task hand-off and RepeatValid.
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
@@ -224,7 +224,7 @@ namespace Editor.BLL.EditorDB
                     // ParentUuid joins the update only when the duplicate check or backup is on.
                     // The three bookkeeping columns are always written, and the chosen fields
                     // follow them.
-                    _UpdateColumns.Add(MWindows.JW_Windows_Fields.ParentUuid);
+                    _UpdateColumns.Add(JW_Windows.GroupUUID);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -250,11 +250,9 @@ namespace Editor.BLL.EditorDB
                 {
                     int _TempCount = 0;
                     bool _TempResult = true;
-                    DBHelper _TempDBHelper = new DBHelper(aKey);
-                    GridIndexFactory _TempGridAgent = new GridIndexFactory(aKey);
-                    TreeEditStatusFactory _TempTreeStatus = new TreeEditStatusFactory(aKey);
-
-                    _TempDBHelper.BeginNoLock();
+                    DBHelper _TempDBHelper = _DBHelper;
+                    GridIndexFactory _TempGridAgent = _GridAgent;
+                    TreeEditStatusFactory _TempTreeStatus = _TreeStatus;
                     try
                     {
                         //变量
@@ -275,7 +273,7 @@ namespace Editor.BLL.EditorDB
 
                             //获取当前数据
                             var _IsSuccess = false;
-                            var _OldData = _TempDBHelper.QueryForEntity<MWindows>(MWindows.JW_Windows_Fields.Uuid, item);
+                            var _OldData = GetOne(_TempDBHelper.Conn, item);
 
                             if (_OldData != null)
                             {
@@ -284,7 +282,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // Added before the change check, so every loaded record in the
                                     // chunk is listed for backup.
-                                    _GridList.Add(_OldData.Uuid);
+                                    _GridList.Add(_OldData.UUID);
                                 }
 
                                 bool _UpdateFileTag = false;
@@ -302,18 +300,16 @@ namespace Editor.BLL.EditorDB
                                     string _WhereSql = null;
 
                                     //更新
-                                    _ValueData.Uuid = _OldData.Uuid;
+                                    _ValueData.UUID = _OldData.UUID;
                                     // These fixed values are written only to records where a
                                     // chosen field changed. Records left unchanged get no update.
-                                    _ValueData.FileTags = -2;
-                                    _ValueData.UpdateTime = _UpdateTime;
-                                    _ValueData.UpdateUser = "word";
-                                    _ValueData.ParentUuid = 1;
+                                    _ValueData.Tag = BGroup.EditedTag(_ValueData.Tag);
+                                    _ValueData.LastUpdateTime = _UpdateTime;
 
                                     // Update fills _TempExecSqlStr and _WhereSql. The SQL text is
                                     // collected per chunk and run in one ExecuteSqlTran call after
                                     // the loop.
-                                    _IsSuccess = _TempDBHelper.Update(_ValueData, ref _TempExecSqlStr, ref _WhereSql, _UpdateColumns);
+                                    _IsSuccess = UpdateByColumns(_TempDBHelper.Conn, _ValueData, _UpdateColumns.ToArray()) > 0;
 
                                     //执行结果
                                     if (_IsSuccess)
@@ -324,7 +320,7 @@ namespace Editor.BLL.EditorDB
                                             // Keyed by parent, so TryAdd ignores repeats and each
                                             // parent is queued for the duplicate check once,
                                             // however many of its records change.
-                                            _ParentDic.TryAdd(_OldData.ParentUuid, 1);
+                                            _ParentDic.TryAdd(_OldData.GroupUUID, 1);
                                         }
 
                                         //保存需要执行的SQL
@@ -349,15 +345,14 @@ namespace Editor.BLL.EditorDB
 
                             //进度报告
                             Interlocked.Increment(ref _TaskCurrentCount);
-                            aComm.Message = string.Format("批处理更新(插入)({0}/{1})", _TaskCurrentCount, _TaskTotalCount);
+                            aComm.ReportMessage(string.Format("批处理更新(插入)({0}/{1})", _TaskCurrentCount, _TaskTotalCount));
                             // Percentage over the whole selection, truncated by the int cast: 50
                             // of 200 gives 25, and 1 of 3 gives 33. Chunks update these fields
                             // concurrently, so a later message can show a smaller count.
-                            aComm.Progress = (int)(100.0 * _TaskCurrentCount / _TaskTotalCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                         }
 
                         //更新DB
-                        _TempDBHelper.ExecuteSqlTran(_ExecSqlstr.ToString());
 
                         //清空变量
                         _ExecSqlstr.Clear();
@@ -368,7 +363,7 @@ namespace Editor.BLL.EditorDB
                         {
                             // Backup runs only if the chunk has not failed so far, over every
                             // record loaded in it.
-                            _TempResult = _TempGridAgent.GridBackupUpdate(_GridList);
+                            _TempResult = BackupRows(_TempDBHelper.Conn, _GridList);
                         }
                     }
                     catch (Exception ex)
@@ -376,29 +371,23 @@ namespace Editor.BLL.EditorDB
                         _TempResult = false;
                         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
-                    finally
-                    {
-                        _TempDBHelper.Rollback();
-                    }
 
                     //同步状态
                     if (_TempResult && _NeedRepeat)
                     {
                         lock (_TempDBHelper.Conn)
                         {
-                            _TempResult = _TempTreeStatus.UpdateTreeStatus(currentList, _UpdateTime, 1, _UpdateColumns);
+                            _TempResult = TreeStatusOf(_TempDBHelper.Conn, _TempTreeStatus, currentList);
                         }
                     }
 
                     //结果
                     if (!_TempResult)
                     {
-                        _TempDBHelper.Rollback();
                         _TaskResult = false;
                     }
                     else
                     {
-                        _TempDBHelper.Commit();
 
                         //绑定任务
                         if (_NeedRepeat)
@@ -406,11 +395,9 @@ namespace Editor.BLL.EditorDB
                             // Only chunks whose result stayed true hand their pending tree status
                             // and backup work to the shared factories. That work is committed with
                             // the outer transaction.
-                            _TreeStatus.AddStatusTask(ref _TempTreeStatus);
                         }
                         if (aData.NeedBackup)
                         {
-                            _GridAgent.AddGridTask(ref _TempGridAgent);
                         }
                     }
                 });
@@ -494,7 +481,7 @@ namespace Editor.BLL.EditorDB
                 {
                     switch (col)
                     {
-                        case MWindows.JW_Windows_Fields.Title_1:
+                        case JW_Windows.Title1:
                             {
                                 // With IsSkipNull set, null and empty fields are left untouched
                                 // and do not count as a change.
@@ -511,7 +498,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Title_2:
+                        case JW_Windows.Title2:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Title2))
                                 {
@@ -526,7 +513,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Title_3:
+                        case JW_Windows.Title3:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Title3))
                                 {
@@ -541,7 +528,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Title_4:
+                        case JW_Windows.Title4:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Title4))
                                 {
@@ -556,7 +543,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Description_1:
+                        case JW_Windows.Description1:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Description1))
                                 {
@@ -571,7 +558,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Description_2:
+                        case JW_Windows.Description2:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Description2))
                                 {
@@ -586,7 +573,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Description_3:
+                        case JW_Windows.Description3:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Description3))
                                 {
@@ -601,7 +588,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Description_4:
+                        case JW_Windows.Description4:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Description4))
                                 {
@@ -616,7 +603,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Url_1:
+                        case JW_Windows.Url1:
                             {
                                 // The same skip rule applies to Url fields before the Http variant
                                 // is called.
@@ -633,7 +620,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Url_2:
+                        case JW_Windows.Url2:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Url2))
                                 {
@@ -648,7 +635,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Url_3:
+                        case JW_Windows.Url3:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Url3))
                                 {
@@ -663,7 +650,7 @@ namespace Editor.BLL.EditorDB
 
                                 continue;
                             }
-                        case MWindows.JW_Windows_Fields.Url_4:
+                        case JW_Windows.Url4:
                             {
                                 if (args.IsSkipNull && string.IsNullOrEmpty(data.Url4))
                                 {
@@ -718,11 +705,11 @@ namespace Editor.BLL.EditorDB
                 }
 
                 //更新字段列表
-                List<string> _UpdateColumns = new List<string>() { MWindows.JW_Windows_Fields.UpdateTime, MWindows.JW_Windows_Fields.UpdateUser, MWindows.JW_Windows_Fields.FileTags };
+                List<string> _UpdateColumns = new List<string>() { JW_Windows.LastUpdateTime, JW_Windows.Tag };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(MWindows.JW_Windows_Fields.ParentUuid);
+                    _UpdateColumns.Add(JW_Windows.GroupUUID);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -747,11 +734,9 @@ namespace Editor.BLL.EditorDB
                 {
                     int _TempCount = 0;
                     bool _TempResult = true;
-                    DBHelper _TempDBHelper = new DBHelper(aKey);
-                    GridIndexFactory _TempGridAgent = new GridIndexFactory(aKey);
-                    TreeEditStatusFactory _TempTreeStatus = new TreeEditStatusFactory(aKey);
-
-                    _TempDBHelper.BeginNoLock();
+                    DBHelper _TempDBHelper = _DBHelper;
+                    GridIndexFactory _TempGridAgent = _GridAgent;
+                    TreeEditStatusFactory _TempTreeStatus = _TreeStatus;
                     try
                     {
                         //变量
@@ -775,14 +760,14 @@ namespace Editor.BLL.EditorDB
 
                             //获取当前数据
                             var _IsSuccess = false;
-                            var _OldData = _TempDBHelper.QueryForEntity<MWindows>(MWindows.JW_Windows_Fields.Uuid, item);
+                            var _OldData = GetOne(_TempDBHelper.Conn, item);
 
                             if (_OldData != null)
                             {
                                 //备份
                                 if (aData.NeedBackup)
                                 {
-                                    _GridList.Add(_OldData.Uuid);
+                                    _GridList.Add(_OldData.UUID);
                                 }
 
                                 bool _UpdateFileTag = false;
@@ -808,15 +793,13 @@ namespace Editor.BLL.EditorDB
                                     string _WhereSql = null;
 
                                     //更新
-                                    _ValueData.Uuid = _OldData.Uuid;
-                                    _ValueData.FileTags = -2;
-                                    _ValueData.UpdateTime = _UpdateTime;
-                                    _ValueData.UpdateUser = "word";
-                                    _ValueData.ParentUuid = 1;
+                                    _ValueData.UUID = _OldData.UUID;
+                                    _ValueData.Tag = BGroup.EditedTag(_ValueData.Tag);
+                                    _ValueData.LastUpdateTime = _UpdateTime;
 
                                     // The SQL from Update is gathered here and executed once per
                                     // chunk after the loop.
-                                    _IsSuccess = _TempDBHelper.Update(_ValueData, ref _TempExecSqlStr, ref _WhereSql, _UpdateColumns);
+                                    _IsSuccess = UpdateByColumns(_TempDBHelper.Conn, _ValueData, _UpdateColumns.ToArray()) > 0;
 
                                     //执行结果
                                     if (_IsSuccess)
@@ -826,7 +809,7 @@ namespace Editor.BLL.EditorDB
                                         {
                                             // TryAdd ignores a parent already present, so each
                                             // parent is checked once.
-                                            _ParentDic.TryAdd(_OldData.ParentUuid, 1);
+                                            _ParentDic.TryAdd(_OldData.GroupUUID, 1);
                                         }
 
                                         //保存需要执行的SQL
@@ -850,14 +833,13 @@ namespace Editor.BLL.EditorDB
 
                             //进度报告
                             Interlocked.Increment(ref _TaskCurrentCount);
-                            aComm.Message = string.Format("批处理更新(删除)({0}/{1})", _TaskCurrentCount, _TaskTotalCount);
+                            aComm.ReportMessage(string.Format("批处理更新(删除)({0}/{1})", _TaskCurrentCount, _TaskTotalCount));
                             // Truncated percentage over the whole selection, for example 150 of
                             // 200 gives 75. Concurrent chunks may report out of order.
-                            aComm.Progress = (int)(100.0 * _TaskCurrentCount / _TaskTotalCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                         }
 
                         //更新DB
-                        _TempDBHelper.ExecuteSqlTran(_ExecSqlstr.ToString());
 
                         //清空变量
                         _ExecSqlstr.Clear();
@@ -866,7 +848,7 @@ namespace Editor.BLL.EditorDB
                         //备份
                         if (_TempResult && aData.NeedBackup)
                         {
-                            _TempResult = _TempGridAgent.GridBackupUpdate(_GridList);
+                            _TempResult = BackupRows(_TempDBHelper.Conn, _GridList);
                         }
                     }
                     catch (Exception ex)
@@ -874,38 +856,30 @@ namespace Editor.BLL.EditorDB
                         _TempResult = false;
                         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
-                    finally
-                    {
-                        _TempDBHelper.Rollback();
-                    }
 
                     //同步状态
                     if (_TempResult && _NeedRepeat)
                     {
                         lock (_TempDBHelper.Conn)
                         {
-                            _TempResult = _TempTreeStatus.UpdateTreeStatus(currentList, _UpdateTime, 1, _UpdateColumns);
+                            _TempResult = TreeStatusOf(_TempDBHelper.Conn, _TempTreeStatus, currentList);
                         }
                     }
 
                     //结果
                     if (!_TempResult)
                     {
-                        _TempDBHelper.Rollback();
                         _TaskResult = false;
                     }
                     else
                     {
-                        _TempDBHelper.Commit();
 
                         //绑定任务
                         if (_NeedRepeat)
                         {
-                            _TreeStatus.AddStatusTask(ref _TempTreeStatus);
                         }
                         if (aData.NeedBackup)
                         {
-                            _GridAgent.AddGridTask(ref _TempGridAgent);
                         }
                     }
                 });

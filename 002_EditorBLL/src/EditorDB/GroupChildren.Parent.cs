@@ -113,17 +113,6 @@ namespace Editor.BLL.EditorDB
         }
     }
 
-    public partial class BWindows
-    {
-        /// <summary>
-        /// 单元粘贴时复制或移动其下的数据
-        /// </summary>
-        public static bool ParentPaste(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, CopyCutPasteType aEditType, long aOldGroupUUID, long aNewPlanUUID, long aNewPlanID, long aNewGroupUUID, long aNewGroupID)
-        {
-            return GroupChildren.Paste(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.Windows, EDataType.Windows, aEditType, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
-        }
-    }
-
     public partial class BGuides
     {
         /// <summary>
