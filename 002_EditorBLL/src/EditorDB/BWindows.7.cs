@@ -30,7 +30,7 @@ namespace Editor.BLL.EditorDB
                 {
                     switch (aModel)
                     {
-                        case JWDictionary.Title1:
+                        case JW_Windows.Title1:
                             {
                                 if (!string.IsNullOrEmpty(source.Title1))
                                 {
@@ -39,7 +39,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Title2:
+                        case JW_Windows.Title2:
                             {
                                 if (!string.IsNullOrEmpty(source.Title2))
                                 {
@@ -48,7 +48,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Title3:
+                        case JW_Windows.Title3:
                             {
                                 if (!string.IsNullOrEmpty(source.Title3))
                                 {
@@ -57,7 +57,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Title4:
+                        case JW_Windows.Title4:
                             {
                                 if (!string.IsNullOrEmpty(source.Title4))
                                 {
@@ -66,7 +66,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Description1:
+                        case JW_Windows.Description1:
                             {
                                 if (!string.IsNullOrEmpty(source.Description1))
                                 {
@@ -75,7 +75,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Description2:
+                        case JW_Windows.Description2:
                             {
                                 if (!string.IsNullOrEmpty(source.Description2))
                                 {
@@ -84,7 +84,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Description3:
+                        case JW_Windows.Description3:
                             {
                                 if (!string.IsNullOrEmpty(source.Description3))
                                 {
@@ -93,7 +93,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Description4:
+                        case JW_Windows.Description4:
                             {
                                 if (!string.IsNullOrEmpty(source.Description4))
                                 {
@@ -102,7 +102,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Url1:
+                        case JW_Windows.Url1:
                             {
                                 if (!string.IsNullOrEmpty(source.Url1))
                                 {
@@ -111,7 +111,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Url2:
+                        case JW_Windows.Url2:
                             {
                                 if (!string.IsNullOrEmpty(source.Url2))
                                 {
@@ -120,7 +120,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Url3:
+                        case JW_Windows.Url3:
                             {
                                 if (!string.IsNullOrEmpty(source.Url3))
                                 {
@@ -129,7 +129,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JWDictionary.Url4:
+                        case JW_Windows.Url4:
                             {
                                 if (!string.IsNullOrEmpty(source.Url4))
                                 {
@@ -179,16 +179,16 @@ namespace Editor.BLL.EditorDB
 
                 // These three columns are written for every row, whatever fields were chosen.
                 var _UpdateColumns = new List<string>() {
-                    JWDictionary.UUID,
-                    JWDictionary.ParentUuid,
-                    JWDictionary.RecordStatus,
+                    JW_Windows.UUID,
+                    JW_Windows.GroupUUID,
+                    JW_Windows.Tag,
                 };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 // Description1 is written back whenever a duplicate check or backup follows, even
                 // when it is not among the edited columns.
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JWDictionary.Description1);
+                    _UpdateColumns.Add(JW_Windows.Description1);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
                 var _ParentDic = new ConcurrentDictionary<long, long>();
@@ -206,7 +206,7 @@ namespace Editor.BLL.EditorDB
                     try
                     {
                         bool _State;
-                        var aRows = _DBHelper.Query<MWindows>(aIndexs);
+                        var aRows = ReadChosen(_DBHelper.Conn, aIndexs);
                         // An empty result for any chunk fails the whole batch, so the transaction
                         // is rolled back below even if the other chunks succeeded.
                         if (aRows == null || aRows.Count == 0)
@@ -214,9 +214,7 @@ namespace Editor.BLL.EditorDB
                             _TaskResult = false;
                             return;
                         }
-                        // Rows that are not JW_Windows are not edited, but they still go to Update
-                        // with the rest of the chunk.
-                        foreach (var aRow in aRows.OfType<JW_Windows>())
+                        foreach (var aRow in aRows)
                         {
                             //重复字典
                             if (_NeedRepeat)
@@ -225,23 +223,19 @@ namespace Editor.BLL.EditorDB
                                 // unchanged, so the duplicate check covers every queried row. The
                                 // dictionary is concurrent because parallel chunks write to it;
                                 // only its keys are used later.
-                                _ParentDic[aRow.UUID] = aRow.ParentUuid;
+                                _ParentDic[aRow.UUID] = aRow.GroupUUID;
                             }
                             //执行拼接
                             _State = ApplyWordEdit(aRow, aData);
                             //更新参数
                             if (!_State) continue;
-                            // Must run before RecordStatus is overwritten below, so the grid agent
-                            // receives the row's old status paired with Modified.
-                            _GridAgent.RecordChange((int)aRow.RecordStatus,
-                            (int)RecordStatusEnum.Modified);
-                            aRow.RecordStatus = RecordStatusEnum.Modified;
-                            aRow.UpdateTime = _UpdateTime;
-                            aRow.UpdateUserID = WebConfig.CurrentUser;
+                            _TreeStatus.Add(Domain.CommEnum.EDataType.Windows, aRow.GroupUUID);
+                            aRow.Tag = BGroup.EditedTag(aRow.Tag);
+                            aRow.LastUpdateTime = _UpdateTime;
                         }
                         // Every row of the chunk is written back, including rows the edit left
                         // unchanged; those keep their old status, update time and user.
-                        _DBHelper.Update(aRows, _UpdateColumns);
+                        foreach (var _Row in aRows) { UpdateByColumns(_DBHelper.Conn, _Row, _UpdateColumns.ToArray()); }
                         //统计
                         System.Threading.Interlocked.Add(ref _TaskCurrentCount, aIndexs.Count);
                     }
@@ -256,7 +250,7 @@ namespace Editor.BLL.EditorDB
                         // number of requested ids in a chunk, not the number of rows returned, and
                         // a failed chunk is never added, so the done flag stays false after any
                         // failure. Percent example: 250 of 1000 gives (int)25000f / 1000 = 25.
-                        aComm.Complate(_TaskTotalCount == _TaskCurrentCount, null, $"{GlobalVariable.EditTitle}:{_TaskCurrentCount}/{_TaskTotalCount}", (int)(100f * _TaskCurrentCount) / _TaskTotalCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 // The duplicate check runs before the commit, on the helper's connection, so an
@@ -323,7 +317,7 @@ namespace Editor.BLL.EditorDB
                 {
                     switch (aModel)
                     {
-                        case JWDictionary.Title1:
+                        case JW_Windows.Title1:
                             {
                                 // With IsSkipNull, null or empty fields are left alone. Without it
                                 // they are passed to the helper like any other value. The same
@@ -338,7 +332,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Title2:
+                        case JW_Windows.Title2:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Title2))
                                 {
@@ -350,7 +344,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Title3:
+                        case JW_Windows.Title3:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Title3))
                                 {
@@ -362,7 +356,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Title4:
+                        case JW_Windows.Title4:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Title4))
                                 {
@@ -374,7 +368,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Description1:
+                        case JW_Windows.Description1:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Description1))
                                 {
@@ -386,7 +380,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Description2:
+                        case JW_Windows.Description2:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Description2))
                                 {
@@ -398,7 +392,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Description3:
+                        case JW_Windows.Description3:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Description3))
                                 {
@@ -410,7 +404,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Description4:
+                        case JW_Windows.Description4:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Description4))
                                 {
@@ -422,7 +416,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Url1:
+                        case JW_Windows.Url1:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Url1))
                                 {
@@ -434,7 +428,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Url2:
+                        case JW_Windows.Url2:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Url2))
                                 {
@@ -446,7 +440,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Url3:
+                        case JW_Windows.Url3:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Url3))
                                 {
@@ -458,7 +452,7 @@ namespace Editor.BLL.EditorDB
                                 Result = true;
                                 break;
                             }
-                        case JWDictionary.Url4:
+                        case JW_Windows.Url4:
                             {
                                 if (vm.IsSkipNull && string.IsNullOrEmpty(source.Url4))
                                 {
@@ -507,16 +501,16 @@ namespace Editor.BLL.EditorDB
                 {
                     // Unlike WordCommon, a cancel before the start is reported back with the
                     // user-cancel message and 0 percent.
-                    aComm.Complate(null, null, Lang.IndexController.Task_UserCancel, 0);
+                    aComm.ReportValue(0, UUIDs.Count);
                     _EditResult.Result = false;
                     return _EditResult;
                 }
                 #region 编辑字段
 
                 var _UpdateColumns = new List<string>() {
-                    JWDictionary.UUID,
-                    JWDictionary.ParentUuid,
-                    JWDictionary.RecordStatus
+                    JW_Windows.UUID,
+                    JW_Windows.GroupUUID,
+                    JW_Windows.Tag
                 };
                 // When the template has no columns, only the key, parent and status columns are
                 // written.
@@ -535,24 +529,23 @@ namespace Editor.BLL.EditorDB
                     try
                     {
                         bool _State;
-                        var aRows = _DBHelper.Query<MWindows>(aIndexs);
+                        var aRows = ReadChosen(_DBHelper.Conn, aIndexs);
                         if (aRows == null || aRows.Count == 0)
                         {
                             _TaskResult = false;
                             return;
                         }
-                        foreach (var aRow in aRows.OfType<JW_Windows>())
+                        foreach (var aRow in aRows)
                         {
                             //执行拼接
                             _State = URLEditFun(aRow, aTemplate);
                             //更新参数
                             if (!_State) continue;
                             // Changed rows are marked Modified here without any grid index update.
-                            aRow.RecordStatus = RecordStatusEnum.Modified;
-                            aRow.UpdateTime = _UpdateTime;
-                            aRow.UpdateUserID = WebConfig.CurrentUser;
+                            aRow.Tag = BGroup.EditedTag(aRow.Tag);
+                            aRow.LastUpdateTime = _UpdateTime;
                         }
-                        _DBHelper.Update(aRows, _UpdateColumns);
+                        foreach (var _Row in aRows) { UpdateByColumns(_DBHelper.Conn, _Row, _UpdateColumns.ToArray()); }
                         //统计
                         System.Threading.Interlocked.Add(ref _TaskCurrentCount, aIndexs.Count);
                     }
@@ -563,7 +556,7 @@ namespace Editor.BLL.EditorDB
                     }
                     finally
                     {
-                        aComm.Complate(_TaskTotalCount == _TaskCurrentCount, null, $"{GlobalVariable.EditTitle}:{_TaskCurrentCount}/{_TaskTotalCount}", (int)(100f * _TaskCurrentCount) / _TaskTotalCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
 
@@ -611,28 +604,28 @@ namespace Editor.BLL.EditorDB
                 {
                     switch (_Type)
                     {
-                        case JWDictionary.Url1:
+                        case JW_Windows.Url1:
                             var aUrl1 = URLEditHelper.URLEditHttp(aSource.Url1, aModel);
                             if (!aUrl1.Result) break;
                             aSource.Url1 = aUrl1.NewValue;
                             aResult = true;
                             break;
 
-                        case JWDictionary.Url2:
+                        case JW_Windows.Url2:
                             var aUrl2 = URLEditHelper.URLEditHttp(aSource.Url2, aModel);
                             if (!aUrl2.Result) break;
                             aSource.Url2 = aUrl2.NewValue;
                             aResult = true;
                             break;
 
-                        case JWDictionary.Url3:
+                        case JW_Windows.Url3:
                             var aUrl3 = URLEditHelper.URLEditHttp(aSource.Url3, aModel);
                             if (!aUrl3.Result) break;
                             aSource.Url3 = aUrl3.NewValue;
                             aResult = true;
                             break;
 
-                        case JWDictionary.Url4:
+                        case JW_Windows.Url4:
                             var aUrl4 = URLEditHelper.URLEditHttp(aSource.Url4, aModel);
                             if (!aUrl4.Result) break;
                             aSource.Url4 = aUrl4.NewValue;
