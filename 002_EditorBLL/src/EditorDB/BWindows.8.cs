@@ -31,7 +31,7 @@ namespace Editor.BLL.EditorDB
             {
                 try
                 {
-                    DbCommand command = windowsDal.GetDefaultTagCommand(aConn, aIndexs);
+                    DbCommand command = windowsDal.GetDefaultTagCommand(aConn, taskUuid);
                     ((IBasic)windowsDal).ExecuteNonQuery(command);
                 }
                 catch (Exception ex)
@@ -86,7 +86,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> wheres = new List<SqlWhere>();
                     // Restricts the select to rows whose key is in this batch. An empty list
                     // reaches GetWhereContain as it stands, with no check here.
-                    SqlWhere where = windowsDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    SqlWhere where = windowsDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.Get(12488), taskUuid);
                     wheres.Add(where);
                     DbCommand selectCommand = windowsDal.GetSelectCommand(Context._DBHelper.Conn, wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
                     // The update and tag commands are built once with a placeholder key of 0.
@@ -116,13 +116,13 @@ namespace Editor.BLL.EditorDB
                                 // A row that is not yet tagged becomes Update. Any existing tag is
                                 // kept, so a row already marked for a different kind of sync keeps
                                 // that mark.
-                                if (model.Tag == ETagType.None)
+                                if (model.Tag == ETagType.Default)
                                 {
                                     model.Tag = ETagType.Update;
                                 }
                                 model.Pause = Context.aData;
                                 model.LastUpdateTime = _UpdateTime;
-                                ((IBasic)windowsDal).SetParameter(updateCommand, StringTable.StringTable.U31vgAkuxF(12488), model.UUID);
+                                ((IBasic)windowsDal).SetParameter(updateCommand, StringTable.StringTable.Get(12488), model.UUID);
                                 windowsDal.SetParameter(updateCommand, model, _UpdateColumns);
                                 ((IBasic)windowsDal).ExecuteNonQuery(updateCommand);
                                 // The extra tag command runs only when IgnoreTagCheck is 0. Any
@@ -130,7 +130,7 @@ namespace Editor.BLL.EditorDB
                                 // itself is written.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)windowsDal).SetParameter(tagCommand, StringTable.StringTable.U31vgAkuxF(12488), model.UUID);
+                                    ((IBasic)windowsDal).SetParameter(tagCommand, StringTable.StringTable.Get(12488), model.UUID);
                                     ((IBasic)windowsDal).ExecuteNonQuery(tagCommand);
                                 }
                                 // Records the row's group so tree status can reflect the edit. The
@@ -194,7 +194,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where = windowsDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    SqlWhere where = windowsDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.Get(12488), taskUuid);
                     wheres.Add(where);
                     // A null column list is passed here, while the update writes all of
                     // _UpdateColumns. The model is then filled with null, so fields beyond the
@@ -225,67 +225,67 @@ namespace Editor.BLL.EditorDB
                                 // changes, but the row is still validated, tagged, timestamped and
                                 // written back.
                                 string column = Context.aColumn;
-                                if (column == StringTable.StringTable.U31vgAkuxF(28972))
+                                if (column == StringTable.StringTable.Get(28972))
                                 {
                                     model.Title1 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29028))
+                                else if (column == StringTable.StringTable.Get(29028))
                                 {
                                     model.Title2 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29084))
+                                else if (column == StringTable.StringTable.Get(29084))
                                 {
                                     model.Title3 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29140))
+                                else if (column == StringTable.StringTable.Get(29140))
                                 {
                                     model.Title4 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(28988))
+                                else if (column == StringTable.StringTable.Get(28988))
                                 {
                                     model.Description1 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29044))
+                                else if (column == StringTable.StringTable.Get(29044))
                                 {
                                     model.Description2 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29100))
+                                else if (column == StringTable.StringTable.Get(29100))
                                 {
                                     model.Description3 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29156))
+                                else if (column == StringTable.StringTable.Get(29156))
                                 {
                                     model.Description4 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29016))
+                                else if (column == StringTable.StringTable.Get(29016))
                                 {
                                     model.Url1 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29072))
+                                else if (column == StringTable.StringTable.Get(29072))
                                 {
                                     model.Url2 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29128))
+                                else if (column == StringTable.StringTable.Get(29128))
                                 {
                                     model.Url3 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29184))
+                                else if (column == StringTable.StringTable.Get(29184))
                                 {
                                     model.Url4 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(28908))
+                                else if (column == StringTable.StringTable.Get(28908))
                                 {
                                     model.Image1 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(28924))
+                                else if (column == StringTable.StringTable.Get(28924))
                                 {
                                     model.Image2 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(28940))
+                                else if (column == StringTable.StringTable.Get(28940))
                                 {
                                     model.Image3 = Context.aData;
                                 }
-                                else if (column == StringTable.StringTable.U31vgAkuxF(28956))
+                                else if (column == StringTable.StringTable.Get(28956))
                                 {
                                     model.Image4 = Context.aData;
                                 }
@@ -345,17 +345,17 @@ namespace Editor.BLL.EditorDB
                                 }
                                 // Same tag rule as the pause path: only an untagged row is
                                 // promoted to Update.
-                                if (model.Tag == ETagType.None)
+                                if (model.Tag == ETagType.Default)
                                 {
                                     model.Tag = ETagType.Update;
                                 }
                                 model.LastUpdateTime = _UpdateTime;
-                                ((IBasic)windowsDal).SetParameter(updateCommand, StringTable.StringTable.U31vgAkuxF(12488), model.UUID);
+                                ((IBasic)windowsDal).SetParameter(updateCommand, StringTable.StringTable.Get(12488), model.UUID);
                                 windowsDal.SetParameter(updateCommand, model, _UpdateColumns.ToArray());
                                 ((IBasic)windowsDal).ExecuteNonQuery(updateCommand);
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)windowsDal).SetParameter(tagCommand, StringTable.StringTable.U31vgAkuxF(12488), model.UUID);
+                                    ((IBasic)windowsDal).SetParameter(tagCommand, StringTable.StringTable.Get(12488), model.UUID);
                                     ((IBasic)windowsDal).ExecuteNonQuery(tagCommand);
                                 }
                                 Context._TreeStatus.Add(EDataType.Windows, model.GroupUUID);
@@ -398,7 +398,7 @@ namespace Editor.BLL.EditorDB
 
             private static bool IsStatusColumn(LocalStatusModel status)
             {
-                return status.ColumnName == StringTable.StringTable.U31vgAkuxF(25334);
+                return status.ColumnName == StringTable.StringTable.Get(25334);
             }
 
             internal bool MatchColumn01(LocalStatusModel status) { return IsStatusColumn(status); }

@@ -37,7 +37,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel) return;
 
                     List<SqlWhere> _Where = new List<SqlWhere>();
-                    var _OneWhere = windowsDal.GetWhereContain(ESqlConnectionSign.In, EditorTableKey.KEY0222DAL.UUID, taskUuid);
+                    var _OneWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, taskUuid);
                     _Where.Add(_OneWhere);
 
                     DbCommand _SelectComm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, _Where, null, null, null);
@@ -120,11 +120,11 @@ namespace Editor.BLL.EditorDB
                                 #endregion
 
                                 #region 如果是未登记的数据，将它强制改为新增状态
-                                // Only an unregistered tag is forced to "new"; rows already tagged
+                                // An untouched (default) tag is marked changed, as the edit paths do; rows already tagged
                                 // new, changed or deleted keep their tag through the check.
-                                if (_Data.Tag == ETagType._0未知类型)
+                                if (_Data.Tag == ETagType.Default)
                                 {
-                                    _Data.Tag = ETagType._2新增;
+                                    _Data.Tag = ETagType.Update;
                                 }
                                 #endregion
 
@@ -136,14 +136,14 @@ namespace Editor.BLL.EditorDB
                                 // The same update command is reused for every row; the key
                                 // parameter and the column values are reset each time, so no value
                                 // from the previous row carries over.
-                                windowsDal.SetParameter(_UpdateComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
+                                windowsDal.SetParameter(_UpdateComm, JW_Windows.UUID, _Data.UUID);
                                 windowsDal.SetParameter(_UpdateComm, _Data, _UpdateColumns.ToArray());
                                 windowsDal.ExecuteNonQuery(_UpdateComm);
 
                                 //解决批量导入的文件夹下一部分文件会丢失Tag值问题
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    windowsDal.SetParameter(_DefaultTag, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
+                                    windowsDal.SetParameter(_DefaultTag, JW_Windows.UUID, _Data.UUID);
                                     windowsDal.ExecuteNonQuery(_DefaultTag);
                                 }
 
@@ -210,7 +210,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel) return;
 
                     List<SqlWhere> _Where = new List<SqlWhere>();
-                    var _OneWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.In, EditorTableKey.KEY0222DAL.UUID, taskUuid);
+                    var _OneWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, taskUuid);
                     _Where.Add(_OneWhere);
 
                     // The insert command must be set on the handler before GetDataReader starts,
@@ -243,11 +243,11 @@ namespace Editor.BLL.EditorDB
                         // Each copy starts from aData and then takes its group and plan ids from
                         // the group row being read, so the new record lands in that group's plan.
                         MWindows _NewData = new MWindows();
-                        _NewData.BaseCopy(Parent.Context.aData);
-                        _NewData.GroupID = MyConvert.ToLong(_Reader[EditorTableKey.KEY0222DAL.ID]);
-                        _NewData.GroupUUID = MyConvert.ToLong(_Reader[EditorTableKey.KEY0222DAL.UUID]);
-                        _NewData.PlanID = MyConvert.ToLong(_Reader[EditorTableKey.KEY0222DAL.K0222_P12_PlanID]);
-                        _NewData.PlanUUID = MyConvert.ToLong(_Reader[EditorTableKey.KEY0222DAL.K0222_P13_PlanUUID]);
+                        ModelCopy.CopyProperties(Parent.Context.aData, _NewData);
+                        _NewData.GroupID = MyConvert.ToLong(_Reader[JW_Group.ID]);
+                        _NewData.GroupUUID = MyConvert.ToLong(_Reader[JW_Windows.UUID]);
+                        _NewData.PlanID = MyConvert.ToLong(_Reader[JW_Group.PlanID]);
+                        _NewData.PlanUUID = MyConvert.ToLong(_Reader[JW_Group.PlanUUID]);
                         // ID is reset to 0 and a new UUID is made from aKey, so each inserted copy
                         // gets its own key and never collides with the source or with another
                         // copy.
@@ -302,7 +302,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel) return;
 
                     List<SqlWhere> _Where = new List<SqlWhere>();
-                    var _OneWhere = windowsDal.GetWhereContain(ESqlConnectionSign.In, EditorTableKey.KEY0222DAL.UUID, taskUuid);
+                    var _OneWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, taskUuid);
                     _Where.Add(_OneWhere);
 
                     DbCommand _SelectComm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, _Where, null, null, _SelectColumns);
@@ -323,18 +323,18 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(_Reader, _Data, _SelectColumns);
 
                                 #region 永久删除的数据直接物理删除
-                                if (_Data.Tag == ETagType._1删除)
+                                if (_Data.Tag == ETagType.Delete)
                                 {
                                     // The grid entry is dropped before the physical delete so the
                                     // index no longer lists a row that is about to vanish.
                                     Context._GridAgent.Delete(EDataType.Windows, _Data.UUID);
 
-                                    windowsDal.SetParameter(_DeleteComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
+                                    windowsDal.SetParameter(_DeleteComm, JW_Windows.UUID, _Data.UUID);
                                     windowsDal.ExecuteNonQuery(_DeleteComm);
                                 }
                                 else
                                 {
-                                    windowsDal.SetParameter(_RestoreComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
+                                    windowsDal.SetParameter(_RestoreComm, JW_Windows.UUID, _Data.UUID);
                                     windowsDal.ExecuteNonQuery(_RestoreComm);
                                 }
                                 #endregion
@@ -394,7 +394,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel) return;
 
                     List<SqlWhere> _Where = new List<SqlWhere>();
-                    var _OneWhere = windowsDal.GetWhereContain(ESqlConnectionSign.In, EditorTableKey.KEY0222DAL.UUID, taskUuid);
+                    var _OneWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, taskUuid);
                     _Where.Add(_OneWhere);
 
                     DbCommand _SelectComm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, _Where, null, null, _SelectColumns);
@@ -415,11 +415,11 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(_Reader, _Data, _SelectColumns);
 
                                 #region 永久删除的数据直接物理删除
-                                if (_Data.Tag == ETagType._1删除)
+                                if (_Data.Tag == ETagType.Delete)
                                 {
                                     Context._GridAgent.Delete(EDataType.Windows, _Data.UUID);
 
-                                    windowsDal.SetParameter(_DeleteComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
+                                    windowsDal.SetParameter(_DeleteComm, JW_Windows.UUID, _Data.UUID);
                                     windowsDal.ExecuteNonQuery(_DeleteComm);
 
                                 }
@@ -428,10 +428,10 @@ namespace Editor.BLL.EditorDB
                                     // The tag is set before the parameters are filled, so the
                                     // update writes "changed" whenever the tag is among
                                     // _UpdateColumns.
-                                    _Data.Tag = ETagType._3修改;
+                                    _Data.Tag = ETagType.Update;
                                     _Data.LastUpdateTime = DateTime.Now;
 
-                                    windowsDal.SetParameter(_UpdateComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
+                                    windowsDal.SetParameter(_UpdateComm, JW_Windows.UUID, _Data.UUID);
                                     windowsDal.SetParameter(_UpdateComm, _Data, _UpdateColumns);
                                     windowsDal.ExecuteNonQuery(_UpdateComm);
 
@@ -488,7 +488,7 @@ namespace Editor.BLL.EditorDB
                     if (Context.aComm.IsCancel) return;
 
                     List<SqlWhere> _Where = new List<SqlWhere>();
-                    var _OneWhere = windowsDal.GetWhereContain(ESqlConnectionSign.In, EditorTableKey.KEY0222DAL.UUID, taskUuid);
+                    var _OneWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, taskUuid);
                     _Where.Add(_OneWhere);
 
                     DbCommand _SelectComm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, _Where, null, null, _SelectColumns);
@@ -516,31 +516,27 @@ namespace Editor.BLL.EditorDB
                                 // A new command is built for each row because the ids go into its
                                 // construction rather than into parameters set on a shared
                                 // command.
-                                DbCommand _RestoreComm = windowsDal.GetDeleteReAddCommand(
-                                    Context._DBHelper.Conn,
-                                    _Data.UUID, _Data.PlanUUID, _Data.PlanID,
-                                    _Data.GroupUUID, _Data.GroupID,
-                                    vNewUUID);
+                                DbCommand _RestoreComm = windowsDal.GetCopyCommand(Context._DBHelper.Conn, _Data.UUID, CopyValues(_Data.PlanUUID, _Data.PlanID, _Data.GroupUUID, _Data.GroupID, vNewUUID));
                                 windowsDal.ExecuteNonQuery(_RestoreComm);
                                 Context._GridAgent.Add(EDataType.Windows, _Data.GroupUUID, vNewUUID);
 
                                 #region 永久删除的数据直接物理删除
                                 // This runs after the copy, so a row tagged deleted is still
                                 // copied under the new id before the old row is removed.
-                                if (_Data.Tag == ETagType._1删除)
+                                if (_Data.Tag == ETagType.Delete)
                                 {
                                     Context._GridAgent.Delete(EDataType.Windows, _Data.UUID);
 
-                                    windowsDal.SetParameter(_DeleteComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
+                                    windowsDal.SetParameter(_DeleteComm, JW_Windows.UUID, _Data.UUID);
                                     windowsDal.ExecuteNonQuery(_DeleteComm);
 
                                 }
                                 else
                                 {
-                                    _Data.Tag = ETagType._3修改;
+                                    _Data.Tag = ETagType.Update;
                                     _Data.LastUpdateTime = DateTime.Now;
 
-                                    windowsDal.SetParameter(_UpdateComm, EditorTableKey.KEY0222DAL.UUID, _Data.UUID);
+                                    windowsDal.SetParameter(_UpdateComm, JW_Windows.UUID, _Data.UUID);
                                     windowsDal.SetParameter(_UpdateComm, _Data, _UpdateColumns);
                                     windowsDal.ExecuteNonQuery(_UpdateComm);
 

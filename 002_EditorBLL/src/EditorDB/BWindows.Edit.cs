@@ -288,5 +288,13 @@ namespace Editor.BLL.EditorDB
             }
             return true;
         }
+
+        /// <summary>
+        /// BWindows.8 的默认标记重置所用的连接（其另一半类）
+        /// </summary>
+        private sealed partial class DefaultTagState
+        {
+            public DbConnection aConn;
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Data.Common;
 using System.Linq;
 using Editor.DalInterface.EditorDB;
 using Editor.DalSQLite.Basic;
+using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
@@ -42,6 +43,23 @@ namespace Editor.DalSQLite.EditorDB
             AddParameter(_Comm, JW_Windows.UUID, aUUID);
             _Comm.CommandText = "UPDATE \"" + JW_Windows.TableName + "\" SET \"Tag\" = \"TagBak\", "
                 + string.Join(", ", _BakColumns.Select(aColumn => "\"" + aColumn + "\" = \"" + aColumn + "Bak\"")) + " WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
+
+        /// <summary>
+        /// 所给各行中标签为修改且各备份列未变的：标签改为无修改
+        /// </summary>
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
+        {
+            return this.GetDefaultTagCommand(aConn, new List<long> { aUUID });
+        }
+
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs)
+        {
+            List<SqlWhere> _Wheres = new List<SqlWhere> { this.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, aIndexs), this.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.Tag, ETagType.Update) };
+            _Wheres.AddRange(_BakColumns.Select(aColumn => this.GetWhereCustom(ESqlConnectionSign.And, "\"" + aColumn + "\" IS \"" + aColumn + "Bak\"")));
+            DbCommand _Comm = this.GetUpdateCommand(aConn, _Wheres, JW_Windows.Tag);
+            this.SetParameter(_Comm, JW_Windows.Tag, ETagType.Default);
             return _Comm;
         }
     }

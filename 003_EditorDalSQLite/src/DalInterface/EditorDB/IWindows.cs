@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.Common;
 using Editor.DalInterface.Basic;
 
@@ -13,5 +14,9 @@ namespace Editor.DalInterface.EditorDB
         DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
 
         DbCommand GetRestoreCommand(DbConnection aConn, long aUUID);
+
+        DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID);
+
+        DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs);
     }
 }
