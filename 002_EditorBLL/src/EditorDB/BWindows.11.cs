@@ -47,7 +47,7 @@ namespace Editor.BLL.EditorDB
                     // joined by OR.
                     SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.OR, Domain.EditorDB.JW_Windows.UUID, taskUuid);
                     whereList.Add(keyWhere);
-                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
+                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList, null, null);
                     DbCommand updateComm;
                     // The command is chosen once per batch and reused for every row with fresh
                     // parameters. With NeedBackup each changed record is inserted as a new row;
@@ -178,9 +178,9 @@ namespace Editor.BLL.EditorDB
                                 {
                                     mModel.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 }
-                                // Only Normal becomes Update; any other tag the record carries at
+                                // Only Default becomes Update; any other tag the record carries at
                                 // this point is kept.
-                                if (mModel.Tag == ETagType.Normal)
+                                if (mModel.Tag == ETagType.Default)
                                 {
                                     mModel.Tag = ETagType.Update;
                                 }
@@ -292,7 +292,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> whereList = new List<SqlWhere>();
                     SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.OR, Domain.EditorDB.JW_Windows.UUID, taskUuid);
                     whereList.Add(keyWhere);
-                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
+                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList, null, null);
                     DbCommand updateComm;
                     if (Context.aData.NeedBackup)
                     {
@@ -398,7 +398,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     mModel.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 }
-                                if (mModel.Tag == ETagType.Normal)
+                                if (mModel.Tag == ETagType.Default)
                                 {
                                     mModel.Tag = ETagType.Update;
                                 }
@@ -498,7 +498,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> whereList = new List<SqlWhere>();
                     SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.OR, Domain.EditorDB.JW_Windows.UUID, taskUuid);
                     whereList.Add(keyWhere);
-                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
+                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList, null, null);
                     DbCommand updateComm;
                     if (Context.aData.NeedBackup)
                     {
@@ -604,7 +604,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     mModel.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 }
-                                if (mModel.Tag == ETagType.Normal)
+                                if (mModel.Tag == ETagType.Default)
                                 {
                                     mModel.Tag = ETagType.Update;
                                 }

@@ -36,7 +36,7 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _ListWhere = new List<SqlWhere>();
                     // The select is limited to the UUIDs of this batch. An empty list gives a
                     // batch with nothing to edit.
-                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And, JW_Windows.PropertyName.UUID, taskUuid);
+                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, taskUuid);
                     _ListWhere.Add(aWhere);
 
                     DbCommand _Select = windowsDal.GetSelectCommand(Context._DBHelper.Conn, _ListWhere, null, null, null);
@@ -73,7 +73,7 @@ namespace Editor.BLL.EditorDB
                                 // Records the edit rejects still advance the progress count, so
                                 // the progress total can be reached. They are not counted as
                                 // successes.
-                                if (UrlEditByData(aModel, Context.aData) == false)
+                                if (ApplyWordEdit(aModel, Context.aData) == false)
                                 {
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -166,11 +166,11 @@ namespace Editor.BLL.EditorDB
                                     aModel.LocalStatus = JsonHelper.SerializeObject(aOldStatusModels);
                                 }
 
-                                // Only Standard records become Revised. Every other tag keeps its
+                                // Only untouched (Default) records become Update. Every other tag keeps its
                                 // value.
-                                if (aModel.Tag == ETagType.Standard)
+                                if (aModel.Tag == ETagType.Default)
                                 {
-                                    aModel.Tag = ETagType.Revised;
+                                    aModel.Tag = ETagType.Update;
                                 }
 
                                 // Each affected group is recorded once. The dictionary key absorbs
@@ -191,7 +191,7 @@ namespace Editor.BLL.EditorDB
                                     // The UUID parameter selects the row for the update. The
                                     // remaining parameters fill only the columns listed in
                                     // _UpdateColumns.
-                                    windowsDal.SetParameter(_Insert, JW_Windows.PropertyName.UUID, aModel.UUID);
+                                    windowsDal.SetParameter(_Insert, JW_Windows.UUID, aModel.UUID);
 
                                     windowsDal.SetParameter(_Insert, aModel, _UpdateColumns.ToArray());
                                     windowsDal.ExecuteNonQuery(_Insert);
@@ -201,7 +201,7 @@ namespace Editor.BLL.EditorDB
                                     // let the update overwrite the reset.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        windowsDal.SetParameter(_ResetTag, JW_Windows.PropertyName.UUID, aModel.UUID);
+                                        windowsDal.SetParameter(_ResetTag, JW_Windows.UUID, aModel.UUID);
                                         windowsDal.ExecuteNonQuery(_ResetTag);
                                     }
                                 }
@@ -277,7 +277,7 @@ namespace Editor.BLL.EditorDB
 
                     //查询命令
                     List<SqlWhere> _ListWhere = new List<SqlWhere>();
-                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And, JW_Windows.PropertyName.UUID, taskUuid);
+                    SqlWhere aWhere = windowsDal.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, taskUuid);
                     _ListWhere.Add(aWhere);
 
                     DbCommand _Select = windowsDal.GetSelectUnionCommand(Context._DBHelper.Conn, _ListWhere, null, null, new SqlColumn[0]);
@@ -385,20 +385,20 @@ namespace Editor.BLL.EditorDB
                                     aModel.LocalStatus = JsonHelper.SerializeObject(aOldStatusModels);
                                 }
 
-                                if (aModel.Tag == ETagType.Standard)
+                                if (aModel.Tag == ETagType.Default)
                                 {
-                                    aModel.Tag = ETagType.Revised;
+                                    aModel.Tag = ETagType.Update;
                                 }
 
                                 aModel.LastUpdateTime = _UpdateTime;
 
-                                windowsDal.SetParameter(_Update, JW_Windows.PropertyName.UUID, aModel.UUID);
+                                windowsDal.SetParameter(_Update, JW_Windows.UUID, aModel.UUID);
                                 windowsDal.SetParameter(_Update, aModel, _UpdateColumns.ToArray());
                                 windowsDal.ExecuteNonQuery(_Update);
 
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    windowsDal.SetParameter(_ResetTag, JW_Windows.PropertyName.UUID, aModel.UUID);
+                                    windowsDal.SetParameter(_ResetTag, JW_Windows.UUID, aModel.UUID);
                                     windowsDal.ExecuteNonQuery(_ResetTag);
                                 }
 

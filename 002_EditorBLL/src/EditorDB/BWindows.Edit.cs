@@ -296,5 +296,35 @@ namespace Editor.BLL.EditorDB
         {
             public DbConnection aConn;
         }
+
+        /// <summary>
+        /// 查找替换一次运行的输入（与 InsertContext、DeleteContext 同形，编辑数据为 WordReplaceEditModel）
+        /// </summary>
+        private sealed class ReplaceContext
+        {
+            public TaskCommand aComm;
+            public DBHelper _DBHelper;
+            public WordReplaceEditModel aData;
+            public DBKey aKey;
+            public GridIndexFactory _GridAgent;
+            public TreeEditStatusFactory _TreeStatus;
+            public AdvEditResult _EditResult;
+        }
+
+        /// <summary>
+        /// BWindows.11 的查找替换各批共用的状态（其另一半类，与 InsertRun、DeleteRun 同形，另有替换用的正则）
+        /// </summary>
+        private sealed partial class WordReplaceState
+        {
+            public bool _TaskResult;
+            public List<string> _UpdateColumns;
+            public int _TaskCurrentCount;
+            public int _TaskTotalCount;
+            public bool _NeedRepeat;
+            public DateTime _UpdateTime;
+            public ConcurrentDictionary<long, long> _ParentDic;
+            public System.Text.RegularExpressions.Regex _Regex;
+            public ReplaceContext Context;
+        }
     }
 }
