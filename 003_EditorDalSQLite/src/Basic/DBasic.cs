@@ -18,7 +18,7 @@ namespace Editor.DalSQLite.Basic
     /// 单表数据访问的公共实现：表名与列取自 Editor.Domain.库.JW_表名（Editor.DalSQLite.库.D表名 对应
     /// Editor.Domain.库.JW_表名），值一律以参数传入
     /// </summary>
-    public abstract class DBasic : IBasic
+    public abstract partial class DBasic : IBasic
     {
         private static readonly Regex _PlainName = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*$");
 

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using Editor.Domain.CommEnum;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
+
+namespace Editor.DalSQLite.Basic
+{
+    /// <summary>
+    /// 按UUID的修改、还原与默认标记命令（窗体、链接等推广子表共用）；有备份的列为表中另有“列名Bak”的列
+    /// </summary>
+    public abstract partial class DBasic
+    {
+        /// <summary>
+        /// 有备份的列（标签另行处理）
+        /// </summary>
+        protected string[] BakColumns()
+        {
+            return _Columns.Where(aColumn => aColumn != "Tag" && _Columns.Contains(aColumn + "Bak")).ToArray();
+        }
+
+        /// <summary>
+        /// 按UUID修改所给各列；条件参数 @UUID（SetParameter 可重设）
+        /// </summary>
+        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
+        {
+            return this.GetUpdateCommand(aConn, new List<SqlWhere> { this.GetWhereEqual(ESqlConnectionSign.And, "UUID", aUUID) }, aValueColumns);
+        }
+
+        /// <summary>
+        /// 按UUID还原一行：标签与有备份的各列取其备份；参数 @UUID
+        /// </summary>
+        public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            AddParameter(_Comm, "UUID", aUUID);
+            _Comm.CommandText = "UPDATE " + Quote(_TableName) + " SET \"Tag\" = \"TagBak\", "
+                + string.Join(", ", this.BakColumns().Select(aColumn => Quote(aColumn) + " = " + Quote(aColumn + "Bak"))) + " WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
+
+        /// <summary>
+        /// 所给各行中标签为修改且各备份列未变的：标签改为无修改
+        /// </summary>
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs)
+        {
+            List<SqlWhere> _Wheres = new List<SqlWhere> { this.GetWhereContain(ESqlConnectionSign.And, "UUID", aIndexs), this.GetWhereEqual(ESqlConnectionSign.And, "Tag", ETagType.Update) };
+            _Wheres.AddRange(this.BakColumns().Select(aColumn => this.GetWhereCustom(ESqlConnectionSign.And, Quote(aColumn) + " IS " + Quote(aColumn + "Bak"))));
+            DbCommand _Comm = this.GetUpdateCommand(aConn, _Wheres, "Tag");
+            this.SetParameter(_Comm, "Tag", ETagType.Default);
+            return _Comm;
+        }
+
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
+        {
+            return this.GetDefaultTagCommand(aConn, new List<long> { aUUID });
+        }
+    }
+}
