@@ -3,6 +3,7 @@ using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
+using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
@@ -25,36 +26,34 @@ namespace Editor.BLL.EditorDB
         /// <summary>
         /// Copies or moves the pages in aParentIDs into the group aParentID, working in batches and
         /// reporting progress per record. Returns false once any batch has thrown; work only runs
-        /// for DBKey.DBMain, and any other key returns true without touching anything.
+        /// for the editor database, and any other key returns true without touching anything.
         /// </summary>
         public bool AddOrMoveAtPlan(TaskCommand aComm, DBKey aKey, List<long> aParentIDs, long aParentID, DBHelper _DBHelper, GridIndexFactory _GridAgent, TreeEditStatusFactory _TreeStatus, bool aMove)
         {
             bool _TaskResult = true;
             var _SelectColumns = new SqlColumn[]
             {
-                JW_Windows._.UUID,
-                JW_Windows._.GroupUUID,
-                JW_Windows._.GroupID,
-                JW_Windows._.Tag,
+                new SqlColumn { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName },
+                new SqlColumn { ColumnName = JW_Windows.GroupUUID, TableName = JW_Windows.TableName },
+                new SqlColumn { ColumnName = JW_Windows.GroupID, TableName = JW_Windows.TableName },
+                new SqlColumn { ColumnName = JW_Windows.Tag, TableName = JW_Windows.TableName },
             };
             var _UpdateColumns = new string[]
             {
-                JW_Windows._Tag,
-                JW_Windows._LastUpdateTime,
+                JW_Windows.Tag,
+                JW_Windows.LastUpdateTime,
             };
 
             var _ParentDic = new ConcurrentDictionary<long, long>();
-            if (_TaskResult && aKey == DBKey.DBMain)
+            if (_TaskResult && aKey.GetDBType() == EDBType.EditorDB)
             {
                 // An id of 0 stands for the root, and a page cannot be placed there. The check
                 // runs before any batch starts, so nothing is written when it fails.
                 if (aParentID == 0) throw new Exception("不能复制到根目录!");
-                EditorDBLocator agent = EditorDBLocator.GetInstance(aKey);
-                var _ParentGroup = agent.BGroupAgent.GetModel(aParentID);
+                var _ParentGroup = BGroup.GetByIndex(aKey, aParentID);
                 if (_ParentGroup == null) throw new Exception("目录不存在!");
                 // The target group is checked once up front, and every new row is created under
                 // its plan and group ids.
-                agent.BGroupAgent.CheckModel(_ParentGroup, aKey);
 
                 //分批执行任务，解决内存承载问题
                 int _TaskTotalCount = aParentIDs.Count;
@@ -62,13 +61,13 @@ namespace Editor.BLL.EditorDB
                 // The maximum is the number of ids passed in. In move mode an id that no longer
                 // exists is never read, so it never advances the counter, and the bar can stop
                 // short of the maximum.
-                aComm.SetMaxValue(_TaskTotalCount);
+                aComm.ReportValue(0, _TaskTotalCount);
                 if (aMove)
                 {//移动
-                    // Each batch holds TaskCoreCount * 128 ids; with 4 cores that is 512. One
+                    // Each batch holds EditorConfig.TaskCount ids. One
                     // query fetches the whole batch through an OR "contains" condition on UUID, so
                     // the rows are never all in memory at once.
-                    aParentIDs.Split(Pro.Common.CommConfig.TaskCoreCount * 128, (taskUuid) => {
+                    TaskSplitHelper<long>.SplitCollectionsByPer(aParentIDs, EditorConfig.TaskCount).ForEach((taskUuid) => {
 
                         try
                         {
@@ -79,7 +78,7 @@ namespace Editor.BLL.EditorDB
                             if (aComm.IsCancel) return;
 
                             List<SqlWhere> _Wheres = new List<SqlWhere>();
-                            var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows._.UUID, taskUuid);
+                            var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows.UUID, taskUuid);
                             _Wheres.Add(_Where);
 
                             // Only UUID, GroupUUID, GroupID and Tag are read. This is enough to
@@ -115,7 +114,7 @@ namespace Editor.BLL.EditorDB
                                         // The copy is made before the source is deleted or
                                         // retagged, because the copy command reads the source row
                                         // by its UUID.
-                                        DbCommand cmd = windowsDal.GetCopyCommand(_DBHelper.Conn, _UUID, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, _NewUUID);
+                                        DbCommand cmd = windowsDal.GetCopyCommand(_DBHelper.Conn, _UUID, CopyValues(_ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, _NewUUID));
                                         ((IBasic)windowsDal).ExecuteNonQuery(cmd);
 
                                         //通知MainGrid更新
@@ -138,7 +137,7 @@ namespace Editor.BLL.EditorDB
                                         {//仅包含独有记录，全部删除
                                          //通知删除
                                             _GridAgent.Delete(EDataType.Windows, _Model.UUID);
-                                            ((IBasic)windowsDal).SetParameter(_DeleteCommand, JW_Windows._.UUID, _Model.UUID);
+                                            ((IBasic)windowsDal).SetParameter(_DeleteCommand, JW_Windows.UUID, _Model.UUID);
                                             ((IBasic)windowsDal).ExecuteNonQuery(_DeleteCommand);
 
                                         }
@@ -146,7 +145,7 @@ namespace Editor.BLL.EditorDB
                                         {//包含互用记录，全部修改
                                             _Model.Tag = ETagType.Delete;
                                             _Model.LastUpdateTime = DateTime.Now;
-                                            ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows._.UUID, _Model.UUID);
+                                            ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
                                             // Only Tag and LastUpdateTime are written. The rest of
                                             // the source row is left as it was.
                                             windowsDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
@@ -175,7 +174,7 @@ namespace Editor.BLL.EditorDB
                 }
                 else
                 {//副本，源记录不修改
-                    aParentIDs.Split(Pro.Common.CommConfig.TaskCoreCount * 128, (taskUuid) => {
+                    TaskSplitHelper<long>.SplitCollectionsByPer(aParentIDs, EditorConfig.TaskCount).ForEach((taskUuid) => {
 
                         try
                         {
@@ -187,7 +186,7 @@ namespace Editor.BLL.EditorDB
                                 if (aComm.IsCancel) return;
 
                                 long _NewUUID = GuidFactory.GetGuid(aKey);
-                                DbCommand cmd = windowsDal.GetCopyCommand(_DBHelper.Conn, _UUID, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, _NewUUID);
+                                DbCommand cmd = windowsDal.GetCopyCommand(_DBHelper.Conn, _UUID, CopyValues(_ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, _NewUUID));
                                 ((IBasic)windowsDal).ExecuteNonQuery(cmd);
 
                                 //通知MainGrid更新
@@ -224,12 +223,12 @@ namespace Editor.BLL.EditorDB
         {
             bool _TaskResult = true;
             var _UpdateColumns = new List<string>() {
-                 JW_Windows._Tag,
-                 JW_Windows._LastUpdateTime,
+                 JW_Windows.Tag,
+                 JW_Windows.LastUpdateTime,
 
-                 JW_Windows._URL,
+                 JW_Windows.Url1, JW_Windows.Url2, JW_Windows.Url3, JW_Windows.Url4,
 
-                 JW_Windows._LocalStatus,
+                 JW_Windows.LocalStatus,
              };
 
 
@@ -237,16 +236,16 @@ namespace Editor.BLL.EditorDB
             // carries the same LastUpdateTime.
             var _UpdateTime = DateTime.Now;//统一时间
 
-            if (_TaskResult && aKey == DBKey.DBMain)
+            if (_TaskResult && aKey.GetDBType() == EDBType.EditorDB)
             {
                 //分批执行任务，解决内存承载问题
-                int _TaskTotalCount = _DBHelper.ExecSingleScalar<int>(windowsDal.GetBulkCountCommand(_DBHelper.Conn));
+                int _TaskTotalCount = Convert.ToInt32(windowsDal.ExecuteScalar(windowsDal.GetCustomCommand(_DBHelper.Conn, "SELECT COUNT(*) FROM \"" + JW_Windows.TableName + "\"", null)));
                 int _TaskCurrentCount = 0;
-                aComm.SetMaxValue(_TaskTotalCount);
+                aComm.ReportValue(0, _TaskTotalCount);
 
                 //取全部记录UUID
                 List<long> _UUIDS = new List<long>();
-                SqlColumn[] _UUIDColumns = new SqlColumn[] { JW_Windows._.UUID };
+                SqlColumn[] _UUIDColumns = new SqlColumn[] { new SqlColumn { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName } };
                 // An empty where list selects every record. Only the UUIDs are loaded first, so
                 // the full rows can then be read batch by batch.
                 DbCommand _UUIDCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere>(), null, null, _UUIDColumns);
@@ -260,7 +259,7 @@ namespace Editor.BLL.EditorDB
                         }
                 }
 
-                _UUIDS.Split(Pro.Common.CommConfig.TaskCoreCount * 128, (taskUuid) => {
+                TaskSplitHelper<long>.SplitCollectionsByPer(_UUIDS, EditorConfig.TaskCount).ForEach((taskUuid) => {
 
                     try
                     {
@@ -268,7 +267,7 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) return;
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows._.UUID, taskUuid);
+                        var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows.UUID, taskUuid);
                         _Wheres.Add(_Where);
 
                         DbCommand _SelectCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, null);
@@ -319,13 +318,13 @@ namespace Editor.BLL.EditorDB
                                             if (_ExistLocalStatus == null)
                                                 _ExistLocalStatus = new List<LocalStatusModel>();
                                             else//将该_列覆盖
-                                                _ExistLocalStatus.RemoveAll(_item => _item.ColumnName == JW_Windows._URL);
+                                                _ExistLocalStatus.RemoveAll(_item => new[] { JW_Windows.Url1, JW_Windows.Url2, JW_Windows.Url3, JW_Windows.Url4 }.Contains(_item.ColumnName));
 
                                             _ExistLocalStatus.AddRange(_NewLocalStatus);
                                         }
                                         else if (_ExistLocalStatus != null)
                                         {//当前验证通过
-                                            _ExistLocalStatus.RemoveAll(ssOne => ssOne.ColumnName == JW_Windows._URL);
+                                            _ExistLocalStatus.RemoveAll(ssOne => new[] { JW_Windows.Url1, JW_Windows.Url2, JW_Windows.Url3, JW_Windows.Url4 }.Contains(ssOne.ColumnName));
                                         }
 
                                         if (_ExistLocalStatus == null || _ExistLocalStatus.Count == 0)
@@ -336,10 +335,10 @@ namespace Editor.BLL.EditorDB
                                         // Only Normal becomes Modify. Add and Delete tags are
                                         // kept, so a new row still counts as new after being
                                         // edited.
-                                        if (_Model.Tag == ETagType.Normal) _Model.Tag = ETagType.Modify;
+                                        if (_Model.Tag == ETagType.Default) _Model.Tag = ETagType.Update;
                                         _Model.LastUpdateTime = _UpdateTime;
 
-                                        ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows._.UUID, _Model.UUID);
+                                        ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
                                         // The Tag, LastUpdateTime, URL and LocalStatus columns
                                         // listed above are all written in a single update.
                                         windowsDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
@@ -349,7 +348,7 @@ namespace Editor.BLL.EditorDB
                                         // runs for the row after the update.
                                         if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                         {//目录结构变化
-                                            ((IBasic)windowsDal).SetParameter(_DefaultTagCommand, JW_Windows._.UUID, _Model.UUID);
+                                            ((IBasic)windowsDal).SetParameter(_DefaultTagCommand, JW_Windows.UUID, _Model.UUID);
                                             ((IBasic)windowsDal).ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         //TreeView状态
@@ -386,12 +385,12 @@ namespace Editor.BLL.EditorDB
         {
             bool _TaskResult = true;
             var _UpdateColumns = new List<string>() {
-                 JW_Windows._Tag,
-                 JW_Windows._LastUpdateTime,
+                 JW_Windows.Tag,
+                 JW_Windows.LastUpdateTime,
 
-                 JW_Windows._PicPath,
+                 JW_Windows.Image1, JW_Windows.Image2, JW_Windows.Image3, JW_Windows.Image4,
 
-                 JW_Windows._LocalStatus,
+                 JW_Windows.LocalStatus,
              };
 
 
@@ -399,16 +398,16 @@ namespace Editor.BLL.EditorDB
             // LastUpdateTime.
             var _UpdateTime = DateTime.Now;//统一时间
 
-            if (_TaskResult && aKey == DBKey.DBMain)
+            if (_TaskResult && aKey.GetDBType() == EDBType.EditorDB)
             {
                 //分批执行任务，解决内存承载问题
-                int _TaskTotalCount = _DBHelper.ExecSingleScalar<int>(windowsDal.GetBulkCountCommand(_DBHelper.Conn));
+                int _TaskTotalCount = Convert.ToInt32(windowsDal.ExecuteScalar(windowsDal.GetCustomCommand(_DBHelper.Conn, "SELECT COUNT(*) FROM \"" + JW_Windows.TableName + "\"", null)));
                 int _TaskCurrentCount = 0;
-                aComm.SetMaxValue(_TaskTotalCount);
+                aComm.ReportValue(0, _TaskTotalCount);
 
                 //取全部记录UUID
                 List<long> _UUIDS = new List<long>();
-                SqlColumn[] _UUIDColumns = new SqlColumn[] { JW_Windows._.UUID };
+                SqlColumn[] _UUIDColumns = new SqlColumn[] { new SqlColumn { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName } };
                 DbCommand _UUIDCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere>(), null, null, _UUIDColumns);
                 using (DbDataReader dr = ((IBasic)windowsDal).ExecuteReader(_UUIDCommand))
                 {
@@ -420,7 +419,7 @@ namespace Editor.BLL.EditorDB
                         }
                 }
 
-                _UUIDS.Split(Pro.Common.CommConfig.TaskCoreCount * 128, (taskUuid) => {
+                TaskSplitHelper<long>.SplitCollectionsByPer(_UUIDS, EditorConfig.TaskCount).ForEach((taskUuid) => {
 
                     try
                     {
@@ -428,7 +427,7 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) return;
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows._.UUID, taskUuid);
+                        var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows.UUID, taskUuid);
                         _Wheres.Add(_Where);
 
                         DbCommand _SelectCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, null);
@@ -469,13 +468,13 @@ namespace Editor.BLL.EditorDB
                                             if (_ExistLocalStatus == null)
                                                 _ExistLocalStatus = new List<LocalStatusModel>();
                                             else//将该_列覆盖
-                                                _ExistLocalStatus.RemoveAll(_item => _item.ColumnName == JW_Windows._PicPath);
+                                                _ExistLocalStatus.RemoveAll(_item => new[] { JW_Windows.Image1, JW_Windows.Image2, JW_Windows.Image3, JW_Windows.Image4 }.Contains(_item.ColumnName));
 
                                             _ExistLocalStatus.AddRange(_NewLocalStatus);
                                         }
                                         else if (_ExistLocalStatus != null)
                                         {//当前验证通过
-                                            _ExistLocalStatus.RemoveAll(ssOne => ssOne.ColumnName == JW_Windows._PicPath);
+                                            _ExistLocalStatus.RemoveAll(ssOne => new[] { JW_Windows.Image1, JW_Windows.Image2, JW_Windows.Image3, JW_Windows.Image4 }.Contains(ssOne.ColumnName));
                                         }
 
                                         if (_ExistLocalStatus == null || _ExistLocalStatus.Count == 0)
@@ -485,16 +484,16 @@ namespace Editor.BLL.EditorDB
 
                                         // Only Normal becomes Modify. Add and Delete tags are
                                         // kept.
-                                        if (_Model.Tag == ETagType.Normal) _Model.Tag = ETagType.Modify;
+                                        if (_Model.Tag == ETagType.Default) _Model.Tag = ETagType.Update;
                                         _Model.LastUpdateTime = _UpdateTime;
 
-                                        ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows._.UUID, _Model.UUID);
+                                        ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
                                         windowsDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
                                         ((IBasic)windowsDal).ExecuteNonQuery(_UpdateCommand);
 
                                         if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                         {//目录结构变化
-                                            ((IBasic)windowsDal).SetParameter(_DefaultTagCommand, JW_Windows._.UUID, _Model.UUID);
+                                            ((IBasic)windowsDal).SetParameter(_DefaultTagCommand, JW_Windows.UUID, _Model.UUID);
                                             ((IBasic)windowsDal).ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         //TreeView状态
@@ -533,19 +532,15 @@ namespace Editor.BLL.EditorDB
             var _UpdateColumns = new List<string>()
             {
                 #region
-                JW_Windows._Tag,
-                JW_Windows._LastUpdateTime,
+                JW_Windows.Tag,
+                JW_Windows.LastUpdateTime,
 
-                JW_Windows._URL,
-                JW_Windows._Title,
-                JW_Windows._Description,
-                JW_Windows._Keyword,
-                JW_Windows._AdType,
-                JW_Windows._AdIDs,
-                JW_Windows._PicID,
-                JW_Windows._PicPath,
+                JW_Windows.Url1, JW_Windows.Url2, JW_Windows.Url3, JW_Windows.Url4,
+                JW_Windows.Title1, JW_Windows.Title2, JW_Windows.Title3, JW_Windows.Title4,
+                JW_Windows.Description1, JW_Windows.Description2, JW_Windows.Description3, JW_Windows.Description4,
+                JW_Windows.Image1, JW_Windows.Image2, JW_Windows.Image3, JW_Windows.Image4,
 
-                JW_Windows._LocalStatus,
+                JW_Windows.LocalStatus,
                 #endregion
             };
 
@@ -553,18 +548,18 @@ namespace Editor.BLL.EditorDB
             // It is built once and shared by every call to WordReplaceFun.
             Regex _Regex = new Regex(@"<\w+(\s+[^=]*?=[""']?[^""']*?[""']?)*?(\s*?)/?>");
             //这里指的是影响的记录数，而不是进度。
-            int _TaskTotalCount = _DBHelper.ExecSingleScalar<int>(windowsDal.GetBulkCountCommand(_DBHelper.Conn));
+            int _TaskTotalCount = Convert.ToInt32(windowsDal.ExecuteScalar(windowsDal.GetCustomCommand(_DBHelper.Conn, "SELECT COUNT(*) FROM \"" + JW_Windows.TableName + "\"", null)));
             int _TaskCurrentCount = 0;
             var _UpdateTime = DateTime.Now;//统一时间
             var _ParentDic = new ConcurrentDictionary<long, long>();
-            if (_TaskResult && aKey == DBKey.DBMain)
+            if (_TaskResult && aKey.GetDBType() == EDBType.EditorDB)
             {
-                aComm.SetMaxValue(_TaskTotalCount);
+                aComm.ReportValue(0, _TaskTotalCount);
                 //分批执行任务，解决内存承载问题
 
                 //取全部记录UUID
                 List<long> _UUIDS = new List<long>();
-                SqlColumn[] _UUIDColumns = new SqlColumn[] { JW_Windows._.UUID };
+                SqlColumn[] _UUIDColumns = new SqlColumn[] { new SqlColumn { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName } };
                 DbCommand _UUIDCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere>(), null, null, _UUIDColumns);
                 using (DbDataReader dr = ((IBasic)windowsDal).ExecuteReader(_UUIDCommand))
                 {
@@ -576,7 +571,7 @@ namespace Editor.BLL.EditorDB
                         }
                 }
 
-                _UUIDS.Split(Pro.Common.CommConfig.TaskCoreCount * 128, (taskUuid) => {
+                TaskSplitHelper<long>.SplitCollectionsByPer(_UUIDS, EditorConfig.TaskCount).ForEach((taskUuid) => {
 
                     try
                     {
@@ -586,25 +581,25 @@ namespace Editor.BLL.EditorDB
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
                         {
-                            var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows._.UUID, taskUuid);
+                            var _Where = windowsDal.GetWhereContain(ESqlConnectionSign.OR, JW_Windows.UUID, taskUuid);
                             _Wheres.Add(_Where);
                         }
                         // Only the columns that the replacement and the status merge use are read,
                         // plus Tag and GroupUUID, which the save and tree update need.
                         List<SqlColumn> _SelectList = new List<SqlColumn>();
                         {
-                            _SelectList.Add(JW_Windows._.UUID);
-                            _SelectList.Add(JW_Windows._.GroupUUID);
-                            _SelectList.Add(JW_Windows._.URL);
-                            _SelectList.Add(JW_Windows._.Title);
-                            _SelectList.Add(JW_Windows._.Description);
-                            _SelectList.Add(JW_Windows._.Keyword);
-                            _SelectList.Add(JW_Windows._.AdType);
-                            _SelectList.Add(JW_Windows._.AdIDs);
-                            _SelectList.Add(JW_Windows._.PicID);
-                            _SelectList.Add(JW_Windows._.PicPath);
-                            _SelectList.Add(JW_Windows._.LocalStatus);
-                            _SelectList.Add(JW_Windows._.Tag);
+                            _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName });
+                            _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.GroupUUID, TableName = JW_Windows.TableName });
+                            _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Url1, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Url2, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Url3, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Url4, TableName = JW_Windows.TableName });
+                            _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Title1, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Title2, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Title3, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Title4, TableName = JW_Windows.TableName });
+                            _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Description1, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Description2, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Description3, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Description4, TableName = JW_Windows.TableName });
+                            
+                            
+                            
+                            
+                            _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Image1, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Image2, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Image3, TableName = JW_Windows.TableName }); _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Image4, TableName = JW_Windows.TableName });
+                            _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.LocalStatus, TableName = JW_Windows.TableName });
+                            _SelectList.Add(new SqlColumn { ColumnName = JW_Windows.Tag, TableName = JW_Windows.TableName });
                         }
                         DbCommand _SelectCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectList.ToArray());
                         DbCommand _UpdateCommand = windowsDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
@@ -620,7 +615,7 @@ namespace Editor.BLL.EditorDB
                                     MWindows _Model = new MWindows();
                                     BWindows.ReaderToModel(dr, _Model);
 
-                                    if (BWindows.WordReplaceFun(_Model, aData, _Regex))
+                                    if (BWindows.ApplyWordReplace(_Model, _Regex, aData))
                                     {
                                         List<ValidResult> _Valids = ToValid(aKey, _Model);
 
@@ -654,7 +649,7 @@ namespace Editor.BLL.EditorDB
                                             // is cleared. Example: with EditColumns {Title, URL},
                                             // the stored entries for Title and URL are removed and
                                             // an entry for PicPath stays.
-                                            _ExistLocalStatus.RemoveAll(ssOne => aData.EditColumns.Contains(ssOne.ColumnName));
+                                            _ExistLocalStatus.RemoveAll(ssOne => aData.Coloums.Contains(ssOne.ColumnName));
                                         }
 
                                         if (_ExistLocalStatus == null || _ExistLocalStatus.Count == 0)
@@ -664,10 +659,10 @@ namespace Editor.BLL.EditorDB
 
                                         // Only Normal becomes Modify. Add and Delete tags are
                                         // kept.
-                                        if (_Model.Tag == ETagType.Normal) _Model.Tag = ETagType.Modify;
+                                        if (_Model.Tag == ETagType.Default) _Model.Tag = ETagType.Update;
                                         _Model.LastUpdateTime = _UpdateTime;
 
-                                        ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows._.UUID, _Model.UUID);
+                                        ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
                                         // Every column the replacement may touch is written back,
                                         // whether or not its value changed.
                                         windowsDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
@@ -675,7 +670,7 @@ namespace Editor.BLL.EditorDB
 
                                         if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                         {//目录结构变化
-                                            ((IBasic)windowsDal).SetParameter(_DefaultTagCommand, JW_Windows._.UUID, _Model.UUID);
+                                            ((IBasic)windowsDal).SetParameter(_DefaultTagCommand, JW_Windows.UUID, _Model.UUID);
                                             ((IBasic)windowsDal).ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         //TreeView状态
