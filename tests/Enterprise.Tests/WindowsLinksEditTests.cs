@@ -128,6 +128,28 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void GroupCascade_RunsTheWindowsOwnRestoreAndReAdd()
+        {
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 25002, ID = 25012, Name = "p", Tag = ETagType.Default } });
+            MWindows _Stored = Windows(25071);
+            _Stored.Title1Bak = "标题1";
+            _Stored.Title1 = "改过的标题";
+            _Stored.Tag = ETagType.Update;
+            BWindows.Insert(this._Conn, new List<MWindows>() { _Stored });
+            TaskCommand _Task = new TaskCommand() { Key = this._Key };
+
+            // A group restored with its children brings its windows back from their backups.
+            Assert.True(BGroup.Restore(_Task, this._Key, new List<long>() { 25001 }, true));
+            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25071));
+            Assert.Equal("标题1", Scalar("SELECT Title1 FROM JW_Windows WHERE UUID = @UUID", 25071));
+
+            // A group deleted and re-added takes its windows along as new ones; the old ones are marked deleted.
+            Assert.True(BGroup.DeleteReAdd(_Task, this._Key, new List<long>() { 25001 }));
+            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25071));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Windows WHERE PlanUUID = @UUID AND GroupUUID <> 25001 AND Tag = 1 AND Title1 = '标题1'", 25002));
+        }
+
+        [Fact]
         public void ConvertToAPIModel_BuildsThePayloadOfAStoredRow()
         {
             BLinks.Insert(this._Conn, new List<MLinks>() { Links(25031, 3) });
