@@ -45,9 +45,9 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> whereList = new List<SqlWhere>();
                     // Selects every window row whose UUID is in taskUuid, with the conditions
                     // joined by OR.
-                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.Or, Domain.EditorDB.JW_Windows.CN_UUID, taskUuid);
+                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.OR, Domain.EditorDB.JW_Windows.UUID, taskUuid);
                     whereList.Add(keyWhere);
-                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
+                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList, null, null);
                     DbCommand updateComm;
                     // The command is chosen once per batch and reused for every row with fresh
                     // parameters. With NeedBackup each changed record is inserted as a new row;
@@ -178,9 +178,9 @@ namespace Editor.BLL.EditorDB
                                 {
                                     mModel.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 }
-                                // Only Normal becomes Update; any other tag the record carries at
+                                // Only Default becomes Update; any other tag the record carries at
                                 // this point is kept.
-                                if (mModel.Tag == ETagType.Normal)
+                                if (mModel.Tag == ETagType.Default)
                                 {
                                     mModel.Tag = ETagType.Update;
                                 }
@@ -201,12 +201,12 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // The row is matched by its UUID. The key parameter is set
                                     // before the column values on the same reused command.
-                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                     windowsDal.SetParameter(updateComm, mModel, _UpdateColumns.ToArray());
                                     windowsDal.ExecuteNonQuery(updateComm);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                         windowsDal.ExecuteNonQuery(checkComm);
                                     }
                                 }
@@ -290,9 +290,9 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.Or, Domain.EditorDB.JW_Windows.CN_UUID, taskUuid);
+                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.OR, Domain.EditorDB.JW_Windows.UUID, taskUuid);
                     whereList.Add(keyWhere);
-                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
+                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList, null, null);
                     DbCommand updateComm;
                     if (Context.aData.NeedBackup)
                     {
@@ -398,7 +398,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     mModel.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 }
-                                if (mModel.Tag == ETagType.Normal)
+                                if (mModel.Tag == ETagType.Default)
                                 {
                                     mModel.Tag = ETagType.Update;
                                 }
@@ -414,12 +414,12 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                     windowsDal.SetParameter(updateComm, mModel, _UpdateColumns.ToArray());
                                     windowsDal.ExecuteNonQuery(updateComm);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                         windowsDal.ExecuteNonQuery(checkComm);
                                     }
                                 }
@@ -496,9 +496,9 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.Or, Domain.EditorDB.JW_Windows.CN_UUID, taskUuid);
+                    SqlWhere keyWhere = windowsDal.GetWhereContain(ESqlConnectionSign.OR, Domain.EditorDB.JW_Windows.UUID, taskUuid);
                     whereList.Add(keyWhere);
-                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
+                    DbCommand comm = windowsDal.GetSelectCommand(Context._DBHelper.Conn, whereList, null, null);
                     DbCommand updateComm;
                     if (Context.aData.NeedBackup)
                     {
@@ -604,7 +604,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     mModel.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 }
-                                if (mModel.Tag == ETagType.Normal)
+                                if (mModel.Tag == ETagType.Default)
                                 {
                                     mModel.Tag = ETagType.Update;
                                 }
@@ -620,12 +620,12 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                    windowsDal.SetParameter(updateComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                     windowsDal.SetParameter(updateComm, mModel, _UpdateColumns.ToArray());
                                     windowsDal.ExecuteNonQuery(updateComm);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.CN_UUID, mModel.UUID);
+                                        windowsDal.SetParameter(checkComm, Domain.EditorDB.JW_Windows.UUID, mModel.UUID);
                                         windowsDal.ExecuteNonQuery(checkComm);
                                     }
                                 }

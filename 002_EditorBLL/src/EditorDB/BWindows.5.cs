@@ -25,7 +25,7 @@ namespace Editor.BLL.EditorDB
     {
         /// <summary>
         /// Restores every window under one parent group within the caller's connection and
-        /// transaction. Rows tagged Extend are deleted outright and dropped from the grid index
+        /// transaction. Rows tagged new (Add) are deleted outright and dropped from the grid index
         /// instead of restored. Returns false on cancel or on error; the caller owns commit and
         /// rollback.
         /// </summary>
@@ -42,7 +42,7 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 ConcurrentDictionary<Int64, Int64> ParentDic     = new ConcurrentDictionary<Int64, Int64>();
@@ -68,9 +68,9 @@ namespace Editor.BLL.EditorDB
 
                             var Model = new MWindows();
                             ReaderToModel(Reader, Model, _SelectColumns);
-                            if (Model.Tag == ETagType.Extend)
+                            if (Model.Tag == ETagType.Add)
                             {
-                                aGridAgent.Delete(EDataType.Window, Model.UUID);
+                                aGridAgent.Delete(EDataType.Windows, Model.UUID);
                                 windowsDal.SetParameter(DeleteCmd, "UUID", Model.UUID);
                                 windowsDal.ExecuteNonQuery(DeleteCmd);
                             }
@@ -83,7 +83,7 @@ namespace Editor.BLL.EditorDB
                             // re-checked for duplicate names only once however many windows it
                             // holds.
                             ParentDic[Model.GroupUUID] = Model.GroupUUID;
-                            aTreeStatus.Add(EDataType.Window, Model.GroupUUID);
+                            aTreeStatus.Add(EDataType.Windows, Model.GroupUUID);
                         }
                     }
                 }
@@ -99,7 +99,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -124,13 +124,13 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
                 Int32 _TaskTotalCount = 0;
@@ -161,7 +161,7 @@ namespace Editor.BLL.EditorDB
                     // reports 25. An empty selection makes the total zero, but then no batch runs
                     // and this line is never reached.
                     Int32 Per = (Int32)((_TaskCurrentCount * 1.0 / _TaskTotalCount) * 100);
-                    aComm.SpeedTask.Update(Per);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
 
                 if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
@@ -185,7 +185,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception exception)
             {
                 DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
             finally
@@ -195,12 +195,12 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// Marks every window under one parent as removed: Extend rows are deleted, all others get
+        /// Marks every window under one parent as removed: new (Add) rows are deleted, all others get
         /// Tag set to Delete and a fresh update time. Runs inside the caller's transaction and
         /// returns false on cancel or error.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Boolean ParentMarkRemoved(TaskCommand aComm, DbConnection aConn, DBKey aKey
+        internal static Boolean ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey
             , GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, Int64 aUUID)
         {
             try
@@ -211,13 +211,13 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
                 ConcurrentDictionary<Int64, Int64> ParentDic     = new ConcurrentDictionary<Int64, Int64>();
@@ -241,11 +241,11 @@ namespace Editor.BLL.EditorDB
                             var Model = new MWindows();
                             ReaderToModel(Reader, Model, _SelectColumns);
 
-                            // Extend rows are removed physically and from the grid index, so they
+                            // New (Add) rows are removed physically and from the grid index, so they
                             // cannot be restored later the way marked rows can.
-                            if (Model.Tag == ETagType.Extend)
+                            if (Model.Tag == ETagType.Add)
                             {
-                                aGridAgent.Delete(EDataType.Window, Model.UUID);
+                                aGridAgent.Delete(EDataType.Windows, Model.UUID);
                                 windowsDal.SetParameter(DeleteCmd, "UUID", Model.UUID);
                                 windowsDal.ExecuteNonQuery(DeleteCmd);
                             }
@@ -258,7 +258,7 @@ namespace Editor.BLL.EditorDB
                                 windowsDal.ExecuteNonQuery(UpdateCmd);
                             }
                             ParentDic[Model.GroupUUID] = Model.GroupUUID;
-                            aTreeStatus.Add(EDataType.Window, Model.GroupUUID);
+                            aTreeStatus.Add(EDataType.Windows, Model.GroupUUID);
                         }
                     }
                 }
@@ -277,7 +277,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -302,17 +302,14 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] _SelectColumns = 
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Line",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Column",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "SchemeUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
                 Int32 _TaskTotalCount = 0;
@@ -336,7 +333,7 @@ namespace Editor.BLL.EditorDB
                     }
                     _TaskCurrentCount += aPerUuids.Count;
                     Int32 Per = (Int32)((_TaskCurrentCount * 1.0 / _TaskTotalCount) * 100);
-                    aComm.SpeedTask.Update(Per);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 });
                 if (aComm.IsCancel || !_TaskResult)
                 {
@@ -355,7 +352,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception exception)
             {
                 DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
             finally
@@ -382,13 +379,13 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
                 ConcurrentDictionary<Int64, Int64> ParentDic     = new ConcurrentDictionary<Int64, Int64>();
@@ -416,17 +413,17 @@ namespace Editor.BLL.EditorDB
 
                             // The copy is written before the old row is deleted or marked, so the
                             // old row's data is still in place when the new row is built from it.
-                            DbCommand DeleteReAddCmd = windowsDal.GetDeleteReAddCommand(aConn,Model.UUID
-                                , aNewPlanUUID, 0, aNewGroupUUID, 0, NewUUId);
+                            DbCommand DeleteReAddCmd = windowsDal.GetCopyCommand(aConn, Model.UUID
+                                , CopyValues(aNewPlanUUID, 0, aNewGroupUUID, 0, NewUUId));
                             windowsDal.ExecuteNonQuery(DeleteReAddCmd);
                             // The new id is registered in the grid index under the new group; the
                             // old id is only dropped from the index when its row is deleted
                             // outright.
-                            aGridAgent.Add(EDataType.Window, aNewGroupUUID, NewUUId);
+                            aGridAgent.Add(EDataType.Windows, aNewGroupUUID, NewUUId);
 
-                            if (Model.Tag == ETagType.Extend)
+                            if (Model.Tag == ETagType.Add)
                             {
-                                aGridAgent.Delete(EDataType.Window, Model.UUID);
+                                aGridAgent.Delete(EDataType.Windows, Model.UUID);
                                 windowsDal.SetParameter(DeleteCmd, "UUID", Model.UUID);
                                 windowsDal.ExecuteNonQuery(DeleteCmd);
                             }
@@ -441,7 +438,7 @@ namespace Editor.BLL.EditorDB
                             // The old group is recorded, so the duplicate check runs on the group
                             // that lost windows, not on the new one.
                             ParentDic[Model.GroupUUID] = Model.GroupUUID;
-                            aTreeStatus.Add(EDataType.Window, Model.GroupUUID);
+                            aTreeStatus.Add(EDataType.Windows, Model.GroupUUID);
                         }
                     }
                 }
@@ -455,7 +452,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         } 
@@ -486,7 +483,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exception)
             {
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -508,17 +505,14 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] _SelectColumns = 
                 {
                     new SqlColumn(){ ColumnName = "UUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Line",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Column",TableName = JW_Windows.TableName},
                     new SqlColumn(){ ColumnName = "GroupUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "SchemeUUID",TableName = JW_Windows.TableName},
-                    new SqlColumn(){ ColumnName = "Name",TableName = JW_Windows.TableName}
+                    new SqlColumn(){ ColumnName = JW_Windows.Title1,TableName = JW_Windows.TableName}
                 };
 
                 string[] _UpdateColumns = 
                 {
-                    "Name",
-                    "Tag"
+                    JW_Windows.Title1,
+                    JW_Windows.Tag
                 };
 
 
@@ -563,7 +557,7 @@ namespace Editor.BLL.EditorDB
                         }
                         _TaskCurrentCount += aPerUuids.Count;
                         Int32 Per = (Int32)((_TaskCurrentCount * 1.0 / _TaskTotalCount) * 100);
-                        aComm.SpeedTask.Update(Per);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
                     });
                 }
@@ -598,7 +592,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception, including one from the duplicate check or from a parallel batch,
                 // undoes the whole transaction and is reported as false rather than thrown.
                 DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetAgentFactory().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
             finally
