@@ -14,6 +14,7 @@ using Editor.Domain.Common;
 using Editor.Domain.SQL;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Config;
+using Editor.BLL.CheckRank;
 
 namespace Editor.BLL.EditorDB
 {

@@ -16,7 +16,7 @@ using Editor.Domain.CommEnum;
 
 namespace Editor.BLL.EditorDB
 {
-    public partial class BKeyword : BCommon<MKeyword, IKeyword>
+    public partial class BKeyword
     {
         #region 新增关键词 —— 按分组插入
 

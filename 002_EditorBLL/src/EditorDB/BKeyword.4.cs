@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Data;
+using Pro.Common;
 using System.Data.Common;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -42,7 +42,7 @@ namespace Editor.BLL.EditorDB
                 }
                 // Rows tagged as deleted are not checked and return no errors, so they never block
                 // a save or show an error mark.
-                if (aItem == null || aItem.Tag == ETagType.Deleted)
+                if (aItem == null || aItem.Tag == ETagType.Delete)
                 {
                     return ValidationResultList;
                 }
@@ -53,10 +53,10 @@ namespace Editor.BLL.EditorDB
                     //全校验时检验的字段
                     aColumns = new List<string>()
                     {
-                        JW_Keyword.__Word,
-                        JW_Keyword.__Price,
-                        JW_Keyword.__MatchType,
-                        JW_Keyword.__MobileVisitUrl,
+                        JW_Keyword.Word,
+                        JW_Keyword.Price,
+                        JW_Keyword.MatchType,
+                        JW_Keyword.MobileVisitUrl,
                     };
                 }
                 //队列任务
@@ -90,7 +90,7 @@ namespace Editor.BLL.EditorDB
                 // Errors thrown inside the parallel loop reach this handler wrapped in an
                 // AggregateException. They are logged, and the results gathered so far are still
                 // returned.
-                Log.Print.Error(exc);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exc);
             }
             return ValidationResultList;
             #endregion
@@ -127,7 +127,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Failures are logged and swallowed, so callers get no sign that the duplicate
                 // check stopped partway through.
-                Log.Print.Error(exc);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exc);
             }
             #endregion
         }
@@ -161,7 +161,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception exc)
             {
-                Log.Print.Error(exc);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exc);
             }
             #endregion
         }
@@ -197,15 +197,15 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 { 
-                    new SqlColumn(){ ColumnName = BEditorDBOper.__TrueCode, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__ParentUuid, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Tag, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Version, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName},
                 };
-                string[] _UpdateColumns = new string[] { JW_Keyword.__MobileVisitUrl, JW_Keyword.__Tag, JW_Keyword.__Version, JW_Keyword.__Status };
+                string[] _UpdateColumns = new string[] { JW_Keyword.MobileVisitUrl, JW_Keyword.Tag, JW_Keyword.LastUpdateTime, JW_Keyword.LocalStatus };
 
                 //本次批标错误提示
-                string ValidColumn = JW_Keyword.__MobileVisitUrl;
+                string ValidColumn = JW_Keyword.MobileVisitUrl;
                 // The value is checked once for the whole batch, because every selected row gets
                 // the same value. If it fails, the same error model is attached to every row saved
                 // below, and the rows are still written.
@@ -236,26 +236,18 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     //按编辑的批量数据更新
-                    ConditionCollection _WCoo = new ConditionCollection();
-                    _WCoo.Add(new IntCondition(JW_Keyword.__Uuid, IntConditionOper.In, uids));
-
-                    ConditionCollection _UWCoo = new ConditionCollection();
-                    _UWCoo.Add(new StringCondition(JW_Keyword.__MobileVisitUrl, StringConditionOper.Eq, _WCoo[0].Value));
-
                     // An update that touches zero rows counts as failure for the whole edit, so
                     // the transaction is rolled back after the loop.
-                    if (_DBHelper.Update<JW_Keyword>(aData, _WCoo, _UWCoo) > 0)
+                    if (Update(_DBHelper.Conn, uids, aData, JW_Keyword.MobileVisitUrl) > 0)
                     {
                         //操作记录
-                        BEditorDBOper.Add(aComm, _DBHelper, JW_Keyword.TableName, EDataType.U, _SelectColumns, _UpdateColumns, uids, _UpdateTime);
+                        MarkEdited(_DBHelper.Conn, uids, _UpdateColumns, _UpdateTime);
 
                         foreach (var uu in uids)
                         {
                             //生成推送数据和保存本地状态
-                            _TreeStatus.Save(aKey, JW_Keyword.TableName, uu, EOperType.U, ValidColumn, false, _ErrorModel);
+                            SaveEditStatus(_DBHelper.Conn, _TreeStatus, uu, ValidColumn, _ErrorModel);
                         }
-                        //跟踪
-                        aKey.SaveTracking(EAreaType.Tree, ESystemType.Editor, EPageType.HomeTree, EEditType.EditorKeywordMobileVisitUrl, uids.Count);
                     }
                     else
                     {
@@ -287,7 +279,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception rolls back every chunk and returns false. The tree status is not
                 // committed on this path.
                 _DBHelper.Rollback();
-                Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -322,11 +314,11 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 { 
-                    new SqlColumn(){ ColumnName = BEditorDBOper.__TrueCode, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__ParentUuid, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Tag, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName},
                 };
-                string[] _UpdateColumns = new string[] { JW_Keyword.__MatchType, JW_Keyword.__Tag, JW_Keyword.__Status };
+                string[] _UpdateColumns = new string[] { JW_Keyword.MatchType, JW_Keyword.Tag, JW_Keyword.LocalStatus };
 
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -342,26 +334,16 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     //按编辑的批量数据更新
-                    ConditionCollection _WCoo = new ConditionCollection();
-                    _WCoo.Add(new IntCondition(JW_Keyword.__Uuid, IntConditionOper.In, uids));
-
-                    ConditionCollection _UWCoo = new ConditionCollection();
-                    // Match type is stored as an int, so both the condition value and the new
-                    // value are cast to int.
-                    _UWCoo.Add(new IntCondition(JW_Keyword.__MatchType, IntConditionOper.Eq, (int)_WCoo[0].Value));
-
-                    if (_DBHelper.Update<JW_Keyword>((int)aData, _WCoo, _UWCoo) > 0)
+                    if (Update(_DBHelper.Conn, uids, (int)aData, JW_Keyword.MatchType) > 0)
                     {
                         //操作记录
-                        BEditorDBOper.Add(aComm, _DBHelper, JW_Keyword.TableName, EDataType.U, _SelectColumns, _UpdateColumns, uids, _UpdateTime);
+                        MarkEdited(_DBHelper.Conn, uids, _UpdateColumns, _UpdateTime);
 
                         foreach (var uu in uids)
                         {
                             //生成推送数据和保存本地状态
-                            _TreeStatus.Save(aKey, JW_Keyword.TableName, uu, EOperType.U);
+                            SaveEditStatus(_DBHelper.Conn, _TreeStatus, uu);
                         }
-                        //跟踪
-                        aKey.SaveTracking(EAreaType.Tree, ESystemType.Editor, EPageType.HomeTree, EEditType.EditorKeyworMatchType, uids.Count);
                     }
                     else
                     {
@@ -387,7 +369,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -420,17 +402,17 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 { 
-                    new SqlColumn(){ ColumnName = BEditorDBOper.__TrueCode, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__ParentUuid, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Tag, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Version, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName},
                 };
                 // Changing the word also lists the mobile and PC word columns in the change
                 // record.
-                string[] _UpdateColumns = new string[] { JW_Keyword.__Word, JW_Keyword.__MobileWord, JW_Keyword.__Tag, JW_Keyword.__PcWord, JW_Keyword.__Version, JW_Keyword.__Status };
+                string[] _UpdateColumns = new string[] { JW_Keyword.Word, JW_Keyword.Tag, JW_Keyword.LastUpdateTime, JW_Keyword.LocalStatus };
 
                 //本次批标错误提示
-                string ValidColumn = JW_Keyword.__Word;
+                string ValidColumn = JW_Keyword.Word;
                 ValidResult ValidationResult = KeywordWordValidate.Validate(aData);
                 LocalStatusModel _ErrorModel = null;
                 if (ValidationResult.IsError)
@@ -454,33 +436,24 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     //按编辑的批量数据更新
-                    ConditionCollection _WCoo = new ConditionCollection();
-                    _WCoo.Add(new IntCondition(JW_Keyword.__Uuid, IntConditionOper.In, uids));
-
-                    ConditionCollection _UWCoo = new ConditionCollection();
-                    _UWCoo.Add(new StringCondition(JW_Keyword.__Word, StringConditionOper.Eq, _WCoo[0].Value));
-
-                    if (_DBHelper.Update<JW_Keyword>(aData, _WCoo, _UWCoo) > 0)
+                    if (Update(_DBHelper.Conn, uids, aData, JW_Keyword.Word) > 0)
                     {
                         //少量数据按行取ParentId
-                        DataTable dt = _DBHelper.GetDataTable(true, JW_Keyword.__ParentUuid, JW_Keyword.TableName, _WCoo);
-                        foreach (DataRow dr in dt.Rows)
+                        foreach (Dictionary<string, object> dr in ReadValues(_DBHelper.Conn, uids, JW_Keyword.GroupUUID))
                         {
                             // TryAdd returns false for a parent id that is already present, so a
                             // repeated parent is ignored rather than causing an error.
-                            _ParentDic.TryAdd((long)dr[JW_Keyword.__ParentUuid], (long)dr[JW_Keyword.__ParentUuid]);
+                            _ParentDic.TryAdd(MyConvert.ToLong(dr[JW_Keyword.GroupUUID]), MyConvert.ToLong(dr[JW_Keyword.GroupUUID]));
                         }
 
                         //操作记录
-                        BEditorDBOper.Add(aComm, _DBHelper, JW_Keyword.TableName, EDataType.U, _SelectColumns, _UpdateColumns, uids, _UpdateTime);
+                        MarkEdited(_DBHelper.Conn, uids, _UpdateColumns, _UpdateTime);
                         foreach (var uu in uids)
                         {
                             //生成推送数据和保存本地状态
-                            _TreeStatus.Save(aKey, JW_Keyword.TableName, uu, EOperType.U, ValidColumn, false, _ErrorModel);
+                            SaveEditStatus(_DBHelper.Conn, _TreeStatus, uu, ValidColumn, _ErrorModel);
                         }
 
-                        //跟踪
-                        aKey.SaveTracking(EAreaType.Tree, ESystemType.Editor, EPageType.HomeTree, EEditType.EditorKeyworWord, uids.Count);
                     }
                     else
                     {
@@ -511,7 +484,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -544,11 +517,11 @@ namespace Editor.BLL.EditorDB
                
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 { 
-                    new SqlColumn(){ ColumnName = BEditorDBOper.__TrueCode, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__MaterialUuid, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Tag, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.Tab, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName},
                 };
-                string[] _UpdateColumns = new string[] { JW_Keyword.__MaterialUuid, JW_Keyword.__Status };
+                string[] _UpdateColumns = new string[] { JW_Keyword.Tab, JW_Keyword.LocalStatus };
 
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -562,21 +535,15 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     //按编辑的批量数据更新
-                    ConditionCollection _WCoo = new ConditionCollection();
-                    _WCoo.Add(new IntCondition(JW_Keyword.__Uuid, IntConditionOper.In, uids));
-
-                    ConditionCollection _UWCoo = new ConditionCollection();
-                    _UWCoo.Add(new IntCondition(JW_Keyword.__MaterialUuid, IntConditionOper.Eq, (long)_WCoo[0].Value));
-
                     // The row count is ignored, so zero rows updated is not a failure here. The
                     // change records and status are written for every chunk that runs.
-                    _DBHelper.Update<JW_Keyword>(aData, _WCoo, _UWCoo);
+                    Update(_DBHelper.Conn, uids, aData, JW_Keyword.Tab);
                     //操作记录
-                    BEditorDBOper.Add(aComm, _DBHelper, JW_Keyword.TableName, EDataType.U, _SelectColumns, _UpdateColumns, uids, _UpdateTime);
+                    MarkEdited(_DBHelper.Conn, uids, _UpdateColumns, _UpdateTime);
                     foreach (var uu in uids)
                     {
                         //生成推送数据和保存本地状态
-                        _TreeStatus.Save(aKey, JW_Keyword.TableName, uu, EOperType.U);
+                        SaveEditStatus(_DBHelper.Conn, _TreeStatus, uu);
                     }
                     Parallel.ForEach(uids, uid =>
                     {
@@ -594,7 +561,7 @@ namespace Editor.BLL.EditorDB
             {
                 // On an exception the chunks already written stay written, because there is no
                 // transaction to roll back.
-                Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -627,11 +594,11 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 { 
-                    new SqlColumn(){ ColumnName = BEditorDBOper.__TrueCode, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__ParentUuid, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Tag, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName},
                 };
-                string[] _UpdateColumns = new string[] { JW_Keyword.__Pause, JW_Keyword.__Tag, JW_Keyword.__Status };
+                string[] _UpdateColumns = new string[] { JW_Keyword.Pause, JW_Keyword.Tag, JW_Keyword.LocalStatus };
 
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -645,26 +612,18 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     //按编辑的批量数据更新
-                    ConditionCollection _WCoo = new ConditionCollection();
-                    _WCoo.Add(new IntCondition(JW_Keyword.__Uuid, IntConditionOper.In, uids));
-
-                    ConditionCollection _UWCoo = new ConditionCollection();
-                    _UWCoo.Add(new IntCondition(JW_Keyword.__Pause, IntConditionOper.Eq, (int)_WCoo[0].Value));
-
                     // The pause state is stored as an int, so the enum is cast when it is written.
-                    if (_DBHelper.Update<JW_Keyword>((int)aData, _WCoo, _UWCoo) > 0)
+                    if (Update(_DBHelper.Conn, uids, (int)aData, JW_Keyword.Pause) > 0)
                     {
                         //操作记录
-                        BEditorDBOper.Add(aComm, _DBHelper, JW_Keyword.TableName, EDataType.U, _SelectColumns, _UpdateColumns, uids, _UpdateTime);
+                        MarkEdited(_DBHelper.Conn, uids, _UpdateColumns, _UpdateTime);
 
                         foreach (var uu in uids)
                         {
                             //生成推送数据和保存本地状态
-                            _TreeStatus.Save(aKey, JW_Keyword.TableName, uu, EOperType.U);
+                            SaveEditStatus(_DBHelper.Conn, _TreeStatus, uu);
                         }
 
-                        //跟踪
-                        aKey.SaveTracking(EAreaType.Tree, ESystemType.Editor, EPageType.HomeTree, EEditType.EditorKeyworPause, uids.Count);
                     }
                     else
                     {
@@ -689,7 +648,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -722,15 +681,15 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] 
                 { 
-                    new SqlColumn(){ ColumnName = BEditorDBOper.__TrueCode, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__ParentUuid, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Tag, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Version, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName},
                 };
-                string[] _UpdateColumns = new string[] { JW_Keyword.__Price, JW_Keyword.__Tag, JW_Keyword.__Version, JW_Keyword.__Status };
+                string[] _UpdateColumns = new string[] { JW_Keyword.Price, JW_Keyword.Tag, JW_Keyword.LastUpdateTime, JW_Keyword.LocalStatus };
 
                 //本次批标错误提示
-                string ValidColumn = JW_Keyword.__Price;
+                string ValidColumn = JW_Keyword.Price;
                 // The price is checked once for the batch. A price that fails the check is still
                 // written, and each row is marked with the error.
                 ValidResult ValidationResult = KeywordPriceValidate.Validate(aData);
@@ -754,26 +713,17 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     //按编辑的批量数据更新
-                    ConditionCollection _WCoo = new ConditionCollection();
-                    _WCoo.Add(new IntCondition(JW_Keyword.__Uuid, IntConditionOper.In, uids));
-
-                    ConditionCollection _UWCoo = new ConditionCollection();
-                    // The price is compared as a double through a decimal condition.
-                    _UWCoo.Add(new DecimalCondition(JW_Keyword.__Price, DecimalConditionOper.Eq, (double)_WCoo[0].Value));
-
-                    if (_DBHelper.Update<JW_Keyword>(aData, _WCoo, _UWCoo) > 0)
+                    if (Update(_DBHelper.Conn, uids, aData, JW_Keyword.Price) > 0)
                     {
                         //操作记录
-                        BEditorDBOper.Add(aComm, _DBHelper, JW_Keyword.TableName, EDataType.U, _SelectColumns, _UpdateColumns, uids, _UpdateTime);
+                        MarkEdited(_DBHelper.Conn, uids, _UpdateColumns, _UpdateTime);
 
                         foreach (var uu in uids)
                         {
                             //生成推送数据和保存本地状态
-                            _TreeStatus.Save(aKey, JW_Keyword.TableName, uu, EOperType.U, ValidColumn, false, _ErrorModel);
+                            SaveEditStatus(_DBHelper.Conn, _TreeStatus, uu, ValidColumn, _ErrorModel);
                         }
 
-                        //跟踪
-                        aKey.SaveTracking(EAreaType.Tree, ESystemType.Editor, EPageType.HomeTree, EEditType.EditorKeyworPrice, uids.Count);
                     }
                     else
                     {
@@ -799,7 +749,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -832,10 +782,10 @@ namespace Editor.BLL.EditorDB
 
                 List<SqlColumn> _SelectColumns = new List<SqlColumn>() 
                 { 
-                    new SqlColumn(){ ColumnName = BEditorDBOper.__TrueCode, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__ParentUuid, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Tag, TableName = JW_Keyword.TableName},
-                    new SqlColumn(){ ColumnName = JW_Keyword.__Version, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName},
+                    new SqlColumn(){ ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName},
                 };
                 // The caller's columns are appended after the fixed four, so the change record
                 // captures the key, parent, tag and version first and then every column the caller
@@ -844,7 +794,7 @@ namespace Editor.BLL.EditorDB
 
                 // The change record lists Price as the updated column, but no Version column,
                 // unlike the price edit.
-                string[] _UpdateColumns = new string[] { JW_Keyword.__Price, JW_Keyword.__Tag, JW_Keyword.__Status };
+                string[] _UpdateColumns = new string[] { JW_Keyword.Price, JW_Keyword.Tag, JW_Keyword.LocalStatus };
 
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -858,33 +808,18 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     //按编辑的批量数据更新
-                    ConditionCollection _WCoo = new ConditionCollection();
-                    _WCoo.Add(new IntCondition(JW_Keyword.__Uuid, IntConditionOper.In, uids));
-
-                    ConditionCollection _UWCoo = new ConditionCollection();
-                    for (int i = 0; i < sqlColumns.Length; i++)
-                    {
-                        // Each column in sqlColumns adds one equality condition to the update-side
-                        // collection, and the loop removes entries from _WCoo as it goes, so the
-                        // index i refers to the collection as it stands after earlier removals.
-                        _UWCoo.Add(new DecimalCondition(sqlColumns[i].ColumnName, DecimalConditionOper.Eq, _WCoo[i].Value));
-                        _WCoo.Remove(_WCoo[i]);
-                    }
-
-                    //根据查询之前的结果更新
-                    if (_DBHelper.Update<JW_Keyword>(_WCoo[0].Value, _WCoo, _UWCoo) > 0)
+                    // 出价取各行自己的该列（如计算机端最低展现价）
+                    if (UpdateFromColumn(_DBHelper.Conn, uids, JW_Keyword.Price, sqlColumns[0].ColumnName) > 0)
                     {
                         //操作记录
-                        BEditorDBOper.Add(aComm, _DBHelper, JW_Keyword.TableName, EDataType.U, _SelectColumns.ToArray(), _UpdateColumns, uids, _UpdateTime);
+                        MarkEdited(_DBHelper.Conn, uids, _UpdateColumns, _UpdateTime);
 
                         foreach (var uu in uids)
                         {
                             //生成推送数据和保存本地状态
-                            _TreeStatus.Save(aKey, JW_Keyword.TableName, uu, EOperType.U);
+                            SaveEditStatus(_DBHelper.Conn, _TreeStatus, uu);
                         }
 
-                        //跟踪
-                        aKey.SaveTracking(EAreaType.Tree, ESystemType.Editor, EPageType.HomeTree, EEditType.EditorKeyworPCLowestPrice, uids.Count);
                     }
                     Parallel.ForEach(uids, uid =>
                     {
@@ -906,7 +841,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Log.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using System.Text;
+using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
+using Pro.Common;
+
+namespace Editor.BLL.EditorDB
+{
+    /// <summary>
+    /// 关键词表：批量编辑（BKeyword.4 至 BKeyword.17）所用的按 UUID 读写。
+    /// 关键词自己的列按声明的列名直接读（ReaderToModel 的列名是隐藏字符串）
+    /// </summary>
+    public partial class BKeyword
+    {
+        /// <summary>
+        /// 关键词表的列
+        /// </summary>
+        public static SqlColumn[] KeywordColumns(params string[] aNames)
+        {
+            return aNames.Select(aName => new SqlColumn { ColumnName = aName, TableName = JW_Keyword.TableName }).ToArray();
+        }
+
+        /// <summary>
+        /// 按UUID读出各行的给定列（列名到值）
+        /// </summary>
+        public static List<Dictionary<string, object>> ReadValues(DbConnection aConn, List<long> aUUIDs, params string[] aColumns)
+        {
+            List<Dictionary<string, object>> _Rows = new List<Dictionary<string, object>>();
+            List<SqlWhere> _Wheres = new List<SqlWhere> { keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, aUUIDs) };
+            BGroup.ReadRows(keywordDal, aConn, _Wheres, aReader => _Rows.Add(aColumns.ToDictionary(aColumn => aColumn, aColumn => aReader[aColumn])), KeywordColumns(aColumns));
+            return _Rows;
+        }
+
+        /// <summary>
+        /// 各行的一列改为该行另一列的值，返回影响行数
+        /// </summary>
+        private static int UpdateFromColumn(DbConnection aConn, List<long> aUUIDs, string aColumn, string aSourceColumn)
+        {
+            int _Count = 0;
+            foreach (Dictionary<string, object> _Row in ReadValues(aConn, aUUIDs, JW_Keyword.UUID, aSourceColumn))
+            {
+                _Count += Update(aConn, MyConvert.ToLong(_Row[JW_Keyword.UUID]), _Row[aSourceColumn], aColumn);
+            }
+            return _Count;
+        }
+
+        /// <summary>
+        /// 任务进度加一并报告
+        /// </summary>
+        private static void InTaskCount(TaskCommand aComm, int aTotal, ref int aCurrent)
+        {
+            MyTools.CountIncrement(ref aCurrent);
+            aComm.ReportValue(aCurrent, aTotal);
+        }
+
+        /// <summary>
+        /// 编辑记录：改过的列中有 Tag 时行标为修改（新增、删除的行不变），有 LastUpdateTime 时记下修改时间，
+        /// 有 Word 时重算重复值与字节长度
+        /// </summary>
+        private static void MarkEdited(DbConnection aConn, List<long> aUUIDs, string[] aUpdateColumns, DateTime aTime)
+        {
+            foreach (Dictionary<string, object> _Row in ReadValues(aConn, aUUIDs, JW_Keyword.UUID, JW_Keyword.Tag, JW_Keyword.Word))
+            {
+                MKeyword _Item = new MKeyword { UUID = MyConvert.ToLong(_Row[JW_Keyword.UUID]), Tag = (ETagType)MyConvert.ToInt(_Row[JW_Keyword.Tag]), Word = _Row[JW_Keyword.Word] as string, LastUpdateTime = aTime };
+                List<string> _Columns = new List<string>();
+                if (aUpdateColumns.Contains(JW_Keyword.Tag) && _Item.Tag != ETagType.Delete)
+                {
+                    _Item.Tag = BGroup.EditedTag(_Item.Tag);
+                    _Columns.Add(JW_Keyword.Tag);
+                }
+                if (aUpdateColumns.Contains(JW_Keyword.LastUpdateTime))
+                {
+                    _Columns.Add(JW_Keyword.LastUpdateTime);
+                }
+                if (NeedRepeat(aUpdateColumns.ToList()))
+                {
+                    UpdateRepeat(_Item);
+                    _Item.WordLength = Encoding.Default.GetByteCount(_Item.Word ?? "");
+                    _Columns.AddRange(new[] { JW_Keyword.Repeat, JW_Keyword.WordLength });
+                }
+                if (_Columns.Count > 0)
+                {
+                    Update(aConn, new List<SqlWhere> { keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, _Item.UUID) }, new List<MKeyword> { _Item }, _Columns.ToArray());
+                }
+            }
+        }
+
+        /// <summary>
+        /// 行的本地校验状态：给了校验列时换掉该列原有的错误（aError 为空即去掉）；行的单元记入树的编辑状态
+        /// </summary>
+        private static void SaveEditStatus(DbConnection aConn, TreeEditStatusFactory aTreeStatus, long aUUID, string aValidColumn = null, LocalStatusModel aError = null)
+        {
+            foreach (Dictionary<string, object> _Row in ReadValues(aConn, new List<long> { aUUID }, JW_Keyword.GroupUUID, JW_Keyword.LocalStatus))
+            {
+                if (aValidColumn != null)
+                {
+                    List<LocalStatusModel> _List = JsonHelper.Deserialize<List<LocalStatusModel>>(_Row[JW_Keyword.LocalStatus] as string) ?? new List<LocalStatusModel>();
+                    _List.RemoveAll(aItem => aItem.ColumnName == aValidColumn);
+                    if (aError != null)
+                    {
+                        _List.Add(aError);
+                    }
+                    Update(aConn, aUUID, _List.Count == 0 ? "" : JsonHelper.SerializeObject(_List), JW_Keyword.LocalStatus);
+                }
+                aTreeStatus.Add(EDataType.Keyword, MyConvert.ToLong(_Row[JW_Keyword.GroupUUID]));
+            }
+        }
+    }
+}

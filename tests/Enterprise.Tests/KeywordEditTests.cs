@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The keyword edits of BKeyword as the keyword screens call them, over an account database in a temp folder.
+    /// What an edit wrote is read back with the test's own SQL (BKeyword.ReaderToModel reads hidden column names).
+    /// </summary>
+    [Collection("EditorDb")]
+    public class KeywordEditTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "keywordedit-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
+        private readonly DbConnection _Conn;
+        private readonly ConcurrentBag<Tuple<EDataType, long>> _TreeStatus = new ConcurrentBag<Tuple<EDataType, long>>();
+
+        public KeywordEditTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            TreeEditStatusFactory.TreeEditStatusFun = (aKey, aType, aIndex) => { if (aKey == this._Key) this._TreeStatus.Add(Tuple.Create(aType, aIndex)); };
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 21001, Name = "p1", PriceRatio = 100 } });
+            BGroup.Insert(this._Conn, new List<MGroup>()
+            {
+                new MGroup() { UUID = 10, ID = 21010, PlanUUID = 1, PlanID = 21001, Name = "g10", Price = 1 },
+                new MGroup() { UUID = 11, ID = 21011, PlanUUID = 1, PlanID = 21001, Name = "g11", Price = 1 },
+            });
+            BKeyword.Insert(this._Conn, new List<MKeyword>()
+            {
+                Keyword(100, 21050, 10, "red roses", ETagType.Default),
+                Keyword(101, 21051, 10, "tulips", ETagType.Default),
+                Keyword(102, 0, 10, "new word", ETagType.Add),
+            });
+        }
+
+        private static MKeyword Keyword(long aUUID, long aID, long aGroup, string aWord, ETagType aTag)
+        {
+            MKeyword _Item = new MKeyword() { UUID = aUUID, ID = aID, PlanUUID = 1, PlanID = 21001, GroupUUID = aGroup, GroupID = 21000 + aGroup, Word = aWord, Price = 1, MatchType = EMatchType.exact, Tag = aTag, Pause = EPause.enable, LastUpdateTime = new DateTime(2020, 1, 1) };
+            BKeyword.UpdateRepeat(_Item);
+            return _Item;
+        }
+
+        public void Dispose()
+        {
+            TreeEditStatusFactory.TreeEditStatusFun = null;
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            Directory.Delete(this._Dir, true);
+        }
+
+        private TaskCommand Task()
+        {
+            return new TaskCommand() { Key = this._Key };
+        }
+
+        /// <summary>
+        /// One column of one keyword row, read with the test's own query
+        /// </summary>
+        private object Cell(long aUUID, string aColumn)
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "SELECT " + aColumn + " FROM JW_Keyword WHERE UUID = @u";
+                DbParameter _Param = _Comm.CreateParameter();
+                _Param.ParameterName = "@u";
+                _Param.Value = aUUID;
+                _Comm.Parameters.Add(_Param);
+                object _Value = _Comm.ExecuteScalar();
+                return _Value is DBNull ? null : _Value;
+            }
+        }
+
+        [Fact]
+        public void EditPause_PausesAndEnablesTagsChangedRowsAndMarksTheGroup()
+        {
+            Assert.True(BKeyword.EditPause(this.Task(), this._Key, new List<long>() { 100, 102 }, EPause.pause));
+            Assert.Equal((long)EPause.pause, Convert.ToInt64(this.Cell(100, "Pause")));
+            Assert.Equal((long)ETagType.Update, Convert.ToInt64(this.Cell(100, "Tag")));
+            // a keyword being added stays new; the untouched one keeps its values
+            Assert.Equal((long)ETagType.Add, Convert.ToInt64(this.Cell(102, "Tag")));
+            Assert.Equal((long)EPause.enable, Convert.ToInt64(this.Cell(101, "Pause")));
+            Assert.Contains(Tuple.Create(EDataType.Keyword, 10L), this._TreeStatus);
+
+            Assert.True(BKeyword.EditPause(this.Task(), this._Key, new List<long>() { 100 }, EPause.enable));
+            Assert.Equal((long)EPause.enable, Convert.ToInt64(this.Cell(100, "Pause")));
+        }
+
+        [Fact]
+        public void EditPriceMatchTypeUrls_WriteTheColumnAndTheErrorOfAFaultyValue()
+        {
+            Assert.True(BKeyword.EditPrice(this.Task(), this._Key, new List<long>() { 100, 101 }, 2.5));
+            Assert.True(BKeyword.EditMatchType(this.Task(), this._Key, new List<long>() { 100 }, EMatchType.phrase));
+            Assert.True(BKeyword.EditMobileVisitUrl(this.Task(), this._Key, new List<long>() { 101 }, "not a url"));
+
+            Assert.Equal(2.5, Convert.ToDouble(this.Cell(101, "Price")));
+            Assert.Equal((long)EMatchType.phrase, Convert.ToInt64(this.Cell(100, "MatchType")));
+            Assert.Equal((long)ETagType.Update, Convert.ToInt64(this.Cell(100, "Tag")));
+            Assert.Equal("not a url", this.Cell(101, "MobileVisitUrl"));
+            // the faulty address is written and its error kept in the row's local status
+            List<LocalStatusModel> _Status = JsonHelper.Deserialize<List<LocalStatusModel>>((string)this.Cell(101, "LocalStatus"));
+            Assert.Equal(JW_Keyword.MobileVisitUrl, Assert.Single(_Status).ColumnName);
+            Assert.Equal(1003, _Status[0].ErrorCode);
+            // a valid price leaves no error
+            Assert.True(string.IsNullOrEmpty((string)this.Cell(100, "LocalStatus")));
+        }
+
+        [Fact]
+        public void ToValid_ReportsEachFaultyColumnOfARow()
+        {
+            MKeyword _Faulty = new MKeyword() { UUID = 5, Word = " ", Price = 1000, MatchType = EMatchType.exact, MobileVisitUrl = "http://www.example.com/" };
+            List<ValidResult> _Results = BKeyword.ToValid(this._Key, _Faulty, null, true);
+            Assert.Equal(new[] { JW_Keyword.Price, JW_Keyword.Word }, _Results.Select(aItem => aItem.ColumnName).OrderBy(aItem => aItem));
+            Assert.All(_Results, aItem => Assert.Equal(5, aItem.UUID));
+            Assert.Empty(BKeyword.ToValid(this._Key, new MKeyword() { Word = "roses", Price = 1, MatchType = EMatchType.exact }, null, true));
+        }
+    }
+}
