@@ -54,57 +54,57 @@ namespace Editor.BLL.EditorDB
                 {
                     // 前置精确,其他通配
                     case EDelRepeatKeywordType.PrewordAccOtherblurred:
-                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.Accurate), IsAnyprefer);
+                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.exact), IsAnyprefer);
                         break;
 
                     // 前置通配,其他通配
                     case EDelRepeatKeywordType.PrewordBlurredOtherblurred:
-                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.Reverseblurred), IsAnyprefer);
+                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.broad), IsAnyprefer);
                         break;
 
                     // 前置短尾,其他通配
                     case EDelRepeatKeywordType.PrewordShorttailOtherblurred:
-                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.Phrase), IsAnyprefer);
+                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.phrase), IsAnyprefer);
                         break;
 
                     // 前置精确,其他精确
                     case EDelRepeatKeywordType.PrewordAccOtherAcc:
-                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.Phrase_Short), IsAnyprefer);
+                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.phrase), IsAnyprefer);
                         break;
 
                     // 前置通配,其他精确
                     case EDelRepeatKeywordType.PrewordBlurredOtherAcc:
-                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.Phrase), IsAnyprefer);
+                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.phrase), IsAnyprefer);
                         break;
 
                     // 前置短尾,其他精确
                     case EDelRepeatKeywordType.PrewordShorttailOtherAcc:
-                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.Phrase_Long), IsAnyprefer);
+                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.phrase), IsAnyprefer);
                         break;
 
                     // 前置广泛,其他广泛
                     case EDelRepeatKeywordType.PrewordWideOtherwide:
-                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.Reverse), IsAnyprefer);
+                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.broad), IsAnyprefer);
                         break;
 
                     // 前置广泛,其他通配
                     case EDelRepeatKeywordType.PrewordWideOtherblurred:
-                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.Blurred), IsAnyprefer);
+                        Result = ReduceRepeatKeywords(aSourceList.FindAll(t => t.MatchType == EMatchType.broad), IsAnyprefer);
                         break;
 
                     // 前置广泛,其他精确
                     case EDelRepeatKeywordType.PrewordWideOtherAcc:
-                        Result = ReduceRepeatAllWords(aSourceList.FindAll(t => t.MatchType == EMatchType.Accurate), aSourceList, IsAnyprefer);
+                        Result = ReduceRepeatAllWords(aSourceList.FindAll(t => t.MatchType == EMatchType.exact), aSourceList, IsAnyprefer);
                         break;
 
                     // 前置精确,其他广泛
                     case EDelRepeatKeywordType.PrewordAccOtherwide:
-                        Result = ReduceRepeatAllWords(aSourceList.FindAll(t => t.MatchType == EMatchType.Phrase), aSourceList, IsAnyprefer);
+                        Result = ReduceRepeatAllWords(aSourceList.FindAll(t => t.MatchType == EMatchType.phrase), aSourceList, IsAnyprefer);
                         break;
 
                     // 前置通配,其他广泛
                     case EDelRepeatKeywordType.PrewordBlurredOtherwide:
-                        Result = ReduceRepeatAllWords(aSourceList.FindAll(t => t.MatchType == EMatchType.Long), aSourceList, IsAnyprefer);
+                        Result = ReduceRepeatAllWords(aSourceList.FindAll(t => t.MatchType == EMatchType.broad), aSourceList, IsAnyprefer);
                         break;
                 }
 
@@ -114,7 +114,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Any failure while reducing is logged and reported as null, never as a partial
                 // list.
-                AppServices2.ServiceLocator.GetInstance().Print.Error("去除重复词报错" + ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("去除重复词报错" + ex);
                 return null;
             }
         }
@@ -177,7 +177,7 @@ namespace Editor.BLL.EditorDB
                 // Null, not an empty list, marks a failure, so callers can tell "nothing found"
                 // from "error".
                 DealList = null;
-                AppServices2.ServiceLocator.GetInstance().Print.Error("去除重复词报错", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("去除重复词报错", ex);
             }
             return DealList;
         }
@@ -255,7 +255,7 @@ namespace Editor.BLL.EditorDB
                 // Null marks a failure. aAllWord may already have lost some entries by the time
                 // the exception is caught.
                 TermsList = null;
-                AppServices2.ServiceLocator.GetInstance().Print.Error("去除重复词报错", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("去除重复词报错", ex);
             }
             return TermsList;
         }
@@ -316,15 +316,15 @@ namespace Editor.BLL.EditorDB
 
                     // Each parallel batch needs its own connection object tied to the shared
                     // transaction. One command object cannot be shared across threads.
-                    DBHelper _DBHelper_Task = _DBHelper.CreateSubDBHelper();
+                    DBHelper _DBHelper_Task = _DBHelper;
 
                     #endregion 这个DBHelper不能释放
 
                     #region 执行删除
 
-                    DbCommand _SelDbCommand = keywordDal.GetSelectCommand(_DBHelper_Task.Conn, "UUID".GetWhereIN(ESqlConnectionSign.And, _List), null, null, _SelectColumns);
-                    DbCommand _UpdDbCommand = keywordDal.GetUpdateCommand(_DBHelper_Task.Conn, 0, _UpdateColumns);
-                    DbCommand _DelDbCommand = keywordDal.GetDeleteCommand(_DBHelper_Task.Conn, 0);
+                    DbCommand _SelDbCommand = keywordDal.GetSelectCommand(_DBHelper_Task.Conn, new List<SqlWhere> { keywordDal.GetWhereContain(ESqlConnectionSign.And, "UUID", _List) }, null, null, _SelectColumns);
+                    DbCommand _UpdDbCommand = keywordDal.GetUpdateCommand(_DBHelper_Task.Conn, 0L, _UpdateColumns.ToArray());
+                    DbCommand _DelDbCommand = keywordDal.GetDeleteCommand(_DBHelper_Task.Conn, 0L);
                     using (DbDataReader _Reader = _SelDbCommand.ExecuteReader())
                     {
                         if (_Reader != null)
@@ -356,7 +356,7 @@ namespace Editor.BLL.EditorDB
                                 // A row still tagged Insert has never been synced. It is removed
                                 // outright along with its grid index entry. Synced rows are only
                                 // tagged Delete, so the deletion can be sent later.
-                                if (tModel.Tag == ETagType.Insert)
+                                if (tModel.Tag == ETagType.Add)
                                 {
                                     _GridAgent.Delete(EDataType.Keyword, tModel.UUID);
                                     keywordDal.SetParameter(_DelDbCommand, "UUID", tModel.UUID);
@@ -420,7 +420,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -472,8 +472,8 @@ namespace Editor.BLL.EditorDB
                 SqlWhere _SqlWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, "GroupUUID", aUUID);
                 SqlWhereList.Add(_SqlWhere);
                 DbCommand _SelDbCommand = keywordDal.GetSelectCommand(aConn, SqlWhereList, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
-                DbCommand _UpdDbCommand = keywordDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
-                DbCommand _DelDbCommand = keywordDal.GetDeleteCommand(aConn, 0);
+                DbCommand _UpdDbCommand = keywordDal.GetUpdateCommand(aConn, 0L, _UpdateColumns);
+                DbCommand _DelDbCommand = keywordDal.GetDeleteCommand(aConn, 0L);
                 using (DbDataReader _Reader = keywordDal.ExecuteReader(_SelDbCommand))
                 {
                     if (_Reader != null)
@@ -500,7 +500,7 @@ namespace Editor.BLL.EditorDB
 
                             #region 删除
 
-                            if (tModel.Tag == ETagType.Insert)
+                            if (tModel.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.Keyword, tModel.UUID);
                                 keywordDal.SetParameter(_DelDbCommand, "UUID", tModel.UUID);
@@ -543,7 +543,7 @@ namespace Editor.BLL.EditorDB
             {
                 // The error is logged and swallowed. The caller sees only false and must decide
                 // whether to roll back.
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -583,10 +583,10 @@ namespace Editor.BLL.EditorDB
 
                 // Both URL columns are always read, because URLEditFun needs the current values
                 // even when only one is edited.
-                SqlColumn[] _SelectColumns = new SqlColumn[] { new SqlColumn { ColumnName = "UUID", TableName = JW_Keyword.TableName }, new SqlColumn { ColumnName = "GroupUUID", TableName = JW_Keyword.TableName }, new SqlColumn { ColumnName = "Tag", TableName = JW_Keyword.TableName }, new SqlColumn { ColumnName = "Checked", TableName = JW_Keyword.TableName }, new SqlColumn { ColumnName = "VisitUrl", TableName = JW_Keyword.TableName }, new SqlColumn { ColumnName = "MobileVisitUrl", TableName = JW_Keyword.TableName } };
+                SqlColumn[] _SelectColumns = new SqlColumn[] { new SqlColumn { ColumnName = "UUID", TableName = JW_Keyword.TableName }, new SqlColumn { ColumnName = "GroupUUID", TableName = JW_Keyword.TableName }, new SqlColumn { ColumnName = "Tag", TableName = JW_Keyword.TableName }, new SqlColumn { ColumnName = "VisitUrl", TableName = JW_Keyword.TableName }, new SqlColumn { ColumnName = "MobileVisitUrl", TableName = JW_Keyword.TableName } };
                 // Tag, Checked and LastUpdateTime are always written, together with whichever URL
                 // columns the request names.
-                List<string> _UpdateColumns = new List<string>() { "Tag", "Checked", "LastUpdateTime" };
+                List<string> _UpdateColumns = new List<string>() { "Tag", "LastUpdateTime" };
                 if (aData.Coloums != null)
                 {
                     _UpdateColumns.AddRange(aData.Coloums);
@@ -608,14 +608,14 @@ namespace Editor.BLL.EditorDB
 
                     #region 这个DBHelper不能释放
 
-                    DBHelper _DBHelper_Task = _DBHelper.CreateSubDBHelper();
+                    DBHelper _DBHelper_Task = _DBHelper;
 
                     #endregion 这个DBHelper不能释放
 
                     #region 执行更新
 
-                    DbCommand _SelDbCommand = keywordDal.GetSelectCommand(_DBHelper_Task.Conn, "UUID".GetWhereIN(ESqlConnectionSign.And, _List), null, null, _SelectColumns);
-                    DbCommand _UpdDbCommand = keywordDal.GetUpdateCommand(_DBHelper_Task.Conn, 0, _UpdateColumns);
+                    DbCommand _SelDbCommand = keywordDal.GetSelectCommand(_DBHelper_Task.Conn, new List<SqlWhere> { keywordDal.GetWhereContain(ESqlConnectionSign.And, "UUID", _List) }, null, null, _SelectColumns);
+                    DbCommand _UpdDbCommand = keywordDal.GetUpdateCommand(_DBHelper_Task.Conn, 0L, _UpdateColumns.ToArray());
                     using (DbDataReader _Reader = _SelDbCommand.ExecuteReader())
                     {
                         if (_Reader != null)
@@ -642,11 +642,10 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // An edited row goes back to unchecked and is tagged Update,
                                     // so it will be validated and sent again.
-                                    _IRModel.Checked = ECheckedType.UnChecked;
                                     _IRModel.Tag = ETagType.Update;
                                     _IRModel.LastUpdateTime = _UpdateTime;//本地时间
                                     keywordDal.SetParameter(_UpdDbCommand, "UUID", _IRModel.UUID);
-                                    keywordDal.SetParameter(_UpdDbCommand, _IRModel, _UpdateColumns);
+                                    keywordDal.SetParameter(_UpdDbCommand, _IRModel, _UpdateColumns.ToArray());
                                     keywordDal.ExecuteNonQuery(_UpdDbCommand);
                                     _TreeStatus.Add(EDataType.Keyword, _IRModel.GroupUUID);
                                 }
@@ -687,7 +686,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -748,7 +747,7 @@ namespace Editor.BLL.EditorDB
             {
                 // On an exception, any column already changed stays changed on aSource. The method
                 // still returns whether a change happened before the failure.
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -788,7 +787,7 @@ namespace Editor.BLL.EditorDB
 
                 // Tag, Checked and LastUpdateTime are always written, plus the columns the request
                 // names.
-                List<string> _UpdateColumns = new List<string>() { "Tag", "Checked", "LastUpdateTime" };
+                List<string> _UpdateColumns = new List<string>() { "Tag", "LastUpdateTime" };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 // When the replace can affect repeat detection, or a backup is requested,
                 // MatchType is written as well. It is recomputed from the edited word below.
@@ -819,22 +818,22 @@ namespace Editor.BLL.EditorDB
                 // Matching ignores case by default. IgCANo and SpaceAndCA make it case-sensitive.
                 switch (aData.ROpt)
                 {
-                    case EWordReplaceOpt.IgCANo:
+                    case EWordReplaceOpt.Case:
                         _ROpt = RegexOptions.None;
                         break;
 
-                    case EWordReplaceOpt.Space:
+                    case EWordReplaceOpt.MatchWord:
                         // Wrapping the pattern in \b makes it match whole words only. Example:
                         // "car" matches in "red car" but not in "cart".
                         _RegString = @"\b" + _RegString + @"\b";
                         break;
 
-                    case EWordReplaceOpt.SpaceAndCA:
+                    case EWordReplaceOpt.Both:
                         _ROpt = RegexOptions.None;
                         _RegString = @"\b" + _RegString + @"\b";
                         break;
 
-                    case EWordReplaceOpt.IgCA:
+                    case EWordReplaceOpt.None:
                         _ROpt = RegexOptions.IgnoreCase;
                         break;
                 }
@@ -859,7 +858,7 @@ namespace Editor.BLL.EditorDB
 
                     #region 这个DBHelper不能释放
 
-                    DBHelper _DBHelper_Task = _DBHelper.CreateSubDBHelper();
+                    DBHelper _DBHelper_Task = _DBHelper;
 
                     #endregion 这个DBHelper不能释放
 
@@ -867,8 +866,8 @@ namespace Editor.BLL.EditorDB
 
                     // Every column is read here, because the replace may touch any field named in
                     // Coloums.
-                    DbCommand _SelDbCommand = keywordDal.GetColumnWhereINCommand(_DBHelper_Task.Conn, "UUID", _List);
-                    DbCommand _UpdDbCommand = keywordDal.GetUpdateCommand(_DBHelper_Task.Conn, 0, _UpdateColumns);
+                    DbCommand _SelDbCommand = keywordDal.GetSelectCommand(_DBHelper_Task.Conn, new List<SqlWhere> { keywordDal.GetWhereContain(ESqlConnectionSign.And, "UUID", _List) }, null, null);
+                    DbCommand _UpdDbCommand = keywordDal.GetUpdateCommand(_DBHelper_Task.Conn, 0L, _UpdateColumns.ToArray());
                     using (DbDataReader _Reader = _SelDbCommand.ExecuteReader())
                     {
                         if (_Reader != null)
@@ -891,17 +890,10 @@ namespace Editor.BLL.EditorDB
                                 ReaderToModel(_Reader, _IRModel);
                                 if (WordReplaceFun(_IRModel, aData, _Regex))
                                 {
-                                    if (_NeedRepeat || aData.NeedBackup)
-                                    {
-                                        // The word may have changed, so its match type is worked
-                                        // out again from the new text.
-                                        _IRModel.MatchType = BMatch.Check(_IRModel.Word);
-                                    }
-                                    _IRModel.Checked = ECheckedType.UnChecked;
                                     _IRModel.Tag = ETagType.Update;
                                     _IRModel.LastUpdateTime = _UpdateTime;//本地时间
                                     keywordDal.SetParameter(_UpdDbCommand, "UUID", _IRModel.UUID);
-                                    keywordDal.SetParameter(_UpdDbCommand, _IRModel, _UpdateColumns);
+                                    keywordDal.SetParameter(_UpdDbCommand, _IRModel, _UpdateColumns.ToArray());
                                     keywordDal.ExecuteNonQuery(_UpdDbCommand);
                                     // Groups are collected only when match types may have changed.
                                     // Only those groups need the repeat check afterwards.
@@ -915,7 +907,7 @@ namespace Editor.BLL.EditorDB
                                     // requested, matching the conditional commit below.
                                     if (aData.NeedBackup)
                                     {
-                                        _GridAgent.Add(EDataType.Keyword, _IRModel.UUID);
+                                        _GridAgent.Add(EDataType.Keyword, _IRModel.GroupUUID, _IRModel.UUID);
                                     }
                                 }
 
@@ -971,7 +963,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
@@ -49,6 +50,26 @@ namespace Editor.BLL.EditorDB
                 _Count += Update(aConn, MyConvert.ToLong(_Row[JW_Keyword.UUID]), _Row[aSourceColumn], aColumn);
             }
             return _Count;
+        }
+
+        /// <summary>
+        /// 词替换：所选各列（关键词与两个访问地址）按正则替换，地址只替换网址中的文字；有改动时为真
+        /// </summary>
+        private static bool WordReplaceFun(MKeyword aSource, WordReplaceEditModel aData, Regex aRegex)
+        {
+            bool _Changed = false;
+            foreach (string _Column in aData.Coloums ?? new List<string>())
+            {
+                WordEditResult _Result = null;
+                switch (_Column)
+                {
+                    case JW_Keyword.Word: _Result = WordEditHelper.WordEditReplace(aSource.Word, aData.ReplaceString, aRegex); if (_Result.Result) aSource.Word = _Result.NewValue; break;
+                    case JW_Keyword.VisitUrl: _Result = WordEditHelper.WordEditReplaceHttp(aSource.VisitUrl, aData.ReplaceString, aRegex); if (_Result.Result) aSource.VisitUrl = _Result.NewValue; break;
+                    case JW_Keyword.MobileVisitUrl: _Result = WordEditHelper.WordEditReplaceHttp(aSource.MobileVisitUrl, aData.ReplaceString, aRegex); if (_Result.Result) aSource.MobileVisitUrl = _Result.NewValue; break;
+                }
+                _Changed |= _Result != null && _Result.Result;
+            }
+            return _Changed;
         }
 
         /// <summary>

@@ -19,14 +19,6 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 单元删除时删除其下的数据
-        /// </summary>
-        public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Keyword, EDataType.Keyword, aUUID);
-        }
-
-        /// <summary>
         /// 单元删除重建时把其下的数据复制到新单元
         /// </summary>
         public static bool ParentDeleteReAdd(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aOldGroupUUID, long aNewPlanUUID, long aNewGroupUUID)

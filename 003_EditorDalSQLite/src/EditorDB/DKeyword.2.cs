@@ -109,5 +109,19 @@ namespace Editor.DalSQLite.EditorDB
             command.Parameters.AddRange(list.ToArray());
             return command;
         }
+
+        /// <summary>
+        /// 按UUID修改一行的给定列；UUID 也在所改的列中时，SET 与 WHERE 共用一个参数
+        /// </summary>
+        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
+        {
+            DbCommand _Comm = this.GetUpdateCommand(aConn, null, aValueColumns);
+            if (!_Comm.Parameters.Contains("@" + JW_Keyword.UUID))
+            {
+                AddParameter(_Comm, JW_Keyword.UUID, aUUID);
+            }
+            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
     }
 }

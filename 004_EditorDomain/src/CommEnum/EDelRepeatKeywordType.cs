@@ -33,5 +33,28 @@ namespace Editor.Domain.CommEnum
         RptCtrLowest,
         [AttachBinderData("平均点击价格最低")]
         RptCpcLowest,
+        // 按前置词的匹配方式去重（BKeyword.7 的 SelectRepeatKeywords）
+        [AttachBinderData("前置精确,其他通配")]
+        PrewordAccOtherblurred,
+        [AttachBinderData("前置通配,其他通配")]
+        PrewordBlurredOtherblurred,
+        [AttachBinderData("前置短尾,其他通配")]
+        PrewordShorttailOtherblurred,
+        [AttachBinderData("前置精确,其他精确")]
+        PrewordAccOtherAcc,
+        [AttachBinderData("前置通配,其他精确")]
+        PrewordBlurredOtherAcc,
+        [AttachBinderData("前置短尾,其他精确")]
+        PrewordShorttailOtherAcc,
+        [AttachBinderData("前置广泛,其他广泛")]
+        PrewordWideOtherwide,
+        [AttachBinderData("前置广泛,其他通配")]
+        PrewordWideOtherblurred,
+        [AttachBinderData("前置广泛,其他精确")]
+        PrewordWideOtherAcc,
+        [AttachBinderData("前置精确,其他广泛")]
+        PrewordAccOtherwide,
+        [AttachBinderData("前置通配,其他广泛")]
+        PrewordBlurredOtherwide,
     }
 }

@@ -14,6 +14,11 @@ namespace Editor.Domain.EditorDB
         /// </summary>
         public System.Collections.Generic.List<Editor.Domain.Common.ModfColumn> Modfs { get; set; } = new System.Collections.Generic.List<Editor.Domain.Common.ModfColumn>();
 
+        /// <summary>
+        /// 去重时是否优先保留（不入库）
+        /// </summary>
+        public EAnyprefer IsAnyprefer { get; set; }
+
         #region 列
         public long UUID { get; set; }
         public long ID { get; set; }

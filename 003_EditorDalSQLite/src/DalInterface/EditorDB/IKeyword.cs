@@ -1,3 +1,4 @@
+using System.Data.Common;
 using Editor.DalInterface.Basic;
 
 namespace Editor.DalInterface.EditorDB
@@ -7,5 +8,14 @@ namespace Editor.DalInterface.EditorDB
     /// </summary>
     public interface IKeyword : IBasic
     {
+        /// <summary>
+        /// 按UUID修改一行的给定列（参数 UUID 与各列由调用方按行设置）
+        /// </summary>
+        DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns);
+
+        /// <summary>
+        /// 按UUID删除一行（参数 UUID 由调用方按行设置）
+        /// </summary>
+        DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
     }
 }
