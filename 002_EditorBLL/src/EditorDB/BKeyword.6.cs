@@ -52,27 +52,27 @@ namespace Editor.BLL.EditorDB
                 #region === 获取 ===
 
                 var listSqlColumns = new[] {
-                    new SqlColumn { ColumnName = MKeyword.UUIDField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.GroupUUIDField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.PlanUUIDField, TableName = JW_Keyword.TableName } };
+                    new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.PlanUUID, TableName = JW_Keyword.TableName } };
 
                 // Only the plan id and the last-update time are written back. Whatever else
                 // MKeyword holds after ReaderToModel is not sent by the update command.
-                var listUpdateColumns = new[] { MKeyword.PlanUUIDField, MKeyword.LastUpdateTimeField };
+                var listUpdateColumns = new[] { JW_Keyword.PlanUUID, JW_Keyword.LastUpdateTime };
                 // Used as a set of touched unit ids. Key and value are both the unit id, so a unit
                 // holding many keywords is queued for the duplicate check only once.
                 var dicEditFlags = new ConcurrentDictionary<long, long>();
 
                 var sqlWheres = new List<SqlWhere>();
-                var joSqlWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, MKeyword.GroupUUIDField, aOldGroupUUID);
+                var joSqlWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.GroupUUID, aOldGroupUUID);
                 sqlWheres.Add(joSqlWhere);
 
                 DbCommand commQuery = keywordDal.GetSelectCommand(aConn, sqlWheres, null, null, listSqlColumns);
                 // The update and delete commands are built once with a placeholder id of 0.
                 // SetParameter then rebinds the id on every row, so neither command is rebuilt
                 // inside the loop.
-                DbCommand commUpdate = keywordDal.GetUpdateCommand(aConn, 0, listUpdateColumns);
-                DbCommand commDelete = keywordDal.GetDeleteCommand(aConn, 0);
+                DbCommand commUpdate = keywordDal.GetUpdateCommand(aConn, 0L, listUpdateColumns);
+                DbCommand commDelete = keywordDal.GetDeleteCommand(aConn, 0L);
 
                 using (DbDataReader reader = keywordDal.ExecuteReader(commQuery))
                 {
@@ -100,7 +100,7 @@ namespace Editor.BLL.EditorDB
                             // aKey and is re-created under the new plan and unit. The re-created
                             // row must exist before the old row is deleted or updated below,
                             // because the re-add command reads the old row by item.UUID.
-                            DbCommand commInsert = keywordDal.GetDeleteReAddCommand(aConn, item.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, newUUID);
+                            DbCommand commInsert = GetCopyCommand(aConn, item.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, newUUID);
                             keywordDal.ExecuteNonQuery(commInsert);
                             //增量--(增加)
                             aGridAgent.Add(EDataType.Keyword, aNewGroupUUID, newUUID);
@@ -109,19 +109,19 @@ namespace Editor.BLL.EditorDB
                             // old row is dropped outright. Any other keyword is kept and marked
                             // DataChanged instead, so the deletion can still be carried to the
                             // server.
-                            if (item.Tag == ETagType.DataAdd)
+                            if (item.Tag == ETagType.Add)
                             {
                                 //增量--(删除)
                                 aGridAgent.Delete(EDataType.Keyword, item.UUID);
-                                keywordDal.SetParameter(commDelete, MKeyword.UUIDField, item.UUID);
+                                keywordDal.SetParameter(commDelete, JW_Keyword.UUID, item.UUID);
                                 keywordDal.ExecuteNonQuery(commDelete);
                             }
                             else
                             {
                                 //增量--1.修改标记;2.修改时间;3.生成sql，执行
-                                item.Tag = ETagType.DataChanged;
+                                item.Tag = ETagType.Delete;
                                 item.LastUpdateTime = DateTime.Now;
-                                keywordDal.SetParameter(commUpdate, MKeyword.UUIDField, item.UUID);
+                                keywordDal.SetParameter(commUpdate, JW_Keyword.UUID, item.UUID);
                                 keywordDal.SetParameter(commUpdate, item, listUpdateColumns);
                                 keywordDal.ExecuteNonQuery(commUpdate);
                             }
@@ -151,7 +151,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -194,15 +194,15 @@ namespace Editor.BLL.EditorDB
 
                 var listDelUuids = new List<long>();
                 var listSqlColumns = new[] {
-                    new SqlColumn { ColumnName = MKeyword.UUIDField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.TextField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.PhraseLengthField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.PhraseLengthField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.SubTypeField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.GroupPathField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.PlanNameField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.GroupUUIDField, TableName = JW_Keyword.TableName },
-                    new SqlColumn { ColumnName = MKeyword.PlanUUIDField, TableName = JW_Keyword.TableName } };
+                    new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.Word, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.WordLength, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.WordLength, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.MatchType, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.PlanUUID, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName },
+                    new SqlColumn { ColumnName = JW_Keyword.PlanUUID, TableName = JW_Keyword.TableName } };
 
                 if (aSetting != null)
                 {
@@ -222,11 +222,11 @@ namespace Editor.BLL.EditorDB
                     // aUuidWheres returns the whole matched range as an id list, not only the ids
                     // that were deleted. The caller can then re-query exactly the rows that were
                     // checked.
-                    SqlWhere sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, MKeyword.UUIDField, listUuids);
+                    SqlWhere sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, listUuids);
                     aUuidWheres.Add(sqlWhere);
 
                     //短语类型
-                    var phrashTypes = new List<EMatchType>() { EMatchType.Phrase, EMatchType.PhraseForbidden };
+                    var phrashTypes = new List<EMatchType>() { EMatchType.phrase, EMatchType.phrase_intelligence };
 
                     switch (aSetting.TargetType)
                     {
@@ -265,7 +265,7 @@ namespace Editor.BLL.EditorDB
                                                 // At plan level, non-phrase keywords are compared
                                                 // only within the same plan name. Two plans sharing
                                                 // a name fall into the same group.
-                                                foreach (var item in listNotPhrashList.GroupBy(p => p.PlanName))
+                                                foreach (var item in listNotPhrashList.GroupBy(p => p.PlanUUID))
                                                 {
                                                     var oldList = item.ToList();
 
@@ -292,7 +292,7 @@ namespace Editor.BLL.EditorDB
                                             () =>
                                             {
                                                 //短语，采用【不考虑插卡】技术，跨组情况也只会出现短语重复，所以考虑短语特殊情况
-                                                foreach (var item in listPhrashList.GroupBy(p => p.Text))
+                                                foreach (var item in listPhrashList.GroupBy(p => p.Word))
                                                 {
                                                     var oldList = item.ToList();
 
@@ -319,7 +319,7 @@ namespace Editor.BLL.EditorDB
                                     {
                                         // When phrases are not treated apart, every match type is
                                         // grouped together by plan name.
-                                        foreach (var item in listTemp.GroupBy(p => p.PlanName))
+                                        foreach (var item in listTemp.GroupBy(p => p.PlanUUID))
                                         {
                                             var oldList = item.ToList();
 
@@ -346,7 +346,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // When the mode setting is off, grouping is still by plan
                                     // name, and phrase and non-phrase keywords are not separated.
-                                    foreach (var item in listTemp.GroupBy(p => p.PlanName))
+                                    foreach (var item in listTemp.GroupBy(p => p.PlanUUID))
                                     {
                                         var oldList = item.ToList();
 
@@ -406,7 +406,7 @@ namespace Editor.BLL.EditorDB
                                                 // At unit level, non-phrase keywords are compared
                                                 // within the same unit path, so units with the same
                                                 // name in different plans stay apart.
-                                                foreach (var item in listNotPhrashList.GroupBy(p => p.GroupPath))
+                                                foreach (var item in listNotPhrashList.GroupBy(p => p.GroupUUID))
                                                 {
                                                     var oldList = item.ToList();
 
@@ -431,7 +431,7 @@ namespace Editor.BLL.EditorDB
                                             () =>
                                             {
                                                 //短语，采用【不考虑插卡】技术，跨组情况也只会出现短语重复，所以考虑短语特殊情况
-                                                foreach (var item in listPhrashList.GroupBy(p => p.Text))
+                                                foreach (var item in listPhrashList.GroupBy(p => p.Word))
                                                 {
                                                     var oldList = item.ToList();
 
@@ -458,7 +458,7 @@ namespace Editor.BLL.EditorDB
                                     {
                                         // Without the phrase split, all keywords are grouped by
                                         // unit path.
-                                        foreach (var item in listTemp.GroupBy(p => p.GroupPath))
+                                        foreach (var item in listTemp.GroupBy(p => p.GroupUUID))
                                         {
                                             var oldList = item.ToList();
 
@@ -485,7 +485,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // When the mode setting is off, keywords are grouped by unit
                                     // path, with phrases mixed in.
-                                    foreach (var item in listTemp.GroupBy(p => p.GroupPath))
+                                    foreach (var item in listTemp.GroupBy(p => p.GroupUUID))
                                     {
                                         var oldList = item.ToList();
 
@@ -509,7 +509,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case EDataType.Creative: //组
+                        case EDataType.Idea: //组
                             {
                                 if (aSetting.IsSameMode)
                                 { //创意
@@ -571,7 +571,7 @@ namespace Editor.BLL.EditorDB
                                             () =>
                                             {
                                                 //短语，采用【不考虑插卡】技术，跨组情况也只会出现短语重复，所以考虑短语特殊情况
-                                                foreach (var item in listPhrashList.GroupBy(p => p.Text))
+                                                foreach (var item in listPhrashList.GroupBy(p => p.Word))
                                                 {
                                                     var oldList = item.ToList();
 
@@ -689,7 +689,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 // On error aUuidWheres is reset to null, so callers must not rely on it unless
                 // Result is true.
                 aUuidWheres = null;
@@ -724,7 +724,7 @@ namespace Editor.BLL.EditorDB
                 #region  === 获取 ===
 
                 var listSqlColumns = new[] {
-                    new SqlColumn { ColumnName = MKeyword.UUIDField, TableName = JW_Keyword.TableName } };
+                    new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName } };
 
                 // The helper opens its own connection for aKey rather than taking one from the
                 // caller.
@@ -748,7 +748,7 @@ namespace Editor.BLL.EditorDB
                         {
                             // Only the id column is selected, so only that column is read from
                             // each row.
-                            var uuid = MyConvert.ToLong(reader[MKeyword.UUIDField]);
+                            var uuid = MyConvert.ToLong(reader[JW_Keyword.UUID]);
                             uuids.Add(uuid);
                         }
                     }
@@ -761,7 +761,7 @@ namespace Editor.BLL.EditorDB
             {
                 // The error is logged with the method name as a prefix. Null is returned so the
                 // caller can tell a failure from an empty result.
-                ServiceLocator.GetInstance().Print.Error("【BKeyword.GetListUuids】" + ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("【BKeyword.GetListUuids】" + ex);
                 return null;
             }
         }

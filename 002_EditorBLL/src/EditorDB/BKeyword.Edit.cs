@@ -73,6 +73,18 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 复制一行为新关键词：新UUID，计划、单元为所给的，无ID，标为新增（DBasic.GetCopyCommand）
+        /// </summary>
+        private static DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aPlanUUID, long aPlanID, long aGroupUUID, long aGroupID, long aNewUUID)
+        {
+            return keywordDal.GetCopyCommand(aConn, aSourceUUID, new Dictionary<string, object>
+            {
+                { JW_Keyword.UUID, aNewUUID }, { JW_Keyword.ID, 0L }, { JW_Keyword.PlanUUID, aPlanUUID }, { JW_Keyword.PlanID, aPlanID }, { JW_Keyword.GroupUUID, aGroupUUID }, { JW_Keyword.GroupID, aGroupID },
+                { JW_Keyword.Tag, ETagType.Add }, { JW_Keyword.TagBak, ETagType.Add }, { JW_Keyword.LastUpdateTime, DateTime.Now }
+            });
+        }
+
+        /// <summary>
         /// 任务进度加一并报告
         /// </summary>
         private static void InTaskCount(TaskCommand aComm, int aTotal, ref int aCurrent)
