@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Common;
+using System.Threading;
 using System.Threading.Tasks;
 using Pro.Common;
 using Editor.DalInterface.EditorDB;
@@ -40,17 +41,17 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] _SelectColumns ={ 
-                      new SqlColumn(){ColumnName =JW_Keyword.ColumnName.UUID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.ID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.RPID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.GroupUUID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.PlanID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.Tag,TableName=JW_Keyword.TableName}
+                      new SqlColumn(){ColumnName =JW_Keyword.UUID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.ID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.PlanUUID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.GroupUUID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.PlanID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.Tag,TableName=JW_Keyword.TableName}
                 };
                 string[] _UpdateColumns =
                 {
-                    JW_Keyword.ColumnName.Tag
-                    ,JW_Keyword.ColumnName.LastUpdateTime
+                    JW_Keyword.Tag
+                    ,JW_Keyword.LastUpdateTime
                 };
                 // This dictionary is used as a set of group UUIDs, with the key equal to the
                 // value. It is concurrent because the parallel workers write to it, and repeated
@@ -73,7 +74,7 @@ namespace Editor.BLL.EditorDB
                     var splitUuids = TaskSplitHelper<long> .SplitCollectionsByPer(aModel.Indexs, EditorConfig.TaskCount);
                     Parallel.ForEach(splitUuids, splitItem =>
                     {
-                        using (DbConnection _Conn = DBLife.GetNewConn(aKey))
+                        using (DbConnection _Conn = DalFactory.DBManager.DBConn.GetConnOnce(aKey))
                         {
                         try
                         {
@@ -81,13 +82,13 @@ namespace Editor.BLL.EditorDB
                             {
                                 _TaskTotalCount++;
                                 if (aComm.IsCancel) break;
-                                aComm.FireTaskBind(_TaskCurrentCount++, _TaskTotalCount);
-                                DbCommand CopyComm = keywordDal.GetCopyByTwoCommand(_Conn, 1, _SelectColumns, i);
-                                DbCommand FixComm = keywordDal.GetFixCommand(_Conn, 0, _UpdateColumns);
-                                // The copy query is run again on every pass, and each pass copies
-                                // one row and then rewrites that source row's Tag. The loop ends
-                                // only when the reader returns no row, so it relies on the query
-                                // no longer matching a source row once it has been fixed.
+                                aComm.ReportValue(_TaskCurrentCount++, _TaskTotalCount);
+                                DbCommand CopyComm = keywordDal.GetSelectCommand(_Conn, new List<SqlWhere> { keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, i) }, null, null, _SelectColumns);
+                                DbCommand FixComm = keywordDal.GetUpdateCommand(_Conn, 0L, _UpdateColumns);
+                                // The source row is read by its UUID, copied once and its Tag
+                                // rewritten; the loop ends after that copy or when no row comes
+                                // back (the select still matches a fixed source, so it must not
+                                // run again).
                                 while (true)
                                 {
                                     using (DbDataReader _Reader = keywordDal.ExecuteReader(CopyComm))
@@ -98,23 +99,23 @@ namespace Editor.BLL.EditorDB
                                         ReaderToModel(_Reader, _source, _SelectColumns);
 
                                         long _Newuuid = GuidFactory.GetGuid(aKey);
-                                        DbCommand AddCommand = keywordDal.GetAddCommand(_Conn);
+                                        DbCommand AddCommand = keywordDal.GetInsertCommand(_Conn);
                                         keywordDal.SetParameter(AddCommand, _source);
                                         // Only the UUID, group, plan and tag values are
                                         // overridden; every other column comes from the source
                                         // model set just above.
-                                        keywordDal.SetParameter(AddCommand, JW_Keyword.ColumnName.UUID, _Newuuid);
-                                        keywordDal.SetParameter(AddCommand, JW_Keyword.ColumnName.GroupUUID, _ParentGroup.UUID);
-                                        keywordDal.SetParameter(AddCommand, JW_Keyword.ColumnName.PlanUUID, _ParentGroup.PlanUUID);
+                                        keywordDal.SetParameter(AddCommand, JW_Keyword.UUID, _Newuuid);
+                                        keywordDal.SetParameter(AddCommand, JW_Keyword.GroupUUID, _ParentGroup.UUID);
+                                        keywordDal.SetParameter(AddCommand, JW_Keyword.PlanUUID, _ParentGroup.PlanUUID);
                                         // The copy starts with ID 0 rather than the source's ID,
                                         // so the source and its copy never share an ID.
-                                        keywordDal.SetParameter(AddCommand, JW_Keyword.ColumnName.ID, 0L);
-                                        keywordDal.SetParameter(AddCommand, JW_Keyword.ColumnName.PlanID, _ParentGroup.PlanID);
-                                        keywordDal.SetParameter(AddCommand, JW_Keyword.ColumnName.GroupID, _ParentGroup.ID);
+                                        keywordDal.SetParameter(AddCommand, JW_Keyword.ID, 0L);
+                                        keywordDal.SetParameter(AddCommand, JW_Keyword.PlanID, _ParentGroup.PlanID);
+                                        keywordDal.SetParameter(AddCommand, JW_Keyword.GroupID, _ParentGroup.ID);
                                         // A source that is still Create stays Create in its copy;
                                         // any other tag becomes Add, so the copy is always a new
                                         // row from the editor's point of view.
-                                        keywordDal.SetParameter(AddCommand, JW_Keyword.ColumnName.Tag, _source.Tag == ETagType.Create ? ETagType.Create : ETagType.Add);
+                                        keywordDal.SetParameter(AddCommand, JW_Keyword.Tag, _source.Tag == ETagType.Add ? ETagType.Add : ETagType.Add);
                                         keywordDal.ExecuteNonQuery(AddCommand);
                                         _GridAgent.Add(EDataType.Keyword, _ParentGroup.UUID, _Newuuid);
                                         _TreeStatus.Add(EDataType.Group, _ParentGroup.UUID);
@@ -126,8 +127,9 @@ namespace Editor.BLL.EditorDB
                                         _source.Tag = ETagType.Update;
                                         _source.LastUpdateTime = DateTime.Now;
                                         keywordDal.SetParameter(FixComm, _source, _UpdateColumns);
-                                        keywordDal.SetParameter(FixComm, JW_Keyword.ColumnName.UUID, _source.UUID);
+                                        keywordDal.SetParameter(FixComm, JW_Keyword.UUID, _source.UUID);
                                         keywordDal.ExecuteNonQuery(FixComm);
+                                        break;
                                     }
                                     else { break; }
                                     }
@@ -140,7 +142,7 @@ namespace Editor.BLL.EditorDB
                             // stops before the next target group, and the whole paste is rolled
                             // back below.
                             _TaskResult = false;
-                            EditorConfig.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                         }
                     });
@@ -168,7 +170,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                EditorConfig.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -206,7 +208,7 @@ namespace Editor.BLL.EditorDB
                     var splitUuids = TaskSplitHelper<long> .SplitCollectionsByPer(aModel.Indexs, EditorConfig.TaskCount);
                     Parallel.ForEach(splitUuids, splitItem =>
                     {
-                        using (DbConnection _Conn = DBLife.GetNewConn(aKey))
+                        using (DbConnection _Conn = DalFactory.DBManager.DBConn.GetConnOnce(aKey))
                         {
                         try
                         {
@@ -214,27 +216,27 @@ namespace Editor.BLL.EditorDB
                             {
                                 _TaskTotalCount++;
                                 if (aComm.IsCancel) break;
-                                aComm.FireTaskBind(_TaskCurrentCount++, _TaskTotalCount);
+                                aComm.ReportValue(_TaskCurrentCount++, _TaskTotalCount);
                                 // A cut moves the keyword in place: the UUID stays the same and
                                 // only its group and parent columns are rewritten.
-                                using (DbDataReader _Reader = keywordDal.ExecuteReader(keywordDal.GetCutCommand(_Conn, i)))
+                                using (DbDataReader _Reader = keywordDal.ExecuteReader(keywordDal.GetSelectCommand(_Conn, new List<SqlWhere> { keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, i) }, null, null)))
                                 {
                                 if (_Reader != null && _Reader.Read())
                                 {
                                     // These are the only columns changed by the move; every other
                                     // keyword value is left as it is.
                                     string[] _UpdateColumns ={ 
-                            JW_Keyword.ColumnName.GroupUUID
-                            ,JW_Keyword.ColumnName.RPID
-                            ,JW_Keyword.ColumnName.ID
-                            ,JW_Keyword.ColumnName.PlanID
+                            JW_Keyword.GroupUUID
+                            ,JW_Keyword.PlanUUID
+                            ,JW_Keyword.GroupID
+                            ,JW_Keyword.PlanID
                             };
-                                    DbCommand UpdateCommad = keywordDal.GetUpdateCommand(_Conn, 0L, false, _UpdateColumns);
-                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.ColumnName.UUID, i);
-                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.ColumnName.GroupUUID, _ParentGroup.UUID);
-                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.ColumnName.RPID, _ParentGroup.RPID);
-                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.ColumnName.ID, _ParentGroup.ID);
-                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.ColumnName.PlanID, _ParentGroup.PlanID);
+                                    DbCommand UpdateCommad = keywordDal.GetUpdateCommand(_Conn, 0L, _UpdateColumns);
+                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.UUID, i);
+                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.GroupUUID, _ParentGroup.UUID);
+                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.PlanUUID, _ParentGroup.PlanUUID);
+                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.GroupID, _ParentGroup.ID);
+                                    keywordDal.SetParameter(UpdateCommad, JW_Keyword.PlanID, _ParentGroup.PlanID);
                                     keywordDal.ExecuteNonQuery(UpdateCommad);
                                     // The grid entry is deleted before it is re-added, so the
                                     // keyword appears only under the new group.
@@ -249,7 +251,7 @@ namespace Editor.BLL.EditorDB
                         catch (Exception ex)
                         {
                             _TaskResult = false;
-                            EditorConfig.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                         }
                     });
@@ -275,7 +277,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                EditorConfig.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -299,9 +301,9 @@ namespace Editor.BLL.EditorDB
                 // Any edit type other than Cut or Copy is a no-op and reports success.
                 switch (aEditType)
                 {
-                    case CopyCutPasteType.Cut:
-                        return CopyKeywordsOfGroup(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
                     case CopyCutPasteType.Copy:
+                        return CopyKeywordsOfGroup(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
+                    case CopyCutPasteType.Cut:
                         return CopyKeywordsOfPlan(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
                     default:
                         return true;
@@ -309,7 +311,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                EditorConfig.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -323,22 +325,22 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] aSelectColumns ={ 
-                      new SqlColumn(){ColumnName =JW_Keyword.ColumnName.UUID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.ID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.RPID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.GroupUUID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.PlanID,TableName=JW_Keyword.TableName}
-                    ,new SqlColumn(){ColumnName =JW_Keyword.ColumnName.Tag,TableName=JW_Keyword.TableName}
+                      new SqlColumn(){ColumnName =JW_Keyword.UUID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.ID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.PlanUUID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.GroupUUID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.PlanID,TableName=JW_Keyword.TableName}
+                    ,new SqlColumn(){ColumnName =JW_Keyword.Tag,TableName=JW_Keyword.TableName}
                 };
                 string[] aUpdateColumns =
                 {
-                    JW_Keyword.ColumnName.Tag
-                    ,JW_Keyword.ColumnName.LastUpdateTime
+                    JW_Keyword.Tag
+                    ,JW_Keyword.LastUpdateTime
                 };
 
                 ConcurrentDictionary<long, long> _ParentDic =
                   new ConcurrentDictionary<long, long>();
-                SqlWhere _Where = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.ColumnName.GroupUUID, aOldGroupUUID);
+                SqlWhere _Where = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.GroupUUID, aOldGroupUUID);
                 List<SqlWhere> _WhereList = new List<SqlWhere>();
                 _WhereList.Add(_Where);
                 // All keywords of the old group are read, and each is copied into the new group
@@ -359,25 +361,25 @@ namespace Editor.BLL.EditorDB
                             ReaderToModel(_Reader, _source, aSelectColumns);
                            
                             long _Newuuid = GuidFactory.GetGuid(aKey);
-                            DbCommand Newcomand = keywordDal.GetCopyCommand(aConn, _source.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, _Newuuid);
+                            DbCommand Newcomand = GetCopyCommand(aConn, _source.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, _Newuuid);
                             keywordDal.ExecuteNonQuery(Newcomand);
                             aGridAgent.Add(EDataType.Keyword, aNewGroupUUID, _Newuuid);
                             aTreeStatus.Add(EDataType.Keyword, aNewGroupUUID);
                             _ParentDic[aNewGroupUUID] = aNewGroupUUID;
                             // A source that was only ever created locally is deleted outright, and
                             // its grid entry is removed. Any other source is kept and marked
-                            // Update.
-                            if (_source.Tag == ETagType.Create)
+                            // Delete, so the move removes it from the platform.
+                            if (_source.Tag == ETagType.Add)
                             { //新建的关键字 删除
                                 aGridAgent.Delete(EDataType.Keyword, _source.UUID);
-                                keywordDal.SetParameter(deletecom, JW_Keyword.ColumnName.UUID, _source.UUID);
+                                keywordDal.SetParameter(deletecom, JW_Keyword.UUID, _source.UUID);
                                 keywordDal.ExecuteNonQuery(deletecom);
                             }
                             else 
                             { //其他非新建的
-                                _source.Tag = ETagType.Update;
+                                _source.Tag = ETagType.Delete;
                                 _source.LastUpdateTime = DateTime.Now;
-                                keywordDal.SetParameter(fixcomm, JW_Keyword.ColumnName.UUID, _source.UUID);
+                                keywordDal.SetParameter(fixcomm, JW_Keyword.UUID, _source.UUID);
                                 keywordDal.SetParameter(fixcomm, _source, aUpdateColumns);
                                 keywordDal.ExecuteNonQuery(fixcomm);
                             }
@@ -397,7 +399,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                EditorConfig.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -413,12 +415,12 @@ namespace Editor.BLL.EditorDB
                 // Only the UUID is read, because GetCopyCommand copies the rest of the row from
                 // that UUID.
                 SqlColumn[] aSelectColumns ={ 
-                      new SqlColumn(){ColumnName =JW_Keyword.ColumnName.UUID,TableName=JW_Keyword.TableName}
+                      new SqlColumn(){ColumnName =JW_Keyword.UUID,TableName=JW_Keyword.TableName}
                 };
 
                 ConcurrentDictionary<long, long> _ParentDic =
                   new ConcurrentDictionary<long, long>();
-                SqlWhere _Where = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.ColumnName.GroupUUID, aOldGroupUUID);
+                SqlWhere _Where = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.GroupUUID, aOldGroupUUID);
                 List<SqlWhere> _WhereList = new List<SqlWhere>();
                 _WhereList.Add(_Where);
                 DbCommand copycomm = keywordDal.GetSelectCommand(aConn, _WhereList, null, null, aSelectColumns);
@@ -435,7 +437,7 @@ namespace Editor.BLL.EditorDB
                             ReaderToModel(_Reader, _source, aSelectColumns);
                             
                             long _Newuuid = GuidFactory.GetGuid(aKey);
-                            DbCommand Newcomand = keywordDal.GetCopyCommand(aConn, _source.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, _Newuuid);
+                            DbCommand Newcomand = GetCopyCommand(aConn, _source.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, _Newuuid);
                             keywordDal.ExecuteNonQuery(Newcomand);
                             aGridAgent.Add(EDataType.Keyword, aNewGroupUUID, _Newuuid);
                             aTreeStatus.Add(EDataType.Keyword, aNewGroupUUID);
@@ -454,7 +456,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                EditorConfig.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -474,9 +476,8 @@ namespace Editor.BLL.EditorDB
             {
                 if (aComm.IsCancel)
                 {
-                    // A cancel seen before any work reports AlreadyCanceled and returns a false
-                    // result with an empty list.
-                    aComm.Complate(null, null, DIReplay.BLLRep.AlreadyCanceled, 0);
+                    // A cancel seen before any work ends the task and returns a false result.
+                    aComm.Complate(null, null, null, 0);
                     _EditResult.Result = false;
                     return _EditResult;
                 }
@@ -484,8 +485,8 @@ namespace Editor.BLL.EditorDB
                 // Tag, UpdateTimeStamp and LastUpdateTime are always written. The template's URL
                 // columns are added to these when present.
                 List<string> _UpdateColumns = new List<string> { 
-                    JW_Keyword.ColumnName.Tag,JW_Keyword.ColumnName.UpdateTimeStamp,
-                    JW_Keyword.ColumnName.LastUpdateTime };
+                    JW_Keyword.Tag,
+                    JW_Keyword.LastUpdateTime };
                 if (aTemplate.URLModel.Coloums != null)
                 {
                     _UpdateColumns.AddRange(aTemplate.URLModel.Coloums);
@@ -500,7 +501,7 @@ namespace Editor.BLL.EditorDB
                 var splitUuids = TaskSplitHelper<long> .SplitCollectionsByPer(UUIDs, EditorConfig.TaskCount);
                 Parallel.ForEach(splitUuids, splitItem =>
                 {
-                    using (DbConnection _Conn = DBLife.GetNewConn(aKey))
+                    using (DbConnection _Conn = DalFactory.DBManager.DBConn.GetConnOnce(aKey))
                     {
                     try
                     {
@@ -508,15 +509,16 @@ namespace Editor.BLL.EditorDB
                         {
                             _TaskTotalCount++;
                             if (aComm.IsCancel) break;
-                            aComm.FireTaskBind(_TaskCurrentCount++, _TaskTotalCount);
+                            aComm.ReportValue(_TaskCurrentCount++, _TaskTotalCount);
                             List<long> _ChangedIndexs = new List<long>();
+                            long _GroupUUID = 0;
                             // After each successful edit the row is read again and edited again.
                             // The loop stops when no row comes back or URLTrackFun reports no
                             // change, so the same UUID can appear in the changed list more than
                             // once.
                             while (true)
                             {
-                                using (DbDataReader _Reader = keywordDal.ExecuteReader(keywordDal.GetCopyByIndexCommand(_Conn, i)))
+                                using (DbDataReader _Reader = keywordDal.ExecuteReader(keywordDal.GetSelectCommand(_Conn, new List<SqlWhere> { keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, i) }, null, null)))
                                 {
                                 if (_Reader != null && _Reader.Read())
                                 {
@@ -526,10 +528,8 @@ namespace Editor.BLL.EditorDB
                                     {
                                         _source.Tag = ETagType.Update;
                                         _source.LastUpdateTime = _UpdateTime;
-                                        // The timestamp is incremented once for each edit that
-                                        // actually changes a URL.
-                                        _source.UpdateTimeStamp++;
-                                        keywordDal.SetParameter(_Conn, _source,_UpdateColumns.ToArray());
+                                        Update(_Conn, new List<SqlWhere> { keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, _source.UUID) }, new List<MKeyword> { _source }, _UpdateColumns.ToArray());
+                                        _GroupUUID = _source.GroupUUID;
                                         _ChangedIndexs.Add(_source.UUID);
                                         continue;
                                     }
@@ -541,15 +541,15 @@ namespace Editor.BLL.EditorDB
                             // the result list.
                             if (_ChangedIndexs.Count > 0)
                             {
-                                _TreeStatus.Add(EDataType.Keyword, _ChangedIndexs);
-                                _EditResult.List.Add(_ChangedIndexs);
+                                _TreeStatus.Add(EDataType.Keyword, _GroupUUID);
+                                Interlocked.Add(ref _EditResult.SuccessCount, _ChangedIndexs.Count);
                             }
                         }
                     }
                     catch (Exception ex)
                     {
                         _TaskResult = false;
-                        EditorConfig.Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                     }
                 });
@@ -570,7 +570,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                EditorConfig.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _EditResult.Result = false;
                 return _EditResult;
             }
@@ -602,7 +602,7 @@ namespace Editor.BLL.EditorDB
                     {
                         // Only VisitUrl and MobileVisitUrl are edited. Any other column name in
                         // the template is skipped.
-                        case JW_Keyword.ColumnName.VisitUrl:
+                        case JW_Keyword.VisitUrl:
                             {
                                 URLEditResult _Result = URLEditHelper.URLEditHttp(aSource.VisitUrl, aModel);
                                 if (_Result.Result)
@@ -614,7 +614,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case JW_Keyword.ColumnName.MobileVisitUrl:
+                        case JW_Keyword.MobileVisitUrl:
                             {
                                 URLEditResult _Result2 = URLEditHelper.URLEditHttp(aSource.MobileVisitUrl, aModel);
                                 if (_Result2.Result)
@@ -635,7 +635,7 @@ namespace Editor.BLL.EditorDB
             {
                 // An exception is logged and not rethrown. Edits made before the failure stay on
                 // the model, and the result reflects them.
-                EditorConfig.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return NeedUpdate;
         }
