@@ -11,6 +11,7 @@ using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
+using Pro.Common;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -40,15 +41,15 @@ namespace Enterprise.Tests
             });
             BKeyword.Insert(this._Conn, new List<MKeyword>()
             {
-                Keyword(100, 21050, 10, "red roses", ETagType.Default),
+                Keyword(100, 21050, 10, "red roses", ETagType.Default, "http://www.example.com/roses"),
                 Keyword(101, 21051, 10, "tulips", ETagType.Default),
                 Keyword(102, 0, 10, "new word", ETagType.Add),
             });
         }
 
-        private static MKeyword Keyword(long aUUID, long aID, long aGroup, string aWord, ETagType aTag)
+        private static MKeyword Keyword(long aUUID, long aID, long aGroup, string aWord, ETagType aTag, string aUrl = null)
         {
-            MKeyword _Item = new MKeyword() { UUID = aUUID, ID = aID, PlanUUID = 1, PlanID = 21001, GroupUUID = aGroup, GroupID = 21000 + aGroup, Word = aWord, Price = 1, MatchType = EMatchType.exact, Tag = aTag, Pause = EPause.enable, LastUpdateTime = new DateTime(2020, 1, 1) };
+            MKeyword _Item = new MKeyword() { VisitUrl = aUrl, UUID = aUUID, ID = aID, PlanUUID = 1, PlanID = 21001, GroupUUID = aGroup, GroupID = 21000 + aGroup, Word = aWord, Price = 1, MatchType = EMatchType.exact, Tag = aTag, Pause = EPause.enable, LastUpdateTime = new DateTime(2020, 1, 1) };
             BKeyword.UpdateRepeat(_Item);
             return _Item;
         }
@@ -114,6 +115,34 @@ namespace Enterprise.Tests
             Assert.Equal(1003, _Status[0].ErrorCode);
             // a valid price leaves no error
             Assert.True(string.IsNullOrEmpty((string)this.Cell(100, "LocalStatus")));
+        }
+
+        [Fact]
+        public void WordInsertAndDelete_EditEachChosenRowAndRecountTheRepeat()
+        {
+            AdvEditResult _Insert = BKeyword.WordInsert(this.Task(), this._Key, new List<long>() { 100, 101 }, new WordInsertEditModel() { Coloums = new List<string>() { JW_Keyword.Word }, InsertString = "buy ", Post = EWordInsertPost.Start, NeedBackup = true });
+            AdvEditResult _Delete = BKeyword.WordDelete(this.Task(), this._Key, new List<long>() { 100 }, new WordDeleteEditModel() { Coloums = new List<string>() { JW_Keyword.VisitUrl } });
+
+            Assert.True(_Insert.Result && _Delete.Result);
+            // each row keeps its own word
+            Assert.Equal("buy red roses", this.Cell(100, "Word"));
+            Assert.Equal("buy tulips", this.Cell(101, "Word"));
+            Assert.Equal(MyTools.GetRepeatTag(new[] { "buy tulips" }), this.Cell(101, "Repeat"));
+            Assert.Equal((long)ETagType.Update, Convert.ToInt64(this.Cell(101, "Tag")));
+            Assert.Equal("", this.Cell(100, "VisitUrl"));
+            Assert.Equal("new word", this.Cell(102, "Word"));
+            Assert.Contains(Tuple.Create(EDataType.Keyword, 10L), this._TreeStatus);
+        }
+
+        [Fact]
+        public void PasteCut_MovesTheKeywordIntoTheChosenGroup()
+        {
+            Assert.True(BKeyword.Paste(this.Task(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 100 }, EditType = CopyCutPasteType.Cut }));
+            Assert.Equal(11L, Convert.ToInt64(this.Cell(100, "GroupUUID")));
+            Assert.Equal(21011L, Convert.ToInt64(this.Cell(100, "GroupID")));
+            // the keyword keeps its own platform id
+            Assert.Equal(21050L, Convert.ToInt64(this.Cell(100, "ID")));
+            Assert.Equal(10L, Convert.ToInt64(this.Cell(101, "GroupUUID")));
         }
 
         [Fact]

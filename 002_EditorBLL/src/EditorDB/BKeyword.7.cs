@@ -888,7 +888,7 @@ namespace Editor.BLL.EditorDB
 
                                 MKeyword _IRModel = new MKeyword();
                                 ReaderToModel(_Reader, _IRModel);
-                                if (WordReplaceFun(_IRModel, aData, _Regex))
+                                if (ReplaceKeywordWords(_IRModel, _Regex, aData))
                                 {
                                     _IRModel.Tag = ETagType.Update;
                                     _IRModel.LastUpdateTime = _UpdateTime;//本地时间

@@ -44,7 +44,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // The Word column is only edited when the keyword is tagged Delete or backup
                     // is requested. The URL columns below are edited whatever the tag.
-                    if (_Coloum == JW_Keyword._.Word.Name)
+                    if (_Coloum == JW_Keyword.Word)
                     {
                         if (aKeyword.Tag == ETagType.Delete|| aData.NeedBackup)//删除词不进行替换只进行备份
                         {
@@ -62,7 +62,7 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    else if (_Coloum == JW_Keyword._.VisitUrl.Name)
+                    else if (_Coloum == JW_Keyword.VisitUrl)
                     {
                         //替换域名
                         var _ResultWord = WordEditHelper.WordEditReplaceHttp(aKeyword.VisitUrl, _ReplaceString, aReg);
@@ -72,7 +72,7 @@ namespace Editor.BLL.EditorDB
                             _Result = true;
                         }
                     }
-                    else if (_Coloum == JW_Keyword._.MobileVisitUrl.Name)
+                    else if (_Coloum == JW_Keyword.MobileVisitUrl)
                     {
                         //替换域名
                         var _ResultWord = WordEditHelper.WordEditReplaceHttp(aKeyword.MobileVisitUrl, _ReplaceString, aReg);
@@ -128,24 +128,24 @@ namespace Editor.BLL.EditorDB
                 }
                 //读取
                 string[] _SelectColumns_ = new string[] {
-                   JW_Keyword._.Uuid.Name ,JW_Keyword._.ParentID.Name
+                   JW_Keyword.UUID ,JW_Keyword.GroupUUID
                 };
                 //更新
-                List<string> _UpdateColumns = new List<string> { JW_Keyword._.TimeStamp.Name, JW_Keyword._.UpdateTime.Name, JW_Keyword._.Version.Name };
+                List<string> _UpdateColumns = new List<string> { JW_Keyword.LastUpdateTime, JW_Keyword.LastUpdateTime, JW_Keyword.Tag };
                 // NeedRepeat on the edited columns decides whether IsBackup is written and whether
                 // the duplicate check runs.
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);//检查是否涉及关键词修改,关联一级否则不能修改
                 // IsBackup is written when a duplicate check is needed or backup is requested.
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Keyword._.IsBackup.Name);
+                    _UpdateColumns.Add(JW_Keyword.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
                 // WordLength is written only when Word is edited, because only then do the helpers
                 // recompute it alongside Word.
-                if(aData.Coloums.Contains(JW_Keyword._.Word.Name))
+                if(aData.Coloums.Contains(JW_Keyword.Word))
                 {
-                    _UpdateColumns.Add(JW_Keyword._.WordLength.Name);
+                    _UpdateColumns.Add(JW_Keyword.WordLength);
                 }
                 //需要重复检查的父节点
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
@@ -162,7 +162,7 @@ namespace Editor.BLL.EditorDB
                 // visible until the single Commit below.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), new Action<List<long>>((aUUIDList) =>
                 {
-                    EditResult _EResult = new EditResult();
+                    AdvEditResult _EResult = new AdvEditResult();
                     // Once any batch has failed or a cancel is seen, each later batch does no work
                     // and keeps _TaskResult false, so the whole edit is rolled back after the
                     // loop.
@@ -173,21 +173,16 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    MKeyword _model_Keyword_ = new MKeyword(aKey.UserName);
                     // Each batch reads only the rows whose Uuid is in its own batch.
-                    DataSet _Ds = _DBHelper.Conn.ExecuteSql(JW_Keyword.FindAll(_SelectColumns_, JW_Keyword._.Uuid.Name + " IN (" + AssemblySqlString.ToInSqlString<long>(aUUIDList).ToString() + ")"));
-                    DataSet _DsUpdate = new DataSet();
-
-                    List<JW_Keyword> _LKeyword = new List<JW_Keyword>();
-                    foreach (DataRow _Row in _Ds.Tables[0].Rows)
+                    List<MKeyword> _LKeyword = new List<MKeyword>();
+                    foreach (MKeyword _model_Keyword_ in ReadModels(_DBHelper.Conn, aUUIDList))
                     {
-                        _model_Keyword_.FillModel(_Row);
                         // Only rows whose fields the helper actually changed are locked and
                         // written. Rows it leaves alone are not touched at all.
                         if (InsertKeywordWords(_model_Keyword_, aData))//进行替换
                         {
                             //调用锁定行用于修改
-                            if (!_DBHelper.LoclRow(_model_Keyword_, _UpdateColumns.ToArray()))//锁定行成功
+                            if (!LoclRow(_model_Keyword_, _UpdateColumns.ToArray()))//锁定行成功
                             {
                                 _LKeyword.Add(_model_Keyword_);
                             }
@@ -202,13 +197,12 @@ namespace Editor.BLL.EditorDB
 
                     // The keyword rows and their backup copies are written with the same column
                     // list.
-                    _DBHelper.EUpdate(_LKeyword, _UpdateColumns.ToArray());
-                    _DBHelper.EUpdateBackUp(_LKeyword, _UpdateColumns.ToArray());
+                    EditRows(_DBHelper.Conn, _LKeyword, _UpdateColumns.ToArray(), _TreeStatus, _ParentDic);
 
                     // The counter is increased atomically because batches finish on different
                     // threads.
                     Interlocked.Increment(ref _TaskCurrentCount);//已完成的任务数
-                    aComm.NotifyProgress(_TaskCurrentCount, _TaskTotalCount);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 }));
 
                 //是否需要重复检查
@@ -270,7 +264,7 @@ namespace Editor.BLL.EditorDB
             {
                 foreach (var _Coloum in aData.Coloums)
                 {
-                    if (_Coloum == JW_Keyword._.Word.Name)
+                    if (_Coloum == JW_Keyword.Word)
                     {
                         if (aKeyword.Tag == ETagType.Delete || aData.NeedBackup)//删除词不进行替换只进行备份
                         {
@@ -290,7 +284,7 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    else if (_Coloum == JW_Keyword._.VisitUrl.Name)
+                    else if (_Coloum == JW_Keyword.VisitUrl)
                     {
                         // The same skip-empty rule applies to the desktop URL.
                         if (!aData.IsSkipNull || !String.IsNullOrEmpty(aKeyword.VisitUrl))
@@ -304,7 +298,7 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    else if (_Coloum == JW_Keyword._.MobileVisitUrl.Name)
+                    else if (_Coloum == JW_Keyword.MobileVisitUrl)
                     {
                         // The same skip-empty rule applies to the mobile URL.
                         if (!aData.IsSkipNull || !String.IsNullOrEmpty(aKeyword.MobileVisitUrl))
@@ -363,19 +357,19 @@ namespace Editor.BLL.EditorDB
                 }
                 //读取
                 string[] _SelectColumns_ = new string[] {
-                   JW_Keyword._.Uuid.Name, JW_Keyword._.ParentID.Name, JW_Keyword._.Word.Name,JW_Keyword._.VisitUrl.Name,JW_Keyword._.MobileVisitUrl.Name,JW_Keyword._.WordLength.Name
+                   JW_Keyword.UUID, JW_Keyword.GroupUUID, JW_Keyword.Word,JW_Keyword.VisitUrl,JW_Keyword.MobileVisitUrl,JW_Keyword.WordLength
                 };
                 //更新
-                List<string> _UpdateColumns = new List<string> { JW_Keyword._.TimeStamp.Name, JW_Keyword._.UpdateTime.Name, JW_Keyword._.Version.Name };
+                List<string> _UpdateColumns = new List<string> { JW_Keyword.LastUpdateTime, JW_Keyword.LastUpdateTime, JW_Keyword.Tag };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);//检查是否涉及关键词修改,关联一级否则不能修改
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Keyword._.IsBackup.Name);
+                    _UpdateColumns.Add(JW_Keyword.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
-                if (aData.Coloums.Contains(JW_Keyword._.Word.Name))
+                if (aData.Coloums.Contains(JW_Keyword.Word))
                 {
-                    _UpdateColumns.Add(JW_Keyword._.WordLength.Name);
+                    _UpdateColumns.Add(JW_Keyword.WordLength);
                 }
                 //需要重复检查的父节点
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
@@ -388,7 +382,7 @@ namespace Editor.BLL.EditorDB
 
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), new Action<List<long>>((aUUIDList) =>
                 {
-                    EditResult _EResult = new EditResult();
+                    AdvEditResult _EResult = new AdvEditResult();
                     if (aComm.IsCancel || !_TaskResult)
                     {
                         _EResult.Result = false;
@@ -396,20 +390,15 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    MKeyword _model_Keyword_ = new MKeyword(aKey.UserName);
-                    DataSet _Ds = _DBHelper.Conn.ExecuteSql(JW_Keyword.FindAll(_SelectColumns_, JW_Keyword._.Uuid.Name + " IN (" + AssemblySqlString.ToInSqlString<long>(aUUIDList).ToString() + ")"));
-                    DataSet _DsUpdate = new DataSet();
-
-                    List<JW_Keyword> _LKeyword = new List<JW_Keyword>();
-                    foreach (DataRow _Row in _Ds.Tables[0].Rows)
+                    List<MKeyword> _LKeyword = new List<MKeyword>();
+                    foreach (MKeyword _model_Keyword_ in ReadModels(_DBHelper.Conn, aUUIDList))
                     {
-                        _model_Keyword_.FillModel(_Row);
                         // Only rows with at least one non-empty selected field are locked and
                         // written.
                         if (ClearKeywordFields(_model_Keyword_, aData))//进行替换
                         {
                             //调用锁定行用于修改
-                            if (!_DBHelper.LoclRow(_model_Keyword_, _UpdateColumns.ToArray()))//锁定行成功
+                            if (!LoclRow(_model_Keyword_, _UpdateColumns.ToArray()))//锁定行成功
                             {
                                 _LKeyword.Add(_model_Keyword_);
                             }
@@ -421,11 +410,10 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    _DBHelper.EUpdate(_LKeyword, _UpdateColumns.ToArray());
-                    _DBHelper.EUpdateBackUp(_LKeyword, _UpdateColumns.ToArray());
+                    EditRows(_DBHelper.Conn, _LKeyword, _UpdateColumns.ToArray(), _TreeStatus, _ParentDic);
 
                     Interlocked.Increment(ref _TaskCurrentCount);//已完成的任务数
-                    aComm.NotifyProgress(_TaskCurrentCount, _TaskTotalCount);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 }));
 
                 //是否需要重复检查
@@ -479,7 +467,7 @@ namespace Editor.BLL.EditorDB
             {
                 foreach (var _Coloum in aData.Coloums)
                 {
-                    if (_Coloum == JW_Keyword._.Word.Name)
+                    if (_Coloum == JW_Keyword.Word)
                     {
                         // As with replace and insert, Word is only cleared for keywords tagged
                         // Delete or when backup is requested.
@@ -497,7 +485,7 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    else if (_Coloum == JW_Keyword._.VisitUrl.Name)
+                    else if (_Coloum == JW_Keyword.VisitUrl)
                     {
                         if (!String.IsNullOrEmpty(aKeyword.VisitUrl))
                         {
@@ -506,7 +494,7 @@ namespace Editor.BLL.EditorDB
                             _Result = true;
                         }
                     }
-                    else if (_Coloum == JW_Keyword._.MobileVisitUrl.Name)
+                    else if (_Coloum == JW_Keyword.MobileVisitUrl)
                     {
                         if (!String.IsNullOrEmpty(aKeyword.MobileVisitUrl))
                         {
@@ -556,19 +544,19 @@ namespace Editor.BLL.EditorDB
                 }
                 //读取
                 string[] _SelectColumns_ = new string[] {
-                   JW_Keyword._.Uuid.Name ,JW_Keyword._.ParentID.Name, JW_Keyword._.Word.Name,JW_Keyword._.VisitUrl.Name,JW_Keyword._.MobileVisitUrl.Name,JW_Keyword._.WordLength.Name
+                   JW_Keyword.UUID ,JW_Keyword.GroupUUID, JW_Keyword.Word,JW_Keyword.VisitUrl,JW_Keyword.MobileVisitUrl,JW_Keyword.WordLength
                 };
                 //更新
-                List<string> _UpdateColumns = new List<string> { JW_Keyword._.TimeStamp.Name, JW_Keyword._.UpdateTime.Name, JW_Keyword._.Version.Name };
+                List<string> _UpdateColumns = new List<string> { JW_Keyword.LastUpdateTime, JW_Keyword.LastUpdateTime, JW_Keyword.Tag };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);//检查是否涉及关键词修改,关联一级否则不能修改
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add(JW_Keyword._.IsBackup.Name);
+                    _UpdateColumns.Add(JW_Keyword.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
-                if (aData.Coloums.Contains(JW_Keyword._.Word.Name))
+                if (aData.Coloums.Contains(JW_Keyword.Word))
                 {
-                    _UpdateColumns.Add(JW_Keyword._.WordLength.Name);
+                    _UpdateColumns.Add(JW_Keyword.WordLength);
                 }
                 //需要重复检查的父节点
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
@@ -581,7 +569,7 @@ namespace Editor.BLL.EditorDB
 
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), new Action<List<long>>((aUUIDList) =>
                 {
-                    EditResult _EResult = new EditResult();
+                    AdvEditResult _EResult = new AdvEditResult();
                     if (aComm.IsCancel || !_TaskResult)
                     {
                         _EResult.Result = false;
@@ -589,19 +577,14 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    MKeyword _model_Keyword_ = new MKeyword(aKey.UserName);
-                    DataSet _Ds = _DBHelper.Conn.ExecuteSql(JW_Keyword.FindAll(_SelectColumns_, JW_Keyword._.Uuid.Name + " IN (" + AssemblySqlString.ToInSqlString<long>(aUUIDList).ToString() + ")"));
-                    DataSet _DsUpdate = new DataSet();
-
-                    List<JW_Keyword> _LKeyword = new List<JW_Keyword>();
-                    foreach (DataRow _Row in _Ds.Tables[0].Rows)
+                    List<MKeyword> _LKeyword = new List<MKeyword>();
+                    foreach (MKeyword _model_Keyword_ in ReadModels(_DBHelper.Conn, aUUIDList))
                     {
-                        _model_Keyword_.FillModel(_Row);
                         // Only rows that WordCommonE reports as changed are locked and written.
                         if (WordCommonE(_model_Keyword_, aData))//进行替换
                         {
                             //调用锁定行用于修改
-                            if (!_DBHelper.LoclRow(_model_Keyword_, _UpdateColumns.ToArray()))//锁定行成功
+                            if (!LoclRow(_model_Keyword_, _UpdateColumns.ToArray()))//锁定行成功
                             {
                                 _LKeyword.Add(_model_Keyword_);
                             }
@@ -613,11 +596,10 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    _DBHelper.EUpdate(_LKeyword, _UpdateColumns.ToArray());
-                    _DBHelper.EUpdateBackUp(_LKeyword, _UpdateColumns.ToArray());
+                    EditRows(_DBHelper.Conn, _LKeyword, _UpdateColumns.ToArray(), _TreeStatus, _ParentDic);
 
                     Interlocked.Increment(ref _TaskCurrentCount);//已完成的任务数
-                    aComm.NotifyProgress(_TaskCurrentCount, _TaskTotalCount);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 }));
 
                 //是否需要重复检查
@@ -670,7 +652,7 @@ namespace Editor.BLL.EditorDB
             {
                 foreach (var _Coloum in aData.Coloums)
                 {
-                    if (_Coloum == JW_Keyword._.Word.Name)
+                    if (_Coloum == JW_Keyword.Word)
                     {
                         if (aKeyword.Tag == ETagType.Delete || aData.NeedBackup)//删除词不进行替换只进行备份
                         {
@@ -691,7 +673,7 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    else if (_Coloum == JW_Keyword._.VisitUrl.Name)
+                    else if (_Coloum == JW_Keyword.VisitUrl)
                     {
                         // The same skip-empty rule applies to the desktop URL.
                         if (!aData.IsSkipNull || !String.IsNullOrEmpty(aKeyword.VisitUrl))
@@ -706,7 +688,7 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    else if (_Coloum == JW_Keyword._.MobileVisitUrl.Name)
+                    else if (_Coloum == JW_Keyword.MobileVisitUrl)
                     {
                         // The same skip-empty rule applies to the mobile URL.
                         if (!aData.IsSkipNull || !String.IsNullOrEmpty(aKeyword.MobileVisitUrl))
@@ -761,15 +743,15 @@ namespace Editor.BLL.EditorDB
                 // The current Price is read along with the timestamp columns.
                 SqlColumn[] _SelectColumns = new SqlColumn[]  //读取
                 {
-                    new SqlColumn{ ColumnName= JW_Keyword._.Uuid.Name ,TableName =JW_Keyword.TableName},
-                    new SqlColumn{ ColumnName= JW_Keyword._.ParentID.Name ,TableName =JW_Keyword.TableName},
-                    new SqlColumn{ ColumnName= JW_Keyword._.TimeStamp.Name ,TableName =JW_Keyword.TableName},
-                    new SqlColumn{ ColumnName= JW_Keyword._.UpdateTime.Name ,TableName =JW_Keyword.TableName},
-                    new SqlColumn{ ColumnName= JW_Keyword._.Price.Name ,TableName =JW_Keyword.TableName},
+                    new SqlColumn{ ColumnName= JW_Keyword.UUID ,TableName =JW_Keyword.TableName},
+                    new SqlColumn{ ColumnName= JW_Keyword.GroupUUID ,TableName =JW_Keyword.TableName},
+                    new SqlColumn{ ColumnName= JW_Keyword.LastUpdateTime ,TableName =JW_Keyword.TableName},
+                    new SqlColumn{ ColumnName= JW_Keyword.LastUpdateTime ,TableName =JW_Keyword.TableName},
+                    new SqlColumn{ ColumnName= JW_Keyword.Price ,TableName =JW_Keyword.TableName},
                 };
                 // A price edit never writes IsBackup or WordLength, only Price and the version
                 // stamps.
-                string[] _UpdateColumns = new string[] {JW_Keyword._.Price.Name ,JW_Keyword._.TimeStamp.Name, JW_Keyword._.UpdateTime.Name, JW_Keyword._.Version.Name  };//更新
+                string[] _UpdateColumns = new string[] {JW_Keyword.Price ,JW_Keyword.LastUpdateTime, JW_Keyword.LastUpdateTime, JW_Keyword.Tag  };//更新
                 DateTime _UpdateTime = DateTime.Now;
                 long _TaskTotalCount = aSelectedUuid.Count;
                 long _TaskCurrentCount = 0;
@@ -777,7 +759,7 @@ namespace Editor.BLL.EditorDB
 
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), new Action<List<long>>((aUUIDList) =>
                 {
-                    EditResult _EResult = new EditResult();
+                    AdvEditResult _EResult = new AdvEditResult();
                     if (aComm.IsCancel || !_TaskResult)
                     {
                         _EResult.Result = false;
@@ -785,19 +767,14 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    MKeyword _model_Keyword_ = new MKeyword(aKey.UserName);
-                    DataSet _Ds = _DBHelper.Conn.ExecuteSql(JW_Keyword.FindAll(_SelectColumns, JW_Keyword._.Uuid.Name + " IN (" + AssemblySqlString.ToInSqlString<long>(aUUIDList).ToString() + ")"));
-                    DataSet _DsUpdate = new DataSet();
-
-                    List<JW_Keyword> _LKeyword = new List<JW_Keyword>();
-                    foreach (DataRow _Row in _Ds.Tables[0].Rows)
+                    List<MKeyword> _LKeyword = new List<MKeyword>();
+                    foreach (MKeyword _model_Keyword_ in ReadModels(_DBHelper.Conn, aUUIDList))
                     {
-                        _model_Keyword_.FillModel(_Row);
                         // Every selected row gets IntValue applied and is locked and written.
                         // There is no changed-only filter here, unlike the text edits.
                         IntValue(_model_Keyword_, aData);
                         //调用锁定行用于修改
-                        if (!_DBHelper.LoclRow(_model_Keyword_, _UpdateColumns))//锁定行成功
+                        if (!LoclRow(_model_Keyword_, _UpdateColumns))//锁定行成功
                         {
                             _LKeyword.Add(_model_Keyword_);
                         }
@@ -809,10 +786,10 @@ namespace Editor.BLL.EditorDB
                         }
                     }
                     // Price edits write no backup rows.
-                    _DBHelper.EUpdate(_LKeyword, _UpdateColumns);
+                    EditRows(_DBHelper.Conn, _LKeyword, _UpdateColumns, _TreeStatus, null);
 
                     Interlocked.Increment(ref _TaskCurrentCount);//已完成的任务数
-                    aComm.NotifyProgress(_TaskCurrentCount, _TaskTotalCount);
+                    aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                 }));
 
                 //判断是否可以提交事物
@@ -866,10 +843,10 @@ namespace Editor.BLL.EditorDB
                 {
                     case CopyCutPasteType.Copy: //复制
                         // A copy pastes the keywords into each of the new groups.
-                        return RunPasteGroups(aComm, aKey, aNewGroupUUIDList, aData);
-                    case CopyCutPasteType.Cut://剪切
-                        // A cut goes through the split variant of the group paste.
                         return RunPasteGroupsWithSplit(aComm, aKey, aNewGroupUUIDList, aData);
+                    case CopyCutPasteType.Cut://剪切
+                        // A cut moves the keywords into the new group.
+                        return RunPasteGroups(aComm, aKey, aNewGroupUUIDList, aData);
                     default:
                         // Any other edit type does nothing and counts as success.
                         return true;

@@ -74,7 +74,7 @@ namespace Editor.BLL.EditorDB
                     var splitUuids = TaskSplitHelper<long> .SplitCollectionsByPer(aModel.Indexs, EditorConfig.TaskCount);
                     Parallel.ForEach(splitUuids, splitItem =>
                     {
-                        using (DbConnection _Conn = DalFactory.DBManager.DBConn.GetConnOnce(aKey))
+                        DbConnection _Conn = _DBHelper.Conn;
                         {
                         try
                         {
@@ -208,7 +208,7 @@ namespace Editor.BLL.EditorDB
                     var splitUuids = TaskSplitHelper<long> .SplitCollectionsByPer(aModel.Indexs, EditorConfig.TaskCount);
                     Parallel.ForEach(splitUuids, splitItem =>
                     {
-                        using (DbConnection _Conn = DalFactory.DBManager.DBConn.GetConnOnce(aKey))
+                        DbConnection _Conn = _DBHelper.Conn;
                         {
                         try
                         {
@@ -501,7 +501,7 @@ namespace Editor.BLL.EditorDB
                 var splitUuids = TaskSplitHelper<long> .SplitCollectionsByPer(UUIDs, EditorConfig.TaskCount);
                 Parallel.ForEach(splitUuids, splitItem =>
                 {
-                    using (DbConnection _Conn = DalFactory.DBManager.DBConn.GetConnOnce(aKey))
+                    DbConnection _Conn = _DBHelper.Conn;
                     {
                     try
                     {

@@ -1,9 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using System.Reflection;
 using System.Text;
-using System.Text.RegularExpressions;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
@@ -53,26 +54,6 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 词替换：所选各列（关键词与两个访问地址）按正则替换，地址只替换网址中的文字；有改动时为真
-        /// </summary>
-        private static bool WordReplaceFun(MKeyword aSource, WordReplaceEditModel aData, Regex aRegex)
-        {
-            bool _Changed = false;
-            foreach (string _Column in aData.Coloums ?? new List<string>())
-            {
-                WordEditResult _Result = null;
-                switch (_Column)
-                {
-                    case JW_Keyword.Word: _Result = WordEditHelper.WordEditReplace(aSource.Word, aData.ReplaceString, aRegex); if (_Result.Result) aSource.Word = _Result.NewValue; break;
-                    case JW_Keyword.VisitUrl: _Result = WordEditHelper.WordEditReplaceHttp(aSource.VisitUrl, aData.ReplaceString, aRegex); if (_Result.Result) aSource.VisitUrl = _Result.NewValue; break;
-                    case JW_Keyword.MobileVisitUrl: _Result = WordEditHelper.WordEditReplaceHttp(aSource.MobileVisitUrl, aData.ReplaceString, aRegex); if (_Result.Result) aSource.MobileVisitUrl = _Result.NewValue; break;
-                }
-                _Changed |= _Result != null && _Result.Result;
-            }
-            return _Changed;
-        }
-
-        /// <summary>
         /// 复制一行为新关键词：新UUID，计划、单元为所给的，无ID，标为新增（DBasic.GetCopyCommand）
         /// </summary>
         private static DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aPlanUUID, long aPlanID, long aGroupUUID, long aGroupID, long aNewUUID)
@@ -82,6 +63,68 @@ namespace Editor.BLL.EditorDB
                 { JW_Keyword.UUID, aNewUUID }, { JW_Keyword.ID, 0L }, { JW_Keyword.PlanUUID, aPlanUUID }, { JW_Keyword.PlanID, aPlanID }, { JW_Keyword.GroupUUID, aGroupUUID }, { JW_Keyword.GroupID, aGroupID },
                 { JW_Keyword.Tag, ETagType.Add }, { JW_Keyword.TagBak, ETagType.Add }, { JW_Keyword.LastUpdateTime, DateTime.Now }
             });
+        }
+
+        /// <summary>
+        /// 按UUID读出各行的全部列，按列名填入关键词模型（表中有、模型也有的列）
+        /// </summary>
+        private static List<MKeyword> ReadModels(DbConnection aConn, List<long> aUUIDs)
+        {
+            List<MKeyword> _List = new List<MKeyword>();
+            List<SqlWhere> _Wheres = new List<SqlWhere> { keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, aUUIDs) };
+            BGroup.ReadRows(keywordDal, aConn, _Wheres, aReader =>
+            {
+                MKeyword _Item = new MKeyword();
+                for (int i = 0; i < aReader.FieldCount; i++)
+                {
+                    PropertyInfo _Property = typeof(MKeyword).GetProperty(aReader.GetName(i));
+                    if (_Property != null && !aReader.IsDBNull(i))
+                    {
+                        Type _Type = _Property.PropertyType;
+                        _Property.SetValue(_Item, _Type.IsEnum ? Enum.ToObject(_Type, MyConvert.ToInt(aReader[i])) : _Type == typeof(DateTime) ? MyConvert.ToDateTime(aReader[i]) : Convert.ChangeType(aReader[i], _Type));
+                    }
+                }
+                _List.Add(_Item);
+            });
+            return _List;
+        }
+
+        /// <summary>
+        /// 行加锁：编辑都在持有库写锁的事务中进行，行不会被别的写入占用；返回行是否被占用
+        /// </summary>
+        private static bool LoclRow(MKeyword aItem, string[] aColumns)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// 调价：出价取编辑给出的价格
+        /// </summary>
+        private static void IntValue(MKeyword aItem, PriceEditModel aData)
+        {
+            aItem.Price = aData.Price;
+        }
+
+        /// <summary>
+        /// 写入编辑过的行：所给各列，行标为修改（新增、删除的行不变），记下修改时间，改了关键词时重算重复值；
+        /// 行的单元记入树的编辑状态（与要做重复检查的单元）
+        /// </summary>
+        private static void EditRows(DbConnection aConn, List<MKeyword> aList, string[] aColumns, TreeEditStatusFactory aTreeStatus, ConcurrentDictionary<long, long> aParentDic)
+        {
+            DateTime _Time = DateTime.Now;
+            string[] _Columns = aColumns.Concat(new[] { JW_Keyword.Tag, JW_Keyword.LastUpdateTime }).Distinct().ToArray();
+            foreach (MKeyword _Item in aList)
+            {
+                _Item.Tag = _Item.Tag == ETagType.Delete ? _Item.Tag : BGroup.EditedTag(_Item.Tag);
+                _Item.LastUpdateTime = _Time;
+                UpdateRepeat(_Item);
+                Update(aConn, new List<SqlWhere> { keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, _Item.UUID) }, new List<MKeyword> { _Item }, _Columns);
+                aTreeStatus.Add(EDataType.Keyword, _Item.GroupUUID);
+                if (aParentDic != null)
+                {
+                    aParentDic[_Item.GroupUUID] = _Item.GroupUUID;
+                }
+            }
         }
 
         /// <summary>
