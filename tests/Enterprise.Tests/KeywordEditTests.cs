@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
+using Editor.BLL.CheckRank;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
@@ -143,6 +144,25 @@ namespace Enterprise.Tests
             // the keyword keeps its own platform id
             Assert.Equal(21050L, Convert.ToInt64(this.Cell(100, "ID")));
             Assert.Equal(10L, Convert.ToInt64(this.Cell(101, "GroupUUID")));
+        }
+
+        [Fact]
+        public void CheckRank_WritesRankTextAndPricesIntoTheKeywordRowsByTheirId()
+        {
+            ConcurrentDictionary<long, QueryResult> _Results = new ConcurrentDictionary<long, QueryResult>();
+            _Results[21050] = new QueryResult() { KeyWordid = 21050, ResultMobile = "左3", ResultPC = "右1", MoStatus = true, PCStatus = false, RankRegion = "北京", MQueryPrice = new MQueryPrice() { PCLeftPrice = 2.5, PCLeftThreePrice = 1.5, PCLowestPrice = 0.4 } };
+
+            Assert.True(new BKeyword().CheckRank(this.Task(), EQueryType.QueryAll, new List<long>() { 21050 }, _Results, DateTime.Now));
+            // the rank text stays text in the column the table declares a number
+            Assert.Equal("左3", this.Cell(100, "CAST(RankMobile AS TEXT)"));
+            // a failed PC query clears the PC rank
+            Assert.Null(this.Cell(100, "RankPC"));
+            Assert.Equal("北京", this.Cell(100, "RankRegion"));
+            Assert.Equal(2.5, Convert.ToDouble(this.Cell(100, "PCLeftPrice")));
+            Assert.Equal(0.4, Convert.ToDouble(this.Cell(100, "PCLowestPrice")));
+            // the keyword's address is left as it was
+            Assert.Equal("http://www.example.com/roses", this.Cell(100, "VisitUrl"));
+            Assert.Null(this.Cell(101, "RankRegion"));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Data.Common;
 using System.Collections.Concurrent;
 
@@ -29,7 +30,8 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
-                using (var _DBHelper = FactoryTransaction.CreateSqlTransaction(TransactionForm.CreateTransaction))
+                DBHelper _DBHelper = new DBHelper(aComm.Key);
+                try
                 {
                     var _TaskResult = true;
                     //开始事务
@@ -38,36 +40,29 @@ namespace Editor.BLL.EditorDB
                     //查询所有的内页
                     var _SelectColumns = new SqlColumn[]
                     { 
-                        SqlColumn.UUID, 
-                        SqlColumn.GroupUUID, 
-                        SqlColumn.LocalStatus, 
-                        SqlColumn.RImpression, 
-                        SqlColumn.RClick, 
-                        SqlColumn.RCtr, 
-                        SqlColumn.Price, 
-                        SqlColumn.RCpc, 
-                        SqlColumn.RCost,
-                        SqlColumn.Repeat,
-                        SqlColumn.Tag,
-                        SqlColumn.Price,
-                        SqlColumn.Quality,
-                        SqlColumn.MobileQuality,
-                        SqlColumn.LastUpdateTime,
-                        SqlColumn.MatchType
+                        new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName }, 
+                        new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName }, 
+                        new SqlColumn { ColumnName = JW_Keyword.LocalStatus, TableName = JW_Keyword.TableName }, 
+                        new SqlColumn { ColumnName = JW_Keyword.Price, TableName = JW_Keyword.TableName }, 
+                        new SqlColumn { ColumnName = JW_Keyword.Repeat, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.Price, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.Quality, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.MobileQuality, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.MatchType, TableName = JW_Keyword.TableName }
                     };
                     //修改的数据列
                     var _UpdateColumns = new string[] 
                     { 
-                        SqlColumn.LocalStatus.ToString(),
-                        SqlColumn.VisitUrl.ToString(), 
-                        SqlColumn.Tag.ToString(),
-                        SqlColumn.VisitStatus.ToString(),
-                        SqlColumn.LastUpdateTime.ToString(),
-                        SqlColumn.TagStatus.ToString()
+                        JW_Keyword.LocalStatus,
+                        JW_Keyword.VisitUrl, 
+                        JW_Keyword.Tag,
+                        JW_Keyword.LastUpdateTime,
                     };
                     var _TaskCurrentCount = 0;//当前任务个数
                     var _TaskTotalCount = taskUuid.Count;//任务总数
-                    var _TreeStatus = _DBHelper.CreateTreeEditStatus();
+                    var _TreeStatus = new TreeEditStatusFactory(aComm.Key);
                     var _UpdateTime = DateTime.Now;
                     // Join hands this action batches of IDs, possibly in parallel, so _TaskResult
                     // and the progress count are shared across threads; progress goes through
@@ -88,13 +83,13 @@ namespace Editor.BLL.EditorDB
                             }
 
                             var _Where = new List<SqlWhere>();
-                            var _Where1 = BKeyword.keywordDal.GetWhereContain(ESqlConnectionSign.Begin, SqlColumn.UUID.ToString(), e);
+                            var _Where1 = BKeyword.keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, e);
                             _Where.Add(_Where1);
                             var _Command = keywordDal.GetSelectCommand(_DBHelper.Conn, _Where, null, null, _SelectColumns);
-                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
                             // Commands are built per batch, so each parallel batch reuses its own
                             // parameter set and never shares one with another batch.
-                            var _TagCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            var _TagCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
                             //查看数据值
                             using (var _Reader = keywordDal.ExecuteReader(_Command))
                             {
@@ -148,22 +143,22 @@ namespace Editor.BLL.EditorDB
                                             _Data.LocalStatus = JsonHelper.SerializeObject(_Errors);
                                         }
                                         //标签状态
-                                        if (_Data.Tag == ETagType.NoHit)
+                                        if (_Data.Tag == ETagType.Default)
                                         {
-                                            _Data.Tag = ETagType.Wrong;
+                                            _Data.Tag = ETagType.Update;
                                         }
                                         //来源网址
                                         _Data.VisitUrl = aData;
                                         //本地最后修改时间
                                         _Data.LastUpdateTime = _UpdateTime;
                                         //提交更新事务
-                                        keywordDal.SetParameter(_UpdateCommand, SqlColumn.UUID.ToString(), _Data.UUID);
+                                        keywordDal.SetParameter(_UpdateCommand, JW_Keyword.UUID, _Data.UUID);
                                         keywordDal.SetParameter(_UpdateCommand, _Data, _UpdateColumns);
                                         keywordDal.ExecuteNonQuery(_UpdateCommand);
                                         //设置标签状态
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
-                                            keywordDal.SetParameter(_TagCommand, SqlColumn.UUID.ToString(), _Data.UUID);
+                                            keywordDal.SetParameter(_TagCommand, JW_Keyword.UUID, _Data.UUID);
                                             keywordDal.ExecuteNonQuery(_TagCommand);
                                         }
                                         //改变树节点状态
@@ -177,24 +172,24 @@ namespace Editor.BLL.EditorDB
                         }
                         catch(Exception ex)
                         {
-                            ServiceLocator.M4k2brbAo().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             // An error in one batch does not throw out of Join; it only sets the
                             // flag, and the rollback below undoes every batch.
                             _TaskResult = false;
                         }
                     };
-                    _DBHelper.Join(taskUuid, action);
+                    Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(taskUuid, EditorConfig.TaskCount), action);
                     // Cancel wins over success: a cancelled run is always rolled back, even when
                     // every batch finished.
                     if (aComm.IsCancel)
                     {
-                        _DBHelper.RollBack();
+                        _DBHelper.Rollback();
                     }
                     else
                     {
                         if (!_TaskResult)
                         {
-                            _DBHelper.RollBack();
+                            _DBHelper.Rollback();
                         }
                         else
                         {
@@ -206,13 +201,17 @@ namespace Editor.BLL.EditorDB
                     }
                     return _TaskResult;
                 }
+                finally
+                {
+                    _DBHelper.ReleaseWriter();
+                }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 // Errors raised outside the batches, such as opening the transaction, are reported
                 // to the task and return false.
-                aComm.InvokeError(ex.Message);
+                aComm.Complate(null, null, ex.Message);
                 return false;
             }
         }
@@ -227,7 +226,8 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
-                using (var _DBHelper = FactoryTransaction.CreateSqlTransaction(TransactionForm.CreateTransaction))
+                DBHelper _DBHelper = new DBHelper(aComm.Key);
+                try
                 {
                     var _TaskResult = true;
                     //开始事务
@@ -236,38 +236,32 @@ namespace Editor.BLL.EditorDB
                     //查询所有的内页
                     var _SelectColumns = new SqlColumn[]
                     { 
-                        SqlColumn.UUID, 
-                        SqlColumn.GroupUUID, 
-                        SqlColumn.LocalStatus,  
-                        SqlColumn.RImpression, 
-                        SqlColumn.RClick, 
-                        SqlColumn.RCtr, 
-                        SqlColumn.Price, 
-                        SqlColumn.RCpc, 
-                        SqlColumn.RCost,
-                        SqlColumn.Repeat,
-                        SqlColumn.Tag,
-                        SqlColumn.Price,
-                        SqlColumn.Quality,
-                        SqlColumn.MobileQuality,
-                        SqlColumn.LastUpdateTime,//本地最后修改时间
-                        SqlExt.PPriceRatio
+                        new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName }, 
+                        new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName }, 
+                        new SqlColumn { ColumnName = JW_Keyword.LocalStatus, TableName = JW_Keyword.TableName },  
+                        new SqlColumn { ColumnName = JW_Keyword.Price, TableName = JW_Keyword.TableName }, 
+                        new SqlColumn { ColumnName = JW_Keyword.Repeat, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.Price, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.Quality, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.MobileQuality, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName },//本地最后修改时间
+                        new SqlColumn { ColumnName = DBName.FN_PPriceRatio }
                     };
                     //修改的数据列
                     var _UpdateColumns = new string[] 
                     { 
-                        SqlColumn.LocalStatus.ToString(),
-                        SqlColumn.Tag.ToString(),
-                        SqlColumn.LastUpdateTime.ToString(),
-                        SqlColumn.Price.ToString(),
-                        SqlColumn.TagStatus.ToString(),
-                        SqlColumn.PCLeftPrice.ToString(),
-                        SqlColumn.PCLeftThreePrice.ToString(),
-                        SqlColumn.PCLowestPrice.ToString()
+                        JW_Keyword.LocalStatus,
+                        JW_Keyword.Tag,
+                        JW_Keyword.LastUpdateTime,
+                        JW_Keyword.Price,
+                        JW_Keyword.PCLeftPrice,
+                        JW_Keyword.PCLeftThreePrice,
+                        JW_Keyword.PCLowestPrice
                     };
                     var _TaskCurrentCount = 0;//当前任务个数
                     var _TaskTotalCount = taskUuid.Count;//任务总数
-                    var _TreeStatus = _DBHelper.CreateTreeEditStatus();
+                    var _TreeStatus = new TreeEditStatusFactory(aComm.Key);
                     var _UpdateTime = DateTime.Now;
                     Action<List<long>> action = (e) =>
                     {
@@ -283,11 +277,11 @@ namespace Editor.BLL.EditorDB
                             }
 
                             var _Where = new List<SqlWhere>();
-                            var _Where1 = BKeyword.keywordDal.GetWhereContain(ESqlConnectionSign.Begin, SqlColumn.UUID.ToString(), e);
+                            var _Where1 = BKeyword.keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, e);
                             _Where.Add(_Where1);
                             var _Command = keywordDal.GetSelectCommand(_DBHelper.Conn, _Where, null, null, _SelectColumns);
-                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                            var _TagCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                            var _TagCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
                            
                             //查看数据值
                             using (var _Reader = keywordDal.ExecuteReader(_Command))
@@ -309,7 +303,7 @@ namespace Editor.BLL.EditorDB
 
                                         //折扣率数据处理
                                         //折扣率转换
-                                        object pPriceRatio = _Reader[SqlExt.PPriceRatio];
+                                        object pPriceRatio = _Reader[DBName.FN_PPriceRatio];
                                         if (pPriceRatio != DBNull.Value)
                                         {
                                             _Data.PPriceRatio = MyConvert.ToDouble(pPriceRatio);
@@ -328,7 +322,7 @@ namespace Editor.BLL.EditorDB
                                                 // stay.
                                                 _Errors.RemoveAll(delegate(LocalStatusModel s)
                                                 {
-                                                    return s.ColumnName == SqlColumn.Price.ToString();
+                                                    return s.ColumnName == JW_Keyword.Price;
                                                 });
                                             }
                                             if (_Errors == null || _Errors.Count == 0)
@@ -340,20 +334,20 @@ namespace Editor.BLL.EditorDB
                                                 _Data.LocalStatus = JsonHelper.SerializeObject(_Errors);
                                             }
                                             //标签状态
-                                            if (_Data.Tag == ETagType.NoHit)
+                                            if (_Data.Tag == ETagType.Default)
                                             {
-                                                _Data.Tag = ETagType.Wrong;
+                                                _Data.Tag = ETagType.Update;
                                             }
                                             _Data.Price = _Price;
                                             _Data.LastUpdateTime = _UpdateTime;
                                             //提交更新事务
-                                            keywordDal.SetParameter(_UpdateCommand, SqlColumn.UUID.ToString(), _Data.UUID);
+                                            keywordDal.SetParameter(_UpdateCommand, JW_Keyword.UUID, _Data.UUID);
                                             keywordDal.SetParameter(_UpdateCommand, _Data, _UpdateColumns);
                                             keywordDal.ExecuteNonQuery(_UpdateCommand);
                                             //设置标签状态
                                             if (EditorConfig.IgnoreTagCheck == 0)
                                             {
-                                                keywordDal.SetParameter(_TagCommand, SqlColumn.UUID.ToString(), _Data.UUID);
+                                                keywordDal.SetParameter(_TagCommand, JW_Keyword.UUID, _Data.UUID);
                                                 keywordDal.ExecuteNonQuery(_TagCommand);
                                             }
                                             //改变树节点状态
@@ -370,20 +364,20 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            ServiceLocator.M4k2brbAo().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     };
-                    _DBHelper.Join(taskUuid, action);
+                    Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(taskUuid, EditorConfig.TaskCount), action);
                     if (aComm.IsCancel)
                     {
-                        _DBHelper.RollBack();
+                        _DBHelper.Rollback();
                     }
                     else
                     {
                         if (!_TaskResult)
                         {
-                            _DBHelper.RollBack();
+                            _DBHelper.Rollback();
                         }
                         else
                         {
@@ -393,11 +387,15 @@ namespace Editor.BLL.EditorDB
                     }
                     return _TaskResult;
                 }
+                finally
+                {
+                    _DBHelper.ReleaseWriter();
+                }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
-                aComm.InvokeError(ex.Message);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                aComm.Complate(null, null, ex.Message);
                 return false;
             }
         }
@@ -408,7 +406,8 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
-                using (var _DBHelper = FactoryTransaction.CreateSqlTransaction(TransactionForm.CreateTransaction))
+                DBHelper _DBHelper = new DBHelper(aComm.Key);
+                try
                 {
                     var _TaskResult = true;
                     //开始事务
@@ -416,16 +415,14 @@ namespace Editor.BLL.EditorDB
                     //修改的数据列
                     var _UpdateColumns = new string[] 
                     { 
-                        SqlColumn.RankMobile.ToString(),
-                        SqlColumn.RankPC.ToString(),
-                        SqlColumn.RankRegion.ToString(),
-                        SqlColumn.RankTime.ToString(),
-                        SqlColumn.LastUpdateTime.ToString(),
-                        SqlColumn.VisitUrl.ToString(),
-                        SqlColumn.VisitStatus.ToString(),
-                        SqlColumn.PCLeftPrice.ToString(),
-                        SqlColumn.PCLeftThreePrice.ToString(),
-                        SqlColumn.PCLowestPrice.ToString()
+                        JW_Keyword.RankMobile,
+                        JW_Keyword.RankPC,
+                        JW_Keyword.RankRegion,
+                        JW_Keyword.RankTime,
+                        JW_Keyword.LastUpdateTime,
+                        JW_Keyword.PCLeftPrice,
+                        JW_Keyword.PCLeftThreePrice,
+                        JW_Keyword.PCLowestPrice
                     };
                     var _TaskCurrentCount = 0;//当前任务个数
                     var _TaskTotalCount = taskUuid.Count;//任务总数
@@ -442,12 +439,11 @@ namespace Editor.BLL.EditorDB
                                 return;
                             }
                             List<SqlWhere> _Where = new List<SqlWhere>();
-                            // The where value 0 is a placeholder; the UUID parameter is set per
-                            // row before each execute.
-                            var _Where1 = Factory.DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.Begin, SqlColumn.UUID.ToString(), 0L);
+                            // The command is built again for each row, by the keyword's ID.
+                            var _Where1 = Factory.DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, 0L);
                             _Where.Add(_Where1);
                             var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, _Where, _UpdateColumns);
-                            var _TagCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            var _TagCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
                             // This second check lets a batch stop if another failed or cancel came
                             // while commands were being built.
                             if (!_TaskResult)
@@ -461,34 +457,36 @@ namespace Editor.BLL.EditorDB
                             foreach (var _ID in id)
                             {
                                 var _Data = new MKeyword();
+                                // 排名为文字（如“左3”），存入排名列（MKeyword 的排名为数字，不经模型）
+                                string _RankMobile = null, _RankPC = null;
                                 //ID
                                 _Data.ID = _ID;
                                 //排名
-                                if (queryType == EQueryType.All || queryType == EQueryType.Rank)
+                                if (queryType == EQueryType.QueryAll || queryType == EQueryType.QueryRank)
                                 {
                                     // The indexer throws KeyNotFoundException when an ID is
                                     // missing from aValue, which fails the whole batch and rolls
                                     // back the transaction; the price branch below checks
                                     // ContainsKey instead.
                                     var _QueryResult = aValue[_Data.ID];
-                                    _Data.RankMobile = _QueryResult.ResultMobile;
-                                    _Data.RankPC = _QueryResult.ResultPC;
+                                    _RankMobile = _QueryResult.ResultMobile;
+                                    _RankPC = _QueryResult.ResultPC;
                                     // A failed mobile or PC query stores null rather than the
                                     // returned value, so an old rank is cleared instead of kept.
                                     if (!aValue[_Data.ID].MoStatus)
                                     {
-                                        _Data.RankMobile = null;
+                                        _RankMobile = null;
                                     }
                                     if (!aValue[_Data.ID].PCStatus)
                                     {
-                                        _Data.RankPC = null;
+                                        _RankPC = null;
                                     }
                                     _Data.RankRegion = aValue[_Data.ID].RankRegion;
-                                    //最后查排名时间用的时间戳
-                                    _Data.RankTime = MyTools.GetTimestamp(DateTime.Now);
+                                    //最后查排名时间
+                                    _Data.RankTime = DateTime.Now;
                                 }
                                 //价格
-                                if (queryType == EQueryType.All || queryType == EQueryType.Price)
+                                if (queryType == EQueryType.QueryAll || queryType == EQueryType.QueryPrice)
                                 {
                                     // Under Price, a keyword with no result keeps its PC price
                                     // fields at the model defaults; a failed price query writes
@@ -517,8 +515,10 @@ namespace Editor.BLL.EditorDB
                                 //本地最后修改时间
                                 _Data.LastUpdateTime = _UpdateTime;
                                 //提交更新事务
-                                keywordDal.SetParameter(_UpdateCommand, SqlColumn.UUID.ToString(), _Data.ID);
-                                keywordDal.SetParameter(_UpdateCommand, _Data, _UpdateColumns);
+                                _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, new List<SqlWhere> { keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.ID, _Data.ID) }, _UpdateColumns);
+                                keywordDal.SetParameter(_UpdateCommand, JW_Keyword.RankMobile, _RankMobile);
+                                keywordDal.SetParameter(_UpdateCommand, JW_Keyword.RankPC, _RankPC);
+                                keywordDal.SetParameter(_UpdateCommand, _Data, _UpdateColumns.Except(new[] { JW_Keyword.RankMobile, JW_Keyword.RankPC }).ToArray());
                                 keywordDal.ExecuteNonQuery(_UpdateCommand);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -526,20 +526,20 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            ServiceLocator.M4k2brbAo().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     };
-                    _DBHelper.Join(taskUuid, action);
+                    Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(taskUuid, EditorConfig.TaskCount), action);
                     if (aComm.IsCancel)
                     {
-                        _DBHelper.RollBack();
+                        _DBHelper.Rollback();
                     }
                     else
                     {
                         if (!_TaskResult)
                         {
-                            _DBHelper.RollBack();
+                            _DBHelper.Rollback();
                         }
                         else
                         {
@@ -548,11 +548,15 @@ namespace Editor.BLL.EditorDB
                     }
                     return _TaskResult;
                 }
+                finally
+                {
+                    _DBHelper.ReleaseWriter();
+                }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
-                aComm.InvokeError(ex.Message);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                aComm.Complate(null, null, ex.Message);
                 return false;
             }
         }
@@ -568,7 +572,7 @@ namespace Editor.BLL.EditorDB
             // Batches add to this list in parallel, so every Add is done under a lock on it.
             var _Newids = new List<long>();
             //查询所有的父组
-            var _ParentSelectColumns = new SqlColumn[] { SqlColumn.UUID, SqlColumn.ParentPath };
+            var _ParentSelectColumns = BGroup.GroupColumns(JW_Group.UUID, JW_Group.PlanUUID);
             // Progress counts parent groups, one keyword is inserted per group read.
             var _TaskTotalCount = _ParentDic.Count;
             var _TaskResult = true;
@@ -585,7 +589,7 @@ namespace Editor.BLL.EditorDB
                     {
                         return;
                     }
-                    var _Where1 = Factory.DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.Begin, SqlColumn.UUID.ToString(), taskUuid);
+                    var _Where1 = Factory.DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, taskUuid);
                     var _Where = new List<SqlWhere>();
                     _Where.Add(_Where1);
 
@@ -593,31 +597,30 @@ namespace Editor.BLL.EditorDB
                     var _InsertComm = keywordDal.GetInsertCommand(_DBHelper.Conn);
                     // Returning false from the callback stops reading the batch once a batch
                     // failed or cancel is set.
-                    BGroup.GetDataReader(_DBHelper.Conn, _Where, null, null, delegate(DbDataReader _Reader)
+                    BGroup.ReadRows(Factory.DalFactory.EditorDB.Group, _DBHelper.Conn, _Where, _Reader =>
                     {
                         if (!_TaskResult)
                         {
-                            return false;
+                            return;
                         }
                         if (aComm.IsCancel)
                         {
-                            return false;
+                            return;
                         }
                         //查看数据值
-                        var _ParentID = (long)_Reader[Editor.Domain.SQL.Enum.ESqlColumn.UUID.ToString()];
-                        var _ParentPath = _Reader[Editor.Domain.SQL.Enum.ESqlColumn.ParentPath.ToString()].ToString();
+                        var _ParentID = MyConvert.ToLong(_Reader[JW_Group.UUID]);
+                        var _ParentPath = _Reader[JW_Group.PlanUUID].ToString();
                         // Maps the source group to its copy; every group read must be a key of
                         // _ParentDic, which holds since the batches come from its keys.
                         var _NewID = _ParentDic[_ParentID];
                         //执行任务
                         aData.GroupUUID = _NewID;
-                        aData.UUID = keywordDal.CreateUuid();
-                        // ParentPath of a copy is the parent's path with the new group ID
-                        // appended, e.g. "1,5" with group 9 gives "1,5,9".
-                        aData.ParentPath = _ParentPath + "," + _NewID;
+                        aData.UUID = GuidFactory.GetGuid(aKey);
+                        // The copy's plan is the group's plan.
+                        aData.PlanUUID = MyConvert.ToLong(_ParentPath);
                         // Each copy takes one of aWords at random; the upper bound passed is
                         // aWords.Count, and an empty list leaves no word to pick.
-                        aData.AWords = aWords[MyTools.GetRandom(0, aWords.Count)];
+                        aData.Word = aWords[Random.Shared.Next(0, aWords.Count)];
                         keywordDal.SetParameter(_InsertComm, aData);
                         keywordDal.ExecuteNonQuery(_InsertComm);
                         lock (_Newids)
@@ -627,19 +630,18 @@ namespace Editor.BLL.EditorDB
 
                         MyTools.CountIncrement(ref _TaskCurrentCount);
                         aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
-                        return true;
                     }, _ParentSelectColumns);
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     // No rollback happens here; the caller owns _DBHelper and its transaction and
                     // decides whether to commit, while failures only stop later batches.
                     _TaskResult = false;
                 }
             };
             // Batches are made from the source group IDs, the keys of _ParentDic.
-            _DBHelper.Join(_ParentDic.Keys.ToList(), action1);
+            Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(_ParentDic.Keys.ToList(), EditorConfig.TaskCount), action1);
             return _Newids;
         }
         #endregion

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.Common;
 using Editor.DalInterface.Basic;
 
@@ -17,5 +18,10 @@ namespace Editor.DalInterface.EditorDB
         /// 按UUID删除一行（参数 UUID 由调用方按行设置）
         /// </summary>
         DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
+
+        /// <summary>
+        /// 把所给各行的标签设为默认（参数 UUID 由调用方设置）
+        /// </summary>
+        DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs);
     }
 }
