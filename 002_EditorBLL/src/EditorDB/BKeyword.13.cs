@@ -63,11 +63,11 @@ namespace Editor.BLL.EditorDB
                             // Fields shared by all new keywords come from the template; the plan
                             // and group ids after this line replace the template's values with
                             // those of the current group row.
-                            m.BaseCopy(OuterState.Context.aData);
-                            m.GroupID = MyConvert.ToLong(_Reader[StringTable.StringTable.U31vgAkuxF(21694)]);
-                            m.GroupUUID = MyConvert.ToLong(_Reader[StringTable.StringTable.U31vgAkuxF(12488)]);
-                            m.PlanID = MyConvert.ToLong(_Reader[StringTable.StringTable.U31vgAkuxF(21660)]);
-                            m.PlanUUID = MyConvert.ToLong(_Reader[StringTable.StringTable.U31vgAkuxF(19130)]);
+                            m = JsonHelper.Deserialize<MKeyword>(JsonHelper.SerializeObject(OuterState.Context.aData));
+                            m.GroupID = MyConvert.ToLong(_Reader[StringTable.StringTable.GetString(21694)]);
+                            m.GroupUUID = MyConvert.ToLong(_Reader[StringTable.StringTable.GetString(12488)]);
+                            m.PlanID = MyConvert.ToLong(_Reader[StringTable.StringTable.GetString(21660)]);
+                            m.PlanUUID = MyConvert.ToLong(_Reader[StringTable.StringTable.GetString(19130)]);
                             // ID 0 marks the keyword as new and not yet known to the server; only
                             // the locally generated UUID identifies it from here on.
                             m.ID = 0L;
@@ -151,7 +151,7 @@ namespace Editor.BLL.EditorDB
 
                     //限制条件
                     List<SqlWhere> searchWhere = new List<SqlWhere>();
-                    SqlWhere where = keywordDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    SqlWhere where = keywordDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     searchWhere.Add(where);
 
                     //执行查询
@@ -183,12 +183,12 @@ namespace Editor.BLL.EditorDB
                                 if (m.Tag == ETagType.Delete)
                                 {
                                     Resources._GridAgent.Delete(EDataType.Keyword, m.UUID);
-                                    keywordDal.SetParameter(comm_delete, StringTable.StringTable.U31vgAkuxF(12488), m.UUID);
+                                    keywordDal.SetParameter(comm_delete, StringTable.StringTable.GetString(12488), m.UUID);
                                     keywordDal.ExecuteNonQuery(comm_delete);
                                 }
                                 else
                                 {
-                                    keywordDal.SetParameter(comm_restore, StringTable.StringTable.U31vgAkuxF(12488), m.UUID);
+                                    keywordDal.SetParameter(comm_restore, StringTable.StringTable.GetString(12488), m.UUID);
                                     keywordDal.ExecuteNonQuery(comm_restore);
                                 }
                                 // Both branches record the parent group, so the tree refresh
@@ -206,7 +206,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Any failure is logged and clears the shared result flag, which makes other
                     // batches using the same state stop at their next check; it is not rethrown.
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -256,7 +256,7 @@ namespace Editor.BLL.EditorDB
 
                     //限制条件
                     List<SqlWhere> searchWhere = new List<SqlWhere>();
-                    SqlWhere where = keywordDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    SqlWhere where = keywordDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     searchWhere.Add(where);
 
                     //执行查询
@@ -287,7 +287,7 @@ namespace Editor.BLL.EditorDB
                                 // The copy under the new UUID is always written first; only then
                                 // is the original row deleted or marked modified, so either way
                                 // the keyword survives under its new id.
-                                DbCommand deleteReAddCommand = keywordDal.GetDeleteReAddCommand(Resources._DBHelper.Conn, aData.UUID, aData.PlanUUID, aData.PlanID, aData.GroupUUID, aData.GroupID, UUID);
+                                DbCommand deleteReAddCommand = GetCopyCommand(Resources._DBHelper.Conn, aData.UUID, aData.PlanUUID, aData.PlanID, aData.GroupUUID, aData.GroupID, UUID);
                                 keywordDal.ExecuteNonQuery(deleteReAddCommand);
 
                                 Resources._GridAgent.Add(EDataType.Keyword, aData.GroupUUID, UUID);
@@ -297,17 +297,17 @@ namespace Editor.BLL.EditorDB
                                 if (aData.Tag == ETagType.Delete)
                                 {
                                     Resources._GridAgent.Delete(EDataType.Keyword, aData.UUID);
-                                    keywordDal.SetParameter(comm_delete, StringTable.StringTable.U31vgAkuxF(12488), aData.UUID);
+                                    keywordDal.SetParameter(comm_delete, StringTable.StringTable.GetString(12488), aData.UUID);
                                     keywordDal.ExecuteNonQuery(comm_delete);
                                 }
                                 else
                                 {
                                     //更新数据
-                                    aData.Tag = ETagType.Modify;
+                                    aData.Tag = ETagType.Update;
                                     aData.LastUpdateTime = DateTime.Now;
                                     // The row is selected by its old UUID; the column values are
                                     // bound after it.
-                                    keywordDal.SetParameter(comm_update, StringTable.StringTable.U31vgAkuxF(12488), aData.UUID);
+                                    keywordDal.SetParameter(comm_update, StringTable.StringTable.GetString(12488), aData.UUID);
                                     keywordDal.SetParameter(comm_update, aData, _UpdateColumns);
                                     keywordDal.ExecuteNonQuery(comm_update);
                                 }
@@ -323,7 +323,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Errors are logged and end the whole task through the result flag rather than
                     // being rethrown.
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -381,7 +381,7 @@ namespace Editor.BLL.EditorDB
                 // Phrase keywords are grouped by a key without match type, while the other list is
                 // grouped by a key that includes match type, so they are deduplicated under
                 // different rules.
-                foreach (IGrouping<string, MKeyword> t in _PhrashList.GroupBy(DelegateCache.RepeatSelectorFirst ?? (DelegateCache.RepeatSelectorFirst = DelegateCache.Instance.RepeatKeyFirst)))
+                foreach (IGrouping<string, MKeyword> t in _PhrashList.GroupBy(aItem => aItem.Repeat))
                 {
                     List<MKeyword> sourceList = t.ToList();
                     if (sourceList == null || sourceList.Count == 0) continue;
@@ -390,7 +390,7 @@ namespace Editor.BLL.EditorDB
                     List<MKeyword> resultlist = SelectRepeatKeywords(sourceList, Filter.Request.Options.aType, Filter.Request.Options.aSetting.IsSaveAllInGroup);
                     if (resultlist != null && resultlist.Count > 0)
                     {
-                        List<long> keyworduuids = resultlist.Select(DelegateCache.UuidSelectorSecond ?? (DelegateCache.UuidSelectorSecond = DelegateCache.Instance.UuidKeySecond)).ToList();
+                        List<long> keyworduuids = resultlist.Select(aItem => aItem.UUID).ToList();
                         // UUIDs from all groups are appended to one shared list; nothing here
                         // removes repeats between calls.
                         Filter.Request._keywordUuids.AddRange(keyworduuids);
@@ -400,14 +400,14 @@ namespace Editor.BLL.EditorDB
 
             internal void CollectNotPhrashGroups()
             {
-                foreach (IGrouping<string, MKeyword> t in _NotPhrashList.GroupBy(DelegateCache.RepeatSelectorSecond ?? (DelegateCache.RepeatSelectorSecond = DelegateCache.Instance.RepeatMatchKeyFirst)))
+                foreach (IGrouping<string, MKeyword> t in _NotPhrashList.GroupBy(aItem => aItem.Repeat + "," + aItem.MatchType))
                 {
                     List<MKeyword> sourceList = t.ToList();
                     if (sourceList == null || sourceList.Count == 0) continue;
                     List<MKeyword> resultlist = SelectRepeatKeywords(sourceList, Filter.Request.Options.aType, Filter.Request.Options.aSetting.IsSaveAllInGroup);
                     if (resultlist != null && resultlist.Count > 0)
                     {
-                        List<long> keyworduuids = resultlist.Select(DelegateCache.UuidSelectorThird ?? (DelegateCache.UuidSelectorThird = DelegateCache.Instance.UuidKeyThird)).ToList();
+                        List<long> keyworduuids = resultlist.Select(aItem => aItem.UUID).ToList();
                         Filter.Request._keywordUuids.AddRange(keyworduuids);
                     }
                 }
@@ -424,14 +424,14 @@ namespace Editor.BLL.EditorDB
             {
                 // Same as the method above, but grouping by a key that includes the plan, so
                 // duplicates are found only within one plan.
-                foreach (IGrouping<string, MKeyword> t in _PhrashList.GroupBy(DelegateCache.RepeatSelectorFifth ?? (DelegateCache.RepeatSelectorFifth = DelegateCache.Instance.RepeatPlanKeyFirst)))
+                foreach (IGrouping<string, MKeyword> t in _PhrashList.GroupBy(aItem => aItem.PlanUUID + "," + aItem.Repeat))
                 {
                     List<MKeyword> sourceList = t.ToList();
                     if (sourceList == null || sourceList.Count == 0) continue;
                     List<MKeyword> resultlist = SelectRepeatKeywords(sourceList, Filter.Request.Options.aType, Filter.Request.Options.aSetting.IsSaveAllInGroup);
                     if (resultlist != null && resultlist.Count > 0)
                     {
-                        List<long> keyworduuids = resultlist.Select(DelegateCache.UuidSelectorSixth ?? (DelegateCache.UuidSelectorSixth = DelegateCache.Instance.UuidKeySixth)).ToList();
+                        List<long> keyworduuids = resultlist.Select(aItem => aItem.UUID).ToList();
                         Filter.Request._keywordUuids.AddRange(keyworduuids);
                     }
                 }
@@ -439,14 +439,14 @@ namespace Editor.BLL.EditorDB
 
             internal void CollectAltNotPhrashGroups()
             {
-                foreach (IGrouping<string, MKeyword> t in _NotPhrashList.GroupBy(DelegateCache.RepeatSelectorSixth ?? (DelegateCache.RepeatSelectorSixth = DelegateCache.Instance.RepeatMatchPlanKeyFirst)))
+                foreach (IGrouping<string, MKeyword> t in _NotPhrashList.GroupBy(aItem => aItem.PlanUUID + "," + aItem.Repeat + "," + aItem.MatchType))
                 {
                     List<MKeyword> sourceList = t.ToList();
                     if (sourceList == null || sourceList.Count == 0) continue;
                     List<MKeyword> resultlist = SelectRepeatKeywords(sourceList, Filter.Request.Options.aType, Filter.Request.Options.aSetting.IsSaveAllInGroup);
                     if (resultlist != null && resultlist.Count > 0)
                     {
-                        List<long> keyworduuids = resultlist.Select(DelegateCache.UuidSelectorSeventh ?? (DelegateCache.UuidSelectorSeventh = DelegateCache.Instance.UuidKeySeventh)).ToList();
+                        List<long> keyworduuids = resultlist.Select(aItem => aItem.UUID).ToList();
                         Filter.Request._keywordUuids.AddRange(keyworduuids);
                     }
                 }
@@ -463,14 +463,14 @@ namespace Editor.BLL.EditorDB
             {
                 // Same again, but with a key that includes the ad group, so duplicates are found
                 // only within one group.
-                foreach (IGrouping<string, MKeyword> t in _PhrashList.GroupBy(DelegateCache.RepeatSelectorNinth ?? (DelegateCache.RepeatSelectorNinth = DelegateCache.Instance.RepeatGroupKey)))
+                foreach (IGrouping<string, MKeyword> t in _PhrashList.GroupBy(aItem => aItem.GroupUUID + "," + aItem.Repeat))
                 {
                     List<MKeyword> sourceList = t.ToList();
                     if (sourceList == null || sourceList.Count == 0) continue;
                     List<MKeyword> resultlist = SelectRepeatKeywords(sourceList, Filter.Request.Options.aType, Filter.Request.Options.aSetting.IsSaveAllInGroup);
                     if (resultlist != null && resultlist.Count > 0)
                     {
-                        List<long> keyworduuids = resultlist.Select(DelegateCache.UuidSelectorTenth ?? (DelegateCache.UuidSelectorTenth = DelegateCache.Instance.GetUuidKey)).ToList();
+                        List<long> keyworduuids = resultlist.Select(aItem => aItem.UUID).ToList();
                         Filter.Request._keywordUuids.AddRange(keyworduuids);
                     }
                 }
@@ -478,14 +478,14 @@ namespace Editor.BLL.EditorDB
 
             internal void CollectExtraNotPhrashGroups()
             {
-                foreach (IGrouping<string, MKeyword> t in _NotPhrashList.GroupBy(DelegateCache.RepeatSelectorTenth ?? (DelegateCache.RepeatSelectorTenth = DelegateCache.Instance.GetRepeatMatchGroupKey)))
+                foreach (IGrouping<string, MKeyword> t in _NotPhrashList.GroupBy(aItem => aItem.GroupUUID + "," + aItem.Repeat + "," + aItem.MatchType))
                 {
                     List<MKeyword> sourceList = t.ToList();
                     if (sourceList == null || sourceList.Count == 0) continue;
                     List<MKeyword> resultlist = SelectRepeatKeywords(sourceList, Filter.Request.Options.aType, Filter.Request.Options.aSetting.IsSaveAllInGroup);
                     if (resultlist != null && resultlist.Count > 0)
                     {
-                        List<long> keyworduuids = resultlist.Select(DelegateCache.UuidSelectorEleventh ?? (DelegateCache.UuidSelectorEleventh = DelegateCache.Instance.GetUuidSortKey)).ToList();
+                        List<long> keyworduuids = resultlist.Select(aItem => aItem.UUID).ToList();
                         Filter.Request._keywordUuids.AddRange(keyworduuids);
                     }
                 }

@@ -137,14 +137,14 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> tWhereList = new List<SqlWhere>();
                     // Only the UUIDs in this batch are read, so an empty list yields a query that
                     // returns nothing and the task does no work.
-                    var tWhere = keywordDal.GetWhereContain(ESqlConnectionSign.Comma, MKeyword.TField.UUID.ToString(), taskUuid);
+                    var tWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, taskUuid);
                     tWhereList.Add(tWhere);
 
 
                     var tGetDBCommand = keywordDal.GetSelectCommand(Context._DBHelper.Conn, tWhereList, null, null, _SelectColumns);
                     // The update and delete commands are built once and reused for each row, with
                     // only the parameters changing.
-                    var tGetDataCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
+                    var tGetDataCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns);
                     var tDelCmd = keywordDal.GetDeleteCommand(Context._DBHelper.Conn, 0);
                     var tBasic = (IBasic)keywordDal;
 
@@ -172,14 +172,14 @@ namespace Editor.BLL.EditorDB
                                 if (tData.Tag == ETagType.Add)
                                 {
                                     Context._GridAgent.Delete(EDataType.Keyword, tData.UUID);
-                                    tBasic.SetParameter(tDelCmd, MKeyword.TField.UUID.ToString(), tData.UUID);
+                                    tBasic.SetParameter(tDelCmd, JW_Keyword.UUID, tData.UUID);
                                     tBasic.ExecuteNonQuery(tDelCmd);
                                 }
                                 else
                                 {
                                     tData.Tag = ETagType.Delete;
                                     tData.LastUpdateTime = DateTime.Now;
-                                    tBasic.SetParameter(tGetDataCommand, MKeyword.TField.UUID.ToString(), tData.UUID);
+                                    tBasic.SetParameter(tGetDataCommand, JW_Keyword.UUID, tData.UUID);
                                     keywordDal.SetParameter(tGetDataCommand, tData, _UpdateColumns);
                                     tBasic.ExecuteNonQuery(tGetDataCommand);
                                 }
@@ -202,7 +202,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.LocalInstance.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                     return;
 
@@ -266,13 +266,13 @@ namespace Editor.BLL.EditorDB
                     #region where sort group
 
                     List<SqlWhere> tWhereList = new List<SqlWhere>();
-                    var tWhere = keywordDal.GetWhereContain(ESqlConnectionSign.Comma, MKeyword.TField.UUID.ToString(), taskUuid);
+                    var tWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, taskUuid);
                     tWhereList.Add(tWhere);
 
                     #endregion
                     var tGetDBCommand = keywordDal.GetSelectCommand(Context._DBHelper.Conn, tWhereList, null, null, _SelectColumns);
-                    var tGetDataCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    var tGetTagCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+                    var tGetDataCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
+                    var tGetTagCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, new List<long> { 0L });
                     var tBasic = (IBasic)keywordDal;
 
                     using (DbDataReader tReader = tBasic.ExecuteReader(tGetDBCommand))
@@ -359,12 +359,12 @@ namespace Editor.BLL.EditorDB
 
                                 // Only Normal rows become Modify; an Add row stays Add and is not
                                 // turned into an update.
-                                if (tKeyword.Tag == ETagType.Normal)
+                                if (tKeyword.Tag == ETagType.Default)
                                 {
-                                    tKeyword.Tag = ETagType.Modify;
+                                    tKeyword.Tag = ETagType.Update;
                                 }
                                 tKeyword.LastUpdateTime = _UpdateTime;
-                                tBasic.SetParameter(tGetDataCommand, MKeyword.TField.UUID.ToString(), tKeyword.UUID);
+                                tBasic.SetParameter(tGetDataCommand, JW_Keyword.UUID, tKeyword.UUID);
                                 keywordDal.SetParameter(tGetDataCommand, tKeyword, _UpdateColumns.ToArray());
                                 tBasic.ExecuteNonQuery(tGetDataCommand);
                                 // When IgnoreTagCheck is 0 the default-tag command runs for this
@@ -372,7 +372,7 @@ namespace Editor.BLL.EditorDB
                                 // remains.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    tBasic.SetParameter(tGetTagCommand, MKeyword.TField.UUID.ToString(), tKeyword.UUID);
+                                    tBasic.SetParameter(tGetTagCommand, JW_Keyword.UUID, tKeyword.UUID);
                                     tBasic.ExecuteNonQuery(tGetTagCommand);
                                 }
 
@@ -389,7 +389,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    LogFactory.LocalInstance.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                     return;
 

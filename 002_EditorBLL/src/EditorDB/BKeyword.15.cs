@@ -51,7 +51,7 @@ namespace Editor.BLL.EditorDB
                     SqlWhere where = keywordDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     whereList.Add(where);
 
-                    DbCommand selectCommand = keywordDal.GetSelectCommand(Context._DBHelper.Conn, whereList);
+                    DbCommand selectCommand = keywordDal.GetSelectCommand(Context._DBHelper.Conn, whereList, null, null);
                     // The commands are built once per batch and re-filled with parameters for each
                     // row.
                     DbCommand updateCommand;
@@ -66,11 +66,11 @@ namespace Editor.BLL.EditorDB
                     {
                         // Without backup, only the columns in _UpdateColumns are written back,
                         // keyed by the row id.
-                        updateCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                        updateCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
                     }
                     // This command is only executed in the no-backup path, and only when
                     // EditorConfig.IgnoreTagCheck is 0.
-                    DbCommand resetCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+                    DbCommand resetCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, new List<long> { 0L });
 
                     // The using block disposes the reader even when the loop returns early or
                     // throws.
@@ -197,9 +197,9 @@ namespace Editor.BLL.EditorDB
 
                                 // Only NoChange is raised to Change. Every other tag stays as it
                                 // is.
-                                if (MWord.Tag == ETagType.NoChange)
+                                if (MWord.Tag == ETagType.Default)
                                 {
-                                    MWord.Tag = ETagType.Change;
+                                    MWord.Tag = ETagType.Update;
                                 }
 
                                 // The group id is recorded whenever repeat values or backup rows
@@ -335,7 +335,7 @@ namespace Editor.BLL.EditorDB
                     SqlWhere where = keywordDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     whereList.Add(where);
 
-                    DbCommand selectCommand = keywordDal.GetSelectCommand(State._DBHelper.Conn, whereList);
+                    DbCommand selectCommand = keywordDal.GetSelectCommand(State._DBHelper.Conn, whereList, null, null);
                     DbCommand updateCommand;
 
                     // With backup on, the edited row is inserted as a new row. Otherwise only
@@ -346,9 +346,9 @@ namespace Editor.BLL.EditorDB
                     }
                     else
                     {
-                        updateCommand = keywordDal.GetUpdateCommand(State._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                        updateCommand = keywordDal.GetUpdateCommand(State._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
                     }
-                    DbCommand resetCommand = keywordDal.GetDefaultTagCommand(State._DBHelper.Conn, 0);
+                    DbCommand resetCommand = keywordDal.GetDefaultTagCommand(State._DBHelper.Conn, new List<long> { 0L });
 
                     using (DbDataReader readerTask = keywordDal.ExecuteReader(selectCommand)) //执行读取
                     {
@@ -453,9 +453,9 @@ namespace Editor.BLL.EditorDB
                                 }
 
                                 // A row with any tag other than NoChange keeps its tag.
-                                if (MWord.Tag == ETagType.NoChange)
+                                if (MWord.Tag == ETagType.Default)
                                 {
-                                    MWord.Tag = ETagType.Change;
+                                    MWord.Tag = ETagType.Update;
                                 }
 
                                 if (_NeedRepeat || State.aData.NeedBackup)
@@ -579,7 +579,7 @@ namespace Editor.BLL.EditorDB
                     SqlWhere where = keywordDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     whereList.Add(where);
 
-                    DbCommand selectCommand = keywordDal.GetSelectCommand(State._DBHelper.Conn, whereList);
+                    DbCommand selectCommand = keywordDal.GetSelectCommand(State._DBHelper.Conn, whereList, null, null);
                     DbCommand updateCommand;
 
                     if (State.aData.NeedBackup)
@@ -588,9 +588,9 @@ namespace Editor.BLL.EditorDB
                     }
                     else
                     {
-                        updateCommand = keywordDal.GetUpdateCommand(State._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                        updateCommand = keywordDal.GetUpdateCommand(State._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
                     }
-                    DbCommand resetCommand = keywordDal.GetDefaultTagCommand(State._DBHelper.Conn, 0);
+                    DbCommand resetCommand = keywordDal.GetDefaultTagCommand(State._DBHelper.Conn, new List<long> { 0L });
 
                     using (DbDataReader readerTask = keywordDal.ExecuteReader(selectCommand)) //执行读取
                     {
@@ -695,9 +695,9 @@ namespace Editor.BLL.EditorDB
                                     MWord.LocalStatus = JsonHelper.SerializeObject(localStatusList);
                                 }
 
-                                if (MWord.Tag == ETagType.NoChange)
+                                if (MWord.Tag == ETagType.Default)
                                 {
-                                    MWord.Tag = ETagType.Change;
+                                    MWord.Tag = ETagType.Update;
                                 }
 
                                 if (_NeedRepeat || State.aData.NeedBackup)

@@ -72,9 +72,9 @@ namespace Editor.BLL.EditorDB
 					}
 					else
 					{
-						UpdateCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+						UpdateCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
 					}
-					DbCommand DefaultTagCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+					DbCommand DefaultTagCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, new List<long> { 0L });
 
 					using (DbDataReader Reader = keywordDal.ExecuteReader(SelectCommand))
 					{
@@ -93,7 +93,7 @@ namespace Editor.BLL.EditorDB
 
 								// Rows the edit leaves unchanged are not written, but they still
 								// advance the progress count so the bar reaches the total.
-								if (!ApplyEdit(Model, Context.aData))
+								if (!WordCommonE(Model, Context.aData))
 								{
 									MyTools.CountIncrement(ref _TaskCurrentCount);
 									Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -173,7 +173,7 @@ namespace Editor.BLL.EditorDB
 								}
 
 								//标记操作方式
-								if (Model.Tag == ETagType.Normal)
+								if (Model.Tag == ETagType.Default)
 								{
 									Model.Tag = ETagType.Update;
 								}
@@ -208,9 +208,9 @@ namespace Editor.BLL.EditorDB
 
 								if (Context.aData.NeedBackup)
 								{
-									Context._GridAgent.Add(EDataType.KeyWord, Model.GroupUUID, Model.UUID);
+									Context._GridAgent.Add(EDataType.Keyword, Model.GroupUUID, Model.UUID);
 								}
-								Context._TreeStatus.Add(EDataType.KeyWord, Model.GroupUUID);
+								Context._TreeStatus.Add(EDataType.Keyword, Model.GroupUUID);
 
 								MyTools.CountIncrement(ref _TaskCurrentCount);
 								Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -222,7 +222,7 @@ namespace Editor.BLL.EditorDB
 				}
 				catch (Exception e)
 				{
-					CtrlFactory.Instance.Print.Error(e);
+					Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
 					_TaskResult = false;
 				}
 			}
@@ -260,8 +260,8 @@ namespace Editor.BLL.EditorDB
 					// Only _SelectColumns are read, so the model holds only those fields plus what
 					// _UpdateColumns writes back.
 					DbCommand SelectCommand = keywordDal.GetSelectUnionCommand(Context._DBHelper.Conn, _TaskWheres, null, null, _SelectColumns);
-					DbCommand UpdateCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
-					DbCommand DefaultTagCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+					DbCommand UpdateCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns);
+					DbCommand DefaultTagCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, new List<long> { 0L });
 
 					using (DbDataReader Reader = keywordDal.ExecuteReader(SelectCommand))
 					{
@@ -285,12 +285,12 @@ namespace Editor.BLL.EditorDB
 								// clamped to 0.
 								if (Price == 0)
 								{
-									Price = PriceEditHelper.GetPrice(Model.GPrice, Context.aData);
+									Price = Context.aData.Price;
 									if (Price <= 0) Price = 0;
 								}
 								else
 								{
-									Price = PriceEditHelper.GetPrice(Model.Price, Context.aData);
+									Price = Context.aData.Price;
 									if (Price <= 0) Price = 0;
 								}
 
@@ -354,7 +354,7 @@ namespace Editor.BLL.EditorDB
 								}
 
 								//标记操作方式
-								if (Model.Tag == ETagType.Normal)
+								if (Model.Tag == ETagType.Default)
 								{
 									Model.Tag = ETagType.Update;
 								}
@@ -370,7 +370,7 @@ namespace Editor.BLL.EditorDB
 									keywordDal.ExecuteNonQuery(DefaultTagCommand);
 								}
 
-								Context._TreeStatus.Add(EDataType.KeyWord, Model.GroupUUID);
+								Context._TreeStatus.Add(EDataType.Keyword, Model.GroupUUID);
 
 								MyTools.CountIncrement(ref _TaskCurrentCount);
 								Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -382,7 +382,7 @@ namespace Editor.BLL.EditorDB
 				}
 				catch (Exception e)
 				{
-					CtrlFactory.Instance.Print.Error(e);
+					Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
 					_TaskResult = false;
 				}
 			}
@@ -450,7 +450,7 @@ namespace Editor.BLL.EditorDB
 					SqlWhere TaskWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, "UUID", taskUuid);
 					_TaskWheres.Add(TaskWhere);
 					DbCommand SelectCommand = keywordDal.GetSelectCommand(State.Context._DBHelper.Conn, _TaskWheres, null, null, State._SelectColumns);
-					DbCommand UpdateCommand = keywordDal.GetUpdateCommand(State.Context._DBHelper.Conn, 0, State._UpdateColumns);
+					DbCommand UpdateCommand = keywordDal.GetUpdateCommand(State.Context._DBHelper.Conn, 0L, State._UpdateColumns);
 					DbCommand DeleteCommand = keywordDal.GetDeleteCommand(State.Context._DBHelper.Conn, 0);
 
 					using (DbDataReader Reader = keywordDal.ExecuteReader(SelectCommand))
@@ -468,7 +468,7 @@ namespace Editor.BLL.EditorDB
 								// Each copy gets a new UUID from GuidFactory, so the copy never
 								// collides with the source row it came from.
 								Int64 GroupUUID = GuidFactory.GetGuid(State.Context.aKey);
-								DbCommand CopyCommand = keywordDal.GetCopyCommand(State.Context._DBHelper.Conn,
+								DbCommand CopyCommand = GetCopyCommand(State.Context._DBHelper.Conn,
 									Model.UUID,
 									_ParentGroup.PlanUUID,
 									_ParentGroup.PlanID,
@@ -476,8 +476,8 @@ namespace Editor.BLL.EditorDB
 									_ParentGroup.ID,
 									GroupUUID);
 								keywordDal.ExecuteNonQuery(CopyCommand);
-								State.Context._GridAgent.Add(EDataType.KeyWord, _ParentGroup.UUID, GroupUUID);
-								State.Context._TreeStatus.Add(EDataType.KeyWord, _ParentGroup.UUID);
+								State.Context._GridAgent.Add(EDataType.Keyword, _ParentGroup.UUID, GroupUUID);
+								State.Context._TreeStatus.Add(EDataType.Keyword, _ParentGroup.UUID);
 								State._ParentDic[Model.GroupUUID] = _ParentGroup.UUID;
 
 								// A keyword still tagged Add was never uploaded, so the source row
@@ -485,7 +485,7 @@ namespace Editor.BLL.EditorDB
 								// and tagged Delete so the removal is uploaded.
 								if (Model.Tag == ETagType.Add)
 								{
-									State.Context._GridAgent.Delete(EDataType.KeyWord, Model.UUID);
+									State.Context._GridAgent.Delete(EDataType.Keyword, Model.UUID);
 									keywordDal.SetParameter(DeleteCommand, "UUID", Model.UUID);
 									keywordDal.ExecuteNonQuery(DeleteCommand);
 								}
@@ -500,7 +500,7 @@ namespace Editor.BLL.EditorDB
 
 								// Both the target group and the source group are marked in the
 								// tree, because one gains a keyword and the other loses it.
-								State.Context._TreeStatus.Add(EDataType.KeyWord, Model.GroupUUID);
+								State.Context._TreeStatus.Add(EDataType.Keyword, Model.GroupUUID);
 								State._ParentDic[Model.GroupUUID] = Model.GroupUUID;
 
 								MyTools.CountIncrement(ref State._TaskCurrentCount);
@@ -511,7 +511,7 @@ namespace Editor.BLL.EditorDB
 				}
 				catch (Exception e)
 				{
-					CtrlFactory.Instance.Print.Error(e);
+					Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
 					State._TaskResult = false;
 				}
 			}
@@ -554,7 +554,7 @@ namespace Editor.BLL.EditorDB
 						if (State.Context.aComm.IsCancel) return;
 
 						Int64 GroupUUID = GuidFactory.GetGuid(State.Context.aKey);
-						DbCommand CopyCommand = keywordDal.GetCopyCommand(State.Context._DBHelper.Conn,
+						DbCommand CopyCommand = GetCopyCommand(State.Context._DBHelper.Conn,
 							item,
 							_ParentGroup.PlanUUID,
 							_ParentGroup.PlanID,
@@ -562,8 +562,8 @@ namespace Editor.BLL.EditorDB
 							_ParentGroup.ID,
 							GroupUUID);
 						keywordDal.ExecuteNonQuery(CopyCommand);
-						State.Context._GridAgent.Add(EDataType.KeyWord, _ParentGroup.UUID, GroupUUID);
-						State.Context._TreeStatus.Add(EDataType.KeyWord, _ParentGroup.UUID);
+						State.Context._GridAgent.Add(EDataType.Keyword, _ParentGroup.UUID, GroupUUID);
+						State.Context._TreeStatus.Add(EDataType.Keyword, _ParentGroup.UUID);
 						// Only the target group is recorded, since copying leaves the source
 						// groups unchanged.
 						State._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
@@ -574,7 +574,7 @@ namespace Editor.BLL.EditorDB
 				}
 				catch (Exception e)
 				{
-					CtrlFactory.Instance.Print.Error(e);
+					Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
 					State._TaskResult = false;
 				}
 			}

@@ -16,6 +16,7 @@ using Editor.Domain.SQL.Enum;
 using Editor.Domain.EditorDB;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Error;
+using ConditionBuilding;
 
 namespace Editor.BLL.EditorDB
 {
@@ -65,22 +66,21 @@ namespace Editor.BLL.EditorDB
 
                     //加载所有选中关键词
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.TableField.UUID, taskUuid);
+                    SqlWhere where = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, taskUuid);
                     wheres.Add(where);
                     SqlColumn[] columns = new SqlColumn[] { 
-                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.TableField.Tag },
-                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.TableField.UUID },
-                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.TableField.Word },
-                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.TableField.PlanUUID },
-                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.TableField.GroupUUID },
-                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Label.TableField.UUID }
+                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.Tag },
+                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.UUID },
+                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.Word },
+                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.PlanUUID },
+                        new SqlColumn(){ TableName= JW_Keyword.TableName, ColumnName=JW_Keyword.GroupUUID }
                     };
                     // The update and default-tag commands are built once and reused for every row;
                     // only their parameters change for each keyword.
-                    DbCommand keywordComm = keywordDal.GetSelectUnionComm(Context._DBHelper.Conn, wheres, null, null);
-                    DbCommand keywordUpdateCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                    DbCommand keywordComm = keywordDal.GetSelectUnionCommand(Context._DBHelper.Conn, wheres, null, null);
+                    DbCommand keywordUpdateCommand = keywordDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
                     //提交修改到本地默认正选表
-                    DbCommand keywordSetDefaultTagCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+                    DbCommand keywordSetDefaultTagCommand = keywordDal.GetDefaultTagCommand(Context._DBHelper.Conn, new List<long> { 0L });
 
                     //加载关键词
                     using (DbDataReader reader = keywordDal.ExecuteReader(keywordComm))
@@ -108,10 +108,10 @@ namespace Editor.BLL.EditorDB
                                 object linkTemp = new object();
                                 // Plan and group names come from the joined tables and are read by
                                 // column name; a NULL leaves PName or GName unset.
-                                linkTemp = reader[JW_Plan.TableField.Name];
+                                linkTemp = reader[DBName.FN_PName];
                                 if (linkTemp != DBNull.Value)
                                     keyword.PName = linkTemp.ToString();
-                                linkTemp = reader[JW_Group.TableField.Name];
+                                linkTemp = reader[DBName.FN_GName];
                                 if (linkTemp != DBNull.Value)
                                     keyword.GName = linkTemp.ToString();
 
@@ -185,15 +185,15 @@ namespace Editor.BLL.EditorDB
                                     keyword.LocalStatus = JsonHelper.SerializeObject(deserializeStatus);
                                 // Only keywords in the 正常 state become 本地修改; keywords already in
                                 // another tag state keep it.
-                                if (keyword.Tag == ETagType.正常)
+                                if (keyword.Tag == ETagType.Default)
                                 {
-                                    keyword.Tag = ETagType.本地修改;
+                                    keyword.Tag = ETagType.Update;
                                 }
                                 //更新URL，把推广URL更新入库
                                 keyword.LastUpdateTime = _UpdateTime;
 
                                 //创建command的相应参数
-                                keywordDal.SetParameter(keywordUpdateCommand, JW_Keyword.TableField.UUID, keyword.UUID); //绑定commod参数的生成顺序
+                                keywordDal.SetParameter(keywordUpdateCommand, JW_Keyword.UUID, keyword.UUID); //绑定commod参数的生成顺序
                                 keywordDal.SetParameter(keywordUpdateCommand, keyword, _UpdateColumns.ToArray());
 
                                 //修改本地sqlte库中记录
@@ -201,7 +201,7 @@ namespace Editor.BLL.EditorDB
                                 //设置默认选中
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    keywordDal.SetParameter(keywordSetDefaultTagCommand, JW_Keyword.TableField.UUID, keyword.UUID);
+                                    keywordDal.SetParameter(keywordSetDefaultTagCommand, JW_Keyword.UUID, keyword.UUID);
                                     keywordDal.ExecuteNonQuery(keywordSetDefaultTagCommand);
                                 }
                                 //更新树
@@ -220,7 +220,7 @@ namespace Editor.BLL.EditorDB
                 catch (Exception ex)
                 {
                     // 添加错误日志
-                    ServiceLocator.Instance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     // Any exception ends the whole job: it is logged and _TaskResult is set to
                     // false, so a later run of this job returns at once.
                     _TaskResult = false;

@@ -128,6 +128,25 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 各列写入其备份列
+        /// </summary>
+        public static void UpdateBak(MKeyword aSource)
+        {
+            if (aSource == null)
+                return;
+            aSource.TagBak = aSource.Tag;
+            aSource.PauseBak = aSource.Pause;
+            aSource.RepeatBak = aSource.Repeat;
+            aSource.WordBak = aSource.Word;
+            aSource.WordLengthBak = aSource.WordLength;
+            aSource.PinYinBak = aSource.PinYin;
+            aSource.PriceBak = aSource.Price;
+            aSource.VisitUrlBak = aSource.VisitUrl;
+            aSource.MatchTypeBak = aSource.MatchType;
+            aSource.MobileVisitUrlBak = aSource.MobileVisitUrl;
+        }
+
+        /// <summary>
         /// 任务进度加一并报告
         /// </summary>
         private static void InTaskCount(TaskCommand aComm, int aTotal, ref int aCurrent)

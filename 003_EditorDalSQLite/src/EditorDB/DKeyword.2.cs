@@ -7,6 +7,7 @@ namespace Editor.DalSQLite.EditorDB
     using System.Collections.Generic;
     using System.Data.Common;
     using System.Data.SQLite;
+    using System.Linq;
     using System.Runtime.CompilerServices;
     using System.Text;
 
@@ -121,6 +122,18 @@ namespace Editor.DalSQLite.EditorDB
                 AddParameter(_Comm, JW_Keyword.UUID, aUUID);
             }
             _Comm.CommandText += " WHERE \"UUID\" = @UUID";
+            return _Comm;
+        }
+
+        /// <summary>
+        /// 按UUID还原一行：标签与各列取其备份列；参数 @UUID
+        /// </summary>
+        public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID)
+        {
+            string[] _Columns = { JW_Keyword.Tag, JW_Keyword.Pause, JW_Keyword.Repeat, JW_Keyword.Word, JW_Keyword.WordLength, JW_Keyword.PinYin, JW_Keyword.Price, JW_Keyword.VisitUrl, JW_Keyword.MatchType, JW_Keyword.MobileVisitUrl };
+            DbCommand _Comm = this.GetUpdateCommand(aConn, null);
+            AddParameter(_Comm, JW_Keyword.UUID, aUUID);
+            _Comm.CommandText = "UPDATE \"" + JW_Keyword.TableName + "\" SET " + string.Join(", ", _Columns.Select(aColumn => "\"" + aColumn + "\" = \"" + aColumn + "Bak\"")) + " WHERE \"UUID\" = @UUID";
             return _Comm;
         }
     }

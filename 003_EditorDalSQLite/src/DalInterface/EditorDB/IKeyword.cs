@@ -20,6 +20,11 @@ namespace Editor.DalInterface.EditorDB
         DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
 
         /// <summary>
+        /// 按UUID还原一行：标签与各列取其备份列（参数 UUID 由调用方按行设置）
+        /// </summary>
+        DbCommand GetRestoreCommand(DbConnection aConn, long aUUID);
+
+        /// <summary>
         /// 把所给各行的标签设为默认（参数 UUID 由调用方设置）
         /// </summary>
         DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs);
