@@ -24,25 +24,26 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public void UpdateBidSuggestValue(TaskCommand aComm, SqlColumn[] sqlColumns, List<SqlColumn> _SelectColumns, string[] _UpdateColumns)
         {
-            using (var _DBHelper = _DBHelperFactory.GetDBHelper())
+            DBHelper _DBHelper = new DBHelper(aComm.Key);
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aComm.Key);
             {
                 DbTransaction dbTransaction = null;
                 try
                 {
                     // Nothing is done when no groups are selected, though the work below walks
                     // PlanUUIDs.
-                    if (aComm.GroupUUIDs.Count == 0)
+                    if (aComm.Tasks.Count == 0)
                         return;
                     var _TaskResult = true;
 
                     DbConnection connection = null;
                     connection = _DBHelper.Conn;
-                    dbTransaction = connection.BeginTransaction();
+                    _DBHelper.BeginTransaction();
 
                     // Each inner list is one batch of keyword UUIDs, handled with its own select
                     // and update commands.
                     List<List<long>> taskUuids = new List<List<long>>();
-                    foreach (var tasUuid in aComm.PlanUUIDs)
+                    foreach (var tasUuid in TaskSplitHelper<long>.SplitCollectionsByPer(aComm.Tasks, EditorConfig.TaskCount))
                     {
                         taskUuids.Add(tasUuid);
                     }
@@ -69,13 +70,13 @@ namespace Editor.BLL.EditorDB
                             var _WhereList = new List<SqlWhere>();
                             // The whole batch is matched in a single select by UUID, joined with
                             // OR.
-                            var _SqlWhereClassModel = keywordDal.GetWhereContain(ESqlConnectionSign.OR, JW_Keyword.__UUID, taskUuid);
+                            var _SqlWhereClassModel = keywordDal.GetWhereContain(ESqlConnectionSign.OR, JW_Keyword.UUID, taskUuid);
                             _WhereList.Add(_SqlWhereClassModel);
                             var _SelectCommand = keywordDal.GetSelectCommand(_DBHelper.Conn, _WhereList, null, null, _SelectColumns.ToArray());
                             // The update and default-tag commands are built once per batch and
                             // reused for every row by resetting their parameters.
-                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                            var _DefaulDeCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                            var _DefaulDeCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
                             using (DbDataReader _DbDataReader = keywordDal.ExecuteReader(_SelectCommand))
                             {
                                 if (_DbDataReader != null)
@@ -97,9 +98,9 @@ namespace Editor.BLL.EditorDB
                                         // which the batch catch turns into a stopped task.
                                         Dictionary<String, double> testDic = new Dictionary<string, double>
                                         {
-                                            {JW_Keyword.__PCLowestPrice, _Model.PCLowestPrice},
-                                            {JW_Keyword.__PCLeftThreePrice, _Model.PCLeftThreePrice},
-                                            {JW_Keyword.__PCLeftPrice, _Model.PCLeftPrice}
+                                            {JW_Keyword.PCLowestPrice, _Model.PCLowestPrice},
+                                            {JW_Keyword.PCLeftThreePrice, _Model.PCLeftThreePrice},
+                                            {JW_Keyword.PCLeftPrice, _Model.PCLeftPrice}
                                         };
 
                                         // Zero means no suggested price was fetched for the chosen
@@ -118,7 +119,7 @@ namespace Editor.BLL.EditorDB
                                                 // The bid is about to be replaced by a suggested
                                                 // price, so any earlier validation status recorded
                                                 // against Price is dropped with it.
-                                                localStatusModels.RemoveAll(e => e.ColumnName == JW_Keyword.__Price);
+                                                localStatusModels.RemoveAll(e => e.ColumnName == JW_Keyword.Price);
                                             }
 
                                             // An empty status list is stored as an empty string
@@ -136,20 +137,20 @@ namespace Editor.BLL.EditorDB
                                             // Only untouched rows are promoted to locally changed.
                                             // Rows that already carry another tag keep it, so that
                                             // state is not overwritten.
-                                            if (_Model.Tag == ETagType.无操作)
-                                                _Model.Tag = ETagType.本地已改;
+                                            if (_Model.Tag == ETagType.Default)
+                                                _Model.Tag = ETagType.Update;
                                             // The copied price follows the same column that passed
                                             // the zero check above. Example: with PCLeftPrice
                                             // chosen and PCLeftPrice = 1.25, Price becomes 1.25.
-                                            if (sqlColumns[0].ColumnName == JW_Keyword.__PCLowestPrice)
+                                            if (sqlColumns[0].ColumnName == JW_Keyword.PCLowestPrice)
                                             {
                                                _Model.Price= _Model.PCLowestPrice;
                                             }
-                                            else if (sqlColumns[0].ColumnName == JW_Keyword.__PCLeftPrice)
+                                            else if (sqlColumns[0].ColumnName == JW_Keyword.PCLeftPrice)
                                             {
                                                 _Model.Price = _Model.PCLeftPrice;
                                             }
-                                            else if (sqlColumns[0].ColumnName == JW_Keyword.__PCLeftThreePrice)
+                                            else if (sqlColumns[0].ColumnName == JW_Keyword.PCLeftThreePrice)
                                             {
                                                 _Model.Price = _Model.PCLeftThreePrice;
                                             }
@@ -159,7 +160,7 @@ namespace Editor.BLL.EditorDB
                                             // The UUID is bound on its own before the model
                                             // columns, so the reused update command targets this
                                             // row.
-                                            keywordDal.SetParameter(_UpdateCommand, JW_Keyword.__UUID, _Model.UUID);
+                                            keywordDal.SetParameter(_UpdateCommand, JW_Keyword.UUID, _Model.UUID);
                                             // Only the columns in _UpdateColumns are written.
                                             // Price, LocalStatus, Tag and LastUpdateTime must be
                                             // among them for the changes above to be saved.
@@ -170,13 +171,13 @@ namespace Editor.BLL.EditorDB
                                             // is not switched off in the editor configuration.
                                             if (EditorConfig.IgnoreTagCheck == 0)
                                             {
-                                                keywordDal.SetParameter(_DefaulDeCommand, JW_Keyword.__UUID, _Model.UUID);
+                                                keywordDal.SetParameter(_DefaulDeCommand, JW_Keyword.UUID, _Model.UUID);
                                                 keywordDal.ExecuteNonQuery(_DefaulDeCommand);
                                             }
 
                                             // Records the keyword's group as changed, so the tree
                                             // can reflect the edit.
-                                            _TreeStatus.Add(EDataType.关键词, _Model.GroupUUID);
+                                            _TreeStatus.Add(EDataType.Keyword, _Model.GroupUUID);
                                         }
                                         // Progress advances per row read, while the total set
                                         // above is the number of UUID batches.
@@ -192,19 +193,27 @@ namespace Editor.BLL.EditorDB
                             // A failure in one batch is logged, not rethrown. Clearing _TaskResult
                             // makes every later batch and row return at once, so the task stops
                             // after the first error.
-                            ServiceLocator.GetInstance().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     });
+                    if (aComm.IsCancel || !_TaskResult)
+                        _DBHelper.Rollback();
+                    else
+                    {
+                        _DBHelper.Commit();
+                        _TreeStatus.Commit();
+                    }
                 }
                 catch (Exception ex)
                 {
                     // Errors outside the per-batch work are only logged. The caller gets no
                     // exception and no result.
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
                 finally
                 {
+                    _DBHelper.ReleaseWriter();
                 }
             }
 
@@ -216,17 +225,19 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public void UpdatePause(TaskCommand aComm, bool aData, string[] _UpdateColumns, SqlColumn[] _SelectColumns)
         {
-            using (var _DBHelper = _DBHelperFactory.GetDBHelper())
+            DBHelper _DBHelper = new DBHelper(aComm.Key);
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aComm.Key);
             {
                 try
                 {
                     // Returns without work or progress report when no groups are selected.
-                    if (aComm.GroupUUIDs.Count == 0)
+                    if (aComm.Tasks.Count == 0)
                         return;
                     var _TaskResult = true;
+                    _DBHelper.BeginTransaction();
 
                     List<List<long>> taskUuids = new List<List<long>>();
-                    foreach (var tasUuid in aComm.PlanUUIDs)
+                    foreach (var tasUuid in TaskSplitHelper<long>.SplitCollectionsByPer(aComm.Tasks, EditorConfig.TaskCount))
                     {
                         taskUuids.Add(tasUuid);
                     }
@@ -247,10 +258,10 @@ namespace Editor.BLL.EditorDB
                                 return;
 
                             var _WhereList = new List<SqlWhere>();
-                            _WhereList.Add(keywordDal.GetWhereContain(ESqlConnectionSign.OR, JW_Keyword.__UUID, taskUuid));
+                            _WhereList.Add(keywordDal.GetWhereContain(ESqlConnectionSign.OR, JW_Keyword.UUID, taskUuid));
                             var _SelectCommand = keywordDal.GetSelectCommand(_DBHelper.Conn, _WhereList, null, null, _SelectColumns);
-                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                            var _DefaulDeCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                            var _DefaulDeCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
                             using (DbDataReader _DbDataReader = keywordDal.ExecuteReader(_SelectCommand))
                             {
                                 // A null reader ends this batch only; the remaining batches still
@@ -268,23 +279,23 @@ namespace Editor.BLL.EditorDB
 
                                     // Untouched rows become locally changed, and other tags are
                                     // kept.
-                                    if (_Model.Tag == ETagType.无操作)
-                                        _Model.Tag = ETagType.本地已改;
+                                    if (_Model.Tag == ETagType.Default)
+                                        _Model.Tag = ETagType.Update;
                                     // The same value is written to every row, even rows already in
                                     // that state.
-                                    _Model.Pause = aData;
+                                    _Model.Pause = aData ? EPause.pause : EPause.enable;
                                     _Model.LastUpdateTime = _UpdateTime;
-                                    keywordDal.SetParameter(_UpdateCommand, JW_Keyword.__UUID, _Model.UUID);
+                                    keywordDal.SetParameter(_UpdateCommand, JW_Keyword.UUID, _Model.UUID);
                                     keywordDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
                                     keywordDal.ExecuteNonQuery(_UpdateCommand);
 
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        keywordDal.SetParameter(_DefaulDeCommand, JW_Keyword.__UUID, _Model.UUID);
+                                        keywordDal.SetParameter(_DefaulDeCommand, JW_Keyword.UUID, _Model.UUID);
                                         keywordDal.ExecuteNonQuery(_DefaulDeCommand);
                                     }
 
-                                    _TreeStatus.Add(EDataType.关键词, _Model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Keyword, _Model.GroupUUID);
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                                 }
@@ -293,14 +304,25 @@ namespace Editor.BLL.EditorDB
                         catch (Exception ex)
                         {
                             // Logged, and later batches and rows are skipped through _TaskResult.
-                            ServiceLocator.GetInstance().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     });
+                    if (aComm.IsCancel || !_TaskResult)
+                        _DBHelper.Rollback();
+                    else
+                    {
+                        _DBHelper.Commit();
+                        _TreeStatus.Commit();
+                    }
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                }
+                finally
+                {
+                    _DBHelper.ReleaseWriter();
                 }
             }
         }
@@ -311,22 +333,23 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public void UpdateBidSuggestValue(TaskCommand aComm, double aData, LocalStatusModel _ErrorModel, string[] _UpdateColumns, SqlColumn[] _SelectColumns, string ValidColumn)
         {
-            using (var _DBHelper = _DBHelperFactory.GetDBHelper())
+            DBHelper _DBHelper = new DBHelper(aComm.Key);
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aComm.Key);
             {
 
                 DbTransaction dbTransaction = null;
                 try
                 {
-                    if (aComm.GroupUUIDs.Count == 0)
+                    if (aComm.Tasks.Count == 0)
                         return;
                     var _TaskResult = true;
 
                     DbConnection connection = null;
                     connection = _DBHelper.Conn;
-                    dbTransaction = connection.BeginTransaction();
+                    _DBHelper.BeginTransaction();
 
                     List<List<long>> taskUuids = new List<List<long>>();
-                    foreach (var tasUuid in aComm.PlanUUIDs)
+                    foreach (var tasUuid in TaskSplitHelper<long>.SplitCollectionsByPer(aComm.Tasks, EditorConfig.TaskCount))
                     {
                         taskUuids.Add(tasUuid);
 
@@ -348,11 +371,11 @@ namespace Editor.BLL.EditorDB
                                 return;
 
                             var _WhereList = new List<SqlWhere>();
-                            var _SqlWhereClassModel = keywordDal.GetWhereContain(ESqlConnectionSign.OR, JW_Keyword.__UUID, taskUuid);
+                            var _SqlWhereClassModel = keywordDal.GetWhereContain(ESqlConnectionSign.OR, JW_Keyword.UUID, taskUuid);
                             _WhereList.Add(_SqlWhereClassModel);
                             var _SelectCommand = keywordDal.GetSelectCommand(_DBHelper.Conn, _WhereList, null, null, _SelectColumns);
-                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                            var _DefaulDeCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            var _UpdateCommand = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                            var _DefaulDeCommand = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
                             using (DbDataReader _DbDataReader = keywordDal.ExecuteReader(_SelectCommand))
                             {
                                 if (_DbDataReader != null)
@@ -410,14 +433,14 @@ namespace Editor.BLL.EditorDB
 
                                
 
-                                        if (_Model.Tag == ETagType.无操作)
-                                            _Model.Tag = ETagType.本地已改;
+                                        if (_Model.Tag == ETagType.Default)
+                                            _Model.Tag = ETagType.Update;
 
                                         // Every row gets the same bid, regardless of its suggested
                                         // prices.
                                         _Model.Price = aData;
                                         _Model.LastUpdateTime = _UpdateTime;
-                                        keywordDal.SetParameter(_UpdateCommand, JW_Keyword.__UUID, _Model.UUID);
+                                        keywordDal.SetParameter(_UpdateCommand, JW_Keyword.UUID, _Model.UUID);
                                         keywordDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
                                         keywordDal.ExecuteNonQuery(_UpdateCommand);
 
@@ -426,11 +449,11 @@ namespace Editor.BLL.EditorDB
                                         // configuration.
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
-                                            keywordDal.SetParameter(_DefaulDeCommand, JW_Keyword.__UUID, _Model.UUID);
+                                            keywordDal.SetParameter(_DefaulDeCommand, JW_Keyword.UUID, _Model.UUID);
                                             keywordDal.ExecuteNonQuery(_DefaulDeCommand);
                                         }
 
-                                        _TreeStatus.Add(EDataType.关键词, _Model.GroupUUID);
+                                        _TreeStatus.Add(EDataType.Keyword, _Model.GroupUUID);
                                         MyTools.CountIncrement(ref _TaskCurrentCount);
                                         aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                                     }
@@ -442,17 +465,25 @@ namespace Editor.BLL.EditorDB
                         {
                             // The first failing batch stops all remaining work. The error is
                             // logged, not rethrown.
-                            ServiceLocator.GetInstance().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     });
+                    if (aComm.IsCancel || !_TaskResult)
+                        _DBHelper.Rollback();
+                    else
+                    {
+                        _DBHelper.Commit();
+                        _TreeStatus.Commit();
+                    }
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
                 finally
                 {
+                    _DBHelper.ReleaseWriter();
                 }
             }
 
