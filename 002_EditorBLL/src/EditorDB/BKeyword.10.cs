@@ -33,44 +33,40 @@ namespace Editor.BLL.EditorDB
             #region 传递参数
             //事务状态
             bool _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aComm.Key);
+            var _TreeStatus = new TreeEditStatusFactory(aComm.Key);
             var _UpdateTime = DateTime.Now;
 
             var _TaskCurrentCount = 0;
             var _TaskTotalCount = aTaskUuid.Count;
             //无效状态
-            var _ErrorModel = ErrorCheck(EColumnsEditorMode.MobileVisitUrl, aData);
-            var ValidColumn = ColumnName_MobileVisitUrl;
+            var _ErrorModel = ErrorCheck(aComm.Key, JW_Keyword.MobileVisitUrl, aData);
+            var ValidColumn = JW_Keyword.MobileVisitUrl;
 
             var _SelectColumns = new SqlColumn[]
             {
-                SysColumn.UUID,
-                SysColumn.GroupUUID,
-                SysColumn.Tag,
+                new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName },
                 //
-                SysColumn.Word,
+                new SqlColumn { ColumnName = JW_Keyword.Word, TableName = JW_Keyword.TableName },
                 //
-                SysColumn.SourceUrl,
-                SysColumn.ShowUrl,
-                SysColumn.MobileShowUrl,
-                SysColumn.VisitUrl,
-                SysColumn.MobileVisitUrl,
-                SysColumn.LocalStatus,
+                new SqlColumn { ColumnName = JW_Keyword.VisitUrl, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.MobileVisitUrl, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.LocalStatus, TableName = JW_Keyword.TableName },
                 //
-                SysColumn.LastUpdateTime
+                new SqlColumn { ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName }
             };
 
             var _UpdateColumns = new string[]
             {
-                ColumnName_MobileVisitUrl,
-                SysColumn.LocalStatus,
-                SysColumn.LastUpdateTime
+                JW_Keyword.MobileVisitUrl,
+                JW_Keyword.LocalStatus,
+                JW_Keyword.LastUpdateTime
             };
             #endregion
 
-            _DBHelper.OpenConnection();
-            _DBHelper.OpenTransaction(aComm);
+            _DBHelper.BeginTransaction();
 
             try
             {
@@ -81,7 +77,7 @@ namespace Editor.BLL.EditorDB
                 // return.
                 if (string.IsNullOrEmpty(aData))
                 {
-                    aComm.SetBreakError("缺少触屏URL参数，批量操作失败！");
+                    aComm.Complate(null, null, "缺少触屏URL参数，批量操作失败！");
                     _TaskResult = false;
                     return _TaskResult;
                 }
@@ -102,7 +98,7 @@ namespace Editor.BLL.EditorDB
                         }
 
                         var _Wheres = new List<SqlWhere>();
-                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.None, Cols.UUID, taskUuid);
+                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, taskUuid);
                         _Wheres.Add(sqlWhere);
 
                         DbCommand _comm = keywordDal.GetSelectCommand(
@@ -115,8 +111,8 @@ namespace Editor.BLL.EditorDB
                         // The update and default-tag commands are built once per batch and then
                         // reused for each row, with only the parameters reset. So every row in a
                         // batch writes exactly the columns listed in _UpdateColumns.
-                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                        var _defTagDataComm = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                        var _defTagDataComm = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
                         using (DbDataReader reader = keywordDal.ExecuteReader(_comm))
                         {
                             if (reader != null)
@@ -182,30 +178,30 @@ namespace Editor.BLL.EditorDB
                                     // Only an unchanged row becomes Modified; rows already tagged
                                     // Added, Deleted or Modified keep their tag, so a new keyword
                                     // is never turned into an edit.
-                                    if (model.Tag == ETagType.NoChange)
+                                    if (model.Tag == ETagType.Default)
                                     {
-                                        model.Tag = ETagType.Modified;
+                                        model.Tag = ETagType.Update;
                                     }
 
                                     //移动关键词需要发布到触屏的地址
                                     model.MobileVisitUrl = aData;
 
                                     model.LastUpdateTime = _UpdateTime;
-                                    keywordDal.SetParameter(_comm1, Cols.UUID, model.UUID);
-                                    keywordDal.SetParameter(_comm1, (JW_Keyword)model, _UpdateColumns);
+                                    keywordDal.SetParameter(_comm1, JW_Keyword.UUID, model.UUID);
+                                    keywordDal.SetParameter(_comm1, model, _UpdateColumns);
                                     keywordDal.ExecuteNonQuery(_comm1);
 
                                     //检查关键词
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        keywordDal.SetParameter(_defTagDataComm, Cols.UUID, model.UUID);
+                                        keywordDal.SetParameter(_defTagDataComm, JW_Keyword.UUID, model.UUID);
                                         keywordDal.ExecuteNonQuery(_defTagDataComm);
                                     }
 
                                     // The group of each edited keyword is marked for the tree
                                     // refresh. Passing the same group more than once is left to
                                     // TreeEditStatusFactory.
-                                    _TreeStatus.Add(EDataType.推广组, model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Group, model.GroupUUID);
 
                                     // The counter goes up through MyTools.CountIncrement by
                                     // reference, so the total reported across all batches stays
@@ -221,7 +217,7 @@ namespace Editor.BLL.EditorDB
                         // A failure inside a batch is only logged and turns the shared flag false;
                         // the exception never reaches the outer catch, so the caller sees it only
                         // through the returned false.
-                        LogHelper.LogString(ex.ToString());
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 };
@@ -238,12 +234,6 @@ namespace Editor.BLL.EditorDB
                 }
 
                 #region 保存日志
-                BFilterLog filterLog;
-
-                // The filter log is saved for the whole input list, including ids whose rows were
-                // not found or were skipped after a failure or cancel.
-                filterLog = new BFilterLog();
-                filterLog.Save(aTaskUuid);
 
                 #endregion
             }
@@ -251,11 +241,11 @@ namespace Editor.BLL.EditorDB
             {
                 _TaskResult = false;
 
-                LogHelper.LogString(ex.ToString());
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                _DBHelper.CloseConnection();
+                CloseConnection(_DBHelper, _TreeStatus, !aComm.IsCancel && _TaskResult);
             }
 
             return _TaskResult;
@@ -274,8 +264,8 @@ namespace Editor.BLL.EditorDB
             #region 传递参数
             //事务状态
             bool _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aComm.Key);
+            var _TreeStatus = new TreeEditStatusFactory(aComm.Key);
             var _UpdateTime = DateTime.Now;
 
             var _TaskCurrentCount = 0;
@@ -283,26 +273,25 @@ namespace Editor.BLL.EditorDB
 
             var _SelectColumns = new SqlColumn[]
             {
-                SysColumn.UUID,
-                SysColumn.GroupUUID,
-                SysColumn.Tag,
+                new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName },
                 //
-                ColumnName_MatchType,
+                new SqlColumn { ColumnName = JW_Keyword.MatchType, TableName = JW_Keyword.TableName },
                 //
-                SysColumn.LastUpdateTime
+                new SqlColumn { ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName }
             };
 
             // MatchType is written without touching LocalStatus, so any validation error stored
             // earlier for this column is left as it was.
             var _UpdateColumns = new string[]
             {
-                ColumnName_MatchType,
-                SysColumn.LastUpdateTime
+                JW_Keyword.MatchType,
+                JW_Keyword.LastUpdateTime
             };
             #endregion
 
-            _DBHelper.OpenConnection();
-            _DBHelper.OpenTransaction(aComm);
+            _DBHelper.BeginTransaction();
 
             try
             {
@@ -323,7 +312,7 @@ namespace Editor.BLL.EditorDB
                         var _Wheres = new List<SqlWhere>();
 
                         #region SqlWhere
-                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.None, Cols.UUID, taskUuid);
+                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, taskUuid);
                         _Wheres.Add(sqlWhere);
 
                         #endregion
@@ -335,8 +324,8 @@ namespace Editor.BLL.EditorDB
                             null,
                             _SelectColumns);
 
-                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                        var _defTagDataComm = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                        var _defTagDataComm = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
                         using (DbDataReader reader = keywordDal.ExecuteReader(_comm))
                         {
                             if (reader != null)
@@ -356,9 +345,9 @@ namespace Editor.BLL.EditorDB
                                     ReaderToModel(reader, model, _SelectColumns);
                                     #region 修改处理
 
-                                    if (model.Tag == ETagType.NoChange)
+                                    if (model.Tag == ETagType.Default)
                                     {
-                                        model.Tag = ETagType.Modified;
+                                        model.Tag = ETagType.Update;
                                     }
                                     // The same EMatchType value is applied to every selected row,
                                     // whatever the row's current tag.
@@ -368,20 +357,20 @@ namespace Editor.BLL.EditorDB
 
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    keywordDal.SetParameter(_comm1, Cols.UUID, model.UUID);
-                                    keywordDal.SetParameter(_comm1, (JW_Keyword)model, _UpdateColumns);
+                                    keywordDal.SetParameter(_comm1, JW_Keyword.UUID, model.UUID);
+                                    keywordDal.SetParameter(_comm1, model, _UpdateColumns);
                                     keywordDal.ExecuteNonQuery(_comm1);
                                     #endregion
 
                                     #region 检查推广组与推广计划
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        keywordDal.SetParameter(_defTagDataComm, Cols.UUID, model.UUID);
+                                        keywordDal.SetParameter(_defTagDataComm, JW_Keyword.UUID, model.UUID);
                                         keywordDal.ExecuteNonQuery(_defTagDataComm);
                                     }
 
                                     #endregion
-                                    _TreeStatus.Add(EDataType.推广组, model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Group, model.GroupUUID);
 
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -392,7 +381,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        LogHelper.LogString(ex.ToString());
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 };
@@ -403,10 +392,6 @@ namespace Editor.BLL.EditorDB
                 }
 
                 #region 保存过滤日志
-                BFilterLog filterLog;
-
-                filterLog = new BFilterLog();
-                filterLog.Save(aTaskUuid);
 
                 #endregion
             }
@@ -414,11 +399,11 @@ namespace Editor.BLL.EditorDB
             {
                 _TaskResult = false;
 
-                LogHelper.LogString(ex.ToString());
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                _DBHelper.CloseConnection();
+                CloseConnection(_DBHelper, _TreeStatus, !aComm.IsCancel && _TaskResult);
             }
 
             return _TaskResult;
@@ -438,43 +423,42 @@ namespace Editor.BLL.EditorDB
             #region 传递参数
             //事务状态
             bool _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aComm.Key);
+            var _TreeStatus = new TreeEditStatusFactory(aComm.Key);
             var _UpdateTime = DateTime.Now;
 
             var _TaskCurrentCount = 0;
             var _TaskTotalCount = aTaskUuid.Count;
             //无效状态
-            var _ErrorModel = ErrorCheck(EColumnsEditorMode.Word, aData);
-            var ValidColumn = ColumnName_Word;
+            var _ErrorModel = ErrorCheck(aComm.Key, JW_Keyword.Word, aData);
+            var ValidColumn = JW_Keyword.Word;
 
             var _SelectColumns = new SqlColumn[]
              {
-                SysColumn.UUID,
-                SysColumn.GroupUUID,
-                SysColumn.Tag,
-                ColumnName_Word,
-                ColumnName_WordLength,
-                SysColumn.LocalStatus,
+                new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.Word, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.WordLength, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.LocalStatus, TableName = JW_Keyword.TableName },
                 //
-                SysColumn.LastUpdateTime
+                new SqlColumn { ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName }
              };
 
             var _UpdateColumns = new string[]
             {
-                ColumnName_Word,
-                ColumnName_WordLength,
-                ColumnName_Repeat,
-                SysColumn.LocalStatus,
-                SysColumn.LastUpdateTime
+                JW_Keyword.Word,
+                JW_Keyword.WordLength,
+                JW_Keyword.Repeat,
+                JW_Keyword.LocalStatus,
+                JW_Keyword.LastUpdateTime
             };
 
             //推广组需要更新时间
             var _ParentDic = new ConcurrentDictionary<long, long>();
             #endregion
 
-            _DBHelper.OpenConnection();
-            _DBHelper.OpenTransaction(aComm);
+            _DBHelper.BeginTransaction();
 
             try
             {
@@ -495,7 +479,7 @@ namespace Editor.BLL.EditorDB
 
                         #region SqlWhere
 
-                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.None, Cols.UUID, taskUuid);
+                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, taskUuid);
                         _Wheres.Add(sqlWhere);
 
                         #endregion
@@ -505,8 +489,8 @@ namespace Editor.BLL.EditorDB
                             null,
                             null,
                             _SelectColumns);
-                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                        var _defTagDataComm = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                        var _defTagDataComm = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
 
                         using (DbDataReader reader = keywordDal.ExecuteReader(_comm))
                         {
@@ -529,7 +513,7 @@ namespace Editor.BLL.EditorDB
                                     // Keyword text is only changed on rows tagged Added. Every
                                     // other row is skipped but still counted, so progress reaches
                                     // the total even when nothing is written.
-                                    if (model.Tag != ETagType.Added)
+                                    if (model.Tag != ETagType.Add)
                                     {
                                         MyTools.CountIncrement(ref _TaskCurrentCount);
                                         aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -568,9 +552,9 @@ namespace Editor.BLL.EditorDB
 
                                     // This branch cannot run, because only rows tagged Added get
                                     // this far; every row edited here keeps the Added tag.
-                                    if (model.Tag == ETagType.NoChange)
+                                    if (model.Tag == ETagType.Default)
                                     {
-                                        model.Tag = ETagType.Modified;
+                                        model.Tag = ETagType.Update;
                                     }
                                     model.Word = aData;
                                     // The stored length is a byte count in the system default code
@@ -590,20 +574,20 @@ namespace Editor.BLL.EditorDB
 
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    keywordDal.SetParameter(_comm1, Cols.UUID, model.UUID);
-                                    keywordDal.SetParameter(_comm1, (JW_Keyword)model, _UpdateColumns);
+                                    keywordDal.SetParameter(_comm1, JW_Keyword.UUID, model.UUID);
+                                    keywordDal.SetParameter(_comm1, model, _UpdateColumns);
                                     keywordDal.ExecuteNonQuery(_comm1);
                                     #endregion
 
                                     #region 检查推广组与推广计划
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        keywordDal.SetParameter(_defTagDataComm, Cols.UUID, model.UUID);
+                                        keywordDal.SetParameter(_defTagDataComm, JW_Keyword.UUID, model.UUID);
                                         keywordDal.ExecuteNonQuery(_defTagDataComm);
                                     }
 
                                     #endregion
-                                    _TreeStatus.Add(EDataType.推广组, model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Group, model.GroupUUID);
 
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -614,7 +598,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        LogHelper.LogString(ex.ToString());
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 };
@@ -628,11 +612,11 @@ namespace Editor.BLL.EditorDB
             {
                 _TaskResult = false;
 
-                LogHelper.LogString(ex.ToString());
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                _DBHelper.CloseConnection();
+                CloseConnection(_DBHelper, _TreeStatus, !aComm.IsCancel && _TaskResult);
             }
 
             return _TaskResult;
@@ -652,8 +636,8 @@ namespace Editor.BLL.EditorDB
             #region 传递参数
             //事务状态
             bool _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aComm.Key);
+            var _TreeStatus = new TreeEditStatusFactory(aComm.Key);
             var _UpdateTime = DateTime.Now;
 
             var _TaskCurrentCount = 0;
@@ -661,23 +645,22 @@ namespace Editor.BLL.EditorDB
 
             var _SelectColumns = new SqlColumn[]
              {
-                SysColumn.UUID,
-                SysColumn.GroupUUID,
-                SysColumn.Tag,
-                ColumnName_Tab,
+                new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.Tab, TableName = JW_Keyword.TableName },
                 //
-                SysColumn.LastUpdateTime
+                new SqlColumn { ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName }
              };
 
             var _UpdateColumns = new string[]
             {
-                ColumnName_Tab,
-                SysColumn.LastUpdateTime
+                JW_Keyword.Tab,
+                JW_Keyword.LastUpdateTime
             };
             #endregion
 
-            _DBHelper.OpenConnection();
-            _DBHelper.OpenTransaction(aComm);
+            _DBHelper.BeginTransaction();
 
             try
             {
@@ -698,7 +681,7 @@ namespace Editor.BLL.EditorDB
                         var _Wheres = new List<SqlWhere>();
 
                         #region SqlWhere
-                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.None, Cols.UUID, taskUuid);
+                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, taskUuid);
                         _Wheres.Add(sqlWhere);
 
                         #endregion
@@ -708,10 +691,10 @@ namespace Editor.BLL.EditorDB
                             null,
                             null,
                             _SelectColumns);
-                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
                         // The default-tag command is built but never kept, and tab edits do not
                         // run the tag check.
-                        keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                        keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
 
                         using (DbDataReader reader = keywordDal.ExecuteReader(_comm))
                         {
@@ -734,7 +717,7 @@ namespace Editor.BLL.EditorDB
 
                                     // Rows tagged Added are skipped without being counted, so on
                                     // this path the progress value can end below the total.
-                                    if (model.Tag == ETagType.Added)
+                                    if (model.Tag == ETagType.Add)
                                     {
                                         continue;
                                     }
@@ -742,14 +725,14 @@ namespace Editor.BLL.EditorDB
                                     // The old tab is kept so the tab's keyword membership can be
                                     // moved after the row is saved.
                                     var beforeTab = model.Tab;
-                                    model.Tab = aData;
+                                    model.Tab = aData.ToString();
 
                                     #region 更新
 
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    keywordDal.SetParameter(_comm1, Cols.UUID, model.UUID);
-                                    keywordDal.SetParameter(_comm1, (JW_Keyword)model, _UpdateColumns);
+                                    keywordDal.SetParameter(_comm1, JW_Keyword.UUID, model.UUID);
+                                    keywordDal.SetParameter(_comm1, model, _UpdateColumns);
                                     keywordDal.ExecuteNonQuery(_comm1);
                                     #endregion
 
@@ -759,21 +742,21 @@ namespace Editor.BLL.EditorDB
                                     // nor removed from that.
                                     if (beforeTab != model.Tab)
                                     {
-                                        if (model.Tab != 0)
+                                        if (MyConvert.ToLong(model.Tab) != 0)
                                         {
                                             // Tab membership is keyed by the keyword's numeric ID,
                                             // and ID is not among the selected columns, so this
                                             // relies on ReaderToModel leaving whatever value the
                                             // model already holds.
-                                            TabsFactory.SaveNewKeywordID(aKey, model.Tab, model.ID, _DBHelper.Conn);
+                                            TabsFactory.SaveNewKeywordID(aKey, MyConvert.ToLong(model.Tab), model.ID, _DBHelper.Conn);
                                         }
-                                        if (beforeTab != 0)
+                                        if (MyConvert.ToLong(beforeTab) != 0)
                                         {
-                                            TabsFactory.RemoveKeywordID(aKey, beforeTab, model.ID, _DBHelper.Conn);
+                                            TabsFactory.RemoveKeywordID(aKey, MyConvert.ToLong(beforeTab), model.ID, _DBHelper.Conn);
                                         }
                                     }
 
-                                    _TreeStatus.Add(EDataType.推广组, model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Group, model.GroupUUID);
 
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -783,7 +766,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        LogHelper.LogString(ex.ToString());
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 };
@@ -797,11 +780,11 @@ namespace Editor.BLL.EditorDB
             {
                 _TaskResult = false;
 
-                LogHelper.LogString(ex.ToString());
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                _DBHelper.CloseConnection();
+                CloseConnection(_DBHelper, _TreeStatus, !aComm.IsCancel && _TaskResult);
             }
 
             return _TaskResult;
@@ -820,8 +803,8 @@ namespace Editor.BLL.EditorDB
             #region 传递参数
             //事务状态
             bool _TaskResult = true;
-            var _DBHelper = new DBHelper();
-            var _TreeStatus = new TreeEditStatusFactory();
+            var _DBHelper = new DBHelper(aComm.Key);
+            var _TreeStatus = new TreeEditStatusFactory(aComm.Key);
             var _UpdateTime = DateTime.Now;
 
             var _TaskCurrentCount = 0;
@@ -829,26 +812,22 @@ namespace Editor.BLL.EditorDB
 
             var _SelectColumns = new SqlColumn[]
             {
-                SysColumn.UUID,
-                SysColumn.Tag,
-                SysColumn.Manual,
-                SysColumn.PlanExists,
-                SysColumn.GroupUUID,
-                ColumnName_KeywordStatus,
-                ColumnName_KeywordCpcOffline,
+                new SqlColumn { ColumnName = JW_Keyword.UUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName },
+                new SqlColumn { ColumnName = JW_Keyword.Pause, TableName = JW_Keyword.TableName },
                 //
-                SysColumn.LastUpdateTime
+                new SqlColumn { ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName }
             };
 
             var _UpdateColumns = new string[]
             {
-                ColumnName_KeywordStatus,
-                SysColumn.LastUpdateTime
+                JW_Keyword.Pause,
+                JW_Keyword.LastUpdateTime
             };
             #endregion
 
-            _DBHelper.OpenConnection();
-            _DBHelper.OpenTransaction(aComm);
+            _DBHelper.BeginTransaction();
 
             try
             {
@@ -869,7 +848,7 @@ namespace Editor.BLL.EditorDB
                         var _Wheres = new List<SqlWhere>();
 
                         #region SqlWhere
-                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.None, Cols.UUID, taskUuid);
+                        var sqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, taskUuid);
                         _Wheres.Add(sqlWhere);
 
                         #endregion
@@ -879,8 +858,8 @@ namespace Editor.BLL.EditorDB
                             null,
                             null,
                             _SelectColumns);
-                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                        var _defTagDataComm = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                        var _comm1 = keywordDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
+                        var _defTagDataComm = keywordDal.GetDefaultTagCommand(_DBHelper.Conn, new List<long> { 0L });
 
                         using (DbDataReader reader = keywordDal.ExecuteReader(_comm))
                         {
@@ -901,7 +880,7 @@ namespace Editor.BLL.EditorDB
                                     ReaderToModel(reader, model, _SelectColumns);
                                     // Keywords marked for deletion keep their status but still
                                     // count toward progress.
-                                    if (model.Tag == ETagType.Deleted)
+                                    if (model.Tag == ETagType.Delete)
                                     {
                                         MyTools.CountIncrement(ref _TaskCurrentCount);
                                         aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -909,44 +888,31 @@ namespace Editor.BLL.EditorDB
                                     }
                                     #region 修改处理
 
-                                    if (model.Tag == ETagType.NoChange)
+                                    if (model.Tag == ETagType.Default)
                                     {
-                                        model.Tag = ETagType.Modified;
+                                        model.Tag = ETagType.Update;
                                     }
                                     // EPause is stored in the numeric status column as its
                                     // underlying value.
-                                    model.KeywordStatus = (long)aData;
-                                    // The plan is looked up through PlanUUID, which is not among
-                                    // the selected columns. Manual and PlanExists are copied into
-                                    // the model, but neither is in _UpdateColumns, so only the
-                                    // in-memory model changes.
-                                    var planModel = PlanFactory.Instance.GetItem(new DBKey(model.PlanUUID, _DBHelper.Conn));
-                                    if (planModel.Manual != model.Manual)
-                                    {
-                                        model.Manual = planModel.Manual;
-                                    }
-                                    if (planModel.PlanExists != model.PlanExists)
-                                    {
-                                        model.PlanExists = planModel.PlanExists;
-                                    }
+                                    model.Pause = aData;
                                     #region 更新
 
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    keywordDal.SetParameter(_comm1, Cols.UUID, model.UUID);
-                                    keywordDal.SetParameter(_comm1, (JW_Keyword)model, _UpdateColumns);
+                                    keywordDal.SetParameter(_comm1, JW_Keyword.UUID, model.UUID);
+                                    keywordDal.SetParameter(_comm1, model, _UpdateColumns);
                                     keywordDal.ExecuteNonQuery(_comm1);
 
                                     #region 检查推广组与推广计划
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        keywordDal.SetParameter(_defTagDataComm, Cols.UUID, model.UUID);
+                                        keywordDal.SetParameter(_defTagDataComm, JW_Keyword.UUID, model.UUID);
                                         keywordDal.ExecuteNonQuery(_defTagDataComm);
                                     }
 
                                     #endregion
                                     #endregion
-                                    _TreeStatus.Add(EDataType.推广组, model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Group, model.GroupUUID);
 
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -957,7 +923,7 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        LogHelper.LogString(ex.ToString());
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 };
@@ -971,11 +937,11 @@ namespace Editor.BLL.EditorDB
             {
                 _TaskResult = false;
 
-                LogHelper.LogString(ex.ToString());
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
-                _DBHelper.CloseConnection();
+                CloseConnection(_DBHelper, _TreeStatus, !aComm.IsCancel && _TaskResult);
             }
 
             return _TaskResult;

@@ -6,9 +6,11 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using Editor.BLL.Factory;
+using Editor.BLL.Validate;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
+using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
@@ -144,6 +146,40 @@ namespace Editor.BLL.EditorDB
             aSource.VisitUrlBak = aSource.VisitUrl;
             aSource.MatchTypeBak = aSource.MatchType;
             aSource.MobileVisitUrlBak = aSource.MobileVisitUrl;
+        }
+
+        /// <summary>
+        /// 一个值在某列的校验：有错时为该列的本地错误，否则为 null
+        /// </summary>
+        private static LocalStatusModel ErrorCheck(DBKey aKey, string aColumn, string aData)
+        {
+            MKeyword _Item = new MKeyword();
+            typeof(MKeyword).GetProperty(aColumn).SetValue(_Item, aData);
+            ValidResult _Result = KeywordValidate.TreeNode(aKey, _Item, aColumn);
+            return _Result.IsError ? new LocalStatusModel { ColumnName = aColumn, ErrorCode = _Result.ErrorCode, ErrorInfo = _Result.Message } : null;
+        }
+
+        /// <summary>
+        /// 批量编辑结束：成功时提交数据库与树的编辑状态，否则回滚；放开写锁
+        /// </summary>
+        private static void CloseConnection(DBHelper aDBHelper, TreeEditStatusFactory aTreeStatus, bool aCommit)
+        {
+            try
+            {
+                if (aCommit)
+                {
+                    aDBHelper.Commit();
+                    aTreeStatus.Commit();
+                }
+                else
+                {
+                    aDBHelper.Rollback();
+                }
+            }
+            finally
+            {
+                aDBHelper.ReleaseWriter();
+            }
         }
 
         /// <summary>
