@@ -166,6 +166,39 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Add_InsertsEachWordUnderEachChosenGroupAndMarksRepeats()
+        {
+            List<long> _GridAdded = new List<long>();
+            GridIndexFactory.GridAddFun = (aKey, aItem) => { if (aKey == this._Key) _GridAdded.Add(aItem.ParentIndex); };
+            try
+            {
+                Assert.True(BKeyword.Add(this.Task(), this._Key, new List<long>() { 10, 11 }, new List<string>() { "lilies", "Tulips" }, new MKeyword() { Price = 2, MatchType = EMatchType.exact, VisitUrl = "http://www.example.com/l" }));
+            }
+            finally
+            {
+                GridIndexFactory.GridAddFun = null;
+            }
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "SELECT GroupUUID, GroupID, PlanUUID, ID, Tag, Price, VisitUrl FROM JW_Keyword WHERE Word = 'lilies' ORDER BY GroupUUID";
+                List<string> _Rows = new List<string>();
+                using (DbDataReader _Reader = _Comm.ExecuteReader())
+                {
+                    while (_Reader.Read())
+                    {
+                        _Rows.Add(string.Join("|", Enumerable.Range(0, _Reader.FieldCount).Select(i => Convert.ToString(_Reader[i], System.Globalization.CultureInfo.InvariantCulture))));
+                    }
+                }
+                // a new row each group, with the group's plan and ids, tagged new, with the given bid and address
+                Assert.Equal(new[] { "10|21010|1|0|1|2|http://www.example.com/l", "11|21011|1|0|1|2|http://www.example.com/l" }, _Rows);
+            }
+            Assert.Equal(new[] { 10L, 10L, 11L, 11L }, _GridAdded.OrderBy(a => a));
+            // the added word repeats an existing keyword of group 10 (case aside): both are marked
+            Assert.Equal(1L, Convert.ToInt64(this.Cell(101, "RepeatStatus")));
+            Assert.Equal(0L, Convert.ToInt64(this.Cell(100, "RepeatStatus") ?? 0L));
+        }
+
+        [Fact]
         public void ToValid_ReportsEachFaultyColumnOfARow()
         {
             MKeyword _Faulty = new MKeyword() { UUID = 5, Word = " ", Price = 1000, MatchType = EMatchType.exact, MobileVisitUrl = "http://www.example.com/" };

@@ -42,12 +42,12 @@ namespace Editor.BLL.EditorDB
                 // A cancel seen here returns before any rows are touched. The finally block still
                 // releases the writer.
                 if (aComm.IsCancel) { return false; }
-                var _SelectColumns = new SqlColumn[] { new SqlColumn() { ColumnName = JW_Keyword._.UUID, TableName = JW_Keyword.TableName }, new SqlColumn() { ColumnName = JW_Keyword._.GroupUUID, TableName = JW_Keyword.TableName }, new SqlColumn() { ColumnName = JW_Keyword._.Tag, TableName = JW_Keyword.TableName }, new SqlColumn() { ColumnName = JW_Keyword._.Version, TableName = JW_Keyword.TableName } };
+                var _SelectColumns = KeywordColumns(JW_Keyword.UUID, JW_Keyword.GroupUUID, JW_Keyword.Tag, JW_Keyword.LastUpdateTime);
 
-                string[] _UpdateColumns = new string[] { JW_Keyword._.VisitUrl, JW_Keyword._.Tag, JW_Keyword._.Version, JW_Keyword._.State };
+                string[] _UpdateColumns = new string[] { JW_Keyword.VisitUrl, JW_Keyword.Tag, JW_Keyword.LastUpdateTime };
 
                 //验证
-                string ValidColumn = JW_Keyword._.VisitUrl;
+                string ValidColumn = JW_Keyword.VisitUrl;
                 // Validation runs once, because every selected keyword gets the same URL. If the
                 // URL is invalid, every row is written with state 0 and gets the same error
                 // record, and the edit is then rolled back.
@@ -71,40 +71,27 @@ namespace Editor.BLL.EditorDB
                 // 100 and 50.
                 Parallel.ForEach(Editor.Domain.Common.TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (items) =>
                 {
-                    Editor.Domain.SQL.Model.SqlWhere _SqlWhere = keywordDal.GetWhereInLong((ESqlLogicSign)0, JW_Keyword._.UUID, items, (ESqlConnectionSign)1);
-                    DbDataReader reader = keywordDal.ExecuteReader(keywordDal.GetSelectCommandByPage(_DBHelper.Conn, new List<SqlWhere> { _SqlWhere }, null, null, _SelectColumns));
+                    Editor.Domain.SQL.Model.SqlWhere _SqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, items);
+                    DbDataReader reader = keywordDal.ExecuteReader(keywordDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { _SqlWhere }, null, null, _SelectColumns));
                     while (reader.Read())
                     {
                         if (aComm.IsCancel) { return; }
                         MKeyword _Model = new MKeyword();
                         ReaderToModel(reader, _Model, _SelectColumns);
-                        ((JW_Keyword)_Model).VisitUrl = aData;
+                        _Model.VisitUrl = aData;
+                        _Model.Tag = BGroup.EditedTag(_Model.Tag);
+                        _Model.LastUpdateTime = _UpdateTime;
+                        _TreeStatus.Add(EDataType.Keyword, _Model.GroupUUID);
+                        // Each update is keyed by one keyword.
+                        Update(_DBHelper.Conn, new List<SqlWhere> { keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.UUID, _Model.UUID) }, new List<MKeyword> { _Model }, _UpdateColumns);
                         //无错误
                         if (_ErrorModel == null)
                         {
-                            ((JW_Keyword)_Model).State = keywordDal.MaxCodeForEdit(((JW_Keyword)_Model).State, ConstCode.MKeyword.VisitUrl.OK);
-                        }
-                        //错误住状态压缩为0
-                        else
-                        {
-                            ((JW_Keyword)_Model).State = 0;
-                        }
-                        ((JW_Keyword)_Model).Tag = (ETagType)1;
-                        ((JW_Keyword)_Model).Version = _UpdateTime;
-                        _TreeStatus.Add((EDataType)5, ((JW_Keyword)_Model).GroupUUID);
-                        // The UUID parameter of the shared where command is rebound to the current
-                        // row before the update is generated from it, so each update is keyed by
-                        // one keyword.
-                        if (_SqlWhere != null) { keywordDal.SetParameter(_SqlWhere.Command, JW_Keyword._.UUID, _Model.UUID); }
-                        keywordDal.GenerateCommand(_DBHelper.Conn, _Model, _UpdateColumns, _SqlWhere);
-                        //无错误
-                        if (_ErrorModel == null)
-                        {
-                            keywordDal.ClearError(_Model.UUID);
+                            SaveEditStatus(_DBHelper.Conn, _TreeStatus, _Model.UUID, ValidColumn);
                         }
                         else
                         {
-                            keywordDal.ReplaceError(_Model.UUID, _ErrorModel);
+                            SaveEditStatus(_DBHelper.Conn, _TreeStatus, _Model.UUID, ValidColumn, _ErrorModel);
                             _TaskResult = false;
                             // This break ends only the current batch's reader loop. Other batches
                             // keep running. The whole transaction is still rolled back afterwards,
@@ -112,12 +99,7 @@ namespace Editor.BLL.EditorDB
                             break;
                         }
 
-                        aComm.CurrentOperator = EditorErrorLan.GetErrorDesc(int.Parse(ConstCode.MKeyword.VisitUrl.VerifyError));
-                        // Progress is computed before the counter is incremented, so the reported
-                        // value trails by one row. With 200 rows and 50 already counted, this
-                        // reports Per(50, 200).
-                        aComm.TaskPer = ProgressHelper.Per(_TaskCurrentCount, _TaskTotalCount);
-                        Interlocked.Increment(ref _TaskCurrentCount);
+                        InTaskCount(aComm, _TaskTotalCount, ref _TaskCurrentCount);
                     }
                     reader.Close();
                     reader.Dispose();
@@ -138,7 +120,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Entry.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -149,6 +131,8 @@ namespace Editor.BLL.EditorDB
             }
         }
 
+        // 移动端最低价与排名编辑依据另一产品的竞价量与排名子系统，本程序没有（见 README）
+#if KEYWORD_BID_SUBSYSTEM
         /// <summary>
         /// 编辑移动端最低价格
         /// </summary>
@@ -251,7 +235,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Entry.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -382,7 +366,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Entry.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -390,6 +374,7 @@ namespace Editor.BLL.EditorDB
                 _DBHelper.ReleaseWriter();
             }
         }
+#endif
 
         /// <summary>
         /// 新增长尾词
@@ -414,7 +399,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aComm.IsCancel) { return false; }
-                var _ParentSelectColumns = new SqlColumn[] { new SqlColumn() { ColumnName = JW_Group._.UUID, TableName = JW_Group.TableName }, new SqlColumn() { ColumnName = JW_Group._.IsGrid, TableName = JW_Group.TableName }, new SqlColumn() { ColumnName = JW_Group._.BusinessUUID, TableName = JW_Group.TableName }, new SqlColumn() { ColumnName = JW_Group._.DataType, TableName = JW_Group.TableName } };
+                var _ParentSelectColumns = new SqlColumn[] { new SqlColumn() { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName }, new SqlColumn() { ColumnName = JW_Group.ID, TableName = JW_Group.TableName }, new SqlColumn() { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName }, new SqlColumn() { ColumnName = JW_Group.PlanID, TableName = JW_Group.TableName } };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 // One row is inserted for every word under every parent. For example, 3 parents
                 // and 4 words give 12 inserts.
@@ -426,98 +411,44 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(Editor.Domain.Common.TaskSplitHelper<long>.SplitCollectionsByPer(aParents, EditorConfig.TaskCount), (items) =>
                 {
                     //获取多个父标记
-                    Editor.Domain.SQL.Model.SqlWhere _SqlWhere = keywordDal.GetWhereInLong((ESqlLogicSign)0, JW_Group._.UUID, items, (ESqlConnectionSign)1);
-                    DbDataReader reader = keywordDal.ExecuteReader(keywordDal.GetSelectCommandByPage(_DBHelper.Conn, new List<SqlWhere> { _SqlWhere }, null, null, _ParentSelectColumns));
+                    Editor.Domain.SQL.Model.SqlWhere _SqlWhere = Factory.DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, items);
+                    DbDataReader reader = Factory.DalFactory.EditorDB.Group.ExecuteReader(Factory.DalFactory.EditorDB.Group.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { _SqlWhere }, null, null, _ParentSelectColumns));
                     while (reader.Read())
                     {
                         if (aComm.IsCancel) { return; }
-                        JW_Group _ParentModel = new JW_Group();
-                        ReaderToModel(reader, _ParentModel, _ParentSelectColumns);
+                        MGroup _ParentModel = new MGroup();
+                        BGroup.ReaderToModel(reader, _ParentModel, _ParentSelectColumns);
                         foreach (var _item in aWords)
                         {
-                            JW_Keyword _Model = new JW_Keyword();
+                            MKeyword _Model = new MKeyword();
+                            _Model.Word = _item;//一级分类
+                            // The keyword's own values (bid, match type, addresses) come from aData.
+                            _Model.Price = aData.Price;
+                            _Model.MatchType = aData.MatchType;
+                            _Model.VisitUrl = aData.VisitUrl;
+                            _Model.MobileVisitUrl = aData.MobileVisitUrl;
                             // Each inserted keyword gets its own new UUID, so the same word under
                             // two parents becomes two separate rows.
-                            _Model.UUID = keywordDal.NextUUID();
-                            _Model.Word = _item;//一级分类
-                            _Model.Show = CKeyword.BASE_LONGTAIL_SHOW_ATUO;//长尾词显示分类
-                            _Model.Weight = 0;
-                            _Model.DataType = aData.DataType;
-                            // GroupUUID and BusinessUUID come from aData, not from the parent row.
-                            // The parent row supplies ParentUUID and the inputs to Power.
-                            _Model.GroupUUID = aData.GroupUUID;
-                            _Model.BusinessUUID = aData.BusinessUUID;
-                            // State starts at NewCode and is then raised by MaxCodeForEdit to
-                            // include the automatic add code. Informations is raised the same way
-                            // from aData's value.
-                            _Model.State = ConstCode.MKeyword.NewCode;
-                            _Model.State = keywordDal.MaxCodeForEdit(_Model.State,ConstCode.MKeyword.Add.Auto);
-                            _Model.Informations = aData.Informations;
-                            _Model.Informations = keywordDal.MaxCodeForEdit(_Model.Informations, ConstCode.MKeyword.Add.Auto);
-                            _Model.Integrity = aData.Integrity;
-                            _Model.Compete = aData.Compete;
-                            _Model.MobileCompetePrice = aData.MobileCompetePrice;
-                            _Model.CompetePrice = aData.CompetePrice;
-                            _Model.SymbolList = aData.SymbolList;
-                            _Model.Other = aData.Other;
-                            _Model.Num = aData.Num;
-                            // Power depends on the parent's data type and grid flag, as well as on
-                            // the requested BigPower.
-                            _Model.Power = BKeywordHelper.GetPower(_ParentModel.DataType, _ParentModel.IsGrid, aData.BigPower);
-                            _Model.BigPower = aData.BigPower;
-                            // When BigPower was not given, any Power from 0 to 5 sets it to false.
-                            // Any other Power value leaves it null.
-                            if (_Model.BigPower == null)
-                            {
-
-                                switch (_Model.Power)
-                                {
-                                    case 5:
-                                        _Model.BigPower = false;
-                                        break;
-                                    case 4:
-                                        _Model.BigPower = false;
-                                        break;
-                                    case 3:
-                                        _Model.BigPower = false;
-                                        break;
-                                    case 2:
-                                        _Model.BigPower = false;
-                                        break;
-                                    case 1:
-                                        _Model.BigPower = false;
-                                        break;
-                                    case 0:
-                                        _Model.BigPower = false;
-                                        break;
-                                }
-                            }
-                            _Model.ParentUUID = _ParentModel.UUID;
-                            _Model.IsGrid = null;
-                            // Tag 2 marks the row as newly added.
-                            _Model.Tag = (ETagType)2;
-                            //长尾词是否竞争产品-关键词标签
-                            _Model.IsCompete = aData.IsCompete;
+                            SetAddDefaultBase(aKey, _Model);
+                            // The parent group supplies the keyword's group and plan.
+                            _Model.GroupUUID = _ParentModel.UUID;
+                            _Model.GroupID = _ParentModel.ID;
+                            _Model.PlanUUID = _ParentModel.PlanUUID;
+                            _Model.PlanID = _ParentModel.PlanID;
+                            _Model.WordLength = System.Text.Encoding.Default.GetByteCount(_item ?? "");
+                            UpdateRepeat(_Model);
+                            _Model.Tag = ETagType.Add;
                             // The grid index and tree status are queued here. They are only
                             // applied after the database commit.
-                            _GridAgent.Add((EDataType)5, _Model.GroupUUID, _Model.BusinessUUID, _Model.UUID);
-                            _TreeStatus.Add((EDataType)5, _Model.GroupUUID);
-                            //按父类聚拢，有利于其它类型的商业相同
-                            if (_ParentModel.DataType == (EDataType)5)
-                            {
-                                if (!_ParentDic.ContainsKey(_ParentModel.UUID))
-                                {
-                                    _ParentDic[_ParentModel.UUID] = _ParentModel.UUID;
-                                }
-                            }
-                            _Model.GenerateInsert(_DBHelper.Conn);
+                            _GridAgent.Add(EDataType.Keyword, _Model.GroupUUID, _Model.UUID);
+                            _TreeStatus.Add(EDataType.Keyword, _Model.GroupUUID);
+                            //按父类聚拢
+                            _ParentDic[_ParentModel.UUID] = _ParentModel.UUID;
+                            Insert(_DBHelper.Conn, new List<MKeyword> { _Model });
                             Interlocked.Increment(ref _TaskCurrentCount);
                         }
                         // Progress is reported once per parent, after all its words are inserted.
-                        // With 2 parents and 5 words, the report after the first parent is Per(5,
-                        // 10).
-                        aComm.CurrentOperator = EditorErrorLan.GetErrorDesc(int.Parse(ConstCode.MKeyword.Drg40017));
-                        aComm.TaskPer = ProgressHelper.Per(_TaskCurrentCount, _TaskTotalCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                     reader.Close();
                     reader.Dispose();
@@ -545,7 +476,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception from a batch, including one surfaced through Parallel.ForEach,
                 // rolls back every batch's changes.
                 _DBHelper.Rollback();
-                Entry.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -578,18 +509,19 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aComm.IsCancel) { return false; }
-                var _SelectColumns = new SqlColumn[] { new SqlColumn() { ColumnName = JW_Keyword._.UUID, TableName = JW_Keyword.TableName }, new SqlColumn() { ColumnName = JW_Keyword._.GroupUUID, TableName = JW_Keyword.TableName }, new SqlColumn() { ColumnName = JW_Keyword._.Tag, TableName = JW_Keyword.TableName } };
+                var _SelectColumns = KeywordColumns(JW_Keyword.UUID, JW_Keyword.GroupUUID, JW_Keyword.Tag);
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
                 bool _TaskResult = true;
                 Parallel.ForEach(Editor.Domain.Common.TaskSplitHelper<long>.SplitCollectionsByPer(aSelectUuids, EditorConfig.TaskCount), (items) =>
                 {
-                    Editor.Domain.SQL.Model.SqlWhere _SqlWhere = keywordDal.GetWhereInLong((ESqlLogicSign)0, JW_Keyword._.UUID, items, (ESqlConnectionSign)1);
-                    DbDataReader reader = keywordDal.ExecuteReader(keywordDal.GetSelectCommandByPage(_DBHelper.Conn, new List<SqlWhere> { _SqlWhere }, null, null, _SelectColumns));
+                    Editor.Domain.SQL.Model.SqlWhere _SqlWhere = keywordDal.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, items);
+                    DbDataReader reader = keywordDal.ExecuteReader(keywordDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { _SqlWhere }, null, null, _SelectColumns));
                     while (reader.Read())
                     {
                         if (aComm.IsCancel) { return; }
+#if KEYWORD_REDO_LOG
                         // UUID and GroupUUID are read straight from the reader, before the full
                         // row is mapped.
                         long _UUID = LLBaseRdaDB.GetReadInt64(reader,((JW_Keyword)new MKeyword())._.UUID, false);
@@ -630,24 +562,29 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                         else
+#else
+                        // 另一产品的撤销记录（重做日志）本程序没有：各行按本行还原
+                        MKeyword _KeyModel;
+#endif
                         {
                             // If the keyword is not found by UUID, it is restored from the
                             // selected row itself.
                             _KeyModel = new MKeyword();
                             ReaderToModel(reader, _KeyModel, _SelectColumns);
-                            // A keyword with tag 1 is removed from the grid index and deleted. Any
-                            // other tag is restored in place.
-                            if (((JW_Keyword)_KeyModel).Tag == (ETagType)1)
+                            // A new keyword is removed from the grid index and deleted. Any
+                            // other tag is restored in place from its backup columns.
+                            if (_KeyModel.Tag == ETagType.Add)
                             {
-                                _GridAgent.Delete((EDataType)5, ((JW_Keyword)_KeyModel).UUID);
-                                keywordDal.Delete(_KeyModel);
+                                _GridAgent.Delete(EDataType.Keyword, _KeyModel.UUID);
+                                keywordDal.ExecuteNonQuery(keywordDal.GetDeleteCommand(_DBHelper.Conn, _KeyModel.UUID));
                             }
                             else
                             {
-                                keywordDal.Restore(_KeyModel);
+                                keywordDal.ExecuteNonQuery(keywordDal.GetRestoreCommand(_DBHelper.Conn, _KeyModel.UUID));
                             }
-                            _TreeStatus.Add((EDataType)5, ((JW_Keyword)_KeyModel).GroupUUID);
+                            _TreeStatus.Add(EDataType.Keyword, _KeyModel.GroupUUID);
                             //按父类聚拢，有利于其它类型的商业相同
+#if KEYWORD_REDO_LOG
                             using (DbDataReader drs = _DalActionFactory.CreateIRpl(ERPLType.REDO).GetListKeys(_DBHelper.Conn, EActionType.AddGroupChild, (EDataType)5, _KeyModel.ParentUUID, ERPLLimit.LIMIT_1))
                             {
                                 if (drs != null)
@@ -669,6 +606,9 @@ namespace Editor.BLL.EditorDB
                                     }
                                 }
                             }
+#else
+                            _ParentDic[_KeyModel.GroupUUID] = _KeyModel.GroupUUID;
+#endif
                         }
                     }
                     reader.Close();
@@ -693,7 +633,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Entry.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -720,12 +660,12 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aComm.IsCancel) { return false; }
-                var _SelectColumns = new SqlColumn[] { new SqlColumn() { ColumnName = JW_Keyword._.UUID, TableName = JW_Keyword.TableName }, new SqlColumn() { ColumnName = JW_Keyword._.GroupUUID, TableName = JW_Keyword.TableName }, new SqlColumn() { ColumnName = JW_Keyword._.Tag, TableName = JW_Keyword.TableName } };
+                var _SelectColumns = KeywordColumns(JW_Keyword.UUID, JW_Keyword.GroupUUID, JW_Keyword.Tag);
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> wes = new List<SqlWhere>();
                 // Every keyword in the given group is processed, regardless of which keywords were
                 // selected.
-                SqlWhere we = keywordDal.GetWhereEqual((ESqlConnectionSign)1, JW_Keyword._.GroupUUID, aUUID);
+                SqlWhere we = keywordDal.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.GroupUUID, aUUID);
                 wes.Add(we);
                 DbCommand cmd = keywordDal.GetSelectCommand(aConn, wes, null,null, _SelectColumns);
                 // The restore and delete commands are built once and have their UUID parameter
@@ -744,23 +684,23 @@ namespace Editor.BLL.EditorDB
                             if (aComm.IsCancel) { return false; }
                             MKeyword _KeyModel = new MKeyword();
                             ReaderToModel(reader, _KeyModel, _SelectColumns);
-                            // Tag 1 rows are deleted and removed from the grid index. All other
+                            // New rows are deleted and removed from the grid index. All other
                             // rows are restored.
-                            if (((JW_Keyword)_KeyModel).Tag == (ETagType)1)
+                            if (_KeyModel.Tag == ETagType.Add)
                             {
-                                aGridAgent.Delete((EDataType)5, ((JW_Keyword)_KeyModel).UUID);
-                                keywordDal.SetParameter(_DeleteCommand, JW_Keyword._.UUID, _KeyModel.UUID);
+                                aGridAgent.Delete(EDataType.Keyword, _KeyModel.UUID);
+                                keywordDal.SetParameter(_DeleteCommand, JW_Keyword.UUID, _KeyModel.UUID);
                                 keywordDal.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                keywordDal.SetParameter(_RestoreCommand, JW_Keyword._.UUID, _KeyModel.UUID);
+                                keywordDal.SetParameter(_RestoreCommand, JW_Keyword.UUID, _KeyModel.UUID);
                                 keywordDal.ExecuteNonQuery(_RestoreCommand);
                             }
                             // The group UUID is stored as both key and value, so a group with many
                             // keywords is checked once.
                             _ParentDic[_KeyModel.GroupUUID] = _KeyModel.GroupUUID;
-                            aTreeStatus.Add((EDataType)5, ((JW_Keyword)_KeyModel).GroupUUID);
+                            aTreeStatus.Add(EDataType.Keyword, _KeyModel.GroupUUID);
                         }
                     }
                 }
@@ -776,11 +716,13 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 // Errors are logged and reported as false. Nothing is rolled back here.
-                Entry.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
 
+        // 删除重建依据另一产品的撤销记录（重做日志 JH_Rpl 与其 IRpl 访问），本程序没有这一子系统（见 README）
+#if KEYWORD_REDO_LOG
         /// <summary>
         /// 删除重建,用于没有子节点的节点
         /// </summary>
@@ -890,7 +832,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                Entry.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -898,6 +840,7 @@ namespace Editor.BLL.EditorDB
                 _DBHelper.ReleaseWriter();
             }
         }
+#endif
 
     }
 }
