@@ -17,7 +17,6 @@ namespace Privonex.Tracking
         VIEW,
         Prompt,
         功能,
-        文件列表,
-        other
+        文件列表
     }
 }

@@ -180,7 +180,7 @@ namespace Report.MainReport.View.AccountRportControls
         {
             try
             {
-                TrackingManager.ClickV2(EModuleCodeV2.QH_Account, 5002000, "点击生成账户分析报告", "", EDepth.other);
+                TrackingManager.ClickV2(EModuleCodeV2.QH_Account, 5002000, "点击生成账户分析报告", "", EDepth.DEPTH_0);
 
                 var model = GetPermission();
                 // Only an explicit false IsShowAccountReport blocks the report. A null permission
@@ -223,7 +223,7 @@ namespace Report.MainReport.View.AccountRportControls
         {
             try
             {
-                TrackingManager.ClickV2(EModuleCodeV2.QH_Account, 5003000, "点击导出数据", "", EDepth.other);
+                TrackingManager.ClickV2(EModuleCodeV2.QH_Account, 5003000, "点击导出数据", "", EDepth.DEPTH_0);
 
                 var selectedItems = _GridHelper.ToGetSelectedDatas();
                 // Only selected rows are exported. With none selected, a message is shown instead.
