@@ -44,11 +44,11 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return (false); }
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] { 
-                    new SqlColumn{ColumnName = JW_Guides.CN_UUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_GroupUUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_Tag, TableName = JW_Guides.TableName}
+                    new SqlColumn{ColumnName = JW_Guides.UUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.GroupUUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.Tag, TableName = JW_Guides.TableName}
                 };
-                string[] _UpdateColumns = new string[] { JW_Guides.CN_IsPause, JW_Guides.CN_Tag, JW_Guides.CN_LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Guides.Pause, JW_Guides.Tag, JW_Guides.LastUpdateTime };
                 // One timestamp is taken for the whole job, so every row touched in this run gets
                 // the same LastUpdateTime.
                 DateTime _UpdateTime = DateTime.Now;
@@ -66,9 +66,9 @@ namespace Editor.BLL.EditorDB
                 // from different rows.
                 Parallel.ForEach(_lstLsts, _Lst =>
                 {
-                    DbConnection _Conn = _DBHelper.GetWriter(aKey.No);
+                    DbConnection _Conn = _DBHelper.Conn;
                     DbCommand _SelectCommand = guidesDal.GetSelectCommand(_Conn, null, null, null, _SelectColumns);
-                    DbCommand _UpdateCommand = guidesDal.GetUpdateCommand(_Conn, _UpdateColumns);
+                    DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(guidesDal, _Conn, _UpdateColumns);
 
                     int _PerSplitCou = 0;
                     int _PerTotalCou = _Lst.Count;
@@ -81,12 +81,10 @@ namespace Editor.BLL.EditorDB
                         // The percentage is derived from the overall counters. For example, 3 done
                         // of 12 gives 3 * 100 / 12 = 25. With an empty selection the loop body
                         // never runs, so this division by the total is never reached.
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                          _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                          int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
-                        SqlWhere _Where = guidesDal.GetWhereEqual(ESqlConnectionSign.None, JW_Guides.CN_UUID, _Uuid);
-                        guidesDal.SetParameter(_SelectCommand, _Where);
+                        SqlWhere _Where = guidesDal.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.UUID, _Uuid);
+                        _SelectCommand = guidesDal.GetSelectCommand(_Conn, new List<SqlWhere> { _Where }, null, null, _SelectColumns);
                         using (DbDataReader _Reader = guidesDal.ExecuteReader(_SelectCommand))
                         {
                             if (_Reader == null) { continue; }
@@ -97,27 +95,27 @@ namespace Editor.BLL.EditorDB
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
                                 MGuides _Model = new MGuides();
-                                ModelHelper<MGuides>.ReaderHelper.ReadFirst(_Reader, _SelectColumns, ref _Model);
+                                ReaderToModel(_Reader, _Model, _SelectColumns);
 
-                                if (aData == Domain.CommEnum.EPause.Normal)
+                                if (aData == Domain.CommEnum.EPause.enable)
                                 {
                                     //追回
-                                    if (_Model.Tag != Domain.CommEnum.ETagType.ReAdd)
+                                    if (_Model.Tag != Domain.CommEnum.ETagType.Add)
                                     {
-                                        _Model.Tag = Domain.CommEnum.ETagType.Edit;
+                                        _Model.Tag = Domain.CommEnum.ETagType.Update;
                                     }
                                 }
-                                //数据状态
-                                _Model.Tag = Domain.CommEnum.ETagType.Edit;
+                                //数据状态（新增的行仍为新增）
+                                _Model.Tag = BGroup.EditedTag(_Model.Tag);
                                 //挂接状态
-                                _Model.IsPause = aData;
+                                _Model.Pause = aData;
                                 //最后更新时间
                                 _Model.LastUpdateTime = _UpdateTime;
 
                                 // The UUID parameter is bound first, then the columns listed in
                                 // _UpdateColumns are copied from the model into the same command
                                 // before it runs.
-                                guidesDal.SetParameter(_UpdateCommand, JW_Guides.CN_UUID, _Model.UUID);
+                                guidesDal.SetParameter(_UpdateCommand, JW_Guides.UUID, _Model.UUID);
                                 guidesDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
 
                                 guidesDal.ExecuteNonQuery(_UpdateCommand);
@@ -127,9 +125,7 @@ namespace Editor.BLL.EditorDB
                             }
                         }
 
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                           _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                           int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
 
@@ -149,7 +145,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception from any worker reaches here after Parallel.ForEach has finished.
                 // The whole transaction is undone, so no partial batch is kept.
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return (false);
             }
             finally
@@ -183,9 +179,9 @@ namespace Editor.BLL.EditorDB
                 // written.
                 List<string> _UpdateColumns = new List<string>() { 
                     aColumn, 
-                    JW_Guides.CN_Tag,
-                    JW_Guides.CN_IsPause,
-                    JW_Guides.CN_LastUpdateTime
+                    JW_Guides.Tag,
+                    JW_Guides.Pause,
+                    JW_Guides.LastUpdateTime
                 };
                 DateTime _UpdateTime = DateTime.Now;
 
@@ -196,8 +192,8 @@ namespace Editor.BLL.EditorDB
                 List<List<long>> _lstLsts = TaskSplitHelper<long>.SplitCollectionsByPer((aSelectedUuid), EditorConfig.TaskCount);
                 Parallel.ForEach(_lstLsts, _Lst =>
                 {
-                    DbConnection _Conn = _DBHelper.GetWriter(aKey.No);
-                    DbCommand _UpdateCommand = guidesDal.GetUpdateCommand(_Conn, _UpdateColumns.ToArray());
+                    DbConnection _Conn = _DBHelper.Conn;
+                    DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(guidesDal, _Conn, _UpdateColumns.ToArray());
 
                     int _PerSplitCou = 0;
                     int _PerTotalCou = _Lst.Count;
@@ -208,9 +204,7 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || !_TaskResult) { return; }
                         _PerSplitCou++;
                         _TaskCurrentCount++;
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                          _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                          int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
                         MGuides _RModel = new MGuides();
                         _RModel.UUID = _Uuid;
@@ -218,27 +212,25 @@ namespace Editor.BLL.EditorDB
                         // which is one of the source, merge or update-mode choices. The model is
                         // passed by ref and may come back with other fields set, such as
                         // GroupUUID.
-                        DI_BGuides.CalcContent(aKey, aData, _Uuid, ref _RModel, _UpdateColumns.ToArray());
+                        CalcContent(aKey, aData, _Uuid, ref _RModel, _UpdateColumns.ToArray());
                         //标签
-                        _RModel.Tag = ETagType.Edit;
+                        _RModel.Tag = ETagType.Update;
                         //最后更新时间
                         _RModel.LastUpdateTime = _UpdateTime;
                         //挂接状态
-                        _RModel.IsPause = Domain.CommEnum.EPause.Normal;
+                        _RModel.Pause = Domain.CommEnum.EPause.enable;
 
-                        SqlWhere _Where = guidesDal.GetWhereEqual(ESqlConnectionSign.None, JW_Guides.CN_UUID, _Uuid);
+                        SqlWhere _Where = guidesDal.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.UUID, _Uuid);
                         // The model values and the UUID where clause are both bound on the shared
                         // per-chunk command just before it runs.
                         guidesDal.SetParameter(_UpdateCommand, _RModel, _UpdateColumns.ToArray());
-                        guidesDal.SetParameter(_UpdateCommand, _Where);
+                        guidesDal.SetParameter(_UpdateCommand, JW_Guides.UUID, _Uuid);
                         guidesDal.ExecuteNonQuery(_UpdateCommand);
 
                         //树标识
                         _TreeStatus.Add(Domain.CommEnum.EDataType.Guides, _RModel.GroupUUID);
 
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                          _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                          int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 //检测任务是否取消
@@ -254,7 +246,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return (false);
             }
             finally
@@ -286,10 +278,11 @@ namespace Editor.BLL.EditorDB
                 // The group's UUID, total, tag and open flag are read because Content may need the
                 // parent's current state when it attaches the new record.
                 SqlColumn[] _ParentSelectColumns = new SqlColumn[] { 
-                    new SqlColumn{ColumnName = Domain.EditorDB.JW_Group.CN_UUID, TableName = Domain.EditorDB.JW_Group.TableName},
-                    new SqlColumn{ColumnName = Domain.EditorDB.JW_Group.CN_Total, TableName = Domain.EditorDB.JW_Group.TableName},
-                    new SqlColumn{ColumnName = Domain.EditorDB.JW_Group.CN_Tag, TableName = Domain.EditorDB.JW_Group.TableName},
-                    new SqlColumn{ColumnName = Domain.EditorDB.JW_Group.CN_Is_Open, TableName = Domain.EditorDB.JW_Group.TableName}
+                    new SqlColumn{ColumnName = Domain.EditorDB.JW_Group.UUID, TableName = Domain.EditorDB.JW_Group.TableName},
+                    new SqlColumn{ColumnName = Domain.EditorDB.JW_Group.ID, TableName = Domain.EditorDB.JW_Group.TableName},
+                    new SqlColumn{ColumnName = Domain.EditorDB.JW_Group.PlanUUID, TableName = Domain.EditorDB.JW_Group.TableName},
+                    new SqlColumn{ColumnName = Domain.EditorDB.JW_Group.PlanID, TableName = Domain.EditorDB.JW_Group.TableName},
+                    new SqlColumn{ColumnName = Domain.EditorDB.JW_Group.Tag, TableName = Domain.EditorDB.JW_Group.TableName},
                 };
 
                 // Progress is counted per parent group, not per record added.
@@ -300,8 +293,8 @@ namespace Editor.BLL.EditorDB
                 List<List<long>> _lstLsts = TaskSplitHelper<long>.SplitCollectionsByPer((aParents), EditorConfig.TaskCount);
                 Parallel.ForEach(_lstLsts, _Lst =>
                 {
-                    DbConnection _Conn = _DBHelper.GetWriter(aKey.No);
-                    DbCommand _ParentSelectCommand = Domain.EditorDB.DI_BGroup.DGroup.GetSelectCommand(_Conn, null, null, null, _ParentSelectColumns);
+                    DbConnection _Conn = _DBHelper.Conn;
+                    DbCommand _ParentSelectCommand = Factory.DalFactory.EditorDB.Group.GetSelectCommand(_Conn, null, null, null, _ParentSelectColumns);
 
                     int _PerSplitCou = 0;
                     int _PerTotalCou = _Lst.Count;
@@ -312,15 +305,13 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || !_TaskResult) { return; }
                         _PerSplitCou++;
                         _TaskCurrentCount++;
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                          _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                          int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
 
-                        SqlWhere _Where = Domain.EditorDB.DI_BGroup.DGroup.GetWhereEqual(ESqlConnectionSign.None,
-                        Domain.EditorDB.JW_Group.CN_UUID, _Uuid);
-                        Domain.EditorDB.DI_BGroup.DGroup.SetParameter(_ParentSelectCommand, _Where);
-                        using (DbDataReader _Reader = Domain.EditorDB.DI_BGroup.DGroup.ExecuteReader(_ParentSelectCommand))
+                        SqlWhere _Where = Factory.DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And,
+                        Domain.EditorDB.JW_Group.UUID, _Uuid);
+                        _ParentSelectCommand = Factory.DalFactory.EditorDB.Group.GetSelectCommand(_Conn, new List<SqlWhere> { _Where }, null, null, _ParentSelectColumns);
+                        using (DbDataReader _Reader = Factory.DalFactory.EditorDB.Group.ExecuteReader(_ParentSelectCommand))
                         {
                             if (_Reader == null) { continue; }
 
@@ -330,22 +321,20 @@ namespace Editor.BLL.EditorDB
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
                                 Domain.EditorDB.MGroup _PModel = new Domain.EditorDB.MGroup();
-                                ModelHelper<Domain.EditorDB.MGroup>.ReaderHelper.ReadFirst(_Reader, _ParentSelectColumns, ref _PModel);
+                                BGroup.ReaderToModel(_Reader, _PModel, _ParentSelectColumns);
 
                                 // Each parent gets its own clone of the template, because Content
                                 // takes the model by ref and may change it. Reusing aData would
                                 // carry one group's changes into the next.
-                                MGuides _Data = (MGuides)aData.Clone();
+                                MGuides _Data = CopyOf(aData);
                                 // Content writes through this job's grid and tree factories, so
                                 // the index and tree changes are applied only if the transaction
                                 // commits.
-                                DI_BGuides.Content(aKey, _GridAgent, _TreeStatus, ref _Data, ref _PModel);
+                                Content(aKey, _GridAgent, _TreeStatus, ref _Data, ref _PModel);
                             }
                         }
 
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                           _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                           int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 //检测任务是否取消
@@ -363,7 +352,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return (false);
             }
             finally
@@ -392,9 +381,9 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return (false); }
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] { 
-                    new SqlColumn{ColumnName = JW_Guides.CN_UUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_GroupUUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_Tag, TableName = JW_Guides.TableName}
+                    new SqlColumn{ColumnName = JW_Guides.UUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.GroupUUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.Tag, TableName = JW_Guides.TableName}
                 };
 
                 // This dictionary is used as a concurrent set of group UUIDs that were restored
@@ -411,7 +400,7 @@ namespace Editor.BLL.EditorDB
                     //检测任务是否取消
                     if (aComm.IsCancel || !_TaskResult) { return; }
 
-                    DbConnection _Conn = _DBHelper.GetWriter(aKey.No);
+                    DbConnection _Conn = _DBHelper.Conn;
 
                     int _PerSplitCou = 0;
                     int _PerTotalCou = _Lst.Count;
@@ -421,7 +410,7 @@ namespace Editor.BLL.EditorDB
                         // ParentRestore handles one group. It logs its own exceptions and returns
                         // false instead of throwing, so one failing group does not abort the other
                         // groups in this chunk.
-                        if (BGuides.ParentRestore(aComm, _Conn, aKey, _GridAgent, _TreeStatus, _Uuid) == false)
+                        if (BGuides.ParentRestore(aComm, _Conn, aKey, _GridAgent, _TreeStatus, _Uuid, JW_Guides.UUID) == false)
                         {
                             //检测任务是否取消
                             if (aComm.IsCancel || !_TaskResult) { return; }
@@ -434,13 +423,11 @@ namespace Editor.BLL.EditorDB
 
                         _PerSplitCou++;
                         _TaskCurrentCount++;
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                          _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                          int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 //重复检查
-                if (EditorConfig.IgnoreRepeatCheck == ENumber._0 && _ParentDic.Count > 0)
+                if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
                 {
                     // The repeat check runs after all chunks have finished and before the commit,
                     // so whatever it changes belongs to the same transaction. It is skipped when
@@ -462,7 +449,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return (false);
             }
             finally
@@ -480,9 +467,10 @@ namespace Editor.BLL.EditorDB
         /// <param name="aGridAgent">网格代理</param>
         /// <param name="aTreeStatus">树代理</param>
         /// <param name="aUUID">标识</param>
+        /// <param name="aColumn">标识所在的列：单元（GroupUUID，默认）或攻略本身（UUID）</param>
         /// <returns>执行结果</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool ParentRestore(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
+        public static bool ParentRestore(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID, string aColumn = JW_Guides.GroupUUID)
         {
             // This method runs on the caller's connection and does not open or end a transaction.
             // Commit or rollback is left to the caller.
@@ -491,9 +479,9 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return (false); }
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] {
-                    new SqlColumn{ColumnName = JW_Guides.CN_UUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_GroupUUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_Tag, TableName = JW_Guides.TableName}
+                    new SqlColumn{ColumnName = JW_Guides.UUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.GroupUUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.Tag, TableName = JW_Guides.TableName}
                 };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
@@ -501,14 +489,14 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
                 // aUUID is matched against GroupUUID, so this method processes every record in one
                 // group, not a single record.
-                SqlWhere _WhereUuid = guidesDal.GetWhereEqual(ESqlConnectionSign.None, JW_Guides.CN_GroupUUID, aUUID);
+                SqlWhere _WhereUuid = guidesDal.GetWhereEqual(ESqlConnectionSign.And, aColumn, aUUID);
                 _Wheres.Add(_WhereUuid);
 
                 // These commands are built on the caller's connection, so their writes join the
                 // caller's open transaction.
                 DbCommand _SelectCommand = guidesDal.GetSelectCommand(aConn, _Wheres, null, null, _SelectColumns);
-                DbCommand _RestoreCommand = guidesDal.GetRestoreCommand(aConn);
-                DbCommand _DeleteCommand = guidesDal.GetDeleteCommand(aConn);
+                DbCommand _RestoreCommand = ExtendAdRows.RestoreCommand(guidesDal, aConn, JW_Guides.TableName, typeof(JW_Guides).GetFields().Select(aField => (string)aField.GetValue(null)));
+                DbCommand _DeleteCommand = ExtendAdRows.DeleteCommand(guidesDal, aConn);
 
                 using (DbDataReader _Reader = guidesDal.ExecuteReader(_SelectCommand))
                 {
@@ -525,18 +513,18 @@ namespace Editor.BLL.EditorDB
                             // A record tagged ReAdd was created by delete-and-re-add, so restoring
                             // it means removing it. Its grid index entry and its row are both
                             // dropped. Every other record goes through the restore command.
-                            if (_Model.Tag == ETagType.ReAdd)
+                            if (_Model.Tag == ETagType.Add)
                             {
                                 //索引
                                 aGridAgent.Delete(Domain.CommEnum.EDataType.Guides, _Model.UUID);
                                 //删除
-                                guidesDal.SetParameter(_DeleteCommand, JW_Guides.CN_UUID, _Model.UUID);
+                                guidesDal.SetParameter(_DeleteCommand, JW_Guides.UUID, _Model.UUID);
                                 guidesDal.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
                                 //还原
-                                guidesDal.SetParameter(_RestoreCommand, JW_Guides.CN_UUID, _Model.UUID);
+                                guidesDal.SetParameter(_RestoreCommand, JW_Guides.UUID, _Model.UUID);
                                 guidesDal.ExecuteNonQuery(_RestoreCommand);
                             }
 
@@ -550,7 +538,7 @@ namespace Editor.BLL.EditorDB
                 }
 
                 //重复检查
-                if (EditorConfig.IgnoreRepeatCheck == ENumber._0 && _ParentDic.Count > 0)
+                if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
                 {
                     // The repeat check here covers only the groups this call touched. It is
                     // skipped when the setting is not _0.
@@ -562,7 +550,7 @@ namespace Editor.BLL.EditorDB
             {
                 // Exceptions are logged and reported as false, so the caller decides what to do
                 // next.
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return (false);
             }
         }
@@ -587,13 +575,13 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return (false); }
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] {
-                    new SqlColumn{ColumnName = JW_Guides.CN_UUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_GroupUUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_Tag, TableName = JW_Guides.TableName}
+                    new SqlColumn{ColumnName = JW_Guides.UUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.GroupUUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.Tag, TableName = JW_Guides.TableName}
                 };
                 // Only Tag and LastUpdateTime are written for a soft delete. Every other column
                 // keeps its value, so the record can later be brought back by restore.
-                string[] _UpdateColumns = new string[] { JW_Guides.CN_Tag, JW_Guides.CN_LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Guides.Tag, JW_Guides.LastUpdateTime };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
@@ -604,10 +592,10 @@ namespace Editor.BLL.EditorDB
                 List<List<long>> _lstLsts = TaskSplitHelper<long>.SplitCollectionsByPer((aSelectUuids), EditorConfig.TaskCount);
                 Parallel.ForEach(_lstLsts, _Lst =>
                 {
-                    DbConnection _Conn = _DBHelper.GetWriter(aKey.No);
+                    DbConnection _Conn = _DBHelper.Conn;
                     DbCommand _SelectCommand = guidesDal.GetSelectCommand(_Conn, null, null, null, _SelectColumns);
-                    DbCommand _UpdateCommand = guidesDal.GetUpdateCommand(_Conn, _UpdateColumns);
-                    DbCommand _DeleteCommand = guidesDal.GetDeleteCommand(_Conn);
+                    DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(guidesDal, _Conn, _UpdateColumns);
+                    DbCommand _DeleteCommand = ExtendAdRows.DeleteCommand(guidesDal, _Conn);
 
                     int _PerSplitCou = 0;
                     int _PerTotalCou = _Lst.Count;
@@ -618,12 +606,10 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || !_TaskResult) { return; }
                         _PerSplitCou++;
                         _TaskCurrentCount++;
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                          _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                          int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
-                        SqlWhere _Where = guidesDal.GetWhereEqual(ESqlConnectionSign.None, JW_Guides.CN_UUID, _Uuid);
-                        guidesDal.SetParameter(_SelectCommand, _Where);
+                        SqlWhere _Where = guidesDal.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.UUID, _Uuid);
+                        _SelectCommand = guidesDal.GetSelectCommand(_Conn, new List<SqlWhere> { _Where }, null, null, _SelectColumns);
                         using (DbDataReader _Reader = guidesDal.ExecuteReader(_SelectCommand))
                         {
                             if (_Reader == null) { continue; }
@@ -634,26 +620,26 @@ namespace Editor.BLL.EditorDB
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
                                 MGuides _Model = new MGuides();
-                                ModelHelper<MGuides>.ReaderHelper.ReadFirst(_Reader, _SelectColumns, ref _Model);
+                                ReaderToModel(_Reader, _Model, _SelectColumns);
 
                                 // A ReAdd record is removed outright, row and grid index entry
                                 // together. Any other record is only tagged Del.
-                                if (_Model.Tag == ETagType.ReAdd)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     //索引
                                     _GridAgent.Delete(Domain.CommEnum.EDataType.Guides, _Model.UUID);
                                     //删除
-                                    guidesDal.SetParameter(_DeleteCommand, JW_Guides.CN_UUID, _Model.UUID);
+                                    guidesDal.SetParameter(_DeleteCommand, JW_Guides.UUID, _Model.UUID);
                                     guidesDal.ExecuteNonQuery(_DeleteCommand);
                                 }
                                 else
                                 {
                                     //改变编辑状态
-                                    _Model.Tag = ETagType.Del;
+                                    _Model.Tag = ETagType.Delete;
                                     //改变最后修改日期
                                     _Model.LastUpdateTime = DateTime.Now;
                                     //更新
-                                    guidesDal.SetParameter(_UpdateCommand, JW_Guides.CN_UUID, _Uuid);
+                                    guidesDal.SetParameter(_UpdateCommand, JW_Guides.UUID, _Uuid);
                                     // The where clause uses the selected UUID, which is the same
                                     // value the row was read by.
                                     guidesDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
@@ -671,7 +657,7 @@ namespace Editor.BLL.EditorDB
                 });
 
                 //重复检查
-                if (EditorConfig.IgnoreRepeatCheck == ENumber._0 && _ParentDic.Count > 0)
+                if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
                 {
                     // The repeat check runs on the main connection before the commit, so its
                     // result is part of the same transaction.
@@ -692,7 +678,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return (false);
             }
             finally
@@ -721,23 +707,23 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) { return (false); }
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] {
-                    new SqlColumn{ColumnName = JW_Guides.CN_UUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_GroupUUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_Tag, TableName = JW_Guides.TableName}
+                    new SqlColumn{ColumnName = JW_Guides.UUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.GroupUUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.Tag, TableName = JW_Guides.TableName}
                 };
-                string[] _UpdateColumns = new string[]{ JW_Guides.CN_Tag, JW_Guides.CN_LastUpdateTime };
+                string[] _UpdateColumns = new string[]{ JW_Guides.Tag, JW_Guides.LastUpdateTime };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
                 // All records whose GroupUUID equals aUUID are soft deleted. A ReAdd record among
                 // them is removed outright instead.
-                SqlWhere _WhereUuid = guidesDal.GetWhereEqual(ESqlConnectionSign.None, JW_Guides.CN_GroupUUID, aUUID);
+                SqlWhere _WhereUuid = guidesDal.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.GroupUUID, aUUID);
                 _Wheres.Add(_WhereUuid);
 
                 DbCommand _SelectCommand = guidesDal.GetSelectCommand(aConn, _Wheres, null, null, _SelectColumns);
-                DbCommand _UpdateCommand = guidesDal.GetUpdateCommand(aConn, _UpdateColumns);
-                DbCommand _DeleteCommand = guidesDal.GetDeleteCommand(aConn);
+                DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(guidesDal, aConn, _UpdateColumns);
+                DbCommand _DeleteCommand = ExtendAdRows.DeleteCommand(guidesDal, aConn);
 
                 using (DbDataReader _Reader = guidesDal.ExecuteReader(_SelectCommand))
                 {
@@ -754,22 +740,22 @@ namespace Editor.BLL.EditorDB
                             // The ReAdd branch removes the grid index entry as well as the row.
                             // The Del branch leaves the index entry in place because the row still
                             // exists.
-                            if (_Model.Tag == ETagType.ReAdd)
+                            if (_Model.Tag == ETagType.Add)
                             {
                                 //索引
                                 aGridAgent.Delete(Domain.CommEnum.EDataType.Guides, _Model.UUID);
                                 //删除
-                                guidesDal.SetParameter(_DeleteCommand, JW_Guides.CN_UUID, _Model.UUID);
+                                guidesDal.SetParameter(_DeleteCommand, JW_Guides.UUID, _Model.UUID);
                                 guidesDal.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
                                 //改变编辑状态
-                                _Model.Tag = ETagType.Del;
+                                _Model.Tag = ETagType.Delete;
                                 //改变最后修改日期
                                 _Model.LastUpdateTime = DateTime.Now;
                                 //更新
-                                guidesDal.SetParameter(_UpdateCommand, JW_Guides.CN_UUID, _Model.UUID);
+                                guidesDal.SetParameter(_UpdateCommand, JW_Guides.UUID, _Model.UUID);
                                 guidesDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
                                 guidesDal.ExecuteNonQuery(_UpdateCommand);
                             }
@@ -784,11 +770,11 @@ namespace Editor.BLL.EditorDB
                 }
 
                 //重复检查
-                if (EditorConfig.IgnoreRepeatCheck == ENumber._0 && _ParentDic.Count > 0)
+                if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
                 {
                     BGuides.RepeatValid(aConn, _ParentDic.Keys.ToList());
                 }
-                if (EditorConfig.IgnoreRepeatCheck == ENumber._0 && _ParentDic.Count > 0)
+                if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
                 {
                     BGuides.RepeatValid(aConn, _ParentDic.Keys.ToList());
                 }
@@ -796,7 +782,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return (false);
             }
         }
@@ -823,14 +809,11 @@ namespace Editor.BLL.EditorDB
                 // The belonging and engine identifiers, the group and the virtual flag are read so
                 // that the copy inserted below keeps the same placement as the original.
                 SqlColumn[] _SelectColumns = new SqlColumn[] { 
-                    new SqlColumn{ColumnName = JW_Guides.CN_UUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_BelongEngUUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_EngUUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_GroupUUID, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_IsVirtual, TableName = JW_Guides.TableName},
-                    new SqlColumn{ColumnName = JW_Guides.CN_Tag, TableName = JW_Guides.TableName}
+                    new SqlColumn{ColumnName = JW_Guides.UUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.GroupUUID, TableName = JW_Guides.TableName},
+                    new SqlColumn{ColumnName = JW_Guides.Tag, TableName = JW_Guides.TableName}
                 };
-                string[] _UpdateColumns = new string[] { JW_Guides.CN_Tag, JW_Guides.CN_LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Guides.Tag, JW_Guides.LastUpdateTime };
 
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
@@ -839,9 +822,9 @@ namespace Editor.BLL.EditorDB
                 List<List<long>> _lstLsts = TaskSplitHelper<long>.SplitCollectionsByPer((aSelectUuids), EditorConfig.TaskCount);
                 Parallel.ForEach(_lstLsts, _Lst =>
                 {
-                    DbConnection _Conn = _DBHelper.GetWriter(aKey.No);
+                    DbConnection _Conn = _DBHelper.Conn;
                     DbCommand _SelectCommand = guidesDal.GetSelectCommand(_Conn, null, null, null, _SelectColumns);
-                    DbCommand _UpdateCommand = guidesDal.GetUpdateCommand(_Conn, _UpdateColumns);
+                    DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(guidesDal, _Conn, _UpdateColumns);
 
                     int _PerSplitCou = 0;
                     int _PerTotalCou = _Lst.Count;
@@ -851,12 +834,10 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || !_TaskResult) { return; }
                         _PerSplitCou++;
                         _TaskCurrentCount++;
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                          _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                          int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
 
-                        SqlWhere _Where = guidesDal.GetWhereEqual(ESqlConnectionSign.None, JW_Guides.CN_UUID, _Uuid);
-                        guidesDal.SetParameter(_SelectCommand, _Where);
+                        SqlWhere _Where = guidesDal.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.UUID, _Uuid);
+                        _SelectCommand = guidesDal.GetSelectCommand(_Conn, new List<SqlWhere> { _Where }, null, null, _SelectColumns);
                         using (DbDataReader _Reader = guidesDal.ExecuteReader(_SelectCommand))
                         {
                             if (_Reader == null) { continue; }
@@ -867,39 +848,36 @@ namespace Editor.BLL.EditorDB
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
                                 MGuides _Model = new MGuides();
-                                ModelHelper<MGuides>.ReaderHelper.ReadFirst(_Reader, _SelectColumns, ref _Model);
+                                ReaderToModel(_Reader, _Model, _SelectColumns);
 
                                 // The original is marked Del first, and the copy with the new UUID
                                 // is inserted after it, so both rows exist inside the same
                                 // transaction.
-                                _Model.Tag = ETagType.Del;
+                                _Model.Tag = ETagType.Delete;
                                 _Model.LastUpdateTime = DateTime.Now;
-                                guidesDal.SetParameter(_UpdateCommand, JW_Guides.CN_UUID, _Model.UUID);
+                                guidesDal.SetParameter(_UpdateCommand, JW_Guides.UUID, _Model.UUID);
                                 guidesDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
                                 guidesDal.ExecuteNonQuery(_UpdateCommand);
 
-                                // The copy gets an empty TagName, a fresh UUID from ModelHelper,
-                                // and the ReAdd tag. That tag lets a later delete or restore
-                                // remove the copy outright instead of restoring it.
-                                _Model.TagName = string.Empty;
-                                _Model.UUID = ModelHelper<MGuides>.GetUUID(_Model.ModelKey);
-                                _Model.Tag = ETagType.ReAdd;
-                                // LastUpdateTime is set to the model's CreateTime.
-                                _Model.LastUpdateTime = _Model.CreateTime;
-                                guidesDal.SetParameter(_DBHelper.Conn, _Model);
-                                guidesDal.ExecuteNonQuery(_DBHelper.Conn);
+                                // The copy gets a fresh UUID from GuidFactory, no online id and
+                                // the Add tag. That tag lets a later delete or restore remove the
+                                // copy outright instead of restoring it.
+                                long _SourceUuid = _Model.UUID;
+                                _Model.UUID = GuidFactory.GetGuid(aKey);
+                                _Model.Tag = ETagType.Add;
+                                _Model.LastUpdateTime = DateTime.Now;
+                                guidesDal.ExecuteNonQuery(guidesDal.GetCopyCommand(_DBHelper.Conn, _SourceUuid, new Dictionary<string, object> { { JW_Guides.UUID, _Model.UUID }, { JW_Guides.ID, 0L },
+                                    { JW_Guides.Tag, _Model.Tag }, { JW_Guides.TagBak, _Model.Tag }, { JW_Guides.LastUpdateTime, _Model.LastUpdateTime } }));
 
                                 // The new UUID is added to the grid index, while the original
-                                // keeps its entry as a Del row. Both changes are applied only when
-                                // the job commits.
-                                _GridAgent.Add(Domain.CommEnum.EDataType.Guides, _Model.UUID);
+                                // keeps its entry as a deleted row. Both changes are applied only
+                                // when the job commits.
+                                _GridAgent.Add(Domain.CommEnum.EDataType.Guides, _Model.GroupUUID, _Model.UUID);
                                 _TreeStatus.Add(Domain.CommEnum.EDataType.Guides, _Model.GroupUUID);
                             }
                         }
 
-                        aComm.RaiseProgressChanged(new ProgressInfo(_PerSplitCou.ToString() + TextHelper.Number_Slash + _PerTotalCou.ToString(),
-                          _TaskCurrentCount.ToString() + TextHelper.Number_Slash + _TaskTotalCount.ToString(),
-                          int.Parse(_TaskCurrentCount.ToString()) * 100 / int.Parse(_TaskTotalCount.ToString())));
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
 
@@ -918,7 +896,7 @@ namespace Editor.BLL.EditorDB
             {
                 // A failure anywhere undoes both the Del marks and the inserted copies together.
                 _DBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return (false);
             }
             finally

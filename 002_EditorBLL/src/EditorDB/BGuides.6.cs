@@ -36,7 +36,7 @@ namespace Editor.BLL.EditorDB
             //计数器
             public int _TaskCurrentCount;
             public int _TaskTotalCount;
-            public PasteCutState Context;
+            public PasteCopyState Context;
         }
 
         /// <summary>

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using System.Reflection;
+using Bootstrap2;
+using Editor.BLL.Factory;
+using Editor.DalInterface.Basic;
+using Editor.DalInterface.EditorDB;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
+using Pro.Common;
+
+namespace Editor.BLL.EditorDB
+{
+    /// <summary>
+    /// 攻略表：本地编辑（BGuides.2 至 BGuides.7）所用的读写
+    /// </summary>
+    public partial class BGuides
+    {
+        // 接口对象
+        private static IGuides guidesDal = Factory.DalFactory.EditorDB.Guides;
+
+        /// <summary>
+        /// 插入，返回插入行数（-1 为失败）
+        /// </summary>
+        public static int Insert(DbConnection aConn, List<MGuides> aList)
+        {
+            return ExtendAdRows.Insert(guidesDal, aConn, aList);
+        }
+
+        /// <summary>
+        /// 按UUID取一行（不给列时取全部列）；没有时为 null
+        /// </summary>
+        public static MGuides GetByIndex(DbConnection aConn, long aUUID, params SqlColumn[] aColumns)
+        {
+            return ExtendAdRows.GetList<MGuides>(guidesDal, aConn, new List<SqlWhere> { guidesDal.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.UUID, aUUID) }, aColumns).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 读取器的当前行写入实体（读取器中的各列）
+        /// </summary>
+        public static void ReaderToModel(DbDataReader aReader, MGuides aTargetModel, params SqlColumn[] aColumns)
+        {
+            ExtendAdRows.ReaderToModel(aReader, aTargetModel);
+        }
+
+        /// <summary>
+        /// 新增的默认值：新UUID、无ID、各状态清空、标为新增
+        /// </summary>
+        public static void SetAddDefault(DBKey aKey, MGuides aSource)
+        {
+            aSource.UUID = GuidFactory.GetGuid(aKey);
+            aSource.ID = 0;
+            aSource.ConflictsStatus = 0;
+            aSource.RepeatStatus = 0;
+            aSource.OnlineStatus = EOnlineStatus.None;
+            aSource.LocalStatus = string.Empty;
+            aSource.Tag = ETagType.Add;
+            aSource.LastUpdateTime = DateTime.Now;
+        }
+
+        /// <summary>
+        /// 重复值：三个标题
+        /// </summary>
+        public static void UpdateRepeat(MGuides aSource)
+        {
+            aSource.Repeat = MyTools.GetRepeatTag(aSource.Title1, aSource.Title2, aSource.Title3);
+        }
+
+        /// <summary>
+        /// 各列写入其备份列
+        /// </summary>
+        public static void UpdateBak(MGuides aSource)
+        {
+            ExtendAdRows.UpdateBak(aSource);
+        }
+
+        /// <summary>
+        /// 各单元内重复的攻略（同一重复值、未删除）标为重复，其余清除
+        /// </summary>
+        public static void RepeatValid(DbConnection aConn, List<long> aGroupUUIDs)
+        {
+            ExtendAdRows.RepeatValid(guidesDal, aConn, JW_Guides.TableName, aGroupUUIDs);
+        }
+
+        /// <summary>
+        /// 新增到单元：复制所给的攻略，取单元的计划与单元标识，补新增的默认值后写入，并交给表格与树
+        /// </summary>
+        private static void Content(DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, ref MGuides aData, ref MGroup aParent)
+        {
+            SetAddDefault(aKey, aData);
+            aData.PlanUUID = aParent.PlanUUID;
+            aData.PlanID = aParent.PlanID;
+            aData.GroupUUID = aParent.UUID;
+            aData.GroupID = aParent.ID;
+            UpdateRepeat(aData);
+            UpdateBak(aData);
+            if (Insert(new DBHelper(aKey).Conn, new List<MGuides> { aData }) != 1)
+            {
+                throw new InvalidOperationException("guide insert");
+            }
+            aGridAgent.Add(EDataType.Guides, aParent.UUID, aData.UUID);
+            aTreeStatus.Add(EDataType.Guides, aParent.UUID);
+        }
+
+        /// <summary>
+        /// 默认表头编辑的一行：取行的单元，把所编辑的列设为所给的值
+        /// </summary>
+        private static void CalcContent(DBKey aKey, string aData, long aUUID, ref MGuides aModel, string[] aColumns)
+        {
+            MGuides _Row = GetByIndex(new DBHelper(aKey).Conn, aUUID, new SqlColumn { ColumnName = JW_Guides.GroupUUID });
+            aModel.GroupUUID = _Row == null ? 0 : _Row.GroupUUID;
+            ExtendAdRows.SetValue(aModel, aColumns[0], aData);
+        }
+
+        /// <summary>
+        /// 攻略的一份副本
+        /// </summary>
+        private static MGuides CopyOf(MGuides aSource)
+        {
+            return JsonHelper.Deserialize<MGuides>(JsonHelper.SerializeObject(aSource));
+        }
+    }
+}

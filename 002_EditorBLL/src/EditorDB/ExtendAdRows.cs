@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.SQLite;
+using System.Linq;
+using System.Reflection;
+using Bootstrap2;
+using Editor.DalInterface.Basic;
+using Editor.Domain.CommEnum;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
+
+namespace Editor.BLL.EditorDB
+{
+    /// <summary>
+    /// 推广附加创意（攻略、短攻略、列表）的行读写：实体的列即其属性，读入经实体的 SqlSet列名 方法；
+    /// 调用方持有连接与事务
+    /// </summary>
+    internal static class ExtendAdRows
+    {
+        /// <summary>
+        /// 插入各行，返回插入行数（-1 为失败）
+        /// </summary>
+        internal static int Insert<T>(IBasic aDal, DbConnection aConn, List<T> aList)
+        {
+            try
+            {
+                int _Count = 0;
+                DbCommand _Comm = aDal.GetInsertCommand(aConn);
+                foreach (T _Item in aList)
+                {
+                    aDal.SetParameter(_Comm, _Item);
+                    _Count += aDal.ExecuteNonQuery(_Comm);
+                }
+                return _Count;
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.GetLogParent().Print.Error(ex);
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// 按条件读出各行（不给列时取全部列）
+        /// </summary>
+        internal static List<T> GetList<T>(IBasic aDal, DbConnection aConn, List<SqlWhere> aWheres, params SqlColumn[] aColumns) where T : new()
+        {
+            List<T> _List = new List<T>();
+            using (DbDataReader _Reader = aDal.ExecuteReader(aDal.GetSelectCommand(aConn, aWheres, null, null, aColumns)))
+            {
+                while (_Reader.Read())
+                {
+                    T _Model = new T();
+                    ReaderToModel(_Reader, _Model);
+                    _List.Add(_Model);
+                }
+            }
+            return _List;
+        }
+
+        /// <summary>
+        /// 读取器当前行的各列写入实体（实体没有的列略过）
+        /// </summary>
+        internal static void ReaderToModel(DbDataReader aReader, object aTargetModel)
+        {
+            for (int i = 0; i < aReader.FieldCount; i++)
+            {
+                MethodInfo _Set = aTargetModel.GetType().GetMethod("SqlSet" + aReader.GetName(i));
+                if (_Set != null)
+                {
+                    _Set.Invoke(aTargetModel, new object[] { aReader.GetValue(i) });
+                }
+            }
+        }
+
+        /// <summary>
+        /// 各列写入其备份列（属性名加 Bak）
+        /// </summary>
+        internal static void UpdateBak(object aSource)
+        {
+            foreach (PropertyInfo _Bak in aSource.GetType().GetProperties().Where(aProperty => aProperty.Name.EndsWith("Bak")))
+            {
+                PropertyInfo _Value = aSource.GetType().GetProperty(_Bak.Name.Substring(0, _Bak.Name.Length - 3));
+                if (_Value != null)
+                {
+                    _Bak.SetValue(aSource, _Value.GetValue(aSource));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 实体某列设为所给文字的值（按属性的类型转换）
+        /// </summary>
+        internal static void SetValue(object aModel, string aColumn, string aValue)
+        {
+            PropertyInfo _Property = aModel.GetType().GetProperty(aColumn);
+            Type _Type = _Property.PropertyType;
+            _Property.SetValue(aModel, _Type.IsEnum ? Enum.Parse(_Type, aValue) : Convert.ChangeType(aValue, _Type));
+        }
+
+        /// <summary>
+        /// 按UUID修改所给列的命令；UUID 参数 @UUID
+        /// </summary>
+        internal static DbCommand UpdateCommand(IBasic aDal, DbConnection aConn, params string[] aColumns)
+        {
+            return aDal.GetUpdateCommand(aConn, new List<SqlWhere> { aDal.GetWhereEqual(ESqlConnectionSign.And, "UUID", 0L) }, aColumns);
+        }
+
+        /// <summary>
+        /// 按UUID删除的命令；UUID 参数 @UUID
+        /// </summary>
+        internal static DbCommand DeleteCommand(IBasic aDal, DbConnection aConn)
+        {
+            return aDal.GetDeleteCommand(aConn, new List<SqlWhere> { aDal.GetWhereEqual(ESqlConnectionSign.And, "UUID", 0L) });
+        }
+
+        /// <summary>
+        /// 按UUID还原的命令：标签与各列取其备份列；UUID 参数 @UUID
+        /// </summary>
+        internal static DbCommand RestoreCommand(IBasic aDal, DbConnection aConn, string aTable, IEnumerable<string> aColumns)
+        {
+            List<string> _Columns = aColumns.ToList();
+            string _Set = string.Join(", ", _Columns.Where(aColumn => _Columns.Contains(aColumn + "Bak")).Select(aColumn => "\"" + aColumn + "\" = \"" + aColumn + "Bak\""));
+            return aDal.GetCustomCommand(aConn, "UPDATE \"" + aTable + "\" SET " + _Set + " WHERE \"UUID\" = @UUID", new DbParameter[] { new SQLiteParameter("@UUID", 0L) });
+        }
+
+        /// <summary>
+        /// 所给单元内重复值相同的未删除行 RepeatStatus 为 1，其余为 0
+        /// </summary>
+        internal static void RepeatValid(IBasic aDal, DbConnection aConn, string aTable, List<long> aGroupUUIDs)
+        {
+            try
+            {
+                foreach (long _Group in aGroupUUIDs)
+                {
+                    aDal.ExecuteNonQuery(aDal.GetCustomCommand(aConn, "UPDATE \"" + aTable + "\" SET \"RepeatStatus\" = CASE WHEN \"Tag\" <> @Delete AND EXISTS (SELECT 1 FROM \"" + aTable
+                        + "\" AS o WHERE o.\"GroupUUID\" = @Group AND o.\"UUID\" <> \"" + aTable + "\".\"UUID\" AND o.\"Repeat\" = \"" + aTable + "\".\"Repeat\" AND o.\"Tag\" <> @Delete) THEN 1 ELSE 0 END WHERE \"GroupUUID\" = @Group",
+                        new DbParameter[] { new SQLiteParameter("@Group", _Group), new SQLiteParameter("@Delete", (long)ETagType.Delete) }));
+                }
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.GetLogParent().Print.Error(ex);
+            }
+        }
+    }
+}

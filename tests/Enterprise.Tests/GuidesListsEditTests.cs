@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.BLL.Validate;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The guide, short-guide and list edits of BGuides/BShortGuides/BLists as their screens call them, over an
+    /// account database in a temp folder (online ids 26001–26099).
+    /// </summary>
+    [Collection("EditorDb")]
+    public class GuidesListsEditTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "guidesedit-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
+        private readonly DbConnection _Conn;
+
+        public GuidesListsEditTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 26001, Name = "plan" } });
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 10, ID = 26002, PlanUUID = 1, PlanID = 26001, Name = "g10", Tag = ETagType.Default } });
+            MGuides _Guide = Guide("攻略一", "攻略二", "攻略三");
+            _Guide.UUID = 100;
+            _Guide.ID = 26003;
+            _Guide.PlanUUID = 1;
+            _Guide.GroupUUID = 10;
+            BGuides.UpdateBak(_Guide);
+            BGuides.Insert(this._Conn, new List<MGuides>() { _Guide });
+        }
+
+        public void Dispose()
+        {
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            Directory.Delete(this._Dir, true);
+        }
+
+        private static MGuides Guide(string aTitle1, string aTitle2, string aTitle3)
+        {
+            return new MGuides() { Title1 = aTitle1, Text11 = "a1", Url11 = "http://a.example/1", Title2 = aTitle2, Text21 = "b1", Url21 = "http://a.example/2", Title3 = aTitle3, Text31 = "c1", Url31 = "http://a.example/3", Pause = EPause.enable };
+        }
+
+        private object Scalar(string aSql)
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = aSql;
+                return _Comm.ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void Add_InsertsACopyUnderEachChosenGroupAsNew()
+        {
+            Assert.True(BGuides.Add(new TaskCommand(), this._Key, new List<long>() { 10 }, Guide("新一", "新二", "新三")));
+
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE Title1 = '新一' AND GroupUUID = 10 AND PlanUUID = 1 AND PlanID = 26001 AND GroupID = 26002 AND ID = 0 AND Tag = 1"));
+        }
+
+        [Fact]
+        public void EditDefaultAndPause_WriteTheColumnAndTagTheRowChanged()
+        {
+            Assert.True(BGuides.EditDefault(new TaskCommand(), this._Key, new List<long>() { 100 }, "改一", JW_Guides.Title1));
+            Assert.Equal("改一", Scalar("SELECT Title1 FROM JW_Guides WHERE UUID = 100"));
+            Assert.Equal(2L, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
+
+            Assert.True(BGuides.EditPause(new TaskCommand(), this._Key, new List<long>() { 100 }, EPause.pause));
+            Assert.Equal((long)EPause.pause, Scalar("SELECT Pause FROM JW_Guides WHERE UUID = 100"));
+        }
+
+        [Fact]
+        public void DeleteThenRestore_TagsTheRowDeletedAndBringsItBack_DeleteReAddAddsANewCopy()
+        {
+            Assert.True(BGuides.Delete(new TaskCommand(), this._Key, new List<long>() { 100 }));
+            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
+
+            Assert.True(BGuides.Restore(new TaskCommand(), this._Key, new List<long>() { 100 }));
+            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
+
+            Assert.True(BGuides.DeleteReAdd(new TaskCommand(), this._Key, new List<long>() { 100 }));
+            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE UUID <> 100 AND Title1 = '攻略一' AND Tag = 1 AND ID = 0"));
+        }
+
+        [Fact]
+        public void ConvertToAPIModel_BuildsThePlatformPayloadOfStoredRows()
+        {
+            List<Pro.QH360API.Model.Request.FengWuRequest.GuidesType> _Guides = BGuides.ConvertToAPIModel(BGuides.GetByIndex(this._Conn, 100));
+            Assert.Equal(new[] { "攻略一", "攻略二", "攻略三" }, _Guides.ConvertAll(aBlock => aBlock.title));
+            Assert.Equal("http://a.example/1", Assert.Single(_Guides[0].links).url);
+
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "INSERT INTO JW_ShortGuides (UUID, ID, GroupUUID, Title1, Text11, Url11, Title2, Text21, Url21) VALUES (200, 26004, 10, '短一', 's1', 'http://a.example/s', '短二', 's2', 'http://a.example/t')";
+                _Comm.ExecuteNonQuery();
+            }
+            List<Pro.QH360API.Model.Request.FengWuRequest.ShortGuidesType> _Short = BShortGuides.ConvertToAPIModel(BShortGuides.GetByIndex(this._Conn, 200));
+            Assert.Equal(new[] { "短一", "短二" }, _Short.ConvertAll(aBlock => aBlock.title));
+
+            Assert.Equal(1, BLists.Insert(this._Conn, new List<MLists>() { new MLists() { UUID = 300, ID = 26005, GroupUUID = 10, Title1 = "列一", Url1 = "http://a.example/l", Title2 = "列二" } }));
+            List<Pro.QH360API.Model.Request.FengWuRequest.ListsType> _Lists = BLists.ConvertToAPIModel(BLists.GetByIndex(this._Conn, 300));
+            Assert.Equal(new[] { "列一", "列二" }, _Lists.ConvertAll(aItem => aItem.title));
+            Assert.Equal("http://a.example/l", _Lists[0].url);
+        }
+
+        [Fact]
+        public void Validate_FindsTheFaultOfAFaultyRowOfEachFamily()
+        {
+            Assert.Equal(12001, GuidesValidate.Validate(this._Key, Guide("ab", "攻略二", "攻略三")).ErrorCode);
+            Assert.Equal(16002, ShortGuidesValidate.Validate(this._Key, new MShortGuides() { Title1 = "ab", Text11 = "s", Url11 = "http://a.example/s", Title2 = "abcd" }).ErrorCode);
+            Assert.Equal(13001, ListsValidate.Validate(this._Key, new MLists() { Title1 = "a", Title2 = "b", Title3 = "c", Title4 = "d" }).ErrorCode);
+        }
+    }
+}
