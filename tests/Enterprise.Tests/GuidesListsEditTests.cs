@@ -29,7 +29,8 @@ namespace Enterprise.Tests
             EditorConfig.SysBaseFilePath = this._Dir;
             this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 26001, Name = "plan" } });
-            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 10, ID = 26002, PlanUUID = 1, PlanID = 26001, Name = "g10", Tag = ETagType.Default } });
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 10, ID = 26002, PlanUUID = 1, PlanID = 26001, Name = "g10", Tag = ETagType.Default },
+                new MGroup() { UUID = 11, ID = 26006, PlanUUID = 2, PlanID = 26007, Name = "g11", Tag = ETagType.Default } });
             MGuides _Guide = Guide("攻略一", "攻略二", "攻略三");
             _Guide.UUID = 100;
             _Guide.ID = 26003;
@@ -90,6 +91,16 @@ namespace Enterprise.Tests
             Assert.True(BGuides.DeleteReAdd(new TaskCommand(), this._Key, new List<long>() { 100 }));
             Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
             Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE UUID <> 100 AND Title1 = '攻略一' AND Tag = 1 AND ID = 0"));
+        }
+
+        [Fact]
+        public void Paste_CopiesUnderTheTargetGroupsPlanAsNew_AndCutMovesTheRow()
+        {
+            Assert.True(BGuides.Paste(new TaskCommand(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 100 }, EditType = CopyCutPasteType.Copy }));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE UUID <> 100 AND GroupUUID = 11 AND GroupID = 26006 AND PlanUUID = 2 AND PlanID = 26007 AND Tag = 1 AND ID = 0"));
+
+            Assert.True(BGuides.Paste(new TaskCommand(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 100 }, EditType = CopyCutPasteType.Cut }));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE UUID = 100 AND GroupUUID = 11 AND PlanUUID = 2 AND Tag = 2"));
         }
 
         [Fact]

@@ -71,10 +71,10 @@ namespace Editor.BLL.EditorDB
                 DbCommand lSelectComm = guidesDal.GetSelectCommand(aConn, lWheres, null, null, lColumns);
 
                 //修改Tag
-                DbCommand lUpdateComm = guidesDal.GetUpdateCommand(aConn, 0, lUpdateColumns);
+                DbCommand lUpdateComm = ExtendAdRows.UpdateCommand(guidesDal, aConn, lUpdateColumns);
 
                 //物理删除
-                DbCommand lDeleteComm = guidesDal.GetDeleteCommand(aConn, 0);
+                DbCommand lDeleteComm = ExtendAdRows.DeleteCommand(guidesDal, aConn);
 
                 #endregion
 
@@ -99,7 +99,7 @@ namespace Editor.BLL.EditorDB
                             // The old row is re-added under a new UUID in the new plan and group
                             // before the old row itself is dealt with, so the copy exists
                             // whichever branch runs next.
-                            DbCommand lMoveCommand = guidesDal.GetDeleteReAddCommand(aConn, lData.UUID,
+                            DbCommand lMoveCommand = CopyCommand(aConn, lData.UUID,
                                 aNewPlanUUID, 0,
                                 aNewGroupUUID, 0,
                                 lNewUUID);
@@ -149,7 +149,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -185,7 +185,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -261,10 +261,10 @@ namespace Editor.BLL.EditorDB
                         var lWheres = new List<SqlWhere>();
                         // Each batch reads only the rows whose TreeIndex is in its slice of the
                         // selected indexes.
-                        var lIndex = guidesDal.GetWhereIn(ESqlConnectionSign.And, JW_Guides.TreeIndex, LoopData);
+                        var lIndex = guidesDal.GetWhereContain(ESqlConnectionSign.And, JW_Guides.UUID, LoopData);
                         lWheres.Add(lIndex);
 
-                        using (var lReader = guidesDal.GetDataReader(aComm, lWheres, null, null, lColumns))
+                        using (var lReader = guidesDal.ExecuteReader(guidesDal.GetSelectCommand(lDBHelper.Conn, lWheres, null, null, lColumns)))
                         {
                             if (lReader != null)
                             {
@@ -283,7 +283,7 @@ namespace Editor.BLL.EditorDB
                                     // A zero result marks the whole paste as failed, so after the
                                     // loops the transaction is rolled back and nothing is
                                     // committed.
-                                    int lRF = DB.DBInsert(aComm, aKey, lData.UUID, lData.PlanUUID, lData.PlanID, lNewGroupUUID, lGroup.GroupID, lNewUUID);
+                                    int lRF = guidesDal.ExecuteNonQuery(CopyCommand(lDBHelper.Conn, lData.UUID, lGroup.PlanUUID, lGroup.PlanID, lNewGroupUUID, lGroup.ID, lNewUUID));
                                     // The new row is registered in the grid index before the
                                     // insert result is checked; this registration is only made
                                     // permanent by lGridAgent.Commit after a successful database
@@ -302,7 +302,7 @@ namespace Editor.BLL.EditorDB
 
                                     //进度++
                                     lCurrent++;
-                                    InfoHelper.ReportSchedule(aComm, lTotal, lCurrent);
+                                    aComm.ReportValue(lCurrent, lTotal);
                                 }
                             }
                         }
@@ -343,7 +343,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 lDBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -422,15 +422,14 @@ namespace Editor.BLL.EditorDB
                         }
 
                         //修改数据
-                        var lMoveDatas = guidesDal.GetDataArrayByIndex(aComm,JW_Guides.TreeIndex, LoopData.ToArray(),
-                            lDBHelper.Reader, lGridAgent);
+                        var lMoveDatas = GetDataArrayByIndex(lDBHelper.Conn, LoopData);
                         // The rows are moved to the target group in place rather than copied, so
                         // their UUIDs are kept.
-                        lDBHelper.Reader.BatchUpdateGroup(lMoveDatas, lGroup, lTreeStatus);
+                        BatchUpdateGroup(lDBHelper.Conn, lMoveDatas, lGroup, lTreeStatus, lGridAgent);
                         // Progress advances by the number of indexes in the batch, not by the
                         // number of rows actually moved.
                         lCurrent += LoopData.Count;
-                        InfoHelper.ReportSchedule(aComm, lTotal, lCurrent);
+                        aComm.ReportValue(lCurrent, lTotal);
                     }
                   ); }
 
@@ -465,7 +464,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 lDBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -515,7 +514,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -576,7 +575,7 @@ namespace Editor.BLL.EditorDB
                             var lNewUUID = GuidFactory.GetGuid(aKey);
 
                             //新增数据
-                            DbCommand lCopyCommand = guidesDal.GetCopyCommand(aConn, lData.UUID,
+                            DbCommand lCopyCommand = CopyCommand(aConn, lData.UUID,
                                 aNewPlanUUID, aNewPlanID,
                                 aNewGroupUUID, aNewGroupID,
                                 lNewUUID);
@@ -608,7 +607,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -664,10 +663,10 @@ namespace Editor.BLL.EditorDB
                 DbCommand lSelectComm = guidesDal.GetSelectCommand(aConn, lWheres, null, null, lColumns);
 
                 //修改Tag
-                DbCommand lUpdateComm = guidesDal.GetUpdateCommand(aConn, 0, lUpdateColumns);
+                DbCommand lUpdateComm = ExtendAdRows.UpdateCommand(guidesDal, aConn, lUpdateColumns);
 
                 //物理删除
-                DbCommand lDeleteComm = guidesDal.GetDeleteCommand(aConn, 0);
+                DbCommand lDeleteComm = ExtendAdRows.DeleteCommand(guidesDal, aConn);
 
                 #endregion
 
@@ -687,7 +686,7 @@ namespace Editor.BLL.EditorDB
 
                             //新增数据
                             var lNewUUID = GuidFactory.GetGuid(aKey);
-                            DbCommand lCopyCommand = guidesDal.GetCopyCommand(aConn, lData.UUID,
+                            DbCommand lCopyCommand = CopyCommand(aConn, lData.UUID,
                                 aNewPlanUUID, aNewPlanID,
                                 aNewGroupUUID, aNewGroupID,
                                 lNewUUID);
@@ -744,7 +743,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -781,7 +780,6 @@ namespace Editor.BLL.EditorDB
                 List<string> lUpdateColumns = new List<string>() 
                 {
                     JW_Guides.Tag,
-                    JW_Guides.URL,
                     JW_Guides.LastUpdateTime,
                 };
                 // Extra columns from the request are appended to the fixed Tag, URL and
@@ -805,22 +803,20 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    var lMoveDatas = guidesDal.GetDataArray(aComm, LoopData.ToArray(),
-                        lDBHelper.Reader, null);
+                    var lMoveDatas = GetDataArrayByIndex(lDBHelper.Conn, LoopData);
                     // Progress counts the rows actually read, which can be fewer than the UUIDs
                     // requested if some are not found.
                     lCurrent += lMoveDatas.Count;
-                    InfoHelper.ReportSchedule(aComm, lTotal, lCurrent);
+                    aComm.ReportValue(lCurrent, lTotal);
 
                     // Every row in the batch gets the same URL and CanModify from the request.
                     lMoveDatas.ForEach(aModel =>
                     {
-                        aModel.URL = aData.URL;
-                        aModel.CanModify = aData.CanModify;
+                        SetURL(aModel, aData);
                     });
 
                     //批量处理
-                    if (lDBHelper.Reader.Write(lUpdateColumns, lMoveDatas, true, lTreeStatus) == 0)
+                    if (Write(lDBHelper.Conn, lUpdateColumns, lMoveDatas, lTreeStatus) == 0)
                     {
                         lResult = 0;
                     }
@@ -846,7 +842,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 lDBHelper.Rollback();
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 lEditResult.Result = false;
                 return lEditResult;
             }

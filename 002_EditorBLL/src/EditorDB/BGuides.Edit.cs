@@ -118,6 +118,82 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 复制一行到所给计划与单元下的命令：新UUID、无ID、标为新增
+        /// </summary>
+        private static DbCommand CopyCommand(DbConnection aConn, long aSourceUUID, long aPlanUUID, long aPlanID, long aGroupUUID, long aGroupID, long aNewUUID)
+        {
+            return guidesDal.GetCopyCommand(aConn, aSourceUUID, new Dictionary<string, object>
+            {
+                { JW_Guides.UUID, aNewUUID }, { JW_Guides.ID, 0L }, { JW_Guides.PlanUUID, aPlanUUID }, { JW_Guides.PlanID, aPlanID }, { JW_Guides.GroupUUID, aGroupUUID }, { JW_Guides.GroupID, aGroupID },
+                { JW_Guides.Tag, ETagType.Add }, { JW_Guides.TagBak, ETagType.Add }, { JW_Guides.LastUpdateTime, DateTime.Now }
+            });
+        }
+
+        /// <summary>
+        /// 按UUID列表读出各行（全部列）
+        /// </summary>
+        private static List<MGuides> GetDataArrayByIndex(DbConnection aConn, List<long> aUUIDs)
+        {
+            return ExtendAdRows.GetList<MGuides>(guidesDal, aConn, new List<SqlWhere> { guidesDal.GetWhereContain(ESqlConnectionSign.And, JW_Guides.UUID, aUUIDs) });
+        }
+
+        /// <summary>
+        /// 剪切：各行移到所给单元下（新增的仍为新增，其它标为修改），表格与树的原单元、新单元都更新
+        /// </summary>
+        private static void BatchUpdateGroup(DbConnection aConn, List<MGuides> aRows, MGroup aGroup, TreeEditStatusFactory aTreeStatus, GridIndexFactory aGridAgent)
+        {
+            foreach (MGuides _Row in aRows)
+            {
+                aTreeStatus.Add(EDataType.Guides, _Row.GroupUUID);
+                aGridAgent.Delete(EDataType.Guides, _Row.UUID);
+                _Row.PlanUUID = aGroup.PlanUUID;
+                _Row.PlanID = aGroup.PlanID;
+                _Row.GroupUUID = aGroup.UUID;
+                _Row.GroupID = aGroup.ID;
+                _Row.Tag = BGroup.EditedTag(_Row.Tag);
+                _Row.LastUpdateTime = DateTime.Now;
+                aGridAgent.Add(EDataType.Guides, aGroup.UUID, _Row.UUID);
+            }
+            Write(aConn, new List<string> { JW_Guides.PlanUUID, JW_Guides.PlanID, JW_Guides.GroupUUID, JW_Guides.GroupID, JW_Guides.Tag, JW_Guides.LastUpdateTime }, aRows, aTreeStatus);
+        }
+
+        /// <summary>
+        /// 各行按UUID写入所给的列，其单元交给树；返回写入行数
+        /// </summary>
+        private static int Write(DbConnection aConn, List<string> aColumns, List<MGuides> aRows, TreeEditStatusFactory aTreeStatus)
+        {
+            string[] _Columns = aColumns.Distinct().ToArray();
+            DbCommand _Comm = ExtendAdRows.UpdateCommand(guidesDal, aConn, _Columns);
+            int _Count = 0;
+            foreach (MGuides _Row in aRows)
+            {
+                guidesDal.SetParameter(_Comm, _Row, _Columns);
+                guidesDal.SetParameter(_Comm, JW_Guides.UUID, _Row.UUID);
+                _Count += guidesDal.ExecuteNonQuery(_Comm);
+                aTreeStatus.Add(EDataType.Guides, _Row.GroupUUID);
+            }
+            return _Count;
+        }
+
+        /// <summary>
+        /// 网址编辑：所编辑的各网址列按编辑方式改写（IsSkipNull 时空的不改），行标为修改（新增的仍为新增）
+        /// </summary>
+        private static void SetURL(MGuides aModel, URLEditModel aData)
+        {
+            foreach (string _Column in aData.Coloums ?? new List<string>())
+            {
+                PropertyInfo _Property = typeof(MGuides).GetProperty(_Column);
+                string _Url = (string)_Property.GetValue(aModel);
+                if (aData.IsSkipNull && string.IsNullOrEmpty(_Url))
+                {
+                    continue;
+                }
+                _Property.SetValue(aModel, URLEditHelper.URLEdit(_Url, aData).NewValue);
+            }
+            aModel.Tag = BGroup.EditedTag(aModel.Tag);
+        }
+
+        /// <summary>
         /// 攻略的一份副本
         /// </summary>
         private static MGuides CopyOf(MGuides aSource)
