@@ -80,6 +80,15 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void URLEdit_RewritesTheChosenUrlColumnsOnly()
+        {
+            Assert.True(BGuides.URLEdit(new TaskCommand(), this._Key, new List<long>() { 100 }, new URLEditModel() { Coloums = new List<string>() { JW_Guides.Url11 }, URLOpt = EURLEditOpt.URL, URL = "http://b.example/x" }).Result);
+            Assert.Equal("http://b.example/x", Scalar("SELECT Url11 FROM JW_Guides WHERE UUID = 100"));
+            Assert.Equal("http://a.example/2", Scalar("SELECT Url21 FROM JW_Guides WHERE UUID = 100"));
+            Assert.Equal(2L, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
+        }
+
+        [Fact]
         public void DeleteThenRestore_TagsTheRowDeletedAndBringsItBack_DeleteReAddAddsANewCopy()
         {
             Assert.True(BGuides.Delete(new TaskCommand(), this._Key, new List<long>() { 100 }));

@@ -63,8 +63,8 @@ namespace Editor.BLL.EditorDB
                     var wh1 = guidesDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     swhere.Add(wh1);
                     var selectCommand = guidesDal.GetSelectCommand(State.Context._DBHelper.Conn, swhere, null, null, State._SelectColumns);
-                    var updateCommand = guidesDal.GetUpdateCommand(State.Context._DBHelper.Conn, 0, State._UpdateColumns);
-                    var deleteCommand = guidesDal.GetDeleteCommand(State.Context._DBHelper.Conn, 0);
+                    var updateCommand = ExtendAdRows.UpdateCommand(guidesDal, State.Context._DBHelper.Conn, State._UpdateColumns);
+                    var deleteCommand = ExtendAdRows.DeleteCommand(guidesDal, State.Context._DBHelper.Conn);
                     using (var reader = guidesDal.ExecuteReader(selectCommand))
                     {
                         if (reader != null)
@@ -83,7 +83,7 @@ namespace Editor.BLL.EditorDB
                                 // Every copy gets a new id from aKey, so pasting the same source
                                 // twice gives two distinct rows.
                                 var guid = GuidFactory.GetGuid(State.Context.aKey);
-                                var cmd = guidesDal.GetCopyCommand(State.Context._DBHelper.Conn, model.UUID, _ParentGroup.PlanUUID,
+                                var cmd = CopyCommand(State.Context._DBHelper.Conn, model.UUID, _ParentGroup.PlanUUID,
                                                                  _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, guid);
                                 guidesDal.ExecuteNonQuery(cmd);
 
@@ -130,7 +130,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Any failure in a batch is logged and clears the shared flag; other batches
                     // stop at their next check, but rows already written stay written.
-                    ServiceLocator.GetLogger().Print.Error(e);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                     State._TaskResult = false;
                 }
             }
@@ -185,7 +185,7 @@ namespace Editor.BLL.EditorDB
                         if (State.Context.aComm.IsCancel) return;
 
                         var guid = GuidFactory.GetGuid(State.Context.aKey);
-                        var cmd = guidesDal.GetCopyCommand(State.Context._DBHelper.Conn, tmpUuid, _ParentGroup.PlanUUID,
+                        var cmd = CopyCommand(State.Context._DBHelper.Conn, tmpUuid, _ParentGroup.PlanUUID,
                                                         _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, guid);
                         guidesDal.ExecuteNonQuery(cmd);
 
@@ -202,7 +202,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception e)
                 {
-                    ServiceLocator.GetLogger().Print.Error(e);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                     State._TaskResult = false;
                 }
             }
@@ -251,8 +251,8 @@ namespace Editor.BLL.EditorDB
                     SqlWhere wh1 = guidesDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     swhere.Add(wh1);
                     var selectCommand = guidesDal.GetSelectCommand(Context._DBHelper.Conn, swhere, null, null, null);
-                    var updateCommand = guidesDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    var defaultTagCommand = guidesDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+                    var updateCommand = ExtendAdRows.UpdateCommand(guidesDal, Context._DBHelper.Conn, _UpdateColumns.ToArray());
+                    var defaultTagCommand = DefaultTagCommand(Context._DBHelper.Conn);
 
                     using (var reader = guidesDal.ExecuteReader(selectCommand))
                     {
@@ -316,7 +316,7 @@ namespace Editor.BLL.EditorDB
 
                                 // Only an unchanged row is promoted to Update; Add and Delete tags
                                 // are kept so a new or removed row keeps that state.
-                                if (model.Tag == ETagType.Nothing)
+                                if (model.Tag == ETagType.Default)
                                     model.Tag = ETagType.Update;
 
                                 // One timestamp for the whole run, so all rows edited together
@@ -349,7 +349,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception e)
                 {
-                    ServiceLocator.GetLogger().Print.Error(e);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                     _TaskResult = false;
                 }
             }
@@ -417,9 +417,9 @@ namespace Editor.BLL.EditorDB
                     }
                     else
                     {
-                        insertCommand = guidesDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                        insertCommand = ExtendAdRows.UpdateCommand(guidesDal, Context._DBHelper.Conn, _UpdateColumns.ToArray());
                     }
-                    var defaultTagCommand = guidesDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+                    var defaultTagCommand = DefaultTagCommand(Context._DBHelper.Conn);
                     using (var reader = guidesDal.ExecuteReader(selectCommand))
                     {
                         if (reader != null)
@@ -492,7 +492,7 @@ namespace Editor.BLL.EditorDB
                                 else
                                     model.LocalStatus = JsonHelper.SerializeObject(localStatus);
 
-                                if (model.Tag == ETagType.Nothing)
+                                if (model.Tag == ETagType.Default)
                                     model.Tag = ETagType.Update;
 
                                 // Groups are recorded only when a repeat update or a backup row
@@ -539,7 +539,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception e)
                 {
-                    ServiceLocator.GetLogger().Print.Error(e);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                     _TaskResult = false;
                 }
             }

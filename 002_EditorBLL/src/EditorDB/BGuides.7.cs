@@ -57,8 +57,8 @@ namespace Editor.BLL.EditorDB
                     // reused for every row, with only their parameters reset. The same
                     // _UpdateColumns must be passed here and to SetParameter below so the
                     // parameter set matches the command.
-                    System.Data.Common.DbCommand updateCommand = BGuides.guidesDal.GetUpdateCommand(Owner._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
-                    System.Data.Common.DbCommand tagCommand = BGuides.guidesDal.GetDefaultTagCommand(Owner._DBHelper.Conn, 0L);
+                    System.Data.Common.DbCommand updateCommand = ExtendAdRows.UpdateCommand(guidesDal, Owner._DBHelper.Conn, _UpdateColumns.ToArray());
+                    System.Data.Common.DbCommand tagCommand = DefaultTagCommand(Owner._DBHelper.Conn);
                     using (System.Data.Common.DbDataReader reader = ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).ExecuteReader(selectCommand))
                     {
                         if (reader != null)
@@ -133,7 +133,7 @@ namespace Editor.BLL.EditorDB
                                     }
                                     // Stored statuses are merged with the new errors rather than
                                     // replaced, so entries the filters do not remove are kept.
-                                    localStatuses = Editor.Domain.Common.JsonHelper.Deserialize<System.Collections.Generic.List<Editor.Domain.Common.LocalStatusModel>>(((Editor.Domain.EditorDB.JW_Guides)guide).LocalStatus);
+                                    localStatuses = Editor.Domain.Common.JsonHelper.Deserialize<System.Collections.Generic.List<Editor.Domain.Common.LocalStatusModel>>(guide.LocalStatus);
                                     if (errorStatuses != null && errorStatuses.Count > 0)
                                     {
                                         if (localStatuses == null)
@@ -159,34 +159,34 @@ namespace Editor.BLL.EditorDB
                                     // not as a serialized empty array.
                                     if (localStatuses == null || localStatuses.Count == 0)
                                     {
-                                        ((Editor.Domain.EditorDB.JW_Guides)guide).LocalStatus = StringTable.StringTable.GetString(28414);
+                                        guide.LocalStatus = StringTable.StringTable.GetString(28414);
                                     }
                                     else
                                     {
-                                        ((Editor.Domain.EditorDB.JW_Guides)guide).LocalStatus = Editor.Domain.Common.JsonHelper.SerializeObject(localStatuses);
+                                        guide.LocalStatus = Editor.Domain.Common.JsonHelper.SerializeObject(localStatuses);
                                     }
                                     // Only untagged rows are marked Update; an existing tag such
                                     // as one for a new row is kept so its meaning is not lost.
-                                    if (((Editor.Domain.EditorDB.JW_Guides)guide).Tag == Editor.Domain.CommEnum.ETagType.None)
+                                    if (guide.Tag == Editor.Domain.CommEnum.ETagType.Default)
                                     {
-                                        ((Editor.Domain.EditorDB.JW_Guides)guide).Tag = Editor.Domain.CommEnum.ETagType.Update;
+                                        guide.Tag = Editor.Domain.CommEnum.ETagType.Update;
                                     }
-                                    ((Editor.Domain.EditorDB.JW_Guides)guide).LastUpdateTime = _UpdateTime;
-                                    ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).SetParameter(updateCommand, StringTable.StringTable.GetString(12488), ((Editor.Domain.EditorDB.JW_Guides)guide).UUID);
+                                    guide.LastUpdateTime = _UpdateTime;
+                                    ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).SetParameter(updateCommand, StringTable.StringTable.GetString(12488), guide.UUID);
                                     // The UUID parameter is set first, then the columns, on the
                                     // same reused command.
-                                    BGuides.guidesDal.SetParameter(updateCommand, (Editor.Domain.EditorDB.JW_Guides)guide, _UpdateColumns.ToArray());
+                                    BGuides.guidesDal.SetParameter(updateCommand, guide, _UpdateColumns.ToArray());
                                     ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).ExecuteNonQuery(updateCommand);
                                     // The default tag command runs only when tag checking is
                                     // enabled (IgnoreTagCheck == 0).
                                     if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).SetParameter(tagCommand, StringTable.StringTable.GetString(12488), ((Editor.Domain.EditorDB.JW_Guides)guide).UUID);
+                                        ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).SetParameter(tagCommand, StringTable.StringTable.GetString(12488), guide.UUID);
                                         ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).ExecuteNonQuery(tagCommand);
                                     }
                                     // Records the guide's group so its tree node status can be
                                     // refreshed after the batch.
-                                    Owner._TreeStatus.Add(Editor.Domain.CommEnum.EDataType.Group, ((Editor.Domain.EditorDB.JW_Guides)guide).GroupUUID);
+                                    Owner._TreeStatus.Add(Editor.Domain.CommEnum.EDataType.Group, guide.GroupUUID);
                                     // The counters are shared and updated through CountIncrement;
                                     // only rows that were saved add to the current and success
                                     // counts.
@@ -202,7 +202,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // The error is logged and the batch is marked failed instead of the exception
                     // being rethrown.
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

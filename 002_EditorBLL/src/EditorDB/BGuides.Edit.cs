@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
+using Editor.BLL.Validate;
+using Editor.Domain.Error;
 using Bootstrap2;
 using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
@@ -180,17 +183,119 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private static void SetURL(MGuides aModel, URLEditModel aData)
         {
-            foreach (string _Column in aData.Coloums ?? new List<string>())
+            URLEditFun(aModel, aData);
+            aModel.Tag = BGroup.EditedTag(aModel.Tag);
+        }
+
+        /// <summary>
+        /// 所给的各列按编辑改写（改了值的才写回）；有列改了时为真
+        /// </summary>
+        private static bool EditColumns(MGuides aModel, IEnumerable<string> aColumns, Func<string, WordEditResult> aEdit)
+        {
+            bool _Result = false;
+            foreach (string _Column in aColumns ?? new List<string>())
             {
                 PropertyInfo _Property = typeof(MGuides).GetProperty(_Column);
-                string _Url = (string)_Property.GetValue(aModel);
-                if (aData.IsSkipNull && string.IsNullOrEmpty(_Url))
+                WordEditResult _Edit = aEdit((string)_Property.GetValue(aModel));
+                if (_Edit.Result)
                 {
-                    continue;
+                    _Property.SetValue(aModel, _Edit.NewValue);
+                    _Result = true;
                 }
-                _Property.SetValue(aModel, URLEditHelper.URLEdit(_Url, aData).NewValue);
             }
-            aModel.Tag = BGroup.EditedTag(aModel.Tag);
+            return _Result;
+        }
+
+        /// <summary>
+        /// 网址编辑（IsSkipNull 时空网址不改）；有列改了时为真
+        /// </summary>
+        private static bool URLEditFun(MGuides aSource, URLEditModel aData)
+        {
+            return EditColumns(aSource, aData.Coloums, aUrl => aData.IsSkipNull && string.IsNullOrEmpty(aUrl) ? new URLEditResult() : URLEditHelper.URLEdit(aUrl, aData));
+        }
+
+        /// <summary>
+        /// 追踪模板套用到模板所选的网址列；有列改了时为真
+        /// </summary>
+        public static bool URLTrackFun(MGuides aSource, MConditionTemplate aModel)
+        {
+            return EditColumns(aSource, aModel.URLModel.Coloums, aUrl => URLEditHelper.URLEditHttp(aUrl, aModel));
+        }
+
+        /// <summary>
+        /// 文字替换；有列改了时为真
+        /// </summary>
+        private static bool WordReplaceFun(MGuides aSource, Regex aRegex, WordReplaceEditModel aData)
+        {
+            return EditColumns(aSource, aData.Coloums, aText => WordEditHelper.WordEditReplace(aText, aData.ReplaceString, aRegex));
+        }
+
+        /// <summary>
+        /// 校验一行（GuidesValidate）；有错时为一项，列名为攻略表（整条攻略一并校验）
+        /// </summary>
+        public static List<ValidResult> ToValid(DBKey aKey, MGuides aItem)
+        {
+            List<ValidResult> _Result = new List<ValidResult>();
+            if (aItem == null || aItem.Tag == ETagType.Delete)
+            {
+                return _Result;
+            }
+            ValidResult _Valid = GuidesValidate.Validate(aKey, aItem);
+            if (_Valid != null && _Valid.IsError)
+            {
+                _Valid.UUID = aItem.UUID;
+                _Valid.ColumnName = JW_Guides.TableName;
+                _Result.Add(_Valid);
+            }
+            return _Result;
+        }
+
+        /// <summary>
+        /// 本地状态中攻略校验的错误项（ToValid 所记的列）
+        /// </summary>
+        private sealed class ColumnFilterCache
+        {
+            public static readonly ColumnFilterCache Instance = new ColumnFilterCache();
+            public static Predicate<LocalStatusModel> ColumnFilterThirteen;
+            public static Predicate<LocalStatusModel> ColumnFilterFourteen;
+
+            internal bool MatchColumnThree(LocalStatusModel e) { return e.ColumnName == JW_Guides.TableName; }
+            internal bool MatchColumnFour(LocalStatusModel e) { return e.ColumnName == JW_Guides.TableName; }
+            internal bool MatchColumnFive(LocalStatusModel e) { return e.ColumnName == JW_Guides.TableName; }
+            internal bool MatchColumnSix(LocalStatusModel e) { return e.ColumnName == JW_Guides.TableName; }
+            internal bool MatchColumnThirteen(LocalStatusModel e) { return e.ColumnName == JW_Guides.TableName; }
+            internal bool MatchColumnFourteen(LocalStatusModel e) { return e.ColumnName == JW_Guides.TableName; }
+        }
+
+        /// <summary>
+        /// 按UUID的默认标签命令：标为修改而各列都与备份相同的行恢复为无修改；UUID 参数 @UUID
+        /// </summary>
+        private static DbCommand DefaultTagCommand(DbConnection aConn)
+        {
+            return ExtendAdRows.DefaultTagCommand(guidesDal, aConn, JW_Guides.TableName, typeof(JW_Guides).GetFields().Select(aField => (string)aField.GetValue(null)));
+        }
+
+        /// <summary>
+        /// 一次批量编辑的共用状态（BGuides.7 的追踪网址编辑）
+        /// </summary>
+        private sealed class GuideUpdateContext
+        {
+            public TaskCommand aComm;
+            public DBHelper _DBHelper;
+            public DBKey aKey;
+            public MConditionTemplate aTemplate;
+            public TreeEditStatusFactory _TreeStatus;
+            public AdvEditResult _EditResult;
+        }
+
+        private sealed partial class GuideUpdateState
+        {
+            public bool _TaskResult = true;
+            public List<string> _UpdateColumns;
+            public int _TaskCurrentCount;
+            public int _TaskTotalCount;
+            public DateTime _UpdateTime;
+            public GuideUpdateContext Owner;
         }
 
         /// <summary>

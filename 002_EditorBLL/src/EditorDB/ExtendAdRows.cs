@@ -126,6 +126,17 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 按UUID的默认标签命令：标为修改而各有备份的列都与备份相同的行恢复为无修改；UUID 参数 @UUID
+        /// </summary>
+        internal static DbCommand DefaultTagCommand(IBasic aDal, DbConnection aConn, string aTable, IEnumerable<string> aColumns)
+        {
+            List<string> _Columns = aColumns.ToList();
+            string _Same = string.Join(" AND ", _Columns.Where(aColumn => aColumn != "Tag" && _Columns.Contains(aColumn + "Bak")).Select(aColumn => "\"" + aColumn + "\" IS \"" + aColumn + "Bak\""));
+            return aDal.GetCustomCommand(aConn, "UPDATE \"" + aTable + "\" SET \"Tag\" = @DefaultTag WHERE \"Tag\" = @UpdateTag AND " + _Same + " AND \"UUID\" = @UUID",
+                new DbParameter[] { new SQLiteParameter("@DefaultTag", (long)ETagType.Default), new SQLiteParameter("@UpdateTag", (long)ETagType.Update), new SQLiteParameter("@UUID", 0L) });
+        }
+
+        /// <summary>
         /// 所给单元内重复值相同的未删除行 RepeatStatus 为 1，其余为 0
         /// </summary>
         internal static void RepeatValid(IBasic aDal, DbConnection aConn, string aTable, List<long> aGroupUUIDs)

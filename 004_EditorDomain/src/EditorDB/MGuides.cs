@@ -16,6 +16,12 @@ namespace Editor.Domain.EditorDB
         /// </summary>
         public List<ModfColumn> Modfs { get; set; } = new List<ModfColumn>();
 
+        /// <summary>
+        /// 上级计划名、单元名（不入库；追踪网址编辑填模板用）
+        /// </summary>
+        public string PName { get; set; }
+        public string GName { get; set; }
+
         #region 列
         public long UUID { get; set; }
         public long ID { get; set; }
