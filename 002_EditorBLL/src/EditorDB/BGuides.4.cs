@@ -68,13 +68,13 @@ namespace Editor.BLL.EditorDB
             {
                 try
                 {
-                    DbCommand conflictValidCommand = guidesDal.GetConflictValidCommand(aConn, 0L);
+                    DbCommand conflictValidCommand = ConflictValidCommand(aConn);
                     guidesDal.SetParameter(conflictValidCommand, "ParentUuid", ParentUuid);
                     guidesDal.ExecuteNonQuery(conflictValidCommand);
                 }
                 catch (Exception ex)
                 {
-                    SourceLogFactory.Instance.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -92,12 +92,12 @@ namespace Editor.BLL.EditorDB
             {
                 try
                 {
-                    DbCommand defaultTagCommand = guidesDal.GetDefaultTagCommand(aConn, aIndexs);
+                    DbCommand defaultTagCommand = DefaultTagCommand(aConn, aIndexs);
                     guidesDal.ExecuteNonQuery(defaultTagCommand);
                 }
                 catch (Exception ex)
                 {
-                    SourceLogFactory.Instance.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -151,9 +151,9 @@ namespace Editor.BLL.EditorDB
 
                     var _Command = guidesDal.GetSelectCommand(Context._DBHelper.Conn, _Wheres, null, null, _SelectColumns);
 
-                    var _UpdateCommand = guidesDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns);
+                    var _UpdateCommand = ExtendAdRows.UpdateCommand(guidesDal, Context._DBHelper.Conn, _UpdateColumns);
 
-                    var _DefaultTagCommand = guidesDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0L);
+                    var _DefaultTagCommand = DefaultTagCommand(Context._DBHelper.Conn);
 
                     using (DbDataReader _DataReader = guidesDal.ExecuteReader(_Command))
                     {
@@ -180,7 +180,7 @@ namespace Editor.BLL.EditorDB
                                 // into Information before the update is written.
                                 if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.Information;
+                                    _Model.Tag = ETagType.Update;
                                 }
 
                                 _Model.Pause = Context.aData;
@@ -213,7 +213,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    SourceLogFactory.Instance.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     // Stops the following batches; rows already updated in this batch stay
                     // written.
                     _TaskResult = false;

@@ -276,6 +276,39 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 按UUID列表的默认标签命令（同 DefaultTagCommand，行为所给的各行）
+        /// </summary>
+        private static DbCommand DefaultTagCommand(DbConnection aConn, List<long> aIndexs)
+        {
+            DbCommand _Comm = DefaultTagCommand(aConn);
+            _Comm.CommandText = _Comm.CommandText.Replace("\"UUID\" = @UUID", "\"UUID\" IN (" + string.Join(", ", aIndexs.Select((aIndex, i) => "@u" + i)) + ")");
+            for (int i = 0; i < aIndexs.Count; i++)
+            {
+                guidesDal.SetParameter(_Comm, "u" + i, aIndexs[i]);
+            }
+            return _Comm;
+        }
+
+        /// <summary>
+        /// 单元内冲突标记的清除命令：单元（参数 @ParentUuid）下各行的 ConflictsStatus 为 0
+        /// </summary>
+        private static DbCommand ConflictValidCommand(DbConnection aConn)
+        {
+            DbCommand _Comm = ExtendAdRows.UpdateCommand(guidesDal, aConn, JW_Guides.ConflictsStatus);
+            _Comm.CommandText = _Comm.CommandText.Replace("\"UUID\" = @UUID", "\"GroupUUID\" = @ParentUuid");
+            guidesDal.SetParameter(_Comm, JW_Guides.ConflictsStatus, 0);
+            return _Comm;
+        }
+
+        private sealed partial class GuideOrderComparer
+        {
+            /// <summary>
+            /// 各攻略UUID的排列位置
+            /// </summary>
+            public Dictionary<long, int> dicpost = new Dictionary<long, int>();
+        }
+
+        /// <summary>
         /// 一次批量编辑的共用状态（BGuides.7 的追踪网址编辑）
         /// </summary>
         private sealed class GuideUpdateContext
