@@ -17,7 +17,7 @@ namespace Editor.BLL.EditorDB
         private sealed partial class DefaultTaskState
         {
             /// <summary>
-            /// Applies TaskContext.aData to column TaskContext.aColumn on every entry whose UUID is
+            /// Applies Context.aData to column Context.aColumn on every entry whose UUID is
             /// in taskUuid, then revalidates, retags and reports progress per row. Any exception is
             /// logged and turns _TaskResult false, so later batches return at once.
             /// </summary>
@@ -30,7 +30,7 @@ namespace Editor.BLL.EditorDB
                     if (!_TaskResult)
                         return;
 
-                    if (TaskContext.aComm.IsCancel)
+                    if (Context.aComm.IsCancel)
                         return;
 
                     List<SqlWhere> sqlWheres = new List<SqlWhere>();
@@ -44,9 +44,9 @@ namespace Editor.BLL.EditorDB
 
                     // The update and tag commands are built once with a placeholder value of 0 and
                     // rebound per row, so each row costs only parameter changes and one execution.
-                    DbCommand selectCmd = guidesDal.GetSelectCommand(TaskContext._DBHelper.Conn, sqlWheres);
-                    DbCommand updateCmd = guidesDal.GetUpdateCommand(TaskContext._DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand tagCmd = guidesDal.GetDefaultTagCommand(TaskContext._DBHelper.Conn, 0);
+                    DbCommand selectCmd = guidesDal.GetSelectCommand(Context._DBHelper.Conn, sqlWheres, null, null);
+                    DbCommand updateCmd = ExtendAdRows.UpdateCommand(guidesDal, Context._DBHelper.Conn, _UpdateColumns.ToArray());
+                    DbCommand tagCmd = DefaultTagCommand(Context._DBHelper.Conn);
 
                     using (DbDataReader reader = guidesDal.ExecuteReader(selectCmd))
                     {
@@ -59,7 +59,7 @@ namespace Editor.BLL.EditorDB
                                 if (!_TaskResult)
                                     return;
 
-                                if (TaskContext.aComm.IsCancel)
+                                if (Context.aComm.IsCancel)
                                     return;
 
                                 MGuides jW_Guides = new MGuides();
@@ -69,77 +69,77 @@ namespace Editor.BLL.EditorDB
                                 // An unknown column name falls to the default branch and leaves
                                 // the model unchanged, but the row is still revalidated, stamped
                                 // and saved.
-                                switch (TaskContext.aColumn)
+                                switch (Context.aColumn)
                                 {
-                                    case "Title1": jW_Guides.Title1 = TaskContext.aData; break;
-                                    case "Title2": jW_Guides.Title2 = TaskContext.aData; break;
-                                    case "Title3": jW_Guides.Title3 = TaskContext.aData; break;
-                                    case "Text11": jW_Guides.Text11 = TaskContext.aData; break;
-                                    case "Text12": jW_Guides.Text12 = TaskContext.aData; break;
-                                    case "Text13": jW_Guides.Text13 = TaskContext.aData; break;
-                                    case "Text14": jW_Guides.Text14 = TaskContext.aData; break;
-                                    case "Text15": jW_Guides.Text15 = TaskContext.aData; break;
-                                    case "Text16": jW_Guides.Text16 = TaskContext.aData; break;
-                                    case "Text17": jW_Guides.Text17 = TaskContext.aData; break;
-                                    case "Text18": jW_Guides.Text18 = TaskContext.aData; break;
-                                    case "Text19": jW_Guides.Text19 = TaskContext.aData; break;
-                                    case "Text110": jW_Guides.Text110 = TaskContext.aData; break;
-                                    case "Text21": jW_Guides.Text21 = TaskContext.aData; break;
-                                    case "Text22": jW_Guides.Text22 = TaskContext.aData; break;
-                                    case "Text23": jW_Guides.Text23 = TaskContext.aData; break;
-                                    case "Text24": jW_Guides.Text24 = TaskContext.aData; break;
-                                    case "Text25": jW_Guides.Text25 = TaskContext.aData; break;
-                                    case "Text26": jW_Guides.Text26 = TaskContext.aData; break;
-                                    case "Text27": jW_Guides.Text27 = TaskContext.aData; break;
-                                    case "Text28": jW_Guides.Text28 = TaskContext.aData; break;
-                                    case "Text29": jW_Guides.Text29 = TaskContext.aData; break;
-                                    case "Text210": jW_Guides.Text210 = TaskContext.aData; break;
-                                    case "Text31": jW_Guides.Text31 = TaskContext.aData; break;
-                                    case "Text32": jW_Guides.Text32 = TaskContext.aData; break;
-                                    case "Text33": jW_Guides.Text33 = TaskContext.aData; break;
-                                    case "Text34": jW_Guides.Text34 = TaskContext.aData; break;
-                                    case "Text35": jW_Guides.Text35 = TaskContext.aData; break;
-                                    case "Text36": jW_Guides.Text36 = TaskContext.aData; break;
-                                    case "Text37": jW_Guides.Text37 = TaskContext.aData; break;
-                                    case "Text38": jW_Guides.Text38 = TaskContext.aData; break;
-                                    case "Text39": jW_Guides.Text39 = TaskContext.aData; break;
-                                    case "Text310": jW_Guides.Text310 = TaskContext.aData; break;
-                                    case "Url11": jW_Guides.Url11 = TaskContext.aData; break;
-                                    case "Url12": jW_Guides.Url12 = TaskContext.aData; break;
-                                    case "Url13": jW_Guides.Url13 = TaskContext.aData; break;
-                                    case "Url14": jW_Guides.Url14 = TaskContext.aData; break;
-                                    case "Url15": jW_Guides.Url15 = TaskContext.aData; break;
-                                    case "Url16": jW_Guides.Url16 = TaskContext.aData; break;
-                                    case "Url17": jW_Guides.Url17 = TaskContext.aData; break;
-                                    case "Url18": jW_Guides.Url18 = TaskContext.aData; break;
-                                    case "Url19": jW_Guides.Url19 = TaskContext.aData; break;
-                                    case "Url110": jW_Guides.Url110 = TaskContext.aData; break;
-                                    case "Url21": jW_Guides.Url21 = TaskContext.aData; break;
-                                    case "Url22": jW_Guides.Url22 = TaskContext.aData; break;
-                                    case "Url23": jW_Guides.Url23 = TaskContext.aData; break;
-                                    case "Url24": jW_Guides.Url24 = TaskContext.aData; break;
-                                    case "Url25": jW_Guides.Url25 = TaskContext.aData; break;
-                                    case "Url26": jW_Guides.Url26 = TaskContext.aData; break;
-                                    case "Url27": jW_Guides.Url27 = TaskContext.aData; break;
-                                    case "Url28": jW_Guides.Url28 = TaskContext.aData; break;
-                                    case "Url29": jW_Guides.Url29 = TaskContext.aData; break;
-                                    case "Url210": jW_Guides.Url210 = TaskContext.aData; break;
-                                    case "Url31": jW_Guides.Url31 = TaskContext.aData; break;
-                                    case "Url32": jW_Guides.Url32 = TaskContext.aData; break;
-                                    case "Url33": jW_Guides.Url33 = TaskContext.aData; break;
-                                    case "Url34": jW_Guides.Url34 = TaskContext.aData; break;
-                                    case "Url35": jW_Guides.Url35 = TaskContext.aData; break;
-                                    case "Url36": jW_Guides.Url36 = TaskContext.aData; break;
-                                    case "Url37": jW_Guides.Url37 = TaskContext.aData; break;
-                                    case "Url38": jW_Guides.Url38 = TaskContext.aData; break;
-                                    case "Url39": jW_Guides.Url39 = TaskContext.aData; break;
-                                    case "Url310": jW_Guides.Url310 = TaskContext.aData; break;
+                                    case "Title1": jW_Guides.Title1 = Context.aData; break;
+                                    case "Title2": jW_Guides.Title2 = Context.aData; break;
+                                    case "Title3": jW_Guides.Title3 = Context.aData; break;
+                                    case "Text11": jW_Guides.Text11 = Context.aData; break;
+                                    case "Text12": jW_Guides.Text12 = Context.aData; break;
+                                    case "Text13": jW_Guides.Text13 = Context.aData; break;
+                                    case "Text14": jW_Guides.Text14 = Context.aData; break;
+                                    case "Text15": jW_Guides.Text15 = Context.aData; break;
+                                    case "Text16": jW_Guides.Text16 = Context.aData; break;
+                                    case "Text17": jW_Guides.Text17 = Context.aData; break;
+                                    case "Text18": jW_Guides.Text18 = Context.aData; break;
+                                    case "Text19": jW_Guides.Text19 = Context.aData; break;
+                                    case "Text110": jW_Guides.Text110 = Context.aData; break;
+                                    case "Text21": jW_Guides.Text21 = Context.aData; break;
+                                    case "Text22": jW_Guides.Text22 = Context.aData; break;
+                                    case "Text23": jW_Guides.Text23 = Context.aData; break;
+                                    case "Text24": jW_Guides.Text24 = Context.aData; break;
+                                    case "Text25": jW_Guides.Text25 = Context.aData; break;
+                                    case "Text26": jW_Guides.Text26 = Context.aData; break;
+                                    case "Text27": jW_Guides.Text27 = Context.aData; break;
+                                    case "Text28": jW_Guides.Text28 = Context.aData; break;
+                                    case "Text29": jW_Guides.Text29 = Context.aData; break;
+                                    case "Text210": jW_Guides.Text210 = Context.aData; break;
+                                    case "Text31": jW_Guides.Text31 = Context.aData; break;
+                                    case "Text32": jW_Guides.Text32 = Context.aData; break;
+                                    case "Text33": jW_Guides.Text33 = Context.aData; break;
+                                    case "Text34": jW_Guides.Text34 = Context.aData; break;
+                                    case "Text35": jW_Guides.Text35 = Context.aData; break;
+                                    case "Text36": jW_Guides.Text36 = Context.aData; break;
+                                    case "Text37": jW_Guides.Text37 = Context.aData; break;
+                                    case "Text38": jW_Guides.Text38 = Context.aData; break;
+                                    case "Text39": jW_Guides.Text39 = Context.aData; break;
+                                    case "Text310": jW_Guides.Text310 = Context.aData; break;
+                                    case "Url11": jW_Guides.Url11 = Context.aData; break;
+                                    case "Url12": jW_Guides.Url12 = Context.aData; break;
+                                    case "Url13": jW_Guides.Url13 = Context.aData; break;
+                                    case "Url14": jW_Guides.Url14 = Context.aData; break;
+                                    case "Url15": jW_Guides.Url15 = Context.aData; break;
+                                    case "Url16": jW_Guides.Url16 = Context.aData; break;
+                                    case "Url17": jW_Guides.Url17 = Context.aData; break;
+                                    case "Url18": jW_Guides.Url18 = Context.aData; break;
+                                    case "Url19": jW_Guides.Url19 = Context.aData; break;
+                                    case "Url110": jW_Guides.Url110 = Context.aData; break;
+                                    case "Url21": jW_Guides.Url21 = Context.aData; break;
+                                    case "Url22": jW_Guides.Url22 = Context.aData; break;
+                                    case "Url23": jW_Guides.Url23 = Context.aData; break;
+                                    case "Url24": jW_Guides.Url24 = Context.aData; break;
+                                    case "Url25": jW_Guides.Url25 = Context.aData; break;
+                                    case "Url26": jW_Guides.Url26 = Context.aData; break;
+                                    case "Url27": jW_Guides.Url27 = Context.aData; break;
+                                    case "Url28": jW_Guides.Url28 = Context.aData; break;
+                                    case "Url29": jW_Guides.Url29 = Context.aData; break;
+                                    case "Url210": jW_Guides.Url210 = Context.aData; break;
+                                    case "Url31": jW_Guides.Url31 = Context.aData; break;
+                                    case "Url32": jW_Guides.Url32 = Context.aData; break;
+                                    case "Url33": jW_Guides.Url33 = Context.aData; break;
+                                    case "Url34": jW_Guides.Url34 = Context.aData; break;
+                                    case "Url35": jW_Guides.Url35 = Context.aData; break;
+                                    case "Url36": jW_Guides.Url36 = Context.aData; break;
+                                    case "Url37": jW_Guides.Url37 = Context.aData; break;
+                                    case "Url38": jW_Guides.Url38 = Context.aData; break;
+                                    case "Url39": jW_Guides.Url39 = Context.aData; break;
+                                    case "Url310": jW_Guides.Url310 = Context.aData; break;
                                     default: break;
                                 }
 
                                 // Validation runs on the edited model, so the errors reflect the
                                 // new value together with the entry's other fields.
-                                List<ValidResult> keyErrors = ToValid(TaskContext.aKey, jW_Guides);
+                                List<ValidResult> keyErrors = ToValid(Context.aKey, jW_Guides);
 
                                 List<LocalStatusModel> localStatusModels = null;
                                 if (keyErrors != null && keyErrors.Count > 0)
@@ -166,7 +166,7 @@ namespace Editor.BLL.EditorDB
                                     if (localStatusList == null)
                                         localStatusList = new List<LocalStatusModel>();
                                     else
-                                        localStatusList.RemoveAll(delegate (LocalStatusModel t) { return t.ColumnName == TaskContext.aColumn; });
+                                        localStatusList.RemoveAll(delegate (LocalStatusModel t) { return t.ColumnName == Context.aColumn; });
 
                                     // Example: stored [Title1:e1, Url11:e2], editing Title1 with
                                     // new error e3 gives [Url11:e2, Title1:e3].
@@ -177,7 +177,7 @@ namespace Editor.BLL.EditorDB
                                     // With no new errors the edited column's old errors are
                                     // dropped, so a corrected value clears its error marks.
                                     if (localStatusList != null)
-                                        localStatusList.RemoveAll(t => t.ColumnName == TaskContext.aColumn);
+                                        localStatusList.RemoveAll(t => t.ColumnName == Context.aColumn);
                                 }
 
                                 // An empty list is saved as an empty string rather than "[]", so
@@ -194,7 +194,7 @@ namespace Editor.BLL.EditorDB
                                 // Only an untagged entry gets FPUpdate; an existing tag is kept,
                                 // so an entry already tagged by another action keeps that tag.
                                 if (jW_Guides.Tag == default(ETagType))
-                                    jW_Guides.Tag = ETagType.FPUpdate;
+                                    jW_Guides.Tag = ETagType.Update;
 
                                 // All rows in one task share _UpdateTime, so a batch edit carries
                                 // a single timestamp.
@@ -216,20 +216,20 @@ namespace Editor.BLL.EditorDB
 
                                 // The group is recorded so the tree view can refresh the groups
                                 // these entries belong to.
-                                TaskContext._TreeStatus.Add(EDataType.JW_Guides, jW_Guides.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.Guides, jW_Guides.GroupUUID);
 
                                 // The counter is raised through MyTools.CountIncrement by
                                 // reference and the value is then reported against the task-wide
                                 // total, so progress spans all batches, not just this one.
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
-                                TaskContext.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
+                                Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                             }
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    BGlobal.EventLog.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
