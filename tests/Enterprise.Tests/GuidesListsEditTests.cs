@@ -60,6 +60,29 @@ namespace Enterprise.Tests
             }
         }
 
+        /// <summary>
+        /// A short guide (UUID 200) in group 10, written by the test's own SQL: the short guides' insert is hidden SQL text
+        /// </summary>
+        private void StoreShortGuide()
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "INSERT INTO JW_ShortGuides (UUID, ID, PlanUUID, PlanID, GroupUUID, GroupID, Tag, Title1, Text11, Url11, Title2, Text21, Url21) VALUES (200, 26004, 1, 26001, 10, 26002, 0, '短一', 's1', 'http://a.example/s', '短二', 's2', 'http://a.example/t')";
+                _Comm.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void ShortGuides_PasteCopiesUnderTheTargetGroupWithItsOnlineIds_DeleteReAddAddsANewCopy()
+        {
+            this.StoreShortGuide();
+            Assert.True(BShortGuides.Paste(new TaskCommand(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 200 }, EditType = CopyCutPasteType.Copy }));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_ShortGuides WHERE UUID <> 200 AND Title1 = '短一' AND GroupUUID = 11 AND GroupID = 26006 AND PlanUUID = 2 AND PlanID = 26007 AND Tag = 1"));
+
+            Assert.True(BShortGuides.DeleteReAdd(new TaskCommand(), this._Key, new List<long>() { 200 }));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_ShortGuides WHERE UUID <> 200 AND GroupUUID = 10 AND Tag = 1 AND ID = 0"));
+        }
+
         [Fact]
         public void Add_InsertsACopyUnderEachChosenGroupAsNew()
         {
@@ -119,11 +142,7 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "攻略一", "攻略二", "攻略三" }, _Guides.ConvertAll(aBlock => aBlock.title));
             Assert.Equal("http://a.example/1", Assert.Single(_Guides[0].links).url);
 
-            using (DbCommand _Comm = this._Conn.CreateCommand())
-            {
-                _Comm.CommandText = "INSERT INTO JW_ShortGuides (UUID, ID, GroupUUID, Title1, Text11, Url11, Title2, Text21, Url21) VALUES (200, 26004, 10, '短一', 's1', 'http://a.example/s', '短二', 's2', 'http://a.example/t')";
-                _Comm.ExecuteNonQuery();
-            }
+            this.StoreShortGuide();
             List<Pro.QH360API.Model.Request.FengWuRequest.ShortGuidesType> _Short = BShortGuides.ConvertToAPIModel(BShortGuides.GetByIndex(this._Conn, 200));
             Assert.Equal(new[] { "短一", "短二" }, _Short.ConvertAll(aBlock => aBlock.title));
 

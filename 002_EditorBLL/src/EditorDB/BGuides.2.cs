@@ -866,8 +866,7 @@ namespace Editor.BLL.EditorDB
                                 _Model.UUID = GuidFactory.GetGuid(aKey);
                                 _Model.Tag = ETagType.Add;
                                 _Model.LastUpdateTime = DateTime.Now;
-                                guidesDal.ExecuteNonQuery(guidesDal.GetCopyCommand(_DBHelper.Conn, _SourceUuid, new Dictionary<string, object> { { JW_Guides.UUID, _Model.UUID }, { JW_Guides.ID, 0L },
-                                    { JW_Guides.Tag, _Model.Tag }, { JW_Guides.TagBak, _Model.Tag }, { JW_Guides.LastUpdateTime, _Model.LastUpdateTime } }));
+                                guidesDal.ExecuteNonQuery(ExtendAdRows.CopyCommand(guidesDal, _DBHelper.Conn, _SourceUuid, _Model.UUID));
 
                                 // The new UUID is added to the grid index, while the original
                                 // keeps its entry as a deleted row. Both changes are applied only

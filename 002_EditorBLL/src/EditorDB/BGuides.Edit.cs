@@ -125,11 +125,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private static DbCommand CopyCommand(DbConnection aConn, long aSourceUUID, long aPlanUUID, long aPlanID, long aGroupUUID, long aGroupID, long aNewUUID)
         {
-            return guidesDal.GetCopyCommand(aConn, aSourceUUID, new Dictionary<string, object>
-            {
-                { JW_Guides.UUID, aNewUUID }, { JW_Guides.ID, 0L }, { JW_Guides.PlanUUID, aPlanUUID }, { JW_Guides.PlanID, aPlanID }, { JW_Guides.GroupUUID, aGroupUUID }, { JW_Guides.GroupID, aGroupID },
-                { JW_Guides.Tag, ETagType.Add }, { JW_Guides.TagBak, ETagType.Add }, { JW_Guides.LastUpdateTime, DateTime.Now }
-            });
+            return ExtendAdRows.CopyCommand(guidesDal, aConn, aSourceUUID, aNewUUID, aPlanUUID, aPlanID, aGroupUUID, aGroupID);
         }
 
         /// <summary>

@@ -86,13 +86,13 @@ namespace Editor.BLL.EditorDB
                     //查找数据记录集
                     var _SelectCommandServer = guideDal.GetSelectCommand(_DBHelperCall.Conn, new List<SqlWhere>()
                     {
-                        guideDal.GetWhereIn(ESqlConnectionSign.And,JW_ShortGuides.UUID, aItemUuids),
+                        guideDal.GetWhereContain(ESqlConnectionSign.And,JW_ShortGuides.UUID, aItemUuids),
 
                     }, null, null, _SelectColumns);
                     //修改命令
-                    var _UpdateCommand = guideDal.GetUpdateCommand(_DBHelperCall.Conn, 0, _UpdateColumns);
+                    var _UpdateCommand = ExtendAdRows.UpdateCommand(guideDal, _DBHelperCall.Conn, _UpdateColumns);
                     //删除命令
-                    var _DeleteCommand = guideDal.GetDeleteCommand(_DBHelperCall.Conn, 0);
+                    var _DeleteCommand = ExtendAdRows.DeleteCommand(guideDal, _DBHelperCall.Conn);
                     //服务器上的分目数据
                     var _SelectDetailStateServer = guideDal.ExecuteReader(_SelectCommandServer);
                     // A null reader is treated as an empty batch, so that batch adds nothing.
@@ -118,7 +118,7 @@ namespace Editor.BLL.EditorDB
                             // and group argument here is zero. That zero is what this call passes
                             // when the record keeps its own place rather than moving to a new plan
                             // or group.
-                            var _InsertCommand = guideDal.GetDeleteReAddCommand(_DBHelperCall.Conn, _M.UUID, 0, 0, 0, 0, _NewUUID);
+                            var _InsertCommand = ExtendAdRows.CopyCommand(guideDal, _DBHelperCall.Conn, _M.UUID, _NewUUID);
                             // The new row is written before the old row is handled, because the
                             // branch below may delete the old row, and the new row is built from
                             // it through its UUID.
@@ -128,7 +128,7 @@ namespace Editor.BLL.EditorDB
                             _GridAgentCall.Add(EDataType.ShortGuides, 0, _NewUUID);
 
                             //本次或和任务板块中添加的，且之前已经删除 删除表
-                            if (_M.Tag == ETagType.LocallyAdded)
+                            if (_M.Tag == ETagType.Add)
                             {
                                 // A row tagged LocallyAdded exists only in this local database, so
                                 // the replacement row made above stands in for it fully: its
@@ -146,7 +146,7 @@ namespace Editor.BLL.EditorDB
                                 // and only retagged as LocallyModify with a fresh timestamp. That
                                 // way the change is carried as an edit of the existing record and
                                 // not as a loss of it.
-                                _M.Tag = ETagType.LocallyModify;
+                                _M.Tag = ETagType.Update;
                                 _M.LastUpdateTime = DateTime.Now;
                                 // The update command is likewise reused, with its UUID key and the
                                 // Tag and LastUpdateTime values set again for every row.
@@ -185,7 +185,7 @@ namespace Editor.BLL.EditorDB
                 // Any exception in any batch, including one raised from the parallel loop, rolls
                 // back the whole transaction, so a partly processed selection is never stored.
                 _DBHelper.Rollback();
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -247,9 +247,9 @@ namespace Editor.BLL.EditorDB
                 //查找数据记录集
                 var _SelectCommandServer = guideDal.GetSelectCommand(aConn, _SqlWheres, null, null, _SelectColumns);
                 //修改命令
-                var _UpdateCommand = guideDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
+                var _UpdateCommand = ExtendAdRows.UpdateCommand(guideDal, aConn, _UpdateColumns);
                 //删除命令
-                var _DeleteCommand = guideDal.GetDeleteCommand(aConn, 0);
+                var _DeleteCommand = ExtendAdRows.DeleteCommand(guideDal, aConn);
                 //服务器上的分目数据
                 using (var _SelectDetailStateServer = guideDal.ExecuteReader(_SelectCommandServer))
                 {
@@ -270,14 +270,14 @@ namespace Editor.BLL.EditorDB
                             var _NewUUID = GuidFactory.GetGuid(aKey);
                             // The replacement row is attached to the new plan and group UUIDs,
                             // while their ID arguments stay zero.
-                            var _InsertCommand = guideDal.GetDeleteReAddCommand(aConn, _M.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, _NewUUID);
+                            var _InsertCommand = ExtendAdRows.CopyCommand(guideDal, aConn, _M.UUID, _NewUUID, aNewPlanUUID, 0, aNewGroupUUID, 0);
                             guideDal.ExecuteNonQuery(_InsertCommand);
 
                             //添加添加表
                             aGridAgent.Add(EDataType.ShortGuides, aNewGroupUUID, _NewUUID);
 
                             //本次或和任务板块中添加的，且之前已经删除 删除表
-                            if (_M.Tag == ETagType.LocallyAdded)
+                            if (_M.Tag == ETagType.Add)
                             {
                                 // A locally added original is removed outright, as in DeleteReAdd,
                                 // and any other original is kept and marked LocallyModify.
@@ -287,7 +287,7 @@ namespace Editor.BLL.EditorDB
                             }
                             else
                             {
-                                _M.Tag = ETagType.LocallyModify;
+                                _M.Tag = ETagType.Update;
                                 _M.LastUpdateTime = DateTime.Now;
                                 guideDal.SetParameter(_UpdateCommand, JW_ShortGuides.UUID, _M.UUID);
                                 guideDal.SetParameter(_UpdateCommand, _M, _UpdateColumns);
@@ -314,7 +314,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -359,7 +359,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -420,7 +420,7 @@ namespace Editor.BLL.EditorDB
                         //条件处理
                         var _SqlWheres = new List<SqlWhere>();
                         //数据UUID
-                        var _SqlWhere = guideDal.GetWhereIn(ESqlConnectionSign.And, JW_ShortGuides.UUID, _ItemIndex);
+                        var _SqlWhere = guideDal.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, _ItemIndex);
                         _SqlWheres.Add(_SqlWhere);
 
                         //查询
@@ -443,7 +443,7 @@ namespace Editor.BLL.EditorDB
                                 var _NewUUID = GuidFactory.GetGuid(aKey);
                                 // Copying leaves the source row untouched, so a plain copy writes
                                 // no update or delete against the original.
-                                var _InsertCommand = guideDal.GetCopyCommand(_DBHelperCall.Conn, _M.UUID, _ParentGroupCall.PlanUUID, 0, _ParentGroupCall.UUID, 0, _NewUUID);
+                                var _InsertCommand = ExtendAdRows.CopyCommand(guideDal, _DBHelperCall.Conn, _M.UUID, _NewUUID, _ParentGroupCall.PlanUUID, _ParentGroupCall.PlanID, _ParentGroupCall.UUID, _ParentGroupCall.ID);
                                 guideDal.ExecuteNonQuery(_InsertCommand);
 
                                 //添加添加表
@@ -481,7 +481,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -560,15 +560,15 @@ namespace Editor.BLL.EditorDB
                         //条件处理
                         var _SqlWheres = new List<SqlWhere>();
                         //数据UUID
-                        var _SqlWhere = guideDal.GetWhereIn(ESqlConnectionSign.And, JW_ShortGuides.UUID, _ItemIndex);
+                        var _SqlWhere = guideDal.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, _ItemIndex);
                         _SqlWheres.Add(_SqlWhere);
 
                         //查询
                         var _SelectCommandServer = guideDal.GetSelectCommand(_DBHelperCall.Conn, _SqlWheres, null, null, _SelectColumns);
                         //修改命令
-                        var _UpdateCommand = guideDal.GetUpdateCommand(_DBHelperCall.Conn, 0, _UpdateColumns);
+                        var _UpdateCommand = ExtendAdRows.UpdateCommand(guideDal, _DBHelperCall.Conn, _UpdateColumns);
                         //删除命令
-                        var _DeleteCommand = guideDal.GetDeleteCommand(_DBHelperCall.Conn, 0);
+                        var _DeleteCommand = ExtendAdRows.DeleteCommand(guideDal, _DBHelperCall.Conn);
                         //服务器上的分目数据
                         var _SelectDetailStateServer = guideDal.ExecuteReader(_SelectCommandServer);
                         if (_SelectDetailStateServer != null)
@@ -587,14 +587,14 @@ namespace Editor.BLL.EditorDB
                                 // Cut writes a copy under the target group and then handles the
                                 // original row. With several target groups, the second pass reads
                                 // the same source UUIDs again.
-                                var _InsertCommand = guideDal.GetCopyCommand(_DBHelperCall.Conn, _M.UUID, _ParentGroupCall.PlanUUID, 0, _ParentGroupCall.UUID, 0, _NewUUID);
+                                var _InsertCommand = ExtendAdRows.CopyCommand(guideDal, _DBHelperCall.Conn, _M.UUID, _NewUUID, _ParentGroupCall.PlanUUID, _ParentGroupCall.PlanID, _ParentGroupCall.UUID, _ParentGroupCall.ID);
                                 guideDal.ExecuteNonQuery(_InsertCommand);
 
                                 //添加添加表
                                 _GridAgentCall.Add(EDataType.ShortGuides, _ParentGroupCall.UUID, _NewUUID);
 
                                 //服务器上时改动，本地生成的新更改成添加
-                                if (_M.Tag == ETagType.LocallyAdded)
+                                if (_M.Tag == ETagType.Add)
                                 {
                                     _GridAgentCall.Delete(EDataType.ShortGuides, _M.UUID);
                                     guideDal.SetParameter(_DeleteCommand, JW_ShortGuides.UUID, _M.UUID);
@@ -602,7 +602,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    _M.Tag = ETagType.LocallyModify;
+                                    _M.Tag = ETagType.Update;
                                     _M.LastUpdateTime = DateTime.Now;
                                     guideDal.SetParameter(_UpdateCommand, JW_ShortGuides.UUID, _M.UUID);
                                     guideDal.SetParameter(_UpdateCommand, _M, _UpdateColumns);
@@ -644,7 +644,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -695,7 +695,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -754,9 +754,9 @@ namespace Editor.BLL.EditorDB
                 //查询
                 var _SelectCommandServer = guideDal.GetSelectCommand(aConn, _SqlWheres, null, null, _SelectColumns);
                 //修改命令
-                var _UpdateCommand = guideDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
+                var _UpdateCommand = ExtendAdRows.UpdateCommand(guideDal, aConn, _UpdateColumns);
                 //删除命令
-                var _DeleteCommand = guideDal.GetDeleteCommand(aConn, 0);
+                var _DeleteCommand = ExtendAdRows.DeleteCommand(guideDal, aConn);
                 using (var _SelectDetailStateServer = guideDal.ExecuteReader(_SelectCommandServer))
                 {
                     //服务器上的分目数据
@@ -775,7 +775,7 @@ namespace Editor.BLL.EditorDB
                             var _NewUUID = GuidFactory.GetGuid(aKey);
                             // Unlike the top-level paste, this path passes the new plan and group
                             // IDs as well as their UUIDs.
-                            var _InsertCommand = guideDal.GetCopyCommand(aConn, _M.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, _NewUUID);
+                            var _InsertCommand = ExtendAdRows.CopyCommand(guideDal, aConn, _M.UUID, _NewUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
                             guideDal.ExecuteNonQuery(_InsertCommand);
 
                             //添加添加表
@@ -787,7 +787,7 @@ namespace Editor.BLL.EditorDB
                             _ServerParentDic[aNewGroupUUID] = aNewGroupUUID;
 
                             //服务器上时改动，本地生成的新更改成添加
-                            if (_M.Tag == ETagType.LocallyAdded)
+                            if (_M.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.ShortGuides, _M.UUID);
                                 guideDal.SetParameter(_DeleteCommand, JW_ShortGuides.UUID, _M.UUID);
@@ -795,7 +795,7 @@ namespace Editor.BLL.EditorDB
                             }
                             else
                             {
-                                _M.Tag = ETagType.LocallyModify;
+                                _M.Tag = ETagType.Update;
                                 _M.LastUpdateTime = DateTime.Now;
                                 guideDal.SetParameter(_UpdateCommand, JW_ShortGuides.UUID, _M.UUID);
                                 guideDal.SetParameter(_UpdateCommand, _M, _UpdateColumns);
@@ -825,7 +825,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -886,7 +886,7 @@ namespace Editor.BLL.EditorDB
                             var _NewUUID = GuidFactory.GetGuid(aKey);
                             // Copying under a new group keeps the source rows as they are, so only
                             // the target group needs the tree-status mark and the name check.
-                            var _InsertCommand = guideDal.GetCopyCommand(aConn, _M.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, _NewUUID);
+                            var _InsertCommand = ExtendAdRows.CopyCommand(guideDal, aConn, _M.UUID, _NewUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
                             guideDal.ExecuteNonQuery(_InsertCommand);
 
                             //添加添加表
@@ -917,7 +917,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }

@@ -23,5 +23,22 @@ namespace Editor.BLL.EditorDB
         {
             return ExtendAdRows.GetList<MShortGuides>(guideDal, aConn, new List<SqlWhere> { guideDal.GetWhereEqual(ESqlConnectionSign.And, JW_ShortGuides.UUID, aUUID) }, aColumns).FirstOrDefault();
         }
+    
+
+        /// <summary>
+        /// 读取器的当前行写入实体（读取器中的各列）
+        /// </summary>
+        public static void ReaderToModel(DbDataReader aReader, MShortGuides aTargetModel, params SqlColumn[] aColumns)
+        {
+            ExtendAdRows.ReaderToModel(aReader, aTargetModel);
+        }
+
+        /// <summary>
+        /// 各单元内重复的短攻略（同一重复值、未删除）标为重复，其余清除
+        /// </summary>
+        public static void RepeatValid(DbConnection aConn, List<long> aGroupUUIDs)
+        {
+            ExtendAdRows.RepeatValid(guideDal, aConn, JW_ShortGuides.TableName, aGroupUUIDs);
+        }
     }
 }

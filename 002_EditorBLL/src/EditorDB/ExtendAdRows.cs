@@ -126,6 +126,25 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 复制一行为新增行的命令：新UUID、无ID、标为新增；给出计划与单元时移到其下（否则同原行）
+        /// </summary>
+        internal static DbCommand CopyCommand(IBasic aDal, DbConnection aConn, long aSourceUUID, long aNewUUID, long? aPlanUUID = null, long aPlanID = 0, long aGroupUUID = 0, long aGroupID = 0)
+        {
+            Dictionary<string, object> _Values = new Dictionary<string, object>
+            {
+                { "UUID", aNewUUID }, { "ID", 0L }, { "Tag", ETagType.Add }, { "TagBak", ETagType.Add }, { "LastUpdateTime", DateTime.Now }
+            };
+            if (aPlanUUID.HasValue)
+            {
+                _Values["PlanUUID"] = aPlanUUID.Value;
+                _Values["PlanID"] = aPlanID;
+                _Values["GroupUUID"] = aGroupUUID;
+                _Values["GroupID"] = aGroupID;
+            }
+            return aDal.GetCopyCommand(aConn, aSourceUUID, _Values);
+        }
+
+        /// <summary>
         /// 按UUID的默认标签命令：标为修改而各有备份的列都与备份相同的行恢复为无修改；UUID 参数 @UUID
         /// </summary>
         internal static DbCommand DefaultTagCommand(IBasic aDal, DbConnection aConn, string aTable, IEnumerable<string> aColumns)
