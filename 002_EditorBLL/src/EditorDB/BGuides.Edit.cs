@@ -184,30 +184,11 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 所给的各列按编辑改写（改了值的才写回）；有列改了时为真
-        /// </summary>
-        private static bool EditColumns(MGuides aModel, IEnumerable<string> aColumns, Func<string, WordEditResult> aEdit)
-        {
-            bool _Result = false;
-            foreach (string _Column in aColumns ?? new List<string>())
-            {
-                PropertyInfo _Property = typeof(MGuides).GetProperty(_Column);
-                WordEditResult _Edit = aEdit((string)_Property.GetValue(aModel));
-                if (_Edit.Result)
-                {
-                    _Property.SetValue(aModel, _Edit.NewValue);
-                    _Result = true;
-                }
-            }
-            return _Result;
-        }
-
-        /// <summary>
         /// 网址编辑（IsSkipNull 时空网址不改）；有列改了时为真
         /// </summary>
         private static bool URLEditFun(MGuides aSource, URLEditModel aData)
         {
-            return EditColumns(aSource, aData.Coloums, aUrl => aData.IsSkipNull && string.IsNullOrEmpty(aUrl) ? new URLEditResult() : URLEditHelper.URLEdit(aUrl, aData));
+            return ExtendAdRows.URLEdit(aSource, aData);
         }
 
         /// <summary>
@@ -215,7 +196,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static bool URLTrackFun(MGuides aSource, MConditionTemplate aModel)
         {
-            return EditColumns(aSource, aModel.URLModel.Coloums, aUrl => URLEditHelper.URLEditHttp(aUrl, aModel));
+            return ExtendAdRows.EditColumns(aSource, aModel.URLModel.Coloums, aUrl => URLEditHelper.URLEditHttp(aUrl, aModel));
         }
 
         /// <summary>
@@ -223,7 +204,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private static bool WordReplaceFun(MGuides aSource, Regex aRegex, WordReplaceEditModel aData)
         {
-            return EditColumns(aSource, aData.Coloums, aText => WordEditHelper.WordEditReplace(aText, aData.ReplaceString, aRegex));
+            return ExtendAdRows.EditColumns(aSource, aData.Coloums, aText => WordEditHelper.WordEditReplace(aText, aData.ReplaceString, aRegex));
         }
 
         /// <summary>
@@ -332,7 +313,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private static MGuides CopyOf(MGuides aSource)
         {
-            return JsonHelper.Deserialize<MGuides>(JsonHelper.SerializeObject(aSource));
+            return ExtendAdRows.CopyOf(aSource);
         }
     }
 }

@@ -39,13 +39,13 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> wheres = new List<SqlWhere>();
                     // The select covers only the UUIDs in this batch, so the caller decides the
                     // batch size.
-                    SqlWhere where = guideDal.GetWhereContain(ESqlConnectionSign.Default, MShortGuides.nUUID, taskUuid);
+                    SqlWhere where = guideDal.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, taskUuid);
                     wheres.Add(where);
                     DbCommand cmdCount = guideDal.GetSelectCommand(Context._DBHelper.Conn, wheres, null, null, null);
                     // The update and tag commands are built once and reused for every row. Only
                     // their parameters are reset per record.
-                    DbCommand updateCommand = guideDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand updateTagCommand = guideDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+                    DbCommand updateCommand = ExtendAdRows.UpdateCommand(guideDal, Context._DBHelper.Conn, _UpdateColumns.ToArray());
+                    DbCommand updateTagCommand = DefaultTagCommand(Context._DBHelper.Conn);
 
                     using (DbDataReader r = guideDal.ExecuteReader(cmdCount))
                     {
@@ -68,42 +68,42 @@ namespace Editor.BLL.EditorDB
                                 // record is still revalidated, stamped and saved.
                                 switch (Context.aColumn)
                                 {
-                                    case MShortGuides.nTitle1: model.Title1 = Context.aData; break;
-                                    case MShortGuides.nTitle2: model.Title2 = Context.aData; break;
-                                    case MShortGuides.nTitle3: model.Title3 = Context.aData; break;
-                                    case MShortGuides.nTitle4: model.Title4 = Context.aData; break;
-                                    case MShortGuides.nText11: model.Text11 = Context.aData; break;
-                                    case MShortGuides.nText12: model.Text12 = Context.aData; break;
-                                    case MShortGuides.nText13: model.Text13 = Context.aData; break;
-                                    case MShortGuides.nText14: model.Text14 = Context.aData; break;
-                                    case MShortGuides.nText21: model.Text21 = Context.aData; break;
-                                    case MShortGuides.nText22: model.Text22 = Context.aData; break;
-                                    case MShortGuides.nText23: model.Text23 = Context.aData; break;
-                                    case MShortGuides.nText24: model.Text24 = Context.aData; break;
-                                    case MShortGuides.nText31: model.Text31 = Context.aData; break;
-                                    case MShortGuides.nText32: model.Text32 = Context.aData; break;
-                                    case MShortGuides.nText33: model.Text33 = Context.aData; break;
-                                    case MShortGuides.nText34: model.Text34 = Context.aData; break;
-                                    case MShortGuides.nText41: model.Text41 = Context.aData; break;
-                                    case MShortGuides.nText42: model.Text42 = Context.aData; break;
-                                    case MShortGuides.nText43: model.Text43 = Context.aData; break;
-                                    case MShortGuides.nText44: model.Text44 = Context.aData; break;
-                                    case MShortGuides.nUrl11: model.Url11 = Context.aData; break;
-                                    case MShortGuides.nUrl12: model.Url12 = Context.aData; break;
-                                    case MShortGuides.nUrl13: model.Url13 = Context.aData; break;
-                                    case MShortGuides.nUrl14: model.Url14 = Context.aData; break;
-                                    case MShortGuides.nUrl21: model.Url21 = Context.aData; break;
-                                    case MShortGuides.nUrl22: model.Url22 = Context.aData; break;
-                                    case MShortGuides.nUrl23: model.Url23 = Context.aData; break;
-                                    case MShortGuides.nUrl24: model.Url24 = Context.aData; break;
-                                    case MShortGuides.nUrl31: model.Url31 = Context.aData; break;
-                                    case MShortGuides.nUrl32: model.Url32 = Context.aData; break;
-                                    case MShortGuides.nUrl33: model.Url33 = Context.aData; break;
-                                    case MShortGuides.nUrl34: model.Url34 = Context.aData; break;
-                                    case MShortGuides.nUrl41: model.Url41 = Context.aData; break;
-                                    case MShortGuides.nUrl42: model.Url42 = Context.aData; break;
-                                    case MShortGuides.nUrl43: model.Url43 = Context.aData; break;
-                                    case MShortGuides.nUrl44: model.Url44 = Context.aData; break;
+                                    case JW_ShortGuides.Title1: model.Title1 = Context.aData; break;
+                                    case JW_ShortGuides.Title2: model.Title2 = Context.aData; break;
+                                    case JW_ShortGuides.Title3: model.Title3 = Context.aData; break;
+                                    case JW_ShortGuides.Title4: model.Title4 = Context.aData; break;
+                                    case JW_ShortGuides.Text11: model.Text11 = Context.aData; break;
+                                    case JW_ShortGuides.Text12: model.Text12 = Context.aData; break;
+                                    case JW_ShortGuides.Text13: model.Text13 = Context.aData; break;
+                                    case JW_ShortGuides.Text14: model.Text14 = Context.aData; break;
+                                    case JW_ShortGuides.Text21: model.Text21 = Context.aData; break;
+                                    case JW_ShortGuides.Text22: model.Text22 = Context.aData; break;
+                                    case JW_ShortGuides.Text23: model.Text23 = Context.aData; break;
+                                    case JW_ShortGuides.Text24: model.Text24 = Context.aData; break;
+                                    case JW_ShortGuides.Text31: model.Text31 = Context.aData; break;
+                                    case JW_ShortGuides.Text32: model.Text32 = Context.aData; break;
+                                    case JW_ShortGuides.Text33: model.Text33 = Context.aData; break;
+                                    case JW_ShortGuides.Text34: model.Text34 = Context.aData; break;
+                                    case JW_ShortGuides.Text41: model.Text41 = Context.aData; break;
+                                    case JW_ShortGuides.Text42: model.Text42 = Context.aData; break;
+                                    case JW_ShortGuides.Text43: model.Text43 = Context.aData; break;
+                                    case JW_ShortGuides.Text44: model.Text44 = Context.aData; break;
+                                    case JW_ShortGuides.Url11: model.Url11 = Context.aData; break;
+                                    case JW_ShortGuides.Url12: model.Url12 = Context.aData; break;
+                                    case JW_ShortGuides.Url13: model.Url13 = Context.aData; break;
+                                    case JW_ShortGuides.Url14: model.Url14 = Context.aData; break;
+                                    case JW_ShortGuides.Url21: model.Url21 = Context.aData; break;
+                                    case JW_ShortGuides.Url22: model.Url22 = Context.aData; break;
+                                    case JW_ShortGuides.Url23: model.Url23 = Context.aData; break;
+                                    case JW_ShortGuides.Url24: model.Url24 = Context.aData; break;
+                                    case JW_ShortGuides.Url31: model.Url31 = Context.aData; break;
+                                    case JW_ShortGuides.Url32: model.Url32 = Context.aData; break;
+                                    case JW_ShortGuides.Url33: model.Url33 = Context.aData; break;
+                                    case JW_ShortGuides.Url34: model.Url34 = Context.aData; break;
+                                    case JW_ShortGuides.Url41: model.Url41 = Context.aData; break;
+                                    case JW_ShortGuides.Url42: model.Url42 = Context.aData; break;
+                                    case JW_ShortGuides.Url43: model.Url43 = Context.aData; break;
+                                    case JW_ShortGuides.Url44: model.Url44 = Context.aData; break;
                                 }
 
                                 //数据语法校验
@@ -135,14 +135,14 @@ namespace Editor.BLL.EditorDB
                                     }
                                     else
                                     {
-                                        tagLocalStatus.RemoveAll(e => e.ColumnName == MOxfordDic.nTitle);
+                                        tagLocalStatus.RemoveAll(e => e.ColumnName == JW_ShortGuides.TableName);
                                     }
                                     tagLocalStatus.AddRange(addLocalStatus);
                                 }
                                 else
                                 {
                                     if (tagLocalStatus != null)
-                                        tagLocalStatus.RemoveAll(e => e.ColumnName == MOxfordDic.nTitle);
+                                        tagLocalStatus.RemoveAll(e => e.ColumnName == JW_ShortGuides.TableName);
                                 }
                                 // An empty or missing list is stored as an empty string rather
                                 // than an empty JSON array.
@@ -156,9 +156,9 @@ namespace Editor.BLL.EditorDB
                                 }
                                 // Only Synced records move to Edit. Any other tag is kept, so a
                                 // record that is not yet synced keeps its own state.
-                                if (model.Tag == ETagType.Synced)
+                                if (model.Tag == ETagType.Default)
                                 {
-                                    model.Tag = ETagType.Edit;
+                                    model.Tag = ETagType.Update;
                                 }
                                 // Every record in the run gets the same timestamp, taken once for
                                 // the task rather than per row.
@@ -166,7 +166,7 @@ namespace Editor.BLL.EditorDB
 
                                 // The UUID parameter must be set before the column values on the
                                 // reused command, or the update would target the previous row.
-                                guideDal.SetParameter(updateCommand, MShortGuides.nUUID, model.UUID);
+                                guideDal.SetParameter(updateCommand, JW_ShortGuides.UUID, model.UUID);
                                 guideDal.SetParameter(updateCommand, model, _UpdateColumns.ToArray());
 
                                 guideDal.ExecuteNonQuery(updateCommand);
@@ -174,7 +174,7 @@ namespace Editor.BLL.EditorDB
                                 // Otherwise only the field update is written.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    guideDal.SetParameter(updateTagCommand, MShortGuides.nUUID, model.UUID);
+                                    guideDal.SetParameter(updateTagCommand, JW_ShortGuides.UUID, model.UUID);
                                     guideDal.ExecuteNonQuery(updateTagCommand);        //修改导出的Tag的状态
                                 }
 
@@ -192,7 +192,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     // Marks the task as failed, so the check at the top makes later batches return
                     // at once.
                     _TaskResult = false;
@@ -223,82 +223,82 @@ namespace Editor.BLL.EditorDB
 
             internal bool MatchesColumnA(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnB(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnC(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnD(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnE(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnF(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnG(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnH(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnI(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnJ(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnK(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnL(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnM(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnN(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnO(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
 
             internal bool MatchesColumnP(LocalStatusModel e)
             {
-                return e.ColumnName == MOxfordDic.nTitle;
+                return e.ColumnName == JW_ShortGuides.TableName;
             }
         }
 

@@ -38,15 +38,15 @@ namespace Editor.BLL.EditorDB
                     if (!_TaskResult) { return; }
                     if (Context.aComm.IsCancel) { return; }
                     List<SqlWhere> _Where = new List<SqlWhere>();
-                    var _Where2 = guideDal.GetWhereContain(ESqlConnectionSign.YinHao, nameof(MTask.ID), taskUuid);
+                    var _Where2 = guideDal.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, taskUuid);
                     _Where.Add(_Where2);
                     //全部查询
                     var _SelectComm0 = guideDal.GetSelectCommand(Context._DBHelper.Conn, _Where, null, null, null);
                     // The update and default-tag commands are built once and only their parameters
                     // are rebound per row, so every row in this batch reuses the same two
                     // commands.
-                    var _UpdateComm = guideDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    var _UpdateDefaultTagComm = guideDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+                    var _UpdateComm = ExtendAdRows.UpdateCommand(guideDal, Context._DBHelper.Conn, _UpdateColumns.ToArray());
+                    var _UpdateDefaultTagComm = DefaultTagCommand(Context._DBHelper.Conn);
                     using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm0))
                     {
                         if (_Reader != null)
@@ -141,23 +141,23 @@ namespace Editor.BLL.EditorDB
                                 }
                                 // Only an untouched row is promoted to ModifyToGreen. Other tags,
                                 // such as TmpData or a manual mark, are left as they are.
-                                if (_Model.Tag == ETagType.NothingChange)
+                                if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.ModifyToGreen;
+                                    _Model.Tag = ETagType.Update;
                                 }
                                 // All rows of the run share the one _UpdateTime value, not the
                                 // clock at each row.
                                 _Model.LastUpdateTime = _UpdateTime;
                                 // The ID parameter is bound to the row's UUID, so the WHERE key is
                                 // the UUID even though it is named after MTask.ID.
-                                guideDal.SetParameter(_UpdateComm, nameof(MTask.ID), _Model.UUID);
+                                guideDal.SetParameter(_UpdateComm, JW_ShortGuides.UUID, _Model.UUID);
                                 guideDal.SetParameter(_UpdateComm, _Model, _UpdateColumns.ToArray());
                                 guideDal.ExecuteNonQuery(_UpdateComm);
                                 // The default-tag command runs only when IgnoreTagCheck is 0. Any
                                 // other value skips it.
                                 if (EditorConfig.IgnoreTagCheck==0)
                                 {
-                                    guideDal.SetParameter(_UpdateDefaultTagComm, nameof(MTask.ID), _Model.UUID);
+                                    guideDal.SetParameter(_UpdateDefaultTagComm, JW_ShortGuides.UUID, _Model.UUID);
                                     guideDal.ExecuteNonQuery(_UpdateDefaultTagComm);
                                 }
 
@@ -177,7 +177,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -225,7 +225,7 @@ namespace Editor.BLL.EditorDB
                     if (!_TaskResult) { return; }
                     if (Context.aComm.IsCancel) { return; }
                     List<SqlWhere> _Where = new List<SqlWhere>();
-                    var _Where1 = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.YinHao, nameof(MTask.ID), taskUuid);
+                    var _Where1 = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, taskUuid);
                     _Where.Add(_Where1);
                     //准备插入
                     _Writer._InsertComm = guideDal.GetInsertCommand(Context._DBHelper.Conn);
@@ -235,7 +235,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -260,7 +260,7 @@ namespace Editor.BLL.EditorDB
                         if (Owner.Context.aComm.IsCancel) { return; }
                         var _Model = new MShortGuides();
                         //基础模板
-                        _Model.BaseCopy(Owner.Context.aData);
+                        _Model = ExtendAdRows.CopyOf(Owner.Context.aData);
                         _Model.GroupID = MyConvert.ToLong(_Reader[nameof(MGroup.ID).ToUpper()]);
                         _Model.GroupUUID = MyConvert.ToLong(_Reader[nameof(MGroup.UUID).ToUpper()]);
                         _Model.PlanID = MyConvert.ToLong(_Reader[nameof(MGroup.PlanID).ToUpper()]);
@@ -310,12 +310,12 @@ namespace Editor.BLL.EditorDB
                     if (!_TaskResult) { return; }
                     if (DeleteContext.aComm.IsCancel) { return; }
                     List<SqlWhere> _Where = new List<SqlWhere>();
-                    var _Where2 = guideDal.GetWhereContain(ESqlConnectionSign.YinHao, nameof(MTask.ID), taskUuid);
+                    var _Where2 = guideDal.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, taskUuid);
                     _Where.Add(_Where2);
                     //全部查询
                     var _SelectComm = guideDal.GetSelectCommand(DeleteContext._DBHelper.Conn, _Where, null, null, _SelectColumns);
-                    var _RestoreComm = guideDal.GetRestoreCommand(DeleteContext._DBHelper.Conn, 0);
-                    var _DeleteComm = guideDal.GetDeleteCommand(DeleteContext._DBHelper.Conn, 0);
+                    var _RestoreComm = RestoreCommand(DeleteContext._DBHelper.Conn);
+                    var _DeleteComm = ExtendAdRows.DeleteCommand(guideDal, DeleteContext._DBHelper.Conn);
                     using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
                     {
                         if (_Reader != null)
@@ -327,18 +327,18 @@ namespace Editor.BLL.EditorDB
                                 var _Model = new MShortGuides();
                                 ReaderToModel(_Reader, _Model, _SelectColumns);
                                 //临时数据删除，否则均恢复
-                                if (_Model.Tag == ETagType.TmpData)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     // The grid entry is removed before the row is deleted, so the
                                     // grid is not left holding a UUID that the database no longer
                                     // has.
                                     DeleteContext._GridAgent.Delete(EDataType.ShortGuides, _Model.UUID);
-                                    guideDal.SetParameter(_DeleteComm, nameof(MTask.ID), _Model.UUID);
+                                    guideDal.SetParameter(_DeleteComm, JW_ShortGuides.UUID, _Model.UUID);
                                     guideDal.ExecuteNonQuery(_DeleteComm);
                                 }
                                 else
                                 {
-                                    guideDal.SetParameter(_RestoreComm, nameof(MTask.ID), _Model.UUID);
+                                    guideDal.SetParameter(_RestoreComm, JW_ShortGuides.UUID, _Model.UUID);
                                     guideDal.ExecuteNonQuery(_RestoreComm);
                                 }
                                 //父节点状态
@@ -355,7 +355,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -390,12 +390,12 @@ namespace Editor.BLL.EditorDB
                     if (!_TaskResult) { return; }
                     if (UpdateContext.aComm.IsCancel) { return; }
                     List<SqlWhere> _Where = new List<SqlWhere>();
-                    var _Where2 = guideDal.GetWhereContain(ESqlConnectionSign.YinHao, nameof(MTask.ID), taskUuid);
+                    var _Where2 = guideDal.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, taskUuid);
                     _Where.Add(_Where2);
                     //全部查询
                     var _SelectComm = guideDal.GetSelectCommand(UpdateContext._DBHelper.Conn, _Where, null, null, _SelectColumns);
-                    var _UpdateComm = guideDal.GetUpdateCommand(UpdateContext._DBHelper.Conn, 0, _UpdateColumns);
-                    var _DeleteComm = guideDal.GetDeleteCommand(UpdateContext._DBHelper.Conn, 0);
+                    var _UpdateComm = ExtendAdRows.UpdateCommand(guideDal, UpdateContext._DBHelper.Conn, _UpdateColumns);
+                    var _DeleteComm = ExtendAdRows.DeleteCommand(guideDal, UpdateContext._DBHelper.Conn);
                     using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
                     {
                         if (_Reader != null)
@@ -407,10 +407,10 @@ namespace Editor.BLL.EditorDB
                                 var _Model = new MShortGuides();
                                 ReaderToModel(_Reader, _Model, _SelectColumns);
                                 //临时数据删除，否则均手动修改
-                                if (_Model.Tag == ETagType.TmpData)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     UpdateContext._GridAgent.Delete(EDataType.ShortGuides, _Model.UUID);
-                                    guideDal.SetParameter(_DeleteComm, nameof(MTask.ID), _Model.UUID);
+                                    guideDal.SetParameter(_DeleteComm, JW_ShortGuides.UUID, _Model.UUID);
                                     guideDal.ExecuteNonQuery(_DeleteComm);
                                 }
                                 else
@@ -418,9 +418,9 @@ namespace Editor.BLL.EditorDB
                                     // Unlike the re-check job, each row gets its own DateTime.Now,
                                     // so the rows of one run can carry different LastUpdateTime
                                     // values.
-                                    _Model.Tag = ETagType.ManualGeen;
+                                    _Model.Tag = ETagType.Delete;
                                     _Model.LastUpdateTime = DateTime.Now;
-                                    guideDal.SetParameter(_UpdateComm, nameof(MTask.ID), _Model.UUID);
+                                    guideDal.SetParameter(_UpdateComm, JW_ShortGuides.UUID, _Model.UUID);
                                     // Only _UpdateColumns are written, so the tag and time set
                                     // above are saved only if those columns are listed there.
                                     guideDal.SetParameter(_UpdateComm, _Model, _UpdateColumns);
@@ -440,7 +440,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

@@ -41,14 +41,14 @@ namespace Editor.BLL.EditorDB
                     }
 
                     var whereList = new List<SqlWhere>();
-                    var where = guideDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    var where = guideDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     whereList.Add(where);
 
                     var selectCmd = guideDal.GetSelectCommand(RunContext._DBHelper.Conn, whereList, null, null,
                                                     _SelectColumns);
-                    var updateCmd = guideDal.GetUpdateCommand(RunContext._DBHelper.Conn, 0, _UpdateColumns);
+                    var updateCmd = ExtendAdRows.UpdateCommand(guideDal, RunContext._DBHelper.Conn, _UpdateColumns);
 
-                    var deleteCmd = guideDal.GetDeleteCommand(RunContext._DBHelper.Conn, 0);
+                    var deleteCmd = ExtendAdRows.DeleteCommand(guideDal, RunContext._DBHelper.Conn);
 
                     // A null reader is treated as no matching rows, and nothing is changed.
                     using (var rdr = guideDal.ExecuteReader(selectCmd))
@@ -74,21 +74,21 @@ namespace Editor.BLL.EditorDB
                                 // GuidFactory, re-added under the same plan and group ids it
                                 // already had, so the copy stays in place while the source row is
                                 // retired below.
-                                var reAddCmd = guideDal.GetDeleteReAddCommand(RunContext._DBHelper.Conn, model.UUID,
+                                var reAddCmd = ExtendAdRows.CopyCommand(guideDal, RunContext._DBHelper.Conn, model.UUID, itemUUID,
                                                                 model.PlanUUID, model.PlanID,
-                                                                model.GroupUUID, model.GroupID, itemUUID);
+                                                                model.GroupUUID, model.GroupID);
 
                                 guideDal.ExecuteNonQuery(reAddCmd);
-                                RunContext._GridAgent.Add(EDataType.Link, model.GroupUUID, itemUUID);
+                                RunContext._GridAgent.Add(EDataType.ShortGuides, model.GroupUUID, itemUUID);
                                 // A row tagged New was never stored anywhere beyond this local
                                 // database, so it is physically deleted and its grid entry
                                 // removed; any other row is kept and marked Deleted instead.
-                                if (model.Tag == ETagType.New)
+                                if (model.Tag == ETagType.Add)
                                 {
-                                    RunContext._GridAgent.Delete(EDataType.Link, model.UUID);
+                                    RunContext._GridAgent.Delete(EDataType.ShortGuides, model.UUID);
 
                                     guideDal.SetParameter(deleteCmd,
-                                        StringTable.StringTable.U31vgAkuxF(12488),
+                                        StringTable.StringTable.GetString(12488),
                                         model.UUID);
 
                                     guideDal.ExecuteNonQuery(deleteCmd);
@@ -98,14 +98,14 @@ namespace Editor.BLL.EditorDB
                                     // The row is kept so the deletion can still be seen later, and
                                     // only the columns in _UpdateColumns are written back from the
                                     // model.
-                                    model.Tag = ETagType.Deleted;
+                                    model.Tag = ETagType.Delete;
                                     model.LastUpdateTime = DateTime.Now;
 
                                     // The key parameter is set on the same prepared command for
                                     // every row, so each row must set it again before the command
                                     // runs.
                                     guideDal.SetParameter(updateCmd,
-                                        StringTable.StringTable.U31vgAkuxF(12488),
+                                        StringTable.StringTable.GetString(12488),
                                         model.UUID);
 
                                     guideDal.SetParameter(updateCmd, model, _UpdateColumns);
@@ -115,7 +115,7 @@ namespace Editor.BLL.EditorDB
 
                                 // The source group is flagged in the tree once per row, and the
                                 // progress count moves on even if the row took the New branch.
-                                RunContext._TreeStatus.Add(EDataType.Link, model.GroupUUID);
+                                RunContext._TreeStatus.Add(EDataType.ShortGuides, model.GroupUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 RunContext.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                             }
@@ -124,7 +124,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -186,15 +186,14 @@ namespace Editor.BLL.EditorDB
                     }
 
                     var whereList = new List<SqlWhere>();
-                    var where = guideDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    var where = guideDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     whereList.Add(where);
 
                     var selectCmd = guideDal.GetSelectCommand(CopyState.TaskContext._DBHelper.Conn, whereList, null, null,
                                                     CopyState._SelectColumns);
-                    var updateCmd = guideDal.GetUpdateCommand(CopyState.TaskContext._DBHelper.Conn, 0,
-                                                        CopyState._UpdateColumns);
+                    var updateCmd = ExtendAdRows.UpdateCommand(guideDal, CopyState.TaskContext._DBHelper.Conn, CopyState._UpdateColumns);
 
-                    var deleteCmd = guideDal.GetDeleteCommand(CopyState.TaskContext._DBHelper.Conn, 0);
+                    var deleteCmd = ExtendAdRows.DeleteCommand(guideDal, CopyState.TaskContext._DBHelper.Conn);
 
                     using (var rdr = guideDal.ExecuteReader(selectCmd))
                     {
@@ -217,42 +216,42 @@ namespace Editor.BLL.EditorDB
 
                                 // The copy takes the target group's plan and group ids and a new
                                 // UUID, so it never shares a key with its source.
-                                var copyCmd = guideDal.GetCopyCommand(CopyState.TaskContext._DBHelper.Conn, model.UUID,
+                                var copyCmd = ExtendAdRows.CopyCommand(guideDal, CopyState.TaskContext._DBHelper.Conn, model.UUID, itemUUID,
                                                                 _ParentGroup.PlanUUID, _ParentGroup.PlanID,
                                                                 _ParentGroup.UUID,
-                                                                _ParentGroup.ID, itemUUID);
+                                                                _ParentGroup.ID);
 
                                 guideDal.ExecuteNonQuery(copyCmd);
 
-                                CopyState.TaskContext._GridAgent.Add(EDataType.Link, _ParentGroup.UUID, itemUUID);
-                                CopyState.TaskContext._TreeStatus.Add(EDataType.Link, _ParentGroup.UUID);
+                                CopyState.TaskContext._GridAgent.Add(EDataType.ShortGuides, _ParentGroup.UUID, itemUUID);
+                                CopyState.TaskContext._TreeStatus.Add(EDataType.ShortGuides, _ParentGroup.UUID);
                                 // The source group key is first mapped to the target group. If the
                                 // same source group comes up again below, the write at that point
                                 // replaces this entry.
                                 CopyState._ParentDic[model.GroupUUID] = _ParentGroup.UUID;
                                 // A New source row is removed outright and an older one is tagged
                                 // Deleted, the same rule used by ReAddShortGuides.
-                                if (model.Tag == ETagType.New)
+                                if (model.Tag == ETagType.Add)
                                 {
 
-                                    CopyState.TaskContext._GridAgent.Delete(EDataType.Link, model.UUID);
+                                    CopyState.TaskContext._GridAgent.Delete(EDataType.ShortGuides, model.UUID);
                                     guideDal.SetParameter(deleteCmd,
-                                        StringTable.StringTable.U31vgAkuxF(12488), model.UUID);
+                                        StringTable.StringTable.GetString(12488), model.UUID);
                                     guideDal.ExecuteNonQuery(deleteCmd);
 
                                 }
                                 else
                                 {
-                                    model.Tag = ETagType.Deleted;
+                                    model.Tag = ETagType.Delete;
                                     model.LastUpdateTime = DateTime.Now;
                                     guideDal.SetParameter(updateCmd,
-                                        StringTable.StringTable.U31vgAkuxF(12488), model.UUID);
+                                        StringTable.StringTable.GetString(12488), model.UUID);
                                     guideDal.SetParameter(updateCmd, model,
                                                         CopyState._UpdateColumns);
                                     guideDal.ExecuteNonQuery(updateCmd);
                                 }
 
-                                CopyState.TaskContext._TreeStatus.Add(EDataType.Link, model.GroupUUID);
+                                CopyState.TaskContext._TreeStatus.Add(EDataType.ShortGuides, model.GroupUUID);
                                 // The same key is now overwritten to map to itself, so once a row
                                 // is done the entry for its source group points at the source
                                 // group. The target group is still flagged in the tree.
@@ -265,7 +264,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     CopyState._TaskResult = false;
                 }
             }
@@ -327,15 +326,15 @@ namespace Editor.BLL.EditorDB
 
                         var itemUUID = GuidFactory.GetGuid(GroupCopyState.GroupTaskContext.aKey);
 
-                        var copyCmd = guideDal.GetCopyCommand(GroupCopyState.GroupTaskContext._DBHelper.Conn, uuid,
+                        var copyCmd = ExtendAdRows.CopyCommand(guideDal, GroupCopyState.GroupTaskContext._DBHelper.Conn, uuid, itemUUID,
                                                         _ParentGroup.PlanUUID, _ParentGroup.PlanID,
                                                         _ParentGroup.UUID,
-                                                        _ParentGroup.ID, itemUUID);
+                                                        _ParentGroup.ID);
 
                         guideDal.ExecuteNonQuery(copyCmd);
 
-                        GroupCopyState.GroupTaskContext._GridAgent.Add(EDataType.Link, _ParentGroup.UUID, itemUUID);
-                        GroupCopyState.GroupTaskContext._TreeStatus.Add(EDataType.Link, _ParentGroup.UUID);
+                        GroupCopyState.GroupTaskContext._GridAgent.Add(EDataType.ShortGuides, _ParentGroup.UUID, itemUUID);
+                        GroupCopyState.GroupTaskContext._TreeStatus.Add(EDataType.ShortGuides, _ParentGroup.UUID);
                         // Only the target group is put in the map, keyed by itself, because no
                         // source row is read here.
                         GroupCopyState._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
@@ -345,7 +344,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     GroupCopyState._TaskResult = false;
                 }
             }
@@ -396,16 +395,15 @@ namespace Editor.BLL.EditorDB
                     }
 
                     var whereList = new List<SqlWhere>();
-                    var where = guideDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    var where = guideDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     whereList.Add(where);
 
                     // No column list is given, so every column is read and ReaderToModel fills the
                     // whole model, which ToValid and URLEditFun then read.
                     var selectCmd = guideDal.GetSelectCommand(TaskContext._DBHelper.Conn, whereList, null, null,
                                                     null);
-                    var updateCmd = guideDal.GetUpdateCommand(TaskContext._DBHelper.Conn, 0,
-                                                        _UpdateColumns.ToArray());
-                    var defaultTagCmd = guideDal.GetDefaultTagCommand(TaskContext._DBHelper.Conn, 0);
+                    var updateCmd = ExtendAdRows.UpdateCommand(guideDal, TaskContext._DBHelper.Conn, _UpdateColumns.ToArray());
+                    var defaultTagCmd = DefaultTagCommand(TaskContext._DBHelper.Conn);
 
                     using (var rdr = guideDal.ExecuteReader(selectCmd))
                     {
@@ -485,12 +483,12 @@ namespace Editor.BLL.EditorDB
                                     // are kept so that a New row stays new.
                                     if (model.Tag == ETagType.Default)
                                     {
-                                        model.Tag = ETagType.ExistUpdate;
+                                        model.Tag = ETagType.Update;
                                     }
 
                                     model.LastUpdateTime = _UpdateTime;
                                     guideDal.SetParameter(updateCmd,
-                                            StringTable.StringTable.U31vgAkuxF(12488), model.UUID);
+                                            StringTable.StringTable.GetString(12488), model.UUID);
                                     guideDal.SetParameter(updateCmd, model,
                                                         _UpdateColumns.ToArray());
 
@@ -502,11 +500,11 @@ namespace Editor.BLL.EditorDB
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
                                         guideDal.SetParameter(defaultTagCmd,
-                                                StringTable.StringTable.U31vgAkuxF(12488), model.UUID);
+                                                StringTable.StringTable.GetString(12488), model.UUID);
                                         guideDal.ExecuteNonQuery(defaultTagCmd);
                                     }
 
-                                    TaskContext._TreeStatus.Add(EDataType.Link, model.GroupUUID);
+                                    TaskContext._TreeStatus.Add(EDataType.ShortGuides, model.GroupUUID);
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     TaskContext.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                                     MyTools.CountIncrement(ref TaskContext._EditResult.SuccessCount);
@@ -517,7 +515,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

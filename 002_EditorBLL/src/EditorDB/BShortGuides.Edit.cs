@@ -1,7 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using Editor.BLL.Factory;
+using Editor.BLL.Validate;
 using Editor.DalInterface.EditorDB;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Error;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
@@ -39,6 +45,81 @@ namespace Editor.BLL.EditorDB
         public static void RepeatValid(DbConnection aConn, List<long> aGroupUUIDs)
         {
             ExtendAdRows.RepeatValid(guideDal, aConn, JW_ShortGuides.TableName, aGroupUUIDs);
+        }
+
+        /// <summary>
+        /// 校验一行（ShortGuidesValidate）；有错时为一项，列名为短攻略表（整条一并校验）
+        /// </summary>
+        public static List<ValidResult> ToValid(DBKey aKey, MShortGuides aItem)
+        {
+            List<ValidResult> _Result = new List<ValidResult>();
+            if (aItem == null || aItem.Tag == ETagType.Delete)
+            {
+                return _Result;
+            }
+            ValidResult _Valid = ShortGuidesValidate.Validate(aKey, aItem);
+            if (_Valid != null && _Valid.IsError)
+            {
+                _Valid.UUID = aItem.UUID;
+                _Valid.ColumnName = JW_ShortGuides.TableName;
+                _Result.Add(_Valid);
+            }
+            return _Result;
+        }
+
+        /// <summary>
+        /// 网址编辑（IsSkipNull 时空网址不改）；有列改了时为真
+        /// </summary>
+        private static bool URLEditFun(MShortGuides aSource, URLEditModel aData)
+        {
+            return ExtendAdRows.URLEdit(aSource, aData);
+        }
+
+        /// <summary>
+        /// 按UUID的默认标签命令（标为修改而各列都与备份相同的行恢复为无修改）；UUID 参数 @UUID
+        /// </summary>
+        private static DbCommand DefaultTagCommand(DbConnection aConn)
+        {
+            return ExtendAdRows.DefaultTagCommand(guideDal, aConn, JW_ShortGuides.TableName, Columns);
+        }
+
+        /// <summary>
+        /// 按UUID的还原命令（标签与各列取其备份）；UUID 参数 @UUID
+        /// </summary>
+        private static DbCommand RestoreCommand(DbConnection aConn)
+        {
+            return ExtendAdRows.RestoreCommand(guideDal, aConn, JW_ShortGuides.TableName, Columns);
+        }
+
+        /// <summary>
+        /// 短攻略表的各列
+        /// </summary>
+        private static IEnumerable<string> Columns
+        {
+            get { return typeof(JW_ShortGuides).GetFields().Select(aField => (string)aField.GetValue(null)); }
+        }
+
+        /// <summary>
+        /// 默认表头编辑一批的共用状态（BShortGuides.4）
+        /// </summary>
+        private sealed class EditDefaultContext
+        {
+            public TaskCommand aComm;
+            public DBHelper _DBHelper;
+            public DBKey aKey;
+            public string aColumn;
+            public string aData;
+            public TreeEditStatusFactory _TreeStatus;
+        }
+
+        private sealed partial class EditDefaultTaskState
+        {
+            public bool _TaskResult = true;
+            public List<string> _UpdateColumns;
+            public DateTime _UpdateTime;
+            public int _TaskCurrentCount;
+            public int _TaskTotalCount;
+            public EditDefaultContext Context;
         }
     }
 }

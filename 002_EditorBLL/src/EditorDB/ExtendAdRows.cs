@@ -7,6 +7,7 @@ using System.Reflection;
 using Bootstrap2;
 using Editor.DalInterface.Basic;
 using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
@@ -97,6 +98,41 @@ namespace Editor.BLL.EditorDB
             PropertyInfo _Property = aModel.GetType().GetProperty(aColumn);
             Type _Type = _Property.PropertyType;
             _Property.SetValue(aModel, _Type.IsEnum ? Enum.Parse(_Type, aValue) : Convert.ChangeType(aValue, _Type));
+        }
+
+        /// <summary>
+        /// 实体所给的各列按编辑改写（改了值的才写回）；有列改了时为真
+        /// </summary>
+        internal static bool EditColumns(object aModel, IEnumerable<string> aColumns, Func<string, WordEditResult> aEdit)
+        {
+            bool _Result = false;
+            foreach (string _Column in aColumns ?? new List<string>())
+            {
+                PropertyInfo _Property = aModel.GetType().GetProperty(_Column);
+                WordEditResult _Edit = aEdit((string)_Property.GetValue(aModel));
+                if (_Edit.Result)
+                {
+                    _Property.SetValue(aModel, _Edit.NewValue);
+                    _Result = true;
+                }
+            }
+            return _Result;
+        }
+
+        /// <summary>
+        /// 网址编辑（IsSkipNull 时空网址不改）；有列改了时为真
+        /// </summary>
+        internal static bool URLEdit(object aModel, URLEditModel aData)
+        {
+            return EditColumns(aModel, aData.Coloums, aUrl => aData.IsSkipNull && string.IsNullOrEmpty(aUrl) ? new URLEditResult() : URLEditHelper.URLEdit(aUrl, aData));
+        }
+
+        /// <summary>
+        /// 实体的一份副本（各字段相同的新对象）
+        /// </summary>
+        internal static T CopyOf<T>(T aSource)
+        {
+            return JsonHelper.Deserialize<T>(JsonHelper.SerializeObject(aSource));
         }
 
         /// <summary>
