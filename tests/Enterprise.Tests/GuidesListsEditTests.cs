@@ -136,6 +136,16 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ListsPause_PausesTheTaskRowsAndTagsThemChanged_LeavingTheConnectionOpen()
+        {
+            Assert.Equal(1, BLists.Insert(this._Conn, new List<MLists>() { new MLists() { UUID = 301, ID = 26008, GroupUUID = 10, Title1 = "列一", Tag = ETagType.Default, Pause = EPause.enable, PauseBak = EPause.enable } }));
+            new BLists().Pause(new TaskCommand() { Key = this._Key, Tasks = new List<long>() { 301 } }, new DBHelper(this._Key), EPause.pause);
+
+            Assert.Equal((long)EPause.pause, Scalar("SELECT Pause FROM JW_Lists WHERE UUID = 301"));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Lists WHERE UUID = 301"));
+        }
+
+        [Fact]
         public void ConvertToAPIModel_BuildsThePlatformPayloadOfStoredRows()
         {
             List<Pro.QH360API.Model.Request.FengWuRequest.GuidesType> _Guides = BGuides.ConvertToAPIModel(BGuides.GetByIndex(this._Conn, 100));

@@ -257,13 +257,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private static DbCommand DefaultTagCommand(DbConnection aConn, List<long> aIndexs)
         {
-            DbCommand _Comm = DefaultTagCommand(aConn);
-            _Comm.CommandText = _Comm.CommandText.Replace("\"UUID\" = @UUID", "\"UUID\" IN (" + string.Join(", ", aIndexs.Select((aIndex, i) => "@u" + i)) + ")");
-            for (int i = 0; i < aIndexs.Count; i++)
-            {
-                guidesDal.SetParameter(_Comm, "u" + i, aIndexs[i]);
-            }
-            return _Comm;
+            return ExtendAdRows.DefaultTagCommand(guidesDal, aConn, JW_Guides.TableName, typeof(JW_Guides).GetFields().Select(aField => (string)aField.GetValue(null)), aIndexs);
         }
 
         /// <summary>

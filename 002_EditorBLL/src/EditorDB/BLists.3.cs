@@ -15,12 +15,12 @@ namespace Editor.BLL.EditorDB
     public partial class BLists
     {
         /// <summary>
-        /// Sets every record the batch loader supplies to the given pause state; the connection is
-        /// disposed on exit, and the tree groups touched are posted once after all batches.
+        /// Sets every record the batch loader supplies to the given pause state; the account's shared
+        /// connection stays open, and the tree groups touched are posted once after all batches.
         /// </summary>
         public void Pause(TaskCommand aComm, BLL.Factory.DBHelper aOD, EPause aData)
         {
-            using (DbConnection aConn = aOD.Conn)
+            DbConnection aConn = aOD.Conn;
             {
                 if (aConn == null)
                 {
@@ -31,10 +31,10 @@ namespace Editor.BLL.EditorDB
                     return;
                 }
                 var _DBHelper = aOD;
-                var _TreeStatus = new BLL.Factory.TreeEditStatusFactory(aConn);
+                var _TreeStatus = new BLL.Factory.TreeEditStatusFactory(aComm.Key);
                 var _TaskResult = true;
-                var _SelectColumns = listDataAccess.Selects().ToArray();
-                var _UpdateColumns = listDataAccess.Updates();
+                var _SelectColumns = new SqlColumn[] { new SqlColumn { ColumnName = JW_Lists.UUID, TableName = JW_Lists.TableName }, new SqlColumn { ColumnName = JW_Lists.GroupUUID, TableName = JW_Lists.TableName }, new SqlColumn { ColumnName = JW_Lists.Tag, TableName = JW_Lists.TableName } };
+                var _UpdateColumns = new string[] { JW_Lists.Pause, JW_Lists.Tag, JW_Lists.LastUpdateTime };
                 var _UpdateTime = DateTime.Now;
                 var _TaskCurrentCount = 0;
                 var _TaskTotalCount = 0;
@@ -47,7 +47,7 @@ namespace Editor.BLL.EditorDB
                         if (!_TaskResult) { return; }
                         if (aComm.IsCancel) { return; }
                         var SqlWheres = new List<SqlWhere>();
-                            var WhereContain = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.P_UUID, taskUuid);
+                            var WhereContain = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
 
                             SqlWheres.Add(WhereContain);
 
@@ -55,8 +55,8 @@ namespace Editor.BLL.EditorDB
                         // Commands are rebuilt per batch, and the update commands are reused for
                         // each row by resetting their parameters.
                         var SelectCommand = listDataAccess.GetSelectCommand(_DBHelper.Conn, SqlWheres, null, null, _SelectColumns);
-                        var UpdateCommand = listDataAccess.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                        var UpdateCommandTag = listDataAccess.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                        var UpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, _DBHelper.Conn, _UpdateColumns);
+                        var UpdateCommandTag = DefaultTagCommand(_DBHelper.Conn);
                         using (var DataReader = listDataAccess.ExecuteReader(SelectCommand))
                         {
                             if (DataReader != null)
@@ -71,11 +71,11 @@ namespace Editor.BLL.EditorDB
                                     BLists.ReaderToModel(DataReader, Model, _SelectColumns);
                                     // Untagged records get the default tag before being written,
                                     // so the update below also stores it.
-                                    if (Model.Tag == ETagType.None) { Model.Tag = ETagType.OnlyGroup; }
+                                    if (Model.Tag == ETagType.Default) { Model.Tag = ETagType.Update; }
                                     Model.Pause = aData;
                                     Model.LastUpdateTime = _UpdateTime;
 
-                                    listDataAccess.SetParameter(UpdateCommand, JW_Lists.P_UUID, Model.UUID);
+                                    listDataAccess.SetParameter(UpdateCommand, JW_Lists.UUID, Model.UUID);
 
                                     listDataAccess.SetParameter(UpdateCommand, Model, _UpdateColumns);
 
@@ -86,11 +86,11 @@ namespace Editor.BLL.EditorDB
                                     {
                                         // Runs after the row update so the default tag is
                                         // refreshed from the row's new state.
-                                        listDataAccess.SetParameter(UpdateCommandTag, JW_Lists.P_UUID, Model.UUID);
+                                        listDataAccess.SetParameter(UpdateCommandTag, JW_Lists.UUID, Model.UUID);
                                         listDataAccess.ExecuteNonQuery(UpdateCommandTag);
                                     }
                                     //修改左侧树状态
-                                    _TreeStatus.Add(EDataType.List, Model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Lists, Model.GroupUUID);
 
                                     // The total stays at zero here, so progress reports carry only
                                     // the running count.
@@ -100,13 +100,13 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    catch (Exception ex) { Logs.Instance().Print.Error(ex); _TaskResult = false; }
+                    catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); _TaskResult = false; }
                 };
 
                 // The factory drives the batches and calls the callback with each list of UUIDs;
                 // exceptions inside it are logged and end the run rather than escaping.
                 new BLL.Factory.DBListsFactory(aOD).Update(aComm, LoadCallback);
-                _TreeStatus.Post();
+                _TreeStatus.Commit();
             }
         }
 
@@ -118,10 +118,10 @@ namespace Editor.BLL.EditorDB
             try
             {
                 // Errors are only logged, so a failed tag update does not stop the caller.
-                var aCommand = listDataAccess.GetDefaultTagCommand(aConn, aIndexs);
+                var aCommand = DefaultTagCommand(aConn, aIndexs);
                 listDataAccess.ExecuteNonQuery(aCommand);
             }
-            catch (Exception ex) { Logs.Instance().Print.Error(ex); }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); }
         }
     }
 }

@@ -192,6 +192,20 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 按UUID列表的默认标签命令（同上，行为所给的各行）
+        /// </summary>
+        internal static DbCommand DefaultTagCommand(IBasic aDal, DbConnection aConn, string aTable, IEnumerable<string> aColumns, List<long> aIndexs)
+        {
+            DbCommand _Comm = DefaultTagCommand(aDal, aConn, aTable, aColumns);
+            _Comm.CommandText = _Comm.CommandText.Replace("\"UUID\" = @UUID", "\"UUID\" IN (" + string.Join(", ", aIndexs.Select((aIndex, i) => "@u" + i)) + ")");
+            for (int i = 0; i < aIndexs.Count; i++)
+            {
+                aDal.SetParameter(_Comm, "u" + i, aIndexs[i]);
+            }
+            return _Comm;
+        }
+
+        /// <summary>
         /// 所给单元内重复值相同的未删除行 RepeatStatus 为 1，其余为 0
         /// </summary>
         internal static void RepeatValid(IBasic aDal, DbConnection aConn, string aTable, List<long> aGroupUUIDs)
