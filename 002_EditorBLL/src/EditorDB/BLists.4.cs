@@ -35,13 +35,13 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                    SqlWhere where = listDataAccess.GetWhereContain(ESqlConnectionSign.Equal, TB_List.UUID, taskUuid);
+                    SqlWhere where = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
                     sqlWhereList.Add(where);
                     DbCommand selectCommand = listDataAccess.GetSelectCommand(Owner._DBHelper.Conn, sqlWhereList, null, null, null);
                     // The 0 passed here and to the tag command is given as is. The real record is
                     // picked later by setting the UUID parameter on each row.
-                    DbCommand updateCommand = listDataAccess.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand defaultTagCommand = listDataAccess.GetDefaultTagCommand(Owner._DBHelper.Conn, 0);
+                    DbCommand updateCommand = ExtendAdRows.UpdateCommand(listDataAccess, Owner._DBHelper.Conn, _UpdateColumns.ToArray());
+                    DbCommand defaultTagCommand = DefaultTagCommand(Owner._DBHelper.Conn);
                     // The whole UUID list goes into one SELECT with a contains-style condition.
                     // The reader stays open while each row is updated on the same connection, so
                     // that connection has to allow a command to run while a reader is open.
@@ -69,130 +69,130 @@ namespace Editor.BLL.EditorDB
 
                                 switch (Owner.aColumn)
                                 {
-                                    case TB_List.Text1:
+                                    case JW_Lists.Text1:
                                         {
                                             modelList.Text1 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Text2:
+                                    case JW_Lists.Text2:
                                         {
                                             modelList.Text2 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Text3:
+                                    case JW_Lists.Text3:
                                         {
                                             modelList.Text3 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Text4:
+                                    case JW_Lists.Text4:
                                         {
                                             modelList.Text4 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Text5:
+                                    case JW_Lists.Text5:
                                         {
                                             modelList.Text5 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Text6:
+                                    case JW_Lists.Text6:
                                         {
                                             modelList.Text6 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Title1:
+                                    case JW_Lists.Title1:
                                         {
                                             modelList.Title1 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Title2:
+                                    case JW_Lists.Title2:
                                         {
                                             modelList.Title2 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Title3:
+                                    case JW_Lists.Title3:
                                         {
                                             modelList.Title3 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Title4:
+                                    case JW_Lists.Title4:
                                         {
                                             modelList.Title4 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Title5:
+                                    case JW_Lists.Title5:
                                         {
                                             modelList.Title5 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Title6:
+                                    case JW_Lists.Title6:
                                         {
                                             modelList.Title6 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Description1:
+                                    case JW_Lists.Description1:
                                         {
                                             modelList.Description1 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Description2:
+                                    case JW_Lists.Description2:
                                         {
                                             modelList.Description2 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Description3:
+                                    case JW_Lists.Description3:
                                         {
                                             modelList.Description3 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Description4:
+                                    case JW_Lists.Description4:
                                         {
                                             modelList.Description4 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Description5:
+                                    case JW_Lists.Description5:
                                         {
                                             modelList.Description5 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Description6:
+                                    case JW_Lists.Description6:
                                         {
                                             modelList.Description6 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Url1:
+                                    case JW_Lists.Url1:
                                         {
                                             modelList.Url1 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Url2:
+                                    case JW_Lists.Url2:
                                         {
                                             modelList.Url2 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Url3:
+                                    case JW_Lists.Url3:
                                         {
                                             modelList.Url3 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Url4:
+                                    case JW_Lists.Url4:
                                         {
                                             modelList.Url4 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Url5:
+                                    case JW_Lists.Url5:
                                         {
                                             modelList.Url5 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.Url6:
+                                    case JW_Lists.Url6:
                                         {
                                             modelList.Url6 = Owner.aData;
                                             break;
                                         }
-                                    case TB_List.ClickTitle1:
-                                    case TB_List.ClickTitle2:
-                                    case TB_List.ClickTitle3:
-                                    case TB_List.ClickTitle4:
+                                    case JW_Lists.ClickTitle1:
+                                    case JW_Lists.ClickTitle2:
+                                    case JW_Lists.ClickTitle3:
+                                    case JW_Lists.ClickTitle4:
                                         {
                                             // Selecting any one click title widens the update to
                                             // the whole group. The chosen column is removed before
@@ -202,10 +202,10 @@ namespace Editor.BLL.EditorDB
                                             // the UPDATE depends on how GetUpdateCommand and
                                             // SetParameter handle repeats.
                                             _UpdateColumns.Remove(Owner.aColumn);
-                                            _UpdateColumns.Add(TB_List.ClickTitle1);
-                                            _UpdateColumns.Add(TB_List.ClickTitle2);
-                                            _UpdateColumns.Add(TB_List.ClickTitle3);
-                                            _UpdateColumns.Add(TB_List.ClickTitle4);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle1);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle2);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle3);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle4);
                                             modelList.ClickTitle1 = Owner.aData;
                                             modelList.ClickTitle2 = Owner.aData;
                                             modelList.ClickTitle3 = Owner.aData;
@@ -219,31 +219,31 @@ namespace Editor.BLL.EditorDB
                                             // unchanged.
                                             if (!string.IsNullOrEmpty(modelList.ClickTitle6) || !string.IsNullOrEmpty(modelList.Description6) || !string.IsNullOrEmpty(modelList.Text6) || !string.IsNullOrEmpty(modelList.Title6) || !string.IsNullOrEmpty(modelList.Url6))
                                             {
-                                                _UpdateColumns.Add(TB_List.ClickTitle5);
+                                                _UpdateColumns.Add(JW_Lists.ClickTitle5);
                                                 modelList.ClickTitle5 = Owner.aData;
-                                                _UpdateColumns.Add(TB_List.ClickTitle6);
+                                                _UpdateColumns.Add(JW_Lists.ClickTitle6);
                                                 modelList.ClickTitle6 = Owner.aData;
                                             }
                                             else if (!string.IsNullOrEmpty(modelList.ClickTitle5) || !string.IsNullOrEmpty(modelList.Description5) || !string.IsNullOrEmpty(modelList.Text5) || !string.IsNullOrEmpty(modelList.Title5) || !string.IsNullOrEmpty(modelList.Url5))
                                             {
-                                                _UpdateColumns.Add(TB_List.ClickTitle5);
+                                                _UpdateColumns.Add(JW_Lists.ClickTitle5);
                                                 modelList.ClickTitle5 = Owner.aData;
 
                                             }
                                             // The command is rebuilt because the column list
                                             // changed for this row. The command built before the
                                             // loop only covers the columns known then.
-                                            updateCommand = listDataAccess.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                                            updateCommand = ExtendAdRows.UpdateCommand(listDataAccess, Owner._DBHelper.Conn, _UpdateColumns.ToArray());
                                             break;
                                         }
-                                    case TB_List.ClickTitle5:
+                                    case JW_Lists.ClickTitle5:
                                         {
                                             _UpdateColumns.Remove(Owner.aColumn);
-                                            _UpdateColumns.Add(TB_List.ClickTitle1);
-                                            _UpdateColumns.Add(TB_List.ClickTitle2);
-                                            _UpdateColumns.Add(TB_List.ClickTitle3);
-                                            _UpdateColumns.Add(TB_List.ClickTitle4);
-                                            _UpdateColumns.Add(TB_List.ClickTitle5);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle1);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle2);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle3);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle4);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle5);
                                             modelList.ClickTitle1 = Owner.aData;
                                             modelList.ClickTitle2 = Owner.aData;
                                             modelList.ClickTitle3 = Owner.aData;
@@ -251,21 +251,21 @@ namespace Editor.BLL.EditorDB
                                             modelList.ClickTitle5 = Owner.aData;
                                             if (!string.IsNullOrEmpty(modelList.ClickTitle6) || !string.IsNullOrEmpty(modelList.Description6) || !string.IsNullOrEmpty(modelList.Text6) || !string.IsNullOrEmpty(modelList.Title6) || !string.IsNullOrEmpty(modelList.Url6))
                                             {
-                                                _UpdateColumns.Add(TB_List.ClickTitle6);
+                                                _UpdateColumns.Add(JW_Lists.ClickTitle6);
                                                 modelList.ClickTitle6 = Owner.aData;
                                             }
-                                            updateCommand = listDataAccess.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                                            updateCommand = ExtendAdRows.UpdateCommand(listDataAccess, Owner._DBHelper.Conn, _UpdateColumns.ToArray());
                                             break;
                                         }
-                                    case TB_List.ClickTitle6:
+                                    case JW_Lists.ClickTitle6:
                                         {
                                             _UpdateColumns.Remove(Owner.aColumn);
-                                            _UpdateColumns.Add(TB_List.ClickTitle1);
-                                            _UpdateColumns.Add(TB_List.ClickTitle2);
-                                            _UpdateColumns.Add(TB_List.ClickTitle3);
-                                            _UpdateColumns.Add(TB_List.ClickTitle4);
-                                            _UpdateColumns.Add(TB_List.ClickTitle5);
-                                            _UpdateColumns.Add(TB_List.ClickTitle6);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle1);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle2);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle3);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle4);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle5);
+                                            _UpdateColumns.Add(JW_Lists.ClickTitle6);
                                             modelList.ClickTitle1 = Owner.aData;
                                             modelList.ClickTitle2 = Owner.aData;
                                             modelList.ClickTitle3 = Owner.aData;
@@ -275,7 +275,7 @@ namespace Editor.BLL.EditorDB
                                             // ClickTitle6 sets all six slots without checking
                                             // which slots are in use, because the highest slot is
                                             // the target.
-                                            updateCommand = listDataAccess.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                                            updateCommand = ExtendAdRows.UpdateCommand(listDataAccess, Owner._DBHelper.Conn, _UpdateColumns.ToArray());
                                             break;
                                         }
                                 }
@@ -296,7 +296,7 @@ namespace Editor.BLL.EditorDB
                                     }
                                 }
                                 // LocalStatus holds a JSON list of column error entries. Only
-                                // entries keyed by TB_List.UpdateData are dropped and then
+                                // entries keyed by the table name (ToValid's column) are dropped and then
                                 // replaced by the new results; entries for other columns are kept
                                 // as they were.
                                 List<LocalStatusModel> tmpMLS = JsonHelper.Deserialize<List<LocalStatusModel>>(modelList.LocalStatus);
@@ -310,7 +310,7 @@ namespace Editor.BLL.EditorDB
                                     {
                                         // When there is no earlier status, nothing needs removing
                                         // and the new errors become the whole list.
-                                        tmpMLS.RemoveAll(e => e.ColumnName == TB_List.UpdateData);
+                                        tmpMLS.RemoveAll(e => e.ColumnName == JW_Lists.TableName);
                                     }
 
                                     tmpMLS.AddRange(mlsList);
@@ -319,10 +319,10 @@ namespace Editor.BLL.EditorDB
                                 {
                                     if (tmpMLS != null)
                                     {
-                                        // When validation finds no errors, the old UpdateData
+                                        // When validation finds no errors, the old list-validation
                                         // entries are still cleared, so a record fixed by this
                                         // edit loses its earlier error.
-                                        tmpMLS.RemoveAll(e => e.ColumnName == TB_List.UpdateData);
+                                        tmpMLS.RemoveAll(e => e.ColumnName == JW_Lists.TableName);
                                     }
                                 }
                                 // An empty list is saved as an empty string rather than "[]", so a
@@ -338,9 +338,9 @@ namespace Editor.BLL.EditorDB
 
                                 // An untagged record that is edited here is marked Customize.
                                 // Records that already have a tag keep it.
-                                if (modelList.Tag == ETagType.None)
+                                if (modelList.Tag == ETagType.Default)
                                 {
-                                    modelList.Tag = ETagType.Customize;
+                                    modelList.Tag = ETagType.Update;
                                 }
                                 // Every row in this batch gets the same _UpdateTime, not the time
                                 // that row was written.
@@ -349,7 +349,7 @@ namespace Editor.BLL.EditorDB
                                 // The UUID parameter picks the row to update. The column values
                                 // come from the model for exactly the columns in _UpdateColumns,
                                 // which must match the columns the command was built with.
-                                listDataAccess.SetParameter(updateCommand, TB_List.UUID, modelList.UUID);
+                                listDataAccess.SetParameter(updateCommand, JW_Lists.UUID, modelList.UUID);
                                 listDataAccess.SetParameter( updateCommand, modelList, _UpdateColumns.ToArray() );
                                 listDataAccess.ExecuteNonQuery( updateCommand );
 
@@ -357,13 +357,13 @@ namespace Editor.BLL.EditorDB
                                 // tag checking is enabled, meaning IgnoreTagCheck is 0.
                                 if( EditorConfig.IgnoreTagCheck == 0 )
                                 {
-                                    listDataAccess.SetParameter( defaultTagCommand, TB_List.UUID, modelList.UUID );
+                                    listDataAccess.SetParameter( defaultTagCommand, JW_Lists.UUID, modelList.UUID );
                                     listDataAccess.ExecuteNonQuery( defaultTagCommand );
                                 }
 
                                 // Records the owning group so the tree view can refresh its status
                                 // for it.
-                                Owner._TreeStatus.Add( EDataType.JW_List, modelList.GroupUUID );
+                                Owner._TreeStatus.Add( EDataType.Lists, modelList.GroupUUID );
                                 // The counter is raised through a shared helper by reference
                                 // before progress is reported, so the report shows this row as
                                 // done.
@@ -375,7 +375,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch ( Exception ex )
                 {
-                    AppServices2.ServiceLocator.GetCurrent().Print.Error( ex );
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error( ex );
                     _TaskResult = false;
                 }
             }

@@ -34,15 +34,15 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> whereList = new List<SqlWhere>();
                     // One SELECT covers every id in this batch; ids that no longer exist simply
                     // yield no row and are not counted in the progress.
-                    SqlWhere whereInfo = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUIDField, taskUuid);
+                    SqlWhere whereInfo = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
                     //
                     whereList.Add(whereInfo);
                     DbCommand dreSelect = listDataAccess.GetSelectCommand(Owner._DBHelper.Conn, whereList
                         , null, null, _SelectColumns);
                     // The update and delete commands are built once with a placeholder id of 0 and
                     // rebound to each row's UUID inside the loop.
-                    DbCommand dreUpdateID = listDataAccess.GetUpdateCommand(Owner._DBHelper.Conn, 0L, _UpdateColumns);
-                    DbCommand dreDeleteID = listDataAccess.GetDeleteCommand(Owner._DBHelper.Conn, 0L);
+                    DbCommand dreUpdateID = ExtendAdRows.UpdateCommand(listDataAccess, Owner._DBHelper.Conn, _UpdateColumns);
+                    DbCommand dreDeleteID = ExtendAdRows.DeleteCommand(listDataAccess, Owner._DBHelper.Conn);
 
                     using (DbDataReader result = listDataAccess.ExecuteReader(dreSelect))
                     {
@@ -60,14 +60,14 @@ namespace Editor.BLL.EditorDB
 
                                 MLists dataItem = new MLists();
                                 ReaderToModel(result, dataItem, _SelectColumns);
-                                if (dataItem.Tag == ETagType.Added)
+                                if (dataItem.Tag == ETagType.Add)
                                 {
                                     // A row still tagged Added was never committed elsewhere, so
                                     // it is removed outright from both the grid index and the
                                     // table; any other row is kept and only tagged Deleted so the
                                     // deletion can be carried forward later.
-                                    Owner._GridAgent.Delete(EDataType.List, dataItem.UUID);
-                                    listDataAccess.SetParameter(dreDeleteID, JW_Lists.UUIDField, dataItem.UUID);
+                                    Owner._GridAgent.Delete(EDataType.Lists, dataItem.UUID);
+                                    listDataAccess.SetParameter(dreDeleteID, JW_Lists.UUID, dataItem.UUID);
                                     listDataAccess.ExecuteNonQuery(dreDeleteID);
                                 }
                                 else
@@ -75,15 +75,15 @@ namespace Editor.BLL.EditorDB
                                     // Tag and time are set on the model before the parameters are
                                     // bound, because SetParameter reads the update columns from
                                     // dataItem.
-                                    dataItem.Tag = ETagType.Deleted;
+                                    dataItem.Tag = ETagType.Delete;
                                     dataItem.LastUpdateTime = DateTime.Now;
-                                    listDataAccess.SetParameter(dreUpdateID, JW_Lists.UUIDField, dataItem.UUID);
+                                    listDataAccess.SetParameter(dreUpdateID, JW_Lists.UUID, dataItem.UUID);
                                     listDataAccess.SetParameter(dreUpdateID, dataItem, _UpdateColumns);
                                     listDataAccess.ExecuteNonQuery(dreUpdateID);
                                 }
                                 //
                                 _ParentDic[dataItem.GroupUUID] = dataItem.GroupUUID;
-                                Owner._TreeStatus.Add(EDataType.List, dataItem.GroupUUID);
+                                Owner._TreeStatus.Add(EDataType.Lists, dataItem.GroupUUID);
                                 // The counter is incremented by reference because several batches
                                 // may share the same state object; progress is reported as current
                                 // over total after each row.
@@ -97,7 +97,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Any exception ends this batch and marks the whole task as failed; rows
                     // already written before the exception stay written.
-                    ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -137,13 +137,13 @@ namespace Editor.BLL.EditorDB
                     if (Owner.aComm.IsCancel) return;
 
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere whereInfo = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUIDField, taskUuid);
+                    SqlWhere whereInfo = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
                     //
                     whereList.Add(whereInfo);
                     DbCommand dreSelect = listDataAccess.GetSelectCommand(Owner._DBHelper.Conn, whereList
                         , null, null, _SelectColumns);
-                    DbCommand dreUpdateID = listDataAccess.GetUpdateCommand(Owner._DBHelper.Conn, 0L, _UpdateColumns);
-                    DbCommand dreDeleteID = listDataAccess.GetDeleteCommand(Owner._DBHelper.Conn, 0L);
+                    DbCommand dreUpdateID = ExtendAdRows.UpdateCommand(listDataAccess, Owner._DBHelper.Conn, _UpdateColumns);
+                    DbCommand dreDeleteID = ExtendAdRows.DeleteCommand(listDataAccess, Owner._DBHelper.Conn);
 
                     using (DbDataReader result = listDataAccess.ExecuteReader(dreSelect))
                     {
@@ -160,30 +160,30 @@ namespace Editor.BLL.EditorDB
                                 // before the insert, and the same id is registered in the grid
                                 // index so the index matches the table.
                                 long addID = GuidFactory.GetGuid(Owner.aKey);
-                                DbCommand dreAdd = listDataAccess.GetDeleteReAddCommand(Owner._DBHelper.Conn, dataItem.UUID
+                                DbCommand dreAdd = ExtendAdRows.CopyCommand(listDataAccess, Owner._DBHelper.Conn, dataItem.UUID, addID
                                     , dataItem.PlanUUID, dataItem.PlanID
-                                    , dataItem.GroupUUID, dataItem.GroupID, addID);
+                                    , dataItem.GroupUUID, dataItem.GroupID);
                                 listDataAccess.ExecuteNonQuery(dreAdd);
                                 // The new row is added to the index before the old one is removed,
                                 // so the group is never left without the entry in between.
-                                Owner._GridAgent.Add(EDataType.List, dataItem.GroupUUID, addID);
+                                Owner._GridAgent.Add(EDataType.Lists, dataItem.GroupUUID, addID);
                                 //
-                                if (dataItem.Tag == ETagType.Added)
+                                if (dataItem.Tag == ETagType.Add)
                                 {
-                                    Owner._GridAgent.Delete(EDataType.List, dataItem.UUID);
-                                    listDataAccess.SetParameter(dreDeleteID, JW_Lists.UUIDField, dataItem.UUID);
+                                    Owner._GridAgent.Delete(EDataType.Lists, dataItem.UUID);
+                                    listDataAccess.SetParameter(dreDeleteID, JW_Lists.UUID, dataItem.UUID);
                                     listDataAccess.ExecuteNonQuery(dreDeleteID);
                                 }
                                 else
                                 {
-                                    dataItem.Tag = ETagType.Deleted;
+                                    dataItem.Tag = ETagType.Delete;
                                     dataItem.LastUpdateTime = DateTime.Now;
-                                    listDataAccess.SetParameter(dreUpdateID, JW_Lists.UUIDField, dataItem.UUID);
+                                    listDataAccess.SetParameter(dreUpdateID, JW_Lists.UUID, dataItem.UUID);
                                     listDataAccess.SetParameter(dreUpdateID, dataItem, _UpdateColumns);
                                     listDataAccess.ExecuteNonQuery(dreUpdateID);
                                 }
                                 //
-                                Owner._TreeStatus.Add(EDataType.List, dataItem.GroupUUID);
+                                Owner._TreeStatus.Add(EDataType.Lists, dataItem.GroupUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Owner.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
@@ -192,7 +192,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -239,13 +239,13 @@ namespace Editor.BLL.EditorDB
                     if (Owner.Owner.aComm.IsCancel) return;
 
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere whereInfo = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUIDField, taskUuid);
+                    SqlWhere whereInfo = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
                     //
                     whereList.Add(whereInfo);
                     DbCommand dreSelect = listDataAccess.GetSelectCommand(Owner.Owner._DBHelper.Conn, whereList
                         , null, null, Owner._SelectColumns);
-                    DbCommand dreUpdateID = listDataAccess.GetUpdateCommand(Owner.Owner._DBHelper.Conn, 0L, Owner._UpdateColumns);
-                    DbCommand dreDeleteID = listDataAccess.GetDeleteCommand(Owner.Owner._DBHelper.Conn, 0L);
+                    DbCommand dreUpdateID = ExtendAdRows.UpdateCommand(listDataAccess, Owner.Owner._DBHelper.Conn, Owner._UpdateColumns);
+                    DbCommand dreDeleteID = ExtendAdRows.DeleteCommand(listDataAccess, Owner.Owner._DBHelper.Conn);
 
                     using (DbDataReader result = listDataAccess.ExecuteReader(dreSelect))
                     {
@@ -259,34 +259,34 @@ namespace Editor.BLL.EditorDB
                                 MLists dataItem = new MLists();
                                 ReaderToModel(result, dataItem, Owner._SelectColumns);
                                 long addID = GuidFactory.GetGuid(Owner.Owner.aKey);
-                                DbCommand dreAdd = listDataAccess.GetCopyCommand(Owner.Owner._DBHelper.Conn, dataItem.UUID
+                                DbCommand dreAdd = ExtendAdRows.CopyCommand(listDataAccess, Owner.Owner._DBHelper.Conn, dataItem.UUID, addID
                                     , _ParentGroup.PlanUUID, _ParentGroup.PlanID
-                                    , _ParentGroup.UUID, _ParentGroup.ID, addID);
+                                    , _ParentGroup.UUID, _ParentGroup.ID);
                                 listDataAccess.ExecuteNonQuery(dreAdd);
-                                Owner.Owner._GridAgent.Add(EDataType.List, _ParentGroup.UUID, addID);
+                                Owner.Owner._GridAgent.Add(EDataType.Lists, _ParentGroup.UUID, addID);
                                 //
-                                Owner.Owner._TreeStatus.Add(EDataType.List, _ParentGroup.UUID);
+                                Owner.Owner._TreeStatus.Add(EDataType.Lists, _ParentGroup.UUID);
                                 // This entry maps the source group to the target group, but line
                                 // 256 later overwrites the same key with the source group itself,
                                 // so only the source-to-source entry remains after each row.
                                 Owner._ParentDic[dataItem.GroupUUID] = _ParentGroup.UUID;
                                 //
-                                if (dataItem.Tag == ETagType.Added)
+                                if (dataItem.Tag == ETagType.Add)
                                 {
-                                    Owner.Owner._GridAgent.Delete(EDataType.List, dataItem.UUID);
-                                    listDataAccess.SetParameter(dreDeleteID, JW_Lists.UUIDField, dataItem.UUID);
+                                    Owner.Owner._GridAgent.Delete(EDataType.Lists, dataItem.UUID);
+                                    listDataAccess.SetParameter(dreDeleteID, JW_Lists.UUID, dataItem.UUID);
                                     listDataAccess.ExecuteNonQuery(dreDeleteID);
                                 }
                                 else
                                 {
-                                    dataItem.Tag = ETagType.Deleted;
+                                    dataItem.Tag = ETagType.Delete;
                                     dataItem.LastUpdateTime = DateTime.Now;
-                                    listDataAccess.SetParameter(dreUpdateID, JW_Lists.UUIDField, dataItem.UUID);
+                                    listDataAccess.SetParameter(dreUpdateID, JW_Lists.UUID, dataItem.UUID);
                                     listDataAccess.SetParameter(dreUpdateID, dataItem, Owner._UpdateColumns);
                                     listDataAccess.ExecuteNonQuery(dreUpdateID);
                                 }
                                 //
-                                Owner.Owner._TreeStatus.Add(EDataType.List, dataItem.GroupUUID);
+                                Owner.Owner._TreeStatus.Add(EDataType.Lists, dataItem.GroupUUID);
                                 Owner._ParentDic[dataItem.GroupUUID] = dataItem.GroupUUID;
                                 MyTools.CountIncrement(ref Owner._TaskCurrentCount);
                                 Owner.Owner.aComm.ReportValue(Owner._TaskCurrentCount, Owner._TaskTotalCount);
@@ -296,7 +296,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     Owner._TaskResult = false;
                 }
             }
@@ -331,7 +331,7 @@ namespace Editor.BLL.EditorDB
 
             /// <summary>
             /// Copies by id without reading the rows first, so the source rows are left unchanged
-            /// and missing ids are left to GetCopyCommand to handle.
+            /// and missing ids are left to the copy command to handle.
             /// </summary>
             internal void CopyUuidsToGroup(List<long> taskUuid)
             {
@@ -343,13 +343,13 @@ namespace Editor.BLL.EditorDB
                         if (Owner.context.aComm.IsCancel) return;
 
                         long addID = GuidFactory.GetGuid(Owner.context.aKey);
-                        DbCommand dreAdd = listDataAccess.GetCopyCommand(Owner.context._DBHelper.Conn, temp
+                        DbCommand dreAdd = ExtendAdRows.CopyCommand(listDataAccess, Owner.context._DBHelper.Conn, temp, addID
                             , _ParentGroup.PlanUUID, _ParentGroup.PlanID
-                            , _ParentGroup.UUID, _ParentGroup.ID, addID);
+                            , _ParentGroup.UUID, _ParentGroup.ID);
                         listDataAccess.ExecuteNonQuery(dreAdd);
-                        Owner.context._GridAgent.Add(EDataType.List, _ParentGroup.UUID, addID);
+                        Owner.context._GridAgent.Add(EDataType.Lists, _ParentGroup.UUID, addID);
                         //
-                        Owner.context._TreeStatus.Add(EDataType.List, _ParentGroup.UUID);
+                        Owner.context._TreeStatus.Add(EDataType.Lists, _ParentGroup.UUID);
                         // Only the target group is recorded here, because the source groups are
                         // not modified by a plain copy.
                         Owner._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
@@ -360,7 +360,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     Owner._TaskResult = false;
                 }
             }
@@ -401,13 +401,13 @@ namespace Editor.BLL.EditorDB
                     if (Owner.aComm.IsCancel) return;
 
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    SqlWhere whereInfo = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUIDField, taskUuid);
+                    SqlWhere whereInfo = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
                     //
                     whereList.Add(whereInfo);
                     DbCommand dreSelect = listDataAccess.GetSelectCommand(Owner._DBHelper.Conn, whereList
                         , null, null, null);
-                    DbCommand dreUpdateID = listDataAccess.GetUpdateCommand(Owner._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
-                    DbCommand dreTagID = listDataAccess.GetDefaultTagCommand(Owner._DBHelper.Conn, 0L);
+                    DbCommand dreUpdateID = ExtendAdRows.UpdateCommand(listDataAccess, Owner._DBHelper.Conn, _UpdateColumns.ToArray());
+                    DbCommand dreTagID = DefaultTagCommand(Owner._DBHelper.Conn);
 
                     using (DbDataReader result = listDataAccess.ExecuteReader(dreSelect))
                     {
@@ -469,22 +469,22 @@ namespace Editor.BLL.EditorDB
                                 else
                                     dataItem.LocalStatus = JsonHelper.SerializeObject(localStatusList);
                                 //
-                                if (dataItem.Tag == ETagType.Normal)
-                                    dataItem.Tag = ETagType.Updated;
+                                if (dataItem.Tag == ETagType.Default)
+                                    dataItem.Tag = ETagType.Update;
                                 // Every row in the run gets the same _UpdateTime, so the whole
                                 // edit carries one timestamp.
                                 dataItem.LastUpdateTime = _UpdateTime;
-                                listDataAccess.SetParameter(dreUpdateID, JW_Lists.UUIDField, dataItem.UUID);
+                                listDataAccess.SetParameter(dreUpdateID, JW_Lists.UUID, dataItem.UUID);
                                 listDataAccess.SetParameter(dreUpdateID, dataItem, _UpdateColumns.ToArray());
                                 listDataAccess.ExecuteNonQuery(dreUpdateID);
                                 //
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    listDataAccess.SetParameter(dreTagID, JW_Lists.UUIDField, dataItem.UUID);
+                                    listDataAccess.SetParameter(dreTagID, JW_Lists.UUID, dataItem.UUID);
                                     listDataAccess.ExecuteNonQuery(dreTagID);
                                 }
                                 //
-                                Owner._TreeStatus.Add(EDataType.List, dataItem.GroupUUID);
+                                Owner._TreeStatus.Add(EDataType.Lists, dataItem.GroupUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Owner.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                                 // SuccessCount is incremented only for rows actually written, so
@@ -496,7 +496,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

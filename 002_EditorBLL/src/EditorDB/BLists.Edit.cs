@@ -1,7 +1,14 @@
+using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using Editor.BLL.Factory;
+using Editor.BLL.Validate;
 using Editor.DalInterface.EditorDB;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Error;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
@@ -48,6 +55,90 @@ namespace Editor.BLL.EditorDB
             IEnumerable<string> _Columns = typeof(JW_Lists).GetFields().Select(aField => (string)aField.GetValue(null));
             return aIndexs == null ? ExtendAdRows.DefaultTagCommand(listDataAccess, aConn, JW_Lists.TableName, _Columns)
                 : ExtendAdRows.DefaultTagCommand(listDataAccess, aConn, JW_Lists.TableName, _Columns, aIndexs);
+        }
+
+        /// <summary>
+        /// 校验一行（ListsValidate）；有错时为一项，列名为列表表（整条一并校验）
+        /// </summary>
+        public static List<ValidResult> ToValid(DBKey aKey, MLists aItem)
+        {
+            List<ValidResult> _Result = new List<ValidResult>();
+            if (aItem == null || aItem.Tag == ETagType.Delete)
+            {
+                return _Result;
+            }
+            ValidResult _Valid = ListsValidate.Validate(aKey, aItem);
+            if (_Valid != null && _Valid.IsError)
+            {
+                _Valid.UUID = aItem.UUID;
+                _Valid.ColumnName = JW_Lists.TableName;
+                _Result.Add(_Valid);
+            }
+            return _Result;
+        }
+
+        /// <summary>
+        /// 网址编辑（IsSkipNull 时空网址不改）；有列改了时为真
+        /// </summary>
+        private static bool URLEditFun(MLists aSource, URLEditModel aData)
+        {
+            return ExtendAdRows.URLEdit(aSource, aData);
+        }
+
+        /// <summary>
+        /// 本地状态中列表校验的错误项（ToValid 所记的列）
+        /// </summary>
+        private sealed class ColumnMatchCache
+        {
+            public static readonly ColumnMatchCache Instance = new ColumnMatchCache();
+
+            internal bool IsColumnMatch7(LocalStatusModel e) { return e.ColumnName == JW_Lists.TableName; }
+            internal bool IsColumnMatch8(LocalStatusModel e) { return e.ColumnName == JW_Lists.TableName; }
+        }
+
+        /// <summary>
+        /// 默认表头编辑一批的共用状态（BLists.4）
+        /// </summary>
+        private sealed class DefaultEditContext
+        {
+            public TaskCommand aComm;
+            public DBHelper _DBHelper;
+            public DBKey aKey;
+            public string aColumn;
+            public string aData;
+            public TreeEditStatusFactory _TreeStatus;
+        }
+
+        private sealed partial class DefaultEditState
+        {
+            public bool _TaskResult = true;
+            public List<string> _UpdateColumns;
+            public DateTime _UpdateTime;
+            public int _TaskCurrentCount;
+            public int _TaskTotalCount;
+            public DefaultEditContext Owner;
+        }
+
+        /// <summary>
+        /// 删除一批的共用状态（BLists.6）
+        /// </summary>
+        private sealed class DeleteContext
+        {
+            public TaskCommand aComm;
+            public DBHelper _DBHelper;
+            public GridIndexFactory _GridAgent;
+            public TreeEditStatusFactory _TreeStatus;
+        }
+
+        private sealed partial class DeleteState
+        {
+            public bool _TaskResult = true;
+            public SqlColumn[] _SelectColumns;
+            public string[] _UpdateColumns;
+            public ConcurrentDictionary<long, long> _ParentDic;
+            public int _TaskCurrentCount;
+            public int _TaskTotalCount;
+            public DeleteContext Owner;
         }
     }
 }
