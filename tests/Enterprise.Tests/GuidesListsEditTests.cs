@@ -146,6 +146,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ListsPaste_CopiesUnderTheTargetGroupWithItsOnlineIds_DeleteReAddAddsALocalCopy()
+        {
+            Assert.Equal(1, BLists.Insert(this._Conn, new List<MLists>() { new MLists() { UUID = 302, ID = 26009, PlanUUID = 1, PlanID = 26001, GroupUUID = 10, GroupID = 26002, Title1 = "列二", Tag = ETagType.Default } }));
+            Assert.True(BLists.Paste(new TaskCommand(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 302 }, EditType = CopyCutPasteType.Copy }));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Lists WHERE UUID <> 302 AND Title1 = '列二' AND GroupUUID = 11 AND GroupID = 26006 AND PlanUUID = 2 AND PlanID = 26007 AND ID = 0 AND Tag = 1"));
+
+            Assert.True(BLists.DeleteReAdd(new TaskCommand(), this._Key, new List<long>() { 302 }));
+            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Lists WHERE UUID = 302"));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Lists WHERE GroupUUID = 10 AND Title1 = '列二' AND ID = 0 AND Tag = 1"));
+        }
+
+        [Fact]
         public void ConvertToAPIModel_BuildsThePlatformPayloadOfStoredRows()
         {
             List<Pro.QH360API.Model.Request.FengWuRequest.GuidesType> _Guides = BGuides.ConvertToAPIModel(BGuides.GetByIndex(this._Conn, 100));

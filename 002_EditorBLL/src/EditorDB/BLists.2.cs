@@ -42,15 +42,15 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                     new SqlColumn(){ ColumnName = EMyDBFields.UUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.ID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.PlanUUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.GroupUUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.GroupID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.Tag, TableName = JW_Lists.TableName }
+                     new SqlColumn(){ ColumnName = JW_Lists.UUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.ID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.PlanUUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.GroupUUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.GroupID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.Tag, TableName = JW_Lists.TableName }
                 };
 
-                string[] _UpdateColumns = new string[] { EMyDBFields.Tag, EMyDBFields.LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Lists.Tag, JW_Lists.LastUpdateTime };
 
                 int _TaskTotalCount = aSelectUuids.Count;
                 int _TaskCurrentCount = 0;
@@ -65,10 +65,10 @@ namespace Editor.BLL.EditorDB
                                 // Every worker builds its own commands. Parameters are reset on
                                 // each row, so a command shared across workers would let one
                                 // thread overwrite another's values.
-                                DbCommand _SelectCommand = listDataAccess.GetWhereInCommand(_DBHelper.Conn, EMyDBFields.UUID, _UuidList, _SelectColumns);
-                                DbCommand _UpdateCommand = listDataAccess.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                                DbCommand _DeleteCommand = listDataAccess.GetDeleteCommand(_DBHelper.Conn, 0);
-                                DbCommand _NewIdCommend = listDataAccess.GetNewIDCommand(_DBHelper.Conn);
+                                DbCommand _SelectCommand = listDataAccess.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, _UuidList) }, null, null, _SelectColumns);
+                                DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, _DBHelper.Conn, _UpdateColumns);
+                                DbCommand _DeleteCommand = ExtendAdRows.DeleteCommand(listDataAccess, _DBHelper.Conn);
+                                DbCommand _NewIdCommend = NewIDCommand(_DBHelper.Conn);
 
                                 using (var _Reader = listDataAccess.ExecuteReader(_SelectCommand))
                                 {
@@ -87,19 +87,20 @@ namespace Editor.BLL.EditorDB
                                         var _SourceInfo = new MLists();
                                         ReaderToModel(_Reader, _SourceInfo, _SelectColumns);
 
-                                        listDataAccess.SetParameter(_NewIdCommend, EMyDBFields.PlanUUID, _SourceInfo.PlanUUID);
+                                        listDataAccess.SetParameter(_NewIdCommend, JW_Lists.PlanUUID, _SourceInfo.PlanUUID);
                                         // The next ID is read fresh for each row from the row's
                                         // own plan, so rows from different plans number
                                         // independently. If the source rows share a plan, two
                                         // workers can read the same maximum before either inserts.
-                                        long _MaxID = listDataAccess.ExecuteScalar(_NewIdCommend).ToInt64();
+                                        long _MaxID = Pro.Common.MyConvert.ToLong(listDataAccess.ExecuteScalar(_NewIdCommend));
 
                                         long _NewUUID = GuidFactory.GetGuid(aKey);
 
-                                        // The new row gets the source's plan and group and the
-                                        // next ID in that plan. The source UUID is passed so the
-                                        // command can carry its data over to the new UUID.
-                                        DbCommand _DeleteReAddCommand = listDataAccess.GetDeleteReAddCommand(_DBHelper.Conn, _SourceInfo.UUID, _SourceInfo.PlanUUID, ++_MaxID, _SourceInfo.GroupUUID, _SourceInfo.GroupID, _NewUUID);
+                                        // The new row gets the source's plan and group and no
+                                        // online ID (a local row; the plan's highest ID read above
+                                        // has no use in this schema). The source UUID is passed so
+                                        // the command can carry its data over to the new UUID.
+                                        DbCommand _DeleteReAddCommand = ExtendAdRows.CopyCommand(listDataAccess, _DBHelper.Conn, _SourceInfo.UUID, _NewUUID);
 
                                         listDataAccess.ExecuteNonQuery(_DeleteReAddCommand);
 
@@ -114,15 +115,15 @@ namespace Editor.BLL.EditorDB
                                         {
                                             _GridAgent.Delete(EDataType.Lists, _SourceInfo.UUID);
 
-                                            listDataAccess.SetParameter(_DeleteCommand, EMyDBFields.UUID, _SourceInfo.UUID);
+                                            listDataAccess.SetParameter(_DeleteCommand, JW_Lists.UUID, _SourceInfo.UUID);
                                             listDataAccess.ExecuteNonQuery(_DeleteCommand);
                                         }
                                         else
                                         {
-                                            _SourceInfo.Tag = ETagType.DeleteAdd;
+                                            _SourceInfo.Tag = ETagType.Delete;
                                             _SourceInfo.LastUpdateTime = DateTime.Now;
 
-                                            listDataAccess.SetParameter(_UpdateCommand, EMyDBFields.UUID, _SourceInfo.UUID);
+                                            listDataAccess.SetParameter(_UpdateCommand, JW_Lists.UUID, _SourceInfo.UUID);
                                             listDataAccess.SetParameter(_UpdateCommand, _SourceInfo, _UpdateColumns);
                                             listDataAccess.ExecuteNonQuery(_UpdateCommand);
                                         }
@@ -152,7 +153,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                LogInfo.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -185,21 +186,21 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                     new SqlColumn(){ ColumnName = EMyDBFields.UUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.GroupUUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.Tag, TableName = JW_Lists.TableName }
+                     new SqlColumn(){ ColumnName = JW_Lists.UUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.GroupUUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.Tag, TableName = JW_Lists.TableName }
                 };
 
-                string[] _UpdateColumns = new string[] { EMyDBFields.Tag, EMyDBFields.LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Lists.Tag, JW_Lists.LastUpdateTime };
                 var _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
 
                 var _SqlWheres = new List<SqlWhere>();
-                SqlWhere _Where = listDataAccess.GetWhereEqual(ESqlConnectionSign.And, EMyDBFields.GroupUUID, aOldGroupUUID);
+                SqlWhere _Where = listDataAccess.GetWhereEqual(ESqlConnectionSign.And, JW_Lists.GroupUUID, aOldGroupUUID);
                 _SqlWheres.Add(_Where);
 
                 DbCommand _SelectCommand = listDataAccess.GetSelectCommand(aConn, _SqlWheres, null, null, _SelectColumns);
-                DbCommand _UpdateCommand = listDataAccess.GetUpdateCommand(aConn, 0, _UpdateColumns);
-                DbCommand _DeleteCommand = listDataAccess.GetDeleteCommand(aConn, 0);
+                DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, aConn, _UpdateColumns);
+                DbCommand _DeleteCommand = ExtendAdRows.DeleteCommand(listDataAccess, aConn);
 
                 using (var _Reader = listDataAccess.ExecuteReader(_SelectCommand))
                 {
@@ -217,7 +218,7 @@ namespace Editor.BLL.EditorDB
                             // In this method the ID and group ID are passed as 0, not computed.
                             // Every row moves under aNewGroupUUID in plan aNewPlanUUID, whatever
                             // its old group was.
-                            DbCommand _DeleteReAddCommand = listDataAccess.GetDeleteReAddCommand(aConn, _SourceInfo.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, _NewUUID);
+                            DbCommand _DeleteReAddCommand = ExtendAdRows.CopyCommand(listDataAccess, aConn, _SourceInfo.UUID, _NewUUID, aNewPlanUUID, 0, aNewGroupUUID, 0);
 
                             listDataAccess.ExecuteNonQuery(_DeleteReAddCommand);
 
@@ -227,15 +228,15 @@ namespace Editor.BLL.EditorDB
                             {
                                 aGridAgent.Delete(EDataType.Lists, _SourceInfo.UUID);
 
-                                listDataAccess.SetParameter(_DeleteCommand, EMyDBFields.UUID, _SourceInfo.UUID);
+                                listDataAccess.SetParameter(_DeleteCommand, JW_Lists.UUID, _SourceInfo.UUID);
                                 listDataAccess.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                _SourceInfo.Tag = ETagType.DeleteAdd;
+                                _SourceInfo.Tag = ETagType.Delete;
                                 _SourceInfo.LastUpdateTime = DateTime.Now;
 
-                                listDataAccess.SetParameter(_UpdateCommand, EMyDBFields.UUID, _SourceInfo.UUID);
+                                listDataAccess.SetParameter(_UpdateCommand, JW_Lists.UUID, _SourceInfo.UUID);
                                 listDataAccess.SetParameter(_UpdateCommand, _SourceInfo, _UpdateColumns);
                                 listDataAccess.ExecuteNonQuery(_UpdateCommand);
                             }
@@ -257,7 +258,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                LogInfo.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -291,7 +292,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                LogInfo.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false; 
             }
         }
@@ -337,14 +338,14 @@ namespace Editor.BLL.EditorDB
                     System.Threading.Tasks.Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount),
                                 _UuidList =>
                                 {
-                                    DbCommand _NewIdCommend = listDataAccess.GetNewIDCommand(_DBHelper.Conn);
+                                    DbCommand _NewIdCommend = NewIDCommand(_DBHelper.Conn);
 
-                                    listDataAccess.SetParameter(_NewIdCommend, EMyDBFields.PlanUUID, _NewGroup.PlanUUID);
+                                    listDataAccess.SetParameter(_NewIdCommend, JW_Lists.PlanUUID, _NewGroup.PlanUUID);
 
                                     // Each chunk reads the plan's current maximum once and then
                                     // counts up locally. Two chunks of the same group read it at
                                     // the same time and can start from the same base.
-                                    long _MaxID = listDataAccess.ExecuteScalar(_NewIdCommend).ToInt64();
+                                    long _MaxID = Pro.Common.MyConvert.ToLong(listDataAccess.ExecuteScalar(_NewIdCommend));
 
                                     foreach (long _SourceUUID in _UuidList)
                                     {
@@ -355,7 +356,7 @@ namespace Editor.BLL.EditorDB
                                         // Copy keeps the source row untouched and inserts a copy
                                         // under the target group with the new UUID and the next
                                         // ID.
-                                        DbCommand _CopyCommand = listDataAccess.GetCopyCommand(_DBHelper.Conn, _SourceUUID, _NewGroup.PlanUUID, ++_MaxID, _NewGroup.UUID, _NewGroup.ID, _NewUUID);
+                                        DbCommand _CopyCommand = ExtendAdRows.CopyCommand(listDataAccess, _DBHelper.Conn, _SourceUUID, _NewUUID, _NewGroup.PlanUUID, _NewGroup.PlanID, _NewGroup.UUID, _NewGroup.ID);
 
                                         listDataAccess.ExecuteNonQuery(_CopyCommand);
 
@@ -389,7 +390,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                LogInfo.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -421,15 +422,15 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                     new SqlColumn(){ ColumnName = EMyDBFields.UUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.ID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.PlanUUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.GroupUUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.GroupID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.Tag, TableName = JW_Lists.TableName }
+                     new SqlColumn(){ ColumnName = JW_Lists.UUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.ID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.PlanUUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.GroupUUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.GroupID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.Tag, TableName = JW_Lists.TableName }
                 };
 
-                string[] _UpdateColumns = new string[] { EMyDBFields.Tag, EMyDBFields.LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Lists.Tag, JW_Lists.LastUpdateTime };
 
                 var _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
                 int _TaskTotalCount = aData.Indexs.Count * aNewGroupUUIDList.Count;
@@ -448,14 +449,14 @@ namespace Editor.BLL.EditorDB
                     System.Threading.Tasks.Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount),
                                 _UuidList =>
                                 {
-                                    DbCommand _SelectCommand = listDataAccess.GetWhereInCommand(_DBHelper.Conn, EMyDBFields.UUID, _UuidList, _SelectColumns);
-                                    DbCommand _UpdateCommand = listDataAccess.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                                    DbCommand _DeleteCommand = listDataAccess.GetDeleteCommand(_DBHelper.Conn, 0);
-                                    DbCommand _NewIdCommend = listDataAccess.GetNewIDCommand(_DBHelper.Conn);
+                                    DbCommand _SelectCommand = listDataAccess.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, _UuidList) }, null, null, _SelectColumns);
+                                    DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, _DBHelper.Conn, _UpdateColumns);
+                                    DbCommand _DeleteCommand = ExtendAdRows.DeleteCommand(listDataAccess, _DBHelper.Conn);
+                                    DbCommand _NewIdCommend = NewIDCommand(_DBHelper.Conn);
 
-                                    listDataAccess.SetParameter(_NewIdCommend, EMyDBFields.PlanUUID, _NewGroup.PlanUUID);
+                                    listDataAccess.SetParameter(_NewIdCommend, JW_Lists.PlanUUID, _NewGroup.PlanUUID);
 
-                                    long _MaxID = listDataAccess.ExecuteScalar(_NewIdCommend).ToInt64();
+                                    long _MaxID = Pro.Common.MyConvert.ToLong(listDataAccess.ExecuteScalar(_NewIdCommend));
 
                                     using (var _Reader = listDataAccess.ExecuteReader(_SelectCommand))
                                     {
@@ -473,7 +474,7 @@ namespace Editor.BLL.EditorDB
 
                                             long _NewUUID = GuidFactory.GetGuid(aKey);
 
-                                            DbCommand _CopyCommand = listDataAccess.GetCopyCommand(_DBHelper.Conn, _SourceInfo.UUID, _NewGroup.PlanUUID, ++_MaxID, _NewGroup.UUID, _NewGroup.ID, _NewUUID);
+                                            DbCommand _CopyCommand = ExtendAdRows.CopyCommand(listDataAccess, _DBHelper.Conn, _SourceInfo.UUID, _NewUUID, _NewGroup.PlanUUID, _NewGroup.PlanID, _NewGroup.UUID, _NewGroup.ID);
 
                                             listDataAccess.ExecuteNonQuery(_CopyCommand);
 
@@ -492,15 +493,15 @@ namespace Editor.BLL.EditorDB
                                             {
                                                 _GridAgent.Delete(EDataType.Lists, _SourceInfo.UUID);
 
-                                                listDataAccess.SetParameter(_DeleteCommand, EMyDBFields.UUID, _SourceInfo.UUID);
+                                                listDataAccess.SetParameter(_DeleteCommand, JW_Lists.UUID, _SourceInfo.UUID);
                                                 listDataAccess.ExecuteNonQuery(_DeleteCommand);
                                             }
                                             else
                                             {
-                                                _SourceInfo.Tag = ETagType.DeleteAdd;
+                                                _SourceInfo.Tag = ETagType.Delete;
                                                 _SourceInfo.LastUpdateTime = DateTime.Now;
 
-                                                listDataAccess.SetParameter(_UpdateCommand, EMyDBFields.UUID, _SourceInfo.UUID);
+                                                listDataAccess.SetParameter(_UpdateCommand, JW_Lists.UUID, _SourceInfo.UUID);
                                                 listDataAccess.SetParameter(_UpdateCommand, _SourceInfo, _UpdateColumns);
                                                 listDataAccess.ExecuteNonQuery(_UpdateCommand);
                                             }
@@ -529,7 +530,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                LogInfo.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -574,7 +575,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                LogInfo.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -604,13 +605,13 @@ namespace Editor.BLL.EditorDB
                 // data from the source UUID.
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                     new SqlColumn(){ ColumnName = EMyDBFields.UUID, TableName = JW_Lists.TableName }
+                     new SqlColumn(){ ColumnName = JW_Lists.UUID, TableName = JW_Lists.TableName }
                 };
 
                 var _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
 
                 var _SqlWheres = new List<SqlWhere>();
-                SqlWhere _Where = listDataAccess.GetWhereEqual(ESqlConnectionSign.And, EMyDBFields.GroupUUID, aOldGroupUUID);
+                SqlWhere _Where = listDataAccess.GetWhereEqual(ESqlConnectionSign.And, JW_Lists.GroupUUID, aOldGroupUUID);
                 _SqlWheres.Add(_Where);
 
                 DbCommand _SelectCommand = listDataAccess.GetSelectCommand(aConn, _SqlWheres, null, null, _SelectColumns);
@@ -630,7 +631,7 @@ namespace Editor.BLL.EditorDB
 
                             // The new plan ID and group ID come from the caller and are used for
                             // every row unchanged; no new ID is computed here.
-                            DbCommand _CopyCommand = listDataAccess.GetCopyCommand(aConn, _SourceInfo.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, _NewUUID);
+                            DbCommand _CopyCommand = ExtendAdRows.CopyCommand(listDataAccess, aConn, _SourceInfo.UUID, _NewUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
 
                             listDataAccess.ExecuteNonQuery(_CopyCommand);
 
@@ -651,7 +652,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                LogInfo.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }
@@ -680,25 +681,25 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                     new SqlColumn(){ ColumnName = EMyDBFields.UUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.ID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.PlanUUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.GroupUUID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.GroupID, TableName = JW_Lists.TableName }
-                    ,new SqlColumn(){ ColumnName = EMyDBFields.Tag, TableName = JW_Lists.TableName }
+                     new SqlColumn(){ ColumnName = JW_Lists.UUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.ID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.PlanUUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.GroupUUID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.GroupID, TableName = JW_Lists.TableName }
+                    ,new SqlColumn(){ ColumnName = JW_Lists.Tag, TableName = JW_Lists.TableName }
                 };
 
-                string[] _UpdateColumns = new string[] { EMyDBFields.Tag, EMyDBFields.LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Lists.Tag, JW_Lists.LastUpdateTime };
 
                 var _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
 
                 var _SqlWheres = new List<SqlWhere>();
-                SqlWhere _Where = listDataAccess.GetWhereEqual(ESqlConnectionSign.And, EMyDBFields.GroupUUID, aOldGroupUUID);
+                SqlWhere _Where = listDataAccess.GetWhereEqual(ESqlConnectionSign.And, JW_Lists.GroupUUID, aOldGroupUUID);
                 _SqlWheres.Add(_Where);
 
                 DbCommand _SelectCommand = listDataAccess.GetSelectCommand(aConn, _SqlWheres, null, null, _SelectColumns);
-                DbCommand _UpdateCommand = listDataAccess.GetUpdateCommand(aConn, 0, _UpdateColumns);
-                DbCommand _DeleteCommand = listDataAccess.GetDeleteCommand(aConn, 0);
+                DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, aConn, _UpdateColumns);
+                DbCommand _DeleteCommand = ExtendAdRows.DeleteCommand(listDataAccess, aConn);
 
                 using (var _Reader = listDataAccess.ExecuteReader(_SelectCommand))
                 {
@@ -713,7 +714,7 @@ namespace Editor.BLL.EditorDB
 
                             long _NewUUID = GuidFactory.GetGuid(aKey);
 
-                            DbCommand _CopyCommand = listDataAccess.GetCopyCommand(aConn, _SourceInfo.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, _NewUUID);
+                            DbCommand _CopyCommand = ExtendAdRows.CopyCommand(listDataAccess, aConn, _SourceInfo.UUID, _NewUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
 
                             listDataAccess.ExecuteNonQuery(_CopyCommand);
 
@@ -727,15 +728,15 @@ namespace Editor.BLL.EditorDB
                             {
                                 aGridAgent.Delete(EDataType.Lists, _SourceInfo.UUID);
 
-                                listDataAccess.SetParameter(_DeleteCommand, EMyDBFields.UUID, _SourceInfo.UUID);
+                                listDataAccess.SetParameter(_DeleteCommand, JW_Lists.UUID, _SourceInfo.UUID);
                                 listDataAccess.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                _SourceInfo.Tag = ETagType.DeleteAdd;
+                                _SourceInfo.Tag = ETagType.Delete;
                                 _SourceInfo.LastUpdateTime = DateTime.Now;
 
-                                listDataAccess.SetParameter(_UpdateCommand, EMyDBFields.UUID, _SourceInfo.UUID);
+                                listDataAccess.SetParameter(_UpdateCommand, JW_Lists.UUID, _SourceInfo.UUID);
                                 listDataAccess.SetParameter(_UpdateCommand, _SourceInfo, _UpdateColumns);
                                 listDataAccess.ExecuteNonQuery(_UpdateCommand);
                             }
@@ -758,7 +759,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                LogInfo.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return false;
             }

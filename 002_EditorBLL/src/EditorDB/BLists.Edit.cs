@@ -58,6 +58,22 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 计划内最大的ID（参数 @PlanUUID）
+        /// </summary>
+        private static DbCommand NewIDCommand(DbConnection aConn)
+        {
+            return listDataAccess.GetCustomCommand(aConn, "SELECT MAX(\"ID\") FROM \"" + JW_Lists.TableName + "\" WHERE \"PlanUUID\" = @PlanUUID", null);
+        }
+
+        /// <summary>
+        /// 各单元内重复的列表（同一重复值、未删除）标为重复，其余清除
+        /// </summary>
+        public static void RepeatValid(DbConnection aConn, List<long> aGroupUUIDs)
+        {
+            ExtendAdRows.RepeatValid(listDataAccess, aConn, JW_Lists.TableName, aGroupUUIDs);
+        }
+
+        /// <summary>
         /// 校验一行（ListsValidate）；有错时为一项，列名为列表表（整条一并校验）
         /// </summary>
         public static List<ValidResult> ToValid(DBKey aKey, MLists aItem)
