@@ -212,19 +212,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static List<ValidResult> ToValid(DBKey aKey, MGuides aItem)
         {
-            List<ValidResult> _Result = new List<ValidResult>();
-            if (aItem == null || aItem.Tag == ETagType.Delete)
-            {
-                return _Result;
-            }
-            ValidResult _Valid = GuidesValidate.Validate(aKey, aItem);
-            if (_Valid != null && _Valid.IsError)
-            {
-                _Valid.UUID = aItem.UUID;
-                _Valid.ColumnName = JW_Guides.TableName;
-                _Result.Add(_Valid);
-            }
-            return _Result;
+            return aItem == null ? new List<ValidResult>() : ExtendAdRows.ToValid(aItem.Tag, aItem.UUID, JW_Guides.TableName, () => GuidesValidate.Validate(aKey, aItem));
         }
 
         /// <summary>

@@ -52,19 +52,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static List<ValidResult> ToValid(DBKey aKey, MShortGuides aItem)
         {
-            List<ValidResult> _Result = new List<ValidResult>();
-            if (aItem == null || aItem.Tag == ETagType.Delete)
-            {
-                return _Result;
-            }
-            ValidResult _Valid = ShortGuidesValidate.Validate(aKey, aItem);
-            if (_Valid != null && _Valid.IsError)
-            {
-                _Valid.UUID = aItem.UUID;
-                _Valid.ColumnName = JW_ShortGuides.TableName;
-                _Result.Add(_Valid);
-            }
-            return _Result;
+            return aItem == null ? new List<ValidResult>() : ExtendAdRows.ToValid(aItem.Tag, aItem.UUID, JW_ShortGuides.TableName, () => ShortGuidesValidate.Validate(aKey, aItem));
         }
 
         /// <summary>

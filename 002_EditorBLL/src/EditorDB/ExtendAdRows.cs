@@ -8,6 +8,7 @@ using Bootstrap2;
 using Editor.DalInterface.Basic;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
+using Editor.Domain.Error;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
@@ -133,6 +134,26 @@ namespace Editor.BLL.EditorDB
         internal static T CopyOf<T>(T aSource)
         {
             return JsonHelper.Deserialize<T>(JsonHelper.SerializeObject(aSource));
+        }
+
+        /// <summary>
+        /// 一行的校验结果：已删除的行不校验；有错时为一项，记下行的UUID，列名为所给的表名（整条一并校验）
+        /// </summary>
+        internal static List<ValidResult> ToValid(ETagType aTag, long aUUID, string aTable, Func<ValidResult> aValidate)
+        {
+            List<ValidResult> _Result = new List<ValidResult>();
+            if (aTag == ETagType.Delete)
+            {
+                return _Result;
+            }
+            ValidResult _Valid = aValidate();
+            if (_Valid != null && _Valid.IsError)
+            {
+                _Valid.UUID = aUUID;
+                _Valid.ColumnName = aTable;
+                _Result.Add(_Valid);
+            }
+            return _Result;
         }
 
         /// <summary>
