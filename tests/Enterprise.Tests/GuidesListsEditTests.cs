@@ -123,6 +123,10 @@ namespace Enterprise.Tests
             Assert.True(BGuides.DeleteReAdd(new TaskCommand(), this._Key, new List<long>() { 100 }));
             Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
             Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE UUID <> 100 AND Title1 = '攻略一' AND Tag = 1 AND ID = 0"));
+
+            // deleting the new copy removes it outright
+            Assert.True(BGuides.Delete(new TaskCommand(), this._Key, new List<long>() { (long)Scalar("SELECT UUID FROM JW_Guides WHERE UUID <> 100") }));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides"));
         }
 
         [Fact]
