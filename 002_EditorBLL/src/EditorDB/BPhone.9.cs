@@ -30,18 +30,17 @@ namespace Editor.BLL.EditorDB
     	/// </summary>
     	public void AllToSyncReplaces(TaskCommand aComm, MGroup _ParentGroup, DBKey aKey)
         {
-            DBHelper _DBHelper = new DBHelper(_DBJW);
+            DBHelper _DBHelper = new DBHelper(aKey);
             //判断线程池
             if (aComm.Pool == null) throw new JWException(TargetTypeEnum.Library, AppErrorEnum.ParameterNull);
             //缓存当前网格ID
-            var _GridAgent = new GridIndexFactory(_DBHelper);
+            var _GridAgent = new GridIndexFactory(aKey);
             //缓存当前树节点的ID
-            var _TreeStatus = new TreeEditStatusFactory(_DBHelper, EDataType.Archives);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             //缓存当前树节点的父节点
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             //开始事务
-            _DBHelper.Conn.Open();
-            DbTransaction tran = _DBHelper.Conn.BeginTransaction();
+            _DBHelper.BeginTransaction();
             try
             {
                 int _TaskCurrentCount = 0;
@@ -49,25 +48,24 @@ namespace Editor.BLL.EditorDB
                 bool _TaskResult = true;
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                MPhone.nameof_UUID,
-                MPhone.nameof_ID,
-                MPhone.nameof_GroupUUID,
-                MPhone.nameof_GroupID,
-                MPhone.nameof_TypeSys,
-                MPhone.nameof_Tag,
+                new SqlColumn(JW_Phone.UUID),
+                new SqlColumn(JW_Phone.ID),
+                new SqlColumn(JW_Phone.GroupUUID),
+                new SqlColumn(JW_Phone.GroupID),
+                new SqlColumn(JW_Phone.Tag),
                 };
                 string[] _UpdateColumns = new string[]
                 {
-                    MPhone.nameof_ID,
-                    MPhone.nameof_GroupUUID,
-                    MPhone.nameof_GroupID,
-                    MPhone.nameof_Tag,
-                    MPhone.nameof_LastUpdateTime
+                    JW_Phone.ID,
+                    JW_Phone.GroupUUID,
+                    JW_Phone.GroupID,
+                    JW_Phone.Tag,
+                    JW_Phone.LastUpdateTime
                 };
                 // Splits the task list into batches sized by the pool's processor count, and each
                 // batch becomes one pool job. _TaskTotalCount is therefore the number of batches,
                 // not the number of records.
-                List<List<Int64>> taskResult = Pro.Common.MyTools.GetTaskGroup(aComm.Pool.ProcessorCount, aComm.ProjectCondition.TaskList);
+                List<List<Int64>> taskResult = TaskSplitHelper<long>.SplitCollectionsByGroup(aComm.Tasks, aComm.Pool.ProcessorCount);
                 _TaskTotalCount = taskResult.Count;
                 foreach (List<long> taskUuid in taskResult)
                 {
@@ -79,7 +77,7 @@ namespace Editor.BLL.EditorDB
                             if (!_TaskResult) return;
                             if (aComm.IsCancel) return;
                             List<SqlWhere> wList = new List<SqlWhere>();
-                            SqlWhere sqlWhere = phoneDal.GetWhereContain(ESqlConnectionSign.And, MPhone.nameof_UUID, taskUuid);
+                            SqlWhere sqlWhere = phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, taskUuid);
                             wList.Add(sqlWhere);
                             //先查询所有出来
                             DbCommand selectComm = phoneDal.GetSelectCommand(_DBHelper.Conn, wList, null, null, _SelectColumns);
@@ -105,30 +103,30 @@ namespace Editor.BLL.EditorDB
                                         // whatever group the source was in.
                                         DbCommand _CopyComm = phoneDal.GetCopyCommand(_DBHelper.Conn, model.UUID, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, newUUID);
                                         phoneDal.ExecuteNonQuery(_CopyComm);
-                                        _GridAgent.Add(EDataType.Archives, _ParentGroup.UUID, newUUID);
-                                        _TreeStatus.Add(EDataType.Archives, _ParentGroup.UUID);
+                                        _GridAgent.Add(EDataType.Phone, _ParentGroup.UUID, newUUID);
+                                        _TreeStatus.Add(EDataType.Phone, _ParentGroup.UUID);
                                         // This entry is overwritten at the end of the same row, so
                                         // the value that remains maps the source group to itself.
                                         _ParentDic[model.GroupUUID] = _ParentGroup.UUID;
                                         // A Modify original is removed from both the grid index
                                         // and the table. Any other original stays in place and is
                                         // marked Copy with the current time.
-                                        if (model.Tag == ETagType.Modify)
+                                        if (model.Tag == ETagType.Update)
                                         {
-                                            _GridAgent.Delete(EDataType.Archives, model.UUID);
-                                            phoneDal.SetParameter(deleteComm, MPhone.nameof_UUID, model.UUID);
+                                            _GridAgent.Delete(EDataType.Phone, model.UUID);
+                                            phoneDal.SetParameter(deleteComm, JW_Phone.UUID, model.UUID);
                                             phoneDal.ExecuteNonQuery(deleteComm);
                                         }
                                         else
                                         {
-                                            model.Tag = ETagType.Copy;
+                                            model.Tag = ETagType.Delete;
                                             model.LastUpdateTime = DateTime.Now;
-                                            phoneDal.SetParameter(updateComm, MPhone.nameof_UUID, model.UUID);
+                                            phoneDal.SetParameter(updateComm, JW_Phone.UUID, model.UUID);
                                             phoneDal.SetParameter(updateComm, model, _UpdateColumns);
                                             phoneDal.ExecuteNonQuery(updateComm);
                                         }
                                         //本来就存在的
-                                        _TreeStatus.Add(EDataType.Archives, model.GroupUUID);
+                                        _TreeStatus.Add(EDataType.Phone, model.GroupUUID);
                                         _ParentDic[model.GroupUUID] = model.GroupUUID;
                                         // Increments the shared counter through the helper because
                                         // several jobs report progress at once.
@@ -140,7 +138,7 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            Log4NetHelper.GetHelper().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
                     });
@@ -152,62 +150,34 @@ namespace Editor.BLL.EditorDB
                 // throwing, so callers see no exception for job failures.
                 if (!_TaskResult) //成功才能提交
                 {
-                    tran.Rollback();
+                    _DBHelper.Rollback();
                     return;
                 }
-                // First pass over the recorded groups adjusts only the Archives count, using the
-                // per-group amounts gathered in _TreeStatus.
-                foreach (var item in _ParentDic)
-                {
-                    // Groups are read back through the open connection. A group that no longer
-                    // exists is skipped, not treated as an error.
-                    MGroup g = GetModelByUUID(_DBHelper.Conn, item.Key);
-                    if (g == null) continue;
-                    g.Archives = g.Archives + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Archives.ToString(), g.UUID);
-                    g.LastUpdateTime = DateTime.Now;
-                    phoneDal.Update(tran, g, MGroup.nameof_Archives, MGroup.nameof_LastUpdateTime);
-                }
-                // Second pass adjusts all six per-type counts of each recorded group. With the map
-                // as it is left by the jobs, key and value are the same group.
-                foreach (var item in _ParentDic)
-                {
-                    MGroup g = GetModelByUUID(_DBHelper.Conn, item.Value);
-                    if (g == null) continue;
-                    g.Archives = g.Archives + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Archives.ToString(), g.UUID);
-                    g.Access = g.Access + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Access.ToString(), g.UUID);
-                    g.Phone = g.Phone + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Phone.ToString(), g.UUID);
-                    g.Mail = g.Mail + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Mail.ToString(), g.UUID);
-                    g.Transportation = g.Transportation + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Transportation.ToString(), g.UUID);
-                    g.Paper = g.Paper + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Paper.ToString(), g.UUID);
-                    g.LastUpdateTime = DateTime.Now;
-                    phoneDal.Update(tran, g, MGroup.nameof_Archives, MGroup.nameof_Access, MGroup.nameof_Phone, MGroup.nameof_Mail, MGroup.nameof_Transportation, MGroup.nameof_Paper, MGroup.nameof_LastUpdateTime);
-                }
-                // Grid index changes collected during the jobs are written in the same
-                // transaction, so they commit or roll back together with the records.
-                _GridAgent.Safe(phoneDal, tran);
-                tran.Commit();
-                WTrace.SynchronousSuccess();
+                // 各单元的子项计数由树状态记下：提交后表格与树状态随之更新
+                _DBHelper.Commit();
+                _GridAgent.Commit();
+                _TreeStatus.Commit();
             }
             catch (SQLiteException ex)
             {
                 // SQLite errors are rolled back and rethrown as a database JWException that
                 // carries the inner exception. All other errors are rolled back and rethrown
                 // unchanged.
-                tran.Rollback(); //回滚事务
-                Log4NetHelper.GetHelper().Print.Error(ex);
+                _DBHelper.Rollback(); //回滚事务
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 throw new JWException(TargetTypeEnum.Database_SQLite, AppErrorEnum.DBError, ex.InnerException);
             }
             catch (Exception ex)
             {
-                tran.Rollback(); //回滚事务
-                Log4NetHelper.GetHelper().Print.Error(ex);
+                _DBHelper.Rollback(); //回滚事务
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 throw;
             }
             finally
             {
                 // The connection is closed on every path, including the early return after a
                 // rollback.
-                _DBHelper.Conn.Close(); //关闭
+                _DBHelper.ReleaseWriter(); //释放写锁
             }
         }
 
@@ -218,18 +188,17 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public void AllToMoveAll(TaskCommand aComm, MGroup _ParentGroup, DBKey aKey)
         {
-            DBHelper _DBHelper = new DBHelper(_DBJW);
+            DBHelper _DBHelper = new DBHelper(aKey);
             //判断线程池
             if (aComm.Pool == null) throw new JWException(TargetTypeEnum.Library, AppErrorEnum.ParameterNull);
             //缓存当前网格ID
-            var _GridAgent = new GridIndexFactory(_DBHelper);
+            var _GridAgent = new GridIndexFactory(aKey);
             //缓存当前树节点的ID
-            var _TreeStatus = new TreeEditStatusFactory(_DBHelper, EDataType.Archives);
+            var _TreeStatus = new TreeEditStatusFactory(aKey);
             //缓存当前树节点的父节点
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             //开始事务
-            _DBHelper.Conn.Open();
-            DbTransaction tran = _DBHelper.Conn.BeginTransaction();
+            _DBHelper.BeginTransaction();
             try
             {
                 int _TaskCurrentCount = 0;
@@ -237,7 +206,7 @@ namespace Editor.BLL.EditorDB
                 bool _TaskResult = true;
                 // Same batching as AllToSyncReplaces, so progress is again reported against the
                 // number of batches.
-                List<List<Int64>> taskResult = Pro.Common.MyTools.GetTaskGroup(aComm.Pool.ProcessorCount, aComm.ProjectCondition.TaskList);
+                List<List<Int64>> taskResult = TaskSplitHelper<long>.SplitCollectionsByGroup(aComm.Tasks, aComm.Pool.ProcessorCount);
                 _TaskTotalCount = taskResult.Count;
                 foreach (List<long> taskUuid in taskResult)
                 {
@@ -253,10 +222,10 @@ namespace Editor.BLL.EditorDB
                                 long newUUID = GuidFactory.GetGuid(aKey);
                                 DbCommand _CopyComm = phoneDal.GetCopyCommand(_DBHelper.Conn, item, _ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, newUUID);
                                 phoneDal.ExecuteNonQuery(_CopyComm);
-                                _GridAgent.Add(EDataType.Archives, _ParentGroup.UUID, newUUID);
+                                _GridAgent.Add(EDataType.Phone, _ParentGroup.UUID, newUUID);
                                 // Only the target group is recorded, so only its counts change
                                 // afterwards.
-                                _TreeStatus.Add(EDataType.Archives, _ParentGroup.UUID);
+                                _TreeStatus.Add(EDataType.Phone, _ParentGroup.UUID);
                                 // Key and value are both the target group, so both count passes
                                 // below update that single group.
                                 _ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
@@ -266,7 +235,7 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            Log4NetHelper.GetHelper().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             // Clears _TaskResult so the remaining jobs stop and the whole
                             // transaction is rolled back after WaitAll.
                             _TaskResult = false;
@@ -277,51 +246,29 @@ namespace Editor.BLL.EditorDB
                 _TaskResult = _TaskResult && aComm.Pool.WaitAll();
                 if (!_TaskResult) //成功才能提交
                 {
-                    tran.Rollback();
+                    _DBHelper.Rollback();
                     return;
                 }
-                foreach (var item in _ParentDic)
-                {
-                    MGroup g = GetModelByUUID(_DBHelper.Conn, item.Key);
-                    if (g == null) continue;
-                    g.Archives = g.Archives + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Archives.ToString(), g.UUID);
-                    g.LastUpdateTime = DateTime.Now;
-                    phoneDal.Update(tran, g, MGroup.nameof_Archives, MGroup.nameof_LastUpdateTime);
-                }
-                foreach (var item in _ParentDic)
-                {
-                    MGroup g = GetModelByUUID(_DBHelper.Conn, item.Value);
-                    if (g == null) continue;
-                    g.Archives = g.Archives + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Archives.ToString(), g.UUID);
-                    g.Access = g.Access + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Access.ToString(), g.UUID);
-                    g.Phone = g.Phone + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Phone.ToString(), g.UUID);
-                    g.Mail = g.Mail + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Mail.ToString(), g.UUID);
-                    g.Transportation = g.Transportation + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Transportation.ToString(), g.UUID);
-                    g.Paper = g.Paper + Pro.Common.MyTools.GetDictionaryLongTaskBool(_TreeStatus.Dictionary, EDataType.Paper.ToString(), g.UUID);
-                    g.LastUpdateTime = DateTime.Now;
-                    phoneDal.Update(tran, g, MGroup.nameof_Archives, MGroup.nameof_Access, MGroup.nameof_Phone, MGroup.nameof_Mail, MGroup.nameof_Transportation, MGroup.nameof_Paper, MGroup.nameof_LastUpdateTime);
-                }
-                // Pending grid index changes must be written before Commit to be part of the
-                // transaction.
-                _GridAgent.Safe(phoneDal, tran);
-                tran.Commit();
-                WTrace.SynchronousSuccess();
+                // 各单元的子项计数由树状态记下：提交后表格与树状态随之更新
+                _DBHelper.Commit();
+                _GridAgent.Commit();
+                _TreeStatus.Commit();
             }
             catch (SQLiteException ex)
             {
-                tran.Rollback(); //回滚事务
-                Log4NetHelper.GetHelper().Print.Error(ex);
+                _DBHelper.Rollback(); //回滚事务
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 throw new JWException(TargetTypeEnum.Database_SQLite, AppErrorEnum.DBError, ex.InnerException);
             }
             catch (Exception ex)
             {
-                tran.Rollback(); //回滚事务
-                Log4NetHelper.GetHelper().Print.Error(ex);
+                _DBHelper.Rollback(); //回滚事务
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 throw;
             }
             finally
             {
-                _DBHelper.Conn.Close(); //关闭
+                _DBHelper.ReleaseWriter(); //释放写锁
             }
         }
     }

@@ -27,15 +27,15 @@ namespace Editor.BLL.EditorDB
         {
             // Variant 1 runs over the plan's records. It applies the edited columns in place, or
             // copies each record into the project store when NeedBackup is set. Rows that
-            // VerifyJobValid rejects are skipped but still counted toward progress.
+            // ApplyCommonWordEdit leaves unchanged are skipped but still counted toward progress.
             AdvEditResult _EditResult = new AdvEditResult();
             DBHelper _DBHelper = new DBHelper(aKey);
-            GridIndexFactory _GridAgent = GridIndexFactory.Instance;
-            TreeEditStatusFactory _TreeStatus = TreeEditStatusFactory.Instance;
+            GridIndexFactory _GridAgent = new GridIndexFactory(aKey);
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
             bool _TaskResult = true;
             bool _NeedRepeat = false;
             int _TaskCurrentCount = 0;
-            int _TaskTotalCount = AdvUploadHelper.GetTaskTotalCount(aKey, aData.PlanUUID, false);
+            int _TaskTotalCount = AdvUploadHelper.GetTaskTotalCount(aKey, JW_Sublink.TableName, aData.PlanUUID, false);
             // SetUpdateColumns also decides, through the ref flag, whether repeat values must be
             // recomputed and the group repeat mapping refreshed.
             List<string> _UpdateColumns = SetUpdateColumns(aData, ref _NeedRepeat);
@@ -43,7 +43,7 @@ namespace Editor.BLL.EditorDB
             // 父级唯一列表
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
-            MyTask task = AdvUploadHelper.EachTask(true, aKey, true, (List<long> taskUuid) =>
+            MyTask task = AdvUploadHelper.EachTask(true, aKey, true, JW_Sublink.TableName, aData.PlanUUID, (List<long> taskUuid) =>
             {
                 try
                 {
@@ -56,12 +56,12 @@ namespace Editor.BLL.EditorDB
 
                     // 查询并更新数据
                     List <SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere sqlWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.JW_ColumnName.UUID, taskUuid);
+                    SqlWhere sqlWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, taskUuid);
                     wheres.Add(sqlWhere);
 
                     // The commands are built once per batch and reused for each row by rebinding
                     // their parameters.
-                    DbCommand command = sublinkDal.GetSelectCommand(_DBHelper.Conn, wheres);
+                    DbCommand command = sublinkDal.GetSelectCommand(_DBHelper.Conn, wheres, null, null);
                     DbCommand updateCommand;
                     if (aData.NeedBackup == true)
                         updateCommand = sublinkDal.GetInsertCommand(_DBHelper.Conn);
@@ -81,7 +81,7 @@ namespace Editor.BLL.EditorDB
 
                                 MSublink model = new MSublink();
                                 ReaderToModel(reader, model);
-                                if (VerifyJobValid(model, aData) == false)
+                                if (ApplyCommonWordEdit(model, aData) == false)
                                 {
                                     // Skipped rows still advance progress, so the count can reach
                                     // the total.
@@ -96,7 +96,7 @@ namespace Editor.BLL.EditorDB
                                 if (aData.NeedBackup == true)
                                 {
                                     SetAddDefault(aKey, model);
-                                    model.DeviceType = EDeviceType.DeviceCustomer;
+                                    model.DeviceType = EDeviceType.Mobile;
                                     if (_NeedRepeat == true)
                                         UpdateRepeat(model);
                                     // 转储到项目库
@@ -152,8 +152,8 @@ namespace Editor.BLL.EditorDB
                                 // Only Normal becomes Modify. Records already tagged Add, Delete
                                 // and so on keep their tag, so a new record is not reclassified as
                                 // an edit.
-                                if (model.Tag == ETagType.Normal)
-                                    model.Tag = ETagType.Modify;
+                                if (model.Tag == ETagType.Default)
+                                    model.Tag = ETagType.Update;
 
                                 // Used as a set of group ids, so duplicate groups collapse to one
                                 // key. The groups collected here get their repeat mapping
@@ -170,7 +170,7 @@ namespace Editor.BLL.EditorDB
                                 else
                                 {
                                     // 修改当前记录
-                                    sublinkDal.SetParameter(updateCommand, JW_Sublink.JW_ColumnName.UUID, model.UUID);
+                                    sublinkDal.SetParameter(updateCommand, JW_Sublink.UUID, model.UUID);
                                     sublinkDal.SetParameter(updateCommand, model, _UpdateColumns.ToArray());
                                     sublinkDal.ExecuteNonQuery(updateCommand);
 
@@ -180,7 +180,7 @@ namespace Editor.BLL.EditorDB
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
                                         // 设置默认标记
-                                        sublinkDal.SetParameter(tagCommand, JW_Sublink.JW_ColumnName.UUID, model.UUID);
+                                        sublinkDal.SetParameter(tagCommand, JW_Sublink.UUID, model.UUID);
                                         sublinkDal.ExecuteNonQuery(tagCommand);
                                     }
                                 }
@@ -199,21 +199,23 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Editor.BLL.Factory.LoggerFactory.Instance.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             });
             // Any failure of the batch task ends the job before the repeat mapping and plan status
             // are touched.
-            if (task.Result.IsSucceed == false)
+            if (task.Result.IsSucceed == false || _TaskResult == false)
                 return _EditResult.SetErr(task.Result.Exp, null);
 
             // 重复性映射
             if (_NeedRepeat == true)
-                SetParentRepeat(aKey, aData.PlanUUID, _ParentDic);
+                RepeatValid(_DBHelper.Conn, _ParentDic.Keys.ToList());
             // 更新学案状态
             if (aData.NeedBackup == true)
                 AdvUploadHelper.UpdatePlanStatus(aKey, aData.PlanUUID, _UpdateTime);
+            _GridAgent.Commit();
+            _TreeStatus.Commit();
 
             return _EditResult.SetSucceed();
         }
@@ -239,15 +241,15 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             // Only UUID and GroupUUID are read. The copy command copies the rest of the row from
             // the database by UUID.
-            SqlColumn[] _SelectColumns = AdvUploadHelper.GetSelectColumns(JW_Sublink.JW_ColumnName.UUID, JW_Sublink.JW_ColumnName.GroupUUID);
-            string[] _UpdateColumns = new string[] { MSublink.JW_ColumnName.Tag, MSublink.JW_ColumnName.IsDelete, MSublink.JW_ColumnName.LastUpdateTime };
+            SqlColumn[] _SelectColumns = AdvUploadHelper.GetSelectColumns(JW_Sublink.UUID, JW_Sublink.GroupUUID);
+            string[] _UpdateColumns = new string[] { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
             // 父级唯一列表
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             int _TaskCurrentCount = 0;
-            int _TaskTotalCount = AdvUploadHelper.GetTaskTotalCountByGroup(packet.aKey, packet.aParent.UUID);
+            int _TaskTotalCount = AdvUploadHelper.GetTaskTotalCountByGroup(packet.aKey, JW_Sublink.TableName, packet.aParent.UUID);
             MGroup _ParentGroup = packet.aParent;
 
-            MyTask task = AdvUploadHelper.EachTaskByGroup(true, packet.aKey, packet.aParent.UUID, (List<long> taskUuid) =>
+            MyTask task = AdvUploadHelper.EachTaskByGroup(true, packet.aKey, packet.aParent.UUID, JW_Sublink.TableName, (List<long> taskUuid) =>
             {
                 try
                 {
@@ -258,7 +260,7 @@ namespace Editor.BLL.EditorDB
 
                     // 查询并更新数据
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere sqlWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.JW_ColumnName.UUID, taskUuid);
+                    SqlWhere sqlWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, taskUuid);
                     wheres.Add(sqlWhere);
 
                     DbCommand command = sublinkDal.GetSelectCommand(_DBHelper.Conn, wheres, null, null, _SelectColumns);
@@ -299,7 +301,7 @@ namespace Editor.BLL.EditorDB
                                     _GridAgent.Delete(EDataType.Sublink, model.UUID);
 
                                     // 设置删除
-                                    sublinkDal.SetParameter(deleteCommand, JW_Sublink.JW_ColumnName.UUID, model.UUID);
+                                    sublinkDal.SetParameter(deleteCommand, JW_Sublink.UUID, model.UUID);
                                     sublinkDal.ExecuteNonQuery(deleteCommand);
                                 }
                                 else
@@ -308,7 +310,7 @@ namespace Editor.BLL.EditorDB
                                     model.Tag = ETagType.Delete;
                                     model.LastUpdateTime = DateTime.Now;
 
-                                    sublinkDal.SetParameter(updateCommand, JW_Sublink.JW_ColumnName.UUID, model.UUID);
+                                    sublinkDal.SetParameter(updateCommand, JW_Sublink.UUID, model.UUID);
                                     sublinkDal.SetParameter(updateCommand, model, _UpdateColumns);
                                     sublinkDal.ExecuteNonQuery(updateCommand);
                                 }
@@ -327,15 +329,15 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Editor.BLL.Factory.LoggerFactory.Instance.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             });
-            if (task.Result.IsSucceed == false)
+            if (task.Result.IsSucceed == false || _TaskResult == false)
                 return result.SetErr(task.Result.Exp, null);
 
             // 重复性映射
-            SetParentRepeat(packet.aKey, packet.aParent.PlanUUID, _ParentDic);
+            RepeatValid(_DBHelper.Conn, _ParentDic.Keys.ToList());
 
             return result.SetSucceed();
         }
@@ -349,22 +351,22 @@ namespace Editor.BLL.EditorDB
         public static AdvEditResult BatchUpdateByProject(DBKey aKey, WordCommonEditModel aData, TaskCommand aComm)
         {
             // Whole-project variant. It differs from variant 1 only in how the task list and total
-            // are gathered and in using VerifyProjectJobValid to filter rows.
+            // are gathered.
             AdvEditResult _EditResult = new AdvEditResult();
             DBHelper _DBHelper = new DBHelper(aKey);
-            GridIndexFactory _GridAgent = GridIndexFactory.Instance;
-            TreeEditStatusFactory _TreeStatus = TreeEditStatusFactory.Instance;
+            GridIndexFactory _GridAgent = new GridIndexFactory(aKey);
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
 
             bool _TaskResult = true;
             bool _NeedRepeat = false;
             int _TaskCurrentCount = 0;
-            int _TaskTotalCount = AdvUploadHelper.GetTaskTotalCount(aKey, aData.PlanUUID);
+            int _TaskTotalCount = AdvUploadHelper.GetTaskTotalCount(aKey, JW_Sublink.TableName, aData.PlanUUID);
             List<string> _UpdateColumns = SetUpdateColumns(aData, ref _NeedRepeat);
             DateTime _UpdateTime = DateTime.Now;
             // 父级唯一列表
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
-            MyTask task = AdvUploadHelper.EachTask(false, aKey, true, (List<long> taskUuid) =>
+            MyTask task = AdvUploadHelper.EachTask(false, aKey, true, JW_Sublink.TableName, aData.PlanUUID, (List<long> taskUuid) =>
             {
                 try
                 {
@@ -377,10 +379,10 @@ namespace Editor.BLL.EditorDB
 
                     // 查询并更新数据
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere sqlWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.JW_ColumnName.UUID, taskUuid);
+                    SqlWhere sqlWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, taskUuid);
                     wheres.Add(sqlWhere);
 
-                    DbCommand command = sublinkDal.GetSelectCommand(_DBHelper.Conn, wheres);
+                    DbCommand command = sublinkDal.GetSelectCommand(_DBHelper.Conn, wheres, null, null);
                     DbCommand updateCommand;
                     if (aData.NeedBackup == true)
                         updateCommand = sublinkDal.GetInsertCommand(_DBHelper.Conn);
@@ -400,7 +402,7 @@ namespace Editor.BLL.EditorDB
 
                                 MSublink model = new MSublink();
                                 ReaderToModel(reader, model);
-                                if (VerifyProjectJobValid(model, aData) == false)
+                                if (ApplyCommonWordEdit(model, aData) == false)
                                 {
                                     // Filtered-out rows are still counted so progress stays
                                     // aligned with the total.
@@ -412,7 +414,7 @@ namespace Editor.BLL.EditorDB
                                 if (aData.NeedBackup == true)
                                 {
                                     SetAddDefault(aKey, model);
-                                    model.DeviceType = EDeviceType.DeviceCustomer;
+                                    model.DeviceType = EDeviceType.Mobile;
                                     if (_NeedRepeat == true)
                                         UpdateRepeat(model);
                                     // 转储到项目库
@@ -462,8 +464,8 @@ namespace Editor.BLL.EditorDB
                                 }
 
                                 // Only Normal becomes Modify. Other tags are preserved.
-                                if (model.Tag == ETagType.Normal)
-                                    model.Tag = ETagType.Modify;
+                                if (model.Tag == ETagType.Default)
+                                    model.Tag = ETagType.Update;
 
                                 if (_NeedRepeat == true || aData.NeedBackup == true)
                                     _ParentDic[model.GroupUUID] = model.GroupUUID;
@@ -477,7 +479,7 @@ namespace Editor.BLL.EditorDB
                                 else
                                 {
                                     // 修改当前记录
-                                    sublinkDal.SetParameter(updateCommand, JW_Sublink.JW_ColumnName.UUID, model.UUID);
+                                    sublinkDal.SetParameter(updateCommand, JW_Sublink.UUID, model.UUID);
                                     sublinkDal.SetParameter(updateCommand, model, _UpdateColumns.ToArray());
                                     sublinkDal.ExecuteNonQuery(updateCommand);
 
@@ -486,7 +488,7 @@ namespace Editor.BLL.EditorDB
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
                                         // 设置默认标记
-                                        sublinkDal.SetParameter(tagCommand, JW_Sublink.JW_ColumnName.UUID, model.UUID);
+                                        sublinkDal.SetParameter(tagCommand, JW_Sublink.UUID, model.UUID);
                                         sublinkDal.ExecuteNonQuery(tagCommand);
                                     }
                                 }
@@ -505,19 +507,21 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Editor.BLL.Factory.LoggerFactory.Instance.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             });
-            if (task.Result.IsSucceed == false)
+            if (task.Result.IsSucceed == false || _TaskResult == false)
                 return _EditResult.SetErr(task.Result.Exp, null);
 
             // 重复性映射
             if (_NeedRepeat == true)
-                SetParentRepeat(aKey, aData.PlanUUID, _ParentDic);
+                RepeatValid(_DBHelper.Conn, _ParentDic.Keys.ToList());
             // 更新学案状态
             if (aData.NeedBackup == true)
                 AdvUploadHelper.UpdatePlanStatus(aKey, aData.PlanUUID, _UpdateTime);
+            _GridAgent.Commit();
+            _TreeStatus.Commit();
 
             return _EditResult.SetSucceed();
         }

@@ -85,5 +85,20 @@ namespace Editor.BLL.EditorDB
             aComm.ReportValue(Interlocked.Increment(ref aCurrent), aTotal);
             return true;
         }
+
+        /// <summary>
+        /// 文字统一设置（BSublink.10）写回的各列：标识、修改时间、本地状态、所选各列，需重算重复值（aNeedRepeat）或备份时加上重复值
+        /// </summary>
+        private static List<string> SetUpdateColumns(WordCommonEditModel aData, ref bool aNeedRepeat)
+        {
+            aNeedRepeat = NeedRepeat(aData.Coloums);
+            List<string> _UpdateColumns = new List<string> { JW_Sublink.Tag, JW_Sublink.LastUpdateTime, JW_Sublink.LocalStatus };
+            if (aNeedRepeat || aData.NeedBackup)
+            {
+                _UpdateColumns.Add(JW_Sublink.Repeat);
+            }
+            _UpdateColumns.AddRange(aData.Coloums);
+            return _UpdateColumns;
+        }
     }
 }

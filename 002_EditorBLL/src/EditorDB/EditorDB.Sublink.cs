@@ -28,13 +28,13 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static void WordReplaceEdit(TaskCommand aComm, DBKey aKey, WordReplaceEditModel aData)
         {
-            Factory.DBHelper _DBHelper = Factory.DBHelper.GetDBHelper(aKey);
-            Factory.GridIndexFactory _GridAgent = Factory.GridIndexFactory.GetGridIndex(aKey);
-            Factory.TreeEditStatusFactory _TreeStatus = Factory.TreeEditStatusFactory.GetTreeEditStatus(aKey);
+            Factory.DBHelper _DBHelper = new Factory.DBHelper(aKey);
+            Factory.GridIndexFactory _GridAgent = new Factory.GridIndexFactory(aKey);
+            Factory.TreeEditStatusFactory _TreeStatus = new Factory.TreeEditStatusFactory(aKey);
             AdvEditResult _EditResult = aData.EditResult;
 
             bool _TaskResult = true;
-            List<string> _UpdateColumns = new List<string>(aData.Coloums);
+            List<string> _UpdateColumns = new List<string>(aData.Coloums) { JW_Sublink.Tag, JW_Sublink.LocalStatus, JW_Sublink.LastUpdateTime, JW_Sublink.Repeat };
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = 0;
             // Repeat handling is on only when the chosen columns include the one named by string
@@ -46,15 +46,15 @@ namespace Editor.BLL.EditorDB
             // through ReplaceWildcard. IgnoreCase makes matching case-insensitive, and Multiline
             // lets ^ and $ match at each line break inside a cell, not just at the ends of the
             // whole value.
-            Regex _Regex = new Regex(EditorDBHelper.ReplaceWildcard(aData.SearchText), RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            Regex _Regex = new Regex(EditorDBHelper.ReplaceWildcard(aData.FindString), RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
             #region 登录校验
 
             // When the job is cancelled or the login check fails, no record is read. WorkFinish is
             // still called before returning.
-            if (aComm.IsCancel || !DataLimit.CheckUpadetLogin(aComm, aKey, EDBObjectType.SubLink))
+            if (aComm.IsCancel || !DataLimit.CheckUpadetLogin(aComm, aKey, EDataType.Sublink))
             {
-                aComm.WorkFinish();
+                aComm.Complate(_EditResult);
                 return;
             }
 
@@ -65,8 +65,8 @@ namespace Editor.BLL.EditorDB
                 _EditResult.Clear();
                 // The total is the record count of the whole table, because every record read
                 // advances progress by one, whether it changed or not.
-                _TaskTotalCount = BSublink.GetRecordCount(_DBHelper.Conn);
-                aComm.ReportStart(_TaskTotalCount, null);
+                _TaskTotalCount = BSublink.GetCount(_DBHelper.Conn, null);
+                aComm.ReportValue(0, _TaskTotalCount, null);
 
                 #region 数据处理
 
@@ -76,7 +76,7 @@ namespace Editor.BLL.EditorDB
                 // the same time.
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
-                BLL.Task.ReadAllDataTask(aComm.Task, aKey.ProjectUuid, aKey.TableUuid, 6, 1, (taskUuid) =>
+                AdvUploadHelper.EachTask(false, aKey, true, JW_Sublink.TableName, 0, (taskUuid) =>
                 {
                     try
                     {
@@ -90,7 +90,7 @@ namespace Editor.BLL.EditorDB
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
                         // Each callback reads only the records of the batch identified by
                         // taskUuid.
-                        SqlWhere _Where = BSublink.sublinkDal.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.GetString(12488), taskUuid);
+                        SqlWhere _Where = BSublink.sublinkDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         _Wheres.Add(_Where);
 
                         DbCommand _SelectCommand = BSublink.sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, null);
@@ -108,7 +108,7 @@ namespace Editor.BLL.EditorDB
                             _UpdateCommand = BSublink.sublinkDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                         }
 
-                        DbCommand _DefaultTagCommand = BSublink.sublinkDal.GetDefaultTagCommand(_DBHelper.Conn);
+                        DbCommand _DefaultTagCommand = BSublink.sublinkDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
 
                         #endregion
 
@@ -222,7 +222,7 @@ namespace Editor.BLL.EditorDB
                                     }
 
                                     //设置记录级编辑状态
-                                    if (_Model.Tag == 0) _Model.Tag = ETagType.Edit;
+                                    if (_Model.Tag == 0) _Model.Tag = ETagType.Update;
 
                                     //设置分组状态
                                     if (_NeedRepeat || aData.NeedBackup) _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
@@ -264,11 +264,11 @@ namespace Editor.BLL.EditorDB
                                         // Only newly inserted backup rows are registered in the
                                         // grid index under their group. Updated rows keep their
                                         // existing entries.
-                                        _GridAgent.Add(EDataType.SubLink, _Model.GroupUUID, _Model.UUID);
+                                        _GridAgent.Add(EDataType.Sublink, _Model.GroupUUID, _Model.UUID);
                                     }
 
                                     //登记树下载标志
-                                    _TreeStatus.Add(EDataType.SubLink, _Model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Sublink, _Model.GroupUUID);
                                     // Counters are shared by every batch callback and are changed
                                     // only through CountIncrement by ref. SuccessCount counts
                                     // written records, while the progress count also includes
@@ -287,7 +287,7 @@ namespace Editor.BLL.EditorDB
                     {
                         // A failure in one batch is logged and clears _TaskResult. Later batches
                         // and later rows then return early. Rows already written stay written.
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                         _TaskResult = false;
                     }
                 });
@@ -299,7 +299,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Repeat status is recomputed once per touched group, after all batches
                     // finish, rather than once per record.
-                    BLL.EditorDB.BSublink.UpdateRepeatStatus(aComm, aKey, _ParentDic);
+                    BSublink.RepeatValid(_DBHelper.Conn, new List<long>(_ParentDic.Keys));
                 }
 
                 #endregion
@@ -311,12 +311,12 @@ namespace Editor.BLL.EditorDB
             {
                 // Errors outside the batch callbacks are only logged, so execution still reaches
                 // WorkFinish.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
 
             // WorkFinish is called on every path, including the early return, so the task is
             // always marked as ended.
-            aComm.WorkFinish();
+            aComm.Complate(_EditResult);
         }
 
         /// <summary>
@@ -325,13 +325,13 @@ namespace Editor.BLL.EditorDB
         public static void WordInsertEdit(TaskCommand aComm, DBKey aKey, WordInsertEditModel aData)
         {
             // Same flow as WordReplaceEdit, but words are inserted without a search pattern.
-            Factory.DBHelper _DBHelper = Factory.DBHelper.GetDBHelper(aKey);
-            Factory.GridIndexFactory _GridAgent = Factory.GridIndexFactory.GetGridIndex(aKey);
-            Factory.TreeEditStatusFactory _TreeStatus = Factory.TreeEditStatusFactory.GetTreeEditStatus(aKey);
+            Factory.DBHelper _DBHelper = new Factory.DBHelper(aKey);
+            Factory.GridIndexFactory _GridAgent = new Factory.GridIndexFactory(aKey);
+            Factory.TreeEditStatusFactory _TreeStatus = new Factory.TreeEditStatusFactory(aKey);
             AdvEditResult _EditResult = aData.EditResult;
 
             bool _TaskResult = true;
-            List<string> _UpdateColumns = new List<string>(aData.Coloums);
+            List<string> _UpdateColumns = new List<string>(aData.Coloums) { JW_Sublink.Tag, JW_Sublink.LocalStatus, JW_Sublink.LastUpdateTime, JW_Sublink.Repeat };
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = 0;
             bool _NeedRepeat = aData.Coloums.Contains(StringTable.StringTable.GetString(17308));
@@ -342,9 +342,9 @@ namespace Editor.BLL.EditorDB
 
             #region 登录校验
 
-            if (aComm.IsCancel || !DataLimit.CheckUpadetLogin(aComm, aKey, EDBObjectType.SubLink))
+            if (aComm.IsCancel || !DataLimit.CheckUpadetLogin(aComm, aKey, EDataType.Sublink))
             {
-                aComm.WorkFinish();
+                aComm.Complate(_EditResult);
                 return;
             }
 
@@ -353,12 +353,12 @@ namespace Editor.BLL.EditorDB
             try
             {
                 _EditResult.Clear();
-                _TaskTotalCount = BSublink.GetRecordCount(_DBHelper.Conn);
-                aComm.ReportStart(_TaskTotalCount, null);
+                _TaskTotalCount = BSublink.GetCount(_DBHelper.Conn, null);
+                aComm.ReportValue(0, _TaskTotalCount, null);
 
                 #region 数据处理
 
-                BLL.Task.ReadAllDataTask(aComm.Task, aKey.ProjectUuid, aKey.TableUuid, 6, 1, (taskUuid) =>
+                AdvUploadHelper.EachTask(false, aKey, true, JW_Sublink.TableName, 0, (taskUuid) =>
                 {
                     try
                     {
@@ -368,7 +368,7 @@ namespace Editor.BLL.EditorDB
                         #region SQL
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = BSublink.sublinkDal.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.GetString(12488), taskUuid);
+                        SqlWhere _Where = BSublink.sublinkDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         _Wheres.Add(_Where);
 
                         DbCommand _SelectCommand = BSublink.sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, null);
@@ -383,7 +383,7 @@ namespace Editor.BLL.EditorDB
                             _UpdateCommand = BSublink.sublinkDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                         }
 
-                        DbCommand _DefaultTagCommand = BSublink.sublinkDal.GetDefaultTagCommand(_DBHelper.Conn);
+                        DbCommand _DefaultTagCommand = BSublink.sublinkDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
 
                         #endregion
 
@@ -479,7 +479,7 @@ namespace Editor.BLL.EditorDB
                                     }
 
                                     //设置记录级编辑状态
-                                    if (_Model.Tag == 0) _Model.Tag = ETagType.Edit;
+                                    if (_Model.Tag == 0) _Model.Tag = ETagType.Update;
 
                                     //设置分组状态
                                     if (_NeedRepeat || aData.NeedBackup) _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
@@ -514,11 +514,11 @@ namespace Editor.BLL.EditorDB
                                     //生成分组依据
                                     if (aData.NeedBackup)
                                     {
-                                        _GridAgent.Add(EDataType.SubLink, _Model.GroupUUID, _Model.UUID);
+                                        _GridAgent.Add(EDataType.Sublink, _Model.GroupUUID, _Model.UUID);
                                     }
 
                                     //登记树下载标志
-                                    _TreeStatus.Add(EDataType.SubLink, _Model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Sublink, _Model.GroupUUID);
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                                     MyTools.CountIncrement(ref _EditResult.SuccessCount);
@@ -533,7 +533,7 @@ namespace Editor.BLL.EditorDB
                     {
                         // The batch is stopped and logged, and the remaining batches skip their
                         // work.
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                         _TaskResult = false;
                     }
                 });
@@ -545,7 +545,7 @@ namespace Editor.BLL.EditorDB
                 if (_NeedRepeat || aData.NeedBackup)
                 {
                     // Groups collected from every batch are processed once after all batches end.
-                    BLL.EditorDB.BSublink.UpdateRepeatStatus(aComm, aKey, _ParentDic);
+                    BSublink.RepeatValid(_DBHelper.Conn, new List<long>(_ParentDic.Keys));
                 }
 
                 #endregion
@@ -554,11 +554,11 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
 
             // Always reached, so the task is always finished.
-            aComm.WorkFinish();
+            aComm.Complate(_EditResult);
         }
 
         /// <summary>
@@ -568,21 +568,21 @@ namespace Editor.BLL.EditorDB
         {
             // Delete never creates backups or recomputes repeats, and it never touches
             // LastUpdateTime or the grid index.
-            Factory.DBHelper _DBHelper = Factory.DBHelper.GetDBHelper(aKey);
-            Factory.GridIndexFactory _GridAgent = Factory.GridIndexFactory.GetGridIndex(aKey);
-            Factory.TreeEditStatusFactory _TreeStatus = Factory.TreeEditStatusFactory.GetTreeEditStatus(aKey);
+            Factory.DBHelper _DBHelper = new Factory.DBHelper(aKey);
+            Factory.GridIndexFactory _GridAgent = new Factory.GridIndexFactory(aKey);
+            Factory.TreeEditStatusFactory _TreeStatus = new Factory.TreeEditStatusFactory(aKey);
             AdvEditResult _EditResult = aData.EditResult;
 
             bool _TaskResult = true;
-            List<string> _UpdateColumns = new List<string>(aData.Coloums);
+            List<string> _UpdateColumns = new List<string>(aData.Coloums) { JW_Sublink.Tag, JW_Sublink.LocalStatus };
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = 0;
 
             #region 登录校验
 
-            if (aComm.IsCancel || !DataLimit.CheckUpadetLogin(aComm, aKey, EDBObjectType.SubLink))
+            if (aComm.IsCancel || !DataLimit.CheckUpadetLogin(aComm, aKey, EDataType.Sublink))
             {
-                aComm.WorkFinish();
+                aComm.Complate(_EditResult);
                 return;
             }
 
@@ -591,17 +591,17 @@ namespace Editor.BLL.EditorDB
             try
             {
                 _EditResult.Clear();
-                _TaskTotalCount = BSublink.GetRecordCount(_DBHelper.Conn);
-                aComm.ReportStart(_TaskTotalCount, null);
+                _TaskTotalCount = BSublink.GetCount(_DBHelper.Conn, null);
+                aComm.ReportValue(0, _TaskTotalCount, null);
 
                 #region 数据处理
 
                 // Only the chosen columns, plus what GetSelectColums adds, are read. Fields not
                 // read keep model defaults. This is acceptable because the update writes only the
                 // chosen columns back.
-                SqlColumn[] _SelectColumns = BSublink.GetSelectColums(aData.Coloums);
+                SqlColumn[] _SelectColumns = AdvUploadHelper.GetSelectColumns(new List<string>(aData.Coloums) { JW_Sublink.UUID, JW_Sublink.GroupUUID, JW_Sublink.Tag, JW_Sublink.LocalStatus }.ToArray());
 
-                BLL.Task.ReadAllDataTask(aComm.Task, aKey.ProjectUuid, aKey.TableUuid, 6, 1, (taskUuid) =>
+                AdvUploadHelper.EachTask(false, aKey, true, JW_Sublink.TableName, 0, (taskUuid) =>
                 {
                     try
                     {
@@ -611,14 +611,14 @@ namespace Editor.BLL.EditorDB
                         #region SQL
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = BSublink.sublinkDal.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.GetString(12488), taskUuid);
+                        SqlWhere _Where = BSublink.sublinkDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         _Wheres.Add(_Where);
 
                         DbCommand _SelectCommand = BSublink.sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
                         // A single update command per batch, limited to the chosen columns. No
                         // insert path exists here.
                         DbCommand _UpdateCommand = BSublink.sublinkDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                        DbCommand _DefaultTagCommand = BSublink.sublinkDal.GetDefaultTagCommand(_DBHelper.Conn);
+                        DbCommand _DefaultTagCommand = BSublink.sublinkDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
 
                         #endregion
 
@@ -696,7 +696,7 @@ namespace Editor.BLL.EditorDB
                                     }
 
                                     //设置记录级编辑状态
-                                    if (_Model.Tag == 0) _Model.Tag = ETagType.Edit;
+                                    if (_Model.Tag == 0) _Model.Tag = ETagType.Update;
                                     // The key is bound here, ahead of the column values, and the
                                     // command is reused for every record of the batch.
                                     BSublink.sublinkDal.SetParameter(_UpdateCommand, StringTable.StringTable.GetString(12488), _Model.UUID);
@@ -717,7 +717,7 @@ namespace Editor.BLL.EditorDB
 
                                     // Every changed record marks its group for tree download, even
                                     // if that group was already marked by an earlier record.
-                                    _TreeStatus.Add(EDataType.SubLink, _Model.GroupUUID);
+                                    _TreeStatus.Add(EDataType.Sublink, _Model.GroupUUID);
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                                     MyTools.CountIncrement(ref _EditResult.SuccessCount);
@@ -732,7 +732,7 @@ namespace Editor.BLL.EditorDB
                     {
                         // The error is logged and _TaskResult is cleared, so other batches stop
                         // early. Changes already saved are kept.
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                         _TaskResult = false;
                     }
                 });
@@ -742,11 +742,11 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
 
             // Called on every path once the login check has passed.
-            aComm.WorkFinish();
+            aComm.Complate(_EditResult);
         }
         #endregion
     }

@@ -27,5 +27,33 @@ namespace Editor.Domain.Common
         {
             return "成功 " + this.SuccessCount + " 条，未编辑 " + this.FailCount + " 条";
         }
+
+        /// <summary>
+        /// 清零计数
+        /// </summary>
+        public void Clear()
+        {
+            this.Result = false;
+            this.SuccessCount = 0;
+            this.FailCount = 0;
+        }
+
+        /// <summary>
+        /// 标为完成
+        /// </summary>
+        public AdvEditResult SetSucceed()
+        {
+            this.Result = true;
+            return this;
+        }
+
+        /// <summary>
+        /// 标为失败（异常已由分批处理记入日志，附带数据）
+        /// </summary>
+        public AdvEditResult SetErr(System.Exception aExp, object aData)
+        {
+            this.Result = false;
+            return this;
+        }
     }
 }

@@ -52,6 +52,11 @@ namespace Editor.Domain.Common
         /// </summary>
         public bool Cancelable { get; set; } = true;
 
+        /// <summary>
+        /// 任务的工作池（未给出时为 null）
+        /// </summary>
+        public TaskPool Pool { get; set; }
+
         public void ReportValue(double aCurrent, double aMax, object aData = null)
         {
             if (this.ReportValueEvent != null)

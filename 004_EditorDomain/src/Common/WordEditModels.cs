@@ -17,6 +17,11 @@ namespace Editor.Domain.Common
         /// 只写入备份列（已删除的行总是只备份）
         /// </summary>
         public bool NeedBackup { get; set; }
+
+        /// <summary>
+        /// 整表编辑的结果（EditorDB.Sublink.cs 的编辑写入）
+        /// </summary>
+        public AdvEditResult EditResult { get; } = new AdvEditResult();
     }
 
     /// <summary>
@@ -101,6 +106,11 @@ namespace Editor.Domain.Common
         /// 按条件查询的最多行数（0 为不限）
         /// </summary>
         public int QueryCount { get; set; }
+
+        /// <summary>
+        /// 按计划编辑时的计划UUID
+        /// </summary>
+        public long PlanUUID { get; set; }
     }
 
     /// <summary>
