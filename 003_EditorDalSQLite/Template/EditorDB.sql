@@ -73,7 +73,11 @@ CREATE TABLE "JW_Plan" (
     "ExactNegativeCount" INTEGER,
     "DeviceType" INTEGER,
     "DeviceTypeBak" INTEGER,
-    "LastUpdateTime" DATETIME
+    "LastUpdateTime" DATETIME,
+    "Blank" INTEGER,
+    "Rate" INTEGER,
+    "BadSample" INTEGER,
+    "RegisterOperator" INTEGER
 );
 CREATE TABLE "JW_Group" (
     "UUID" INTEGER PRIMARY KEY,
@@ -109,7 +113,9 @@ CREATE TABLE "JW_Group" (
     "ImageMobileCount" INTEGER,
     "ImageSucced" INTEGER,
     "ImageFailed" INTEGER,
-    "LastUpdateTime" DATETIME
+    "LastUpdateTime" DATETIME,
+    "BadSample" INTEGER,
+    "Operator" INTEGER
 );
 CREATE TABLE "JW_Keyword" (
     "UUID" INTEGER PRIMARY KEY,
@@ -243,7 +249,10 @@ CREATE TABLE "JW_Phone" (
     "PauseBak" INTEGER,
     "Repeat" TEXT,
     "RepeatBak" TEXT,
-    "LastUpdateTime" DATETIME
+    "LastUpdateTime" DATETIME,
+    "Blank" INTEGER,
+    "TypeFlag" INTEGER,
+    "Operator" INTEGER
 );
 CREATE TABLE "JW_Windows" (
     "UUID" INTEGER PRIMARY KEY,

@@ -390,10 +390,133 @@ namespace Editor.BLL.EditorDB
                     DbCommand _Command = phoneDal.GetSelectCommand(aConn, new List<SqlWhere> { phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.GroupUUID, aUuid) }, null, null);
                     using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
                     {
-                        // The black-sample cascade that followed (a phone's Blank/TypeFlag marking its
-                        // group's BadSample/Operator and its plan's Blank/Rate/Site/RegisterOperator, and
-                        // deleting the plan's log rows) names columns and tables that this schema has not;
-                        // the phones are read and nothing is marked.
+                        if (null != _DataReader)
+                        {
+                            #region 设置父类赋值列
+                            // Only these columns are mapped into the model, so other model
+                            // properties stay at their default values.
+                            SqlColumn[] _Columns = new SqlColumn[]
+                                {
+                                    /*停机*/
+                                    new SqlColumn()
+                                    {
+                                        ColumnName = JW_Phone.Pause,
+                                        TableName=JW_Phone.TableName
+                                    },
+                                    new SqlColumn()
+                                    {
+                                        ColumnName=JW_Phone.GroupUUID,
+                                        TableName=JW_Phone.TableName
+                                    },
+                                    new SqlColumn()
+                                    {
+                                        ColumnName=JW_Phone.PlanUUID,
+                                        TableName=JW_Phone.TableName
+                                    }
+                                };
+                            #endregion
+
+                            while (_DataReader.Read())
+                            {
+                                MPhone _PhoneModel = new MPhone();
+                                ReaderToModel(_DataReader, _PhoneModel, _Columns);
+                                /*是否 黑|白 样本*/
+                                EBlank _Blank = (EBlank)MyConvert.ToInt(_DataReader[JW_Phone.Blank]);
+                                /*号码性质*/
+                                EPhoneTypeFlags _TypeFlag = (EPhoneTypeFlags)MyConvert.ToInt(_DataReader[JW_Phone.TypeFlag]);
+
+                                /*是黑样本*/
+                                if (_Blank == EBlank.Bad)
+                                {
+                                    #region 将上层修改为黑
+                                    // Paused phones and phones flagged oldPhone or excludePhone
+                                    // are bad samples that do not mark their parents.
+                                    if (_PhoneModel.Pause != EPause.pause &&
+                                        _TypeFlag != EPhoneTypeFlags.oldPhone &&
+                                        _TypeFlag != EPhoneTypeFlags.excludePhone)
+                                    {
+                                        MGroup _Model = BGroup.GetByIndex(aConn, _PhoneModel.GroupUUID);
+                                        if (null != _Model)
+                                        {
+                                            // The plan is only changed when the group is enabled.
+                                            if (EPause.enable == _Model.Pause)
+                                            {
+                                                List<long> _Uuids = new List<long>();
+                                                DbCommand _MasterCommand = Factory.DalFactory.EditorDB.Plan.GetSelectCommand(aConn, new List<SqlWhere> { Factory.DalFactory.EditorDB.Plan.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, _Model.PlanUUID) }, null, null);
+                                                using (DbDataReader _MasterUpdator = Factory.DalFactory.EditorDB.Plan.ExecuteReader(_MasterCommand))
+                                                {
+                                                    if (null != _MasterUpdator)
+                                                    {
+                                                        while (_MasterUpdator.Read())
+                                                        {
+                                                            long _PlanUUID = MyConvert.ToLong(_MasterUpdator[JW_Plan.UUID]);
+                                                            EBlank _PlanBlank = (EBlank)MyConvert.ToInt(_MasterUpdator[JW_Plan.Blank]);
+                                                            int _Rate = MyConvert.ToInt(_MasterUpdator[JW_Plan.Rate]);
+
+                                                            #region 将上层修改为黑
+                                                            // A plan that is not in the Blank state is left
+                                                            // alone. The return ends the whole lambda for this
+                                                            // group, so the group update below and the plan
+                                                            // update after the loop are both skipped.
+                                                            if (EBlank.Blank != _PlanBlank)
+                                                            {
+                                                                return;
+                                                            }
+
+                                                            // Runs before the log cleanup, so the plan's default
+                                                            // tag is reset even when a zero rate stops the work
+                                                            // below.
+                                                            Editor.BLL.EditorDB.BPlan.UpdateDefaultTag(aConn, new List<long>() { _PlanUUID });
+
+                                                            // A plan with zero Rate also ends the lambda here,
+                                                            // so the group update and the plan's Blank update
+                                                            // are skipped as well.
+                                                            if (_Rate == 0)
+                                                            {
+                                                                return;
+                                                            }
+
+                                                            // 计划日志表属另一套表结构，本库没有：此处查询失败，由外层记入日志
+                                                            DbCommand _DbLogDeleteCommand = Factory.DalFactory.EditorDB.Plan.GetCustomCommand(aConn, "SELECT \"UUID\" FROM \"JW_PlanLog\" WHERE \"PlanUUID\" = @PlanUUID", new DbParameter[] { new System.Data.SQLite.SQLiteParameter("@PlanUUID", _PlanUUID) });
+                                                            List<long> _IndexsLog = new List<long>();
+                                                            using (DbDataReader _DbLogDataReader = Factory.DalFactory.EditorDB.Plan.ExecuteReader(_DbLogDeleteCommand))
+                                                            {
+                                                                if (null != _DbLogDataReader)
+                                                                {
+                                                                    while (_DbLogDataReader.Read())
+                                                                    {
+                                                                        long _LogUuid = MyConvert.ToLong(_DbLogDataReader[JW_Plan.UUID]);
+
+                                                                        _IndexsLog.Add(_LogUuid);
+                                                                    }
+                                                                }
+                                                            }
+                                                            // The ids collected from the log query are passed to
+                                                            // the phone table's delete.
+                                                            Delete(aConn, new List<SqlWhere> { phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, _IndexsLog) });
+                                                            #endregion
+
+                                                            _Uuids.Add(_PlanUUID);
+                                                        }
+                                                    }
+                                                }
+
+                                                // Blank, RegisterOperator (-1) and BadSample are set for
+                                                // every plan collected above.
+                                                Editor.BLL.EditorDB.BPlan.Update(aConn, _Uuids, (int)EBlank.Bad, JW_Plan.Blank);
+                                                Editor.BLL.EditorDB.BPlan.Update(aConn, _Uuids, -1, JW_Plan.RegisterOperator);
+                                                Editor.BLL.EditorDB.BPlan.Update(aConn, _Uuids, (int)EBlank.Bad, JW_Plan.BadSample);
+                                            }
+
+                                            // The group is marked a bad sample, with the phone's operator.
+                                            BGroup.Update(aConn, _Model.UUID, (int)EBlank.Bad, JW_Group.BadSample);
+                                            BGroup.Update(aConn, _Model.UUID, MyConvert.ToInt(_DataReader[JW_Phone.Operator]), JW_Group.Operator);
+                                        }
+                                    }
+                                    #endregion
+                                }
+                            }
+                        }
                     }
                 });
             }

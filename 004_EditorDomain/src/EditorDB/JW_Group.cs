@@ -41,5 +41,8 @@ namespace Editor.Domain.EditorDB
         public const string ImageSucced = "ImageSucced";
         public const string ImageFailed = "ImageFailed";
         public const string LastUpdateTime = "LastUpdateTime";
+        // 黑样本联动（BPhone.ConflictValid）：黑样本标记、提交的操作员
+        public const string BadSample = "BadSample";
+        public const string Operator = "Operator";
     }
 }

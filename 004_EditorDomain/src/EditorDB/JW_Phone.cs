@@ -26,5 +26,9 @@ namespace Editor.Domain.EditorDB
         public const string Repeat = "Repeat";
         public const string RepeatBak = "RepeatBak";
         public const string LastUpdateTime = "LastUpdateTime";
+        // 黑样本联动（BPhone.ConflictValid）：是否黑样本、号码性质、操作员
+        public const string Blank = "Blank";
+        public const string TypeFlag = "TypeFlag";
+        public const string Operator = "Operator";
     }
 }

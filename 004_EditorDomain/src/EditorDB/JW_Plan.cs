@@ -51,6 +51,11 @@ namespace Editor.Domain.EditorDB
         public const string DeviceType = "DeviceType";
         public const string DeviceTypeBak = "DeviceTypeBak";
         public const string LastUpdateTime = "LastUpdateTime";
+        // 黑样本联动（BPhone.ConflictValid）：黑白状态、比率、黑样本标记、登记的操作员
+        public const string Blank = "Blank";
+        public const string Rate = "Rate";
+        public const string BadSample = "BadSample";
+        public const string RegisterOperator = "RegisterOperator";
 
         // 另一套表结构的默认值标记列：BPlan.UpdateDefaultTag 的给定 SQL 用它们，本模板没有这些列。
         // 不是常量，DBasic 不把它们当作本表的列
