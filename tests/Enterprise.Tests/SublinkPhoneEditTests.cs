@@ -16,7 +16,7 @@ namespace Enterprise.Tests
     /// <summary>
     /// The sublink (PC and mobile) and phone edits of BSublink and BPhone as the editor's screens call them, over an
     /// account database in a temp folder; each edit is checked with the test's own SQL. Shares the static database paths
-    /// and factory callbacks with EditorDbTests, so it runs in the same collection. Account ids 23001-23099.
+    /// and factory callbacks with EditorDbTests, so it runs in the same collection. Account ids 23001-23199.
     /// </summary>
     [Collection("EditorDb")]
     public class SublinkPhoneEditTests : IDisposable
@@ -203,6 +203,58 @@ namespace Enterprise.Tests
             Assert.Equal((long)ETagType.Delete, this.Query(JW_Phone.TableName, 200, JW_Phone.Tag)[0]);
             Assert.Null(this.Query(JW_Phone.TableName, 201, JW_Phone.Tag));
             Assert.Equal(3, this.Count(JW_Phone.TableName, "\"GroupUUID\" = 11"));
+        }
+
+        private void Exec(string aSql)
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = aSql;
+                _Comm.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void SublinkCommonWordEditByPlan_WritesOnlyThePlansChangedRows()
+        {
+            // Ids 23100-23199: a second plan whose sublink the edit of plan 1 must leave alone.
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 2, ID = 23100, Name = "plan2" } });
+            BSublink.Insert(this._Conn, new List<MSublink>() { new MSublink() { UUID = 110, ID = 23110, PlanUUID = 2, PlanID = 23100, GroupUUID = 12, GroupID = 23112, Desc = "other", DescUrl = "http://a.example.com/5" } });
+
+            AdvEditResult _Result = BSublink.BatchUpdateByWhere1(this._Key, new WordCommonEditModel() { Coloums = new List<string>() { JW_Sublink.Desc }, CommonString = "same", PlanUUID = 1 }, this.Task());
+            Assert.True(_Result.Result);
+            Assert.Equal(3, _Result.SuccessCount);
+            Assert.Equal(new object[] { "same", (long)ETagType.Update }, this.Query(JW_Sublink.TableName, 100, JW_Sublink.Desc, JW_Sublink.Tag));
+            Assert.Equal(new object[] { "same", (long)ETagType.Add }, this.Query(JW_Sublink.TableName, 102, JW_Sublink.Desc, JW_Sublink.Tag));
+            Assert.Equal(new object[] { "other", (long)ETagType.Default }, this.Query(JW_Sublink.TableName, 110, JW_Sublink.Desc, JW_Sublink.Tag));
+        }
+
+        [Fact]
+        public void PhoneMoveAllIntoGroup_CopiesTheTasksPhonesAsNewRows()
+        {
+            // The copy runs on the task's pool; without one it refuses before touching the database.
+            Assert.Throws<JWException>(() => new BPhone().AllToMoveAll(new TaskCommand() { Key = this._Key, Tasks = new List<long>() { 200 } }, BGroup.GetByIndex(this._Conn, 11), this._Key));
+
+            new BPhone().AllToMoveAll(new TaskCommand() { Key = this._Key, Tasks = new List<long>() { 200, 201 }, Pool = new TaskPool() }, BGroup.GetByIndex(this._Conn, 11), this._Key);
+            Assert.Equal(2, this.Count(JW_Phone.TableName, "\"GroupUUID\" = 11 AND \"GroupID\" = 23011 AND \"Tag\" = " + (int)ETagType.Add));
+            Assert.Equal(1, this.Count(JW_Phone.TableName, "\"GroupUUID\" = 11 AND \"Num\" = '4001234567'"));
+            Assert.Equal(2, this.Count(JW_Phone.TableName, "\"GroupUUID\" = 10"));
+            Assert.Equal(2, this._GridAdded.Count);
+        }
+
+        [Fact]
+        public void PhoneConflictValid_BadSampleMarksItsPausedGroupUnlessAnOldNumber()
+        {
+            // Group 10 holds a bad-sample phone (operator 7); group 11 one flagged as an old number. Both groups are
+            // paused, so the plan is not involved.
+            BPhone.Insert(this._Conn, new List<MPhone>() { new MPhone() { UUID = 210, ID = 23120, PlanUUID = 1, PlanID = 23001, GroupUUID = 11, GroupID = 23011, Num = "4005550000" } });
+            this.Exec("UPDATE \"JW_Phone\" SET \"Blank\" = 1, \"Operator\" = 7 WHERE \"UUID\" = 200");
+            this.Exec("UPDATE \"JW_Phone\" SET \"Blank\" = 1, \"TypeFlag\" = 1 WHERE \"UUID\" = 210");
+            this.Exec("UPDATE \"JW_Group\" SET \"Pause\" = 1");
+
+            BPhone.ConflictValid(this._Conn, new List<long>() { 10, 11 });
+            Assert.Equal(new object[] { 1L, 7L }, this.Query(JW_Group.TableName, 10, JW_Group.BadSample, JW_Group.Operator));
+            Assert.Equal(DBNull.Value, this.Query(JW_Group.TableName, 11, JW_Group.BadSample)[0]);
         }
     }
 }
