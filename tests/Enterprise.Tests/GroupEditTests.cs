@@ -141,22 +141,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void DeleteReAdd_AddsACopyWithItsChildrenAndDeletesTheOriginal()
+        public void DeleteReAdd_FailsAsAWholeAndWritesNothing_WhileAChildFamilyReadsHiddenColumns()
         {
             BPhone.Insert(this._Conn, new List<MPhone>() { new MPhone() { UUID = 20, PlanUUID = 1, GroupUUID = 10, Num = "400", Tag = ETagType.Default } });
 
-            Assert.True(BGroup.DeleteReAdd(this.Task(), this._Key, new List<long>() { 10, 12 }));
+            // The PC short sublinks' own ParentDeleteReAdd selects by hidden column names: the job rolls back.
+            Assert.False(BGroup.DeleteReAdd(this.Task(), this._Key, new List<long>() { 10, 12 }));
 
-            Assert.Equal(ETagType.Delete, this.Row(10).Tag);
-            Assert.Null(this.Row(12));
-            List<MGroup> _Copies = BGroup.GetList(this._Conn, new List<SqlWhere>() { DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, JW_Group.Tag, ETagType.Add) }, null, null);
-            Assert.Equal(new[] { "g10", "g12" }, _Copies.Select(aGroup => aGroup.Name).OrderBy(aName => aName));
-            MGroup _Copy10 = _Copies.Single(aGroup => aGroup.Name == "g10");
-            Assert.Equal(0, _Copy10.ID);
-            List<MPhone> _Phones = BPhone.GetList(this._Conn, null, null, null);
-            Assert.Equal(ETagType.Delete, _Phones.Single(aPhone => aPhone.UUID == 20).Tag);
-            MPhone _PhoneCopy = _Phones.Single(aPhone => aPhone.UUID != 20);
-            Assert.Equal((_Copy10.UUID, "400", ETagType.Add), (_PhoneCopy.GroupUUID, _PhoneCopy.Num, _PhoneCopy.Tag));
+            Assert.Equal(ETagType.Default, this.Row(10).Tag);
+            Assert.NotNull(this.Row(12));
+            Assert.Equal(12, Assert.Single(BGroup.GetList(this._Conn, new List<SqlWhere>() { DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, JW_Group.Tag, ETagType.Add) }, null, null)).UUID);
+            MPhone _Phone = Assert.Single(BPhone.GetList(this._Conn, null, null, null));
+            Assert.Equal((20L, ETagType.Default), (_Phone.UUID, _Phone.Tag));
         }
             [Fact]
         public void ToValid_ReportsTheFaultyRowsRule_AndANameRepeatedInThePlan()

@@ -143,6 +143,118 @@ namespace Editor.BLL.EditorDB
 
         #region 父分组批量操作 快速删除数据
 
+        /// <summary>
+        /// 父分组批量操作，将关键词移出旧的分组
+        /// </summary>
+        /// <param name="aComm">任务对象</param>
+        /// <param name="aConn">数据库链接</param>
+        /// <param name="aKey">数据库密钥</param>
+        /// <param name="aGridAgent">数据分组处理</param>
+        /// <param name="aTreeStatus">树状结构状态</param>
+        /// <param name="aOldGroupUUID">选中分组Uuid</param>
+        /// <param name="aNewPlanUUID">选中计划Uuid</param>
+        /// <param name="aNewGroupUUID">选中分组Uuid</param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool ParentDeleteReAdd(TaskCommand aComm, DbConnection aConn, DBKey aKey,
+             GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus,
+             long aOldGroupUUID, long aNewPlanUUID, long aNewGroupUUID)
+        {
+            //检查变量
+
+            try
+            {
+                if (aComm.IsCancel) { return false; }
+
+                var _SelectColumns = new List<SqlColumn>()
+                    { new SqlColumn(){ColumnName=StringTable.StringTable.GetString(12488), TableName=JW_PCShortSublinks.TableName},
+                      new SqlColumn(){ColumnName=StringTable.StringTable.GetString(19108), TableName=JW_PCShortSublinks.TableName},
+                      new SqlColumn(){ColumnName=StringTable.StringTable.GetString(19150), TableName=JW_PCShortSublinks.TableName}};
+                var _UpdateColumns = new List<string>()
+                    { StringTable.StringTable.GetString(19150), StringTable.StringTable.GetString(27668) };
+
+                var _ParentDic = new ConcurrentDictionary<long, long>();
+
+                var _DBWheres = new List<SqlWhere>() {
+                  dal.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And,StringTable.StringTable.GetString(19108),aOldGroupUUID) };
+
+                var _SelectCommand = dal.GetSelectCommand(aConn, _DBWheres, null, null, _SelectColumns.ToArray());
+                // The update and delete commands are built once with a placeholder id of 0. The
+                // real id is bound per row through SetParameter before each run.
+                var _DeleteCommand = dal.GetUpdateCommand(aConn, 0, _UpdateColumns.ToArray());
+                var _DeleteByUUidCommand = dal.GetDeleteCommand(aConn, 0);
+                
+                using (DbDataReader _Reader = dal.ExecuteReader(_SelectCommand))
+                {
+                    while (_Reader != null && _Reader.Read())
+                    {
+                        // On cancel this method returns false without rolling back. The caller
+                        // owns the connection and the transaction and must undo the work itself.
+                        if (aComm.IsCancel) { return false; }
+
+                        var _Model = new MPCShortSublinks();
+                        ReaderToModel(_Reader, _Model, _SelectColumns.ToArray());
+
+                        //占坑
+                        var _NewUUidId = GuidFactory.GetGuid(aKey);
+
+                        var _CopyCommand = dal.GetCopyCommand(aConn, _Model.UUID, aNewPlanUUID, 0,
+                                aNewGroupUUID, 0, _NewUUidId);
+
+                        dal.ExecuteNonQuery(_CopyCommand);
+
+                        //添加分组索引
+                        aGridAgent.Add(EDataType.PCShortSublinks, aNewGroupUUID, _NewUUidId);
+
+                        // A record tagged Added exists only locally, so it is removed outright
+                        // together with its grid index entry. Any other record is kept and tagged
+                        // QuickDeled, so the deletion can still be carried out later.
+                        if (_Model.Tag == ETagType.Add)
+                        {
+                            //如果本身就是新加的直接删除（那么索引也无所谓）       
+
+                            aGridAgent.Delete(EDataType.PCShortSublinks, _Model.UUID);
+                           
+                            dal.SetParameter(_DeleteByUUidCommand, StringTable.StringTable.GetString(12488), _Model.UUID);
+                            dal.ExecuteNonQuery(_DeleteByUUidCommand);
+                        }
+                        else
+                        {
+                            //删除已有的设置为快速删除  
+                            _Model.Tag = ETagType.Delete;
+                            _Model.LastUpdateTime = DateTime.Now;
+
+                            dal.SetParameter(_DeleteCommand, StringTable.StringTable.GetString(12488), _Model.UUID);
+                            dal.SetParameter(_DeleteCommand, _Model, _UpdateColumns.ToArray());
+                            dal.ExecuteNonQuery(_DeleteCommand);
+
+                        }
+
+                        // The dictionary is used as a set of the source group ids whose records
+                        // changed. Repeated records of one group write the same key, so each group
+                        // is checked for duplicates only once.
+                        _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
+
+                        //添加已经改变的在线分组（树状结构）
+                        aTreeStatus.Add(EDataType.PCShortSublinks, _Model.GroupUUID);
+
+                    }
+                }
+
+                //执行重复检查，因为批量操作，将葶执行结构的前外逻辑移除
+                if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
+                    RepeatValid(aConn, _ParentDic.Keys.ToList());
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                return false;
+            }
+        }
+
+
         #endregion
 
         #region 粘贴
@@ -436,6 +548,47 @@ namespace Editor.BLL.EditorDB
             finally
             {
                 _DBHelper.ReleaseWriter();
+            }
+        }
+
+        /// <summary>
+        /// 快速粘贴
+        /// </summary>
+        /// <param name="aComm"></param>
+        /// <param name="aConn"></param>
+        /// <param name="aKey"></param>
+        /// <param name="aGridAgent"></param>
+        /// <param name="aTreeStatus"></param>
+        /// <param name="aEditType"></param>
+        /// <param name="aOldGroupUUID"></param>
+        /// <param name="aNewGroupUUID"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool ParentPaste(TaskCommand aComm, DbConnection aConn, DBKey aKey,
+            GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus,
+            CopyCutPasteType aEditType, long aOldGroupUUID,
+            long aNewPlanUUID, long aNewPlanID,
+            long aNewGroupUUID, long aNewGroupID)
+        {
+            //检查变量
+            try
+            {
+                if (aComm.IsCancel) { return false; }
+
+                switch (aEditType)
+                {
+                    case CopyCutPasteType.Copy:
+                        return CopyParentSublinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
+                    case CopyCutPasteType.Cut:
+                        return CutParentSublinks(aComm, aConn, aKey, aGridAgent, aTreeStatus, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);                        
+                    default:
+                        return true;
+                }
+            }
+            catch (Exception ex)
+            {
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                return false;
             }
         }
 
