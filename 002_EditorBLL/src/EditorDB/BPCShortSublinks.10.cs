@@ -33,15 +33,15 @@ namespace Editor.BLL.EditorDB
                     if (aComm.IsCancel) { return; }
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere wheret = KeyDB.GetWhereContain(ESqlConnectionSign.AND, Domain.Config.Sql.Table.PCShortSublinks.UUID, taskUuid);
+                    SqlWhere wheret = dal.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, taskUuid);
                     wheres.Add(wheret);
-                    DbCommand comm = KeyDB.GetSelectCommand(_DBHelper.Conn, wheres, null, null, _SelectColumns);
+                    DbCommand comm = dal.GetSelectCommand(_DBHelper.Conn, wheres, null, null, _SelectColumns);
                     // The update and default-tag commands are built once per block with a
                     // placeholder key; each row below sets its own UUID before running them, so
                     // the same command object serves every row.
-                    DbCommand commUpdate = KeyDB.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                    DbCommand commDefaultTag = KeyDB.GetDefaultTagCommand(_DBHelper.Conn, 0);
-                    using (var reader = ((IBasic)KeyDB).ExecuteReader(comm))
+                    DbCommand commUpdate = dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                    DbCommand commDefaultTag = dal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                    using (var reader = dal.ExecuteReader(comm))
                     {
                         if (reader != null)
                         {
@@ -58,24 +58,24 @@ namespace Editor.BLL.EditorDB
                                 // Only an untouched row is promoted to Changed; a row that already
                                 // has another tag keeps it, so that tag is not lost by overwriting
                                 // it.
-                                if (msg.Tag == Editor.Domain.CommEnum.ETagType.None)
+                                if (msg.Tag == Editor.Domain.CommEnum.ETagType.Default)
                                 {
-                                    msg.Tag = Editor.Domain.CommEnum.ETagType.Changed;
+                                    msg.Tag = Editor.Domain.CommEnum.ETagType.Update;
                                 }
                                 // Only the columns listed in _UpdateColumns are written back, so
                                 // Pause and LastUpdateTime must be among them for these two
                                 // assignments to reach the database.
                                 msg.Pause = aData;
                                 msg.LastUpdateTime = _UpdateTime;
-                                ((IBasic)KeyDB).SetParameter(commUpdate, Domain.Config.Sql.Table.PCShortSublinks.UUID, msg.UUID);
-                                KeyDB.SetParameter(commUpdate, msg, _UpdateColumns);
-                                ((IBasic)KeyDB).ExecuteNonQuery(commUpdate);
+                                dal.SetParameter(commUpdate, JW_PCShortSublinks.UUID, msg.UUID);
+                                dal.SetParameter(commUpdate, msg, _UpdateColumns);
+                                dal.ExecuteNonQuery(commUpdate);
                                 // The default-tag pass runs only when IgnoreTagCheck is 0; any
                                 // other value skips it and leaves the tag set just above as it is.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)KeyDB).SetParameter(commDefaultTag, Domain.Config.Sql.Table.PCShortSublinks.UUID, msg.UUID);
-                                    ((IBasic)KeyDB).ExecuteNonQuery(commDefaultTag);
+                                    dal.SetParameter(commDefaultTag, JW_PCShortSublinks.UUID, msg.UUID);
+                                    dal.ExecuteNonQuery(commDefaultTag);
                                 }
                                 // Records the row's group so the group tree can be refreshed for
                                 // each group that had a changed row.
@@ -91,7 +91,7 @@ namespace Editor.BLL.EditorDB
                 catch (Exception ex)
                 {
 
-                    AppServices2.ServiceLocator.KeyInterface.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     // The exception is only logged. Clearing _TaskResult makes every later block
                     // and row return early, so the remaining work stops after the first error.
                     _TaskResult = false;
@@ -108,13 +108,13 @@ namespace Editor.BLL.EditorDB
             {
                 try
                 {
-                    DbCommand commDefaultTag = KeyDB.GetDefaultTagCommand(aConn, aIndexs);
-                    ((IBasic)KeyDB).ExecuteNonQuery(commDefaultTag);
+                    DbCommand commDefaultTag = dal.GetDefaultTagCommand(aConn, taskUuid);
+                    dal.ExecuteNonQuery(commDefaultTag);
                 }
                 catch (Exception ex)
                 {
 
-                    AppServices2.ServiceLocator.KeyInterface.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             });
         }
@@ -125,14 +125,12 @@ namespace Editor.BLL.EditorDB
             {
                 // Clears the conflict flag for the row whose UUID is ParentUuid. As in the method
                 // above, a failure is only logged.
-                DbCommand commDefaultTag = KeyDB.GetConflictValidCommand(aConn, 0);
-                ((IBasic)KeyDB).SetParameter(commDefaultTag, Domain.Config.Sql.Table.PCShortSublinks.UUID, ParentUuid);
-                ((IBasic)KeyDB).ExecuteNonQuery(commDefaultTag);
+                ConflictValid(aConn, new List<long>() { ParentUuid });
             }
             catch (Exception ex)
             {
 
-                AppServices2.ServiceLocator.KeyInterface.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         // 查询【PC短链表】团队任务关联需要处理的数据行
@@ -147,18 +145,18 @@ namespace Editor.BLL.EditorDB
                     if (aComm.IsCancel) { return; }
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere wheret = KeyDB.GetWhereContain(ESqlConnectionSign.AND, Domain.Config.Sql.Table.PCShortSublinks.UUID, taskUuid);
+                    SqlWhere wheret = dal.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, taskUuid);
                     wheres.Add(wheret);
 
                     // The select and ReaderToModel are given no column list here, so the whole row
                     // is loaded. Every column is then available for the validation below.
-                    DbCommand comm = KeyDB.GetSelectCommand(_DBHelper.Conn, wheres, null, null, null);
+                    DbCommand comm = dal.GetSelectCommand(_DBHelper.Conn, wheres, null, null, null);
                     // _UpdateColumns is converted to an array once for the command and again for
                     // each row's parameters; both calls must receive the same columns in the same
                     // order.
-                    DbCommand commUpdate = KeyDB.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand commDefaultTag = KeyDB.GetDefaultTagCommand(_DBHelper.Conn, 0);
-                    using (var reader = ((IBasic)KeyDB).ExecuteReader(comm))
+                    DbCommand commUpdate = dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                    DbCommand commDefaultTag = dal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                    using (var reader = dal.ExecuteReader(comm))
                     {
                         if (reader != null)
                         {
@@ -175,65 +173,65 @@ namespace Editor.BLL.EditorDB
                                 // is still revalidated, retagged and saved with its loaded values.
                                 switch (_UpdateColumn)
                                 {
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text1:
-                                        (msg as JW_PCShortSublinks).Text1 = _UpdateData;
+                                    case JW_PCShortSublinks.Text1:
+                                        msg.Text1 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text2:
-                                        (msg as JW_PCShortSublinks).Text2 = _UpdateData;
+                                    case JW_PCShortSublinks.Text2:
+                                        msg.Text2 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text3:
-                                        (msg as JW_PCShortSublinks).Text3 = _UpdateData;
+                                    case JW_PCShortSublinks.Text3:
+                                        msg.Text3 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text4:
-                                        (msg as JW_PCShortSublinks).Text4 = _UpdateData;
+                                    case JW_PCShortSublinks.Text4:
+                                        msg.Text4 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text5:
-                                        (msg as JW_PCShortSublinks).Text5 = _UpdateData;
+                                    case JW_PCShortSublinks.Text5:
+                                        msg.Text5 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text6:
-                                        (msg as JW_PCShortSublinks).Text6 = _UpdateData;
+                                    case JW_PCShortSublinks.Text6:
+                                        msg.Text6 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text7:
-                                        (msg as JW_PCShortSublinks).Text7 = _UpdateData;
+                                    case JW_PCShortSublinks.Text7:
+                                        msg.Text7 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text8:
-                                        (msg as JW_PCShortSublinks).Text8 = _UpdateData;
+                                    case JW_PCShortSublinks.Text8:
+                                        msg.Text8 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text9:
-                                        (msg as JW_PCShortSublinks).Text9 = _UpdateData;
+                                    case JW_PCShortSublinks.Text9:
+                                        msg.Text9 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Text10:
-                                        (msg as JW_PCShortSublinks).Text10 = _UpdateData;
+                                    case JW_PCShortSublinks.Text10:
+                                        msg.Text10 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url1:
-                                        (msg as JW_PCShortSublinks).Url1 = _UpdateData;
+                                    case JW_PCShortSublinks.Url1:
+                                        msg.Url1 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url2:
-                                        (msg as JW_PCShortSublinks).Url2 = _UpdateData;
+                                    case JW_PCShortSublinks.Url2:
+                                        msg.Url2 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url3:
-                                        (msg as JW_PCShortSublinks).Url3 = _UpdateData;
+                                    case JW_PCShortSublinks.Url3:
+                                        msg.Url3 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url4:
-                                        (msg as JW_PCShortSublinks).Url4 = _UpdateData;
+                                    case JW_PCShortSublinks.Url4:
+                                        msg.Url4 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url5:
-                                        (msg as JW_PCShortSublinks).Url5 = _UpdateData;
+                                    case JW_PCShortSublinks.Url5:
+                                        msg.Url5 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url6:
-                                        (msg as JW_PCShortSublinks).Url6 = _UpdateData;
+                                    case JW_PCShortSublinks.Url6:
+                                        msg.Url6 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url7:
-                                        (msg as JW_PCShortSublinks).Url7 = _UpdateData;
+                                    case JW_PCShortSublinks.Url7:
+                                        msg.Url7 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url8:
-                                        (msg as JW_PCShortSublinks).Url8 = _UpdateData;
+                                    case JW_PCShortSublinks.Url8:
+                                        msg.Url8 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url9:
-                                        (msg as JW_PCShortSublinks).Url9 = _UpdateData;
+                                    case JW_PCShortSublinks.Url9:
+                                        msg.Url9 = _UpdateData;
                                         break;
-                                    case Domain.Config.Sql.Table.PCShortSublinks.Url10:
-                                        (msg as JW_PCShortSublinks).Url10 = _UpdateData;
+                                    case JW_PCShortSublinks.Url10:
+                                        msg.Url10 = _UpdateData;
                                         break;
                                 }
                                 // The row is validated after the new value is set, so the error
@@ -265,13 +263,13 @@ namespace Editor.BLL.EditorDB
                                     }
                                     else
                                     {
-                                        localStatus.RemoveAll((e) => e.ColumnName == Domain.Config.Sql.Table.PCShortSublinks.Text1);
+                                        localStatus.RemoveAll((e) => e.ColumnName == JW_PCShortSublinks.Text1);
                                     }
                                     localStatus.AddRange(localStatusBulltShouldSets);
                                 }
                                 else if (localStatus != null)
                                 {
-                                    localStatus.RemoveAll((e) => e.ColumnName == Domain.Config.Sql.Table.PCShortSublinks.Text1);
+                                    localStatus.RemoveAll((e) => e.ColumnName == JW_PCShortSublinks.Text1);
                                 }
                                 // An empty or missing list is saved as an empty string, never as
                                 // "[]". A row with no errors therefore has a blank LocalStatus.
@@ -287,20 +285,20 @@ namespace Editor.BLL.EditorDB
 
                                 // The tag rule matches the pause method above: None becomes
                                 // Changed, and any other tag is left as it is.
-                                if (msg.Tag == Editor.Domain.CommEnum.ETagType.None)
+                                if (msg.Tag == Editor.Domain.CommEnum.ETagType.Default)
                                 {
-                                    msg.Tag = Editor.Domain.CommEnum.ETagType.Changed;
+                                    msg.Tag = Editor.Domain.CommEnum.ETagType.Update;
                                 }
                                 // Every row in one call gets the same _UpdateTime, so all rows
                                 // changed together carry one shared timestamp.
                                 msg.LastUpdateTime = _UpdateTime;
-                                ((IBasic)KeyDB).SetParameter(commUpdate, Domain.Config.Sql.Table.PCShortSublinks.UUID, msg.UUID);
-                                KeyDB.SetParameter(commUpdate, msg, _UpdateColumns.ToArray());
-                                ((IBasic)KeyDB).ExecuteNonQuery(commUpdate);
+                                dal.SetParameter(commUpdate, JW_PCShortSublinks.UUID, msg.UUID);
+                                dal.SetParameter(commUpdate, msg, _UpdateColumns.ToArray());
+                                dal.ExecuteNonQuery(commUpdate);
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)KeyDB).SetParameter(commDefaultTag, Domain.Config.Sql.Table.PCShortSublinks.UUID, msg.UUID);
-                                    ((IBasic)KeyDB).ExecuteNonQuery(commDefaultTag);
+                                    dal.SetParameter(commDefaultTag, JW_PCShortSublinks.UUID, msg.UUID);
+                                    dal.ExecuteNonQuery(commDefaultTag);
                                 }
                                 _TreeStatus.Add(EDataType.PCShortSublinks, msg.GroupUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -314,7 +312,7 @@ namespace Editor.BLL.EditorDB
 
                     // The error is logged, and clearing _TaskResult stops the rest of the blocks
                     // and rows, the same as in the pause method.
-                    AppServices2.ServiceLocator.KeyInterface.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             });

@@ -53,5 +53,36 @@ namespace Editor.DalSQLite.Basic
                 + " WHERE \"UUID\" = @UUID";
             return _Comm;
         }
+
+        /// <summary>
+        /// 按UUID复位标签：改过的行各备份列都与备份相同时标签回到默认；条件参数 @UUID（置 0 后逐行设）
+        /// </summary>
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
+        {
+            DbCommand _Comm = this.NewBakDefaultTagCommand(aConn);
+            AddParameter(_Comm, "UUID", aUUID);
+            _Comm.CommandText += " AND \"UUID\" = @UUID";
+            return _Comm;
+        }
+
+        /// <summary>
+        /// 按所给各UUID复位标签（同上）
+        /// </summary>
+        public DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs)
+        {
+            DbCommand _Comm = this.NewBakDefaultTagCommand(aConn);
+            _Comm.CommandText += " AND " + this.WhereText(_Comm, new List<Domain.SQL.Model.SqlWhere>() { this.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, "UUID", aIndexs) }, null).Substring(" WHERE ".Length);
+            return _Comm;
+        }
+
+        private DbCommand NewBakDefaultTagCommand(DbConnection aConn)
+        {
+            DbCommand _Comm = NewCommand(aConn);
+            AddParameter(_Comm, "DefaultTag", (long)Domain.CommEnum.ETagType.Default);
+            AddParameter(_Comm, "UpdateTag", (long)Domain.CommEnum.ETagType.Update);
+            _Comm.CommandText = "UPDATE " + Quote(_TableName) + " SET \"Tag\" = @DefaultTag WHERE \"Tag\" = @UpdateTag AND "
+                + string.Join(" AND ", _Columns.Where(aColumn => aColumn != "Tag" && _Columns.Contains(aColumn + "Bak")).Select(aColumn => Quote(aColumn) + " IS " + Quote(aColumn + "Bak")));
+            return _Comm;
+        }
     }
 }

@@ -32,5 +32,15 @@ namespace Editor.DalInterface.EditorDB
         /// 复制一行为新增的行（新UUID，无ID，新的计划与单元）
         /// </summary>
         DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, long aNewPlanUUID, long aNewPlanID, long aNewGroupUUID, long aNewGroupID, long aNewUUID);
+
+        /// <summary>
+        /// 按UUID复位标签（改过而各备份列未变的行回到默认）；条件参数 @UUID
+        /// </summary>
+        DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID);
+
+        /// <summary>
+        /// 按所给各UUID复位标签（同上）
+        /// </summary>
+        DbCommand GetDefaultTagCommand(DbConnection aConn, System.Collections.Generic.List<long> aIndexs);
     }
 }
