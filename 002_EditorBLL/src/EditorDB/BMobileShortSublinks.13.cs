@@ -35,7 +35,7 @@ namespace Editor.BLL.EditorDB
 
                 var _UpdateColumns = MobileShortSublinksDal.FieldEachColumn((EDataType)34, updateColumns);
                 
-                var _UpdateTime = DateTimeHelper.GetNow();
+                var _UpdateTime = DateTime.Now;
                 var _TaskResult = true;
                 // The total is the number of requested ids, not rows found. An id with no matching
                 // row is never counted, so progress can finish below the total.
@@ -71,12 +71,12 @@ namespace Editor.BLL.EditorDB
                             var _SqlWhere = new List<SqlWhere>();
                             // Or-joined condition on the id column: one select fetches every row
                             // whose id is in this batch.
-                            var _Where = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Or, StringTable.StringTable.GetString(12488), taskUuid);
+                            var _Where = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.OR, StringTable.StringTable.GetString(12488), taskUuid);
                             _SqlWhere.Add(_Where);
 
                             // The commands are built once per batch and reused for each row read,
                             // with their parameters set again before every execution.
-                            DbCommand _Select = MobileShortSublinksDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere);
+                            DbCommand _Select = MobileShortSublinksDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null);
                             DbCommand _Update;
                             // With backup, the edited record is inserted as a new row with all
                             // fields and the stored row is left as it is. Without backup, only
@@ -197,7 +197,7 @@ namespace Editor.BLL.EditorDB
                                         // record carries a tag.
                                         if (_UpdateItem.Tag == 0)
                                         {
-                                            _UpdateItem.Tag = ETagType.Blue;
+                                            _UpdateItem.Tag = ETagType.Update;
                                         }
 
                                         if (_NeedRepeat == true || aData.NeedBackup == true)
@@ -236,9 +236,9 @@ namespace Editor.BLL.EditorDB
                                             // Only backup inserts create a new row, so only they
                                             // are added to the grid index. The tree status marks
                                             // the group as edited in both cases.
-                                            _GridAgent.Add(EDataType.JW_MobileShortSublinks, _UpdateItem.GroupUUID, _UpdateItem.UUID);
+                                            _GridAgent.Add(EDataType.MobileShortSublinks, _UpdateItem.GroupUUID, _UpdateItem.UUID);
                                         }
-                                        _TreeStatus.Add(EDataType.JW_MobileShortSublinks, _UpdateItem.GroupUUID);
+                                        _TreeStatus.Add(EDataType.MobileShortSublinks, _UpdateItem.GroupUUID);
 
                                         // These counters are shared by all parallel batches, so
                                         // they are raised through the helper by reference.
@@ -279,7 +279,7 @@ namespace Editor.BLL.EditorDB
                 _UpdateLocker.Lock();
 
                 var _UpdateColumns = MobileShortSublinksDal.FieldEachColumn((EDataType)34, updateColumns);
-                var _UpdateTime = DateTimeHelper.GetNow();
+                var _UpdateTime = DateTime.Now;
                 var _TaskResult = true;
                 var _TaskTotalCount = uuids.Count;
                 var _TaskCurrentCount = 0;
@@ -301,10 +301,10 @@ namespace Editor.BLL.EditorDB
                             }
 
                             var _SqlWhere = new List<SqlWhere>();
-                            var _Where = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Or, StringTable.StringTable.GetString(12488), taskUuid);
+                            var _Where = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.OR, StringTable.StringTable.GetString(12488), taskUuid);
                             _SqlWhere.Add(_Where);
 
-                            DbCommand _Select = MobileShortSublinksDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere);
+                            DbCommand _Select = MobileShortSublinksDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null);
                             // This path always updates rows in place. There is no backup insert,
                             // no repeat handling and no grid index entry.
                             DbCommand _Update = MobileShortSublinksDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
@@ -330,7 +330,7 @@ namespace Editor.BLL.EditorDB
                                         // False means the template changed nothing for this row.
                                         // The row counts toward progress only, and nothing is
                                         // written.
-                                        var _TemplateResult = TemplateDefaultValueResult(_UpdateItem, aTemplate);
+                                        var _TemplateResult = URLTrackFun(_UpdateItem, aTemplate);
                                         if (_TemplateResult == false)
                                         {
                                             MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -391,7 +391,7 @@ namespace Editor.BLL.EditorDB
                                         // written.
                                         if (_UpdateItem.Tag == 0)
                                         {
-                                            _UpdateItem.Tag = ETagType.Blue;
+                                            _UpdateItem.Tag = ETagType.Update;
                                         }
                                         //进行写入
                                         MobileShortSublinksDal.SetParameter(_Update, StringTable.StringTable.GetString(12488), _UpdateItem.UUID);
@@ -408,7 +408,7 @@ namespace Editor.BLL.EditorDB
                                         }
 
                                         // Every written row marks its group in the tree status.
-                                        _TreeStatus.Add(EDataType.JW_MobileShortSublinks, _UpdateItem.GroupUUID);
+                                        _TreeStatus.Add(EDataType.MobileShortSublinks, _UpdateItem.GroupUUID);
 
                                         MyTools.CountIncrement(ref _TaskCurrentCount);
                                         aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -446,7 +446,7 @@ namespace Editor.BLL.EditorDB
                 _UpdateLocker.Lock();
 
                 var _UpdateColumns = MobileShortSublinksDal.FieldEachColumn((EDataType)34, updateColumns);
-                var _UpdateTime = DateTimeHelper.GetNow();
+                var _UpdateTime = DateTime.Now;
                 var _TaskResult = true;
                 var _TaskTotalCount = uuids.Count;
                 var _TaskCurrentCount = 0;
@@ -482,10 +482,10 @@ namespace Editor.BLL.EditorDB
                             }
 
                             var _SqlWhere = new List<SqlWhere>();
-                            var _Where = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Or, StringTable.StringTable.GetString(12488), taskUuid);
+                            var _Where = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.OR, StringTable.StringTable.GetString(12488), taskUuid);
                             _SqlWhere.Add(_Where);
 
-                            DbCommand _Select = MobileShortSublinksDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere);
+                            DbCommand _Select = MobileShortSublinksDal.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null);
                             DbCommand _Update;
                             // With backup, an edited copy is inserted and the original row is
                             // kept. Without it, the listed columns are updated in place.
@@ -596,7 +596,7 @@ namespace Editor.BLL.EditorDB
                                         }
                                         if (_UpdateItem.Tag == 0)
                                         {
-                                            _UpdateItem.Tag = ETagType.Blue;
+                                            _UpdateItem.Tag = ETagType.Update;
                                         }
 
 
@@ -634,9 +634,9 @@ namespace Editor.BLL.EditorDB
                                         {
                                             // Only inserted backup rows are new to the grid, so
                                             // only they are indexed here.
-                                            _GridAgent.Add(EDataType.JW_MobileShortSublinks, _UpdateItem.GroupUUID, _UpdateItem.UUID);
+                                            _GridAgent.Add(EDataType.MobileShortSublinks, _UpdateItem.GroupUUID, _UpdateItem.UUID);
                                         }
-                                        _TreeStatus.Add(EDataType.JW_MobileShortSublinks, _UpdateItem.GroupUUID);
+                                        _TreeStatus.Add(EDataType.MobileShortSublinks, _UpdateItem.GroupUUID);
 
                                         MyTools.CountIncrement(ref _TaskCurrentCount);
                                         aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);

@@ -30,7 +30,7 @@ namespace Editor.BLL.EditorDB
                 int _TaskTotalCount = taskUuidList.Count;
 
                 //父表写法
-                SqlColumn[] _ParentSelectColumns = BGroup.KeyColumns;
+                SqlColumn[] _ParentSelectColumns = { new SqlColumn(JW_Group.ID), new SqlColumn(JW_Group.UUID), new SqlColumn(JW_Group.PlanID), new SqlColumn(JW_Group.PlanUUID) };
                 // _TaskResult is shared by all items. After the first failure, the remaining items
                 // and rows return at once. Work that already ran is not undone here.
                 taskUuidList.ListExecuteNonQuery(_DBHelper.Conn, (taskUuid) =>
@@ -43,12 +43,12 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) { return; }
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.AND, EObjectField.UUID, taskUuid);
+                        SqlWhere _Where = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
                         _Wheres.Add(_Where);
 
                         // One insert command is built per group UUID and reused for every row its
                         // reader returns, with only the parameters reset.
-                        DbCommand _InsertComm = Dal.GetInsertCommand(_DBHelper.Conn);
+                        DbCommand _InsertComm = dal.GetInsertCommand(_DBHelper.Conn);
 
                         // Only the group key columns are read. The copy takes its group and plan
                         // IDs and UUIDs from this reader, not from aData.
@@ -64,8 +64,7 @@ namespace Editor.BLL.EditorDB
                                     if (_TaskResult == false) { return; }
                                     if (aComm.IsCancel) { return; }
 
-                                    var _Data = new MPCShortSublinks();
-                                    _Data.BaseCopy(aData);
+                                    var _Data = aData.Clone() as MPCShortSublinks;
                                     _Data.GroupID = MyConvert.ToLong(_Reader["ID"]);
                                     _Data.GroupUUID = MyConvert.ToLong(_Reader["UUID"]);
                                     _Data.PlanID = MyConvert.ToLong(_Reader["PlanID"]);
@@ -76,8 +75,8 @@ namespace Editor.BLL.EditorDB
                                     _Data.ID = 0;
                                     _Data.UUID = GuidFactory.GetGuid(aKey);
 
-                                    Dal.SetParameter(_InsertComm, _Data);
-                                    Dal.ExecuteNonQuery(_InsertComm);
+                                    dal.SetParameter(_InsertComm, _Data);
+                                    dal.ExecuteNonQuery(_InsertComm);
 
                                     // The grid index and the tree edit status are updated only
                                     // after the insert has run. If the insert throws, neither is
@@ -88,13 +87,13 @@ namespace Editor.BLL.EditorDB
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                                 }
                             }
-                        }, _SelectColumns: _ParentSelectColumns.ToArray());
+                        }, _ParentSelectColumns);
                     }
-                    catch (Exception ex) { AppServices2.ServiceLocator.GetInstance().Print.Error(ex); _TaskResult = false; }
+                    catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); _TaskResult = false; }
                 }, _BlockCount: 66);
                 if (_TaskResult == false) { return; }
             }
-            catch (Exception ex) { AppServices2.ServiceLocator.GetInstance().Print.Error(ex); }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); }
         }
 
         /// <summary>
@@ -109,8 +108,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 bool _TaskResult = true;
-                SqlColumn[] _SelectColumns = { EObjectField._ID,EObjectField._UUID,EObjectField._Name,EObjectField._ParentID
-                ,EObjectField._Tag,EObjectField._Flush,EObjectField._RestoreTag,EObjectField._Remark };
+                SqlColumn[] _SelectColumns = Columns(JW_PCShortSublinks.ID, JW_PCShortSublinks.UUID, JW_PCShortSublinks.GroupUUID, JW_PCShortSublinks.Tag);
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                 int _TaskCurrentCount = 0;
@@ -127,14 +125,14 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) { return; }
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = Dal.GetWhereContain(ESqlConnectionSign.AND, EObjectField.UUID, taskUuid);
+                        SqlWhere _Where = dal.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, taskUuid);
                         _Wheres.Add(_Where);
 
-                        DbCommand _DelComm = Dal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
-                        DbCommand _RestoreComm = Dal.GetRestoreCommand(_DBHelper.Conn, 0);
-                        DbCommand _PhysicsDelCom = Dal.GetDeleteCommand(_DBHelper.Conn, 0);
+                        DbCommand _DelComm = dal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
+                        DbCommand _RestoreComm = dal.GetRestoreCommand(_DBHelper.Conn, 0);
+                        DbCommand _PhysicsDelCom = dal.GetDeleteCommand(_DBHelper.Conn, 0);
 
-                        using (DbDataReader _Reader = Dal.ExecuteReader(_DelComm))
+                        using (DbDataReader _Reader = dal.ExecuteReader(_DelComm))
                         {
                             if (_Reader != null)
                             {
@@ -153,13 +151,13 @@ namespace Editor.BLL.EditorDB
                                     if (_Data.Tag == ETagType.Add)  //ADD --> Del = Physics
                                     {
                                         _GridAgent.Delete(EDataType.PCShortSublinks, _Data.UUID);
-                                        Dal.SetParameter(_PhysicsDelCom, EObjectField.UUID, _Data.UUID);
-                                        Dal.ExecuteNonQuery(_PhysicsDelCom);
+                                        dal.SetParameter(_PhysicsDelCom, JW_PCShortSublinks.UUID, _Data.UUID);
+                                        dal.ExecuteNonQuery(_PhysicsDelCom);
                                     }
                                     else
                                     {
-                                        Dal.SetParameter(_RestoreComm, EObjectField.UUID, _Data.UUID);
-                                        Dal.ExecuteNonQuery(_RestoreComm);
+                                        dal.SetParameter(_RestoreComm, JW_PCShortSublinks.UUID, _Data.UUID);
+                                        dal.ExecuteNonQuery(_RestoreComm);
                                     }
 
                                     _ParentDic[_Data.GroupUUID] = _Data.GroupUUID;
@@ -172,11 +170,11 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    catch (Exception ex) { AppServices2.ServiceLocator.GetInstance().Print.Error(ex); _TaskResult = false; }
+                    catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); _TaskResult = false; }
                 }, _BlockCount: 66);
                 if (_TaskResult == false) { return; }
             }
-            catch (Exception ex) { AppServices2.ServiceLocator.GetInstance().Print.Error(ex); }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); }
         }
 
         /// <summary>
@@ -193,13 +191,8 @@ namespace Editor.BLL.EditorDB
                 bool _TaskResult = true;
                 // GroupUUID has to be in the select list, because the tree status below is keyed
                 // on it.
-                SqlColumn[] _SelectColumns = {
-                    EObjectField._ID,EObjectField._UUID,EObjectField._Name
-                ,EObjectField._PlanID,EObjectField._PlanUUID
-                ,EObjectField._ParentID,EObjectField._GroupID
-                ,EObjectField._GroupUUID,EObjectField._Tag,EObjectField._Flush
-                ,EObjectField._RestoreTag,EObjectField._Remark };
-                string[] _UpdateColumns = { EObjectField.Tag, EObjectField.LastUpdateTime };
+                SqlColumn[] _SelectColumns = Columns(JW_PCShortSublinks.ID, JW_PCShortSublinks.UUID, JW_PCShortSublinks.PlanID, JW_PCShortSublinks.PlanUUID, JW_PCShortSublinks.GroupID, JW_PCShortSublinks.GroupUUID, JW_PCShortSublinks.Tag);
+                string[] _UpdateColumns = { JW_PCShortSublinks.Tag, JW_PCShortSublinks.LastUpdateTime };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                 int _TaskCurrentCount = 0;
@@ -213,14 +206,14 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) { return; }
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = Dal.GetWhereContain(ESqlConnectionSign.AND, EObjectField.UUID, taskUuid);
+                        SqlWhere _Where = dal.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, taskUuid);
                         _Wheres.Add(_Where);
 
-                        DbCommand _Comm = Dal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
-                        DbCommand _UpdateComm = Dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                        DbCommand _PhysicsDelCom = Dal.GetDeleteCommand(_DBHelper.Conn, 0);
+                        DbCommand _Comm = dal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
+                        DbCommand _UpdateComm = dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                        DbCommand _PhysicsDelCom = dal.GetDeleteCommand(_DBHelper.Conn, 0);
 
-                        using (DbDataReader _Reader = Dal.ExecuteReader(_Comm))
+                        using (DbDataReader _Reader = dal.ExecuteReader(_Comm))
                         {
                             if (_Reader != null)
                             {
@@ -238,8 +231,8 @@ namespace Editor.BLL.EditorDB
                                     if (_Data.Tag == ETagType.Add)  //ADD --> Del = Physics
                                     {
                                         _GridAgent.Delete(EDataType.PCShortSublinks, _Data.UUID);
-                                        Dal.SetParameter(_PhysicsDelCom, EObjectField.UUID, _Data.UUID);
-                                        Dal.ExecuteNonQuery(_PhysicsDelCom);
+                                        dal.SetParameter(_PhysicsDelCom, JW_PCShortSublinks.UUID, _Data.UUID);
+                                        dal.ExecuteNonQuery(_PhysicsDelCom);
                                     }
                                     else
                                     {
@@ -250,9 +243,9 @@ namespace Editor.BLL.EditorDB
                                         // LastUpdateTime is set from the local clock at the moment
                                         // each row is handled.
                                         _Data.LastUpdateTime = DateTime.Now;
-                                        Dal.SetParameter(_UpdateComm, EObjectField.UUID, _Data.UUID);
-                                        Dal.SetParameter(_UpdateComm, _Data, _UpdateColumns);
-                                        Dal.ExecuteNonQuery(_UpdateComm);
+                                        dal.SetParameter(_UpdateComm, JW_PCShortSublinks.UUID, _Data.UUID);
+                                        dal.SetParameter(_UpdateComm, _Data, _UpdateColumns);
+                                        dal.ExecuteNonQuery(_UpdateComm);
                                     }
 
                                     _ParentDic[_Data.GroupUUID] = _Data.GroupUUID;
@@ -265,11 +258,11 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    catch (Exception ex) { AppServices2.ServiceLocator.GetInstance().Print.Error(ex); _TaskResult = false; }
+                    catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); _TaskResult = false; }
                 }, _BlockCount: 66);
                 if (_TaskResult == false) { return; }
             }
-            catch (Exception ex) { AppServices2.ServiceLocator.GetInstance().Print.Error(ex); }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); }
         }
 
         /// <summary>
@@ -283,13 +276,8 @@ namespace Editor.BLL.EditorDB
             try
             {
                 bool _TaskResult = true;
-                SqlColumn[] _SelectColumns = {
-                    EObjectField._ID,EObjectField._UUID,EObjectField._Name
-                ,EObjectField._PlanID,EObjectField._PlanUUID
-                ,EObjectField._ParentID,EObjectField._GroupID
-                ,EObjectField._GroupUUID,EObjectField._Tag,EObjectField._Flush
-                ,EObjectField._RestoreTag,EObjectField._Remark };
-                string[] _UpdateColumns = { EObjectField.Tag, EObjectField.LastUpdateTime };
+                SqlColumn[] _SelectColumns = Columns(JW_PCShortSublinks.ID, JW_PCShortSublinks.UUID, JW_PCShortSublinks.PlanID, JW_PCShortSublinks.PlanUUID, JW_PCShortSublinks.GroupID, JW_PCShortSublinks.GroupUUID, JW_PCShortSublinks.Tag);
+                string[] _UpdateColumns = { JW_PCShortSublinks.Tag, JW_PCShortSublinks.LastUpdateTime };
 
                 int _TaskCurrentCount = 0;
                 int _TaskTotalCount = taskUuidList.Count;
@@ -302,14 +290,14 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel) { return; }
 
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = Dal.GetWhereContain(ESqlConnectionSign.AND, EObjectField.UUID, taskUuid);
+                        SqlWhere _Where = dal.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, taskUuid);
                         _Wheres.Add(_Where);
 
-                        DbCommand _Comm = Dal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
-                        DbCommand _UpdateComm = Dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                        DbCommand _PhysicsDelCom = Dal.GetDeleteCommand(_DBHelper.Conn, 0);
+                        DbCommand _Comm = dal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
+                        DbCommand _UpdateComm = dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                        DbCommand _PhysicsDelCom = dal.GetDeleteCommand(_DBHelper.Conn, 0);
 
-                        using (DbDataReader _Reader = Dal.ExecuteReader(_Comm))
+                        using (DbDataReader _Reader = dal.ExecuteReader(_Comm))
                         {
                             if (_Reader != null)
                             {
@@ -330,10 +318,10 @@ namespace Editor.BLL.EditorDB
                                     // and group, so it runs before the old row is deleted or
                                     // re-tagged. The copy goes into the same plan and group under
                                     // _CreateUUID.
-                                    DbCommand _ReAddComm = Dal.GetDeleteReAddCommand(_DBHelper.Conn
+                                    DbCommand _ReAddComm = dal.GetCopyCommand(_DBHelper.Conn
                                         , _Data.UUID, _Data.PlanUUID, _Data.PlanID, _Data.GroupUUID, _Data.GroupID, _CreateUUID);
 
-                                    Dal.ExecuteNonQuery(_ReAddComm);
+                                    dal.ExecuteNonQuery(_ReAddComm);
                                     // The new row gets its grid entry no matter how the old row is
                                     // tagged. Only an Add-tagged old row loses its grid entry
                                     // below.
@@ -344,8 +332,8 @@ namespace Editor.BLL.EditorDB
                                     if (_Data.Tag == ETagType.Add)  //ADD --> Del = Physics
                                     {
                                         _GridAgent.Delete(EDataType.PCShortSublinks, _Data.UUID);
-                                        Dal.SetParameter(_PhysicsDelCom, EObjectField.UUID, _Data.UUID);
-                                        Dal.ExecuteNonQuery(_PhysicsDelCom);
+                                        dal.SetParameter(_PhysicsDelCom, JW_PCShortSublinks.UUID, _Data.UUID);
+                                        dal.ExecuteNonQuery(_PhysicsDelCom);
                                     }
                                     else
                                     {
@@ -353,9 +341,9 @@ namespace Editor.BLL.EditorDB
                                         // tagged Delete, next to the re-added copy.
                                         _Data.Tag = ETagType.Delete;
                                         _Data.LastUpdateTime = DateTime.Now;
-                                        Dal.SetParameter(_UpdateComm, EObjectField.UUID, _Data.UUID);
-                                        Dal.SetParameter(_UpdateComm, _Data, _UpdateColumns);
-                                        Dal.ExecuteNonQuery(_UpdateComm);
+                                        dal.SetParameter(_UpdateComm, JW_PCShortSublinks.UUID, _Data.UUID);
+                                        dal.SetParameter(_UpdateComm, _Data, _UpdateColumns);
+                                        dal.ExecuteNonQuery(_UpdateComm);
                                     }
 
                                     _TreeStatus.Add(EDataType.PCShortSublinks, _Data.GroupUUID);
@@ -365,11 +353,11 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    catch (Exception ex) { AppServices2.ServiceLocator.GetInstance().Print.Error(ex); _TaskResult = false; }
+                    catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); _TaskResult = false; }
                 }, _BlockCount: 66);
                 if (_TaskResult == false) { return; }
             }
-            catch (Exception ex) { AppServices2.ServiceLocator.GetInstance().Print.Error(ex); }
+            catch (Exception ex) { Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex); }
         }
     }
 }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
 using Editor.Domain.Common;
+using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 
 namespace Editor.BLL.EditorDB
@@ -26,6 +28,22 @@ namespace Editor.BLL.EditorDB
         public static void TaskDefaultTagList(List<long> aIndexs, int aBlockSize, Action<List<long>> aBlock)
         {
             Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aIndexs, Math.Max(1, aBlockSize)), aBlock);
+        }
+
+        /// <summary>
+        /// 所给UUID每 EditorConfig.TaskCount 个一块交给 aBlock
+        /// </summary>
+        public static void SplitTask(this List<long> aIndexs, Action<List<long>> aBlock)
+        {
+            TaskDefaultTagList(aIndexs, EditorConfig.TaskCount, aBlock);
+        }
+
+        /// <summary>
+        /// 所给UUID每 _BlockCount 个一块交给 aBlock（命令建在 aConn 上）
+        /// </summary>
+        public static void ListExecuteNonQuery(this List<long> aIndexs, DbConnection aConn, Action<List<long>> aBlock, int _BlockCount)
+        {
+            TaskDefaultTagList(aIndexs, _BlockCount, aBlock);
         }
     }
 }

@@ -84,5 +84,13 @@ namespace Editor.DalSQLite.Basic
                 + string.Join(" AND ", _Columns.Where(aColumn => aColumn != "Tag" && _Columns.Contains(aColumn + "Bak")).Select(aColumn => Quote(aColumn) + " IS " + Quote(aColumn + "Bak")));
             return _Comm;
         }
+
+        /// <summary>
+        /// 批量修改所写的列：所给列中本表有的，加上修改时一并改的重复、本地状态、标签与修改时间
+        /// </summary>
+        public List<string> FieldEachColumn(Domain.CommEnum.EDataType aDataType, List<string> aColumns)
+        {
+            return (aColumns ?? new List<string>()).Concat(new[] { "Repeat", "LocalStatus", "Tag", "LastUpdateTime" }).Where(aColumn => _Columns.Contains(aColumn)).Distinct().ToList();
+        }
     }
 }

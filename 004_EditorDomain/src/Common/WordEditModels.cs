@@ -67,6 +67,11 @@ namespace Editor.Domain.Common
     public class WordCommonEditModel : WordEditModelBase
     {
         /// <summary>
+        /// 修改后重算重复标记（空为不重算）
+        /// </summary>
+        public bool? IsUpdateRepeat { get; set; }
+
+        /// <summary>
         /// 统一设置成的文字
         /// </summary>
         public string CommonString { get; set; }

@@ -42,5 +42,10 @@ namespace Editor.DalInterface.EditorDB
         /// 按所给各UUID复位标签（同上）
         /// </summary>
         DbCommand GetDefaultTagCommand(DbConnection aConn, System.Collections.Generic.List<long> aIndexs);
+
+        /// <summary>
+        /// 批量修改所写的列（所给列中本表有的，加上重复、本地状态、标签与修改时间）
+        /// </summary>
+        System.Collections.Generic.List<string> FieldEachColumn(Domain.CommEnum.EDataType aDataType, System.Collections.Generic.List<string> aColumns);
     }
 }
