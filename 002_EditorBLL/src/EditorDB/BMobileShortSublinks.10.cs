@@ -28,14 +28,11 @@ namespace Editor.BLL.EditorDB
             {
                 try
                 {
-                    var uCommand = MobileShortSublinksDal.GetConflictValidCommand(aConn, 0L);
-
-                    MobileShortSublinksDal.SetParameter(uCommand, StringTable.StringTable.U31vgAkuxF(19108), ParentUuid);
-                    MobileShortSublinksDal.ExecuteNonQuery(uCommand);
+                    ConflictValid(aConn, new List<long>() { ParentUuid });
                 }
                 catch (Exception exp)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(exp);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
                 }
             }
         }
@@ -58,7 +55,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception exp)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(exp);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
                 }
             }
         }
@@ -108,7 +105,7 @@ namespace Editor.BLL.EditorDB
 
                     var whereSelects = new List<SqlWhere>();
 
-                    var selectWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    var selectWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     whereSelects.Add(selectWhere);
 
                     // Only _SelectColumns are read, so ReaderToModel fills just those properties;
@@ -146,15 +143,15 @@ namespace Editor.BLL.EditorDB
                                 // A row already tagged with something other than None keeps its
                                 // tag, so an earlier state such as a new row is not overwritten by
                                 // Changed.
-                                if (_Enm.Tag == ETagType.None)
+                                if (_Enm.Tag == ETagType.Default)
                                 {
-                                    _Enm.Tag = ETagType.Changed;
+                                    _Enm.Tag = ETagType.Update;
                                 }
                                 _Enm.Pause = Context.aData;
                                 _Enm.LastUpdateTime = _UpdateTime;
                                 // The update and tag commands are built once before the loop and
                                 // reused, so only their parameters change from row to row.
-                                MobileShortSublinksDal.SetParameter(updateCmd, StringTable.StringTable.U31vgAkuxF(12488), _Enm.UUID);
+                                MobileShortSublinksDal.SetParameter(updateCmd, StringTable.StringTable.GetString(12488), _Enm.UUID);
                                 MobileShortSublinksDal.SetParameter(updateCmd, _Enm, _UpdateColumns);
                                 MobileShortSublinksDal.ExecuteNonQuery(updateCmd);
 
@@ -162,13 +159,13 @@ namespace Editor.BLL.EditorDB
                                 // value leaves tags as the update set them.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    MobileShortSublinksDal.SetParameter(tagCmd, StringTable.StringTable.U31vgAkuxF(12488), _Enm.UUID);
+                                    MobileShortSublinksDal.SetParameter(tagCmd, StringTable.StringTable.GetString(12488), _Enm.UUID);
                                     MobileShortSublinksDal.ExecuteNonQuery(tagCmd);
                                 }
 
                                 // The group of each edited row is recorded so the tree view can
                                 // show that group as edited.
-                                Context._TreeStatus.Add(EDataType.MobileShortSublinks1, _Enm.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.MobileShortSublinks, _Enm.GroupUUID);
 
                                 // The counter is shared by all batches and is incremented through
                                 // MyTools.CountIncrement; progress is then reported as current of
@@ -181,7 +178,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception exp)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(exp);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
                     _TaskResult = false;
                 }
             }
@@ -233,7 +230,7 @@ namespace Editor.BLL.EditorDB
 
                     var whereSelects = new List<SqlWhere>();
 
-                    var selectWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    var selectWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     whereSelects.Add(selectWhere);
 
                     // All columns are read here because validation needs the whole row, not just
@@ -265,45 +262,45 @@ namespace Editor.BLL.EditorDB
                                 // matches no branch leaves the model as read, and the row is still
                                 // re-validated, stamped and saved.
                                 string column = Context.aColumn;
-                                if (column == StringTable.StringTable.U31vgAkuxF(30130))
+                                if (column == StringTable.StringTable.GetString(30130))
                                     _Enm.Text1 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30158))
+                                else if (column == StringTable.StringTable.GetString(30158))
                                     _Enm.Text2 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30186))
+                                else if (column == StringTable.StringTable.GetString(30186))
                                     _Enm.Text3 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30214))
+                                else if (column == StringTable.StringTable.GetString(30214))
                                     _Enm.Text4 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30242))
+                                else if (column == StringTable.StringTable.GetString(30242))
                                     _Enm.Text5 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30282))
+                                else if (column == StringTable.StringTable.GetString(30282))
                                     _Enm.Text6 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30322))
+                                else if (column == StringTable.StringTable.GetString(30322))
                                     _Enm.Text7 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30362))
+                                else if (column == StringTable.StringTable.GetString(30362))
                                     _Enm.Text8 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30402))
+                                else if (column == StringTable.StringTable.GetString(30402))
                                     _Enm.Text9 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30444))
+                                else if (column == StringTable.StringTable.GetString(30444))
                                     _Enm.Text10 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29016))
+                                else if (column == StringTable.StringTable.GetString(29016))
                                     _Enm.Url1 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29072))
+                                else if (column == StringTable.StringTable.GetString(29072))
                                     _Enm.Url2 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29128))
+                                else if (column == StringTable.StringTable.GetString(29128))
                                     _Enm.Url3 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(29184))
+                                else if (column == StringTable.StringTable.GetString(29184))
                                     _Enm.Url4 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30256))
+                                else if (column == StringTable.StringTable.GetString(30256))
                                     _Enm.Url5 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30296))
+                                else if (column == StringTable.StringTable.GetString(30296))
                                     _Enm.Url6 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30336))
+                                else if (column == StringTable.StringTable.GetString(30336))
                                     _Enm.Url7 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30376))
+                                else if (column == StringTable.StringTable.GetString(30376))
                                     _Enm.Url8 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30416))
+                                else if (column == StringTable.StringTable.GetString(30416))
                                     _Enm.Url9 = Context.aData;
-                                else if (column == StringTable.StringTable.U31vgAkuxF(30460))
+                                else if (column == StringTable.StringTable.GetString(30460))
                                     _Enm.Url10 = Context.aData;
 
                                 // Validation runs after the chosen field is written, so the stored
@@ -335,7 +332,7 @@ namespace Editor.BLL.EditorDB
                                         // Only entries under one column name are dropped before
                                         // the new errors are added, so status entries for other
                                         // columns stay in the list across edits.
-                                        localStatus.RemoveAll(e => e.ColumnName == StringTable.StringTable.U31vgAkuxF(25334));
+                                        localStatus.RemoveAll(e => e.ColumnName == StringTable.StringTable.GetString(25334));
                                     }
                                     localStatus.AddRange(validStatus);
                                 }
@@ -344,7 +341,7 @@ namespace Editor.BLL.EditorDB
                                     // With no validation errors, the same column's stale entries
                                     // are still removed, so a field that now validates no longer
                                     // carries an earlier error.
-                                    localStatus.RemoveAll(e => e.ColumnName == StringTable.StringTable.U31vgAkuxF(25334));
+                                    localStatus.RemoveAll(e => e.ColumnName == StringTable.StringTable.GetString(25334));
                                 }
 
                                 // An empty or missing list is stored as an empty string rather
@@ -359,22 +356,22 @@ namespace Editor.BLL.EditorDB
                                     _Enm.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 }
 
-                                if (_Enm.Tag == ETagType.None)
+                                if (_Enm.Tag == ETagType.Default)
                                 {
-                                    _Enm.Tag = ETagType.Changed;
+                                    _Enm.Tag = ETagType.Update;
                                 }
                                 _Enm.LastUpdateTime = _UpdateTime;
-                                MobileShortSublinksDal.SetParameter(updateCmd, StringTable.StringTable.U31vgAkuxF(12488), _Enm.UUID);
+                                MobileShortSublinksDal.SetParameter(updateCmd, StringTable.StringTable.GetString(12488), _Enm.UUID);
                                 MobileShortSublinksDal.SetParameter(updateCmd, _Enm, _UpdateColumns.ToArray());
                                 MobileShortSublinksDal.ExecuteNonQuery(updateCmd);
 
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    MobileShortSublinksDal.SetParameter(tagCmd, StringTable.StringTable.U31vgAkuxF(12488), _Enm.UUID);
+                                    MobileShortSublinksDal.SetParameter(tagCmd, StringTable.StringTable.GetString(12488), _Enm.UUID);
                                     MobileShortSublinksDal.ExecuteNonQuery(tagCmd);
                                 }
 
-                                Context._TreeStatus.Add(EDataType.MobileShortSublinks1, _Enm.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.MobileShortSublinks, _Enm.GroupUUID);
 
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
@@ -384,7 +381,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception exp)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(exp);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
                     _TaskResult = false;
                 }
             }
