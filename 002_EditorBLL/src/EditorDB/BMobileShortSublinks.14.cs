@@ -41,13 +41,13 @@ namespace Editor.BLL.EditorDB
                     // returning.
                     if (Context.aComm.IsCancel)
                     {
-                        Context.aComm.Complate(null, null, LanguageDefine.OperationCancel, 0);
+                        Context.aComm.Complate(null, null, StringTable.StringTable.GetString(41462), 0);
                         return;
                     }
 
                     //过滤条件
                     List<SqlWhere> whereContains = new List<SqlWhere>();
-                    SqlWhere where = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.sUUID, taskUuid);
+                    SqlWhere where = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, taskUuid);
                     whereContains.Add(where);
 
                     //过滤条件-连接查询
@@ -76,7 +76,7 @@ namespace Editor.BLL.EditorDB
 
                                 if (Context.aComm.IsCancel)
                                 {
-                                    Context.aComm.Complate(null, null, LanguageDefine.OperationCancel, 0);
+                                    Context.aComm.Complate(null, null, StringTable.StringTable.GetString(41462), 0);
                                     return;
                                 }
 
@@ -87,13 +87,13 @@ namespace Editor.BLL.EditorDB
 
                                 // Plan and group names come from the joined columns, not from
                                 // ReaderToModel; a DBNull leaves the model's value unchanged.
-                                objTemp = readerOutside[JW_General.sPName];
+                                objTemp = readerOutside[DBName.FN_PName];
                                 if (objTemp != DBNull.Value)
                                 {
                                     model.PName = objTemp.ToString();
                                 }
 
-                                objTemp = readerOutside[JW_General.sGName];
+                                objTemp = readerOutside[DBName.FN_GName];
                                 if (objTemp != DBNull.Value)
                                 {
                                     model.GName = objTemp.ToString();
@@ -108,7 +108,7 @@ namespace Editor.BLL.EditorDB
                                     GName = model.GName,
                                     PName = model.PName,
                                 };
-                                ConditionStringBuilder.BuildConditions(Context.aTemplate, PValue, URLString);
+                                ConditionBuilding.ConditionStringBuilder.BuildConditions(Context.aTemplate, PValue, URLString);
 
                                 // URLTrackFun reads the URL from the shared template, so this must
                                 // be written before that call and is overwritten for every row.
@@ -176,23 +176,23 @@ namespace Editor.BLL.EditorDB
 
                                 // Only LocalNotModified becomes LocalModified; any other tag stays
                                 // as it is.
-                                if (model.Tag == ETagType.LocalNotModified)
+                                if (model.Tag == ETagType.Default)
                                 {
-                                    model.Tag = ETagType.LocalModified;
+                                    model.Tag = ETagType.Update;
                                 }
 
                                 // Every row in the batch gets the same _UpdateTime.
                                 model.LastUpdateTime = _UpdateTime;
 
-                                ((IBasic)MobileShortSublinksDal).SetParameter(commUpdate, JW_MobileShortSublinks.sUUID, model.UUID);
+                                ((IBasic)MobileShortSublinksDal).SetParameter(commUpdate, JW_MobileShortSublinks.UUID, model.UUID);
                                 MobileShortSublinksDal.SetParameter(commUpdate, model, _UpdateColumns.ToArray());
                                 ((IBasic)MobileShortSublinksDal).ExecuteNonQuery(commUpdate);
 
                                 // The tag command runs after the main update, for the same UUID.
-                                if (EditorConfig.IgnoreTagCheck == EnumCheckType.Checked)
+                                if (EditorConfig.IgnoreTagCheck == 0)
                                 {
                                     //更待标签
-                                    ((IBasic)MobileShortSublinksDal).SetParameter(commTagUpdate, JW_MobileShortSublinks.sUUID, model.UUID);
+                                    ((IBasic)MobileShortSublinksDal).SetParameter(commTagUpdate, JW_MobileShortSublinks.UUID, model.UUID);
                                     ((IBasic)MobileShortSublinksDal).ExecuteNonQuery(commTagUpdate);
                                 }
 
