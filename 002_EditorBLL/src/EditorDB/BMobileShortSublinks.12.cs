@@ -38,8 +38,8 @@ namespace Editor.BLL.EditorDB
                         return;
                     List<SqlWhere> wheres = new List<SqlWhere>();
                     SqlWhere where = MobileShortSublinksDal
-                        .GetWhereContain(ESqlConnectionSign.AND,
-                        Schema.JW_MobileShortSublinks.UUID, taskUuid);
+                        .GetWhereContain(ESqlConnectionSign.And,
+                        JW_MobileShortSublinks.UUID, taskUuid);
                     wheres.Add(where);
                     IBasic bmobileshortsublinks = MobileShortSublinksDal;
                     // The select, update and delete commands are built once per chunk and reused
@@ -81,17 +81,17 @@ namespace Editor.BLL.EditorDB
                                 // deleted outright; any other tag is kept as a Delete-tagged row
                                 // so the removal can be pushed later. Either way the copy inserted
                                 // above already holds the data under the new group.
-                                if (mData.Tag == ETagType.New)
+                                if (mData.Tag == ETagType.Add)
                                 {
                                     Task.Context._GridAgent.Delete(EDataType.MobileShortSublinks, mData.UUID);
-                                    bmobileshortsublinks.SetParameter(commDelete, Schema.JW_MobileShortSublinks.UUID, mData.UUID);
+                                    bmobileshortsublinks.SetParameter(commDelete, JW_MobileShortSublinks.UUID, mData.UUID);
                                     bmobileshortsublinks.ExecuteNonQuery(commDelete);
                                 }
                                 else
                                 {
                                     mData.Tag = ETagType.Delete;
                                     mData.LastUpdateTime = DateTime.Now;
-                                    bmobileshortsublinks.SetParameter(commUpdate, Schema.JW_MobileShortSublinks.UUID, mData.UUID);
+                                    bmobileshortsublinks.SetParameter(commUpdate, JW_MobileShortSublinks.UUID, mData.UUID);
                                     MobileShortSublinksDal.SetParameter(commUpdate, mData, Task._UpdateColumns);
                                     bmobileshortsublinks.ExecuteNonQuery(commUpdate);
                                 }
@@ -109,7 +109,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     Task._TaskResult = false;
                 }
             }
@@ -170,7 +170,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     Progress._TaskResult = false;
                 }
             }
@@ -211,12 +211,12 @@ namespace Editor.BLL.EditorDB
                         return;
                     List<SqlWhere> wheres = new List<SqlWhere>();
                     SqlWhere where = MobileShortSublinksDal
-                        .GetWhereContain(ESqlConnectionSign.AND,
-                        Schema.JW_MobileShortSublinks.UUID, taskUuid);
+                        .GetWhereContain(ESqlConnectionSign.And,
+                        JW_MobileShortSublinks.UUID, taskUuid);
                     wheres.Add(where);
                     IBasic bmobileshortsublinks = MobileShortSublinksDal;
                     DbCommand command = MobileShortSublinksDal
-                        .GetSelectCommand(Context._DBHelper.Conn, wheres);
+                        .GetSelectCommand(Context._DBHelper.Conn, wheres, null, null);
                     DbCommand commUpdate = MobileShortSublinksDal
                         .GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
                     DbCommand commTag = MobileShortSublinksDal
@@ -266,11 +266,11 @@ namespace Editor.BLL.EditorDB
                                     if (lsStatus2 == null)
                                         lsStatus2 = new List<LocalStatusModel>();
                                     else
-                                        lsStatus2.RemoveAll(p => p.ColumnName == Context.aData.LocalStatus);
+                                        lsStatus2.RemoveAll(p => Context.aData.Coloums.Contains(p.ColumnName));
                                     lsStatus2.AddRange(lsStatus);
                                 }
                                 else if (lsStatus2 != null)
-                                    lsStatus2.RemoveAll(p => p.ColumnName == Context.aData.LocalStatus);
+                                    lsStatus2.RemoveAll(p => Context.aData.Coloums.Contains(p.ColumnName));
 
                                 // An empty list is stored as an empty string, not as serialized
                                 // "[]".
@@ -280,13 +280,13 @@ namespace Editor.BLL.EditorDB
                                     mData.LocalStatus = JsonHelper.SerializeObject(lsStatus2);
                                 // Only UnChanged becomes Changed; New and other tags are kept so a
                                 // new record is still sent as an insert.
-                                if (mData.Tag == ETagType.UnChanged)
-                                    mData.Tag = ETagType.Changed;
+                                if (mData.Tag == ETagType.Default)
+                                    mData.Tag = ETagType.Update;
 
                                 // All records in the task share one update time taken before the
                                 // chunks start, not the time each row was written.
                                 mData.LastUpdateTime = _UpdateTime;
-                                bmobileshortsublinks.SetParameter(commUpdate, Schema.JW_MobileShortSublinks.UUID, mData.UUID);
+                                bmobileshortsublinks.SetParameter(commUpdate, JW_MobileShortSublinks.UUID, mData.UUID);
                                 MobileShortSublinksDal.SetParameter(commUpdate, mData, _UpdateColumns.ToArray());
                                 bmobileshortsublinks.ExecuteNonQuery(commUpdate);
                                 // Unless tag checking is turned off in config, the default tag
@@ -294,7 +294,7 @@ namespace Editor.BLL.EditorDB
                                 // follow the update so it sees the saved values.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    bmobileshortsublinks.SetParameter(commTag, Schema.JW_MobileShortSublinks.UUID, mData.UUID);
+                                    bmobileshortsublinks.SetParameter(commTag, JW_MobileShortSublinks.UUID, mData.UUID);
                                     bmobileshortsublinks.ExecuteNonQuery(commTag);
                                 }
                                 Context._TreeStatus.Add(EDataType.MobileShortSublinks, mData.GroupUUID);
@@ -309,7 +309,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -355,12 +355,12 @@ namespace Editor.BLL.EditorDB
                         return;
                     List<SqlWhere> wheres = new List<SqlWhere>();
                     SqlWhere where = MobileShortSublinksDal
-                        .GetWhereContain(ESqlConnectionSign.AND,
-                        Schema.JW_MobileShortSublinks.UUID, taskUuid);
+                        .GetWhereContain(ESqlConnectionSign.And,
+                        JW_MobileShortSublinks.UUID, taskUuid);
                     wheres.Add(where);
                     IBasic bmobileshortsublinks = MobileShortSublinksDal;
                     DbCommand commSelect = MobileShortSublinksDal
-                        .GetSelectCommand(Context._DBHelper.Conn, wheres);
+                        .GetSelectCommand(Context._DBHelper.Conn, wheres, null, null);
                     DbCommand commHandler;
                     // The command depends on the backup option: an insert for backup copies, an
                     // update limited to the edited columns otherwise.
@@ -382,7 +382,7 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 MMobileShortSublinks mData = new MMobileShortSublinks();
                                 ReaderToModel(reader, mData, null);
-                                if (!ReplaceFun(mData, _Regex, Context.aData))
+                                if (!BMobileShortSublinks.ApplyWordReplace(mData, _Regex, Context.aData))
                                 {
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     Context.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -423,19 +423,19 @@ namespace Editor.BLL.EditorDB
                                     if (lsStatus2 == null)
                                         lsStatus2 = new List<LocalStatusModel>();
                                     else
-                                        lsStatus2.RemoveAll(p => p.ColumnName == Context.aData.LocalStatus);
+                                        lsStatus2.RemoveAll(p => Context.aData.Coloums.Contains(p.ColumnName));
                                     lsStatus2.AddRange(lsStatus);
                                 }
                                 else if (lsStatus2 != null)
-                                    lsStatus2.RemoveAll(p => p.ColumnName == Context.aData.LocalStatus);
+                                    lsStatus2.RemoveAll(p => Context.aData.Coloums.Contains(p.ColumnName));
 
                                 if (lsStatus2 == null || lsStatus2.Count == 0)
                                     mData.LocalStatus = "";
                                 else
                                     mData.LocalStatus = JsonHelper.SerializeObject(lsStatus2);
 
-                                if (mData.Tag == ETagType.UnChanged)
-                                    mData.Tag = ETagType.Changed;
+                                if (mData.Tag == ETagType.Default)
+                                    mData.Tag = ETagType.Update;
 
                                 // A group is marked for refresh only when a new row was added or
                                 // repeat handling may have changed the records in it.
@@ -449,14 +449,14 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    bmobileshortsublinks.SetParameter(commHandler, Schema.JW_MobileShortSublinks.UUID, mData.UUID);
+                                    bmobileshortsublinks.SetParameter(commHandler, JW_MobileShortSublinks.UUID, mData.UUID);
                                     MobileShortSublinksDal.SetParameter(commHandler, mData, _UpdateColumns.ToArray());
                                     bmobileshortsublinks.ExecuteNonQuery(commHandler);
                                     // The tag command only runs on the update path; a backup row
                                     // is inserted whole and skips it.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        bmobileshortsublinks.SetParameter(commTag, Schema.JW_MobileShortSublinks.UUID, mData.UUID);
+                                        bmobileshortsublinks.SetParameter(commTag, JW_MobileShortSublinks.UUID, mData.UUID);
                                         bmobileshortsublinks.ExecuteNonQuery(commTag);
                                     }
                                 }
@@ -474,7 +474,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

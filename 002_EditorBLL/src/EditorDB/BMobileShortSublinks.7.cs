@@ -182,10 +182,10 @@ namespace Editor.BLL.EditorDB
         {
             // The transaction is opened before the try block, so the finally block at the end
             // releases the writer on every path, including the early cancel return.
-            IDBHelper _DBHelper = new DBHelper(aKey);
+            DBHelper _DBHelper = new DBHelper(aKey);
             _DBHelper.BeginTransaction();
-            IGridIndexFactory _GridAgent = new GridIndexFactory(aKey);
-            ITreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            GridIndexFactory _GridAgent = new GridIndexFactory(aKey);
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
             AdvEditResult _EditResult = new AdvEditResult();
             try
             {
@@ -225,17 +225,17 @@ namespace Editor.BLL.EditorDB
                 // their regex meaning.
                 switch (aData.ROpt)
                 {
-                    case EWordReplaceOpt.区分大小写:
+                    case EWordReplaceOpt.Case:
                         _Options = RegexOptions.None;
                         break;
-                    case EWordReplaceOpt.区分整词:
+                    case EWordReplaceOpt.MatchWord:
                         _Find = StringTable.StringTable.GetString(818) + _Find + StringTable.StringTable.GetString(103344);
                         break;
-                    case EWordReplaceOpt.区分整词区分大小写:
+                    case EWordReplaceOpt.Both:
                         _Options = RegexOptions.None;
                         _Find = StringTable.StringTable.GetString(818) + _Find + StringTable.StringTable.GetString(103344);
                         break;
-                    case EWordReplaceOpt.默认:
+                    case EWordReplaceOpt.None:
                         _Options = RegexOptions.IgnoreCase;
                         break;
                 }
@@ -250,53 +250,34 @@ namespace Editor.BLL.EditorDB
                 // processed on its own helper built from the outer helper.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), m => 
                 {
-                    using (IDBHelper _Writer = DBFactory.GetDBHelper(_DBHelper))
                     {
-                        List<JW_MobileShortSublinks> _Sources = _Writer.SubLink_Select(m);
+                        List<MMobileShortSublinks> _Sources = GetList(_DBHelper.Conn, new List<Editor.Domain.SQL.Model.SqlWhere>() { MobileShortSublinksDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, m) }, null, null);
                         List<MMobileShortSublinks> _Result = new List<MMobileShortSublinks>();
-                        foreach (JW_MobileShortSublinks _S in _Sources)
+                        foreach (MMobileShortSublinks _S in _Sources)
                         {
-                            // A cancel seen mid-batch rolls back this batch's writer and clears
-                            // _TaskResult. Other batches keep running until they reach their own
-                            // check, and the check after the loop then rolls back the whole
-                            // transaction.
                             if (aComm.IsCancel)
                             {
-                                _Writer.RollbackTransaction();
                                 _TaskResult = false;
                                 return;
                             }
-                            MMobileShortSublinks _Item = new MMobileShortSublinks(_S);
-                            // Each column is rewritten on the item in place. Items whose columns
-                            // did not match are still added to the result and written back.
+                            MMobileShortSublinks _Item = _S;
                             ApplyWordReplace(_Item, _Regex, aData);
 
                             if (_NeedRepeat || aData.NeedBackup)
                             {
-                                // The DJB2 hash is an unsigned 32-bit value, so the stored
-                                // HashValue always lies between 0 and 4294967295 and is never
-                                // negative in the long column.
-                                uint _Hash = DataRepeatHelper.GetDJB2Hash(_Item.HashKey);
-                                _Item.HashValue = Convert.ToInt64(_Hash.ToString());
-                                // The dictionary is keyed by the item's own Uuid, so a repeated
-                                // Uuid is added once. Only the keys are used later, for the repeat
-                                // check.
-                                _ParentDic.TryAdd(_Item.Uuid, _Item.ParentUuid);
+                                UpdateRepeat(_Item);
+                                _ParentDic[_Item.GroupUUID] = _Item.GroupUUID;
                             }
 
                             _Result.Add(_Item);
                             _TaskCurrentCount++;
-                        }                      
-                        // The backup is written with the same column list before the update runs,
-                        // inside the same batch.
-                        _Writer.BackupRowData(_UpdateColumns, _Result.ToModelList<Pro.Common.ISQLiteColumn>(), DataLogOpt.Update);
-                        DataInteractive.TryAdd(_Result.SelectMany(x => x.EditerInteractives).ToList());
-                        _Writer.SubLink_Update(_Result, _UpdateColumns);
-                        // An empty batch writes no log entry. The entry reports the total number
-                        // of selected rows, not the size of this batch.
-                        if (_Result.Count>0)
+                        }
+                        foreach (MMobileShortSublinks _Item in _Result)
                         {
-                            aCurrentLog = new EditLogWrap(_Result[0].ParentUuid, StringTable.StringTable.GetString(53736), EWay.BatchReplace, string.Format(StringTable.StringTable.GetString(103384), aSelectedUuid.Count, string.Join("、",_UpdateColumns), aData.FindString, aData.ReplaceString));
+                            System.Data.Common.DbCommand _Update = MobileShortSublinksDal.GetUpdateCommand(_DBHelper.Conn, _Item.UUID, _UpdateColumns.ToArray());
+                            MobileShortSublinksDal.SetParameter(_Update, _Item, _UpdateColumns.ToArray());
+                            MobileShortSublinksDal.ExecuteNonQuery(_Update);
+                            _TreeStatus.Add(EDataType.MobileShortSublinks, _Item.GroupUUID);
                         }
                     }
 

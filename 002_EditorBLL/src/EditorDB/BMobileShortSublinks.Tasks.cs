@@ -4,6 +4,7 @@ using System.Data.Common;
 using Editor.BLL.Factory;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Model;
 
 namespace Editor.BLL.EditorDB
 {
@@ -53,6 +54,29 @@ namespace Editor.BLL.EditorDB
                 JW_MobileShortSublinks.Url1, JW_MobileShortSublinks.Url2, JW_MobileShortSublinks.Url3, JW_MobileShortSublinks.Url4, JW_MobileShortSublinks.Url5,
                 JW_MobileShortSublinks.Url6, JW_MobileShortSublinks.Url7, JW_MobileShortSublinks.Url8, JW_MobileShortSublinks.Url9, JW_MobileShortSublinks.Url10
             };
+        }
+
+        /// <summary>
+        /// 批量剪切的任务状态（BMobileShortSublinks.12 的 MoveGroupScope 所用）
+        /// </summary>
+        private sealed class MoveGroupTask
+        {
+            public bool _TaskResult;
+            public SqlColumn[] _SelectColumns;
+            public string[] _UpdateColumns;
+            public System.Collections.Concurrent.ConcurrentDictionary<long, long> _ParentDic;
+            public int _TaskCurrentCount;
+            public int _TaskTotalCount;
+            public CopyTaskContext Context;
+        }
+
+        /// <summary>
+        /// MoveGroupScope 的另一半：任务状态与目标分组
+        /// </summary>
+        private sealed partial class MoveGroupScope
+        {
+            public MoveGroupTask Task;
+            public MGroup _ParentGroup;
         }
     }
 }
