@@ -15,7 +15,7 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// The PC and mobile short-sublink edits of BPCShortSublinks/BMobileShortSublinks as their screens call them,
-    /// over an account database in a temp folder (online ids 24001–24099).
+    /// over an account database in a temp folder (online ids 24001–24199).
     /// </summary>
     [Collection("EditorDb")]
     public class ShortSublinkEditTests : IDisposable
@@ -179,6 +179,27 @@ namespace Enterprise.Tests
             {
                 AllowDomainFactory.SetAllowDomain(this._Key, null, null);
             }
+        }
+
+        [Fact]
+        public void MobilePaste_CopiesIntoTheGroupAsNewRows_AndACutRemovesOrDeletesTheSources()
+        {
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 3, ID = 24101, PlanUUID = 6, PlanID = 24102, Name = "g3" } });
+            BMobileShortSublinks.Insert(this._Conn, new List<MMobileShortSublinks>()
+            {
+                new MMobileShortSublinks() { UUID = 45, ID = 24110, GroupUUID = 2, Tag = ETagType.Default, Text1 = "down" },
+                new MMobileShortSublinks() { UUID = 46, GroupUUID = 2, Tag = ETagType.Add, Text1 = "new" },
+            });
+
+            Assert.True(BMobileShortSublinks.Paste(new TaskCommand(), this._Key, new List<long>() { 3 }, new CopyCutPasteModel() { EditType = CopyCutPasteType.Copy, Indexs = new List<long>() { 45 } }));
+            Assert.Equal((long)ETagType.Default, Convert.ToInt64(Row(JW_MobileShortSublinks.TableName, 45)[0]));
+            MMobileShortSublinks _Copy = Assert.Single(BMobileShortSublinks.GetList(this._Conn, new List<Editor.Domain.SQL.Model.SqlWhere>() { DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_MobileShortSublinks.GroupUUID, 3L) }, null, null));
+            Assert.Equal(("down", ETagType.Add, 6L, 24102L, 0L), (_Copy.Text1, _Copy.Tag, _Copy.PlanUUID, _Copy.PlanID, _Copy.ID));
+
+            Assert.True(BMobileShortSublinks.Paste(new TaskCommand(), this._Key, new List<long>() { 3 }, new CopyCutPasteModel() { EditType = CopyCutPasteType.Cut, Indexs = new List<long>() { 45, 46 } }));
+            Assert.Equal((long)ETagType.Delete, Convert.ToInt64(Row(JW_MobileShortSublinks.TableName, 45)[0]));
+            Assert.Null(Row(JW_MobileShortSublinks.TableName, 46));
+            Assert.Equal(3, BMobileShortSublinks.GetList(this._Conn, new List<Editor.Domain.SQL.Model.SqlWhere>() { DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_MobileShortSublinks.GroupUUID, 3L) }, null, null).Count);
         }
     }
 }

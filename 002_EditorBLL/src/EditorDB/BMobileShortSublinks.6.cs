@@ -37,15 +37,15 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] columns = new SqlColumn[] { 
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldUUID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldGroupUUID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldTag, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.UUID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.GroupUUID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.Tag, TableName = JW_MobileShortSublinks.TableName},
                     };
-                string[] updateColumnsTag = { JW_MobileShortSublinks.FieldTag, JW_MobileShortSublinks.FieldLastUpdateTime };
+                string[] updateColumnsTag = { JW_MobileShortSublinks.Tag, JW_MobileShortSublinks.LastUpdateTime };
                 ConcurrentDictionary<long, long> parentDic = new ConcurrentDictionary<long, long>();
 
                 List<SqlWhere> wheres = new List<SqlWhere>();
-                var w = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.FieldGroupUUID, aOldGroupUUID);
+                var w = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.GroupUUID, aOldGroupUUID);
                 wheres.Add(w);
 
                 DbCommand cmdSelect = MobileShortSublinksDal.GetSelectCommand(aConn, wheres, null, null, columns);
@@ -74,25 +74,25 @@ namespace Editor.BLL.EditorDB
                         // The re-added row gets a new UUID from GuidFactory for the new plan and
                         // group. The two ID arguments are passed as zero, unlike the copy paths,
                         // which pass real plan and group IDs.
-                        DbCommand cmdInsert = MobileShortSublinksDal.GetDeleteReAddCommand(aConn, mModel.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, newUUID);
+                        DbCommand cmdInsert = MobileShortSublinksDal.GetCopyCommand(aConn, mModel.UUID, aNewPlanUUID, 0, aNewGroupUUID, 0, newUUID);
                         MobileShortSublinksDal.ExecuteNonQuery(cmdInsert);
 
-                        aGridAgent.Add(EDataType.IDWordSublink, aNewGroupUUID, newUUID);
+                        aGridAgent.Add(EDataType.MobileShortSublinks, aNewGroupUUID, newUUID);
 
                         //原始段落处理
-                        if (mModel.Tag == ETagType.NewAdd)
+                        if (mModel.Tag == ETagType.Add)
                         {
-                            aGridAgent.Delete(EDataType.IDWordSublink, mModel.UUID);
+                            aGridAgent.Delete(EDataType.MobileShortSublinks, mModel.UUID);
 
-                            MobileShortSublinksDal.SetParameter(cmdDel, JW_MobileShortSublinks.FieldUUID, mModel.UUID);
+                            MobileShortSublinksDal.SetParameter(cmdDel, JW_MobileShortSublinks.UUID, mModel.UUID);
                             MobileShortSublinksDal.ExecuteNonQuery(cmdDel);
                         }
                         else
                         {
-                            mModel.Tag = ETagType.Deleted;
+                            mModel.Tag = ETagType.Delete;
                             mModel.LastUpdateTime = DateTime.Now;
 
-                            MobileShortSublinksDal.SetParameter(updateCmdTag, JW_MobileShortSublinks.FieldUUID, mModel.UUID);
+                            MobileShortSublinksDal.SetParameter(updateCmdTag, JW_MobileShortSublinks.UUID, mModel.UUID);
                             MobileShortSublinksDal.SetParameter(updateCmdTag, mModel, updateColumnsTag);
                             MobileShortSublinksDal.ExecuteNonQuery(updateCmdTag);
                         }
@@ -102,7 +102,7 @@ namespace Editor.BLL.EditorDB
                         // one entry, and the repeat check later runs once per group rather than
                         // once per row.
                         parentDic[mModel.GroupUUID] = mModel.GroupUUID;
-                        aTreeStatus.Add(EDataType.IDWordSublink, mModel.GroupUUID);
+                        aTreeStatus.Add(EDataType.MobileShortSublinks, mModel.GroupUUID);
                     }
                 }
 
@@ -118,7 +118,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -151,7 +151,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -175,14 +175,14 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] { 
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldUUID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldPlanUUID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldPlanID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldGroupUUID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldGroupID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldTag, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.UUID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.PlanUUID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.PlanID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.GroupUUID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.GroupID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.Tag, TableName = JW_MobileShortSublinks.TableName},
                     };
-                string[] _UpdateColumns = { JW_MobileShortSublinks.FieldTag, JW_MobileShortSublinks.FieldLastUpdateTime };
+                string[] _UpdateColumns = { JW_MobileShortSublinks.Tag, JW_MobileShortSublinks.LastUpdateTime };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                 // For example, 10 indexes pasted into 3 groups gives a total of 30, one for each
@@ -215,12 +215,12 @@ namespace Editor.BLL.EditorDB
                         // it takes a connection, so it stops early when another worker has already
                         // failed.
                         if (!_TaskResult || aComm.IsCancel) return;
-                        DbConnection _Conn = _DBHelper.MutliConn();
+                        DbConnection _Conn = _DBHelper.Conn;
 
                         List<SqlWhere> wheres = new List<SqlWhere>();
                         // Each batch selects only its own UUIDs with an IN condition, so no two
                         // workers touch the same source row.
-                        var w = MobileShortSublinksDal.GetWhereIn(ESqlConnectionSign.And, JW_MobileShortSublinks.FieldUUID, item);
+                        var w = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, item);
                         wheres.Add(w);
 
                         DbCommand cmdSelect = MobileShortSublinksDal.GetSelectCommand(_Conn, wheres, null, null, _SelectColumns);
@@ -241,10 +241,10 @@ namespace Editor.BLL.EditorDB
                                     ReaderToModel(reader, mModel, _SelectColumns);
                                     long newUUID = GuidFactory.GetGuid(aKey);
 
-                                    DbCommand cmdCopy = MobileShortSublinksDal.GetCopyCommand(_Conn, mModel.UUID, aData.TargetPlanUUID, aData.TargetPlanID, newGroupUUID, _ParentGroup.ID, newUUID);
+                                    DbCommand cmdCopy = MobileShortSublinksDal.GetCopyCommand(_Conn, mModel.UUID, _ParentGroup.PlanUUID, _ParentGroup.PlanID, newGroupUUID, _ParentGroup.ID, newUUID);
                                     MobileShortSublinksDal.ExecuteNonQuery(cmdCopy);
-                                    _GridAgent.Add(EDataType.IDWordSublink, newGroupUUID, newUUID);
-                                    _TreeStatus.Add(EDataType.IDWordSublink, newGroupUUID);
+                                    _GridAgent.Add(EDataType.MobileShortSublinks, newGroupUUID, newUUID);
+                                    _TreeStatus.Add(EDataType.MobileShortSublinks, newGroupUUID);
                                     // In a cut, only the target group goes into the repeat-check
                                     // set, while the tree status is marked for the target group.
                                     _ParentDic[newGroupUUID] = newGroupUUID;
@@ -252,18 +252,18 @@ namespace Editor.BLL.EditorDB
                                     // This follows the same rule as the re-add path. Rows added in
                                     // this edit are deleted, and older rows are tagged Deleted so
                                     // the removal is kept.
-                                    if (mModel.Tag == ETagType.NewAdd)
+                                    if (mModel.Tag == ETagType.Add)
                                     {
-                                        _GridAgent.Delete(EDataType.IDWordSublink, mModel.UUID);
-                                        MobileShortSublinksDal.SetParameter(cmdDel, JW_MobileShortSublinks.FieldUUID, mModel.UUID);
+                                        _GridAgent.Delete(EDataType.MobileShortSublinks, mModel.UUID);
+                                        MobileShortSublinksDal.SetParameter(cmdDel, JW_MobileShortSublinks.UUID, mModel.UUID);
                                         MobileShortSublinksDal.ExecuteNonQuery(cmdDel);
                                     }
                                     else
                                     {
-                                        mModel.Tag = ETagType.Deleted;
+                                        mModel.Tag = ETagType.Delete;
                                         mModel.LastUpdateTime = DateTime.Now;
 
-                                        MobileShortSublinksDal.SetParameter(updateCmdTag, JW_MobileShortSublinks.FieldUUID, mModel.UUID);
+                                        MobileShortSublinksDal.SetParameter(updateCmdTag, JW_MobileShortSublinks.UUID, mModel.UUID);
                                         MobileShortSublinksDal.SetParameter(updateCmdTag, mModel, _UpdateColumns);
                                         MobileShortSublinksDal.ExecuteNonQuery(updateCmdTag);
                                     }
@@ -279,13 +279,12 @@ namespace Editor.BLL.EditorDB
                             // flag, which makes the whole transaction roll back after all workers
                             // finish.
                             _TaskResult = false;
-                            Log.Instance.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                         finally
                         {
                             // The extra connection is always returned, whether the batch succeeds,
                             // fails or is cancelled.
-                            _DBHelper.ReleaseMultiConn(_Conn);
                         }
                     });
                 }
@@ -319,7 +318,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                Log.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -367,7 +366,7 @@ namespace Editor.BLL.EditorDB
                     Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount), (item) =>
                     {
                         if (!_TaskResult || aComm.IsCancel) return;
-                        DbConnection _Conn = _DBHelper.MutliConn();
+                        DbConnection _Conn = _DBHelper.Conn;
 
                         try
                         {
@@ -375,33 +374,12 @@ namespace Editor.BLL.EditorDB
                             {
                                 // Each index is copied through BCopyCut, using the target group's
                                 // ID, grade and child flag together with the source index.
-                                BCopyCut.ParentId = newGroupUUID;
-                                BCopyCut.GradeNum = _ParentGroup.GradeNum;
-                                BCopyCut.HasChild = _ParentGroup.HasChild;
-                                BCopyCut.Index = index;
-                                BCopyCut.EditResult = CutPaste(_Conn);
-                                // An ESame value of 0 or 1 throws, which fails the whole paste.
-                                // Any other value that needs attention is only logged, and the
-                                // paste goes on.
-                                if (BCopyCut.EditResult.IsNecessary)
-                                {
-                                    if ((int)BCopyCut.EditResult.ESame == 0 || (int)BCopyCut.EditResult.ESame == 1)
-                                    {
-                                        throw new Exception(BCopyCut.EditResult.Message);
-                                    }
-                                    // An empty message is built from the result's parameter values
-                                    // and its coordinate. The data type used for the name is the
-                                    // ESame value plus 9.
-                                    if (BCopyCut.EditResult.Message == "")
-                                    {
-                                        string _Json = TaskUK2Json.UKJson(BCopyCut.EditResult.ParamValues);
-                                        int _Prams = (int)BCopyCut.EditResult.ESame + 9;
-                                        string _KeyStr = EDataTypeTranslation.EditTypeName((EDataType)_Prams) + BCopyCut.EditResult.Coordinate;
-                                        string _Key = TaskUK2Json.Json2UK(_Json, _KeyStr);
-                                        BCopyCut.EditResult.Message = TaskMessageManager.Message(BCopyCut.EditResult.ESame, _Key);
-                                    }
-                                    Log.Instance.Print.Error(BCopyCut.EditResult.Message);
-                                }
+                                long newUUID = GuidFactory.GetGuid(aKey);
+                                DbCommand cmdCopy = MobileShortSublinksDal.GetCopyCommand(_Conn, index, _ParentGroup.PlanUUID, _ParentGroup.PlanID, newGroupUUID, _ParentGroup.ID, newUUID);
+                                MobileShortSublinksDal.ExecuteNonQuery(cmdCopy);
+                                _GridAgent.Add(EDataType.MobileShortSublinks, newGroupUUID, newUUID);
+                                _TreeStatus.Add(EDataType.MobileShortSublinks, newGroupUUID);
+                                _ParentDic[newGroupUUID] = newGroupUUID;
                                 Interlocked.Increment(ref _TaskCurrentCount);
                             }
                         }
@@ -410,11 +388,10 @@ namespace Editor.BLL.EditorDB
                             // As in the cut paste, a worker failure is kept in a flag and turns
                             // into a rollback after the loop.
                             _TaskResult = false;
-                            Log.Instance.Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                         finally
                         {
-                            _DBHelper.ReleaseMultiConn(_Conn);
                         }
                     });
                 }
@@ -442,7 +419,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                Log.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -479,7 +456,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -497,18 +474,18 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] { 
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldUUID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldPlanUUID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldPlanID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldGroupUUID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldGroupID, TableName = JW_MobileShortSublinks.TableName},
-                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldTag, TableName = JW_MobileShortSublinks.TableName}
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.UUID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.PlanUUID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.PlanID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.GroupUUID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.GroupID, TableName = JW_MobileShortSublinks.TableName},
+                        new SqlColumn{ ColumnName = JW_MobileShortSublinks.Tag, TableName = JW_MobileShortSublinks.TableName}
                     };
-                string[] updateColumnsTag = { JW_MobileShortSublinks.FieldTag, JW_MobileShortSublinks.FieldLastUpdateTime };
+                string[] updateColumnsTag = { JW_MobileShortSublinks.Tag, JW_MobileShortSublinks.LastUpdateTime };
                 ConcurrentDictionary<long, long> parentDic = new ConcurrentDictionary<long, long>();
 
                 List<SqlWhere> wheres = new List<SqlWhere>();
-                var w = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.FieldGroupUUID, aOldGroupUUID);
+                var w = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.GroupUUID, aOldGroupUUID);
                 wheres.Add(w);
 
                 DbCommand cmdSelect = MobileShortSublinksDal.GetSelectCommand(aConn, wheres, null, null, _SelectColumns);
@@ -531,32 +508,32 @@ namespace Editor.BLL.EditorDB
                         DbCommand cmdCopy = MobileShortSublinksDal.GetCopyCommand(aConn, mModel.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, newUUID);
                         MobileShortSublinksDal.ExecuteNonQuery(cmdCopy);
 
-                        aGridAgent.Add(EDataType.IDWordSublink, aNewGroupUUID, newUUID);
+                        aGridAgent.Add(EDataType.MobileShortSublinks, aNewGroupUUID, newUUID);
                         // Both the new group and the source group are marked in the tree status
                         // and in the repeat-check set, because the cut changes the contents of
                         // both.
-                        aTreeStatus.Add(EDataType.IDWordSublink, aNewGroupUUID);
+                        aTreeStatus.Add(EDataType.MobileShortSublinks, aNewGroupUUID);
                         parentDic[aNewGroupUUID] = aNewGroupUUID;
 
                         //原始段落处理
-                        if (mModel.Tag == ETagType.NewAdd)
+                        if (mModel.Tag == ETagType.Add)
                         {
-                            aGridAgent.Delete(EDataType.IDWordSublink, mModel.UUID);
+                            aGridAgent.Delete(EDataType.MobileShortSublinks, mModel.UUID);
 
-                            MobileShortSublinksDal.SetParameter(cmdDel, JW_MobileShortSublinks.FieldUUID, mModel.UUID);
+                            MobileShortSublinksDal.SetParameter(cmdDel, JW_MobileShortSublinks.UUID, mModel.UUID);
                             MobileShortSublinksDal.ExecuteNonQuery(cmdDel);
                         }
                         else
                         {
-                            mModel.Tag = ETagType.Deleted;
+                            mModel.Tag = ETagType.Delete;
                             mModel.LastUpdateTime = DateTime.Now;
-                            MobileShortSublinksDal.SetParameter(updateCmdTag, JW_MobileShortSublinks.FieldUUID, mModel.UUID);
+                            MobileShortSublinksDal.SetParameter(updateCmdTag, JW_MobileShortSublinks.UUID, mModel.UUID);
                             MobileShortSublinksDal.SetParameter(updateCmdTag, mModel, updateColumnsTag);
                             MobileShortSublinksDal.ExecuteNonQuery(updateCmdTag);
 
                         }
 
-                        aTreeStatus.Add(EDataType.IDWordSublink, mModel.GroupUUID);
+                        aTreeStatus.Add(EDataType.MobileShortSublinks, mModel.GroupUUID);
                         parentDic[mModel.GroupUUID] = mModel.GroupUUID;
                     }
                 }
@@ -574,7 +551,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -592,12 +569,12 @@ namespace Editor.BLL.EditorDB
                 if (aComm.IsCancel) return false;
 
                 SqlColumn[] _SelectColumns = new SqlColumn[] { 
-                    new SqlColumn{ ColumnName = JW_MobileShortSublinks.FieldUUID, TableName = JW_MobileShortSublinks.TableName},
+                    new SqlColumn{ ColumnName = JW_MobileShortSublinks.UUID, TableName = JW_MobileShortSublinks.TableName},
                 };
                 ConcurrentDictionary<long, long> parentDic = new ConcurrentDictionary<long, long>();
 
                 List<SqlWhere> wheres = new List<SqlWhere>();
-                var w = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.FieldGroupUUID, aOldGroupUUID);
+                var w = MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.GroupUUID, aOldGroupUUID);
                 wheres.Add(w);
 
                 DbCommand cmdSelect = MobileShortSublinksDal.GetSelectCommand(aConn, wheres, null, null, _SelectColumns);
@@ -616,8 +593,8 @@ namespace Editor.BLL.EditorDB
                         DbCommand cmdCopy = MobileShortSublinksDal.GetCopyCommand(aConn, mModel.UUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID, newuuid);
                         MobileShortSublinksDal.ExecuteNonQuery(cmdCopy);
 
-                        aGridAgent.Add(EDataType.IDWordSublink, aNewGroupUUID, newuuid);
-                        aTreeStatus.Add(EDataType.IDWordSublink, aNewGroupUUID);
+                        aGridAgent.Add(EDataType.MobileShortSublinks, aNewGroupUUID, newuuid);
+                        aTreeStatus.Add(EDataType.MobileShortSublinks, aNewGroupUUID);
 
                         // Only the target group changes in a copy, so only it goes into the
                         // repeat-check set.
@@ -636,7 +613,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                Log.Instance.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -671,7 +648,7 @@ namespace Editor.BLL.EditorDB
                 // Tag, PlanID and LastUpdateTime are always written. The extra columns from the
                 // request are appended to these, and they decide which link fields the update
                 // actually stores.
-                List<string> _UpdateColumns = new List<string> { JW_MobileShortSublinks.FieldTag, JW_MobileShortSublinks.FieldPlanID, JW_MobileShortSublinks.FieldLastUpdateTime };
+                List<string> _UpdateColumns = new List<string> { JW_MobileShortSublinks.Tag, JW_MobileShortSublinks.PlanID, JW_MobileShortSublinks.LastUpdateTime };
                 if (aData.Coloums != null)
                 {
                     _UpdateColumns.AddRange(aData.Coloums);
@@ -687,7 +664,7 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (item) =>
                 {
                     if (!_TaskResult || aComm.IsCancel) return;
-                    DbConnection _Conn = _DBHelper.MutliConn();
+                    DbConnection _Conn = _DBHelper.Conn;
 
                     try
                     {
@@ -699,98 +676,13 @@ namespace Editor.BLL.EditorDB
                             // CoverType 2 replaces the old text with the new text and rebuilds the
                             // web links. CoverType 3 appends a path segment and rebuilds the web
                             // links. Any other value changes only the plan ID and the tag.
-                            if (aData.CoverType == 1)
-                            {
-                                _EditModel.ShortSublink = aData.ShortSublink;
-                                _EditModel.MSublink = aData.MSublink;
-                                _EditModel.WebPCLink = aData.WebPCLink;
-                                _EditModel.WebMLink = aData.WebMLink;
-                            }
-                            else if (aData.CoverType == 2)
-                            {
-                                _EditModel.ShortSublink = _EditModel.ShortSublink.ReplaceData(aData.OldShortSublink, aData.ShortSublink, false, false);
-                                _EditModel.MSublink = _EditModel.MSublink.ReplaceData(aData.OldMLink, aData.MSublink, false, false);
-                                // A web link is built from the short link. A leading "/" is kept
-                                // after the domain, for example "/a" becomes QHWWW + "/a". A
-                                // leading "." is dropped, for example ".x" becomes QHWWW + "x".
-                                // Anything else is used as it stands.
-                                if (_EditModel.ShortSublink.StartsWith("/"))
-                                {
-                                    _EditModel.WebPCLink = PROSetBLL.DomainType.QHWWW + _EditModel.ShortSublink;
-                                }
-                                else if (_EditModel.ShortSublink.StartsWith("."))
-                                {
-                                    _EditModel.WebPCLink = PROSetBLL.DomainType.QHWWW + _EditModel.ShortSublink.Substring(1);
-                                }
-                                else
-                                {
-                                    _EditModel.WebPCLink = _EditModel.ShortSublink;
-                                }
-                                if (_EditModel.MSublink.StartsWith("/"))
-                                {
-                                    _EditModel.WebMLink = PROSetBLL.DomainType.QHM + _EditModel.MSublink;
-                                }
-                                else if (_EditModel.MSublink.StartsWith("."))
-                                {
-                                    _EditModel.WebMLink = PROSetBLL.DomainType.QHM + _EditModel.MSublink.Substring(1);
-                                }
-                                else
-                                {
-                                    _EditModel.WebMLink = _EditModel.MSublink;
-                                }
-                            }
-                            else if (aData.CoverType == 3)
-                            {
-                                // The new segment is joined with exactly one "/". For example,
-                                // "a/" + "b" gives "a/b", and "a" + "b" gives "a/b".
-                                if (_EditModel.ShortSublink.EndsWith("/"))
-                                {
-                                    _EditModel.ShortSublink = _EditModel.ShortSublink + aData.ShortSublink;
-                                }
-                                else
-                                {
-                                    _EditModel.ShortSublink = _EditModel.ShortSublink + "/" + aData.ShortSublink;
-                                }
-                                if (_EditModel.MSublink.EndsWith("/"))
-                                {
-                                    _EditModel.MSublink = _EditModel.MSublink + aData.MSublink;
-                                }
-                                else
-                                {
-                                    _EditModel.MSublink = _EditModel.MSublink + "/" + aData.MSublink;
-                                }
-                                if (_EditModel.ShortSublink.StartsWith("/"))
-                                {
-                                    _EditModel.WebPCLink = PROSetBLL.DomainType.QHWWW + _EditModel.ShortSublink;
-                                }
-                                else if (_EditModel.ShortSublink.StartsWith("."))
-                                {
-                                    _EditModel.WebPCLink = PROSetBLL.DomainType.QHWWW + _EditModel.ShortSublink.Substring(1);
-                                }
-                                else
-                                {
-                                    _EditModel.WebPCLink = _EditModel.ShortSublink;
-                                }
-                                if (_EditModel.MSublink.StartsWith("/"))
-                                {
-                                    _EditModel.WebMLink = PROSetBLL.DomainType.QHM + _EditModel.MSublink;
-                                }
-                                else if (_EditModel.MSublink.StartsWith("."))
-                                {
-                                    _EditModel.WebMLink = PROSetBLL.DomainType.QHM + _EditModel.MSublink.Substring(1);
-                                }
-                                else
-                                {
-                                    _EditModel.WebMLink = _EditModel.MSublink;
-                                }
-                            }
-                            _EditModel.PlanID = aData.PlanID;
+                            URLEditFun(_EditModel, aData);
 
                             // Only Original rows become Modified. A NewAdd row keeps its tag, so
                             // it is still handled as new by later steps.
-                            if (_EditModel.Tag == ETagType.Original)
+                            if (_EditModel.Tag == ETagType.Default)
                             {
-                                _EditModel.Tag = ETagType.Modified;
+                                _EditModel.Tag = ETagType.Update;
                             }
                             _EditModel.LastUpdateTime = _UpdateTime;
                             // A new command is built for each row with that row's UUID, because
@@ -807,11 +699,10 @@ namespace Editor.BLL.EditorDB
                     catch (Exception ex)
                     {
                         _TaskResult = false;
-                        Log.Instance.Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                     finally
                     {
-                        _DBHelper.ReleaseMultiConn(_Conn);
                     }
                 });
 
@@ -835,7 +726,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception e)
             {
                 _DBHelper.Rollback();
-                Log.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 _EditResult.Result = false;
                 return _EditResult;
             }

@@ -262,22 +262,6 @@ namespace Editor.BLL.EditorDB
         {
             return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.MobileShortSublinks, EDataType.MobileShortSublinks, aUUID);
         }
-
-        /// <summary>
-        /// 单元删除重建时把其下的数据复制到新单元
-        /// </summary>
-        public static bool ParentDeleteReAdd(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aOldGroupUUID, long aNewPlanUUID, long aNewGroupUUID)
-        {
-            return GroupChildren.DeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.MobileShortSublinks, EDataType.MobileShortSublinks, aOldGroupUUID, aNewPlanUUID, aNewGroupUUID);
-        }
-
-        /// <summary>
-        /// 单元粘贴时复制或移动其下的数据
-        /// </summary>
-        public static bool ParentPaste(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, CopyCutPasteType aEditType, long aOldGroupUUID, long aNewPlanUUID, long aNewPlanID, long aNewGroupUUID, long aNewGroupID)
-        {
-            return GroupChildren.Paste(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.MobileShortSublinks, EDataType.MobileShortSublinks, aEditType, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
-        }
     }
 
     public partial class BShortGuides
