@@ -201,5 +201,22 @@ namespace Enterprise.Tests
             Assert.Null(Row(JW_MobileShortSublinks.TableName, 46));
             Assert.Equal(3, BMobileShortSublinks.GetList(this._Conn, new List<Editor.Domain.SQL.Model.SqlWhere>() { DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_MobileShortSublinks.GroupUUID, 3L) }, null, null).Count);
         }
+
+        [Fact]
+        public void PCWordEdits_InsertIntoAndClearTheChosenColumnsAndTagDownloadedRowsModified()
+        {
+            BPCShortSublinks.Insert(this._Conn, new List<MPCShortSublinks>()
+            {
+                new MPCShortSublinks() { UUID = 47, ID = 24120, GroupUUID = 2, Tag = ETagType.Default, Text1 = "old", Url1 = "http://a.com" },
+                new MPCShortSublinks() { UUID = 48, GroupUUID = 2, Tag = ETagType.Add, Text1 = "old" },
+            });
+
+            Assert.True(BPCShortSublinks.WordInsert(new TaskCommand(), this._Key, new List<long>() { 47, 48 }, new WordInsertEditModel() { Coloums = new List<string>() { JW_PCShortSublinks.Text1 }, InsertString = "x", Post = EWordInsertPost.End }).Result);
+            Assert.Equal(new object[] { (long)ETagType.Update, "oldx" }, new[] { Row(JW_PCShortSublinks.TableName, 47)[0], Row(JW_PCShortSublinks.TableName, 47)[2] });
+            Assert.Equal(new object[] { (long)ETagType.Add, "oldx" }, new[] { Row(JW_PCShortSublinks.TableName, 48)[0], Row(JW_PCShortSublinks.TableName, 48)[2] });
+
+            Assert.True(BPCShortSublinks.WordDelete(new TaskCommand(), this._Key, new List<long>() { 47 }, new WordDeleteEditModel() { Coloums = new List<string>() { JW_PCShortSublinks.Url1 } }).Result);
+            Assert.Equal("", BPCShortSublinks.GetList(this._Conn, new List<Editor.Domain.SQL.Model.SqlWhere>() { DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_PCShortSublinks.UUID, 47L) }, null, null)[0].Url1);
+        }
     }
 }

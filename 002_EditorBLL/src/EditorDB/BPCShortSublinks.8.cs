@@ -11,6 +11,10 @@ using Editor.Domain.Common;
 using System.Runtime.CompilerServices;
 using Editor.Domain.Config;
 using Bootstrap2;
+using System.Data.Common;
+using Editor.Domain.CommEnum;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 
 namespace Editor.BLL.EditorDB
 {
@@ -46,20 +50,20 @@ namespace Editor.BLL.EditorDB
                     return _EditResult;
                 }
 
-                // These three columns are always written. "url" is added when a duplicate check or
+                // Tag and LastUpdateTime are always written, Repeat when a duplicate check or
                 // backup is needed. The chosen columns come last, so every name in Coloums must
-                // also be a column that Update accepts.
-                List<string> _UpdateColumns = new List<string> { "gg_j", "gg_yh", "createtime" };
+                // also be a column of the table.
+                List<string> _UpdateColumns = new List<string> { JW_PCShortSublinks.Tag, JW_PCShortSublinks.LastUpdateTime };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add("url");
+                    _UpdateColumns.Add(JW_PCShortSublinks.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
-                // One timestamp is taken for the whole run. Every record and every recheck notice
-                // gets the same time, however long the batches take.
+                // One timestamp is taken for the whole run. Every record gets the same time,
+                // however long the batches take.
                 DateTime _UpdateTime = DateTime.Now;
 
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -71,109 +75,46 @@ namespace Editor.BLL.EditorDB
                 // _DBHelper.Conn and its single transaction.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aList =>
                 {
-                    // The per-thread resource is taken once per batch and disposed after the
-                    // batch's loop ends.
-                    PerThreadResources r = PerThreadResources.GetResource();//线程资源复用
-                    // This flag belongs to the batch. Once it turns false, the rest of the batch
-                    // is skipped, and this batch's failure makes the whole run roll back.
                     bool _TaskSecResult = true;
                     foreach (var item in aList)
                     {
-                        // Cancel is checked before each record. Other batches stop only when they
-                        // reach their own next check.
                         if (aComm.IsCancel || !_TaskSecResult)
                         {
                             return;
                         }
                         try
                         {
-                            // The id is passed as a string and only the first match is used. An id
-                            // with no record is a failure, and it rolls back the whole run.
-                            MPCShortSublinks mBean = new DBPCShortSublinks().QueryForList(_DBHelper.Conn, item + "").FirstOrDefault();
+                            MPCShortSublinks mBean = GetList(_DBHelper.Conn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, item) }, null, null).FirstOrDefault();
                             if (mBean != null)
                             {
-                                // With NeedBackup set, the record is written even when no field
-                                // changes.
                                 bool _NeedUpdate = aData.NeedBackup;
-                                // With IsSkipView set, a record is left fully untouched if it
-                                // already has a CreateUser, a CreateTime, or a Parent other than
-                                // "0". It gets no update, no parent collection and no recheck
-                                // notice.
-                                if (aData.IsSkipView
-                                    && (!string.IsNullOrEmpty(mBean.CreateUser) || !string.IsNullOrEmpty(mBean.CreateTime) || !mBean.Parent.Equals("0")))
+                                mBean.LastUpdateTime = _UpdateTime;
+
+                                bool _modifyWordInsert = InsertWordIntoColumns(mBean, aData);
+                                _NeedUpdate = _NeedUpdate | _modifyWordInsert;
+
+                                int _UpdateCount;
+                                if (_NeedUpdate)
                                 {
-                                    _NeedUpdate = _NeedUpdate | false;
+                                    if (mBean.Tag == ETagType.Default)
+                                    {
+                                        mBean.Tag = ETagType.Update;
+                                    }
+                                    DbCommand _UpdateCommand = dal.GetUpdateCommand(_DBHelper.Conn, mBean.UUID, _UpdateColumns.ToArray());
+                                    dal.SetParameter(_UpdateCommand, mBean, _UpdateColumns.ToArray());
+                                    _UpdateCount = dal.ExecuteNonQuery(_UpdateCommand);
+                                    _TreeStatus.Add(EDataType.PCShortSublinks, mBean.GroupUUID);
+                                    if (_NeedRepeat && mBean.GroupUUID != 0)
+                                    {
+                                        _ParentDic.TryAdd(mBean.GroupUUID, 0);
+                                    }
                                 }
                                 else
                                 {
-                                    bool _NeedCreateup = false;
-                                    if (aData.UpdateCreateupData)
-                                    {
-                                        // Each check is OR-ed in, so one match is enough to force
-                                        // the write.
-                                        _NeedCreateup = _NeedCreateup | PCShortSublinks(mBean, aData.UpdateCreateupColumn, aData.UpdateCreateup);
-                                    }
-
-                                    if (aData.UpdatePostData)
-                                    {
-                                        _NeedCreateup = _NeedCreateup | PCShortSublinks(mBean, aData.UpdatePostColumn, aData.UpdatePost);
-                                    }
-
-                                    _NeedUpdate = _NeedUpdate | _NeedCreateup;
-                                    // The user and time are stamped on the in-memory record in
-                                    // every case. They reach the store only if _NeedUpdate ends up
-                                    // true.
-                                    mBean.CreateUser = ConfigAppHelp.JYUser;
-                                    mBean.CreateTime = _UpdateTime.ToString(CommConfig.TimeFmt);
-
-                                    // True only if at least one chosen column actually changed.
-                                    bool _modifyWordInsert = InsertWordIntoColumns(mBean, aData);
-                                    _NeedUpdate = _NeedUpdate | _modifyWordInsert;
-
-                                    // SetTo301 forces a write only for records that pass IsJyGy.
-                                    bool _SetTo301 = aData.SetTo301 && IsJyGy(mBean);
-                                    _NeedUpdate = _NeedUpdate | _SetTo301;
-
-                                    int _UpdateCount;
-                                    if (_NeedUpdate)
-                                    {
-                                        // Update reports failure as -1. A count of 0 is not
-                                        // treated as failure.
-                                        _UpdateCount = new DBPCShortSublinks().Update(_DBHelper.Conn, mBean, _UpdateColumns.ToArray(), aData.NeedBackup);
-                                        // Parents of written records are gathered for the
-                                        // duplicate check. The dictionary serves as a thread-safe
-                                        // set, so TryAdd drops repeats and the value is unused. A
-                                        // Parent that is not a number makes long.Parse throw, and
-                                        // the record then fails.
-                                        if (_NeedRepeat && !mBean.Parent.Equals("0"))
-                                        {
-                                            _ParentDic.TryAdd(long.Parse(mBean.Parent), 0);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        _UpdateCount = 0;
-                                    }
-
-                                    // Only -1 marks the record as failed. Records that were
-                                    // skipped or unchanged keep the batch successful.
-                                    _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
-
-                                    //重查判断
-                                    if (aData.RecheckWord)
-                                    {
-                                        // The recheck tests the edited in-memory record, whether
-                                        // or not it was written.
-                                        bool _ResultUrl = PCShortSublinks(mBean, aData.RecheckWordColumn, aData.RecheckWordC, aData.RecheckWordV);
-                                        bool _ResultView = PCShortSublinks(mBean, aData.RecheckWordViewColumn, aData.RecheckWordViewC, aData.RecheckWordViewV);
-                                        if (_ResultUrl || _ResultView)
-                                        {
-                                            // The notice is sent on the shared connection with the
-                                            // run timestamp and the record id.
-                                            WriteHelper.WriteMessageAsync(_DBHelper.Conn, aComm.UserPhone, InfoType.ReCheck.ToString(), item, _UpdateTime);
-                                        }
-                                    }
+                                    _UpdateCount = 0;
                                 }
+
+                                _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
                             }
                             else
                             {
@@ -182,32 +123,16 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            // An exception on one record is logged and fails its batch, which
-                            // rolls back the whole run.
                             _TaskSecResult = false;
-                            PlatformInfo.GetPlatformInfoImp.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                         finally
                         {
-                            // Progress is counted only when the cancel button is visible. Because
-                            // the count sits in finally, missing and failed records count too. A
-                            // line is reported at every 100th record: with 250 records there are
-                            // reports at 100/250 and 200/250, and none at 250.
-                            if (EditorConfig.CancelBtnVisible)
-                            {
-                                System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                                int tmp_tcc = _TaskCurrentCount;
-                                if (tmp_tcc % 100 == 0)
-                                {
-                                    aComm.AddDetail(UserControlUtil.ChangeText.改产品下网址_增删改 + " " + aKey.dbkey + " " + tmp_tcc + "/" + _TaskTotalCount);
-                                }
-                            }
+                            System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                         }
                     }
-                    // The batch result is merged into the run result only after the batch's loop
-                    // ends normally.
                     _TaskResult = _TaskResult && _TaskSecResult;
-                    r.Dispose();
                 });
                 #endregion
                 // The duplicate check runs once, after all batches, on the same connection and
@@ -589,13 +514,13 @@ namespace Editor.BLL.EditorDB
                     return _EditResult;
                 }
 
-                // Same column set as WordInsert: three fixed columns, "url" when needed for the
+                // Same column set as WordInsert: Tag and LastUpdateTime, Repeat when needed for the
                 // duplicate check or backup, then the chosen columns.
-                List<string> _UpdateColumns = new List<string> { "gg_j", "gg_yh", "createtime" };
+                List<string> _UpdateColumns = new List<string> { JW_PCShortSublinks.Tag, JW_PCShortSublinks.LastUpdateTime };
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add("url");
+                    _UpdateColumns.Add(JW_PCShortSublinks.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -608,7 +533,6 @@ namespace Editor.BLL.EditorDB
                 #region 编辑的代码
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aList =>
                 {
-                    PerThreadResources r = PerThreadResources.GetResource();//线程资源复用
                     bool _TaskSecResult = true;
                     foreach (var item in aList)
                     {
@@ -618,115 +542,55 @@ namespace Editor.BLL.EditorDB
                         }
                         try
                         {
-                            JW_PCShortSublinks mBean = new DBPCShortSublinks().QueryForList(_DBHelper.Conn, item + "").FirstOrDefault();
+                            MPCShortSublinks mBean = GetList(_DBHelper.Conn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, item) }, null, null).FirstOrDefault();
                             if (mBean != null)
                             {
-                                // With NeedBackup set, the record is written even if nothing is
-                                // deleted.
                                 bool _NeedUpdate = aData.NeedBackup;
-                                // With IsSkipView set, records that already have a CreateUser, a
-                                // CreateTime, or a non-"0" Parent are not touched at all.
-                                if (aData.IsSkipView
-                                    && (!string.IsNullOrEmpty(mBean.CreateUser) || !string.IsNullOrEmpty(mBean.CreateTime) || !mBean.Parent.Equals("0")))
+                                mBean.LastUpdateTime = _UpdateTime;
+
+                                bool _modifyWordDelete = DeleteWordFromColumns(mBean, aData);
+                                _NeedUpdate = _NeedUpdate | _modifyWordDelete;
+
+                                int _UpdateCount;
+                                if (_NeedUpdate)
                                 {
-                                    _NeedUpdate = _NeedUpdate | false;
+                                    if (mBean.Tag == ETagType.Default)
+                                    {
+                                        mBean.Tag = ETagType.Update;
+                                    }
+                                    DbCommand _UpdateCommand = dal.GetUpdateCommand(_DBHelper.Conn, mBean.UUID, _UpdateColumns.ToArray());
+                                    dal.SetParameter(_UpdateCommand, mBean, _UpdateColumns.ToArray());
+                                    _UpdateCount = dal.ExecuteNonQuery(_UpdateCommand);
+                                    _TreeStatus.Add(EDataType.PCShortSublinks, mBean.GroupUUID);
+                                    if (_NeedRepeat && mBean.GroupUUID != 0)
+                                    {
+                                        _ParentDic.TryAdd(mBean.GroupUUID, 0);
+                                    }
                                 }
                                 else
                                 {
-                                    bool _NeedCreateup = false;
-                                    if (aData.UpdateCreateupData)
-                                    {
-                                        _NeedCreateup = _NeedCreateup | PCShortSublinks(mBean, aData.UpdateCreateupColumn, aData.UpdateCreateup);
-                                    }
-
-                                    if (aData.UpdatePostData)
-                                    {
-                                        _NeedCreateup = _NeedCreateup | PCShortSublinks(mBean, aData.UpdatePostColumn, aData.UpdatePost);
-                                    }
-
-                                    _NeedUpdate = _NeedUpdate | _NeedCreateup;
-                                    // The stamps are set in memory on every processed record and
-                                    // are stored only when the record is written.
-                                    mBean.CreateUser = ConfigAppHelp.JYUser;
-                                    mBean.CreateTime = _UpdateTime.ToString(CommConfig.TimeFmt);
-
-                                    // PCShortSublinksWordDelete is called only when at least one
-                                    // delete option is on. Its result then decides whether the
-                                    // delete counts as a change.
-                                    bool _modifyWordDelete = aData.NeedDeleteValue || aData.NeedDeleteWord;
-                                    if (_modifyWordDelete)
-                                    {
-                                        _modifyWordDelete = PCShortSublinksWordDelete(mBean, aData);
-                                    }
-                                    _NeedUpdate = _NeedUpdate | _modifyWordDelete;
-
-                                    bool _SetTo301 = aData.SetTo301 && IsJyGy(mBean);
-                                    _NeedUpdate = _NeedUpdate | _SetTo301;
-
-                                    int _UpdateCount;
-                                    if (_NeedUpdate)
-                                    {
-                                        // Update reports failure as -1, which fails the batch.
-                                        // Written records with a non-"0" Parent add that parent
-                                        // for the duplicate check.
-                                        _UpdateCount = new DBPCShortSublinks().Update(_DBHelper.Conn, mBean, _UpdateColumns.ToArray(), aData.NeedBackup);
-                                        if (_NeedRepeat && !mBean.Parent.Equals("0"))
-                                        {
-                                            _ParentDic.TryAdd(long.Parse(mBean.Parent), 0);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        _UpdateCount = 0;
-                                    }
-
-                                    // Only -1 counts as failure. Records that are skipped or
-                                    // unchanged do not fail the batch.
-                                    _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
-
-                                    //重查判断
-                                    if (aData.RecheckWord)
-                                    {
-                                        // The recheck tests the record after the deletes, whether
-                                        // or not it was written.
-                                        bool _ResultUrl = PCShortSublinks(mBean, aData.RecheckWordColumn, aData.RecheckWordC, aData.RecheckWordV);
-                                        bool _ResultView = PCShortSublinks(mBean, aData.RecheckWordViewColumn, aData.RecheckWordViewC, aData.RecheckWordViewV);
-                                        if (_ResultUrl || _ResultView)
-                                        {
-                                            WriteHelper.WriteMessageAsync(_DBHelper.Conn, aComm.UserPhone, InfoType.ReCheck.ToString(), item, _UpdateTime);
-                                        }
-                                    }
+                                    _UpdateCount = 0;
                                 }
+
+                                _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
                             }
                             else
                             {
-                                // An id with no record fails its batch and rolls back the whole
-                                // run.
                                 _TaskSecResult = false;
                             }
                         }
                         catch (Exception ex)
                         {
                             _TaskSecResult = false;
-                            PlatformInfo.GetPlatformInfoImp.Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                         finally
                         {
-                            // Missing and failed records are counted too. A progress line is
-                            // reported at every 100th record only.
-                            if (EditorConfig.CancelBtnVisible)
-                            {
-                                System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                                int tmp_tcc = _TaskCurrentCount;
-                                if (tmp_tcc % 100 == 0)
-                                {
-                                    aComm.AddDetail(UserControlUtil.ChangeText.改产品下网址_增删改 + " " + aKey.dbkey + " " + tmp_tcc + "/" + _TaskTotalCount);
-                                }
-                            }
+                            System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
+                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                         }
                     }
                     _TaskResult = _TaskResult && _TaskSecResult;
-                    r.Dispose();
                 });
                 #endregion
                 // The duplicate check runs after all batches and before the commit, and only when
