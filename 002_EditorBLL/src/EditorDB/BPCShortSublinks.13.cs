@@ -46,19 +46,19 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _WP = new List<SqlWhere>();
                     // The batch keys are matched against the column named by StringTable key
                     // 12488. The same key is bound later when a single row is updated or tagged.
-                    SqlWhere _WPUUID = Dal.GetWhereContain(ESqlConnectionSign.Default, StringTable.StringTable.GetString(12488), taskUuid);
+                    SqlWhere _WPUUID = dal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     _WP.Add(_WPUUID);
-                    DbCommand _UCmd = Dal.GetSelectCommand(Context._DBHelper.Conn, _WP, null, null, null);
+                    DbCommand _UCmd = dal.GetSelectCommand(Context._DBHelper.Conn, _WP, null, null, null);
 
                     // Built once per batch and reused for every row, with each row overwriting the
                     // parameters before it runs. With NeedBackup the edited row is inserted as a
                     // new record; otherwise only the columns in _UpdateColumns are written back.
-                    DbCommand _BakCmd = Context.aData.NeedBackup ? Dal.GetInsertCommand(Context._DBHelper.Conn) : Dal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                    DbCommand _BakCmd = Context.aData.NeedBackup ? dal.GetInsertCommand(Context._DBHelper.Conn) : dal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
                     // Runs only on the in-place update path, and only when
                     // EditorConfig.IgnoreTagCheck is 0.
-                    DbCommand _TagCmd = Dal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
+                    DbCommand _TagCmd = dal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
 
-                    using (DbDataReader _DR = (Dal as IBasic).ExecuteReader(_UCmd))
+                    using (DbDataReader _DR = dal.ExecuteReader(_UCmd))
                     {
                         // When no reader comes back, the batch ends without moving the progress
                         // counters.
@@ -158,7 +158,7 @@ namespace Editor.BLL.EditorDB
                                     }
                                     else
                                     {
-                                        _LocalStatuses.RemoveAll(PredicateCache.Instance.ColumnNameEquals7);
+                                        _LocalStatuses.RemoveAll(p => Context.aData.Coloums.Contains(p.ColumnName));
                                     }
 
                                     _LocalStatuses.AddRange(_LocalStatus);
@@ -167,7 +167,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     if (_LocalStatuses != null)
                                     {
-                                        _LocalStatuses.RemoveAll(PredicateCache.Instance.ColumnNameEquals8);
+                                        _LocalStatuses.RemoveAll(p => Context.aData.Coloums.Contains(p.ColumnName));
                                     }
                                 }
 
@@ -200,21 +200,21 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // The backup path binds the whole model for the insert and
                                     // runs no tag command.
-                                    Dal.SetParameter(_BakCmd, _Model);
-                                    (Dal as IBasic).ExecuteNonQuery(_BakCmd);
+                                    dal.SetParameter(_BakCmd, _Model);
+                                    dal.ExecuteNonQuery(_BakCmd);
                                 }
                                 else
                                 {
-                                    (Dal as IBasic).SetParameter(_BakCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
+                                    dal.SetParameter(_BakCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
                                     // The key parameter is bound first, then only the
                                     // _UpdateColumns values, matching the command built from the
                                     // same column list.
-                                    Dal.SetParameter(_BakCmd, _Model, _UpdateColumns.ToArray());
-                                    (Dal as IBasic).ExecuteNonQuery(_BakCmd);
+                                    dal.SetParameter(_BakCmd, _Model, _UpdateColumns.ToArray());
+                                    dal.ExecuteNonQuery(_BakCmd);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        (Dal as IBasic).SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
-                                        (Dal as IBasic).ExecuteNonQuery(_TagCmd);
+                                        dal.SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
+                                        dal.ExecuteNonQuery(_TagCmd);
                                     }
                                 }
 
@@ -222,10 +222,10 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // Only inserted backup rows are added to the grid index. Tree
                                     // status is marked for the group on both paths.
-                                    Context._GridAgent.Add(EDataType.BPC_ShortSublinks, _Model.GroupUUID, _Model.UUID);
+                                    Context._GridAgent.Add(EDataType.PCShortSublinks, _Model.GroupUUID, _Model.UUID);
                                 }
 
-                                Context._TreeStatus.Add(EDataType.BPC_ShortSublinks, _Model.GroupUUID);
+                                Context._TreeStatus.Add(EDataType.PCShortSublinks, _Model.GroupUUID);
 
                                 //添加计数
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -307,16 +307,16 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _WP = new List<SqlWhere>();
-                    SqlWhere _WPUUID = Dal.GetWhereContain(ESqlConnectionSign.Default, StringTable.StringTable.GetString(12488), taskUuid);
+                    SqlWhere _WPUUID = dal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     _WP.Add(_WPUUID);
-                    DbCommand _UCmd = Dal.GetSelectCommand(Owner._DBHelper.Conn, _WP, null, null, null);
+                    DbCommand _UCmd = dal.GetSelectCommand(Owner._DBHelper.Conn, _WP, null, null, null);
 
                     // Built once and reused per row. The insert path is used with NeedBackup, the
                     // update path of _UpdateColumns without it.
-                    DbCommand _BakCmd = Owner.aData.NeedBackup ? Dal.GetInsertCommand(Owner._DBHelper.Conn) : Dal.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand _TagCmd = Dal.GetDefaultTagCommand(Owner._DBHelper.Conn, 0);
+                    DbCommand _BakCmd = Owner.aData.NeedBackup ? dal.GetInsertCommand(Owner._DBHelper.Conn) : dal.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                    DbCommand _TagCmd = dal.GetDefaultTagCommand(Owner._DBHelper.Conn, 0);
 
-                    using (DbDataReader _DR = (Dal as IBasic).ExecuteReader(_UCmd))
+                    using (DbDataReader _DR = dal.ExecuteReader(_UCmd))
                     {
                         if (_DR != null)
                         {
@@ -399,7 +399,7 @@ namespace Editor.BLL.EditorDB
                                     }
                                     else
                                     {
-                                        _LocalStatuses.RemoveAll(PredicateCache.Instance.ColumnNameEquals9);
+                                        _LocalStatuses.RemoveAll(p => Owner.aData.Coloums.Contains(p.ColumnName));
                                     }
 
                                     _LocalStatuses.AddRange(_LocalStatus);
@@ -408,7 +408,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     if (_LocalStatuses != null)
                                     {
-                                        _LocalStatuses.RemoveAll(PredicateCache.Instance.ColumnNameEquals10);
+                                        _LocalStatuses.RemoveAll(p => Owner.aData.Coloums.Contains(p.ColumnName));
                                     }
                                 }
 
@@ -435,29 +435,29 @@ namespace Editor.BLL.EditorDB
                                 }
                                 if (Owner.aData.NeedBackup)
                                 {
-                                    Dal.SetParameter(_BakCmd, _Model);
-                                    (Dal as IBasic).ExecuteNonQuery(_BakCmd);
+                                    dal.SetParameter(_BakCmd, _Model);
+                                    dal.ExecuteNonQuery(_BakCmd);
                                 }
                                 else
                                 {
-                                    (Dal as IBasic).SetParameter(_BakCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
+                                    dal.SetParameter(_BakCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
                                     // Bound after the key, in the order of the _UpdateColumns list
                                     // the command was built from.
-                                    Dal.SetParameter(_BakCmd, _Model, _UpdateColumns.ToArray());
-                                    (Dal as IBasic).ExecuteNonQuery(_BakCmd);
+                                    dal.SetParameter(_BakCmd, _Model, _UpdateColumns.ToArray());
+                                    dal.ExecuteNonQuery(_BakCmd);
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        (Dal as IBasic).SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
-                                        (Dal as IBasic).ExecuteNonQuery(_TagCmd);
+                                        dal.SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
+                                        dal.ExecuteNonQuery(_TagCmd);
                                     }
                                 }
 
                                 if (Owner.aData.NeedBackup)
                                 {
-                                    Owner._GridAgent.Add(EDataType.BPC_ShortSublinks, _Model.GroupUUID, _Model.UUID);
+                                    Owner._GridAgent.Add(EDataType.PCShortSublinks, _Model.GroupUUID, _Model.UUID);
                                 }
 
-                                Owner._TreeStatus.Add(EDataType.BPC_ShortSublinks, _Model.GroupUUID);
+                                Owner._TreeStatus.Add(EDataType.PCShortSublinks, _Model.GroupUUID);
 
                                 //添加计数
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -534,16 +534,16 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _WP = new List<SqlWhere>();
-                    SqlWhere _WPUUID = Dal.GetWhereContain(ESqlConnectionSign.Default, StringTable.StringTable.GetString(12488), taskUuid);
+                    SqlWhere _WPUUID = dal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     _WP.Add(_WPUUID);
-                    DbCommand _UCmd = Dal.GetSelectCommand(Owner._DBHelper.Conn, _WP, null, null, null);
+                    DbCommand _UCmd = dal.GetSelectCommand(Owner._DBHelper.Conn, _WP, null, null, null);
 
                     // Built once and reused per row. The insert path is used with NeedBackup, the
                     // update path of _UpdateColumns without it.
-                    DbCommand _BakCmd = Owner.aData.NeedBackup ? Dal.GetInsertCommand(Owner._DBHelper.Conn) : Dal.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand _TagCmd = Dal.GetDefaultTagCommand(Owner._DBHelper.Conn, 0);
+                    DbCommand _BakCmd = Owner.aData.NeedBackup ? dal.GetInsertCommand(Owner._DBHelper.Conn) : dal.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                    DbCommand _TagCmd = dal.GetDefaultTagCommand(Owner._DBHelper.Conn, 0);
 
-                    using (DbDataReader _DR = (Dal as IBasic).ExecuteReader(_UCmd))
+                    using (DbDataReader _DR = dal.ExecuteReader(_UCmd))
                     {
                         if (_DR != null)
                         {
@@ -626,7 +626,7 @@ namespace Editor.BLL.EditorDB
                                     }
                                     else
                                     {
-                                        _LocalStatuses.RemoveAll(PredicateCache.Instance.ColumnNameEquals11);
+                                        _LocalStatuses.RemoveAll(p => Owner.aData.Coloums.Contains(p.ColumnName));
                                     }
 
                                     _LocalStatuses.AddRange(_LocalStatus);
@@ -635,7 +635,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     if (_LocalStatuses != null)
                                     {
-                                        _LocalStatuses.RemoveAll(PredicateCache.Instance.ColumnNameEquals12);
+                                        _LocalStatuses.RemoveAll(p => Owner.aData.Coloums.Contains(p.ColumnName));
                                     }
                                 }
 
@@ -661,29 +661,29 @@ namespace Editor.BLL.EditorDB
                                 }
                                 if (Owner.aData.NeedBackup)
                                 {
-                                    Dal.SetParameter(_BakCmd, _Model);
-                                    (Dal as IBasic).ExecuteNonQuery(_BakCmd);
+                                    dal.SetParameter(_BakCmd, _Model);
+                                    dal.ExecuteNonQuery(_BakCmd);
                                 }
                                 else
                                 {
-                                    (Dal as IBasic).SetParameter(_BakCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
-                                    Dal.SetParameter(_BakCmd, _Model, _UpdateColumns.ToArray());
-                                    (Dal as IBasic).ExecuteNonQuery(_BakCmd);
+                                    dal.SetParameter(_BakCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
+                                    dal.SetParameter(_BakCmd, _Model, _UpdateColumns.ToArray());
+                                    dal.ExecuteNonQuery(_BakCmd);
                                     // The tag command runs only when EditorConfig.IgnoreTagCheck
                                     // is 0 and only on the in-place update path.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        (Dal as IBasic).SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
-                                        (Dal as IBasic).ExecuteNonQuery(_TagCmd);
+                                        dal.SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Model.UUID);
+                                        dal.ExecuteNonQuery(_TagCmd);
                                     }
                                 }
 
                                 if (Owner.aData.NeedBackup)
                                 {
-                                    Owner._GridAgent.Add(EDataType.BPC_ShortSublinks, _Model.GroupUUID, _Model.UUID);
+                                    Owner._GridAgent.Add(EDataType.PCShortSublinks, _Model.GroupUUID, _Model.UUID);
                                 }
 
-                                Owner._TreeStatus.Add(EDataType.BPC_ShortSublinks, _Model.GroupUUID);
+                                Owner._TreeStatus.Add(EDataType.PCShortSublinks, _Model.GroupUUID);
 
                                 //添加计数
                                 MyTools.CountIncrement(ref _TaskCurrentCount);

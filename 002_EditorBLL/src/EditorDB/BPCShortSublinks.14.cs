@@ -20,7 +20,7 @@ namespace Editor.BLL.EditorDB
     ///</summary>
     public partial class BPCShortSublinks
     {
-        private sealed partial class TrackState
+        private sealed partial class ShortLinkTemplateJob
         {
             /// <summary>
             /// Reads every record whose key is in taskUuid, rebuilds and tracks its URL,
@@ -45,16 +45,16 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _SqlWhereList = new List<SqlWhere>();
-                    SqlWhere _Where = DalPCShortSublinks.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
+                    SqlWhere _Where = dal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     _SqlWhereList.Add(_Where);
-                    DbCommand _Command = DalPCShortSublinks.GetSelectUnionCommand(Owner._DBHelper.Conn, _SqlWhereList, null, null);
+                    DbCommand _Command = dal.GetSelectUnionCommand(Owner._DBHelper.Conn, _SqlWhereList, null, null);
 
                     // Both commands are built once and reused for every row; only their parameters
                     // change per record.
-                    DbCommand _UpdateCommand = DalPCShortSublinks.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand _UpdateTagCommand = DalPCShortSublinks.GetDefaultTagCommand(Owner._DBHelper.Conn, 0);
+                    DbCommand _UpdateCommand = dal.GetUpdateCommand(Owner._DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                    DbCommand _UpdateTagCommand = dal.GetDefaultTagCommand(Owner._DBHelper.Conn, 0);
 
-                    IBasic _BasicUpdateDal = DalPCShortSublinks;
+                    IBasic _BasicUpdateDal = dal;
 
                     using (DbDataReader _Reader = _BasicUpdateDal.ExecuteReader(_Command))
                     {
@@ -141,7 +141,7 @@ namespace Editor.BLL.EditorDB
                                     }
                                     else
                                     {
-                                        _OldStatusList.RemoveAll(e => e.ColumnName == LocalStatusHelper.KW457593bR || e.ColumnName == LocalStatusHelper.KW1juGS594);
+                                        _OldStatusList.RemoveAll(e => UrlColumns.Contains(e.ColumnName));
                                     }
                                     _OldStatusList.AddRange(_CurrentStatusList);
                                 }
@@ -149,7 +149,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // No new errors, so stale entries for those two columns are
                                     // dropped while the other entries are kept.
-                                    _OldStatusList.RemoveAll(e => e.ColumnName == LocalStatusHelper.KW457593bR || e.ColumnName == LocalStatusHelper.KW1juGS594);
+                                    _OldStatusList.RemoveAll(e => UrlColumns.Contains(e.ColumnName));
                                 }
 
                                 //保存验证结构
@@ -165,9 +165,9 @@ namespace Editor.BLL.EditorDB
                                 }
                                 // Once edited, a record no longer counts as taken from the
                                 // library.
-                                if (_Model.Tag == ETagType.FromLibrary)
+                                if (_Model.Tag == ETagType.Default)
                                 {
-                                    _Model.Tag = ETagType.Unknow;
+                                    _Model.Tag = ETagType.Update;
                                 }
 
                                 _Model.LastUpdateTime = _UpdateTime;
@@ -175,7 +175,7 @@ namespace Editor.BLL.EditorDB
                                 // The key parameter selects the row; the listed columns are then
                                 // filled from the model.
                                 _BasicUpdateDal.SetParameter(_UpdateCommand, StringTable.StringTable.GetString(12488), _Model.UUID);
-                                DalPCShortSublinks.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
+                                dal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
                                 _BasicUpdateDal.ExecuteNonQuery(_UpdateCommand);
 
                                 // The default tag is reset only when the tag check is not switched
