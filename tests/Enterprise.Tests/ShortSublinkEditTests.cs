@@ -218,5 +218,14 @@ namespace Enterprise.Tests
             Assert.True(BPCShortSublinks.WordDelete(new TaskCommand(), this._Key, new List<long>() { 47 }, new WordDeleteEditModel() { Coloums = new List<string>() { JW_PCShortSublinks.Url1 } }).Result);
             Assert.Equal("", BPCShortSublinks.GetList(this._Conn, new List<Editor.Domain.SQL.Model.SqlWhere>() { DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_PCShortSublinks.UUID, 47L) }, null, null)[0].Url1);
         }
+
+        [Fact]
+        public void PCWordReplace_ReplacesInTheChosenColumnsAndTagsDownloadedRowsModified()
+        {
+            BPCShortSublinks.Insert(this._Conn, new List<MPCShortSublinks>() { new MPCShortSublinks() { UUID = 49, ID = 24130, GroupUUID = 2, Tag = ETagType.Default, Text1 = "Old text" } });
+
+            Assert.True(BPCShortSublinks.WordReplace(new TaskCommand(), this._Key, new List<long>() { 49 }, new WordReplaceEditModel() { Coloums = new List<string>() { JW_PCShortSublinks.Text1 }, FindString = "old", ReplaceString = "new", ROpt = EWordReplaceOpt.None }).Result);
+            Assert.Equal(new object[] { (long)ETagType.Update, "new text" }, new[] { Row(JW_PCShortSublinks.TableName, 49)[0], Row(JW_PCShortSublinks.TableName, 49)[2] });
+        }
     }
 }

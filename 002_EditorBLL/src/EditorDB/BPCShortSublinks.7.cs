@@ -15,6 +15,9 @@ using Editor.Domain.EditorDB;
 using Editor.BLL.Factory;
 using Editor.Domain;
 using Editor.Domain.Config;
+using System.Data.Common;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 
 namespace Editor.BLL.EditorDB
 {
@@ -42,93 +45,93 @@ namespace Editor.BLL.EditorDB
 						{
 							// With IsSkipNull, an empty or null link is left as it is and never
 							// passed to the helper. Without it, empty values are passed on.
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url1)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url1, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url1)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url1, aModel);
 							// continue moves on to the next chosen column, so a link the helper
 							// did not change is not written back.
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url1 = _Temp.NewValue;
+								aSource.Url1 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
 						case "Url2":
 						{
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url2)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url2, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url2)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url2, aModel);
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url2 = _Temp.NewValue;
+								aSource.Url2 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
 						case "Url3":
 						{
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url3)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url3, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url3)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url3, aModel);
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url3 = _Temp.NewValue;
+								aSource.Url3 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
 						case "Url4":
 						{
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url4)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url4, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url4)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url4, aModel);
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url4 = _Temp.NewValue;
+								aSource.Url4 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
 						case "Url5":
 						{
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url5)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url5, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url5)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url5, aModel);
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url5 = _Temp.NewValue;
+								aSource.Url5 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
 						case "Url6":
 						{
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url6)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url6, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url6)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url6, aModel);
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url6 = _Temp.NewValue;
+								aSource.Url6 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
 						case "Url7":
 						{
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url7)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url7, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url7)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url7, aModel);
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url7 = _Temp.NewValue;
+								aSource.Url7 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
 						case "Url8":
 						{
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url8)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url8, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url8)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url8, aModel);
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url8 = _Temp.NewValue;
+								aSource.Url8 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
 						case "Url9":
 						{
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url9)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url9, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url9)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url9, aModel);
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url9 = _Temp.NewValue;
+								aSource.Url9 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
 						case "Url10":
 						{
-							if (aModel.IsSkipNull && string.IsNullOrEmpty(((JW_PCShortSublinks)(aSource)).Url10)) continue;
-								URLEditResult _Temp = URLEditHelper.URLEditHttp(((JW_PCShortSublinks)(aSource)).Url10, aModel);
+							if (aModel.IsSkipNull && string.IsNullOrEmpty(aSource.Url10)) continue;
+								URLEditResult _Temp = URLEditHelper.URLEditHttp(aSource.Url10, aModel);
 							if (!_Temp.Result) continue;
-								((JW_PCShortSublinks)(aSource)).Url10 = _Temp.NewValue;
+								aSource.Url10 = _Temp.NewValue;
 								_Result = true;
 						}
 						break;
@@ -148,8 +151,8 @@ namespace Editor.BLL.EditorDB
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static AdvEditResult WordReplace(TaskCommand aComm, DBKey aKey, List<long> aSelectedUuid, WordReplaceEditModel aData)
         {
-            // Edits the selected rows inside one transaction and returns Result=false on cancel, a
-            // failed writer, or any exception. An empty selection commits with no row changed.
+            // Edits the selected rows inside one transaction and returns Result=false on cancel
+            // or any exception. An empty selection commits with no row changed.
             var _DBHelper = new DBHelper(aKey);
             _DBHelper.BeginTransaction(); 
             var _GridAgent = new GridIndexFactory(aKey);
@@ -164,17 +167,17 @@ namespace Editor.BLL.EditorDB
                     _EditResult.Result = false;
                     return _EditResult;
                 }
-				// UpdateTime, DataStatus and EditStatus are always written. IsParent is added only
+				// LastUpdateTime and Tag are always written. Repeat is added only
 				// when a repeat check or a backup can happen. Then the chosen columns follow, so
 				// only those columns are touched.
-				List<string> _UpdateColumns = new List<string>() { "UpdateTime", "DataStatus", "EditStatus"};
+				List<string> _UpdateColumns = new List<string>() { JW_PCShortSublinks.LastUpdateTime, JW_PCShortSublinks.Tag };
 
 				// The repeat check is needed only for some of the chosen columns, as NeedRepeat
-				// decides. It also decides whether IsParent is written.
+				// decides. It also decides whether Repeat is written.
 				bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add("IsParent");
+                    _UpdateColumns.Add(JW_PCShortSublinks.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -187,20 +190,20 @@ namespace Editor.BLL.EditorDB
                 RegexOptions _ROptions = RegexOptions.IgnoreCase;
                 switch (aData.ROpt)
                 {
-                    case EWordReplaceOpt.Normal:
+                    case EWordReplaceOpt.Case:
                         _ROptions = RegexOptions.None;
                         break;
-                    case EWordReplaceOpt.Word:
+                    case EWordReplaceOpt.MatchWord:
                         // FindString goes into the pattern unescaped, so regex metacharacters in
                         // it act as regex. With Word, "cat" becomes "\bcat\b": it matches "a cat."
                         // but not "concat".
                         _RParttern = @"\b" + _RParttern + @"\b";
                         break;
-                    case EWordReplaceOpt.Word_norm:
+                    case EWordReplaceOpt.Both:
                         _ROptions = RegexOptions.None;
                         _RParttern = @"\b" + _RParttern + @"\b";
                         break;
-                    case EWordReplaceOpt.NoCase:
+                    case EWordReplaceOpt.None:
                         _ROptions = RegexOptions.IgnoreCase;
                         break;
                 }
@@ -220,74 +223,46 @@ namespace Editor.BLL.EditorDB
 
                           if (aComm.IsCancel)
                           {
-                              // A cancel or a failed writer allocation ends only this chunk's
+                              // A cancel ends only this chunk's
                               // loop. Other chunks keep running, and the check after the loop then
                               // rolls back the whole transaction.
                               _TaskResult = false;
                               return;
                           }
-                          var _DBWriter = _DBHelper.AllocWriter();
-                          if (_DBWriter == null)
-                          {
-                              _TaskResult = false;
-                              return;
-                          }
-						var _DAL = new DPCShortSublinks(_DBWriter);
-						long _ParentUuid = 0;
                         System.Threading.Interlocked.Add(ref _TaskCurrentCount, 1);
-                        MPCShortSublinks _LastModel = null;
-                        // The loaded row is kept in _LastModel because ApplyWordReplace changes it
-                        // in place. The later UpdateColumns and grid Edit write these changed
-                        // values.
-                        bool _Edited = ApplyWordReplace(_LastModel = (MPCShortSublinks) _DAL.GetModel(_SelectedUuid, EColumnType.Default), _Regex, aData);
+                        MPCShortSublinks _LastModel = GetList(_DBHelper.Conn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, _SelectedUuid) }, null, null).FirstOrDefault();
+                        bool _Edited = _LastModel != null && ApplyWordReplace(_LastModel, _Regex, aData);
 						if (_Edited)
 						{
-							// With a backup, the row is copied as a Temp record and the grid gets
-							// a matching backup entry under the returned parent id.
+                            _LastModel.LastUpdateTime = _UpdateTime;
 							if ( aData.NeedBackup)
 							{
-								_ParentUuid = _DAL.Backup(_SelectedUuid, EDataStatus.Temp, _UpdateTime);
-								// The dictionary works as a thread-safe set of backup parent ids.
-								// TryAdd ignores a duplicate id. Ids are collected only when the
-								// repeat check is on, so they can be validated together after the
-								// loop.
-								if (EditorConfig.IgnoreRepeatCheck == 0) _ParentDic.TryAdd(_ParentUuid, 0);
-                                _GridAgent.Backup(_SelectedUuid, JW_PCShortSublinks.TableName, JW_PCShortSublinks.FD_PCSLUuid, JW_PCShortSublinks.FD_PCSLFolder, _ParentUuid, _UpdateTime);
+                                SetAddDefault(aKey, _LastModel);
+                                UpdateRepeat(_LastModel);
+                                UpdateBak(_LastModel);
+                                DbCommand _Insert = dal.GetInsertCommand(_DBHelper.Conn);
+                                dal.SetParameter(_Insert, _LastModel);
+                                dal.ExecuteNonQuery(_Insert);
+								if (EditorConfig.IgnoreRepeatCheck == 0) _ParentDic.TryAdd(_LastModel.GroupUUID, 0);
+                                _GridAgent.Add(EDataType.PCShortSublinks, _LastModel.GroupUUID, _LastModel.UUID);
 							}
 							else
                           	{
-                                // Without a backup, the repeat check runs per row before the
-                                // update, and the dictionary collects the results for the final
-                                // validation.
                                 if (_NeedRepeat)
                                 {
-                                    // The writer is tagged with this record's id and table before
-                                    // the repeat check runs on it.
-                                    _DBWriter.RecordId = _SelectedUuid;
-							        _DBWriter.RecordType = JW_PCShortSublinks.TableName;
-                                    List<SQLiteParameter> _CDataParams = new List<SQLiteParameter>();
-                                    string _CDataSqlString = "SELECT " + _RepeatCheckField + " FROM " + JW_PCShortSublinks.TableName + " WHERE " + JW_PCShortSublinks.FD_PCSLUuid + "=@UUID";
-                                    _CDataParams.Add(_DBWriter.CreateParameter("UUID", _SelectedUuid, System.Data.DbType.Int64));
-                                    _RepeatCheckValidate(_DBWriter, _ParentDic, new DataCheckRepeat(), _SelectedUuid, _CDataSqlString, _CDataParams);
+                                    UpdateRepeat(_LastModel);
+                                    _ParentDic.TryAdd(_LastModel.GroupUUID, 0);
                                 }
-                                // In this branch _ParentUuid stays 0. The grid entry is edited
-                                // with no backup parent.
-                                _LastModel.UpdateTime = _UpdateTime;
-                          		_LastModel.DataStatus = EDataStatus.Normal;
-                          		_LastModel.EditStatus = EEditStatus.Submitted;
-								// This is the status given to the grid entry. It changes only if
-								// the tree status update below returns another value.
-								var _EditStatus = EEditStatus.Submitted;
-                          	    _DAL.UpdateColumns(_SelectedUuid, _UpdateColumns, _LastModel);
-								if (_LastModel.WorkFolder != 0 && (_LastModel.EditStatus == EEditStatus.LockByMe || _LastModel.EditStatus == EEditStatus.HandlingLock) && (_LastModel.RecMark & ERecMark.New) == 0)
-								{
-									_EditStatus  = _TreeStatus.UpdateStatus(_DBWriter.Conn, _LastModel.WorkFolder, JW_PCShortSublinks.FD_PCSLFolder, EEditStatus.Submitted);
-								}
-								_GridAgent.Edit(_SelectedUuid, JW_PCShortSublinks.TableName, JW_PCShortSublinks.Fields, (JW_PCShortSublinks)_LastModel, _ParentUuid, _UpdateTime, _EditStatus);
+                                if (_LastModel.Tag == ETagType.Default)
+                                {
+                                    _LastModel.Tag = ETagType.Update;
+                                }
+                                DbCommand _Update = dal.GetUpdateCommand(_DBHelper.Conn, _SelectedUuid, _UpdateColumns.ToArray());
+                                dal.SetParameter(_Update, _LastModel, _UpdateColumns.ToArray());
+                                dal.ExecuteNonQuery(_Update);
                           	}
+                            _TreeStatus.Add(EDataType.PCShortSublinks, _LastModel.GroupUUID);
 						}
-						// The writer goes back to the pool only after this row is fully processed.
-						_DBHelper.FreeWriter(_DBWriter);
 					}
 				});
 
@@ -358,162 +333,162 @@ namespace Editor.BLL.EditorDB
                         case "Text1":
                             // Text columns use plain replacement. Url columns further down go
                             // through the Http variant of the helper.
-                            WordEditResult _Temp1 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text1, _Rep, aRegex);
+                            WordEditResult _Temp1 = WordEditHelper.WordEditReplace(aSource.Text1, _Rep, aRegex);
                             if (_Temp1.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text1 = _Temp1.NewValue;
+                                aSource.Text1 = _Temp1.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Text2":
-                            WordEditResult _Temp2 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text2, _Rep, aRegex);
+                            WordEditResult _Temp2 = WordEditHelper.WordEditReplace(aSource.Text2, _Rep, aRegex);
                             if (_Temp2.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text2 = _Temp2.NewValue;
+                                aSource.Text2 = _Temp2.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Text3":
-                            WordEditResult _Temp3 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text3, _Rep, aRegex);
+                            WordEditResult _Temp3 = WordEditHelper.WordEditReplace(aSource.Text3, _Rep, aRegex);
                             if (_Temp3.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text3 = _Temp3.NewValue;
+                                aSource.Text3 = _Temp3.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Text4":
-                            WordEditResult _Temp4 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text4, _Rep, aRegex);
+                            WordEditResult _Temp4 = WordEditHelper.WordEditReplace(aSource.Text4, _Rep, aRegex);
                             if (_Temp4.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text4 = _Temp4.NewValue;
+                                aSource.Text4 = _Temp4.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Text5":
-                            WordEditResult _Temp5 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text5, _Rep, aRegex);
+                            WordEditResult _Temp5 = WordEditHelper.WordEditReplace(aSource.Text5, _Rep, aRegex);
                             if (_Temp5.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text5 = _Temp5.NewValue;
+                                aSource.Text5 = _Temp5.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Text6":
-                            WordEditResult _Temp6 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text6, _Rep, aRegex);
+                            WordEditResult _Temp6 = WordEditHelper.WordEditReplace(aSource.Text6, _Rep, aRegex);
                             if (_Temp6.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text6 = _Temp6.NewValue;
+                                aSource.Text6 = _Temp6.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Text7":
-                            WordEditResult _Temp7 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text7, _Rep, aRegex);
+                            WordEditResult _Temp7 = WordEditHelper.WordEditReplace(aSource.Text7, _Rep, aRegex);
                             if (_Temp7.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text7 = _Temp7.NewValue;
+                                aSource.Text7 = _Temp7.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Text8":
-                            WordEditResult _Temp8 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text8, _Rep, aRegex);
+                            WordEditResult _Temp8 = WordEditHelper.WordEditReplace(aSource.Text8, _Rep, aRegex);
                             if (_Temp8.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text8 = _Temp8.NewValue;
+                                aSource.Text8 = _Temp8.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Text9":
-                            WordEditResult _Temp9 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text9, _Rep, aRegex);
+                            WordEditResult _Temp9 = WordEditHelper.WordEditReplace(aSource.Text9, _Rep, aRegex);
                             if (_Temp9.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text9 = _Temp9.NewValue;
+                                aSource.Text9 = _Temp9.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Text10":
-                            WordEditResult _Temp10 = WordEditHelper.WordEditReplace(((JW_PCShortSublinks)(aSource)).Text10, _Rep, aRegex);
+                            WordEditResult _Temp10 = WordEditHelper.WordEditReplace(aSource.Text10, _Rep, aRegex);
                             if (_Temp10.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Text10 = _Temp10.NewValue;
+                                aSource.Text10 = _Temp10.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url1":
-                            WordEditResult _Temp21 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url1, _Rep, aRegex);
+                            WordEditResult _Temp21 = WordEditHelper.WordEditReplaceHttp(aSource.Url1, _Rep, aRegex);
                             if (_Temp21.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url1 = _Temp21.NewValue;
+                                aSource.Url1 = _Temp21.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url2":
-                            WordEditResult _Temp22 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url2, _Rep, aRegex);
+                            WordEditResult _Temp22 = WordEditHelper.WordEditReplaceHttp(aSource.Url2, _Rep, aRegex);
                             if (_Temp22.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url2 = _Temp22.NewValue;
+                                aSource.Url2 = _Temp22.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url3":
-                            WordEditResult _Temp23 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url3, _Rep, aRegex);
+                            WordEditResult _Temp23 = WordEditHelper.WordEditReplaceHttp(aSource.Url3, _Rep, aRegex);
                             if (_Temp23.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url3 = _Temp23.NewValue;
+                                aSource.Url3 = _Temp23.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url4":
-                            WordEditResult _Temp24 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url4, _Rep, aRegex);
+                            WordEditResult _Temp24 = WordEditHelper.WordEditReplaceHttp(aSource.Url4, _Rep, aRegex);
                             if (_Temp24.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url4 = _Temp24.NewValue;
+                                aSource.Url4 = _Temp24.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url5":
-                            WordEditResult _Temp25 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url5, _Rep, aRegex);
+                            WordEditResult _Temp25 = WordEditHelper.WordEditReplaceHttp(aSource.Url5, _Rep, aRegex);
                             if (_Temp25.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url5 = _Temp25.NewValue;
+                                aSource.Url5 = _Temp25.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url6":
-                            WordEditResult _Temp26 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url6, _Rep, aRegex);
+                            WordEditResult _Temp26 = WordEditHelper.WordEditReplaceHttp(aSource.Url6, _Rep, aRegex);
                             if (_Temp26.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url6 = _Temp26.NewValue;
+                                aSource.Url6 = _Temp26.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url7":
-                            WordEditResult _Temp27 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url7, _Rep, aRegex);
+                            WordEditResult _Temp27 = WordEditHelper.WordEditReplaceHttp(aSource.Url7, _Rep, aRegex);
                             if (_Temp27.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url7 = _Temp27.NewValue;
+                                aSource.Url7 = _Temp27.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url8":
-                            WordEditResult _Temp28 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url8, _Rep, aRegex);
+                            WordEditResult _Temp28 = WordEditHelper.WordEditReplaceHttp(aSource.Url8, _Rep, aRegex);
                             if (_Temp28.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url8 = _Temp28.NewValue;
+                                aSource.Url8 = _Temp28.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url9":
-                            WordEditResult _Temp29 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url9, _Rep, aRegex);
+                            WordEditResult _Temp29 = WordEditHelper.WordEditReplaceHttp(aSource.Url9, _Rep, aRegex);
                             if (_Temp29.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url9 = _Temp29.NewValue;
+                                aSource.Url9 = _Temp29.NewValue;
                                 _Result = true;
                             }
                             break;
                         case "Url10":
-                            WordEditResult _Temp30 = WordEditHelper.WordEditReplaceHttp(((JW_PCShortSublinks)(aSource)).Url10, _Rep, aRegex);
+                            WordEditResult _Temp30 = WordEditHelper.WordEditReplaceHttp(aSource.Url10, _Rep, aRegex);
                             if (_Temp30.Result)
                             {
-                                ((JW_PCShortSublinks)(aSource)).Url10 = _Temp30.NewValue;
+                                aSource.Url10 = _Temp30.NewValue;
                                 _Result = true;
                             }
                             break;
