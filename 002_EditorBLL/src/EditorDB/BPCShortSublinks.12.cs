@@ -40,17 +40,17 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             System.Collections.Concurrent.ConcurrentDictionary<long, long> _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
             Factory.DBHelper _DBHelper = new Factory.DBHelper(aKey);
-            Factory.GridIndexFactory _GridAgent = aKey.GetGridIndex();
-            Factory.TreeEditStatusFactory _TreeStatus = aKey.GetTreeEditStatus();
+            Factory.GridIndexFactory _GridAgent = new Factory.GridIndexFactory(aKey);
+            Factory.TreeEditStatusFactory _TreeStatus = new Factory.TreeEditStatusFactory(aKey);
             try
             {
                 Int32 _TaskTotalCount = _ListUUID.Count;
                 Int32 _TaskCurrentCount = 0;
-                String[] _UpdateColumns = ShortSublinksDal.GetUpdateColumn();
+                String[] _UpdateColumns = dal.GetUpdateColumn();
                 // Ids are processed in batches of EditorConfig.SingleQuerySize, one select per
                 // batch, and batches run in parallel. For example, 2,500 ids with a batch size of
                 // 1,000 give three batches of 1,000, 1,000 and 500.
-                Parallel.ForEach<List<long>>(_ListUUID.Split(EditorConfig.SingleQuerySize), po, _MoveUUID =>
+                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(_ListUUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
                 {
                     try
                     {
@@ -67,15 +67,15 @@ namespace Editor.BLL.EditorDB
                             return;
                         }
                         List<SqlWhere> sqlWhere = new List<SqlWhere>();
-                        SqlWhere swContainTaskUUID = ShortSublinksDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), _MoveUUID);
+                        SqlWhere swContainTaskUUID = dal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), _MoveUUID);
                         sqlWhere.Add(swContainTaskUUID);
 
-                        DbCommand dbSelect = ShortSublinksDal.GetSelectCommand(_DBHelper.Conn, sqlWhere);
+                        DbCommand dbSelect = dal.GetSelectCommand(_DBHelper.Conn, sqlWhere, null, null);
                         // The update and delete commands are built once per batch. Their
                         // parameters are reset for every row before they run.
-                        DbCommand copyCommand = ShortSublinksDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                        DbCommand deleteCommand = ShortSublinksDal.GetDeleteCommand(_DBHelper.Conn, 0);
-                        using (DbDataReader dataReader = ShortSublinksDal.ExecuteReader(dbSelect))
+                        DbCommand copyCommand = dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                        DbCommand deleteCommand = dal.GetDeleteCommand(_DBHelper.Conn, 0);
+                        using (DbDataReader dataReader = dal.ExecuteReader(dbSelect))
                         {
                             if (dataReader != null)
                             {
@@ -96,38 +96,38 @@ namespace Editor.BLL.EditorDB
                                     // The copy gets a fresh id from GuidFactory and the target
                                     // group's plan and group keys. The grid and tree entries below
                                     // are keyed by that new id and parent.
-                                    DbCommand _CopyCommand = ShortSublinksDal.GetCopyCommand(_DBHelper.Conn, _Data.UUID,
+                                    DbCommand _CopyCommand = dal.GetCopyCommand(_DBHelper.Conn, _Data.UUID,
                                         _ParentGroup.PlanUUID, _ParentGroup.PlanID,
                                         _ParentGroup.UUID, _ParentGroup.ID,
                                         newGuid);
-                                    ShortSublinksDal.ExecuteNonQuery(_CopyCommand);
+                                    dal.ExecuteNonQuery(_CopyCommand);
 
-                                    _GridAgent.Add(DomainEnum.EDataType.链接, _ParentGroup.UUID, newGuid);
-                                    _TreeStatus.Add(DomainEnum.EDataType.链接, _ParentGroup.UUID);
+                                    _GridAgent.Add(DomainEnum.EDataType.PCShortSublinks, _ParentGroup.UUID, newGuid);
+                                    _TreeStatus.Add(DomainEnum.EDataType.PCShortSublinks, _ParentGroup.UUID);
                                     _ParentDic[_Data.GroupUUID] = _ParentGroup.UUID;
 
-                                    // A link tagged 新增 only exists locally, so it is removed once
-                                    // the copy is written. Any other link keeps its old row,
-                                    // tagged 迁移, so the move can still be traced to its old group.
-                                    if (_Data.Tag == DomainEnum.ETagType.新增)
+                                    // A new link only exists locally, so it is removed once the copy
+                                    // is written. Any other link keeps its old row, tagged deleted,
+                                    // so the move can still be traced to its old group.
+                                    if (_Data.Tag == DomainEnum.ETagType.Add)
                                     {
 
-                                        _GridAgent.Delete(DomainEnum.EDataType.链接, _Data.UUID);
+                                        _GridAgent.Delete(DomainEnum.EDataType.PCShortSublinks, _Data.UUID);
 
-                                        ShortSublinksDal.SetParameter(deleteCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
-                                        ShortSublinksDal.ExecuteNonQuery(deleteCommand);
+                                        dal.SetParameter(deleteCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
+                                        dal.ExecuteNonQuery(deleteCommand);
                                     }
                                     else
                                     {
-                                        _Data.Tag = DomainEnum.ETagType.迁移;
+                                        _Data.Tag = DomainEnum.ETagType.Delete;
                                         _Data.LastUpdateTime = DateTime.Now;
 
-                                        ShortSublinksDal.SetParameter(copyCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
-                                        ShortSublinksDal.SetParameter(copyCommand, _Data, _UpdateColumns);
-                                        ShortSublinksDal.ExecuteNonQuery(copyCommand);
+                                        dal.SetParameter(copyCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
+                                        dal.SetParameter(copyCommand, _Data, _UpdateColumns);
+                                        dal.ExecuteNonQuery(copyCommand);
                                     }
 
-                                    _TreeStatus.Add(DomainEnum.EDataType.链接, _Data.GroupUUID);
+                                    _TreeStatus.Add(DomainEnum.EDataType.PCShortSublinks, _Data.GroupUUID);
 
                                     _ParentDic[_Data.GroupUUID] = _Data.GroupUUID;
 
@@ -141,19 +141,19 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception error)
                     {
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
                         _TaskResult = false;
                     }
                 });
             }
             catch (Exception error)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
             }
-            // The tree status is committed and the grid is flagged for refresh even after a
+            // The tree status and the grid are committed even after a
             // failure or cancel, because rows written before the stop are already in the database.
-            _TreeStatus.Commt(DomainEnum.EDataType.链接);
-            _GridAgent.IsRefresh[DomainEnum.EDataType.链接] = true;
+            _TreeStatus.Commit();
+            _GridAgent.Commit();
             return _TaskResult;
         }
         /// <summary>
@@ -169,13 +169,13 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             System.Collections.Concurrent.ConcurrentDictionary<long, long> _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
             Factory.DBHelper _DBHelper = new Factory.DBHelper(aKey);
-            Factory.GridIndexFactory _GridAgent = aKey.GetGridIndex();
-            Factory.TreeEditStatusFactory _TreeStatus = aKey.GetTreeEditStatus();
+            Factory.GridIndexFactory _GridAgent = new Factory.GridIndexFactory(aKey);
+            Factory.TreeEditStatusFactory _TreeStatus = new Factory.TreeEditStatusFactory(aKey);
             try
             {
                 Int32 _TaskTotalCount = _ListUUID.Count;
                 Int32 _TaskCurrentCount = 0;
-                Parallel.ForEach<List<long>>(_ListUUID.Split(EditorConfig.SingleQuerySize), po, _MoveUUID =>
+                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(_ListUUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
                 {
                     try
                     {
@@ -193,14 +193,14 @@ namespace Editor.BLL.EditorDB
                             }
 
                             long newGuid = Factory.GuidFactory.GetGuid(aKey);
-                            DbCommand _CopyCommand = ShortSublinksDal.GetCopyCommand(_DBHelper.Conn, _UUID,
+                            DbCommand _CopyCommand = dal.GetCopyCommand(_DBHelper.Conn, _UUID,
                                 _ParentGroup.PlanUUID, _ParentGroup.PlanID,
                                 _ParentGroup.UUID, _ParentGroup.ID,
                                 newGuid);
-                            ShortSublinksDal.ExecuteNonQuery(_CopyCommand);
+                            dal.ExecuteNonQuery(_CopyCommand);
 
-                            _GridAgent.Add(DomainEnum.EDataType.链接, _ParentGroup.UUID, newGuid);
-                            _TreeStatus.Add(DomainEnum.EDataType.链接, _ParentGroup.UUID);
+                            _GridAgent.Add(DomainEnum.EDataType.PCShortSublinks, _ParentGroup.UUID, newGuid);
+                            _TreeStatus.Add(DomainEnum.EDataType.PCShortSublinks, _ParentGroup.UUID);
                             _ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
 
                             MyTools.CountIncrement(ref _TaskCurrentCount);
@@ -210,17 +210,17 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception error)
                     {
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
                         _TaskResult = false;
                     }
                 });
             }
             catch (Exception error)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
             }
-            _TreeStatus.Commt(DomainEnum.EDataType.链接);
-            _GridAgent.IsRefresh[DomainEnum.EDataType.链接] = true;
+            _TreeStatus.Commit();
+            _GridAgent.Commit();
             return _TaskResult;
         }
         #endregion
@@ -237,7 +237,7 @@ namespace Editor.BLL.EditorDB
             DomainCommon.AdvEditResult _EditResult = new DomainCommon.AdvEditResult();
             _EditResult.SuccessCount = 0;
             Factory.DBHelper _DBHelper = new Factory.DBHelper(aKey);
-            Factory.TreeEditStatusFactory _TreeStatus = aKey.GetTreeEditStatus();
+            Factory.TreeEditStatusFactory _TreeStatus = new Factory.TreeEditStatusFactory(aKey);
             try
             {
                 // One timestamp is taken for the whole run, so every link edited here shares the
@@ -246,11 +246,11 @@ namespace Editor.BLL.EditorDB
                 Int32 _TaskTotalCount = aData.ListUUID.Count;
                 Int32 _TaskCurrentCount = 0;
                 List<String> _UpdateColumns = new List<String>();
-                _UpdateColumns.AddRange(ShortSublinksDal.GetUpdateColumn());
+                _UpdateColumns.AddRange(dal.GetUpdateColumn());
                 // LastUpdateTime is added to the columns GetUpdateColumn returns, so the update
                 // writes the new time as well.
-                _UpdateColumns.Add(DomainDB.JW_PCShortSublinks.ColumnLastUpdateTime);
-                Parallel.ForEach<List<long>>(aData.ListUUID.Split(EditorConfig.SingleQuerySize), po, _MoveUUID =>
+                _UpdateColumns.Add(DomainDB.JW_PCShortSublinks.LastUpdateTime);
+                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(aData.ListUUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
                 {
                     try
                     {
@@ -264,13 +264,13 @@ namespace Editor.BLL.EditorDB
                         }
 
                         List<SqlWhere> sqlWhere = new List<SqlWhere>();
-                        SqlWhere swContainTaskUUID = ShortSublinksDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), _MoveUUID);
+                        SqlWhere swContainTaskUUID = dal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), _MoveUUID);
                         sqlWhere.Add(swContainTaskUUID);
 
-                        DbCommand dbSelect = ShortSublinksDal.GetSelectCommand(_DBHelper.Conn, sqlWhere);
-                        DbCommand copyCommand = ShortSublinksDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                        DbCommand defaultTagCommand = ShortSublinksDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
-                        using (DbDataReader dataReader = ShortSublinksDal.ExecuteReader(dbSelect))
+                        DbCommand dbSelect = dal.GetSelectCommand(_DBHelper.Conn, sqlWhere, null, null);
+                        DbCommand copyCommand = dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                        DbCommand defaultTagCommand = dal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                        using (DbDataReader dataReader = dal.ExecuteReader(dbSelect))
                         {
                             if (dataReader != null)
                             {
@@ -325,7 +325,7 @@ namespace Editor.BLL.EditorDB
                                             // Earlier 参数非法 entries are dropped before the new ones
                                             // are added, so the same error is not listed twice
                                             // after repeated edits.
-                                            _ListLocalStatus.RemoveAll(v => v.Check == (Int32)DomainError::ErrorType.参数非法);
+                                            _ListLocalStatus.RemoveAll(v => aData.Coloums.Contains(v.ColumnName));
                                         }
                                         _ListLocalStatus.AddRange(_ListValid);
                                     }
@@ -336,7 +336,7 @@ namespace Editor.BLL.EditorDB
                                         // it valid.
                                         if (_ListLocalStatus != null)
                                         {
-                                            _ListLocalStatus.RemoveAll(v => v.Check == (Int32)DomainError::ErrorType.参数非法);
+                                            _ListLocalStatus.RemoveAll(v => aData.Coloums.Contains(v.ColumnName));
                                         }
                                     }
 
@@ -351,31 +351,31 @@ namespace Editor.BLL.EditorDB
                                         _Data.LocalStatus = DomainCommon::JsonHelper.SerializeObject(_ListLocalStatus);
                                     }
 
-                                    // Only 未修改 moves to 修改. Links tagged 新增, 迁移 or another state
+                                    // Only an unchanged link becomes modified. New, deleted or other links
                                     // keep their tag, so a local-only link is not turned into an
                                     // edit of a remote one.
-                                    if (_Data.Tag == DomainEnum.ETagType.未修改)
+                                    if (_Data.Tag == DomainEnum.ETagType.Default)
                                     {
-                                        _Data.Tag = DomainEnum.ETagType.修改;
+                                        _Data.Tag = DomainEnum.ETagType.Update;
                                     }
                                     _Data.LastUpdateTime = _UpdateTime;
 
                                     // The key parameter uses the same string-table entry as the
                                     // batch's where clause.
-                                    ShortSublinksDal.SetParameter(copyCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
-                                    ShortSublinksDal.SetParameter(copyCommand, _Data, _UpdateColumns.ToArray());
-                                    ShortSublinksDal.ExecuteNonQuery(copyCommand);
+                                    dal.SetParameter(copyCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
+                                    dal.SetParameter(copyCommand, _Data, _UpdateColumns.ToArray());
+                                    dal.ExecuteNonQuery(copyCommand);
 
                                     // When IgnoreTagCheck is 0, the default tag command runs right
                                     // after the update. It is passed the same key that was just
                                     // written.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ShortSublinksDal.SetParameter(defaultTagCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
-                                        ShortSublinksDal.ExecuteNonQuery(defaultTagCommand);
+                                        dal.SetParameter(defaultTagCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
+                                        dal.ExecuteNonQuery(defaultTagCommand);
                                     }
 
-                                    _TreeStatus.Add(DomainEnum.EDataType.链接, _Data.GroupUUID);
+                                    _TreeStatus.Add(DomainEnum.EDataType.PCShortSublinks, _Data.GroupUUID);
 
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -387,18 +387,18 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception error)
                     {
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
                         _TaskResult = false;
                     }
                 });
             }
             catch (Exception error)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
             }
             // URLEditAdv edits rows in place and adds none, so it commits tree status but does not
             // touch the grid index.
-            _TreeStatus.Commt(DomainEnum.EDataType.链接);
+            _TreeStatus.Commit();
 
             return _EditResult;
         }
@@ -416,36 +416,27 @@ namespace Editor.BLL.EditorDB
             DomainCommon.AdvEditResult _EditResult = new DomainCommon.AdvEditResult();
             _EditResult.SuccessCount = 0;
             Factory.DBHelper _DBHelper = new Factory.DBHelper(aKey);
-            Factory.GridIndexFactory _GridAgent = aKey.GetGridIndex();
-            Factory.TreeEditStatusFactory _TreeStatus = aKey.GetTreeEditStatus();
+            Factory.GridIndexFactory _GridAgent = new Factory.GridIndexFactory(aKey);
+            Factory.TreeEditStatusFactory _TreeStatus = new Factory.TreeEditStatusFactory(aKey);
             try
             {
                 Int32 _TaskTotalCount = 0;
                 DateTime _UpdateTime = DateTime.Now;
-                // Progress total comes from UpdateTotalCount on the grid index, not from the
-                // number of ids passed in.
-                aKey.GetGridIndex().UpdateTotalCount(DomainEnum.EDataType.链接, _DBHelper, out _TaskTotalCount);
+                // Progress total is the number of ids passed in.
+                _TaskTotalCount = aData.ListUUID.Count;
                 Int32 _TaskCurrentCount = 0;
                 System.Collections.Concurrent.ConcurrentDictionary<long, long> _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
-                // Matching ignores case unless _IsCaseSensitive is set. With _IsRE set, Multiline
-                // is added. Without it, IgnorePatternWhitespace is used instead. _SearchText goes
-                // to Regex unescaped in both cases, so a malformed pattern throws here, before any
-                // batch runs.
-                var _Regex = new System.Text.RegularExpressions.Regex(aData._SearchText, (aData._IsCaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase) | (aData._IsRE ? RegexOptions.Multiline : RegexOptions.None | RegexOptions.IgnorePatternWhitespace));
-                Boolean _NeedRepeat = aData.NeedRepeat;
+                // Matching ignores case unless the option is case-sensitive; IgnorePatternWhitespace
+                // is always used. FindString goes to Regex unescaped, so a malformed pattern throws
+                // here, before any batch runs.
+                var _Regex = new System.Text.RegularExpressions.Regex(aData.FindString, (aData.ROpt == DomainEnum.EWordReplaceOpt.Case || aData.ROpt == DomainEnum.EWordReplaceOpt.Both ? RegexOptions.None : RegexOptions.IgnoreCase) | RegexOptions.IgnorePatternWhitespace);
+                Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
                 List<String> _UpdateColumns = new List<String>();
                 // Only the columns chosen for the replace are written, plus LastUpdateTime. Other
                 // fields changed in memory are not saved in update mode.
-                if (aData._ContainHost)
-                {
-                    _UpdateColumns.Add(DomainDB::JW_PCShortSublinks.ColumnHost);
-                }
-                if (aData._ContainURLPath)
-                {
-                    _UpdateColumns.Add(DomainDB::JW_PCShortSublinks.ColumnURLPath);
-                }
-                _UpdateColumns.Add(DomainDB.JW_PCShortSublinks.ColumnLastUpdateTime);
-                Parallel.ForEach<List<long>>(aData.ListUUID.Split(EditorConfig.SingleQuerySize), po, _MoveUUID =>
+                _UpdateColumns.AddRange(aData.Coloums);
+                _UpdateColumns.Add(DomainDB.JW_PCShortSublinks.LastUpdateTime);
+                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(aData.ListUUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
                 {
                     try
                     {
@@ -459,23 +450,23 @@ namespace Editor.BLL.EditorDB
                         }
 
                         List<SqlWhere> sqlWhere = new List<SqlWhere>();
-                        SqlWhere swContainTaskUUID = ShortSublinksDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), _MoveUUID);
+                        SqlWhere swContainTaskUUID = dal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), _MoveUUID);
                         sqlWhere.Add(swContainTaskUUID);
 
-                        DbCommand dbSelect = ShortSublinksDal.GetSelectCommand(_DBHelper.Conn, sqlWhere);
+                        DbCommand dbSelect = dal.GetSelectCommand(_DBHelper.Conn, sqlWhere, null, null);
                         DbCommand copyCommand;
                         // The backup mode uses an insert command with every column. The update
                         // mode writes only _UpdateColumns.
                         if (aData.NeedBackup)
                         {
-                            copyCommand = ShortSublinksDal.GetInsertCommand(_DBHelper.Conn);
+                            copyCommand = dal.GetInsertCommand(_DBHelper.Conn);
                         }
                         else
                         {
-                            copyCommand = ShortSublinksDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                            copyCommand = dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                         }
-                        DbCommand defaultTagCommand = ShortSublinksDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
-                        using (DbDataReader dataReader = ShortSublinksDal.ExecuteReader(dbSelect))
+                        DbCommand defaultTagCommand = dal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                        using (DbDataReader dataReader = dal.ExecuteReader(dbSelect))
                         {
                             if (dataReader != null)
                             {
@@ -492,7 +483,7 @@ namespace Editor.BLL.EditorDB
                                     DomainDB.MPCShortSublinks _Data = new DomainDB.MPCShortSublinks();
                                     ReaderToModel(dataReader, _Data, null);
 
-                                    if (WordReplaceFun(_Data, _Regex, aData) == false)
+                                    if (ApplyWordReplace(_Data, _Regex, aData) == false)
                                     {
                                         MyTools.CountIncrement(ref _TaskCurrentCount);
                                         aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -546,7 +537,7 @@ namespace Editor.BLL.EditorDB
                                         }
                                         else
                                         {
-                                            _ListLocalStatus.RemoveAll(v => v.Check == (Int32)DomainError::ErrorType.参数非法);
+                                            _ListLocalStatus.RemoveAll(v => aData.Coloums.Contains(v.ColumnName));
                                         }
                                         _ListLocalStatus.AddRange(_ListValid);
                                     }
@@ -554,7 +545,7 @@ namespace Editor.BLL.EditorDB
                                     {
                                         if (_ListLocalStatus != null)
                                         {
-                                            _ListLocalStatus.RemoveAll(v => v.Check == (Int32)DomainError::ErrorType.参数非法);
+                                            _ListLocalStatus.RemoveAll(v => aData.Coloums.Contains(v.ColumnName));
                                         }
                                     }
 
@@ -567,9 +558,9 @@ namespace Editor.BLL.EditorDB
                                         _Data.LocalStatus = DomainCommon::JsonHelper.SerializeObject(_ListLocalStatus);
                                     }
 
-                                    if (_Data.Tag == DomainEnum.ETagType.未修改)
+                                    if (_Data.Tag == DomainEnum.ETagType.Default)
                                     {
-                                        _Data.Tag = DomainEnum.ETagType.修改;
+                                        _Data.Tag = DomainEnum.ETagType.Update;
                                     }
 
                                     // Parents are recorded only when rows were inserted or repeat
@@ -583,30 +574,30 @@ namespace Editor.BLL.EditorDB
                                     // key, then only the chosen columns.
                                     if (aData.NeedBackup)
                                     {
-                                        ShortSublinksDal.SetParameter(copyCommand, _Data);
-                                        ShortSublinksDal.ExecuteNonQuery(copyCommand);
+                                        dal.SetParameter(copyCommand, _Data);
+                                        dal.ExecuteNonQuery(copyCommand);
                                     }
                                     else
                                     {
-                                        ShortSublinksDal.SetParameter(copyCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
-                                        ShortSublinksDal.SetParameter(copyCommand, _Data, _UpdateColumns.ToArray());
-                                        ShortSublinksDal.ExecuteNonQuery(copyCommand);
+                                        dal.SetParameter(copyCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
+                                        dal.SetParameter(copyCommand, _Data, _UpdateColumns.ToArray());
+                                        dal.ExecuteNonQuery(copyCommand);
 
                                         // The default tag command runs only in update mode. An
                                         // inserted backup row keeps the tag it was given.
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
-                                            ShortSublinksDal.SetParameter(defaultTagCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
-                                            ShortSublinksDal.ExecuteNonQuery(defaultTagCommand);
+                                            dal.SetParameter(defaultTagCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
+                                            dal.ExecuteNonQuery(defaultTagCommand);
                                         }
                                     }
                                     // Only an inserted row is new to the grid. In update mode the
                                     // existing grid entry is left as it is.
                                     if (aData.NeedBackup)
                                     {
-                                        _GridAgent.Add(DomainEnum.EDataType.链接, _Data.GroupUUID, _Data.UUID);
+                                        _GridAgent.Add(DomainEnum.EDataType.PCShortSublinks, _Data.GroupUUID, _Data.UUID);
                                     }
-                                    _TreeStatus.Add(DomainEnum.EDataType.链接, _Data.GroupUUID);
+                                    _TreeStatus.Add(DomainEnum.EDataType.PCShortSublinks, _Data.GroupUUID);
 
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -621,17 +612,17 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception error)
                     {
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
                         _TaskResult = false;
                     }
                 });
             }
             catch (Exception error)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
             }
-            _TreeStatus.Commt(DomainEnum.EDataType.链接);
-            _GridAgent.IsRefresh[DomainEnum.EDataType.链接] = true;
+            _TreeStatus.Commit();
+            _GridAgent.Commit();
             return _EditResult;
         }
         #endregion
@@ -649,29 +640,22 @@ namespace Editor.BLL.EditorDB
             DomainCommon.AdvEditResult _EditResult = new DomainCommon.AdvEditResult();
             _EditResult.SuccessCount = 0;
             Factory.DBHelper _DBHelper = new Factory.DBHelper(aKey);
-            Factory.GridIndexFactory _GridAgent = aKey.GetGridIndex();
-            Factory.TreeEditStatusFactory _TreeStatus = aKey.GetTreeEditStatus();
+            Factory.GridIndexFactory _GridAgent = new Factory.GridIndexFactory(aKey);
+            Factory.TreeEditStatusFactory _TreeStatus = new Factory.TreeEditStatusFactory(aKey);
             try
             {
                 Int32 _TaskTotalCount = 0;
                 DateTime _UpdateTime = DateTime.Now;
                 // As with replace, the progress total comes from the grid index count rather than
                 // the id list.
-                aKey.GetGridIndex().UpdateTotalCount(DomainEnum.EDataType.链接, _DBHelper, out _TaskTotalCount);
+                _TaskTotalCount = aData.ListUUID.Count;
                 Int32 _TaskCurrentCount = 0;
                 System.Collections.Concurrent.ConcurrentDictionary<long, long> _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
-                Boolean _NeedRepeat = aData.NeedRepeat;
+                Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
                 List<String> _UpdateColumns = new List<String>();
-                if (aData._ContainHost)
-                {
-                    _UpdateColumns.Add(DomainDB::JW_PCShortSublinks.ColumnHost);
-                }
-                if (aData._ContainURLPath)
-                {
-                    _UpdateColumns.Add(DomainDB::JW_PCShortSublinks.ColumnURLPath);
-                }
-                _UpdateColumns.Add(DomainDB.JW_PCShortSublinks.ColumnLastUpdateTime);
-                Parallel.ForEach<List<long>>(aData.ListUUID.Split(EditorConfig.SingleQuerySize), po, _MoveUUID =>
+                _UpdateColumns.AddRange(aData.Coloums);
+                _UpdateColumns.Add(DomainDB.JW_PCShortSublinks.LastUpdateTime);
+                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(aData.ListUUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
                 {
                     try
                     {
@@ -685,21 +669,21 @@ namespace Editor.BLL.EditorDB
                         }
 
                         List<SqlWhere> sqlWhere = new List<SqlWhere>();
-                        SqlWhere swContainTaskUUID = ShortSublinksDal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), _MoveUUID);
+                        SqlWhere swContainTaskUUID = dal.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), _MoveUUID);
                         sqlWhere.Add(swContainTaskUUID);
 
-                        DbCommand dbSelect = ShortSublinksDal.GetSelectCommand(_DBHelper.Conn, sqlWhere);
+                        DbCommand dbSelect = dal.GetSelectCommand(_DBHelper.Conn, sqlWhere, null, null);
                         DbCommand copyCommand;
                         if (aData.NeedBackup)
                         {
-                            copyCommand = ShortSublinksDal.GetInsertCommand(_DBHelper.Conn);
+                            copyCommand = dal.GetInsertCommand(_DBHelper.Conn);
                         }
                         else
                         {
-                            copyCommand = ShortSublinksDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                            copyCommand = dal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                         }
-                        DbCommand defaultTagCommand = ShortSublinksDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
-                        using (DbDataReader dataReader = ShortSublinksDal.ExecuteReader(dbSelect))
+                        DbCommand defaultTagCommand = dal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                        using (DbDataReader dataReader = dal.ExecuteReader(dbSelect))
                         {
                             if (dataReader != null)
                             {
@@ -718,7 +702,7 @@ namespace Editor.BLL.EditorDB
 
                                     // WordInsertFun returns false when nothing was inserted. That
                                     // link counts toward progress only and is not written.
-                                    if (WordInsertFun(_Data, aData) == false)
+                                    if (InsertWordIntoColumns(_Data, aData) == false)
                                     {
                                         MyTools.CountIncrement(ref _TaskCurrentCount);
                                         aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -767,7 +751,7 @@ namespace Editor.BLL.EditorDB
                                         }
                                         else
                                         {
-                                            _ListLocalStatus.RemoveAll(v => v.Check == (Int32)DomainError::ErrorType.参数非法);
+                                            _ListLocalStatus.RemoveAll(v => aData.Coloums.Contains(v.ColumnName));
                                         }
                                         _ListLocalStatus.AddRange(_ListValid);
                                     }
@@ -775,7 +759,7 @@ namespace Editor.BLL.EditorDB
                                     {
                                         if (_ListLocalStatus != null)
                                         {
-                                            _ListLocalStatus.RemoveAll(v => v.Check == (Int32)DomainError::ErrorType.参数非法);
+                                            _ListLocalStatus.RemoveAll(v => aData.Coloums.Contains(v.ColumnName));
                                         }
                                     }
 
@@ -788,9 +772,9 @@ namespace Editor.BLL.EditorDB
                                         _Data.LocalStatus = DomainCommon::JsonHelper.SerializeObject(_ListLocalStatus);
                                     }
 
-                                    if (_Data.Tag == DomainEnum.ETagType.未修改)
+                                    if (_Data.Tag == DomainEnum.ETagType.Default)
                                     {
-                                        _Data.Tag = DomainEnum.ETagType.修改;
+                                        _Data.Tag = DomainEnum.ETagType.Update;
                                     }
 
                                     if (_NeedRepeat || aData.NeedBackup)
@@ -802,27 +786,27 @@ namespace Editor.BLL.EditorDB
                                     // columns and LastUpdateTime are updated.
                                     if (aData.NeedBackup)
                                     {
-                                        ShortSublinksDal.SetParameter(copyCommand, _Data);
-                                        ShortSublinksDal.ExecuteNonQuery(copyCommand);
+                                        dal.SetParameter(copyCommand, _Data);
+                                        dal.ExecuteNonQuery(copyCommand);
                                     }
                                     else
                                     {
-                                        ShortSublinksDal.SetParameter(copyCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
-                                        ShortSublinksDal.SetParameter(copyCommand, _Data, _UpdateColumns.ToArray());
-                                        ShortSublinksDal.ExecuteNonQuery(copyCommand);
+                                        dal.SetParameter(copyCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
+                                        dal.SetParameter(copyCommand, _Data, _UpdateColumns.ToArray());
+                                        dal.ExecuteNonQuery(copyCommand);
 
                                         if (EditorConfig.IgnoreTagCheck == 0)
                                         {
-                                            ShortSublinksDal.SetParameter(defaultTagCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
-                                            ShortSublinksDal.ExecuteNonQuery(defaultTagCommand);
+                                            dal.SetParameter(defaultTagCommand, StringTable.StringTable.GetString(12488), _Data.UUID);
+                                            dal.ExecuteNonQuery(defaultTagCommand);
                                         }
                                     }
                                     // The grid gains an entry only for an inserted backup row.
                                     if (aData.NeedBackup)
                                     {
-                                        _GridAgent.Add(DomainEnum.EDataType.链接, _Data.GroupUUID, _Data.UUID);
+                                        _GridAgent.Add(DomainEnum.EDataType.PCShortSublinks, _Data.GroupUUID, _Data.UUID);
                                     }
-                                    _TreeStatus.Add(DomainEnum.EDataType.链接, _Data.GroupUUID);
+                                    _TreeStatus.Add(DomainEnum.EDataType.PCShortSublinks, _Data.GroupUUID);
 
                                     MyTools.CountIncrement(ref _TaskCurrentCount);
                                     aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -834,19 +818,19 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception error)
                     {
-                        AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
                         _TaskResult = false;
                     }
                 });
             }
             catch (Exception error)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(error);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(error);
             }
             // Commit and refresh run even after a failure or cancel, because rows already written
             // must show up.
-            _TreeStatus.Commt(DomainEnum.EDataType.链接);
-            _GridAgent.IsRefresh[DomainEnum.EDataType.链接] = true;
+            _TreeStatus.Commit();
+            _GridAgent.Commit();
             return _EditResult;
         }
         #endregion

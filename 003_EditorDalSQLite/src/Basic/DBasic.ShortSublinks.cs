@@ -92,5 +92,13 @@ namespace Editor.DalSQLite.Basic
         {
             return (aColumns ?? new List<string>()).Concat(new[] { "Repeat", "LocalStatus", "Tag", "LastUpdateTime" }).Where(aColumn => _Columns.Contains(aColumn)).Distinct().ToList();
         }
+
+        /// <summary>
+        /// 整行修改所写的列：除UUID与ID外的各列
+        /// </summary>
+        public string[] GetUpdateColumn()
+        {
+            return _Columns.Where(aColumn => aColumn != "UUID" && aColumn != "ID").ToArray();
+        }
     }
 }

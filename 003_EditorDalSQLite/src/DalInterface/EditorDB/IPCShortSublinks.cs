@@ -47,5 +47,10 @@ namespace Editor.DalInterface.EditorDB
         /// 批量修改所写的列（所给列中本表有的，加上重复、本地状态、标签与修改时间）
         /// </summary>
         System.Collections.Generic.List<string> FieldEachColumn(Domain.CommEnum.EDataType aDataType, System.Collections.Generic.List<string> aColumns);
+
+        /// <summary>
+        /// 整行修改所写的列（除UUID与ID外的各列）
+        /// </summary>
+        string[] GetUpdateColumn();
     }
 }
