@@ -93,26 +93,7 @@ namespace Editor.BLL.EditorDB
                                 bool _modifyWordInsert = InsertWordIntoColumns(mBean, aData);
                                 _NeedUpdate = _NeedUpdate | _modifyWordInsert;
 
-                                int _UpdateCount;
-                                if (_NeedUpdate)
-                                {
-                                    if (mBean.Tag == ETagType.Default)
-                                    {
-                                        mBean.Tag = ETagType.Update;
-                                    }
-                                    DbCommand _UpdateCommand = dal.GetUpdateCommand(_DBHelper.Conn, mBean.UUID, _UpdateColumns.ToArray());
-                                    dal.SetParameter(_UpdateCommand, mBean, _UpdateColumns.ToArray());
-                                    _UpdateCount = dal.ExecuteNonQuery(_UpdateCommand);
-                                    _TreeStatus.Add(EDataType.PCShortSublinks, mBean.GroupUUID);
-                                    if (_NeedRepeat && mBean.GroupUUID != 0)
-                                    {
-                                        _ParentDic.TryAdd(mBean.GroupUUID, 0);
-                                    }
-                                }
-                                else
-                                {
-                                    _UpdateCount = 0;
-                                }
+                                int _UpdateCount = _NeedUpdate ? SaveWordEdit(_DBHelper.Conn, mBean, _UpdateColumns, _TreeStatus, _NeedRepeat ? _ParentDic : null) : 0;
 
                                 _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
                             }
@@ -551,26 +532,7 @@ namespace Editor.BLL.EditorDB
                                 bool _modifyWordDelete = DeleteWordFromColumns(mBean, aData);
                                 _NeedUpdate = _NeedUpdate | _modifyWordDelete;
 
-                                int _UpdateCount;
-                                if (_NeedUpdate)
-                                {
-                                    if (mBean.Tag == ETagType.Default)
-                                    {
-                                        mBean.Tag = ETagType.Update;
-                                    }
-                                    DbCommand _UpdateCommand = dal.GetUpdateCommand(_DBHelper.Conn, mBean.UUID, _UpdateColumns.ToArray());
-                                    dal.SetParameter(_UpdateCommand, mBean, _UpdateColumns.ToArray());
-                                    _UpdateCount = dal.ExecuteNonQuery(_UpdateCommand);
-                                    _TreeStatus.Add(EDataType.PCShortSublinks, mBean.GroupUUID);
-                                    if (_NeedRepeat && mBean.GroupUUID != 0)
-                                    {
-                                        _ParentDic.TryAdd(mBean.GroupUUID, 0);
-                                    }
-                                }
-                                else
-                                {
-                                    _UpdateCount = 0;
-                                }
+                                int _UpdateCount = _NeedUpdate ? SaveWordEdit(_DBHelper.Conn, mBean, _UpdateColumns, _TreeStatus, _NeedRepeat ? _ParentDic : null) : 0;
 
                                 _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
                             }
