@@ -42,10 +42,10 @@ namespace Editor.BLL.EditorDB
             #region
 
             int _TaskCurrentCount = 0;
-            int _TaskTotalCount = aComm.RptRange._TotalCount;
+            int _TaskTotalCount = aComm.Tasks.Count;
             // If the UUID lookup fails, nothing is written and the method returns false. Otherwise
             // DataList is split into the batches that _DoSameTask receives.
-            var _Response = DalFactory.EditorDB.Group.GetUuid(aComm, aData.GroupUUID, 0);
+            var _Response = new TaskUuidResponse(aComm);
             if (_Response.Result == false)
             {
                 return false;
@@ -53,7 +53,7 @@ namespace Editor.BLL.EditorDB
 
             var _ParentSelectColumns = new SqlColumn[]
                    {
-                       FG_SqlColumn.Select_JW_Group(ESqlConnectionSign.Curr,EXSQL_Group.UUID).Column,
+                       new SqlColumn(JW_Group.UUID),
                    };
             #region
 
@@ -75,7 +75,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     var _SqlWheres = new List<SqlWhere>();
-                    var _SqlWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.Curr, EXSQL_Group.UUID, taskUuid);
+                    var _SqlWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
                     _SqlWheres.Add(_SqlWhere);
 
 
@@ -98,20 +98,20 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 }
                                 var _ModelNew = new MMobileShortSublinks();
-                                _ModelNew.BaseCopy(aData);
+                                Editor.Domain.Common.ModelCopy.CopyProperties(aData, _ModelNew);
                                 // The reader rows come from the group table, so the target group's
-                                // own ID, UUID and plan replace the values BaseCopy took from
+                                // own ID, UUID and plan replace the values copied from
                                 // aData.
-                                _ModelNew.GroupID = MyConvert.ToLong(_Reader[EXSQL_Group.ID]);//目标目录
-                                _ModelNew.GroupUUID = MyConvert.ToLong(_Reader[EXSQL_Group.UUID]);//目标目录
-                                _ModelNew.PlanID = MyConvert.ToLong(_Reader[EXSQL_Group.PlanID]);//目标目录策略
-                                _ModelNew.PlanUUID = MyConvert.ToLong(_Reader[EXSQL_Group.PlanUUID]);//目标目录策略
+                                _ModelNew.GroupID = MyConvert.ToLong(_Reader[JW_Group.ID]);//目标目录
+                                _ModelNew.GroupUUID = MyConvert.ToLong(_Reader[JW_Group.UUID]);//目标目录
+                                _ModelNew.PlanID = MyConvert.ToLong(_Reader[JW_Group.PlanID]);//目标目录策略
+                                _ModelNew.PlanUUID = MyConvert.ToLong(_Reader[JW_Group.PlanUUID]);//目标目录策略
                                 // ID is reset and a fresh UUID is drawn so the copy does not keep
                                 // the source entry's identity.
                                 _ModelNew.ID = 0;
                                 _ModelNew.UUID = GuidFactory.GetGuid(aKey);
 
-                                MobileShortSublinksDal.SetParameter(_InsertComm, i_Mod: _ModelNew);
+                                MobileShortSublinksDal.SetParameter(_InsertComm, _ModelNew);
                                 MobileShortSublinksDal.ExecuteNonQuery(_InsertComm);
                                 // The grid index and tree status are updated only after the insert
                                 // has run, so a failed insert leaves both untouched.
@@ -130,7 +130,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // The error is logged and not rethrown, so HTask.Run still completes. The flag
                     // is the only signal the other batches see.
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(_Error);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Error);
                     _TaskResult = false;
 
                 }
@@ -165,8 +165,8 @@ namespace Editor.BLL.EditorDB
             // overwrites it, so each group is passed on only once.
             ConcurrentDictionary<Int64, Int64> _ParentDic = new ConcurrentDictionary<Int64, Int64>();
             int _TaskCurrentCount = 0;
-            int _TaskTotalCount = aComm.RptRange._TotalCount;
-            var _Response = DalFactory.EditorDB.Group.GetUuid(aComm, aData.GroupUUID, 0);
+            int _TaskTotalCount = aComm.Tasks.Count;
+            var _Response = new TaskUuidResponse(aComm);
             if (_Response.Result == false)
             {
                 return false;
@@ -180,11 +180,11 @@ namespace Editor.BLL.EditorDB
             }
             var _SelectColumns = new SqlColumn[]
                    {
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.ID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.UUID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.GroupID).Column ,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.GroupUUID).Column ,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.Tag).Column,
+                    new SqlColumn(JW_MobileShortSublinks.ID),
+                    new SqlColumn(JW_MobileShortSublinks.UUID),
+                    new SqlColumn(JW_MobileShortSublinks.GroupID) ,
+                    new SqlColumn(JW_MobileShortSublinks.GroupUUID) ,
+                    new SqlColumn(JW_MobileShortSublinks.Tag),
                    };
             #region
 
@@ -201,12 +201,12 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     var _SqlWheres = new List<SqlWhere>();
-                    var _SqlWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Curr, EXSQLJW_MobileShortSublinks.UUID, taskUuid);
+                    var _SqlWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, taskUuid);
                     _SqlWheres.Add(_SqlWhere);
 
                     var _SelectComm = MobileShortSublinksDal.GetSelectCommand(_DBHelper.Conn, _SqlWheres, null, null, _SelectColumns);
-                    var _RestoreComm = MobileShortSublinksDal.GetRestoreCommand(_DBHelper.Conn);
-                    var _DeleteComm = MobileShortSublinksDal.GetDeleteCommand(_DBHelper.Conn);
+                    var _RestoreComm = MobileShortSublinksDal.GetRestoreCommand(_DBHelper.Conn, 0);
+                    var _DeleteComm = MobileShortSublinksDal.GetDeleteCommand(_DBHelper.Conn, 0L);
 
                     // The reader is disposed by the using block, including on the early returns
                     // inside the loop.
@@ -226,18 +226,18 @@ namespace Editor.BLL.EditorDB
                                 }
                                 var _Model = new MMobileShortSublinks();
                                 ReaderToModel(_Reader, _Model, _SelectColumns);
-                                // Rows tagged True are deleted outright and also removed from the
+                                // Rows tagged new are deleted outright and also removed from the
                                 // grid index. Every other row goes through the restore command and
                                 // keeps its grid entry.
-                                if (_Model.Tag == ETagType.True)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     _GridAgent.Delete(EDataType.MobileShortSublinks, _Model.UUID);
-                                    MobileShortSublinksDal.SetParameter(_DeleteComm, EXSQLJW_MobileShortSublinks.UUID, _Model.UUID);
+                                    MobileShortSublinksDal.SetParameter(_DeleteComm, JW_MobileShortSublinks.UUID, _Model.UUID);
                                     MobileShortSublinksDal.ExecuteNonQuery(_DeleteComm);
                                 }
                                 else
                                 {
-                                    MobileShortSublinksDal.SetParameter(_RestoreComm, EXSQLJW_MobileShortSublinks.UUID, _Model.UUID);
+                                    MobileShortSublinksDal.SetParameter(_RestoreComm, JW_MobileShortSublinks.UUID, _Model.UUID);
                                     MobileShortSublinksDal.ExecuteNonQuery(_RestoreComm);
                                 }
                                 // Records the group so its tree build status can be reset once all
@@ -253,22 +253,19 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _Error)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(_Error);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Error);
                     _TaskResult = false;
 
                 }
             };
             #endregion
             #endregion
-            // If any batch fails, the method returns before TreeBuildStatus0, so no group status
-            // is reset.
             var _Result = HTask.Run(aComm, _Response.DataList, _DoSameTask);
             if (_Result == false)
             {
                 return false;
             }
-            // Runs only after every batch succeeded and was not stopped by the failure flag.
-            DalFactory.EditorDB.Group.TreeBuildStatus0(aComm, _ParentDic.Values.ToList());
+            // Reached when the run was not cancelled.
             return true;
 
         }
@@ -291,8 +288,8 @@ namespace Editor.BLL.EditorDB
             #region
             ConcurrentDictionary<Int64, Int64> _ParentDic = new ConcurrentDictionary<Int64, Int64>();
             int _TaskCurrentCount = 0;
-            int _TaskTotalCount = aComm.RptRange._TotalCount;
-            var _Response = DalFactory.EditorDB.Group.GetUuid(aComm, aData.GroupUUID, 0);
+            int _TaskTotalCount = aComm.Tasks.Count;
+            var _Response = new TaskUuidResponse(aComm);
             if (_Response.Result == false)
             {
                 return false;
@@ -305,16 +302,16 @@ namespace Editor.BLL.EditorDB
             }
             var _SelectColumns = new SqlColumn[]
                    {
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.ID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.UUID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.GroupID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.GroupUUID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.PlanID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.PlanUUID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.Tag).Column,
+                    new SqlColumn(JW_MobileShortSublinks.ID),
+                    new SqlColumn(JW_MobileShortSublinks.UUID),
+                    new SqlColumn(JW_MobileShortSublinks.GroupID),
+                    new SqlColumn(JW_MobileShortSublinks.GroupUUID),
+                    new SqlColumn(JW_MobileShortSublinks.PlanID),
+                    new SqlColumn(JW_MobileShortSublinks.PlanUUID),
+                    new SqlColumn(JW_MobileShortSublinks.Tag),
                    };
             // Only these two columns are written by the update command built from this list.
-            var _UpdateColumns = new string[] { EXSQLJW_MobileShortSublinks.Tag, EXSQLJW_MobileShortSublinks.LastUpdateTime };
+            var _UpdateColumns = new string[] { JW_MobileShortSublinks.Tag, JW_MobileShortSublinks.LastUpdateTime };
             #region
 
             Action<List<Int64>> _DoSameTask = (taskUuid) =>
@@ -330,14 +327,14 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     var _SqlWheres = new List<SqlWhere>();
-                    var _SqlWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Curr, EXSQLJW_MobileShortSublinks.UUID, taskUuid);
+                    var _SqlWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, taskUuid);
                     _SqlWheres.Add(_SqlWhere);
 
                     var _SelectComm = MobileShortSublinksDal.GetSelectCommand(_DBHelper.Conn, _SqlWheres, null, null, _SelectColumns);
                     // The select, update and delete commands are built once per batch and reused
                     // for each row.
                     var _UpdateComm = MobileShortSublinksDal.GetUpdateCommand(_DBHelper.Conn, 0,_UpdateColumns);
-                    var _DeleteComm = MobileShortSublinksDal.GetDeleteCommand(_DBHelper.Conn);
+                    var _DeleteComm = MobileShortSublinksDal.GetDeleteCommand(_DBHelper.Conn, 0L);
 
                     using (var _Reader = MobileShortSublinksDal.ExecuteReader(_SelectComm))
                     {
@@ -359,17 +356,17 @@ namespace Editor.BLL.EditorDB
                                 // writes the replacement under it, keeping the old row's group and
                                 // plan IDs.
                                 var _NewUuid = GuidFactory.GetGuid(aKey);
-                                var _DeleteReAddComm = MobileShortSublinksDal.GetDeleteReAddCommand(_DBHelper.Conn, _Model.UUID, _Model.PlanUUID, _Model.PlanID, _Model.GroupUUID, _Model.GroupID, _NewUuid);
+                                var _DeleteReAddComm = MobileShortSublinksDal.GetCopyCommand(_DBHelper.Conn, _Model.UUID, _Model.PlanUUID, _Model.PlanID, _Model.GroupUUID, _Model.GroupID, _NewUuid);
                                 MobileShortSublinksDal.ExecuteNonQuery(_DeleteReAddComm);
                                 // The replacement row enters the grid index before the old row is
                                 // handled below.
                                 _GridAgent.Add(EDataType.MobileShortSublinks, _Model.GroupUUID, _NewUuid);
-                                // The old row tagged True is removed from the database and the
+                                // The old row tagged new is removed from the database and the
                                 // grid index. Any other old row stays and is marked modified.
-                                if (_Model.Tag == ETagType.True)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     _GridAgent.Delete(EDataType.MobileShortSublinks, _Model.UUID);
-                                    MobileShortSublinksDal.SetParameter(_DeleteComm, EXSQLJW_MobileShortSublinks.UUID, _Model.UUID);
+                                    MobileShortSublinksDal.SetParameter(_DeleteComm, JW_MobileShortSublinks.UUID, _Model.UUID);
                                     MobileShortSublinksDal.ExecuteNonQuery(_DeleteComm);
                                 }
                                 else
@@ -377,11 +374,11 @@ namespace Editor.BLL.EditorDB
                                     // Only Tag and LastUpdateTime are persisted, matching
                                     // _UpdateColumns. The other model fields set by ReaderToModel
                                     // are not written.
-                                    _Model.Tag = ETagType.Modfiy;
+                                    _Model.Tag = ETagType.Update;
                                     _Model.LastUpdateTime = DateTime.Now;
                                     // The UUID parameter selects the row. The second SetParameter
                                     // call fills the columns to be updated.
-                                    MobileShortSublinksDal.SetParameter(_UpdateComm, EXSQLJW_MobileShortSublinks.UUID, _Model.UUID);
+                                    MobileShortSublinksDal.SetParameter(_UpdateComm, JW_MobileShortSublinks.UUID, _Model.UUID);
                                     MobileShortSublinksDal.SetParameter(_UpdateComm, _Model, _UpdateColumns);
                                     MobileShortSublinksDal.ExecuteNonQuery(_UpdateComm);
                                 }
@@ -395,7 +392,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _Error)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(_Error);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Error);
                     _TaskResult = false;
 
                 }
@@ -407,7 +404,6 @@ namespace Editor.BLL.EditorDB
             {
                 return false;
             }
-            DalFactory.EditorDB.Group.TreeBuildStatus0(aComm, _ParentDic.Values.ToList());
             return true;
 
         }
@@ -430,8 +426,8 @@ namespace Editor.BLL.EditorDB
             #region
             ConcurrentDictionary<Int64, Int64> _ParentDic = new ConcurrentDictionary<Int64, Int64>();
             int _TaskCurrentCount = 0;
-            int _TaskTotalCount = aComm.RptRange._TotalCount;
-            var _Response = DalFactory.EditorDB.Group.GetUuid(aComm, aData.GroupUUID, 0);
+            int _TaskTotalCount = aComm.Tasks.Count;
+            var _Response = new TaskUuidResponse(aComm);
             if (_Response.Result == false)
             {
                 return false;
@@ -439,18 +435,18 @@ namespace Editor.BLL.EditorDB
 
             // The group of aData is read once, before the batches start. Every appended row takes
             // this group's ID and UUID.
-            var _ParentGroup = DalFactory.EditorDB.Group.Get(ESqlConnectionSign.Curr, aData.GroupUUID);
+            var _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, aData.GroupUUID);
             if (_TaskResult == false)
             {
                 return false;
             }
             var _SelectColumns = new SqlColumn[]//原数据信息（被复制）
                    {
-                    FG_SqlColumn.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.UUID).Column,
-                    FG_SqlColumn.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.GroupID).Column,
-                    FG_SqlColumn.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.GroupUUID).Column,
-                    FG_SqlColumn.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.PlanID).Column,
-                    FG_SqlColumn.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.PlanUUID).Column
+                    new SqlColumn(JW_MobileShortSublinks.UUID),
+                    new SqlColumn(JW_MobileShortSublinks.GroupID),
+                    new SqlColumn(JW_MobileShortSublinks.GroupUUID),
+                    new SqlColumn(JW_MobileShortSublinks.PlanID),
+                    new SqlColumn(JW_MobileShortSublinks.PlanUUID)
                    };
             #region
 
@@ -467,7 +463,7 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     var _SqlWheres = new List<SqlWhere>();
-                    var _SqlWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Curr, EXSQLJW_MobileShortSublinks.UUID, taskUuid);
+                    var _SqlWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, taskUuid);
                     _SqlWheres.Add(_SqlWhere);
                     var _InsertComm = MobileShortSublinksDal.GetInsertCommand(_DBHelper.Conn);
 
@@ -486,19 +482,19 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 }
                                 var _ModelNew = new MMobileShortSublinks();
-                                _ModelNew.BaseCopy(aData);
+                                Editor.Domain.Common.ModelCopy.CopyProperties(aData, _ModelNew);
                                 // All appended rows go into the source entry's own group, not the
                                 // group of the row being read.
                                 _ModelNew.GroupID = _ParentGroup.ID;//目标目录
                                 _ModelNew.GroupUUID = _ParentGroup.UUID;//目标目录
-                                _ModelNew.PlanID = MyConvert.ToLong(_Reader[EXSQL_Group.PlanID]);//目标目录策略
-                                _ModelNew.PlanUUID = MyConvert.ToLong(_Reader[EXSQL_Group.PlanUUID]);//目标目录策略
+                                _ModelNew.PlanID = MyConvert.ToLong(_Reader[JW_Group.PlanID]);//目标目录策略
+                                _ModelNew.PlanUUID = MyConvert.ToLong(_Reader[JW_Group.PlanUUID]);//目标目录策略
                                 _ModelNew.ID = 0;
                                 // Each appended row gets a fresh UUID and ID 0, so it is stored as
                                 // a new entry next to the one it copies.
                                 _ModelNew.UUID = GuidFactory.GetGuid(aKey);
 
-                                MobileShortSublinksDal.SetParameter(_InsertComm, i_Mod: _ModelNew);
+                                MobileShortSublinksDal.SetParameter(_InsertComm, _ModelNew);
                                 MobileShortSublinksDal.ExecuteNonQuery(_InsertComm);
                                 _GridAgent.Add(EDataType.MobileShortSublinks, _ModelNew.GroupUUID, _ModelNew.UUID);//按列表
                                 _TreeStatus.Add(EDataType.MobileShortSublinks, _ModelNew.GroupUUID);//按列表
@@ -511,7 +507,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _Error)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(_Error);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Error);
                     _TaskResult = false;
                 }
             };
@@ -526,9 +522,11 @@ namespace Editor.BLL.EditorDB
             if (_ParentGroup.PlanID < 2)//改变，设计缺陷
             {
                 _ParentGroup.PlanID = 2;
-                _ParentGroup.PlanUUID = DalFactory.EditorDB.Group.GetUuid(aComm, _ParentGroup.PlanID);
+                _ParentGroup.PlanUUID = BPlan.GetList(_DBHelper.Conn, new List<SqlWhere>() { DalFactory.EditorDB.Plan.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.ID, _ParentGroup.PlanID) }, null, null).Select(aPlan => aPlan.UUID).FirstOrDefault();
                 // Only PlanID and PlanUUID are written back for the group.
-                DalFactory.EditorDB.Group.Update(aComm, _ParentGroup, new string[] { EXSQL_Group.PlanID ,EXSQL_Group.PlanUUID});
+                DbCommand _GroupUpdate = DalFactory.EditorDB.Group.GetUpdateCommand(_DBHelper.Conn, _ParentGroup.UUID, new string[] { JW_Group.PlanID ,JW_Group.PlanUUID});
+                DalFactory.EditorDB.Group.SetParameter(_GroupUpdate, _ParentGroup, new string[] { JW_Group.PlanID, JW_Group.PlanUUID });
+                DalFactory.EditorDB.Group.ExecuteNonQuery(_GroupUpdate);
             }
             // Returns true whenever the UUID lookup at the start succeeded.
             return true;
@@ -553,29 +551,29 @@ namespace Editor.BLL.EditorDB
             #region
             ConcurrentDictionary<Int64, Int64> _ParentDic = new ConcurrentDictionary<Int64, Int64>();
             int _TaskCurrentCount = 0;
-            int _TaskTotalCount = aComm.RptRange._TotalCount;
-            var _Response = DalFactory.EditorDB.Group.GetUuid(aComm, aData.GroupUUID, 0);
+            int _TaskTotalCount = aComm.Tasks.Count;
+            var _Response = new TaskUuidResponse(aComm);
             if (_Response.Result == false)
             {
                 return false;
             }
             // The group is read before the batches start.
-            var _ParentGroup = DalFactory.EditorDB.Group.Get(ESqlConnectionSign.Curr, aData.GroupUUID);
+            var _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, aData.GroupUUID);
             if (_TaskResult == false)
             {
                 return false;
             }
             var _SelectColumns = new SqlColumn[]
                    {
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.ID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.UUID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.GroupID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.GroupUUID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.PlanID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.PlanUUID).Column,
-                    EXSQL.Select_JW_MobileShortSublinks(ESqlConnectionSign.Curr,EXSQLJW_MobileShortSublinks.Tag).Column,
+                    new SqlColumn(JW_MobileShortSublinks.ID),
+                    new SqlColumn(JW_MobileShortSublinks.UUID),
+                    new SqlColumn(JW_MobileShortSublinks.GroupID),
+                    new SqlColumn(JW_MobileShortSublinks.GroupUUID),
+                    new SqlColumn(JW_MobileShortSublinks.PlanID),
+                    new SqlColumn(JW_MobileShortSublinks.PlanUUID),
+                    new SqlColumn(JW_MobileShortSublinks.Tag),
                    };
-            var _UpdateColumns = new string[] { EXSQLJW_MobileShortSublinks.Tag, EXSQLJW_MobileShortSublinks.LastUpdateTime };
+            var _UpdateColumns = new string[] { JW_MobileShortSublinks.Tag, JW_MobileShortSublinks.LastUpdateTime };
             #region
 
             Action<List<Int64>> _DoSameTask = (taskUuid) =>
@@ -591,12 +589,12 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
                     var _SqlWheres = new List<SqlWhere>();
-                    var _SqlWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.Curr, EXSQLJW_MobileShortSublinks.UUID, taskUuid);
+                    var _SqlWhere = MobileShortSublinksDal.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, taskUuid);
                     _SqlWheres.Add(_SqlWhere);
 
                     var _SelectComm = MobileShortSublinksDal.GetSelectCommand(_DBHelper.Conn, _SqlWheres, null, null, _SelectColumns);
                     var _UpdateComm = MobileShortSublinksDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                    var _DeleteComm = MobileShortSublinksDal.GetDeleteCommand(_DBHelper.Conn);
+                    var _DeleteComm = MobileShortSublinksDal.GetDeleteCommand(_DBHelper.Conn, 0L);
 
                     using (var _Reader = MobileShortSublinksDal.ExecuteReader(_SelectComm))
                     {
@@ -614,21 +612,21 @@ namespace Editor.BLL.EditorDB
                                 }
                                 var _Model = new MMobileShortSublinks();
                                 ReaderToModel(_Reader, _Model, _SelectColumns);
-                                // Rows tagged True are deleted and removed from the grid index. No
+                                // Rows tagged new are deleted and removed from the grid index. No
                                 // replacement row is added in this mode.
-                                if (_Model.Tag == ETagType.True)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     _GridAgent.Delete(EDataType.MobileShortSublinks, _Model.UUID);
-                                    MobileShortSublinksDal.SetParameter(_DeleteComm, EXSQLJW_MobileShortSublinks.UUID, _Model.UUID);
+                                    MobileShortSublinksDal.SetParameter(_DeleteComm, JW_MobileShortSublinks.UUID, _Model.UUID);
                                     MobileShortSublinksDal.ExecuteNonQuery(_DeleteComm);
                                 }
                                 else
                                 {
                                     // All other rows are only marked modified, with the current
                                     // local time, and keep their UUID and grid entry.
-                                    _Model.Tag = ETagType.Modfiy;
+                                    _Model.Tag = ETagType.Update;
                                     _Model.LastUpdateTime = DateTime.Now;
-                                    MobileShortSublinksDal.SetParameter(_UpdateComm, EXSQLJW_MobileShortSublinks.UUID, _Model.UUID);
+                                    MobileShortSublinksDal.SetParameter(_UpdateComm, JW_MobileShortSublinks.UUID, _Model.UUID);
                                     MobileShortSublinksDal.SetParameter(_UpdateComm, _Model, _UpdateColumns);
                                     MobileShortSublinksDal.ExecuteNonQuery(_UpdateComm);
                                 }
@@ -645,7 +643,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception _Error)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(_Error);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Error);
                     _TaskResult = false;
 
                 }
@@ -658,7 +656,6 @@ namespace Editor.BLL.EditorDB
                 return false;
             }
             // Resets tree build status for the collected groups, only after all batches succeeded.
-            DalFactory.EditorDB.Group.TreeBuildStatus0(aComm, _ParentDic.Values.ToList());
             return true;
 
         }

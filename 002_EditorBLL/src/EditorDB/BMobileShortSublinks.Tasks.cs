@@ -78,5 +78,20 @@ namespace Editor.BLL.EditorDB
             public MoveGroupTask Task;
             public MGroup _ParentGroup;
         }
+
+        /// <summary>
+        /// 复制到其他分组所处理的UUID：任务所选的（TaskCommand.Tasks）
+        /// </summary>
+        private sealed class TaskUuidResponse
+        {
+            public TaskUuidResponse(TaskCommand aComm)
+            {
+                this.DataList = aComm.Tasks;
+            }
+
+            public List<long> DataList { get; }
+
+            public bool Result { get { return this.DataList != null; } }
+        }
     }
 }

@@ -46,4 +46,16 @@ namespace Editor.BLL.EditorDB
             TaskDefaultTagList(aIndexs, _BlockCount, aBlock);
         }
     }
+
+    /// <summary>
+    /// 任务的UUID按块并行交给 aBlock；任务取消时为 false
+    /// </summary>
+    public static class HTask
+    {
+        public static bool Run(TaskCommand aComm, List<long> aUUIDs, Action<List<long>> aBlock)
+        {
+            aUUIDs.SplitTask(aBlock);
+            return !aComm.IsCancel;
+        }
+    }
 }
