@@ -9,6 +9,11 @@ namespace Editor.Domain.Common
     public abstract class WordEditModelBase
     {
         /// <summary>
+        /// 所编辑的行（UUID）
+        /// </summary>
+        public List<long> ListUUID { get; set; }
+
+        /// <summary>
         /// 编辑的列（列名）
         /// </summary>
         public List<string> Coloums { get; set; }
@@ -71,6 +76,11 @@ namespace Editor.Domain.Common
     /// </summary>
     public class WordCommonEditModel : WordEditModelBase
     {
+        /// <summary>
+        /// 修改后重算重复标记（空为不重算）
+        /// </summary>
+        public bool? IsUpdateRepeat { get; set; }
+
         /// <summary>
         /// 统一设置成的文字
         /// </summary>
