@@ -39,22 +39,5 @@ namespace Editor.DalSQLite.Basic
                 + string.Join(", ", this.BakColumns().Select(aColumn => Quote(aColumn) + " = " + Quote(aColumn + "Bak"))) + " WHERE \"UUID\" = @UUID";
             return _Comm;
         }
-
-        /// <summary>
-        /// 所给各行中标签为修改且各备份列未变的：标签改为无修改
-        /// </summary>
-        public DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs)
-        {
-            List<SqlWhere> _Wheres = new List<SqlWhere> { this.GetWhereContain(ESqlConnectionSign.And, "UUID", aIndexs), this.GetWhereEqual(ESqlConnectionSign.And, "Tag", ETagType.Update) };
-            _Wheres.AddRange(this.BakColumns().Select(aColumn => this.GetWhereCustom(ESqlConnectionSign.And, Quote(aColumn) + " IS " + Quote(aColumn + "Bak"))));
-            DbCommand _Comm = this.GetUpdateCommand(aConn, _Wheres, "Tag");
-            this.SetParameter(_Comm, "Tag", ETagType.Default);
-            return _Comm;
-        }
-
-        public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
-        {
-            return this.GetDefaultTagCommand(aConn, new List<long> { aUUID });
-        }
     }
 }
