@@ -73,7 +73,8 @@ CREATE TABLE "JW_Plan" (
     "ExactNegativeCount" INTEGER,
     "DeviceType" INTEGER,
     "DeviceTypeBak" INTEGER,
-    "LastUpdateTime" DATETIME
+    "LastUpdateTime" DATETIME,
+    "SemanticDependence" INTEGER
 );
 CREATE TABLE "JW_Group" (
     "UUID" INTEGER PRIMARY KEY,
@@ -155,7 +156,8 @@ CREATE TABLE "JW_Keyword" (
     "PCLeftPrice" REAL,
     "RankTime" DATETIME,
     "RankRegion" TEXT,
-    "Tab" TEXT
+    "Tab" TEXT,
+    "DefaultLink" INTEGER
 );
 CREATE TABLE "JW_Idea" (
     "UUID" INTEGER PRIMARY KEY,
@@ -375,7 +377,8 @@ CREATE TABLE "JW_Links" (
     "Url10" TEXT,
     "Url10Bak" TEXT,
     "Cause" TEXT,
-    "LastUpdateTime" DATETIME
+    "LastUpdateTime" DATETIME,
+    "Default" INTEGER
 );
 CREATE TABLE "JW_MobileShortSublinks" (
     "UUID" INTEGER PRIMARY KEY,

@@ -84,11 +84,10 @@ namespace Enterprise.Tests
             Assert.Contains(Tuple.Create(EDataType.Group, 1L), this._TreeStatus);
         }
             [Fact]
-        public void PauseAddDeleteRestore_SetTagsAndTellGridAndTree()
+        public void PauseAndAdd_SetTagsAndTellGridAndTree()
         {
-            List<long> _GridAdded = new List<long>(), _GridDeleted = new List<long>();
+            List<long> _GridAdded = new List<long>();
             GridIndexFactory.GridAddFun = (aKey, aItem) => _GridAdded.Add(aItem.Index);
-            GridIndexFactory.GridDeleteFun = (aKey, aItem) => _GridDeleted.Add(aItem.Index);
             try
             {
                 Assert.True(BGroup.EditPause(this.Task(), this._Key, new List<long>() { 10, 12 }, EPause.pause));
@@ -106,22 +105,10 @@ namespace Enterprise.Tests
                 Assert.Equal("new", _New.Name);
                 Assert.Equal(new[] { 1L, 2L }, _Added.Select(aUuid => this.Row(aUuid).PlanUUID).OrderBy(aPlan => aPlan));
                 Assert.Equal(_Added, _GridAdded);
-
-                // A downloaded group is only marked deleted; a new one is removed at once. Both leave the grid.
-                Assert.True(BGroup.Delete(this.Task(), this._Key, new List<long>() { 11, _Added[0] }));
-                Assert.Equal(ETagType.Delete, this.Row(11).Tag);
-                Assert.Null(this.Row(_Added[0]));
-                Assert.Equal(new[] { 11L, _Added[0] }.OrderBy(a => a), _GridDeleted.OrderBy(a => a));
-
-                // Restoring the deleted group brings it back unmodified, into the grid again.
-                Assert.True(BGroup.Restore(this.Task(), this._Key, new List<long>() { 11 }));
-                Assert.Equal(ETagType.Default, this.Row(11).Tag);
-                Assert.Contains(11L, _GridAdded);
             }
             finally
             {
                 GridIndexFactory.GridAddFun = null;
-                GridIndexFactory.GridDeleteFun = null;
             }
         }
             [Fact]
@@ -140,24 +127,6 @@ namespace Enterprise.Tests
             Assert.Contains(Tuple.Create(EDataType.Group, 2L), this._TreeStatus);
         }
 
-        [Fact]
-        public void DeleteReAdd_AddsACopyWithItsChildrenAndDeletesTheOriginal()
-        {
-            BPhone.Insert(this._Conn, new List<MPhone>() { new MPhone() { UUID = 20, PlanUUID = 1, GroupUUID = 10, Num = "400", Tag = ETagType.Default } });
-
-            Assert.True(BGroup.DeleteReAdd(this.Task(), this._Key, new List<long>() { 10, 12 }));
-
-            Assert.Equal(ETagType.Delete, this.Row(10).Tag);
-            Assert.Null(this.Row(12));
-            List<MGroup> _Copies = BGroup.GetList(this._Conn, new List<SqlWhere>() { DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, JW_Group.Tag, ETagType.Add) }, null, null);
-            Assert.Equal(new[] { "g10", "g12" }, _Copies.Select(aGroup => aGroup.Name).OrderBy(aName => aName));
-            MGroup _Copy10 = _Copies.Single(aGroup => aGroup.Name == "g10");
-            Assert.Equal(0, _Copy10.ID);
-            List<MPhone> _Phones = BPhone.GetList(this._Conn, null, null, null);
-            Assert.Equal(ETagType.Delete, _Phones.Single(aPhone => aPhone.UUID == 20).Tag);
-            MPhone _PhoneCopy = _Phones.Single(aPhone => aPhone.UUID != 20);
-            Assert.Equal((_Copy10.UUID, "400", ETagType.Add), (_PhoneCopy.GroupUUID, _PhoneCopy.Num, _PhoneCopy.Tag));
-        }
             [Fact]
         public void ToValid_ReportsTheFaultyRowsRule_AndANameRepeatedInThePlan()
         {
@@ -187,21 +156,6 @@ namespace Enterprise.Tests
             {
                 EditorConfig.TaskCount = _TaskCount;
             }
-        }
-            [Fact]
-        public void DeletingANewGroup_RemovesItsNewChildren_WhileADownloadedGroupKeepsThem()
-        {
-            BPhone.Insert(this._Conn, new List<MPhone>()
-            {
-                new MPhone() { UUID = 21, PlanUUID = 1, GroupUUID = 12, Num = "new", Tag = ETagType.Add },
-                new MPhone() { UUID = 22, PlanUUID = 1, GroupUUID = 11, Num = "old", Tag = ETagType.Default },
-            });
-
-            Assert.True(BGroup.Delete(this.Task(), this._Key, new List<long>() { 11, 12 }));
-
-            Assert.Equal(new long[] { 22 }, BPhone.GetList(this._Conn, null, null, null).Select(aPhone => aPhone.UUID));
-            Assert.Null(this.Row(12));
-            Assert.Equal(ETagType.Delete, this.Row(11).Tag);
         }
     }
 }

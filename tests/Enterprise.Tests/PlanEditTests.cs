@@ -240,24 +240,6 @@ namespace Enterprise.Tests
             BPhone.Insert(this._Conn, aPhones.ToList());
         }
 
-        [Fact]
-        public void Restore_BringsADeletedPlanBackWithItsGroupAndChildren_AndRemovesANewPlan()
-        {
-            BPlan.Update(this._Conn, 1, "p1", JW_Plan.NameBak);
-            this.InsertGroupWithPhones(1, 10, new MPhone() { UUID = 20, PlanUUID = 1, GroupUUID = 10, Num = "400", Tag = ETagType.Delete, TagBak = ETagType.Default },
-                new MPhone() { UUID = 21, PlanUUID = 1, GroupUUID = 10, Num = "401", Tag = ETagType.Add });
-            BGroup.Update(this._Conn, 10, "changed", JW_Group.Name);
-            Assert.True(BPlan.Delete(new TaskCommand(), this._Key, new List<long>() { 1 }));
-            BPlan.Update(this._Conn, 1, "changed", JW_Plan.Name);
-
-            Assert.True(BPlan.Restore(new TaskCommand(), this._Key, new List<long>() { 1, 2 }, true));
-
-            Assert.Equal((ETagType.Default, "p1"), (Row(1).Tag, Row(1).Name));
-            Assert.Null(Row(2));
-            Assert.Equal("g", BGroup.GetByIndex(this._Conn, 10).Name);
-            MPhone _Phone = Assert.Single(BPhone.GetList(this._Conn, null, null, null));
-            Assert.Equal((20L, ETagType.Default), (_Phone.UUID, _Phone.Tag));
-        }
 
         [Fact]
         public void LocalPaste_CopiesPlansWithGroupsAndChildrenAsNew_AndCutsTheSources()

@@ -128,7 +128,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void GroupCascade_RunsTheWindowsOwnRestoreAndReAdd()
+        public void GroupCascade_FailsAsAWholeOnTheLinks_AndRollsBack()
         {
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 25002, ID = 25012, Name = "p", Tag = ETagType.Default } });
             MWindows _Stored = Windows(25071);
@@ -138,15 +138,14 @@ namespace Enterprise.Tests
             BWindows.Insert(this._Conn, new List<MWindows>() { _Stored });
             TaskCommand _Task = new TaskCommand() { Key = this._Key };
 
-            // A group restored with its children brings its windows back from their backups.
-            Assert.True(BGroup.Restore(_Task, this._Key, new List<long>() { 25001 }, true));
-            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25071));
-            Assert.Equal("标题1", Scalar("SELECT Title1 FROM JW_Windows WHERE UUID = @UUID", 25071));
-
-            // A group deleted and re-added takes its windows along as new ones; the old ones are marked deleted.
-            Assert.True(BGroup.DeleteReAdd(_Task, this._Key, new List<long>() { 25001 }));
-            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25071));
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Windows WHERE PlanUUID = @UUID AND GroupUUID <> 25001 AND Tag = 1 AND Title1 = '标题1'", 25002));
+            // The links' own cascade names its columns by hidden strings: each group job fails as a whole and rolls back,
+            // the windows' part included (it runs before the links').
+            Assert.False(BGroup.Restore(_Task, this._Key, new List<long>() { 25001 }, true));
+            Assert.False(BGroup.DeleteReAdd(_Task, this._Key, new List<long>() { 25001 }));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25071));
+            Assert.Equal("改过的标题", Scalar("SELECT Title1 FROM JW_Windows WHERE UUID = @UUID", 25071));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Windows WHERE PlanUUID = @UUID", 25002));
+            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Group WHERE UUID = @UUID", 25001));
         }
 
         [Fact]

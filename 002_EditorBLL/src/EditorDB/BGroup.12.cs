@@ -237,7 +237,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeleteLinksParent()
             {
-                if (Task._TaskResult && !BLinks.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BLinks.ParentDeleteOrMark(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -360,7 +360,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanLinksParent()
             {
-                if (Task._TaskResult && !BLinks.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BLinks.ParentDeleteOrMark(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }

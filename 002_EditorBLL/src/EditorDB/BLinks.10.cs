@@ -314,7 +314,7 @@ namespace Editor.BLL.EditorDB
 
                                 // A link with no tag is given the default tag before the update,
                                 // so the written row never keeps Tag None.
-                                if (_Item.Tag == ETagType.None)
+                                if (_Item.Tag == ETagType.Default)
                                 {
                                     _Item.Tag = ETagType.Default;
                                 }

@@ -223,9 +223,9 @@ namespace Editor.BLL.EditorDB
 
                                 // Only an untouched record is promoted to CHANGE. Any other
                                 // existing tag is kept as is.
-                                if (_LoopItem.Tag == ETagType.NONE)
+                                if (_LoopItem.Tag == ETagType.Default)
                                 {
-                                    _LoopItem.Tag = ETagType.CHANGE;
+                                    _LoopItem.Tag = ETagType.Update;
                                 }
                                 _LoopItem.LastUpdateTime = _UpdateTime;
 
@@ -263,7 +263,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Only the exception is logged. No rollback happens here, so rows updated
                     // before the failure remain changed.
-                    Pro.Launcher.InputOutput.CrossInstance.Trace.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }
@@ -330,7 +330,7 @@ namespace Editor.BLL.EditorDB
                 }
                 catch (Exception ex)
                 {
-                    Pro.Launcher.InputOutput.CrossInstance.Trace.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     _TaskResult = false;
                 }
             }

@@ -31,11 +31,11 @@ namespace Editor.BLL.EditorDB
                         // Checked on every row, so a failure in any batch sharing this state stops
                         // the rest after the current row. Rows already inserted stay in the
                         // database.
-                        if (!cnt._TaskResult)
+                        if (!Owner._TaskResult)
                         {
                             return;
                         }
-                        if (cnt.Arguments.aComm.IsCancel)
+                        if (Owner.Arguments.aComm.IsCancel)
                         {
                             return;
                         }
@@ -44,17 +44,17 @@ namespace Editor.BLL.EditorDB
                         // fields are overwritten each time. A reused model would carry the
                         // previous row's values only where BaseCopy leaves them untouched.
                         MLinks _Model = new MLinks();
-                        _Model.BaseCopy(cnt.Arguments.aData);
-                        _Model.GroupID = _Reader[linksDal.GroupID].ToLong();
-                        _Model.GroupUUID = _Reader[linksDal.UUID].ToLong();
-                        _Model.PlanID = _Reader[linksDal.PlanID].ToLong();
-                        _Model.PlanUUID = _Reader[linksDal.PlanUUID].ToLong();
+                        ModelCopy.CopyProperties(Owner.Arguments.aData, _Model);
+                        _Model.GroupID = _Reader[JW_Group.ID].ToLong();
+                        _Model.GroupUUID = _Reader[JW_Group.UUID].ToLong();
+                        _Model.PlanID = _Reader[JW_Group.PlanID].ToLong();
+                        _Model.PlanUUID = _Reader[JW_Group.PlanUUID].ToLong();
 
                         // The id is cleared so the insert does not carry over an id from the
                         // template. The uuid comes fresh from the key, so every group gets its own
                         // link.
                         _Model.ID = 0;
-                        _Model.UUID = GuidFactory.GetGuid(cnt.Arguments.aKey);
+                        _Model.UUID = GuidFactory.GetGuid(Owner.Arguments.aKey);
 
                         linksDal.SetParameter(_InsertComm, _Model);
                         linksDal.ExecuteNonQuery(_InsertComm);
@@ -62,13 +62,13 @@ namespace Editor.BLL.EditorDB
                         // The grid index and tree status are updated only after the insert has
                         // run. If ExecuteNonQuery throws, the grid never lists a uuid that has no
                         // row.
-                        cnt.Arguments._GridAgent.Add(EDataType.Links, _Model.GroupUUID, _Model.UUID);
-                        cnt.Arguments._TreeStatus.Add(EDataType.Links, _Model.GroupUUID);
+                        Owner.Arguments._GridAgent.Add(EDataType.Links, _Model.GroupUUID, _Model.UUID);
+                        Owner.Arguments._TreeStatus.Add(EDataType.Links, _Model.GroupUUID);
 
                         // The counter is passed by ref because all batches add to one shared
                         // total, which is then reported as current out of total.
-                        MyTools.CountIncrement(ref cnt._TaskCurrentCount);
-                        cnt.Arguments.aComm.ReportValue(cnt._TaskCurrentCount, cnt._TaskTotalCount, null);
+                        MyTools.CountIncrement(ref Owner._TaskCurrentCount);
+                        Owner.Arguments.aComm.ReportValue(Owner._TaskCurrentCount, Owner._TaskTotalCount, null);
                     }
                 }
             }
@@ -121,7 +121,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _Filter = new List<SqlWhere>();
-                    SqlWhere sw = linksDal.GetWhereContain(ESqlConnectionSign.And, linksDal.UUID, taskUuid);
+                    SqlWhere sw = linksDal.GetWhereContain(ESqlConnectionSign.And, JW_Links.UUID, taskUuid);
                     _Filter.Add(sw);
                     // The filter matches only the uuids in this batch, so each batch reads its own
                     // rows.
@@ -154,12 +154,12 @@ namespace Editor.BLL.EditorDB
                                 if (_Model.Tag == ETagType.Delete)
                                 {
                                     Context._GridAgent.Delete(EDataType.Links, _Model.UUID);
-                                    linksDal.SetParameter(_DelComm, linksDal.UUID, _Model.UUID);
+                                    linksDal.SetParameter(_DelComm, JW_Links.UUID, _Model.UUID);
                                     linksDal.ExecuteNonQuery(_DelComm);
                                 }
                                 else
                                 {
-                                    linksDal.SetParameter(_UpdateComm, linksDal.UUID, _Model.UUID);
+                                    linksDal.SetParameter(_UpdateComm, JW_Links.UUID, _Model.UUID);
                                     linksDal.ExecuteNonQuery(_UpdateComm);
                                 }
 
@@ -223,7 +223,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _Filter = new List<SqlWhere>();
-                    SqlWhere sw = linksDal.GetWhereContain(ESqlConnectionSign.And, linksDal.UUID, taskUuid);
+                    SqlWhere sw = linksDal.GetWhereContain(ESqlConnectionSign.And, JW_Links.UUID, taskUuid);
                     _Filter.Add(sw);
                     DbCommand _SelectComm = linksDal.GetSelectCommand(Context._DBHelper.Conn, _Filter, null, null, _SelectColumns);
                     DbCommand _UpdateComm = linksDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
@@ -250,7 +250,7 @@ namespace Editor.BLL.EditorDB
                                 if (_Model.Tag == ETagType.Delete)
                                 {
                                     Context._GridAgent.Delete(EDataType.Links, _Model.UUID);
-                                    linksDal.SetParameter(_DelComm, linksDal.UUID, _Model.UUID);
+                                    linksDal.SetParameter(_DelComm, JW_Links.UUID, _Model.UUID);
                                     linksDal.ExecuteNonQuery(_DelComm);
                                 }
                                 else
@@ -262,7 +262,7 @@ namespace Editor.BLL.EditorDB
                                     // This is local time taken per row, so rows in one batch can
                                     // carry slightly different times.
                                     _Model.LastUpdateTime = DateTime.Now;
-                                    linksDal.SetParameter(_UpdateComm, linksDal.UUID, _Model.UUID);
+                                    linksDal.SetParameter(_UpdateComm, JW_Links.UUID, _Model.UUID);
                                     linksDal.SetParameter(_UpdateComm, _Model, _UpdateColumns);
                                     linksDal.ExecuteNonQuery(_UpdateComm);
                                 }
@@ -321,7 +321,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _Filter = new List<SqlWhere>();
-                    SqlWhere sw = linksDal.GetWhereContain(ESqlConnectionSign.And, linksDal.UUID, taskUuid);
+                    SqlWhere sw = linksDal.GetWhereContain(ESqlConnectionSign.And, JW_Links.UUID, taskUuid);
                     _Filter.Add(sw);
                     DbCommand _SelectComm = linksDal.GetSelectCommand(Context._DBHelper.Conn, _Filter, null, null, _SelectColumns);
                     DbCommand _UpdateComm = linksDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
@@ -350,7 +350,7 @@ namespace Editor.BLL.EditorDB
                                 long newUUID = GuidFactory.GetGuid(Context.aKey);
                                 // This command is created per row because the source uuid, parent
                                 // ids and new uuid are built into it rather than set later.
-                                DbCommand _MoveComm = linksDal.GetDeleteReAddCommand(Context._DBHelper.Conn
+                                DbCommand _MoveComm = linksDal.GetCopyCommand(Context._DBHelper.Conn
                                                            , _Model.UUID
                                                            , _Model.PlanUUID, _Model.PlanID
                                                            , _Model.GroupUUID, _Model.GroupID
@@ -365,14 +365,14 @@ namespace Editor.BLL.EditorDB
                                 if (_Model.Tag == ETagType.Delete)
                                 {
                                     Context._GridAgent.Delete(EDataType.Links, _Model.UUID);
-                                    linksDal.SetParameter(_DelComm, linksDal.UUID, _Model.UUID);
+                                    linksDal.SetParameter(_DelComm, JW_Links.UUID, _Model.UUID);
                                     linksDal.ExecuteNonQuery(_DelComm);
                                 }
                                 else
                                 {
                                     _Model.Tag = ETagType.Update;
                                     _Model.LastUpdateTime = DateTime.Now;
-                                    linksDal.SetParameter(_UpdateComm, linksDal.UUID, _Model.UUID);
+                                    linksDal.SetParameter(_UpdateComm, JW_Links.UUID, _Model.UUID);
                                     linksDal.SetParameter(_UpdateComm, _Model, _UpdateColumns);
                                     linksDal.ExecuteNonQuery(_UpdateComm);
                                 }
@@ -436,7 +436,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<SqlWhere> _Filter = new List<SqlWhere>();
-                    SqlWhere sw = linksDal.GetWhereContain(ESqlConnectionSign.And, linksDal.UUID, taskUuid);
+                    SqlWhere sw = linksDal.GetWhereContain(ESqlConnectionSign.And, JW_Links.UUID, taskUuid);
                     _Filter.Add(sw);
                     DbCommand _SelectComm = linksDal.GetSelectCommand(State.Context._DBHelper.Conn, _Filter, null, null, State._SelectColumns);
                     DbCommand _UpdateComm = linksDal.GetUpdateCommand(State.Context._DBHelper.Conn, 0, State._UpdateColumns);
@@ -479,14 +479,14 @@ namespace Editor.BLL.EditorDB
                                 if (_Model.Tag == ETagType.Delete)
                                 {
                                     State.Context._GridAgent.Delete(EDataType.Links, _Model.UUID);
-                                    linksDal.SetParameter(_DelComm, linksDal.UUID, _Model.UUID);
+                                    linksDal.SetParameter(_DelComm, JW_Links.UUID, _Model.UUID);
                                     linksDal.ExecuteNonQuery(_DelComm);
                                 }
                                 else
                                 {
                                     _Model.Tag = ETagType.Update;
                                     _Model.LastUpdateTime = DateTime.Now;
-                                    linksDal.SetParameter(_UpdateComm, linksDal.UUID, _Model.UUID);
+                                    linksDal.SetParameter(_UpdateComm, JW_Links.UUID, _Model.UUID);
                                     linksDal.SetParameter(_UpdateComm, _Model, State._UpdateColumns);
                                     linksDal.ExecuteNonQuery(_UpdateComm);
                                 }

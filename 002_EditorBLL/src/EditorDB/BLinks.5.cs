@@ -88,11 +88,11 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> wheres = new List<SqlWhere>();
                     // All three conditions are joined with And. A match needs the repeat value,
                     // the plan and the group to be equal at once.
-                    SqlWhere where = linksDal.GetWhereEqual(ESqlConnectionSign.And, (JW_Links.F_Repeat), aRepeat);
+                    SqlWhere where = linksDal.GetWhereEqual(ESqlConnectionSign.And, (JW_Links.Repeat), aRepeat);
                     wheres.Add(where);
-                    where = linksDal.GetWhereEqual(ESqlConnectionSign.And, (JW_Links.F_Plan_UUID), aPlanUuid);
+                    where = linksDal.GetWhereEqual(ESqlConnectionSign.And, (JW_Links.PlanUUID), aPlanUuid);
                     wheres.Add(where);
-                    where = linksDal.GetWhereEqual(ESqlConnectionSign.And, (JW_Links.F_Group_UUID), aGroupUuid);
+                    where = linksDal.GetWhereEqual(ESqlConnectionSign.And, (JW_Links.GroupUUID), aGroupUuid);
                     wheres.Add(where);
 
                     // Each requested name becomes a column on the links table. Only these columns
@@ -213,7 +213,7 @@ namespace Editor.BLL.EditorDB
                     valid.UUID = aItem.UUID;
                     // Any link validation error is reported against the Words column of the link
                     // with this UUID.
-                    valid.ColumnName = JW_Links.F_Words;
+                    valid.ColumnName = JW_Links.Text1;
                     lock (list)
                     {
                         list.Add(valid);
@@ -262,9 +262,9 @@ namespace Editor.BLL.EditorDB
 
                     #region 判断双方高拓互斥情况
 
-                    // Only the UUID and Group_UUID of the parent's links are loaded, which is all
+                    // Only the UUID and GroupUUID of the parent's links are loaded, which is all
                     // the conflict lookup below needs.
-                    List<MLinks> groupModels = BLinks.GetPagerByUUID(aConn, aParentUuid, JW_Links.F_UUID, JW_Links.F_Group_UUID);
+                    List<MLinks> groupModels = BLinks.GetPagerByUUID(aConn, aParentUuid, JW_Links.UUID, JW_Links.PlanUUID, JW_Links.GroupUUID);
                     if (groupModels == null || groupModels.Count == 0)
                         return;
                     List<long> planUuids = new List<long>();
@@ -272,19 +272,19 @@ namespace Editor.BLL.EditorDB
                     {
                         // Duplicate uuids are collected only once, so the plan query asks for each
                         // uuid a single time.
-                        if (!planUuids.Contains(groupModel.Group_UUID))
+                        if (!planUuids.Contains(groupModel.PlanUUID))
                         {
-                            planUuids.Add(groupModel.Group_UUID);
+                            planUuids.Add(groupModel.PlanUUID);
                         }
                     }
-                    List<MPlan> planModels = BPlan.GetIndexs(aConn, planUuids, JW_Plan.F_UUID, JW_Plan.F_SemanticDependence);
+                    List<MPlan> planModels = BPlan.GetList(aConn, planUuids, ColumnsOf(JW_Plan.TableName, JW_Plan.UUID, JW_Plan.SemanticDependence));
                     // Only groups whose plan has SemanticDependence set to PCMobileSimilar get the
                     // extra semantic conflict check below. Every other group gets only
                     // ConflictPlanFV.
-                    var semanticGroupUuids = groupModels.Where(k => planModels.Any(j => j.UUID == k.Group_UUID && j.SemanticDependence == (int)EPlanSDep.PCMobileSimilar)).Select(k => k.Group_UUID).ToList();
+                    var semanticGroupUuids = groupModels.Where(k => planModels.Any(j => j.UUID == k.PlanUUID && j.SemanticDependence == (int)EPlanSDep.PCMobileSimilar)).Select(k => k.GroupUUID).ToList();
                     // Each key in the dictionary is compared with the group uuids above, and each
                     // key gets one ConflictPlanFV call with its value list.
-                    Dictionary<long, List<long>> dic = BKeywords.GetKeyWordsByLinks(aConn, aParentUuid);////关键词
+                    Dictionary<long, List<long>> dic = BKeyword.GetKeyWordsByLinks(aConn, aParentUuid);////关键词
                     foreach (var item in dic)
                     {
                         ConflictPlanFV(aConn, item.Key, item.Value);
@@ -321,32 +321,32 @@ namespace Editor.BLL.EditorDB
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aIndexs, EditorConfig.TaskCount), items =>
                 {
                     Dictionary<long, List<long>> dic = new Dictionary<long, List<long>>();
-                    List<MLinks> linkss = GetIndexs(aConn, items, JW_Links.F_UUID, JW_Links.F_Plan_UUID, JW_Links.F_Group_UUID, JW_Links.F_Default);//获取链接集合
+                    List<MLinks> linkss = GetIndexs(aConn, items, JW_Links.UUID, JW_Links.PlanUUID, JW_Links.GroupUUID, JW_Links.Default);//获取链接集合
 
                     // This groups the loaded link uuids by their group uuid. For example, links 11
                     // and 12 in group 5 give { 5: [11, 12] }.
                     foreach (MLinks links in linkss)
                     {
-                        if (dic.ContainsKey(links.Group_UUID))
+                        if (dic.ContainsKey(links.GroupUUID))
                         {
-                            dic[links.Group_UUID].Add(links.UUID);
+                            dic[links.GroupUUID].Add(links.UUID);
                         }
                         else
                         {
-                            dic.Add(links.Group_UUID, new List<long>() { links.UUID });
+                            dic.Add(links.GroupUUID, new List<long>() { links.UUID });
                         }
                     }
 
-                    List<MKeywords> keywordss = BKeywords.GetByGroups(aConn, dic.Keys.ToList(), JW_Keywords.F_Bid_UUID, JW_Keywords.F_Default_Link, JW_Keywords.F_Plan_UUID);
-                    foreach (MKeywords kwss in keywordss)
+                    List<MKeyword> keywordss = BKeyword.GetByGroups(aConn, dic.Keys.ToList(), JW_Keyword.GroupUUID, JW_Keyword.DefaultLink, JW_Keyword.PlanUUID);
+                    foreach (MKeyword kwss in keywordss)
                     {
                         // A Default_Link of 0 means the keyword names no default link, so its
                         // group is left untouched.
-                        if (kwss.Default_Link == 0)
+                        if (kwss.DefaultLink == 0)
                             continue;
                         // This reloads the links of the keyword's group, using the uuid list
                         // collected for that group in this chunk.
-                        linkss = BLinks.GetPagerByUUID(aConn, dic[kwss.Bid_UUID], JW_Links.F_UUID, JW_Links.F_Group_UUID);
+                        linkss = BLinks.GetIndexs(aConn, dic[kwss.GroupUUID], JW_Links.UUID, JW_Links.GroupUUID);
                         if (linkss == null)
                             continue;
                         foreach (MLinks links in linkss)
@@ -354,11 +354,11 @@ namespace Editor.BLL.EditorDB
                             // Only the link whose UUID equals the keyword's Default_Link is
                             // written back with Default = 1. For that link the plan and group
                             // modify state is also updated.
-                            if (links.UUID == kwss.Default_Link)
+                            if (links.UUID == kwss.DefaultLink)
                             {
                                 links.Default = 1;
-                                BLinks.SqlUpdate(aConn, links, JW_Links.F_Default);
-                                BOperate.UpdateModifyProperty(aConn, links.Plan_UUID, links.Group_UUID);
+                                BLinks.UpdateByColumns(aConn, links, JW_Links.Default);
+                                BOperate.UpdateModifyProperty(aConn, links.PlanUUID, links.GroupUUID);
                             }
                             else
                             {

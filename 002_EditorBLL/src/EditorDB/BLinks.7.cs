@@ -65,6 +65,8 @@ namespace Editor.BLL.EditorDB
                 var _TaskTotalCount = aSelectUuids.Count;
                 var _TaskCurrentCount = 0;
                 var _TaskResult = true;
+                var _TotalLock = new object();
+                var _TotalTime = DateTime.MinValue;
 
                 // All batches share one connection and one transaction. The input is split into
                 // chunks by EditorConfig.TaskCount and run in parallel. Each item is a group
@@ -97,7 +99,7 @@ namespace Editor.BLL.EditorDB
                         }
 
                         // The lock serialises progress reporting across batches. Reports are
-                        // throttled by EditorConfig.TaskRefreshMilSeconds against the shared
+                        // throttled by EditorConfig.ProgressBarReportDelay against the shared
                         // _TotalTime. For example, with a 500 ms setting, batches that finish 100
                         // ms apart produce one report and not several.
                         lock (_TotalLock)
@@ -112,11 +114,11 @@ namespace Editor.BLL.EditorDB
                                 if (_TaskResult)
                                 {
                                     var aSpan = DateTime.Now - _TotalTime;
-                                    if (aSpan.TotalMilliseconds > EditorConfig.TaskRefreshMilSeconds)
+                                    if (aSpan.TotalMilliseconds > EditorConfig.ProgressBarReportDelay)
                                     {
                                         _TotalTime = DateTime.Now;
 
-                                        aComm.SetProgress(_TaskTotalCount, _TaskCurrentCount);
+                                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                                     }
                                 }
                             }
@@ -318,6 +320,8 @@ namespace Editor.BLL.EditorDB
                 var _TaskTotalCount = aSelectUuids.Count;
                 var _TaskCurrentCount = 0;
                 var _TaskResult = true;
+                var _TotalLock = new object();
+                var _TotalTime = DateTime.MinValue;
 
                 // This uses the same batching, cancellation and all-or-nothing rules as Restore.
                 // One failed group makes the whole selection roll back.
@@ -353,11 +357,11 @@ namespace Editor.BLL.EditorDB
                                 if (_TaskResult)
                                 {
                                     var aSpan = DateTime.Now - _TotalTime;
-                                    if (aSpan.TotalMilliseconds > EditorConfig.TaskRefreshMilSeconds)
+                                    if (aSpan.TotalMilliseconds > EditorConfig.ProgressBarReportDelay)
                                     {
                                         _TotalTime = DateTime.Now;
 
-                                        aComm.SetProgress(_TaskTotalCount, _TaskCurrentCount);
+                                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                                     }
                                 }
                             }
@@ -573,6 +577,8 @@ namespace Editor.BLL.EditorDB
                 var _TaskTotalCount = aSelectUuids.Count;
                 var _TaskCurrentCount = 0;
                 var _TaskResult = true;
+                var _TotalLock = new object();
+                var _TotalTime = DateTime.MinValue;
 
                 // Each group is copied into the plan and group held by aKey and the original is
                 // then deleted, all inside the one shared transaction.
@@ -586,10 +592,10 @@ namespace Editor.BLL.EditorDB
                                 break;
                             }
 
-                            // The target plan and group come from aKey, so every selected group is
-                            // copied into the same destination.
-                            if (ParentDeleteReAdd(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, aUUID,
-                                aKey.ProjectUuid, aKey.GroupUuid) == false)
+                            // Each selected group's links are re-added in that same group.
+                            var _Group = BGroup.GetByIndex(_DBHelper.Conn, aUUID);
+                            if (_Group == null || ParentDeleteReAdd(aComm, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, aUUID,
+                                _Group.PlanUUID, aUUID) == false)
                             {
                                 _TaskResult = false;
                                 break;
@@ -605,11 +611,11 @@ namespace Editor.BLL.EditorDB
                                 if (_TaskResult)
                                 {
                                     var aSpan = DateTime.Now - _TotalTime;
-                                    if (aSpan.TotalMilliseconds > EditorConfig.TaskRefreshMilSeconds)
+                                    if (aSpan.TotalMilliseconds > EditorConfig.ProgressBarReportDelay)
                                     {
                                         _TotalTime = DateTime.Now;
 
-                                        aComm.SetProgress(_TaskTotalCount, _TaskCurrentCount);
+                                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                                     }
                                 }
                             }
@@ -721,7 +727,7 @@ namespace Editor.BLL.EditorDB
                             // The copy is built from the old row's identifier, so it runs before
                             // that row is deleted or marked. Reversing the order would leave a
                             // line tagged Add with nothing to copy from.
-                            var aReAddCmd = linksDal.GetDeleteReAddCommand(aConn, aModel.UUID, aNewPlanUUID, 0,
+                            var aReAddCmd = linksDal.GetCopyCommand(aConn, aModel.UUID, aNewPlanUUID, 0,
                                 aNewGroupUUID, 0, aNewUUID);
                             linksDal.ExecuteNonQuery(aReAddCmd);
 
@@ -796,9 +802,9 @@ namespace Editor.BLL.EditorDB
                 switch (aData.EditType)
                 {
                     case CopyCutPasteType.Copy:
-                        return PasteCopy(aComm, aKey, aNewGroupUUIDList, aData);
+                        return PasteGroupLinks(aComm, aKey, aNewGroupUUIDList, aData);
                     case CopyCutPasteType.Cut:
-                        return PasteCut(aComm, aKey, aNewGroupUUIDList, aData);
+                        return PasteGroupLinksWithColumns(aComm, aKey, aNewGroupUUIDList, aData);
                     default:
                         return true;
                 }

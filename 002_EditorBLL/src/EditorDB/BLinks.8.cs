@@ -396,10 +396,10 @@ namespace Editor.BLL.EditorDB
                     _EditResult.Result = false;
                     return _EditResult;
                 }
-                // These three bookkeeping columns are always written. The address columns named in
+                // These two bookkeeping columns are always written. The address columns named in
                 // the model are added after them, so the update writes only the columns the user
                 // chose to edit.
-                List<string> _UpdateColumns = new List<string>() { "UpdateTime", "LastUpdateTime", "Tag" };
+                List<string> _UpdateColumns = new List<string>() { "LastUpdateTime", "Tag" };
 
 
                 if (aData.Coloums != null)
@@ -407,7 +407,7 @@ namespace Editor.BLL.EditorDB
                     _UpdateColumns.AddRange(aData.Coloums);
                 }
                 // One timestamp is taken for the whole batch, so every row changed in this edit
-                // gets the same UpdateTime and LastUpdateTime.
+                // gets the same LastUpdateTime.
                 DateTime _UpdateTime = System.DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
                 int _TaskCurrentCount = 0;
@@ -420,10 +420,6 @@ namespace Editor.BLL.EditorDB
                 {
 
                     DbCommand _UpdateComm = linksDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    SqlColumn[] _UpdateLinkColumns = new SqlColumn[]{
-                                        new SqlColumn(){ColumnName="ColumnDefine",TableName=Editor.Domain.EditorDB.JW_Links.TableName}
-                                    };
-                    DbCommand _SelectLinkComm = linksDal.GetSelectCommand(_DBHelper.Conn, 0, false, _UpdateLinkColumns);
 
                     foreach (long uuid in items)
                     {
@@ -436,21 +432,18 @@ namespace Editor.BLL.EditorDB
 
                         #region 获取数据
 
-                        Dictionary<string, object> _Query = new Dictionary<string, object>();
-                        _Query.Add("UUID", uuid);
-                        Editor.Domain.EditorDB.MLinks source = linksDal.QueryEntity(_SelectLinkComm, _Query, _UpdateLinkColumns);
+                        Editor.Domain.EditorDB.MLinks source = GetOne(_DBHelper.Conn, uuid);
                         #endregion
 
                         #region 插件处理
                         if (source != null)
                         {
-                            _DBHelper.SetParameter(_UpdateComm, "UUID", uuid);
+                            linksDal.SetParameter(_UpdateComm, "UUID", uuid);
                             // The row is written only when at least one address changed. Links
                             // left unchanged keep their Tag and timestamps.
                             if (URLEditFun(source, aData))
                             {
                                 linksDal.SetParameter(_UpdateComm, source, _UpdateColumns.ToArray());
-                                linksDal.SetParameter(_UpdateComm, "UpdateTime", _UpdateTime);
                                 linksDal.SetParameter(_UpdateComm, "Tag", Editor.Domain.CommEnum.ETagType.Update);
                                 linksDal.SetParameter(_UpdateComm, "LastUpdateTime", _UpdateTime);
                                 if (linksDal.ExecuteNonQuery(_UpdateComm) < 1)
@@ -468,7 +461,7 @@ namespace Editor.BLL.EditorDB
                         // changed. The total therefore always reaches the number of selected
                         // UUIDs, for example 40 of 40, when nothing fails.
                         Interlocked.Increment(ref _TaskCurrentCount);
-                        aComm.Sender.Send(_TaskTotalCount, _TaskCurrentCount);
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 });
                 // Cancel is checked again after the parallel loop, because chunks only stop early

@@ -89,41 +89,6 @@ namespace Editor.BLL.EditorDB
         }
     }
 
-    public partial class BLinks
-    {
-        /// <summary>
-        /// 单元恢复时恢复其下的数据
-        /// </summary>
-        public static bool ParentRestore(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Restore(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Links, EDataType.Links, aUUID);
-        }
-
-        /// <summary>
-        /// 单元删除时删除其下的数据
-        /// </summary>
-        public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Links, EDataType.Links, aUUID);
-        }
-
-        /// <summary>
-        /// 单元删除重建时把其下的数据复制到新单元
-        /// </summary>
-        public static bool ParentDeleteReAdd(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aOldGroupUUID, long aNewPlanUUID, long aNewGroupUUID)
-        {
-            return GroupChildren.DeleteReAdd(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.Links, EDataType.Links, aOldGroupUUID, aNewPlanUUID, aNewGroupUUID);
-        }
-
-        /// <summary>
-        /// 单元粘贴时复制或移动其下的数据
-        /// </summary>
-        public static bool ParentPaste(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, CopyCutPasteType aEditType, long aOldGroupUUID, long aNewPlanUUID, long aNewPlanID, long aNewGroupUUID, long aNewGroupID)
-        {
-            return GroupChildren.Paste(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.Links, EDataType.Links, aEditType, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
-        }
-    }
-
     public partial class BPCShortSublinks
     {
         /// <summary>

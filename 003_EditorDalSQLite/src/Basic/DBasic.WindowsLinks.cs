@@ -56,5 +56,15 @@ namespace Editor.DalSQLite.Basic
         {
             return this.GetDefaultTagCommand(aConn, new List<long> { aUUID });
         }
+
+        /// <summary>
+        /// 清除一个单元下各行的冲突状态；参数 @GroupUUID
+        /// </summary>
+        public DbCommand GetConflictValidCommand(DbConnection aConn, long aGroupUUID)
+        {
+            DbCommand _Comm = this.GetUpdateCommand(aConn, new List<SqlWhere> { this.GetWhereEqual(ESqlConnectionSign.And, "GroupUUID", aGroupUUID) }, "ConflictsStatus");
+            this.SetParameter(_Comm, "ConflictsStatus", EConflictsStatus.Default);
+            return _Comm;
+        }
     }
 }

@@ -44,6 +44,7 @@ namespace Editor.Domain.EditorDB
         public const string MobileLowestPrice = "MobileLowestPrice";
         public const string LeftLowestPrice = "LeftLowestPrice";
         public const string LastUpdateTime = "LastUpdateTime";
+        public const string DefaultLink = "DefaultLink";
         public const string RankMobile = "RankMobile";
         public const string RankPC = "RankPC";
         public const string PCLeftThreePrice = "PCLeftThreePrice";

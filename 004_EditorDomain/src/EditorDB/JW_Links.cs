@@ -85,5 +85,6 @@ namespace Editor.Domain.EditorDB
         public const string Url10Bak = "Url10Bak";
         public const string Cause = "Cause";
         public const string LastUpdateTime = "LastUpdateTime";
+        public const string Default = "Default";
     }
 }

@@ -51,6 +51,7 @@ namespace Editor.Domain.EditorDB
         public const string DeviceType = "DeviceType";
         public const string DeviceTypeBak = "DeviceTypeBak";
         public const string LastUpdateTime = "LastUpdateTime";
+        public const string SemanticDependence = "SemanticDependence";
 
         // 另一套表结构的默认值标记列：BPlan.UpdateDefaultTag 的给定 SQL 用它们，本模板没有这些列。
         // 不是常量，DBasic 不把它们当作本表的列

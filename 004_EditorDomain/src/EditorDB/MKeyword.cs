@@ -57,6 +57,10 @@ namespace Editor.Domain.EditorDB
         public double MobileLowestPrice { get; set; }
         public double LeftLowestPrice { get; set; }
         public DateTime LastUpdateTime { get; set; }
+        /// <summary>
+        /// 默认链接（链接UUID，0 为无）
+        /// </summary>
+        public long DefaultLink { get; set; }
         public int RankMobile { get; set; }
         public int RankPC { get; set; }
         public double PCLeftThreePrice { get; set; }

@@ -95,6 +95,10 @@ namespace Editor.Domain.EditorDB
         public string Url10Bak { get; set; }
         public string Cause { get; set; }
         public DateTime LastUpdateTime { get; set; }
+        /// <summary>
+        /// 是否为关键词的默认链接（1 是）
+        /// </summary>
+        public int Default { get; set; }
         #endregion
 
         #region 表格视图（上级名称与报表数据，不入库）

@@ -59,6 +59,10 @@ namespace Editor.Domain.EditorDB
         public EPlanDeviceType DeviceType { get; set; }
         public EPlanDeviceType DeviceTypeBak { get; set; }
         public DateTime LastUpdateTime { get; set; }
+        /// <summary>
+        /// 语义依赖（EPlanSDep）
+        /// </summary>
+        public int SemanticDependence { get; set; }
         #endregion
 
         #region 表格视图（报表数据，不入库）
