@@ -149,6 +149,34 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LinksURLEdit_WritesTheChosenAddressesAndTagsTheRowModified()
+        {
+            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25101, 2) });
+
+            AdvEditResult _Result = BLinks.URLEdit(new TaskCommand(), this._Key, new List<long>() { 25101 }, new URLEditModel() { Coloums = new List<string>() { JW_Links.Url2 }, URLOpt = EURLEditOpt.Append, URL = "?from=a" });
+
+            Assert.True(_Result.Result);
+            Assert.Equal("http://www.example.com/1", Scalar("SELECT Url1 FROM JW_Links WHERE UUID = @UUID", 25101));
+            Assert.Equal("http://www.example.com/2?from=a", Scalar("SELECT Url2 FROM JW_Links WHERE UUID = @UUID", 25101));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Links WHERE UUID = @UUID", 25101));
+        }
+
+        [Fact]
+        public void LinksWordReplaceAndInsert_EditTheChosenFieldsOnly()
+        {
+            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25111, 2) });
+            List<string> _Columns = new List<string>() { JW_Links.Dece1, JW_Links.Text2 };
+
+            Assert.True(BLinks.WordReplace(new TaskCommand(), this._Key, new List<long>() { 25111 }, new WordReplaceEditModel() { Coloums = _Columns, FindString = "链接", ReplaceString = "网址", ROpt = EWordReplaceOpt.Case }).Result);
+            Assert.True(BLinks.WordInsert(new TaskCommand(), this._Key, new List<long>() { 25111 }, new WordInsertEditModel() { Coloums = _Columns, InsertString = "新", Post = EWordInsertPost.Start }).Result);
+
+            Assert.Equal("新网址1", Scalar("SELECT Dece1 FROM JW_Links WHERE UUID = @UUID", 25111));
+            Assert.Equal("链接2", Scalar("SELECT Dece2 FROM JW_Links WHERE UUID = @UUID", 25111));
+            Assert.Equal("新这是第2条网址的描述文字", Scalar("SELECT Text2 FROM JW_Links WHERE UUID = @UUID", 25111));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Links WHERE UUID = @UUID", 25111));
+        }
+
+        [Fact]
         public void ConvertToAPIModel_BuildsThePayloadOfAStoredRow()
         {
             BLinks.Insert(this._Conn, new List<MLinks>() { Links(25031, 3) });

@@ -45,11 +45,11 @@ namespace Editor.BLL.EditorDB
 
                 // RepeatId is written whenever a repeat check or backup is requested. It is added
                 // to the always-written audit columns and the edited columns.
-                var _UpdateColumns = new List<string>() { "UpdateTime", "EditUser", "EditStatus" };//默认需要更新的字段
+                var _UpdateColumns = new List<string>() { JW_Links.LastUpdateTime, JW_Links.Tag };//默认需要更新的字段
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add("RepeatId");
+                    _UpdateColumns.Add(JW_Links.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
 
@@ -65,21 +65,21 @@ namespace Editor.BLL.EditorDB
                 // IgnoreCase and adds no word boundaries.
                 switch (aData.ROpt)
                 {
-                    case EWordReplaceOpt.Default:
+                    case EWordReplaceOpt.Case:
                         TempO = RegexOptions.None;
                         break;
                     // Example: finding "car" gives the pattern "\bcar\b" with IgnoreCase. It
                     // matches "Car" in "Car hire" but not the start of "cards".
-                    case EWordReplaceOpt.WholeWord:
+                    case EWordReplaceOpt.MatchWord:
                         TempFind = String.Format("\\b{0}\\b", TempFind);//真的整个单词时才替换
                         break;
                     // This mode gets the same word boundaries as WholeWord, but it matches
                     // case-sensitively.
-                    case EWordReplaceOpt.RegExp:
+                    case EWordReplaceOpt.Both:
                         TempO = RegexOptions.None;
                         TempFind = String.Format("\\b{0}\\b", TempFind);//真的整个单词时才替换
                         break;
-                    case EWordReplaceOpt.IgnoreCase:
+                    case EWordReplaceOpt.None:
                         TempO = RegexOptions.IgnoreCase;
                         break;
                     default:
@@ -115,14 +115,14 @@ namespace Editor.BLL.EditorDB
                         return;
                     }
 
-                    List<Editor.Domain.EditorDB.MLinks> _List = BJW_Links.GetByKeysR(_DBHelper.Conn, aItem, aData.Coloums) as List<Editor.Domain.EditorDB.MLinks>;
+                    List<Editor.Domain.EditorDB.MLinks> _List = GetIndexs(_DBHelper.Conn, aItem);
                     if (_List.Count > 0)
                     {
                         foreach (var _item in _List)
                         {
                             // The clone keeps the pre-edit values so the edit-status step and the
                             // grid index can compare old against new.
-                            var _OldData = _item.Clone();
+                            var _OldData = CopyOf(_item);
 
                             //字段处理
                             var Result = ReplaceInLinkFields(_item, _Regex, aData);
@@ -134,29 +134,25 @@ namespace Editor.BLL.EditorDB
                             }
 
                             //更改验证位、更改人
-                            DataHelper.SetDefaultValueForEditStatus(_item, _OldData, aKey);
+                            _item.Tag = BGroup.EditedTag(_OldData.Tag);
+                            _item.LastUpdateTime = _UpdateTime;
 
                             //更新数据
-                            var _LockResult = _item.UpdateWithLock(_DBHelper.Conn, aKey.UserID, _UpdateTime, _UpdateColumns);
-                            // One failed locked update marks the whole run for rollback and
-                            // abandons the rest of this batch. The grid index is not updated for
-                            // that row.
-                            if (_LockResult.Result == false)
+                            // One failed update marks the whole run for rollback and abandons the
+                            // rest of this batch. The tree status is not told of that row.
+                            if (UpdateByColumns(_DBHelper.Conn, _item, _UpdateColumns.ToArray()) < 1)
                             {
                                 _TaskResult = false;
                                 break;
                             }
 
-                            _GridAgent.Update(_item, _OldData, true);//不管有没有更新到结果都要更新索引来避免重复
+                            _TreeStatus.Add(EDataType.Links, _item.GroupUUID);//不管有没有更新到结果都要更新索引来避免重复
 
                             // Only rows that were changed and saved here contribute their
                             // RepeatId. Ids of zero or below are skipped.
                             if (_NeedRepeat)//需要重复验证才能加入验证列表
                             {
-                                if (_item.RepeatId > 0)
-                                {
-                                    _ParentDic.TryAdd(_item.RepeatId, _item.RepeatId);
-                                }
+                                _ParentDic.TryAdd(_item.GroupUUID, _item.GroupUUID);
                             }
                         }
                     }
@@ -169,13 +165,7 @@ namespace Editor.BLL.EditorDB
                     if ((_CTime - _UpdateTime).TotalSeconds >= 1)
                     {
                         _UpdateTime = _CTime;
-                        aComm.UpdateProcess(_TaskTotalCount, _TaskCurrentCount);
-                        aComm.Progress.Report(new TaskProgressReport
-                        {
-                            TaskName = AutoTranslateMessage.EndTaskMessage,
-                            TaskCurrentCount = _TaskCurrentCount,
-                            TaskTotalCount = _TaskTotalCount
-                        });
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 }));
 
@@ -247,7 +237,7 @@ namespace Editor.BLL.EditorDB
                 {
                     switch (item)
                     {
-                        case "DecE1":
+                        case "Dece1":
                             {//URL描述1
                                 var ResultString = aSource.Dece1;
                                 // Only a reported change is written back, so unmatched fields keep
@@ -260,7 +250,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case "DecE2":
+                        case "Dece2":
                             {//URL描述2
                                 var ResultString = aSource.Dece2;
                                 var Result1 = WordEditHelper.WordEditReplace(ResultString, _Replace, aRegex);
@@ -271,7 +261,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case "DecE3":
+                        case "Dece3":
                             {//URL描述3
                                 var ResultString = aSource.Dece3;
                                 var Result1 = WordEditHelper.WordEditReplace(ResultString, _Replace, aRegex);
@@ -282,7 +272,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case "DecE4":
+                        case "Dece4":
                             {//URL描述4
                                 var ResultString = aSource.Dece4;
                                 var Result1 = WordEditHelper.WordEditReplace(ResultString, _Replace, aRegex);
@@ -293,7 +283,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case "DecE5":
+                        case "Dece5":
                             {//URL描述5
                                 var ResultString = aSource.Dece5;
                                 var Result1 = WordEditHelper.WordEditReplace(ResultString, _Replace, aRegex);
@@ -304,7 +294,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case "DecE6":
+                        case "Dece6":
                             {//URL描述6
                                 var ResultString = aSource.Dece6;
                                 var Result1 = WordEditHelper.WordEditReplace(ResultString, _Replace, aRegex);
@@ -315,7 +305,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case "DecE7":
+                        case "Dece7":
                             {//URL描述7
                                 var ResultString = aSource.Dece7;
                                 var Result1 = WordEditHelper.WordEditReplace(ResultString, _Replace, aRegex);
@@ -326,7 +316,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case "DecE8":
+                        case "Dece8":
                             {//URL描述8
                                 var ResultString = aSource.Dece8;
                                 var Result1 = WordEditHelper.WordEditReplace(ResultString, _Replace, aRegex);
@@ -337,7 +327,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case "DecE9":
+                        case "Dece9":
                             {//URL描述9
                                 var ResultString = aSource.Dece9;
                                 var Result1 = WordEditHelper.WordEditReplace(ResultString, _Replace, aRegex);
@@ -348,7 +338,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 break;
                             }
-                        case "DecE10":
+                        case "Dece10":
                             {//URL描述10
                                 var ResultString = aSource.Dece10;
                                 var Result1 = WordEditHelper.WordEditReplace(ResultString, _Replace, aRegex);
@@ -576,6 +566,28 @@ namespace Editor.BLL.EditorDB
         /// transaction, batching, cancel, rollback and commit rules as WordReplace, but edits each
         /// row through the two-argument WordInsert.
         /// </summary>
+        /// <summary>
+        /// 在一行所选的各列插入文字（地址列保留协议头），有改动时为 true
+        /// </summary>
+        private static bool WordInsert(MLinks aSource, WordInsertEditModel aData)
+        {
+            bool _Changed = false;
+            foreach (string _Column in aData.Coloums)
+            {
+                System.Reflection.PropertyInfo _Property = typeof(MLinks).GetProperty(_Column);
+                if (_Property == null || _Property.PropertyType != typeof(string))
+                    continue;
+                string _Value = (string)_Property.GetValue(aSource);
+                WordEditResult _Result = _Column.StartsWith("Url") ? WordEditHelper.WordEditInsertHttp(_Value, aData.InsertString, aData.Post) : WordEditHelper.WordEditInsert(_Value, aData.InsertString, aData.Post);
+                if (_Result.Result)
+                {
+                    _Property.SetValue(aSource, _Result.NewValue);
+                    _Changed = true;
+                }
+            }
+            return _Changed;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static AdvEditResult WordInsert(TaskCommand aComm, DBKey aKey, List<Int64> aSelectedUuid, WordInsertEditModel aData)
         {
@@ -594,11 +606,11 @@ namespace Editor.BLL.EditorDB
                 }
                 #region 处理数据中的链接
 
-                var _UpdateColumns = new List<string>() { "UpdateTime", "EditUser", "EditStatus" };//默认需要更新的字段
+                var _UpdateColumns = new List<string>() { JW_Links.LastUpdateTime, JW_Links.Tag };//默认需要更新的字段
                 bool _NeedRepeat = NeedRepeat(aData.Coloums);
                 if (_NeedRepeat || aData.NeedBackup)
                 {
-                    _UpdateColumns.Add("RepeatId");
+                    _UpdateColumns.Add(JW_Links.Repeat);
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
                 
@@ -620,12 +632,12 @@ namespace Editor.BLL.EditorDB
                         _TaskResult = false;
                         return;
                     }
-                    List<Editor.Domain.EditorDB.MLinks> _List = BJW_Links.GetByKeysR(_DBHelper.Conn, aItem, aData.Coloums) as List<Editor.Domain.EditorDB.MLinks>;
+                    List<Editor.Domain.EditorDB.MLinks> _List = GetIndexs(_DBHelper.Conn, aItem);
                     if (_List.Count > 0)
                     {
                         foreach (var _item in _List)
                         {
-                            var _OldData = _item.Clone();
+                            var _OldData = CopyOf(_item);
 
                             //字段处理
                             var Result = WordInsert(_item, aData);
@@ -635,17 +647,17 @@ namespace Editor.BLL.EditorDB
                             }
 
                             //更改验证位、更改人
-                            DataHelper.SetDefaultValueForEditStatus(_item, _OldData, aKey);
+                            _item.Tag = BGroup.EditedTag(_OldData.Tag);
+                            _item.LastUpdateTime = _UpdateTime;
 
                             //更新数据
-                            var _LockResult = _item.UpdateWithLock(_DBHelper.Conn, aKey.UserID, _UpdateTime, _UpdateColumns);
-                            if (_LockResult.Result == false)
+                            if (UpdateByColumns(_DBHelper.Conn, _item, _UpdateColumns.ToArray()) < 1)
                             {
                                 _TaskResult = false;
                                 break;
                             }
 
-                            _GridAgent.Update(_item, _OldData, true);//不管有没有更新到结果都要更新索引来避免重复
+                            _TreeStatus.Add(EDataType.Links, _item.GroupUUID);//不管有没有更新到结果都要更新索引来避免重复
                         }
 
                         if (_NeedRepeat)//需要重复验证才能加入验证列表
@@ -653,7 +665,7 @@ namespace Editor.BLL.EditorDB
                             // Unlike WordReplace, this collects RepeatIds from every loaded row in
                             // the batch. That includes rows the edit left unchanged and rows never
                             // reached after a failed update.
-                            var _ParentIdList = _List.Where(v => v.RepeatId > 0).Select(v => v.RepeatId).Distinct().ToList();//新的父ID
+                            var _ParentIdList = _List.Select(v => v.GroupUUID).Distinct().ToList();//新的父ID
                             foreach (var _item in _ParentIdList)
                             {
                                 _ParentDic.TryAdd(_item, _item);
@@ -665,13 +677,7 @@ namespace Editor.BLL.EditorDB
                     if ((_CTime - _UpdateTime).TotalSeconds >= 1)
                     {
                         _UpdateTime = _CTime;
-                        aComm.UpdateProcess(_TaskTotalCount, _TaskCurrentCount);
-                        aComm.Progress.Report(new TaskProgressReport
-                        {
-                            TaskName = AutoTranslateMessage.EndTaskMessage,
-                            TaskCurrentCount = _TaskCurrentCount,
-                            TaskTotalCount = _TaskTotalCount
-                        });
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                     }
                 }));
 
