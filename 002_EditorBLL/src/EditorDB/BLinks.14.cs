@@ -15,6 +15,7 @@ using Editor.Domain.SQL.Model;
 using Editor.BLL.Factory;
 using Pro.Common;
 using Bootstrap2;
+using ConditionBuilding;
 
 #endregion
 
@@ -56,7 +57,7 @@ namespace Editor.BLL.EditorDB
                         taskUuid);
                     sqlWheres.Add(regUuidWhere);
                     var cmdSelect = linksDal.GetSelectCommand(
-                        Context._DBHelper.Conn, sqlWheres);
+                        Context._DBHelper.Conn, sqlWheres, null, null);
                     //更新语句
                     DbCommand cmdUpdate = null;
                     // With NeedBackup each processed row is written through an insert of the whole
@@ -199,7 +200,7 @@ namespace Editor.BLL.EditorDB
                                             LocalStatusList);
                                 }
                                 //当为初始化标签阶段则修改统配最终状态
-                                if (ContentModel.Tag == ETagType.Init)
+                                if (ContentModel.Tag == ETagType.Default)
                                 {
                                     // Only Init is moved to Default; any other tag stays as read.
                                     // The change is made before the write so the written model
@@ -393,7 +394,7 @@ namespace Editor.BLL.EditorDB
                         taskUuid);
                     sqlWheres.Add(regUuidWhere);
                     var cmdSelect = linksDal.GetSelectCommand(
-                        Context._DBHelper.Conn, sqlWheres);
+                        Context._DBHelper.Conn, sqlWheres, null, null);
                     //更新语句
                     DbCommand cmdUpdate = null;
                     if (Context.aData.NeedBackup)
@@ -427,7 +428,7 @@ namespace Editor.BLL.EditorDB
                                 var ContentModel = new MLinks();
                                 ReaderToModel(reader, ContentModel, null);
                                 var IsRender =
-                                    NeesUpdateInRepeatCondition(ContentModel, Context.aData);
+                                    NeesUpdateInCondition(ContentModel, Context.aData);
                                 if (!IsRender)
                                 {
                                     // A skipped row counts toward progress but not toward
@@ -520,7 +521,7 @@ namespace Editor.BLL.EditorDB
                                             LocalStatusList);
                                 }
                                 //当为初始化标签阶段则修改统配最终状态
-                                if (ContentModel.Tag == ETagType.Init)
+                                if (ContentModel.Tag == ETagType.Default)
                                 {
                                     ContentModel.Tag = ETagType.Default;
                                 }
@@ -806,7 +807,7 @@ namespace Editor.BLL.EditorDB
                                             LocalStatusList);
                                 }
                                 //当为初始化标签阶段则修改统配最终状态
-                                if (ContentModel.Tag == ETagType.Init)
+                                if (ContentModel.Tag == ETagType.Default)
                                 {
                                     // Only Init becomes Default; set before the write so the model
                                     // carries it.

@@ -571,14 +571,24 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private static bool WordInsert(MLinks aSource, WordInsertEditModel aData)
         {
+            return EditColumns(aSource, aData.Coloums, false, (aValue, aIsUrl) => aIsUrl ? WordEditHelper.WordEditInsertHttp(aValue, aData.InsertString, aData.Post) : WordEditHelper.WordEditInsert(aValue, aData.InsertString, aData.Post));
+        }
+
+        /// <summary>
+        /// 一行所选的各文字列逐列编辑（地址列 aIsUrl 为 true；aSkipNull 时空值不动），有改动时为 true
+        /// </summary>
+        private static bool EditColumns(MLinks aSource, List<string> aColumns, bool aSkipNull, Func<string, bool, WordEditResult> aEdit)
+        {
             bool _Changed = false;
-            foreach (string _Column in aData.Coloums)
+            foreach (string _Column in aColumns)
             {
                 System.Reflection.PropertyInfo _Property = typeof(MLinks).GetProperty(_Column);
                 if (_Property == null || _Property.PropertyType != typeof(string))
                     continue;
                 string _Value = (string)_Property.GetValue(aSource);
-                WordEditResult _Result = _Column.StartsWith("Url") ? WordEditHelper.WordEditInsertHttp(_Value, aData.InsertString, aData.Post) : WordEditHelper.WordEditInsert(_Value, aData.InsertString, aData.Post);
+                if (aSkipNull && string.IsNullOrEmpty(_Value))
+                    continue;
+                WordEditResult _Result = aEdit(_Value, _Column.StartsWith("Url"));
                 if (_Result.Result)
                 {
                     _Property.SetValue(aSource, _Result.NewValue);
@@ -586,6 +596,14 @@ namespace Editor.BLL.EditorDB
                 }
             }
             return _Changed;
+        }
+
+        /// <summary>
+        /// 一行所选的各列套用通用文字（地址列保留协议头），有改动时为 true
+        /// </summary>
+        private static bool NeesUpdateInCondition(MLinks aSource, WordCommonEditModel aData)
+        {
+            return EditColumns(aSource, aData.Coloums, aData.IsSkipNull, (aValue, aIsUrl) => aIsUrl ? WordEditHelper.WordEditCommonHttp(aValue, aData.CommonString) : WordEditHelper.WordEditCommon(aValue, aData.CommonString));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
