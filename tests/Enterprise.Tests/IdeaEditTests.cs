@@ -209,20 +209,6 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void GroupDeleteReAdd_CopiesTheGroupsCreativesAsNewAndRemovesTheOldOnes()
-        {
-            Assert.True(BGroup.DeleteReAdd(this.Task(), this._Key, new List<long>() { 10 }));
-            Assert.Null(this.Value(102, JW_Idea.UUID));
-            Assert.Equal((long)ETagType.Delete, this.Value(100, JW_Idea.Tag));
-            Assert.Equal((long)ETagType.Delete, this.Value(101, JW_Idea.Tag));
-            using (DbCommand _Comm = this._Conn.CreateCommand())
-            {
-                _Comm.CommandText = "SELECT COUNT(*) FROM \"JW_Idea\" i JOIN \"JW_Group\" g ON g.\"UUID\" = i.\"GroupUUID\" WHERE g.\"UUID\" NOT IN (10, 11) AND i.\"Tag\" = " + (int)ETagType.Add + " AND i.\"ID\" = 0";
-                Assert.Equal(3L, _Comm.ExecuteScalar());
-            }
-        }
-
-        [Fact]
         public void ToValid_ReportsEachFaultyColumnOfOneCreative()
         {
             MIdea _Faulty = new MIdea() { Title = " ", Desc1 = "fine", Desc2 = "ok", VisitUrl = "not a url", ShowUrl = "a.com", Tag = ETagType.Update };

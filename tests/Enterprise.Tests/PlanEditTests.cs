@@ -240,7 +240,6 @@ namespace Enterprise.Tests
             BPhone.Insert(this._Conn, aPhones.ToList());
         }
 
-
         [Fact]
         public void LocalPaste_CopiesPlansWithGroupsAndChildrenAsNew_AndCutsTheSources()
         {

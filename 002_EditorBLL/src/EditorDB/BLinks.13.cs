@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -34,7 +35,7 @@ namespace Editor.BLL.EditorDB
             /*
              * 长链接暂定单批500条
              */
-            List<List<long>> tResult = Pro.QH360API.UtilityAPI.ListExtension.Split(aData, 500);
+            List<List<long>> tResult = TaskSplitHelper<long>.SplitCollectionsByPer(aData, 500);
             return tResult;
         }
 
@@ -48,12 +49,10 @@ namespace Editor.BLL.EditorDB
                                              TreeEditStatusFactory _TreeStatus, AdvEditResult _EditResult)
         {
             //没有要编辑的字段
-            if (aData == null || aData.FieldValueList == null || aData.FieldValueList.Count == 0)
+            if (aData == null || aData.Coloums == null || aData.Coloums.Count == 0)
             {
-                // An empty FieldValueList is reported as error 5003, and the method returns before
-                // any query is run.
-                Msg msg = Msg.创建(aData.Language, "无已修改字段", (int)ETipType.程序异常, aComm.AppName, "LR_JW_Links_HandleBatch", 5003);
-                aComm.ReportError(msg, null);
+                // No chosen column is reported, and the method returns before any query is run.
+                aComm.ReportMessage("无已修改字段");
                 return;
             }
             //计算ETA相关参数
@@ -62,16 +61,16 @@ namespace Editor.BLL.EditorDB
             // row and is never counted, so progress can end below this total.
             int tTaskTotalCount = aData.UUID.Count;
             bool _TaskResult = true;
-            // Only the keys of FieldValueList become update columns, so a field that is not in the
-            // list is never written to the row.
-            List<string> _UpdateColumns = ((from x in aData.FieldValueList select x.Key).ToList());
+            // Only the chosen columns become update columns, so a field that is not in the list is
+            // never written to the row.
+            List<string> _UpdateColumns = aData.Coloums.ToList();
             // A single timestamp is captured so that every record updated in this run gets the
             // same LastUpdateTime.
             DateTime _UpdateTime = DateTime.Now;
             // The selection is split into batches of 500, for example 1,200 UUIDs become 500, 500
             // and 200. Each batch issues one select and then writes its rows one at a time.
             List<List<long>> tTask = LR_JW_Links_GetTaskList(aData.UUID, _DBHelper);
-            ParallelLooper.Execute(tTask,
+            Parallel.ForEach(tTask,
                                    delegate(List<long> taskUuid)
                                        {
                                            try
@@ -181,11 +180,11 @@ namespace Editor.BLL.EditorDB
                                                                tRecord.LocalStatus = JsonHelper.SerializeObject(ResultStatus);
                                                            }
                                                            //标签
-                                                           if (tRecord.Tag == ETagType.不打标)
+                                                           if (tRecord.Tag == ETagType.Default)
                                                            {
                                                                // Untagged records get the 检查 tag. A record that
                                                                // already has any other tag keeps it.
-                                                               tRecord.Tag = ETagType.检查;
+                                                               tRecord.Tag = ETagType.Update;
                                                            }
                                                            tRecord.LastUpdateTime = _UpdateTime;
                                                            //只更新字段值
@@ -208,7 +207,7 @@ namespace Editor.BLL.EditorDB
                                                                linksDal.ExecuteNonQuery(AddDefaultTagCommand);
                                                            }
                                                            //树状图记录编辑的分组
-                                                           _TreeStatus.Add(EDataType.URL基础项, tRecord.GroupUUID);
+                                                           _TreeStatus.Add(EDataType.Links, tRecord.GroupUUID);
                                                            //ETA计算
                                                            MyTools.CountIncrement(ref tTaskCurrentCount);
                                                            aComm.ReportValue(tTaskCurrentCount, tTaskTotalCount, null);
@@ -244,53 +243,47 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private List<List<long>> LR_JW_Links_GetTaskList(List<long> aData, DBHelper aDBHelper, Regex aReg, int IsExcept, WordReplaceEditModel aAppEditData)
         {
-            List<List<long>> tResult = Pro.QH360API.UtilityAPI.ListExtension.Split(aData, 500);
+            List<List<long>> tResult = TaskSplitHelper<long>.SplitCollectionsByPer(aData, 500);
             return tResult;
         }
 
         /// <summary>
         /// Replaces words in one field of every selected link, matching with aData.ReplaceRegex.
         /// Each changed record is updated in place or inserted as a backup copy. After the loop,
-        /// groups that received copies go through HandleEmptyDuplicates.
+        /// groups that received copies go through the repeat check (RepeatValid).
         /// </summary>
         private void LR_JW_Links_HandleBatch(DBKey aKey, TaskCommand aComm, WordReplaceEditModel aData, DBHelper _DBHelper,
                                              GridIndexFactory _GridAgent,
                                              TreeEditStatusFactory _TreeStatus, AdvEditResult _EditResult)
         {
-            // An empty search word is rejected only for the 存在 and 包含字段值 conditions. Every other
-            // condition is allowed to run without one.
-            if (string.IsNullOrEmpty(aData.SearchWord))
+            // An empty search word is rejected.
+            if (string.IsNullOrEmpty(aData.FindString))
             {
-                if (aData.Condition == EEditWordCondition.存在 || aData.Condition == EEditWordCondition.包含字段值)
-                {
-                    Msg msg = Msg.创建(aData.Language, "缺少替换前内容", (int)ETipType.程序异常, aComm.AppName, "LR_JW_Links_HandleBatch", 5003);
-                    aComm.ReportError(msg, null);
-                    return;
-                }
+                aComm.ReportMessage("缺少替换前内容");
+                return;
             }
-            // A field name is always required, because it is the column that gets rewritten and
-            // the first entry of _UpdateColumns.
-            if (string.IsNullOrEmpty(aData.FieldName))
+            // A column is always required, because the chosen columns are the ones that get
+            // rewritten and the first entries of _UpdateColumns.
+            if (aData.Coloums == null || aData.Coloums.Count == 0)
             {
-                Msg msg = Msg.创建(aData.Language, "缺少替换字段", (int)ETipType.程序异常, aComm.AppName, "LR_JW_Links_HandleBatch", 5003);
-                aComm.ReportError(msg, null);
+                aComm.ReportMessage("缺少替换字段");
                 return;
             }
             // A single regex instance from the model is used by every batch.
-            Regex _Regex = aData.ReplaceRegex;
+            Regex _Regex = ReplaceRegexOf(aData);
             int tTaskCurrentCount = 0;
             int tTaskTotalCount = aData.UUID.Count;
             bool _TaskResult = true;
             bool _NeedRepeat = false;
             // The edited field plus the three bookkeeping columns are the only columns an in-place
             // update writes.
-            List<string> _UpdateColumns = new List<string> { aData.FieldName, "LastUpdateTime", "LocalStatus", "Tag" };
+            List<string> _UpdateColumns = aData.Coloums.Concat(new[] { "LastUpdateTime", "LocalStatus", "Tag" }).ToList();
             DateTime _UpdateTime = DateTime.Now;
             // A concurrent dictionary is used because every batch delegate writes into this one
             // shared collection of touched groups.
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
-            List<List<long>> tTask = LR_JW_Links_GetTaskList(aData.UUID, _DBHelper, _Regex, aData.IsExcept, aData);
-            ParallelLooper.Execute(tTask,
+            List<List<long>> tTask = LR_JW_Links_GetTaskList(aData.UUID, _DBHelper, _Regex, 0, aData);
+            Parallel.ForEach(tTask,
                                    delegate(List<long> taskUuid)
                                    {
                                        try
@@ -405,9 +398,9 @@ namespace Editor.BLL.EditorDB
                                                        {
                                                            tRecord.LocalStatus = JsonHelper.SerializeObject(ResultStatus);
                                                        }
-                                                       if (tRecord.Tag == ETagType.不打标)
+                                                       if (tRecord.Tag == ETagType.Default)
                                                        {
-                                                           tRecord.Tag = ETagType.检查;
+                                                           tRecord.Tag = ETagType.Update;
                                                        }
                                                        if (_NeedRepeat || aData.NeedBackup)
                                                        {
@@ -446,9 +439,9 @@ namespace Editor.BLL.EditorDB
                                                            // Only an inserted copy is new to the grid, so the
                                                            // grid index gets the new UUID. The tree status
                                                            // records the group on both paths.
-                                                           _GridAgent.Add(EDataType.URL基础项, tRecord.GroupUUID, tRecord.UUID);
+                                                           _GridAgent.Add(EDataType.Links, tRecord.GroupUUID, tRecord.UUID);
                                                        }
-                                                       _TreeStatus.Add(EDataType.URL基础项, tRecord.GroupUUID);
+                                                       _TreeStatus.Add(EDataType.Links, tRecord.GroupUUID);
                                                        MyTools.CountIncrement(ref tTaskCurrentCount);
                                                        aComm.ReportValue(tTaskCurrentCount, tTaskTotalCount, null);
                                                        MyTools.CountIncrement(ref _EditResult.SuccessCount);
@@ -474,7 +467,7 @@ namespace Editor.BLL.EditorDB
                 // clear _TaskResult, so a cancelled run still reaches this pass for the groups it
                 // touched.
                 List<long> tParentUuid = _ParentDic.Keys.ToList();
-                HandleEmptyDuplicates(_DBHelper, tParentUuid, _DBHelper, _GridAgent);
+                RepeatValid(_DBHelper.Conn, tParentUuid);
             }
         }
         #endregion
@@ -495,44 +488,23 @@ namespace Editor.BLL.EditorDB
              * FieldValue不全部为空
              * 全文插入FieldValue必须存在值
              */
-            if (aData.FieldValue == null || aData.FieldValue.Length < 2)
+            if (string.IsNullOrEmpty(aData.InsertString))
             {
-                // FieldValue must hold at least two elements, because element 1 is read as the
-                // text to insert.
-                Msg msg = Msg.创建(aData.Language, "缺少插入内容", (int)ETipType.程序异常, aComm.AppName, "LR_JW_Links_HandleBatch", 5003);
-                aComm.ReportError(msg, null);
-                return;
-            }
-            // For 进入页面, 搜索词 and 全文, the inserted text in element 1 must be non-empty. Other
-            // columns accept an empty element 1.
-            if ((aData.ColumnDisplay == "进入页面" || aData.ColumnDisplay == "搜索词" || aData.ColumnDisplay == "全文")
-                && string.IsNullOrEmpty(aData.FieldValue[1].ToString()))
-            {
-                Msg msg = Msg.创建(aData.Language, "插入内容不能为空", (int)ETipType.程序异常, aComm.AppName, "LR_JW_Links_HandleBatch", 5003);
-                aComm.ReportError(msg, null);
+                aComm.ReportMessage("缺少插入内容");
                 return;
             }
             int tTaskCurrentCount = 0;
             int tTaskTotalCount = aData.UUID.Count;
             bool _TaskResult = true;
             bool _NeedRepeat = false;
-            List<string> _UpdateColumns = new List<string>();
-            // 锚点文本 edits IntroWord. Every other ColumnDisplay value, including 全文, edits Word.
-            if (aData.ColumnDisplay == "锚点文本")
-            {
-                _UpdateColumns.Add("IntroWord");
-            }
-            else
-            {
-                _UpdateColumns.Add("Word");
-            }
+            List<string> _UpdateColumns = aData.Coloums.ToList();
             _UpdateColumns.Add("LastUpdateTime");
             _UpdateColumns.Add("LocalStatus");
             _UpdateColumns.Add("Tag");
             DateTime _UpdateTime = DateTime.Now;
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             List<List<long>> tTask = LR_JW_Links_GetTaskList(aData.UUID, _DBHelper);
-            ParallelLooper.Execute(tTask,
+            Parallel.ForEach(tTask,
                                    delegate(List<long> taskUuid)
                                    {
                                        try
@@ -575,7 +547,7 @@ namespace Editor.BLL.EditorDB
                                                        }
                                                        MLinks tRecord = new MLinks();
                                                        ReaderToModel(SearchReader, tRecord, null);
-                                                       if (!URLInsert(tRecord, aData))
+                                                       if (!WordInsert(tRecord, aData))
                                                        {
                                                            MyTools.CountIncrement(ref tTaskCurrentCount);
                                                            aComm.ReportValue(tTaskCurrentCount, tTaskTotalCount, null);
@@ -639,9 +611,9 @@ namespace Editor.BLL.EditorDB
                                                        {
                                                            tRecord.LocalStatus = JsonHelper.SerializeObject(ResultStatus);
                                                        }
-                                                       if (tRecord.Tag == ETagType.不打标)
+                                                       if (tRecord.Tag == ETagType.Default)
                                                        {
-                                                           tRecord.Tag = ETagType.检查;
+                                                           tRecord.Tag = ETagType.Update;
                                                        }
                                                        if (_NeedRepeat || aData.NeedBackup)
                                                        {
@@ -672,9 +644,9 @@ namespace Editor.BLL.EditorDB
                                                            // Only an inserted copy is new to the grid, so the
                                                            // grid index gets the new UUID. The tree status
                                                            // records the group on both paths.
-                                                           _GridAgent.Add(EDataType.URL基础项, tRecord.GroupUUID, tRecord.UUID);
+                                                           _GridAgent.Add(EDataType.Links, tRecord.GroupUUID, tRecord.UUID);
                                                        }
-                                                       _TreeStatus.Add(EDataType.URL基础项, tRecord.GroupUUID);
+                                                       _TreeStatus.Add(EDataType.Links, tRecord.GroupUUID);
                                                        MyTools.CountIncrement(ref tTaskCurrentCount);
                                                        aComm.ReportValue(tTaskCurrentCount, tTaskTotalCount, null);
                                                        MyTools.CountIncrement(ref _EditResult.SuccessCount);
@@ -698,7 +670,7 @@ namespace Editor.BLL.EditorDB
             if ((_NeedRepeat || aData.NeedBackup) && !_ParentDic.IsEmpty && _TaskResult)
             {
                 List<long> tParentUuid = _ParentDic.Keys.ToList();
-                HandleEmptyDuplicates(_DBHelper, tParentUuid, _DBHelper, _GridAgent);
+                RepeatValid(_DBHelper.Conn, tParentUuid);
             }
         }
         #endregion
@@ -719,13 +691,13 @@ namespace Editor.BLL.EditorDB
             bool _TaskResult = true;
             //全文备份则判断及打标
             bool _NeedRepeat = false;
-            // Stored status entries for any of these four columns are cleared when validation
+            // Stored status entries for any of these columns are cleared when validation
             // finds no errors, as shown at 681.
-            List<string> _UpdateColumns = new List<string> { aData.FieldName, "LastUpdateTime", "LocalStatus", "Tag" };
+            List<string> _UpdateColumns = aData.Coloums.Concat(new[] { "LastUpdateTime", "LocalStatus", "Tag" }).ToList();
             DateTime _UpdateTime = DateTime.Now;
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
             List<List<long>> tTask = LR_JW_Links_GetTaskList(aData.UUID, _DBHelper);
-            ParallelLooper.Execute(tTask,
+            Parallel.ForEach(tTask,
                                    delegate(List<long> taskUuid)
                                    {
                                        try
@@ -852,9 +824,9 @@ namespace Editor.BLL.EditorDB
                                                        {
                                                            tRecord.LocalStatus = JsonHelper.SerializeObject(ResultStatus);
                                                        }
-                                                       if (tRecord.Tag == ETagType.不打标)
+                                                       if (tRecord.Tag == ETagType.Default)
                                                        {
-                                                           tRecord.Tag = ETagType.检查;
+                                                           tRecord.Tag = ETagType.Update;
                                                        }
                                                        if (_NeedRepeat || aData.NeedBackup)
                                                        {
@@ -881,9 +853,9 @@ namespace Editor.BLL.EditorDB
                                                            // Only an inserted copy is new to the grid, so the
                                                            // grid index gets the new UUID. The tree status
                                                            // records the group on both paths.
-                                                           _GridAgent.Add(EDataType.URL基础项, tRecord.GroupUUID, tRecord.UUID);
+                                                           _GridAgent.Add(EDataType.Links, tRecord.GroupUUID, tRecord.UUID);
                                                        }
-                                                       _TreeStatus.Add(EDataType.URL基础项, tRecord.GroupUUID);
+                                                       _TreeStatus.Add(EDataType.Links, tRecord.GroupUUID);
                                                        MyTools.CountIncrement(ref tTaskCurrentCount);
                                                        aComm.ReportValue(tTaskCurrentCount, tTaskTotalCount, null);
                                                        MyTools.CountIncrement(ref _EditResult.SuccessCount);
@@ -909,7 +881,7 @@ namespace Editor.BLL.EditorDB
                 // clear _TaskResult, so a cancelled run still reaches this pass for the groups it
                 // touched.
                 List<long> tParentUuid = _ParentDic.Keys.ToList();
-                HandleEmptyDuplicates(_DBHelper, tParentUuid, _DBHelper, _GridAgent);
+                RepeatValid(_DBHelper.Conn, tParentUuid);
             }
         }
         #endregion

@@ -56,38 +56,9 @@ namespace Editor.BLL.EditorDB
                 // This is used as a concurrent set of RepeatIds, with key equal to value, because
                 // batches add to it in parallel. TryAdd ignores duplicates.
                 var _ParentDic = new ConcurrentDictionary<Int64, Int64>();
-                Regex _Regex = null;
-                String TempFind = aData.FindString;
-                RegexOptions TempO = RegexOptions.IgnoreCase;
-                // FindString goes into the pattern unescaped in every mode, so characters such as
-                // "." or "(" act as regex syntax, even for Default. Options start as IgnoreCase
-                // and only Default and RegExp switch to case-sensitive. An unlisted value keeps
-                // IgnoreCase and adds no word boundaries.
-                switch (aData.ROpt)
-                {
-                    case EWordReplaceOpt.Case:
-                        TempO = RegexOptions.None;
-                        break;
-                    // Example: finding "car" gives the pattern "\bcar\b" with IgnoreCase. It
-                    // matches "Car" in "Car hire" but not the start of "cards".
-                    case EWordReplaceOpt.MatchWord:
-                        TempFind = String.Format("\\b{0}\\b", TempFind);//真的整个单词时才替换
-                        break;
-                    // This mode gets the same word boundaries as WholeWord, but it matches
-                    // case-sensitively.
-                    case EWordReplaceOpt.Both:
-                        TempO = RegexOptions.None;
-                        TempFind = String.Format("\\b{0}\\b", TempFind);//真的整个单词时才替换
-                        break;
-                    case EWordReplaceOpt.None:
-                        TempO = RegexOptions.IgnoreCase;
-                        break;
-                    default:
-                        break;
-                }
                 // An invalid pattern throws here. The catch below then rolls back and returns
                 // false before any row is read.
-                _Regex = new Regex(TempFind, TempO);
+                Regex _Regex = ReplaceRegexOf(aData);
 
                 // This value is both the time written into each updated row and the time of the
                 // last progress report. The progress block reassigns it from inside the parallel
@@ -223,6 +194,42 @@ namespace Editor.BLL.EditorDB
         /// Replaces matches of aRegex in place on aSource, in each column named in aData.Coloums.
         /// Returns true if at least one field changed.
         /// </summary>
+        /// <summary>
+        /// 替换所用的正则：查找内容与大小写、整词选项
+        /// </summary>
+        private static Regex ReplaceRegexOf(WordReplaceEditModel aData)
+        {
+            String TempFind = aData.FindString;
+            RegexOptions TempO = RegexOptions.IgnoreCase;
+            // FindString goes into the pattern unescaped in every mode, so characters such as
+            // "." or "(" act as regex syntax, even for Default. Options start as IgnoreCase
+            // and only Default and RegExp switch to case-sensitive. An unlisted value keeps
+            // IgnoreCase and adds no word boundaries.
+            switch (aData.ROpt)
+            {
+                case EWordReplaceOpt.Case:
+                    TempO = RegexOptions.None;
+                    break;
+                // Example: finding "car" gives the pattern "\bcar\b" with IgnoreCase. It
+                // matches "Car" in "Car hire" but not the start of "cards".
+                case EWordReplaceOpt.MatchWord:
+                    TempFind = String.Format("\\b{0}\\b", TempFind);//真的整个单词时才替换
+                    break;
+                // This mode gets the same word boundaries as WholeWord, but it matches
+                // case-sensitively.
+                case EWordReplaceOpt.Both:
+                    TempO = RegexOptions.None;
+                    TempFind = String.Format("\\b{0}\\b", TempFind);//真的整个单词时才替换
+                    break;
+                case EWordReplaceOpt.None:
+                    TempO = RegexOptions.IgnoreCase;
+                    break;
+                default:
+                    break;
+            }
+            return new Regex(TempFind, TempO);
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static bool ReplaceInLinkFields(MLinks aSource, Regex aRegex, WordReplaceEditModel aData)
         {
@@ -596,6 +603,15 @@ namespace Editor.BLL.EditorDB
                 }
             }
             return _Changed;
+        }
+
+        /// <summary>
+        /// 从一行所选的各列删去要删除的内容，有改动时为 true
+        /// </summary>
+        private static bool URLreplace(MLinks aSource, WordDeleteEditModel aData)
+        {
+            Regex _Regex = new Regex(Regex.Escape(aData.SearchValue ?? ""));
+            return !string.IsNullOrEmpty(aData.SearchValue) && EditColumns(aSource, aData.Coloums, false, (aValue, aIsUrl) => WordEditHelper.WordEditReplace(aValue, "", _Regex));
         }
 
         /// <summary>

@@ -34,6 +34,11 @@ namespace Editor.Domain.Common
         public long GroupUUID { get; set; }
 
         /// <summary>
+        /// 所选各行的UUID
+        /// </summary>
+        public List<long> UUID { get; set; }
+
+        /// <summary>
         /// 所选各列的新值：每列取 URL
         /// </summary>
         public System.Collections.Generic.Dictionary<string, object> ToDic()

@@ -17,6 +17,11 @@ namespace Editor.Domain.Common
         /// 只写入备份列（已删除的行总是只备份）
         /// </summary>
         public bool NeedBackup { get; set; }
+
+        /// <summary>
+        /// 所选各行的UUID
+        /// </summary>
+        public List<long> UUID { get; set; }
     }
 
     /// <summary>
