@@ -177,6 +177,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LinksPasteCopy_AddsANewCopyUnderTheTargetGroup()
+        {
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 25121, ID = 25122, PlanUUID = 25002, PlanID = 25012, Name = "g2", Repeat = "g2", Tag = ETagType.Default } });
+            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25131, 2) });
+
+            Assert.True(BLinks.Paste(new TaskCommand(), this._Key, new List<long>() { 25121 }, new CopyCutPasteModel() { EditType = CopyCutPasteType.Copy, Indexs = new List<long>() { 25131 } }));
+
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Links WHERE GroupUUID = @UUID AND PlanID = 25012 AND GroupID = 25122 AND Tag = 1 AND Dece2 = '链接2' AND UUID <> 25131", 25121));
+            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Links WHERE UUID = @UUID", 25131));
+        }
+
+        [Fact]
         public void ConvertToAPIModel_BuildsThePayloadOfAStoredRow()
         {
             BLinks.Insert(this._Conn, new List<MLinks>() { Links(25031, 3) });

@@ -48,10 +48,9 @@ namespace Editor.BLL.EditorDB
                 _State._SelectColumns = new SqlColumn[]{
 				    new SqlColumn{ColumnName = "UUID",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
 				    new SqlColumn{ColumnName = "ID",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
-				    new SqlColumn{ColumnName = "TreeType",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
+				    new SqlColumn{ColumnName = "Tag",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
 				    new SqlColumn{ColumnName = "GroupID",TableName = Editor.Domain.EditorDB.JW_Links.TableName}, 
-				    new SqlColumn{ColumnName = "GroupUUID",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
-				    new SqlColumn{ColumnName = "ColumnDefine",TableName = Editor.Domain.EditorDB.JW_Links.TableName}
+				    new SqlColumn{ColumnName = "GroupUUID",TableName = Editor.Domain.EditorDB.JW_Links.TableName}
 						};
                 _State._UpdateColumns = new string[] { "GroupUUID", "GroupID" };
                 _State._ParentDic = new ConcurrentDictionary<long, long>();
@@ -288,10 +287,9 @@ namespace Editor.BLL.EditorDB
                 SqlColumn[] _SelectColumns = new SqlColumn[]{
 				    new SqlColumn{ColumnName = "UUID",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
 				    new SqlColumn{ColumnName = "ID",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
-				    new SqlColumn{ColumnName = "TreeType",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
+				    new SqlColumn{ColumnName = "Tag",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
 				    new SqlColumn{ColumnName = "GroupID",TableName = Editor.Domain.EditorDB.JW_Links.TableName}, 
-				    new SqlColumn{ColumnName = "GroupUUID",TableName = Editor.Domain.EditorDB.JW_Links.TableName},
-				    new SqlColumn{ColumnName = "ColumnDefine",TableName = Editor.Domain.EditorDB.JW_Links.TableName}
+				    new SqlColumn{ColumnName = "GroupUUID",TableName = Editor.Domain.EditorDB.JW_Links.TableName}
 				   
 						};
 
