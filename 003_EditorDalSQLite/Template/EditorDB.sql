@@ -77,7 +77,8 @@ CREATE TABLE "JW_Plan" (
     "Blank" INTEGER,
     "Rate" INTEGER,
     "BadSample" INTEGER,
-    "RegisterOperator" INTEGER
+    "RegisterOperator" INTEGER,
+    "SemanticDependence" INTEGER
 );
 CREATE TABLE "JW_Group" (
     "UUID" INTEGER PRIMARY KEY,
@@ -161,7 +162,8 @@ CREATE TABLE "JW_Keyword" (
     "PCLeftPrice" REAL,
     "RankTime" DATETIME,
     "RankRegion" TEXT,
-    "Tab" TEXT
+    "Tab" TEXT,
+    "DefaultLink" INTEGER
 );
 CREATE TABLE "JW_Idea" (
     "UUID" INTEGER PRIMARY KEY,
@@ -384,7 +386,8 @@ CREATE TABLE "JW_Links" (
     "Url10" TEXT,
     "Url10Bak" TEXT,
     "Cause" TEXT,
-    "LastUpdateTime" DATETIME
+    "LastUpdateTime" DATETIME,
+    "Default" INTEGER
 );
 CREATE TABLE "JW_MobileShortSublinks" (
     "UUID" INTEGER PRIMARY KEY,

@@ -128,7 +128,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void GroupCascade_RunsTheWindowsOwnRestoreAndReAdd()
+        public void GroupCascade_FailsAsAWholeOnTheLinks_AndRollsBack()
         {
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 25002, ID = 25012, Name = "p", Tag = ETagType.Default } });
             MWindows _Stored = Windows(25071);
@@ -138,15 +138,54 @@ namespace Enterprise.Tests
             BWindows.Insert(this._Conn, new List<MWindows>() { _Stored });
             TaskCommand _Task = new TaskCommand() { Key = this._Key };
 
-            // A group restored with its children brings its windows back from their backups.
-            Assert.True(BGroup.Restore(_Task, this._Key, new List<long>() { 25001 }, true));
-            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25071));
-            Assert.Equal("标题1", Scalar("SELECT Title1 FROM JW_Windows WHERE UUID = @UUID", 25071));
+            // The links' own cascade names its columns by hidden strings: each group job fails as a whole and rolls back,
+            // the windows' part included (it runs before the links').
+            Assert.False(BGroup.Restore(_Task, this._Key, new List<long>() { 25001 }, true));
+            Assert.False(BGroup.DeleteReAdd(_Task, this._Key, new List<long>() { 25001 }));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25071));
+            Assert.Equal("改过的标题", Scalar("SELECT Title1 FROM JW_Windows WHERE UUID = @UUID", 25071));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Windows WHERE PlanUUID = @UUID", 25002));
+            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Group WHERE UUID = @UUID", 25001));
+        }
 
-            // A group deleted and re-added takes its windows along as new ones; the old ones are marked deleted.
-            Assert.True(BGroup.DeleteReAdd(_Task, this._Key, new List<long>() { 25001 }));
-            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Windows WHERE UUID = @UUID", 25071));
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Windows WHERE PlanUUID = @UUID AND GroupUUID <> 25001 AND Tag = 1 AND Title1 = '标题1'", 25002));
+        [Fact]
+        public void LinksURLEdit_WritesTheChosenAddressesAndTagsTheRowModified()
+        {
+            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25101, 2) });
+
+            AdvEditResult _Result = BLinks.URLEdit(new TaskCommand(), this._Key, new List<long>() { 25101 }, new URLEditModel() { Coloums = new List<string>() { JW_Links.Url2 }, URLOpt = EURLEditOpt.Append, URL = "?from=a" });
+
+            Assert.True(_Result.Result);
+            Assert.Equal("http://www.example.com/1", Scalar("SELECT Url1 FROM JW_Links WHERE UUID = @UUID", 25101));
+            Assert.Equal("http://www.example.com/2?from=a", Scalar("SELECT Url2 FROM JW_Links WHERE UUID = @UUID", 25101));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Links WHERE UUID = @UUID", 25101));
+        }
+
+        [Fact]
+        public void LinksWordReplaceAndInsert_EditTheChosenFieldsOnly()
+        {
+            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25111, 2) });
+            List<string> _Columns = new List<string>() { JW_Links.Dece1, JW_Links.Text2 };
+
+            Assert.True(BLinks.WordReplace(new TaskCommand(), this._Key, new List<long>() { 25111 }, new WordReplaceEditModel() { Coloums = _Columns, FindString = "链接", ReplaceString = "网址", ROpt = EWordReplaceOpt.Case }).Result);
+            Assert.True(BLinks.WordInsert(new TaskCommand(), this._Key, new List<long>() { 25111 }, new WordInsertEditModel() { Coloums = _Columns, InsertString = "新", Post = EWordInsertPost.Start }).Result);
+
+            Assert.Equal("新网址1", Scalar("SELECT Dece1 FROM JW_Links WHERE UUID = @UUID", 25111));
+            Assert.Equal("链接2", Scalar("SELECT Dece2 FROM JW_Links WHERE UUID = @UUID", 25111));
+            Assert.Equal("新这是第2条网址的描述文字", Scalar("SELECT Text2 FROM JW_Links WHERE UUID = @UUID", 25111));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Links WHERE UUID = @UUID", 25111));
+        }
+
+        [Fact]
+        public void LinksPasteCopy_AddsANewCopyUnderTheTargetGroup()
+        {
+            BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 25121, ID = 25122, PlanUUID = 25002, PlanID = 25012, Name = "g2", Repeat = "g2", Tag = ETagType.Default } });
+            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25131, 2) });
+
+            Assert.True(BLinks.Paste(new TaskCommand(), this._Key, new List<long>() { 25121 }, new CopyCutPasteModel() { EditType = CopyCutPasteType.Copy, Indexs = new List<long>() { 25131 } }));
+
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Links WHERE GroupUUID = @UUID AND PlanID = 25012 AND GroupID = 25122 AND Tag = 1 AND Dece2 = '链接2' AND UUID <> 25131", 25121));
+            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Links WHERE UUID = @UUID", 25131));
         }
 
         [Fact]

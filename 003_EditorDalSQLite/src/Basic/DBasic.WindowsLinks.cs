@@ -39,5 +39,15 @@ namespace Editor.DalSQLite.Basic
                 + string.Join(", ", this.BakColumns().Select(aColumn => Quote(aColumn) + " = " + Quote(aColumn + "Bak"))) + " WHERE \"UUID\" = @UUID";
             return _Comm;
         }
+
+        /// <summary>
+        /// 清除一个单元下各行的冲突状态；参数 @GroupUUID
+        /// </summary>
+        public DbCommand GetConflictValidCommand(DbConnection aConn, long aGroupUUID)
+        {
+            DbCommand _Comm = this.GetUpdateCommand(aConn, new List<SqlWhere> { this.GetWhereEqual(ESqlConnectionSign.And, "GroupUUID", aGroupUUID) }, "ConflictsStatus");
+            this.SetParameter(_Comm, "ConflictsStatus", EConflictsStatus.Default);
+            return _Comm;
+        }
     }
 }

@@ -27,6 +27,11 @@ namespace Editor.Domain.Common
         /// 整表编辑的结果（EditorDB.Sublink.cs 的编辑写入）
         /// </summary>
         public AdvEditResult EditResult { get; } = new AdvEditResult();
+
+        /// <summary>
+        /// 所选各行的UUID
+        /// </summary>
+        public List<long> UUID { get; set; }
     }
 
     /// <summary>
