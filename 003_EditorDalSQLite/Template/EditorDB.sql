@@ -733,7 +733,25 @@ CREATE TABLE "JW_ShortGuides" (
     "Url44" TEXT,
     "Url44Bak" TEXT,
     "Cause" TEXT,
-    "LastUpdateTime" DATETIME
+    "LastUpdateTime" DATETIME,
+    "DescriptionTags" TEXT,
+    "DescriptionAppend" TEXT,
+    "DescriptionExtension" TEXT,
+    "DescriptionLiannan" TEXT,
+    "Level" INTEGER,
+    "KaoTag" INTEGER,
+    "KaoVideoUUID" INTEGER,
+    "KaoVideoAttachUUID" INTEGER,
+    "KaoVideoAttachHash" TEXT,
+    "KaoVideoDownloadUrl" TEXT,
+    "KaoVideoIsChecked" INTEGER,
+    "KaoVideoAppend" TEXT,
+    "KaoVideoLiannanUUID" INTEGER,
+    "KaoVideoLiannanAttachUUID" INTEGER,
+    "KaoVideoLiannanAttachHash" TEXT,
+    "KaoVideoLiannanDownloadUrl" TEXT,
+    "KaoVideoLiannanIsChecked" INTEGER,
+    "KaoVideoLiannanAppend" TEXT
 );
 CREATE TABLE "JW_Lists" (
     "UUID" INTEGER PRIMARY KEY,

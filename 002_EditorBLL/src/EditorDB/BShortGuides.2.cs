@@ -1,10 +1,11 @@
-using Editor.BLL.Factory;
+﻿using Editor.BLL.Factory;
 using Editor.DalInterface.Basic;
 using Editor.DalInterface.EditorDB;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
+using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using System;
 using System.Collections.Concurrent;
@@ -56,17 +57,12 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn
                     {
-                        ColumnName = nameof(JW_ShortGuides.UUID) ,
+                        ColumnName = JW_ShortGuides.UUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_ShortGuides.ParentUUID) ,
-                        TableName = JW_ShortGuides.TableName,
-                    } ,
-                    new SqlColumn
-                    {
-                        ColumnName=nameof(JW_ShortGuides.GroupUUID) ,
+                        ColumnName=JW_ShortGuides.GroupUUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                 };
@@ -75,9 +71,9 @@ namespace Editor.BLL.EditorDB
                 // and GroupUUID is passed through as it was read.
                 string[] _UpdateColumns = new string[]
                 {
-                    nameof(JW_ShortGuides.Pause),
-                    nameof(JW_ShortGuides.GroupUUID),
-                    nameof(JW_ShortGuides.LastUpdateTime),
+                    JW_ShortGuides.Pause,
+                    JW_ShortGuides.GroupUUID,
+                    JW_ShortGuides.LastUpdateTime,
                 };
 
                 // One timestamp is taken for the whole run, so every row edited in this call gets
@@ -101,15 +97,13 @@ namespace Editor.BLL.EditorDB
 
                     string _QueryIndex = _SelectColumns.First().ColumnName;
 
-                    SqlWhere _SelectWhere = guideDal.GetWhereEqual(
-                        Domain.SQL.Enum.ESqlConnectionSign.In, _QueryIndex
-                        , new ParameterTag[] { new ParameterTag(_QueryIndex, aUuids) });
+                    SqlWhere _SelectWhere = guideDal.GetWhereContain(ESqlConnectionSign.And, _QueryIndex, aUuids);
 
                     DbCommand _SelectComm = guideDal.GetSelectCommand(
                         _DBHelper.Conn, new List<SqlWhere> { _SelectWhere }, null, null, _SelectColumns);
 
                     //更新
-                    DbCommand _UpdateComm = guideDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                    DbCommand _UpdateComm = ExtendAdRows.UpdateCommand(guideDal, _DBHelper.Conn, _UpdateColumns);
 
                     using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
                     {
@@ -121,9 +115,9 @@ namespace Editor.BLL.EditorDB
                                 // Parallel.ForEach makes the run roll back.
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
-                                JW_ShortGuides _Node = new JW_ShortGuides();
+                                MShortGuides _Node = new MShortGuides();
 
-                                ReaderToModel(_Reader, _Node, _SelectColumns);                                                                
+                                ReaderToModel(_Reader, _Node, _SelectColumns.ToArray());                                                                
                                 
                                 _Node.Pause=aData;
                                 _Node.LastUpdateTime= _UpdateTime;
@@ -131,7 +125,8 @@ namespace Editor.BLL.EditorDB
                                 // The row key is its UUID, so ids that are not found in the table
                                 // are skipped without error. An empty selection updates nothing
                                 // and still commits.
-                                guideDal.SetParameter(_UpdateComm, _Node.UUID, _Node, _UpdateColumns);
+                                guideDal.SetParameter(_UpdateComm, JW_ShortGuides.UUID, _Node.UUID);
+                                guideDal.SetParameter(_UpdateComm, _Node, _UpdateColumns);
                                 guideDal.ExecuteNonQuery(_UpdateComm);
                             }
                         }
@@ -158,7 +153,7 @@ namespace Editor.BLL.EditorDB
                 // returns false.
                 _DBHelper.Rollback();
 
-                Utilities.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -196,9 +191,8 @@ namespace Editor.BLL.EditorDB
                 List<string> _UpdateColumns = new List<string>
                 {
                     aColumn,
-                    nameof(JW_ShortGuides.GroupUUID),
-                    nameof(JW_ShortGuides.GroupParentUUID),
-                    nameof(JW_ShortGuides.LastUpdateTime),
+                    JW_ShortGuides.GroupUUID,
+                    JW_ShortGuides.LastUpdateTime,
                 };
 
                 
@@ -216,18 +210,16 @@ namespace Editor.BLL.EditorDB
 
                     var comm = _DBHelper.Conn.CreateCommand();
                     
-                    string _QueryIndex = nameof(JW_ShortGuides.UUID);
+                    string _QueryIndex = JW_ShortGuides.UUID;
 
-                    SqlWhere _SelectWhere = guideDal.GetWhereEqual(
-                        Domain.SQL.Enum.ESqlConnectionSign.In, _QueryIndex
-                        , new ParameterTag[] { new ParameterTag(_QueryIndex, aUuids) });
+                    SqlWhere _SelectWhere = guideDal.GetWhereContain(ESqlConnectionSign.And, _QueryIndex, aUuids);
 
                     //只修改描述相关
                     List<SqlColumn> _SelectColumns = new List<SqlColumn>
                     {
                         new SqlColumn
                         {
-                            ColumnName = nameof(JW_ShortGuides.UUID) ,
+                            ColumnName = JW_ShortGuides.UUID ,
                             TableName = JW_ShortGuides.TableName ,
                         } ,
                     };
@@ -249,7 +241,7 @@ namespace Editor.BLL.EditorDB
                         , _SelectColumns.ToArray());
 
                     //更新
-                    DbCommand _UpdateComm = guideDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                    DbCommand _UpdateComm = ExtendAdRows.UpdateCommand(guideDal, _DBHelper.Conn, _UpdateColumns.ToArray());
 
                     using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
                     {
@@ -259,9 +251,9 @@ namespace Editor.BLL.EditorDB
                             {
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
-                                JW_ShortGuides _Node = new JW_ShortGuides();
+                                MShortGuides _Node = new MShortGuides();
 
-                                ReaderToModel(_Reader, _Node, _SelectColumns);
+                                ReaderToModel(_Reader, _Node, _SelectColumns.ToArray());
                                 
                                 _Node.LastUpdateTime = _UpdateTime;
 
@@ -269,24 +261,24 @@ namespace Editor.BLL.EditorDB
                                 // back unchanged and only LastUpdateTime moves forward.
                                 switch (aColumn)
                                 {
-                                    case nameof(JW_ShortGuides.DescriptionAppend):
+                                    case JW_ShortGuides.DescriptionAppend:
                                         _Node.DescriptionAppend = aData;
                                         break;
-                                    case nameof(JW_ShortGuides.DescriptionLiannan):
+                                    case JW_ShortGuides.DescriptionLiannan:
                                         _Node.DescriptionLiannan = aData;
                                         break;
-                                    case nameof(JW_ShortGuides.DescriptionExtension):
+                                    case JW_ShortGuides.DescriptionExtension:
                                         _Node.DescriptionExtension = aData;
                                         break;
-                                    case nameof(JW_ShortGuides.Level):
+                                    case JW_ShortGuides.Level:
                                         // A non-numeric aData makes Convert.ToInt32 throw. The
                                         // catch then rolls back the whole run and returns false.
                                         _Node.Level = Convert.ToInt32(aData);
                                         break;
                                 }
 
-                                guideDal.SetParameter(_UpdateComm, _Node.UUID, _Node
-                                    , _UpdateColumns.ToArray());
+                                guideDal.SetParameter(_UpdateComm, JW_ShortGuides.UUID, _Node.UUID);
+                                guideDal.SetParameter(_UpdateComm, _Node, _UpdateColumns.ToArray());
                                 guideDal.ExecuteNonQuery(_UpdateComm);
                             }
                         }
@@ -307,7 +299,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                Utilities.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -342,27 +334,26 @@ namespace Editor.BLL.EditorDB
                 // stored.
                 List<string> _UpdateColumns = new List<string>
                 {
-                    nameof(JW_ShortGuides.DescriptionTags),
-                    nameof(JW_ShortGuides.DescriptionAppend),
-                    nameof(JW_ShortGuides.DescriptionExtension),
-                    nameof(JW_ShortGuides.DescriptionLiannan),
-                    nameof(JW_ShortGuides.KaoTag),
-                    nameof(JW_ShortGuides.KaoVideoUUID),
-                    nameof(JW_ShortGuides.KaoVideoAttachUUID),
-                    nameof(JW_ShortGuides.KaoVideoAttachHash),
-                    nameof(JW_ShortGuides.KaoVideoDownloadUrl),
-                    nameof(JW_ShortGuides.KaoVideoIsChecked),
-                    nameof(JW_ShortGuides.KaoVideoAppend),
-                    nameof(JW_ShortGuides.KaoVideoLiannanUUID),
-                    nameof(JW_ShortGuides.KaoVideoLiannanAttachUUID),
+                    JW_ShortGuides.DescriptionTags,
+                    JW_ShortGuides.DescriptionAppend,
+                    JW_ShortGuides.DescriptionExtension,
+                    JW_ShortGuides.DescriptionLiannan,
+                    JW_ShortGuides.KaoTag,
+                    JW_ShortGuides.KaoVideoUUID,
+                    JW_ShortGuides.KaoVideoAttachUUID,
+                    JW_ShortGuides.KaoVideoAttachHash,
+                    JW_ShortGuides.KaoVideoDownloadUrl,
+                    JW_ShortGuides.KaoVideoIsChecked,
+                    JW_ShortGuides.KaoVideoAppend,
+                    JW_ShortGuides.KaoVideoLiannanUUID,
+                    JW_ShortGuides.KaoVideoLiannanAttachUUID,
 
-                    nameof(JW_ShortGuides.KaoVideoLiannanAttachHash),
-                    nameof(JW_ShortGuides.KaoVideoLiannanDownloadUrl),
-                    nameof(JW_ShortGuides.KaoVideoLiannanIsChecked),
-                    nameof(JW_ShortGuides.KaoVideoLiannanAppend),
-                    nameof(JW_ShortGuides.GroupUUID),
-                    nameof(JW_ShortGuides.GroupParentUUID),
-                    nameof(JW_ShortGuides.LastUpdateTime),
+                    JW_ShortGuides.KaoVideoLiannanAttachHash,
+                    JW_ShortGuides.KaoVideoLiannanDownloadUrl,
+                    JW_ShortGuides.KaoVideoLiannanIsChecked,
+                    JW_ShortGuides.KaoVideoLiannanAppend,
+                    JW_ShortGuides.GroupUUID,
+                    JW_ShortGuides.LastUpdateTime,
                 };
                 
                 DateTime _UpdateTime = DateTime.Now;
@@ -378,17 +369,15 @@ namespace Editor.BLL.EditorDB
 
                     var comm = _DBHelper.Conn.CreateCommand();
                     
-                    string _QueryIndex = nameof(JW_ShortGuides.UUID);
+                    string _QueryIndex = JW_ShortGuides.UUID;
 
-                    SqlWhere _SelectWhere = guideDal.GetWhereEqual(
-                        Domain.SQL.Enum.ESqlConnectionSign.In, _QueryIndex
-                        , new ParameterTag[] { new ParameterTag(_QueryIndex, aUuids) });
+                    SqlWhere _SelectWhere = guideDal.GetWhereContain(ESqlConnectionSign.And, _QueryIndex, aUuids);
 
                     List<SqlColumn> _SelectColumns = new List<SqlColumn>
                     {
                         new SqlColumn
                         {
-                            ColumnName = nameof(JW_ShortGuides.UUID) ,
+                            ColumnName = JW_ShortGuides.UUID ,
                             TableName = JW_ShortGuides.TableName ,
                         } ,
                     };
@@ -407,7 +396,7 @@ namespace Editor.BLL.EditorDB
                         _DBHelper.Conn, new List<SqlWhere> { _SelectWhere }, null, null
                         , _SelectColumns.ToArray());
                     
-                    DbCommand _UpdateComm = guideDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
+                    DbCommand _UpdateComm = ExtendAdRows.UpdateCommand(guideDal, _DBHelper.Conn, _UpdateColumns.ToArray());
 
                     using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
                     {
@@ -417,9 +406,9 @@ namespace Editor.BLL.EditorDB
                             {
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
-                                JW_ShortGuides _Node = new JW_ShortGuides();
+                                MShortGuides _Node = new MShortGuides();
 
-                                ReaderToModel(_Reader, _Node, _SelectColumns);
+                                ReaderToModel(_Reader, _Node, _SelectColumns.ToArray());
 
                                 // This check runs first, so any tag in TagT4_T6 takes this branch
                                 // before the single-value checks below. The combined text is
@@ -476,8 +465,8 @@ namespace Editor.BLL.EditorDB
                                 _Node.GroupUUID = _Node.UUID;
                                 _Node.LastUpdateTime = _UpdateTime;
                                 
-                                guideDal.SetParameter(_UpdateComm, _Node.UUID, _Node
-                                    , _UpdateColumns.ToArray());
+                                guideDal.SetParameter(_UpdateComm, JW_ShortGuides.UUID, _Node.UUID);
+                                guideDal.SetParameter(_UpdateComm, _Node, _UpdateColumns.ToArray());
                                 guideDal.ExecuteNonQuery(_UpdateComm);
                             }
                         }
@@ -498,7 +487,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                Utilities.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -537,22 +526,22 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn
                     {
-                        ColumnName = nameof(JW_Group.UUID) ,
+                        ColumnName = JW_Group.UUID ,
                         TableName = JW_Group.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_Group.OfficeTreeUUID) ,
+                        ColumnName=JW_Group.PlanUUID ,
                         TableName = JW_Group.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_Group.ExtraInfo) ,
+                        ColumnName=JW_Group.PlanID ,
                         TableName = JW_Group.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_Group.ExtraInfo2) ,
+                        ColumnName=JW_Group.ID ,
                         TableName = JW_Group.TableName,
                     } ,
                 };                
@@ -571,15 +560,13 @@ namespace Editor.BLL.EditorDB
 
                     string _QueryIndex = _ParentSelectColumns.First().ColumnName;
 
-                    SqlWhere _SelectWhere = guideDal.GetWhereEqual(
-                        Domain.SQL.Enum.ESqlConnectionSign.In, _QueryIndex
-                        , new ParameterTag[] { new ParameterTag(_QueryIndex, aUuids) });
+                    SqlWhere _SelectWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, _QueryIndex, aUuids);
 
-                    DbCommand _SelectComm = guideDal.GetSelectCommand(
+                    DbCommand _SelectComm = DalFactory.EditorDB.Group.GetSelectCommand(
                         _DBHelper.Conn, new List<SqlWhere> { _SelectWhere }, null, null
                         , _ParentSelectColumns);
                                                                                 
-                    using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
+                    using (DbDataReader _Reader = DalFactory.EditorDB.Group.ExecuteReader(_SelectComm))
                     {
                         if (_Reader != null)
                         {
@@ -587,67 +574,39 @@ namespace Editor.BLL.EditorDB
                             {
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
-                                JW_Group _Node = new JW_Group();
+                                MGroup _Node = new MGroup();
 
-                                ReaderToModel(_Reader, _Node, _ParentSelectColumns);
+                                BGroup.ReaderToModel(_Reader, _Node, _ParentSelectColumns);
 
                                 // Each parent gets its own copy of aData, so the fields set below
                                 // never leak between parents.
-                                var _Model = new MShortGuides(aData);
+                                var _Model = ExtendAdRows.CopyOf(aData);
                                 
                                 // Only a positive group UUID passes its position and extra info to
                                 // the new entry. Otherwise the copy keeps whatever aData carried.
                                 if (_Node.UUID > 0)
                                 {
-                                    // Serial is dropped from the copy so the inserted row does not
-                                    // reuse the template's value.
-                                    _Model.Remove(nameof(JW_ShortGuides.Serial));
-                                    _Model.GroupParentUUID = _Node.UUID;
-                                    _Model.ParentUUID = _Node.UUID;
-                                    // The cast applies before the modulo, so the int value of the
-                                    // UUID is reduced mod 10. For example, a UUID of 1234 gives Be
-                                    // = 4.
-                                    _Model.Be = (int)_Node.UUID % 10;
-                                    _Model.OfficeTreeUUID = _Node.OfficeTreeUUID;
-                                    _Model.ExtraInfo = _Node.ExtraInfo;
-                                    _Model.ExtraInfo2 = _Node.ExtraInfo2;
+                                    _Model.GroupUUID = _Node.UUID;
+                                    _Model.GroupID = _Node.ID;
+                                    _Model.PlanUUID = _Node.PlanUUID;
+                                    _Model.PlanID = _Node.PlanID;
                                 }
 
                                 // Each entry gets a fresh id from the grid index. That id is
                                 // committed only after the database commit below.
-                                _Model.UUID = _GridAgent.GetNewID(Domain.CommEnum.EDataType.考点型条目);
-                                // A new entry starts as its own group head, and Tag 添加 marks it as
-                                // locally created. Delete and restore rely on that tag to remove
-                                // such rows outright.
-                                _Model.GroupUUID = _Model.UUID;
-                                _Model.Tag = ETagType.添加;
-                                // LastUpdateTime is set equal to CreateTime, so a newly added row
-                                // reads as never edited.
-                                _Model.LastUpdateTime = _Model.CreateTime;
+                                _Model.UUID = GuidFactory.GetGuid(aKey);
+                                // Tag Add marks it as locally created. Delete and restore rely on
+                                // that tag to remove such rows outright.
+                                _Model.Tag = ETagType.Add;
+                                _Model.TagBak = ETagType.Add;
+                                _Model.LastUpdateTime = DateTime.Now;
 
-                                guideDal.ExecuteNonQuery(
-                                    guideDal.GetInsertCommand(_DBHelper.Conn, 0), _Model);
+                                if (ExtendAdRows.Insert(guideDal, _DBHelper.Conn, new List<MShortGuides> { _Model }) < 0) { _TaskResult = false; return; }
+                                _GridAgent.Add(Domain.CommEnum.EDataType.ShortGuides, _Node.UUID, _Model.UUID);
 
                                 //树结构的统计信息处理
-                                _TreeStatus.Add(Domain.CommEnum.EDataType.考点型条目, _Node.UUID);
+                                _TreeStatus.Add(Domain.CommEnum.EDataType.ShortGuides, _Node.UUID);
 
-                                #region 导引
-                                // Video entries are added only when this option is 2.
-                                if (Utilities.Option.ShortguideJudgeVideo == 2)
-                                {
-                                    if (EditorConfig.Tag == ESoftName.OfficeInnerEditor
-                                        && _Node.UUID <= 0)
-                                    {
-                                        // When the check below is true, this return leaves the
-                                        // current batch before the video step, skipping the rest
-                                        // of that batch's parents.
-                                        if (guideDal.JudgeExistExtra(_DBHelper.Conn)) { return; }
-                                    }
-
-                                    ConcurrentDictionary<long, long> _x;
-                                    BDetail.AddVideoByKaoDian(aComm, _DBHelper.Conn, out _x, aData);
-                                }
-                                #endregion
                             }
                         }
                     }
@@ -670,7 +629,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                Utilities.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -702,17 +661,17 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn
                     {
-                        ColumnName = nameof(JW_ShortGuides.UUID) ,
+                        ColumnName = JW_ShortGuides.UUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_ShortGuides.ParentUUID) ,
+                        ColumnName=JW_ShortGuides.GroupUUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_ShortGuides.GroupUUID) ,
+                        ColumnName=JW_ShortGuides.Tag ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                 };
@@ -733,9 +692,7 @@ namespace Editor.BLL.EditorDB
 
                     string _QueryIndex = _SelectNodeColumns.First().ColumnName;
 
-                    SqlWhere _SelectWhere = guideDal.GetWhereEqual(
-                        Domain.SQL.Enum.ESqlConnectionSign.In, _QueryIndex
-                        , new ParameterTag[] { new ParameterTag(_QueryIndex, aUuids) });
+                    SqlWhere _SelectWhere = guideDal.GetWhereContain(ESqlConnectionSign.And, _QueryIndex, aUuids);
 
                     DbCommand _SelectComm = guideDal.GetSelectCommand(
                         _DBHelper.Conn, new List<SqlWhere> { _SelectWhere }
@@ -743,9 +700,9 @@ namespace Editor.BLL.EditorDB
 
                     // Two prepared commands serve the two outcomes. The restore command is for
                     // rows kept, and the delete command is for rows removed for good.
-                    DbCommand _NoDelete = guideDal.GetRestoreCommand(_DBHelper.Conn, 0);
+                    DbCommand _NoDelete = RestoreCommand(_DBHelper.Conn);
 
-                    DbCommand _Delete = guideDal.GetDeleteCommand(_DBHelper.Conn, 0);
+                    DbCommand _Delete = ExtendAdRows.DeleteCommand(guideDal, _DBHelper.Conn);
 
                     using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
                     {
@@ -755,7 +712,7 @@ namespace Editor.BLL.EditorDB
                             {
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
-                                JW_ShortGuides _Node = new JW_ShortGuides();
+                                MShortGuides _Node = new MShortGuides();
 
                                 ReaderToModel(_Reader, _Node, _SelectNodeColumns);
 
@@ -769,20 +726,20 @@ namespace Editor.BLL.EditorDB
                                     // The row's id is released in the grid index as well, so the
                                     // index and the table stay in step. The index change is
                                     // committed only after the database commit.
-                                    _GridAgent.Delete(Domain.CommEnum.EDataType.考点型条目, _Node.UUID);
+                                    _GridAgent.Delete(Domain.CommEnum.EDataType.ShortGuides, _Node.UUID);
 
-                                    guideDal.SetParameter(_Delete, nameof(JW_ShortGuides.UUID), _Node.UUID);
+                                    guideDal.SetParameter(_Delete, JW_ShortGuides.UUID, _Node.UUID);
                                     guideDal.ExecuteNonQuery(_Delete);
                                 }
                                 else
                                 {
-                                    guideDal.SetParameter(_NoDelete, nameof(JW_ShortGuides.UUID), _Node.UUID);
+                                    guideDal.SetParameter(_NoDelete, JW_ShortGuides.UUID, _Node.UUID);
                                     guideDal.ExecuteNonQuery(_NoDelete);
                                 }
 
-                                _ParentDic[_Node.GroupParentUUID] = _Node.GroupParentUUID;
+                                _ParentDic[_Node.GroupUUID] = _Node.GroupUUID;
 
-                                _TreeStatus.Add(Domain.CommEnum.EDataType.考点型条目, _Node.GroupParentUUID);
+                                _TreeStatus.Add(Domain.CommEnum.EDataType.ShortGuides, _Node.GroupUUID);
                             }
                         }
                     }
@@ -809,7 +766,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                Utilities.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -837,17 +794,17 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn
                     {
-                        ColumnName = nameof(JW_ShortGuides.UUID) ,
+                        ColumnName = JW_ShortGuides.UUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_ShortGuides.ParentUUID) ,
+                        ColumnName=JW_ShortGuides.GroupUUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_ShortGuides.GroupUUID) ,
+                        ColumnName=JW_ShortGuides.Tag ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                 };
@@ -857,16 +814,16 @@ namespace Editor.BLL.EditorDB
 
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
                 // This selects the children of aUUID by ParentUUID, not the node itself.
-                SqlWhere _SelectWhere = guideDal.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.Or
-                    , nameof(JW_ShortGuides.ParentUUID), aUUID);
+                SqlWhere _SelectWhere = guideDal.GetWhereEqual(ESqlConnectionSign.OR
+                    , JW_ShortGuides.GroupUUID, aUUID);
                 _Wheres.Add(_SelectWhere);
 
                 DbCommand _SelectComm = guideDal.GetSelectCommand(
                     aConn, _Wheres, null, null, _SelectNodeColumns);
 
-                DbCommand _NoDelete = guideDal.GetRestoreCommand(aConn, 0);
+                DbCommand _NoDelete = RestoreCommand(aConn);
 
-                DbCommand _Delete = guideDal.GetDeleteCommand(aConn, 0);
+                DbCommand _Delete = ExtendAdRows.DeleteCommand(guideDal, aConn);
 
                 using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
                 {
@@ -882,16 +839,16 @@ namespace Editor.BLL.EditorDB
 
                             // Rows tagged 添加 were created locally, so restoring them means
                             // removing them. All other rows go through the restore command.
-                            if (_Node.Tag == ETagType.添加)//真删
+                            if (_Node.Tag == ETagType.Add)//真删
                             {
-                                aGridAgent.Delete(Domain.CommEnum.EDataType.考点型条目, _Node.UUID);
+                                aGridAgent.Delete(Domain.CommEnum.EDataType.ShortGuides, _Node.UUID);
 
-                                guideDal.SetParameter(_Delete, nameof(JW_ShortGuides.UUID), _Node.UUID);
+                                guideDal.SetParameter(_Delete, JW_ShortGuides.UUID, _Node.UUID);
                                 guideDal.ExecuteNonQuery(_Delete);
                             }
                             else
                             {
-                                guideDal.SetParameter(_NoDelete, nameof(JW_ShortGuides.UUID), _Node.UUID);
+                                guideDal.SetParameter(_NoDelete, JW_ShortGuides.UUID, _Node.UUID);
                                 guideDal.ExecuteNonQuery(_NoDelete);
                             }
                             
@@ -899,7 +856,7 @@ namespace Editor.BLL.EditorDB
                             // for the duplicate check after the loop.
                             _ParentDic[_Node.GroupUUID] = _Node.GroupUUID;
 
-                            aTreeStatus.Add(Domain.CommEnum.EDataType.考点型条目, _Node.GroupUUID);
+                            aTreeStatus.Add(Domain.CommEnum.EDataType.ShortGuides, _Node.GroupUUID);
                         }
                     }
                 }
@@ -916,7 +873,7 @@ namespace Editor.BLL.EditorDB
             {
                 // An exception is logged and reported as false with no rollback. The caller's
                 // transaction decides what happens to the rows already written.
-                Utilities.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -942,17 +899,17 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn
                     {
-                        ColumnName = nameof(JW_ShortGuides.UUID) ,
+                        ColumnName = JW_ShortGuides.UUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_ShortGuides.ParentUUID) ,
+                        ColumnName=JW_ShortGuides.GroupUUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_ShortGuides.GroupUUID) ,
+                        ColumnName=JW_ShortGuides.Tag ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                 };
@@ -961,8 +918,9 @@ namespace Editor.BLL.EditorDB
                 // node.
                 string[] _UpdateColumns = new string[]
                 {
-                    nameof(JW_ShortGuides.GroupUUID),
-                    nameof(JW_ShortGuides.LastUpdateTime),
+                    JW_ShortGuides.GroupUUID,
+                    JW_ShortGuides.Tag,
+                    JW_ShortGuides.LastUpdateTime,
                 };
 
                 //写入判重
@@ -980,17 +938,15 @@ namespace Editor.BLL.EditorDB
 
                     string _QueryIndex = _SelectColumns.First().ColumnName;
 
-                    SqlWhere _SelectWhere = guideDal.GetWhereEqual(
-                        Domain.SQL.Enum.ESqlConnectionSign.In, _QueryIndex
-                        , new ParameterTag[] { new ParameterTag(_QueryIndex, aUuids) });
+                    SqlWhere _SelectWhere = guideDal.GetWhereContain(ESqlConnectionSign.And, _QueryIndex, aUuids);
 
                     DbCommand _SelectComm = guideDal.GetSelectCommand(
                         _DBHelper.Conn, new List<SqlWhere> { _SelectWhere }, null, null
                         , _SelectColumns);
 
-                    DbCommand _NoDelete = guideDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
+                    DbCommand _NoDelete = ExtendAdRows.UpdateCommand(guideDal, _DBHelper.Conn, _UpdateColumns);
 
-                    DbCommand _Delete = guideDal.GetDeleteCommand(_DBHelper.Conn, 0);
+                    DbCommand _Delete = ExtendAdRows.DeleteCommand(guideDal, _DBHelper.Conn);
 
                     using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
                     {
@@ -1000,9 +956,9 @@ namespace Editor.BLL.EditorDB
                             {
                                 if (aComm.IsCancel || !_TaskResult) { return; }
 
-                                JW_ShortGuides _Node = new JW_ShortGuides();
+                                MShortGuides _Node = new MShortGuides();
 
-                                ReaderToModel(_Reader, _Node, _SelectColumns);
+                                ReaderToModel(_Reader, _Node, _SelectColumns.ToArray());
 
                                 #region 真删
                                 // The same decision helper as Restore picks a hard delete or a
@@ -1012,19 +968,19 @@ namespace Editor.BLL.EditorDB
 
                                 if (_Delete_Node)//真删
                                 {
-                                    _GridAgent.Delete(Domain.CommEnum.EDataType.考点型条目, _Node.UUID);
+                                    _GridAgent.Delete(Domain.CommEnum.EDataType.ShortGuides, _Node.UUID);
 
-                                    guideDal.SetParameter(_Delete, nameof(JW_ShortGuides.UUID), _Node.UUID);
+                                    guideDal.SetParameter(_Delete, JW_ShortGuides.UUID, _Node.UUID);
                                     guideDal.ExecuteNonQuery(_Delete);
                                 }
                                 else
                                 {
                                     // Rows kept for a soft delete get Tag 删除 and the current time
                                     // before their update is sent.
-                                    _Node.Tag = ETagType.删除;
+                                    _Node.Tag = ETagType.Delete;
                                     _Node.LastUpdateTime = DateTime.Now;
                                     
-                                    guideDal.SetParameter(_NoDelete, nameof(JW_ShortGuides.UUID), _Node.UUID);
+                                    guideDal.SetParameter(_NoDelete, JW_ShortGuides.UUID, _Node.UUID);
                                     guideDal.SetParameter(_NoDelete, _Node, _UpdateColumns);
                                     guideDal.ExecuteNonQuery(_NoDelete);
                                 }
@@ -1034,7 +990,7 @@ namespace Editor.BLL.EditorDB
                                 // duplicate check after the loop.
                                 _ParentDic[_Node.GroupUUID] = _Node.GroupUUID;
 
-                                _TreeStatus.Add(Domain.CommEnum.EDataType.考点型条目, _Node.GroupUUID);
+                                _TreeStatus.Add(Domain.CommEnum.EDataType.ShortGuides, _Node.GroupUUID);
                             }
                         }
                     }
@@ -1061,7 +1017,7 @@ namespace Editor.BLL.EditorDB
             {
                 _DBHelper.Rollback();
 
-                Utilities.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
             finally
@@ -1089,25 +1045,26 @@ namespace Editor.BLL.EditorDB
                 {
                     new SqlColumn
                     {
-                        ColumnName = nameof(JW_ShortGuides.UUID) ,
+                        ColumnName = JW_ShortGuides.UUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_ShortGuides.ParentUUID) ,
+                        ColumnName=JW_ShortGuides.GroupUUID ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                     new SqlColumn
                     {
-                        ColumnName=nameof(JW_ShortGuides.GroupUUID) ,
+                        ColumnName=JW_ShortGuides.Tag ,
                         TableName = JW_ShortGuides.TableName,
                     } ,
                 };
 
                 string[] _UpdateColumns = new string[]
                 {
-                    nameof(JW_ShortGuides.GroupUUID),
-                    nameof(JW_ShortGuides.LastUpdateTime),
+                    JW_ShortGuides.GroupUUID,
+                    JW_ShortGuides.Tag,
+                    JW_ShortGuides.LastUpdateTime,
                 };
 
                 //写入判重
@@ -1116,16 +1073,16 @@ namespace Editor.BLL.EditorDB
                 #region 
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
                 // The rows handled are the direct children of aUUID, matched by ParentUUID.
-                SqlWhere _SelectWhere = guideDal.GetWhereEqual(Domain.SQL.Enum.ESqlConnectionSign.Or
-                    , nameof(JW_ShortGuides.ParentUUID), aUUID);
+                SqlWhere _SelectWhere = guideDal.GetWhereEqual(ESqlConnectionSign.OR
+                    , JW_ShortGuides.GroupUUID, aUUID);
                 _Wheres.Add(_SelectWhere);
 
                 DbCommand _SelectComm = guideDal.GetSelectCommand(
                     aConn, _Wheres, null, null, _SelectColumns);
 
-                DbCommand _NoDelete = guideDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
+                DbCommand _NoDelete = ExtendAdRows.UpdateCommand(guideDal, aConn, _UpdateColumns);
 
-                DbCommand _Delete = guideDal.GetDeleteCommand(aConn, 0);
+                DbCommand _Delete = ExtendAdRows.DeleteCommand(guideDal, aConn);
 
                 using (DbDataReader _Reader = guideDal.ExecuteReader(_SelectComm))
                 {
@@ -1137,24 +1094,24 @@ namespace Editor.BLL.EditorDB
 
                             MShortGuides _Node = new MShortGuides();
 
-                            ReaderToModel(_Reader, _Node, _SelectColumns);
+                            ReaderToModel(_Reader, _Node, _SelectColumns.ToArray());
 
                             #region 真删
                             // Rows tagged 添加 never existed outside this database, so they are
                             // removed along with their grid id. Other rows are only marked 删除.
-                            if (_Node.Tag == ETagType.添加)//真删
+                            if (_Node.Tag == ETagType.Add)//真删
                             {
-                                aGridAgent.Delete(Domain.CommEnum.EDataType.考点型条目, _Node.UUID);
+                                aGridAgent.Delete(Domain.CommEnum.EDataType.ShortGuides, _Node.UUID);
 
-                                guideDal.SetParameter(_Delete, nameof(JW_ShortGuides.UUID), _Node.UUID);
+                                guideDal.SetParameter(_Delete, JW_ShortGuides.UUID, _Node.UUID);
                                 guideDal.ExecuteNonQuery(_Delete);
                             }
                             else
                             {
-                                _Node.Tag = ETagType.删除;
+                                _Node.Tag = ETagType.Delete;
                                 _Node.LastUpdateTime = DateTime.Now;
                                 
-                                guideDal.SetParameter(_NoDelete, nameof(JW_ShortGuides.UUID), _Node.UUID);
+                                guideDal.SetParameter(_NoDelete, JW_ShortGuides.UUID, _Node.UUID);
                                 guideDal.SetParameter(_NoDelete, _Node, _UpdateColumns);
                                 guideDal.ExecuteNonQuery(_NoDelete);
                             }
@@ -1162,7 +1119,7 @@ namespace Editor.BLL.EditorDB
 
                             _ParentDic[_Node.GroupUUID] = _Node.GroupUUID;
 
-                            aTreeStatus.Add(Domain.CommEnum.EDataType.考点型条目, _Node.GroupUUID);
+                            aTreeStatus.Add(Domain.CommEnum.EDataType.ShortGuides, _Node.GroupUUID);
                         }
                     }
                 }
@@ -1185,7 +1142,7 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception e)
             {
-                Utilities.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }

@@ -80,6 +80,15 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 还原或删除一行时的处理：本地新增的行（标为新增）真删，其余行用还原命令（UUID 参数 @UUID）
+        /// </summary>
+        private static void SqlDeleteRestore(DBHelper aDBHelper, out DbCommand aUpdateComm, out bool aDelete, MShortGuides aNode)
+        {
+            aUpdateComm = RestoreCommand(aDBHelper.Conn);
+            aDelete = aNode.Tag == ETagType.Add;
+        }
+
+        /// <summary>
         /// 短攻略表的各列
         /// </summary>
         private static IEnumerable<string> Columns
@@ -109,5 +118,16 @@ namespace Editor.BLL.EditorDB
             public int _TaskTotalCount;
             public EditDefaultContext Context;
         }
+    }
+
+    /// <summary>
+    /// 短导航的标签分组（BShortGuides.2 升阶）
+    /// </summary>
+    internal static class TagMap
+    {
+        /// <summary>
+        /// 标签 4 至 6
+        /// </summary>
+        internal static readonly HashSet<int> TagT4_T6 = new HashSet<int> { 4, 5, 6 };
     }
 }

@@ -129,23 +129,4 @@ namespace Editor.BLL.EditorDB
             return GroupChildren.Paste(aComm, aConn, aKey, aGridAgent, aTreeStatus, DalFactory.EditorDB.MobileShortSublinks, EDataType.MobileShortSublinks, aEditType, aOldGroupUUID, aNewPlanUUID, aNewPlanID, aNewGroupUUID, aNewGroupID);
         }
     }
-
-    public partial class BShortGuides
-    {
-        /// <summary>
-        /// 单元恢复时恢复其下的数据
-        /// </summary>
-        public static bool ParentRestore(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Restore(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.ShortGuides, EDataType.ShortGuides, aUUID);
-        }
-
-        /// <summary>
-        /// 单元删除时删除其下的数据
-        /// </summary>
-        public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.ShortGuides, EDataType.ShortGuides, aUUID);
-        }
-    }
 }

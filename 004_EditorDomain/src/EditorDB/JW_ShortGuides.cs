@@ -97,5 +97,24 @@ namespace Editor.Domain.EditorDB
         public const string Url44Bak = "Url44Bak";
         public const string Cause = "Cause";
         public const string LastUpdateTime = "LastUpdateTime";
+        // 短导航的描述与视频列（BShortGuides.2 的默认表头编辑与升阶）
+        public const string DescriptionTags = "DescriptionTags";
+        public const string DescriptionAppend = "DescriptionAppend";
+        public const string DescriptionExtension = "DescriptionExtension";
+        public const string DescriptionLiannan = "DescriptionLiannan";
+        public const string Level = "Level";
+        public const string KaoTag = "KaoTag";
+        public const string KaoVideoUUID = "KaoVideoUUID";
+        public const string KaoVideoAttachUUID = "KaoVideoAttachUUID";
+        public const string KaoVideoAttachHash = "KaoVideoAttachHash";
+        public const string KaoVideoDownloadUrl = "KaoVideoDownloadUrl";
+        public const string KaoVideoIsChecked = "KaoVideoIsChecked";
+        public const string KaoVideoAppend = "KaoVideoAppend";
+        public const string KaoVideoLiannanUUID = "KaoVideoLiannanUUID";
+        public const string KaoVideoLiannanAttachUUID = "KaoVideoLiannanAttachUUID";
+        public const string KaoVideoLiannanAttachHash = "KaoVideoLiannanAttachHash";
+        public const string KaoVideoLiannanDownloadUrl = "KaoVideoLiannanDownloadUrl";
+        public const string KaoVideoLiannanIsChecked = "KaoVideoLiannanIsChecked";
+        public const string KaoVideoLiannanAppend = "KaoVideoLiannanAppend";
     }
 }

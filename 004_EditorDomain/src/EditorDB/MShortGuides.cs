@@ -107,6 +107,24 @@ namespace Editor.Domain.EditorDB
         public string Url44Bak { get; set; }
         public string Cause { get; set; }
         public DateTime LastUpdateTime { get; set; }
+        public string DescriptionTags { get; set; }
+        public string DescriptionAppend { get; set; }
+        public string DescriptionExtension { get; set; }
+        public string DescriptionLiannan { get; set; }
+        public int Level { get; set; }
+        public int KaoTag { get; set; }
+        public long KaoVideoUUID { get; set; }
+        public long KaoVideoAttachUUID { get; set; }
+        public string KaoVideoAttachHash { get; set; }
+        public string KaoVideoDownloadUrl { get; set; }
+        public int KaoVideoIsChecked { get; set; }
+        public string KaoVideoAppend { get; set; }
+        public long KaoVideoLiannanUUID { get; set; }
+        public long KaoVideoLiannanAttachUUID { get; set; }
+        public string KaoVideoLiannanAttachHash { get; set; }
+        public string KaoVideoLiannanDownloadUrl { get; set; }
+        public int KaoVideoLiannanIsChecked { get; set; }
+        public string KaoVideoLiannanAppend { get; set; }
         #endregion
 
         #region 读库赋值
@@ -200,6 +218,24 @@ namespace Editor.Domain.EditorDB
         public void SqlSetUrl44Bak(object aValue) { this.Url44Bak = MyConvert.ToStr(aValue); }
         public void SqlSetCause(object aValue) { this.Cause = MyConvert.ToStr(aValue); }
         public void SqlSetLastUpdateTime(object aValue) { this.LastUpdateTime = MyConvert.ToDateTime(aValue); }
+        public void SqlSetDescriptionTags(object aValue) { this.DescriptionTags = MyConvert.ToStr(aValue); }
+        public void SqlSetDescriptionAppend(object aValue) { this.DescriptionAppend = MyConvert.ToStr(aValue); }
+        public void SqlSetDescriptionExtension(object aValue) { this.DescriptionExtension = MyConvert.ToStr(aValue); }
+        public void SqlSetDescriptionLiannan(object aValue) { this.DescriptionLiannan = MyConvert.ToStr(aValue); }
+        public void SqlSetLevel(object aValue) { this.Level = MyConvert.ToInt(aValue); }
+        public void SqlSetKaoTag(object aValue) { this.KaoTag = MyConvert.ToInt(aValue); }
+        public void SqlSetKaoVideoUUID(object aValue) { this.KaoVideoUUID = MyConvert.ToLong(aValue); }
+        public void SqlSetKaoVideoAttachUUID(object aValue) { this.KaoVideoAttachUUID = MyConvert.ToLong(aValue); }
+        public void SqlSetKaoVideoAttachHash(object aValue) { this.KaoVideoAttachHash = MyConvert.ToStr(aValue); }
+        public void SqlSetKaoVideoDownloadUrl(object aValue) { this.KaoVideoDownloadUrl = MyConvert.ToStr(aValue); }
+        public void SqlSetKaoVideoIsChecked(object aValue) { this.KaoVideoIsChecked = MyConvert.ToInt(aValue); }
+        public void SqlSetKaoVideoAppend(object aValue) { this.KaoVideoAppend = MyConvert.ToStr(aValue); }
+        public void SqlSetKaoVideoLiannanUUID(object aValue) { this.KaoVideoLiannanUUID = MyConvert.ToLong(aValue); }
+        public void SqlSetKaoVideoLiannanAttachUUID(object aValue) { this.KaoVideoLiannanAttachUUID = MyConvert.ToLong(aValue); }
+        public void SqlSetKaoVideoLiannanAttachHash(object aValue) { this.KaoVideoLiannanAttachHash = MyConvert.ToStr(aValue); }
+        public void SqlSetKaoVideoLiannanDownloadUrl(object aValue) { this.KaoVideoLiannanDownloadUrl = MyConvert.ToStr(aValue); }
+        public void SqlSetKaoVideoLiannanIsChecked(object aValue) { this.KaoVideoLiannanIsChecked = MyConvert.ToInt(aValue); }
+        public void SqlSetKaoVideoLiannanAppend(object aValue) { this.KaoVideoLiannanAppend = MyConvert.ToStr(aValue); }
         #endregion
     }
 }
