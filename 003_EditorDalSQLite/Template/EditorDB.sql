@@ -831,7 +831,19 @@ CREATE TABLE "JW_Lists" (
     "ClickTitle6" TEXT,
     "ClickTitle6Bak" TEXT,
     "Cause" TEXT,
-    "LastUpdateTime" DATETIME
+    "LastUpdateTime" DATETIME,
+    "ListTypeName" TEXT,
+    "KeypointType" TEXT,
+    "KeypointName" TEXT,
+    "KeypointTags" TEXT,
+    "QualityStandard" TEXT,
+    "Label" TEXT,
+    "InputType" TEXT,
+    "InputName" TEXT,
+    "InputTags" TEXT,
+    "OutputType" TEXT,
+    "OutputTags" TEXT,
+    "LastUpdateUser" TEXT
 );
 
 CREATE TABLE "JW_NegativeWord" (

@@ -229,7 +229,7 @@ namespace Editor.BLL.EditorDB
 
             internal void DeleteListsParent()
             {
-                if (Task._TaskResult && !BLists.ParentDelete(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
+                if (Task._TaskResult && !BLists.RecycleOrDeleteRows(Task.Shared.aComm, Task.Shared._DBHelper.Conn, Task.Shared.aKey, Task.Shared._GridAgent, Task.Shared._TreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }
@@ -352,7 +352,7 @@ namespace Editor.BLL.EditorDB
 
             internal void CleanListsParent()
             {
-                if (Task._TaskResult && !BLists.ParentDelete(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
+                if (Task._TaskResult && !BLists.RecycleOrDeleteRows(Task.Args.aComm, Task.Args.aConn, Task.Args.aKey, Task.Args.aGridAgent, Task.Args.aTreeStatus, model.UUID))
                 {
                     Task._TaskResult = false;
                 }

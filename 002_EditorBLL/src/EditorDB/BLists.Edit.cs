@@ -58,6 +58,14 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 按UUID的还原命令（标签与各列取其备份）；UUID 参数 @UUID
+        /// </summary>
+        private static DbCommand RestoreCommand(DbConnection aConn)
+        {
+            return ExtendAdRows.RestoreCommand(listDataAccess, aConn, JW_Lists.TableName, typeof(JW_Lists).GetFields().Select(aField => (string)aField.GetValue(null)));
+        }
+
+        /// <summary>
         /// 计划内最大的ID（参数 @PlanUUID）
         /// </summary>
         private static DbCommand NewIDCommand(DbConnection aConn)

@@ -6,18 +6,18 @@ using System.Threading.Tasks;
 using System.IO;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
-using Pro.Common.Extend;
+
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Extend;
-using Editor.Domain.Jw_resource;
-using Editor.Domain.LOG.Extend;
-using Editor.Domain.Model;
-using Editor.Domain.SQL.Extend;
-using Editor.Domain.SQL.Interface;
+
+
+
+
+
+
 using Editor.Domain.SQL.Model;
 using Editor.Domain.SQL.Enum;
 using Editor.DalInterface.Basic;
@@ -54,7 +54,7 @@ namespace Editor.BLL.EditorDB
 
                 // The column list fixes which parameters the update command expects. Besides the
                 // edited column, each row gets its tag and its last update user and time.
-                List<string> _UpdateColumns = new List<string>() { aColumn, JW_Lists.Comn.Tag, "LastUpdateUser", "LastUpdateTime" };
+                List<string> _UpdateColumns = new List<string>() { aColumn, JW_Lists.Tag, "LastUpdateUser", "LastUpdateTime" };
                 // The time is taken once, so every record edited in this call carries the same
                 // LastUpdateTime.
                 DateTime _UpdateTime = DateTime.Now;
@@ -80,42 +80,27 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || _TaskResult == false)
                             return;
                         //获取表数据库连接
-                        DbConnection _TempReadConn = _DBHelper.GetReader(_UuidsArray.Length);
+                        DbConnection _TempReadConn = _DBHelper.Conn;
                         // Connections are requested with the batch size, so the helper can size or
                         // pick them per batch.
-                        DbConnection _TempWriteConn = _DBHelper.GetWriter(_UuidsArray.Length);
+                        DbConnection _TempWriteConn = _DBHelper.Conn;
                         #region 获取父类信息
-                        SqlWhere[] _Wheres = new SqlWhere[] { Editor.DalInterface.EditorDB.JW_Lists.GetWhereUuid(_UuidsArray) };
+                        SqlWhere[] _Wheres = new SqlWhere[] { listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, _UuidList) };
                         // The current rows are read before any update. The history written from
                         // them therefore holds the values as they were before this edit.
-                        List<JW_Lists> _ModelList = listDataAccess.GetModelsByWhere(_TempReadConn, _Wheres);
+                        List<MLists> _ModelList = ExtendAdRows.GetList<MLists>(listDataAccess, _TempReadConn, _Wheres.ToList());
                         #endregion
                         {
-
-                            Editor.DalInterface.EditorDB.JW_Lists_His _ListsHisDal = new Editor.DalInterface.EditorDB.JW_Lists_His();
-
-                            //先添加历史数据
-                            _TaskResult = _ListsHisDal.AddHisBy(_TempWriteConn, _ModelList);
-
-                            // Attribute relations of the same records are copied into history as
-                            // well, so a later restore can bring back relations together with the
-                            // row.
-                            SqlWhere _AttributeWhere = Editor.Domain.EditorDB.JW_Attribute_Relation.GetWhereListUUID(_TempReadConn,_UuidsArray);
-                            List<JW_Attribute_Relation> _RelationData = Editor.DalInterface.EditorDB.JW_Attribute_Relation.GetModelsByWhere(_TempReadConn, new SqlWhere[] { _AttributeWhere });
-                            // The history relation takes GroupUUID and Version from the owning
-                            // list row, looked up by ListUUID.
-                            List<JW_Attribute_Relation_His> _RelationHisData = _RelationData.Select(x => new JW_Attribute_Relation_His() { GroupUUID = BLists.GetData(_TempReadConn, x.ListUUID).GroupUUID, ProductUUID = x.ProductUUID, ListUUID = x.ListUUID, AttributeCollectUUID = x.AttributeCollectUUID, Version = BLists.GetData(_TempReadConn, x.ListUUID).Version }).ToList();
-                            _TaskResult = ListsHisDal.AddHisBy(_TempWriteConn, _RelationHisData);
 
 
                             // Updates run on a writer taken from the same helper, so they join the
                             // one transaction.
-                            using (DbConnection _WriteConn = _DBHelper.GetWriter())
+                            DbConnection _WriteConn = _DBHelper.Conn;
                             {
                                 try
                                 {
                                     //获取要执行Update的Command
-                                    DbCommand _UpdateCommand = listDataAccess.GetUpdateCommand(_WriteConn, 0, _UpdateColumns.ToArray());
+                                    DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, _WriteConn, _UpdateColumns.ToArray());
 
                                     //直接循环设置参数后执行Command
                                     foreach (var item in _UuidList)
@@ -129,10 +114,12 @@ namespace Editor.BLL.EditorDB
                                         // One prepared command is reused for the batch, and only
                                         // its parameter values change per record.
                                         listDataAccess.SetParameter(_UpdateCommand, "UUID", item);
+                                        // 数据状态：修改（新增的行仍为新增）
+                                        listDataAccess.SetParameter(_UpdateCommand, JW_Lists.Tag, BGroup.EditedTag(_ModelList.Where(x => x.UUID == item).Select(x => x.Tag).FirstOrDefault()));
                                         switch (aColumn)
                                         {
-                                            case JW_Lists.Comn.ListTypeName:
-                                                listDataAccess.SetParameter(_UpdateCommand, JW_Lists.Comn.ListTypeName, aData);
+                                            case JW_Lists.ListTypeName:
+                                                listDataAccess.SetParameter(_UpdateCommand, JW_Lists.ListTypeName, aData);
                                                 break;
                                             default:
                                                 listDataAccess.SetParameter(_UpdateCommand, aColumn, aData);
@@ -161,7 +148,6 @@ namespace Editor.BLL.EditorDB
                                     // is still released below.
                                     _TaskResult = false;
                                 }
-                                _DBHelper.ReleaseWriter(_WriteConn);
                             }
                         }
                     }
@@ -170,7 +156,7 @@ namespace Editor.BLL.EditorDB
                         // Errors are logged and turned into a false flag instead of escaping
                         // Parallel.ForEach, so the caller gets false and not an
                         // AggregateException.
-                        G.Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 });
@@ -194,7 +180,7 @@ namespace Editor.BLL.EditorDB
                 // Anything thrown outside the batches, including by Commit, rolls the whole
                 // transaction back.
                 _DBHelper.Rollback();
-                G.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -222,17 +208,17 @@ namespace Editor.BLL.EditorDB
                     return false;
 
                 List<string> _UpdateColumns = new List<string>() { 
-                    JW_Lists.Comn.KeypointType,
-                    JW_Lists.Comn.KeypointName,
-                    JW_Lists.Comn.KeypointTags,
-                    JW_Lists.Comn.QualityStandard,
-                    JW_Lists.Comn.Label,
-                    JW_Lists.Comn.InputType,
-                    JW_Lists.Comn.InputName,
-                    JW_Lists.Comn.InputTags,
-                    JW_Lists.Comn.OutputType,
-                    JW_Lists.Comn.OutputTags,
-                    JW_Lists.Comn.Tag, "LastUpdateUser", "LastUpdateTime" };
+                    JW_Lists.KeypointType,
+                    JW_Lists.KeypointName,
+                    JW_Lists.KeypointTags,
+                    JW_Lists.QualityStandard,
+                    JW_Lists.Label,
+                    JW_Lists.InputType,
+                    JW_Lists.InputName,
+                    JW_Lists.InputTags,
+                    JW_Lists.OutputType,
+                    JW_Lists.OutputTags,
+                    JW_Lists.Tag, "LastUpdateUser", "LastUpdateTime" };
                 // A single timestamp is used for every record in the call.
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -251,33 +237,21 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || _TaskResult == false)
                             return;
                         //获取表数据库连接
-                        DbConnection _TempReadConn = _DBHelper.GetReader(_UuidsArray.Length);
-                        DbConnection _TempWriteConn = _DBHelper.GetWriter(_UuidsArray.Length);
-                        SqlWhere[] _Wheres = new SqlWhere[] { Editor.DalInterface.EditorDB.JW_Lists.GetWhereUuid(_UuidsArray) };
+                        DbConnection _TempReadConn = _DBHelper.Conn;
+                        DbConnection _TempWriteConn = _DBHelper.Conn;
+                        SqlWhere[] _Wheres = new SqlWhere[] { listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, _UuidList) };
                         // The current values are read before the update, so the history rows hold
                         // what is being overwritten.
-                        List<JW_Lists> _ModelList = listDataAccess.GetModelsByWhere(_TempReadConn, _Wheres);
+                        List<MLists> _ModelList = ExtendAdRows.GetList<MLists>(listDataAccess, _TempReadConn, _Wheres.ToList());
                         {
 
-                            Editor.DalInterface.EditorDB.JW_Lists_His _ListsHisDal = new Editor.DalInterface.EditorDB.JW_Lists_His();
 
-                            //先添加历史数据
-                            _TaskResult = _ListsHisDal.AddHisBy(_TempWriteConn, _ModelList);
-
-                            // Relation history is kept alongside the row history, taking GroupUUID
-                            // and Version from each relation's list row.
-                            SqlWhere _AttributeWhere = Editor.Domain.EditorDB.JW_Attribute_Relation.GetWhereListUUID(_TempReadConn, _UuidsArray);
-                            List<JW_Attribute_Relation> _RelationData = Editor.DalInterface.EditorDB.JW_Attribute_Relation.GetModelsByWhere(_TempReadConn, new SqlWhere[] { _AttributeWhere });
-                            List<JW_Attribute_Relation_His> _RelationHisData = _RelationData.Select(x => new JW_Attribute_Relation_His() { GroupUUID = BLists.GetData(_TempReadConn, x.ListUUID).GroupUUID, ProductUUID = x.ProductUUID, ListUUID = x.ListUUID, AttributeCollectUUID = x.AttributeCollectUUID,Version=BLists.GetData(_TempReadConn,x.ListUUID).Version}).ToList();
-                            _TaskResult = ListsHisDal.AddHisBy(_TempWriteConn, _RelationHisData);
-
-
-                            using (DbConnection _WriteConn = _DBHelper.GetWriter())
+                            DbConnection _WriteConn = _DBHelper.Conn;
                             {
                                 try
                                 {
                                     //获取要执行Update的Command
-                                    DbCommand _UpdateCommand = listDataAccess.GetUpdateCommand(_WriteConn, 0, _UpdateColumns.ToArray());
+                                    DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, _WriteConn, _UpdateColumns.ToArray());
 
                                     //直接循环设置参数后执行Command
                                     foreach (var item in _UuidList)
@@ -288,6 +262,10 @@ namespace Editor.BLL.EditorDB
                                             return;
 
                                         listDataAccess.SetParameter(_UpdateCommand, "UUID", item);
+
+                                        // 数据状态：修改（新增的行仍为新增）
+
+                                        listDataAccess.SetParameter(_UpdateCommand, JW_Lists.Tag, BGroup.EditedTag(_ModelList.Where(x => x.UUID == item).Select(x => x.Tag).FirstOrDefault()));
                                         listDataAccess.SetParameter(_UpdateCommand, "KeypointType", "测试用途编辑");
                                         listDataAccess.SetParameter(_UpdateCommand, "KeypointName", "测试用途");
                                         listDataAccess.SetParameter(_UpdateCommand, "KeypointTags", "测试");
@@ -315,13 +293,12 @@ namespace Editor.BLL.EditorDB
                                 {
                                     _TaskResult = false;
                                 }
-                                _DBHelper.ReleaseWriter(_WriteConn);
                             }
                         }
                     }
                     catch (Exception ex)
                     {
-                        G.Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 });
@@ -341,7 +318,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                G.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -364,12 +341,12 @@ namespace Editor.BLL.EditorDB
                     return false;
 
                 List<string> _UpdateColumns = new List<string>() { 
-                    JW_Lists.Comn.InputType,
-                    JW_Lists.Comn.InputName,
-                    JW_Lists.Comn.InputTags,
-                    JW_Lists.Comn.OutputType,
-                    JW_Lists.Comn.OutputTags,
-                    JW_Lists.Comn.Tag, "LastUpdateUser", "LastUpdateTime" };
+                    JW_Lists.InputType,
+                    JW_Lists.InputName,
+                    JW_Lists.InputTags,
+                    JW_Lists.OutputType,
+                    JW_Lists.OutputTags,
+                    JW_Lists.Tag, "LastUpdateUser", "LastUpdateTime" };
                 // All edited rows share this timestamp.
                 DateTime _UpdateTime = DateTime.Now;
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -388,31 +365,21 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || _TaskResult == false)
                             return;
                         //获取表数据库连接
-                        DbConnection _TempReadConn = _DBHelper.GetReader(_UuidsArray.Length);
-                        DbConnection _TempWriteConn = _DBHelper.GetWriter(_UuidsArray.Length);
-                        SqlWhere[] _Wheres = new SqlWhere[] { Editor.DalInterface.EditorDB.JW_Lists.GetWhereUuid(_UuidsArray) };
+                        DbConnection _TempReadConn = _DBHelper.Conn;
+                        DbConnection _TempWriteConn = _DBHelper.Conn;
+                        SqlWhere[] _Wheres = new SqlWhere[] { listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, _UuidList) };
                         // The rows are read before the update so the history entry keeps the prior
                         // values.
-                        List<JW_Lists> _ModelList = listDataAccess.GetModelsByWhere(_TempReadConn, _Wheres);
+                        List<MLists> _ModelList = ExtendAdRows.GetList<MLists>(listDataAccess, _TempReadConn, _Wheres.ToList());
                         {
 
-                            Editor.DalInterface.EditorDB.JW_Lists_His _ListsHisDal = new Editor.DalInterface.EditorDB.JW_Lists_His();
 
-                            //先添加历史数据
-                            _TaskResult = _ListsHisDal.AddHisBy(_TempWriteConn, _ModelList);
-
-                            SqlWhere _AttributeWhere = Editor.Domain.EditorDB.JW_Attribute_Relation.GetWhereListUUID(_TempReadConn,_UuidsArray);
-                            List<JW_Attribute_Relation> _RelationData = Editor.DalInterface.EditorDB.JW_Attribute_Relation.GetModelsByWhere(_TempReadConn, new SqlWhere[] { _AttributeWhere });
-                            List<JW_Attribute_Relation_His> _RelationHisData = _RelationData.Select(x => new JW_Attribute_Relation_His() { GroupUUID = BLists.GetData(_TempReadConn, x.ListUUID).GroupUUID, ProductUUID = x.ProductUUID, ListUUID = x.ListUUID, AttributeCollectUUID = x.AttributeCollectUUID, Version = BLists.GetData(_TempReadConn, x.ListUUID).Version }).ToList();
-                            _TaskResult = ListsHisDal.AddHisBy(_TempWriteConn, _RelationHisData);
-
-
-                            using (DbConnection _WriteConn = _DBHelper.GetWriter())
+                            DbConnection _WriteConn = _DBHelper.Conn;
                             {
                                 try
                                 {
                                     //获取要执行Update的Command
-                                    DbCommand _UpdateCommand = listDataAccess.GetUpdateCommand(_WriteConn, 0, _UpdateColumns.ToArray());
+                                    DbCommand _UpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, _WriteConn, _UpdateColumns.ToArray());
 
                                     //直接循环设置参数后执行Command
                                     foreach (var item in _UuidList)
@@ -423,6 +390,10 @@ namespace Editor.BLL.EditorDB
                                             return;
 
                                         listDataAccess.SetParameter(_UpdateCommand, "UUID", item);
+
+                                        // 数据状态：修改（新增的行仍为新增）
+
+                                        listDataAccess.SetParameter(_UpdateCommand, JW_Lists.Tag, BGroup.EditedTag(_ModelList.Where(x => x.UUID == item).Select(x => x.Tag).FirstOrDefault()));
                                         listDataAccess.SetParameter(_UpdateCommand, "InputType", "测试");
                                         listDataAccess.SetParameter(_UpdateCommand, "InputName", "系统编辑测试");
                                         listDataAccess.SetParameter(_UpdateCommand, "InputTags", "测试测试");
@@ -443,13 +414,12 @@ namespace Editor.BLL.EditorDB
                                 {
                                     _TaskResult = false;
                                 }
-                                _DBHelper.ReleaseWriter(_WriteConn);
                             }
                         }
                     }
                     catch (Exception ex)
                     {
-                        G.Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
                 });
@@ -468,7 +438,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                G.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -498,10 +468,10 @@ namespace Editor.BLL.EditorDB
                 // Only these group columns are selected when the parents are read.
                 SqlColumn[] _ParentSelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn(){ColumnName = Editor.Domain.EditorDB.JW_Group.Comn.UUID,TableName=Editor.Domain.EditorDB.JW_Group.TableName},
-                    new SqlColumn(){ColumnName = Editor.Domain.EditorDB.JW_Group.Comn.GroupTags,TableName=Editor.Domain.EditorDB.JW_Group.TableName},
-                    new SqlColumn(){ColumnName = Editor.Domain.EditorDB.JW_Group.Comn.GroupName,TableName = Editor.Domain.EditorDB.JW_Group.TableName },
-                    new SqlColumn(){ColumnName=Editor.Domain.EditorDB.JW_Group.Comn.GroupCreateTime,TableName=Editor.Domain.EditorDB.JW_Group.TableName}
+                    new SqlColumn(){ColumnName = Editor.Domain.EditorDB.JW_Group.UUID,TableName=Editor.Domain.EditorDB.JW_Group.TableName},
+                    new SqlColumn(){ColumnName = Editor.Domain.EditorDB.JW_Group.ID,TableName=Editor.Domain.EditorDB.JW_Group.TableName},
+                    new SqlColumn(){ColumnName = Editor.Domain.EditorDB.JW_Group.PlanUUID,TableName = Editor.Domain.EditorDB.JW_Group.TableName },
+                    new SqlColumn(){ColumnName=Editor.Domain.EditorDB.JW_Group.PlanID,TableName=Editor.Domain.EditorDB.JW_Group.TableName}
 
                 };
                 int _TaskTotalCount = aParents.Count;
@@ -520,41 +490,35 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || _TaskResult == false)
                             return;
                         //获取表数据库连接
-                        DbConnection _TempReadConn = _DBHelper.GetReader(_UuidsArray.Length);
-                        DbConnection _TempWriteConn = _DBHelper.GetWriter(_UuidsArray.Length);
+                        DbConnection _TempReadConn = _DBHelper.Conn;
+                        DbConnection _TempWriteConn = _DBHelper.Conn;
 
                         //数据写入父类和父类历史改动
                         {
-                            SqlWhere[] _Wheres = new SqlWhere[] { Editor.Domain.EditorDB.JW_Group.GetWhereUuid(_UuidsArray) };
+                            SqlWhere[] _Wheres = new SqlWhere[] { DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, _UuidList) };
                             // Only groups that exist are returned. An id with no matching group
                             // adds no record and raises no error.
-                            List<JW_Group> _ModelList = Editor.DalInterface.EditorDB.JW_Group.GetModelsByWhere(_TempReadConn, _Wheres, null, null, _ParentSelectColumns);
+                            List<MGroup> _ModelList = ExtendAdRows.GetList<MGroup>(DalFactory.EditorDB.Group, _TempReadConn, _Wheres.ToList(), _ParentSelectColumns);
 
-                            foreach (JW_Group _Model in _ModelList)
+                            foreach (MGroup _Model in _ModelList)
                             {
-                                // Each new record gets a fresh id from IDAgent and copies
-                                // GroupUUID, Version and ILSCode from its group.
-                                JW_Lists _ListsData = new JW_Lists { UUID = IDAgent.NextGuid(), GroupUUID = _Model.UUID, Version = _Model.Version, ILSCode = _Model.ILSCode };
-                                Editor.DalInterface.EditorDB.JW_Lists.Add(_TempWriteConn, _ListsData);
+                                // Each new record is a copy of aData with a fresh id from GuidFactory
+                                // and its group's UUID, online id and plan, tagged new.
+                                MLists _ListsData = ExtendAdRows.CopyOf(aData);
+                                _ListsData.UUID = GuidFactory.GetGuid(aKey); _ListsData.GroupUUID = _Model.UUID; _ListsData.GroupID = _Model.ID; _ListsData.PlanUUID = _Model.PlanUUID; _ListsData.PlanID = _Model.PlanID;
+                                _ListsData.Tag = ETagType.Add; _ListsData.TagBak = ETagType.Add; _ListsData.LastUpdateTime = DateTime.Now;
+                                if (Insert(_TempWriteConn, new List<MLists> { _ListsData }) < 0) { _TaskResult = false; return; }
+                                _GridAgent.Add(EDataType.Lists, _Model.UUID, _ListsData.UUID);
+                                _TreeStatus.Add(EDataType.Lists, _Model.UUID);
 
                             }
-                            // The groups are written back after their child records are added,
-                            // within the same transaction.
-                            Editor.DalInterface.EditorDB.JW_Group.UpdateModelList(_TempWriteConn, _ModelList);
 
                         }
                     }
                     catch (Exception ex)
                     {
-                        G.Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
-                    }
-                    finally
-                    {
-                        // Each batch releases its reader and writer in finally, whether it
-                        // succeeded or threw.
-                        _DBHelper.ReleaseReader();
-                        _DBHelper.ReleaseWriter();
                     }
                 });
 
@@ -575,7 +539,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                G.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -603,9 +567,9 @@ namespace Editor.BLL.EditorDB
                     return false;
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.UUID,TableName=JW_Lists.TableName},
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.GroupUUID,TableName=JW_Lists.TableName},
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.Tag,TableName=JW_Lists.TableName}
+                    new SqlColumn(){ColumnName = JW_Lists.UUID,TableName=JW_Lists.TableName},
+                    new SqlColumn(){ColumnName = JW_Lists.GroupUUID,TableName=JW_Lists.TableName},
+                    new SqlColumn(){ColumnName = JW_Lists.Tag,TableName=JW_Lists.TableName}
                 };
                 // This dictionary is used as a set of touched group ids. It is concurrent because
                 // batches add to it in parallel, and keying by id removes duplicates.
@@ -624,8 +588,8 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || _TaskResult == false)
                             return;
                         //获取表数据库连接
-                        DbConnection _TempReadConn = _DBHelper.GetReader(_UuidsArray.Length);
-                        DbConnection _TempWriteConn = _DBHelper.GetWriter(_UuidsArray.Length);
+                        DbConnection _TempReadConn = _DBHelper.Conn;
+                        DbConnection _TempWriteConn = _DBHelper.Conn;
 
                         {
 
@@ -636,14 +600,14 @@ namespace Editor.BLL.EditorDB
                                 List<SqlWhere> _ListsWheres = new List<SqlWhere>();
                                 // Only the UUID, group and tag columns are needed to choose
                                 // between restore and delete.
-                                SqlWhere _ListsWhere = JW_Lists.GetWhereEqual(ESqlConnectionSign.None, JW_Lists.Comn.UUID, _UuidsArray);
+                                SqlWhere _ListsWhere = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, _UuidList);
                                 _ListsWheres.Add(_ListsWhere);
                                 DbCommand _ListsCommand = listDataAccess.GetSelectCommand(_TempReadConn, _ListsWheres, null, null, _ListsCols);
 
                                 // Both commands are prepared once per batch on the writer and
                                 // reused for each row.
-                                DbCommand _DeleteListsCommand = listDataAccess.GetRestoreCommand(_TempWriteConn, 0);
-                                DbCommand _ListsDeleteCommand = listDataAccess.GetDeleteCommand(_TempWriteConn, 0);
+                                DbCommand _DeleteListsCommand = RestoreCommand(_TempWriteConn);
+                                DbCommand _ListsDeleteCommand = ExtendAdRows.DeleteCommand(listDataAccess, _TempWriteConn);
                                 #endregion
                                 using (DbDataReader _Reader = listDataAccess.ExecuteReader(_ListsCommand))
                                 {
@@ -656,21 +620,21 @@ namespace Editor.BLL.EditorDB
                                             // rolls back everything done so far.
                                             if (aComm.IsCancel)
                                                 return;
-                                            JW_Lists _Model = new JW_Lists();
+                                            MLists _Model = new MLists();
                                             ReaderToModel(_Reader, _Model, _ListsCols);
 
                                             // Rows created since the last save are removed,
                                             // because there is no earlier version to restore them
                                             // to.
-                                            if (_Model.Tag == ETagType.Create)
+                                            if (_Model.Tag == ETagType.Add)
                                             {
                                                 _GridAgent.Delete(EDataType.Lists, _Model.UUID);
-                                                listDataAccess.SetParameter(_ListsDeleteCommand, JW_Lists.Comn.UUID, _Model.UUID);
+                                                listDataAccess.SetParameter(_ListsDeleteCommand, JW_Lists.UUID, _Model.UUID);
                                                 listDataAccess.ExecuteNonQuery(_ListsDeleteCommand);
                                             }
                                             else
                                             {
-                                                listDataAccess.SetParameter(_DeleteListsCommand, JW_Lists.Comn.UUID, _Model.UUID);
+                                                listDataAccess.SetParameter(_DeleteListsCommand, JW_Lists.UUID, _Model.UUID);
                                                 listDataAccess.ExecuteNonQuery(_DeleteListsCommand);
                                             }
 
@@ -689,10 +653,9 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        G.Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
-                    finally { _DBHelper.ReleaseReader(); _DBHelper.ReleaseWriter(); }
                 });
 
                 #endregion
@@ -720,7 +683,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                G.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -741,9 +704,9 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = 
                 {
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.UUID,TableName=JW_Lists.TableName},
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.GroupUUID,TableName=JW_Lists.TableName},
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.Tag,TableName=JW_Lists.TableName}
+                    new SqlColumn(){ColumnName = JW_Lists.UUID,TableName=JW_Lists.TableName},
+                    new SqlColumn(){ColumnName = JW_Lists.GroupUUID,TableName=JW_Lists.TableName},
+                    new SqlColumn(){ColumnName = JW_Lists.Tag,TableName=JW_Lists.TableName}
                 };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
@@ -753,12 +716,12 @@ namespace Editor.BLL.EditorDB
                     SqlColumn[] _ListsCols = _SelectColumns;
                     List<SqlWhere> _ListsWheres = new List<SqlWhere>();
                     // Rows are selected by GroupUUID, so every record of the group is handled.
-                    SqlWhere _ListsWhere = listDataAccess.GetWhereEqual(ESqlConnectionSign.None, JW_Lists.Comn.GroupUUID, aUUID);
+                    SqlWhere _ListsWhere = listDataAccess.GetWhereEqual(ESqlConnectionSign.And, JW_Lists.GroupUUID, aUUID);
                     _ListsWheres.Add(_ListsWhere);
                     DbCommand _ListsCommand = listDataAccess.GetSelectCommand(aConn, _ListsWheres, null, null, _ListsCols);
 
-                    DbCommand _RestoreListsCommand = listDataAccess.GetRestoreCommand(aConn, 0);
-                    DbCommand _DeleteListsCommand = listDataAccess.GetDeleteCommand(aConn, 0);
+                    DbCommand _RestoreListsCommand = RestoreCommand(aConn);
+                    DbCommand _DeleteListsCommand = ExtendAdRows.DeleteCommand(listDataAccess, aConn);
                     #endregion
                     using (DbDataReader _Reader = listDataAccess.ExecuteReader(_ListsCommand))
                     {
@@ -772,19 +735,19 @@ namespace Editor.BLL.EditorDB
                                     return false;
                                 MLists _Data = new MLists();
                                 ReaderToModel(_Reader, _Data, _ListsCols);
-                                JW_Lists _Model = _Data;
+                                MLists _Model = _Data;
 
                                 // Rows still tagged Create are deleted and removed from the grid
                                 // index. Other rows are restored.
-                                if (_Model.Tag == ETagType.Create)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     aGridAgent.Delete(EDataType.Lists, _Model.UUID);
-                                    listDataAccess.SetParameter(_DeleteListsCommand, JW_Lists.Comn.UUID, _Model.UUID);
+                                    listDataAccess.SetParameter(_DeleteListsCommand, JW_Lists.UUID, _Model.UUID);
                                     listDataAccess.ExecuteNonQuery(_DeleteListsCommand);
                                 }
                                 else
                                 {
-                                    listDataAccess.SetParameter(_RestoreListsCommand, JW_Lists.Comn.UUID, _Model.UUID);
+                                    listDataAccess.SetParameter(_RestoreListsCommand, JW_Lists.UUID, _Model.UUID);
                                     listDataAccess.ExecuteNonQuery(_RestoreListsCommand);
                                 }
                                 _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
@@ -805,7 +768,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 // Errors are logged and reported as false. Rolling back is left to the caller.
-                G.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -829,12 +792,12 @@ namespace Editor.BLL.EditorDB
                     return false;
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.UUID,TableName=JW_Lists.TableName},
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.GroupUUID,TableName=JW_Lists.TableName},
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.Tag,TableName=JW_Lists.TableName}
+                    new SqlColumn(){ColumnName = JW_Lists.UUID,TableName=JW_Lists.TableName},
+                    new SqlColumn(){ColumnName = JW_Lists.GroupUUID,TableName=JW_Lists.TableName},
+                    new SqlColumn(){ColumnName = JW_Lists.Tag,TableName=JW_Lists.TableName}
                 };
                 // Only the tag and update time are written for records that are kept.
-                string[] _UpdateColumns = new string[] { JW_Lists.Comn.Tag, JW_Lists.Comn.LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Lists.Tag, JW_Lists.LastUpdateTime };
                 // Touched group ids are collected across parallel batches without duplicates.
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 int _TaskTotalCount = aSelectUuids.Count;
@@ -852,8 +815,8 @@ namespace Editor.BLL.EditorDB
                         if (aComm.IsCancel || _TaskResult == false)
                             return;
                         //获取表数据库连接
-                        DbConnection _TempReadConn = _DBHelper.GetReader(_UuidsArray.Length);
-                        DbConnection _TempWriteConn = _DBHelper.GetWriter(_UuidsArray.Length);
+                        DbConnection _TempReadConn = _DBHelper.Conn;
+                        DbConnection _TempWriteConn = _DBHelper.Conn;
 
                         {
 
@@ -862,12 +825,12 @@ namespace Editor.BLL.EditorDB
                                 #region 参数
                                 SqlColumn[] _ListsCols = _SelectColumns;
                                 List<SqlWhere> _ListsWheres = new List<SqlWhere>();
-                                SqlWhere _ListsWhere = JW_Lists.GetWhereEqual(ESqlConnectionSign.None, JW_Lists.Comn.UUID, _UuidsArray);
+                                SqlWhere _ListsWhere = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, _UuidList);
                                 _ListsWheres.Add(_ListsWhere);
                                 DbCommand _ListsCommand = listDataAccess.GetSelectCommand(_TempReadConn, _ListsWheres, null, null, _ListsCols);
 
-                                DbCommand _ListsUpdateCommand = listDataAccess.GetUpdateCommand(_TempWriteConn, 0, _UpdateColumns);
-                                DbCommand _ListsDeleteCommand = listDataAccess.GetDeleteCommand(_TempWriteConn, 0);
+                                DbCommand _ListsUpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, _TempWriteConn, _UpdateColumns);
+                                DbCommand _ListsDeleteCommand = ExtendAdRows.DeleteCommand(listDataAccess, _TempWriteConn);
                                 #endregion
                                 using (DbDataReader _Reader = listDataAccess.ExecuteReader(_ListsCommand))
                                 {
@@ -879,15 +842,15 @@ namespace Editor.BLL.EditorDB
                                             // rollback is decided after the loop.
                                             if (aComm.IsCancel)
                                                 return;
-                                            JW_Lists _Model = new JW_Lists();
+                                            MLists _Model = new MLists();
                                             ReaderToModel(_Reader, _Model, _ListsCols);
 
                                             // Records created since the last save have nothing to
                                             // keep, so they are removed physically.
-                                            if (_Model.Tag == ETagType.Create)
+                                            if (_Model.Tag == ETagType.Add)
                                             {
                                                 _GridAgent.Delete(EDataType.Lists, _Model.UUID);
-                                                listDataAccess.SetParameter(_ListsDeleteCommand, JW_Lists.Comn.UUID, _Model.UUID);
+                                                listDataAccess.SetParameter(_ListsDeleteCommand, JW_Lists.UUID, _Model.UUID);
                                                 listDataAccess.ExecuteNonQuery(_ListsDeleteCommand);
                                             }
                                             else
@@ -896,7 +859,7 @@ namespace Editor.BLL.EditorDB
                                                 // Each kept row takes the current time at the moment
                                                 // it is written, not one shared stamp.
                                                 _Model.LastUpdateTime = DateTime.Now;
-                                                listDataAccess.SetParameter(_ListsUpdateCommand, JW_Lists.Comn.UUID, _Model.UUID);
+                                                listDataAccess.SetParameter(_ListsUpdateCommand, JW_Lists.UUID, _Model.UUID);
                                                 listDataAccess.SetParameter(_ListsUpdateCommand, _Model, _UpdateColumns);
                                                 listDataAccess.ExecuteNonQuery(_ListsUpdateCommand);
                                             }
@@ -914,10 +877,9 @@ namespace Editor.BLL.EditorDB
                     }
                     catch (Exception ex)
                     {
-                        G.Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                         _TaskResult = false;
                     }
-                    finally { _DBHelper.ReleaseReader(); _DBHelper.ReleaseWriter(); }
                 });
 
                 #endregion
@@ -943,7 +905,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 _DBHelper.Rollback();
-                G.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
             finally
@@ -964,11 +926,11 @@ namespace Editor.BLL.EditorDB
 
                 SqlColumn[] _SelectColumns = new SqlColumn[]
                 {
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.UUID,TableName=JW_Lists.TableName},
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.GroupUUID,TableName=JW_Lists.TableName},
-                    new SqlColumn(){ColumnName = JW_Lists.Comn.Tag,TableName=JW_Lists.TableName}
+                    new SqlColumn(){ColumnName = JW_Lists.UUID,TableName=JW_Lists.TableName},
+                    new SqlColumn(){ColumnName = JW_Lists.GroupUUID,TableName=JW_Lists.TableName},
+                    new SqlColumn(){ColumnName = JW_Lists.Tag,TableName=JW_Lists.TableName}
                 };
-                string[] _UpdateColumns = new string[] { JW_Lists.Comn.Tag, JW_Lists.Comn.LastUpdateTime };
+                string[] _UpdateColumns = new string[] { JW_Lists.Tag, JW_Lists.LastUpdateTime };
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                 #region 数据删除,先删除或者修改非继承的数据，防止在父类删除之前结束循环，导致父类删除，但是数据不删除，产生脏数据
@@ -977,12 +939,12 @@ namespace Editor.BLL.EditorDB
                     SqlColumn[] _ListsCols = _SelectColumns;
                     List<SqlWhere> _ListsWheres = new List<SqlWhere>();
                     // Every record of the given group is selected.
-                    SqlWhere _ListsWhere = listDataAccess.GetWhereEqual(ESqlConnectionSign.None, JW_Lists.Comn.GroupUUID, aUUID);
+                    SqlWhere _ListsWhere = listDataAccess.GetWhereEqual(ESqlConnectionSign.And, JW_Lists.GroupUUID, aUUID);
                     _ListsWheres.Add(_ListsWhere);
                     DbCommand _ListsCommand = listDataAccess.GetSelectCommand(aConn, _ListsWheres, null, null, _ListsCols);
 
-                    DbCommand _ListsUpdateCommand = listDataAccess.GetUpdateCommand(aConn, 0, _UpdateColumns);
-                    DbCommand _ListsDeleteCommand = listDataAccess.GetDeleteCommand(aConn, 0);
+                    DbCommand _ListsUpdateCommand = ExtendAdRows.UpdateCommand(listDataAccess, aConn, _UpdateColumns);
+                    DbCommand _ListsDeleteCommand = ExtendAdRows.DeleteCommand(listDataAccess, aConn);
                     #endregion
                     using (DbDataReader _Reader = listDataAccess.ExecuteReader(_ListsCommand))
                     {
@@ -996,21 +958,21 @@ namespace Editor.BLL.EditorDB
                                     return false;
                                 MLists _Data = new MLists();
                                 ReaderToModel(_Reader, _Data, _ListsCols);
-                                JW_Lists _Model = _Data;
+                                MLists _Model = _Data;
 
                                 // Rows tagged Create are removed physically. Other rows keep their
                                 // data and only get a new tag and update time.
-                                if (_Model.Tag == ETagType.Create)
+                                if (_Model.Tag == ETagType.Add)
                                 {
                                     aGridAgent.Delete(EDataType.Lists, _Model.UUID);
-                                    listDataAccess.SetParameter(_ListsDeleteCommand, JW_Lists.Comn.UUID, _Model.UUID);
+                                    listDataAccess.SetParameter(_ListsDeleteCommand, JW_Lists.UUID, _Model.UUID);
                                     listDataAccess.ExecuteNonQuery(_ListsDeleteCommand);
                                 }
                                 else
                                 {
                                     _Model.Tag = ETagType.Update;
                                     _Model.LastUpdateTime = DateTime.Now;
-                                    listDataAccess.SetParameter(_ListsUpdateCommand, JW_Lists.Comn.UUID, _Model.UUID);
+                                    listDataAccess.SetParameter(_ListsUpdateCommand, JW_Lists.UUID, _Model.UUID);
                                     listDataAccess.SetParameter(_ListsUpdateCommand, _Model, _UpdateColumns);
                                     listDataAccess.ExecuteNonQuery(_ListsUpdateCommand);
                                 }
@@ -1036,7 +998,7 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
                 // Errors are logged and returned as false, without a rollback here.
-                G.Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }

@@ -30,25 +30,6 @@ namespace Editor.BLL.EditorDB
         }
     }
 
-    public partial class BLists
-    {
-        /// <summary>
-        /// 单元恢复时恢复其下的数据
-        /// </summary>
-        public static bool ParentRestore(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Restore(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Lists, EDataType.Lists, aUUID);
-        }
-
-        /// <summary>
-        /// 单元删除时删除其下的数据
-        /// </summary>
-        public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Lists, EDataType.Lists, aUUID);
-        }
-    }
-
     public partial class BLinks
     {
         /// <summary>

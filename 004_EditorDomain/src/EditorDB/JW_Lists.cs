@@ -85,5 +85,18 @@ namespace Editor.Domain.EditorDB
         public const string ClickTitle6Bak = "ClickTitle6Bak";
         public const string Cause = "Cause";
         public const string LastUpdateTime = "LastUpdateTime";
+        // 列表的类型、要点、输入输出与最后修改人（BLists 的默认表头编辑与测试用语清除）
+        public const string ListTypeName = "ListTypeName";
+        public const string KeypointType = "KeypointType";
+        public const string KeypointName = "KeypointName";
+        public const string KeypointTags = "KeypointTags";
+        public const string QualityStandard = "QualityStandard";
+        public const string Label = "Label";
+        public const string InputType = "InputType";
+        public const string InputName = "InputName";
+        public const string InputTags = "InputTags";
+        public const string OutputType = "OutputType";
+        public const string OutputTags = "OutputTags";
+        public const string LastUpdateUser = "LastUpdateUser";
     }
 }

@@ -88,6 +88,18 @@ namespace Editor.Domain.EditorDB
         public string ClickTitle6Bak { get; set; }
         public string Cause { get; set; }
         public DateTime LastUpdateTime { get; set; }
+        public string ListTypeName { get; set; }
+        public string KeypointType { get; set; }
+        public string KeypointName { get; set; }
+        public string KeypointTags { get; set; }
+        public string QualityStandard { get; set; }
+        public string Label { get; set; }
+        public string InputType { get; set; }
+        public string InputName { get; set; }
+        public string InputTags { get; set; }
+        public string OutputType { get; set; }
+        public string OutputTags { get; set; }
+        public string LastUpdateUser { get; set; }
         #endregion
 
         #region 读库赋值
@@ -169,6 +181,18 @@ namespace Editor.Domain.EditorDB
         public void SqlSetClickTitle6Bak(object aValue) { this.ClickTitle6Bak = MyConvert.ToStr(aValue); }
         public void SqlSetCause(object aValue) { this.Cause = MyConvert.ToStr(aValue); }
         public void SqlSetLastUpdateTime(object aValue) { this.LastUpdateTime = MyConvert.ToDateTime(aValue); }
+        public void SqlSetListTypeName(object aValue) { this.ListTypeName = MyConvert.ToStr(aValue); }
+        public void SqlSetKeypointType(object aValue) { this.KeypointType = MyConvert.ToStr(aValue); }
+        public void SqlSetKeypointName(object aValue) { this.KeypointName = MyConvert.ToStr(aValue); }
+        public void SqlSetKeypointTags(object aValue) { this.KeypointTags = MyConvert.ToStr(aValue); }
+        public void SqlSetQualityStandard(object aValue) { this.QualityStandard = MyConvert.ToStr(aValue); }
+        public void SqlSetLabel(object aValue) { this.Label = MyConvert.ToStr(aValue); }
+        public void SqlSetInputType(object aValue) { this.InputType = MyConvert.ToStr(aValue); }
+        public void SqlSetInputName(object aValue) { this.InputName = MyConvert.ToStr(aValue); }
+        public void SqlSetInputTags(object aValue) { this.InputTags = MyConvert.ToStr(aValue); }
+        public void SqlSetOutputType(object aValue) { this.OutputType = MyConvert.ToStr(aValue); }
+        public void SqlSetOutputTags(object aValue) { this.OutputTags = MyConvert.ToStr(aValue); }
+        public void SqlSetLastUpdateUser(object aValue) { this.LastUpdateUser = MyConvert.ToStr(aValue); }
         #endregion
     }
 }
