@@ -15,7 +15,7 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// The guide, short-guide and list edits of BGuides/BShortGuides/BLists as their screens call them, over an
-    /// account database in a temp folder (online ids 26001–26099).
+    /// account database in a temp folder (online ids 26001–26199).
     /// </summary>
     [Collection("EditorDb")]
     public class GuidesListsEditTests : IDisposable
@@ -176,6 +176,82 @@ namespace Enterprise.Tests
             List<Pro.QH360API.Model.Request.FengWuRequest.ListsType> _Lists = BLists.ConvertToAPIModel(BLists.GetByIndex(this._Conn, 300));
             Assert.Equal(new[] { "列一", "列二" }, _Lists.ConvertAll(aItem => aItem.title));
             Assert.Equal("http://a.example/l", _Lists[0].url);
+        }
+
+        private void Execute(string aSql)
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = aSql;
+                _Comm.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void ShortGuides_PauseAndEditDefaultWriteTheirColumns()
+        {
+            Execute("INSERT INTO JW_ShortGuides (UUID, ID, PlanUUID, PlanID, GroupUUID, GroupID, Tag, TagBak, Pause, Title1, DescriptionAppend) VALUES (210, 26100, 1, 26001, 10, 26002, 0, 0, 0, '短一', 'old')");
+
+            Assert.True(BShortGuides.EditPause(new TaskCommand(), this._Key, new List<long>() { 210 }, EPause.pause));
+            Assert.Equal((long)EPause.pause, Scalar("SELECT Pause FROM JW_ShortGuides WHERE UUID = 210"));
+            Assert.Equal(10L, Scalar("SELECT GroupUUID FROM JW_ShortGuides WHERE UUID = 210"));
+
+            Assert.True(BShortGuides.EditDefault(new TaskCommand(), this._Key, new List<long>() { 210 }, "追加", JW_ShortGuides.DescriptionAppend));
+            Assert.Equal("追加", Scalar("SELECT DescriptionAppend FROM JW_ShortGuides WHERE UUID = 210"));
+            Assert.Equal("短一", Scalar("SELECT Title1 FROM JW_ShortGuides WHERE UUID = 210"));
+        }
+
+        [Fact]
+        public void ShortGuides_DeleteTagsTheRowDeletedAndRemovesANewOne_RestoreBringsItBack()
+        {
+            Execute("INSERT INTO JW_ShortGuides (UUID, ID, PlanUUID, PlanID, GroupUUID, GroupID, Tag, TagBak, Title1, Title1Bak) VALUES (211, 26101, 1, 26001, 10, 26002, 0, 0, '短一', '短一')");
+            Execute("INSERT INTO JW_ShortGuides (UUID, ID, PlanUUID, PlanID, GroupUUID, GroupID, Tag, TagBak, Title1) VALUES (212, 0, 1, 26001, 10, 26002, 1, 1, '新短')");
+
+            Assert.True(BShortGuides.Delete(new TaskCommand(), this._Key, new List<long>() { 211, 212 }));
+            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_ShortGuides WHERE UUID = 211"));
+            Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM JW_ShortGuides WHERE UUID = 212"));
+
+            Execute("UPDATE JW_ShortGuides SET Title1 = '改过' WHERE UUID = 211");
+            Assert.True(BShortGuides.Restore(new TaskCommand(), this._Key, new List<long>() { 211 }));
+            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_ShortGuides WHERE UUID = 211"));
+            Assert.Equal("短一", Scalar("SELECT Title1 FROM JW_ShortGuides WHERE UUID = 211"));
+        }
+
+        [Fact]
+        public void Lists_AddInsertsACopyUnderEachChosenGroupAsNew()
+        {
+            Assert.True(BLists.Add(new TaskCommand(), this._Key, new List<long>() { 10, 11 }, new MLists() { Title1 = "列新", Url1 = "http://a.example/n" }));
+
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Lists WHERE Title1 = '列新' AND GroupUUID = 10 AND GroupID = 26002 AND PlanUUID = 1 AND PlanID = 26001 AND ID = 0 AND Tag = 1"));
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Lists WHERE Title1 = '列新' AND GroupUUID = 11 AND GroupID = 26006 AND PlanUUID = 2 AND Tag = 1"));
+        }
+
+        [Fact]
+        public void Lists_EditDefaultWritesTheColumnTheUserAndTheChangedTag()
+        {
+            DBKey.UserIndex = "user26102";
+            Execute("INSERT INTO JW_Lists (UUID, ID, PlanUUID, PlanID, GroupUUID, GroupID, Tag, TagBak, Title1) VALUES (310, 26102, 1, 26001, 10, 26002, 0, 0, '列一')");
+
+            Assert.True(BLists.EditDefault(new TaskCommand(), this._Key, new List<long>() { 310 }, "类型", JW_Lists.ListTypeName));
+            Assert.Equal("类型", Scalar("SELECT ListTypeName FROM JW_Lists WHERE UUID = 310"));
+            Assert.Equal("user26102", Scalar("SELECT LastUpdateUser FROM JW_Lists WHERE UUID = 310"));
+            Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Lists WHERE UUID = 310"));
+        }
+
+        [Fact]
+        public void Lists_DeleteTagsTheRowDeletedAndRemovesANewOne_RestoreBringsItBack()
+        {
+            Execute("INSERT INTO JW_Lists (UUID, ID, PlanUUID, PlanID, GroupUUID, GroupID, Tag, TagBak, Title1, Title1Bak) VALUES (311, 26103, 1, 26001, 10, 26002, 0, 0, '列一', '列一')");
+            Execute("INSERT INTO JW_Lists (UUID, ID, PlanUUID, PlanID, GroupUUID, GroupID, Tag, TagBak, Title1) VALUES (312, 0, 1, 26001, 10, 26002, 1, 1, '列新')");
+
+            Assert.True(BLists.Delete(new TaskCommand(), this._Key, new List<long>() { 311, 312 }));
+            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Lists WHERE UUID = 311"));
+            Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM JW_Lists WHERE UUID = 312"));
+
+            Execute("UPDATE JW_Lists SET Title1 = '改过' WHERE UUID = 311");
+            Assert.True(BLists.Restore(new TaskCommand(), this._Key, new List<long>() { 311 }));
+            Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Lists WHERE UUID = 311"));
+            Assert.Equal("列一", Scalar("SELECT Title1 FROM JW_Lists WHERE UUID = 311"));
         }
 
         [Fact]

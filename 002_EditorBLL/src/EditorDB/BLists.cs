@@ -855,7 +855,7 @@ namespace Editor.BLL.EditorDB
                                             }
                                             else
                                             {
-                                                _Model.Tag = ETagType.Update;
+                                                _Model.Tag = ETagType.Delete;
                                                 // Each kept row takes the current time at the moment
                                                 // it is written, not one shared stamp.
                                                 _Model.LastUpdateTime = DateTime.Now;
@@ -970,7 +970,7 @@ namespace Editor.BLL.EditorDB
                                 }
                                 else
                                 {
-                                    _Model.Tag = ETagType.Update;
+                                    _Model.Tag = ETagType.Delete;
                                     _Model.LastUpdateTime = DateTime.Now;
                                     listDataAccess.SetParameter(_ListsUpdateCommand, JW_Lists.UUID, _Model.UUID);
                                     listDataAccess.SetParameter(_ListsUpdateCommand, _Model, _UpdateColumns);
