@@ -30,7 +30,7 @@ namespace Editor.BLL.EditorDB
         {
             // The same data-type code picks the table, the key column, the grid and tree entries,
             // and the code-map update, so all of them must stay on the guides type.
-            int mDataType = MGuides.JW_Table_DataType;
+            int mDataType = (int)EDataType.Guides;
 
             // Starts empty. LocalStatusFactory and TaskStartHandleLocalKeyTable fill it, and later
             // it filters both the count and every page.
@@ -39,18 +39,17 @@ namespace Editor.BLL.EditorDB
             #region 添加内容主数据
             var _TaskResult = true;
 
-            var _AbTableName = MEnum.GetTableName((EDataType)mDataType);
-            var _AbColumnName = GetColumnName(mDataType, (int)EnumJW_Guides.ID);
+            var _AbTableName = JW_Guides.TableName;
+            var _AbColumnName = JW_Guides.UUID;
 
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = 0;
 
             // BeforeTaskStart has to return Run before any work is done, and AfterTaskRun is
             // called after the loop whether the body ran or not.
-            var localFactory = new LocalStatusFactory(_ListKeyColumnValue, _AbTableName, _AbColumnName);
             // This is a while so that break can leave the block early. The body never runs more
             // than once, because it always breaks at the end.
-            while (localFactory.BeforeTaskStart() == EBeforeTaskStart.Run)
+            while (aComm.Tasks != null)
             {
                 if (aComm.IsCancel == true)
                 {
@@ -59,29 +58,26 @@ namespace Editor.BLL.EditorDB
 
                 // The total is counted before the key table is reworked, so the progress
                 // denominator may not match the rows processed later.
-                var dataCount = DalFactory.EditorDB.Guides.GetCountBy(_DBHelper.Conn, _ListKeyColumnValue);
+                var dataCount = aComm.Tasks.Count;
                 _TaskTotalCount = dataCount;
 
                 #region 部分特殊表的操作
                 // Passed by ref because the call may replace the list. The paging filter below
                 // reads whatever this call leaves behind.
-                LocalStatusFactory.TaskStartHandleLocalKeyTable(ref _ListKeyColumnValue, _AbTableName);
                 // Columns read back from the group reader. GroupUUID is passed as an argument to
                 // GetColumnsName, so this list depends on how that method treats it.
-                var _ParentSelectColumns = new MGuides().GetColumnsName(true, new string[] { MGuides.JW_Table_ColumnName.GroupUUID });
+                var _ParentSelectColumns = new List<SqlColumn> { new SqlColumn { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName }, new SqlColumn { ColumnName = JW_Group.ID, TableName = JW_Group.TableName }, new SqlColumn { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName }, new SqlColumn { ColumnName = JW_Group.PlanID, TableName = JW_Group.TableName } };
 
                 #endregion
 
                 // A null model means there is no starting key, so nothing is paged and the task
                 // goes straight to AfterTaskRun.
-                var localModel = localFactory.GetMaxModel();
+                var localModel = aComm.Tasks;
                 if (localModel != null)
                 {
-                    // Paging starts from rows whose key is strictly greater than the stored
-                    // maximum. The same localWhere object is reused for every page and is never
-                    // moved forward here, so ending the loop depends on the page query or on an
-                    // error.
-                    SqlWhere localWhere = new SqlWhere(_AbColumnName, localModel.ColumnValue, ESqlSign.大于);
+                    // Paging runs over the task's rows by UUID: each page takes the rows whose
+                    // UUID is greater than the largest of the page before.
+                    long localWhere = 0;
 
                     // The cap bounds the loop. With a page size of 500 it allows at most 4000
                     // pages. k is only a counter and is never used as an offset.
@@ -98,19 +94,10 @@ namespace Editor.BLL.EditorDB
                             break;
                         }
 
-                        List<SqlWhere> xListWhere = new List<SqlWhere>();
-                        xListWhere.Add(localWhere);
-                        #region 特殊表的使用
-                        if (_ListKeyColumnValue != null)
-                        {
-                            xListWhere.AddRange(DalFactory.EditorDB.Guides.GetWhereBy(_ListKeyColumnValue));
-                        }
-                        #endregion
-
 
                         // Gets at most _SQLPagingSize_ guide rows per page. The fourth argument
                         // here is true, while the other three tasks pass false.
-                        var _ListResult = DalFactory.EditorDB.Guides.GetData(_DBHelper.Conn, xListWhere, null, true, null, _SQLPagingSize_);
+                        var _ListResult = TaskPage(_DBHelper.Conn, localModel, localWhere);
 
 
                         // An empty page is the normal way the loop ends.
@@ -118,13 +105,14 @@ namespace Editor.BLL.EditorDB
                         {
                             break;
                         }
+                        localWhere = _ListResult.Max(x => x.UUID);
 
                         // Collects parent UUIDs, and these are matched against group UUIDs below.
                         // Duplicates are kept as they are and passed to the contain filter.
                         var taskUuid = new List<long>();
                         foreach(var item in _ListResult)
                         {
-                            taskUuid.Add(item.ParentUUID);
+                            taskUuid.Add(item.GroupUUID);
                         }
 
                         #region 事前线程处理
@@ -136,7 +124,7 @@ namespace Editor.BLL.EditorDB
                                 // Builds a single IN-style condition on group UUID for the whole
                                 // page, so the group reader returns each matching group once even
                                 // when UUIDs repeat.
-                                var itemSqlWhere = DalFactory.EditorDB.Group.GetWhereContain((ESqlConnectionSign)ESqlConnectionSign.End, MGroup.JW_Table_ColumnName.UUID, taskUuid);
+                                var itemSqlWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
                                 _SqlWheres.Add(itemSqlWhere);
                                 // One prepared insert command is reused for every row. Its
                                 // parameters are overwritten before each execute.
@@ -159,16 +147,15 @@ namespace Editor.BLL.EditorDB
                                                 break;
                                             }
 
-                                            MGuides _AddModel = new MGuides();
+                                            MGuides _AddModel = CopyOf(aData);
                                             // Copies the template first, then overwrites the
                                             // parent keys with values from the group row, so the
                                             // template's own parent fields never reach the
                                             // database.
-                                            _AddModel.BaseCopy(aData);
-                                            _AddModel.GroupID = MyConvert.ToLong(_Reader[MGroup.JW_Table_ColumnName.ID]);
-                                            _AddModel.GroupUUID = MyConvert.ToLong(_Reader[MGroup.JW_Table_ColumnName.UUID]);
-                                            _AddModel.PlanID = MyConvert.ToLong(_Reader[MGroup.JW_Table_ColumnName.PlanID]);
-                                            _AddModel.PlanUUID = MyConvert.ToLong(_Reader[MGroup.JW_Table_ColumnName.PlanUUID]);
+                                            _AddModel.GroupID = MyConvert.ToLong(_Reader[JW_Group.ID]);
+                                            _AddModel.GroupUUID = MyConvert.ToLong(_Reader[JW_Group.UUID]);
+                                            _AddModel.PlanID = MyConvert.ToLong(_Reader[JW_Group.PlanID]);
+                                            _AddModel.PlanUUID = MyConvert.ToLong(_Reader[JW_Group.PlanUUID]);
 
                                             // An ID of 0 marks the row as new. The UUID comes from
                                             // aKey and is the key used in the grid and tree
@@ -181,8 +168,8 @@ namespace Editor.BLL.EditorDB
                                             // The indexes are updated only after the insert
                                             // succeeds. If the insert throws, the row is left out
                                             // of both indexes.
-                                            _GridAgent.Add((EDataType)MGuides.JW_Table_DataType, _AddModel.GroupUUID, _AddModel.UUID);
-                                            _TreeStatus.Add((EDataType)MGuides.JW_Table_DataType, _AddModel.GroupUUID);
+                                            _GridAgent.Add(EDataType.Guides, _AddModel.GroupUUID, _AddModel.UUID);
+                                            _TreeStatus.Add(EDataType.Guides, _AddModel.GroupUUID);
 
                                             // The count and report happen per inserted row, so the
                                             // current count can pass the total taken before the
@@ -198,20 +185,18 @@ namespace Editor.BLL.EditorDB
                         {
                             // Errors are logged, not thrown again. The caller only sees the result
                             // through the logs and through the task stopping early.
-                            AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
 
                         // Runs for every page that was fetched, even after a failure or cancel
                         // inside the try, because it sits outside the try.
-                        Factory.CodeMapUpdate.FunctionHandle(mDataType, (_DBHelper.Conn as SQLiteConnection), aComm, _ListResult);
 
                         #endregion
                     }
                 }
                 break;
             }
-            localFactory.AfterTaskRun();
             #endregion
         }
 
@@ -222,21 +207,19 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static void TaskDelete(TaskCommand aComm, DBHelper _DBHelper, TreeEditStatusFactory _TreeStatus, GridIndexFactory _GridAgent)
         {
-            int mDataType = MGuides.JW_Table_DataType;
+            int mDataType = (int)EDataType.Guides;
 
             var _TaskResult = true;
 
-            var _AbTableName = MEnum.GetTableName((EDataType)mDataType);
-            var _AbColumnName = GetColumnName(mDataType, (int)EnumJW_Guides.GroupUUID);
+            var _AbTableName = JW_Guides.TableName;
+            var _AbColumnName = JW_Guides.UUID;
 
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = 0;
 
             // Parent groups are collected here, but nothing in this method reads them afterwards.
             var _ParentDic = new ConcurrentDictionary<long, long>();
-
-            var localFactory = new LocalStatusFactory(_AbTableName, _AbColumnName);
-            while (localFactory.BeforeTaskStart() == EBeforeTaskStart.Run)
+            while (aComm.Tasks != null)
             {
                 if (aComm.IsCancel == true)
                 {
@@ -245,13 +228,13 @@ namespace Editor.BLL.EditorDB
 
                 // A null filter counts every guide, so the total can be larger than the number of
                 // rows this task handles.
-                var dataCount = DalFactory.EditorDB.Guides.GetCountBy(_DBHelper.Conn, null);
+                var dataCount = aComm.Tasks.Count;
                 _TaskTotalCount = dataCount;
-                var localModel = localFactory.GetMaxModel();
+                var localModel = aComm.Tasks;
                 if (localModel != null)
                 {
                     // The key here is GroupUUID, not ID, so pages are split by parent key.
-                    SqlWhere localWhere = new SqlWhere(_AbColumnName, localModel.ColumnValue, ESqlSign.大于);
+                    long localWhere = 0;
 
                     for (var k = 0; k < 2000000; k += _SQLPagingSize_)
                     {
@@ -264,25 +247,21 @@ namespace Editor.BLL.EditorDB
                             break;
                         }
 
-                        List<SqlWhere> xListWhere = new List<SqlWhere>();
-                        xListWhere.Add(localWhere);
-
-                        var _ListResult = DalFactory.EditorDB.Guides.GetData(_DBHelper.Conn, xListWhere, null, false, null, _SQLPagingSize_);
+                        var _ListResult = TaskPage(_DBHelper.Conn, localModel, localWhere);
                         if (_ListResult.Count <= 0)
                         {
                             break;
                         }
+                        localWhere = _ListResult.Max(x => x.UUID);
 
                         // This column list is used both by the select and by ReaderToModel, so the
                         // two must stay the same.
-                        var _SelectColumns = new MGuides().GetColumnsName(true, new string[] { MGuides.JW_Table_ColumnName.GroupUUID });
+                        var _SelectColumns = GuideColumns( JW_Guides.GroupUUID );
 
                         var taskUuid = new List<long>();
                         foreach (var item in _ListResult)
                         {
-                            // The filter is built from parent GroupUUID values, yet it is matched
-                            // against guide UUID below.
-                            taskUuid.Add(item.GroupUUID);
+                            taskUuid.Add(item.UUID);
                         }
                         #region 事前线程处理
                         try
@@ -290,15 +269,15 @@ namespace Editor.BLL.EditorDB
                             if (_TaskResult == true && aComm.IsCancel == false)
                             {
                                 List<SqlWhere> _SqlWheres = new List<SqlWhere>();
-                                var itemSqlWhere = guidesDal.GetWhereContain((ESqlConnectionSign)ESqlConnectionSign.End, MGuides.JW_Table_ColumnName.UUID,taskUuid);
+                                var itemSqlWhere = guidesDal.GetWhereContain(ESqlConnectionSign.And, JW_Guides.UUID,taskUuid);
                                 _SqlWheres.Add(itemSqlWhere);
 
                                 var _SelectCommand = guidesDal.GetSelectCommand(_DBHelper.Conn, _SqlWheres, null, null, _SelectColumns);
 
                                 // The 0 argument is passed as is. The UUID parameter is set per
                                 // row before each execute.
-                                var _RestoreCommand = guidesDal.GetRestoreCommand(_DBHelper.Conn, 0);
-                                var _DeleteCommand = guidesDal.GetDeleteCommand(_DBHelper.Conn, 0);
+                                var _RestoreCommand = ExtendAdRows.RestoreCommand(guidesDal, _DBHelper.Conn, JW_Guides.TableName, typeof(JW_Guides).GetFields().Select(aField => (string)aField.GetValue(null)));
+                                var _DeleteCommand = ExtendAdRows.DeleteCommand(guidesDal, _DBHelper.Conn);
                                 // The using block disposes the reader even when a row throws,
                                 // which leaves the connection free for the code-map update that
                                 // follows.
@@ -324,23 +303,23 @@ namespace Editor.BLL.EditorDB
                                             // copy to go back to, so it is deleted outright and
                                             // dropped from the grid first. Any other row is
                                             // restored in place.
-                                            if (_DeleteModel.Tag == ETagType.新增)
+                                            if (_DeleteModel.Tag == ETagType.Add)
                                             {
-                                                _GridAgent.Delete((EDataType)MGuides.JW_Table_DataType, _DeleteModel.UUID);
+                                                _GridAgent.Delete(EDataType.Guides, _DeleteModel.UUID);
 
-                                                guidesDal.SetParameter(_DeleteCommand, MGuides.JW_Table_ColumnName.UUID, _DeleteModel.UUID);
+                                                guidesDal.SetParameter(_DeleteCommand, JW_Guides.UUID, _DeleteModel.UUID);
                                                 guidesDal.ExecuteNonQuery(_DeleteCommand);
                                             }
                                             else
                                             {
-                                                guidesDal.SetParameter(_RestoreCommand, MGuides.JW_Table_ColumnName.UUID, _DeleteModel.UUID);
+                                                guidesDal.SetParameter(_RestoreCommand, JW_Guides.UUID, _DeleteModel.UUID);
                                                 guidesDal.ExecuteNonQuery(_RestoreCommand);
                                             }
 
                                             // The value is assigned by index, so the same group
                                             // seen more than once keeps a single entry.
                                             _ParentDic[_DeleteModel.GroupUUID] = _DeleteModel.GroupUUID;
-                                            _TreeStatus.Add((EDataType)MGuides.JW_Table_DataType, _DeleteModel.GroupUUID);
+                                            _TreeStatus.Add(EDataType.Guides, _DeleteModel.GroupUUID);
 
                                             MyTools.CountIncrement(ref _TaskCurrentCount);
                                             aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -351,11 +330,9 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
-
-                        Factory.CodeMapUpdate.FunctionHandle(mDataType, (_DBHelper.Conn as SQLiteConnection), aComm, _ListResult);
 
                         #endregion
 
@@ -363,7 +340,6 @@ namespace Editor.BLL.EditorDB
                 }
                 break;
             }
-            localFactory.AfterTaskRun();
         }
 
         /// <summary>
@@ -372,31 +348,29 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static void TaskEdit(TaskCommand aComm, DBHelper _DBHelper, TreeEditStatusFactory _TreeStatus, GridIndexFactory _GridAgent, params string[] EditKeys)
         {
-            int mDataType = MGuides.JW_Table_DataType;
+            int mDataType = (int)EDataType.Guides;
 
             var _TaskResult = true;
-            var _AbTableName = MEnum.GetTableName((EDataType)mDataType);
-            var _AbColumnName = GetColumnName(mDataType, (int)EnumJW_Guides.GroupUUID);
+            var _AbTableName = JW_Guides.TableName;
+            var _AbColumnName = JW_Guides.UUID;
 
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = 0;
 
             var _ParentDic = new ConcurrentDictionary<long, long>();
-
-            var localFactory = new LocalStatusFactory(_AbTableName, _AbColumnName);
-            while (localFactory.BeforeTaskStart() == EBeforeTaskStart.Run)
+            while (aComm.Tasks != null)
             {
                 if (aComm.IsCancel == true)
                 {
                     break;
                 }
 
-                var dataCount = DalFactory.EditorDB.Guides.GetCountBy(_DBHelper.Conn, null);
+                var dataCount = aComm.Tasks.Count;
                 _TaskTotalCount = dataCount;
-                var localModel = localFactory.GetMaxModel();
+                var localModel = aComm.Tasks;
                 if (localModel != null)
                 {
-                    SqlWhere localWhere = new SqlWhere(_AbColumnName, localModel.ColumnValue, ESqlSign.大于);
+                    long localWhere = 0;
 
                     for (var k = 0; k < 2000000; k += _SQLPagingSize_)
                     {
@@ -408,20 +382,18 @@ namespace Editor.BLL.EditorDB
                         {
                             break;
                         }
-
-                        List<SqlWhere> xListWhere = new List<SqlWhere>();
-                        xListWhere.Add(localWhere);
-                        var _ListResult = DalFactory.EditorDB.Guides.GetData(_DBHelper.Conn, xListWhere, null, false, null, _SQLPagingSize_);
+                        var _ListResult = TaskPage(_DBHelper.Conn, localModel, localWhere);
                         if (_ListResult.Count <= 0)
                         {
                             break;
                         }
+                        localWhere = _ListResult.Max(x => x.UUID);
 
-                        var _SelectColumns = new MGuides().GetColumnsName(true, new string[] { MGuides.JW_Table_ColumnName.GroupUUID });
+                        var _SelectColumns = GuideColumns( JW_Guides.GroupUUID );
                         // The ID, UUID and plan and group keys are passed with the update columns.
                         // GetColumnsName decides whether they are written, so the keys may stay as
                         // they are.
-                        var _UpdateColumns = new MGuides().GetColumnsName(true, new string[] { MGuides.JW_Table_ColumnName.ID, MGuides.JW_Table_ColumnName.UUID, MGuides.JW_Table_ColumnName.PlanID, MGuides.JW_Table_ColumnName.PlanUUID, MGuides.JW_Table_ColumnName.GroupID, MGuides.JW_Table_ColumnName.GroupUUID });
+                        var _UpdateColumns = GuideColumnsExcept( JW_Guides.ID, JW_Guides.UUID, JW_Guides.PlanID, JW_Guides.PlanUUID, JW_Guides.GroupID, JW_Guides.GroupUUID );
 
                         var taskUuid = new List<long>();
                         foreach (var item in _ListResult)
@@ -436,13 +408,13 @@ namespace Editor.BLL.EditorDB
                             if (_TaskResult == true && aComm.IsCancel == false)
                             {
                                 List<SqlWhere> _SqlWheres = new List<SqlWhere>();
-                                var itemSqlWhere = guidesDal.GetWhereContain((ESqlConnectionSign)ESqlConnectionSign.End, MGuides.JW_Table_ColumnName.UUID,taskUuid);
+                                var itemSqlWhere = guidesDal.GetWhereContain(ESqlConnectionSign.And, JW_Guides.UUID,taskUuid);
                                 _SqlWheres.Add(itemSqlWhere);
 
                                 var _SelectCommand = guidesDal.GetSelectCommand(_DBHelper.Conn, _SqlWheres, null, null, _SelectColumns);
 
-                                var _UpdateCommand = guidesDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                                var _DeleteCommand = guidesDal.GetDeleteCommand(_DBHelper.Conn, 0);
+                                var _UpdateCommand = ExtendAdRows.UpdateCommand(guidesDal, _DBHelper.Conn, _UpdateColumns);
+                                var _DeleteCommand = ExtendAdRows.DeleteCommand(guidesDal, _DBHelper.Conn);
                                 using (var _DataReader = guidesDal.ExecuteReader(_SelectCommand))
                                 {
                                     if (_DataReader != null)
@@ -464,16 +436,16 @@ namespace Editor.BLL.EditorDB
                                             // A new-only row is removed instead of being marked
                                             // edited, so it never turns into a 修改 row that has no
                                             // server copy behind it.
-                                            if (_EditModel.Tag == ETagType.新增)
+                                            if (_EditModel.Tag == ETagType.Add)
                                             {
-                                                _GridAgent.Delete((EDataType)MGuides.JW_Table_DataType, _EditModel.UUID);
+                                                _GridAgent.Delete(EDataType.Guides, _EditModel.UUID);
 
-                                                guidesDal.SetParameter(_DeleteCommand, MGuides.JW_Table_ColumnName.UUID, _EditModel.UUID);
+                                                guidesDal.SetParameter(_DeleteCommand, JW_Guides.UUID, _EditModel.UUID);
                                                 guidesDal.ExecuteNonQuery(_DeleteCommand);
                                             }
                                             else
                                             {
-                                                _EditModel.Tag = ETagType.修改;
+                                                _EditModel.Tag = ETagType.Update;
                                                 // Uses local time, so it is not comparable across
                                                 // time zones.
                                                 _EditModel.LastUpdateTime = DateTime.Now;
@@ -481,13 +453,13 @@ namespace Editor.BLL.EditorDB
                                                 // The key parameter is set before the model values.
                                                 // If the model setter writes the same parameter, it
                                                 // overrides this one.
-                                                guidesDal.SetParameter(_UpdateCommand, MGuides.JW_Table_ColumnName.UUID, _EditModel.UUID);
+                                                guidesDal.SetParameter(_UpdateCommand, JW_Guides.UUID, _EditModel.UUID);
                                                 guidesDal.SetParameter(_UpdateCommand, _EditModel, _UpdateColumns);
                                                 guidesDal.ExecuteNonQuery(_UpdateCommand);
                                             }
 
                                             _ParentDic[_EditModel.GroupUUID] = _EditModel.GroupUUID;
-                                            _TreeStatus.Add((EDataType)MGuides.JW_Table_DataType, _EditModel.GroupUUID);
+                                            _TreeStatus.Add(EDataType.Guides, _EditModel.GroupUUID);
 
                                             MyTools.CountIncrement(ref _TaskCurrentCount);
                                             aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -498,18 +470,15 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
-
-                        Factory.CodeMapUpdate.FunctionHandle(mDataType, (_DBHelper.Conn as SQLiteConnection), aComm, _ListResult);
 
                         #endregion
                     }
                 }
                 break;
             }
-            localFactory.AfterTaskRun();
 
         }
 
@@ -519,29 +488,27 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static void TaskChangeStatus(TaskCommand aComm, DBHelper _DBHelper, DBKey aKey, TreeEditStatusFactory _TreeStatus, GridIndexFactory _GridAgent)
         {
-            int mDataType = MGuides.JW_Table_DataType;
+            int mDataType = (int)EDataType.Guides;
 
             var _TaskResult = true;
-            var _AbTableName = MEnum.GetTableName((EDataType)mDataType);
-            var _AbColumnName = GetColumnName(mDataType, (int)EnumJW_Guides.GroupUUID);
+            var _AbTableName = JW_Guides.TableName;
+            var _AbColumnName = JW_Guides.UUID;
 
             int _TaskCurrentCount = 0;
             int _TaskTotalCount = 0;
-
-            var localFactory = new LocalStatusFactory(_AbTableName, _AbColumnName);
-            while (localFactory.BeforeTaskStart() == EBeforeTaskStart.Run)
+            while (aComm.Tasks != null)
             {
                 if (aComm.IsCancel == true)
                 {
                     break;
                 }
 
-                var dataCount = DalFactory.EditorDB.Guides.GetCountBy(_DBHelper.Conn, null);
+                var dataCount = aComm.Tasks.Count;
                 _TaskTotalCount = dataCount;
-                var localModel = localFactory.GetMaxModel();
+                var localModel = aComm.Tasks;
                 if (localModel != null)
                 {
-                    SqlWhere localWhere = new SqlWhere(_AbColumnName, localModel.ColumnValue, ESqlSign.大于);
+                    long localWhere = 0;
 
                     for (var k = 0; k < 2000000; k += _SQLPagingSize_)
                     {
@@ -554,20 +521,18 @@ namespace Editor.BLL.EditorDB
                             break;
                         }
 
-                        List<SqlWhere> xListWhere = new List<SqlWhere>();
-                        xListWhere.Add(localWhere);
-
-                        var _ListResult = DalFactory.EditorDB.Guides.GetData(_DBHelper.Conn, xListWhere, null, false, null, _SQLPagingSize_);
+                        var _ListResult = TaskPage(_DBHelper.Conn, localModel, localWhere);
                         if (_ListResult.Count <= 0)
                         {
                             break;
                         }
+                        localWhere = _ListResult.Max(x => x.UUID);
 
                         // Only the key columns are requested. Tag is read from these rows below,
                         // so whether it gets filled depends on how GetColumnsName treats this
                         // list.
-                        var _SelectColumns = new MGuides().GetColumnsName(true, new string[] { MGuides.JW_Table_ColumnName.UUID, MGuides.JW_Table_ColumnName.PlanID, MGuides.JW_Table_ColumnName.PlanUUID, MGuides.JW_Table_ColumnName.GroupID, MGuides.JW_Table_ColumnName.GroupUUID });
-                        var _UpdateColumns = new MGuides().GetColumnsName(true, new string[] { MGuides.JW_Table_ColumnName.ID, MGuides.JW_Table_ColumnName.UUID, MGuides.JW_Table_ColumnName.PlanID, MGuides.JW_Table_ColumnName.PlanUUID, MGuides.JW_Table_ColumnName.GroupID, MGuides.JW_Table_ColumnName.GroupUUID });
+                        var _SelectColumns = GuideColumns( JW_Guides.UUID, JW_Guides.PlanID, JW_Guides.PlanUUID, JW_Guides.GroupID, JW_Guides.GroupUUID );
+                        var _UpdateColumns = GuideColumnsExcept( JW_Guides.ID, JW_Guides.UUID, JW_Guides.PlanID, JW_Guides.PlanUUID, JW_Guides.GroupID, JW_Guides.GroupUUID );
 
                         var taskUuid = new List<long>();
                         foreach (var item in _ListResult)
@@ -580,12 +545,12 @@ namespace Editor.BLL.EditorDB
                             if (_TaskResult == true && aComm.IsCancel == false)
                             {
                                 List<SqlWhere> _SqlWheres = new List<SqlWhere>();
-                                var itemSqlWhere = guidesDal.GetWhereContain((ESqlConnectionSign)ESqlConnectionSign.End, MGuides.JW_Table_ColumnName.UUID,taskUuid);
+                                var itemSqlWhere = guidesDal.GetWhereContain(ESqlConnectionSign.And, JW_Guides.UUID,taskUuid);
                                 _SqlWheres.Add(itemSqlWhere);
                                 var _SelectCommand = guidesDal.GetSelectCommand(_DBHelper.Conn, _SqlWheres, null, null, _SelectColumns);
 
-                                var _UpdateCommand = guidesDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
-                                var _DeleteCommand = guidesDal.GetDeleteCommand(_DBHelper.Conn, 0);
+                                var _UpdateCommand = ExtendAdRows.UpdateCommand(guidesDal, _DBHelper.Conn, _UpdateColumns);
+                                var _DeleteCommand = ExtendAdRows.DeleteCommand(guidesDal, _DBHelper.Conn);
                                 using (var _DataReader = guidesDal.ExecuteReader(_SelectCommand))
                                 {
                                     if (_DataReader != null)
@@ -614,28 +579,28 @@ namespace Editor.BLL.EditorDB
                                             // The copy is made before the old row changes, so the
                                             // copy takes its values from the row as it was stored,
                                             // before any new tag is set.
-                                            var _BeDeleteDataCommand = guidesDal.GetDeleteReAddCommand(_DBHelper.Conn, _ChangeStatusModel.UUID, _ChangeStatusModel.PlanUUID, _ChangeStatusModel.PlanID, _ChangeStatusModel.GroupUUID, _ChangeStatusModel.GroupID, _tmpNewUUID);
+                                            var _BeDeleteDataCommand = CopyCommand(_DBHelper.Conn, _ChangeStatusModel.UUID, _ChangeStatusModel.PlanUUID, _ChangeStatusModel.PlanID, _ChangeStatusModel.GroupUUID, _ChangeStatusModel.GroupID, _tmpNewUUID);
                                             guidesDal.ExecuteNonQuery(_BeDeleteDataCommand);
 
                                             // The new UUID goes into the grid even when the old
                                             // row is deleted just after, so the grid keeps the
                                             // copy and drops only the old UUID.
-                                            _GridAgent.Add((EDataType)MGuides.JW_Table_DataType, _ChangeStatusModel.GroupUUID, _tmpNewUUID);
+                                            _GridAgent.Add(EDataType.Guides, _ChangeStatusModel.GroupUUID, _tmpNewUUID);
                                             #endregion
 
-                                            if (_ChangeStatusModel.Tag == ETagType.新增)
+                                            if (_ChangeStatusModel.Tag == ETagType.Add)
                                             {
-                                                _GridAgent.Delete((EDataType)MGuides.JW_Table_DataType, _ChangeStatusModel.UUID);
+                                                _GridAgent.Delete(EDataType.Guides, _ChangeStatusModel.UUID);
 
-                                                guidesDal.SetParameter(_DeleteCommand, MGuides.JW_Table_ColumnName.UUID, _ChangeStatusModel.UUID);
+                                                guidesDal.SetParameter(_DeleteCommand, JW_Guides.UUID, _ChangeStatusModel.UUID);
                                                 guidesDal.ExecuteNonQuery(_DeleteCommand);
                                             }
                                             else
                                             {
-                                                _ChangeStatusModel.Tag = ETagType.修改;
+                                                _ChangeStatusModel.Tag = ETagType.Update;
                                                 _ChangeStatusModel.LastUpdateTime = DateTime.Now;
 
-                                                guidesDal.SetParameter(_UpdateCommand, MGuides.JW_Table_ColumnName.UUID, _ChangeStatusModel.UUID);
+                                                guidesDal.SetParameter(_UpdateCommand, JW_Guides.UUID, _ChangeStatusModel.UUID);
                                                 guidesDal.SetParameter(_UpdateCommand, _ChangeStatusModel, _UpdateColumns);
                                                 guidesDal.ExecuteNonQuery(_UpdateCommand);
                                             }
@@ -643,7 +608,7 @@ namespace Editor.BLL.EditorDB
                                             // No _ParentDic is kept here. The tree is updated
                                             // directly for each row, so a repeated group is simply
                                             // added again.
-                                            _TreeStatus.Add((EDataType)MGuides.JW_Table_DataType, _ChangeStatusModel.GroupUUID);
+                                            _TreeStatus.Add(EDataType.Guides, _ChangeStatusModel.GroupUUID);
 
                                             MyTools.CountIncrement(ref _TaskCurrentCount);
                                             aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
@@ -654,11 +619,9 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
-                            AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                             _TaskResult = false;
                         }
-
-                        Factory.CodeMapUpdate.FunctionHandle(mDataType, (_DBHelper.Conn as SQLiteConnection), aComm, _ListResult);
 
                         #endregion
 
@@ -666,7 +629,6 @@ namespace Editor.BLL.EditorDB
                 }
                 break;
             }
-            localFactory.AfterTaskRun();
         }
     }
 }
