@@ -12,7 +12,7 @@ using System.Linq;
 
 namespace Editor.BLL.EditorDB
 {
-    public partial class BLists : BBasic<MLists, BLists>
+    public partial class BLists
     {
 
         #region 优化代码
@@ -26,7 +26,7 @@ namespace Editor.BLL.EditorDB
         /// <returns></returns>
         public static bool OptimizeData(TaskCommand aComm, DBKey aKey, MPlan Data)
         {
-            DBHelper _DBHelper = new DBHelper(Data.Conn);
+            DBHelper _DBHelper = new DBHelper(aKey);
 
             bool _TaskResult = true;
             int _TaskCurrentCount = 0;
@@ -34,23 +34,20 @@ namespace Editor.BLL.EditorDB
 
             if (aComm != null)
             {
-                aComm.ReportSchedule(0);
+                aComm.ReportValue(0, _TaskTotalCount);
                 aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
             }
 
-            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(_DBHelper);
-            // The tree status factory is preheated before any Add call records a parent group for
-            // recalculation.
-            _TreeStatus.Preheat();
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
 
-            GridIndexFactory _GridAgent = new GridIndexFactory(_DBHelper);
+            GridIndexFactory _GridAgent = new GridIndexFactory(aKey);
 
-            // Only the UUID column is selected from each list row.
-            SqlColumn[] _SelectColumns = new SqlColumn[] { SqlM.JW_Lists.UUID };
+            // The UUID, group and tag columns are selected from each list row.
+            SqlColumn[] _SelectColumns = new SqlColumn[] { new SqlColumn { ColumnName = JW_Lists.UUID, TableName = JW_Lists.TableName }, new SqlColumn { ColumnName = JW_Lists.GroupUUID, TableName = JW_Lists.TableName }, new SqlColumn { ColumnName = JW_Lists.Tag, TableName = JW_Lists.TableName } };
             System.Collections.Concurrent.ConcurrentDictionary<long, long> _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
 
             #region 清理数据的无效标记值
-            _TaskResult = LoadIDataByPlanUUID(Data.UUID, (SqlColumn[])null, (string[])null, (System.Collections.Generic.List<SqlSort>)null, (System.Collections.Generic.List<SqlGroup>)null, new System.Action<List<long>>((taskUuid) =>
+            _TaskResult = LoadIDataByPlanUUID(_DBHelper.Conn, listDataAccess, Data.UUID, new System.Action<List<long>>((taskUuid) =>
             {
                 try
                 {
@@ -68,13 +65,13 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _SqlWhere = new List<SqlWhere>();
 
                     // Each batch selects only the list rows whose UUIDs are in this batch.
-                    SqlWhere _SqlWhere1 = listDataAccess.GetWhereContain(ESqlConnectionSign.AND, SqlM.JW_Lists.UUID, taskUuid);
+                    SqlWhere _SqlWhere1 = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
                     _SqlWhere.Add(_SqlWhere1);
 
                     DbCommand _SelectComm = listDataAccess.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null, _SelectColumns);
 
-                    DbCommand _RestoreCommand = listDataAccess.GetRestoreCommand(_DBHelper.Conn, 0);
-                    DbCommand _DeleteCommand = listDataAccess.GetDeleteCommand(_DBHelper.Conn, 0);
+                    DbCommand _RestoreCommand = RestoreCommand(_DBHelper.Conn);
+                    DbCommand _DeleteCommand = ExtendAdRows.DeleteCommand(listDataAccess, _DBHelper.Conn);
 
                     using (DbDataReader _Reader = listDataAccess.ExecuteReader(_SelectComm))
                     {
@@ -101,13 +98,13 @@ namespace Editor.BLL.EditorDB
                                     _GridAgent.Delete(EDataType.Lists, _ChildData.UUID);
                                     // The delete command is built once per batch and rebound to
                                     // each row's UUID before it runs.
-                                    listDataAccess.SetParameter(_DeleteCommand, SqlM.JW_Lists.UUID, _ChildData.UUID);
+                                    listDataAccess.SetParameter(_DeleteCommand, JW_Lists.UUID, _ChildData.UUID);
                                     listDataAccess.ExecuteNonQuery(_DeleteCommand);
                                 }
                                 else
                                 {
                                     //恢复数据
-                                    listDataAccess.SetParameter(_RestoreCommand, SqlM.JW_Lists.UUID, _ChildData.UUID);
+                                    listDataAccess.SetParameter(_RestoreCommand, JW_Lists.UUID, _ChildData.UUID);
                                     listDataAccess.ExecuteNonQuery(_RestoreCommand);
                                 }
 
@@ -131,7 +128,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // The error is logged and the shared flag is cleared, so later batches and
                     // rows return without doing anything.
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(err);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
                     _TaskResult = false;
                 }
 
@@ -140,11 +137,14 @@ namespace Editor.BLL.EditorDB
 
             if (aComm != null)
             {
-                aComm.ReportSchedule(0);
+                aComm.ReportValue(0, _TaskTotalCount);
                 aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
             }
             #endregion
 
+            // 网格与树的改动随数据一并交付
+            _GridAgent.Commit();
+            _TreeStatus.Commit();
             return true;
         }
 
@@ -156,7 +156,7 @@ namespace Editor.BLL.EditorDB
         /// <returns></returns>
         public static bool Delete5(TaskCommand aComm, DBKey aKey)
         {
-            DBHelper _DBHelper = new DBHelper(aKey.LocalConn);
+            DBHelper _DBHelper = new DBHelper(aKey);
 
             bool _TaskResult = true;
             int _TaskCurrentCount = 0;
@@ -164,32 +164,29 @@ namespace Editor.BLL.EditorDB
 
             if (aComm != null)
             {
-                aComm.ReportSchedule(0);
+                aComm.ReportValue(0, _TaskTotalCount);
                 aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
             }
 
             // One timestamp is taken up front and shared by every row updated in this run.
-            System.DateTime _UpdateTime = Editor.BLL.Factory.DateFactory.GetDate(aKey);
+            System.DateTime _UpdateTime = System.DateTime.Now;
 
             // These key, parent and time columns are the columns bound into the update command and
             // written for each row.
             List<string> _UpdateColumns = new List<string>();
-            _UpdateColumns.AddRange(aKey.LastUpdateTime.GetColumn());
-            _UpdateColumns.AddRange(aKey.GroupID.GetColumn());
-            _UpdateColumns.AddRange(aKey.GroupUUID.GetColumn());
-            _UpdateColumns.AddRange(aKey.PlanID.GetColumn());
-            _UpdateColumns.AddRange(aKey.PlanUUID.GetColumn());
-            _UpdateColumns.AddRange(aKey.ID.GetColumn());
-            _UpdateColumns.AddRange(aKey.UUID.GetColumn());
+            _UpdateColumns.Add(JW_Lists.LastUpdateTime);
+            _UpdateColumns.Add(JW_Lists.GroupID);
+            _UpdateColumns.Add(JW_Lists.GroupUUID);
+            _UpdateColumns.Add(JW_Lists.PlanID);
+            _UpdateColumns.Add(JW_Lists.PlanUUID);
+            _UpdateColumns.Add(JW_Lists.ID);
+            _UpdateColumns.Add(JW_Lists.UUID);
 
-            TreeEditStatusFactory _TreeStatus= new TreeEditStatusFactory(_DBHelper);
-            // The tree status factory is preheated before any Add call records a parent group for
-            // recalculation.
-            _TreeStatus.Preheat();
+            TreeEditStatusFactory _TreeStatus= new TreeEditStatusFactory(aKey);
 
             #region 5个蝉
 
-            _TaskResult = Editor.BLL.Factory.DateFactory.LoadIDataByModeType(aComm, aKey, new MLists(), null, null, (List<SqlSort>)null, (List<SqlGroup>)null, new System.Action<List<long>>((taskUuid) =>
+            _TaskResult = LoadIDataByPlanUUID(_DBHelper.Conn, listDataAccess, null, new System.Action<List<long>>((taskUuid) =>
             {
                 try
                 {
@@ -207,12 +204,12 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _SqlWhere = new List<SqlWhere>();
 
                     // Each batch selects only the list rows whose UUIDs are in this batch.
-                    SqlWhere _SqlWhere1 = listDataAccess.GetWhereContain(ESqlConnectionSign.AND, SqlM.JW_Lists.UUID, taskUuid);
+                    SqlWhere _SqlWhere1 = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
                     _SqlWhere.Add(_SqlWhere1);
 
                     DbCommand _SelectComm = listDataAccess.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null, null);
-                    DbCommand _UpdateComm = listDataAccess.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand _DefaultTagComm = listDataAccess.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                    DbCommand _UpdateComm = ExtendAdRows.UpdateCommand(listDataAccess, _DBHelper.Conn, _UpdateColumns.ToArray());
+                    DbCommand _DefaultTagComm = DefaultTagCommand(_DBHelper.Conn);
 
                     using (DbDataReader _Reader = listDataAccess.ExecuteReader(_SelectComm))
                     {
@@ -269,13 +266,13 @@ namespace Editor.BLL.EditorDB
                                     else
                                     {
                                         //先移除
-                                        _LocalStatusList.RemoveAll(e => e.ColumnName == SqlM.JW_Lists.Title5.Column);
+                                        _LocalStatusList.RemoveAll(e => e.ColumnName == JW_Lists.TableName);
                                     }
                                     _LocalStatusList.AddRange(_CheckResult);
                                 }
                                 else if (_LocalStatusList != null)
                                 {
-                                    _LocalStatusList.RemoveAll(e => e.ColumnName == SqlM.JW_Lists.Title5.Column);
+                                    _LocalStatusList.RemoveAll(e => e.ColumnName == JW_Lists.TableName);
                                 }
 
                                 // An empty status list is stored as an empty string rather than a
@@ -298,14 +295,14 @@ namespace Editor.BLL.EditorDB
 
                                 _ChildData.LastUpdateTime = _UpdateTime;
 
-                                listDataAccess.SetParameter(_UpdateComm, SqlM.JW_Lists.UUID, _ChildData.UUID);
+                                listDataAccess.SetParameter(_UpdateComm, JW_Lists.UUID, _ChildData.UUID);
                                 listDataAccess.SetParameter(_UpdateComm, _ChildData, _UpdateColumns.ToArray());
                                 listDataAccess.ExecuteNonQuery(_UpdateComm);
 
                                 // The default tag command runs only when IgnoreTagCheck is 0.
                                 if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    listDataAccess.SetParameter(_DefaultTagComm, SqlM.JW_Lists.UUID, _ChildData.UUID);
+                                    listDataAccess.SetParameter(_DefaultTagComm, JW_Lists.UUID, _ChildData.UUID);
                                     listDataAccess.ExecuteNonQuery(_DefaultTagComm);
                                 }
 
@@ -324,7 +321,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // The error is logged and the shared flag is cleared, so later batches and
                     // rows return without doing anything.
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(err);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
                     _TaskResult = false;
                 }
             }));
@@ -337,11 +334,13 @@ namespace Editor.BLL.EditorDB
 
             if (aComm != null)
             {
-                aComm.ReportSchedule(0);
+                aComm.ReportValue(0, _TaskTotalCount);
                 aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
             }
             #endregion
 
+            // 网格与树的改动随数据一并交付
+            _TreeStatus.Commit();
             return true;
         }
 
@@ -353,7 +352,7 @@ namespace Editor.BLL.EditorDB
         /// <returns></returns>
         public static bool Delete6(TaskCommand aComm, DBKey aKey)
         {
-            DBHelper _DBHelper = new DBHelper(aKey.LocalConn);
+            DBHelper _DBHelper = new DBHelper(aKey);
 
             bool _TaskResult = true;
             int _TaskCurrentCount = 0;
@@ -361,32 +360,29 @@ namespace Editor.BLL.EditorDB
 
             if (aComm != null)
             {
-                aComm.ReportSchedule(0);
+                aComm.ReportValue(0, _TaskTotalCount);
                 aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
             }
 
             // One timestamp is taken up front and shared by every row updated in this run.
-            System.DateTime _UpdateTime = Editor.BLL.Factory.DateFactory.GetDate(aKey);
+            System.DateTime _UpdateTime = System.DateTime.Now;
 
             // These key, parent and time columns are the columns bound into the update command and
             // written for each row.
             List<string> _UpdateColumns = new List<string>();
-            _UpdateColumns.AddRange(aKey.LastUpdateTime.GetColumn());
-            _UpdateColumns.AddRange(aKey.GroupID.GetColumn());
-            _UpdateColumns.AddRange(aKey.GroupUUID.GetColumn());
-            _UpdateColumns.AddRange(aKey.PlanID.GetColumn());
-            _UpdateColumns.AddRange(aKey.PlanUUID.GetColumn());
-            _UpdateColumns.AddRange(aKey.ID.GetColumn());
-            _UpdateColumns.AddRange(aKey.UUID.GetColumn());
+            _UpdateColumns.Add(JW_Lists.LastUpdateTime);
+            _UpdateColumns.Add(JW_Lists.GroupID);
+            _UpdateColumns.Add(JW_Lists.GroupUUID);
+            _UpdateColumns.Add(JW_Lists.PlanID);
+            _UpdateColumns.Add(JW_Lists.PlanUUID);
+            _UpdateColumns.Add(JW_Lists.ID);
+            _UpdateColumns.Add(JW_Lists.UUID);
 
-            TreeEditStatusFactory _TreeStatus= new TreeEditStatusFactory(_DBHelper);
-            // The tree status factory is preheated before any Add call records a parent group for
-            // recalculation.
-            _TreeStatus.Preheat();
+            TreeEditStatusFactory _TreeStatus= new TreeEditStatusFactory(aKey);
 
             #region 6个蝉
 
-            _TaskResult = Editor.BLL.Factory.DateFactory.LoadIDataByModeType(aComm, aKey, new MLists(), null, null, (List<SqlSort>)null, (List<SqlGroup>)null, new System.Action<List<long>>((taskUuid) =>
+            _TaskResult = LoadIDataByPlanUUID(_DBHelper.Conn, listDataAccess, null, new System.Action<List<long>>((taskUuid) =>
             {
                 try
                 {
@@ -404,12 +400,12 @@ namespace Editor.BLL.EditorDB
                     List<SqlWhere> _SqlWhere = new List<SqlWhere>();
 
                     // Each batch selects only the list rows whose UUIDs are in this batch.
-                    SqlWhere _SqlWhere1 = listDataAccess.GetWhereContain(ESqlConnectionSign.AND, SqlM.JW_Lists.UUID, taskUuid);
+                    SqlWhere _SqlWhere1 = listDataAccess.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
                     _SqlWhere.Add(_SqlWhere1);
 
                     DbCommand _SelectComm = listDataAccess.GetSelectCommand(_DBHelper.Conn, _SqlWhere, null, null, null);
-                    DbCommand _UpdateComm = listDataAccess.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
-                    DbCommand _DefaultTagComm = listDataAccess.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                    DbCommand _UpdateComm = ExtendAdRows.UpdateCommand(listDataAccess, _DBHelper.Conn, _UpdateColumns.ToArray());
+                    DbCommand _DefaultTagComm = DefaultTagCommand(_DBHelper.Conn);
 
                     using (DbDataReader _Reader = listDataAccess.ExecuteReader(_SelectComm))
                     {
@@ -461,13 +457,13 @@ namespace Editor.BLL.EditorDB
                                     else
                                     {
                                         //先移除
-                                        _LocalStatusList.RemoveAll(e => e.ColumnName == SqlM.JW_Lists.Title6.Column);
+                                        _LocalStatusList.RemoveAll(e => e.ColumnName == JW_Lists.TableName);
                                     }
                                     _LocalStatusList.AddRange(_CheckResult);
                                 }
                                 else if (_LocalStatusList != null)
                                 {
-                                    _LocalStatusList.RemoveAll(e => e.ColumnName == SqlM.JW_Lists.Title6.Column);
+                                    _LocalStatusList.RemoveAll(e => e.ColumnName == JW_Lists.TableName);
                                 }
 
                                 // An empty status list is stored as an empty string rather than a
@@ -490,14 +486,14 @@ namespace Editor.BLL.EditorDB
 
                                 _ChildData.LastUpdateTime = _UpdateTime;
 
-                                listDataAccess.SetParameter(_UpdateComm, SqlM.JW_Lists.UUID, _ChildData.UUID);
+                                listDataAccess.SetParameter(_UpdateComm, JW_Lists.UUID, _ChildData.UUID);
                                 listDataAccess.SetParameter(_UpdateComm, _ChildData, _UpdateColumns.ToArray());
                                 listDataAccess.ExecuteNonQuery(_UpdateComm);
 
                                 // The default tag command runs only when IgnoreTagCheck is 0.
                                 if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    listDataAccess.SetParameter(_DefaultTagComm, SqlM.JW_Lists.UUID, _ChildData.UUID);
+                                    listDataAccess.SetParameter(_DefaultTagComm, JW_Lists.UUID, _ChildData.UUID);
                                     listDataAccess.ExecuteNonQuery(_DefaultTagComm);
                                 }
 
@@ -516,7 +512,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // The error is logged and the shared flag is cleared, so later batches and
                     // rows return without doing anything.
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(err);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
                     _TaskResult = false;
                 }
             }));
@@ -529,11 +525,13 @@ namespace Editor.BLL.EditorDB
 
             if (aComm != null)
             {
-                aComm.ReportSchedule(0);
+                aComm.ReportValue(0, _TaskTotalCount);
                 aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
             }
             #endregion
 
+            // 网格与树的改动随数据一并交付
+            _TreeStatus.Commit();
             return true;
         }
 
@@ -546,7 +544,7 @@ namespace Editor.BLL.EditorDB
         /// <returns></returns>
         public static bool ConvertListsToGroupLists(TaskCommand aComm, DBKey aKey, MLists aData)
         {
-            DBHelper _DBHelper = new DBHelper(aKey.LocalConn);
+            DBHelper _DBHelper = new DBHelper(aKey);
 
             bool _TaskResult = true;
             int _TaskCurrentCount = 0;
@@ -554,26 +552,23 @@ namespace Editor.BLL.EditorDB
 
             if (aComm != null)
             {
-                aComm.ReportSchedule(0);
+                aComm.ReportValue(0, _TaskTotalCount);
                 aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
             }
 
-            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(_DBHelper);
-            // The tree status factory is preheated before any Add call records a parent group for
-            // recalculation.
-            _TreeStatus.Preheat();
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
 
-            GridIndexFactory _GridAgent = new GridIndexFactory(_DBHelper);
+            GridIndexFactory _GridAgent = new GridIndexFactory(aKey);
 
             #region 生成Lists的数据
 
             // Only the group and plan keys are read from each group row, because those are all the
             // copy needs.
-            SqlColumn[] _ParentSelectColumns = new SqlColumn[] { SqlM.JW_Group.GroupID, SqlM.JW_Group.UUID, SqlM.JW_Group.PlanID, SqlM.JW_Group.PlanUUID };
+            SqlColumn[] _ParentSelectColumns = new SqlColumn[] { new SqlColumn { ColumnName = JW_Group.ID, TableName = JW_Group.TableName }, new SqlColumn { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName }, new SqlColumn { ColumnName = JW_Group.PlanID, TableName = JW_Group.TableName }, new SqlColumn { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName } };
 
 
             // Group UUIDs arrive in batches, and each batch is handled by this callback.
-            _TaskResult = Editor.BLL.Factory.DateFactory.LoadIDataByPlanUUID(2, aData.UUID, null, null, null, null, new System.Action<List<long>>((taskUuid) =>
+            _TaskResult = LoadIDataByPlanUUID(_DBHelper.Conn, Editor.BLL.Factory.DalFactory.EditorDB.Group, aData.PlanUUID, new System.Action<List<long>>((taskUuid) =>
             {
                 try
                 {
@@ -590,7 +585,7 @@ namespace Editor.BLL.EditorDB
 
                     List<SqlWhere> _SqlWhere2 = new List<SqlWhere>();
 
-                    SqlWhere _SqlWhere3 = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.AND, SqlM.JW_Group.UUID, taskUuid);
+                    SqlWhere _SqlWhere3 = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, taskUuid);
                     _SqlWhere2.Add(_SqlWhere3);
 
                     // One insert command is built per batch of groups and rebound for each copy.
@@ -611,19 +606,19 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 }
 
-                                MLists _Model = new MLists();
                                 // Copy every field from the source record first; the group, plan
                                 // and key fields are overwritten below.
-                                _Model.BaseCopy(aData);
+                                MLists _Model = ExtendAdRows.CopyOf(aData);
 
                                 //以上的字段会被覆盖
-                                _Model.GroupID = MyConvert.ToLong(_Reader[SqlM.JW_Group.GroupID.Column]);
-                                _Model.GroupUUID = MyConvert.ToLong(_Reader[SqlM.JW_Group.UUID.Column]);
-                                _Model.PlanID = MyConvert.ToLong(_Reader[SqlM.JW_Group.PlanID.Column]);
-                                _Model.PlanUUID = MyConvert.ToLong(_Reader[SqlM.JW_Group.PlanUUID.Column]);
+                                _Model.GroupID = MyConvert.ToLong(_Reader[JW_Group.ID]);
+                                _Model.GroupUUID = MyConvert.ToLong(_Reader[JW_Group.UUID]);
+                                _Model.PlanID = MyConvert.ToLong(_Reader[JW_Group.PlanID]);
+                                _Model.PlanUUID = MyConvert.ToLong(_Reader[JW_Group.PlanUUID]);
 
                                 // The copy has no server-side record yet, so its ID is reset to 0.
                                 _Model.ID = 0;//转换后丢失服务器状态
+                                _Model.Tag = ETagType.Add;
                                 // Each target group gets a fresh UUID, so copies never share a key
                                 // with the source or with each other.
                                 _Model.UUID = Factory.GuidFactory.GetGuid(aKey);
@@ -651,7 +646,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // The error is logged and the shared flag is cleared, so later batches and
                     // rows return without doing anything.
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(err);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(err);
                     _TaskResult = false;
                 }
             }));
@@ -664,13 +659,16 @@ namespace Editor.BLL.EditorDB
 
             if (aComm != null)
             {
-                aComm.ReportSchedule(0);
+                aComm.ReportValue(0, _TaskTotalCount);
                 aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
             }
             #endregion
 
          
 
+            // 网格与树的改动随数据一并交付
+            _GridAgent.Commit();
+            _TreeStatus.Commit();
             return true;
         }
 
