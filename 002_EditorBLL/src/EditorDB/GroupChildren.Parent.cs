@@ -19,25 +19,6 @@ namespace Editor.BLL.EditorDB
         }
     }
 
-    public partial class BLists
-    {
-        /// <summary>
-        /// 单元恢复时恢复其下的数据
-        /// </summary>
-        public static bool ParentRestore(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Restore(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Lists, EDataType.Lists, aUUID);
-        }
-
-        /// <summary>
-        /// 单元删除时删除其下的数据
-        /// </summary>
-        public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.Lists, EDataType.Lists, aUUID);
-        }
-    }
-
     public partial class BMobileShortSublinks
     {
         /// <summary>
@@ -46,25 +27,6 @@ namespace Editor.BLL.EditorDB
         public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
         {
             return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.MobileShortSublinks, EDataType.MobileShortSublinks, aUUID);
-        }
-    }
-
-    public partial class BShortGuides
-    {
-        /// <summary>
-        /// 单元恢复时恢复其下的数据
-        /// </summary>
-        public static bool ParentRestore(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Restore(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.ShortGuides, EDataType.ShortGuides, aUUID);
-        }
-
-        /// <summary>
-        /// 单元删除时删除其下的数据
-        /// </summary>
-        public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
-        {
-            return GroupChildren.Delete(aComm, aConn, aGridAgent, aTreeStatus, DalFactory.EditorDB.ShortGuides, EDataType.ShortGuides, aUUID);
         }
     }
 }
