@@ -243,14 +243,14 @@ namespace Editor.BLL.EditorDB
                 // One timestamp is taken for the whole run, so every link edited here shares the
                 // same LastUpdateTime.
                 DateTime _UpdateTime = DateTime.Now;
-                Int32 _TaskTotalCount = aData.ListUUID.Count;
+                Int32 _TaskTotalCount = aData.UUID.Count;
                 Int32 _TaskCurrentCount = 0;
                 List<String> _UpdateColumns = new List<String>();
                 _UpdateColumns.AddRange(dal.GetUpdateColumn());
                 // LastUpdateTime is added to the columns GetUpdateColumn returns, so the update
                 // writes the new time as well.
                 _UpdateColumns.Add(DomainDB.JW_PCShortSublinks.LastUpdateTime);
-                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(aData.ListUUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
+                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(aData.UUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
                 {
                     try
                     {
@@ -423,7 +423,7 @@ namespace Editor.BLL.EditorDB
                 Int32 _TaskTotalCount = 0;
                 DateTime _UpdateTime = DateTime.Now;
                 // Progress total is the number of ids passed in.
-                _TaskTotalCount = aData.ListUUID.Count;
+                _TaskTotalCount = aData.UUID.Count;
                 Int32 _TaskCurrentCount = 0;
                 System.Collections.Concurrent.ConcurrentDictionary<long, long> _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
                 // Matching ignores case unless the option is case-sensitive; IgnorePatternWhitespace
@@ -436,7 +436,7 @@ namespace Editor.BLL.EditorDB
                 // fields changed in memory are not saved in update mode.
                 _UpdateColumns.AddRange(aData.Coloums);
                 _UpdateColumns.Add(DomainDB.JW_PCShortSublinks.LastUpdateTime);
-                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(aData.ListUUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
+                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(aData.UUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
                 {
                     try
                     {
@@ -648,14 +648,14 @@ namespace Editor.BLL.EditorDB
                 DateTime _UpdateTime = DateTime.Now;
                 // As with replace, the progress total comes from the grid index count rather than
                 // the id list.
-                _TaskTotalCount = aData.ListUUID.Count;
+                _TaskTotalCount = aData.UUID.Count;
                 Int32 _TaskCurrentCount = 0;
                 System.Collections.Concurrent.ConcurrentDictionary<long, long> _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
                 List<String> _UpdateColumns = new List<String>();
                 _UpdateColumns.AddRange(aData.Coloums);
                 _UpdateColumns.Add(DomainDB.JW_PCShortSublinks.LastUpdateTime);
-                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(aData.ListUUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
+                Parallel.ForEach<List<long>>(DomainCommon.TaskSplitHelper<long>.SplitCollectionsByPer(aData.UUID, EditorConfig.TaskCount), new ParallelOptions(), _MoveUUID =>
                 {
                     try
                     {

@@ -9,11 +9,6 @@ namespace Editor.Domain.Common
     public abstract class WordEditModelBase
     {
         /// <summary>
-        /// 所编辑的行（UUID）
-        /// </summary>
-        public List<long> ListUUID { get; set; }
-
-        /// <summary>
         /// 编辑的列（列名）
         /// </summary>
         public List<string> Coloums { get; set; }
