@@ -5,8 +5,8 @@ using Editor.Domain.Common;
 
 namespace Editor.BLL.EditorDB
 {
-    // 单元的删除、恢复、删除重建与粘贴对各类子数据的调用（BGroup.6 至 BGroup.17 调用），都交给 GroupChildren。
-    // 各子数据业务类待编译的片段（如 BKeyword.5/.6/.7/.9）另有同名的完整写法，编入时保留较完整的一份。
+    // 单元删除时对子数据的调用（BGroup.12 调用）：BGuides 与 BMobileShortSublinks 的片段里没有 ParentDelete，交给 GroupChildren。
+    // 其余各类子数据的 ParentRestore/ParentDelete/ParentDeleteReAdd/ParentPaste 都在各自的片段里。
 
     public partial class BGuides
     {

@@ -203,7 +203,7 @@ namespace Editor.BLL.Validate
 							}
 						}
 
-						if (allowDomainList != null && allowDomainList.Count > 0 && !MyTools.ValidateDomain(allowDomainList, url))
+						if (allowDomainList != null && allowDomainList.Count > 0 && !MyTools.ValidateDomain(allowDomainList, url, false))
 						{
 							result = ErrorManager.GetValidationResult(11004);
 							if (result.IsError)
