@@ -40,7 +40,7 @@ namespace Editor.BLL.Validate
                 if (allowDomain != null && allowDomain.Count > 0)
                 {
                     //域名不在白域名范围
-                    if (!Pro.Common.MyTools.ValidateDomain(allowDomain, temp))
+                    if (!Pro.Common.MyTools.ValidateDomain(allowDomain, temp, false))
                         return ErrorManager.GetValidationResult(53601);
                 }
                 #endregion
