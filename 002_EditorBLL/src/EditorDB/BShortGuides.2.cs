@@ -607,6 +607,27 @@ namespace Editor.BLL.EditorDB
                                 //树结构的统计信息处理
                                 _TreeStatus.Add(Domain.CommEnum.EDataType.ShortGuides, _Node.UUID);
 
+#if SHORTGUIDE_VIDEO
+                                // 另一产品的视频导引（Utilities.Option、ESoftName、BDetail）本程序没有，这段不编入
+                                #region 导引
+                                // Video entries are added only when this option is 2.
+                                if (Utilities.Option.ShortguideJudgeVideo == 2)
+                                {
+                                    if (EditorConfig.Tag == ESoftName.OfficeInnerEditor
+                                        && _Node.UUID <= 0)
+                                    {
+                                        // When the check below is true, this return leaves the
+                                        // current batch before the video step, skipping the rest
+                                        // of that batch's parents.
+                                        if (guideDal.JudgeExistExtra(_DBHelper.Conn)) { return; }
+                                    }
+
+                                    ConcurrentDictionary<long, long> _x;
+                                    BDetail.AddVideoByKaoDian(aComm, _DBHelper.Conn, out _x, aData);
+                                }
+                                #endregion
+#endif
+
                             }
                         }
                     }
