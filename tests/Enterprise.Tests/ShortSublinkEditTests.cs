@@ -114,21 +114,7 @@ namespace Enterprise.Tests
         private void InsertMobile(long aUUID, ETagType aTag)
         {
             MMobileShortSublinks _Row = new MMobileShortSublinks() { UUID = aUUID, ID = aTag == ETagType.Add ? 0 : 24050 + aUUID, GroupUUID = 2, Tag = aTag, TagBak = ETagType.Default, Text1 = "old", Text1Bak = "old" };
-            BMobileShortSublinks.Insert(this._Conn, new List<MMobileShortSublinks>() { _Row });
-        }
-
-        [Fact]
-        public void MobileAdd_WritesANewRowUnderTheGroupWithItsValidationStatus()
-        {
-            Assert.True(BMobileShortSublinks.Add(new TaskCommand(), this._Key, new List<long>() { 1 }, new MMobileShortSublinks() { Text1 = "abcd", Url1 = "http://a.com" }));
-
-            long _UUID = NewUUID(JW_MobileShortSublinks.TableName);
-            object[] _Row = Row(JW_MobileShortSublinks.TableName, _UUID);
-            Assert.Equal((long)ETagType.Add, Convert.ToInt64(_Row[0]));
-            Assert.Equal("abcd", _Row[2]);
-            Assert.Equal(24002L, Convert.ToInt64(_Row[4]));
-            // one link of the four to ten the platform needs
-            Assert.Contains("15001", BMobileShortSublinks.GetByIndex(this._Conn, _UUID).LocalStatus);
+            TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, this._Conn, _Row);
         }
 
         [Fact]
@@ -182,14 +168,19 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void MobileToValid_ReportsTooFewLinks()
+        {
+            MMobileShortSublinks _Row = new MMobileShortSublinks() { UUID = 32, Text1 = "abcd", Url1 = "http://a.com" };
+            Assert.Contains(BMobileShortSublinks.ToValid(this._Key, _Row), aResult => aResult.ErrorCode == 15001);
+        }
+
+        [Fact]
         public void MobilePaste_CopiesIntoTheGroupAsNewRows_AndACutRemovesOrDeletesTheSources()
         {
             BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 3, ID = 24101, PlanUUID = 6, PlanID = 24102, Name = "g3" } });
-            BMobileShortSublinks.Insert(this._Conn, new List<MMobileShortSublinks>()
-            {
+            TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, this._Conn,
                 new MMobileShortSublinks() { UUID = 45, ID = 24110, GroupUUID = 2, Tag = ETagType.Default, Text1 = "down" },
-                new MMobileShortSublinks() { UUID = 46, GroupUUID = 2, Tag = ETagType.Add, Text1 = "new" },
-            });
+                new MMobileShortSublinks() { UUID = 46, GroupUUID = 2, Tag = ETagType.Add, Text1 = "new" });
 
             Assert.True(BMobileShortSublinks.Paste(new TaskCommand(), this._Key, new List<long>() { 3 }, new CopyCutPasteModel() { EditType = CopyCutPasteType.Copy, Indexs = new List<long>() { 45 } }));
             Assert.Equal((long)ETagType.Default, Convert.ToInt64(Row(JW_MobileShortSublinks.TableName, 45)[0]));

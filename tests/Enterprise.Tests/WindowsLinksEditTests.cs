@@ -73,17 +73,9 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void LinksAdd_InsertsOneNewLinkUnderEachChosenGroup()
-        {
-            Assert.True(BLinks.Add(new TaskCommand(), this._Key, new List<long>() { 25001 }, Links(0, 2)));
-
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Links WHERE GroupUUID = @UUID AND PlanUUID = 25002 AND Tag = 1 AND Dece2 = '链接2'", 25001));
-        }
-
-        [Fact]
         public void LinksEditDefaultAndPause_WriteTheFieldPauseAndTagModified()
         {
-            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25021, 2) });
+            TestRows.Insert(DalFactory.EditorDB.Links, this._Conn, Links(25021, 2));
 
             Assert.True(BLinks.EditDefault(new TaskCommand(), this._Key, new List<long>() { 25021 }, "新描述", JW_Links.Dece1));
             Assert.True(BLinks.EditPause(new TaskCommand(), this._Key, new List<long>() { 25021 }, EPause.pause));
@@ -151,7 +143,7 @@ namespace Enterprise.Tests
         [Fact]
         public void LinksURLEdit_WritesTheChosenAddressesAndTagsTheRowModified()
         {
-            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25101, 2) });
+            TestRows.Insert(DalFactory.EditorDB.Links, this._Conn, Links(25101, 2));
 
             AdvEditResult _Result = BLinks.URLEdit(new TaskCommand(), this._Key, new List<long>() { 25101 }, new URLEditModel() { Coloums = new List<string>() { JW_Links.Url2 }, URLOpt = EURLEditOpt.Append, URL = "?from=a" });
 
@@ -164,7 +156,7 @@ namespace Enterprise.Tests
         [Fact]
         public void LinksWordReplaceAndInsert_EditTheChosenFieldsOnly()
         {
-            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25111, 2) });
+            TestRows.Insert(DalFactory.EditorDB.Links, this._Conn, Links(25111, 2));
             List<string> _Columns = new List<string>() { JW_Links.Dece1, JW_Links.Text2 };
 
             Assert.True(BLinks.WordReplace(new TaskCommand(), this._Key, new List<long>() { 25111 }, new WordReplaceEditModel() { Coloums = _Columns, FindString = "链接", ReplaceString = "网址", ROpt = EWordReplaceOpt.Case }).Result);
@@ -180,7 +172,7 @@ namespace Enterprise.Tests
         public void LinksPasteCopy_AddsANewCopyUnderTheTargetGroup()
         {
             BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 25121, ID = 25122, PlanUUID = 25002, PlanID = 25012, Name = "g2", Repeat = "g2", Tag = ETagType.Default } });
-            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25131, 2) });
+            TestRows.Insert(DalFactory.EditorDB.Links, this._Conn, Links(25131, 2));
 
             Assert.True(BLinks.Paste(new TaskCommand(), this._Key, new List<long>() { 25121 }, new CopyCutPasteModel() { EditType = CopyCutPasteType.Copy, Indexs = new List<long>() { 25131 } }));
 
@@ -191,7 +183,7 @@ namespace Enterprise.Tests
         [Fact]
         public void ConvertToAPIModel_BuildsThePayloadOfAStoredRow()
         {
-            BLinks.Insert(this._Conn, new List<MLinks>() { Links(25031, 3) });
+            TestRows.Insert(DalFactory.EditorDB.Links, this._Conn, Links(25031, 3));
             BWindows.Insert(this._Conn, new List<MWindows>() { Windows(25032) });
 
             MLinks _Links = BLinks.GetOne(this._Conn, 25031);

@@ -370,13 +370,5 @@ namespace Editor.DalSQLite.EditorDB
             command.CommandText = builder.ToString();
             return command;
         }
-
-        /// <summary>
-        /// 表的插入（ILinks 调用）：按 JW_Links 声明的列生成；上面的写法是隐藏的SQL文本，写不进表
-        /// </summary>
-        DbCommand Editor.DalInterface.Basic.IBasic.GetInsertCommand(DbConnection aConn)
-        {
-            return base.GetInsertCommand(aConn);
-        }
     }
 }
