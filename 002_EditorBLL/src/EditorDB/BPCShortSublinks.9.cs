@@ -400,7 +400,7 @@ namespace Editor.BLL.EditorDB
                             {
                                 UUID = _kvpI
                             };
-                            MPCShortSublinks _MPCShortSublinks = GetList(aConn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, _dic.UUID) }, null, null)?.FirstOrDefault();
+                            MPCShortSublinks _MPCShortSublinks = GetList(aConn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(30482), _dic.UUID) }, null, null)?.FirstOrDefault();
                             // Missing records are skipped without being written or counted in
                             // progress, so the reported fraction can finish below 1.0.
                             if (_MPCShortSublinks == null)
