@@ -54,6 +54,7 @@ namespace Editor.BLL.EditorDB
                     if (aComm.IsCancel || !_TaskResult) { return; }
                     // The parameter and the command text are built once per batch, and the values
                     // are rebound for each row before it is executed.
+                    DbCommand _Update = sublinkDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
                     List<SqlWhere> _SelectWheres = new List<SqlWhere>();
                     SqlWhere _InWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
                     _SelectWheres.Add(_InWhere);
@@ -75,7 +76,9 @@ namespace Editor.BLL.EditorDB
                                 _DbModel.LastUpdateTime = _UpdateTime;
                                 {
                                     aComm.ReportValue(MyTools.CountIncrement(ref _TaskCurrentCount), _TaskTotalCount);
-                                    UpdateByColumns(_DBHelper.Conn, _DbModel, _UpdateColumns);
+                                    sublinkDal.SetParameter(_Update, JW_Sublink.UUID, _DbModel.UUID);
+                                    sublinkDal.SetParameter(_Update, _DbModel, _UpdateColumns);
+                                    sublinkDal.ExecuteNonQuery(_Update);
                                     // Every updated row marks its GroupUUID in the tree status.
                                     // Those marks are published only by _TreeStatus.Commit after a
                                     // successful commit.
@@ -143,34 +146,52 @@ namespace Editor.BLL.EditorDB
                 {
                     if (aComm.IsCancel || !_TaskResult) { return; }
                     MSublink _LocalData;
+                    DbCommand _InsertCommand = sublinkDal.GetInsertCommand(_DBHelper.Conn);
+
+                    List<SqlWhere> _SelectWheres = new List<SqlWhere>();
+                    SqlWhere _InWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aUUIDs);
+                    _SelectWheres.Add(_InWhere);
+
                     // The parent groups are read on the same connection as the inserts.
-                    foreach (MGroup _Parent in BGroup.GetListFull(_DBHelper.Conn, aUUIDs, _ParentSelectColumns))
+                    DbCommand _SelectCommand = Factory.DalFactory.EditorDB.Group.GetSelectCommand(_DBHelper.Conn, _SelectWheres, null, null, _ParentSelectColumns);
+                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectCommand))
                     {
-                        if (aComm.IsCancel) { _TaskResult = false; break; }
-                        foreach (var item in aDatas)
+                        if (_Reader != null)
                         {
-                            // Each item starts from a fresh copy, so values set for one parent do
-                            // not carry over into the next.
-                            _LocalData = JsonHelper.Deserialize<MSublink>(JsonHelper.SerializeObject(item));
-                            SetAddDefault(aKey, _LocalData);
-                            _LocalData.PlanUUID = _Parent.PlanUUID;
-                            _LocalData.PlanID = _Parent.PlanID;
-                            _LocalData.GroupUUID = _Parent.UUID;
-                            _LocalData.GroupID = _Parent.ID;
-                            // New sublinks are inserted enabled and tagged new. Restore,
-                            // Delete and DeleteReAdd treat a new row as never saved and
-                            // remove it physically.
-                            _LocalData.Pause = EPause.enable;
-                            _LocalData.Tag = ETagType.Add;
-                            UpdateRepeat(_LocalData);
-                            UpdateBak(_LocalData);
+                            while (_Reader.Read())
                             {
-                                aComm.ReportValue(MyTools.CountIncrement(ref _TaskCurrentCount), _TaskTotalCount);
-                                Insert(_DBHelper.Conn, new List<MSublink> { _LocalData });
-                                // The grid index is keyed by the new UUID under its
-                                // parent, so the grid can place the row without reloading.
-                                _GridAgent.Add(EDataType.Sublink, _LocalData.GroupUUID, _LocalData.UUID);
-                                _TreeStatus.Add(EDataType.Sublink, _LocalData.GroupUUID);
+                                if (aComm.IsCancel) { _TaskResult = false; break; }
+                                MSublink _DbModel = new MSublink();
+                                ReaderToModel(_Reader, _DbModel, _ParentSelectColumns);
+
+                                foreach (var item in aDatas)
+                                {
+                                    // Each item starts from a fresh copy of the given sublink. This
+                                    // keeps values set for one parent from carrying over into the
+                                    // next.
+                                    _LocalData = JsonHelper.Deserialize<MSublink>(JsonHelper.SerializeObject(item));
+                                    SetAddDefault(aKey, _LocalData);
+                                    _LocalData.PlanUUID = _DbModel.PlanUUID;
+                                    _LocalData.PlanID = _DbModel.PlanID;
+                                    _LocalData.GroupUUID = _DbModel.UUID;
+                                    _LocalData.GroupID = _DbModel.ID;
+                                    // New sublinks are inserted enabled and tagged new. Restore,
+                                    // Delete and DeleteReAdd treat a new row as never saved and
+                                    // remove it physically.
+                                    _LocalData.Pause = EPause.enable;
+                                    _LocalData.Tag = ETagType.Add;
+                                    UpdateRepeat(_LocalData);
+                                    UpdateBak(_LocalData);
+                                    {
+                                        aComm.ReportValue(MyTools.CountIncrement(ref _TaskCurrentCount), _TaskTotalCount);
+                                        sublinkDal.SetParameter(_InsertCommand, _LocalData);
+                                        sublinkDal.ExecuteNonQuery(_InsertCommand);
+                                        // The grid index is keyed by the new UUID under its
+                                        // parent, so the grid can place the row without reloading.
+                                        _GridAgent.Add(EDataType.Sublink, _LocalData.GroupUUID, _LocalData.UUID);
+                                        _TreeStatus.Add(EDataType.Sublink, _LocalData.GroupUUID);
+                                    }
+                                }
                             }
                         }
                     }
@@ -380,6 +401,8 @@ namespace Editor.BLL.EditorDB
                      new SqlColumn() { ColumnName = JW_Sublink.GroupUUID, TableName = JW_Sublink.TableName },
                 };
 
+                // Only Tag and LastUpdateTime are bound from the model, and the key is bound
+                // separately to the UUID parameter.
                 string[] _UpdateColumns = new string[] { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
@@ -396,6 +419,7 @@ namespace Editor.BLL.EditorDB
                     SqlWhere _InWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
                     _SelectWheres.Add(_InWhere);
                     DbCommand _SelectCommand = sublinkDal.GetSelectCommand(_DBHelper.Conn, _SelectWheres, null, null, _SelectColumns);
+                    DbCommand _UpdateCommand = sublinkDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand _DeleteCommand = sublinkDal.GetDeleteCommand(_DBHelper.Conn, 0);
 
                     using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectCommand))
@@ -420,7 +444,9 @@ namespace Editor.BLL.EditorDB
                                 {
                                     _DbModel.Tag = ETagType.Delete;
                                     _DbModel.LastUpdateTime = DateTime.Now;
-                                    UpdateByColumns(_DBHelper.Conn, _DbModel, _UpdateColumns);
+                                    sublinkDal.SetParameter(_UpdateCommand, JW_Sublink.UUID, _DbModel.UUID);
+                                    sublinkDal.SetParameter(_UpdateCommand, _DbModel, _UpdateColumns);
+                                    sublinkDal.ExecuteNonQuery(_UpdateCommand);
                                 }
                                 // Deleting a row can change which of the rows left in a group
                                 // count as duplicates, so the group is queued for the recheck.
@@ -479,6 +505,7 @@ namespace Editor.BLL.EditorDB
                 SqlWhere _InWhere = sublinkDal.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.GroupUUID, aUUID);
                 _SelectWheres.Add(_InWhere);
                 DbCommand _SelectCommand = sublinkDal.GetSelectCommand(aConn, _SelectWheres, null, null, _SelectColumns);
+                DbCommand _UpdateCommand = sublinkDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
                 DbCommand _DeleteCommand = sublinkDal.GetDeleteCommand(aConn, 0);
                 using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectCommand))
                 {
@@ -500,7 +527,9 @@ namespace Editor.BLL.EditorDB
                             {
                                 _DbModel.Tag = ETagType.Delete;
                                 _DbModel.LastUpdateTime = DateTime.Now;
-                                UpdateByColumns(aConn, _DbModel, _UpdateColumns);
+                                sublinkDal.SetParameter(_UpdateCommand, JW_Sublink.UUID, _DbModel.UUID);
+                                sublinkDal.SetParameter(_UpdateCommand, _DbModel, _UpdateColumns);
+                                sublinkDal.ExecuteNonQuery(_UpdateCommand);
                             }
                             _ParentDic[_DbModel.GroupUUID] = _DbModel.GroupUUID;
                             aTreeStatus.Add(EDataType.Sublink, _DbModel.GroupUUID);
@@ -553,6 +582,7 @@ namespace Editor.BLL.EditorDB
                 {
                     if (aComm.IsCancel || !_TaskResult) { return; }
                     DbCommand _DeleteCommand = sublinkDal.GetDeleteCommand(_DBHelper.Conn, 0);
+                    DbCommand _UpdateCommand = sublinkDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
 
                     List<SqlWhere> _SelectWheres = new List<SqlWhere>();
                     SqlWhere _InWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, aUUIDs);
@@ -591,7 +621,9 @@ namespace Editor.BLL.EditorDB
                                     {
                                         _DbModel.Tag = ETagType.Delete;
                                         _DbModel.LastUpdateTime = DateTime.Now;
-                                        UpdateByColumns(_DBHelper.Conn, _DbModel, _UpdateColumns);
+                                        sublinkDal.SetParameter(_UpdateCommand, JW_Sublink.UUID, _DbModel.UUID);
+                                        sublinkDal.SetParameter(_UpdateCommand, _DbModel, _UpdateColumns);
+                                        sublinkDal.ExecuteNonQuery(_UpdateCommand);
                                     }
                                     // Only the new row is added to the grid and marked in the
                                     // tree. The old row's grid entry is removed only when it was new.

@@ -79,8 +79,9 @@ namespace Editor.BLL.EditorDB
 
                 //生成对应数据库的SqlCommand
                 DbCommand selectcomm = sublinkDal.GetSelectCommand(aConn, qw, null, null, qc);
-                // The delete command is built once and reused for every row. Only its parameter
-                // changes per row.
+                // The update and delete commands are built once and reused for every row. Only
+                // their parameters change per row.
+                DbCommand updatecomm = sublinkDal.GetUpdateCommand(aConn, 0, qcu);
                 DbCommand deletecomm = sublinkDal.GetDeleteCommand(aConn, 0);
 
                 // The reader stays open while the same connection runs the delete, re-add and
@@ -133,8 +134,10 @@ namespace Editor.BLL.EditorDB
                                 model.LastUpdateTime = DateTime.Now;
 
                                 //数据更新
+                                sublinkDal.SetParameter(updatecomm, JW_Sublink.UUID, model.UUID);
                                 // Only the columns in qcu are written: Tag and LastUpdateTime.
-                                UpdateByColumns(aConn, model, qcu);
+                                sublinkDal.SetParameter(updatecomm, model, qcu);
+                                sublinkDal.ExecuteNonQuery(updatecomm);
                             }
 
                             // Records each parent that was touched, for the duplicate check after
@@ -224,11 +227,6 @@ namespace Editor.BLL.EditorDB
                     },
                     new SqlColumn()
                     {
-                        ColumnName = JW_Sublink.GroupUUID,
-                        TableName = JW_Sublink.TableName
-                    },
-                    new SqlColumn()
-                    {
                         ColumnName = JW_Sublink.DescUrl,
                         TableName = JW_Sublink.TableName
                     }
@@ -236,7 +234,7 @@ namespace Editor.BLL.EditorDB
 
                 //修改列
                 List<string> _UpdateColumns = new List<string> { JW_Sublink.Tag, JW_Sublink.LastUpdateTime };
-                // Coloums may be null here. In that case only Tag, Backup and LastUpdateTime are
+                // Coloums may be null here. In that case only Tag and LastUpdateTime are
                 // written.
                 if (aData.Coloums != null)
                     _UpdateColumns.AddRange(aData.Coloums);
@@ -260,15 +258,101 @@ namespace Editor.BLL.EditorDB
                 // chunk; the whole batch is stopped by the check after ForEach.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (lcp) =>
                 {
-                    foreach (long _UUID in lcp)
+                    #region 取消判断
+
+                    if (aComm.IsCancel == true)
+                        return;
+
+                    if (_TaskResult == false)
+                        return;
+                    #endregion
+
+                    #region 准备构建每个线程中执行的参数
+
+                    //查询条件
+                    List<SqlWhere> _Wheres = new List<SqlWhere>();
+                    // Only the chunk's own ids are read (a range between its first and last id
+                    // took in rows never chosen).
+                    SqlWhere _Where1 = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, lcp);
+                    _Wheres.Add(_Where1);
+
+                    //生成对应数据库的SqlCommand
+                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectColumns);
+                    // Commands are built inside each chunk because their parameters are reset for
+                    // every row. A command shared across workers would mix parameter values.
+                    DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(_DBHelper.Conn, -1, _UpdateColumns.ToArray());
+
+                    #endregion
+
+                    #region 执行并循环获取
+                    // Each chunk reads only its own UUID range and writes only rows from that
+                    // read.
+                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectComm))
                     {
-                        // Checked per row, so a cancel stops a chunk midway. The rows it has
-                        // already written are then undone by the rollback after ForEach.
-                        if (aComm.IsCancel == true || _TaskResult == false)
-                            return;
-                        // Rows whose value is unchanged are neither written nor marked.
-                        _TaskResult = EditRow(aComm, _DBHelper, _TreeStatus, _UUID, _UpdateColumns, aS => URLEditFun(aS, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime);
+                        if (_Reader != null)
+                        {
+                            while (_Reader.Read())
+                            {
+                                #region 取消判断
+
+                                // Checked per row, so a cancel stops a chunk midway. The rows it
+                                // has already written are then undone by the rollback after
+                                // ForEach.
+                                if (aComm.IsCancel == true)
+                                    return;
+
+                                if (_TaskResult == false)
+                                    return;
+
+                                #endregion
+
+                                //数据转实体类
+                                MSublink _Source = new MSublink();
+                                // Only the three columns in _SelectColumns are filled, which is
+                                // enough for the URL edit and the update.
+                                ReaderToModel(_Reader, _Source, _SelectColumns);
+                                #region 进行编辑方法
+                                // Rows whose URL is unchanged are neither written nor counted as
+                                // edited.
+                                if (URLEditFun(_Source, aData) == false)
+                                    continue;
+                                #endregion
+
+                                //修改状态
+                                if (_Source.Tag == ETagType.Add)
+                                    _Source.Tag = ETagType.Add;
+                                else
+                                    _Source.Tag = ETagType.Update;
+                                // Each row is stamped with the time it is written, not a single
+                                // batch time.
+                                _Source.LastUpdateTime = DateTime.Now;
+
+                                // The key parameter is set first, then the value parameters for
+                                // every update column.
+                                sublinkDal.SetParameter(_UpdateComm, JW_Sublink.UUID, _Source.UUID);
+                                sublinkDal.SetParameter(_UpdateComm, _Source, _UpdateColumns.ToArray());
+
+                                // Runs inside the shared transaction, so nothing is visible until
+                                // Commit.
+                                sublinkDal.ExecuteNonQuery(_UpdateComm);
+                            }
+                        }
                     }
+                    #endregion
+
+                    #region 任务进度更新结果
+                    // Progress counts every id in a finished chunk, including ids that matched no
+                    // row or whose row was left unchanged. Example: chunks of 100 and 50 report
+                    // 100 then 150 of 150, in whichever order they finish.
+                    lock (_EditResult)
+                    {
+                        _TaskCurrentCount += lcp.Count;
+                        // Kept under the same lock as the counter, so progress reports never go
+                        // backwards.
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
+                    }
+
+                    #endregion
                 });
                 #endregion
 
@@ -420,8 +504,8 @@ namespace Editor.BLL.EditorDB
 
                 //判断网格状态备份
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
-                // IsLoadedGridStatus has to be in the update list; otherwise the false set on each
-                // row below would never reach the database.
+                // Repeat has to be in the update list; otherwise the value recomputed on each row
+                // below would never reach the database.
                 if (_NeedRepeat || aData.NeedBackup)
                     _UpdateColumns.Add(JW_Sublink.Repeat);
 
@@ -483,15 +567,105 @@ namespace Editor.BLL.EditorDB
                 // the check after ForEach.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (lcp) =>
                 {
-                    foreach (long _UUID in lcp)
+                    #region 取消判断
+
+                    if (aComm.IsCancel == true)
+                        return;
+
+                    if (_TaskResult == false)
+                        return;
+                    #endregion
+
+                    #region 准备构建每个线程中执行的参数
+
+                    //查询条件
+                    List<SqlWhere> _Wheres = new List<SqlWhere>();
+                    // Only the chunk's own ids are read (a range between its first and last id
+                    // took in rows never chosen).
+                    SqlWhere _Where1 = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, lcp);
+                    _Wheres.Add(_Where1);
+
+                    //生成对应数据库的SqlCommand
+                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null);
+                    // Built per chunk because its parameters are reset for every row.
+                    DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(_DBHelper.Conn, -1, _UpdateColumns.ToArray());
+
+                    #endregion
+
+                    #region 执行并循环获取
+                    // Each chunk reads its own UUID range and writes only rows from that read.
+                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectComm))
                     {
-                        // Checked per row, so a cancel stops a chunk midway. The rows it has
-                        // already written are then undone by the rollback after ForEach.
-                        if (aComm.IsCancel == true || _TaskResult == false)
-                            return;
-                        // Rows whose value is unchanged are neither written nor marked.
-                        _TaskResult = EditRow(aComm, _DBHelper, _TreeStatus, _UUID, _UpdateColumns, aS => ReplaceWordsInSublink(aS, _Regex, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime, _ParentDic);
+                        if (_Reader != null)
+                        {
+                            while (_Reader.Read())
+                            {
+                                #region 取消判断
+
+                                // A cancel stops the chunk midway. The rollback after ForEach
+                                // undoes its writes.
+                                if (aComm.IsCancel == true)
+                                    return;
+
+                                if (_TaskResult == false)
+                                    return;
+
+                                #endregion
+
+                                //数据转实体类
+                                MSublink _Source = new MSublink();
+                                ReaderToModel(_Reader, _Source);
+
+                                #region 进行编辑方法
+                                // Rows with no replacement are skipped entirely.
+                                if (ReplaceWordsInSublink(_Source, _Regex, aData) == false)
+                                    continue;
+                                #endregion
+
+                                //重定义更新
+                                // When a checked column changed, the row's repeat value is
+                                // recomputed and its parent is recorded for the duplicate check.
+                                if (_NeedRepeat == true)
+                                {
+                                    UpdateRepeat(_Source);
+                                    _ParentDic[_Source.GroupUUID] = _Source.GroupUUID;
+                                }
+
+                                //修改状态
+                                if (_Source.Tag == ETagType.Add)
+                                    _Source.Tag = ETagType.Add;
+                                else
+                                    _Source.Tag = ETagType.Update;
+                                // Stamped per row at write time.
+                                _Source.LastUpdateTime = DateTime.Now;
+
+                                sublinkDal.SetParameter(_UpdateComm, JW_Sublink.UUID, _Source.UUID);
+                                sublinkDal.SetParameter(_UpdateComm, _Source, _UpdateColumns.ToArray());
+
+                                // Written inside the shared transaction.
+                                sublinkDal.ExecuteNonQuery(_UpdateComm);
+
+                                //生成网格
+                                if (aData.NeedBackup)
+                                    _GridAgent.Add(EDataType.Sublink, _Source.GroupUUID, _Source.UUID);
+
+                                // Called from several workers at once.
+                                _TreeStatus.Add(EDataType.Sublink, _Source.GroupUUID);
+                            }
+                        }
                     }
+                    #endregion
+
+                    #region 任务进度更新结果
+                    // Progress counts every id in a finished chunk, whether or not its row
+                    // changed.
+                    lock (_EditResult)
+                    {
+                        _TaskCurrentCount += lcp.Count;
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
+                    }
+
+                    #endregion
                 });
                 #endregion
 
@@ -667,7 +841,7 @@ namespace Editor.BLL.EditorDB
 
                 //判断网格状态备份
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
-                // Needed so the false written to IsLoadedGridStatus below is stored.
+                // Needed so the Repeat recomputed below is stored.
                 if (_NeedRepeat || aData.NeedBackup)
                     _UpdateColumns.Add(JW_Sublink.Repeat);
 
@@ -695,15 +869,100 @@ namespace Editor.BLL.EditorDB
                 // A return inside the lambda ends only that chunk.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (lcp) =>
                 {
-                    foreach (long _UUID in lcp)
+                    #region 取消判断
+
+                    if (aComm.IsCancel == true)
+                        return;
+
+                    if (_TaskResult == false)
+                        return;
+                    #endregion
+
+                    #region 准备构建每个线程中执行的参数
+
+                    //查询条件
+                    List<SqlWhere> _Wheres = new List<SqlWhere>();
+                    // Only the chunk's own ids are read (a range between its first and last id
+                    // took in rows never chosen).
+                    SqlWhere _Where1 = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, lcp);
+                    _Wheres.Add(_Where1);
+
+                    //生成对应数据库的SqlCommand
+                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null);
+                    // Built per chunk because its parameters are reset for every row.
+                    DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(_DBHelper.Conn, -1, _UpdateColumns.ToArray());
+
+                    #endregion
+
+                    #region 执行并循环获取
+                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectComm))
                     {
-                        // Checked per row, so a cancel stops a chunk midway. The rows it has
-                        // already written are then undone by the rollback after ForEach.
-                        if (aComm.IsCancel == true || _TaskResult == false)
-                            return;
-                        // Rows whose value is unchanged are neither written nor marked.
-                        _TaskResult = EditRow(aComm, _DBHelper, _TreeStatus, _UUID, _UpdateColumns, aS => InsertWordsInSublink(aS, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime, _ParentDic);
+                        if (_Reader != null)
+                        {
+                            while (_Reader.Read())
+                            {
+                                #region 取消判断
+
+                                // A cancel stops the chunk midway. The rollback after ForEach
+                                // undoes its writes.
+                                if (aComm.IsCancel == true)
+                                    return;
+
+                                if (_TaskResult == false)
+                                    return;
+
+                                #endregion
+
+                                //数据转实体类
+                                MSublink _Source = new MSublink();
+                                ReaderToModel(_Reader, _Source);
+
+                                #region 进行编辑方法
+                                // Rows with nothing inserted are skipped.
+                                if (InsertWordsInSublink(_Source, aData) == false)
+                                    continue;
+                                #endregion
+
+                                //重定义更新
+                                // When a checked column changed, the row's repeat value is
+                                // recomputed and its parent is recorded for the duplicate check.
+                                if (_NeedRepeat == true)
+                                {
+                                    UpdateRepeat(_Source);
+                                    _ParentDic[_Source.GroupUUID] = _Source.GroupUUID;
+                                }
+                                //修改状态
+                                if (_Source.Tag == ETagType.Add)
+                                    _Source.Tag = ETagType.Add;
+                                else
+                                    _Source.Tag = ETagType.Update;
+                                _Source.LastUpdateTime = DateTime.Now;
+
+                                sublinkDal.SetParameter(_UpdateComm, JW_Sublink.UUID, _Source.UUID);
+                                sublinkDal.SetParameter(_UpdateComm, _Source, _UpdateColumns.ToArray());
+
+                                sublinkDal.ExecuteNonQuery(_UpdateComm);
+
+                                //生成网格
+                                if (aData.NeedBackup)
+                                    _GridAgent.Add(EDataType.Sublink, _Source.GroupUUID, _Source.UUID);
+
+                                _TreeStatus.Add(EDataType.Sublink, _Source.GroupUUID);
+                            }
+                        }
                     }
+                    #endregion
+
+                    #region 任务进度更新结果
+                    // Progress counts every id in a finished chunk, whether or not its row
+                    // changed.
+                    lock (_EditResult)
+                    {
+                        _TaskCurrentCount += lcp.Count;
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
+                    }
+
+                    #endregion
                 });
                 #endregion
 
@@ -874,7 +1133,7 @@ namespace Editor.BLL.EditorDB
 
                 //判断网格状态备份
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
-                // Needed so the false written to IsLoadedGridStatus below is stored.
+                // Needed so the Repeat recomputed below is stored.
                 if (_NeedRepeat || aData.NeedBackup)
                     _UpdateColumns.Add(JW_Sublink.Repeat);
 
@@ -902,15 +1161,101 @@ namespace Editor.BLL.EditorDB
                 // A return inside the lambda ends only that chunk.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (lcp) =>
                 {
-                    foreach (long _UUID in lcp)
+                    #region 取消判断
+
+                    if (aComm.IsCancel == true)
+                        return;
+
+                    if (_TaskResult == false)
+                        return;
+                    #endregion
+
+                    #region 准备构建每个线程中执行的参数
+
+                    //查询条件
+                    List<SqlWhere> _Wheres = new List<SqlWhere>();
+                    // Only the chunk's own ids are read (a range between its first and last id
+                    // took in rows never chosen).
+                    SqlWhere _Where1 = sublinkDal.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, lcp);
+                    _Wheres.Add(_Where1);
+
+                    //生成对应数据库的SqlCommand
+                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null);
+                    // Built per chunk because its parameters are reset for every row.
+                    DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(_DBHelper.Conn, -1, _UpdateColumns.ToArray());
+
+                    #endregion
+
+                    #region 执行并循环获取
+                    using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectComm))
                     {
-                        // Checked per row, so a cancel stops a chunk midway. The rows it has
-                        // already written are then undone by the rollback after ForEach.
-                        if (aComm.IsCancel == true || _TaskResult == false)
-                            return;
-                        // Rows whose value is unchanged are neither written nor marked.
-                        _TaskResult = EditRow(aComm, _DBHelper, _TreeStatus, _UUID, _UpdateColumns, aS => DeleteWordsInSublink(aS, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime, _ParentDic);
+                        if (_Reader != null)
+                        {
+                            while (_Reader.Read())
+                            {
+                                #region 取消判断
+
+                                // A cancel stops the chunk midway. The rollback after ForEach
+                                // undoes its writes.
+                                if (aComm.IsCancel == true)
+                                    return;
+
+                                if (_TaskResult == false)
+                                    return;
+
+                                #endregion
+
+                                //数据转实体类
+                                MSublink _Source = new MSublink();
+                                ReaderToModel(_Reader, _Source);
+
+                                #region 进行编辑方法
+                                // Rows whose chosen columns were already empty are skipped.
+                                if (DeleteWordsInSublink(_Source, aData) == false)
+                                    continue;
+                                #endregion
+
+                                //重定义更新
+                                // When a checked column changed, the row's repeat value is
+                                // recomputed and its parent is recorded for the duplicate check.
+                                if (_NeedRepeat == true)
+                                {
+                                    UpdateRepeat(_Source);
+                                    _ParentDic[_Source.GroupUUID] = _Source.GroupUUID;
+                                }
+                                //修改状态
+                                if (_Source.Tag == ETagType.Add)
+                                    _Source.Tag = ETagType.Add;
+                                else
+                                    _Source.Tag = ETagType.Update;
+                                _Source.LastUpdateTime = DateTime.Now;
+
+                                sublinkDal.SetParameter(_UpdateComm, JW_Sublink.UUID, _Source.UUID);
+                                sublinkDal.SetParameter(_UpdateComm, _Source, _UpdateColumns.ToArray());
+
+                                sublinkDal.ExecuteNonQuery(_UpdateComm);
+
+                                //生成网格
+                                if (aData.NeedBackup)
+                                    _GridAgent.Add(EDataType.Sublink, _Source.GroupUUID, _Source.UUID);
+
+                                _TreeStatus.Add(EDataType.Sublink, _Source.GroupUUID);
+                            }
+                        }
                     }
+                    #endregion
+
+                    #region 任务进度更新结果
+
+                    // Progress counts every id in a finished chunk, whether or not its row
+                    // changed.
+                    lock (_EditResult)
+                    {
+                        _TaskCurrentCount += lcp.Count;
+                        aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
+                    }
+
+                    #endregion
                 });
                 #endregion
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading;
@@ -61,9 +60,9 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 一行子链的编辑（文本、网址与跟踪模板的编辑逐行调用）：aEdit 改了值时写回所给各列，标为修改（新增的仍为新增），重算重复值，单元记入 aParentDic（给出时）；计一次进度
+        /// 一行子链的编辑（文本、网址与跟踪模板的编辑逐行调用）：aEdit 改了值时写回所给各列，标为修改（新增的仍为新增），重算重复值；计一次进度
         /// </summary>
-        private static bool EditRow(TaskCommand aComm, DBHelper aDBHelper, TreeEditStatusFactory aTreeStatus, long aUUID, List<string> aUpdateColumns, Func<MSublink, bool> aEdit, ref int aCurrent, int aTotal, DateTime aUpdateTime, ConcurrentDictionary<long, long> aParentDic = null)
+        private static bool EditRow(TaskCommand aComm, DBHelper aDBHelper, TreeEditStatusFactory aTreeStatus, long aUUID, List<string> aUpdateColumns, Func<MSublink, bool> aEdit, ref int aCurrent, int aTotal, DateTime aUpdateTime)
         {
             MSublink _Model = GetByIndex(aDBHelper.Conn, aUUID);
             if (_Model == null)
@@ -77,10 +76,6 @@ namespace Editor.BLL.EditorDB
                 UpdateRepeat(_Model);
                 UpdateByColumns(aDBHelper.Conn, _Model, aUpdateColumns.ToArray());
                 aTreeStatus.Add(EDataType.Sublink, _Model.GroupUUID);
-                if (aParentDic != null)
-                {
-                    aParentDic[_Model.GroupUUID] = _Model.GroupUUID;
-                }
             }
             aComm.ReportValue(Interlocked.Increment(ref aCurrent), aTotal);
             return true;
