@@ -42,8 +42,8 @@ namespace Editor.BLL.EditorDB
 				}
 				List<string> _UpdateColumns = new List<string>()
 				{
-					JW_Phone.Tag,
-					JW_Phone.LastUpdateTime
+					JW_Phone.LastUpdateTime,
+					JW_Phone.Tag
 				};
 				bool _NeedRepeat = NeedRepeat(aData.Coloums);
 				if (_NeedRepeat || aData.NeedBackup)
@@ -56,17 +56,65 @@ namespace Editor.BLL.EditorDB
 				int _TaskTotalCount = aSelectedUuid.Count;
 				int _TaskCurrentCount = 0;
 				bool _TaskResult = true;
-				// The rows of each chunk are read, edited and written on the one transaction; a
-				// failed chunk clears _TaskResult and the whole edit is rolled back.
+				// Each chunk of TaskCount ids works on the job's one connection and transaction. A
+				// failing chunk clears _TaskResult so that the other chunks stop at their next item
+				// and the whole edit is rolled back.
 				Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), list =>
 				{
-					if (!_TaskResult || aComm.IsCancel)
+					DBHelper dBHelper = _DBHelper;
+					try
 					{
-						return;
+						foreach (long item in list)
+						{
+							// Checked before every record, so cancellation or a failure in another
+							// chunk stops this one quickly.
+							if (!_TaskResult || aComm.IsCancel)
+							{
+								break;
+							}
+							MPhone allCondtion = GetByIndex(dBHelper.Conn, item);
+							if (allCondtion == null)
+							{
+								continue;
+							}
+							if (!ClearNumberColumn(allCondtion, aData))
+							{
+								continue;
+							}
+							allCondtion.LastUpdateTime = _UpdateTime;
+							allCondtion.Tag = BGroup.EditedTag(allCondtion.Tag);
+							UpdateRepeat(allCondtion);
+							_TreeStatus.Add(EDataType.Phone, allCondtion.GroupUUID);
+							if (aData.NeedBackup)
+							{
+								// Only groups touched through the backup path are collected, so
+								// the duplicate re-check further down runs only when backups were
+								// written.
+								_ParentDic[allCondtion.GroupUUID] = allCondtion.GroupUUID;
+								// With a backup only the edited columns are written. Without a
+								// backup the timestamp, tag and (when needed) Repeat columns are
+								// written too.
+								UpdateByColumns(dBHelper.Conn, allCondtion, aData.Coloums.ToArray());
+							}
+							else
+							{
+								UpdateByColumns(dBHelper.Conn, allCondtion, _UpdateColumns.ToArray());
+							}
+						}
 					}
-					_TaskResult = EditRows(aComm, _DBHelper.Conn, _TreeStatus, list, _UpdateColumns, _ParentDic, m => ClearNumberColumn(m, aData), _UpdateTime);
-					int value = Interlocked.Add(ref _TaskCurrentCount, list.Count);
-					aComm.ReportValue(value, _TaskTotalCount);
+					catch (Exception ex)
+					{
+						_TaskResult = false;
+						Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+					}
+					finally
+					{
+						// Progress moves forward by whole chunks, even when the chunk stopped
+						// early or failed. For example, 250 ids with a TaskCount of 100 report
+						// 100, 200 and then 250 in whatever order the chunks finish.
+						int value = Interlocked.Add(ref _TaskCurrentCount, list.Count);
+						aComm.ReportValue(value, _TaskTotalCount);
+					}
 				});
 				// Duplicates are re-checked on the outer connection after all workers finish, and
 				// before the outer commit or rollback is decided.
@@ -158,8 +206,8 @@ namespace Editor.BLL.EditorDB
 				}
 				List<string> _UpdateColumns = new List<string>()
 				{
-					JW_Phone.Tag,
-					JW_Phone.LastUpdateTime
+					JW_Phone.LastUpdateTime,
+					JW_Phone.Tag
 				};
 				bool _NeedRepeat = NeedRepeat(aData.Coloums);
 				if (_NeedRepeat || aData.NeedBackup)
@@ -172,17 +220,51 @@ namespace Editor.BLL.EditorDB
 				int _TaskTotalCount = aSelectedUuid.Count;
 				int _TaskCurrentCount = 0;
 				bool _TaskResult = true;
-				// The rows of each chunk are read, edited and written on the one transaction; a
-				// failed chunk clears _TaskResult and the whole edit is rolled back.
 				Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), list =>
 				{
-					if (!_TaskResult || aComm.IsCancel)
+					DBHelper dBHelper = _DBHelper;
+					try
 					{
-						return;
+						foreach (long item in list)
+						{
+							if (!_TaskResult || aComm.IsCancel)
+							{
+								break;
+							}
+							MPhone allCondtion = GetByIndex(dBHelper.Conn, item);
+							if (allCondtion == null)
+							{
+								continue;
+							}
+							if (!ApplyWordCommonToNumber(allCondtion, aData))
+							{
+								continue;
+							}
+							allCondtion.LastUpdateTime = _UpdateTime;
+							allCondtion.Tag = BGroup.EditedTag(allCondtion.Tag);
+							UpdateRepeat(allCondtion);
+							_TreeStatus.Add(EDataType.Phone, allCondtion.GroupUUID);
+							if (aData.NeedBackup)
+							{
+								_ParentDic[allCondtion.GroupUUID] = allCondtion.GroupUUID;
+								UpdateByColumns(dBHelper.Conn, allCondtion, aData.Coloums.ToArray());
+							}
+							else
+							{
+								UpdateByColumns(dBHelper.Conn, allCondtion, _UpdateColumns.ToArray());
+							}
+						}
 					}
-					_TaskResult = EditRows(aComm, _DBHelper.Conn, _TreeStatus, list, _UpdateColumns, _ParentDic, m => ApplyWordCommonToNumber(m, aData), _UpdateTime);
-					int value = Interlocked.Add(ref _TaskCurrentCount, list.Count);
-					aComm.ReportValue(value, _TaskTotalCount);
+					catch (Exception ex)
+					{
+						_TaskResult = false;
+						Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+					}
+					finally
+					{
+						int value = Interlocked.Add(ref _TaskCurrentCount, list.Count);
+						aComm.ReportValue(value, _TaskTotalCount);
+					}
 				});
 				if (_NeedRepeat || aData.NeedBackup)
 				{
@@ -306,8 +388,42 @@ namespace Editor.BLL.EditorDB
 					{
 						break;
 					}
+					// The target group's plan and group are taken by every record moved into
+					// it.
 					MGroup _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, aNewGroupUUID);
-					_TaskResult = PasteIntoGroup(aComm, aKey, _DBHelper, _GridAgent, _TreeStatus, aData, _ParentGroup, _ParentDic, () => aComm.ReportValue(Interlocked.Increment(ref _TaskCurrentCount), _TaskTotalCount));
+					Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount), list =>
+					{
+						DBHelper dBHelper = _DBHelper;
+						try
+						{
+							foreach (long item3 in list)
+							{
+								if (!_TaskResult || aComm.IsCancel)
+								{
+									break;
+								}
+								MPhone allCondtion2 = GetByIndex(dBHelper.Conn, item3);
+								if (allCondtion2 == null)
+								{
+									continue;
+								}
+								long value5 = Interlocked.Add(ref _TaskCurrentCount, 1);
+								aComm.ReportValue(value5, _TaskTotalCount);
+								// Moves the record into the new group: copied there as new, the
+								// source removed when new, else tagged deleted.
+								ChildRows.PasteRow(phoneDal, EDataType.Phone, dBHelper.Conn, aKey, _GridAgent, _TreeStatus, aData.EditType, allCondtion2.UUID, allCondtion2.GroupUUID, allCondtion2.Tag, _ParentGroup);
+								// Both the old and the new group are queued for the duplicate
+								// re-check.
+								_ParentDic[allCondtion2.GroupUUID] = allCondtion2.GroupUUID;
+								_ParentDic[aNewGroupUUID] = aNewGroupUUID;
+							}
+						}
+						catch (Exception ex6)
+						{
+							_TaskResult = false;
+							Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex6);
+						}
+					});
 				}
 				if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
 				{
@@ -361,7 +477,43 @@ namespace Editor.BLL.EditorDB
 						break;
 					}
 					MGroup _ParentGroup = BGroup.GetByIndex(_DBHelper.Conn, aNewGroupUUID);
-					_TaskResult = PasteIntoGroup(aComm, aKey, _DBHelper, _GridAgent, _TreeStatus, aData, _ParentGroup, _ParentDic, () => aComm.ReportValue(Interlocked.Increment(ref _TaskCurrentCount), _TaskTotalCount));
+					Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, EditorConfig.TaskCount), list =>
+					{
+						DBHelper dBHelper = _DBHelper;
+						try
+						{
+							foreach (long item4 in list)
+							{
+								if (!_TaskResult || aComm.IsCancel)
+								{
+									break;
+								}
+								MPhone allCondtion2 = GetByIndex(dBHelper.Conn, item4);
+								// A missing record is logged and skipped without failing the
+								// batch.
+								if (allCondtion2 == null)
+								{
+									Bootstrap2.ServiceLocator.GetLogParent().Print.Error($"在图层【{_ParentGroup.Name}】中复制粘贴名称索引【{item4}】不存在但它也不在回收站");
+									continue;
+								}
+								MPhone mPhone = allCondtion2;
+								// The copy takes the target group's plan and group and is tagged new.
+								ChildRows.PasteRow(phoneDal, EDataType.Phone, dBHelper.Conn, aKey, _GridAgent, _TreeStatus, aData.EditType, mPhone.UUID, mPhone.GroupUUID, mPhone.Tag, _ParentGroup);
+								_ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
+								_ParentDic[mPhone.GroupUUID] = mPhone.GroupUUID;
+								// The incremented value is not kept, and the progress report reads
+								// the shared counter again, so a parallel chunk may have changed
+								// the number that gets shown.
+								Interlocked.Add(ref _TaskCurrentCount, 1);
+								aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
+							}
+						}
+						catch (Exception ex4)
+						{
+							_TaskResult = false;
+							Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex4);
+						}
+					});
 				}
 				if (EditorConfig.IgnoreRepeatCheck == 0 && _ParentDic.Count > 0)
 				{

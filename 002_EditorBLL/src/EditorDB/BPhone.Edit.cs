@@ -112,32 +112,5 @@ namespace Editor.BLL.EditorDB
         {
             return DeleteInGroup(aComm, aConn, aKey, aGridAgent, aTreeStatus, aUUID);
         }
-
-        /// <summary>
-        /// 选中的电话粘贴到一个单元（BPhone.5 的复制与剪切按单元调用），在同一事务上分批并行；已不在的电话跳过，不算失败。取消时返回 false
-        /// </summary>
-        private static bool PasteIntoGroup(TaskCommand aComm, DBKey aKey, DBHelper aDBHelper, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, CopyCutPasteModel aData, MGroup aGroup, ConcurrentDictionary<long, long> aParentDic, Action aCounted)
-        {
-            System.Threading.Tasks.Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aData.Indexs, Editor.Domain.Config.EditorConfig.TaskCount), aList =>
-            {
-                foreach (long _UUID in aList)
-                {
-                    if (aComm.IsCancel)
-                    {
-                        break;
-                    }
-                    MPhone _Phone = GetByIndex(aDBHelper.Conn, _UUID);
-                    if (_Phone == null)
-                    {
-                        continue;
-                    }
-                    ChildRows.PasteRow(phoneDal, EDataType.Phone, aDBHelper.Conn, aKey, aGridAgent, aTreeStatus, aData.EditType, _Phone.UUID, _Phone.GroupUUID, _Phone.Tag, aGroup);
-                    aParentDic[_Phone.GroupUUID] = _Phone.GroupUUID;
-                    aParentDic[aGroup.UUID] = aGroup.UUID;
-                    aCounted();
-                }
-            });
-            return !aComm.IsCancel;
-        }
     }
 }
