@@ -429,88 +429,104 @@ namespace Editor.BLL.EditorDB
                                 if (_Blank == EBlank.Bad)
                                 {
                                     #region 将上层修改为黑
-                                    // Paused phones and phones flagged oldPhone or excludePhone
-                                    // are bad samples that do not mark their parents.
+                                    // Paused phones and phones flagged
+                                    // oldPhone or excludePhone are bad samples that do not mark
+                                    // their parents.
                                     if (_PhoneModel.Pause != EPause.pause &&
                                         _TypeFlag != EPhoneTypeFlags.oldPhone &&
                                         _TypeFlag != EPhoneTypeFlags.excludePhone)
                                     {
-                                        MGroup _Model = BGroup.GetByIndex(aConn, _PhoneModel.GroupUUID);
-                                        if (null != _Model)
+                                        DbCommand _ParentCommand = Factory.DalFactory.EditorDB.Group.GetSelectCommand(aConn, new List<SqlWhere> { Factory.DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _PhoneModel.GroupUUID) }, null, null);
+                                        using (DbDataReader _ParentUpdator = (Factory.DalFactory.EditorDB.Group as Editor.DalInterface.Basic.IBasic).ExecuteReader(_ParentCommand))
                                         {
-                                            // The plan is only changed when the group is enabled.
-                                            if (EPause.enable == _Model.Pause)
+                                            if (null != _ParentUpdator)
                                             {
-                                                List<long> _Uuids = new List<long>();
-                                                DbCommand _MasterCommand = Factory.DalFactory.EditorDB.Plan.GetSelectCommand(aConn, new List<SqlWhere> { Factory.DalFactory.EditorDB.Plan.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, _Model.PlanUUID) }, null, null);
-                                                using (DbDataReader _MasterUpdator = Factory.DalFactory.EditorDB.Plan.ExecuteReader(_MasterCommand))
+                                                while (_ParentUpdator.Read())
                                                 {
-                                                    if (null != _MasterUpdator)
+                                                    MGroup _Model = new MGroup();
+                                                    _Model.UUID = MyConvert.ToLong(_ParentUpdator[JW_Group.UUID]);
+                                                    _Model.PlanUUID = MyConvert.ToLong(_ParentUpdator[JW_Group.PlanUUID]);
+                                                    _Model.Pause = (EPause)MyConvert.ToInt(_ParentUpdator[JW_Group.Pause]);
+
+                                                    // The plan is only changed when the group's Pause
+                                                    // value maps to enabled.
+                                                    if (EPause.enable == _Model.Pause)
                                                     {
-                                                        while (_MasterUpdator.Read())
+                                                        List<long> _Uuids = new List<long>();
+                                                        DbCommand _MasterCommand = Factory.DalFactory.EditorDB.Plan.GetSelectCommand(aConn, new List<SqlWhere> { Factory.DalFactory.EditorDB.Plan.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, _Model.PlanUUID) }, null, null);
+                                                        using (DbDataReader _MasterUpdator = Factory.DalFactory.EditorDB.Plan.ExecuteReader(_MasterCommand))
                                                         {
-                                                            long _PlanUUID = MyConvert.ToLong(_MasterUpdator[JW_Plan.UUID]);
-                                                            EBlank _PlanBlank = (EBlank)MyConvert.ToInt(_MasterUpdator[JW_Plan.Blank]);
-                                                            int _Rate = MyConvert.ToInt(_MasterUpdator[JW_Plan.Rate]);
-
-                                                            #region 将上层修改为黑
-                                                            // A plan that is not in the Blank state is left
-                                                            // alone. The return ends the whole lambda for this
-                                                            // group, so the group update below and the plan
-                                                            // update after the loop are both skipped.
-                                                            if (EBlank.Blank != _PlanBlank)
+                                                            if (null != _MasterUpdator)
                                                             {
-                                                                return;
-                                                            }
-
-                                                            // Runs before the log cleanup, so the plan's default
-                                                            // tag is reset even when a zero rate stops the work
-                                                            // below.
-                                                            Editor.BLL.EditorDB.BPlan.UpdateDefaultTag(aConn, new List<long>() { _PlanUUID });
-
-                                                            // A plan with zero Rate also ends the lambda here,
-                                                            // so the group update and the plan's Blank update
-                                                            // are skipped as well.
-                                                            if (_Rate == 0)
-                                                            {
-                                                                return;
-                                                            }
-
-                                                            // 计划日志表属另一套表结构，本库没有：此处查询失败，由外层记入日志
-                                                            DbCommand _DbLogDeleteCommand = Factory.DalFactory.EditorDB.Plan.GetCustomCommand(aConn, "SELECT \"UUID\" FROM \"JW_PlanLog\" WHERE \"PlanUUID\" = @PlanUUID", new DbParameter[] { new System.Data.SQLite.SQLiteParameter("@PlanUUID", _PlanUUID) });
-                                                            List<long> _IndexsLog = new List<long>();
-                                                            using (DbDataReader _DbLogDataReader = Factory.DalFactory.EditorDB.Plan.ExecuteReader(_DbLogDeleteCommand))
-                                                            {
-                                                                if (null != _DbLogDataReader)
+                                                                while (_MasterUpdator.Read())
                                                                 {
-                                                                    while (_DbLogDataReader.Read())
-                                                                    {
-                                                                        long _LogUuid = MyConvert.ToLong(_DbLogDataReader[JW_Plan.UUID]);
+                                                                    long _PlanUUID = MyConvert.ToLong(_MasterUpdator[JW_Plan.UUID]);
+                                                                    EBlank _PlanBlank = (EBlank)MyConvert.ToInt(_MasterUpdator[JW_Plan.Blank]);
+                                                                    int _Rate = MyConvert.ToInt(_MasterUpdator[JW_Plan.Rate]);
 
-                                                                        _IndexsLog.Add(_LogUuid);
+                                                                    #region 将上层修改为黑
+                                                                    // A plan that is not in the Blank state is left
+                                                                    // alone. The return ends the whole lambda for this
+                                                                    // group, so the group update below and the plan
+                                                                    // update after the loop are both skipped.
+                                                                    if (EBlank.Blank != _PlanBlank)
+                                                                    {
+                                                                        // Because this return leaves the entire group, the
+                                                                        // group's BadSample flag is not written either.
+                                                                        return;
                                                                     }
+
+                                                                    // Runs before the log cleanup, so the plan's default
+                                                                    // tag is reset even when a zero rate stops the work
+                                                                    // below.
+                                                                    Editor.BLL.EditorDB.BPlan.UpdateDefaultTag(aConn, new List<long>() { _PlanUUID });
+
+                                                                    // A plan with zero Rate also ends the lambda here,
+                                                                    // so the group update and the plan's Blank update
+                                                                    // are skipped as well.
+                                                                    if (_Rate == 0)
+                                                                    {
+                                                                        return;
+                                                                    }
+
+                                                                    // 计划日志表属另一套表结构，本库没有：此处查询失败，由外层记入日志
+                                                                    DbCommand _DbLogDeleteCommand = Factory.DalFactory.EditorDB.Plan.GetCustomCommand(aConn, "SELECT \"UUID\" FROM \"JW_PlanLog\" WHERE \"PlanUUID\" = @PlanUUID", new DbParameter[] { new System.Data.SQLite.SQLiteParameter("@PlanUUID", _PlanUUID) });
+                                                                    List<long> _IndexsLog = new List<long>();
+                                                                    using (DbDataReader _DbLogDataReader = Factory.DalFactory.EditorDB.Plan.ExecuteReader(_DbLogDeleteCommand))
+                                                                    {
+                                                                        if (null != _DbLogDataReader)
+                                                                        {
+                                                                            while (_DbLogDataReader.Read())
+                                                                            {
+                                                                                long _LogUuid = MyConvert.ToLong(_DbLogDataReader[JW_Plan.UUID]);
+
+                                                                                _IndexsLog.Add(_LogUuid);
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                    // The ids collected from the log query are passed to
+                                                                    // the phone table's delete.
+                                                                    Delete(aConn, new List<SqlWhere> { phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, _IndexsLog) });
+                                                                    #endregion
+
+                                                                    _Uuids.Add(_PlanUUID);
                                                                 }
                                                             }
-                                                            // The ids collected from the log query are passed to
-                                                            // the phone table's delete.
-                                                            Delete(aConn, new List<SqlWhere> { phoneDal.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, _IndexsLog) });
-                                                            #endregion
-
-                                                            _Uuids.Add(_PlanUUID);
                                                         }
+
+                                                        // One update sets Blank, RegisterOperator (-1) and
+                                                        // BadSample for every plan collected above.
+                                                        Editor.BLL.EditorDB.BPlan.Update(aConn, _Uuids, (int)EBlank.Bad, JW_Plan.Blank);
+                                                        Editor.BLL.EditorDB.BPlan.Update(aConn, _Uuids, -1, JW_Plan.RegisterOperator);
+                                                        Editor.BLL.EditorDB.BPlan.Update(aConn, _Uuids, (int)EBlank.Bad, JW_Plan.BadSample);
                                                     }
+
+                                                    // Saves only the group's BadSample and Operator
+                                                    // (the phone's operator).
+                                                    BGroup.Update(aConn, _Model.UUID, (int)EBlank.Bad, JW_Group.BadSample);
+                                                    BGroup.Update(aConn, _Model.UUID, MyConvert.ToInt(_DataReader[JW_Phone.Operator]), JW_Group.Operator);
                                                 }
-
-                                                // Blank, RegisterOperator (-1) and BadSample are set for
-                                                // every plan collected above.
-                                                Editor.BLL.EditorDB.BPlan.Update(aConn, _Uuids, (int)EBlank.Bad, JW_Plan.Blank);
-                                                Editor.BLL.EditorDB.BPlan.Update(aConn, _Uuids, -1, JW_Plan.RegisterOperator);
-                                                Editor.BLL.EditorDB.BPlan.Update(aConn, _Uuids, (int)EBlank.Bad, JW_Plan.BadSample);
                                             }
-
-                                            // The group is marked a bad sample, with the phone's operator.
-                                            BGroup.Update(aConn, _Model.UUID, (int)EBlank.Bad, JW_Group.BadSample);
-                                            BGroup.Update(aConn, _Model.UUID, MyConvert.ToInt(_DataReader[JW_Phone.Operator]), JW_Group.Operator);
                                         }
                                     }
                                     #endregion
@@ -927,39 +943,50 @@ namespace Editor.BLL.EditorDB
                     }
 
                     // Selects the parent groups by id, in chunks.
-                    foreach (MGroup _ParentModel in BGroup.GetListFull(_DBHelper.Conn, aSplit, _ParentSelectColumns))
+                    DbCommand _GroupCommand = Factory.DalFactory.EditorDB.Group.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { Factory.DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aSplit) }, null, null, _ParentSelectColumns);
+                    using (DbDataReader _DataReader = (Factory.DalFactory.EditorDB.Group as Editor.DalInterface.Basic.IBasic).ExecuteReader(_GroupCommand))
                     {
-                        if (aComm.IsCancel)
+                        if (null != _DataReader)
                         {
-                            _TaskResult = false;
-                            return;
+                            while (_DataReader.Read())
+                            {
+                                if (aComm.IsCancel)
+                                {
+                                    _TaskResult = false;
+                                    return;
+                                }
+
+                                MGroup _ParentModel = new MGroup();
+                                BGroup.ReaderToModel(_DataReader, _ParentModel, _ParentSelectColumns);
+
+                                #region 如果传来的是组类UUID
+                                // Each group gets its own copy of aData (new UUID, tagged new), so the
+                                // parallel chunks share nothing and every group gets a row of its own.
+                                MPhone _Phone = JsonHelper.Deserialize<MPhone>(JsonHelper.SerializeObject(aData));
+                                SetAddDefault(aKey, _Phone);
+                                _Phone.GroupUUID = _ParentModel.UUID;
+                                _Phone.GroupID = _ParentModel.ID;
+                                // Phones keep their own PlanUUID when the parent has no plan (a
+                                // value of 0 or less).
+                                if (_ParentModel.PlanUUID > 0)
+                                {
+                                    _Phone.PlanUUID = _ParentModel.PlanUUID;
+                                    _Phone.PlanID = _ParentModel.PlanID;
+                                }
+                                _Phone.Tag = ETagType.Add;
+                                UpdateRepeat(_Phone);
+                                UpdateBak(_Phone);
+
+                                /*添加*/
+                                Insert(_DBHelper.Conn, new List<MPhone> { _Phone });
+                                _GridAgent.Add(EDataType.Phone, _ParentModel.UUID, _Phone.UUID);
+
+                                /*更新缓存树状态*/
+                                _TreeStatus.Add(EDataType.Phone, _ParentModel.UUID);
+                                #endregion
+                            }
+
                         }
-
-                        #region 如果传来的是组类UUID
-                        // Each group gets its own copy of aData (new UUID, tagged new), so the
-                        // parallel chunks share nothing and every group gets a row of its own.
-                        MPhone _Phone = JsonHelper.Deserialize<MPhone>(JsonHelper.SerializeObject(aData));
-                        SetAddDefault(aKey, _Phone);
-                        _Phone.GroupUUID = _ParentModel.UUID;
-                        _Phone.GroupID = _ParentModel.ID;
-                        // Phones keep their own PlanUUID when the parent has no plan (a
-                        // value of 0 or less).
-                        if (_ParentModel.PlanUUID > 0)
-                        {
-                            _Phone.PlanUUID = _ParentModel.PlanUUID;
-                            _Phone.PlanID = _ParentModel.PlanID;
-                        }
-                        _Phone.Tag = ETagType.Add;
-                        UpdateRepeat(_Phone);
-                        UpdateBak(_Phone);
-
-                        /*添加*/
-                        Insert(_DBHelper.Conn, new List<MPhone> { _Phone });
-                        _GridAgent.Add(EDataType.Phone, _ParentModel.UUID, _Phone.UUID);
-
-                        /*更新缓存树状态*/
-                        _TreeStatus.Add(EDataType.Phone, _ParentModel.UUID);
-                        #endregion
                     }
 
                     // Progress counts the group ids requested in the chunk, not the groups found.
