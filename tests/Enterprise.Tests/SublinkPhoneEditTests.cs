@@ -194,6 +194,9 @@ namespace Enterprise.Tests
             Assert.True(_Result.Result);
             Assert.Equal(new object[] { "8001234567", (long)ETagType.Update }, this.Query(JW_Phone.TableName, 200, JW_Phone.Num, JW_Phone.Tag));
             Assert.Equal("4007654321", this.Query(JW_Phone.TableName, 201, JW_Phone.Num)[0]);
+            // The word delete reads each chosen phone, clears its number and keeps a new phone new.
+            Assert.True(BPhone.WordDelete(this.Task(), this._Key, new List<long>() { 201 }, new WordDeleteEditModel() { Coloums = new List<string>() { JW_Phone.Num } }).Result);
+            Assert.Equal(new object[] { "", (long)ETagType.Add }, this.Query(JW_Phone.TableName, 201, JW_Phone.Num, JW_Phone.Tag));
 
             // Copy into group 11 keeps the source; cut marks a downloaded source deleted and removes a new one.
             Assert.True(BPhone.Paste(this.Task(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 200 }, EditType = CopyCutPasteType.Copy }));
