@@ -194,6 +194,25 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void MobileURLEdit_AppendsAPathAndBuildsTheWebLinksOnTheAccountDomains_WritingOnlyTheChosenColumns()
+        {
+            TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, this._Conn,
+                new MMobileShortSublinks() { UUID = 49, ID = 24130, PlanID = 24002, GroupUUID = 1, Tag = ETagType.Default, Url1 = "/a", Url2 = "/m", Url3 = "x", Url4 = "y" });
+            AllowDomainFactory.SetAllowDomain(this._Key, new List<string>() { "www.a.com" }, new List<string>() { "m.a.com" });
+            try
+            {
+                URLEditModel _Data = new URLEditModel() { CoverType = 3, ShortSublink = "c", MSublink = "d", PlanID = 24002, Coloums = new List<string>() { JW_MobileShortSublinks.Url1, JW_MobileShortSublinks.Url2, JW_MobileShortSublinks.Url3 } };
+                Assert.True(BMobileShortSublinks.URLEdit(new TaskCommand(), this._Key, new List<long>() { 49 }, _Data).Result);
+            }
+            finally
+            {
+                AllowDomainFactory.SetAllowDomain(this._Key, null, null);
+            }
+            MMobileShortSublinks _Row = BMobileShortSublinks.GetByIndex(this._Conn, 49);
+            Assert.Equal(("/a/c", "/m/d", "www.a.com/a/c", "y", ETagType.Update), (_Row.Url1, _Row.Url2, _Row.Url3, _Row.Url4, _Row.Tag));
+        }
+
+        [Fact]
         public void PCWordEdits_InsertIntoAndClearTheChosenColumnsAndTagDownloadedRowsModified()
         {
             BPCShortSublinks.Insert(this._Conn, new List<MPCShortSublinks>()

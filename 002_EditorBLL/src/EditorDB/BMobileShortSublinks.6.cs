@@ -12,6 +12,7 @@ using Editor.Domain.EditorDB;
 using Editor.Domain.CommEnum;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
+using Editor.BLL.Extend;
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
 using Editor.BLL.EditorDB;
@@ -234,8 +235,6 @@ namespace Editor.BLL.EditorDB
                                 if (reader == null) return;
                                 while (reader.Read())
                                 {
-                                    // Returning here still goes through the finally block, so the
-                                    // connection is always given back to the helper.
                                     if (!_TaskResult || aComm.IsCancel) return;
                                     MMobileShortSublinks mModel = new MMobileShortSublinks();
                                     ReaderToModel(reader, mModel, _SelectColumns);
@@ -280,11 +279,6 @@ namespace Editor.BLL.EditorDB
                             // finish.
                             _TaskResult = false;
                             Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-                        }
-                        finally
-                        {
-                            // The extra connection is always returned, whether the batch succeeds,
-                            // fails or is cancelled.
                         }
                     });
                 }
@@ -372,8 +366,8 @@ namespace Editor.BLL.EditorDB
                         {
                             foreach (long index in item)
                             {
-                                // Each index is copied through BCopyCut, using the target group's
-                                // ID, grade and child flag together with the source index.
+                                // Each index is copied by the dal's copy command into the target
+                                // group, with the group's plan and ID, under a new UUID.
                                 long newUUID = GuidFactory.GetGuid(aKey);
                                 DbCommand cmdCopy = MobileShortSublinksDal.GetCopyCommand(_Conn, index, _ParentGroup.PlanUUID, _ParentGroup.PlanID, newGroupUUID, _ParentGroup.ID, newUUID);
                                 MobileShortSublinksDal.ExecuteNonQuery(cmdCopy);
@@ -389,9 +383,6 @@ namespace Editor.BLL.EditorDB
                             // into a rollback after the loop.
                             _TaskResult = false;
                             Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-                        }
-                        finally
-                        {
                         }
                     });
                 }
@@ -676,7 +667,92 @@ namespace Editor.BLL.EditorDB
                             // CoverType 2 replaces the old text with the new text and rebuilds the
                             // web links. CoverType 3 appends a path segment and rebuilds the web
                             // links. Any other value changes only the plan ID and the tag.
-                            URLEditFun(_EditModel, aData);
+                            if (aData.CoverType == 1)
+                            {
+                                _EditModel.Url1 = aData.ShortSublink;
+                                _EditModel.Url2 = aData.MSublink;
+                                _EditModel.Url3 = aData.WebPCLink;
+                                _EditModel.Url4 = aData.WebMLink;
+                            }
+                            else if (aData.CoverType == 2)
+                            {
+                                _EditModel.Url1 = _EditModel.Url1.ReplaceData(aData.OldShortSublink, aData.ShortSublink, false, false);
+                                _EditModel.Url2 = _EditModel.Url2.ReplaceData(aData.OldMLink, aData.MSublink, false, false);
+                                // A web link is built from the short link. A leading "/" is kept
+                                // after the domain, for example "/a" becomes the PC domain + "/a". A
+                                // leading "." is dropped, for example ".x" becomes the PC domain + "x".
+                                // Anything else is used as it stands.
+                                if (_EditModel.Url1.StartsWith("/"))
+                                {
+                                    _EditModel.Url3 = AllowDomainFactory.GetPCAllowDomain(aKey)[0] + _EditModel.Url1;
+                                }
+                                else if (_EditModel.Url1.StartsWith("."))
+                                {
+                                    _EditModel.Url3 = AllowDomainFactory.GetPCAllowDomain(aKey)[0] + _EditModel.Url1.Substring(1);
+                                }
+                                else
+                                {
+                                    _EditModel.Url3 = _EditModel.Url1;
+                                }
+                                if (_EditModel.Url2.StartsWith("/"))
+                                {
+                                    _EditModel.Url4 = AllowDomainFactory.GetMobileAllowDomain(aKey)[0] + _EditModel.Url2;
+                                }
+                                else if (_EditModel.Url2.StartsWith("."))
+                                {
+                                    _EditModel.Url4 = AllowDomainFactory.GetMobileAllowDomain(aKey)[0] + _EditModel.Url2.Substring(1);
+                                }
+                                else
+                                {
+                                    _EditModel.Url4 = _EditModel.Url2;
+                                }
+                            }
+                            else if (aData.CoverType == 3)
+                            {
+                                // The new segment is joined with exactly one "/". For example,
+                                // "a/" + "b" gives "a/b", and "a" + "b" gives "a/b".
+                                if (_EditModel.Url1.EndsWith("/"))
+                                {
+                                    _EditModel.Url1 = _EditModel.Url1 + aData.ShortSublink;
+                                }
+                                else
+                                {
+                                    _EditModel.Url1 = _EditModel.Url1 + "/" + aData.ShortSublink;
+                                }
+                                if (_EditModel.Url2.EndsWith("/"))
+                                {
+                                    _EditModel.Url2 = _EditModel.Url2 + aData.MSublink;
+                                }
+                                else
+                                {
+                                    _EditModel.Url2 = _EditModel.Url2 + "/" + aData.MSublink;
+                                }
+                                if (_EditModel.Url1.StartsWith("/"))
+                                {
+                                    _EditModel.Url3 = AllowDomainFactory.GetPCAllowDomain(aKey)[0] + _EditModel.Url1;
+                                }
+                                else if (_EditModel.Url1.StartsWith("."))
+                                {
+                                    _EditModel.Url3 = AllowDomainFactory.GetPCAllowDomain(aKey)[0] + _EditModel.Url1.Substring(1);
+                                }
+                                else
+                                {
+                                    _EditModel.Url3 = _EditModel.Url1;
+                                }
+                                if (_EditModel.Url2.StartsWith("/"))
+                                {
+                                    _EditModel.Url4 = AllowDomainFactory.GetMobileAllowDomain(aKey)[0] + _EditModel.Url2;
+                                }
+                                else if (_EditModel.Url2.StartsWith("."))
+                                {
+                                    _EditModel.Url4 = AllowDomainFactory.GetMobileAllowDomain(aKey)[0] + _EditModel.Url2.Substring(1);
+                                }
+                                else
+                                {
+                                    _EditModel.Url4 = _EditModel.Url2;
+                                }
+                            }
+                            _EditModel.PlanID = aData.PlanID;
 
                             // Only Original rows become Modified. A NewAdd row keeps its tag, so
                             // it is still handled as new by later steps.
@@ -700,9 +776,6 @@ namespace Editor.BLL.EditorDB
                     {
                         _TaskResult = false;
                         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-                    }
-                    finally
-                    {
                     }
                 });
 

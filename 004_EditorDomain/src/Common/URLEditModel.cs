@@ -50,5 +50,45 @@ namespace Editor.Domain.Common
             }
             return _Values;
         }
+
+        /// <summary>
+        /// 短子链的链接修改方式：1 整体替换四个链接，2 把旧文字替换为新文字，3 追加一段路径（BMobileShortSublinks.URLEdit）
+        /// </summary>
+        public int CoverType { get; set; }
+
+        /// <summary>
+        /// 短子链第一个链接的新值（或追加的路径）
+        /// </summary>
+        public string ShortSublink { get; set; }
+
+        /// <summary>
+        /// 短子链第二个链接的新值（或追加的路径）
+        /// </summary>
+        public string MSublink { get; set; }
+
+        /// <summary>
+        /// 短子链第三个链接（PC 访问链接）的新值
+        /// </summary>
+        public string WebPCLink { get; set; }
+
+        /// <summary>
+        /// 短子链第四个链接（移动访问链接）的新值
+        /// </summary>
+        public string WebMLink { get; set; }
+
+        /// <summary>
+        /// 替换时第一个链接中被替换的旧文字
+        /// </summary>
+        public string OldShortSublink { get; set; }
+
+        /// <summary>
+        /// 替换时第二个链接中被替换的旧文字
+        /// </summary>
+        public string OldMLink { get; set; }
+
+        /// <summary>
+        /// 所编辑各行写入的计划编号
+        /// </summary>
+        public long PlanID { get; set; }
     }
 }
