@@ -11,8 +11,6 @@ using Editor.Domain.Common;
 using System.Runtime.CompilerServices;
 using Editor.Domain.Config;
 using Bootstrap2;
-using System.Data.Common;
-using Editor.Domain.CommEnum;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 
@@ -62,8 +60,8 @@ namespace Editor.BLL.EditorDB
                 _UpdateColumns.AddRange(aData.Coloums);
 
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
-                // One timestamp is taken for the whole run. Every record gets the same time,
-                // however long the batches take.
+                // One timestamp is taken for the whole run. Every record and every recheck notice
+                // gets the same time, however long the batches take.
                 DateTime _UpdateTime = DateTime.Now;
 
                 int _TaskTotalCount = aSelectedUuid.Count;
@@ -75,27 +73,107 @@ namespace Editor.BLL.EditorDB
                 // _DBHelper.Conn and its single transaction.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aList =>
                 {
+                    // This flag belongs to the batch. Once it turns false, the rest of the batch
+                    // is skipped, and this batch's failure makes the whole run roll back.
                     bool _TaskSecResult = true;
                     foreach (var item in aList)
                     {
+                        // Cancel is checked before each record. Other batches stop only when they
+                        // reach their own next check.
                         if (aComm.IsCancel || !_TaskSecResult)
                         {
                             return;
                         }
                         try
                         {
+                            // The row is read by its UUID and only the first match is used. An id
+                            // with no record is a failure, and it rolls back the whole run.
                             MPCShortSublinks mBean = GetList(_DBHelper.Conn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, item) }, null, null).FirstOrDefault();
                             if (mBean != null)
                             {
+                                // With NeedBackup set, the record is written even when no field
+                                // changes.
                                 bool _NeedUpdate = aData.NeedBackup;
-                                mBean.LastUpdateTime = _UpdateTime;
+                                // With IsSkipView set, a record is left fully untouched if it
+                                // already has a CreateUser, a LastUpdateTime, or a GroupUUID other
+                                // than 0. It gets no update, no parent collection and no recheck
+                                // notice.
+                                if (aData.IsSkipView
+                                    && (!string.IsNullOrEmpty(mBean.CreateUser) || mBean.LastUpdateTime != default(DateTime) || mBean.GroupUUID != 0))
+                                {
+                                    _NeedUpdate = _NeedUpdate | false;
+                                }
+                                else
+                                {
+                                    bool _NeedCreateup = false;
+                                    if (aData.UpdateCreateupData)
+                                    {
+                                        // Each check is OR-ed in, so one match is enough to force
+                                        // the write.
+                                        _NeedCreateup = _NeedCreateup | PCShortSublinks(mBean, aData.UpdateCreateupColumn, aData.UpdateCreateup);
+                                    }
 
-                                bool _modifyWordInsert = InsertWordIntoColumns(mBean, aData);
-                                _NeedUpdate = _NeedUpdate | _modifyWordInsert;
+                                    if (aData.UpdatePostData)
+                                    {
+                                        _NeedCreateup = _NeedCreateup | PCShortSublinks(mBean, aData.UpdatePostColumn, aData.UpdatePost);
+                                    }
 
-                                int _UpdateCount = _NeedUpdate ? SaveWordEdit(_DBHelper.Conn, mBean, _UpdateColumns, _TreeStatus, _NeedRepeat ? _ParentDic : null) : 0;
+                                    _NeedUpdate = _NeedUpdate | _NeedCreateup;
+                                    // The user and time are stamped on the in-memory record in
+                                    // every case. The time reaches the store only if _NeedUpdate
+                                    // ends up true; the user is not stored.
+                                    mBean.CreateUser = DBKey.UserIndex;
+                                    mBean.LastUpdateTime = _UpdateTime;
 
-                                _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
+                                    // True only if at least one chosen column actually changed.
+                                    bool _modifyWordInsert = InsertWordIntoColumns(mBean, aData);
+                                    _NeedUpdate = _NeedUpdate | _modifyWordInsert;
+
+                                    // SetTo301 forces a write only for records that pass IsJyGy.
+                                    bool _SetTo301 = aData.SetTo301 && IsJyGy(mBean);
+                                    _NeedUpdate = _NeedUpdate | _SetTo301;
+
+                                    int _UpdateCount;
+                                    if (_NeedUpdate)
+                                    {
+                                        // A failed update throws and fails the record below. A
+                                        // count of 0 is not treated as failure.
+                                        _UpdateCount = SaveWordEdit(_DBHelper.Conn, mBean, _UpdateColumns, _TreeStatus);
+                                        // Parents of written records are gathered for the
+                                        // duplicate check. The dictionary serves as a thread-safe
+                                        // set, so TryAdd drops repeats and the value is unused.
+                                        if (_NeedRepeat && mBean.GroupUUID != 0)
+                                        {
+                                            _ParentDic.TryAdd(mBean.GroupUUID, 0);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        _UpdateCount = 0;
+                                    }
+
+                                    // Only -1 marks the record as failed. Records that were
+                                    // skipped or unchanged keep the batch successful.
+                                    _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
+
+#if PCSHORTSUBLINKS_RECHECK
+                                    // 另一产品的重查通知（WriteHelper、InfoType、TaskCommand.UserPhone、RecheckWord* 选项）本程序没有，这段不编入
+                                    //重查判断
+                                    if (aData.RecheckWord)
+                                    {
+                                        // The recheck tests the edited in-memory record, whether
+                                        // or not it was written.
+                                        bool _ResultUrl = PCShortSublinks(mBean, aData.RecheckWordColumn, aData.RecheckWordC, aData.RecheckWordV);
+                                        bool _ResultView = PCShortSublinks(mBean, aData.RecheckWordViewColumn, aData.RecheckWordViewC, aData.RecheckWordViewV);
+                                        if (_ResultUrl || _ResultView)
+                                        {
+                                            // The notice is sent on the shared connection with the
+                                            // run timestamp and the record id.
+                                            WriteHelper.WriteMessageAsync(_DBHelper.Conn, aComm.UserPhone, InfoType.ReCheck.ToString(), item, _UpdateTime);
+                                        }
+                                    }
+#endif
+                                }
                             }
                             else
                             {
@@ -104,15 +182,30 @@ namespace Editor.BLL.EditorDB
                         }
                         catch (Exception ex)
                         {
+                            // An exception on one record is logged and fails its batch, which
+                            // rolls back the whole run.
                             _TaskSecResult = false;
                             ServiceLocator.GetLogParent().Print.Error(ex);
                         }
                         finally
                         {
-                            System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
+                            // Progress is counted only while the task can be cancelled. Because
+                            // the count sits in finally, missing and failed records count too. A
+                            // line is reported at every 100th record: with 250 records there are
+                            // reports at 100/250 and 200/250, and none at 250.
+                            if (aComm.Cancelable)
+                            {
+                                System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
+                                int tmp_tcc = _TaskCurrentCount;
+                                if (tmp_tcc % 100 == 0)
+                                {
+                                    aComm.ReportValue(tmp_tcc, _TaskTotalCount);
+                                }
+                            }
                         }
                     }
+                    // The batch result is merged into the run result only after the batch's loop
+                    // ends normally.
                     _TaskResult = _TaskResult && _TaskSecResult;
                 });
                 #endregion
@@ -526,18 +619,90 @@ namespace Editor.BLL.EditorDB
                             MPCShortSublinks mBean = GetList(_DBHelper.Conn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, item) }, null, null).FirstOrDefault();
                             if (mBean != null)
                             {
+                                // With NeedBackup set, the record is written even if nothing is
+                                // deleted.
                                 bool _NeedUpdate = aData.NeedBackup;
-                                mBean.LastUpdateTime = _UpdateTime;
+                                // With IsSkipView set, records that already have a CreateUser, a
+                                // LastUpdateTime, or a GroupUUID other than 0 are not touched at all.
+                                if (aData.IsSkipView
+                                    && (!string.IsNullOrEmpty(mBean.CreateUser) || mBean.LastUpdateTime != default(DateTime) || mBean.GroupUUID != 0))
+                                {
+                                    _NeedUpdate = _NeedUpdate | false;
+                                }
+                                else
+                                {
+                                    bool _NeedCreateup = false;
+                                    if (aData.UpdateCreateupData)
+                                    {
+                                        _NeedCreateup = _NeedCreateup | PCShortSublinks(mBean, aData.UpdateCreateupColumn, aData.UpdateCreateup);
+                                    }
 
-                                bool _modifyWordDelete = DeleteWordFromColumns(mBean, aData);
-                                _NeedUpdate = _NeedUpdate | _modifyWordDelete;
+                                    if (aData.UpdatePostData)
+                                    {
+                                        _NeedCreateup = _NeedCreateup | PCShortSublinks(mBean, aData.UpdatePostColumn, aData.UpdatePost);
+                                    }
 
-                                int _UpdateCount = _NeedUpdate ? SaveWordEdit(_DBHelper.Conn, mBean, _UpdateColumns, _TreeStatus, _NeedRepeat ? _ParentDic : null) : 0;
+                                    _NeedUpdate = _NeedUpdate | _NeedCreateup;
+                                    // The stamps are set in memory on every processed record. The
+                                    // time is stored when the record is written, the user never.
+                                    mBean.CreateUser = DBKey.UserIndex;
+                                    mBean.LastUpdateTime = _UpdateTime;
 
-                                _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
+                                    // DeleteWordFromColumns is called only when at least one
+                                    // column is chosen. Its result then decides whether the
+                                    // delete counts as a change.
+                                    bool _modifyWordDelete = aData.Coloums.Count > 0;
+                                    if (_modifyWordDelete)
+                                    {
+                                        _modifyWordDelete = DeleteWordFromColumns(mBean, aData);
+                                    }
+                                    _NeedUpdate = _NeedUpdate | _modifyWordDelete;
+
+                                    bool _SetTo301 = aData.SetTo301 && IsJyGy(mBean);
+                                    _NeedUpdate = _NeedUpdate | _SetTo301;
+
+                                    int _UpdateCount;
+                                    if (_NeedUpdate)
+                                    {
+                                        // A failed update throws, which fails the batch. Written
+                                        // records in a group add that group for the duplicate
+                                        // check.
+                                        _UpdateCount = SaveWordEdit(_DBHelper.Conn, mBean, _UpdateColumns, _TreeStatus);
+                                        if (_NeedRepeat && mBean.GroupUUID != 0)
+                                        {
+                                            _ParentDic.TryAdd(mBean.GroupUUID, 0);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        _UpdateCount = 0;
+                                    }
+
+                                    // Only -1 counts as failure. Records that are skipped or
+                                    // unchanged do not fail the batch.
+                                    _TaskSecResult = _TaskSecResult && _UpdateCount != -1;
+
+#if PCSHORTSUBLINKS_RECHECK
+                                    // 另一产品的重查通知（WriteHelper、InfoType、TaskCommand.UserPhone、RecheckWord* 选项）本程序没有，这段不编入
+                                    //重查判断
+                                    if (aData.RecheckWord)
+                                    {
+                                        // The recheck tests the record after the deletes, whether
+                                        // or not it was written.
+                                        bool _ResultUrl = PCShortSublinks(mBean, aData.RecheckWordColumn, aData.RecheckWordC, aData.RecheckWordV);
+                                        bool _ResultView = PCShortSublinks(mBean, aData.RecheckWordViewColumn, aData.RecheckWordViewC, aData.RecheckWordViewV);
+                                        if (_ResultUrl || _ResultView)
+                                        {
+                                            WriteHelper.WriteMessageAsync(_DBHelper.Conn, aComm.UserPhone, InfoType.ReCheck.ToString(), item, _UpdateTime);
+                                        }
+                                    }
+#endif
+                                }
                             }
                             else
                             {
+                                // An id with no record fails its batch and rolls back the whole
+                                // run.
                                 _TaskSecResult = false;
                             }
                         }
@@ -548,8 +713,17 @@ namespace Editor.BLL.EditorDB
                         }
                         finally
                         {
-                            System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
-                            aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
+                            // Missing and failed records are counted too. A progress line is
+                            // reported at every 100th record only.
+                            if (aComm.Cancelable)
+                            {
+                                System.Threading.Interlocked.Increment(ref _TaskCurrentCount);
+                                int tmp_tcc = _TaskCurrentCount;
+                                if (tmp_tcc % 100 == 0)
+                                {
+                                    aComm.ReportValue(tmp_tcc, _TaskTotalCount);
+                                }
+                            }
                         }
                     }
                     _TaskResult = _TaskResult && _TaskSecResult;

@@ -13,21 +13,38 @@ namespace Editor.BLL.EditorDB
             bool _IsEdit = false;
             foreach (string _Column in aData.Coloums)
             {
-                System.Reflection.PropertyInfo _Property = typeof(MPCShortSublinks).GetProperty(_Column);
-                if (_Property != null && _Property.PropertyType == typeof(string) && !string.IsNullOrEmpty((string)_Property.GetValue(aModel)))
-                {
-                    _Property.SetValue(aModel, string.Empty);
-                    _IsEdit = true;
-                }
+                _IsEdit = PCShortSublinks(aModel, _Column, string.Empty) | _IsEdit;
             }
             return _IsEdit;
         }
 
         /// <summary>
-        /// 写回一行的修改列（下载的行标为修改），告知树状结构；aParentDic 不为空时记下其分组以查重复
+        /// 把一行的所给文字列设为所给值，返回是否改变（没有此列或值相同时不改）
+        /// </summary>
+        private static bool PCShortSublinks(MPCShortSublinks aModel, string aColumn, string aValue)
+        {
+            System.Reflection.PropertyInfo _Property = string.IsNullOrEmpty(aColumn) ? null : typeof(MPCShortSublinks).GetProperty(aColumn);
+            if (_Property == null || _Property.PropertyType != typeof(string) || ((string)_Property.GetValue(aModel) ?? string.Empty) == (aValue ?? string.Empty))
+            {
+                return false;
+            }
+            _Property.SetValue(aModel, aValue);
+            return true;
+        }
+
+        /// <summary>
+        /// 行是否属于要设为301的一类：本表没有记这一类的列，没有行属于它
+        /// </summary>
+        private static bool IsJyGy(MPCShortSublinks aModel)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// 按UUID写回一行的修改列（下载的行标为修改），告知树状结构
         /// </summary>
         private static int SaveWordEdit(System.Data.Common.DbConnection aConn, MPCShortSublinks aModel, System.Collections.Generic.List<string> aColumns,
-            Factory.TreeEditStatusFactory aTreeStatus, System.Collections.Concurrent.ConcurrentDictionary<long, long> aParentDic)
+            Factory.TreeEditStatusFactory aTreeStatus)
         {
             if (aModel.Tag == Editor.Domain.CommEnum.ETagType.Default)
             {
@@ -37,10 +54,6 @@ namespace Editor.BLL.EditorDB
             dal.SetParameter(_UpdateCommand, aModel, aColumns.ToArray());
             int _Count = dal.ExecuteNonQuery(_UpdateCommand);
             aTreeStatus.Add(Editor.Domain.CommEnum.EDataType.PCShortSublinks, aModel.GroupUUID);
-            if (aParentDic != null && aModel.GroupUUID != 0)
-            {
-                aParentDic.TryAdd(aModel.GroupUUID, 0);
-            }
             return _Count;
         }
     }

@@ -27,6 +27,34 @@ namespace Editor.Domain.Common
         /// 所选各行的UUID
         /// </summary>
         public List<long> UUID { get; set; }
+
+        /// <summary>
+        /// 跳过已有编辑用户、修改时间或上级的行
+        /// </summary>
+        public bool IsSkipView { get; set; }
+
+        /// <summary>
+        /// 同时把 UpdateCreateupColumn 列设为 UpdateCreateup
+        /// </summary>
+        public bool UpdateCreateupData { get; set; }
+
+        public string UpdateCreateupColumn { get; set; }
+
+        public string UpdateCreateup { get; set; }
+
+        /// <summary>
+        /// 同时把 UpdatePostColumn 列设为 UpdatePost
+        /// </summary>
+        public bool UpdatePostData { get; set; }
+
+        public string UpdatePostColumn { get; set; }
+
+        public string UpdatePost { get; set; }
+
+        /// <summary>
+        /// 符合条件的行设为301（即使没有列改变也写入）
+        /// </summary>
+        public bool SetTo301 { get; set; }
     }
 
     /// <summary>

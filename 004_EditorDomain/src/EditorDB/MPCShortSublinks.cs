@@ -89,6 +89,11 @@ namespace Editor.Domain.EditorDB
         public double RCtr { get; set; }
 
         /// <summary>
+        /// 批量文字编辑时记下的编辑用户（本表没有此列，不入库）
+        /// </summary>
+        public string CreateUser { get; set; }
+
+        /// <summary>
         /// 读库后设置表格显示值（本模型没有派生的显示列）
         /// </summary>
         public void SetViewValue()
