@@ -151,8 +151,8 @@ namespace Editor.BLL.EditorDB
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static AdvEditResult WordReplace(TaskCommand aComm, DBKey aKey, List<long> aSelectedUuid, WordReplaceEditModel aData)
         {
-            // Edits the selected rows inside one transaction and returns Result=false on cancel
-            // or any exception. An empty selection commits with no row changed.
+            // Edits the selected rows inside one transaction and returns Result=false on cancel, a
+            // failed writer, or any exception. An empty selection commits with no row changed.
             var _DBHelper = new DBHelper(aKey);
             _DBHelper.BeginTransaction(); 
             var _GridAgent = new GridIndexFactory(aKey);
@@ -223,45 +223,63 @@ namespace Editor.BLL.EditorDB
 
                           if (aComm.IsCancel)
                           {
-                              // A cancel ends only this chunk's
+                              // A cancel or a failed writer allocation ends only this chunk's
                               // loop. Other chunks keep running, and the check after the loop then
                               // rolls back the whole transaction.
                               _TaskResult = false;
                               return;
                           }
+                          // The job's connection is the writer: every chunk writes on it inside
+                          // the one transaction.
+                          var _DBWriter = _DBHelper.Conn;
+                          if (_DBWriter == null)
+                          {
+                              _TaskResult = false;
+                              return;
+                          }
+						long _ParentUuid = 0;
                         System.Threading.Interlocked.Add(ref _TaskCurrentCount, 1);
-                        MPCShortSublinks _LastModel = GetList(_DBHelper.Conn, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, _SelectedUuid) }, null, null).FirstOrDefault();
-                        bool _Edited = _LastModel != null && ApplyWordReplace(_LastModel, _Regex, aData);
+                        MPCShortSublinks _LastModel = null;
+                        // The loaded row is kept in _LastModel because ApplyWordReplace changes it
+                        // in place. The later update and backup write these changed values.
+                        bool _Edited = ApplyWordReplace(_LastModel = GetList(_DBWriter, new List<SqlWhere>() { dal.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, _SelectedUuid) }, null, null).FirstOrDefault(), _Regex, aData);
 						if (_Edited)
 						{
-                            _LastModel.LastUpdateTime = _UpdateTime;
+							// With a backup, the edited row is written as a new row of its group and
+							// the grid gets a matching entry under that group.
 							if ( aData.NeedBackup)
 							{
+                                _LastModel.LastUpdateTime = _UpdateTime;
                                 SetAddDefault(aKey, _LastModel);
                                 UpdateRepeat(_LastModel);
                                 UpdateBak(_LastModel);
-                                DbCommand _Insert = dal.GetInsertCommand(_DBHelper.Conn);
+                                DbCommand _Insert = dal.GetInsertCommand(_DBWriter);
                                 dal.SetParameter(_Insert, _LastModel);
                                 dal.ExecuteNonQuery(_Insert);
-								if (EditorConfig.IgnoreRepeatCheck == 0) _ParentDic.TryAdd(_LastModel.GroupUUID, 0);
-                                _GridAgent.Add(EDataType.PCShortSublinks, _LastModel.GroupUUID, _LastModel.UUID);
+								_ParentUuid = _LastModel.GroupUUID;
+								// The dictionary works as a thread-safe set of backup parent ids.
+								// TryAdd ignores a duplicate id. Ids are collected only when the
+								// repeat check is on, so they can be validated together after the
+								// loop.
+								if (EditorConfig.IgnoreRepeatCheck == 0) _ParentDic.TryAdd(_ParentUuid, 0);
+                                _GridAgent.Add(EDataType.PCShortSublinks, _ParentUuid, _LastModel.UUID);
+                                _TreeStatus.Add(EDataType.PCShortSublinks, _ParentUuid);
 							}
 							else
                           	{
+                                // Without a backup, the repeat mark is recomputed per row before the
+                                // update, and the dictionary collects the groups for the final
+                                // validation.
                                 if (_NeedRepeat)
                                 {
                                     UpdateRepeat(_LastModel);
                                     _ParentDic.TryAdd(_LastModel.GroupUUID, 0);
                                 }
-                                if (_LastModel.Tag == ETagType.Default)
-                                {
-                                    _LastModel.Tag = ETagType.Update;
-                                }
-                                DbCommand _Update = dal.GetUpdateCommand(_DBHelper.Conn, _SelectedUuid, _UpdateColumns.ToArray());
-                                dal.SetParameter(_Update, _LastModel, _UpdateColumns.ToArray());
-                                dal.ExecuteNonQuery(_Update);
+                                _LastModel.LastUpdateTime = _UpdateTime;
+                                // The update by UUID tags a downloaded row modified and tells its
+                                // group to the tree status.
+                          	    SaveWordEdit(_DBWriter, _LastModel, _UpdateColumns, _TreeStatus);
                           	}
-                            _TreeStatus.Add(EDataType.PCShortSublinks, _LastModel.GroupUUID);
 						}
 					}
 				});
