@@ -8,7 +8,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.DalSQLite.Basic
 {
     /// <summary>
-    /// 按UUID的修改、还原与默认标记命令（窗体、链接等推广子表共用）；有备份的列为表中另有“列名Bak”的列
+    /// 按UUID的修改与还原命令（各表共用）；有备份的列为表中另有“列名Bak”的列
     /// </summary>
     public abstract partial class DBasic
     {
@@ -21,11 +21,17 @@ namespace Editor.DalSQLite.Basic
         }
 
         /// <summary>
-        /// 按UUID修改所给各列；条件参数 @UUID（SetParameter 可重设）
+        /// 按UUID修改所给各列；条件参数 @UUID（SetParameter 可重设），UUID 也在所改的列中时 SET 与 WHERE 共用一个参数
         /// </summary>
         public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
         {
-            return this.GetUpdateCommand(aConn, new List<SqlWhere> { this.GetWhereEqual(ESqlConnectionSign.And, "UUID", aUUID) }, aValueColumns);
+            DbCommand _Comm = this.GetUpdateCommand(aConn, null, aValueColumns);
+            if (!_Comm.Parameters.Contains("@UUID"))
+            {
+                AddParameter(_Comm, "UUID", aUUID);
+            }
+            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
+            return _Comm;
         }
 
         /// <summary>

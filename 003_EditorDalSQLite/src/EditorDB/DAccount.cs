@@ -19,14 +19,6 @@ namespace Editor.DalSQLite.EditorDB
         /// </summary>
         private static readonly string[] _BakColumns = { JW_Account.Budget, JW_Account.MvBudget, JW_Account.ExcludeIps, JW_Account.AppBudget };
 
-        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
-        {
-            DbCommand _Comm = this.GetUpdateCommand(aConn, null, aValueColumns);
-            AddParameter(_Comm, JW_Account.UUID, aUUID);
-            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
-            return _Comm;
-        }
-
         public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
         {
             DbCommand _Comm = this.NewDefaultTagCommand(aConn);

@@ -36,18 +36,6 @@ namespace Editor.DalSQLite.EditorDB
             return _Comm;
         }
 
-        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
-        {
-            DbCommand _Comm = this.GetUpdateCommand(aConn, null, aValueColumns);
-            // UUID 也在所改的列中时，SET 与 WHERE 共用一个参数
-            if (!_Comm.Parameters.Contains("@" + JW_Group.UUID))
-            {
-                AddParameter(_Comm, JW_Group.UUID, aUUID);
-            }
-            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
-            return _Comm;
-        }
-
         public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID, int aNegativeCount, int aExactNegativeCount)
         {
             return this.GetRestoreCommand(aConn, aUUID, aNegativeCount, aExactNegativeCount, _BakColumns);

@@ -110,31 +110,5 @@ namespace Editor.DalSQLite.EditorDB
             command.Parameters.AddRange(list.ToArray());
             return command;
         }
-
-        /// <summary>
-        /// 按UUID修改一行的给定列；UUID 也在所改的列中时，SET 与 WHERE 共用一个参数
-        /// </summary>
-        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
-        {
-            DbCommand _Comm = this.GetUpdateCommand(aConn, null, aValueColumns);
-            if (!_Comm.Parameters.Contains("@" + JW_Keyword.UUID))
-            {
-                AddParameter(_Comm, JW_Keyword.UUID, aUUID);
-            }
-            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
-            return _Comm;
-        }
-
-        /// <summary>
-        /// 按UUID还原一行：标签与各列取其备份列；参数 @UUID
-        /// </summary>
-        public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID)
-        {
-            string[] _Columns = { JW_Keyword.Tag, JW_Keyword.Pause, JW_Keyword.Repeat, JW_Keyword.Word, JW_Keyword.WordLength, JW_Keyword.PinYin, JW_Keyword.Price, JW_Keyword.VisitUrl, JW_Keyword.MatchType, JW_Keyword.MobileVisitUrl };
-            DbCommand _Comm = this.GetUpdateCommand(aConn, null);
-            AddParameter(_Comm, JW_Keyword.UUID, aUUID);
-            _Comm.CommandText = "UPDATE \"" + JW_Keyword.TableName + "\" SET " + string.Join(", ", _Columns.Select(aColumn => "\"" + aColumn + "\" = \"" + aColumn + "Bak\"")) + " WHERE \"UUID\" = @UUID";
-            return _Comm;
-        }
     }
 }

@@ -11,29 +11,5 @@ namespace Editor.DalSQLite.EditorDB
     /// </summary>
     public class DPhone : DBasic, IPhone
     {
-        private static readonly string[] _BakColumns = { JW_Phone.Num, JW_Phone.Pause, JW_Phone.Repeat };
-
-        /// <summary>
-        /// 按UUID还原一行电话：标签与各列取其备份；参数 @UUID
-        /// </summary>
-        public DbCommand GetRestoreCommand(DbConnection aConn, long aUUID)
-        {
-            return this.GetRestoreCommand(aConn, aUUID, _BakColumns);
-        }
-
-        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
-        {
-            return this.GetUpdateCommandByUUID(aConn, aUUID, aValueColumns);
-        }
-
-        public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
-        {
-            return this.GetDefaultTagCommand(aConn, aUUID, null, _BakColumns);
-        }
-
-        public DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs)
-        {
-            return this.GetDefaultTagCommand(aConn, 0, aIndexs, _BakColumns);
-        }
     }
 }

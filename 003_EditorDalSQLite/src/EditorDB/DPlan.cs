@@ -42,14 +42,6 @@ namespace Editor.DalSQLite.EditorDB
             });
         }
 
-        public DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns)
-        {
-            DbCommand _Comm = GetUpdateCommand(aConn, new List<SqlWhere>(), aValueColumns);
-            _Comm.CommandText += " WHERE \"UUID\" = @UUID";
-            SetParameter(_Comm, "UUID", aUUID);
-            return _Comm;
-        }
-
         /// <summary>
         /// 默认值标记列（JW_Plan.DefaultRegion 等）不在本模板中，执行时失败，与 BPlan.UpdateDefaultTag 相同
         /// </summary>
