@@ -99,7 +99,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private static MGroup CopyOf(MGroup aSource)
         {
-            return JsonHelper.Deserialize<MGroup>(JsonHelper.SerializeObject(aSource));
+            return ExtendAdRows.CopyOf(aSource);
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private static MIdea CopyOf(MIdea aSource)
         {
-            return JsonHelper.Deserialize<MIdea>(JsonHelper.SerializeObject(aSource));
+            return ExtendAdRows.CopyOf(aSource);
         }
 
         /// <summary>
