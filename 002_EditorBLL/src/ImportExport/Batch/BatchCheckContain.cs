@@ -53,19 +53,19 @@ namespace Editor.BLL.ImportExport.Batch
         /// <summary>
         /// 计划UUID ， 组名 , 组UUID
         /// </summary>
-        public Dictionary<long, Dictionary<long, long>> mDicGroupCache;
+        public Dictionary<long, Dictionary<string, long>> mDicGroupCache;
         /// <summary>
         /// 计划UUID ， 组UUID , 创意名 , 创意UUID
         /// </summary>
-        public Dictionary<long, Dictionary<long, Dictionary<long, long>>> mDicIdeaCache;
+        public Dictionary<long, Dictionary<long, Dictionary<string, long>>> mDicIdeaCache;
         /// <summary>
         /// 计划UUID ， 组UUID , 关键词名 , 关键词UUID
         /// </summary>
-        public Dictionary<long, Dictionary<long, Dictionary<long, long>>> mDicKeywordCache;
+        public Dictionary<long, Dictionary<long, Dictionary<string, long>>> mDicKeywordCache;
         /// <summary>
         /// 计划名 , 计划 UUID
         /// </summary>
-        public Dictionary<long, long> mDicPlanCache;
+        public Dictionary<string, long> mDicPlanCache;
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BatchCheckContain(TaskCommand aComm, StringReference aSameString, BatchEditSelectInfo aSelectResult)
         {
@@ -75,10 +75,10 @@ namespace Editor.BLL.ImportExport.Batch
             mDicPlanUuid = new Dictionary<long, long>();
             mDicGroupUuid = new Dictionary<long, long>();
             mHelper = new BatchCheckHelper();
-            mDicGroupCache = new Dictionary<long, Dictionary<long, long>>();
-            mDicIdeaCache = new Dictionary<long, Dictionary<long, Dictionary<long, long>>>();
-            mDicKeywordCache = new Dictionary<long, Dictionary<long, Dictionary<long, long>>>();
-            mDicPlanCache = new Dictionary<long, long>();
+            mDicGroupCache = new Dictionary<long, Dictionary<string, long>>();
+            mDicIdeaCache = new Dictionary<long, Dictionary<long, Dictionary<string, long>>>();
+            mDicKeywordCache = new Dictionary<long, Dictionary<long, Dictionary<string, long>>>();
+            mDicPlanCache = new Dictionary<string, long>();
 
             try
             {
@@ -182,7 +182,7 @@ namespace Editor.BLL.ImportExport.Batch
                 {
                     var aCheckItemPlanError = mHelper.GetProgressItem_RequiredError(aLineIndex, BatchColumnSource.Contain_Group_Source[aPlanNameIndex]);
                     AddCheckItem(aCheckItemPlanError);
-                    aResult.Add(EBatchDataType.Error);
+                    aResult.Add(EBatchDataType.Ignore);
                     return aResult;
                 }
                 else
@@ -196,7 +196,7 @@ namespace Editor.BLL.ImportExport.Batch
                 {
                     var aCheckItemPlanError = mHelper.GetProgressItem_RequiredError(aLineIndex, BatchColumnSource.Contain_Group_Source[aGroupNameIndex]);
                     AddCheckItem(aCheckItemPlanError);
-                    aResult.Add(EBatchDataType.Error);
+                    aResult.Add(EBatchDataType.Ignore);
                     return aResult;
                 }
                 else
@@ -223,9 +223,9 @@ namespace Editor.BLL.ImportExport.Batch
                     else
                     {
                         aPlan.UUID = GuidFactory.GetGuid(mComm.Key);
-                        var aCheckItemPlan = mHelper.GetProgressItem(aLineIndex, EBatchDataType.Plan, aPlan.UUID, 0L, 0L);
+                        var aCheckItemPlan = mHelper.GetProgressItem(aLineIndex, EBatchDataType.PlanAdd, aPlan.UUID, 0L, 0L);
                         AddCheckItem(aCheckItemPlan);
-                        aResult.Add(EBatchDataType.Plan);
+                        aResult.Add(EBatchDataType.PlanAdd);
                     }
                     mDicPlanName[aPlan.UUID] = aPlan.Name;
                     mDicPlanUuid[aPlan.UUID] = aPlan.ID;
@@ -237,7 +237,7 @@ namespace Editor.BLL.ImportExport.Batch
 
                 if (!mDicGroupCache.ContainsKey(aPlan.UUID))
                 {
-                    mDicGroupCache[aPlan.UUID] = new Dictionary<long, long>();
+                    mDicGroupCache[aPlan.UUID] = new Dictionary<string, long>();
                 }
                 if (!mDicGroupCache[aPlan.UUID].ContainsKey(aGroup.Repeat))
                 {
@@ -252,17 +252,17 @@ namespace Editor.BLL.ImportExport.Batch
                     {
                         aGroup.UUID = v_DataGroupModel.UUID;
                         aGroup.ID = v_DataGroupModel.ID;
-                        var aCheckItemPlan = mHelper.GetProgressItem(aLineIndex, EBatchDataType.BatchReplace, aGroup.UUID, aPlan.UUID, 0L);
+                        var aCheckItemPlan = mHelper.GetProgressItem(aLineIndex, EBatchDataType.GroupUpdate, aGroup.UUID, aPlan.UUID, 0L);
                         AddCheckItem(aCheckItemPlan);
-                        aResult.Add(EBatchDataType.BatchReplace);
+                        aResult.Add(EBatchDataType.GroupUpdate);
                     }
                     else
                     {
                         aGroup.UUID = GuidFactory.GetGuid(mComm.Key);
                         //添加
-                        var aCheckItemGroup = mHelper.GetProgressItem(aLineIndex, EBatchDataType.Group, aGroup.UUID, aPlan.UUID, 0L);
+                        var aCheckItemGroup = mHelper.GetProgressItem(aLineIndex, EBatchDataType.GroupAdd, aGroup.UUID, aPlan.UUID, 0L);
                         AddCheckItem(aCheckItemGroup);
-                        aResult.Add(EBatchDataType.Group);
+                        aResult.Add(EBatchDataType.GroupAdd);
                     }
                     mDicGroupCache[aPlan.UUID][aGroup.Repeat] = aGroup.UUID;
                 }
@@ -349,7 +349,7 @@ namespace Editor.BLL.ImportExport.Batch
                 {
                     var aCheckItemPlanError = mHelper.GetProgressItem_RequiredError(aLineIndex, BatchColumnSource.Contain_Keyword_Source[aPlanNameIndex]);
                     AddCheckItem(aCheckItemPlanError);
-                    aResult.Add(EBatchDataType.Error);
+                    aResult.Add(EBatchDataType.Ignore);
                     return aResult;
                 }
                 else
@@ -363,7 +363,7 @@ namespace Editor.BLL.ImportExport.Batch
                 {
                     var aCheckItemPlanError = mHelper.GetProgressItem_RequiredError(aLineIndex, BatchColumnSource.Contain_Keyword_Source[aGroupNameIndex]);
                     AddCheckItem(aCheckItemPlanError);
-                    aResult.Add(EBatchDataType.Error);
+                    aResult.Add(EBatchDataType.Ignore);
                     return aResult;
                 }
                 else
@@ -377,7 +377,7 @@ namespace Editor.BLL.ImportExport.Batch
                 {
                     var aCheckItemPlanError = mHelper.GetProgressItem_RequiredError(aLineIndex, BatchColumnSource.Contain_Keyword_Source[aKeywordNameIndex]);
                     AddCheckItem(aCheckItemPlanError);
-                    aResult.Add(EBatchDataType.Error);
+                    aResult.Add(EBatchDataType.Ignore);
                     return aResult;
                 }
                 else
@@ -404,9 +404,9 @@ namespace Editor.BLL.ImportExport.Batch
                     else
                     {
                         aPlan.UUID = GuidFactory.GetGuid(mComm.Key);
-                        var aCheckItemPlan = mHelper.GetProgressItem(aLineIndex, EBatchDataType.Plan, aPlan.UUID, 0L, 0L);
+                        var aCheckItemPlan = mHelper.GetProgressItem(aLineIndex, EBatchDataType.PlanAdd, aPlan.UUID, 0L, 0L);
                         AddCheckItem(aCheckItemPlan);
-                        aResult.Add(EBatchDataType.Plan);
+                        aResult.Add(EBatchDataType.PlanAdd);
                     }
                     mDicPlanName[aPlan.UUID] = aPlan.Name;
                     mDicPlanUuid[aPlan.UUID] = aPlan.ID;
@@ -419,7 +419,7 @@ namespace Editor.BLL.ImportExport.Batch
                 BGroup.UpdateRepeat(aGroup);
                 if (!mDicGroupCache.ContainsKey(aPlan.UUID))
                 {
-                    mDicGroupCache[aPlan.UUID] = new Dictionary<long, long>();
+                    mDicGroupCache[aPlan.UUID] = new Dictionary<string, long>();
                 }
                 if (mDicGroupCache[aPlan.UUID].ContainsKey(aGroup.Repeat))
                 {
@@ -439,9 +439,9 @@ namespace Editor.BLL.ImportExport.Batch
                     else
                     {
                         aGroup.UUID = GuidFactory.GetGuid(mComm.Key);
-                        var aCheckItemGroup = mHelper.GetProgressItem(aLineIndex, EBatchDataType.Group, aGroup.UUID, aPlan.UUID, 0L);
+                        var aCheckItemGroup = mHelper.GetProgressItem(aLineIndex, EBatchDataType.GroupAdd, aGroup.UUID, aPlan.UUID, 0L);
                         AddCheckItem(aCheckItemGroup);
-                        aResult.Add(EBatchDataType.Group);
+                        aResult.Add(EBatchDataType.GroupAdd);
                     }
                     mDicGroupName[aGroup.UUID] = aGroup.Name;
                     mDicGroupUuid[aGroup.UUID] = aGroup.ID;
@@ -453,11 +453,11 @@ namespace Editor.BLL.ImportExport.Batch
                 BKeyword.UpdateRepeat(aKeyword);
                 if (!mDicKeywordCache.ContainsKey(aPlan.UUID))
                 {
-                    mDicKeywordCache[aPlan.UUID] = new Dictionary<long, Dictionary<long, long>>();
+                    mDicKeywordCache[aPlan.UUID] = new Dictionary<long, Dictionary<string, long>>();
                 }
                 if (!mDicKeywordCache[aPlan.UUID].ContainsKey(aGroup.UUID))
                 {
-                    mDicKeywordCache[aPlan.UUID][aGroup.UUID] = new Dictionary<long, long>();
+                    mDicKeywordCache[aPlan.UUID][aGroup.UUID] = new Dictionary<string, long>();
                 }
                 if (!mDicKeywordCache[aPlan.UUID][aGroup.UUID].ContainsKey(aKeyword.Repeat))
                 {
@@ -472,16 +472,16 @@ namespace Editor.BLL.ImportExport.Batch
                     if (aDataKeywordModel != null)
                     {
                         aKeyword.UUID = aDataKeywordModel.UUID;
-                        var aCheckItemKeyword = mHelper.GetProgressItem(aLineIndex, EBatchDataType.KeywordReplace, aKeyword.UUID, aPlan.UUID, aGroup.UUID);
+                        var aCheckItemKeyword = mHelper.GetProgressItem(aLineIndex, EBatchDataType.KeywordUpdate, aKeyword.UUID, aPlan.UUID, aGroup.UUID);
                         AddCheckItem(aCheckItemKeyword);
-                        aResult.Add(EBatchDataType.KeywordReplace);
+                        aResult.Add(EBatchDataType.KeywordUpdate);
                     }
                     else
                     {
                         aKeyword.UUID = GuidFactory.GetGuid(mComm.Key);
-                        var aCheckItemKeyword = mHelper.GetProgressItem(aLineIndex, EBatchDataType.Keyword, aKeyword.UUID, aPlan.UUID, aGroup.UUID);
+                        var aCheckItemKeyword = mHelper.GetProgressItem(aLineIndex, EBatchDataType.KeywordAdd, aKeyword.UUID, aPlan.UUID, aGroup.UUID);
                         AddCheckItem(aCheckItemKeyword);
-                        aResult.Add(EBatchDataType.Keyword);
+                        aResult.Add(EBatchDataType.KeywordAdd);
                     }
                     mDicKeywordCache[aPlan.UUID][aGroup.UUID][aKeyword.Repeat] = aKeyword.UUID;
                 }
@@ -566,7 +566,7 @@ namespace Editor.BLL.ImportExport.Batch
                 {
                     var aCheckItemPlanError = mHelper.GetProgressItem_RequiredError(aLineIndex, BatchColumnSource.Contain_Idea_Source[aPlanNameIndex]);
                     AddCheckItem(aCheckItemPlanError);
-                    aResult.Add(EBatchDataType.Error);
+                    aResult.Add(EBatchDataType.Ignore);
                     return aResult;
                 }
                 else
@@ -580,7 +580,7 @@ namespace Editor.BLL.ImportExport.Batch
                 {
                     var aCheckItemPlanError = mHelper.GetProgressItem_RequiredError(aLineIndex, BatchColumnSource.Contain_Idea_Source[aGroupNameIndex]);
                     AddCheckItem(aCheckItemPlanError);
-                    aResult.Add(EBatchDataType.Error);
+                    aResult.Add(EBatchDataType.Ignore);
                     return aResult;
                 }
                 else
@@ -594,7 +594,7 @@ namespace Editor.BLL.ImportExport.Batch
                 {
                     var aCheckItemPlanError = mHelper.GetProgressItem_RequiredError(aLineIndex, BatchColumnSource.Contain_Idea_Source[aIdeaNameIndex]);
                     AddCheckItem(aCheckItemPlanError);
-                    aResult.Add(EBatchDataType.Error);
+                    aResult.Add(EBatchDataType.Ignore);
                     return aResult;
                 }
                 else
@@ -635,9 +635,9 @@ namespace Editor.BLL.ImportExport.Batch
                     else
                     {
                         aPlan.UUID = GuidFactory.GetGuid(mComm.Key);
-                        var aCheckItemPlan = mHelper.GetProgressItem(aLineIndex, EBatchDataType.Plan, aPlan.UUID, 0L, 0L);
+                        var aCheckItemPlan = mHelper.GetProgressItem(aLineIndex, EBatchDataType.PlanAdd, aPlan.UUID, 0L, 0L);
                         AddCheckItem(aCheckItemPlan);
-                        aResult.Add(EBatchDataType.Plan);
+                        aResult.Add(EBatchDataType.PlanAdd);
                     }
                     mDicPlanName[aPlan.UUID] = aPlan.Name;
                     mDicPlanUuid[aPlan.UUID] = aPlan.ID;
@@ -649,7 +649,7 @@ namespace Editor.BLL.ImportExport.Batch
                 BGroup.UpdateRepeat(aGroup);
                 if (!mDicGroupCache.ContainsKey(aPlan.UUID))
                 {
-                    mDicGroupCache[aPlan.UUID] = new Dictionary<long, long>();
+                    mDicGroupCache[aPlan.UUID] = new Dictionary<string, long>();
                 }
                 if (mDicGroupCache[aPlan.UUID].ContainsKey(aGroup.Repeat))
                 {
@@ -669,9 +669,9 @@ namespace Editor.BLL.ImportExport.Batch
                     else
                     {
                         aGroup.UUID = GuidFactory.GetGuid(mComm.Key);
-                        var aCheckItemGroup = mHelper.GetProgressItem(aLineIndex, EBatchDataType.Group, aGroup.UUID, aPlan.UUID, 0L);
+                        var aCheckItemGroup = mHelper.GetProgressItem(aLineIndex, EBatchDataType.GroupAdd, aGroup.UUID, aPlan.UUID, 0L);
                         AddCheckItem(aCheckItemGroup);
-                        aResult.Add(EBatchDataType.Group);
+                        aResult.Add(EBatchDataType.GroupAdd);
                     }
                     mDicGroupName[aGroup.UUID] = aGroup.Name;
                     mDicGroupUuid[aGroup.UUID] = aGroup.ID;
@@ -685,11 +685,11 @@ namespace Editor.BLL.ImportExport.Batch
                 BIdea.UpdateRepeat(aIdea);
                 if (!mDicIdeaCache.ContainsKey(aPlan.UUID))
                 {
-                    mDicIdeaCache[aPlan.UUID] = new Dictionary<long, Dictionary<long, long>>();
+                    mDicIdeaCache[aPlan.UUID] = new Dictionary<long, Dictionary<string, long>>();
                 }
                 if (!mDicIdeaCache[aPlan.UUID].ContainsKey(aGroup.UUID))
                 {
-                    mDicIdeaCache[aPlan.UUID][aGroup.UUID] = new Dictionary<long, long>();
+                    mDicIdeaCache[aPlan.UUID][aGroup.UUID] = new Dictionary<string, long>();
                 }
                 if (!mDicIdeaCache[aPlan.UUID][aGroup.UUID].ContainsKey(aIdea.Repeat))
                 {
@@ -706,16 +706,16 @@ namespace Editor.BLL.ImportExport.Batch
                     if (aDataIdeaModel != null)
                     {
                         aIdea.UUID = aDataIdeaModel.UUID;
-                        var aCheckItemIdea = mHelper.GetProgressItem(aLineIndex, EBatchDataType.IdeaReplace, aIdea.UUID, aPlan.UUID, aGroup.UUID);
+                        var aCheckItemIdea = mHelper.GetProgressItem(aLineIndex, EBatchDataType.IdeaUpdate, aIdea.UUID, aPlan.UUID, aGroup.UUID);
                         AddCheckItem(aCheckItemIdea);
-                        aResult.Add(EBatchDataType.IdeaReplace);
+                        aResult.Add(EBatchDataType.IdeaUpdate);
                     }
                     else
                     {
                         aIdea.UUID = GuidFactory.GetGuid(mComm.Key);
-                        var aCheckItemIdea = mHelper.GetProgressItem(aLineIndex, EBatchDataType.Idea, aIdea.UUID, aPlan.UUID, aGroup.UUID);
+                        var aCheckItemIdea = mHelper.GetProgressItem(aLineIndex, EBatchDataType.IdeaAdd, aIdea.UUID, aPlan.UUID, aGroup.UUID);
                         AddCheckItem(aCheckItemIdea);
-                        aResult.Add(EBatchDataType.Idea);
+                        aResult.Add(EBatchDataType.IdeaAdd);
                     }
                     mDicIdeaCache[aPlan.UUID][aGroup.UUID][aIdea.Repeat] = aIdea.UUID;
                 }

@@ -5,8 +5,6 @@ using Bootstrap2;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Batch;
 using Editor.Domain.Common.Import;
-using Editor.Domain.Common.Keyword;
-using Editor.Domain.Common.Param;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.CommEnum;
 using Pro.Common;
@@ -216,7 +214,7 @@ namespace Editor.BLL.ImportExport.Batch
         public BatchEditCheckItem GetProgressItem_RequiredError(int aLine, BatchColumnItem aColumnItem)
         {
             BatchEditCheckItem result = new BatchEditCheckItem();
-            result.DataType = EBatchDataType.RequiredError;
+            result.DataType = EBatchDataType.Ignore;
             result.Line = aLine;
             // The message is built from the column title and stored through the shared string
             // reference, which is reused for each call.

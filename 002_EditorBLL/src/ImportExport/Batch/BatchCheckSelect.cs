@@ -61,11 +61,11 @@ namespace Editor.BLL.ImportExport.Batch
 
         //已存在的对象
         //推广组
-        public Dictionary<long, Dictionary<long, long>> mDicGroupCache;
+        public Dictionary<long, Dictionary<string, long>> mDicGroupCache;
         //创意
-        public Dictionary<long, Dictionary<long, Dictionary<long, long>>> mDicIdeaCache;
+        public Dictionary<long, Dictionary<long, Dictionary<string, long>>> mDicIdeaCache;
         //关键字
-        public Dictionary<long, Dictionary<long, Dictionary<long, long>>> mDicKeywordCache;
+        public Dictionary<long, Dictionary<long, Dictionary<string, long>>> mDicKeywordCache;
 
         /// <summary>
         /// 构造函数
@@ -86,9 +86,9 @@ namespace Editor.BLL.ImportExport.Batch
 
             mHelper = new BatchCheckHelper();
 
-            mDicGroupCache = new Dictionary<long, Dictionary<long, long>>();
-            mDicIdeaCache = new Dictionary<long, Dictionary<long, Dictionary<long, long>>>();
-            mDicKeywordCache = new Dictionary<long, Dictionary<long, Dictionary<long, long>>>();
+            mDicGroupCache = new Dictionary<long, Dictionary<string, long>>();
+            mDicIdeaCache = new Dictionary<long, Dictionary<long, Dictionary<string, long>>>();
+            mDicKeywordCache = new Dictionary<long, Dictionary<long, Dictionary<string, long>>>();
 
             // Only plain field assignments happen here, so nothing in this block is expected to
             // throw.
@@ -101,7 +101,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 001 ", e);
+                ServiceLocator.GetLogParent().Print.Error("BatchCheckSelect 001 ", e);
             }
         }
 
@@ -125,16 +125,16 @@ namespace Editor.BLL.ImportExport.Batch
                         oResult = CheckByGroup();
                         break;
                     case EDataType.Keyword:
-                        oResult = CheckByIdea();
+                        oResult = CheckByKeyword();
                         break;
                     case EDataType.Idea:
-                        oResult = CheckByKeyword();
+                        oResult = CheckByIdea();
                         break;
                 }
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 004 ", e);
+                ServiceLocator.GetLogParent().Print.Error("BatchCheckSelect 004 ", e);
             }
 
             return oResult;
@@ -170,14 +170,15 @@ namespace Editor.BLL.ImportExport.Batch
                     //***************************************************************************
 
                     //去除\t
-                    string sFilter = "\t";
+                    string sFilter = "^\t+|\t+$";
                     string sLine = mSelectInfo.Document[i]; ;
 
-                    // All tab characters are removed before splitting. A tab therefore can never
-                    // act as a column separator for GetBatchLine.
+                    // Only tabs at either end are removed, so a tab inside the line still
+                    // separates columns for GetBatchLine (the batch exports write tab-separated
+                    // lines).
                     sLine = Regex.Replace(sLine, sFilter, "").Trim();
                     // The cleaned line is written back into the shared document, so later steps
-                    // see the line without tabs and surrounding spaces.
+                    // see the line without surrounding tabs and spaces.
                     mSelectInfo.Document[i] = sLine;
 
                     //***************************************************************************
@@ -224,7 +225,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 005 ", e);
+                ServiceLocator.GetLogParent().Print.Error("BatchCheckSelect 005 ", e);
             }
 
             return oResult;
@@ -255,7 +256,7 @@ namespace Editor.BLL.ImportExport.Batch
                         BatchEditCheckItem cScheckItem = mHelper.GetProgressItem_RequiredError(iLine,
                             BatchColumnSource.Contain_Group_Source[iIndex]);
                         AddCheckItem(cScheckItem);
-                        ret.Add(EBatchDataType.ERROR);
+                        ret.Add(EBatchDataType.Ignore);
                         return ret;
                     }
                     sName = aLine[iIndex];
@@ -294,7 +295,7 @@ namespace Editor.BLL.ImportExport.Batch
                 //设置参数
                 if (!mDicGroupCache.ContainsKey(uParentUuid))
                 {
-                    mDicGroupCache[uParentUuid] = new Dictionary<long, long>();
+                    mDicGroupCache[uParentUuid] = new Dictionary<string, long>();
                 }
 
                 // The key is the Repeat value, not the raw name. Two lines whose names give the
@@ -310,7 +311,7 @@ namespace Editor.BLL.ImportExport.Batch
                     {
                         //查找是否存在
                         pItem = BGroup.GetByRepeat(mComm.Key, uParentUuid, item.Repeat,
-                            EMState.Deleted.ToString(), EMState.Completed.ToString()
+                            JW_Group.UUID, JW_Group.ID
                             );
                     }
 
@@ -324,11 +325,11 @@ namespace Editor.BLL.ImportExport.Batch
 
                         //***************************************************************************
                         BatchEditCheckItem cScheckItem = mHelper.GetProgressItem(iLine,
-                            EBatchDataType.UPDATE_GROUP,
+                            EBatchDataType.GroupUpdate,
                             item.UUID, uParentUuid, 0);
 
                         AddCheckItem(cScheckItem);
-                        ret.Add(EBatchDataType.UPDATE_GROUP);
+                        ret.Add(EBatchDataType.GroupUpdate);
                         //***************************************************************************
                     }
                     else
@@ -338,11 +339,11 @@ namespace Editor.BLL.ImportExport.Batch
 
                         //***************************************************************************
                         BatchEditCheckItem cScheckItem = mHelper.GetProgressItem(iLine,
-                            EBatchDataType.ADD_GROUP,
+                            EBatchDataType.GroupAdd,
                              item.UUID, uParentUuid, 0);
 
                         AddCheckItem(cScheckItem);
-                        ret.Add(EBatchDataType.ADD_GROUP);
+                        ret.Add(EBatchDataType.GroupAdd);
                         //***************************************************************************
                     }
 
@@ -365,7 +366,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 005 ", e);
+                ServiceLocator.GetLogParent().Print.Error("BatchCheckSelect 005 ", e);
                 // A null result marks a line that failed. The caller still counts the step and
                 // passes the null on to progress.
                 return null;
@@ -400,7 +401,7 @@ namespace Editor.BLL.ImportExport.Batch
                     //***************************************************************************
 
                     //去除\t
-                    string sFilter = "\t";
+                    string sFilter = "^\t+|\t+$";
                     string sLine = mSelectInfo.Document[i]; ;
 
                     sLine = Regex.Replace(sLine, sFilter, "").Trim();
@@ -443,7 +444,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 006 ", e);
+                ServiceLocator.GetLogParent().Print.Error("BatchCheckSelect 006 ", e);
             }
 
             return oResult;
@@ -472,7 +473,7 @@ namespace Editor.BLL.ImportExport.Batch
                             BatchColumnSource.Contain_Keyword_Source[iIndex]);
 
                         AddCheckItem(cScheckItem);
-                        ret.Add(EBatchDataType.ERROR);
+                        ret.Add(EBatchDataType.Ignore);
                         return ret;
                     }
                     sName = aLine[iIndex];
@@ -504,13 +505,13 @@ namespace Editor.BLL.ImportExport.Batch
                         }
                         else
                         {
-                            ServiceLocator.GetLogParent().Print.Error((object)"推广组未找到祖父计划");
+                            ServiceLocator.GetLogParent().Print.Error("推广组未找到祖父计划");
                             return null;
                         }
                     }
                     else
                     {
-                        ServiceLocator.GetLogParent().Print.Error((object)"推广组未找到祖父计划");
+                        ServiceLocator.GetLogParent().Print.Error("推广组未找到祖父计划");
                         return null;
                     }
 
@@ -540,12 +541,12 @@ namespace Editor.BLL.ImportExport.Batch
                 //设置参数
                 if (!mDicKeywordCache.ContainsKey(uGrandParentName))
                 {
-                    mDicKeywordCache[uGrandParentName] = new Dictionary<long, Dictionary<long, long>>();
+                    mDicKeywordCache[uGrandParentName] = new Dictionary<long, Dictionary<string, long>>();
                 }
 
                 if (!mDicKeywordCache[uGrandParentName].ContainsKey(parentUuid))
                 {
-                    mDicKeywordCache[uGrandParentName][parentUuid] = new Dictionary<long, long>();
+                    mDicKeywordCache[uGrandParentName][parentUuid] = new Dictionary<string, long>();
                 }
 
                 if (!mDicKeywordCache[uGrandParentName][parentUuid].ContainsKey(item.Repeat))
@@ -558,7 +559,7 @@ namespace Editor.BLL.ImportExport.Batch
                     {
                         //查找是否存在
                         pItem = BKeyword.GetByRepeat(mComm.Key, uGrandParentName, parentUuid, item.Repeat,
-                          EMState.Deleted.ToString()
+                          JW_Keyword.UUID, JW_Keyword.ID
                           );
                     }
 
@@ -569,11 +570,11 @@ namespace Editor.BLL.ImportExport.Batch
 
                         //***************************************************************************
                         BatchEditCheckItem cScheckItem = mHelper.GetProgressItem(iLine,
-                            EBatchDataType.UPDATE_KEYWORD,
+                            EBatchDataType.KeywordUpdate,
                             item.UUID, uGrandParentName, parentUuid);
 
                         AddCheckItem(cScheckItem);
-                        ret.Add(EBatchDataType.UPDATE_KEYWORD);
+                        ret.Add(EBatchDataType.KeywordUpdate);
                         //***************************************************************************
                     }
                     else
@@ -583,11 +584,11 @@ namespace Editor.BLL.ImportExport.Batch
 
                         //***************************************************************************
                         BatchEditCheckItem cScheckItem = mHelper.GetProgressItem(iLine,
-                            EBatchDataType.ADD_KEYWORD,
+                            EBatchDataType.KeywordAdd,
                              item.UUID, uGrandParentName, parentUuid);
 
                         AddCheckItem(cScheckItem);
-                        ret.Add(EBatchDataType.ADD_KEYWORD);
+                        ret.Add(EBatchDataType.KeywordAdd);
                         //***************************************************************************
                     }
 
@@ -599,7 +600,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 006 ", e);
+                ServiceLocator.GetLogParent().Print.Error("BatchCheckSelect 006 ", e);
                 return null;
             }
         }
@@ -632,7 +633,7 @@ namespace Editor.BLL.ImportExport.Batch
                     //***************************************************************************
 
                     //去除\t
-                    string sFilter = "\t";
+                    string sFilter = "^\t+|\t+$";
                     string sLine = mSelectInfo.Document[i]; ;
 
                     sLine = Regex.Replace(sLine, sFilter, "").Trim();
@@ -675,7 +676,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 007 ", e);
+                ServiceLocator.GetLogParent().Print.Error("BatchCheckSelect 007 ", e);
             }
 
             return oResult;
@@ -705,7 +706,7 @@ namespace Editor.BLL.ImportExport.Batch
                             BatchColumnSource.Contain_Idea_Source[iIndex]);
 
                         AddCheckItem(cScheckItem);
-                        ret.Add(EBatchDataType.ERROR);
+                        ret.Add(EBatchDataType.Ignore);
                         return ret;
                     }
                     sName = aLine[iIndex];
@@ -737,13 +738,13 @@ namespace Editor.BLL.ImportExport.Batch
                         }
                         else
                         {
-                            ServiceLocator.GetLogParent().Print.Error((object)"父推广组未找到祖父计划");
+                            ServiceLocator.GetLogParent().Print.Error("父推广组未找到祖父计划");
                             return null;
                         }
                     }
                     else
                     {
-                        ServiceLocator.GetLogParent().Print.Error((object)"父推广组未找到祖父计划");
+                        ServiceLocator.GetLogParent().Print.Error("父推广组未找到祖父计划");
                         return null;
                     }
 
@@ -797,12 +798,12 @@ namespace Editor.BLL.ImportExport.Batch
                 //设置参数
                 if (!mDicIdeaCache.ContainsKey(uGrandParentName))
                 {
-                    mDicIdeaCache[uGrandParentName] = new Dictionary<long, Dictionary<long, long>>();
+                    mDicIdeaCache[uGrandParentName] = new Dictionary<long, Dictionary<string, long>>();
                 }
 
                 if (!mDicIdeaCache[uGrandParentName].ContainsKey(parentUuid))
                 {
-                    mDicIdeaCache[uGrandParentName][parentUuid] = new Dictionary<long, long>();
+                    mDicIdeaCache[uGrandParentName][parentUuid] = new Dictionary<string, long>();
                 }
 
                 if (!mDicIdeaCache[uGrandParentName][parentUuid].ContainsKey(item.Repeat))
@@ -815,7 +816,7 @@ namespace Editor.BLL.ImportExport.Batch
                     {
                         //查找是否存在
                         pItem = BIdea.GetByRepeat(mComm.Key, uGrandParentName, parentUuid, item.Repeat,
-                            EMState.Deleted.ToString()
+                            JW_Idea.UUID, JW_Idea.ID
                                                 );
                     }
 
@@ -826,11 +827,11 @@ namespace Editor.BLL.ImportExport.Batch
 
                         //***************************************************************************
                         BatchEditCheckItem cScheckItem = mHelper.GetProgressItem(iLine,
-                            EBatchDataType.UPDATE_IDEA,
+                            EBatchDataType.IdeaUpdate,
                             item.UUID, uGrandParentName, parentUuid);
 
                         AddCheckItem(cScheckItem);
-                        ret.Add(EBatchDataType.UPDATE_IDEA);
+                        ret.Add(EBatchDataType.IdeaUpdate);
                         //***************************************************************************
                     }
                     else
@@ -840,11 +841,11 @@ namespace Editor.BLL.ImportExport.Batch
 
                         //***************************************************************************
                         BatchEditCheckItem cScheckItem = mHelper.GetProgressItem(iLine,
-                            EBatchDataType.ADD_IDEA,
+                            EBatchDataType.IdeaAdd,
                              item.UUID, uGrandParentName, parentUuid);
 
                         AddCheckItem(cScheckItem);
-                        ret.Add(EBatchDataType.ADD_IDEA);
+                        ret.Add(EBatchDataType.IdeaAdd);
                         //***************************************************************************
                     }
 
@@ -856,7 +857,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 007 ", e);
+                ServiceLocator.GetLogParent().Print.Error("BatchCheckSelect 007 ", e);
                 return null;
             }
         }
@@ -882,7 +883,7 @@ namespace Editor.BLL.ImportExport.Batch
             }
             catch (Exception e)
             {
-                ServiceLocator.GetLogParent().Print.Error((object)"BatchCheckSelect 002 ", e);
+                ServiceLocator.GetLogParent().Print.Error("BatchCheckSelect 002 ", e);
             }
         }
     }

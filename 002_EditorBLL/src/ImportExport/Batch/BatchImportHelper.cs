@@ -1,14 +1,10 @@
 using System;
 using System.Text;
 using Bootstrap2;
-using Editor.DalInterface.ImportExport.Batch;
 using Pro.Common;
-using Editor.Domain.Common.Keyword;
 using System.IO;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Import;
-using Editor.Domain.Common.Export;
-using Editor.Domain.Common.Param;
 
 namespace Editor.BLL.ImportExport.Batch
 {

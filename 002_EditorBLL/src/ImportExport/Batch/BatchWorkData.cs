@@ -92,7 +92,7 @@ namespace Editor.BLL.ImportExport.Batch
                 // never written and never reported.
                 foreach (var item in _CheckResult.DicCheckItem)
                 {
-                    if (item.Key != EBatchDataType.DataError)
+                    if (item.Key != EBatchDataType.Ignore)
                     {
                         _AllItemCount += item.Value.Count;
                     }
@@ -120,7 +120,7 @@ namespace Editor.BLL.ImportExport.Batch
 
                     switch (item.Key)
                     {
-                        case EBatchDataType.CreatePlan:
+                        case EBatchDataType.PlanAdd:
                             {
                                 if (_Command.IsCancel == false)
                                 {
@@ -131,7 +131,7 @@ namespace Editor.BLL.ImportExport.Batch
                                 }
                             }
                             break;
-                        case EBatchDataType.AmdGroup:
+                        case EBatchDataType.GroupAdd:
                             {
                                 if (_Command.IsCancel == false)
                                 {
@@ -142,7 +142,7 @@ namespace Editor.BLL.ImportExport.Batch
                                 }
                             }
                             break;
-                        case EBatchDataType.AmdGroupItem:
+                        case EBatchDataType.GroupUpdate:
                             {
                                 if (_Command.IsCancel == false)
                                 {
@@ -153,7 +153,7 @@ namespace Editor.BLL.ImportExport.Batch
                                 }
                             }
                             break;
-                        case EBatchDataType.CreateIdea:
+                        case EBatchDataType.IdeaAdd:
                             {
                                 if (_Command.IsCancel == false)
                                 {
@@ -164,7 +164,7 @@ namespace Editor.BLL.ImportExport.Batch
                                 }
                             }
                             break;
-                        case EBatchDataType.AmdIdeaItem:
+                        case EBatchDataType.IdeaUpdate:
                             {
                                 if (_Command.IsCancel == false)
                                 {
@@ -175,7 +175,7 @@ namespace Editor.BLL.ImportExport.Batch
                                 }
                             }
                             break;
-                        case EBatchDataType.CreateKeyword:
+                        case EBatchDataType.KeywordAdd:
                             {
                                 if (_Command.IsCancel == false)
                                 {
@@ -186,7 +186,7 @@ namespace Editor.BLL.ImportExport.Batch
                                 }
                             }
                             break;
-                        case EBatchDataType.AmdKeyItem:
+                        case EBatchDataType.KeywordUpdate:
                             {
                                 if (_Command.IsCancel == false)
                                 {
@@ -197,7 +197,7 @@ namespace Editor.BLL.ImportExport.Batch
                                 }
                             }
                             break;
-                        case EBatchDataType.DataError:
+                        case EBatchDataType.Ignore:
                             break;
                         default:
                             break;
@@ -250,7 +250,7 @@ namespace Editor.BLL.ImportExport.Batch
         {
             try
             {
-                EBatchDataType aDataType = EBatchDataType.AmdGroup;
+                EBatchDataType aDataType = EBatchDataType.GroupAdd;
                 List<BatchEditCheckItem> theListData = _CheckResult.DicCheckItem[aDataType];
 
                 Dictionary<long, long> theListRepeatPlanUUID = new Dictionary<long, long>();
@@ -295,7 +295,7 @@ namespace Editor.BLL.ImportExport.Batch
                         int theBeginIndex = 0;
                         // The column start depends on the mode. Single mode starts at 0, and
                         // select-all mode starts at 1, which skips the leading selection column.
-                        if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Single)
+                        if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Select)
                         {
                             //推广组模式 0单选 1全选
                             //单选 序号|推广组|出价|状态|操作
@@ -441,7 +441,7 @@ namespace Editor.BLL.ImportExport.Batch
         {
             try
             {
-                EBatchDataType aDataType = EBatchDataType.AmdGroupItem;
+                EBatchDataType aDataType = EBatchDataType.GroupUpdate;
 
                 List<BatchEditCheckItem> theListData = _CheckResult.DicCheckItem[aDataType];
                 foreach (var tmpEditData in theListData)
@@ -485,7 +485,7 @@ namespace Editor.BLL.ImportExport.Batch
                     int theBeginIndex = 0;
                     // The edit layout is offset by one compared with creation, so the group name
                     // column is skipped. Single mode starts at 1, and select-all mode starts at 2.
-                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Single)
+                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Select)
                     {
                         //推广组项目模式 0比选中行多0 1全选
                         //单选 序号|推广组项目|出价|操作
@@ -581,10 +581,10 @@ namespace Editor.BLL.ImportExport.Batch
 
                     // Rows already in sync become Modify, so that the next sync uploads them. Rows
                     // with any other tag keep that tag.
-                    if (theTableModel.Tag == ETagType.ItemSync)
+                    if (theTableModel.Tag == ETagType.Default)
                     {
                         //已同步的数据需要标记为修改
-                        theTableModel.Tag = ETagType.Modify;
+                        theTableModel.Tag = ETagType.Update;
                         theUpdateColumns.Add(JW_Group.Tag);
                     }
 
@@ -593,7 +593,7 @@ namespace Editor.BLL.ImportExport.Batch
                     theUpdateColumns.Add(JW_Group.LastUpdateTime);
 
                     List<SqlWhere> theWhereList = new List<SqlWhere>();
-                    SqlWhere theWhere = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.Space,
+                    SqlWhere theWhere = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And,
                         JW_Group.UUID, tmpEditData.ItemIndex);
                     theWhereList.Add(theWhere);
 
@@ -638,7 +638,7 @@ namespace Editor.BLL.ImportExport.Batch
         {
             try
             {
-                EBatchDataType aDataType = EBatchDataType.CreateIdea;
+                EBatchDataType aDataType = EBatchDataType.IdeaAdd;
                 List<BatchEditCheckItem> theListData = _CheckResult.DicCheckItem[aDataType];
 
                 Dictionary<long, long> theListRepeatGroupUUID = new Dictionary<long, long>();
@@ -680,7 +680,7 @@ namespace Editor.BLL.ImportExport.Batch
                     int theBeginIndex = 0;
                     // For ideas, single mode starts at 0. Select-all mode starts at 2, which skips
                     // the selection and sequence columns.
-                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Single)
+                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Select)
                     {
                         //创意模式 0单选 1全选
                         //推广组项目模式 0单选 1全选
@@ -884,7 +884,7 @@ namespace Editor.BLL.ImportExport.Batch
         {
             try
             {
-                EBatchDataType aDataType = EBatchDataType.AmdIdeaItem;
+                EBatchDataType aDataType = EBatchDataType.IdeaUpdate;
 
                 List<BatchEditCheckItem> theListData = _CheckResult.DicCheckItem[aDataType];
                 foreach (var tmpEditData in theListData)
@@ -925,7 +925,7 @@ namespace Editor.BLL.ImportExport.Batch
                     // For idea edits, single mode starts at 3 and select-all mode at 5. Both skip
                     // two more columns than creation does, in the same positional order used from
                     // visit URL onwards.
-                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Single)
+                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Select)
                     {
                         //创意项目模式 0比选中行多3 1全选
                         //单选 序号|创意描述1|创意描述2|显示URL|访问URL|移动显示URL|移动访问URL|出价|状态
@@ -1048,10 +1048,10 @@ namespace Editor.BLL.ImportExport.Batch
 
                     // Editing a synced idea moves it to Modify so that it is picked up by the next
                     // sync.
-                    if (theTableModel.Tag == ETagType.ItemSync)
+                    if (theTableModel.Tag == ETagType.Default)
                     {
                         //已同步的数据需要标记为修改
-                        theTableModel.Tag = ETagType.Modify;
+                        theTableModel.Tag = ETagType.Update;
                         theUpdateColumns.Add(JW_Idea.Tag);
                     }
 
@@ -1059,7 +1059,7 @@ namespace Editor.BLL.ImportExport.Batch
                     theUpdateColumns.Add(JW_Idea.LastUpdateTime);
 
                     List<SqlWhere> theWhereList = new List<SqlWhere>();
-                    SqlWhere theWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.Space,
+                    SqlWhere theWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.And,
                         JW_Idea.UUID, tmpEditData.ItemIndex);
                     theWhereList.Add(theWhere);
 
@@ -1104,7 +1104,7 @@ namespace Editor.BLL.ImportExport.Batch
         {
             try
             {
-                EBatchDataType aDataType = EBatchDataType.CreateKeyword;
+                EBatchDataType aDataType = EBatchDataType.KeywordAdd;
                 List<BatchEditCheckItem> theListData = _CheckResult.DicCheckItem[aDataType];
 
                 Dictionary<long, long> theListRepeatGroupUUID = new Dictionary<long, long>();
@@ -1144,7 +1144,7 @@ namespace Editor.BLL.ImportExport.Batch
                     string[] theArrText = _BatchWorkHelper.GetBatchLine(theLineText);
 
                     int theBeginIndex = 0;
-                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Single)
+                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Select)
                     {
                         //创意模式 0单选 1全选
                         //推广组项目模式 0单选 1全选
@@ -1315,7 +1315,7 @@ namespace Editor.BLL.ImportExport.Batch
         {
             try
             {
-                EBatchDataType aDataType = EBatchDataType.AmdKeyItem;
+                EBatchDataType aDataType = EBatchDataType.KeywordUpdate;
 
                 List<BatchEditCheckItem> theListData = _CheckResult.DicCheckItem[aDataType];
                 foreach (var tmpEditData in theListData)
@@ -1356,7 +1356,7 @@ namespace Editor.BLL.ImportExport.Batch
                     // For keyword edits, single mode starts at 1, which skips the word column.
                     // Select-all mode starts at 3. The match type, price, URLs and state follow in
                     // order.
-                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Single)
+                    if (_CheckResult.SelectInfo.BatchType == EBatchEditSelectType.Select)
                     {
                         //关键词项目模式 0比选中行多1 1全选
                         //单选 序号|匹配模式|出价|访问URL|移动访问URL|状态
@@ -1480,10 +1480,10 @@ namespace Editor.BLL.ImportExport.Batch
 
                     // Synced keywords become Modify when edited, so that the change is sent on the
                     // next sync.
-                    if (theTableModel.Tag == ETagType.ItemSync)
+                    if (theTableModel.Tag == ETagType.Default)
                     {
                         //已同步的数据需要标记为修改
-                        theTableModel.Tag = ETagType.Modify;
+                        theTableModel.Tag = ETagType.Update;
                         theUpdateColumns.Add(JW_Keyword.Tag);
                     }
 
@@ -1491,7 +1491,7 @@ namespace Editor.BLL.ImportExport.Batch
                     theUpdateColumns.Add(JW_Keyword.LastUpdateTime);
 
                     List<SqlWhere> theWhereList = new List<SqlWhere>();
-                    SqlWhere theWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.Space,
+                    SqlWhere theWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And,
                         JW_Keyword.UUID, tmpEditData.ItemIndex);
                     theWhereList.Add(theWhere);
 
@@ -1536,7 +1536,7 @@ namespace Editor.BLL.ImportExport.Batch
         {
             try
             {
-                EBatchDataType aDataType = EBatchDataType.CreatePlan;
+                EBatchDataType aDataType = EBatchDataType.PlanAdd;
                 List<BatchEditCheckItem> theListData = _CheckResult.DicCheckItem[aDataType];
 
                 Dictionary<long, long> theListRepeatPlanUUID = new Dictionary<long, long>();
@@ -1653,11 +1653,11 @@ namespace Editor.BLL.ImportExport.Batch
                         {
                             List<SqlWhere> theWhere = new List<SqlWhere>();
 
-                            SqlWhere theSqlWhere = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.Space,
+                            SqlWhere theSqlWhere = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And,
                                 JW_Group.PlanUUID, aParentUUID);
                             theWhere.Add(theSqlWhere);
 
-                            theSqlWhere = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.Space,
+                            theSqlWhere = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And,
                                 JW_Group.Tag, 1);
                             theWhere.Add(theSqlWhere);
 
@@ -1666,7 +1666,7 @@ namespace Editor.BLL.ImportExport.Batch
                             DalFactory.EditorDB.Group.ExecuteNonQuery(theCmd);
 
                             List<SqlWhere> theWhereUpdate = new List<SqlWhere>();
-                            theSqlWhere = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.Space,
+                            theSqlWhere = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And,
                                 JW_Group.PlanUUID, aParentUUID);
                             theWhereUpdate.Add(theSqlWhere);
                             DbCommand cmdUpdate = DalFactory.EditorDB.Group.GetUpdateCommand(_DBHelp.Conn, theWhereUpdate, JW_Group.Tag);
@@ -1680,11 +1680,11 @@ namespace Editor.BLL.ImportExport.Batch
                         {
                             List<SqlWhere> theWhere = new List<SqlWhere>();
 
-                            SqlWhere theSqlWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.Space,
+                            SqlWhere theSqlWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.And,
                                 JW_Idea.GroupUUID, aParentUUID);
                             theWhere.Add(theSqlWhere);
 
-                            theSqlWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.Space,
+                            theSqlWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.And,
                                 JW_Idea.Tag, 1);
                             theWhere.Add(theSqlWhere);
 
@@ -1693,7 +1693,7 @@ namespace Editor.BLL.ImportExport.Batch
                             DalFactory.EditorDB.Idea.ExecuteNonQuery(theCmd);
 
                             List<SqlWhere> theWhereUpdate = new List<SqlWhere>();
-                            theSqlWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.Space,
+                            theSqlWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.And,
                                 JW_Idea.GroupUUID, aParentUUID);
                             theWhereUpdate.Add(theSqlWhere);
                             DbCommand cmdUpdate = DalFactory.EditorDB.Idea.GetUpdateCommand(_DBHelp.Conn, theWhereUpdate, JW_Idea.Tag);
@@ -1707,11 +1707,11 @@ namespace Editor.BLL.ImportExport.Batch
                         {
                             List<SqlWhere> theWhere = new List<SqlWhere>();
 
-                            SqlWhere theSqlWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.Space,
+                            SqlWhere theSqlWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And,
                                 JW_Keyword.GroupUUID, aParentUUID);
                             theWhere.Add(theSqlWhere);
 
-                            theSqlWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.Space,
+                            theSqlWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And,
                                 JW_Keyword.Tag, 1);
                             theWhere.Add(theSqlWhere);
 
@@ -1720,7 +1720,7 @@ namespace Editor.BLL.ImportExport.Batch
                             DalFactory.EditorDB.Keyword.ExecuteNonQuery(theCmd);
 
                             List<SqlWhere> theWhereUpdate = new List<SqlWhere>();
-                            theSqlWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.Space,
+                            theSqlWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And,
                                 JW_Keyword.GroupUUID, aParentUUID);
                             theWhereUpdate.Add(theSqlWhere);
                             DbCommand cmdUpdate = DalFactory.EditorDB.Keyword.GetUpdateCommand(_DBHelp.Conn, theWhereUpdate, JW_Keyword.Tag);

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.BLL.ImportExport.Batch;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Common.Batch;
+using Editor.Domain.Common.StringCache;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The batch edit from a text document: BatchImportHelper reads the file, BatchCheckSelect sorts its lines under the
+    /// chosen parents, BatchWorkData writes them in one transaction, over an account database in a temp folder.
+    /// </summary>
+    [Collection("EditorDb")]
+    public class BatchWorkTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "batchwork-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
+        private readonly DbConnection _Conn;
+
+        public BatchWorkTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 31001, Name = "plan" } });
+            MGroup _Group = new MGroup() { UUID = 10, ID = 31010, PlanUUID = 1, PlanID = 31001, Name = "g10", Price = 1, Pause = EPause.enable, Tag = ETagType.Default };
+            BGroup.UpdateRepeat(_Group);
+            BGroup.UpdateBak(_Group);
+            BGroup.Insert(this._Conn, new List<MGroup>() { _Group });
+        }
+
+        public void Dispose()
+        {
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            Directory.Delete(this._Dir, true);
+        }
+
+        private BatchEditCheckResult Check(EDataType aDataType, long aParent, string aText)
+        {
+            string _Path = Path.Combine(this._Dir, "batch.txt");
+            File.WriteAllText(_Path, aText, Encoding.UTF8);
+            StringBuilder _Text = new StringBuilder();
+            TaskCommand _Comm = new TaskCommand() { Key = this._Key };
+            Assert.True(new BatchImportHelper().Import(_Comm, _Path, ref _Text).Result);
+            BatchEditSelectInfo _Info = new BatchEditSelectInfo()
+            {
+                DataType = aDataType,
+                BatchType = EBatchEditSelectType.Select,
+                SelectParent = new List<long>() { aParent },
+                Document = _Text.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries),
+            };
+            return new BatchCheckSelect(_Comm, new StringReference(), _Info).Check();
+        }
+
+        private object[] Row(string aSql)
+        {
+            using (DbCommand _Cmd = this._Conn.CreateCommand())
+            {
+                _Cmd.CommandText = aSql;
+                using (DbDataReader _Reader = _Cmd.ExecuteReader())
+                {
+                    Assert.True(_Reader.Read());
+                    object[] _Values = new object[_Reader.FieldCount];
+                    _Reader.GetValues(_Values);
+                    return _Values;
+                }
+            }
+        }
+
+        [Fact]
+        public void ReimportedGroupLine_UpdatesTheExistingGroupsPriceAndPause()
+        {
+            // A tab-separated line as the batch export writes it: name, price, status.
+            BatchEditCheckResult _Result = this.Check(EDataType.Group, 1, "g10\t2.5\t暂停\r\n");
+            BatchEditCheckItem _Item = Assert.Single(_Result.DicCheckItem[EBatchDataType.GroupUpdate]);
+            Assert.Equal(10, _Item.ItemIndex);
+            Assert.False(_Result.DicCheckItem.ContainsKey(EBatchDataType.GroupAdd));
+
+            Assert.True(new BatchWorkData(new TaskCommand() { Key = this._Key }, _Result).BatchWork());
+
+            object[] _Row = this.Row("SELECT Price, Pause, Tag, (SELECT COUNT(*) FROM JW_Group) FROM JW_Group WHERE UUID = 10");
+            Assert.Equal(2.5, Convert.ToDouble(_Row[0]));
+            Assert.Equal((long)EPause.pause, Convert.ToInt64(_Row[1]));
+            Assert.Equal((long)ETagType.Update, Convert.ToInt64(_Row[2]));
+            Assert.Equal(1L, Convert.ToInt64(_Row[3]));
+        }
+
+        [Fact]
+        public void LineWithoutName_IsRejectedAndSkippedWhileTheNewGroupIsAdded()
+        {
+            BatchEditCheckResult _Result = this.Check(EDataType.Group, 1, ",3\r\ng20,1.5\r\n");
+            BatchEditCheckItem _Error = Assert.Single(_Result.DicCheckItem[EBatchDataType.Ignore]);
+            Assert.Equal(0, _Error.Line);
+            Assert.EndsWith("不能为空", _Error.Message);
+            BatchEditCheckItem _Add = Assert.Single(_Result.DicCheckItem[EBatchDataType.GroupAdd]);
+            Assert.Equal(1, _Add.Line);
+
+            Assert.True(new BatchWorkData(new TaskCommand() { Key = this._Key }, _Result).BatchWork());
+
+            object[] _Row = this.Row("SELECT COUNT(*), MAX(Name), MAX(Price), MAX(PlanID) FROM JW_Group WHERE UUID <> 10");
+            Assert.Equal(1L, Convert.ToInt64(_Row[0]));
+            Assert.Equal("g20", _Row[1]);
+            Assert.Equal(1.5, Convert.ToDouble(_Row[2]));
+            Assert.Equal(31001L, Convert.ToInt64(_Row[3]));
+        }
+
+        [Fact]
+        public void KeywordLines_BecomeKeywordsOfTheChosenGroup()
+        {
+            BatchEditCheckResult _Result = this.Check(EDataType.Keyword, 10, "shoes\t短语\t0.8\r\n");
+            Assert.Single(_Result.DicCheckItem[EBatchDataType.KeywordAdd]);
+            Assert.False(_Result.DicCheckItem.ContainsKey(EBatchDataType.IdeaAdd));
+
+            Assert.True(new BatchWorkData(new TaskCommand() { Key = this._Key }, _Result).BatchWork());
+
+            object[] _Row = this.Row("SELECT Word, MatchType, Price, GroupID FROM JW_Keyword WHERE GroupUUID = 10");
+            Assert.Equal("shoes", _Row[0]);
+            Assert.Equal((long)EMatchType.phrase, Convert.ToInt64(_Row[1]));
+            Assert.Equal(0.8, Convert.ToDouble(_Row[2]));
+            Assert.Equal(31010L, Convert.ToInt64(_Row[3]));
+        }
+    }
+}
