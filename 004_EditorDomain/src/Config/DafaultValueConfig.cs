@@ -17,6 +17,13 @@ namespace Editor.Domain.Config
         public static readonly int ScheduleNoneHashCode = ScheduleNone.GetHashCode();
 
         /// <summary>
+        /// 地域：全部地域的代码（JSON 空列表）及其文本，未设置地域（空）的文本
+        /// </summary>
+        public const string AreaAllCode = "[]";
+        public const string AreaAllText = "全部地域";
+        public const string AreaNoneText = "未设置";
+
+        /// <summary>
         /// 新计划的结束日期：不设结束日期（空日期）
         /// </summary>
         public static System.DateTime DafaultEndTime()

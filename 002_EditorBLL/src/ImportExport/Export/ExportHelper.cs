@@ -411,6 +411,7 @@ namespace Editor.BLL.ImportExport.Export
                     case "TargetID":
                         tmpResult = aData.ID.ToString();
                         break;
+                    case "Name":
                     case "PlanName":
                         tmpResult = aData.Name;
                         break;
@@ -430,25 +431,31 @@ namespace Editor.BLL.ImportExport.Export
                     case "PriceRatio":
                         tmpResult = aData.PriceRatio.ToString();
                         break;
+                    case "Regions":
                     case "Region":
                         tmpResult = RegionsToText(aData.Regions);
                         break;
                     case "Schedule":
                         tmpResult = ScheduleToText(aData.Schedule);
                         break;
+                    case "Negative":
                     case "PW_Normal":
                         tmpResult = NegativeWordsToString(aKey, aData.Negative);
                         break;
+                    case "ExactNegative":
                     case "PW_Exact":
                         tmpResult = NegativeWordsToString(aKey, aData.ExactNegative);
                         break;
                     // The creation-date column is filled from StartDate.
+                    case "StartDate":
                     case "CreateDate":
                         tmpResult = DateToString(aData.StartDate);
                         break;
+                    case "EndDate":
                     case "PW_DateEnd":
                         tmpResult = DateToString(aData.EndDate);
                         break;
+                    case "DeviceType":
                     case "VisitDevice":
                         tmpResult = aData.DeviceType.GetAttachBinderData();
                         break;
@@ -520,6 +527,7 @@ namespace Editor.BLL.ImportExport.Export
                 // A column name that matches no case gives an empty string.
                 switch (aColumn)
                 {
+                    case "PName":
                     case "PlanName":
                         tmpResult = aData.PName;
                         break;
@@ -531,6 +539,7 @@ namespace Editor.BLL.ImportExport.Export
                     case "GroupID":
                         tmpResult = aData.ID.ToString();
                         break;
+                    case "Name":
                     case "GroupName":
                         tmpResult = aData.Name;
                         break;
@@ -543,9 +552,11 @@ namespace Editor.BLL.ImportExport.Export
                     case "Price":
                         tmpResult = aData.Price.ToString("f2");
                         break;
+                    case "Negative":
                     case "PW_Normal":
                         tmpResult = NegativeWordsToString(aKey, aData.Negative);
                         break;
+                    case "ExactNegative":
                     case "PW_Exact":
                         tmpResult = NegativeWordsToString(aKey, aData.ExactNegative);
                         break;

@@ -327,7 +327,6 @@ namespace Editor.BLL.ImportExport.Export
                 List<SqlColumn> PlanSelectColumn = new List<SqlColumn>();
                 // UUID is always selected because it keys the lookup of each plan's groups.
                 PlanSelectColumn.Add(new SqlColumn() { ColumnName = "UUID", TableName = JW_Plan.TableName });
-                PlanSelectColumn.Add(new SqlColumn() { ColumnName = "Deleted", TableName = JW_Plan.TableName });
                 // 需要列出来的列
                 foreach (string column in PlanColumnList)
                 {
@@ -373,7 +372,6 @@ namespace Editor.BLL.ImportExport.Export
                     // and idea queries.
                     GroupSelectColumn.Add(new SqlColumn() { ColumnName = "PlanUUID", TableName = JW_Group.TableName });
                     GroupSelectColumn.Add(new SqlColumn() { ColumnName = "UUID", TableName = JW_Group.TableName });
-                    GroupSelectColumn.Add(new SqlColumn() { ColumnName = "Deleted", TableName = JW_Group.TableName });
                     // 需要列出来的列
                     foreach (string column in GroupColumnList)
                     {
@@ -498,7 +496,6 @@ namespace Editor.BLL.ImportExport.Export
                                         // 查询关键词
                                         List<SqlColumn> KeywordSelectColumn = new List<SqlColumn>();
                                         KeywordSelectColumn.Add(new SqlColumn() { ColumnName = "GroupUUID", TableName = JW_Keyword.TableName });
-                                        KeywordSelectColumn.Add(new SqlColumn() { ColumnName = "Deleted", TableName = JW_Keyword.TableName });
                                         // 需要列出来的列
                                         foreach (string column in KeywordColumnList)
                                         {
@@ -606,7 +603,6 @@ namespace Editor.BLL.ImportExport.Export
                                         // 查询创意
                                         List<SqlColumn> IdeaSelectColumn = new List<SqlColumn>();
                                         IdeaSelectColumn.Add(new SqlColumn() { ColumnName = "GroupUUID", TableName = JW_Idea.TableName });
-                                        IdeaSelectColumn.Add(new SqlColumn() { ColumnName = "Deleted", TableName = JW_Idea.TableName });
 
                                         foreach (string column in IdeaColumnList)
                                         {

@@ -27,5 +27,13 @@ namespace Editor.Domain.Common.Report
         /// 设备
         /// </summary>
         public EDeviceType DeviceType { get; set; }
+
+        /// <summary>
+        /// 日期范围文本（导出的“日期”列）：开始日期~结束日期
+        /// </summary>
+        public string GetDateRange()
+        {
+            return this.StartDate.ToString("yyyy-MM-dd") + "~" + this.EndDate.ToString("yyyy-MM-dd");
+        }
     }
 }

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Editor.Domain.Common.Export;
+
+namespace Editor.BLL.ImportExport.Export
+{
+    /// <summary>
+    /// 导出列的标题：代码中没有标题文本，标题即列键（表的列名与统计列键），导入按同样的列键读回
+    /// </summary>
+    public partial class ExportColumnSource
+    {
+        static ExportColumnSource()
+        {
+            AddKeys(PlanColumn, ExportColumnConfig.Plan_All);
+            AddKeys(GroupColumn, ExportColumnConfig.Group_All);
+            AddKeys(GroupColumn, new List<string>() { ExportColumnConfig._plan_name });
+            AddKeys(KeywordColumn, ExportColumnConfig.Keyword_All);
+            AddKeys(IdeaColumn, ExportColumnConfig.Idea_All);
+            AddKeys(ReportColumn, ExportColumnConfig.Report_Full);
+        }
+
+        private static void AddKeys(Dictionary<string, ExportColumnItem> aSource, List<string> aKeys)
+        {
+            foreach (string _Key in aKeys)
+            {
+                aSource[_Key] = new ExportColumnItem() { Column = _Key, Title = _Key };
+            }
+        }
+    }
+}

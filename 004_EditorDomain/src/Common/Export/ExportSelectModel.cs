@@ -1,0 +1,36 @@
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common.Report;
+
+namespace Editor.Domain.Common.Export
+{
+    /// <summary>
+    /// 导出选项：导出文件、列的范围（账户结构/基本结构/全部）、是否带ID、是否带下级、报表过滤
+    /// </summary>
+    public class ExportSelectModel
+    {
+        /// <summary>
+        /// 导出文件路径
+        /// </summary>
+        public string FilePath { get; set; }
+
+        /// <summary>
+        /// 导出列的范围
+        /// </summary>
+        public EExportSelectType ExportType { get; set; }
+
+        /// <summary>
+        /// 是否导出ID列
+        /// </summary>
+        public bool NeedID { get; set; }
+
+        /// <summary>
+        /// 是否导出下级
+        /// </summary>
+        public bool NeedChild { get; set; }
+
+        /// <summary>
+        /// 报表过滤（是否带报表数据、日期、设备）
+        /// </summary>
+        public GridReportFilter ReportFilter { get; set; } = new GridReportFilter();
+    }
+}
