@@ -71,6 +71,13 @@ namespace Editor.Domain.EditorDB
         #endregion
 
         #region 表格视图（上级名称、出价与报表数据，不入库）
+        /// <summary>
+        /// 表格视图查询中上级计划名、单元名、单元出价的列名
+        /// </summary>
+        public const string cPName = "PName";
+        public const string cGName = "GName";
+        public const string cGPrice = "GPrice";
+
         public string PName { get; set; }
         public EPause PPause { get; set; }
         public double PPriceRatio { get; set; }

@@ -235,8 +235,8 @@ namespace Editor.BLL.ImportExport.Export
 
                 List<SqlColumn> _GroupSelectColumn = new List<SqlColumn>();
                 _GroupSelectColumn.Add(new SqlColumn { ColumnName = ExportColumnConfig._group_id, TableName = JW_Group.TableName });
-                _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.field_name, TableName = JW_Group.TableName });
-                _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.field_plan_uuid, TableName = JW_Group.TableName });
+                _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.Name, TableName = JW_Group.TableName });
+                _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName });
 
                 foreach (string col in groupColumn)
                 {
@@ -328,7 +328,7 @@ namespace Editor.BLL.ImportExport.Export
                             {
                                 List<SqlColumn> _KeywordSelectColumn = new List<SqlColumn>();
                                 _KeywordSelectColumn.Add(new SqlColumn { ColumnName = ExportColumnConfig._idea_group_uuid, TableName = JW_Keyword.TableName });
-                                _KeywordSelectColumn.Add(new SqlColumn { ColumnName = JW_Keyword.field_name, TableName = JW_Keyword.TableName });                               
+                                _KeywordSelectColumn.Add(new SqlColumn { ColumnName = JW_Keyword.Word, TableName = JW_Keyword.TableName });                               
 
                                 foreach (string col in keywordColumn)
                                 {
@@ -427,7 +427,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                 List<SqlColumn> _IdeaSelectColumn = new List<SqlColumn>();
                                 _IdeaSelectColumn.Add(new SqlColumn { ColumnName = ExportColumnConfig._idea_group_uuid, TableName = JW_Idea.TableName });
-                                _IdeaSelectColumn.Add(new SqlColumn { ColumnName = JW_Idea.field_name, TableName = JW_Idea.TableName });
+                                _IdeaSelectColumn.Add(new SqlColumn { ColumnName = JW_Idea.Title, TableName = JW_Idea.TableName });
                                 foreach (string col in ideaColumn)
                                 {
                                     _IdeaSelectColumn.Add(new SqlColumn { ColumnName = col, TableName = JW_Idea.TableName });
@@ -538,7 +538,7 @@ namespace Editor.BLL.ImportExport.Export
                 // Level texts are looked up once per data type and reused for every later row.
                 if(!_LevelTextDic.ContainsKey(EDataType.Group))
                 {
-                    _LevelTextDic[EDataType.Group] = EnumExtensions.GetAttachBinderData(EDataType.Group);
+                    _LevelTextDic[EDataType.Group] = AttachBinderDataExtension.GetAttachBinderData(EDataType.Group);
                 }
                 _RowData.Add(_StringArray.GetReference(_LevelTextDic[EDataType.Group]));
                 if (_ExportSelectData.NeedID)
@@ -599,7 +599,7 @@ namespace Editor.BLL.ImportExport.Export
                 _RowData.AddRange(_BufferDic[EDataType.Group]);
                 if (!_LevelTextDic.ContainsKey(EDataType.Idea))
                 {
-                    _LevelTextDic[EDataType.Idea] = EnumExtensions.GetAttachBinderData(EDataType.Idea);
+                    _LevelTextDic[EDataType.Idea] = AttachBinderDataExtension.GetAttachBinderData(EDataType.Idea);
                 }
                 // Column 0 is always the level text, so the copied group label becomes the idea
                 // label.
@@ -657,7 +657,7 @@ namespace Editor.BLL.ImportExport.Export
                 _RowData.AddRange(_BufferDic[EDataType.Group]);
                 if (!_LevelTextDic.ContainsKey(EDataType.Keyword))
                 {
-                    _LevelTextDic[EDataType.Keyword] = EnumExtensions.GetAttachBinderData(EDataType.Keyword);
+                    _LevelTextDic[EDataType.Keyword] = AttachBinderDataExtension.GetAttachBinderData(EDataType.Keyword);
                 }
                 // Column 0 is always the level text, so the label copied from the group is
                 // overwritten with the keyword label.
@@ -715,7 +715,7 @@ namespace Editor.BLL.ImportExport.Export
 
                 if (!_LevelTextDic.ContainsKey(EDataType.Plan))
                 {
-                    _LevelTextDic[EDataType.Plan] = EnumExtensions.GetAttachBinderData(EDataType.Plan);
+                    _LevelTextDic[EDataType.Plan] = AttachBinderDataExtension.GetAttachBinderData(EDataType.Plan);
                 }
                 _RowData.Add(_StringArray.GetReference(_LevelTextDic[EDataType.Plan]));
                 if (_ExportSelectData.NeedID)

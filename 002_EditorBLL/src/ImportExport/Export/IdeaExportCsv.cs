@@ -38,7 +38,7 @@ namespace Editor.BLL.ImportExport.Export
         private ConcurrentDictionary<EDataType, List<string>> _EDataTypeValue;
         private StringReference _StringpReference;
         /// <summary>
-        /// Caches the EDataType.单广告创意 text put in the first cell of every row, so
+        /// Caches the EDataType.Idea text put in the first cell of every row, so
         /// GetAttachBinderData runs once per instance.
         /// </summary>
         private ConcurrentDictionary<EDataType, string> _EDataTypeResultValue;
@@ -171,7 +171,7 @@ namespace Editor.BLL.ImportExport.Export
                 #region table head
                 List<string> head = new List<string>();
                 head.Add("ID");
-                // The "ID" header sits over the EDataType.单广告创意 text, not the creative's ID. The
+                // The "ID" header sits over the EDataType.Idea text, not the creative's ID. The
                 // creative's ID goes under "IdeaID" when NeedID is set.
                 if (this._ExportModel.NeedID)
                 {
@@ -350,11 +350,11 @@ namespace Editor.BLL.ImportExport.Export
                 }
                 List<string> lIdea = new List<string>();
                 // The cache is filled on first use and then reused for every row.
-                if (!this._EDataTypeResultValue.ContainsKey(EDataType.单广告创意))
+                if (!this._EDataTypeResultValue.ContainsKey(EDataType.Idea))
                 {
-                    this._EDataTypeResultValue[EDataType.单广告创意] = EDataType.单广告创意.GetAttachBinderData();
+                    this._EDataTypeResultValue[EDataType.Idea] = EDataType.Idea.GetAttachBinderData();
                 }
-                lIdea.Add(this._StringpReference.GetReference(this._EDataTypeResultValue[EDataType.单广告创意]));
+                lIdea.Add(this._StringpReference.GetReference(this._EDataTypeResultValue[EDataType.Idea]));
                 if (this._ExportModel.NeedID)
                 {
                     lIdea.Add(idea.ID.ToString());

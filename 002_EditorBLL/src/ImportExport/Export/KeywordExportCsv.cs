@@ -208,8 +208,8 @@ namespace Editor.BLL.ImportExport.Export
 
                 //select
                 List<SqlColumn> _KeywordSelectColumn = new List<SqlColumn>();
-                _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = Editor.Domain.EditorDB.MKeyword.cName, TableName = Editor.Domain.EditorDB.JW_Keyword.TableName });
-                _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = Editor.Domain.EditorDB.MKeyword.cPath, TableName = Editor.Domain.EditorDB.JW_Keyword.TableName });
+                _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = JW_Keyword.UUID, TableName = Editor.Domain.EditorDB.JW_Keyword.TableName });
+                _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = JW_Keyword.GroupUUID, TableName = Editor.Domain.EditorDB.JW_Keyword.TableName });
 
                 foreach (string item in KeywordColumn)
                 {
@@ -230,7 +230,7 @@ namespace Editor.BLL.ImportExport.Export
                 {
                     //where
                     List<SqlWhere> _SqlWhere = new List<SqlWhere>();
-                    var in1 = Factory.DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, MKeyword.cName, _SplitIDS);
+                    var in1 = Factory.DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, JW_Keyword.UUID, _SplitIDS);
                     _SqlWhere.Add(in1);
 
                     System.Data.Common.DbCommand _selectcmd = null;
@@ -266,7 +266,7 @@ namespace Editor.BLL.ImportExport.Export
                             {
                                 object rValue = null;
 
-                                rValue = _KeywordReader[MReport.cRCtr];
+                                rValue = _KeywordReader[ExportColumnConfig._r_ctr];
                                 // DBNull means the keyword has no report data in the range, and
                                 // the model keeps its default value.
                                 if (rValue != DBNull.Value)
@@ -274,7 +274,7 @@ namespace Editor.BLL.ImportExport.Export
                                     KeywordModel.RCtr = MyConvert.ToDouble(rValue);
                                 }
 
-                                rValue = _KeywordReader[MReport.cRImpression];
+                                rValue = _KeywordReader[ExportColumnConfig._r_impression];
 
                                 if (rValue != DBNull.Value)
                                 {
@@ -283,39 +283,39 @@ namespace Editor.BLL.ImportExport.Export
                                     KeywordModel.RImpression = (long)rValue;
                                 }
 
-                                rValue = _KeywordReader[MReport.cRClick];
+                                rValue = _KeywordReader[ExportColumnConfig._r_click];
 
                                 if (rValue != DBNull.Value)
                                 {
                                     KeywordModel.RClick = (long)rValue;
                                 }
 
-                                rValue = _KeywordReader[MReport.cRCpc];
+                                rValue = _KeywordReader[ExportColumnConfig._r_cpc];
 
                                 if (rValue != DBNull.Value)
                                 {
                                     KeywordModel.RCpc = MyConvert.ToDouble(rValue);
                                 }
 
-                                rValue = _KeywordReader[MReport.cRCost];
+                                rValue = _KeywordReader[ExportColumnConfig._r_cost];
 
                                 if (rValue != DBNull.Value)
                                 {
                                     KeywordModel.RCost = MyConvert.ToDouble(rValue);
                                 }
 
-                                rValue = _KeywordReader[MReport.cRCost];
+                                rValue = _KeywordReader[ExportColumnConfig._r_cost];
 
                                 if (rValue != DBNull.Value)
                                 {
                                     KeywordModel.RCost = MyConvert.ToDouble(rValue);
                                 }
-                                rValue = _KeywordReader[MReport.cRAvgPosition];
+                                rValue = _KeywordReader[ExportColumnConfig._r_avg_position];
                                 if (rValue != DBNull.Value)
                                 {
                                     KeywordModel.RAvgPosition = MyConvert.ToDouble(rValue);
                                 }
-                                rValue = _KeywordReader[MReport.cRMobileAvgPosition];
+                                rValue = _KeywordReader[ExportColumnConfig._r_mobile_avg_position];
                                 if (rValue != DBNull.Value)
                                 {
                                     KeywordModel.RMobileAvgPosition = MyConvert.ToDouble(rValue);
@@ -358,17 +358,17 @@ namespace Editor.BLL.ImportExport.Export
 
                 List<string> _RealVal = new List<string>();
                 // The KeywordNumber text is worked out once and reused for every row.
-                if (!this.konwnText.ContainsKey(EDataType.KeywordNumber))
+                if (!this.konwnText.ContainsKey(EDataType.Keyword))
                 {
-                    this.konwnText[EDataType.KeywordNumber] = EDataType.KeywordNumber.GetAttachBinderData();
+                    this.konwnText[EDataType.Keyword] = EDataType.Keyword.GetAttachBinderData();
                 }
 
-                _RealVal.Add(_StringReference.GetReference(this.konwnText[EDataType.KeywordNumber]));
+                _RealVal.Add(_StringReference.GetReference(this.konwnText[EDataType.Keyword]));
 
                 // If the model is not a JW_Keyword at run time, this cast throws, and the row is
                 // logged and not queued.
                 if (_Data.NeedID)
-                    _RealVal.Add(((JW_Keyword)keyword).ID.ToString());
+                    _RealVal.Add(keyword.ID.ToString());
 
                 foreach (string item in KeywordColumn)
                 {

@@ -109,12 +109,12 @@ namespace Editor.BLL.ImportExport.Export
                 // when the ID column is not exported.
                 _PlanSelectColumn.Add(new SqlColumn()
                 {
-                    ColumnName = JW_Plan.CN_ID,
+                    ColumnName = JW_Plan.UUID,
                     TableName = JW_Plan.TableName
                 });
                 _PlanSelectColumn.Add(new SqlColumn()
                 {
-                    ColumnName = JW_Plan.CN_AccountID,
+                    ColumnName = JW_Plan.ID,
                     TableName = JW_Plan.TableName
                 });
                 foreach (string O in PlanColumn)
@@ -132,7 +132,7 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         List<SqlWhere> _WhereList = new List<SqlWhere>();
                         var whereCondition = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And,
-                            JW_Plan.CN_ID, TaskSelectedUuid);
+                            JW_Plan.UUID, TaskSelectedUuid);
                         _WhereList.Add(whereCondition);
 
                         DbCommand _command = null;
@@ -174,16 +174,16 @@ namespace Editor.BLL.ImportExport.Export
                                     // Report values are read only when the report query was used;
                                     // a DBNull keeps whatever default the model's property has, so
                                     // plans without data in the range still produce a row.
-                                    var obj = _Reader[JW_Report.CN_RCtr];
-                                    if (obj != DBNull.Value) _Plan.RCtr = obj.ToDouble();
-                                    obj = _Reader[JW_Report.CN_RImpression];
+                                    var obj = _Reader[ExportColumnConfig._r_ctr];
+                                    if (obj != DBNull.Value) _Plan.RCtr = MyConvert.ToDouble(obj);
+                                    obj = _Reader[ExportColumnConfig._r_impression];
                                     if (obj != DBNull.Value) _Plan.RImpression = (long)obj;
-                                    obj = _Reader[JW_Report.CN_RClick];
+                                    obj = _Reader[ExportColumnConfig._r_click];
                                     if (obj != DBNull.Value) _Plan.RClick = (long)obj;
-                                    obj = _Reader[JW_Report.CN_RCpc];
-                                    if (obj != DBNull.Value) _Plan.RCpc = obj.ToDouble();
-                                    obj = _Reader[JW_Report.CN_RCost];
-                                    if (obj != DBNull.Value) _Plan.RCost = obj.ToDouble();
+                                    obj = _Reader[ExportColumnConfig._r_cpc];
+                                    if (obj != DBNull.Value) _Plan.RCpc = MyConvert.ToDouble(obj);
+                                    obj = _Reader[ExportColumnConfig._r_cost];
+                                    if (obj != DBNull.Value) _Plan.RCost = MyConvert.ToDouble(obj);
                                 }
 
                                 // If GetPlanText fails it returns null and the next loop throws,

@@ -12,7 +12,7 @@ namespace Editor.Domain.Common.Export
         public const string _ID = "ID";
         public const string _BindDataType = "BindDataType";
         public const string _ReportDateRange = "ReportDateRange";
-        public const string _group_id = "ID";
+        public const string _group_id = "UUID";
         public const string _idea_group_uuid = "GroupUUID";
         public const string _plan_name = "PName";
         public const string _r_ctr = "RCtr";
