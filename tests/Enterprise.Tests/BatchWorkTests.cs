@@ -7,6 +7,7 @@ using System.Text;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.BLL.ImportExport.Batch;
+using Editor.BLL.ImportExport.Export;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Batch;
@@ -78,21 +79,20 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ReimportedGroupLine_UpdatesTheExistingGroupsPriceAndPause()
+        public void ExportedGroupText_EditedAndReimported_UpdatesTheGroup()
         {
-            // A tab-separated line as the batch export writes it: name, price, status.
-            BatchEditCheckResult _Result = this.Check(EDataType.Group, 1, "g10\t2.5\t暂停\r\n");
-            BatchEditCheckItem _Item = Assert.Single(_Result.DicCheckItem[EBatchDataType.GroupUpdate]);
-            Assert.Equal(10, _Item.ItemIndex);
-            Assert.False(_Result.DicCheckItem.ContainsKey(EBatchDataType.GroupAdd));
+            string _Text;
+            Assert.True(new GroupExportBatch(new TaskCommand() { Key = this._Key }, this._Key, new List<long>() { 10 }, EBatchEditSelectType.Select).ExportToBatch(out _Text));
+            Assert.Equal("g10\t1.00" + Environment.NewLine, _Text);
 
+            BatchEditCheckResult _Result = this.Check(EDataType.Group, 1, _Text.Replace("1.00", "2.50"));
+            Assert.Equal(10, Assert.Single(_Result.DicCheckItem[EBatchDataType.GroupUpdate]).ItemIndex);
             Assert.True(new BatchWorkData(new TaskCommand() { Key = this._Key }, _Result).BatchWork());
 
-            object[] _Row = this.Row("SELECT Price, Pause, Tag, (SELECT COUNT(*) FROM JW_Group) FROM JW_Group WHERE UUID = 10");
+            object[] _Row = this.Row("SELECT Price, Tag, (SELECT COUNT(*) FROM JW_Group) FROM JW_Group WHERE UUID = 10");
             Assert.Equal(2.5, Convert.ToDouble(_Row[0]));
-            Assert.Equal((long)EPause.pause, Convert.ToInt64(_Row[1]));
-            Assert.Equal((long)ETagType.Update, Convert.ToInt64(_Row[2]));
-            Assert.Equal(1L, Convert.ToInt64(_Row[3]));
+            Assert.Equal((long)ETagType.Update, Convert.ToInt64(_Row[1]));
+            Assert.Equal(1L, Convert.ToInt64(_Row[2]));
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Text;
 using Editor.Domain.Common.StringCache;
+using Editor.Domain.Common.Export;
 using Bootstrap2;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
@@ -67,7 +68,7 @@ namespace Editor.BLL.ImportExport.Export
                 List<string> GroupColumn = new List<string>();
 
                 //PName只有移动编组才有
-                if (_BatchEditSelectType == EBatchEditSelectType.Movegroup)
+                if (_BatchEditSelectType == EBatchEditSelectType.Contain)
                     GroupColumn.Add("");
 
                 GroupColumn.AddRange(ExportColumnConfig.Group_Batch);
@@ -78,8 +79,8 @@ namespace Editor.BLL.ImportExport.Export
                 // 查询列
                 List<SqlColumn> _GroupSelectColumn = new List<SqlColumn>();
                 _GroupSelectColumn.Add(new SqlColumn() { ColumnName = "Name", TableName = JW_Group.TableName });
-                _GroupSelectColumn.Add(new SqlColumn() { ColumnName = "PID", TableName = JW_Group.TableName });
-                _GroupSelectColumn.Add(new SqlColumn() { ColumnName = "Status", TableName = JW_Group.TableName });
+                _GroupSelectColumn.Add(new SqlColumn() { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName });
+                _GroupSelectColumn.Add(new SqlColumn() { ColumnName = JW_Group.Pause, TableName = JW_Group.TableName });
                 foreach (string iName in GroupColumn)
                 {
                     if (iName != "")
@@ -93,12 +94,12 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         // ID查询条件
                         List<SqlWhere> Piwh = new List<SqlWhere>();
-                        SqlWhere wh0 = DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, "ID", _IDList);
+                        SqlWhere wh0 = DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group.UUID, _IDList);
                         Piwh.Add(wh0);
 
                         DbCommand Pcmd = null;
                         // 查询不带报告数据方法
-                        if (_BatchEditSelectType == EBatchEditSelectType.Movegroup)
+                        if (_BatchEditSelectType == EBatchEditSelectType.Contain)
                             //需要PName(父组名称)
                             Pcmd = DalFactory.EditorDB.Group.GetSelectUnionCommand(_DbConnection, Piwh, null, null, _GroupSelectColumn.ToArray());
                         else
@@ -116,8 +117,8 @@ namespace Editor.BLL.ImportExport.Export
                                 MGroup rModel = new MGroup();
                                 BGroup.ReaderToModel(_Reader, rModel, _GroupSelectColumn.ToArray());
 
-                                if (_BatchEditSelectType == EBatchEditSelectType.Movegroup)
-                                    rModel.PName = _Reader["PID"].ToString();
+                                if (_BatchEditSelectType == EBatchEditSelectType.Contain)
+                                    rModel.PName = _Reader[DBName.FN_PName].ToString();
 
 
                                 List<string> tmp = ModelToStringListExport(rModel, GroupColumn);

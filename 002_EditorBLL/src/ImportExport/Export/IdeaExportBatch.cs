@@ -7,8 +7,8 @@ using Pro.Common;
 
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
-using Editor.Domain.Common.Export;
 using Editor.Domain.Common.StringCache;
+using Editor.Domain.Common.Export;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.Config;
@@ -78,10 +78,10 @@ namespace Editor.BLL.ImportExport.Export
                 List<string> IdeaColumn = new List<string>();
                 // For FollowTarget, PName and GName lead every line, ahead of the configured batch
                 // columns.
-                if (_BatchEditSelectType == EBatchEditSelectType.FollowTarget)
+                if (_BatchEditSelectType == EBatchEditSelectType.Contain)
                 {
-                    IdeaColumn.Add(MIdea.cPName);
-                    IdeaColumn.Add(MIdea.cGName);
+                    IdeaColumn.Add(DBName.FN_PName);
+                    IdeaColumn.Add(DBName.FN_GName);
                 }
 
                 IdeaColumn.AddRange(ExportColumnConfig.Idea_Batch);
@@ -92,15 +92,14 @@ namespace Editor.BLL.ImportExport.Export
                 }
                 //select
                 List<SqlColumn> _IdeaSelectColumn = new List<SqlColumn>();
-                // Name and Path are always selected, ahead of the configured columns.
-                _IdeaSelectColumn.Add(new SqlColumn() { ColumnName = Editor.Domain.EditorDB.MIdea.cName, TableName = Editor.Domain.EditorDB.JW_Idea.TableName });
-                _IdeaSelectColumn.Add(new SqlColumn() { ColumnName = Editor.Domain.EditorDB.MIdea.cPath, TableName = Editor.Domain.EditorDB.JW_Idea.TableName });
+                // The UUID is always selected, ahead of the configured columns.
+                _IdeaSelectColumn.Add(new SqlColumn() { ColumnName = Editor.Domain.EditorDB.JW_Idea.UUID, TableName = Editor.Domain.EditorDB.JW_Idea.TableName });
 
                 foreach (string item in IdeaColumn)
                 {
                     // PName and GName are left out of the select list. The union command supplies
                     // them, and they are read from the reader by name further down.
-                    if (item == Editor.Domain.EditorDB.MIdea.cPName || item == Editor.Domain.EditorDB.MIdea.cGName)
+                    if (item == DBName.FN_PName || item == DBName.FN_GName)
                         continue;
                     _IdeaSelectColumn.Add(new SqlColumn() { ColumnName = item, TableName = Editor.Domain.EditorDB.JW_Idea.TableName });
                 }
@@ -116,13 +115,13 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         //where
                         List<SqlWhere> _SqlWhere = new List<SqlWhere>();
-                        var in1 = Factory.DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.And, MIdea.cName, _SplitIDS);
+                        var in1 = Factory.DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, _SplitIDS);
                         _SqlWhere.Add(in1);
 
                         System.Data.Common.DbCommand _selectcmd = null;
                         // Only the union command yields the cPName and cGName columns read below
                         // for FollowTarget.
-                        if (_BatchEditSelectType == EBatchEditSelectType.FollowTarget)
+                        if (_BatchEditSelectType == EBatchEditSelectType.Contain)
                         {
                             _selectcmd = Factory.DalFactory.EditorDB.Idea.GetSelectUnionCommand(DBConn, _SqlWhere, null, null, _IdeaSelectColumn.ToArray());
                         }
@@ -144,10 +143,10 @@ namespace Editor.BLL.ImportExport.Export
                                 MIdea _tmpVal = new MIdea();
                                 EditorDB.BIdea.ReaderToModel(_IdeaReader, _tmpVal, _IdeaSelectColumn.ToArray());
 
-                                if (_BatchEditSelectType == EBatchEditSelectType.FollowTarget)
+                                if (_BatchEditSelectType == EBatchEditSelectType.Contain)
                                 {
-                                    _tmpVal.PName = _IdeaReader[Editor.Domain.EditorDB.MIdea.cPName].ToString();
-                                    _tmpVal.GName = _IdeaReader[Editor.Domain.EditorDB.MIdea.cGName].ToString();
+                                    _tmpVal.PName = _IdeaReader[DBName.FN_PName].ToString();
+                                    _tmpVal.GName = _IdeaReader[DBName.FN_GName].ToString();
                                 }
 
                                 List<string> _tmpdata = GetValues(_tmpVal, IdeaColumn);

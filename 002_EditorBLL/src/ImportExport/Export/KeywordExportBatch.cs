@@ -10,15 +10,11 @@ using Pro.Common;
 using Editor.BLL.EditorDB;
 using Editor.Domain.Config;
 using Editor.Domain.CommEnum;
-using Editor.Domain.Common.Permission;
 using Editor.Domain.Common;
-using Editor.Domain.Common.Export;
 using Editor.Domain.Common.Import;
-using Editor.Domain.CustomData;
-using Editor.Domain.Editor;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Page;
 using Editor.Domain.Common.StringCache;
+using Editor.Domain.Common.Export;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Bootstrap2;
@@ -69,10 +65,10 @@ namespace Editor.BLL.ImportExport.Export
                 List<string> KeywordColumn = new List<string>();
                 // Plan and group names appear only in Advance mode, ahead of the batch columns.
                 // They are read from the reader by name only in that mode as well.
-                if(_BatchEditSelectType==EBatchEditSelectType.Advance)
+                if(_BatchEditSelectType==EBatchEditSelectType.Contain)
                 {
-                    KeywordColumn.Add(JW_Keyword.JW_PlanName);
-                    KeywordColumn.Add(JW_Keyword.JW_GroupName);
+                    KeywordColumn.Add(DBName.FN_PName);
+                    KeywordColumn.Add(DBName.FN_GName);
                 }
                 KeywordColumn.AddRange(ExportColumnConfig.Keyword_Batch);
 
@@ -83,7 +79,7 @@ namespace Editor.BLL.ImportExport.Export
                 _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = StringTable.StringTable.GetString(21694), TableName = JW_Keyword.TableName });
                 foreach (string _Column in KeywordColumn)
                 {
-                    if (_Column != JW_Keyword.JW_PlanName && _Column != JW_Keyword.JW_GroupName)
+                    if (_Column != DBName.FN_PName && _Column != DBName.FN_GName)
                     {
                         _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = _Column, TableName = JW_Keyword.TableName });
                     }
@@ -114,15 +110,15 @@ namespace Editor.BLL.ImportExport.Export
 
                                 MKeyword _Model = new MKeyword();
                                 BKeyword.ReaderToModel(_Reader, _Model, _KeywordSelectColumn.ToArray());
-                                if (_BatchEditSelectType == EBatchEditSelectType.Advance)
+                                if (_BatchEditSelectType == EBatchEditSelectType.Contain)
                                 {
-                                    _Model.PName = _Reader[JW_Keyword.JW_PlanName].ToString();
-                                    _Model.GName = _Reader[JW_Keyword.JW_GroupName].ToString();
+                                    _Model.PName = _Reader[DBName.FN_PName].ToString();
+                                    _Model.GName = _Reader[DBName.FN_GName].ToString();
                                 }
                                 // GPrice is always overwritten by a parse of the reader's text
-                                // value, whatever ReaderToModel put there. This means JW_GPrice
+                                // value, whatever ReaderToModel put there. This means GPrice
                                 // must be present in the result.
-                                _Model.GPrice = MyConvert.ToDouble(_Reader[JW_Keyword.JW_GPrice].ToString());
+                                _Model.GPrice = MyConvert.ToDouble(_Reader[DBName.FN_GPrice].ToString());
 
                                 List<string> _LResult = this.ExportLine(_Model, KeywordColumn);
                                 for (int i = 0; i < _LResult.Count; i++)
