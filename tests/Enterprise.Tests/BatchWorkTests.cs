@@ -46,7 +46,7 @@ namespace Enterprise.Tests
             Directory.Delete(this._Dir, true);
         }
 
-        private BatchEditCheckResult Check(EDataType aDataType, long aParent, string aText)
+        private BatchEditCheckResult Check(EDataType aDataType, long aParent, string aText, bool aReplace = false)
         {
             string _Path = Path.Combine(this._Dir, "batch.txt");
             File.WriteAllText(_Path, aText, Encoding.UTF8);
@@ -58,6 +58,7 @@ namespace Enterprise.Tests
                 DataType = aDataType,
                 BatchType = EBatchEditSelectType.Select,
                 SelectParent = new List<long>() { aParent },
+                Replace = aReplace,
                 Document = _Text.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries),
             };
             return new BatchCheckSelect(_Comm, new StringReference(), _Info).Check();
@@ -112,6 +113,26 @@ namespace Enterprise.Tests
             Assert.Equal("g20", _Row[1]);
             Assert.Equal(1.5, Convert.ToDouble(_Row[2]));
             Assert.Equal(31001L, Convert.ToInt64(_Row[3]));
+        }
+
+        [Fact]
+        public void ReplaceMode_RemovesThePlansNewGroupsAndTagsTheOthersDeletedBeforeAdding()
+        {
+            MGroup _New = new MGroup() { UUID = 11, PlanUUID = 1, PlanID = 31001, Name = "g11", Tag = ETagType.Add };
+            BGroup.UpdateRepeat(_New);
+            BGroup.Insert(this._Conn, new List<MGroup>() { _New });
+
+            // Replace looks up no existing group: even g10's line is an add.
+            BatchEditCheckResult _Result = this.Check(EDataType.Group, 1, "g10\t2\r\ng30\t3\r\n", true);
+            Assert.Equal(2, _Result.DicCheckItem[EBatchDataType.GroupAdd].Count);
+            Assert.True(new BatchWorkData(new TaskCommand() { Key = this._Key }, _Result).BatchWork());
+
+            object[] _Row = this.Row("SELECT (SELECT COUNT(*) FROM JW_Group WHERE UUID = 11), (SELECT Tag FROM JW_Group WHERE UUID = 10), "
+                + "(SELECT COUNT(*) FROM JW_Group WHERE UUID NOT IN (10, 11)), (SELECT MAX(Price) FROM JW_Group WHERE Name = 'g30')");
+            Assert.Equal(0L, Convert.ToInt64(_Row[0]));
+            Assert.Equal((long)ETagType.Delete, Convert.ToInt64(_Row[1]));
+            Assert.Equal(2L, Convert.ToInt64(_Row[2]));
+            Assert.Equal(3.0, Convert.ToDouble(_Row[3]));
         }
 
         [Fact]
