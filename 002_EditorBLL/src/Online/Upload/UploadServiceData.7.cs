@@ -47,11 +47,11 @@ namespace Editor.BLL.Online.Upload
                 {
                     // An empty or null conversion is sent as a serialized empty list rather than
                     // null, so the request field is always filled.
-                    item.guides = list.SerializeObject();
+                    item.guides = JsonHelper.SerializeObject(list);
                 }
                 else
                 {
-                    item.guides = (new List<GuidesType>()).SerializeObject();
+                    item.guides = JsonHelper.SerializeObject(new List<GuidesType>());
                 }
                 item.status = GetPause(c.Pause);
                 return item;
@@ -145,7 +145,7 @@ namespace Editor.BLL.Online.Upload
             // Per-item add: each list is sent in its own request, so one failure does not stop the
             // rest. An exception breaks the loop, and the result then holds entries only for items
             // handled before it.
-            UploadDataResult resultR = new UploadDataResult(EUploadDataType.LIST); //返回结果
+            UploadDataResult resultR = new UploadDataResult(EUploadDataType.Lists); //返回结果
             try
             {
                 var apiResult = new APIResult();
@@ -158,7 +158,7 @@ namespace Editor.BLL.Online.Upload
                     if (aex != null)
                     {
                         AddType asx = null;
-                        apiResult = service.add(aex, out asx, tryTime: OnlineConfig.UploadTryTime);
+                        apiResult = service.add(aex, out asx, OnlineConfig.UploadTryTime);
                         // With no success entry, the item counts as failed. The first
                         // transport-level failure, if any, is attached, and the item's ID is left
                         // unchanged.
@@ -170,7 +170,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 failureItem = apiResult.Failures[0];
                             }
-                            AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.LIST), failureItem);
+                            AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Lists), failureItem);
                         }
                         else
                         {
@@ -185,7 +185,7 @@ namespace Editor.BLL.Online.Upload
                                 failureItem.code = asx.failures[0].code;
                                 failureItem.desc = asx.failures[0].type;
                                 failureItem.message = asx.failures[0].message;
-                                AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.LIST), failureItem);
+                                AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Lists), failureItem);
                             }
 
                             if (asx.success != null && asx.success.Count > 0)
@@ -197,13 +197,13 @@ namespace Editor.BLL.Online.Upload
                                 //这个地方不单单是错误的，还有部分成功
                                 AddSuccessItem(ref resultR, p.UUID, p.ID, p.PlanUUID, p.PlanID, p.GroupUUID, p.GroupID);
                                 //将ID写入该对象
-                                csvLogHelper.AddWriteTask(p, EUploadDataType.LIST, ETagType.Add); //写csv，10刷新空间数据
+                                csvLogHelper.AddWriteTask(p, EUploadDataType.Lists, ETagType.Add); //写csv，10刷新空间数据
                             }
                         }
                     }
                     else
                     {
-                        AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.LIST), null); //组织列表数据失败
+                        AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Lists), null); //组织列表数据失败
                     }
                 }
             }
@@ -224,7 +224,7 @@ namespace Editor.BLL.Online.Upload
         {
             // Status-only upload. All lists go in one request, so the outcome is all-or-nothing
             // for the batch.
-            UploadDataResult resultR = new UploadDataResult(EUploadDataType.LIST); //返回结果
+            UploadDataResult resultR = new UploadDataResult(EUploadDataType.Lists); //返回结果
             try
             {
                 var apiResult = new APIResult();
@@ -245,7 +245,7 @@ namespace Editor.BLL.Online.Upload
                     apiResult = service.updateStatusByIdList(p1, out data);
                     // A null payload and an Error status are handled the same. The first platform
                     // failure, or null, is attached to every item in the batch.
-                    if (data == null || apiResult.Status == ResultStatus.Error) //出现情况都一样，所以手工合并了
+                    if (data == null || apiResult.Status == ResultStatus.Failure) //出现情况都一样，所以手工合并了
                     {
                         //整个都失败了
                         FailureItem failureItem = null;
@@ -261,7 +261,7 @@ namespace Editor.BLL.Online.Upload
 
                         foreach (var p in c)
                         {
-                            AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.LIST), failureItem);
+                            AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Lists), failureItem);
                         }
                     }
                 }
@@ -272,7 +272,7 @@ namespace Editor.BLL.Online.Upload
                     foreach (var p in c)
                     {
                         dict[p.ID] = p.ID;
-                        AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.LIST), null);
+                        AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Lists), null);
                     }
                 }
 
@@ -285,7 +285,7 @@ namespace Editor.BLL.Online.Upload
                         AddSuccessItem(ref resultR, p.UUID, p.ID, p.PlanUUID, p.PlanID, p.GroupUUID, p.GroupID);
                         // Successful status changes are queued for the CSV log with the Delete
                         // tag, not Update.
-                        csvLogHelper.AddWriteTask(p, EUploadDataType.LIST, ETagType.Delete);
+                        csvLogHelper.AddWriteTask(p, EUploadDataType.Lists, ETagType.Delete);
                     }
                 }
             }
@@ -307,7 +307,7 @@ namespace Editor.BLL.Online.Upload
             // Changed-list upload runs in this order: filter items whose content differs from the
             // backup, send the content update, send the status for items not already failed, then
             // record the successes.
-            UploadDataResult resultR = new UploadDataResult(EUploadDataType.LIST); //返回结果
+            UploadDataResult resultR = new UploadDataResult(EUploadDataType.Lists); //返回结果
             try
             {
                 var apiResult = new APIResult();
@@ -456,8 +456,8 @@ namespace Editor.BLL.Online.Upload
                     if (p1 != null && p1.Count > 0)
                     {
                         UpdateType data;
-                        apiResult = service.update(p1, out data, tryTime: OnlineConfig.UploadTryTime);
-                        if (data == null || apiResult.Status == ResultStatus.Error) //出现情况都一样，所以手工合并了
+                        apiResult = service.update(p1, out data, OnlineConfig.UploadTryTime);
+                        if (data == null || apiResult.Status == ResultStatus.Failure) //出现情况都一样，所以手工合并了
                         {
                             //整个都失败了
                             FailureItem failureItem = null;
@@ -475,7 +475,7 @@ namespace Editor.BLL.Online.Upload
 
                             foreach (var p in cc)
                             {
-                                AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.LIST), failureItem);
+                                AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Lists), failureItem);
                             }
                         }
                         //如果有错误的话
@@ -503,7 +503,7 @@ namespace Editor.BLL.Online.Upload
                                 // The other items in the batch fall through to the status step and
                                 // count as successes.
                                 dict[res.ID] = res.ID;
-                                AddFailureItem(ref resultR, res.UUID, GetFWType(EUploadDataType.LIST), failureItem);
+                                AddFailureItem(ref resultR, res.UUID, GetFWType(EUploadDataType.Lists), failureItem);
                             }
                         }
                     }
@@ -531,7 +531,7 @@ namespace Editor.BLL.Online.Upload
                         apiResult = service.updateStatusByIdList(p2, out data);
                         // A failed status request marks the whole pause batch as failed, even for
                         // items whose content update already went through.
-                        if (data == null || apiResult.Status == ResultStatus.Error) //出现情况都一样，所以手工合并了
+                        if (data == null || apiResult.Status == ResultStatus.Failure) //出现情况都一样，所以手工合并了
                         {
                             //整个都失败了
                             FailureItem failureItem = null;
@@ -547,7 +547,7 @@ namespace Editor.BLL.Online.Upload
 
                             foreach (var p0 in pauseList)
                             {
-                                AddFailureItem(ref resultR, p0.UUID, GetFWType(EUploadDataType.LIST), failureItem);
+                                AddFailureItem(ref resultR, p0.UUID, GetFWType(EUploadDataType.Lists), failureItem);
                             }
                         }
                     }
@@ -560,7 +560,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         //成功了
                         AddSuccessItem(ref resultR, p0.UUID, p0.ID, p0.PlanUUID, p0.PlanID, p0.GroupUUID, p0.GroupID);
-                        csvLogHelper.AddWriteTask(p0, EUploadDataType.LIST, ETagType.Update);
+                        csvLogHelper.AddWriteTask(p0, EUploadDataType.Lists, ETagType.Update);
                     }
                 }
             }
@@ -594,13 +594,13 @@ namespace Editor.BLL.Online.Upload
                 var list = BLists.ConvertToAPIModel(c);
                 if (list != null && list.Count > 0)
                 {
-                    item.lists = list.SerializeObject();
+                    item.lists = JsonHelper.SerializeObject(list);
                 }
                 else
                 {
                     // An empty conversion still sends a serialized empty list, so the lists field
                     // is never null.
-                    item.lists = (new List<ListsType>()).SerializeObject();
+                    item.lists = JsonHelper.SerializeObject(new List<ListsType>());
                 }
                 item.status = GetPause(c.Pause);
                 return item;
@@ -689,7 +689,7 @@ namespace Editor.BLL.Online.Upload
         {
             // Per-link add, following the same pattern as list add: one request per item, partial
             // success possible, and the platform ID written back on success.
-            UploadDataResult resultR = new UploadDataResult(EUploadDataType.LINK); //返回结果
+            UploadDataResult resultR = new UploadDataResult(EUploadDataType.Links); //返回结果
             try
             {
                 var apiResult = new APIResult();
@@ -700,7 +700,7 @@ namespace Editor.BLL.Online.Upload
                     if (aex != null)
                     {
                         AddType asx = null;
-                        apiResult = service.add(aex, out asx, tryTime: OnlineConfig.UploadTryTime);
+                        apiResult = service.add(aex, out asx, OnlineConfig.UploadTryTime);
                         if (asx == null || asx.success == null || asx.success.Count == 0)
                         {
                             //没有成功，咋办？
@@ -709,7 +709,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 failureItem = apiResult.Failures[0];
                             }
-                            AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.LINK), failureItem);
+                            AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Links), failureItem);
                         }
                         else
                         {
@@ -721,7 +721,7 @@ namespace Editor.BLL.Online.Upload
                                 failureItem.code = asx.failures[0].code;
                                 failureItem.desc = asx.failures[0].type;
                                 failureItem.message = asx.failures[0].message;
-                                AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.LINK), failureItem);
+                                AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Links), failureItem);
                             }
 
                             if (asx.success != null && asx.success.Count > 0)
@@ -731,13 +731,13 @@ namespace Editor.BLL.Online.Upload
                                 p.ID = asx.success[0].id;
                                 AddSuccessItem(ref resultR, p.UUID, p.ID, p.PlanUUID, p.PlanID, p.GroupUUID, p.GroupID);
                                 //将ID写入该对象
-                                csvLogHelper.AddWriteTask(p, EUploadDataType.LINK, ETagType.Add); //写csv，10刷新空间数据
+                                csvLogHelper.AddWriteTask(p, EUploadDataType.Links, ETagType.Add); //写csv，10刷新空间数据
                             }
                         }
                     }
                     else
                     {
-                        AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.LINK), null); //组织链接数据失败
+                        AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Links), null); //组织链接数据失败
                     }
                 }
             }

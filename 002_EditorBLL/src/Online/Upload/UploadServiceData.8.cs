@@ -52,7 +52,7 @@ namespace Editor.BLL.Online.Upload
                     // A null response or a system error fails the whole batch. Per-item failures
                     // inside a non-null response are not read here, so any link not caught by this
                     // check counts as uploaded.
-                    if (response == null || apiResult.Status == ResultStatus.SYSERROR)
+                    if (response == null || apiResult.Status == ResultStatus.Exception)
                     {
                         FailureItem failure = null;
                         if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -98,7 +98,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogWrap.LogError(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -261,7 +261,7 @@ namespace Editor.BLL.Online.Upload
                         // Unlike the status calls, this call passes OnlineConfig.UploadTryTime as
                         // a retry count.
                         apiResult = service.update(itemList, out response, OnlineConfig.UploadTryTime);
-                        if (response == null || apiResult.Status == ResultStatus.SYSERROR)
+                        if (response == null || apiResult.Status == ResultStatus.Exception)
                         {
                             FailureItem failure = null;
                             if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -340,7 +340,7 @@ namespace Editor.BLL.Online.Upload
                         apiResult = service.updateStatusByIdList(upstatus, out response);
                         // As with the batch status call above, only a null response or a system
                         // error fails the items. Partial failures are not inspected.
-                        if (response == null || apiResult.Status == ResultStatus.SYSERROR)
+                        if (response == null || apiResult.Status == ResultStatus.Exception)
                         {
                             FailureItem failure = null;
                             if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -367,13 +367,13 @@ namespace Editor.BLL.Online.Upload
                     if (!errorAll.ContainsKey(item.ID))
                     {
                         AddSuccessItem(ref result, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                        csvLogHelper.AddWriteTask<MLinks>(item, EUploadDataType.Links, ETagType.UpdateLocal);
+                        csvLogHelper.AddWriteTask<MLinks>(item, EUploadDataType.Links, ETagType.Update);
                     }
                 }
             }
             catch (Exception ex)
             {
-                LogWrap.LogError(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -406,7 +406,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogWrap.LogError(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -435,7 +435,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogWrap.LogError(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -468,7 +468,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogWrap.LogError(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -530,7 +530,7 @@ namespace Editor.BLL.Online.Upload
                                 item.ID = response.success[0].id;
                                 AddSuccessItem(ref result, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
 
-                                csvLogHelper.AddWriteTask<MPCShortSublinks>(item, EUploadDataType.PCShortSublinks, ETagType.Upload);
+                                csvLogHelper.AddWriteTask<MPCShortSublinks>(item, EUploadDataType.PCShortSublinks, ETagType.Add);
                             }
 
                         }
@@ -544,7 +544,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogWrap.LogError(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }
@@ -569,7 +569,7 @@ namespace Editor.BLL.Online.Upload
                     upstatus.status = Define.Offline;
                     FengWuResponse.UpdateStatusByIdListType response = null;
                     apiResult = service.updateStatusByIdList(upstatus, out response);
-                    if (response == null || apiResult.Status == ResultStatus.SYSERROR)
+                    if (response == null || apiResult.Status == ResultStatus.Exception)
                     {
                         FailureItem failure = null;
                         if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -611,7 +611,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                LogWrap.LogError(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return result;
         }

@@ -27,7 +27,7 @@ namespace Editor.BLL.Online.Upload
         {
             // Whatever has been recorded in this result before an exception is still returned,
             // because the catch only logs and falls through.
-            var result = new UploadDataResult(EUploadDataType.MShortSublinks);
+            var result = new UploadDataResult(EUploadDataType.MobileShortSublinks);
             try
             {
                 var mAPIResult = new APIResult();
@@ -80,7 +80,7 @@ namespace Editor.BLL.Online.Upload
                         // A missing response or a server exception counts as a failure of the
                         // whole batch. Every item sent is marked failed with the first API
                         // failure, which may be null.
-                        if (mUpdateType == null || mAPIResult.Status == ResultStatus.SERVER_EXCEPTION)
+                        if (mUpdateType == null || mAPIResult.Status == ResultStatus.Exception)
                         {
                             FailureItem item = null;
                             if (mAPIResult.Failures != null && mAPIResult.Failures.Count > 0)
@@ -98,7 +98,7 @@ namespace Editor.BLL.Online.Upload
 
                             foreach (var g in updateList)
                             {
-                                this.AddFailureItem(ref result, g.UUID, GetFWType(EUploadDataType.MShortSublinks), item);
+                                this.AddFailureItem(ref result, g.UUID, GetFWType(EUploadDataType.MobileShortSublinks), item);
                             }
                         }
                         else if (mUpdateType.failures != null && mUpdateType.failures.Count > 0)
@@ -133,7 +133,7 @@ namespace Editor.BLL.Online.Upload
                                 // successes.
                                 dic_Success[f.ID] = f.ID;
 
-                                AddFailureItem(ref result, f.UUID, GetFWType(EUploadDataType.MShortSublinks), itemFa);
+                                AddFailureItem(ref result, f.UUID, GetFWType(EUploadDataType.MobileShortSublinks), itemFa);
                             }
                         }
                     }
@@ -172,7 +172,7 @@ namespace Editor.BLL.Online.Upload
                         // Only a missing response or a server exception is treated as failure.
                         // Per-item failures inside the status response are not examined, so those
                         // items fall through to the success pass.
-                        if (mUpdateStatusByIdListType == null || mAPIResult.Status == ResultStatus.SERVER_EXCEPTION)
+                        if (mUpdateStatusByIdListType == null || mAPIResult.Status == ResultStatus.Exception)
                         {
                             FailureItem item = null;
                             if (mAPIResult.Failures != null && mAPIResult.Failures.Count > 0)
@@ -187,7 +187,7 @@ namespace Editor.BLL.Online.Upload
 
                             foreach (var g in pauseList)
                             {
-                                AddFailureItem(ref result, g.UUID, GetFWType(EUploadDataType.MShortSublinks), item);
+                                AddFailureItem(ref result, g.UUID, GetFWType(EUploadDataType.MobileShortSublinks), item);
                             }
                         }
 
@@ -210,7 +210,7 @@ namespace Editor.BLL.Online.Upload
                     }
 
                     AddSuccessItem(ref result, g.UUID, g.ID, g.PlanUUID, g.PlanID, g.GroupUUID, g.GroupID);
-                    csvLogHelper.AddWriteTask(g, EUploadDataType.MShortSublinks, ETagType.Update);
+                    csvLogHelper.AddWriteTask(g, EUploadDataType.MobileShortSublinks, ETagType.Update);
                 }
                 #endregion
             }
@@ -338,7 +338,7 @@ namespace Editor.BLL.Online.Upload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal UploadDataResult UploadShortGuides2(List<MShortGuides> mShortGuides)
         {
-            var result = new UploadDataResult(EUploadDataType.MShortGuides);
+            var result = new UploadDataResult(EUploadDataType.ShortGuides);
             try
             {
                 var mAPIResult = new APIResult();
@@ -363,7 +363,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 item = mAPIResult.Failures[0];
                             }
-                            AddFailureItem(ref result, m.UUID, GetFWType(EUploadDataType.MShortGuides), item);
+                            AddFailureItem(ref result, m.UUID, GetFWType(EUploadDataType.ShortGuides), item);
                         }
                         else
                         {
@@ -379,7 +379,7 @@ namespace Editor.BLL.Online.Upload
                                     message = mAddType.failures[0].message
                                 };
 
-                                AddFailureItem(ref result, m.UUID, GetFWType(EUploadDataType.MShortGuides), itemFa);
+                                AddFailureItem(ref result, m.UUID, GetFWType(EUploadDataType.ShortGuides), itemFa);
                             }
 
                             if (mAddType.success != null && mAddType.success.Count > 0)
@@ -389,7 +389,7 @@ namespace Editor.BLL.Online.Upload
                                 m.ID = mAddType.success[0].id;
 
                                 AddSuccessItem(ref result, m.UUID, m.ID, m.PlanUUID, m.PlanID, m.GroupUUID, m.GroupID);
-                                csvLogHelper.AddWriteTask(m, EUploadDataType.MShortGuides, ETagType.Add);
+                                csvLogHelper.AddWriteTask(m, EUploadDataType.ShortGuides, ETagType.Add);
                             }
 
                         }
@@ -397,7 +397,7 @@ namespace Editor.BLL.Online.Upload
                     }
                     else
                     {
-                        AddFailureItem(ref result, m.UUID, GetFWType(EUploadDataType.MShortGuides), null);
+                        AddFailureItem(ref result, m.UUID, GetFWType(EUploadDataType.ShortGuides), null);
                     }
                 }
             }
@@ -411,7 +411,7 @@ namespace Editor.BLL.Online.Upload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal UploadDataResult UpdateGuidesStatus(List<MShortGuides> mShortGuides)
         {
-            var result = new UploadDataResult(EUploadDataType.MShortGuides);
+            var result = new UploadDataResult(EUploadDataType.ShortGuides);
             try
             {
                 var mAPIResult = new APIResult();
@@ -436,7 +436,7 @@ namespace Editor.BLL.Online.Upload
                     // Per-item failures in the response are not examined. Only a missing response
                     // or a server exception fails the batch, and then every guide fails with the
                     // first API failure.
-                    if (mUpdateType == null || mAPIResult.Status == ResultStatus.SERVER_EXCEPTION)
+                    if (mUpdateType == null || mAPIResult.Status == ResultStatus.Exception)
                     {
                         FailureItem item = null;
                         if (mAPIResult.Failures != null && mAPIResult.Failures.Count > 0)
@@ -451,7 +451,7 @@ namespace Editor.BLL.Online.Upload
 
                         foreach (var f in mList)
                         {
-                            AddFailureItem(ref result, f.UUID, GetFWType(EUploadDataType.MShortGuides), item);
+                            AddFailureItem(ref result, f.UUID, GetFWType(EUploadDataType.ShortGuides), item);
                         }
 
                     }
@@ -464,7 +464,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         dic_Success[m.ID] = m.ID;
 
-                        AddFailureItem(ref result, m.UUID, GetFWType(EUploadDataType.MShortGuides), null);
+                        AddFailureItem(ref result, m.UUID, GetFWType(EUploadDataType.ShortGuides), null);
                     }
                 }
 
@@ -478,7 +478,7 @@ namespace Editor.BLL.Online.Upload
                     }
 
                     AddSuccessItem(ref result, m.UUID, m.ID, m.PlanUUID, m.PlanID, m.GroupUUID, m.GroupID);
-                    csvLogHelper.AddWriteTask(m, EUploadDataType.MShortGuides, ETagType.Adgroup);
+                    csvLogHelper.AddWriteTask(m, EUploadDataType.ShortGuides, ETagType.Delete);
                 }
             }
             catch (Exception exc)

@@ -30,7 +30,7 @@ namespace Editor.BLL.Online.Upload
             // One result collects every item's outcome. An item flagged as failed here is excluded
             // from the success pass at the end, so each item is reported either as a failure or as
             // a success.
-            UploadDataResult result = new UploadDataResult(EUploadDataType.PCShortSublink);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.PCShortSublinks);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -145,7 +145,7 @@ namespace Editor.BLL.Online.Upload
                         apiResult = fWService.update(items, out resultType, OnlineConfig.UploadTryTime);
                         // With no typed response, or a whole-batch failure, every link in the
                         // batch fails with the same first API failure. That failure may be null.
-                        if (resultType == null || apiResult.Status == ResultStatus.BatchResultFail)
+                        if (resultType == null || apiResult.Status == ResultStatus.Failure)
                         {
                             FailureItem failureItem = null;
                             if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -161,7 +161,7 @@ namespace Editor.BLL.Online.Upload
                             }
                             foreach (var pc in tryUpdates)
                             {
-                                AddFailureItem(ref result, pc.UUID, GetFWType(EUploadDataType.PCShortSublink), failureItem);
+                                AddFailureItem(ref result, pc.UUID, GetFWType(EUploadDataType.PCShortSublinks), failureItem);
                             }
                         }
                         else if (resultType.failures != null && resultType.failures.Count > 0)
@@ -190,7 +190,7 @@ namespace Editor.BLL.Online.Upload
                                 failureItem.desc = failItem.type;
                                 failureItem.message = failItem.message;
                                 finishedIds[failedPc.ID] = failedPc.ID;
-                                AddFailureItem(ref result, failedPc.UUID, GetFWType(EUploadDataType.PCShortSublink), failureItem);
+                                AddFailureItem(ref result, failedPc.UUID, GetFWType(EUploadDataType.PCShortSublinks), failureItem);
                             }
                         }
                     }
@@ -224,7 +224,7 @@ namespace Editor.BLL.Online.Upload
                         // Only a missing response or a whole-batch failure is treated as failure.
                         // Per-item failures are not inspected, so those links are still reported
                         // as successes below.
-                        if (resultType == null || apiResult.Status == ResultStatus.BatchResultFail)
+                        if (resultType == null || apiResult.Status == ResultStatus.Failure)
                         {
                             FailureItem failureItem = null;
                             if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -237,7 +237,7 @@ namespace Editor.BLL.Online.Upload
                             }
                             foreach (var pcsub in tryPauses)
                             {
-                                AddFailureItem(ref result, pcsub.UUID, GetFWType(EUploadDataType.PCShortSublink), failureItem);
+                                AddFailureItem(ref result, pcsub.UUID, GetFWType(EUploadDataType.PCShortSublinks), failureItem);
                             }
                         }
                     }
@@ -253,7 +253,7 @@ namespace Editor.BLL.Online.Upload
                     if (finishedIds.ContainsKey(item.ID) == false)
                     {
                         AddSuccessItem(ref result, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                        this.csvLogHelper.AddWriteTask(item, EUploadDataType.PCShortSublink, ETagType.PCShortSubLinkAlreadyPublished);
+                        this.csvLogHelper.AddWriteTask(item, EUploadDataType.PCShortSublinks, ETagType.Update);
                     }
                 }
                 #endregion
@@ -394,7 +394,7 @@ namespace Editor.BLL.Online.Upload
         {
             // New mobile links are uploaded one at a time, one add call per link. A failure on one
             // link does not stop the others.
-            UploadDataResult result = new UploadDataResult(EUploadDataType.MobileShortSublink);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.MobileShortSublinks);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -417,7 +417,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 failureItem = apiResult.Failures[0];
                             }
-                            AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublink), failureItem);
+                            AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublinks), failureItem);
                         }
                         else
                         {
@@ -430,14 +430,14 @@ namespace Editor.BLL.Online.Upload
                                 failureItem.code = resultType.failures[0].code;
                                 failureItem.desc = resultType.failures[0].type;
                                 failureItem.message = resultType.failures[0].message;
-                                AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublink), failureItem);
+                                AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublinks), failureItem);
                             }
                             if (resultType.success != null && resultType.success.Count > 0)
                             {
                                 //上传成功就更正正式ID
                                 mobile.ID = resultType.success[0].id;
                                 AddSuccessItem(ref result, mobile.UUID, mobile.ID, mobile.PlanUUID, mobile.PlanID, mobile.GroupUUID, mobile.GroupID);
-                                this.csvLogHelper.AddWriteTask(mobile, EUploadDataType.MobileShortSublink, ETagType.MobileShortSubLinkAlreadyPublished);
+                                this.csvLogHelper.AddWriteTask(mobile, EUploadDataType.MobileShortSublinks, ETagType.Add);
                             }
                         }
                     }
@@ -445,7 +445,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         // A request that could not be built counts as a failure with no API
                         // detail.
-                        AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublink), null);
+                        AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublinks), null);
                     }
                     #endregion
                 }
@@ -464,7 +464,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult UpdateMobileStatus(List<MMobileShortSublinks> mobileSets)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.MobileShortSublink);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.MobileShortSublinks);
             try
             {
                 APIResult apiResult = new APIResult();
@@ -486,7 +486,7 @@ namespace Editor.BLL.Online.Upload
                     apiResult = fWService.updateStatusByIdList(tryUpdatesAPIData, out resultType);
                     // As in the PC path, only a missing response or a whole-batch failure marks
                     // links as failed. Per-item failures in the response are not checked.
-                    if (resultType == null || apiResult.Status == ResultStatus.BatchResultFail)
+                    if (resultType == null || apiResult.Status == ResultStatus.Failure)
                     {
                         FailureItem failureItem = null;
                         if (apiResult.Failures != null && apiResult.Failures.Count > 0)
@@ -499,7 +499,7 @@ namespace Editor.BLL.Online.Upload
                         }
                         foreach (var mobile in tryUpdates)
                         {
-                            AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublink), failureItem);
+                            AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublinks), failureItem);
                         }
                     }                    
                 }
@@ -510,7 +510,7 @@ namespace Editor.BLL.Online.Upload
                     foreach (var mobile in mobileSets)
                     {
                         finishedIds[mobile.ID] = mobile.ID;
-                        AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublink), null);
+                        AddFailureItem(ref result, mobile.UUID, GetFWType(EUploadDataType.MobileShortSublinks), null);
                     }
                 }
 
@@ -523,7 +523,7 @@ namespace Editor.BLL.Online.Upload
                     if (finishedIds.ContainsKey(item.ID) == false)
                     {
                         AddSuccessItem(ref result, item.UUID, item.ID, item.PlanUUID, item.PlanID, item.GroupUUID, item.GroupID);
-                        this.csvLogHelper.AddWriteTask(item, EUploadDataType.MobileShortSublink, ETagType.MobileShortSubLinkIsEdit);
+                        this.csvLogHelper.AddWriteTask(item, EUploadDataType.MobileShortSublinks, ETagType.Delete);
                     }
                 }
                 #endregion
