@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Editor.BLL.Factory;
+using Editor.BLL.Online.Upload;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Common.StringCache;
+using Editor.Domain.Common.Upload;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Newtonsoft.Json.Linq;
+using Privonex.MainSDK.Models;
+using Pro.QH360API.Common;
+using Pro.QH360API.Services;
+using Pro.QH360API.Store;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The extension-ad upload calls of UploadServiceData .7, .8, .9 and .Sublinks: PC and mobile short sublinks,
+    /// lists and links sent to the ad platform stand-in's store for a bound account (ids 34000–34999).
+    /// </summary>
+    [Collection("EditorDb")]
+    public class UploadPartsTests : IDisposable
+    {
+        private const long AccID = 34001;
+
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "uploadparts-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = AccID.ToString() };
+
+        public UploadPartsTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
+            AccountStore.Save(new AccountData() { uid = AccID, accessToken = "tok", userName = "acc", status = 1 });
+            AccountManager.GetAccountByID = aAccID => aAccID == AccID ? new ResGetAccList() { AccID = AccID, AccessToken = "tok" } : null;
+            AccountManager.GetUserInfo = () => new ResGetInfo();
+        }
+
+        public void Dispose()
+        {
+            AccountManager.GetAccountByID = null;
+            AccountManager.GetUserInfo = null;
+            try
+            {
+                Directory.Delete(this._Dir, true);
+            }
+            catch (IOException)
+            {
+                // the change log (CsvLogHelper) may still be writing its file
+            }
+        }
+
+        private UploadServiceData NewService()
+        {
+            return new UploadServiceData(this._Key, new StringReference(), new CsvLogHelper(this._Key, "upload", false, Path.Combine(this._Dir, "csv")));
+        }
+
+        private JObject Online(long aId)
+        {
+            JObject _Found = null;
+            AccountStore.Use(AccID, false, aData => { _Found = aData.Find("fengwu", aId); return false; });
+            return _Found;
+        }
+
+        /// <summary>
+        /// 线上的计划和组（扩展广告挂在组下）
+        /// </summary>
+        private long OnlineGroup(UploadServiceData aService)
+        {
+            MPlan _Plan = new MPlan() { UUID = 1, Name = "p", Pause = EPause.enable, Budget = 100, StartDate = new DateTime(2026, 1, 5), EndDate = new DateTime(2026, 12, 31), Tag = ETagType.Add };
+            long _PlanId = Assert.Single(aService.AddPlan(_Plan).SuccessItems).ID;
+            MGroup _Group = new MGroup() { UUID = 2, PlanUUID = 1, PlanID = _PlanId, Name = "g", Price = 1, Pause = EPause.enable };
+            return Assert.Single(aService.UploadGroupCreate(_Group).SuccessItems).ID;
+        }
+
+        [Fact]
+        public void NewShortSublinksListsAndLinksReachTheStoreUnderTheirGroupAndAnswerTheirIds()
+        {
+            UploadServiceData _Service = this.NewService();
+            long _GroupId = this.OnlineGroup(_Service);
+
+            MPCShortSublinks _Pc = new MPCShortSublinks() { UUID = 41, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "a", Url1 = "http://x/a", Text3 = "c", Url3 = "http://x/c", Tag = ETagType.Add };
+            UploadWorkSuccessItem _PcDone = Assert.Single(_Service.UploadShortSublinks2(new List<MPCShortSublinks>() { _Pc }).SuccessItems);
+            Assert.Equal(41, _PcDone.UUID);
+            Assert.Equal(_PcDone.ID, _Pc.ID);
+            JObject _PcOnline = this.Online(_PcDone.ID);
+            Assert.Equal(_GroupId, (long)_PcOnline["groupId"]);
+            Assert.Equal("sublinks", (string)_PcOnline["adType"]);
+            Assert.Equal(new[] { "a", null, "c" }, ((JArray)_PcOnline["data"]).ToObject<List<JObject>>().ConvertAll(o => (string)o["text"]));
+
+            MMobileShortSublinks _Mobile = new MMobileShortSublinks() { UUID = 42, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.pause, Text1 = "m", Url1 = "http://m/1", Tag = ETagType.Add };
+            UploadWorkSuccessItem _MobileDone = Assert.Single(_Service.UploadMobileShortSublinks(new List<MMobileShortSublinks>() { _Mobile }).SuccessItems);
+            Assert.Equal("pause", (string)this.Online(_MobileDone.ID)["status"]);
+
+            MLists _List = new MLists() { UUID = 43, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Tag = ETagType.Add };
+            UploadDataResult _ListResult = _Service.UploadListsAdd(new List<MLists>() { _List });
+            Assert.Empty(_ListResult.ErrorItems);
+            Assert.Equal("lists", (string)this.Online(Assert.Single(_ListResult.SuccessItems).ID)["adType"]);
+
+            MLinks _Link = new MLinks() { UUID = 44, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Tag = ETagType.Add };
+            UploadDataResult _LinkResult = _Service.UploadAddLinks(new List<MLinks>() { _Link });
+            Assert.Empty(_LinkResult.ErrorItems);
+            Assert.Equal("links", (string)this.Online(Assert.Single(_LinkResult.SuccessItems).ID)["adType"]);
+        }
+
+        [Fact]
+        public void AChangedShortSublinkIsUpdatedOnlyWhenATextOrAddressDiffersAndTheOfflineCallSendsTheOfflineStatus()
+        {
+            UploadServiceData _Service = this.NewService();
+            long _GroupId = this.OnlineGroup(_Service);
+            MPCShortSublinks _Pc = new MPCShortSublinks() { UUID = 51, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "old", Url1 = "http://x/o" };
+            _Service.UploadShortSublinks2(new List<MPCShortSublinks>() { _Pc });
+            MPCShortSublinks _Same = new MPCShortSublinks() { UUID = 52, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "same", Url1 = "http://x/s" };
+            _Service.UploadShortSublinks2(new List<MPCShortSublinks>() { _Same });
+            AccountStore.Use(AccID, true, aData => { aData.Find("fengwu", _Same.ID)["data"] = new JArray(); return true; });
+
+            _Pc.Text1Bak = "old";
+            _Pc.Url1Bak = "http://x/o";
+            _Pc.Text1 = "new";
+            _Same.Text1Bak = _Same.Text1;
+            _Same.Url1Bak = _Same.Url1;
+            UploadDataResult _Result = _Service.UploadPcShortSublinks(new List<MPCShortSublinks>() { _Pc, _Same });
+            Assert.Equal(new long[] { 51, 52 }, _Result.SuccessItems.ConvertAll(o => o.UUID));
+            Assert.Equal("new", (string)this.Online(_Pc.ID)["data"][0]["text"]);
+            Assert.Empty((JArray)this.Online(_Same.ID)["data"]);
+
+            Assert.Single(_Service.UpdateShortSublinks(new List<MPCShortSublinks>() { _Pc }).SuccessItems);
+            Assert.Equal(Define.Offline, (string)this.Online(_Pc.ID)["status"]);
+            Assert.Equal("enable", (string)this.Online(_Same.ID)["status"]);
+        }
+
+        [Fact]
+        public void AnExtensionAdForAGroupNotOnlineFailsWithThePlatformsCodeAndGetsNoId()
+        {
+            UploadServiceData _Service = this.NewService();
+            MMobileShortSublinks _Mobile = new MMobileShortSublinks() { UUID = 61, GroupUUID = 9, GroupID = 999999, Pause = EPause.enable, Text1 = "m", Url1 = "http://m/1" };
+            UploadDataResult _Result = _Service.UploadMobileShortSublinks(new List<MMobileShortSublinks>() { _Mobile });
+            Assert.Empty(_Result.SuccessItems);
+            UploadWorkErrorItem _Error = Assert.Single(_Result.ErrorItems);
+            Assert.Equal(61, _Error.Uuid);
+            Assert.Equal(ServiceBase.CodeParentNotFound, _Error.Code);
+            Assert.Equal(0, _Mobile.ID);
+        }
+    }
+}
