@@ -13,6 +13,11 @@ namespace Editor.Domain.EditorDB
         /// 上传时记下的修改列（不入库）
         /// </summary>
         public System.Collections.Generic.List<Editor.Domain.Common.ModfColumn> Modfs { get; set; } = new System.Collections.Generic.List<Editor.Domain.Common.ModfColumn>();
+        /// <summary>
+        /// 上级计划、组的名称（不入库）
+        /// </summary>
+        public string PName { get; set; }
+        public string GName { get; set; }
 
         #region 列
         public long UUID { get; set; }

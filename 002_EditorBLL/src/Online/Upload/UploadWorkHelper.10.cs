@@ -1,24 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Editor.Common.CsvHelper;
 using Editor.Domain;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.ViewModel;
 using Pro.Common;
 using Editor.BLL.Factory;
 using Editor.BLL.EditorDB;
-using Editor.Domain.BGeometry;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.Common.Download;
-using Editor.Domain.QueryJson;
-using Editor.Domain.SQL.Helper;
 using System.Windows;
-using Editor.Domain.Bussi.V6_8.Upload;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.Common.TaskQueue;
 
@@ -49,18 +43,18 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void ContinueUploadCycle()
         {
-            Pcr96E7y5p();
+            DispatchType12Tag1Tasks();
         }
 
         private void ContinueWindowsCycle()
         {
-            gRa9Xg1Gx1();
+            DispatchType12Tag2Tasks();
         }
 
         /// <summary>
@@ -84,7 +78,7 @@ namespace Editor.BLL.Online.Upload
                 var tmpWhere = new List<SqlWhere>();
                 // The filter is limited to rows of the Normal ext type. Other ext types with the
                 // same keys are not uploaded here.
-                var where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MWindows>();
                 // taskCommand.Key selects the data set being read. The two null arguments are
@@ -94,12 +88,12 @@ namespace Editor.BLL.Online.Upload
                 // non-empty list.
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    hwQ9gyXLiA(context._DataList);
+                    SaveType12Tag3Results(context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -118,7 +112,7 @@ namespace Editor.BLL.Online.Upload
 	            }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, keys);
                 tmpWhere.Add(where);
                 List<MWindows> _DataList = new List<MWindows>();
                 // The callback runs while the reader is open. Cancellation is rechecked per row,
@@ -138,19 +132,19 @@ namespace Editor.BLL.Online.Upload
                         // PNAME and GNAME come from the joined reader columns, not from
                         // ReaderToModel. A DBNull leaves PName or GName at the model's default
                         // value instead of setting an empty string.
-                        var ss = c[EEdMobileConstant_ByUpload.PNAME];
+                        var ss = c["PName"];
                         if (ss != DBNull.Value)
                         {
                             item.PName = ss.ToString();
                         }
-                        ss = c[EEdMobileConstant_ByUpload.GNAME];
+                        ss = c["GName"];
                         if (ss != DBNull.Value)
                         {
                             item.GName = ss.ToString();
                         }
                         // The item is handed to the task queue immediately and is never added to
                         // _DataList.
-                        lcatJ4eFvS.AsynAddTask(GJp9OgUbyQ, new List<MWindows>() { item });
+                        uploadQueue.AsynAddTask(SaveType12Tag2Results, new List<MWindows>() { item });
                     }
 
                 });
@@ -158,23 +152,23 @@ namespace Editor.BLL.Online.Upload
                 // rows from the read above.
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(GJp9OgUbyQ, _DataList);
+                    uploadQueue.AsynAddTask(SaveType12Tag2Results, _DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void FlushWindowsQueue()
         {
-            NbL9muH7io();
+            ScheduleGuideAddChecks();
         }
 
         private void FlushGuidesQueue()
         {
-            IMO9bddWN6();
+            ScheduleGuideUpdateChecks();
         }
 
         /// <summary>
@@ -193,18 +187,18 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.And, JW_Guides.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MGuides>();
                 BGuides.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.CollectGuideRows);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    FEP9YgD74F(context._DataList);
+                    HandleGuideDeleteResult(context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -224,7 +218,7 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.And, JW_Guides.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MGuides>();
                 // Rows reach _DataList only through the callback, so the list is complete only
@@ -234,23 +228,23 @@ namespace Editor.BLL.Online.Upload
                 {
                     // AsynAddTask receives the same list instance held by the context. Nothing
                     // else in this method changes the list after it is enqueued.
-                    lcatJ4eFvS.AsynAddTask(Gon9ElMqse, context._DataList);
+                    uploadQueue.AsynAddTask(HandleGuideUpdateResult, context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void RetryGuides()
         {
-            LtfxwfLbbi();
+            ScheduleListAddChecks();
         }
 
         private void RetryLists()
         {
-            UXvxLWLB6g();
+            ScheduleListUpdateChecks();
         }
 
         /// <summary>
@@ -269,18 +263,18 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MLists>();
                 BLists.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.CollectListRows);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    LPVxxpXL99(context._DataList);
+                    HandleListDeleteResult(context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -300,29 +294,29 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MLists>();
                 BLists.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.CollectListUpdates);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(mTnxdhMCA5, context._DataList);
+                    uploadQueue.AsynAddTask(ProcessListUpload, context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void RetryLinks()
         {
-            t1SxDKtdDl();
+            CheckLinkAdds();
         }
 
         private void FlushListsQueue()
         {
-            gWvxaV6huQ();
+            CheckLinkUpdates();
         }
 
         /// <summary>
@@ -341,18 +335,18 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.And, JW_Links.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MLinks>();
                 BLinks.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.BufferAndDeleteLinks);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    eKRxqgaSkw(context._DataList);
+                    ProcessLinkDelete(context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -371,29 +365,29 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.And, JW_Links.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MLinks>();
                 BLinks.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.BufferAndUpdateLinks);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(TIZx8JwBdI, context._DataList);
+                    uploadQueue.AsynAddTask(ProcessLinkUpdate, context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void FlushLinks()
         {
-            S0Vx389yYO();
+            ProcessAddTasks();
         }
 
         private void RetryShortSublinks()
         {
-            MocxjwES2F();
+            ProcessUpdateTasks();
         }
 
         /// <summary>
@@ -412,18 +406,18 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MPCShortSublinks>();
                 BPCShortSublinks.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.BufferAndDeletePcShortSublinks);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    EMxxr2yHQW(context._DataList);
+                    HandleDeleteResults(context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -443,29 +437,29 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MPCShortSublinks>();
                 BPCShortSublinks.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.BufferAndUpdatePcShortSublinks);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(whexn8Kvj1, context._DataList);
+                    uploadQueue.AsynAddTask(HandleUpdateResults2, context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void FlushPcShortSublinks()
         {
-            J7TxvMniov();
+            ProcessAddTasksType17();
         }
 
         private void RetryMobileShortSublinks()
         {
-            b26xcu6j5Z();
+            ProcessUpdateTasksType17();
         }
 
         /// <summary>
@@ -484,18 +478,18 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MMobileShortSublinks>();
                 BMobileShortSublinks.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.BufferAndDeleteMobileShortSublinks);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    HBoxlpugg2(context._DataList);
+                    HandleDeleteResultsType17(context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -515,29 +509,29 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MMobileShortSublinks>();
                 BMobileShortSublinks.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.BufferAndUpdateMobileShortSublinks);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(JU4xAuPieF, context._DataList);
+                    uploadQueue.AsynAddTask(RunSublinkUpload, context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void FlushMobileShortSublinks()
         {
-            oVfxXIf6ws();
+            SplitGuideAddChecks();
         }
 
         private void RetryShortGuides()
         {
-            OVjxHoxmxX();
+            SplitGuideUpdateChecks();
         }
 
         /// <summary>
@@ -556,18 +550,18 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MShortGuides>();
                 BShortGuides.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.ReadFengWuDeleteRows);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    OOBxCeYYxr(context._DataList);
+                    ApplyGuideDeleteResult(context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -587,29 +581,29 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 var tmpWhere = new List<SqlWhere>();
-                var where = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.COMMON, EEdMobileConstant_ExtType.Normal.GetEnumText(), keys);
+                var where = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, keys);
                 tmpWhere.Add(where);
                 context._DataList = new List<MShortGuides>();
                 BShortGuides.GetDataReaderUnion(taskCommand.Key, tmpWhere, null, null, context.ReadFengWuUpdateRows);
                 if (context._DataList != null && context._DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(dMWxF5Dn8W, context._DataList);
+                    uploadQueue.AsynAddTask(ApplyGuideUpdateResult, context._DataList);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void FlushShortGuides()
         {
-            Ti7xbPauon();
+            DispatchPhoneCheckTypeOne();
         }
 
         private void ContinueShortGuidesCycle()
         {
-            WhuLNTQaJP();
+            DispatchPhoneCheckTypeTwo();
         }
     }
 }

@@ -1,4 +1,3 @@
-using AppServices2;
 using Editor.Domain.Common;
 using Editor.Domain.Common.TaskQueue;
 using Editor.Domain.EditorDB;
@@ -26,7 +25,7 @@ namespace Editor.BLL.Online.Upload
                 // Every loader in this file builds its filter with the same column lookup and the
                 // id list c. Changing it in one place means changing it in all of them, or the
                 // loaders will select different rows.
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Phone.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Phone.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 // The callback appends to this list. The count check below assumes
@@ -47,14 +46,14 @@ namespace Editor.BLL.Online.Upload
                 // file follows the same rule.
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(nbDxEODDla, _DataList); // 电话
+                    uploadQueue.AsynAddTask(UploadPhoneInsertBatch, _DataList); // 电话
                 }
             }
             catch (Exception ex)
             {
                 // Swallowing the exception lets the rest of the upload carry on when one entity
                 // type fails. The failure is visible only in the log.
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -68,7 +67,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Phone.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Phone.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MPhone>();
@@ -85,12 +84,12 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    If2xzbNrdS(_DataList);
+                    UploadPhoneDeleteBatch(_DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -105,7 +104,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Phone.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Phone.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MPhone>();
@@ -122,23 +121,23 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(ML3LKUKeSN, _DataList); // 电话
+                    uploadQueue.AsynAddTask(UploadPhoneUpdateBatch, _DataList); // 电话
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void StartPhoneQueue()
         {
-            k4xLLGppyR();
+            DispatchSublinkCheckTypeOne();
         }
 
         private void StartPhoneProcess()
         {
-            Db5LksqLun();
+            DispatchSublinkCheckTypeTwo();
         }
 
         /// <summary>
@@ -151,7 +150,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MSublink>();
@@ -168,12 +167,12 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(Tt4LdyhCYF, _DataList);
+                    uploadQueue.AsynAddTask(UploadSublinkInsertBatch, _DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -187,7 +186,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MSublink>();
@@ -204,12 +203,12 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    EM6LtknjbE(_DataList);
+                    UploadSublinkDeleteBatch(_DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -222,7 +221,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MSublink>();
@@ -239,12 +238,12 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(z93L50KKUl, _DataList);
+                    uploadQueue.AsynAddTask(HandleUpdateResultsForTypeSeven, _DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -258,7 +257,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MSublink>();
@@ -275,23 +274,23 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    HSFL0qt2pR(_DataList);
+                    HandleSublinkRemoveResults(_DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void StartSublinkRecords()
         {
-            RnuLaCIBYV();
+            CheckAddedSublinks();
         }
 
         private void StartSublinkApply()
         {
-            cnJLotUrV7();
+            CheckChangedSublinks();
         }
 
 
@@ -305,7 +304,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Idea.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Idea.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MIdea>();
@@ -322,12 +321,12 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    ggvLZSJuUo(_DataList);
+                    SaveIdeaDeleteResult(_DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -340,7 +339,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Idea.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Idea.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MIdea>();
@@ -357,18 +356,18 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(e95L1uyi5Q, _DataList);
+                    uploadQueue.AsynAddTask(SaveIdeaUpdateResult, _DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void StartIdeaQueue()
         {
-            pQ4LcwGupL();
+            DispatchKeywordAddChecks();
         }
 
 
@@ -382,7 +381,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Keyword.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Keyword.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MKeyword>();
@@ -399,12 +398,12 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    NfIL6KIoou(_DataList);
+                    TreesItem_UploadKeyword_DeleteAsync(_DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -417,7 +416,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Keyword.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Keyword.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MKeyword>();
@@ -434,18 +433,18 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(QfoLUFR2dx, _DataList);
+                    uploadQueue.AsynAddTask(UploadKeywordUpdates, _DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void StartKeywordQueue()
         {
-            wPVLMKXZCo();
+            DispatchKeywordUpdateChecks();
         }
 
         /// <summary>
@@ -456,12 +455,12 @@ namespace Editor.BLL.Online.Upload
         {
             if (Domain.Config.OnlineConfig.IsGroupBatchAdd == 1)
             {
-                yEWLGH4pAF();
+                ScheduleGroupAddBatches();
                 // The return keeps the batch path and the single path from both running for the
                 // same change set.
                 return;
             }
-            dQGLHu6TLD(); // 组
+            ScheduleGroupAdds(); // 组
         }
 
         /// <summary>
@@ -474,13 +473,13 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
                 Editor.BLL.EditorDB.BGroup.GetDataReaderUnion(taskCommand.Key, sqlWhereList, null, null, ReadGroupNames); // 组
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -505,14 +504,14 @@ namespace Editor.BLL.Online.Upload
                 // When the column is DBNull, PName is left as ReaderToModel set it. Calling
                 // ToString on DBNull would give an empty string rather than skip the value.
                 object value = null;
-                value = dbReader[StringTable.StringTable.U31vgAkuxF(18150)];
+                value = dbReader[StringTable.StringTable.GetString(18150)];
                 if (value != DBNull.Value)
                 {
                     model.PName = value.ToString();
                 }
                 #endregion
 
-                BH7LbLrk8m(model);
+                DeleteGroup(model);
             }
         }
 
@@ -526,13 +525,13 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
                 Editor.BLL.EditorDB.BGroup.GetDataReaderUnion(taskCommand.Key, sqlWhereList, null, null, ReadGroupsForQueue); // 组
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -552,7 +551,7 @@ namespace Editor.BLL.Online.Upload
 
                 #region 计划名称
                 object value = null;
-                value = dbReader[StringTable.StringTable.U31vgAkuxF(18150)];
+                value = dbReader[StringTable.StringTable.GetString(18150)];
                 if (value != DBNull.Value)
                 {
                     model.PName = value.ToString();
@@ -561,13 +560,13 @@ namespace Editor.BLL.Online.Upload
 
                 // Queues one group per call. By contrast, QueueGroupUpload queues the whole list
                 // in a single AddTask call.
-                lcatJ4eFvS.AddTask(ciqLy9R5Wp, model);
+                uploadQueue.AddTask(UpdateGroup, model);
             }
         }
 
         private void StartGroupPersist()
         {
-            cyXdIJntGI();
+            ProcessAddCheckItems();
         }
 
 
@@ -580,7 +579,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MSublink>();
@@ -597,24 +596,24 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AsynAddTask(ptxLQaG4Zo, _DataList);
+                    uploadQueue.AsynAddTask(HandleSublinkUpdateResults, _DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void StartSublinkBatch()
         {
-            lmOLj3Q6pU();
+            DispatchIdeaAddChecks();
         }
 
 
         private void StartIdeaProcess()
         {
-            Y1dL7GHqtG();
+            DispatchIdeaUpdateChecks();
         }
 
         /// <summary>
@@ -625,10 +624,10 @@ namespace Editor.BLL.Online.Upload
         {
             if (Domain.Config.OnlineConfig.IsGroupBatchUpdate == 1)
             {
-                UfsLixc2J4();
+                ScheduleGroupUpdates();
                 return;
             }
-            wkMLEqIEo9(); // 单元
+            ScheduleUpdateChecks(); // 单元
         }
 
         /// <summary>
@@ -641,7 +640,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
 
                 var _DataList = new List<MGroup>();
@@ -661,18 +660,18 @@ namespace Editor.BLL.Online.Upload
 
                 if (_DataList != null && _DataList.Count > 0)
                 {
-                    lcatJ4eFvS.AddTask(d6jLpRGuMk, _DataList);
+                    uploadQueue.AddTask(UploadGroupUpdates, _DataList);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
         private void StartPlanQueue()
         {
-            Yprd8NpQk7();
+            ProcessUpdateCheckItems();
         }
 
         /// <summary>
@@ -686,7 +685,7 @@ namespace Editor.BLL.Online.Upload
                 if (taskCommand.IsCancel || taskCommand.IsComplate) { return; }
                 // 查询计划
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Plan.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), c);
+                SqlWhere sqlWhere = Editor.BLL.Factory.DalFactory.EditorDB.Plan.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), c);
                 sqlWhereList.Add(sqlWhere);
                 // The nulls are cast to their list types so the compiler can pick one
                 // GetDataReader overload. Without the casts, a bare null could match more than one
@@ -696,7 +695,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }

@@ -7,25 +7,15 @@ using Editor.BLL.Factory;
 using Editor.Domain.SQL.Model;
 using System.Windows;
 using Editor.BLL.EditorDB;
-using Editor.BLL.Config;
 using CsvHelper;
-using Editor.BLL.Excel;
 using Editor.DalSQLite;
 using Pro.Launcher;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Config;
 using Pro.Common;
-using Editor.Domain.SQLite;
 using Editor.Domain.SQL.Enum;
-using Editor.Domain.ZBSet;
 using System.Data.Common;
-using Editor.Domain.Online.ExporeData.MOAData;
-using Editor.Domain.Online.Result;
-using Editor.BLL.ZBSet;
-using Privonex.Framework.Singleton;
-using Privonex.ModuleFactory;
 using Privonex.Tracking;
-using Editor.Domain.SQL.Command;
 using Editor.BLL.Online.Upload;
 namespace Editor.BLL.Online.Upload
 {
@@ -56,7 +46,7 @@ namespace Editor.BLL.Online.Upload
                 // A new MPlan is built for every row because the queued task keeps a reference to
                 // it. Reusing one instance would let later rows overwrite plans that are still
                 // waiting in the queue.
-                lcatJ4eFvS.AddTask(new Action<object>(this.VDedJOTATC), model);
+                uploadQueue.AddTask(new Action<object>(this.HandleAddResults8), model);
             }
         }
 
@@ -80,7 +70,7 @@ namespace Editor.BLL.Online.Upload
                 //创建一个新的where条件
                 List<SqlWhere> wh = new List<SqlWhere>();
                 //创建一个用IN 连接的SQL语句，把有ID的列表放在IN后面
-                SqlWhere w = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                SqlWhere w = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                 //放到集合中
                 wh.Add(w);
                 //从本地数据库读出属于所有的数据
@@ -90,7 +80,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // The error is only logged. The caller cannot tell a failed read apart from an ID
                 // list that matched no rows.
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -114,7 +104,7 @@ namespace Editor.BLL.Online.Upload
                 // Unlike EnqueuePlanRows, each plan is handed straight to sF5davnujl while the
                 // reader is still open, so that work runs on this thread before the next row is
                 // read.
-                this.sF5davnujl(model);
+                this.HandleDeleteResults2(model);
             }
         }
 
@@ -135,7 +125,7 @@ namespace Editor.BLL.Online.Upload
                 //创建一个新的where条件
                 List<SqlWhere> wh = new List<SqlWhere>();
                 //创建一个用IN 连接的SQL语句，把有ID的列表放在IN后面
-                SqlWhere w = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                SqlWhere w = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                 //放到集合中
                 wh.Add(w);
                 //从本地数据库读出属于所有的数据
@@ -143,7 +133,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -166,7 +156,7 @@ namespace Editor.BLL.Online.Upload
                 BPlan.ReaderToModel(_Reader, model);
                 // Every row becomes its own queued task, so the number of tasks equals the number
                 // of rows read.
-                lcatJ4eFvS.AddTask(new Action<object>(this.s1RdfqwodF), model);
+                uploadQueue.AddTask(new Action<object>(this.HandleUpdateResults), model);
             }
         }
 
@@ -175,7 +165,7 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void StartPlanSync()
         {
-            this.ipgdlCISwS();
+            this.RunPostCheckTasks();
         }
 
         /// <summary>
@@ -183,7 +173,7 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void StartWindowsSync()
         {
-            this.LrFdR39EuF();
+            this.RunType12SpecialTasks();
         }
 
         /// <summary>
@@ -191,7 +181,7 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void StartGuidesSync()
         {
-            this.gVGdc5hexo();
+            this.RunType13SpecialTasks();
         }
 
         /// <summary>
@@ -216,7 +206,7 @@ namespace Editor.BLL.Online.Upload
                     //创建一个新的where条件
                     List<SqlWhere> wh = new List<SqlWhere>();
                     //创建一个用IN 连接的SQL语句，把有ID的列表放在IN后面
-                    SqlWhere w = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    SqlWhere w = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     //放到集合中
                     wh.Add(w);
 
@@ -225,7 +215,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
 
@@ -267,34 +257,34 @@ namespace Editor.BLL.Online.Upload
                     }
 
                     //判断3中UUID是否存在字典
-                    if (Helper.wlstxLH6lX.ContainsKey(model.PlanUUID) || Helper.wlstxLH6lX.ContainsKey(model.GroupUUID))
+                    if (Helper.blockedUuids.ContainsKey(model.PlanUUID) || Helper.blockedUuids.ContainsKey(model.GroupUUID))
                     {
                         // The skipped row is still counted in currentIndex, so progress advances
                         // as if the row had been handled. The count is changed through a ref to
                         // the helper's shared field.
                         MyTools.CountIncrement(ref Helper.currentIndex);
                         //加上字典
-                        Helper.IbjdV7ATCS(_UploadDataType);
+                        Helper.ReportProgress(_UploadDataType);
                         // Skipped rows are never queued and never get their IDs remapped.
                         continue;
                     }
                     else
                     {
                         //判断UUID和ID
-                        if (Helper.feStNlQhnl.ContainsKey(model.PlanUUID))
+                        if (Helper.SuccessIds.ContainsKey(model.PlanUUID))
                         {
-                            // PlanID is replaced only when feStNlQhnl has the UUID. Otherwise the
+                            // PlanID is replaced only when SuccessIds has the UUID. Otherwise the
                             // PlanID read from the row stays as it was.
-                            model.PlanID = Helper.feStNlQhnl[model.PlanUUID];
+                            model.PlanID = Helper.SuccessIds[model.PlanUUID];
                         }
 
-                        if (Helper.feStNlQhnl.ContainsKey(model.GroupUUID))
+                        if (Helper.SuccessIds.ContainsKey(model.GroupUUID))
                         {
-                            model.GroupID = Helper.feStNlQhnl[model.GroupUUID];
+                            model.GroupID = Helper.SuccessIds[model.GroupUUID];
                         }
 
                         //添加任务
-                        Helper.lcatJ4eFvS.AsynAddTask(new Action<object>(Helper.Vns9M92Lm0), new List<MWindows>() { model });
+                        Helper.uploadQueue.AsynAddTask(new Action<object>(Helper.SaveType12Tag1Results), new List<MWindows>() { model });
                     }
                 }
             }
@@ -350,7 +340,7 @@ namespace Editor.BLL.Online.Upload
                         List<MWindows> temp = new List<MWindows>();
                         temp.AddRange(_DataList);
                         //执行上传
-                        Helper.hwQ9gyXLiA(temp);
+                        Helper.SaveType12Tag3Results(temp);
                         //重新创建对象
                         _DataList = new List<MWindows>();
                     }
@@ -384,7 +374,7 @@ namespace Editor.BLL.Online.Upload
                     //创建一个新的where条件
                     List<SqlWhere> wh = new List<SqlWhere>();
                     //创建一个用IN 连接的SQL语句，把有ID的列表放在IN后面
-                    SqlWhere w = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    SqlWhere w = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     //放到集合中
                     wh.Add(w);
 
@@ -393,7 +383,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
 
@@ -432,28 +422,28 @@ namespace Editor.BLL.Online.Upload
                     }
 
                     //判断3中UUID是否存在字典
-                    if (Helper.wlstxLH6lX.ContainsKey(model.PlanUUID) || Helper.wlstxLH6lX.ContainsKey(model.GroupUUID))
+                    if (Helper.blockedUuids.ContainsKey(model.PlanUUID) || Helper.blockedUuids.ContainsKey(model.GroupUUID))
                     {
                         MyTools.CountIncrement(ref Helper.currentIndex);
                         //加上字典
-                        Helper.IbjdV7ATCS(_UploadDataType);
+                        Helper.ReportProgress(_UploadDataType);
                         continue;
                     }
                     else
                     {
                         //判断UUID和ID
-                        if (Helper.feStNlQhnl.ContainsKey(model.PlanUUID))
+                        if (Helper.SuccessIds.ContainsKey(model.PlanUUID))
                         {
-                            model.PlanID = Helper.feStNlQhnl[model.PlanUUID];
+                            model.PlanID = Helper.SuccessIds[model.PlanUUID];
                         }
 
-                        if (Helper.feStNlQhnl.ContainsKey(model.GroupUUID))
+                        if (Helper.SuccessIds.ContainsKey(model.GroupUUID))
                         {
-                            model.GroupID = Helper.feStNlQhnl[model.GroupUUID];
+                            model.GroupID = Helper.SuccessIds[model.GroupUUID];
                         }
 
                         //添加任务
-                        Helper.lcatJ4eFvS.AsynAddTask(new Action<object>(Helper.KVw9io4fsH), new List<MGuides>() { model });
+                        Helper.uploadQueue.AsynAddTask(new Action<object>(Helper.HandleGuideAddResult), new List<MGuides>() { model });
                     }
 
                 }
@@ -506,7 +496,7 @@ namespace Editor.BLL.Online.Upload
                         List<MGuides> temp = new List<MGuides>();
                         temp.AddRange(_DataList);
                         //执行上传
-                        Helper.FEP9YgD74F(temp);
+                        Helper.HandleGuideDeleteResult(temp);
                         //重新创建对象
                         _DataList = new List<MGuides>();
                     }
@@ -562,7 +552,7 @@ namespace Editor.BLL.Online.Upload
                         List<MGuides> temp = new List<MGuides>();
                         temp.AddRange(_DataList);
                         //执行上传
-                        Helper.lcatJ4eFvS.AsynAddTask(new Action<object>(Helper.Gon9ElMqse), temp);
+                        Helper.uploadQueue.AsynAddTask(new Action<object>(Helper.HandleGuideUpdateResult), temp);
                         //重新创建对象
                         _DataList = new List<MGuides>();
                     }
@@ -591,7 +581,7 @@ namespace Editor.BLL.Online.Upload
                     //创建一个新的where条件
                     List<SqlWhere> wh = new List<SqlWhere>();
                     //创建一个用IN 连接的SQL语句，把有ID的列表放在IN后面
-                    SqlWhere w = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                    SqlWhere w = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                     //放到集合中
                     wh.Add(w);
 
@@ -600,7 +590,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
 
@@ -639,30 +629,30 @@ namespace Editor.BLL.Online.Upload
                     }
 
                     //判断3中UUID是否存在字典
-                    if (Helper.wlstxLH6lX.ContainsKey(model.PlanUUID) || Helper.wlstxLH6lX.ContainsKey(model.GroupUUID))
+                    if (Helper.blockedUuids.ContainsKey(model.PlanUUID) || Helper.blockedUuids.ContainsKey(model.GroupUUID))
                     {
                         MyTools.CountIncrement(ref Helper.currentIndex);
                         //加上字典
-                        Helper.IbjdV7ATCS(_UploadDataType);
+                        Helper.ReportProgress(_UploadDataType);
                         continue;
                     }
                     else
                     {
                         //判断UUID和ID
-                        if (Helper.feStNlQhnl.ContainsKey(model.PlanUUID))
+                        if (Helper.SuccessIds.ContainsKey(model.PlanUUID))
                         {
                             // PlanID and GroupID are remapped independently, so a row can have one
                             // ID replaced and the other left as read.
-                            model.PlanID = Helper.feStNlQhnl[model.PlanUUID];
+                            model.PlanID = Helper.SuccessIds[model.PlanUUID];
                         }
 
-                        if (Helper.feStNlQhnl.ContainsKey(model.GroupUUID))
+                        if (Helper.SuccessIds.ContainsKey(model.GroupUUID))
                         {
-                            model.GroupID = Helper.feStNlQhnl[model.GroupUUID];
+                            model.GroupID = Helper.SuccessIds[model.GroupUUID];
                         }
 
                         //添加任务
-                        Helper.lcatJ4eFvS.AsynAddTask(new Action<object>(Helper.QC2x2uQwbT), new List<MLists>() { model });
+                        Helper.uploadQueue.AsynAddTask(new Action<object>(Helper.HandleListAddResult), new List<MLists>() { model });
                     }
                 }
             }
@@ -714,7 +704,7 @@ namespace Editor.BLL.Online.Upload
                         List<MLists> temp = new List<MLists>();
                         temp.AddRange(_DataList);
                         //执行上传
-                        Helper.LPVxxpXL99(temp);
+                        Helper.HandleListDeleteResult(temp);
                         //重新创建对象
                         _DataList = new List<MLists>();
                     }
@@ -768,7 +758,7 @@ namespace Editor.BLL.Online.Upload
                         List<MLists> temp = new List<MLists>();
                         temp.AddRange(_DataList);
                         //执行上传
-                        Helper.lcatJ4eFvS.AsynAddTask(new Action<object>(Helper.mTnxdhMCA5), temp);
+                        Helper.uploadQueue.AsynAddTask(new Action<object>(Helper.ProcessListUpload), temp);
                         //重新创建对象
                         _DataList = new List<MLists>();
                     }

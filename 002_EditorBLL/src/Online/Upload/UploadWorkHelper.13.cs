@@ -17,7 +17,7 @@ namespace Editor.BLL.Online.Upload
         private sealed partial class FengWuDeleteReader
         {
             /// <summary>
-            /// Reads short-guide delete rows and hands each full batch straight to DeleteFengWuData
+            /// Reads short-guide delete rows and hands each full batch straight to ApplyGuideDeleteResult
             /// on the reader's thread. Update batches go to the producer queue instead. A partial
             /// batch left in _DataList when rows run out is not sent here.
             /// </summary>
@@ -42,7 +42,7 @@ namespace Editor.BLL.Online.Upload
                         // shares a list that this loop keeps filling.
                         List<MShortGuides> _DataList2 = new List<MShortGuides>();
                         _DataList2.AddRange(_DataList);
-                        Helper.DeleteFengWuData(_DataList2);
+                        Helper.ApplyGuideDeleteResult(_DataList2);
                         _DataList = new List<MShortGuides>();
                     }
                 }
@@ -79,7 +79,7 @@ namespace Editor.BLL.Online.Upload
                         _DataList2.AddRange(_DataList);
                         // The copied list is the task state, so the queued update works on a fixed
                         // batch while reading continues into a new list.
-                        Owner._Producer.AsynAddTask(new Action<object>(Owner.UpdateFengWuData), _DataList2);
+                        Owner.uploadQueue.AsynAddTask(new Action<object>(Owner.ApplyGuideUpdateResult), _DataList2);
                         _DataList = new List<MShortGuides>();
                     }
                 }
@@ -88,7 +88,7 @@ namespace Editor.BLL.Online.Upload
 
         /// <summary>
         /// Buffers phone add rows and fills in online plan and group ids before queueing each batch
-        /// for AddPhonePlanData.
+        /// for UploadPhoneInsertBatch.
         /// </summary>
         private sealed class PhoneAddReader
         {
@@ -120,17 +120,17 @@ namespace Editor.BLL.Online.Upload
                         _Model.GName = obj.ToString();
                     }
 
-                    // Both the plan and the group UUID are looked up in the same _PlanID2GlobalId
+                    // Both the plan and the group UUID are looked up in the same SuccessIds
                     // map. When a UUID has no entry, PlanID or GroupID keeps whatever
                     // ReaderToModel set.
-                    if (Owner._PlanID2GlobalId.ContainsKey(_Model.PlanUUID))
+                    if (Owner.SuccessIds.ContainsKey(_Model.PlanUUID))
                     {
-                        _Model.PlanID = Owner._PlanID2GlobalId[_Model.PlanUUID];
+                        _Model.PlanID = Owner.SuccessIds[_Model.PlanUUID];
                     }
 
-                    if (Owner._PlanID2GlobalId.ContainsKey(_Model.GroupUUID))
+                    if (Owner.SuccessIds.ContainsKey(_Model.GroupUUID))
                     {
-                        _Model.GroupID = Owner._PlanID2GlobalId[_Model.GroupUUID];
+                        _Model.GroupID = Owner.SuccessIds[_Model.GroupUUID];
                     }
 
                     _DataList.Add(_Model);
@@ -138,7 +138,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MPhone> _DataList2 = new List<MPhone>();
                         _DataList2.AddRange(_DataList);
-                        Owner._Producer.AsynAddTask(new Action<object>(Owner.AddPhonePlanData), _DataList2);
+                        Owner.uploadQueue.AsynAddTask(new Action<object>(Owner.UploadPhoneInsertBatch), _DataList2);
                         _DataList = new List<MPhone>();
                     }
                 }
@@ -146,7 +146,7 @@ namespace Editor.BLL.Online.Upload
         }
 
         /// <summary>
-        /// Phone delete batches are run synchronously through DeletePhonePlanData, so the next rows
+        /// Phone delete batches are run synchronously through UploadPhoneDeleteBatch, so the next rows
         /// are read only after each delete call returns.
         /// </summary>
         private sealed class PhoneDeleteReader
@@ -186,7 +186,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MPhone> _DataList2 = new List<MPhone>();
                         _DataList2.AddRange(_DataList);
-                        Owner.DeletePhonePlanData(_DataList2);
+                        Owner.UploadPhoneDeleteBatch(_DataList2);
                         _DataList = new List<MPhone>();
                     }
                 }
@@ -195,7 +195,7 @@ namespace Editor.BLL.Online.Upload
 
         /// <summary>
         /// Buffers phone update rows and queues full batches of PhoneUpdateCount for
-        /// UpdatePhonePlanData. No plan or group id mapping is done.
+        /// UploadPhoneUpdateBatch. No plan or group id mapping is done.
         /// </summary>
         private sealed class PhoneRecordContext
         {
@@ -230,7 +230,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MPhone> _DataList2 = new List<MPhone>();
                         _DataList2.AddRange(_DataList);
-                        Owner._Producer.AsynAddTask(new Action<object>(Owner.UpdatePhonePlanData), _DataList2);
+                        Owner.uploadQueue.AsynAddTask(new Action<object>(Owner.UploadPhoneUpdateBatch), _DataList2);
                         _DataList = new List<MPhone>();
                     }
                 }
@@ -239,7 +239,7 @@ namespace Editor.BLL.Online.Upload
 
         /// <summary>
         /// Buffers link-extension add rows, maps plan and group UUIDs to online ids, and queues
-        /// each full batch of SublinkAddCount for AddSublinkPlanData.
+        /// each full batch of SublinkAddCount for UploadSublinkInsertBatch.
         /// </summary>
         private sealed class SublinkAddReader
         {
@@ -271,14 +271,14 @@ namespace Editor.BLL.Online.Upload
 
                     // Missing keys leave PlanID or GroupID as read, so a row whose plan was never
                     // uploaded is still queued with its local values.
-                    if (Owner._PlanID2GlobalId.ContainsKey(_Model.PlanUUID))
+                    if (Owner.SuccessIds.ContainsKey(_Model.PlanUUID))
                     {
-                        _Model.PlanID = Owner._PlanID2GlobalId[_Model.PlanUUID];
+                        _Model.PlanID = Owner.SuccessIds[_Model.PlanUUID];
                     }
 
-                    if (Owner._PlanID2GlobalId.ContainsKey(_Model.GroupUUID))
+                    if (Owner.SuccessIds.ContainsKey(_Model.GroupUUID))
                     {
-                        _Model.GroupID = Owner._PlanID2GlobalId[_Model.GroupUUID];
+                        _Model.GroupID = Owner.SuccessIds[_Model.GroupUUID];
                     }
 
                     _DataList.Add(_Model);
@@ -286,7 +286,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MSublink> _DataList2 = new List<MSublink>();
                         _DataList2.AddRange(_DataList);
-                        Owner._Producer.AsynAddTask(new Action<object>(Owner.AddSublinkPlanData), _DataList2);
+                        Owner.uploadQueue.AsynAddTask(new Action<object>(Owner.UploadSublinkInsertBatch), _DataList2);
                         _DataList = new List<MSublink>();
                     }
                 }
@@ -294,7 +294,7 @@ namespace Editor.BLL.Online.Upload
         }
 
         /// <summary>
-        /// Link-extension delete batches go synchronously through DeleteSublinkPlanData on this
+        /// Link-extension delete batches go synchronously through UploadSublinkDeleteBatch on this
         /// thread.
         /// </summary>
         private sealed class SublinkDeleteReader
@@ -330,7 +330,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MSublink> _DataList2 = new List<MSublink>();
                         _DataList2.AddRange(_DataList);
-                        Owner.DeleteSublinkPlanData(_DataList2);
+                        Owner.UploadSublinkDeleteBatch(_DataList2);
                         _DataList = new List<MSublink>();
                     }
                 }
@@ -339,7 +339,7 @@ namespace Editor.BLL.Online.Upload
 
         /// <summary>
         /// Buffers link-extension update rows and queues full batches of SublinkUpdateCount for
-        /// UpdateSublinkPlanData.
+        /// HandleUpdateResultsForTypeSeven.
         /// </summary>
         private sealed class SublinkRecordContext
         {
@@ -374,7 +374,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MSublink> _DataList2 = new List<MSublink>();
                         _DataList2.AddRange(_DataList);
-                        Owner._Producer.AsynAddTask(new Action<object>(Owner.UpdateSublinkPlanData), _DataList2);
+                        Owner.uploadQueue.AsynAddTask(new Action<object>(Owner.HandleUpdateResultsForTypeSeven), _DataList2);
                         _DataList = new List<MSublink>();
                     }
                 }
@@ -383,7 +383,7 @@ namespace Editor.BLL.Online.Upload
 
         /// <summary>
         /// Loads the link-extension rows that belong to the given task UUIDs and queues them for
-        /// AddSublinkData. Rows whose plan or group is still uploading are skipped and counted.
+        /// HandleSublinkAddResults. Rows whose plan or group is still uploading are skipped and counted.
         /// </summary>
         private sealed class SublinkTaskLoader
         {
@@ -410,7 +410,7 @@ namespace Editor.BLL.Online.Upload
                     List<SqlWhere> _Wheres = new List<SqlWhere>();
                     // Builds one equality-or-contains condition over taskUuid. Whether an empty
                     // list matches no rows or all rows depends on GetWhereContain.
-                    SqlWhere _PlanGroupWhere = DalFactory.EditorDB.Sublink.GetWhereContain(ESqlConnectionSign.Equal, string.Empty, taskUuid);
+                    SqlWhere _PlanGroupWhere = DalFactory.EditorDB.Sublink.GetWhereContain(ESqlConnectionSign.And, JW_Sublink.UUID, taskUuid);
                     _Wheres.Add(_PlanGroupWhere);
 
                     _Context._DataList = new List<MSublink>();
@@ -421,21 +421,21 @@ namespace Editor.BLL.Online.Upload
                     if (_Context._DataList != null && _Context._DataList.Count > 0)
                     {
                         //追加加入消息
-                        Owner._Producer.AsynAddTask(new Action<object>(
-                            Owner.AddSublinkData),
+                        Owner.uploadQueue.AsynAddTask(new Action<object>(
+                            Owner.HandleSublinkAddResults),
                             _Context._DataList);
                     }
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.Get().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
 
         /// <summary>
         /// Row callback for LoadSublinkTasks. It drops rows tied to a plan or group in
-        /// _WhileUploadList and batches the rest for AddSublinkData.
+        /// blockedUuids and batches the rest for HandleSublinkAddResults.
         /// </summary>
         private sealed class SublinkAddFilterReader
         {
@@ -469,26 +469,26 @@ namespace Editor.BLL.Online.Upload
                     // A row under a plan or group that is still being uploaded cannot be added
                     // yet. It is still counted as processed, so progress reporting reaches its
                     // total.
-                    if (TaskOwner.Owner._WhileUploadList.ContainsKey(_Model.PlanUUID)
-                        || TaskOwner.Owner._WhileUploadList.ContainsKey(_Model.GroupUUID))
+                    if (TaskOwner.Owner.blockedUuids.ContainsKey(_Model.PlanUUID)
+                        || TaskOwner.Owner.blockedUuids.ContainsKey(_Model.GroupUUID))
                     {
                         // Increments the shared currentIndex through MyTools.CountIncrement by
                         // reference, because other upload tasks update the same counter.
                         MyTools.CountIncrement(ref TaskOwner.Owner.currentIndex);
-                        TaskOwner.Owner.UploadZongJie(TaskOwner._UploadDataType);
+                        TaskOwner.Owner.ReportProgress(TaskOwner._UploadDataType);
                         continue;
                     }
 
                     // The mapping runs only after the skip check, so only rows that will be sent
                     // get their online ids.
-                    if (TaskOwner.Owner._PlanID2GlobalId.ContainsKey(_Model.PlanUUID))
+                    if (TaskOwner.Owner.SuccessIds.ContainsKey(_Model.PlanUUID))
                     {
-                        _Model.PlanID = TaskOwner.Owner._PlanID2GlobalId[_Model.PlanUUID];
+                        _Model.PlanID = TaskOwner.Owner.SuccessIds[_Model.PlanUUID];
                     }
 
-                    if (TaskOwner.Owner._PlanID2GlobalId.ContainsKey(_Model.GroupUUID))
+                    if (TaskOwner.Owner.SuccessIds.ContainsKey(_Model.GroupUUID))
                     {
-                        _Model.GroupID = TaskOwner.Owner._PlanID2GlobalId[_Model.GroupUUID];
+                        _Model.GroupID = TaskOwner.Owner.SuccessIds[_Model.GroupUUID];
                     }
 
                     _DataList.Add(_Model);
@@ -496,7 +496,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MSublink> _DataList2 = new List<MSublink>();
                         _DataList2.AddRange(_DataList);
-                        TaskOwner.Owner._Producer.AsynAddTask(new Action<object>(TaskOwner.Owner.AddSublinkData), _DataList2);
+                        TaskOwner.Owner.uploadQueue.AsynAddTask(new Action<object>(TaskOwner.Owner.HandleSublinkAddResults), _DataList2);
                         _DataList = new List<MSublink>();
                     }
                 }
@@ -505,7 +505,7 @@ namespace Editor.BLL.Online.Upload
 
         /// <summary>
         /// Buffers link-extension delete rows and runs each full batch synchronously through
-        /// DeleteSublinkData.
+        /// HandleSublinkRemoveResults.
         /// </summary>
         private sealed class SublinkApplyContext
         {
@@ -541,7 +541,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MSublink> _DataList2 = new List<MSublink>();
                         _DataList2.AddRange(_DataList);
-                        Owner.DeleteSublinkData(_DataList2);
+                        Owner.HandleSublinkRemoveResults(_DataList2);
                         _DataList = new List<MSublink>();
                     }
                 }
@@ -550,7 +550,7 @@ namespace Editor.BLL.Online.Upload
 
         /// <summary>
         /// Buffers link-extension update rows and queues full batches of SublinkUpdateCount for
-        /// UpdateSublinkData.
+        /// HandleSublinkUpdateResults.
         /// </summary>
         private sealed class SublinkBatchContext
         {
@@ -586,7 +586,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MSublink> _DataList2 = new List<MSublink>();
                         _DataList2.AddRange(_DataList);
-                        Owner._Producer.AsynAddTask(new Action<object>(Owner.UpdateSublinkData), _DataList2);
+                        Owner.uploadQueue.AsynAddTask(new Action<object>(Owner.HandleSublinkUpdateResults), _DataList2);
                         _DataList = new List<MSublink>();
                     }
                 }
@@ -594,8 +594,8 @@ namespace Editor.BLL.Online.Upload
         }
 
         /// <summary>
-        /// Loads idea rows for the given task UUIDs through IdeaBatchReader.ReadIdeaRows, then
-        /// queues the remaining partial batch for AddIdeaData. Exceptions are logged, not rethrown.
+        /// Loads idea rows for the given task UUIDs through IdeaBatchReader.ReadIdeas, then
+        /// queues the remaining partial batch for SaveIdeaAddResult. Exceptions are logged, not rethrown.
         /// </summary>
         private sealed class IdeaTaskLoader
         {
@@ -616,23 +616,23 @@ namespace Editor.BLL.Online.Upload
                     }
 
                     List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    SqlWhere _PlanGroupWhere = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.Equal, string.Empty, taskUuid);
+                    SqlWhere _PlanGroupWhere = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.And, JW_Idea.UUID, taskUuid);
                     _Wheres.Add(_PlanGroupWhere);
 
                     _Context._DataList = new List<MIdea>();
                     BIdea.GetDataReaderUnion(Owner.taskCommand.Key, _Wheres, null, null,
-                        new IDbDataReaderCallBack(_Context.ReadIdeaRows));
-                    // This sends only what ReadIdeaRows left in _DataList; full batches are
+                        new IDbDataReaderCallBack(_Context.ReadIdeas));
+                    // This sends only what ReadIdeas left in _DataList; full batches are
                     // expected to have been queued by the callback.
                     if (_Context._DataList != null && _Context._DataList.Count > 0)
                     {
-                        Owner._Producer.AsynAddTask(new Action<object>(Owner.AddIdeaData),
+                        Owner.uploadQueue.AsynAddTask(new Action<object>(Owner.SaveIdeaAddResult),
                             _Context._DataList);
                     }
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.Get().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -640,7 +640,7 @@ namespace Editor.BLL.Online.Upload
         private sealed partial class IdeaBatchReader
         {
             /// <summary>
-            /// Rows collected by ReadIdeaRows until they are queued; LoadIdeaTasks sets it to a new
+            /// Rows collected by ReadIdeas until they are queued; LoadIdeaTasks sets it to a new
             /// list before the read.
             /// </summary>
             public List<MIdea> _DataList;

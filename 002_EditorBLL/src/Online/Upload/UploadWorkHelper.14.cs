@@ -46,7 +46,7 @@ namespace Editor.BLL.Online.Upload
                     if (TaskOwner.Owner.blockedUuids.ContainsKey(model.PlanUUID) || TaskOwner.Owner.blockedUuids.ContainsKey(model.GroupUUID))
                     {
                         MyTools.CountIncrement(ref TaskOwner.Owner.currentIndex);
-                        TaskOwner.Owner.UpdateProgress(TaskOwner._UploadDataType);
+                        TaskOwner.Owner.ReportProgress(TaskOwner._UploadDataType);
                         continue;
                     }
 
@@ -63,7 +63,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MIdea> newList = new List<MIdea>();
                         newList.AddRange(_DataList);
-                        TaskOwner.Owner.taskQueue.AsynAddTask(TaskOwner.Owner.SaveIdeaAddResult, newList);
+                        TaskOwner.Owner.uploadQueue.AsynAddTask(TaskOwner.Owner.SaveIdeaAddResult, newList);
                         _DataList = new List<MIdea>();
                     }
                 }
@@ -143,7 +143,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MIdea> newList = new List<MIdea>();
                         newList.AddRange(_DataList);
-                        Owner.taskQueue.AsynAddTask(Owner.SaveIdeaUpdateResult, newList);
+                        Owner.uploadQueue.AsynAddTask(Owner.SaveIdeaUpdateResult, newList);
                         _DataList = new List<MIdea>();
                     }
                 }
@@ -173,12 +173,12 @@ namespace Editor.BLL.Online.Upload
                     BKeyword.GetDataReaderUnion(Owner.taskCommand.Key, AllKeywordWheres, null, null, readContext.ReadKeywords);
                     if (readContext._DataList != null && readContext._DataList.Count > 0)
                     {
-                        Owner.taskQueue.AsynAddTask(Owner.SaveKeywordAddResult, readContext._DataList);
+                        Owner.uploadQueue.AsynAddTask(Owner.TreesItem_UploadKeyword_NewSaveAsync, readContext._DataList);
                     }
                 }
                 catch (Exception ex)
                 {
-                    Log4NetHelper.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -214,7 +214,7 @@ namespace Editor.BLL.Online.Upload
                     if (Owner.Owner.blockedUuids.ContainsKey(model.PlanUUID) || Owner.Owner.blockedUuids.ContainsKey(model.GroupUUID))
                     {
                         MyTools.CountIncrement(ref Owner.Owner.currentIndex);
-                        Owner.Owner.UpdateProgress(Owner._UploadDataType);
+                        Owner.Owner.ReportProgress(Owner._UploadDataType);
                         continue;
                     }
 
@@ -231,7 +231,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MKeyword> newList = new List<MKeyword>();
                         newList.AddRange(_DataList);
-                        Owner.Owner.taskQueue.AsynAddTask(Owner.Owner.SaveKeywordAddResult, newList);
+                        Owner.Owner.uploadQueue.AsynAddTask(Owner.Owner.TreesItem_UploadKeyword_NewSaveAsync, newList);
                         _DataList = new List<MKeyword>();
                     }
                 }
@@ -271,7 +271,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MKeyword> newList = new List<MKeyword>();
                         newList.AddRange(_DataList);
-                        Owner.SaveKeywordDeleteResult(newList);
+                        Owner.TreesItem_UploadKeyword_DeleteAsync(newList);
                         _DataList = new List<MKeyword>();
                     }
                 }
@@ -311,7 +311,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MKeyword> newList = new List<MKeyword>();
                         newList.AddRange(_DataList);
-                        Owner.taskQueue.AsynAddTask(Owner.SaveKeywordUpdateResult, newList);
+                        Owner.uploadQueue.AsynAddTask(Owner.UploadKeywordUpdates, newList);
                         _DataList = new List<MKeyword>();
                     }
                 }
@@ -339,7 +339,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    Log4NetHelper.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
 
@@ -364,7 +364,7 @@ namespace Editor.BLL.Online.Upload
                     if (Owner.blockedUuids.ContainsKey(model.PlanUUID))
                     {
                         MyTools.CountIncrement(ref Owner.currentIndex);
-                        Owner.UpdateProgress(_UploadDataType);
+                        Owner.ReportProgress(_UploadDataType);
                         Owner.blockedUuids[model.UUID] = model.ID;
                         continue;
                     }
@@ -373,7 +373,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         model.PlanID = Owner.SuccessIds[model.PlanUUID];
                     }
-                    Owner.taskQueue.AddTask(Owner.UploadGroupAdd, model);
+                    Owner.uploadQueue.AddTask(Owner.UploadGroupAdd, model);
                 }
             }
         }
@@ -401,12 +401,12 @@ namespace Editor.BLL.Online.Upload
                     BGroup.GetDataReaderUnion(Owner.taskCommand.Key, AllGroupWheres, null, null, readContext.ReadGroups);
                     if (readContext._DataList != null && readContext._DataList.Count > 0)
                     {
-                        Owner.taskQueue.AddTask(Owner.UploadGroupAddBatch, readContext._DataList);
+                        Owner.uploadQueue.AddTask(Owner.UploadGroupAddBatch, readContext._DataList);
                     }
                 }
                 catch (Exception ex)
                 {
-                    Log4NetHelper.Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -437,7 +437,7 @@ namespace Editor.BLL.Online.Upload
                     if (Owner.Owner.blockedUuids.ContainsKey(model.PlanUUID))
                     {
                         MyTools.CountIncrement(ref Owner.Owner.currentIndex);
-                        Owner.Owner.UpdateProgress(Owner._UploadDataType);
+                        Owner.Owner.ReportProgress(Owner._UploadDataType);
                         Owner.Owner.blockedUuids[model.UUID] = model.ID;
                         continue;
                     }
@@ -451,7 +451,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MGroup> newList = new List<MGroup>();
                         newList.AddRange(_DataList);
-                        Owner.Owner.taskQueue.AddTask(Owner.Owner.UploadGroupAddBatch, newList);
+                        Owner.Owner.uploadQueue.AddTask(Owner.Owner.UploadGroupAddBatch, newList);
                         _DataList = new List<MGroup>();
                     }
                 }
@@ -486,7 +486,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         List<MGroup> newList = new List<MGroup>();
                         newList.AddRange(_DataList);
-                        Owner.taskQueue.AddTask(Owner.UploadGroupUpdates, newList);
+                        Owner.uploadQueue.AddTask(Owner.UploadGroupUpdates, newList);
                         _DataList = new List<MGroup>();
                     }
                 }
@@ -526,12 +526,12 @@ namespace Editor.BLL.Online.Upload
 
             internal void RunStep5()
             {
-                Context.Owner.RunBatchStepFive(Context.aConn, _GroupIDs);
+                Context.Owner.Update_GroupLHValue(Context.aConn, _GroupIDs);
             }
 
             internal void RunStep6()
             {
-                Context.Owner.RunBatchStepSix(Context.aConn, _GroupIDs);
+                Context.Owner.Update_GroupConditionValue(Context.aConn, _GroupIDs);
             }
 
             internal void RunStep7()
@@ -541,7 +541,7 @@ namespace Editor.BLL.Online.Upload
 
             internal void RunStep8()
             {
-                Context.Owner.RunBatchStepEight(Context.aConn, _GroupIDs);
+                Context.Owner.Update_GroupBusinessValue(Context.aConn, _GroupIDs);
             }
         }
     }

@@ -1,9 +1,8 @@
-using Privonex.MainSDK.Common;
 using System;
+using Editor.Domain.EditorDB;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
-using Editor.DalDB.SQLite;
 using Editor.Domain.Common;
 using Editor.Domain.SQL.Model;
 
@@ -33,7 +32,7 @@ namespace Editor.BLL.Online.Upload
                     // ids, so one delete statement covers the whole list. An empty list still
                     // builds and runs the command, and what it then matches depends on how
                     // GetWhereContain renders an empty set.
-                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Phone.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, DBHelper.CommandTimeout, taskUuid);
+                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Phone.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Phone.UUID, taskUuid);
                     sqlWheres.Add(whereContain);
                     DbCommand dbCommand = Editor.BLL.Factory.DalFactory.EditorDB.Phone.GetDeleteCommand(aConn, sqlWheres);
 
@@ -41,7 +40,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -64,7 +63,7 @@ namespace Editor.BLL.Online.Upload
                 try
                 {
                     List<Editor.Domain.SQL.Model.SqlWhere> sqlWheres = new List<Editor.Domain.SQL.Model.SqlWhere>();
-                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, DBHelper.CommandTimeout, taskUuid);
+                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Sublink.UUID, taskUuid);
                     sqlWheres.Add(whereContain);
                     DbCommand dbCommand = Editor.BLL.Factory.DalFactory.EditorDB.Sublink.GetDeleteCommand(aConn, sqlWheres);
 
@@ -72,7 +71,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -92,7 +91,7 @@ namespace Editor.BLL.Online.Upload
                 try
                 {
                     List<Editor.Domain.SQL.Model.SqlWhere> sqlWheres = new List<Editor.Domain.SQL.Model.SqlWhere>();
-                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Windows.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, DBHelper.CommandTimeout, taskUuid);
+                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Windows.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Windows.UUID, taskUuid);
                     sqlWheres.Add(whereContain);
                     DbCommand dbCommand = Editor.BLL.Factory.DalFactory.EditorDB.Windows.GetDeleteCommand(aConn, sqlWheres);
 
@@ -100,7 +99,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -116,7 +115,7 @@ namespace Editor.BLL.Online.Upload
                 try
                 {
                     List<Editor.Domain.SQL.Model.SqlWhere> sqlWheres = new List<Editor.Domain.SQL.Model.SqlWhere>();
-                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Guides.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, DBHelper.CommandTimeout, taskUuid);
+                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Guides.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Guides.UUID, taskUuid);
                     sqlWheres.Add(whereContain);
                     DbCommand dbCommand = Editor.BLL.Factory.DalFactory.EditorDB.Guides.GetDeleteCommand(aConn, sqlWheres);
 
@@ -124,7 +123,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -140,7 +139,7 @@ namespace Editor.BLL.Online.Upload
                 try
                 {
                     List<Editor.Domain.SQL.Model.SqlWhere> sqlWheres = new List<Editor.Domain.SQL.Model.SqlWhere>();
-                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Lists.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, DBHelper.CommandTimeout, taskUuid);
+                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Lists.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Lists.UUID, taskUuid);
                     sqlWheres.Add(whereContain);
                     DbCommand dbCommand = Editor.BLL.Factory.DalFactory.EditorDB.Lists.GetDeleteCommand(aConn, sqlWheres);
 
@@ -148,7 +147,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -166,7 +165,7 @@ namespace Editor.BLL.Online.Upload
                 try
                 {
                     List<Editor.Domain.SQL.Model.SqlWhere> sqlWheres = new List<Editor.Domain.SQL.Model.SqlWhere>();
-                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Links.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, DBHelper.CommandTimeout, taskUuid);
+                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.Links.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Links.UUID, taskUuid);
                     sqlWheres.Add(whereContain);
                     DbCommand dbCommand = Editor.BLL.Factory.DalFactory.EditorDB.Links.GetDeleteCommand(aConn, sqlWheres);
 
@@ -174,7 +173,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -190,7 +189,7 @@ namespace Editor.BLL.Online.Upload
                 try
                 {
                     List<Editor.Domain.SQL.Model.SqlWhere> sqlWheres = new List<Editor.Domain.SQL.Model.SqlWhere>();
-                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, DBHelper.CommandTimeout, taskUuid);
+                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_PCShortSublinks.UUID, taskUuid);
                     sqlWheres.Add(whereContain);
                     DbCommand dbCommand = Editor.BLL.Factory.DalFactory.EditorDB.PCShortSublinks.GetDeleteCommand(aConn, sqlWheres);
 
@@ -198,7 +197,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -214,7 +213,7 @@ namespace Editor.BLL.Online.Upload
                 try
                 {
                     List<Editor.Domain.SQL.Model.SqlWhere> sqlWheres = new List<Editor.Domain.SQL.Model.SqlWhere>();
-                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, DBHelper.CommandTimeout, taskUuid);
+                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, taskUuid);
                     sqlWheres.Add(whereContain);
                     DbCommand dbCommand = Editor.BLL.Factory.DalFactory.EditorDB.MobileShortSublinks.GetDeleteCommand(aConn, sqlWheres);
 
@@ -222,7 +221,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }
@@ -240,7 +239,7 @@ namespace Editor.BLL.Online.Upload
                 try
                 {
                     List<Editor.Domain.SQL.Model.SqlWhere> sqlWheres = new List<Editor.Domain.SQL.Model.SqlWhere>();
-                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.Task, DBHelper.CommandTimeout, taskUuid);
+                    Editor.Domain.SQL.Model.SqlWhere whereContain = Editor.BLL.Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_ShortGuides.UUID, taskUuid);
                     sqlWheres.Add(whereContain);
                     DbCommand dbCommand = Editor.BLL.Factory.DalFactory.EditorDB.ShortGuides.GetDeleteCommand(aConn, sqlWheres);
 
@@ -248,7 +247,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
         }

@@ -33,15 +33,15 @@ namespace Editor.BLL.Online.Upload
                 // returns false without writing.
                 switch (d.TagType)
                 {
-                    case Editor.Domain.CommEnum.ETagType.add:
+                    case Editor.Domain.CommEnum.ETagType.Add:
                         {
                             return this.SaveAddPlans(c, d);
                         }
-                    case Editor.Domain.CommEnum.ETagType.modify:
+                    case Editor.Domain.CommEnum.ETagType.Update:
                         {
                             return this.UpdatePlans(c, d);
                         }
-                    case Editor.Domain.CommEnum.ETagType.delete:
+                    case Editor.Domain.CommEnum.ETagType.Delete:
                         {
                             return this.DeletePlans(c, d);
                         }
@@ -74,18 +74,18 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                Editor.Domain.CommEnum.EUploadDataType dataType = Editor.Domain.CommEnum.EUploadDataType.plan;
+                Editor.Domain.CommEnum.EUploadDataType dataType = Editor.Domain.CommEnum.EUploadDataType.Plan;
                 System.Data.Common.DbCommand t_PlanAdd_command = null;
-                // Commands are cached per data type in tott4m13RW. Once built, the same command is
+                // Commands are cached per data type in addCommands. Once built, the same command is
                 // reused for every later save item, even when a different connection is passed in.
-                if (tott4m13RW.ContainsKey(dataType))
+                if (addCommands.ContainsKey(dataType))
                 {
-                    t_PlanAdd_command = tott4m13RW[dataType];
+                    t_PlanAdd_command = addCommands[dataType];
                 }
                 else
                 {
                     t_PlanAdd_command = Factory.DalFactory.EditorDB.Plan.GetUploadAddCommand(c, 0, 0);
-                    tott4m13RW[dataType] = t_PlanAdd_command;
+                    addCommands[dataType] = t_PlanAdd_command;
                 }
                 System.Data.Common.DbCommand t_PlanUpdate_command = null;
                 if (UpdateChildIdCommands.ContainsKey(dataType))
@@ -102,14 +102,14 @@ namespace Editor.BLL.Online.Upload
                     // The plan is marked in mTreeModify before its rows are written, so an item
                     // whose write throws is still marked.
                     mTreeModify.SetPlanModify(t_Value.UUID);
-                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_PlanAdd_command, "@UUID", t_Value.UUID);
-                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_PlanAdd_command, "@ID", t_Value.ID);
+                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_PlanAdd_command, "UUID", t_Value.UUID);
+                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_PlanAdd_command, "ID", t_Value.ID);
                     // For each item the add command runs before the child-ID update, and both get
                     // the same UUID and ID. A failure stops the loop with earlier items already
                     // written, and the method returns false.
                     Factory.DalFactory.EditorDB.Plan.ExecuteNonQuery(t_PlanAdd_command);
-                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_PlanUpdate_command, "@UUID", t_Value.UUID);
-                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_PlanUpdate_command, "@ID", t_Value.ID);
+                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_PlanUpdate_command, "UUID", t_Value.UUID);
+                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_PlanUpdate_command, "ID", t_Value.ID);
                     Factory.DalFactory.EditorDB.Plan.ExecuteNonQuery(t_PlanUpdate_command);
                 }
                 return true;
@@ -136,7 +136,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                Editor.Domain.CommEnum.EUploadDataType dataType = Editor.Domain.CommEnum.EUploadDataType.plan;
+                Editor.Domain.CommEnum.EUploadDataType dataType = Editor.Domain.CommEnum.EUploadDataType.Plan;
                 System.Data.Common.DbCommand t_delete_command = null;
                 // Like the add commands, the delete command is built on first use and reused for
                 // later plan deletes.
@@ -154,7 +154,7 @@ namespace Editor.BLL.Online.Upload
                     // The plan is marked as deleted before its row is removed, so it stays marked
                     // even if the delete throws.
                     mTreeModify.SetPlanDelete(t_Value.UUID);
-                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_delete_command, "@UUID", t_Value.UUID);
+                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_delete_command, "UUID", t_Value.UUID);
                     Factory.DalFactory.EditorDB.Plan.ExecuteNonQuery(t_delete_command);
                 }
                 // Cleanup is keyed by the items' ID values, while the per-item delete above is
@@ -167,7 +167,7 @@ namespace Editor.BLL.Online.Upload
                      // Each of the ten cleanup actions catches and logs its own errors, so
                      // DeletePlans still returns true when a cleanup batch fails; the failure
                      // shows only in the log.
-                     Pro.Common.Helper.NewParallel.Invoke(() =>
+                     System.Threading.Tasks.Parallel.Invoke(() =>
                     {
                         ProcessPlanBatches(c, _AppIDs);
                     },
@@ -748,7 +748,7 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
                 {
                     return false;
                 }
-                Editor.Domain.CommEnum.EUploadDataType dataType = Editor.Domain.CommEnum.EUploadDataType.plan;
+                Editor.Domain.CommEnum.EUploadDataType dataType = Editor.Domain.CommEnum.EUploadDataType.Plan;
                 System.Data.Common.DbCommand t_update_command = null;
                 // updateCommands is shared with UpdateAccounts; the plan command sits under the
                 // plan key, so the two never overwrite each other.
@@ -767,7 +767,7 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
                     // the write throws.
                     mTreeModify.SetPlanModify(t_Value.UUID);
                     // A modify binds only @UUID, unlike an add, which also binds @ID.
-                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_update_command, "@UUID", t_Value.UUID);
+                    Factory.DalFactory.EditorDB.Plan.SetParameter(t_update_command, "UUID", t_Value.UUID);
                     Factory.DalFactory.EditorDB.Plan.ExecuteNonQuery(t_update_command);
                 }
                 return true;
@@ -795,12 +795,12 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
                 {
                     return;
                 }
-                var t_UploadDataType = Editor.Domain.CommEnum.EUploadDataType.account;
+                var t_UploadDataType = Editor.Domain.CommEnum.EUploadDataType.Account;
                 if (checkResult.Result.ContainsKey(t_UploadDataType))
                 {
                     // The three syncs start only when the check result has an account entry, and
                     // they run in parallel.
-                    Pro.Common.Helper.NewParallel.Invoke(() =>
+                    System.Threading.Tasks.Parallel.Invoke(() =>
                     {
                         StartPlanSync();
                     },
@@ -856,18 +856,18 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
                 {
                     return;
                 }
-                var eUploadDataType = Editor.Domain.CommEnum.EUploadDataType.account;
-                var t_ETagType = Editor.Domain.CommEnum.ETagType.modify;
+                var eUploadDataType = Editor.Domain.CommEnum.EUploadDataType.Account;
+                var t_ETagType = Editor.Domain.CommEnum.ETagType.Update;
                 // Returns without queuing anything when there is no account modify entry or its
                 // list is empty.
                 if (checkResult.Result[eUploadDataType] == null || (!checkResult.Result[eUploadDataType].ContainsKey(t_ETagType)) || checkResult.Result[eUploadDataType][t_ETagType].Count == 0)
                 {
                     return;
                 }
-                // The account is looked up by taskCommand.Key and handed to lcatJ4eFvS through
+                // The account is looked up by taskCommand.Key and handed to uploadQueue through
                 // AsynAddTask, which runs HandleUploadResult with it as the argument.
                 var accountInfo = Editor.BLL.EditorDB.BAccount.GetByAccountID(this.taskCommand.Key);
-                lcatJ4eFvS.AsynAddTask(HandleUploadResult, accountInfo);
+                uploadQueue.AsynAddTask(HandleUploadResult, accountInfo);
             }
             catch (Exception e)
             {
@@ -890,8 +890,8 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
                 {
                     return;
                 }
-                var t_UploadDataType = Editor.Domain.CommEnum.EUploadDataType.account;
-                var t_ETagType = Editor.Domain.CommEnum.ETagType.modify;
+                var t_UploadDataType = Editor.Domain.CommEnum.EUploadDataType.Account;
+                var t_ETagType = Editor.Domain.CommEnum.ETagType.Update;
                 // An argument that is not an MAccount becomes null here and is still passed to
                 // UpdateAccount.
                 var t_AccountInfo = c as Editor.Domain.EditorDB.MAccount;
@@ -949,15 +949,15 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
                 // without touching the database.
                 switch (d.TagType)
                 {
-                    case Editor.Domain.CommEnum.ETagType.add:
+                    case Editor.Domain.CommEnum.ETagType.Add:
                         {
                             return this.SkipAddPlans(c, d);
                         }
-                    case Editor.Domain.CommEnum.ETagType.modify:
+                    case Editor.Domain.CommEnum.ETagType.Update:
                         {
                             return this.UpdateAccounts(c, d);
                         }
-                    case Editor.Domain.CommEnum.ETagType.delete:
+                    case Editor.Domain.CommEnum.ETagType.Delete:
                         {
                             return this.SkipDeletePlans(c, d);
                         }
@@ -1012,7 +1012,7 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
                 {
                     return false;
                 }
-                Editor.Domain.CommEnum.EUploadDataType dataType = Editor.Domain.CommEnum.EUploadDataType.account;
+                Editor.Domain.CommEnum.EUploadDataType dataType = Editor.Domain.CommEnum.EUploadDataType.Account;
                 System.Data.Common.DbCommand t_update_command = null;
                 // updateCommands is shared with UpdatePlans. The account command lives under the
                 // account key and is built once, then reused for every later account save.
@@ -1025,7 +1025,7 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
                     t_update_command = Factory.DalFactory.EditorDB.Account.GetUploadUpdateCommand(c, 0);
                     updateCommands[dataType] = t_update_command;
                 }
-                Factory.DalFactory.EditorDB.Account.SetParameter(t_update_command, "@UUID", 0);
+                Factory.DalFactory.EditorDB.Account.SetParameter(t_update_command, "UUID", 0);
                 Factory.DalFactory.EditorDB.Account.ExecuteNonQuery(t_update_command);
                 return true;
             }

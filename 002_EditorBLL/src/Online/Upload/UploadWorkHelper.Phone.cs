@@ -1,6 +1,5 @@
 using Bootstrap2;
 using Editor.BLL.Factory;
-using Editor.DalInterface.Other;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common.Upload;
@@ -29,7 +28,7 @@ namespace Editor.BLL.Online.Upload
                 // A cancelled or finished task returns before any counting or sending takes place.
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
                 var dataType = EUploadDataType.Phone;
-                var tagType = ETagType.Modify;
+                var tagType = ETagType.Add;
                 // A null bucket, a missing tag or an empty list returns before anything is counted
                 // or reported.
                 if (checkResult.Result[dataType] == null
@@ -51,7 +50,7 @@ namespace Editor.BLL.Online.Upload
                         // passed by ref so the shared field is changed in place.
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }
@@ -60,7 +59,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }
@@ -108,7 +107,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
                 var dataType = EUploadDataType.Phone;
-                var tagType = ETagType.Modify;
+                var tagType = ETagType.Add;
 
                 // The "as" cast yields null instead of throwing when tag is not a List<MPhone>.
                 var uploadUUIDs = tag as List<MPhone>;
@@ -173,7 +172,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }
@@ -257,7 +256,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
                 var dataType = EUploadDataType.Phone;
-                var tagType = ETagType.Append;
+                var tagType = ETagType.Update;
                 if (checkResult.Result[dataType] == null
     || !checkResult.Result[dataType].ContainsKey(tagType)
     || checkResult.Result[dataType][tagType].Count == 0)
@@ -271,7 +270,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }
@@ -280,7 +279,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }
@@ -319,12 +318,12 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
                 var dataType = EUploadDataType.Phone;
-                var tagType = ETagType.Append;
+                var tagType = ETagType.Update;
 
                 var uploadUUIDs = tag as List<MPhone>;
-                // Accepted Append items are queued under the Append tag, which SaveItemByTagType
+                // Accepted Update items are queued under the Update tag, which SavePhoneItem
                 // later routes to UpdatePhoneItems.
-                var uploadData = uploadService.iZ42cgGWEL(uploadUUIDs);
+                var uploadData = uploadService.UpdatePhoneData(uploadUUIDs);
                 if (uploadData.SuccessItems != null && uploadData.SuccessItems.Count > 0)
                 {
                     var saveItem = new UploadSaveItem()
@@ -358,20 +357,20 @@ namespace Editor.BLL.Online.Upload
         /// <param name="dbConn"></param>
         /// <param name="saveItem"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool SaveItemByTagType(DbConnection dbConn, UploadSaveItem saveItem)
+        private bool SavePhoneItem(DbConnection dbConn, UploadSaveItem saveItem)
         {
             try
             {
                 // A cancelled or finished task writes nothing and reports false to the caller.
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return false;
                 // Only TagType is read here; UploadDataType is not checked, so every save item
-                // goes to the phone writers. Modify goes to the insert path and Append goes to the
+                // goes to the phone writers. Add goes to the insert path and Update goes to the
                 // update path.
                 switch (saveItem.TagType)
                 {
-                    case ETagType.Modify:
+                    case ETagType.Add:
                         return InsertPhoneItems(dbConn, saveItem);
-                    case ETagType.Append:
+                    case ETagType.Update:
                         return UpdatePhoneItems(dbConn, saveItem);
                     case ETagType.Delete:
                         return DeletePhoneItems(dbConn, saveItem);
@@ -405,14 +404,14 @@ namespace Editor.BLL.Online.Upload
                 // The first call builds this command on the dbConn it was given and caches it by
                 // data type only; later calls reuse the cached command even when a different
                 // dbConn is passed in.
-                if (tott4m13RW.ContainsKey(dataType))
+                if (addCommands.ContainsKey(dataType))
                 {
-                    cmd = tott4m13RW[dataType];
+                    cmd = addCommands[dataType];
                 }
                 else
                 {
                     cmd = DalFactory.EditorDB.Phone.GetUploadAddCommand(dbConn, 0, 0, 0, 0);
-                    tott4m13RW[dataType] = cmd;
+                    addCommands[dataType] = cmd;
                 }
 
                 // Rows are written one by one with no enclosing transaction here. If one execute
@@ -423,12 +422,12 @@ namespace Editor.BLL.Online.Upload
                 {
                     // The group is marked as modified in the tree before its row is written, so
                     // the mark stays set even if the execute below throws.
-                    mTreeModify.SetChildModify(EDataType.PhoneGroup, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Phone, item.GroupUUID);
 
-                    DalFactory.EditorDB.Phone.SetParameter(cmd, PhoneColumns.UUID.AString(), item.UUID);
-                    DalFactory.EditorDB.Phone.SetParameter(cmd, PhoneColumns.PlanID.AString(), item.PlanID);
-                    DalFactory.EditorDB.Phone.SetParameter(cmd, PhoneColumns.GroupID.AString(), item.GroupID);
-                    DalFactory.EditorDB.Phone.SetParameter(cmd, PhoneColumns.ID.AString(), item.ID);
+                    DalFactory.EditorDB.Phone.SetParameter(cmd, JW_Phone.UUID, item.UUID);
+                    DalFactory.EditorDB.Phone.SetParameter(cmd, JW_Phone.PlanID, item.PlanID);
+                    DalFactory.EditorDB.Phone.SetParameter(cmd, JW_Phone.GroupID, item.GroupID);
+                    DalFactory.EditorDB.Phone.SetParameter(cmd, JW_Phone.ID, item.ID);
                     DalFactory.EditorDB.Phone.ExecuteNonQuery(cmd);
                 }
 
@@ -470,8 +469,8 @@ namespace Editor.BLL.Online.Upload
                 foreach (var item in saveItem.Items)
                 {
                     // Only the UUID parameter is set for a delete; the other columns play no part.
-                    mTreeModify.SetChildModify(EDataType.PhoneGroup, item.GroupUUID);
-                    DalFactory.EditorDB.Phone.SetParameter(cmd, PhoneColumns.UUID.AString(), item.UUID);
+                    mTreeModify.SetChildModify(EDataType.Phone, item.GroupUUID);
+                    DalFactory.EditorDB.Phone.SetParameter(cmd, JW_Phone.UUID, item.UUID);
                     DalFactory.EditorDB.Phone.ExecuteNonQuery(cmd);
                 }
 
@@ -511,8 +510,8 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Only the UUID parameter is set for this update, so the same cached command
                     // serves every item.
-                    mTreeModify.SetChildModify(EDataType.PhoneGroup, item.GroupUUID);
-                    DalFactory.EditorDB.Phone.SetParameter(cmd, PhoneColumns.UUID.AString(), item.UUID);
+                    mTreeModify.SetChildModify(EDataType.Phone, item.GroupUUID);
+                    DalFactory.EditorDB.Phone.SetParameter(cmd, JW_Phone.UUID, item.UUID);
                     DalFactory.EditorDB.Phone.ExecuteNonQuery(cmd);
                 }
 
@@ -541,7 +540,7 @@ namespace Editor.BLL.Online.Upload
                     DispatchSublinkCheckTypeThree();
                     // This starts only after the sublink delete dispatch has returned, and it does
                     // not return until both of these calls have finished.
-                    NewParallel.Invoke(StartPhoneQueue,
+                    System.Threading.Tasks.Parallel.Invoke(StartPhoneQueue,
                         StartPhoneProcess);
                 }
             }
@@ -561,7 +560,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
                 var dataType = EUploadDataType.Sublink;
-                var tagType = ETagType.Modify;
+                var tagType = ETagType.Add;
                 if (checkResult.Result[dataType] == null
                     || !checkResult.Result[dataType].ContainsKey(tagType)
                     || checkResult.Result[dataType][tagType].Count == 0)
@@ -575,7 +574,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }
@@ -584,7 +583,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }
@@ -604,7 +603,7 @@ namespace Editor.BLL.Online.Upload
                 if (modifyUUIDs.Count == 0) return;
                 var collectionsList = TaskSplitHelper<long>.SplitCollectionsByPer(modifyUUIDs, EditorConfig.TaskCount);
 
-                Parallel.ForEach(collectionsList, Eqss3dDetk);
+                Parallel.ForEach(collectionsList, QueueSublinkUpload);
             }
             catch (Exception ex)
             {
@@ -623,7 +622,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
                 var dataType = EUploadDataType.Sublink;
-                var tagType = ETagType.Modify;
+                var tagType = ETagType.Add;
 
                 // Sublink batches are expected as List<MSublink>; if tag is any other type, the
                 // "as" cast yields null.
@@ -682,7 +681,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }
@@ -763,7 +762,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
                 var dataType = EUploadDataType.Sublink;
-                var tagType = ETagType.Append;
+                var tagType = ETagType.Update;
                 if (checkResult.Result[dataType] == null
     || !checkResult.Result[dataType].ContainsKey(tagType)
     || checkResult.Result[dataType][tagType].Count == 0)
@@ -777,7 +776,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }
@@ -786,7 +785,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         MyTools.CountIncrement(ref currentIndex);
 
-                        IbjdV7ATCS(dataType);
+                        ReportProgress(dataType);
 
                         continue;
                     }

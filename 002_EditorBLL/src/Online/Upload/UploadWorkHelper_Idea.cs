@@ -45,7 +45,7 @@ namespace Editor.BLL.Online.Upload
                 if (this.taskCommand.IsCancel || this.taskCommand.IsComplate) return;
 
                 loader._UploadDataType = EUploadDataType.Idea;
-                ETagType _TagType = ETagType.New;
+                ETagType _TagType = ETagType.Add;
 
                 // Nothing to do when this data type has no entry, no New list, or an empty one.
                 if (this.checkResult.Result[loader._UploadDataType] == null ||
@@ -70,14 +70,14 @@ namespace Editor.BLL.Online.Upload
                         // total even though they are never sent. Example: 10 items with 2 blocked,
                         // 1 locked and 1 skipped add 4 here and leave 6 for upload.
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(loader._UploadDataType);
+                        ReportProgress(loader._UploadDataType);
                         continue;
                     }
                     if (this.lockedUuids.ContainsKey(item.PlanUuid) ||
                         this.lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(loader._UploadDataType);
+                        ReportProgress(loader._UploadDataType);
                         continue;
                     }
                     if (this.skippedUuids.ContainsKey(item.PlanUuid) ||
@@ -122,7 +122,7 @@ namespace Editor.BLL.Online.Upload
                 if (this.taskCommand.IsCancel || this.taskCommand.IsComplate) return;
 
                 EUploadDataType _UploadDataType = EUploadDataType.Idea;
-                ETagType _TagType = ETagType.New;
+                ETagType _TagType = ETagType.Add;
 
                 // A non-list argument becomes null here and is passed on as is.
                 List<MIdea> rows = obj as List<MIdea>;
@@ -197,7 +197,7 @@ namespace Editor.BLL.Online.Upload
                         this.blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgress(_UploadDataType);
                         continue;
                     }
                     if (this.skippedUuids.ContainsKey(item.PlanUuid) ||
@@ -303,14 +303,14 @@ namespace Editor.BLL.Online.Upload
                         this.blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgress(_UploadDataType);
                         continue;
                     }
                     if (this.lockedUuids.ContainsKey(item.PlanUuid) ||
                         this.lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgress(_UploadDataType);
                         continue;
                     }
                     if (this.skippedUuids.ContainsKey(item.PlanUuid) ||
@@ -402,7 +402,7 @@ namespace Editor.BLL.Online.Upload
 
                 switch (saveItem.TagType)
                 {
-                    case ETagType.New:
+                    case ETagType.Add:
                         {
                             return this.ApplyIdeaAdds(conn, saveItem);
                         }
@@ -439,19 +439,19 @@ namespace Editor.BLL.Online.Upload
 
                 DbCommand cmd = null;
 
-                // The command is built once per data type, cached in tott4m13RW and reused for
+                // The command is built once per data type, cached in addCommands and reused for
                 // every later batch. It stays bound to the connection passed on the first call, so
                 // a later call with another connection still gets the cached command.
-                if (this.tott4m13RW.ContainsKey(_UploadDataType))
+                if (this.addCommands.ContainsKey(_UploadDataType))
                 {
-                    cmd = this.tott4m13RW[_UploadDataType];
+                    cmd = this.addCommands[_UploadDataType];
                 }
                 else
                 {
                     cmd = DalFactory.EditorDB.Idea.GetUploadAddCommand(conn,
                         0, 0, 0, 0);
 
-                    this.tott4m13RW[_UploadDataType] = cmd;
+                    this.addCommands[_UploadDataType] = cmd;
                 }
 
                 // Every parameter is set again for each item before execution, so no value carries
@@ -594,9 +594,9 @@ namespace Editor.BLL.Online.Upload
                 if (this.checkResult.Result.ContainsKey(_UploadDataType))
                 {
                     // Keyword deletions are dispatched and finish first, before StartIdeaQueue and
-                    // StartKeywordQueue are handed to NewParallel.Invoke.
+                    // StartKeywordQueue are handed to System.Threading.Tasks.Parallel.Invoke.
                     DispatchKeywordDeleteChecks();
-                    NewParallel.Invoke(StartIdeaQueue, StartKeywordQueue);
+                    System.Threading.Tasks.Parallel.Invoke(StartIdeaQueue, StartKeywordQueue);
                 }
             }
             catch (Exception e)
@@ -624,7 +624,7 @@ namespace Editor.BLL.Online.Upload
                 if (this.taskCommand.IsCancel || this.taskCommand.IsComplate) return;
 
                 loader._UploadDataType = EUploadDataType.Keyword;
-                ETagType _TagType = ETagType.New;
+                ETagType _TagType = ETagType.Add;
 
                 if (this.checkResult.Result[loader._UploadDataType] == null ||
                     !this.checkResult.Result[loader._UploadDataType].ContainsKey(_TagType) ||
@@ -641,14 +641,14 @@ namespace Editor.BLL.Online.Upload
                         this.blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(loader._UploadDataType);
+                        ReportProgress(loader._UploadDataType);
                         continue;
                     }
                     if (this.lockedUuids.ContainsKey(item.PlanUuid) ||
                         this.lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(loader._UploadDataType);
+                        ReportProgress(loader._UploadDataType);
                         continue;
                     }
                     if (this.skippedUuids.ContainsKey(item.PlanUuid) ||
@@ -689,7 +689,7 @@ namespace Editor.BLL.Online.Upload
                 if (this.taskCommand.IsCancel || this.taskCommand.IsComplate) return;
 
                 EUploadDataType _UploadDataType = EUploadDataType.Keyword;
-                ETagType _TagType = ETagType.New;
+                ETagType _TagType = ETagType.Add;
 
                 List<MKeyword> rows = obj as List<MKeyword>;
 
@@ -756,7 +756,7 @@ namespace Editor.BLL.Online.Upload
                         this.blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgress(_UploadDataType);
                         continue;
                     }
                     if (this.skippedUuids.ContainsKey(item.PlanUuid) ||
@@ -863,14 +863,14 @@ namespace Editor.BLL.Online.Upload
                         this.blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgress(_UploadDataType);
                         continue;
                     }
                     if (this.lockedUuids.ContainsKey(item.PlanUuid) ||
                         this.lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgress(_UploadDataType);
                         continue;
                     }
                     if (this.skippedUuids.ContainsKey(item.PlanUuid) ||
