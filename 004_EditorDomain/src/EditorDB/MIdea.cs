@@ -9,6 +9,11 @@ namespace Editor.Domain.EditorDB
     /// </summary>
     public class MIdea
     {
+        /// <summary>
+        /// 上传时记下的修改列（不入库）
+        /// </summary>
+        public System.Collections.Generic.List<Editor.Domain.Common.ModfColumn> Modfs { get; set; } = new System.Collections.Generic.List<Editor.Domain.Common.ModfColumn>();
+
         #region 列
         public long UUID { get; set; }
         public long ID { get; set; }

@@ -206,7 +206,7 @@ namespace Editor.BLL.Online.Upload
         {
             // The result starts empty for the Guide type. After an exception it comes back holding
             // only the entries recorded before the failure.
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Guide);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Guides);
             try
             {
                 APIResult result2 = new APIResult();
@@ -233,7 +233,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 fail = result2.Failures[0];
                             }
-                            this.AddFailureItem(ref result, guides.UUID, this.GetFWType(EUploadDataType.Guide), fail);
+                            this.AddFailureItem(ref result, guides.UUID, this.GetFWType(EUploadDataType.Guides), fail);
                             continue;
                         }
                         // A response can carry both failures and successes. The first failure is
@@ -248,7 +248,7 @@ namespace Editor.BLL.Online.Upload
                                 desc = type2.failures[0].type,
                                 message = type2.failures[0].message
                             };
-                            this.AddFailureItem(ref result, guides.UUID, this.GetFWType(EUploadDataType.Guide), item);
+                            this.AddFailureItem(ref result, guides.UUID, this.GetFWType(EUploadDataType.Guides), item);
                         }
                         if ((type2.success != null) && (type2.success.Count > 0))
                         {
@@ -257,13 +257,13 @@ namespace Editor.BLL.Online.Upload
                             // ID.
                             guides.ID = type2.success[0].id;
                             this.AddSuccessItem(ref result, guides.UUID, guides.ID, guides.PlanUUID, guides.PlanID, guides.GroupUUID, guides.GroupID);
-                            this.csvLogHelper.AddWriteTask<MGuides>(guides, EUploadDataType.Guide, ETagType.Add);
+                            this.csvLogHelper.AddWriteTask<MGuides>(guides, EUploadDataType.Guides, ETagType.Add);
                         }
                         continue;
                     }
                     // A null from the build step means the request could not be built, so the
                     // guide fails without any call to the service.
-                    this.AddFailureItem(ref result, guides.UUID, this.GetFWType(EUploadDataType.Guide), null);
+                    this.AddFailureItem(ref result, guides.UUID, this.GetFWType(EUploadDataType.Guides), null);
                 }
             }
             catch (Exception exception)
@@ -276,7 +276,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult UploadGuidesStatus(List<MGuides> c)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Guide);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Guides);
             try
             {
                 APIResult result2 = new APIResult();
@@ -292,7 +292,7 @@ namespace Editor.BLL.Online.Upload
                     type.status = StringTable.StringTable.Get(21406);
                     Pro.QH360API.Model.Response.FengWuResponse.UpdateStatusByIdListType type3 = null;
                     result2 = service.updateStatusByIdList(type, out type3);
-                    if ((type3 == null) || (result2.Status == ResultStatus.FAIL))
+                    if ((type3 == null) || (result2.Status == ResultStatus.Failure))
                     {
                         FailureItem item = null;
                         if ((result2.Failures != null) && (result2.Failures.Count > 0))
@@ -307,7 +307,7 @@ namespace Editor.BLL.Online.Upload
                         }
                         foreach (MGuides guides2 in c)
                         {
-                            this.AddFailureItem(ref result, guides2.UUID, this.GetFWType(EUploadDataType.Guide), item);
+                            this.AddFailureItem(ref result, guides2.UUID, this.GetFWType(EUploadDataType.Guides), item);
                         }
                     }
                 }
@@ -318,7 +318,7 @@ namespace Editor.BLL.Online.Upload
                     foreach (MGuides guides3 in c)
                     {
                         dictionary[guides3.ID] = guides3.ID;
-                        this.AddFailureItem(ref result, guides3.UUID, this.GetFWType(EUploadDataType.Guide), null);
+                        this.AddFailureItem(ref result, guides3.UUID, this.GetFWType(EUploadDataType.Guides), null);
                     }
                 }
                 // Guides not recorded as failed are reported as successes and logged with the
@@ -328,7 +328,7 @@ namespace Editor.BLL.Online.Upload
                     if (!dictionary.ContainsKey(guides4.ID))
                     {
                         this.AddSuccessItem(ref result, guides4.UUID, guides4.ID, guides4.PlanUUID, guides4.PlanID, guides4.GroupUUID, guides4.GroupID);
-                        this.csvLogHelper.AddWriteTask<MGuides>(guides4, EUploadDataType.Guide, ETagType.Pause);
+                        this.csvLogHelper.AddWriteTask<MGuides>(guides4, EUploadDataType.Guides, ETagType.Delete);
                     }
                 }
             }
@@ -342,7 +342,7 @@ namespace Editor.BLL.Online.Upload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal UploadDataResult UploadGuidesUpdate(List<MGuides> c)
         {
-            UploadDataResult result = new UploadDataResult(EUploadDataType.Guide);
+            UploadDataResult result = new UploadDataResult(EUploadDataType.Guides);
             try
             {
                 APIResult result2 = new APIResult();
@@ -689,7 +689,7 @@ namespace Editor.BLL.Online.Upload
                         // A missing response or a FAIL status is treated as failure of the whole
                         // batch. Every guide sent gets the first transport-level failure, or null
                         // when the service gave none.
-                        if ((type == null) || (result2.Status == ResultStatus.FAIL))
+                        if ((type == null) || (result2.Status == ResultStatus.Failure))
                         {
                             FailureItem item = null;
                             if ((result2.Failures != null) && (result2.Failures.Count > 0))
@@ -705,7 +705,7 @@ namespace Editor.BLL.Online.Upload
                             }
                             foreach (MGuides guides2 in list)
                             {
-                                this.AddFailureItem(ref result, guides2.UUID, this.GetFWType(EUploadDataType.Guide), item);
+                                this.AddFailureItem(ref result, guides2.UUID, this.GetFWType(EUploadDataType.Guides), item);
                             }
                         }
                         else if ((type.failures != null) && (type.failures.Count > 0))
@@ -736,7 +736,7 @@ namespace Editor.BLL.Online.Upload
                                 // Marking the failed ID here does two things: the status step
                                 // below skips the guide, and the final success loop leaves it out.
                                 dictionary[guides4.ID] = guides4.ID;
-                                this.AddFailureItem(ref result, guides4.UUID, this.GetFWType(EUploadDataType.Guide), item2);
+                                this.AddFailureItem(ref result, guides4.UUID, this.GetFWType(EUploadDataType.Guides), item2);
                             }
                         }
                     }
@@ -760,7 +760,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         Pro.QH360API.Model.Response.FengWuResponse.UpdateStatusByIdListType type5 = null;
                         result2 = service.updateStatusByIdList(type4, out type5);
-                        if ((type5 == null) || (result2.Status == ResultStatus.FAIL))
+                        if ((type5 == null) || (result2.Status == ResultStatus.Failure))
                         {
                             FailureItem item3 = null;
                             if ((result2.Failures != null) && (result2.Failures.Count > 0))
@@ -773,7 +773,7 @@ namespace Editor.BLL.Online.Upload
                             }
                             foreach (MGuides guides7 in list3)
                             {
-                                this.AddFailureItem(ref result, guides7.UUID, this.GetFWType(EUploadDataType.Guide), item3);
+                                this.AddFailureItem(ref result, guides7.UUID, this.GetFWType(EUploadDataType.Guides), item3);
                             }
                         }
                     }
@@ -786,7 +786,7 @@ namespace Editor.BLL.Online.Upload
                     if (!dictionary.ContainsKey(guides8.ID))
                     {
                         this.AddSuccessItem(ref result, guides8.UUID, guides8.ID, guides8.PlanUUID, guides8.PlanID, guides8.GroupUUID, guides8.GroupID);
-                        this.csvLogHelper.AddWriteTask<MGuides>(guides8, EUploadDataType.Guide, ETagType.Update);
+                        this.csvLogHelper.AddWriteTask<MGuides>(guides8, EUploadDataType.Guides, ETagType.Update);
                     }
                 }
             }

@@ -5,9 +5,6 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.Config;
-using Editor.Domain.DB.Sqlite;
-using Editor.Domain.Db.DTO;
-using Editor.Domain.Db.Models;
 using Editor.Domain.EditorDB;
 using Pro.Common;
 using Pro.Common.Helper;
@@ -38,7 +35,7 @@ namespace Editor.BLL.Online.Upload
                 // started, this method does not check these flags again.
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return;
 
-                EUploadDataType _UploadDataType = EUploadDataType.GuideTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Guides;
 
                 _GuidesLoader._UploadDataType = _UploadDataType;
 
@@ -46,13 +43,13 @@ namespace Editor.BLL.Online.Upload
                 // throws, and the exception is only logged by the catch below.
                 var _userStateResults = checkResult.Result[_UploadDataType];
 
-                if (_userStateResults == null || !_userStateResults.ContainsKey(ETagType.add))
+                if (_userStateResults == null || !_userStateResults.ContainsKey(ETagType.Add))
                     return;
 
-                if (_userStateResults[ETagType.add].Count == 0)
+                if (_userStateResults[ETagType.Add].Count == 0)
                     return;
 
-                var _MGuidesUploadItems = _userStateResults[ETagType.add];
+                var _MGuidesUploadItems = _userStateResults[ETagType.Add];
 
                 var _newDatas = new List<long>();
 
@@ -68,14 +65,14 @@ namespace Editor.BLL.Online.Upload
                         // Blocked items still count toward progress. They advance currentIndex and
                         // the per-type data count but are never uploaded.
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
 
                     if (lockedUuids.ContainsKey(_UploadCheckItem.PlanUuid) || lockedUuids.ContainsKey(_UploadCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
 
@@ -119,9 +116,9 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return;
 
-                EUploadDataType _UploadDataType = EUploadDataType.GuideTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Guides;
 
-                ETagType _UploadTagType = ETagType.add;
+                ETagType _UploadTagType = ETagType.Add;
 
                 var _UploadDatas = _UploadObjs as List<MGuides>;
 
@@ -171,17 +168,17 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return;
 
-                EUploadDataType _UploadDataType = EUploadDataType.GuideTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Guides;
 
                 var _userStateResults = checkResult.Result[_UploadDataType];
 
-                if (_userStateResults == null || !_userStateResults.ContainsKey(ETagType.delete))
+                if (_userStateResults == null || !_userStateResults.ContainsKey(ETagType.Delete))
                     return;
 
-                if (_userStateResults[ETagType.delete].Count == 0)
+                if (_userStateResults[ETagType.Delete].Count == 0)
                     return;
 
-                var _MGuidesUploadItems = _userStateResults[ETagType.delete];
+                var _MGuidesUploadItems = _userStateResults[ETagType.Delete];
 
                 var _newDatas = new List<long>();
 
@@ -192,7 +189,7 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(_UploadCheckItem.PlanUuid) || blockedUuids.ContainsKey(_UploadCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
 
@@ -229,9 +226,9 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return;
 
-                EUploadDataType _UploadDataType = EUploadDataType.GuideTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Guides;
 
-                ETagType _UploadTagType = ETagType.delete;
+                ETagType _UploadTagType = ETagType.Delete;
 
                 var _UploadDatas = _UploadObjs as List<MGuides>;
 
@@ -274,17 +271,17 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return;
 
-                EUploadDataType _UploadDataType = EUploadDataType.GuideTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Guides;
 
                 var _userStateResults = checkResult.Result[_UploadDataType];
 
-                if (_userStateResults == null || !_userStateResults.ContainsKey(ETagType.update))
+                if (_userStateResults == null || !_userStateResults.ContainsKey(ETagType.Update))
                     return;
 
-                if (_userStateResults[ETagType.update].Count == 0)
+                if (_userStateResults[ETagType.Update].Count == 0)
                     return;
 
-                var _MGuidesUploadItems = _userStateResults[ETagType.update];
+                var _MGuidesUploadItems = _userStateResults[ETagType.Update];
 
                 var _newDatas = new List<long>();
 
@@ -293,14 +290,14 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(_UploadCheckItem.PlanUuid) || blockedUuids.ContainsKey(_UploadCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
 
                     if (lockedUuids.ContainsKey(_UploadCheckItem.PlanUuid) || lockedUuids.ContainsKey(_UploadCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
 
@@ -337,9 +334,9 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return;
 
-                EUploadDataType _UploadDataType = EUploadDataType.GuideTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Guides;
 
-                ETagType _UploadTagType = ETagType.update;
+                ETagType _UploadTagType = ETagType.Update;
 
                 var _UploadDatas = _UploadObjs as List<MGuides>;
 
@@ -379,7 +376,7 @@ namespace Editor.BLL.Online.Upload
                 // the same because both operands are plain flags.
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                EUploadDataType uploadDataType = EUploadDataType.MyMistakesTask;
+                EUploadDataType uploadDataType = EUploadDataType.Lists;
 
                 // The list steps run only when the check result holds an entry for this data type.
                 // With no entry, nothing is scheduled and no progress is reported.
@@ -391,7 +388,7 @@ namespace Editor.BLL.Online.Upload
                     // RetryLists start. Those two then run side by side.
                     ScheduleListDeleteChecks();
 
-                    NewParallel.Invoke
+                    Parallel.Invoke
                         (
                         RetryGuides
                         , RetryLists
@@ -419,19 +416,19 @@ namespace Editor.BLL.Online.Upload
 
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                EUploadDataType uploadDataType = EUploadDataType.MyMistakesTask;
+                EUploadDataType uploadDataType = EUploadDataType.Lists;
 
                 _ListsLoader._UploadDataType = uploadDataType;
 
                 var uploadResult = checkResult.Result[uploadDataType];
 
-                if (uploadResult == null || !uploadResult.ContainsKey(ETagType.add))
+                if (uploadResult == null || !uploadResult.ContainsKey(ETagType.Add))
                     return;
 
-                if (uploadResult[ETagType.add].Count == 0)
+                if (uploadResult[ETagType.Add].Count == 0)
                     return;
 
-                var _MGuidesUploadItems = uploadResult[ETagType.add];
+                var _MGuidesUploadItems = uploadResult[ETagType.Add];
 
                 var _newDatas = new List<long>();
 
@@ -440,14 +437,14 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(_UploadCheckItem.PlanUuid) || blockedUuids.ContainsKey(_UploadCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(uploadDataType);
+                        ReportProgressChanged(uploadDataType);
                         continue;
                     }
 
                     if (lockedUuids.ContainsKey(_UploadCheckItem.PlanUuid) || lockedUuids.ContainsKey(_UploadCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(uploadDataType);
+                        ReportProgressChanged(uploadDataType);
                         continue;
                     }
 
@@ -483,9 +480,9 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return;
 
-                EUploadDataType _UploadDataType = EUploadDataType.MyMistakesTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Lists;
 
-                ETagType _UploadTagType = ETagType.add;
+                ETagType _UploadTagType = ETagType.Add;
 
                 var _UploadDatas = _UploadObjs as List<MLists>;
 
@@ -525,17 +522,17 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                EUploadDataType uploadDataType = EUploadDataType.MyMistakesTask;
+                EUploadDataType uploadDataType = EUploadDataType.Lists;
 
                 var uploadResult = checkResult.Result[uploadDataType];
 
-                if (uploadResult == null || !uploadResult.ContainsKey(ETagType.delete))
+                if (uploadResult == null || !uploadResult.ContainsKey(ETagType.Delete))
                     return;
 
-                if (uploadResult[ETagType.delete].Count == 0)
+                if (uploadResult[ETagType.Delete].Count == 0)
                     return;
 
-                var deleteDatas = uploadResult[ETagType.delete];
+                var deleteDatas = uploadResult[ETagType.Delete];
 
                 var _newDatas = new List<long>();
 
@@ -544,7 +541,7 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(_UploadCheckItem.PlanUuid) || blockedUuids.ContainsKey(_UploadCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(uploadDataType);
+                        ReportProgressChanged(uploadDataType);
                         continue;
                     }
 
@@ -579,9 +576,9 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return;
 
-                EUploadDataType _UploadDataType = EUploadDataType.MyMistakesTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Lists;
 
-                ETagType _UploadTagType = ETagType.delete;
+                ETagType _UploadTagType = ETagType.Delete;
 
                 var _UploadDatas = _UploadObjs as List<MLists>;
 
@@ -622,17 +619,17 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                EUploadDataType uploadDataType = EUploadDataType.MyMistakesTask;
+                EUploadDataType uploadDataType = EUploadDataType.Lists;
 
                 var updateDatas = checkResult.Result[uploadDataType];
 
-                if (updateDatas == null || !updateDatas.ContainsKey(ETagType.update))
+                if (updateDatas == null || !updateDatas.ContainsKey(ETagType.Update))
                     return;
 
-                if (updateDatas[ETagType.update].Count == 0)
+                if (updateDatas[ETagType.Update].Count == 0)
                     return;
 
-                var updateWorkItems = updateDatas[ETagType.update];
+                var updateWorkItems = updateDatas[ETagType.Update];
 
                 var _newDatas = new List<long>();
 
@@ -641,14 +638,14 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(_UploadCheckItem.PlanUuid) || blockedUuids.ContainsKey(_UploadCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(uploadDataType);
+                        ReportProgressChanged(uploadDataType);
                         continue;
                     }
 
                     if (lockedUuids.ContainsKey(_UploadCheckItem.PlanUuid) || lockedUuids.ContainsKey(_UploadCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        _UpdateUploadTypeDataCount(uploadDataType);
+                        ReportProgressChanged(uploadDataType);
                         continue;
                     }
 
@@ -690,11 +687,11 @@ namespace Editor.BLL.Online.Upload
                 // touching the database.
                 switch (_UploadSaveItem.TagType)
                 {
-                    case ETagType.add:
+                    case ETagType.Add:
                         return SaveAddItems2(_DBConnection, _UploadSaveItem);
-                    case ETagType.update:
+                    case ETagType.Update:
                         return SaveUpdateItems(_DBConnection, _UploadSaveItem);
-                    case ETagType.delete:
+                    case ETagType.Delete:
                         return SaveDeleteItems2(_DBConnection, _UploadSaveItem);
                     default:
                         return false;
@@ -720,29 +717,29 @@ namespace Editor.BLL.Online.Upload
 
                 // The cached command is looked up under GuideTask, whatever data type the save
                 // item carries.
-                EUploadDataType _UploadDataType = EUploadDataType.GuideTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Guides;
 
                 DbCommand _UploadAddDataCommand_Guide = null;
 
-                if (tott4m13RW.ContainsKey(_UploadDataType))
+                if (addCommands.ContainsKey(_UploadDataType))
                 {
-                    _UploadAddDataCommand_Guide = tott4m13RW[_UploadDataType];
+                    _UploadAddDataCommand_Guide = addCommands[_UploadDataType];
                 }
                 else
                 {
-                    // The command is built once per data type and cached in tott4m13RW. Later
+                    // The command is built once per data type and cached in addCommands. Later
                     // calls reuse it with the connection given on the first call and only reset
                     // UUID, PlanID, GroupID and ID before each execute.
                     _UploadAddDataCommand_Guide = DalFactory.EditorDB.Guides.GetUploadAddCommand(_DBConnection, 0, 0, 0, 0);
 
-                    tott4m13RW[_UploadDataType] = _UploadAddDataCommand_Guide;
+                    addCommands[_UploadDataType] = _UploadAddDataCommand_Guide;
                 }
 
                 foreach (var _UploadWorkSuccessItem in _UploadSaveItem.Items)
                 {
                     // The group is marked as modified before its row is written, so it stays
                     // flagged even when ExecuteNonQuery throws for that item.
-                    mTreeModify.SetChildModify(EDataType.EStudyMap, _UploadWorkSuccessItem.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Guides, _UploadWorkSuccessItem.GroupUUID);
 
                     DalFactory.EditorDB.Guides.SetParameter(_UploadAddDataCommand_Guide, "UUID", _UploadWorkSuccessItem.UUID);
 
@@ -774,7 +771,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return false;
 
-                EUploadDataType _UploadDataType = EUploadDataType.GuideTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Guides;
 
                 DbCommand _UploadDeleteDataCommand_Guide = null;
 
@@ -797,7 +794,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Deletes mark the owning group's study map as modified in the same way as
                     // adds and updates.
-                    mTreeModify.SetChildModify(EDataType.EStudyMap, _UploadWorkSuccessItem.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Guides, _UploadWorkSuccessItem.GroupUUID);
 
                     DalFactory.EditorDB.Guides.SetParameter(_UploadDeleteDataCommand_Guide, "UUID", _UploadWorkSuccessItem.UUID);
 
@@ -820,7 +817,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel | taskCommand.IsComplate) return false;
 
-                EUploadDataType _UploadDataType = EUploadDataType.GuideTask;
+                EUploadDataType _UploadDataType = EUploadDataType.Guides;
 
                 DbCommand _UploadUpdateDataCommand_Guide = null;
 
@@ -839,7 +836,7 @@ namespace Editor.BLL.Online.Upload
 
                 foreach (var _UploadWorkSuccessItem in _UploadSaveItem.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.EStudyMap, _UploadWorkSuccessItem.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Guides, _UploadWorkSuccessItem.GroupUUID);
 
                     DalFactory.EditorDB.Guides.SetParameter(_UploadUpdateDataCommand_Guide, "UUID", _UploadWorkSuccessItem.UUID);
 

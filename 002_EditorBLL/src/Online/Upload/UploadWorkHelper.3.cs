@@ -1,16 +1,14 @@
-using Editor.Domain.Common.TaskLog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading.Tasks;
+using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
-using Editor.BLL.Online.Workers;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Config;
-using Editor.Domain.Const;
 
 
 using Editor.Domain.EditorDB;
@@ -39,8 +37,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课表;
-                ETagType _TagType = ETagType.检核修改;
+                EUploadDataType _UploadDataType = EUploadDataType.Lists;
+                ETagType _TagType = ETagType.Update;
 
                 // c is typed object. A value that is not a List<MLists> becomes null here and is
                 // passed to the service unchanged.
@@ -92,11 +90,11 @@ namespace Editor.BLL.Online.Upload
 
                 switch (d.TagType)
                 {
-                    case ETagType.数据添加:
+                    case ETagType.Add:
                         return AddListItems(c, d);
-                    case ETagType.检核修改:
+                    case ETagType.Update:
                         return UpdateListItems(c, d);
-                    case ETagType.数据删除:
+                    case ETagType.Delete:
                         return DeleteListItems(c, d);
                     // A tag other than these three writes nothing and reports failure.
                     default:
@@ -121,23 +119,23 @@ namespace Editor.BLL.Online.Upload
                     return false;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课表;
+                EUploadDataType _UploadDataType = EUploadDataType.Lists;
 
                 DbCommand cmdAdd = null;
                 // The command is built once per data type, on the connection passed the first
                 // time, and reused afterwards. The connection passed on later calls is not used.
-                // tott4m13RW is shared with AddLinkItems; the data-type key keeps the list and
+                // addCommands is shared with AddLinkItems; the data-type key keeps the list and
                 // link commands apart.
-                if (tott4m13RW.ContainsKey(_UploadDataType))
+                if (addCommands.ContainsKey(_UploadDataType))
                 {
-                    cmdAdd = tott4m13RW[_UploadDataType];
+                    cmdAdd = addCommands[_UploadDataType];
                 }
                 else
                 {
                     // The command is created with zero for each value. Every value is bound again
                     // per item before it runs.
                     cmdAdd = DalFactory.EditorDB.Lists.GetUploadAddCommand(c, 0, 0, 0, 0);
-                    tott4m13RW[_UploadDataType] = cmdAdd;
+                    addCommands[_UploadDataType] = cmdAdd;
                 }
 
                 // One command runs once per item, with its parameters overwritten each time, so
@@ -147,7 +145,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // The tree node is marked before the row is written, so it stays marked even
                     // if that item's write fails.
-                    mTreeModify.SetChildModify(EDataType.MList, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Lists, item.GroupUUID);
 
                     // Add binds the plan, group and item IDs from the success item alongside its
                     // UUID. Update and delete bind only the UUID.
@@ -176,7 +174,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                EUploadDataType _UploadDataType = EUploadDataType.听课表;
+                EUploadDataType _UploadDataType = EUploadDataType.Lists;
 
                 DbCommand cmdDelete = null;
                 // deleteCommands is shared with DeleteLinkItems. The same first-connection reuse
@@ -193,7 +191,7 @@ namespace Editor.BLL.Online.Upload
 
                 foreach (UploadWorkSuccessItem item in d.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.MList, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Lists, item.GroupUUID);
                     DalFactory.EditorDB.Lists.SetParameter(cmdDelete, StringTable.StringTable.GetString(12488), item.UUID);
                     DalFactory.EditorDB.Lists.ExecuteNonQuery(cmdDelete);
                 }
@@ -216,7 +214,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                EUploadDataType _UploadDataType = EUploadDataType.听课表;
+                EUploadDataType _UploadDataType = EUploadDataType.Lists;
 
                 DbCommand cmdUpdate = null;
                 // updateCommands is shared with UpdateLinkItems. The same first-connection reuse
@@ -233,7 +231,7 @@ namespace Editor.BLL.Online.Upload
 
                 foreach (UploadWorkSuccessItem item in d.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.MList, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Lists, item.GroupUUID);
                     DalFactory.EditorDB.Lists.SetParameter(cmdUpdate, StringTable.StringTable.GetString(12488), item.UUID);
                     DalFactory.EditorDB.Lists.ExecuteNonQuery(cmdUpdate);
                 }
@@ -261,13 +259,13 @@ namespace Editor.BLL.Online.Upload
                 }
 
                 // Link work runs only when the check result has an entry for 听课关系.
-                // CheckLinkDeletes returns before the two calls passed to NewParallel.Invoke
+                // CheckLinkDeletes returns before the two calls passed to Parallel.Invoke
                 // start.
-                EUploadDataType _Type = EUploadDataType.听课关系;
+                EUploadDataType _Type = EUploadDataType.Links;
                 if (checkResult.Result.ContainsKey(_Type))
                 {
                     CheckLinkDeletes();
-                    NewParallel.Invoke(RetryLinks, jEtswDEOQ8);
+                    Parallel.Invoke(RetryLinks, CheckLinkUpdates);
                 }
             }
             catch (Exception ex)
@@ -286,8 +284,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课关系;
-                ETagType _TagType = ETagType.数据添加;
+                EUploadDataType _UploadDataType = EUploadDataType.Links;
+                ETagType _TagType = ETagType.Add;
                 // This tests for a null entry or a missing tag, not a missing data-type key.
                 // checkResult.Result must already hold 听课关系 when this runs.
                 if (checkResult.Result[_UploadDataType] == null || !checkResult.Result[_UploadDataType].ContainsKey(_TagType))
@@ -312,13 +310,13 @@ namespace Editor.BLL.Online.Upload
                     if (this.blockedUuids.ContainsKey(mCheckItem.PlanUuid) || this.blockedUuids.ContainsKey(mCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
                     if (this.lockedUuids.ContainsKey(mCheckItem.PlanUuid) || this.lockedUuids.ContainsKey(mCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
                     if (this.skippedUuids.ContainsKey(mCheckItem.PlanUuid) || this.skippedUuids.ContainsKey(mCheckItem.GroupUuid))
@@ -343,7 +341,7 @@ namespace Editor.BLL.Online.Upload
                 List<List<long>> mSplitItems = TaskSplitHelper<long>.SplitCollectionsByPer(mUUIDs, EditorConfig.TaskCount);
                 Parallel.ForEach(mSplitItems, (item) =>
                 {
-                    List<MLinks> mListConnections = DalFactory.EditorDB.Links.GetList(item);
+                    List<MLinks> mListConnections = BLinks.GetList(taskCommand.Key, item);
                     ProcessLinkAdd(mListConnections);
                 });
             }
@@ -363,13 +361,13 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课关系;
-                ETagType _TagType = ETagType.数据添加;
+                EUploadDataType _UploadDataType = EUploadDataType.Links;
+                ETagType _TagType = ETagType.Add;
 
                 // CheckLinkAdds calls this directly with the batch it has just read, so the cast
                 // sees a List<MLinks> on that path.
                 List<MLinks> mListConnections = c as List<MLinks>;
-                UploadDataResult mResult = uploadService.rg99NkRIOV(mListConnections);
+                UploadDataResult mResult = uploadService.UploadAddLinks(mListConnections);
                 if (mResult.SuccessItems != null && mResult.SuccessItems.Count > 0)
                 {
                     UploadSaveItem mDataList = new UploadSaveItem();
@@ -407,8 +405,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课关系;
-                ETagType _TagType = ETagType.数据删除;
+                EUploadDataType _UploadDataType = EUploadDataType.Links;
+                ETagType _TagType = ETagType.Delete;
                 // ProcessLinkChecks calls this only after confirming that checkResult.Result holds
                 // 听课关系.
                 if (checkResult.Result[_UploadDataType] == null || !checkResult.Result[_UploadDataType].ContainsKey(_TagType))
@@ -429,7 +427,7 @@ namespace Editor.BLL.Online.Upload
                     if (this.blockedUuids.ContainsKey(mCheckItem.PlanUuid) || this.blockedUuids.ContainsKey(mCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
                     if (this.skippedUuids.ContainsKey(mCheckItem.PlanUuid) || this.skippedUuids.ContainsKey(mCheckItem.GroupUuid))
@@ -464,8 +462,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课关系;
-                ETagType _TagType = ETagType.数据删除;
+                EUploadDataType _UploadDataType = EUploadDataType.Links;
+                ETagType _TagType = ETagType.Delete;
 
                 List<MLinks> mListConnections = c as List<MLinks>;
                 UploadDataResult mResult = uploadService.UploadLinks(mListConnections);
@@ -503,8 +501,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课关系;
-                ETagType _TagType = ETagType.检核修改;
+                EUploadDataType _UploadDataType = EUploadDataType.Links;
+                ETagType _TagType = ETagType.Update;
                 if (checkResult.Result[_UploadDataType] == null || !checkResult.Result[_UploadDataType].ContainsKey(_TagType))
                 {
                     return;
@@ -520,13 +518,13 @@ namespace Editor.BLL.Online.Upload
                     if (this.blockedUuids.ContainsKey(mCheckItem.PlanUuid) || this.blockedUuids.ContainsKey(mCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
                     if (this.lockedUuids.ContainsKey(mCheckItem.PlanUuid) || this.lockedUuids.ContainsKey(mCheckItem.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        IbjdV7ATCS(_UploadDataType);
+                        ReportProgressChanged(_UploadDataType);
                         continue;
                     }
                     if (this.skippedUuids.ContainsKey(mCheckItem.PlanUuid) || this.skippedUuids.ContainsKey(mCheckItem.GroupUuid))
@@ -561,8 +559,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课关系;
-                ETagType _TagType = ETagType.检核修改;
+                EUploadDataType _UploadDataType = EUploadDataType.Links;
+                ETagType _TagType = ETagType.Update;
 
                 List<MLinks> mListConnections = c as List<MLinks>;
                 UploadDataResult mResult = uploadService.UpdateLinks(mListConnections);
@@ -605,11 +603,11 @@ namespace Editor.BLL.Online.Upload
                 // return false.
                 switch (d.TagType)
                 {
-                    case ETagType.数据添加:
+                    case ETagType.Add:
                         return AddLinkItems(c, d);
-                    case ETagType.检核修改:
+                    case ETagType.Update:
                         return UpdateLinkItems(c, d);
-                    case ETagType.数据删除:
+                    case ETagType.Delete:
                         return DeleteLinkItems(c, d);
                     default:
                         return false;
@@ -632,26 +630,26 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                EUploadDataType _UploadDataType = EUploadDataType.听课关系;
+                EUploadDataType _UploadDataType = EUploadDataType.Links;
 
                 DbCommand cmdAdd = null;
-                // tott4m13RW is shared with AddListItems; the 听课关系 key keeps this command apart.
+                // addCommands is shared with AddListItems; the 听课关系 key keeps this command apart.
                 // It stays tied to the connection given on the first call.
-                if (tott4m13RW.ContainsKey(_UploadDataType))
+                if (addCommands.ContainsKey(_UploadDataType))
                 {
-                    cmdAdd = tott4m13RW[_UploadDataType];
+                    cmdAdd = addCommands[_UploadDataType];
                 }
                 else
                 {
                     cmdAdd = DalFactory.EditorDB.Links.GetUploadAddCommand(c, 0, 0, 0, 0);
-                    tott4m13RW[_UploadDataType] = cmdAdd;
+                    addCommands[_UploadDataType] = cmdAdd;
                 }
 
                 foreach (UploadWorkSuccessItem item in d.Items)
                 {
                     // The tree node is marked before the write, so a failing item still leaves its
                     // group marked. The first failure ends the loop and returns false.
-                    mTreeModify.SetChildModify(EDataType.MLink, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Links, item.GroupUUID);
 
                     DalFactory.EditorDB.Links.SetParameter(cmdAdd, StringTable.StringTable.GetString(12488), item.UUID);
                     DalFactory.EditorDB.Links.SetParameter(cmdAdd, StringTable.StringTable.GetString(21660), item.PlanID);
@@ -679,7 +677,7 @@ namespace Editor.BLL.Online.Upload
                     return false;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课关系;
+                EUploadDataType _UploadDataType = EUploadDataType.Links;
 
                 DbCommand cmdDelete = null;
                 // Shared with DeleteListItems and keyed by 听课关系. The command stays tied to the
@@ -696,7 +694,7 @@ namespace Editor.BLL.Online.Upload
 
                 foreach (UploadWorkSuccessItem item in d.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.MLink, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Links, item.GroupUUID);
                     DalFactory.EditorDB.Links.SetParameter(cmdDelete, StringTable.StringTable.GetString(12488), item.UUID);
                     DalFactory.EditorDB.Links.ExecuteNonQuery(cmdDelete);
                 }
@@ -721,7 +719,7 @@ namespace Editor.BLL.Online.Upload
                     return false;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.听课关系;
+                EUploadDataType _UploadDataType = EUploadDataType.Links;
 
                 DbCommand cmdUpdate = null;
                 // Shared with UpdateListItems and keyed by 听课关系. The command stays tied to the
@@ -738,7 +736,7 @@ namespace Editor.BLL.Online.Upload
 
                 foreach (UploadWorkSuccessItem item in d.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.MLink, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Links, item.GroupUUID);
                     DalFactory.EditorDB.Links.SetParameter(cmdUpdate, StringTable.StringTable.GetString(12488), item.UUID);
                     DalFactory.EditorDB.Links.ExecuteNonQuery(cmdUpdate);
                 }
@@ -765,13 +763,13 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _Type = EUploadDataType.资源文件;
+                EUploadDataType _Type = EUploadDataType.PCShortSublinks;
                 // Same pattern for 资源文件: ProcessDeleteTasks returns before FlushLinks and
                 // RetryShortSublinks are started.
                 if (checkResult.Result.ContainsKey(_Type))
                 {
                     ProcessDeleteTasks();
-                    NewParallel.Invoke(FlushLinks, RetryShortSublinks);
+                    Parallel.Invoke(FlushLinks, RetryShortSublinks);
                 }
             }
             catch (Exception ex)

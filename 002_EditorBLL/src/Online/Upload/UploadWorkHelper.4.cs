@@ -1,5 +1,5 @@
+using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
-using Editor.BLL.Online.Tree;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.CommEnum;
@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
-using Editor.Domain.Common.Editor;
 
 namespace Editor.BLL.Online.Upload
 {
@@ -44,8 +43,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.PCShortSubLinks;
-                ETagType _TagType = ETagType.UploadAdd;
+                EUploadDataType _UploadDataType = EUploadDataType.PCShortSublinks;
+                ETagType _TagType = ETagType.Add;
 
                 // A null entry, a missing tag or an empty list all mean there is nothing to add.
                 if (this.checkResult.Result[_UploadDataType] == null || !this.checkResult.Result[_UploadDataType].ContainsKey(_TagType)
@@ -67,12 +66,12 @@ namespace Editor.BLL.Online.Upload
                     if (this.blockedUuids.ContainsKey(_Item.PlanUuid) || this.blockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.lockedUuids.ContainsKey(_Item.PlanUuid) || this.lockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.skippedUuids.ContainsKey(_Item.PlanUuid) || this.skippedUuids.ContainsKey(_Item.GroupUuid))
                     {
@@ -97,7 +96,7 @@ namespace Editor.BLL.Online.Upload
                 // and do not stop other batches.
                 Parallel.ForEach(_WorkItems, (_WorkItemsBatch) =>
                 {
-                    List<MPCShortSublinks> _2000Items = DalFactory.EditorDB.PCShortSublinks.UploadAddDataQuery(_WorkItemsBatch);
+                    List<MPCShortSublinks> _2000Items = BPCShortSublinks.GetList(this.taskCommand.Key, _WorkItemsBatch);
                     // A batch for which no rows come back uploads nothing and advances no
                     // progress.
                     if (_2000Items == null || _2000Items.Count == 0)
@@ -107,7 +106,7 @@ namespace Editor.BLL.Online.Upload
 
                     // Each queried batch is split again with 1000 and the pieces are uploaded in
                     // parallel, so two levels of parallel loops run at the same time.
-                    Parallel.ForEach(_2000Items.Split(1000), (_2000ItemsBatch) =>
+                    Parallel.ForEach(TaskSplitHelper<MPCShortSublinks>.SplitCollectionsByPer(_2000Items, 1000), (_2000ItemsBatch) =>
                     {
                         this.HandleAddResults(_2000ItemsBatch);
                     });
@@ -136,8 +135,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.PCShortSubLinks;
-                ETagType _TagType = ETagType.UploadAdd;
+                EUploadDataType _UploadDataType = EUploadDataType.PCShortSublinks;
+                ETagType _TagType = ETagType.Add;
 
                 // c is typed object and must hold a List<MPCShortSublinks>; any other type becomes
                 // null at this cast.
@@ -189,8 +188,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.PCShortSubLinks;
-                ETagType _TagType = ETagType.UploadDelete;
+                EUploadDataType _UploadDataType = EUploadDataType.PCShortSublinks;
+                ETagType _TagType = ETagType.Delete;
 
                 if (this.checkResult.Result[_UploadDataType] == null || !this.checkResult.Result[_UploadDataType].ContainsKey(_TagType)
                     || this.checkResult.Result[_UploadDataType][_TagType].Count == 0)
@@ -207,7 +206,7 @@ namespace Editor.BLL.Online.Upload
                     if (this.blockedUuids.ContainsKey(_Item.PlanUuid) || this.blockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.skippedUuids.ContainsKey(_Item.PlanUuid) || this.skippedUuids.ContainsKey(_Item.GroupUuid))
                     {
@@ -249,8 +248,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.PCShortSubLinks;
-                ETagType _TagType = ETagType.UploadDelete;
+                EUploadDataType _UploadDataType = EUploadDataType.PCShortSublinks;
+                ETagType _TagType = ETagType.Delete;
 
                 // c must hold a List<MPCShortSublinks>; any other type becomes null here.
                 List<MPCShortSublinks> _Items = c as List<MPCShortSublinks>;
@@ -298,8 +297,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.PCShortSubLinks;
-                ETagType _TagType = ETagType.UploadUpdate;
+                EUploadDataType _UploadDataType = EUploadDataType.PCShortSublinks;
+                ETagType _TagType = ETagType.Update;
 
                 if (this.checkResult.Result[_UploadDataType] == null || !this.checkResult.Result[_UploadDataType].ContainsKey(_TagType)
                     || this.checkResult.Result[_UploadDataType][_TagType].Count == 0)
@@ -315,12 +314,12 @@ namespace Editor.BLL.Online.Upload
                     if (this.blockedUuids.ContainsKey(_Item.PlanUuid) || this.blockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.lockedUuids.ContainsKey(_Item.PlanUuid) || this.lockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.skippedUuids.ContainsKey(_Item.PlanUuid) || this.skippedUuids.ContainsKey(_Item.GroupUuid))
                     {
@@ -362,8 +361,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.PCShortSubLinks;
-                ETagType _TagType = ETagType.UploadUpdate;
+                EUploadDataType _UploadDataType = EUploadDataType.PCShortSublinks;
+                ETagType _TagType = ETagType.Update;
 
                 // c must hold a List<MPCShortSublinks>; any other type becomes null here.
                 List<MPCShortSublinks> _Items = c as List<MPCShortSublinks>;
@@ -418,11 +417,11 @@ namespace Editor.BLL.Online.Upload
                 // and returns false.
                 switch (d.TagType)
                 {
-                    case ETagType.UploadAdd:
+                    case ETagType.Add:
                         return this.SaveAddItems3(c, d);
-                    case ETagType.UploadUpdate:
+                    case ETagType.Update:
                         return this.SaveUpdateItems2(c, d);
-                    case ETagType.UploadDelete:
+                    case ETagType.Delete:
                         return this.SaveDeleteItems(c, d);
                     default:
                         return false;
@@ -450,33 +449,33 @@ namespace Editor.BLL.Online.Upload
                     return false;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.PCShortSubLinks;
+                EUploadDataType _UploadDataType = EUploadDataType.PCShortSublinks;
                 DbCommand _Command = null;
-                // The command is built once per data type and cached in tott4m13RW. The zeros are
+                // The command is built once per data type and cached in addCommands. The zeros are
                 // placeholder values that are overwritten for every item. It is created with the
                 // connection passed on the first call, and later calls reuse it whatever c is.
-                if (this.tott4m13RW.ContainsKey(_UploadDataType))
+                if (this.addCommands.ContainsKey(_UploadDataType))
                 {
-                    _Command = this.tott4m13RW[_UploadDataType];
+                    _Command = this.addCommands[_UploadDataType];
                 }
                 else
                 {
                     _Command = DalFactory.EditorDB.PCShortSublinks.GetUploadAddCommand(c, 0, 0, 0, 0);
-                    this.tott4m13RW[_UploadDataType] = _Command;
+                    this.addCommands[_UploadDataType] = _Command;
                 }
 
                 // Items are written one at a time. If one throws, the rows already written stay
                 // written and the method returns false.
                 foreach (UploadWorkSuccessItem _Item in d.Items)
                 {
-                    // Marks the item's group as changed in the tree, with EDataType.PCClick.
-                    this.mTreeModify.SetChildModify(EDataType.PCClick, _Item.GroupUUID);
+                    // Marks the item's group as changed in the tree, with EDataType.PCShortSublinks.
+                    this.mTreeModify.SetChildModify(EDataType.PCShortSublinks, _Item.GroupUUID);
                     // All four parameters are set before each execute, because the cached command
                     // keeps the values of the previous item.
-                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, MPCShortSublinks.Sql.UUID, _Item.UUID);
-                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, MPCShortSublinks.Sql.PlanID, _Item.PlanID);
-                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, MPCShortSublinks.Sql.GroupID, _Item.GroupID);
-                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, MPCShortSublinks.Sql.ID, _Item.ID);
+                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, JW_PCShortSublinks.UUID, _Item.UUID);
+                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, JW_PCShortSublinks.PlanID, _Item.PlanID);
+                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, JW_PCShortSublinks.GroupID, _Item.GroupID);
+                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, JW_PCShortSublinks.ID, _Item.ID);
 
                     DalFactory.EditorDB.PCShortSublinks.ExecuteNonQuery(_Command);
                 }
@@ -505,7 +504,7 @@ namespace Editor.BLL.Online.Upload
                     return false;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.PCShortSubLinks;
+                EUploadDataType _UploadDataType = EUploadDataType.PCShortSublinks;
                 DbCommand _Command = null;
                 // Cached in deleteCommands on the same rule as the add command, with a single
                 // placeholder.
@@ -522,9 +521,9 @@ namespace Editor.BLL.Online.Upload
                 // Rows written before an exception stay written; the method then returns false.
                 foreach (UploadWorkSuccessItem _Item in d.Items)
                 {
-                    this.mTreeModify.SetChildModify(EDataType.PCClick, _Item.GroupUUID);
+                    this.mTreeModify.SetChildModify(EDataType.PCShortSublinks, _Item.GroupUUID);
                     // A deletion needs only the UUID.
-                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, MPCShortSublinks.Sql.UUID, _Item.UUID);
+                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, JW_PCShortSublinks.UUID, _Item.UUID);
                     DalFactory.EditorDB.PCShortSublinks.ExecuteNonQuery(_Command);
                 }
 
@@ -552,7 +551,7 @@ namespace Editor.BLL.Online.Upload
                     return false;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.PCShortSubLinks;
+                EUploadDataType _UploadDataType = EUploadDataType.PCShortSublinks;
                 DbCommand _Command = null;
                 // Cached in updateCommands on the same rule as the add command; only the UUID is
                 // set per item.
@@ -569,8 +568,8 @@ namespace Editor.BLL.Online.Upload
                 // Rows written before an exception stay written; the method then returns false.
                 foreach (UploadWorkSuccessItem _Item in d.Items)
                 {
-                    this.mTreeModify.SetChildModify(EDataType.PCClick, _Item.GroupUUID);
-                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, MPCShortSublinks.Sql.UUID, _Item.UUID);
+                    this.mTreeModify.SetChildModify(EDataType.PCShortSublinks, _Item.GroupUUID);
+                    DalFactory.EditorDB.PCShortSublinks.SetParameter(_Command, JW_PCShortSublinks.UUID, _Item.UUID);
                     DalFactory.EditorDB.PCShortSublinks.ExecuteNonQuery(_Command);
                 }
 
@@ -596,7 +595,7 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSubLinks;
+                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSublinks;
                 // The mobile path runs only when the check result holds an entry for mobile short
                 // sublinks. This is the only step here that tests the key before indexing it.
                 if (this.checkResult.Result.ContainsKey(_UploadDataType))
@@ -604,7 +603,7 @@ namespace Editor.BLL.Online.Upload
                     // Mobile deletions run to the end before the calls below start.
                     this.ProcessDeleteTasksType17();
 
-                    NewParallel.Invoke(() =>
+                    Parallel.Invoke(() =>
                     {
                         this.FlushPcShortSublinks();
                     },
@@ -636,8 +635,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSubLinks;
-                ETagType _TagType = ETagType.UploadAdd;
+                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSublinks;
+                ETagType _TagType = ETagType.Add;
 
                 // A null entry, a missing tag or an empty list all mean there is nothing to add.
                 if (this.checkResult.Result[_UploadDataType] == null || !this.checkResult.Result[_UploadDataType].ContainsKey(_TagType)
@@ -655,12 +654,12 @@ namespace Editor.BLL.Online.Upload
                     if (this.blockedUuids.ContainsKey(_Item.PlanUuid) || this.blockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.lockedUuids.ContainsKey(_Item.PlanUuid) || this.lockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.skippedUuids.ContainsKey(_Item.PlanUuid) || this.skippedUuids.ContainsKey(_Item.GroupUuid))
                     {
@@ -683,7 +682,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // A batch for which no rows come back uploads nothing and advances no
                     // progress.
-                    List<MMobileShortSublinks> _2000Items = DalFactory.EditorDB.MobileShortSublinks.UploadAddDataQuery(_WorkItemsBatch);
+                    List<MMobileShortSublinks> _2000Items = BMobileShortSublinks.GetList(this.taskCommand.Key, _WorkItemsBatch);
                     if (_2000Items == null || _2000Items.Count == 0)
                     {
                         return;
@@ -691,7 +690,7 @@ namespace Editor.BLL.Online.Upload
 
                     // The queried rows are split again with 1000 and the pieces are uploaded in
                     // parallel.
-                    Parallel.ForEach(_2000Items.Split(1000), (_2000ItemsBatch) =>
+                    Parallel.ForEach(TaskSplitHelper<MMobileShortSublinks>.SplitCollectionsByPer(_2000Items, 1000), (_2000ItemsBatch) =>
                     {
                         this.HandleAddResultsType17(_2000ItemsBatch);
                     });
@@ -718,8 +717,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSubLinks;
-                ETagType _TagType = ETagType.UploadAdd;
+                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSublinks;
+                ETagType _TagType = ETagType.Add;
 
                 // c must hold a List<MMobileShortSublinks>; any other type becomes null here.
                 List<MMobileShortSublinks> _Items = c as List<MMobileShortSublinks>;
@@ -768,8 +767,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSubLinks;
-                ETagType _TagType = ETagType.UploadDelete;
+                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSublinks;
+                ETagType _TagType = ETagType.Delete;
 
                 if (this.checkResult.Result[_UploadDataType] == null || !this.checkResult.Result[_UploadDataType].ContainsKey(_TagType)
                     || this.checkResult.Result[_UploadDataType][_TagType].Count == 0)
@@ -786,7 +785,7 @@ namespace Editor.BLL.Online.Upload
                     if (this.blockedUuids.ContainsKey(_Item.PlanUuid) || this.blockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.skippedUuids.ContainsKey(_Item.PlanUuid) || this.skippedUuids.ContainsKey(_Item.GroupUuid))
                     {
@@ -830,8 +829,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSubLinks;
-                ETagType _TagType = ETagType.UploadDelete;
+                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSublinks;
+                ETagType _TagType = ETagType.Delete;
 
                 // c must hold a List<MMobileShortSublinks>; any other type becomes null here.
                 List<MMobileShortSublinks> _Items = c as List<MMobileShortSublinks>;
@@ -880,8 +879,8 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSubLinks;
-                ETagType _TagType = ETagType.UploadUpdate;
+                EUploadDataType _UploadDataType = EUploadDataType.MobileShortSublinks;
+                ETagType _TagType = ETagType.Update;
 
                 if (this.checkResult.Result[_UploadDataType] == null || !this.checkResult.Result[_UploadDataType].ContainsKey(_TagType)
                     || this.checkResult.Result[_UploadDataType][_TagType].Count == 0)
@@ -897,12 +896,12 @@ namespace Editor.BLL.Online.Upload
                     if (this.blockedUuids.ContainsKey(_Item.PlanUuid) || this.blockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.lockedUuids.ContainsKey(_Item.PlanUuid) || this.lockedUuids.ContainsKey(_Item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref this.currentIndex);
-                        this.ReportExcludedProgress(_UploadDataType);
+                        this.ReportProgressChanged(_UploadDataType);
                     }
                     else if (this.skippedUuids.ContainsKey(_Item.PlanUuid) || this.skippedUuids.ContainsKey(_Item.GroupUuid))
                     {

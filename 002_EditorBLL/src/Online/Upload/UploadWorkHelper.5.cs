@@ -8,7 +8,6 @@ namespace Editor.BLL.Online.Upload
     using Editor.Domain.Config;
     using Editor.Domain.EditorDB;
     using Pro.Common;
-    using Pro.Common.DbOpt;
     using Pro.Common.Helper;
     using System;
     using System.Collections.Concurrent;
@@ -35,7 +34,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                EUploadDataType tUploadDataType = EUploadDataType.MMobileShortSublinks;
+                EUploadDataType tUploadDataType = EUploadDataType.MobileShortSublinks;
                 ETagType tTagType = ETagType.Update;
                 var tU = aData as List<MMobileShortSublinks>;
                 var tWork = uploadService.UploadShortSublinks(tU);
@@ -84,7 +83,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     case ETagType.Add:
                         return AddSublinkRecords(dC, dWork);
-                    case ETagType.Del:
+                    case ETagType.Delete:
                         return DeleteSublinkRecords(dC, dWork);
                     case ETagType.Update:
                         return UpdateSublinkRecords(dC, dWork);
@@ -113,22 +112,22 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return false;
 
-                var tDataType = EUploadDataType.MMobileShortSublinks;
+                var tDataType = EUploadDataType.MobileShortSublinks;
                 // 提交数据命令
                 DbCommand tCmd = null;
-                if (tott4m13RW.ContainsKey(tDataType))
+                if (addCommands.ContainsKey(tDataType))
                 {
-                    tCmd = tott4m13RW[tDataType];
+                    tCmd = addCommands[tDataType];
                 }
                 else
                 {
-                    tCmd = DalFactory.EditorDB.MobileShortSublinks.GetUploadAddCommand(dC);
-                    tott4m13RW[tDataType] = tCmd;
+                    tCmd = DalFactory.EditorDB.MobileShortSublinks.GetUploadAddCommand(dC, 0);
+                    addCommands[tDataType] = tCmd;
                 }
 
                 foreach (var vItem in dWork.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.Go_MMobileShortSublinks, vItem.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.MobileShortSublinks, vItem.GroupUUID);
 
                     DalFactory.EditorDB.MobileShortSublinks.SetParameter(tCmd, StringTable.GetString(12488), vItem.UUID);
                     DalFactory.EditorDB.MobileShortSublinks.SetParameter(tCmd, StringTable.GetString(21660), vItem.PlanID);
@@ -161,7 +160,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return false;
 
-                var tDataType = EUploadDataType.MMobileShortSublinks;
+                var tDataType = EUploadDataType.MobileShortSublinks;
 
                 // 提交数据命令
                 DbCommand tCmd = null;
@@ -171,13 +170,13 @@ namespace Editor.BLL.Online.Upload
                 }
                 else
                 {
-                    tCmd = DalFactory.EditorDB.MobileShortSublinks.GetDeleteCommand(dC);
+                    tCmd = DalFactory.EditorDB.MobileShortSublinks.GetDeleteCommand(dC, 0);
                     deleteCommands[tDataType] = tCmd;
                 }
 
                 foreach (var vItem in dWork.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.Go_MMobileShortSublinks, vItem.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.MobileShortSublinks, vItem.GroupUUID);
 
                     DalFactory.EditorDB.MobileShortSublinks.SetParameter(tCmd, StringTable.GetString(12488), vItem.UUID);
                     DalFactory.EditorDB.MobileShortSublinks.ExecuteNonQuery(tCmd);
@@ -206,7 +205,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return false;
 
-                var tDataType = EUploadDataType.MMobileShortSublinks;
+                var tDataType = EUploadDataType.MobileShortSublinks;
 
                 // 提交数据命令
                 DbCommand tCmd = null;
@@ -216,13 +215,13 @@ namespace Editor.BLL.Online.Upload
                 }
                 else
                 {
-                    tCmd = DalFactory.EditorDB.MobileShortSublinks.GetUploadUpdateCommand(dC);
+                    tCmd = DalFactory.EditorDB.MobileShortSublinks.GetUploadUpdateCommand(dC, 0);
                     updateCommands[tDataType] = tCmd;
                 }
 
                 foreach (var vItem in dWork.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.Go_MMobileShortSublinks, vItem.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.MobileShortSublinks, vItem.GroupUUID);
 
                     DalFactory.EditorDB.MobileShortSublinks.SetParameter(tCmd, StringTable.GetString(12488), vItem.UUID);
                     DalFactory.EditorDB.MobileShortSublinks.ExecuteNonQuery(tCmd);
@@ -251,13 +250,13 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                var tDataType = EUploadDataType.MShortGuides;
+                var tDataType = EUploadDataType.ShortGuides;
 
                 if (checkResult.Result.ContainsKey(tDataType))
                 {
                     SplitGuideDeleteChecks();
 
-                    NewParallel.Invoke(
+                    Parallel.Invoke(
                         () => FlushMobileShortSublinks(),
                         () => RetryShortGuides());
                 }
@@ -281,7 +280,7 @@ namespace Editor.BLL.Online.Upload
 
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                var tDataType = EUploadDataType.MShortGuides;
+                var tDataType = EUploadDataType.ShortGuides;
                 tContext._UploadDataType = tDataType;
                 var tTagType = ETagType.Add;
 
@@ -298,13 +297,13 @@ namespace Editor.BLL.Online.Upload
                        || blockedUuids.ContainsKey(vCheck.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(tDataType);
+                        ReportProgressChanged(tDataType);
                     }
                     else if (lockedUuids.ContainsKey(vCheck.PlanUuid)
                        || lockedUuids.ContainsKey(vCheck.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(tDataType);
+                        ReportProgressChanged(tDataType);
                     }
                     else if (skippedUuids.ContainsKey(vCheck.PlanUuid)
                        || skippedUuids.ContainsKey(vCheck.GroupUuid))
@@ -344,7 +343,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                var tDataType = EUploadDataType.MShortGuides;
+                var tDataType = EUploadDataType.ShortGuides;
                 var tTagType = ETagType.Add;
                 var tU = aData as List<MShortGuides>;
                 var tWork = uploadService.UploadShortGuides2(tU);
@@ -385,8 +384,8 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                var tDataType = EUploadDataType.MShortGuides;
-                var tTagType = ETagType.Del;
+                var tDataType = EUploadDataType.ShortGuides;
+                var tTagType = ETagType.Delete;
 
                 if (checkResult.Result[tDataType] == null
                     || !checkResult.Result[tDataType].ContainsKey(tTagType)
@@ -401,7 +400,7 @@ namespace Editor.BLL.Online.Upload
                       || blockedUuids.ContainsKey(vCheck.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(tDataType);
+                        ReportProgressChanged(tDataType);
                     }
                     else if (skippedUuids.ContainsKey(vCheck.PlanUuid)
                      || skippedUuids.ContainsKey(vCheck.GroupUuid))
@@ -422,7 +421,7 @@ namespace Editor.BLL.Online.Upload
                     tUpdateItems, EditorConfig.TaskCount),
                     vItems =>
                     {
-                        oI1sJwedhA(vItems);
+                        ApplyGuideDeleteResult(vItems);
                     });
             }
             catch (Exception tE)
@@ -441,8 +440,8 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                var tDataType = EUploadDataType.MShortGuides;
-                var tTagType = ETagType.Del;
+                var tDataType = EUploadDataType.ShortGuides;
+                var tTagType = ETagType.Delete;
                 var tU = aData as List<MShortGuides>;
                 var tWork = uploadService.UpdateGuidesStatus(tU);
 
@@ -482,7 +481,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                var tDataType = EUploadDataType.MShortGuides;
+                var tDataType = EUploadDataType.ShortGuides;
                 var tTagType = ETagType.Update;
 
                 if (checkResult.Result[tDataType] == null
@@ -498,13 +497,13 @@ namespace Editor.BLL.Online.Upload
                       || blockedUuids.ContainsKey(vCheck.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(tDataType);
+                        ReportProgressChanged(tDataType);
                     }
                     else if (lockedUuids.ContainsKey(vCheck.PlanUuid)
                        || lockedUuids.ContainsKey(vCheck.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        IbjdV7ATCS(tDataType);
+                        ReportProgressChanged(tDataType);
                     }
                     else if (skippedUuids.ContainsKey(vCheck.PlanUuid)
                        || skippedUuids.ContainsKey(vCheck.GroupUuid))
@@ -525,7 +524,7 @@ namespace Editor.BLL.Online.Upload
                     tUpdateItems, EditorConfig.TaskCount),
                     vItems =>
                     {
-                        OrssqKxC9c(vItems);
+                        ApplyGuideUpdateResult(vItems);
                     });
             }
             catch (Exception tE)
@@ -544,7 +543,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                var tDataType = EUploadDataType.MShortGuides;
+                var tDataType = EUploadDataType.ShortGuides;
                 var tTagType = ETagType.Update;
                 var tU = aData as List<MShortGuides>;
                 var tWork = uploadService.UploadShortGuides(tU);
@@ -595,7 +594,7 @@ namespace Editor.BLL.Online.Upload
                         return UpdateGuideRecords(dC, dWork);
                     case ETagType.Add:
                         return AddGuideRecords(dC, dWork);
-                    case ETagType.Del:
+                    case ETagType.Delete:
                         return DeleteGuideRecords(dC, dWork);
                     default:
                         return false;
@@ -622,22 +621,22 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return false;
 
-                var tDataType = EUploadDataType.MShortGuides;
+                var tDataType = EUploadDataType.ShortGuides;
                 // 提交数据命令
                 DbCommand tCmd = null;
-                if (tott4m13RW.ContainsKey(tDataType))
+                if (addCommands.ContainsKey(tDataType))
                 {
-                    tCmd = tott4m13RW[tDataType];
+                    tCmd = addCommands[tDataType];
                 }
                 else
                 {
-                    tCmd = DalFactory.EditorDB.ShortGuides.GetUploadAddCommand(dC);
-                    tott4m13RW[tDataType] = tCmd;
+                    tCmd = DalFactory.EditorDB.ShortGuides.GetUploadAddCommand(dC, 0);
+                    addCommands[tDataType] = tCmd;
                 }
 
                 foreach (var vItem in dWork.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.Go_MShortGuides, vItem.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.ShortGuides, vItem.GroupUUID);
 
                     DalFactory.EditorDB.ShortGuides.SetParameter(tCmd, StringTable.GetString(12488), vItem.UUID);
                     DalFactory.EditorDB.ShortGuides.SetParameter(tCmd, StringTable.GetString(21660), vItem.PlanID);
@@ -670,7 +669,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return false;
 
-                var tDataType = EUploadDataType.MShortGuides;
+                var tDataType = EUploadDataType.ShortGuides;
 
                 // 提交数据命令
                 DbCommand tCmd = null;
@@ -680,13 +679,13 @@ namespace Editor.BLL.Online.Upload
                 }
                 else
                 {
-                    tCmd = DalFactory.EditorDB.ShortGuides.GetDeleteCommand(dC);
+                    tCmd = DalFactory.EditorDB.ShortGuides.GetDeleteCommand(dC, 0);
                     deleteCommands[tDataType] = tCmd;
                 }
 
                 foreach (var vItem in dWork.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.Go_MShortGuides, vItem.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.ShortGuides, vItem.GroupUUID);
 
                     DalFactory.EditorDB.ShortGuides.SetParameter(tCmd, StringTable.GetString(12488), vItem.UUID);
                     DalFactory.EditorDB.ShortGuides.ExecuteNonQuery(tCmd);
@@ -715,7 +714,7 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return false;
 
-                var tDataType = EUploadDataType.MShortGuides;
+                var tDataType = EUploadDataType.ShortGuides;
 
                 // 提交数据命令
                 DbCommand tCmd = null;
@@ -725,13 +724,13 @@ namespace Editor.BLL.Online.Upload
                 }
                 else
                 {
-                    tCmd = DalFactory.EditorDB.ShortGuides.GetUploadUpdateCommand(dC);
+                    tCmd = DalFactory.EditorDB.ShortGuides.GetUploadUpdateCommand(dC, 0);
                     updateCommands[tDataType] = tCmd;
                 }
 
                 foreach (var vItem in dWork.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.Go_MShortGuides, vItem.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.ShortGuides, vItem.GroupUUID);
 
                     DalFactory.EditorDB.ShortGuides.SetParameter(tCmd, StringTable.GetString(12488), vItem.UUID);
                     DalFactory.EditorDB.ShortGuides.ExecuteNonQuery(tCmd);
@@ -760,15 +759,15 @@ namespace Editor.BLL.Online.Upload
             {
                 if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
-                var tDataType = EUploadDataType.MShortFeatureGuides;
+                var tDataType = EUploadDataType.Phone;
 
                 if (checkResult.Result.ContainsKey(tDataType))
                 {
                     DispatchPhoneCheckTypeThree();
 
-                    NewParallel.Invoke(
+                    Parallel.Invoke(
                         () => FlushShortGuides(),
-                        () => Ryns8CwUlH());
+                        () => DispatchPhoneCheckTypeTwo());
                 }
             }
             catch (Exception tE)

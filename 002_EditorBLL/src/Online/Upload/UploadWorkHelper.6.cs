@@ -10,7 +10,6 @@ using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Common;
 using Pro.Common;
-using Pro.Common.Factory;
 using Pro.Common.Helper;
 
 namespace Editor.BLL.Online.Upload
@@ -67,7 +66,7 @@ namespace Editor.BLL.Online.Upload
                 // Exceptions are logged and swallowed. If the throw comes after the success items
                 // were queued, they stay queued, but the error items from this batch are not
                 // counted.
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
 
@@ -87,7 +86,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 switch (vUploadSaveItem.TagType)
                 {
-                    case ETagType.Normal:
+                    case ETagType.Add:
                         return SaveAddedItems(vCon, vUploadSaveItem);
                     case ETagType.Update:
                         return UpdateChangedItems(vCon, vUploadSaveItem);
@@ -101,7 +100,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -135,15 +134,15 @@ namespace Editor.BLL.Online.Upload
                 // UUID.
                 foreach (var item in vUploadSaveItem.Items)
                 {                                                            
-                    mTreeModify.SetChildModify(EDataType.SublinkGroup, item.GroupUUID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vDelDbCmd, "v_uuid", item.UUID);
+                    mTreeModify.SetChildModify(EDataType.Sublink, item.GroupUUID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vDelDbCmd, "UUID", item.UUID);
                     DalFactory.EditorDB.Sublink.ExecuteNonQuery(vDelDbCmd); 
                 }
                 return true;
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -163,16 +162,16 @@ namespace Editor.BLL.Online.Upload
                 EUploadDataType nUploadDataType = EUploadDataType.Sublink;
                 DbCommand vAddDbCmd = null;
                 // The add command is built once per data type on the first connection passed in
-                // and cached in tott4m13RW. Later calls reuse it even if vCon is a different
+                // and cached in addCommands. Later calls reuse it even if vCon is a different
                 // connection, so the cache must not outlive that connection.
-                if (tott4m13RW.ContainsKey(nUploadDataType))
+                if (addCommands.ContainsKey(nUploadDataType))
                 {
-                    vAddDbCmd = tott4m13RW[nUploadDataType];
+                    vAddDbCmd = addCommands[nUploadDataType];
                 }
                 else
                 {
                     vAddDbCmd = DalFactory.EditorDB.Sublink.GetUploadAddCommand(vCon, 0, 0, 0, 0);
-                    tott4m13RW[nUploadDataType] = vAddDbCmd;
+                    addCommands[nUploadDataType] = vAddDbCmd;
                 }
                 // Items are written one at a time on the shared command, with all four parameters
                 // set again for each row. If an exception occurs partway, the earlier rows stay
@@ -181,18 +180,18 @@ namespace Editor.BLL.Online.Upload
                 {
                     // The group is marked as changed before its row is written, so a failed write
                     // still leaves the mark in place.
-                    mTreeModify.SetChildModify(EDataType.SublinkGroup, item.GroupUUID);                                    
-                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "v_uuid", item.UUID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "v_planid", item.PlanID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "v_groupid", item.GroupID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "v_id", item.ID);
+                    mTreeModify.SetChildModify(EDataType.Sublink, item.GroupUUID);                                    
+                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "UUID", item.UUID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "PlanID", item.PlanID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "GroupID", item.GroupID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "ID", item.ID);
                     DalFactory.EditorDB.Sublink.ExecuteNonQuery(vAddDbCmd);
                 }
                 return true;
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -224,15 +223,15 @@ namespace Editor.BLL.Online.Upload
                 }
                 foreach (var item in vUploadSaveItem.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.SublinkGroup, item.GroupUUID);                    
-                    DalFactory.EditorDB.Sublink.SetParameter(vUpdateDbCmd, "v_uuid", item.UUID);
+                    mTreeModify.SetChildModify(EDataType.Sublink, item.GroupUUID);                    
+                    DalFactory.EditorDB.Sublink.SetParameter(vUpdateDbCmd, "UUID", item.UUID);
                     DalFactory.EditorDB.Sublink.ExecuteNonQuery(vUpdateDbCmd);
                 }
                 return true;
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -249,7 +248,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return;
                 }
-                EUploadDataType nUploadDataType = EUploadDataType.SublinkWorkarea;
+                EUploadDataType nUploadDataType = EUploadDataType.MobileSublink;
                 // The Check methods read checkResult.Result[SublinkWorkarea] without a key check.
                 // They rely on this test having passed first.
                 if (checkResult.Result.ContainsKey(nUploadDataType))
@@ -258,7 +257,7 @@ namespace Editor.BLL.Online.Upload
                     // update work starts. CheckRemovedSublinks returns only after its
                     // Parallel.ForEach has finished.
                     CheckRemovedSublinks();
-                    NewParallel.Invoke(new Action[] {
+                    Parallel.Invoke(new Action[] {
                         StartSublinkRecords,
                         StartSublinkApply
                         });
@@ -266,7 +265,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
 
@@ -286,8 +285,8 @@ namespace Editor.BLL.Online.Upload
                 {
                     return;
                 }
-                vTaskLoader._UploadDataType = EUploadDataType.SublinkWorkarea;
-                ETagType nTagType = ETagType.Normal;
+                vTaskLoader._UploadDataType = EUploadDataType.MobileSublink;
+                ETagType nTagType = ETagType.Add;
                 // A missing entry, a missing tag and an empty list all mean there is nothing to
                 // add. The method returns without touching any counters.
                 if (checkResult.Result[vTaskLoader._UploadDataType] == null
@@ -307,7 +306,7 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(item.PlanUuid) || blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        AddCheckFailCount(vTaskLoader._UploadDataType);
+                        ReportProgressChanged(vTaskLoader._UploadDataType);
                         continue;
                     }
                     // A locked plan or group holds back adds and updates. The delete screen has no
@@ -315,7 +314,7 @@ namespace Editor.BLL.Online.Upload
                     if (lockedUuids.ContainsKey(item.PlanUuid) || lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        AddCheckFailCount(vTaskLoader._UploadDataType);
+                        ReportProgressChanged(vTaskLoader._UploadDataType);
                         continue;
                     }
                     // Skipped items advance progress without being counted as failures. Blocked
@@ -342,7 +341,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
 
@@ -358,8 +357,8 @@ namespace Editor.BLL.Online.Upload
                 {
                     return;
                 }
-                EUploadDataType nUploadDataType = EUploadDataType.SublinkWorkarea;
-                ETagType nTagType = ETagType.Normal;
+                EUploadDataType nUploadDataType = EUploadDataType.MobileSublink;
+                ETagType nTagType = ETagType.Add;
                 List<MSublink> vMRequest = request as List<MSublink>;
                 // Items the platform accepted are queued with the Normal tag, so the saver routes
                 // them to SaveAddedSublinks. That method records the plan, group and item IDs
@@ -384,7 +383,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
 
@@ -400,7 +399,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return;
                 }
-                EUploadDataType nUploadDataType = EUploadDataType.SublinkWorkarea;
+                EUploadDataType nUploadDataType = EUploadDataType.MobileSublink;
                 ETagType nTagType = ETagType.Delete;
                 if (checkResult.Result[nUploadDataType] == null
                     || !checkResult.Result[nUploadDataType].ContainsKey(nTagType)
@@ -417,7 +416,7 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(item.PlanUuid) || blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        AddCheckFailCount(nUploadDataType);
+                        ReportProgressChanged(nUploadDataType);
                         continue;
                     }
                     if (skippedUuids.ContainsKey(item.PlanUuid) || skippedUuids.ContainsKey(item.GroupUuid))
@@ -435,11 +434,11 @@ namespace Editor.BLL.Online.Upload
                 // Deletion batches go to DouploadSublinkWorkareaDelLC in parallel.
                 // Parallel.ForEach blocks until every batch call returns.
                 List<List<long>> vAllTask = TaskSplitHelper<long>.SplitCollectionsByPer(vNormalDelIDList, EditorConfig.TaskCount);
-                Parallel.ForEach(vAllTask, DouploadSublinkWorkareaDelLC);
+                Parallel.ForEach(vAllTask, HandleSublinkRemoveResults);
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
 
@@ -455,7 +454,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return;
                 }
-                EUploadDataType nUploadDataType = EUploadDataType.SublinkWorkarea;
+                EUploadDataType nUploadDataType = EUploadDataType.MobileSublink;
                 ETagType nTagType = ETagType.Delete;
                 List<MSublink> vMRequest = request as List<MSublink>;
                 // Accepted deletions are queued with the Delete tag. The local row is removed only
@@ -480,7 +479,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
 
@@ -496,7 +495,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return;
                 }
-                EUploadDataType nUploadDataType = EUploadDataType.SublinkWorkarea;
+                EUploadDataType nUploadDataType = EUploadDataType.MobileSublink;
                 ETagType nTagType = ETagType.Update;
                 if (checkResult.Result[nUploadDataType] == null
                     || !checkResult.Result[nUploadDataType].ContainsKey(nTagType)
@@ -513,13 +512,13 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(item.PlanUuid) || blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        AddCheckFailCount(nUploadDataType);
+                        ReportProgressChanged(nUploadDataType);
                         continue;
                     }
                     if (lockedUuids.ContainsKey(item.PlanUuid) || lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        AddCheckFailCount(nUploadDataType);
+                        ReportProgressChanged(nUploadDataType);
                         continue;
                     }
                     if (skippedUuids.ContainsKey(item.PlanUuid) || skippedUuids.ContainsKey(item.GroupUuid))
@@ -540,7 +539,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
 
@@ -556,7 +555,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return;
                 }
-                EUploadDataType nUploadDataType = EUploadDataType.SublinkWorkarea;
+                EUploadDataType nUploadDataType = EUploadDataType.MobileSublink;
                 ETagType nTagType = ETagType.Update;
                 List<MSublink> vMRequest = request as List<MSublink>;
                 // Accepted updates are queued with the Update tag, which reaches
@@ -581,7 +580,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
 
@@ -601,7 +600,7 @@ namespace Editor.BLL.Online.Upload
                 // the same, but the command cache entries are separate.
                 switch (vUploadSaveItem.TagType)
                 {
-                    case ETagType.Normal:
+                    case ETagType.Add:
                         return SaveAddedSublinks(vCon, vUploadSaveItem);
                     case ETagType.Update:
                         return UpdateChangedSublinks(vCon, vUploadSaveItem);
@@ -613,7 +612,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -630,34 +629,34 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                EUploadDataType nUploadDataType = EUploadDataType.SublinkWorkarea;
+                EUploadDataType nUploadDataType = EUploadDataType.MobileSublink;
                 DbCommand vAddDbCmd = null;
                 // This uses the same DAL add command as the Sublink path, but it is cached under
                 // SublinkWorkarea, so each data type gets its own command object.
-                if (tott4m13RW.ContainsKey(nUploadDataType))
+                if (addCommands.ContainsKey(nUploadDataType))
                 {
-                    vAddDbCmd = tott4m13RW[nUploadDataType];
+                    vAddDbCmd = addCommands[nUploadDataType];
                 }
                 else
                 {
                     vAddDbCmd = DalFactory.EditorDB.Sublink.GetUploadAddCommand(vCon, 0, 0, 0, 0);
-                    tott4m13RW[nUploadDataType] = vAddDbCmd;
+                    addCommands[nUploadDataType] = vAddDbCmd;
                 }
                 foreach (var item in vUploadSaveItem.Items)
                 {
                     // The group mark is set before the insert, just as in SaveAddedItems.
-                    mTreeModify.SetChildModify(EDataType.SublinkGroup, item.GroupUUID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "v_uuid", item.UUID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "v_planid", item.PlanID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "v_groupid", item.GroupID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "v_id", item.ID);
+                    mTreeModify.SetChildModify(EDataType.Sublink, item.GroupUUID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "UUID", item.UUID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "PlanID", item.PlanID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "GroupID", item.GroupID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vAddDbCmd, "ID", item.ID);
                     DalFactory.EditorDB.Sublink.ExecuteNonQuery(vAddDbCmd);
                 }
                 return true;
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -674,7 +673,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                EUploadDataType nUploadDataType = EUploadDataType.SublinkWorkarea;
+                EUploadDataType nUploadDataType = EUploadDataType.MobileSublink;
                 DbCommand vDelDbCmd = null;
                 if (deleteCommands.ContainsKey(nUploadDataType))
                 {
@@ -688,15 +687,15 @@ namespace Editor.BLL.Online.Upload
                 foreach (var item in vUploadSaveItem.Items)
                 {
                     // The group is marked as changed even when the delete that follows throws.
-                    mTreeModify.SetChildModify(EDataType.SublinkGroup, item.GroupUUID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vDelDbCmd, "v_uuid", item.UUID);
+                    mTreeModify.SetChildModify(EDataType.Sublink, item.GroupUUID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vDelDbCmd, "UUID", item.UUID);
                     DalFactory.EditorDB.Sublink.ExecuteNonQuery(vDelDbCmd);
                 }
                 return true;
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -713,7 +712,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                EUploadDataType nUploadDataType = EUploadDataType.SublinkWorkarea;
+                EUploadDataType nUploadDataType = EUploadDataType.MobileSublink;
                 DbCommand vUpdateDbCmd = null;
                 if (updateCommands.ContainsKey(nUploadDataType))
                 {
@@ -728,15 +727,15 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Rows are written one at a time. A failure partway leaves earlier rows
                     // updated and returns false.
-                    mTreeModify.SetChildModify(EDataType.SublinkGroup, item.GroupUUID);
-                    DalFactory.EditorDB.Sublink.SetParameter(vUpdateDbCmd, "v_uuid", item.UUID);
+                    mTreeModify.SetChildModify(EDataType.Sublink, item.GroupUUID);
+                    DalFactory.EditorDB.Sublink.SetParameter(vUpdateDbCmd, "UUID", item.UUID);
                     DalFactory.EditorDB.Sublink.ExecuteNonQuery(vUpdateDbCmd);
                 }
                 return true;
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
                 return false;
             }
         }
@@ -761,7 +760,7 @@ namespace Editor.BLL.Online.Upload
                     // Idea deletion checks run to completion before the parallel pair starts. This
                     // mirrors the delete-first order used for SublinkWorkarea.
                     DispatchIdeaDeleteChecks();
-                    NewParallel.Invoke(new Action[] {
+                    Parallel.Invoke(new Action[] {
                         StartSublinkBatch,
                         StartIdeaProcess
                         });
@@ -769,7 +768,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception exception)
             {
-                ExceptionFactory.CreateIConsoleLog().Print.Error(exception);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
     }

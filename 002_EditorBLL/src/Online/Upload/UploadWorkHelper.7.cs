@@ -20,70 +20,6 @@ namespace Editor.BLL.Online.Upload
     /// </summary>
     public partial class UploadWorkHelper
     {
-        #region 属性
-
-        /// <summary>
-        /// 上传检查结果
-        /// </summary>
-        private UploadCheckResult checkResult;
-
-        /// <summary>
-        /// 上传任务命令
-        /// </summary>
-        private TaskCommand taskCommand;
-
-        /// <summary>
-        /// 上传服务
-        /// </summary>
-        private UploadServiceData uploadService;
-
-        /// <summary>
-        /// 新增组记录远程UUID与本地ID之间对应关系
-        /// </summary>
-        private ConcurrentDictionary<long, long> SuccessIds;
-
-        /// <summary>
-        /// 更新Sql命令
-        /// </summary>
-        private ConcurrentDictionary<EUploadDataType, DbCommand> updateCommands;
-
-        /// <summary>
-        /// 删除Sql命令
-        /// </summary>
-        private ConcurrentDictionary<EUploadDataType, DbCommand> deleteCommands;
-
-        /// <summary>
-        /// 新增Sql命令
-        /// </summary>
-        private ConcurrentDictionary<EUploadDataType, DbCommand> addCommands;
-
-        /// <summary>
-        /// 本次已删除的组
-        /// </summary>
-        private ConcurrentDictionary<long, long> skippedUuids;
-
-        /// <summary>
-        /// 上传标记,新增失败
-        /// </summary>
-        private ConcurrentDictionary<long, long> blockedUuids;
-
-        /// <summary>
-        /// 上传标记,更新失败
-        /// </summary>
-        private ConcurrentDictionary<long, long> lockedUuids;
-
-        /// <summary>
-        /// 计数器,已处理条数累加
-        /// </summary>
-        private int currentIndex;
-
-        /// <summary>
-        /// 上传树数据修改
-        /// </summary>
-        public UploadTreeModify mTreeModify;
-
-        #endregion
-
         #region 私有方法
 
         /// <summary>
@@ -105,7 +41,7 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 const EUploadDataType uploadType = EUploadDataType.Keyword;
-                const ETagType tagType = ETagType.Modify;
+                const ETagType tagType = ETagType.Update;
                 // A state of any other type becomes null here and is passed to the service as is.
                 var parDataIDS = taskState as List<MKeyword>;
                 var uploadResult = uploadService.UpdateKeywords(parDataIDS);
@@ -162,7 +98,7 @@ namespace Editor.BLL.Online.Upload
                         {
                             return this.AddKeywordRows(dbConn, saveItem);
                         }
-                    case ETagType.Modify:
+                    case ETagType.Update:
                         {
                             return this.UpdateKeywordRows(dbConn, saveItem);
                         }
@@ -342,7 +278,7 @@ namespace Editor.BLL.Online.Upload
                     // Adds and updates then run side by side, so neither can depend on the other's
                     // failures.
                     this.ScheduleGroupDeletes();
-                    NewParallel.Invoke(new Action(this.DispatchGroupAdd),
+                    Parallel.Invoke(new Action(this.DispatchGroupAdd),
                              new Action(this.DispatchGroupUpdate));
                 }
             }
@@ -389,13 +325,13 @@ namespace Editor.BLL.Online.Upload
                         blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        this.SaveUploadErrorHelper(context._UploadDataType);
+                        this.ReportProgressChanged(context._UploadDataType);
                     }
                     else if (lockedUuids.ContainsKey(item.PlanUuid) ||
                         lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        this.SaveUploadErrorHelper(context._UploadDataType);
+                        this.ReportProgressChanged(context._UploadDataType);
                     }
                     else if (skippedUuids.ContainsKey(item.PlanUuid) ||
                         skippedUuids.ContainsKey(item.GroupUuid))
@@ -513,13 +449,13 @@ namespace Editor.BLL.Online.Upload
                         blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        this.SaveUploadErrorHelper(context._UploadDataType);
+                        this.ReportProgressChanged(context._UploadDataType);
                     }
                     else if (lockedUuids.ContainsKey(item.PlanUuid) ||
                         lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        this.SaveUploadErrorHelper(context._UploadDataType);
+                        this.ReportProgressChanged(context._UploadDataType);
                     }
                     else if (skippedUuids.ContainsKey(item.PlanUuid) ||
                         skippedUuids.ContainsKey(item.GroupUuid))
@@ -608,7 +544,7 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 var uploadDT = EUploadDataType.Group;
-                var tagType = ETagType.Modify;
+                var tagType = ETagType.Update;
                 if (checkResult.Result[uploadDT] == null ||
                    !checkResult.Result[uploadDT].ContainsKey(tagType) ||
                     checkResult.Result[uploadDT][tagType].Count == 0)
@@ -623,13 +559,13 @@ namespace Editor.BLL.Online.Upload
                         blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        this.SaveUploadErrorHelper(uploadDT);
+                        this.ReportProgressChanged(uploadDT);
                     }
                     else if (lockedUuids.ContainsKey(item.PlanUuid) ||
                         lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        this.SaveUploadErrorHelper(uploadDT);
+                        this.ReportProgressChanged(uploadDT);
                     }
                     else if (skippedUuids.ContainsKey(item.PlanUuid) ||
                         skippedUuids.ContainsKey(item.GroupUuid))
@@ -671,7 +607,7 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 const EUploadDataType uploadType = EUploadDataType.Group;
-                const ETagType tagType = ETagType.Modify;
+                const ETagType tagType = ETagType.Update;
                 var parDataIDS = taskState as List<MGroup>;
                 var uploadResult = uploadService.BatchUploadGroupUpdate(parDataIDS);
                 if (uploadResult.SuccessItems != null &&
@@ -738,7 +674,7 @@ namespace Editor.BLL.Online.Upload
                         blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        this.SaveUploadErrorHelper(uploadDT);
+                        this.ReportProgressChanged(uploadDT);
                     }
                     else if (skippedUuids.ContainsKey(item.PlanUuid) ||
                         skippedUuids.ContainsKey(item.GroupUuid))
@@ -852,7 +788,7 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 var uploadDT = EUploadDataType.Group;
-                var tagType = ETagType.Modify;
+                var tagType = ETagType.Update;
                 if (checkResult.Result[uploadDT] == null ||
                    !checkResult.Result[uploadDT].ContainsKey(tagType) ||
                     checkResult.Result[uploadDT][tagType].Count == 0)
@@ -867,13 +803,13 @@ namespace Editor.BLL.Online.Upload
                         blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        this.SaveUploadErrorHelper(uploadDT);
+                        this.ReportProgressChanged(uploadDT);
                     }
                     else if (lockedUuids.ContainsKey(item.PlanUuid) ||
                         lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        this.SaveUploadErrorHelper(uploadDT);
+                        this.ReportProgressChanged(uploadDT);
                     }
                     else if (skippedUuids.ContainsKey(item.PlanUuid) ||
                         skippedUuids.ContainsKey(item.GroupUuid))
@@ -914,7 +850,7 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 const EUploadDataType uploadType = EUploadDataType.Group;
-                const ETagType tagType = ETagType.Modify;
+                const ETagType tagType = ETagType.Update;
                 var group = taskState as MGroup;
                 var uploadResult = uploadService.UploadGroupUpdate(group);
                 if (uploadResult.SuccessItems != null &&

@@ -6,23 +6,12 @@ using System.Data.Common;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Common;
 using System.Threading.Tasks;
-using Editor.Domain.Map;
-using Editor.Domain.UndergroundValidator;
-using Pro.Launcher.InitializeTasks.Tasks;
-using Editor.Domain.Common.Tracking;
-using Editor.BLL.Functions;
-using Privonex.Tracking.Report;
 using Editor.Domain.CommEnum;
-using Pro.Launcher.InitializeTasks;
-using Editor.Domain.Steps;
 using Editor.DalInterface.Basic;
 using System.Data;
 using Editor.Domain.Config;
 using Pro.Common.Helper;
-using Editor.Domain.Function;
 using Pro.Launcher;
-using Editor.BLL.Basic;
-using Editor.Domain.Online;
 using System.Collections.Concurrent;
 using Editor.Domain;
 using Editor.DalInterface;
@@ -52,12 +41,12 @@ namespace Editor.BLL.Online.Upload
                 // the Plan data type but still land in these group save methods.
                 switch (d.TagType)
                 {
-                    case ETagType.GroupAdd:
+                    case ETagType.Add:
                         return SaveAddItems(c, d);
-                    case ETagType.GroupUpdate:
+                    case ETagType.Update:
                         return SaveGroupUpdate(c, d);
-                    case ETagType.GroupDelete:
-                        return SaveDeleteItems(c, d);
+                    case ETagType.Delete:
+                        return SaveGroupDeleteItems(c, d);
                     // Any tag other than the three group tags is left unsaved and reported as
                     // false.
                     default:
@@ -85,15 +74,15 @@ namespace Editor.BLL.Online.Upload
 
                 var eType = EUploadDataType.Group;
                 DbCommand tcmd = null;
-                if (tott4m13RW.ContainsKey(eType))
-                    tcmd = tott4m13RW[eType];
+                if (addCommands.ContainsKey(eType))
+                    tcmd = addCommands[eType];
                 else
                 {
                     // The command is built once with placeholder zeros, cached under the Group
                     // type and reused for every later batch. Only the parameters are reset for
                     // each item. The cache key is always Group, whatever d.UploadDataType holds.
                     tcmd = DalFactory.EditorDB.Group.GetUploadAddCommand(c, 0, 0, 0);
-                    tott4m13RW[eType] = tcmd;
+                    addCommands[eType] = tcmd;
                 }
 
                 DbCommand tcmdUpdate = null;
@@ -112,17 +101,17 @@ namespace Editor.BLL.Online.Upload
                     // false.
                     mTreeModify.SetGroupModify(item.UUID, item.PlanUUID);
 
-                    DalFactory.EditorDB.Group.SetParameter(tcmd, Group.E_UUID, item.UUID);
-                    DalFactory.EditorDB.Group.SetParameter(tcmd, Group.E_Pid, item.PlanID);
-                    DalFactory.EditorDB.Group.SetParameter(tcmd, Group.E_WorkID, item.ID);
+                    DalFactory.EditorDB.Group.SetParameter(tcmd, JW_Group.UUID, item.UUID);
+                    DalFactory.EditorDB.Group.SetParameter(tcmd, JW_Group.PlanID, item.PlanID);
+                    DalFactory.EditorDB.Group.SetParameter(tcmd, JW_Group.ID, item.ID);
                     DalFactory.EditorDB.Group.ExecuteNonQuery(tcmd);
 
 
                     // This runs after the add command for the same item, setting the child ID from
                     // the same UUID and work ID pair. Both statements run once per item, so a
                     // batch of 3 items issues 6 statements.
-                    DalFactory.EditorDB.Group.SetParameter(tcmdUpdate, Group.E_UUID, item.UUID);
-                    DalFactory.EditorDB.Group.SetParameter(tcmdUpdate, Group.E_WorkID, item.ID);
+                    DalFactory.EditorDB.Group.SetParameter(tcmdUpdate, JW_Group.UUID, item.UUID);
+                    DalFactory.EditorDB.Group.SetParameter(tcmdUpdate, JW_Group.ID, item.ID);
                     DalFactory.EditorDB.Group.ExecuteNonQuery(tcmdUpdate);
 
                 }
@@ -138,7 +127,7 @@ namespace Editor.BLL.Online.Upload
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private bool SaveDeleteItems(DbConnection c, UploadSaveItem d)
+        private bool SaveGroupDeleteItems(DbConnection c, UploadSaveItem d)
         {
             try
             {
@@ -163,9 +152,10 @@ namespace Editor.BLL.Online.Upload
                     // failing row remain deleted, and the method then returns false.
                     mTreeModify.SetGroupDelete(item.UUID, item.PlanUUID);
 
-                    DalFactory.EditorDB.Group.SetParameter(tcmd, Group.E_UUID, item.UUID);
+                    DalFactory.EditorDB.Group.SetParameter(tcmd, JW_Group.UUID, item.UUID);
                     DalFactory.EditorDB.Group.ExecuteNonQuery(tcmd);
                 }
+#if GROUP_POI_RESET
                 //更新 Group , Poi值
                 if (d.Items != null && d.Items.Count > 0)
                 {
@@ -173,7 +163,7 @@ namespace Editor.BLL.Online.Upload
                     // All eleven resets run at once against the same connection and the same ID
                     // list. Each one catches and logs its own failure, so one failing column group
                     // neither stops the others nor changes the true result below.
-                    NewParallel.Invoke(() => { RunUpdateChildBatches(c, _GroupIDs); },
+                    Parallel.Invoke(() => { RunUpdateChildBatches(c, _GroupIDs); },
                         () => { RunBatchStepTwo(c, _GroupIDs); },
                         () => { RunBatchStepThree(c, _GroupIDs); },
                         () => { RunBatchStepFour(c, _GroupIDs);},
@@ -187,6 +177,7 @@ namespace Editor.BLL.Online.Upload
                         );
 
                 }
+#endif
 
                 return true;
             }
@@ -222,7 +213,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     mTreeModify.SetGroupModify(item.UUID, item.PlanUUID);
 
-                    DalFactory.EditorDB.Group.SetParameter(tcmd, Group.E_UUID, item.UUID);
+                    DalFactory.EditorDB.Group.SetParameter(tcmd, JW_Group.UUID, item.UUID);
                     DalFactory.EditorDB.Group.ExecuteNonQuery(tcmd);
                 }
 
@@ -236,6 +227,7 @@ namespace Editor.BLL.Online.Upload
 
         }
 
+#if GROUP_POI_RESET
         /// <summary>
         /// 更新GroupPoiValue
         /// </summary>
@@ -591,6 +583,7 @@ namespace Editor.BLL.Online.Upload
             }
 
         }
+#endif
 
         #endregion
 
@@ -613,7 +606,7 @@ namespace Editor.BLL.Online.Upload
                     // queue start. Those two then run in parallel, and the method returns only
                     // after both have finished.
                     ProcessDeleteCheckItems();
-                    NewParallel.Invoke(() => { StartGroupPersist(); }, () => { StartPlanQueue(); });
+                    Parallel.Invoke(() => { StartGroupPersist(); }, () => { StartPlanQueue(); });
                 }
             }
             catch (Exception ex)
@@ -632,7 +625,7 @@ namespace Editor.BLL.Online.Upload
                     return;
 
                 var eType = EUploadDataType.Plan;
-                var eTagerType = ETagType.GroupAdd;
+                var eTagerType = ETagType.Add;
                 // The check covers a null Plan entry, a missing tag and an empty list, and returns
                 // early in each case. A missing Plan key is not guarded here.
                 if (checkResult.Result[eType] == null || !checkResult.Result[eType].ContainsKey(eTagerType) ||
@@ -641,7 +634,7 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(
                     TaskSplitHelper<long>.SplitCollectionsByPer(
-                        checkResult.Result[eType][eTagerType].Select(f => f.UUID).ToList(),
+                        checkResult.Result[eType][eTagerType].Select(f => f.Uuid).ToList(),
                         EditorConfig.TaskCount), QueuePlanLoad);
             }
             catch (Exception ex)
@@ -660,14 +653,14 @@ namespace Editor.BLL.Online.Upload
                     return;
 
                 var eType = EUploadDataType.Plan;
-                var eTagerType = ETagType.GroupDelete;
+                var eTagerType = ETagType.Delete;
                 if (checkResult.Result[eType] == null || !checkResult.Result[eType].ContainsKey(eTagerType) ||
                     checkResult.Result[eType][eTagerType].Count == 0)
                     return;
 
                 Parallel.ForEach(
                     TaskSplitHelper<long>.SplitCollectionsByPer(
-                        checkResult.Result[eType][eTagerType].Select(f => f.ID).ToList(),
+                        checkResult.Result[eType][eTagerType].Select(f => f.Uuid).ToList(),
                         EditorConfig.TaskCount), LoadPlansByIds);
             }
             catch (Exception ex)
@@ -686,7 +679,7 @@ namespace Editor.BLL.Online.Upload
                     return;
 
                 var eType = EUploadDataType.Plan;
-                var eTagerType = ETagType.GroupUpdate;
+                var eTagerType = ETagType.Update;
                 if (checkResult.Result[eType] == null || !checkResult.Result[eType].ContainsKey(eTagerType) ||
                     checkResult.Result[eType][eTagerType].Count == 0)
                     return;
@@ -695,7 +688,7 @@ namespace Editor.BLL.Online.Upload
                 // Both use the same chunk size.
                 Parallel.ForEach(
                     TaskSplitHelper<long>.SplitCollectionsByPer(
-                        checkResult.Result[eType][eTagerType].Select(f => f.ID).ToList(), EditorConfig.TaskCount),
+                        checkResult.Result[eType][eTagerType].Select(f => f.Uuid).ToList(), EditorConfig.TaskCount),
                     LoadPlansByIdsForQueue);
 
             }
@@ -710,7 +703,7 @@ namespace Editor.BLL.Online.Upload
         #region Update
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void HandleAddResults(object c)
+        private void HandlePlanAddResults(object c)
         {
             try
             {
@@ -718,7 +711,7 @@ namespace Editor.BLL.Online.Upload
                     return;
 
                 var eType = EUploadDataType.Plan;
-                var eTagerType = ETagType.GroupAdd;
+                var eTagerType = ETagType.Add;
                 // c arrives as object so the method can be used as a task or callback state. If c
                 // is not an MPlan, plan is null and is passed on to the service as null.
                 MPlan plan = c as MPlan;
@@ -771,7 +764,7 @@ namespace Editor.BLL.Online.Upload
                     return;
 
                 var eType = EUploadDataType.Plan;
-                var eTagerType = ETagType.GroupDelete;
+                var eTagerType = ETagType.Delete;
                 MPlan plan = c as MPlan;
                 var res = uploadService.DeletePlan(plan);
 
@@ -838,7 +831,7 @@ namespace Editor.BLL.Online.Upload
                     return;
 
                 var eType = EUploadDataType.Plan;
-                var eTagerType = ETagType.GroupUpdate;
+                var eTagerType = ETagType.Update;
                 MPlan plan = c as MPlan;
                 var res = uploadService.UpdatePlan(plan);
 

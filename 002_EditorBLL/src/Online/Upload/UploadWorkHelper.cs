@@ -167,28 +167,28 @@ namespace Editor.BLL.Online.Upload
                         case EUploadDataType.Phone:
                             SavePhoneItem(db.Conn, workItem);
                             break;
-                        case EUploadDataType.FengWu:
+                        case EUploadDataType.MobileSublink:
                             SaveItemByTagType(db.Conn, workItem);
                             break;
-                        case EUploadDataType.Window:
+                        case EUploadDataType.Windows:
                             WriteType12Item(db.Conn, workItem);
                             break;
-                        case EUploadDataType.Guide:
+                        case EUploadDataType.Guides:
                             SaveItem(db.Conn, workItem);
                             break;
-                        case EUploadDataType.List:
+                        case EUploadDataType.Lists:
                             SaveListItem(db.Conn, workItem);
                             break;
-                        case EUploadDataType.Link:
+                        case EUploadDataType.Links:
                             SaveLinkItem(db.Conn, workItem);
                             break;
-                        case EUploadDataType.PcShortSublink:
+                        case EUploadDataType.PCShortSublinks:
                             SaveByTagType4(db.Conn, workItem);
                             break;
-                        case EUploadDataType.MobileShortSublink:
+                        case EUploadDataType.MobileShortSublinks:
                             DispatchSublinkSave(db.Conn, workItem);
                             break;
-                        case EUploadDataType.ShortGuide:
+                        case EUploadDataType.ShortGuides:
                             DispatchGuideSave(db.Conn, workItem);
                             break;
                     }
@@ -225,7 +225,7 @@ namespace Editor.BLL.Online.Upload
                 // transaction, not just the current item.
                 uploadSucceeded = false;
                 db.Rollback();
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
             finally
             {
@@ -281,7 +281,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // This must be set before any stage runs, since the final wait in
                 // RunUploadPipeline compares reportedIndex against it.
-                totalCount = CountTotal(checkResult);
+                totalCount = GetWorkedTotalCount(checkResult);
                 RunUploadPipeline();
                 //等待保存线程完成
                 while (!saveFinished)
@@ -297,7 +297,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 taskCommand.ReportMessage(e.Message);
                 return false;
             }
@@ -339,7 +339,7 @@ namespace Editor.BLL.Online.Upload
                     Thread.Sleep(1);
                 }
                 //并行处理其他任务
-                NewParallel.Invoke(
+                Parallel.Invoke(
                     RunKeywordUploads,
                     RunCheckPipelinesForTypeFour,
                     RunCheckPipelinesForTypeSix,
@@ -372,7 +372,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 uploadSucceeded = false;
             }
         }
@@ -389,21 +389,21 @@ namespace Editor.BLL.Online.Upload
                 {
                     return;
                 }
-                EUploadDataType dataType = EUploadDataType.Window;
+                EUploadDataType dataType = EUploadDataType.Windows;
                 // Nothing is dispatched for Window unless the check result has an entry for it.
                 // The delete dispatch returns before the two follow-up steps start in parallel.
                 if (checkResult.Result.ContainsKey(dataType))
                 {
                     DispatchType12Tag3Tasks();
-                    NewParallel.Invoke(
+                    Parallel.Invoke(
                         ContinueUploadCycle,
-                        RunWindowsFollowUp
+                        DispatchType12Tag2Tasks
                     );
                 }
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -422,9 +422,9 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 //取得数据类型
-                loader._UploadDataType = EUploadDataType.Window;
+                loader._UploadDataType = EUploadDataType.Windows;
                 //取得上传数据类型
-                ETagType tagType = ETagType.CoordState;
+                ETagType tagType = ETagType.Add;
                 // A null entry, a missing CoordState list or an empty list means there is nothing
                 // to add.
                 if (checkResult.Result[loader._UploadDataType] == null || !checkResult.Result[loader._UploadDataType].ContainsKey(tagType) || checkResult.Result[loader._UploadDataType][tagType].Count == 0)
@@ -442,12 +442,12 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(item.PlanUuid) || blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        ReportSkipped(loader._UploadDataType);
+                        ReportProgressChanged(loader._UploadDataType);
                     }
                     else if (lockedUuids.ContainsKey(item.PlanUuid) || lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        ReportSkipped(loader._UploadDataType);
+                        ReportProgressChanged(loader._UploadDataType);
                     }
                     else if (skippedUuids.ContainsKey(item.PlanUuid) || skippedUuids.ContainsKey(item.GroupUuid))
                     {
@@ -470,7 +470,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -490,9 +490,9 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 //取得数据类型
-                EUploadDataType dataType = EUploadDataType.Window;
+                EUploadDataType dataType = EUploadDataType.Windows;
                 //取得上传数据类型
-                ETagType tagType = ETagType.CoordState;
+                ETagType tagType = ETagType.Add;
                 List<MWindows> _WindowItems = aState as List<MWindows>;
                 //批量上传
                 UploadDataResult result = uploadService.UploadWindowsAdds(_WindowItems);
@@ -518,7 +518,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -535,9 +535,9 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 //取得数据类型
-                EUploadDataType dataType = EUploadDataType.Window;
+                EUploadDataType dataType = EUploadDataType.Windows;
                 //取得上传数据类型
-                ETagType tagType = ETagType.DefState;
+                ETagType tagType = ETagType.Delete;
                 if (checkResult.Result[dataType] == null || !checkResult.Result[dataType].ContainsKey(tagType) || checkResult.Result[dataType][tagType].Count == 0)
                 {
                     return;
@@ -551,7 +551,7 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(item.PlanUuid) || blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        ReportSkipped(dataType);
+                        ReportProgressChanged(dataType);
                     }
                     else if (skippedUuids.ContainsKey(item.PlanUuid) || skippedUuids.ContainsKey(item.GroupUuid))
                     {
@@ -571,7 +571,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -589,9 +589,9 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 //取得数据类型
-                EUploadDataType dataType = EUploadDataType.Window;
+                EUploadDataType dataType = EUploadDataType.Windows;
                 //取得上传数据类型
-                ETagType tagType = ETagType.DefState;
+                ETagType tagType = ETagType.Delete;
                 List<MWindows> _WindowItems = aState as List<MWindows>;
                 //批量上传
                 UploadDataResult result = uploadService.UploadWindowsStatus(_WindowItems);
@@ -615,7 +615,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -632,9 +632,9 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 //取得数据类型
-                EUploadDataType dataType = EUploadDataType.Window;
+                EUploadDataType dataType = EUploadDataType.Windows;
                 //取得上传数据类型
-                ETagType tagType = ETagType.DefUnit;
+                ETagType tagType = ETagType.Update;
                 if (checkResult.Result[dataType] == null || !checkResult.Result[dataType].ContainsKey(tagType) || checkResult.Result[dataType][tagType].Count == 0)
                 {
                     return;
@@ -648,12 +648,12 @@ namespace Editor.BLL.Online.Upload
                     if (blockedUuids.ContainsKey(item.PlanUuid) || blockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        ReportSkipped(dataType);
+                        ReportProgressChanged(dataType);
                     }
                     else if (lockedUuids.ContainsKey(item.PlanUuid) || lockedUuids.ContainsKey(item.GroupUuid))
                     {
                         MyTools.CountIncrement(ref currentIndex);
-                        ReportSkipped(dataType);
+                        ReportProgressChanged(dataType);
                     }
                     else if (skippedUuids.ContainsKey(item.PlanUuid) || skippedUuids.ContainsKey(item.GroupUuid))
                     {
@@ -674,7 +674,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -692,9 +692,9 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
                 //取得数据类型
-                EUploadDataType dataType = EUploadDataType.Window;
+                EUploadDataType dataType = EUploadDataType.Windows;
                 //取得上传数据类型
-                ETagType tagType = ETagType.DefUnit;
+                ETagType tagType = ETagType.Update;
                 List<MWindows> _WindowItems = aState as List<MWindows>;
                 //批量上传
                 UploadDataResult result = uploadService.UploadWindowsUpdates(_WindowItems);
@@ -718,7 +718,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -744,11 +744,11 @@ namespace Editor.BLL.Online.Upload
                 // processed.
                 switch (aWorkItem.TagType)
                 {
-                    case ETagType.CoordState:
+                    case ETagType.Add:
                         return WriteType12Add(aConn, aWorkItem);
-                    case ETagType.DefUnit:
+                    case ETagType.Update:
                         return WriteType12Update(aConn, aWorkItem);
-                    case ETagType.DefState:
+                    case ETagType.Delete:
                         return WriteType12Delete(aConn, aWorkItem);
                     default:
                         return false;
@@ -756,7 +756,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -776,7 +776,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                EUploadDataType dataType = EUploadDataType.Window;
+                EUploadDataType dataType = EUploadDataType.Windows;
                 DbCommand commWindow = null;
                 if (addCommands.ContainsKey(dataType))
                 {
@@ -796,7 +796,7 @@ namespace Editor.BLL.Online.Upload
                 // written.
                 foreach (var item in aWorkItem.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.WindowTree, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Windows, item.GroupUUID);
                     DalFactory.EditorDB.Windows.SetParameter(commWindow, "UUID", item.UUID);
                     DalFactory.EditorDB.Windows.SetParameter(commWindow, "PlanID", item.PlanID);
                     DalFactory.EditorDB.Windows.SetParameter(commWindow, "GroupID", item.GroupID);
@@ -807,7 +807,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -827,7 +827,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                EUploadDataType dataType = EUploadDataType.Window;
+                EUploadDataType dataType = EUploadDataType.Windows;
                 DbCommand commWindow = null;
                 if (deleteCommands.ContainsKey(dataType))
                 {
@@ -842,7 +842,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 foreach (var item in aWorkItem.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.WindowTree, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Windows, item.GroupUUID);
                     DalFactory.EditorDB.Windows.SetParameter(commWindow, "UUID", item.UUID);
                     DalFactory.EditorDB.Windows.ExecuteNonQuery(commWindow);
                 }
@@ -850,7 +850,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -870,7 +870,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     return false;
                 }
-                EUploadDataType dataType = EUploadDataType.Window;
+                EUploadDataType dataType = EUploadDataType.Windows;
                 DbCommand commWindow = null;
                 if (updateCommands.ContainsKey(dataType))
                 {
@@ -885,7 +885,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 foreach (var item in aWorkItem.Items)
                 {
-                    mTreeModify.SetChildModify(EDataType.WindowTree, item.GroupUUID);
+                    mTreeModify.SetChildModify(EDataType.Windows, item.GroupUUID);
                     DalFactory.EditorDB.Windows.SetParameter(commWindow, "UUID", item.UUID);
                     DalFactory.EditorDB.Windows.ExecuteNonQuery(commWindow);
                 }
@@ -893,7 +893,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -910,13 +910,13 @@ namespace Editor.BLL.Online.Upload
                 {
                     return;
                 }
-                EUploadDataType dataType = EUploadDataType.Guide;
+                EUploadDataType dataType = EUploadDataType.Guides;
                 // Nothing runs for Guide unless the check result has an entry for it. The delete
                 // checks are scheduled before the two flushes start in parallel.
                 if (checkResult.Result.ContainsKey(dataType))
                 {
                     ScheduleGuideDeleteChecks();
-                    NewParallel.Invoke(
+                    Parallel.Invoke(
                         FlushWindowsQueue,
                         FlushGuidesQueue
                     );
@@ -924,7 +924,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                MyHelper.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
     }

@@ -31,6 +31,18 @@ namespace Editor.DalInterface.Basic
 
         /// <summary>复制一行（按UUID）：aNewValues 中的列取给定值，其余列取原行的值</summary>
         DbCommand GetCopyCommand(DbConnection aConn, long aSourceUUID, Dictionary<string, object> aNewValues);
+
+        /// <summary>按UUID删除一行；条件参数 @UUID</summary>
+        DbCommand GetDeleteCommand(DbConnection aConn, long aUUID);
+
+        /// <summary>上传新增成功后按 @UUID 写回线上 @ID（及 @PlanID、@GroupID），标签复位、备份列取当前值</summary>
+        DbCommand GetUploadAddCommand(DbConnection aConn, params long[] aInitialValues);
+
+        /// <summary>上传修改成功后按 @UUID 标签复位、备份列取当前值</summary>
+        DbCommand GetUploadUpdateCommand(DbConnection aConn, params long[] aInitialValues);
+
+        /// <summary>计划或推广组新增上传后，把线上 @ID 写入以 @UUID 为父的子表</summary>
+        DbCommand GetUploadUpdateChildIDCommand(DbConnection aConn, long aUUID, long aID);
         #endregion
 
         #region 条件
