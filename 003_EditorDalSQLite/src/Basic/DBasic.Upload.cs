@@ -36,7 +36,17 @@ namespace Editor.DalSQLite.Basic
             AddParameter(_Comm, "UUID", aUUID);
             AddParameter(_Comm, "ID", aID);
             List<string> _Sqls = new List<string>();
-            foreach (Type _JW in typeof(Editor.Domain.EditorDB.JW_Plan).Assembly.GetTypes().Where(aType => aType.Namespace == typeof(Editor.Domain.EditorDB.JW_Plan).Namespace && aType.Name.StartsWith("JW_")))
+            Type[] _Types;
+            try
+            {
+                _Types = typeof(Editor.Domain.EditorDB.JW_Plan).Assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                // 程序集中有 WPF 类型，没有 WPF 时这些类型载入失败，其余照用
+                _Types = ex.Types;
+            }
+            foreach (Type _JW in _Types.Where(aType => aType != null && aType.Namespace == typeof(Editor.Domain.EditorDB.JW_Plan).Namespace && aType.Name.StartsWith("JW_")))
             {
                 List<string> _Names = _JW.GetFields(BindingFlags.Public | BindingFlags.Static)
                     .Where(aField => aField.IsLiteral && aField.FieldType == typeof(string))
