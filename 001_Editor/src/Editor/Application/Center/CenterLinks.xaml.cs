@@ -1,8 +1,5 @@
-using Editor.Application.BindLog;
-using Editor.BLL.Logs;
 using Editor.Domain;
 using Pro.Common;
-using Pro.UserCommon;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

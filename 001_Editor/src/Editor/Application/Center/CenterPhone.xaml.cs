@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Editor.Application.Common;
 using Editor.Application.CustomControls.CustomDataGrid;
-using Editor.Domain.ViewEntity.Left;
 
 namespace Editor.Application.Center {
     /// <summary>

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Collections.ObjectModel;
 using Editor.Domain;
-using Editor.Domain.Compoment;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.CommEnum;
@@ -25,13 +24,10 @@ using Editor.BLL;
 using Pro.ExControls.UserControls.Filter;
 using Editor.Application.CustomControls.CustomDataGrid;
 using System.Collections.Concurrent;
+using Editor.Application.Logging;
 using Editor.Application.Manager;
-using Editor.Domain.Model.AdvancedSearch.Enum;
-using Editor.Domain.Model.AdvancedSearch;
-using Editor.Application.Permissions;
 using Editor.Application.AppSystem;
 using Editor.BLL.Factory;
-using Editor.Application.Operate.Add;
 using Editor.Application.Search;
 namespace Editor.Application.Center
 {
@@ -133,7 +129,7 @@ namespace Editor.Application.Center
                         s_copy_m.Copy(s_copy_c);
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
 
                 // 表格双击 组选择
@@ -148,7 +144,7 @@ namespace Editor.Application.Center
                         }
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
 
                 // 表格加载完成，检索代码
@@ -159,7 +155,7 @@ namespace Editor.Application.Center
                         PhoneEditPage();
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
 
                 // 加载数据
@@ -194,7 +190,7 @@ namespace Editor.Application.Center
                         }
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
 
                 // 加载索引
@@ -212,7 +208,7 @@ namespace Editor.Application.Center
                         model.ProSelected = new_select;
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
 
                 // 表格排序
@@ -286,7 +282,7 @@ namespace Editor.Application.Center
                         ToDisplayCenter(RecordMDBKey);
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
 
                 // 中心区数据更新
@@ -302,7 +298,7 @@ namespace Editor.Application.Center
                         }
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
 
                 // 表格更新数据页面
@@ -313,7 +309,7 @@ namespace Editor.Application.Center
                         ChangeReCount(GridHelper.ToGetSelectCount(), GridHelper.ToGetIndexCount());
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
 
                 // 清除表格数据
@@ -328,7 +324,7 @@ namespace Editor.Application.Center
                         SelectAllCheckShow(false);
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
 
                 // The grid starts with _sortCenter, which at this point is
@@ -354,7 +350,7 @@ namespace Editor.Application.Center
                         FilterClear();
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
                 // 关闭筛选Tag
                 CenterPhoneControl.Filter_LabelControl.FilterHeaderCloseEvent += (s, e) =>
@@ -364,7 +360,7 @@ namespace Editor.Application.Center
                         FilterHeaderClose(s.ToString());
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
                 // 关闭筛选文本
                 CenterPhoneControl.Filter_LabelControl.FilterTextCloseEvent += (sender, e) =>
@@ -374,7 +370,7 @@ namespace Editor.Application.Center
                         FilterTextClose();
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
                 //关闭筛选模板
                 CenterPhoneControl.Filter_LabelControl.FilterTemplateCloseEvent += (sender, e) =>
@@ -384,7 +380,7 @@ namespace Editor.Application.Center
                         FilterTemplateClose();
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed(ex); }
+                    { EditorLogger.Logger.Print.Error(ex); }
                 };
                 //添加筛选
                 CenterPhoneControl.CenterPhoneGrid.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(DataGridHeader_Click));
@@ -396,10 +392,10 @@ namespace Editor.Application.Center
                 {
                     try
                     {
-                        AdvancedSearchTool.SetAdvancedSearch(RecordMDBKey, searchAdd, sender, EDataType.Phone_);
+                        AdvancedSearchTool.SetAdvancedSearch(RecordMDBKey, searchAdd, sender, EDataType.Phone);
                     }
                     catch (Exception ex)
-                    { CommLoging.LogErrorRed("高级搜索报错", ex); }
+                    { EditorLogger.Logger.Print.Error("高级搜索报错", ex); }
                 };
 
                 // 选择表头
@@ -438,78 +434,78 @@ namespace Editor.Application.Center
                 hotkeyItem = HotkeyManager.GetHotkey(EHotkeyID.EditMenu_SelectAll);
                 if (hotkeyItem != null)
                 {
-                    CenterPhoneControl.KSelectAll.Command = SelectAllCommand;
-                    CenterPhoneControl.KSelectAll.Executed += SelectAllCommand_Executed;
+                    CenterPhoneControl.CommandBinding_SelectAll.Command = SelectAllCommand;
+                    CenterPhoneControl.CommandBinding_SelectAll.Executed += SelectAllCommand_Executed;
 
                     CenterPhoneControl.KeyBinding_SelectAll.Key = hotkeyItem.Key;
                     CenterPhoneControl.KeyBinding_SelectAll.Modifiers = hotkeyItem.Modifier;
-                    CenterPhoneControl.KeyBinding_SelectAll.Command = CenterPhoneControl.KSelectAll.Command;
+                    CenterPhoneControl.KeyBinding_SelectAll.Command = CenterPhoneControl.CommandBinding_SelectAll.Command;
                 }
 
                 hotkeyItem = HotkeyManager.GetHotkey(EHotkeyID.EditMenu_Add);
                 if (hotkeyItem != null)
                 {
-                    CenterPhoneControl.KAdd.Command = AddItemCommand;
-                    CenterPhoneControl.KAdd.Executed += AddItemCommand_Executed;
+                    CenterPhoneControl.CommandBinding_Add.Command = AddItemCommand;
+                    CenterPhoneControl.CommandBinding_Add.Executed += AddItemCommand_Executed;
 
                     CenterPhoneControl.KeyBinding_Add.Key = hotkeyItem.Key;
                     CenterPhoneControl.KeyBinding_Add.Modifiers = hotkeyItem.Modifier;
-                    CenterPhoneControl.KeyBinding_Add.Command = CenterPhoneControl.KAdd.Command;
+                    CenterPhoneControl.KeyBinding_Add.Command = CenterPhoneControl.CommandBinding_Add.Command;
                 }
 
                 hotkeyItem = HotkeyManager.GetHotkey(EHotkeyID.EditMenu_Delete);
                 if (hotkeyItem != null)
                 {
-                    CenterPhoneControl.KDelete.Command = DeleteItemCommand;
-                    CenterPhoneControl.KDelete.Executed += DeleteItemCommand_Executed;
+                    CenterPhoneControl.CommandBinding_Delete.Command = DeleteItemCommand;
+                    CenterPhoneControl.CommandBinding_Delete.Executed += DeleteItemCommand_Executed;
 
                     CenterPhoneControl.KeyBinding_Delete.Key = hotkeyItem.Key;
                     CenterPhoneControl.KeyBinding_Delete.Modifiers = hotkeyItem.Modifier;
-                    CenterPhoneControl.KeyBinding_Delete.Command = CenterPhoneControl.KDelete.Command;
+                    CenterPhoneControl.KeyBinding_Delete.Command = CenterPhoneControl.CommandBinding_Delete.Command;
                 }
 
                 hotkeyItem = HotkeyManager.GetHotkey(EHotkeyID.EditMenu_Restore);
                 if (hotkeyItem != null)
                 {
-                    CenterPhoneControl.KRestore.Command = RestoreItemCommand;
-                    CenterPhoneControl.KRestore.Executed += RestoreItemCommand_Executed;
+                    CenterPhoneControl.CommandBinding_Restore.Command = RestoreItemCommand;
+                    CenterPhoneControl.CommandBinding_Restore.Executed += RestoreItemCommand_Executed;
 
                     CenterPhoneControl.KeyBinding_Restore.Key = hotkeyItem.Key;
                     CenterPhoneControl.KeyBinding_Restore.Modifiers = hotkeyItem.Modifier;
-                    CenterPhoneControl.KeyBinding_Restore.Command = CenterPhoneControl.KRestore.Command;
+                    CenterPhoneControl.KeyBinding_Restore.Command = CenterPhoneControl.CommandBinding_Restore.Command;
                 }
 
                 hotkeyItem = HotkeyManager.GetHotkey(EHotkeyID.EditMenu_Copy);
                 if (hotkeyItem != null)
                 {
-                    CenterPhoneControl.KCopy.Command = CopyItemCommand;
-                    CenterPhoneControl.KCopy.Executed += CopyItemCommand_Executed;
+                    CenterPhoneControl.CommandBinding_Copy.Command = CopyItemCommand;
+                    CenterPhoneControl.CommandBinding_Copy.Executed += CopyItemCommand_Executed;
 
                     CenterPhoneControl.KeyBinding_Copy.Key = hotkeyItem.Key;
                     CenterPhoneControl.KeyBinding_Copy.Modifiers = hotkeyItem.Modifier;
-                    CenterPhoneControl.KeyBinding_Copy.Command = CenterPhoneControl.KCopy.Command;
+                    CenterPhoneControl.KeyBinding_Copy.Command = CenterPhoneControl.CommandBinding_Copy.Command;
                 }
 
                 hotkeyItem = HotkeyManager.GetHotkey(EHotkeyID.EditMenu_Paste);
                 if (hotkeyItem != null)
                 {
-                    CenterPhoneControl.KPaste.Command = PasteItemCommand;
-                    CenterPhoneControl.KPaste.Executed += PasteItemCommand_Executed;
+                    CenterPhoneControl.CommandBinding_Paste.Command = PasteItemCommand;
+                    CenterPhoneControl.CommandBinding_Paste.Executed += PasteItemCommand_Executed;
 
                     CenterPhoneControl.KeyBinding_Paste.Key = hotkeyItem.Key;
                     CenterPhoneControl.KeyBinding_Paste.Modifiers = hotkeyItem.Modifier;
-                    CenterPhoneControl.KeyBinding_Paste.Command = CenterPhoneControl.KPaste.Command;
+                    CenterPhoneControl.KeyBinding_Paste.Command = CenterPhoneControl.CommandBinding_Paste.Command;
                 }
 
                 hotkeyItem = HotkeyManager.GetHotkey(EHotkeyID.EditMenu_Cut);
                 if (hotkeyItem != null)
                 {
-                    CenterPhoneControl.KCut.Command = CutItemCommand;
-                    CenterPhoneControl.KCut.Executed += CutItemCommand_Executed;
+                    CenterPhoneControl.CommandBinding_Cut.Command = CutItemCommand;
+                    CenterPhoneControl.CommandBinding_Cut.Executed += CutItemCommand_Executed;
 
                     CenterPhoneControl.KeyBinding_Cut.Key = hotkeyItem.Key;
                     CenterPhoneControl.KeyBinding_Cut.Modifiers = hotkeyItem.Modifier;
-                    CenterPhoneControl.KeyBinding_Cut.Command = CenterPhoneControl.KCut.Command;
+                    CenterPhoneControl.KeyBinding_Cut.Command = CenterPhoneControl.CommandBinding_Cut.Command;
                 }
 
                 #endregion
@@ -543,7 +539,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -560,7 +556,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -579,7 +575,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -599,7 +595,7 @@ namespace Editor.Application.Center
                 }
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         /// <summary>
@@ -626,7 +622,7 @@ namespace Editor.Application.Center
                 }
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         /// <summary>
@@ -645,7 +641,7 @@ namespace Editor.Application.Center
                 }
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
         /// <summary>
         /// 清除中心区数据
@@ -665,7 +661,7 @@ namespace Editor.Application.Center
 
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         /// <summary>
@@ -741,7 +737,7 @@ namespace Editor.Application.Center
                     _sortCenter = _sort;
 
                     //计算过滤
-                    var swhere = FilterManager.GetFilterSql(EDataType.Phone_);
+                    var swhere = FilterManager.GetFilterSql(EDataType.Phone);
                     if (!TLoadData && !DataGridCompare.CompareSqlWhere(_whereRecord, swhere))
                     {
                         TLoadData = true;
@@ -774,7 +770,7 @@ namespace Editor.Application.Center
                 }
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         /// <summary>
@@ -819,7 +815,7 @@ namespace Editor.Application.Center
                }, DispatcherPriority.Normal);
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         /// <summary>
@@ -841,20 +837,20 @@ namespace Editor.Application.Center
                 }
                 // Every report column header filter is closed, so hidden report columns never keep
                 // filtering rows.
-                if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Phone_) && FilterManager.MainFilter.HeaderSearch[EDataType.Phone_] != null)
+                if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Phone) && FilterManager.MainFilter.HeaderSearch[EDataType.Phone] != null)
                 {
                     var list = DataGridConfig.Phone.ReportColumns;
                     foreach (var str in list)
                     {
-                        if (FilterManager.MainFilter.HeaderSearch[EDataType.Phone_].ContainsKey(str))
+                        if (FilterManager.MainFilter.HeaderSearch[EDataType.Phone].ContainsKey(str))
                         {
-                            FilterManager.CloseHeaderSearch(EDataType.Phone_, str);
+                            FilterManager.CloseHeaderSearch(EDataType.Phone, str);
                         }
                     }
                 }
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         public void SetGridSpaceWidth(double aWidth)
@@ -866,7 +862,7 @@ namespace Editor.Application.Center
                 }, DispatcherPriority.Normal);
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         /// <summary>
@@ -885,7 +881,7 @@ namespace Editor.Application.Center
                 }, DispatcherPriority.Normal);
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         #endregion
@@ -897,10 +893,10 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.AddItem();
+                PhoneActionHelper.DirectAdd();
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
         #endregion
 
@@ -909,10 +905,10 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.CopyItem();
+                PhoneActionHelper.DirectCopy();
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
         #endregion
 
@@ -921,10 +917,10 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.PasteItem();
+                PhoneActionHelper.DirectPaste();
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
         #endregion
 
@@ -933,10 +929,10 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.CutItem();
+                PhoneActionHelper.DirectCut();
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
         #endregion
 
@@ -948,7 +944,7 @@ namespace Editor.Application.Center
                 SelectAllCheckChecked();
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
         #endregion
 
@@ -960,7 +956,7 @@ namespace Editor.Application.Center
                 PhoneActionHelper.Restore();
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
         #endregion
 
@@ -1026,7 +1022,7 @@ namespace Editor.Application.Center
                 }
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         /// <summary>
@@ -1052,7 +1048,7 @@ namespace Editor.Application.Center
 
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         #endregion
@@ -1064,7 +1060,7 @@ namespace Editor.Application.Center
         private void FilterClear()
         {
 
-            FilterManager.CloseAll(EDataType.Phone_);
+            FilterManager.CloseAll(EDataType.Phone);
             // Filter changes refresh through MainManager.ToDisplayCenter rather than this class's
             // own ToDisplayCenter.
             MainManager.ToDisplayCenter(RecordMDBKey);
@@ -1073,7 +1069,7 @@ namespace Editor.Application.Center
 
         private void FilterHeaderClose(string aHeaderUuid)
         {
-            FilterManager.CloseHeaderSearch(EDataType.Phone_, aHeaderUuid);
+            FilterManager.CloseHeaderSearch(EDataType.Phone, aHeaderUuid);
 
             MainManager.ToDisplayCenter(RecordMDBKey);
         }
@@ -1081,14 +1077,14 @@ namespace Editor.Application.Center
 
         private void FilterTextClose()
         {
-            FilterManager.CloseTextSearch(EDataType.Phone_);
+            FilterManager.CloseTextSearch(EDataType.Phone);
             MainManager.ToDisplayCenter(RecordMDBKey);
         }
 
 
         private void FilterTemplateClose()
         {
-            FilterManager.CloseTemplateSearch(EDataType.Phone_);
+            FilterManager.CloseTemplateSearch(EDataType.Phone);
             MainManager.ToDisplayCenter(RecordMDBKey);
         }
 
@@ -1113,7 +1109,7 @@ namespace Editor.Application.Center
                             ConcurrentDictionary<string, MHeaderSearch> headers = new ConcurrentDictionary<string, MHeaderSearch>();
                             // At most four column header filters can be active for phones. On the
                             // fifth attempt only a tip popup is shown and no filter is registered.
-                            if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.Phone_, out headers) && headers != null && headers.Count >= 4)
+                            if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.Phone, out headers) && headers != null && headers.Count >= 4)
                             {
                                 filter.Popup("", headerText, button, FilterEnum.TipFilter, 2, false);
                                 return;
@@ -1129,7 +1125,7 @@ namespace Editor.Application.Center
                             {
                                 case DataGridConfig.Phone.CodeColumn:
                                     filter.FilterSignSource = Convert.HeaderSearchFilterConvert.SearchSignToHeaderSign(CommonDataSource.HeaderSearchSign);
-                                    filter.Popup(DataGridConfig.Phone.CodeColumn, headerText, button, FilterEnum.TextFilter, 2, false);
+                                    filter.Popup(JW_Phone.Num, headerText, button, FilterEnum.TextFilter, 2, false);
                                     break;
                                 case DataGridConfig.Phone.OnlineStatusColumn:
                                     filter.FilterItemSource = Convert.HeaderSearchFilterConvert.ControlItemToHeaderItem(Domain.Common.CommonDataSource.PhoneOnlineStatus);
@@ -1182,7 +1178,7 @@ namespace Editor.Application.Center
                 }
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         /// <summary>
@@ -1204,7 +1200,7 @@ namespace Editor.Application.Center
                 headerItem.TableName = JW_Phone.TableName;
             }
             headerItem.SearchName = aHeaderUuid;
-            headerItem.SearchType = EDataType.Phone_;
+            headerItem.SearchType = EDataType.Phone;
             headerItem.SearchSign = sqlSign;
             headerItem.ValueList = new List<object>();
             headerItem.TextList = new List<string>();
@@ -1222,25 +1218,25 @@ namespace Editor.Application.Center
 
             string selectName = "";
 
-            // Builds the filter tag label. Laterally gives "Balance 5". LeftHalfMatch gives "Alias
-            // ab..." (two spaces). Between needs two values, giving "Balance 1 - 5". Any other
+            // Builds the filter tag label. Equal gives "Balance 5". Like gives "Alias
+            // ab..." (two spaces). BetweenAnd needs two values, giving "Balance 1 - 5". Any other
             // sign gives the header, the sign's attached text and all texts joined by 、. If there
             // are too few values the label stays empty.
             switch (sqlSign)
             {
-                case ESqlSearchSign.Laterally:
+                case ESqlSearchSign.Equal:
                     if (headerItem.ValueList.Count >= 1)
                     {
                         selectName = String.Format("{0} {1}", aHeaderText, headerItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.LeftHalfMatch:
+                case ESqlSearchSign.Like:
                     if (headerItem.ValueList.Count >= 1)
                     {
                         selectName = String.Format("{0}  {1}...", aHeaderText, headerItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.Between:
+                case ESqlSearchSign.BetweenAnd:
                     if (headerItem.ValueList.Count > 1)
                     {
                         selectName = String.Format("{0} {1} - {2}", aHeaderText, headerItem.TextList[0], headerItem.TextList[1]);
@@ -1263,7 +1259,7 @@ namespace Editor.Application.Center
 
             // The uuid is used both as the FilterManager key and as the uuid FilterHeaderClose
             // later receives to remove the filter.
-            FilterManager.SetHeaderSearch(EDataType.Phone_, headerSearch, aHeaderUuid, selectName);
+            FilterManager.SetHeaderSearch(EDataType.Phone, headerSearch, aHeaderUuid, selectName);
             MainManager.ToDisplayCenter(RecordMDBKey);
         }
 
@@ -1284,11 +1280,11 @@ namespace Editor.Application.Center
                 List<string> lines = CenterPhoneControl.TextBox_Search.GetLines();
                 if (lines != null && lines.Count > 0)
                 {
-                    FilterManager.SetTextSearch(EDataType.Phone_, lines, isExact);
+                    FilterManager.SetTextSearch(EDataType.Phone, lines, isExact);
                 }
                 else
                 {
-                    FilterManager.CloseTextSearch(EDataType.Phone_);
+                    FilterManager.CloseTextSearch(EDataType.Phone);
                 }
                 // The text search is stored even when no key is loaded yet, but the grid is only
                 // refreshed once a key exists.
@@ -1299,7 +1295,7 @@ namespace Editor.Application.Center
                 }
             }
             catch (Exception ex)
-            { CommLoging.LogErrorRed(ex); }
+            { EditorLogger.Logger.Print.Error(ex); }
         }
 
         #endregion
@@ -1389,7 +1385,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed("配置表头报错", ex);
+                EditorLogger.Logger.Print.Error("配置表头报错", ex);
             }
         }
 
@@ -1400,13 +1396,13 @@ namespace Editor.Application.Center
             {
                 string msg = JsonHelper.SerializeObject(gridParam);
 
-                GridHeaderManager gridHeaderManager = new GridHeaderManager(EDataType.Phone_);
+                GridHeaderManager gridHeaderManager = new GridHeaderManager(EDataType.Phone);
 
                 gridHeaderManager.Write(msg);
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed("SaveGridHeader报错", ex);
+                EditorLogger.Logger.Print.Error("SaveGridHeader报错", ex);
             }
         }
 
@@ -1415,7 +1411,7 @@ namespace Editor.Application.Center
         {
             try
             {
-                var gridHeader = new GridHeaderManager(EDataType.Phone_);
+                var gridHeader = new GridHeaderManager(EDataType.Phone);
                 if (gridHeader != null)
                 {
                     List<ColumnItemParameter> vListgrid = gridHeader.Read();
@@ -1447,7 +1443,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1460,12 +1456,12 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.UploadItem();
+                PhoneActionHelper.DirectUpload(false);
 
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1479,12 +1475,12 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.ExportItem();
+                PhoneActionHelper.DirectExport();
 
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1496,12 +1492,12 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.DeleteItem();
+                PhoneActionHelper.DirectDelete();
 
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1510,12 +1506,12 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.DeleteItem();
+                PhoneActionHelper.DirectDelete();
 
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1524,12 +1520,12 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.DeleteReItemAdd();
+                PhoneActionHelper.DirectDeleteReAdd();
 
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1544,7 +1540,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1559,7 +1555,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1570,11 +1566,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.PasteItem();
+                PhoneActionHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1585,11 +1581,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.CutItem();
+                PhoneActionHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1601,11 +1597,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                PhoneActionHelper.CopyItem();
+                PhoneActionHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                CommLoging.LogErrorRed(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 

@@ -86,6 +86,34 @@ namespace Editor.Application.Center
             public static SqlColumn IndexColumn = new SqlColumn(JW_Phone.UUID, JW_Phone.TableName);
             public static List<string> UnionColumns = new List<string>(GroupUnion);
             public static List<string> ReportColumns = new List<string>();
+
+            /// <summary>
+            /// 表头筛选按表头文字找列（CenterPhone.xaml 的表头）：号码列的表头是 "Phone"，标记列 "Tag"；
+            /// 在线状态与暂停是表的列名（表格没有这两列）；其余是表格与表都没有的列，不打开筛选
+            /// </summary>
+            public const string CodeColumn = "Phone";
+            public const string OnlineStatusColumn = JW_Phone.OnlineStatus;
+            public const string PauseColumn = JW_Phone.Pause;
+            public const string sMDColumn = "sMD";
+            public const string AliasColumn = "Alias";
+            public const string AddTimeColumn = "AddTime";
+            public const string BalanceColumn = "Balance";
+            public const string UsePCountColumn = "UsePCount";
+            public const string UsePActiveColumn = "UsePActive";
+            public const string UsePFailureColumn = "UsePFailure";
+            public const string UsePWaitColumn = "UsePWait";
+            public const string ErrorLogColumn = "ErrorLog";
+            public const string TagColumn = "Tag";
+
+            /// <summary>
+            /// 标记列的筛选按表的 Tag 列
+            /// </summary>
+            public const string EditState = JW_Phone.Tag;
+
+            /// <summary>
+            /// 组名列（行的 GName）
+            /// </summary>
+            public const string GroupNameColumns = "GName";
         }
 
         public static class Windows

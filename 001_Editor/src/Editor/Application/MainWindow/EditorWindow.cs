@@ -72,6 +72,11 @@ namespace Editor.Application.MainWindow
             CenterGroup _Group = new CenterGroup();
             CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
             this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
+            // 电话、长子链页（长子链页没有 Helper：表格不加载，见 README）
+            CenterPhone _Phone = new CenterPhone();
+            CenterPhoneHelper _PhoneHelper = new CenterPhoneHelper(_Phone);
+            this.AddCenter(EDataType.Phone.GetAttachBinderData(), _Phone, _PhoneHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Links.GetAttachBinderData(), new CenterLinks(), aKey => { });
         }
 
         private void AddCenter(string aHeader, UIElement aControl, Action<DBKey> aDisplay)

@@ -1,0 +1,53 @@
+using Editor.BLL.EditorDB;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.EditorDB;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Editor.Application.Operate.EditPanel
+{
+    /// <summary>
+    /// 长子链页的编辑栏：描述1、暂停
+    /// </summary>
+    public class LinksEdit : TextPauseEdit
+    {
+        public LinksEdit()
+            : base("描述1", "长子链暂停")
+        {
+        }
+    }
+
+    /// <summary>
+    /// 长子链编辑栏的处理
+    /// </summary>
+    public class LinksEditHelper : TextPauseEditHelper
+    {
+        public LinksEditHelper(LinksEdit aControl)
+            : base(aControl, new LinksEditWork())
+        {
+        }
+    }
+
+    /// <summary>
+    /// 长子链的编辑（非界面）：BLinks.EditDefault、EditPause
+    /// </summary>
+    public class LinksEditWork : TextPauseEditWork
+    {
+        public override ObjectEditValues Load(DBKey aKey, long aUUID)
+        {
+            MLinks _Row = BLinks.GetList(aKey, new List<long>() { aUUID }).FirstOrDefault();
+            return _Row == null ? null : new ObjectEditValues() { Name = _Row.Dece1, Pause = _Row.Pause };
+        }
+
+        public override bool EditText(TaskCommand aComm, List<long> aSelected, string aText)
+        {
+            return BLinks.EditDefault(aComm, aComm.Key, aSelected, aText, JW_Links.Dece1);
+        }
+
+        public override bool EditPause(TaskCommand aComm, List<long> aSelected, EPause aPause)
+        {
+            return BLinks.EditPause(aComm, aComm.Key, aSelected, aPause);
+        }
+    }
+}
