@@ -109,5 +109,18 @@ namespace Editor.Domain.EditorDB
         public void SqlSetIsMedical(object aValue) { this.IsMedical = (EIsMedical)MyConvert.ToInt(aValue); }
         public void SqlSetIsMedicalBak(object aValue) { this.IsMedicalBak = (EIsMedical)MyConvert.ToInt(aValue); }
         #endregion
+
+        /// <summary>
+        /// 表格中的选中标记（不是表的列）
+        /// </summary>
+        public bool ProSelected { get; set; }
+
+        /// <summary>
+        /// 取 aSource 的值（表格刷新时更新已显示的行）
+        /// </summary>
+        public void Copy(MIdea aSource)
+        {
+            Editor.Domain.Common.ModelCopy.CopyProperties(aSource, this);
+        }
     }
 }

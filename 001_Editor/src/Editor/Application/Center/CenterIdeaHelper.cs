@@ -13,12 +13,11 @@ using Editor.Domain.SQL.Model;
 using Editor.Application.AppSystem;
 using Editor.Application.Center.Convert;
 using Editor.Application.CustomControls.CustomDataGrid;
+using Editor.Application.Logging;
+using Pro.Common;
 using Editor.Application.Manager;
 using Editor.Application.Operate.ActionPanel;
-using Editor.Application.Operate.Add;
 using Editor.Application.Operate.EditPanel;
-using Editor.Application.Operate.Template;
-using Editor.Application.Operate.Word;
 using Editor.Application.Search;
 using Pro.ExControls.UserControls.Filter;
 using System;
@@ -34,12 +33,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
-using Editor.Domain.Manager;
-using Editor.Domain.CommEnum.Extension;
-using Editor.Application.Operate.Data;
-using Editor.Domain.SQL.Model.Extension;
-using Editor.Domain.SQL.Enum.Helpers;
-using Editor.Application.Manager.Extension;
 
 namespace Editor.Application.Center
 {
@@ -65,14 +58,14 @@ namespace Editor.Application.Center
         private PopupFilter c_Filter = new PopupFilter();
 
         //创意视图的排序
-        private List<SqlSort> c_DgvSorts = Editor.Domain.Config.DataGridConfig.Idea.DefaultSort;
+        private List<SqlSort> c_DgvSorts = DataGridConfig.Idea.DefaultSort;
 
         //当前记录的Key
         private DBKey c_DataKey;
         //报表时间
         public static GridReportFilter mRecordReportFilter = new GridReportFilter();
         //创意视图的排序
-        private List<SqlSort> c_OldSorts = Editor.Domain.Config.DataGridConfig.Idea.DefaultSort;
+        private List<SqlSort> c_OldSorts = DataGridConfig.Idea.DefaultSort;
         //筛选条件
         private List<SqlWhere> c_OldSqlWheres;
         //是否需要重载
@@ -111,7 +104,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #region 初始化
@@ -163,8 +156,8 @@ namespace Editor.Application.Center
                 // The sort, visible columns and index column must be set before InitControl,
                 // because the grid helper builds its first query from them.
                 Manager_DataGrid.DefaultSorts = c_OldSorts;
-                Manager_DataGrid.ShowColumns = Editor.Domain.Config.DataGridConfig.Idea.GridShowColumns.ToArray();
-                Manager_DataGrid.IndexColumn = Editor.Domain.Config.DataGridConfig.Idea.IndexColumn;
+                Manager_DataGrid.ShowColumns = DataGridConfig.Idea.GridShowColumns.ToArray();
+                Manager_DataGrid.IndexColumn = DataGridConfig.Idea.IndexColumn;
                 Manager_DataGrid.InitControl();
                 //表头筛选
                 c_Control.Filter_LabelControl.FilterClearEvent += btn_Filter_Clear_Click;
@@ -214,72 +207,72 @@ namespace Editor.Application.Center
                 aHotkey = HotkeyManager.GetHotkey(EListId.IdeaNewId);
                 if (aHotkey != null)
                 {
-                    c_Control.Command_New.Command = Command_New;
-                    c_Control.Command_New.Executed += Command_New_Executed;
-                    c_Control.InputBind_New.Key = aHotkey.Key;
-                    c_Control.InputBind_New.Modifiers = aHotkey.Modifier;
-                    c_Control.InputBind_New.Command = c_Control.Command_New.Command;
+                    c_Control.CommandBinding1.Command = Command_New;
+                    c_Control.CommandBinding1.Executed += Command_New_Executed;
+                    c_Control.KeyBinding1.Key = aHotkey.Key;
+                    c_Control.KeyBinding1.Modifiers = aHotkey.Modifier;
+                    c_Control.KeyBinding1.Command = c_Control.CommandBinding1.Command;
                 }
 
                 aHotkey = HotkeyManager.GetHotkey(EListId.IdeaCopyId);
                 if (aHotkey != null)
                 {
-                    c_Control.Command_Copy.Command = Command_Copy;
-                    c_Control.Command_Copy.Executed += Command_Copy_Executed;
-                    c_Control.InputBind_Copy.Key = aHotkey.Key;
-                    c_Control.InputBind_Copy.Modifiers = aHotkey.Modifier;
-                    c_Control.InputBind_Copy.Command = c_Control.Command_Copy.Command;
+                    c_Control.CommandBinding2.Command = Command_Copy;
+                    c_Control.CommandBinding2.Executed += Command_Copy_Executed;
+                    c_Control.KeyBinding2.Key = aHotkey.Key;
+                    c_Control.KeyBinding2.Modifiers = aHotkey.Modifier;
+                    c_Control.KeyBinding2.Command = c_Control.CommandBinding2.Command;
                 }
 
                 aHotkey = HotkeyManager.GetHotkey(EListId.IdeaPasteId);
                 if (aHotkey != null)
                 {
-                    c_Control.Command_Paste.Command = Command_Paste;
-                    c_Control.Command_Paste.Executed += Command_Paste_Executed;
-                    c_Control.InputBind_Paste.Key = aHotkey.Key;
-                    c_Control.InputBind_Paste.Modifiers = aHotkey.Modifier;
-                    c_Control.InputBind_Paste.Command = c_Control.Command_Paste.Command;
+                    c_Control.CommandBinding3.Command = Command_Paste;
+                    c_Control.CommandBinding3.Executed += Command_Paste_Executed;
+                    c_Control.KeyBinding3.Key = aHotkey.Key;
+                    c_Control.KeyBinding3.Modifiers = aHotkey.Modifier;
+                    c_Control.KeyBinding3.Command = c_Control.CommandBinding3.Command;
                 }
 
                 aHotkey = HotkeyManager.GetHotkey(EListId.IdeaDeleteId);
                 if (aHotkey != null)
                 {
-                    c_Control.Command_Delete.Command = Command_Delete;
-                    c_Control.Command_Delete.Executed += Command_Delete_Executed;
-                    c_Control.InputBind_Delete.Key = aHotkey.Key;
-                    c_Control.InputBind_Delete.Modifiers = aHotkey.Modifier;
-                    c_Control.InputBind_Delete.Command = c_Control.Command_Delete.Command;
+                    c_Control.CommandBinding4.Command = Command_Delete;
+                    c_Control.CommandBinding4.Executed += Command_Delete_Executed;
+                    c_Control.KeyBinding4.Key = aHotkey.Key;
+                    c_Control.KeyBinding4.Modifiers = aHotkey.Modifier;
+                    c_Control.KeyBinding4.Command = c_Control.CommandBinding4.Command;
                 }
 
                 aHotkey = HotkeyManager.GetHotkey(EListId.IdeaRestoreId);
                 if (aHotkey != null)
                 {
                     // The restore hotkey is wired to the Recycle command and binding of the view.
-                    c_Control.Command_Recycle.Command = Command_Restore;
-                    c_Control.Command_Recycle.Executed += Command_Recycle_Executed;
-                    c_Control.InputBind_Recycle.Key = aHotkey.Key;
-                    c_Control.InputBind_Recycle.Modifiers = aHotkey.Modifier;
-                    c_Control.InputBind_Recycle.Command = c_Control.Command_Recycle.Command;
+                    c_Control.CommandBinding5.Command = Command_Restore;
+                    c_Control.CommandBinding5.Executed += Command_Recycle_Executed;
+                    c_Control.KeyBinding5.Key = aHotkey.Key;
+                    c_Control.KeyBinding5.Modifiers = aHotkey.Modifier;
+                    c_Control.KeyBinding5.Command = c_Control.CommandBinding5.Command;
                 }
 
                 aHotkey = HotkeyManager.GetHotkey(EListId.IdeaCutId);
                 if (aHotkey != null)
                 {
-                    c_Control.Command_Cut.Command = Command_Cut;
-                    c_Control.Command_Cut.Executed += Command_Cut_Executed;
-                    c_Control.InputBind_Cut.Key = aHotkey.Key;
-                    c_Control.InputBind_Cut.Modifiers = aHotkey.Modifier;
-                    c_Control.InputBind_Cut.Command = c_Control.Command_Cut.Command;
+                    c_Control.CommandBinding6.Command = Command_Cut;
+                    c_Control.CommandBinding6.Executed += Command_Cut_Executed;
+                    c_Control.KeyBinding6.Key = aHotkey.Key;
+                    c_Control.KeyBinding6.Modifiers = aHotkey.Modifier;
+                    c_Control.KeyBinding6.Command = c_Control.CommandBinding6.Command;
                 }
 
                 aHotkey = HotkeyManager.GetHotkey(EListId.IdeaSelectAllId);
                 if (aHotkey != null)
                 {
-                    c_Control.Command_SelectAll.Command = Command_SelectAll;
-                    c_Control.Command_SelectAll.Executed += Command_SelectAll_Executed;
-                    c_Control.InputBind_SelectAll.Key = aHotkey.Key;
-                    c_Control.InputBind_SelectAll.Modifiers = aHotkey.Modifier;
-                    c_Control.InputBind_SelectAll.Command = c_Control.Command_SelectAll.Command;
+                    c_Control.CommandBinding7.Command = Command_SelectAll;
+                    c_Control.CommandBinding7.Executed += Command_SelectAll_Executed;
+                    c_Control.KeyBinding7.Key = aHotkey.Key;
+                    c_Control.KeyBinding7.Modifiers = aHotkey.Modifier;
+                    c_Control.KeyBinding7.Command = c_Control.CommandBinding7.Command;
                 }
 
                 // The helpers pull the selected ids, all ids and current key through these
@@ -295,7 +288,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -340,7 +333,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -353,7 +346,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -366,7 +359,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -379,7 +372,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -392,7 +385,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -405,7 +398,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -418,7 +411,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -431,7 +424,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -444,7 +437,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -457,7 +450,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -470,7 +463,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -483,7 +476,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -496,7 +489,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -628,14 +621,14 @@ namespace Editor.Application.Center
                             // The tag filter passes the attach-data id of the creative type
                             // instead of a title, and it is the only call that passes true as the
                             // last argument.
-                            c_Filter.Popup(EDataType.Idea.ToAttachDataId().ToString(), aHeaderText, aButton, FilterEnum.EditStateFilter, 0, true);
+                            c_Filter.Popup(JW_Idea.Tag, aHeaderText, aButton, FilterEnum.EditStateFilter, 0, true);
                             break;
                     }
                 }
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -649,7 +642,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -662,7 +655,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -685,7 +678,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -703,7 +696,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -729,7 +722,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -749,7 +742,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -770,7 +763,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -791,7 +784,7 @@ namespace Editor.Application.Center
                         return;
                     }
 
-                    DBKey aNewKey = akey.TaskParam[0] as DBKey;
+                    DBKey aNewKey = ((object[])akey.TaskParam)[0] as DBKey;
                     bool aNeedReload = false;
 
                     // The flag is consumed here, so one SetNeedReload call forces only one reload.
@@ -887,7 +880,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -903,7 +896,7 @@ namespace Editor.Application.Center
             {
                 // Column visibility is set on the UI thread. Each column is written only when its
                 // value differs, which avoids needless layout passes.
-                c_Control.InvokeOnCheck(() =>
+                InvokeHelper.InvokeOnCheck(c_Control, () =>
                 {
                     Visibility aReportVisibility = System.Windows.Visibility.Collapsed;
 
@@ -948,7 +941,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -961,7 +954,7 @@ namespace Editor.Application.Center
                     // Removes sorts on report columns from the list in place.
                     c_OldSorts.RemoveAll(s =>
                     {
-                        return Editor.Domain.Config.DataGridConfig.Idea.ReportColumns.Contains(s.ColumnName);
+                        return DataGridConfig.Idea.ReportColumns.Contains(s.ColumnName);
                     });
                 }
 
@@ -969,7 +962,7 @@ namespace Editor.Application.Center
                 // always has an order.
                 if (c_OldSorts == null || c_OldSorts.Count == 0)
                 {
-                    c_OldSorts = Editor.Domain.Config.DataGridConfig.Idea.DefaultSort;
+                    c_OldSorts = DataGridConfig.Idea.DefaultSort;
                 }
 
                 if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Idea) &&
@@ -977,7 +970,7 @@ namespace Editor.Application.Center
                 {
                     // Closes only the header filters that are keyed by a report column name. Other
                     // header filters stay open.
-                    foreach (var item in Editor.Domain.Config.DataGridConfig.Idea.ReportColumns)
+                    foreach (var item in DataGridConfig.Idea.ReportColumns)
                     {
                         if (FilterManager.MainFilter.HeaderSearch[EDataType.Idea].ContainsKey(item))
                         {
@@ -988,7 +981,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -996,7 +989,7 @@ namespace Editor.Application.Center
         {
             try
             {
-                c_Control.InvokeOnCheck(() =>
+                InvokeHelper.InvokeOnCheck(c_Control, () =>
                 {
 
 
@@ -1004,7 +997,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #region Command
@@ -1013,11 +1006,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuNew();
+                Helper_Action.DirectAdd();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1025,11 +1018,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuCopy();
+                Helper_Action.DirectCopy();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1037,11 +1030,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuCut();
+                Helper_Action.DirectCut();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1049,11 +1042,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuDelete();
+                Helper_Action.DirectDelete();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1061,11 +1054,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuPaste();
+                Helper_Action.DirectPaste();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1077,7 +1070,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1089,7 +1082,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1101,7 +1094,7 @@ namespace Editor.Application.Center
                 // Changes the select-all checkbox from code. The flag stops its Checked and
                 // Unchecked handlers from acting on the change. A null value shows the
                 // indeterminate state.
-                c_Control.Invoke(() =>
+                InvokeHelper.Invoke(c_Control, () =>
                 {
                     IsEventReportChecked = true;
                     c_Control.SelectAllCheck.IsChecked = value;
@@ -1150,7 +1143,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         //全不选
@@ -1175,7 +1168,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1246,8 +1239,8 @@ namespace Editor.Application.Center
 
             string aHeaderText = string.Empty;
 
-            // The chip label depends on the operator. For Between with aCell "Cost" and texts "1"
-            // and "5" the label is "Cost1-5". Between needs two values, and with fewer the label
+            // The chip label depends on the operator. For BetweenAnd with aCell "Cost" and texts "1"
+            // and "5" the label is "Cost1-5". BetweenAnd needs two values, and with fewer the label
             // stays empty. Other operators list every text joined by commas inside brackets.
             switch (aSearch)
             {
@@ -1267,7 +1260,7 @@ namespace Editor.Application.Center
                         }
                     }
                     break;
-                case ESqlSearchSign.Between:
+                case ESqlSearchSign.BetweenAnd:
                     {
                         if (aMHeaderSearchItem.ValueList.Count > 1)
                         {
@@ -1280,7 +1273,7 @@ namespace Editor.Application.Center
                         if (aMHeaderSearchItem.ValueList.Count > 0)
                         {
                             string aText_2 = String.Join(",", aMHeaderSearchItem.TextList.ToArray());
-                            aHeaderText = string.Format("{0}{1}({2})", aCell, Pro.Common.EnumExtensions.GetAttachBinderData(aSearch), aText_2);
+                            aHeaderText = string.Format("{0}{1}({2})", aCell, aSearch.GetAttachBinderData(), aText_2);
                         }
                     }
                     break;
@@ -1333,7 +1326,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         //下拉框选择
@@ -1346,7 +1339,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(EDataType.Idea + ":CenterControl_SelectionChanged", ex);
+                EditorLogger.Logger.Print.Error(EDataType.Idea + ":CenterControl_SelectionChanged", ex);
             }
         }
         //清除信息
@@ -1362,7 +1355,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #region DataGridHelper.Delegate
@@ -1378,7 +1371,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1390,14 +1383,13 @@ namespace Editor.Application.Center
                 MIdea m_IdeaData = data as MIdea;
                 if (m_IdeaData != null)
                 {
-                    // Double-click selects the creative's group in the tree. The data must be a
-                    // JW_Idea for the cast to succeed.
-                    MainManager.ToSelectTreeItem(((JW_Idea)m_IdeaData).GroupUUID);
+                    // Double-click selects the creative's group in the tree.
+                    MainManager.ToSelectTreeItem(m_IdeaData.GroupUUID);
                 }
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1445,7 +1437,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1469,7 +1461,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1483,7 +1475,7 @@ namespace Editor.Application.Center
                 if (String.IsNullOrEmpty(aSortPath) ||
                 aListSortDirection == null)
                 {
-                    c_DgvSorts = Editor.Domain.Config.DataGridConfig.Idea.DefaultSort;
+                    c_DgvSorts = DataGridConfig.Idea.DefaultSort;
                 }
                 else
                 {
@@ -1553,7 +1545,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1571,7 +1563,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1586,7 +1578,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1600,7 +1592,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1609,11 +1601,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuCopy();
+                Helper_Action.DirectCopy();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1622,11 +1614,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuCut();
+                Helper_Action.DirectCut();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1635,11 +1627,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuDelete();
+                Helper_Action.DirectDelete();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1648,11 +1640,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuDeleteReAdd();
+                Helper_Action.DirectDeleteReAdd();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1661,11 +1653,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuExport();
+                Helper_Action.DirectExport();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1674,11 +1666,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuPaste();
+                Helper_Action.DirectPaste();
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1691,7 +1683,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1704,7 +1696,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1713,11 +1705,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                Helper_Action.MenuUpload();
+                Helper_Action.DirectUpload(false);
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1798,7 +1790,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error("Button_ReportColumn_Click", ex);
+                EditorLogger.Logger.Print.Error("Button_ReportColumn_Click", ex);
             }
         }
 
@@ -1814,7 +1806,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error("WriteConfiguration", ex);
+                EditorLogger.Logger.Print.Error("WriteConfiguration", ex);
             }
         }
 
@@ -1855,7 +1847,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1866,7 +1858,7 @@ namespace Editor.Application.Center
             {
                 // Can be called from the loader thread, so the counts are written on the UI
                 // dispatcher.
-                c_Control.Invoke(() =>
+                InvokeHelper.Invoke(c_Control, () =>
                 {
                     c_Control.RecordCount.SelectedCountTextStr = aSelectCount.ToString();
                     c_Control.RecordCount.RecordCountTextStr = aRecordCount.ToString();
@@ -1874,7 +1866,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Bootstrap.Instance().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
