@@ -89,5 +89,18 @@ namespace Editor.Domain.EditorDB
         public void SqlSetDefTag(object aValue) { this.DefTag = MyConvert.ToLong(aValue); }
         public void SqlSetUpdateTag(object aValue) { this.UpdateTag = MyConvert.ToLong(aValue); }
         #endregion
+
+        /// <summary>
+        /// 表格中的选中标记（不是表的列）
+        /// </summary>
+        public bool ProSelected { get; set; }
+
+        /// <summary>
+        /// 取 aSource 的值（表格刷新时更新已显示的行）
+        /// </summary>
+        public void Copy(MSublink aSource)
+        {
+            Editor.Domain.Common.ModelCopy.CopyProperties(aSource, this);
+        }
     }
 }

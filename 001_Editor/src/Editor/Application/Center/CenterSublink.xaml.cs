@@ -1,12 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using Editor.Application.Common;
-using Editor.Application.CustomControls.TabControlHelper;
 using Editor.Application.Operate.ActionPanel;
 using System.Windows.Controls.Primitives;
 using Editor.Application.Operate.EditPanel;
 using Editor.BLL;
-using Editor.BLL.Monitor;
 using Editor.Domain;
 
 namespace Editor.Application.Center

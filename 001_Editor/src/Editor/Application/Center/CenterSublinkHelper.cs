@@ -14,8 +14,8 @@ using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
 using Editor.Application.AppSystem;
 using Editor.Application.CustomControls.CustomDataGrid;
+using Editor.Application.Logging;
 using Editor.Application.Manager;
-using Editor.Application.Operate.Add;
 using Editor.Application.Search;
 using Pro.ExControls.AttachedProperty;
 using Pro.ExControls.UserControls.Filter;
@@ -136,20 +136,20 @@ namespace Editor.Application.Center
 				{
 					mCurrentSorts = DataGridConfig.Sublink.DefaultSort;
 				}
-				if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.SUBLINK) && FilterManager.MainFilter.HeaderSearch[EDataType.SUBLINK] != null)
+				if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Sublink) && FilterManager.MainFilter.HeaderSearch[EDataType.Sublink] != null)
 				{
 					foreach (string columnName in DataGridConfig.Sublink.ReportColumns)
 					{
-						if (FilterManager.MainFilter.HeaderSearch[EDataType.SUBLINK].ContainsKey(columnName))
+						if (FilterManager.MainFilter.HeaderSearch[EDataType.Sublink].ContainsKey(columnName))
 						{
-							FilterManager.CloseHeaderSearch(EDataType.SUBLINK, columnName);
+							FilterManager.CloseHeaderSearch(EDataType.Sublink, columnName);
 						}
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -163,7 +163,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -231,65 +231,65 @@ namespace Editor.Application.Center
 				HotkeyModel mHotkey = HotkeyManager.GetHotkey(CenterKeyBindings.CreateSublink);
 				if (mHotkey != null)
 				{
-					mControl.kddUVW2tUDY.Command = mSelectAllCommand;
-					mControl.kddUVW2tUDY.Executed += OnSelectAllExecuted;
-					mControl.sUSUVNVw5Pr.Key = mHotkey.Key;
-					mControl.sUSUVNVw5Pr.Modifiers = mHotkey.Modifier;
-					mControl.sUSUVNVw5Pr.Command = mControl.kddUVW2tUDY.Command;
+					mControl.CommandBinding_SelectAll.Command = mSelectAllCommand;
+					mControl.CommandBinding_SelectAll.Executed += OnSelectAllExecuted;
+					mControl.KeyBinding_SelectAll.Key = mHotkey.Key;
+					mControl.KeyBinding_SelectAll.Modifiers = mHotkey.Modifier;
+					mControl.KeyBinding_SelectAll.Command = mControl.CommandBinding_SelectAll.Command;
 				}
 				mHotkey = HotkeyManager.GetHotkey(CenterKeyBindings.DownLoadSublink);
 				if (mHotkey != null)
 				{
-					mControl.kgyUV0gNheC.Command = mDownloadCommand;
-					mControl.kgyUV0gNheC.Executed += OnDownloadExecuted;
-					mControl.ey7UVZjKSKT.Key = mHotkey.Key;
-					mControl.ey7UVZjKSKT.Modifiers = mHotkey.Modifier;
-					mControl.ey7UVZjKSKT.Command = mControl.kgyUV0gNheC.Command;
+					mControl.CommandBinding_Download.Command = mDownloadCommand;
+					mControl.CommandBinding_Download.Executed += OnDownloadExecuted;
+					mControl.KeyBinding_Download.Key = mHotkey.Key;
+					mControl.KeyBinding_Download.Modifiers = mHotkey.Modifier;
+					mControl.KeyBinding_Download.Command = mControl.CommandBinding_Download.Command;
 				}
 				mHotkey = HotkeyManager.GetHotkey(CenterKeyBindings.UploadSublink);
 				if (mHotkey != null)
 				{
-					mControl.HIwUVyq5NqY.Command = mDeleteCommand;
-					mControl.HIwUVyq5NqY.Executed += OnDeleteExecuted;
-					mControl.Bo3UVhDRYTX.Key = mHotkey.Key;
-					mControl.Bo3UVhDRYTX.Modifiers = mHotkey.Modifier;
-					mControl.Bo3UVhDRYTX.Command = mControl.HIwUVyq5NqY.Command;
+					mControl.CommandBinding_Delete.Command = mDeleteCommand;
+					mControl.CommandBinding_Delete.Executed += OnDeleteExecuted;
+					mControl.KeyBinding_Delete.Key = mHotkey.Key;
+					mControl.KeyBinding_Delete.Modifiers = mHotkey.Modifier;
+					mControl.KeyBinding_Delete.Command = mControl.CommandBinding_Delete.Command;
 				}
 				mHotkey = HotkeyManager.GetHotkey(CenterKeyBindings.ExportSublink);
 				if (mHotkey != null)
 				{
-					mControl.hWGUVIFZcLs.Command = mRestoreCommand;
-					mControl.hWGUVIFZcLs.Executed += OnRestoreExecuted;
-					mControl.r4LUVDeK2e7.Key = mHotkey.Key;
-					mControl.r4LUVDeK2e7.Modifiers = mHotkey.Modifier;
-					mControl.r4LUVDeK2e7.Command = mControl.hWGUVIFZcLs.Command;
+					mControl.CommandBinding_Restore.Command = mRestoreCommand;
+					mControl.CommandBinding_Restore.Executed += OnRestoreExecuted;
+					mControl.KeyBinding_Restore.Key = mHotkey.Key;
+					mControl.KeyBinding_Restore.Modifiers = mHotkey.Modifier;
+					mControl.KeyBinding_Restore.Command = mControl.CommandBinding_Restore.Command;
 				}
 				mHotkey = HotkeyManager.GetHotkey(CenterKeyBindings.DeleteSublink);
 				if (mHotkey != null)
 				{
-					mControl.geYUVXu0OXZ.Command = mCopyCommand;
-					mControl.geYUVXu0OXZ.Executed += OnCopyExecuted;
-					mControl.l49UV4Qy48p.Key = mHotkey.Key;
-					mControl.l49UV4Qy48p.Modifiers = mHotkey.Modifier;
-					mControl.l49UV4Qy48p.Command = mControl.geYUVXu0OXZ.Command;
+					mControl.CommandBinding_Copy.Command = mCopyCommand;
+					mControl.CommandBinding_Copy.Executed += OnCopyExecuted;
+					mControl.KeyBinding_Copy.Key = mHotkey.Key;
+					mControl.KeyBinding_Copy.Modifiers = mHotkey.Modifier;
+					mControl.KeyBinding_Copy.Command = mControl.CommandBinding_Copy.Command;
 				}
 				mHotkey = HotkeyManager.GetHotkey(CenterKeyBindings.DeleteDownSublink);
 				if (mHotkey != null)
 				{
-					mControl.gZUUVr1rQ0Z.Command = mPasteCommand;
-					mControl.gZUUVr1rQ0Z.Executed += OnPasteExecuted;
-					mControl.VBXUVEr8O7Y.Key = mHotkey.Key;
-					mControl.VBXUVEr8O7Y.Modifiers = mHotkey.Modifier;
-					mControl.VBXUVEr8O7Y.Command = mControl.gZUUVr1rQ0Z.Command;
+					mControl.CommandBinding_Paste.Command = mPasteCommand;
+					mControl.CommandBinding_Paste.Executed += OnPasteExecuted;
+					mControl.KeyBinding_Paste.Key = mHotkey.Key;
+					mControl.KeyBinding_Paste.Modifiers = mHotkey.Modifier;
+					mControl.KeyBinding_Paste.Command = mControl.CommandBinding_Paste.Command;
 				}
 				mHotkey = HotkeyManager.GetHotkey(CenterKeyBindings.CopySublink);
 				if (mHotkey != null)
 				{
-					mControl.W0GUV6FJMM6.Command = mCutCommand;
-					mControl.W0GUV6FJMM6.Executed += OnCutExecuted;
-					mControl.UfQUVaU6eew.Key = mHotkey.Key;
-					mControl.UfQUVaU6eew.Modifiers = mHotkey.Modifier;
-					mControl.UfQUVaU6eew.Command = mControl.W0GUV6FJMM6.Command;
+					mControl.CommandBinding_Cut.Command = mCutCommand;
+					mControl.CommandBinding_Cut.Executed += OnCutExecuted;
+					mControl.KeyBinding_Cut.Key = mHotkey.Key;
+					mControl.KeyBinding_Cut.Modifiers = mHotkey.Modifier;
+					mControl.KeyBinding_Cut.Command = mControl.CommandBinding_Cut.Command;
 				}
 				// The edit and action helpers read the selection and key through these callbacks,
 				// so they always see the current state.
@@ -312,7 +312,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -335,7 +335,7 @@ namespace Editor.Application.Center
 				mHeaderSearchItem.TableName = JW_Sublink.TableName;
 			}
 			mHeaderSearchItem.SearchName = a;
-			mHeaderSearchItem.SearchType = EDataType.SUBLINK;
+			mHeaderSearchItem.SearchType = EDataType.Sublink;
 			mHeaderSearchItem.SearchSign = signSearch;
 			mHeaderSearchItem.ValueList = new List<object>();
 			mHeaderSearchItem.TextList = new List<string>();
@@ -350,7 +350,7 @@ namespace Editor.Application.Center
 					mHeaderSearchItem.TextList.Add(commonControlItem.Text.ToString());
 				}
 			}
-			// The label stays empty when too few values were chosen. Between needs two values;
+			// The label stays empty when too few values were chosen. BetweenAnd needs two values;
 			// every other sign needs one.
 			string textStr = "";
 			switch (signSearch)
@@ -361,13 +361,13 @@ namespace Editor.Application.Center
 					textStr = string.Format("{0},是{1}", e, mHeaderSearchItem.TextList[0]);
 				}
 				break;
-			case ESqlSearchSign.IsNotNull:
+			case ESqlSearchSign.NotNull:
 				if (mHeaderSearchItem.ValueList.Count >= 1)
 				{
 					textStr = string.Format("{0},不是{1}", e, mHeaderSearchItem.TextList[0]);
 				}
 				break;
-			case ESqlSearchSign.Between:
+			case ESqlSearchSign.BetweenAnd:
 				if (mHeaderSearchItem.ValueList.Count > 1)
 				{
 					textStr = string.Format("{0},{1}-{2}", e, mHeaderSearchItem.TextList[0], mHeaderSearchItem.TextList[1]);
@@ -391,7 +391,7 @@ namespace Editor.Application.Center
 				mHeaderSearchItem
 			};
 			mHeaderSearch.Uuid = a;
-			FilterManager.SetHeaderSearch(EDataType.SUBLINK, mHeaderSearch, a, textStr);
+			FilterManager.SetHeaderSearch(EDataType.Sublink, mHeaderSearch, a, textStr);
 			MainManager.ToDisplayCenter(mCurrentKey);
 		}
 
@@ -422,14 +422,14 @@ namespace Editor.Application.Center
 				if (!string.IsNullOrEmpty(aField) && aSortDirection.HasValue)
 				{
 					mPendingSorts = new List<SqlSort>();
-					ESqlOrder aOrder = ESqlOrder.ASC;
+					ESqlOrder aOrder = ESqlOrder.Asc;
 					switch (aSortDirection.Value)
 					{
 					case ListSortDirection.Ascending:
-						aOrder = ESqlOrder.ASC;
+						aOrder = ESqlOrder.Asc;
 						break;
 					case ListSortDirection.Descending:
-						aOrder = ESqlOrder.DESC;
+						aOrder = ESqlOrder.Desc;
 						break;
 					}
 					// ContactAndPhone is a composite display column, so it sorts by two real
@@ -474,7 +474,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -486,7 +486,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -498,7 +498,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -510,7 +510,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -522,7 +522,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -553,7 +553,7 @@ namespace Editor.Application.Center
 					    ConcurrentDictionary<string, MHeaderSearch> source;
 					    // When the sublink type already has four or more header filters, only a
 					    // tip popup is shown and no new filter can be defined.
-					    if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.SUBLINK, out source) && source != null && source.Count >= 4)
+					    if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.Sublink, out source) && source != null && source.Count >= 4)
 					    {
 					        mPopupFilter.Popup("", headerText, toggleButton, FilterEnum.TipFilter, 2, false);
 					    }
@@ -632,7 +632,7 @@ namespace Editor.Application.Center
 
 					        case "tagstr":
 					            mPopupFilter.FilterItemSource = HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.TagSource);
-					            EDBState type = EDBState.Synced;
+					            string type = JW_Sublink.Tag;
 					            mPopupFilter.Popup(type.ToString(), headerText, toggleButton, FilterEnum.EditStateFilter, 0, true);
 					            break;
 					        }
@@ -642,7 +642,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -654,7 +654,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -666,7 +666,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -678,7 +678,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -702,11 +702,11 @@ namespace Editor.Application.Center
 				List<string> lines = mControl.TextBox_Search.GetLines();
 				if (lines != null && lines.Count > 0)
 				{
-					FilterManager.SetTextSearch(EDataType.SUBLINK, lines, isExact);
+					FilterManager.SetTextSearch(EDataType.Sublink, lines, isExact);
 				}
 				else
 				{
-					FilterManager.CloseTextSearch(EDataType.SUBLINK);
+					FilterManager.CloseTextSearch(EDataType.Sublink);
 				}
 				DBKey dBKey = GetCurrentKey();
 				if (dBKey != null)
@@ -716,7 +716,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -724,11 +724,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				AdvancedSearchTool.SetAdvancedSearch(mCurrentKey, mTemplateSearchAdd, aItem, EDataType.SUBLINK);
+				AdvancedSearchTool.SetAdvancedSearch(mCurrentKey, mTemplateSearchAdd, aItem, EDataType.Sublink);
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error("设置高级搜索失败控件集合", ex);
+				EditorLogger.Logger.Print.Error("设置高级搜索失败控件集合", ex);
 			}
 		}
 
@@ -746,7 +746,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -762,7 +762,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -805,7 +805,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -822,7 +822,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -840,7 +840,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -852,7 +852,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -869,7 +869,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -881,7 +881,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -889,11 +889,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.BIvtiEWJNc();
+				mActionHelper.Download();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -901,11 +901,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.EuWtKfvJnX();
+				mActionHelper.DirectCopy();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -913,11 +913,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.nYbtqdonvU();
+				mActionHelper.DirectCut();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -925,11 +925,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.vm1tJCd6KX();
+				mActionHelper.DirectDelete();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -937,11 +937,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.EG0todXak8();
+				mActionHelper.DirectPaste();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -953,7 +953,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -965,7 +965,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -973,11 +973,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.EuWtKfvJnX();
+				mActionHelper.DirectCopy();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -985,11 +985,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.nYbtqdonvU();
+				mActionHelper.DirectCut();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -997,11 +997,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.vm1tJCd6KX();
+				mActionHelper.DirectDelete();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1009,11 +1009,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.tZwttQAvDJ();
+				mActionHelper.DirectDeleteReAdd();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1021,11 +1021,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.k6Ct1c14JX();
+				mActionHelper.DirectExport();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1033,11 +1033,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.EG0todXak8();
+				mActionHelper.DirectPaste();
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1049,7 +1049,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1061,7 +1061,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1069,11 +1069,11 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				mActionHelper.dt2t3frXpZ();
+				mActionHelper.DirectUpload(false);
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1085,7 +1085,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1097,7 +1097,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1109,7 +1109,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1121,7 +1121,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1133,7 +1133,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1145,7 +1145,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1157,7 +1157,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1169,7 +1169,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1181,7 +1181,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1222,7 +1222,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1244,31 +1244,31 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
 		private void FilterClear()
 		{
-			FilterManager.CloseAll(EDataType.SUBLINK);
+			FilterManager.CloseAll(EDataType.Sublink);
 			MainManager.ToDisplayCenter(mCurrentKey);
 		}
 
 		private void CloseHeaderFilter(string aHeaderName)
 		{
-			FilterManager.CloseHeaderSearch(EDataType.SUBLINK, aHeaderName);
+			FilterManager.CloseHeaderSearch(EDataType.Sublink, aHeaderName);
 			MainManager.ToDisplayCenter(mCurrentKey);
 		}
 
 		private void CloseTextFilter()
 		{
-			FilterManager.CloseTextSearch(EDataType.SUBLINK);
+			FilterManager.CloseTextSearch(EDataType.Sublink);
 			MainManager.ToDisplayCenter(mCurrentKey);
 		}
 
 		private void CloseTemplateFilter()
 		{
-			FilterManager.CloseTemplateSearch(EDataType.SUBLINK);
+			FilterManager.CloseTemplateSearch(EDataType.Sublink);
 			MainManager.ToDisplayCenter(mCurrentKey);
 		}
 
@@ -1288,7 +1288,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1316,7 +1316,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1356,7 +1356,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1377,7 +1377,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1448,7 +1448,7 @@ namespace Editor.Application.Center
 					// instance, including DataGridConfig.Sublink.DefaultSort itself, which
 					// ClearReportSortAndHeader removes from in place.
 					mCurrentSorts = mPendingSorts;
-					List<SqlWhere> filterSql = FilterManager.GetFilterSql(EDataType.SUBLINK);
+					List<SqlWhere> filterSql = FilterManager.GetFilterSql(EDataType.Sublink);
 					if (!flag && !DataGridCompare.CompareSqlWhere(mCurrentWheres, filterSql))
 					{
 						flag = true;
@@ -1479,7 +1479,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1499,7 +1499,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1518,7 +1518,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 
@@ -1527,11 +1527,11 @@ namespace Editor.Application.Center
 			try
 			{
 				string value = JsonHelper.SerializeObject(aItems);
-				new GridHeaderManager(EDataType.SUBLINK).Write(value);
+				new GridHeaderManager(EDataType.Sublink).Write(value);
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error("单链接保存列表失败", ex);
+				EditorLogger.Logger.Print.Error("单链接保存列表失败", ex);
 			}
 		}
 
@@ -1603,7 +1603,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error("显示单链接列", ex);
+				EditorLogger.Logger.Print.Error("显示单链接列", ex);
 			}
 		}
 
@@ -1616,7 +1616,7 @@ namespace Editor.Application.Center
 		{
 			try
 			{
-				GridHeaderManager gridHeaderManager = new GridHeaderManager(EDataType.SUBLINK);
+				GridHeaderManager gridHeaderManager = new GridHeaderManager(EDataType.Sublink);
 				if (gridHeaderManager != null)
 				{
 					List<ColumnItemParameter> content = gridHeaderManager.Read();
@@ -1639,7 +1639,7 @@ namespace Editor.Application.Center
 			}
 			catch (Exception ex)
 			{
-				Log.Obk6A39WIE0usfW6N9.yVm2hJF1c().Print.Error(ex);
+				EditorLogger.Logger.Print.Error(ex);
 			}
 		}
 	}

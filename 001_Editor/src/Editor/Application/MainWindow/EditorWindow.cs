@@ -72,10 +72,13 @@ namespace Editor.Application.MainWindow
             CenterGroup _Group = new CenterGroup();
             CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
             this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
-            // 创意、电话、长子链页（长子链页没有 Helper：表格不加载，见 README）
+            // 创意、子链、电话、长子链页（长子链页没有 Helper：表格不加载，见 README）
             CenterIdea _Idea = new CenterIdea();
             CenterIdeaHelper _IdeaHelper = new CenterIdeaHelper(_Idea);
             this.AddCenter(EDataType.Idea.GetAttachBinderData(), _Idea, _IdeaHelper.ToDisplayCenter);
+            CenterSublink _Sublink = new CenterSublink();
+            CenterSublinkHelper _SublinkHelper = new CenterSublinkHelper(_Sublink);
+            this.AddCenter(EDataType.Sublink.GetAttachBinderData(), _Sublink, _SublinkHelper.ToDisplayCenter);
             CenterPhone _Phone = new CenterPhone();
             CenterPhoneHelper _PhoneHelper = new CenterPhoneHelper(_Phone);
             this.AddCenter(EDataType.Phone.GetAttachBinderData(), _Phone, _PhoneHelper.ToDisplayCenter);

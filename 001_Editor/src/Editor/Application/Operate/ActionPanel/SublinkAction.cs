@@ -1,8 +1,10 @@
+using Editor.Application.Logging;
 using Editor.BLL.EditorDB;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -23,6 +25,14 @@ namespace Editor.Application.Operate.ActionPanel
         public SublinkActionHelper(SublinkAction aControl)
             : base(aControl, new SublinkActionWork())
         {
+        }
+
+        /// <summary>
+        /// 子链页的下载热键：下载窗口（Command/DownloadCommand.ShowDownloadSelect）尚未在构建中，只记日志
+        /// </summary>
+        public void Download()
+        {
+            EditorLogger.Logger.Print.Error(new NotSupportedException("download: " + EDataType.Sublink));
         }
     }
 
