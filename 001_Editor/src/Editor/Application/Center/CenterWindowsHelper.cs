@@ -20,22 +20,14 @@ using Editor.Domain.SQL.Model;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common.Filter;
 
+using Editor.Application.Logging;
 using Editor.Application.Manager;
-using Editor.Application.Log.Helper;
-using Editor.Application.Log.Center;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.Application.Operate.ActionPanel;
 using Editor.Application.Operate.EditPanel;
-using Editor.Application.Operate.HeaderFilter;
-using Editor.Application.Operate.TextSearch;
-using Editor.Application.Operate.Add;
-using Editor.Application.Operate.Tag;
-using Editor.Application.Operate.Download;
-using Editor.Application.Operate.Upload;
 using Editor.Application.Search;
 using Editor.Application.AppSystem;
 using Editor.BLL.EditorDB;
-using Editor.Hotkeys;
 using Editor.Domain.SQL.Enum;
 using System.Data.Common;
 using System.ComponentModel;
@@ -226,65 +218,65 @@ namespace Editor.Application.Center
                 // configured, the key does nothing.
                 if (command != null)
                 {
-                    mControl.KeyCopy.Command = mSelectAllCmd;
-                    mControl.KeyCopy.Executed += new ExecutedRoutedEventHandler(SelectAll_Executed);
-                    mControl.CopyInputBinding.Key = command.Key;
-                    mControl.CopyInputBinding.Modifiers = command.Modifier;
-                    mControl.CopyInputBinding.Command = mControl.KeyCopy.Command;
+                    mControl.CommandBinding1.Command = mSelectAllCmd;
+                    mControl.CommandBinding1.Executed += new ExecutedRoutedEventHandler(SelectAll_Executed);
+                    mControl.KeyBinding1.Key = command.Key;
+                    mControl.KeyBinding1.Modifiers = command.Modifier;
+                    mControl.KeyBinding1.Command = mControl.CommandBinding1.Command;
                 }
                 command = HotkeyManager.GetHotkey(HotKey.Windows_PasteGroup);
                 if (command != null)
                 {
-                    mControl.KeyPaste.Command = mGroupPasteCmd;
-                    mControl.KeyPaste.Executed += new ExecutedRoutedEventHandler(Paste_Executed);
-                    mControl.PasteInputBinding.Key = command.Key;
-                    mControl.PasteInputBinding.Modifiers = command.Modifier;
-                    mControl.PasteInputBinding.Command = mControl.KeyPaste.Command;
+                    mControl.CommandBinding2.Command = mGroupPasteCmd;
+                    mControl.CommandBinding2.Executed += new ExecutedRoutedEventHandler(Paste_Executed);
+                    mControl.KeyBinding2.Key = command.Key;
+                    mControl.KeyBinding2.Modifiers = command.Modifier;
+                    mControl.KeyBinding2.Command = mControl.CommandBinding2.Command;
                 }
                 command = HotkeyManager.GetHotkey(HotKey.Windows_Base);
                 if (command != null)
                 {
-                    mControl.KeyBasePaste.Command = mDeleteCmd;
-                    mControl.KeyBasePaste.Executed += new ExecutedRoutedEventHandler(Delete_Executed);
-                    mControl.BaseInputBinding.Key = command.Key;
-                    mControl.BaseInputBinding.Modifiers = command.Modifier;
-                    mControl.BaseInputBinding.Command = mControl.KeyBasePaste.Command;
+                    mControl.CommandBinding3.Command = mDeleteCmd;
+                    mControl.CommandBinding3.Executed += new ExecutedRoutedEventHandler(Delete_Executed);
+                    mControl.KeyBinding3.Key = command.Key;
+                    mControl.KeyBinding3.Modifiers = command.Modifier;
+                    mControl.KeyBinding3.Command = mControl.CommandBinding3.Command;
                 }
                 command = HotkeyManager.GetHotkey(HotKey.AccountUploadForSelected);
                 if (command != null)
                 {
-                    mControl.KeyUploadChecked.Command = mRestoreCmd;
-                    mControl.KeyUploadChecked.Executed += new ExecutedRoutedEventHandler(Restore_Executed);
-                    mControl.UploadCheckedBinding.Key = command.Key;
-                    mControl.UploadCheckedBinding.Modifiers = command.Modifier;
-                    mControl.UploadCheckedBinding.Command = mControl.KeyUploadChecked.Command;
+                    mControl.CommandBinding4.Command = mRestoreCmd;
+                    mControl.CommandBinding4.Executed += new ExecutedRoutedEventHandler(Restore_Executed);
+                    mControl.KeyBinding4.Key = command.Key;
+                    mControl.KeyBinding4.Modifiers = command.Modifier;
+                    mControl.KeyBinding4.Command = mControl.CommandBinding4.Command;
                 }
                 command = HotkeyManager.GetHotkey(HotKey.AccountDownloadForSelected);
                 if (command != null)
                 {
-                    mControl.KeyDownloadChecked.Command = mCopyCmd;
-                    mControl.KeyDownloadChecked.Executed += new ExecutedRoutedEventHandler(Copy_Executed);
-                    mControl.DownloadCheckedBinding.Key = command.Key;
-                    mControl.DownloadCheckedBinding.Modifiers = command.Modifier;
-                    mControl.DownloadCheckedBinding.Command = mControl.KeyDownloadChecked.Command;
+                    mControl.CommandBinding5.Command = mCopyCmd;
+                    mControl.CommandBinding5.Executed += new ExecutedRoutedEventHandler(Copy_Executed);
+                    mControl.KeyBinding5.Key = command.Key;
+                    mControl.KeyBinding5.Modifiers = command.Modifier;
+                    mControl.KeyBinding5.Command = mControl.CommandBinding5.Command;
                 }
                 command = HotkeyManager.GetHotkey(HotKey.AccountUploadForLabel);
                 if (command != null)
                 {
-                    mControl.KeyUploadTab.Command = mPasteCmd;
-                    mControl.KeyUploadTab.Executed += new ExecutedRoutedEventHandler(PasteData_Executed);
-                    mControl.UploadTabBinding.Key = command.Key;
-                    mControl.UploadTabBinding.Modifiers = command.Modifier;
-                    mControl.UploadTabBinding.Command = mControl.KeyUploadTab.Command;
+                    mControl.CommandBinding6.Command = mPasteCmd;
+                    mControl.CommandBinding6.Executed += new ExecutedRoutedEventHandler(PasteData_Executed);
+                    mControl.KeyBinding6.Key = command.Key;
+                    mControl.KeyBinding6.Modifiers = command.Modifier;
+                    mControl.KeyBinding6.Command = mControl.CommandBinding6.Command;
                 }
                 command = HotkeyManager.GetHotkey(HotKey.AccountUploadForLocalFile);
                 if (command != null)
                 {
-                    mControl.KeyUploadLocal.Command = mCutCmd;
-                    mControl.KeyUploadLocal.Executed += new ExecutedRoutedEventHandler(Cut_Executed);
-                    mControl.UploadLocalBinding.Key = command.Key;
-                    mControl.UploadLocalBinding.Modifiers = command.Modifier;
-                    mControl.UploadLocalBinding.Command = mControl.KeyUploadLocal.Command;
+                    mControl.CommandBinding7.Command = mCutCmd;
+                    mControl.CommandBinding7.Executed += new ExecutedRoutedEventHandler(Cut_Executed);
+                    mControl.KeyBinding7.Key = command.Key;
+                    mControl.KeyBinding7.Modifiers = command.Modifier;
+                    mControl.KeyBinding7.Command = mControl.CommandBinding7.Command;
                 }
                 #endregion
 
@@ -302,7 +294,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -356,7 +348,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -370,7 +362,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -384,7 +376,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -399,7 +391,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -414,7 +406,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -429,7 +421,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -444,7 +436,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -459,7 +451,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -474,7 +466,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -491,7 +483,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -507,7 +499,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -523,7 +515,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -539,7 +531,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -626,14 +618,14 @@ namespace Editor.Application.Center
                         case "":
                             //编辑状态筛选
                             mHeaderSearch.FilterItemSource = Convert.HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.TagSource);
-                            mHeaderSearch.Popup(((int)WindowPopupFilter.EditState).ToString(), searchName, source, FilterEnum.EditStateFilter, 0, true);
+                            mHeaderSearch.Popup(JW_Windows.Tag, searchName, source, FilterEnum.EditStateFilter, 0, true);
                             break;
                     }
                 }
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -650,7 +642,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -667,7 +659,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion  
@@ -684,7 +676,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -705,7 +697,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -733,7 +725,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -754,7 +746,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -775,7 +767,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
 
         }
@@ -880,7 +872,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -944,7 +936,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -984,7 +976,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1001,7 +993,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1020,11 +1012,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mEditHelper.CopyData();
+                mEditHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1034,11 +1026,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mEditHelper.CutData();
+                mEditHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1048,11 +1040,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mEditHelper.DeleteData();
+                mEditHelper.DirectDelete();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1062,11 +1054,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mEditHelper.PasteData();
+                mEditHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1081,7 +1073,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1096,7 +1088,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1142,7 +1134,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1169,7 +1161,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1247,8 +1239,8 @@ namespace Editor.Application.Center
                 }
             }
             string mName = "";
-            // The label shown in the filter bar is built from the sign. Double_Between needs two
-            // values, for example "Title(1 ~ 5)". Between uses only the first value as the upper
+            // The label shown in the filter bar is built from the sign. BetweenAnd needs two
+            // values, for example "Title(1 ~ 5)". Lesser uses only the first value as the upper
             // bound, for example "Title( ~ 5)". Other signs join all texts with "、" after the
             // sign's attached text. If there are not enough values, the label stays empty.
             switch (aSign)
@@ -1259,13 +1251,13 @@ namespace Editor.Application.Center
                         mName = string.Format("{0}{1}", aTitle, nHeaderSearchItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.Between:
+                case ESqlSearchSign.Lesser:
                     if (nHeaderSearchItem.ValueList.Count >= 1)
                     {
                         mName = string.Format("{0}( ~ {1})", aTitle, nHeaderSearchItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.Double_Between:
+                case ESqlSearchSign.BetweenAnd:
                     if (nHeaderSearchItem.ValueList.Count > 1)
                     {
                         mName = string.Format("{0}({1} ~ {2})", aTitle, nHeaderSearchItem.TextList[0], nHeaderSearchItem.TextList[1]);
@@ -1328,7 +1320,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1346,7 +1338,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError("高级查询Click", ex);
+                EditorLogger.Logger.Print.Error("高级查询Click", ex);
             }
         }
         /// <summary>
@@ -1364,7 +1356,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1387,7 +1379,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1408,7 +1400,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1462,7 +1454,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1495,7 +1487,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1568,7 +1560,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1587,7 +1579,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1602,7 +1594,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1620,7 +1612,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1631,11 +1623,11 @@ namespace Editor.Application.Center
 
             try
             {
-                mEditHelper.CopyData();
+                mEditHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1647,11 +1639,11 @@ namespace Editor.Application.Center
 
             try
             {
-                mEditHelper.CutData();
+                mEditHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1661,11 +1653,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mEditHelper.DeleteData();
+                mEditHelper.DirectDelete();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1675,11 +1667,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mEditHelper.DeleteReAddData();
+                mEditHelper.DirectDeleteReAdd();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1690,11 +1682,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mEditHelper.PasteData();
+                mEditHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1708,7 +1700,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1718,11 +1710,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mEditHelper.ExportData();
+                mEditHelper.DirectExport();
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1732,11 +1724,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mEditHelper.UploadSelect();
+                mEditHelper.DirectUpload(false);
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1803,7 +1795,7 @@ namespace Editor.Application.Center
                     }
                 }
                 var setWindow = new Editor.Application.AppSystem.SystemColumnOption(ref ci2);
-                setWindow.Owner = App.Current.MainWindow;
+                setWindow.Owner = System.Windows.Application.Current.MainWindow;
                 setWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 // The dialog edits the items in ci2 in place. ShowDialog().Value throws if the
                 // result is null, and that exception is caught and logged below.
@@ -1836,7 +1828,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError("HeaderColumn_Click错误", ex);
+                EditorLogger.Logger.Print.Error("HeaderColumn_Click错误", ex);
             }
         }
 
@@ -1855,7 +1847,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError("HeaderColumnChanged写入错误", ex);
+                EditorLogger.Logger.Print.Error("HeaderColumnChanged写入错误", ex);
             }
         }
         /// <summary>
@@ -1892,7 +1884,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1918,7 +1910,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logger.ConsoleError(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion

@@ -72,7 +72,7 @@ namespace Editor.Application.MainWindow
             CenterGroup _Group = new CenterGroup();
             CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
             this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
-            // 创意、子链、电话、长子链页（长子链页没有 Helper：表格不加载，见 README）
+            // 创意、子链、电话、橱窗、长子链页（长子链页没有 Helper：表格不加载，见 README）
             CenterIdea _Idea = new CenterIdea();
             CenterIdeaHelper _IdeaHelper = new CenterIdeaHelper(_Idea);
             this.AddCenter(EDataType.Idea.GetAttachBinderData(), _Idea, _IdeaHelper.ToDisplayCenter);
@@ -82,6 +82,9 @@ namespace Editor.Application.MainWindow
             CenterPhone _Phone = new CenterPhone();
             CenterPhoneHelper _PhoneHelper = new CenterPhoneHelper(_Phone);
             this.AddCenter(EDataType.Phone.GetAttachBinderData(), _Phone, _PhoneHelper.ToDisplayCenter);
+            CenterWindows _Windows = new CenterWindows();
+            CenterWindowsHelper _WindowsHelper = new CenterWindowsHelper(_Windows);
+            this.AddCenter(EDataType.Windows.GetAttachBinderData(), _Windows, _WindowsHelper.ToDisplayCenter);
             this.AddCenter(EDataType.Links.GetAttachBinderData(), new CenterLinks(), aKey => { });
         }
 
