@@ -1,8 +1,6 @@
 using Editor.BLL.EditorDB;
 using Editor.Domain.CommEnum;
-using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Model;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -29,44 +27,12 @@ namespace Editor.Application.Operate.ActionPanel
     /// <summary>
     /// 创意的操作（非界面）：BIdea Paste、Add、Delete、DeleteReAdd、Restore
     /// </summary>
-    public class IdeaActionWork : GroupChildActionWork
+    public class IdeaActionWork : GroupChildActionWork<MIdea>
     {
-        public override EDataType DataType
+        public IdeaActionWork()
+            : base(EDataType.Idea, JW_Idea.TableName, JW_Idea.GroupUUID, (aKey, aSelected, aColumn) => (BIdea.GetList(aKey, aSelected, aColumn) ?? new List<MIdea>()).Select(aRow => aRow.GroupUUID),
+                  BIdea.Paste, BIdea.SetAddDefault, BIdea.Add, BIdea.Delete, BIdea.DeleteReAdd, BIdea.Restore)
         {
-            get { return EDataType.Idea; }
-        }
-
-        protected override IEnumerable<long> GroupUUIDs(DBKey aKey, List<long> aSelected)
-        {
-            SqlColumn _GroupUUID = new SqlColumn() { TableName = JW_Idea.TableName, ColumnName = JW_Idea.GroupUUID };
-            return BIdea.GetList(aKey, aSelected, _GroupUUID).Select(aRow => aRow.GroupUUID);
-        }
-
-        protected override bool PasteInto(TaskCommand aComm, List<long> aGroups, CopyCutPasteModel aData)
-        {
-            return BIdea.Paste(aComm, aComm.Key, aGroups, aData);
-        }
-
-        protected override bool AddInto(TaskCommand aComm, List<long> aGroups)
-        {
-            MIdea _Row = new MIdea();
-            BIdea.SetAddDefault(aComm.Key, _Row);
-            return BIdea.Add(aComm, aComm.Key, aGroups, _Row);
-        }
-
-        public override bool Delete(TaskCommand aComm, List<long> aSelected)
-        {
-            return BIdea.Delete(aComm, aComm.Key, aSelected);
-        }
-
-        public override bool DeleteReAdd(TaskCommand aComm, List<long> aSelected)
-        {
-            return BIdea.DeleteReAdd(aComm, aComm.Key, aSelected);
-        }
-
-        public override bool Restore(TaskCommand aComm, List<long> aSelected)
-        {
-            return BIdea.Restore(aComm, aComm.Key, aSelected);
         }
     }
 }

@@ -1,8 +1,6 @@
 using Editor.BLL.EditorDB;
 using Editor.Domain.CommEnum;
-using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Model;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -27,49 +25,14 @@ namespace Editor.Application.Operate.ActionPanel
     }
 
     /// <summary>
-    /// 关键词的操作（非界面）：BKeyword Paste、Add、Delete、Restore
+    /// 关键词的操作（非界面）：BKeyword Paste、Add、Delete、Restore（Add 收词表；BKeyword.5 的 DeleteReAdd 在 #if KEYWORD_REDO_LOG 之后，不在构建中：删除后重新添加不做）
     /// </summary>
-    public class KeywordActionWork : GroupChildActionWork
+    public class KeywordActionWork : GroupChildActionWork<MKeyword>
     {
-        public override EDataType DataType
+        public KeywordActionWork()
+            : base(EDataType.Keyword, JW_Keyword.TableName, JW_Keyword.GroupUUID, (aKey, aSelected, aColumn) => (BKeyword.GetList(aKey, aSelected, aColumn) ?? new List<MKeyword>()).Select(aRow => aRow.GroupUUID),
+                  BKeyword.Paste, BKeyword.SetAddDefault, (aComm, aKey, aGroups, aRow) => BKeyword.Add(aComm, aKey, aGroups, new List<string>() { aRow.Word }, aRow), BKeyword.Delete, (aComm, aKey, aSelected) => false, BKeyword.Restore)
         {
-            get { return EDataType.Keyword; }
-        }
-
-        protected override IEnumerable<long> GroupUUIDs(DBKey aKey, List<long> aSelected)
-        {
-            SqlColumn _GroupUUID = new SqlColumn() { TableName = JW_Keyword.TableName, ColumnName = JW_Keyword.GroupUUID };
-            return BKeyword.GetList(aKey, aSelected, _GroupUUID).Select(aRow => aRow.GroupUUID);
-        }
-
-        protected override bool PasteInto(TaskCommand aComm, List<long> aGroups, CopyCutPasteModel aData)
-        {
-            return BKeyword.Paste(aComm, aComm.Key, aGroups, aData);
-        }
-
-        protected override bool AddInto(TaskCommand aComm, List<long> aGroups)
-        {
-            MKeyword _Row = new MKeyword();
-            BKeyword.SetAddDefault(aComm.Key, _Row);
-            return BKeyword.Add(aComm, aComm.Key, aGroups, new List<string>() { _Row.Word }, _Row);
-        }
-
-        public override bool Delete(TaskCommand aComm, List<long> aSelected)
-        {
-            return BKeyword.Delete(aComm, aComm.Key, aSelected);
-        }
-
-        /// <summary>
-        /// 关键词的删除后重新添加（BKeyword.5 的 DeleteReAdd）在 #if KEYWORD_REDO_LOG 之后，不在构建中：不做
-        /// </summary>
-        public override bool DeleteReAdd(TaskCommand aComm, List<long> aSelected)
-        {
-            return false;
-        }
-
-        public override bool Restore(TaskCommand aComm, List<long> aSelected)
-        {
-            return BKeyword.Restore(aComm, aComm.Key, aSelected);
         }
     }
 }

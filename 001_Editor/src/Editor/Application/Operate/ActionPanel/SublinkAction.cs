@@ -1,13 +1,10 @@
 using Editor.Application.Logging;
 using Editor.BLL.EditorDB;
 using Editor.Domain.CommEnum;
-using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-
 namespace Editor.Application.Operate.ActionPanel
 {
     /// <summary>
@@ -37,46 +34,14 @@ namespace Editor.Application.Operate.ActionPanel
     }
 
     /// <summary>
-    /// 子链的操作（非界面）：BSublink Paste、Add、Delete、DeleteReAdd、Restore
+    /// 子链的操作（非界面）：BSublink Paste、Add、Delete、DeleteReAdd、Restore（Add 收一组行）
     /// </summary>
-    public class SublinkActionWork : GroupChildActionWork
+    public class SublinkActionWork : GroupChildActionWork<MSublink>
     {
-        public override EDataType DataType
+        public SublinkActionWork()
+            : base(EDataType.Sublink, JW_Sublink.TableName, JW_Sublink.GroupUUID, (aKey, aSelected, aColumn) => (BSublink.GetList(aKey, aSelected, aColumn) ?? new List<MSublink>()).Select(aRow => aRow.GroupUUID),
+                  BSublink.Paste, BSublink.SetAddDefault, (aComm, aKey, aGroups, aRow) => BSublink.Add(aComm, aKey, aGroups, new List<MSublink>() { aRow }), BSublink.Delete, BSublink.DeleteReAdd, BSublink.Restore)
         {
-            get { return EDataType.Sublink; }
-        }
-
-        protected override IEnumerable<long> GroupUUIDs(DBKey aKey, List<long> aSelected)
-        {
-            SqlColumn _GroupUUID = new SqlColumn() { TableName = JW_Sublink.TableName, ColumnName = JW_Sublink.GroupUUID };
-            return BSublink.GetList(aKey, aSelected, _GroupUUID).Select(aRow => aRow.GroupUUID);
-        }
-
-        protected override bool PasteInto(TaskCommand aComm, List<long> aGroups, CopyCutPasteModel aData)
-        {
-            return BSublink.Paste(aComm, aComm.Key, aGroups, aData);
-        }
-
-        protected override bool AddInto(TaskCommand aComm, List<long> aGroups)
-        {
-            MSublink _Row = new MSublink();
-            BSublink.SetAddDefault(aComm.Key, _Row);
-            return BSublink.Add(aComm, aComm.Key, aGroups, new List<MSublink>() { _Row });
-        }
-
-        public override bool Delete(TaskCommand aComm, List<long> aSelected)
-        {
-            return BSublink.Delete(aComm, aComm.Key, aSelected);
-        }
-
-        public override bool DeleteReAdd(TaskCommand aComm, List<long> aSelected)
-        {
-            return BSublink.DeleteReAdd(aComm, aComm.Key, aSelected);
-        }
-
-        public override bool Restore(TaskCommand aComm, List<long> aSelected)
-        {
-            return BSublink.Restore(aComm, aComm.Key, aSelected);
         }
     }
 }

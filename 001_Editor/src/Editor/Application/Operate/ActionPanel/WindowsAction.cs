@@ -1,8 +1,6 @@
 using Editor.BLL.EditorDB;
 using Editor.Domain.CommEnum;
-using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Model;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -29,44 +27,12 @@ namespace Editor.Application.Operate.ActionPanel
     /// <summary>
     /// 橱窗的操作（非界面）：BWindows Paste、Add、Delete、DeleteReAdd、Restore
     /// </summary>
-    public class WindowsActionWork : GroupChildActionWork
+    public class WindowsActionWork : GroupChildActionWork<MWindows>
     {
-        public override EDataType DataType
+        public WindowsActionWork()
+            : base(EDataType.Windows, JW_Windows.TableName, JW_Windows.GroupUUID, (aKey, aSelected, aColumn) => (BWindows.GetList(aKey, aSelected, aColumn) ?? new List<MWindows>()).Select(aRow => aRow.GroupUUID),
+                  BWindows.Paste, BWindows.SetAddDefault, BWindows.Add, BWindows.Delete, BWindows.DeleteReAdd, BWindows.Restore)
         {
-            get { return EDataType.Windows; }
-        }
-
-        protected override IEnumerable<long> GroupUUIDs(DBKey aKey, List<long> aSelected)
-        {
-            SqlColumn _GroupUUID = new SqlColumn() { TableName = JW_Windows.TableName, ColumnName = JW_Windows.GroupUUID };
-            return BWindows.GetList(aKey, aSelected, _GroupUUID).Select(aRow => aRow.GroupUUID);
-        }
-
-        protected override bool PasteInto(TaskCommand aComm, List<long> aGroups, CopyCutPasteModel aData)
-        {
-            return BWindows.Paste(aComm, aComm.Key, aGroups, aData);
-        }
-
-        protected override bool AddInto(TaskCommand aComm, List<long> aGroups)
-        {
-            MWindows _Row = new MWindows();
-            BWindows.SetAddDefault(aComm.Key, _Row);
-            return BWindows.Add(aComm, aComm.Key, aGroups, _Row);
-        }
-
-        public override bool Delete(TaskCommand aComm, List<long> aSelected)
-        {
-            return BWindows.Delete(aComm, aComm.Key, aSelected);
-        }
-
-        public override bool DeleteReAdd(TaskCommand aComm, List<long> aSelected)
-        {
-            return BWindows.DeleteReAdd(aComm, aComm.Key, aSelected);
-        }
-
-        public override bool Restore(TaskCommand aComm, List<long> aSelected)
-        {
-            return BWindows.Restore(aComm, aComm.Key, aSelected);
         }
     }
 }

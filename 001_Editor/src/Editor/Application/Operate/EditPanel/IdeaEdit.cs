@@ -1,5 +1,4 @@
 using Editor.BLL.EditorDB;
-using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 using System.Collections.Generic;
@@ -34,20 +33,15 @@ namespace Editor.Application.Operate.EditPanel
     /// </summary>
     public class IdeaEditWork : TextPauseEditWork
     {
-        public override ObjectEditValues Load(DBKey aKey, long aUUID)
+        public IdeaEditWork()
+            : base(ReadRow, BIdea.EditTitle, BIdea.EditPause)
         {
-            MIdea _Row = BIdea.GetList(aKey, new List<long>() { aUUID }).FirstOrDefault();
+        }
+
+        private static ObjectEditValues ReadRow(DBKey aKey, long aUUID)
+        {
+            MIdea _Row = (BIdea.GetList(aKey, new List<long>() { aUUID }) ?? new List<MIdea>()).FirstOrDefault();
             return _Row == null ? null : new ObjectEditValues() { Name = _Row.Title, Pause = _Row.Pause };
-        }
-
-        public override bool EditText(TaskCommand aComm, List<long> aSelected, string aText)
-        {
-            return BIdea.EditTitle(aComm, aComm.Key, aSelected, aText);
-        }
-
-        public override bool EditPause(TaskCommand aComm, List<long> aSelected, EPause aPause)
-        {
-            return BIdea.EditPause(aComm, aComm.Key, aSelected, aPause);
         }
     }
 }

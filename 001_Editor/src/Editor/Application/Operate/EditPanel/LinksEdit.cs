@@ -1,5 +1,4 @@
 using Editor.BLL.EditorDB;
-using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 using System.Collections.Generic;
@@ -34,20 +33,15 @@ namespace Editor.Application.Operate.EditPanel
     /// </summary>
     public class LinksEditWork : TextPauseEditWork
     {
-        public override ObjectEditValues Load(DBKey aKey, long aUUID)
+        public LinksEditWork()
+            : base(ReadRow, (aComm, aKey, aSelected, aText) => BLinks.EditDefault(aComm, aKey, aSelected, aText, JW_Links.Dece1), BLinks.EditPause)
         {
-            MLinks _Row = BLinks.GetList(aKey, new List<long>() { aUUID }).FirstOrDefault();
+        }
+
+        private static ObjectEditValues ReadRow(DBKey aKey, long aUUID)
+        {
+            MLinks _Row = (BLinks.GetList(aKey, new List<long>() { aUUID }) ?? new List<MLinks>()).FirstOrDefault();
             return _Row == null ? null : new ObjectEditValues() { Name = _Row.Dece1, Pause = _Row.Pause };
-        }
-
-        public override bool EditText(TaskCommand aComm, List<long> aSelected, string aText)
-        {
-            return BLinks.EditDefault(aComm, aComm.Key, aSelected, aText, JW_Links.Dece1);
-        }
-
-        public override bool EditPause(TaskCommand aComm, List<long> aSelected, EPause aPause)
-        {
-            return BLinks.EditPause(aComm, aComm.Key, aSelected, aPause);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Editor.BLL.EditorDB;
-using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 using System.Collections.Generic;
@@ -34,20 +33,15 @@ namespace Editor.Application.Operate.EditPanel
     /// </summary>
     public class PhoneEditWork : TextPauseEditWork
     {
-        public override ObjectEditValues Load(DBKey aKey, long aUUID)
+        public PhoneEditWork()
+            : base(ReadRow, BPhone.EditNum, BPhone.EditPause)
         {
-            MPhone _Row = BPhone.GetList(aKey, new List<long>() { aUUID }).FirstOrDefault();
+        }
+
+        private static ObjectEditValues ReadRow(DBKey aKey, long aUUID)
+        {
+            MPhone _Row = (BPhone.GetList(aKey, new List<long>() { aUUID }) ?? new List<MPhone>()).FirstOrDefault();
             return _Row == null ? null : new ObjectEditValues() { Name = _Row.Num, Pause = _Row.Pause };
-        }
-
-        public override bool EditText(TaskCommand aComm, List<long> aSelected, string aText)
-        {
-            return BPhone.EditNum(aComm, aComm.Key, aSelected, aText);
-        }
-
-        public override bool EditPause(TaskCommand aComm, List<long> aSelected, EPause aPause)
-        {
-            return BPhone.EditPause(aComm, aComm.Key, aSelected, aPause);
         }
     }
 }

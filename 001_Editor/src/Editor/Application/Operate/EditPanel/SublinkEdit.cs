@@ -1,5 +1,4 @@
 using Editor.BLL.EditorDB;
-using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 using System.Collections.Generic;
@@ -34,20 +33,15 @@ namespace Editor.Application.Operate.EditPanel
     /// </summary>
     public class SublinkEditWork : TextPauseEditWork
     {
-        public override ObjectEditValues Load(DBKey aKey, long aUUID)
+        public SublinkEditWork()
+            : base(ReadRow, BSublink.EditDesc, BSublink.EditPause)
         {
-            MSublink _Row = BSublink.GetList(aKey, new List<long>() { aUUID }).FirstOrDefault();
+        }
+
+        private static ObjectEditValues ReadRow(DBKey aKey, long aUUID)
+        {
+            MSublink _Row = (BSublink.GetList(aKey, new List<long>() { aUUID }) ?? new List<MSublink>()).FirstOrDefault();
             return _Row == null ? null : new ObjectEditValues() { Name = _Row.Desc, Pause = _Row.Pause };
-        }
-
-        public override bool EditText(TaskCommand aComm, List<long> aSelected, string aText)
-        {
-            return BSublink.EditDesc(aComm, aComm.Key, aSelected, aText);
-        }
-
-        public override bool EditPause(TaskCommand aComm, List<long> aSelected, EPause aPause)
-        {
-            return BSublink.EditPause(aComm, aComm.Key, aSelected, aPause);
         }
     }
 }

@@ -108,12 +108,34 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 文字与暂停编辑栏的非界面部分：读一行（文字放在 Name），把文字、暂停改到选中的各行（各交给对象的 B 类）
     /// </summary>
-    public abstract class TextPauseEditWork
+    public class TextPauseEditWork
     {
-        public abstract ObjectEditValues Load(DBKey aKey, long aUUID);
+        private readonly Func<DBKey, long, ObjectEditValues> mLoad;
 
-        public abstract bool EditText(TaskCommand aComm, List<long> aSelected, string aText);
+        private readonly Func<TaskCommand, DBKey, List<long>, string, bool> mEditText;
 
-        public abstract bool EditPause(TaskCommand aComm, List<long> aSelected, EPause aPause);
+        private readonly Func<TaskCommand, DBKey, List<long>, EPause, bool> mEditPause;
+
+        public TextPauseEditWork(Func<DBKey, long, ObjectEditValues> aLoad, Func<TaskCommand, DBKey, List<long>, string, bool> aEditText, Func<TaskCommand, DBKey, List<long>, EPause, bool> aEditPause)
+        {
+            this.mLoad = aLoad;
+            this.mEditText = aEditText;
+            this.mEditPause = aEditPause;
+        }
+
+        public ObjectEditValues Load(DBKey aKey, long aUUID)
+        {
+            return this.mLoad(aKey, aUUID);
+        }
+
+        public bool EditText(TaskCommand aComm, List<long> aSelected, string aText)
+        {
+            return this.mEditText(aComm, aComm.Key, aSelected, aText);
+        }
+
+        public bool EditPause(TaskCommand aComm, List<long> aSelected, EPause aPause)
+        {
+            return this.mEditPause(aComm, aComm.Key, aSelected, aPause);
+        }
     }
 }

@@ -1,5 +1,4 @@
 using Editor.BLL.EditorDB;
-using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 using System.Collections.Generic;
@@ -34,20 +33,15 @@ namespace Editor.Application.Operate.EditPanel
     /// </summary>
     public class WindowsEditWork : TextPauseEditWork
     {
-        public override ObjectEditValues Load(DBKey aKey, long aUUID)
+        public WindowsEditWork()
+            : base(ReadRow, (aComm, aKey, aSelected, aText) => BWindows.EditDefault(aComm, aKey, aSelected, aText, JW_Windows.Title1), BWindows.EditPause)
         {
-            MWindows _Row = BWindows.GetList(aKey, new List<long>() { aUUID }).FirstOrDefault();
+        }
+
+        private static ObjectEditValues ReadRow(DBKey aKey, long aUUID)
+        {
+            MWindows _Row = (BWindows.GetList(aKey, new List<long>() { aUUID }) ?? new List<MWindows>()).FirstOrDefault();
             return _Row == null ? null : new ObjectEditValues() { Name = _Row.Title1, Pause = _Row.Pause };
-        }
-
-        public override bool EditText(TaskCommand aComm, List<long> aSelected, string aText)
-        {
-            return BWindows.EditDefault(aComm, aComm.Key, aSelected, aText, JW_Windows.Title1);
-        }
-
-        public override bool EditPause(TaskCommand aComm, List<long> aSelected, EPause aPause)
-        {
-            return BWindows.EditPause(aComm, aComm.Key, aSelected, aPause);
         }
     }
 }
