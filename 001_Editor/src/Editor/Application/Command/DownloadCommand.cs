@@ -1,3 +1,4 @@
+using Editor.Application.Logging;
 using Editor.BLL.Factory;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Download;
@@ -22,11 +23,11 @@ namespace Editor.Application.Command
         {
             try
             {
-                Privonex.Tracking.TrackingManager.ClickV2(EModuleCodeV2.Online, 2003000L, "expdownload", aKey.Key, EDepth.None);
+                Privonex.Tracking.TrackingManager.ClickV2(EModuleCodeV2.Online, 2003000L, "expdownload", aKey.Key, EDepth.DEPTH_0);
                 // Only Login and AlreadyLogin results open the dialog; any other result returns
                 // silently without showing anything.
                 CheckLoginResult checkLoginResult = AccountManager.CheckClientLoginStatus.Invoke(MyConvert.ToLong(aKey.Key), true);
-                if (checkLoginResult.ResultType == LoginResultType.Login || checkLoginResult.ResultType == LoginResultType.AlreadyLogin)
+                if (checkLoginResult.ResultType == LoginResultType.Success || checkLoginResult.ResultType == LoginResultType.AlreadyLogin)
                 {
                     // The dialog may be requested from a non-UI thread, so it is marshalled onto
                     // the application dispatcher; ShowDialog blocks until the user closes it.
@@ -41,7 +42,7 @@ namespace Editor.Application.Command
             {
                 // Any failure, including a null key or owner, is logged and swallowed, so callers
                 // never see an exception.
-                Factory.Instance.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -53,7 +54,7 @@ namespace Editor.Application.Command
             try
             {
                 CheckLoginResult checkLoginResult = AccountManager.CheckClientLoginStatus.Invoke(MyConvert.ToLong(aKey.Key), true);
-                if (checkLoginResult.ResultType == LoginResultType.Login || checkLoginResult.ResultType == LoginResultType.AlreadyLogin)
+                if (checkLoginResult.ResultType == LoginResultType.Success || checkLoginResult.ResultType == LoginResultType.AlreadyLogin)
                 {
                     InvokeHelper.InvokeOnCheck(System.Windows.Application.Current, new Action(() => new DownloadWork(aKey, aSelectInfo)
                     {
@@ -64,7 +65,7 @@ namespace Editor.Application.Command
             }
             catch (Exception ex)
             {
-                Factory.Instance.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -82,7 +83,7 @@ namespace Editor.Application.Command
                 // The key is converted to a number for the login check, so a non-numeric key
                 // depends on how MyConvert.ToLong handles it.
                 CheckLoginResult checkLoginResult = AccountManager.CheckClientLoginStatus.Invoke(MyConvert.ToLong(aKey.Key), true);
-                if (checkLoginResult.ResultType == LoginResultType.Login || checkLoginResult.ResultType == LoginResultType.AlreadyLogin)
+                if (checkLoginResult.ResultType == LoginResultType.Success || checkLoginResult.ResultType == LoginResultType.AlreadyLogin)
                 {
                     InvokeHelper.InvokeOnCheck(System.Windows.Application.Current, new Action(() => new DownloadWork(aKey, aSelectInfo)
                     {
@@ -93,7 +94,7 @@ namespace Editor.Application.Command
             }
             catch (Exception ex)
             {
-                Factory.Instance.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
     }

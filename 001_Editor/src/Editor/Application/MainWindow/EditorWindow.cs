@@ -1,4 +1,5 @@
 using Editor.Application.Center;
+using Editor.Application.Command;
 using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.BLL.Factory;
@@ -38,6 +39,10 @@ namespace Editor.Application.MainWindow
             DockPanel _Left = new DockPanel() { Margin = new Thickness(0, 0, 4, 0) };
             DockPanel.SetDock(this.mAccounts, Dock.Top);
             _Left.Children.Add(this.mAccounts);
+            Button _Download = new Button() { Content = "下载", Margin = new Thickness(0, 0, 0, 4) };
+            _Download.Click += (a, e) => DownloadCommand.ShowDownloadSelect(MainManager.CurrentKey, Window.GetWindow(this));
+            DockPanel.SetDock(_Download, Dock.Top);
+            _Left.Children.Add(_Download);
             _Left.Children.Add(this.mTree);
             _Root.Children.Add(_Left);
             Grid.SetColumn(this.mTabs, 1);
