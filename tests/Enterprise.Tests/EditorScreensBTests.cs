@@ -2,13 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Editor.Application.Center;
+using Editor.Application.CustomControls.CustomDataGrid;
+using Editor.Application.Manager;
 using Editor.Application.Online.Download;
+using Editor.Application.Operate.ActionPanel;
+using Editor.Application.Operate.EditPanel;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.BLL.Online.Download;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Download;
+using Editor.Domain.Common.Filter;
+using Editor.Domain.Common.Report;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Privonex.MainSDK.Models;
@@ -45,6 +52,10 @@ namespace Enterprise.Tests
         public void Dispose()
         {
             AccountManager.GetAccountByID = null;
+            foreach (EDataType _Type in Enum.GetValues(typeof(EDataType)))
+            {
+                FilterManager.CloseAll(_Type);
+            }
             foreach (DBKey _Key in this._Keys)
             {
                 DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
@@ -59,6 +70,109 @@ namespace Enterprise.Tests
             AccountStore.Save(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", budget = 300, status = 1, allowDomain = "a.com" });
             AccountManager.GetAccountByID = aAccID => aAccID == aID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
             return _Key;
+        }
+
+        /// <summary>
+        /// A plan and a group (UUID 1 and 2) for the rows of the group's children.
+        /// </summary>
+        private static System.Data.Common.DbConnection Parents(DBKey aKey)
+        {
+            System.Data.Common.DbConnection _Conn = DalFactory.DBManager.DBConn.GetConn(aKey);
+            BPlan.Insert(_Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 36101, Name = "p1" } });
+            BGroup.Insert(_Conn, new List<MGroup>() { new MGroup() { UUID = 2, ID = 36102, PlanUUID = 1, PlanID = 36101, Name = "g1" } });
+            return _Conn;
+        }
+
+        private static DataGridPager Pager(Func<DBKey, GridReportFilter, List<Editor.Domain.SQL.Model.SqlWhere>, List<Editor.Domain.SQL.Model.SqlSort>, Editor.Domain.SQL.Model.SqlColumn, System.Data.Common.DbCommand> aIndex,
+            Func<DBKey, List<long>, GridReportFilter, Editor.Domain.SQL.Model.SqlColumn[], List<object>> aLoad, Editor.Domain.SQL.Model.SqlColumn aIndexColumn, List<Editor.Domain.SQL.Model.SqlSort> aSorts)
+        {
+            GridReportFilter _Report = new GridReportFilter() { IsShowReport = false };
+            return new DataGridPager()
+            {
+                GridSelectIndexCommand = (aKey, aWheres, aSorts2, aColumn) => aIndex(aKey, _Report, aWheres, aSorts2, aColumn),
+                GridLoadData = (aKey, aIndexes, aColumns) => aLoad(aKey, aIndexes, _Report, aColumns),
+                ShowColumns = new Editor.Domain.SQL.Model.SqlColumn[0],
+                IndexColumn = aIndexColumn,
+                DefaultSorts = aSorts,
+                PageSize = 2,
+            };
+        }
+
+        [Fact]
+        public void MobileShortSublinksGrid_LoadsFiltersAndPagesWithParentNames()
+        {
+            DBKey _Key = this.NewAccount(36011);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            for (long _UUID = 11; _UUID <= 15; _UUID++)
+            {
+                TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, _Conn, new MMobileShortSublinks() { UUID = _UUID, GroupUUID = 2, PlanUUID = 1, Text1 = "m" + _UUID, Pause = _UUID == 12 ? EPause.pause : EPause.enable });
+            }
+            DataGridPager _Pager = Pager(BMobileShortSublinks.GridSelectIndexCommand, BMobileShortSublinks.GridLoadData, DataGridConfig.MobileShortSublinks.IndexColumn, DataGridConfig.MobileShortSublinks.DefaultSort);
+
+            Assert.Equal(5, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.MobileShortSublinks), null));
+            List<MMobileShortSublinks> _Page = _Pager.LoadPage(2).Cast<MMobileShortSublinks>().ToList();
+            Assert.Equal(new[] { "m13", "m14" }, _Page.Select(aRow => aRow.Text1));
+            Assert.Equal(new[] { "p1", "g1" }, new[] { _Page[0].PName, _Page[0].GName });
+
+            FilterManager.SetHeaderSearch(EDataType.MobileShortSublinks, new MHeaderSearch()
+            {
+                SearchItems = new List<MHeaderSearchItem>() { new MHeaderSearchItem() { TableName = JW_MobileShortSublinks.TableName, SearchName = JW_MobileShortSublinks.Pause, SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Equal, ValueList = new List<object>() { EPause.pause } } }
+            }, JW_MobileShortSublinks.Pause, "");
+            Assert.Equal(1, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.MobileShortSublinks), null));
+            Assert.Equal(new List<long>() { 12 }, _Pager.GetIndexAll());
+        }
+
+        [Fact]
+        public void MobileShortSublinksActionPanel_DeletesAndRestoresChosenRows()
+        {
+            DBKey _Key = this.NewAccount(36012);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, _Conn,
+                new MMobileShortSublinks() { UUID = 21, ID = 36121, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, TagBak = ETagType.Default, Text1 = "m" },
+                new MMobileShortSublinks() { UUID = 22, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Add, Text1 = "n" });
+            MobileShortSublinksActionWork _Work = new MobileShortSublinksActionWork();
+
+            Assert.True(_Work.Delete(new TaskCommand() { Key = _Key }, new List<long>() { 21, 22 }));
+            Assert.Equal(new[] { ETagType.Delete }, BMobileShortSublinks.GetList(_Key, new List<long>() { 21, 22 }).Select(aRow => aRow.Tag));
+            Assert.True(_Work.Restore(new TaskCommand() { Key = _Key }, new List<long>() { 21 }));
+            Assert.Equal(ETagType.Default, BMobileShortSublinks.GetList(_Key, new List<long>() { 21 })[0].Tag);
+        }
+
+        [Fact]
+        public void PCShortSublinksGrid_IndexesAndFiltersRows()
+        {
+            DBKey _Key = this.NewAccount(36013);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            for (long _UUID = 31; _UUID <= 33; _UUID++)
+            {
+                BPCShortSublinks.Insert(_Conn, new List<MPCShortSublinks>() { new MPCShortSublinks() { UUID = _UUID, GroupUUID = 2, PlanUUID = 1, Text1 = "s" + _UUID, Pause = _UUID == 33 ? EPause.pause : EPause.enable } });
+            }
+            DataGridPager _Pager = Pager(BPCShortSublinks.GridSelectIndexCommand, BPCShortSublinks.GridLoadData, DataGridConfig.PCShortSublinks.IndexColumn, DataGridConfig.PCShortSublinks.DefaultSort);
+
+            Assert.Equal(3, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.PCShortSublinks), null));
+            Assert.Equal(new List<long>() { 31, 32, 33 }, _Pager.GetIndexAll());
+            FilterManager.SetTextSearch(EDataType.PCShortSublinks, new List<string>() { "s32" }, true);
+            Assert.Equal(1, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.PCShortSublinks), null));
+        }
+
+        [Fact]
+        public void PCShortSublinksEditPanel_WritesTheChosenColumnAndPause()
+        {
+            DBKey _Key = this.NewAccount(36014);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            BPCShortSublinks.Insert(_Conn, new List<MPCShortSublinks>()
+            {
+                new MPCShortSublinks() { UUID = 41, ID = 36141, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Text1 = "old", Text1Bak = "old" },
+                new MPCShortSublinks() { UUID = 42, ID = 36142, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Text1 = "old", Text1Bak = "old" },
+            });
+            PCShortSublinksEditWork _Work = new PCShortSublinksEditWork();
+
+            Assert.Equal("old", _Work.Load(_Key, 41).Texts[JW_PCShortSublinks.Text1]);
+            Assert.True(_Work.EditText(new TaskCommand() { Key = _Key }, new List<long>() { 41 }, JW_PCShortSublinks.Text1, "new"));
+            Assert.True(_Work.EditPause(new TaskCommand() { Key = _Key }, new List<long>() { 41 }, EPause.pause));
+            List<MPCShortSublinks> _Rows = PCShortSublinksActionWork.Rows(_Key, new List<long>() { 41, 42 }).OrderBy(aRow => aRow.UUID).ToList();
+            Assert.Equal(new object[] { "new", EPause.pause, ETagType.Update }, new object[] { _Rows[0].Text1, _Rows[0].Pause, _Rows[0].Tag });
+            Assert.Equal(new object[] { "old", EPause.enable }, new object[] { _Rows[1].Text1, _Rows[1].Pause });
         }
 
         [Fact]

@@ -237,5 +237,18 @@ namespace Editor.Domain.EditorDB
         public void SqlSetKaoVideoLiannanIsChecked(object aValue) { this.KaoVideoLiannanIsChecked = MyConvert.ToInt(aValue); }
         public void SqlSetKaoVideoLiannanAppend(object aValue) { this.KaoVideoLiannanAppend = MyConvert.ToStr(aValue); }
         #endregion
+
+        /// <summary>
+        /// 表格中的选中标记（不是表的列）
+        /// </summary>
+        public bool ProSelected { get; set; }
+
+        /// <summary>
+        /// 取 aSource 的值（表格刷新时更新已显示的行）
+        /// </summary>
+        public void Copy(MShortGuides aSource)
+        {
+            Editor.Domain.Common.ModelCopy.CopyProperties(aSource, this);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using Editor.Application.AppSystem;
+using Editor.Application.Logging;
 using Editor.Application.Center.Convert;
 using Editor.Application.Manager;
 using Editor.BLL;
@@ -26,7 +27,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.Application.Operate.ActionPanel;
-using Editor.Application.Operate.Add;
 using Editor.Application.Operate.EditPanel;
 using Editor.Application.Search;
 using Editor.Domain.Common.Filter;
@@ -220,7 +220,7 @@ namespace Editor.Application.Center
                 mControl.Menu_Export.Click += new RoutedEventHandler(Menu_Export_Click);
 
                 //列编辑器
-                mControl.h_Column_Config.Click += new RoutedEventHandler(Button_Column_Click);
+                ((MenuItem)((ContextMenu)mControl.CenterMobileShortSublinksGrid.Resources["ColumnHeaderMenu"]).Items[0]).Click += new RoutedEventHandler(Button_Column_Click);
 
                 //加载列配置
                 LoadColumnConfig();
@@ -236,78 +236,78 @@ namespace Editor.Application.Center
                 tmp_Hotkey = HotkeyManager.GetHotkey(Pro.Language.Element.Element_Grid_ShowSelected);
                 if (tmp_Hotkey != null)
                 {
-                    mControl.CommandBinding_SelectAll.Command = mSelectAllCommand;
-                    mControl.CommandBinding_SelectAll.Executed += new ExecutedRoutedEventHandler(Command_SelectAll_Executed);
+                    mControl.CommandBinding_1.Command = mSelectAllCommand;
+                    mControl.CommandBinding_1.Executed += new ExecutedRoutedEventHandler(Command_SelectAll_Executed);
 
-                    mControl.KeyBinding_SelectAll.Key = tmp_Hotkey.Key;
-                    mControl.KeyBinding_SelectAll.Modifiers = tmp_Hotkey.Modifier;
-                    mControl.KeyBinding_SelectAll.Command = mControl.CommandBinding_SelectAll.Command;
+                    mControl.KeyBinding_1.Key = tmp_Hotkey.Key;
+                    mControl.KeyBinding_1.Modifiers = tmp_Hotkey.Modifier;
+                    mControl.KeyBinding_1.Command = mControl.CommandBinding_1.Command;
                 }
 
                 tmp_Hotkey = HotkeyManager.GetHotkey(Pro.Language.Element.Element_Grid_ShowAll);
                 if (tmp_Hotkey != null)
                 {
-                    mControl.CommandBinding_ShowAll.Command = mShowAllCommand;
-                    mControl.CommandBinding_ShowAll.Executed += new ExecutedRoutedEventHandler(Command_ShowAll_Executed);
+                    mControl.CommandBinding_2.Command = mShowAllCommand;
+                    mControl.CommandBinding_2.Executed += new ExecutedRoutedEventHandler(Command_ShowAll_Executed);
 
-                    mControl.KeyBinding_ShowAll.Key = tmp_Hotkey.Key;
-                    mControl.KeyBinding_ShowAll.Modifiers = tmp_Hotkey.Modifier;
-                    mControl.KeyBinding_ShowAll.Command = mControl.CommandBinding_ShowAll.Command;
+                    mControl.KeyBinding_2.Key = tmp_Hotkey.Key;
+                    mControl.KeyBinding_2.Modifiers = tmp_Hotkey.Modifier;
+                    mControl.KeyBinding_2.Command = mControl.CommandBinding_2.Command;
                 }
 
                 tmp_Hotkey = HotkeyManager.GetHotkey(Pro.Language.Element.Element_Grid_Copy);
                 if (tmp_Hotkey != null)
                 {
-                    mControl.CommandBinding_Delete.Command = mDeleteCommand;
-                    mControl.CommandBinding_Delete.Executed += new ExecutedRoutedEventHandler(Command_Delete_Executed);
+                    mControl.CommandBinding_3.Command = mDeleteCommand;
+                    mControl.CommandBinding_3.Executed += new ExecutedRoutedEventHandler(Command_Delete_Executed);
 
-                    mControl.KeyBinding_Delete.Key = tmp_Hotkey.Key;
-                    mControl.KeyBinding_Delete.Modifiers = tmp_Hotkey.Modifier;
-                    mControl.KeyBinding_Delete.Command = mControl.CommandBinding_Delete.Command;
+                    mControl.KeyBinding_3.Key = tmp_Hotkey.Key;
+                    mControl.KeyBinding_3.Modifiers = tmp_Hotkey.Modifier;
+                    mControl.KeyBinding_3.Command = mControl.CommandBinding_3.Command;
                 }
 
                 tmp_Hotkey = HotkeyManager.GetHotkey(Pro.Language.Element.Element_Grid_ClearUninode);
                 if (tmp_Hotkey != null)
                 {
-                    mControl.CommandBinding_Restore.Command = mRestoreCommand;
-                    mControl.CommandBinding_Restore.Executed += new ExecutedRoutedEventHandler(Command_Restore_Executed);
+                    mControl.CommandBinding_4.Command = mRestoreCommand;
+                    mControl.CommandBinding_4.Executed += new ExecutedRoutedEventHandler(Command_Restore_Executed);
 
-                    mControl.KeyBinding_Restore.Key = tmp_Hotkey.Key;
-                    mControl.KeyBinding_Restore.Modifiers = tmp_Hotkey.Modifier;
-                    mControl.KeyBinding_Restore.Command = mControl.CommandBinding_Restore.Command;
+                    mControl.KeyBinding_4.Key = tmp_Hotkey.Key;
+                    mControl.KeyBinding_4.Modifiers = tmp_Hotkey.Modifier;
+                    mControl.KeyBinding_4.Command = mControl.CommandBinding_4.Command;
                 }
 
                 tmp_Hotkey = HotkeyManager.GetHotkey(Pro.Language.Element.Element_Grid_Edit);
                 if (tmp_Hotkey != null)
                 {
-                    mControl.CommandBinding_Copy.Command = mCopyCommand;
-                    mControl.CommandBinding_Copy.Executed += new ExecutedRoutedEventHandler(Command_Copy_Executed);
+                    mControl.CommandBinding_5.Command = mCopyCommand;
+                    mControl.CommandBinding_5.Executed += new ExecutedRoutedEventHandler(Command_Copy_Executed);
 
-                    mControl.KeyBinding_Copy.Key = tmp_Hotkey.Key;
-                    mControl.KeyBinding_Copy.Modifiers = tmp_Hotkey.Modifier;
-                    mControl.KeyBinding_Copy.Command = mControl.CommandBinding_Copy.Command;
+                    mControl.KeyBinding_5.Key = tmp_Hotkey.Key;
+                    mControl.KeyBinding_5.Modifiers = tmp_Hotkey.Modifier;
+                    mControl.KeyBinding_5.Command = mControl.CommandBinding_5.Command;
                 }
 
                 tmp_Hotkey = HotkeyManager.GetHotkey(Pro.Language.Element.Element_Grid_Undel);
                 if (tmp_Hotkey != null)
                 {
-                    mControl.CommandBinding_Paste.Command = mPasteCommand;
-                    mControl.CommandBinding_Paste.Executed += new ExecutedRoutedEventHandler(Command_Paste_Executed);
+                    mControl.CommandBinding_6.Command = mPasteCommand;
+                    mControl.CommandBinding_6.Executed += new ExecutedRoutedEventHandler(Command_Paste_Executed);
 
-                    mControl.KeyBinding_Paste.Key = tmp_Hotkey.Key;
-                    mControl.KeyBinding_Paste.Modifiers = tmp_Hotkey.Modifier;
-                    mControl.KeyBinding_Paste.Command = mControl.CommandBinding_Paste.Command;
+                    mControl.KeyBinding_6.Key = tmp_Hotkey.Key;
+                    mControl.KeyBinding_6.Modifiers = tmp_Hotkey.Modifier;
+                    mControl.KeyBinding_6.Command = mControl.CommandBinding_6.Command;
                 }
 
                 tmp_Hotkey = HotkeyManager.GetHotkey(Pro.Language.Element.Element_Grid_Paste);
                 if (tmp_Hotkey != null)
                 {
-                    mControl.CommandBinding_Cut.Command = mCutCommand;
-                    mControl.CommandBinding_Cut.Executed += new ExecutedRoutedEventHandler(Command_Cut_Executed);
+                    mControl.CommandBinding_7.Command = mCutCommand;
+                    mControl.CommandBinding_7.Executed += new ExecutedRoutedEventHandler(Command_Cut_Executed);
 
-                    mControl.KeyBinding_Cut.Key = tmp_Hotkey.Key;
-                    mControl.KeyBinding_Cut.Modifiers = tmp_Hotkey.Modifier;
-                    mControl.KeyBinding_Cut.Command = mControl.CommandBinding_Cut.Command;
+                    mControl.KeyBinding_7.Key = tmp_Hotkey.Key;
+                    mControl.KeyBinding_7.Modifiers = tmp_Hotkey.Modifier;
+                    mControl.KeyBinding_7.Command = mControl.CommandBinding_7.Command;
                 }
 
                 #endregion
@@ -327,7 +327,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
 
         }
@@ -369,7 +369,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -381,7 +381,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -393,7 +393,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -405,7 +405,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -417,7 +417,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -429,7 +429,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -441,7 +441,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -453,7 +453,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -465,7 +465,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -477,7 +477,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -491,7 +491,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -503,7 +503,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -515,7 +515,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -549,7 +549,7 @@ namespace Editor.Application.Center
                         // When four or more header filters already exist for this data type, a tip
                         // popup is shown instead of a new filter editor. This limits the number of
                         // header filters to four.
-                        if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.JW_MobileShortSublinks, out tmp_HeaderSearch)
+                        if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.MobileShortSublinks, out tmp_HeaderSearch)
                              && tmp_HeaderSearch != null && tmp_HeaderSearch.Count >= 4)
                         {
                             mPopupFilter.Popup("", tmp_HeaderText, tmp_Toggle, FilterEnum.TipFilter, 2, false);
@@ -637,7 +637,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -649,7 +649,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -661,7 +661,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -690,7 +690,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -711,7 +711,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -740,7 +740,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -763,7 +763,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -787,7 +787,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -809,7 +809,7 @@ namespace Editor.Application.Center
                     {
                         return;
                     }
-                    DBKey tmp_Key = aState.TaskParam[0] as DBKey;
+                    DBKey tmp_Key = ((object[])aState.TaskParam)[0] as DBKey;
                     Boolean tmp_Reload = false;
 
                     // NeedReload is consumed here: once read as true it is reset, so a single
@@ -877,7 +877,7 @@ namespace Editor.Application.Center
                     // ClearReportSortAndHeader removes items from mCurrentSort in place, which
                     // therefore also changes mUserSort and possibly the shared DefaultSort list.
                     mCurrentSort = mUserSort;
-                    List<SqlWhere> tmp_Where = FilterManager.GetFilterSql(EDataType.JW_MobileShortSublinks);
+                    List<SqlWhere> tmp_Where = FilterManager.GetFilterSql(EDataType.MobileShortSublinks);
                     if (!tmp_Reload)
                     {
                         if (!DataGridCompare.CompareSqlWhere(mCurrentWhere, tmp_Where))
@@ -915,7 +915,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -981,7 +981,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1006,21 +1006,21 @@ namespace Editor.Application.Center
                     mCurrentSort = DataGridConfig.MobileShortSublinks.DefaultSort;
                 }
 
-                if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.JW_MobileShortSublinks)
-                    && FilterManager.MainFilter.HeaderSearch[EDataType.JW_MobileShortSublinks] != null)
+                if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.MobileShortSublinks)
+                    && FilterManager.MainFilter.HeaderSearch[EDataType.MobileShortSublinks] != null)
                 {
                     foreach (String tmp_ColumnName in DataGridConfig.MobileShortSublinks.ReportColumns)
                     {
-                        if (FilterManager.MainFilter.HeaderSearch[EDataType.JW_MobileShortSublinks].ContainsKey(tmp_ColumnName))
+                        if (FilterManager.MainFilter.HeaderSearch[EDataType.MobileShortSublinks].ContainsKey(tmp_ColumnName))
                         {
-                            FilterManager.CloseHeaderSearch(EDataType.JW_MobileShortSublinks, tmp_ColumnName);
+                            FilterManager.CloseHeaderSearch(EDataType.MobileShortSublinks, tmp_ColumnName);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1038,7 +1038,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1055,11 +1055,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Copy();
+                mActionHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1067,11 +1067,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Cut();
+                mActionHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1079,11 +1079,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Delete();
+                mActionHelper.DirectDelete();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1091,11 +1091,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Paste();
+                mActionHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1107,7 +1107,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1119,7 +1119,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1183,7 +1183,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1211,7 +1211,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1224,7 +1224,7 @@ namespace Editor.Application.Center
         /// </summary>
         private void FilterClear()
         {
-            FilterManager.CloseAll(EDataType.JW_MobileShortSublinks);
+            FilterManager.CloseAll(EDataType.MobileShortSublinks);
             // Filter changes go through the main manager with the current key, which reaches this
             // class's debounced display path.
             MainManager.ToDisplayCenter(mCurrentKey);
@@ -1235,7 +1235,7 @@ namespace Editor.Application.Center
         /// </summary>
         private void FilterHeaderClose(String aName)
         {
-            FilterManager.CloseHeaderSearch(EDataType.JW_MobileShortSublinks, aName);
+            FilterManager.CloseHeaderSearch(EDataType.MobileShortSublinks, aName);
             MainManager.ToDisplayCenter(mCurrentKey);
         }
 
@@ -1243,13 +1243,13 @@ namespace Editor.Application.Center
 
         private void FilterTextClose()
         {
-            FilterManager.CloseTextSearch(EDataType.JW_MobileShortSublinks);
+            FilterManager.CloseTextSearch(EDataType.MobileShortSublinks);
             MainManager.ToDisplayCenter(mCurrentKey);
         }
 
         private void FilterTemplateClose()
         {
-            FilterManager.CloseTemplateSearch(EDataType.JW_MobileShortSublinks);
+            FilterManager.CloseTemplateSearch(EDataType.MobileShortSublinks);
             MainManager.ToDisplayCenter(mCurrentKey);
         }
 
@@ -1276,7 +1276,7 @@ namespace Editor.Application.Center
                 tmp_SearchItem.TableName = JW_MobileShortSublinks.TableName;
             }
             tmp_SearchItem.SearchName = aColumnName;
-            tmp_SearchItem.SearchType = EDataType.JW_MobileShortSublinks;
+            tmp_SearchItem.SearchType = EDataType.MobileShortSublinks;
             tmp_SearchItem.SearchSign = tmp_SearchSign;
             tmp_SearchItem.ValueList = new List<Object>();
             tmp_SearchItem.TextList = new List<String>();
@@ -1299,7 +1299,7 @@ namespace Editor.Application.Center
 
             switch (tmp_SearchSign)
             {
-                case ESqlSearchSign.In:
+                case ESqlSearchSign.Contain:
                     // In and NotIn labels show only the first chosen text even when more values
                     // are selected.
                     if (tmp_SearchItem.ValueList.Count >= 1)
@@ -1307,13 +1307,13 @@ namespace Editor.Application.Center
                         tmp_Name = String.Format(Pro.Language.Center.Containing2, aDisplayName, tmp_SearchItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.NotIn:
+                case ESqlSearchSign.NotContain:
                     if (tmp_SearchItem.ValueList.Count >= 1)
                     {
                         tmp_Name = String.Format(Pro.Language.Center.Does_not_contain, aDisplayName, tmp_SearchItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.BTW:
+                case ESqlSearchSign.BetweenAnd:
                     // Between needs at least two values. With fewer, the label stays empty while
                     // the filter is still stored.
                     if (tmp_SearchItem.ValueList.Count > 1)
@@ -1342,7 +1342,7 @@ namespace Editor.Application.Center
                 tmp_HeaderSearch.Uuid = aColumnName;
             }
 
-            FilterManager.SetHeaderSearch(EDataType.JW_MobileShortSublinks, tmp_HeaderSearch, aColumnName, tmp_Name);
+            FilterManager.SetHeaderSearch(EDataType.MobileShortSublinks, tmp_HeaderSearch, aColumnName, tmp_Name);
             MainManager.ToDisplayCenter(mCurrentKey);
         }
 
@@ -1367,11 +1367,11 @@ namespace Editor.Application.Center
                 // An empty search box removes the text search rather than storing an empty one.
                 if (tmp_Lines != null && tmp_Lines.Count > 0)
                 {
-                    FilterManager.SetTextSearch(EDataType.JW_MobileShortSublinks, tmp_Lines, tmp_IsExact);
+                    FilterManager.SetTextSearch(EDataType.MobileShortSublinks, tmp_Lines, tmp_IsExact);
                 }
                 else
                 {
-                    FilterManager.CloseTextSearch(EDataType.JW_MobileShortSublinks);
+                    FilterManager.CloseTextSearch(EDataType.MobileShortSublinks);
                 }
                 DBKey tmp_Key = GetKey();
                 // With no current key nothing is redisplayed; the new text search takes effect on
@@ -1383,7 +1383,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1400,11 +1400,11 @@ namespace Editor.Application.Center
             {
                 // mTemplateSearchAdd is never assigned in this class, so it is passed as null
                 // here.
-                AdvancedSearchTool.SetAdvancedSearch(mCurrentKey, mTemplateSearchAdd, aItem, EDataType.JW_MobileShortSublinks);
+                AdvancedSearchTool.SetAdvancedSearch(mCurrentKey, mTemplateSearchAdd, aItem, EDataType.MobileShortSublinks);
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(Pro.Language.Center.Advanced_query_extension_FAIL, ex);
+                 EditorLogger.Logger.Print.Error(Pro.Language.Center.Advanced_query_extension_FAIL, ex);
             }
         }
 
@@ -1428,7 +1428,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1447,7 +1447,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1467,7 +1467,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1515,7 +1515,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1538,7 +1538,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1559,14 +1559,14 @@ namespace Editor.Application.Center
                 else
                 {
                     mUserSort = new List<SqlSort>();
-                    ESqlOrder tmp_Order = ESqlOrder.ASC;
+                    ESqlOrder tmp_Order = ESqlOrder.Asc;
                     switch (aDirection.Value)
                     {
                         case ListSortDirection.Ascending:
-                            tmp_Order = ESqlOrder.ASC;
+                            tmp_Order = ESqlOrder.Asc;
                             break;
                         case ListSortDirection.Descending:
-                            tmp_Order = ESqlOrder.DESC;
+                            tmp_Order = ESqlOrder.Desc;
                             break;
                     }
                     // The "Sort" column has no database column of its own. It orders by Code and
@@ -1608,7 +1608,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1627,7 +1627,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
 
         }
@@ -1643,7 +1643,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1655,7 +1655,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1665,11 +1665,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Copy();
+                mActionHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1677,11 +1677,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Cut();
+                mActionHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
         #region ToDelete调用方法
@@ -1689,11 +1689,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Delete();
+                mActionHelper.DirectDelete();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1701,11 +1701,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.DeleteReAdd();
+                mActionHelper.DirectDeleteReAdd();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
         #region ToPaste调用方法
@@ -1713,11 +1713,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Paste();
+                mActionHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1729,7 +1729,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
         private void ToSelectAll()
@@ -1740,7 +1740,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
         #region ToExport调用方法
@@ -1748,11 +1748,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Export();
+                mActionHelper.DirectExport();
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1760,11 +1760,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Upload();
+                mActionHelper.DirectUpload(false);
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1855,7 +1855,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(Pro.Language.Center.Setting_column_header_failure, ex);
+                 EditorLogger.Logger.Print.Error(Pro.Language.Center.Setting_column_header_failure, ex);
             }
         }
 
@@ -1867,12 +1867,12 @@ namespace Editor.Application.Center
             try
             {
                 String tmp_Json = JsonHelper.SerializeObject(aParameters);
-                GridHeaderManager tmp_HeaderManager = new GridHeaderManager(EDataType.JW_MobileShortSublinks);
+                GridHeaderManager tmp_HeaderManager = new GridHeaderManager(EDataType.MobileShortSublinks);
                 tmp_HeaderManager.Write(tmp_Json);
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(Pro.Language.Center.Save_ERP_failure, ex);
+                 EditorLogger.Logger.Print.Error(Pro.Language.Center.Save_ERP_failure, ex);
             }
         }
 
@@ -1883,7 +1883,7 @@ namespace Editor.Application.Center
         {
             try
             {
-                GridHeaderManager tmp_HeaderManager = new GridHeaderManager(EDataType.JW_MobileShortSublinks);
+                GridHeaderManager tmp_HeaderManager = new GridHeaderManager(EDataType.MobileShortSublinks);
                 if (tmp_HeaderManager != null)
                 {
                     List<ColumnItemParameter> tmp_Parameters = tmp_HeaderManager.Read();
@@ -1910,7 +1910,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
 
         }
@@ -1934,7 +1934,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                 LogHelper.GetInstance().Print.Error(ex);
+                 EditorLogger.Logger.Print.Error(ex);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using Editor.Application.Logging;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,7 +15,6 @@ using Editor.Application.AppSystem;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.Application.Manager;
 using Editor.Application.Operate.ActionPanel;
-using Editor.Application.Operate.Add;
 using Editor.Application.Operate.EditPanel;
 using Editor.Application.Search;
 using Editor.BLL.EditorDB;
@@ -22,7 +22,6 @@ using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Filter;
-using Editor.Domain.Common.Grid;
 using Editor.Domain.Common.Report;
 using Editor.Domain.Common.TaskQueue;
 using Editor.Domain.Config;
@@ -173,7 +172,7 @@ namespace Editor.Application.Center
                                                    }
                                                    catch (Exception ex)
                                                    {
-                                                       Factory.SystemOperateFactory().Print.Error(ex);
+                                                       EditorLogger.Logger.Print.Error(ex);
                                                    }
                                                };
                 this.gridHelper.GridDoubleClick = (_entity) =>
@@ -188,7 +187,7 @@ namespace Editor.Application.Center
                                                       }
                                                       catch (Exception ex)
                                                       {
-                                                          Factory.SystemOperateFactory().Print.Error(ex);
+                                                          EditorLogger.Logger.Print.Error(ex);
                                                       }
                                                   };
                 this.gridHelper.GridEditorLoad = () =>
@@ -221,7 +220,7 @@ namespace Editor.Application.Center
                                                              }
                                                              catch (Exception ex)
                                                              {
-                                                                 Factory.SystemOperateFactory().Print.Error(ex);
+                                                                 EditorLogger.Logger.Print.Error(ex);
                                                              }
                                                          };
                 this.gridHelper.GridSelectIndexCommand = (_key, _wheres, _orders, _index) =>
@@ -236,7 +235,7 @@ namespace Editor.Application.Center
                                                          }
                                                          catch (Exception ex)
                                                          {
-                                                             Factory.SystemOperateFactory().Print.Error(ex);
+                                                             EditorLogger.Logger.Print.Error(ex);
                                                          }
                                                      };
                 this.gridHelper.GridSortBindingDataIndex = (_bindPath, _direction) =>
@@ -303,7 +302,7 @@ namespace Editor.Application.Center
                                                                }
                                                                catch (Exception ex)
                                                                {
-                                                                   Factory.SystemOperateFactory().Print.Error(ex);
+                                                                   EditorLogger.Logger.Print.Error(ex);
                                                                }
                                                            };
                 this.gridHelper.GridUpdateEditData = () =>
@@ -317,7 +316,7 @@ namespace Editor.Application.Center
                                                          }
                                                          catch (Exception ex)
                                                          {
-                                                             Factory.SystemOperateFactory().Print.Error(ex);
+                                                             EditorLogger.Logger.Print.Error(ex);
                                                          }
                                                      };
                 this.gridHelper.GridUpdateRecordCount = () =>
@@ -328,7 +327,7 @@ namespace Editor.Application.Center
                                                             }
                                                             catch (Exception ex)
                                                             {
-                                                                Factory.SystemOperateFactory().Print.Error(ex);
+                                                                EditorLogger.Logger.Print.Error(ex);
                                                             }
                                                         };
                 this.gridHelper.GridClearMateInfo = () =>
@@ -341,7 +340,7 @@ namespace Editor.Application.Center
                                                         }
                                                         catch (Exception ex)
                                                         {
-                                                            Factory.SystemOperateFactory().Print.Error(ex);
+                                                            EditorLogger.Logger.Print.Error(ex);
                                                         }
                                                     };
                 // The same list instance as searchSortsOld, not a copy.
@@ -388,7 +387,7 @@ namespace Editor.Application.Center
                 this.mControl.Menu_SelectAll.Click += this.CenterPCShortSublinkSelectAllCommandHandler;
                 this.mControl.Menu_Export.Click += this.CenterPCShortSublinkExportCommandHandler;
 
-                this.mControl.h_Column_Config.Click += this.Grid_Column_Click;
+                ((MenuItem)((ContextMenu)this.mControl.CenterPCShortSublinksGrid.Resources["ColumnHeaderMenu"]).Items[0]).Click += this.Grid_Column_Click;
 
                 // Applies the saved column layout before hotkeys are bound. Columns are matched by
                 // header text.
@@ -400,78 +399,78 @@ namespace Editor.Application.Center
                 // The menu click handlers still work.
                 if (model != null)
                 {
-                    this.mControl.hyperlink_SelectAll.Command = this.selectAllCmd;
-                    this.mControl.hyperlink_SelectAll.Executed += this.SelectAll_Executed;
+                    this.mControl.CommandBinding1.Command = this.selectAllCmd;
+                    this.mControl.CommandBinding1.Executed += this.SelectAll_Executed;
 
-                    this.mControl.MenuItem_SelectAll.Key = model.Key;
-                    this.mControl.MenuItem_SelectAll.Modifiers = model.Modifier;
-                    this.mControl.MenuItem_SelectAll.Command = this.mControl.hyperlink_SelectAll.Command;
+                    this.mControl.KeyBinding1.Key = model.Key;
+                    this.mControl.KeyBinding1.Modifiers = model.Modifier;
+                    this.mControl.KeyBinding1.Command = this.mControl.CommandBinding1.Command;
                 }
 
                 model = HotkeyManager.GetHotkey("生成链接");
                 if (model != null)
                 {
-                    this.mControl.hyperlink_GeneratePlans.Command = this.generatePlansCmd;
-                    this.mControl.hyperlink_GeneratePlans.Executed += this.GeneratePlansCmd_Executed;
+                    this.mControl.CommandBinding2.Command = this.generatePlansCmd;
+                    this.mControl.CommandBinding2.Executed += this.GeneratePlansCmd_Executed;
 
-                    this.mControl.MenuItem_GeneratePlans.Key = model.Key;
-                    this.mControl.MenuItem_GeneratePlans.Modifiers = model.Modifier;
-                    this.mControl.MenuItem_GeneratePlans.Command = this.mControl.hyperlink_GeneratePlans.Command;
+                    this.mControl.KeyBinding2.Key = model.Key;
+                    this.mControl.KeyBinding2.Modifiers = model.Modifier;
+                    this.mControl.KeyBinding2.Command = this.mControl.CommandBinding2.Command;
                 }
 
                 model = HotkeyManager.GetHotkey("删除");
                 if (model != null)
                 {
-                    this.mControl.hyperlink_Delete.Command = this.deleteCmd;
-                    this.mControl.hyperlink_Delete.Executed += this.DeleteCmd_Executed;
+                    this.mControl.CommandBinding3.Command = this.deleteCmd;
+                    this.mControl.CommandBinding3.Executed += this.DeleteCmd_Executed;
 
-                    this.mControl.MenuItem_Delete.Key = model.Key;
-                    this.mControl.MenuItem_Delete.Modifiers = model.Modifier;
-                    this.mControl.MenuItem_Delete.Command = this.mControl.hyperlink_Delete.Command;
+                    this.mControl.KeyBinding3.Key = model.Key;
+                    this.mControl.KeyBinding3.Modifiers = model.Modifier;
+                    this.mControl.KeyBinding3.Command = this.mControl.CommandBinding3.Command;
                 }
 
                 model = HotkeyManager.GetHotkey("还原");
                 if (model != null)
                 {
-                    this.mControl.hyperlink_Restore.Command = this.restoreCmd;
-                    this.mControl.hyperlink_Restore.Executed += this.RestoreCmd_Executed;
+                    this.mControl.CommandBinding4.Command = this.restoreCmd;
+                    this.mControl.CommandBinding4.Executed += this.RestoreCmd_Executed;
 
-                    this.mControl.MenuItem_Restore.Key = model.Key;
-                    this.mControl.MenuItem_Restore.Modifiers = model.Modifier;
-                    this.mControl.MenuItem_Restore.Command = this.mControl.hyperlink_Restore.Command;
+                    this.mControl.KeyBinding4.Key = model.Key;
+                    this.mControl.KeyBinding4.Modifiers = model.Modifier;
+                    this.mControl.KeyBinding4.Command = this.mControl.CommandBinding4.Command;
                 }
 
                 model = HotkeyManager.GetHotkey("复制");
                 if (model != null)
                 {
-                    this.mControl.MenuItem_Copy.Command = this.copyCmd;
-                    this.mControl.MenuItem_Copy.Executed += this.CopyCmd_Executed;
+                    this.mControl.CommandBinding5.Command = this.copyCmd;
+                    this.mControl.CommandBinding5.Executed += this.CopyCmd_Executed;
 
-                    this.mControl.MenuItem_Copy_Copy.Key = model.Key;
-                    this.mControl.MenuItem_Copy_Copy.Modifiers = model.Modifier;
-                    this.mControl.MenuItem_Copy_Copy.Command = this.mControl.MenuItem_Copy.Command;
+                    this.mControl.KeyBinding5.Key = model.Key;
+                    this.mControl.KeyBinding5.Modifiers = model.Modifier;
+                    this.mControl.KeyBinding5.Command = this.mControl.CommandBinding5.Command;
                 }
 
                 model = HotkeyManager.GetHotkey("粘贴");
                 if (model != null)
                 {
-                    this.mControl.hyperlink_Paste.Command = this.pasteCmd;
-                    this.mControl.hyperlink_Paste.Executed += this.PasteCmd_Executed;
+                    this.mControl.CommandBinding6.Command = this.pasteCmd;
+                    this.mControl.CommandBinding6.Executed += this.PasteCmd_Executed;
 
-                    this.mControl.MenuItem_Paste.Key = model.Key;
-                    this.mControl.MenuItem_Paste.Modifiers = model.Modifier;
-                    this.mControl.MenuItem_Paste.Command = this.mControl.hyperlink_Paste.Command;
+                    this.mControl.KeyBinding6.Key = model.Key;
+                    this.mControl.KeyBinding6.Modifiers = model.Modifier;
+                    this.mControl.KeyBinding6.Command = this.mControl.CommandBinding6.Command;
                 }
 
                 model = HotkeyManager.GetHotkey("剪切");
                 if (model != null)
                 {
-                    this.mControl.hyperlink_Cut.Command = this.cutCmd;
-                    this.mControl.hyperlink_Cut.Executed += this.CutCmd_Executed;
+                    this.mControl.CommandBinding7.Command = this.cutCmd;
+                    this.mControl.CommandBinding7.Executed += this.CutCmd_Executed;
 
-                    this.mControl.MenuItem_Cut.Key = model.Key;
-                    this.mControl.MenuItem_Cut.Modifiers = model.Modifier;
-                    this.mControl.MenuItem_Cut.Command = this.mControl.hyperlink_Cut.Command;
+                    this.mControl.KeyBinding7.Key = model.Key;
+                    this.mControl.KeyBinding7.Modifiers = model.Modifier;
+                    this.mControl.KeyBinding7.Command = this.mControl.CommandBinding7.Command;
                 }
 
                 // Action and edit panels get selection and key through delegates, so they always
@@ -489,7 +488,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -532,7 +531,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -544,7 +543,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -556,7 +555,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -568,7 +567,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -580,7 +579,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -592,7 +591,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -604,7 +603,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -616,7 +615,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -628,7 +627,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -645,7 +644,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -657,7 +656,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -669,7 +668,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -681,7 +680,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -854,7 +853,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -905,7 +904,7 @@ namespace Editor.Application.Center
             switch (searchSign)
             {
                 // LIKE and NotLIKE show only the first value.
-                case ESqlSearchSign.LIKE:
+                case ESqlSearchSign.Like:
                     {
                         if (itemHeaderSearch.ValueList.Count >= 1)
                         {
@@ -913,7 +912,7 @@ namespace Editor.Application.Center
                         }
                         break;
                     }
-                case ESqlSearchSign.NotLIKE:
+                case ESqlSearchSign.NotLike:
                     {
                         if (itemHeaderSearch.ValueList.Count >= 1)
                         {
@@ -923,7 +922,7 @@ namespace Editor.Application.Center
                     }
                 // Between needs two values. With fewer the label stays empty but the filter is
                 // still stored.
-                case ESqlSearchSign.Between:
+                case ESqlSearchSign.BetweenAnd:
                     {
                         if (itemHeaderSearch.ValueList.Count > 1)
                         {
@@ -992,7 +991,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1008,7 +1007,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error("模版搜索事件", ex);
+                EditorLogger.Logger.Print.Error("模版搜索事件", ex);
             }
         }
 
@@ -1023,7 +1022,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1064,7 +1063,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1081,7 +1080,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1089,11 +1088,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.Copy();
+                this.helper_ActionPanel.DirectCopy();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1101,11 +1100,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.Cut();
+                this.helper_ActionPanel.DirectCut();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1113,11 +1112,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.MulPCShortSublinksDelete();
+                this.helper_ActionPanel.DirectDelete();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1125,11 +1124,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.MuiPCShortSublinksHardDelete();
+                this.helper_ActionPanel.DirectDeleteReAdd();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1137,11 +1136,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.Paste();
+                this.helper_ActionPanel.DirectPaste();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1153,7 +1152,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1165,7 +1164,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1173,11 +1172,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.Export();
+                this.helper_ActionPanel.DirectExport();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1185,11 +1184,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.Upload();
+                this.helper_ActionPanel.DirectUpload(false);
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1271,7 +1270,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error("列设置", ex);
+                EditorLogger.Logger.Print.Error("列设置", ex);
             }
         }
 
@@ -1288,7 +1287,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error("保存表头设置", ex);
+                EditorLogger.Logger.Print.Error("保存表头设置", ex);
             }
         }
 
@@ -1323,7 +1322,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1339,7 +1338,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1351,11 +1350,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.Copy();
+                this.helper_ActionPanel.DirectCopy();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1363,11 +1362,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.Cut();
+                this.helper_ActionPanel.DirectCut();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1375,11 +1374,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.MulPCShortSublinksDelete();
+                this.helper_ActionPanel.DirectDelete();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1387,11 +1386,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                this.helper_ActionPanel.Paste();
+                this.helper_ActionPanel.DirectPaste();
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1403,7 +1402,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1418,7 +1417,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1468,7 +1467,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1508,7 +1507,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1520,7 +1519,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1584,7 +1583,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1608,7 +1607,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1629,7 +1628,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1652,7 +1651,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <param name="akey">父标记--为了队列调度</param>
@@ -1679,7 +1678,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         public void ToClearCenter()
@@ -1702,7 +1701,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1721,7 +1720,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1821,7 +1820,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Factory.SystemOperateFactory().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 

@@ -77,6 +77,13 @@ namespace Editor.Application.MainWindow
             CenterGroup _Group = new CenterGroup();
             CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
             this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
+            // 组下的蹊径、列表、短蹊径、移动/PC短子链
+            CenterMobileShortSublinks _MobileShortSublinks = new CenterMobileShortSublinks();
+            CenterMobileShortSublinksHelper _MobileShortSublinksHelper = new CenterMobileShortSublinksHelper(_MobileShortSublinks);
+            this.AddCenter(EDataType.MobileShortSublinks.GetAttachBinderData(), _MobileShortSublinks, _MobileShortSublinksHelper.ToDisplayCenter);
+            CenterPCShortSublinks _PCShortSublinks = new CenterPCShortSublinks();
+            CenterPCShortSublinksHelper _PCShortSublinksHelper = new CenterPCShortSublinksHelper(_PCShortSublinks);
+            this.AddCenter(EDataType.PCShortSublinks.GetAttachBinderData(), _PCShortSublinks, _PCShortSublinksHelper.ToDisplayCenter);
         }
 
         private void AddCenter(string aHeader, UIElement aControl, Action<DBKey> aDisplay)
