@@ -176,6 +176,42 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ShortGuidesGrid_LoadsFiltersAndPagesInIndexOrder()
+        {
+            DBKey _Key = this.NewAccount(36021);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            for (long _UUID = 51; _UUID <= 54; _UUID++)
+            {
+                TestRows.Insert(DalFactory.EditorDB.ShortGuides, _Conn, new MShortGuides() { UUID = _UUID, GroupUUID = 2, PlanUUID = 1, Title1 = "t" + _UUID, Pause = _UUID == 53 ? EPause.pause : EPause.enable });
+            }
+            DataGridPager _Pager = Pager(BShortGuides.GridSelectIndexCommand, BShortGuides.GridLoadData, DataGridConfig.ShortGuides.IndexColumn, DataGridConfig.ShortGuides.DefaultSort);
+
+            Assert.Equal(4, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.ShortGuides), new List<Editor.Domain.SQL.Model.SqlSort>() { new Editor.Domain.SQL.Model.SqlSort() { TableName = JW_ShortGuides.TableName, ColumnName = JW_ShortGuides.UUID, Order = Editor.Domain.SQL.Enum.ESqlOrder.Desc } }));
+            Assert.Equal(new[] { "t52", "t51" }, _Pager.LoadPage(3).Cast<MShortGuides>().Select(aRow => aRow.Title1));
+            FilterManager.SetHeaderSearch(EDataType.ShortGuides, new MHeaderSearch()
+            {
+                SearchItems = new List<MHeaderSearchItem>() { new MHeaderSearchItem() { TableName = JW_ShortGuides.TableName, SearchName = JW_ShortGuides.Pause, SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Equal, ValueList = new List<object>() { EPause.pause } } }
+            }, JW_ShortGuides.Pause, "");
+            Assert.Equal(1, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.ShortGuides), null));
+            Assert.Equal(new[] { "t53" }, _Pager.LoadPage(0).Cast<MShortGuides>().Select(aRow => aRow.Title1));
+        }
+
+        [Fact]
+        public void ShortGuidesEditPanel_WritesTheChosenDescriptionToChosenRows()
+        {
+            DBKey _Key = this.NewAccount(36022);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            TestRows.Insert(DalFactory.EditorDB.ShortGuides, _Conn,
+                new MShortGuides() { UUID = 61, ID = 36161, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, DescriptionAppend = "old" },
+                new MShortGuides() { UUID = 62, ID = 36162, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, DescriptionAppend = "old" });
+            ShortGuidesEditWork _Work = new ShortGuidesEditWork();
+
+            Assert.True(_Work.EditText(new TaskCommand() { Key = _Key }, new List<long>() { 61 }, JW_ShortGuides.DescriptionAppend, "new"));
+            Assert.Equal("new", _Work.Load(_Key, 61).Texts[JW_ShortGuides.DescriptionAppend]);
+            Assert.Equal("old", _Work.Load(_Key, 62).Texts[JW_ShortGuides.DescriptionAppend]);
+        }
+
+        [Fact]
         public void Download_WholeAccountFromTheEditor_WritesPlansAndGroups()
         {
             DBKey _Key = this.NewAccount(36001);

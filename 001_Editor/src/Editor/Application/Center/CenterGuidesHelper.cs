@@ -15,7 +15,6 @@ using Editor.Application.Center.Convert;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.Application.Manager;
 using Editor.Application.Operate;
-using Editor.Application.Operate.Add;
 using Editor.Application.Operate.ActionPanel;
 using Editor.Application.Operate.EditPanel;
 using Editor.Application.Search;

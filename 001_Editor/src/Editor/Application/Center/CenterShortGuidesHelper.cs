@@ -1,4 +1,5 @@
 using System;
+using Editor.Application.Logging;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -26,7 +27,6 @@ using Editor.Domain.SQL.Enum;
 
 using Editor.Domain.Common.TaskQueue;
 using Editor.Application.Operate.ActionPanel;
-using Editor.Application.Operate.Add;
 using Editor.Application.Operate.EditPanel;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.Application.Center.Convert;
@@ -214,7 +214,7 @@ namespace Editor.Application.Center
                 mControl.Menu_Export.Click += Menu_Export_Click;
 
                 //初始化搜索列按钮
-                mControl.h_Column_Config.Click += Column_Config;
+                ((MenuItem)((ContextMenu)mControl.CenterShortGuidesGrid.Resources["ColumnHeaderMenu"]).Items[0]).Click += Column_Config;
                 // Saved column layout is applied after the grid helper has been initialised, so it
                 // overrides the default column order and widths.
                 InitReportGridColumn();
@@ -314,7 +314,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -358,7 +358,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -373,7 +373,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -388,7 +388,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -403,7 +403,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -419,7 +419,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -434,7 +434,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -449,7 +449,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -464,7 +464,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -479,7 +479,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -494,7 +494,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -510,7 +510,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -525,7 +525,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -540,7 +540,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -555,7 +555,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -570,7 +570,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -585,7 +585,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -615,7 +615,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -638,7 +638,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -668,7 +668,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -690,7 +690,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -715,7 +715,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -826,7 +826,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -885,7 +885,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -924,7 +924,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -941,7 +941,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -954,11 +954,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Copy();
+                mActionHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -966,11 +966,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Cut();
+                mActionHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -978,11 +978,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Delete();
+                mActionHelper.DirectDelete();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -990,11 +990,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Paste();
+                mActionHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1006,7 +1006,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1018,7 +1018,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1033,7 +1033,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1101,7 +1101,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1268,7 +1268,7 @@ namespace Editor.Application.Center
                         // The tag column filters under the configured tag column name, not the
                         // sort member path, and uses the edit-state filter with multi-select
                         // enabled.
-                        mFilterPanel.Popup(DataGridConfig.ShortGuides.TagColumn.ToString(), name, tbn, FilterEnum.EditStateFilter, 0, true);
+                        mFilterPanel.Popup(JW_ShortGuides.Tag, name, tbn, FilterEnum.EditStateFilter, 0, true);
                         break;
                     case "账户名称":
                         mFilterPanel.FilterSignSource = HeaderSearchFilterConvert.SearchSignToHeaderSign(CommonDataSource.HeaderSearchSign);
@@ -1351,13 +1351,13 @@ namespace Editor.Application.Center
             // message stays empty but the search is still set.
             switch (eSign)
             {
-                case ESqlSearchSign.I:
+                case ESqlSearchSign.Contain:
                     if (subSearch.ValueList.Count >= 1)
                     {
                         message = string.Format("【{0}】搜索{1}", aName, subSearch.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.II:
+                case ESqlSearchSign.NotContain:
                     if (subSearch.ValueList.Count >= 1)
                     {
                         message = string.Format("【{0}】排除{1}", aName, subSearch.TextList[0]);
@@ -1365,7 +1365,7 @@ namespace Editor.Application.Center
                     break;
                 // The range sign needs two values, the lower and upper bound, so one value
                 // produces no message.
-                case ESqlSearchSign.III:
+                case ESqlSearchSign.BetweenAnd:
                     if (subSearch.ValueList.Count > 1)
                     {
                         message = string.Format("【{0}】筛选{1}-{2}", aName, subSearch.TextList[0], subSearch.TextList[1]);
@@ -1430,7 +1430,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1445,7 +1445,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error("模糊搜索事件", ex);
+                EditorLogger.Logger.Print.Error("模糊搜索事件", ex);
             }
         }
 
@@ -1465,7 +1465,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1484,7 +1484,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1504,7 +1504,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1552,7 +1552,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1576,7 +1576,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1596,17 +1596,17 @@ namespace Editor.Application.Center
                 else
                 {
                     mSorts = new List<SqlSort>();
-                    ESqlOrder tempDire = ESqlOrder.ASC;
+                    ESqlOrder tempDire = ESqlOrder.Asc;
                     switch (direction)
                     {
                         case ListSortDirection.Ascending:
-                            tempDire = ESqlOrder.ASC;
+                            tempDire = ESqlOrder.Asc;
                             break;
                         case ListSortDirection.Descending:
-                            tempDire = ESqlOrder.DESC;
+                            tempDire = ESqlOrder.Desc;
                             break;
                         default:
-                            tempDire = ESqlOrder.ASC;
+                            tempDire = ESqlOrder.Asc;
                             break;
                     }
                     // Owner is sorted with Jw1SEM added as a second key in the same direction, so
@@ -1649,7 +1649,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1668,7 +1668,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1683,7 +1683,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1698,7 +1698,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1709,11 +1709,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Copy();
+                mActionHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1724,11 +1724,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Cut();
+                mActionHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1739,11 +1739,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Delete();
+                mActionHelper.DirectDelete();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1754,11 +1754,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.DeleteReAdd();
+                mActionHelper.DirectDeleteReAdd();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1769,11 +1769,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Paste();
+                mActionHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1788,7 +1788,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1817,7 +1817,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1828,11 +1828,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Export();
+                mActionHelper.DirectExport();
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1843,11 +1843,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                mActionHelper.Upload();
+                mActionHelper.DirectUpload(false);
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1925,7 +1925,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error("显示表格列配置窗口", ex);
+                EditorLogger.Logger.Print.Error("显示表格列配置窗口", ex);
             }
         }
 
@@ -1943,7 +1943,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error("写入列配置", ex);
+                EditorLogger.Logger.Print.Error("写入列配置", ex);
             }
         }
 
@@ -1981,7 +1981,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2002,7 +2002,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LogOut.Net.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 

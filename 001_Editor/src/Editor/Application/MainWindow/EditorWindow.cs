@@ -84,6 +84,9 @@ namespace Editor.Application.MainWindow
             CenterPCShortSublinks _PCShortSublinks = new CenterPCShortSublinks();
             CenterPCShortSublinksHelper _PCShortSublinksHelper = new CenterPCShortSublinksHelper(_PCShortSublinks);
             this.AddCenter(EDataType.PCShortSublinks.GetAttachBinderData(), _PCShortSublinks, _PCShortSublinksHelper.ToDisplayCenter);
+            CenterShortGuides _ShortGuides = new CenterShortGuides();
+            CenterShortGuidesHelper _ShortGuidesHelper = new CenterShortGuidesHelper(_ShortGuides);
+            this.AddCenter(EDataType.ShortGuides.GetAttachBinderData(), _ShortGuides, _ShortGuidesHelper.ToDisplayCenter);
         }
 
         private void AddCenter(string aHeader, UIElement aControl, Action<DBKey> aDisplay)

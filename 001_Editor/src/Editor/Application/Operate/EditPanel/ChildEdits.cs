@@ -266,12 +266,12 @@ namespace Editor.Application.Operate.EditPanel
     }
 
     /// <summary>
-    /// 短蹊径的编辑：BShortGuides.EditDefault、EditPause（标题 1-4，第一组文字、链接）
+    /// 短蹊径的编辑：BShortGuides.EditDefault（它改的追加、联南、扩展描述与级别）、EditPause
     /// </summary>
     public class ShortGuidesEditWork : ChildEditWork
     {
         public ShortGuidesEditWork()
-            : base(Numbered("Title{0}", 4).Concat(Numbered("Text1{0}", 4)).Concat(Numbered("Url1{0}", 4)).ToList(), (aKey, aUUID) => ByIndex(aKey, aUUID, (aConn, aIndex) => BShortGuides.GetByIndex(aConn, aIndex)), BShortGuides.EditDefault, BShortGuides.EditPause)
+            : base(new List<string>() { JW_ShortGuides.DescriptionAppend, JW_ShortGuides.DescriptionLiannan, JW_ShortGuides.DescriptionExtension, JW_ShortGuides.Level }, (aKey, aUUID) => ByIndex(aKey, aUUID, (aConn, aIndex) => BShortGuides.GetByIndex(aConn, aIndex)), BShortGuides.EditDefault, BShortGuides.EditPause)
         {
         }
     }
