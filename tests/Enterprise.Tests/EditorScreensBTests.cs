@@ -212,6 +212,40 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void GuidesGrid_LoadsTheLastPageWithParentNames()
+        {
+            DBKey _Key = this.NewAccount(36031);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            for (long _UUID = 71; _UUID <= 73; _UUID++)
+            {
+                TestRows.Insert(DalFactory.EditorDB.Guides, _Conn, new MGuides() { UUID = _UUID, GroupUUID = 2, PlanUUID = 1, Title1 = "guide" + _UUID });
+            }
+            DataGridPager _Pager = Pager(BGuides.GridSelectIndexCommand, BGuides.GridLoadData, DataGridConfig.Guides.IndexColumn, DataGridConfig.Guides.DefaultSort);
+
+            Assert.Equal(3, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.Guides), null));
+            List<MGuides> _Page = _Pager.LoadPage(2).Cast<MGuides>().ToList();
+            Assert.Equal(new[] { "guide72", "guide73" }, _Page.Select(aRow => aRow.Title1));
+            Assert.Equal(new[] { "p1", "g1" }, new[] { _Page[0].PName, _Page[0].GName });
+        }
+
+        [Fact]
+        public void GuidesEditPanel_WritesTheChosenColumnAndPause()
+        {
+            DBKey _Key = this.NewAccount(36032);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            TestRows.Insert(DalFactory.EditorDB.Guides, _Conn,
+                new MGuides() { UUID = 81, ID = 36181, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Title1 = "old", Url11 = "http://a.com/1" },
+                new MGuides() { UUID = 82, ID = 36182, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Title1 = "old" });
+            GuidesEditWork _Work = new GuidesEditWork();
+
+            Assert.True(_Work.EditText(new TaskCommand() { Key = _Key }, new List<long>() { 81 }, JW_Guides.Title1, "new"));
+            Assert.True(_Work.EditPause(new TaskCommand() { Key = _Key }, new List<long>() { 81 }, EPause.pause));
+            ChildEditValues _Row = _Work.Load(_Key, 81);
+            Assert.Equal(new object[] { "new", "http://a.com/1", EPause.pause }, new object[] { _Row.Texts[JW_Guides.Title1], _Row.Texts[JW_Guides.Url11], _Row.Pause });
+            Assert.Equal("old", _Work.Load(_Key, 82).Texts[JW_Guides.Title1]);
+        }
+
+        [Fact]
         public void Download_WholeAccountFromTheEditor_WritesPlansAndGroups()
         {
             DBKey _Key = this.NewAccount(36001);

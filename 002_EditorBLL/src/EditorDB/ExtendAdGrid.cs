@@ -64,6 +64,7 @@ namespace Editor.BLL.EditorDB
                     {
                         T _Row = new T();
                         ExtendAdRows.ReaderToModel(_Reader, _Row);
+                        SetUnionColumns(_Reader, _Row);
                         _Rows.Add(_Row);
                     }
                 }
@@ -74,6 +75,23 @@ namespace Editor.BLL.EditorDB
                 ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return _Result;
+        }
+
+        /// <summary>
+        /// 联合列（上级的名称 PName/GName、暂停 PPause/GPause）写入实体的同名属性（实体没有的略过）
+        /// </summary>
+        private static void SetUnionColumns(DbDataReader aReader, object aRow)
+        {
+            foreach (string _Column in new[] { "PName", "PPause", "GName", "GPause" })
+            {
+                System.Reflection.PropertyInfo _Property = aRow.GetType().GetProperty(_Column);
+                int _Ordinal = Enumerable.Range(0, aReader.FieldCount).FirstOrDefault(i => aReader.GetName(i) == _Column, -1);
+                if (_Property != null && _Property.CanWrite && _Ordinal >= 0 && !aReader.IsDBNull(_Ordinal))
+                {
+                    object _Value = aReader.GetValue(_Ordinal);
+                    _Property.SetValue(aRow, _Property.PropertyType.IsEnum ? Enum.ToObject(_Property.PropertyType, Convert.ToInt32(_Value)) : Convert.ChangeType(_Value, _Property.PropertyType));
+                }
+            }
         }
     }
 

@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Editor.Application.AppSystem;
+using Editor.Application.Logging;
 using Editor.Application.Center.Convert;
 using Editor.Application.CustomControls.CustomDataGrid;
 using Editor.Application.Manager;
@@ -247,7 +248,7 @@ namespace Editor.Application.Center
                         }
                         catch (Exception ex)
                         {
-                            Logs.Print.Error(ex);
+                            EditorLogger.Logger.Print.Error(ex);
                         }
                     }
                     );
@@ -280,7 +281,7 @@ namespace Editor.Application.Center
                     }
                     catch (Exception ex)
                     {
-                        Logs.Print.Error(ex);
+                        EditorLogger.Logger.Print.Error(ex);
                     }
                 };
                 //转换也根据项目不同修改
@@ -297,7 +298,7 @@ namespace Editor.Application.Center
                     }
                     catch (Exception ex)
                     {
-                        Logs.Print.Error(ex);
+                        EditorLogger.Logger.Print.Error(ex);
                     }
                 };
                 GridHelper.GridEditorLoad = delegate()
@@ -338,7 +339,7 @@ namespace Editor.Application.Center
                     }
                     catch (Exception ex)
                     {
-                        Logs.Print.Error(ex);
+                        EditorLogger.Logger.Print.Error(ex);
                     }
                 };
 
@@ -358,7 +359,7 @@ namespace Editor.Application.Center
                     }
                     catch (Exception ex)
                     {
-                        Logs.Print.Error(ex);
+                        EditorLogger.Logger.Print.Error(ex);
                     }
                 };
                 // Sorting from a column header builds a new mSort and then queues a display task.
@@ -380,17 +381,17 @@ namespace Editor.Application.Center
 
                             // A null direction never reaches here, so the default branch only
                             // keeps the compiler satisfied and means ascending.
-                            ESqlOrder tempOrder = ESqlOrder.ASC;
+                            ESqlOrder tempOrder = ESqlOrder.Asc;
                             switch (direction)
                             {
                                 case ListSortDirection.Ascending:
-                                    tempOrder = ESqlOrder.ASC;
+                                    tempOrder = ESqlOrder.Asc;
                                     break;
                                 case ListSortDirection.Descending:
-                                    tempOrder = ESqlOrder.DESC;
+                                    tempOrder = ESqlOrder.Desc;
                                     break;
                                 default:
-                                    tempOrder = ESqlOrder.ASC;
+                                    tempOrder = ESqlOrder.Asc;
                                     break;
                             }
 
@@ -436,7 +437,7 @@ namespace Editor.Application.Center
                     }
                     catch (Exception ex)
                     {
-                        Logs.Print.Error(ex);
+                        EditorLogger.Logger.Print.Error(ex);
                     }
                 };
                 //编辑框更新
@@ -451,7 +452,7 @@ namespace Editor.Application.Center
                     }
                     catch (Exception ex)
                     {
-                        Logs.Print.Error(ex);
+                        EditorLogger.Logger.Print.Error(ex);
                     }
                 };
 
@@ -463,7 +464,7 @@ namespace Editor.Application.Center
                     }
                     catch (Exception ex)
                     {
-                        Logs.Print.Error(ex);
+                        EditorLogger.Logger.Print.Error(ex);
                     }
                 };
 
@@ -479,7 +480,7 @@ namespace Editor.Application.Center
                     }
                     catch (Exception ex)
                     {
-                        Logs.Print.Error(ex);
+                        EditorLogger.Logger.Print.Error(ex);
                     }
                 };
 
@@ -528,72 +529,72 @@ namespace Editor.Application.Center
                 hotkey = HotkeyManager.GetHotkey(MenuKeyConfigDefine.Guides_Stop);
                 if (hotkey != null)
                 {
-                    CenterControl.Duplicate.Command = QuickStartCommand;
-                    CenterControl.Duplicate.Executed += Menu_Duplicate_Click;
-                    CenterControl.HD_Duplicate.Key = hotkey.Key;
-                    CenterControl.HD_Duplicate.Modifiers = hotkey.Modifier;
-                    CenterControl.HD_Duplicate.Command = CenterControl.Duplicate.Command;
+                    CenterControl.CommandBinding1.Command = QuickStartCommand;
+                    CenterControl.CommandBinding1.Executed += Menu_Duplicate_Click;
+                    CenterControl.KeyBinding1.Key = hotkey.Key;
+                    CenterControl.KeyBinding1.Modifiers = hotkey.Modifier;
+                    CenterControl.KeyBinding1.Command = CenterControl.CommandBinding1.Command;
                 }
 
                 //停止操作
                 hotkey = HotkeyManager.GetHotkey(MenuKeyConfigDefine.Guides_Start);
                 if (hotkey != null)
                 {
-                    CenterControl.Stop.Command = DisconnectCommand;
-                    CenterControl.Stop.Executed += Menu_Enter_Click;
-                    CenterControl.HD_Enter.Key = hotkey.Key;
-                    CenterControl.HD_Enter.Modifiers = hotkey.Modifier;
-                    CenterControl.HD_Enter.Command = CenterControl.Stop.Command;
+                    CenterControl.CommandBinding2.Command = DisconnectCommand;
+                    CenterControl.CommandBinding2.Executed += Menu_Enter_Click;
+                    CenterControl.KeyBinding2.Key = hotkey.Key;
+                    CenterControl.KeyBinding2.Modifiers = hotkey.Modifier;
+                    CenterControl.KeyBinding2.Command = CenterControl.CommandBinding2.Command;
                 }
                 //删除
                 hotkey = HotkeyManager.GetHotkey(MenuKeyConfigDefine.Guides_Pause);
                 if (hotkey != null)
                 {
-                    CenterControl.Start.Command = PauseCommand;
-                    CenterControl.Start.Executed += Menu_Del_Click;
-                    CenterControl.HD_Pause.Key = hotkey.Key;
-                    CenterControl.HD_Pause.Modifiers = hotkey.Modifier;
-                    CenterControl.HD_Pause.Command = CenterControl.Start.Command;
+                    CenterControl.CommandBinding3.Command = PauseCommand;
+                    CenterControl.CommandBinding3.Executed += Menu_Del_Click;
+                    CenterControl.KeyBinding3.Key = hotkey.Key;
+                    CenterControl.KeyBinding3.Modifiers = hotkey.Modifier;
+                    CenterControl.KeyBinding3.Command = CenterControl.CommandBinding3.Command;
                 }
                 //恢复
                 hotkey = HotkeyManager.GetHotkey(MenuKeyConfigDefine.Guides_Delete);
                 if (hotkey != null)
                 {
-                    CenterControl.Delete.Command = DeleteCommand;
-                    CenterControl.Delete.Executed += Menu_Restore_Click;
-                    CenterControl.HD_Delete.Key = hotkey.Key;
-                    CenterControl.HD_Delete.Modifiers = hotkey.Modifier;
-                    CenterControl.HD_Delete.Command = CenterControl.Delete.Command;
+                    CenterControl.CommandBinding4.Command = DeleteCommand;
+                    CenterControl.CommandBinding4.Executed += Menu_Restore_Click;
+                    CenterControl.KeyBinding4.Key = hotkey.Key;
+                    CenterControl.KeyBinding4.Modifiers = hotkey.Modifier;
+                    CenterControl.KeyBinding4.Command = CenterControl.CommandBinding4.Command;
                 }
                 //复制
                 hotkey = HotkeyManager.GetHotkey(MenuKeyConfigDefine.Guides_Copy);
                 if (hotkey != null)
                 {
-                    CenterControl.New.Command = CopyCommand;
-                    CenterControl.New.Executed += Menu_Copy_Click;
-                    CenterControl.HD_New.Key = hotkey.Key;
-                    CenterControl.HD_New.Modifiers = hotkey.Modifier;
-                    CenterControl.HD_New.Command = CenterControl.New.Command;
+                    CenterControl.CommandBinding5.Command = CopyCommand;
+                    CenterControl.CommandBinding5.Executed += Menu_Copy_Click;
+                    CenterControl.KeyBinding5.Key = hotkey.Key;
+                    CenterControl.KeyBinding5.Modifiers = hotkey.Modifier;
+                    CenterControl.KeyBinding5.Command = CenterControl.CommandBinding5.Command;
                 }
                 //粘贴
                 hotkey = HotkeyManager.GetHotkey(MenuKeyConfigDefine.Guides_PasteTo);
                 if (hotkey != null)
                 {
-                    CenterControl.Paste.Command = CutCommand;
-                    CenterControl.Paste.Executed += Menu_Paste_Click;
-                    CenterControl.HD_Paste.Key = hotkey.Key;
-                    CenterControl.HD_Paste.Modifiers = hotkey.Modifier;
-                    CenterControl.HD_Paste.Command = CenterControl.Paste.Command;
+                    CenterControl.CommandBinding6.Command = CutCommand;
+                    CenterControl.CommandBinding6.Executed += Menu_Paste_Click;
+                    CenterControl.KeyBinding6.Key = hotkey.Key;
+                    CenterControl.KeyBinding6.Modifiers = hotkey.Modifier;
+                    CenterControl.KeyBinding6.Command = CenterControl.CommandBinding6.Command;
                 }
                 //剪切
                 hotkey = HotkeyManager.GetHotkey(MenuKeyConfigDefine.Guides_Paste);
                 if (hotkey != null)
                 {
-                    CenterControl.Send.Command = PasteComamnd;
-                    CenterControl.Send.Executed += Menu_Cut_Click;
-                    CenterControl.HD_Send.Key = hotkey.Key;
-                    CenterControl.HD_Send.Modifiers = hotkey.Modifier;
-                    CenterControl.HD_Send.Command = CenterControl.Send.Command;
+                    CenterControl.CommandBinding7.Command = PasteComamnd;
+                    CenterControl.CommandBinding7.Executed += Menu_Cut_Click;
+                    CenterControl.KeyBinding7.Key = hotkey.Key;
+                    CenterControl.KeyBinding7.Modifiers = hotkey.Modifier;
+                    CenterControl.KeyBinding7.Command = CenterControl.CommandBinding7.Command;
                 }
 
                 // The action and edit panels get their row ids and the current key through these
@@ -611,7 +612,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -657,7 +658,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
 
         }
@@ -670,7 +671,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -682,7 +683,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -694,7 +695,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -706,7 +707,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -718,7 +719,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -730,7 +731,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -742,7 +743,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -754,7 +755,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -770,7 +771,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -784,7 +785,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -798,7 +799,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -812,7 +813,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -865,14 +866,14 @@ namespace Editor.Application.Center
                                 {
                                     //设置指定模板数据源
                                     EditFilter.FilterItemSource = HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.FengWuOnlineStatus);
-                                    EditFilter.Popup(StringKeyConfig.FilterState_fwlx, displayName, toggle, FilterEnum.EnumFilter, 2, false);
+                                    EditFilter.Popup(JW_Guides.OnlineStatus, displayName, toggle, FilterEnum.EnumFilter, 2, false);
                                     break;
                                 }
                             case "上线":
                                 {
                                     //设置指定模板数据源
                                     EditFilter.FilterItemSource = HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.PauseSource);
-                                    EditFilter.Popup(StringKeyConfig.FilterState_hb, displayName, toggle, FilterEnum.EnumFilter, 2, false);
+                                    EditFilter.Popup(JW_Guides.Pause, displayName, toggle, FilterEnum.EnumFilter, 2, false);
                                     break;
                                 }
                             case "URL":
@@ -1030,7 +1031,7 @@ namespace Editor.Application.Center
                             case "标签":
                                 {
                                     EditFilter.FilterItemSource = HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.TagSource);
-                                    string strData = StringMessage.StatusDataNull;
+                                    string strData = JW_Guides.Tag;
                                     EditFilter.Popup(strData.ToString(), displayName, toggle, FilterEnum.EditStateFilter, 0, true);
                                     break;
                                 }
@@ -1041,7 +1042,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -1085,19 +1086,19 @@ namespace Editor.Application.Center
             // tag text stays empty.
             switch (searchSign)
             {
-                case ESqlSearchSign.In:
+                case ESqlSearchSign.Contain:
                     if (mheaderSearchItem.ValueList.Count >= 1)
                     {
                         filterDisplay = string.Format(StringKeyConfig.FilterDisplay_2, fildName, mheaderSearchItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.NotIn:
+                case ESqlSearchSign.NotContain:
                     if (mheaderSearchItem.ValueList.Count >= 1)
                     {
                         filterDisplay = string.Format(StringKeyConfig.FilterDisplay_3, fildName, mheaderSearchItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.Between:
+                case ESqlSearchSign.BetweenAnd:
                     if (mheaderSearchItem.ValueList.Count > 1)
                     {
                         filterDisplay = string.Format(StringKeyConfig.FilterDisplay_5, fildName, mheaderSearchItem.TextList[0], mheaderSearchItem.TextList[1]);
@@ -1170,7 +1171,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1184,7 +1185,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error("左侧展开框treeListView.Initialized 发生异常", ex);
+                EditorLogger.Logger.Print.Error("左侧展开框treeListView.Initialized 发生异常", ex);
             }
         }
 
@@ -1196,7 +1197,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         private void Menu_Enter_Click(object sender, ExecutedRoutedEventArgs e)
@@ -1207,7 +1208,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1215,11 +1216,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.InventorGuides();
+                ActionHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1227,22 +1228,22 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.DeliverGuides();
+                ActionHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         private void Menu_Paste_Click(object sender, ExecutedRoutedEventArgs e)
         {
             try
             {
-                ActionHelper.PastGuides();
+                ActionHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1250,11 +1251,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.DeleteGuides();
+                ActionHelper.DirectDelete();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
 
         }
@@ -1267,7 +1268,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1285,7 +1286,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1297,7 +1298,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1312,7 +1313,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1331,7 +1332,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1359,7 +1360,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1381,7 +1382,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1404,7 +1405,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1473,7 +1474,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1501,7 +1502,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1547,7 +1548,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1555,11 +1556,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.InventorGuides();
+                ActionHelper.DirectCopy();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1567,11 +1568,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.DeliverGuides();
+                ActionHelper.DirectCut();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1579,11 +1580,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.DeleteGuides();
+                ActionHelper.DirectDelete();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1591,11 +1592,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.DeleteReAddGuides();
+                ActionHelper.DirectDeleteReAdd();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1603,11 +1604,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.PastGuides();
+                ActionHelper.DirectPaste();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1619,7 +1620,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1631,7 +1632,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1639,11 +1640,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.ExportCsv();
+                ActionHelper.DirectExport();
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1651,11 +1652,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ActionHelper.UploadGuides();
+                ActionHelper.DirectUpload(false);
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1680,7 +1681,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1739,7 +1740,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1782,7 +1783,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion 报表查询
@@ -1812,7 +1813,7 @@ namespace Editor.Application.Center
                     visibleColumns.Add(new ColumnItem
                     {
                         IsShow = (col.Visibility == Visibility.Visible),
-                        CanEdit = col.GetVisible(),
+                        CanEdit = ExColumn.GetVisible(col),
                         ColumnName = col.SortMemberPath,
                         DisplayName = header,
                         ColumnWidth = col.ActualWidth,
@@ -1880,7 +1881,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error("恢复显示列发生异常！", ex);
+                EditorLogger.Logger.Print.Error("恢复显示列发生异常！", ex);
             }
         }
 
@@ -1898,7 +1899,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error("恢复显示列发生异常！", ex);
+                EditorLogger.Logger.Print.Error("恢复显示列发生异常！", ex);
             }
         }
 
@@ -1935,7 +1936,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion
@@ -1955,7 +1956,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                Logs.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 

@@ -78,6 +78,9 @@ namespace Editor.Application.MainWindow
             CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
             this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
             // 组下的蹊径、列表、短蹊径、移动/PC短子链
+            CenterGuides _Guides = new CenterGuides();
+            CenterGuidesHelper _GuidesHelper = new CenterGuidesHelper(_Guides);
+            this.AddCenter(EDataType.Guides.GetAttachBinderData(), _Guides, _GuidesHelper.ToDisplayCenter);
             CenterMobileShortSublinks _MobileShortSublinks = new CenterMobileShortSublinks();
             CenterMobileShortSublinksHelper _MobileShortSublinksHelper = new CenterMobileShortSublinksHelper(_MobileShortSublinks);
             this.AddCenter(EDataType.MobileShortSublinks.GetAttachBinderData(), _MobileShortSublinks, _MobileShortSublinksHelper.ToDisplayCenter);

@@ -14,9 +14,20 @@ namespace Editor.Application.Operate.ActionPanel
     /// </summary>
     public class ChildActionHelper : ObjectActionHelper
     {
-        public ChildActionHelper(ObjectAction aControl, ObjectActionWork aWork)
+        private readonly ChildActionWork mWork;
+
+        public ChildActionHelper(ObjectAction aControl, ChildActionWork aWork)
             : base(aControl, aWork)
         {
+            this.mWork = aWork;
+        }
+
+        /// <summary>
+        /// 停止操作：取消正在进行的操作
+        /// </summary>
+        public void StopOperate()
+        {
+            this.mWork.Cancel();
         }
     }
 
@@ -54,13 +65,28 @@ namespace Editor.Application.Operate.ActionPanel
             this.mRestore = aRestore;
         }
 
+        /// <summary>
+        /// 正在进行的操作（停止操作时取消）
+        /// </summary>
+        private TaskCommand mRunning;
+
         public override EDataType DataType
         {
             get { return this.mDataType; }
         }
 
+        public void Cancel()
+        {
+            TaskCommand _Running = this.mRunning;
+            if (_Running != null)
+            {
+                _Running.IsCancel = true;
+            }
+        }
+
         public override bool Paste(TaskCommand aComm, List<long> aSelected)
         {
+            this.mRunning = aComm;
             CopyCutPasteModel _Data = this.TakeClipboard();
             List<long> _Groups = this.mGroupsOf(aComm.Key, aSelected);
             return _Data != null && _Groups.Count > 0 && this.mPaste(aComm, aComm.Key, _Groups, _Data);
@@ -68,22 +94,26 @@ namespace Editor.Application.Operate.ActionPanel
 
         public override bool Add(TaskCommand aComm, List<long> aSelected)
         {
+            this.mRunning = aComm;
             List<long> _Groups = this.mGroupsOf(aComm.Key, aSelected);
             return _Groups.Count > 0 && this.mAdd(aComm, aComm.Key, _Groups);
         }
 
         public override bool Delete(TaskCommand aComm, List<long> aSelected)
         {
+            this.mRunning = aComm;
             return this.mDelete(aComm, aComm.Key, aSelected);
         }
 
         public override bool DeleteReAdd(TaskCommand aComm, List<long> aSelected)
         {
+            this.mRunning = aComm;
             return this.mDeleteReAdd(aComm, aComm.Key, aSelected);
         }
 
         public override bool Restore(TaskCommand aComm, List<long> aSelected)
         {
+            this.mRunning = aComm;
             return this.mRestore(aComm, aComm.Key, aSelected);
         }
 
