@@ -246,6 +246,39 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ListsGrid_IndexesFiltersAndLoadsRows()
+        {
+            DBKey _Key = this.NewAccount(36041);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            TestRows.Insert(DalFactory.EditorDB.Lists, _Conn,
+                new MLists() { UUID = 91, GroupUUID = 2, PlanUUID = 1, Title1 = "l91", Tag = ETagType.Add },
+                new MLists() { UUID = 92, GroupUUID = 2, PlanUUID = 1, Title1 = "l92", Tag = ETagType.Default });
+            DataGridPager _Pager = Pager(BLists.GridSelectIndexCommand, BLists.GridLoadData, DataGridConfig.Lists.IndexColumn, DataGridConfig.Lists.DefaultSort);
+
+            FilterManager.SetHeaderSearch(EDataType.Lists, new MHeaderSearch()
+            {
+                SearchItems = new List<MHeaderSearchItem>() { new MHeaderSearchItem() { TableName = JW_Lists.TableName, SearchName = JW_Lists.Tag, SearchSign = Editor.Domain.SQL.Enum.ESqlSearchSign.Equal, ValueList = new List<object>() { ETagType.Add } } }
+            }, JW_Lists.Tag, "");
+            Assert.Equal(1, _Pager.LoadIndex(_Key, FilterManager.GetFilterSql(EDataType.Lists), null));
+            Assert.Equal(new[] { "l91" }, _Pager.LoadPage(0).Cast<MLists>().Select(aRow => aRow.Title1));
+        }
+
+        [Fact]
+        public void ListsEditPanel_WritesTheChosenColumnToChosenRows()
+        {
+            DBKey _Key = this.NewAccount(36042);
+            System.Data.Common.DbConnection _Conn = Parents(_Key);
+            TestRows.Insert(DalFactory.EditorDB.Lists, _Conn,
+                new MLists() { UUID = 95, ID = 36195, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Description1 = "old" },
+                new MLists() { UUID = 96, ID = 36196, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Description1 = "old" });
+            ListsEditWork _Work = new ListsEditWork();
+
+            Assert.False(_Work.HasPause);
+            Assert.True(_Work.EditText(new TaskCommand() { Key = _Key }, new List<long>() { 96 }, JW_Lists.Description1, "new"));
+            Assert.Equal(new[] { "old", "new" }, new[] { _Work.Load(_Key, 95).Texts[JW_Lists.Description1], _Work.Load(_Key, 96).Texts[JW_Lists.Description1] });
+        }
+
+        [Fact]
         public void Download_WholeAccountFromTheEditor_WritesPlansAndGroups()
         {
             DBKey _Key = this.NewAccount(36001);

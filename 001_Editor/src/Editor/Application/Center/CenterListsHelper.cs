@@ -1,5 +1,6 @@
 using Editor.Application.AppSystem;
 using Editor.Application.CustomControls.CustomDataGrid;
+using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.Application.Operate.ActionPanel;
 using Editor.Application.Operate.EditPanel;
@@ -120,8 +121,8 @@ namespace Editor.Application.Center
 
 
                 //全选相关
-                mCenterLists.SelectAllCheck.Checked += (aObj1, aObj2) => { if (true) { try { VoidCheckAll(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//全选
-                mCenterLists.SelectAllCheck.Unchecked += (aObj1, aObj2) => { if (true) { try { VoidCheckNull(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//全不选
+                mCenterLists.SelectAllCheck.Checked += (aObj1, aObj2) => { if (true) { try { VoidCheckAll(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//全选
+                mCenterLists.SelectAllCheck.Unchecked += (aObj1, aObj2) => { if (true) { try { VoidCheckNull(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//全不选
 
                 // These callbacks must be assigned before DataGridHelper.InitControl, which gets
                 // its defaults, visible columns and index column from the lines that follow.
@@ -147,10 +148,10 @@ namespace Editor.Application.Center
 
 
                 //搜索相关
-                mCenterLists.Filter_LabelControl.FilterClearEvent += (aObj1, aObj2) => { if (true) { try { FilterClear(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//清空条件
-                mCenterLists.Filter_LabelControl.FilterHeaderCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterHeaderClose(aObj1.ToString()); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//关闭表头筛选条件
-                mCenterLists.Filter_LabelControl.FilterTextCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterTextClose(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//关闭文本筛选条件
-                mCenterLists.Filter_LabelControl.FilterTemplateCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterTemplateClose(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//关闭模糊搜索筛选条件
+                mCenterLists.Filter_LabelControl.FilterClearEvent += (aObj1, aObj2) => { if (true) { try { FilterClear(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//清空条件
+                mCenterLists.Filter_LabelControl.FilterHeaderCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterHeaderClose(aObj1.ToString()); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//关闭表头筛选条件
+                mCenterLists.Filter_LabelControl.FilterTextCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterTextClose(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//关闭文本筛选条件
+                mCenterLists.Filter_LabelControl.FilterTemplateCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterTemplateClose(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//关闭模糊搜索筛选条件
 
 
                 mCenterLists.CenterListsGrid.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(delegate (object sender, RoutedEventArgs e)
@@ -180,7 +181,7 @@ namespace Editor.Application.Center
 
 
                                     ConcurrentDictionary<string, MHeaderSearch> mSearch = new ConcurrentDictionary<string, MHeaderSearch>();
-                                    if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.LIST, out mSearch))
+                                    if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.Lists, out mSearch))
                                     {
                                         if (mSearch != null)
                                         {
@@ -318,12 +319,12 @@ namespace Editor.Application.Center
                         }
                         catch (Exception aE)
                         {
-                            MainManager.LogClient.Print.Error(aE);
+                            EditorLogger.Logger.Print.Error(aE);
                         }
                     }
                 }));
 
-                mCenterLists.TextBox_Search.Search += (aObj1, aObj2) => { if (true) { try { TextBox_Search_Search(aObj1, aObj2); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//文本搜索
+                mCenterLists.TextBox_Search.Search += (aObj1, aObj2) => { if (true) { try { TextBox_Search_Search(aObj1, aObj2); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//文本搜索
                 // The template search combo is filled from the list search source. Its selection
                 // goes to AdvancedSearchTool.
                 mCenterLists.comboBox_Search.InitControl(CommonDataSource.ListsSearchSource);
@@ -333,15 +334,15 @@ namespace Editor.Application.Center
                 mCenterLists.Button_Column.Click += Column_Config;
 
                 //右键-按钮相关
-                mCenterLists.Menu_Copy.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsCopy(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//复制
-                mCenterLists.Menu_Cut.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsCut(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//剪切
-                mCenterLists.Menu_Paste.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsPaste(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//粘贴
-                mCenterLists.Menu_Delete.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsDelete(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//删除
-                mCenterLists.Menu_DeleteReAdd.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsDeleteReAdd(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//删除并新增
-                mCenterLists.Menu_Restore.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsRestore(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//还原
-                mCenterLists.Menu_Upload.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsUpload(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//上传
-                mCenterLists.Menu_SelectAll.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsSelectAll(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//全选
-                mCenterLists.Menu_Export.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsExport(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//导出
+                mCenterLists.Menu_Copy.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsCopy(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//复制
+                mCenterLists.Menu_Cut.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsCut(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//剪切
+                mCenterLists.Menu_Paste.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsPaste(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//粘贴
+                mCenterLists.Menu_Delete.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsDelete(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//删除
+                mCenterLists.Menu_DeleteReAdd.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsDeleteReAdd(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//删除并新增
+                mCenterLists.Menu_Restore.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsRestore(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//还原
+                mCenterLists.Menu_Upload.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsUpload(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//上传
+                mCenterLists.Menu_SelectAll.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsSelectAll(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//全选
+                mCenterLists.Menu_Export.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsExport(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//导出
                 mCenterLists.h_Column_Config.Click += Column_Config;
 
                 // The saved column layout is applied once the grid columns exist and before
@@ -357,8 +358,8 @@ namespace Editor.Application.Center
                 // The menu item still works.
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsAction.Command = mCreateShortcutCommand_ListsAction;
-                    mCenterLists.mCreateShortcutCommand_ListsAction.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding1.Command = mCreateShortcutCommand_ListsAction;
+                    mCenterLists.CommandBinding1.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -368,15 +369,15 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
                     // The key binding uses the same command instance as the command binding, so
                     // the configured key triggers that handler.
-                    mCenterLists.Key_mCreateShortcutCommand_ListsAction.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsAction.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsAction.Command = mCenterLists.mCreateShortcutCommand_ListsAction.Command;
+                    mCenterLists.KeyBinding1.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding1.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding1.Command = mCenterLists.CommandBinding1.Command;
                 }
 
                 //全局热键注册 - 删除Lists命令
@@ -384,8 +385,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_DELETE.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsDelete.Command = mCreateShortcutCommand_ListsDelete;
-                    mCenterLists.mCreateShortcutCommand_ListsDelete.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding2.Command = mCreateShortcutCommand_ListsDelete;
+                    mCenterLists.CommandBinding2.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -395,13 +396,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsDelete.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsDelete.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsDelete.Command = mCenterLists.mCreateShortcutCommand_ListsDelete.Command;
+                    mCenterLists.KeyBinding2.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding2.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding2.Command = mCenterLists.CommandBinding2.Command;
                 }
 
                 //全局热键注册 - 复原Lists命令
@@ -409,8 +410,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_RESTORE.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsRestore.Command = mCreateShortcutCommand_ListsRestore;
-                    mCenterLists.mCreateShortcutCommand_ListsRestore.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding3.Command = mCreateShortcutCommand_ListsRestore;
+                    mCenterLists.CommandBinding3.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -420,13 +421,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsRestore.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsRestore.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsRestore.Command = mCenterLists.mCreateShortcutCommand_ListsRestore.Command;
+                    mCenterLists.KeyBinding3.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding3.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding3.Command = mCenterLists.CommandBinding3.Command;
                 }
 
                 //全局热键注册 - ListsCopy命令
@@ -434,8 +435,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_COPY.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsCopy.Command = mCreateShortcutCommand_ListsCopy;
-                    mCenterLists.mCreateShortcutCommand_ListsCopy.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding4.Command = mCreateShortcutCommand_ListsCopy;
+                    mCenterLists.CommandBinding4.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -445,13 +446,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCopy.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCopy.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCopy.Command = mCenterLists.mCreateShortcutCommand_ListsCopy.Command;
+                    mCenterLists.KeyBinding4.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding4.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding4.Command = mCenterLists.CommandBinding4.Command;
                 }
 
                 //全局热键注册 - ListsSelectAll命令
@@ -459,8 +460,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_SELECTALL.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsSelectAll.Command = mCreateShortcutCommand_ListsSelectAll;//全选
-                    mCenterLists.mCreateShortcutCommand_ListsSelectAll.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding5.Command = mCreateShortcutCommand_ListsSelectAll;//全选
+                    mCenterLists.CommandBinding5.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -470,13 +471,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsSelectAll.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsSelectAll.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsSelectAll.Command = mCenterLists.mCreateShortcutCommand_ListsSelectAll.Command;
+                    mCenterLists.KeyBinding5.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding5.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding5.Command = mCenterLists.CommandBinding5.Command;
                 }
 
                 //全局热键注册 - ListsPaste命令
@@ -484,8 +485,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_PASTE.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsPaste.Command = mCreateShortcutCommand_ListsPaste;
-                    mCenterLists.mCreateShortcutCommand_ListsPaste.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding6.Command = mCreateShortcutCommand_ListsPaste;
+                    mCenterLists.CommandBinding6.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -495,13 +496,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsPaste.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsPaste.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsPaste.Command = mCenterLists.mCreateShortcutCommand_ListsPaste.Command;
+                    mCenterLists.KeyBinding6.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding6.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding6.Command = mCenterLists.CommandBinding6.Command;
                 }
 
                 //全局热键注册 - ListsCut命令
@@ -509,8 +510,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_CUT.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsCut.Command = mCreateShortcutCommand_ListsCut;
-                    mCenterLists.mCreateShortcutCommand_ListsCut.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding7.Command = mCreateShortcutCommand_ListsCut;
+                    mCenterLists.CommandBinding7.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -520,13 +521,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCut.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCut.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCut.Command = mCenterLists.mCreateShortcutCommand_ListsCut.Command;
+                    mCenterLists.KeyBinding7.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding7.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding7.Command = mCenterLists.CommandBinding7.Command;
                 }
 
                 #endregion
@@ -566,7 +567,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -601,7 +602,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -622,7 +623,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -650,7 +651,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -671,7 +672,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -694,7 +695,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -716,7 +717,7 @@ namespace Editor.Application.Center
                     {
                         return;
                     }
-                    DBKey aKeyFilter = aTask.TaskParam[0] as DBKey;
+                    DBKey aKeyFilter = ((object[])aTask.TaskParam)[0] as DBKey;
                     bool needRefresh = false;
                     #region 判断项
 
@@ -784,7 +785,7 @@ namespace Editor.Application.Center
                     mBindingSqlSorts = mSqlSorts;
 
                     //筛选条件判定
-                    List<SqlWhere> aSqlFilter = FilterManager.GetFilterSql(EDataType.LIST);
+                    List<SqlWhere> aSqlFilter = FilterManager.GetFilterSql(EDataType.Lists);
                     if (!needRefresh)
                     {
                         if (!DataGridCompare.CompareSqlWhere(mBindingSqlFilter, aSqlFilter))
@@ -819,7 +820,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -892,7 +893,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -919,15 +920,15 @@ namespace Editor.Application.Center
 
                 // Header filters on report columns are closed for the same reason. The dictionary
                 // for LIST may be missing or null, and then nothing is closed.
-                if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.LIST))
+                if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Lists))
                 {
-                    if (FilterManager.MainFilter.HeaderSearch[EDataType.LIST] != null)
+                    if (FilterManager.MainFilter.HeaderSearch[EDataType.Lists] != null)
                     {
                         foreach (string aColumn in DataGridConfig.Lists.ReportColumns)
                         {
-                            if (FilterManager.MainFilter.HeaderSearch[EDataType.LIST].ContainsKey(aColumn))
+                            if (FilterManager.MainFilter.HeaderSearch[EDataType.Lists].ContainsKey(aColumn))
                             {
-                                FilterManager.CloseHeaderSearch(EDataType.LIST, aColumn);
+                                FilterManager.CloseHeaderSearch(EDataType.Lists, aColumn);
                             }
                         }
                     }
@@ -935,7 +936,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -953,7 +954,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -980,11 +981,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToPaste();
+                ListsActionHelper.DirectPaste();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -997,11 +998,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToCut();
+                ListsActionHelper.DirectCut();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1018,7 +1019,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1035,7 +1036,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1048,11 +1049,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToDelete();
+                ListsActionHelper.DirectDelete();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1065,11 +1066,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToCopy();
+                ListsActionHelper.DirectCopy();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1125,7 +1126,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1170,7 +1171,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1184,7 +1185,7 @@ namespace Editor.Application.Center
         private void FilterClear()
         {
             // All list filter kinds are closed at once: header, text and template.
-            FilterManager.CloseAll(EDataType.LIST);
+            FilterManager.CloseAll(EDataType.Lists);
             MainManager.ToDisplayCenter(mKeyFilter);
         }
 
@@ -1194,7 +1195,7 @@ namespace Editor.Application.Center
         /// <param name="aTitle"></param>
         private void FilterHeaderClose(string aTitle)
         {
-            FilterManager.CloseHeaderSearch(EDataType.LIST, aTitle);
+            FilterManager.CloseHeaderSearch(EDataType.Lists, aTitle);
             // Closing any filter only updates FilterManager. The display task for the current key
             // then sees the changed filter SQL and reloads.
             MainManager.ToDisplayCenter(mKeyFilter);
@@ -1205,7 +1206,7 @@ namespace Editor.Application.Center
         /// </summary>
         private void FilterTextClose()
         {
-            FilterManager.CloseTextSearch(EDataType.LIST);
+            FilterManager.CloseTextSearch(EDataType.Lists);
             MainManager.ToDisplayCenter(mKeyFilter);
         }
 
@@ -1214,7 +1215,7 @@ namespace Editor.Application.Center
         /// </summary>
         private void FilterTemplateClose()
         {
-            FilterManager.CloseTemplateSearch(EDataType.LIST);
+            FilterManager.CloseTemplateSearch(EDataType.Lists);
             MainManager.ToDisplayCenter(mKeyFilter);
         }
 
@@ -1243,7 +1244,7 @@ namespace Editor.Application.Center
                 SearchItem.TableName = JW_Lists.TableName;
             }
             SearchItem.SearchName = Title;
-            SearchItem.SearchType = EDataType.LIST;
+            SearchItem.SearchType = EDataType.Lists;
 
             SearchItem.SearchSign = aSearch;
             SearchItem.ValueList = new List<object>();
@@ -1265,13 +1266,13 @@ namespace Editor.Application.Center
             {
                 // For example, with PopUpValue "权重" and text "5" the label reads " 权重 > !5&5".
                 // With no values the label stays empty.
-                case ESqlSearchSign.EMPTYORLESS:
+                case ESqlSearchSign.Contain:
                     if (SearchItem.ValueList.Count >= 1)
                     {
                         HeaderName = string.Format(" {0} > !{1}&{1}", PopUpValue, SearchItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.EMPTYORMORE:
+                case ESqlSearchSign.NotContain:
                     if (SearchItem.ValueList.Count >= 1)
                     {
                         HeaderName = string.Format(" {0} > !{1}|{1}", PopUpValue, SearchItem.TextList[0]);
@@ -1279,7 +1280,7 @@ namespace Editor.Application.Center
                     break;
                 // BETWEEN needs two values. With only one, HeaderName stays empty, but the search
                 // item is still stored.
-                case ESqlSearchSign.BETWEEN:
+                case ESqlSearchSign.BetweenAnd:
                     if (SearchItem.ValueList.Count > 1)
                     {
                         HeaderName = string.Format(" {0} <{1}:{2}>", PopUpValue, SearchItem.TextList[0], SearchItem.TextList[1]);
@@ -1302,7 +1303,7 @@ namespace Editor.Application.Center
             // again on the same column replaces it, and FilterHeaderClose closes it by the same
             // title.
             aSearchItem.Uuid = Title;
-            FilterManager.SetHeaderSearch(EDataType.LIST, aSearchItem, Title, HeaderName);
+            FilterManager.SetHeaderSearch(EDataType.Lists, aSearchItem, Title, HeaderName);
             // The filter only takes effect when the display task runs, because
             // TimerTaskTodisplayCenter compares the new filter SQL with mBindingSqlFilter.
             MainManager.ToDisplayCenter(mKeyFilter);
@@ -1331,11 +1332,11 @@ namespace Editor.Application.Center
                 // An empty search box closes the text filter instead of storing an empty one.
                 if (aLines != null && aLines.Count > 0)
                 {
-                    FilterManager.SetTextSearch(EDataType.LIST, aLines, aIsExact);
+                    FilterManager.SetTextSearch(EDataType.Lists, aLines, aIsExact);
                 }
                 else
                 {
-                    FilterManager.CloseTextSearch(EDataType.LIST);
+                    FilterManager.CloseTextSearch(EDataType.Lists);
                 }
 
                 // The text search is stored even when no node is shown, but display is only
@@ -1348,7 +1349,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1361,11 +1362,11 @@ namespace Editor.Application.Center
             try
             {
                 // The current node key is passed, so the template search applies to what is shown.
-                AdvancedSearchTool.SetAdvancedSearch(mKeyFilter, mTemplateSearchAdd, obj, EDataType.LIST);
+                AdvancedSearchTool.SetAdvancedSearch(mKeyFilter, mTemplateSearchAdd, obj, EDataType.Lists);
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error("UI逻辑初始化失败", aE);
+                EditorLogger.Logger.Print.Error("UI逻辑初始化失败", aE);
             }
         }
 
@@ -1388,7 +1389,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1409,7 +1410,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1429,7 +1430,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1484,7 +1485,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1516,7 +1517,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1538,18 +1539,18 @@ namespace Editor.Application.Center
                 else
                 {
                     mSqlSorts = new List<SqlSort>();
-                    ESqlOrder aOrder = ESqlOrder.ASC;
+                    ESqlOrder aOrder = ESqlOrder.Asc;
                     // Any direction other than Descending becomes ASC.
                     switch (aSortDir)
                     {
                         case ListSortDirection.Ascending:
-                            aOrder = ESqlOrder.ASC;
+                            aOrder = ESqlOrder.Asc;
                             break;
                         case ListSortDirection.Descending:
-                            aOrder = ESqlOrder.DESC;
+                            aOrder = ESqlOrder.Desc;
                             break;
                         default:
-                            aOrder = ESqlOrder.ASC;
+                            aOrder = ESqlOrder.Asc;
                             break;
                     }
 
@@ -1591,7 +1592,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1611,7 +1612,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1627,7 +1628,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1642,7 +1643,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1653,11 +1654,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToCopy();
+                ListsActionHelper.DirectCopy();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1668,11 +1669,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToCut();
+                ListsActionHelper.DirectCut();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1683,11 +1684,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToDelete();
+                ListsActionHelper.DirectDelete();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1698,11 +1699,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToDeleteAddNew();
+                ListsActionHelper.DirectDeleteReAdd();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1713,11 +1714,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToPaste();
+                ListsActionHelper.DirectPaste();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1732,7 +1733,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1743,11 +1744,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToUploadReport();
+                ListsActionHelper.DirectUpload(false);
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1762,7 +1763,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1773,11 +1774,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToExport();
+                ListsActionHelper.DirectExport();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1859,7 +1860,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error("自定义Grid列显示方法失败", aE);
+                EditorLogger.Logger.Print.Error("自定义Grid列显示方法失败", aE);
             }
         }
 
@@ -1870,12 +1871,12 @@ namespace Editor.Application.Center
                 // The layout is stored as JSON through the GridHeaderManager for LIST.
                 // load_QuickFindColumnConfig reads the same store.
                 string aOriginalConfigurationData = JsonHelper.SerializeObject(aModelCollection);
-                GridHeaderManager gridHeaderManager = new GridHeaderManager(EDataType.LIST);
+                GridHeaderManager gridHeaderManager = new GridHeaderManager(EDataType.Lists);
                 gridHeaderManager.Write(aOriginalConfigurationData);
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error("自定义Grid列行为写入数据失败", aE);
+                EditorLogger.Logger.Print.Error("自定义Grid列行为写入数据失败", aE);
             }
         }
 
@@ -1883,7 +1884,7 @@ namespace Editor.Application.Center
         {
             try
             {
-                GridHeaderManager listsGridHeaderManager = new GridHeaderManager(EDataType.LIST);
+                GridHeaderManager listsGridHeaderManager = new GridHeaderManager(EDataType.Lists);
                 if (listsGridHeaderManager != null)
                 {
                     List<ColumnItemParameter> items = listsGridHeaderManager.Read();
@@ -1911,7 +1912,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1937,7 +1938,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 

@@ -81,6 +81,9 @@ namespace Editor.Application.MainWindow
             CenterGuides _Guides = new CenterGuides();
             CenterGuidesHelper _GuidesHelper = new CenterGuidesHelper(_Guides);
             this.AddCenter(EDataType.Guides.GetAttachBinderData(), _Guides, _GuidesHelper.ToDisplayCenter);
+            CenterLists _Lists = new CenterLists();
+            CenterListsHelper _ListsHelper = new CenterListsHelper(_Lists);
+            this.AddCenter(EDataType.Lists.GetAttachBinderData(), _Lists, _ListsHelper.ToDisplayCenter);
             CenterMobileShortSublinks _MobileShortSublinks = new CenterMobileShortSublinks();
             CenterMobileShortSublinksHelper _MobileShortSublinksHelper = new CenterMobileShortSublinksHelper(_MobileShortSublinks);
             this.AddCenter(EDataType.MobileShortSublinks.GetAttachBinderData(), _MobileShortSublinks, _MobileShortSublinksHelper.ToDisplayCenter);
