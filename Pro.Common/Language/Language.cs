@@ -29,8 +29,6 @@ namespace Pro.Language
 
         public const string Outbound = nameof(Outbound);
 
-        public const string Re_opened = nameof(Re_opened);
-
         public const string Save_ERP_failure = nameof(Save_ERP_failure);
 
         public const string Setting_column_header_failure = nameof(Setting_column_header_failure);
@@ -70,8 +68,6 @@ namespace Pro.Language
         public const string Element_Keyword = nameof(Element_Keyword);
 
         public const string Element_Remarks = nameof(Element_Remarks);
-
-        public const string Element_Tags = nameof(Element_Tags);
 
         public const string Element_Title = nameof(Element_Title);
 

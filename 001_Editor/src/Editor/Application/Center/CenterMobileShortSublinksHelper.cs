@@ -567,7 +567,7 @@ namespace Editor.Application.Center
                                     break;
                                 case "pause":
                                     mPopupFilter.FilterItemSource = HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.PauseSource);
-                                    mPopupFilter.Popup(Pro.Language.Center.Re_opened, tmp_HeaderText, tmp_Toggle, FilterEnum.EnumFilter, 2, false);
+                                    mPopupFilter.Popup(JW_MobileShortSublinks.Pause, tmp_HeaderText, tmp_Toggle, FilterEnum.EnumFilter, 2, false);
                                     break;
                                 case "code":
                                     mPopupFilter.FilterSignSource = HeaderSearchFilterConvert.SearchSignToHeaderSign(CommonDataSource.HeaderSearchSign);
@@ -625,7 +625,7 @@ namespace Editor.Application.Center
                                     mPopupFilter.FilterItemSource = HeaderSearchFilterConvert.ControlItemToHeaderItem(CommonDataSource.TagSource);
                                     // Only the tag column passes true as the last argument,
                                     // together with the edit-state filter kind.
-                                    mPopupFilter.Popup(Pro.Language.Element.Element_Tags.ToString(), tmp_HeaderText, tmp_Toggle, FilterEnum.EditStateFilter, 0, true);
+                                    mPopupFilter.Popup(JW_MobileShortSublinks.Tag, tmp_HeaderText, tmp_Toggle, FilterEnum.EditStateFilter, 0, true);
                                     break;
                                 default:
                                     break;
