@@ -1,11 +1,9 @@
 using Editor.Application.AppSystem;
 using Editor.Application.CustomControls.CustomDataGrid;
+using Editor.Application.Logging;
 using Editor.Application.Manager;
-using Editor.Application.Memo;
 using Editor.Application.Operate.ActionPanel;
-using Editor.Application.Operate.Add;
 using Editor.Application.Operate.EditPanel;
-using Editor.Application.Record;
 using Editor.Application.Search;
 using Editor.BLL;
 using Editor.BLL.EditorDB;
@@ -16,14 +14,9 @@ using Editor.Domain.Common.Filter;
 using Editor.Domain.Common.Report;
 using Editor.Domain.Common.TaskQueue;
 using Editor.Domain.Config;
-using Editor.Domain.Discern;
 using Editor.Domain.EditorDB;
-using Editor.Domain.EditorDB.Enum;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using log4net;
-using LiveCharts;
-using LiveCharts.Wpf;
 using Pro.Common;
 using Pro.ExControls;
 using Pro.ExControls.AttachedProperty;
@@ -128,8 +121,8 @@ namespace Editor.Application.Center
 
 
                 //全选相关
-                mCenterLists.SelectAllCheck.Checked += (aObj1, aObj2) => { if (true) { try { VoidCheckAll(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//全选
-                mCenterLists.SelectAllCheck.Unchecked += (aObj1, aObj2) => { if (true) { try { VoidCheckNull(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//全不选
+                mCenterLists.SelectAllCheck.Checked += (aObj1, aObj2) => { if (true) { try { VoidCheckAll(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//全选
+                mCenterLists.SelectAllCheck.Unchecked += (aObj1, aObj2) => { if (true) { try { VoidCheckNull(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//全不选
 
                 // These callbacks must be assigned before DataGridHelper.InitControl, which gets
                 // its defaults, visible columns and index column from the lines that follow.
@@ -155,10 +148,10 @@ namespace Editor.Application.Center
 
 
                 //搜索相关
-                mCenterLists.Filter_LabelControl.FilterClearEvent += (aObj1, aObj2) => { if (true) { try { FilterClear(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//清空条件
-                mCenterLists.Filter_LabelControl.FilterHeaderCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterHeaderClose(aObj1.ToString()); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//关闭表头筛选条件
-                mCenterLists.Filter_LabelControl.FilterTextCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterTextClose(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//关闭文本筛选条件
-                mCenterLists.Filter_LabelControl.FilterTemplateCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterTemplateClose(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//关闭模糊搜索筛选条件
+                mCenterLists.Filter_LabelControl.FilterClearEvent += (aObj1, aObj2) => { if (true) { try { FilterClear(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//清空条件
+                mCenterLists.Filter_LabelControl.FilterHeaderCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterHeaderClose(aObj1.ToString()); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//关闭表头筛选条件
+                mCenterLists.Filter_LabelControl.FilterTextCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterTextClose(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//关闭文本筛选条件
+                mCenterLists.Filter_LabelControl.FilterTemplateCloseEvent += (aObj1, aObj2) => { if (true) { try { FilterTemplateClose(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//关闭模糊搜索筛选条件
 
 
                 mCenterLists.CenterListsGrid.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(delegate (object sender, RoutedEventArgs e)
@@ -188,7 +181,7 @@ namespace Editor.Application.Center
 
 
                                     ConcurrentDictionary<string, MHeaderSearch> mSearch = new ConcurrentDictionary<string, MHeaderSearch>();
-                                    if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.LIST, out mSearch))
+                                    if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.Lists, out mSearch))
                                     {
                                         if (mSearch != null)
                                         {
@@ -326,12 +319,12 @@ namespace Editor.Application.Center
                         }
                         catch (Exception aE)
                         {
-                            MainManager.LogClient.Print.Error(aE);
+                            EditorLogger.Logger.Print.Error(aE);
                         }
                     }
                 }));
 
-                mCenterLists.TextBox_Search.Search += (aObj1, aObj2) => { if (true) { try { TextBox_Search_Search(aObj1, aObj2); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//文本搜索
+                mCenterLists.TextBox_Search.Search += (aObj1, aObj2) => { if (true) { try { TextBox_Search_Search(aObj1, aObj2); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//文本搜索
                 // The template search combo is filled from the list search source. Its selection
                 // goes to AdvancedSearchTool.
                 mCenterLists.comboBox_Search.InitControl(CommonDataSource.ListsSearchSource);
@@ -341,15 +334,15 @@ namespace Editor.Application.Center
                 mCenterLists.Button_Column.Click += Column_Config;
 
                 //右键-按钮相关
-                mCenterLists.Menu_Copy.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsCopy(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//复制
-                mCenterLists.Menu_Cut.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsCut(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//剪切
-                mCenterLists.Menu_Paste.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsPaste(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//粘贴
-                mCenterLists.Menu_Delete.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsDelete(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//删除
-                mCenterLists.Menu_DeleteReAdd.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsDeleteReAdd(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//删除并新增
-                mCenterLists.Menu_Restore.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsRestore(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//还原
-                mCenterLists.Menu_Upload.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsUpload(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//上传
-                mCenterLists.Menu_SelectAll.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsSelectAll(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//全选
-                mCenterLists.Menu_Export.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsExport(); } catch (Exception aE) { MainManager.LogClient.Print.Error(aE); } } };//导出
+                mCenterLists.Menu_Copy.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsCopy(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//复制
+                mCenterLists.Menu_Cut.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsCut(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//剪切
+                mCenterLists.Menu_Paste.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsPaste(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//粘贴
+                mCenterLists.Menu_Delete.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsDelete(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//删除
+                mCenterLists.Menu_DeleteReAdd.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsDeleteReAdd(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//删除并新增
+                mCenterLists.Menu_Restore.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsRestore(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//还原
+                mCenterLists.Menu_Upload.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsUpload(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//上传
+                mCenterLists.Menu_SelectAll.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsSelectAll(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//全选
+                mCenterLists.Menu_Export.Click += (aObj1, aObj2) => { if (true) { try { Menu_ListsExport(); } catch (Exception aE) { EditorLogger.Logger.Print.Error(aE); } } };//导出
                 mCenterLists.h_Column_Config.Click += Column_Config;
 
                 // The saved column layout is applied once the grid columns exist and before
@@ -365,8 +358,8 @@ namespace Editor.Application.Center
                 // The menu item still works.
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsAction.Command = mCreateShortcutCommand_ListsAction;
-                    mCenterLists.mCreateShortcutCommand_ListsAction.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding1.Command = mCreateShortcutCommand_ListsAction;
+                    mCenterLists.CommandBinding1.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -376,15 +369,15 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
                     // The key binding uses the same command instance as the command binding, so
                     // the configured key triggers that handler.
-                    mCenterLists.Key_mCreateShortcutCommand_ListsAction.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsAction.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsAction.Command = mCenterLists.mCreateShortcutCommand_ListsAction.Command;
+                    mCenterLists.KeyBinding1.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding1.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding1.Command = mCenterLists.CommandBinding1.Command;
                 }
 
                 //全局热键注册 - 删除Lists命令
@@ -392,8 +385,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_DELETE.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsDelete.Command = mCreateShortcutCommand_ListsDelete;
-                    mCenterLists.mCreateShortcutCommand_ListsDelete.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding2.Command = mCreateShortcutCommand_ListsDelete;
+                    mCenterLists.CommandBinding2.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -403,13 +396,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsDelete.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsDelete.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsDelete.Command = mCenterLists.mCreateShortcutCommand_ListsDelete.Command;
+                    mCenterLists.KeyBinding2.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding2.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding2.Command = mCenterLists.CommandBinding2.Command;
                 }
 
                 //全局热键注册 - 复原Lists命令
@@ -417,8 +410,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_RESTORE.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsRestore.Command = mCreateShortcutCommand_ListsRestore;
-                    mCenterLists.mCreateShortcutCommand_ListsRestore.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding3.Command = mCreateShortcutCommand_ListsRestore;
+                    mCenterLists.CommandBinding3.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -428,13 +421,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsRestore.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsRestore.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsRestore.Command = mCenterLists.mCreateShortcutCommand_ListsRestore.Command;
+                    mCenterLists.KeyBinding3.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding3.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding3.Command = mCenterLists.CommandBinding3.Command;
                 }
 
                 //全局热键注册 - ListsCopy命令
@@ -442,8 +435,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_COPY.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsCopy.Command = mCreateShortcutCommand_ListsCopy;
-                    mCenterLists.mCreateShortcutCommand_ListsCopy.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding4.Command = mCreateShortcutCommand_ListsCopy;
+                    mCenterLists.CommandBinding4.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -453,13 +446,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCopy.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCopy.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCopy.Command = mCenterLists.mCreateShortcutCommand_ListsCopy.Command;
+                    mCenterLists.KeyBinding4.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding4.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding4.Command = mCenterLists.CommandBinding4.Command;
                 }
 
                 //全局热键注册 - ListsSelectAll命令
@@ -467,8 +460,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_SELECTALL.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsSelectAll.Command = mCreateShortcutCommand_ListsSelectAll;//全选
-                    mCenterLists.mCreateShortcutCommand_ListsSelectAll.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding5.Command = mCreateShortcutCommand_ListsSelectAll;//全选
+                    mCenterLists.CommandBinding5.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -478,13 +471,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsSelectAll.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsSelectAll.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsSelectAll.Command = mCenterLists.mCreateShortcutCommand_ListsSelectAll.Command;
+                    mCenterLists.KeyBinding5.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding5.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding5.Command = mCenterLists.CommandBinding5.Command;
                 }
 
                 //全局热键注册 - ListsPaste命令
@@ -492,8 +485,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_PASTE.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsPaste.Command = mCreateShortcutCommand_ListsPaste;
-                    mCenterLists.mCreateShortcutCommand_ListsPaste.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding6.Command = mCreateShortcutCommand_ListsPaste;
+                    mCenterLists.CommandBinding6.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -503,13 +496,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsPaste.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsPaste.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsPaste.Command = mCenterLists.mCreateShortcutCommand_ListsPaste.Command;
+                    mCenterLists.KeyBinding6.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding6.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding6.Command = mCenterLists.CommandBinding6.Command;
                 }
 
                 //全局热键注册 - ListsCut命令
@@ -517,8 +510,8 @@ namespace Editor.Application.Center
                 mHotkeyModel = HotkeyManager.GetHotkey(FengModuleEnum.LISTS_CUT.ToString());
                 if (mHotkeyModel != null)
                 {
-                    mCenterLists.mCreateShortcutCommand_ListsCut.Command = mCreateShortcutCommand_ListsCut;
-                    mCenterLists.mCreateShortcutCommand_ListsCut.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
+                    mCenterLists.CommandBinding7.Command = mCreateShortcutCommand_ListsCut;
+                    mCenterLists.CommandBinding7.Executed += new ExecutedRoutedEventHandler(delegate (object aObj1, ExecutedRoutedEventArgs aObj2)
                     {
                         if (true)
                         {
@@ -528,13 +521,13 @@ namespace Editor.Application.Center
                             }
                             catch (Exception aE)
                             {
-                                MainManager.LogClient.Print.Error(aE);
+                                EditorLogger.Logger.Print.Error(aE);
                             }
                         }
                     });
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCut.Key = mHotkeyModel.Key;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCut.Modifiers = mHotkeyModel.Modifier;
-                    mCenterLists.Key_mCreateShortcutCommand_ListsCut.Command = mCenterLists.mCreateShortcutCommand_ListsCut.Command;
+                    mCenterLists.KeyBinding7.Key = mHotkeyModel.Key;
+                    mCenterLists.KeyBinding7.Modifiers = mHotkeyModel.Modifier;
+                    mCenterLists.KeyBinding7.Command = mCenterLists.CommandBinding7.Command;
                 }
 
                 #endregion
@@ -574,7 +567,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -609,7 +602,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -630,7 +623,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -658,7 +651,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -679,7 +672,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -702,7 +695,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -724,7 +717,7 @@ namespace Editor.Application.Center
                     {
                         return;
                     }
-                    DBKey aKeyFilter = aTask.TaskParam[0] as DBKey;
+                    DBKey aKeyFilter = ((object[])aTask.TaskParam)[0] as DBKey;
                     bool needRefresh = false;
                     #region 判断项
 
@@ -792,7 +785,7 @@ namespace Editor.Application.Center
                     mBindingSqlSorts = mSqlSorts;
 
                     //筛选条件判定
-                    List<SqlWhere> aSqlFilter = FilterManager.GetFilterSql(EDataType.LIST);
+                    List<SqlWhere> aSqlFilter = FilterManager.GetFilterSql(EDataType.Lists);
                     if (!needRefresh)
                     {
                         if (!DataGridCompare.CompareSqlWhere(mBindingSqlFilter, aSqlFilter))
@@ -827,7 +820,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -900,7 +893,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -927,15 +920,15 @@ namespace Editor.Application.Center
 
                 // Header filters on report columns are closed for the same reason. The dictionary
                 // for LIST may be missing or null, and then nothing is closed.
-                if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.LIST))
+                if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Lists))
                 {
-                    if (FilterManager.MainFilter.HeaderSearch[EDataType.LIST] != null)
+                    if (FilterManager.MainFilter.HeaderSearch[EDataType.Lists] != null)
                     {
                         foreach (string aColumn in DataGridConfig.Lists.ReportColumns)
                         {
-                            if (FilterManager.MainFilter.HeaderSearch[EDataType.LIST].ContainsKey(aColumn))
+                            if (FilterManager.MainFilter.HeaderSearch[EDataType.Lists].ContainsKey(aColumn))
                             {
-                                FilterManager.CloseHeaderSearch(EDataType.LIST, aColumn);
+                                FilterManager.CloseHeaderSearch(EDataType.Lists, aColumn);
                             }
                         }
                     }
@@ -943,7 +936,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -961,7 +954,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -988,11 +981,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToPaste();
+                ListsActionHelper.DirectPaste();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1005,11 +998,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToCut();
+                ListsActionHelper.DirectCut();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1026,7 +1019,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1043,7 +1036,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1056,11 +1049,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToDelete();
+                ListsActionHelper.DirectDelete();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1073,11 +1066,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToCopy();
+                ListsActionHelper.DirectCopy();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1133,7 +1126,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1178,7 +1171,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1192,7 +1185,7 @@ namespace Editor.Application.Center
         private void FilterClear()
         {
             // All list filter kinds are closed at once: header, text and template.
-            FilterManager.CloseAll(EDataType.LIST);
+            FilterManager.CloseAll(EDataType.Lists);
             MainManager.ToDisplayCenter(mKeyFilter);
         }
 
@@ -1202,7 +1195,7 @@ namespace Editor.Application.Center
         /// <param name="aTitle"></param>
         private void FilterHeaderClose(string aTitle)
         {
-            FilterManager.CloseHeaderSearch(EDataType.LIST, aTitle);
+            FilterManager.CloseHeaderSearch(EDataType.Lists, aTitle);
             // Closing any filter only updates FilterManager. The display task for the current key
             // then sees the changed filter SQL and reloads.
             MainManager.ToDisplayCenter(mKeyFilter);
@@ -1213,7 +1206,7 @@ namespace Editor.Application.Center
         /// </summary>
         private void FilterTextClose()
         {
-            FilterManager.CloseTextSearch(EDataType.LIST);
+            FilterManager.CloseTextSearch(EDataType.Lists);
             MainManager.ToDisplayCenter(mKeyFilter);
         }
 
@@ -1222,7 +1215,7 @@ namespace Editor.Application.Center
         /// </summary>
         private void FilterTemplateClose()
         {
-            FilterManager.CloseTemplateSearch(EDataType.LIST);
+            FilterManager.CloseTemplateSearch(EDataType.Lists);
             MainManager.ToDisplayCenter(mKeyFilter);
         }
 
@@ -1251,7 +1244,7 @@ namespace Editor.Application.Center
                 SearchItem.TableName = JW_Lists.TableName;
             }
             SearchItem.SearchName = Title;
-            SearchItem.SearchType = EDataType.LIST;
+            SearchItem.SearchType = EDataType.Lists;
 
             SearchItem.SearchSign = aSearch;
             SearchItem.ValueList = new List<object>();
@@ -1273,13 +1266,13 @@ namespace Editor.Application.Center
             {
                 // For example, with PopUpValue "权重" and text "5" the label reads " 权重 > !5&5".
                 // With no values the label stays empty.
-                case ESqlSearchSign.EMPTYORLESS:
+                case ESqlSearchSign.Contain:
                     if (SearchItem.ValueList.Count >= 1)
                     {
                         HeaderName = string.Format(" {0} > !{1}&{1}", PopUpValue, SearchItem.TextList[0]);
                     }
                     break;
-                case ESqlSearchSign.EMPTYORMORE:
+                case ESqlSearchSign.NotContain:
                     if (SearchItem.ValueList.Count >= 1)
                     {
                         HeaderName = string.Format(" {0} > !{1}|{1}", PopUpValue, SearchItem.TextList[0]);
@@ -1287,7 +1280,7 @@ namespace Editor.Application.Center
                     break;
                 // BETWEEN needs two values. With only one, HeaderName stays empty, but the search
                 // item is still stored.
-                case ESqlSearchSign.BETWEEN:
+                case ESqlSearchSign.BetweenAnd:
                     if (SearchItem.ValueList.Count > 1)
                     {
                         HeaderName = string.Format(" {0} <{1}:{2}>", PopUpValue, SearchItem.TextList[0], SearchItem.TextList[1]);
@@ -1310,7 +1303,7 @@ namespace Editor.Application.Center
             // again on the same column replaces it, and FilterHeaderClose closes it by the same
             // title.
             aSearchItem.Uuid = Title;
-            FilterManager.SetHeaderSearch(EDataType.LIST, aSearchItem, Title, HeaderName);
+            FilterManager.SetHeaderSearch(EDataType.Lists, aSearchItem, Title, HeaderName);
             // The filter only takes effect when the display task runs, because
             // TimerTaskTodisplayCenter compares the new filter SQL with mBindingSqlFilter.
             MainManager.ToDisplayCenter(mKeyFilter);
@@ -1339,11 +1332,11 @@ namespace Editor.Application.Center
                 // An empty search box closes the text filter instead of storing an empty one.
                 if (aLines != null && aLines.Count > 0)
                 {
-                    FilterManager.SetTextSearch(EDataType.LIST, aLines, aIsExact);
+                    FilterManager.SetTextSearch(EDataType.Lists, aLines, aIsExact);
                 }
                 else
                 {
-                    FilterManager.CloseTextSearch(EDataType.LIST);
+                    FilterManager.CloseTextSearch(EDataType.Lists);
                 }
 
                 // The text search is stored even when no node is shown, but display is only
@@ -1356,7 +1349,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1369,11 +1362,11 @@ namespace Editor.Application.Center
             try
             {
                 // The current node key is passed, so the template search applies to what is shown.
-                AdvancedSearchTool.SetAdvancedSearch(mKeyFilter, mTemplateSearchAdd, obj, EDataType.LIST);
+                AdvancedSearchTool.SetAdvancedSearch(mKeyFilter, mTemplateSearchAdd, obj, EDataType.Lists);
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error("UI逻辑初始化失败", aE);
+                EditorLogger.Logger.Print.Error("UI逻辑初始化失败", aE);
             }
         }
 
@@ -1396,7 +1389,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1417,7 +1410,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1437,7 +1430,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1492,7 +1485,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1524,7 +1517,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1546,18 +1539,18 @@ namespace Editor.Application.Center
                 else
                 {
                     mSqlSorts = new List<SqlSort>();
-                    ESqlOrder aOrder = ESqlOrder.ASC;
+                    ESqlOrder aOrder = ESqlOrder.Asc;
                     // Any direction other than Descending becomes ASC.
                     switch (aSortDir)
                     {
                         case ListSortDirection.Ascending:
-                            aOrder = ESqlOrder.ASC;
+                            aOrder = ESqlOrder.Asc;
                             break;
                         case ListSortDirection.Descending:
-                            aOrder = ESqlOrder.DESC;
+                            aOrder = ESqlOrder.Desc;
                             break;
                         default:
-                            aOrder = ESqlOrder.ASC;
+                            aOrder = ESqlOrder.Asc;
                             break;
                     }
 
@@ -1599,7 +1592,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1619,7 +1612,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1635,7 +1628,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1650,7 +1643,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1661,11 +1654,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToCopy();
+                ListsActionHelper.DirectCopy();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1676,11 +1669,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToCut();
+                ListsActionHelper.DirectCut();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1691,11 +1684,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToDelete();
+                ListsActionHelper.DirectDelete();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1706,11 +1699,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToDeleteAddNew();
+                ListsActionHelper.DirectDeleteReAdd();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1721,11 +1714,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToPaste();
+                ListsActionHelper.DirectPaste();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1740,7 +1733,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1751,11 +1744,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToUploadReport();
+                ListsActionHelper.DirectUpload(false);
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1770,7 +1763,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1781,11 +1774,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                ListsActionHelper.ActionToExport();
+                ListsActionHelper.DirectExport();
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1867,7 +1860,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error("自定义Grid列显示方法失败", aE);
+                EditorLogger.Logger.Print.Error("自定义Grid列显示方法失败", aE);
             }
         }
 
@@ -1878,12 +1871,12 @@ namespace Editor.Application.Center
                 // The layout is stored as JSON through the GridHeaderManager for LIST.
                 // load_QuickFindColumnConfig reads the same store.
                 string aOriginalConfigurationData = JsonHelper.SerializeObject(aModelCollection);
-                GridHeaderManager gridHeaderManager = new GridHeaderManager(EDataType.LIST);
+                GridHeaderManager gridHeaderManager = new GridHeaderManager(EDataType.Lists);
                 gridHeaderManager.Write(aOriginalConfigurationData);
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error("自定义Grid列行为写入数据失败", aE);
+                EditorLogger.Logger.Print.Error("自定义Grid列行为写入数据失败", aE);
             }
         }
 
@@ -1891,7 +1884,7 @@ namespace Editor.Application.Center
         {
             try
             {
-                GridHeaderManager listsGridHeaderManager = new GridHeaderManager(EDataType.LIST);
+                GridHeaderManager listsGridHeaderManager = new GridHeaderManager(EDataType.Lists);
                 if (listsGridHeaderManager != null)
                 {
                     List<ColumnItemParameter> items = listsGridHeaderManager.Read();
@@ -1919,7 +1912,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 
@@ -1945,7 +1938,7 @@ namespace Editor.Application.Center
             }
             catch (Exception aE)
             {
-                MainManager.LogClient.Print.Error(aE);
+                EditorLogger.Logger.Print.Error(aE);
             }
         }
 

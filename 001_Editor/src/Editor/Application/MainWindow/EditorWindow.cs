@@ -1,4 +1,5 @@
 using Editor.Application.Center;
+using Editor.Application.Command;
 using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.BLL.Factory;
@@ -38,6 +39,10 @@ namespace Editor.Application.MainWindow
             DockPanel _Left = new DockPanel() { Margin = new Thickness(0, 0, 4, 0) };
             DockPanel.SetDock(this.mAccounts, Dock.Top);
             _Left.Children.Add(this.mAccounts);
+            Button _Download = new Button() { Content = "下载", Margin = new Thickness(0, 0, 0, 4) };
+            _Download.Click += (a, e) => DownloadCommand.ShowDownloadSelect(MainManager.CurrentKey, Window.GetWindow(this));
+            DockPanel.SetDock(_Download, Dock.Top);
+            _Left.Children.Add(_Download);
             _Left.Children.Add(this.mTree);
             _Root.Children.Add(_Left);
             Grid.SetColumn(this.mTabs, 1);
@@ -72,6 +77,22 @@ namespace Editor.Application.MainWindow
             CenterGroup _Group = new CenterGroup();
             CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
             this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
+            // 组下的蹊径、列表、短蹊径、移动/PC短子链
+            CenterGuides _Guides = new CenterGuides();
+            CenterGuidesHelper _GuidesHelper = new CenterGuidesHelper(_Guides);
+            this.AddCenter(EDataType.Guides.GetAttachBinderData(), _Guides, _GuidesHelper.ToDisplayCenter);
+            CenterLists _Lists = new CenterLists();
+            CenterListsHelper _ListsHelper = new CenterListsHelper(_Lists);
+            this.AddCenter(EDataType.Lists.GetAttachBinderData(), _Lists, _ListsHelper.ToDisplayCenter);
+            CenterMobileShortSublinks _MobileShortSublinks = new CenterMobileShortSublinks();
+            CenterMobileShortSublinksHelper _MobileShortSublinksHelper = new CenterMobileShortSublinksHelper(_MobileShortSublinks);
+            this.AddCenter(EDataType.MobileShortSublinks.GetAttachBinderData(), _MobileShortSublinks, _MobileShortSublinksHelper.ToDisplayCenter);
+            CenterPCShortSublinks _PCShortSublinks = new CenterPCShortSublinks();
+            CenterPCShortSublinksHelper _PCShortSublinksHelper = new CenterPCShortSublinksHelper(_PCShortSublinks);
+            this.AddCenter(EDataType.PCShortSublinks.GetAttachBinderData(), _PCShortSublinks, _PCShortSublinksHelper.ToDisplayCenter);
+            CenterShortGuides _ShortGuides = new CenterShortGuides();
+            CenterShortGuidesHelper _ShortGuidesHelper = new CenterShortGuidesHelper(_ShortGuides);
+            this.AddCenter(EDataType.ShortGuides.GetAttachBinderData(), _ShortGuides, _ShortGuidesHelper.ToDisplayCenter);
             // 创意、子链、电话、橱窗、长子链页（长子链页没有 Helper：表格不加载，见 README）
             CenterIdea _Idea = new CenterIdea();
             CenterIdeaHelper _IdeaHelper = new CenterIdeaHelper(_Idea);
