@@ -15,9 +15,6 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 using Editor.BLL.EditorDB;
-using Editor.Domain.Enterprise;
-using Pro.Launcher.MvvmAssist.Common;
-using Pro.Launcher.MvvmAssist;
 namespace Editor.BLL.Online.Upload
 {
     public partial class UploadCheckData

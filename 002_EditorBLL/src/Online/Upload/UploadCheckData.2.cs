@@ -10,10 +10,8 @@ using Editor.Domain.Config;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Collections;
-using Editor.Domain.CommBLL;
 using Editor.Domain.Error;
 using Editor.Domain.Common;
-using log4net;
 using Editor.BLL.EditorDB;
 
 using Editor.Domain.Common.StringCache;

@@ -6,26 +6,15 @@ using System.Web;
 using System.Windows;
 using System.Runtime.CompilerServices;
 using Pro.Common;
-using Pro.Common.Extensions;
-using Pro.Common.IO;
-using Pro.Common.Network;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
-using Editor.Domain.Plat;
-using Editor.Domain.Sms;
-using Editor.Domain.XGit;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Privonex.MainSDK.Network;
-using Privonex.MainSDK.Helper;
-using Editor.Domain.Launcher;
 using Editor.Domain.Common;
-using Editor.Domain.Common.Plat;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.Common.Upload;
 using Editor.BLL.Factory;
-using Sem.Launcher.ProxyPresentation;
 
 namespace Editor.BLL.Online.Upload
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common.StringCache;
