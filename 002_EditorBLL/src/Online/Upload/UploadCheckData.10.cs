@@ -27,7 +27,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // The shared counter advances only when this reader's type is the overall type
                     // being checked. Rows read for other types do not add to processedCount.
-                    if (any.ItxwGandh6.DataType == EDataType.PHONE) MyTools.CountIncrement(ref any.processedCount);
+                    if (Owner.selectResult.DataType == EDataType.Phone) MyTools.CountIncrement(ref Owner.processedCount);
                     MPhone _Model = new MPhone();
                     BPhone.ReaderToModel(_Reader, _Model, _SqlColumn);
 
@@ -35,42 +35,42 @@ namespace Editor.BLL.Online.Upload
                     // audited items that fail validation are added to that map, so their children
                     // are never validated or sorted. Progress is still reported for the row, so
                     // the totals stay consistent.
-                    if (any.idNameMap.ContainsKey(_Model.GroupUUID) || any.idNameMap.ContainsKey(_Model.PlanUUID))
+                    if (Owner.idNameMap.ContainsKey(_Model.GroupUUID) || Owner.idNameMap.ContainsKey(_Model.PlanUUID))
                     {
-                        any.ReportEmptyProgress(_DataType);
+                        Owner.ReportEmptyProgress(_DataType);
                         continue;
                     }
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.AUDIT:
-                            if (!any.ValidatePhone(_DataType, _Model, out var error))
+                        case ETagType.Add:
+                            if (!Owner.ValidatePhone(_DataType, _Model, out var error))
                             {
                                 // Only an audited row that fails is recorded here, keyed by its
                                 // own UUID, so later rows under it are skipped at the parent
                                 // check. An unaudited row that fails is reported but not recorded,
                                 // so its children are still checked.
-                                any.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}，名称：{_Model.Num}";
-                                any.ReportErrorItem(_DataType, error); continue;
+                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}，名称：{_Model.Num}";
+                                Owner.ReportErrorItem(_DataType, error); continue;
                             }
-                            any.IgrwdBml1A(_DataType, ETagType.AUDIT, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                            Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
-                        case ETagType.UNAUDIT:
+                        case ETagType.Update:
 
                             // An unaudited failure is reported but not added to idNameMap, so rows
                             // under it are still processed.
-                            if (!any.ValidatePhone(_DataType, _Model, out var error2))
+                            if (!Owner.ValidatePhone(_DataType, _Model, out var error2))
                             {
-                                any.ReportErrorItem(_DataType, error2); continue;
+                                Owner.ReportErrorItem(_DataType, error2); continue;
                             }
-                            any.IgrwdBml1A(_DataType, ETagType.UNAUDIT, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                            Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
 
                         // Backup rows are sorted without validation. Any tag other than the three
                         // handled here matches no case, so the row is neither sorted nor reported
                         // as progress.
-                        case ETagType.BACKUP:
-                            any.IgrwdBml1A(_DataType, ETagType.BACKUP, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
 
                     }
@@ -95,8 +95,8 @@ namespace Editor.BLL.Online.Upload
                 var where = new List<SqlWhere>();
                 // The rows are limited to the given tasks and to a flag column equal to 1. An
                 // empty taskUuid list depends on how GetWhereContain builds the clause.
-                var _WhereTask = DalFactory.EditorDB.Sublink.GetWhereContain(ESqlConnectionSign.AND, global::StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
-                var _WhereFlag = DalFactory.EditorDB.Sublink.GetWhereEqual(ESqlConnectionSign.AND, global::StringTable.StringTable.U31vgAkuxF(19150), 1);
+                var _WhereTask = DalFactory.EditorDB.Sublink.GetWhereContain(ESqlConnectionSign.And, global::StringTable.StringTable.GetString(12488), taskUuid);
+                var _WhereFlag = DalFactory.EditorDB.Sublink.GetWhereEqual(ESqlConnectionSign.And, global::StringTable.StringTable.GetString(19150), 1);
                 where.Add(_WhereTask);
                 where.Add(_WhereFlag);
                 try
@@ -107,7 +107,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    global::AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    global::Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
 
@@ -135,7 +135,7 @@ namespace Editor.BLL.Online.Upload
             {
                 while (_Reader.Read())
                 {
-                    if (Owner.ItxwGandh6.DataType == EDataType.SUBLINK) MyTools.CountIncrement(ref Owner.processedCount);
+                    if (Owner.selectResult.DataType == EDataType.Sublink) MyTools.CountIncrement(ref Owner.processedCount);
                     MSublink _Model = new MSublink();
                     BSublink.ReaderToModel(_Reader, _Model, _SqlColumn);
                     // _DataType is reset for every row from its device type. A PC row counts as
@@ -157,8 +157,8 @@ namespace Editor.BLL.Online.Upload
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.AUDIT:
-                            if (!Owner.r0Y4Wtp2YH(_DataType, _Model, out var error))
+                        case ETagType.Add:
+                            if (!Owner.ValidateSublink(_DataType, _Model, out var error))
                             {
                                 // Only an audited sublink that fails is recorded, with its
                                 // description as the display name. Sublinks never appear as a
@@ -167,18 +167,18 @@ namespace Editor.BLL.Online.Upload
                                 Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}，名称：{_Model.Desc}";
                                 Owner.ReportErrorItem(_DataType, error); continue;
                             }
-                            Owner.IgrwdBml1A(_DataType, ETagType.AUDIT, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                            Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
-                        case ETagType.UNAUDIT:
+                        case ETagType.Update:
 
-                            if (!Owner.r0Y4Wtp2YH(_DataType, _Model, out var error2))
+                            if (!Owner.ValidateSublink(_DataType, _Model, out var error2))
                             {
                                 Owner.ReportErrorItem(_DataType, error2); continue;
                             }
-                            Owner.IgrwdBml1A(_DataType, ETagType.UNAUDIT, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                            Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
-                        case ETagType.BACKUP:
-                            Owner.IgrwdBml1A(_DataType, ETagType.BACKUP, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
 
                     }
@@ -200,8 +200,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadParents(List<long> taskUuid)
             {
                 var where = new List<SqlWhere>();
-                var _WhereTask = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.AND, global::StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
-                var _WhereFlag = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.AND, global::StringTable.StringTable.U31vgAkuxF(19150), 1);
+                var _WhereTask = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.And, global::StringTable.StringTable.GetString(12488), taskUuid);
+                var _WhereFlag = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.And, global::StringTable.StringTable.GetString(19150), 1);
                 where.Add(_WhereTask);
                 where.Add(_WhereFlag);
                 try
@@ -210,7 +210,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    global::AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    global::Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
 
@@ -236,7 +236,7 @@ namespace Editor.BLL.Online.Upload
             {
                 while (_Reader.Read())
                 {
-                    if (Owner.ItxwGandh6.DataType == EDataType.IDEA) MyTools.CountIncrement(ref Owner.processedCount);
+                    if (Owner.selectResult.DataType == EDataType.Idea) MyTools.CountIncrement(ref Owner.processedCount);
                     MIdea _Model = new MIdea();
                     BIdea.ReaderToModel(_Reader, _Model, _SqlColumn);
 
@@ -250,26 +250,26 @@ namespace Editor.BLL.Online.Upload
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.AUDIT:
-                            if (!Owner.PU84h3FgTI(_DataType, _Model, out var error))
+                        case ETagType.Add:
+                            if (!Owner.ValidateIdea(_DataType, _Model, out var error))
                             {
                                 // A failing audited idea is recorded under its title. Unaudited
                                 // failures below this are not recorded.
                                 Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}，名称：{_Model.Title}";
                                 Owner.ReportErrorItem(_DataType, error); continue;
                             }
-                            Owner.IgrwdBml1A(_DataType, ETagType.AUDIT, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                            Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
-                        case ETagType.UNAUDIT:
+                        case ETagType.Update:
 
-                            if (!Owner.PU84h3FgTI(_DataType, _Model, out var error2))
+                            if (!Owner.ValidateIdea(_DataType, _Model, out var error2))
                             {
                                 Owner.ReportErrorItem(_DataType, error2); continue;
                             }
-                            Owner.IgrwdBml1A(_DataType, ETagType.UNAUDIT, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                            Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
-                        case ETagType.BACKUP:
-                            Owner.IgrwdBml1A(_DataType, ETagType.BACKUP, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
 
                     }
@@ -291,8 +291,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadParents(List<long> taskUuid)
             {
                 var where = new List<SqlWhere>();
-                var _WhereTask = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.AND, global::StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
-                var _WhereFlag = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.AND, global::StringTable.StringTable.U31vgAkuxF(19150), 1);
+                var _WhereTask = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, global::StringTable.StringTable.GetString(12488), taskUuid);
+                var _WhereFlag = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And, global::StringTable.StringTable.GetString(19150), 1);
                 where.Add(_WhereTask);
                 where.Add(_WhereFlag);
                 try
@@ -301,7 +301,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    global::AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    global::Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
 
@@ -327,7 +327,7 @@ namespace Editor.BLL.Online.Upload
             {
                 while (_Reader.Read())
                 {
-                    if (Owner.ItxwGandh6.DataType == EDataType.KEYWORD) MyTools.CountIncrement(ref Owner.processedCount);
+                    if (Owner.selectResult.DataType == EDataType.Keyword) MyTools.CountIncrement(ref Owner.processedCount);
                     MKeyword _Model = new MKeyword();
                     BKeyword.ReaderToModel(_Reader, _Model, _SqlColumn);
 
@@ -341,26 +341,26 @@ namespace Editor.BLL.Online.Upload
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.AUDIT:
-                            if (!Owner.vXr46nxEdI(_DataType, _Model, out var error))
+                        case ETagType.Add:
+                            if (!Owner.ValidateKeyword(_DataType, _Model, out var error))
                             {
                                 // A failing audited keyword is recorded under its word. Unaudited
                                 // failures below this are not recorded.
                                 Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}，名称：{_Model.Word}";
                                 Owner.ReportErrorItem(_DataType, error); continue;
                             }
-                            Owner.IgrwdBml1A(_DataType, ETagType.AUDIT, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                            Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
-                        case ETagType.UNAUDIT:
+                        case ETagType.Update:
 
-                            if (!Owner.vXr46nxEdI(_DataType, _Model, out var error2))
+                            if (!Owner.ValidateKeyword(_DataType, _Model, out var error2))
                             {
                                 Owner.ReportErrorItem(_DataType, error2); continue;
                             }
-                            Owner.IgrwdBml1A(_DataType, ETagType.UNAUDIT, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                            Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
-                        case ETagType.BACKUP:
-                            Owner.IgrwdBml1A(_DataType, ETagType.BACKUP, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             continue;
 
                     }
@@ -382,7 +382,7 @@ namespace Editor.BLL.Online.Upload
             internal void LoadParents(List<long> taskUuid)
             {
                 var where = new List<SqlWhere>();
-                var _WhereTask = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.AND, global::StringTable.StringTable.U31vgAkuxF(12488), taskUuid);
+                var _WhereTask = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, global::StringTable.StringTable.GetString(12488), taskUuid);
                 where.Add(_WhereTask);
                 try
                 {
@@ -390,7 +390,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception ex)
                 {
-                    global::AppServices2.ServiceLocator.M4k2brbAo().Print.Error(ex);
+                    global::Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
 
@@ -415,9 +415,9 @@ namespace Editor.BLL.Online.Upload
                 var where = new List<SqlWhere>();
                 // The group filter uses a different column key from the parent loaders' task
                 // condition, so the two lists are not interchangeable.
-                var _WhereTask = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.AND, global::StringTable.StringTable.U31vgAkuxF(19130), taskUuid);
+                var _WhereTask = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, global::StringTable.StringTable.GetString(19130), taskUuid);
                 where.Add(_WhereTask);
-                Owner.e4C4VWwatl(where);
+                Owner.LoadGroupData(where);
             }
 
             /// <summary>

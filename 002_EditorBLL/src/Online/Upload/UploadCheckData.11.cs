@@ -318,7 +318,7 @@ namespace Editor.BLL.Online.Upload
                     }
                     switch (_Group.Tag)
                     {
-                        case ETagType.新增:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem _Error;
                                 if (!ValidateGroup(_DataType, _Group, out _Error))
@@ -336,10 +336,10 @@ namespace Editor.BLL.Online.Upload
                                 }
                                 // A group passes its PlanUUID as the parent id. Plans pass 0L in
                                 // both id slots.
-                                AddUploadTag(_DataType, ETagType.新增, _Group.UUID, 0L, _Group.PlanUUID);
+                                SetCorrectRow(_DataType, ETagType.Add, _Group.UUID, 0L, _Group.PlanUUID);
                             }
                             break;
-                        case ETagType.修改:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem _Error;
                                 // A changed group that fails is only reported. It is not added to
@@ -350,13 +350,13 @@ namespace Editor.BLL.Online.Upload
                                     ReportErrorItem(_DataType, _Error);
                                     break;
                                 }
-                                AddUploadTag(_DataType, ETagType.修改, _Group.UUID, 0L, _Group.PlanUUID);
+                                SetCorrectRow(_DataType, ETagType.Update, _Group.UUID, 0L, _Group.PlanUUID);
                             }
                             break;
                         // Deleted groups are tagged without validation. Any other tag value
                         // matches no case, so the row is neither reported nor tagged.
-                        case ETagType.删除:
-                            AddUploadTag(_DataType, ETagType.删除, _Group.UUID, 0L, _Group.PlanUUID);
+                        case ETagType.Delete:
+                            SetCorrectRow(_DataType, ETagType.Delete, _Group.UUID, 0L, _Group.PlanUUID);
                             break;
                     }
                 }
@@ -381,7 +381,7 @@ namespace Editor.BLL.Online.Upload
                     BPlan.ReaderToModel(_Reader, _Plan, _SqlColumn);
                     switch (_Plan.Tag)
                     {
-                        case ETagType.新增:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem _Error;
                                 if (!ValidatePlan(_DataType, _Plan, out _Error))
@@ -396,11 +396,11 @@ namespace Editor.BLL.Online.Upload
                                 {
                                     // Plans have no parent in these tags, so both id arguments are
                                     // 0L.
-                                    AddUploadTag(_DataType, ETagType.新增, _Plan.UUID, 0L, 0L);
+                                    SetCorrectRow(_DataType, ETagType.Add, _Plan.UUID, 0L, 0L);
                                 }
                             }
                             break;
-                        case ETagType.修改:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem _Error;
                                 if (!ValidatePlan(_DataType, _Plan, out _Error))
@@ -409,14 +409,14 @@ namespace Editor.BLL.Online.Upload
                                 }
                                 else
                                 {
-                                    AddUploadTag(_DataType, ETagType.修改, _Plan.UUID, 0L, 0L);
+                                    SetCorrectRow(_DataType, ETagType.Update, _Plan.UUID, 0L, 0L);
                                 }
                             }
                             break;
                         // Deleted plans are tagged without validation. Other tag values are
                         // ignored, so the row produces no error and no tag.
-                        case ETagType.删除:
-                            AddUploadTag(_DataType, ETagType.删除, _Plan.UUID, 0L, 0L);
+                        case ETagType.Delete:
+                            SetCorrectRow(_DataType, ETagType.Delete, _Plan.UUID, 0L, 0L);
                             break;
                     }
                 }

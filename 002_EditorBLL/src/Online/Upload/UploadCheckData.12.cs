@@ -43,7 +43,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // The error is logged and not rethrown, so the ID sets keep whatever rows were
                     // read before the failure.
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
 

@@ -162,8 +162,8 @@ namespace Editor.BLL.Online.Upload
                 // RepeatStatus 5 is reported as code 3 alone.
                 if (!_CanSet && m.ConflictsStatus != 0)
                 {
-                    _ErrorTip.Code = m.ConflictsStatus;
-                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult(m.ConflictsStatus).Message);
+                    _ErrorTip.Code = (long)m.ConflictsStatus;
+                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult((long)m.ConflictsStatus).Message);
                     _CanSet = true;
                 }
                 if (!_CanSet && m.RepeatStatus != 0)
@@ -402,8 +402,8 @@ namespace Editor.BLL.Online.Upload
                 // the first hit is reported.
                 if (!_CanSet && m.ConflictsStatus != 0)
                 {
-                    _ErrorTip.Code = m.ConflictsStatus;
-                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult(m.ConflictsStatus).Message);
+                    _ErrorTip.Code = (long)m.ConflictsStatus;
+                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult((long)m.ConflictsStatus).Message);
                     _CanSet = true;
                 }
                 if (!_CanSet && m.RepeatStatus != 0)
@@ -629,8 +629,8 @@ namespace Editor.BLL.Online.Upload
                 // LocalStatus entry.
                 if (!_CanSet && m.ConflictsStatus != 0)
                 {
-                    _ErrorTip.Code = m.ConflictsStatus;
-                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult(m.ConflictsStatus).Message);
+                    _ErrorTip.Code = (long)m.ConflictsStatus;
+                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult((long)m.ConflictsStatus).Message);
                     _CanSet = true;
                 }
                 if (!_CanSet && m.RepeatStatus != 0)

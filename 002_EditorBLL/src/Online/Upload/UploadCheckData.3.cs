@@ -93,8 +93,8 @@ namespace Editor.BLL.Online.Upload
 				// later checks, where it does matter.
 				if (!exitFlag && item.ConflictsStatus != 0)
                 {
-                    errorItem.Code = item.ConflictsStatus;
-                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.ConflictsStatus).Message);
+                    errorItem.Code = (long)item.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)item.ConflictsStatus).Message);
                     exitFlag = true;
                 }
 
@@ -326,8 +326,8 @@ namespace Editor.BLL.Online.Upload
 
 				if (!exitFlag && item.ConflictsStatus != 0)
                 {
-                    errorItem.Code = item.ConflictsStatus;
-                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.ConflictsStatus).Message);
+                    errorItem.Code = (long)item.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)item.ConflictsStatus).Message);
                     exitFlag = true;
                 }
 
@@ -547,8 +547,8 @@ namespace Editor.BLL.Online.Upload
 
 				if (!exitFlag && item.ConflictsStatus != 0)
                 {
-                    errorItem.Code = item.ConflictsStatus;
-                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.ConflictsStatus).Message);
+                    errorItem.Code = (long)item.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)item.ConflictsStatus).Message);
                     exitFlag = true;
                 }
 

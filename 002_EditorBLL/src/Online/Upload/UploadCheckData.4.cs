@@ -78,8 +78,8 @@ namespace Editor.BLL.Online.Upload
                 // no problem.
                 if (!hasError && sublink.ConflictsStatus != 0)
                 {
-                    error.Code = sublink.ConflictsStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(sublink.ConflictsStatus).Message);
+                    error.Code = (long)sublink.ConflictsStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)sublink.ConflictsStatus).Message);
                     hasError = true;
                 }
                 if (!hasError && sublink.RepeatStatus != 0)
@@ -245,8 +245,8 @@ namespace Editor.BLL.Online.Upload
                 error.Name = stringReference.GetReference(idea.Title);
                 if (!hasError && idea.ConflictsStatus != 0)
                 {
-                    error.Code = idea.ConflictsStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(idea.ConflictsStatus).Message);
+                    error.Code = (long)idea.ConflictsStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)idea.ConflictsStatus).Message);
                     hasError = true;
                 }
                 if (!hasError && idea.RepeatStatus != 0)
@@ -394,8 +394,8 @@ namespace Editor.BLL.Online.Upload
                 error.Name = stringReference.GetReference(keyword.Word);
                 if (!hasError && keyword.ConflictsStatus != 0)
                 {
-                    error.Code = keyword.ConflictsStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(keyword.ConflictsStatus).Message);
+                    error.Code = (long)keyword.ConflictsStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)keyword.ConflictsStatus).Message);
                     hasError = true;
                 }
                 if (!hasError && keyword.RepeatStatus != 0)

@@ -50,18 +50,18 @@ namespace Editor.BLL.Online.Upload
                 // From here on errorItem is non-null even when the group passes, so callers must
                 // go by the return value, not by whether errorItem is set.
                 errorItem = new Editor.Domain.Common.Upload.UploadCheckErrorItem();
-                errorItem.DataType = stringReference.GetReference(Pro.Common.EnumExtensions.GetAttachBinderData(dataType));
+                errorItem.DataType = stringReference.GetReference(Pro.Common.AttachBinderDataExtension.GetAttachBinderData(dataType));
                 errorItem.Name = stringReference.GetReference(group.Name);
                 // The checks run in a fixed order: conflicts, then duplicates, then local status.
                 // Only the first failure is recorded, and once hasError is set the later checks
                 // are not looked at.
-                if (!hasError && group.ConflictsStatus != (int)Editor.Domain.CommEnum.EConflictsStatus.OK)
+                if (!hasError && (int)group.ConflictsStatus != (int)Editor.Domain.CommEnum.EConflictsStatus.Default)
                 {
-                    errorItem.Code = group.ConflictsStatus;
-                    errorItem.Desc = stringReference.GetReference(Editor.Domain.Error.ErrorManager.GetValidationResult(group.ConflictsStatus).Message);
+                    errorItem.Code = (long)group.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(Editor.Domain.Error.ErrorManager.GetValidationResult((long)group.ConflictsStatus).Message);
                     hasError = true;
                 }
-                if (!hasError && group.RepeatStatus != (int)Editor.Domain.CommEnum.ERepeatStatus.OK)
+                if (!hasError && group.RepeatStatus != (int)Editor.Domain.CommEnum.ERepeatStatus.Normal)
                 {
                     errorItem.Code = group.RepeatStatus;
                     errorItem.Desc = stringReference.GetReference(Editor.Domain.Error.ErrorManager.GetValidationResult(group.RepeatStatus).Message);
@@ -180,15 +180,15 @@ namespace Editor.BLL.Online.Upload
                 }
                 bool hasError = false;
                 errorItem = new Editor.Domain.Common.Upload.UploadCheckErrorItem();
-                errorItem.DataType = stringReference.GetReference(Pro.Common.EnumExtensions.GetAttachBinderData(dataType));
+                errorItem.DataType = stringReference.GetReference(Pro.Common.AttachBinderDataExtension.GetAttachBinderData(dataType));
                 errorItem.Name = stringReference.GetReference(plan.Name);
-                if (!hasError && plan.ConflictsStatus != (int)Editor.Domain.CommEnum.EConflictsStatus.OK)
+                if (!hasError && (int)plan.ConflictsStatus != (int)Editor.Domain.CommEnum.EConflictsStatus.Default)
                 {
-                    errorItem.Code = plan.ConflictsStatus;
-                    errorItem.Desc = stringReference.GetReference(Editor.Domain.Error.ErrorManager.GetValidationResult(plan.ConflictsStatus).Message);
+                    errorItem.Code = (long)plan.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(Editor.Domain.Error.ErrorManager.GetValidationResult((long)plan.ConflictsStatus).Message);
                     hasError = true;
                 }
-                if (!hasError && plan.RepeatStatus != (int)Editor.Domain.CommEnum.ERepeatStatus.OK)
+                if (!hasError && plan.RepeatStatus != (int)Editor.Domain.CommEnum.ERepeatStatus.Normal)
                 {
                     errorItem.Code = plan.RepeatStatus;
                     errorItem.Desc = stringReference.GetReference(Editor.Domain.Error.ErrorManager.GetValidationResult(plan.RepeatStatus).Message);
@@ -291,7 +291,7 @@ namespace Editor.BLL.Online.Upload
                 taskCommand.ReportValue(processedCount, totalCount);
                 // The eleven checks share one context and its id list, so anything they write
                 // through it must tolerate concurrent access.
-                global::Pro.Common.Helper.NewParallel.Invoke(
+                global::System.Threading.Tasks.Parallel.Invoke(
                      new global::System.Action[]
                      {
                      context.CheckPlanTypeOne
@@ -342,7 +342,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // The eleven group checks share this one context and its id list, with the same
                 // concurrency rule as the plan checks.
-                global::Pro.Common.Helper.NewParallel.Invoke(
+                global::System.Threading.Tasks.Parallel.Invoke(
                     new global::System.Action[]
                     {
                      context.CheckGroupTypeOne

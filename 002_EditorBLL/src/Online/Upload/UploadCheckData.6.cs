@@ -57,18 +57,18 @@ namespace Editor.BLL.Online.Upload
                 // in uuids must match that column's meaning.
                 if (xDataType == EDataType.Campaign)
                 {
-                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(12488), uuids);
+                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), uuids);
                     listWhere.Add(whereIn);
                 }
                 else
                 {
-                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19130), uuids);
+                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(19130), uuids);
                     listWhere.Add(whereIn);
                 }
 
                 // The Type filter restricts rows to xDataType, so one call handles a single data
                 // type.
-                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19592), xDataType);
+                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19592), xDataType);
                 listWhere.Add(whereTag);
 
                 DBHelper dBHelper = new DBHelper(taskCommand.Key);
@@ -123,7 +123,7 @@ namespace Editor.BLL.Online.Upload
                                 // Only Name tags overwrite idNameMap. The stored value is the type
                                 // text plus a fixed suffix, not the item's own name.
                                 if (item.Key == ETagType.Name)
-                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                             }
                             else
                             {
@@ -140,7 +140,7 @@ namespace Editor.BLL.Online.Upload
                                         ReportErrorItem(uploadDataType, checkErrorItem);
 
                                         if (item.Key == ETagType.Name)
-                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                                         // This skip keeps a locally failed row out of
                                         // SetCorrectRow.
                                         continue;
@@ -168,7 +168,7 @@ namespace Editor.BLL.Online.Upload
                 // xDataType, and an empty uuids list advances nothing.
                 foreach (Int64 id in uuids)
                 {
-                    if (ItxwGandh6.DataType == xDataType)
+                    if (selectResult.DataType == xDataType)
                     {
                         //统计已完成数
                         Pro.Common.MyTools.CountIncrement(ref processedCount);
@@ -178,7 +178,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error("检测转换异常", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("检测转换异常", ex);
             }
         }
 
@@ -219,16 +219,16 @@ namespace Editor.BLL.Online.Upload
                 List<SqlWhere> listWhere = new List<SqlWhere>();
                 if (xDataType == EDataType.Group)
                 {
-                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(12488), uuids);
+                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), uuids);
                     listWhere.Add(whereIn);
                 }
                 else
                 {
-                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19108), uuids);
+                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(19108), uuids);
                     listWhere.Add(whereIn);
                 }
 
-                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19592), xDataType);
+                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19592), xDataType);
                 listWhere.Add(whereTag);
 
                 DBHelper dBHelper = new DBHelper(taskCommand.Key);
@@ -275,7 +275,7 @@ namespace Editor.BLL.Online.Upload
                                 ReportErrorItem(uploadDataType, checkErrorItem);
 
                                 if (item.Key == ETagType.Name)
-                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                             }
                             else
                             {
@@ -290,7 +290,7 @@ namespace Editor.BLL.Online.Upload
                                         checkErrorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(idLocalStatus[0].ErrorCode).Message);
                                         ReportErrorItem(uploadDataType, checkErrorItem);
                                         if (item.Key == ETagType.Name)
-                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                                         continue;
                                     }
                                 }
@@ -312,7 +312,7 @@ namespace Editor.BLL.Online.Upload
                 // This adds one step per id, and only for the selected type.
                 foreach (Int64 id in uuids)
                 {
-                    if (ItxwGandh6.DataType == xDataType)
+                    if (selectResult.DataType == xDataType)
                     {
                         //统计已完成数
                         Pro.Common.MyTools.CountIncrement(ref processedCount);
@@ -322,7 +322,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error("检测转换异常", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("检测转换异常", ex);
             }
         }
 
@@ -362,10 +362,10 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(12488), uuids);
+                SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), uuids);
                 listWhere.Add(whereIn);
 
-                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19592), xDataType);
+                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19592), xDataType);
                 listWhere.Add(whereTag);
 
                 DBHelper dBHelper = new DBHelper(taskCommand.Key);
@@ -409,7 +409,7 @@ namespace Editor.BLL.Online.Upload
                                 ReportErrorItem(uploadDataType, checkErrorItem);
 
                                 if (item.Key == ETagType.Name)
-                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                             }
                             else
                             {
@@ -425,7 +425,7 @@ namespace Editor.BLL.Online.Upload
                                         ReportErrorItem(uploadDataType, checkErrorItem);
 
                                         if (item.Key == ETagType.Name)
-                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                                         continue;
                                     }
                                 }
@@ -449,7 +449,7 @@ namespace Editor.BLL.Online.Upload
                 // Progress counts input ids, not the tag rows found.
                 foreach (Int64 id in uuids)
                 {
-                    if (ItxwGandh6.DataType == xDataType)
+                    if (selectResult.DataType == xDataType)
                     {
                         //统计已完成数
                         Pro.Common.MyTools.CountIncrement(ref processedCount);
@@ -459,7 +459,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error("检测转换异常", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("检测转换异常", ex);
             }
         }
         #endregion
@@ -519,7 +519,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error("数据类型转换异常", e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("数据类型转换异常", e);
                 return EUploadDataType.Account;
             }
         }
@@ -543,7 +543,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -566,7 +566,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -585,7 +585,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -602,7 +602,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -635,7 +635,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 

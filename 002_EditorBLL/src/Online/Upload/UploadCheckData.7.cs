@@ -56,7 +56,7 @@ namespace Editor.BLL.Online.Upload
 
                 // Any failure while reporting is logged and swallowed, so a broken progress
                 // channel never stops the upload check itself.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -137,7 +137,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // Lookup errors are logged and turned into an empty name, so callers that build
                 // messages from this value get a blank name instead of an exception.
-                AppServices2.ServiceLocator.GetLogger().Print.Error("获取名称出现错误!!", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("获取名称出现错误!!", ex);
                 return string.Empty;
             }
         }
@@ -172,7 +172,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error("得到初级创意权限失败", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("得到初级创意权限失败", ex);
                 // A failure to read permissions is treated the same as lacking the permission, so
                 // the advanced creative check never throws to its caller.
                 return false;
@@ -190,7 +190,7 @@ namespace Editor.BLL.Online.Upload
             // name held in string table entry 12488; the "2" and "3" variants below differ only by
             // using entries 19108 and 19130 for the column.
             SqlWhere where = Factory.DalFactory.EditorDB.Windows.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -212,7 +212,7 @@ namespace Editor.BLL.Online.Upload
             // Same as the first URL method, but matched on the column named by string table entry
             // 19108.
             SqlWhere where = Factory.DalFactory.EditorDB.Windows.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -230,7 +230,7 @@ namespace Editor.BLL.Online.Upload
             // Same as the first URL method, but matched on the column named by string table entry
             // 19130.
             SqlWhere where = Factory.DalFactory.EditorDB.Windows.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -248,7 +248,7 @@ namespace Editor.BLL.Online.Upload
             // Guides use the same three column keys as windows; only the data source and the check
             // that consumes the condition differ.
             SqlWhere where = Factory.DalFactory.EditorDB.Guides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -264,7 +264,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Guides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -280,7 +280,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Guides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -298,7 +298,7 @@ namespace Editor.BLL.Online.Upload
             // Window short sublinks are loaded through LoadLists, using the same OR contain
             // condition on the selected column.
             SqlWhere where = Factory.DalFactory.EditorDB.Lists.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -314,7 +314,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Lists.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -330,7 +330,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Lists.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -349,7 +349,7 @@ namespace Editor.BLL.Online.Upload
             // Site links are loaded through LoadLinks with the condition built on the Links
             // source.
             SqlWhere where = Factory.DalFactory.EditorDB.Links.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -366,7 +366,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Links.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -383,7 +383,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Links.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -401,7 +401,7 @@ namespace Editor.BLL.Online.Upload
             // PC site short links use their own data source and loader, built the same way as the
             // other kinds.
             SqlWhere where = Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -417,7 +417,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -433,7 +433,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -450,7 +450,7 @@ namespace Editor.BLL.Online.Upload
 
             // Mobile short links follow the same pattern, read through LoadMobileSublinks.
             SqlWhere where = Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -466,7 +466,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -482,7 +482,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -499,7 +499,7 @@ namespace Editor.BLL.Online.Upload
 
             // Short guides follow the same pattern, read through LoadShortGuides.
             SqlWhere where = Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -515,7 +515,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -531,7 +531,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -548,7 +548,7 @@ namespace Editor.BLL.Online.Upload
 
             // Phones are matched on the same column keys and read through LoadPhones.
             SqlWhere where = Factory.DalFactory.EditorDB.Phone.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -564,7 +564,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Phone.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -580,7 +580,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Phone.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -597,7 +597,7 @@ namespace Editor.BLL.Online.Upload
 
             // Sublinks are matched on the same column keys and read through LoadSublinks.
             SqlWhere where = Factory.DalFactory.EditorDB.Sublink.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488), idl);
             wl.Add(where);
             LoadSublinks(wl);
@@ -611,7 +611,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Sublink.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108), idl);
             wl.Add(where);
             LoadSublinks(wl);
@@ -625,7 +625,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Sublink.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130), idl);
             wl.Add(where);
             LoadSublinks(wl);
@@ -641,7 +641,7 @@ namespace Editor.BLL.Online.Upload
             // Ideas have only the 12488 and 19108 variants; there is no third variant keyed on
             // 19130 for ideas.
             SqlWhere where = Factory.DalFactory.EditorDB.Idea.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -657,7 +657,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Idea.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );

@@ -27,7 +27,7 @@ namespace Editor.BLL.Online.Upload
         void ValidateGroups(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
             CheckGroups(xDynamicValueList);
         }
@@ -39,7 +39,7 @@ namespace Editor.BLL.Online.Upload
         void ValidateGroupEntries(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
             CheckGroups(xDynamicValueList);
         }
@@ -50,7 +50,7 @@ namespace Editor.BLL.Online.Upload
         void ValidatePlans(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
             CheckPlans(xDynamicValueList);
         }
@@ -58,7 +58,7 @@ namespace Editor.BLL.Online.Upload
         void ValidatePlanEntries(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
             CheckPlans(xDynamicValueList);
         }
@@ -70,7 +70,7 @@ namespace Editor.BLL.Online.Upload
         void ValidateKeywords(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
             CheckKeywords(xDynamicValueList);
         }
@@ -81,7 +81,7 @@ namespace Editor.BLL.Online.Upload
         void ValidateKeywordItems(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.AND, "UUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "UUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
             CheckKeywords(xDynamicValueList);
         }
@@ -89,7 +89,7 @@ namespace Editor.BLL.Online.Upload
         void ValidateKeywordEntries(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.AND, "UUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "UUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
             CheckKeywords(xDynamicValueList);
         }
@@ -100,7 +100,7 @@ namespace Editor.BLL.Online.Upload
         void ValidateIdeas(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.AND, "UUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.And, "UUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
             CheckIdeas(xDynamicValueList);
         }
@@ -132,8 +132,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadWindowData(List<long> taskUuid)
             {
                 List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", taskUuid);
-                SqlWhere xEnabledEquals = DalFactory.EditorDB.Windows.GetWhereEqual(ESqlConnectionSign.AND, "Enabled", 1);
+                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", taskUuid);
+                SqlWhere xEnabledEquals = DalFactory.EditorDB.Windows.GetWhereEqual(ESqlConnectionSign.And, "Enabled", 1);
                 xDynamicValueList.Add(xDynamicValueEquals);
                 try
                 {
@@ -143,7 +143,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (System.Exception xEx)
                 {
-                    AppServices2.ServiceLocator.GetMediator().Print.Error(xEx);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(xEx);
                 }
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -211,7 +211,7 @@ namespace Editor.BLL.Online.Upload
                     ETagType xItemTag = xUploadInfo.Tag;
                     switch (xItemTag)
                     {
-                        case ETagType.ETagTypeAdded:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
                                 if (!WindowsChecksOwner.ValidateWindowsRow(_DataType, xUploadInfo, out xCheckInfo))
@@ -224,10 +224,10 @@ namespace Editor.BLL.Online.Upload
                                     WindowsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                WindowsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeAdded, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                WindowsChecksOwner.SetCorrectRow(_DataType, ETagType.Add, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
-                        case ETagType.ETagTypeModified:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
                                 if (!WindowsChecksOwner.ValidateWindowsRow(_DataType, xUploadInfo, out xCheckInfo))
@@ -235,13 +235,13 @@ namespace Editor.BLL.Online.Upload
                                     WindowsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                WindowsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeModified, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                WindowsChecksOwner.SetCorrectRow(_DataType, ETagType.Update, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                         // Deleted rows skip validation and are always queued.
-                        case ETagType.ETagTypeDeleted:
+                        case ETagType.Delete:
                             {
-                                WindowsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeDeleted, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                WindowsChecksOwner.SetCorrectRow(_DataType, ETagType.Delete, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                     }
@@ -268,8 +268,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadGuideData(List<long> taskUuid)
             {
                 List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", taskUuid);
-                SqlWhere xEnabledEquals = DalFactory.EditorDB.Guides.GetWhereEqual(ESqlConnectionSign.AND, "Enabled", 1);
+                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", taskUuid);
+                SqlWhere xEnabledEquals = DalFactory.EditorDB.Guides.GetWhereEqual(ESqlConnectionSign.And, "Enabled", 1);
                 xDynamicValueList.Add(xDynamicValueEquals);
                 // Both the group list and Enabled = 1 are applied, so disabled guides add no
                 // parents.
@@ -282,7 +282,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (System.Exception xEx)
                 {
-                    AppServices2.ServiceLocator.GetMediator().Print.Error(xEx);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(xEx);
                 }
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -342,7 +342,7 @@ namespace Editor.BLL.Online.Upload
                     // are neither reported nor queued.
                     switch (xItemTag)
                     {
-                        case ETagType.ETagTypeAdded:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
                                 if (!GuidesChecksOwner.ValidateGuidesRow(_DataType, xUploadInfo, out xCheckInfo))
@@ -353,10 +353,10 @@ namespace Editor.BLL.Online.Upload
                                     GuidesChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                GuidesChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeAdded, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                GuidesChecksOwner.SetCorrectRow(_DataType, ETagType.Add, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
-                        case ETagType.ETagTypeModified:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
                                 if (!GuidesChecksOwner.ValidateGuidesRow(_DataType, xUploadInfo, out xCheckInfo))
@@ -364,13 +364,13 @@ namespace Editor.BLL.Online.Upload
                                     GuidesChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                GuidesChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeModified, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                GuidesChecksOwner.SetCorrectRow(_DataType, ETagType.Update, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                         // Deletions are queued without validation.
-                        case ETagType.ETagTypeDeleted:
+                        case ETagType.Delete:
                             {
-                                GuidesChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeDeleted, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                GuidesChecksOwner.SetCorrectRow(_DataType, ETagType.Delete, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                     }
@@ -397,8 +397,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadListData(List<long> taskUuid)
             {
                 List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", taskUuid);
-                SqlWhere xEnabledEquals = DalFactory.EditorDB.Lists.GetWhereEqual(ESqlConnectionSign.AND, "Enabled", 1);
+                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", taskUuid);
+                SqlWhere xEnabledEquals = DalFactory.EditorDB.Lists.GetWhereEqual(ESqlConnectionSign.And, "Enabled", 1);
                 xDynamicValueList.Add(xDynamicValueEquals);
                 // The Enabled = 1 condition is combined with AND, so only enabled rows contribute
                 // parents.
@@ -411,7 +411,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (System.Exception xEx)
                 {
-                    AppServices2.ServiceLocator.GetMediator().Print.Error(xEx);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(xEx);
                 }
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -471,10 +471,10 @@ namespace Editor.BLL.Online.Upload
                     ETagType xItemTag = xUploadInfo.Tag;
                     switch (xItemTag)
                     {
-                        case ETagType.ETagTypeAdded:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
-                                if (!ListsChecksOwner.ValidateListsRow(_DataType, xUploadInfo, out xCheckInfo))
+                                if (!ListsChecksOwner.ValidateListRecord(_DataType, xUploadInfo, out xCheckInfo))
                                 {
                                     // Only failures of new lists go into idNameMap, under
                                     // "<type>_<list type>", which blocks rows that reference this
@@ -483,24 +483,24 @@ namespace Editor.BLL.Online.Upload
                                     ListsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                ListsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeAdded, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                ListsChecksOwner.SetCorrectRow(_DataType, ETagType.Add, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
-                        case ETagType.ETagTypeModified:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
-                                if (!ListsChecksOwner.ValidateListsRow(_DataType, xUploadInfo, out xCheckInfo))
+                                if (!ListsChecksOwner.ValidateListRecord(_DataType, xUploadInfo, out xCheckInfo))
                                 {
                                     ListsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                ListsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeModified, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                ListsChecksOwner.SetCorrectRow(_DataType, ETagType.Update, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                         // Deleted lists are queued without calling ValidateListsRow.
-                        case ETagType.ETagTypeDeleted:
+                        case ETagType.Delete:
                             {
-                                ListsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeDeleted, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                ListsChecksOwner.SetCorrectRow(_DataType, ETagType.Delete, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                     }
@@ -527,8 +527,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadLinkData(List<long> taskUuid)
             {
                 List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", taskUuid);
-                SqlWhere xEnabledEquals = DalFactory.EditorDB.Links.GetWhereEqual(ESqlConnectionSign.AND, "Enabled", 1);
+                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", taskUuid);
+                SqlWhere xEnabledEquals = DalFactory.EditorDB.Links.GetWhereEqual(ESqlConnectionSign.And, "Enabled", 1);
                 xDynamicValueList.Add(xDynamicValueEquals);
                 xDynamicValueList.Add(xEnabledEquals);
                 try
@@ -538,7 +538,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (System.Exception xEx)
                 {
-                    AppServices2.ServiceLocator.GetMediator().Print.Error(xEx);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(xEx);
                 }
             }
         }

@@ -80,8 +80,8 @@ namespace Editor.BLL.Online.Upload
                     // upload item.
                     switch (_Model.Tag)
                     {
-                        case ETagType.LAN:
-                            if (!Owner.ValidateLink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
+                        case ETagType.Add:
+                            if (!Owner.ValidateLinkRecord(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
                             {
                                 // Only LAN failures record the item's own UUID in idNameMap. Any
                                 // later row whose group or plan UUID equals this UUID is then
@@ -92,25 +92,25 @@ namespace Editor.BLL.Online.Upload
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.LAN , _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Add , _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
                         // NetDisk failures are reported but not added to idNameMap, so they never
                         // cause later rows to be skipped.
-                        case ETagType.NetDisk:
-                            if (!Owner.ValidateLink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
+                        case ETagType.Update:
+                            if (!Owner.ValidateLinkRecord(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
                             {
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem1);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.NetDisk, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
 
                         // Interface rows are queued for upload without validation.
-                        case ETagType.Interface:
-                            Owner.AddUploadItem(_DataType, ETagType.Interface, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             break;
                     }
                 }
@@ -128,8 +128,8 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.并且, CSettingWebPath.jUQfkfAtUb9RyT, taskUuid);
-                var _WhereIsDelete1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(ESqlConnectionSign.并且, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.And, CSettingWebPath.jUQfkfAtUb9RyT, taskUuid);
+                var _WhereIsDelete1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(ESqlConnectionSign.And, jW_Links.IsDelete, 1);// 判断是否删除了
 
                 _List1.Add(_WhereTaskUUID1_1);
                 _List1.Add(_WhereIsDelete1_1);
@@ -203,8 +203,8 @@ namespace Editor.BLL.Online.Upload
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.LAN:
-                            if (!Owner.ValidatePcShortSublink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
+                        case ETagType.Add:
+                            if (!Owner.ValidateShortSublinkRecord(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
                             {
                                 // A LAN failure marks this sublink's UUID as failed, under the PC
                                 // short-link domain binder text; NetDisk failures below do not.
@@ -213,22 +213,22 @@ namespace Editor.BLL.Online.Upload
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.LAN, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
-                        case ETagType.NetDisk:
-                            if (!Owner.ValidatePcShortSublink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
+                        case ETagType.Update:
+                            if (!Owner.ValidateShortSublinkRecord(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
                             {
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem1);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.NetDisk, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
 
-                        case ETagType.Interface:
-                            Owner.AddUploadItem(_DataType, ETagType.Interface, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             break;
                     }
                 }
@@ -250,8 +250,8 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.并且 , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
-                var _WhereIsDelete = DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(ESqlConnectionSign.并且, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
+                var _WhereIsDelete = DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(ESqlConnectionSign.And, jW_Links.IsDelete, 1);// 判断是否删除了
 
                 _List1.Add(_WhereTaskUUID1);
                 _List1.Add(_WhereIsDelete);
@@ -321,7 +321,7 @@ namespace Editor.BLL.Online.Upload
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.LAN:
+                        case ETagType.Add:
                             if (!Owner.ValidateMobileSublink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
                             {
                                 // Only LAN failures are recorded in idNameMap, under the mobile
@@ -331,22 +331,22 @@ namespace Editor.BLL.Online.Upload
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.LAN, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
-                        case ETagType.NetDisk:
+                        case ETagType.Update:
                             if (!Owner.ValidateMobileSublink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
                             {
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem1);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.NetDisk, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
 
-                        case ETagType.Interface:
-                            Owner.AddUploadItem(_DataType, ETagType.Interface, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             break;
                     }
 
@@ -370,8 +370,8 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID2 = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.并且 , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
-                var _WhereIsDelete = DalFactory.EditorDB.ShortGuides.GetWhereEqual(ESqlConnectionSign.并且, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID2 = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
+                var _WhereIsDelete = DalFactory.EditorDB.ShortGuides.GetWhereEqual(ESqlConnectionSign.And, jW_Links.IsDelete, 1);// 判断是否删除了
 
                 _List1.Add(_WhereTaskUUID2);
                 _List1.Add(_WhereIsDelete);
@@ -439,7 +439,7 @@ namespace Editor.BLL.Online.Upload
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.LAN:
+                        case ETagType.Add:
                             if (!Owner.ValidateShortGuide(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
                             {
                                 // A LAN failure marks this guide's UUID as failed, using the guide
@@ -449,21 +449,21 @@ namespace Editor.BLL.Online.Upload
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.LAN, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
-                        case ETagType.NetDisk:
+                        case ETagType.Update:
                             if (!Owner.ValidateShortGuide(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
                             {
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem1);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.NetDisk, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
-                        case ETagType.Interface:
-                            Owner.AddUploadItem(_DataType, ETagType.Interface, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             break;
                     }
                 }
@@ -485,8 +485,8 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID3 = DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.并且 , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
-                var _WhereIsDelete = DalFactory.EditorDB.Phone.GetWhereEqual(ESqlConnectionSign.并且, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID3 = DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.And , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
+                var _WhereIsDelete = DalFactory.EditorDB.Phone.GetWhereEqual(ESqlConnectionSign.And, jW_Links.IsDelete, 1);// 判断是否删除了
 
                 _List1.Add(_WhereTaskUUID3);
                 _List1.Add(_WhereIsDelete);

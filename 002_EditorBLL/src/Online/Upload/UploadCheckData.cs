@@ -214,7 +214,7 @@ namespace Editor.BLL.Online.Upload
             catch (Exception ex)
             {
                 // Errors are logged and swallowed here. The caller only sees the null return.
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -232,7 +232,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -276,7 +276,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -289,7 +289,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -302,7 +302,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -330,7 +330,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -387,7 +387,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // A row that throws during validation is reported as failed, and error may be only
                 // partly filled.
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -402,7 +402,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -442,7 +442,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -455,7 +455,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -468,7 +468,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -495,7 +495,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -544,7 +544,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -559,7 +559,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -599,7 +599,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }
