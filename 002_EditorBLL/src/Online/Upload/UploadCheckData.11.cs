@@ -302,7 +302,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // A row adds one progress unit here only when the item type being checked is
                     // 推广组. For any other type, reading group rows leaves processedCount unchanged.
-                    if (ItemDataType.DataType == EDataType.推广组)
+                    if (selectResult.DataType == EDataType.Group)
                     {
                         MyTools.CountIncrement(ref processedCount);
                     }
@@ -373,7 +373,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // A row adds one progress unit here only when the item type being checked is
                     // 推广计划. Other types do not count plan rows.
-                    if (ItemDataType.DataType == EDataType.推广计划)
+                    if (selectResult.DataType == EDataType.Plan)
                     {
                         MyTools.CountIncrement(ref processedCount);
                     }

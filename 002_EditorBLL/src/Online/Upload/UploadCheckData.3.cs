@@ -26,7 +26,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-				var _HasPermission = this.Permission_AdvancedCreative();
+				var _HasPermission = Permission_AdvancedCreative();
                 var _DataType = EUploadDataType.MobileShortSublinks;
 				var _SqlColumn = new SqlColumn[] {
 										new SqlColumn { ColumnName = _MStat.PlanID },
@@ -60,7 +60,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -117,7 +117,7 @@ namespace Editor.BLL.Online.Upload
 				// deserializes to null or empty, counts as no local error.
 				if (!exitFlag && !string.IsNullOrEmpty(item.LocalStatus))
 				{
-                    var _ErrorModelList = item.LocalStatus.Deserialize < List<LocalStatusModel>>();
+                    var _ErrorModelList = Editor.Domain.Common.JsonHelper.Deserialize<List<LocalStatusModel>>(item.LocalStatus);
                     if (_ErrorModelList != null && _ErrorModelList.Count > 0)
                     {
                         // Only the first entry's code is reported. Any further local errors on the
@@ -139,7 +139,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 // A validation exception counts as a failure, so the row is reported rather than
                 // passing silently.
                 return false;
@@ -164,7 +164,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -226,7 +226,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -244,7 +244,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -263,7 +263,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 	
@@ -272,7 +272,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-				var _HasPermission = this.Permission_AdvancedCreative();
+				var _HasPermission = Permission_AdvancedCreative();
                 var _DataType = EUploadDataType.ShortGuides;
 				var _SqlColumn = new SqlColumn[] {
 										new SqlColumn { ColumnName = _MStat.PlanID },
@@ -301,7 +301,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -348,7 +348,7 @@ namespace Editor.BLL.Online.Upload
 
 				if (!exitFlag && !string.IsNullOrEmpty(item.LocalStatus))
 				{
-                    var _ErrorModelList = item.LocalStatus.Deserialize < List<LocalStatusModel>>();
+                    var _ErrorModelList = Editor.Domain.Common.JsonHelper.Deserialize<List<LocalStatusModel>>(item.LocalStatus);
                     if (_ErrorModelList != null && _ErrorModelList.Count > 0)
                     {
                         errorItem.Code = _ErrorModelList[0].ErrorCode;
@@ -368,7 +368,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -388,7 +388,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -443,7 +443,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -461,7 +461,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -480,7 +480,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -520,7 +520,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -569,7 +569,7 @@ namespace Editor.BLL.Online.Upload
 
 				if (!exitFlag && !string.IsNullOrEmpty(item.LocalStatus))
 				{
-                    var _ErrorModelList = item.LocalStatus.Deserialize < List<LocalStatusModel>>();
+                    var _ErrorModelList = Editor.Domain.Common.JsonHelper.Deserialize<List<LocalStatusModel>>(item.LocalStatus);
                     if (_ErrorModelList != null && _ErrorModelList.Count > 0)
                     {
                         errorItem.Code = _ErrorModelList[0].ErrorCode;
@@ -589,7 +589,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -609,7 +609,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -663,7 +663,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -681,7 +681,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -699,7 +699,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 	}

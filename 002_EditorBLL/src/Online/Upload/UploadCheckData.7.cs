@@ -42,13 +42,13 @@ namespace Editor.BLL.Online.Upload
                 check_ressult.ErrorData = new UploadCheckErrorItem();
                 // Both the error's type label and its name come from the same attached binder text
                 // of the data type, so the row is labelled by type only and names no single item.
-                check_ressult.ErrorData.DataType = _sbCache.GetReference(type.GetAttachBinderData());
-                check_ressult.ErrorData.Name = _sbCache.GetReference(type.GetAttachBinderData());
-                check_ressult.ErrorData.Desc = _sbCache.GetReference("多个上传数据错误");
+                check_ressult.ErrorData.DataType = stringReference.GetReference(type.GetAttachBinderData());
+                check_ressult.ErrorData.Name = stringReference.GetReference(type.GetAttachBinderData());
+                check_ressult.ErrorData.Desc = stringReference.GetReference("多个上传数据错误");
                 // The current counter and total are reported as they stand; this method does not
-                // change them, so the caller must advance _progressValue before calling if the
+                // change them, so the caller must advance processedCount before calling if the
                 // count is to move.
-                _taskParam.ReportValue(_progressValue, _progressTotal, check_ressult);
+                taskCommand.ReportValue(processedCount, totalCount, check_ressult);
 
             }
             catch (Exception ex)
@@ -77,54 +77,54 @@ namespace Editor.BLL.Online.Upload
                 // EDataType falls through the switch and yields an empty name.
                 switch (datatype)
                 {
-                    case EDataType.eDt_Plan:
+                    case EDataType.Plan:
                         // Each lookup asks for a single column bound to the name-like property of
                         // that table, so only that field of the returned model should be read
                         // here.
-                        var planm = BPlan.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MPlan.Prop_Name.GetAttachBinderData(), TableName = JW_Plan.TableName }
+                        var planm = BPlan.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MPlan.Prop_Name.GetAttachBinderData(), TableName = JW_Plan.TableName }
                             );
                         if (null != planm)
                         {
                             result = planm.Name;
                         }
                         break;
-                    case EDataType.eDt_Group:
+                    case EDataType.Group:
                         // For groups the name column is the group's own name property, read the
                         // same way as for plans.
-                        var groupm = BGroup.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MGroup.Prop_Name.GetAttachBinderData(), TableName = JW_Group.TableName });
+                        var groupm = BGroup.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MGroup.Prop_Name.GetAttachBinderData(), TableName = JW_Group.TableName });
                         if (null != groupm)
                         {
                             result = groupm.Name;
                         }
                         break;
-                    case EDataType.eDt_Keyword:
+                    case EDataType.Keyword:
                         // Keywords have no name column; the keyword text in Word stands in as the
                         // display name.
-                        var km = BKeyword.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MKeyword.Prop_Word.GetAttachBinderData(), TableName = JW_Keyword.TableName });
+                        var km = BKeyword.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MKeyword.Prop_Word.GetAttachBinderData(), TableName = JW_Keyword.TableName });
                         if (null != km)
                         {
                             result = km.Word;
                         }
                         break;
-                    case EDataType.eDt_Idea:
+                    case EDataType.Idea:
                         // Ideas use the title as their display name.
-                        var im = BIdea.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MIdea.Prop_Title.GetAttachBinderData(), TableName = JW_Idea.TableName });
+                        var im = BIdea.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MIdea.Prop_Title.GetAttachBinderData(), TableName = JW_Idea.TableName });
                         if (null != im)
                         {
                             result = im.Title;
                         }
                         break;
-                    case EDataType.eDt_Phone:
+                    case EDataType.Phone:
                         // Phones use the number itself as their display name.
-                        var pm = BPhone.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MPhone.Prop_Num.GetAttachBinderData(), TableName = JW_Phone.TableName });
+                        var pm = BPhone.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MPhone.Prop_Num.GetAttachBinderData(), TableName = JW_Phone.TableName });
                         if (null != pm)
                         {
                             result = pm.Num;
                         }
                         break;
-                    case EDataType.eDt_Sublink:
+                    case EDataType.Sublink:
                         // Sublinks use their description as their display name.
-                        var sm = BSublink.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MSublink.Prop_Desc.GetAttachBinderData(), TableName = JW_Sublink.TableName });
+                        var sm = BSublink.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MSublink.Prop_Desc.GetAttachBinderData(), TableName = JW_Sublink.TableName });
                         if (null != sm)
                         {
                             result = sm.Desc;

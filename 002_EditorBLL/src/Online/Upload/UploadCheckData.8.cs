@@ -187,7 +187,7 @@ namespace Editor.BLL.Online.Upload
                     // Progress is counted only when the task's own data type is this one. It
                     // happens before any skip, so rows without permission or with failed parents
                     // still advance the count.
-                    if (WindowsChecksOwner.taskInfo.DataType == EDataType.E2063)
+                    if (WindowsChecksOwner.selectResult.DataType == EDataType.Windows)
                     {
                         MyTools.CountIncrement(ref WindowsChecksOwner.processedCount);
                     }
@@ -319,7 +319,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Counts only when the task data type matches this one, and before the
                     // permission and parent checks.
-                    if (GuidesChecksOwner.taskInfo.DataType == EDataType.E2062)
+                    if (GuidesChecksOwner.selectResult.DataType == EDataType.Guides)
                     {
                         MyTools.CountIncrement(ref GuidesChecksOwner.processedCount);
                     }
@@ -450,7 +450,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Progress is counted before every skip, so the total matches the number of
                     // rows read when this is the task's type.
-                    if (ListsChecksOwner.taskInfo.DataType == EDataType.E2065)
+                    if (ListsChecksOwner.selectResult.DataType == EDataType.Lists)
                     {
                         MyTools.CountIncrement(ref ListsChecksOwner.processedCount);
                     }

@@ -52,7 +52,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Progress counts only when the upload is for this data type, and it counts
                     // before the permission check so skipped rows still advance the bar.
-                    if (Owner.uploadOption.DataType == EDataType.链接)
+                    if (Owner.selectResult.DataType == EDataType.Links)
                     {
                         Pro.Common.MyTools.CountIncrement(ref Owner.processedCount);
                     }
@@ -180,7 +180,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Counts only when the upload is for this data type; rows skipped below are
                     // still counted.
-                    if (Owner.uploadOption.DataType == EDataType.快速链接)
+                    if (Owner.selectResult.DataType == EDataType.PCShortSublinks)
                     {
                         Pro.Common.MyTools.CountIncrement(ref Owner.processedCount);
                     }
@@ -295,7 +295,7 @@ namespace Editor.BLL.Online.Upload
                 while (_Reader.Read())
                 {
                     // The count happens before any skip, so progress reflects every row read.
-                    if (Owner.uploadOption.DataType == EDataType.手机短链接)
+                    if (Owner.selectResult.DataType == EDataType.MobileShortSublinks)
                     {
                         Pro.Common.MyTools.CountIncrement(ref Owner.processedCount);
                     }
@@ -416,7 +416,7 @@ namespace Editor.BLL.Online.Upload
                 while (_Reader.Read())
                 {
                     // Progress counts only for the matching data type and before any skip.
-                    if (Owner.uploadOption.DataType == EDataType.Url引导)
+                    if (Owner.selectResult.DataType == EDataType.ShortGuides)
                     {
                         Pro.Common.MyTools.CountIncrement(ref Owner.processedCount);
                     }
