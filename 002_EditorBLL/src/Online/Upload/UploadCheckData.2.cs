@@ -49,7 +49,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublistIds,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterListsSecondary(__sublistIds);
+                        _SendData_ShortSublink2(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -73,7 +73,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(adgroupIds,
                     EditorConfig.TaskCount), __adgroupIds =>
                     {
-                        FilterListsTertiary(__adgroupIds);
+                        _SendData_ShortSublink3(__adgroupIds);
                     });
             }
             catch (Exception ex)
@@ -93,7 +93,7 @@ namespace Editor.BLL.Online.Upload
             {
                 /** 读取明细是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
-                EUploadDataType _DataType = EUploadDataType.SublistConflict;
+                EUploadDataType _DataType = EUploadDataType.Lists;
                 SqlColumn[] _SqlColumn = new SqlColumn[] { 				new SqlColumn{ColumnName=StringTable.StringTable.GetString(19130)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19108)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(12488)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19150)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19160)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19186)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19214)}			};
                 BLists.GetDataReader(taskCommand.Key,
                     whereList, null, null, m =>
@@ -155,7 +155,7 @@ namespace Editor.BLL.Online.Upload
                 // DataType comes from the argument, but Name is always the SublistConflict label,
                 // whatever type is passed in.
                 _ErrorTip.DataType = stringReference.GetReference(_DataType.GetAttachBinderData());
-                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.SublistConflict.GetAttachBinderData());
+                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.Lists.GetAttachBinderData());
 
                 // The checks run in priority order: conflict, then repeat, then local status. Only
                 // the first hit sets Code and Desc. For example, ConflictsStatus 3 with
@@ -217,7 +217,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterLinksPrimary(__sublistIds);
+                        _SendData_SiteLink(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -303,7 +303,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublinkIds,
                     EditorConfig.TaskCount), __sublinkIds =>
                     {
-                        FilterLinksSecondary(__sublinkIds);
+                        _SendData_SiteLink2(__sublinkIds);
                     });
             }
             catch (Exception ex)
@@ -325,7 +325,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublinkIds,
                     EditorConfig.TaskCount), __sublinkIds =>
                     {
-                        FilterLinksTertiary(__sublinkIds);
+                        _SendData_SiteLink3(__sublinkIds);
                     });
             }
             catch (Exception ex)
@@ -345,7 +345,7 @@ namespace Editor.BLL.Online.Upload
             {
                 /** 读取创意是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
-                EUploadDataType _DataType = EUploadDataType.AdgroupConflict;
+                EUploadDataType _DataType = EUploadDataType.Links;
                 SqlColumn[] _SqlColumn = new SqlColumn[] { 				new SqlColumn{ColumnName=StringTable.StringTable.GetString(19130)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19108)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(12488)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19150)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19160)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19186)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19214)}			};
                 BLinks.GetDataReader(taskCommand.Key,
                       whereList, null, null, m =>
@@ -396,7 +396,7 @@ namespace Editor.BLL.Online.Upload
                 _ErrorTip = new Domain.Common.Upload.UploadCheckErrorItem();
                 _ErrorTip.DataType = stringReference.GetReference(_DataType.GetAttachBinderData());
                 // Name is always the AdgroupConflict label, whatever _DataType is passed in.
-                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.AdgroupConflict.GetAttachBinderData());
+                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.Links.GetAttachBinderData());
 
                 // The priority is conflict, then repeat, then the first LocalStatus entry. Only
                 // the first hit is reported.
@@ -452,7 +452,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterPcShortSublinksPrimary(__sublistIds);
+                        _SendData_PCShortSublink(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -530,7 +530,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublinkIds,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterPcShortSublinksSecondary(__sublistIds);
+                        _SendData_PCShortSublink2(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -552,7 +552,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublinkIds,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterPcShortSublinksTertiary(__sublistIds);
+                        _SendData_PCShortSublink3(__sublistIds);
                     });
 
             }
@@ -573,7 +573,7 @@ namespace Editor.BLL.Online.Upload
             {
                 /** 读取明细是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
-                EUploadDataType _DataType = EUploadDataType.SublinkConflict;
+                EUploadDataType _DataType = EUploadDataType.PCShortSublinks;
                 SqlColumn[] _SqlColumn = new SqlColumn[] { 				new SqlColumn{ColumnName=StringTable.StringTable.GetString(19130)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19108)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(12488)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19150)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19160)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19186)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19214)}			};
                 BPCShortSublinks.GetDataReader(taskCommand.Key,
                     whereList, null, null, m =>
@@ -623,7 +623,7 @@ namespace Editor.BLL.Online.Upload
                 _ErrorTip = new Domain.Common.Upload.UploadCheckErrorItem();
                 _ErrorTip.DataType = stringReference.GetReference(_DataType.GetAttachBinderData());
                 // Name is always the SublinkConflict label, whatever _DataType is passed in.
-                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.SublinkConflict.GetAttachBinderData());
+                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.PCShortSublinks.GetAttachBinderData());
 
                 // Same priority as the other validators: conflict, then repeat, then the first
                 // LocalStatus entry.
@@ -679,7 +679,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterMobileShortSublinksPrimary(__sublistIds);
+                        _SendData_MobileShortSublink(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -757,7 +757,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterMobileShortSublinksSecondary(__sublistIds);
+                        _SendData_MobileShortSublink2(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -779,7 +779,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterMobileShortSublinksTertiary(__sublistIds);
+                        _SendData_MobileShortSublink3(__sublistIds);
                     });
             }
             catch (Exception ex)

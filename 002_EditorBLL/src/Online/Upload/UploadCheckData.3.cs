@@ -159,7 +159,7 @@ namespace Editor.BLL.Online.Upload
                 // batches are then not checked.
                 Parallel.ForEach(taskSplit,(collection)=>
 				{
-					CheckMobileSublinkBatch(collection);
+					_SendData_MobileShortSublink(collection);
 				});
             }
             catch (Exception e)
@@ -220,8 +220,8 @@ namespace Editor.BLL.Online.Upload
 
                 // This runs only after every batch has finished, so each audit receives the
                 // complete distinct set. An empty set skips the call.
-                if (_DicParentPlan != null && _DicParentPlan.Count > 0) DotDataPlanAudit(_DicParentPlan.Keys.ToList());
-                if (_DicParentGroup != null && _DicParentGroup.Count > 0) DotDataGroupAudit(_DicParentGroup.Keys.ToList());
+                if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
+                if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
             }
             catch (Exception e)
@@ -239,7 +239,7 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    DotDataMobileShortSublinksConflictProcessChildTasks(collection);
+                    _SendData_MobileShortSublink2(collection);
                 });
             }
             catch (Exception e)
@@ -257,7 +257,7 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    AggregationLinkUpload(collection);
+                    _SendData_MobileShortSublink3(collection);
                 });
                 
             }
@@ -383,7 +383,7 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit,(collection)=>
 				{
-					CheckShortGuideBatch(collection);
+					_SendData_ShortGuide(collection);
 				});
             }
             catch (Exception e)
@@ -437,8 +437,8 @@ namespace Editor.BLL.Online.Upload
 
                 // Audits run once, after all batches finish, on the distinct IDs. 0 is included
                 // when any column was NULL.
-                if (_DicParentPlan != null && _DicParentPlan.Count > 0) DotDataPlanAudit(_DicParentPlan.Keys.ToList());
-                if (_DicParentGroup != null && _DicParentGroup.Count > 0) DotDataGroupAudit(_DicParentGroup.Keys.ToList());
+                if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
+                if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
             }
             catch (Exception e)
@@ -456,7 +456,7 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    DotDataShortGuidesConflictProcessChildTasks(collection);
+                    _SendData_ShortGuide2(collection);
                 });
             }
             catch (Exception e)
@@ -474,7 +474,7 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    ShortGuideAggregationLinkUpload(collection);
+                    _SendData_ShortGuide3(collection);
                 });
                 
             }
@@ -604,7 +604,7 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    CheckPhoneBatch(collection);
+                    _SendData_Phone(collection);
                 });
             }
             catch (Exception e)
@@ -657,8 +657,8 @@ namespace Editor.BLL.Online.Upload
 
                 // Audits receive the complete distinct sets after all batches finish. Empty sets
                 // skip the call.
-                if (_DicParentPlan != null && _DicParentPlan.Count > 0) DotDataPlanAudit(_DicParentPlan.Keys.ToList());
-                if (_DicParentGroup != null && _DicParentGroup.Count > 0) DotDataGroupAudit(_DicParentGroup.Keys.ToList());
+                if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
+                if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
             }
             catch (Exception e)
@@ -676,7 +676,7 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    DotDataPhoneConflictProcessChildTasks(collection);
+                    _SendData_Phone2(collection);
                 });
             }
             catch (Exception e)
@@ -694,7 +694,7 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    DotDataPhoneStatusProcessChildTasks(collection);
+                    _SendData_Phone3(collection);
                 });
             }
             catch (Exception e)

@@ -125,7 +125,7 @@ namespace Editor.BLL.Online.Upload
                 // nothing. An exception in a chunk surfaces as an AggregateException and is logged
                 // below, and chunks not yet started may be skipped.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(lstGroupUuids, EditorConfig.TaskCount),
-                    chunk => ValidateSublinks(chunk));
+                    chunk => _SendData_Sublink(chunk));
             }
             catch (Exception ex)
             {
@@ -179,7 +179,7 @@ namespace Editor.BLL.Online.Upload
             try
             {
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(lstGroups, EditorConfig.TaskCount),
-                                chunk => FilterIdeaSecondary(chunk));
+                                chunk => _SendData_Idea2(chunk));
             }
             catch (Exception ex)
             {

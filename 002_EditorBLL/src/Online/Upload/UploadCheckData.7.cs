@@ -303,7 +303,7 @@ namespace Editor.BLL.Online.Upload
                 idl
                 );
             wl.Add(where);
-            LoadLists(wl);
+            ReadListUploadData(wl);
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace Editor.BLL.Online.Upload
                 idl
                 );
             wl.Add(where);
-            LoadLists(wl);
+            ReadListUploadData(wl);
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace Editor.BLL.Online.Upload
                 idl
                 );
             wl.Add(where);
-            LoadLists(wl);
+            ReadListUploadData(wl);
         }
 
         /// <summary>
@@ -354,7 +354,7 @@ namespace Editor.BLL.Online.Upload
                 idl
                 );
             wl.Add(where);
-            LoadLinks(wl);
+            ReadLinkUploadData(wl);
         }
 
         /// <summary>
@@ -371,7 +371,7 @@ namespace Editor.BLL.Online.Upload
                 idl
                 );
             wl.Add(where);
-            LoadLinks(wl);
+            ReadLinkUploadData(wl);
         }
 
         /// <summary>
@@ -388,7 +388,7 @@ namespace Editor.BLL.Online.Upload
                 idl
                 );
             wl.Add(where);
-            LoadLinks(wl);
+            ReadLinkUploadData(wl);
         }
 
         /// <summary>
@@ -406,7 +406,7 @@ namespace Editor.BLL.Online.Upload
                 idl
                 );
             wl.Add(where);
-            LoadPCShortSublinks(wl);
+            ReadShortSublinkUploadData(wl);
         }
 
         /// <summary>
@@ -422,7 +422,7 @@ namespace Editor.BLL.Online.Upload
                 idl
                 );
             wl.Add(where);
-            LoadPCShortSublinks(wl);
+            ReadShortSublinkUploadData(wl);
         }
 
         /// <summary>
@@ -438,7 +438,7 @@ namespace Editor.BLL.Online.Upload
                 idl
                 );
             wl.Add(where);
-            LoadPCShortSublinks(wl);
+            ReadShortSublinkUploadData(wl);
         }
 
         /// <summary>

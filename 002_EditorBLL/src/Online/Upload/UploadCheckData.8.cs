@@ -29,7 +29,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
             SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckGroups(xDynamicValueList);
+            LoadGroupData(xDynamicValueList);
         }
         /// <summary>
         /// Builds the same GroupUUID condition as ValidateGroups, so both feed CheckGroups
@@ -41,7 +41,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
             SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckGroups(xDynamicValueList);
+            LoadGroupData(xDynamicValueList);
         }
         /// <summary>
         /// Filters the plan table on the GroupUUID column, not on the plan's own UUID.
@@ -52,7 +52,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
             SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckPlans(xDynamicValueList);
+            LoadPlanData(xDynamicValueList);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         void ValidatePlanEntries(List<long> uuids)
@@ -60,7 +60,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
             SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckPlans(xDynamicValueList);
+            LoadPlanData(xDynamicValueList);
         }
         /// <summary>
         /// Selects keywords by their parent GroupUUID, unlike ValidateKeywordItems, which selects
@@ -72,7 +72,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
             SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckKeywords(xDynamicValueList);
+            LoadKeywords(xDynamicValueList);
         }
         /// <summary>
         /// Selects keywords by their own UUID column.
@@ -83,7 +83,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
             SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "UUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckKeywords(xDynamicValueList);
+            LoadKeywords(xDynamicValueList);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         void ValidateKeywordEntries(List<long> uuids)
@@ -91,7 +91,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
             SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "UUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckKeywords(xDynamicValueList);
+            LoadKeywords(xDynamicValueList);
         }
         /// <summary>
         /// Selects ideas by their own UUID before handing the filter to CheckIdeas.
@@ -102,7 +102,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
             SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.And, "UUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckIdeas(xDynamicValueList);
+            LoadIdeas(xDynamicValueList);
         }
         /// <summary>
         /// Reads window rows for the given groups and records each row's group and plan ids, so the

@@ -228,7 +228,7 @@ namespace Editor.BLL.Online.Upload
                 // Each chunk holds at most EditorConfig.TaskCount ids and is processed in
                 // parallel. With 250 ids and a TaskCount of 100, there are chunks of 100, 100 and
                 // 50.
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(CheckWindowsChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URL));
             }
             catch (Exception ex)
             {
@@ -266,12 +266,12 @@ namespace Editor.BLL.Online.Upload
                 // selection makes no query.
                 if (collector._DicParentPlan != null && collector._DicParentPlan.Count > 0)
                 {
-                    ParentPlanIdIsExsit(collector._DicParentPlan.Keys.ToList());
+                    ProcessPlanBatches(collector._DicParentPlan.Keys.ToList(), EDataType.Plan);
                 }
 
                 if (collector._DicParentGroup != null && collector._DicParentGroup.Count > 0)
                 {
-                    ParentGroupIdIdIsExsit(collector._DicParentGroup.Keys.ToList());
+                    ProcessGroupBatches(collector._DicParentGroup.Keys.ToList(), EDataType.Group);
                 }
             }
             catch (Exception ex)
@@ -285,7 +285,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(ProcessChunkItem));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URL2));
             }
             catch (Exception ex)
             {
@@ -298,7 +298,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(HandleChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URL3));
             }
             catch (Exception ex)
             {
@@ -315,7 +315,7 @@ namespace Editor.BLL.Online.Upload
                 query.WindowsChecksOwner = this;
                 // The permission is read once per query rather than once per row.
                 query._HasPermission = Permission_AdvancedCreative();
-                query._DataType = EUploadDataType.Window;
+                query._DataType = EUploadDataType.Windows;
                 query._SqlColumn = new SqlColumn[]{
                     new SqlColumn() { ColumnName  = "CampaignId" },
                     new SqlColumn() { ColumnName  = "WindowId" },
@@ -352,7 +352,7 @@ namespace Editor.BLL.Online.Upload
                 // Strings go through stringReference so that many error items share one instance
                 // of each repeated text.
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
-                error.Name = stringReference.GetReference(EUploadDataType.Window.GetAttachBinderData());
+                error.Name = stringReference.GetReference(EUploadDataType.Windows.GetAttachBinderData());
                 if (!flag && mWindows.ConflictsStatus != 0)
                 {
                     error.Code = (long)mWindows.ConflictsStatus;
@@ -398,7 +398,7 @@ namespace Editor.BLL.Online.Upload
             try
             {
                 LoadParentIdsType11(c);
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(CheckGuidesChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URLGuide));
             }
             catch (Exception ex)
             {
@@ -432,12 +432,12 @@ namespace Editor.BLL.Online.Upload
 
                 if (loader._DicParentPlan != null && loader._DicParentPlan.Count > 0)
                 {
-                    ParentPlanIdIsExsit(loader._DicParentPlan.Keys.ToList());
+                    ProcessPlanBatches(loader._DicParentPlan.Keys.ToList(), EDataType.Plan);
                 }
 
                 if (loader._DicParentGroup != null && loader._DicParentGroup.Count > 0)
                 {
-                    ParentGroupIdIdIsExsit(loader._DicParentGroup.Keys.ToList());
+                    ProcessGroupBatches(loader._DicParentGroup.Keys.ToList(), EDataType.Group);
                 }
             }
             catch (Exception ex)
@@ -451,7 +451,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(ProcessBatchChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URLGuide2));
             }
             catch (Exception ex)
             {
@@ -464,7 +464,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(ProcessParallelChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URLGuide3));
             }
             catch (Exception ex)
             {
@@ -480,7 +480,7 @@ namespace Editor.BLL.Online.Upload
                 GuidesQuery query = new GuidesQuery();
                 query.GuidesChecksOwner = this;
                 query._HasPermission = Permission_AdvancedCreative();
-                query._DataType = EUploadDataType.AdvancedCreativePC;
+                query._DataType = EUploadDataType.Guides;
                 query._SqlColumn = new SqlColumn[]{
                     new SqlColumn() { ColumnName  = "CampaignId" },
                     new SqlColumn() { ColumnName  = "WindowId" },
@@ -512,7 +512,7 @@ namespace Editor.BLL.Online.Upload
                 bool flag = false;
                 error = new UploadCheckErrorItem();
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
-                error.Name = stringReference.GetReference(EUploadDataType.AdvancedCreativePC.GetAttachBinderData());
+                error.Name = stringReference.GetReference(EUploadDataType.Guides.GetAttachBinderData());
                 if (!flag && mGuides.ConflictsStatus != 0)
                 {
                     error.Code = (long)mGuides.ConflictsStatus;
@@ -555,7 +555,7 @@ namespace Editor.BLL.Online.Upload
             try
             {
                 LoadParentIdsType13(c);
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(CheckListsChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_ShortSublink));
             }
             catch (Exception ex)
             {
@@ -589,12 +589,12 @@ namespace Editor.BLL.Online.Upload
 
                 if (loader._DicParentPlan != null && loader._DicParentPlan.Count > 0)
                 {
-                    ParentPlanIdIsExsit(loader._DicParentPlan.Keys.ToList());
+                    ProcessPlanBatches(loader._DicParentPlan.Keys.ToList(), EDataType.Plan);
                 }
 
                 if (loader._DicParentGroup != null && loader._DicParentGroup.Count > 0)
                 {
-                    ParentGroupIdIdIsExsit(loader._DicParentGroup.Keys.ToList());
+                    ProcessGroupBatches(loader._DicParentGroup.Keys.ToList(), EDataType.Group);
                 }
             }
             catch (Exception ex)
