@@ -142,9 +142,9 @@ namespace Editor.BLL.Online.Upload
                     // SUBLINK and any other device counts as SUBLINK_MOBILE, so one reader can
                     // feed both upload types.
                     if (_Model.DeviceType == EDeviceType.PC)
-                        _DataType = EUploadDataType.SUBLINK;
+                        _DataType = EUploadDataType.Sublink;
                     else
-                        _DataType = EUploadDataType.SUBLINK_MOBILE;
+                        _DataType = EUploadDataType.MobileSublink;
 
                     // The parent check comes after _DataType is set for this row, so an
                     // empty-progress report is filed under the PC or mobile type that the row
@@ -426,7 +426,7 @@ namespace Editor.BLL.Online.Upload
             /// </summary>
             internal void RunStageOne()
             {
-                Owner.qsQ4AV8GSZ(aPlanUuids);
+                Owner.ProcessSublinkPlanBatches(aPlanUuids);
                 // The counter is advanced through MyTools.CountIncrement before the report, so the
                 // reported value already includes this stage.
                 MyTools.CountIncrement(ref Owner.processedCount);
@@ -435,7 +435,7 @@ namespace Editor.BLL.Online.Upload
 
             internal void RunStageTwo()
             {
-                Owner.u8K4BgWdhZ(aPlanUuids);
+                Owner.ValidateGroupBatches(aPlanUuids);
                 MyTools.CountIncrement(ref Owner.processedCount);
                 Owner.taskCommand.ReportValue(Owner.processedCount, Owner.totalCount, null);
             }

@@ -27,37 +27,37 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void UploadingCheck( List<long> aPlanUuids)
         {
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessChunksParallel(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessCheckBatches(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessSubtaskBatches(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessGroupBatches2(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessShortBatches(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessGroupBatches(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
@@ -71,69 +71,69 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void UploadingError( List<long> aPlanUuids)
         {
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.创意);
+                ProcessPlanBatches(aPlanUuids, EDataType.Idea);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.关键词);
+                ProcessPlanBatches(aPlanUuids, EDataType.Keyword);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.子链);
+                ProcessPlanBatches(aPlanUuids, EDataType.Sublink);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.移动子链);
+                ProcessPlanBatches(aPlanUuids, EDataType.Links);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.电话);
+                ProcessPlanBatches(aPlanUuids, EDataType.Phone);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.列表);
+                ProcessPlanBatches(aPlanUuids, EDataType.Lists);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.橱窗);
+                ProcessPlanBatches(aPlanUuids, EDataType.Windows);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.移动短子链);
+                ProcessPlanBatches(aPlanUuids, EDataType.MobileShortSublinks);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.短子链);
+                ProcessPlanBatches(aPlanUuids, EDataType.PCShortSublinks);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.指南);
+                ProcessPlanBatches(aPlanUuids, EDataType.Guides);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.图片);
+                ProcessPlanBatches(aPlanUuids, EDataType.Image);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
@@ -145,67 +145,67 @@ namespace Editor.BLL.Online.Upload
         {
             // Eleven independent checks over the same group ids. Each adds one progress unit when
             // finished, so totalCount needs eleven units for this call.
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ScanIdeaBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ValidateSublinkBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessPhoneBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessGuideLinkBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessChunks(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessChunksBatch(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessIdBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessTaskBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessPlanBatches2(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessSublinkBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessPlanBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
@@ -219,69 +219,69 @@ namespace Editor.BLL.Online.Upload
         {
             // Runs the same eleven data types as the plan version, but over group ids through
             // ProcessGroupBatches. Each type contributes one progress unit.
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.创意);
+                ProcessGroupBatches(aGroupUuid, EDataType.Idea);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.关键词);
+                ProcessGroupBatches(aGroupUuid, EDataType.Keyword);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.子链);
+                ProcessGroupBatches(aGroupUuid, EDataType.Sublink);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.移动子链);
+                ProcessGroupBatches(aGroupUuid, EDataType.Links);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.电话);
+                ProcessGroupBatches(aGroupUuid, EDataType.Phone);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.列表);
+                ProcessGroupBatches(aGroupUuid, EDataType.Lists);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.橱窗);
+                ProcessGroupBatches(aGroupUuid, EDataType.Windows);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.移动短子链);
+                ProcessGroupBatches(aGroupUuid, EDataType.MobileShortSublinks);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.短子链);
+                ProcessGroupBatches(aGroupUuid, EDataType.PCShortSublinks);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.指南);
+                ProcessGroupBatches(aGroupUuid, EDataType.Guides);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.图片);
+                ProcessGroupBatches(aGroupUuid, EDataType.Image);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });

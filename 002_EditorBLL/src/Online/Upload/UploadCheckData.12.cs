@@ -18,6 +18,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // All three conditions are joined with And: the row's task must be in taskUuid,
                 // its type must be ManagementTag, and its tag must equal Criteria.aType.
+#if UPLOAD_TAG_TABLE // 标记表（JW_Tag、BTag）属另一代，本库无此表
                 List<SqlWhere> _Where = new List<SqlWhere>();
 
                 SqlWhere _PTaskUUID = DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And,
@@ -45,6 +46,7 @@ namespace Editor.BLL.Online.Upload
                     // read before the failure.
                     Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
+#endif
             }
 
             /// <summary>
@@ -52,6 +54,7 @@ namespace Editor.BLL.Online.Upload
             /// </summary>
             internal void ReadTags(DbDataReader _Reader)
             {
+#if UPLOAD_TAG_TABLE // 标记表（JW_Tag、BTag）属另一代，本库无此表
                 while (_Reader.Read())
                 {
                     MTag _model = new MTag();
@@ -63,6 +66,7 @@ namespace Editor.BLL.Online.Upload
                     _PlanUUID[_model.PlanUUID] = _model.PlanUUID;
                     _GroupUUID[_model.GroupUUID] = _model.GroupUUID;
                 }
+#endif
             }
         }
 

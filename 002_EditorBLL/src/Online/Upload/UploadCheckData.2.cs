@@ -91,6 +91,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 /** 读取明细是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
                 EUploadDataType _DataType = EUploadDataType.Lists;
@@ -117,6 +118,7 @@ namespace Editor.BLL.Online.Upload
                         }
 
                     }, _SqlColumn);
+#endif
             }
             catch (Exception ex)
             {
@@ -235,6 +237,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 // Both dictionaries serve as concurrent sets. Only their Keys are read afterwards,
                 // so the stored values are never used.
                 ConcurrentDictionary<long, long> _DicParentGroup = new ConcurrentDictionary<long, long>();
@@ -281,6 +284,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     ScanGroupBatches(_DicParentGroup.Keys.ToList());
                 }
+#endif
             }
             catch (Exception ex)
             {
@@ -343,6 +347,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 /** 读取创意是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
                 EUploadDataType _DataType = EUploadDataType.Links;
@@ -365,6 +370,7 @@ namespace Editor.BLL.Online.Upload
                               }
                           }
                       }, _SqlColumn);
+#endif
             }
             catch (Exception ex)
             {
@@ -470,6 +476,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 // Used as sets, the same way as in CollectListParentIds. Only the keys matter.
                 ConcurrentDictionary<long, long> _DicParentGroup = new ConcurrentDictionary<long, long>();
                 ConcurrentDictionary<long, long> _DicParentPlan = new ConcurrentDictionary<long, long>();
@@ -509,6 +516,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     ScanGroupBatches(_DicParentGroup.Keys.ToList());
                 }
+#endif
             }
             catch (Exception ex)
             {
@@ -571,6 +579,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 /** 读取明细是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
                 EUploadDataType _DataType = EUploadDataType.PCShortSublinks;
@@ -593,6 +602,7 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     }, _SqlColumn);
+#endif
             }
             catch (Exception ex)
             {
@@ -697,6 +707,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 // Used as sets. Only the keys are read afterwards.
                 ConcurrentDictionary<long, long> _DicParentGroup = new ConcurrentDictionary<long, long>();
                 ConcurrentDictionary<long, long> _DicParentPlan = new ConcurrentDictionary<long, long>();
@@ -736,6 +747,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     ScanGroupBatches(_DicParentGroup.Keys.ToList());
                 }
+#endif
             }
             catch (Exception ex)
             {

@@ -26,6 +26,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
 				var _HasPermission = Permission_AdvancedCreative();
                 var _DataType = EUploadDataType.MobileShortSublinks;
 				var _SqlColumn = new SqlColumn[] {
@@ -57,6 +58,7 @@ namespace Editor.BLL.Online.Upload
                     // are reported only through the tip collection.
                     return true;
                 }, _SqlColumn);
+#endif
             }
             catch (Exception e)
             {
@@ -173,6 +175,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
                 // ConcurrentDictionary serves as a thread-safe set, because the reader callbacks
                 // of several batches add to it at the same time. The values are unused.
                 var _DicParentGroup = new ConcurrentDictionary<long, long>();
@@ -223,6 +226,7 @@ namespace Editor.BLL.Online.Upload
                 if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
                 if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
+#endif
             }
             catch (Exception e)
             {
@@ -272,6 +276,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
 				var _HasPermission = Permission_AdvancedCreative();
                 var _DataType = EUploadDataType.ShortGuides;
 				var _SqlColumn = new SqlColumn[] {
@@ -298,6 +303,7 @@ namespace Editor.BLL.Online.Upload
                     }
                     return true;
                 }, _SqlColumn);
+#endif
             }
             catch (Exception e)
             {
@@ -397,6 +403,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
                 var _DicParentGroup = new ConcurrentDictionary<long, long>();
                 var _DicParentPlan = new ConcurrentDictionary<long, long>();
 
@@ -440,6 +447,7 @@ namespace Editor.BLL.Online.Upload
                 if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
                 if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
+#endif
             }
             catch (Exception e)
             {
@@ -489,6 +497,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
                 var _DataType = EUploadDataType.Phone;
 				// Phones also read IsMobile. The column list is passed with the query, so the
 				// phone row model is built from this set.
@@ -517,6 +526,7 @@ namespace Editor.BLL.Online.Upload
                     }
                     return true;
                 }, _SqlColumn);
+#endif
             }
             catch (Exception e)
             {
@@ -618,6 +628,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
                 var _DicParentGroup = new ConcurrentDictionary<long, long>();
                 var _DicParentPlan = new ConcurrentDictionary<long, long>();
 
@@ -660,6 +671,7 @@ namespace Editor.BLL.Online.Upload
                 if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
                 if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
+#endif
             }
             catch (Exception e)
             {

@@ -32,7 +32,7 @@ namespace Editor.BLL.Online.Upload
             {
                 var checker = new SublinkRowChecker();
                 checker.Owner = this;
-                checker._DataType = EUploadDataType.SubLink;
+                checker._DataType = EUploadDataType.Sublink;
                 // The same array instance is kept on the checker and handed to the reader. This
                 // keeps the columns read and the columns the checker expects from drifting apart,
                 // so change the column list here only.
@@ -490,7 +490,7 @@ namespace Editor.BLL.Online.Upload
                 Pro.Common.MyTools.CountIncrement(ref this.processedCount);
                 taskCommand.ReportValue(this.processedCount, this.totalCount, null);
                 // Every stage and plan step shares this one runner and its aPlanUuids list.
-                NewParallel.Invoke(new Action[]
+                Parallel.Invoke(new Action[]
                 {
                     runner.RunStageOne,
                     runner.RunStageTwo,
@@ -522,7 +522,7 @@ namespace Editor.BLL.Online.Upload
             runner.aGroupUuids = lstGroupUuids;
             try
             {
-                NewParallel.Invoke(new Action[]
+                Parallel.Invoke(new Action[]
                 {
                     runner.CheckGroupStepOne,
                     runner.CheckGroupStepTwo,

@@ -232,7 +232,7 @@ namespace Editor.BLL.Online.Upload
                 if (null != account)
                 {
                     // The tag check is keyed by the account key converted to a long.
-                    CheckTagData(dataType, Editor.Domain.CommEnum.ETagType.GpSpId , Pro.Common.MyConvert.ToLong(accountKey.Key));
+                    CheckTagData(dataType, Editor.Domain.CommEnum.ETagType.Update , Pro.Common.MyConvert.ToLong(accountKey.Key));
                 }
                 else
                 {

@@ -32,6 +32,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_TAG_TABLE // 标记表（JW_Tag、BTag）与其数据类型（IdPackage、CPackage…）属另一代，本库无此表
                 Boolean bcan = true;
 
                 // These five types need no extra permission. Every other type is gated by
@@ -162,6 +163,7 @@ namespace Editor.BLL.Online.Upload
                     }
                 }
                 #endregion
+#endif
 
                 // Progress counts input ids, not tag rows. With 3 ids and 5 tag rows,
                 // processedCount rises by 3. It only rises when the selected type matches
@@ -192,6 +194,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_TAG_TABLE // 标记表（JW_Tag、BTag）与其数据类型（IdPackage、CPackage…）属另一代，本库无此表
                 Boolean bcan = true;
 
                 if (xDataType == EDataType.Account ||
@@ -308,6 +311,7 @@ namespace Editor.BLL.Online.Upload
                     }
                 }
                 #endregion
+#endif
 
                 // This adds one step per id, and only for the selected type.
                 foreach (Int64 id in uuids)
@@ -336,6 +340,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_TAG_TABLE // 标记表（JW_Tag、BTag）与其数据类型（IdPackage、CPackage…）属另一代，本库无此表
                 Boolean bcan = true;
 
                 if (xDataType == EDataType.Account ||
@@ -445,6 +450,7 @@ namespace Editor.BLL.Online.Upload
                     }
                 }
                 #endregion
+#endif
 
                 // Progress counts input ids, not the tag rows found.
                 foreach (Int64 id in uuids)
@@ -477,13 +483,14 @@ namespace Editor.BLL.Online.Upload
             {
                 switch (inputVaue)
                 {
-                    case EDataType.Campaign:
-                        return EUploadDataType.Campaign;
+                    case EDataType.Plan:
+                        return EUploadDataType.Plan;
                     case EDataType.Group:
                         return EUploadDataType.Group;
                     case EDataType.Idea:
                         return EUploadDataType.Idea;
 
+#if UPLOAD_TAG_TABLE
                     case EDataType.IdPackage:
                         return EUploadDataType.IdPackage;
 
@@ -492,8 +499,10 @@ namespace Editor.BLL.Online.Upload
 
                     case EDataType.Area:
                         return EUploadDataType.Area;
+#endif
                     case EDataType.Keyword:
                         return EUploadDataType.Keyword;
+#if UPLOAD_TAG_TABLE
 
                     case EDataType.IdLink:
                         return EUploadDataType.IdLink;
@@ -511,6 +520,7 @@ namespace Editor.BLL.Online.Upload
 
                     case EDataType.TerminalType:
                         return EUploadDataType.TerminalType;
+#endif
 
                     default:
                         return EUploadDataType.Account;

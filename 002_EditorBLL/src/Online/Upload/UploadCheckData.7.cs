@@ -81,7 +81,7 @@ namespace Editor.BLL.Online.Upload
                         // Each lookup asks for a single column bound to the name-like property of
                         // that table, so only that field of the returned model should be read
                         // here.
-                        var planm = BPlan.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MPlan.Prop_Name.GetAttachBinderData(), TableName = JW_Plan.TableName }
+                        var planm = BPlan.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Plan.Name, TableName = JW_Plan.TableName }
                             );
                         if (null != planm)
                         {
@@ -91,7 +91,7 @@ namespace Editor.BLL.Online.Upload
                     case EDataType.Group:
                         // For groups the name column is the group's own name property, read the
                         // same way as for plans.
-                        var groupm = BGroup.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MGroup.Prop_Name.GetAttachBinderData(), TableName = JW_Group.TableName });
+                        var groupm = BGroup.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Group.Name, TableName = JW_Group.TableName });
                         if (null != groupm)
                         {
                             result = groupm.Name;
@@ -100,7 +100,7 @@ namespace Editor.BLL.Online.Upload
                     case EDataType.Keyword:
                         // Keywords have no name column; the keyword text in Word stands in as the
                         // display name.
-                        var km = BKeyword.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MKeyword.Prop_Word.GetAttachBinderData(), TableName = JW_Keyword.TableName });
+                        var km = BKeyword.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Keyword.Word, TableName = JW_Keyword.TableName });
                         if (null != km)
                         {
                             result = km.Word;
@@ -108,7 +108,7 @@ namespace Editor.BLL.Online.Upload
                         break;
                     case EDataType.Idea:
                         // Ideas use the title as their display name.
-                        var im = BIdea.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MIdea.Prop_Title.GetAttachBinderData(), TableName = JW_Idea.TableName });
+                        var im = BIdea.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Idea.Title, TableName = JW_Idea.TableName });
                         if (null != im)
                         {
                             result = im.Title;
@@ -116,7 +116,7 @@ namespace Editor.BLL.Online.Upload
                         break;
                     case EDataType.Phone:
                         // Phones use the number itself as their display name.
-                        var pm = BPhone.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MPhone.Prop_Num.GetAttachBinderData(), TableName = JW_Phone.TableName });
+                        var pm = BPhone.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Phone.Num, TableName = JW_Phone.TableName });
                         if (null != pm)
                         {
                             result = pm.Num;
@@ -124,7 +124,7 @@ namespace Editor.BLL.Online.Upload
                         break;
                     case EDataType.Sublink:
                         // Sublinks use their description as their display name.
-                        var sm = BSublink.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = MSublink.Prop_Desc.GetAttachBinderData(), TableName = JW_Sublink.TableName });
+                        var sm = BSublink.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Sublink.Desc, TableName = JW_Sublink.TableName });
                         if (null != sm)
                         {
                             result = sm.Desc;
@@ -154,7 +154,7 @@ namespace Editor.BLL.Online.Upload
                 // succeeds, so a missing account permission, a details object of another type or
                 // an unset AC flag all give false.
                 bool ds = false;
-                ResPermissions sm = Factory.AccountManager.GetPermission();
+                ResPermissions sm = Factory.AccountManager.GetPermission(EProduct.Editor);
                 if (null != sm)
                 {
                     // The details are cast with "as", so permission details of any other type
@@ -162,7 +162,7 @@ namespace Editor.BLL.Online.Upload
                     PermissionQH360Edit ssm = sm.Details as PermissionQH360Edit;
                     if (null != ssm)
                     {
-                        if (ssm.AC)
+                        if (ssm.AC != 0)
                         {
                             ds = true;
                         }

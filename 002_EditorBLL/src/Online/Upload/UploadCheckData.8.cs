@@ -220,7 +220,7 @@ namespace Editor.BLL.Online.Upload
                                     // UUID, with a label of the form "<type>_<window type>". Later
                                     // rows that use this id as their group or plan are then
                                     // skipped. A failed modified record is not added.
-                                    WindowsChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.EUploadDataTypeWindows.GetAttachBinderData();
+                                    WindowsChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.Windows.GetAttachBinderData();
                                     WindowsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
@@ -349,7 +349,7 @@ namespace Editor.BLL.Online.Upload
                                 {
                                     // Records the failed new guide's UUID so dependent rows are
                                     // skipped. Modified failures are not recorded.
-                                    GuidesChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.EUploadDataTypeGuide.GetAttachBinderData();
+                                    GuidesChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.Guides.GetAttachBinderData();
                                     GuidesChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
@@ -479,7 +479,7 @@ namespace Editor.BLL.Online.Upload
                                     // Only failures of new lists go into idNameMap, under
                                     // "<type>_<list type>", which blocks rows that reference this
                                     // UUID.
-                                    ListsChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.EUploadDataTypeList.GetAttachBinderData();
+                                    ListsChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.Lists.GetAttachBinderData();
                                     ListsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }

@@ -87,7 +87,7 @@ namespace Editor.BLL.Online.Upload
                                 // later row whose group or plan UUID equals this UUID is then
                                 // skipped by the check above. The value combines the data type's
                                 // binder text with the domain type's binder text.
-                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.P2P组件域名国内.GetAttachBinderData()}";
+                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.Links.GetAttachBinderData()}";
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem);
                             }
                             else
@@ -128,11 +128,9 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.And, CSettingWebPath.jUQfkfAtUb9RyT, taskUuid);
-                var _WhereIsDelete1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(ESqlConnectionSign.And, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, taskUuid);
 
                 _List1.Add(_WhereTaskUUID1_1);
-                _List1.Add(_WhereIsDelete1_1);
 
                 // Errors are printed and swallowed, so the caller continues with whatever parent
                 // keys were collected before the failure, possibly none.
@@ -142,7 +140,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception _Exception)
                 {
-                    MainSDK.WindowMain.WindowSDK.Print.Error(_Exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Exception);
                 }
             }
 
@@ -208,7 +206,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 // A LAN failure marks this sublink's UUID as failed, under the PC
                                 // short-link domain binder text; NetDisk failures below do not.
-                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.PC短链接域名.GetAttachBinderData()}";
+                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.PCShortSublinks.GetAttachBinderData()}";
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem);
                             }
                             else
@@ -250,11 +248,9 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
-                var _WhereIsDelete = DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(ESqlConnectionSign.And, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And , JW_MobileShortSublinks.UUID , taskUuid);
 
                 _List1.Add(_WhereTaskUUID1);
-                _List1.Add(_WhereIsDelete);
 
                 // A failed query is printed only; the parent dictionaries stay as filled up to
                 // that point.
@@ -264,7 +260,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception _Exception)
                 {
-                    MainSDK.WindowMain.WindowSDK.Print.Error(_Exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Exception);
                 }
             }
 
@@ -326,7 +322,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 // Only LAN failures are recorded in idNameMap, under the mobile
                                 // short-link domain binder text.
-                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.手机短链接域名.GetAttachBinderData()}";
+                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.MobileShortSublinks.GetAttachBinderData()}";
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem);
                             }
                             else
@@ -370,11 +366,9 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID2 = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
-                var _WhereIsDelete = DalFactory.EditorDB.ShortGuides.GetWhereEqual(ESqlConnectionSign.And, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID2 = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And , JW_ShortGuides.UUID , taskUuid);
 
                 _List1.Add(_WhereTaskUUID2);
-                _List1.Add(_WhereIsDelete);
 
                 try
                 {
@@ -382,7 +376,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception _Exception)
                 {
-                    MainSDK.WindowMain.WindowSDK.Print.Error(_Exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Exception);
                 }
             }
 
@@ -444,7 +438,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 // A LAN failure marks this guide's UUID as failed, using the guide
                                 // domain binder text.
-                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.Url引导域名.GetAttachBinderData()}";
+                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.ShortGuides.GetAttachBinderData()}";
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem);
                             }
                             else
@@ -485,11 +479,9 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID3 = DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.And , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
-                var _WhereIsDelete = DalFactory.EditorDB.Phone.GetWhereEqual(ESqlConnectionSign.And, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID3 = DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.And , JW_Phone.UUID , taskUuid);
 
                 _List1.Add(_WhereTaskUUID3);
-                _List1.Add(_WhereIsDelete);
 
                 // Errors are printed and swallowed, leaving the parent dictionaries partly filled.
                 try
@@ -498,7 +490,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception _Exception)
                 {
-                    MainSDK.WindowMain.WindowSDK.Print.Error(_Exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Exception);
                 }
             }
 

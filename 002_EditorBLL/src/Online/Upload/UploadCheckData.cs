@@ -61,41 +61,37 @@ namespace Editor.BLL.Online.Upload
 
                 switch (selectResult.DataType)
                 {
-                    case EDataType.Campaign:
+                    case EDataType.Plan:
                         // Campaign adds twelve extra progress units on top of its ids.
                         totalCount += 12;
                         break;
-                    case EDataType.Plan:
+                    case EDataType.Group:
                         // Plan adds eleven extra progress units on top of its ids.
                         totalCount += 11;
                         break;
                     // The other types add no extra units, so their total is only the id count plus
                     // the optional account unit.
-                    case EDataType.Group:
+                    case EDataType.Idea:
                         break;
                     case EDataType.Keyword:
                         break;
-                    case EDataType.Creative:
+                    case EDataType.Phone:
                         break;
-                    case EDataType.Idea:
+                    case EDataType.ShortGuides:
                         break;
-                    case EDataType.Window:
+                    case EDataType.Windows:
                         break;
-                    case EDataType.WindowLayout:
+                    case EDataType.Guides:
                         break;
-                    case EDataType.Site:
+                    case EDataType.Links:
                         break;
-                    case EDataType.Mobile:
+                    case EDataType.Lists:
                         break;
-                    case EDataType.CreativePC:
+                    case EDataType.PCShortSublinks:
                         break;
-                    case EDataType.CreativeMobile:
+                    case EDataType.Sublink:
                         break;
-                    case EDataType.WindowPC:
-                        break;
-                    case EDataType.WindowMobile:
-                        break;
-                    case EDataType.AdvancedCreativePC:
+                    case EDataType.MobileShortSublinks:
                         break;
                 }
 
@@ -113,46 +109,46 @@ namespace Editor.BLL.Online.Upload
                 {
                     switch (selectResult.DataType)
                     {
-                        case EDataType.Campaign:
+                        case EDataType.Plan:
                             // Campaign and Plan also pass UploadSubset, which limits which child
                             // kinds are checked. The other types pass only their ids.
-                            ApplyGroups(selectResult.UuidList, selectResult.UploadSubset);
-                            break;
-                        case EDataType.Plan:
-                            ApplyWindows(selectResult.UuidList, selectResult.UploadSubset);
+                            RunGroupChecks(selectResult.UuidList, selectResult.UploadSubset);
                             break;
                         case EDataType.Group:
-                            ApplyGuides(selectResult.UuidList, EDataType.Group);
-                            break;
-                        case EDataType.Keyword:
-                            ApplyGuides(selectResult.UuidList, EDataType.Keyword);
-                            break;
-                        case EDataType.Creative:
-                            ApplyGuides(selectResult.UuidList, EDataType.Creative);
+                            RunPlanChecks(selectResult.UuidList, selectResult.UploadSubset);
                             break;
                         case EDataType.Idea:
-                            ApplyGuides(selectResult.UuidList, EDataType.Idea);
+                            CheckByType(selectResult.UuidList, EDataType.Idea);
                             break;
-                        case EDataType.Site:
-                            ApplyGuides(selectResult.UuidList, EDataType.Site);
+                        case EDataType.Keyword:
+                            CheckByType(selectResult.UuidList, EDataType.Keyword);
                             break;
-                        case EDataType.Mobile:
-                            ApplyGuides(selectResult.UuidList, EDataType.Mobile);
+                        case EDataType.Phone:
+                            CheckByType(selectResult.UuidList, EDataType.Phone);
                             break;
-                        case EDataType.CreativeMobile:
-                            ApplyGuides(selectResult.UuidList, EDataType.CreativeMobile);
+                        case EDataType.ShortGuides:
+                            CheckByType(selectResult.UuidList, EDataType.ShortGuides);
                             break;
-                        case EDataType.CreativePC:
-                            ApplyGuides(selectResult.UuidList, EDataType.CreativePC);
+                        case EDataType.Windows:
+                            CheckByType(selectResult.UuidList, EDataType.Windows);
                             break;
-                        case EDataType.WindowPC:
-                            ApplyGuides(selectResult.UuidList, EDataType.WindowPC);
+                        case EDataType.Guides:
+                            CheckByType(selectResult.UuidList, EDataType.Guides);
                             break;
-                        case EDataType.WindowMobile:
-                            ApplyGuides(selectResult.UuidList, EDataType.WindowMobile);
+                        case EDataType.Lists:
+                            CheckByType(selectResult.UuidList, EDataType.Lists);
                             break;
-                        case EDataType.AdvancedCreativePC:
-                            ApplyGuides(selectResult.UuidList, EDataType.AdvancedCreativePC);
+                        case EDataType.Links:
+                            CheckByType(selectResult.UuidList, EDataType.Links);
+                            break;
+                        case EDataType.PCShortSublinks:
+                            CheckByType(selectResult.UuidList, EDataType.PCShortSublinks);
+                            break;
+                        case EDataType.Sublink:
+                            CheckByType(selectResult.UuidList, EDataType.Sublink);
+                            break;
+                        case EDataType.MobileShortSublinks:
+                            CheckByType(selectResult.UuidList, EDataType.MobileShortSublinks);
                             break;
                         default: break;
                     }
@@ -161,43 +157,43 @@ namespace Editor.BLL.Online.Upload
                 {
                     switch (selectResult.DataType)
                     {
-                        case EDataType.Campaign:
-                            GuidesWithCampaignKeyword(selectResult.UuidList, selectResult.UploadSubset);
-                            break;
                         case EDataType.Plan:
-                            GuidesWithWindowKeyword(selectResult.UuidList, selectResult.UploadSubset);
+                            CheckPlans(selectResult.UuidList, selectResult.UploadSubset);
                             break;
                         case EDataType.Group:
-                            GuidesWithJoinSelect(selectResult.UuidList);
-                            break;
-                        case EDataType.Keyword:
-                            GuidesWithKeyword(selectResult.UuidList);
-                            break;
-                        case EDataType.Creative:
-                            CheckSublinkParentBatches(selectResult.UuidList);
+                            CheckAll(selectResult.UuidList, selectResult.UploadSubset);
                             break;
                         case EDataType.Idea:
+                            ValidateGroupBatches(selectResult.UuidList);
+                            break;
+                        case EDataType.Keyword:
+                            ScanKeywordBatches(selectResult.UuidList);
+                            break;
+                        case EDataType.Phone:
+                            CheckSublinkParentBatches(selectResult.UuidList);
+                            break;
+                        case EDataType.ShortGuides:
                             CheckGuideParentBatches(selectResult.UuidList);
                             break;
-                        case EDataType.Site:
+                        case EDataType.Windows:
                             ProcessDataType10(selectResult.UuidList);
                             break;
-                        case EDataType.Mobile:
+                        case EDataType.Guides:
                             ProcessDataType11(selectResult.UuidList);
                             break;
-                        case EDataType.CreativeMobile:
+                        case EDataType.Lists:
                             ProcessDataType13(selectResult.UuidList);
                             break;
-                        case EDataType.CreativePC:
-                            ProcessDataType12(selectResult.UuidList);
+                        case EDataType.Links:
+                            ProcessLinkIdsWithParents(selectResult.UuidList);
                             break;
-                        case EDataType.WindowPC:
-                            ProcessDataType14(selectResult.UuidList);
+                        case EDataType.PCShortSublinks:
+                            ProcessShortSublinkIdsWithParents(selectResult.UuidList);
                             break;
-                        case EDataType.WindowMobile:
-                            ProcessDataType15(selectResult.UuidList);
+                        case EDataType.Sublink:
+                            RunSublinkChecks(selectResult.UuidList);
                             break;
-                        case EDataType.AdvancedCreativePC:
+                        case EDataType.MobileShortSublinks:
                             CheckIdsInBatches(selectResult.UuidList);
                             break;
                         default:
