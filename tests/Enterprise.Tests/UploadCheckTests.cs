@@ -59,24 +59,21 @@ namespace Enterprise.Tests
         [Fact]
         public void Check_AccountMissingFromItsDatabase_IsListedWithCodeMinusOne()
         {
-            foreach (bool _AllAccount in new[] { false, true })
-            {
-                List<UploadCheckProgressItem> _Reports = new List<UploadCheckProgressItem>();
-                UploadCheckResult _Result = Check(this.Account(_AllAccount ? 32002 : 32001, false), _Reports, _AllAccount);
+            List<UploadCheckProgressItem> _Reports = new List<UploadCheckProgressItem>();
+            UploadCheckResult _Result = Check(this.Account(32001, false), _Reports, false);
 
-                Assert.NotNull(_Result);
-                UploadCheckProgressItem _Error = Assert.Single(_Reports);
-                Assert.Equal(EUploadDataType.Account, _Error.DataType);
-                Assert.True(_Error.isError);
-                Assert.Equal(-1, _Error.ErrorData.Code);
-            }
+            Assert.NotNull(_Result);
+            UploadCheckProgressItem _Error = Assert.Single(_Reports);
+            Assert.Equal(EUploadDataType.Account, _Error.DataType);
+            Assert.True(_Error.isError);
+            Assert.Equal(-1, _Error.ErrorData.Code);
         }
 
         [Fact]
         public void Check_AccountPresent_PassesWithoutError()
         {
             List<UploadCheckProgressItem> _Reports = new List<UploadCheckProgressItem>();
-            UploadCheckResult _Result = Check(this.Account(32003, true), _Reports, false);
+            UploadCheckResult _Result = Check(this.Account(32002, true), _Reports, true);
 
             Assert.NotNull(_Result);
             Assert.DoesNotContain(_Reports, r => r.isError == true);

@@ -232,7 +232,7 @@ namespace Editor.BLL.Online.Upload
                 if (null != account)
                 {
                     // The tag check is keyed by the account key converted to a long.
-                    CheckTagData(dataType, Editor.Domain.CommEnum.ETagType.Update , Pro.Common.MyConvert.ToLong(accountKey.Key));
+                    CheckUploadTags(new global::System.Collections.Generic.List<long> { Pro.Common.MyConvert.ToLong(accountKey.Key) }, Editor.Domain.CommEnum.EDataType.Account);
                 }
                 else
                 {

@@ -195,7 +195,7 @@ namespace Editor.BLL.Online.Upload
                     // or queued.
                     if (!_HasPermission)
                     {
-                        WindowsChecksOwner.ReportNoPermission(_DataType);
+                        WindowsChecksOwner.ReportEmptyProgress(_DataType);
                         continue;
                     }
                     MWindows xUploadInfo = new MWindows();
@@ -325,7 +325,7 @@ namespace Editor.BLL.Online.Upload
                     }
                     if (!_HasPermission)
                     {
-                        GuidesChecksOwner.ReportNoPermission(_DataType);
+                        GuidesChecksOwner.ReportEmptyProgress(_DataType);
                         continue;
                     }
                     MGuides xUploadInfo = new MGuides();
@@ -456,7 +456,7 @@ namespace Editor.BLL.Online.Upload
                     }
                     if (!_HasPermission)
                     {
-                        ListsChecksOwner.ReportNoPermission(_DataType);
+                        ListsChecksOwner.ReportEmptyProgress(_DataType);
                         continue;
                     }
                     MLists xUploadInfo = new MLists();

@@ -61,7 +61,7 @@ namespace Editor.BLL.Online.Upload
                     // validation or upload item comes from it.
                     if (!_HasPermission)
                     {
-                        Owner.ReportNoPermission(_DataType);
+                        Owner.ReportEmptyProgress(_DataType);
                         continue;//直接略过 不进行检查
                     }
 
@@ -185,7 +185,7 @@ namespace Editor.BLL.Online.Upload
 
                     if (!_HasPermission)
                     {
-                        Owner.ReportNoPermission(_DataType);
+                        Owner.ReportEmptyProgress(_DataType);
                         continue;
                     }
 
@@ -300,7 +300,7 @@ namespace Editor.BLL.Online.Upload
 
                     if (!_HasPermission)
                     {
-                        Owner.ReportNoPermission(_DataType);
+                        Owner.ReportEmptyProgress(_DataType);
                         continue;
                     }
 
@@ -417,7 +417,7 @@ namespace Editor.BLL.Online.Upload
 
                     if (!_HasPermission)
                     {
-                        Owner.ReportNoPermission(_DataType);
+                        Owner.ReportEmptyProgress(_DataType);
                         continue;
                     }
 

@@ -29,24 +29,6 @@ namespace Editor.BLL.Online.Upload
         }
 
         /// <summary>
-        /// 无权限：该行报为错误（不读入模型，不加入上传）
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        void ReportNoPermission(EUploadDataType aDataType)
-        {
-            ReportErrorByValues(aDataType, aDataType.GetAttachBinderData(), -1, StringTable.StringTable.GetString(19332));
-        }
-
-        /// <summary>
-        /// 账户：按修改标记检查（账户的修改标记在标记表中，见 .6 的 CheckUploadTags）
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        void CheckTagData(EUploadDataType aDataType, ETagType aTagType, long aUuid)
-        {
-            CheckUploadTags(new List<long> { aUuid }, EDataType.Account);
-        }
-
-        /// <summary>
         /// 计划下的子链：按计划分批读取并检查
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

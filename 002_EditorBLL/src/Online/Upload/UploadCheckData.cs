@@ -51,8 +51,8 @@ namespace Editor.BLL.Online.Upload
                 // once.
                 processedCount = 0;
                 // The progress total is one unit per selected id, plus one for the account check,
-                // plus fixed extra steps for Campaign and Plan. For example, 100 ids with an
-                // account on Campaign gives 100 + 1 + 12 = 113.
+                // plus fixed extra steps for the plan and group paths. For example, 100 ids with an
+                // account on the plan path gives 100 + 1 + 12 = 113.
                 totalCount = selectResult.UuidList.Count;
                 if (selectResult.HasAccount)
                 {
@@ -62,11 +62,11 @@ namespace Editor.BLL.Online.Upload
                 switch (selectResult.DataType)
                 {
                     case EDataType.Plan:
-                        // Campaign adds twelve extra progress units on top of its ids.
+                        // The plan path adds twelve extra progress units on top of its ids.
                         totalCount += 12;
                         break;
                     case EDataType.Group:
-                        // Plan adds eleven extra progress units on top of its ids.
+                        // The group path adds eleven extra progress units on top of its ids.
                         totalCount += 11;
                         break;
                     // The other types add no extra units, so their total is only the id count plus
@@ -110,7 +110,7 @@ namespace Editor.BLL.Online.Upload
                     switch (selectResult.DataType)
                     {
                         case EDataType.Plan:
-                            // Campaign and Plan also pass UploadSubset, which limits which child
+                            // The plan and group paths also pass UploadSubset, which limits which child
                             // kinds are checked. The other types pass only their ids.
                             RunGroupChecks(selectResult.UuidList, selectResult.UploadSubset);
                             break;
