@@ -91,34 +91,32 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 /** 读取明细是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
                 EUploadDataType _DataType = EUploadDataType.Lists;
                 SqlColumn[] _SqlColumn = new SqlColumn[] { 				new SqlColumn{ColumnName=StringTable.StringTable.GetString(19130)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19108)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(12488)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19150)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19160)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19186)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19214)}			};
                 BLists.GetDataReader(taskCommand.Key,
-                    whereList, null, null, m =>
+                    whereList, null, null, _Reader =>
                     {
-                        /** 设置验证结果 */
-                        UploadCheckErrorItem _UploadError;
-                        // UploadCheckErrorInfo and the flags are instance state. Entries are added
-                        // under the list's SyncRoot lock. The flags are only ever set to true
-                        // here, so writes from concurrent callbacks cannot clear one another.
-                        if (!ValidateListRecord(_DataType, m,
-                            out _UploadError))
+                        while (_Reader.Read())
                         {
-                            HasValidateError = true;
-                            HasListValidateError = true;
-                            // Any other code that adds to UploadCheckErrorInfo has to lock the
-                            // same SyncRoot, or concurrent adds can corrupt the list.
-                            lock (((ICollection)UploadCheckResultItems.UploadCheckErrorInfo).SyncRoot)
+                            MLists m = new MLists();
+                            BLists.ReaderToModel(_Reader, m, _SqlColumn);
+                            /** 设置验证结果 */
+                            UploadCheckErrorItem _UploadError;
+                            // UploadCheckErrorInfo and the flags are instance state. Entries are added
+                            // under the list's SyncRoot lock. The flags are only ever set to true
+                            // here, so writes from concurrent callbacks cannot clear one another.
+                            if (!ValidateListRecord(_DataType, m,
+                                out _UploadError))
                             {
-                                UploadCheckResultItems.UploadCheckErrorInfo.Add(_UploadError);
+                                // Any other code that adds to UploadCheckErrorInfo has to lock the
+                                // same SyncRoot, or concurrent adds can corrupt the list.
+                                ReportErrorItem(_DataType, _UploadError);
                             }
-                        }
 
+                        }
                     }, _SqlColumn);
-#endif
             }
             catch (Exception ex)
             {
@@ -237,7 +235,6 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 // Both dictionaries serve as concurrent sets. Only their Keys are read afterwards,
                 // so the stored values are never used.
                 ConcurrentDictionary<long, long> _DicParentGroup = new ConcurrentDictionary<long, long>();
@@ -250,27 +247,27 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(dus, __sublinkIds =>
                 {
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    whereList.Add(new SqlWhere
-                    {
-                        ColumnName = EditorSysMapKeysFields.subLinkId,
-                        Operator = SqlWhere.Operators.In,
-                        Value = __sublinkIds
-                    });
+                    whereList.Add(Factory.DalFactory.EditorDB.Links.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Links.UUID, __sublinkIds));
 
-                    MLinks.GetToCallBack(taskCommand.Key,
-                       whereList, null, null, m =>
+                    BLinks.GetDataReader(taskCommand.Key,
+                       whereList, null, null, _Reader =>
                        {
-                           // ContainsKey followed by the indexer is not atomic, so two threads can
-                           // both write the same key. That changes only the unused value, never
-                           // the key set. For example, sublinks 7 and 9 in group 40 leave one key
-                           // 40 with value 7 or 9.
-                           if (!_DicParentGroup.ContainsKey(m.AdgroupId))
+                           while (_Reader.Read())
                            {
-                               _DicParentGroup[m.AdgroupId] = m.SubLinkId;
-                           }
-                           if (!_DicParentPlan.ContainsKey(m.CampaignId))
-                           {
-                               _DicParentPlan[m.CampaignId] = m.AdgroupId;
+                               MLinks m = new MLinks();
+                               BLinks.ReaderToModel(_Reader, m, _SqlColumn);
+                               // ContainsKey followed by the indexer is not atomic, so two threads can
+                               // both write the same key. That changes only the unused value, never
+                               // the key set. For example, sublinks 7 and 9 in group 40 leave one key
+                               // 40 with value 7 or 9.
+                               if (!_DicParentGroup.ContainsKey(m.GroupUUID))
+                               {
+                                   _DicParentGroup[m.GroupUUID] = m.UUID;
+                               }
+                               if (!_DicParentPlan.ContainsKey(m.PlanUUID))
+                               {
+                                   _DicParentPlan[m.PlanUUID] = m.GroupUUID;
+                               }
                            }
                        }, _SqlColumn);
                 });
@@ -284,7 +281,6 @@ namespace Editor.BLL.Online.Upload
                 {
                     ScanGroupBatches(_DicParentGroup.Keys.ToList());
                 }
-#endif
             }
             catch (Exception ex)
             {
@@ -347,30 +343,28 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 /** 读取创意是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
                 EUploadDataType _DataType = EUploadDataType.Links;
                 SqlColumn[] _SqlColumn = new SqlColumn[] { 				new SqlColumn{ColumnName=StringTable.StringTable.GetString(19130)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19108)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(12488)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19150)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19160)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19186)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19214)}			};
                 BLinks.GetDataReader(taskCommand.Key,
-                      whereList, null, null, m =>
+                      whereList, null, null, _Reader =>
                       {
-                          /** 设置验证结果 */
-                          UploadCheckErrorItem _UploadError;
-                          // The same locking and flag rules as ReadListUploadData apply. Here
-                          // HasAdgroupValidateError marks the kind of record.
-                          if (!ValidateLinkRecord(_DataType, m,
-                              out _UploadError))
+                          while (_Reader.Read())
                           {
-                              HasValidateError = true;
-                              HasAdgroupValidateError = true;
-                              lock (((ICollection)UploadCheckResultItems.UploadCheckErrorInfo).SyncRoot)
+                              MLinks m = new MLinks();
+                              BLinks.ReaderToModel(_Reader, m, _SqlColumn);
+                              /** 设置验证结果 */
+                              UploadCheckErrorItem _UploadError;
+                              // The same locking and flag rules as ReadListUploadData apply. Here
+                              // HasAdgroupValidateError marks the kind of record.
+                              if (!ValidateLinkRecord(_DataType, m,
+                                  out _UploadError))
                               {
-                                  UploadCheckResultItems.UploadCheckErrorInfo.Add(_UploadError);
+                                  ReportErrorItem(_DataType, _UploadError);
                               }
                           }
                       }, _SqlColumn);
-#endif
             }
             catch (Exception ex)
             {
@@ -476,7 +470,6 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 // Used as sets, the same way as in CollectListParentIds. Only the keys matter.
                 ConcurrentDictionary<long, long> _DicParentGroup = new ConcurrentDictionary<long, long>();
                 ConcurrentDictionary<long, long> _DicParentPlan = new ConcurrentDictionary<long, long>();
@@ -486,24 +479,24 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(dus, __sublinkIds =>
                 {
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    whereList.Add(new SqlWhere
-                    {
-                        ColumnName = EditorSysMapKeysFields.subLinkId,
-                        Operator = SqlWhere.Operators.In,
-                        Value = __sublinkIds
-                    });
-                    MPCShortSublinks.GetToCallBack(taskCommand.Key,
-                       whereList, null, null, m =>
+                    whereList.Add(Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_PCShortSublinks.UUID, __sublinkIds));
+                    BPCShortSublinks.GetDataReader(taskCommand.Key,
+                       whereList, null, null, _Reader =>
                        {
-                           // This check-then-set can race, but it only affects which child ID is
-                           // stored, never which parent keys exist.
-                           if (!_DicParentGroup.ContainsKey(m.AdgroupId))
+                           while (_Reader.Read())
                            {
-                               _DicParentGroup[m.AdgroupId] = m.SubLinkId;
-                           }
-                           if (!_DicParentPlan.ContainsKey(m.CampaignId))
-                           {
-                               _DicParentPlan[m.CampaignId] = m.AdgroupId;
+                               MPCShortSublinks m = new MPCShortSublinks();
+                               BPCShortSublinks.ReaderToModel(_Reader, m, _SqlColumn);
+                               // This check-then-set can race, but it only affects which child ID is
+                               // stored, never which parent keys exist.
+                               if (!_DicParentGroup.ContainsKey(m.GroupUUID))
+                               {
+                                   _DicParentGroup[m.GroupUUID] = m.UUID;
+                               }
+                               if (!_DicParentPlan.ContainsKey(m.PlanUUID))
+                               {
+                                   _DicParentPlan[m.PlanUUID] = m.GroupUUID;
+                               }
                            }
                        }, _SqlColumn);
                 });
@@ -516,7 +509,6 @@ namespace Editor.BLL.Online.Upload
                 {
                     ScanGroupBatches(_DicParentGroup.Keys.ToList());
                 }
-#endif
             }
             catch (Exception ex)
             {
@@ -579,30 +571,28 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 /** 读取明细是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
                 EUploadDataType _DataType = EUploadDataType.PCShortSublinks;
                 SqlColumn[] _SqlColumn = new SqlColumn[] { 				new SqlColumn{ColumnName=StringTable.StringTable.GetString(19130)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19108)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(12488)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19150)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19160)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19186)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19214)}			};
                 BPCShortSublinks.GetDataReader(taskCommand.Key,
-                    whereList, null, null, m =>
+                    whereList, null, null, _Reader =>
                     {
-                        /** 设置验证结果 */
-                        UploadCheckErrorItem _UploadError;
-                        // The same locking and flag rules as ReadListUploadData apply. Here
-                        // HasSubLinkValidateError marks the kind of record.
-                        if (!ValidateShortSublinkRecord(_DataType, m,
-                            out _UploadError))
+                        while (_Reader.Read())
                         {
-                            HasValidateError = true;
-                            HasSubLinkValidateError = true;
-                            lock (((ICollection)UploadCheckResultItems.UploadCheckErrorInfo).SyncRoot)
+                            MPCShortSublinks m = new MPCShortSublinks();
+                            BPCShortSublinks.ReaderToModel(_Reader, m, _SqlColumn);
+                            /** 设置验证结果 */
+                            UploadCheckErrorItem _UploadError;
+                            // The same locking and flag rules as ReadListUploadData apply. Here
+                            // HasSubLinkValidateError marks the kind of record.
+                            if (!ValidateShortSublinkRecord(_DataType, m,
+                                out _UploadError))
                             {
-                                UploadCheckResultItems.UploadCheckErrorInfo.Add(_UploadError);
+                                ReportErrorItem(_DataType, _UploadError);
                             }
                         }
                     }, _SqlColumn);
-#endif
             }
             catch (Exception ex)
             {
@@ -707,7 +697,6 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_CHECK_V1 // 另一代：回调收模型（GetToCallBack、SqlWhere.Operator、UploadCheckResultItems），本库的读取回调收 DbDataReader
                 // Used as sets. Only the keys are read afterwards.
                 ConcurrentDictionary<long, long> _DicParentGroup = new ConcurrentDictionary<long, long>();
                 ConcurrentDictionary<long, long> _DicParentPlan = new ConcurrentDictionary<long, long>();
@@ -717,24 +706,24 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(dus, __sublinkIds =>
                 {
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    whereList.Add(new SqlWhere
-                    {
-                        ColumnName = EditorSysMapKeysFields.subLinkId,
-                        Operator = SqlWhere.Operators.In,
-                        Value = __sublinkIds
-                    });
-                    MMobileShortSublinks.GetToCallBack(taskCommand.Key,
-                       whereList, null, null, m =>
+                    whereList.Add(Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, __sublinkIds));
+                    BMobileShortSublinks.GetDataReader(taskCommand.Key,
+                       whereList, null, null, _Reader =>
                        {
-                           // A race between the check and the write can only change the unused
-                           // value.
-                           if (!_DicParentGroup.ContainsKey(m.AdgroupId))
+                           while (_Reader.Read())
                            {
-                               _DicParentGroup[m.AdgroupId] = m.SubLinkId;
-                           }
-                           if (!_DicParentPlan.ContainsKey(m.CampaignId))
-                           {
-                               _DicParentPlan[m.CampaignId] = m.AdgroupId;
+                               MMobileShortSublinks m = new MMobileShortSublinks();
+                               BMobileShortSublinks.ReaderToModel(_Reader, m, _SqlColumn);
+                               // A race between the check and the write can only change the unused
+                               // value.
+                               if (!_DicParentGroup.ContainsKey(m.GroupUUID))
+                               {
+                                   _DicParentGroup[m.GroupUUID] = m.UUID;
+                               }
+                               if (!_DicParentPlan.ContainsKey(m.PlanUUID))
+                               {
+                                   _DicParentPlan[m.PlanUUID] = m.GroupUUID;
+                               }
                            }
                        }, _SqlColumn);
                 });
@@ -747,7 +736,6 @@ namespace Editor.BLL.Online.Upload
                 {
                     ScanGroupBatches(_DicParentGroup.Keys.ToList());
                 }
-#endif
             }
             catch (Exception ex)
             {
