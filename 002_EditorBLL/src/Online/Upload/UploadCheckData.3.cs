@@ -175,7 +175,6 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
                 // ConcurrentDictionary serves as a thread-safe set, because the reader callbacks
                 // of several batches add to it at the same time. The values are unused.
                 var _DicParentGroup = new ConcurrentDictionary<long, long>();
@@ -188,20 +187,18 @@ namespace Editor.BLL.Online.Upload
                 // IDs.
                 var _SqlColumn = new SqlColumn[]
                 {
-                        new SqlColumn{ColumnName=_MStat.KeywordID},
-                        new SqlColumn{ColumnName=_MStat.PlanID},
-                        new SqlColumn{ColumnName=_MStat.GroupID}
+                        new SqlColumn{ColumnName=JW_MobileShortSublinks.UUID},
+                        new SqlColumn{ColumnName=JW_MobileShortSublinks.PlanUUID},
+                        new SqlColumn{ColumnName=JW_MobileShortSublinks.GroupUUID}
                 };
 
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    var _SqlWhere = new List<SqlWhere> {
-                                        new SqlWhere{ ColumnName=_MStat.MobileShortSublinksID, ColumnValue=string.Join(",",collection)}
-                                    };
+                    var _SqlWhere = new List<SqlWhere> { Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, collection) };
 
 
-                    BStat.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
+                    BMobileShortSublinks.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
                                                     {
                                                         while (reader.Read())
                                                         {
@@ -217,7 +214,6 @@ namespace Editor.BLL.Online.Upload
                                                             if (!_DicParentGroup.ContainsKey(groupId)) _DicParentGroup.TryAdd(groupId, 0);
                                                             if (!_DicParentPlan.ContainsKey(planId)) _DicParentPlan.TryAdd(planId, 0);
                                                         }
-                                                        return true;
                                                     }, _SqlColumn);
                 });
 
@@ -226,7 +222,6 @@ namespace Editor.BLL.Online.Upload
                 if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
                 if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
-#endif
             }
             catch (Exception e)
             {
@@ -403,7 +398,6 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
                 var _DicParentGroup = new ConcurrentDictionary<long, long>();
                 var _DicParentPlan = new ConcurrentDictionary<long, long>();
 
@@ -411,21 +405,19 @@ namespace Editor.BLL.Online.Upload
                 var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(shortGuidIds, EditorConfig.TaskCount);
                 var _SqlColumn = new SqlColumn[]
                 {
-                        new SqlColumn{ColumnName=_MStat.KeywordID},
-                        new SqlColumn{ColumnName=_MStat.PlanID},
-                        new SqlColumn{ColumnName=_MStat.GroupID}
+                        new SqlColumn{ColumnName=JW_ShortGuides.UUID},
+                        new SqlColumn{ColumnName=JW_ShortGuides.PlanUUID},
+                        new SqlColumn{ColumnName=JW_ShortGuides.GroupUUID}
                 };
 
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    var _SqlWhere = new List<SqlWhere> {
-                                        new SqlWhere{ ColumnName=_MStat.ShortGuideID, ColumnValue=string.Join(",",collection)}
-                                    };
+                    var _SqlWhere = new List<SqlWhere> { Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_ShortGuides.UUID, collection) };
 
 
                     // Column ordinals 0, 1 and 2 follow the _SqlColumn order above.
-                    BStat.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
+                    BShortGuides.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
                                                     {
                                                         while (reader.Read())
                                                         {
@@ -438,7 +430,6 @@ namespace Editor.BLL.Online.Upload
                                                             if (!_DicParentGroup.ContainsKey(groupId)) _DicParentGroup.TryAdd(groupId, 0);
                                                             if (!_DicParentPlan.ContainsKey(planId)) _DicParentPlan.TryAdd(planId, 0);
                                                         }
-                                                        return true;
                                                     }, _SqlColumn);
                 });
 
@@ -447,7 +438,6 @@ namespace Editor.BLL.Online.Upload
                 if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
                 if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
-#endif
             }
             catch (Exception e)
             {
@@ -628,7 +618,6 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
                 var _DicParentGroup = new ConcurrentDictionary<long, long>();
                 var _DicParentPlan = new ConcurrentDictionary<long, long>();
 
@@ -636,22 +625,20 @@ namespace Editor.BLL.Online.Upload
                 var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(phoneId, EditorConfig.TaskCount);
                 var _SqlColumn = new SqlColumn[]
                 {
-                        new SqlColumn{ColumnName=_MStat.KeywordID},
-                        new SqlColumn{ColumnName=_MStat.PlanID},
-                        new SqlColumn{ColumnName=_MStat.GroupID}
+                        new SqlColumn{ColumnName=JW_Phone.UUID},
+                        new SqlColumn{ColumnName=JW_Phone.PlanUUID},
+                        new SqlColumn{ColumnName=JW_Phone.GroupUUID}
                 };
 
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    var _SqlWhere = new List<SqlWhere> {
-                                        new SqlWhere{ ColumnName=_MStat.PhoneID, ColumnValue=string.Join(",",collection)}
-                                    };
+                    var _SqlWhere = new List<SqlWhere> { Factory.DalFactory.EditorDB.Phone.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Phone.UUID, collection) };
 
 
                     // Each batch issues its own query. The results are merged only through the
                     // concurrent sets.
-                    BStat.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
+                    BPhone.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
                                                     {
                                                         while (reader.Read())
                                                         {
@@ -662,7 +649,6 @@ namespace Editor.BLL.Online.Upload
                                                             if (!_DicParentGroup.ContainsKey(groupId)) _DicParentGroup.TryAdd(groupId, 0);
                                                             if (!_DicParentPlan.ContainsKey(planId)) _DicParentPlan.TryAdd(planId, 0);
                                                         }
-                                                        return true;
                                                     }, _SqlColumn);
                 });
 
@@ -671,7 +657,6 @@ namespace Editor.BLL.Online.Upload
                 if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
                 if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
-#endif
             }
             catch (Exception e)
             {
