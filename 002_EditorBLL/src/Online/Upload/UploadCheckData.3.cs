@@ -26,39 +26,39 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
 				var _HasPermission = Permission_AdvancedCreative();
                 var _DataType = EUploadDataType.MobileShortSublinks;
 				var _SqlColumn = new SqlColumn[] {
-										new SqlColumn { ColumnName = _MStat.PlanID },
-										new SqlColumn { ColumnName = _MStat.GroupID },
-										new SqlColumn { ColumnName = _MStat.KeywordID },
+										new SqlColumn { ColumnName = JW_MobileShortSublinks.PlanUUID },
+										new SqlColumn { ColumnName = JW_MobileShortSublinks.GroupUUID },
+										new SqlColumn { ColumnName = JW_MobileShortSublinks.UUID },
+#if UPLOAD_STAT_TABLE // 统计表一代的账户列，本库的子表无此列
 										new SqlColumn { ColumnName = _MAccount.UserID },
 										new SqlColumn { ColumnName = _MAccount.UserName },
 										new SqlColumn { ColumnName = _MAccount.ConnectMode },
 										new SqlColumn { ColumnName = _MAccount.AccessModel }
+#endif
 									};
                 // Each row is validated as it streams from the reader. An exception stops the
-                // remaining rows, but error items already added stay in
-                // MobileShortSublinksUploadTip.
+                // remaining rows, but errors already reported stay
+                // reported (ReportErrorItem).
                 BMobileShortSublinks.GetDataReader(taskCommand.Key, where, null, null, reader =>
                 {
                     while (reader.Read())
                     {
-                        var item = new MMobileShortSublinks().CreateObject(reader);
+                        var item = new MMobileShortSublinks();
+                        BMobileShortSublinks.ReaderToModel(reader, item, _SqlColumn);
                         var checkResult = ValidateMobileSublink(_DataType, item, out var errortemp);
                         // Only failed rows are recorded. On the exception path errorItem may still
                         // be null or only partly filled, and it is added as it stands.
                         if (!checkResult)
                         {
-                            MobileShortSublinksUploadTip.AddCheckErrorItem(errortemp);
+                            ReportErrorItem(_DataType, errortemp);
                         }
                     }
-                    // The callback always reports true, even when rows failed validation. Failures
-                    // are reported only through the tip collection.
-                    return true;
+                    // Failures
+                    // are reported only through ReportErrorItem.
                 }, _SqlColumn);
-#endif
             }
             catch (Exception e)
             {
@@ -271,34 +271,34 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
 				var _HasPermission = Permission_AdvancedCreative();
                 var _DataType = EUploadDataType.ShortGuides;
 				var _SqlColumn = new SqlColumn[] {
-										new SqlColumn { ColumnName = _MStat.PlanID },
-										new SqlColumn { ColumnName = _MStat.GroupID },
-										new SqlColumn { ColumnName = _MStat.KeywordID },
+										new SqlColumn { ColumnName = JW_ShortGuides.PlanUUID },
+										new SqlColumn { ColumnName = JW_ShortGuides.GroupUUID },
+										new SqlColumn { ColumnName = JW_ShortGuides.UUID },
+#if UPLOAD_STAT_TABLE // 统计表一代的账户列，本库的子表无此列
 										new SqlColumn { ColumnName = _MAccount.UserID },
 										new SqlColumn { ColumnName = _MAccount.UserName },
 										new SqlColumn { ColumnName = _MAccount.ConnectMode },
 										new SqlColumn { ColumnName = _MAccount.AccessModel }
+#endif
 									};
-                // Same streaming pattern as the sublink loader. Failures go to
-                // ShortGuidesUploadTip.
+                // Same streaming pattern as the sublink loader. Failures are
+                // reported through ReportErrorItem.
                 BShortGuides.GetDataReader(taskCommand.Key, where, null, null, reader =>
                 {
                     while (reader.Read())
                     {
-                        var item = new MShortGuides().CreateObject(reader);
+                        var item = new MShortGuides();
+                        BShortGuides.ReaderToModel(reader, item, _SqlColumn);
                         var checkResult = ValidateShortGuide(_DataType, item, out var errortemp);
                         if (!checkResult)
                         {
-                            ShortGuidesUploadTip.AddCheckErrorItem(errortemp);
+                            ReportErrorItem(_DataType, errortemp);
                         }
                     }
-                    return true;
                 }, _SqlColumn);
-#endif
             }
             catch (Exception e)
             {
@@ -487,36 +487,36 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-#if UPLOAD_STAT_TABLE // 另一代：读统计表（BStat、_MStat、_MAccount 列），本库无此表
                 var _DataType = EUploadDataType.Phone;
 				// Phones also read IsMobile. The column list is passed with the query, so the
 				// phone row model is built from this set.
 				var _SqlColumn = new SqlColumn[] {
-										new SqlColumn { ColumnName = _MStat.PlanID },
-										new SqlColumn { ColumnName = _MStat.GroupID },
-										new SqlColumn { ColumnName = _MStat.KeywordID },
+										new SqlColumn { ColumnName = JW_Phone.PlanUUID },
+										new SqlColumn { ColumnName = JW_Phone.GroupUUID },
+										new SqlColumn { ColumnName = JW_Phone.UUID },
+#if UPLOAD_STAT_TABLE // 统计表一代的账户列，本库的子表无此列
 										new SqlColumn { ColumnName = _MAccount.UserID },
 										new SqlColumn { ColumnName = _MPhone.IsMobile },
 										new SqlColumn { ColumnName = _MAccount.UserName },
 										new SqlColumn { ColumnName = _MAccount.ConnectMode },
 										new SqlColumn { ColumnName = _MAccount.AccessModel }
+#endif
 									};
                 BPhone.GetDataReader(taskCommand.Key, where, null, null, reader =>
                 {
                     while (reader.Read())
                     {
-                        var item = new MPhone().CreateObject(reader);
-                        // Failed phones go to PhoneUploadTip. An exception while reading stops the
+                        var item = new MPhone();
+                        BPhone.ReaderToModel(reader, item, _SqlColumn);
+                        // Failed phones go to ReportErrorItem. An exception while reading stops the
                         // remaining rows.
                         var checkResult = ValidatePhone(_DataType, item, out var errortemp);
                         if (!checkResult)
                         {
-                            PhoneUploadTip.AddCheckErrorItem(errortemp);
+                            ReportErrorItem(_DataType, errortemp);
                         }
                     }
-                    return true;
                 }, _SqlColumn);
-#endif
             }
             catch (Exception e)
             {
