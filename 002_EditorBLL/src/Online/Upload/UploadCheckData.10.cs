@@ -435,7 +435,7 @@ namespace Editor.BLL.Online.Upload
 
             internal void RunStageTwo()
             {
-                Owner.ValidateGroupBatches(aPlanUuids);
+                Owner.ProcessIdeaPlanBatches(aPlanUuids);
                 MyTools.CountIncrement(ref Owner.processedCount);
                 Owner.taskCommand.ReportValue(Owner.processedCount, Owner.totalCount, null);
             }

@@ -43,6 +43,25 @@ namespace Editor.BLL.Online.Upload
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
+
+        /// <summary>
+        /// 计划下的创意：按计划分批读取并检查
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ProcessIdeaPlanBatches(List<long> aPlanUuids)
+        {
+            try
+            {
+                System.Threading.Tasks.Parallel.ForEach(Editor.Domain.Common.TaskSplitHelper<long>.SplitCollectionsByPer(aPlanUuids, Editor.Domain.Config.EditorConfig.TaskCount), idl =>
+                {
+                    LoadIdeas(new List<SqlWhere> { DalFactory.EditorDB.Idea.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.OR, Editor.Domain.EditorDB.JW_Idea.PlanUUID, idl) });
+                });
+            }
+            catch (Exception ex)
+            {
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+            }
+        }
         #endregion
 
         #region 读取上下文
