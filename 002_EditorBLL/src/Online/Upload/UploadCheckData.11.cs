@@ -4,38 +4,15 @@ using System.Linq;
 using System.Text;
 using Editor.BLL.Factory;
 using Editor.Domain.SQL.Enum;
-using Editor.BLL.ModelService.SQLService;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
 using Editor.BLL.EditorDB;
-using Editor.BLL.MessageMgr;
 using Pro.Common;
-using Editor.Domain.Util;
 using Editor.Domain.Common.Upload;
-using Editor.BLL.JSonParse;
 using System.Collections.Concurrent;
-using Editor.BLL.ModelService.JwTaskService;
-using Editor.Domain.OnlineEditor.MapAbout;
 using Editor.Domain.SQL.Model;
-using Editor.Domain.SQL.Delete;
-using Editor.Domain.SQL.Select;
-using Editor.BLL.BusinessServices.Log;
-using Editor.BLL.LogUpload;
-using Editor.BLL.ModelService.DbService;
-using Editor.Domain.SQL.Enum.Product;
-using Editor.BLL.JsonParse.DlyTaskJson;
-using Pro.Common.Extensions;
-using Editor.Domain.SQL.Column;
-using Editor.Domain.OnlineEditor.TaskAbout;
 using System.Data.Common;
 using CsvHelper;
-using Editor.BLL.BusinessServices.WayPoint;
-using Editor.BLL.BusinessServices.Point;
-using Editor.BLL.BusinessServices.AppendingPlan;
-using Editor.BLL.ModelService;
-using Editor.BLL.ModelService._Base;
-using Editor.Domain.OnlineEditor.MapDlyTask;
-using Editor.Domain.SQL.Delete.Product;
 
 namespace Editor.BLL.Online.Upload
 {
@@ -50,37 +27,37 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void UploadingCheck( List<long> aPlanUuids)
         {
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessChunksParallel(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessCheckBatches(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessSubtaskBatches(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessGroupBatches2(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessShortBatches(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessGroupBatches(aPlanUuids);
                 MyTools.CountIncrement(ref processedCount);
@@ -94,69 +71,69 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void UploadingError( List<long> aPlanUuids)
         {
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.创意);
+                ProcessPlanBatches(aPlanUuids, EDataType.Idea);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.关键词);
+                ProcessPlanBatches(aPlanUuids, EDataType.Keyword);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.子链);
+                ProcessPlanBatches(aPlanUuids, EDataType.Sublink);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.移动子链);
+                ProcessPlanBatches(aPlanUuids, EDataType.Links);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.电话);
+                ProcessPlanBatches(aPlanUuids, EDataType.Phone);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.列表);
+                ProcessPlanBatches(aPlanUuids, EDataType.Lists);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.橱窗);
+                ProcessPlanBatches(aPlanUuids, EDataType.Windows);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.移动短子链);
+                ProcessPlanBatches(aPlanUuids, EDataType.MobileShortSublinks);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.短子链);
+                ProcessPlanBatches(aPlanUuids, EDataType.PCShortSublinks);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.指南);
+                ProcessPlanBatches(aPlanUuids, EDataType.Guides);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessPlanBatches(aPlanUuids, EDataType.图片);
+                ProcessPlanBatches(aPlanUuids, EDataType.Image);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
@@ -168,67 +145,67 @@ namespace Editor.BLL.Online.Upload
         {
             // Eleven independent checks over the same group ids. Each adds one progress unit when
             // finished, so totalCount needs eleven units for this call.
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ScanIdeaBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ValidateSublinkBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessPhoneBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessGuideLinkBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessChunks(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessChunksBatch(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessIdBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessTaskBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessPlanBatches2(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessSublinkBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
                 ProcessPlanBatches(aGroupUuids);
                 MyTools.CountIncrement(ref processedCount);
@@ -242,69 +219,69 @@ namespace Editor.BLL.Online.Upload
         {
             // Runs the same eleven data types as the plan version, but over group ids through
             // ProcessGroupBatches. Each type contributes one progress unit.
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.创意);
+                ProcessGroupBatches(aGroupUuid, EDataType.Idea);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.关键词);
+                ProcessGroupBatches(aGroupUuid, EDataType.Keyword);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.子链);
+                ProcessGroupBatches(aGroupUuid, EDataType.Sublink);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.移动子链);
+                ProcessGroupBatches(aGroupUuid, EDataType.Links);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.电话);
+                ProcessGroupBatches(aGroupUuid, EDataType.Phone);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.列表);
+                ProcessGroupBatches(aGroupUuid, EDataType.Lists);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.橱窗);
+                ProcessGroupBatches(aGroupUuid, EDataType.Windows);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.移动短子链);
+                ProcessGroupBatches(aGroupUuid, EDataType.MobileShortSublinks);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.短子链);
+                ProcessGroupBatches(aGroupUuid, EDataType.PCShortSublinks);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.指南);
+                ProcessGroupBatches(aGroupUuid, EDataType.Guides);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
-            TaskPool.AddTask(() =>
+            taskCommand.Pool.Add(() =>
             {
-                ProcessGroupBatches(aGroupUuid, EDataType.图片);
+                ProcessGroupBatches(aGroupUuid, EDataType.Image);
                 MyTools.CountIncrement(ref processedCount);
                 taskCommand.ReportValue(processedCount, totalCount, null);
             });
@@ -325,7 +302,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // A row adds one progress unit here only when the item type being checked is
                     // 推广组. For any other type, reading group rows leaves processedCount unchanged.
-                    if (ItemDataType.DataType == EDataType.推广组)
+                    if (selectResult.DataType == EDataType.Group)
                     {
                         MyTools.CountIncrement(ref processedCount);
                     }
@@ -341,7 +318,7 @@ namespace Editor.BLL.Online.Upload
                     }
                     switch (_Group.Tag)
                     {
-                        case ETagType.新增:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem _Error;
                                 if (!ValidateGroup(_DataType, _Group, out _Error))
@@ -359,10 +336,10 @@ namespace Editor.BLL.Online.Upload
                                 }
                                 // A group passes its PlanUUID as the parent id. Plans pass 0L in
                                 // both id slots.
-                                AddUploadTag(_DataType, ETagType.新增, _Group.UUID, 0L, _Group.PlanUUID);
+                                SetCorrectRow(_DataType, ETagType.Add, _Group.UUID, 0L, _Group.PlanUUID);
                             }
                             break;
-                        case ETagType.修改:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem _Error;
                                 // A changed group that fails is only reported. It is not added to
@@ -373,13 +350,13 @@ namespace Editor.BLL.Online.Upload
                                     ReportErrorItem(_DataType, _Error);
                                     break;
                                 }
-                                AddUploadTag(_DataType, ETagType.修改, _Group.UUID, 0L, _Group.PlanUUID);
+                                SetCorrectRow(_DataType, ETagType.Update, _Group.UUID, 0L, _Group.PlanUUID);
                             }
                             break;
                         // Deleted groups are tagged without validation. Any other tag value
                         // matches no case, so the row is neither reported nor tagged.
-                        case ETagType.删除:
-                            AddUploadTag(_DataType, ETagType.删除, _Group.UUID, 0L, _Group.PlanUUID);
+                        case ETagType.Delete:
+                            SetCorrectRow(_DataType, ETagType.Delete, _Group.UUID, 0L, _Group.PlanUUID);
                             break;
                     }
                 }
@@ -396,7 +373,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // A row adds one progress unit here only when the item type being checked is
                     // 推广计划. Other types do not count plan rows.
-                    if (ItemDataType.DataType == EDataType.推广计划)
+                    if (selectResult.DataType == EDataType.Plan)
                     {
                         MyTools.CountIncrement(ref processedCount);
                     }
@@ -404,7 +381,7 @@ namespace Editor.BLL.Online.Upload
                     BPlan.ReaderToModel(_Reader, _Plan, _SqlColumn);
                     switch (_Plan.Tag)
                     {
-                        case ETagType.新增:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem _Error;
                                 if (!ValidatePlan(_DataType, _Plan, out _Error))
@@ -419,11 +396,11 @@ namespace Editor.BLL.Online.Upload
                                 {
                                     // Plans have no parent in these tags, so both id arguments are
                                     // 0L.
-                                    AddUploadTag(_DataType, ETagType.新增, _Plan.UUID, 0L, 0L);
+                                    SetCorrectRow(_DataType, ETagType.Add, _Plan.UUID, 0L, 0L);
                                 }
                             }
                             break;
-                        case ETagType.修改:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem _Error;
                                 if (!ValidatePlan(_DataType, _Plan, out _Error))
@@ -432,14 +409,14 @@ namespace Editor.BLL.Online.Upload
                                 }
                                 else
                                 {
-                                    AddUploadTag(_DataType, ETagType.修改, _Plan.UUID, 0L, 0L);
+                                    SetCorrectRow(_DataType, ETagType.Update, _Plan.UUID, 0L, 0L);
                                 }
                             }
                             break;
                         // Deleted plans are tagged without validation. Other tag values are
                         // ignored, so the row produces no error and no tag.
-                        case ETagType.删除:
-                            AddUploadTag(_DataType, ETagType.删除, _Plan.UUID, 0L, 0L);
+                        case ETagType.Delete:
+                            SetCorrectRow(_DataType, ETagType.Delete, _Plan.UUID, 0L, 0L);
                             break;
                     }
                 }

@@ -10,10 +10,8 @@ using Editor.Domain.Config;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Collections;
-using Editor.Domain.CommBLL;
 using Editor.Domain.Error;
 using Editor.Domain.Common;
-using log4net;
 using Editor.BLL.EditorDB;
 
 using Editor.Domain.Common.StringCache;
@@ -51,7 +49,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublistIds,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterListsSecondary(__sublistIds);
+                        _SendData_ShortSublink2(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -75,7 +73,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(adgroupIds,
                     EditorConfig.TaskCount), __adgroupIds =>
                     {
-                        FilterListsTertiary(__adgroupIds);
+                        _SendData_ShortSublink3(__adgroupIds);
                     });
             }
             catch (Exception ex)
@@ -95,29 +93,29 @@ namespace Editor.BLL.Online.Upload
             {
                 /** 读取明细是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
-                EUploadDataType _DataType = EUploadDataType.SublistConflict;
+                EUploadDataType _DataType = EUploadDataType.Lists;
                 SqlColumn[] _SqlColumn = new SqlColumn[] { 				new SqlColumn{ColumnName=StringTable.StringTable.GetString(19130)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19108)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(12488)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19150)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19160)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19186)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19214)}			};
                 BLists.GetDataReader(taskCommand.Key,
-                    whereList, null, null, m =>
+                    whereList, null, null, _Reader =>
                     {
-                        /** 设置验证结果 */
-                        UploadCheckErrorItem _UploadError;
-                        // UploadCheckErrorInfo and the flags are instance state. Entries are added
-                        // under the list's SyncRoot lock. The flags are only ever set to true
-                        // here, so writes from concurrent callbacks cannot clear one another.
-                        if (!ValidateListRecord(_DataType, m,
-                            out _UploadError))
+                        while (_Reader.Read())
                         {
-                            HasValidateError = true;
-                            HasListValidateError = true;
-                            // Any other code that adds to UploadCheckErrorInfo has to lock the
-                            // same SyncRoot, or concurrent adds can corrupt the list.
-                            lock (((ICollection)UploadCheckResultItems.UploadCheckErrorInfo).SyncRoot)
+                            MLists m = new MLists();
+                            BLists.ReaderToModel(_Reader, m, _SqlColumn);
+                            /** 设置验证结果 */
+                            UploadCheckErrorItem _UploadError;
+                            // UploadCheckErrorInfo and the flags are instance state. Entries are added
+                            // under the list's SyncRoot lock. The flags are only ever set to true
+                            // here, so writes from concurrent callbacks cannot clear one another.
+                            if (!ValidateListRecord(_DataType, m,
+                                out _UploadError))
                             {
-                                UploadCheckResultItems.UploadCheckErrorInfo.Add(_UploadError);
+                                // Any other code that adds to UploadCheckErrorInfo has to lock the
+                                // same SyncRoot, or concurrent adds can corrupt the list.
+                                ReportErrorItem(_DataType, _UploadError);
                             }
-                        }
 
+                        }
                     }, _SqlColumn);
             }
             catch (Exception ex)
@@ -157,15 +155,15 @@ namespace Editor.BLL.Online.Upload
                 // DataType comes from the argument, but Name is always the SublistConflict label,
                 // whatever type is passed in.
                 _ErrorTip.DataType = stringReference.GetReference(_DataType.GetAttachBinderData());
-                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.SublistConflict.GetAttachBinderData());
+                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.Lists.GetAttachBinderData());
 
                 // The checks run in priority order: conflict, then repeat, then local status. Only
                 // the first hit sets Code and Desc. For example, ConflictsStatus 3 with
                 // RepeatStatus 5 is reported as code 3 alone.
                 if (!_CanSet && m.ConflictsStatus != 0)
                 {
-                    _ErrorTip.Code = m.ConflictsStatus;
-                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult(m.ConflictsStatus).Message);
+                    _ErrorTip.Code = (long)m.ConflictsStatus;
+                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult((long)m.ConflictsStatus).Message);
                     _CanSet = true;
                 }
                 if (!_CanSet && m.RepeatStatus != 0)
@@ -219,7 +217,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterLinksPrimary(__sublistIds);
+                        _SendData_SiteLink(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -249,27 +247,27 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(dus, __sublinkIds =>
                 {
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    whereList.Add(new SqlWhere
-                    {
-                        ColumnName = EditorSysMapKeysFields.subLinkId,
-                        Operator = SqlWhere.Operators.In,
-                        Value = __sublinkIds
-                    });
+                    whereList.Add(Factory.DalFactory.EditorDB.Links.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Links.UUID, __sublinkIds));
 
-                    MLinks.GetToCallBack(taskCommand.Key,
-                       whereList, null, null, m =>
+                    BLinks.GetDataReader(taskCommand.Key,
+                       whereList, null, null, _Reader =>
                        {
-                           // ContainsKey followed by the indexer is not atomic, so two threads can
-                           // both write the same key. That changes only the unused value, never
-                           // the key set. For example, sublinks 7 and 9 in group 40 leave one key
-                           // 40 with value 7 or 9.
-                           if (!_DicParentGroup.ContainsKey(m.AdgroupId))
+                           while (_Reader.Read())
                            {
-                               _DicParentGroup[m.AdgroupId] = m.SubLinkId;
-                           }
-                           if (!_DicParentPlan.ContainsKey(m.CampaignId))
-                           {
-                               _DicParentPlan[m.CampaignId] = m.AdgroupId;
+                               MLinks m = new MLinks();
+                               BLinks.ReaderToModel(_Reader, m, _SqlColumn);
+                               // ContainsKey followed by the indexer is not atomic, so two threads can
+                               // both write the same key. That changes only the unused value, never
+                               // the key set. For example, sublinks 7 and 9 in group 40 leave one key
+                               // 40 with value 7 or 9.
+                               if (!_DicParentGroup.ContainsKey(m.GroupUUID))
+                               {
+                                   _DicParentGroup[m.GroupUUID] = m.UUID;
+                               }
+                               if (!_DicParentPlan.ContainsKey(m.PlanUUID))
+                               {
+                                   _DicParentPlan[m.PlanUUID] = m.GroupUUID;
+                               }
                            }
                        }, _SqlColumn);
                 });
@@ -305,7 +303,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublinkIds,
                     EditorConfig.TaskCount), __sublinkIds =>
                     {
-                        FilterLinksSecondary(__sublinkIds);
+                        _SendData_SiteLink2(__sublinkIds);
                     });
             }
             catch (Exception ex)
@@ -327,7 +325,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublinkIds,
                     EditorConfig.TaskCount), __sublinkIds =>
                     {
-                        FilterLinksTertiary(__sublinkIds);
+                        _SendData_SiteLink3(__sublinkIds);
                     });
             }
             catch (Exception ex)
@@ -347,23 +345,23 @@ namespace Editor.BLL.Online.Upload
             {
                 /** 读取创意是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
-                EUploadDataType _DataType = EUploadDataType.AdgroupConflict;
+                EUploadDataType _DataType = EUploadDataType.Links;
                 SqlColumn[] _SqlColumn = new SqlColumn[] { 				new SqlColumn{ColumnName=StringTable.StringTable.GetString(19130)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19108)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(12488)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19150)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19160)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19186)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19214)}			};
                 BLinks.GetDataReader(taskCommand.Key,
-                      whereList, null, null, m =>
+                      whereList, null, null, _Reader =>
                       {
-                          /** 设置验证结果 */
-                          UploadCheckErrorItem _UploadError;
-                          // The same locking and flag rules as ReadListUploadData apply. Here
-                          // HasAdgroupValidateError marks the kind of record.
-                          if (!ValidateLinkRecord(_DataType, m,
-                              out _UploadError))
+                          while (_Reader.Read())
                           {
-                              HasValidateError = true;
-                              HasAdgroupValidateError = true;
-                              lock (((ICollection)UploadCheckResultItems.UploadCheckErrorInfo).SyncRoot)
+                              MLinks m = new MLinks();
+                              BLinks.ReaderToModel(_Reader, m, _SqlColumn);
+                              /** 设置验证结果 */
+                              UploadCheckErrorItem _UploadError;
+                              // The same locking and flag rules as ReadListUploadData apply. Here
+                              // HasAdgroupValidateError marks the kind of record.
+                              if (!ValidateLinkRecord(_DataType, m,
+                                  out _UploadError))
                               {
-                                  UploadCheckResultItems.UploadCheckErrorInfo.Add(_UploadError);
+                                  ReportErrorItem(_DataType, _UploadError);
                               }
                           }
                       }, _SqlColumn);
@@ -398,14 +396,14 @@ namespace Editor.BLL.Online.Upload
                 _ErrorTip = new Domain.Common.Upload.UploadCheckErrorItem();
                 _ErrorTip.DataType = stringReference.GetReference(_DataType.GetAttachBinderData());
                 // Name is always the AdgroupConflict label, whatever _DataType is passed in.
-                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.AdgroupConflict.GetAttachBinderData());
+                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.Links.GetAttachBinderData());
 
                 // The priority is conflict, then repeat, then the first LocalStatus entry. Only
                 // the first hit is reported.
                 if (!_CanSet && m.ConflictsStatus != 0)
                 {
-                    _ErrorTip.Code = m.ConflictsStatus;
-                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult(m.ConflictsStatus).Message);
+                    _ErrorTip.Code = (long)m.ConflictsStatus;
+                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult((long)m.ConflictsStatus).Message);
                     _CanSet = true;
                 }
                 if (!_CanSet && m.RepeatStatus != 0)
@@ -454,7 +452,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterPcShortSublinksPrimary(__sublistIds);
+                        _SendData_PCShortSublink(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -481,24 +479,24 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(dus, __sublinkIds =>
                 {
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    whereList.Add(new SqlWhere
-                    {
-                        ColumnName = EditorSysMapKeysFields.subLinkId,
-                        Operator = SqlWhere.Operators.In,
-                        Value = __sublinkIds
-                    });
-                    MPCShortSublinks.GetToCallBack(taskCommand.Key,
-                       whereList, null, null, m =>
+                    whereList.Add(Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_PCShortSublinks.UUID, __sublinkIds));
+                    BPCShortSublinks.GetDataReader(taskCommand.Key,
+                       whereList, null, null, _Reader =>
                        {
-                           // This check-then-set can race, but it only affects which child ID is
-                           // stored, never which parent keys exist.
-                           if (!_DicParentGroup.ContainsKey(m.AdgroupId))
+                           while (_Reader.Read())
                            {
-                               _DicParentGroup[m.AdgroupId] = m.SubLinkId;
-                           }
-                           if (!_DicParentPlan.ContainsKey(m.CampaignId))
-                           {
-                               _DicParentPlan[m.CampaignId] = m.AdgroupId;
+                               MPCShortSublinks m = new MPCShortSublinks();
+                               BPCShortSublinks.ReaderToModel(_Reader, m, _SqlColumn);
+                               // This check-then-set can race, but it only affects which child ID is
+                               // stored, never which parent keys exist.
+                               if (!_DicParentGroup.ContainsKey(m.GroupUUID))
+                               {
+                                   _DicParentGroup[m.GroupUUID] = m.UUID;
+                               }
+                               if (!_DicParentPlan.ContainsKey(m.PlanUUID))
+                               {
+                                   _DicParentPlan[m.PlanUUID] = m.GroupUUID;
+                               }
                            }
                        }, _SqlColumn);
                 });
@@ -532,7 +530,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublinkIds,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterPcShortSublinksSecondary(__sublistIds);
+                        _SendData_PCShortSublink2(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -554,7 +552,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(sublinkIds,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterPcShortSublinksTertiary(__sublistIds);
+                        _SendData_PCShortSublink3(__sublistIds);
                     });
 
             }
@@ -575,23 +573,23 @@ namespace Editor.BLL.Online.Upload
             {
                 /** 读取明细是否允许提交 */
                 bool _HasPermission = Permission_AdvancedCreative();
-                EUploadDataType _DataType = EUploadDataType.SublinkConflict;
+                EUploadDataType _DataType = EUploadDataType.PCShortSublinks;
                 SqlColumn[] _SqlColumn = new SqlColumn[] { 				new SqlColumn{ColumnName=StringTable.StringTable.GetString(19130)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19108)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(12488)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19150)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19160)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19186)}				, new SqlColumn{ColumnName=StringTable.StringTable.GetString(19214)}			};
                 BPCShortSublinks.GetDataReader(taskCommand.Key,
-                    whereList, null, null, m =>
+                    whereList, null, null, _Reader =>
                     {
-                        /** 设置验证结果 */
-                        UploadCheckErrorItem _UploadError;
-                        // The same locking and flag rules as ReadListUploadData apply. Here
-                        // HasSubLinkValidateError marks the kind of record.
-                        if (!ValidateShortSublinkRecord(_DataType, m,
-                            out _UploadError))
+                        while (_Reader.Read())
                         {
-                            HasValidateError = true;
-                            HasSubLinkValidateError = true;
-                            lock (((ICollection)UploadCheckResultItems.UploadCheckErrorInfo).SyncRoot)
+                            MPCShortSublinks m = new MPCShortSublinks();
+                            BPCShortSublinks.ReaderToModel(_Reader, m, _SqlColumn);
+                            /** 设置验证结果 */
+                            UploadCheckErrorItem _UploadError;
+                            // The same locking and flag rules as ReadListUploadData apply. Here
+                            // HasSubLinkValidateError marks the kind of record.
+                            if (!ValidateShortSublinkRecord(_DataType, m,
+                                out _UploadError))
                             {
-                                UploadCheckResultItems.UploadCheckErrorInfo.Add(_UploadError);
+                                ReportErrorItem(_DataType, _UploadError);
                             }
                         }
                     }, _SqlColumn);
@@ -625,14 +623,14 @@ namespace Editor.BLL.Online.Upload
                 _ErrorTip = new Domain.Common.Upload.UploadCheckErrorItem();
                 _ErrorTip.DataType = stringReference.GetReference(_DataType.GetAttachBinderData());
                 // Name is always the SublinkConflict label, whatever _DataType is passed in.
-                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.SublinkConflict.GetAttachBinderData());
+                _ErrorTip.Name = stringReference.GetReference(Domain.CommEnum.EUploadDataType.PCShortSublinks.GetAttachBinderData());
 
                 // Same priority as the other validators: conflict, then repeat, then the first
                 // LocalStatus entry.
                 if (!_CanSet && m.ConflictsStatus != 0)
                 {
-                    _ErrorTip.Code = m.ConflictsStatus;
-                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult(m.ConflictsStatus).Message);
+                    _ErrorTip.Code = (long)m.ConflictsStatus;
+                    _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult((long)m.ConflictsStatus).Message);
                     _CanSet = true;
                 }
                 if (!_CanSet && m.RepeatStatus != 0)
@@ -681,7 +679,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterMobileShortSublinksPrimary(__sublistIds);
+                        _SendData_MobileShortSublink(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -708,24 +706,24 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(dus, __sublinkIds =>
                 {
                     List<SqlWhere> whereList = new List<SqlWhere>();
-                    whereList.Add(new SqlWhere
-                    {
-                        ColumnName = EditorSysMapKeysFields.subLinkId,
-                        Operator = SqlWhere.Operators.In,
-                        Value = __sublinkIds
-                    });
-                    MMobileShortSublinks.GetToCallBack(taskCommand.Key,
-                       whereList, null, null, m =>
+                    whereList.Add(Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, __sublinkIds));
+                    BMobileShortSublinks.GetDataReader(taskCommand.Key,
+                       whereList, null, null, _Reader =>
                        {
-                           // A race between the check and the write can only change the unused
-                           // value.
-                           if (!_DicParentGroup.ContainsKey(m.AdgroupId))
+                           while (_Reader.Read())
                            {
-                               _DicParentGroup[m.AdgroupId] = m.SubLinkId;
-                           }
-                           if (!_DicParentPlan.ContainsKey(m.CampaignId))
-                           {
-                               _DicParentPlan[m.CampaignId] = m.AdgroupId;
+                               MMobileShortSublinks m = new MMobileShortSublinks();
+                               BMobileShortSublinks.ReaderToModel(_Reader, m, _SqlColumn);
+                               // A race between the check and the write can only change the unused
+                               // value.
+                               if (!_DicParentGroup.ContainsKey(m.GroupUUID))
+                               {
+                                   _DicParentGroup[m.GroupUUID] = m.UUID;
+                               }
+                               if (!_DicParentPlan.ContainsKey(m.PlanUUID))
+                               {
+                                   _DicParentPlan[m.PlanUUID] = m.GroupUUID;
+                               }
                            }
                        }, _SqlColumn);
                 });
@@ -759,7 +757,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterMobileShortSublinksSecondary(__sublistIds);
+                        _SendData_MobileShortSublink2(__sublistIds);
                     });
             }
             catch (Exception ex)
@@ -781,7 +779,7 @@ namespace Editor.BLL.Online.Upload
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(checkList,
                     EditorConfig.TaskCount), __sublistIds =>
                     {
-                        FilterMobileShortSublinksTertiary(__sublistIds);
+                        _SendData_MobileShortSublink3(__sublistIds);
                     });
             }
             catch (Exception ex)

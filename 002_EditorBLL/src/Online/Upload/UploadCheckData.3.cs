@@ -1,21 +1,13 @@
 using Editor.BLL.EditorDB;
-using Editor.BLL.Upload;
-using Editor.BLL.Utility;
-using Editor.DalSQLite.Online;
 using Editor.Domain;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
-using Editor.Domain.Common.Utility;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
-using Pro.Common.DB;
-using Pro.Common.IO;
-using Pro.Launcher.DBKernel;
-using Pro.Launcher.RunEnv;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -34,41 +26,43 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-				var _HasPermission = this.Permission_AdvancedCreative();
+				var _HasPermission = Permission_AdvancedCreative();
                 var _DataType = EUploadDataType.MobileShortSublinks;
 				var _SqlColumn = new SqlColumn[] {
-										new SqlColumn { ColumnName = _MStat.PlanID },
-										new SqlColumn { ColumnName = _MStat.GroupID },
-										new SqlColumn { ColumnName = _MStat.KeywordID },
+										new SqlColumn { ColumnName = JW_MobileShortSublinks.PlanUUID },
+										new SqlColumn { ColumnName = JW_MobileShortSublinks.GroupUUID },
+										new SqlColumn { ColumnName = JW_MobileShortSublinks.UUID },
+#if UPLOAD_STAT_TABLE // 统计表一代的账户列，本库的子表无此列
 										new SqlColumn { ColumnName = _MAccount.UserID },
 										new SqlColumn { ColumnName = _MAccount.UserName },
 										new SqlColumn { ColumnName = _MAccount.ConnectMode },
 										new SqlColumn { ColumnName = _MAccount.AccessModel }
+#endif
 									};
                 // Each row is validated as it streams from the reader. An exception stops the
-                // remaining rows, but error items already added stay in
-                // MobileShortSublinksUploadTip.
+                // remaining rows, but errors already reported stay
+                // reported (ReportErrorItem).
                 BMobileShortSublinks.GetDataReader(taskCommand.Key, where, null, null, reader =>
                 {
                     while (reader.Read())
                     {
-                        var item = new MMobileShortSublinks().CreateObject(reader);
+                        var item = new MMobileShortSublinks();
+                        BMobileShortSublinks.ReaderToModel(reader, item, _SqlColumn);
                         var checkResult = ValidateMobileSublink(_DataType, item, out var errortemp);
                         // Only failed rows are recorded. On the exception path errorItem may still
                         // be null or only partly filled, and it is added as it stands.
                         if (!checkResult)
                         {
-                            MobileShortSublinksUploadTip.AddCheckErrorItem(errortemp);
+                            ReportErrorItem(_DataType, errortemp);
                         }
                     }
-                    // The callback always reports true, even when rows failed validation. Failures
-                    // are reported only through the tip collection.
-                    return true;
+                    // Failures
+                    // are reported only through ReportErrorItem.
                 }, _SqlColumn);
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -101,8 +95,8 @@ namespace Editor.BLL.Online.Upload
 				// later checks, where it does matter.
 				if (!exitFlag && item.ConflictsStatus != 0)
                 {
-                    errorItem.Code = item.ConflictsStatus;
-                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.ConflictsStatus).Message);
+                    errorItem.Code = (long)item.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)item.ConflictsStatus).Message);
                     exitFlag = true;
                 }
 
@@ -125,7 +119,7 @@ namespace Editor.BLL.Online.Upload
 				// deserializes to null or empty, counts as no local error.
 				if (!exitFlag && !string.IsNullOrEmpty(item.LocalStatus))
 				{
-                    var _ErrorModelList = item.LocalStatus.Deserialize < List<LocalStatusModel>>();
+                    var _ErrorModelList = Editor.Domain.Common.JsonHelper.Deserialize<List<LocalStatusModel>>(item.LocalStatus);
                     if (_ErrorModelList != null && _ErrorModelList.Count > 0)
                     {
                         // Only the first entry's code is reported. Any further local errors on the
@@ -147,7 +141,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 // A validation exception counts as a failure, so the row is reported rather than
                 // passing silently.
                 return false;
@@ -167,12 +161,12 @@ namespace Editor.BLL.Online.Upload
                 // batches are then not checked.
                 Parallel.ForEach(taskSplit,(collection)=>
 				{
-					CheckMobileSublinkBatch(collection);
+					_SendData_MobileShortSublink(collection);
 				});
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -193,20 +187,18 @@ namespace Editor.BLL.Online.Upload
                 // IDs.
                 var _SqlColumn = new SqlColumn[]
                 {
-                        new SqlColumn{ColumnName=_MStat.KeywordID},
-                        new SqlColumn{ColumnName=_MStat.PlanID},
-                        new SqlColumn{ColumnName=_MStat.GroupID}
+                        new SqlColumn{ColumnName=JW_MobileShortSublinks.UUID},
+                        new SqlColumn{ColumnName=JW_MobileShortSublinks.PlanUUID},
+                        new SqlColumn{ColumnName=JW_MobileShortSublinks.GroupUUID}
                 };
 
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    var _SqlWhere = new List<SqlWhere> {
-                                        new SqlWhere{ ColumnName=_MStat.MobileShortSublinksID, ColumnValue=string.Join(",",collection)}
-                                    };
+                    var _SqlWhere = new List<SqlWhere> { Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, collection) };
 
 
-                    BStat.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
+                    BMobileShortSublinks.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
                                                     {
                                                         while (reader.Read())
                                                         {
@@ -222,19 +214,18 @@ namespace Editor.BLL.Online.Upload
                                                             if (!_DicParentGroup.ContainsKey(groupId)) _DicParentGroup.TryAdd(groupId, 0);
                                                             if (!_DicParentPlan.ContainsKey(planId)) _DicParentPlan.TryAdd(planId, 0);
                                                         }
-                                                        return true;
                                                     }, _SqlColumn);
                 });
 
                 // This runs only after every batch has finished, so each audit receives the
                 // complete distinct set. An empty set skips the call.
-                if (_DicParentPlan != null && _DicParentPlan.Count > 0) DotDataPlanAudit(_DicParentPlan.Keys.ToList());
-                if (_DicParentGroup != null && _DicParentGroup.Count > 0) DotDataGroupAudit(_DicParentGroup.Keys.ToList());
+                if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
+                if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -247,12 +238,12 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    DotDataMobileShortSublinksConflictProcessChildTasks(collection);
+                    _SendData_MobileShortSublink2(collection);
                 });
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -265,13 +256,13 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    AggregationLinkUpload(collection);
+                    _SendData_MobileShortSublink3(collection);
                 });
                 
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 	
@@ -280,36 +271,38 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-				var _HasPermission = this.Permission_AdvancedCreative();
+				var _HasPermission = Permission_AdvancedCreative();
                 var _DataType = EUploadDataType.ShortGuides;
 				var _SqlColumn = new SqlColumn[] {
-										new SqlColumn { ColumnName = _MStat.PlanID },
-										new SqlColumn { ColumnName = _MStat.GroupID },
-										new SqlColumn { ColumnName = _MStat.KeywordID },
+										new SqlColumn { ColumnName = JW_ShortGuides.PlanUUID },
+										new SqlColumn { ColumnName = JW_ShortGuides.GroupUUID },
+										new SqlColumn { ColumnName = JW_ShortGuides.UUID },
+#if UPLOAD_STAT_TABLE // 统计表一代的账户列，本库的子表无此列
 										new SqlColumn { ColumnName = _MAccount.UserID },
 										new SqlColumn { ColumnName = _MAccount.UserName },
 										new SqlColumn { ColumnName = _MAccount.ConnectMode },
 										new SqlColumn { ColumnName = _MAccount.AccessModel }
+#endif
 									};
-                // Same streaming pattern as the sublink loader. Failures go to
-                // ShortGuidesUploadTip.
+                // Same streaming pattern as the sublink loader. Failures are
+                // reported through ReportErrorItem.
                 BShortGuides.GetDataReader(taskCommand.Key, where, null, null, reader =>
                 {
                     while (reader.Read())
                     {
-                        var item = new MShortGuides().CreateObject(reader);
+                        var item = new MShortGuides();
+                        BShortGuides.ReaderToModel(reader, item, _SqlColumn);
                         var checkResult = ValidateShortGuide(_DataType, item, out var errortemp);
                         if (!checkResult)
                         {
-                            ShortGuidesUploadTip.AddCheckErrorItem(errortemp);
+                            ReportErrorItem(_DataType, errortemp);
                         }
                     }
-                    return true;
                 }, _SqlColumn);
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -334,8 +327,8 @@ namespace Editor.BLL.Online.Upload
 
 				if (!exitFlag && item.ConflictsStatus != 0)
                 {
-                    errorItem.Code = item.ConflictsStatus;
-                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.ConflictsStatus).Message);
+                    errorItem.Code = (long)item.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)item.ConflictsStatus).Message);
                     exitFlag = true;
                 }
 
@@ -356,7 +349,7 @@ namespace Editor.BLL.Online.Upload
 
 				if (!exitFlag && !string.IsNullOrEmpty(item.LocalStatus))
 				{
-                    var _ErrorModelList = item.LocalStatus.Deserialize < List<LocalStatusModel>>();
+                    var _ErrorModelList = Editor.Domain.Common.JsonHelper.Deserialize<List<LocalStatusModel>>(item.LocalStatus);
                     if (_ErrorModelList != null && _ErrorModelList.Count > 0)
                     {
                         errorItem.Code = _ErrorModelList[0].ErrorCode;
@@ -376,7 +369,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -391,12 +384,12 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit,(collection)=>
 				{
-					CheckShortGuideBatch(collection);
+					_SendData_ShortGuide(collection);
 				});
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -412,21 +405,19 @@ namespace Editor.BLL.Online.Upload
                 var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(shortGuidIds, EditorConfig.TaskCount);
                 var _SqlColumn = new SqlColumn[]
                 {
-                        new SqlColumn{ColumnName=_MStat.KeywordID},
-                        new SqlColumn{ColumnName=_MStat.PlanID},
-                        new SqlColumn{ColumnName=_MStat.GroupID}
+                        new SqlColumn{ColumnName=JW_ShortGuides.UUID},
+                        new SqlColumn{ColumnName=JW_ShortGuides.PlanUUID},
+                        new SqlColumn{ColumnName=JW_ShortGuides.GroupUUID}
                 };
 
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    var _SqlWhere = new List<SqlWhere> {
-                                        new SqlWhere{ ColumnName=_MStat.ShortGuideID, ColumnValue=string.Join(",",collection)}
-                                    };
+                    var _SqlWhere = new List<SqlWhere> { Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_ShortGuides.UUID, collection) };
 
 
                     // Column ordinals 0, 1 and 2 follow the _SqlColumn order above.
-                    BStat.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
+                    BShortGuides.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
                                                     {
                                                         while (reader.Read())
                                                         {
@@ -439,19 +430,18 @@ namespace Editor.BLL.Online.Upload
                                                             if (!_DicParentGroup.ContainsKey(groupId)) _DicParentGroup.TryAdd(groupId, 0);
                                                             if (!_DicParentPlan.ContainsKey(planId)) _DicParentPlan.TryAdd(planId, 0);
                                                         }
-                                                        return true;
                                                     }, _SqlColumn);
                 });
 
                 // Audits run once, after all batches finish, on the distinct IDs. 0 is included
                 // when any column was NULL.
-                if (_DicParentPlan != null && _DicParentPlan.Count > 0) DotDataPlanAudit(_DicParentPlan.Keys.ToList());
-                if (_DicParentGroup != null && _DicParentGroup.Count > 0) DotDataGroupAudit(_DicParentGroup.Keys.ToList());
+                if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
+                if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -464,12 +454,12 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    DotDataShortGuidesConflictProcessChildTasks(collection);
+                    _SendData_ShortGuide2(collection);
                 });
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -482,13 +472,13 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    ShortGuideAggregationLinkUpload(collection);
+                    _SendData_ShortGuide3(collection);
                 });
                 
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -501,34 +491,36 @@ namespace Editor.BLL.Online.Upload
 				// Phones also read IsMobile. The column list is passed with the query, so the
 				// phone row model is built from this set.
 				var _SqlColumn = new SqlColumn[] {
-										new SqlColumn { ColumnName = _MStat.PlanID },
-										new SqlColumn { ColumnName = _MStat.GroupID },
-										new SqlColumn { ColumnName = _MStat.KeywordID },
+										new SqlColumn { ColumnName = JW_Phone.PlanUUID },
+										new SqlColumn { ColumnName = JW_Phone.GroupUUID },
+										new SqlColumn { ColumnName = JW_Phone.UUID },
+#if UPLOAD_STAT_TABLE // 统计表一代的账户列，本库的子表无此列
 										new SqlColumn { ColumnName = _MAccount.UserID },
 										new SqlColumn { ColumnName = _MPhone.IsMobile },
 										new SqlColumn { ColumnName = _MAccount.UserName },
 										new SqlColumn { ColumnName = _MAccount.ConnectMode },
 										new SqlColumn { ColumnName = _MAccount.AccessModel }
+#endif
 									};
                 BPhone.GetDataReader(taskCommand.Key, where, null, null, reader =>
                 {
                     while (reader.Read())
                     {
-                        var item = new MPhone().CreateObject(reader);
-                        // Failed phones go to PhoneUploadTip. An exception while reading stops the
+                        var item = new MPhone();
+                        BPhone.ReaderToModel(reader, item, _SqlColumn);
+                        // Failed phones go to ReportErrorItem. An exception while reading stops the
                         // remaining rows.
                         var checkResult = ValidatePhone(_DataType, item, out var errortemp);
                         if (!checkResult)
                         {
-                            PhoneUploadTip.AddCheckErrorItem(errortemp);
+                            ReportErrorItem(_DataType, errortemp);
                         }
                     }
-                    return true;
                 }, _SqlColumn);
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -555,8 +547,8 @@ namespace Editor.BLL.Online.Upload
 
 				if (!exitFlag && item.ConflictsStatus != 0)
                 {
-                    errorItem.Code = item.ConflictsStatus;
-                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(item.ConflictsStatus).Message);
+                    errorItem.Code = (long)item.ConflictsStatus;
+                    errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)item.ConflictsStatus).Message);
                     exitFlag = true;
                 }
 
@@ -577,7 +569,7 @@ namespace Editor.BLL.Online.Upload
 
 				if (!exitFlag && !string.IsNullOrEmpty(item.LocalStatus))
 				{
-                    var _ErrorModelList = item.LocalStatus.Deserialize < List<LocalStatusModel>>();
+                    var _ErrorModelList = Editor.Domain.Common.JsonHelper.Deserialize<List<LocalStatusModel>>(item.LocalStatus);
                     if (_ErrorModelList != null && _ErrorModelList.Count > 0)
                     {
                         errorItem.Code = _ErrorModelList[0].ErrorCode;
@@ -597,7 +589,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -612,12 +604,12 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    CheckPhoneBatch(collection);
+                    _SendData_Phone(collection);
                 });
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -633,22 +625,20 @@ namespace Editor.BLL.Online.Upload
                 var taskSplit = TaskSplitHelper<long>.SplitCollectionsByPer(phoneId, EditorConfig.TaskCount);
                 var _SqlColumn = new SqlColumn[]
                 {
-                        new SqlColumn{ColumnName=_MStat.KeywordID},
-                        new SqlColumn{ColumnName=_MStat.PlanID},
-                        new SqlColumn{ColumnName=_MStat.GroupID}
+                        new SqlColumn{ColumnName=JW_Phone.UUID},
+                        new SqlColumn{ColumnName=JW_Phone.PlanUUID},
+                        new SqlColumn{ColumnName=JW_Phone.GroupUUID}
                 };
 
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    var _SqlWhere = new List<SqlWhere> {
-                                        new SqlWhere{ ColumnName=_MStat.PhoneID, ColumnValue=string.Join(",",collection)}
-                                    };
+                    var _SqlWhere = new List<SqlWhere> { Factory.DalFactory.EditorDB.Phone.GetWhereContain(Editor.Domain.SQL.Enum.ESqlConnectionSign.And, JW_Phone.UUID, collection) };
 
 
                     // Each batch issues its own query. The results are merged only through the
                     // concurrent sets.
-                    BStat.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
+                    BPhone.GetDataReader(taskCommand.Key, _SqlWhere, null, null, reader =>
                                                     {
                                                         while (reader.Read())
                                                         {
@@ -659,19 +649,18 @@ namespace Editor.BLL.Online.Upload
                                                             if (!_DicParentGroup.ContainsKey(groupId)) _DicParentGroup.TryAdd(groupId, 0);
                                                             if (!_DicParentPlan.ContainsKey(planId)) _DicParentPlan.TryAdd(planId, 0);
                                                         }
-                                                        return true;
                                                     }, _SqlColumn);
                 });
 
                 // Audits receive the complete distinct sets after all batches finish. Empty sets
                 // skip the call.
-                if (_DicParentPlan != null && _DicParentPlan.Count > 0) DotDataPlanAudit(_DicParentPlan.Keys.ToList());
-                if (_DicParentGroup != null && _DicParentGroup.Count > 0) DotDataGroupAudit(_DicParentGroup.Keys.ToList());
+                if (_DicParentPlan != null && _DicParentPlan.Count > 0) ProcessPlanBatches(_DicParentPlan.Keys.ToList(), EDataType.Plan);
+                if (_DicParentGroup != null && _DicParentGroup.Count > 0) ProcessGroupBatches(_DicParentGroup.Keys.ToList(), EDataType.Group);
 
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 		
@@ -684,12 +673,12 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    DotDataPhoneConflictProcessChildTasks(collection);
+                    _SendData_Phone2(collection);
                 });
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -702,12 +691,12 @@ namespace Editor.BLL.Online.Upload
 
                 Parallel.ForEach(taskSplit, (collection) =>
                 {
-                    DotDataPhoneStatusProcessChildTasks(collection);
+                    _SendData_Phone3(collection);
                 });
             }
             catch (Exception e)
             {
-                SystemEnv.Instance.Print.Error(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 	}

@@ -6,15 +6,12 @@ using System.Linq;
 using System.Security;
 using System.Threading.Tasks;
 using Editor.BLL.EditorDB;
-using Editor.BLL.SQL;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.Common.Upload;
-using Editor.Domain.Common.Verify;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.EditorDB.DaoModels;
 using Editor.Domain.Error;
 using Editor.Domain.SQL.Model;
 using Pro.Common;
@@ -35,7 +32,7 @@ namespace Editor.BLL.Online.Upload
             {
                 var checker = new SublinkRowChecker();
                 checker.Owner = this;
-                checker._DataType = EUploadDataType.SubLink;
+                checker._DataType = EUploadDataType.Sublink;
                 // The same array instance is kept on the checker and handed to the reader. This
                 // keeps the columns read and the columns the checker expects from drifting apart,
                 // so change the column list here only.
@@ -81,8 +78,8 @@ namespace Editor.BLL.Online.Upload
                 // no problem.
                 if (!hasError && sublink.ConflictsStatus != 0)
                 {
-                    error.Code = sublink.ConflictsStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(sublink.ConflictsStatus).Message);
+                    error.Code = (long)sublink.ConflictsStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)sublink.ConflictsStatus).Message);
                     hasError = true;
                 }
                 if (!hasError && sublink.RepeatStatus != 0)
@@ -128,7 +125,7 @@ namespace Editor.BLL.Online.Upload
                 // nothing. An exception in a chunk surfaces as an AggregateException and is logged
                 // below, and chunks not yet started may be skipped.
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(lstGroupUuids, EditorConfig.TaskCount),
-                    chunk => ValidateSublinks(chunk));
+                    chunk => _SendData_Sublink(chunk));
             }
             catch (Exception ex)
             {
@@ -182,7 +179,7 @@ namespace Editor.BLL.Online.Upload
             try
             {
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(lstGroups, EditorConfig.TaskCount),
-                                chunk => FilterIdeaSecondary(chunk));
+                                chunk => _SendData_Idea2(chunk));
             }
             catch (Exception ex)
             {
@@ -248,8 +245,8 @@ namespace Editor.BLL.Online.Upload
                 error.Name = stringReference.GetReference(idea.Title);
                 if (!hasError && idea.ConflictsStatus != 0)
                 {
-                    error.Code = idea.ConflictsStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(idea.ConflictsStatus).Message);
+                    error.Code = (long)idea.ConflictsStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)idea.ConflictsStatus).Message);
                     hasError = true;
                 }
                 if (!hasError && idea.RepeatStatus != 0)
@@ -397,8 +394,8 @@ namespace Editor.BLL.Online.Upload
                 error.Name = stringReference.GetReference(keyword.Word);
                 if (!hasError && keyword.ConflictsStatus != 0)
                 {
-                    error.Code = keyword.ConflictsStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(keyword.ConflictsStatus).Message);
+                    error.Code = (long)keyword.ConflictsStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)keyword.ConflictsStatus).Message);
                     hasError = true;
                 }
                 if (!hasError && keyword.RepeatStatus != 0)
@@ -493,7 +490,7 @@ namespace Editor.BLL.Online.Upload
                 Pro.Common.MyTools.CountIncrement(ref this.processedCount);
                 taskCommand.ReportValue(this.processedCount, this.totalCount, null);
                 // Every stage and plan step shares this one runner and its aPlanUuids list.
-                NewParallel.Invoke(new Action[]
+                Parallel.Invoke(new Action[]
                 {
                     runner.RunStageOne,
                     runner.RunStageTwo,
@@ -525,7 +522,7 @@ namespace Editor.BLL.Online.Upload
             runner.aGroupUuids = lstGroupUuids;
             try
             {
-                NewParallel.Invoke(new Action[]
+                Parallel.Invoke(new Action[]
                 {
                     runner.CheckGroupStepOne,
                     runner.CheckGroupStepTwo,

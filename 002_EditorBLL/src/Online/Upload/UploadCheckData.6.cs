@@ -6,26 +6,15 @@ using System.Web;
 using System.Windows;
 using System.Runtime.CompilerServices;
 using Pro.Common;
-using Pro.Common.Extensions;
-using Pro.Common.IO;
-using Pro.Common.Network;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
-using Editor.Domain.Plat;
-using Editor.Domain.Sms;
-using Editor.Domain.XGit;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Privonex.MainSDK.Network;
-using Privonex.MainSDK.Helper;
-using Editor.Domain.Launcher;
 using Editor.Domain.Common;
-using Editor.Domain.Common.Plat;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.Common.Upload;
 using Editor.BLL.Factory;
-using Sem.Launcher.ProxyPresentation;
 
 namespace Editor.BLL.Online.Upload
 {
@@ -43,6 +32,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_TAG_TABLE // 标记表（JW_Tag、BTag）与其数据类型（IdPackage、CPackage…）属另一代，本库无此表
                 Boolean bcan = true;
 
                 // These five types need no extra permission. Every other type is gated by
@@ -68,18 +58,18 @@ namespace Editor.BLL.Online.Upload
                 // in uuids must match that column's meaning.
                 if (xDataType == EDataType.Campaign)
                 {
-                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(12488), uuids);
+                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), uuids);
                     listWhere.Add(whereIn);
                 }
                 else
                 {
-                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19130), uuids);
+                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(19130), uuids);
                     listWhere.Add(whereIn);
                 }
 
                 // The Type filter restricts rows to xDataType, so one call handles a single data
                 // type.
-                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19592), xDataType);
+                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19592), xDataType);
                 listWhere.Add(whereTag);
 
                 DBHelper dBHelper = new DBHelper(taskCommand.Key);
@@ -134,7 +124,7 @@ namespace Editor.BLL.Online.Upload
                                 // Only Name tags overwrite idNameMap. The stored value is the type
                                 // text plus a fixed suffix, not the item's own name.
                                 if (item.Key == ETagType.Name)
-                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                             }
                             else
                             {
@@ -151,7 +141,7 @@ namespace Editor.BLL.Online.Upload
                                         ReportErrorItem(uploadDataType, checkErrorItem);
 
                                         if (item.Key == ETagType.Name)
-                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                                         // This skip keeps a locally failed row out of
                                         // SetCorrectRow.
                                         continue;
@@ -173,13 +163,14 @@ namespace Editor.BLL.Online.Upload
                     }
                 }
                 #endregion
+#endif
 
                 // Progress counts input ids, not tag rows. With 3 ids and 5 tag rows,
                 // processedCount rises by 3. It only rises when the selected type matches
                 // xDataType, and an empty uuids list advances nothing.
                 foreach (Int64 id in uuids)
                 {
-                    if (ItxwGandh6.DataType == xDataType)
+                    if (selectResult.DataType == xDataType)
                     {
                         //统计已完成数
                         Pro.Common.MyTools.CountIncrement(ref processedCount);
@@ -189,7 +180,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error("检测转换异常", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("检测转换异常", ex);
             }
         }
 
@@ -203,6 +194,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_TAG_TABLE // 标记表（JW_Tag、BTag）与其数据类型（IdPackage、CPackage…）属另一代，本库无此表
                 Boolean bcan = true;
 
                 if (xDataType == EDataType.Account ||
@@ -230,16 +222,16 @@ namespace Editor.BLL.Online.Upload
                 List<SqlWhere> listWhere = new List<SqlWhere>();
                 if (xDataType == EDataType.Group)
                 {
-                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(12488), uuids);
+                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), uuids);
                     listWhere.Add(whereIn);
                 }
                 else
                 {
-                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19108), uuids);
+                    SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(19108), uuids);
                     listWhere.Add(whereIn);
                 }
 
-                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19592), xDataType);
+                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19592), xDataType);
                 listWhere.Add(whereTag);
 
                 DBHelper dBHelper = new DBHelper(taskCommand.Key);
@@ -286,7 +278,7 @@ namespace Editor.BLL.Online.Upload
                                 ReportErrorItem(uploadDataType, checkErrorItem);
 
                                 if (item.Key == ETagType.Name)
-                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                             }
                             else
                             {
@@ -301,7 +293,7 @@ namespace Editor.BLL.Online.Upload
                                         checkErrorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(idLocalStatus[0].ErrorCode).Message);
                                         ReportErrorItem(uploadDataType, checkErrorItem);
                                         if (item.Key == ETagType.Name)
-                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                                         continue;
                                     }
                                 }
@@ -319,11 +311,12 @@ namespace Editor.BLL.Online.Upload
                     }
                 }
                 #endregion
+#endif
 
                 // This adds one step per id, and only for the selected type.
                 foreach (Int64 id in uuids)
                 {
-                    if (ItxwGandh6.DataType == xDataType)
+                    if (selectResult.DataType == xDataType)
                     {
                         //统计已完成数
                         Pro.Common.MyTools.CountIncrement(ref processedCount);
@@ -333,7 +326,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error("检测转换异常", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("检测转换异常", ex);
             }
         }
 
@@ -347,6 +340,7 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
+#if UPLOAD_TAG_TABLE // 标记表（JW_Tag、BTag）与其数据类型（IdPackage、CPackage…）属另一代，本库无此表
                 Boolean bcan = true;
 
                 if (xDataType == EDataType.Account ||
@@ -373,10 +367,10 @@ namespace Editor.BLL.Online.Upload
                     return;
                 }
 
-                SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(12488), uuids);
+                SqlWhere whereIn = Factory.DalFactory.EditorDB.Tag.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), uuids);
                 listWhere.Add(whereIn);
 
-                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.AND, StringTable.StringTable.U31vgAkuxF(19592), xDataType);
+                SqlWhere whereTag = Factory.DalFactory.EditorDB.Tag.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(19592), xDataType);
                 listWhere.Add(whereTag);
 
                 DBHelper dBHelper = new DBHelper(taskCommand.Key);
@@ -420,7 +414,7 @@ namespace Editor.BLL.Online.Upload
                                 ReportErrorItem(uploadDataType, checkErrorItem);
 
                                 if (item.Key == ETagType.Name)
-                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                    idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                             }
                             else
                             {
@@ -436,7 +430,7 @@ namespace Editor.BLL.Online.Upload
                                         ReportErrorItem(uploadDataType, checkErrorItem);
 
                                         if (item.Key == ETagType.Name)
-                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.U31vgAkuxF(790);
+                                            idNameMap[dataItem.UUID] = uploadDataType.GetAttachBinderData() + StringTable.StringTable.GetString(790);
                                         continue;
                                     }
                                 }
@@ -456,11 +450,12 @@ namespace Editor.BLL.Online.Upload
                     }
                 }
                 #endregion
+#endif
 
                 // Progress counts input ids, not the tag rows found.
                 foreach (Int64 id in uuids)
                 {
-                    if (ItxwGandh6.DataType == xDataType)
+                    if (selectResult.DataType == xDataType)
                     {
                         //统计已完成数
                         Pro.Common.MyTools.CountIncrement(ref processedCount);
@@ -470,7 +465,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error("检测转换异常", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("检测转换异常", ex);
             }
         }
         #endregion
@@ -488,13 +483,14 @@ namespace Editor.BLL.Online.Upload
             {
                 switch (inputVaue)
                 {
-                    case EDataType.Campaign:
-                        return EUploadDataType.Campaign;
+                    case EDataType.Plan:
+                        return EUploadDataType.Plan;
                     case EDataType.Group:
                         return EUploadDataType.Group;
                     case EDataType.Idea:
                         return EUploadDataType.Idea;
 
+#if UPLOAD_TAG_TABLE
                     case EDataType.IdPackage:
                         return EUploadDataType.IdPackage;
 
@@ -503,8 +499,10 @@ namespace Editor.BLL.Online.Upload
 
                     case EDataType.Area:
                         return EUploadDataType.Area;
+#endif
                     case EDataType.Keyword:
                         return EUploadDataType.Keyword;
+#if UPLOAD_TAG_TABLE
 
                     case EDataType.IdLink:
                         return EUploadDataType.IdLink;
@@ -522,6 +520,7 @@ namespace Editor.BLL.Online.Upload
 
                     case EDataType.TerminalType:
                         return EUploadDataType.TerminalType;
+#endif
 
                     default:
                         return EUploadDataType.Account;
@@ -530,7 +529,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception e)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error("数据类型转换异常", e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("数据类型转换异常", e);
                 return EUploadDataType.Account;
             }
         }
@@ -554,7 +553,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -577,7 +576,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -596,7 +595,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -613,7 +612,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -646,7 +645,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                EditorAgency.Get<ICtrlPrint>().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 

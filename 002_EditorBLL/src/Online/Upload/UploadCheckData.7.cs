@@ -42,13 +42,13 @@ namespace Editor.BLL.Online.Upload
                 check_ressult.ErrorData = new UploadCheckErrorItem();
                 // Both the error's type label and its name come from the same attached binder text
                 // of the data type, so the row is labelled by type only and names no single item.
-                check_ressult.ErrorData.DataType = _sbCache.GetReference(type.GetAttachBinderData());
-                check_ressult.ErrorData.Name = _sbCache.GetReference(type.GetAttachBinderData());
-                check_ressult.ErrorData.Desc = _sbCache.GetReference("多个上传数据错误");
+                check_ressult.ErrorData.DataType = stringReference.GetReference(type.GetAttachBinderData());
+                check_ressult.ErrorData.Name = stringReference.GetReference(type.GetAttachBinderData());
+                check_ressult.ErrorData.Desc = stringReference.GetReference("多个上传数据错误");
                 // The current counter and total are reported as they stand; this method does not
-                // change them, so the caller must advance _progressValue before calling if the
+                // change them, so the caller must advance processedCount before calling if the
                 // count is to move.
-                _taskParam.ReportValue(_progressValue, _progressTotal, check_ressult);
+                taskCommand.ReportValue(processedCount, totalCount, check_ressult);
 
             }
             catch (Exception ex)
@@ -56,7 +56,7 @@ namespace Editor.BLL.Online.Upload
 
                 // Any failure while reporting is logged and swallowed, so a broken progress
                 // channel never stops the upload check itself.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -77,54 +77,54 @@ namespace Editor.BLL.Online.Upload
                 // EDataType falls through the switch and yields an empty name.
                 switch (datatype)
                 {
-                    case EDataType.eDt_Plan:
+                    case EDataType.Plan:
                         // Each lookup asks for a single column bound to the name-like property of
                         // that table, so only that field of the returned model should be read
                         // here.
-                        var planm = BPlan.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MPlan.Prop_Name.GetAttachBinderData(), TableName = JW_Plan.TableName }
+                        var planm = BPlan.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Plan.Name, TableName = JW_Plan.TableName }
                             );
                         if (null != planm)
                         {
                             result = planm.Name;
                         }
                         break;
-                    case EDataType.eDt_Group:
+                    case EDataType.Group:
                         // For groups the name column is the group's own name property, read the
                         // same way as for plans.
-                        var groupm = BGroup.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MGroup.Prop_Name.GetAttachBinderData(), TableName = JW_Group.TableName });
+                        var groupm = BGroup.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Group.Name, TableName = JW_Group.TableName });
                         if (null != groupm)
                         {
                             result = groupm.Name;
                         }
                         break;
-                    case EDataType.eDt_Keyword:
+                    case EDataType.Keyword:
                         // Keywords have no name column; the keyword text in Word stands in as the
                         // display name.
-                        var km = BKeyword.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MKeyword.Prop_Word.GetAttachBinderData(), TableName = JW_Keyword.TableName });
+                        var km = BKeyword.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Keyword.Word, TableName = JW_Keyword.TableName });
                         if (null != km)
                         {
                             result = km.Word;
                         }
                         break;
-                    case EDataType.eDt_Idea:
+                    case EDataType.Idea:
                         // Ideas use the title as their display name.
-                        var im = BIdea.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MIdea.Prop_Title.GetAttachBinderData(), TableName = JW_Idea.TableName });
+                        var im = BIdea.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Idea.Title, TableName = JW_Idea.TableName });
                         if (null != im)
                         {
                             result = im.Title;
                         }
                         break;
-                    case EDataType.eDt_Phone:
+                    case EDataType.Phone:
                         // Phones use the number itself as their display name.
-                        var pm = BPhone.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MPhone.Prop_Num.GetAttachBinderData(), TableName = JW_Phone.TableName });
+                        var pm = BPhone.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Phone.Num, TableName = JW_Phone.TableName });
                         if (null != pm)
                         {
                             result = pm.Num;
                         }
                         break;
-                    case EDataType.eDt_Sublink:
+                    case EDataType.Sublink:
                         // Sublinks use their description as their display name.
-                        var sm = BSublink.GetByIndex(_taskParam.Key, index, new SqlColumn() { ColumnName = MSublink.Prop_Desc.GetAttachBinderData(), TableName = JW_Sublink.TableName });
+                        var sm = BSublink.GetByIndex(taskCommand.Key, index, new SqlColumn() { ColumnName = JW_Sublink.Desc, TableName = JW_Sublink.TableName });
                         if (null != sm)
                         {
                             result = sm.Desc;
@@ -137,7 +137,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // Lookup errors are logged and turned into an empty name, so callers that build
                 // messages from this value get a blank name instead of an exception.
-                AppServices2.ServiceLocator.GetLogger().Print.Error("获取名称出现错误!!", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("获取名称出现错误!!", ex);
                 return string.Empty;
             }
         }
@@ -154,7 +154,7 @@ namespace Editor.BLL.Online.Upload
                 // succeeds, so a missing account permission, a details object of another type or
                 // an unset AC flag all give false.
                 bool ds = false;
-                ResPermissions sm = Factory.AccountManager.GetPermission();
+                ResPermissions sm = Factory.AccountManager.GetPermission(EProduct.Editor);
                 if (null != sm)
                 {
                     // The details are cast with "as", so permission details of any other type
@@ -162,7 +162,7 @@ namespace Editor.BLL.Online.Upload
                     PermissionQH360Edit ssm = sm.Details as PermissionQH360Edit;
                     if (null != ssm)
                     {
-                        if (ssm.AC)
+                        if (ssm.AC != 0)
                         {
                             ds = true;
                         }
@@ -172,7 +172,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error("得到初级创意权限失败", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("得到初级创意权限失败", ex);
                 // A failure to read permissions is treated the same as lacking the permission, so
                 // the advanced creative check never throws to its caller.
                 return false;
@@ -190,7 +190,7 @@ namespace Editor.BLL.Online.Upload
             // name held in string table entry 12488; the "2" and "3" variants below differ only by
             // using entries 19108 and 19130 for the column.
             SqlWhere where = Factory.DalFactory.EditorDB.Windows.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -212,7 +212,7 @@ namespace Editor.BLL.Online.Upload
             // Same as the first URL method, but matched on the column named by string table entry
             // 19108.
             SqlWhere where = Factory.DalFactory.EditorDB.Windows.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -230,7 +230,7 @@ namespace Editor.BLL.Online.Upload
             // Same as the first URL method, but matched on the column named by string table entry
             // 19130.
             SqlWhere where = Factory.DalFactory.EditorDB.Windows.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -248,7 +248,7 @@ namespace Editor.BLL.Online.Upload
             // Guides use the same three column keys as windows; only the data source and the check
             // that consumes the condition differ.
             SqlWhere where = Factory.DalFactory.EditorDB.Guides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -264,7 +264,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Guides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -280,7 +280,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Guides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -298,12 +298,12 @@ namespace Editor.BLL.Online.Upload
             // Window short sublinks are loaded through LoadLists, using the same OR contain
             // condition on the selected column.
             SqlWhere where = Factory.DalFactory.EditorDB.Lists.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
             wl.Add(where);
-            LoadLists(wl);
+            ReadListUploadData(wl);
         }
 
         /// <summary>
@@ -314,12 +314,12 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Lists.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
             wl.Add(where);
-            LoadLists(wl);
+            ReadListUploadData(wl);
         }
 
         /// <summary>
@@ -330,12 +330,12 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Lists.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
             wl.Add(where);
-            LoadLists(wl);
+            ReadListUploadData(wl);
         }
 
         /// <summary>
@@ -349,12 +349,12 @@ namespace Editor.BLL.Online.Upload
             // Site links are loaded through LoadLinks with the condition built on the Links
             // source.
             SqlWhere where = Factory.DalFactory.EditorDB.Links.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
             wl.Add(where);
-            LoadLinks(wl);
+            ReadLinkUploadData(wl);
         }
 
         /// <summary>
@@ -366,12 +366,12 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Links.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
             wl.Add(where);
-            LoadLinks(wl);
+            ReadLinkUploadData(wl);
         }
 
         /// <summary>
@@ -383,12 +383,12 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Links.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
             wl.Add(where);
-            LoadLinks(wl);
+            ReadLinkUploadData(wl);
         }
 
         /// <summary>
@@ -401,12 +401,12 @@ namespace Editor.BLL.Online.Upload
             // PC site short links use their own data source and loader, built the same way as the
             // other kinds.
             SqlWhere where = Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
             wl.Add(where);
-            LoadPCShortSublinks(wl);
+            ReadShortSublinkUploadData(wl);
         }
 
         /// <summary>
@@ -417,12 +417,12 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
             wl.Add(where);
-            LoadPCShortSublinks(wl);
+            ReadShortSublinkUploadData(wl);
         }
 
         /// <summary>
@@ -433,12 +433,12 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.PCShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
             wl.Add(where);
-            LoadPCShortSublinks(wl);
+            ReadShortSublinkUploadData(wl);
         }
 
         /// <summary>
@@ -450,7 +450,7 @@ namespace Editor.BLL.Online.Upload
 
             // Mobile short links follow the same pattern, read through LoadMobileSublinks.
             SqlWhere where = Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -466,7 +466,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -482,7 +482,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -499,7 +499,7 @@ namespace Editor.BLL.Online.Upload
 
             // Short guides follow the same pattern, read through LoadShortGuides.
             SqlWhere where = Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -515,7 +515,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -531,7 +531,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.ShortGuides.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -548,7 +548,7 @@ namespace Editor.BLL.Online.Upload
 
             // Phones are matched on the same column keys and read through LoadPhones.
             SqlWhere where = Factory.DalFactory.EditorDB.Phone.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -564,7 +564,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Phone.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );
@@ -580,7 +580,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Phone.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130),
                 idl
                 );
@@ -597,7 +597,7 @@ namespace Editor.BLL.Online.Upload
 
             // Sublinks are matched on the same column keys and read through LoadSublinks.
             SqlWhere where = Factory.DalFactory.EditorDB.Sublink.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488), idl);
             wl.Add(where);
             LoadSublinks(wl);
@@ -611,7 +611,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Sublink.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108), idl);
             wl.Add(where);
             LoadSublinks(wl);
@@ -625,7 +625,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Sublink.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19130), idl);
             wl.Add(where);
             LoadSublinks(wl);
@@ -641,7 +641,7 @@ namespace Editor.BLL.Online.Upload
             // Ideas have only the 12488 and 19108 variants; there is no third variant keyed on
             // 19130 for ideas.
             SqlWhere where = Factory.DalFactory.EditorDB.Idea.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(12488),
                 idl
                 );
@@ -657,7 +657,7 @@ namespace Editor.BLL.Online.Upload
             List<SqlWhere> wl = new List<SqlWhere>();
 
             SqlWhere where = Factory.DalFactory.EditorDB.Idea.GetWhereContain(
-                Editor.Domain.SQL.Enum.ESqlConnectionSign.eOr,
+                Editor.Domain.SQL.Enum.ESqlConnectionSign.OR,
                 StringTable.StringTable.GetString(19108),
                 idl
                 );

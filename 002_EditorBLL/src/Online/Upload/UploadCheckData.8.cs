@@ -27,9 +27,9 @@ namespace Editor.BLL.Online.Upload
         void ValidateGroups(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckGroups(xDynamicValueList);
+            LoadGroupData(xDynamicValueList);
         }
         /// <summary>
         /// Builds the same GroupUUID condition as ValidateGroups, so both feed CheckGroups
@@ -39,9 +39,9 @@ namespace Editor.BLL.Online.Upload
         void ValidateGroupEntries(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckGroups(xDynamicValueList);
+            LoadGroupData(xDynamicValueList);
         }
         /// <summary>
         /// Filters the plan table on the GroupUUID column, not on the plan's own UUID.
@@ -50,17 +50,17 @@ namespace Editor.BLL.Online.Upload
         void ValidatePlans(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckPlans(xDynamicValueList);
+            LoadPlanData(xDynamicValueList);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         void ValidatePlanEntries(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckPlans(xDynamicValueList);
+            LoadPlanData(xDynamicValueList);
         }
         /// <summary>
         /// Selects keywords by their parent GroupUUID, unlike ValidateKeywordItems, which selects
@@ -70,9 +70,9 @@ namespace Editor.BLL.Online.Upload
         void ValidateKeywords(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckKeywords(xDynamicValueList);
+            LoadKeywords(xDynamicValueList);
         }
         /// <summary>
         /// Selects keywords by their own UUID column.
@@ -81,17 +81,17 @@ namespace Editor.BLL.Online.Upload
         void ValidateKeywordItems(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.AND, "UUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "UUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckKeywords(xDynamicValueList);
+            LoadKeywords(xDynamicValueList);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         void ValidateKeywordEntries(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.AND, "UUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "UUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckKeywords(xDynamicValueList);
+            LoadKeywords(xDynamicValueList);
         }
         /// <summary>
         /// Selects ideas by their own UUID before handing the filter to CheckIdeas.
@@ -100,9 +100,9 @@ namespace Editor.BLL.Online.Upload
         void ValidateIdeas(List<long> uuids)
         {
             List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.AND, "UUID", uuids);
+            SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.And, "UUID", uuids);
             xDynamicValueList.Add(xDynamicValueEquals);
-            CheckIdeas(xDynamicValueList);
+            LoadIdeas(xDynamicValueList);
         }
         /// <summary>
         /// Reads window rows for the given groups and records each row's group and plan ids, so the
@@ -132,8 +132,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadWindowData(List<long> taskUuid)
             {
                 List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", taskUuid);
-                SqlWhere xEnabledEquals = DalFactory.EditorDB.Windows.GetWhereEqual(ESqlConnectionSign.AND, "Enabled", 1);
+                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", taskUuid);
+                SqlWhere xEnabledEquals = DalFactory.EditorDB.Windows.GetWhereEqual(ESqlConnectionSign.And, "Enabled", 1);
                 xDynamicValueList.Add(xDynamicValueEquals);
                 try
                 {
@@ -143,7 +143,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (System.Exception xEx)
                 {
-                    AppServices2.ServiceLocator.GetMediator().Print.Error(xEx);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(xEx);
                 }
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -187,7 +187,7 @@ namespace Editor.BLL.Online.Upload
                     // Progress is counted only when the task's own data type is this one. It
                     // happens before any skip, so rows without permission or with failed parents
                     // still advance the count.
-                    if (WindowsChecksOwner.taskInfo.DataType == EDataType.E2063)
+                    if (WindowsChecksOwner.selectResult.DataType == EDataType.Windows)
                     {
                         MyTools.CountIncrement(ref WindowsChecksOwner.processedCount);
                     }
@@ -195,7 +195,7 @@ namespace Editor.BLL.Online.Upload
                     // or queued.
                     if (!_HasPermission)
                     {
-                        WindowsChecksOwner.ReportNoPermission(_DataType);
+                        WindowsChecksOwner.ReportEmptyProgress(_DataType);
                         continue;
                     }
                     MWindows xUploadInfo = new MWindows();
@@ -211,7 +211,7 @@ namespace Editor.BLL.Online.Upload
                     ETagType xItemTag = xUploadInfo.Tag;
                     switch (xItemTag)
                     {
-                        case ETagType.ETagTypeAdded:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
                                 if (!WindowsChecksOwner.ValidateWindowsRow(_DataType, xUploadInfo, out xCheckInfo))
@@ -220,14 +220,14 @@ namespace Editor.BLL.Online.Upload
                                     // UUID, with a label of the form "<type>_<window type>". Later
                                     // rows that use this id as their group or plan are then
                                     // skipped. A failed modified record is not added.
-                                    WindowsChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.EUploadDataTypeWindows.GetAttachBinderData();
+                                    WindowsChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.Windows.GetAttachBinderData();
                                     WindowsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                WindowsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeAdded, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                WindowsChecksOwner.SetCorrectRow(_DataType, ETagType.Add, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
-                        case ETagType.ETagTypeModified:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
                                 if (!WindowsChecksOwner.ValidateWindowsRow(_DataType, xUploadInfo, out xCheckInfo))
@@ -235,13 +235,13 @@ namespace Editor.BLL.Online.Upload
                                     WindowsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                WindowsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeModified, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                WindowsChecksOwner.SetCorrectRow(_DataType, ETagType.Update, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                         // Deleted rows skip validation and are always queued.
-                        case ETagType.ETagTypeDeleted:
+                        case ETagType.Delete:
                             {
-                                WindowsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeDeleted, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                WindowsChecksOwner.SetCorrectRow(_DataType, ETagType.Delete, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                     }
@@ -268,8 +268,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadGuideData(List<long> taskUuid)
             {
                 List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", taskUuid);
-                SqlWhere xEnabledEquals = DalFactory.EditorDB.Guides.GetWhereEqual(ESqlConnectionSign.AND, "Enabled", 1);
+                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", taskUuid);
+                SqlWhere xEnabledEquals = DalFactory.EditorDB.Guides.GetWhereEqual(ESqlConnectionSign.And, "Enabled", 1);
                 xDynamicValueList.Add(xDynamicValueEquals);
                 // Both the group list and Enabled = 1 are applied, so disabled guides add no
                 // parents.
@@ -282,7 +282,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (System.Exception xEx)
                 {
-                    AppServices2.ServiceLocator.GetMediator().Print.Error(xEx);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(xEx);
                 }
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -319,13 +319,13 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Counts only when the task data type matches this one, and before the
                     // permission and parent checks.
-                    if (GuidesChecksOwner.taskInfo.DataType == EDataType.E2062)
+                    if (GuidesChecksOwner.selectResult.DataType == EDataType.Guides)
                     {
                         MyTools.CountIncrement(ref GuidesChecksOwner.processedCount);
                     }
                     if (!_HasPermission)
                     {
-                        GuidesChecksOwner.ReportNoPermission(_DataType);
+                        GuidesChecksOwner.ReportEmptyProgress(_DataType);
                         continue;
                     }
                     MGuides xUploadInfo = new MGuides();
@@ -342,21 +342,21 @@ namespace Editor.BLL.Online.Upload
                     // are neither reported nor queued.
                     switch (xItemTag)
                     {
-                        case ETagType.ETagTypeAdded:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
                                 if (!GuidesChecksOwner.ValidateGuidesRow(_DataType, xUploadInfo, out xCheckInfo))
                                 {
                                     // Records the failed new guide's UUID so dependent rows are
                                     // skipped. Modified failures are not recorded.
-                                    GuidesChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.EUploadDataTypeGuide.GetAttachBinderData();
+                                    GuidesChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.Guides.GetAttachBinderData();
                                     GuidesChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                GuidesChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeAdded, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                GuidesChecksOwner.SetCorrectRow(_DataType, ETagType.Add, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
-                        case ETagType.ETagTypeModified:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
                                 if (!GuidesChecksOwner.ValidateGuidesRow(_DataType, xUploadInfo, out xCheckInfo))
@@ -364,13 +364,13 @@ namespace Editor.BLL.Online.Upload
                                     GuidesChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                GuidesChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeModified, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                GuidesChecksOwner.SetCorrectRow(_DataType, ETagType.Update, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                         // Deletions are queued without validation.
-                        case ETagType.ETagTypeDeleted:
+                        case ETagType.Delete:
                             {
-                                GuidesChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeDeleted, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                GuidesChecksOwner.SetCorrectRow(_DataType, ETagType.Delete, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                     }
@@ -397,8 +397,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadListData(List<long> taskUuid)
             {
                 List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", taskUuid);
-                SqlWhere xEnabledEquals = DalFactory.EditorDB.Lists.GetWhereEqual(ESqlConnectionSign.AND, "Enabled", 1);
+                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", taskUuid);
+                SqlWhere xEnabledEquals = DalFactory.EditorDB.Lists.GetWhereEqual(ESqlConnectionSign.And, "Enabled", 1);
                 xDynamicValueList.Add(xDynamicValueEquals);
                 // The Enabled = 1 condition is combined with AND, so only enabled rows contribute
                 // parents.
@@ -411,7 +411,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (System.Exception xEx)
                 {
-                    AppServices2.ServiceLocator.GetMediator().Print.Error(xEx);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(xEx);
                 }
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -450,13 +450,13 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Progress is counted before every skip, so the total matches the number of
                     // rows read when this is the task's type.
-                    if (ListsChecksOwner.taskInfo.DataType == EDataType.E2065)
+                    if (ListsChecksOwner.selectResult.DataType == EDataType.Lists)
                     {
                         MyTools.CountIncrement(ref ListsChecksOwner.processedCount);
                     }
                     if (!_HasPermission)
                     {
-                        ListsChecksOwner.ReportNoPermission(_DataType);
+                        ListsChecksOwner.ReportEmptyProgress(_DataType);
                         continue;
                     }
                     MLists xUploadInfo = new MLists();
@@ -471,36 +471,36 @@ namespace Editor.BLL.Online.Upload
                     ETagType xItemTag = xUploadInfo.Tag;
                     switch (xItemTag)
                     {
-                        case ETagType.ETagTypeAdded:
+                        case ETagType.Add:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
-                                if (!ListsChecksOwner.ValidateListsRow(_DataType, xUploadInfo, out xCheckInfo))
+                                if (!ListsChecksOwner.ValidateListRecord(_DataType, xUploadInfo, out xCheckInfo))
                                 {
                                     // Only failures of new lists go into idNameMap, under
                                     // "<type>_<list type>", which blocks rows that reference this
                                     // UUID.
-                                    ListsChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.EUploadDataTypeList.GetAttachBinderData();
+                                    ListsChecksOwner.idNameMap[xUploadInfo.UUID] = _DataType.GetAttachBinderData() + "_" + EUploadDataType.Lists.GetAttachBinderData();
                                     ListsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                ListsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeAdded, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                ListsChecksOwner.SetCorrectRow(_DataType, ETagType.Add, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
-                        case ETagType.ETagTypeModified:
+                        case ETagType.Update:
                             {
                                 UploadCheckErrorItem xCheckInfo = null;
-                                if (!ListsChecksOwner.ValidateListsRow(_DataType, xUploadInfo, out xCheckInfo))
+                                if (!ListsChecksOwner.ValidateListRecord(_DataType, xUploadInfo, out xCheckInfo))
                                 {
                                     ListsChecksOwner.ReportErrorItem(_DataType, xCheckInfo);
                                     continue;
                                 }
-                                ListsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeModified, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                ListsChecksOwner.SetCorrectRow(_DataType, ETagType.Update, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                         // Deleted lists are queued without calling ValidateListsRow.
-                        case ETagType.ETagTypeDeleted:
+                        case ETagType.Delete:
                             {
-                                ListsChecksOwner.AddUploadItem(_DataType, ETagType.ETagTypeDeleted, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
+                                ListsChecksOwner.SetCorrectRow(_DataType, ETagType.Delete, xUploadInfo.UUID, xUploadInfo.GroupUUID, xUploadInfo.PlanUUID);
                                 continue;
                             }
                     }
@@ -527,8 +527,8 @@ namespace Editor.BLL.Online.Upload
             internal void LoadLinkData(List<long> taskUuid)
             {
                 List<SqlWhere> xDynamicValueList = new List<SqlWhere>();
-                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.AND, "GroupUUID", taskUuid);
-                SqlWhere xEnabledEquals = DalFactory.EditorDB.Links.GetWhereEqual(ESqlConnectionSign.AND, "Enabled", 1);
+                SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", taskUuid);
+                SqlWhere xEnabledEquals = DalFactory.EditorDB.Links.GetWhereEqual(ESqlConnectionSign.And, "Enabled", 1);
                 xDynamicValueList.Add(xDynamicValueEquals);
                 xDynamicValueList.Add(xEnabledEquals);
                 try
@@ -538,7 +538,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (System.Exception xEx)
                 {
-                    AppServices2.ServiceLocator.GetMediator().Print.Error(xEx);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(xEx);
                 }
             }
         }

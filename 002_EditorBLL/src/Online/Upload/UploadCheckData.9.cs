@@ -52,7 +52,7 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Progress counts only when the upload is for this data type, and it counts
                     // before the permission check so skipped rows still advance the bar.
-                    if (Owner.uploadOption.DataType == EDataType.链接)
+                    if (Owner.selectResult.DataType == EDataType.Links)
                     {
                         Pro.Common.MyTools.CountIncrement(ref Owner.processedCount);
                     }
@@ -61,7 +61,7 @@ namespace Editor.BLL.Online.Upload
                     // validation or upload item comes from it.
                     if (!_HasPermission)
                     {
-                        Owner.ReportNoPermission(_DataType);
+                        Owner.ReportEmptyProgress(_DataType);
                         continue;//直接略过 不进行检查
                     }
 
@@ -80,37 +80,37 @@ namespace Editor.BLL.Online.Upload
                     // upload item.
                     switch (_Model.Tag)
                     {
-                        case ETagType.LAN:
-                            if (!Owner.ValidateLink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
+                        case ETagType.Add:
+                            if (!Owner.ValidateLinkRecord(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
                             {
                                 // Only LAN failures record the item's own UUID in idNameMap. Any
                                 // later row whose group or plan UUID equals this UUID is then
                                 // skipped by the check above. The value combines the data type's
                                 // binder text with the domain type's binder text.
-                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.P2P组件域名国内.GetAttachBinderData()}";
+                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.Links.GetAttachBinderData()}";
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.LAN , _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Add , _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
                         // NetDisk failures are reported but not added to idNameMap, so they never
                         // cause later rows to be skipped.
-                        case ETagType.NetDisk:
-                            if (!Owner.ValidateLink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
+                        case ETagType.Update:
+                            if (!Owner.ValidateLinkRecord(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
                             {
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem1);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.NetDisk, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
 
                         // Interface rows are queued for upload without validation.
-                        case ETagType.Interface:
-                            Owner.AddUploadItem(_DataType, ETagType.Interface, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             break;
                     }
                 }
@@ -128,11 +128,9 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.并且, CSettingWebPath.jUQfkfAtUb9RyT, taskUuid);
-                var _WhereIsDelete1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(ESqlConnectionSign.并且, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID1_1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, taskUuid);
 
                 _List1.Add(_WhereTaskUUID1_1);
-                _List1.Add(_WhereIsDelete1_1);
 
                 // Errors are printed and swallowed, so the caller continues with whatever parent
                 // keys were collected before the failure, possibly none.
@@ -142,7 +140,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception _Exception)
                 {
-                    MainSDK.WindowMain.WindowSDK.Print.Error(_Exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Exception);
                 }
             }
 
@@ -180,14 +178,14 @@ namespace Editor.BLL.Online.Upload
                 {
                     // Counts only when the upload is for this data type; rows skipped below are
                     // still counted.
-                    if (Owner.uploadOption.DataType == EDataType.快速链接)
+                    if (Owner.selectResult.DataType == EDataType.PCShortSublinks)
                     {
                         Pro.Common.MyTools.CountIncrement(ref Owner.processedCount);
                     }
 
                     if (!_HasPermission)
                     {
-                        Owner.ReportNoPermission(_DataType);
+                        Owner.ReportEmptyProgress(_DataType);
                         continue;
                     }
 
@@ -203,32 +201,32 @@ namespace Editor.BLL.Online.Upload
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.LAN:
-                            if (!Owner.ValidatePcShortSublink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
+                        case ETagType.Add:
+                            if (!Owner.ValidateShortSublinkRecord(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
                             {
                                 // A LAN failure marks this sublink's UUID as failed, under the PC
                                 // short-link domain binder text; NetDisk failures below do not.
-                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.PC短链接域名.GetAttachBinderData()}";
+                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.PCShortSublinks.GetAttachBinderData()}";
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.LAN, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
-                        case ETagType.NetDisk:
-                            if (!Owner.ValidatePcShortSublink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
+                        case ETagType.Update:
+                            if (!Owner.ValidateShortSublinkRecord(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
                             {
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem1);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.NetDisk, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
 
-                        case ETagType.Interface:
-                            Owner.AddUploadItem(_DataType, ETagType.Interface, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             break;
                     }
                 }
@@ -250,11 +248,9 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.并且 , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
-                var _WhereIsDelete = DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(ESqlConnectionSign.并且, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And , JW_MobileShortSublinks.UUID , taskUuid);
 
                 _List1.Add(_WhereTaskUUID1);
-                _List1.Add(_WhereIsDelete);
 
                 // A failed query is printed only; the parent dictionaries stay as filled up to
                 // that point.
@@ -264,7 +260,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception _Exception)
                 {
-                    MainSDK.WindowMain.WindowSDK.Print.Error(_Exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Exception);
                 }
             }
 
@@ -295,7 +291,7 @@ namespace Editor.BLL.Online.Upload
                 while (_Reader.Read())
                 {
                     // The count happens before any skip, so progress reflects every row read.
-                    if (Owner.uploadOption.DataType == EDataType.手机短链接)
+                    if (Owner.selectResult.DataType == EDataType.MobileShortSublinks)
                     {
                         Pro.Common.MyTools.CountIncrement(ref Owner.processedCount);
                     }
@@ -304,7 +300,7 @@ namespace Editor.BLL.Online.Upload
 
                     if (!_HasPermission)
                     {
-                        Owner.ReportNoPermission(_DataType);
+                        Owner.ReportEmptyProgress(_DataType);
                         continue;
                     }
 
@@ -321,32 +317,32 @@ namespace Editor.BLL.Online.Upload
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.LAN:
+                        case ETagType.Add:
                             if (!Owner.ValidateMobileSublink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
                             {
                                 // Only LAN failures are recorded in idNameMap, under the mobile
                                 // short-link domain binder text.
-                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.手机短链接域名.GetAttachBinderData()}";
+                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.MobileShortSublinks.GetAttachBinderData()}";
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.LAN, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
-                        case ETagType.NetDisk:
+                        case ETagType.Update:
                             if (!Owner.ValidateMobileSublink(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
                             {
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem1);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.NetDisk, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
 
-                        case ETagType.Interface:
-                            Owner.AddUploadItem(_DataType, ETagType.Interface, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             break;
                     }
 
@@ -370,11 +366,9 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID2 = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.并且 , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
-                var _WhereIsDelete = DalFactory.EditorDB.ShortGuides.GetWhereEqual(ESqlConnectionSign.并且, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID2 = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And , JW_ShortGuides.UUID , taskUuid);
 
                 _List1.Add(_WhereTaskUUID2);
-                _List1.Add(_WhereIsDelete);
 
                 try
                 {
@@ -382,7 +376,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception _Exception)
                 {
-                    MainSDK.WindowMain.WindowSDK.Print.Error(_Exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Exception);
                 }
             }
 
@@ -416,14 +410,14 @@ namespace Editor.BLL.Online.Upload
                 while (_Reader.Read())
                 {
                     // Progress counts only for the matching data type and before any skip.
-                    if (Owner.uploadOption.DataType == EDataType.Url引导)
+                    if (Owner.selectResult.DataType == EDataType.ShortGuides)
                     {
                         Pro.Common.MyTools.CountIncrement(ref Owner.processedCount);
                     }
 
                     if (!_HasPermission)
                     {
-                        Owner.ReportNoPermission(_DataType);
+                        Owner.ReportEmptyProgress(_DataType);
                         continue;
                     }
 
@@ -439,31 +433,31 @@ namespace Editor.BLL.Online.Upload
 
                     switch (_Model.Tag)
                     {
-                        case ETagType.LAN:
+                        case ETagType.Add:
                             if (!Owner.ValidateShortGuide(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem))
                             {
                                 // A LAN failure marks this guide's UUID as failed, using the guide
                                 // domain binder text.
-                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.Url引导域名.GetAttachBinderData()}";
+                                Owner.idNameMap[_Model.UUID] = $"{_DataType.GetAttachBinderData()}-{EUploadDataType.ShortGuides.GetAttachBinderData()}";
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.LAN, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Add, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
-                        case ETagType.NetDisk:
+                        case ETagType.Update:
                             if (!Owner.ValidateShortGuide(_DataType, _Model, out UploadCheckErrorItem _UploadCheckErrorItem1))
                             {
                                 Owner.ReportErrorItem(_DataType, _UploadCheckErrorItem1);
                             }
                             else
                             {
-                                Owner.AddUploadItem(_DataType, ETagType.NetDisk, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                                Owner.SetCorrectRow(_DataType, ETagType.Update, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             }
                             break;
-                        case ETagType.Interface:
-                            Owner.AddUploadItem(_DataType, ETagType.Interface, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
+                        case ETagType.Delete:
+                            Owner.SetCorrectRow(_DataType, ETagType.Delete, _Model.UUID, _Model.GroupUUID, _Model.PlanUUID);
                             break;
                     }
                 }
@@ -485,11 +479,9 @@ namespace Editor.BLL.Online.Upload
             {
                 var _List1 = new List<SqlWhere>();
 
-                var _WhereTaskUUID3 = DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.并且 , CSettingWebPath.jUQfkfAtUb9RyT , taskUuid);
-                var _WhereIsDelete = DalFactory.EditorDB.Phone.GetWhereEqual(ESqlConnectionSign.并且, jW_Links.IsDelete, 1);// 判断是否删除了
+                var _WhereTaskUUID3 = DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.And , JW_Phone.UUID , taskUuid);
 
                 _List1.Add(_WhereTaskUUID3);
-                _List1.Add(_WhereIsDelete);
 
                 // Errors are printed and swallowed, leaving the parent dictionaries partly filled.
                 try
@@ -498,7 +490,7 @@ namespace Editor.BLL.Online.Upload
                 }
                 catch (Exception _Exception)
                 {
-                    MainSDK.WindowMain.WindowSDK.Print.Error(_Exception);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(_Exception);
                 }
             }
 

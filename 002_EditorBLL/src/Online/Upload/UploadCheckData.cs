@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
-using AppServices2;
+using Bootstrap2;
 using Editor.Domain.Common;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common.StringCache;
@@ -51,8 +51,8 @@ namespace Editor.BLL.Online.Upload
                 // once.
                 processedCount = 0;
                 // The progress total is one unit per selected id, plus one for the account check,
-                // plus fixed extra steps for Campaign and Plan. For example, 100 ids with an
-                // account on Campaign gives 100 + 1 + 12 = 113.
+                // plus fixed extra steps for the plan and group paths. For example, 100 ids with an
+                // account on the plan path gives 100 + 1 + 12 = 113.
                 totalCount = selectResult.UuidList.Count;
                 if (selectResult.HasAccount)
                 {
@@ -61,41 +61,37 @@ namespace Editor.BLL.Online.Upload
 
                 switch (selectResult.DataType)
                 {
-                    case EDataType.Campaign:
-                        // Campaign adds twelve extra progress units on top of its ids.
+                    case EDataType.Plan:
+                        // The plan path adds twelve extra progress units on top of its ids.
                         totalCount += 12;
                         break;
-                    case EDataType.Plan:
-                        // Plan adds eleven extra progress units on top of its ids.
+                    case EDataType.Group:
+                        // The group path adds eleven extra progress units on top of its ids.
                         totalCount += 11;
                         break;
                     // The other types add no extra units, so their total is only the id count plus
                     // the optional account unit.
-                    case EDataType.Group:
+                    case EDataType.Idea:
                         break;
                     case EDataType.Keyword:
                         break;
-                    case EDataType.Creative:
+                    case EDataType.Phone:
                         break;
-                    case EDataType.Idea:
+                    case EDataType.ShortGuides:
                         break;
-                    case EDataType.Window:
+                    case EDataType.Windows:
                         break;
-                    case EDataType.WindowLayout:
+                    case EDataType.Guides:
                         break;
-                    case EDataType.Site:
+                    case EDataType.Links:
                         break;
-                    case EDataType.Mobile:
+                    case EDataType.Lists:
                         break;
-                    case EDataType.CreativePC:
+                    case EDataType.PCShortSublinks:
                         break;
-                    case EDataType.CreativeMobile:
+                    case EDataType.Sublink:
                         break;
-                    case EDataType.WindowPC:
-                        break;
-                    case EDataType.WindowMobile:
-                        break;
-                    case EDataType.AdvancedCreativePC:
+                    case EDataType.MobileShortSublinks:
                         break;
                 }
 
@@ -113,46 +109,46 @@ namespace Editor.BLL.Online.Upload
                 {
                     switch (selectResult.DataType)
                     {
-                        case EDataType.Campaign:
-                            // Campaign and Plan also pass UploadSubset, which limits which child
-                            // kinds are checked. The other types pass only their ids.
-                            ApplyGroups(selectResult.UuidList, selectResult.UploadSubset);
-                            break;
                         case EDataType.Plan:
-                            ApplyWindows(selectResult.UuidList, selectResult.UploadSubset);
+                            // The plan and group paths also pass UploadSubset, which limits which child
+                            // kinds are checked. The other types pass only their ids.
+                            RunGroupChecks(selectResult.UuidList, selectResult.UploadSubset);
                             break;
                         case EDataType.Group:
-                            ApplyGuides(selectResult.UuidList, EDataType.Group);
-                            break;
-                        case EDataType.Keyword:
-                            ApplyGuides(selectResult.UuidList, EDataType.Keyword);
-                            break;
-                        case EDataType.Creative:
-                            ApplyGuides(selectResult.UuidList, EDataType.Creative);
+                            RunPlanChecks(selectResult.UuidList, selectResult.UploadSubset);
                             break;
                         case EDataType.Idea:
-                            ApplyGuides(selectResult.UuidList, EDataType.Idea);
+                            CheckByType(selectResult.UuidList, EDataType.Idea);
                             break;
-                        case EDataType.Site:
-                            ApplyGuides(selectResult.UuidList, EDataType.Site);
+                        case EDataType.Keyword:
+                            CheckByType(selectResult.UuidList, EDataType.Keyword);
                             break;
-                        case EDataType.Mobile:
-                            ApplyGuides(selectResult.UuidList, EDataType.Mobile);
+                        case EDataType.Phone:
+                            CheckByType(selectResult.UuidList, EDataType.Phone);
                             break;
-                        case EDataType.CreativeMobile:
-                            ApplyGuides(selectResult.UuidList, EDataType.CreativeMobile);
+                        case EDataType.ShortGuides:
+                            CheckByType(selectResult.UuidList, EDataType.ShortGuides);
                             break;
-                        case EDataType.CreativePC:
-                            ApplyGuides(selectResult.UuidList, EDataType.CreativePC);
+                        case EDataType.Windows:
+                            CheckByType(selectResult.UuidList, EDataType.Windows);
                             break;
-                        case EDataType.WindowPC:
-                            ApplyGuides(selectResult.UuidList, EDataType.WindowPC);
+                        case EDataType.Guides:
+                            CheckByType(selectResult.UuidList, EDataType.Guides);
                             break;
-                        case EDataType.WindowMobile:
-                            ApplyGuides(selectResult.UuidList, EDataType.WindowMobile);
+                        case EDataType.Lists:
+                            CheckByType(selectResult.UuidList, EDataType.Lists);
                             break;
-                        case EDataType.AdvancedCreativePC:
-                            ApplyGuides(selectResult.UuidList, EDataType.AdvancedCreativePC);
+                        case EDataType.Links:
+                            CheckByType(selectResult.UuidList, EDataType.Links);
+                            break;
+                        case EDataType.PCShortSublinks:
+                            CheckByType(selectResult.UuidList, EDataType.PCShortSublinks);
+                            break;
+                        case EDataType.Sublink:
+                            CheckByType(selectResult.UuidList, EDataType.Sublink);
+                            break;
+                        case EDataType.MobileShortSublinks:
+                            CheckByType(selectResult.UuidList, EDataType.MobileShortSublinks);
                             break;
                         default: break;
                     }
@@ -161,43 +157,43 @@ namespace Editor.BLL.Online.Upload
                 {
                     switch (selectResult.DataType)
                     {
-                        case EDataType.Campaign:
-                            GuidesWithCampaignKeyword(selectResult.UuidList, selectResult.UploadSubset);
-                            break;
                         case EDataType.Plan:
-                            GuidesWithWindowKeyword(selectResult.UuidList, selectResult.UploadSubset);
+                            CheckPlans(selectResult.UuidList, selectResult.UploadSubset);
                             break;
                         case EDataType.Group:
-                            GuidesWithJoinSelect(selectResult.UuidList);
-                            break;
-                        case EDataType.Keyword:
-                            GuidesWithKeyword(selectResult.UuidList);
-                            break;
-                        case EDataType.Creative:
-                            CheckSublinkParentBatches(selectResult.UuidList);
+                            CheckAll(selectResult.UuidList, selectResult.UploadSubset);
                             break;
                         case EDataType.Idea:
+                            ValidateGroupBatches(selectResult.UuidList);
+                            break;
+                        case EDataType.Keyword:
+                            ScanKeywordBatches(selectResult.UuidList);
+                            break;
+                        case EDataType.Phone:
+                            CheckSublinkParentBatches(selectResult.UuidList);
+                            break;
+                        case EDataType.ShortGuides:
                             CheckGuideParentBatches(selectResult.UuidList);
                             break;
-                        case EDataType.Site:
+                        case EDataType.Windows:
                             ProcessDataType10(selectResult.UuidList);
                             break;
-                        case EDataType.Mobile:
+                        case EDataType.Guides:
                             ProcessDataType11(selectResult.UuidList);
                             break;
-                        case EDataType.CreativeMobile:
+                        case EDataType.Lists:
                             ProcessDataType13(selectResult.UuidList);
                             break;
-                        case EDataType.CreativePC:
-                            ProcessDataType12(selectResult.UuidList);
+                        case EDataType.Links:
+                            ProcessLinkIdsWithParents(selectResult.UuidList);
                             break;
-                        case EDataType.WindowPC:
-                            ProcessDataType14(selectResult.UuidList);
+                        case EDataType.PCShortSublinks:
+                            ProcessShortSublinkIdsWithParents(selectResult.UuidList);
                             break;
-                        case EDataType.WindowMobile:
-                            ProcessDataType15(selectResult.UuidList);
+                        case EDataType.Sublink:
+                            RunSublinkChecks(selectResult.UuidList);
                             break;
-                        case EDataType.AdvancedCreativePC:
+                        case EDataType.MobileShortSublinks:
                             CheckIdsInBatches(selectResult.UuidList);
                             break;
                         default:
@@ -214,7 +210,7 @@ namespace Editor.BLL.Online.Upload
             catch (Exception ex)
             {
                 // Errors are logged and swallowed here. The caller only sees the null return.
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return null;
             }
         }
@@ -228,11 +224,11 @@ namespace Editor.BLL.Online.Upload
                 // Each chunk holds at most EditorConfig.TaskCount ids and is processed in
                 // parallel. With 250 ids and a TaskCount of 100, there are chunks of 100, 100 and
                 // 50.
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(CheckWindowsChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URL));
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -266,17 +262,17 @@ namespace Editor.BLL.Online.Upload
                 // selection makes no query.
                 if (collector._DicParentPlan != null && collector._DicParentPlan.Count > 0)
                 {
-                    ParentPlanIdIsExsit(collector._DicParentPlan.Keys.ToList());
+                    ProcessPlanBatches(collector._DicParentPlan.Keys.ToList(), EDataType.Plan);
                 }
 
                 if (collector._DicParentGroup != null && collector._DicParentGroup.Count > 0)
                 {
-                    ParentGroupIdIdIsExsit(collector._DicParentGroup.Keys.ToList());
+                    ProcessGroupBatches(collector._DicParentGroup.Keys.ToList(), EDataType.Group);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -285,11 +281,11 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(ProcessChunkItem));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URL2));
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -298,11 +294,11 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(HandleChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URL3));
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -315,7 +311,7 @@ namespace Editor.BLL.Online.Upload
                 query.WindowsChecksOwner = this;
                 // The permission is read once per query rather than once per row.
                 query._HasPermission = Permission_AdvancedCreative();
-                query._DataType = EUploadDataType.Window;
+                query._DataType = EUploadDataType.Windows;
                 query._SqlColumn = new SqlColumn[]{
                     new SqlColumn() { ColumnName  = "CampaignId" },
                     new SqlColumn() { ColumnName  = "WindowId" },
@@ -330,7 +326,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -352,7 +348,7 @@ namespace Editor.BLL.Online.Upload
                 // Strings go through stringReference so that many error items share one instance
                 // of each repeated text.
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
-                error.Name = stringReference.GetReference(EUploadDataType.Window.GetAttachBinderData());
+                error.Name = stringReference.GetReference(EUploadDataType.Windows.GetAttachBinderData());
                 if (!flag && mWindows.ConflictsStatus != 0)
                 {
                     error.Code = (long)mWindows.ConflictsStatus;
@@ -387,7 +383,7 @@ namespace Editor.BLL.Online.Upload
             {
                 // A row that throws during validation is reported as failed, and error may be only
                 // partly filled.
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -398,11 +394,11 @@ namespace Editor.BLL.Online.Upload
             try
             {
                 LoadParentIdsType11(c);
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(CheckGuidesChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URLGuide));
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -432,17 +428,17 @@ namespace Editor.BLL.Online.Upload
 
                 if (loader._DicParentPlan != null && loader._DicParentPlan.Count > 0)
                 {
-                    ParentPlanIdIsExsit(loader._DicParentPlan.Keys.ToList());
+                    ProcessPlanBatches(loader._DicParentPlan.Keys.ToList(), EDataType.Plan);
                 }
 
                 if (loader._DicParentGroup != null && loader._DicParentGroup.Count > 0)
                 {
-                    ParentGroupIdIdIsExsit(loader._DicParentGroup.Keys.ToList());
+                    ProcessGroupBatches(loader._DicParentGroup.Keys.ToList(), EDataType.Group);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -451,11 +447,11 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(ProcessBatchChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URLGuide2));
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -464,11 +460,11 @@ namespace Editor.BLL.Online.Upload
         {
             try
             {
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(ProcessParallelChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_URLGuide3));
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -480,7 +476,7 @@ namespace Editor.BLL.Online.Upload
                 GuidesQuery query = new GuidesQuery();
                 query.GuidesChecksOwner = this;
                 query._HasPermission = Permission_AdvancedCreative();
-                query._DataType = EUploadDataType.AdvancedCreativePC;
+                query._DataType = EUploadDataType.Guides;
                 query._SqlColumn = new SqlColumn[]{
                     new SqlColumn() { ColumnName  = "CampaignId" },
                     new SqlColumn() { ColumnName  = "WindowId" },
@@ -495,7 +491,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -512,7 +508,7 @@ namespace Editor.BLL.Online.Upload
                 bool flag = false;
                 error = new UploadCheckErrorItem();
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
-                error.Name = stringReference.GetReference(EUploadDataType.AdvancedCreativePC.GetAttachBinderData());
+                error.Name = stringReference.GetReference(EUploadDataType.Guides.GetAttachBinderData());
                 if (!flag && mGuides.ConflictsStatus != 0)
                 {
                     error.Code = (long)mGuides.ConflictsStatus;
@@ -544,7 +540,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 return false;
             }
         }
@@ -555,11 +551,11 @@ namespace Editor.BLL.Online.Upload
             try
             {
                 LoadParentIdsType13(c);
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(CheckListsChunk));
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(c, EditorConfig.TaskCount), new Action<List<long>>(_SendData_ShortSublink));
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -589,17 +585,17 @@ namespace Editor.BLL.Online.Upload
 
                 if (loader._DicParentPlan != null && loader._DicParentPlan.Count > 0)
                 {
-                    ParentPlanIdIsExsit(loader._DicParentPlan.Keys.ToList());
+                    ProcessPlanBatches(loader._DicParentPlan.Keys.ToList(), EDataType.Plan);
                 }
 
                 if (loader._DicParentGroup != null && loader._DicParentGroup.Count > 0)
                 {
-                    ParentGroupIdIdIsExsit(loader._DicParentGroup.Keys.ToList());
+                    ProcessGroupBatches(loader._DicParentGroup.Keys.ToList(), EDataType.Group);
                 }
             }
             catch (Exception ex)
             {
-                ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }
