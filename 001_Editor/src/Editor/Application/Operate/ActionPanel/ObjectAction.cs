@@ -130,11 +130,37 @@ namespace Editor.Application.Operate.ActionPanel
         }
 
         /// <summary>
-        /// 导出：导出类（ExportHelper、各对象的 ExportClipboard）尚未在构建中，只记日志
+        /// 导出：选中的计划或组（基本结构的列）在后台经 PlanExportClipboard/GroupExportClipboard 放入剪贴板
         /// </summary>
         public void DirectExport()
         {
-            EditorLogger.Logger.Print.Error(new NotSupportedException("export: " + this.mWork.DataType));
+            DBKey _Key = this.GetKey == null ? null : this.GetKey();
+            if (_Key == null)
+            {
+                return;
+            }
+            List<long> _Selected = this.Selected();
+            EDataType _DataType = this.mWork.DataType;
+            Editor.Domain.Common.Export.ExportSelectModel _Data = new Editor.Domain.Common.Export.ExportSelectModel() { ExportType = EExportSelectType.Basic };
+            Task.Run(() =>
+            {
+                try
+                {
+                    TaskCommand _Task = new TaskCommand() { Key = _Key };
+                    if (_DataType == EDataType.Plan)
+                    {
+                        new Editor.BLL.ImportExport.Export.PlanExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard();
+                    }
+                    else if (_DataType == EDataType.Group)
+                    {
+                        new Editor.BLL.ImportExport.Export.GroupExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    EditorLogger.Logger.Print.Error(ex);
+                }
+            });
         }
 
         private List<long> Selected()
