@@ -16,6 +16,15 @@ namespace Editor.BLL.ImportExport.Export
             AddKeys(KeywordColumn, ExportColumnConfig.Keyword_All);
             AddKeys(IdeaColumn, ExportColumnConfig.Idea_All);
             AddKeys(ReportColumn, ExportColumnConfig.Report_Full);
+            AddKeys(WindowsColumn, ExportColumnConfig.Windows_All);
+            AddKeys(GuidesColumn, ExportColumnConfig.Guides_All);
+            AddKeys(LinksColumn, ExportColumnConfig.Links_All);
+            AddKeys(ListsColumn, ExportColumnConfig.Lists_All);
+            AddKeys(PCShortSublinksColumn, ExportColumnConfig.PCShortSublinks_All);
+            AddKeys(MobileShortSublinksColumn, ExportColumnConfig.MobileShortSublinks_All);
+            AddKeys(ShortGuidesColumn, ExportColumnConfig.ShortGuides_All);
+            AddKeys(PhoneColumn, ExportColumnConfig.Phone_All);
+            AddKeys(SublinkColumn, ExportColumnConfig.Sublink_All);
         }
 
         private static void AddKeys(Dictionary<string, ExportColumnItem> aSource, List<string> aKeys)

@@ -145,11 +145,11 @@ namespace Editor.BLL.ImportExport.Export
                                 SelectData.ReportFilter.EndDate,
                                 SelectData.ReportFilter.DeviceType,
                                 wr,
-                                _SelectColumn: _SublinkSelectColumn.ToArray());
+                                null, null, _SublinkSelectColumn.ToArray());
                         }
                         else
                         {
-                            cmd = DalFactory.EditorDB.Links.GetSelectUnionCommand(_DbConnection, wr, _SelectColumn: _SublinkSelectColumn.ToArray());
+                            cmd = DalFactory.EditorDB.Links.GetSelectUnionCommand(_DbConnection, wr, null, null, _SublinkSelectColumn.ToArray());
                         }
                         //读取数据
                         BLinks.GetDataReader(cmd, _Reader =>
@@ -258,7 +258,7 @@ namespace Editor.BLL.ImportExport.Export
                 //需要ID
                 if (SelectData.NeedID)
                 {
-                    fields.Add(((JW_Links)item).ID.ToString());
+                    fields.Add(item.ID.ToString());
                 }
                 //基本数据
                 foreach (var colName in aColumns)

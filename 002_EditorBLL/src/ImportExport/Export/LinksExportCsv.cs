@@ -252,11 +252,11 @@ namespace Editor.BLL.ImportExport.Export
                             SelectData.ReportFilter.EndDate,
                             SelectData.ReportFilter.DeviceType,
                             wr,
-                            _SelectColumn: _SelectColumn.ToArray());
+                            null, null, _SelectColumn.ToArray());
                     }
                     else
                     {
-                        cmd = DalFactory.EditorDB.Links.GetSelectUnionCommand(_DbConnection, wr, _SelectColumn: _SelectColumn.ToArray());
+                        cmd = DalFactory.EditorDB.Links.GetSelectUnionCommand(_DbConnection, wr, null, null, _SelectColumn.ToArray());
                     }
                     BLinks.GetDataReader(cmd, _Reader =>
                     {
@@ -361,7 +361,7 @@ namespace Editor.BLL.ImportExport.Export
                 //需要ID
                 if (SelectData.NeedID)
                 {
-                    fields.Add(((JW_Links)item).ID.ToString());
+                    fields.Add(item.ID.ToString());
                 }
                 //基本数据
                 foreach (var colName in aColumns)

@@ -19,7 +19,6 @@ using Editor.Domain.Config;
 using System.Windows;
 using System.Windows.Threading;
 using Pro.Common.Tools;
-using Editor.Domain.Common.Tracking;
 using Editor.Domain.SQL;
 using Bootstrap2;
 
@@ -36,7 +35,7 @@ namespace Editor.BLL.ImportExport.Export
         ExportSelectModel _ExportSelectData = null;
         DbConnection _Conn = null;
         ExportHelper _ExportHelper = new ExportHelper();
-        StringCache.StringReference _TextReference;
+        Editor.Domain.Common.StringCache.StringReference _TextReference;
 
         /// <summary>
         /// 账户子链接导出构造函数
@@ -53,7 +52,7 @@ namespace Editor.BLL.ImportExport.Export
             this._Comm = aComm;
             this._SelectUuid = aSelectedUuid;
             this._Conn = DalFactory.DBManager.DBConn.GetConn(aKey);
-            this._TextReference = new StringCache.StringReference();
+            this._TextReference = new Editor.Domain.Common.StringCache.StringReference();
         }
 
         /// <summary>

@@ -20,7 +20,6 @@ using Editor.Domain.Config;
 using System.Threading;
 using System.Text;
 using System.IO;
-using Editor.Domain.Common.Tracking;
 using CsvHelper;
 using Bootstrap2;
 
@@ -47,7 +46,7 @@ namespace Editor.BLL.ImportExport.Export
         ExportHelper _ExportHelper = new ExportHelper();
         bool _WriteFinish = false;
         ConcurrentDictionary<EDataType, List<string>> _EnumItemText = new ConcurrentDictionary<EDataType, List<string>>();
-        StringCache.StringReference _TextReference;
+        Editor.Domain.Common.StringCache.StringReference _TextReference;
         ConcurrentDictionary<EDataType, string> _BinderData = new ConcurrentDictionary<EDataType, string>();
         BlockingCollection<List<string>> _Buffer;
 
@@ -400,7 +399,7 @@ namespace Editor.BLL.ImportExport.Export
         {
             try
             {
-                this._TextReference = new StringCache.StringReference();
+                this._TextReference = new Editor.Domain.Common.StringCache.StringReference();
                 // An unbounded collection, so queuing a row never blocks the reading thread.
                 this._Buffer = new BlockingCollection<List<string>>();
                 // At most one writer thread per instance.

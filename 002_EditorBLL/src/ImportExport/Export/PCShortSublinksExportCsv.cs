@@ -1,3 +1,4 @@
+using Editor.BLL.EditorDB;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,7 +16,6 @@ using Editor.Domain.SQL.Model;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
-using Pro.Common.Extensions;
 using Pro.Common.Tools;
 using Pro.Common;
 using CsvHelper;
@@ -286,7 +286,7 @@ namespace Editor.BLL.ImportExport.Export
                 {
                     var temp_Wheres = new List<SqlWhere>();
 
-                    var temp_Info_sqlwhere = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.Or, "FID", one_BossIDs);
+                    var temp_Info_sqlwhere = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.OR, "FID", one_BossIDs);
                     temp_Wheres.Add(temp_Info_sqlwhere);
 
 
@@ -339,34 +339,34 @@ namespace Editor.BLL.ImportExport.Export
                                 // catch.
                                 object obj = null;
 
-                                obj = _Reader[PCShortSublink_Report.ViewName + ".Ctr"];
+                                obj = _Reader[ExportColumnConfig._r_ctr];
                                 if (obj != DBNull.Value)
                                 {
                                     model.RCtr = MyConvert.ToDouble(obj);
                                 }
-                                obj = _Reader[PCShortSublink_Report.ViewName + ".Impression"];
+                                obj = _Reader[ExportColumnConfig._r_impression];
                                 if (obj != DBNull.Value)
                                 {
                                     model.RImpression = (long)obj;
                                 }
-                                obj = _Reader[PCShortSublink_Report.ViewName + ".Click"];
+                                obj = _Reader[ExportColumnConfig._r_click];
                                 if (obj != DBNull.Value)
                                 {
                                     model.RClick = (long)obj;
                                 }
-                                obj = _Reader[PCShortSublink_Report.ViewName + ".Cpc"];
+                                obj = _Reader[ExportColumnConfig._r_cpc];
                                 if (obj != DBNull.Value)
                                 {
                                     model.RCpc = MyConvert.ToDouble(obj);
                                 }
-                                obj = _Reader[PCShortSublink_Report.ViewName + ".Cost"];
+                                obj = _Reader[ExportColumnConfig._r_cost];
                                 if (obj != DBNull.Value)
                                 {
                                     model.RCost = MyConvert.ToDouble(obj);
                                 }
 
 
-                                obj = _Reader[PCShortSublink_Report.ViewName + ".Cost"];
+                                obj = _Reader[ExportColumnConfig._r_cost];
                                 if (obj != DBNull.Value)
                                 {
                                     model.RCost = MyConvert.ToDouble(obj);

@@ -4,7 +4,6 @@ using Editor.Domain.Common;
 using Editor.Domain.Common.Export;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.Config;
-using Editor.Domain.CommVal;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;

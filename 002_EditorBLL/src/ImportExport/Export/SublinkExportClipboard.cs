@@ -1,6 +1,4 @@
 using Pro.Common;
-using Pro.Common.Data;
-using Pro.Common.Data.CSV;
 using Pro.Common.Log;
 using Pro.Common.Tools;
 using Editor.BLL.Factory;
@@ -9,9 +7,6 @@ using Editor.Domain;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.StringCache;
-using Editor.Domain.ConstName;
-using Editor.Domain.Common.Format;
-using Editor.Domain.ConstName.Table;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Model;
 using Editor.Domain.SQL.Enum;
