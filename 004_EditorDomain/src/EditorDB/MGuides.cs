@@ -315,5 +315,13 @@ namespace Editor.Domain.EditorDB
         public void SqlSetCause(object aValue) { this.Cause = MyConvert.ToStr(aValue); }
         public void SqlSetLastUpdateTime(object aValue) { this.LastUpdateTime = MyConvert.ToDateTime(aValue); }
         #endregion
+
+        #region 报表数据（不入库）
+        public long RImpression { get; set; }
+        public long RClick { get; set; }
+        public double RCost { get; set; }
+        public double RCpc { get; set; }
+        public double RCtr { get; set; }
+        #endregion
     }
 }

@@ -194,5 +194,15 @@ namespace Editor.Domain.EditorDB
         public void SqlSetOutputTags(object aValue) { this.OutputTags = MyConvert.ToStr(aValue); }
         public void SqlSetLastUpdateUser(object aValue) { this.LastUpdateUser = MyConvert.ToStr(aValue); }
         #endregion
+
+        #region 表格视图（上级名称与报表数据，不入库）
+        public string PName { get; set; }
+        public string GName { get; set; }
+        public long RImpression { get; set; }
+        public long RClick { get; set; }
+        public double RCost { get; set; }
+        public double RCpc { get; set; }
+        public double RCtr { get; set; }
+        #endregion
     }
 }

@@ -237,5 +237,15 @@ namespace Editor.Domain.EditorDB
         public void SqlSetKaoVideoLiannanIsChecked(object aValue) { this.KaoVideoLiannanIsChecked = MyConvert.ToInt(aValue); }
         public void SqlSetKaoVideoLiannanAppend(object aValue) { this.KaoVideoLiannanAppend = MyConvert.ToStr(aValue); }
         #endregion
+
+        #region 表格视图（上级名称与报表数据，不入库）
+        public string PName { get; set; }
+        public string GName { get; set; }
+        public long RImpression { get; set; }
+        public long RClick { get; set; }
+        public double RCost { get; set; }
+        public double RCpc { get; set; }
+        public double RCtr { get; set; }
+        #endregion
     }
 }

@@ -12,7 +12,6 @@ namespace Editor.BLL.ImportExport.Export
         {
             AddKeys(PlanColumn, ExportColumnConfig.Plan_All);
             AddKeys(GroupColumn, ExportColumnConfig.Group_All);
-            AddKeys(GroupColumn, new List<string>() { ExportColumnConfig._plan_name });
             AddKeys(KeywordColumn, ExportColumnConfig.Keyword_All);
             AddKeys(IdeaColumn, ExportColumnConfig.Idea_All);
             AddKeys(ReportColumn, ExportColumnConfig.Report_Full);
@@ -25,6 +24,10 @@ namespace Editor.BLL.ImportExport.Export
             AddKeys(ShortGuidesColumn, ExportColumnConfig.ShortGuides_All);
             AddKeys(PhoneColumn, ExportColumnConfig.Phone_All);
             AddKeys(SublinkColumn, ExportColumnConfig.Sublink_All);
+            foreach (Dictionary<string, ExportColumnItem> _Source in new[] { GroupColumn, KeywordColumn, IdeaColumn, WindowsColumn, GuidesColumn, LinksColumn, ListsColumn, PCShortSublinksColumn, MobileShortSublinksColumn, ShortGuidesColumn, PhoneColumn, SublinkColumn })
+            {
+                AddKeys(_Source, new List<string>() { ExportColumnConfig._plan_name, ExportColumnConfig._group_name });
+            }
         }
 
         private static void AddKeys(Dictionary<string, ExportColumnItem> aSource, List<string> aKeys)

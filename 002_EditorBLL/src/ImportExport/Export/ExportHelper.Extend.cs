@@ -13,6 +13,11 @@ namespace Editor.BLL.ImportExport.Export
     /// </summary>
     public partial class ExportHelper
     {
+        /// <summary>
+        /// 剪贴板文本的列分隔符
+        /// </summary>
+        public const string _tabSplit = "\t";
+
         public string Phone_GetText(DBKey aKey, MPhone aData, string aColumn) { return ModelText(aData, aColumn); }
 
         public string Sublink_GetText(DBKey aKey, MSublink aData, string aColumn) { return ModelText(aData, aColumn); }

@@ -88,7 +88,7 @@ namespace Editor.BLL.ImportExport.Export
                 Int32 _TaskCurrentCount = 0;
 
                 StringBuilder _ExportSB = new StringBuilder();
-                List<String> SublinkColumn = new List<String>() { PName, GName };
+                List<String> SublinkColumn = new List<String>() { ExportColumnConfig._plan_name, ExportColumnConfig._group_name };
                 SublinkColumn.AddRange(ExportColumnConfig.Lists_Basic);
                 List<String> ReportColumn = new List<String>();
                 ReportColumn.AddRange(ExportColumnConfig.Report_Basic);
@@ -129,13 +129,13 @@ namespace Editor.BLL.ImportExport.Export
                 }
                 // Select列
                 List<SqlColumn> _SublinkSelectColumn = new List<SqlColumn>();
-                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists._UUID, TableName = JW_Lists.TableName });
-                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists._PID, TableName = JW_Lists.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists.UUID, TableName = JW_Lists.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists.PlanUUID, TableName = JW_Lists.TableName });
                 foreach (String _Column in SublinkColumn)
                 {
                     // PName and GName are left out of the select list; the commands return them
                     // under those names, and they are read straight from the reader below.
-                    if (_Column == PName || _Column == GName)
+                    if (_Column == ExportColumnConfig._plan_name || _Column == ExportColumnConfig._group_name)
                     {
                         continue;
                     }
@@ -149,7 +149,7 @@ namespace Editor.BLL.ImportExport.Export
                     try
                     {
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where_Uuid = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, JW_Lists._UUID, _Uuids);
+                        SqlWhere _Where_Uuid = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, _Uuids);
                         _Wheres.Add(_Where_Uuid);
                         DbCommand _Cmd = null;
                         // Report mode uses the command that takes the date range and device type;
@@ -177,17 +177,17 @@ namespace Editor.BLL.ImportExport.Export
                                  }
                                  MLists _Model = new MLists();
                                  BLists.ReaderToModel(_Reader, _Model, _SublinkSelectColumn.ToArray());
-                                 _Model.PName = _Reader[PName].ToString();
-                                 _Model.GName = _Reader[GName].ToString();
+                                 _Model.PName = _Reader[ExportColumnConfig._plan_name].ToString();
+                                 _Model.GName = _Reader[ExportColumnConfig._group_name].ToString();
                                  if (this._ExportItem.ReportFilter.IsShowReport)
                                  {
-                                     var obj = _Reader[ReportCol.RCtr];
+                                     var obj = _Reader[ExportColumnConfig._r_ctr];
                                      if (obj != DBNull.Value)
                                      {
                                          _Model.RCtr = MyConvert.ToDouble(obj);
                                      }
 
-                                     obj = _Reader[ReportCol.RImpression];
+                                     obj = _Reader[ExportColumnConfig._r_impression];
                                      if (obj != DBNull.Value)
                                      {
                                          // Unboxing needs the stored value to be exactly Int64;
@@ -195,18 +195,18 @@ namespace Editor.BLL.ImportExport.Export
                                          // the rest of that group.
                                          _Model.RImpression = (Int64)obj;
                                      }
-                                     obj = _Reader[ReportCol.RClick];
+                                     obj = _Reader[ExportColumnConfig._r_click];
                                      if (obj != DBNull.Value)
                                      {
                                          _Model.RClick = (Int64)obj;
                                      }
-                                     obj = _Reader[ReportCol.RCpc];
+                                     obj = _Reader[ExportColumnConfig._r_cpc];
                                      if (obj != DBNull.Value)
                                      {
                                          _Model.RCpc = MyConvert.ToDouble(obj);
                                      }
 
-                                     obj = _Reader[ReportCol.RCost];
+                                     obj = _Reader[ExportColumnConfig._r_cost];
                                      if (obj != DBNull.Value)
                                      {
                                          _Model.RCost = MyConvert.ToDouble(obj);

@@ -205,7 +205,7 @@ namespace Editor.BLL.ImportExport.Export
                 Int32 _TaskTotalCount = this._SelectedUuid.Count;
                 Int32 _TaskCurrentCount = 0;  
                 // 标题
-                List<String> Columns = new List<String>() { PName, GName };
+                List<String> Columns = new List<String>() { ExportColumnConfig._plan_name, ExportColumnConfig._group_name };
                 List<String> ReportColumn = new List<String>();
                 Columns.AddRange(ExportColumnConfig.Lists_Basic);
                 List<String> _Headers = new List<String>();
@@ -244,13 +244,13 @@ namespace Editor.BLL.ImportExport.Export
                 }
                 // Select列
                 List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists._UUID, TableName = JW_Lists.TableName });
-                _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists._PID, TableName = JW_Lists.TableName });
+                _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists.UUID, TableName = JW_Lists.TableName });
+                _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists.PlanUUID, TableName = JW_Lists.TableName });
                 foreach (String _Column in Columns)
                 {
                     // PName and GName are left out of the select list; the commands return them
                     // under those names, and they are read straight from the reader below.
-                    if (_Column == PName || _Column == GName)
+                    if (_Column == ExportColumnConfig._plan_name || _Column == ExportColumnConfig._group_name)
                     {
                         continue;
                     }
@@ -269,7 +269,7 @@ namespace Editor.BLL.ImportExport.Export
                 foreach (List<Int64> _Uuids in _TaskGroups)
                 {
                     List<SqlWhere> _Wheres = new List<SqlWhere>();
-                    SqlWhere _Where_Uuid = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, JW_Lists._UUID, _Uuids);
+                    SqlWhere _Where_Uuid = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, JW_Lists.UUID, _Uuids);
                     _Wheres.Add(_Where_Uuid);
                     DbCommand _Cmd = null;
                     // Report mode uses the command that takes the date range and device type; the
@@ -296,8 +296,8 @@ namespace Editor.BLL.ImportExport.Export
                             }
                             MLists _Model = new MLists();
                             BLists.ReaderToModel(_Reader, _Model, _SelectColumn.ToArray());
-                            _Model.PName = _Reader[PName].ToString();
-                            _Model.GName = _Reader[GName].ToString();
+                            _Model.PName = _Reader[ExportColumnConfig._plan_name].ToString();
+                            _Model.GName = _Reader[ExportColumnConfig._group_name].ToString();
                             if (this._ExportItem.ReportFilter.IsShowReport)
                             {
                                 var obj = _Reader["RCtr"];
@@ -372,13 +372,13 @@ namespace Editor.BLL.ImportExport.Export
                     return;
                 }
                 List<String> _Datas = new List<string>();
-                if (!this._AttachDataMap.ContainsKey(EDataType.ListsStatus))
+                if (!this._AttachDataMap.ContainsKey(EDataType.Lists))
                 {
                     // The status text is looked up by enum, not from the row, so the lookup
                     // happens once and every row gets the same value.
-                    this._AttachDataMap[EDataType.ListsStatus] = EDataType.ListsStatus.GetAttachBinderData();
+                    this._AttachDataMap[EDataType.Lists] = EDataType.Lists.GetAttachBinderData();
                 }
-                _Datas.Add(this._StringRef.GetReference(this._AttachDataMap[EDataType.ListsStatus]));
+                _Datas.Add(this._StringRef.GetReference(this._AttachDataMap[EDataType.Lists]));
                 if (this._ExportItem.NeedID)
                 {
                     _Datas.Add(c.ID.ToString());

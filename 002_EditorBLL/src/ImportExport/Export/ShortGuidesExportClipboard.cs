@@ -156,7 +156,7 @@ namespace Editor.BLL.ImportExport.Export
                 // ID and PlanFID are selected even when the configured columns omit them. ID is
                 // read back in GetRowValues when NeedID is set.
                 _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_ShortGuides.ID, TableName = JW_ShortGuides.TableName });
-                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_ShortGuides.PlanFID, TableName = JW_ShortGuides.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_ShortGuides.PlanUUID, TableName = JW_ShortGuides.TableName });
                 foreach (string column in SublinkColumn)
                 {
                     // PName and GName are not columns of the ShortGuides table, so they are left

@@ -337,11 +337,11 @@ namespace Editor.BLL.ImportExport.Export
                 if (aModel == null) { return; }
                 List<string> _Info = new List<string>();
                 // The binder value is fetched once per instance and reused for every row.
-                if (!this._BinderValue.ContainsKey(EDataType.ShortGuide_Hide))
+                if (!this._BinderValue.ContainsKey(EDataType.ShortGuides))
                 {
-                    this._BinderValue[EDataType.ShortGuide_Hide] = EDataType.ShortGuide_Hide.GetAttachBinderData();
+                    this._BinderValue[EDataType.ShortGuides] = EDataType.ShortGuides.GetAttachBinderData();
                 }
-                _Info.Add(this._StringReference.GetReference(this._BinderValue[EDataType.ShortGuide_Hide]));
+                _Info.Add(this._StringReference.GetReference(this._BinderValue[EDataType.ShortGuides]));
 
                 if (this._FilterModel.NeedID)
                 {

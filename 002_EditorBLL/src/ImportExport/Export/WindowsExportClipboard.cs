@@ -89,7 +89,7 @@ namespace Editor.BLL.ImportExport.Export
                 int _TaskCurrentCount = 0;
 
                 StringBuilder _ExportSB = new StringBuilder();
-                List<string> SublinkColumn = new List<string>() { EFWindows.PName, EFWindows.GName,  };
+                List<string> SublinkColumn = new List<string>() { ExportColumnConfig._plan_name, ExportColumnConfig._group_name,  };
                 SublinkColumn.AddRange(ExportColumnConfig.Windows_Basic);
                 List<string> ReportColumn = new List<string>();
                 ReportColumn.AddRange(ExportColumnConfig.Report_Basic);
@@ -133,12 +133,12 @@ namespace Editor.BLL.ImportExport.Export
 
                 List<SqlColumn> _SublinkSelectColumn = new List<SqlColumn>();
                 // UUID and GUUID are always selected, though they are not export columns.
-                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = EFWindows.UUID, TableName = JW_Windows.TableName });
-                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = EFWindows.GUUID, TableName = JW_Windows.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Windows.GroupUUID, TableName = JW_Windows.TableName });
                 foreach (string item in SublinkColumn)
                 {
                     // PName and GName are skipped here and read by name from the reader instead.
-                    if (item == EFWindows.PName || item == EFWindows.GName )
+                    if (item == ExportColumnConfig._plan_name || item == ExportColumnConfig._group_name )
                     {
                         continue;
                     }
@@ -158,7 +158,7 @@ namespace Editor.BLL.ImportExport.Export
                     try
                     {
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _UUIDWhere = Factory.DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, EFWindows.UUID, _List);
+                        SqlWhere _UUIDWhere = Factory.DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, _List);
                         _Wheres.Add(_UUIDWhere);
 
                         DbCommand _Command = null;
@@ -192,19 +192,19 @@ namespace Editor.BLL.ImportExport.Export
 
                                 // PName and GName were left out of the select list but are read
                                 // here by name, so the select command must still return them.
-                                _Model.PName = _Reader[EFWindows.PName].ToString();
-                                _Model.GName = _Reader[EFWindows.GName].ToString();
+                                _Model.PName = _Reader[ExportColumnConfig._plan_name].ToString();
+                                _Model.GName = _Reader[ExportColumnConfig._group_name].ToString();
                                 
                                 if (this.mData.ReportFilter.IsShowReport)
                                 {
                                     object _ObjTemp = null;
-                                    _ObjTemp = _Reader[EFWindows.RCtr];
+                                    _ObjTemp = _Reader[ExportColumnConfig._r_ctr];
                                     // A DBNull report value leaves the model field at its default.
                                     if (_ObjTemp != DBNull.Value)
                                     {
                                         _Model.RCtr = MyConvert.ToDouble(_ObjTemp);
                                     }
-                                    _ObjTemp = _Reader[EFWindows.RImpression];
+                                    _ObjTemp = _Reader[ExportColumnConfig._r_impression];
                                     if (_ObjTemp != DBNull.Value)
                                     {
                                         // The value is cast straight to long, so the column must
@@ -212,17 +212,17 @@ namespace Editor.BLL.ImportExport.Export
                                         // batch goes to the catch below.
                                         _Model.RImpression = (long)_ObjTemp;
                                     }
-                                    _ObjTemp = _Reader[EFWindows.RClick];
+                                    _ObjTemp = _Reader[ExportColumnConfig._r_click];
                                     if (_ObjTemp != DBNull.Value)
                                     {
                                         _Model.RClick = (long)_ObjTemp;
                                     }
-                                    _ObjTemp = _Reader[EFWindows.RCpc];
+                                    _ObjTemp = _Reader[ExportColumnConfig._r_cpc];
                                     if (_ObjTemp != DBNull.Value)
                                     {
                                         _Model.RCpc = MyConvert.ToDouble(_ObjTemp);
                                     }
-                                    _ObjTemp = _Reader[EFWindows.RCost];
+                                    _ObjTemp = _Reader[ExportColumnConfig._r_cost];
                                     if (_ObjTemp != DBNull.Value)
                                     {
                                         _Model.RCost = MyConvert.ToDouble(_ObjTemp);

@@ -265,7 +265,7 @@ namespace Editor.BLL.ImportExport.Export
 
                 List<SqlColumn> _SelectColumn = new List<SqlColumn>();  //全部字段
                 _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Windows.ID, TableName = JW_Windows.TableName });
-                _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Windows.PlanFID, TableName = JW_Windows.TableName });
+                _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Windows.PlanUUID, TableName = JW_Windows.TableName });
                 foreach (string column in Columns)
                 {
                     if (column == "PName") continue;
@@ -288,7 +288,7 @@ namespace Editor.BLL.ImportExport.Export
                     #region DB查询
 
                     List<SqlWhere> _WhereCondition = new List<SqlWhere>();
-                    SqlWhere _Where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, JW_Windows.ID, _WhereIDs);
+                    SqlWhere _Where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, JW_Windows.UUID, _WhereIDs);
                     _WhereCondition.Add(_Where);
 
                     DbCommand _Command = null;
@@ -406,11 +406,11 @@ namespace Editor.BLL.ImportExport.Export
 
                 List<String> _List = new List<string>();
                 // The binder name is looked up once and then reused from the cache for every row.
-                if (!attachBinderNameCache.ContainsKey(EDataType.Windows_DynamicDescription))
+                if (!attachBinderNameCache.ContainsKey(EDataType.Windows))
                 {
-                    attachBinderNameCache[EDataType.Windows_DynamicDescription] = EDataType.Windows_DynamicDescription.GetAttachBinderData();
+                    attachBinderNameCache[EDataType.Windows] = EDataType.Windows.GetAttachBinderData();
                 }
-                _List.Add(stringCache.GetReference(attachBinderNameCache[EDataType.Windows_DynamicDescription]));
+                _List.Add(stringCache.GetReference(attachBinderNameCache[EDataType.Windows]));
                 if (selectData.NeedID)
                 {
                     _List.Add(aModel.ID.ToString());

@@ -16,6 +16,7 @@ namespace Editor.Domain.Common.Export
         public const string _group_id = "UUID";
         public const string _idea_group_uuid = "GroupUUID";
         public const string _plan_name = "PName";
+        public const string _group_name = "GName";
         public const string _r_ctr = "RCtr";
         public const string _r_impression = "RImpression";
         public const string _r_click = "RClick";
