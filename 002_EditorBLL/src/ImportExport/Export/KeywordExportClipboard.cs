@@ -69,7 +69,7 @@ namespace Editor.BLL.ImportExport.Export
 
                 // Plan and group names come first. They are filled from the reader by name and not
                 // through the select column list, which is why the loop below skips them.
-                List<string> KeywordColumn = new List<string>() { JW_Keyword.JW_PlanName, JW_Keyword.JW_GroupName };
+                List<string> KeywordColumn = new List<string>() { MKeyword.cPName, MKeyword.cGName };
                 KeywordColumn.AddRange(ExportColumnConfig.Keyword_Basic);
 
                 List<string> ReportColumn = new List<string>();
@@ -96,7 +96,7 @@ namespace Editor.BLL.ImportExport.Export
                 if (_ExportSelectModel.ReportFilter.IsShowReport)
                 {
                     _ExportSB.Append("\t");
-                    _ExportSB.Append(Editor.Domain.Constant.Common.TimeRange);
+                    _ExportSB.Append(ExportColumnConfig._ReportDateRange);
                     _ExportSB.Append("\t");
                     for (int i = 0; i < ReportColumn.Count; i++)
                     {
@@ -118,7 +118,7 @@ namespace Editor.BLL.ImportExport.Export
                 _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = StringTable.StringTable.GetString(21694), TableName = JW_Keyword.TableName });
                 foreach (string _Column in KeywordColumn)
                 {
-                    if (_Column != JW_Keyword.JW_PlanName && _Column!=JW_Keyword.JW_GroupName)
+                    if (_Column != MKeyword.cPName && _Column!=MKeyword.cGName)
                     {
                         _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = _Column, TableName = JW_Keyword.TableName });
                     }
@@ -166,8 +166,8 @@ namespace Editor.BLL.ImportExport.Export
 
                                 MKeyword _Model = new MKeyword();
                                 BKeyword.ReaderToModel(_Reader, _Model, _KeywordSelectColumn.ToArray());
-                                _Model.PName = _Reader[JW_Keyword.JW_PlanName].ToString();
-                                _Model.GName = _Reader[JW_Keyword.JW_GroupName].ToString();
+                                _Model.PName = _Reader[MKeyword.cPName].ToString();
+                                _Model.GName = _Reader[MKeyword.cGName].ToString();
 
                                 // Report fields left as DBNull keep the model's defaults.
                                 // Impression and click are cast straight to long, so those columns
@@ -175,19 +175,19 @@ namespace Editor.BLL.ImportExport.Export
                                 if (this._ExportSelectModel.ReportFilter.IsShowReport)
                                 {
                                     object _ReaderValue = null;
-                                    _ReaderValue = _Reader[ReportColumn_C.RCtr];
+                                    _ReaderValue = _Reader[ExportColumnConfig._r_ctr];
                                     if (_ReaderValue != DBNull.Value) { _Model.RCtr = MyConvert.ToDouble(_ReaderValue); }
-                                    _ReaderValue = _Reader[ReportColumn_C.RImpression];
+                                    _ReaderValue = _Reader[ExportColumnConfig._r_impression];
                                     if (_ReaderValue != DBNull.Value) { _Model.RImpression = (long)_ReaderValue; }
-                                    _ReaderValue = _Reader[ReportColumn_C.RClick];
+                                    _ReaderValue = _Reader[ExportColumnConfig._r_click];
                                     if (_ReaderValue != DBNull.Value) { _Model.RClick = (long)_ReaderValue; }
-                                    _ReaderValue = _Reader[ReportColumn_C.RCpc];
+                                    _ReaderValue = _Reader[ExportColumnConfig._r_cpc];
                                     if (_ReaderValue != DBNull.Value) { _Model.RCpc = MyConvert.ToDouble(_ReaderValue); }
-                                    _ReaderValue = _Reader[ReportColumn_C.RCost];
+                                    _ReaderValue = _Reader[ExportColumnConfig._r_cost];
                                     if (_ReaderValue != DBNull.Value) { _Model.RCost = MyConvert.ToDouble(_ReaderValue); }
-                                    _ReaderValue = _Reader[ReportColumn_C.RAvgPosition];
+                                    _ReaderValue = _Reader[ExportColumnConfig._r_avg_position];
                                     if (_ReaderValue != DBNull.Value) { _Model.RAvgPosition = MyConvert.ToDouble(_ReaderValue); }
-                                    _ReaderValue = _Reader[ReportColumn_C.RMobileAvgPosition];
+                                    _ReaderValue = _Reader[ExportColumnConfig._r_mobile_avg_position];
                                     if (_ReaderValue != DBNull.Value) { _Model.RMobileAvgPosition = MyConvert.ToDouble(_ReaderValue); }
                                 }
 

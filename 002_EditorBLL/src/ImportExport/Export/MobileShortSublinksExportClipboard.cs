@@ -112,8 +112,8 @@ namespace Editor.BLL.ImportExport.Export
                 if (this._Comm.IsCancel) { return false; }
 
                 List<SqlColumn> _SublinkSelectColumn = new List<SqlColumn>();
-                _SublinkSelectColumn.Add(new SqlColumn { ColumnName = TSDialog_JW_MobileShortSublinks.CL_PlanId, TableName = JW_MobileShortSublinks.TableName });
-                _SublinkSelectColumn.Add(new SqlColumn { ColumnName = TSDialog_JW_MobileShortSublinks.CL_GroupId, TableName = JW_MobileShortSublinks.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn { ColumnName = JW_MobileShortSublinks.UUID, TableName = JW_MobileShortSublinks.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn { ColumnName = JW_MobileShortSublinks.ID, TableName = JW_MobileShortSublinks.TableName });
                 foreach (string cl in sublinkColumn)
                 {
                     if (cl == "PName" || cl == "GName")
@@ -135,7 +135,7 @@ namespace Editor.BLL.ImportExport.Export
                     {
 
                         List<SqlWhere> sqlWhere = new List<SqlWhere>();
-                        SqlWhere idWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And, TSDialog_JW_MobileShortSublinks.CL_PlanId, aGidCollections);
+                        SqlWhere idWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aGidCollections);
                         sqlWhere.Add(idWhere);
 
                         DbCommand cmd = null;
@@ -175,31 +175,31 @@ namespace Editor.BLL.ImportExport.Export
                                 if (this._ExportSelectData.ReportFilter.IsShowReport) //显示报告
                                 {
                                     object value = null;
-                                    value = _Reader[TSDialog_JW_Report.ResultCTR];
+                                    value = _Reader[ExportColumnConfig._r_ctr];
                                     if (value != DBNull.Value)
                                     {
                                         m.RCtr = MyConvert.ToDouble(value);
                                     }
 
-                                    value = _Reader[TSDialog_JW_Report.ResultImpression];
+                                    value = _Reader[ExportColumnConfig._r_impression];
                                     if (value != DBNull.Value)
                                     {
                                         m.RImpression = (Int64)value;
                                     }
 
-                                    value = _Reader[TSDialog_JW_Report.ResultClick];
+                                    value = _Reader[ExportColumnConfig._r_click];
                                     if (value != DBNull.Value)
                                     {
                                         m.RClick = (Int64)value;
                                     }
 
-                                    value = _Reader[TSDialog_JW_Report.ResultCPC];
+                                    value = _Reader[ExportColumnConfig._r_cpc];
                                     if (value != DBNull.Value)
                                     {
                                         m.RCpc = MyConvert.ToDouble(value);
                                     }
 
-                                    value = _Reader[TSDialog_JW_Report.ResultCost];
+                                    value = _Reader[ExportColumnConfig._r_cost];
                                     if (value != DBNull.Value)
                                     {
                                         m.RCost = MyConvert.ToDouble(value);

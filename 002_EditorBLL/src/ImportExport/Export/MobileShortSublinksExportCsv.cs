@@ -209,8 +209,8 @@ namespace Editor.BLL.ImportExport.Export
 
                 if (this._Comm.IsCancel) { return false; }
                 List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                _SelectColumn.Add(new SqlColumn { ColumnName = TSDialog_JW_MobileShortSublinks.CL_PlanId, TableName = JW_MobileShortSublinks.TableName });
-                _SelectColumn.Add(new SqlColumn { ColumnName = TSDialog_JW_MobileShortSublinks.CL_GroupId, TableName = JW_MobileShortSublinks.TableName });
+                _SelectColumn.Add(new SqlColumn { ColumnName = JW_MobileShortSublinks.UUID, TableName = JW_MobileShortSublinks.TableName });
+                _SelectColumn.Add(new SqlColumn { ColumnName = JW_MobileShortSublinks.ID, TableName = JW_MobileShortSublinks.TableName });
                 foreach (string cl in columns)
                 {
                     if (cl == "PName" || cl == "GName")
@@ -225,12 +225,12 @@ namespace Editor.BLL.ImportExport.Export
                 }
 
                 // The selection is split by EditorConfig.TaskCount. Each part becomes one query
-                // filtered on the plan id column.
+                // filtered on the UUID column.
                 List<List<Int64>> _TasksIdCollections = TaskSplitHelper<Int64>.SplitCollectionsByPer(this._SelectUuid, EditorConfig.TaskCount);
                 foreach (List<Int64> aGidCollections in _TasksIdCollections)
                 {
                     List<SqlWhere> sqlWhere = new List<SqlWhere>();
-                    SqlWhere idWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And, TSDialog_JW_MobileShortSublinks.CL_PlanId, aGidCollections);
+                    SqlWhere idWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And, JW_MobileShortSublinks.UUID, aGidCollections);
                     sqlWhere.Add(idWhere);
 
                     DbCommand cmd = null;
@@ -267,13 +267,13 @@ namespace Editor.BLL.ImportExport.Export
                             {
                                 object value = null;
                                 // A DBNull figure leaves the model's default value in place.
-                                value = _Reader[TSDialog_JW_Report.ResultCTR];
+                                value = _Reader[ExportColumnConfig._r_ctr];
                                 if (value != DBNull.Value)
                                 {
                                     m.RCtr = MyConvert.ToDouble(value);
                                 }
 
-                                value = _Reader[TSDialog_JW_Report.ResultImpression];
+                                value = _Reader[ExportColumnConfig._r_impression];
                                 if (value != DBNull.Value)
                                 {
                                     // Direct casts require the column to hold a boxed Int64. Any
@@ -282,25 +282,25 @@ namespace Editor.BLL.ImportExport.Export
                                     m.RImpression = (Int64)value;
                                 }
 
-                                value = _Reader[TSDialog_JW_Report.ResultClick];
+                                value = _Reader[ExportColumnConfig._r_click];
                                 if (value != DBNull.Value)
                                 {
                                     m.RClick = (Int64)value;
                                 }
 
-                                value = _Reader[TSDialog_JW_Report.ResultCPC];
+                                value = _Reader[ExportColumnConfig._r_cpc];
                                 if (value != DBNull.Value)
                                 {
                                     m.RCpc = MyConvert.ToDouble(value);
                                 }
 
-                                value = _Reader[TSDialog_JW_Report.ResultCost];
+                                value = _Reader[ExportColumnConfig._r_cost];
                                 if (value != DBNull.Value)
                                 {
                                     m.RCost = MyConvert.ToDouble(value);
                                 }
 
-                                value = _Reader[TSDialog_JW_Report.ResultCost];
+                                value = _Reader[ExportColumnConfig._r_cost];
                                 if (value != DBNull.Value)
                                 {
                                     m.RCost = MyConvert.ToDouble(value);
@@ -338,13 +338,13 @@ namespace Editor.BLL.ImportExport.Export
                 if (aSublink == null) { return; }
                 List<string> line = new List<string>();
                 // The binder text is fetched once and reused for every row.
-                if (!this._BinderData.ContainsKey(EDataType.EWXKeywordStatus))
+                if (!this._BinderData.ContainsKey(EDataType.MobileShortSublinks))
                 {
-                    this._BinderData[EDataType.EWXKeywordStatus] = EnumExtensions.GetAttachBinderData(EDataType.EWXKeywordStatus);
+                    this._BinderData[EDataType.MobileShortSublinks] = AttachBinderDataExtension.GetAttachBinderData(EDataType.MobileShortSublinks);
                 }
                 // The first cell sits under the source-link header. It carries the same binder
                 // text for EWXKeywordStatus on every row.
-                line.Add(this._TextReference.GetReference(this._BinderData[EDataType.EWXKeywordStatus]));
+                line.Add(this._TextReference.GetReference(this._BinderData[EDataType.MobileShortSublinks]));
 
                 if (this._ExportSelectData.NeedID) //需要ID
                 {

@@ -61,7 +61,7 @@ namespace Editor.BLL.ImportExport.Export
                 // line.
                 StringBuilder _ExportSB = new StringBuilder();
 
-                List<string> tPhoneColumn = new List<string>() { ColumnName.PName, ColumnName.GName };
+                List<string> tPhoneColumn = new List<string>() { ExportColumnConfig._plan_name, ExportColumnConfig._group_name };
                 tPhoneColumn.AddRange(ExportColumnConfig.Phone_Basic);
                 List<string> tReportColumn = new List<string>();
                 // This export uses Report_Basic, a different report column set from the CSV
@@ -72,7 +72,7 @@ namespace Editor.BLL.ImportExport.Export
                 if (this._Data.NeedID)
                 {
                     _ExportSB.Append("组件 ID");
-                    _ExportSB.Append(ExportClipboardProperty.ColumnSeparatorTag);
+                    _ExportSB.Append(ConstHelper.ColumnSplitChar);
                 }
 
                 for (int tIndex = 0; tIndex < tPhoneColumn.Count; tIndex++)
@@ -82,7 +82,7 @@ namespace Editor.BLL.ImportExport.Export
                     // fields line up under the header.
                     if (tIndex != tPhoneColumn.Count - 1)
                     {
-                        _ExportSB.Append(ExportClipboardProperty.ColumnSeparatorTag);
+                        _ExportSB.Append(ConstHelper.ColumnSplitChar);
                     }
                 }
 
@@ -90,18 +90,18 @@ namespace Editor.BLL.ImportExport.Export
                 {
                     // Joins the report block to the last phone column, which was written without a
                     // trailing separator.
-                    _ExportSB.Append(ExportClipboardProperty.ColumnSeparatorTag);
+                    _ExportSB.Append(ConstHelper.ColumnSplitChar);
 
                     _ExportSB.Append("日期");
                     // Written unconditionally after the date, so an empty Report_Basic would leave
                     // a trailing separator.
-                    _ExportSB.Append(ExportClipboardProperty.ColumnSeparatorTag);
+                    _ExportSB.Append(ConstHelper.ColumnSplitChar);
                     for (int tIndex = 0; tIndex < tReportColumn.Count; tIndex++)
                     {
                         _ExportSB.Append(ExportColumnSource.ReportColumn[tReportColumn[tIndex]].Title);
                         if (tIndex != tReportColumn.Count - 1)
                         {
-                            _ExportSB.Append(ExportClipboardProperty.ColumnSeparatorTag);
+                            _ExportSB.Append(ConstHelper.ColumnSplitChar);
                         }
                     }
                 }
@@ -113,8 +113,8 @@ namespace Editor.BLL.ImportExport.Export
                 List<SqlColumn> _PhoneSelectColumn = new List<SqlColumn>();
 
                 //固定列
-                _PhoneSelectColumn.Add(new SqlColumn() { ColumnName = ColumnName.ID, TableName = JW_Phone.TableName });
-                _PhoneSelectColumn.Add(new SqlColumn() { ColumnName = ColumnName.DataID, TableName = JW_Phone.TableName });
+                _PhoneSelectColumn.Add(new SqlColumn() { ColumnName = JW_Phone.UUID, TableName = JW_Phone.TableName });
+                _PhoneSelectColumn.Add(new SqlColumn() { ColumnName = JW_Phone.ID, TableName = JW_Phone.TableName });
                 //衍生列
                 //组件名称
                 //组优化员名称
@@ -122,7 +122,7 @@ namespace Editor.BLL.ImportExport.Export
                 //数据表列
                 foreach (var tItem in tPhoneColumn)
                 {
-                    if (tItem == ColumnName.PName || tItem == ColumnName.GName)
+                    if (tItem == ExportColumnConfig._plan_name || tItem == ExportColumnConfig._group_name)
                     {
                         continue;
                     }
@@ -139,7 +139,7 @@ namespace Editor.BLL.ImportExport.Export
                     try
                     {
                         List<SqlWhere> tWhere = new List<SqlWhere>();
-                        SqlWhere tUuidWhere = Factory.DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.And, ColumnName.ID, tPageList);
+                        SqlWhere tUuidWhere = Factory.DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, tPageList);
                         tWhere.Add(tUuidWhere);
 
                         //执行查询
@@ -169,19 +169,19 @@ namespace Editor.BLL.ImportExport.Export
 
                                 MPhone tObj = new MPhone();
                                 EditorDB.BPhone.ReaderToModel(_Reader, tObj, _PhoneSelectColumn.ToArray());
-                                tObj.PName = _Reader[ColumnName.PName].ToString();
-                                tObj.GName = _Reader[ColumnName.GName].ToString();
+                                tObj.PName = _Reader[ExportColumnConfig._plan_name].ToString();
+                                tObj.GName = _Reader[ExportColumnConfig._group_name].ToString();
                                 if (this._Data.ReportFilter.IsShowReport)
                                 {
                                     object vl = null;
-                                    vl = _Reader[ColumnName.RCTR]; if (vl != System.DBNull.Value) { tObj.RCtr = vl.ToDouble(); }
+                                    vl = _Reader[ExportColumnConfig._r_ctr]; if (vl != System.DBNull.Value) { tObj.RCtr = MyConvert.ToDouble(vl); }
                                     // Impressions and clicks are unboxed straight to long. A
                                     // column of another type throws and loses the rest of this
                                     // page.
-                                    vl = _Reader[ColumnName.RImpression]; if (vl != System.DBNull.Value) { tObj.RImpression = (long)vl; }
-                                    vl = _Reader[ColumnName.RClick]; if (vl != System.DBNull.Value) { tObj.RClick = (long)vl; }
-                                    vl = _Reader[ColumnName.RCPC]; if (vl != System.DBNull.Value) { tObj.RCpc = vl.ToDouble(); }
-                                    vl = _Reader[ColumnName.RCost]; if (vl != System.DBNull.Value) { tObj.RCost = vl.ToDouble(); }
+                                    vl = _Reader[ExportColumnConfig._r_impression]; if (vl != System.DBNull.Value) { tObj.RImpression = (long)vl; }
+                                    vl = _Reader[ExportColumnConfig._r_click]; if (vl != System.DBNull.Value) { tObj.RClick = (long)vl; }
+                                    vl = _Reader[ExportColumnConfig._r_cpc]; if (vl != System.DBNull.Value) { tObj.RCpc = MyConvert.ToDouble(vl); }
+                                    vl = _Reader[ExportColumnConfig._r_cost]; if (vl != System.DBNull.Value) { tObj.RCost = MyConvert.ToDouble(vl); }
                                 }
 
                                 List<string> tRow = AddLine(tObj, tPhoneColumn, tReportColumn);
@@ -189,7 +189,7 @@ namespace Editor.BLL.ImportExport.Export
                                 {
                                     _ExportSB.Append(tRow[tIndex]);
                                     if (tIndex != tRow.Count - 1)
-                                        _ExportSB.Append(ExportClipboardProperty.ColumnSeparatorTag);
+                                        _ExportSB.Append(ConstHelper.ColumnSplitChar);
                                 }
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 this._TaskComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);

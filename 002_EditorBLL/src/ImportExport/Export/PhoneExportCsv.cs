@@ -176,13 +176,13 @@ namespace Editor.BLL.ImportExport.Export
 
                 // PName and GName lead the columns but are not JW_Phone columns. They are skipped
                 // in the select list and read from the reader by name.
-                List<string> tPhoneColumn = new List<string>() { ColumnName.PName, ColumnName.GName };
+                List<string> tPhoneColumn = new List<string>() { ExportColumnConfig._plan_name, ExportColumnConfig._group_name };
                 List<string> tReportColumn = new List<string>();
                 tPhoneColumn.AddRange(ExportColumnConfig.Phone_Basic);
 
                 List<string> tLine = new List<string>();
 
-                tLine.Add(ResManager.GetReference(EDataType.Phone));
+                tLine.Add(EDataType.Phone.GetAttachBinderData());
                 if (this._Data.NeedID)
                 {
                     tLine.Add("组件 ID");
@@ -216,10 +216,10 @@ namespace Editor.BLL.ImportExport.Export
                 List<SqlColumn> _SelectColumn = new List<SqlColumn>();
 
                 //固定列
-                _SelectColumn.Add(new SqlColumn() { ColumnName = ColumnName.ID, TableName = JW_Phone.TableName });
+                _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Phone.UUID, TableName = JW_Phone.TableName });
                 // ID and DataID are selected even when not exported. ID is the column the page
                 // filter matches and the value written when NeedID is set.
-                _SelectColumn.Add(new SqlColumn() { ColumnName = ColumnName.DataID, TableName = JW_Phone.TableName });
+                _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Phone.ID, TableName = JW_Phone.TableName });
                 //衍生列
                 //组件名称
                 //组优化员名称
@@ -227,7 +227,7 @@ namespace Editor.BLL.ImportExport.Export
                 //数据表列
                 foreach (var tItem in tPhoneColumn)
                 {
-                    if (tItem == ColumnName.PName || tItem == ColumnName.GName)
+                    if (tItem == ExportColumnConfig._plan_name || tItem == ExportColumnConfig._group_name)
                     {
                         continue;
                     }
@@ -247,7 +247,7 @@ namespace Editor.BLL.ImportExport.Export
                 foreach (List<long> tPageList in tAllPageUUIds)
                 {
                     List<SqlWhere> tWhere = new List<SqlWhere>();
-                    SqlWhere tUuidWhere = Factory.DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.And, ColumnName.ID, tPageList);
+                    SqlWhere tUuidWhere = Factory.DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.And, JW_Phone.UUID, tPageList);
                     tWhere.Add(tUuidWhere);
 
                     //执行查询
@@ -277,21 +277,21 @@ namespace Editor.BLL.ImportExport.Export
                             }
                             MPhone obj = new MPhone();
                             EditorDB.BPhone.ReaderToModel(_Reader, obj, _SelectColumn.ToArray());
-                            obj.PName = _Reader[ColumnName.PName].ToString();
-                            obj.GName = _Reader[ColumnName.GName].ToString();
+                            obj.PName = _Reader[ExportColumnConfig._plan_name].ToString();
+                            obj.GName = _Reader[ExportColumnConfig._group_name].ToString();
                             if (this._Data.ReportFilter.IsShowReport)
                             {
                                 object vl = null;
                                 // DBNull means no figures for the range, so the model keeps its
                                 // defaults. Impressions and clicks are unboxed straight to long,
                                 // so a column of any other type throws and fails the whole export.
-                                vl = _Reader[ColumnName.RCTR]; if (vl != System.DBNull.Value) { obj.RCtr = vl.ToDouble(); }
-                                vl = _Reader[ColumnName.RImpression]; if (vl != System.DBNull.Value) { obj.RImpression = (long)vl; }
-                                vl = _Reader[ColumnName.RClick]; if (vl != System.DBNull.Value) { obj.RClick = (long)vl; }
-                                vl = _Reader[ColumnName.RCPC]; if (vl != System.DBNull.Value) { obj.RCpc = vl.ToDouble(); }
-                                vl = _Reader[ColumnName.RCost]; if (vl != System.DBNull.Value) { obj.RCost = vl.ToDouble(); }
+                                vl = _Reader[ExportColumnConfig._r_ctr]; if (vl != System.DBNull.Value) { obj.RCtr = MyConvert.ToDouble(vl); }
+                                vl = _Reader[ExportColumnConfig._r_impression]; if (vl != System.DBNull.Value) { obj.RImpression = (long)vl; }
+                                vl = _Reader[ExportColumnConfig._r_click]; if (vl != System.DBNull.Value) { obj.RClick = (long)vl; }
+                                vl = _Reader[ExportColumnConfig._r_cpc]; if (vl != System.DBNull.Value) { obj.RCpc = MyConvert.ToDouble(vl); }
+                                vl = _Reader[ExportColumnConfig._r_cost]; if (vl != System.DBNull.Value) { obj.RCost = MyConvert.ToDouble(vl); }
                                 //注意判断值是否为null，原报告导入中一些字段在移除，ID=235没有了该字段，程序可能会报错
-                                vl = _Reader[ColumnName.RCost]; if (vl != System.DBNull.Value) { obj.RCost = vl.ToDouble(); }
+                                vl = _Reader[ExportColumnConfig._r_cost]; if (vl != System.DBNull.Value) { obj.RCost = MyConvert.ToDouble(vl); }
                             }
 
                             // AddLine logs and swallows its own errors, so a row that fails to
@@ -333,7 +333,7 @@ namespace Editor.BLL.ImportExport.Export
                 {
                     // The type label is the same for every row, so it is looked up once and
                     // cached.
-                    this._BinderDict[EDataType.Phone] = EnumExtensions.GetAttachBinderData(EDataType.Phone);
+                    this._BinderDict[EDataType.Phone] = AttachBinderDataExtension.GetAttachBinderData(EDataType.Phone);
                 }
                 tNewLine.Add(_StringReference.GetReference(this._BinderDict[EDataType.Phone]));
                 //添加唯一id

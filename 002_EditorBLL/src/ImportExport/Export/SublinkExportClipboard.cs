@@ -78,7 +78,7 @@ namespace Editor.BLL.ImportExport.Export
                 // Plan and group names lead every row. They are read from the joined source table,
                 // not the sublink table, so the select list skips them.
                 List<string> SublinkColumn = new List<string>() {
-                    JW_Source.PNAME, JW_Source.GNAME
+                    ExportColumnConfig._plan_name, ExportColumnConfig._group_name
                     };
                 SublinkColumn.AddRange(ExportColumnConfig.Sublink_Basic);
 
@@ -89,30 +89,30 @@ namespace Editor.BLL.ImportExport.Export
                 {
                     // The ID header goes first only when NeedID is set. GetSublinkContent adds the
                     // ID value under the same flag, which keeps header and data columns aligned.
-                    _ExportSB.Append(MU_ColumnOfQiHu360SEM.ID);
-                    _ExportSB.Append(ExportSign.Comma);
+                    _ExportSB.Append(ExportColumnConfig._ID);
+                    _ExportSB.Append(ConstHelper.ColumnSplitChar);
                 }
                 for (int i = 0; i < SublinkColumn.Count; i++)
                 {
                     _ExportSB.Append(ExportColumnSource.SublinkColumn[SublinkColumn[i]].Title);
                     if (i != SublinkColumn.Count - 1)
                     {
-                        _ExportSB.Append(ExportSign.Comma);
+                        _ExportSB.Append(ConstHelper.ColumnSplitChar);
                     }
                 }
                 // Report headers are date range, then each report column. GetSublinkContent emits
                 // values in this same order, so the two must change together.
                 if (_ExportSet.ReportFilter.IsShowReport)
                 {
-                    _ExportSB.Append(ExportSign.Comma);
-                    _ExportSB.Append(ExportSign.DateRange);
-                    _ExportSB.Append(ExportSign.Comma);
+                    _ExportSB.Append(ConstHelper.ColumnSplitChar);
+                    _ExportSB.Append(ExportColumnConfig._ReportDateRange);
+                    _ExportSB.Append(ConstHelper.ColumnSplitChar);
 					for (int i = 0; i < ReportColumn.Count; i++)
 					{
 						_ExportSB.Append(ExportColumnSource.ReportColumn[ReportColumn[i]].Title);
 						if (i != ReportColumn.Count - 1)
 						{
-							_ExportSB.Append(ExportSign.Comma);
+							_ExportSB.Append(ConstHelper.ColumnSplitChar);
 						}
 					}
                 }
@@ -123,13 +123,13 @@ namespace Editor.BLL.ImportExport.Export
                 }
 
                 List<SqlColumn> _SublinkSelectColumn = new List<SqlColumn>();
-                // Source ID and account ID are always selected because the filter and model
+                // UUID and ID are always selected because the filter and model
                 // mapping need them, even though they are not printed as columns.
-                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Sublink.SOURCEID, TableName = JW_Sublink.TableName });
-                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Sublink.ACCOUNTID, TableName = JW_Sublink.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Sublink.UUID, TableName = JW_Sublink.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn() { ColumnName = JW_Sublink.ID, TableName = JW_Sublink.TableName });
                 foreach (var col in SublinkColumn)
                 {
-                    if (col == JW_Source.PNAME || col == JW_Source.GNAME)
+                    if (col == ExportColumnConfig._plan_name || col == ExportColumnConfig._group_name)
                     {
                         continue;
                     }
@@ -146,7 +146,7 @@ namespace Editor.BLL.ImportExport.Export
                     try
                     {
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
-                        SqlWhere _Where = DalFactory.EditorDB.Sublink.GetWhereContain(ESqlConnectionSign.OR, JW_Sublink.SOURCEID, _collections);
+                        SqlWhere _Where = DalFactory.EditorDB.Sublink.GetWhereContain(ESqlConnectionSign.OR, JW_Sublink.UUID, _collections);
                         _Wheres.Add(_Where);
 
                         DbCommand _Command = null;
@@ -178,21 +178,21 @@ namespace Editor.BLL.ImportExport.Export
                                 MSublink _Model = new MSublink();
                                 BSublink.ReaderToModel(_Reader, _Model, _SublinkSelectColumn.ToArray());
 
-                                _Model.PName = _Reader[JW_Source.PNAME].ToString();
-                                _Model.GName = _Reader[JW_Source.GNAME].ToString();
+                                _Model.PName = _Reader[ExportColumnConfig._plan_name].ToString();
+                                _Model.GName = _Reader[ExportColumnConfig._group_name].ToString();
 
                                 #region 报告相关数据
                                 if (_ExportSet.ReportFilter.IsShowReport)
                                 {
                                     object _Object = null;
-                                    _Object = _Reader[JW_Sublink.AREACTR];
+                                    _Object = _Reader[ExportColumnConfig._r_ctr];
                                     // Report cells are NULL where a sublink has no data in the
                                     // range, so those fields keep the model's defaults.
                                     if (_Object != DBNull.Value)
                                     {
                                         _Model.RCtr = MyConvert.ToDouble(_Object);
                                     }
-                                    _Object = _Reader[JW_Sublink.AREAIMPRESSION];
+                                    _Object = _Reader[ExportColumnConfig._r_impression];
                                     if (_Object != DBNull.Value)
                                     {
                                         // The direct cast to long assumes the database returns
@@ -200,17 +200,17 @@ namespace Editor.BLL.ImportExport.Export
                                         // throws and aborts this slice.
                                         _Model.RImpression = (long)_Object;
                                     }
-                                    _Object = _Reader[JW_Sublink.AREACLICK];
+                                    _Object = _Reader[ExportColumnConfig._r_click];
                                     if (_Object != DBNull.Value)
                                     {
                                         _Model.RClick = (long)_Object;
                                     }
-                                    _Object = _Reader[JW_Sublink.AREACPC];
+                                    _Object = _Reader[ExportColumnConfig._r_cpc];
                                     if (_Object != DBNull.Value)
                                     {
                                         _Model.RCpc = MyConvert.ToDouble(_Object);
                                     }
-                                    _Object = _Reader[JW_Sublink.AREACOST];
+                                    _Object = _Reader[ExportColumnConfig._r_cost];
                                     if (_Object != DBNull.Value)
                                     {
                                         _Model.RCost = MyConvert.ToDouble(_Object);
@@ -229,7 +229,7 @@ namespace Editor.BLL.ImportExport.Export
                                     _ExportSB.Append(_Result[i]);
                                     if (i != _Result.Count - 1)
                                     {
-                                        _ExportSB.Append(ExportSign.Comma);
+                                        _ExportSB.Append(ConstHelper.ColumnSplitChar);
                                     }
                                 }
 								//记录进度,及返回结果
@@ -247,7 +247,7 @@ namespace Editor.BLL.ImportExport.Export
                     }
                     catch(Exception e)
                     {
-                        BLogTools.TaskError(e);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                     }
                 }
 
@@ -255,7 +255,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception e)
             {
-                BLogTools.TaskError(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return false;
             }
         }
@@ -310,7 +310,7 @@ namespace Editor.BLL.ImportExport.Export
 			}
             catch (Exception e)
             {
-                BLogTools.TaskError(e);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 return null;
             }
         }
