@@ -91,15 +91,34 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void KeywordAndIdeaExportCsv_WriteTheChosenRowsUnderTheirPlanAndGroupNames()
+        {
+            ExportSelectModel _Keywords = Select("keywords.csv");
+            Assert.True(new KeywordExportCsv(new TaskCommand(), this._Key, new List<long>() { 21, 22 }, _Keywords).ToKeywordExport());
+            List<string[]> _Rows = ReadRows(_Keywords.FilePath);
+            Assert.Equal(new[] { MKeyword.cPName, MKeyword.cGName }, _Rows[0].Skip(1).Take(2).ToArray());
+            Assert.Equal(3, _Rows.Count);
+            Assert.All(_Rows.Skip(1), aRow => Assert.Equal(new[] { EDataType.Keyword.GetAttachBinderData(), "p1", "g1" }, aRow.Take(3).ToArray()));
+
+            ExportSelectModel _Ideas = Select("ideas.csv");
+            Assert.True(new IdeaExportCsv(new TaskCommand(), this._Key, new List<long>() { 31 }, _Ideas).ToIdeaExport());
+            _Rows = ReadRows(_Ideas.FilePath);
+            Assert.Equal(2, _Rows.Count);
+            Assert.Contains("t1", _Rows[1]);
+            Assert.Contains("http://a.example/1", _Rows[1]);
+        }
+
+        [Fact]
         public void PlanExportCsv_WithoutChildrenOrSelection_AndUnwritableFile()
         {
             ExportSelectModel _Select = Select("only.csv");
             _Select.NeedChild = false;
+            _Select.NeedID = true;
             Assert.True(new PlanExportCsv(new TaskCommand(), this._Key, new List<long>() { 2 }, _Select).ToPlanExport());
             List<string[]> _Rows = ReadRows(_Select.FilePath);
             Assert.Equal(2, _Rows.Count);
-            Assert.Equal(new[] { "行缩进", "Name" }, _Rows[0].Take(2).ToArray());
-            Assert.Equal(new[] { EDataType.Plan.GetAttachBinderData(), "p2" }, _Rows[1].Take(2).ToArray());
+            Assert.Equal(new[] { "行缩进", "ID", "Name" }, _Rows[0].Take(3).ToArray());
+            Assert.Equal(new[] { EDataType.Plan.GetAttachBinderData(), "102", "p2" }, _Rows[1].Take(3).ToArray());
 
             ExportSelectModel _Empty = Select("empty.csv");
             Assert.True(new PlanExportCsv(new TaskCommand(), this._Key, new List<long>(), _Empty).ToPlanExport());

@@ -102,7 +102,7 @@ namespace Editor.BLL.ImportExport.Export
                 // 查询列
                 List<SqlColumn> _GroupSelectColumn = new List<SqlColumn>();
                 _GroupSelectColumn.Add(new SqlColumn() { ColumnName = "Name", TableName = JW_Group.TableName });
-                _GroupSelectColumn.Add(new SqlColumn() { ColumnName = "PID", TableName = JW_Group.TableName });
+                _GroupSelectColumn.Add(new SqlColumn() { ColumnName = ExportColumnConfig._plan_name, TableName = JW_Group.TableName });
                 _GroupSelectColumn.Add(new SqlColumn() { ColumnName = "Status", TableName = JW_Group.TableName });
                 // Name, PID and Status are always selected. Configured columns are added after
                 // them, and a configured name equal to one of these would be selected twice.
@@ -119,7 +119,7 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         // ID查询条件
                         List<SqlWhere> Piwh = new List<SqlWhere>();
-                        SqlWhere wh0 = DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, "ID", _IDList);
+                        SqlWhere wh0 = DalFactory.EditorDB.Group.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, JW_Group.UUID, _IDList);
                         Piwh.Add(wh0);
 
                         DbCommand Pcmd = null;
@@ -147,7 +147,7 @@ namespace Editor.BLL.ImportExport.Export
                                 BGroup.ReaderToModel(_Reader, rModel, _GroupSelectColumn.ToArray());
                                 // PName is set from the raw PID column value. Any conversion to a
                                 // readable parent name happens in ExportHelper.
-                                rModel.PName = _Reader["PID"].ToString();
+                                rModel.PName = _Reader[ExportColumnConfig._plan_name].ToString();
 
                                 if (_ExportSelectModel.ReportFilter.IsShowReport == true)
                                 {

@@ -142,7 +142,7 @@ namespace Editor.BLL.ImportExport.Export
                 if (this._Comm.IsCancel) { return false; }
                 //设置查找列
                 List<SqlColumn> _SublinkSelectColumn = new List<Domain.SQL.Model.SqlColumn>();
-                _SublinkSelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = "SGID", TableName = JW_Guides.TableName });
+                _SublinkSelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = JW_Guides.UUID, TableName = JW_Guides.TableName });
                 _SublinkSelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = "PGID", TableName = JW_Guides.TableName });
                 // PName and GName are left out of the select list. The command must still return
                 // them under those names, because they are read from the reader below.
@@ -164,7 +164,7 @@ namespace Editor.BLL.ImportExport.Export
                     try
                     {
                         List<SqlWhere> _Where = new List<Domain.SQL.Model.SqlWhere>();
-                        SqlWhere _Whereone = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.And, "SGID", _Ids);
+                        SqlWhere _Whereone = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.And, JW_Guides.UUID, _Ids);
                         _Where.Add(_Whereone);
                         DbCommand _Command = null;
                         if (this._FilterModel.ReportFilter.IsShowReport)

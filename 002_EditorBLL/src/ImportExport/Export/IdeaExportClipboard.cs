@@ -111,12 +111,12 @@ namespace Editor.BLL.ImportExport.Export
                 List<SqlColumn> _IdeaSelectColumn = new List<SqlColumn>();
                 _IdeaSelectColumn.Add(new SqlColumn()
                 {
-                    ColumnName = "PID",
+                    ColumnName = JW_Idea.UUID,
                     TableName = JW_Idea.TableName
                 });
                 _IdeaSelectColumn.Add(new SqlColumn()
                 {
-                    ColumnName = "GID",
+                    ColumnName = JW_Idea.ID,
                     TableName = JW_Idea.TableName
                 });
                 foreach (var item in IdeaColumn)
@@ -140,7 +140,7 @@ namespace Editor.BLL.ImportExport.Export
                     try
                     {
                         List<SqlWhere> sw = new List<SqlWhere>();
-                        SqlWhere w1 = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.OR, "PID", page);
+                        SqlWhere w1 = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.OR, JW_Idea.UUID, page);
                         sw.Add(w1);
                         DbCommand cmd = null;
                         if (this._ExportModel.ReportFilter.IsShowReport)

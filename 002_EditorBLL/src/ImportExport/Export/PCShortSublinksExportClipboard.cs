@@ -139,7 +139,7 @@ namespace Editor.BLL.ImportExport.Export
               
 
                 var _SublinkSelectColumn = new List<SqlColumn>();
-                _SublinkSelectColumn.Add(new SqlColumn { ColumnName = "FID", TableName = JW_PCShortSublinks.TableName });
+                _SublinkSelectColumn.Add(new SqlColumn { ColumnName = JW_PCShortSublinks.UUID, TableName = JW_PCShortSublinks.TableName });
                 // FID and GName are selected explicitly and skipped below to avoid duplicates.
                 // PName is read by name from the reader without being selected, so both command
                 // builders must return it.
@@ -168,7 +168,7 @@ namespace Editor.BLL.ImportExport.Export
                     {
                         var temp_Wheres = new List<SqlWhere>();
 
-                        var temp_Info_sqlwhere = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.OR, "FID", one_BossIDs);
+                        var temp_Info_sqlwhere = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.OR, JW_PCShortSublinks.UUID, one_BossIDs);
                         temp_Wheres.Add(temp_Info_sqlwhere);
 
 

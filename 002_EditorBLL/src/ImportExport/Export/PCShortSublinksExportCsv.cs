@@ -256,7 +256,7 @@ namespace Editor.BLL.ImportExport.Export
                 // FID and GName are selected explicitly and skipped in the loop below so they are
                 // not listed twice. PName is not selected, yet it is read by name from the reader,
                 // so both command builders must return it.
-                _SelectColumn.Add(new SqlColumn { ColumnName = "FID", TableName = JW_PCShortSublinks.TableName });
+                _SelectColumn.Add(new SqlColumn { ColumnName = JW_PCShortSublinks.UUID, TableName = JW_PCShortSublinks.TableName });
                 _SelectColumn.Add(new SqlColumn { ColumnName = "GName", TableName = JW_PCShortSublinks.TableName });
                 #region 添加其他列
                 foreach (var oneColumn in Columns)
@@ -286,7 +286,7 @@ namespace Editor.BLL.ImportExport.Export
                 {
                     var temp_Wheres = new List<SqlWhere>();
 
-                    var temp_Info_sqlwhere = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.OR, "FID", one_BossIDs);
+                    var temp_Info_sqlwhere = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.OR, JW_PCShortSublinks.UUID, one_BossIDs);
                     temp_Wheres.Add(temp_Info_sqlwhere);
 
 

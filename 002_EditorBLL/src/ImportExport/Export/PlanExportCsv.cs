@@ -327,6 +327,7 @@ namespace Editor.BLL.ImportExport.Export
                 List<SqlColumn> PlanSelectColumn = new List<SqlColumn>();
                 // UUID is always selected because it keys the lookup of each plan's groups.
                 PlanSelectColumn.Add(new SqlColumn() { ColumnName = "UUID", TableName = JW_Plan.TableName });
+                PlanSelectColumn.Add(new SqlColumn() { ColumnName = "ID", TableName = JW_Plan.TableName });
                 // 需要列出来的列
                 foreach (string column in PlanColumnList)
                 {
@@ -371,6 +372,7 @@ namespace Editor.BLL.ImportExport.Export
                     // PlanUUID buckets the groups by plan, and UUID drives the per-group keyword
                     // and idea queries.
                     GroupSelectColumn.Add(new SqlColumn() { ColumnName = "PlanUUID", TableName = JW_Group.TableName });
+                    GroupSelectColumn.Add(new SqlColumn() { ColumnName = "ID", TableName = JW_Group.TableName });
                     GroupSelectColumn.Add(new SqlColumn() { ColumnName = "UUID", TableName = JW_Group.TableName });
                     // 需要列出来的列
                     foreach (string column in GroupColumnList)
@@ -496,6 +498,7 @@ namespace Editor.BLL.ImportExport.Export
                                         // 查询关键词
                                         List<SqlColumn> KeywordSelectColumn = new List<SqlColumn>();
                                         KeywordSelectColumn.Add(new SqlColumn() { ColumnName = "GroupUUID", TableName = JW_Keyword.TableName });
+                                        KeywordSelectColumn.Add(new SqlColumn() { ColumnName = "ID", TableName = JW_Keyword.TableName });
                                         // 需要列出来的列
                                         foreach (string column in KeywordColumnList)
                                         {
@@ -603,6 +606,7 @@ namespace Editor.BLL.ImportExport.Export
                                         // 查询创意
                                         List<SqlColumn> IdeaSelectColumn = new List<SqlColumn>();
                                         IdeaSelectColumn.Add(new SqlColumn() { ColumnName = "GroupUUID", TableName = JW_Idea.TableName });
+                                        IdeaSelectColumn.Add(new SqlColumn() { ColumnName = "ID", TableName = JW_Idea.TableName });
 
                                         foreach (string column in IdeaColumnList)
                                         {

@@ -225,7 +225,7 @@ namespace Editor.BLL.ImportExport.Export
 
                 //设置查找列
                 List<SqlColumn> _SelectColumn = new List<Domain.SQL.Model.SqlColumn>();
-                _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = "SGID", TableName = JW_ShortGuides.TableName });
+                _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = JW_ShortGuides.UUID, TableName = JW_ShortGuides.TableName });
                 _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = "PGID", TableName = JW_ShortGuides.TableName });
                 // PName and GName are left out of the select list. The command must still return
                 // them under those names, because they are read from the reader below.
@@ -251,7 +251,7 @@ namespace Editor.BLL.ImportExport.Export
                 foreach (var _Ids in SubIds)
                 {
                     List<SqlWhere> _Where = new List<Domain.SQL.Model.SqlWhere>();
-                    SqlWhere _Whereone = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And, "SGID", _Ids);
+                    SqlWhere _Whereone = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, _Ids);
                     _Where.Add(_Whereone);
                     DbCommand _Command = null;
                     if (this._FilterModel.ReportFilter.IsShowReport)
