@@ -103,8 +103,8 @@ namespace Editor.BLL.ImportExport.Export
                 List<SqlColumn> _GroupSelectColumn = new List<SqlColumn>();
                 _GroupSelectColumn.Add(new SqlColumn() { ColumnName = "Name", TableName = JW_Group.TableName });
                 _GroupSelectColumn.Add(new SqlColumn() { ColumnName = ExportColumnConfig._plan_name, TableName = JW_Group.TableName });
-                _GroupSelectColumn.Add(new SqlColumn() { ColumnName = "Status", TableName = JW_Group.TableName });
-                // Name, PID and Status are always selected. Configured columns are added after
+                _GroupSelectColumn.Add(new SqlColumn() { ColumnName = JW_Group.OnlineStatus, TableName = JW_Group.TableName });
+                // Name, the plan name and the online status are always selected. Configured columns are added after
                 // them, and a configured name equal to one of these would be selected twice.
                 foreach (string iName in GroupColumn)
                 {

@@ -143,7 +143,7 @@ namespace Editor.BLL.ImportExport.Export
                 //设置查找列
                 List<SqlColumn> _SublinkSelectColumn = new List<Domain.SQL.Model.SqlColumn>();
                 _SublinkSelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = JW_Guides.UUID, TableName = JW_Guides.TableName });
-                _SublinkSelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = "PGID", TableName = JW_Guides.TableName });
+                _SublinkSelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = JW_Guides.PlanUUID, TableName = JW_Guides.TableName });
                 // PName and GName are left out of the select list. The command must still return
                 // them under those names, because they are read from the reader below.
                 foreach (string item in SublinkColumn)

@@ -226,7 +226,7 @@ namespace Editor.BLL.ImportExport.Export
                 //设置查找列
                 List<SqlColumn> _SelectColumn = new List<Domain.SQL.Model.SqlColumn>();
                 _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = JW_ShortGuides.UUID, TableName = JW_ShortGuides.TableName });
-                _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = "PGID", TableName = JW_ShortGuides.TableName });
+                _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = JW_ShortGuides.PlanUUID, TableName = JW_ShortGuides.TableName });
                 // PName and GName are left out of the select list. The command must still return
                 // them under those names, because they are read from the reader below.
                 foreach (string item in Columns)
