@@ -316,6 +316,13 @@ namespace Editor.Domain.EditorDB
         public void SqlSetLastUpdateTime(object aValue) { this.LastUpdateTime = MyConvert.ToDateTime(aValue); }
         #endregion
 
+        #region 报表数据（不入库）
+        public long RImpression { get; set; }
+        public long RClick { get; set; }
+        public double RCost { get; set; }
+        public double RCpc { get; set; }
+        public double RCtr { get; set; }
+        #endregion
         /// <summary>
         /// 表格中的选中标记（不是表的列）
         /// </summary>

@@ -205,6 +205,13 @@ namespace Editor.Domain.EditorDB
         public void SqlSetLastUpdateUser(object aValue) { this.LastUpdateUser = MyConvert.ToStr(aValue); }
         #endregion
 
+        #region 表格视图（上级名称与报表数据，不入库）
+        public long RImpression { get; set; }
+        public long RClick { get; set; }
+        public double RCost { get; set; }
+        public double RCpc { get; set; }
+        public double RCtr { get; set; }
+        #endregion
         /// <summary>
         /// 表格中的选中标记（不是表的列）
         /// </summary>

@@ -12,10 +12,22 @@ namespace Editor.BLL.ImportExport.Export
         {
             AddKeys(PlanColumn, ExportColumnConfig.Plan_All);
             AddKeys(GroupColumn, ExportColumnConfig.Group_All);
-            AddKeys(GroupColumn, new List<string>() { ExportColumnConfig._plan_name });
             AddKeys(KeywordColumn, ExportColumnConfig.Keyword_All);
             AddKeys(IdeaColumn, ExportColumnConfig.Idea_All);
             AddKeys(ReportColumn, ExportColumnConfig.Report_Full);
+            AddKeys(WindowsColumn, ExportColumnConfig.Windows_All);
+            AddKeys(GuidesColumn, ExportColumnConfig.Guides_All);
+            AddKeys(LinksColumn, ExportColumnConfig.Links_All);
+            AddKeys(ListsColumn, ExportColumnConfig.Lists_All);
+            AddKeys(PCShortSublinksColumn, ExportColumnConfig.PCShortSublinks_All);
+            AddKeys(MobileShortSublinksColumn, ExportColumnConfig.MobileShortSublinks_All);
+            AddKeys(ShortGuidesColumn, ExportColumnConfig.ShortGuides_All);
+            AddKeys(PhoneColumn, ExportColumnConfig.Phone_All);
+            AddKeys(SublinkColumn, ExportColumnConfig.Sublink_All);
+            foreach (Dictionary<string, ExportColumnItem> _Source in new[] { GroupColumn, KeywordColumn, IdeaColumn, WindowsColumn, GuidesColumn, LinksColumn, ListsColumn, PCShortSublinksColumn, MobileShortSublinksColumn, ShortGuidesColumn, PhoneColumn, SublinkColumn })
+            {
+                AddKeys(_Source, new List<string>() { ExportColumnConfig._plan_name, ExportColumnConfig._group_name });
+            }
         }
 
         private static void AddKeys(Dictionary<string, ExportColumnItem> aSource, List<string> aKeys)

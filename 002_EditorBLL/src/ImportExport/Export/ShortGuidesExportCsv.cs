@@ -225,8 +225,8 @@ namespace Editor.BLL.ImportExport.Export
 
                 //设置查找列
                 List<SqlColumn> _SelectColumn = new List<Domain.SQL.Model.SqlColumn>();
-                _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = "SGID", TableName = JW_ShortGuides.TableName });
-                _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = "PGID", TableName = JW_ShortGuides.TableName });
+                _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = JW_ShortGuides.UUID, TableName = JW_ShortGuides.TableName });
+                _SelectColumn.Add(new Domain.SQL.Model.SqlColumn() { ColumnName = JW_ShortGuides.PlanUUID, TableName = JW_ShortGuides.TableName });
                 // PName and GName are left out of the select list. The command must still return
                 // them under those names, because they are read from the reader below.
                 foreach (string item in Columns)
@@ -251,7 +251,7 @@ namespace Editor.BLL.ImportExport.Export
                 foreach (var _Ids in SubIds)
                 {
                     List<SqlWhere> _Where = new List<Domain.SQL.Model.SqlWhere>();
-                    SqlWhere _Whereone = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And, "SGID", _Ids);
+                    SqlWhere _Whereone = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, _Ids);
                     _Where.Add(_Whereone);
                     DbCommand _Command = null;
                     if (this._FilterModel.ReportFilter.IsShowReport)
@@ -337,11 +337,11 @@ namespace Editor.BLL.ImportExport.Export
                 if (aModel == null) { return; }
                 List<string> _Info = new List<string>();
                 // The binder value is fetched once per instance and reused for every row.
-                if (!this._BinderValue.ContainsKey(EDataType.ShortGuide_Hide))
+                if (!this._BinderValue.ContainsKey(EDataType.ShortGuides))
                 {
-                    this._BinderValue[EDataType.ShortGuide_Hide] = EDataType.ShortGuide_Hide.GetAttachBinderData();
+                    this._BinderValue[EDataType.ShortGuides] = EDataType.ShortGuides.GetAttachBinderData();
                 }
-                _Info.Add(this._StringReference.GetReference(this._BinderValue[EDataType.ShortGuide_Hide]));
+                _Info.Add(this._StringReference.GetReference(this._BinderValue[EDataType.ShortGuides]));
 
                 if (this._FilterModel.NeedID)
                 {
