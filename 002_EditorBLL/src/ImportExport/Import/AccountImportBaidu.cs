@@ -1,11 +1,8 @@
 using Editor.Domain.Common;
-using Editor.Domain.Common.Enums;
 using Editor.Domain.ConstDefine;
 using Pro.Common;
-using Editor.DalInterface.SQL;
 using Editor.Domain.SQL.Enum;
 using CsvHelper;
-using Editor.Domain.Common.Error;
 using Editor.Domain.Common.Import;
 
 namespace Editor.BLL.ImportExport.Import

@@ -5,15 +5,12 @@ using Editor.Domain.EditorDB;
 using Editor.Domain.CommEnum;
 using System.Collections.Concurrent;
 using System.Data.Common;
-using Editor.Domain.SysDB;
 using System.Runtime.CompilerServices;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.BLL.Factory;
 using Editor.BLL.EditorDB;
-using Dt = Editor.Domain.Common.Import.DefaultTag;
 using System.Linq;
-using cmd = Editor.Domain.Common.Import.ImportDefaults;
 using Editor.Domain.Common.Import;
 using Editor.Domain.Error;
 

@@ -11,11 +11,7 @@ using Editor.Domain.Common.Import;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Pro.Common;
-using Pro.Common.Assert;
 using Editor.Domain.Common.StringCache;
-using Editor.Domain.Platform;
-using Pro.QH360API.EditorServer;
-using Pro.QH360API.EditorServer.KeywordChange.Bean;
 using Privonex.MainSDK;
 
 namespace Editor.BLL.ImportExport.Import
@@ -343,7 +339,7 @@ namespace Editor.BLL.ImportExport.Import
         /// <summary>
         /// Reader errors are only logged here.
         /// </summary>
-        private void ErrorHandler(Exception exception, ICsvReader csvReader)
+        private void ErrorHandler(Exception exception, IReader csvReader)
         {
             AppServices2.ServiceLocator.GetInstance().Print.Error(exception);
         }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Editor.DalSQLite.Basic;
 using System.Data.Common;
-using Editor.BLL.Exceptions;
 using Editor.BLL.EditorDB;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Import;
@@ -13,19 +12,10 @@ using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Error;
 using Pro.Common;
-using Pro.Common.IO;
-using Pro.Lang;
-using Pro.Lang.Extends;
 using Uint = System.UInt64;
-using Editor.Domain.CommEnum.Sync;
-using Pro.Common.Comparer;
 using Editor.BLL.Factory;
-using Editor.Domain.Common.DbStatistics;
 using CsvHelper;
 using System.Text;
-using Pro.Lib;
-using Editor.Domain.Csv;
-using Editor.Domain.Common.Table;
 using Bootstrap2;
 
 namespace Editor.BLL.ImportExport.Import

@@ -3,36 +3,20 @@ using CsvHelper;
 using Editor.BLL;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
-using Editor.CommBLL;
-using Editor.DalInterface.Basic.QH360.EditorDB;
 using Editor.Domain;
-using Editor.Domain.Commen;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
 using Editor.Domain.Error;
-using Editor.Domain.Exceptions;
-using Editor.Domain.Output;
 using Pro.Common;
-using Pro.Common.Monitor.SqlError;
-using Pro.Common.Output;
 using System;
 using Editor.Domain.CommEnum;
 using Editor.Domain.EditorDB;
 using System.IO;
 using Editor.Domain.Common.Import;
-using Editor.Domain.LauncherCommon;
 using System.Collections.Concurrent;
 using System.Data.Common;
-using Editor.DalInterface.Basic.EditorDB;
-using Editor.DalSQLite.QH360.EditorDB;
-using ImportUpdateColumn;
-using Pro.PlatformQH360.TaskRecord;
-using Editor.Domain.LauncherLog;
 using System.Runtime.CompilerServices;
-using Pro.Common.FileFormat;
 using System.Collections.Generic;
-using Pro.Common.File;
-using Editor.Domain.Object;
 
 namespace Editor.BLL.ImportExport.Import
 {
