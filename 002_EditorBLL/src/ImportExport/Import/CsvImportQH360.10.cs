@@ -1,3 +1,4 @@
+using Bootstrap2;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
@@ -25,7 +26,7 @@ namespace Editor.BLL.ImportExport.Import
         private ImportReportModel ImportLists(ImportPackageModel record, DbConnection Conn, TreeEditStatusFactory TreeEditStatusFactory, MLists data, MLists query, MGroup parentGroup)
         {
             ImportReportModel error = new ImportReportModel();
-            error.DataType = EDataType.QihuPlan;
+            error.DataType = EDataType.Plan;
             error.isError = false;
 
             try
@@ -44,25 +45,25 @@ namespace Editor.BLL.ImportExport.Import
                 DbCommand cmd = null;
                 // Commands are cached per data type and reused for every later row of that type.
                 // The column list passed here only takes effect when the command is first built.
-                if (updateCommands.ContainsKey(EDataType.QihuPlan))
+                if (updateCommands.ContainsKey(EDataType.Plan))
                 {
-                    cmd = updateCommands[EDataType.QihuPlan];
+                    cmd = updateCommands[EDataType.Plan];
                 }
                 else
                 {
                     cmd = DalFactory.EditorDB.Lists.GetUpdateCommand(Conn, 0L, _UpdateColumns.ToArray());
-                    updateCommands[EDataType.QihuPlan] = cmd;
+                    updateCommands[EDataType.Plan] = cmd;
                 }
 
                 DbCommand validPlanCmd = null;
-                if (defaultTagCommands.ContainsKey(EDataType.QihuPlan))
+                if (defaultTagCommands.ContainsKey(EDataType.Plan))
                 {
-                    validPlanCmd = defaultTagCommands[EDataType.QihuPlan];
+                    validPlanCmd = defaultTagCommands[EDataType.Plan];
                 }
                 else
                 {
                     validPlanCmd = DalFactory.EditorDB.Lists.GetDefaultTagCommand(Conn, 0L);
-                    defaultTagCommands[EDataType.QihuPlan] = validPlanCmd;
+                    defaultTagCommands[EDataType.Plan] = validPlanCmd;
                 }
 
                 // Copying the stored UUID and Tag before validating makes validation, the tag
@@ -117,7 +118,7 @@ namespace Editor.BLL.ImportExport.Import
 
                 //defaultValid
                 #region 默认标签
-                if (data.Tag == ETagType.NoCheck)
+                if (data.Tag == ETagType.Default)
                 {
                     data.Tag = ETagType.Default;
 
@@ -140,15 +141,15 @@ namespace Editor.BLL.ImportExport.Import
                 }
 
                 //添加到重绘
-                TreeEditStatusFactory.Add(EDataType.QihuPlan, parentGroup.UUID);
+                TreeEditStatusFactory.Add(EDataType.Plan, parentGroup.UUID);
 
                 return error;
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogParent().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 error.isError = true;
-                error.ErrorData = CreateErrorModel(record.Line, null, null, ex.Message);
+                error.ErrorData = GetError(record.Line, null, null, ex.Message);
                 return error;
             }
         }
@@ -163,12 +164,12 @@ namespace Editor.BLL.ImportExport.Import
         private ImportReportModel ImportGroupRows(DbConnection Conn, GridIndexFactory InsertGridTask, TreeEditStatusFactory TreeEditStatusFactory, ImportPackageModel record)
         {
             ImportReportModel error = new ImportReportModel();
-            error.DataType = EDataType.QihuPCShortSublinks;
+            error.DataType = EDataType.PCShortSublinks;
             error.isError = false;
 
             try
             {
-                MGroup parentGroup = GetCachedGroup(record.ParentPlanName, record.ParentGroupName);
+                MGroup parentGroup = GetGroup(record.ParentPlanName, record.ParentGroupName);
                 // An empty package or an unknown plan/group pair returns a report with isError
                 // false, so the row is skipped without an error entry.
                 if (record.Package == null || record.Package.Count == 0 || parentGroup == null)
@@ -201,7 +202,7 @@ namespace Editor.BLL.ImportExport.Import
 
                 // An existing match is updated only when the import setting asks for Update.
                 // Otherwise the row is inserted even though a matching entry exists.
-                if (query != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Update)
+                if (query != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Replace)
                 {
                     error = UpdateSublinks(record, Conn, TreeEditStatusFactory, data, query, parentGroup);
                 }
@@ -213,9 +214,9 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogParent().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 error.isError = true;
-                error.ErrorData = CreateErrorModel(record.Line, null, null, ex.Message);
+                error.ErrorData = GetError(record.Line, null, null, ex.Message);
                 return error;
             }
         }
@@ -227,7 +228,7 @@ namespace Editor.BLL.ImportExport.Import
         private ImportReportModel ParseSublinkColumns(ImportPackageModel record, out MPCShortSublinks data)
         {
             ImportReportModel error = new ImportReportModel();
-            error.DataType = EDataType.QihuPCShortSublinks;
+            error.DataType = EDataType.PCShortSublinks;
             error.isError = false;
             // data is assigned before the try so the out value exists even when an exception is
             // caught.
@@ -326,14 +327,14 @@ namespace Editor.BLL.ImportExport.Import
                         // If the pause value cannot be parsed, the whole row stops here with a
                         // field error. Any fields already copied into data are discarded by the
                         // caller.
-                        if (wexfVdAmuK.LhSaQBkfVN(v.Data, out pause))
+                        if (importHelper.IsPause(v.Data, out pause))
                         {
                             data.Pause = pause;
                         }
                         else
                         {
                             error.isError = true;
-                            error.ErrorData = CreateErrorModel(record.Line, v.Title, v.Data, StringTable.StringTable.GetString(27782));
+                            error.ErrorData = GetError(record.Line, v.Title, v.Data, StringTable.StringTable.GetString(27782));
                             return error;
                         }
                     }
@@ -342,9 +343,9 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogParent().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 error.isError = true;
-                error.ErrorData = CreateErrorModel(record.Line, null, null, ex.Message);
+                error.ErrorData = GetError(record.Line, null, null, ex.Message);
                 return error;
             }
         }
@@ -356,7 +357,7 @@ namespace Editor.BLL.ImportExport.Import
         private ImportReportModel InsertSublinks(ImportPackageModel record, DbConnection Conn, GridIndexFactory InsertGridTask, TreeEditStatusFactory TreeEditStatusFactory, MPCShortSublinks data, MGroup parentGroup)
         {
             ImportReportModel error = new ImportReportModel();
-            error.DataType = EDataType.QihuPCShortSublinks;
+            error.DataType = EDataType.PCShortSublinks;
             error.isError = false;
 
             try
@@ -400,14 +401,14 @@ namespace Editor.BLL.ImportExport.Import
                 #endregion
 
                 DbCommand cmd = null;
-                if (insertCommands.ContainsKey(EDataType.QihuPCShortSublinks))
+                if (insertCommands.ContainsKey(EDataType.PCShortSublinks))
                 {
-                    cmd = insertCommands[EDataType.QihuPCShortSublinks];
+                    cmd = insertCommands[EDataType.PCShortSublinks];
                 }
                 else
                 {
                     cmd = DalFactory.EditorDB.PCShortSublinks.GetInsertCommand(Conn);
-                    insertCommands[EDataType.QihuPCShortSublinks] = cmd;
+                    insertCommands[EDataType.PCShortSublinks] = cmd;
                 }
                 DalFactory.EditorDB.PCShortSublinks.SetParameter(cmd, data);
                 DalFactory.EditorDB.PCShortSublinks.ExecuteNonQuery(cmd);
@@ -417,17 +418,17 @@ namespace Editor.BLL.ImportExport.Import
                 A2ufak3cJd[data.GroupUUID] = data.GroupUUID;
 
                 //更新索引
-                InsertGridTask.Add(EDataType.QihuPCShortSublinks, parentGroup.UUID, data.UUID);
+                InsertGridTask.Add(EDataType.PCShortSublinks, parentGroup.UUID, data.UUID);
 
-                TreeEditStatusFactory.Add(EDataType.QihuPCShortSublinks, parentGroup.UUID);
+                TreeEditStatusFactory.Add(EDataType.PCShortSublinks, parentGroup.UUID);
 
                 return error;
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogParent().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 error.isError = true;
-                error.ErrorData = CreateErrorModel(record.Line, null, null, ex.Message);
+                error.ErrorData = GetError(record.Line, null, null, ex.Message);
                 return error;
             }
         }
@@ -439,7 +440,7 @@ namespace Editor.BLL.ImportExport.Import
         private ImportReportModel UpdateSublinks(ImportPackageModel record, DbConnection Conn, TreeEditStatusFactory TreeEditStatusFactory, MPCShortSublinks data, MPCShortSublinks query, MGroup parentGroup)
         {
             ImportReportModel error = new ImportReportModel();
-            error.DataType = EDataType.QihuPCShortSublinks;
+            error.DataType = EDataType.PCShortSublinks;
             error.isError = false;
 
             try
@@ -457,24 +458,24 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 // Cached per data type like the plan command, so only the first row that builds it
                 // supplies the column list.
-                if (updateCommands.ContainsKey(EDataType.QihuPCShortSublinks))
+                if (updateCommands.ContainsKey(EDataType.PCShortSublinks))
                 {
-                    cmd = updateCommands[EDataType.QihuPCShortSublinks];
+                    cmd = updateCommands[EDataType.PCShortSublinks];
                 }
                 else
                 {
                     cmd = DalFactory.EditorDB.PCShortSublinks.GetUpdateCommand(Conn, 0L, _UpdateColumns.ToArray());
-                    updateCommands[EDataType.QihuPCShortSublinks] = cmd;
+                    updateCommands[EDataType.PCShortSublinks] = cmd;
                 }
                 DbCommand validCreativeCmd = null;
-                if (defaultTagCommands.ContainsKey(EDataType.QihuPCShortSublinks))
+                if (defaultTagCommands.ContainsKey(EDataType.PCShortSublinks))
                 {
-                    validCreativeCmd = defaultTagCommands[EDataType.QihuPCShortSublinks];
+                    validCreativeCmd = defaultTagCommands[EDataType.PCShortSublinks];
                 }
                 else
                 {
                     validCreativeCmd = DalFactory.EditorDB.PCShortSublinks.GetDefaultTagCommand(Conn, 0L);
-                    defaultTagCommands[EDataType.QihuPCShortSublinks] = validCreativeCmd;
+                    defaultTagCommands[EDataType.PCShortSublinks] = validCreativeCmd;
                 }
 
                 // Take identity and tag from the matched record, so the update writes over it
@@ -526,7 +527,7 @@ namespace Editor.BLL.ImportExport.Import
 
                 //defaultValid
 
-                if (data.Tag == ETagType.NoCheck)
+                if (data.Tag == ETagType.Default)
                 {
                     data.Tag = ETagType.Default;
 
@@ -544,16 +545,16 @@ namespace Editor.BLL.ImportExport.Import
                     DalFactory.EditorDB.PCShortSublinks.SetParameter(validCreativeCmd, "UUID", data.UUID);
                     DalFactory.EditorDB.PCShortSublinks.ExecuteNonQuery(validCreativeCmd);
                 }
-                TreeEditStatusFactory.Add(EDataType.QihuPCShortSublinks, parentGroup.UUID);
+                TreeEditStatusFactory.Add(EDataType.PCShortSublinks, parentGroup.UUID);
 
 
                 return error;
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogParent().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 error.isError = true;
-                error.ErrorData = CreateErrorModel(record.Line, null, null, ex.Message);
+                error.ErrorData = GetError(record.Line, null, null, ex.Message);
                 return error;
             }
         }

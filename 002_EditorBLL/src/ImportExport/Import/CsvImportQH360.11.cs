@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using CsvHelper;
@@ -30,7 +31,7 @@ namespace Editor.BLL.ImportExport.Import {
             report.isError = false;
             try {
                 // 获取父目录
-                MGroup mgParent = GetCachedGroup(pkg.ParentPlanName, pkg.ParentGroupName);
+                MGroup mgParent = GetGroup(pkg.ParentPlanName, pkg.ParentGroupName);
                 // An empty row, or a plan/group pair with no cached group, returns a report with
                 // isError false, so it counts as skipped rather than failed.
                 if (pkg.Package == null || pkg.Package.Count == 0 || mgParent == null)
@@ -51,7 +52,7 @@ namespace Editor.BLL.ImportExport.Import {
                 MMobileShortSublinks mobileShortSublinksIn = null;
                 // Under a parent tagged Group no duplicate lookup is made, so every row is
                 // inserted.
-                if (mgParent.Tag == ETagType.Group) {
+                if (mgParent.Tag == ETagType.Add) {
                     mobileShortSublinksIn = null;
                 }
                 else {
@@ -62,7 +63,7 @@ namespace Editor.BLL.ImportExport.Import {
 
                 // A duplicate is overwritten only in Overlay mode. In any other mode the row is
                 // inserted as a new record beside the existing one with the same Repeat.
-                if (mobileShortSublinksIn != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Overlay) {
+                if (mobileShortSublinksIn != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Replace) {
                     // 重复覆盖
                     report = UpdateSublinks(pkg, conn, treeFactory, mobileShortSublinks, mobileShortSublinksIn, mgParent);
                 }
@@ -76,9 +77,9 @@ namespace Editor.BLL.ImportExport.Import {
             catch (Exception ex) {
                 // Exceptions are logged and returned as an error report for this row's line
                 // instead of propagating.
-                Privonex.MainSDK.Singletons.Single.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 report.isError = true;
-                report.ErrorData = CreateErrorModel(pkg.Line, null, null, ex.Message);
+                report.ErrorData = GetError(pkg.Line, null, null, ex.Message);
                 return report;
             }
         }
@@ -105,7 +106,7 @@ namespace Editor.BLL.ImportExport.Import {
                         case "url1":
                             string v1 = data.Data;
                             // Every URL value goes through EnsurePrefix before it is stored.
-                            EnsurePrefix(ref v1);
+                            UrlCheck(ref v1);
                             mobileShortSublinks.Url1 = v1;
                             break;
                         case "text2":
@@ -113,7 +114,7 @@ namespace Editor.BLL.ImportExport.Import {
                             break;
                         case "url2":
                             string v2 = data.Data;
-                            EnsurePrefix(ref v2);
+                            UrlCheck(ref v2);
                             mobileShortSublinks.Url2 = v2;
                             break;
                         case "text3":
@@ -121,7 +122,7 @@ namespace Editor.BLL.ImportExport.Import {
                             break;
                         case "url3":
                             string v3 = data.Data;
-                            EnsurePrefix(ref v3);
+                            UrlCheck(ref v3);
                             mobileShortSublinks.Url3 = v3;
                             break;
                         case "text4":
@@ -129,7 +130,7 @@ namespace Editor.BLL.ImportExport.Import {
                             break;
                         case "url4":
                             string v4 = data.Data;
-                            EnsurePrefix(ref v4);
+                            UrlCheck(ref v4);
                             mobileShortSublinks.Url4 = v4;
                             break;
                         case "text5":
@@ -137,7 +138,7 @@ namespace Editor.BLL.ImportExport.Import {
                             break;
                         case "url5":
                             string v5 = data.Data;
-                            EnsurePrefix(ref v5);
+                            UrlCheck(ref v5);
                             mobileShortSublinks.Url5 = v5;
                             break;
                         case "text6":
@@ -145,7 +146,7 @@ namespace Editor.BLL.ImportExport.Import {
                             break;
                         case "url6":
                             string v6 = data.Data;
-                            EnsurePrefix(ref v6);
+                            UrlCheck(ref v6);
                             mobileShortSublinks.Url6 = v6;
                             break;
                         case "text7":
@@ -153,7 +154,7 @@ namespace Editor.BLL.ImportExport.Import {
                             break;
                         case "url7":
                             string v7 = data.Data;
-                            EnsurePrefix(ref v7);
+                            UrlCheck(ref v7);
                             mobileShortSublinks.Url7 = v7;
                             break;
                         case "text8":
@@ -161,7 +162,7 @@ namespace Editor.BLL.ImportExport.Import {
                             break;
                         case "url8":
                             string v8 = data.Data;
-                            EnsurePrefix(ref v8);
+                            UrlCheck(ref v8);
                             mobileShortSublinks.Url8 = v8;
                             break;
                         case "text9":
@@ -169,7 +170,7 @@ namespace Editor.BLL.ImportExport.Import {
                             break;
                         case "url9":
                             string v9 = data.Data;
-                            EnsurePrefix(ref v9);
+                            UrlCheck(ref v9);
                             mobileShortSublinks.Url9 = v9;
                             break;
                         case "text10":
@@ -177,7 +178,7 @@ namespace Editor.BLL.ImportExport.Import {
                             break;
                         case "url10":
                             string v10 = data.Data;
-                            EnsurePrefix(ref v10);
+                            UrlCheck(ref v10);
                             mobileShortSublinks.Url10 = v10;
                             break;
                         case "pause":
@@ -185,12 +186,12 @@ namespace Editor.BLL.ImportExport.Import {
                             // On a failed parse the row stops here. Columns after pause in the
                             // package are not mapped, and the caller discards the partial record
                             // because isError is set.
-                            if (wexfVdAmuK.LhSaQBkfVN(data.Data, out epause)) {
+                            if (importHelper.IsPause(data.Data, out epause)) {
                                 mobileShortSublinks.Pause = epause;
                             }
                             else {
                                 report.isError = true;
-                                report.ErrorData = CreateErrorModel(pkg.Line, data.Title, data.Data, "[Import Error]");
+                                report.ErrorData = GetError(pkg.Line, data.Title, data.Data, "[Import Error]");
                                 return report;
                             }
                             break;
@@ -203,9 +204,9 @@ namespace Editor.BLL.ImportExport.Import {
 
             }
             catch (Exception ex) {
-                Privonex.MainSDK.Singletons.Single.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 report.isError = true;
-                report.ErrorData = CreateErrorModel(pkg.Line, null, null, ex.Message);
+                report.ErrorData = GetError(pkg.Line, null, null, ex.Message);
                 return report;
             }
         }
@@ -277,9 +278,9 @@ namespace Editor.BLL.ImportExport.Import {
                 return report;
             }
             catch (Exception ex) {
-                Privonex.MainSDK.Singletons.Single.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 report.isError = true;
-                report.ErrorData = CreateErrorModel(pkg.Line, null, null, ex.Message);
+                report.ErrorData = GetError(pkg.Line, null, null, ex.Message);
                 return report;
             }
         }
@@ -406,9 +407,9 @@ namespace Editor.BLL.ImportExport.Import {
                 return report;
             }
             catch (Exception ex) {
-                Privonex.MainSDK.Singletons.Single.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 report.isError = true;
-                report.ErrorData = CreateErrorModel(pkg.Line, null, null, ex.Message);
+                report.ErrorData = GetError(pkg.Line, null, null, ex.Message);
                 return report;
             }
         }
@@ -420,7 +421,7 @@ namespace Editor.BLL.ImportExport.Import {
             report.isError = false;
             try {
                 // 获取父目录
-                MGroup mgParent = GetCachedGroup(pkg.ParentPlanName, pkg.ParentGroupName);
+                MGroup mgParent = GetGroup(pkg.ParentPlanName, pkg.ParentGroupName);
                 if (pkg.Package == null || pkg.Package.Count == 0 || mgParent == null)
                     return report;
 
@@ -437,14 +438,14 @@ namespace Editor.BLL.ImportExport.Import {
 
                 // 查找内部信息
                 MShortGuides shortGuidesIn = null;
-                if (mgParent.Tag == ETagType.Group) {
+                if (mgParent.Tag == ETagType.Add) {
                     shortGuidesIn = null;
                 }
                 else {
                     shortGuidesIn = BShortGuides.GetByRepeat(taskCommand.Key, mgParent.PlanUUID, mgParent.UUID, shortGuides.Repeat, new string[] { "UUID", "UUID", "Repeat" });
                 }
 
-                if (shortGuidesIn != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Overlay) {
+                if (shortGuidesIn != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Replace) {
                     // 重复覆盖
                     report = UpdateShortGuide(pkg, conn, treeFactory, shortGuides, shortGuidesIn, mgParent);
                 }
@@ -456,9 +457,9 @@ namespace Editor.BLL.ImportExport.Import {
                 return report;
             }
             catch (Exception ex) {
-                Privonex.MainSDK.Singletons.Single.Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 report.isError = true;
-                report.ErrorData = CreateErrorModel(pkg.Line, null, null, ex.Message);
+                report.ErrorData = GetError(pkg.Line, null, null, ex.Message);
                 return report;
             }
         }

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -48,7 +49,7 @@ namespace Editor.BLL.ImportExport.Import
             // matched below are ignored, and text values are stored as read. Only the pause column
             // can fail parsing.
             ImportReportModel aReport = new ImportReportModel();
-            aReport.DataType = EDataType.SHORTGUIDES;
+            aReport.DataType = EDataType.ShortGuides;
             aReport.isError = false;
             aModel = new MShortGuides();
             try
@@ -70,7 +71,7 @@ namespace Editor.BLL.ImportExport.Import
                         string Url11 = d.Data;
                         // Every URL column goes through EnsurePrefix. It is passed by ref so the
                         // helper can replace the value before it is stored.
-                        EnsurePrefix(ref Url11);
+                        UrlCheck(ref Url11);
                         aModel.Url11 = Url11;
                     }
                     else if (column == StringTable.StringTable.GetString(29226))
@@ -80,7 +81,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29242))
                     {
                         string Url12 = d.Data;
-                        EnsurePrefix(ref Url12);
+                        UrlCheck(ref Url12);
                         aModel.Url12 = Url12;
                     }
                     else if (column == StringTable.StringTable.GetString(29256))
@@ -90,7 +91,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29272))
                     {
                         string Url13 = d.Data;
-                        EnsurePrefix(ref Url13);
+                        UrlCheck(ref Url13);
                         aModel.Url13 = Url13;
                     }
                     else if (column == StringTable.StringTable.GetString(29286))
@@ -100,7 +101,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29302))
                     {
                         string Url14 = d.Data;
-                        EnsurePrefix(ref Url14);
+                        UrlCheck(ref Url14);
                         aModel.Url14 = Url14;
                     }
                     else if (column == StringTable.StringTable.GetString(29028))
@@ -114,7 +115,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29516))
                     {
                         string Url21 = d.Data;
-                        EnsurePrefix(ref Url21);
+                        UrlCheck(ref Url21);
                         aModel.Url21 = Url21;
                     }
                     else if (column == StringTable.StringTable.GetString(29530))
@@ -124,7 +125,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29546))
                     {
                         string Url22 = d.Data;
-                        EnsurePrefix(ref Url22);
+                        UrlCheck(ref Url22);
                         aModel.Url22 = Url22;
                     }
                     else if (column == StringTable.StringTable.GetString(29560))
@@ -134,7 +135,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29576))
                     {
                         string Url23 = d.Data;
-                        EnsurePrefix(ref Url23);
+                        UrlCheck(ref Url23);
                         aModel.Url23 = Url23;
                     }
                     else if (column == StringTable.StringTable.GetString(29590))
@@ -144,7 +145,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29606))
                     {
                         string Url24 = d.Data;
-                        EnsurePrefix(ref Url24);
+                        UrlCheck(ref Url24);
                         aModel.Url24 = Url24;
                     }
                     else if (column == StringTable.StringTable.GetString(29084))
@@ -158,7 +159,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29820))
                     {
                         string Url31 = d.Data;
-                        EnsurePrefix(ref Url31);
+                        UrlCheck(ref Url31);
                         aModel.Url31 = Url31;
                     }
                     else if (column == StringTable.StringTable.GetString(29834))
@@ -168,7 +169,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29850))
                     {
                         string Url32 = d.Data;
-                        EnsurePrefix(ref Url32);
+                        UrlCheck(ref Url32);
                         aModel.Url32 = Url32;
                     }
                     else if (column == StringTable.StringTable.GetString(29864))
@@ -178,7 +179,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29880))
                     {
                         string Url33 = d.Data;
-                        EnsurePrefix(ref Url33);
+                        UrlCheck(ref Url33);
                         aModel.Url33 = Url33;
                     }
                     else if (column == StringTable.StringTable.GetString(29894))
@@ -188,7 +189,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(29910))
                     {
                         string Url34 = d.Data;
-                        EnsurePrefix(ref Url34);
+                        UrlCheck(ref Url34);
                         aModel.Url34 = Url34;
                     }
                     else if (column == StringTable.StringTable.GetString(29140))
@@ -202,7 +203,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(30734))
                     {
                         string Url41 = d.Data;
-                        EnsurePrefix(ref Url41);
+                        UrlCheck(ref Url41);
                         aModel.Url41 = Url41;
                     }
                     else if (column == StringTable.StringTable.GetString(30748))
@@ -212,7 +213,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(30764))
                     {
                         string Url42 = d.Data;
-                        EnsurePrefix(ref Url42);
+                        UrlCheck(ref Url42);
                         aModel.Url42 = Url42;
                     }
                     else if (column == StringTable.StringTable.GetString(30778))
@@ -222,7 +223,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(30794))
                     {
                         string Url43 = d.Data;
-                        EnsurePrefix(ref Url43);
+                        UrlCheck(ref Url43);
                         aModel.Url43 = Url43;
                     }
                     else if (column == StringTable.StringTable.GetString(30808))
@@ -232,7 +233,7 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(30824))
                     {
                         string Url44 = d.Data;
-                        EnsurePrefix(ref Url44);
+                        UrlCheck(ref Url44);
                         aModel.Url44 = Url44;
                     }
                     else if (column == StringTable.StringTable.GetString(23806))
@@ -240,14 +241,14 @@ namespace Editor.BLL.ImportExport.Import
                         EPause aPut;
                         // On an unparsable pause value the row is reported as an error and parsing
                         // stops, so later columns are not read and the model stays partly filled.
-                        if (wexfVdAmuK.LhSaQBkfVN(d.Data, out aPut))
+                        if (importHelper.IsPause(d.Data, out aPut))
                         {
                             aModel.Pause = aPut;
                         }
                         else
                         {
                             aReport.isError = true;
-                            aReport.ErrorData = CreateErrorModel(c.Line, d.Title, d.Data, StringTable.StringTable.GetString(27782));
+                            aReport.ErrorData = GetError(c.Line, d.Title, d.Data, StringTable.StringTable.GetString(27782));
                             return aReport;
                         }
                     }
@@ -261,7 +262,7 @@ namespace Editor.BLL.ImportExport.Import
                 // title or value.
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 aReport.isError = true;
-                aReport.ErrorData = CreateErrorModel(c.Line, null, null, ex.Message);
+                aReport.ErrorData = GetError(c.Line, null, null, ex.Message);
 
                 return aReport;
             }
@@ -282,7 +283,7 @@ namespace Editor.BLL.ImportExport.Import
         {
             // Same report contract as parsing: isError stays false unless an exception is caught.
             ImportReportModel aReport = new ImportReportModel();
-            aReport.DataType = EDataType.SHORTGUIDES;
+            aReport.DataType = EDataType.ShortGuides;
             aReport.isError = false;
             try
             {
@@ -325,14 +326,14 @@ namespace Editor.BLL.ImportExport.Import
                 DbCommand insertcom = null;
                 // One insert command per data type is prepared on first use and reused for every
                 // later row, with only its parameters reset.
-                if (insertCommands.ContainsKey(EDataType.SHORTGUIDES))
+                if (insertCommands.ContainsKey(EDataType.ShortGuides))
                 {
-                    insertcom = insertCommands[EDataType.SHORTGUIDES];
+                    insertcom = insertCommands[EDataType.ShortGuides];
                 }
                 else
                 {
                     insertcom = DalFactory.EditorDB.ShortGuides.GetInsertCommand(con);
-                    insertCommands[EDataType.SHORTGUIDES] = insertcom;
+                    insertCommands[EDataType.ShortGuides] = insertcom;
                 }
                 DalFactory.EditorDB.ShortGuides.SetParameter(insertcom, model);
                 // Group bookkeeping below runs only after the insert succeeded. An exception skips
@@ -342,16 +343,16 @@ namespace Editor.BLL.ImportExport.Import
                 //组中保存了该行数据
                 A2ufak3cJd[model.GroupUUID] = model.GroupUUID;
                 //分组只用来更新状态  数据的组件UUID是所属组件的UUID
-                gridFactory.Add(EDataType.SHORTGUIDES, group.UUID, model.UUID);
+                gridFactory.Add(EDataType.ShortGuides, group.UUID, model.UUID);
                 //记录该组件被添加了数据 用来更新状态
-                statusFactory.Add(EDataType.SHORTGUIDES, group.UUID);
+                statusFactory.Add(EDataType.ShortGuides, group.UUID);
                 return aReport;
             }
             catch (Exception ex)
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 aReport.isError = true;
-                aReport.ErrorData = CreateErrorModel(c.Line, null, null, ex.Message);
+                aReport.ErrorData = GetError(c.Line, null, null, ex.Message);
                 return aReport;
             }
         }
@@ -373,7 +374,7 @@ namespace Editor.BLL.ImportExport.Import
             // Updates an existing short-guide row with the columns present in the import row,
             // merges validation status and marks the row as changed.
             ImportReportModel aReport = new ImportReportModel();
-            aReport.DataType = EDataType.SHORTGUIDES;
+            aReport.DataType = EDataType.ShortGuides;
             aReport.isError = false;
             try
             {
@@ -390,25 +391,25 @@ namespace Editor.BLL.ImportExport.Import
                 DbCommand updateCommand = null;
                 DbCommand deftagCommand = null;
 
-                if (updateCommands.ContainsKey(EDataType.SHORTGUIDES))
+                if (updateCommands.ContainsKey(EDataType.ShortGuides))
                 {
-                    updateCommand = updateCommands[EDataType.SHORTGUIDES];
+                    updateCommand = updateCommands[EDataType.ShortGuides];
                 }
                 else
                 {
                     // The update command is built once, from the column list of the first update
                     // row of this type, and every later row reuses it with new parameter values.
                     updateCommand = DalFactory.EditorDB.ShortGuides.GetUpdateCommand(con, 0, UpdateColumns.ToArray());
-                    updateCommands[EDataType.SHORTGUIDES] = updateCommand;
+                    updateCommands[EDataType.ShortGuides] = updateCommand;
                 }
-                if (defaultTagCommands.ContainsKey(EDataType.SHORTGUIDES))
+                if (defaultTagCommands.ContainsKey(EDataType.ShortGuides))
                 {
-                    deftagCommand = defaultTagCommands[EDataType.SHORTGUIDES];
+                    deftagCommand = defaultTagCommands[EDataType.ShortGuides];
                 }
                 else
                 {
                     deftagCommand = DalFactory.EditorDB.ShortGuides.GetDefaultTagCommand(con, 0L);
-                    defaultTagCommands[EDataType.SHORTGUIDES] = deftagCommand;
+                    defaultTagCommands[EDataType.ShortGuides] = deftagCommand;
                 }
                 // The new model takes the stored row's UUID so the update hits that row. It also
                 // takes its Tag so the tag logic below starts from the stored state.
@@ -463,7 +464,7 @@ namespace Editor.BLL.ImportExport.Import
 
 
                 // Only an untouched row is promoted to Update. Any other tag is left as it is.
-                if (NewModel.Tag == ETagType.None)  //设置标记为修改
+                if (NewModel.Tag == ETagType.Default)  //设置标记为修改
                 {
                     NewModel.Tag = ETagType.Update;
                 }
@@ -482,7 +483,7 @@ namespace Editor.BLL.ImportExport.Import
                     DalFactory.EditorDB.ShortGuides.ExecuteNonQuery(deftagCommand);
                 }
                 //只用来更新状态  数据的组件UUID是所属组件的UUID
-                statusFactory.Add(EDataType.SHORTGUIDES, group.UUID);
+                statusFactory.Add(EDataType.ShortGuides, group.UUID);
 
                 return aReport;
             }
@@ -490,7 +491,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 aReport.isError = true;
-                aReport.ErrorData = CreateErrorModel(c.Line, null, null, ex.Message);
+                aReport.ErrorData = GetError(c.Line, null, null, ex.Message);
 
                 return aReport;
             }

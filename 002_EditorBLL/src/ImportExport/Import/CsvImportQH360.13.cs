@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -20,17 +21,19 @@ namespace Editor.BLL.ImportExport.Import
     {
         #region 方法
 
+#if QH360_KEYWORD_TOOL
+        // 另一产品（关键词工具）的表头与行类型判断：本程序无此导入，也无其 EDataType 成员与 header 字段
         private void CheckCsvFile()
         {
             try
             {
-                string filePath = _importSelectResult.CsvPath;
+                string filePath = importSelectResult.CsvPath;
                 // The encoding must be detected before the first line is read, or the header test
                 // below may fail to match the Chinese column names.
-                Encoding = MyTools.GetFileType(filePath);
+                fileEncoding = MyTools.GetFileType(filePath);
 
                 string str = "";
-                using (StreamReader sr = new StreamReader(filePath, Encoding))
+                using (StreamReader sr = new StreamReader(filePath, fileEncoding))
                 {
                     // For an empty file ReadLine returns null, so Contains throws. The error is
                     // logged and header keeps its previous value.
@@ -50,7 +53,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -63,117 +66,117 @@ namespace Editor.BLL.ImportExport.Import
                 // The checks run in a fixed order and the first type whose key column is non-empty
                 // wins. Several types share the same key column name, so moving a block changes
                 // how rows are classified.
-                if (HeaderRepository.ContainsKey(EDataType.keyword) && HeaderRepository[EDataType.keyword].ContainsKey("关键词"))
+                if (headerCache.ContainsKey(EDataType.keyword) && headerCache[EDataType.keyword].ContainsKey("关键词"))
                 {
-                    var index = HeaderRepository[EDataType.keyword]["关键词"].Index;
+                    var index = headerCache[EDataType.keyword]["关键词"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.keyword;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.keywordid) && HeaderRepository[EDataType.keywordid].ContainsKey("关键词"))
+                if (headerCache.ContainsKey(EDataType.keywordid) && headerCache[EDataType.keywordid].ContainsKey("关键词"))
                 {
-                    var index = HeaderRepository[EDataType.keywordid]["关键词"].Index;
+                    var index = headerCache[EDataType.keywordid]["关键词"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.keywordid;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.price) && HeaderRepository[EDataType.price].ContainsKey("关键词"))
+                if (headerCache.ContainsKey(EDataType.price) && headerCache[EDataType.price].ContainsKey("关键词"))
                 {
-                    var index = HeaderRepository[EDataType.price]["关键词"].Index;
+                    var index = headerCache[EDataType.price]["关键词"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.price;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.priceid) && HeaderRepository[EDataType.priceid].ContainsKey("价格ID"))
+                if (headerCache.ContainsKey(EDataType.priceid) && headerCache[EDataType.priceid].ContainsKey("价格ID"))
                 {
-                    var index = HeaderRepository[EDataType.priceid]["价格ID"].Index;
+                    var index = headerCache[EDataType.priceid]["价格ID"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.priceid;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.content) && HeaderRepository[EDataType.content].ContainsKey("价格ID"))
+                if (headerCache.ContainsKey(EDataType.content) && headerCache[EDataType.content].ContainsKey("价格ID"))
                 {
-                    var index = HeaderRepository[EDataType.content]["价格ID"].Index;
+                    var index = headerCache[EDataType.content]["价格ID"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.content;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.contentid) && HeaderRepository[EDataType.contentid].ContainsKey("价格ID"))
+                if (headerCache.ContainsKey(EDataType.contentid) && headerCache[EDataType.contentid].ContainsKey("价格ID"))
                 {
-                    var index = HeaderRepository[EDataType.contentid]["价格ID"].Index;
+                    var index = headerCache[EDataType.contentid]["价格ID"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.contentid;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.upfpath) && HeaderRepository[EDataType.upfpath].ContainsKey("关键词"))
+                if (headerCache.ContainsKey(EDataType.upfpath) && headerCache[EDataType.upfpath].ContainsKey("关键词"))
                 {
-                    var index = HeaderRepository[EDataType.upfpath]["关键词"].Index;
+                    var index = headerCache[EDataType.upfpath]["关键词"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.upfpath;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.upfpathtype) && HeaderRepository[EDataType.upfpathtype].ContainsKey("PC跳转链接"))
+                if (headerCache.ContainsKey(EDataType.upfpathtype) && headerCache[EDataType.upfpathtype].ContainsKey("PC跳转链接"))
                 {
-                    var index = HeaderRepository[EDataType.upfpathtype]["PC跳转链接"].Index;
+                    var index = headerCache[EDataType.upfpathtype]["PC跳转链接"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.upfpathtype;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.adschannel) && HeaderRepository[EDataType.adschannel].ContainsKey("投放通路"))
+                if (headerCache.ContainsKey(EDataType.adschannel) && headerCache[EDataType.adschannel].ContainsKey("投放通路"))
                 {
-                    var index = HeaderRepository[EDataType.adschannel]["投放通路"].Index;
+                    var index = headerCache[EDataType.adschannel]["投放通路"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.adschannel;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.adendtime) && HeaderRepository[EDataType.adendtime].ContainsKey("展现时间段"))
+                if (headerCache.ContainsKey(EDataType.adendtime) && headerCache[EDataType.adendtime].ContainsKey("展现时间段"))
                 {
-                    var index = HeaderRepository[EDataType.adendtime]["展现时间段"].Index;
+                    var index = headerCache[EDataType.adendtime]["展现时间段"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.adendtime;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.adchannelsplit) && HeaderRepository[EDataType.adchannelsplit].ContainsKey("计费模式"))
+                if (headerCache.ContainsKey(EDataType.adchannelsplit) && headerCache[EDataType.adchannelsplit].ContainsKey("计费模式"))
                 {
-                    var index = HeaderRepository[EDataType.adchannelsplit]["计费模式"].Index;
+                    var index = headerCache[EDataType.adchannelsplit]["计费模式"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.adchannelsplit;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.adscreenpath) && HeaderRepository[EDataType.adscreenpath].ContainsKey("创意显示url"))
+                if (headerCache.ContainsKey(EDataType.adscreenpath) && headerCache[EDataType.adscreenpath].ContainsKey("创意显示url"))
                 {
-                    var index = HeaderRepository[EDataType.adscreenpath]["创意显示url"].Index;
+                    var index = headerCache[EDataType.adscreenpath]["创意显示url"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.adscreenpath;
                     }
                 }
 
-                if (HeaderRepository.ContainsKey(EDataType.adpctitle) && HeaderRepository[EDataType.adpctitle].ContainsKey("创意显示url"))
+                if (headerCache.ContainsKey(EDataType.adpctitle) && headerCache[EDataType.adpctitle].ContainsKey("创意显示url"))
                 {
-                    var index = HeaderRepository[EDataType.adpctitle]["创意显示url"].Index;
+                    var index = headerCache[EDataType.adpctitle]["创意显示url"].Index;
                     if (!string.IsNullOrEmpty(csvReader.GetField<string>(index)))
                     {
                         return EDataType.adpctitle;
@@ -187,11 +190,13 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
                 result = EDataType.None;
             }
             return result;
         }
+
+#endif
 
         /// <summary>
         /// 保存错误信息
@@ -201,14 +206,14 @@ namespace Editor.BLL.ImportExport.Import
         private ImportErrorModel GetError(int line, string column, string data, string desc)
         {
 
-            // Column, data and description all go through sr.GetReference, while the line number
+            // Column, data and description all go through stringCache.GetReference, while the line number
             // is stored as given.
             return (new ImportErrorModel
             {
                 Line = line,
-                Column = sr.GetReference(column),
-                Data = sr.GetReference(data),
-                Desc = sr.GetReference(desc)
+                Column = stringCache.GetReference(column),
+                Data = stringCache.GetReference(data),
+                Desc = stringCache.GetReference(desc)
             });
         }
 
@@ -223,7 +228,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -235,9 +240,9 @@ namespace Editor.BLL.ImportExport.Import
         {
             if (name != null)
             {
-                lock (PlanDictionary)
+                lock (planCache)
                 {
-                    PlanDictionary[name] = plan;
+                    planCache[name] = plan;
                 }
             }
         }
@@ -250,9 +255,9 @@ namespace Editor.BLL.ImportExport.Import
             MPlan result = null;
             if (name!=null)
             {
-                lock (PlanDictionary)
+                lock (planCache)
                 {
-                    PlanDictionary.TryGetValue(name, out result);
+                    planCache.TryGetValue(name, out result);
                 }
             }
             return result;
@@ -268,13 +273,13 @@ namespace Editor.BLL.ImportExport.Import
             {
                 // The lock makes the check-and-create step atomic. Without it, two threads could
                 // each create an inner dictionary for the same plan, and one group would be lost.
-                lock (GroupDictionary)
+                lock (groupCache)
                 {
-                    if (!GroupDictionary.ContainsKey(pname))
+                    if (!groupCache.ContainsKey(pname))
                     {
-                        GroupDictionary[pname] = new ConcurrentDictionary<string, MGroup>();
+                        groupCache[pname] = new ConcurrentDictionary<string, MGroup>();
                     }
-                    GroupDictionary[pname][name] = group;
+                    groupCache[pname][name] = group;
                 }
             }
         }
@@ -285,11 +290,11 @@ namespace Editor.BLL.ImportExport.Import
             // An empty group name returns null even though SetGroup accepts it.
             if (!string.IsNullOrEmpty(name))
             {
-                lock (GroupDictionary)
+                lock (groupCache)
                 {
-                    if (GroupDictionary.ContainsKey(pname))
+                    if (groupCache.ContainsKey(pname))
                     {
-                        GroupDictionary[pname].TryGetValue(name, out result);
+                        groupCache[pname].TryGetValue(name, out result);
                     }
                 }
             }
@@ -302,22 +307,22 @@ namespace Editor.BLL.ImportExport.Import
         /// <param name="package"></param>
         private void SetPackageQueue(ImportPackageModel package)
         {
-            if (_rowsQuenue != null)
+            if (importQueue != null)
             {
                 // Back-pressure. While the queue holds more than EditorConfig.QueueMaxCount
                 // packages, the producer polls every millisecond until the consumer drains it
                 // below the limit or the task is cancelled. Check and add are separate steps, so
                 // concurrent producers can push the count slightly past the limit.
-                if (_rowsQuenue.Count > EditorConfig.QueueMaxCount)
+                if (importQueue.Count > EditorConfig.QueueMaxCount)
                 {
                     while (true)
                     {
-                        if (_taskCmd.IsCancel)
+                        if (taskCommand.IsCancel)
                         {
                             break;
                         }
 
-                        if (_rowsQuenue.Count <= EditorConfig.QueueMaxCount)
+                        if (importQueue.Count <= EditorConfig.QueueMaxCount)
                         {
                             break;
                         }
@@ -325,14 +330,14 @@ namespace Editor.BLL.ImportExport.Import
                     }
                 }
 
-                // After cancellation the package is dropped instead of queued. If _rowsQuenue is
+                // After cancellation the package is dropped instead of queued. If importQueue is
                 // null, every package is dropped.
-                if (_taskCmd.IsCancel)
+                if (taskCommand.IsCancel)
                 {
                     return;
                 }
 
-                _rowsQuenue.Add(package);
+                importQueue.Add(package);
             }
         }
 
@@ -341,7 +346,7 @@ namespace Editor.BLL.ImportExport.Import
         /// </summary>
         private void ErrorHandler(Exception exception, IReader csvReader)
         {
-            AppServices2.ServiceLocator.GetInstance().Print.Error(exception);
+            ServiceLocator.GetLogParent().Print.Error(exception);
         }
 
         #endregion 

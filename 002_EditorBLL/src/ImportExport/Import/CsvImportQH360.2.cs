@@ -1,3 +1,4 @@
+using Bootstrap2;
 using Editor.BLL;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
@@ -47,7 +48,7 @@ namespace Editor.BLL.ImportExport.Import
 				// Recomputes the duplicate key from the parsed fields so the lookup below matches
 				// an existing campaign by content, not by database id.
 				BPlan.UpdateRepeat(parsePlan);
-				MPlan repeatPlan = BPlan.GetByRepeat(UrUf9ggPue.Key, parsePlan.Repeat, new string[]
+				MPlan repeatPlan = BPlan.GetByRepeat(taskCommand.Key, parsePlan.Repeat, new string[]
 				{
 					ResourceStrings.Messages.GetString(12488),
 					ResourceStrings.Messages.GetString(21694),
@@ -60,14 +61,14 @@ namespace Editor.BLL.ImportExport.Import
 				// leaves the result without an error and writes nothing.
 				if (repeatPlan != null)
 				{
-					if (this.yjHfxcXHH8.Setting.ImportOpt == ImportOperat.New || this.yjHfxcXHH8.Setting.ImportOpt == ImportOperat.Auto)
+					if (importSelectResult.Setting.ImportOpt == ImportOperat.Update || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
 						result = UpdatePlan(importModel, Plan, treeEditStatusFactory, parsePlan, repeatPlan);
 					}
 				}
 				else
 				{
-					if (this.yjHfxcXHH8.Setting.ImportOpt == ImportOperat.Add || this.yjHfxcXHH8.Setting.ImportOpt == ImportOperat.Auto)
+					if (importSelectResult.Setting.ImportOpt == ImportOperat.Insert || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
 						result = AddPlan(importModel, Plan, GridIndexFactory, treeNodeFactory, treeEditStatusFactory, parsePlan, repeatPlan);
 					}
@@ -75,9 +76,9 @@ namespace Editor.BLL.ImportExport.Import
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current2.GetLogger().Print.Error(ex);
+				ServiceLocator.GetLogParent().Print.Error(ex);
 				result.isError = true;
-				result.ErrorData = this.CreateErrorModel(importModel.Line, null, null, ex.Message);
+				result.ErrorData = GetError(importModel.Line, null, null, ex.Message);
 			}
 			return result;
 		}
@@ -117,120 +118,120 @@ namespace Editor.BLL.ImportExport.Import
 						}
 						else if (column == ResourceStrings.Messages.GetString(23806))
 						{
-							if (this.wexfVdAmuK.IsPause(importModel.Data, out pause))
+							if (importHelper.IsPause(importModel.Data, out pause))
 							{
 								newPlan.Pause = pause;
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(23754))
 						{
-							if (this.wexfVdAmuK.IsBudget(importModel.Data, out a))
+							if (importHelper.IsBudget(importModel.Data, out a))
 							{
 								newPlan.Budget = a;
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(24072))
 						{
-							if (this.wexfVdAmuK.IsPriceRatio(importModel.Data, out priceRatio))
+							if (importHelper.IsPriceRatio(importModel.Data, out priceRatio))
 							{
 								newPlan.PriceRatio = priceRatio;
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(23914))
 						{
-							if (this.wexfVdAmuK.IsLocation(importModel.Data, out rg))
+							if (importHelper.IsLocation(importModel.Data, out rg))
 							{
 								newPlan.Regions = rg;
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(23952))
 						{
-							if (this.wexfVdAmuK.IsSchedule(importModel.Data, out sedule))
+							if (importHelper.IsSchedule(importModel.Data, out sedule))
 							{
 								newPlan.Schedule = sedule;
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(24148))
 						{
-							if (this.wexfVdAmuK.IsKeywords(this.UrUf9ggPue.Key, importModel.Data, out nagetive))
+							if (importHelper.IsKeywords(taskCommand.Key, importModel.Data, out nagetive))
 							{
 								newPlan.Negative = nagetive;
-								newPlan.NegativeCount = this.wexfVdAmuK.GetNegativeCount(nagetive);
+								newPlan.NegativeCount = importHelper.GetNegativeCount(nagetive);
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(24190))
 						{
-							if (this.wexfVdAmuK.IsKeywords(this.UrUf9ggPue.Key, importModel.Data, out nagetiveEx))
+							if (importHelper.IsKeywords(taskCommand.Key, importModel.Data, out nagetiveEx))
 							{
 								newPlan.ExactNegative = nagetiveEx;
-								newPlan.ExactNegativeCount = this.wexfVdAmuK.GetNegativeCount(nagetiveEx);
+								newPlan.ExactNegativeCount = importHelper.GetNegativeCount(nagetiveEx);
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(23992))
 						{
-							if (this.wexfVdAmuK.IsDate(importModel.Data, out startDate))
+							if (importHelper.IsDate(importModel.Data, out startDate))
 							{
 								newPlan.StartDate = startDate;
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(24034))
 						{
-							if (this.wexfVdAmuK.IsDate(importModel.Data, out endDate))
+							if (importHelper.IsDate(importModel.Data, out endDate))
 							{
 								newPlan.EndDate = endDate;
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(plan.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
@@ -240,9 +241,9 @@ namespace Editor.BLL.ImportExport.Import
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current2.GetLogger().Print.Error(ex);
+				ServiceLocator.GetLogParent().Print.Error(ex);
 				result.isError = true;
-				result.ErrorData = this.CreateErrorModel(plan.Line, null, null, ex.Message);
+				result.ErrorData = GetError(plan.Line, null, null, ex.Message);
 				result2 = result;
 			}
 			return result2;
@@ -278,31 +279,31 @@ namespace Editor.BLL.ImportExport.Import
 				// The update command is built once per data type with the column list of the first
 				// row that reaches here and then reused. Later rows reuse that command even if
 				// their own column set differs, so the cached column list governs every update.
-				if (this.U5jftr8SSA.ContainsKey(EDataType.Plan))
+				if (updateCommands.ContainsKey(EDataType.Plan))
 				{
-					updateCommand = this.U5jftr8SSA[EDataType.Plan];
+					updateCommand = updateCommands[EDataType.Plan];
 				}
 				else
 				{
 					updateCommand = DalFactory.EditorDB.Plan.GetUpdateCommand(connection, 0L, updateColumns.ToArray());
-					this.U5jftr8SSA[EDataType.Plan] = updateCommand;
+					updateCommands[EDataType.Plan] = updateCommand;
 				}
 				DbCommand defaultTagCommand = null;
-				if (this.M3rfkIhAeX.ContainsKey(EDataType.Plan))
+				if (defaultTagCommands.ContainsKey(EDataType.Plan))
 				{
-					defaultTagCommand = this.M3rfkIhAeX[EDataType.Plan];
+					defaultTagCommand = defaultTagCommands[EDataType.Plan];
 				}
 				else
 				{
 					defaultTagCommand = DalFactory.EditorDB.Plan.GetDefaultTagCommand(connection, 0L);
-					this.M3rfkIhAeX[EDataType.Plan] = defaultTagCommand;
+					defaultTagCommands[EDataType.Plan] = defaultTagCommand;
 				}
 				// UUID, Tag and ID come from the stored record so the update targets the existing
 				// row and keeps its edit state instead of the values of a freshly parsed model.
 				newPlan.UUID = repeatPlan.UUID;
 				newPlan.Tag = repeatPlan.Tag;
 				newPlan.ID = repeatPlan.ID;
-				List<ValidResult> validList = BPlan.ToValid(UrUf9ggPue.Key, newPlan, updateColumns, true);
+				List<ValidResult> validList = BPlan.ToValid(taskCommand.Key, newPlan, updateColumns, true);
 				List<LocalStatusModel> statusList = null;
 				if (validList != null && validList.Count > 0)
 				{
@@ -351,7 +352,7 @@ namespace Editor.BLL.ImportExport.Import
 				}
 				// A record with no pending change becomes Update. An existing Add or other tag is
 				// kept so a not-yet-uploaded record is not downgraded.
-				if (newPlan.Tag == ETagType.None)
+				if (newPlan.Tag == ETagType.Default)
 				{
 					newPlan.Tag = ETagType.Update;
 				}
@@ -372,13 +373,13 @@ namespace Editor.BLL.ImportExport.Import
 				treeEditStatusFactory.Add(EDataType.Plan, -1L);
 				// Cached by name so group rows in the same import can find their parent campaign
 				// through GetCachedPlan.
-				this.CachePlan(newPlan.Name, newPlan);
+				SetPlan(newPlan.Name, newPlan);
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current2.GetLogger().Print.Error(ex);
+				ServiceLocator.GetLogParent().Print.Error(ex);
 				result.isError = true;
-				result.ErrorData = this.CreateErrorModel(importModel.Line, null, null, ex.Message);
+				result.ErrorData = GetError(importModel.Line, null, null, ex.Message);
 			}
 			return result;
 		}
@@ -397,12 +398,12 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				// Defaults are applied before the duplicate key and backup fields are computed, so
 				// both reflect the final values that get inserted.
-				BPlan.SetAddDefault(UrUf9ggPue.Key, newPlan);
+				BPlan.SetAddDefault(taskCommand.Key, newPlan);
 				BPlan.UpdateRepeat(newPlan);
 				BPlan.UpdateBak(newPlan);
 				// A null column list validates every field, since a new record has no unchanged
 				// columns.
-				List<ValidResult> validList = BPlan.ToValid(UrUf9ggPue.Key, newPlan, null, true);
+				List<ValidResult> validList = BPlan.ToValid(taskCommand.Key, newPlan, null, true);
 				List<LocalStatusModel> statusList = null;
 				if (validList != null && validList.Count > 0)
 				{
@@ -424,14 +425,14 @@ namespace Editor.BLL.ImportExport.Import
 					newPlan.LocalStatus = JsonHelper.SerializeObject(statusList);
 				}
 				DbCommand insertCommand = null;
-				if (this.hfrf5o64IA.ContainsKey(EDataType.Plan))
+				if (insertCommands.ContainsKey(EDataType.Plan))
 				{
-					insertCommand = this.hfrf5o64IA[EDataType.Plan];
+					insertCommand = insertCommands[EDataType.Plan];
 				}
 				else
 				{
 					insertCommand = DalFactory.EditorDB.Plan.GetInsertCommand(connection);
-					this.hfrf5o64IA[EDataType.Plan] = insertCommand;
+					insertCommands[EDataType.Plan] = insertCommand;
 				}
 				DalFactory.EditorDB.Plan.SetParameter(insertCommand, newPlan);
 				DalFactory.EditorDB.Plan.ExecuteNonQuery(insertCommand);
@@ -440,13 +441,13 @@ namespace Editor.BLL.ImportExport.Import
 				GridIndexFactory.Add(EDataType.Plan, -1L, newPlan.UUID);
 				treeNodeFactory.Add(EDataType.Plan, -1L, newPlan.UUID, 0L, newPlan.Name, newPlan.Pause);
 				treeEditStatusFactory.Add(EDataType.Plan, -1L);
-				this.CachePlan(newPlan.Name, newPlan);
+				SetPlan(newPlan.Name, newPlan);
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current2.GetLogger().Print.Error(ex);
+				ServiceLocator.GetLogParent().Print.Error(ex);
 				result.isError = true;
-				result.ErrorData = this.CreateErrorModel(importModel.Line, null, null, ex.Message);
+				result.ErrorData = GetError(importModel.Line, null, null, ex.Message);
 			}
 			return result;
 		}
@@ -464,7 +465,7 @@ namespace Editor.BLL.ImportExport.Import
 			result.isError = false;
 			try
 			{
-				MPlan planModel = this.GetCachedPlan(importModel.ParentPlanName);
+				MPlan planModel = GetPlan(importModel.ParentPlanName);
 				if (importModel.Package == null || importModel.Package.Count == 0 || planModel == null)
 				{
 					return result;
@@ -479,7 +480,7 @@ namespace Editor.BLL.ImportExport.Import
 				MGroup repeatGroup = null;
 				// Duplicates are searched only within the parent campaign, so groups with the same
 				// content under different campaigns stay distinct.
-				repeatGroup = BGroup.GetByRepeat(UrUf9ggPue.Key, planModel.UUID, parseGroup.Repeat, new string[]
+				repeatGroup = BGroup.GetByRepeat(taskCommand.Key, planModel.UUID, parseGroup.Repeat, new string[]
 				{
 					ResourceStrings.Messages.GetString(12488),
 					ResourceStrings.Messages.GetString(21694),
@@ -491,14 +492,14 @@ namespace Editor.BLL.ImportExport.Import
 				});
 				if (repeatGroup != null)
 				{
-					if (this.yjHfxcXHH8.Setting.ImportOpt == ImportOperat.New || this.yjHfxcXHH8.Setting.ImportOpt == ImportOperat.Auto)
+					if (importSelectResult.Setting.ImportOpt == ImportOperat.Update || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
 						result = UpdateGroup(importModel, connection, treeEditStatusFactory, parseGroup, repeatGroup, planModel);
 					}
 				}
 				else
 				{
-					if (this.yjHfxcXHH8.Setting.ImportOpt == ImportOperat.Add || this.yjHfxcXHH8.Setting.ImportOpt == ImportOperat.Auto)
+					if (importSelectResult.Setting.ImportOpt == ImportOperat.Insert || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
 						result = AddGroup(importModel, connection, GridIndexFactory, treeNodeFactory, treeEditStatusFactory, parseGroup, repeatGroup, planModel);
 					}
@@ -506,9 +507,9 @@ namespace Editor.BLL.ImportExport.Import
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current2.GetLogger().Print.Error(ex);
+				ServiceLocator.GetLogParent().Print.Error(ex);
 				result.isError = true;
-				result.ErrorData = this.CreateErrorModel(importModel.Line, null, null, ex.Message);
+				result.ErrorData = GetError(importModel.Line, null, null, ex.Message);
 			}
 			return result;
 		}
@@ -542,55 +543,55 @@ namespace Editor.BLL.ImportExport.Import
 						}
 						else if (column == ResourceStrings.Messages.GetString(23806))
 						{
-							if (this.wexfVdAmuK.IsPause(importModel.Data, out pause))
+							if (importHelper.IsPause(importModel.Data, out pause))
 							{
 								newGroup.Pause = pause;
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(group.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(group.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(24220))
 						{
-							if (this.wexfVdAmuK.IsPrice(importModel.Data, out price))
+							if (importHelper.IsPrice(importModel.Data, out price))
 							{
 								newGroup.Price = price;
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(group.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(group.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(24148))
 						{
-							if (this.wexfVdAmuK.IsKeywords(this.UrUf9ggPue.Key, importModel.Data, out nagetive))
+							if (importHelper.IsKeywords(taskCommand.Key, importModel.Data, out nagetive))
 							{
 								newGroup.Negative = nagetive;
-								newGroup.NegativeCount = this.wexfVdAmuK.GetNegativeCount(nagetive);
+								newGroup.NegativeCount = importHelper.GetNegativeCount(nagetive);
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(group.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(group.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
 						else if (column == ResourceStrings.Messages.GetString(24190))
 						{
-							if (this.wexfVdAmuK.IsKeywords(this.UrUf9ggPue.Key, importModel.Data, out nagetiveEx))
+							if (importHelper.IsKeywords(taskCommand.Key, importModel.Data, out nagetiveEx))
 							{
 								newGroup.ExactNegative = nagetiveEx;
-								newGroup.ExactNegativeCount = this.wexfVdAmuK.GetNegativeCount(nagetiveEx);
+								newGroup.ExactNegativeCount = importHelper.GetNegativeCount(nagetiveEx);
 							}
 							else
 							{
 								result.isError = true;
-								result.ErrorData = this.CreateErrorModel(group.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
+								result.ErrorData = GetError(group.Line, importModel.Title, importModel.Data, ResourceStrings.Messages.GetString(27782));
 								return result;
 							}
 						}
@@ -600,9 +601,9 @@ namespace Editor.BLL.ImportExport.Import
 			}
 			catch (Exception ex)
 			{
-				AppRuntime.Current2.GetLogger().Print.Error(ex);
+				ServiceLocator.GetLogParent().Print.Error(ex);
 				result.isError = true;
-				result.ErrorData = this.CreateErrorModel(group.Line, null, null, ex.Message);
+				result.ErrorData = GetError(group.Line, null, null, ex.Message);
 				result2 = result;
 			}
 			return result2;

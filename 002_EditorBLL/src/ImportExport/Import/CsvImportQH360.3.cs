@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
@@ -133,9 +134,9 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 // A row already marked OK becomes Modify because it was changed by the import.
                 // Other tags, such as a pending add, keep their value.
-                if (group.Tag == ETagType.OK)
+                if (group.Tag == ETagType.Default)
                 {
-                    group.Tag = ETagType.Modify; //导入位OK的情况下，默认为Modify
+                    group.Tag = ETagType.Update; //导入位OK的情况下，默认为Modify
                 }
                 groupIdList.Add(group.UUID);
                 DalFactory.EditorDB.Group.SetParameter(updateCmd, StringTable.StringTable.GetString(12488), group.UUID);
@@ -153,14 +154,14 @@ namespace Editor.BLL.ImportExport.Import
                 status.Add(EDataType.Group, plan.UUID);
                 // Groups are cached by plan name and group name so that keyword rows can find
                 // their parent with GetCachedGroup.
-                CacheGroup(plan.Name, group.Name, group);
+                SetGroup(plan.Name, group.Name, group);
                 return result;
             }
             catch (Exception e)
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 result.isError = true;
-                result.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+                result.ErrorData = GetError(package.Line, null, null, e.Message);
                 return result;
             }
         }
@@ -239,14 +240,14 @@ namespace Editor.BLL.ImportExport.Import
                 // without a reload.
                 tree.Add(EDataType.Group, plan.UUID, group.UUID, 0, group.Name, group.Pause);
                 status.Add(EDataType.Group, plan.UUID);
-                CacheGroup(plan.Name, group.Name, group);
+                SetGroup(plan.Name, group.Name, group);
                 return result;
             }
             catch (Exception e)
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 result.isError = true;
-                result.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+                result.ErrorData = GetError(package.Line, null, null, e.Message);
                 return result;
             }
         }
@@ -269,7 +270,7 @@ namespace Editor.BLL.ImportExport.Import
             result.isError = false;
             try
             {
-                MGroup g = GetCachedGroup(package.ParentPlanName, package.ParentGroupName);
+                MGroup g = GetGroup(package.ParentPlanName, package.ParentGroupName);
                 // A row with no fields, or one whose plan and group are not in the group cache, is
                 // skipped and not reported as an error.
                 if (package.Package == null || package.Package.Count == 0 || g == null)
@@ -296,7 +297,7 @@ namespace Editor.BLL.ImportExport.Import
                 if (temp == null)
                 {
                     //仅添加、添加并覆盖时执行添加操作
-                    if (importSelectResult.Setting.ImportOpt == ImportOperat.OnlyAdd || importSelectResult.Setting.ImportOpt == ImportOperat.OnlyUpdateAdd)
+                    if (importSelectResult.Setting.ImportOpt == ImportOperat.Insert || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         result = InsertKeyword(package, sqlite, grid, status, keyword, temp, g);
                         return result;
@@ -306,7 +307,7 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     // With a match, the row updates it only in OnlyUpdate or OnlyUpdateAdd mode.
                     // In OnlyAdd mode an existing keyword is left unchanged.
-                    if (importSelectResult.Setting.ImportOpt == ImportOperat.OnlyUpdate || importSelectResult.Setting.ImportOpt == ImportOperat.OnlyUpdateAdd)
+                    if (importSelectResult.Setting.ImportOpt == ImportOperat.Update || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         result = UpdateKeyword(package, sqlite, status, keyword, temp, g);
                         return result;
@@ -319,7 +320,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 result.isError = true;
-                result.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+                result.ErrorData = GetError(package.Line, null, null, e.Message);
                 return result;
             }
         }
@@ -358,14 +359,14 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(23806))
                     {
                         EPause epause;
-                        if (wexfVdAmuK.GetEnum(d.Data, out epause))
+                        if (importHelper.IsPause(d.Data, out epause))
                         {
                             keyword.Pause = epause;
                         }
                         else
                         {
                             result.isError = true;
-                            result.ErrorData = CreateErrorModel(package.Line, d.Title, d.Data, StringTable.StringTable.GetString(27782));
+                            result.ErrorData = GetError(package.Line, d.Title, d.Data, StringTable.StringTable.GetString(27782));
                             return result;
                         }
                     }
@@ -373,14 +374,14 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(24220))
                     {
                         double price;
-                        if (wexfVdAmuK.GetDobule(d.Data, out price))
+                        if (importHelper.IsPrice(d.Data, out price))
                         {
                             keyword.Price = price;
                         }
                         else
                         {
                             result.isError = true;
-                            result.ErrorData = CreateErrorModel(package.Line, d.Title, d.Data, StringTable.StringTable.GetString(27782));
+                            result.ErrorData = GetError(package.Line, d.Title, d.Data, StringTable.StringTable.GetString(27782));
                             return result;
                         }
                     }
@@ -388,14 +389,14 @@ namespace Editor.BLL.ImportExport.Import
                     else if (column == StringTable.StringTable.GetString(24316))
                     {
                         EMatchType matchType;
-                        if (wexfVdAmuK.GetMatchType(d.Data, out matchType))
+                        if (importHelper.GetMatchType(d.Data, out matchType))
                         {
                             keyword.MatchType = matchType;
                         }
                         else
                         {
                             result.isError = true;
-                            result.ErrorData = CreateErrorModel(package.Line, d.Title, d.Data, StringTable.StringTable.GetString(27782));
+                            result.ErrorData = GetError(package.Line, d.Title, d.Data, StringTable.StringTable.GetString(27782));
                             return result;
                         }
                     }
@@ -405,14 +406,14 @@ namespace Editor.BLL.ImportExport.Import
                         string url = d.Data;
                         // The URL is passed by ref, so EnsurePrefix may rewrite it in place. It is
                         // not rejected here, and any check is left to validation.
-                        EnsurePrefix(ref url);
+                        UrlCheck(ref url);
                         keyword.VisitUrl = url;
                     }
                     //移动访问URL  
                     else if (column == StringTable.StringTable.GetString(24374))
                     {
                         string mUrl = d.Data;
-                        EnsurePrefix(ref mUrl);
+                        UrlCheck(ref mUrl);
                         keyword.MobileVisitUrl = mUrl;
                     }
                 }
@@ -422,7 +423,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 result.isError = true;
-                result.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+                result.ErrorData = GetError(package.Line, null, null, e.Message);
                 return result;
             }
         }
@@ -525,9 +526,9 @@ namespace Editor.BLL.ImportExport.Import
                     keyword.LocalStatus = JsonHelper.SerializeObject(local);
                 }
                 // An OK keyword becomes Modify because the import changed it.
-                if (keyword.Tag == ETagType.OK)
+                if (keyword.Tag == ETagType.Default)
                 {
-                    keyword.Tag = ETagType.Modify; //导入位OK的情况下，默认为Modify
+                    keyword.Tag = ETagType.Update; //导入位OK的情况下，默认为Modify
                 }
                 hP8fBacktG.Add(keyword.UUID);
                 DalFactory.EditorDB.Keyword.SetParameter(updateCmd, StringTable.StringTable.GetString(12488), keyword.UUID);
@@ -550,7 +551,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 result.isError = true;
-                result.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+                result.ErrorData = GetError(package.Line, null, null, e.Message);
                 return result;
             }
         }
@@ -633,7 +634,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
                 result.isError = true;
-                result.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+                result.ErrorData = GetError(package.Line, null, null, e.Message);
                 return result;
             }
         }

@@ -36,7 +36,7 @@ namespace Editor.BLL.ImportExport.Import
 			res.isError = false;
 			try
 			{
-				MGroup _mg = this.GetCachedGroup(p.ParentPlanName, p.ParentGroupName);
+				MGroup _mg = GetGroup(p.ParentPlanName, p.ParentGroupName);
 				// An empty package or a plan/group pair not found in the cache returns a non-error
 				// report, so the row is skipped without an error entry.
 				if (p.Package == null || p.Package.Count == 0 || _mg == null)
@@ -56,7 +56,7 @@ namespace Editor.BLL.ImportExport.Import
 				// A group tagged Pass skips the lookup of an existing record, so every row is
 				// treated as new. Under OverWrite alone such rows are neither inserted nor
 				// updated.
-				if (_mg.Tag == ETagType.Pass)
+				if (_mg.Tag == ETagType.Add)
 				{
 					_old_m = null;
 				}
@@ -64,14 +64,14 @@ namespace Editor.BLL.ImportExport.Import
 				{
 					_old_m = BIdea.GetByRepeat(taskCommand.Key, _mg.PlanUUID, _mg.UUID
 						, _imp_m.Repeat
-						, new string[] { UIDField.UUID, PlanField.PlanUUID, GroupField.GroupUUID });
+						, new string[] { JW_Idea.UUID, JW_Idea.PlanUUID, JW_Idea.GroupUUID });
 				}
 				if (_old_m == null)
 				{//添加
 					// Append only inserts rows with no match, OverWrite only updates rows with a
 					// match, and Corvf does both. Any other combination falls through and returns
 					// the empty, non-error report, so the row is skipped quietly.
-					if (importSelectResult.Setting.ImportOpt == ImportOperat.Append || importSelectResult.Setting.ImportOpt == ImportOperat.Corvf)
+					if (importSelectResult.Setting.ImportOpt == ImportOperat.Insert || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
 						res = InsertIdea(p, conn, indexTagFactory, editTagFactory, _imp_m, _old_m, _mg);
 						return res;
@@ -79,7 +79,7 @@ namespace Editor.BLL.ImportExport.Import
 				}
 				else
 				{//更新
-					if (importSelectResult.Setting.ImportOpt == ImportOperat.OverWrite || importSelectResult.Setting.ImportOpt == ImportOperat.Corvf)
+					if (importSelectResult.Setting.ImportOpt == ImportOperat.Update || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
 						res = UpdateIdea(p, conn, editTagFactory, _imp_m, _old_m, _mg);
 						return res;
@@ -91,7 +91,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(ex);
 				res.isError = true;
-				res.ErrorData = CreateErrorModel(p.Line, null, null, ex.Message);
+				res.ErrorData = GetError(p.Line, null, null, ex.Message);
 				return res;
 			}
 		}
@@ -125,7 +125,7 @@ namespace Editor.BLL.ImportExport.Import
 					{
 						// Desc2 is mapped only when the setting is Import. Otherwise it stays at
 						// its default.
-						if (importSelectResult.Setting.Desc2Opt == Desc2Operat.Import)
+						if (importSelectResult.Setting.Desc2Opt == Desc2Operat.Reserve)
 						{
 							m.Desc2 = item.Data;
 						}
@@ -135,14 +135,14 @@ namespace Editor.BLL.ImportExport.Import
 						EPause _Status;
 						// An unparseable status stops mapping at that cell and reports its title
 						// and raw value. Columns after it in the package are not mapped.
-						if (wexfVdAmuK.LhSaQBkfVN(item.Data, out _Status))
+						if (importHelper.IsPause(item.Data, out _Status))
 						{
 							m.Pause = _Status;
 						}
 						else
 						{
 							res.isError = true;
-							res.ErrorData = CreateErrorModel(p.Line, item.Title, item.Data, ResLang.ImportError);
+							res.ErrorData = GetError(p.Line, item.Title, item.Data, ResLang.ImportError);
 							return res;
 						}
 					}
@@ -150,7 +150,7 @@ namespace Editor.BLL.ImportExport.Import
 					{
 						// A local copy is needed because a property cannot be passed by ref.
 						string visitUrl = item.Data;
-						EnsurePrefix(ref visitUrl);
+						UrlCheck(ref visitUrl);
 						m.VisitUrl = visitUrl;
 					}
 					else if (column == StringTable.StringTable.GetString(24556))
@@ -164,7 +164,7 @@ namespace Editor.BLL.ImportExport.Import
 					else if (column == StringTable.StringTable.GetString(24374))
 					{
 						string mobileVisitUrl = item.Data;
-						EnsurePrefix(ref mobileVisitUrl);
+						UrlCheck(ref mobileVisitUrl);
 						m.MobileVisitUrl = mobileVisitUrl;
 					}
 				}
@@ -174,7 +174,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(ex);
 				res.isError = true;
-				res.ErrorData = CreateErrorModel(p.Line, null, null, ex.Message);
+				res.ErrorData = GetError(p.Line, null, null, ex.Message);
 				return res;
 			}
 		}
@@ -256,7 +256,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(ex);
 				res.isError = true;
-				res.ErrorData = CreateErrorModel(p.Line, null, null, ex.Message);
+				res.ErrorData = GetError(p.Line, null, null, ex.Message);
 				return res;
 			}
 		}
@@ -283,7 +283,7 @@ namespace Editor.BLL.ImportExport.Import
 
 				// PlanUUID and GroupUUID are always written. The same list also decides which
 				// stored error entries are replaced.
-				List<string> _UpdateColumns = new List<string>() { PlanField.PlanUUID, GroupField.GroupUUID, StringTable.StringTable.GetString(27668) };
+				List<string> _UpdateColumns = new List<string>() { JW_Idea.PlanUUID, JW_Idea.GroupUUID, StringTable.StringTable.GetString(27668) };
 				foreach (var item in p.Package)
 				{
 					// With Desc2 set to Ignore, the column is left out of the update, so the
@@ -370,21 +370,21 @@ namespace Editor.BLL.ImportExport.Import
 					_imp_m.LocalStatus = JsonHelper.SerializeObject(localStatus);
 				}
 				// An unchanged record is moved to Upload. Any other tag is left as it was.
-				if (_imp_m.Tag == ETagType.NoModify)
+				if (_imp_m.Tag == ETagType.Default)
 				{
-					_imp_m.Tag = ETagType.Upload;
+					_imp_m.Tag = ETagType.Update;
 				}
 				#endregion
 				#region 更新对象
 				ideaIdList.Add(_imp_m.UUID);
 				//更新
-				DalFactory.EditorDB.Idea.SetParameter(updateCommand, UIDField.UUID, _imp_m.UUID);
+				DalFactory.EditorDB.Idea.SetParameter(updateCommand, JW_Idea.UUID, _imp_m.UUID);
 				DalFactory.EditorDB.Idea.SetParameter(updateCommand, _imp_m, _UpdateColumns.ToArray());
 				DalFactory.EditorDB.Idea.ExecuteNonQuery(updateCommand);
 				//默认签名无变化
 				if (EditorConfig.IgnoreTagCheck == 0)
 				{
-					DalFactory.EditorDB.Idea.SetParameter(updateDefTagCommand, UIDField.UUID, _imp_m.UUID);
+					DalFactory.EditorDB.Idea.SetParameter(updateDefTagCommand, JW_Idea.UUID, _imp_m.UUID);
 					DalFactory.EditorDB.Idea.ExecuteNonQuery(updateDefTagCommand);
 				}
 				editTagFactory.Add(EDataType.Idea, _mg.UUID);
@@ -395,7 +395,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(ex);
 				res.isError = true;
-				res.ErrorData = CreateErrorModel(p.Line, null, null, ex.Message);
+				res.ErrorData = GetError(p.Line, null, null, ex.Message);
 				return res;
 			}
 		}
@@ -411,7 +411,7 @@ namespace Editor.BLL.ImportExport.Import
 			res.isError = false;
 			try
 			{
-				MGroup _mg = this.GetCachedGroup(p.ParentPlanName, p.ParentGroupName);
+				MGroup _mg = GetGroup(p.ParentPlanName, p.ParentGroupName);
 				if (p.Package == null || p.Package.Count == 0 || _mg == null)
 				{
 					return res;
@@ -425,7 +425,7 @@ namespace Editor.BLL.ImportExport.Import
 				BPhone.UpdateRepeat(_imp_m);
 				MPhone _old_m = null;
 				// Same as for ideas: under a Pass group every row counts as new.
-				if (_mg.Tag == ETagType.Pass)
+				if (_mg.Tag == ETagType.Add)
 				{
 					_old_m = null;
 				}
@@ -433,12 +433,12 @@ namespace Editor.BLL.ImportExport.Import
 				{
 					_old_m = BPhone.GetByRepeat(taskCommand.Key, _mg.PlanUUID, _mg.UUID
 						, _imp_m.Repeat
-						, new string[] { UIDField.UUID, PlanField.PlanUUID, GroupField.GroupUUID });
+						, new string[] { JW_Phone.UUID, JW_Phone.PlanUUID, JW_Phone.GroupUUID });
 				}
 				if (_old_m == null)
 				{//添加
 					// The same ImportOpt rules as for ideas apply. New phones go to kQa8Psr5A5.
-					if (importSelectResult.Setting.ImportOpt == ImportOperat.Append || importSelectResult.Setting.ImportOpt == ImportOperat.Corvf)
+					if (importSelectResult.Setting.ImportOpt == ImportOperat.Insert || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
 						res = kQa8Psr5A5(p, conn, indexTagFactory, editTagFactory, _imp_m, _old_m, _mg);
 						return res;
@@ -446,7 +446,7 @@ namespace Editor.BLL.ImportExport.Import
 				}
 				else
 				{//更新
-					if (importSelectResult.Setting.ImportOpt == ImportOperat.OverWrite || importSelectResult.Setting.ImportOpt == ImportOperat.Corvf)
+					if (importSelectResult.Setting.ImportOpt == ImportOperat.Update || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
 						res = UpdatePhone(p, conn, editTagFactory, _imp_m, _old_m, _mg);
 						return res;
@@ -458,7 +458,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(ex);
 				res.isError = true;
-				res.ErrorData = CreateErrorModel(p.Line, null, null, ex.Message);
+				res.ErrorData = GetError(p.Line, null, null, ex.Message);
 				return res;
 			}
 		}
@@ -481,19 +481,19 @@ namespace Editor.BLL.ImportExport.Import
 					{
 						// Phone columns are matched against the PhoneField names. Others are
 						// ignored.
-						case PhoneField.Num:
+						case JW_Phone.Num:
 							m.Num = item.Data;
 							break;
-						case PhoneField.Status:
+						case JW_Phone.Pause:
 							EPause _Status;
-							if (wexfVdAmuK.LhSaQBkfVN(item.Data, out _Status))
+							if (importHelper.IsPause(item.Data, out _Status))
 							{
 								m.Pause = _Status;
 							}
 							else
 							{
 								res.isError = true;
-								res.ErrorData = CreateErrorModel(p.Line, item.Title, item.Data, ResLang.ImportError);
+								res.ErrorData = GetError(p.Line, item.Title, item.Data, ResLang.ImportError);
 								return res;
 							}
 							break;
@@ -507,7 +507,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(ex);
 				res.isError = true;
-				res.ErrorData = CreateErrorModel(p.Line, null, null, ex.Message);
+				res.ErrorData = GetError(p.Line, null, null, ex.Message);
 				return res;
 			}
 		}
@@ -533,7 +533,7 @@ namespace Editor.BLL.ImportExport.Import
 				#region 更新列
 
 				// Repeat is written on update because existing phones are matched on it.
-				List<string> _UpdateColumns = new List<string>() { PlanField.PlanUUID, GroupField.GroupUUID, PhoneField.Repeat };
+				List<string> _UpdateColumns = new List<string>() { JW_Phone.PlanUUID, JW_Phone.GroupUUID, JW_Phone.Repeat };
 				foreach (var item in p.Package)
 				{
 					if (ImportUpdateColumn.QH360Column.PhoneColumn.ContainsKey(item.Column))
@@ -609,21 +609,21 @@ namespace Editor.BLL.ImportExport.Import
 				{
 					_imp_m.LocalStatus = JsonHelper.SerializeObject(localStatus);
 				}
-				if (_imp_m.Tag == ETagType.NoModify)
+				if (_imp_m.Tag == ETagType.Default)
 				{
-					_imp_m.Tag = ETagType.Upload;
+					_imp_m.Tag = ETagType.Update;
 				}
 				#endregion
 				#region 更新对象
 				importedIdList.Add(_imp_m.UUID);
 				//更新
-				DalFactory.EditorDB.Phone.SetParameter(updateCommand, PhoneField.UUID, _imp_m.UUID);
+				DalFactory.EditorDB.Phone.SetParameter(updateCommand, JW_Phone.UUID, _imp_m.UUID);
 				DalFactory.EditorDB.Phone.SetParameter(updateCommand, _imp_m, _UpdateColumns.ToArray());
 				DalFactory.EditorDB.Phone.ExecuteNonQuery(updateCommand);
 				//默认签名无变化
 				if (EditorConfig.IgnoreTagCheck == 0)
 				{
-					DalFactory.EditorDB.Phone.SetParameter(updateDefTagCommand, PhoneField.UUID, _imp_m.UUID);
+					DalFactory.EditorDB.Phone.SetParameter(updateDefTagCommand, JW_Phone.UUID, _imp_m.UUID);
 					DalFactory.EditorDB.Phone.ExecuteNonQuery(updateDefTagCommand);
 				}
 				editTagFactory.Add(EDataType.Phone, _mg.UUID);
@@ -634,7 +634,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(ex);
 				res.isError = true;
-				res.ErrorData = CreateErrorModel(p.Line, null, null, ex.Message);
+				res.ErrorData = GetError(p.Line, null, null, ex.Message);
 				return res;
 			}
 		}

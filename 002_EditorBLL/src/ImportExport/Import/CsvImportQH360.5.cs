@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -88,7 +89,7 @@ namespace Editor.BLL.ImportExport.Import
                 // and the message. Nothing is rethrown, so one bad row does not end the import.
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
 
@@ -103,7 +104,7 @@ namespace Editor.BLL.ImportExport.Import
             M_ImportReport.isError = false;
             try
             {
-                MGroup _parentmgroup = GetCachedGroup(CSVContext.ParentPlanName, CSVContext.ParentGroupName);
+                MGroup _parentmgroup = GetGroup(CSVContext.ParentPlanName, CSVContext.ParentGroupName);
                 // An empty row or a plan/group pair not found in the cache yields a non-error
                 // report and writes nothing.
                 if (CSVContext.Package == null || CSVContext.Package.Count == 0 || _parentmgroup == null)
@@ -122,25 +123,25 @@ namespace Editor.BLL.ImportExport.Import
                 BSublink.UpdateRepeat(sublink);
                 MSublink oldsublink = null;
                 // Under a group tagged A, no lookup is made and every row is treated as new.
-                if (_parentmgroup.Tag == ETagType.A)
+                if (_parentmgroup.Tag == ETagType.Add)
                 {
                     oldsublink = null;
                 }
                 else
                 {
-                    oldsublink = BSublink.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, sublink.Repeat, new string[] { LubanColumnName._UUID, EDataType.UUID.ToString(), EDataType.Tag.ToString() });
+                    oldsublink = BSublink.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, sublink.Repeat, new string[] { JW_Sublink.UUID, EDataType.UUID.ToString(), EDataType.Tag.ToString() });
                 }
                 if (oldsublink == null)
                 {
                     // With no existing match, a row is inserted only under Add or All. Under
                     // Update it returns a non-error report and nothing is written.
-                    if (importSelectResult.Setting.ImportOpt == ImportOperat.Add || importSelectResult.Setting.ImportOpt == ImportOperat.All)
+                    if (importSelectResult.Setting.ImportOpt == ImportOperat.Insert || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         M_ImportReport = CreateSublinkAddSql(CSVContext, dbconn, gridindex, treeStatus, sublink, _parentmgroup);
                         return M_ImportReport;
                     }
                 }
-                else if (importSelectResult.Setting.ImportOpt == ImportOperat.Update || importSelectResult.Setting.ImportOpt == ImportOperat.All)
+                else if (importSelectResult.Setting.ImportOpt == ImportOperat.Update || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
                 {
                     M_ImportReport = CreateSublinkUpdateSql(CSVContext, dbconn, treeStatus, sublink, oldsublink, _parentmgroup);
                     return M_ImportReport;
@@ -153,7 +154,7 @@ namespace Editor.BLL.ImportExport.Import
                 // propagating.
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
         }
@@ -166,7 +167,7 @@ namespace Editor.BLL.ImportExport.Import
             M_ImportReport.isError = false;
             try
             {
-                MGroup _parentmgroup = GetCachedGroup(CSVContext.ParentPlanName, CSVContext.ParentGroupName);
+                MGroup _parentmgroup = GetGroup(CSVContext.ParentPlanName, CSVContext.ParentGroupName);
                 if (CSVContext.Package == null || CSVContext.Package.Count == 0 || _parentmgroup == null)
                 {
                     return M_ImportReport;
@@ -179,7 +180,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 BWindows.UpdateRepeat(windows);
                 MWindows oldwindows = null;
-                if (_parentmgroup.Tag == ETagType.A)
+                if (_parentmgroup.Tag == ETagType.Add)
                 {
                     oldwindows = null;
                 }
@@ -187,11 +188,11 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     // The extra columns requested here are read from the existing window so the
                     // update path can use them alongside UUID and Tag.
-                    oldwindows = BWindows.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, windows.Repeat, new string[] { LubanColumnName._UUID, EDataType.UUID.ToString(), EDataType.Tag.ToString(), StringTable.GetString(28908), StringTable.GetString(28924), StringTable.GetString(28940), StringTable.GetString(28956) });
+                    oldwindows = BWindows.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, windows.Repeat, new string[] { JW_Windows.UUID, EDataType.UUID.ToString(), EDataType.Tag.ToString(), StringTable.GetString(28908), StringTable.GetString(28924), StringTable.GetString(28940), StringTable.GetString(28956) });
                 }
                 // A window row updates an existing record only when one matches and FengwuOpt is
                 // Update. In every other case it is inserted, even when a match exists.
-                if (oldwindows != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Update)
+                if (oldwindows != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Replace)
                 {
                     M_ImportReport = UpdateWindow(CSVContext, dbconn, treeStatus, windows, oldwindows, _parentmgroup);
                 }
@@ -205,7 +206,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
         }
@@ -235,7 +236,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case QH360ColumnName._PC_Show:
                             String temp1 = item.Data;
-                            EnsurePrefix(ref temp1);
+                            UrlCheck(ref temp1);
                             phone.Url1 = temp1;
                             break;
                         case QH360ColumnName._PC_Name2:
@@ -246,7 +247,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case QH360ColumnName._PC_Show2:
                             String temp2 = item.Data;
-                            EnsurePrefix(ref temp2);
+                            UrlCheck(ref temp2);
                             phone.Url2 = temp2;
                             break;
                         case QH360ColumnName._PC_Name3:
@@ -257,7 +258,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case QH360ColumnName._PC_Show3:
                             String temp3 = item.Data;
-                            EnsurePrefix(ref temp3);
+                            UrlCheck(ref temp3);
                             phone.Url3 = temp3;
                             break;
                         case QH360ColumnName._PC_Name4:
@@ -268,12 +269,12 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case QH360ColumnName._PC_Show4:
                             String temp4 = item.Data;
-                            EnsurePrefix(ref temp4);
+                            UrlCheck(ref temp4);
                             phone.Url4 = temp4;
                             break;
                         case QH360ColumnName._CH_PauseStatus:
                             EPause _openpause;
-                            if (wexfVdAmuK.LhSaQBkfVN(item.Data, out _openpause))
+                            if (importHelper.IsPause(item.Data, out _openpause))
                             {
                                 phone.Pause = _openpause;
                             }
@@ -283,7 +284,7 @@ namespace Editor.BLL.ImportExport.Import
                                 // An unparseable pause value reports a Datatype error with the
                                 // column title and raw value and stops. Fields parsed so far are
                                 // left on the out object, but the caller discards it on error.
-                                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, item.Title, item.Data, ValidErrorCodeHelper.Instance.Desc[ValidErrorCode.Datatype.ToString()]);
+                                M_ImportReport.ErrorData = GetError(CSVContext.Line, item.Title, item.Data, ValidErrorCodeHelper.Instance.Desc[ValidErrorCode.Datatype.ToString()]);
                                 return M_ImportReport;
                             }
                             break;
@@ -297,7 +298,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
         }
@@ -321,19 +322,19 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case QH360ColumnName._PC_Show:
                             String temp4 = item.Data;
-                            EnsurePrefix(ref temp4);
+                            UrlCheck(ref temp4);
                             phone.DescUrl = temp4;
                             break;
                         case QH360ColumnName._CH_PauseStatus:
                             EPause _openpause;
-                            if (wexfVdAmuK.LhSaQBkfVN(item.Data, out _openpause))
+                            if (importHelper.IsPause(item.Data, out _openpause))
                             {
                                 phone.Pause = _openpause;
                             }
                             else
                             {
                                 M_ImportReport.isError = true;
-                                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, item.Title, item.Data, ValidErrorCodeHelper.Instance.Desc[ValidErrorCode.Datatype.ToString()]);
+                                M_ImportReport.ErrorData = GetError(CSVContext.Line, item.Title, item.Data, ValidErrorCodeHelper.Instance.Desc[ValidErrorCode.Datatype.ToString()]);
                                 return M_ImportReport;
                             }
                             break;
@@ -347,7 +348,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
         }
@@ -415,7 +416,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
 
@@ -529,14 +530,14 @@ namespace Editor.BLL.ImportExport.Import
                 Reif8tG0nh.Add(sublink.UUID);
                 // UUID is set as its own parameter and then again with the column set. The WHERE
                 // key and the written values both come from the existing record's UUID.
-                DalFactory.EditorDB.Sublink.SetParameter(m_KeywordsLogCommand, LubanColumnName._UUID, sublink.UUID);
+                DalFactory.EditorDB.Sublink.SetParameter(m_KeywordsLogCommand, JW_Sublink.UUID, sublink.UUID);
                 DalFactory.EditorDB.Sublink.SetParameter(m_KeywordsLogCommand, sublink, _updateCol.ToArray());
                 DalFactory.EditorDB.Sublink.ExecuteNonQuery(m_KeywordsLogCommand);
                 // The default-tag command runs only when IgnoreTagCheck is 0. Otherwise the update
                 // writes just the selected columns.
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Sublink.SetParameter(m_DefaultTagLogCommand, LubanColumnName._UUID, sublink.UUID);
+                    DalFactory.EditorDB.Sublink.SetParameter(m_DefaultTagLogCommand, JW_Sublink.UUID, sublink.UUID);
                     DalFactory.EditorDB.Sublink.ExecuteNonQuery(m_DefaultTagLogCommand);
                 }
 
@@ -547,7 +548,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
 

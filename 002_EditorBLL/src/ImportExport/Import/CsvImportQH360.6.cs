@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -77,7 +78,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
         {
             Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             data2.isError = true;
-            data2.ErrorData = CreateErrorModel(importData.Line, null, null, ex.Message);
+            data2.ErrorData = GetError(importData.Line, null, null, ex.Message);
             return data2;
 
         }
@@ -206,7 +207,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
         {
             Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             data2.isError = true;
-            data2.ErrorData = CreateErrorModel(importData.Line, null, null, ex.Message);
+            data2.ErrorData = GetError(importData.Line, null, null, ex.Message);
             return data2;
         }
     }
@@ -221,7 +222,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
 
         try
         {
-            var parentGroup = GetCachedGroup(importData.ParentPlanName, importData.ParentGroupName);
+            var parentGroup = GetGroup(importData.ParentPlanName, importData.ParentGroupName);
             // An empty package or an unknown parent group returns a report with isError false, so
             // the row is skipped without an error.
             if (importData.Package == null || importData.Package.Count == 0 || parentGroup == null)
@@ -253,7 +254,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
 
             // 数据库中存在相应户型
             if (dbGuides != null
-                && importSelectResult.Setting.FengwuOpt == Domain.Common.Import.FengwuOperat.冲突时更新)
+                && importSelectResult.Setting.FengwuOpt == Domain.Common.Import.FengwuOperat.Replace)
             {
                 data = ImportGuideUpdate(importData, dbcon, treeEditStatus, importGuides, dbGuides, parentGroup);
             }
@@ -268,7 +269,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
         {
             Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             data.isError = true;
-            data.ErrorData = CreateErrorModel(importData.Line, null, null, ex.Message);
+            data.ErrorData = GetError(importData.Line, null, null, ex.Message);
             return data;
         }
     }

@@ -71,7 +71,7 @@ namespace Editor.BLL.ImportExport.Import
                             // rewritten value is stored. Every link column below repeats this
                             // pattern.
                             string url11 = item.Data;
-                            EnsurePrefix(ref url11);
+                            UrlCheck(ref url11);
                             jW_Guides.Url11 = url11;
 
                             #endregion
@@ -84,7 +84,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链接二":
                             #region 网址二
                             string url12 = item.Data;
-                            EnsurePrefix(ref url12);
+                            UrlCheck(ref url12);
                             jW_Guides.Url12 = url12;
                             #endregion
                             break;
@@ -96,7 +96,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链接三":
                             #region 网址三
                             string url13 = item.Data;
-                            EnsurePrefix(ref url13);
+                            UrlCheck(ref url13);
                             jW_Guides.Url13 = url13;
 
                             #endregion
@@ -109,7 +109,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链接四":
                             #region 网址四
                             string url14 = item.Data;
-                            EnsurePrefix(ref url14);
+                            UrlCheck(ref url14);
                             jW_Guides.Url14 = url14;
 
                             #endregion
@@ -122,7 +122,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链接五":
                             #region 网址五
                             string url15 = item.Data;
-                            EnsurePrefix(ref url15);
+                            UrlCheck(ref url15);
                             jW_Guides.Url15 = url15;
 
                             #endregion
@@ -135,7 +135,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链接六":
                             #region 网址六
                             string url16 = item.Data;
-                            EnsurePrefix(ref url16);
+                            UrlCheck(ref url16);
                             jW_Guides.Url16 = url16;
 
                             #endregion
@@ -148,7 +148,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链接七":
                             #region 网址七
                             string url17 = item.Data;
-                            EnsurePrefix(ref url17);
+                            UrlCheck(ref url17);
                             jW_Guides.Url17 = url17;
 
                             #endregion
@@ -162,7 +162,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链接八":
                             #region 网址八
                             string url18 = item.Data;
-                            EnsurePrefix(ref url18);
+                            UrlCheck(ref url18);
                             jW_Guides.Url18 = url18;
                             #endregion
                             break;
@@ -174,7 +174,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链接九":
                             #region 网址九
                             string url19 = item.Data;
-                            EnsurePrefix(ref url19);
+                            UrlCheck(ref url19);
                             jW_Guides.Url19 = url19;
 
                             #endregion
@@ -190,7 +190,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链接十":
                             #region 网址十
                             string url110 = item.Data;
-                            EnsurePrefix(ref url110);
+                            UrlCheck(ref url110);
                             jW_Guides.Url110 = url110;
 
                             #endregion
@@ -214,7 +214,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接一":
                             #region 网二址一
                             string url21 = item.Data;
-                            EnsurePrefix(ref url21);
+                            UrlCheck(ref url21);
                             jW_Guides.Url21 = url21;
 
                             #endregion
@@ -227,7 +227,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接二":
                             #region 网二址二
                             string url22 = item.Data;
-                            EnsurePrefix(ref url22);
+                            UrlCheck(ref url22);
                             jW_Guides.Url22 = url22;
                             #endregion
                             break;
@@ -239,7 +239,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接三":
                             #region 网二址三
                             string url23 = item.Data;
-                            EnsurePrefix(ref url23);
+                            UrlCheck(ref url23);
                             jW_Guides.Url23 = url23;
 
                             #endregion
@@ -252,7 +252,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接四":
                             #region 网二址四
                             string url24 = item.Data;
-                            EnsurePrefix(ref url24);
+                            UrlCheck(ref url24);
                             jW_Guides.Url24 = url24;
 
                             #endregion
@@ -265,7 +265,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接五":
                             #region 网二址五
                             string url25 = item.Data;
-                            EnsurePrefix(ref url25);
+                            UrlCheck(ref url25);
                             jW_Guides.Url25 = url25;
 
                             #endregion
@@ -278,7 +278,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接六":
                             #region 网二址六
                             string url26 = item.Data;
-                            EnsurePrefix(ref url26);
+                            UrlCheck(ref url26);
                             jW_Guides.Url26 = url26;
 
                             #endregion
@@ -291,7 +291,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接七":
                             #region 网二址七
                             string url27 = item.Data;
-                            EnsurePrefix(ref url27);
+                            UrlCheck(ref url27);
                             jW_Guides.Url27 = url27;
 
                             #endregion
@@ -305,7 +305,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接八":
                             #region 网二址八
                             string url28 = item.Data;
-                            EnsurePrefix(ref url28);
+                            UrlCheck(ref url28);
                             jW_Guides.Url28 = url28;
                             #endregion
                             break;
@@ -317,7 +317,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接九":
                             #region 网二址九
                             string url29 = item.Data;
-                            EnsurePrefix(ref url29);
+                            UrlCheck(ref url29);
                             jW_Guides.Url29 = url29;
 
                             #endregion
@@ -330,7 +330,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链二接十":
                             #region 网二址十
                             string url210 = item.Data;
-                            EnsurePrefix(ref url210);
+                            UrlCheck(ref url210);
                             jW_Guides.Url210 = url210;
 
                             #endregion
@@ -354,7 +354,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接一":
                             #region 网三址一
                             string url31 = item.Data;
-                            EnsurePrefix(ref url31);
+                            UrlCheck(ref url31);
                             jW_Guides.Url31 = url31;
 
                             #endregion
@@ -367,7 +367,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接二":
                             #region 网三址二
                             string url32 = item.Data;
-                            EnsurePrefix(ref url32);
+                            UrlCheck(ref url32);
                             jW_Guides.Url32 = url32;
                             #endregion
                             break;
@@ -379,7 +379,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接三":
                             #region 网三址三
                             string url33 = item.Data;
-                            EnsurePrefix(ref url33);
+                            UrlCheck(ref url33);
                             jW_Guides.Url33 = url33;
 
                             #endregion
@@ -392,7 +392,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接四":
                             #region 网三址四
                             string url34 = item.Data;
-                            EnsurePrefix(ref url34);
+                            UrlCheck(ref url34);
                             jW_Guides.Url34 = url34;
 
                             #endregion
@@ -405,7 +405,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接五":
                             #region 网三址五
                             string url35 = item.Data;
-                            EnsurePrefix(ref url35);
+                            UrlCheck(ref url35);
                             jW_Guides.Url35 = url35;
 
                             #endregion
@@ -418,7 +418,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接六":
                             #region 网三址六
                             string url36 = item.Data;
-                            EnsurePrefix(ref url36);
+                            UrlCheck(ref url36);
                             jW_Guides.Url36 = url36;
 
                             #endregion
@@ -431,7 +431,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接七":
                             #region 网三址七
                             string url37 = item.Data;
-                            EnsurePrefix(ref url37);
+                            UrlCheck(ref url37);
                             jW_Guides.Url37 = url37;
 
                             #endregion
@@ -445,7 +445,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接八":
                             #region 网三址八
                             string url38 = item.Data;
-                            EnsurePrefix(ref url38);
+                            UrlCheck(ref url38);
                             jW_Guides.Url38 = url38;
                             #endregion
                             break;
@@ -457,7 +457,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接九":
                             #region 网三址九
                             string url39 = item.Data;
-                            EnsurePrefix(ref url39);
+                            UrlCheck(ref url39);
                             jW_Guides.Url39 = url39;
 
                             #endregion
@@ -470,7 +470,7 @@ namespace Editor.BLL.ImportExport.Import
                         case "链三接十":
                             #region 网三址十
                             string url310 = item.Data;
-                            EnsurePrefix(ref url310);
+                            UrlCheck(ref url310);
                             jW_Guides.Url310 = url310;
 
                             #endregion
@@ -483,7 +483,7 @@ namespace Editor.BLL.ImportExport.Import
                             // replaces it, and Pause is assigned only when parsing succeeds. If no
                             // pause column is present, Pause keeps its default from MGuides.
                             EPause outpause = EPause.MI1;
-                            if (_cSharpHelper.TryParsePause(item.Data, out outpause))
+                            if (importHelper.IsPause(item.Data, out outpause))
                             {
                                 jW_Guides.Pause = outpause;
                             }
@@ -497,7 +497,7 @@ namespace Editor.BLL.ImportExport.Import
                                 // The error carries the row's line number plus this column's title
                                 // and raw value, so the report can point at the exact cell. The
                                 // message text comes from the string table.
-                                report.ErrorData = CreateErrorModel(package.Line, item.Title, item.Data, StringTable.StringTable.GetString(27782));
+                                report.ErrorData = GetError(package.Line, item.Title, item.Data, StringTable.StringTable.GetString(27782));
                                 return report;
                             }
 
@@ -524,7 +524,7 @@ namespace Editor.BLL.ImportExport.Import
                 report.isError = true;
                 // Title and data are null here because the failure is not tied to one known
                 // column. Only the line number locates it.
-                report.ErrorData = CreateErrorModel(package.Line, null, null, ex.Message);
+                report.ErrorData = GetError(package.Line, null, null, ex.Message);
                 return report;
             }
 

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using CsvHelper;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
@@ -31,7 +32,7 @@ namespace Editor.BLL.ImportExport.Import
       // The report starts as a success. Every failure path below sets isError and returns it
       // instead of throwing, so one bad row does not stop the rest of the import.
       ImportReportModel q = new ImportReportModel();
-      q.DataType = EDataType.G;
+      q.DataType = EDataType.Guides;
       q.isError = false;
 			try
 			{
@@ -71,29 +72,29 @@ namespace Editor.BLL.ImportExport.Import
 				// The insert command is built once per data type and reused for later rows. Only
 				// its parameters change per row.
 				DbCommand s = null;
-				if (insertCommands.ContainsKey(EDataType.G))
+				if (insertCommands.ContainsKey(EDataType.Guides))
 				{
-					s = insertCommands[EDataType.G];
+					s = insertCommands[EDataType.Guides];
 				}
 				else
 				{
 					s = DalFactory.EditorDB.Guides.GetInsertCommand(d);
-					insertCommands[EDataType.G] = s;
+					insertCommands[EDataType.Guides] = s;
 				}
 				DalFactory.EditorDB.Guides.SetParameter(s, m);
 				DalFactory.EditorDB.Guides.ExecuteNonQuery(s);
         // Records each group that received an inserted hotspot. The key and value are the same
         // UUID, so repeats collapse into one entry.
         A2ufak3cJd[m.GroupUUID] = m.GroupUUID;
-				e.Add(EDataType.G, p.UUID, m.UUID);
-				g.Add(EDataType.G, p.UUID);
+				e.Add(EDataType.Guides, p.UUID, m.UUID);
+				g.Add(EDataType.Guides, p.UUID);
         return q;
 			}
 			catch (Exception er)
 			{
 				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(er);
         q.isError = true;
-        q.ErrorData = CreateErrorModel(c.Line,null,null,er.Message);
+        q.ErrorData = GetError(c.Line,null,null,er.Message);
 				return q;
 			}
 		}
@@ -105,7 +106,7 @@ namespace Editor.BLL.ImportExport.Import
 		private ImportReportModel ImportGuideUpdate(ImportPackageModel c, DbConnection d, TreeEditStatusFactory g, MGuides m, MGuides o, MGroup p)
 		{
       ImportReportModel q = new ImportReportModel();
-      q.DataType = EDataType.G;
+      q.DataType = EDataType.Guides;
       q.isError = false;
 			try
 			{
@@ -120,26 +121,26 @@ namespace Editor.BLL.ImportExport.Import
 						x.Add(c1.Column);
 					}
 				}
-        if (updateCommands.ContainsKey(EDataType.G))
+        if (updateCommands.ContainsKey(EDataType.Guides))
         {
-          s = updateCommands[EDataType.G];
+          s = updateCommands[EDataType.Guides];
         }
         else
         {
           // The command is created from the first updated row's column list and then reused from
           // the cache.
           s = DalFactory.EditorDB.Guides.GetUpdateCommand(d, 0, x.ToArray());
-          updateCommands[EDataType.G] = s;
+          updateCommands[EDataType.Guides] = s;
         }
         DbCommand y = null;
-        if (defaultTagCommands.ContainsKey(EDataType.G))
+        if (defaultTagCommands.ContainsKey(EDataType.Guides))
         {
-          y = defaultTagCommands[EDataType.G];
+          y = defaultTagCommands[EDataType.Guides];
         }
         else
         {
           y = DalFactory.EditorDB.Guides.GetDefaultTagCommand(d, 0);
-          defaultTagCommands[EDataType.G] = y;
+          defaultTagCommands[EDataType.Guides] = y;
         }
 
         // Keeping the existing UUID and Tag makes the update target the stored record.
@@ -204,7 +205,7 @@ namespace Editor.BLL.ImportExport.Import
         }
 				// An update marks edit status only. No grid index is added, unlike the insert
 				// path.
-				g.Add(EDataType.G, p.UUID);
+				g.Add(EDataType.Guides, p.UUID);
         
 				return q;
 			}
@@ -212,7 +213,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(er);
         q.isError = true;
-        q.ErrorData = CreateErrorModel(c.Line,null,null,er.Message);
+        q.ErrorData = GetError(c.Line,null,null,er.Message);
         return q;
 			}
 		}
@@ -224,13 +225,13 @@ namespace Editor.BLL.ImportExport.Import
 		private ImportReportModel ImportLinks(DbConnection c, GridIndexFactory d, TreeEditStatusFactory e, ImportPackageModel g)
 		{
       ImportReportModel m = new ImportReportModel();
-      m.DataType = EDataType.L;
+      m.DataType = EDataType.Links;
       m.isError = false;
       try
       {
         // A row with no columns, or whose plan/group is not cached, returns a non-error report and
         // is skipped.
-        var o = GetCachedGroup(g.ParentPlanName,g.ParentGroupName);
+        var o = GetGroup(g.ParentPlanName,g.ParentGroupName);
         if (g.Package == null || g.Package.Count == 0 || o == null)
         {
           return m;
@@ -268,7 +269,7 @@ namespace Editor.BLL.ImportExport.Import
 
         // A duplicate is merged only when the merge option is set. Otherwise it is inserted as a
         // new record.
-        if (s != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.MergeFengwu)
+        if (s != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Replace)
         {
           m = UpdateLinks(g, c, e, p, s, o);
         }
@@ -282,7 +283,7 @@ namespace Editor.BLL.ImportExport.Import
       {
         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(er);
         m.isError = true;
-        m.ErrorData = CreateErrorModel(g.Line,null,null,er.Message);
+        m.ErrorData = GetError(g.Line,null,null,er.Message);
         return m;
       }
 		}
@@ -291,7 +292,7 @@ namespace Editor.BLL.ImportExport.Import
 		private ImportReportModel MapLinkColumns(ImportPackageModel c, out MLinks d)
 		{
       ImportReportModel e = new ImportReportModel();
-      e.DataType = EDataType.L;
+      e.DataType = EDataType.Links;
       e.isError = false;
       d = new MLinks();
 			try
@@ -303,48 +304,48 @@ namespace Editor.BLL.ImportExport.Import
 					{
 						case "Text1": d.Text1 = c1.Data; break;
 						// Every URL column passes through EnsurePrefix before being stored.
-						case "Url1": { string u = c1.Data; EnsurePrefix(ref u); d.Url1 = u; break; }
+						case "Url1": { string u = c1.Data; UrlCheck(ref u); d.Url1 = u; break; }
                         case "Dece1": d.Dece1 = c1.Data; break;
                         case "Text2": d.Text2 = c1.Data; break;
-                        case "Url2": { string u = c1.Data; EnsurePrefix(ref u); d.Url2 = u; break; }
+                        case "Url2": { string u = c1.Data; UrlCheck(ref u); d.Url2 = u; break; }
                         case "Dece2": d.Dece2 = c1.Data; break;
                         case "Text3": d.Text3 = c1.Data; break;
-                        case "Url3": { string u = c1.Data; EnsurePrefix(ref u); d.Url3 = u; break; }
+                        case "Url3": { string u = c1.Data; UrlCheck(ref u); d.Url3 = u; break; }
                         case "Dece3": d.Dece3 = c1.Data; break;
                         case "Text4": d.Text4 = c1.Data; break;
-                        case "Url4": { string u = c1.Data; EnsurePrefix(ref u); d.Url4 = u; break; }
+                        case "Url4": { string u = c1.Data; UrlCheck(ref u); d.Url4 = u; break; }
                         case "Dece4": d.Dece4 = c1.Data; break;
                         case "Text5": d.Text5 = c1.Data; break;
-                        case "Url5": { string u = c1.Data; EnsurePrefix(ref u); d.Url5 = u; break; }
+                        case "Url5": { string u = c1.Data; UrlCheck(ref u); d.Url5 = u; break; }
                         case "Dece5": d.Dece5 = c1.Data; break;
                         case "Text6": d.Text6 = c1.Data; break;
-                        case "Url6": { string u = c1.Data; EnsurePrefix(ref u); d.Url6 = u; break; }
+                        case "Url6": { string u = c1.Data; UrlCheck(ref u); d.Url6 = u; break; }
                         case "Dece6": d.Dece6 = c1.Data; break;
                         case "Text7": d.Text7 = c1.Data; break;
-                        case "Url7": { string u = c1.Data; EnsurePrefix(ref u); d.Url7 = u; break; }
+                        case "Url7": { string u = c1.Data; UrlCheck(ref u); d.Url7 = u; break; }
                         case "Dece7": d.Dece7 = c1.Data; break;
                         case "Text8": d.Text8 = c1.Data; break;
-                        case "Url8": { string u = c1.Data; EnsurePrefix(ref u); d.Url8 = u; break; }
+                        case "Url8": { string u = c1.Data; UrlCheck(ref u); d.Url8 = u; break; }
                         case "Dece8": d.Dece8 = c1.Data; break;
                         case "Text9": d.Text9 = c1.Data; break;
-                        case "Url9": { string u = c1.Data; EnsurePrefix(ref u); d.Url9 = u; break; }
+                        case "Url9": { string u = c1.Data; UrlCheck(ref u); d.Url9 = u; break; }
                         case "Dece9": d.Dece9 = c1.Data; break;
                         case "Text10": d.Text10 = c1.Data; break;
-                        case "Url10": { string u = c1.Data; EnsurePrefix(ref u); d.Url10 = u; break; }
+                        case "Url10": { string u = c1.Data; UrlCheck(ref u); d.Url10 = u; break; }
                         case "Dece10": d.Dece10 = c1.Data; break;
                         case "Pause":
 							{
 								EPause f;
 								// An unparsable Pause value stops the mapping at that column and
 								// reports its title and raw data. Columns after it are not mapped.
-								if (wexfVdAmuK.GetPause(c1.Data, out f))
+								if (importHelper.IsPause(c1.Data, out f))
 								{
                   d.Pause = f;
                 }
 								else
 								{
 									e.isError = true;
-									e.ErrorData = CreateErrorModel(c.Line,c1.Title,c1.Data, "失败");
+									e.ErrorData = GetError(c.Line,c1.Title,c1.Data, "失败");
 									return e;
 								}
 								break;
@@ -357,7 +358,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(er);
         e.isError = true;
-        e.ErrorData = CreateErrorModel(c.Line,null,null,er.Message);
+        e.ErrorData = GetError(c.Line,null,null,er.Message);
         return e;
 			}
     }

@@ -100,7 +100,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(e);
 				report.isError = true;
-				report.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+				report.ErrorData = GetError(package.Line, null, null, e.Message);
 				return report;
 			}
 		}
@@ -123,9 +123,9 @@ namespace Editor.BLL.ImportExport.Import
 				// link columns are added, so a column may appear twice.
 				List<string> _UpdateColumns = new List<string>()
 				{
-					ImportColumn.Url1,
-					ImportColumn.Tag,
-					ImportColumn.LocalStatus
+					JW_Links.Url1,
+					JW_Links.Tag,
+					JW_Links.LocalStatus
 				};
 
 				foreach (ImportDataModel importData in package.Package)
@@ -211,20 +211,20 @@ namespace Editor.BLL.ImportExport.Import
 
 				// A row with no tag is marked as changed by the import. Other stored tags are
 				// kept.
-				if (links.Tag == ETagType.None)
+				if (links.Tag == ETagType.Default)
 				{
 					links.Tag = ETagType.UpdateByGd;
 				}
 
 				columnIdList.Add(links.UUID);
-				DalFactory.EditorDB.Links.SetParameter(updateCommand, ImportColumn.UUID, links.UUID);
+				DalFactory.EditorDB.Links.SetParameter(updateCommand, JW_Links.UUID, links.UUID);
 				DalFactory.EditorDB.Links.SetParameter(updateCommand, links, _UpdateColumns.ToArray());
 				DalFactory.EditorDB.Links.ExecuteNonQuery(updateCommand);
 
 				// The default-tag command runs only when IgnoreTagCheck is 0.
 				if (EditorConfig.IgnoreTagCheck == 0)
 				{
-					DalFactory.EditorDB.Links.SetParameter(defaultTagCommand, ImportColumn.UUID, links.UUID);
+					DalFactory.EditorDB.Links.SetParameter(defaultTagCommand, JW_Links.UUID, links.UUID);
 					DalFactory.EditorDB.Links.ExecuteNonQuery(defaultTagCommand);
 				}
 
@@ -236,7 +236,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(e);
 				report.isError = true;
-				report.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+				report.ErrorData = GetError(package.Line, null, null, e.Message);
 				return report;
 			}
 		}
@@ -254,7 +254,7 @@ namespace Editor.BLL.ImportExport.Import
 
 			try
 			{
-				MGroup group = GetCachedGroup(package.ParentPlanName, package.ParentGroupName);
+				MGroup group = GetGroup(package.ParentPlanName, package.ParentGroupName);
 				if (package.Package == null || package.Package.Count == 0 || group == null)
 				{
 					return report;
@@ -281,7 +281,7 @@ namespace Editor.BLL.ImportExport.Import
 				}
 				else
 				{
-					existingLists = BLists.GetByRepeat(taskCommand.Key, group.PlanUUID, group.UUID, lists.Repeat, ImportColumn.UUID, ImportColumn.Tag, ImportColumn.LocalStatus);
+					existingLists = BLists.GetByRepeat(taskCommand.Key, group.PlanUUID, group.UUID, lists.Repeat, JW_Lists.UUID, JW_Lists.Tag, JW_Lists.LocalStatus);
 				}
 
 				// A match updates the existing row only in Append mode. In any other mode, or with
@@ -301,7 +301,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(e);
 				report.isError = true;
-				report.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+				report.ErrorData = GetError(package.Line, null, null, e.Message);
 				return report;
 			}
 		}
@@ -325,181 +325,181 @@ namespace Editor.BLL.ImportExport.Import
 					string column = importData.Column;
 					switch (column)
 					{
-						case ImportColumn.Title1:
+						case JW_Lists.Title1:
 							{
 								lists.Title1 = importData.Data;
 								break;
 							}
-						case ImportColumn.Description1:
+						case JW_Lists.Description1:
 							{
 								lists.Description1 = importData.Data;
 								break;
 							}
-						case ImportColumn.Text1:
+						case JW_Lists.Text1:
 							{
 								lists.Text1 = importData.Data;
 								break;
 							}
-						case ImportColumn.Url1:
+						case JW_Lists.Url1:
 							{
 								string url = importData.Data;
-								EnsurePrefix(ref url);
+								UrlCheck(ref url);
 								lists.Url1 = url;
 								break;
 							}
-						case ImportColumn.ClickTitle1:
+						case JW_Lists.ClickTitle1:
 							{
 								lists.ClickTitle1 = importData.Data;
 								break;
 							}
-						case ImportColumn.Title2:
+						case JW_Lists.Title2:
 							{
 								lists.Title2 = importData.Data;
 								break;
 							}
-						case ImportColumn.Description2:
+						case JW_Lists.Description2:
 							{
 								lists.Description2 = importData.Data;
 								break;
 							}
-						case ImportColumn.Text2:
+						case JW_Lists.Text2:
 							{
 								lists.Text2 = importData.Data;
 								break;
 							}
-						case ImportColumn.Url2:
+						case JW_Lists.Url2:
 							{
 								string url = importData.Data;
-								EnsurePrefix(ref url);
+								UrlCheck(ref url);
 								lists.Url2 = url;
 								break;
 							}
-						case ImportColumn.ClickTitle2:
+						case JW_Lists.ClickTitle2:
 							{
 								lists.ClickTitle2 = importData.Data;
 								break;
 							}
-						case ImportColumn.Title3:
+						case JW_Lists.Title3:
 							{
 								lists.Title3 = importData.Data;
 								break;
 							}
-						case ImportColumn.Description3:
+						case JW_Lists.Description3:
 							{
 								lists.Description3 = importData.Data;
 								break;
 							}
-						case ImportColumn.Text3:
+						case JW_Lists.Text3:
 							{
 								lists.Text3 = importData.Data;
 								break;
 							}
-						case ImportColumn.Url3:
+						case JW_Lists.Url3:
 							{
 								string url = importData.Data;
-								EnsurePrefix(ref url);
+								UrlCheck(ref url);
 								lists.Url3 = url;
 								break;
 							}
-						case ImportColumn.ClickTitle3:
+						case JW_Lists.ClickTitle3:
 							{
 								lists.ClickTitle3 = importData.Data;
 								break;
 							}
-						case ImportColumn.Title4:
+						case JW_Lists.Title4:
 							{
 								lists.Title4 = importData.Data;
 								break;
 							}
-						case ImportColumn.Description4:
+						case JW_Lists.Description4:
 							{
 								lists.Description4 = importData.Data;
 								break;
 							}
-						case ImportColumn.Text4:
+						case JW_Lists.Text4:
 							{
 								lists.Text4 = importData.Data;
 								break;
 							}
-						case ImportColumn.Url4:
+						case JW_Lists.Url4:
 							{
 								string url = importData.Data;
-								EnsurePrefix(ref url);
+								UrlCheck(ref url);
 								lists.Url4 = url;
 								break;
 							}
-						case ImportColumn.ClickTitle4:
+						case JW_Lists.ClickTitle4:
 							{
 								lists.ClickTitle4 = importData.Data;
 								break;
 							}
-						case ImportColumn.Title5:
+						case JW_Lists.Title5:
 							{
 								lists.Title5 = importData.Data;
 								break;
 							}
-						case ImportColumn.Description5:
+						case JW_Lists.Description5:
 							{
 								lists.Description5 = importData.Data;
 								break;
 							}
-						case ImportColumn.Text5:
+						case JW_Lists.Text5:
 							{
 								lists.Text5 = importData.Data;
 								break;
 							}
-						case ImportColumn.Url5:
+						case JW_Lists.Url5:
 							{
 								string url = importData.Data;
-								EnsurePrefix(ref url);
+								UrlCheck(ref url);
 								lists.Url5 = url;
 								break;
 							}
-						case ImportColumn.ClickTitle5:
+						case JW_Lists.ClickTitle5:
 							{
 								lists.ClickTitle5 = importData.Data;
 								break;
 							}
-						case ImportColumn.Title6:
+						case JW_Lists.Title6:
 							{
 								lists.Title6 = importData.Data;
 								break;
 							}
-						case ImportColumn.Description6:
+						case JW_Lists.Description6:
 							{
 								lists.Description6 = importData.Data;
 								break;
 							}
-						case ImportColumn.Text6:
+						case JW_Lists.Text6:
 							{
 								lists.Text6 = importData.Data;
 								break;
 							}
-						case ImportColumn.Url6:
+						case JW_Lists.Url6:
 							{
 								string url = importData.Data;
-								EnsurePrefix(ref url);
+								UrlCheck(ref url);
 								lists.Url6 = url;
 								break;
 							}
-						case ImportColumn.ClickTitle6:
+						case JW_Lists.ClickTitle6:
 							{
 								lists.ClickTitle6 = importData.Data;
 								break;
 							}
-						case ImportColumn.Pause:
+						case JW_Lists.Pause:
 							{
 								// An unparseable pause value ends the fill with an error for this
 								// line. Fields read before it stay set on the returned object.
 								EPause pause;
-								if (wexfVdAmuK.LhSaQBkfVN(importData.Data, out pause) == true)
+								if (importHelper.IsPause(importData.Data, out pause) == true)
 								{
 									lists.Pause = pause;
 								}
 								else
 								{
 									report.isError = true;
-									report.ErrorData = CreateErrorModel(package.Line, importData.Title, importData.Data, "无法识别暂停类型");
+									report.ErrorData = GetError(package.Line, importData.Title, importData.Data, "无法识别暂停类型");
 									return report;
 								}
 								break;
@@ -513,7 +513,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(ex);
 				report.isError = true;
-				report.ErrorData = CreateErrorModel(package.Line, null, null, ex.Message);
+				report.ErrorData = GetError(package.Line, null, null, ex.Message);
 				return report;
 			}
 		}
@@ -589,7 +589,7 @@ namespace Editor.BLL.ImportExport.Import
 			{
 				ServiceLocator.GetLogParent().Print.Error(e);
 				report.isError = true;
-				report.ErrorData = CreateErrorModel(package.Line, null, null, e.Message);
+				report.ErrorData = GetError(package.Line, null, null, e.Message);
 				return report;
 			}
 		}

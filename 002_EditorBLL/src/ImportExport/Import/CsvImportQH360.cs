@@ -175,7 +175,7 @@ namespace Editor.BLL.ImportExport.Import
                     {
                         ImportReportModel repeatReport = new ImportReportModel();
                         repeatReport.DataType = EDataType.Repeat;
-                        repeatReport.ErrorData = CreateErrorModel(package.Line,
+                        repeatReport.ErrorData = GetError(package.Line,
                             null,
                             null,
                             Define.DIC["ImportDuplicatedDataFiltered"]);
@@ -210,27 +210,27 @@ namespace Editor.BLL.ImportExport.Import
                             report = ImportPhone(dbHelper.Conn, server2, editStatusFactory, package);
                             break;
                         case EDataType.Sublink:
-                            report = ImportSublinks(dbHelper.Conn, server2, editStatusFactory, package);
+                            report = ImportSublink(dbHelper.Conn, server2, editStatusFactory, package);
                             break;
-                        case EDataType.App:
-                            report = ImportApps(dbHelper.Conn, server2, editStatusFactory, package);
+                        case EDataType.Windows:
+                            report = ImportWindow(dbHelper.Conn, server2, editStatusFactory, package);
                             break;
                         case EDataType.Image:
-                            report = ImportImages(dbHelper.Conn, server2, editStatusFactory, package);
+                            report = ImportGuide(dbHelper.Conn, server2, editStatusFactory, package);
                             break;
-                        case EDataType.Link:
+                        case EDataType.Links:
                             report = ImportLinks(dbHelper.Conn, server2, editStatusFactory, package);
                             break;
-                        case EDataType.Package:
+                        case EDataType.Lists:
                             report = ImportPackage(dbHelper.Conn, server2, editStatusFactory, package);
                             break;
-                        case EDataType.GroupRow:
+                        case EDataType.PCShortSublinks:
                             report = ImportGroupRows(dbHelper.Conn, server2, editStatusFactory, package);
                             break;
-                        case EDataType.MobileShortSublink:
+                        case EDataType.MobileShortSublinks:
                             report = ImportMobileShortSublinks(dbHelper.Conn, server2, editStatusFactory, package);
                             break;
-                        case EDataType.ShortGuide:
+                        case EDataType.ShortGuides:
                             report = ImportShortGuides(dbHelper.Conn, server2, editStatusFactory, package);
                             break;
                         // Other types leave an empty report but still count as processed.
@@ -333,7 +333,7 @@ namespace Editor.BLL.ImportExport.Import
                     // The worker is already inside its transaction, so even an early failure must
                     // queue the null marker. Because result.Result is false, the worker rolls back
                     // and releases the writer.
-                    EnqueuePackage(null);
+                    SetPackageQueue(null);
                     return result;
                 }
 
@@ -344,7 +344,7 @@ namespace Editor.BLL.ImportExport.Import
                 using (CsvReader csv = new CsvReader(reader))
                 {
                     //容错处理
-                    csv.Configuration.ReadingExceptionCallback = new Action<Exception, ICsvReader>(OnReadError);
+                    csv.Configuration.ReadingExceptionOccurred = ex => ErrorHandler(ex, csv);
                     csv.Configuration.Delimiter = delimiter;
                     csv.ReadHeader();
                     string[] header = csv.FieldHeaders;
@@ -355,7 +355,7 @@ namespace Editor.BLL.ImportExport.Import
                         result.Result = false;
                         result.Message = Define.DIC["ImportNotFoundTitle"];
 
-                        EnqueuePackage(null);
+                        SetPackageQueue(null);
                         return result;
                     }
                     for (int iHeader = 0; iHeader < header.Length; iHeader++)
@@ -402,7 +402,7 @@ namespace Editor.BLL.ImportExport.Import
                         {
                             ImportReportModel rptErr = new ImportReportModel();
                             rptErr.DataType = EDataType.Repeat;
-                            rptErr.ErrorData = CreateErrorModel(line,
+                            rptErr.ErrorData = GetError(line,
                                 null,
                                 null,
                                 Define.DIC["ImportDuplicatedDataFiltered"]);
@@ -465,7 +465,7 @@ namespace Editor.BLL.ImportExport.Import
                                             parentPlanPackage.Package = new List<ImportDataModel>();
                                             parentPlanPackage.Package.Add(parentPlan);
                                             parentPlanPackage.IgnoreProgress = true;
-                                            EnqueuePackage(parentPlanPackage);
+                                            SetPackageQueue(parentPlanPackage);
                                         }
                                     }
                                     else
@@ -517,7 +517,7 @@ namespace Editor.BLL.ImportExport.Import
                                             planPackage.Package = new List<ImportDataModel>();
                                             planPackage.Package.Add(planData);
                                             planPackage.IgnoreProgress = true;
-                                            EnqueuePackage(planPackage);
+                                            SetPackageQueue(planPackage);
                                         }
                                     }
                                     else
@@ -551,7 +551,7 @@ namespace Editor.BLL.ImportExport.Import
                                             groupPackage.Package = new List<ImportDataModel>();
                                             groupPackage.Package.Add(groupData);
                                             groupPackage.IgnoreProgress = true;
-                                            EnqueuePackage(groupPackage);
+                                            SetPackageQueue(groupPackage);
                                         }
                                     }
                                     else
@@ -609,14 +609,14 @@ namespace Editor.BLL.ImportExport.Import
                                 rowPackage.Package.Add(dataModel);
                             }
                         }
-                        EnqueuePackage(rowPackage);
+                        SetPackageQueue(rowPackage);
                         line++;
                     }
                 }
                 // The null package is the end marker. The worker leaves its loop on it, then
                 // commits, or rolls back if the task was cancelled or result has failed. Without
                 // it Take blocks forever and isFinished is never set.
-                EnqueuePackage(null);
+                SetPackageQueue(null);
                 // Blocks the caller until the worker has committed or rolled back, calling DoEvent
                 // on each pass.
                 while (!isFinished)
@@ -631,7 +631,7 @@ namespace Editor.BLL.ImportExport.Import
                 ServiceLocator.GetLogParent().Print.Error(ex);
                 result.Result = false;
                 result.Message = ex.Message;
-                EnqueuePackage(null);
+                SetPackageQueue(null);
                 return result;
             }
         }
