@@ -215,7 +215,7 @@ namespace Editor.BLL.EditorDB
         /// <param name="aRepeat">当前天数</param>
         /// <param name="aColumns"></param>
         /// <returns></returns>
-        public static MGroup GetByRepeat(DBKey aKey, long aPlanUuid, long aRepeat, params string[] aColumns)
+        public static MGroup GetByRepeat(DBKey aKey, long aPlanUuid, string aRepeat, params string[] aColumns)
         {
             try
             {

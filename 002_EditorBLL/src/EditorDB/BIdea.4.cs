@@ -701,7 +701,7 @@ namespace Editor.BLL.EditorDB
         /// <param name="aColumns">查询列名</param>
         /// <returns>记录</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MIdea GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, long aRepeat, params string[] aColumns)
+        public static MIdea GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, string aRepeat, params string[] aColumns)
         {
             try
             {

@@ -77,7 +77,7 @@ namespace Editor.BLL.EditorDB
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MLinks GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, long aRepeat, params string[] aColumns)
+        public static MLinks GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, string aRepeat, params string[] aColumns)
         {
             try
             {

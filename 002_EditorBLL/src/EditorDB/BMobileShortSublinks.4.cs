@@ -53,7 +53,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         /// <param name="aKey">连接库的索引</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static MMobileShortSublinks GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, long aRepeat, params string[] aColumns)
+        public static MMobileShortSublinks GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, string aRepeat, params string[] aColumns)
         {
             try
             {

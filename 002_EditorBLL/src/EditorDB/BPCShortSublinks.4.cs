@@ -59,7 +59,7 @@ namespace Editor.BLL.EditorDB
         /// <returns></returns>
         /// <value>MPCShortSublinks</value>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MPCShortSublinks GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, long aRepeat, params string[] aColumns)
+        public static MPCShortSublinks GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, string aRepeat, params string[] aColumns)
         {
             try
             {

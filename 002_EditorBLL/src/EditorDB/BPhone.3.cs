@@ -126,7 +126,7 @@ namespace Editor.BLL.EditorDB
         /// <param name="aColumns"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MPhone GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, long aRepeat, params string[] aColumns)
+        public static MPhone GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, string aRepeat, params string[] aColumns)
         {
             // Matches on Repeat, PlanUUID and GroupUUID together, so an equal Repeat value under
             // another plan or group is not treated as a duplicate.

@@ -30,7 +30,7 @@ namespace Editor.BLL.EditorDB
         /// <param name="aColumns"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MPlan GetByRepeat(Editor.Domain.Common.DBKey aKey, long aRepeat, params string[] aColumns)
+        public static MPlan GetByRepeat(Editor.Domain.Common.DBKey aKey, string aRepeat, params string[] aColumns)
         {
             try
             {

@@ -243,7 +243,7 @@ namespace Editor.BLL.EditorDB
         /// <param name="aRepeat"></param>
         /// <param name="aColumns"></param>
         /// <returns></returns>
-        public static MSublink GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, long aRepeat, params string[] aColumns)
+        public static MSublink GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, string aRepeat, params string[] aColumns)
         {
             try
             {

@@ -547,7 +547,7 @@ namespace Editor.BLL.EditorDB
         /// <param name="aColumns">所有的列</param>
         /// <returns>Model</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MWindows GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, long aRepeat, params string[] aColumns)
+        public static MWindows GetByRepeat(DBKey aKey, long aPlanUuid, long aGroupUuid, string aRepeat, params string[] aColumns)
         {
             try
             {

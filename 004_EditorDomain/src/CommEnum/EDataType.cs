@@ -92,6 +92,11 @@ namespace Editor.Domain.CommEnum
         /// 编辑器日志
         /// </summary>
         [AttachBinderData("日志")]
-        EditorLog = 17
+        EditorLog = 17,
+        /// <summary>
+        /// 导入文件中重复的行（已过滤）
+        /// </summary>
+        [AttachBinderData("重复")]
+        Repeat = 100
     }
 }

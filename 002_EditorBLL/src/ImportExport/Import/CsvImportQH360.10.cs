@@ -415,7 +415,7 @@ namespace Editor.BLL.ImportExport.Import
 
                 // Records the parent group of each inserted entry, keyed by its own UUID, so
                 // repeated inserts under one group leave a single entry.
-                A2ufak3cJd[data.GroupUUID] = data.GroupUUID;
+                reportIdMap[data.GroupUUID] = data.GroupUUID;
 
                 //更新索引
                 InsertGridTask.Add(EDataType.PCShortSublinks, parentGroup.UUID, data.UUID);

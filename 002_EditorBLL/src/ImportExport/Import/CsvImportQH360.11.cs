@@ -182,7 +182,7 @@ namespace Editor.BLL.ImportExport.Import {
                             mobileShortSublinks.Url10 = v10;
                             break;
                         case "pause":
-                            EPause epause = EPause.Show;
+                            EPause epause = EPause.enable;
                             // On a failed parse the row stops here. Columns after pause in the
                             // package are not mapped, and the caller discards the partial record
                             // because isError is set.
@@ -270,7 +270,7 @@ namespace Editor.BLL.ImportExport.Import {
                 DalFactory.EditorDB.MobileShortSublinks.ExecuteNonQuery(insert);
 
                 // 工程源中创建了键，修改工程源文件状态
-                A2ufak3cJd[mobileShortSublinks.GroupUUID] = mobileShortSublinks.GroupUUID;
+                groupRowIdMap[mobileShortSublinks.GroupUUID] = mobileShortSublinks.GroupUUID;
                 // 网格
                 gridFactory.Add(EDataType.MobileShortSublinks, mgParent.UUID, mobileShortSublinks.UUID);
                 treeFactory.Add(EDataType.MobileShortSublinks, mgParent.UUID);
@@ -381,7 +381,7 @@ namespace Editor.BLL.ImportExport.Import {
                 // kept.
                 if (mobileShortSublinks.Tag == ETagType.Default) {
                     // 强制修改为修改
-                    mobileShortSublinks.Tag = ETagType.Edit;
+                    mobileShortSublinks.Tag = ETagType.Update;
                 }
 
                 // The UUID is recorded before the update runs, so it stays in the set even if the

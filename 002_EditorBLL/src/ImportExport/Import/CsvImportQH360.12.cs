@@ -341,7 +341,7 @@ namespace Editor.BLL.ImportExport.Import
                 DalFactory.EditorDB.ShortGuides.ExecuteNonQuery(insertcom);
 
                 //组中保存了该行数据
-                A2ufak3cJd[model.GroupUUID] = model.GroupUUID;
+                planRowIdMap[model.GroupUUID] = model.GroupUUID;
                 //分组只用来更新状态  数据的组件UUID是所属组件的UUID
                 gridFactory.Add(EDataType.ShortGuides, group.UUID, model.UUID);
                 //记录该组件被添加了数据 用来更新状态

@@ -357,7 +357,7 @@ namespace Editor.BLL.ImportExport.Import
 					newPlan.Tag = ETagType.Update;
 				}
 				// Remembers which existing records this import touched.
-				this.XuNfA4OABu.Add(newPlan.UUID);
+				this.planIdList.Add(newPlan.UUID);
 				DalFactory.EditorDB.Plan.SetParameter(updateCommand, ResourceStrings.Messages.GetString(12488), newPlan.UUID);
 				DalFactory.EditorDB.Plan.SetParameter(updateCommand, newPlan, updateColumns.ToArray());
 				DalFactory.EditorDB.Plan.ExecuteNonQuery(updateCommand);
@@ -437,7 +437,7 @@ namespace Editor.BLL.ImportExport.Import
 				DalFactory.EditorDB.Plan.SetParameter(insertCommand, newPlan);
 				DalFactory.EditorDB.Plan.ExecuteNonQuery(insertCommand);
 				// Maps the placeholder id -1 to itself.
-				this.Pj0fc0ILGm[-1L] = -1L;
+				this.planIdMap[-1L] = -1L;
 				GridIndexFactory.Add(EDataType.Plan, -1L, newPlan.UUID);
 				treeNodeFactory.Add(EDataType.Plan, -1L, newPlan.UUID, 0L, newPlan.Name, newPlan.Pause);
 				treeEditStatusFactory.Add(EDataType.Plan, -1L);
@@ -501,7 +501,7 @@ namespace Editor.BLL.ImportExport.Import
 				{
 					if (importSelectResult.Setting.ImportOpt == ImportOperat.Insert || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
-						result = AddGroup(importModel, connection, GridIndexFactory, treeNodeFactory, treeEditStatusFactory, parseGroup, repeatGroup, planModel);
+						result = InsertGroup(importModel, connection, GridIndexFactory, treeNodeFactory, treeEditStatusFactory, parseGroup, repeatGroup, planModel);
 					}
 				}
 			}

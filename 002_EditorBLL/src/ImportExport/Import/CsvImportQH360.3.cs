@@ -530,7 +530,7 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     keyword.Tag = ETagType.Update; //导入位OK的情况下，默认为Modify
                 }
-                hP8fBacktG.Add(keyword.UUID);
+                keywordIdList.Add(keyword.UUID);
                 DalFactory.EditorDB.Keyword.SetParameter(updateCmd, StringTable.StringTable.GetString(12488), keyword.UUID);
                 DalFactory.EditorDB.Keyword.SetParameter(updateCmd, keyword, updateColumns.ToArray());
                 DalFactory.EditorDB.Keyword.ExecuteNonQuery(updateCmd);

@@ -142,7 +142,7 @@ namespace Editor.BLL.ImportExport.Import
 						else
 						{
 							res.isError = true;
-							res.ErrorData = GetError(p.Line, item.Title, item.Data, ResLang.ImportError);
+							res.ErrorData = GetError(p.Line, item.Title, item.Data, Define.DIC["ImportError"]);
 							return res;
 						}
 					}
@@ -440,7 +440,7 @@ namespace Editor.BLL.ImportExport.Import
 					// The same ImportOpt rules as for ideas apply. New phones go to kQa8Psr5A5.
 					if (importSelectResult.Setting.ImportOpt == ImportOperat.Insert || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
 					{
-						res = kQa8Psr5A5(p, conn, indexTagFactory, editTagFactory, _imp_m, _old_m, _mg);
+						res = CreateKeywordsAddSql(p, conn, indexTagFactory, editTagFactory, _imp_m, _old_m, _mg);
 						return res;
 					}
 				}
@@ -493,7 +493,7 @@ namespace Editor.BLL.ImportExport.Import
 							else
 							{
 								res.isError = true;
-								res.ErrorData = GetError(p.Line, item.Title, item.Data, ResLang.ImportError);
+								res.ErrorData = GetError(p.Line, item.Title, item.Data, Define.DIC["ImportError"]);
 								return res;
 							}
 							break;

@@ -129,7 +129,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    oldsublink = BSublink.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, sublink.Repeat, new string[] { JW_Sublink.UUID, EDataType.UUID.ToString(), EDataType.Tag.ToString() });
+                    oldsublink = BSublink.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, sublink.Repeat, new string[] { JW_Sublink.UUID, JW_Sublink.UUID, JW_Sublink.Tag });
                 }
                 if (oldsublink == null)
                 {
@@ -188,7 +188,7 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     // The extra columns requested here are read from the existing window so the
                     // update path can use them alongside UUID and Tag.
-                    oldwindows = BWindows.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, windows.Repeat, new string[] { JW_Windows.UUID, EDataType.UUID.ToString(), EDataType.Tag.ToString(), StringTable.GetString(28908), StringTable.GetString(28924), StringTable.GetString(28940), StringTable.GetString(28956) });
+                    oldwindows = BWindows.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, windows.Repeat, new string[] { JW_Windows.UUID, JW_Windows.UUID, JW_Windows.Tag, StringTable.StringTable.GetString(28908), StringTable.StringTable.GetString(28924), StringTable.StringTable.GetString(28940), StringTable.StringTable.GetString(28956) });
                 }
                 // A window row updates an existing record only when one matches and FengwuOpt is
                 // Update. In every other case it is inserted, even when a match exists.
@@ -228,51 +228,51 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     switch (item.Column)
                     {
-                        case QH360ColumnName._PC_Name:
+                        case JW_Windows.Title1:
                             phone.Title1 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Desc:
+                        case JW_Windows.Description1:
                             phone.Description1 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show:
+                        case JW_Windows.Url1:
                             String temp1 = item.Data;
                             UrlCheck(ref temp1);
                             phone.Url1 = temp1;
                             break;
-                        case QH360ColumnName._PC_Name2:
+                        case JW_Windows.Title2:
                             phone.Title2 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Desc2:
+                        case JW_Windows.Description2:
                             phone.Description2 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show2:
+                        case JW_Windows.Url2:
                             String temp2 = item.Data;
                             UrlCheck(ref temp2);
                             phone.Url2 = temp2;
                             break;
-                        case QH360ColumnName._PC_Name3:
+                        case JW_Windows.Title3:
                             phone.Title3 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Desc3:
+                        case JW_Windows.Description3:
                             phone.Description3 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show3:
+                        case JW_Windows.Url3:
                             String temp3 = item.Data;
                             UrlCheck(ref temp3);
                             phone.Url3 = temp3;
                             break;
-                        case QH360ColumnName._PC_Name4:
+                        case JW_Windows.Title4:
                             phone.Title4 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Desc4:
+                        case JW_Windows.Description4:
                             phone.Description4 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show4:
+                        case JW_Windows.Url4:
                             String temp4 = item.Data;
                             UrlCheck(ref temp4);
                             phone.Url4 = temp4;
                             break;
-                        case QH360ColumnName._CH_PauseStatus:
+                        case JW_Windows.Pause:
                             EPause _openpause;
                             if (importHelper.IsPause(item.Data, out _openpause))
                             {
@@ -284,7 +284,7 @@ namespace Editor.BLL.ImportExport.Import
                                 // An unparseable pause value reports a Datatype error with the
                                 // column title and raw value and stops. Fields parsed so far are
                                 // left on the out object, but the caller discards it on error.
-                                M_ImportReport.ErrorData = GetError(CSVContext.Line, item.Title, item.Data, ValidErrorCodeHelper.Instance.Desc[ValidErrorCode.Datatype.ToString()]);
+                                M_ImportReport.ErrorData = GetError(CSVContext.Line, item.Title, item.Data, Define.DIC["Datatype"]);
                                 return M_ImportReport;
                             }
                             break;
@@ -317,15 +317,15 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     switch (item.Column)
                     {
-                        case QH360ColumnName._CH_ReservedString:
+                        case JW_Sublink.Desc:
                             phone.Desc = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show:
+                        case JW_Sublink.DescUrl:
                             String temp4 = item.Data;
                             UrlCheck(ref temp4);
                             phone.DescUrl = temp4;
                             break;
-                        case QH360ColumnName._CH_PauseStatus:
+                        case JW_Sublink.Pause:
                             EPause _openpause;
                             if (importHelper.IsPause(item.Data, out _openpause))
                             {
@@ -334,7 +334,7 @@ namespace Editor.BLL.ImportExport.Import
                             else
                             {
                                 M_ImportReport.isError = true;
-                                M_ImportReport.ErrorData = GetError(CSVContext.Line, item.Title, item.Data, ValidErrorCodeHelper.Instance.Desc[ValidErrorCode.Datatype.ToString()]);
+                                M_ImportReport.ErrorData = GetError(CSVContext.Line, item.Title, item.Data, Define.DIC["Datatype"]);
                                 return M_ImportReport;
                             }
                             break;
@@ -407,7 +407,7 @@ namespace Editor.BLL.ImportExport.Import
 
                 DalFactory.EditorDB.Sublink.SetParameter(m_KeywordsLogCommand, phone);
                 DalFactory.EditorDB.Sublink.ExecuteNonQuery(m_KeywordsLogCommand);
-                A2ufak3cJd[phone.GroupUUID] = phone.GroupUUID;
+                rowIdMap[phone.GroupUUID] = phone.GroupUUID;
                 gridindex.Add(EDataType.Sublink, _parentmgroup.UUID, phone.UUID);
                 treeStatus.Add(EDataType.Sublink, _parentmgroup.UUID);
                 return M_ImportReport;
@@ -433,7 +433,7 @@ namespace Editor.BLL.ImportExport.Import
                 // UUID, Tag and LocalStatus are always written, so the record stays addressed, its
                 // tag change is saved and its error status is refreshed even when the row has no
                 // other updatable column.
-                List<string> _updateCol = new List<string>() { EDataType.UUID.ToString(), EDataType.Tag.ToString(), EDataType.LocalStatus.ToString() };
+                List<string> _updateCol = new List<string>() { JW_Sublink.UUID, JW_Sublink.Tag, JW_Sublink.LocalStatus };
                 foreach (ImportDataModel item in CSVContext.Package)
                 {
                     if (ImportUpdateColumn.QH360Column.SublinkColumn.ContainsKey(item.Column))
@@ -523,11 +523,11 @@ namespace Editor.BLL.ImportExport.Import
 
                 // Only tag B moves to C on update. Every other stored tag is written back
                 // unchanged.
-                if (sublink.Tag == ETagType.B)
+                if (sublink.Tag == ETagType.Default)
                 {
-                    sublink.Tag = ETagType.C;
+                    sublink.Tag = ETagType.Update;
                 }
-                Reif8tG0nh.Add(sublink.UUID);
+                rowIdList.Add(sublink.UUID);
                 // UUID is set as its own parameter and then again with the column set. The WHERE
                 // key and the written values both come from the existing record's UUID.
                 DalFactory.EditorDB.Sublink.SetParameter(m_KeywordsLogCommand, JW_Sublink.UUID, sublink.UUID);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
+using Editor.Domain.Common.Import;
 namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
 {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -67,7 +68,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
             Factory.DalFactory.EditorDB.Windows.ExecuteNonQuery(com);
 
             // Keyed by the group UUID, so many windows under one group leave a single entry.
-            this.A2ufak3cJd[data.GroupUUID] = data.GroupUUID;
+            this.packageIdMap[data.GroupUUID] = data.GroupUUID;
 
             gridIndexFactory.Add(Domain.CommEnum.EDataType.Windows, parentData.UUID, data.UUID);
             treeEditStatus.Add(Domain.CommEnum.EDataType.Windows, parentData.UUID);

@@ -28,7 +28,7 @@ namespace Editor.BLL.ImportExport.Import
             // The report starts as a success. Only a bad pause value or an exception below sets
             // isError.
             ImportReportModel report = new ImportReportModel();
-            report.DataType = EDataType.Database;
+            report.DataType = EDataType.Guides;
             report.isError = false;
 
 
@@ -482,7 +482,7 @@ namespace Editor.BLL.ImportExport.Import
                             // This initial value never reaches the record. The out argument always
                             // replaces it, and Pause is assigned only when parsing succeeds. If no
                             // pause column is present, Pause keeps its default from MGuides.
-                            EPause outpause = EPause.MI1;
+                            EPause outpause = EPause.enable;
                             if (importHelper.IsPause(item.Data, out outpause))
                             {
                                 jW_Guides.Pause = outpause;

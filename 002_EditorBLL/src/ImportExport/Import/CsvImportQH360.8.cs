@@ -85,7 +85,7 @@ namespace Editor.BLL.ImportExport.Import
 				DalFactory.EditorDB.Guides.ExecuteNonQuery(s);
         // Records each group that received an inserted hotspot. The key and value are the same
         // UUID, so repeats collapse into one entry.
-        A2ufak3cJd[m.GroupUUID] = m.GroupUUID;
+        dataIdMap[m.GroupUUID] = m.GroupUUID;
 				e.Add(EDataType.Guides, p.UUID, m.UUID);
 				g.Add(EDataType.Guides, p.UUID);
         return q;
@@ -189,9 +189,9 @@ namespace Editor.BLL.ImportExport.Import
 
         
         // A record with no tag becomes a normal tag before saving.
-        if (m.Tag == ETagType.NoneTag)  // 赋予默认
+        if (m.Tag == ETagType.Default)  // 赋予默认
         {
-          m.Tag = ETagType.NormalTag;
+          m.Tag = ETagType.Update;
         }
         importedIdList.Add(m.UUID);
         DalFactory.EditorDB.Guides.SetParameter(s, "UUID", m.UUID);
@@ -258,7 +258,7 @@ namespace Editor.BLL.ImportExport.Import
         MLinks s = null;
         
         // Under a deleted group, no duplicate lookup is done, so the row is always inserted.
-        if (o.Tag == ETagType.DelTag)
+        if (o.Tag == ETagType.Delete)
         {
           s = null;
         }

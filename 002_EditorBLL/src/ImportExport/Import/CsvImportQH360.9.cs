@@ -90,7 +90,7 @@ namespace Editor.BLL.ImportExport.Import
 				DalFactory.EditorDB.Links.ExecuteNonQuery(insertCommand);
 
 				// Keyed by group UUID, so a group appears once however many rows are added to it.
-				A2ufak3cJd[links.GroupUUID] = links.GroupUUID;
+				columnIdMap[links.GroupUUID] = links.GroupUUID;
 				gridIndexFactory.Add(EDataType.Links, group.UUID, links.UUID);
 				treeEditStatusFactory.Add(EDataType.Links, group.UUID);
 
@@ -130,7 +130,7 @@ namespace Editor.BLL.ImportExport.Import
 
 				foreach (ImportDataModel importData in package.Package)
 				{
-					if (QH360Column.LinksColumn.ContainsKey(importData.Column))
+					if (ImportUpdateColumn.QH360Column.LinksColumn.ContainsKey(importData.Column))
 					{
 						_UpdateColumns.Add(importData.Column);
 					}
@@ -213,7 +213,7 @@ namespace Editor.BLL.ImportExport.Import
 				// kept.
 				if (links.Tag == ETagType.Default)
 				{
-					links.Tag = ETagType.UpdateByGd;
+					links.Tag = ETagType.Update;
 				}
 
 				columnIdList.Add(links.UUID);
@@ -275,7 +275,7 @@ namespace Editor.BLL.ImportExport.Import
 				MLists existingLists = null;
 				// A group tagged Create holds no stored rows yet, so the lookup is skipped and the
 				// row is always inserted.
-				if (group.Tag == ETagType.Create)
+				if (group.Tag == ETagType.Add)
 				{
 					existingLists = null;
 				}
@@ -286,7 +286,7 @@ namespace Editor.BLL.ImportExport.Import
 
 				// A match updates the existing row only in Append mode. In any other mode, or with
 				// no match, a new row is inserted.
-				if (existingLists != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Append)
+				if (existingLists != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Add)
 				{
 					report = ImportLists(package, connection, treeEditStatusFactory, lists, existingLists, group);
 				}
@@ -579,7 +579,7 @@ namespace Editor.BLL.ImportExport.Import
 				DalFactory.EditorDB.Lists.SetParameter(insertCommand, lists);
 				DalFactory.EditorDB.Lists.ExecuteNonQuery(insertCommand);
 
-				A2ufak3cJd[lists.GroupUUID] = lists.GroupUUID;
+				titleIdMap[lists.GroupUUID] = lists.GroupUUID;
 				gridIndexFactory.Add(EDataType.Lists, group.UUID, lists.UUID);
 				treeEditStatusFactory.Add(EDataType.Lists, group.UUID);
 

@@ -195,10 +195,10 @@ namespace Editor.BLL.ImportExport.Import
                     {
                         case EDataType.Plan:
                             // Only plans and groups are given the tree node factory.
-                            report = ImportPlan(dbHelper.Conn, server2, server1, editStatusFactory, package);
+                            report = DealPlan(dbHelper.Conn, server2, server1, editStatusFactory, package);
                             break;
                         case EDataType.Group:
-                            report = ImportGroup(dbHelper.Conn, server2, server1, editStatusFactory, package);
+                            report = DealGroup(dbHelper.Conn, server2, server1, editStatusFactory, package);
                             break;
                         case EDataType.Idea:
                             report = ImportIdea(dbHelper.Conn, server2, editStatusFactory, package);
@@ -344,10 +344,11 @@ namespace Editor.BLL.ImportExport.Import
                 using (CsvReader csv = new CsvReader(reader))
                 {
                     //容错处理
-                    csv.Configuration.ReadingExceptionOccurred = ex => ErrorHandler(ex, csv);
+                    csv.Configuration.ReadingExceptionOccurred = ex => { ErrorHandler(ex, csv); return false; };
                     csv.Configuration.Delimiter = delimiter;
+                    csv.Read();
                     csv.ReadHeader();
-                    string[] header = csv.FieldHeaders;
+                    string[] header = csv.Context.HeaderRecord;
                     // Without a header row no column can be mapped, so fail and release the
                     // worker.
                     if (header == null || header.Length == 0)

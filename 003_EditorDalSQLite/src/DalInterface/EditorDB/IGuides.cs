@@ -1,3 +1,4 @@
+using System.Data.Common;
 using Editor.DalInterface.Basic;
 
 namespace Editor.DalInterface.EditorDB
@@ -7,5 +8,8 @@ namespace Editor.DalInterface.EditorDB
     /// </summary>
     public interface IGuides : IBasic
     {
+        DbCommand GetUpdateCommand(DbConnection aConn, long aUUID, params string[] aValueColumns);
+
+        DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID);
     }
 }

@@ -28,5 +28,7 @@ namespace Editor.DalInterface.EditorDB
         /// 把所给各行的标签设为默认（参数 UUID 由调用方设置）
         /// </summary>
         DbCommand GetDefaultTagCommand(DbConnection aConn, List<long> aIndexs);
+
+        DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID);
     }
 }

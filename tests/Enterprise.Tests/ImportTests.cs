@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Editor.BLL.EditorDB;
+using Editor.BLL.Factory;
+using Editor.BLL.ImportExport.Import;
+using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
+using Editor.Domain.Common.Import;
+using Editor.Domain.Config;
+using Editor.Domain.EditorDB;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The 360 CSV import (CsvImportQH360) as the program would start it, over an account database in a temp folder.
+    /// A whole import cannot run here: the file check wants a hidden string in the header line, and every cell is
+    /// read under a hidden column key (README); what is tested is the import's own refusal path.
+    /// </summary>
+    [Collection("EditorDb")]
+    public class ImportTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N"));
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = "30001" };
+
+        public ImportTests()
+        {
+            EditorConfig.SysBaseFilePath = this._Dir;
+            BPlan.Insert(DalFactory.DBManager.DBConn.GetConn(this._Key), new List<MPlan>()
+            {
+                new MPlan() { UUID = 1, Name = "p1", Tag = ETagType.Default, Pause = EPause.enable, PriceRatio = 100 },
+            });
+        }
+
+        public void Dispose()
+        {
+            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            Directory.Delete(this._Dir, true);
+        }
+
+        private ImportResult Import(string aPath)
+        {
+            ImportSelectResult _Select = new ImportSelectResult() { CsvPath = aPath };
+            _Select.Setting.ImportOpt = ImportOperat.InsertUpdate;
+            CsvImportQH360 _Import = new CsvImportQH360(new TaskCommand() { Key = this._Key }, _Select);
+            // The constructor starts the worker, which takes the account's writer and waits for rows
+            Thread.Sleep(300);
+            Task<ImportResult> _Run = Task.Run(() => _Import.Import());
+            Assert.True(_Run.Wait(TimeSpan.FromSeconds(20)), "the import did not return");
+            return _Run.Result;
+        }
+
+        [Fact]
+        public void Import_MissingFile_IsRefusedRolledBackAndReleasesTheAccount()
+        {
+            ImportResult _First = Import(Path.Combine(this._Dir, "none.csv"));
+            Assert.False(_First.Result);
+            Assert.False(string.IsNullOrEmpty(_First.Message));
+
+            // The worker began its transaction in the constructor; the refusal must roll it back and free the account's
+            // writer, so the next write can take it, and the account keeps its rows.
+            Task _Write = Task.Run(() =>
+            {
+                DBHelper _Helper = new DBHelper(this._Key);
+                _Helper.BeginTransaction();
+                _Helper.Rollback();
+                _Helper.ReleaseWriter();
+            });
+            Assert.True(_Write.Wait(TimeSpan.FromSeconds(20)), "the import kept the account's writer");
+            Assert.Equal("p1", BPlan.GetByIndex(DalFactory.DBManager.DBConn.GetConn(this._Key), 1).Name);
+        }
+    }
+}
