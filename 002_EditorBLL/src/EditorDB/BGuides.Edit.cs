@@ -56,14 +56,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static void SetAddDefault(DBKey aKey, MGuides aSource)
         {
-            aSource.UUID = GuidFactory.GetGuid(aKey);
-            aSource.ID = 0;
-            aSource.ConflictsStatus = 0;
-            aSource.RepeatStatus = 0;
-            aSource.OnlineStatus = EOnlineStatus.None;
-            aSource.LocalStatus = string.Empty;
-            aSource.Tag = ETagType.Add;
-            aSource.LastUpdateTime = DateTime.Now;
+            ExtendAdRows.SetAddDefault(aKey, aSource);
         }
 
         /// <summary>

@@ -1,12 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using Editor.BLL.Factory;
-using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Enum;
-using Editor.Domain.SQL.Model;
 
 namespace Editor.BLL.EditorDB
 {
@@ -22,14 +16,7 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
-                List<SqlWhere> _Wheres = new List<SqlWhere>
-                {
-                    guidesDal.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.Repeat, aRepeat),
-                    guidesDal.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.PlanUUID, aPlanUuid),
-                    guidesDal.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.GroupUUID, aGroupUuid)
-                };
-                SqlColumn[] _Columns = aColumns.Select(c => new SqlColumn() { ColumnName = c, TableName = JW_Guides.TableName }).ToArray();
-                return ExtendAdRows.GetList<MGuides>(guidesDal, new DBHelper(aKey).Conn, _Wheres, _Columns).FirstOrDefault();
+                return ExtendAdRows.GetByRepeat<MGuides>(guidesDal, aKey, JW_Guides.TableName, aPlanUuid, aGroupUuid, aRepeat, aColumns);
             }
             catch (Exception ex)
             {

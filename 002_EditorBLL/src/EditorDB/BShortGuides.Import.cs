@@ -1,12 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using Editor.BLL.Factory;
-using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
-using Editor.Domain.SQL.Enum;
-using Editor.Domain.SQL.Model;
 
 namespace Editor.BLL.EditorDB
 {
@@ -22,14 +16,7 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
-                List<SqlWhere> _Wheres = new List<SqlWhere>
-                {
-                    guideDal.GetWhereEqual(ESqlConnectionSign.And, JW_ShortGuides.Repeat, aRepeat),
-                    guideDal.GetWhereEqual(ESqlConnectionSign.And, JW_ShortGuides.PlanUUID, aPlanUuid),
-                    guideDal.GetWhereEqual(ESqlConnectionSign.And, JW_ShortGuides.GroupUUID, aGroupUuid)
-                };
-                SqlColumn[] _Columns = aColumns.Select(c => new SqlColumn() { ColumnName = c, TableName = JW_ShortGuides.TableName }).ToArray();
-                return ExtendAdRows.GetList<MShortGuides>(guideDal, new DBHelper(aKey).Conn, _Wheres, _Columns).FirstOrDefault();
+                return ExtendAdRows.GetByRepeat<MShortGuides>(guideDal, aKey, JW_ShortGuides.TableName, aPlanUuid, aGroupUuid, aRepeat, aColumns);
             }
             catch (Exception ex)
             {
@@ -43,14 +30,7 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         public static void SetAddDefault(DBKey aKey, MShortGuides aSource)
         {
-            aSource.UUID = GuidFactory.GetGuid(aKey);
-            aSource.ID = 0;
-            aSource.ConflictsStatus = 0;
-            aSource.RepeatStatus = 0;
-            aSource.OnlineStatus = EOnlineStatus.None;
-            aSource.LocalStatus = string.Empty;
-            aSource.Tag = ETagType.Add;
-            aSource.LastUpdateTime = DateTime.Now;
+            ExtendAdRows.SetAddDefault(aKey, aSource);
         }
 
         /// <summary>

@@ -77,6 +77,36 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 按重复值取单元中的一行（所给列）；没有时为 null
+        /// </summary>
+        internal static T GetByRepeat<T>(IBasic aDal, DBKey aKey, string aTable, long aPlanUuid, long aGroupUuid, string aRepeat, string[] aColumns) where T : new()
+        {
+            List<SqlWhere> _Wheres = new List<SqlWhere>
+            {
+                aDal.GetWhereEqual(ESqlConnectionSign.And, "Repeat", aRepeat),
+                aDal.GetWhereEqual(ESqlConnectionSign.And, "PlanUUID", aPlanUuid),
+                aDal.GetWhereEqual(ESqlConnectionSign.And, "GroupUUID", aGroupUuid)
+            };
+            SqlColumn[] _Columns = aColumns.Select(c => new SqlColumn() { ColumnName = c, TableName = aTable }).ToArray();
+            return GetList<T>(aDal, new Factory.DBHelper(aKey).Conn, _Wheres, _Columns).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 新增的默认值（攻略、列表、短攻略）：新UUID、无ID、各状态清空、标为新增
+        /// </summary>
+        internal static void SetAddDefault(DBKey aKey, dynamic aSource)
+        {
+            aSource.UUID = Factory.GuidFactory.GetGuid(aKey);
+            aSource.ID = 0;
+            aSource.ConflictsStatus = 0;
+            aSource.RepeatStatus = 0;
+            aSource.OnlineStatus = EOnlineStatus.None;
+            aSource.LocalStatus = string.Empty;
+            aSource.Tag = ETagType.Add;
+            aSource.LastUpdateTime = DateTime.Now;
+        }
+
+        /// <summary>
         /// 各列写入其备份列（属性名加 Bak）
         /// </summary>
         internal static void UpdateBak(object aSource)
