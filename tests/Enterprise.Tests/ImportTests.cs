@@ -24,7 +24,8 @@ namespace Enterprise.Tests
     public class ImportTests : IDisposable
     {
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = "30001" };
+        private static int mAccount = 30000;
+        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Interlocked.Increment(ref mAccount).ToString() };
 
         public ImportTests()
         {
@@ -41,27 +42,31 @@ namespace Enterprise.Tests
             Directory.Delete(this._Dir, true);
         }
 
-        private ImportResult Import(string aPath)
+        private ImportResult Import(string aPath, bool aCancel = false)
         {
             ImportSelectResult _Select = new ImportSelectResult() { CsvPath = aPath };
             _Select.Setting.ImportOpt = ImportOperat.InsertUpdate;
-            CsvImportQH360 _Import = new CsvImportQH360(new TaskCommand() { Key = this._Key }, _Select);
+            TaskCommand _Command = new TaskCommand() { Key = this._Key };
+            CsvImportQH360 _Import = new CsvImportQH360(_Command, _Select);
             // The constructor starts the worker, which takes the account's writer and waits for rows
             Thread.Sleep(300);
+            _Command.IsCancel = aCancel;
             Task<ImportResult> _Run = Task.Run(() => _Import.Import());
             Assert.True(_Run.Wait(TimeSpan.FromSeconds(20)), "the import did not return");
             return _Run.Result;
         }
 
-        [Fact]
-        public void Import_MissingFile_IsRefusedRolledBackAndReleasesTheAccount()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Import_MissingFile_IsRefusedRolledBackAndReleasesTheAccount(bool aCancelled)
         {
-            ImportResult _First = Import(Path.Combine(this._Dir, "none.csv"));
+            ImportResult _First = Import(Path.Combine(this._Dir, "none.csv"), aCancelled);
             Assert.False(_First.Result);
             Assert.False(string.IsNullOrEmpty(_First.Message));
 
             // The worker began its transaction in the constructor; the refusal must roll it back and free the account's
-            // writer, so the next write can take it, and the account keeps its rows.
+            // writer, also when the task was cancelled (the end marker is still queued), and the account keeps its rows.
             Task _Write = Task.Run(() =>
             {
                 DBHelper _Helper = new DBHelper(this._Key);

@@ -330,9 +330,10 @@ namespace Editor.BLL.ImportExport.Import
                     }
                 }
 
-                // After cancellation the package is dropped instead of queued. If importQueue is
-                // null, every package is dropped.
-                if (taskCommand.IsCancel)
+                // After cancellation a row package is dropped instead of queued; the end marker
+                // (null) is still queued, or the worker would wait in Take for ever. If importQueue
+                // is null, every package is dropped.
+                if (taskCommand.IsCancel && package != null)
                 {
                     return;
                 }
