@@ -1,7 +1,7 @@
 namespace Editor.Domain.Common
 {
     /// <summary>
-    /// 扩展广告的固定取值
+    /// 固定取值与界面文字表（按键名取文字）。文字表不在代码库中：取值答键名本身
     /// </summary>
     public static class Define
     {
@@ -9,5 +9,12 @@ namespace Editor.Domain.Common
         /// 扩展广告下线时发送的状态（与短导航下线所发的 "0" 相同）
         /// </summary>
         public const string Offline = "0";
+
+        public static readonly TextTable DIC = new TextTable();
+
+        public class TextTable
+        {
+            public string this[string aKey] { get { return aKey; } }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using Bootstrap2;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,12 +12,6 @@ using Editor.Domain.Config;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Import;
-using Editor.Domain.Common.QH360.DataApi;
-using Editor.BLL.Import;
-using Editor.Domain.QH360.API;
-using Editor.BLL.ImportExport.QH360;
-using Editor.BLL.Export;
-using Editor.BLL.QH360.API;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
@@ -94,7 +89,7 @@ namespace Editor.BLL.ImportExport.Import
                 // and the message. Nothing is rethrown, so one bad row does not end the import.
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
 
@@ -109,7 +104,7 @@ namespace Editor.BLL.ImportExport.Import
             M_ImportReport.isError = false;
             try
             {
-                MGroup _parentmgroup = GetCachedGroup(CSVContext.ParentPlanName, CSVContext.ParentGroupName);
+                MGroup _parentmgroup = GetGroup(CSVContext.ParentPlanName, CSVContext.ParentGroupName);
                 // An empty row or a plan/group pair not found in the cache yields a non-error
                 // report and writes nothing.
                 if (CSVContext.Package == null || CSVContext.Package.Count == 0 || _parentmgroup == null)
@@ -128,25 +123,25 @@ namespace Editor.BLL.ImportExport.Import
                 BSublink.UpdateRepeat(sublink);
                 MSublink oldsublink = null;
                 // Under a group tagged A, no lookup is made and every row is treated as new.
-                if (_parentmgroup.Tag == ETagType.A)
+                if (_parentmgroup.Tag == ETagType.Add)
                 {
                     oldsublink = null;
                 }
                 else
                 {
-                    oldsublink = BSublink.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, sublink.Repeat, new string[] { LubanColumnName._UUID, EDataType.UUID.ToString(), EDataType.Tag.ToString() });
+                    oldsublink = BSublink.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, sublink.Repeat, new string[] { JW_Sublink.UUID, JW_Sublink.UUID, JW_Sublink.Tag });
                 }
                 if (oldsublink == null)
                 {
                     // With no existing match, a row is inserted only under Add or All. Under
                     // Update it returns a non-error report and nothing is written.
-                    if (importSelectResult.Setting.ImportOpt == ImportOperat.Add || importSelectResult.Setting.ImportOpt == ImportOperat.All)
+                    if (importSelectResult.Setting.ImportOpt == ImportOperat.Insert || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         M_ImportReport = CreateSublinkAddSql(CSVContext, dbconn, gridindex, treeStatus, sublink, _parentmgroup);
                         return M_ImportReport;
                     }
                 }
-                else if (importSelectResult.Setting.ImportOpt == ImportOperat.Update || importSelectResult.Setting.ImportOpt == ImportOperat.All)
+                else if (importSelectResult.Setting.ImportOpt == ImportOperat.Update || importSelectResult.Setting.ImportOpt == ImportOperat.InsertUpdate)
                 {
                     M_ImportReport = CreateSublinkUpdateSql(CSVContext, dbconn, treeStatus, sublink, oldsublink, _parentmgroup);
                     return M_ImportReport;
@@ -159,7 +154,7 @@ namespace Editor.BLL.ImportExport.Import
                 // propagating.
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
         }
@@ -172,7 +167,7 @@ namespace Editor.BLL.ImportExport.Import
             M_ImportReport.isError = false;
             try
             {
-                MGroup _parentmgroup = GetCachedGroup(CSVContext.ParentPlanName, CSVContext.ParentGroupName);
+                MGroup _parentmgroup = GetGroup(CSVContext.ParentPlanName, CSVContext.ParentGroupName);
                 if (CSVContext.Package == null || CSVContext.Package.Count == 0 || _parentmgroup == null)
                 {
                     return M_ImportReport;
@@ -185,7 +180,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 BWindows.UpdateRepeat(windows);
                 MWindows oldwindows = null;
-                if (_parentmgroup.Tag == ETagType.A)
+                if (_parentmgroup.Tag == ETagType.Add)
                 {
                     oldwindows = null;
                 }
@@ -193,11 +188,11 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     // The extra columns requested here are read from the existing window so the
                     // update path can use them alongside UUID and Tag.
-                    oldwindows = BWindows.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, windows.Repeat, new string[] { LubanColumnName._UUID, EDataType.UUID.ToString(), EDataType.Tag.ToString(), StringTable.GetString(28908), StringTable.GetString(28924), StringTable.GetString(28940), StringTable.GetString(28956) });
+                    oldwindows = BWindows.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, windows.Repeat, new string[] { JW_Windows.UUID, JW_Windows.UUID, JW_Windows.Tag, StringTable.StringTable.GetString(28908), StringTable.StringTable.GetString(28924), StringTable.StringTable.GetString(28940), StringTable.StringTable.GetString(28956) });
                 }
                 // A window row updates an existing record only when one matches and FengwuOpt is
                 // Update. In every other case it is inserted, even when a match exists.
-                if (oldwindows != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Update)
+                if (oldwindows != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Replace)
                 {
                     M_ImportReport = UpdateWindow(CSVContext, dbconn, treeStatus, windows, oldwindows, _parentmgroup);
                 }
@@ -211,7 +206,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
         }
@@ -233,53 +228,53 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     switch (item.Column)
                     {
-                        case QH360ColumnName._PC_Name:
+                        case JW_Windows.Title1:
                             phone.Title1 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Desc:
+                        case JW_Windows.Description1:
                             phone.Description1 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show:
+                        case JW_Windows.Url1:
                             String temp1 = item.Data;
-                            EnsurePrefix(ref temp1);
+                            UrlCheck(ref temp1);
                             phone.Url1 = temp1;
                             break;
-                        case QH360ColumnName._PC_Name2:
+                        case JW_Windows.Title2:
                             phone.Title2 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Desc2:
+                        case JW_Windows.Description2:
                             phone.Description2 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show2:
+                        case JW_Windows.Url2:
                             String temp2 = item.Data;
-                            EnsurePrefix(ref temp2);
+                            UrlCheck(ref temp2);
                             phone.Url2 = temp2;
                             break;
-                        case QH360ColumnName._PC_Name3:
+                        case JW_Windows.Title3:
                             phone.Title3 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Desc3:
+                        case JW_Windows.Description3:
                             phone.Description3 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show3:
+                        case JW_Windows.Url3:
                             String temp3 = item.Data;
-                            EnsurePrefix(ref temp3);
+                            UrlCheck(ref temp3);
                             phone.Url3 = temp3;
                             break;
-                        case QH360ColumnName._PC_Name4:
+                        case JW_Windows.Title4:
                             phone.Title4 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Desc4:
+                        case JW_Windows.Description4:
                             phone.Description4 = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show4:
+                        case JW_Windows.Url4:
                             String temp4 = item.Data;
-                            EnsurePrefix(ref temp4);
+                            UrlCheck(ref temp4);
                             phone.Url4 = temp4;
                             break;
-                        case QH360ColumnName._CH_PauseStatus:
+                        case JW_Windows.Pause:
                             EPause _openpause;
-                            if (wexfVdAmuK.LhSaQBkfVN(item.Data, out _openpause))
+                            if (importHelper.IsPause(item.Data, out _openpause))
                             {
                                 phone.Pause = _openpause;
                             }
@@ -289,7 +284,7 @@ namespace Editor.BLL.ImportExport.Import
                                 // An unparseable pause value reports a Datatype error with the
                                 // column title and raw value and stops. Fields parsed so far are
                                 // left on the out object, but the caller discards it on error.
-                                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, item.Title, item.Data, ValidErrorCodeHelper.Instance.Desc[ValidErrorCode.Datatype.ToString()]);
+                                M_ImportReport.ErrorData = GetError(CSVContext.Line, item.Title, item.Data, Define.DIC["Datatype"]);
                                 return M_ImportReport;
                             }
                             break;
@@ -303,7 +298,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
         }
@@ -322,24 +317,24 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     switch (item.Column)
                     {
-                        case QH360ColumnName._CH_ReservedString:
+                        case JW_Sublink.Desc:
                             phone.Desc = item.Data;
                             break;
-                        case QH360ColumnName._PC_Show:
+                        case JW_Sublink.DescUrl:
                             String temp4 = item.Data;
-                            EnsurePrefix(ref temp4);
+                            UrlCheck(ref temp4);
                             phone.DescUrl = temp4;
                             break;
-                        case QH360ColumnName._CH_PauseStatus:
+                        case JW_Sublink.Pause:
                             EPause _openpause;
-                            if (wexfVdAmuK.LhSaQBkfVN(item.Data, out _openpause))
+                            if (importHelper.IsPause(item.Data, out _openpause))
                             {
                                 phone.Pause = _openpause;
                             }
                             else
                             {
                                 M_ImportReport.isError = true;
-                                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, item.Title, item.Data, ValidErrorCodeHelper.Instance.Desc[ValidErrorCode.Datatype.ToString()]);
+                                M_ImportReport.ErrorData = GetError(CSVContext.Line, item.Title, item.Data, Define.DIC["Datatype"]);
                                 return M_ImportReport;
                             }
                             break;
@@ -353,7 +348,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
         }
@@ -412,7 +407,7 @@ namespace Editor.BLL.ImportExport.Import
 
                 DalFactory.EditorDB.Sublink.SetParameter(m_KeywordsLogCommand, phone);
                 DalFactory.EditorDB.Sublink.ExecuteNonQuery(m_KeywordsLogCommand);
-                A2ufak3cJd[phone.GroupUUID] = phone.GroupUUID;
+                rowIdMap[phone.GroupUUID] = phone.GroupUUID;
                 gridindex.Add(EDataType.Sublink, _parentmgroup.UUID, phone.UUID);
                 treeStatus.Add(EDataType.Sublink, _parentmgroup.UUID);
                 return M_ImportReport;
@@ -421,7 +416,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
 
@@ -438,7 +433,7 @@ namespace Editor.BLL.ImportExport.Import
                 // UUID, Tag and LocalStatus are always written, so the record stays addressed, its
                 // tag change is saved and its error status is refreshed even when the row has no
                 // other updatable column.
-                List<string> _updateCol = new List<string>() { EDataType.UUID.ToString(), EDataType.Tag.ToString(), EDataType.LocalStatus.ToString() };
+                List<string> _updateCol = new List<string>() { JW_Sublink.UUID, JW_Sublink.Tag, JW_Sublink.LocalStatus };
                 foreach (ImportDataModel item in CSVContext.Package)
                 {
                     if (ImportUpdateColumn.QH360Column.SublinkColumn.ContainsKey(item.Column))
@@ -528,21 +523,21 @@ namespace Editor.BLL.ImportExport.Import
 
                 // Only tag B moves to C on update. Every other stored tag is written back
                 // unchanged.
-                if (sublink.Tag == ETagType.B)
+                if (sublink.Tag == ETagType.Default)
                 {
-                    sublink.Tag = ETagType.C;
+                    sublink.Tag = ETagType.Update;
                 }
-                Reif8tG0nh.Add(sublink.UUID);
+                rowIdList.Add(sublink.UUID);
                 // UUID is set as its own parameter and then again with the column set. The WHERE
                 // key and the written values both come from the existing record's UUID.
-                DalFactory.EditorDB.Sublink.SetParameter(m_KeywordsLogCommand, LubanColumnName._UUID, sublink.UUID);
+                DalFactory.EditorDB.Sublink.SetParameter(m_KeywordsLogCommand, JW_Sublink.UUID, sublink.UUID);
                 DalFactory.EditorDB.Sublink.SetParameter(m_KeywordsLogCommand, sublink, _updateCol.ToArray());
                 DalFactory.EditorDB.Sublink.ExecuteNonQuery(m_KeywordsLogCommand);
                 // The default-tag command runs only when IgnoreTagCheck is 0. Otherwise the update
                 // writes just the selected columns.
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Sublink.SetParameter(m_DefaultTagLogCommand, LubanColumnName._UUID, sublink.UUID);
+                    DalFactory.EditorDB.Sublink.SetParameter(m_DefaultTagLogCommand, JW_Sublink.UUID, sublink.UUID);
                     DalFactory.EditorDB.Sublink.ExecuteNonQuery(m_DefaultTagLogCommand);
                 }
 
@@ -553,7 +548,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 M_ImportReport.isError = true;
-                M_ImportReport.ErrorData = CreateErrorModel(CSVContext.Line, null, null, ex.Message);
+                M_ImportReport.ErrorData = GetError(CSVContext.Line, null, null, ex.Message);
                 return M_ImportReport;
             }
 

@@ -1,7 +1,9 @@
+using Bootstrap2;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
+using Editor.Domain.Common.Import;
 namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
 {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -66,7 +68,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
             Factory.DalFactory.EditorDB.Windows.ExecuteNonQuery(com);
 
             // Keyed by the group UUID, so many windows under one group leave a single entry.
-            this.A2ufak3cJd[data.GroupUUID] = data.GroupUUID;
+            this.packageIdMap[data.GroupUUID] = data.GroupUUID;
 
             gridIndexFactory.Add(Domain.CommEnum.EDataType.Windows, parentData.UUID, data.UUID);
             treeEditStatus.Add(Domain.CommEnum.EDataType.Windows, parentData.UUID);
@@ -77,7 +79,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
         {
             Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             data2.isError = true;
-            data2.ErrorData = CreateErrorModel(importData.Line, null, null, ex.Message);
+            data2.ErrorData = GetError(importData.Line, null, null, ex.Message);
             return data2;
 
         }
@@ -206,7 +208,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
         {
             Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             data2.isError = true;
-            data2.ErrorData = CreateErrorModel(importData.Line, null, null, ex.Message);
+            data2.ErrorData = GetError(importData.Line, null, null, ex.Message);
             return data2;
         }
     }
@@ -221,7 +223,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
 
         try
         {
-            var parentGroup = GetCachedGroup(importData.ParentPlanName, importData.ParentGroupName);
+            var parentGroup = GetGroup(importData.ParentPlanName, importData.ParentGroupName);
             // An empty package or an unknown parent group returns a report with isError false, so
             // the row is skipped without an error.
             if (importData.Package == null || importData.Package.Count == 0 || parentGroup == null)
@@ -253,7 +255,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
 
             // 数据库中存在相应户型
             if (dbGuides != null
-                && importSelectResult.Setting.FengwuOpt == Domain.Common.Import.FengwuOperat.冲突时更新)
+                && importSelectResult.Setting.FengwuOpt == Domain.Common.Import.FengwuOperat.Replace)
             {
                 data = ImportGuideUpdate(importData, dbcon, treeEditStatus, importGuides, dbGuides, parentGroup);
             }
@@ -268,7 +270,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
         {
             Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             data.isError = true;
-            data.ErrorData = CreateErrorModel(importData.Line, null, null, ex.Message);
+            data.ErrorData = GetError(importData.Line, null, null, ex.Message);
             return data;
         }
     }
