@@ -24,6 +24,9 @@ namespace Editor.Domain.CommEnum
         Export = 4,
 
         [AttachBinderData("编辑")]
-        Edit = 5
+        Edit = 5,
+
+        [AttachBinderData("上传离线记录")]
+        UploadOfflineRecord = 6
     }
 }

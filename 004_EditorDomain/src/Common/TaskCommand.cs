@@ -18,6 +18,46 @@ namespace Editor.Domain.Common
         public event Action<TaskCommand, object> ReportMessageEvent;
 
         /// <summary>
+        /// 已取消（Cancel）
+        /// </summary>
+        public event Action<TaskCommand> CancelEvent;
+
+        /// <summary>
+        /// 已结束（任务，结果，消息，附带数据）
+        /// </summary>
+        public event Action<TaskCommand, bool?, string, object> CompleteEvent;
+
+        public TaskCommand()
+        {
+        }
+
+        /// <summary>
+        /// 后台任务（账户key，名称，工作，类型，是否不显示在任务列表：本程序没有任务列表，不用）；AsynExcute 时在后台执行工作
+        /// </summary>
+        public TaskCommand(DBKey aKey, string aName, Action<TaskCommand, object[]> aWork, Editor.Domain.CommEnum.ETaskType aTaskType, bool aHidden)
+        {
+            this.Key = aKey;
+            this.Name = aName;
+            this.Work = aWork;
+            this.TaskType = aTaskType;
+        }
+
+        /// <summary>
+        /// 任务名称
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// 任务类型
+        /// </summary>
+        public Editor.Domain.CommEnum.ETaskType TaskType { get; set; }
+
+        /// <summary>
+        /// 任务的工作（任务，参数）
+        /// </summary>
+        public Action<TaskCommand, object[]> Work { get; set; }
+
+        /// <summary>
         /// 任务所属的数据库（账户）
         /// </summary>
         public DBKey Key { get; set; }
@@ -82,6 +122,30 @@ namespace Editor.Domain.Common
             if (msg != null)
             {
                 this.ReportMessage(msg);
+            }
+            if (this.CompleteEvent != null)
+            {
+                this.CompleteEvent(this, sender as bool?, msg, aData);
+            }
+        }
+
+        /// <summary>
+        /// 在后台线程执行 Work
+        /// </summary>
+        public void AsynExcute(params object[] aArgs)
+        {
+            System.Threading.Tasks.Task.Run(() => this.Work(this, aArgs));
+        }
+
+        /// <summary>
+        /// 取消任务：工作在下一个检查点停下
+        /// </summary>
+        public void Cancel()
+        {
+            this.IsCancel = true;
+            if (this.CancelEvent != null)
+            {
+                this.CancelEvent(this);
             }
         }
     }

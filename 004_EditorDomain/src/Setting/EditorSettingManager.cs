@@ -8,6 +8,11 @@ namespace Editor.Domain.Setting
         public int IgnoreValidate { get; set; }
 
         public int ChosedAccount { get; set; } = 3;
+
+        /// <summary>
+        /// 账户按整个账户下载（上传检查据此选检查方式）
+        /// </summary>
+        public bool IsDownloadAllAccount { get; set; }
     }
 
     /// <summary>
@@ -23,6 +28,15 @@ namespace Editor.Domain.Setting
         public static EditorConfigSetting LoadEditorConfigSetting()
         {
             return SettingManager.Load<EditorConfigSetting>("EditorConfigSetting");
+        }
+
+        /// <summary>
+        /// 配置中的"整个账户下载"（没有配置文件时为否）
+        /// </summary>
+        public static bool IsDownloadAllAccount()
+        {
+            EditorConfigSetting _Setting = LoadEditorConfigSetting();
+            return _Setting != null && _Setting.IsDownloadAllAccount;
         }
     }
 }

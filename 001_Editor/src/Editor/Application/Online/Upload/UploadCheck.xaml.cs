@@ -1,3 +1,4 @@
+using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.BLL.Online.Upload;
 using Editor.Domain.CommEnum;
@@ -5,6 +6,7 @@ using Editor.Domain.Common;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.Config;
+using Editor.Domain.Setting;
 using Privonex.Tracking;
 using Privonex.Tracking.model;
 using Pro.Common;
@@ -109,7 +111,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error("LoadStateInfo", ex);
+                EditorLogger.Logger.Print.Error("LoadStateInfo", ex);
             }
         }
 
@@ -135,7 +137,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -160,7 +162,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -180,7 +182,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -200,7 +202,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
             finally
             {
@@ -238,7 +240,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -256,7 +258,7 @@ namespace Editor.Application.Online.Upload
                         {
                             UploadCheckView all = new UploadCheckView();
                             all.DataType = progress.DataType;
-                            all.DataTypeName = EnumExtensions.GetAttachBinderData(progress.DataType);
+                            all.DataTypeName = progress.DataType.GetAttachBinderData();
                             all.Errors = new List<UploadCheckErrorItem>();
                             all.FailCount = 0;
                             all.SuccessCount = 0;
@@ -307,7 +309,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -329,7 +331,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -350,7 +352,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -381,7 +383,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -405,7 +407,7 @@ namespace Editor.Application.Online.Upload
 
                 SetCheckStart();
 
-                mTaskStatus = ETaskStatus.Excuting;
+                mTaskStatus = ETaskStatus.Start;
                 // The check runs asynchronously; Upload and Previous stay disabled from
                 // SetCheckStart until SetCheckComplate.
                 mCheckTaskCmd = new TaskCommand(aDBKey, "上传离线记录任务", CheckTaskExecute, ETaskType.UploadOfflineRecord, true);
@@ -416,7 +418,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -428,15 +430,15 @@ namespace Editor.Application.Online.Upload
             {
                 // Cancels only a running check, so repeated calls or a call before any start do
                 // nothing.
-                if (mTaskStatus == ETaskStatus.Excuting)
+                if (mTaskStatus == ETaskStatus.Start)
                 {
                     mCheckTaskCmd.Cancel();
-                    mTaskStatus = ETaskStatus.Complete;
+                    mTaskStatus = ETaskStatus.End;
                 }
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -461,7 +463,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error("Button_OpenLog_Click：", ex);
+                EditorLogger.Logger.Print.Error("Button_OpenLog_Click：", ex);
             }
         }
 
@@ -481,7 +483,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -530,7 +532,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error("Button_Upload_Click上传出错：", ex);
+                EditorLogger.Logger.Print.Error("Button_Upload_Click上传出错：", ex);
             }
         }
 
@@ -567,7 +569,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -591,7 +593,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -608,7 +610,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
 
                 // A failed check is marked cancelled before completing, so the timer and report
                 // handlers stop treating it as still running.
@@ -640,11 +642,11 @@ namespace Editor.Application.Online.Upload
                 SetReportData();
                 SetCheckComplate();
 
-                mTaskStatus = ETaskStatus.Complete;
+                mTaskStatus = ETaskStatus.End;
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         private void CheckTaskReportValue(TaskCommand atask, double value, double total, object Message)
@@ -721,7 +723,7 @@ namespace Editor.Application.Online.Upload
             }
             catch (Exception ex)
             {
-                LogManager.Factory.GetLogger().Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
     }

@@ -1,5 +1,6 @@
 using Editor.Application.Logging;
 using Editor.Application.Manager;
+using Editor.Application.Online.Upload;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Pro.Common;
@@ -122,11 +123,17 @@ namespace Editor.Application.Operate.ActionPanel
         }
 
         /// <summary>
-        /// 上传：上传检查（UploadCheckData、UploadCheck）尚未在构建中，只记日志
+        /// 上传：选中行（aAll 为表格中全部行）连同账户交上传窗口，先做上传检查（UploadCheck）
         /// </summary>
         public void DirectUpload(bool aAll)
         {
-            EditorLogger.Logger.Print.Error(new NotSupportedException("upload: " + this.mWork.DataType));
+            DBKey _Key = this.GetKey == null ? null : this.GetKey();
+            if (_Key == null)
+            {
+                return;
+            }
+            List<long> _Uuids = aAll ? (this.GetAllUuid == null ? null : this.GetAllUuid()) : this.Selected();
+            UploadCheckWindow.ShowCheck(_Key, UploadCheckWork.ToSelectResult(this.mWork.DataType, _Uuids), Window.GetWindow(this.mControl));
         }
 
         /// <summary>
