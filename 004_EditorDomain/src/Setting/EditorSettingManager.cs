@@ -25,11 +25,6 @@ namespace Editor.Domain.Setting
             return SettingManager.Load<UploadSetting>("UploadSetting");
         }
 
-        public static EditorConfigSetting LoadEditorConfigSetting()
-        {
-            return SettingManager.Load<EditorConfigSetting>("EditorConfigSetting");
-        }
-
         /// <summary>
         /// 配置中的"整个账户下载"（没有配置文件时为否）
         /// </summary>
@@ -37,6 +32,11 @@ namespace Editor.Domain.Setting
         {
             EditorConfigSetting _Setting = LoadEditorConfigSetting();
             return _Setting != null && _Setting.IsDownloadAllAccount;
+        }
+
+        public static EditorConfigSetting LoadEditorConfigSetting()
+        {
+            return SettingManager.Load<EditorConfigSetting>("EditorConfigSetting");
         }
     }
 }
