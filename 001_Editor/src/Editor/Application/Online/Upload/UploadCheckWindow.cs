@@ -59,7 +59,7 @@ namespace Editor.Application.Online.Upload
     public static class UploadCheckWork
     {
         /// <summary>
-        /// 一页的行（该页的数据类型与行 UUID）连同账户本身（账户页的修改没有自己的上传），不含下级数据
+        /// 一页的行（该页的数据类型与行 UUID）连同账户（检查先确认账户在其数据库中），不含下级数据
         /// </summary>
         public static UploadSelectResult ToSelectResult(EDataType aDataType, List<long> aUuids)
         {
