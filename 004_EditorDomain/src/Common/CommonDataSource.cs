@@ -179,6 +179,18 @@ namespace Editor.Domain.Common
 
         public static ObservableCollection<CommonControlItem> KeywordMobileOnlineStatus = OnlineStatusSource(450, 499);
 
+        /// <summary>
+        /// 关键词计算机、移动排名的位置（排名文字的开头，如“左3”的“左”；计算机未上榜为“无”）
+        /// </summary>
+        public static ObservableCollection<CommonControlItem> PCRankSource = RankSource(EPostionType.Left, EPostionType.Right, EPostionType.None);
+
+        public static ObservableCollection<CommonControlItem> MoRankSource = RankSource(EPostionType.Left, EPostionType.Right);
+
+        private static ObservableCollection<CommonControlItem> RankSource(params EPostionType[] aTypes)
+        {
+            return new ObservableCollection<CommonControlItem>(aTypes.Select(t => new CommonControlItem() { Text = t.GetAttachBinderData(), Value = t.GetAttachBinderData() }));
+        }
+
         public static ObservableCollection<CommonControlItem> IdeaOnlineStatus = OnlineStatusSource(500, 549);
 
         public static ObservableCollection<CommonControlItem> IdeaMobileOnlineStatus = OnlineStatusSource(550, 599);

@@ -147,5 +147,18 @@ namespace Editor.Domain.EditorDB
         public void SqlSetRankRegion(object aValue) { this.RankRegion = MyConvert.ToStr(aValue); }
         public void SqlSetTab(object aValue) { this.Tab = MyConvert.ToStr(aValue); }
         #endregion
+
+        /// <summary>
+        /// 表格中的选中标记（不是表的列）
+        /// </summary>
+        public bool ProSelected { get; set; }
+
+        /// <summary>
+        /// 取 aSource 的值（表格刷新时更新已显示的行）
+        /// </summary>
+        public void Copy(MKeyword aSource)
+        {
+            Editor.Domain.Common.ModelCopy.CopyProperties(aSource, this);
+        }
     }
 }

@@ -24,5 +24,10 @@ namespace Editor.Domain.Setting
         {
             return SettingManager.Load<EditorConfigSetting>("EditorConfigSetting");
         }
+
+        public static DelRepeatKeywordSetting LoadDelRepeatKeywordSetting()
+        {
+            return SettingManager.Load<DelRepeatKeywordSetting>("DelRepeatKeywordSetting");
+        }
     }
 }

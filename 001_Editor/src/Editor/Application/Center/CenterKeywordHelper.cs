@@ -16,10 +16,10 @@ using Editor.Application.AppSystem;
 using Editor.Application.Center.Convert;
 using Editor.Application.Command;
 using Editor.Application.CustomControls.CustomDataGrid;
+using Editor.Application.Logging;
 using Editor.Application.ExControls.UserControls.Filter;
 using Editor.Application.Manager;
 using Editor.Application.Operate.ActionPanel;
-using Editor.Application.Operate.Add;
 using Editor.Application.Operate.EditPanel;
 using Editor.Application.Search;
 using Editor.BLL.EditorDB;
@@ -275,65 +275,65 @@ namespace Editor.Application.Center
                 var hotkey = HotkeyManager.GetHotkey(DictionaryKeys.DLHT_KEY_WORD_SELECTALL);
                 if (hotkey != null)
                 {
-                    _keywordPanel.InputBinding_SelectALL.Command = m_SelectALLCommand;
-                    _keywordPanel.InputBinding_SelectALL.Executed += DoSelectALLCommand;
-                    _keywordPanel.RoutedUICommand_SelectALL.Key = hotkey.Key;
-                    _keywordPanel.RoutedUICommand_SelectALL.Modifiers = hotkey.Modifier;
-                    _keywordPanel.RoutedUICommand_SelectALL.Command = _keywordPanel.InputBinding_SelectALL.Command;
+                    _keywordPanel.CommandBinding_SelectAll.Command = m_SelectALLCommand;
+                    _keywordPanel.CommandBinding_SelectAll.Executed += DoSelectALLCommand;
+                    _keywordPanel.KeyBinding_SelectAll.Key = hotkey.Key;
+                    _keywordPanel.KeyBinding_SelectAll.Modifiers = hotkey.Modifier;
+                    _keywordPanel.KeyBinding_SelectAll.Command = _keywordPanel.CommandBinding_SelectAll.Command;
                 }
                 hotkey = HotkeyManager.GetHotkey(DictionaryKeys.DLHT_KEY_WORD_ADD);
                 if (hotkey != null)
                 {
-                    _keywordPanel.InputBinding_Add.Command = m_AddCommand;
-                    _keywordPanel.InputBinding_Add.Executed += DoAddCommand;
-                    _keywordPanel.RoutedUICommand_Add.Key = hotkey.Key;
-                    _keywordPanel.RoutedUICommand_Add.Modifiers = hotkey.Modifier;
-                    _keywordPanel.RoutedUICommand_Add.Command = _keywordPanel.InputBinding_Add.Command;
+                    _keywordPanel.CommandBinding_Redo.Command = m_AddCommand;
+                    _keywordPanel.CommandBinding_Redo.Executed += DoAddCommand;
+                    _keywordPanel.KeyBinding_Redo.Key = hotkey.Key;
+                    _keywordPanel.KeyBinding_Redo.Modifiers = hotkey.Modifier;
+                    _keywordPanel.KeyBinding_Redo.Command = _keywordPanel.CommandBinding_Redo.Command;
                 }
                 hotkey = HotkeyManager.GetHotkey(DictionaryKeys.DLHT_KEY_WORD_DELETE);
                 if (hotkey != null)
                 {
-                    _keywordPanel.InputBinding_Delete.Command = m_DeleteCommand;
-                    _keywordPanel.InputBinding_Delete.Executed += DoDeleteCommand;
-                    _keywordPanel.RoutedUICommand_Delete.Key = hotkey.Key;
-                    _keywordPanel.RoutedUICommand_Delete.Modifiers = hotkey.Modifier;
-                    _keywordPanel.RoutedUICommand_Delete.Command = _keywordPanel.InputBinding_Delete.Command;
+                    _keywordPanel.CommandBinding_Delete.Command = m_DeleteCommand;
+                    _keywordPanel.CommandBinding_Delete.Executed += DoDeleteCommand;
+                    _keywordPanel.KeyBinding_Delete.Key = hotkey.Key;
+                    _keywordPanel.KeyBinding_Delete.Modifiers = hotkey.Modifier;
+                    _keywordPanel.KeyBinding_Delete.Command = _keywordPanel.CommandBinding_Delete.Command;
                 }
                 hotkey = HotkeyManager.GetHotkey(DictionaryKeys.DLHT_KEY_WORD_RESTORE);
                 if (hotkey != null)
                 {
-                    _keywordPanel.InputBinding_Restore.Command = m_RestoreCommand;
-                    _keywordPanel.InputBinding_Restore.Executed += DoRestoreCommand;
-                    _keywordPanel.RoutedUICommand_Restore.Key = hotkey.Key;
-                    _keywordPanel.RoutedUICommand_Restore.Modifiers = hotkey.Modifier;
-                    _keywordPanel.RoutedUICommand_Restore.Command = _keywordPanel.InputBinding_Restore.Command;
+                    _keywordPanel.CommandBinding_Undo.Command = m_RestoreCommand;
+                    _keywordPanel.CommandBinding_Undo.Executed += DoRestoreCommand;
+                    _keywordPanel.KeyBinding_Undo.Key = hotkey.Key;
+                    _keywordPanel.KeyBinding_Undo.Modifiers = hotkey.Modifier;
+                    _keywordPanel.KeyBinding_Undo.Command = _keywordPanel.CommandBinding_Undo.Command;
                 }
                 hotkey = HotkeyManager.GetHotkey(DictionaryKeys.DLHT_KEY_WORD_COPY);
                 if (hotkey != null)
                 {
-                    _keywordPanel.InputBinding_Copy.Command = m_CopyCommand;
-                    _keywordPanel.InputBinding_Copy.Executed += DoCopyCommand;
-                    _keywordPanel.RoutedUICommand_Copy.Key = hotkey.Key;
-                    _keywordPanel.RoutedUICommand_Copy.Modifiers = hotkey.Modifier;
-                    _keywordPanel.RoutedUICommand_Copy.Command = _keywordPanel.InputBinding_Copy.Command;
+                    _keywordPanel.CommandBinding_Copy.Command = m_CopyCommand;
+                    _keywordPanel.CommandBinding_Copy.Executed += DoCopyCommand;
+                    _keywordPanel.KeyBinding_Copy.Key = hotkey.Key;
+                    _keywordPanel.KeyBinding_Copy.Modifiers = hotkey.Modifier;
+                    _keywordPanel.KeyBinding_Copy.Command = _keywordPanel.CommandBinding_Copy.Command;
                 }
                 hotkey = HotkeyManager.GetHotkey(DictionaryKeys.DLHT_KEY_WORD_PASTE);
                 if (hotkey != null)
                 {
-                    _keywordPanel.InputBinding_Paste.Command = m_PasteCommand;
-                    _keywordPanel.InputBinding_Paste.Executed += DoPasteCommand;
-                    _keywordPanel.RoutedUICommand_Paste.Key = hotkey.Key;
-                    _keywordPanel.RoutedUICommand_Paste.Modifiers = hotkey.Modifier;
-                    _keywordPanel.RoutedUICommand_Paste.Command = _keywordPanel.InputBinding_Paste.Command;
+                    _keywordPanel.CommandBinding_Paste.Command = m_PasteCommand;
+                    _keywordPanel.CommandBinding_Paste.Executed += DoPasteCommand;
+                    _keywordPanel.KeyBinding_Paste.Key = hotkey.Key;
+                    _keywordPanel.KeyBinding_Paste.Modifiers = hotkey.Modifier;
+                    _keywordPanel.KeyBinding_Paste.Command = _keywordPanel.CommandBinding_Paste.Command;
                 }
                 hotkey = HotkeyManager.GetHotkey(DictionaryKeys.DLHT_KEY_WORD_CUT);
                 if (hotkey != null)
                 {
-                    _keywordPanel.InputBinding_Cut.Command = m_CutCommand;
-                    _keywordPanel.InputBinding_Cut.Executed += DoCutCommand;
-                    _keywordPanel.RoutedUICommand_Cut.Key = hotkey.Key;
-                    _keywordPanel.RoutedUICommand_Cut.Modifiers = hotkey.Modifier;
-                    _keywordPanel.RoutedUICommand_Cut.Command = _keywordPanel.InputBinding_Cut.Command;
+                    _keywordPanel.CommandBinding_Cut.Command = m_CutCommand;
+                    _keywordPanel.CommandBinding_Cut.Executed += DoCutCommand;
+                    _keywordPanel.KeyBinding_Cut.Key = hotkey.Key;
+                    _keywordPanel.KeyBinding_Cut.Modifiers = hotkey.Modifier;
+                    _keywordPanel.KeyBinding_Cut.Command = _keywordPanel.CommandBinding_Cut.Command;
                 }
 
                 #endregion
@@ -361,7 +361,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -409,7 +409,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -426,7 +426,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -443,7 +443,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         private void DeleteReAdd_Click(object sender, RoutedEventArgs e)
@@ -454,7 +454,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -470,7 +470,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         /// <summary>
@@ -486,7 +486,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -503,7 +503,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -520,7 +520,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -537,7 +537,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(LanguageDict.Operation.LookingRank_Failed, ex);
+                EditorLogger.Logger.Print.Error(LanguageDict.Operation.LookingRank_Failed, ex);
             }
         }
 
@@ -554,7 +554,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(LanguageDict.Operation.QueryPrice_Failed, ex);
+                EditorLogger.Logger.Print.Error(LanguageDict.Operation.QueryPrice_Failed, ex);
             }
         }
 
@@ -567,7 +567,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -584,7 +584,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -596,7 +596,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -608,7 +608,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -620,7 +620,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -632,7 +632,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -849,7 +849,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -866,7 +866,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -883,7 +883,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -908,7 +908,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -942,7 +942,7 @@ namespace Editor.Application.Center
             catch
             (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -962,7 +962,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -987,7 +987,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1016,7 +1016,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1038,7 +1038,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1060,7 +1060,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1178,7 +1178,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1265,7 +1265,7 @@ namespace Editor.Application.Center
                                 if (_keywordPanel.RMobileAvgPosition.Visibility != Visibility.Visible)
                                     _keywordPanel.RMobileAvgPosition.Visibility = Visibility.Visible;
                                 break;
-                            case EDeviceType.PCMobile:
+                            case EDeviceType.All:
                                 if(_keywordPanel.RAvgPosition.Visibility!=Visibility.Visible)
                                 _keywordPanel.RAvgPosition.Visibility = Visibility.Visible;
                                 if(_keywordPanel.RMobileAvgPosition.Visibility!=Visibility.Visible)
@@ -1283,7 +1283,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1300,7 +1300,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1317,7 +1317,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1347,7 +1347,7 @@ namespace Editor.Application.Center
                         //设置默认值
                         delRepeatSetting.IsSameMode = false;
                         delRepeatSetting.IsSamePhrash = false;
-                        delRepeatSetting.TargetType = EDataType.Unit;
+                        delRepeatSetting.TargetType = EDataType.Group;
                         delRepeatSetting.IsUnShowDeleatedKeyword = false;
                         delRepeatSetting.IsUnShowPausedKeyword = false;
                         delRepeatSetting.IsSaveAllInGroup = true;
@@ -1365,7 +1365,7 @@ namespace Editor.Application.Center
                     DeleteCommand.RepeatKeyword(m_pDBKey, mRecordReportFilter, m_RecordWhere, targetType, delRepeatSetting);
                 }
             }
-            catch (Exception ex) { LoggingHelper.DefaultLogger.Print.Error(ex); }
+            catch (Exception ex) { EditorLogger.Logger.Print.Error(ex); }
         }
 
         private void AdvancedSearch_SelectionChanged(CommonControlItem aItem)
@@ -1378,7 +1378,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(LanguageDict.Similar.InvalidHighSearch, ex);
+                EditorLogger.Logger.Print.Error(LanguageDict.Similar.InvalidHighSearch, ex);
             }
         }
 
@@ -1417,7 +1417,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1437,7 +1437,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1450,7 +1450,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1473,7 +1473,7 @@ namespace Editor.Application.Center
             }
             else
             {
-                searchItem.TableName = MKeyword.TableName;
+                searchItem.TableName = JW_Keyword.TableName;
             }
             searchItem.SearchName = aKey; //搜索文字对应的列
             searchItem.SearchType = EDataType.Keyword; //对应的单元 当前默认关键词
@@ -1514,7 +1514,7 @@ namespace Editor.Application.Center
                     }
 
                     break;
-                case ESqlSearchSign.Between:
+                case ESqlSearchSign.BetweenAnd:
                     if (searchItem.ValueList.Count > 1)
                     {
                         des = string.Format(LanguageDict.Filter.Between, aCondition, searchItem.TextList[0],
@@ -1572,7 +1572,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1587,7 +1587,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1657,7 +1657,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1678,7 +1678,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1699,7 +1699,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1752,7 +1752,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1785,7 +1785,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1808,32 +1808,32 @@ namespace Editor.Application.Center
                 {
                     m_Sorts = new List<SqlSort>();
                     //排序设置
-                    var eSqlOrder = ESqlOrder.ASC;
+                    var eSqlOrder = ESqlOrder.Asc;
                     switch (direction)
                     {
                         case ListSortDirection.Ascending:
-                            eSqlOrder = ESqlOrder.ASC;
+                            eSqlOrder = ESqlOrder.Asc;
                             break;
                         case ListSortDirection.Descending:
-                            eSqlOrder = ESqlOrder.DESC;
+                            eSqlOrder = ESqlOrder.Desc;
                             break;
                         default:
-                            eSqlOrder = ESqlOrder.ASC;
+                            eSqlOrder = ESqlOrder.Asc;
                             break;
                     }
                     //状态排序
                     if (columnName == LanguageDict.Similar.KeywordStatus)
                     {
                         var sqlSort = new SqlSort();
-                        sqlSort.ColumnName = WordStatusSql.StatusSql1;
+                        sqlSort.ColumnName = JW_Keyword.OnlineStatus;
                         sqlSort.Order = eSqlOrder;
-                        sqlSort.TableName = MKeyword.TableName;
+                        sqlSort.TableName = JW_Keyword.TableName;
                         m_Sorts.Add(sqlSort);
 
                         var sqlSort1 = new SqlSort();
-                        sqlSort1.ColumnName = WordStatusSql.StatusSql2;
+                        sqlSort1.ColumnName = JW_Keyword.MobileOnlineStatus;
                         sqlSort1.Order = eSqlOrder;
-                        sqlSort1.TableName = MKeyword.TableName;
+                        sqlSort1.TableName = JW_Keyword.TableName;
                         m_Sorts.Add(sqlSort1);
                     }
                      //添加默认排序
@@ -1854,7 +1854,7 @@ namespace Editor.Application.Center
                          }
                          else
                          {
-                             sqlSort.TableName = MKeyword.TableName;
+                             sqlSort.TableName = JW_Keyword.TableName;
                          }
 
                          m_Sorts.Add(sqlSort);
@@ -1866,7 +1866,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1884,7 +1884,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1899,7 +1899,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1914,7 +1914,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1925,11 +1925,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.Copy();
+                _keywordAction.DirectCopy();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1940,11 +1940,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.Cut();
+                _keywordAction.DirectCut();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1955,22 +1955,22 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.Delete();
+                _keywordAction.DirectDelete();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         private void DeleteReAddItem()
         {
             try
             {
-                _keywordAction.DeleteReAdd();
+                _keywordAction.DirectDeleteReAdd();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1981,11 +1981,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.ExportMenuClick();
+                _keywordAction.DirectExport();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -1996,11 +1996,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.Paste();
+                _keywordAction.DirectPaste();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2015,7 +2015,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2030,7 +2030,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2041,11 +2041,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.NowUpLoad();
+                _keywordAction.DirectUpload(false);
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2123,7 +2123,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2150,7 +2150,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2161,11 +2161,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.Add();
+                _keywordAction.DirectAdd();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2173,11 +2173,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.Copy();
+                _keywordAction.DirectCopy();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2185,11 +2185,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.Cut();
+                _keywordAction.DirectCut();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2197,11 +2197,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.Delete();
+                _keywordAction.DirectDelete();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2209,11 +2209,11 @@ namespace Editor.Application.Center
         {
             try
             {
-                _keywordAction.Paste();
+                _keywordAction.DirectPaste();
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2225,7 +2225,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2237,7 +2237,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
         #endregion 右键菜单
@@ -2262,7 +2262,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2300,7 +2300,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error(ex);
+                EditorLogger.Logger.Print.Error(ex);
             }
         }
 
@@ -2317,7 +2317,7 @@ namespace Editor.Application.Center
             }
             catch (Exception ex)
             {
-                LoggingHelper.DefaultLogger.Print.Error("重置列失败", ex);
+                EditorLogger.Logger.Print.Error("重置列失败", ex);
             }
         }
 
@@ -2405,7 +2405,7 @@ namespace Editor.Application.Center
             catch (Exception ex)
             {
 
-                LoggingHelper.DefaultLogger.Print.Error("表格列头设置", ex);
+                EditorLogger.Logger.Print.Error("表格列头设置", ex);
             }
         }
 

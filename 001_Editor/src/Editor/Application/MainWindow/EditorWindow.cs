@@ -93,7 +93,10 @@ namespace Editor.Application.MainWindow
             CenterShortGuides _ShortGuides = new CenterShortGuides();
             CenterShortGuidesHelper _ShortGuidesHelper = new CenterShortGuidesHelper(_ShortGuides);
             this.AddCenter(EDataType.ShortGuides.GetAttachBinderData(), _ShortGuides, _ShortGuidesHelper.ToDisplayCenter);
-            // 创意、子链、电话、橱窗、长子链页（长子链页没有 Helper：表格不加载，见 README）
+            // 关键词、创意、子链、电话、橱窗、长子链页（长子链页没有 Helper：表格不加载，见 README）
+            CenterKeyword _Keyword = new CenterKeyword();
+            CenterKeywordHelper _KeywordHelper = new CenterKeywordHelper(_Keyword);
+            this.AddCenter(EDataType.Keyword.GetAttachBinderData(), _Keyword, _KeywordHelper.ToDisplayCenter);
             CenterIdea _Idea = new CenterIdea();
             CenterIdeaHelper _IdeaHelper = new CenterIdeaHelper(_Idea);
             this.AddCenter(EDataType.Idea.GetAttachBinderData(), _Idea, _IdeaHelper.ToDisplayCenter);

@@ -21,6 +21,14 @@ namespace Editor.Application.Manager
         }
 
         /// <summary>
+        /// 删除重复关键词的权限
+        /// </summary>
+        public static bool Permission_RepeatKeyword(object aOwner, bool aShowTip)
+        {
+            return HasEditorPermission();
+        }
+
+        /// <summary>
         /// 用户有未到期的编辑器权限
         /// </summary>
         private static bool HasEditorPermission()

@@ -1,10 +1,11 @@
-using Editor.Application.Logging;
+using Editor.Application.Command;
 using Editor.BLL.EditorDB;
 using Editor.Domain.CommEnum;
+using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
-using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 namespace Editor.Application.Operate.ActionPanel
 {
     /// <summary>
@@ -19,17 +20,24 @@ namespace Editor.Application.Operate.ActionPanel
     /// </summary>
     public class SublinkActionHelper : ObjectActionHelper
     {
+        private readonly SublinkAction mSublinkControl;
+
         public SublinkActionHelper(SublinkAction aControl)
             : base(aControl, new SublinkActionWork())
         {
+            this.mSublinkControl = aControl;
         }
 
         /// <summary>
-        /// 子链页的下载热键：下载窗口（Command/DownloadCommand.ShowDownloadSelect）尚未在构建中，只记日志
+        /// 子链页的下载热键：当前账户的下载窗口（DownloadCommand.ShowDownloadSelect，同编辑器的下载按钮）
         /// </summary>
         public void Download()
         {
-            EditorLogger.Logger.Print.Error(new NotSupportedException("download: " + EDataType.Sublink));
+            DBKey _Key = this.GetKey == null ? null : this.GetKey();
+            if (_Key != null)
+            {
+                DownloadCommand.ShowDownloadSelect(_Key, Window.GetWindow(this.mSublinkControl));
+            }
         }
     }
 
