@@ -15,7 +15,11 @@ namespace Pro.Common.Tools
         CustomError,
         Zip,
         Gzip,
-        Json
+        Json,
+        /// <summary>
+        /// 平台给出的账户待切换文件（账户与预选账户之间切换中）；其格式不明，GetFileExtension 不会识别出它
+        /// </summary>
+        ExcPendingAccount
     }
 
     /// <summary>

@@ -169,7 +169,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -187,7 +187,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             {
                 // Must be set before the progress thread starts. The thread's loop runs until the
                 // step becomes Complete.
-                _CurrentValueStep = DownloadReportValueStep.WaitDownload;
+                _CurrentValueStep = DownloadReportValueStep.SendReques;
                 // The thread is created once per instance. A second call to Download reuses the
                 // flag and starts no second thread.
                 if (_ValueCalculateThread == null)
@@ -203,34 +203,34 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 long ID = MyConvert.ToLong(_TaskComm.Key.Key);
                 if (!_SetToken("报告下载进程开始启动", ID))
                 {
-                    return EDownloadResult.Cancel;
+                    return EDownloadResult.Fail;
                 }
 
                 if (!_GetAllPlan("任务初始化"))
                 {
-                    return EDownloadResult.Cancel;
+                    return EDownloadResult.Fail;
                 }
 
 
-                _CurrentValueStep = DownloadReportValueStep.Init;
+                _CurrentValueStep = DownloadReportValueStep.CreateTask;
                 if (!_CreateReport("发起服务器报告生成请求"))
                 {
-                    return EDownloadResult.Cancel;
+                    return EDownloadResult.Fail;
                 }
 
-                _CurrentValueStep = DownloadReportValueStep.CreateReport;
+                _CurrentValueStep = DownloadReportValueStep.CreateData;
                 if (!_LopReportFile("轮询报告文件生成状态"))
                 {
-                    return EDownloadResult.Cancel;
+                    return EDownloadResult.Fail;
                 }
                 // Tracks the final file state, including md5, path and size, which the download
                 // step reuses.
                 TrackingManager.Click(EModuleCode.Invest, 111, "轮询报告文件生成状态成功", default(EDepth), JsonHelper.SerializeObject(_FileStateType));
 
-                _CurrentValueStep = DownloadReportValueStep.Download;
+                _CurrentValueStep = DownloadReportValueStep.DownloadFile;
                 if (!_DownloadFile("下载由服务器生成的报告文件"))
                 {
-                    return EDownloadResult.Cancel;
+                    return EDownloadResult.Fail;
                 }
 
 
@@ -240,10 +240,10 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 // the saver reads that path.
                 if (!_UnMakeReportFile("解压报告文件"))
                 {
-                    return EDownloadResult.Cancel;
+                    return EDownloadResult.Fail;
                 }
 
-                this._CurrentValueStep = DownloadReportValueStep.Save;
+                this._CurrentValueStep = DownloadReportValueStep.SaveData;
                 // A failed save returns Fail, unlike earlier failures, which return Cancel.
                 if (!_SaveDownloadData())
                 {
@@ -254,27 +254,27 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 // unpacked, the extraction folder has that name.
                 _DeleteDownLoadFilesPath("清理临时文件");
 
-                this._CurrentValueStep = DownloadReportValueStep.Complete;
+                this._CurrentValueStep = DownloadReportValueStep.Complate;
                 // Reports the Save step as full (20/20) and the whole run as 70/70. The timed
                 // thread may stop before it reaches these values.
                 DownloadReportValueModel _ValueReportModel = new DownloadReportValueModel();
-                _ValueReportModel.Step = DownloadReportValueStep.Save;
+                _ValueReportModel.Step = DownloadReportValueStep.SaveData;
                 _ValueReportModel.StepCurrentValue = 20;
                 _ValueReportModel.StepMaxValue = 20;
                 _ValueChanged(70, 70, _ValueReportModel);
-                return EDownloadResult.Download;
+                return EDownloadResult.Success;
 
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 return EDownloadResult.Fail;
             }
             finally
             {
                 // Always marks the run Complete, even after an exception or an early return. This
                 // ends the progress thread's loop.
-                this._CurrentValueStep = DownloadReportValueStep.Complete;
+                this._CurrentValueStep = DownloadReportValueStep.Complate;
             }
         }
 
@@ -314,7 +314,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                     _Result = _AccountAPI.getAllObjects(this._SelectInfo.PlanIDs, 0, out this._CreateReportInfo);
                 }
 
-                if (_Result.Status != ResultStatus.成功)
+                if (_Result.Status != ResultStatus.Success)
                 {
                     _ReportMessage(_Title, "取消报告生成", APIFailureHelper.GetFailureMessage(_Result.Failures), System.Windows.Media.Brushes.Red);
                     return false;
@@ -325,7 +325,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ReportMessage(_Title, "取消报告生成", ex.Message, System.Windows.Media.Brushes.Red);
                 return false;
             }
@@ -360,7 +360,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ReportMessage(_Title, "取消报告生成", ex.Message, System.Windows.Media.Brushes.Red);
                 return false;
             }
@@ -382,7 +382,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error("删除下载文件夹失败", ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error("删除下载文件夹失败", ex);
             }
 
             _ReportMessage(aTitle, "", "", null);
@@ -430,7 +430,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                     }
                     catch (Exception ex)
                     {
-                        AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 }
 
@@ -447,7 +447,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 var _Result = DownloadFileHelper.DownloadFile(this._TaskComm, _Title, _DownloadFileInfo, this._FilePath, true,
                     _DownloadCallBack);
 
-                if (_Result.Status != ResultStatus.成功)
+                if (_Result.Status != ResultStatus.Success)
                 {
                     _ReportMessage(_Title, "取消报告生成", APIFailureHelper.GetFailureMessage(_Result.Failures), System.Windows.Media.Brushes.Red);
                     return false;
@@ -522,7 +522,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ReportMessage(_Title, "取消报告生成", ex.Message, null);
                 return false;
             }
@@ -551,7 +551,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ReportMessage(_Title, "取消报告生成", ex.Message, null);
             }
         }
@@ -593,7 +593,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ReportMessage(_Title, "取消报告生成", ex.Message, System.Windows.Media.Brushes.Red);
                 return false;
             }
@@ -627,7 +627,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 AccountService _AccountAPI = new AccountService(_AuthHeader);
                 GetInfoType _InfoAPI = null;
                 APIResult _InfoStatus = _AccountAPI.getInfo(out _InfoAPI);
-                if (_InfoStatus.Status != ResultStatus.成功 || _InfoAPI == null)
+                if (_InfoStatus.Status != ResultStatus.Success || _InfoAPI == null)
                 {
                     return;
                 }
@@ -639,7 +639,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 APIResult _Stauts = _AccountAPI.getExcludeIp(out _Type);
                 // Excluded IPs are stored as a JSON array only when the list is non-empty.
                 // Otherwise the field stays empty.
-                if (_Stauts.Status == ResultStatus.成功 && _Type.excludeIpList != null && _Type.excludeIpList.Count > 0)
+                if (_Stauts.Status == ResultStatus.Success && _Type.excludeIpList != null && _Type.excludeIpList.Count > 0)
                 {
                     _ExcludeIp = JsonHelper.SerializeObject(_Type.excludeIpList);
                 }
@@ -653,8 +653,8 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 {
                     MAccount _Account = new MAccount();
                     EditorDB.BAccount.SetAddDefault(aDBKey, _Account);
-                    _Account.Tag = ETagType.正常;
-                    _Account.TagBak = ETagType.正常;
+                    _Account.Tag = ETagType.Default;
+                    _Account.TagBak = ETagType.Default;
                     _Account.Balance = _InfoAPI.balance;
                     string _Domain = _InfoAPI.allowDomain;
                     if (!string.IsNullOrEmpty(_Domain))
@@ -734,7 +734,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
 
                     // An existing record keeps its UUID. A new GUID is made only when no local row
                     // exists, so Replace does not change the account's identity.
-                    List<MAccount> _SelectList = EditorDB.BAccount.GetList(aDBKey);
+                    List<MAccount> _SelectList = EditorDB.BAccount.GetList(aDBKey, null, null, null);
                     if (_SelectList != null && _SelectList.Count > 0)
                     {
                         _Account.UUID = _SelectList[0].UUID;
@@ -748,12 +748,12 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 }
                 catch (Exception ex)
                 {
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -836,12 +836,12 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                         }
                         break;
                     case FileExtension.Gzip:
-                        // Gzip and plain Excel files are written next to the download with the
+                        // Gzip and plain JSON files are written next to the download with the
                         // ".excel.excel" suffix, so the saver always gets one naming form.
                         this._CurrentDownloadFilePath = this._FilePath + ".excel.excel";
                         _Is = MyCompression.UnMakeGZipFile(this._FilePath, this._CurrentDownloadFilePath);
                         break;
-                    case FileExtension.Excel:
+                    case FileExtension.Json:
                         this._CurrentDownloadFilePath = this._FilePath + ".excel.excel";
 
                         // The copy overwrites any file left from an earlier run on the same day.
@@ -869,7 +869,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ReportMessage(_Title, "取消报告生成", ex.Message, null);
                 return false;
             }
@@ -916,8 +916,8 @@ namespace Editor.BLL.Online.Download.DownloadQuality
 
                 this._FileStateType = new GetFileStateType();
 
-                // Starts in state "0", so the first timer tick shows the "in progress" message.
-                _FileStateType.isGenerated = "0";
+                // Starts in state "waiting", so the first timer tick shows the "in progress" message.
+                _FileStateType.isGenerated = "waiting";
                 // A one-shot timer that fires at once. The callback re-arms it while the file is
                 // still generating.
                 _MessageTimer = new System.Threading.Timer(_MessageTimeCallback, null, 0, -1);
@@ -936,10 +936,10 @@ namespace Editor.BLL.Online.Download.DownloadQuality
 
                     GetFileStateType _FileState = new GetFileStateType();
                     _Result = _AccountAPI.getFileState(_CreateReportInfo.fileId, out _FileState);
-                    if (_Result.Status != ResultStatus.成功)
+                    if (_Result.Status != ResultStatus.Success)
                     {
-                        // Sets state "2" so the timer callback reports a generation failure.
-                        _FileStateType.isGenerated = "2";
+                        // Sets state "failed" so the timer callback reports a generation failure.
+                        _FileStateType.isGenerated = "failed";
                         _ReportMessage(_Title, "取消报告生成", APIFailureHelper.GetFailureMessage(_Result.Failures), System.Windows.Media.Brushes.Red);
                         return false;
                     }
@@ -951,11 +951,11 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                     {
                         switch (_FileStateType.isGenerated)
                         {
-                            // "1" means the file is built. Only this state lets the run go on to
+                            // "success" means the file is built. Only this state lets the run go on to
                             // the download.
-                            case "1"://生成成功
+                            case "success"://生成成功
                                 return true;
-                            case "2"://生成失败
+                            case "failed"://生成失败
                                 _ReportMessage(_Title, "取消报告生成", APIFailureHelper.GetFailureMessage(_Result.Failures), System.Windows.Media.Brushes.Red);
                                 return false;
                             default:
@@ -964,14 +964,14 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                     }
 
                     // Polls every 2 seconds with no cap on attempts. The loop ends only on state
-                    // "1", state "2", a failed call, an exception or cancel.
+                    // "success", state "failed", a failed call, an exception or cancel.
                     Thread.Sleep(2000);
                 }
 
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _ReportMessage(_Title, "取消报告生成", ex.Message, System.Windows.Media.Brushes.Red);
                 return false;
             }
@@ -1004,7 +1004,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1023,14 +1023,14 @@ namespace Editor.BLL.Online.Download.DownloadQuality
 
                 // The overall scale is 70: steps before Download get 10 each, and Download and
                 // later steps get 20.
-                DownloadReportValueStep _Step = DownloadReportValueStep.WaitDownload;
+                DownloadReportValueStep _Step = DownloadReportValueStep.SendReques;
                 _CurrentingStepValue = 0;
                 _CurrentingStepTotalValue = 10;
                 _DownloadPertCurrent = 0;
                 _DownloadPertMax = 70;
                 int _StepBaseValue = 0;
 
-                while (_CurrentValueStep != DownloadReportValueStep.Complete)
+                while (_CurrentValueStep != DownloadReportValueStep.Complate)
                 {
                     if (this._TaskComm.IsCancel || this._TaskComm.IsComplate)
                     {
@@ -1051,7 +1051,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                         _CurrentingStepValue = 0;
                         // This relies on the enum order. Steps before Download span 10, and
                         // Download and later span 20.
-                        if (_CurrentValueStep < DownloadReportValueStep.Download)
+                        if (_CurrentValueStep < DownloadReportValueStep.DownloadFile)
                         {
                             _CurrentingStepTotalValue = 10;
                         }
@@ -1064,7 +1064,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                         // The base is the step's ordinal times 10. Save adds an extra 10 on top of
                         // that.
                         _StepBaseValue = (int)_Step * 10;
-                        if (_Step == DownloadReportValueStep.Save)
+                        if (_Step == DownloadReportValueStep.SaveData)
                         {
                             _StepBaseValue += 10;
                         }
@@ -1077,7 +1077,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                     _ValueReportModel.StepMaxValue = _CurrentingStepTotalValue;
                     _ValueChanged(_DownloadPertCurrent, _DownloadPertMax, _ValueReportModel);
 
-                    if (_Step < DownloadReportValueStep.CreateReport)
+                    if (_Step < DownloadReportValueStep.CreateData)
                     {
                         // Early steps advance by half the remaining gap each 100 ms tick. With a
                         // total of 10 this gives 5, 7.5, 8.75 and so on, never reaching the end
@@ -1090,7 +1090,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                         }
                         _DownloadPertCurrent = _StepBaseValue + _CurrentingStepValue;
                     }
-                    else if (_Step < DownloadReportValueStep.Save)
+                    else if (_Step < DownloadReportValueStep.SaveData)
                     {
                         // Once the step passes 70% of its range it stops advancing, so the bar
                         // never looks finished while the server or the download is still working.
@@ -1103,7 +1103,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                         }
                         _DownloadPertCurrent = _StepBaseValue + _CurrentingStepValue;
                     }
-                    else if (_Step == DownloadReportValueStep.Save)
+                    else if (_Step == DownloadReportValueStep.SaveData)
                     {
                         // Guards against division by zero before the saver has reported anything.
                         if (_TryDownloadCurrent == 0 || _TryDownloadMax == 0)
@@ -1126,7 +1126,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1150,7 +1150,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1167,7 +1167,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1201,7 +1201,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             return _Builder.ToString();
         }
@@ -1243,13 +1243,13 @@ namespace Editor.BLL.Online.Download.DownloadQuality
 
                     switch (this._FileStateType.isGenerated)
                     {
-                        case "0":
+                        case "waiting":
                             _ReportMessage(_Title, "开始执行", _TimeToString, null);
                             break;
-                        case "1":
+                        case "success":
                             _ReportMessage(_Title, "结束", _TimeToString, null);
                             break;
-                        case "2":
+                        case "failed":
                             _ReportMessage(_Title, "文件生成失败", _TimeToString, null);
                             break;
                         default:
@@ -1262,17 +1262,17 @@ namespace Editor.BLL.Online.Download.DownloadQuality
             }
             catch (Exception ex)
             {
-                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 // Re-arming happens in finally, so a failed tick does not stop the clock display.
-                // It stops on cancel, on completion, or once the state is "1".
+                // It stops on cancel, on completion, or once the state is "success".
                 if (this._TaskComm != null && _MessageTimer != null && !this._TaskComm.IsCancel && !this._TaskComm.IsComplate)
                 {
                     if (this._FileStateType != null)
                     {
-                        if (this._FileStateType.isGenerated == "0" || this._FileStateType.isGenerated == "2") //文件仍在生成中时继续计时
+                        if (this._FileStateType.isGenerated == "waiting" || this._FileStateType.isGenerated == "failed") //文件仍在生成中时继续计时
                         {
                             this._MessageTimer.Change(_SwitchDownloadReportMillisecond, -1);
                         }
