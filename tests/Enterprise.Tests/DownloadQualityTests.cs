@@ -37,7 +37,7 @@ namespace Enterprise.Tests
     [Collection("EditorDb")]
     public class DownloadQualityTests : IDisposable
     {
-        private readonly long _AccID = 39000 + new Random().Next(1, 999);
+        private readonly long _AccID = 39001;
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "dq-" + Guid.NewGuid().ToString("N"));
         private readonly DBKey _Key;
         private readonly DbConnection _Conn;

@@ -1,3 +1,4 @@
+using System;
 using System.Data.Common;
 using Editor.Domain.Common;
 
@@ -59,6 +60,48 @@ namespace Editor.BLL.Factory
         public void Rollback()
         {
             this._Tran.Rollback();
+        }
+
+        /// <summary>
+        /// 在该库的写事务中执行 aWork（参数为共用连接）：正常结束则提交；抛出异常（含取消）则记日志、回滚并返回 false
+        /// </summary>
+        public static bool RunInTransaction(DBKey aKey, Action<DbConnection> aWork)
+        {
+            DBHelper _Helper = null;
+            bool _InTran = false;
+            try
+            {
+                _Helper = new DBHelper(aKey);
+                _Helper.BeginTransaction();
+                _InTran = true;
+                aWork(_Helper.Conn);
+                _Helper.Commit();
+                _InTran = false;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                if (_InTran)
+                {
+                    try
+                    {
+                        _Helper.Rollback();
+                    }
+                    catch (Exception ex2)
+                    {
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex2);
+                    }
+                }
+                return false;
+            }
+            finally
+            {
+                if (_Helper != null)
+                {
+                    _Helper.ReleaseWriter();
+                }
+            }
         }
 
         /// <summary>

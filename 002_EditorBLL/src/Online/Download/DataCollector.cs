@@ -65,9 +65,7 @@ namespace Editor.BLL.Online.Download
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool Collect()
         {
-            DBHelper _Helper = null;
-            bool _InTran = false;
-            try
+            return DBHelper.RunInTransaction(this.task.Key, _Conn =>
             {
                 JObject _Root = JObject.Parse(File.ReadAllText(this.filePath));
                 List<JObject> _Plans = GetList(_Root, "campaignList");
@@ -78,11 +76,6 @@ namespace Editor.BLL.Online.Download
                 List<JObject> _MobileSublinks = GetList(_Root, "mobileSublinkList");
                 List<JObject> _Phones = GetList(_Root, "phoneList");
                 this.totalCount = _Plans.Count + _Groups.Count + _Keywords.Count + _Ideas.Count + _Sublinks.Count + _MobileSublinks.Count + _Phones.Count;
-
-                _Helper = new DBHelper(this.task.Key);
-                _Helper.BeginTransaction();
-                _InTran = true;
-                DbConnection _Conn = _Helper.Conn;
 
                 ClearLocal(_Conn);
 
@@ -131,34 +124,7 @@ namespace Editor.BLL.Online.Download
                     _PhoneRows.Add(ToPhone(_Item));
                 }
                 Save(BPhone.Insert(_Conn, _PhoneRows), _PhoneRows.Count, EDataType.Phone);
-
-                _Helper.Commit();
-                _InTran = false;
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-                if (_InTran)
-                {
-                    try
-                    {
-                        _Helper.Rollback();
-                    }
-                    catch (Exception ex2)
-                    {
-                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex2);
-                    }
-                }
-                return false;
-            }
-            finally
-            {
-                if (_Helper != null)
-                {
-                    _Helper.ReleaseWriter();
-                }
-            }
+            });
         }
 
         /// <summary>

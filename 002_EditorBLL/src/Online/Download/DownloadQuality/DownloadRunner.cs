@@ -55,9 +55,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool Run()
         {
-            DBHelper _Helper = null;
-            bool _InTran = false;
-            try
+            return DBHelper.RunInTransaction(this.task.Key, _Conn =>
             {
                 JObject _Root = JObject.Parse(File.ReadAllText(this.filePath));
                 JArray _Keywords = _Root["keywordList"] as JArray ?? new JArray();
@@ -66,11 +64,6 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 {
                     _PlanIDs.Add((long?)_Plan["id"] ?? 0);
                 }
-
-                _Helper = new DBHelper(this.task.Key);
-                _Helper.BeginTransaction();
-                _InTran = true;
-                DbConnection _Conn = _Helper.Conn;
 
                 List<SqlWhere> _Wheres = new List<SqlWhere>() { DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.ID, 0L) };
                 DbCommand _Comm = DalFactory.EditorDB.Keyword.GetUpdateCommand(_Conn, _Wheres, JW_Keyword.Quality, JW_Keyword.MobileQuality);
@@ -96,34 +89,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 {
                     throw new InvalidOperationException("凤舞扩展状态下载失败");
                 }
-
-                _Helper.Commit();
-                _InTran = false;
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-                if (_InTran)
-                {
-                    try
-                    {
-                        _Helper.Rollback();
-                    }
-                    catch (Exception ex2)
-                    {
-                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex2);
-                    }
-                }
-                return false;
-            }
-            finally
-            {
-                if (_Helper != null)
-                {
-                    _Helper.ReleaseWriter();
-                }
-            }
+            });
         }
 
         #endregion
