@@ -75,6 +75,7 @@ namespace Enterprise.Tests
             FengWuResponse.AddType _Ads;
             new FengWuService(_Header).add(new FengWuRequest.AddItemType() { groupIdList = new List<long>() { _Group.id }, status = "2", windows = "[]" }, out _Ads);
             this._Window = _Ads.success[0].id;
+            AccountStore.Use(this._AccID, true, aData => aData.Find("fengwu", this._Window)["cause"] = "paused by owner");
 
             // Local: the two keywords and the window ad as downloaded before, and a keyword the platform does not hold.
             this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
@@ -145,7 +146,7 @@ namespace Enterprise.Tests
             Assert.Equal(new object[] { 2L, 1L, 0L }, _Keywords[1]);
             Assert.Equal(new object[] { 3L, 5L, 0L }, _Keywords[2]);
             Assert.Equal(new[] { EDataType.Keyword, EDataType.Keyword }, _Saved);
-            Assert.Equal(new object[] { (long)EOnlineStatus.FengWu_Pause }, this.Local("SELECT OnlineStatus FROM JW_Windows WHERE ID = " + this._Window)[0]);
+            Assert.Equal(new object[] { (long)EOnlineStatus.FengWu_Pause, "paused by owner" }, this.Local("SELECT OnlineStatus, Cause FROM JW_Windows WHERE ID = " + this._Window)[0]);
         }
 
         [Fact]
