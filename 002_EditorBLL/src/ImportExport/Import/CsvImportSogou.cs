@@ -116,7 +116,7 @@ namespace Editor.BLL.ImportExport.Import
         /// <summary>
         /// 计划导入
         /// </summary>
-        CsvImportHelperSogou _CsvImportHelper;
+        CsvImportHelperQH360 _CsvImportHelper;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CsvImportSogou(TaskCommand aComm, ImportSelectResult aInfoModel)
@@ -129,7 +129,7 @@ namespace Editor.BLL.ImportExport.Import
             };
             _EditorColumn = new ConcurrentDictionary<EDataType, ConcurrentDictionary<string, ImportHeaderModel>>();
 
-            _CsvImportHelper = new CsvImportHelperSogou();
+            _CsvImportHelper = new CsvImportHelperQH360();
             try
             {
                 _Task = aComm;
@@ -157,7 +157,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 // A failure here is only logged; the object is still returned and _ImportOldData
                 // or the thread may be null.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -196,12 +196,12 @@ namespace Editor.BLL.ImportExport.Import
 
                     // Empty-type packages carry no data. They are reported as a "no data found"
                     // error for their line and still advance progress.
-                    if (aItem.DataType == EDataType.Empty)
+                    if (aItem.DataType == EDataType.NONE)
                     {
                         //数量统计
                         ImportReportModel errorReportModel = new ImportReportModel();//生成数据改变
-                        errorReportModel.DataType = EDataType.Empty;
-                        errorReportModel.ErrorData = AddErrorMessage(aItem.Line, null, null, Program.stringResource.ResFile.GetString("Import_ErrorFileNotFoundData"));
+                        errorReportModel.DataType = EDataType.NONE;
+                        errorReportModel.ErrorData = AddErrorMessage(aItem.Line, null, null, Define.DIC["Import_ErrorFileNotFoundData"]);
                         errorReportModel.isError = true;
 
                         MyTools.CountIncrement(ref progressCount);
@@ -292,7 +292,7 @@ namespace Editor.BLL.ImportExport.Import
                 _Inforesult.Result = false;
                 _Inforesult.Message = ex.Message;
                 bDbHelper.Rollback();
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
@@ -335,13 +335,13 @@ namespace Editor.BLL.ImportExport.Import
                 BPlan.UpdateRepeat(dbObj);
                 MPlan existModel = BPlan.GetByRepeat(_Task.Key, dbObj.Repeat, new string[] { "UUID", "Repeat", "Name", "Tag", "LocalStatus" });
 
-                // Rule for every level: a new record is inserted only under Update or None; an
-                // existing record is changed only under Mask or None. Any other combination writes
+                // Rule for every level: a new record is inserted only under Insert or InsertUpdate; an
+                // existing record is changed only under Update or InsertUpdate. Any other combination writes
                 // nothing and reports no error.
                 if (existModel == null)
                 {
-                    if (_SelectInfo.Setting.ImportOpt == ImportOperat.Update
-                        || _SelectInfo.Setting.ImportOpt == ImportOperat.None)
+                    if (_SelectInfo.Setting.ImportOpt == ImportOperat.Insert
+                        || _SelectInfo.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         // existModel is always null on this path.
                         reportModel = AfterPlanImportDataObj(dataPackage, conn, gridIndexFactory, treeNodeFactory, treeEditStatusFactory, dbObj, existModel);
@@ -349,8 +349,8 @@ namespace Editor.BLL.ImportExport.Import
 
                     }
                 }
-                else if (_SelectInfo.Setting.ImportOpt == ImportOperat.Mask
-                      || _SelectInfo.Setting.ImportOpt == ImportOperat.None)
+                else if (_SelectInfo.Setting.ImportOpt == ImportOperat.Update
+                      || _SelectInfo.Setting.ImportOpt == ImportOperat.InsertUpdate)
                 {
                     reportModel = AfterPlanUpdateDataObj(dataPackage, conn, treeEditStatusFactory, dbObj, existModel);
                     return reportModel;
@@ -359,7 +359,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -398,122 +398,122 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case ImportUpdateColumn.SogouColumn.PlanColumn.PlanPause:
                             EPause pause;
-                            if (_CsvImportHelper.NSpaY17dny(aColumn.Data, out pause))
+                            if (_CsvImportHelper.IsPause(aColumn.Data, out pause))
                             {
                                 dbObj.Pause = pause;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.PlanColumn.PlanBudget:
                             double budget;
-                            if (_CsvImportHelper.SShabHhS5A(aColumn.Data, out budget))
+                            if (_CsvImportHelper.IsBudget(aColumn.Data, out budget))
                             {
                                 dbObj.Budget = budget;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.PlanColumn.PlanRatio:
                             double ratio;
-                            if (_CsvImportHelper.tGNaEOmVLF(aColumn.Data, out ratio))
+                            if (_CsvImportHelper.IsPriceRatio(aColumn.Data, out ratio))
                             {
                                 dbObj.PriceRatio = ratio;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.PlanColumn.PlanRegion:
                             string region;
-                            if (_CsvImportHelper.UVAayS6kbg(aColumn.Data, out region))
+                            if (_CsvImportHelper.IsLocation(aColumn.Data, out region))
                             {
                                 dbObj.Regions = region;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.PlanColumn.PlanSchedule:
                             string schedule;
-                            if (_CsvImportHelper.gUNazkQQpy(aColumn.Data, out schedule))
+                            if (_CsvImportHelper.IsSchedule(aColumn.Data, out schedule))
                             {
                                 dbObj.Schedule = schedule;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.PlanColumn.PlanNegative:
                             string keywords;
-                            if (_CsvImportHelper.MxKaiTP0Ml(_Task.Key, aColumn.Data, out keywords))
+                            if (_CsvImportHelper.IsKeywords(_Task.Key, aColumn.Data, out keywords))
                             {
                                 dbObj.Negative = keywords;
                                 // The count is stored beside the list so the two stay consistent
                                 // for the same field.
-                                dbObj.NegativeCount = _CsvImportHelper.gN0ap6NiQd(keywords);
+                                dbObj.NegativeCount = _CsvImportHelper.GetNegativeCount(keywords);
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.PlanColumn.PlanExactNegative:
                             string keywords3;
-                            if (_CsvImportHelper.MxKaiTP0Ml(_Task.Key, aColumn.Data, out keywords3))
+                            if (_CsvImportHelper.IsKeywords(_Task.Key, aColumn.Data, out keywords3))
                             {
                                 dbObj.ExactNegative = keywords3;
-                                dbObj.ExactNegativeCount = _CsvImportHelper.gN0ap6NiQd(keywords3);
+                                dbObj.ExactNegativeCount = _CsvImportHelper.GetNegativeCount(keywords3);
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.PlanColumn.PlanStartDate:
                             DateTime startdate;
-                            if (_CsvImportHelper.MSmaHbQ3MS(aColumn.Data, out startdate))
+                            if (_CsvImportHelper.IsDate(aColumn.Data, out startdate))
                             {
                                 dbObj.StartDate = startdate;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.PlanColumn.PlanEndDate:
                             DateTime enddate;
-                            if (_CsvImportHelper.MSmaHbQ3MS(aColumn.Data, out enddate))
+                            if (_CsvImportHelper.IsDate(aColumn.Data, out enddate))
                             {
                                 dbObj.EndDate = enddate;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, aColumn.Title, aColumn.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
@@ -527,7 +527,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -615,7 +615,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -636,9 +636,9 @@ namespace Editor.BLL.ImportExport.Import
             reportModel.isError = false;
             try
             {
-                // Tag, LocalStatus and Bak are always written on update. Only the imported columns
+                // Tag and LocalStatus are always written on update. Only the imported columns
                 // known to the plan column set are added after them.
-                List<string> updateColumn = new List<string> { "Tag", "LocalStatus", "Bak" };
+                List<string> updateColumn = new List<string> { "Tag", "LocalStatus" };
                 foreach (ImportDataModel item in dataPackage.Package)
                 {
                     if (ImportUpdateColumn.SogouColumn.PlanColumn.ContainsKey(item.Column))
@@ -667,12 +667,12 @@ namespace Editor.BLL.ImportExport.Import
                 else
                 {
                     // A second command, reused per type, writes the default tag for the record.
-                    tagCMD = DalFactory.EditorDB.Plan.GetDefaultTagCommand(conn, 0);
+                    tagCMD = ((Editor.DalSQLite.Basic.DBasic)DalFactory.EditorDB.Plan).GetDefaultTagCommand(conn, 0);
                     _batchUpdateTagCommand[EDataType.Plan] = tagCMD;
                 }
 
                 // The row is identified by the existing record's keys. Tag starts from the stored
-                // value so a status other than NoChange is kept.
+                // value so a status other than Default is kept.
                 dbObj.UUID = model.UUID;
                 dbObj.Tag = model.Tag;
                 dbObj.ID = model.ID;
@@ -723,9 +723,9 @@ namespace Editor.BLL.ImportExport.Import
 
                 // Only an unchanged record is marked Modify; for example a record already marked
                 // as new keeps that mark.
-                if (dbObj.Tag == ETagType.NoChange)
+                if (dbObj.Tag == ETagType.Default)
                 {
-                    dbObj.Tag = ETagType.Modify;
+                    dbObj.Tag = ETagType.Update;
                 }
                 _NewEditPlanID.Add(dbObj.UUID);
 
@@ -753,7 +753,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -795,21 +795,21 @@ namespace Editor.BLL.ImportExport.Import
                 // name under two plans means two groups.
                 BGroup.UpdateRepeat(dbObj);
                 MGroup existModel = null;
-                existModel = BGroup.GetByRepeat(_Task.Key, model.UUID, dbObj.Repeat, new string[] { "UUID", "Repeat", "PlanUUID", "SystemID", "Name", "Tag", "LocalStatus" });
+                existModel = BGroup.GetByRepeat(_Task.Key, model.UUID, dbObj.Repeat, new string[] { "UUID", "Repeat", "PlanUUID", "ID", "Name", "Tag", "LocalStatus" });
 
 
                 if (existModel == null)
                 {
-                    if (_SelectInfo.Setting.ImportOpt == ImportOperat.Update
-                        || _SelectInfo.Setting.ImportOpt == ImportOperat.None)
+                    if (_SelectInfo.Setting.ImportOpt == ImportOperat.Insert
+                        || _SelectInfo.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         reportModel = AfterGroupImportDataObj(dataPackage, conn, gridIndexFactory, treeNodeFactory, treeEditStatusFactory, dbObj, existModel, model);
                         return reportModel;
 
                     }
                 }
-                else if (_SelectInfo.Setting.ImportOpt == ImportOperat.Mask
-                      || _SelectInfo.Setting.ImportOpt == ImportOperat.None)
+                else if (_SelectInfo.Setting.ImportOpt == ImportOperat.Update
+                      || _SelectInfo.Setting.ImportOpt == ImportOperat.InsertUpdate)
                 {
                     reportModel = AfterGroupUpdateDataObj(dataPackage, conn, treeEditStatusFactory, dbObj, existModel, model);
                     return reportModel;
@@ -819,7 +819,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -854,53 +854,53 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case ImportUpdateColumn.SogouColumn.GroupColumn.GroupPause:
                             EPause pause;
-                            if (_CsvImportHelper.NSpaY17dny(item.Data, out pause))
+                            if (_CsvImportHelper.IsPause(item.Data, out pause))
                             {
                                 dbObj.Pause = pause;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.GroupColumn.GroupPrice:
                             double price;
-                            if (_CsvImportHelper.MjIaFDLrLu(item.Data, out price))
+                            if (_CsvImportHelper.IsPrice(item.Data, out price))
                             {
                                 dbObj.Price = price;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.GroupColumn.GroupNegative:
                             string negative;
-                            if (_CsvImportHelper.MxKaiTP0Ml(_Task.Key, item.Data, out negative))
+                            if (_CsvImportHelper.IsKeywords(_Task.Key, item.Data, out negative))
                             {
                                 dbObj.Negative = negative;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.GroupColumn.GroupExactNegative:
                             string exactNegative;
-                            if (_CsvImportHelper.MxKaiTP0Ml(_Task.Key, item.Data, out exactNegative))
+                            if (_CsvImportHelper.IsKeywords(_Task.Key, item.Data, out exactNegative))
                             {
                                 dbObj.ExactNegative = exactNegative;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
@@ -914,7 +914,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1001,7 +1001,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1022,7 +1022,7 @@ namespace Editor.BLL.ImportExport.Import
             reportModel.isError = false;
             try
             {
-                List<string> updateColumn = new List<string> { "Tag", "LocalStatus", "Bak" };
+                List<string> updateColumn = new List<string> { "Tag", "LocalStatus" };
                 foreach (ImportDataModel item in dataPackage.Package)
                 {
                     if (ImportUpdateColumn.SogouColumn.GroupColumn.ContainsKey(item.Column))
@@ -1104,9 +1104,9 @@ namespace Editor.BLL.ImportExport.Import
                     dbObj.LocalStatus = JsonHelper.SerializeObject(oldStatus);
                 }
 
-                if (dbObj.Tag == ETagType.NoChange)
+                if (dbObj.Tag == ETagType.Default)
                 {
-                    dbObj.Tag = ETagType.Modify;
+                    dbObj.Tag = ETagType.Update;
                 }
                 _NewEditGroupID1.Add(dbObj.UUID);
 
@@ -1132,7 +1132,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1171,15 +1171,15 @@ namespace Editor.BLL.ImportExport.Import
 
                 if (existModel == null)
                 {
-                    if (_SelectInfo.Setting.ImportOpt == ImportOperat.Update
-                        || _SelectInfo.Setting.ImportOpt == ImportOperat.None)
+                    if (_SelectInfo.Setting.ImportOpt == ImportOperat.Insert
+                        || _SelectInfo.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         reportModel = AfterKeywordImportDataObj(dataPackage, conn, gridIndexFactory, treeEditStatusFactory, dbObj, existModel, model);
                         return reportModel;
                     }
                 }
-                else if (_SelectInfo.Setting.ImportOpt == ImportOperat.Mask
-                      || _SelectInfo.Setting.ImportOpt == ImportOperat.None)
+                else if (_SelectInfo.Setting.ImportOpt == ImportOperat.Update
+                      || _SelectInfo.Setting.ImportOpt == ImportOperat.InsertUpdate)
                 {
                     reportModel = AfterKeywordUpdateDataObj(dataPackage, conn, treeEditStatusFactory, dbObj, existModel, model);
                     return reportModel;
@@ -1188,7 +1188,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1227,40 +1227,40 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case ImportUpdateColumn.SogouColumn.KeywordColumn.KeywordPause:
                             EPause pause;
-                            if (_CsvImportHelper.NSpaY17dny(item.Data, out pause))
+                            if (_CsvImportHelper.IsPause(item.Data, out pause))
                             {
                                 dbObj.Pause = pause;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.KeywordColumn.KeywordPrice:
                             double price;
-                            if (_CsvImportHelper.vevaGvtydu(item.Data, out price))
+                            if (_CsvImportHelper.IsPrice(item.Data, out price))
                             {
                                 dbObj.Price = price;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.KeywordColumn.KeywordMatch:
                             EMatchType match;
-                            if (_CsvImportHelper.n8PamSVIJs(item.Data, out match))
+                            if (_CsvImportHelper.GetMatchType(item.Data, out match))
                             {
                                 dbObj.MatchType = match;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
@@ -1285,7 +1285,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1371,7 +1371,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1392,7 +1392,7 @@ namespace Editor.BLL.ImportExport.Import
             reportModel.isError = false;
             try
             {
-                List<string> updateColumn = new List<string> { "Tag", "LocalStatus", "Bak" };
+                List<string> updateColumn = new List<string> { "Tag", "LocalStatus" };
                 foreach (ImportDataModel item in dataPackage.Package)
                 {
                     if (ImportUpdateColumn.SogouColumn.KeywordColumn.ContainsKey(item.Column))
@@ -1467,9 +1467,9 @@ namespace Editor.BLL.ImportExport.Import
                     dbObj.LocalStatus = JsonHelper.SerializeObject(oldStatus);
                 }
 
-                if (dbObj.Tag == ETagType.NoChange)
+                if (dbObj.Tag == ETagType.Default)
                 {
-                    dbObj.Tag = ETagType.Modify;
+                    dbObj.Tag = ETagType.Update;
                 }
                 _NewEditGroupID2.Add(dbObj.UUID);
 
@@ -1492,7 +1492,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1525,24 +1525,24 @@ namespace Editor.BLL.ImportExport.Import
                 BIdea.UpdateRepeat(dbObj);
                 MIdea existModel = null;
 
-                // When the cached group is marked LocalNoChange, no existing idea is searched for,
+                // When the cached group is marked Add, no existing idea is searched for,
                 // so the idea always takes the insert path and follows its option rule.
-                if (model.Tag != ETagType.LocalNoChange)
+                if (model.Tag != ETagType.Add)
                 {
                     existModel = BIdea.GetByRepeat(_Task.Key, model.PlanUUID, model.UUID, dbObj.Repeat, new string[] { "UUID", "Tag", "LocalStatus" });
                 }
 
                 if (existModel == null)
                 {
-                    if (_SelectInfo.Setting.ImportOpt == ImportOperat.Update
-                        || _SelectInfo.Setting.ImportOpt == ImportOperat.None)
+                    if (_SelectInfo.Setting.ImportOpt == ImportOperat.Insert
+                        || _SelectInfo.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         reportModel = AfterIdeaImportDataObj(dataPackage, conn, gridIndexFactory, treeEditStatusFactory, dbObj, existModel, model);
                         return reportModel;
                     }
                 }
-                else if (_SelectInfo.Setting.ImportOpt == ImportOperat.Mask
-                      || _SelectInfo.Setting.ImportOpt == ImportOperat.None)
+                else if (_SelectInfo.Setting.ImportOpt == ImportOperat.Update
+                      || _SelectInfo.Setting.ImportOpt == ImportOperat.InsertUpdate)
                 {
                     reportModel = AfterIdeaUpdateDataObj(dataPackage, conn, treeEditStatusFactory, dbObj, existModel, model);
                     return reportModel;
@@ -1552,7 +1552,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1589,21 +1589,21 @@ namespace Editor.BLL.ImportExport.Import
                         case ImportUpdateColumn.SogouColumn.IdeaColumn.IdeaDesc2:
                             // Desc2 is applied only when the user chose to update it. Otherwise
                             // the field stays unset on the new object.
-                            if (_SelectInfo.Setting.Desc2Opt == Desc2Operat.Update)
+                            if (_SelectInfo.Setting.Desc2Opt == Desc2Operat.Reserve)
                             {
                                 dbObj.Desc2 = item.Data;
                             }
                             break;
                         case ImportUpdateColumn.SogouColumn.IdeaColumn.IdeaPause:
                             EPause pause;
-                            if (_CsvImportHelper.NSpaY17dny(item.Data, out pause))
+                            if (_CsvImportHelper.IsPause(item.Data, out pause))
                             {
                                 dbObj.Pause = pause;
                             }
                             else
                             {
                                 reportModel.isError = true;
-                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Program.stringResource.ResFile.GetString("Import_ErrorDataFormat"));
+                                reportModel.ErrorData = AddErrorMessage(dataPackage.Line, item.Title, item.Data, Define.DIC["Import_ErrorDataFormat"]);
                                 return reportModel;
                             }
                             break;
@@ -1631,7 +1631,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1713,7 +1713,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1734,13 +1734,13 @@ namespace Editor.BLL.ImportExport.Import
             reportModel.isError = false;
             try
             {
-                List<string> updateColumn = new List<string> { "Tag", "LocalStatus", "Bak" };
+                List<string> updateColumn = new List<string> { "Tag", "LocalStatus" };
                 foreach (ImportDataModel item in dataPackage.Package)
                 {
                     // With IgnoreUpdate, Desc2 is left out of the written columns so the stored
                     // value stays as it was.
                     if (item.Column == ImportUpdateColumn.SogouColumn.IdeaColumn.IdeaDesc2
-                        && _SelectInfo.Setting.Desc2Opt == Desc2Operat.IgnoreUpdate) continue;
+                        && _SelectInfo.Setting.Desc2Opt == Desc2Operat.Ignore) continue;
                     if (ImportUpdateColumn.SogouColumn.IdeaColumn.ContainsKey(item.Column))
                     {
                         updateColumn.Add(item.Column);
@@ -1811,9 +1811,9 @@ namespace Editor.BLL.ImportExport.Import
                     dbObj.LocalStatus = JsonHelper.SerializeObject(oldStatus);
                 }
 
-                if (dbObj.Tag == ETagType.NoChange)
+                if (dbObj.Tag == ETagType.Default)
                 {
-                    dbObj.Tag = ETagType.Modify;
+                    dbObj.Tag = ETagType.Update;
                 }
                 _NewEditIdeaID3.Add(dbObj.UUID);
 
@@ -1836,7 +1836,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 reportModel.isError = true;
                 reportModel.ErrorData = AddErrorMessage(dataPackage.Line, null, null, ex.Message);
                 return reportModel;
@@ -1856,7 +1856,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 // Returns an empty string when the file is acceptable; any other value is the
                 // message shown to the user.
-                if (string.IsNullOrEmpty(aFilePath) || !File.Exists(aFilePath)) return Program.stringResource.ResFile.GetString("Import_FileNotExist");
+                if (string.IsNullOrEmpty(aFilePath) || !File.Exists(aFilePath)) return Define.DIC["Import_FileNotExist"];
                 try
                 {
                     // Opened and closed at once only to learn whether the file can be read, for
@@ -1868,7 +1868,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 catch (System.Exception ex)
                 {
-                    return Program.stringResource.ResFile.GetString("Import_FileNotOpen") + ex.Message;
+                    return Define.DIC["Import_FileNotOpen"] + ex.Message;
                 }
 
                 // The detected encoding is stored for the later header and data reads.
@@ -1880,17 +1880,17 @@ namespace Editor.BLL.ImportExport.Import
                     headLine = reader.ReadLine();
                 }
 
-                if (string.IsNullOrEmpty(headLine)) return Program.stringResource.ResFile.GetString("Import_FileMissingHeadlines");//标题栏
+                if (string.IsNullOrEmpty(headLine)) return Define.DIC["Import_FileMissingHeadlines"];//标题栏
 
                 // Only a comma in the header is required here. A tab-separated file with no comma
                 // in its header is rejected before CheckAllColumn can choose the tab delimiter.
-                if (!headLine.Contains(CharHelper.Comma)) return Program.stringResource.ResFile.GetString("Import_FileNotCSV");//标题栏
+                if (!headLine.Contains(CharHelper.Comma)) return Define.DIC["Import_FileNotCSV"];//标题栏
 
                 return "";
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                 return ex.Message;
             }
@@ -1926,7 +1926,7 @@ namespace Editor.BLL.ImportExport.Import
             catch (System.Exception ex)
             {
                 // On failure the previous delimiter, comma by default, stays in place.
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
 
@@ -1981,14 +1981,14 @@ namespace Editor.BLL.ImportExport.Import
 
                 // A row with none of the name columns filled, or with none of them mapped, is
                 // Empty.
-                return EDataType.Empty;
+                return EDataType.NONE;
 
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 // A read error on the row makes it Empty, so it is reported as a no-data line.
-                return EDataType.Empty;
+                return EDataType.NONE;
             }
         }
 
@@ -2027,7 +2027,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         #endregion
@@ -2039,7 +2039,7 @@ namespace Editor.BLL.ImportExport.Import
         {
             try
             {
-                Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.Ribao_5_0, 131, Program.stringResource.ResFile.GetString("Track_ImportFile"), Privonex.Tracking.EDepth.Level1, "");
+                Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.Ribao_5_0, 131, Define.DIC["Track_ImportFile"], Privonex.Tracking.EDepth.Level1, "");
 
                 // On a failed check, InsertData(null) is still called so the consumer thread
                 // leaves its Take and rolls back.
@@ -2063,16 +2063,17 @@ namespace Editor.BLL.ImportExport.Import
                     using (CsvReader csv = new CsvReader(reader))
                     {
                         //有incell的csv文件解析某些行有问题，会导致程序终止
-                        csv.Configuration.ReadingExceptionCallback = OnReadingException;
+                        csv.Configuration.ReadingExceptionOccurred = ex => { OnReadingException(ex, csv); return false; };
                         //设置分隔符
                         csv.Configuration.Delimiter = _ImportSeparateStr;
+                        csv.Read();
                         csv.ReadHeader();
-                        string[] headers = csv.FieldHeaders;
+                        string[] headers = csv.Context.HeaderRecord;
                         //标题栏是否正确
                         if (headers == null || headers.Length == 0)
                         {
                             _Inforesult.Result = false;
-                            _Inforesult.Message = Program.stringResource.ResFile.GetString("Import_ErrorHeadline");
+                            _Inforesult.Message = Define.DIC["Import_ErrorHeadline"];
                             InsertData(null);
                             return _Inforesult;
                         }
@@ -2111,7 +2112,7 @@ namespace Editor.BLL.ImportExport.Import
                             if (_Task.IsCancel == true || !_Inforesult.Result) break;
 
                             EDataType checkDataType = GetDataType(csv);
-                            if (checkDataType == EDataType.Empty)
+                            if (checkDataType == EDataType.NONE)
                             {
                                 // The first empty row only advances progress, with no error. Later
                                 // empty rows are reported as errors under the current line number.
@@ -2124,8 +2125,8 @@ namespace Editor.BLL.ImportExport.Import
                                 else
                                 {
                                     ImportReportModel errorReportModel = new ImportReportModel();//生成数据改变
-                                    errorReportModel.DataType = EDataType.Empty;
-                                    errorReportModel.ErrorData = AddErrorMessage(currentLint, null, null, Program.stringResource.ResFile.GetString("Import_ErrorFileNotFoundData"));
+                                    errorReportModel.DataType = EDataType.NONE;
+                                    errorReportModel.ErrorData = AddErrorMessage(currentLint, null, null, Define.DIC["Import_ErrorFileNotFoundData"]);
                                     errorReportModel.isError = true;
 
 
@@ -2291,7 +2292,7 @@ namespace Editor.BLL.ImportExport.Import
                             dataPack.Package = new List<ImportDataModel>();
                             // All mapped columns of the row's type are copied as strings; parsing
                             // happens on the consumer thread.
-                            if (isIgnore && checkDataType != EDataType.Empty && _EditorColumn.ContainsKey(checkDataType))
+                            if (isIgnore && checkDataType != EDataType.NONE && _EditorColumn.ContainsKey(checkDataType))
                             {
                                 switch (checkDataType)
                                 {
@@ -2345,7 +2346,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception ex)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 _Inforesult.Result = false;
                 _Inforesult.Message = ex.Message;
                 // Also ends the consumer after a reader failure; it then sees Result false and
@@ -2477,10 +2478,10 @@ namespace Editor.BLL.ImportExport.Import
         #endregion
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnReadingException(Exception ex, ICsvReader icr)
+        private void OnReadingException(Exception ex, IReader icr)
         {
             // Only logs; returning lets the CSV reader go on with the next row.
-            AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
         }
 
     }

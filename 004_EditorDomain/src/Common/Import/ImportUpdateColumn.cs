@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Editor.Domain.EditorDB;
 
 namespace Editor.Domain.Common.Import
 {
@@ -25,6 +26,65 @@ namespace Editor.Domain.Common.Import
             public static readonly Dictionary<string, string> PCShortSublinksColumn = new Dictionary<string, string>();
             public static readonly Dictionary<string, string> MobileShortSublinksColumn = new Dictionary<string, string>();
             public static readonly Dictionary<string, string> ShortGuidesColumn = new Dictionary<string, string>();
+        }
+
+        /// <summary>
+        /// 搜狗 CSV 导入：各对象导入列的列键（表的列名，ImportColumnSource.SogouColumn 按成员名登记），已有对象按这些列改写
+        /// </summary>
+        public static class SogouColumn
+        {
+            public static class PlanColumn
+            {
+                public const string PlanName = JW_Plan.Name;
+                public const string PlanPause = JW_Plan.Pause;
+                public const string PlanBudget = JW_Plan.Budget;
+                public const string PlanRatio = JW_Plan.PriceRatio;
+                public const string PlanRegion = JW_Plan.Regions;
+                public const string PlanSchedule = JW_Plan.Schedule;
+                public const string PlanNegative = JW_Plan.Negative;
+                public const string PlanExactNegative = JW_Plan.ExactNegative;
+                public const string PlanStartDate = JW_Plan.StartDate;
+                public const string PlanEndDate = JW_Plan.EndDate;
+                private static readonly HashSet<string> mColumns = new HashSet<string> { PlanName, PlanPause, PlanBudget, PlanRatio, PlanRegion, PlanSchedule, PlanNegative, PlanExactNegative, PlanStartDate, PlanEndDate };
+                public static bool ContainsKey(string aColumn) { return mColumns.Contains(aColumn); }
+            }
+
+            public static class GroupColumn
+            {
+                public const string GroupName = JW_Group.Name;
+                public const string GroupPause = JW_Group.Pause;
+                public const string GroupPrice = JW_Group.Price;
+                public const string GroupNegative = JW_Group.Negative;
+                public const string GroupExactNegative = JW_Group.ExactNegative;
+                private static readonly HashSet<string> mColumns = new HashSet<string> { GroupName, GroupPause, GroupPrice, GroupNegative, GroupExactNegative };
+                public static bool ContainsKey(string aColumn) { return mColumns.Contains(aColumn); }
+            }
+
+            public static class KeywordColumn
+            {
+                public const string KeywordWord = JW_Keyword.Word;
+                public const string KeywordPause = JW_Keyword.Pause;
+                public const string KeywordPrice = JW_Keyword.Price;
+                public const string KeywordMatch = JW_Keyword.MatchType;
+                public const string KeywordPCUrl = JW_Keyword.VisitUrl;
+                public const string KeywordMobileUrl = JW_Keyword.MobileVisitUrl;
+                private static readonly HashSet<string> mColumns = new HashSet<string> { KeywordWord, KeywordPause, KeywordPrice, KeywordMatch, KeywordPCUrl, KeywordMobileUrl };
+                public static bool ContainsKey(string aColumn) { return mColumns.Contains(aColumn); }
+            }
+
+            public static class IdeaColumn
+            {
+                public const string IdeaTitle = JW_Idea.Title;
+                public const string IdeaPCDesc1 = JW_Idea.Desc1;
+                public const string IdeaDesc2 = JW_Idea.Desc2;
+                public const string IdeaPause = JW_Idea.Pause;
+                public const string IdeaPCUrl = JW_Idea.VisitUrl;
+                public const string IdeaShow = JW_Idea.ShowUrl;
+                public const string IdeaMobileShow = JW_Idea.MobileShowUrl;
+                public const string IdeaMobilePCUrl = JW_Idea.MobileVisitUrl;
+                private static readonly HashSet<string> mColumns = new HashSet<string> { IdeaTitle, IdeaPCDesc1, IdeaDesc2, IdeaPause, IdeaPCUrl, IdeaShow, IdeaMobileShow, IdeaMobilePCUrl };
+                public static bool ContainsKey(string aColumn) { return mColumns.Contains(aColumn); }
+            }
         }
     }
 }
