@@ -117,5 +117,24 @@ namespace Enterprise.Tests
             Assert.Equal(1, Count("SELECT COUNT(*) FROM JW_Plan WHERE Name = 's2'"));
             Assert.DoesNotContain(this._Reports, r => r.isError);
         }
+
+        [Fact]
+        public void Import_FileWithoutCommaHeader_IsRefusedAndReleasesTheAccount()
+        {
+            ImportResult _Result = Import(Write("PlanName\tGroupName", "s3\tg3"));
+
+            Assert.False(_Result.Result);
+            Assert.Equal("Import_FileNotCSV", _Result.Message);
+            // The worker began its transaction in the constructor; the refusal must end it and free the account's writer
+            Task _Write = Task.Run(() =>
+            {
+                DBHelper _Helper = new DBHelper(this._Key);
+                _Helper.BeginTransaction();
+                _Helper.Rollback();
+                _Helper.ReleaseWriter();
+            });
+            Assert.True(_Write.Wait(TimeSpan.FromSeconds(20)), "the import kept the account's writer");
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM JW_Plan"));
+        }
     }
 }
