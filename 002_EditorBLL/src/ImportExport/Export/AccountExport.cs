@@ -5,6 +5,7 @@ using System.Data.Common;
 using System.IO;
 using System.Text;
 using System.Threading;
+using Bootstrap2;
 using CsvHelper;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
@@ -225,7 +226,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
                 // Without this, a write failure would leave _IsCompleted false, and
                 // ToAccountExport would keep waiting until the user cancelled.
                 _TaskCommand.IsCancel = true;
@@ -276,7 +277,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
                 return false;
             }
         }
@@ -388,8 +389,8 @@ namespace Editor.BLL.ImportExport.Export
                 // The UUID is selected beyond the chosen columns because it is the key that groups
                 // are matched to below.
                 List<SqlColumn> _PlanSelectColumn = new List<SqlColumn>();
-                _PlanSelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Plan.UUID, TableName = JW_Plan.TableName });
-                _PlanSelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Plan.TableName });
+                _PlanSelectColumn.Add(new SqlColumn() { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName });
+                _PlanSelectColumn.Add(new SqlColumn() { ColumnName = JW_Plan.ID, TableName = JW_Plan.TableName });
                 foreach (string _ItemColumn in _ExportColumns[EDataType.Plan])
                 {
                     _PlanSelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Plan.TableName }); 
@@ -406,7 +407,7 @@ namespace Editor.BLL.ImportExport.Export
 
                 // One query fetches every selected plan. Rows are then written in the order this
                 // list comes back.
-                SqlWhere _SqlWhereSelectUuid = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, DBColumn.JW_Plan.UUID, _ExportSelectModel.SelectUuids);
+                SqlWhere _SqlWhereSelectUuid = DalFactory.EditorDB.Plan.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, _ExportSelectModel.SelectUuids);
                 _Where.Add(_SqlWhereSelectUuid);
 
                 List<MPlan> _ModelList = null;
@@ -433,9 +434,9 @@ namespace Editor.BLL.ImportExport.Export
                     List<SqlColumn> _GroupSelectColumn = new List<SqlColumn>();
                     // PlanUUID must be selected because it is the bucket key at the end of the
                     // reader loop.
-                    _GroupSelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Group.PlanUUID, TableName = JW_Group.TableName });
-                    _GroupSelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Group.UUID, TableName = JW_Group.TableName });
-                    _GroupSelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Group.TableName });
+                    _GroupSelectColumn.Add(new SqlColumn() { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName });
+                    _GroupSelectColumn.Add(new SqlColumn() { ColumnName = JW_Group.UUID, TableName = JW_Group.TableName });
+                    _GroupSelectColumn.Add(new SqlColumn() { ColumnName = JW_Group.ID, TableName = JW_Group.TableName });
                     foreach (string _ItemColumn in _ExportColumns[EDataType.Group])
                     {
                         _GroupSelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Group.TableName }); 
@@ -448,7 +449,7 @@ namespace Editor.BLL.ImportExport.Export
                         return true; 
                     }
 
-                    SqlWhere _GroupSqlWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, DBColumn.JW_Group.PlanUUID, _ExportSelectModel.SelectUuids);
+                    SqlWhere _GroupSqlWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.PlanUUID, _ExportSelectModel.SelectUuids);
                     _GroupWhere.Add(_GroupSqlWhere);
 
                     DbCommand _Command = null;
@@ -494,7 +495,7 @@ namespace Editor.BLL.ImportExport.Export
                             {
                                 object _ReaderItem = null;
 
-                                _ReaderItem = _Reader[DBColumn.StatisticsRow.RCtr];
+                                _ReaderItem = _Reader[ExportColumnConfig._r_ctr];
                                 // A NULL statistic leaves the model's default value, so a group
                                 // with no report data is still exported.
                                 if (_ReaderItem != DBNull.Value)
@@ -502,7 +503,7 @@ namespace Editor.BLL.ImportExport.Export
                                     _GroupModel.RCtr = MyConvert.ToDouble(_ReaderItem);
                                 }
 
-                                _ReaderItem = _Reader[DBColumn.StatisticsRow.RImpression];
+                                _ReaderItem = _Reader[ExportColumnConfig._r_impression];
                                 if (_ReaderItem != DBNull.Value)
                                 {
                                     // This is an unboxing cast. It requires the provider to return
@@ -511,19 +512,19 @@ namespace Editor.BLL.ImportExport.Export
                                     _GroupModel.RImpression = (long)_ReaderItem;
                                 }
 
-                                _ReaderItem = _Reader[DBColumn.StatisticsRow.RClick];
+                                _ReaderItem = _Reader[ExportColumnConfig._r_click];
                                 if (_ReaderItem != DBNull.Value)
                                 {
                                     _GroupModel.RClick = (long)_ReaderItem;
                                 }
 
-                                _ReaderItem = _Reader[DBColumn.StatisticsRow.RCpc];
+                                _ReaderItem = _Reader[ExportColumnConfig._r_cpc];
                                 if (_ReaderItem != DBNull.Value)
                                 {
                                     _GroupModel.RCpc = MyConvert.ToDouble(_ReaderItem);
                                 }
 
-                                _ReaderItem = _Reader[DBColumn.StatisticsRow.RCost];
+                                _ReaderItem = _Reader[ExportColumnConfig._r_cost];
                                 if (_ReaderItem != DBNull.Value)
                                 {
                                     _GroupModel.RCost = MyConvert.ToDouble(_ReaderItem);
@@ -586,8 +587,8 @@ namespace Editor.BLL.ImportExport.Export
                                     if (_ExportDataTypeList.Contains(EDataType.Keyword)) 
                                     {
                                         List<SqlColumn> _KeywordSelectColumn = new List<SqlColumn>();
-                                        _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName });
-                                        _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Keyword.TableName });
+                                        _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = JW_Keyword.GroupUUID, TableName = JW_Keyword.TableName });
+                                        _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = JW_Keyword.ID, TableName = JW_Keyword.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.Keyword])
                                         {
                                             _KeywordSelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Keyword.TableName }); 
@@ -597,7 +598,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         // Children are matched by GroupUUID, which is why that
                                         // column is always selected for each child table.
-                                        SqlWhere _KeywordSqlWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_Keyword.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _KeywordSqlWhere = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.GroupUUID, _ItemMGroup.UUID);
                                         _KeywordWhere.Add(_KeywordSqlWhere);
 
                                         DbCommand _Command = null;
@@ -640,44 +641,44 @@ namespace Editor.BLL.ImportExport.Export
                                                 {
                                                     object _ReaderItem = null;
 
-                                                    _ReaderItem = _KeywordReader[DBColumn.StatisticsRow.RCtr];
+                                                    _ReaderItem = _KeywordReader[ExportColumnConfig._r_ctr];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RCtr = MyConvert.ToDouble(_ReaderItem);
                                                     }
-                                                    _ReaderItem = _KeywordReader[DBColumn.StatisticsRow.RImpression];
+                                                    _ReaderItem = _KeywordReader[ExportColumnConfig._r_impression];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RImpression = (long)_ReaderItem;
                                                     }
-                                                    _ReaderItem = _KeywordReader[DBColumn.StatisticsRow.RClick];
+                                                    _ReaderItem = _KeywordReader[ExportColumnConfig._r_click];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RClick = (long)_ReaderItem;
                                                     }
-                                                    _ReaderItem = _KeywordReader[DBColumn.StatisticsRow.RCpc];
+                                                    _ReaderItem = _KeywordReader[ExportColumnConfig._r_cpc];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RCpc = MyConvert.ToDouble(_ReaderItem);
                                                     }
-                                                    _ReaderItem = _KeywordReader[DBColumn.StatisticsRow.RCost];
+                                                    _ReaderItem = _KeywordReader[ExportColumnConfig._r_cost];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RCost = MyConvert.ToDouble(_ReaderItem);
                                                     }
-                                                    _ReaderItem = _KeywordReader[DBColumn.StatisticsRow.RCost];
+                                                    _ReaderItem = _KeywordReader[ExportColumnConfig._r_cost];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RCost = MyConvert.ToDouble(_ReaderItem);
                                                     }
                                                     // Keyword rows also carry average positions, read
                                                     // the same way and defaulting when NULL.
-                                                    _ReaderItem = _KeywordReader[DBColumn.StatisticsRow.RAvgPosition];
+                                                    _ReaderItem = _KeywordReader[ExportColumnConfig._r_avg_position];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RAvgPosition = MyConvert.ToDouble(_ReaderItem);
                                                     }
-                                                    _ReaderItem = _KeywordReader[DBColumn.StatisticsRow.RMobileAvgPosition];
+                                                    _ReaderItem = _KeywordReader[ExportColumnConfig._r_mobile_avg_position];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RMobileAvgPosition = MyConvert.ToDouble(_ReaderItem);
@@ -704,8 +705,8 @@ namespace Editor.BLL.ImportExport.Export
                                     if (_ExportDataTypeList.Contains(EDataType.Idea))
                                     {
                                         List<SqlColumn> _IdeaSelectColumn = new List<SqlColumn>();
-                                        _IdeaSelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Idea.GroupUUID, TableName = JW_Idea.TableName });
-                                        _IdeaSelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Idea.TableName });
+                                        _IdeaSelectColumn.Add(new SqlColumn() { ColumnName = JW_Idea.GroupUUID, TableName = JW_Idea.TableName });
+                                        _IdeaSelectColumn.Add(new SqlColumn() { ColumnName = JW_Idea.ID, TableName = JW_Idea.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.Idea])
                                         {
                                             _IdeaSelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Idea.TableName }); 
@@ -713,7 +714,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _IdeaWhere = new List<SqlWhere>();
 
-                                        SqlWhere _IdeaSqlWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_Idea.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _IdeaSqlWhere = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.GroupUUID, _ItemMGroup.UUID);
                                         _IdeaWhere.Add(_IdeaSqlWhere);
 
                                         DbCommand _Command = null;
@@ -753,32 +754,32 @@ namespace Editor.BLL.ImportExport.Export
                                                 {
                                                     object _ReaderItem = null;
 
-                                                    _ReaderItem = _IdeaReader[DBColumn.StatisticsRow.RCtr];
+                                                    _ReaderItem = _IdeaReader[ExportColumnConfig._r_ctr];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RCtr = MyConvert.ToDouble(_ReaderItem);
                                                     }
-                                                    _ReaderItem = _IdeaReader[DBColumn.StatisticsRow.RImpression];
+                                                    _ReaderItem = _IdeaReader[ExportColumnConfig._r_impression];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RImpression = (long)_ReaderItem;
                                                     }
-                                                    _ReaderItem = _IdeaReader[DBColumn.StatisticsRow.RClick];
+                                                    _ReaderItem = _IdeaReader[ExportColumnConfig._r_click];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RClick = (long)_ReaderItem;
                                                     }
-                                                    _ReaderItem = _IdeaReader[DBColumn.StatisticsRow.RCpc];
+                                                    _ReaderItem = _IdeaReader[ExportColumnConfig._r_cpc];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RCpc = MyConvert.ToDouble(_ReaderItem);
                                                     }
-                                                    _ReaderItem = _IdeaReader[DBColumn.StatisticsRow.RCost];
+                                                    _ReaderItem = _IdeaReader[ExportColumnConfig._r_cost];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RCost = MyConvert.ToDouble(_ReaderItem);
                                                     }
-                                                    _ReaderItem = _IdeaReader[DBColumn.StatisticsRow.RCost];
+                                                    _ReaderItem = _IdeaReader[ExportColumnConfig._r_cost];
                                                     if (_ReaderItem != DBNull.Value)
                                                     {
                                                         _GroupModel.RCost = MyConvert.ToDouble(_ReaderItem);
@@ -801,8 +802,8 @@ namespace Editor.BLL.ImportExport.Export
                                     if (_ExportDataTypeList.Contains(EDataType.Sublink))
                                     {
                                         List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Sublink.GroupUUID, TableName = JW_Sublink.TableName });
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Sublink.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Sublink.GroupUUID, TableName = JW_Sublink.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Sublink.ID, TableName = JW_Sublink.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.Sublink])
                                         {
                                             _SelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Sublink.TableName }); 
@@ -810,7 +811,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _Where2 = new List<SqlWhere>();
 
-                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Sublink.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_Sublink.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Sublink.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.GroupUUID, _ItemMGroup.UUID);
                                         _Where2.Add(_SqlWhere);
 
                                         DbCommand _Command = null;
@@ -861,8 +862,8 @@ namespace Editor.BLL.ImportExport.Export
                                     if (_ExportDataTypeList.Contains(EDataType.Phone))
                                     {
                                         List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Phone.GroupUUID, TableName = JW_Phone.TableName });
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Phone.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Phone.GroupUUID, TableName = JW_Phone.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Phone.ID, TableName = JW_Phone.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.Phone])
                                         {
                                             _SelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Phone.TableName }); 
@@ -870,7 +871,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _Where2 = new List<SqlWhere>();
 
-                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Phone.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_Phone.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Phone.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.GroupUUID, _ItemMGroup.UUID);
                                         _Where2.Add(_SqlWhere);
 
                                         DbCommand _Command = null;
@@ -920,8 +921,8 @@ namespace Editor.BLL.ImportExport.Export
                                     if (_ExportDataTypeList.Contains(EDataType.Windows))
                                     {
                                         List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Windows.GroupUUID, TableName = JW_Windows.TableName });
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Windows.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Windows.GroupUUID, TableName = JW_Windows.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Windows.ID, TableName = JW_Windows.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.Windows])
                                         {
                                             _SelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Windows.TableName }); 
@@ -929,7 +930,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _Where2 = new List<SqlWhere>();
 
-                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Windows.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_Windows.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Windows.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.GroupUUID, _ItemMGroup.UUID);
                                         _Where2.Add(_SqlWhere);
 
                                         DbCommand _Command = null;
@@ -979,8 +980,8 @@ namespace Editor.BLL.ImportExport.Export
                                     if (_ExportDataTypeList.Contains(EDataType.Guides))
                                     {
                                         List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Guides.GroupUUID, TableName = JW_Guides.TableName });
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Guides.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Guides.GroupUUID, TableName = JW_Guides.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Guides.ID, TableName = JW_Guides.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.Guides])
                                         {
                                             _SelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Guides.TableName }); 
@@ -988,7 +989,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _Where2 = new List<SqlWhere>();
 
-                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Guides.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_Guides.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Guides.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.GroupUUID, _ItemMGroup.UUID);
                                         _Where2.Add(_SqlWhere);
 
                                         DbCommand _Command = null;
@@ -1038,8 +1039,8 @@ namespace Editor.BLL.ImportExport.Export
                                     if (_ExportDataTypeList.Contains(EDataType.Links))
                                     {
                                         List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Links.GroupUUID, TableName = JW_Links.TableName });
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Links.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Links.GroupUUID, TableName = JW_Links.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Links.ID, TableName = JW_Links.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.Links])
                                         {
                                             _SelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Links.TableName }); 
@@ -1047,7 +1048,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _Where2 = new List<SqlWhere>();
 
-                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Links.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_Links.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Links.GetWhereEqual(ESqlConnectionSign.And, JW_Links.GroupUUID, _ItemMGroup.UUID);
                                         _Where2.Add(_SqlWhere);
 
                                         DbCommand _Command = null;
@@ -1098,8 +1099,8 @@ namespace Editor.BLL.ImportExport.Export
                                     {
 
                                         List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_Lists.GroupUUID, TableName = JW_Lists.TableName });
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_Lists.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists.GroupUUID, TableName = JW_Lists.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_Lists.ID, TableName = JW_Lists.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.Lists])
                                         {
                                             _SelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_Lists.TableName }); 
@@ -1107,7 +1108,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _Where2 = new List<SqlWhere>();
 
-                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Lists.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_Lists.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _SqlWhere = DalFactory.EditorDB.Lists.GetWhereEqual(ESqlConnectionSign.And, JW_Lists.GroupUUID, _ItemMGroup.UUID);
                                         _Where2.Add(_SqlWhere);
 
                                         DbCommand _Command = null;
@@ -1158,8 +1159,8 @@ namespace Editor.BLL.ImportExport.Export
                                     {
 
                                         List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_PCShortSublinks.GroupUUID, TableName = JW_PCShortSublinks.TableName });
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_PCShortSublinks.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_PCShortSublinks.GroupUUID, TableName = JW_PCShortSublinks.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_PCShortSublinks.ID, TableName = JW_PCShortSublinks.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.PCShortSublinks])
                                         {
                                             _SelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_PCShortSublinks.TableName }); 
@@ -1167,7 +1168,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _Where2 = new List<SqlWhere>();
 
-                                        SqlWhere _SqlWhere = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_PCShortSublinks.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _SqlWhere = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.GroupUUID, _ItemMGroup.UUID);
                                         _Where2.Add(_SqlWhere);
 
                                         DbCommand _Command = null;
@@ -1218,8 +1219,8 @@ namespace Editor.BLL.ImportExport.Export
                                     {
 
                                         List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_MobileShortSublinks.GroupUUID, TableName = JW_MobileShortSublinks.TableName });
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_MobileShortSublinks.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_MobileShortSublinks.GroupUUID, TableName = JW_MobileShortSublinks.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_MobileShortSublinks.ID, TableName = JW_MobileShortSublinks.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.MobileShortSublinks])
                                         {
                                             _SelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_MobileShortSublinks.TableName }); 
@@ -1227,7 +1228,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _Where2 = new List<SqlWhere>();
 
-                                        SqlWhere _SqlWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_MobileShortSublinks.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _SqlWhere = DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.GroupUUID, _ItemMGroup.UUID);
                                         _Where2.Add(_SqlWhere);
 
                                         DbCommand _Command = null;
@@ -1278,8 +1279,8 @@ namespace Editor.BLL.ImportExport.Export
                                     if (_ExportDataTypeList.Contains(EDataType.ShortGuides))
                                     {
                                         List<SqlColumn> _SelectColumn = new List<SqlColumn>();
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.JW_ShortGuides.GroupUUID, TableName = JW_ShortGuides.TableName });
-                                        _SelectColumn.Add(new SqlColumn() { ColumnName = DBColumn.EditorType, TableName = JW_ShortGuides.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_ShortGuides.GroupUUID, TableName = JW_ShortGuides.TableName });
+                                        _SelectColumn.Add(new SqlColumn() { ColumnName = JW_ShortGuides.ID, TableName = JW_ShortGuides.TableName });
                                         foreach (string _ItemColumn in _ExportColumns[EDataType.ShortGuides])
                                         {
                                             _SelectColumn.Add(new SqlColumn() { ColumnName = _ItemColumn, TableName = JW_ShortGuides.TableName }); 
@@ -1287,7 +1288,7 @@ namespace Editor.BLL.ImportExport.Export
 
                                         List<SqlWhere> _Where2 = new List<SqlWhere>();
 
-                                        SqlWhere _SqlWhere = DalFactory.EditorDB.ShortGuides.GetWhereEqual(ESqlConnectionSign.And, DBColumn.JW_ShortGuides.GroupUUID, _ItemMGroup.UUID);
+                                        SqlWhere _SqlWhere = DalFactory.EditorDB.ShortGuides.GetWhereEqual(ESqlConnectionSign.And, JW_ShortGuides.GroupUUID, _ItemMGroup.UUID);
                                         _Where2.Add(_SqlWhere);
 
                                         DbCommand _Command = null;
@@ -1352,7 +1353,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
                 return false;
             }
         }
@@ -1429,7 +1430,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1491,7 +1492,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1553,7 +1554,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1621,7 +1622,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1674,7 +1675,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1728,7 +1729,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1783,7 +1784,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1837,7 +1838,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1891,7 +1892,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1944,7 +1945,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -1999,7 +2000,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -2053,7 +2054,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -2106,7 +2107,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
 
@@ -2134,7 +2135,7 @@ namespace Editor.BLL.ImportExport.Export
             }
             catch (Exception exc)
             {
-                ApplicationCache.Current.Print.Error(exc);
+                ServiceLocator.GetLogParent().Print.Error(exc);
             }
         }
     }

@@ -305,7 +305,7 @@ namespace Editor.BLL.ImportExport.Import
                         //插入推广计划
                         DbCommand _PlanInsertCommand = DalFactory.EditorDB.Plan.GetInsertCommand(_Helper.Conn);
                         //更新推广计划
-                        List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                        List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                         _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.PlanColumn.Keys.ToList());
                         _UpdateColumns = _UpdateColumns.Distinct().ToList();
                         DbCommand _PlanUpdateCommand = DalFactory.EditorDB.Plan.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
@@ -339,20 +339,20 @@ namespace Editor.BLL.ImportExport.Import
                         // the target is searched.
                         BPlan.UpdateRepeat(_ImportModel);
                         //获取数据库中重复的推广计划
-                        MPlan _ParentRepeatPlan = BPlan.GetByRepeat(_Command.Key, _ImportModel.Repeat, JW_Plan.ATTR_NAME_UUID,
-                            JW_Plan.ATTR_NAME_REPEAT, JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG);
+                        MPlan _ParentRepeatPlan = BPlan.GetByRepeat(_Command.Key, _ImportModel.Repeat, JW_Plan.UUID,
+                            JW_Plan.Repeat, JW_Plan.ID, JW_Plan.Tag);
                         // With no match, a new plan is inserted only for CreateParentAndChild or
                         // Both. With a match, it is updated only for CreateChild or Both.
                         // Otherwise nothing is written, and the report keeps its value from the
                         // previous plan.
                         if (_ParentRepeatPlan == null)
                         {
-                            if (_InfoModel.Setting.ImportOpt == ImportOperat.CreateParentAndChild || _InfoModel.Setting.ImportOpt == ImportOperat.Both)
+                            if (_InfoModel.Setting.ImportOpt == ImportOperat.Insert || _InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate)
                                 _ImportReport = this.InsertPlanAndRelateOtherWork(_PlanInsertCommand, aGridAgent, aTreeAgent, aTreeStatus, _ImportModel, _ParentRepeatPlan);
                         }
                         else
                         {
-                            if (_InfoModel.Setting.ImportOpt == ImportOperat.CreateChild || _InfoModel.Setting.ImportOpt == ImportOperat.Both)
+                            if (_InfoModel.Setting.ImportOpt == ImportOperat.Update || _InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate)
                                 _ImportReport = this.UpdatePlanAndRelateOtherWork(_PlanUpdateCommand, _PlanTagCommand, _UpdateColumns, aTreeStatus, _ImportModel, _ParentRepeatPlan);
                         }
 
@@ -527,15 +527,15 @@ namespace Editor.BLL.ImportExport.Import
                     aParentModel.LocalStatus = JsonHelper.SerializeObject(_PlanStatus);
                 }
                 //曾经为删除的推广计划，或者修改过的推广计划,更新标识
-                if (aParentModel.Tag == ETagType.UnKown)
+                if (aParentModel.Tag == ETagType.Default)
                 {
-                    aParentModel.Tag = ETagType.Modify;
+                    aParentModel.Tag = ETagType.Update;
                 }
                 // This list only records updated plan UUIDs. The post-import recheck is driven by
                 // _PlanRepeatValidDic.
                 _PlanRepeatValidList.Add(aParentModel.UUID); //重复验证用的推广计划UUID
                 //赋值到SQL Command
-                DalFactory.EditorDB.Plan.SetParameter(aCommand, JW_Plan.ATTR_NAME_UUID, aParentModel.UUID);
+                DalFactory.EditorDB.Plan.SetParameter(aCommand, JW_Plan.UUID, aParentModel.UUID);
                 DalFactory.EditorDB.Plan.SetParameter(aCommand, aParentModel, aUpdateColumns.ToArray());
                 DalFactory.EditorDB.Plan.ExecuteNonQuery(aCommand);
 
@@ -543,7 +543,7 @@ namespace Editor.BLL.ImportExport.Import
                 // row.
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Plan.SetParameter(aDefaultTagCommand, JW_Plan.ATTR_NAME_UUID, aParentModel.UUID);
+                    DalFactory.EditorDB.Plan.SetParameter(aDefaultTagCommand, JW_Plan.UUID, aParentModel.UUID);
                     DalFactory.EditorDB.Plan.ExecuteNonQuery(aDefaultTagCommand);
                 }
 
@@ -588,7 +588,7 @@ namespace Editor.BLL.ImportExport.Import
                 //插入推广组
                 DbCommand _GroupInsertCommand = DalFactory.EditorDB.Group.GetInsertCommand(_Helper.Conn);
                 //更新组
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.GroupColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _GroupUpdateCommand = DalFactory.EditorDB.Group.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
@@ -598,7 +598,7 @@ namespace Editor.BLL.ImportExport.Import
 
                 //查询出下级组的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, JW_Group.ATTR_NAME_PUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, JW_Group.PlanUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 #region 组回调
@@ -626,26 +626,26 @@ namespace Editor.BLL.ImportExport.Import
                         MGroup _ParentRepeatGroup = null;
                         // When the parent is tagged Del, no match is searched for, so the group
                         // always takes the insert path.
-                        if (aParentModel.Tag == ETagType.Del)
+                        if (aParentModel.Tag == ETagType.Delete)
                         {
                             _ParentRepeatGroup = null;
                         }
                         else
                         {
                             _ParentRepeatGroup = BGroup.GetByRepeat(_Command.Key, aParentModel.UUID,
-                                _ImportModel.Repeat, JW_Group.ATTR_NAME_UUID, JW_Group.ATTR_NAME_REPEAT, JW_Group.ATTR_NAME_ID,
-                                JW_Group.ATTR_NAME_TAG);
+                                _ImportModel.Repeat, JW_Group.UUID, JW_Group.Repeat, JW_Group.ID,
+                                JW_Group.Tag);
                         }
                         // The same option rule as for plans applies. When nothing is written,
                         // _ImportReport still holds the previous group's result.
                         if (_ParentRepeatGroup == null)
                         {
-                            if (_InfoModel.Setting.ImportOpt == ImportOperat.CreateParentAndChild || _InfoModel.Setting.ImportOpt == ImportOperat.Both)
+                            if (_InfoModel.Setting.ImportOpt == ImportOperat.Insert || _InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate)
                                 _ImportReport = this.InsertGroupAndRelateOtherWork(_GroupInsertCommand, aParentModel, _GridAgent, _TreeAgent, _TreeStatus, _ImportModel, _ParentRepeatGroup);
                         }
                         else
                         {
-                            if (_InfoModel.Setting.ImportOpt == ImportOperat.CreateChild || _InfoModel.Setting.ImportOpt == ImportOperat.Both)
+                            if (_InfoModel.Setting.ImportOpt == ImportOperat.Update || _InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate)
                                 _ImportReport = this.UpdateGroupAndRelateOtherWork(_GroupUpdateCommand, _GroupTagCommand, aParentModel, _UpdateColumns, _TreeStatus, _ImportModel, _ParentRepeatGroup);
                         }
                         if (_Command.IsCancel)
@@ -821,13 +821,13 @@ namespace Editor.BLL.ImportExport.Import
                     aGroup.LocalStatus = JsonHelper.SerializeObject(_RepeatStatus);
                 }
                 //曾经为删除的推广组，或者修改过的推广组,更新标识
-                if (aGroup.Tag == ETagType.UnKown)
+                if (aGroup.Tag == ETagType.Default)
                 {
-                    aGroup.Tag = ETagType.Modify;
+                    aGroup.Tag = ETagType.Update;
                 }
                 _GroupRepeatValidList.Add(aGroup.UUID);
                 //赋值到SQL Command
-                DalFactory.EditorDB.Group.SetParameter(aCommand, JW_Group.ATTR_NAME_UUID, aGroup.UUID);
+                DalFactory.EditorDB.Group.SetParameter(aCommand, JW_Group.UUID, aGroup.UUID);
                 DalFactory.EditorDB.Group.SetParameter(aCommand, aGroup, aUpdateColumns.ToArray());
                 DalFactory.EditorDB.Group.ExecuteNonQuery(aCommand);
 
@@ -835,7 +835,7 @@ namespace Editor.BLL.ImportExport.Import
                 // group.
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Group.SetParameter(aDefaultTagCommand, JW_Group.ATTR_NAME_UUID, aGroup.UUID);
+                    DalFactory.EditorDB.Group.SetParameter(aDefaultTagCommand, JW_Group.UUID, aGroup.UUID);
                     DalFactory.EditorDB.Group.ExecuteNonQuery(aDefaultTagCommand);
                 }
 
@@ -867,7 +867,7 @@ namespace Editor.BLL.ImportExport.Import
                 //插入关键词
                 DbCommand _KeywordInsertCommand = DalFactory.EditorDB.Keyword.GetInsertCommand(_Helper.Conn);
                 //更新关键词
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.KeywordColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _KeywordUpdateCommand = DalFactory.EditorDB.Keyword.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
@@ -877,7 +877,7 @@ namespace Editor.BLL.ImportExport.Import
 
                 //查询出下级关键词的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.Keyword.GetWhereEqual(ESqlConnectionSign.And, JW_Keyword.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BKeyword.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -894,26 +894,26 @@ namespace Editor.BLL.ImportExport.Import
                         MKeyword _ParentRepeatKeyword = null;
                         // A deleted parent group has no live keywords to match, so every keyword
                         // goes to the insert path.
-                        if (aParentModel.Tag == ETagType.Del)
+                        if (aParentModel.Tag == ETagType.Delete)
                         {
                             _ParentRepeatKeyword = null;
                         }
                         else
                         {
                             _ParentRepeatKeyword = BKeyword.GetByRepeat(_Command.Key, aParentModel.PlanUUID,
-                                aParentModel.UUID, _ImportModel.Repeat, JW_Keyword.ATTR_NAME_UUID, JW_Keyword.ATTR_NAME_ID,
-                                JW_Keyword.ATTR_NAME_TAG);
+                                aParentModel.UUID, _ImportModel.Repeat, JW_Keyword.UUID, JW_Keyword.ID,
+                                JW_Keyword.Tag);
                         }
                         // With no match, the keyword is inserted only for CreateParentAndChild or
                         // Both. With a match, it is updated only for CreateChild or Both.
                         if (_ParentRepeatKeyword == null)
                         {
-                            if (_InfoModel.Setting.ImportOpt == ImportOperat.CreateParentAndChild || _InfoModel.Setting.ImportOpt == ImportOperat.Both)
+                            if (_InfoModel.Setting.ImportOpt == ImportOperat.Insert || _InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate)
                                 _ImportReport = this.InsertKeywordAndRelateOtherWork(_KeywordInsertCommand, aParentModel, aGridAgent, aTreeStatus, _ImportModel, _ParentRepeatKeyword);
                         }
                         else
                         {
-                            if (_InfoModel.Setting.ImportOpt == ImportOperat.CreateChild || _InfoModel.Setting.ImportOpt == ImportOperat.Both)
+                            if (_InfoModel.Setting.ImportOpt == ImportOperat.Update || _InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate)
                                 _ImportReport = this.UpdateKeywordAndRelateOtherWork(_KeywordUpdateCommand, _KeywordTagCommand, aParentModel, _UpdateColumns, aTreeStatus, _ImportModel, _ParentRepeatKeyword);
                         }
                         if (_Command.IsCancel)
@@ -1072,13 +1072,13 @@ namespace Editor.BLL.ImportExport.Import
                     aKeyword.LocalStatus = JsonHelper.SerializeObject(_RepeatStatus);
                 }
                 //曾经为删除的关键词，或者修改过的关键词,更新标识
-                if (aKeyword.Tag == ETagType.UnKown)
+                if (aKeyword.Tag == ETagType.Default)
                 {
-                    aKeyword.Tag = ETagType.Modify;
+                    aKeyword.Tag = ETagType.Update;
                 }
                 _KeywordRepeatValidList.Add(aKeyword.UUID);
                 //赋值到SQL Command
-                DalFactory.EditorDB.Keyword.SetParameter(aCommand, JW_Keyword.ATTR_NAME_UUID, aKeyword.UUID);
+                DalFactory.EditorDB.Keyword.SetParameter(aCommand, JW_Keyword.UUID, aKeyword.UUID);
                 DalFactory.EditorDB.Keyword.SetParameter(aCommand, aKeyword, aUpdateColumns.ToArray());
                 DalFactory.EditorDB.Keyword.ExecuteNonQuery(aCommand);
 
@@ -1086,7 +1086,7 @@ namespace Editor.BLL.ImportExport.Import
                 // keyword.
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Keyword.SetParameter(aDefaultTagCommand, JW_Keyword.ATTR_NAME_UUID, aKeyword.UUID);
+                    DalFactory.EditorDB.Keyword.SetParameter(aDefaultTagCommand, JW_Keyword.UUID, aKeyword.UUID);
                     DalFactory.EditorDB.Keyword.ExecuteNonQuery(aDefaultTagCommand);
                 }
 
@@ -1118,13 +1118,13 @@ namespace Editor.BLL.ImportExport.Import
                 //插入创意
                 DbCommand _IdeaInsertCommand = DalFactory.EditorDB.Idea.GetInsertCommand(_Helper.Conn);
                 //更新创意
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.IdeaColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 //当导入创意的描述2选项选择保留原有值的时候从更新列去掉描述2
-                if (_UpdateColumns.Contains(JW_Idea.ATTR_NAME_DESC2) && _InfoModel.Setting.Desc2Opt == Desc2Operat.Original)
+                if (_UpdateColumns.Contains(JW_Idea.Desc2) && _InfoModel.Setting.Desc2Opt == Desc2Operat.Reserve)
                 {
-                    _UpdateColumns.Remove(JW_Idea.ATTR_NAME_DESC2);
+                    _UpdateColumns.Remove(JW_Idea.Desc2);
                 }
                 DbCommand _IdeaUpdateCommand = DalFactory.EditorDB.Idea.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
@@ -1133,7 +1133,7 @@ namespace Editor.BLL.ImportExport.Import
 
                 //查询出下级创意的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.Idea.GetWhereEqual(ESqlConnectionSign.And, JW_Idea.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BIdea.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -1147,7 +1147,7 @@ namespace Editor.BLL.ImportExport.Import
                         MIdea _ImportModel = new MIdea();
                         BIdea.ReaderToModel(_Reader, _ImportModel);
                         //保留原有描述2时清空导入的描述2
-                        if (_InfoModel.Setting.Desc2Opt == Desc2Operat.Original)
+                        if (_InfoModel.Setting.Desc2Opt == Desc2Operat.Reserve)
                         {
                             _ImportModel.Desc2 = "";
                         }
@@ -1155,26 +1155,26 @@ namespace Editor.BLL.ImportExport.Import
                         MIdea _ParentRepeatModel = null;
                         // A deleted parent group has no live creatives to match, so every creative
                         // goes to the insert path.
-                        if (aParentModel.Tag == ETagType.Del)
+                        if (aParentModel.Tag == ETagType.Delete)
                         {
                             _ParentRepeatModel = null;
                         }
                         else
                         {
                             _ParentRepeatModel = BIdea.GetByRepeat(_Command.Key, aParentModel.PlanUUID,
-                                aParentModel.UUID, _ImportModel.Repeat, JW_Idea.ATTR_NAME_UUID, JW_Idea.ATTR_NAME_ID,
-                                JW_Idea.ATTR_NAME_TAG);
+                                aParentModel.UUID, _ImportModel.Repeat, JW_Idea.UUID, JW_Idea.ID,
+                                JW_Idea.Tag);
                         }
                         // With no match, the creative is inserted only for CreateParentAndChild or
                         // Both. With a match, it is updated only for CreateChild or Both.
                         if (_ParentRepeatModel == null)
                         {
-                            if (_InfoModel.Setting.ImportOpt == ImportOperat.CreateParentAndChild || _InfoModel.Setting.ImportOpt == ImportOperat.Both)
+                            if (_InfoModel.Setting.ImportOpt == ImportOperat.Insert || _InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate)
                                 _ImportReport = this.InsertIdeaAndRelateOtherWork(_IdeaInsertCommand, aParentModel, aGridAgent, aTreeStatus, _ImportModel, _ParentRepeatModel);
                         }
                         else
                         {
-                            if (_InfoModel.Setting.ImportOpt == ImportOperat.CreateChild || _InfoModel.Setting.ImportOpt == ImportOperat.Both)
+                            if (_InfoModel.Setting.ImportOpt == ImportOperat.Update || _InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate)
                                 _ImportReport = this.UpdateIdeaAndRelateOtherWork(_IdeaUpdateCommand, _IdeaTagCommand, aParentModel, _UpdateColumns, aTreeStatus, _ImportModel, _ParentRepeatModel);
                         }
                         if (_Command.IsCancel)
@@ -1329,13 +1329,13 @@ namespace Editor.BLL.ImportExport.Import
                     aIdea.LocalStatus = JsonHelper.SerializeObject(_RepeatStatus);
                 }
                 //曾经为删除的创意，或者修改过的创意,更新标识
-                if (aIdea.Tag == ETagType.UnKown)
+                if (aIdea.Tag == ETagType.Default)
                 {
-                    aIdea.Tag = ETagType.Modify;
+                    aIdea.Tag = ETagType.Update;
                 }
                 _IdeaRepeatValidList.Add(aIdea.UUID);
                 //赋值到SQL Command
-                DalFactory.EditorDB.Idea.SetParameter(aCommand, JW_Idea.ATTR_NAME_UUID, aIdea.UUID);
+                DalFactory.EditorDB.Idea.SetParameter(aCommand, JW_Idea.UUID, aIdea.UUID);
                 DalFactory.EditorDB.Idea.SetParameter(aCommand, aIdea, aUpdateColumns.ToArray());
                 DalFactory.EditorDB.Idea.ExecuteNonQuery(aCommand);
 
@@ -1343,7 +1343,7 @@ namespace Editor.BLL.ImportExport.Import
                 // creative.
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Idea.SetParameter(aDefaultTagCommand, JW_Idea.ATTR_NAME_UUID, aIdea.UUID);
+                    DalFactory.EditorDB.Idea.SetParameter(aDefaultTagCommand, JW_Idea.UUID, aIdea.UUID);
                     DalFactory.EditorDB.Idea.ExecuteNonQuery(aDefaultTagCommand);
                 }
 
@@ -1375,14 +1375,14 @@ namespace Editor.BLL.ImportExport.Import
                 //插入子链
                 DbCommand _SublinkInsertCommand = DalFactory.EditorDB.Sublink.GetInsertCommand(_Helper.Conn);
                 //更新子链
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.SublinkColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _SublinkUpdateCommand = DalFactory.EditorDB.Sublink.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
                 //查询出下级子链的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.Sublink.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.Sublink.GetWhereEqual(ESqlConnectionSign.And, JW_Sublink.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BSublink.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -1443,7 +1443,7 @@ namespace Editor.BLL.ImportExport.Import
                 BSublink.SetAddDefault(_Command.Key, aSublink);
                 // Every imported sublink is set to the PC device type, whatever the source row
                 // held.
-                aSublink.DeviceType = EDeviceType.Pc;
+                aSublink.DeviceType = EDeviceType.PC;
                 aSublink.PlanUUID = aParentModel.PlanUUID;
                 aSublink.PlanID = aParentModel.PlanID;
                 aSublink.GroupUUID = aParentModel.UUID;
@@ -1508,14 +1508,14 @@ namespace Editor.BLL.ImportExport.Import
                 //插入电话
                 DbCommand _PhoneInsertCommand = DalFactory.EditorDB.Phone.GetInsertCommand(_Helper.Conn);
                 //更新电话
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.PhoneColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _PhoneUpdateCommand = DalFactory.EditorDB.Phone.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
                 //查询出下级电话的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.Phone.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.Phone.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BPhone.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -1637,14 +1637,14 @@ namespace Editor.BLL.ImportExport.Import
                 //插入分均域名
                 DbCommand _WindowsInsertCommand = DalFactory.EditorDB.Windows.GetInsertCommand(_Helper.Conn);
                 //更新分均域名
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.WindowsColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _WindowsUpdateCommand = DalFactory.EditorDB.Windows.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
                 //查询出下级分均域名的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.Windows.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.Windows.GetWhereEqual(ESqlConnectionSign.And, JW_Windows.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BWindows.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -1766,14 +1766,14 @@ namespace Editor.BLL.ImportExport.Import
                 //插入导航地址
                 DbCommand _GuidesInsertCommand = DalFactory.EditorDB.Guides.GetInsertCommand(_Helper.Conn);
                 //更新导航地址
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.GuidesColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _GuidesUpdateCommand = DalFactory.EditorDB.Guides.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
                 //查询出下级导航地址的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.Guides.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.Guides.GetWhereEqual(ESqlConnectionSign.And, JW_Guides.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BGuides.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -1895,14 +1895,14 @@ namespace Editor.BLL.ImportExport.Import
                 //插入链接包
                 DbCommand _ListsInsertCommand = DalFactory.EditorDB.Lists.GetInsertCommand(_Helper.Conn);
                 //更新链接包
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.ListsColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _ListsUpdateCommand = DalFactory.EditorDB.Lists.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
                 //查询出下级链接包的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.Lists.GetWhereEqual(ESqlConnectionSign.And, JW_Lists.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.Lists.GetWhereEqual(ESqlConnectionSign.And, JW_Lists.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BLists.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -2024,14 +2024,14 @@ namespace Editor.BLL.ImportExport.Import
                 //插入推广链接
                 DbCommand _LinksInsertCommand = DalFactory.EditorDB.Links.GetInsertCommand(_Helper.Conn);
                 //更新推广链接
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.LinksColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _LinksUpdateCommand = DalFactory.EditorDB.Links.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
                 //查询出下级推广链接的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.Links.GetWhereEqual(ESqlConnectionSign.And, JW_Links.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.Links.GetWhereEqual(ESqlConnectionSign.And, JW_Links.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BLinks.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -2163,14 +2163,14 @@ namespace Editor.BLL.ImportExport.Import
                 //插入设备子链
                 DbCommand _PCShortSublinksInsertCommand = DalFactory.EditorDB.PCShortSublinks.GetInsertCommand(_Helper.Conn);
                 //更新设备子链
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.PCShortSublinksColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _PCShortSublinksUpdateCommand = DalFactory.EditorDB.PCShortSublinks.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
                 //查询出下级设备子链的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BPCShortSublinks.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -2292,14 +2292,14 @@ namespace Editor.BLL.ImportExport.Import
                 //插入设备子链
                 DbCommand _MobileShortSublinksInsertCommand = DalFactory.EditorDB.MobileShortSublinks.GetInsertCommand(_Helper.Conn);
                 //更新设备子链
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.MobileShortSublinksColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _MobileShortSublinksUpdateCommand = DalFactory.EditorDB.MobileShortSublinks.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
                 //查询出下级设备子链的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.MobileShortSublinks.GetWhereEqual(ESqlConnectionSign.And, JW_MobileShortSublinks.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BMobileShortSublinks.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -2421,14 +2421,14 @@ namespace Editor.BLL.ImportExport.Import
                 //插入短导航
                 DbCommand _ShortGuidesInsertCommand = DalFactory.EditorDB.ShortGuides.GetInsertCommand(_Helper.Conn);
                 //更新短导航
-                List<string> _UpdateColumns = new List<string> { JW_Plan.ATTR_NAME_ID, JW_Plan.ATTR_NAME_TAG, JW_Plan.ATTR_NAME_ORIGINTAG };
+                List<string> _UpdateColumns = new List<string> { JW_Plan.ID, JW_Plan.Tag, JW_Plan.TagBak };
                 _UpdateColumns.AddRange(ImportUpdateColumn.QH360Column.ShortGuidesColumn.Keys.ToList());
                 _UpdateColumns = _UpdateColumns.Distinct().ToList();
                 DbCommand _ShortGuidesUpdateCommand = DalFactory.EditorDB.ShortGuides.GetUpdateCommand(_Helper.Conn, 0, _UpdateColumns.ToArray());
 
                 //查询出下级短导航的对应信息
                 List<SqlWhere> _SetWhere = new List<SqlWhere>();
-                SqlWhere _Where = DalFactory.EditorDB.ShortGuides.GetWhereEqual(ESqlConnectionSign.And, JW_ShortGuides.ATTR_NAME_GPUUID, aParentUuid);
+                SqlWhere _Where = DalFactory.EditorDB.ShortGuides.GetWhereEqual(ESqlConnectionSign.And, JW_ShortGuides.GroupUUID, aParentUuid);
                 _SetWhere.Add(_Where);
 
                 BShortGuides.GetDataReader(aSourceKey, _SetWhere, null, null, _Reader =>
@@ -2711,7 +2711,7 @@ namespace Editor.BLL.ImportExport.Import
                 List<SqlWhere> _GroupWheres = new List<SqlWhere>();
                 // Groups are counted in the source database across all selected plans in one
                 // query.
-                SqlWhere _GroupWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.ATTR_NAME_PUUID, aPlanUuids);
+                SqlWhere _GroupWhere = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.PlanUUID, aPlanUuids);
                 _GroupWheres.Add(_GroupWhere);
                 _allGroupCount = BGroup.GetCount(helper.Conn, _GroupWheres);
 

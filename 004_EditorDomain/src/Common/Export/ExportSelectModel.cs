@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common.Report;
 
@@ -32,5 +33,15 @@ namespace Editor.Domain.Common.Export
         /// 报表过滤（是否带报表数据、日期、设备）
         /// </summary>
         public GridReportFilter ReportFilter { get; set; } = new GridReportFilter();
+
+        /// <summary>
+        /// 整个账户导出：选中的推广计划UUID
+        /// </summary>
+        public List<long> SelectUuids { get; set; }
+
+        /// <summary>
+        /// 整个账户导出：导出的数据类型（计划、组在前，下级类型随后）
+        /// </summary>
+        public List<EDataType> DataTypes { get; set; }
     }
 }

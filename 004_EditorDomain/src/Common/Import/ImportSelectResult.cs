@@ -15,5 +15,10 @@ namespace Editor.Domain.Common.Import
         public Dictionary<string, string> CsvColumns { get; set; } = new Dictionary<string, string>();
 
         public ImportSetting Setting { get; set; } = new ImportSetting();
+
+        /// <summary>
+        /// 从其他本地账户导入推广计划时选中的源账户与计划
+        /// </summary>
+        public ImportPlanSelect PlanSelect { get; set; }
     }
 }
