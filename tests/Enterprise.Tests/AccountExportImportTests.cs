@@ -50,6 +50,15 @@ namespace Enterprise.Tests
                 new MKeyword() { UUID = 22, PlanUUID = 1, GroupUUID = 11, Word = "k2", Price = 4 });
             TestRows.Insert(DalFactory.EditorDB.Idea, this._SourceConn,
                 new MIdea() { UUID = 31, PlanUUID = 1, GroupUUID = 12, Title = "t1", VisitUrl = "http://a.example/1" });
+            TestRows.Insert(DalFactory.EditorDB.Sublink, this._SourceConn, new MSublink() { UUID = 41, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Phone, this._SourceConn, new MPhone() { UUID = 42, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Windows, this._SourceConn, new MWindows() { UUID = 43, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Guides, this._SourceConn, new MGuides() { UUID = 44, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Lists, this._SourceConn, new MLists() { UUID = 45, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Links, this._SourceConn, new MLinks() { UUID = 46, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._SourceConn, new MPCShortSublinks() { UUID = 47, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, this._SourceConn, new MMobileShortSublinks() { UUID = 48, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.ShortGuides, this._SourceConn, new MShortGuides() { UUID = 49, PlanUUID = 1, GroupUUID = 12 });
         }
 
         public void Dispose()
@@ -106,7 +115,8 @@ namespace Enterprise.Tests
                 ExportType = EExportSelectType.Basic,
                 NeedID = true,
                 SelectUuids = new List<long>() { 1, 2 },
-                DataTypes = new List<EDataType>() { EDataType.Plan, EDataType.Group, EDataType.Keyword, EDataType.Idea }
+                DataTypes = new List<EDataType>() { EDataType.Plan, EDataType.Group, EDataType.Keyword, EDataType.Idea, EDataType.Sublink, EDataType.Phone, EDataType.Windows,
+                    EDataType.Guides, EDataType.Links, EDataType.Lists, EDataType.PCShortSublinks, EDataType.MobileShortSublinks, EDataType.ShortGuides }
             };
             Assert.True(new AccountExport(new TaskCommand(), this._Source, _Select).ToAccountExport());
 
@@ -116,18 +126,22 @@ namespace Enterprise.Tests
             _Header.AddRange(ExportColumnConfig.Group_Basic);
             _Header.AddRange(ExportColumnConfig.Keyword_Basic);
             _Header.AddRange(ExportColumnConfig.Idea_Basic);
-            Assert.Equal(_Header, _Rows[0]);
-            // plan p1, its group g1 with two keywords, its group g2 with one creative, plan p2 and its group g3
-            Assert.Equal(new[] { EDataType.Plan, EDataType.Group, EDataType.Keyword, EDataType.Keyword, EDataType.Group, EDataType.Idea, EDataType.Plan, EDataType.Group }
-                .Select(aType => aType.GetAttachBinderData()), _Rows.Skip(1).Select(aRow => aRow[0]));
-            Assert.Equal(new[] { "101", "111", "0", "0", "112", "0", "102", "113" }, _Rows.Skip(1).Select(aRow => aRow[1]));
+            Assert.Equal(_Header, _Rows[0].Take(_Header.Count));
+            // plan p1, its group g1 with two keywords, its group g2 with a creative and one row of each extension, plan p2 and its group g3
+            EDataType[] _Types = { EDataType.Plan, EDataType.Group, EDataType.Keyword, EDataType.Keyword, EDataType.Group, EDataType.Idea, EDataType.Sublink,
+                EDataType.Phone, EDataType.Windows, EDataType.Guides, EDataType.Links, EDataType.Lists, EDataType.PCShortSublinks, EDataType.MobileShortSublinks,
+                EDataType.ShortGuides, EDataType.Plan, EDataType.Group };
+            Assert.Equal(_Types.Select(aType => aType.GetAttachBinderData()), _Rows.Skip(1).Select(aRow => aRow[0]));
+            Assert.Equal(new[] { "101", "111", "0", "0", "112", "0" }, _Rows.Skip(1).Take(6).Select(aRow => aRow[1]));
             int _PlanName = 2 + ExportColumnConfig.Plan_Basic.IndexOf(JW_Plan.Name);
             int _GroupName = 2 + ExportColumnConfig.Plan_Basic.Count + ExportColumnConfig.Group_Basic.IndexOf(JW_Group.Name);
             int _Title = 2 + ExportColumnConfig.Plan_Basic.Count + ExportColumnConfig.Group_Basic.Count + ExportColumnConfig.Keyword_Basic.Count
                 + ExportColumnConfig.Idea_Basic.IndexOf(JW_Idea.Title);
-            Assert.Equal(new[] { "p1", "p1", "p1", "p1", "p1", "p1", "p2", "p2" }, _Rows.Skip(1).Select(aRow => aRow[_PlanName]));
-            Assert.Equal(new[] { "g1", "g1", "g1", "g2", "g2", "g3" }, _Rows.Skip(2).Take(5).Select(aRow => aRow[_GroupName]).Append(_Rows[8][_GroupName]));
+            Assert.Equal(Enumerable.Repeat("p1", 15).Concat(new[] { "p2", "p2" }), _Rows.Skip(1).Select(aRow => aRow[_PlanName]));
+            Assert.Equal(new[] { "g1", "g1", "g1" }.Concat(Enumerable.Repeat("g2", 11)).Append("g3"), _Rows.Skip(2).Where((aRow, i) => i != 14).Select(aRow => aRow[_GroupName]));
             Assert.Equal("t1", _Rows[6][_Title]);
+            // a group row holds its plan's and its own cells only, whenever the writer takes it
+            Assert.All(new[] { _Rows[2], _Rows[5], _Rows[17] }, aRow => Assert.Equal(2 + ExportColumnConfig.Plan_Basic.Count + ExportColumnConfig.Group_Basic.Count, aRow.Length));
         }
 
         [Fact]
@@ -149,6 +163,9 @@ namespace Enterprise.Tests
             Assert.All(_Groups, aRow => Assert.Equal(_Plan[0], aRow[1]));
             Assert.Equal(2, Query(this._TargetConn, "SELECT UUID FROM JW_Keyword WHERE GroupUUID = " + _Groups[0][3] + " AND PlanUUID = " + _Plan[0]).Count);
             Assert.Equal(new[] { "t1" }, Query(this._TargetConn, "SELECT Title FROM JW_Idea WHERE GroupUUID = " + _Groups[1][3]).Select(aRow => aRow[0]));
+            // the links', mobile short sublinks' and short guides' inserts are hidden SQL text: not copied here
+            Assert.All(new[] { "JW_Sublink", "JW_Phone", "JW_Windows", "JW_Guides", "JW_Lists", "JW_PCShortSublinks" },
+                aTable => Assert.Equal(_Plan[0], Query(this._TargetConn, "SELECT PlanUUID FROM " + aTable + " WHERE GroupUUID = " + _Groups[1][3]).Single()[0]));
         }
 
         [Fact]

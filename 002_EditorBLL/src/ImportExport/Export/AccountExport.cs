@@ -1425,7 +1425,9 @@ namespace Editor.BLL.ImportExport.Export
                 }
                 else
                 {
-                    _BufferCollection.Add(_DataList); 
+                    // A copy is queued: the padding later added to the cached row must not reach
+                    // the row while the writer has not yet written it.
+                    _BufferCollection.Add(new List<string>(_DataList)); 
                 }
             }
             catch (Exception exc)
