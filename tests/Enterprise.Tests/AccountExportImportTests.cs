@@ -142,6 +142,12 @@ namespace Enterprise.Tests
             Assert.Equal("t1", _Rows[6][_Title]);
             // a group row holds its plan's and its own cells only, whenever the writer takes it
             Assert.All(new[] { _Rows[2], _Rows[5], _Rows[17] }, aRow => Assert.Equal(2 + ExportColumnConfig.Plan_Basic.Count + ExportColumnConfig.Group_Basic.Count, aRow.Length));
+
+            // the Small level writes plans and groups only, whatever child types are chosen
+            _Select.ExportType = EExportSelectType.Small;
+            Assert.True(new AccountExport(new TaskCommand(), this._Source, _Select).ToAccountExport());
+            Assert.Equal(new[] { EDataType.Plan, EDataType.Group, EDataType.Group, EDataType.Plan, EDataType.Group }.Select(aType => aType.GetAttachBinderData()),
+                File.ReadAllLines(_Select.FilePath, Encoding.Default).Skip(1).Select(aLine => aLine.Split(',')[0]));
         }
 
         [Fact]
