@@ -17,6 +17,7 @@ namespace Privonex.Tracking
         VIEW,
         Prompt,
         功能,
-        文件列表
+        文件列表,
+        B1
     }
 }

@@ -1,18 +1,12 @@
+using Bootstrap2;
 using CsvHelper;
 using Editor.BLL.Factory;
-using Editor.BLL.NamedPipeExtend;
-using Editor.Domain;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Import;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Error;
-using Editor.Domain.Struct;
-using Editor.Domain.Tree;
-using Editor.DalInterface.EditorDB;
 using Privonex.Tracking;
-using Pro.Launcher.SysHook;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -23,11 +17,7 @@ using System.Text;
 using System.Threading;
 using Editor.BLL.EditorDB;
 using Pro.Common;
-using Pro.Launcher;
-using Pro.Launcher.Print;
-using System.Text.RegularExpressions;
 using Editor.Domain.Config;
-using Pro.QH360API;
 
 namespace Editor.BLL.ImportExport.Import
 {
@@ -79,7 +69,7 @@ namespace Editor.BLL.ImportExport.Import
         private ConcurrentDictionary<EDataType, ConcurrentDictionary<string, ImportHeaderModel>> _SelHeader = new ConcurrentDictionary<EDataType, ConcurrentDictionary<string, ImportHeaderModel>>();
         private BlockingCollection<ImportPackageModel> _InsertQueue;
         private Thread _DataThread;
-        private CsvImportHelperBaidu _Helper = new CsvImportHelperBaidu();
+        private CsvImportHelperQH360 _Helper = new CsvImportHelperQH360();
         public CsvImportBaidu(TaskCommand aComm, ImportSelectResult aInfoModel)
         {
             try
@@ -100,7 +90,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
         /// <summary>
@@ -126,10 +116,10 @@ namespace Editor.BLL.ImportExport.Import
                     var package = _InsertQueue.Take();
                     if (_Comm.IsCancel || (!_Result.Result) || (package == null)) { break; }
                     ImportReportModel report;
-                    if (package.DataType == EDataType.Error)
+                    if (package.DataType == EDataType.NONE)
                     {
                         var errReport = new ImportReportModel();
-                        errReport.DataType = EDataType.Error;
+                        errReport.DataType = EDataType.NONE;
                         errReport.ErrorData = ColumnToErrorModel(package.Line, null, null, "数据类型不正确！");
                         errReport.isError = true;
                         MyTools.CountIncrement(ref _Count);
@@ -191,7 +181,7 @@ namespace Editor.BLL.ImportExport.Import
                 _Result.Result = false;
                 _Result.Message = exception.Message;
                 db.Rollback();
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
             }
             finally
             {
@@ -227,12 +217,13 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     using (var reader = new CsvReader(sr))
                     {
-                        reader.Configuration.ReadingExceptionCallback = CsvHelperReadingExceptionCallback;
+                        reader.Configuration.ReadingExceptionOccurred = ex => { CsvHelperReadingExceptionCallback(ex, reader); return false; };
                         reader.Configuration.Delimiter = _Delimiter;
                         // The first record is the header. The data row count below starts from 1
                         // after it.
+                        reader.Read();
                         reader.ReadHeader();
-                        var header = reader.FieldHeaders;
+                        var header = reader.Context.HeaderRecord;
                         //检查头部是否存在
                         if ((header == null) || (header.Length == 0))
                         {
@@ -272,10 +263,10 @@ namespace Editor.BLL.ImportExport.Import
                             var itemType = GetReadingDataType(reader);
                             // Rows of unknown type are reported here and never queued. They still
                             // count toward progress.
-                            if (itemType == EDataType.Error)
+                            if (itemType == EDataType.NONE)
                             {
                                 var errReport = new ImportReportModel();
-                                errReport.DataType = EDataType.Error;
+                                errReport.DataType = EDataType.NONE;
                                 errReport.ErrorData = ColumnToErrorModel(line, null, null, "数据类型不正确！");
                                 errReport.isError = true;
                                 MyTools.CountIncrement(ref _Count);
@@ -441,7 +432,7 @@ namespace Editor.BLL.ImportExport.Import
                             // Columns are copied only for a valid row whose type has at least one
                             // mapped column. Otherwise the empty package still counts toward
                             // progress.
-                            if ((validResult) && (itemType != EDataType.Error) && (_SelHeader.ContainsKey(itemType)))
+                            if ((validResult) && (itemType != EDataType.NONE) && (_SelHeader.ContainsKey(itemType)))
                             {
                                 switch (itemType)
                                 {
@@ -453,7 +444,7 @@ namespace Editor.BLL.ImportExport.Import
                                             }
                                         }
                                         break;
-                                    case EDataType.Error:
+                                    case EDataType.NONE:
                                         break;
                                     case EDataType.Account:
                                         break;
@@ -501,7 +492,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 _Result.Result = false;
                 _Result.Message = exception.Message;
                 // The end marker is also queued here, so the consumer thread can finish.
@@ -537,7 +528,7 @@ namespace Editor.BLL.ImportExport.Import
                 //执行更新添加
                 if (repPlan == null)
                 {
-                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Add) || (_InfoModel.Setting.ImportOpt == ImportOperat.CoverAndAdd))
+                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Insert) || (_InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate))
                     {
                         report = Data_Plan_Insert(package, conn, planFixFac, planNodeFac, planStatusFac, plan, repPlan);
                         return report;
@@ -545,7 +536,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Cover) || (_InfoModel.Setting.ImportOpt == ImportOperat.CoverAndAdd))
+                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Update) || (_InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate))
                     {
                         report = Data_Plan_Update(package, conn, planStatusFac, plan, repPlan);
                         return report;
@@ -555,7 +546,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -582,8 +573,8 @@ namespace Editor.BLL.ImportExport.Import
                             plan.Name = column.Data;
                             break;
                         case CsvCons.Status_推广状态:
-                            var p1 = EPause.open;
-                            if (_Helper.FromBaidu推广状态(column.Data, out p1))
+                            var p1 = EPause.enable;
+                            if (_Helper.IsPause(column.Data, out p1))
                             {
                                 plan.Pause = p1;
                             }
@@ -591,7 +582,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_日预算:
                             var b1 = 1d;
-                            if (_Helper.FromBaidu推广预算(column.Data, out b1))
+                            if (_Helper.IsBudget(column.Data, out b1))
                             {
                                 plan.Budget = b1;
                             }
@@ -599,7 +590,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_移动出价比例:
                             var r1 = 1d;
-                            if (_Helper.FromBaidu出价比例(column.Data, out r1))
+                            if (_Helper.IsPriceRatio(column.Data, out r1))
                             {
                                 plan.PriceRatio = r1;
                             }
@@ -607,7 +598,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_投放地域:
                             string re1;
-                            if (_Helper.FromBaidu投放地域(column.Data, out re1))
+                            if (_Helper.IsLocation(column.Data, out re1))
                             {
                                 plan.Regions = re1;
                             }
@@ -615,7 +606,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_投放时段:
                             string sc1;
-                            if (_Helper.FromBaidu投放时段(column.Data, out sc1))
+                            if (_Helper.IsSchedule(column.Data, out sc1))
                             {
                                 plan.Schedule = sc1;
                             }
@@ -623,7 +614,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_计划否定关键词:
                             string nv1;
-                            if (_Helper.FromBaidu否定关键词(_Comm.Key, column.Data, out nv1))
+                            if (_Helper.IsKeywords(_Comm.Key, column.Data, out nv1))
                             {
                                 plan.Negative = nv1;
                                 plan.NegativeCount = _Helper.GetNegativeCount(nv1);
@@ -632,7 +623,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_计划精确否定关键词:
                             string env1;
-                            if (_Helper.FromBaidu否定关键词(_Comm.Key, column.Data, out env1))
+                            if (_Helper.IsKeywords(_Comm.Key, column.Data, out env1))
                             {
                                 plan.ExactNegative = env1;
                                 plan.ExactNegativeCount = _Helper.GetNegativeCount(env1);
@@ -641,7 +632,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_开始日期:
                             DateTime sds1;
-                            if (_Helper.FromBaidu日期(column.Data, out sds1))
+                            if (_Helper.IsDate(column.Data, out sds1))
                             {
                                 plan.StartDate = sds1;
                             }
@@ -649,7 +640,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_结束日期:
                             DateTime eds1;
-                            if (_Helper.FromBaidu日期(column.Data, out eds1))
+                            if (_Helper.IsDate(column.Data, out eds1))
                             {
                                 plan.EndDate = eds1;
                             }
@@ -661,7 +652,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(data.Line, null, null, exception.Message);
                 return report;
@@ -730,7 +721,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -750,7 +741,7 @@ namespace Editor.BLL.ImportExport.Import
                 var comm = (DbCommand)null;
                 // Tag, LocalStatus and Bak are always written on update. Other columns are written
                 // only when the row carries them and ImportUpdateColumn allows them.
-                var _UpdateColumns = new List<string>() { "Tag", "LocalStatus", "Bak" };
+                var _UpdateColumns = new List<string>() { "Tag", "LocalStatus" };
                 foreach (var item in package.Package)
                 {
                     if (ImportUpdateColumn.BaiduColumn.PlanColumn.ContainsKey(item.Column))
@@ -827,7 +818,7 @@ namespace Editor.BLL.ImportExport.Import
                 else { plan.LocalStatus = JsonHelper.SerializeObject(oldStatus); }
                 // Only a Normal record becomes Edit. Any other tag, such as New, is kept, so a
                 // record not yet synced keeps its state.
-                if (plan.Tag == ETagType.Normal) { plan.Tag = ETagType.Edit; }
+                if (plan.Tag == ETagType.Default) { plan.Tag = ETagType.Update; }
                 _TagsUpdate.Add(plan.UUID);
                 DalFactory.EditorDB.Plan.SetParameter(command, "UUID", plan.UUID);
                 DalFactory.EditorDB.Plan.SetParameter(command, plan, _UpdateColumns.ToArray());
@@ -844,7 +835,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -881,7 +872,7 @@ namespace Editor.BLL.ImportExport.Import
                 //执行更新添加
                 if (repGroup == null)
                 {
-                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Add) || (_InfoModel.Setting.ImportOpt == ImportOperat.CoverAndAdd))
+                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Insert) || (_InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate))
                     {
                         report = Data_Group_Insert(package, conn, planFixFac, planNodeFac, planStatusFac, group, repGroup, parentPlan);
                         return report;
@@ -889,7 +880,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Cover) || (_InfoModel.Setting.ImportOpt == ImportOperat.CoverAndAdd))
+                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Update) || (_InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate))
                     {
                         report = Data_Group_Update(package, conn, planStatusFac, group, repGroup, parentPlan);
                         return report;
@@ -899,7 +890,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -924,8 +915,8 @@ namespace Editor.BLL.ImportExport.Import
                             group.Name = column.Data;
                             break;
                         case CsvCons.Status_推广状态:
-                            var p1 = EPause.open;
-                            if (_Helper.FromBaidu推广状态(column.Data, out p1))
+                            var p1 = EPause.enable;
+                            if (_Helper.IsPause(column.Data, out p1))
                             {
                                 group.Pause = p1;
                             }
@@ -933,7 +924,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_默认出价:
                             var p22 = 1d;
-                            if (_Helper.FromBaidu默认出价(column.Data, out p22))
+                            if (_Helper.IsPrice(column.Data, out p22))
                             {
                                 group.Price = p22;
                             }
@@ -941,7 +932,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_计划否定关键词:
                             string nv1;
-                            if (_Helper.FromBaidu否定关键词(_Comm.Key, column.Data, out nv1))
+                            if (_Helper.IsKeywords(_Comm.Key, column.Data, out nv1))
                             {
                                 group.Negative = nv1;
                                 group.NegativeCount = _Helper.GetNegativeCount(nv1);
@@ -950,7 +941,7 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_计划精确否定关键词:
                             string env1;
-                            if (_Helper.FromBaidu否定关键词(_Comm.Key, column.Data, out env1))
+                            if (_Helper.IsKeywords(_Comm.Key, column.Data, out env1))
                             {
                                 group.ExactNegative = env1;
                                 group.ExactNegativeCount = _Helper.GetNegativeCount(env1);
@@ -963,7 +954,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(data.Line, null, null, exception.Message);
                 return report;
@@ -1029,7 +1020,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -1047,7 +1038,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 var command = (DbCommand)null;
                 var comm = (DbCommand)null;
-                var _UpdateColumns = new List<string>() { "Tag", "LocalStatus", "Bak" };
+                var _UpdateColumns = new List<string>() { "Tag", "LocalStatus" };
                 foreach (var item in package.Package)
                 {
                     if (ImportUpdateColumn.BaiduColumn.GroupColumn.ContainsKey(item.Column))
@@ -1121,7 +1112,7 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     group.LocalStatus = JsonHelper.SerializeObject(oldStatus);
                 }
-                if (group.Tag == ETagType.Normal) { group.Tag = ETagType.Edit; }
+                if (group.Tag == ETagType.Default) { group.Tag = ETagType.Update; }
                 _GroupUpdate.Add(group.UUID);
                 DalFactory.EditorDB.Group.SetParameter(command, "UUID", group.UUID);
                 DalFactory.EditorDB.Group.SetParameter(command, group, _UpdateColumns.ToArray());
@@ -1139,7 +1130,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -1176,7 +1167,7 @@ namespace Editor.BLL.ImportExport.Import
                 //执行更新添加
                 if (repKeyword == null)
                 {
-                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Add) || (_InfoModel.Setting.ImportOpt == ImportOperat.CoverAndAdd))
+                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Insert) || (_InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate))
                     {
                         report = Data_Keyword_Insert(package, conn, planFixFac, planStatusFac, keyword, repKeyword, parentGroup);
                         return report;
@@ -1184,7 +1175,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Cover) || (_InfoModel.Setting.ImportOpt == ImportOperat.CoverAndAdd))
+                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Update) || (_InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate))
                     {
                         report = Data_Keyword_Update(package, conn, planStatusFac, keyword, repKeyword, parentGroup);
                         return report;
@@ -1194,7 +1185,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -1223,8 +1214,8 @@ namespace Editor.BLL.ImportExport.Import
                             keyword.WordLength = Encoding.Default.GetByteCount(keyword.Word);
                             break;
                         case CsvCons.Status_推广状态:
-                            var p1 = EPause.open;
-                            if (_Helper.FromBaidu推广状态(column.Data, out p1))
+                            var p1 = EPause.enable;
+                            if (_Helper.IsPause(column.Data, out p1))
                             {
                                 keyword.Pause = p1;
                             }
@@ -1232,15 +1223,15 @@ namespace Editor.BLL.ImportExport.Import
                             break;
                         case CsvCons.Status_默认出价:
                             var p2 = 1d;
-                            if (_Helper.FromBaidu推广出价(column.Data, out p2))
+                            if (_Helper.IsPrice(column.Data, out p2))
                             {
                                 keyword.Price = p2;
                             }
                             else { report.isError = true; report.ErrorData = ColumnToErrorModel(data.Line, column.Title, column.Data, "用户数据格式出错"); return report; }
                             break;
                         case CsvCons.Status_匹配方式:
-                            var p3 = EMatchType.broadMatch;
-                            if (_Helper.FromBaidu匹配方式(column.Data, out p3))
+                            var p3 = EMatchType.broad;
+                            if (_Helper.GetMatchType(column.Data, out p3))
                             {
                                 keyword.MatchType = p3;
                             }
@@ -1262,7 +1253,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(data.Line, null, null, exception.Message);
                 return report;
@@ -1327,7 +1318,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -1345,7 +1336,7 @@ namespace Editor.BLL.ImportExport.Import
             {
                 var command = (DbCommand)null;
                 var comm = (DbCommand)null;
-                var _UpdateColumns = new List<string>() { "Tag", "LocalStatus", "Bak" };
+                var _UpdateColumns = new List<string>() { "Tag", "LocalStatus" };
                 foreach (var item in package.Package)
                 {
                     if (ImportUpdateColumn.BaiduColumn.KeywordColumn.ContainsKey(item.Column))
@@ -1414,7 +1405,7 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     keyword.LocalStatus = JsonHelper.SerializeObject(oldStatus);
                 }
-                if (keyword.Tag == ETagType.Normal) { keyword.Tag = ETagType.Edit; }
+                if (keyword.Tag == ETagType.Default) { keyword.Tag = ETagType.Update; }
                 _KeyUpdate.Add(keyword.UUID);
                 DalFactory.EditorDB.Keyword.SetParameter(command, "UUID", keyword.UUID);
                 DalFactory.EditorDB.Keyword.SetParameter(command, keyword, _UpdateColumns.ToArray());
@@ -1429,7 +1420,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -1460,7 +1451,7 @@ namespace Editor.BLL.ImportExport.Import
                 MIdea repIdea = null;
                 // A group tagged New is treated as having no stored ideas. The lookup is skipped
                 // and the idea goes down the insert path, or is dropped in Cover mode.
-                if (parentGroup.Tag == ETagType.New)
+                if (parentGroup.Tag == ETagType.Add)
                 {
                     repIdea = null;
                 }
@@ -1471,7 +1462,7 @@ namespace Editor.BLL.ImportExport.Import
                 //执行更新添加
                 if (repIdea == null)
                 {
-                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Add) || (_InfoModel.Setting.ImportOpt == ImportOperat.CoverAndAdd))
+                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Insert) || (_InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate))
                     {
                         report = Data_Idea_Insert(package, conn, planFixFac, planStatusFac, idea, repIdea, parentGroup);
                         return report;
@@ -1479,7 +1470,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Cover) || (_InfoModel.Setting.ImportOpt == ImportOperat.CoverAndAdd))
+                    if ((_InfoModel.Setting.ImportOpt == ImportOperat.Update) || (_InfoModel.Setting.ImportOpt == ImportOperat.InsertUpdate))
                     {
                         report = Data_Idea_Update(package, conn, planStatusFac, idea, repIdea, parentGroup);
                         return report;
@@ -1489,7 +1480,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -1514,8 +1505,8 @@ namespace Editor.BLL.ImportExport.Import
                             idea.Title = column.Data;
                             break;
                         case CsvCons.Status_推广状态:
-                            var p1 = EPause.open;
-                            if (_Helper.FromBaidu推广状态(column.Data, out p1))
+                            var p1 = EPause.enable;
+                            if (_Helper.IsPause(column.Data, out p1))
                             {
                                 idea.Pause = p1;
                             }
@@ -1527,7 +1518,7 @@ namespace Editor.BLL.ImportExport.Import
                         case CsvCons.Status_推广描述2:
                             // Unless Desc2Opt is Add, the second description is never read from
                             // the file. On insert it keeps its default value.
-                            if (_InfoModel.Setting.Desc2Opt != Desc2Operat.Add) { continue; }
+                            if (_InfoModel.Setting.Desc2Opt != Desc2Operat.Reserve) { continue; }
                             idea.Desc2 = column.Data;
                             break;
                         case CsvCons.Status_点击URL:
@@ -1552,7 +1543,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(data.Line, null, null, exception.Message);
                 return report;
@@ -1616,7 +1607,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -1634,12 +1625,12 @@ namespace Editor.BLL.ImportExport.Import
             {
                 var command = (DbCommand)null;
                 var comm = (DbCommand)null;
-                var _UpdateColumns = new List<string>() { "Tag", "LocalStatus", "Bak" };
+                var _UpdateColumns = new List<string>() { "Tag", "LocalStatus" };
                 foreach (var item in package.Package)
                 {
                     // Under CoverAndNotSet, the second description is left out of the update, and
                     // the stored value is kept.
-                    if ((item.Column == CsvCons.Status_推广描述2) && (_InfoModel.Setting.Desc2Opt == Desc2Operat.CoverAndNotSet))
+                    if ((item.Column == CsvCons.Status_推广描述2) && (_InfoModel.Setting.Desc2Opt == Desc2Operat.Ignore))
                     {
                         continue;
                     }
@@ -1710,7 +1701,7 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     idea.LocalStatus = JsonHelper.SerializeObject(oldStatus);
                 }
-                if (idea.Tag == ETagType.Normal) { idea.Tag = ETagType.Edit; }
+                if (idea.Tag == ETagType.Default) { idea.Tag = ETagType.Update; }
                 _IdeaUpdate.Add(idea.UUID);
                 DalFactory.EditorDB.Idea.SetParameter(command, "UUID", idea.UUID);
                 DalFactory.EditorDB.Idea.SetParameter(command, idea, _UpdateColumns.ToArray());
@@ -1725,7 +1716,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 report.isError = true;
                 report.ErrorData = ColumnToErrorModel(package.Line, null, null, exception.Message);
                 return report;
@@ -1776,7 +1767,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
                 return exception.Message;
             }
         }
@@ -1810,7 +1801,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
         /// <summary>
@@ -1872,12 +1863,12 @@ namespace Editor.BLL.ImportExport.Import
                         }
                     }
                 }
-                return EDataType.Error;
+                return EDataType.NONE;
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
-                return EDataType.Error;
+                ServiceLocator.GetLogParent().Print.Error(exception);
+                return EDataType.NONE;
             }
         }
         /// <summary>
@@ -1909,7 +1900,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (System.Exception exception)
             {
-                PrintHelper.Print.Error(exception);
+                ServiceLocator.GetLogParent().Print.Error(exception);
             }
         }
         /// <summary>
@@ -2003,9 +1994,9 @@ namespace Editor.BLL.ImportExport.Import
         /// <summary>
         /// Reading errors are only logged. The reader carries on with the next record.
         /// </summary>
-        private void CsvHelperReadingExceptionCallback(System.Exception arg1, ICsvReader arg2)
+        private void CsvHelperReadingExceptionCallback(System.Exception arg1, IReader arg2)
         {
-            PrintHelper.Print.Error(arg1);
+            ServiceLocator.GetLogParent().Print.Error(arg1);
         }
         #endregion
     }

@@ -1,14 +1,13 @@
+using Bootstrap2;
 using CsvHelper;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
-using Editor.Domain;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Import;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Editor.Domain.Error;
 using Privonex.Tracking;
 using Pro.Common;
 using System;
@@ -60,7 +59,7 @@ namespace Editor.BLL.ImportExport.Import
         BlockingCollection<ImportPackageModel> queue = null;
         Thread tr = null;
 
-        CsvImportHelperShenma dataCheck = new CsvImportHelperShenma();
+        CsvImportHelperQH360 dataCheck = new CsvImportHelperQH360();
         #endregion
 
         #region 消费线程数据
@@ -103,10 +102,10 @@ namespace Editor.BLL.ImportExport.Import
                     }
 
                     ImportReportModel r = null;
-                    if (p.DataType == EDataType.Other)
+                    if (p.DataType == EDataType.NONE)
                     {
                         r = new ImportReportModel();
-                        r.DataType = EDataType.Other;
+                        r.DataType = EDataType.NONE;
                         r.ErrorData = _getError(p.Line, null, null, "无法识别的数据类型");
                         r.isError = true;
                         // An unrecognised row still advances progress so that importCount can
@@ -188,7 +187,7 @@ namespace Editor.BLL.ImportExport.Import
                 ret.Message = e.Message;
                 dh.Rollback();
 
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
             finally
             {
@@ -234,14 +233,14 @@ namespace Editor.BLL.ImportExport.Import
 
                 // Only the columns needed by _updatePlan are loaded for the existing plan.
                 var oldmp = BPlan.GetByRepeat(tmd.Key, mp.Repeat
-                        , JW_Plan._t.UUID
-                        , JW_Plan._t.ID
-                        , JW_Plan._t.Name
-                        , JW_Plan._t.Tag
-                        , JW_Plan._t.LocalStatus);
+                        , JW_Plan.UUID
+                        , JW_Plan.ID
+                        , JW_Plan.Name
+                        , JW_Plan.Tag
+                        , JW_Plan.LocalStatus);
                 if (oldmp == null)
                 {
-                    if (imr.Setting.ImportOpt == ImportOperat.SkipRepeat || imr.Setting.ImportOpt == ImportOperat.NewRepeat)
+                    if (imr.Setting.ImportOpt == ImportOperat.Insert || imr.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         ret = _addPlan(m, c, gf, nf, ef, mp, oldmp);
                         return ret;
@@ -249,7 +248,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    if (imr.Setting.ImportOpt == ImportOperat.RepeatCover || imr.Setting.ImportOpt == ImportOperat.NewRepeat)
+                    if (imr.Setting.ImportOpt == ImportOperat.Update || imr.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         ret = _updatePlan(m, c, ef, mp, oldmp);
                         return ret;
@@ -260,7 +259,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -284,12 +283,12 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     switch (v.Column)
                     {
-                        case JW_Plan._t.Name:
+                        case JW_Plan.Name:
                             p.Name = v.Data;
                             break;
-                        case JW_Plan._t.Pause:
+                        case JW_Plan.Pause:
                             EPause pause;
-                            if (dataCheck.TryGetPause(v.Data, out pause))
+                            if (dataCheck.IsPause(v.Data, out pause))
                             {
                                 p.Pause = pause;
                             }
@@ -300,9 +299,9 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Plan._t.Budget:
+                        case JW_Plan.Budget:
                             double b;
-                            if (dataCheck.TryGetBudget(v.Data, out b))
+                            if (dataCheck.IsBudget(v.Data, out b))
                             {
                                 p.Budget = b;
                             }
@@ -313,9 +312,9 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Plan._t.PriceRatio:
+                        case JW_Plan.PriceRatio:
                             double pr;
-                            if (dataCheck.TryGetPriceRatio(v.Data, out pr))
+                            if (dataCheck.IsPriceRatio(v.Data, out pr))
                             {
                                 p.PriceRatio = pr;
                             }
@@ -326,9 +325,9 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Plan._t.Regions:
+                        case JW_Plan.Regions:
                             string rg;
-                            if (dataCheck.TryGetRegions(v.Data, out rg))
+                            if (dataCheck.IsLocation(v.Data, out rg))
                             {
                                 p.Regions = rg;
                             }
@@ -339,9 +338,9 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Plan._t.Schedule:
+                        case JW_Plan.Schedule:
                             string sche;
-                            if (dataCheck.TrySchedule(v.Data, out sche))
+                            if (dataCheck.IsSchedule(v.Data, out sche))
                             {
                                 p.Schedule = sche;
                             }
@@ -352,14 +351,14 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Plan._t.Negative:
+                        case JW_Plan.Negative:
                             string w;
-                            if (dataCheck.TryGetWord(tmd.Key, v.Data, out w))
+                            if (dataCheck.IsKeywords(tmd.Key, v.Data, out w))
                             {
                                 p.Negative = w;
                                 // The count is worked out from the normalised word list, not from
                                 // the raw cell.
-                                p.NegativeCount = dataCheck.GetWordLength(w);
+                                p.NegativeCount = dataCheck.GetNegativeCount(w);
                             }
                             else
                             {
@@ -368,12 +367,12 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Plan._t.ExactNegative:
+                        case JW_Plan.ExactNegative:
                             string ew;
-                            if (dataCheck.TryGetWord(tmd.Key, v.Data, out ew))
+                            if (dataCheck.IsKeywords(tmd.Key, v.Data, out ew))
                             {
                                 p.ExactNegative = ew;
-                                p.ExactNegativeCount = dataCheck.GetWordLength(ew);
+                                p.ExactNegativeCount = dataCheck.GetNegativeCount(ew);
                             }
                             else
                             {
@@ -382,9 +381,9 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Plan._t.StartDate:
+                        case JW_Plan.StartDate:
                             DateTime sdate;
-                            if (dataCheck.TryGetDateTime(v.Data, out sdate))
+                            if (dataCheck.IsDate(v.Data, out sdate))
                             {
                                 p.StartDate = sdate;
                             }
@@ -395,9 +394,9 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Plan._t.EndDate:
+                        case JW_Plan.EndDate:
                             DateTime edate;
-                            if (dataCheck.TryGetDateTime(v.Data, out edate))
+                            if (dataCheck.IsDate(v.Data, out edate))
                             {
                                 p.EndDate = edate;
                             }
@@ -417,7 +416,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -437,7 +436,7 @@ namespace Editor.BLL.ImportExport.Import
             try
             {
                 DbCommand cmd = null;
-                List<string> updateColumns = new List<string> { JW_Plan._t.Tag, JW_Plan._t.LocalStatus, JW_Plan._t.Updated };
+                List<string> updateColumns = new List<string> { JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime };
 
                 foreach (var v in m.Package)
                 {
@@ -524,16 +523,16 @@ namespace Editor.BLL.ImportExport.Import
                     mp.LocalStatus = JsonHelper.SerializeObject(oldNegatives);
                 }
 
-                // A row that has not been uploaded yet keeps its pending insert. Only a row
-                // already marked Insert is moved to Modify, and other tags are left as they are.
-                if (mp.Tag == ETagType.Insert)
+                // A row that has not been uploaded yet keeps its pending insert. Only an unchanged
+                // row (Default) is moved to Update, and other tags are left as they are.
+                if (mp.Tag == ETagType.Default)
                 {
-                    mp.Tag = ETagType.Modify;
+                    mp.Tag = ETagType.Update;
                 }
 
                 lstPlanTmpH.Add(mp.UUID);
 
-                DalFactory.EditorDB.Plan.SetParameter(cmd, JW_Plan._t.UUID, mp.UUID);
+                DalFactory.EditorDB.Plan.SetParameter(cmd, JW_Plan.UUID, mp.UUID);
                 DalFactory.EditorDB.Plan.SetParameter(cmd, mp, updateColumns.ToArray());
                 DalFactory.EditorDB.Plan.ExecuteNonQuery(cmd);
 
@@ -541,7 +540,7 @@ namespace Editor.BLL.ImportExport.Import
                 // turned off in the config.
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Plan.SetParameter(cmd_init1, JW_Plan._t.UUID, mp.UUID);
+                    DalFactory.EditorDB.Plan.SetParameter(cmd_init1, JW_Plan.UUID, mp.UUID);
                     DalFactory.EditorDB.Plan.ExecuteNonQuery(cmd_init1);
                 }
 
@@ -557,7 +556,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -629,7 +628,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -672,17 +671,17 @@ namespace Editor.BLL.ImportExport.Import
                 // Repeat lookup is scoped to the parent plan, so the same group name under two
                 // plans gives two separate groups.
                 oldmg = BGroup.GetByRepeat(tmd.Key, omp.UUID, mg.Repeat
-                        , JW_Group._t.UUID
-                        , JW_Group._t.ID
-                        , JW_Group._t.PlanUUID
-                        , JW_Group._t.PlanID
-                        , JW_Group._t.Name
-                        , JW_Group._t.Tag
-                        , JW_Group._t.LocalStatus);
+                        , JW_Group.UUID
+                        , JW_Group.ID
+                        , JW_Group.PlanUUID
+                        , JW_Group.PlanID
+                        , JW_Group.Name
+                        , JW_Group.Tag
+                        , JW_Group.LocalStatus);
 
                 if (oldmg == null)
                 {
-                    if (imr.Setting.ImportOpt == ImportOperat.SkipRepeat || imr.Setting.ImportOpt == ImportOperat.NewRepeat)
+                    if (imr.Setting.ImportOpt == ImportOperat.Insert || imr.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         ret = _addGroup(m, c, gf, nf, ef, mg, oldmg, omp);
                         return ret;
@@ -690,7 +689,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    if (imr.Setting.ImportOpt == ImportOperat.RepeatCover || imr.Setting.ImportOpt == ImportOperat.NewRepeat)
+                    if (imr.Setting.ImportOpt == ImportOperat.Update || imr.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         ret = _updateGroup(m, c, ef, mg, oldmg, omp);
                         return ret;
@@ -700,7 +699,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -719,12 +718,12 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     switch (v.Column)
                     {
-                        case JW_Group._t.Name:
+                        case JW_Group.Name:
                             g.Name = v.Data;
                             break;
-                        case JW_Group._t.Pause:
+                        case JW_Group.Pause:
                             EPause pause;
-                            if (dataCheck.TryGetPause(v.Data, out pause))
+                            if (dataCheck.IsPause(v.Data, out pause))
                             {
                                 g.Pause = pause;
                             }
@@ -735,9 +734,9 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Group._t.Price:
+                        case JW_Group.Price:
                             double p;
-                            if (dataCheck.TryGetPrice(v.Data, out p))
+                            if (dataCheck.IsPrice(v.Data, out p))
                             {
                                 g.Price = p;
                             }
@@ -748,12 +747,12 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Group._t.Negative:
+                        case JW_Group.Negative:
                             string w;
-                            if (dataCheck.TryGetWord(tmd.Key, v.Data, out w))
+                            if (dataCheck.IsKeywords(tmd.Key, v.Data, out w))
                             {
                                 g.Negative = w;
-                                g.NegativeCount = dataCheck.GetWordLength(w);
+                                g.NegativeCount = dataCheck.GetNegativeCount(w);
                             }
                             else
                             {
@@ -762,12 +761,12 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Group._t.ExactNegative:
+                        case JW_Group.ExactNegative:
                             string ew;
-                            if (dataCheck.TryGetWord(tmd.Key, v.Data, out ew))
+                            if (dataCheck.IsKeywords(tmd.Key, v.Data, out ew))
                             {
                                 g.ExactNegative = ew;
-                                g.ExactNegativeCount = dataCheck.GetWordLength(ew);
+                                g.ExactNegativeCount = dataCheck.GetNegativeCount(ew);
                             }
                             else
                             {
@@ -785,7 +784,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -804,7 +803,7 @@ namespace Editor.BLL.ImportExport.Import
             try
             {
                 DbCommand cmd = null;
-                List<string> updateColumns = new List<string> { JW_Group._t.Tag, JW_Group._t.LocalStatus, JW_Group._t.Updated };
+                List<string> updateColumns = new List<string> { JW_Group.Tag, JW_Group.LocalStatus, JW_Group.LastUpdateTime };
 
                 foreach (var v in m.Package)
                 {
@@ -883,20 +882,20 @@ namespace Editor.BLL.ImportExport.Import
                     mg.LocalStatus = JsonHelper.SerializeObject(oldNegatives);
                 }
 
-                if (mg.Tag == ETagType.Insert)
+                if (mg.Tag == ETagType.Default)
                 {
-                    mg.Tag = ETagType.Modify;
+                    mg.Tag = ETagType.Update;
                 }
 
                 lstGroupTmpH.Add(mg.UUID);
 
-                DalFactory.EditorDB.Group.SetParameter(cmd, JW_Group._t.UUID, mg.UUID);
+                DalFactory.EditorDB.Group.SetParameter(cmd, JW_Group.UUID, mg.UUID);
                 DalFactory.EditorDB.Group.SetParameter(cmd, mg, updateColumns.ToArray());
                 DalFactory.EditorDB.Group.ExecuteNonQuery(cmd);
 
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Group.SetParameter(cmd_init1, JW_Group._t.UUID, mg.UUID);
+                    DalFactory.EditorDB.Group.SetParameter(cmd_init1, JW_Group.UUID, mg.UUID);
                     DalFactory.EditorDB.Group.ExecuteNonQuery(cmd_init1);
                 }
 
@@ -911,7 +910,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -985,7 +984,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -1026,17 +1025,17 @@ namespace Editor.BLL.ImportExport.Import
                 MIdea oldmi = null;
                 // A group tagged Excel is not looked up for existing creatives, so every creative
                 // under it is treated as new.
-                if (omg.Tag != ETagType.Excel)
+                if (omg.Tag != ETagType.Add)
                 {
                     oldmi = BIdea.GetByRepeat(tmd.Key, omg.PlanUUID, omg.UUID, mi.Repeat
-                        , JW_Idea._t.UUID
-                        , JW_Idea._t.Tag
-                        , JW_Idea._t.LocalStatus);
+                        , JW_Idea.UUID
+                        , JW_Idea.Tag
+                        , JW_Idea.LocalStatus);
                 }
 
                 if (oldmi == null)
                 {
-                    if (imr.Setting.ImportOpt == ImportOperat.SkipRepeat || imr.Setting.ImportOpt == ImportOperat.NewRepeat)
+                    if (imr.Setting.ImportOpt == ImportOperat.Insert || imr.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         ret = _addIdea(m, c, gf, ef, mi, oldmi, omg);
                         return ret;
@@ -1044,7 +1043,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    if (imr.Setting.ImportOpt == ImportOperat.RepeatCover || imr.Setting.ImportOpt == ImportOperat.NewRepeat)
+                    if (imr.Setting.ImportOpt == ImportOperat.Update || imr.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         ret = _updateIdea(m, c, ef, mi, oldmi, omg);
                         return ret;
@@ -1054,7 +1053,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -1077,19 +1076,19 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     switch (v.Column)
                     {
-                        case JW_Idea._t.Title:
+                        case JW_Idea.Title:
                             i.Title = v.Data;
                             break;
-                        case JW_Idea._t.Desc1:
+                        case JW_Idea.Desc1:
                             i.Desc1 = v.Data;
                             break;
-                        case JW_Idea._t.Desc2:
-                            if (imr.Setting.Desc2Opt == Desc2Operat.Cover)
+                        case JW_Idea.Desc2:
+                            if (imr.Setting.Desc2Opt == Desc2Operat.Reserve)
                                 i.Desc2 = v.Data;
                             break;
-                        case JW_Idea._t.Pause:
+                        case JW_Idea.Pause:
                             EPause pause;
-                            if (dataCheck.TryGetPause(v.Data, out pause))
+                            if (dataCheck.IsPause(v.Data, out pause))
                             {
                                 i.Pause = pause;
                             }
@@ -1100,19 +1099,19 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Idea._t.VisitUrl:
+                        case JW_Idea.VisitUrl:
                             string tmpvuvalue = v.Data;
                             _fixShenmaUrl(ref tmpvuvalue);
 
                             i.VisitUrl = tmpvuvalue;
                             break;
-                        case JW_Idea._t.ShowUrl:
+                        case JW_Idea.ShowUrl:
                             i.ShowUrl = v.Data;
                             break;
-                        case JW_Idea._t.MobileShowUrl:
+                        case JW_Idea.MobileShowUrl:
                             i.MobileShowUrl = v.Data;
                             break;
-                        case JW_Idea._t.MobileVisitUrl:
+                        case JW_Idea.MobileVisitUrl:
                             string tmpmvuvalue = v.Data;
                             _fixShenmaUrl(ref tmpmvuvalue);
 
@@ -1127,7 +1126,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -1146,11 +1145,11 @@ namespace Editor.BLL.ImportExport.Import
             try
             {
                 DbCommand cmd = null;
-                List<string> updateColumns = new List<string> { JW_Idea._t.Tag, JW_Idea._t.LocalStatus, JW_Idea._t.Updated };
+                List<string> updateColumns = new List<string> { JW_Idea.Tag, JW_Idea.LocalStatus, JW_Idea.LastUpdateTime };
 
                 foreach (var v in m.Package)
                 {
-                    if (!(v.Column == JW_Idea._t.Desc2 && imr.Setting.Desc2Opt == Desc2Operat.Append))
+                    if (!(v.Column == JW_Idea.Desc2 && imr.Setting.Desc2Opt == Desc2Operat.Ignore))
                     {
                         if (ImportUpdateColumn.ShenmaColumn.IdeaColumn.ContainsKey(v.Column))
                         {
@@ -1227,20 +1226,20 @@ namespace Editor.BLL.ImportExport.Import
                     mi.LocalStatus = JsonHelper.SerializeObject(oldNegatives);
                 }
 
-                if (mi.Tag == ETagType.Insert)
+                if (mi.Tag == ETagType.Default)
                 {
-                    mi.Tag = ETagType.Modify;
+                    mi.Tag = ETagType.Update;
                 }
 
                 lstIdeaTmpH.Add(mi.UUID);
 
-                DalFactory.EditorDB.Idea.SetParameter(cmd, JW_Idea._t.UUID, mi.UUID);
+                DalFactory.EditorDB.Idea.SetParameter(cmd, JW_Idea.UUID, mi.UUID);
                 DalFactory.EditorDB.Idea.SetParameter(cmd, mi, updateColumns.ToArray());
                 DalFactory.EditorDB.Idea.ExecuteNonQuery(cmd);
 
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Idea.SetParameter(cmd_init1, JW_Idea._t.UUID, mi.UUID);
+                    DalFactory.EditorDB.Idea.SetParameter(cmd_init1, JW_Idea.UUID, mi.UUID);
                     DalFactory.EditorDB.Idea.ExecuteNonQuery(cmd_init1);
                 }
 
@@ -1249,7 +1248,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -1321,7 +1320,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -1361,13 +1360,13 @@ namespace Editor.BLL.ImportExport.Import
 
                 MKeyword oldmk = null;
                 oldmk = BKeyword.GetByRepeat(tmd.Key, omg.PlanUUID, omg.UUID, mk.Repeat
-                        , JW_Keyword._t.UUID
-                        , JW_Keyword._t.Tag
-                        , JW_Keyword._t.LocalStatus);
+                        , JW_Keyword.UUID
+                        , JW_Keyword.Tag
+                        , JW_Keyword.LocalStatus);
 
                 if (oldmk == null)
                 {
-                    if (imr.Setting.ImportOpt == ImportOperat.SkipRepeat || imr.Setting.ImportOpt == ImportOperat.NewRepeat)
+                    if (imr.Setting.ImportOpt == ImportOperat.Insert || imr.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         ret = _addKeyword(m, c, gf, ef, mk, oldmk, omg);
                         return ret;
@@ -1375,7 +1374,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    if (imr.Setting.ImportOpt == ImportOperat.RepeatCover || imr.Setting.ImportOpt == ImportOperat.NewRepeat)
+                    if (imr.Setting.ImportOpt == ImportOperat.Update || imr.Setting.ImportOpt == ImportOperat.InsertUpdate)
                     {
                         ret = _updateKeyword(m, c, ef, mk, oldmk, omg);
                         return ret;
@@ -1385,7 +1384,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -1408,15 +1407,15 @@ namespace Editor.BLL.ImportExport.Import
                 {
                     switch (v.Column)
                     {
-                        case JW_Keyword._t.Word:
+                        case JW_Keyword.Word:
                             k.Word = v.Data.Trim();
                             // The length is a byte count in the system default code page, not a
                             // character count, so a double-byte character counts as more than one.
                             k.WordLength = Encoding.Default.GetByteCount(k.Word);
                             break;
-                        case JW_Keyword._t.Pause:
+                        case JW_Keyword.Pause:
                             EPause pause;
-                            if (dataCheck.TryGetPause(v.Data, out pause))
+                            if (dataCheck.IsPause(v.Data, out pause))
                             {
                                 k.Pause = pause;
                             }
@@ -1427,9 +1426,9 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Keyword._t.Price:
+                        case JW_Keyword.Price:
                             double p;
-                            if (dataCheck.TryGetWordPrice(v.Data, out p))
+                            if (dataCheck.IsPrice(v.Data, out p))
                             {
                                 k.Price = p;
                             }
@@ -1440,9 +1439,9 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Keyword._t.MatchType:
+                        case JW_Keyword.MatchType:
                             EMatchType mt;
-                            if (dataCheck.TryGetMatchType(v.Data, out mt))
+                            if (dataCheck.GetMatchType(v.Data, out mt))
                             {
                                 k.MatchType = mt;
                             }
@@ -1453,13 +1452,13 @@ namespace Editor.BLL.ImportExport.Import
                                 return ret;
                             }
                             break;
-                        case JW_Keyword._t.VisitUrl:
+                        case JW_Keyword.VisitUrl:
                             string tmp = v.Data;
                             _fixShenmaUrl(ref tmp);
 
                             k.VisitUrl = tmp;
                             break;
-                        case JW_Keyword._t.MobileVisitUrl:
+                        case JW_Keyword.MobileVisitUrl:
                             string mtmp = v.Data;
                             _fixShenmaUrl(ref mtmp);
 
@@ -1474,7 +1473,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -1492,7 +1491,7 @@ namespace Editor.BLL.ImportExport.Import
             try
             {
                 DbCommand cmd = null;
-                List<string> updateColumns = new List<string> { JW_Keyword._t.Tag, JW_Keyword._t.LocalStatus, JW_Keyword._t.Updated };
+                List<string> updateColumns = new List<string> { JW_Keyword.Tag, JW_Keyword.LocalStatus, JW_Keyword.LastUpdateTime };
 
                 foreach (var v in m.Package)
                 {
@@ -1568,20 +1567,20 @@ namespace Editor.BLL.ImportExport.Import
                     mk.LocalStatus = JsonHelper.SerializeObject(oldNegatives);
                 }
 
-                if (mk.Tag == ETagType.Insert)
+                if (mk.Tag == ETagType.Default)
                 {
-                    mk.Tag = ETagType.Modify;
+                    mk.Tag = ETagType.Update;
                 }
 
                 lstKeywordTmpH.Add(mk.UUID);
 
-                DalFactory.EditorDB.Keyword.SetParameter(cmd, JW_Keyword._t.UUID, mk.UUID);
+                DalFactory.EditorDB.Keyword.SetParameter(cmd, JW_Keyword.UUID, mk.UUID);
                 DalFactory.EditorDB.Keyword.SetParameter(cmd, mk, updateColumns.ToArray());
                 DalFactory.EditorDB.Keyword.ExecuteNonQuery(cmd);
 
                 if (EditorConfig.IgnoreTagCheck == 0)
                 {
-                    DalFactory.EditorDB.Keyword.SetParameter(cmd_init1, JW_Keyword._t.UUID, mk.UUID);
+                    DalFactory.EditorDB.Keyword.SetParameter(cmd_init1, JW_Keyword.UUID, mk.UUID);
                     DalFactory.EditorDB.Keyword.ExecuteNonQuery(cmd_init1);
                 }
 
@@ -1590,7 +1589,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -1662,7 +1661,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.isError = true;
                 ret.ErrorData = _getError(m.Line, null, null, e.Message);
@@ -1700,7 +1699,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
 
@@ -1739,14 +1738,16 @@ namespace Editor.BLL.ImportExport.Import
                     {
                         // A row that CsvHelper cannot parse is only logged here. The import goes
                         // on, and that row never reaches the queue or the progress count.
-                        csvReader.Configuration.ReadingExceptionCallback = (ex, row) =>
+                        csvReader.Configuration.ReadingExceptionOccurred = ex =>
                         {
-                            AppServices2.ServiceLocator.GetLogger().Print.Error(ex);
+                            ServiceLocator.GetLogParent().Print.Error(ex);
+                            return false;
                         };
 
                         csvReader.Configuration.Delimiter = csvSep;
+                        csvReader.Read();
                         csvReader.ReadHeader();
-                        string[] headers = csvReader.FieldHeaders;
+                        string[] headers = csvReader.Context.HeaderRecord;
 
                         if (headers == null || headers.Length == 0)
                         {
@@ -1800,10 +1801,10 @@ namespace Editor.BLL.ImportExport.Import
                             //判断这行属于什么类型数据
                             var dt = _checkDataType(csvReader);
 
-                            if (dt == EDataType.Other)
+                            if (dt == EDataType.NONE)
                             {
                                 ImportReportModel r = new ImportReportModel();
-                                r.DataType = EDataType.Other;
+                                r.DataType = EDataType.NONE;
                                 r.ErrorData = _getError(i2, null, null, "无法识别的数据类型");
                                 r.isError = true;
                                 MyTools.CountIncrement(ref importCount);
@@ -1821,9 +1822,9 @@ namespace Editor.BLL.ImportExport.Import
                                 case EDataType.Plan:
                                     if (dicHeader.ContainsKey(EDataType.Plan))
                                     {
-                                        if (dicHeader[EDataType.Plan].ContainsKey(JW_Plan._t.Name))
+                                        if (dicHeader[EDataType.Plan].ContainsKey(JW_Plan.Name))
                                         {
-                                            string planName = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan._t.Name].Index));
+                                            string planName = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan.Name].Index));
                                             if (planName != null)
                                             {
                                                 if (!dicDetect.ContainsKey(planName))
@@ -1842,11 +1843,11 @@ namespace Editor.BLL.ImportExport.Import
                                     var pm = new ImportDataModel();
                                     if (dicHeader.ContainsKey(EDataType.Plan))
                                     {
-                                        if (dicHeader[EDataType.Plan].ContainsKey(JW_Plan._t.Name))
+                                        if (dicHeader[EDataType.Plan].ContainsKey(JW_Plan.Name))
                                         {
-                                            pm.Column = sr.GetReference(dicHeader[EDataType.Plan][JW_Plan._t.Name].Column);
-                                            pm.Title = sr.GetReference(dicHeader[EDataType.Plan][JW_Plan._t.Name].Title);
-                                            pm.Data = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan._t.Name].Index));
+                                            pm.Column = sr.GetReference(dicHeader[EDataType.Plan][JW_Plan.Name].Column);
+                                            pm.Title = sr.GetReference(dicHeader[EDataType.Plan][JW_Plan.Name].Title);
+                                            pm.Data = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan.Name].Index));
                                             pm.DataType = EDataType.Plan;
                                             if (pm.Data != null)
                                             {
@@ -1884,9 +1885,9 @@ namespace Editor.BLL.ImportExport.Import
                                     // same group again.
                                     if (dicHeader.ContainsKey(EDataType.Group))
                                     {
-                                        if (dicHeader[EDataType.Group].ContainsKey(JW_Group._t.Name))
+                                        if (dicHeader[EDataType.Group].ContainsKey(JW_Group.Name))
                                         {
-                                            string g = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Group][JW_Group._t.Name].Index));
+                                            string g = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Group][JW_Group.Name].Index));
                                             if (g != null && pm.Data != null)
                                             {
                                                 if (dicDetect.ContainsKey(pm.Data))
@@ -1907,11 +1908,11 @@ namespace Editor.BLL.ImportExport.Import
                                     var pm2 = new ImportDataModel();
                                     if (dicHeader.ContainsKey(EDataType.Plan))
                                     {
-                                        if (dicHeader[EDataType.Plan].ContainsKey(JW_Plan._t.Name))
+                                        if (dicHeader[EDataType.Plan].ContainsKey(JW_Plan.Name))
                                         {
-                                            pm2.Column = sr.GetReference(dicHeader[EDataType.Plan][JW_Plan._t.Name].Column);
-                                            pm2.Title = sr.GetReference(dicHeader[EDataType.Plan][JW_Plan._t.Name].Title);
-                                            pm2.Data = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan._t.Name].Index));
+                                            pm2.Column = sr.GetReference(dicHeader[EDataType.Plan][JW_Plan.Name].Column);
+                                            pm2.Title = sr.GetReference(dicHeader[EDataType.Plan][JW_Plan.Name].Title);
+                                            pm2.Data = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan.Name].Index));
                                             pm2.DataType = EDataType.Plan;
                                             if (pm2.Data != null)
                                             {
@@ -1937,11 +1938,11 @@ namespace Editor.BLL.ImportExport.Import
                                     var gm = new ImportDataModel();
                                     if (dicHeader.ContainsKey(EDataType.Group))
                                     {
-                                        if (dicHeader[EDataType.Group].ContainsKey(JW_Group._t.Name))
+                                        if (dicHeader[EDataType.Group].ContainsKey(JW_Group.Name))
                                         {
-                                            gm.Column = sr.GetReference(dicHeader[EDataType.Group][JW_Group._t.Name].Column);
-                                            gm.Title = sr.GetReference(dicHeader[EDataType.Group][JW_Group._t.Name].Title);
-                                            gm.Data = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Group][JW_Group._t.Name].Index));
+                                            gm.Column = sr.GetReference(dicHeader[EDataType.Group][JW_Group.Name].Column);
+                                            gm.Title = sr.GetReference(dicHeader[EDataType.Group][JW_Group.Name].Title);
+                                            gm.Data = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Group][JW_Group.Name].Index));
                                             gm.DataType = EDataType.Group;
                                             // The group is only registered under a plan already
                                             // present in dicDetect. A group whose plan name was
@@ -1981,26 +1982,26 @@ namespace Editor.BLL.ImportExport.Import
                             // The package is filled only when its parents could be resolved and
                             // columns for this type were mapped. Otherwise an empty package is
                             // still queued so the consumer counts the line.
-                            if (isUpdate && dt != EDataType.Other && dicHeader.ContainsKey(dt))
+                            if (isUpdate && dt != EDataType.NONE && dicHeader.ContainsKey(dt))
                             {
                                 switch (dt)
                                 {
                                     case EDataType.Group:
-                                        if (dicHeader.ContainsKey(EDataType.Plan) && dicHeader[EDataType.Plan].ContainsKey(JW_Plan._t.Name))
+                                        if (dicHeader.ContainsKey(EDataType.Plan) && dicHeader[EDataType.Plan].ContainsKey(JW_Plan.Name))
                                         {
-                                            p.ParentPlanName = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan._t.Name].Index));
+                                            p.ParentPlanName = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan.Name].Index));
                                         }
                                         break;
                                     case EDataType.Plan:
                                         break;
                                     default:
-                                        if (dicHeader.ContainsKey(EDataType.Plan) && dicHeader[EDataType.Plan].ContainsKey(JW_Plan._t.Name))
+                                        if (dicHeader.ContainsKey(EDataType.Plan) && dicHeader[EDataType.Plan].ContainsKey(JW_Plan.Name))
                                         {
-                                            p.ParentPlanName = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan._t.Name].Index));
+                                            p.ParentPlanName = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Plan][JW_Plan.Name].Index));
                                         }
-                                        if (dicHeader.ContainsKey(EDataType.Group) && dicHeader[EDataType.Group].ContainsKey(JW_Group._t.Name))
+                                        if (dicHeader.ContainsKey(EDataType.Group) && dicHeader[EDataType.Group].ContainsKey(JW_Group.Name))
                                         {
-                                            p.ParentGroupName = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Group][JW_Group._t.Name].Index));
+                                            p.ParentGroupName = sr.GetReference(csvReader.GetField<string>(dicHeader[EDataType.Group][JW_Group.Name].Index));
                                         }
                                         break;
                                 }
@@ -2040,7 +2041,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
 
                 ret.Result = false;
                 ret.Message = e.Message;
@@ -2101,7 +2102,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception oe)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(oe);
+                ServiceLocator.GetLogParent().Print.Error(oe);
 
                 return oe.Message;
             }
@@ -2137,7 +2138,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
         /// <summary>
@@ -2150,9 +2151,9 @@ namespace Editor.BLL.ImportExport.Import
             try
             {
                 EDataType type = EDataType.Idea;
-                if (dicHeader.ContainsKey(type) && dicHeader[type].ContainsKey(JW_Idea._t.Title))
+                if (dicHeader.ContainsKey(type) && dicHeader[type].ContainsKey(JW_Idea.Title))
                 {
-                    int index = dicHeader[type][JW_Idea._t.Title].Index;
+                    int index = dicHeader[type][JW_Idea.Title].Index;
                     if (!string.IsNullOrEmpty(r.GetField<string>(index)))
                     {
                         return EDataType.Idea;
@@ -2160,9 +2161,9 @@ namespace Editor.BLL.ImportExport.Import
                 }
 
                 EDataType type2 = EDataType.Keyword;
-                if (dicHeader.ContainsKey(type2) && dicHeader[type2].ContainsKey(JW_Keyword._t.Word))
+                if (dicHeader.ContainsKey(type2) && dicHeader[type2].ContainsKey(JW_Keyword.Word))
                 {
-                    int index = dicHeader[type2][JW_Keyword._t.Word].Index;
+                    int index = dicHeader[type2][JW_Keyword.Word].Index;
                     if (!string.IsNullOrEmpty(r.GetField<string>(index)))
                     {
                         return EDataType.Keyword;
@@ -2170,9 +2171,9 @@ namespace Editor.BLL.ImportExport.Import
                 }
 
                 EDataType type3 = EDataType.Group;
-                if (dicHeader.ContainsKey(type3) && dicHeader[type3].ContainsKey(JW_Group._t.Name))
+                if (dicHeader.ContainsKey(type3) && dicHeader[type3].ContainsKey(JW_Group.Name))
                 {
-                    int index = dicHeader[type3][JW_Group._t.Name].Index;
+                    int index = dicHeader[type3][JW_Group.Name].Index;
                     if (!string.IsNullOrEmpty(r.GetField<string>(index)))
                     {
                         return EDataType.Group;
@@ -2180,21 +2181,21 @@ namespace Editor.BLL.ImportExport.Import
                 }
 
                 EDataType type4 = EDataType.Plan;
-                if (dicHeader.ContainsKey(type4) && dicHeader[type4].ContainsKey(JW_Plan._t.Name))
+                if (dicHeader.ContainsKey(type4) && dicHeader[type4].ContainsKey(JW_Plan.Name))
                 {
-                    int index = dicHeader[type4][JW_Plan._t.Name].Index;
+                    int index = dicHeader[type4][JW_Plan.Name].Index;
                     if (!string.IsNullOrEmpty(r.GetField<string>(index)))
                     {
                         return EDataType.Plan;
                     }
                 }
 
-                return EDataType.Other;
+                return EDataType.NONE;
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
-                return EDataType.Other;
+                ServiceLocator.GetLogParent().Print.Error(e);
+                return EDataType.NONE;
             }
         }
         /// <summary>
@@ -2222,7 +2223,7 @@ namespace Editor.BLL.ImportExport.Import
             }
             catch (Exception e)
             {
-                AppServices2.ServiceLocator.GetLogger().Print.Error(e);
+                ServiceLocator.GetLogParent().Print.Error(e);
             }
         }
         /// <summary>

@@ -1,5 +1,8 @@
 namespace Editor.BLL.ImportExport.Import
 {
+    using Editor.Domain.CommEnum;
+    using Editor.Domain.Common.Export;
+    using Editor.Domain.EditorDB;
 
     public partial class ImportColumnSource
     {
@@ -10,9 +13,9 @@ namespace Editor.BLL.ImportExport.Import
         /// </summary>
         public static readonly System.Collections.Generic.Dictionary<string, ImportColumnItem> QH360Column;
 
-        public static readonly System.Collections.Generic.Dictionary<string, ImportColumnItem> BaiduColumn;
+        public static readonly System.Collections.Generic.Dictionary<string, ImportColumnItem> BaiduColumn = OtherPlatformColumns();
 
-        public static readonly System.Collections.Generic.Dictionary<string, ImportColumnItem> ShenmaColumn;
+        public static readonly System.Collections.Generic.Dictionary<string, ImportColumnItem> ShenmaColumn = OtherPlatformColumns();
 
         public static readonly System.Collections.Generic.Dictionary<string, ImportColumnItem> SogouColumn;
 
@@ -21,6 +24,30 @@ namespace Editor.BLL.ImportExport.Import
         /// </summary>
         public ImportColumnSource()
         {
+        }
+
+        /// <summary>
+        /// 百度、神马导入的表头（代码中没有这些平台的表头文字）：表头即列键，计划与推广组名称是导出的 PName、GName；
+        /// 几种对象都读的列登记给关键词，其次创意、推广组（一行只取其对象类型的列）
+        /// </summary>
+        private static System.Collections.Generic.Dictionary<string, ImportColumnItem> OtherPlatformColumns()
+        {
+            System.Collections.Generic.Dictionary<string, ImportColumnItem> _Columns = new System.Collections.Generic.Dictionary<string, ImportColumnItem>();
+            _Columns[ExportColumnConfig._plan_name] = new ImportColumnItem() { Column = JW_Plan.Name, Title = ExportColumnConfig._plan_name, DataType = EDataType.Plan };
+            _Columns[ExportColumnConfig._group_name] = new ImportColumnItem() { Column = JW_Group.Name, Title = ExportColumnConfig._group_name, DataType = EDataType.Group };
+            AddColumns(_Columns, EDataType.Plan, JW_Plan.Budget, JW_Plan.PriceRatio, JW_Plan.Regions, JW_Plan.Schedule, JW_Plan.StartDate, JW_Plan.EndDate);
+            AddColumns(_Columns, EDataType.Group, JW_Group.Negative, JW_Group.ExactNegative);
+            AddColumns(_Columns, EDataType.Keyword, JW_Keyword.Word, JW_Keyword.Pause, JW_Keyword.Price, JW_Keyword.MatchType, JW_Keyword.VisitUrl, JW_Keyword.MobileVisitUrl);
+            AddColumns(_Columns, EDataType.Idea, JW_Idea.Title, JW_Idea.Desc1, JW_Idea.Desc2, JW_Idea.ShowUrl, JW_Idea.MobileShowUrl);
+            return _Columns;
+        }
+
+        private static void AddColumns(System.Collections.Generic.Dictionary<string, ImportColumnItem> aColumns, EDataType aDataType, params string[] aKeys)
+        {
+            foreach (string _Key in aKeys)
+            {
+                aColumns[_Key] = new ImportColumnItem() { Column = _Key, Title = _Key, DataType = aDataType };
+            }
         }
 
     }

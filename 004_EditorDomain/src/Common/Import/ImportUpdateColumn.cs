@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Editor.Domain.EditorDB;
 
 namespace Editor.Domain.Common.Import
 {
@@ -25,6 +26,38 @@ namespace Editor.Domain.Common.Import
             public static readonly Dictionary<string, string> PCShortSublinksColumn = new Dictionary<string, string>();
             public static readonly Dictionary<string, string> MobileShortSublinksColumn = new Dictionary<string, string>();
             public static readonly Dictionary<string, string> ShortGuidesColumn = new Dictionary<string, string>();
+        }
+
+        /// <summary>
+        /// 百度 CSV 导入：改写已有对象时写入文件所带的这些列（名称、关键词、标题是查重所用，不改写）
+        /// </summary>
+        public static class BaiduColumn
+        {
+            public static readonly Dictionary<string, string> PlanColumn = Columns(JW_Plan.Pause, JW_Plan.Budget, JW_Plan.PriceRatio, JW_Plan.Regions, JW_Plan.Schedule, JW_Plan.Negative, JW_Plan.ExactNegative, JW_Plan.StartDate, JW_Plan.EndDate);
+            public static readonly Dictionary<string, string> GroupColumn = Columns(JW_Group.Pause, JW_Group.Price, JW_Group.Negative, JW_Group.ExactNegative);
+            public static readonly Dictionary<string, string> KeywordColumn = Columns(JW_Keyword.Pause, JW_Keyword.Price, JW_Keyword.MatchType, JW_Keyword.VisitUrl, JW_Keyword.MobileVisitUrl);
+            public static readonly Dictionary<string, string> IdeaColumn = Columns(JW_Idea.Pause, JW_Idea.Desc1, JW_Idea.Desc2, JW_Idea.VisitUrl, JW_Idea.ShowUrl, JW_Idea.MobileShowUrl, JW_Idea.MobileVisitUrl);
+        }
+
+        /// <summary>
+        /// 神马 CSV 导入：读的列与百度相同
+        /// </summary>
+        public static class ShenmaColumn
+        {
+            public static readonly Dictionary<string, string> PlanColumn = BaiduColumn.PlanColumn;
+            public static readonly Dictionary<string, string> GroupColumn = BaiduColumn.GroupColumn;
+            public static readonly Dictionary<string, string> KeywordColumn = BaiduColumn.KeywordColumn;
+            public static readonly Dictionary<string, string> IdeaColumn = BaiduColumn.IdeaColumn;
+        }
+
+        private static Dictionary<string, string> Columns(params string[] aColumns)
+        {
+            Dictionary<string, string> _Columns = new Dictionary<string, string>();
+            foreach (string _Column in aColumns)
+            {
+                _Columns[_Column] = _Column;
+            }
+            return _Columns;
         }
     }
 }
