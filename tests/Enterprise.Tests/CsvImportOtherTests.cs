@@ -49,7 +49,7 @@ namespace Enterprise.Tests
             string _Path = Path.Combine(this._Dir, "import.csv");
             File.WriteAllLines(_Path, aLines, new UTF8Encoding(true));
             ImportSelectResult _Select = new ImportSelectResult() { CsvPath = _Path };
-            foreach (string _Column in Header.Split(','))
+            foreach (string _Column in aLines[0].Split('\t', ','))
             {
                 _Select.CsvColumns[_Column] = _Column;
             }
@@ -104,6 +104,56 @@ namespace Enterprise.Tests
             Assert.Equal(EDataType.Keyword, _Error.DataType);
             Assert.Equal(2, _Error.ErrorData.Line);
             Assert.Equal("Pause", _Error.ErrorData.Column);
+        }
+
+        [Theory]
+        [InlineData(true, '\t')]
+        [InlineData(false, ',')]
+        public void Import_KnownPlan_IsRewrittenAndTaggedModifiedOnlyWhenUpdatesAreChosen(bool aBaidu, char aSeparator)
+        {
+            MPlan _Plan = new MPlan() { UUID = 1, ID = 101, Name = "p1", Budget = 50, Tag = ETagType.Default, Pause = EPause.enable, PriceRatio = 100 };
+            BPlan.UpdateRepeat(_Plan);
+            BPlan.Insert(this._Conn, new List<MPlan>() { _Plan });
+            string[] _File = { string.Join(aSeparator, "PName", "Budget"), string.Join(aSeparator, "p1", "300") };
+
+            // Insert only: the known plan is left as it is
+            Assert.True(Import(aBaidu, ImportOperat.Insert, _File).Result);
+            Assert.Equal(new List<string>() { "p1|50|0" }, Rows("SELECT Name, Budget, Tag FROM JW_Plan"));
+
+            // Updates chosen: the file's columns are written over it and the unchanged row becomes modified (with the
+            // tag check off: the plan's default-tag command names columns the template lacks, README)
+            EditorConfig.IgnoreTagCheck = 1;
+            try
+            {
+                Assert.True(Import(aBaidu, ImportOperat.InsertUpdate, _File).Result);
+            }
+            finally
+            {
+                EditorConfig.IgnoreTagCheck = 0;
+            }
+            Assert.Equal(new List<string>() { "p1|300|2" }, Rows("SELECT Name, Budget, Tag FROM JW_Plan"));
+            Assert.Empty(this._Errors);
+        }
+
+        [Theory]
+        [InlineData(true, ',')]
+        [InlineData(false, '\t')]
+        public void Import_FileWithTheOtherSeparator_IsRefusedAndFreesTheAccount(bool aBaidu, char aSeparator)
+        {
+            ImportResult _Result = Import(aBaidu, ImportOperat.InsertUpdate, "PName", string.Join(aSeparator, "p1", "g1"));
+
+            Assert.False(_Result.Result);
+            Assert.False(string.IsNullOrEmpty(_Result.Message));
+            // The writer began its transaction when the import was made; the refusal rolls it back and frees the account
+            Task _Write = Task.Run(() =>
+            {
+                DBHelper _Helper = new DBHelper(this._Key);
+                _Helper.BeginTransaction();
+                _Helper.Rollback();
+                _Helper.ReleaseWriter();
+            });
+            Assert.True(_Write.Wait(TimeSpan.FromSeconds(20)), "the import kept the account's writer");
+            Assert.Empty(Rows("SELECT Name FROM JW_Plan"));
         }
     }
 }
