@@ -425,7 +425,7 @@ namespace Editor.BLL.ImportExport.Import
         }
 
         /// <summary>
-        /// Updates an existing plan. Only Tag, LocalStatus, Updated and the package columns listed
+        /// Updates an existing plan. Only Tag, LocalStatus and the package columns listed
         /// in PlanColumn are written, so columns missing from the CSV keep their stored values.
         /// </summary>
         private ImportReportModel _updatePlan(ImportPackageModel m, DbConnection c, TreeEditStatusFactory ef, MPlan mp, MPlan omp)
@@ -436,7 +436,7 @@ namespace Editor.BLL.ImportExport.Import
             try
             {
                 DbCommand cmd = null;
-                List<string> updateColumns = new List<string> { JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime };
+                List<string> updateColumns = new List<string> { JW_Plan.Tag, JW_Plan.LocalStatus };
 
                 foreach (var v in m.Package)
                 {
@@ -803,7 +803,7 @@ namespace Editor.BLL.ImportExport.Import
             try
             {
                 DbCommand cmd = null;
-                List<string> updateColumns = new List<string> { JW_Group.Tag, JW_Group.LocalStatus, JW_Group.LastUpdateTime };
+                List<string> updateColumns = new List<string> { JW_Group.Tag, JW_Group.LocalStatus };
 
                 foreach (var v in m.Package)
                 {
@@ -1145,7 +1145,7 @@ namespace Editor.BLL.ImportExport.Import
             try
             {
                 DbCommand cmd = null;
-                List<string> updateColumns = new List<string> { JW_Idea.Tag, JW_Idea.LocalStatus, JW_Idea.LastUpdateTime };
+                List<string> updateColumns = new List<string> { JW_Idea.Tag, JW_Idea.LocalStatus };
 
                 foreach (var v in m.Package)
                 {
@@ -1491,7 +1491,7 @@ namespace Editor.BLL.ImportExport.Import
             try
             {
                 DbCommand cmd = null;
-                List<string> updateColumns = new List<string> { JW_Keyword.Tag, JW_Keyword.LocalStatus, JW_Keyword.LastUpdateTime };
+                List<string> updateColumns = new List<string> { JW_Keyword.Tag, JW_Keyword.LocalStatus };
 
                 foreach (var v in m.Package)
                 {
