@@ -49,6 +49,9 @@ namespace Editor.BLL.ImportExport.Import
             {
                 aColumns[_Key] = new ImportColumnItem() { Column = _Key, Title = _Key, DataType = aDataType };
             }
+        }
+
+        /// <summary>
         /// 搜狗：表头为 ImportUpdateColumn.SogouColumn 各列键的成员名（代码中无表头文字），标题同表头
         /// </summary>
         private static System.Collections.Generic.Dictionary<string, ImportColumnItem> GetSogouColumn()

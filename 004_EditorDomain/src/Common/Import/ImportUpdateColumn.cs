@@ -58,6 +58,9 @@ namespace Editor.Domain.Common.Import
                 _Columns[_Column] = _Column;
             }
             return _Columns;
+        }
+
+        /// <summary>
         /// 搜狗 CSV 导入：各对象导入列的列键（表的列名，ImportColumnSource.SogouColumn 按成员名登记），已有对象按这些列改写
         /// </summary>
         public static class SogouColumn
