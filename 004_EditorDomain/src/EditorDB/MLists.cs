@@ -212,6 +212,7 @@ namespace Editor.Domain.EditorDB
         public double RCpc { get; set; }
         public double RCtr { get; set; }
         #endregion
+
         /// <summary>
         /// 表格中的选中标记（不是表的列）
         /// </summary>

@@ -77,22 +77,6 @@ namespace Editor.Application.MainWindow
             CenterGroup _Group = new CenterGroup();
             CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
             this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
-            // 组下的蹊径、列表、短蹊径、移动/PC短子链
-            CenterGuides _Guides = new CenterGuides();
-            CenterGuidesHelper _GuidesHelper = new CenterGuidesHelper(_Guides);
-            this.AddCenter(EDataType.Guides.GetAttachBinderData(), _Guides, _GuidesHelper.ToDisplayCenter);
-            CenterLists _Lists = new CenterLists();
-            CenterListsHelper _ListsHelper = new CenterListsHelper(_Lists);
-            this.AddCenter(EDataType.Lists.GetAttachBinderData(), _Lists, _ListsHelper.ToDisplayCenter);
-            CenterMobileShortSublinks _MobileShortSublinks = new CenterMobileShortSublinks();
-            CenterMobileShortSublinksHelper _MobileShortSublinksHelper = new CenterMobileShortSublinksHelper(_MobileShortSublinks);
-            this.AddCenter(EDataType.MobileShortSublinks.GetAttachBinderData(), _MobileShortSublinks, _MobileShortSublinksHelper.ToDisplayCenter);
-            CenterPCShortSublinks _PCShortSublinks = new CenterPCShortSublinks();
-            CenterPCShortSublinksHelper _PCShortSublinksHelper = new CenterPCShortSublinksHelper(_PCShortSublinks);
-            this.AddCenter(EDataType.PCShortSublinks.GetAttachBinderData(), _PCShortSublinks, _PCShortSublinksHelper.ToDisplayCenter);
-            CenterShortGuides _ShortGuides = new CenterShortGuides();
-            CenterShortGuidesHelper _ShortGuidesHelper = new CenterShortGuidesHelper(_ShortGuides);
-            this.AddCenter(EDataType.ShortGuides.GetAttachBinderData(), _ShortGuides, _ShortGuidesHelper.ToDisplayCenter);
             // 关键词、创意、子链、电话、橱窗、长子链页（长子链页没有 Helper：表格不加载，见 README）
             CenterKeyword _Keyword = new CenterKeyword();
             CenterKeywordHelper _KeywordHelper = new CenterKeywordHelper(_Keyword);
@@ -110,6 +94,22 @@ namespace Editor.Application.MainWindow
             CenterWindowsHelper _WindowsHelper = new CenterWindowsHelper(_Windows);
             this.AddCenter(EDataType.Windows.GetAttachBinderData(), _Windows, _WindowsHelper.ToDisplayCenter);
             this.AddCenter(EDataType.Links.GetAttachBinderData(), new CenterLinks(), aKey => { });
+            // 组下的蹊径、列表、短蹊径、移动/PC短子链
+            CenterGuides _Guides = new CenterGuides();
+            CenterGuidesHelper _GuidesHelper = new CenterGuidesHelper(_Guides);
+            this.AddCenter(EDataType.Guides.GetAttachBinderData(), _Guides, _GuidesHelper.ToDisplayCenter);
+            CenterLists _Lists = new CenterLists();
+            CenterListsHelper _ListsHelper = new CenterListsHelper(_Lists);
+            this.AddCenter(EDataType.Lists.GetAttachBinderData(), _Lists, _ListsHelper.ToDisplayCenter);
+            CenterMobileShortSublinks _MobileShortSublinks = new CenterMobileShortSublinks();
+            CenterMobileShortSublinksHelper _MobileShortSublinksHelper = new CenterMobileShortSublinksHelper(_MobileShortSublinks);
+            this.AddCenter(EDataType.MobileShortSublinks.GetAttachBinderData(), _MobileShortSublinks, _MobileShortSublinksHelper.ToDisplayCenter);
+            CenterPCShortSublinks _PCShortSublinks = new CenterPCShortSublinks();
+            CenterPCShortSublinksHelper _PCShortSublinksHelper = new CenterPCShortSublinksHelper(_PCShortSublinks);
+            this.AddCenter(EDataType.PCShortSublinks.GetAttachBinderData(), _PCShortSublinks, _PCShortSublinksHelper.ToDisplayCenter);
+            CenterShortGuides _ShortGuides = new CenterShortGuides();
+            CenterShortGuidesHelper _ShortGuidesHelper = new CenterShortGuidesHelper(_ShortGuides);
+            this.AddCenter(EDataType.ShortGuides.GetAttachBinderData(), _ShortGuides, _ShortGuidesHelper.ToDisplayCenter);
         }
 
         private void AddCenter(string aHeader, UIElement aControl, Action<DBKey> aDisplay)
