@@ -769,7 +769,9 @@ namespace Editor.BLL.ImportExport.Export
                 }
                 else
                 {
-                    DataQueue.Add(ContentList);
+                    // A copy is queued: the keyword padding later added to the cached row must not
+                    // reach the row while the writer has not yet written it.
+                    DataQueue.Add(new List<string>(ContentList));
                 }
             }
             catch (Exception ex)
