@@ -145,7 +145,7 @@ namespace Enterprise.Tests
             this.InsertPhones();
             PhoneEditWork _Work = new PhoneEditWork();
             TaskCommand _Comm = new TaskCommand() { Key = this._Key };
-            Assert.True(_Work.EditText(_Comm, new List<long>() { 35201, 35203 }, "01087654321"));
+            Assert.True(_Work.EditName(_Comm, new List<long>() { 35201, 35203 }, "01087654321"));
             Assert.True(_Work.EditPause(_Comm, new List<long>() { 35201 }, EPause.pause));
             Assert.Equal("01087654321", _Work.Load(this._Key, 35203).Name);
             Assert.Equal(EPause.pause, _Work.Load(this._Key, 35201).Pause);
@@ -163,13 +163,13 @@ namespace Enterprise.Tests
             TestRows.Insert(DalFactory.EditorDB.Links, this._Conn, new MLinks() { UUID = 35051, ID = 35151, PlanUUID = 35001, GroupUUID = 35011, Dece1 = "old", Tag = ETagType.Default });
             TaskCommand _Comm = new TaskCommand() { Key = this._Key };
 
-            Assert.True(new IdeaEditWork().EditText(_Comm, new List<long>() { 35401 }, "new title"));
+            Assert.True(new IdeaEditWork().EditName(_Comm, new List<long>() { 35401 }, "new title"));
             Assert.Equal("new title", new IdeaEditWork().Load(this._Key, 35401).Name);
-            Assert.True(new SublinkEditWork().EditText(_Comm, new List<long>() { 35601 }, "新子链"));
+            Assert.True(new SublinkEditWork().EditName(_Comm, new List<long>() { 35601 }, "新子链"));
             Assert.Equal("新子链", new SublinkEditWork().Load(this._Key, 35601).Name);
-            Assert.True(new WindowsEditWork().EditText(_Comm, new List<long>() { 35801 }, "新标题"));
+            Assert.True(new WindowsEditWork().EditName(_Comm, new List<long>() { 35801 }, "新标题"));
             Assert.Equal("新标题", new WindowsEditWork().Load(this._Key, 35801).Name);
-            Assert.True(new LinksEditWork().EditText(_Comm, new List<long>() { 35051 }, "新描述"));
+            Assert.True(new LinksEditWork().EditName(_Comm, new List<long>() { 35051 }, "新描述"));
             // The links panel cannot show the row: BLinks.GetList by UUID names its column by a hidden string.
             DbCommand _Read = this._Conn.CreateCommand();
             _Read.CommandText = "SELECT Dece1 FROM JW_Links WHERE UUID = 35051";

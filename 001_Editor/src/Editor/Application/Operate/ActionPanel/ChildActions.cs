@@ -118,6 +118,19 @@ namespace Editor.Application.Operate.ActionPanel
         }
 
         /// <summary>
+        /// 在各组中新建一行：SetAddDefault 的默认值交给 Add
+        /// </summary>
+        internal static Func<TaskCommand, DBKey, List<long>, bool> AddDefault<T>(Action<DBKey, T> aSetAddDefault, Func<TaskCommand, DBKey, List<long>, T, bool> aAdd) where T : new()
+        {
+            return (aComm, aKey, aGroups) =>
+            {
+                T _Row = new T();
+                aSetAddDefault(aKey, _Row);
+                return aAdd(aComm, aKey, aGroups, _Row);
+            };
+        }
+
+        /// <summary>
         /// 逐行读出的组 UUID（不重复，读不到的行略过）
         /// </summary>
         internal static List<long> GroupsOf<T>(DBKey aKey, List<long> aSelected, Func<System.Data.Common.DbConnection, long, T> aRead, Func<T, long> aGroup) where T : class
@@ -146,12 +159,7 @@ namespace Editor.Application.Operate.ActionPanel
     {
         public GuidesActionWork()
             : base(EDataType.Guides, (aKey, aSelected) => GroupsOf(aKey, aSelected, (aConn, aUUID) => BGuides.GetByIndex(aConn, aUUID), aRow => aRow.GroupUUID), BGuides.Paste,
-                  (aComm, aKey, aGroups) =>
-                  {
-                      MGuides _Row = new MGuides();
-                      BGuides.SetAddDefault(aKey, _Row);
-                      return BGuides.Add(aComm, aKey, aGroups, _Row);
-                  }, BGuides.Delete, BGuides.DeleteReAdd, BGuides.Restore)
+                  AddDefault<MGuides>(BGuides.SetAddDefault, BGuides.Add), BGuides.Delete, BGuides.DeleteReAdd, BGuides.Restore)
         {
         }
     }
@@ -223,12 +231,7 @@ namespace Editor.Application.Operate.ActionPanel
     {
         public MobileShortSublinksActionWork()
             : base(EDataType.MobileShortSublinks, (aKey, aSelected) => BMobileShortSublinks.GetList(aKey, aSelected).Select(aRow => aRow.GroupUUID).Distinct().ToList(), BMobileShortSublinks.Paste,
-                  (aComm, aKey, aGroups) =>
-                  {
-                      MMobileShortSublinks _Row = new MMobileShortSublinks();
-                      BMobileShortSublinks.SetAddDefault(aKey, _Row);
-                      return BMobileShortSublinks.Add(aComm, aKey, aGroups, _Row);
-                  }, BMobileShortSublinks.Delete, BMobileShortSublinks.DeleteReAdd, BMobileShortSublinks.Restore)
+                  AddDefault<MMobileShortSublinks>(BMobileShortSublinks.SetAddDefault, BMobileShortSublinks.Add), BMobileShortSublinks.Delete, BMobileShortSublinks.DeleteReAdd, BMobileShortSublinks.Restore)
         {
         }
     }
@@ -252,12 +255,7 @@ namespace Editor.Application.Operate.ActionPanel
     {
         public PCShortSublinksActionWork()
             : base(EDataType.PCShortSublinks, (aKey, aSelected) => Rows(aKey, aSelected).Select(aRow => aRow.GroupUUID).Distinct().ToList(), BPCShortSublinks.Paste,
-                  (aComm, aKey, aGroups) =>
-                  {
-                      MPCShortSublinks _Row = new MPCShortSublinks();
-                      BPCShortSublinks.SetAddDefault(aKey, _Row);
-                      return BPCShortSublinks.Add(aComm, aKey, aGroups, _Row);
-                  }, BPCShortSublinks.Delete, BPCShortSublinks.DeleteReAdd, BPCShortSublinks.Restore)
+                  AddDefault<MPCShortSublinks>(BPCShortSublinks.SetAddDefault, BPCShortSublinks.Add), BPCShortSublinks.Delete, BPCShortSublinks.DeleteReAdd, BPCShortSublinks.Restore)
         {
         }
 

@@ -40,24 +40,16 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 组下对象编辑栏的处理：显示第一个选中行所选列的值，修改在后台交给 <see cref="ChildEditWork"/>，完成后各页重新显示
     /// </summary>
-    public class ChildEditHelper
+    public class ChildEditHelper : EditPanelHelper<ChildEditValues>
     {
         private readonly ChildEdit mControl;
 
         private readonly ChildEditWork mWork;
 
-        private DBKey mKey;
-
         private ChildEditValues mValues;
 
-        private bool mLoading;
-
-        /// <summary>
-        /// 选中行（编辑的对象）
-        /// </summary>
-        public Func<List<long>> GetSelectedUuid { get; set; }
-
         public ChildEditHelper(ChildEdit aControl, ChildEditWork aWork)
+            : base(aControl, aControl.CheckBox_Pause, aWork.EditPause)
         {
             this.mControl = aControl;
             this.mWork = aWork;
@@ -74,35 +66,18 @@ namespace Editor.Application.Operate.EditPanel
                     this.Submit((aComm, aSelected) => this.mWork.EditText(aComm, aSelected, _Column, _Text));
                 }
             };
-            RoutedEventHandler _Pause = (a, e) =>
-            {
-                if (!this.mLoading)
-                {
-                    EPause _Value = this.mControl.CheckBox_Pause.IsChecked == true ? EPause.pause : EPause.enable;
-                    this.Submit((aComm, aSelected) => this.mWork.EditPause(aComm, aSelected, _Value));
-                }
-            };
-            this.mControl.CheckBox_Pause.Checked += _Pause;
-            this.mControl.CheckBox_Pause.Unchecked += _Pause;
         }
 
-        /// <summary>
-        /// 显示账户中第一个选中行；没有账户或选中行时清空
-        /// </summary>
-        public void ToLoadData(DBKey aKey)
+        protected override ChildEditValues Load(DBKey aKey, long aUUID)
         {
-            this.mKey = aKey;
-            List<long> _Selected = aKey == null || this.GetSelectedUuid == null ? null : this.GetSelectedUuid();
-            ChildEditValues _Values = _Selected == null || _Selected.Count == 0 ? null : this.mWork.Load(aKey, _Selected[0]);
-            InvokeHelper.Invoke(this.mControl, () =>
-            {
-                this.mLoading = true;
-                this.mValues = _Values;
-                this.mControl.IsEnabled = _Values != null;
-                this.mControl.CheckBox_Pause.IsChecked = _Values != null && _Values.Pause == EPause.pause;
-                this.ShowText();
-                this.mLoading = false;
-            });
+            return this.mWork.Load(aKey, aUUID);
+        }
+
+        protected override void Show(ChildEditValues aValues)
+        {
+            this.mValues = aValues;
+            this.mControl.CheckBox_Pause.IsChecked = aValues != null && aValues.Pause == EPause.pause;
+            this.ShowText();
         }
 
         private void ShowText()
@@ -110,17 +85,6 @@ namespace Editor.Application.Operate.EditPanel
             string _Column = this.mControl.ComboBox_Column.SelectedItem as string;
             string _Text;
             this.mControl.TextBox_Text.Text = this.mValues != null && _Column != null && this.mValues.Texts.TryGetValue(_Column, out _Text) ? _Text : string.Empty;
-        }
-
-        private void Submit(Func<TaskCommand, List<long>, bool> aEdit)
-        {
-            DBKey _Key = this.mKey;
-            List<long> _Selected = this.GetSelectedUuid == null ? null : this.GetSelectedUuid();
-            if (_Key == null || _Selected == null || _Selected.Count == 0)
-            {
-                return;
-            }
-            ActionPanel.ObjectActionHelper.RunAndRedisplay(this.mControl, _Key, _Selected, aEdit);
         }
     }
 

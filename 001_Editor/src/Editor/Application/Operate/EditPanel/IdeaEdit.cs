@@ -9,10 +9,10 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 创意页的编辑栏：标题、暂停
     /// </summary>
-    public class IdeaEdit : TextPauseEdit
+    public class IdeaEdit : ObjectEdit
     {
         public IdeaEdit()
-            : base("标题", "创意暂停")
+            : base("标题", null, "创意暂停")
         {
         }
     }
@@ -20,7 +20,7 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 创意编辑栏的处理
     /// </summary>
-    public class IdeaEditHelper : TextPauseEditHelper
+    public class IdeaEditHelper : ObjectEditHelper
     {
         public IdeaEditHelper(IdeaEdit aControl)
             : base(aControl, new IdeaEditWork())

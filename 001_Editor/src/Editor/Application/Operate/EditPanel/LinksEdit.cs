@@ -9,10 +9,10 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 长子链页的编辑栏：描述1、暂停
     /// </summary>
-    public class LinksEdit : TextPauseEdit
+    public class LinksEdit : ObjectEdit
     {
         public LinksEdit()
-            : base("描述1", "长子链暂停")
+            : base("描述1", null, "长子链暂停")
         {
         }
     }
@@ -20,7 +20,7 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 长子链编辑栏的处理
     /// </summary>
-    public class LinksEditHelper : TextPauseEditHelper
+    public class LinksEditHelper : ObjectEditHelper
     {
         public LinksEditHelper(LinksEdit aControl)
             : base(aControl, new LinksEditWork())

@@ -1,6 +1,5 @@
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
@@ -9,7 +8,7 @@ using System.Windows.Controls;
 namespace Editor.Application.Operate.EditPanel
 {
     /// <summary>
-    /// 计划、组页的编辑栏：名称、数值（计划的预算、组的出价）与暂停，改到选中的各行
+    /// 计划、组、关键词页的编辑栏：名称、数值（计划的预算、组与关键词的出价）与暂停，改到选中的各行；组下对象的编辑栏只有一段文字与暂停
     /// </summary>
     public class ObjectEdit : UserControl
     {
@@ -23,6 +22,7 @@ namespace Editor.Application.Operate.EditPanel
 
         public CheckBox CheckBox_Pause { get; } = new CheckBox() { VerticalAlignment = VerticalAlignment.Center };
 
+        /// <param name="aNumberText">没有数值一行的对象（创意、子链、电话、橱窗、长子链：一段文字与暂停）为 null</param>
         public ObjectEdit(string aNameText, string aNumberText, string aPauseText)
         {
             this.Button_Name.Content = "修改" + aNameText;
@@ -30,7 +30,10 @@ namespace Editor.Application.Operate.EditPanel
             this.CheckBox_Pause.Content = aPauseText;
             StackPanel _Panel = new StackPanel() { Margin = new Thickness(0, 4, 0, 4) };
             _Panel.Children.Add(Row(aNameText, this.TextBox_Name, this.Button_Name));
-            _Panel.Children.Add(Row(aNumberText, this.TextBox_Number, this.Button_Number));
+            if (aNumberText != null)
+            {
+                _Panel.Children.Add(Row(aNumberText, this.TextBox_Number, this.Button_Number));
+            }
             _Panel.Children.Add(this.CheckBox_Pause);
             this.Content = _Panel;
         }
@@ -48,25 +51,14 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 编辑栏的处理：显示第一个选中行，修改在后台交给 <see cref="ObjectEditWork"/>，完成后各页重新显示
     /// </summary>
-    public class ObjectEditHelper
+    public class ObjectEditHelper : EditPanelHelper<ObjectEditValues>
     {
         private readonly ObjectEdit mControl;
 
         private readonly ObjectEditWork mWork;
 
-        private DBKey mKey;
-
-        /// <summary>
-        /// 选中行（编辑的对象）
-        /// </summary>
-        public Func<List<long>> GetSelectedUuid { get; set; }
-
-        /// <summary>
-        /// 显示行时不把暂停框的变化当作修改
-        /// </summary>
-        private bool mLoading;
-
         public ObjectEditHelper(ObjectEdit aControl, ObjectEditWork aWork)
+            : base(aControl, aControl.CheckBox_Pause, aWork.EditPause)
         {
             this.mControl = aControl;
             this.mWork = aWork;
@@ -80,46 +72,18 @@ namespace Editor.Application.Operate.EditPanel
                 string _Text = this.mControl.TextBox_Number.Text;
                 this.Submit((aComm, aSelected) => this.mWork.EditNumber(aComm, aSelected, _Text));
             };
-            RoutedEventHandler _Pause = (a, e) =>
-            {
-                if (!this.mLoading)
-                {
-                    EPause _Value = this.mControl.CheckBox_Pause.IsChecked == true ? EPause.pause : EPause.enable;
-                    this.Submit((aComm, aSelected) => this.mWork.EditPause(aComm, aSelected, _Value));
-                }
-            };
-            this.mControl.CheckBox_Pause.Checked += _Pause;
-            this.mControl.CheckBox_Pause.Unchecked += _Pause;
         }
 
-        /// <summary>
-        /// 显示账户中第一个选中行；没有账户或选中行时清空
-        /// </summary>
-        public void ToLoadData(DBKey aKey)
+        protected override ObjectEditValues Load(DBKey aKey, long aUUID)
         {
-            this.mKey = aKey;
-            List<long> _Selected = aKey == null || this.GetSelectedUuid == null ? null : this.GetSelectedUuid();
-            ObjectEditValues _Values = _Selected == null || _Selected.Count == 0 ? null : this.mWork.Load(aKey, _Selected[0]);
-            InvokeHelper.Invoke(this.mControl, () =>
-            {
-                this.mLoading = true;
-                this.mControl.IsEnabled = _Values != null;
-                this.mControl.TextBox_Name.Text = _Values == null ? string.Empty : _Values.Name;
-                this.mControl.TextBox_Number.Text = _Values == null ? string.Empty : _Values.Number.ToString(CultureInfo.InvariantCulture);
-                this.mControl.CheckBox_Pause.IsChecked = _Values != null && _Values.Pause == EPause.pause;
-                this.mLoading = false;
-            });
+            return this.mWork.Load(aKey, aUUID);
         }
 
-        private void Submit(Func<TaskCommand, List<long>, bool> aEdit)
+        protected override void Show(ObjectEditValues aValues)
         {
-            DBKey _Key = this.mKey;
-            List<long> _Selected = this.GetSelectedUuid == null ? null : this.GetSelectedUuid();
-            if (_Key == null || _Selected == null || _Selected.Count == 0)
-            {
-                return;
-            }
-            ActionPanel.ObjectActionHelper.RunAndRedisplay(this.mControl, _Key, _Selected, aEdit);
+            this.mControl.TextBox_Name.Text = aValues == null ? string.Empty : aValues.Name;
+            this.mControl.TextBox_Number.Text = aValues == null ? string.Empty : aValues.Number.ToString(CultureInfo.InvariantCulture);
+            this.mControl.CheckBox_Pause.IsChecked = aValues != null && aValues.Pause == EPause.pause;
         }
     }
 

@@ -9,10 +9,10 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 电话页的编辑栏：电话号码、暂停
     /// </summary>
-    public class PhoneEdit : TextPauseEdit
+    public class PhoneEdit : ObjectEdit
     {
         public PhoneEdit()
-            : base("电话号码", "电话暂停")
+            : base("电话号码", null, "电话暂停")
         {
         }
     }
@@ -20,7 +20,7 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 电话编辑栏的处理
     /// </summary>
-    public class PhoneEditHelper : TextPauseEditHelper
+    public class PhoneEditHelper : ObjectEditHelper
     {
         public PhoneEditHelper(PhoneEdit aControl)
             : base(aControl, new PhoneEditWork())

@@ -9,10 +9,10 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 子链页的编辑栏：描述、暂停
     /// </summary>
-    public class SublinkEdit : TextPauseEdit
+    public class SublinkEdit : ObjectEdit
     {
         public SublinkEdit()
-            : base("描述", "子链暂停")
+            : base("描述", null, "子链暂停")
         {
         }
     }
@@ -20,7 +20,7 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 子链编辑栏的处理
     /// </summary>
-    public class SublinkEditHelper : TextPauseEditHelper
+    public class SublinkEditHelper : ObjectEditHelper
     {
         public SublinkEditHelper(SublinkEdit aControl)
             : base(aControl, new SublinkEditWork())

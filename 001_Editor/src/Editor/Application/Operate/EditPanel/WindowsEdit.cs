@@ -9,10 +9,10 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 橱窗页的编辑栏：标题1、暂停
     /// </summary>
-    public class WindowsEdit : TextPauseEdit
+    public class WindowsEdit : ObjectEdit
     {
         public WindowsEdit()
-            : base("标题1", "橱窗暂停")
+            : base("标题1", null, "橱窗暂停")
         {
         }
     }
@@ -20,7 +20,7 @@ namespace Editor.Application.Operate.EditPanel
     /// <summary>
     /// 橱窗编辑栏的处理
     /// </summary>
-    public class WindowsEditHelper : TextPauseEditHelper
+    public class WindowsEditHelper : ObjectEditHelper
     {
         public WindowsEditHelper(WindowsEdit aControl)
             : base(aControl, new WindowsEditWork())
