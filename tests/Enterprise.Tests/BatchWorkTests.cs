@@ -23,27 +23,16 @@ namespace Enterprise.Tests
     /// chosen parents, BatchWorkData writes them in one transaction, over an account database in a temp folder.
     /// </summary>
     [Collection("EditorDb")]
-    public class BatchWorkTests : IDisposable
+    public class BatchWorkTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "batchwork-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
-
         public BatchWorkTests()
+            : base("batchwork", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 31001, Name = "plan" } });
             MGroup _Group = new MGroup() { UUID = 10, ID = 31010, PlanUUID = 1, PlanID = 31001, Name = "g10", Price = 1, Pause = EPause.enable, Tag = ETagType.Default };
             BGroup.UpdateRepeat(_Group);
             BGroup.UpdateBak(_Group);
             BGroup.Insert(this._Conn, new List<MGroup>() { _Group });
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private BatchEditCheckResult Check(EDataType aDataType, long aParent, string aText, bool aReplace = false)

@@ -23,25 +23,15 @@ namespace Enterprise.Tests
     /// PName/GName for the plan and group names).
     /// </summary>
     [Collection("EditorDb")]
-    public class CsvImportOtherTests : IDisposable
+    public class CsvImportOtherTests : TempDatabaseTests
     {
         private const string Header = "PName,GName,Word,Pause,Price,MatchType,VisitUrl";
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "csvimport-" + Guid.NewGuid().ToString("N"));
         private static int mAccount = 41000;
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Interlocked.Increment(ref mAccount).ToString() };
-        private readonly DbConnection _Conn;
         private readonly List<ImportReportModel> _Errors = new List<ImportReportModel>();
 
         public CsvImportOtherTests()
+            : base("csvimport", Interlocked.Increment(ref mAccount).ToString())
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private ImportResult Import(bool aBaidu, ImportOperat aOperat, params string[] aLines)

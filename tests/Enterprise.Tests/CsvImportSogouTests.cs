@@ -23,26 +23,18 @@ namespace Enterprise.Tests
     /// Its header keys are the column keys of ImportUpdateColumn.SogouColumn (ImportColumnSource.SogouColumn).
     /// </summary>
     [Collection("EditorDb")]
-    public class CsvImportSogouTests : IDisposable
+    public class CsvImportSogouTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "sogou-" + Guid.NewGuid().ToString("N"));
         private static int mAccount = 41500;
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Interlocked.Increment(ref mAccount).ToString() };
         private readonly List<ImportReportModel> _Reports = new List<ImportReportModel>();
 
         public CsvImportSogouTests()
+            : base("sogou", Interlocked.Increment(ref mAccount).ToString())
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             Directory.CreateDirectory(this._Dir);
             MPlan _Plan = new MPlan() { UUID = 1, Name = "p1", Tag = ETagType.Default, Pause = EPause.enable, PriceRatio = 100 };
             BPlan.UpdateRepeat(_Plan);
             BPlan.Insert(DalFactory.DBManager.DBConn.GetConn(this._Key), new List<MPlan>() { _Plan });
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private ImportResult Import(string aPath, ImportOperat aOption = ImportOperat.InsertUpdate)

@@ -41,19 +41,17 @@ namespace Enterprise.Tests
     /// local database, and the extension ads' online status refreshed from the platform. Shares the static paths with EditorDbTests, so it runs in the same collection.
     /// </summary>
     [Collection("EditorDb")]
-    public class DownloadTests : IDisposable
+    public class DownloadTests : TempDatabaseTests
     {
         private const long AccID = 8001;
 
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "download-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = AccID.ToString() };
         private readonly APIAuthHeader _Header = new APIAuthHeader(AccID, "tok", "");
         private long _Plan1;
         private long _Plan2;
 
         public DownloadTests()
+            : base("download", AccID.ToString())
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
             AccountStore.Save(new AccountData() { uid = AccID, accessToken = "tok", userName = "acc", companyName = "co", budget = 300, status = 1, allowDomain = "a.com" });
             AccountManager.GetAccountByID = aAccID => aAccID == AccID ? new ResGetAccList() { AccID = AccID, AccessToken = "tok" } : null;
@@ -83,11 +81,10 @@ namespace Enterprise.Tests
             new MobileService(this._Header).addPhone(new List<MobileRequest.AddPhoneItemType>() { new MobileRequest.AddPhoneItemType() { groupId = _Group1.id, phone = "400-1" } }, out _Phones);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
             AccountManager.GetAccountByID = null;
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private TaskCommand NewTask()

@@ -18,22 +18,11 @@ namespace Enterprise.Tests
     /// Shares the static database paths with EditorDbTests, so it runs in the same collection.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorCheckTests : IDisposable
+    public class EditorCheckTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "editorcheck-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
-
         public EditorCheckTests()
+            : base("editorcheck", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private void AddNegativeWord(long aID, string aWord)

@@ -24,22 +24,11 @@ namespace Enterprise.Tests
     /// Every database lives under a temp folder (EditorConfig.SysBaseFilePath).
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorDbTests : IDisposable
+    public class EditorDbTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "editordb-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
-
         public EditorDbTests()
+            : base("editordb", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private static MPlan NewPlan(long aUUID, string aName)

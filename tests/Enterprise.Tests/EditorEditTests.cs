@@ -21,22 +21,11 @@ namespace Enterprise.Tests
     /// Shares the static database paths with EditorDbTests, so it runs in the same collection.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorEditTests : IDisposable
+    public class EditorEditTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "editoredit-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
-
         public EditorEditTests()
+            : base("editoredit", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         [Fact]

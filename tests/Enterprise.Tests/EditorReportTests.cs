@@ -24,27 +24,24 @@ namespace Enterprise.Tests
     /// of the account database (JW_*Rpt) and from the account's report database.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorReportTests : IDisposable
+    public class EditorReportTests : TempDatabaseTests
     {
         private const long AccountID = 7201;
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "editorreport-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = AccountID.ToString() };
         private readonly DBKey _ReportKey = new DBKey() { DBType = EDBType.EditorReport, Key = AccountID.ToString() };
         private readonly DateTime _Day1 = DateTime.Today.AddDays(-5);
 
         public EditorReportTests()
+            : base("editorreport", AccountID.ToString())
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
             AccountManager.GetAccountByID = aAccID => aAccID == AccountID ? new ResGetAccList() { AccID = AccountID, AccessToken = "tok" } : null;
             BPlan.Insert(DalFactory.DBManager.DBConn.GetConn(this._Key), new List<MPlan>() { new MPlan() { UUID = 1, ID = 11, Name = "plan" } });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
             DalFactory.DBManager.DBConn.DeleteDatabase(this._ReportKey);
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         /// <summary>

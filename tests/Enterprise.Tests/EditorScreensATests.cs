@@ -27,20 +27,16 @@ namespace Enterprise.Tests
     /// pager over its B-class grid command, and each panel's work class on the chosen rows of an account database.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorScreensATests : IDisposable
+    public class EditorScreensATests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "screensa-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
         private readonly GridReportFilter _Report = new GridReportFilter() { IsShowReport = false };
 
         /// <summary>
         /// One plan (35001) with two groups: 35011 "g1" and 35012 "g2".
         /// </summary>
         public EditorScreensATests()
+            : base("screensa", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 35001, ID = 35101, Name = "p1" } });
             BGroup.Insert(this._Conn, new List<MGroup>()
             {
@@ -49,14 +45,13 @@ namespace Enterprise.Tests
             });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             foreach (EDataType _Type in new[] { EDataType.Idea, EDataType.Sublink, EDataType.Phone, EDataType.Windows })
             {
                 FilterManager.CloseAll(_Type);
             }
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private static long GroupOf(int i)

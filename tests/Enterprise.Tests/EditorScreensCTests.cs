@@ -23,20 +23,16 @@ namespace Enterprise.Tests
     /// and GridLoadData, the screen's text search, and its edit panel's work class on the chosen rows.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorScreensCTests : IDisposable
+    public class EditorScreensCTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "screensc-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
         private static readonly string[] Words = { "red rose", "white rose", "tulip", "rose garden", "lily" };
 
         /// <summary>
         /// One plan (38001 "p1"), groups 38011 "g1" and 38012 "g2", keywords 38201–38205 (the first three in g1)
         /// </summary>
         public EditorScreensCTests()
+            : base("screensc", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 38001, ID = 38101, Name = "p1" } });
             BGroup.Insert(this._Conn, new List<MGroup>()
             {
@@ -46,11 +42,10 @@ namespace Enterprise.Tests
             BKeyword.Insert(this._Conn, Enumerable.Range(1, 5).Select(i => new MKeyword() { UUID = 38200 + i, ID = 38300 + i, PlanUUID = 38001, GroupUUID = i <= 3 ? 38011 : 38012, Word = Words[i - 1], Price = i, Pause = EPause.enable, Tag = ETagType.Default }).ToList());
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             FilterManager.CloseAll(EDataType.Keyword);
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         [Fact]

@@ -21,17 +21,13 @@ namespace Enterprise.Tests
     /// (ExportHelper), over an account database in a temp folder.
     /// </summary>
     [Collection("EditorDb")]
-    public class ExportTests : IDisposable
+    public class ExportTests : TempDatabaseTests
     {
         private const long AccID = 29001;
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = AccID + "_" + Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
 
         public ExportTests()
+            : base("export", AccID + "_" + Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             TestRows.Insert(DalFactory.EditorDB.Plan, this._Conn,
                 new MPlan() { UUID = 1, ID = 101, Name = "p1", Pause = EPause.enable, Budget = 50, PriceRatio = 120 },
                 new MPlan() { UUID = 2, ID = 102, Name = "p2", Pause = EPause.pause, Budget = 0, PriceRatio = 100 });
@@ -43,12 +39,6 @@ namespace Enterprise.Tests
                 new MKeyword() { UUID = 22, PlanUUID = 1, GroupUUID = 11, Word = "k2", Price = 4 });
             TestRows.Insert(DalFactory.EditorDB.Idea, this._Conn,
                 new MIdea() { UUID = 31, PlanUUID = 1, GroupUUID = 11, Title = "t1", VisitUrl = "http://a.example/1" });
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private ExportSelectModel Select(string aFile)

@@ -21,17 +21,13 @@ namespace Enterprise.Tests
     /// Shares the static database paths and factory callbacks with EditorDbTests, so it runs in the same collection.
     /// </summary>
     [Collection("EditorDb")]
-    public class GroupEditTests : IDisposable
+    public class GroupEditTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "groupedit-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
         private readonly List<Tuple<EDataType, long>> _TreeStatus = new List<Tuple<EDataType, long>>();
 
         public GroupEditTests()
+            : base("groupedit", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             TreeEditStatusFactory.TreeEditStatusFun = (aKey, aType, aParent) => { lock (this._TreeStatus) { this._TreeStatus.Add(Tuple.Create(aType, aParent)); } };
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 101, Name = "plan" }, new MPlan() { UUID = 2, ID = 102, Name = "plan2" } });
             List<MGroup> _Groups = new List<MGroup>()
@@ -44,11 +40,10 @@ namespace Enterprise.Tests
             BGroup.Insert(this._Conn, _Groups);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             TreeEditStatusFactory.TreeEditStatusFun = null;
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private TaskCommand Task()

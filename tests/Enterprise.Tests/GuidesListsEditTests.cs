@@ -18,16 +18,11 @@ namespace Enterprise.Tests
     /// account database in a temp folder (online ids 26001–26199).
     /// </summary>
     [Collection("EditorDb")]
-    public class GuidesListsEditTests : IDisposable
+    public class GuidesListsEditTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "guidesedit-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
-
         public GuidesListsEditTests()
+            : base("guidesedit", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 26001, Name = "plan" } });
             BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 10, ID = 26002, PlanUUID = 1, PlanID = 26001, Name = "g10", Tag = ETagType.Default },
                 new MGroup() { UUID = 11, ID = 26006, PlanUUID = 2, PlanID = 26007, Name = "g11", Tag = ETagType.Default } });
@@ -38,12 +33,6 @@ namespace Enterprise.Tests
             _Guide.GroupUUID = 10;
             BGuides.UpdateBak(_Guide);
             BGuides.Insert(this._Conn, new List<MGuides>() { _Guide });
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private static MGuides Guide(string aTitle1, string aTitle2, string aTitle3)

@@ -20,16 +20,11 @@ namespace Enterprise.Tests
     /// each test reads what an edit wrote with its own SQL. Shares the static database paths with EditorDbTests.
     /// </summary>
     [Collection("EditorDb")]
-    public class IdeaEditTests : IDisposable
+    public class IdeaEditTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "ideaedit-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
-
         public IdeaEditTests()
+            : base("ideaedit", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 22001, Name = "plan" } });
             List<MGroup> _Groups = new List<MGroup>()
             {
@@ -47,12 +42,6 @@ namespace Enterprise.Tests
             _Ideas.ForEach(BIdea.UpdateRepeat);
             _Ideas.ForEach(BIdea.UpdateBak);
             BIdea.Insert(this._Conn, _Ideas);
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private TaskCommand Task()

@@ -21,25 +21,17 @@ namespace Enterprise.Tests
     /// read under a hidden column key (README); what is tested is the import's own refusal path.
     /// </summary>
     [Collection("EditorDb")]
-    public class ImportTests : IDisposable
+    public class ImportTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N"));
         private static int mAccount = 30000;
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Interlocked.Increment(ref mAccount).ToString() };
 
         public ImportTests()
+            : base("import", Interlocked.Increment(ref mAccount).ToString())
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             BPlan.Insert(DalFactory.DBManager.DBConn.GetConn(this._Key), new List<MPlan>()
             {
                 new MPlan() { UUID = 1, Name = "p1", Tag = ETagType.Default, Pause = EPause.enable, PriceRatio = 100 },
             });
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private ImportResult Import(string aPath, bool aCancel = false)

@@ -22,17 +22,13 @@ namespace Enterprise.Tests
     /// What an edit wrote is read back with the test's own SQL (BKeyword.ReaderToModel reads hidden column names).
     /// </summary>
     [Collection("EditorDb")]
-    public class KeywordEditTests : IDisposable
+    public class KeywordEditTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "keywordedit-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
         private readonly ConcurrentBag<Tuple<EDataType, long>> _TreeStatus = new ConcurrentBag<Tuple<EDataType, long>>();
 
         public KeywordEditTests()
+            : base("keywordedit", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             TreeEditStatusFactory.TreeEditStatusFun = (aKey, aType, aIndex) => { if (aKey == this._Key) this._TreeStatus.Add(Tuple.Create(aType, aIndex)); };
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 21001, Name = "p1", PriceRatio = 100 } });
             BGroup.Insert(this._Conn, new List<MGroup>()
@@ -55,11 +51,10 @@ namespace Enterprise.Tests
             return _Item;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             TreeEditStatusFactory.TreeEditStatusFun = null;
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private TaskCommand Task()

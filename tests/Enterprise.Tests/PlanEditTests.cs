@@ -21,17 +21,13 @@ namespace Enterprise.Tests
     /// The plan edits of BPlan as the plan screens call them, over an account database in a temp folder.
     /// </summary>
     [Collection("EditorDb")]
-    public class PlanEditTests : IDisposable
+    public class PlanEditTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "planedit-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
         private readonly ConcurrentBag<Tuple<EDataType, long>> _TreeStatus = new ConcurrentBag<Tuple<EDataType, long>>();
 
         public PlanEditTests()
+            : base("planedit", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             TreeEditStatusFactory.TreeEditStatusFun = (aKey, aType, aIndex) => { if (aKey == this._Key) this._TreeStatus.Add(Tuple.Create(aType, aIndex)); };
             BPlan.Insert(this._Conn, new List<MPlan>()
             {
@@ -40,11 +36,10 @@ namespace Enterprise.Tests
             });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             TreeEditStatusFactory.TreeEditStatusFun = null;
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private MPlan Row(long aUUID)

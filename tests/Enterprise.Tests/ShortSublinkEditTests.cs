@@ -18,23 +18,12 @@ namespace Enterprise.Tests
     /// over an account database in a temp folder (online ids 24001–24199).
     /// </summary>
     [Collection("EditorDb")]
-    public class ShortSublinkEditTests : IDisposable
+    public class ShortSublinkEditTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "shortsublinkedit-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
-
         public ShortSublinkEditTests()
+            : base("shortsublinkedit", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 1, ID = 24001, PlanUUID = 5, PlanID = 24002, Name = "g" } });
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         /// <summary>

@@ -19,17 +19,13 @@ namespace Enterprise.Tests
     /// and factory callbacks with EditorDbTests, so it runs in the same collection. Account ids 23001-23199.
     /// </summary>
     [Collection("EditorDb")]
-    public class SublinkPhoneEditTests : IDisposable
+    public class SublinkPhoneEditTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "sublinkedit-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
         private readonly List<long> _GridAdded = new List<long>(), _GridDeleted = new List<long>();
 
         public SublinkPhoneEditTests()
+            : base("sublinkedit", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             GridIndexFactory.GridAddFun = (aKey, aItem) => { if (aKey == this._Key) lock (this._GridAdded) this._GridAdded.Add(aItem.Index); };
             GridIndexFactory.GridDeleteFun = (aKey, aItem) => { if (aKey == this._Key) lock (this._GridDeleted) this._GridDeleted.Add(aItem.Index); };
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 23001, Name = "plan" } });
@@ -55,12 +51,11 @@ namespace Enterprise.Tests
             BPhone.Insert(this._Conn, _Phones);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             GridIndexFactory.GridAddFun = null;
             GridIndexFactory.GridDeleteFun = null;
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private TaskCommand Task()

@@ -28,27 +28,21 @@ namespace Enterprise.Tests
     /// platform stand-in into the account database. Shares the static database paths with EditorDbTests.
     /// </summary>
     [Collection("EditorDb")]
-    public class UpgradeAndPictureTests : IDisposable
+    public class UpgradeAndPictureTests : TempDatabaseTests
     {
         private const long AccID = 8711;
 
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "upgrade-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = AccID.ToString() };
-        private readonly DbConnection _Conn;
-
         public UpgradeAndPictureTests()
+            : base("upgrade", AccID.ToString())
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
             DalFactory.DBManager.DBConn.DeleteDatabase(new DBKey() { DBType = EDBType.EditorReport, Key = AccID.ToString() });
             AccountManager.GetAccountByID = null;
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private object Scalar(string aSql)

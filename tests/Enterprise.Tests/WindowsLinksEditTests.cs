@@ -17,23 +17,12 @@ namespace Enterprise.Tests
     /// The extension ads' windows and links as their screens call BWindows/BLinks, over an account database in a temp folder.
     /// </summary>
     [Collection("EditorDb")]
-    public class WindowsLinksEditTests : IDisposable
+    public class WindowsLinksEditTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "winlinks-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
-
         public WindowsLinksEditTests()
+            : base("winlinks", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BGroup.Insert(this._Conn, new List<MGroup>() { new MGroup() { UUID = 25001, ID = 25011, PlanUUID = 25002, PlanID = 25012, Name = "g", Repeat = "g", Tag = ETagType.Default } });
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private object Scalar(string aSql, long aUUID)
