@@ -12,7 +12,6 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Export;
 using Editor.Domain.Common.Import;
-using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Pro.Common;
 using Xunit;
@@ -24,48 +23,46 @@ namespace Enterprise.Tests
     /// over account databases in a temp folder (account ids 40000–40999).
     /// </summary>
     [Collection("EditorDb")]
-    public class AccountExportImportTests : IDisposable
+    public class AccountExportImportTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "account-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Source = new DBKey() { DBType = EDBType.EditorDB, Key = "40001_" + Guid.NewGuid().ToString("N") };
         private readonly DBKey _Target = new DBKey() { DBType = EDBType.EditorDB, Key = "40002_" + Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _SourceConn;
         private readonly DbConnection _TargetConn;
 
+        /// <summary>
+        /// The source account is the fixture's database
+        /// </summary>
         public AccountExportImportTests()
+            : base("account", "40001_" + Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._SourceConn = DalFactory.DBManager.DBConn.GetConn(this._Source);
             this._TargetConn = DalFactory.DBManager.DBConn.GetConn(this._Target);
-            Execute(this._SourceConn, "INSERT INTO JW_NegativeWord (ID, Word) VALUES (5, 'cheap'), (6, 'free')");
-            TestRows.Insert(DalFactory.EditorDB.Plan, this._SourceConn,
+            Execute(this._Conn, "INSERT INTO JW_NegativeWord (ID, Word) VALUES (5, 'cheap'), (6, 'free')");
+            TestRows.Insert(DalFactory.EditorDB.Plan, this._Conn,
                 new MPlan() { UUID = 1, ID = 101, Name = "p1", Pause = EPause.enable, Budget = 50, PriceRatio = 120, Negative = "[5,6]" },
                 new MPlan() { UUID = 2, ID = 102, Name = "p2", Pause = EPause.pause, PriceRatio = 100 });
-            TestRows.Insert(DalFactory.EditorDB.Group, this._SourceConn,
+            TestRows.Insert(DalFactory.EditorDB.Group, this._Conn,
                 new MGroup() { UUID = 11, ID = 111, PlanUUID = 1, Name = "g1", Price = 1.5 },
                 new MGroup() { UUID = 12, ID = 112, PlanUUID = 1, Name = "g2", Price = 2 },
                 new MGroup() { UUID = 13, ID = 113, PlanUUID = 2, Name = "g3", Price = 3 });
-            TestRows.Insert(DalFactory.EditorDB.Keyword, this._SourceConn,
+            TestRows.Insert(DalFactory.EditorDB.Keyword, this._Conn,
                 new MKeyword() { UUID = 21, PlanUUID = 1, GroupUUID = 11, Word = "k1", Price = 3 },
                 new MKeyword() { UUID = 22, PlanUUID = 1, GroupUUID = 11, Word = "k2", Price = 4 });
-            TestRows.Insert(DalFactory.EditorDB.Idea, this._SourceConn,
+            TestRows.Insert(DalFactory.EditorDB.Idea, this._Conn,
                 new MIdea() { UUID = 31, PlanUUID = 1, GroupUUID = 12, Title = "t1", VisitUrl = "http://a.example/1" });
-            TestRows.Insert(DalFactory.EditorDB.Sublink, this._SourceConn, new MSublink() { UUID = 41, PlanUUID = 1, GroupUUID = 12 });
-            TestRows.Insert(DalFactory.EditorDB.Phone, this._SourceConn, new MPhone() { UUID = 42, PlanUUID = 1, GroupUUID = 12 });
-            TestRows.Insert(DalFactory.EditorDB.Windows, this._SourceConn, new MWindows() { UUID = 43, PlanUUID = 1, GroupUUID = 12 });
-            TestRows.Insert(DalFactory.EditorDB.Guides, this._SourceConn, new MGuides() { UUID = 44, PlanUUID = 1, GroupUUID = 12 });
-            TestRows.Insert(DalFactory.EditorDB.Lists, this._SourceConn, new MLists() { UUID = 45, PlanUUID = 1, GroupUUID = 12 });
-            TestRows.Insert(DalFactory.EditorDB.Links, this._SourceConn, new MLinks() { UUID = 46, PlanUUID = 1, GroupUUID = 12 });
-            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._SourceConn, new MPCShortSublinks() { UUID = 47, PlanUUID = 1, GroupUUID = 12 });
-            TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, this._SourceConn, new MMobileShortSublinks() { UUID = 48, PlanUUID = 1, GroupUUID = 12 });
-            TestRows.Insert(DalFactory.EditorDB.ShortGuides, this._SourceConn, new MShortGuides() { UUID = 49, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Sublink, this._Conn, new MSublink() { UUID = 41, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Phone, this._Conn, new MPhone() { UUID = 42, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Windows, this._Conn, new MWindows() { UUID = 43, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Guides, this._Conn, new MGuides() { UUID = 44, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Lists, this._Conn, new MLists() { UUID = 45, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.Links, this._Conn, new MLinks() { UUID = 46, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._Conn, new MPCShortSublinks() { UUID = 47, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, this._Conn, new MMobileShortSublinks() { UUID = 48, PlanUUID = 1, GroupUUID = 12 });
+            TestRows.Insert(DalFactory.EditorDB.ShortGuides, this._Conn, new MShortGuides() { UUID = 49, PlanUUID = 1, GroupUUID = 12 });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Source);
             DalFactory.DBManager.DBConn.DeleteDatabase(this._Target);
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private static void Execute(DbConnection aConn, string aSql)
@@ -101,7 +98,7 @@ namespace Enterprise.Tests
 
         private ImportResult Import(ImportOperat aOpt, Dictionary<long, string> aPlans)
         {
-            ImportSelectResult _Select = new ImportSelectResult() { PlanSelect = new ImportPlanSelect() { Key = this._Source, DicSelectPlans = aPlans } };
+            ImportSelectResult _Select = new ImportSelectResult() { PlanSelect = new ImportPlanSelect() { Key = this._Key, DicSelectPlans = aPlans } };
             _Select.Setting.ImportOpt = aOpt;
             return new AccountImportQH360(new TaskCommand() { Key = this._Target }, _Select).Import();
         }
@@ -118,7 +115,7 @@ namespace Enterprise.Tests
                 DataTypes = new List<EDataType>() { EDataType.Plan, EDataType.Group, EDataType.Keyword, EDataType.Idea, EDataType.Sublink, EDataType.Phone, EDataType.Windows,
                     EDataType.Guides, EDataType.Links, EDataType.Lists, EDataType.PCShortSublinks, EDataType.MobileShortSublinks, EDataType.ShortGuides }
             };
-            Assert.True(new AccountExport(new TaskCommand(), this._Source, _Select).ToAccountExport());
+            Assert.True(new AccountExport(new TaskCommand(), this._Key, _Select).ToAccountExport());
 
             List<string[]> _Rows = File.ReadAllLines(_Select.FilePath, Encoding.Default).Select(aLine => aLine.Split(',')).ToList();
             List<string> _Header = new List<string>() { "Text_Export_EDataType_Plan", "Text_Export_ID" };
@@ -145,7 +142,7 @@ namespace Enterprise.Tests
 
             // the Small level writes plans and groups only, whatever child types are chosen
             _Select.ExportType = EExportSelectType.Small;
-            Assert.True(new AccountExport(new TaskCommand(), this._Source, _Select).ToAccountExport());
+            Assert.True(new AccountExport(new TaskCommand(), this._Key, _Select).ToAccountExport());
             Assert.Equal(new[] { EDataType.Plan, EDataType.Group, EDataType.Group, EDataType.Plan, EDataType.Group }.Select(aType => aType.GetAttachBinderData()),
                 File.ReadAllLines(_Select.FilePath, Encoding.Default).Skip(1).Select(aLine => aLine.Split(',')[0]));
         }
@@ -203,7 +200,7 @@ namespace Enterprise.Tests
             Assert.True(Import(ImportOperat.Update, new Dictionary<long, string>() { { 1, "p1" }, { 2, "p2" } }).Result);
             Assert.Empty(Query(this._TargetConn, "SELECT UUID FROM JW_Plan UNION ALL SELECT UUID FROM JW_Group UNION ALL SELECT UUID FROM JW_Keyword"));
 
-            ImportSelectResult _Select = new ImportSelectResult() { PlanSelect = new ImportPlanSelect() { Key = this._Source, DicSelectPlans = new Dictionary<long, string>() { { 1, "p1" } } } };
+            ImportSelectResult _Select = new ImportSelectResult() { PlanSelect = new ImportPlanSelect() { Key = this._Key, DicSelectPlans = new Dictionary<long, string>() { { 1, "p1" } } } };
             TaskCommand _Command = new TaskCommand() { Key = this._Target };
             // the first progress report (the plan is written) cancels
             _Command.ReportValueEvent += (aCommand, aCurrent, aMax, aData) => aCommand.IsCancel = true;

@@ -12,7 +12,6 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Batch;
 using Editor.Domain.Common.StringCache;
-using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Xunit;
 

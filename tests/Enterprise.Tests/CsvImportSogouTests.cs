@@ -12,7 +12,6 @@ using Editor.BLL.ImportExport.Import;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Import;
-using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Xunit;
 

@@ -9,7 +9,6 @@ using Editor.BLL.Online.Download.DownloadQuality;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Download;
-using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Privonex.MainSDK.Models;
 using Pro.Common.Tools;
@@ -35,23 +34,19 @@ namespace Enterprise.Tests
     /// DownloadQuality's own messages carry WPF brushes, so the tests take its steps before the save one by one.
     /// </summary>
     [Collection("EditorDb")]
-    public class DownloadQualityTests : IDisposable
+    public class DownloadQualityTests : TempDatabaseTests
     {
-        private readonly long _AccID = 39001;
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "dq-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key;
-        private readonly DbConnection _Conn;
+        private const long _AccID = 39001;
         private readonly long[] _Keywords;
         private readonly long _Window;
 
         public DownloadQualityTests()
+            : base("dq", _AccID.ToString())
         {
-            this._Key = new DBKey() { DBType = EDBType.EditorDB, Key = this._AccID.ToString() };
-            EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
-            AccountStore.Save(new AccountData() { uid = this._AccID, accessToken = "tok", status = 1 });
-            AccountManager.GetAccountByID = aID => aID == this._AccID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
-            APIAuthHeader _Header = new APIAuthHeader(this._AccID, "tok", "");
+            AccountStore.Save(new AccountData() { uid = _AccID, accessToken = "tok", status = 1 });
+            AccountManager.GetAccountByID = aID => aID == _AccID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
+            APIAuthHeader _Header = new APIAuthHeader(_AccID, "tok", "");
 
             // Online: one plan, one group, two keywords whose platform quality scores are in the store, one window ad.
             CampaignResponse.AddType _Plan;
@@ -65,7 +60,7 @@ namespace Enterprise.Tests
                 new KeywordRequest.AddItemType() { groupId = _Group.id, word = "k2", matchType = "exact", price = 1 }
             }, out _Added);
             this._Keywords = _Added.keywordIdList.ToArray();
-            AccountStore.Use(this._AccID, true, aData =>
+            AccountStore.Use(_AccID, true, aData =>
             {
                 aData.Find("keyword", this._Keywords[0])["quality"] = 4;
                 aData.Find("keyword", this._Keywords[0])["mobileQuality"] = 2;
@@ -75,10 +70,9 @@ namespace Enterprise.Tests
             FengWuResponse.AddType _Ads;
             new FengWuService(_Header).add(new FengWuRequest.AddItemType() { groupIdList = new List<long>() { _Group.id }, status = "2", windows = "[]" }, out _Ads);
             this._Window = _Ads.success[0].id;
-            AccountStore.Use(this._AccID, true, aData => aData.Find("fengwu", this._Window)["cause"] = "paused by owner");
+            AccountStore.Use(_AccID, true, aData => aData.Find("fengwu", this._Window)["cause"] = "paused by owner");
 
             // Local: the two keywords and the window ad as downloaded before, and a keyword the platform does not hold.
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BKeyword.Insert(this._Conn, new List<MKeyword>()
             {
                 new MKeyword() { UUID = 1, ID = this._Keywords[0], Word = "k1", Quality = 7 },
@@ -88,11 +82,10 @@ namespace Enterprise.Tests
             BWindows.Insert(this._Conn, new List<MWindows>() { new MWindows() { UUID = 4, ID = this._Window } });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
             AccountManager.GetAccountByID = null;
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         /// <summary>
@@ -100,13 +93,13 @@ namespace Enterprise.Tests
         /// </summary>
         private string FetchQualityFile()
         {
-            AccountService _Service = new AccountService(new APIAuthHeader(this._AccID, "tok", ""));
+            AccountService _Service = new AccountService(new APIAuthHeader(_AccID, "tok", ""));
             GetAllObjectsType _All;
             GetFileStateType _State;
             Assert.Equal(ResultStatus.Success, _Service.getAllObjects(null, 0, out _All).Status);
             Assert.Equal(ResultStatus.Success, _Service.getFileState(_All.fileId, out _State).Status);
             Assert.Equal("success", _State.isGenerated);
-            string _Path = Path.Combine(this._Dir, this._AccID + ".zip");
+            string _Path = Path.Combine(this._Dir, _AccID + ".zip");
             DownloadFileInfo _File = new DownloadFileInfo() { filePath = _State.filePath, fileMd5 = _State.fileMd5, fileSize = _State.fileSize };
             Assert.Equal(ResultStatus.Success, DownloadFileHelper.DownloadFile(new TaskCommand() { Key = this._Key }, "", _File, _Path, true, null).Status);
             Assert.Equal(FileExtension.Gzip, MyFileExtension.GetFileExtension(_Path));

@@ -9,7 +9,6 @@ using Editor.BLL.Report;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Report;
-using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Newtonsoft.Json.Linq;
 using Privonex.MainSDK.Models;

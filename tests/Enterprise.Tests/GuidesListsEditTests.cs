@@ -7,7 +7,6 @@ using Editor.BLL.Factory;
 using Editor.BLL.Validate;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
-using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Xunit;
 
