@@ -34,6 +34,7 @@ namespace Enterprise.Tests
         public AccountExportImportTests()
             : base("account", "40001_" + Guid.NewGuid().ToString("N"))
         {
+            this._Keys.Add(this._Target);
             this._TargetConn = DalFactory.DBManager.DBConn.GetConn(this._Target);
             Execute(this._Conn, "INSERT INTO JW_NegativeWord (ID, Word) VALUES (5, 'cheap'), (6, 'free')");
             TestRows.Insert(DalFactory.EditorDB.Plan, this._Conn,
@@ -57,12 +58,6 @@ namespace Enterprise.Tests
             TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._Conn, new MPCShortSublinks() { UUID = 47, PlanUUID = 1, GroupUUID = 12 });
             TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, this._Conn, new MMobileShortSublinks() { UUID = 48, PlanUUID = 1, GroupUUID = 12 });
             TestRows.Insert(DalFactory.EditorDB.ShortGuides, this._Conn, new MShortGuides() { UUID = 49, PlanUUID = 1, GroupUUID = 12 });
-        }
-
-        public override void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Target);
-            base.Dispose();
         }
 
         private static void Execute(DbConnection aConn, string aSql)

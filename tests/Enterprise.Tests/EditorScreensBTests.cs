@@ -37,30 +37,22 @@ namespace Enterprise.Tests
     /// the screens and windows call, on real account databases under a temp folder.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorScreensBTests : IDisposable
+    public class EditorScreensBTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "screensb-" + Guid.NewGuid().ToString("N"));
-
-        private readonly List<DBKey> _Keys = new List<DBKey>();
-
         public EditorScreensBTests()
+            : base("screensb", null)
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             AccountManager.GetAccountByID = null;
             foreach (EDataType _Type in Enum.GetValues(typeof(EDataType)))
             {
                 FilterManager.CloseAll(_Type);
             }
-            foreach (DBKey _Key in this._Keys)
-            {
-                DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
-            }
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private DBKey NewAccount(long aID)

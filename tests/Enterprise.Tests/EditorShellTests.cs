@@ -34,32 +34,24 @@ namespace Enterprise.Tests
     /// account and log databases under a temp folder.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorShellTests : IDisposable
+    public class EditorShellTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "editorshell-" + Guid.NewGuid().ToString("N"));
-
         private readonly string _OldSettingFile = AppSystemConfig.SettingFile;
 
-        private readonly List<DBKey> _Keys = new List<DBKey>();
-
         public EditorShellTests()
+            : base("editorshell", null)
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             AppSystemConfig.SettingFile = this._OldSettingFile;
             foreach (EDataType _Type in Enum.GetValues(typeof(EDataType)))
             {
                 FilterManager.CloseAll(_Type);
             }
-            foreach (DBKey _Key in this._Keys)
-            {
-                DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
-            }
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private DBKey BindAccount(long aID)

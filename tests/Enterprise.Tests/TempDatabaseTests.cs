@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using Editor.BLL.Factory;
@@ -9,8 +10,8 @@ using Editor.Domain.Config;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// The fixture the database tests share: a temp folder as EditorConfig.SysBaseFilePath and one account database
-    /// in it (opened here), both deleted at Dispose.
+    /// The fixture the database tests share: a temp folder as EditorConfig.SysBaseFilePath, one account database in
+    /// it (opened here) and the databases a test lists in _Keys, all deleted at Dispose.
     /// </summary>
     public abstract class TempDatabaseTests : IDisposable
     {
@@ -18,19 +19,31 @@ namespace Enterprise.Tests
         protected readonly DBKey _Key;
         protected readonly DbConnection _Conn;
 
+        /// <summary>
+        /// Further databases a test opens (deleted at Dispose)
+        /// </summary>
+        protected readonly List<DBKey> _Keys = new List<DBKey>();
+
         /// <param name="aPrefix">the temp folder's name before its GUID</param>
-        /// <param name="aKey">the account database's key</param>
+        /// <param name="aKey">the account database's key; null: none is opened</param>
         protected TempDatabaseTests(string aPrefix, string aKey)
         {
             this._Dir = Path.Combine(Path.GetTempPath(), aPrefix + "-" + Guid.NewGuid().ToString("N"));
             EditorConfig.SysBaseFilePath = this._Dir;
-            this._Key = new DBKey() { DBType = EDBType.EditorDB, Key = aKey };
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            if (aKey != null)
+            {
+                this._Key = new DBKey() { DBType = EDBType.EditorDB, Key = aKey };
+                this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+                this._Keys.Add(this._Key);
+            }
         }
 
         public virtual void Dispose()
         {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
+            foreach (DBKey _Key in this._Keys)
+            {
+                DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
+            }
             Directory.Delete(this._Dir, true);
         }
     }
