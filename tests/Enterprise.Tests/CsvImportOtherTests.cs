@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Editor.BLL.EditorDB;
-using Editor.BLL.Factory;
 using Editor.BLL.ImportExport.Import;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
@@ -135,14 +134,7 @@ namespace Enterprise.Tests
             Assert.False(_Result.Result);
             Assert.False(string.IsNullOrEmpty(_Result.Message));
             // The writer began its transaction when the import was made; the refusal rolls it back and frees the account
-            Task _Write = Task.Run(() =>
-            {
-                DBHelper _Helper = new DBHelper(this._Key);
-                _Helper.BeginTransaction();
-                _Helper.Rollback();
-                _Helper.ReleaseWriter();
-            });
-            Assert.True(_Write.Wait(TimeSpan.FromSeconds(20)), "the import kept the account's writer");
+            this.AssertTheWriterIsFree("the import kept the account's writer");
             Assert.Empty(Rows("SELECT Name FROM JW_Plan"));
         }
     }

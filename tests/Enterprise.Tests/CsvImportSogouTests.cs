@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -61,11 +60,7 @@ namespace Enterprise.Tests
 
         private long Count(string aSql)
         {
-            using (DbCommand _Comm = DalFactory.DBManager.DBConn.GetConn(this._Key).CreateCommand())
-            {
-                _Comm.CommandText = aSql;
-                return Convert.ToInt64(_Comm.ExecuteScalar());
-            }
+            return Convert.ToInt64(this.Scalar(aSql));
         }
 
         [Fact]
@@ -117,14 +112,7 @@ namespace Enterprise.Tests
             Assert.False(_Result.Result);
             Assert.Equal("Import_FileNotCSV", _Result.Message);
             // The worker began its transaction in the constructor; the refusal must end it and free the account's writer
-            Task _Write = Task.Run(() =>
-            {
-                DBHelper _Helper = new DBHelper(this._Key);
-                _Helper.BeginTransaction();
-                _Helper.Rollback();
-                _Helper.ReleaseWriter();
-            });
-            Assert.True(_Write.Wait(TimeSpan.FromSeconds(20)), "the import kept the account's writer");
+            this.AssertTheWriterIsFree("the import kept the account's writer");
             Assert.Equal(1, Count("SELECT COUNT(*) FROM JW_Plan"));
         }
     }

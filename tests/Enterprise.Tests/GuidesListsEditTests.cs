@@ -39,15 +39,6 @@ namespace Enterprise.Tests
             return new MGuides() { Title1 = aTitle1, Text11 = "a1", Url11 = "http://a.example/1", Title2 = aTitle2, Text21 = "b1", Url21 = "http://a.example/2", Title3 = aTitle3, Text31 = "c1", Url31 = "http://a.example/3", Pause = EPause.enable };
         }
 
-        private object Scalar(string aSql)
-        {
-            using (DbCommand _Comm = this._Conn.CreateCommand())
-            {
-                _Comm.CommandText = aSql;
-                return _Comm.ExecuteScalar();
-            }
-        }
-
         /// <summary>
         /// A short guide (UUID 200) in group 10, written by the test's own SQL: the short guides' insert is hidden SQL text
         /// </summary>

@@ -58,14 +58,7 @@ namespace Enterprise.Tests
 
             // The worker began its transaction in the constructor; the refusal must roll it back and free the account's
             // writer, also when the task was cancelled (the end marker is still queued), and the account keeps its rows.
-            Task _Write = Task.Run(() =>
-            {
-                DBHelper _Helper = new DBHelper(this._Key);
-                _Helper.BeginTransaction();
-                _Helper.Rollback();
-                _Helper.ReleaseWriter();
-            });
-            Assert.True(_Write.Wait(TimeSpan.FromSeconds(20)), "the import kept the account's writer");
+            this.AssertTheWriterIsFree("the import kept the account's writer");
             Assert.Equal("p1", BPlan.GetByIndex(DalFactory.DBManager.DBConn.GetConn(this._Key), 1).Name);
         }
     }

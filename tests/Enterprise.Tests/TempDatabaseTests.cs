@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
+using System.Threading.Tasks;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
+using Xunit;
 
 namespace Enterprise.Tests
 {
@@ -36,6 +38,33 @@ namespace Enterprise.Tests
                 this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
                 this._Keys.Add(this._Key);
             }
+        }
+
+        /// <summary>
+        /// The first cell of a query on the account database
+        /// </summary>
+        protected object Scalar(string aSql)
+        {
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = aSql;
+                return _Comm.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// The account's writer is free: another writer can take it, begin and roll back within 20 seconds
+        /// </summary>
+        protected void AssertTheWriterIsFree(string aMessage)
+        {
+            Task _Write = Task.Run(() =>
+            {
+                DBHelper _Helper = new DBHelper(this._Key);
+                _Helper.BeginTransaction();
+                _Helper.Rollback();
+                _Helper.ReleaseWriter();
+            });
+            Assert.True(_Write.Wait(TimeSpan.FromSeconds(20)), aMessage);
         }
 
         public virtual void Dispose()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.IO;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
@@ -42,15 +41,6 @@ namespace Enterprise.Tests
             DalFactory.DBManager.DBConn.DeleteDatabase(new DBKey() { DBType = EDBType.EditorReport, Key = AccID.ToString() });
             AccountManager.GetAccountByID = null;
             base.Dispose();
-        }
-
-        private object Scalar(string aSql)
-        {
-            using (DbCommand _Comm = this._Conn.CreateCommand())
-            {
-                _Comm.CommandText = aSql;
-                return _Comm.ExecuteScalar();
-            }
         }
 
         [Fact]
