@@ -10,7 +10,6 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Download;
 using Editor.Domain.EditorDB;
-using Privonex.MainSDK.Models;
 using Pro.Common.Tools;
 using Pro.QH360API.Common;
 using Pro.QH360API.Model.Response.AccountResponse;
@@ -43,9 +42,7 @@ namespace Enterprise.Tests
         public DownloadQualityTests()
             : base("dq", _AccID.ToString())
         {
-            APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
-            AccountStore.Save(new AccountData() { uid = _AccID, accessToken = "tok", status = 1 });
-            AccountManager.GetAccountByID = aID => aID == _AccID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
+            this.BindAccount(new AccountData() { uid = _AccID, accessToken = "tok", status = 1 });
             APIAuthHeader _Header = new APIAuthHeader(_AccID, "tok", "");
 
             // Online: one plan, one group, two keywords whose platform quality scores are in the store, one window ad.
@@ -82,11 +79,6 @@ namespace Enterprise.Tests
             BWindows.Insert(this._Conn, new List<MWindows>() { new MWindows() { UUID = 4, ID = this._Window } });
         }
 
-        public override void Dispose()
-        {
-            AccountManager.GetAccountByID = null;
-            base.Dispose();
-        }
 
         /// <summary>
         /// DownloadQuality's steps before the save: the export file asked for, fetched and unpacked to its ".excel.excel" file.

@@ -11,7 +11,6 @@ using Editor.Domain.Common.Download;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
-using Privonex.MainSDK.Models;
 using Pro.Common.Tools;
 using Pro.QH360API.Common;
 using Pro.QH360API.Services;
@@ -51,9 +50,7 @@ namespace Enterprise.Tests
         public DownloadTests()
             : base("download", AccID.ToString())
         {
-            APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
-            AccountStore.Save(new AccountData() { uid = AccID, accessToken = "tok", userName = "acc", companyName = "co", budget = 300, status = 1, allowDomain = "a.com" });
-            AccountManager.GetAccountByID = aAccID => aAccID == AccID ? new ResGetAccList() { AccID = AccID, AccessToken = "tok" } : null;
+            this.BindAccount(new AccountData() { uid = AccID, accessToken = "tok", userName = "acc", companyName = "co", budget = 300, status = 1, allowDomain = "a.com" });
 
             // Two plans online: plan 1 with one object of each kind, plan 2 with a group and a keyword.
             CampaignResponse.AddType _Plan;
@@ -80,11 +77,6 @@ namespace Enterprise.Tests
             new MobileService(this._Header).addPhone(new List<MobileRequest.AddPhoneItemType>() { new MobileRequest.AddPhoneItemType() { groupId = _Group1.id, phone = "400-1" } }, out _Phones);
         }
 
-        public override void Dispose()
-        {
-            AccountManager.GetAccountByID = null;
-            base.Dispose();
-        }
 
         private TaskCommand NewTask()
         {

@@ -145,15 +145,9 @@ namespace Enterprise.Tests
             _Locks.ReleaseReader(this._Key);
         }
 
-        /// <summary>
-        /// An account on the platform (the stand-in's store under the temp folder) that the host has bound with its token,
-        /// as the main program hands its accounts to the editor through AccountManager.GetAccountByID.
-        /// </summary>
         private DBKey BindAccount(long aID)
         {
-            APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
-            AccountStore.Save(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", companyName = "co", budget = 300, balance = 12.5, status = 1, allowDomain = "A.com,b.com", allowMobileDomain = "m.com,360.cn", industry1 = "i1" });
-            AccountManager.GetAccountByID = aAccID => aAccID == aID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
+            this.BindAccount(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", companyName = "co", budget = 300, balance = 12.5, status = 1, allowDomain = "A.com,b.com", allowMobileDomain = "m.com,360.cn", industry1 = "i1" });
             return new DBKey() { DBType = EDBType.EditorDB, Key = aID.ToString() };
         }
 

@@ -18,7 +18,6 @@ using Editor.Domain.Common.Filter;
 using Editor.Domain.Common.Report;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Privonex.MainSDK.Models;
 using Pro.Common.Tools;
 using Pro.QH360API.Common;
 using Pro.QH360API.Model.Response.AccountResponse;
@@ -47,7 +46,6 @@ namespace Enterprise.Tests
 
         public override void Dispose()
         {
-            AccountManager.GetAccountByID = null;
             foreach (EDataType _Type in Enum.GetValues(typeof(EDataType)))
             {
                 FilterManager.CloseAll(_Type);
@@ -59,8 +57,7 @@ namespace Enterprise.Tests
         {
             DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = aID.ToString() };
             this._Keys.Add(_Key);
-            AccountStore.Save(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", budget = 300, status = 1, allowDomain = "a.com" });
-            AccountManager.GetAccountByID = aAccID => aAccID == aID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
+            this.BindAccount(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", budget = 300, status = 1, allowDomain = "a.com" });
             return _Key;
         }
 

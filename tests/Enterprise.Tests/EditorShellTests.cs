@@ -58,8 +58,7 @@ namespace Enterprise.Tests
         {
             this._Keys.Add(new DBKey() { DBType = EDBType.EditorDB, Key = aID.ToString() });
             this._Keys.Add(new DBKey() { DBType = EDBType.EditorLog, Key = aID.ToString() });
-            AccountStore.Save(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", budget = 300, status = 1 });
-            AccountManager.GetAccountByID = aAccID => aAccID == aID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
+            this.BindAccount(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", budget = 300, status = 1 });
             return new DBKey() { DBType = EDBType.EditorDB, Key = aID.ToString() };
         }
 

@@ -7,6 +7,9 @@ using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Config;
+using Privonex.MainSDK.Models;
+using Pro.QH360API.Common;
+using Pro.QH360API.Store;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -26,6 +29,11 @@ namespace Enterprise.Tests
         /// </summary>
         protected readonly List<DBKey> _Keys = new List<DBKey>();
 
+        /// <summary>
+        /// Whether a test bound an account (AccountManager.GetAccountByID is reset at Dispose)
+        /// </summary>
+        private bool mBound;
+
         /// <param name="aPrefix">the temp folder's name before its GUID</param>
         /// <param name="aKey">the account database's key; null: none is opened</param>
         protected TempDatabaseTests(string aPrefix, string aKey)
@@ -38,6 +46,18 @@ namespace Enterprise.Tests
                 this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
                 this._Keys.Add(this._Key);
             }
+        }
+
+        /// <summary>
+        /// An account on the platform (the stand-in's store under the temp folder) that the host has bound with its token,
+        /// as the main program hands its accounts to the editor through AccountManager.GetAccountByID.
+        /// </summary>
+        protected void BindAccount(AccountData aData)
+        {
+            APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
+            AccountStore.Save(aData);
+            AccountManager.GetAccountByID = aID => aID == aData.uid ? new ResGetAccList() { AccID = aID, AccessToken = aData.accessToken } : null;
+            this.mBound = true;
         }
 
         /// <summary>
@@ -69,6 +89,10 @@ namespace Enterprise.Tests
 
         public virtual void Dispose()
         {
+            if (this.mBound)
+            {
+                AccountManager.GetAccountByID = null;
+            }
             foreach (DBKey _Key in this._Keys)
             {
                 DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
