@@ -34,7 +34,7 @@ namespace Editor.BLL.Online.Upload
                         if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                         List<SqlWhere> wheres = new List<SqlWhere>();
-                        SqlWhere where1 = DalFactory.EditorDB.Links.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_Links._TaskUuid, taskUuid);
+                        SqlWhere where1 = DalFactory.EditorDB.Links.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_Links.UUID, taskUuid);
                         wheres.Add(where1);
                         // The reader rows carry plan and group name columns next to the link
                         // columns, which is why PName and GName are read by column name below.
@@ -49,38 +49,38 @@ namespace Editor.BLL.Online.Upload
                                 object respVal = null;
                                 // A DBNull name leaves PName at whatever the model already holds
                                 // rather than setting it to an empty string.
-                                respVal = _Reader[Domain.EditorDB.JW_Plan.JW_PlanColumnEnum.PName.ToString()];
+                                respVal = _Reader["PName"];
                                 if (respVal != DBNull.Value)
                                 {
                                     _Links.PName = respVal.ToString();
                                 }
-                                respVal = _Reader[Domain.EditorDB.JW_Groups.JW_GroupsColumnEnum.GName.ToString()];
+                                respVal = _Reader["GName"];
                                 if (respVal != DBNull.Value)
                                 {
                                     _Links.GName = respVal.ToString();
                                 }
 
-                                // A record whose plan or group uuid is in UsedPlanAndGroupUuids is
+                                // A record whose plan or group uuid is in blockedUuids is
                                 // not uploaded; it is only counted, so progress still reaches the
                                 // total.
-                                if (UsedPlanAndGroupUuids.ContainsKey(_Links.PlanUUID) || UsedPlanAndGroupUuids.ContainsKey(_Links.GroupUUID))
+                                if (blockedUuids.ContainsKey(_Links.PlanUUID) || blockedUuids.ContainsKey(_Links.GroupUUID))
                                 {
                                     // currentIndex goes up by reference through MyTools, and the
                                     // per-type count goes up as well, so skipped rows still move
                                     // progress forward.
                                     MyTools.CountIncrement(ref currentIndex);
-                                    UploadDataToServer_CountAdd(_UploadDataType);
+                                    ReportProgressChanged(_UploadDataType);
                                 }
                                 else
                                 {
                                     //检查服务器是否存在PlanUUID对应的数据
-                                    if (DownloadServerDataBaseMap.ContainsKey(_Links.PlanUUID)) _Links.PlanID = DownloadServerDataBaseMap[_Links.PlanUUID];
+                                    if (SuccessIds.ContainsKey(_Links.PlanUUID)) _Links.PlanID = SuccessIds[_Links.PlanUUID];
                                     //检查服务器是否存在GroupUUID对应的数据
-                                    if (DownloadServerDataBaseMap.ContainsKey(_Links.GroupUUID)) _Links.GroupID = DownloadServerDataBaseMap[_Links.GroupUUID];
+                                    if (SuccessIds.ContainsKey(_Links.GroupUUID)) _Links.GroupID = SuccessIds[_Links.GroupUUID];
                                     // Each link is queued on its own as a one-item list; a uuid
-                                    // missing from DownloadServerDataBaseMap leaves PlanID or
+                                    // missing from SuccessIds leaves PlanID or
                                     // GroupID unchanged.
-                                    Works_038.AsynAddTask(UploadFengWu_AddRestServer_LinkDataList, new List<MLinks>() { _Links });
+                                    uploadQueue.AsynAddTask(ProcessLinkAdd, new List<MLinks>() { _Links });
                                 }
                             }
 
@@ -90,14 +90,14 @@ namespace Editor.BLL.Online.Upload
                     {
                         // Errors inside the delegate are logged per task batch, so one failing
                         // batch does not stop getTaskAndOperate from calling for the rest.
-                        Log.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         /// <summary>
@@ -114,7 +114,7 @@ namespace Editor.BLL.Online.Upload
                     if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where1 = DalFactory.EditorDB.Links.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_Links._TaskUuid, taskUuid);
+                    SqlWhere where1 = DalFactory.EditorDB.Links.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_Links.UUID, taskUuid);
                     wheres.Add(where1);
                     // The buffer is created once per task batch, so a chunk never mixes rows from
                     // two calls of the delegate.
@@ -128,12 +128,12 @@ namespace Editor.BLL.Online.Upload
                             BLL.EditorDB.BLinks.ReaderToModel(_Reader, _Links);
                             //需获取计划名称和组名。否则有2次上传时，显示不对。
                             object respVal = null;
-                            respVal = _Reader[Domain.EditorDB.JW_Plan.JW_PlanColumnEnum.PName.ToString()];
+                            respVal = _Reader["PName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.PName = respVal.ToString();
                             }
-                            respVal = _Reader[Domain.EditorDB.JW_Groups.JW_GroupsColumnEnum.GName.ToString()];
+                            respVal = _Reader["GName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.GName = respVal.ToString();
@@ -148,7 +148,7 @@ namespace Editor.BLL.Online.Upload
                                 // A copy is passed on and the buffer replaced, so the callee never
                                 // sees later rows added to the list it was given.
                                 _LinksDataList.AddRange(_DataList);
-                                this.FengWu_DeleteUploadOk_LinkDataList(_LinksDataList);
+                                this.ProcessLinkDelete(_LinksDataList);
                                 _DataList = new List<MLinks>();
                             }
                         }
@@ -158,7 +158,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         /// <summary>
@@ -173,7 +173,7 @@ namespace Editor.BLL.Online.Upload
                     if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where1 = DalFactory.EditorDB.Links.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_Links._TaskUuid, taskUuid);
+                    SqlWhere where1 = DalFactory.EditorDB.Links.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_Links.UUID, taskUuid);
                     wheres.Add(where1);
                     var _DataList = new List<MLinks>();
                     // The same chunking as the delete path, but each full chunk is queued for
@@ -187,12 +187,12 @@ namespace Editor.BLL.Online.Upload
                             BLL.EditorDB.BLinks.ReaderToModel(_Reader, _Links);
                             //需获取计划名称和组名。否则有2次上传时，显示不对。
                             object respVal = null;
-                            respVal = _Reader[Domain.EditorDB.JW_Plan.JW_PlanColumnEnum.PName.ToString()];
+                            respVal = _Reader["PName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.PName = respVal.ToString();
                             }
-                            respVal = _Reader[Domain.EditorDB.JW_Groups.JW_GroupsColumnEnum.GName.ToString()];
+                            respVal = _Reader["GName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.GName = respVal.ToString();
@@ -204,7 +204,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 List<MLinks> _LinksDataList = new List<MLinks>();
                                 _LinksDataList.AddRange(_DataList);
-                                Works_038.AsynAddTask(UploadFengWu_UpdateRestServer_LinkDataList, _LinksDataList);
+                                uploadQueue.AsynAddTask(ProcessLinkUpdate, _LinksDataList);
                                 _DataList = new List<MLinks>();
                             }
                         }
@@ -214,7 +214,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }

@@ -31,7 +31,7 @@ namespace Editor.BLL.Online.Upload
                         if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                         List<SqlWhere> wheres = new List<SqlWhere>();
-                        SqlWhere where1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_MobileShortSublinks._TaskUuid, taskUuid);
+                        SqlWhere where1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_MobileShortSublinks.UUID, taskUuid);
                         wheres.Add(where1);
                         BLL.EditorDB.BMobileShortSublinks.GetDataReaderUnion(taskCommand.Key, wheres, null, null, (_Reader) =>
                         {
@@ -42,12 +42,12 @@ namespace Editor.BLL.Online.Upload
                                 BLL.EditorDB.BMobileShortSublinks.ReaderToModel(_Reader, _Links);
                                 //需获取计划名称和组名。否则有2次上传时，显示不对。
                                 object respVal = null;
-                                respVal = _Reader[Domain.EditorDB.JW_Plan.JW_PlanColumnEnum.PName.ToString()];
+                                respVal = _Reader["PName"];
                                 if (respVal != DBNull.Value)
                                 {
                                     _Links.PName = respVal.ToString();
                                 }
-                                respVal = _Reader[Domain.EditorDB.JW_Groups.JW_GroupsColumnEnum.GName.ToString()];
+                                respVal = _Reader["GName"];
                                 if (respVal != DBNull.Value)
                                 {
                                     _Links.GName = respVal.ToString();
@@ -55,22 +55,22 @@ namespace Editor.BLL.Online.Upload
 
                                 // A match on either the plan uuid or the group uuid is enough to
                                 // skip the row.
-                                if (UsedPlanAndGroupUuids.ContainsKey(_Links.PlanUUID) || UsedPlanAndGroupUuids.ContainsKey(_Links.GroupUUID))
+                                if (blockedUuids.ContainsKey(_Links.PlanUUID) || blockedUuids.ContainsKey(_Links.GroupUUID))
                                 {
                                     // Skipped rows still add to progress so the upload count can
                                     // reach its total.
                                     MyTools.CountIncrement(ref currentIndex);
-                                    UploadDataToServer_CountAdd(_UploadDataType);
+                                    ReportProgressChanged(_UploadDataType);
                                 }
                                 else
                                 {
                                     //检查服务器是否存在PlanUUID对应的数据
-                                    if (DownloadServerDataBaseMap.ContainsKey(_Links.PlanUUID)) _Links.PlanID = DownloadServerDataBaseMap[_Links.PlanUUID];
+                                    if (SuccessIds.ContainsKey(_Links.PlanUUID)) _Links.PlanID = SuccessIds[_Links.PlanUUID];
                                     //检查服务器是否存在GroupUUID对应的数据
-                                    if (DownloadServerDataBaseMap.ContainsKey(_Links.GroupUUID)) _Links.GroupID = DownloadServerDataBaseMap[_Links.GroupUUID];
-                                    // Uuids with no entry in DownloadServerDataBaseMap keep the
+                                    if (SuccessIds.ContainsKey(_Links.GroupUUID)) _Links.GroupID = SuccessIds[_Links.GroupUUID];
+                                    // Uuids with no entry in SuccessIds keep the
                                     // plan and group ids the row already had.
-                                    Works_038.AsynAddTask(UploadFengWu_AddRestServer_MobileShortSublinksDataList, new List<MMobileShortSublinks>() { _Links });
+                                    uploadQueue.AsynAddTask(HandleAddResultsType17, new List<MMobileShortSublinks>() { _Links });
                                 }
                             }
 
@@ -79,14 +79,14 @@ namespace Editor.BLL.Online.Upload
                     catch (Exception ex)
                     {
                         // A failure in one batch is logged without stopping the remaining batches.
-                        Log.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         /// <summary>
@@ -102,7 +102,7 @@ namespace Editor.BLL.Online.Upload
                     if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_MobileShortSublinks._TaskUuid, taskUuid);
+                    SqlWhere where1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_MobileShortSublinks.UUID, taskUuid);
                     wheres.Add(where1);
                     // This buffer is fresh for each call with task uuids.
                     var _DataList = new List<MMobileShortSublinks>();
@@ -115,12 +115,12 @@ namespace Editor.BLL.Online.Upload
                             BLL.EditorDB.BMobileShortSublinks.ReaderToModel(_Reader, _Links);
                             //需获取计划名称和组名。否则有2次上传时，显示不对。
                             object respVal = null;
-                            respVal = _Reader[Domain.EditorDB.JW_Plan.JW_PlanColumnEnum.PName.ToString()];
+                            respVal = _Reader["PName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.PName = respVal.ToString();
                             }
-                            respVal = _Reader[Domain.EditorDB.JW_Groups.JW_GroupsColumnEnum.GName.ToString()];
+                            respVal = _Reader["GName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.GName = respVal.ToString();
@@ -134,7 +134,7 @@ namespace Editor.BLL.Online.Upload
                                 // The copy keeps the chunk the delete call got separate from the
                                 // buffer that is about to be replaced.
                                 _LinksDataList.AddRange(_DataList);
-                                this.FengWu_DeleteUploadOk_MobileShortSublinksDataList(_LinksDataList);
+                                this.HandleDeleteResultsType17(_LinksDataList);
                                 _DataList = new List<MMobileShortSublinks>();
                             }
                         }
@@ -144,7 +144,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         /// <summary>
@@ -159,7 +159,7 @@ namespace Editor.BLL.Online.Upload
                     if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_MobileShortSublinks._TaskUuid, taskUuid);
+                    SqlWhere where1 = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_MobileShortSublinks.UUID, taskUuid);
                     wheres.Add(where1);
                     // One update buffer for each call of the delegate.
                     var _DataList = new List<MMobileShortSublinks>();
@@ -172,12 +172,12 @@ namespace Editor.BLL.Online.Upload
                             BLL.EditorDB.BMobileShortSublinks.ReaderToModel(_Reader, _Links);
                             //需获取计划名称和组名。否则有2次上传时，显示不对。
                             object respVal = null;
-                            respVal = _Reader[Domain.EditorDB.JW_Plan.JW_PlanColumnEnum.PName.ToString()];
+                            respVal = _Reader["PName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.PName = respVal.ToString();
                             }
-                            respVal = _Reader[Domain.EditorDB.JW_Groups.JW_GroupsColumnEnum.GName.ToString()];
+                            respVal = _Reader["GName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.GName = respVal.ToString();
@@ -188,7 +188,7 @@ namespace Editor.BLL.Online.Upload
                             {
                                 List<MMobileShortSublinks> _LinksDataList = new List<MMobileShortSublinks>();
                                 _LinksDataList.AddRange(_DataList);
-                                Works_038.AsynAddTask(UploadFengWu_UpdateRestServer_MobileShortSublinksDataList, _LinksDataList);
+                                uploadQueue.AsynAddTask(RunSublinkUpload, _LinksDataList);
                                 _DataList = new List<MMobileShortSublinks>();
                             }
                         }
@@ -198,7 +198,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }

@@ -31,7 +31,7 @@ namespace Editor.BLL.Online.Upload
                         if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                         List<SqlWhere> wheres = new List<SqlWhere>();
-                        SqlWhere where1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_PCShortSublinks._TaskUuid, taskUuid);
+                        SqlWhere where1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_PCShortSublinks.UUID, taskUuid);
                         wheres.Add(where1);
                         BLL.EditorDB.BPCShortSublinks.GetDataReaderUnion(taskCommand.Key, wheres, null, null, (_Reader) =>
                         {
@@ -42,12 +42,12 @@ namespace Editor.BLL.Online.Upload
                                 BLL.EditorDB.BPCShortSublinks.ReaderToModel(_Reader, _Links);
                                 //需获取计划名称和组名。否则有2次上传时，显示不对。
                                 object respVal = null;
-                                respVal = _Reader[Domain.EditorDB.JW_Plan.JW_PlanColumnEnum.PName.ToString()];
+                                respVal = _Reader["PName"];
                                 if (respVal != DBNull.Value)
                                 {
                                     _Links.PName = respVal.ToString();
                                 }
-                                respVal = _Reader[Domain.EditorDB.JW_Groups.JW_GroupsColumnEnum.GName.ToString()];
+                                respVal = _Reader["GName"];
                                 if (respVal != DBNull.Value)
                                 {
                                     _Links.GName = respVal.ToString();
@@ -55,23 +55,23 @@ namespace Editor.BLL.Online.Upload
 
                                 // Rows tied to a plan or group in use are counted only, never
                                 // uploaded, so progress totals still line up.
-                                if (UsedPlanAndGroupUuids.ContainsKey(_Links.PlanUUID) || UsedPlanAndGroupUuids.ContainsKey(_Links.GroupUUID))
+                                if (blockedUuids.ContainsKey(_Links.PlanUUID) || blockedUuids.ContainsKey(_Links.GroupUUID))
                                 {
                                     // Both the shared index and the per-type count go up for each
                                     // skipped row.
                                     MyTools.CountIncrement(ref currentIndex);
-                                    UploadDataToServer_CountAdd(_UploadDataType);
+                                    ReportProgressChanged(_UploadDataType);
                                 }
                                 else
                                 {
                                     //检查服务器是否存在PlanUUID对应的数据
-                                    if (DownloadServerDataBaseMap.ContainsKey(_Links.PlanUUID)) _Links.PlanID = DownloadServerDataBaseMap[_Links.PlanUUID];
+                                    if (SuccessIds.ContainsKey(_Links.PlanUUID)) _Links.PlanID = SuccessIds[_Links.PlanUUID];
                                     //检查服务器是否存在GroupUUID对应的数据
-                                    if (DownloadServerDataBaseMap.ContainsKey(_Links.GroupUUID)) _Links.GroupID = DownloadServerDataBaseMap[_Links.GroupUUID];
-                                    // Server ids are filled only where DownloadServerDataBaseMap
+                                    if (SuccessIds.ContainsKey(_Links.GroupUUID)) _Links.GroupID = SuccessIds[_Links.GroupUUID];
+                                    // Server ids are filled only where SuccessIds
                                     // has the uuid; each record is queued alone as a one-item
                                     // list.
-                                    Works_038.AsynAddTask(UploadFengWu_AddRestServer_PCShortSublinksDataList, new List<MPCShortSublinks>() { _Links });
+                                    uploadQueue.AsynAddTask(HandleAddResults, new List<MPCShortSublinks>() { _Links });
                                 }
                             }
 
@@ -80,14 +80,14 @@ namespace Editor.BLL.Online.Upload
                     catch (Exception ex)
                     {
                         // Logged and swallowed so the next batch of task uuids is still processed.
-                        Log.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         /// <summary>
@@ -104,7 +104,7 @@ namespace Editor.BLL.Online.Upload
                     if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_PCShortSublinks._TaskUuid, taskUuid);
+                    SqlWhere where1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_PCShortSublinks.UUID, taskUuid);
                     wheres.Add(where1);
                     // One buffer for each call of the delegate, that is for each batch of task
                     // uuids.
@@ -118,12 +118,12 @@ namespace Editor.BLL.Online.Upload
                             BLL.EditorDB.BPCShortSublinks.ReaderToModel(_Reader, _Links);
                             //需获取计划名称和组名。否则有2次上传时，显示不对。
                             object respVal = null;
-                            respVal = _Reader[Domain.EditorDB.JW_Plan.JW_PlanColumnEnum.PName.ToString()];
+                            respVal = _Reader["PName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.PName = respVal.ToString();
                             }
-                            respVal = _Reader[Domain.EditorDB.JW_Groups.JW_GroupsColumnEnum.GName.ToString()];
+                            respVal = _Reader["GName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.GName = respVal.ToString();
@@ -137,7 +137,7 @@ namespace Editor.BLL.Online.Upload
                                 // A copy is handed over so that clearing the buffer cannot change
                                 // the list the delete call received.
                                 _LinksDataList.AddRange(_DataList);
-                                this.FengWu_DeleteUploadOk_PCShortSublinksDataList(_LinksDataList);
+                                this.HandleDeleteResults(_LinksDataList);
                                 _DataList = new List<MPCShortSublinks>();
                             }
                         }
@@ -147,7 +147,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
         /// <summary>
@@ -162,7 +162,7 @@ namespace Editor.BLL.Online.Upload
                     if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
-                    SqlWhere where1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_PCShortSublinks._TaskUuid, taskUuid);
+                    SqlWhere where1 = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_PCShortSublinks.UUID, taskUuid);
                     wheres.Add(where1);
                     // Update chunks are built per delegate call the same way as in the delete
                     // path.
@@ -176,24 +176,24 @@ namespace Editor.BLL.Online.Upload
                             BLL.EditorDB.BPCShortSublinks.ReaderToModel(_Reader, _Links);
                             //需获取计划名称和组名。否则有2次上传时，显示不对。
                             object respVal = null;
-                            respVal = _Reader[Domain.EditorDB.JW_Plan.JW_PlanColumnEnum.PName.ToString()];
+                            respVal = _Reader["PName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.PName = respVal.ToString();
                             }
-                            respVal = _Reader[Domain.EditorDB.JW_Groups.JW_GroupsColumnEnum.GName.ToString()];
+                            respVal = _Reader["GName"];
                             if (respVal != DBNull.Value)
                             {
                                 _Links.GName = respVal.ToString();
                             }
                             _DataList.Add(_Links);
                             // Each chunk of FengWuUpdateCount rows is queued as one async update
-                            // task on Works_038.
+                            // task on uploadQueue.
                             if (_DataList.Count == Domain.Config.OnlineConfig.Upload.FengWuUpdateCount)
                             {
                                 List<MPCShortSublinks> _LinksDataList = new List<MPCShortSublinks>();
                                 _LinksDataList.AddRange(_DataList);
-                                Works_038.AsynAddTask(UploadFengWu_UpdateRestServer_PCShortSublinksDataList, _LinksDataList);
+                                uploadQueue.AsynAddTask(HandleUpdateResults2, _LinksDataList);
                                 _DataList = new List<MPCShortSublinks>();
                             }
                         }
@@ -203,7 +203,7 @@ namespace Editor.BLL.Online.Upload
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }

@@ -32,7 +32,7 @@ namespace Editor.BLL.Online.Upload
                         if (taskCommand.IsCancel || taskCommand.IsComplate) return;
 
                         List<SqlWhere> wheres = new List<SqlWhere>();
-                        SqlWhere where1 = DalFactory.EditorDB.ShortGuides.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_ShortGuides._TaskUuid, taskUuid);
+                        SqlWhere where1 = DalFactory.EditorDB.ShortGuides.GetWhereContain(Domain.SQL.Enum.ESqlConnectionSign.And, Domain.EditorDB.JW_ShortGuides.UUID, taskUuid);
                         wheres.Add(where1);
                         BLL.EditorDB.BShortGuides.GetDataReaderUnion(taskCommand.Key, wheres, null, null, (_Reader) =>
                         {
@@ -44,22 +44,22 @@ namespace Editor.BLL.Online.Upload
 
                                 // A landing page whose plan or group is in use is counted and
                                 // skipped, so it is not uploaded.
-                                if (UsedPlanAndGroupUuids.ContainsKey(_ShortGuides.PlanUUID) || UsedPlanAndGroupUuids.ContainsKey(_ShortGuides.GroupUUID))
+                                if (blockedUuids.ContainsKey(_ShortGuides.PlanUUID) || blockedUuids.ContainsKey(_ShortGuides.GroupUUID))
                                 {
                                     // Keeps progress in step for the skipped rows.
                                     MyTools.CountIncrement(ref currentIndex);
-                                    UploadDataToServer_CountAdd(_UploadDataType);
+                                    ReportProgressChanged(_UploadDataType);
                                 }
                                 else
                                 {
                                     //检查服务器是否存在PlanUUID对应的数据
-                                    if (DownloadServerDataBaseMap.ContainsKey(_ShortGuides.PlanUUID)) _ShortGuides.PlanID = DownloadServerDataBaseMap[_ShortGuides.PlanUUID];
+                                    if (SuccessIds.ContainsKey(_ShortGuides.PlanUUID)) _ShortGuides.PlanID = SuccessIds[_ShortGuides.PlanUUID];
                                     //检查服务器是否存在GroupUUID对应的数据
-                                    if (DownloadServerDataBaseMap.ContainsKey(_ShortGuides.GroupUUID)) _ShortGuides.GroupID = DownloadServerDataBaseMap[_ShortGuides.GroupUUID];
+                                    if (SuccessIds.ContainsKey(_ShortGuides.GroupUUID)) _ShortGuides.GroupID = SuccessIds[_ShortGuides.GroupUUID];
                                     // Plan and group server ids come from
-                                    // DownloadServerDataBaseMap when present; each row is queued
+                                    // SuccessIds when present; each row is queued
                                     // alone.
-                                    Works_038.AsynAddTask(UploadFengWu_AddRestServer_ShortGuidesDataList, new List<MShortGuides>() { _ShortGuides });
+                                    uploadQueue.AsynAddTask(ApplyGuideAddResult, new List<MShortGuides>() { _ShortGuides });
                                 }
                             }
 
@@ -68,14 +68,14 @@ namespace Editor.BLL.Online.Upload
                     catch (Exception ex)
                     {
                         // Logged per batch, so later batches of task uuids still run.
-                        Log.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
     }

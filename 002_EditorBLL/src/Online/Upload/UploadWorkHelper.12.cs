@@ -46,7 +46,7 @@ namespace Editor.BLL.Online.Upload
                 // A new MPlan is built for every row because the queued task keeps a reference to
                 // it. Reusing one instance would let later rows overwrite plans that are still
                 // waiting in the queue.
-                uploadQueue.AddTask(new Action<object>(this.HandleAddResults8), model);
+                uploadQueue.AddTask(new Action<object>(this.HandlePlanAddResults), model);
             }
         }
 

@@ -499,6 +499,7 @@ namespace Editor.BLL.Online.Upload
             public DbConnection aConn;
         }
 
+#if GROUP_POI_RESET
         private sealed partial class GroupBatchClosure
         {
             public List<long> _GroupIDs;
@@ -544,5 +545,6 @@ namespace Editor.BLL.Online.Upload
                 Context.Owner.Update_GroupBusinessValue(Context.aConn, _GroupIDs);
             }
         }
+#endif
     }
 }

@@ -1,11 +1,16 @@
 using Editor.BLL.Factory;
 using Editor.Domain;
+#if UPLOAD_WORK_TABLE
 using Editor.Domain.Common.Tips;
+#endif
 using Editor.Domain.Common.Upload;
+#if UPLOAD_WORK_TABLE
 using Editor.Domain.Enum;
 using Editor.Domain.Online.Update.LocalUpdate.UpdateCommon;
+#endif
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
+#if UPLOAD_WORK_TABLE
 using Editor.Domain.SQL.Table;
 using Privonex.Common.Collections;
 using Privonex.Common.SystemOut;
@@ -23,11 +28,14 @@ using Pro.Common.Tips;
 using Pro.Common.Work;
 using Pro.Common.WorkBasic.FliePathComponent;
 using Pro.Config.Solution;
+#endif
 using Pro.Launcher;
+#if UPLOAD_WORK_TABLE
 using Pro.Option;
 using Pro.Option.Upload;
 using QH360.Common.Tools;
 using Solution.Net.Basic;
+#endif
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,6 +53,7 @@ namespace Editor.BLL.Online.Upload
     /// </summary>
     public partial class UploadWorkHelper
     {
+#if UPLOAD_WORK_TABLE
         /// <summary>
         /// 预上传服务器
         /// </summary>
@@ -1064,6 +1073,7 @@ namespace Editor.BLL.Online.Upload
                 }
             }
         }
+#endif
 
         #region DataAllByUID单元+关键词+创意
         /// <summary>
@@ -1077,7 +1087,7 @@ namespace Editor.BLL.Online.Upload
             // is shown.
             Thread.Sleep(1000);
             // The status text is reported with the value 1 before the delete runs.
-            ProgressBarHelper.Instance.BottomReport("任务预发布...", 1);
+            taskCommand.ReportMessage("任务预发布...");
 
             // The action is invoked synchronously below, so the delete finishes before the method
             // returns.
@@ -1085,13 +1095,14 @@ namespace Editor.BLL.Online.Upload
              {
                  try
                  {
+#if UPLOAD_WORK_TABLE
                      DbCommand creater;
 
                      //推广单元上传详情
                      List<SqlWhere> sqlWheresResult;
                      // Only this helper filters on GroupUUid. The idea, keyword and group helpers
                      // filter on TaskUUid.
-                     SqlWhere whereResult = DalFactory.EditorDB.ResultDetails.GetWhereContain(ESqlConnectionSign.m, "GroupUUid", taskUuid);
+                     SqlWhere whereResult = DalFactory.EditorDB.ResultDetails.GetWhereContain(ESqlConnectionSign.And, "GroupUUid", taskUuid);
                      sqlWheresResult = new List<SqlWhere>();
                      sqlWheresResult.Add(whereResult);
                      // The delete command is disposed after execution. The other helpers do not
@@ -1100,13 +1111,14 @@ namespace Editor.BLL.Online.Upload
                      {
                          DalFactory.EditorDB.ResultDetails.ExecuteNonQuery(creater);
                      }
+#endif
 
                  }
                  catch (Exception ex)
                  {
                      // Errors are logged and swallowed, so the caller's rollback is never
                      // triggered by a failed delete.
-                     AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                     Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                  }
              });
             Task_edit.Invoke(GroupIDs);
@@ -1120,7 +1132,7 @@ namespace Editor.BLL.Online.Upload
         {
             // There is a 1000 ms pause before the status text, as in the other delete helpers.
             Thread.Sleep(1000);
-            ProgressBarHelper.Instance.BottomReport("idea预发布...", 1);
+            taskCommand.ReportMessage("idea预发布...");
             Action<List<long>> Task_idea = new Action<List<long>>((taskUuid) =>
             {
                 try
@@ -1128,7 +1140,7 @@ namespace Editor.BLL.Online.Upload
                     DbCommand creater;
                     List<SqlWhere> sqlWheres;
                     // Idea rows are selected by TaskUUid against every ID in the list.
-                    SqlWhere where = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                    SqlWhere where = DalFactory.EditorDB.Idea.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
                     sqlWheres = new List<SqlWhere>();
                     sqlWheres.Add(where);
                     creater = DalFactory.EditorDB.Idea.GetDeleteCommand(aConn, sqlWheres);
@@ -1139,7 +1151,7 @@ namespace Editor.BLL.Online.Upload
                 catch (Exception ex)
                 {
                     // Failures are only logged, so the next step in the caller's chain still runs.
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             });
             Task_idea.Invoke(GroupIDs);
@@ -1153,7 +1165,7 @@ namespace Editor.BLL.Online.Upload
         {
             // There is a 1000 ms pause before the status text.
             Thread.Sleep(1000);
-            ProgressBarHelper.Instance.BottomReport("关键词预发布...", 1);
+            taskCommand.ReportMessage("关键词预发布...");
             Action<List<long>> Task_keyword = new Action<List<long>>((taskUuid) =>
             {
                 try
@@ -1161,7 +1173,7 @@ namespace Editor.BLL.Online.Upload
                     DbCommand creater;
                     List<SqlWhere> sqlWheres;
                     // Keyword rows are selected by TaskUUid against every ID in the list.
-                    SqlWhere where = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                    SqlWhere where = DalFactory.EditorDB.Keyword.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
                     sqlWheres = new List<SqlWhere>();
                     sqlWheres.Add(where);
                     creater = DalFactory.EditorDB.Keyword.GetDeleteCommand(aConn, sqlWheres);
@@ -1170,7 +1182,7 @@ namespace Editor.BLL.Online.Upload
                 catch (Exception ex)
                 {
                     // Failures are logged and not rethrown.
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             });
             Task_keyword.Invoke(GroupIDs);
@@ -1187,7 +1199,7 @@ namespace Editor.BLL.Online.Upload
             // In SetTasksReUpload this runs only after the three concurrent deletes have
             // completed.
             Thread.Sleep(1000);
-            ProgressBarHelper.Instance.BottomReport("单元预发布...", 1);
+            taskCommand.ReportMessage("单元预发布...");
             Action<List<long>> Task_group = new Action<List<long>>((taskUuid) =>
             {
                 try
@@ -1195,7 +1207,7 @@ namespace Editor.BLL.Online.Upload
                     DbCommand creater;
                     List<SqlWhere> sqlWheres;
                     // Group rows are selected by TaskUUid against the given IDs.
-                    SqlWhere where = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                    SqlWhere where = DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
                     sqlWheres = new List<SqlWhere>();
                     sqlWheres.Add(where);
                     creater = DalFactory.EditorDB.Group.GetDeleteCommand(aConn, sqlWheres);
@@ -1204,7 +1216,7 @@ namespace Editor.BLL.Online.Upload
                 catch (Exception ex)
                 {
                     // Failures are logged and not rethrown.
-                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                 }
             });
             Task_group.Invoke(GroupIDs);
@@ -1222,7 +1234,7 @@ namespace Editor.BLL.Online.Upload
             List<long> _PlanIDs = null;
             // There is a 1000 ms pause before the status text and before the chain starts.
             Thread.Sleep(1000);
-            ProgressBarHelper.Instance.BottomReport("任务预发布...", 1);
+            taskCommand.ReportMessage("任务预发布...");
             // The method returns as soon as this first task is scheduled. The rest of the chain
             // runs in the background.
             Task.Factory.StartNew(delegate
@@ -1241,7 +1253,7 @@ namespace Editor.BLL.Online.Upload
                         List<SqlWhere> sqlWheres;
 
                         // The first table in the chain is Links, filtered on TaskUUid.
-                        SqlWhere where = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                        SqlWhere where = DalFactory.EditorDB.Links.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
 
                         sqlWheres = new List<SqlWhere>();
 
@@ -1252,7 +1264,7 @@ namespace Editor.BLL.Online.Upload
                     }
                     catch (Exception ex)
                     {
-                        AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                        Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                     }
                 });
 
@@ -1287,7 +1299,7 @@ namespace Editor.BLL.Online.Upload
                             List<SqlWhere> sqlWheres;
 
                             // The second table is Lists.
-                            SqlWhere where = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                            SqlWhere where = DalFactory.EditorDB.Lists.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
 
                             sqlWheres = new List<SqlWhere>();
 
@@ -1303,7 +1315,7 @@ namespace Editor.BLL.Online.Upload
 
                         {
 
-                            AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                         }
 
@@ -1337,7 +1349,7 @@ namespace Editor.BLL.Online.Upload
                                 List<SqlWhere> sqlWheres;
 
                                 // The third table is Phone.
-                                SqlWhere where = DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                                SqlWhere where = DalFactory.EditorDB.Phone.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
 
                                 sqlWheres = new List<SqlWhere>();
 
@@ -1353,7 +1365,7 @@ namespace Editor.BLL.Online.Upload
 
                             {
 
-                                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                             }
 
@@ -1388,7 +1400,7 @@ namespace Editor.BLL.Online.Upload
                                    List<SqlWhere> sqlWheres;
 
                                    // The fourth table is Sublink.
-                                   SqlWhere where = DalFactory.EditorDB.Sublink.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                                   SqlWhere where = DalFactory.EditorDB.Sublink.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
 
                                    sqlWheres = new List<SqlWhere>();
 
@@ -1404,7 +1416,7 @@ namespace Editor.BLL.Online.Upload
 
                                {
 
-                                   AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                                   Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                                }
 
@@ -1439,7 +1451,7 @@ namespace Editor.BLL.Online.Upload
                                       List<SqlWhere> sqlWheres;
 
                                       // The fifth table is Windows.
-                                      SqlWhere where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                                      SqlWhere where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
 
                                       sqlWheres = new List<SqlWhere>();
 
@@ -1455,7 +1467,7 @@ namespace Editor.BLL.Online.Upload
 
                                   {
 
-                                      AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                                      Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                                   }
 
@@ -1490,7 +1502,7 @@ namespace Editor.BLL.Online.Upload
                                          List<SqlWhere> sqlWheres;
 
                                          // The sixth table is Guides.
-                                         SqlWhere where = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                                         SqlWhere where = DalFactory.EditorDB.Guides.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
 
                                          sqlWheres = new List<SqlWhere>();
 
@@ -1506,7 +1518,7 @@ namespace Editor.BLL.Online.Upload
 
                                      {
 
-                                         AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                                         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                                      }
 
@@ -1541,7 +1553,7 @@ namespace Editor.BLL.Online.Upload
                                             List<SqlWhere> sqlWheres;
 
                                             // The seventh table is ShortGuides.
-                                            SqlWhere where = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                                            SqlWhere where = DalFactory.EditorDB.ShortGuides.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
 
                                             sqlWheres = new List<SqlWhere>();
 
@@ -1557,7 +1569,7 @@ namespace Editor.BLL.Online.Upload
 
                                         {
 
-                                            AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                                         }
 
@@ -1592,7 +1604,7 @@ namespace Editor.BLL.Online.Upload
                                             List<SqlWhere> sqlWheres;
 
                                             // The eighth table is PCShortSublinks.
-                                            SqlWhere where = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                                            SqlWhere where = DalFactory.EditorDB.PCShortSublinks.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
 
                                             sqlWheres = new List<SqlWhere>();
 
@@ -1608,7 +1620,7 @@ namespace Editor.BLL.Online.Upload
 
                                         {
 
-                                            AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                                            Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                                         }
 
@@ -1643,7 +1655,7 @@ namespace Editor.BLL.Online.Upload
                                                 List<SqlWhere> sqlWheres;
 
                                                 // The last table deleted is MobileShortSublinks.
-                                                SqlWhere where = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                                                SqlWhere where = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(ESqlConnectionSign.And, "TaskUUid", taskUuid);
 
                                                 sqlWheres = new List<SqlWhere>();
 
@@ -1659,7 +1671,7 @@ namespace Editor.BLL.Online.Upload
 
                                             {
 
-                                                AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                                                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
 
                                             }
 
@@ -1674,19 +1686,24 @@ namespace Editor.BLL.Online.Upload
                                         // Commit comes after the last table delete and before the
                                         // recovery copy, so the recovery step sees the committed
                                         // state.
+#if UPLOAD_WORK_TABLE
                                         aConn.Commit();
+#endif
                                         //passageway
+#if UPLOAD_WORK_TABLE
                                         if (!ChlHelper.IsChangeChunnel(_PlanIDs))
                                         {
                                             // The recovery upload is skipped when ChlHelper
                                             // reports a channel change.
                                             WorkCopyHelper.Instance.UploadPlanWorkSuccessRecovery(_PlanIDs);
                                         }                                        
+#endif
                                     }).ContinueWith(
                                                             delegate
                                                             {
                                                                 // The log record and the upload stages run only
                                                                 // after the commit and the recovery step.
+#if UPLOAD_WORK_TABLE
                                                                 WorkCopyHelper.Instance.BuildEditorID(delegate
                                                                 {
                                                                     LogRecord logRecord = new LogRecord(EOperationObject.Work.DescriptionInt(), EOperationMeans.Upload.DescriptionInt(), EServerModule.Editor.DescriptionInt());
@@ -1753,6 +1770,7 @@ namespace Editor.BLL.Online.Upload
                                                                                                                  Send);
                                                                     }
                                                                 });
+#endif
                                                             });
 
                                 }
@@ -1811,7 +1829,7 @@ namespace Editor.BLL.Online.Upload
                                     DbCommand creater;
                                     List<SqlWhere> sqlWheres;
                                     SqlWhere where = DalFactory.EditorDB.MobileShortSublinks.GetWhereContain(
-                                        ESqlConnectionSign.m, "TaskUUid", taskUuid);
+                                        ESqlConnectionSign.And, "TaskUUid", taskUuid);
                                     sqlWheres = new List<SqlWhere>();
                                     sqlWheres.Add(where);
                                     creater = DalFactory.EditorDB.MobileShortSublinks.GetDeleteCommand(aConn, sqlWheres);
@@ -1821,7 +1839,7 @@ namespace Editor.BLL.Online.Upload
                                 {
                                     // A failed delete is logged, and the recovery and upload steps
                                     // still run.
-                                    AppServices2.ServiceLocator.GetInstance().Print.Error(ex);
+                                    Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
                                 }
                             });
                         Task_mobileshortlink.Invoke(GroupIDs);
@@ -1830,6 +1848,7 @@ namespace Editor.BLL.Online.Upload
                                    {
                                        // Recovery runs for the same IDs right after the delete,
                                        // before the log record and stages.
+#if UPLOAD_WORK_TABLE
                                        WorkCopyHelper.Instance.UploadPlanWorkSuccessRecovery(GroupIDs);
                                        WorkCopyHelper.Instance.BuildEditorID(
                                            delegate
@@ -1891,6 +1910,7 @@ namespace Editor.BLL.Online.Upload
                                                    // after the Send stage has returned.
                                                    aConn.Commit();
                                                });
+#endif
                                    });
         }
     }

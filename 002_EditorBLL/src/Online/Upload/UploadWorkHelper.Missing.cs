@@ -1,3 +1,5 @@
+using Editor.Domain.Common.Upload;
+using Editor.Domain.Common;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
@@ -17,6 +19,38 @@ namespace Editor.BLL.Online.Upload
     /// </summary>
     public partial class UploadWorkHelper
     {
+        /// <summary>
+        /// 按一批任务UUID读库并处理（MUploadWorkHelper 各加载方法的回调）
+        /// </summary>
+        private delegate void ExecuteSqlDataReader(List<long> taskUuid);
+
+        /// <summary>
+        /// 把检查结果中该数据类型各标记的UUID按 EditorConfig.TaskCount 分批交给回调（MUploadWorkHelper 各加载方法的任务来源）
+        /// </summary>
+        private void getTaskAndOperate(EUploadDataType aType, ExecuteSqlDataReader aOperate)
+        {
+            if (!checkResult.Result.ContainsKey(aType) || checkResult.Result[aType] == null)
+            {
+                return;
+            }
+            List<long> uuids = new List<long>();
+            foreach (var items in checkResult.Result[aType].Values)
+            {
+                foreach (UploadCheckItem item in items)
+                {
+                    uuids.Add(item.Uuid);
+                }
+            }
+            foreach (List<long> batch in TaskSplitHelper<long>.SplitCollectionsByPer(uuids, EditorConfig.TaskCount))
+            {
+                if (taskCommand.IsCancel || taskCommand.IsComplate)
+                {
+                    return;
+                }
+                aOperate(batch);
+            }
+        }
+
         /// <summary>
         /// 在共用连接上建命令时的锁（.9 的批量删除）
         /// </summary>

@@ -156,19 +156,19 @@ namespace Editor.BLL.Online.Upload
                             SaveByTagType3(db.Conn, workItem);
                             break;
                         case EUploadDataType.Keyword:
-                            ExecuteSaveItem(db.Conn, workItem);
-                            break;
-                        case EUploadDataType.Idea:
                             SaveByTagType(db.Conn, workItem);
                             break;
+                        case EUploadDataType.Idea:
+                            ExecuteSaveItem(db.Conn, workItem);
+                            break;
                         case EUploadDataType.Sublink:
-                            SaveSublinkItemByTagType(db.Conn, workItem);
+                            SaveItemByTagType(db.Conn, workItem);
                             break;
                         case EUploadDataType.Phone:
                             SavePhoneItem(db.Conn, workItem);
                             break;
                         case EUploadDataType.MobileSublink:
-                            SaveItemByTagType(db.Conn, workItem);
+                            SaveSublinkItemByTagType(db.Conn, workItem);
                             break;
                         case EUploadDataType.Windows:
                             WriteType12Item(db.Conn, workItem);
