@@ -23,64 +23,18 @@ namespace Enterprise.Tests
     /// lists and links sent to the ad platform stand-in's store for a bound account (ids 34000–34999).
     /// </summary>
     [Collection("EditorDb")]
-    public class UploadPartsTests : IDisposable
+    public class UploadPartsTests : UploadStoreTestBase
     {
-        private const long AccID = 34001;
-
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "uploadparts-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = AccID.ToString() };
-
-        public UploadPartsTests()
+        public UploadPartsTests() : base(34001)
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
-            AccountStore.Save(new AccountData() { uid = AccID, accessToken = "tok", userName = "acc", status = 1 });
-            AccountManager.GetAccountByID = aAccID => aAccID == AccID ? new ResGetAccList() { AccID = AccID, AccessToken = "tok" } : null;
-            AccountManager.GetUserInfo = () => new ResGetInfo();
-        }
-
-        public void Dispose()
-        {
-            AccountManager.GetAccountByID = null;
-            AccountManager.GetUserInfo = null;
-            try
-            {
-                Directory.Delete(this._Dir, true);
-            }
-            catch (IOException)
-            {
-                // the change log (CsvLogHelper) may still be writing its file
-            }
-        }
-
-        private UploadServiceData NewService()
-        {
-            return new UploadServiceData(this._Key, new StringReference(), new CsvLogHelper(this._Key, "upload", false, Path.Combine(this._Dir, "csv")));
-        }
-
-        private JObject Online(long aId)
-        {
-            JObject _Found = null;
-            AccountStore.Use(AccID, false, aData => { _Found = aData.Find("fengwu", aId); return false; });
-            return _Found;
-        }
-
-        /// <summary>
-        /// 线上的计划和组（扩展广告挂在组下）
-        /// </summary>
-        private long OnlineGroup(UploadServiceData aService)
-        {
-            MPlan _Plan = new MPlan() { UUID = 1, Name = "p", Pause = EPause.enable, Budget = 100, StartDate = new DateTime(2026, 1, 5), EndDate = new DateTime(2026, 12, 31), Tag = ETagType.Add };
-            long _PlanId = Assert.Single(aService.AddPlan(_Plan).SuccessItems).ID;
-            MGroup _Group = new MGroup() { UUID = 2, PlanUUID = 1, PlanID = _PlanId, Name = "g", Price = 1, Pause = EPause.enable };
-            return Assert.Single(aService.UploadGroupCreate(_Group).SuccessItems).ID;
         }
 
         [Fact]
         public void NewShortSublinksListsAndLinksReachTheStoreUnderTheirGroupAndAnswerTheirIds()
         {
             UploadServiceData _Service = this.NewService();
-            long _GroupId = this.OnlineGroup(_Service);
+            long _PlanId;
+            long _GroupId = this.OnlineGroup(_Service, out _PlanId);
 
             MPCShortSublinks _Pc = new MPCShortSublinks() { UUID = 41, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "a", Url1 = "http://x/a", Text3 = "c", Url3 = "http://x/c", Tag = ETagType.Add };
             UploadWorkSuccessItem _PcDone = Assert.Single(_Service.UploadShortSublinks2(new List<MPCShortSublinks>() { _Pc }).SuccessItems);
@@ -110,12 +64,13 @@ namespace Enterprise.Tests
         public void AChangedShortSublinkIsUpdatedOnlyWhenATextOrAddressDiffersAndTheOfflineCallSendsTheOfflineStatus()
         {
             UploadServiceData _Service = this.NewService();
-            long _GroupId = this.OnlineGroup(_Service);
+            long _PlanId;
+            long _GroupId = this.OnlineGroup(_Service, out _PlanId);
             MPCShortSublinks _Pc = new MPCShortSublinks() { UUID = 51, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "old", Url1 = "http://x/o" };
             _Service.UploadShortSublinks2(new List<MPCShortSublinks>() { _Pc });
             MPCShortSublinks _Same = new MPCShortSublinks() { UUID = 52, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "same", Url1 = "http://x/s" };
             _Service.UploadShortSublinks2(new List<MPCShortSublinks>() { _Same });
-            AccountStore.Use(AccID, true, aData => { aData.Find("fengwu", _Same.ID)["data"] = new JArray(); return true; });
+            AccountStore.Use(this.AccID, true, aData => { aData.Find("fengwu", _Same.ID)["data"] = new JArray(); return true; });
 
             _Pc.Text1Bak = "old";
             _Pc.Url1Bak = "http://x/o";

@@ -20,58 +20,22 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// The window (micro-site) upload calls of UploadServiceData .5 and .6 against the ad platform stand-in's store
-    /// (account ids 33000–33999). UploadWorkHelper.Upload() itself waits on the parts .9–.16, .Phone and _Idea.
+    /// (account ids 33000–33999). Changes and deletes through
+    /// UploadWorkHelper.Upload(): UploadJobTests.
     /// </summary>
     [Collection("EditorDb")]
-    public class UploadWorkTests : IDisposable
+    public class UploadWorkTests : UploadStoreTestBase
     {
-        private const long AccID = 33001;
-
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "uploadwork-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = AccID.ToString() };
-
-        public UploadWorkTests()
+        public UploadWorkTests() : base(33001)
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
-            AccountStore.Save(new AccountData() { uid = AccID, accessToken = "tok", userName = "acc", status = 1 });
-            AccountManager.GetAccountByID = aAccID => aAccID == AccID ? new ResGetAccList() { AccID = AccID, AccessToken = "tok" } : null;
-            AccountManager.GetUserInfo = () => new ResGetInfo();
-        }
-
-        public void Dispose()
-        {
-            AccountManager.GetAccountByID = null;
-            AccountManager.GetUserInfo = null;
-            try
-            {
-                Directory.Delete(this._Dir, true);
-            }
-            catch (IOException)
-            {
-                // the change log (CsvLogHelper) may still be writing its file
-            }
-        }
-
-        private UploadServiceData NewService()
-        {
-            return new UploadServiceData(this._Key, new StringReference(), new CsvLogHelper(this._Key, "upload", false, Path.Combine(this._Dir, "csv")));
-        }
-
-        private JObject Online(long aId)
-        {
-            JObject _Found = null;
-            AccountStore.Use(AccID, false, aData => { _Found = aData.Find("fengwu", aId); return false; });
-            return _Found;
         }
 
         [Fact]
-        public void NewWindowsGoOnlineWithTheirImageThenAChangeIsSentAndTheDeleteTurnsThemOff()
+        public void NewWindowsGoOnlineUnderTheirGroupWithTheirImage()
         {
             UploadServiceData _Service = this.NewService();
-            MPlan _Plan = new MPlan() { UUID = 1, Name = "p", Pause = EPause.enable, Budget = 100, StartDate = new DateTime(2026, 1, 5), EndDate = new DateTime(2026, 12, 31), Tag = ETagType.Add };
-            long _PlanId = Assert.Single(_Service.AddPlan(_Plan).SuccessItems).ID;
-            long _GroupId = Assert.Single(_Service.UploadGroupCreate(new MGroup() { UUID = 2, PlanUUID = 1, PlanID = _PlanId, Name = "g", Price = 1, Pause = EPause.enable }).SuccessItems).ID;
+            long _PlanId;
+            long _GroupId = this.OnlineGroup(_Service, out _PlanId);
             Directory.CreateDirectory(this._Dir);
             string _Image = Path.Combine(this._Dir, "w.png");
             File.WriteAllBytes(_Image, new byte[] { 1, 2, 3 });
@@ -85,15 +49,6 @@ namespace Enterprise.Tests
             Assert.Equal(_GroupId, (long)_Online["groupId"]);
             Assert.Equal(Convert.ToBase64String(new byte[] { 1, 2, 3 }), (string)_Online["data"][0]["image"]);
 
-            _Window.Title1Bak = "t";
-            _Window.Description1Bak = "d";
-            _Window.Url1Bak = "http://w/1";
-            _Window.Title1 = "t2";
-            Assert.Single(_Service.UploadWindowsUpdates(new List<MWindows>() { _Window }).SuccessItems);
-            Assert.Equal("t2", (string)this.Online(_Done.ID)["data"][0]["title"]);
-
-            Assert.Single(_Service.UploadWindowsStatus(new List<MWindows>() { _Window }).SuccessItems);
-            Assert.Equal("off", (string)this.Online(_Done.ID)["status"]);
         }
 
         [Fact]
