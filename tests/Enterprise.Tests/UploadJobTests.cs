@@ -12,6 +12,9 @@ using Editor.Domain.Common;
 using Editor.Domain.Common.StringCache;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.Config;
+using Editor.Domain.Setting;
+using Editor.Domain.SQL.Enum;
+using Editor.Domain.SQL.Model;
 using Editor.Domain.EditorDB;
 using Newtonsoft.Json.Linq;
 using Privonex.MainSDK.Models;
@@ -37,6 +40,8 @@ namespace Enterprise.Tests
             this._Key = new DBKey() { DBType = EDBType.EditorDB, Key = aAccID.ToString() };
             EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
+            // the cloud upload settings the main window fills at start (batch counts)
+            OnlineConfig.Upload = new UploadSetting();
             AccountStore.Save(new AccountData() { uid = aAccID, accessToken = "tok", userName = "acc", status = 1 });
             AccountManager.GetAccountByID = aID => aID == aAccID ? new ResGetAccList() { AccID = aAccID, AccessToken = "tok" } : null;
             AccountManager.GetUserInfo = () => new ResGetInfo();
@@ -96,7 +101,12 @@ namespace Enterprise.Tests
         private readonly UploadCheckResult _Check = new UploadCheckResult();
         private readonly List<UploadWorkProgressItem> _Reports = new List<UploadWorkProgressItem>();
 
-        public UploadJobTests() : base(37001)
+        private static int _Next;
+
+        /// <summary>
+        /// 每个测试一个账户：一次卡住的上传仍持有其库的写锁
+        /// </summary>
+        public UploadJobTests() : base(37000 + System.Threading.Interlocked.Increment(ref _Next))
         {
         }
 
@@ -130,8 +140,9 @@ namespace Enterprise.Tests
         }
 
 
+
         [Fact]
-        public void ChangedAndDeletedRowsReachTheStoreAndLoseTheirTagsAFailedRowKeepsItsTagWithThePlatformsCode()
+        public void ChangedAndDeletedWindowsAndShortSublinksReachTheStoreAndLoseTheirTagsAFailedRowKeepsItsTagWithThePlatformsCode()
         {
             UploadServiceData _Service = this.NewService();
             long _PlanId;
@@ -147,8 +158,20 @@ namespace Enterprise.Tests
             _Changed.Tag = ETagType.Update;
             _Deleted.Tag = ETagType.Delete;
             MWindows _Missing = new MWindows() { UUID = 33, ID = 999999, PlanUUID = 1, PlanID = _PlanId, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Title1 = "x", Title1Bak = "t", Url1 = "http://w/3", Tag = ETagType.Update };
+            MPCShortSublinks _PcChanged = new MPCShortSublinks() { UUID = 41, PlanUUID = 1, PlanID = _PlanId, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "a", Url1 = "http://x/a" };
+            MPCShortSublinks _PcDeleted = new MPCShortSublinks() { UUID = 42, PlanUUID = 1, PlanID = _PlanId, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "b", Url1 = "http://x/b" };
+            _PcChanged.ID = Assert.Single(_Service.UploadShortSublinks2(new List<MPCShortSublinks>() { _PcChanged }).SuccessItems).ID;
+            _PcDeleted.ID = Assert.Single(_Service.UploadShortSublinks2(new List<MPCShortSublinks>() { _PcDeleted }).SuccessItems).ID;
+            _PcChanged.Text1Bak = "a";
+            _PcChanged.Url1Bak = "http://x/a";
+            _PcChanged.Text1 = "a2";
+            _PcChanged.Tag = ETagType.Update;
+            _PcDeleted.Tag = ETagType.Delete;
             DbConnection _Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             TestRows.Insert(DalFactory.EditorDB.Windows, _Conn, _Changed, _Deleted, _Missing);
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, _Conn, _PcChanged, _PcDeleted);
+            this.Checked(EUploadDataType.PCShortSublinks, ETagType.Update, 41, 1, 2);
+            this.Checked(EUploadDataType.PCShortSublinks, ETagType.Delete, 42, 1, 2);
             this.Checked(EUploadDataType.Windows, ETagType.Update, 31, 1, 2);
             this.Checked(EUploadDataType.Windows, ETagType.Delete, 32, 1, 2);
             this.Checked(EUploadDataType.Windows, ETagType.Update, 33, 1, 2);
@@ -161,6 +184,9 @@ namespace Enterprise.Tests
             Assert.Equal(ETagType.Default, _Rows.Single(aRow => aRow.UUID == 31).Tag);
             Assert.DoesNotContain(_Rows, aRow => aRow.UUID == 32);
             Assert.Equal(ETagType.Update, _Rows.Single(aRow => aRow.UUID == 33).Tag);
+            Assert.Equal("a2", (string)this.Online(_PcChanged.ID)["data"][0]["text"]);
+            Assert.Equal(Define.Offline, (string)this.Online(_PcDeleted.ID)["status"]);
+            Assert.Equal(ETagType.Default, BPCShortSublinks.GetList(this._Key, new List<SqlWhere>() { DalFactory.EditorDB.PCShortSublinks.GetWhereEqual(ESqlConnectionSign.And, JW_PCShortSublinks.UUID, 41L) }, null, null).Single().Tag);
             UploadWorkProgressItem _Error = Assert.Single(this._Reports, aItem => aItem != null && aItem.isError == true);
             Assert.Equal(EUploadDataType.Windows, _Error.DataType);
             Assert.Equal(ServiceBase.CodeNotFound, _Error.ErrorData.Code);

@@ -421,7 +421,7 @@ namespace Editor.BLL.Online.Upload
                     tUpdateItems, EditorConfig.TaskCount),
                     vItems =>
                     {
-                        ApplyGuideDeleteResult(vItems);
+                        UploadShortGuides(vItems);
                     });
             }
             catch (Exception tE)
@@ -524,7 +524,7 @@ namespace Editor.BLL.Online.Upload
                     tUpdateItems, EditorConfig.TaskCount),
                     vItems =>
                     {
-                        ApplyGuideUpdateResult(vItems);
+                        QueueShortGuidesUpload(vItems);
                     });
             }
             catch (Exception tE)
