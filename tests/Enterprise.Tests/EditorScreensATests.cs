@@ -14,7 +14,6 @@ using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Filter;
 using Editor.Domain.Common.Report;
-using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.SQL.Enum;
 using Editor.Domain.SQL.Model;
@@ -27,20 +26,16 @@ namespace Enterprise.Tests
     /// pager over its B-class grid command, and each panel's work class on the chosen rows of an account database.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorScreensATests : IDisposable
+    public class EditorScreensATests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "screensa-" + Guid.NewGuid().ToString("N"));
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Guid.NewGuid().ToString("N") };
-        private readonly DbConnection _Conn;
         private readonly GridReportFilter _Report = new GridReportFilter() { IsShowReport = false };
 
         /// <summary>
         /// One plan (35001) with two groups: 35011 "g1" and 35012 "g2".
         /// </summary>
         public EditorScreensATests()
+            : base("screensa", Guid.NewGuid().ToString("N"))
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
-            this._Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 35001, ID = 35101, Name = "p1" } });
             BGroup.Insert(this._Conn, new List<MGroup>()
             {
@@ -49,14 +44,13 @@ namespace Enterprise.Tests
             });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             foreach (EDataType _Type in new[] { EDataType.Idea, EDataType.Sublink, EDataType.Phone, EDataType.Windows })
             {
                 FilterManager.CloseAll(_Type);
             }
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private static long GroupOf(int i)
@@ -145,7 +139,7 @@ namespace Enterprise.Tests
             this.InsertPhones();
             PhoneEditWork _Work = new PhoneEditWork();
             TaskCommand _Comm = new TaskCommand() { Key = this._Key };
-            Assert.True(_Work.EditText(_Comm, new List<long>() { 35201, 35203 }, "01087654321"));
+            Assert.True(_Work.EditName(_Comm, new List<long>() { 35201, 35203 }, "01087654321"));
             Assert.True(_Work.EditPause(_Comm, new List<long>() { 35201 }, EPause.pause));
             Assert.Equal("01087654321", _Work.Load(this._Key, 35203).Name);
             Assert.Equal(EPause.pause, _Work.Load(this._Key, 35201).Pause);
@@ -163,13 +157,13 @@ namespace Enterprise.Tests
             TestRows.Insert(DalFactory.EditorDB.Links, this._Conn, new MLinks() { UUID = 35051, ID = 35151, PlanUUID = 35001, GroupUUID = 35011, Dece1 = "old", Tag = ETagType.Default });
             TaskCommand _Comm = new TaskCommand() { Key = this._Key };
 
-            Assert.True(new IdeaEditWork().EditText(_Comm, new List<long>() { 35401 }, "new title"));
+            Assert.True(new IdeaEditWork().EditName(_Comm, new List<long>() { 35401 }, "new title"));
             Assert.Equal("new title", new IdeaEditWork().Load(this._Key, 35401).Name);
-            Assert.True(new SublinkEditWork().EditText(_Comm, new List<long>() { 35601 }, "新子链"));
+            Assert.True(new SublinkEditWork().EditName(_Comm, new List<long>() { 35601 }, "新子链"));
             Assert.Equal("新子链", new SublinkEditWork().Load(this._Key, 35601).Name);
-            Assert.True(new WindowsEditWork().EditText(_Comm, new List<long>() { 35801 }, "新标题"));
+            Assert.True(new WindowsEditWork().EditName(_Comm, new List<long>() { 35801 }, "新标题"));
             Assert.Equal("新标题", new WindowsEditWork().Load(this._Key, 35801).Name);
-            Assert.True(new LinksEditWork().EditText(_Comm, new List<long>() { 35051 }, "新描述"));
+            Assert.True(new LinksEditWork().EditName(_Comm, new List<long>() { 35051 }, "新描述"));
             // The links panel cannot show the row: BLinks.GetList by UUID names its column by a hidden string.
             DbCommand _Read = this._Conn.CreateCommand();
             _Read.CommandText = "SELECT Dece1 FROM JW_Links WHERE UUID = 35051";

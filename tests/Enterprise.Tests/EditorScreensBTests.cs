@@ -18,7 +18,6 @@ using Editor.Domain.Common.Filter;
 using Editor.Domain.Common.Report;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
-using Privonex.MainSDK.Models;
 using Pro.Common.Tools;
 using Pro.QH360API.Common;
 using Pro.QH360API.Model.Response.AccountResponse;
@@ -37,38 +36,28 @@ namespace Enterprise.Tests
     /// the screens and windows call, on real account databases under a temp folder.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorScreensBTests : IDisposable
+    public class EditorScreensBTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "screensb-" + Guid.NewGuid().ToString("N"));
-
-        private readonly List<DBKey> _Keys = new List<DBKey>();
-
         public EditorScreensBTests()
+            : base("screensb", null)
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            AccountManager.GetAccountByID = null;
             foreach (EDataType _Type in Enum.GetValues(typeof(EDataType)))
             {
                 FilterManager.CloseAll(_Type);
             }
-            foreach (DBKey _Key in this._Keys)
-            {
-                DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
-            }
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private DBKey NewAccount(long aID)
         {
             DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = aID.ToString() };
             this._Keys.Add(_Key);
-            AccountStore.Save(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", budget = 300, status = 1, allowDomain = "a.com" });
-            AccountManager.GetAccountByID = aAccID => aAccID == aID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
+            this.BindAccount(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", budget = 300, status = 1, allowDomain = "a.com" });
             return _Key;
         }
 

@@ -34,40 +34,31 @@ namespace Enterprise.Tests
     /// account and log databases under a temp folder.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorShellTests : IDisposable
+    public class EditorShellTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "editorshell-" + Guid.NewGuid().ToString("N"));
-
         private readonly string _OldSettingFile = AppSystemConfig.SettingFile;
 
-        private readonly List<DBKey> _Keys = new List<DBKey>();
-
         public EditorShellTests()
+            : base("editorshell", null)
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             AppSystemConfig.SettingFile = this._OldSettingFile;
             foreach (EDataType _Type in Enum.GetValues(typeof(EDataType)))
             {
                 FilterManager.CloseAll(_Type);
             }
-            foreach (DBKey _Key in this._Keys)
-            {
-                DalFactory.DBManager.DBConn.DeleteDatabase(_Key);
-            }
-            Directory.Delete(this._Dir, true);
+            base.Dispose();
         }
 
         private DBKey BindAccount(long aID)
         {
             this._Keys.Add(new DBKey() { DBType = EDBType.EditorDB, Key = aID.ToString() });
             this._Keys.Add(new DBKey() { DBType = EDBType.EditorLog, Key = aID.ToString() });
-            AccountStore.Save(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", budget = 300, status = 1 });
-            AccountManager.GetAccountByID = aAccID => aAccID == aID ? new ResGetAccList() { AccID = aID, AccessToken = "tok" } : null;
+            this.BindAccount(new AccountData() { uid = aID, accessToken = "tok", userName = "acc", budget = 300, status = 1 });
             return new DBKey() { DBType = EDBType.EditorDB, Key = aID.ToString() };
         }
 

@@ -9,7 +9,6 @@ using Editor.BLL.ImportExport.Import;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Import;
-using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Xunit;
 
@@ -21,25 +20,17 @@ namespace Enterprise.Tests
     /// read under a hidden column key (README); what is tested is the import's own refusal path.
     /// </summary>
     [Collection("EditorDb")]
-    public class ImportTests : IDisposable
+    public class ImportTests : TempDatabaseTests
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N"));
         private static int mAccount = 30000;
-        private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = Interlocked.Increment(ref mAccount).ToString() };
 
         public ImportTests()
+            : base("import", Interlocked.Increment(ref mAccount).ToString())
         {
-            EditorConfig.SysBaseFilePath = this._Dir;
             BPlan.Insert(DalFactory.DBManager.DBConn.GetConn(this._Key), new List<MPlan>()
             {
                 new MPlan() { UUID = 1, Name = "p1", Tag = ETagType.Default, Pause = EPause.enable, PriceRatio = 100 },
             });
-        }
-
-        public void Dispose()
-        {
-            DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
-            Directory.Delete(this._Dir, true);
         }
 
         private ImportResult Import(string aPath, bool aCancel = false)
@@ -67,14 +58,7 @@ namespace Enterprise.Tests
 
             // The worker began its transaction in the constructor; the refusal must roll it back and free the account's
             // writer, also when the task was cancelled (the end marker is still queued), and the account keeps its rows.
-            Task _Write = Task.Run(() =>
-            {
-                DBHelper _Helper = new DBHelper(this._Key);
-                _Helper.BeginTransaction();
-                _Helper.Rollback();
-                _Helper.ReleaseWriter();
-            });
-            Assert.True(_Write.Wait(TimeSpan.FromSeconds(20)), "the import kept the account's writer");
+            this.AssertTheWriterIsFree("the import kept the account's writer");
             Assert.Equal("p1", BPlan.GetByIndex(DalFactory.DBManager.DBConn.GetConn(this._Key), 1).Name);
         }
     }

@@ -41,19 +41,5 @@ namespace Editor.DalSQLite.EditorDB
                 { JW_Plan.UUID, aNewUUID }, { JW_Plan.ID, 0L }, { JW_Plan.Tag, ETagType.Add }, { JW_Plan.TagBak, ETagType.Add }, { JW_Plan.LastUpdateTime, DateTime.Now }
             });
         }
-
-        /// <summary>
-        /// 默认值标记列（JW_Plan.DefaultRegion 等）不在本模板中，执行时失败，与 BPlan.UpdateDefaultTag 相同
-        /// </summary>
-        public DbCommand GetDefaultTagCommand(DbConnection aConn, long aUUID)
-        {
-            DbCommand _Comm = NewCommand(aConn);
-            _Comm.CommandText = "UPDATE \"JW_Plan\" SET \"" + JW_Plan.DefaultRegion + "\" = CASE WHEN Length(\"Regions\") = 0 THEN 1 ELSE 0 END, \""
-                + JW_Plan.DefaultSchedule + "\" = CASE WHEN Length(\"Schedule\") = 0 THEN 1 ELSE 0 END, \""
-                + JW_Plan.DefaultDevice + "\" = CASE WHEN \"DeviceType\" = @All THEN 1 ELSE 0 END WHERE \"UUID\" = @UUID";
-            AddParameter(_Comm, "All", (int)EPlanDeviceType.All);
-            AddParameter(_Comm, "UUID", aUUID);
-            return _Comm;
-        }
     }
 }
