@@ -11,6 +11,7 @@ using Editor.Domain.Common.Upload;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Editor.Domain.Setting;
+using Pro.Launcher;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -24,6 +25,7 @@ namespace Enterprise.Tests
     {
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "uploadcheckscreen-" + Guid.NewGuid().ToString("N"));
         private readonly DBKey _Key = new DBKey() { DBType = EDBType.EditorDB, Key = "42001" };
+        private readonly string _SettingFile = AppSystemConfig.SettingFile;
 
         public UploadCheckScreenTests()
         {
@@ -32,6 +34,8 @@ namespace Enterprise.Tests
 
         public void Dispose()
         {
+            AppSystemConfig.SettingFile = this._SettingFile;
+            DalFactory.DBManager.DBConn.DeleteDatabase(new DBKey() { DBType = EDBType.EditorLog, Key = this._Key.Key });
             DalFactory.DBManager.DBConn.DeleteDatabase(this._Key);
             Directory.Delete(this._Dir, true);
         }
@@ -66,6 +70,34 @@ namespace Enterprise.Tests
             Assert.Empty(_Result.Result);
             // two plans, the account, the plan path's twelve steps: the screen's bar runs against this total
             Assert.Equal(15, _Total);
+        }
+
+        [Fact]
+        public void UploadAfterCheck_RecordsTheUploadWithTheChosenTagsAndRemark()
+        {
+            AppSystemConfig.SettingFile = Path.Combine(this._Dir, "AppSetting.ini");
+            AppSystemConfig.SetAppSetting(new AppBidSettingItem() { IsRecordOperationLog = true });
+            OnlineConfig.Upload = new UploadSetting();
+            TestRows.Insert(DalFactory.EditorDB.Account, DalFactory.DBManager.DBConn.GetConn(this._Key), new MAccount() { UUID = 1, ID = 42001, Name = "acc" });
+            TaskCommand _Task = new TaskCommand() { Key = this._Key };
+            StringReference _Same = new StringReference();
+            UploadCheckResult _Checked = new UploadCheckData(_Task, _Same, UploadCheckWork.ToSelectResult(EDataType.Plan, new List<long>()), EditorSettingManager.IsDownloadAllAccount()).Check();
+
+            UploadCheckWork.Upload(new TaskCommand() { Key = this._Key }, _Checked, _Same, new List<string>() { "t1", "t2" }, "weekly");
+
+            var _Log = DalFactory.DBManager.DBConn.GetConn(new DBKey() { DBType = EDBType.EditorLog, Key = this._Key.Key });
+            using (var _Command = _Log.CreateCommand())
+            {
+                _Command.CommandText = "SELECT LogData, Function, AccountName FROM JW_OperationLog";
+                using (var _Reader = _Command.ExecuteReader())
+                {
+                    Assert.True(_Reader.Read());
+                    Assert.Equal("t1 t2 weekly", _Reader.GetString(0));
+                    Assert.Equal((long)EFunctionType.Upload, _Reader.GetInt64(1));
+                    Assert.Equal("acc", _Reader.GetString(2));
+                    Assert.False(_Reader.Read());
+                }
+            }
         }
     }
 }
