@@ -1,6 +1,7 @@
 using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.Application.Online.Upload;
+using Editor.BLL.ImportExport.Export;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Pro.Common;
@@ -13,7 +14,7 @@ using System.Windows.Controls;
 namespace Editor.Application.Operate.ActionPanel
 {
     /// <summary>
-    /// 计划、组页的操作栏：复制、剪切、粘贴、删除、删除后重新添加、还原、上传、导出（文字同表格右键菜单）
+    /// 各对象页的操作栏：复制、剪切、粘贴、删除、删除后重新添加、还原、上传、导出（文字同表格右键菜单）
     /// </summary>
     public class ObjectAction : UserControl
     {
@@ -137,7 +138,7 @@ namespace Editor.Application.Operate.ActionPanel
         }
 
         /// <summary>
-        /// 导出：选中的计划或组（基本结构的列）在后台经 PlanExportClipboard/GroupExportClipboard 放入剪贴板
+        /// 导出：选中的行（基本结构的列）在后台经该对象的 ExportClipboard（PlanExportClipboard、GroupExportClipboard、……）放入剪贴板
         /// </summary>
         public void DirectExport()
         {
@@ -154,13 +155,21 @@ namespace Editor.Application.Operate.ActionPanel
                 try
                 {
                     TaskCommand _Task = new TaskCommand() { Key = _Key };
-                    if (_DataType == EDataType.Plan)
+                    switch (_DataType)
                     {
-                        new Editor.BLL.ImportExport.Export.PlanExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard();
-                    }
-                    else if (_DataType == EDataType.Group)
-                    {
-                        new Editor.BLL.ImportExport.Export.GroupExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard();
+                        case EDataType.Plan: new PlanExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Group: new GroupExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Keyword: new KeywordExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Idea: new IdeaExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Sublink: new SublinkExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Phone: new PhoneExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Windows: new WindowsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Links: new LinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Guides: new GuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Lists: new ListsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.ShortGuides: new ShortGuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.MobileShortSublinks: new MobileShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.PCShortSublinks: new PCShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
                     }
                 }
                 catch (Exception ex)
