@@ -72,16 +72,35 @@ namespace Enterprise.Tests
         {
             string _Text;
             Assert.True(new GroupExportBatch(new TaskCommand() { Key = this._Key }, this._Key, new List<long>() { 10 }, EBatchEditSelectType.Select).ExportToBatch(out _Text));
-            Assert.Equal("g10\t1.00" + Environment.NewLine, _Text);
+            Assert.Equal("g10\t1.00\t启用" + Environment.NewLine, _Text);
 
-            BatchEditCheckResult _Result = this.Check(EDataType.Group, 1, _Text.Replace("1.00", "2.50"));
+            BatchEditCheckResult _Result = this.Check(EDataType.Group, 1, _Text.Replace("1.00", "2.50").Replace("启用", "暂停"));
             Assert.Equal(10, Assert.Single(_Result.DicCheckItem[EBatchDataType.GroupUpdate]).ItemIndex);
             Assert.True(new BatchWorkData(new TaskCommand() { Key = this._Key }, _Result).BatchWork());
 
-            object[] _Row = this.Row("SELECT Price, Tag, (SELECT COUNT(*) FROM JW_Group) FROM JW_Group WHERE UUID = 10");
+            object[] _Row = this.Row("SELECT Price, Tag, (SELECT COUNT(*) FROM JW_Group), Pause FROM JW_Group WHERE UUID = 10");
             Assert.Equal(2.5, Convert.ToDouble(_Row[0]));
             Assert.Equal((long)ETagType.Update, Convert.ToInt64(_Row[1]));
             Assert.Equal(1L, Convert.ToInt64(_Row[2]));
+            Assert.Equal((long)EPause.pause, Convert.ToInt64(_Row[3]));
+        }
+
+        [Fact]
+        public void ExportedCreativeText_EditedAndReimported_UpdatesTheCreative()
+        {
+            MIdea _Idea = new MIdea() { UUID = 100, ID = 31100, PlanUUID = 1, GroupUUID = 10, Title = "t1", Desc1 = "d1", Desc2 = "d2", VisitUrl = "http://a.com", ShowUrl = "show.a.com", Pause = EPause.enable, Tag = ETagType.Default };
+            BIdea.UpdateRepeat(_Idea);
+            BIdea.UpdateBak(_Idea);
+            BIdea.Insert(this._Conn, new List<MIdea>() { _Idea });
+            string _Text;
+            Assert.True(new IdeaExportBatch(new TaskCommand() { Key = this._Key }, this._Key, new List<long>() { 100 }, EBatchEditSelectType.Select).ExportToBatch(out _Text));
+
+            BatchEditCheckResult _Result = this.Check(EDataType.Idea, 10, _Text.Replace("show.a.com", "show.b.com"));
+            Assert.Single(_Result.DicCheckItem[EBatchDataType.IdeaUpdate]);
+            Assert.True(new BatchWorkData(new TaskCommand() { Key = this._Key }, _Result).BatchWork());
+
+            object[] _Row = this.Row("SELECT ShowUrl, Title, Desc1 FROM JW_Idea WHERE UUID = 100");
+            Assert.Equal(new object[] { "show.b.com", "t1", "d1" }, _Row);
         }
 
         [Fact]

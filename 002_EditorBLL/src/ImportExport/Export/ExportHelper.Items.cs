@@ -80,6 +80,10 @@ namespace Editor.BLL.ImportExport.Export
                         return aData.GName;
                     case "Title":
                         return aData.Title;
+                    case "Desc1":
+                        return aData.Desc1;
+                    case "Desc2":
+                        return aData.Desc2;
                     case "VisitUrl":
                         return aData.VisitUrl;
                     case "ShowUrl":

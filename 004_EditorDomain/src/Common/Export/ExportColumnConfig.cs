@@ -36,21 +36,21 @@ namespace Editor.Domain.Common.Export
         public static readonly List<string> Group_Small = new List<string>() { "Name" };
         public static readonly List<string> Group_Basic = new List<string>() { "Name", "Pause", "Price", "Negative", "ExactNegative" };
         public static readonly List<string> Group_All = new List<string>() { "Name", "OnlineStatus", "Pause", "Price", "Negative", "ExactNegative" };
-        public static readonly List<string> Group_Batch = new List<string>() { "Name", "Price" };
+        public static readonly List<string> Group_Batch = new List<string>() { "Name", "Price", "Pause" };
         #endregion
 
         #region 关键词
         public static readonly List<string> Keyword_Small = new List<string>() { "Word" };
         public static readonly List<string> Keyword_Basic = new List<string>() { "Word", "Pause", "Price", "MatchType", "VisitUrl", "MobileVisitUrl" };
         public static readonly List<string> Keyword_All = new List<string>() { "Word", "OnlineStatus", "Pause", "Price", "MatchType", "VisitUrl", "MobileVisitUrl" };
-        public static readonly List<string> Keyword_Batch = new List<string>() { "Word", "Price", "MatchType", "VisitUrl", "MobileVisitUrl" };
+        public static readonly List<string> Keyword_Batch = new List<string>() { "Word", "MatchType", "Price", "VisitUrl", "MobileVisitUrl", "Pause" };
         #endregion
 
         #region 创意
         public static readonly List<string> Idea_Small = new List<string>() { "Title" };
         public static readonly List<string> Idea_Basic = new List<string>() { "Title", "VisitUrl", "ShowUrl", "MobileVisitUrl", "MobileShowUrl", "Pause" };
         public static readonly List<string> Idea_All = new List<string>() { "Title", "VisitUrl", "ShowUrl", "MobileVisitUrl", "MobileShowUrl", "OnlineStatus", "Pause" };
-        public static readonly List<string> Idea_Batch = new List<string>() { "Title", "VisitUrl", "ShowUrl", "MobileVisitUrl", "MobileShowUrl" };
+        public static readonly List<string> Idea_Batch = new List<string>() { "Title", "Desc1", "Desc2", "VisitUrl", "ShowUrl", "MobileVisitUrl", "MobileShowUrl", "Pause" };
         #endregion
 
         #region Windows
