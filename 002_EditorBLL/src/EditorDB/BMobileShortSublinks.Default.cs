@@ -1,7 +1,5 @@
 using System;
 using Bootstrap2;
-using Editor.BLL.Factory;
-using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 
@@ -18,17 +16,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aSource == null) { return; }
-                aSource.UUID = GuidFactory.GetGuid(aKey);
-                aSource.ID = 0;
-                aSource.LocalStatus = string.Empty;
-                aSource.OnlineStatus = EOnlineStatus.None;
-                aSource.RepeatStatus = 0;
-                aSource.ConflictsStatus = 0;
-                aSource.Tag = ETagType.Default;
-                aSource.TagBak = ETagType.Default;
-                aSource.Pause = EPause.enable;
-                aSource.PauseBak = EPause.enable;
-                aSource.LastUpdateTime = DateTime.Now;
+                ExtendAdRows.ResetAddDefault(aKey, aSource);
             }
             catch (Exception ex)
             {

@@ -1,7 +1,5 @@
 using System;
 using Bootstrap2;
-using Editor.BLL.Factory;
-using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.EditorDB;
 
@@ -18,18 +16,8 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aSource == null) { return; }
-                aSource.UUID = GuidFactory.GetGuid(aKey);
-                aSource.ID = 0;
-                aSource.ConflictsStatus = EConflictsStatus.Default;
-                aSource.RepeatStatus = 0;
-                aSource.OnlineStatus = EOnlineStatus.None;
-                aSource.LocalStatus = string.Empty;
-                aSource.Tag = ETagType.Default;
-                aSource.TagBak = ETagType.Default;
-                aSource.Pause = EPause.enable;
-                aSource.PauseBak = EPause.enable;
+                ExtendAdRows.ResetAddDefault(aKey, aSource);
                 aSource.Cause = string.Empty;
-                aSource.LastUpdateTime = DateTime.Now;
             }
             catch (Exception ex)
             {

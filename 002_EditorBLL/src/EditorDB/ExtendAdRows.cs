@@ -107,6 +107,25 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 新增行的默认值（关键词、橱窗、PC/移动短子链的 SetAddDefaultBase）：新UUID、无ID、各状态清空，标记与暂停复位；
+        /// 文字、出价与地址保留调用方的值
+        /// </summary>
+        internal static void ResetAddDefault(DBKey aKey, dynamic aSource)
+        {
+            aSource.UUID = Factory.GuidFactory.GetGuid(aKey);
+            aSource.ID = 0;
+            aSource.LocalStatus = string.Empty;
+            aSource.OnlineStatus = EOnlineStatus.None;
+            aSource.RepeatStatus = 0;
+            aSource.ConflictsStatus = EConflictsStatus.Default;
+            aSource.Tag = ETagType.Default;
+            aSource.TagBak = ETagType.Default;
+            aSource.Pause = EPause.enable;
+            aSource.PauseBak = EPause.enable;
+            aSource.LastUpdateTime = DateTime.Now;
+        }
+
+        /// <summary>
         /// 各列写入其备份列（属性名加 Bak）
         /// </summary>
         internal static void UpdateBak(object aSource)
