@@ -109,17 +109,8 @@ namespace Enterprise.Tests
             Assert.True(Import(aBaidu, ImportOperat.Insert, _File).Result);
             Assert.Equal(new List<string>() { "p1|50|0" }, Rows("SELECT Name, Budget, Tag FROM JW_Plan"));
 
-            // Updates chosen: the file's columns are written over it and the unchanged row becomes modified (with the
-            // tag check off: the plan's default-tag command names columns the template lacks, README)
-            EditorConfig.IgnoreTagCheck = 1;
-            try
-            {
-                Assert.True(Import(aBaidu, ImportOperat.InsertUpdate, _File).Result);
-            }
-            finally
-            {
-                EditorConfig.IgnoreTagCheck = 0;
-            }
+            // Updates chosen: the file's columns are written over it and the unchanged row becomes modified
+            Assert.True(Import(aBaidu, ImportOperat.InsertUpdate, _File).Result);
             Assert.Equal(new List<string>() { "p1|300|2" }, Rows("SELECT Name, Budget, Tag FROM JW_Plan"));
             Assert.Empty(this._Errors);
         }
