@@ -217,12 +217,12 @@ namespace Editor.BLL.ImportExport.Export
                                 } 
                                 csvWriter.NextRecord();
                             }
-                            // Set only on the normal end path. If writing throws, this stays false
-                            // and the catch below ends the wait by setting IsCancel.
-                            _IsCompleted = true;
                         }
                     }
                 }
+                // Set only on the normal end path. If writing throws, this stays false
+                // and the catch below ends the wait by setting IsCancel.
+                _IsCompleted = true;
             }
             catch (Exception exc)
             {

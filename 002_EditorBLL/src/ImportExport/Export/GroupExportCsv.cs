@@ -88,10 +88,10 @@ namespace Editor.BLL.ImportExport.Export
                         }
                         csv.NextRecord(); 
                     }
-                    // Read by the polling loop in ToGroupExport; reaching it means the null row
-                    // was taken.
-                    _Is_Export_Success = true;
                 }
+                // Read by the polling loop in ToGroupExport; reaching it means the null row
+                // was taken.
+                _Is_Export_Success = true;
                 
             }
             catch (System.Exception ex)

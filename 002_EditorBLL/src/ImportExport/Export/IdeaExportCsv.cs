@@ -94,10 +94,10 @@ namespace Editor.BLL.ImportExport.Export
                         }
                         cw.NextRecord();
                     }
-                    // Set only after every queued row has been written. ToIdeaExport polls this
-                    // flag.
-                    this._IsExportFinished = true;
                 }
+                // Set only after every queued row has been written. ToIdeaExport polls this
+                // flag.
+                this._IsExportFinished = true;
             }
             catch (Exception ex)
             {

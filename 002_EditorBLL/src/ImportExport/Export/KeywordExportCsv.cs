@@ -98,12 +98,12 @@ namespace Editor.BLL.ImportExport.Export
                                 }
                                 csvWriter.NextRecord();
                             }
-                            // This is set only when the end marker was reached. An exception
-                            // leaves it false.
-                            this.IsFinish = true;
                         }
                     }
                 }
+                // This is set only when the end marker was reached. An exception
+                // leaves it false.
+                this.IsFinish = true;
 
             }
             catch (Exception ex)

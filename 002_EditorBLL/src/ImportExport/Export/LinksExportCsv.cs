@@ -88,10 +88,10 @@ namespace Editor.BLL.ImportExport.Export
                         csv.NextRecord();
                     }
 
-                    // Tells the polling loop in ToLinksExport that every queued row, including the
-                    // end marker, has been taken.
-                    _WriteComplete = true;
                 }
+                // Tells the polling loop in ToLinksExport that every queued row, including the
+                // end marker, has been taken.
+                _WriteComplete = true;
             }
             catch (Exception ex)
             {

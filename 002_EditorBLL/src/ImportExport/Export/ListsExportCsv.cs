@@ -133,12 +133,12 @@ namespace Editor.BLL.ImportExport.Export
                                 }
                                 wirter.NextRecord();
                             }
-                            // Set only after the end marker arrives; ToListsExport polls this flag
-                            // to learn that the writer is done.
-                            this._IsComplte = true;
                         }
                     }
                 }
+                // Set only after the end marker arrives; ToListsExport polls this flag
+                // to learn that the writer is done.
+                this._IsComplte = true;
             }
             catch (Exception ex)
             {

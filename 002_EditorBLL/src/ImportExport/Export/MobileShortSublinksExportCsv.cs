@@ -104,10 +104,10 @@ namespace Editor.BLL.ImportExport.Export
                                 }
                                 csv.NextRecord();
                             }
-                            this._WriteFinish = true;
                         }
                     }
                 }
+                this._WriteFinish = true;
             }
             catch (Exception ex)
             {

@@ -124,14 +124,14 @@ namespace Editor.BLL.ImportExport.Export
                                 csv.NextRecord();
                             }
 
-                            // ToPCShortSublinksExport waits for this flag. It is set only after
-                            // the whole queue, including the null, has been consumed; the using
-                            // blocks then flush and close the file.
-                            _IsExportOnceFinish = true;
-                            return;
                         }
                     }
                 }
+                // ToPCShortSublinksExport waits for this flag. It is set only after
+                // the whole queue, including the null, has been consumed and the using
+                // blocks have flushed and closed the file.
+                _IsExportOnceFinish = true;
+                return;
             }
             catch (Exception ex)
             {

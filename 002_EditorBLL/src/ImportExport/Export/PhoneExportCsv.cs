@@ -109,10 +109,10 @@ namespace Editor.BLL.ImportExport.Export
 
                                 tCsv.NextRecord();
                             }
-                            this._IsComplate = true;
                         }
                     }
                 }
+                this._IsComplate = true;
             }
             catch (System.Exception tE)
             {

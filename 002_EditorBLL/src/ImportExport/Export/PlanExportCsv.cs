@@ -155,12 +155,12 @@ namespace Editor.BLL.ImportExport.Export
                                 }
                                 writer.NextRecord();
                             }
-                            // Reached only after the null end marker has been taken; ToPlanExport
-                            // polls this flag.
-                            IsAllInReport = true;
                         }
                     }
                 }
+                // Reached only after the null end marker has been taken; ToPlanExport
+                // polls this flag.
+                IsAllInReport = true;
             }
             catch (Exception ex)
             {

@@ -440,10 +440,10 @@ namespace Editor.BLL.ImportExport.Export
                                 }
                                 _Writer.NextRecord();
                             }
-                            this._WriteFinish = true;
                         }
                     }
                 }
+                this._WriteFinish = true;
             }
             catch (Exception _Ex)
             {

@@ -139,10 +139,10 @@ namespace Editor.BLL.ImportExport.Export
                                 }
                                 csvWriter.NextRecord();
                             }
-                            isFillComplete = true;
                         }
                     }
                 }
+                isFillComplete = true;
             }
             catch (Exception ex)
             {
