@@ -237,6 +237,7 @@ namespace Editor.BLL.ImportExport.Export
                 _GroupSelectColumn.Add(new SqlColumn { ColumnName = ExportColumnConfig._group_id, TableName = JW_Group.TableName });
                 _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.Name, TableName = JW_Group.TableName });
                 _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName });
+                _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.ID, TableName = JW_Group.TableName });
 
                 foreach (string col in groupColumn)
                 {
