@@ -120,6 +120,27 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void GroupAndPCShortSublinksExportCsv_WriteTheRowsOwnIdsAndTypeText_FileCompleteOnReturn()
+        {
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._Conn, new MPCShortSublinks() { UUID = 41, ID = 441, PlanUUID = 1, GroupUUID = 11 });
+            ExportSelectModel _Groups = Select("groups.csv");
+            _Groups.NeedID = true;
+            _Groups.NeedChild = false;
+            Assert.True(new GroupExportCsv(new TaskCommand(), this._Key, new List<long>() { 11, 12 }, _Groups).ToGroupExport());
+            List<string[]> _Rows = ReadRows(_Groups.FilePath);
+            Assert.Equal(3, _Rows.Count);
+            Assert.Equal(new[] { EDataType.Group.GetAttachBinderData(), "111", "p1", "g1" }, _Rows[1].Take(4).ToArray());
+            Assert.Equal(new[] { "112", "p2", "g2" }, _Rows[2].Skip(1).Take(3).ToArray());
+
+            ExportSelectModel _Sublinks = Select("pcshort.csv");
+            _Sublinks.NeedID = true;
+            Assert.True(new PCShortSublinksExportCsv(new TaskCommand(), this._Key, new List<long>() { 41 }, _Sublinks).ToPCShortSublinksExport());
+            _Rows = ReadRows(_Sublinks.FilePath);
+            Assert.Equal(2, _Rows.Count);
+            Assert.Equal(new[] { EDataType.PCShortSublinks.GetAttachBinderData(), "441" }, _Rows[1].Take(2).ToArray());
+        }
+
+        [Fact]
         public void ExportHelper_ScheduleRegionAndCtrTexts()
         {
             ExportHelper _Helper = new ExportHelper();

@@ -257,6 +257,7 @@ namespace Editor.BLL.ImportExport.Export
                 // not listed twice. PName is not selected, yet it is read by name from the reader,
                 // so both command builders must return it.
                 _SelectColumn.Add(new SqlColumn { ColumnName = JW_PCShortSublinks.UUID, TableName = JW_PCShortSublinks.TableName });
+                _SelectColumn.Add(new SqlColumn { ColumnName = JW_PCShortSublinks.ID, TableName = JW_PCShortSublinks.TableName });
                 _SelectColumn.Add(new SqlColumn { ColumnName = "GName", TableName = JW_PCShortSublinks.TableName });
                 #region 添加其他列
                 foreach (var oneColumn in Columns)
@@ -419,13 +420,12 @@ namespace Editor.BLL.ImportExport.Export
 
                 #region 添加分组计划名
 
-                // The first field comes from the Plan data type, cached once in _DataTypeDic, not
-                // from blm, so it holds the same text on every row.
-                if (!_DataTypeDic.ContainsKey(EDataType.Plan))
+                // The first field is the PC short sublink data type's text, cached once in _DataTypeDic.
+                if (!_DataTypeDic.ContainsKey(EDataType.PCShortSublinks))
                 {
-                    _DataTypeDic[EDataType.Plan] = EDataType.Plan.GetAttachBinderData();
+                    _DataTypeDic[EDataType.PCShortSublinks] = EDataType.PCShortSublinks.GetAttachBinderData();
                 }
-                model.Add(_StringReference.GetReference(_DataTypeDic[EDataType.Plan]));
+                model.Add(_StringReference.GetReference(_DataTypeDic[EDataType.PCShortSublinks]));
                 #endregion
                 #region 添加ID
 
