@@ -61,10 +61,9 @@ namespace Editor.BLL.ImportExport.Export
                 int _TaskCurrentCount = 0;                  // 当前进行数量           
 
                 StringBuilder _ExportSB = new StringBuilder();
-                // The leading empty name is a placeholder column: it gets a header title from
-                // ExportColumnSource like any other, is skipped when building the SQL column list,
-                // and is the slot that carries PName in each row.
-                List<string> GroupColumn = new List<string>() { "" };
+                // The leading plan name column gets a header title from ExportColumnSource like any
+                // other, is skipped when building the SQL column list, and carries PName in each row.
+                List<string> GroupColumn = new List<string>() { ExportColumnConfig._plan_name };
                 GroupColumn.AddRange(ExportColumnConfig.Group_Basic);
                 List<string> ReportColumn = new List<string>();
                 ReportColumn.AddRange(ExportColumnConfig.Report_Basic);
@@ -104,11 +103,12 @@ namespace Editor.BLL.ImportExport.Export
                 _GroupSelectColumn.Add(new SqlColumn() { ColumnName = "Name", TableName = JW_Group.TableName });
                 _GroupSelectColumn.Add(new SqlColumn() { ColumnName = ExportColumnConfig._plan_name, TableName = JW_Group.TableName });
                 _GroupSelectColumn.Add(new SqlColumn() { ColumnName = JW_Group.OnlineStatus, TableName = JW_Group.TableName });
-                // Name, the plan name and the online status are always selected. Configured columns are added after
+                _GroupSelectColumn.Add(new SqlColumn() { ColumnName = JW_Group.ID, TableName = JW_Group.TableName });
+                // Name, the plan name, the online status and the ID are always selected. Configured columns are added after
                 // them, and a configured name equal to one of these would be selected twice.
                 foreach (string iName in GroupColumn)
                 {
-                    if (iName != "")
+                    if (iName != ExportColumnConfig._plan_name)
                         _GroupSelectColumn.Add(new SqlColumn() { ColumnName = iName, TableName = JW_Group.TableName });
                 }
 
