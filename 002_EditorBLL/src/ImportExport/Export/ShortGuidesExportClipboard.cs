@@ -179,7 +179,7 @@ namespace Editor.BLL.ImportExport.Export
                         #region DB查询
 
                         List<SqlWhere> _WhereCondition = new List<SqlWhere>();
-                        SqlWhere _Where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, JW_Windows.ID, _WhereIDs);
+                        SqlWhere _Where = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, JW_ShortGuides.UUID, _WhereIDs);
                         _WhereCondition.Add(_Where);
 
                         DbCommand _Command = null;
