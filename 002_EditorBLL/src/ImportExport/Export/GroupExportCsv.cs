@@ -88,10 +88,10 @@ namespace Editor.BLL.ImportExport.Export
                         }
                         csv.NextRecord(); 
                     }
-                    // Read by the polling loop in ToGroupExport; reaching it means the null row
-                    // was taken.
-                    _Is_Export_Success = true;
                 }
+                // Read by the polling loop in ToGroupExport; reaching it means the null row
+                // was taken.
+                _Is_Export_Success = true;
                 
             }
             catch (System.Exception ex)
@@ -237,6 +237,7 @@ namespace Editor.BLL.ImportExport.Export
                 _GroupSelectColumn.Add(new SqlColumn { ColumnName = ExportColumnConfig._group_id, TableName = JW_Group.TableName });
                 _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.Name, TableName = JW_Group.TableName });
                 _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.PlanUUID, TableName = JW_Group.TableName });
+                _GroupSelectColumn.Add(new SqlColumn { ColumnName = JW_Group.ID, TableName = JW_Group.TableName });
 
                 foreach (string col in groupColumn)
                 {
