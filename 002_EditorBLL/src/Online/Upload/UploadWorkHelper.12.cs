@@ -165,7 +165,7 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void StartPlanSync()
         {
-            this.RunPostCheckTasks();
+            this.QueueAccountTask();
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void StartWindowsSync()
         {
-            this.RunType12SpecialTasks();
+            this.ExecuteNoOpA();
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace Editor.BLL.Online.Upload
         /// </summary>
         private void StartGuidesSync()
         {
-            this.RunType13SpecialTasks();
+            this.ExecuteNoOpB();
         }
 
         /// <summary>
