@@ -191,5 +191,27 @@ namespace Enterprise.Tests
             Assert.Equal(EUploadDataType.Windows, _Error.DataType);
             Assert.Equal(ServiceBase.CodeNotFound, _Error.ErrorData.Code);
         }
+
+        [Fact]
+        public void AChangedAccountReachesThePlatformOnceBesideAWindowAndItsRowLosesItsTag()
+        {
+            UploadServiceData _Service = this.NewService();
+            long _PlanId;
+            long _GroupId = this.OnlineGroup(_Service, out _PlanId);
+            AccountStore.Use(this.AccID, true, aData => aData.budget = 800);
+            DbConnection _Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            // the row's UUID as a download gives it (GuidFactory), not 0
+            TestRows.Insert(DalFactory.EditorDB.Account, _Conn, new MAccount() { UUID = 7, ID = this.AccID, Name = "acc", Budget = 950, BudgetBak = 800, Tag = ETagType.Update });
+            TestRows.Insert(DalFactory.EditorDB.Windows, _Conn, new MWindows() { UUID = 33, ID = 999999, PlanUUID = 1, PlanID = _PlanId, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Title1 = "x", Title1Bak = "t", Url1 = "http://w/3", Tag = ETagType.Update });
+            this.Checked(EUploadDataType.Account, ETagType.Update, this.AccID);
+            this.Checked(EUploadDataType.Windows, ETagType.Update, 33, 1, 2);
+
+            Assert.True(this.Upload());
+
+            Assert.Equal(950, AccountStore.Use(this.AccID, false, aData => aData.budget));
+            MAccount _Row = BAccount.GetByAccountID(this._Key);
+            Assert.Equal(new object[] { ETagType.Default, 950.0 }, new object[] { _Row.Tag, _Row.BudgetBak });
+            Assert.Equal(EUploadDataType.Windows, Assert.Single(this._Reports, aItem => aItem != null && aItem.isError == true).DataType);
+        }
     }
 }

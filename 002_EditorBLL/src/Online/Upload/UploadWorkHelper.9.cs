@@ -1025,7 +1025,7 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
                     t_update_command = Factory.DalFactory.EditorDB.Account.GetUploadUpdateCommand(c, 0);
                     updateCommands[dataType] = t_update_command;
                 }
-                Factory.DalFactory.EditorDB.Account.SetParameter(t_update_command, "UUID", 0);
+                Factory.DalFactory.EditorDB.Account.SetParameter(t_update_command, "UUID", d.Items[0].UUID);
                 Factory.DalFactory.EditorDB.Account.ExecuteNonQuery(t_update_command);
                 return true;
             }
