@@ -122,7 +122,8 @@ namespace Enterprise.Tests
         public void Run_WritesTheKeywordsQualityAndTheExtensionAdsStatusOfTheAccountsRows()
         {
             List<EDataType> _Saved = new List<EDataType>();
-            DownloadSelectInfo _Select = new DownloadSelectInfo() { Type = DownloadType.Quality, IsAllAccount = true };
+            // the download window's quality choice for the whole account (its runner starts DownloadQuality, which cannot run here: brushes)
+            DownloadSelectInfo _Select = Editor.Application.Online.Download.DownloadSelectWork.ToSelectInfo(true, null, false, DownloadType.Quality);
 
             Assert.True(new DownloadRunner(new TaskCommand() { Key = this._Key }, _Select, this.FetchQualityFile(), (aDone, aMax, aType) => _Saved.Add(aType)).Run());
 

@@ -15,11 +15,15 @@ using System.Windows.Controls;
 namespace Editor.Application.Online.Download
 {
     /// <summary>
-    /// 下载选择窗口：整个账户或所选计划，是否清除本地其他数据；确定后打开下载窗口（<see cref="DownloadCommand.ShowDownloadWork"/>）
+    /// 下载选择窗口：下载数据或质量度，整个账户或所选计划，是否清除本地其他数据；确定后打开下载窗口（<see cref="DownloadCommand.ShowDownloadWork"/>）
     /// </summary>
     public class DownloadSelect : Window
     {
         private readonly DBKey mKey;
+
+        private readonly RadioButton mData = new RadioButton() { Content = "数据", GroupName = "Type", IsChecked = true, Margin = new Thickness(0, 0, 0, 4) };
+
+        private readonly RadioButton mQuality = new RadioButton() { Content = "质量度", GroupName = "Type", Margin = new Thickness(0, 0, 0, 8) };
 
         private readonly RadioButton mAll = new RadioButton() { Content = "整个账户", IsChecked = true, Margin = new Thickness(0, 0, 0, 4) };
 
@@ -41,7 +45,7 @@ namespace Editor.Application.Online.Download
             _Buttons.Children.Add(_Ok);
             _Buttons.Children.Add(_Cancel);
             StackPanel _Panel = new StackPanel() { Margin = new Thickness(8) };
-            foreach (UIElement _Item in new UIElement[] { this.mAll, this.mPlans, this.mPlanList, this.mClearOther, _Buttons })
+            foreach (UIElement _Item in new UIElement[] { this.mData, this.mQuality, this.mAll, this.mPlans, this.mPlanList, this.mClearOther, _Buttons })
             {
                 _Panel.Children.Add(_Item);
             }
@@ -55,7 +59,7 @@ namespace Editor.Application.Online.Download
             try
             {
                 List<long> _PlanIDs = this.mPlanList.SelectedItems.Cast<MPlan>().Select(aPlan => aPlan.ID).ToList();
-                DownloadSelectInfo _Info = DownloadSelectWork.ToSelectInfo(this.mAll.IsChecked == true, _PlanIDs, this.mClearOther.IsChecked == true);
+                DownloadSelectInfo _Info = DownloadSelectWork.ToSelectInfo(this.mAll.IsChecked == true, _PlanIDs, this.mClearOther.IsChecked == true, this.mQuality.IsChecked == true ? DownloadType.Quality : DownloadType.Data);
                 if (_Info == null)
                 {
                     MessageBox.Show(this, "请选择要下载的计划");
@@ -84,15 +88,15 @@ namespace Editor.Application.Online.Download
         }
 
         /// <summary>
-        /// 整个账户，或所选计划（没有选计划时为 null）
+        /// 所选下载内容（数据或质量度），整个账户或所选计划（没有选计划时为 null）
         /// </summary>
-        public static DownloadSelectInfo ToSelectInfo(bool aAllAccount, List<long> aPlanIDs, bool aClearOther)
+        public static DownloadSelectInfo ToSelectInfo(bool aAllAccount, List<long> aPlanIDs, bool aClearOther, DownloadType aType = DownloadType.Data)
         {
             if (!aAllAccount && (aPlanIDs == null || aPlanIDs.Count == 0))
             {
                 return null;
             }
-            return new DownloadSelectInfo() { Type = DownloadType.Data, IsAllAccount = aAllAccount, PlanIDs = aAllAccount ? null : aPlanIDs, ClearOther = aClearOther };
+            return new DownloadSelectInfo() { Type = aType, IsAllAccount = aAllAccount, PlanIDs = aAllAccount ? null : aPlanIDs, ClearOther = aClearOther };
         }
     }
 }

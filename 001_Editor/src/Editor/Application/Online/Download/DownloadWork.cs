@@ -1,6 +1,7 @@
 using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.BLL.Online.Download.DownloadData;
+using Editor.BLL.Online.Download.DownloadQuality;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Download;
@@ -72,7 +73,7 @@ namespace Editor.Application.Online.Download
     }
 
     /// <summary>
-    /// 下载窗口的非界面部分：运行账户下载（<see cref="DownloadData"/>），成功后重新打开该账户（树与各表格）
+    /// 下载窗口的非界面部分：运行账户下载（<see cref="DownloadData"/>，选质量度时 <see cref="DownloadQuality"/>），成功后重新打开该账户（树与各表格）
     /// </summary>
     public static class DownloadWorkRunner
     {
@@ -81,7 +82,7 @@ namespace Editor.Application.Online.Download
             EDownloadResult _Result = EDownloadResult.Fail;
             try
             {
-                _Result = new DownloadData(aTask, aSelectInfo).Download();
+                _Result = aSelectInfo.Type == DownloadType.Quality ? new DownloadQuality(aTask, aSelectInfo).Download() : new DownloadData(aTask, aSelectInfo).Download();
                 aTask.IsComplate = true;
                 if (_Result == EDownloadResult.Success && MainManager.CurrentKey != null && MainManager.CurrentKey.Key == aTask.Key.Key)
                 {
