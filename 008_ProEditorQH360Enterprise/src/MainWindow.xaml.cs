@@ -957,8 +957,7 @@ namespace Pro.EditorQH360Enterprise
             System.Windows.Forms.ToolStripMenuItem exitItem = new System.Windows.Forms.ToolStripMenuItem();
             exitItem.Text = "彻底退出万众魔方";
             StreamResourceInfo resourceInfo = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Skins/system-close.ico", UriKind.Absolute));
-            // The icon is read from the application's resource pack. A missing resource throws,
-            // and SetupRun's catch then skips the timer and the permission checks that follow.
+            // The icon is read from the application's resource pack.
             exitItem.Image = System.Drawing.Image.FromStream(resourceInfo.Stream);
             exitItem.Click += new EventHandler(MenuItem_Exit_Click);
             notifyIconMenu.Items.Add(exitItem);

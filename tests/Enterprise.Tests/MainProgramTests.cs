@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
 using System.Security.Cryptography;
 using System.Text;
 using Editor.BLL.EditorUser;
@@ -254,6 +256,25 @@ namespace Enterprise.Tests
             MianManager.RefreshPermission();
             Assert.True(PaymentManager.HasPermission(ProductConfig.ExecProductType));
             Assert.True(PaymentManager.CheckLocalAccount(false));
+        }
+
+        [Fact]
+        public void BuildHoldsThePicturesTheMainWindowAndTheQrCodesNameByPackAddress()
+        {
+            List<string> _Names = new List<string>();
+            using (Stream _Pack = typeof(MianManager).Assembly.GetManifestResourceStream("Pro.EditorQH360Enterprise.g.resources"))
+            using (ResourceReader _Reader = new ResourceReader(_Pack))
+            {
+                IDictionaryEnumerator _Entry = _Reader.GetEnumerator();
+                while (_Entry.MoveNext())
+                {
+                    _Names.Add((string)_Entry.Key);
+                }
+            }
+            Assert.Contains("skins/system-close.ico", _Names);
+            Assert.Contains("resources/weixin1.png", _Names);
+            Assert.Contains("resources/weixin2.png", _Names);
+            Assert.Contains("resources/weixin3.png", _Names);
         }
 
         [Fact]
