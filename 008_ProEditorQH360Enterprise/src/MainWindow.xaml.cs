@@ -922,7 +922,7 @@ namespace Pro.EditorQH360Enterprise
                 // The new process is started before Close. Close then exits this one through
                 // Window_Closing, which drops the per-user mutex. The new instance waits at its
                 // own login dialog, so its mutex check comes later.
-                System.Diagnostics.Process.Start(System.Windows.Forms.Application.ExecutablePath);//重启自己  
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(System.Windows.Forms.Application.ExecutablePath) { UseShellExecute = true });//重启自己  
                 Close();
             }
             catch (Exception ex)

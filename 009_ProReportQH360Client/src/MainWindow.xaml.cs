@@ -496,7 +496,7 @@ namespace Pro.ReportQH360Client
                 ProductConfig.AppSetting.MinimizeValue = false;
                 // A new instance of the executable is started before this one closes, so the user
                 // gets a fresh logon.
-                System.Diagnostics.Process.Start(System.Windows.Forms.Application.ExecutablePath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(System.Windows.Forms.Application.ExecutablePath) { UseShellExecute = true });
                 this.Close();
             }
             catch (Exception ex)

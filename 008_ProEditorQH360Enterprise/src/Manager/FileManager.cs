@@ -57,7 +57,7 @@ namespace Pro.EditorQH360Enterprise.Manager
         {
             try
             {
-                Process.Start("http://wpa.qq.com/msgrd?v=3&uin=123456789&site=qq&menu=yes");
+                Process.Start(new ProcessStartInfo("http://wpa.qq.com/msgrd?v=3&uin=123456789&site=qq&menu=yes") { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -83,7 +83,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 // open only when they are existing directories, so plain files are ignored.
                 if ((strpath.IndexOf("http") >= 0) || (Directory.Exists(strpath)))
                 {
-                    Process.Start(strpath);
+                    Process.Start(new ProcessStartInfo(strpath) { UseShellExecute = true });
                 }
             }
             catch (Exception ex)

@@ -1434,7 +1434,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                             }
                             else
                             {
-                                System.Diagnostics.Process.Start("http://bid.360.cn/?ppm=@bidqh360.client.start.minalog|start");
+                                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://bid.360.cn/?ppm=@bidqh360.client.start.minalog|start") { UseShellExecute = true });
                             }
                         }
                         break;

@@ -264,7 +264,7 @@ namespace Pro.EditorQH360Enterprise.Update
                     return;
 
                 }
-                System.Diagnostics.Process.Start(strFullFile);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strFullFile) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

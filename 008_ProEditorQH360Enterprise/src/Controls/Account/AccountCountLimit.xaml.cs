@@ -50,7 +50,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             Privonex.Tracking.TrackingManager.Click(Privonex.Tracking.model.EModuleCode.直通车模拟器IMP, 7, "账户管理-添加限制-立即提升", Privonex.Tracking.EDepth.Level1, "");
             // Opens the upgrade page in the default browser, with the user name formatted into the
             // pay URL; the dialog stays open.
-            System.Diagnostics.Process.Start(string.Format(Privonex.AdSDK.URL.sURL.PayURL, Privonex.MainSDK.SUser.SUserInfo.GetUName("001")));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(string.Format(Privonex.AdSDK.URL.sURL.PayURL, Privonex.MainSDK.SUser.SUserInfo.GetUName("001"))) { UseShellExecute = true });
         }
     }
 }

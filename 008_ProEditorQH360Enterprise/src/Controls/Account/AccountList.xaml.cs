@@ -1493,7 +1493,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                                 ButtonBoxExport.Text = "µ¼³ö";
                                 if (MessageDialog.Show("µ¼³öÍê³É£¬ÊÇ·ñÑéÖ¤ÊÕ¼¯ÇéÐ¿£¿", "ÈáÐÇ¹«¸æ", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                                 {
-                                    Process.Start(_FileName);
+                                    Process.Start(new ProcessStartInfo(_FileName) { UseShellExecute = true });
                                 }
                             });
                         }
@@ -1802,7 +1802,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                                 ButtonBoxExport.Text = "µ¼³ö";
                                 if (MessageDialog.Show("µ¼³öÍê³É£¬ÊÇ·ñÑéÖ¤ÊÕ¼¯ÇéÐ¿£¿", "ÈáÐÇ¹«¸æ", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                                 {
-                                    Process.Start(_FileName);
+                                    Process.Start(new ProcessStartInfo(_FileName) { UseShellExecute = true });
                                 }
                             });
                         }

@@ -82,7 +82,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
             try
             {
                 TrackingManager.ClickV2(Privonex.Tracking.model.EModuleCodeV2.qh360enterprise_Bid, 1014000L, "", "", Privonex.Tracking.EDepth.DEPTH_0);
-                System.Diagnostics.Process.Start("https://code.so.com/trialword");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://code.so.com/trialword") { UseShellExecute = true });
             }
             catch (Exception ex)
             {

@@ -113,7 +113,7 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                     {
                         // Payment check failed: send the user to the service page instead of the
                         // payment window.
-                        System.Diagnostics.Process.Start("https://service.example/");
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://service.example/") { UseShellExecute = true });
                         ReturnResult = false;
                     }
                 }

@@ -62,7 +62,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem.About
             if (Uri.TryCreate(aLink, UriKind.Absolute, out uri)
                 && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
             {
-                Process.Start(uri.AbsoluteUri);
+                Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
             }
         }
 

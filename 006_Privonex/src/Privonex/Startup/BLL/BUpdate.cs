@@ -275,7 +275,7 @@ namespace Privonex.Startup.BLL
                             //更新配置中的版本号
                             this._Config.ItemList.Find(c => c.UpdateTag == item.LocalConfig.UpdateTag).Version = item.UpdateConfig.VersionCode;
                         }
-                        System.Diagnostics.Process.Start(_FilePath);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(_FilePath) { UseShellExecute = true });
                         // The launcher always leaves with exit code 1 here, including after a
                         // successful start.
                         Environment.Exit(1);

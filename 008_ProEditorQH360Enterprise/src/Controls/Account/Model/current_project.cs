@@ -383,7 +383,7 @@ namespace Pro.EditorQH360Enterprise.Common
                         url = aboutData.list[0].link;
                     }
                 }
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -402,7 +402,7 @@ namespace Pro.EditorQH360Enterprise.Common
                 {
                     text = StringTable.StringTable.Get(25532);
                 }
-                Process.Start(text);
+                Process.Start(new ProcessStartInfo(text) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -424,7 +424,7 @@ namespace Pro.EditorQH360Enterprise.Common
                 // must be an existing folder or nothing happens.
                 if (strpath.IndexOf(StringTable.StringTable.Get(6006)) >= 0 || Directory.Exists(strpath))
                 {
-                    Process.Start(strpath);
+                    Process.Start(new ProcessStartInfo(strpath) { UseShellExecute = true });
                 }
             }
             catch (Exception ex)
