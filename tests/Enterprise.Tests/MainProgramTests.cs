@@ -178,9 +178,13 @@ namespace Enterprise.Tests
             Assert.Equal(LoginResultType.Success, LoginManager.CheckLoginStatus(CloudID, false).ResultType);
             Assert.True(LoginManager.GetLoginStatus(CloudID));
 
-            // delete (ToDeleteAccount's server call; the rest of it tells the WPF modules): gone from the user's accounts
+            // delete (ToDeleteAccount's server call; the rest of it tells the WPF modules): gone from the user's accounts,
+            // also once the accounts are loaded again at the next start
             object[] _Args = new object[] { new List<long>() { AgentCustomerB }, null };
             Assert.True((bool)typeof(MianManager).GetMethod("DataToServer", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, _Args));
+            Assert.Null(MianManager.GetAccountByOID(AgentCustomerB));
+            UserManager.UserAccounts = new List<ResGetAccList>();
+            Assert.Equal(EResutStatus.Success, UserManager.InitAccounts().Status);
             Assert.Null(MianManager.GetAccountByOID(AgentCustomerB));
             Assert.NotNull(MianManager.GetAccountByOID(AgentCustomerA));
 

@@ -225,7 +225,7 @@ namespace Privonex.MainSDK.Api
         }
 
         /// <summary>
-        /// 解绑帐户（移到历史记录）
+        /// 解绑帐户（移到历史记录）：按帐户号，不论所给的平台
         /// </summary>
         public Result<object> AccDeletes(UserAccDeletes aAccounts)
         {
@@ -297,7 +297,7 @@ namespace Privonex.MainSDK.Api
             {
                 return Result<object>.Fail(EResutStatus.Failure, CodeInvalid, "帐户为空");
             }
-            List<StoreAccount> _Removed = aUser.Accounts.Where(c => aAccounts.AccIds.Contains(c.AccID) && c.Platform == aAccounts.Platform).ToList();
+            List<StoreAccount> _Removed = aUser.Accounts.Where(c => aAccounts.AccIds.Contains(c.AccID)).ToList();
             foreach (StoreAccount item in _Removed)
             {
                 aUser.Accounts.Remove(item);
