@@ -12,13 +12,13 @@ namespace Privonex.MainSDK.Api
     public class AccountService : ServiceBase
     {
         /// <summary>
-        /// 所问帐户的令牌（只答绑定在登录用户下、有令牌的帐户）
+        /// 所问帐户的令牌（只答绑定在登录用户下、有令牌的帐户；各令牌类型答法相同）
         /// </summary>
         public Result<List<ResDJToken>> DianjingTokens(AccountDJTokens aRequest)
         {
             return AsUser((aData, aUser) =>
             {
-                if (aRequest == null || aRequest.Accids == null || aRequest.Type == ETokenTypeDJ.Invalid)
+                if (aRequest == null || aRequest.Accids == null)
                 {
                     return Result<List<ResDJToken>>.Fail(EResutStatus.Failure, CodeInvalid, "请求无效");
                 }
