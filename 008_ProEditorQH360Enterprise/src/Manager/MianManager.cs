@@ -1083,6 +1083,16 @@ namespace Pro.EditorQH360Enterprise.Manager
 
                 // Each module can veto the delete. The first module that answers false decides the
                 // message, and an unregistered module is treated as having no objection.
+                if (D_Bidding_CheckDeleteAccount != null)
+                {
+                    _Result.Result = D_Bidding_CheckDeleteAccount(_ExistModel.AccID);
+                    if (!_Result.Result)
+                    {
+                        _Result.Message = "账户正被竞价使用！";
+                        return _Result;
+                    }
+                }
+
                 if (D_Editor_CheckDeleteAccount != null)
                 {
                     _Result.Result = D_Editor_CheckDeleteAccount(_ExistModel.AccID);
