@@ -922,7 +922,7 @@ namespace Pro.EditorQH360Enterprise
                 // The new process is started before Close. Close then exits this one through
                 // Window_Closing, which drops the per-user mutex. The new instance waits at its
                 // own login dialog, so its mutex check comes later.
-                System.Diagnostics.Process.Start(System.Windows.Forms.Application.ExecutablePath);//重启自己  
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(System.Windows.Forms.Application.ExecutablePath) { UseShellExecute = true });//重启自己  
                 Close();
             }
             catch (Exception ex)
@@ -957,8 +957,7 @@ namespace Pro.EditorQH360Enterprise
             System.Windows.Forms.ToolStripMenuItem exitItem = new System.Windows.Forms.ToolStripMenuItem();
             exitItem.Text = "彻底退出万众魔方";
             StreamResourceInfo resourceInfo = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Skins/system-close.ico", UriKind.Absolute));
-            // The icon is read from the application's resource pack. A missing resource throws,
-            // and SetupRun's catch then skips the timer and the permission checks that follow.
+            // The icon is read from the application's resource pack.
             exitItem.Image = System.Drawing.Image.FromStream(resourceInfo.Stream);
             exitItem.Click += new EventHandler(MenuItem_Exit_Click);
             notifyIconMenu.Items.Add(exitItem);
