@@ -46,7 +46,7 @@ namespace Enterprise.Tests
 
         public override void Dispose()
         {
-            foreach (EDataType _Type in new[] { EDataType.Idea, EDataType.Sublink, EDataType.Phone, EDataType.Windows })
+            foreach (EDataType _Type in new[] { EDataType.Idea, EDataType.Sublink, EDataType.Phone, EDataType.Windows, EDataType.Links })
             {
                 FilterManager.CloseAll(_Type);
             }
@@ -131,6 +131,21 @@ namespace Enterprise.Tests
             BWindows.Insert(this._Conn, Enumerable.Range(1, 5).Select(i => new MWindows() { UUID = 35800 + i, ID = 35900 + i, PlanUUID = 35001, GroupUUID = GroupOf(i), Title1 = "w" + i, Pause = PauseOf(i), Tag = ETagType.Default }).ToList());
             DataGridPager _Pager = this.Pager(BWindows.GridSelectIndexCommand, BWindows.GridLoadData, DataGridConfig.Windows.GridShowColumns, DataGridConfig.Windows.IndexColumn, DataGridConfig.Windows.DefaultSort);
             Assert.Equal(new[] { "w2", "w4" }, this.LoadFilterPage<MWindows>(_Pager, EDataType.Windows, JW_Windows.TableName, JW_Windows.Pause).Select(aRow => aRow.Title1));
+        }
+
+        [Fact]
+        public void LinksGrid_IndexesAndFiltersByPause()
+        {
+            TestRows.Insert(DalFactory.EditorDB.Links, this._Conn, Enumerable.Range(1, 5).Select(i => (object)new MLinks() { UUID = 35060 + i, ID = 35160 + i, PlanUUID = 35001, GroupUUID = GroupOf(i), Dece1 = "l" + i, Pause = PauseOf(i), Tag = ETagType.Default }).ToArray());
+            DataGridPager _Pager = this.Pager(BLinks.GridSelectIndexCommand, BLinks.GridLoadData, DataGridConfig.Links.GridShowColumns, DataGridConfig.Links.IndexColumn, DataGridConfig.Links.DefaultSort);
+            Assert.Equal(5, _Pager.LoadIndex(this._Key, FilterManager.GetFilterSql(EDataType.Links), null));
+            FilterManager.SetHeaderSearch(EDataType.Links, new MHeaderSearch()
+            {
+                SearchItems = new List<MHeaderSearchItem>() { new MHeaderSearchItem() { TableName = JW_Links.TableName, SearchName = JW_Links.Pause, SearchType = EDataType.Links, SearchSign = ESqlSearchSign.Equal, ValueList = new List<object>() { EPause.pause } } }
+            }, JW_Links.Pause, "");
+            Assert.Equal(2, _Pager.LoadIndex(this._Key, FilterManager.GetFilterSql(EDataType.Links), null));
+            // The rows themselves are read through hidden column names (BLinks.GetListUnion): only the index is checked
+            Assert.Equal(new long[] { 35062, 35064 }, _Pager.GetIndexAll());
         }
 
         [Fact]

@@ -200,5 +200,18 @@ namespace Editor.Domain.EditorDB
         public void SqlSetCause(object aValue) { this.Cause = MyConvert.ToStr(aValue); }
         public void SqlSetLastUpdateTime(object aValue) { this.LastUpdateTime = MyConvert.ToDateTime(aValue); }
         #endregion
+
+        /// <summary>
+        /// 表格中的选中标记（不是表的列）
+        /// </summary>
+        public bool ProSelected { get; set; }
+
+        /// <summary>
+        /// 取 aSource 的值（表格刷新时更新已显示的行）
+        /// </summary>
+        public void Copy(MLinks aSource)
+        {
+            Editor.Domain.Common.ModelCopy.CopyProperties(aSource, this);
+        }
     }
 }

@@ -125,6 +125,15 @@ namespace Editor.Application.Center
             public static List<string> ReportColumns = new List<string>();
         }
 
+        public static class Links
+        {
+            public static List<SqlSort> DefaultSort { get { return SortBy(JW_Links.TableName); } }
+            public static List<SqlColumn> GridShowColumns = new List<SqlColumn>();
+            public static SqlColumn IndexColumn = new SqlColumn(JW_Links.UUID, JW_Links.TableName);
+            public static List<string> UnionColumns = new List<string>(GroupUnion);
+            public static List<string> ReportColumns = new List<string>(Report);
+        }
+
         public static class Guides
         {
             public static List<SqlSort> DefaultSort { get { return SortBy(JW_Guides.TableName); } }

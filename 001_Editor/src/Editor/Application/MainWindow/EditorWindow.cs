@@ -77,7 +77,7 @@ namespace Editor.Application.MainWindow
             CenterGroup _Group = new CenterGroup();
             CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
             this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
-            // 关键词、创意、子链、电话、橱窗、长子链页（长子链页没有 Helper：表格不加载，见 README）
+            // 关键词、创意、子链、电话、橱窗、长子链页
             CenterKeyword _Keyword = new CenterKeyword();
             CenterKeywordHelper _KeywordHelper = new CenterKeywordHelper(_Keyword);
             this.AddCenter(EDataType.Keyword.GetAttachBinderData(), _Keyword, _KeywordHelper.ToDisplayCenter);
@@ -93,7 +93,9 @@ namespace Editor.Application.MainWindow
             CenterWindows _Windows = new CenterWindows();
             CenterWindowsHelper _WindowsHelper = new CenterWindowsHelper(_Windows);
             this.AddCenter(EDataType.Windows.GetAttachBinderData(), _Windows, _WindowsHelper.ToDisplayCenter);
-            this.AddCenter(EDataType.Links.GetAttachBinderData(), new CenterLinks(), aKey => { });
+            CenterLinks _Links = new CenterLinks();
+            CenterLinksHelper _LinksHelper = new CenterLinksHelper(_Links);
+            this.AddCenter(EDataType.Links.GetAttachBinderData(), _Links, _LinksHelper.ToDisplayCenter);
             // 组下的蹊径、列表、短蹊径、移动/PC短子链
             CenterGuides _Guides = new CenterGuides();
             CenterGuidesHelper _GuidesHelper = new CenterGuidesHelper(_Guides);

@@ -1,7 +1,7 @@
 namespace Editor.Application.Manager
 {
     /// <summary>
-    /// 橱窗页的热键编号（HotkeyManager 按编号读 Setting\Hotkey.json；编号即成员名）
+    /// 橱窗页与长子链页的热键编号（HotkeyManager 按编号读 Setting\Hotkey.json；编号即成员名）
     /// </summary>
     public static class HotKey
     {
