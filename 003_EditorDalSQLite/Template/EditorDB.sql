@@ -939,6 +939,16 @@ CREATE TABLE "JW_SublinkRpt" (
     PRIMARY KEY ("ID", "ReportDate", "DeviceType")
 );
 
+-- 其余各表的报告（表格加载按日期与设备汇总的列；报告下载不写它们）
+CREATE TABLE "JW_PhoneRpt" ("ID" INTEGER, "ReportDate" DATETIME, "DeviceType" INTEGER, "Click" INTEGER, "Cost" REAL, "Impression" INTEGER);
+CREATE TABLE "JW_WindowsRpt" ("ID" INTEGER, "ReportDate" DATETIME, "DeviceType" INTEGER, "Click" INTEGER, "Cost" REAL, "Impression" INTEGER);
+CREATE TABLE "JW_LinksRpt" ("ID" INTEGER, "ReportDate" DATETIME, "DeviceType" INTEGER, "Click" INTEGER, "Cost" REAL, "Impression" INTEGER);
+CREATE TABLE "JW_MobileShortSublinksRpt" ("ID" INTEGER, "ReportDate" DATETIME, "DeviceType" INTEGER, "Click" INTEGER, "Cost" REAL, "Impression" INTEGER);
+CREATE TABLE "JW_PCShortSublinksRpt" ("ID" INTEGER, "ReportDate" DATETIME, "DeviceType" INTEGER, "Click" INTEGER, "Cost" REAL, "Impression" INTEGER);
+CREATE TABLE "JW_GuidesRpt" ("ID" INTEGER, "ReportDate" DATETIME, "DeviceType" INTEGER, "Click" INTEGER, "Cost" REAL, "Impression" INTEGER);
+CREATE TABLE "JW_ShortGuidesRpt" ("ID" INTEGER, "ReportDate" DATETIME, "DeviceType" INTEGER, "Click" INTEGER, "Cost" REAL, "Impression" INTEGER);
+CREATE TABLE "JW_ListsRpt" ("ID" INTEGER, "ReportDate" DATETIME, "DeviceType" INTEGER, "Click" INTEGER, "Cost" REAL, "Impression" INTEGER);
+
 CREATE TABLE "JW_LogRpt" (
     "ReportDate" DATETIME PRIMARY KEY,
     "Status" INTEGER

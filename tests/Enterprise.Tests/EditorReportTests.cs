@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
+using Editor.Application.Manager;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.BLL.Report;
@@ -105,6 +106,28 @@ namespace Enterprise.Tests
 
             new BEditorReport(this.NewTask()).Download(this._Day1, this._Day1, true);
             Assert.Equal(9L, this.PlanFigures(this._Day1, this._Day1, EDeviceType.PC).RClick);
+        }
+
+        [Fact]
+        public void ReportFilterAfterDownload_PlanGridShowsFigures_WindowsGridLoadsItsRows()
+        {
+            Seed((this._Day1, "pc", 200, 5, 10));
+            BWindows.Insert(DalFactory.DBManager.DBConn.GetConn(this._Key), new List<MWindows>() { new MWindows() { UUID = 2, ID = 21, PlanUUID = 1, Title1 = "w", Tag = ETagType.Default } });
+            new BEditorReport(this.NewTask()).Download(this._Day1, this._Day1);
+
+            GridReportFilter _Filter = FilterManager.ReportFilter;
+            (_Filter.IsShowReport, _Filter.StartDate, _Filter.EndDate, _Filter.DeviceType) = (true, this._Day1, this._Day1, EDeviceType.All);
+            try
+            {
+                Assert.Equal(5L, ((MPlan)Assert.Single(BPlan.GridLoadData(this._Key, new List<long>() { 1 }, _Filter, null))).RClick);
+                // The windows' report read named a table the template lacked and gave no row
+                MWindows _Window = (MWindows)Assert.Single(BWindows.GridLoadData(this._Key, new List<long>() { 2 }, _Filter, null));
+                Assert.Equal(("w", 0L), (_Window.Title1, _Window.RClick));
+            }
+            finally
+            {
+                _Filter.IsShowReport = false;
+            }
         }
 
         [Fact]

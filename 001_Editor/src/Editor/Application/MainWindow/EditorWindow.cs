@@ -3,6 +3,7 @@ using Editor.Application.Command;
 using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.BLL.Factory;
+using Editor.BLL.Report;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Privonex.MainSDK.Models;
@@ -31,6 +32,22 @@ namespace Editor.Application.MainWindow
         /// </summary>
         private readonly List<Action<DBKey>> mDisplays = new List<Action<DBKey>>();
 
+        /// <summary>
+        /// 各页的报表列显示（是否显示）
+        /// </summary>
+        private readonly List<Action<bool>> mReportColumns = new List<Action<bool>>();
+
+        /// <summary>
+        /// 报表开关：日期范围与设备（关键词的平均排名列按设备显示）
+        /// </summary>
+        private readonly CheckBox mReport = new CheckBox() { Content = "报表", Margin = new Thickness(0, 0, 0, 4) };
+
+        private readonly DatePicker mReportStart = new DatePicker() { SelectedDate = FilterManager.ReportFilter.StartDate };
+
+        private readonly DatePicker mReportEnd = new DatePicker() { SelectedDate = FilterManager.ReportFilter.EndDate };
+
+        private readonly ComboBox mReportDevice = new ComboBox() { ItemsSource = Enum.GetValues(typeof(EDeviceType)), SelectedItem = FilterManager.ReportFilter.DeviceType, Margin = new Thickness(0, 0, 0, 4) };
+
         public EditorWindow()
         {
             Grid _Root = new Grid();
@@ -43,6 +60,15 @@ namespace Editor.Application.MainWindow
             _Download.Click += (a, e) => DownloadCommand.ShowDownloadSelect(MainManager.CurrentKey, Window.GetWindow(this));
             DockPanel.SetDock(_Download, Dock.Top);
             _Left.Children.Add(_Download);
+            foreach (Control _Control in new Control[] { this.mReport, this.mReportStart, this.mReportEnd, this.mReportDevice })
+            {
+                DockPanel.SetDock(_Control, Dock.Top);
+                _Left.Children.Add(_Control);
+            }
+            this.mReport.Click += (a, e) => this.ShowReport();
+            this.mReportStart.SelectedDateChanged += (a, e) => { if (this.mReport.IsChecked == true) this.ShowReport(); };
+            this.mReportEnd.SelectedDateChanged += (a, e) => { if (this.mReport.IsChecked == true) this.ShowReport(); };
+            this.mReportDevice.SelectionChanged += (a, e) => { if (this.mReport.IsChecked == true) this.ShowReport(); };
             _Left.Children.Add(this.mTree);
             _Root.Children.Add(_Left);
             Grid.SetColumn(this.mTabs, 1);
@@ -70,54 +96,88 @@ namespace Editor.Application.MainWindow
         {
             CenterAccount _Account = new CenterAccount();
             CenterAccountHelper _AccountHelper = new CenterAccountHelper(_Account);
-            this.AddCenter(EDataType.Account.GetAttachBinderData(), _Account, _AccountHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Account.GetAttachBinderData(), _Account, _AccountHelper.ToDisplayCenter, aShow => { });
             CenterPlan _Plan = new CenterPlan();
             CenterPlanHelper _PlanHelper = new CenterPlanHelper(_Plan);
-            this.AddCenter(EDataType.Plan.GetAttachBinderData(), _Plan, _PlanHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Plan.GetAttachBinderData(), _Plan, _PlanHelper.ToDisplayCenter, _PlanHelper.ShowReportColumn);
             CenterGroup _Group = new CenterGroup();
             CenterGroupHelper _GroupHelper = new CenterGroupHelper(_Group);
-            this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Group.GetAttachBinderData(), _Group, _GroupHelper.ToDisplayCenter, _GroupHelper.ShowReportColumn);
             // 关键词、创意、子链、电话、橱窗、长子链页
             CenterKeyword _Keyword = new CenterKeyword();
             CenterKeywordHelper _KeywordHelper = new CenterKeywordHelper(_Keyword);
-            this.AddCenter(EDataType.Keyword.GetAttachBinderData(), _Keyword, _KeywordHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Keyword.GetAttachBinderData(), _Keyword, _KeywordHelper.ToDisplayCenter, aShow => _KeywordHelper.ShowReportColumn(aShow, FilterManager.ReportFilter.DeviceType));
             CenterIdea _Idea = new CenterIdea();
             CenterIdeaHelper _IdeaHelper = new CenterIdeaHelper(_Idea);
-            this.AddCenter(EDataType.Idea.GetAttachBinderData(), _Idea, _IdeaHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Idea.GetAttachBinderData(), _Idea, _IdeaHelper.ToDisplayCenter, _IdeaHelper.ShowReportColumn);
             CenterSublink _Sublink = new CenterSublink();
             CenterSublinkHelper _SublinkHelper = new CenterSublinkHelper(_Sublink);
-            this.AddCenter(EDataType.Sublink.GetAttachBinderData(), _Sublink, _SublinkHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Sublink.GetAttachBinderData(), _Sublink, _SublinkHelper.ToDisplayCenter, _SublinkHelper.ShowReportColumn);
             CenterPhone _Phone = new CenterPhone();
             CenterPhoneHelper _PhoneHelper = new CenterPhoneHelper(_Phone);
-            this.AddCenter(EDataType.Phone.GetAttachBinderData(), _Phone, _PhoneHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Phone.GetAttachBinderData(), _Phone, _PhoneHelper.ToDisplayCenter, _PhoneHelper.ShowReportColumn);
             CenterWindows _Windows = new CenterWindows();
             CenterWindowsHelper _WindowsHelper = new CenterWindowsHelper(_Windows);
-            this.AddCenter(EDataType.Windows.GetAttachBinderData(), _Windows, _WindowsHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Windows.GetAttachBinderData(), _Windows, _WindowsHelper.ToDisplayCenter, _WindowsHelper.ShowReportColumn);
             CenterLinks _Links = new CenterLinks();
             CenterLinksHelper _LinksHelper = new CenterLinksHelper(_Links);
-            this.AddCenter(EDataType.Links.GetAttachBinderData(), _Links, _LinksHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Links.GetAttachBinderData(), _Links, _LinksHelper.ToDisplayCenter, _LinksHelper.ShowReportColumn);
             // 组下的蹊径、列表、短蹊径、移动/PC短子链
             CenterGuides _Guides = new CenterGuides();
             CenterGuidesHelper _GuidesHelper = new CenterGuidesHelper(_Guides);
-            this.AddCenter(EDataType.Guides.GetAttachBinderData(), _Guides, _GuidesHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Guides.GetAttachBinderData(), _Guides, _GuidesHelper.ToDisplayCenter, _GuidesHelper.ShowReportColumn);
             CenterLists _Lists = new CenterLists();
             CenterListsHelper _ListsHelper = new CenterListsHelper(_Lists);
-            this.AddCenter(EDataType.Lists.GetAttachBinderData(), _Lists, _ListsHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.Lists.GetAttachBinderData(), _Lists, _ListsHelper.ToDisplayCenter, _ListsHelper.ShowReportColumn);
             CenterMobileShortSublinks _MobileShortSublinks = new CenterMobileShortSublinks();
             CenterMobileShortSublinksHelper _MobileShortSublinksHelper = new CenterMobileShortSublinksHelper(_MobileShortSublinks);
-            this.AddCenter(EDataType.MobileShortSublinks.GetAttachBinderData(), _MobileShortSublinks, _MobileShortSublinksHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.MobileShortSublinks.GetAttachBinderData(), _MobileShortSublinks, _MobileShortSublinksHelper.ToDisplayCenter, _MobileShortSublinksHelper.ShowReportColumn);
             CenterPCShortSublinks _PCShortSublinks = new CenterPCShortSublinks();
             CenterPCShortSublinksHelper _PCShortSublinksHelper = new CenterPCShortSublinksHelper(_PCShortSublinks);
-            this.AddCenter(EDataType.PCShortSublinks.GetAttachBinderData(), _PCShortSublinks, _PCShortSublinksHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.PCShortSublinks.GetAttachBinderData(), _PCShortSublinks, _PCShortSublinksHelper.ToDisplayCenter, _PCShortSublinksHelper.ShowReportColumn);
             CenterShortGuides _ShortGuides = new CenterShortGuides();
             CenterShortGuidesHelper _ShortGuidesHelper = new CenterShortGuidesHelper(_ShortGuides);
-            this.AddCenter(EDataType.ShortGuides.GetAttachBinderData(), _ShortGuides, _ShortGuidesHelper.ToDisplayCenter);
+            this.AddCenter(EDataType.ShortGuides.GetAttachBinderData(), _ShortGuides, _ShortGuidesHelper.ToDisplayCenter, _ShortGuidesHelper.ShowReportColumn);
         }
 
-        private void AddCenter(string aHeader, UIElement aControl, Action<DBKey> aDisplay)
+        private void AddCenter(string aHeader, UIElement aControl, Action<DBKey> aDisplay, Action<bool> aReportColumn)
         {
             this.mTabs.Items.Add(new TabItem() { Header = aHeader, Content = aControl });
             this.mDisplays.Add(aDisplay);
+            this.mReportColumns.Add(aReportColumn);
+        }
+
+        /// <summary>
+        /// 报表开关：选中时在后台按日期范围下载当前账户的报表（BEditorReport），设置报表过滤，
+        /// 各页显示（或隐藏）报表列并重新显示
+        /// </summary>
+        private void ShowReport()
+        {
+            DBKey _Key = MainManager.CurrentKey;
+            bool _Show = this.mReport.IsChecked == true && _Key != null;
+            DateTime _Start = this.mReportStart.SelectedDate ?? DateTime.Today;
+            DateTime _End = this.mReportEnd.SelectedDate ?? DateTime.Today;
+            EDeviceType _Device = this.mReportDevice.SelectedItem is EDeviceType ? (EDeviceType)this.mReportDevice.SelectedItem : EDeviceType.All;
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    if (_Show)
+                    {
+                        new BEditorReport(new TaskCommand() { Key = _Key }).Download(_Start, _End);
+                    }
+                    FilterManager.ReportFilter.StartDate = _Start;
+                    FilterManager.ReportFilter.EndDate = _End;
+                    FilterManager.ReportFilter.DeviceType = _Device;
+                    FilterManager.ReportFilter.IsShowReport = _Show;
+                    this.mReportColumns.ForEach(aShowColumn => aShowColumn(_Show));
+                    MainManager.ToDisplayCenter(_Key);
+                }
+                catch (Exception ex)
+                {
+                    EditorLogger.Logger.Print.Error(ex);
+                }
+            });
         }
 
         private void EditorWindow_Loaded(object sender, RoutedEventArgs e)
