@@ -75,6 +75,8 @@ namespace Editor.Application.MainWindow
             _Root.Children.Add(this.mTabs);
             this.Content = _Root;
 
+            // 各页的 Helper 在构建时按快捷键设置绑定，设置须先读入
+            HotkeyManager.LoadConfig("");
             this.AddCenters();
             this.mAccounts.SelectionChanged += this.Accounts_SelectionChanged;
             this.Loaded += this.EditorWindow_Loaded;
@@ -184,7 +186,6 @@ namespace Editor.Application.MainWindow
         {
             try
             {
-                HotkeyManager.LoadConfig("");
                 if (MainManager.Accounts.Count == 0 && AccountManager.GetAccountList != null)
                 {
                     MainManager.F_Editor_AddAccount(AccountManager.GetAccountList());

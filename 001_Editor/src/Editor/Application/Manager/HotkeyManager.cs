@@ -27,13 +27,18 @@ namespace Editor.Application.Manager
         private static Dictionary<string, HotkeyModel> mHotkeys = new Dictionary<string, HotkeyModel>();
 
         /// <summary>
-        /// 读取快捷键设置文件（编号 → 键与修饰键的 JSON）；空路径为 EditorSettingFilePath\Hotkey.json
+        /// 读取快捷键设置文件（编号 → 键与修饰键的 JSON）；空路径为 EditorSettingFilePath\Hotkey.json，
+        /// 用户没有该文件时为程序带的 Setting\Hotkey.json
         /// </summary>
         public static void LoadConfig(string aFile)
         {
             try
             {
                 string _File = string.IsNullOrEmpty(aFile) ? Path.Combine(EditorConfig.EditorSettingFilePath, "Hotkey.json") : aFile;
+                if (string.IsNullOrEmpty(aFile) && !File.Exists(_File))
+                {
+                    _File = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Setting", "Hotkey.json");
+                }
                 if (File.Exists(_File))
                 {
                     mHotkeys = JsonHelper.Deserialize<Dictionary<string, HotkeyModel>>(File.ReadAllText(_File, Encoding.UTF8)) ?? new Dictionary<string, HotkeyModel>();
