@@ -184,5 +184,17 @@ namespace Enterprise.Tests
             Assert.Equal((byte)3, _File.FileStatus);
             Assert.False(Directory.Exists(ReportFileCreate.ReportFolder));
         }
+
+        [Fact]
+        public void CreateReport_DownloadRefused_EndsTheFileFailed()
+        {
+            this.SignIn();
+            AccountData _Data = AccountStore.Load(27001);
+            _Data.accessToken = "revoked";
+            AccountStore.Save(_Data);
+            TaskMate _Mate = new TaskMate() { TaskUuid = Guid.NewGuid().ToString("N"), TaskReportConfig = Config(27001, this._Start, this._Start.AddDays(6), FileExtension.xlsx) };
+            Assert.False(new ReportFileCreate(new TaskCommand()).Create(_Mate));
+            Assert.Equal((byte)3, Assert.Single(Files(27001)).FileStatus);
+        }
     }
 }

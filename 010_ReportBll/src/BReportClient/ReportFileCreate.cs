@@ -9,6 +9,7 @@ using Editor.Domain.Config;
 using Report.Bll.BReportFactory.OptimizeReport;
 using Report.Bll.Log;
 using Pro.Common;
+using Pro.QH360API.Common;
 using Report.Bll.PlanReport;
 using Report.Bll.ReportDB;
 using Report.Bll.ReportDownload.Report;
@@ -79,11 +80,18 @@ namespace Report.Bll.BReportClient
                 //下载报告：本期与对比期的账户、计划报告
                 TaskCommand _Download = mTask ?? new TaskCommand();
                 _Download.Key = new DBKey() { DBType = Model.CommEnum.EDBType.Report, Key = _Config.AccountID.ToString() };
+                //下载失败（平台拒绝调用）时报告失败；没有数据的日子不算失败
+                bool _Failed = false;
+                Func<IReportManager, IReportManager> _Heard = aManager =>
+                {
+                    aManager.APIFailureCallBack += (aResult, aType, aFlag) => { if (aResult.Status != ResultStatus.Success) _Failed = true; };
+                    return aManager;
+                };
                 List<Action> _Missions = new List<Action>()
                 {
-                    () => new AccountReportManager(_Download).StartMission(_Config.CurrentStartDate, _Config.CurrentEndDate),
-                    () => new AccountReportManager(_Download).StartMission(_Config.RelativeStartDate, _Config.RelativeEndDate),
-                    () => new PlanReportManager(_Download).StartMission(_Config.CurrentStartDate, _Config.CurrentEndDate),
+                    () => _Heard(new AccountReportManager(_Download)).StartMission(_Config.CurrentStartDate, _Config.CurrentEndDate),
+                    () => _Heard(new AccountReportManager(_Download)).StartMission(_Config.RelativeStartDate, _Config.RelativeEndDate),
+                    () => _Heard(new PlanReportManager(_Download)).StartMission(_Config.CurrentStartDate, _Config.CurrentEndDate),
                 };
                 for (int i = 0; i < _Missions.Count; i++)
                 {
@@ -93,6 +101,11 @@ namespace Report.Bll.BReportClient
                     }
                     _Missions[i]();
                     _Download.ReportValue(i + 1, _Missions.Count + 1, _Config);
+                }
+                if (_Failed)
+                {
+                    BllLog.Bll.Print.Error("生成报告失败：报告下载失败");
+                    return false;
                 }
 
                 //写出报告文件
