@@ -151,6 +151,19 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void QuerywordReport_RangeRunTwice_KeepsOneRowPerDeviceAndWord()
+        {
+            DateTime _Day1 = DateTime.Today.AddDays(-5);
+            Seed((_Day1, "pc", 100, 1, 1), (_Day1.AddDays(1), "mobile", 100, 2, 2));
+
+            new QuerywordReportManager(NewTask()).StartMission(_Day1, _Day1.AddDays(1));
+            new QuerywordReportManager(NewTask()).StartMission(_Day1, _Day1.AddDays(1));
+
+            Assert.Equal(new[] { ((long)DeviceType.PC, 1L), ((long)DeviceType.Mobile, 2L) },
+                BReport<MQueryword>.GetList(this._Key, null, null, null).OrderBy(aRow => aRow.RType).Select(aRow => (aRow.RType, aRow.RClick)));
+        }
+
+        [Fact]
         public void KeywordReport_StartMission_StoresPcAndMobileApart()
         {
             DateTime _Day1 = DateTime.Today.AddDays(-5);

@@ -476,8 +476,8 @@ namespace Report.Bll.ReportDownload.Report
             {
                 dic = new Dictionary<DateTime, DateTime>();
 
-                // Only rows with the PC type are matched, using the same numeric value that
-                // GetModel stores in RType.
+                // The stored-range check matches rows with the PC type, using the same numeric
+                // value that GetModel stores in RType.
                 DeviceType aType = DeviceType.PC;
 
                 string delSql = "delete FROM queryword where (Rtype=@RType"
@@ -491,9 +491,13 @@ namespace Report.Bll.ReportDownload.Report
                 // This connection is used outside the write lock and outside the download
                 // transaction.
                 System.Data.Common.DbConnection conn = BLLFactory.DBManager.DbCon.GetConn(_DBKey);
-                System.Data.Common.DbCommand cmd1 = BLLFactory.Queryword.GetCustomCommand(conn, delSql, null);
-                SetQueryParameters(cmd1, aType, aStartDate, aEndDate);
-                BLLFactory.Queryword.ExecuteNonQuery(cmd1);
+                // The range's rows of both devices are cleared, so a repeated range is stored once.
+                foreach (DeviceType _Type in new DeviceType[] { DeviceType.PC, DeviceType.Mobile })
+                {
+                    System.Data.Common.DbCommand cmd1 = BLLFactory.Queryword.GetCustomCommand(conn, delSql, null);
+                    SetQueryParameters(cmd1, _Type, aStartDate, aEndDate);
+                    BLLFactory.Queryword.ExecuteNonQuery(cmd1);
+                }
                 //++执行脚本
                 System.Data.Common.DbCommand cmd2 = BLLFactory.Queryword.GetCustomCommand(conn, querySql, null);
                 SetQueryParameters(cmd2, aType, aStartDate, aEndDate);
