@@ -124,6 +124,21 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void IdeaReport_TodayIsKeptUnderThePlaceholderAndReplacedOnNextRun()
+        {
+            FigureItem _Today = Figure(DateTime.Today, "pc", 1);
+            _Today.creativeId = 31;
+            SeedFigures(_Today);
+            new IdeaReportDownload(NewTask()).StartMission(DateTime.Today, DateTime.Today);
+            _Today.clicks = 7;
+            SeedFigures(_Today);
+            new IdeaReportDownload(NewTask()).StartMission(DateTime.Today, DateTime.Today);
+
+            MIdeaRpt _Row = Assert.Single(BReport<MIdeaRpt>.GetList(this._Key, null, null, null));
+            Assert.Equal((new DateTime(2000, 1, 1), 7L), (_Row.RDate, _Row.RClick));
+        }
+
+        [Fact]
         public void PlanReport_ReachesBackNinetyDaysAtMost()
         {
             DateTime _Oldest = DateTime.Today.AddDays(-89);

@@ -591,7 +591,8 @@ namespace Report.Bll.ReportDownload
                     PlanName = creativeItem.campaignName,
                     GroupID = creativeItem.groupId,
                     GroupName = creativeItem.groupName,
-                    RDate = creativeItem.date,
+                    //当天数据存于 2000-01-01（与计划报告相同），下次下载时清除
+                    RDate = creativeItem.date.Date == DateTime.Now.Date ? Pro.Common.MyConvert.ToDateTime("2000-01-01") : creativeItem.date,
                     RType = (short)deviceType,
                     RCost = MyConvert.ToDouble(creativeItem.totalCost.ToString("0.0000")),
                     RImpression = creativeItem.views,
