@@ -7,8 +7,9 @@ namespace Report.MainReport.Model.Export
     /// Entries are built with nameof on EntityExport members, so renaming a member updates the
     /// list, and deleting one stops the build instead of leaving a stale column name. A new column
     /// must therefore exist as a member of EntityExport before it can be listed here. Most lists
-    /// start with AccountName then Total. CompareAccountRpt puts Total first and places each metric
-    /// directly before its _Compare twin, for example Cost then Cost_Compare, so the two accounts'
+    /// start with AccountName then Total. CompareAccountRpt follows the order in which
+    /// AccountReports.GetContentData writes a row (the grid's columns) and places each metric
+    /// directly before its _Compare twin, for example Cost then Cost_Compare, so the two ranges'
     /// values sit side by side. Adding a metric to that list means adding both members as a pair to
     /// keep that alternation.
     /// </summary>
@@ -173,17 +174,17 @@ namespace Report.MainReport.Model.Export
         /// </summary>
         public static readonly List<string> CompareAccountRpt = new List<string>()
         {
-            nameof(EntityExport.Total),
             nameof(EntityExport.AccountName),
+            nameof(EntityExport.Total),
             nameof(EntityExport.AccountName_Compare),
-            nameof(EntityExport.Cost),
-            nameof(EntityExport.Cost_Compare),
-            nameof(EntityExport.Click),
-            nameof(EntityExport.Click_Compare),
             nameof(EntityExport.Showed),
             nameof(EntityExport.Showed_Compare),
+            nameof(EntityExport.Click),
+            nameof(EntityExport.Click_Compare),
             nameof(EntityExport.Filter),
             nameof(EntityExport.Filter_Compare),
+            nameof(EntityExport.Cost),
+            nameof(EntityExport.Cost_Compare),
             nameof(EntityExport.LocalWonRatio),
             nameof(EntityExport.LocalWonRatio_Compare)
         };
