@@ -124,6 +124,21 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void IdeaReport_TodayIsKeptUnderThePlaceholderAndReplacedOnNextRun()
+        {
+            FigureItem _Today = Figure(DateTime.Today, "pc", 1);
+            _Today.creativeId = 31;
+            SeedFigures(_Today);
+            new IdeaReportDownload(NewTask()).StartMission(DateTime.Today, DateTime.Today);
+            _Today.clicks = 7;
+            SeedFigures(_Today);
+            new IdeaReportDownload(NewTask()).StartMission(DateTime.Today, DateTime.Today);
+
+            MIdeaRpt _Row = Assert.Single(BReport<MIdeaRpt>.GetList(this._Key, null, null, null));
+            Assert.Equal((new DateTime(2000, 1, 1), 7L), (_Row.RDate, _Row.RClick));
+        }
+
+        [Fact]
         public void PlanReport_ReachesBackNinetyDaysAtMost()
         {
             DateTime _Oldest = DateTime.Today.AddDays(-89);
@@ -148,6 +163,19 @@ namespace Enterprise.Tests
 
             MSingleQueryword _Row = Assert.Single(BReport<MSingleQueryword>.GetList(this._Key, null, null, null));
             Assert.Equal(("q", "w", _Day1, 1L), (_Row.Queryword, _Row.Keyword, _Row.RDate, _Row.RClick));
+        }
+
+        [Fact]
+        public void QuerywordReport_RangeRunTwice_KeepsOneRowPerDeviceAndWord()
+        {
+            DateTime _Day1 = DateTime.Today.AddDays(-5);
+            Seed((_Day1, "pc", 100, 1, 1), (_Day1.AddDays(1), "mobile", 100, 2, 2));
+
+            new QuerywordReportManager(NewTask()).StartMission(_Day1, _Day1.AddDays(1));
+            new QuerywordReportManager(NewTask()).StartMission(_Day1, _Day1.AddDays(1));
+
+            Assert.Equal(new[] { ((long)DeviceType.PC, 1L), ((long)DeviceType.Mobile, 2L) },
+                BReport<MQueryword>.GetList(this._Key, null, null, null).OrderBy(aRow => aRow.RType).Select(aRow => (aRow.RType, aRow.RClick)));
         }
 
         [Fact]
