@@ -226,6 +226,21 @@ namespace Enterprise.Tests
             Assert.Equal(1010, _Status.ErrorCode);
         }
     
+        [Fact]
+        public void PlanActionPanel_PasteOfACopiedPlanAddsItWithItsGroupsAsNew()
+        {
+            this.InsertGroupWithPhones(1, 10);
+            Editor.Application.Operate.ActionPanel.PlanActionWork _Work = new Editor.Application.Operate.ActionPanel.PlanActionWork();
+            _Work.Copy(new List<long>() { 1 }, CopyCutPasteType.Copy);
+
+            Assert.True(_Work.Paste(new TaskCommand() { Key = this._Key }, new List<long>()));
+
+            MPlan _Copy = Assert.Single(BPlan.GetList(this._Conn, (List<SqlWhere>)null, null, null), aPlan => aPlan.UUID > 2);
+            Assert.Equal(("p1", ETagType.Add), (_Copy.Name, _Copy.Tag));
+            Assert.Equal(ETagType.Add, BGroup.GetList(this._Conn, null, null, null).Single(aGroup => aGroup.PlanUUID == _Copy.UUID).Tag);
+            Assert.Equal(ETagType.Default, BGroup.GetByIndex(this._Conn, 10).Tag);
+        }
+
         private void InsertGroupWithPhones(long aPlanUUID, long aGroupUUID, params MPhone[] aPhones)
         {
             MGroup _Group = new MGroup() { UUID = aGroupUUID, PlanUUID = aPlanUUID, Name = "g", Repeat = "g", Tag = ETagType.Default };
