@@ -186,18 +186,23 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ShortGuidesEditPanel_WritesTheChosenDescriptionToChosenRows()
+        public void ShortGuidesEditPanel_WritesAColumnThatUploadSendsAndRestoreUndoes()
         {
             DBKey _Key = this.NewAccount(36022);
             System.Data.Common.DbConnection _Conn = Parents(_Key);
             TestRows.Insert(DalFactory.EditorDB.ShortGuides, _Conn,
-                new MShortGuides() { UUID = 61, ID = 36161, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, DescriptionAppend = "old" },
-                new MShortGuides() { UUID = 62, ID = 36162, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, DescriptionAppend = "old" });
+                new MShortGuides() { UUID = 61, ID = 36161, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Title1 = "old", Title1Bak = "old" },
+                new MShortGuides() { UUID = 62, ID = 36162, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Title1 = "old", Title1Bak = "old" });
             ShortGuidesEditWork _Work = new ShortGuidesEditWork();
 
-            Assert.True(_Work.EditText(new TaskCommand() { Key = _Key }, new List<long>() { 61 }, JW_ShortGuides.DescriptionAppend, "new"));
-            Assert.Equal("new", _Work.Load(_Key, 61).Texts[JW_ShortGuides.DescriptionAppend]);
-            Assert.Equal("old", _Work.Load(_Key, 62).Texts[JW_ShortGuides.DescriptionAppend]);
+            Assert.True(_Work.EditText(new TaskCommand() { Key = _Key }, new List<long>() { 61 }, JW_ShortGuides.Title1, "new"));
+            Assert.Equal("new", _Work.Load(_Key, 61).Texts[JW_ShortGuides.Title1]);
+            Assert.Equal("old", _Work.Load(_Key, 62).Texts[JW_ShortGuides.Title1]);
+            MShortGuides _Row = BShortGuides.GetByIndex(_Conn, 61);
+            Assert.Equal(("new", ETagType.Update), (BShortGuides.ConvertToAPIModel(_Row)[0].title, _Row.Tag));
+
+            Assert.True(BShortGuides.Restore(new TaskCommand(), _Key, new List<long>() { 61 }));
+            Assert.Equal("old", _Work.Load(_Key, 61).Texts[JW_ShortGuides.Title1]);
         }
 
         [Fact]

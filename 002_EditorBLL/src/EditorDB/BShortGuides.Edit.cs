@@ -97,6 +97,47 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
+        /// 默认表头编辑：选中各行的一列（标题、文字、链接，有备份列、上传所发的列）改为 aData，逐批由 BShortGuides.4 的
+        /// EditDefaultTaskState 校验、标为修改；有一批失败或取消时全部回滚
+        /// </summary>
+        public static bool EditColumn(TaskCommand aComm, DBKey aKey, List<long> aSelectedUuid, string aData, string aColumn)
+        {
+            DBHelper _DBHelper = new DBHelper(aKey);
+            _DBHelper.BeginTransaction();
+            TreeEditStatusFactory _TreeStatus = new TreeEditStatusFactory(aKey);
+            try
+            {
+                if (aComm.IsCancel) { return false; }
+                EditDefaultTaskState _State = new EditDefaultTaskState()
+                {
+                    _UpdateColumns = new List<string>() { aColumn, JW_ShortGuides.LocalStatus, JW_ShortGuides.Tag, JW_ShortGuides.LastUpdateTime },
+                    _UpdateTime = DateTime.Now,
+                    _TaskTotalCount = aSelectedUuid.Count,
+                    Context = new EditDefaultContext() { aComm = aComm, _DBHelper = _DBHelper, aKey = aKey, aColumn = aColumn, aData = aData, _TreeStatus = _TreeStatus }
+                };
+                System.Threading.Tasks.Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, Editor.Domain.Config.EditorConfig.TaskCount), _State.RunUpdate);
+                if (aComm.IsCancel || !_State._TaskResult)
+                {
+                    _DBHelper.Rollback();
+                    return false;
+                }
+                _DBHelper.Commit();
+                _TreeStatus.Commit();
+                return true;
+            }
+            catch (Exception e)
+            {
+                _DBHelper.Rollback();
+                Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
+                return false;
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+            }
+        }
+
+        /// <summary>
         /// 默认表头编辑一批的共用状态（BShortGuides.4）
         /// </summary>
         private sealed class EditDefaultContext

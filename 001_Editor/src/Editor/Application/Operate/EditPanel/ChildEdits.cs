@@ -230,12 +230,13 @@ namespace Editor.Application.Operate.EditPanel
     }
 
     /// <summary>
-    /// 短蹊径的编辑：BShortGuides.EditDefault（它改的追加、联南、扩展描述与级别）、EditPause
+    /// 短蹊径的编辑：BShortGuides.EditColumn（标题 1-4 与各组的文字、链接：有备份列、上传所发的列）、EditPause
     /// </summary>
     public class ShortGuidesEditWork : ChildEditWork
     {
         public ShortGuidesEditWork()
-            : base(new List<string>() { JW_ShortGuides.DescriptionAppend, JW_ShortGuides.DescriptionLiannan, JW_ShortGuides.DescriptionExtension, JW_ShortGuides.Level }, (aKey, aUUID) => ByIndex(aKey, aUUID, (aConn, aIndex) => BShortGuides.GetByIndex(aConn, aIndex)), BShortGuides.EditDefault, BShortGuides.EditPause)
+            : base(Numbered("Title{0}", 4).Concat(Enumerable.Range(1, 4).SelectMany(aGroup => Numbered("Text" + aGroup + "{0}", 4).Concat(Numbered("Url" + aGroup + "{0}", 4)))).ToList(),
+                  (aKey, aUUID) => ByIndex(aKey, aUUID, (aConn, aIndex) => BShortGuides.GetByIndex(aConn, aIndex)), BShortGuides.EditColumn, BShortGuides.EditPause)
         {
         }
     }
