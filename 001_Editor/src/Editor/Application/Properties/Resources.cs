@@ -20,5 +20,7 @@ namespace Editor.Application.Properties
         internal static string SaveSuccess { get { return "保存成功"; } }
 
         internal static string SaveFailed { get { return "保存失败"; } }
+
+        internal static string ExportFailed { get { return "导出失败"; } }
     }
 }

@@ -5,6 +5,7 @@ using Editor.BLL.ImportExport.Export;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Pro.Common;
+using Pro.ExControls.Windows;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -152,29 +153,34 @@ namespace Editor.Application.Operate.ActionPanel
             Editor.Domain.Common.Export.ExportSelectModel _Data = new Editor.Domain.Common.Export.ExportSelectModel() { ExportType = EExportSelectType.Basic };
             Task.Run(() =>
             {
+                bool _Result = false;
                 try
                 {
                     TaskCommand _Task = new TaskCommand() { Key = _Key };
                     switch (_DataType)
                     {
-                        case EDataType.Plan: new PlanExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Group: new GroupExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Keyword: new KeywordExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Idea: new IdeaExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Sublink: new SublinkExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Phone: new PhoneExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Windows: new WindowsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Links: new LinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Guides: new GuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Lists: new ListsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.ShortGuides: new ShortGuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.MobileShortSublinks: new MobileShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.PCShortSublinks: new PCShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Plan: _Result = new PlanExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Group: _Result = new GroupExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Keyword: _Result = new KeywordExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Idea: _Result = new IdeaExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Sublink: _Result = new SublinkExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Phone: _Result = new PhoneExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Windows: _Result = new WindowsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Links: _Result = new LinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Guides: _Result = new GuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Lists: _Result = new ListsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.ShortGuides: _Result = new ShortGuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.MobileShortSublinks: _Result = new MobileShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.PCShortSublinks: _Result = new PCShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
                     }
                 }
                 catch (Exception ex)
                 {
                     EditorLogger.Logger.Print.Error(ex);
+                }
+                if (!_Result)
+                {
+                    MessageDialog.Show(Properties.Resources.ExportFailed, Properties.Resources.Message, MessageBoxButton.OK);
                 }
             });
         }
@@ -194,16 +200,17 @@ namespace Editor.Application.Operate.ActionPanel
         }
 
         /// <summary>
-        /// 在后台对选中行做 aWork（操作栏与编辑栏共用），期间停用控件，完成后各页重新显示该账户
+        /// 在后台对选中行做 aWork（操作栏与编辑栏共用），期间停用控件，完成后各页重新显示该账户；失败或被拒时提示保存失败
         /// </summary>
         internal static void RunAndRedisplay(UIElement aControl, DBKey aKey, List<long> aSelected, Func<TaskCommand, List<long>, bool> aWork)
         {
             aControl.IsEnabled = false;
             Task.Run(() =>
             {
+                bool _Result = false;
                 try
                 {
-                    aWork(new TaskCommand() { Key = aKey }, aSelected);
+                    _Result = aWork(new TaskCommand() { Key = aKey }, aSelected);
                     MainManager.ToDisplayCenter(aKey);
                 }
                 catch (Exception ex)
@@ -211,6 +218,10 @@ namespace Editor.Application.Operate.ActionPanel
                     EditorLogger.Logger.Print.Error(ex);
                 }
                 InvokeHelper.Invoke(aControl, () => aControl.IsEnabled = true);
+                if (!_Result)
+                {
+                    MessageDialog.Show(Properties.Resources.SaveFailed, Properties.Resources.Message, MessageBoxButton.OK);
+                }
             });
         }
     }
