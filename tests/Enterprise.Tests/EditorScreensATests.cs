@@ -149,6 +149,25 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void IdeaActionPanel_TrackUrlAddsTheTemplatesParametersToTheChosenColumnOfChosenRows()
+        {
+            BIdea.Insert(this._Conn, new List<MIdea>()
+            {
+                new MIdea() { UUID = 35401, ID = 35501, PlanUUID = 35001, GroupUUID = 35011, VisitUrl = "http://a.com/x?p=1", MobileVisitUrl = "http://m.a.com/x", Tag = ETagType.Default },
+                new MIdea() { UUID = 35402, ID = 35502, PlanUUID = 35001, GroupUUID = 35011, VisitUrl = "http://a.com/y", Tag = ETagType.Default },
+            });
+            MConditionTemplate _Template = new MConditionTemplate() { IsTransCode = true };
+            _Template.URLModel.URLOpt = EURLEditOpt.Append;
+            _Template.URLModel.Coloums = new List<string>() { JW_Idea.VisitUrl };
+            _Template.Conditionitems.Add(new MConditionItem() { ParameterName = "src", ParameterValue = "a b", ParameterType = new MConditionType() { SpellType = ETrackSpellType.Custom } });
+
+            Assert.True(new IdeaActionWork().RunTrackURL(new TaskCommand() { Key = this._Key }, new List<long>() { 35401 }, _Template));
+            MIdea _Row = BIdea.GetByIndex(this._Conn, 35401);
+            Assert.Equal(("http://a.com/x?p=1&src=a+b", "http://m.a.com/x", ETagType.Update), (_Row.VisitUrl, _Row.MobileVisitUrl, _Row.Tag));
+            Assert.Equal("http://a.com/y", BIdea.GetByIndex(this._Conn, 35402).VisitUrl);
+        }
+
+        [Fact]
         public void IdeaSublinkWindowsLinksEditPanels_WriteTheirTextToChosenRows()
         {
             BIdea.Insert(this._Conn, new List<MIdea>() { new MIdea() { UUID = 35401, ID = 35501, PlanUUID = 35001, GroupUUID = 35011, Title = "old title", Tag = ETagType.Default } });

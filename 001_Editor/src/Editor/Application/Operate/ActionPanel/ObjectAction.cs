@@ -1,6 +1,7 @@
 using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.Application.Online.Upload;
+using Editor.Application.Operate.Advanced;
 using Editor.BLL.ImportExport.Export;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
@@ -8,6 +9,7 @@ using Pro.Common;
 using Pro.ExControls.Windows;
 using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -35,10 +37,12 @@ namespace Editor.Application.Operate.ActionPanel
 
         public Button Button_Export { get; } = NewButton("导出");
 
+        public Button Button_TrackUrl { get; } = NewButton("追踪URL");
+
         public ObjectAction()
         {
             StackPanel _Panel = new StackPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 4, 0, 4) };
-            foreach (Button _Button in new Button[] { this.Button_Copy, this.Button_Cut, this.Button_Paste, this.Button_Delete, this.Button_DeleteReAdd, this.Button_Restore, this.Button_Upload, this.Button_Export })
+            foreach (Button _Button in new Button[] { this.Button_Copy, this.Button_Cut, this.Button_Paste, this.Button_Delete, this.Button_DeleteReAdd, this.Button_Restore, this.Button_Upload, this.Button_Export, this.Button_TrackUrl })
             {
                 _Panel.Children.Add(_Button);
             }
@@ -87,6 +91,8 @@ namespace Editor.Application.Operate.ActionPanel
             this.mControl.Button_Restore.Click += (a, e) => this.Restore();
             this.mControl.Button_Upload.Click += (a, e) => this.DirectUpload(false);
             this.mControl.Button_Export.Click += (a, e) => this.DirectExport();
+            this.mControl.Button_TrackUrl.Visibility = aWork.TrackURL == null ? Visibility.Collapsed : Visibility.Visible;
+            this.mControl.Button_TrackUrl.Click += (a, e) => this.DirectTrackUrl();
         }
 
         public void DirectCopy()
@@ -185,6 +191,28 @@ namespace Editor.Application.Operate.ActionPanel
             });
         }
 
+        /// <summary>
+        /// 追踪URL：为该对象打开追踪URL窗口（SetTrackUrl），确定后在后台用窗口的模板对选中行做对象 B 类的 TrackURL
+        /// </summary>
+        public void DirectTrackUrl()
+        {
+            if (this.mWork.TrackURL == null || this.Selected().Count == 0)
+            {
+                return;
+            }
+            SetTrackUrl _Window = SetTrackUrl.GetInstance();
+            if (_Window == null)
+            {
+                return;
+            }
+            _Window.ToShowDialog(this.mWork.DataType);
+            if (_Window.ReturnResult)
+            {
+                MConditionTemplate _Template = _Window.mCondition;
+                this.Run((aComm, aSelected) => this.mWork.RunTrackURL(aComm, aSelected, _Template));
+            }
+        }
+
         private List<long> Selected()
         {
             return this.GetSelectedUuid == null ? new List<long>() : this.GetSelectedUuid() ?? new List<long>();
@@ -280,5 +308,22 @@ namespace Editor.Application.Operate.ActionPanel
         public abstract bool DeleteReAdd(TaskCommand aComm, List<long> aSelected);
 
         public abstract bool Restore(TaskCommand aComm, List<long> aSelected);
+
+        /// <summary>
+        /// 对象 B 类的 TrackURL（没有的对象为 null，操作栏不显示追踪URL）
+        /// </summary>
+        public Func<TaskCommand, DBKey, List<long>, MConditionTemplate, AdvEditResult> TrackURL { get; protected set; }
+
+        /// <summary>
+        /// 选中行用模板加追踪参数：模板的各条件写成查询串（URLModel.URLString，TrackURL 所读），交给 TrackURL
+        /// </summary>
+        public bool RunTrackURL(TaskCommand aComm, List<long> aSelected, MConditionTemplate aTemplate)
+        {
+            StringBuilder _Query = new StringBuilder();
+            ConditionBuilding.ConditionStringBuilder.RebuildConditions(aTemplate, new ParameterValue(), _Query);
+            aTemplate.URLModel.URLString = _Query.ToString();
+            AdvEditResult _Result = this.TrackURL == null ? null : this.TrackURL(aComm, aComm.Key, aSelected, aTemplate);
+            return _Result != null && _Result.Result;
+        }
     }
 }
