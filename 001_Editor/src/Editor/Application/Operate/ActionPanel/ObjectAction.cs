@@ -1,12 +1,15 @@
 using Editor.Application.Logging;
 using Editor.Application.Manager;
 using Editor.Application.Online.Upload;
+using Editor.Application.Operate.Advanced;
 using Editor.BLL.ImportExport.Export;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Pro.Common;
+using Pro.ExControls.Windows;
 using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -34,10 +37,12 @@ namespace Editor.Application.Operate.ActionPanel
 
         public Button Button_Export { get; } = NewButton("导出");
 
+        public Button Button_TrackUrl { get; } = NewButton("追踪URL");
+
         public ObjectAction()
         {
             StackPanel _Panel = new StackPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 4, 0, 4) };
-            foreach (Button _Button in new Button[] { this.Button_Copy, this.Button_Cut, this.Button_Paste, this.Button_Delete, this.Button_DeleteReAdd, this.Button_Restore, this.Button_Upload, this.Button_Export })
+            foreach (Button _Button in new Button[] { this.Button_Copy, this.Button_Cut, this.Button_Paste, this.Button_Delete, this.Button_DeleteReAdd, this.Button_Restore, this.Button_Upload, this.Button_Export, this.Button_TrackUrl })
             {
                 _Panel.Children.Add(_Button);
             }
@@ -86,6 +91,8 @@ namespace Editor.Application.Operate.ActionPanel
             this.mControl.Button_Restore.Click += (a, e) => this.Restore();
             this.mControl.Button_Upload.Click += (a, e) => this.DirectUpload(false);
             this.mControl.Button_Export.Click += (a, e) => this.DirectExport();
+            this.mControl.Button_TrackUrl.Visibility = aWork.TrackURL == null ? Visibility.Collapsed : Visibility.Visible;
+            this.mControl.Button_TrackUrl.Click += (a, e) => this.DirectTrackUrl();
         }
 
         public void DirectCopy()
@@ -152,31 +159,58 @@ namespace Editor.Application.Operate.ActionPanel
             Editor.Domain.Common.Export.ExportSelectModel _Data = new Editor.Domain.Common.Export.ExportSelectModel() { ExportType = EExportSelectType.Basic };
             Task.Run(() =>
             {
+                bool _Result = false;
                 try
                 {
                     TaskCommand _Task = new TaskCommand() { Key = _Key };
                     switch (_DataType)
                     {
-                        case EDataType.Plan: new PlanExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Group: new GroupExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Keyword: new KeywordExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Idea: new IdeaExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Sublink: new SublinkExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Phone: new PhoneExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Windows: new WindowsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Links: new LinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Guides: new GuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.Lists: new ListsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.ShortGuides: new ShortGuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.MobileShortSublinks: new MobileShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
-                        case EDataType.PCShortSublinks: new PCShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Plan: _Result = new PlanExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Group: _Result = new GroupExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Keyword: _Result = new KeywordExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Idea: _Result = new IdeaExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Sublink: _Result = new SublinkExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Phone: _Result = new PhoneExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Windows: _Result = new WindowsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Links: _Result = new LinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Guides: _Result = new GuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.Lists: _Result = new ListsExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.ShortGuides: _Result = new ShortGuidesExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.MobileShortSublinks: _Result = new MobileShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
+                        case EDataType.PCShortSublinks: _Result = new PCShortSublinksExportClipboard(_Task, _Key, _Selected, _Data).ExportToClipboard(); break;
                     }
                 }
                 catch (Exception ex)
                 {
                     EditorLogger.Logger.Print.Error(ex);
                 }
+                if (!_Result)
+                {
+                    MessageDialog.Show(Properties.Resources.ExportFailed, Properties.Resources.Message, MessageBoxButton.OK);
+                }
             });
+        }
+
+        /// <summary>
+        /// 追踪URL：为该对象打开追踪URL窗口（SetTrackUrl），确定后在后台用窗口的模板对选中行做对象 B 类的 TrackURL
+        /// </summary>
+        public void DirectTrackUrl()
+        {
+            if (this.mWork.TrackURL == null || this.Selected().Count == 0)
+            {
+                return;
+            }
+            SetTrackUrl _Window = SetTrackUrl.GetInstance();
+            if (_Window == null)
+            {
+                return;
+            }
+            _Window.ToShowDialog(this.mWork.DataType);
+            if (_Window.ReturnResult)
+            {
+                MConditionTemplate _Template = _Window.mCondition;
+                this.Run((aComm, aSelected) => this.mWork.RunTrackURL(aComm, aSelected, _Template));
+            }
         }
 
         private List<long> Selected()
@@ -194,16 +228,17 @@ namespace Editor.Application.Operate.ActionPanel
         }
 
         /// <summary>
-        /// 在后台对选中行做 aWork（操作栏与编辑栏共用），期间停用控件，完成后各页重新显示该账户
+        /// 在后台对选中行做 aWork（操作栏与编辑栏共用），期间停用控件，完成后各页重新显示该账户；失败或被拒时提示保存失败
         /// </summary>
         internal static void RunAndRedisplay(UIElement aControl, DBKey aKey, List<long> aSelected, Func<TaskCommand, List<long>, bool> aWork)
         {
             aControl.IsEnabled = false;
             Task.Run(() =>
             {
+                bool _Result = false;
                 try
                 {
-                    aWork(new TaskCommand() { Key = aKey }, aSelected);
+                    _Result = aWork(new TaskCommand() { Key = aKey }, aSelected);
                     MainManager.ToDisplayCenter(aKey);
                 }
                 catch (Exception ex)
@@ -211,6 +246,10 @@ namespace Editor.Application.Operate.ActionPanel
                     EditorLogger.Logger.Print.Error(ex);
                 }
                 InvokeHelper.Invoke(aControl, () => aControl.IsEnabled = true);
+                if (!_Result)
+                {
+                    MessageDialog.Show(Properties.Resources.SaveFailed, Properties.Resources.Message, MessageBoxButton.OK);
+                }
             });
         }
     }
@@ -269,5 +308,22 @@ namespace Editor.Application.Operate.ActionPanel
         public abstract bool DeleteReAdd(TaskCommand aComm, List<long> aSelected);
 
         public abstract bool Restore(TaskCommand aComm, List<long> aSelected);
+
+        /// <summary>
+        /// 对象 B 类的 TrackURL（没有的对象为 null，操作栏不显示追踪URL）
+        /// </summary>
+        public Func<TaskCommand, DBKey, List<long>, MConditionTemplate, AdvEditResult> TrackURL { get; protected set; }
+
+        /// <summary>
+        /// 选中行用模板加追踪参数：模板的各条件写成查询串（URLModel.URLString，TrackURL 所读），交给 TrackURL
+        /// </summary>
+        public bool RunTrackURL(TaskCommand aComm, List<long> aSelected, MConditionTemplate aTemplate)
+        {
+            StringBuilder _Query = new StringBuilder();
+            ConditionBuilding.ConditionStringBuilder.RebuildConditions(aTemplate, new ParameterValue(), _Query);
+            aTemplate.URLModel.URLString = _Query.ToString();
+            AdvEditResult _Result = this.TrackURL == null ? null : this.TrackURL(aComm, aComm.Key, aSelected, aTemplate);
+            return _Result != null && _Result.Result;
+        }
     }
 }
