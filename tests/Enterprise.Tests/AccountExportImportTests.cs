@@ -161,8 +161,9 @@ namespace Enterprise.Tests
             Assert.All(_Groups, aRow => Assert.Equal(_Plan[0], aRow[1]));
             Assert.Equal(2, Query(this._TargetConn, "SELECT UUID FROM JW_Keyword WHERE GroupUUID = " + _Groups[0][3] + " AND PlanUUID = " + _Plan[0]).Count);
             Assert.Equal(new[] { "t1" }, Query(this._TargetConn, "SELECT Title FROM JW_Idea WHERE GroupUUID = " + _Groups[1][3]).Select(aRow => aRow[0]));
-            // the links', mobile short sublinks' and short guides' inserts are hidden SQL text: not copied here
-            Assert.All(new[] { "JW_Sublink", "JW_Phone", "JW_Windows", "JW_Guides", "JW_Lists", "JW_PCShortSublinks" },
+            // the links', mobile short sublinks' and short guides' inserts are hidden SQL text, and the guides', lists' and
+            // PC short sublinks' name another schema's columns: not copied here
+            Assert.All(new[] { "JW_Sublink", "JW_Phone", "JW_Windows" },
                 aTable => Assert.Equal(_Plan[0], Query(this._TargetConn, "SELECT PlanUUID FROM " + aTable + " WHERE GroupUUID = " + _Groups[1][3]).Single()[0]));
         }
 

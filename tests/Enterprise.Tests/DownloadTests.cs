@@ -166,7 +166,7 @@ namespace Enterprise.Tests
             long _Group1 = (long)AccountStore.Load(AccID).List("group").Find(g => (string)g["name"] == "g1")["id"];
             FengWuResponse.AddType _Sublinks;
             _FengWu.add(new FengWuRequest.AddItemType() { groupIdList = new List<long>() { _Group1 }, status = "1", sublinks = "[]" }, out _Sublinks);
-            BPCShortSublinks.Insert(_Conn, new List<MPCShortSublinks>() { new MPCShortSublinks() { UUID = 3, ID = _Sublinks.success[0].id } });
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, _Conn, new MPCShortSublinks() { UUID = 3, ID = _Sublinks.success[0].id });
 
             Assert.True(new DownloadQualityFengWu(this.NewTask(), _Conn, new DownloadSelectInfo(), new List<long>() { this._Plan1, this._Plan2 }, null).Download());
 

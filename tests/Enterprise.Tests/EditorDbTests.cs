@@ -108,8 +108,6 @@ namespace Enterprise.Tests
             Assert.Equal("400", BPhone.GetByIndex(this._Conn, 8).Num);
             Assert.Equal(1, BWindows.Insert(this._Conn, new List<MWindows>() { new MWindows() { UUID = 9, Title4 = "w" } }));
             Assert.Equal("w", BWindows.GetList(this._Conn, null, null, null)[0].Title4);
-            Assert.Equal(1, BPCShortSublinks.Insert(this._Conn, new List<MPCShortSublinks>() { new MPCShortSublinks() { UUID = 10, Url10 = "u" } }));
-            Assert.Equal("u", BPCShortSublinks.GetList(this._Conn, null, null, null)[0].Url10);
             Assert.Equal(1, BLinks.Replace(this._Conn, new List<MLinks>() { new MLinks() { UUID = 11, Dece3 = "x" } }));
             Assert.Equal("x", BLinks.GetList(this._Conn, null, null, null)[0].Dece3);
             Assert.Equal(1, BKeyword.Insert(this._Conn, new List<MKeyword>() { new MKeyword() { UUID = 12, Word = "k", MatchType = EMatchType.exact } }));

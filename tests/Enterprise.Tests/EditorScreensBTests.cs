@@ -134,7 +134,7 @@ namespace Enterprise.Tests
             System.Data.Common.DbConnection _Conn = Parents(_Key);
             for (long _UUID = 31; _UUID <= 33; _UUID++)
             {
-                BPCShortSublinks.Insert(_Conn, new List<MPCShortSublinks>() { new MPCShortSublinks() { UUID = _UUID, GroupUUID = 2, PlanUUID = 1, Text1 = "s" + _UUID, Pause = _UUID == 33 ? EPause.pause : EPause.enable } });
+                TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, _Conn, new MPCShortSublinks() { UUID = _UUID, GroupUUID = 2, PlanUUID = 1, Text1 = "s" + _UUID, Pause = _UUID == 33 ? EPause.pause : EPause.enable });
             }
             DataGridPager _Pager = Pager(BPCShortSublinks.GridSelectIndexCommand, BPCShortSublinks.GridLoadData, DataGridConfig.PCShortSublinks.IndexColumn, DataGridConfig.PCShortSublinks.DefaultSort);
 
@@ -149,11 +149,9 @@ namespace Enterprise.Tests
         {
             DBKey _Key = this.NewAccount(36014);
             System.Data.Common.DbConnection _Conn = Parents(_Key);
-            BPCShortSublinks.Insert(_Conn, new List<MPCShortSublinks>()
-            {
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, _Conn,
                 new MPCShortSublinks() { UUID = 41, ID = 36141, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Text1 = "old", Text1Bak = "old" },
-                new MPCShortSublinks() { UUID = 42, ID = 36142, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Text1 = "old", Text1Bak = "old" },
-            });
+                new MPCShortSublinks() { UUID = 42, ID = 36142, GroupUUID = 2, PlanUUID = 1, Tag = ETagType.Default, Text1 = "old", Text1Bak = "old" });
             PCShortSublinksEditWork _Work = new PCShortSublinksEditWork();
 
             Assert.Equal("old", _Work.Load(_Key, 41).Texts[JW_PCShortSublinks.Text1]);

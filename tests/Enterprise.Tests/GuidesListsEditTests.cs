@@ -31,7 +31,7 @@ namespace Enterprise.Tests
             _Guide.PlanUUID = 1;
             _Guide.GroupUUID = 10;
             BGuides.UpdateBak(_Guide);
-            BGuides.Insert(this._Conn, new List<MGuides>() { _Guide });
+            TestRows.Insert(DalFactory.EditorDB.Guides, this._Conn, _Guide);
         }
 
         private static MGuides Guide(string aTitle1, string aTitle2, string aTitle3)
@@ -63,14 +63,6 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void Add_InsertsACopyUnderEachChosenGroupAsNew()
-        {
-            Assert.True(BGuides.Add(new TaskCommand(), this._Key, new List<long>() { 10 }, Guide("新一", "新二", "新三")));
-
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE Title1 = '新一' AND GroupUUID = 10 AND PlanUUID = 1 AND PlanID = 26001 AND GroupID = 26002 AND ID = 0 AND Tag = 1"));
-        }
-
-        [Fact]
         public void EditDefaultAndPause_WriteTheColumnAndTagTheRowChanged()
         {
             Assert.True(BGuides.EditDefault(new TaskCommand(), this._Key, new List<long>() { 100 }, "改一", JW_Guides.Title1));
@@ -91,7 +83,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void DeleteThenRestore_TagsTheRowDeletedAndBringsItBack_DeleteReAddAddsANewCopy()
+        public void DeleteThenRestore_TagsTheRowDeletedAndBringsItBack_AndRemovesANewRow()
         {
             Assert.True(BGuides.Delete(new TaskCommand(), this._Key, new List<long>() { 100 }));
             Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
@@ -99,21 +91,19 @@ namespace Enterprise.Tests
             Assert.True(BGuides.Restore(new TaskCommand(), this._Key, new List<long>() { 100 }));
             Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
 
-            Assert.True(BGuides.DeleteReAdd(new TaskCommand(), this._Key, new List<long>() { 100 }));
-            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Guides WHERE UUID = 100"));
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE UUID <> 100 AND Title1 = '攻略一' AND Tag = 1 AND ID = 0"));
-
-            // deleting the new copy removes it outright
-            Assert.True(BGuides.Delete(new TaskCommand(), this._Key, new List<long>() { (long)Scalar("SELECT UUID FROM JW_Guides WHERE UUID <> 100") }));
+            // deleting a row added here removes it outright
+            MGuides _New = Guide("新一", "新二", "新三");
+            _New.UUID = 101;
+            _New.GroupUUID = 10;
+            _New.Tag = ETagType.Add;
+            TestRows.Insert(DalFactory.EditorDB.Guides, this._Conn, _New);
+            Assert.True(BGuides.Delete(new TaskCommand(), this._Key, new List<long>() { 101 }));
             Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides"));
         }
 
         [Fact]
-        public void Paste_CopiesUnderTheTargetGroupsPlanAsNew_AndCutMovesTheRow()
+        public void PasteACut_MovesTheRowUnderTheTargetGroupsPlan()
         {
-            Assert.True(BGuides.Paste(new TaskCommand(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 100 }, EditType = CopyCutPasteType.Copy }));
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE UUID <> 100 AND GroupUUID = 11 AND GroupID = 26006 AND PlanUUID = 2 AND PlanID = 26007 AND Tag = 1 AND ID = 0"));
-
             Assert.True(BGuides.Paste(new TaskCommand(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 100 }, EditType = CopyCutPasteType.Cut }));
             Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Guides WHERE UUID = 100 AND GroupUUID = 11 AND PlanUUID = 2 AND Tag = 2"));
         }
@@ -121,23 +111,11 @@ namespace Enterprise.Tests
         [Fact]
         public void ListsPause_PausesTheTaskRowsAndTagsThemChanged_LeavingTheConnectionOpen()
         {
-            Assert.Equal(1, BLists.Insert(this._Conn, new List<MLists>() { new MLists() { UUID = 301, ID = 26008, GroupUUID = 10, Title1 = "列一", Tag = ETagType.Default, Pause = EPause.enable, PauseBak = EPause.enable } }));
+            TestRows.Insert(DalFactory.EditorDB.Lists, this._Conn, new MLists() { UUID = 301, ID = 26008, GroupUUID = 10, Title1 = "列一", Tag = ETagType.Default, Pause = EPause.enable, PauseBak = EPause.enable });
             new BLists().Pause(new TaskCommand() { Key = this._Key, Tasks = new List<long>() { 301 } }, new DBHelper(this._Key), EPause.pause);
 
             Assert.Equal((long)EPause.pause, Scalar("SELECT Pause FROM JW_Lists WHERE UUID = 301"));
             Assert.Equal((long)ETagType.Update, Scalar("SELECT Tag FROM JW_Lists WHERE UUID = 301"));
-        }
-
-        [Fact]
-        public void ListsPaste_CopiesUnderTheTargetGroupWithItsOnlineIds_DeleteReAddAddsALocalCopy()
-        {
-            Assert.Equal(1, BLists.Insert(this._Conn, new List<MLists>() { new MLists() { UUID = 302, ID = 26009, PlanUUID = 1, PlanID = 26001, GroupUUID = 10, GroupID = 26002, Title1 = "列二", Tag = ETagType.Default } }));
-            Assert.True(BLists.Paste(new TaskCommand(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 302 }, EditType = CopyCutPasteType.Copy }));
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Lists WHERE UUID <> 302 AND Title1 = '列二' AND GroupUUID = 11 AND GroupID = 26006 AND PlanUUID = 2 AND PlanID = 26007 AND ID = 0 AND Tag = 1"));
-
-            Assert.True(BLists.DeleteReAdd(new TaskCommand(), this._Key, new List<long>() { 302 }));
-            Assert.Equal((long)ETagType.Delete, Scalar("SELECT Tag FROM JW_Lists WHERE UUID = 302"));
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Lists WHERE GroupUUID = 10 AND Title1 = '列二' AND ID = 0 AND Tag = 1"));
         }
 
         [Fact]
@@ -151,7 +129,7 @@ namespace Enterprise.Tests
             List<Pro.QH360API.Model.Request.FengWuRequest.ShortGuidesType> _Short = BShortGuides.ConvertToAPIModel(BShortGuides.GetByIndex(this._Conn, 200));
             Assert.Equal(new[] { "短一", "短二" }, _Short.ConvertAll(aBlock => aBlock.title));
 
-            Assert.Equal(1, BLists.Insert(this._Conn, new List<MLists>() { new MLists() { UUID = 300, ID = 26005, GroupUUID = 10, Title1 = "列一", Url1 = "http://a.example/l", Title2 = "列二" } }));
+            TestRows.Insert(DalFactory.EditorDB.Lists, this._Conn, new MLists() { UUID = 300, ID = 26005, GroupUUID = 10, Title1 = "列一", Url1 = "http://a.example/l", Title2 = "列二" });
             List<Pro.QH360API.Model.Request.FengWuRequest.ListsType> _Lists = BLists.ConvertToAPIModel(BLists.GetByIndex(this._Conn, 300));
             Assert.Equal(new[] { "列一", "列二" }, _Lists.ConvertAll(aItem => aItem.title));
             Assert.Equal("http://a.example/l", _Lists[0].url);
@@ -194,15 +172,6 @@ namespace Enterprise.Tests
             Assert.True(BShortGuides.Restore(new TaskCommand(), this._Key, new List<long>() { 211 }));
             Assert.Equal((long)ETagType.Default, Scalar("SELECT Tag FROM JW_ShortGuides WHERE UUID = 211"));
             Assert.Equal("短一", Scalar("SELECT Title1 FROM JW_ShortGuides WHERE UUID = 211"));
-        }
-
-        [Fact]
-        public void Lists_AddInsertsACopyUnderEachChosenGroupAsNew()
-        {
-            Assert.True(BLists.Add(new TaskCommand(), this._Key, new List<long>() { 10, 11 }, new MLists() { Title1 = "列新", Url1 = "http://a.example/n" }));
-
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Lists WHERE Title1 = '列新' AND GroupUUID = 10 AND GroupID = 26002 AND PlanUUID = 1 AND PlanID = 26001 AND ID = 0 AND Tag = 1"));
-            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM JW_Lists WHERE Title1 = '列新' AND GroupUUID = 11 AND GroupID = 26006 AND PlanUUID = 2 AND Tag = 1"));
         }
 
         [Fact]

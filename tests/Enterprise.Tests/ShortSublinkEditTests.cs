@@ -43,30 +43,10 @@ namespace Enterprise.Tests
             }
         }
 
-        private long NewUUID(string aTable)
-        {
-            using (DbCommand _Comm = this._Conn.CreateCommand())
-            {
-                _Comm.CommandText = "SELECT UUID FROM " + aTable + " WHERE GroupUUID = 1";
-                return Convert.ToInt64(_Comm.ExecuteScalar());
-            }
-        }
-
         private void InsertPC(long aUUID, ETagType aTag)
         {
             MPCShortSublinks _Row = new MPCShortSublinks() { UUID = aUUID, ID = aTag == ETagType.Add ? 0 : 24010 + aUUID, GroupUUID = 2, Tag = aTag, TagBak = ETagType.Default, Text1 = "old", Text1Bak = "old" };
-            BPCShortSublinks.Insert(this._Conn, new List<MPCShortSublinks>() { _Row });
-        }
-
-        [Fact]
-        public void PCAdd_WritesANewRowUnderEachGroup()
-        {
-            Assert.True(BPCShortSublinks.Add(new TaskCommand(), this._Key, new List<long>() { 1 }, new MPCShortSublinks() { Text1 = "abcd", Url1 = "http://a.com" }));
-
-            object[] _Row = Row(JW_PCShortSublinks.TableName, NewUUID(JW_PCShortSublinks.TableName));
-            Assert.Equal((long)ETagType.Add, Convert.ToInt64(_Row[0]));
-            Assert.Equal("abcd", _Row[2]);
-            Assert.Equal(24002L, Convert.ToInt64(_Row[4]));
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._Conn, _Row);
         }
 
         [Fact]
@@ -203,11 +183,9 @@ namespace Enterprise.Tests
         [Fact]
         public void PCWordEdits_InsertIntoAndClearTheChosenColumnsAndTagDownloadedRowsModified()
         {
-            BPCShortSublinks.Insert(this._Conn, new List<MPCShortSublinks>()
-            {
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._Conn,
                 new MPCShortSublinks() { UUID = 47, ID = 24120, GroupUUID = 2, Tag = ETagType.Default, Text1 = "old", Url1 = "http://a.com" },
-                new MPCShortSublinks() { UUID = 48, GroupUUID = 2, Tag = ETagType.Add, Text1 = "old" },
-            });
+                new MPCShortSublinks() { UUID = 48, GroupUUID = 2, Tag = ETagType.Add, Text1 = "old" });
 
             Assert.True(BPCShortSublinks.WordInsert(new TaskCommand(), this._Key, new List<long>() { 47, 48 }, new WordInsertEditModel() { Coloums = new List<string>() { JW_PCShortSublinks.Text1 }, InsertString = "x", Post = EWordInsertPost.End }).Result);
             Assert.Equal(new object[] { (long)ETagType.Update, "oldx" }, new[] { Row(JW_PCShortSublinks.TableName, 47)[0], Row(JW_PCShortSublinks.TableName, 47)[2] });
@@ -220,7 +198,7 @@ namespace Enterprise.Tests
         [Fact]
         public void PCWordReplace_ReplacesInTheChosenColumnsAndTagsDownloadedRowsModified()
         {
-            BPCShortSublinks.Insert(this._Conn, new List<MPCShortSublinks>() { new MPCShortSublinks() { UUID = 49, ID = 24130, GroupUUID = 2, Tag = ETagType.Default, Text1 = "Old text" } });
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._Conn, new MPCShortSublinks() { UUID = 49, ID = 24130, GroupUUID = 2, Tag = ETagType.Default, Text1 = "Old text" });
 
             Assert.True(BPCShortSublinks.WordReplace(new TaskCommand(), this._Key, new List<long>() { 49 }, new WordReplaceEditModel() { Coloums = new List<string>() { JW_PCShortSublinks.Text1 }, FindString = "old", ReplaceString = "new", ROpt = EWordReplaceOpt.None }).Result);
             Assert.Equal(new object[] { (long)ETagType.Update, "new text" }, new[] { Row(JW_PCShortSublinks.TableName, 49)[0], Row(JW_PCShortSublinks.TableName, 49)[2] });

@@ -5,7 +5,8 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// Seeds rows for a test over the data layer's generic insert of the table's declared columns: the links' and
-    /// mobile short sublinks' own inserts are hidden SQL text, so their B-class Insert cannot store a row.
+    /// mobile short sublinks' own inserts are hidden SQL text, and the guides', lists' and PC short sublinks' name
+    /// another schema's columns, so their B-class Insert cannot store a row.
     /// </summary>
     internal static class TestRows
     {

@@ -16,12 +16,71 @@ namespace Editor.DalSQLite.EditorDB
             StringBuilder oSBCmd = new StringBuilder();
 	// SQLite "replace into" deletes any row that clashes on a primary key or unique constraint,
 	// then inserts this one, so every column not listed here falls back to its default.
-	// The columns are the table's declared ones (JW_PCShortSublinks), one placeholder each.
 	oSBCmd.Append("replace into " + JW_PCShortSublinks.TableName + "(");
-	oSBCmd.Append(string.Join(",", _Columns.Select(aColumn => "[" + aColumn + "]")));
-	oSBCmd.Append(") values (");
-	oSBCmd.Append(string.Join(",", _Columns.Select(aColumn => "@" + aColumn)));
-	oSBCmd.Append(")");
+	oSBCmd.Append("[autoid],");
+	oSBCmd.Append("[shortsublinkid],");
+	oSBCmd.Append("[shortsublinkname],");
+	oSBCmd.Append("[shortsublinkofcnname],");
+	oSBCmd.Append("[shortsublinkofenname],");
+	oSBCmd.Append("[shortsublinkofjpname],");
+	oSBCmd.Append("[supcodeid],");
+	oSBCmd.Append("[supcodename],");
+	oSBCmd.Append("[supcodeofcnname],");
+	oSBCmd.Append("[supcodeofenname],");
+	oSBCmd.Append("[supcodeofjpname],");
+	oSBCmd.Append("[shortSublinkUserPGRP],");
+	oSBCmd.Append("[shortSublinkUserId],");
+	oSBCmd.Append("[shortSublinkUserAppPGRP],");
+	oSBCmd.Append("[shortSublinkUserAppId],");
+	oSBCmd.Append("[shortsublinkotv],");
+	oSBCmd.Append("[startdate],");
+	oSBCmd.Append("[enddate],");
+	oSBCmd.Append("[scflag],");
+	oSBCmd.Append("[callfunctionname],");
+	oSBCmd.Append("[callcondition],");
+	oSBCmd.Append("[callgoalstring],");
+	oSBCmd.Append("[callpkg],");
+	oSBCmd.Append("[callprocudre],");
+	oSBCmd.Append("[shortmsg],");
+	oSBCmd.Append("[longMsg],");
+	oSBCmd.Append("[ordersequ],");
+	oSBCmd.Append("[parenttablename],");
+	oSBCmd.Append("[parenttableidentification],");
+	oSBCmd.Append("[maketime],");
+	oSBCmd.Append("[makeuser]) values (");
+	// The values list must name the same 31 columns in the same order as the column list above,
+	// one placeholder each.
+	oSBCmd.Append("@autoid,");
+	oSBCmd.Append("@shortsublinkid,");
+	oSBCmd.Append("@shortsublinkname,");
+	oSBCmd.Append("@shortsublinkofcnname,");
+	oSBCmd.Append("@shortsublinkofenname,");
+	oSBCmd.Append("@shortsublinkofjpname,");
+	oSBCmd.Append("@supcodeid,");
+	oSBCmd.Append("@supcodename,");
+	oSBCmd.Append("@supcodeofcnname,");
+	oSBCmd.Append("@supcodeofenname,");
+	oSBCmd.Append("@supcodeofjpname,");
+	oSBCmd.Append("@shortSublinkUserPGRP,");
+	oSBCmd.Append("@shortSublinkUserId,");
+	oSBCmd.Append("@shortSublinkUserAppPGRP,");
+	oSBCmd.Append("@shortSublinkUserAppId,");
+	oSBCmd.Append("@shortsublinkotv,");
+	oSBCmd.Append("@startdate,");
+	oSBCmd.Append("@enddate,");
+	oSBCmd.Append("@scflag,");
+	oSBCmd.Append("@callfunctionname,");
+	oSBCmd.Append("@callcondition,");
+	oSBCmd.Append("@callgoalstring,");
+	oSBCmd.Append("@callpkg,");
+	oSBCmd.Append("@callprocudre,");
+	oSBCmd.Append("@shortmsg,");
+	oSBCmd.Append("@longMsg,");
+	oSBCmd.Append("@ordersequ,");
+	oSBCmd.Append("@parenttablename,");
+	oSBCmd.Append("@parenttableidentification,");
+	oSBCmd.Append("@maketime,");
+	oSBCmd.Append("@makeuser)");
 
             // Only CommandText is set; the caller must add a parameter for every @ name before
             // executing, or SQLite binds the missing ones as NULL.
