@@ -112,7 +112,9 @@ namespace Enterprise.Tests
             System.Data.Common.DbConnection _Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
             BPlan.Insert(_Conn, new List<MPlan>() { new MPlan() { UUID = 1, ID = 99, Name = "gone online" } });
             List<EDataType> _Saved = new List<EDataType>();
-            DownloadSelectInfo _Select = new DownloadSelectInfo() { Type = DownloadType.Data, IsAllAccount = true };
+            // the download window's choice: nothing chosen starts nothing, the whole account is a data download
+            Assert.Null(Editor.Application.Online.Download.DownloadSelectWork.ToSelectInfo(false, new List<long>(), false));
+            DownloadSelectInfo _Select = Editor.Application.Online.Download.DownloadSelectWork.ToSelectInfo(true, null, false);
 
             Assert.True(new DataCollector(this.NewTask(), _Select, this.FetchExport(null), (aDone, aMax, aType) => _Saved.Add(aType)).Collect());
 

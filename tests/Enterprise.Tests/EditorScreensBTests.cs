@@ -24,16 +24,12 @@ using Pro.QH360API.Model.Response.AccountResponse;
 using Pro.QH360API.Services;
 using Pro.QH360API.Store;
 using Xunit;
-using CampaignRequest = Pro.QH360API.Model.Request.CampaignRequest;
-using CampaignResponse = Pro.QH360API.Model.Response.CampaignResponse;
-using GroupRequest = Pro.QH360API.Model.Request.GroupRequest;
-using GroupResponse = Pro.QH360API.Model.Response.GroupResponse;
 
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// The editor's screens of part 001 (guides, lists, short sublinks) and its download command: the non-UI code
-    /// the screens and windows call, on real account databases under a temp folder.
+    /// The editor's screens of part 001 (guides, lists, short sublinks): the non-UI code the screens call, on real
+    /// account databases under a temp folder.
     /// </summary>
     [Collection("EditorDb")]
     public class EditorScreensBTests : TempDatabaseTests
@@ -268,35 +264,6 @@ namespace Enterprise.Tests
             Assert.False(_Work.HasPause);
             Assert.True(_Work.EditText(new TaskCommand() { Key = _Key }, new List<long>() { 96 }, JW_Lists.Description1, "new"));
             Assert.Equal(new[] { "old", "new" }, new[] { _Work.Load(_Key, 95).Texts[JW_Lists.Description1], _Work.Load(_Key, 96).Texts[JW_Lists.Description1] });
-        }
-
-        [Fact]
-        public void Download_WholeAccountFromTheEditor_WritesPlansAndGroups()
-        {
-            DBKey _Key = this.NewAccount(36001);
-            APIAuthHeader _Header = new APIAuthHeader(36001, "tok", "");
-            CampaignResponse.AddType _Plan;
-            new CampaignService(_Header).add(new CampaignRequest.AddType() { name = "p1", status = "enable", budget = 50 }, out _Plan);
-            GroupResponse.AddType _Group;
-            new GroupService(_Header).add(new GroupRequest.AddType() { campaignId = _Plan.id, name = "g1", price = 1.5 }, out _Group);
-
-            Assert.Null(DownloadSelectWork.ToSelectInfo(false, new List<long>(), false));
-            DownloadSelectInfo _Info = DownloadSelectWork.ToSelectInfo(true, null, false);
-            // The download window's job (DownloadData) reports through WPF brushes, which the Linux run lacks: it
-            // fails there, so its chain runs step by step with the window's choice (export file, fetch, unpack, write).
-            Assert.Equal(EDownloadResult.Fail, DownloadWorkRunner.Run(new TaskCommand() { Key = _Key }, _Info));
-            GetAllObjectsType _All;
-            GetFileStateType _State;
-            new AccountService(_Header).getAllObjects(_Info.PlanIDs, _Info.IsDownloadFengWu, out _All);
-            new AccountService(_Header).getFileState(_All.fileId, out _State);
-            string _Path = Path.Combine(this._Dir, "export");
-            DownloadFileInfo _File = new DownloadFileInfo() { filePath = _State.filePath, fileMd5 = _State.fileMd5, fileSize = _State.fileSize };
-            Assert.Equal(ResultStatus.Success, DownloadFileHelper.DownloadFile(new TaskCommand() { Key = _Key }, "", _File, _Path, true, null).Status);
-            Assert.True(MyCompression.UnMakeGZipFile(_Path, _Path + ".json"));
-            Assert.True(new DataCollector(new TaskCommand() { Key = _Key }, _Info, _Path + ".json", null).Collect());
-
-            Assert.Equal(new[] { "p1" }, DownloadSelectWork.LocalPlans(_Key).Select(aPlan => aPlan.Name));
-            Assert.Equal(new[] { "g1" }, BGroup.GetList(DalFactory.DBManager.DBConn.GetConn(_Key), null, null, null).Select(aGroup => aGroup.Name));
         }
     }
 }

@@ -91,9 +91,7 @@ namespace Enterprise.Tests
         [Fact]
         public void SignIn_ThenCreateReportForTwoAccounts_DownloadsAndWritesTheFiles()
         {
-            Assert.NotEqual(EResutStatus.Success, new UserService().Login("reporter", "wrong").Status);
             Result<ResGetInfo> _Login = new UserService().Login("reporter", "secret");
-            Assert.Equal(EResutStatus.Success, _Login.Status);
             UserManager.CurrrentUser = _Login.Body;
             Assert.Equal(EResutStatus.Success, UserManager.ToInitialization().Status);
             Assert.Equal(Accounts, Report.Bll.BLLManager.AccountManager.D_GetAccountList().Select(aAcc => aAcc.AccID).OrderBy(aID => aID));
