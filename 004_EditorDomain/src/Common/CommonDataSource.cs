@@ -30,12 +30,12 @@ namespace Editor.Domain.Common
         /// <summary>
         /// 关键词追踪参数类型
         /// </summary>
-        public static ObservableCollection<CommonControlItem> TrackURLKeyWordSource = SpellTypeSource();
+        public static ObservableCollection<CommonControlItem> TrackURLKeyWordSource = SpellTypeSource((EDataType.Plan, "@ParentName"), (EDataType.Group, "@GroupName"), (EDataType.Keyword, "@DictionaryName"));
 
         /// <summary>
         /// 创意追踪参数类型
         /// </summary>
-        public static ObservableCollection<CommonControlItem> TrackURLIdeaSource = SpellTypeSource();
+        public static ObservableCollection<CommonControlItem> TrackURLIdeaSource = SpellTypeSource((EDataType.Plan, "@ParentName"), (EDataType.Group, "@GroupName"));
 
         public static ObservableCollection<URLTrackItem> KeywordURLTrackSource = new ObservableCollection<URLTrackItem>()
         {
@@ -68,15 +68,23 @@ namespace Editor.Domain.Common
         public static ObservableCollection<URLTrackItem> ShortGuidesURLTrackSource = TableURLSource(EDataType.ShortGuides, typeof(JW_ShortGuides));
 
         /// <summary>
-        /// 可选的参数类型（系统参数由勾选框设置，不在其中）
+        /// 可选的参数类型（系统参数由勾选框设置，不在其中）；全拼、首字母、原值按所给的名称（对象与取值的列）各一项
         /// </summary>
-        private static ObservableCollection<CommonControlItem> SpellTypeSource()
+        private static ObservableCollection<CommonControlItem> SpellTypeSource(params (EDataType, string)[] aNames)
         {
             ObservableCollection<CommonControlItem> _source = new ObservableCollection<CommonControlItem>();
             foreach (ETrackSpellType _type in Enum.GetValues(typeof(ETrackSpellType)))
             {
                 if (_type == ETrackSpellType.None || _type == ETrackSpellType.System)
                 {
+                    continue;
+                }
+                if (_type == ETrackSpellType.FullSpell || _type == ETrackSpellType.InitialLetters || _type == ETrackSpellType.OriginalValue)
+                {
+                    foreach ((EDataType _of, string _column) in aNames)
+                    {
+                        _source.Add(new CommonControlItem() { Text = _of.GetAttachBinderData() + ResourceCommon.STR_ModfColumn_Name + "（" + _type.GetAttachBinderData() + "）", Value = new MConditionType() { SpellType = _type, ColumnName = _column } });
+                    }
                     continue;
                 }
                 _source.Add(new CommonControlItem() { Text = _type.GetAttachBinderData(), Value = new MConditionType() { SpellType = _type } });

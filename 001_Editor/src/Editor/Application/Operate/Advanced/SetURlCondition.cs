@@ -69,7 +69,7 @@ namespace Editor.Application.Operate.Advanced
             if (aItem.ParameterType != null && ComboBox_Describe.ItemsSource != null)
             {
                 ComboBox_Describe.SelectedItem = ComboBox_Describe.ItemsSource.OfType<CommonControlItem>()
-                    .FirstOrDefault(c => c.Value is MConditionType && ((MConditionType)c.Value).SpellType == aItem.ParameterType.SpellType);
+                    .FirstOrDefault(c => c.Value is MConditionType && ((MConditionType)c.Value).SpellType == aItem.ParameterType.SpellType && ((MConditionType)c.Value).ColumnName == aItem.ParameterType.ColumnName);
             }
             Text_Custom.Text = aItem.ParameterValue;
         }
