@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -8,6 +9,7 @@ using Editor.BLL.ImportExport.Export;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Editor.Domain.Common.Export;
+using Editor.Domain.Common.Report;
 using Editor.Domain.Config;
 using Editor.Domain.EditorDB;
 using Pro.Common;
@@ -138,6 +140,31 @@ namespace Enterprise.Tests
             _Rows = ReadRows(_Sublinks.FilePath);
             Assert.Equal(2, _Rows.Count);
             Assert.Equal(new[] { EDataType.PCShortSublinks.GetAttachBinderData(), "441" }, _Rows[1].Take(2).ToArray());
+        }
+
+        [Fact]
+        public void WindowsExportCsv_WithReportShown_WritesTheRowAndItsFigures()
+        {
+            TestRows.Insert(DalFactory.EditorDB.Windows, this._Conn, new MWindows() { UUID = 51, ID = 551, PlanUUID = 1, GroupUUID = 11, Title1 = "w1" });
+            using (DbCommand _Report = this._Conn.CreateCommand())
+            {
+                _Report.CommandText = "INSERT INTO JW_WindowsRpt (ID, ReportDate, DeviceType, Click, Impression, Cost) VALUES (551, @Date, " + (int)EDeviceType.PC + ", 4, 40, 12)";
+                DbParameter _Date = _Report.CreateParameter();
+                (_Date.ParameterName, _Date.Value) = ("@Date", new DateTime(2024, 5, 1));
+                _Report.Parameters.Add(_Date);
+                _Report.ExecuteNonQuery();
+            }
+            ExportSelectModel _Select = Select("windows.csv");
+            _Select.ReportFilter = new GridReportFilter() { IsShowReport = true, StartDate = new DateTime(2024, 5, 1), EndDate = new DateTime(2024, 5, 2), DeviceType = EDeviceType.PC };
+
+            Assert.True(new WindowsExportCsv(new TaskCommand(), this._Key, new List<long>() { 51 }, _Select).ToWindowsExport());
+
+            List<string[]> _Rows = ReadRows(_Select.FilePath);
+            Assert.Equal(2, _Rows.Count);
+            Assert.Equal(new[] { "p1", "g1" }, _Rows[1].Skip(1).Take(2).ToArray());
+            Assert.Equal("2024-05-01~2024-05-02", _Rows[1][Array.IndexOf(_Rows[0], "报表数据")]);
+            // cost, clicks, impressions, cost per click
+            Assert.Equal(new[] { "12.00", "4", "40.00", "3.00" }, _Rows[1].Skip(_Rows[0].Length - 5).Take(4).ToArray());
         }
 
         [Fact]

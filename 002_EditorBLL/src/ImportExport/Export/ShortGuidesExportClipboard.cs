@@ -218,30 +218,30 @@ namespace Editor.BLL.ImportExport.Export
                                     Object _Value = null;
                                     // A DBNull sum leaves the model's default value. Such a sum is
                                     // written with that default, not as an empty cell.
-                                    _Value = _Reader["SumCTR"];
+                                    _Value = _Reader["RCtr"];
                                     if (_Value != DBNull.Value)
                                     {
                                         _CurModel.RCtr = MyConvert.ToDouble(_Value);
                                     }
-                                    _Value = _Reader["SumImpression"];
+                                    _Value = _Reader["RImpression"];
                                     if (_Value != DBNull.Value)
                                     {
-                                        // This is an unboxing cast, so SumImpression must come
+                                        // This is an unboxing cast, so RImpression must come
                                         // back as Int64 exactly. Any other numeric type throws
                                         // InvalidCastException, which the batch catch logs.
                                         _CurModel.RImpression = (long)_Value;
                                     }
-                                    _Value = _Reader["SumClick"];
+                                    _Value = _Reader["RClick"];
                                     if (_Value != DBNull.Value)
                                     {
                                         _CurModel.RClick = (long)_Value;
                                     }
-                                    _Value = _Reader["SumCPC"];
+                                    _Value = _Reader["RCpc"];
                                     if (_Value != DBNull.Value)
                                     {
                                         _CurModel.RCpc = MyConvert.ToDouble(_Value);
                                     }
-                                    _Value = _Reader["SumCost"];
+                                    _Value = _Reader["RCost"];
                                     if (_Value != DBNull.Value)
                                     {
                                         _CurModel.RCost = MyConvert.ToDouble(_Value);

@@ -321,32 +321,32 @@ namespace Editor.BLL.ImportExport.Export
                             if (selectData.ReportFilter.IsShowReport)  //显示报表数值
                             {
                                 Object _Value = null;
-                                _Value = _Reader["SumCTR"];
+                                _Value = _Reader["RCtr"];
                                 if (_Value != DBNull.Value)
                                 {
                                     _CurModel.RCtr = MyConvert.ToDouble(_Value);
                                 }
-                                _Value = _Reader["SumImpression"];
+                                _Value = _Reader["RImpression"];
                                 if (_Value != DBNull.Value)
                                 {
                                     _CurModel.RImpression = (long)_Value;
                                 }
-                                _Value = _Reader["SumClick"];
+                                _Value = _Reader["RClick"];
                                 if (_Value != DBNull.Value)
                                 {
                                     _CurModel.RClick = (long)_Value;
                                 }
-                                _Value = _Reader["SumCPC"];
+                                _Value = _Reader["RCpc"];
                                 if (_Value != DBNull.Value)
                                 {
                                     _CurModel.RCpc = MyConvert.ToDouble(_Value);
                                 }
-                                _Value = _Reader["SumCost"];
+                                _Value = _Reader["RCost"];
                                 if (_Value != DBNull.Value)
                                 {
                                     _CurModel.RCost = MyConvert.ToDouble(_Value);
                                 }
-                                _Value = _Reader["SumCost"];
+                                _Value = _Reader["RCost"];
                                 if (_Value != DBNull.Value)
                                 {
                                     _CurModel.RCost = MyConvert.ToDouble(_Value);
