@@ -131,6 +131,25 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ReportSwitchOn_OpeningAnotherAccount_DownloadsItsReport()
+        {
+            Seed((this._Day1, "pc", 200, 5, 10));
+            GridReportFilter _Filter = FilterManager.ReportFilter;
+            (_Filter.IsShowReport, _Filter.StartDate, _Filter.EndDate, _Filter.DeviceType) = (true, this._Day1, this._Day1, EDeviceType.All);
+            try
+            {
+                // the account list's choice (EditorWindow.Accounts_SelectionChanged)
+                MainManager.OpenAccount(AccountID);
+                Assert.Equal(5L, ((MPlan)Assert.Single(BPlan.GridLoadData(this._Key, new List<long>() { 1 }, _Filter, null))).RClick);
+            }
+            finally
+            {
+                _Filter.IsShowReport = false;
+                MainManager.F_Editor_DeleteAccount(new List<long>() { AccountID });
+            }
+        }
+
+        [Fact]
         public void AccountReport_StoresDailyAndKeywordRowsInReportDatabase()
         {
             Seed((this._Day1, "pc", 200, 5, 10), (this._Day1, "mobile", 100, 2, 3));

@@ -1,5 +1,6 @@
 using Editor.Application.MainWindow;
 using Editor.BLL.Factory;
+using Editor.BLL.Report;
 using Editor.Domain.CommEnum;
 using Editor.Domain.Common;
 using Privonex.MainSDK.Models;
@@ -56,7 +57,7 @@ namespace Editor.Application.Manager
         #region 打开账户
 
         /// <summary>
-        /// 打开账户：载入其树，各表格显示该账户
+        /// 打开账户：载入其树，报表开关打开时按其日期范围下载该账户的报表（同报表开关），各表格显示该账户
         /// </summary>
         public static void OpenAccount(long aAccountID)
         {
@@ -68,6 +69,10 @@ namespace Editor.Application.Manager
                 _Account = Accounts.FirstOrDefault(aItem => aItem.AccID == aAccountID);
             }
             Tree.Load(_Key, _Account == null ? _Key.Key : _Account.AccName);
+            if (FilterManager.ReportFilter.IsShowReport)
+            {
+                new BEditorReport(new TaskCommand() { Key = _Key }).Download(FilterManager.ReportFilter.StartDate, FilterManager.ReportFilter.EndDate);
+            }
             ToDisplayCenter(_Key);
         }
 
