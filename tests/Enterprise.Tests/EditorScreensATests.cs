@@ -163,23 +163,50 @@ namespace Enterprise.Tests
             Assert.Equal(ETagType.Update, BPhone.GetList(this._Key, new List<long>() { 35203 }).Single().Tag);
         }
 
-        [Fact]
-        public void IdeaActionPanel_TrackUrlAddsTheTemplatesParametersToTheChosenColumnOfChosenRows()
+        /// <summary>
+        /// The template: a system item clickid and the group name as typed, transcoding off
+        /// </summary>
+        private static MConditionTemplate TrackTemplate(EURLEditOpt aOpt, string aTargetURL, string aColumn)
         {
-            BIdea.Insert(this._Conn, new List<MIdea>()
-            {
-                new MIdea() { UUID = 35401, ID = 35501, PlanUUID = 35001, GroupUUID = 35011, VisitUrl = "http://a.com/x?p=1", MobileVisitUrl = "http://m.a.com/x", Tag = ETagType.Default },
-                new MIdea() { UUID = 35402, ID = 35502, PlanUUID = 35001, GroupUUID = 35011, VisitUrl = "http://a.com/y", Tag = ETagType.Default },
-            });
-            MConditionTemplate _Template = new MConditionTemplate() { IsTransCode = true };
-            _Template.URLModel.URLOpt = EURLEditOpt.Append;
-            _Template.URLModel.Coloums = new List<string>() { JW_Idea.VisitUrl };
-            _Template.Conditionitems.Add(new MConditionItem() { ParameterName = "src", ParameterValue = "a b", ParameterType = new MConditionType() { SpellType = ETrackSpellType.Custom } });
+            MConditionTemplate _Template = new MConditionTemplate();
+            _Template.URLModel.URLOpt = aOpt;
+            _Template.URLModel.Coloums = new List<string>() { aColumn };
+            _Template.TargetURL.Append(aTargetURL);
+            _Template.Conditionitems.Add(new MConditionItem() { ParameterName = "clickid", ParameterValue = "clickid", ParameterType = new MConditionType() { SpellType = ETrackSpellType.System } });
+            _Template.Conditionitems.Add(new MConditionItem() { ParameterName = "g", ParameterType = new MConditionType() { SpellType = ETrackSpellType.OriginalValue, ColumnName = "@GroupName" } });
+            return _Template;
+        }
 
-            Assert.True(new IdeaActionWork().RunTrackURL(new TaskCommand() { Key = this._Key }, new List<long>() { 35401 }, _Template));
+        [Fact]
+        public void IdeaActionPanel_TrackUrlGivesEachChosenRowTheLinkBuiltFromItsGroupInBothModes()
+        {
+            BGroup.Insert(this._Conn, new List<MGroup>()
+            {
+                new MGroup() { UUID = 35013, ID = 35113, PlanUUID = 35001, PlanID = 35101, Name = "boots all", Repeat = "boots all" },
+                new MGroup() { UUID = 35014, ID = 35114, PlanUUID = 35001, PlanID = 35101, Name = "shoes mesh", Repeat = "shoes mesh" },
+            });
+            BIdea.Insert(this._Conn, Enumerable.Range(1, 5).Select(i => new MIdea() { UUID = 35400 + i, ID = 35500 + i, PlanUUID = 35001, GroupUUID = i % 2 == 1 ? 35013 : 35014, VisitUrl = "http://shop-b.com/boots?ref=a", MobileVisitUrl = "http://m.shop-b.com/boots", Tag = ETagType.Default }).ToList());
+            TaskCommand _Comm = new TaskCommand() { Key = this._Key };
+            Func<int, string> _Visit = i => BIdea.GetByIndex(this._Conn, 35400 + i).VisitUrl;
+
+            Assert.True(new IdeaActionWork().RunTrackURL(_Comm, new List<long>() { 35401, 35402 }, TrackTemplate(EURLEditOpt.URL, "http://shop-b.com/landing", JW_Idea.VisitUrl)));
+            Assert.Equal(new[] { "http://shop-b.com/landing?clickid=clickid&g=boots all", "http://shop-b.com/landing?clickid=clickid&g=shoes mesh" }, new[] { _Visit(1), _Visit(2) });
+            Assert.True(new IdeaActionWork().RunTrackURL(_Comm, new List<long>() { 35403, 35404 }, TrackTemplate(EURLEditOpt.Append, "", JW_Idea.VisitUrl)));
+            Assert.Equal(new[] { "http://shop-b.com/boots?ref=a&clickid=clickid&g=boots all", "http://shop-b.com/boots?ref=a&clickid=clickid&g=shoes mesh" }, new[] { _Visit(3), _Visit(4) });
             MIdea _Row = BIdea.GetByIndex(this._Conn, 35401);
-            Assert.Equal(("http://a.com/x?p=1&src=a+b", "http://m.a.com/x", ETagType.Update), (_Row.VisitUrl, _Row.MobileVisitUrl, _Row.Tag));
-            Assert.Equal("http://a.com/y", BIdea.GetByIndex(this._Conn, 35402).VisitUrl);
+            Assert.Equal(("http://m.shop-b.com/boots", ETagType.Update), (_Row.MobileVisitUrl, _Row.Tag));
+            Assert.Equal("http://shop-b.com/boots?ref=a", _Visit(5));
+        }
+
+        [Fact]
+        public void SublinkActionPanel_TrackUrlGivesEachChosenRowTheLinkBuiltFromItsGroup()
+        {
+            BSublink.Insert(this._Conn, Enumerable.Range(1, 3).Select(i => new MSublink() { UUID = 35600 + i, ID = 35700 + i, PlanUUID = 35001, GroupUUID = i == 2 ? 35012 : 35011, DescUrl = "http://a.com/s", Tag = ETagType.Default }).ToList());
+
+            Assert.True(new SublinkActionWork().RunTrackURL(new TaskCommand() { Key = this._Key }, new List<long>() { 35601, 35602 }, TrackTemplate(EURLEditOpt.URL, "http://a.com/landing", JW_Sublink.DescUrl)));
+            Assert.Equal(new[] { "http://a.com/landing?clickid=clickid&g=g1", "http://a.com/landing?clickid=clickid&g=g2", "http://a.com/s" },
+                Enumerable.Range(1, 3).Select(i => BSublink.GetByIndex(this._Conn, 35600 + i).DescUrl));
+            Assert.Equal(ETagType.Update, BSublink.GetByIndex(this._Conn, 35601).Tag);
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace ConditionBuilding
     /// text into a shared StringBuilder. Every method logs and swallows exceptions, so on failure
     /// the builder may hold a partly written query.
     /// </summary>
-    public class ConditionStringBuilder
+    internal class ConditionStringBuilder
     {
         /// <summary>
         ///     条件模板填值

@@ -235,6 +235,23 @@ namespace Editor.BLL.EditorDB
             }
         }
 
+        /// <summary>
+        /// 追踪URL：各行的链接为模板的目标地址接上按本行计划名、单元名填值的条件，由 TemplateSaveContext.ProcessIdeaBatch 逐批写回
+        /// </summary>
+        public static Domain.Common.AdvEditResult TrackURLByRow(Domain.Common.TaskCommand aComm, Domain.Common.DBKey aKey, List<long> UUIDs, Domain.Common.MConditionTemplate aTemplate)
+        {
+            return TrackURLRunner.Run(aComm, aKey, UUIDs, (aDBHelper, aTreeStatus, aEditResult) =>
+            {
+                TemplateSaveContext _Task = new TemplateSaveContext()
+                {
+                    _TaskResult = true, _TaskTotalCount = UUIDs.Count, _UpdateTime = DateTime.Now,
+                    _UpdateColumns = TrackURLRunner.Columns(aTemplate, Domain.EditorDB.JW_Idea.LastUpdateTime, Domain.EditorDB.JW_Idea.Tag, Domain.EditorDB.JW_Idea.LocalStatus),
+                    TemplateContext = new TemplateFilterContext() { aComm = aComm, aKey = aKey, aTemplate = aTemplate, _DBHelper = aDBHelper, _TreeStatus = aTreeStatus, _EditResult = aEditResult }
+                };
+                return aIds => { _Task.ProcessIdeaBatch(aIds); return _Task._TaskResult; };
+            });
+        }
+
         #endregion
     }
 }

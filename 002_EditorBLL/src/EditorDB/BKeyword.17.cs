@@ -227,5 +227,22 @@ namespace Editor.BLL.EditorDB
                 }
             }
         }
+
+        /// <summary>
+        /// 追踪URL：各行的链接为模板的目标地址接上按本行计划名、单元名与关键词填值的条件，由 TrackUrlJob.RunUpdate 逐批写回
+        /// </summary>
+        public static AdvEditResult TrackURLByRow(TaskCommand aComm, DBKey aKey, List<long> UUIDs, MConditionTemplate aTemplate)
+        {
+            return TrackURLRunner.Run(aComm, aKey, UUIDs, (aDBHelper, aTreeStatus, aEditResult) =>
+            {
+                TrackUrlJob _Task = new TrackUrlJob()
+                {
+                    _TaskResult = true, _TaskTotalCount = UUIDs.Count, _UpdateTime = DateTime.Now,
+                    _UpdateColumns = TrackURLRunner.Columns(aTemplate, JW_Keyword.LastUpdateTime, JW_Keyword.Tag, JW_Keyword.LocalStatus),
+                    Context = new ImportContext() { aComm = aComm, aKey = aKey, aTemplate = aTemplate, _DBHelper = aDBHelper, _TreeStatus = aTreeStatus, _EditResult = aEditResult }
+                };
+                return aIds => { _Task.RunUpdate(aIds); return _Task._TaskResult; };
+            });
+        }
     }
 }

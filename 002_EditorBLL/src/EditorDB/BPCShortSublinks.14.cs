@@ -209,5 +209,22 @@ namespace Editor.BLL.EditorDB
                 }
             }
         }
+
+        /// <summary>
+        /// 追踪URL：各行的链接为模板的目标地址接上按本行计划名、单元名填值的条件，由 ShortLinkTemplateJob.UpdateSublinks 逐批写回
+        /// </summary>
+        public static AdvEditResult TrackURLByRow(TaskCommand aComm, DBKey aKey, List<long> UUIDs, MConditionTemplate aTemplate)
+        {
+            return TrackURLRunner.Run(aComm, aKey, UUIDs, (aDBHelper, aTreeStatus, aEditResult) =>
+            {
+                ShortLinkTemplateJob _Task = new ShortLinkTemplateJob()
+                {
+                    _TaskResult = true, _TaskTotalCount = UUIDs.Count, _UpdateTime = DateTime.Now,
+                    _UpdateColumns = TrackURLRunner.Columns(aTemplate, JW_PCShortSublinks.LastUpdateTime, JW_PCShortSublinks.Tag, JW_PCShortSublinks.LocalStatus),
+                    Owner = new ShortLinkTemplateContext() { aComm = aComm, aKey = aKey, aTemplate = aTemplate, _DBHelper = aDBHelper, _TreeStatus = aTreeStatus, _EditResult = aEditResult }
+                };
+                return aIds => { _Task.UpdateSublinks(aIds); return _Task._TaskResult; };
+            });
+        }
     }
 }

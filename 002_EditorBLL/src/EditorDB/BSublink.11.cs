@@ -112,6 +112,7 @@ namespace Editor.BLL.EditorDB
 					List<SqlWhere> _SqlWhereLst = new List<SqlWhere>();
 					SqlWhere _SqlWhere = BSublink.sublinkDal.GetWhereContain(ESqlConnectionSign.And, "UUID", taskUuid);
 					_SqlWhereLst.Add(_SqlWhere);
+					// The columns the row is written back from: its key, link, tag, group and local status.
 					SqlColumn[] _SqlColLst = new SqlColumn[]
 					{
 						new SqlColumn
@@ -122,18 +123,19 @@ namespace Editor.BLL.EditorDB
 						new SqlColumn
 						{
 							TableName = JW_Sublink.TableName,
-							ColumnName = "Keyword"
+							ColumnName = JW_Sublink.DescUrl
 						},
 						new SqlColumn
 						{
 							TableName = JW_Sublink.TableName,
-							ColumnName = "Tagging"
+							ColumnName = JW_Sublink.Tag
 						},
 						new SqlColumn
 						{
 							TableName = JW_Sublink.TableName,
-							ColumnName = "Type"
-						}
+							ColumnName = JW_Sublink.GroupUUID
+						},
+						new SqlColumn { TableName = JW_Sublink.TableName, ColumnName = JW_Sublink.LocalStatus }
 					};
 					DbCommand cmd = BSublink.sublinkDal.GetSelectUnionCommand(Context._DBHelper.Conn, _SqlWhereLst, null, null);
 					// Both commands are prepared once with a placeholder key of 0. Before each
@@ -278,6 +280,23 @@ namespace Editor.BLL.EditorDB
 					_TaskResult = false;
 				}
 			}
+		}
+
+		/// <summary>
+		/// 追踪URL：各行的链接为模板的目标地址接上按本行计划名、单元名填值的条件，由 SublinkUpdateTask.Run 逐批写回
+		/// </summary>
+		public static AdvEditResult TrackURLByRow(TaskCommand aComm, DBKey aKey, List<long> UUIDs, MConditionTemplate aTemplate)
+		{
+			return TrackURLRunner.Run(aComm, aKey, UUIDs, (aDBHelper, aTreeStatus, aEditResult) =>
+			{
+				SublinkUpdateTask _Task = new SublinkUpdateTask()
+				{
+					_TaskResult = true, _TaskTotalCount = UUIDs.Count, _UpdateTime = DateTime.Now,
+					_UpdateColumns = TrackURLRunner.Columns(aTemplate, JW_Sublink.LastUpdateTime, JW_Sublink.Tag, JW_Sublink.LocalStatus),
+					Context = new SublinkUpdateContext() { aComm = aComm, aKey = aKey, aTemplate = aTemplate, _DBHelper = aDBHelper, _TreeStatus = aTreeStatus, _EditResult = aEditResult }
+				};
+				return aIds => { _Task.Run(aIds); return _Task._TaskResult; };
+			});
 		}
 	}
 }

@@ -418,5 +418,22 @@ namespace Editor.BLL.EditorDB
                 }
             }
         }
+
+        /// <summary>
+        /// 追踪URL：各行的链接为模板的目标地址接上按本行计划名、单元名填值的条件，由 UrlWorker.LoadUrlRecords 逐批写回
+        /// </summary>
+        public static AdvEditResult TrackURLByRow(TaskCommand aComm, DBKey aKey, List<long> UUIDs, MConditionTemplate aTemplate)
+        {
+            return TrackURLRunner.Run(aComm, aKey, UUIDs, (aDBHelper, aTreeStatus, aEditResult) =>
+            {
+                UrlWorker _Task = new UrlWorker()
+                {
+                    _TaskResult = true, _TaskTotalCount = UUIDs.Count, _UpdateTime = DateTime.Now,
+                    _UpdateColumns = TrackURLRunner.Columns(aTemplate, JW_Windows.LastUpdateTime, JW_Windows.Tag, JW_Windows.LocalStatus),
+                    Context = new UrlContext() { aComm = aComm, aKey = aKey, aTemplate = aTemplate, _DBHelper = aDBHelper, _TreeStatus = aTreeStatus, _EditResult = aEditResult }
+                };
+                return aIds => { _Task.LoadUrlRecords(aIds); return _Task._TaskResult; };
+            });
+        }
     }
 }

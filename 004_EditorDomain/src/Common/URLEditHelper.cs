@@ -55,7 +55,8 @@ namespace Editor.Domain.Common
         }
 
         /// <summary>
-        /// 应用追踪 URL 模板：模板的 URLModel.URLString 为本行的追踪参数；URL 方式替换原有查询串，Append 方式接在其后。空 URL 不变
+        /// 应用追踪 URL 模板：模板的 URLModel.URLString 为本行所建：URL 方式为整条链接（目标地址连同参数），替换原值（不带协议头时沿用原值的）；
+        /// Append 方式只有参数，接在原有查询串之后。空 URL 不变
         /// </summary>
         public static URLEditResult URLEditHttp(string aUrl, MConditionTemplate aTemplate)
         {
@@ -69,8 +70,7 @@ namespace Editor.Domain.Common
             string _New;
             if (aTemplate.URLModel.URLOpt == EURLEditOpt.URL)
             {
-                string _Base = _Mark >= 0 ? _Url.Substring(0, _Mark) : _Url;
-                _New = _Query.Length > 0 ? _Base + "?" + _Query : _Base;
+                _New = WordEditHelper.KeepScheme(_Url, _Query);
             }
             else if (_Query.Length == 0)
             {

@@ -233,7 +233,7 @@ namespace Editor.Application.Operate.ActionPanel
             : base(EDataType.MobileShortSublinks, (aKey, aSelected) => BMobileShortSublinks.GetList(aKey, aSelected).Select(aRow => aRow.GroupUUID).Distinct().ToList(), BMobileShortSublinks.Paste,
                   AddDefault<MMobileShortSublinks>(BMobileShortSublinks.SetAddDefault, BMobileShortSublinks.Add), BMobileShortSublinks.Delete, BMobileShortSublinks.DeleteReAdd, BMobileShortSublinks.Restore)
         {
-            this.TrackURL = BMobileShortSublinks.TrackURL;
+            this.TrackURL = BMobileShortSublinks.TrackURLByRow;
         }
     }
 
@@ -258,7 +258,7 @@ namespace Editor.Application.Operate.ActionPanel
             : base(EDataType.PCShortSublinks, (aKey, aSelected) => Rows(aKey, aSelected).Select(aRow => aRow.GroupUUID).Distinct().ToList(), BPCShortSublinks.Paste,
                   AddDefault<MPCShortSublinks>(BPCShortSublinks.SetAddDefault, BPCShortSublinks.Add), BPCShortSublinks.Delete, BPCShortSublinks.DeleteReAdd, BPCShortSublinks.Restore)
         {
-            this.TrackURL = BPCShortSublinks.TrackURL;
+            this.TrackURL = BPCShortSublinks.TrackURLByRow;
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace Editor.Application.Operate.ActionPanel
             : base(EDataType.Idea, JW_Idea.TableName, JW_Idea.GroupUUID, (aKey, aSelected, aColumn) => (BIdea.GetList(aKey, aSelected, aColumn) ?? new List<MIdea>()).Select(aRow => aRow.GroupUUID),
                   BIdea.Paste, BIdea.SetAddDefault, BIdea.Add, BIdea.Delete, BIdea.DeleteReAdd, BIdea.Restore)
         {
-            this.TrackURL = BIdea.TrackURL;
+            this.TrackURL = BIdea.TrackURLByRow;
         }
     }
 }

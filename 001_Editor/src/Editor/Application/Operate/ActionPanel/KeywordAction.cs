@@ -73,7 +73,7 @@ namespace Editor.Application.Operate.ActionPanel
             : base(EDataType.Keyword, JW_Keyword.TableName, JW_Keyword.GroupUUID, (aKey, aSelected, aColumn) => (BKeyword.GetList(aKey, aSelected, aColumn) ?? new List<MKeyword>()).Select(aRow => aRow.GroupUUID),
                   BKeyword.Paste, BKeyword.SetAddDefault, (aComm, aKey, aGroups, aRow) => BKeyword.Add(aComm, aKey, aGroups, new List<string>() { aRow.Word }, aRow), BKeyword.Delete, (aComm, aKey, aSelected) => false, BKeyword.Restore)
         {
-            this.TrackURL = BKeyword.TrackURL;
+            this.TrackURL = BKeyword.TrackURLByRow;
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using Pro.Common;
 using Pro.ExControls.Windows;
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -310,18 +309,15 @@ namespace Editor.Application.Operate.ActionPanel
         public abstract bool Restore(TaskCommand aComm, List<long> aSelected);
 
         /// <summary>
-        /// 对象 B 类的 TrackURL（没有的对象为 null，操作栏不显示追踪URL）
+        /// 对象 B 类的 TrackURLByRow（没有的对象为 null，操作栏不显示追踪URL）
         /// </summary>
         public Func<TaskCommand, DBKey, List<long>, MConditionTemplate, AdvEditResult> TrackURL { get; protected set; }
 
         /// <summary>
-        /// 选中行用模板加追踪参数：模板的各条件写成查询串（URLModel.URLString，TrackURL 所读），交给 TrackURL
+        /// 选中行用模板加追踪参数，交给 TrackURL：各行的链接为模板的目标地址接上按本行名称填值的条件
         /// </summary>
         public bool RunTrackURL(TaskCommand aComm, List<long> aSelected, MConditionTemplate aTemplate)
         {
-            StringBuilder _Query = new StringBuilder();
-            ConditionBuilding.ConditionStringBuilder.RebuildConditions(aTemplate, new ParameterValue(), _Query);
-            aTemplate.URLModel.URLString = _Query.ToString();
             AdvEditResult _Result = this.TrackURL == null ? null : this.TrackURL(aComm, aComm.Key, aSelected, aTemplate);
             return _Result != null && _Result.Result;
         }

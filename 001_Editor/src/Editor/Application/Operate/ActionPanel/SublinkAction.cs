@@ -50,7 +50,7 @@ namespace Editor.Application.Operate.ActionPanel
             : base(EDataType.Sublink, JW_Sublink.TableName, JW_Sublink.GroupUUID, (aKey, aSelected, aColumn) => (BSublink.GetList(aKey, aSelected, aColumn) ?? new List<MSublink>()).Select(aRow => aRow.GroupUUID),
                   BSublink.Paste, BSublink.SetAddDefault, (aComm, aKey, aGroups, aRow) => BSublink.Add(aComm, aKey, aGroups, new List<MSublink>() { aRow }), BSublink.Delete, BSublink.DeleteReAdd, BSublink.Restore)
         {
-            this.TrackURL = BSublink.TrackURL;
+            this.TrackURL = BSublink.TrackURLByRow;
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Editor.Application.Operate.ActionPanel
             : base(EDataType.Windows, JW_Windows.TableName, JW_Windows.GroupUUID, (aKey, aSelected, aColumn) => (BWindows.GetList(aKey, aSelected, aColumn) ?? new List<MWindows>()).Select(aRow => aRow.GroupUUID),
                   BWindows.Paste, BWindows.SetAddDefault, BWindows.Add, BWindows.Delete, BWindows.DeleteReAdd, BWindows.Restore)
         {
-            this.TrackURL = BWindows.TrackURL;
+            this.TrackURL = BWindows.TrackURLByRow;
         }
     }
 }
