@@ -432,12 +432,13 @@ namespace Editor.Application.Center
                 // is left, the default sort is used, so the grid always has a sort.
                 if (ControlSort != null)
                 {
-                    ControlSort.RemoveAll((s) => { return DataGridConfig.Group.ReportColumns.Contains(s.ColumnName); });
+                    ControlSort = ControlSort.Where((s) => { return !DataGridConfig.Group.ReportColumns.Contains(s.ColumnName); }).ToList();
                 }
                 if (ControlSort == null || ControlSort.Count == 0)
                 {
                     ControlSort = DataGridConfig.Group.DefaultSort;
                 }
+                sReportMenuSort = ControlSort;
                 // Any header filters on report columns are also closed, so hidden columns cannot
                 // keep filtering the rows.
                 if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Group)
