@@ -1724,9 +1724,9 @@ namespace Editor.Application.Center
                 foreach (DataGridColumn item in c_Control.CenterIdeaGrid.Columns)
                 {
                     aSortColumn++;
-                    // Only columns whose header object is exactly a TextBlock with non-blank text
+                    // Only columns whose header object is a string with non-blank text
                     // are offered. Other columns keep their place and visibility.
-                    if (item.Header.GetType() == typeof(System.Windows.Controls.TextBlock))
+                    if (item.Header is string)
                     {
                         string aHeaderName = item.Header.ToString().Trim();
                         if (!String.IsNullOrEmpty(aHeaderName))
