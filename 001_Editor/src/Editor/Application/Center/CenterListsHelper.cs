@@ -908,7 +908,7 @@ namespace Editor.Application.Center
                 {
                     // Sorts on report columns are removed when report columns are hidden, so no
                     // query orders by a column that is not shown.
-                    mBindingSqlSorts.RemoveAll(s => DataGridConfig.Lists.ReportColumns.Contains(s.ColumnName));
+                    mBindingSqlSorts = mBindingSqlSorts.Where(s => !DataGridConfig.Lists.ReportColumns.Contains(s.ColumnName)).ToList();
                 }
 
                 // Sorting must never be empty. When removing report columns leaves no sort, the
@@ -917,6 +917,7 @@ namespace Editor.Application.Center
                 {
                     mBindingSqlSorts = DataGridConfig.Lists.DefaultSort;
                 }
+                mSqlSorts = mBindingSqlSorts;
 
                 // Header filters on report columns are closed for the same reason. The dictionary
                 // for LIST may be missing or null, and then nothing is closed.
