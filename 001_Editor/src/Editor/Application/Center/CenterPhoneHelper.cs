@@ -834,6 +834,7 @@ namespace Editor.Application.Center
                 if (_sortCenter == null || _sortCenter.Count == 0)
                 {
                     _sortCenter = DataGridConfig.Phone.DefaultSort;
+                    _sort = _sortCenter;
                 }
                 // Every report column header filter is closed, so hidden report columns never keep
                 // filtering rows.
