@@ -439,7 +439,7 @@ namespace Editor.Application.CenterVM
                         case "OperationValue"://操作详情
                             {
                                 Filter_PopupFilter.FilterSignSource = HeaderSearchFilterConvert.SearchSignToHeaderSign(CommonDataSource.HeaderSearchSign);
-                                Filter_PopupFilter.Popup("Del", headerName, toggleButton, FilterEnum.TextFilter, 2, true);
+                                Filter_PopupFilter.Popup("OperationValue", headerName, toggleButton, FilterEnum.TextFilter, 2, true);
                             }
                             break;
 
