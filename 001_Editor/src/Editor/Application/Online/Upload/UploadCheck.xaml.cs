@@ -188,11 +188,13 @@ namespace Editor.Application.Online.Upload
 
         private void ReportProgress(object state)
         {
+            TaskCommand tTask = mCheckTaskCmd;
+            Timer tTimer = mReportProgressTimer;
             try
             {
                 // Stops the timer path once the task ends, because CheckTaskComplate pushes the
                 // final progress and data itself and a late tick must not overwrite it.
-                if (mCheckTaskCmd.IsCancel || mCheckTaskCmd.IsComplate)
+                if (tTask.IsCancel || tTask.IsComplate)
                 {
                     return;
                 }
@@ -206,12 +208,12 @@ namespace Editor.Application.Online.Upload
             }
             finally
             {
-                if (!mCheckTaskCmd.IsCancel && !mCheckTaskCmd.IsComplate)
+                if (tTimer != null && !tTask.IsCancel && !tTask.IsComplate)
                 {
                     // One-shot re-arm instead of a periodic timer, so a slow UI update can never
                     // overlap the next tick; once the task is cancelled or complete the timer is
                     // simply not re-armed and stops.
-                    mReportProgressTimer.Change(mReportDelayTime, -1);
+                    tTimer.Change(mReportDelayTime, -1);
                 }
             }
         }
@@ -716,7 +718,8 @@ namespace Editor.Application.Online.Upload
                             // own; ReportProgress re-arms it after each tick until the task is
                             // cancelled or complete. The double-checked lock keeps concurrent
                             // progress reports from creating more than one timer.
-                            mReportProgressTimer = new Timer(ReportProgress, null, 0, -1);
+                            mReportProgressTimer = new Timer(ReportProgress, null, -1, -1);
+                            mReportProgressTimer.Change(0, -1);
                         }
                     }
                 }
