@@ -902,8 +902,8 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<MAccount> list = new List<MAccount>();
-                // Opens a connection for the key. Rows are counted into empty models, and no
-                // columns are read into them.
+                // Opens a connection for the key. Each row is read into a model, limited to
+                // aColumns when they are given.
                 var helper = new Factory.DBHelper(aKey);
                 //===========BEGIN:初始化参数
                 var Comm = _Dm.GetSelectCommand(helper.Conn, aWheres, aSorts, aGroups, aColumns);
@@ -916,6 +916,7 @@ namespace Editor.BLL.EditorDB
                         while (Reader.Read())
                         {
                             MAccount model = new MAccount();
+                            ReaderToModel(Reader, model, aColumns);
                             list.Add(model);
                         }
                     }
@@ -1040,16 +1041,20 @@ namespace Editor.BLL.EditorDB
                 // The UUIDs are split into chunks of the configured task count, and each chunk
                 // becomes one command.
                 var nif = TaskSplitHelper<long>.SplitCollectionsByPer(aIndexs, global::Editor.Domain.Config.EditorConfig.TaskCount);
-                // All chunks run in parallel on the same connection. A failing chunk is logged
-                // while the others continue, so some rows may be reset and others not.
+                // Chunks are scheduled in parallel but run one at a time on the shared connection.
+                // A failing chunk is logged while the others continue, so some rows may be reset
+                // and others not.
                 Parallel.ForEach<List<long>>(nif, (taskUuid) =>
                 {
          
                     try
                     {
+                        lock (aConn)
+                        {
                         var Comm = _Dm.GetDefaultTagCommand(aConn, taskUuid);
                         
                         _Dm.ExecuteNonQuery(Comm);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -1826,7 +1831,7 @@ namespace Editor.BLL.EditorDB
                             //===========END:读取对象
 
                             aLog = new MDetailsLog();
-                            aLog.OperationAfter = model.ExcludeIps;
+                            aLog.OperationAfter = aData;
                             aLog.OperationType = global::Editor.Domain.CommEnum.ETagType.Update.GetAttachBinderData();
                             aLog.OperationContent = "账户IP排除";
                             aLog.OperationBrfore = model.ExcludeIpsBak;
