@@ -92,14 +92,14 @@ namespace Editor.BLL.EditorDB
                                     // table.
                                     Context._GridAgent.Delete(EDataType.Group, _Row.model.UUID);
                                     Context._TreeAgent.Remove(_Row.model.UUID);
-                                    // The eleven child kinds are restored at the same time.
+                                    // The eleven child kinds are restored one at a time.
                                     // Parallel.Invoke returns only after every branch has
                                     // finished, so the group row is deleted only after its
                                     // children have been handled. Each branch tests the shared
                                     // flag before it starts. After one failure, branches that have
                                     // not started yet are skipped, but branches already running
                                     // still finish.
-                                    Parallel.Invoke(
+                                    Parallel.Invoke(new ParallelOptions { MaxDegreeOfParallelism = 1 },
                                         _Row.RestoreKeywordParent,
                                         _Row.RestoreIdeaParent,
                                         _Row.RestorePhoneParent,
@@ -129,7 +129,7 @@ namespace Editor.BLL.EditorDB
                                     // values are rolled back.
                                     if (Context._aRestoreSubset)
                                     {
-                                        Parallel.Invoke(
+                                        Parallel.Invoke(new ParallelOptions { MaxDegreeOfParallelism = 1 },
                                             _Row.RestoreKeywordSubsetParent,
                                             _Row.RestoreIdeaSubsetParent,
                                             _Row.RestorePhoneSubsetParent,
