@@ -540,6 +540,11 @@ namespace Editor.BLL.EditorDB
                                     _Item.PasteShortGuides,
                                     _Item.PasteSublink);
 
+                                if (!BatchContext._TaskResult)
+                                {
+                                    return;
+                                }
+
                                 // A group still tagged Add exists only locally, so it is removed
                                 // outright from the grid index, the tree and the table. Any other
                                 // group is instead kept and tagged Delete, so the removal can
