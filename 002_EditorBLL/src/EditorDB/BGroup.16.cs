@@ -197,6 +197,7 @@ using Bootstrap2;
 			// The total is the dictionary size at the start. Entries added later by this loop are
 			// not counted in it.
 			Int32 _TaskTotalCount = aParentDic.Count;
+			ConcurrentDictionary<Int64, Int64> _ParentDic = new ConcurrentDictionary<Int64, Int64>();
 
 			while (true)
 			{
@@ -256,11 +257,9 @@ using Bootstrap2;
 								()=>{if (_TaskResult == true && !BShortGuides.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;},
 								()=>{if (_TaskResult == true && !BSublink.ParentPaste(aComm, aConn, aKey, aGridAgent, aTreeStatus, CopyCutPasteType.Copy, model.UUID, _Pair.Value, 0, _newGuid, 0)) _TaskResult = false;}
 								);
-							// The loop drains aParentDic, so a key written here is taken up again
-							// in a later pass. Each such pass also raises _TaskCurrentCount, which
-							// can then go past _TaskTotalCount, since that total was read once at
-							// the start.
-							aParentDic[model.PlanUUID] = model.PlanUUID;
+							// The source plan is recorded in a local dictionary, not in aParentDic,
+							// so the loop does not take it up again.
+							_ParentDic[model.PlanUUID] = model.PlanUUID;
 							// Tree status is added only after all children have been pasted, so it
 							// runs once per copied group, whatever the children returned.
 							aTreeStatus.Add(EDataType.Group, _Pair.Value);
