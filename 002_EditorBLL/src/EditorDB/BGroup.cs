@@ -172,8 +172,11 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
-                // A null or empty aIndexs adds no condition, so the update command is built from
-                // an empty condition list.
+                // A null or empty aIndexs names no rows, so nothing is updated.
+                if (aIndexs == null || aIndexs.Count == 0)
+                {
+                    return 0;
+                }
                 if (aIndexs != null && aIndexs.Count > 0)
                 {
                     // A single id gets an equality condition. Two or more ids get one contain
