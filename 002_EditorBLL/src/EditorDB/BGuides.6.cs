@@ -90,7 +90,7 @@ namespace Editor.BLL.EditorDB
                                 State.Context._GridAgent.Add(EDataType.Guides, _ParentGroup.UUID, guid);
                                 State.Context._TreeStatus.Add(EDataType.Guides, _ParentGroup.UUID);
 
-                                State._ParentDic[model.GroupUUID] = _ParentGroup.UUID;
+                                State._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
 
                                 //删除原行
                                 if (model.Tag == ETagType.Add)
