@@ -257,9 +257,9 @@ namespace Editor.BLL.EditorDB
                     return;
                 }
 
-                // Each ad group uuid is checked in parallel on the same shared connection. Every
+                // Each ad group uuid is checked in turn on the same shared connection. Every
                 // status row is written against the parent uuid, not the child item.
-                Parallel.ForEach(aParentUuids, (uuid) =>
+                Parallel.ForEach(aParentUuids, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (uuid) =>
                 {
                     //获取子节点中符合检查要求的项
                     var mItemList = GetConflictValidList(aConn, uuid);
