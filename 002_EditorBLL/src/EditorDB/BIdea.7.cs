@@ -642,7 +642,7 @@ namespace Editor.BLL.EditorDB
 
                 //更新表达式
                 Regex _Regex = null;
-                string _FindString = aData.FindString;
+                string _FindString = Regex.Escape(aData.FindString);
                 // Matching ignores case unless the option says otherwise. WholeWord on its own
                 // keeps ignoring case.
                 RegexOptions _RegOpt = RegexOptions.IgnoreCase;
@@ -652,8 +652,8 @@ namespace Editor.BLL.EditorDB
                         _RegOpt = RegexOptions.None;
                         break;
                     case EWordReplaceOpt.MatchWord:
-                        // FindString goes into the pattern as given, so regex metacharacters keep
-                        // their meaning. With word boundaries, "car" matches "car" but not "cart".
+                        // FindString is escaped before it goes into the pattern, so regex
+                        // metacharacters match literally. With word boundaries, "car" matches "car" but not "cart".
                         _FindString = @"\b" + _FindString + @"\b";
                         break;
                     case EWordReplaceOpt.Both:
