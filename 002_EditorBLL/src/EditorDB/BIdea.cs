@@ -180,8 +180,9 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
-                // A null or empty aIndexs adds no condition, so the update command is built from
-                // an empty filter list.
+                // A null or empty aIndexs matches no row, so nothing is updated.
+                if (aIndexs == null || aIndexs.Count == 0)
+                    return 0;
                 if (aIndexs != null && aIndexs.Count > 0)
                 {
                     // A single index uses an equality condition. Two or more indexes use one
