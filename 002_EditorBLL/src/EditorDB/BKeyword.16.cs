@@ -478,7 +478,7 @@ namespace Editor.BLL.EditorDB
 								keywordDal.ExecuteNonQuery(CopyCommand);
 								State.Context._GridAgent.Add(EDataType.Keyword, _ParentGroup.UUID, GroupUUID);
 								State.Context._TreeStatus.Add(EDataType.Keyword, _ParentGroup.UUID);
-								State._ParentDic[Model.GroupUUID] = _ParentGroup.UUID;
+								State._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
 
 								// A keyword still tagged Add was never uploaded, so the source row
 								// and its grid entry are deleted outright. Other keywords are kept
