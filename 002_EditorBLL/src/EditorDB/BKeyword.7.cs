@@ -811,9 +811,9 @@ namespace Editor.BLL.EditorDB
                 #region 创建查询的正则表达式
 
                 Regex _Regex = null;
-                // FindString is used as a regular expression pattern, so characters such as "." or
-                // "+" act as pattern syntax.
-                string _RegString = aData.FindString;
+                // FindString is matched as literal text, so characters such as "." or "+" match
+                // themselves.
+                string _RegString = Regex.Escape(aData.FindString);
                 RegexOptions _ROpt = RegexOptions.IgnoreCase;
                 // Matching ignores case by default. IgCANo and SpaceAndCA make it case-sensitive.
                 switch (aData.ROpt)
