@@ -474,7 +474,7 @@ namespace Editor.BLL.EditorDB
                                 // tree, since both have changed.
                                 State.Context._GridAgent.Add(EDataType.Links, _ParentGroup.UUID, newUUID);
                                 State.Context._TreeStatus.Add(EDataType.Links, _ParentGroup.UUID);
-                                State._ParentDic[_Model.GroupUUID] = _ParentGroup.UUID;
+                                State._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
 
                                 if (_Model.Tag == ETagType.Delete)
                                 {
