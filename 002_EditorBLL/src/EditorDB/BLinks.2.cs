@@ -37,7 +37,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Fields are set one at a time in this order. If a read throws on, say, the
                     // tenth column, the first nine setters have already run and the model is left
-                    // partly filled, with the failure only logged.
+                    // partly filled, and the failure is logged and rethrown.
                     aTargetModel.SqlSetUUID(aReader[JW_Links.UUID]);
                     aTargetModel.SqlSetID(aReader[JW_Links.ID]);
                     aTargetModel.SqlSetPlanUUID(aReader[JW_Links.PlanUUID]);
@@ -382,11 +382,12 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                // Every exception ends here and nothing is rethrown or returned, so a caller
-                // cannot tell a full fill from a partial one. The model keeps whatever was set
-                // before the throw. A null reader, or one not placed on a row, shows up only as
-                // this log entry.
+                // Every exception is logged here and then rethrown, so a caller can tell a full
+                // fill from a partial one. The model keeps whatever was set
+                // before the throw. A null reader, or one not placed on a row, shows up as
+                // this log entry and the rethrown exception.
                 ServiceLocator.GetLogParent().Print.Error(ex);
+                throw;
             }
         }
     }
