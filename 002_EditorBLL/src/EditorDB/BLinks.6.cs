@@ -215,6 +215,7 @@ namespace Editor.BLL.EditorDB
                     new Domain.SQL.Model.SqlColumn(){ColumnName="UUID",TableName= Domain.EditorDB.JW_Links.TableName},
                     new Domain.SQL.Model.SqlColumn(){ColumnName="Modfs",TableName= Domain.EditorDB.JW_Links.TableName},
                     new Domain.SQL.Model.SqlColumn(){ColumnName="OperationType",TableName= Domain.EditorDB.JW_Links.TableName},
+                    new Domain.SQL.Model.SqlColumn(){ColumnName="Pause",TableName= Domain.EditorDB.JW_Links.TableName},
                 };
                 // Only these three columns are written back; any other field changed on the loaded
                 // object is not persisted.
