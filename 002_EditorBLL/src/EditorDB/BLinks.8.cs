@@ -293,7 +293,7 @@ namespace Editor.BLL.EditorDB
 				   
 						};
 
-                string[] _UpdateColumns = new string[]{"GroupUUID","GroupID"};
+                string[] _UpdateColumns = new string[]{"GroupUUID","GroupID","Tag","LastUpdateTime"};
 
                 ConcurrentDictionary<long, long> _PasteGroup = new ConcurrentDictionary<long, long>();
                 List<SqlWhere> _Where = new List<SqlWhere>();
