@@ -114,8 +114,11 @@ namespace Editor.BLL.EditorDB {
             try {
                 List<SqlWhere> iWheres = new List<SqlWhere>();
 
-                // A null or empty aIndexs adds no condition, and GetUpdateCommand then receives an
-                // empty where list.
+                // A null or empty aIndexs matches no rows, so nothing is updated and 0 is returned.
+                if (aIndexs == null || aIndexs.Count == 0) {
+                    return 0;
+                }
+
                 if (aIndexs != null && aIndexs.Count > 0) {
                     // One index is matched with an equality test; two or more are matched with a
                     // single containment test over the whole list.
