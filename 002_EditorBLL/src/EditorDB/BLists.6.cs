@@ -266,10 +266,9 @@ namespace Editor.BLL.EditorDB
                                 Owner.Owner._GridAgent.Add(EDataType.Lists, _ParentGroup.UUID, addID);
                                 //
                                 Owner.Owner._TreeStatus.Add(EDataType.Lists, _ParentGroup.UUID);
-                                // This entry maps the source group to the target group, but line
-                                // 256 later overwrites the same key with the source group itself,
-                                // so only the source-to-source entry remains after each row.
-                                Owner._ParentDic[dataItem.GroupUUID] = _ParentGroup.UUID;
+                                // The target group is recorded under its own id, and the source
+                                // group is recorded separately below.
+                                Owner._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
                                 //
                                 if (dataItem.Tag == ETagType.Add)
                                 {
