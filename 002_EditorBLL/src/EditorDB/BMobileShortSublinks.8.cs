@@ -63,9 +63,9 @@ namespace Editor.BLL.EditorDB
                 var _TaskCurrentCount = 0;
                 var _TaskResult = true;
 
-                // Chunks run in parallel, and the rows inside one chunk run in order. All workers
-                // share one connection and one transaction.
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (items) =>
+                // Chunks run one at a time, and the rows inside one chunk run in order. All
+                // workers share one connection and one transaction.
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), new ParallelOptions() { MaxDegreeOfParallelism = 1 }, (items) =>
                 {
                     foreach (var item in items)
                     {
