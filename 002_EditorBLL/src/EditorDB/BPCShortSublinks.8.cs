@@ -82,7 +82,7 @@ namespace Editor.BLL.EditorDB
                         // reach their own next check.
                         if (aComm.IsCancel || !_TaskSecResult)
                         {
-                            return;
+                            break;
                         }
                         try
                         {
@@ -206,7 +206,10 @@ namespace Editor.BLL.EditorDB
                     }
                     // The batch result is merged into the run result only after the batch's loop
                     // ends normally.
-                    _TaskResult = _TaskResult && _TaskSecResult;
+                    if (!_TaskSecResult)
+                    {
+                        _TaskResult = false;
+                    }
                 });
                 #endregion
                 // The duplicate check runs once, after all batches, on the same connection and
@@ -612,7 +615,7 @@ namespace Editor.BLL.EditorDB
                     {
                         if (aComm.IsCancel || !_TaskSecResult)
                         {
-                            return;
+                            break;
                         }
                         try
                         {
@@ -726,7 +729,10 @@ namespace Editor.BLL.EditorDB
                             }
                         }
                     }
-                    _TaskResult = _TaskResult && _TaskSecResult;
+                    if (!_TaskSecResult)
+                    {
+                        _TaskResult = false;
+                    }
                 });
                 #endregion
                 // The duplicate check runs after all batches and before the commit, and only when
