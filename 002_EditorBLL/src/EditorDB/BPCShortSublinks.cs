@@ -124,10 +124,11 @@ namespace Editor.BLL.EditorDB
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int Update(DbConnection aConn, List<long> aIndexs, object aValue, string aValueColumn)
         {
-            // A null or empty id list adds no condition, so the command is built with an empty
-            // filter list.
+            // A null or empty id list matches no rows, so nothing is updated and 0 is returned.
             try
             {
+                if (aIndexs == null || 0 == aIndexs.Count)
+                    return 0;
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 if (aIndexs != null && 0 < aIndexs.Count)
                 {
