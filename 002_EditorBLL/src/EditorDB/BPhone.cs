@@ -180,6 +180,10 @@ namespace Editor.BLL.EditorDB
 		{
 			try
 			{
+				if (aIndexs == null || aIndexs.Count == 0)
+				{
+					return 0;
+				}
 				List<SqlWhere> _Wheres = new List<SqlWhere>();
 				if (aIndexs != null && aIndexs.Count > 0)
 				{
