@@ -248,14 +248,18 @@ namespace Editor.BLL.EditorDB
                                                 bool allZero = true;//全0在移除
                                                 for (int i = 0; i < p.hour.Length; i++)
                                                 {
-                                                    // Removal adds each hour of the delete entry onto
-                                                    // the stored hour in place, and a week is kept only
-                                                    // if at least one hour ends at exactly 1. For
-                                                    // example stored 1 plus 0 stays 1 and keeps the
-                                                    // week, while stored 0 plus 0 stays 0. The loop runs
-                                                    // over the stored array's length, so each delete
-                                                    // entry needs at least that many hours.
-                                                    p.hour[i] = p.hour[i] + plan.hour[i];
+                                                    // Removal subtracts each hour of the delete entry from
+                                                    // the stored hour in place, folding -1 back to 0, and
+                                                    // a week is kept only if at least one hour ends at
+                                                    // exactly 1. For example stored 1 minus 0 stays 1 and
+                                                    // keeps the week, while stored 1 minus 1 becomes 0.
+                                                    // The loop runs over the stored array's length, so
+                                                    // each delete entry needs at least that many hours.
+                                                    p.hour[i] = p.hour[i] - plan.hour[i];
+                                                    if (p.hour[i] < 0)
+                                                    {
+                                                        p.hour[i] = 0;
+                                                    }
                                                     if (p.hour[i] == 1)
                                                     {
                                                         allZero = false;
