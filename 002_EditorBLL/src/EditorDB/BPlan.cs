@@ -131,6 +131,8 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
+                if (aIndexs == null || aIndexs.Count == 0)
+                    return 0;
                 List<Domain.SQL.Model.SqlWhere> wheres = new List<Domain.SQL.Model.SqlWhere>();
                 if (aIndexs != null && aIndexs.Count > 0)
                 {
