@@ -611,6 +611,7 @@ namespace Editor.BLL.EditorDB
 
                                 //状态中添加被粘贴表
                                 _TreeStatusCall.Add(EDataType.ShortGuides, _ParentGroupCall.UUID);
+                                _ServerParentDic[_ParentGroupCall.UUID] = _ParentGroupCall.UUID;
 
                                 //统计服务器父级
                                 _ServerParentDic[_M.GroupUUID] = _M.GroupUUID;
