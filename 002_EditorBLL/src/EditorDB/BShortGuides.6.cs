@@ -225,10 +225,9 @@ namespace Editor.BLL.EditorDB
 
                                 CopyState.TaskContext._GridAgent.Add(EDataType.ShortGuides, _ParentGroup.UUID, itemUUID);
                                 CopyState.TaskContext._TreeStatus.Add(EDataType.ShortGuides, _ParentGroup.UUID);
-                                // The source group key is first mapped to the target group. If the
-                                // same source group comes up again below, the write at that point
-                                // replaces this entry.
-                                CopyState._ParentDic[model.GroupUUID] = _ParentGroup.UUID;
+                                // The target group is put in the map, keyed by itself, so it is
+                                // refreshed after the job.
+                                CopyState._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
                                 // A New source row is removed outright and an older one is tagged
                                 // Deleted, the same rule used by ReAddShortGuides.
                                 if (model.Tag == ETagType.Add)
@@ -252,9 +251,8 @@ namespace Editor.BLL.EditorDB
                                 }
 
                                 CopyState.TaskContext._TreeStatus.Add(EDataType.ShortGuides, model.GroupUUID);
-                                // The same key is now overwritten to map to itself, so once a row
-                                // is done the entry for its source group points at the source
-                                // group. The target group is still flagged in the tree.
+                                // The source group is mapped to itself, so once a row is done both
+                                // the source and the target group have an entry in the map.
                                 CopyState._ParentDic[model.GroupUUID] = model.GroupUUID;
                                 MyTools.CountIncrement(ref CopyState._TaskCurrentCount);
                                 CopyState.TaskContext.aComm.ReportValue(CopyState._TaskCurrentCount, CopyState._TaskTotalCount, null);
