@@ -176,6 +176,10 @@ namespace Editor.BLL.EditorDB
             try
             {
                 var wheres = new List<SqlWhere>();
+                if (aIndexs == null || aIndexs.Count == 0)
+                {
+                    return 0;
+                }
                 if (aIndexs != null && aIndexs.Count > 0)
                 {
                     // A single index uses an equality condition and several use a contain
