@@ -39,7 +39,7 @@ namespace Editor.BLL.EditorDB
                 // Each comparison below tests one pair of slots for equal content. The first pair
                 // that matches throws with the uuid being checked, so later pairs are not reported
                 // for that uuid.
-                Parallel.ForEach(aParentUuids, (k) =>
+                Parallel.ForEach(aParentUuids, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (k) =>
                 {
                     // There are six title pairs (1-2, 1-3, 1-4, 2-3, 2-4, 3-4) and then the same
                     // six description pairs. Urls and images are not compared.
