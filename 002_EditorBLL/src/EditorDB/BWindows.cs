@@ -168,9 +168,13 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> sqlWhereList = new List<SqlWhere>();
-                // A null or empty list adds no key condition, so the command is built from an
-                // empty condition list. One key uses an equality condition, and several keys use a
+                // A null or empty list updates no rows and returns 0. One key uses an equality
+                // condition, and several keys use a
                 // single containment condition over the whole list.
+                if (aIndexs == null || aIndexs.Count == 0)
+                {
+                    return 0;
+                }
                 if (aIndexs != null && aIndexs.Count > 0)
                 {
                     if (aIndexs.Count == 1)
