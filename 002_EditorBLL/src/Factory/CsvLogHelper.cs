@@ -237,7 +237,7 @@ namespace Editor.BLL.Factory
                                 MDetailsLog log = new MDetailsLog();
                                 // Each key is a property name on the model, and each value is the
                                 // MDetailsLog property that receives it. Keys the model type does
-                                // not have are skipped.
+                                // not have, and values that name no MDetailsLog property, are skipped.
                                 foreach (var col in columnName)
                                 {
                                     PropertyInfo propertyInfo = propertyInfolist.Find(P => P.Name.Equals(col.Key));
@@ -247,13 +247,17 @@ namespace Editor.BLL.Factory
                                         valObject = propertyInfo.GetValue(model, null);
 
                                         //赋值并给ID
-                                        propertyInfos.Find(P => P.Name.Equals(col.Value)).SetValue(log, valObject.ToString(), null);
+                                        PropertyInfo logPropertyInfo = propertyInfos.Find(P => P.Name.Equals(col.Value));
+                                        if (logPropertyInfo != null)
+                                        {
+                                            logPropertyInfo.SetValue(log, valObject.ToString(), null);
+                                        }
 
                                         log.DataType = dataType.GetAttachBinderData();
                                         log.OperationType = eTag.GetAttachBinderData();
                                         log.AccountName = AccountInfoModel.AccName;
                                         log.LandingAccount = LogingAccountModel.UName;
-                                        log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                        log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                         log.OperationAfter = modfColumn.ColumnAfter;
                                         log.OperationBrfore = modfColumn.ColumnBefore;
                                         log.OperationContent = modfColumn.Column;
@@ -278,7 +282,11 @@ namespace Editor.BLL.Factory
                                     valObject = propertyInfo.GetValue(model, null);
 
                                     //赋值并给ID
-                                    propertyInfos.Find(P => P.Name.Equals(col.Value)).SetValue(log, valObject.ToString(), null);
+                                    PropertyInfo logPropertyInfo = propertyInfos.Find(P => P.Name.Equals(col.Value));
+                                    if (logPropertyInfo != null)
+                                    {
+                                        logPropertyInfo.SetValue(log, valObject.ToString(), null);
+                                    }
 
                                     log.DataType = dataType.GetAttachBinderData();
                                     log.OperationType = eTag.GetAttachBinderData();
@@ -287,7 +295,7 @@ namespace Editor.BLL.Factory
 
                                     //这里添加能删除的Id (IsCascade 为True时，删除主体Id，为False时，删除删除附属Id）
                                     log.ID = SussID[Convert.ToInt64(idvalueobject)].ToString();
-                                    log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                    log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                     log.OperationAfter = "无";
                                     log.OperationBrfore = "无";
                                     log.OperationContent = "无";
@@ -446,13 +454,17 @@ namespace Editor.BLL.Factory
                                 valObject = propertyInfo.GetValue(model, null);
 
                                 //赋值并给ID
-                                propertyInfos.Find(P => P.Name.Equals(col.Value)).SetValue(log, valObject.ToString(), null);
+                                PropertyInfo logPropertyInfo = propertyInfos.Find(P => P.Name.Equals(col.Value));
+                                if (logPropertyInfo != null)
+                                {
+                                    logPropertyInfo.SetValue(log, valObject.ToString(), null);
+                                }
 
                                 log.DataType = dataType.GetAttachBinderData();
                                 log.OperationType = eTag.GetAttachBinderData();
                                 log.AccountName = AccountInfoModel.AccName;
                                 log.LandingAccount = LogingAccountModel.UName;
-                                log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                                log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                 log.OperationAfter = modfColumn.ColumnAfter;
                                 log.OperationBrfore = modfColumn.ColumnBefore;
                                 log.OperationContent = modfColumn.Column;
@@ -473,14 +485,18 @@ namespace Editor.BLL.Factory
                             object valObject = null;
                             valObject = propertyInfo.GetValue(model, null);
                             //赋值并给ID
-                            propertyInfos.Find(P => P.Name.Equals(col.Value)).SetValue(log, valObject.ToString(), null);
+                            PropertyInfo logPropertyInfo = propertyInfos.Find(P => P.Name.Equals(col.Value));
+                            if (logPropertyInfo != null)
+                            {
+                                logPropertyInfo.SetValue(log, valObject.ToString(), null);
+                            }
 
                             log.DataType = dataType.GetAttachBinderData();
                             log.OperationType = eTag.GetAttachBinderData();
                             log.AccountName = AccountInfoModel.AccName;
                             log.LandingAccount = LogingAccountModel.UName;
                             //推广创意暂时没有ID这里先留空
-                            log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             log.OperationAfter = "无";
                             log.OperationBrfore = "无";
                             log.OperationContent = "无";
@@ -509,7 +525,7 @@ namespace Editor.BLL.Factory
                 //日志记录赋值
                 log.AccountName = AccountInfoModel.AccName;
                 log.LandingAccount = LogingAccountModel.UName;
-                log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                log.RecordTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
                 //写入日志
                 EnqueueLog(log);
@@ -544,13 +560,8 @@ namespace Editor.BLL.Factory
         {
             try
             {
-                //判断是否启动日志记录
-                if (!this.isRecordOperationLog)
-                {
-                    return;
-                }
-                // Pushes the null stop marker that ends the consumer loop in WriteCsv. When
-                // logging is off nothing is queued, so no marker is needed.
+                // Pushes the null stop marker that ends the consumer loop in WriteCsv. The
+                // consumer runs even when logging is off, so the marker is pushed then too.
                 consumingQueue.Add(null);
             }
             catch (Exception ex)
