@@ -17,11 +17,28 @@ namespace Editor.BLL.Factory
         static ConcurrentDictionary<string, TabsItem> mTabsDic = new ConcurrentDictionary<string, TabsItem>();
         /// <summary>
         /// Set while any Load or Clear runs; readers spin on it before using the dictionary. It is
-        /// a plain shared bool, and one call's finally can clear it while another call is still
-        /// loading.
+        /// cleared only when the last running Load or Clear ends.
         /// </summary>
         private static bool mLoading = false;
         private static object mSyncObj = Pro.Common.MyTools.NewGuid();
+        private static int mLoadingCount = 0;
+        private static readonly object mLoadingObj = new object();
+        private static void BeginLoading()
+        {
+            lock (mLoadingObj)
+            {
+                mLoadingCount++;
+                mLoading = true;
+            }
+        }
+        private static void EndLoading()
+        {
+            lock (mLoadingObj)
+            {
+                mLoadingCount--;
+                if (mLoadingCount == 0) mLoading = false;
+            }
+        }
         /// <summary>
         /// Checks for the key without a lock, so two threads can both call Load. Load re-checks
         /// under the lock, so at most one TabsItem is created per key, but PreloadTabs can run
@@ -46,7 +63,7 @@ namespace Editor.BLL.Factory
         {
             try
             {
-                mLoading = true;
+                BeginLoading();
                 string aQKey = aKey.ToString();
                 lock (mSyncObj)
                 {
@@ -64,16 +81,18 @@ namespace Editor.BLL.Factory
             }
             finally
             {
-                mLoading = false;
+                EndLoading();
             }
         }
         public static void Clear(DBKey aKey)
         {
+            bool aBegun = false;
             try
             {
                 // A null key or an empty ToString() makes Clear do nothing.
                 if (aKey == null || string.IsNullOrEmpty(aKey.ToString())) return;
-                mLoading = true;
+                BeginLoading();
+                aBegun = true;
                 string aQKey = aKey.ToString();
                 if (mTabsDic.ContainsKey(aQKey))
                 {
@@ -90,7 +109,7 @@ namespace Editor.BLL.Factory
             }
             finally
             {
-                mLoading = false;
+                if (aBegun) EndLoading();
             }
         }
         public static bool GetTabs(DBKey aKey, long aUUID, out MTabs oWord)
