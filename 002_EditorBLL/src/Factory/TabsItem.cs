@@ -282,34 +282,37 @@ namespace Editor.BLL.Factory
         /// <param name="aKeywordID"></param>
         public void SaveNewKeywordID(long aTabUUID, long aKeywordID, DbConnection aConn)
         {
-            // This method does not take _objLock, so it can run at the same time as the locked
+            // This method takes _objLock, so it does not run at the same time as the locked
             // methods that touch the same lists.
             try
             {
-                if (!_TabKeywordIDs.ContainsKey(aTabUUID) || _TabKeywordIDs[aTabUUID] == null)
+                lock (_objLock)
                 {
-                    _TabKeywordIDs[aTabUUID] = new List<long>();
+                    if (!_TabKeywordIDs.ContainsKey(aTabUUID) || _TabKeywordIDs[aTabUUID] == null)
+                    {
+                        _TabKeywordIDs[aTabUUID] = new List<long>();
+                    }
+
+                    // Adding an ID that is already present is a no-op and writes nothing.
+                    if (_TabKeywordIDs[aTabUUID].Contains(aKeywordID))
+                    {
+                        return;
+                    }
+
+                    _TabKeywordIDs[aTabUUID].Add(aKeywordID);
+
+                    MTabs tmpTabs = new MTabs();
+                    // GetTabs replaces the new MTabs with the stored one, or with null if the UUID is
+                    // unknown; the next line then throws and the catch logs it after the ID has
+                    // already been added to the list.
+                    this.GetTabs(aTabUUID, out tmpTabs);
+                    tmpTabs.KeywordIDs = JsonHelper.SerializeObject(_TabKeywordIDs[aTabUUID]);
+                    _Tabs[tmpTabs.UUID] = tmpTabs;
+
+                    // The row is written with the caller's connection, so it joins whatever
+                    // transaction the caller has open on it.
+                    BTabs.Replace(aConn, new List<MTabs>() { tmpTabs });
                 }
-
-                // Adding an ID that is already present is a no-op and writes nothing.
-                if (_TabKeywordIDs[aTabUUID].Contains(aKeywordID))
-                {
-                    return;
-                }
-
-                _TabKeywordIDs[aTabUUID].Add(aKeywordID);
-
-                MTabs tmpTabs = new MTabs();
-                // GetTabs replaces the new MTabs with the stored one, or with null if the UUID is
-                // unknown; the next line then throws and the catch logs it after the ID has
-                // already been added to the list.
-                this.GetTabs(aTabUUID, out tmpTabs);
-                tmpTabs.KeywordIDs = JsonHelper.SerializeObject(_TabKeywordIDs[aTabUUID]);
-                _Tabs[tmpTabs.UUID] = tmpTabs;
-
-                // The row is written with the caller's connection, so it joins whatever
-                // transaction the caller has open on it.
-                BTabs.Replace(aConn, new List<MTabs>() { tmpTabs });
             }
             catch (Exception ex)
             {
