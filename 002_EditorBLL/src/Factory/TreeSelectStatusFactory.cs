@@ -26,9 +26,9 @@ namespace Editor.BLL.Factory
 
         private DBKey mDBKey;
 
-        private Dictionary<long, long> _PlanIDs;
+        private volatile Dictionary<long, long> _PlanIDs;
 
-        private Dictionary<long, long> _GroupIDs;
+        private volatile Dictionary<long, long> _GroupIDs;
 
         public TreeSelectStatusFactory(DBKey aKey)
         {
@@ -54,7 +54,7 @@ namespace Editor.BLL.Factory
                             // The set is created before the callback runs; if no callback is
                             // registered, it stays empty for good and every plan reads as
                             // unselected.
-                            _PlanIDs = new Dictionary<long, long>();
+                            Dictionary<long, long> tmpPlanIDs = new Dictionary<long, long>();
                             if (GetSelectPlanFun != null)
                             {
                                 List<long> tmpPlans = GetSelectPlanFun(mDBKey);
@@ -62,15 +62,15 @@ namespace Editor.BLL.Factory
                                 {
                                     foreach (long item in tmpPlans)
                                     {
-                                        _PlanIDs[item] = item;
+                                        tmpPlanIDs[item] = item;
                                     }
                                 }
                             }
+                            _PlanIDs = tmpPlanIDs;
                         }
                     }
                 }
-                // Another thread can see the dictionary while it is still being filled inside the
-                // lock, so a plan can read as unselected during the first load.
+                // The dictionary is published only after it has been filled inside the lock.
                 if (_PlanIDs != null && _PlanIDs.ContainsKey(aPlanID))
                 {
                     return true;
@@ -100,7 +100,7 @@ namespace Editor.BLL.Factory
                         if (_GroupIDs == null)
                         {
                             // Same lazy load as for plans, using the group callback.
-                            _GroupIDs = new Dictionary<long, long>();
+                            Dictionary<long, long> tmpGroupIDs = new Dictionary<long, long>();
                             if (GetSelectGroupFun != null)
                             {
                                 List<long> tmpPlans = GetSelectGroupFun(mDBKey);
@@ -108,10 +108,11 @@ namespace Editor.BLL.Factory
                                 {
                                     foreach (long item in tmpPlans)
                                     {
-                                        _GroupIDs[item] = item;
+                                        tmpGroupIDs[item] = item;
                                     }
                                 }
                             }
+                            _GroupIDs = tmpGroupIDs;
                         }
                     }
                 }
