@@ -704,7 +704,7 @@ namespace Editor.BLL.ImportExport.Batch
                         // Text cells wrapped in double quotes are unwrapped by dropping the first
                         // and last characters. For example, "\"Buy now\"" becomes Buy now. The
                         // other columns are not unwrapped.
-                        if (theValue.IndexOf('"') == 0)
+                        if (theValue.Length >= 2 && theValue.IndexOf('"') == 0 && theValue.LastIndexOf('"') == theValue.Length - 1)
                         {
                             int theLenght = theValue.Length;
                             theValue = theValue.Substring(1, theLenght - 2);
@@ -720,7 +720,7 @@ namespace Editor.BLL.ImportExport.Batch
                     else
                     {
                         theValue = theArrText[theBeginIndex];
-                        if (theValue.IndexOf('"') == 0)
+                        if (theValue.Length >= 2 && theValue.IndexOf('"') == 0 && theValue.LastIndexOf('"') == theValue.Length - 1)
                         {
                             int theLenght = theValue.Length;
                             theValue = theValue.Substring(1, theLenght - 2);
@@ -736,7 +736,7 @@ namespace Editor.BLL.ImportExport.Batch
                     else
                     {
                         theValue = theArrText[theBeginIndex];
-                        if (theValue.IndexOf('"') == 0)
+                        if (theValue.Length >= 2 && theValue.IndexOf('"') == 0 && theValue.LastIndexOf('"') == theValue.Length - 1)
                         {
                             int theLenght = theValue.Length;
                             theValue = theValue.Substring(1, theLenght - 2);
