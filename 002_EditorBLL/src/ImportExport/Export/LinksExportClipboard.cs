@@ -162,8 +162,8 @@ namespace Editor.BLL.ImportExport.Export
                                 _ExportSB.AppendLine();
                                 if (_TaskCommand.IsCancel)
                                 {
-                                    // Only ends this chunk's reader callback; later chunks stop at
-                                    // their first row.
+                                    // Only ends this chunk's reader callback; the check after the
+                                    // reader then ends the export.
                                     return;
                                 }
                                 MLinks ds = new MLinks();
@@ -221,6 +221,10 @@ namespace Editor.BLL.ImportExport.Export
                                 _TaskCommand.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         });
+                        if (_TaskCommand.IsCancel)
+                        {
+                            return false;
+                        }
                         // WPF clipboard access must run on the UI thread. It runs after each chunk
                         // with all text so far, so the last call holds the full export.
                         InvokeHelper.Invoke(Application.Current, () =>
