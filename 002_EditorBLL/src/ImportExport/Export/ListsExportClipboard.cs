@@ -229,6 +229,10 @@ namespace Editor.BLL.ImportExport.Export
                                  this._TaskCommand.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                              }
                          });
+                        if (this._TaskCommand.IsCancel)
+                        {
+                            return false;
+                        }
                         // The clipboard gets all text built so far after every group, so after the
                         // last group it holds every row. It goes through Application.Current
                         // because WPF clipboard access needs the UI thread.
