@@ -134,8 +134,8 @@ namespace Editor.BLL.ImportExport.Export
 
                 foreach (List<long> tPageList in tAllPageUUIds)
                 {
-                    // Each page has its own try, so a failing page is logged and skipped. Later
-                    // pages still run and the method still returns true.
+                    // Each page has its own try, so a failing page is logged and the method
+                    // returns false.
                     try
                     {
                         List<SqlWhere> tWhere = new List<SqlWhere>();
@@ -207,6 +207,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (System.Exception tE)
                     {
                         ServiceLocator.GetLogParent().Print.Error(tE);
+                        return false;
                     }
 
                 }
