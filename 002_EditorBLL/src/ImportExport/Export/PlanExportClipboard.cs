@@ -162,8 +162,7 @@ namespace Editor.BLL.ImportExport.Export
                                 if (_TaskCommand.IsCancel)
                                 {
                                     // This return only leaves the reader callback; the batch loop
-                                    // goes on, runs the next query and copies the partial text
-                                    // again, and the method still returns true.
+                                    // checks cancel again right after the reader finishes.
                                     return;
                                 }
 
@@ -204,6 +203,11 @@ namespace Editor.BLL.ImportExport.Export
                                 this._TaskCommand.ReportValue(_TaskCurrentCount, _TaskTotalCount,null);
                             }
                         });
+
+                        if (_TaskCommand.IsCancel)
+                        {
+                            return false;
+                        }
 
 
 
