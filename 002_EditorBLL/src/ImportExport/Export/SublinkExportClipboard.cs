@@ -172,7 +172,7 @@ namespace Editor.BLL.ImportExport.Export
                                 if (_Comm.IsCancel)
                                 {
                                     // Returning leaves the line break already appended and stops
-                                    // this slice only; later slices still run their queries.
+                                    // this slice; the check after the reader stops later slices.
                                     return;
                                 }
                                 MSublink _Model = new MSublink();
@@ -237,6 +237,11 @@ namespace Editor.BLL.ImportExport.Export
 								_Comm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         });
+
+                        if (_Comm.IsCancel)
+                        {
+                            return false;
+                        }
 
                         // The clipboard must be set on the UI thread. It is rewritten after every
                         // slice with the whole text so far, so the final content holds all slices.
