@@ -183,8 +183,8 @@ namespace Editor.BLL.ImportExport.Export
                                 _ExportSB.AppendLine();
                                 if (mCommand.IsCancel)
                                 {
-                                    // This return leaves only the reader callback. The batch loop
-                                    // goes on, and the method still returns true.
+                                    // This return leaves only the reader callback. The check after
+                                    // the reader then ends the batch loop and returns false.
                                     return;
                                 }
                                 MWindows _Model = new MWindows();
@@ -242,6 +242,10 @@ namespace Editor.BLL.ImportExport.Export
                                 mCommand.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                             }
                         });
+                        if (mCommand.IsCancel)
+                        {
+                            return false;
+                        }
                         // The clipboard is set after every batch with all the text built so far,
                         // so earlier batches stay on it if a later batch fails. The call goes
                         // through Application.Current because the clipboard is set from the
