@@ -1983,11 +1983,12 @@ namespace Editor.BLL.ImportExport.Import
                         if (_Comm.IsCancel || (_InsertQueue.Count <= EditorConfig.QueueMaxCount)) { break; }
                         // Back-pressure: the reader waits in 1 ms steps while the queue holds more
                         // than QueueMaxCount packages. This bounds memory on large files. A cancel
-                        // ends the wait, and the package is then dropped rather than queued.
+                        // ends the wait, and a package other than the null end marker is then
+                        // dropped rather than queued.
                         System.Threading.Thread.Sleep(1);
                     }
                 }
-                if (_Comm.IsCancel) { return; }
+                if (_Comm.IsCancel && (package != null)) { return; }
                 _InsertQueue.Add(package);
             }
         }
