@@ -58,7 +58,7 @@ namespace Editor.BLL.ImportExport.Import {
                 else {
                     // The lookup is limited to the current task key and the parent's plan and
                     // group, matching on the Repeat value computed just above.
-                    mobileShortSublinksIn = BMobileShortSublinks.GetByRepeat(taskCommand.Key, mgParent.PlanUUID, mgParent.UUID, mobileShortSublinks.Repeat, new string[] { "UUID", "UUID", "Repeat" });
+                    mobileShortSublinksIn = BMobileShortSublinks.GetByRepeat(taskCommand.Key, mgParent.PlanUUID, mgParent.UUID, mobileShortSublinks.Repeat, new string[] { "UUID", "Tag", "LocalStatus", "Repeat" });
                 }
 
                 // A duplicate is overwritten only in Overlay mode. In any other mode the row is
