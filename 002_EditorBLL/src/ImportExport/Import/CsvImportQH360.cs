@@ -145,13 +145,16 @@ namespace Editor.BLL.ImportExport.Import
         {
             // Every package is written through this one connection and transaction, and nothing is
             // kept until the final commit.
-            DBHelper dbHelper = new DBHelper(taskCommand.Key);
-            dbHelper.BeginTransaction();
-            GridIndexFactory server2 = new GridIndexFactory(taskCommand.Key);
-            TreeNodeFactory server1 = new TreeNodeFactory(taskCommand.Key);
-            TreeEditStatusFactory editStatusFactory = new TreeEditStatusFactory(taskCommand.Key);
+            DBHelper dbHelper = null;
+            bool inTransaction = false;
             try
             {
+                dbHelper = new DBHelper(taskCommand.Key);
+                dbHelper.BeginTransaction();
+                inTransaction = true;
+                GridIndexFactory server2 = new GridIndexFactory(taskCommand.Key);
+                TreeNodeFactory server1 = new TreeNodeFactory(taskCommand.Key);
+                TreeEditStatusFactory editStatusFactory = new TreeEditStatusFactory(taskCommand.Key);
                 while (true)
                 {
                     // Checked before Take so a cancel or failure stops the loop without waiting
@@ -296,14 +299,20 @@ namespace Editor.BLL.ImportExport.Import
             {
                 result.Result = false;
                 result.Message = ex.Message;
-                dbHelper.Rollback();
+                if (inTransaction)
+                {
+                    dbHelper.Rollback();
+                }
                 ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 // This is in finally so the wait loop in Import ends after a commit, a rollback or
                 // an exception alike.
-                dbHelper.ReleaseWriter();
+                if (dbHelper != null)
+                {
+                    dbHelper.ReleaseWriter();
+                }
                 isFinished = true;
             }
         }
@@ -412,6 +421,7 @@ namespace Editor.BLL.ImportExport.Import
                             taskCommand.ReportValue(processedCount,
                                 totalCount,
                                 rptErr);
+                            line++;
                             continue;
                         }
                         else
