@@ -798,6 +798,11 @@ namespace Editor.BLL.Online.Download.DownloadQuality
 
                         string _DownUnMakeFile = this._FilePath;
 
+                        if (File.Exists(_DownZipFile))
+                        {
+                            File.Delete(_DownZipFile);
+                        }
+
                         File.Move(this._FilePath, _DownZipFile);
 
                         if (!Directory.Exists(_DownUnMakeFile))
@@ -859,6 +864,7 @@ namespace Editor.BLL.Online.Download.DownloadQuality
                 if (!_Is)
                 {
                     _ReportMessage(_Title, "取消报告生成", _Message, null);
+                    return false;
                 }
 
                 FileInfo _File = new FileInfo(this._CurrentDownloadFilePath);
