@@ -362,7 +362,9 @@ namespace Editor.BLL.Online.Upload
 
                 if (updateStatusList.Count > 0)
                 {
-                    UpdateStatusByIdListType updatestatus = BuildUpdateStatusItems(updateStatusList);
+                    foreach (List<MShortGuides> statusGroup in updateStatusList.GroupBy(s => s.Pause).Select(g => g.ToList()))
+                    {
+                    UpdateStatusByIdListType updatestatus = BuildUpdateStatusItems(statusGroup);
                     if (updatestatus != null)
                     {
                         FengWuResponse.UpdateStatusByIdListType resultdata = null;
@@ -374,15 +376,16 @@ namespace Editor.BLL.Online.Upload
                             FailureItem checkdo = null;
                             if (resultAPI.Failures != null && resultAPI.Failures.Count > 0)
                                 checkdo = resultAPI.Failures[0];
-                            foreach (var item in updateStatusList)
+                            foreach (var item in statusGroup)
                             {
                                 checkFails[item.ID] = item.ID;
                             }
-                            foreach (var item in updateStatusList)
+                            foreach (var item in statusGroup)
                             {
                                 AddFailureItem(ref uploadResult, item.UUID, GetFWType(EUploadDataType.ShortGuides), checkdo);
                             }
                         }
+                    }
                     }
                 }
 
@@ -489,9 +492,8 @@ namespace Editor.BLL.Online.Upload
             {
 
 
-                // A single status value is sent for the whole ID list. It is overwritten on each
-                // iteration, so the last item's Pause value is the one that takes effect for every
-                // ID.
+                // A single status value is sent for the whole ID list, so callers pass items that
+                // share the same Pause value.
                 UpdateStatusByIdListType item = new UpdateStatusByIdListType();
                 item.idList = new List<long>();
                 foreach (var lib in updateList)
