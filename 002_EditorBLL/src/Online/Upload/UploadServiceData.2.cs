@@ -469,11 +469,15 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
 
-                        // Any group whose ID has no failure is reported as a success, whether or
-                        // not it appears in affectedRecords.
+                        // Any sent group whose ID has no failure is reported as a success, whether or
+                        // not it appears in affectedRecords; a group that was not sent fails.
                         foreach (MGroup item in datas)
                         {
-                            if (!errorids.ContainsKey(item.ID))
+                            if (!items.Any(x => x.id == item.ID))
+                            {
+                                AddFailureItem(ref result, item.UUID, item.Name, null);
+                            }
+                            else if (!errorids.ContainsKey(item.ID))
                             {
                                 AddSuccessItem(ref result, item.UUID, item.ID, item.PlanUUID, item.PlanID
                                     , -1, -1);
