@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Editor.BLL.EditorDB;
 using Editor.Domain.Common.Upload;
@@ -522,9 +523,9 @@ namespace Editor.BLL.Online.Upload
                     }
                 }
 
-                if (pauseList.Count > 0)
+                foreach (var batch in pauseList.GroupBy(x => x.Pause).Select(g => g.ToList()))
                 {
-                    var p2 = BuildListStatusUpdate(pauseList);
+                    var p2 = BuildListStatusUpdate(batch);
                     if (p2 != null)
                     {
                         UpdateStatusByIdListResult data;
@@ -540,12 +541,12 @@ namespace Editor.BLL.Online.Upload
                                 failureItem = apiResult.Failures[0];
                             }
 
-                            foreach (var cp in pauseList)
+                            foreach (var cp in batch)
                             {
                                 dict[cp.ID] = cp.ID;
                             }
 
-                            foreach (var p0 in pauseList)
+                            foreach (var p0 in batch)
                             {
                                 AddFailureItem(ref resultR, p0.UUID, GetFWType(EUploadDataType.Lists), failureItem);
                             }
