@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Pro.QH360API.Common;
 using FengWuResponse = Pro.QH360API.Model.Response.FengWuResponse;
 using FengWuRequest = Pro.QH360API.Model.Request.FengWuRequest;
@@ -252,8 +253,8 @@ namespace Editor.BLL.Online.Upload
                 //修改外链
                 if (updatelinks.Count > 0)
                 {
-                    // BuildUpdateItems returns null when it throws. In that case nothing is marked
-                    // failed here, and the links continue to the pause step.
+                    // BuildUpdateItems returns null when it throws. In that case the changed links
+                    // are marked failed here and skip the pause step.
                     List<FengWuRequest.UpdateItemType> itemList = BuildUpdateItems(updatelinks);
                     if (itemList != null && itemList.Count > 0)
                     {
@@ -313,6 +314,14 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     }
+                    else
+                    {
+                        foreach (var item in updatelinks)
+                        {
+                            errorAll[item.ID] = item.ID;
+                            AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.Links), null);
+                        }
+                    }
                 }
                 //修改外链是否暂停
                 List<MLinks> updatePause = new List<MLinks>();
@@ -328,12 +337,11 @@ namespace Editor.BLL.Online.Upload
                         }
                     }
                 }
-                if (updatePause.Count > 0)
+                foreach (List<MLinks> pauseGroup in updatePause.GroupBy(l => l.Pause).Select(g => g.ToList()))
                 {
-                    // All pause changes go in one request with a single status value, the one
-                    // BuildStatusRequest takes from the last link. Mixed pause and resume changes
-                    // therefore all receive that one status.
-                    FengWuRequest.UpdateStatusByIdListType upstatus = BuildStatusRequest(updatePause);
+                    // BuildStatusRequest sends a single status value per request, so pause changes
+                    // are grouped by their pause value and each group goes in its own request.
+                    FengWuRequest.UpdateStatusByIdListType upstatus = BuildStatusRequest(pauseGroup);
                     if (upstatus != null)
                     {
                         FengWuResponse.UpdateStatusByIdListType response = null;
@@ -347,12 +355,12 @@ namespace Editor.BLL.Online.Upload
                             {
                                 failure = apiResult.Failures[0];
                             }
-                            foreach (var item in updatePause)
+                            foreach (var item in pauseGroup)
                             {
                                 errorAll[item.ID] = item.ID;
                             }
                             //失败数据放置到错误队列
-                            foreach (var item in updatePause)
+                            foreach (var item in pauseGroup)
                             {
                                 AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.Links), failure);
                             }
