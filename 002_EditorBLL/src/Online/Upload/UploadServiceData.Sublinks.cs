@@ -5,6 +5,7 @@ using Pro.QH360API.Services;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Editor.Domain.Common.Upload;
 using Editor.Domain.CommEnum;
@@ -211,12 +212,12 @@ namespace Editor.BLL.Online.Upload
                         }
                     }
                 }
-                if (tryPauses.Count > 0)
+                foreach (var pauseItems in tryPauses.GroupBy(p => p.Pause).Select(g => g.ToList()))
                 {
-                    // All pause changes go in one request, which carries a single status. See
-                    // BuildUpdateStatusRequest2.
+                    // Pause changes are sent in one request per target state, since each request
+                    // carries a single status. See BuildUpdateStatusRequest2.
                     FengWuRequest.UpdateStatusByIdListType tryPausesAPIData = BuildUpdateStatusRequest2(
-                        tryPauses);
+                        pauseItems);
                     if (tryPausesAPIData != null)
                     {
                         FengWuResponse.UpdateStatusByIdListType resultType = null;
@@ -231,11 +232,11 @@ namespace Editor.BLL.Online.Upload
                             {
                                 failureItem = apiResult.Failures[0];
                             }
-                            foreach (var pcsub in tryPauses)
+                            foreach (var pcsub in pauseItems)
                             {
                                 finishedIds[pcsub.ID] = pcsub.ID;
                             }
-                            foreach (var pcsub in tryPauses)
+                            foreach (var pcsub in pauseItems)
                             {
                                 AddFailureItem(ref result, pcsub.UUID, GetFWType(EUploadDataType.PCShortSublinks), failureItem);
                             }
