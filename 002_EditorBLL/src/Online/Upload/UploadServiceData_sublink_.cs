@@ -124,6 +124,14 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     }
+                    else
+                    {
+                        foreach (var model in addedModels)
+                        {
+                            uploadedIds[model.ID] = model.ID;
+                            AddFailureItem(ref progress, model.UUID, model.Desc, null);
+                        }
+                    }
                 }
 
                 // Any model whose ID was never marked as failed counts as a success and is queued
