@@ -192,9 +192,9 @@ namespace Editor.BLL.Online.Upload
             //数据表集合
             Hashtable hashtable = new Hashtable();
             // Only DestList[0] is used. An empty list throws ArgumentOutOfRangeException here, and
-            // any further entries are ignored. Whatever the key is, the table cleared is always
-            // UploadWorkSuccessTable.Instance.
-            hashtable.Add(DestList[0], UploadWorkSuccessTable.Instance);
+            // any further entries are ignored. The table cleared is the instance created for that
+            // key.
+            hashtable.Add(DestList[0], FliePathProWorkAllHelper.HandleCreateInstanceIfIsTable(DestList[0]));
 
 
             // The result starts as true, so a table with no matching rows counts as successfully
@@ -204,7 +204,7 @@ namespace Editor.BLL.Online.Upload
             //遍历集合，指定实体表是否存在数据，若果存在数据
             foreach (DictionaryEntry entry in hashtable)
             {
-                //UploadWorkSuccessTable::Instance ( target class of success work table)
+                //destination table instance
                 ProWorkTableBase currWorkSuccessTable = (ProWorkTableBase)hashtable[entry.Key];
 
                 // The delete is attempted only when at least one row with TaskUUid>0 exists,
@@ -349,13 +349,12 @@ namespace Editor.BLL.Online.Upload
                                       taskIdea,
                                   };
                     // The group delete is registered to run after all three deletes have finished.
-                    // ContinueWhenAll returns at once, so the lines that follow do not wait for
-                    // it.
+                    // The lines that follow wait for it to finish.
                     Task.Factory.ContinueWhenAll(ts, delegate
                     {
                         DataGroupByUID(aConn, planIDs);
-                    });
-                    // Commit is reached as soon as the tasks have been scheduled.
+                    }).Wait();
+                    // Commit is reached once the deletes have finished.
                     aConn.Commit();
                     // The log record and the three upload stages run inside the callback handed to
                     // BuildEditorID, so any ID it builds exists before the stages start.
@@ -458,14 +457,14 @@ namespace Editor.BLL.Online.Upload
                                       taskIdea,
                                   };
 
-                    // The group delete is queued to run after the three deletes. The call does not
-                    // block.
+                    // The group delete is queued to run after the three deletes. The call waits
+                    // for it.
                     Task.Factory.ContinueWhenAll(ts, delegate
                     {
 
                           DataGroupByUID(aConn, onception);
-                    });
-                    // Commit is reached right after scheduling, as in the list overload.
+                    }).Wait();
+                    // Commit is reached once the deletes have finished, as in the list overload.
                     aConn.Commit();
                     WorkCopyHelper.Instance.BuildEditorID(delegate
                     {
@@ -619,15 +618,15 @@ namespace Editor.BLL.Online.Upload
                                                                                                          Send);
                                                                                 }
                                                                                 // Commit runs on the continuation thread after the
-                                                                                // Send stage returns. Nothing here waits for it, so
-                                                                                // the method itself returns before this line runs.
+                                                                                // Send stage returns. The method waits for it before
+                                                                                // it returns.
                                                                                 aConn.Commit();
-                                                                            });
+                                                                            }).Wait();
                 }
                 catch
                 {
-                    // Only exceptions raised while building the chain arrive here. Faults inside
-                    // the continuations do not.
+                    // Exceptions raised while building the chain, or by the final continuation,
+                    // arrive here.
                     if (aConn.State == System.Data.ConnectionState.Open)
                     {
                         aConn.RollBack();
@@ -725,12 +724,12 @@ namespace Editor.BLL.Online.Upload
                                                                     // Commit runs only after all three stages have
                                                                     // returned.
                                                                     aConn.Commit();
-                                                                });
+                                                                }).Wait();
                 }
                 catch
                 {
-                    // The rollback on an open connection, followed by a rethrow, covers only
-                    // synchronous scheduling errors.
+                    // The rollback on an open connection, followed by a rethrow, covers
+                    // scheduling errors and those of the final continuation.
                     if (aConn.State == System.Data.ConnectionState.Open)
                     {
                         aConn.RollBack();
@@ -845,7 +844,7 @@ namespace Editor.BLL.Online.Upload
                                                                                 // This commit runs after the stages, on the
                                                                                 // continuation thread.
                                                                                 aConn.Commit();
-                                                                            });
+                                                                            }).Wait();
                 }
                 catch
                 {
@@ -962,7 +961,7 @@ namespace Editor.BLL.Online.Upload
                                                                                 }
                                                                                 // Commit comes after the Send stage.
                                                                                 aConn.Commit();
-                                                                            });
+                                                                            }).Wait();
                 }
                 catch
                 {
@@ -1060,11 +1059,12 @@ namespace Editor.BLL.Online.Upload
                                                                     }
                                                                     // Commit runs after Send has returned.
                                                                     aConn.Commit();
-                                                                });
+                                                                }).Wait();
                 }
                 catch
                 {
-                    // Only errors raised while scheduling reach this rollback.
+                    // Errors raised while scheduling or by the final continuation reach this
+                    // rollback.
                     if (aConn.State == System.Data.ConnectionState.Open)
                     {
                         aConn.RollBack();
