@@ -203,7 +203,7 @@ namespace Editor.BLL.Online.Upload
                     // This drops once per queued item, not once per row. The drain loops in
                     // RunUploadPipeline wait for it to return to zero, so each enqueued item must
                     // have raised it exactly once.
-                    mSaveWorkedCount--;
+                    Interlocked.Decrement(ref mSaveWorkedCount);
                 }
                 // Cancel wins over completion. All rows written so far are rolled back, so nothing
                 // uploaded in this run is recorded locally.
