@@ -80,7 +80,7 @@ namespace Editor.BLL.Validate
 				{
 					string message = "导航内容，第" + (i + 1) + "个链接";
 					SublinksType temp = aValues[i];
-					string value = temp.text;
+					string value = temp.text ?? string.Empty;
 
 					// A duplicate returns at once, without the position prefix that other failures
 					// get.
