@@ -40,7 +40,7 @@ namespace Editor.DalSQLite.EditorDB
 
             // The insert column list and the SELECT list are matched by position, so a field added
             // or moved in one must change at the same place in the other. Each Background scale,
-            // position, size, rotate, opacity and IsFlip column receives the source row's Content
+            // position, size, rotate, opacity and IsFlip column receives the source row's Background
             // value. The SUUID column is copied unchanged from the source row, so aSUUID only
             // selects which rows are copied. If no row has that SUUID, nothing is inserted and no
             // error is raised.
@@ -108,23 +108,23 @@ namespace Editor.DalSQLite.EditorDB
                             + "@" + DomainEditorDB.JW_Keyword.FieldNameIsEnabledConst + ", "
 
                             + DomainEditorDB.JW_Keyword.FieldNameContentScaleXConst + ", "
-                            + DomainEditorDB.JW_Keyword.FieldNameContentScaleXConst + ", "
+                            + DomainEditorDB.JW_Keyword.FieldNameBackgroundScaleXConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameContentScaleYConst + ", "
-                            + DomainEditorDB.JW_Keyword.FieldNameContentScaleYConst + ", "
+                            + DomainEditorDB.JW_Keyword.FieldNameBackgroundScaleYConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameContentPositionXConst + ", "
-                            + DomainEditorDB.JW_Keyword.FieldNameContentPositionXConst + ", "
+                            + DomainEditorDB.JW_Keyword.FieldNameBackgroundPositionXConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameContentPositionYConst + ", "
-                            + DomainEditorDB.JW_Keyword.FieldNameContentPositionYConst + ", "
+                            + DomainEditorDB.JW_Keyword.FieldNameBackgroundPositionYConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameContentWConst + ", "
-                            + DomainEditorDB.JW_Keyword.FieldNameContentWConst + ", "
+                            + DomainEditorDB.JW_Keyword.FieldNameBackgroundWConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameContentHConst + ", "
-                            + DomainEditorDB.JW_Keyword.FieldNameContentHConst + ", "
+                            + DomainEditorDB.JW_Keyword.FieldNameBackgroundHConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameContentRotateConst + ", "
-                            + DomainEditorDB.JW_Keyword.FieldNameContentRotateConst + ", "
+                            + DomainEditorDB.JW_Keyword.FieldNameBackgroundRotateConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameContentOpacityConst + ", "
-                            + DomainEditorDB.JW_Keyword.FieldNameContentOpacityConst + ", "
+                            + DomainEditorDB.JW_Keyword.FieldNameBackgroundOpacityConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameContentIsFlipConst + ", "
-                            + DomainEditorDB.JW_Keyword.FieldNameContentIsFlipConst + ", "
+                            + DomainEditorDB.JW_Keyword.FieldNameBackgroundIsFlipConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameBigTextConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameSmallTextConst + ", "
                             + DomainEditorDB.JW_Keyword.FieldNameContentColorConst + ", "
