@@ -222,9 +222,9 @@ namespace Editor.DalSQLite.Manager
                 var l_DeletedTables = new List<string>();
                 foreach (DataRow l_DR in l_TableList.Rows)
                 {
-                    // Only rows whose TABLE_TYPE is "view" are collected here, and these are the
+                    // Only rows whose TABLE_TYPE is "table" are collected here, and these are the
                     // names the delete statements below run against.
-                    if (l_DR["TABLE_TYPE"].ToString().ToLower().Equals("view"))
+                    if (l_DR["TABLE_TYPE"].ToString().ToLower().Equals("table"))
                     {
                         l_DeletedTables.Add(l_DR["TABLE_NAME"].ToString());
                     }
