@@ -730,7 +730,11 @@ namespace Report.MainReport.View.AccountRportControls
                     {
                         // Accounts are looked up in a freshly fetched list. The group is taken
                         // from that account's current PA_Name.
-                        var account = accList.Find(a => a.AccID == item);
+                        var account = accList.Find(a => a.AccID == item) ?? mAccountInfoDict["AllAccount"].Find(a => a.AccID == item);
+                        if (account == null)
+                        {
+                            continue;
+                        }
                         string paName = account.PA_Name;
                         if (!string.IsNullOrEmpty(paName))
                         {
@@ -765,9 +769,11 @@ namespace Report.MainReport.View.AccountRportControls
                 }
                 else
                 {
-                    // With no accounts returned, every group is dropped, including the two fixed
-                    // keys. The combo keeps only its "AllAccount" and "ShareAccount" entries.
+                    // With no accounts returned, every group is dropped, and the two fixed keys
+                    // are recreated empty. The combo keeps only its "AllAccount" and "ShareAccount" entries.
                     mAccountInfoDict.Clear();
+                    mAccountInfoDict["AllAccount"] = new List<ResGetAccList>();
+                    mAccountInfoDict["ShareAccount"] = new List<ResGetAccList>();
                     InvokeHelper.Invoke(ComboBox_AgentAccount, () =>
                     {
                         int count = _dictComboxAgent.Count;
