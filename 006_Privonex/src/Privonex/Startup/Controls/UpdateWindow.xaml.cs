@@ -33,6 +33,13 @@ namespace Privonex.Startup.Controls
         {
             try
             {
+                this.MouseMove += OnMouseMove;
+
+                if (_configModel == null)
+                {
+                    return;
+                }
+
                 TextBlock_Header.Text = string.Format("欢迎使用{0}，正在为您自动更新。", _configModel.StartupDesc);
 
                 var fileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _configModel.StartupLogo);
@@ -40,8 +47,6 @@ namespace Privonex.Startup.Controls
                 {
                     Image_Logo.Source = new BitmapImage(new Uri(fileName, UriKind.Absolute));
                 }
-
-                this.MouseMove += OnMouseMove;
             }
             catch (Exception ex)
             {
