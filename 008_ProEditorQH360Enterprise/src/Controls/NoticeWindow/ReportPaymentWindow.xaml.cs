@@ -224,10 +224,12 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                             ReturnResult = true;
                             _checkWathch = new Stopwatch();
                             _checkWathch.Start();
-                            // This is a one-shot timer with due time 0 and no period. CheckWathch
+                            // This is a one-shot timer with no period, started with due time 0
+                            // once the field is assigned. CheckWathch
                             // re-arms it itself every _checkOutTime ms until the 4-second
                             // countdown runs out.
-                            _CheckCloseTimer = new System.Threading.Timer(CheckWathch, null, 0, System.Threading.Timeout.Infinite);
+                            _CheckCloseTimer = new System.Threading.Timer(CheckWathch, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+                            _CheckCloseTimer.Change(0, System.Threading.Timeout.Infinite);
                         }
                     }
                     else
