@@ -236,10 +236,9 @@ namespace Pro.EditorQH360Enterprise
                 Version version = Assembly.GetExecutingAssembly().GetName().Version;
                 string versionText = string.Format("V{0}.{1}.{2}", version.Major, version.Minor, version.Build);
                 Label_Version.Content = versionText;
-                // The key checked here (EditType) differs from the key read below
-                // (ExecProductType). If only EditType is present, the indexer throws and
-                // SetupRun's catch skips everything after it.
-                if (UserManager.CurrrentPermission.ContainsKey(ProductConfig.EditType))
+                // The same key (ExecProductType) is checked and read, so a missing entry
+                // leaves the version name unset and the rest of SetupRun still runs.
+                if (UserManager.CurrrentPermission.ContainsKey(ProductConfig.ExecProductType))
                 {
                     Label_VersionName.Content = UserManager.CurrrentPermission[ProductConfig.ExecProductType].PerName;
                 }
