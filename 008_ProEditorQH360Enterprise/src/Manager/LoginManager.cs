@@ -1052,7 +1052,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 //获取登录的账户密码信息
                 long _ID = aLoginData.accountinfo.uid;
                 string _LName = "";
-                if (string.IsNullOrEmpty(aLoginData.login_name))
+                if (!string.IsNullOrEmpty(aLoginData.login_name))
                 {
                     _LName = aLoginData.login_name;
                 }
@@ -1079,7 +1079,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 {
                     exist.AccID = aLoginData.accountinfo.uid;
                     exist.AccName = aLoginData.accountinfo.userName;
-                    if (string.IsNullOrEmpty(aLoginData.login_name))
+                    if (!string.IsNullOrEmpty(aLoginData.login_name))
                     {
                         exist.LName = aLoginData.login_name;
                     }
@@ -1103,7 +1103,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 var _AccAdd = new UserAccAdd();
                 _AccAdd.AccID = aLoginData.accountinfo.uid;
                 _AccAdd.AccName = aLoginData.accountinfo.userName;
-                if (string.IsNullOrEmpty(aLoginData.login_name))
+                if (!string.IsNullOrEmpty(aLoginData.login_name))
                 {
                     _AccAdd.LName = aLoginData.login_name;
                 }
@@ -1211,7 +1211,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                 //获取登录的账户密码信息
                 long _ID = aLoginData.accountinfo.uid;
                 string _LName = "";
-                if (string.IsNullOrEmpty(aLoginData.login_name))
+                if (!string.IsNullOrEmpty(aLoginData.login_name))
                 {
                     _LName = aLoginData.login_name;
                 }
@@ -1250,7 +1250,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                     //如果查询到用户，非客服账户，则变更Token
                     exist.AccID = aLoginData.accountinfo.uid;
                     exist.AccName = aLoginData.accountinfo.userName;
-                    if (string.IsNullOrEmpty(aLoginData.login_name))
+                    if (!string.IsNullOrEmpty(aLoginData.login_name))
                     {
                         exist.LName = aLoginData.login_name;
                     }
@@ -1289,7 +1289,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                     _Account.AccessToken = aLoginData.access_token;
                     _Account.AccID = aLoginData.accountinfo.uid;
                     _Account.AccName = aLoginData.accountinfo.userName;
-                    if (string.IsNullOrEmpty(aLoginData.login_name))
+                    if (!string.IsNullOrEmpty(aLoginData.login_name))
                     {
                         _Account.LName = aLoginData.login_name;
                     }
