@@ -17,7 +17,7 @@ namespace Pro.EditorQH360Enterprise.ProSystem
             // Starts from the in-memory ProductConfig settings, not from storage.
             this.noExit.IsChecked = ProductConfig.AppSetting.MinimizeValue;
             this.Exit.IsChecked = ProductConfig.AppSetting.ExitValue;
-            this.IsTips.IsChecked = ProductConfig.AppSetting.TipsValue;
+            this.IsTips.IsChecked = !ProductConfig.AppSetting.TipsValue;
 
             this.Sure.Click += new System.Windows.RoutedEventHandler(Sure_Click);
             this.Cancel.Click += new System.Windows.RoutedEventHandler(Cancel_Click);
