@@ -31,6 +31,7 @@ namespace Report.Bll.ReportDownload
 
         private TaskCommand mCommand;
         private DbConnection mCon;
+        private readonly object mConLock = new object();
         
         private DBKey mQH360Key = null;
 
@@ -189,12 +190,13 @@ namespace Report.Bll.ReportDownload
             }
             //获取数据库访问权
             BLLManager.BLLFactory.DBManager.DBLock.AcquireWriter(mQH360Key);
-            //获取数据库连接
-            mCon = BLLManager.BLLFactory.DBManager.DbCon.GetConn(mQH360Key);
-            //Reportday事物
-            DbTransaction dt = mCon.BeginTransaction();
+            DbTransaction dt = null;
             try
             {
+                //获取数据库连接
+                mCon = BLLManager.BLLFactory.DBManager.DbCon.GetConn(mQH360Key);
+                //Reportday事物
+                dt = mCon.BeginTransaction();
                 // Clears the rows dated 1900-01-01, which is where today's real-time data is
                 // stored. Each run therefore replaces the earlier real-time snapshot instead of
                 // adding to it.
@@ -270,7 +272,10 @@ namespace Report.Bll.ReportDownload
             {
                 // Any exception rolls back the whole batch. The writer lock is still released in
                 // finally.
-                dt.Rollback();
+                if (dt != null)
+                {
+                    dt.Rollback();
+                }
 
                 BllLog.Bll.Print.Error(ex);
             }
@@ -552,39 +557,42 @@ namespace Report.Bll.ReportDownload
 
                 // A replace command is used, so rows with an existing key are overwritten rather
                 // than added twice.
-                DbCommand commGroup = BLLManager.BLLFactory.Group.GetReplaceCommand(mCon);
-
-                #region 数据去解
-                //如果在同一天有两条相同记录.则剔除其中一条
-                List<GroupItem> nDataItems = aData.Where(((d1) => aData.Count(d2 => d2.campaignId == d1.campaignId && d2.groupId == d1.groupId && (d2.date - d1.date).Days == 0) > 1)).ToList();
-
-                List<GroupItem> nGroupItems = new List<GroupItem>();
-                // Duplicates are removed by campaign, group and calendar day, and only the first
-                // item of each group is kept. For example, two items for campaign 5, group 7 on
-                // the same day become one row.
-                List<IGrouping<string, GroupItem>> goupItems = aData.GroupBy(d => d.campaignId.ToString() + d.groupId.ToString() + d.date.ToShortDateString()).ToList();
-                foreach (IGrouping<string, GroupItem> item in goupItems)
+                lock (mConLock)
                 {
-                    List<GroupItem> nItems = item.ToList();
+                    DbCommand commGroup = BLLManager.BLLFactory.Group.GetReplaceCommand(mCon);
 
-                    nGroupItems.Add(nItems[0]);
-                }
-                #endregion
+                    #region 数据去解
+                    //如果在同一天有两条相同记录.则剔除其中一条
+                    List<GroupItem> nDataItems = aData.Where(((d1) => aData.Count(d2 => d2.campaignId == d1.campaignId && d2.groupId == d1.groupId && (d2.date - d1.date).Days == 0) > 1)).ToList();
 
-                // A null entity from GetDbEntity is skipped, so a single bad item does not stop
-                // the page.
-                foreach (GroupItem item in nGroupItems)
-                {
-                    if (mCommand.IsCancel || mCommand.IsComplate)
+                    List<GroupItem> nGroupItems = new List<GroupItem>();
+                    // Duplicates are removed by campaign, group and calendar day, and only the first
+                    // item of each group is kept. For example, two items for campaign 5, group 7 on
+                    // the same day become one row.
+                    List<IGrouping<string, GroupItem>> goupItems = aData.GroupBy(d => d.campaignId.ToString() + d.groupId.ToString() + d.date.ToShortDateString()).ToList();
+                    foreach (IGrouping<string, GroupItem> item in goupItems)
                     {
-                        return;
+                        List<GroupItem> nItems = item.ToList();
+
+                        nGroupItems.Add(nItems[0]);
                     }
+                    #endregion
 
-                    MGroup mEntity = GetDbEntity(aDeviceType, item);
-                    if (mEntity != null)
+                    // A null entity from GetDbEntity is skipped, so a single bad item does not stop
+                    // the page.
+                    foreach (GroupItem item in nGroupItems)
                     {
-                        BLLManager.BLLFactory.Group.SetParameter(commGroup, mEntity);
-                        BLLManager.BLLFactory.Group.ExecuteNonQuery(commGroup);
+                        if (mCommand.IsCancel || mCommand.IsComplate)
+                        {
+                            return;
+                        }
+
+                        MGroup mEntity = GetDbEntity(aDeviceType, item);
+                        if (mEntity != null)
+                        {
+                            BLLManager.BLLFactory.Group.SetParameter(commGroup, mEntity);
+                            BLLManager.BLLFactory.Group.ExecuteNonQuery(commGroup);
+                        }
                     }
                 }
             }
