@@ -33,6 +33,8 @@ namespace Report.Bll.ReportDownload
         private ReportService _ReportService;
         private int totalCount;
         private int processedCount = 0;
+        private readonly object m_SaveLock = new object();
+        private volatile bool m_SaveFailed;
 
         /// <summary>
         /// 构造函数
@@ -235,17 +237,19 @@ namespace Report.Bll.ReportDownload
             //加锁
             BLLFactory.DBManager.DBLock.AcquireWriter(m_PKDBKey);
 
-            //获取数据库连接
-            m_Conn = BLLFactory.DBManager.DbCon.GetConn(m_PKDBKey);
-
-            //开启事务
-            DbTransaction useTransaction = m_Conn.BeginTransaction();
+            DbTransaction useTransaction = null;
 
             // Every write below runs on m_Conn inside this transaction while the writer lock is
             // held. The finally block always releases the lock, and a cancel or exception rolls
             // the writes back.
             try
             {
+                //获取数据库连接
+                m_Conn = BLLFactory.DBManager.DbCon.GetConn(m_PKDBKey);
+
+                //开启事务
+                useTransaction = m_Conn.BeginTransaction();
+
                 //清空当天非法点击数据
                 Delete_InvalidClick();
 
@@ -254,6 +258,8 @@ namespace Report.Bll.ReportDownload
                 totalCount = 8;
 
                 processedCount = 0;
+
+                m_SaveFailed = false;
 
                 //获取非法点击的Command
                 DbCommand InvalidClickCommand = BLLFactory.ReportDay.GetReplaceCommand(m_Conn);
@@ -295,13 +301,13 @@ namespace Report.Bll.ReportDownload
 
                 // A cancel seen after the downloads throws away everything written in this call,
                 // including the delete of today's rows.
-                if (task.IsCancel || task.IsComplate) { useTransaction.Rollback(); return; }
+                if (task.IsCancel || task.IsComplate || m_SaveFailed) { useTransaction.Rollback(); return; }
 
                 useTransaction.Commit();
             }
             catch (Exception ee)
             {
-                useTransaction.Rollback();
+                if (useTransaction != null) useTransaction.Rollback();
                 BllLog.Bll.Print.Error(ee);
             }
             finally
@@ -614,6 +620,7 @@ namespace Report.Bll.ReportDownload
         /// <param name="tempInvalidClickList"></param>
         void SaveInvalidClickList(DeviceType _devType, List<InvalidClickItem> tempInvalidClickList)
         {
+            lock (m_SaveLock)
             try
             {
                 if (task.IsCancel || task.IsComplate) return;
@@ -648,6 +655,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception e)
             {
+                m_SaveFailed = true;
                 BllLog.Bll.Print.Error(e);
             }
         }
