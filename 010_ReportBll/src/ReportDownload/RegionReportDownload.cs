@@ -57,6 +57,10 @@ namespace Report.Bll.ReportDownload
         /// 下载条数
         /// </summary>
         private int CurrentDownValue = 0;
+        /// <summary>
+        /// 共享连接写入锁
+        /// </summary>
+        private readonly object _WriteLock = new object();
         #endregion
 
         #region Construction
@@ -210,11 +214,20 @@ namespace Report.Bll.ReportDownload
 
             // The connection is kept in a field because InsertOrUpdateData and DeleteData, running
             // on parallel threads, share it and the transaction.
-            this._Conn = BLLManager.BLLFactory.DBManager.DbCon.GetConn(this.key);
+            DbTransaction trans;
+            try
+            {
+                this._Conn = BLLManager.BLLFactory.DBManager.DbCon.GetConn(this.key);
 
-            // All writes below, from every parallel worker, belong to this one transaction, so the
-            // whole download is committed or rolled back as a unit.
-            DbTransaction trans = _Conn.BeginTransaction();
+                // All writes below, from every parallel worker, belong to this one transaction, so the
+                // whole download is committed or rolled back as a unit.
+                trans = _Conn.BeginTransaction();
+            }
+            catch
+            {
+                BLLManager.BLLFactory.DBManager.DBLock.ReleaseWriter(this.key);
+                throw;
+            }
 
             try
             {
@@ -578,7 +591,11 @@ namespace Report.Bll.ReportDownload
 
                 // A new replace command is created for each page, so parallel pages do not share a
                 // command's parameters.
-                DbCommand comm = BLLManager.BLLFactory.AccountRegion.GetReplaceCommand(_Conn);
+                DbCommand comm;
+                lock (_WriteLock)
+                {
+                    comm = BLLManager.BLLFactory.AccountRegion.GetReplaceCommand(_Conn);
+                }
 
                 //根据key去重
                 List<ReportResponse.RegionItem> todayData = new List<ReportResponse.RegionItem>();
@@ -603,9 +620,12 @@ namespace Report.Bll.ReportDownload
                     MAccountRegion aRegion = GetRegion(aDeviceType, item);
                     if (aRegion != null)
                     {
-                        BLLManager.BLLFactory.AccountRegion.SetParameter(comm, aRegion);
+                        lock (_WriteLock)
+                        {
+                            BLLManager.BLLFactory.AccountRegion.SetParameter(comm, aRegion);
 
-                        BLLManager.BLLFactory.AccountRegion.ExecuteNonQuery(comm);
+                            BLLManager.BLLFactory.AccountRegion.ExecuteNonQuery(comm);
+                        }
                     }
                 }
             }
