@@ -35,6 +35,7 @@ namespace Report.Bll.ReportDownload.Report
         private TaskCommand taskCommand;
         private ReportService _service;
         private DbConnection conn;
+        private readonly object connLock = new object();
         #endregion
 
         #region 类“生命周期”相关函数（构造、析构等）
@@ -114,12 +115,13 @@ namespace Report.Bll.ReportDownload.Report
             // Holds the writer lock on the report database for the whole download. The lock is
             // released in finally on every path after it is taken, including cancel and failure.
             BLLFactory.DBManager.DBLock.AcquireWriter(dbKey);
-            conn = BLLFactory.DBManager.DbCon.GetConn(dbKey);
-            // All three parallel branches write through this one connection and transaction, so
-            // they commit or roll back together.
-            DbTransaction tran = conn.BeginTransaction();
+            DbTransaction tran = null;
             try
             {
+                conn = BLLFactory.DBManager.DbCon.GetConn(dbKey);
+                // All three parallel branches write through this one connection and transaction, so
+                // they commit or roll back together.
+                tran = conn.BeginTransaction();
                 {
                     #region 删除 日统计 数据
 
@@ -149,8 +151,11 @@ namespace Report.Bll.ReportDownload.Report
                                     new MReportDay{RDateTime = tmpDateDt,RType = (long)DeviceType.Mobile},
                                 })
                                 {
-                                    BLLFactory.ReportDay.SetParameter(cmdReportDay, reportday);
-                                    cmdReportDay.ExecuteNonQuery();
+                                    lock (connLock)
+                                    {
+                                        BLLFactory.ReportDay.SetParameter(cmdReportDay, reportday);
+                                        cmdReportDay.ExecuteNonQuery();
+                                    }
                                 }
                             }
 
@@ -172,7 +177,10 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                tran.Rollback();
+                if (tran != null)
+                {
+                    tran.Rollback();
+                }
                 BllLog.Bll.Print.Error(ex);
             }
             finally
@@ -381,20 +389,23 @@ namespace Report.Bll.ReportDownload.Report
                 {
                     return;
                 }
-                var cmd = BLLFactory.AccountRpt.GetReplaceCommand(conn);
-                foreach (var item in dailyList)
+                lock (connLock)
                 {
-                    if (IsCancelled() == true)
+                    var cmd = BLLFactory.AccountRpt.GetReplaceCommand(conn);
+                    foreach (var item in dailyList)
                     {
-                        return;
-                    }
-                    MAccountRpt model = CreateAccountRpt(aDeviceType,item);
-                    // A null model means the item was null or could not be converted. It is
-                    // skipped, and the remaining rows are still saved.
-                    if (model != null)
-                    {
-                        BLLFactory.AccountRpt.SetParameter(cmd, model);
-                        BLLFactory.AccountRpt.ExecuteNonQuery(cmd);
+                        if (IsCancelled() == true)
+                        {
+                            return;
+                        }
+                        MAccountRpt model = CreateAccountRpt(aDeviceType,item);
+                        // A null model means the item was null or could not be converted. It is
+                        // skipped, and the remaining rows are still saved.
+                        if (model != null)
+                        {
+                            BLLFactory.AccountRpt.SetParameter(cmd, model);
+                            BLLFactory.AccountRpt.ExecuteNonQuery(cmd);
+                        }
                     }
                 }
             }
