@@ -45,6 +45,14 @@ namespace Report.Bll.ReportDownload.Report
         /// </summary>
         private DbConnection _con = null;
         /// <summary>
+        /// 写入锁（同一连接上的命令依次执行）
+        /// </summary>
+        private readonly object _writeLock = new object();
+        /// <summary>
+        /// Set when a page request or a write fails during the current Download call.
+        /// </summary>
+        private volatile bool _pageFailed = false;
+        /// <summary>
         /// 丢失
         /// </summary>
         public event Action<APIResult, DeviceType, ReportOrCount> APIFailureCallBack = null;
@@ -156,17 +164,19 @@ namespace Report.Bll.ReportDownload.Report
             }
 
             DbConnection con = null;
+            DbTransaction tran = null;
             // The writer lock is held for the whole run and released in finally, so other writers
             // wait until commit or rollback.
             BLLManager.BLLFactory.DBManager.DBLock.AcquireWriter(_db);
-            con = BLLManager.BLLFactory.DBManager.DbCon.GetConn(_db);
-            // Shared with DelCityReport and AnalysisJson, which run on parallel threads and write
-            // through this same connection.
-            _con = con;
-            DbTransaction tran = con.BeginTransaction();
 
             try
             {
+                con = BLLManager.BLLFactory.DBManager.DbCon.GetConn(_db);
+                // Shared with DelCityReport and AnalysisJson, which run on parallel threads and write
+                // through this same connection.
+                _con = con;
+                tran = con.BeginTransaction();
+                _pageFailed = false;
                 // Runs on every call, even without a today entry. It clears the rows stored under
                 // MinDate, which is where SetJson puts today's real-time rows, so each run
                 // replaces the previous snapshot.
@@ -219,9 +229,9 @@ namespace Report.Bll.ReportDownload.Report
                 }
 
                 // The download methods return early when cancelled. This rollback discards the
-                // partial report rows and the day markers together, so a cancelled run stores
-                // nothing.
-                if (this.IsCanceled())
+                // partial report rows and the day markers together, so a cancelled or failed run
+                // stores nothing.
+                if (this.IsCanceled() || _pageFailed)
                 {
                     tran.Rollback();
                     return;
@@ -233,7 +243,10 @@ namespace Report.Bll.ReportDownload.Report
             {
                 // Rolls back everything this run wrote, including rows written by the parallel
                 // downloads.
-                tran.Rollback();
+                if (tran != null)
+                {
+                    tran.Rollback();
+                }
                 BllLog.Bll.Print.Error(e);
                 return;
             }
@@ -317,6 +330,7 @@ namespace Report.Bll.ReportDownload.Report
                             }
                             catch (Exception e)
                             {
+                                _pageFailed = true;
                                 BllLog.Bll.Print.Error(e);
                             }
                         }
@@ -387,6 +401,7 @@ namespace Report.Bll.ReportDownload.Report
                             }
                             catch (Exception e)
                             {
+                                _pageFailed = true;
                                 BllLog.Bll.Print.Error(e);
                             }
                         }
@@ -541,7 +556,7 @@ namespace Report.Bll.ReportDownload.Report
                 {
                     return;
                 }
-                DbCommand dbCommand = BLLManager.BLLFactory.CityReport.GetReplaceCommand(_con);
+                DbCommand dbCommand = null;
                 //避免重复插入      
                 var rd = aData.GroupBy(d => d.provinceName + d.cityId.ToString() + d.campaignId.ToString() + d.groupId.ToString() + d.date.ToShortDateString()).ToList();
                 List<CityItem> aData2 = new List<CityItem>();
@@ -550,26 +565,31 @@ namespace Report.Bll.ReportDownload.Report
                     var eg = d.ToList();
                     aData2.Add(eg[0]);
                 }
-                foreach (CityItem d in aData2)
+                lock (_writeLock)
                 {
-                    //检查是否手动停止
-                    if (this.IsCanceled())
+                    dbCommand = BLLManager.BLLFactory.CityReport.GetReplaceCommand(_con);
+                    foreach (CityItem d in aData2)
                     {
-                        // Rows already written stay on the connection. The rollback in Download
-                        // discards them.
-                        return;
-                    }
+                        //检查是否手动停止
+                        if (this.IsCanceled())
+                        {
+                            // Rows already written stay on the connection. The rollback in Download
+                            // discards them.
+                            return;
+                        }
 
-                    MCityReport Info = this.SetJson(aType, d);
-                    if (Info != null)
-                    {
-                        BLLManager.BLLFactory.CityReport.SetParameter(dbCommand, Info);
-                        ((IBasic)BLLManager.BLLFactory.CityReport).ExecuteNonQuery(dbCommand);
+                        MCityReport Info = this.SetJson(aType, d);
+                        if (Info != null)
+                        {
+                            BLLManager.BLLFactory.CityReport.SetParameter(dbCommand, Info);
+                            ((IBasic)BLLManager.BLLFactory.CityReport).ExecuteNonQuery(dbCommand);
+                        }
                     }
                 }
             }
             catch (Exception e)
             {
+                _pageFailed = true;
                 BllLog.Bll.Print.Error(e);
             }
         }
