@@ -46,6 +46,11 @@ namespace Report.Bll.ReportDownload.Report
         private DbConnection _con;
 
         /// <summary>
+        /// 串行化对共享连接的写入
+        /// </summary>
+        private readonly object _writeLock = new object();
+
+        /// <summary>
         /// 任务属性
         /// </summary>
         private TaskCommand _taskCommand;
@@ -217,11 +222,12 @@ namespace Report.Bll.ReportDownload.Report
             // finally, so every path frees it, including cancel and exceptions. All keyword and
             // day rows written by this call go through _con inside xTransaction.
             BLLFactory.DBManager.DBLock.AcquireWriter(_key);
-            _con = BLLFactory.DBManager.DbCon.GetConn(_key);
-            DbTransaction xTransaction = _con.BeginTransaction();
+            DbTransaction xTransaction = null;
 
             try
             {
+                _con = BLLFactory.DBManager.DbCon.GetConn(_key);
+                xTransaction = _con.BeginTransaction();
                 //清空填充的数据
                 FillEmptyData();
 
@@ -276,7 +282,10 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                xTransaction.Rollback();
+                if (xTransaction != null)
+                {
+                    xTransaction.Rollback();
+                }
                 BllLog.Bll.Print.Error(ex);
             }
             finally
@@ -604,8 +613,11 @@ namespace Report.Bll.ReportDownload.Report
                 {
                     return;
                 }
-                // A command is built for each call, but all of them run on the shared _con.
-                DbCommand _cmd = BLLFactory.Keyword.GetReplaceCommand(_con);
+                // A command is built for each call, but all of them run on the shared _con, one
+                // call at a time.
+                DbCommand _cmd;
+                lock (_writeLock)
+                    _cmd = BLLFactory.Keyword.GetReplaceCommand(_con);
                 List<KeywordItem> targetList = new List<KeywordItem>();
                 // Rows are grouped by keyword, campaign, group and day, so a page that holds the
                 // same row more than once writes it only once. The first occurrence wins.
@@ -615,6 +627,7 @@ namespace Report.Bll.ReportDownload.Report
                     List<KeywordItem> listItem = dataGroup.ToList();
                     targetList.Add(listItem[0]);
                 }
+                lock (_writeLock)
                 foreach (KeywordItem item in targetList)
                 {
                     // Returning here leaves the rows already executed in the transaction. Download
