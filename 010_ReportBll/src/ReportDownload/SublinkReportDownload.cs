@@ -30,6 +30,8 @@ namespace Report.Bll.ReportDownload
         private DBKey _DBKey;
         private ReportService _rptSvr;
         private DbConnection _Conn;
+        private readonly object _InsertLock = new object();
+        private volatile bool _InsertFailed;
         /// <summary>
         /// command
         /// </summary>
@@ -223,13 +225,15 @@ namespace Report.Bll.ReportDownload
             // and insert. The finally block always releases it, even after a rollback or an early
             // cancel return.
             BLLManager.BLLFactory.DBManager.DBLock.AcquireWriter(this._DBKey);
-            // Every replace and delete command in this class is built on this one connection. The
-            // parallel inserts and the ReportDay records therefore go through the connection that
-            // owns this transaction.
-            this._Conn = BLLManager.BLLFactory.DBManager.DbCon.GetConn(this._DBKey);
-            DbTransaction _Transaction = this._Conn.BeginTransaction();
+            DbTransaction _Transaction = null;
             try
             {
+                // Every replace and delete command in this class is built on this one connection. The
+                // parallel inserts and the ReportDay records therefore go through the connection that
+                // owns this transaction.
+                this._Conn = BLLManager.BLLFactory.DBManager.DbCon.GetConn(this._DBKey);
+                _Transaction = this._Conn.BeginTransaction();
+                this._InsertFailed = false;
                 #region 删除现在的报告报告
                 // Clears the marker-date rows again inside the transaction, before new same-day
                 // rows are written. A rollback then restores them.
@@ -282,9 +286,9 @@ namespace Report.Bll.ReportDownload
                     }
                 }
                 #endregion
-                // A cancel seen after the downloads rolls back everything written in this run,
-                // including the ReportDay records.
-                if (this.IsCancel())
+                // A cancel or a failed insert seen after the downloads rolls back everything
+                // written in this run, including the ReportDay records.
+                if (this.IsCancel() || this._InsertFailed)
                 {
                     _Transaction.Rollback();
                     return;
@@ -295,7 +299,10 @@ namespace Report.Bll.ReportDownload
             {
                 // Any exception undoes the whole run's writes. It is logged here and not passed to
                 // the caller.
-                _Transaction.Rollback();
+                if (_Transaction != null)
+                {
+                    _Transaction.Rollback();
+                }
                 BllLog.Bll.Print.Error(_Exception);
             }
             finally
@@ -637,6 +644,8 @@ namespace Report.Bll.ReportDownload
         /// <param name="aData"></param>
         private void InsertData(DeviceType _Driver, List<SublinkItem> aData)
         {
+            lock (this._InsertLock)
+            {
             try
             {
                 if (this.IsCancel())
@@ -679,7 +688,9 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception _Exception)
             {
+                this._InsertFailed = true;
                 BllLog.Bll.Print.Error(_Exception);
+            }
             }
         }
         /// <summary>
