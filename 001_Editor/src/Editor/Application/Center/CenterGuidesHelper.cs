@@ -1765,6 +1765,7 @@ namespace Editor.Application.Center
                 if (mLastSort == null || mLastSort.Count == 0)
                 {
                     mLastSort = DataGridConfig.Guides.DefaultSort;
+                    mSort = mLastSort;
                 }
 
                 //清除统计
