@@ -958,6 +958,7 @@ namespace Editor.Application.Center
                 if (mBindingSqlSort == null || mBindingSqlSort.Count == 0)
                 {
                     mBindingSqlSort = DataGridConfig.Windows.DefaultSort;
+                    mSqlSort = mBindingSqlSort;
                 }
                 // Header filters on report columns are closed as well, because those columns
                 // become hidden and their conditions could no longer be seen or removed.
