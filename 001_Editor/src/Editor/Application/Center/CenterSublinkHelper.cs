@@ -135,6 +135,7 @@ namespace Editor.Application.Center
 				if (mCurrentSorts == null || mCurrentSorts.Count == 0)
 				{
 					mCurrentSorts = DataGridConfig.Sublink.DefaultSort;
+					mPendingSorts = mCurrentSorts;
 				}
 				if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Sublink) && FilterManager.MainFilter.HeaderSearch[EDataType.Sublink] != null)
 				{
