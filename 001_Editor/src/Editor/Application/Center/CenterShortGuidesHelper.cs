@@ -907,6 +907,7 @@ namespace Editor.Application.Center
                 if (mLastSorts == null || mLastSorts.Count == 0)
                 {
                     mLastSorts = DataGridConfig.ShortGuides.DefaultSort;
+                    mSorts = mLastSorts;
                 }
                 // Only header filters on report columns are closed. Filters on other columns stay
                 // active.
