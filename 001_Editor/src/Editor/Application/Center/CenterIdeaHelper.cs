@@ -963,6 +963,7 @@ namespace Editor.Application.Center
                 if (c_OldSorts == null || c_OldSorts.Count == 0)
                 {
                     c_OldSorts = DataGridConfig.Idea.DefaultSort;
+                    c_DgvSorts = c_OldSorts;
                 }
 
                 if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Idea) &&
