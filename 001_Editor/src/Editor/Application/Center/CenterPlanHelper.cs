@@ -1039,6 +1039,7 @@ namespace Editor.Application.Center
                 if (mCurrentSorts == null || mCurrentSorts.Count == 0)
                 {
                     mCurrentSorts = DataGridConfig.Plan.DefaultSort;
+                    mHeaderSorts = mCurrentSorts;
                 }
                 // The check guards the indexer below, which would throw for a missing plan entry.
                 if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.Plan) &&
