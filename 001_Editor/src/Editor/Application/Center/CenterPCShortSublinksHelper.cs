@@ -1487,6 +1487,7 @@ namespace Editor.Application.Center
                 {
                     // Never leaves the sort empty; it falls back to the default.
                     searchSortsOld = DataGridConfig.PCShortSublinks.DefaultSort;
+                    mSearchSorts = searchSortsOld;
                 }
 
                 //清除表头搜索
