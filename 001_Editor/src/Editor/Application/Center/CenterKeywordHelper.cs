@@ -1400,6 +1400,7 @@ namespace Editor.Application.Center
                 if (m_RecordSorts == null || m_RecordSorts.Count == 0)
                 {
                     m_RecordSorts = DataGridConfig.Keyword.DefaultSort;
+                    m_Sorts = m_RecordSorts;
                 }
 
                 // Each open header filter on a report column is closed, so hiding the report
