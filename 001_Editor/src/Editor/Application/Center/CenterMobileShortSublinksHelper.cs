@@ -1004,6 +1004,7 @@ namespace Editor.Application.Center
                 if (mCurrentSort == null || mCurrentSort.Count == 0)
                 {
                     mCurrentSort = DataGridConfig.MobileShortSublinks.DefaultSort;
+                    mUserSort = mCurrentSort;
                 }
 
                 if (FilterManager.MainFilter.HeaderSearch.ContainsKey(EDataType.MobileShortSublinks)
