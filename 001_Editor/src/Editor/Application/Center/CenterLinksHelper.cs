@@ -342,6 +342,7 @@ namespace Editor.Application.Center
                 if (mBindingSqlSort.Count == 0)
                 {
                     mBindingSqlSort = DataGridConfig.Links.DefaultSort;
+                    mSqlSort = mBindingSqlSort;
                 }
                 ConcurrentDictionary<string, MHeaderSearch> _Header;
                 if (FilterManager.MainFilter.HeaderSearch.TryGetValue(EDataType.Links, out _Header) && _Header != null)
