@@ -390,7 +390,8 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                             stopwatch.Start();
                             // The due time of 0 with an infinite period makes the timer fire once
                             // at once. CountdownTimer_Tick then reschedules itself every 500 ms.
-                            timer = new System.Threading.Timer(CountdownTimer_Tick, null, 0, System.Threading.Timeout.Infinite);
+                            timer = new System.Threading.Timer(CountdownTimer_Tick, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+                            timer.Change(0, System.Threading.Timeout.Infinite);
                         }
                     }
                     else
