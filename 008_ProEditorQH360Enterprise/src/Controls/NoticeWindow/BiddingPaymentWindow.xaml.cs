@@ -579,7 +579,8 @@ namespace Pro.EditorQH360Enterprise.Controls.NoticeWindow
                             _Stopwatch.Start();
                             // This is a one-shot timer (period -1). _Timer_Elapsed arms it again
                             // each time, so two ticks can never run at once.
-                            _Timer = new System.Threading.Timer(_Timer_Elapsed, null, 0, -1);
+                            _Timer = new System.Threading.Timer(_Timer_Elapsed, null, -1, -1);
+                            _Timer.Change(0, -1);
                         }
                     }
                     else
