@@ -598,7 +598,8 @@ namespace Pro.EditorQH360Enterprise.Module
                             stopwatch.Start();
                             // One-shot timer (period -1) that fires at once. _TimerTimeOutState
                             // re-arms it every 500 ms until the countdown ends.
-                            creatTimer = new System.Threading.Timer(_TimerTimeOutState, null, 0, -1);
+                            creatTimer = new System.Threading.Timer(_TimerTimeOutState, null, -1, -1);
+                            creatTimer.Change(0, -1);
                         }
                     }
                     else
