@@ -32,6 +32,8 @@ namespace Report.Bll.ReportDownload
         private ReportService _reportService;
 
         private DbConnection _connection;
+        private readonly object _writeLock = new object();
+        private volatile bool _writeFailed;
         private TaskCommand _command;
 
         public event Action<APIResult, DeviceType, ReportOrCount> APIFailureCallBack;
@@ -177,10 +179,12 @@ namespace Report.Bll.ReportDownload
             // finally, including on cancel or error. _connection is shared with WriteIdeaList,
             // which the parallel page downloads call.
             BLLFactory.DBManager.DBLock.AcquireWriter(_dbKey);
-            _connection = BLLFactory.DBManager.DbCon.GetConn(_dbKey);
-            var transaction = _connection.BeginTransaction();
+            DbTransaction transaction = null;
             try
             {
+                _connection = BLLFactory.DBManager.DbCon.GetConn(_dbKey);
+                transaction = _connection.BeginTransaction();
+                _writeFailed = false;
                 //清除老数据
                 ClearOldData();
 
@@ -237,9 +241,9 @@ namespace Report.Bll.ReportDownload
                         sStart = sStart.AddDays(1); //天数按天循环 
                     }
                 }
-                // A cancel raised during the downloads discards everything written in this call,
-                // including the cleared old data.
-                if (CheckCancel())
+                // A cancel or a failed write raised during the downloads discards everything
+                // written in this call, including the cleared old data.
+                if (CheckCancel() || _writeFailed)
                 {
                     transaction.Rollback();
                     return;
@@ -248,7 +252,10 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
-                transaction.Rollback();
+                if (transaction != null)
+                {
+                    transaction.Rollback();
+                }
                 BllLog.Bll.Print.Error(ex);
             }
             finally
@@ -538,6 +545,7 @@ namespace Report.Bll.ReportDownload
         /// <param name="data">创意对象</param>
         private void WriteIdeaList(DeviceType deviceType, List<CreativeItem> data)
         {
+            lock (_writeLock)
             try
             {
                 // This method runs on many parallel page threads against the one shared
@@ -573,6 +581,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
+                _writeFailed = true;
                 BllLog.Bll.Print.Error(ex);
             }
         }
