@@ -24,6 +24,8 @@ namespace Report.Bll.ReportDownload.Report
         private global::Report.Model.Common.DBKey mDBKey;
         private ReportService service;
         private DbConnection myConn;
+        private readonly object myConnLock = new object();
+        private volatile bool mySaveFailed;
         private global::Report.Model.Common.TaskCommand taskCommand;
         public event Action<APIResult, DeviceType, ReportOrCount> APIFailureCallBack;
 
@@ -161,12 +163,14 @@ namespace Report.Bll.ReportDownload.Report
             // The writer lock is held for the whole transaction and released in finally, so a
             // return or exception inside the try still frees it.
             BLLFactory.DBManager.DBLock.AcquireWriter(this.mDBKey);
-            this.myConn = BLLFactory.DBManager.DbCon.GetConn(mDBKey);
-            // Everything below, including rows written from parallel SaveData calls through
-            // myConn, runs on this connection and is committed or rolled back as one unit.
-            DbTransaction myTrans = myConn.BeginTransaction();
+            DbTransaction myTrans = null;
             try
             {
+                this.myConn = BLLFactory.DBManager.DbCon.GetConn(mDBKey);
+                // Everything below, including rows written from parallel SaveData calls through
+                // myConn, runs on this connection and is committed or rolled back as one unit.
+                myTrans = myConn.BeginTransaction();
+                mySaveFailed = false;
                 // Rows for today are stored under the 2000-01-01 placeholder date (see GetItem),
                 // so they are removed first and replaced by fresh figures.
                 DeleteTodayData();//删除当天数据
@@ -210,9 +214,9 @@ namespace Report.Bll.ReportDownload.Report
                         sStart = sStart.AddDays(1);
                     }
                 }
-                // A cancel that happens during the download rolls back everything written so far,
-                // so a partly fetched range is never committed.
-                if (IsCancel())
+                // A cancel or a failed save that happens during the download rolls back
+                // everything written so far, so a partly fetched range is never committed.
+                if (IsCancel() || mySaveFailed)
                 {
                     myTrans.Rollback();
                     return;
@@ -222,7 +226,10 @@ namespace Report.Bll.ReportDownload.Report
             catch (Exception ex)
             {
                 // Any failure rolls back the whole set of ranges, not only the range that failed.
-                myTrans.Rollback();
+                if (myTrans != null)
+                {
+                    myTrans.Rollback();
+                }
                 BllLog.Bll.Print.Error(ex);
             }
             finally
@@ -502,6 +509,7 @@ namespace Report.Bll.ReportDownload.Report
         /// </summary>
         private void SaveData(DeviceType aDevice, List<CampaignItem> aData)
         {
+            lock (myConnLock)
             try
             {
                 if (IsCancel())
@@ -539,6 +547,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
+                mySaveFailed = true;
                 BllLog.Bll.Print.Error(ex);
             }
         }
