@@ -26,6 +26,8 @@ namespace Report.Bll.ReportDownload.Report
 
         private DbConnection _Conn;
 
+        private readonly object _WriteLock = new object();
+
         /// <summary>
         /// 接口调用
         /// </summary>
@@ -135,13 +137,15 @@ namespace Report.Bll.ReportDownload.Report
             //获取写锁
             BLLFactory.DBManager.DBLock.AcquireWriter(_DBKey);
 
-            //尝试获取连接
-            _Conn = BLLFactory.DBManager.DbCon.GetConn(_DBKey);
-            //开启事务
-            DbTransaction tracsaction = _Conn.BeginTransaction();
+            DbTransaction tracsaction = null;
 
             try
             {
+                //尝试获取连接
+                _Conn = BLLFactory.DBManager.DbCon.GetConn(_DBKey);
+                //开启事务
+                tracsaction = _Conn.BeginTransaction();
+
                 foreach (KeyValuePair<DateTime, DateTime> item in aDicDate)
                 {
                     #region New
@@ -172,7 +176,10 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
-                tracsaction.Rollback();
+                if (tracsaction != null)
+                {
+                    tracsaction.Rollback();
+                }
                 BllLog.Bll.Print.Error(ex);
             }
             finally
@@ -376,6 +383,7 @@ namespace Report.Bll.ReportDownload.Report
         /// <returns></returns>
         private void QuerywordCRUD(DeviceType aType, List<Pro.QH360API.Model.Response.ReportResponse.QuerywordItem> aData, DateTime aStartDate, DateTime aEndDate)
         {
+            lock (_WriteLock)
             try
             {
                 //判断当前任务是否已经被取消
