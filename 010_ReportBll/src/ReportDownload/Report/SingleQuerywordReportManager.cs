@@ -25,6 +25,8 @@ namespace Report.Bll.ReportDownload.Report
 
         private DBKey mNetworkKeyInfo = null;
         private DbConnection DBCon = null;
+        private readonly object DBConLock = new object();
+        private volatile bool mSaveFailed;
         private ReportService mReportService { get; set; }
         private TaskCommand mTaskCommand = null;
 
@@ -153,13 +155,15 @@ namespace Report.Bll.ReportDownload.Report
             // finally block on every path. This includes the early cancel return after the
             // rollback.
             Bll.BLLManager.BLLFactory.DBManager.DBLock.AcquireWriter(mNetworkKeyInfo);
-            DBCon = Bll.BLLManager.BLLFactory.DBManager.DbCon.GetConn(mNetworkKeyInfo);
-
-            // Every insert from both device downloads joins this one transaction. They share
-            // DBCon, which Queryword reads from the field.
-            DbTransaction mTransaction = DBCon.BeginTransaction();
+            DbTransaction mTransaction = null;
             try
             {
+                DBCon = Bll.BLLManager.BLLFactory.DBManager.DbCon.GetConn(mNetworkKeyInfo);
+
+                // Every insert from both device downloads joins this one transaction. They share
+                // DBCon, which Queryword reads from the field.
+                mTransaction = DBCon.BeginTransaction();
+                mSaveFailed = false;
                 foreach (var item in aDicDate)
                 {
                     DateTime _StartDate = item.Key;
@@ -186,9 +190,9 @@ namespace Report.Bll.ReportDownload.Report
                     #endregion
                 }
 
-                // Cancellation during the downloads discards everything inserted for all ranges,
-                // including rows already written.
-                if (IsCancel())
+                // Cancellation or a failed insert during the downloads discards everything
+                // inserted for all ranges, including rows already written.
+                if (IsCancel() || mSaveFailed)
                 {
                     mTransaction.Rollback();
                     return;
@@ -199,7 +203,10 @@ namespace Report.Bll.ReportDownload.Report
             {
                 // Any exception rolls back the whole call, so no partial range or log entry is
                 // kept.
-                mTransaction.Rollback();
+                if (mTransaction != null)
+                {
+                    mTransaction.Rollback();
+                }
                 BllLog.Bll.Print.Error(ex);
             }
             finally
@@ -422,6 +429,7 @@ namespace Report.Bll.ReportDownload.Report
         /// <param name="aDate"></param>
         private void Queryword(Model.DeviceType aType, List<QuerywordItem> aData, DateTime aDate)
         {
+            lock (DBConLock)
             try
             {
                 // An early return leaves earlier inserts in the transaction. Download sees the
@@ -464,6 +472,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
+                mSaveFailed = true;
                 Bll.Log.BllLog.Bll.Print.Error(ex);
                 return;
             }
