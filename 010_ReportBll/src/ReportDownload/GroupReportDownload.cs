@@ -32,6 +32,7 @@ namespace Report.Bll.ReportDownload
         private TaskCommand mCommand;
         private DbConnection mCon;
         private readonly object mConLock = new object();
+        private volatile bool mSaveFailed;
         
         private DBKey mQH360Key = null;
 
@@ -197,6 +198,7 @@ namespace Report.Bll.ReportDownload
                 mCon = BLLManager.BLLFactory.DBManager.DbCon.GetConn(mQH360Key);
                 //Reportday事物
                 dt = mCon.BeginTransaction();
+                mSaveFailed = false;
                 // Clears the rows dated 1900-01-01, which is where today's real-time data is
                 // stored. Each run therefore replaces the earlier real-time snapshot instead of
                 // adding to it.
@@ -257,9 +259,9 @@ namespace Report.Bll.ReportDownload
                     }
                 }
 
-                // A cancel or completion raised during the download throws away every write from
-                // this call, markers included.
-                if (mCommand.IsCancel || mCommand.IsComplate)
+                // A cancel, a completion or a failed write raised during the download throws away
+                // every write from this call, markers included.
+                if (mCommand.IsCancel || mCommand.IsComplate || mSaveFailed)
                 {
                     dt.Rollback();
 
@@ -598,6 +600,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
+                mSaveFailed = true;
                 BllLog.Bll.Print.Error(ex);
             }
         }
