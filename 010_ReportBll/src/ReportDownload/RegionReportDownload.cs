@@ -61,6 +61,10 @@ namespace Report.Bll.ReportDownload
         /// 共享连接写入锁
         /// </summary>
         private readonly object _WriteLock = new object();
+        /// <summary>
+        /// 写入失败
+        /// </summary>
+        private volatile bool _WriteFailed;
         #endregion
 
         #region Construction
@@ -222,6 +226,7 @@ namespace Report.Bll.ReportDownload
                 // All writes below, from every parallel worker, belong to this one transaction, so the
                 // whole download is committed or rolled back as a unit.
                 trans = _Conn.BeginTransaction();
+                _WriteFailed = false;
             }
             catch
             {
@@ -286,9 +291,9 @@ namespace Report.Bll.ReportDownload
                     }
                 }
 
-                // A cancel during download rolls back everything, so a partial set of pages is
-                // never committed.
-                if (taskCommand.IsCancel || taskCommand.IsComplate)
+                // A cancel or a failed write during download rolls back everything, so a partial
+                // set of pages is never committed.
+                if (taskCommand.IsCancel || taskCommand.IsComplate || _WriteFailed)
                 {
                     trans.Rollback();
                     return;
@@ -631,6 +636,7 @@ namespace Report.Bll.ReportDownload
             }
             catch (Exception ex)
             {
+                _WriteFailed = true;
                 BllLog.Bll.Print.Error(ex);
             }
         }
