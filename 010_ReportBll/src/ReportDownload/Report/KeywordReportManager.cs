@@ -51,6 +51,11 @@ namespace Report.Bll.ReportDownload.Report
         private readonly object _writeLock = new object();
 
         /// <summary>
+        /// 写入失败
+        /// </summary>
+        private volatile bool _writeFailed;
+
+        /// <summary>
         /// 任务属性
         /// </summary>
         private TaskCommand _taskCommand;
@@ -228,6 +233,7 @@ namespace Report.Bll.ReportDownload.Report
             {
                 _con = BLLFactory.DBManager.DbCon.GetConn(_key);
                 xTransaction = _con.BeginTransaction();
+                _writeFailed = false;
                 //清空填充的数据
                 FillEmptyData();
 
@@ -271,9 +277,9 @@ namespace Report.Bll.ReportDownload.Report
                     }
                 }
 
-                // A cancel during download discards every write made in this call, including the
-                // deletion done by FillEmptyData.
-                if (IfCancel())
+                // A cancel or a failed write during download discards every write made in this
+                // call, including the deletion done by FillEmptyData.
+                if (IfCancel() || _writeFailed)
                 {
                     xTransaction.Rollback();
                     return;
@@ -647,6 +653,7 @@ namespace Report.Bll.ReportDownload.Report
             }
             catch (Exception ex)
             {
+                _writeFailed = true;
                 BllLog.Bll.Print.Error(ex);
             }
         }
