@@ -99,6 +99,26 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void AccountReport_DatabaseThatCannotOpen_LeavesTheAccountUnlocked()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(EditorConfig.EditorReportDataPath));
+            File.WriteAllText(EditorConfig.EditorReportDataPath, "");
+
+            new AccountReportManager(NewTask()).StartMission(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(-1));
+
+            EditorKey _Report = new EditorKey() { DBType = Editor.Domain.CommEnum.EDBType.EditorReport, Key = AccountID.ToString() };
+            Assert.True(System.Threading.Tasks.Task.Run(() =>
+            {
+                bool _Got = DalFactory.DBManager.DBLock.AcquireWriter(_Report, 0);
+                if (_Got)
+                {
+                    DalFactory.DBManager.DBLock.ReleaseWriter(_Report);
+                }
+                return _Got;
+            }).Result);
+        }
+
+        [Fact]
         public void AccountReport_StoredDaysAreNotFetchedAgain()
         {
             DateTime _Day1 = DateTime.Today.AddDays(-5);
