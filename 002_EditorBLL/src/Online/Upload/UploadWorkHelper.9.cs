@@ -1048,7 +1048,7 @@ delete from V_RenewWorkPackSchemeDetail where RenewWorkPackDetailID in (
             // A null item is still added to saveQueue but is not counted in mSaveWorkedCount.
             if (c != null)
             {
-                this.mSaveWorkedCount++;
+                System.Threading.Interlocked.Increment(ref this.mSaveWorkedCount);
             }
             this.saveQueue.Add(c);
         }
