@@ -139,7 +139,7 @@ namespace Editor.BLL.Validate
 					// title loop.
 					foreach (LinksType link in temp.links)
 					{
-						string value = link.text;
+						string value = link.text ?? string.Empty;
 
 						// Link texts are unique within one title only.
 						if (linkDict.ContainsKey(value))
