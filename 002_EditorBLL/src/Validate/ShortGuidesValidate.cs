@@ -161,7 +161,7 @@ namespace Editor.BLL.Validate
 					// carries the failure out of the title loop.
 					foreach (LinksType link in temp.links)
 					{
-						string value = link.text;
+						string value = link.text ?? string.Empty;
 
 						// Link texts only need to be unique within one title. The same text may
 						// appear under another title.
