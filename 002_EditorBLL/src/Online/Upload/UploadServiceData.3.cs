@@ -506,10 +506,11 @@ namespace Editor.BLL.Online.Upload
                     else
                     {
                         // Reached when no update request could be built; keywords are marked
-                        // failed here, but their IDs are not added to dicId, so the success loop
-                        // below also reports them.
+                        // failed here and their IDs added to dicId, so the success loop below
+                        // skips them.
                         foreach (var item in lstkeyword)
                         {
+                            dicId[item.ID] = item.ID;
                             AddFailureItem(ref uploadDataResult, item.UUID, item.Word, null);
                         }
 
