@@ -241,8 +241,8 @@ namespace Editor.BLL.Online.Upload
 
                 if (hasSetIdeas.Count > 0)
                 {
-                    // A null or empty list means nothing is sent. All items then fall through to
-                    // the success loop below.
+                    // A null or empty list means nothing is sent. All items are then marked
+                    // failed.
                     List<UpdateItemType> types = BuildIdeaUpdateItems(hasSetIdeas);
                     if (types != null && types.Count > 0)
                     {
@@ -300,6 +300,14 @@ namespace Editor.BLL.Online.Upload
                                     AddFailureItem(ref result, im.UUID, im.Title, fault);
                                 }
                             }
+                        }
+                    }
+                    else
+                    {
+                        foreach (MIdea im in hasSetIdeas)
+                        {
+                            hasSetIds[im.ID] = im.ID;
+                            AddFailureItem(ref result, im.UUID, im.Title, null);
                         }
                     }
                 }
