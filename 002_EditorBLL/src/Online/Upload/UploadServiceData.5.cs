@@ -611,6 +611,14 @@ namespace Editor.BLL.Online.Upload
                         }
                         #endregion
                     }
+                    else
+                    {
+                        foreach (MWindows mWindows in updateMWindowss)
+                        {
+                            failDict[mWindows.ID] = mWindows.ID;
+                            AddFailureItem(ref result, mWindows.UUID, GetFWType(EUploadDataType.Windows), null);
+                        }
+                    }
                 }
                 #endregion
 
@@ -626,11 +634,12 @@ namespace Editor.BLL.Online.Upload
                         pauseMWindows.Add(mWindows);
                     }
                 }
-                if (pauseMWindows.Count > 0)
+                foreach (List<MWindows> pauseGroup in pauseMWindows.GroupBy(w => w.Pause).Select(g => g.ToList()))
                 {
                     // The target status comes from BuildWindowsStatusUpdate. Unlike the delete
-                    // path, it is not forced to off here.
-                    Pro.QH360API.Model.Request.FengWuRequest.UpdateStatusByIdListType pauseData = BuildWindowsStatusUpdate(pauseMWindows);
+                    // path, it is not forced to off here. It sends one status per request, so
+                    // each pause value goes in its own request.
+                    Pro.QH360API.Model.Request.FengWuRequest.UpdateStatusByIdListType pauseData = BuildWindowsStatusUpdate(pauseGroup);
                     if (pauseData != null)
                     {
                         Pro.QH360API.Model.Response.FengWuResponse.UpdateStatusByIdListType resultObj = null;
@@ -642,11 +651,11 @@ namespace Editor.BLL.Online.Upload
                             {
                                 failureItem = apiResult.Failures[0];
                             }
-                            foreach (MWindows mWindows in pauseMWindows)
+                            foreach (MWindows mWindows in pauseGroup)
                             {
                                 failDict[mWindows.ID] = mWindows.ID;
                             }
-                            foreach (MWindows mWindows in pauseMWindows)
+                            foreach (MWindows mWindows in pauseGroup)
                             {
                                 AddFailureItem(ref result, mWindows.UUID, GetFWType(EUploadDataType.Windows), failureItem);
                             }
