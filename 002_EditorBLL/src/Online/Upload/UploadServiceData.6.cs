@@ -15,6 +15,7 @@ namespace Editor.BLL.Online.Upload
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
     using System.Runtime.CompilerServices;
     using UpdateStatusByIdListType = Pro.QH360API.Model.Request.FengWuRequest.UpdateStatusByIdListType;
 
@@ -677,8 +678,8 @@ namespace Editor.BLL.Online.Upload
                     }
                 }
                 // The update request goes out only when at least one guide has a changed title,
-                // text or URL. If the build step returns null or an empty list, no guide is marked
-                // failed, so all of them reach the success loop.
+                // text or URL. If the build step returns null or an empty list, every changed
+                // guide is marked failed.
                 if (list.Count > 0)
                 {
                     List<UpdateItemType> list2 = this.BuildGuideUpdateItems(list);
@@ -740,6 +741,14 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     }
+                    else
+                    {
+                        foreach (MGuides guides2 in list)
+                        {
+                            dictionary[guides2.ID] = guides2.ID;
+                            this.AddFailureItem(ref result, guides2.UUID, this.GetFWType(EUploadDataType.Guides), null);
+                        }
+                    }
                 }
                 // Pause changes go out only for guides whose content update did not fail. A guide
                 // that fails both steps therefore gets one failure entry instead of two.
@@ -753,9 +762,10 @@ namespace Editor.BLL.Online.Upload
                         list3.Add(guides5);
                     }
                 }
-                if (list3.Count > 0)
+                // One status goes with each request, so each pause value gets its own request.
+                foreach (List<MGuides> list4 in list3.GroupBy(g => g.Pause).Select(g => g.ToList()))
                 {
-                    UpdateStatusByIdListType type4 = this.BuildGuideStatusUpdate(list3);
+                    UpdateStatusByIdListType type4 = this.BuildGuideStatusUpdate(list4);
                     if (type4 != null)
                     {
                         Pro.QH360API.Model.Response.FengWuResponse.UpdateStatusByIdListType type5 = null;
@@ -767,11 +777,11 @@ namespace Editor.BLL.Online.Upload
                             {
                                 item3 = result2.Failures[0];
                             }
-                            foreach (MGuides guides6 in list3)
+                            foreach (MGuides guides6 in list4)
                             {
                                 dictionary[guides6.ID] = guides6.ID;
                             }
-                            foreach (MGuides guides7 in list3)
+                            foreach (MGuides guides7 in list4)
                             {
                                 this.AddFailureItem(ref result, guides7.UUID, this.GetFWType(EUploadDataType.Guides), item3);
                             }
