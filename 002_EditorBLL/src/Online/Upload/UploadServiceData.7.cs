@@ -508,6 +508,14 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     }
+                    else
+                    {
+                        foreach (var p in cc)
+                        {
+                            dict[p.ID] = p.ID;
+                            AddFailureItem(ref resultR, p.UUID, GetFWType(EUploadDataType.Lists), null);
+                        }
+                    }
                 }
 
                 //第3步：上传暂停数据
