@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.DalInterface.EditorDB;
@@ -68,8 +69,7 @@ namespace Editor.BLL.Online.Upload
                 if (updateList.Count > 0)
                 {
                     // This returns null on an empty list or on an exception while converting. In
-                    // either case no update call is made, and these items continue on to the
-                    // status and success passes.
+                    // either case no update call is made, and these items are marked failed.
                     var list_data = BuildUpdateItems2(updateList);
 
                     if (list_data != null && list_data.Count > 0)
@@ -137,6 +137,14 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     }
+                    else
+                    {
+                        foreach (var g in updateList)
+                        {
+                            dic_Success[g.ID] = g.ID;
+                            AddFailureItem(ref result, g.UUID, GetFWType(EUploadDataType.MobileShortSublinks), null);
+                        }
+                    }
                 }
 
                 #endregion
@@ -159,11 +167,11 @@ namespace Editor.BLL.Online.Upload
 
                 #region 状态修改
 
-                if (pauseList.Count > 0)
+                foreach (var pauseGroup in pauseList.GroupBy(g => g.Pause).Select(g => g.ToList()))
                 {
                     // The request carries a single status for all listed IDs (see
-                    // BuildUpdateStatusRequest).
-                    var list_data2 = BuildUpdateStatusRequest(pauseList);
+                    // BuildUpdateStatusRequest), so each pause value gets its own request.
+                    var list_data2 = BuildUpdateStatusRequest(pauseGroup);
                     if (list_data2 != null)
                     {
                         Pro.QH360API.Model.Response.FengWuResponse.UpdateStatusByIdListType mUpdateStatusByIdListType = null;
@@ -180,12 +188,12 @@ namespace Editor.BLL.Online.Upload
                                 item = mAPIResult.Failures[0];
                             }
 
-                            foreach (var g in pauseList)
+                            foreach (var g in pauseGroup)
                             {
                                 dic_Success[g.ID] = g.ID;
                             }
 
-                            foreach (var g in pauseList)
+                            foreach (var g in pauseGroup)
                             {
                                 AddFailureItem(ref result, g.UUID, GetFWType(EUploadDataType.MobileShortSublinks), item);
                             }
