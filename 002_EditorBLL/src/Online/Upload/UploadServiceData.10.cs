@@ -281,8 +281,7 @@ namespace Editor.BLL.Online.Upload
                 {
 
                     // This returns null when the list is empty or when converting any item throws.
-                    // In that case no update call is made, and nothing is marked failed at this
-                    // stage.
+                    // In that case no update call is made, and the items are marked failed.
                     List<UpdateItemType> requestlist = BuildUpdateItems4(listupdate);
 
                     if (requestlist != null && requestlist.Count > 0)
@@ -336,6 +335,14 @@ namespace Editor.BLL.Online.Upload
 
                             }
 
+                        }
+                    }
+                    else
+                    {
+                        foreach (var item in listupdate)
+                        {
+                            checkFails[item.ID] = item.ID;
+                            AddFailureItem(ref uploadResult, item.UUID, GetFWType(EUploadDataType.ShortGuides), null);
                         }
                     }
                 }
