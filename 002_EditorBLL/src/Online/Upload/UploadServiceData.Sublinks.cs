@@ -195,6 +195,14 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     }
+                    else
+                    {
+                        foreach (var pc in tryUpdates)
+                        {
+                            finishedIds[pc.ID] = pc.ID;
+                            AddFailureItem(ref result, pc.UUID, GetFWType(EUploadDataType.PCShortSublinks), null);
+                        }
+                    }
                 }
                 #endregion
 
