@@ -88,6 +88,25 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ALinksBatchThatPausesOneLinkAndResumesAnotherGivesEachItsOwnStatus()
+        {
+            UploadServiceData _Service = this.NewService();
+            long _PlanId;
+            long _GroupId = this.OnlineGroup(_Service, out _PlanId);
+            MLinks _ToPause = new MLinks() { UUID = 71, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Tag = ETagType.Add };
+            MLinks _ToResume = new MLinks() { UUID = 72, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.pause, Tag = ETagType.Add };
+            _Service.UploadAddLinks(new List<MLinks>() { _ToPause, _ToResume });
+
+            _ToPause.PauseBak = EPause.enable;
+            _ToPause.Pause = EPause.pause;
+            _ToResume.PauseBak = EPause.pause;
+            _ToResume.Pause = EPause.enable;
+            Assert.Equal(2, _Service.UpdateLinks(new List<MLinks>() { _ToPause, _ToResume }).SuccessItems.Count);
+            Assert.Equal("pause", (string)this.Online(_ToPause.ID)["status"]);
+            Assert.Equal("enable", (string)this.Online(_ToResume.ID)["status"]);
+        }
+
+        [Fact]
         public void AnExtensionAdForAGroupNotOnlineFailsWithThePlatformsCodeAndGetsNoId()
         {
             UploadServiceData _Service = this.NewService();
