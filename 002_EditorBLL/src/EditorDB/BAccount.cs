@@ -234,9 +234,12 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
-                // A null or empty index list leaves the condition list empty, so the update
-                // carries no UUID filter.
+                // A null or empty index list names no rows, so nothing is updated.
                 List<global::Editor.Domain.SQL.Model.SqlWhere> temp = new List<SqlWhere>();
+                if (aIndexs == null || aIndexs.Count == 0)
+                {
+                    return 0;
+                }
                 if (aIndexs != null&&aIndexs.Count>0)
                 {
                     // One index uses an equality condition. More than one uses a contains
