@@ -153,8 +153,10 @@ namespace Editor.BLL.EditorDB {
     public static int Update(DbConnection aConn, List<long> aIndexs, object aValue, string aValueColumn) {
       try {
         List<SqlWhere> oWhere = new List<SqlWhere>();
-        // With null or empty aIndexs no condition is added, and an empty where list is passed on
-        // to GetUpdateCommand.
+        // A null or empty aIndexs names no rows, so nothing is updated.
+        if (aIndexs == null || aIndexs.Count == 0) {
+          return 0;
+        }
         if (aIndexs != null && aIndexs.Count > 0) {
           // One index uses an equality test; two or more use a single containment test over the
           // whole list.
