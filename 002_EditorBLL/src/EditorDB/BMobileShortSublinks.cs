@@ -183,8 +183,11 @@ namespace Editor.BLL.EditorDB
             try
             {
                 List<SqlWhere> _Wheres = new List<SqlWhere>();
-                // A null or empty index list adds no condition at all, so the update is limited
-                // only by what GetUpdateCommand builds from an empty list.
+                // A null or empty index list names no rows, so nothing is updated.
+                if (aIndexs == null || aIndexs.Count == 0)
+                {
+                    return 0;
+                }
                 if (aIndexs != null && aIndexs.Count > 0)
                 {
                     // A single index uses an equality condition. Two or more use a contain
