@@ -414,7 +414,7 @@ namespace Editor.BLL.EditorDB
 
                 ConcurrentDictionary<Int64, Int64> _ParentDic = new ConcurrentDictionary<long, long>();
                 Regex _Regex = null;
-                String ms = aData.FindString;
+                String ms = Regex.Escape(aData.FindString);
                 RegexOptions ro = RegexOptions.IgnoreCase;
                 // Only the two options that anchor the pattern change its text, for example "abc"
                 // becomes "^abc$", which matches only a name equal to the whole pattern. Any other
@@ -426,9 +426,7 @@ namespace Editor.BLL.EditorDB
                     case EWordReplaceOpt.Both: ro = RegexOptions.None; ms = "^" + ms + "$"; break;
                     case EWordReplaceOpt.None: ro = RegexOptions.IgnoreCase; break;
                 }
-                // FindString is used as a regular expression, not escaped, so characters like "."
-                // or "(" keep their regex meaning, and an invalid pattern throws into the catch
-                // and rolls back.
+                // FindString is escaped, so characters like "." or "(" match themselves.
                 _Regex = new Regex(ms, ro);
 
                 // One timestamp is taken for the whole batch so every edited row shares the same
