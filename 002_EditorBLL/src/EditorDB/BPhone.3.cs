@@ -382,9 +382,9 @@ namespace Editor.BLL.EditorDB
                     return;
                 }
 
-                // Groups are handled in parallel on the one shared aConn, so every reader and
+                // Groups are handled in turn on the one shared aConn, so every reader and
                 // update below shares that connection and its transaction.
-                Parallel.ForEach(aParentUuids, (aUuid) =>
+                Parallel.ForEach(aParentUuids, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (aUuid) =>
                 {
                     // Selects the phones whose GroupUUID equals the given group id.
                     DbCommand _Command = phoneDal.GetSelectCommand(aConn, new List<SqlWhere> { phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.GroupUUID, aUuid) }, null, null);
