@@ -254,10 +254,10 @@ namespace Editor.BLL.EditorDB
                 if (aParentUuids == null || aParentUuids.Count == 0)
                     return;
 
-                // Each parent is checked on its own thread and all of them share aConn. An
+                // Each parent is checked in turn and all of them share aConn. An
                 // exception inside one iteration surfaces as an AggregateException, is logged by
                 // the outer catch, and ends the whole check.
-                Parallel.ForEach(aParentUuids, aParentUuid =>
+                Parallel.ForEach(aParentUuids, new ParallelOptions { MaxDegreeOfParallelism = 1 }, aParentUuid =>
                 {
 
                     #region 判断双方高拓互斥情况
