@@ -589,6 +589,7 @@ namespace Editor.BLL.EditorDB
 
                                 MIdea _Model = new MIdea();
                                 ReaderToModel(reader, _Model);
+                                URLTrackFun(_Model, aTemplate);
 
                                 // Rows are revalidated and rewritten even if the template changed
                                 // nothing in them.
