@@ -181,6 +181,14 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void WordReplace_FindTextIsMatchedAsWritten()
+        {
+            // a dot is the text sought, not a pattern: a description without one stays as it is
+            BIdea.WordReplace(this.Task(), this._Key, new List<long>() { 100 }, new WordReplaceEditModel() { Coloums = new List<string>() { JW_Idea.Desc2 }, FindString = ".", ReplaceString = "!", ROpt = EWordReplaceOpt.None });
+            Assert.Equal("Fast", this.Value(100, JW_Idea.Desc2));
+        }
+
+        [Fact]
         public void ImageSetting_ByKeyDescription2WithAMissingLocalFileRecordsItsError()
         {
             string _Missing = Path.Combine(this._Dir, "no-such-image.jpg");
