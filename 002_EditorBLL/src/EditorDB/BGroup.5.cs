@@ -428,8 +428,8 @@ namespace Editor.BLL.EditorDB
 
                 //分片多任务重复词构建
                 var _IndexSplitArray = TaskSplitHelper<long>.SplitCollectionsByPer(aIndexs, EditorConfig.TaskCount);
-                // Chunks by TaskCount and rebuilds each chunk in parallel on the same connection.
-                Parallel.ForEach(_IndexSplitArray, _IndexSplit =>
+                // Chunks by TaskCount and rebuilds each chunk in turn on the same connection.
+                Parallel.ForEach(_IndexSplitArray, new ParallelOptions { MaxDegreeOfParallelism = 1 }, _IndexSplit =>
                 {
                     groupDal.ExecuteNonQuery(groupDal.GetDefaultTagCommand(aConn, _IndexSplit));
                 });
