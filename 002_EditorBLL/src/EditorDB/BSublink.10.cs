@@ -290,7 +290,7 @@ namespace Editor.BLL.EditorDB
 
                                 _GridAgent.Add(EDataType.Sublink, _ParentGroup.UUID, newUUID);
                                 _TreeStatus.Add(EDataType.Sublink, _ParentGroup.UUID);
-                                _ParentDic[model.GroupUUID] = _ParentGroup.UUID;
+                                _ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
 
                                 // A record still tagged Add exists only locally, so it is removed
                                 // outright along with its sort entry. Any other record is kept and
@@ -317,8 +317,8 @@ namespace Editor.BLL.EditorDB
 
                                 //更新排序配置、状态树节点
                                 _TreeStatus.Add(EDataType.Sublink, model.GroupUUID);
-                                // This writes the same key as the mapping to the parent group
-                                // above, so afterwards the entry for this group maps to itself.
+                                // The source group is recorded as well as the target above, so
+                                // both get the repeat check.
                                 _ParentDic[model.GroupUUID] = model.GroupUUID;
 
                                 Pro.Common.MyTools.CountIncrement(ref _TaskCurrentCount);
