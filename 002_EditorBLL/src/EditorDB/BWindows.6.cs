@@ -867,9 +867,8 @@ namespace Editor.BLL.EditorDB
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                 Regex _Regex = null;
-                // FindString goes into the pattern as written, so regex metacharacters in it keep
-                // their regex meaning.
-                string _Pattern = aData.FindString;
+                // FindString is escaped, so regex metacharacters in it match themselves.
+                string _Pattern = Regex.Escape(aData.FindString);
                 // The default is case-insensitive. Case and Both clear that flag.
                 RegexOptions _RegexOption = RegexOptions.IgnoreCase;
                 switch (aData.ROpt)
