@@ -138,9 +138,8 @@ namespace Editor.BLL.EditorDB
             int taskCurrentCount = 0;
             int taskTotalCount = GetCount(dbHelper.Conn, null);
             bool taskResult = true;
-            // The pattern is compiled once from the user's text, so an invalid pattern throws
-            // here, before any row is touched.
-            Regex regex = new Regex(aData.FindString, aData.ROpt == EWordReplaceOpt.Case || aData.ROpt == EWordReplaceOpt.Both ? RegexOptions.None : RegexOptions.IgnoreCase);
+            // The pattern is compiled once from the user's text, escaped so it matches as written.
+            Regex regex = new Regex(Regex.Escape(aData.FindString), aData.ROpt == EWordReplaceOpt.Case || aData.ROpt == EWordReplaceOpt.Both ? RegexOptions.None : RegexOptions.IgnoreCase);
             // Uuid is put first so the update command keys on it and the edited columns follow.
             // This mutates the caller's list, so calling twice with the same model inserts Uuid
             // twice.
