@@ -217,12 +217,11 @@ namespace Editor.BLL.EditorDB
                 _UpdateColumns.AddRange(aData.Coloums);
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
                 Regex _Regex = null;
-                string _Find = aData.FindString;
+                string _Find = Regex.Escape(aData.FindString);
                 RegexOptions _Options = RegexOptions.IgnoreCase;
                 // Matching ignores case unless the option asks for case sensitivity. The
                 // whole-word options wrap the find text between two table strings. FindString is
-                // used as a regular-expression pattern as given, so any metacharacters in it keep
-                // their regex meaning.
+                // escaped, so any metacharacters in it match themselves.
                 switch (aData.ROpt)
                 {
                     case EWordReplaceOpt.Case:
