@@ -321,7 +321,7 @@ namespace Editor.BLL.EditorDB
                 }
                 _UpdateColumns.AddRange(aData.Coloums);
                 Regex _Regex = null;
-                var _FindString = aData.FindString;
+                var _FindString = Regex.Escape(aData.FindString);
                 var _RegexOptions = System.Text.RegularExpressions.RegexOptions.IgnoreCase;
                 // Each option sets either case sensitivity or whole-word matching around the find
                 // string. With whole-word matching, the pattern takes in the whitespace around the
@@ -332,9 +332,7 @@ namespace Editor.BLL.EditorDB
                         _RegexOptions = System.Text.RegularExpressions.RegexOptions.None;
                         break;
                     case EWordReplaceOpt.MatchWord:
-                        // Whole-word matching wraps the raw text in anchors without escaping it.
-                        // Any regex metacharacters in the find string therefore keep their regex
-                        // meaning.
+                        // Whole-word matching wraps the escaped text in anchors.
                         _FindString = @"(^|\s)" + _FindString + @"(\s|$)";
                         break;
                     case EWordReplaceOpt.Both:
