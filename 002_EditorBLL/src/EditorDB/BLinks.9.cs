@@ -199,10 +199,10 @@ namespace Editor.BLL.EditorDB
         /// </summary>
         private static Regex ReplaceRegexOf(WordReplaceEditModel aData)
         {
-            String TempFind = aData.FindString;
+            String TempFind = Regex.Escape(aData.FindString);
             RegexOptions TempO = RegexOptions.IgnoreCase;
-            // FindString goes into the pattern unescaped in every mode, so characters such as
-            // "." or "(" act as regex syntax, even for Default. Options start as IgnoreCase
+            // FindString is escaped in every mode, so characters such as "." or "(" match
+            // themselves. Options start as IgnoreCase
             // and only Default and RegExp switch to case-sensitive. An unlisted value keeps
             // IgnoreCase and adds no word boundaries.
             switch (aData.ROpt)
