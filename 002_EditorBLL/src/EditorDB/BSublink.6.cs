@@ -517,9 +517,8 @@ namespace Editor.BLL.EditorDB
 
                 //正则替换
                 Regex _Regex = null;
-                // FindString is used as a regex pattern, not as literal text, so regex special
-                // characters in it keep their regex meaning.
-                string _FindString = aData.FindString;
+                // FindString is escaped, so regex special characters in it match themselves.
+                string _FindString = Regex.Escape(aData.FindString);
                 // Any option not listed below keeps this case-insensitive default.
                 RegexOptions _ROpt = RegexOptions.IgnoreCase;
                 switch (aData.ROpt)
@@ -531,12 +530,12 @@ namespace Editor.BLL.EditorDB
                     case EWordReplaceOpt.MatchWord:
                         // Appends a word boundary after the match only. Example: "ab" becomes
                         // "(ab)\b", which matches "ab" in "ab c" but not in "abc".
-                        _FindString = @"(" + aData.FindString + @")\b";
+                        _FindString = @"(" + _FindString + @")\b";
                         break;
                     // Word-boundary pattern with case-sensitive matching.
                     case EWordReplaceOpt.Both:
                         _ROpt = RegexOptions.None;
-                        _FindString = @"(" + aData.FindString + @")\b";
+                        _FindString = @"(" + _FindString + @")\b";
                         break;
                     case EWordReplaceOpt.None:
                         _ROpt = RegexOptions.IgnoreCase;
