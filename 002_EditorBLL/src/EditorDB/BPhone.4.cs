@@ -410,7 +410,7 @@ namespace Editor.BLL.EditorDB
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                 Regex _Regex = null;
-                string _FindString = aData.FindString;
+                string _FindString = Regex.Escape(aData.FindString);
                 RegexOptions _RegexOpt = RegexOptions.IgnoreCase;
 
                 // Default matching ignores case. Case makes matching case-sensitive. MatchWord and Both
