@@ -184,7 +184,7 @@ namespace Editor.BLL.EditorDB
                 ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
 
                 Regex _Regex = null;
-                string _RParttern = aData.FindString;
+                string _RParttern = Regex.Escape(aData.FindString);
                 // Matching ignores case unless the option is Normal or Word_norm. NoCase and any
                 // option not listed keep this default.
                 RegexOptions _ROptions = RegexOptions.IgnoreCase;
@@ -194,8 +194,8 @@ namespace Editor.BLL.EditorDB
                         _ROptions = RegexOptions.None;
                         break;
                     case EWordReplaceOpt.MatchWord:
-                        // FindString goes into the pattern unescaped, so regex metacharacters in
-                        // it act as regex. With Word, "cat" becomes "\bcat\b": it matches "a cat."
+                        // FindString goes into the pattern escaped, so regex metacharacters in
+                        // it match themselves. With Word, "cat" becomes "\bcat\b": it matches "a cat."
                         // but not "concat".
                         _RParttern = @"\b" + _RParttern + @"\b";
                         break;
