@@ -427,9 +427,8 @@ namespace Editor.BLL.EditorDB
                 Int32 _TaskCurrentCount = 0;
                 System.Collections.Concurrent.ConcurrentDictionary<long, long> _ParentDic = new System.Collections.Concurrent.ConcurrentDictionary<long, long>();
                 // Matching ignores case unless the option is case-sensitive; IgnorePatternWhitespace
-                // is always used. FindString goes to Regex unescaped, so a malformed pattern throws
-                // here, before any batch runs.
-                var _Regex = new System.Text.RegularExpressions.Regex(aData.FindString, (aData.ROpt == DomainEnum.EWordReplaceOpt.Case || aData.ROpt == DomainEnum.EWordReplaceOpt.Both ? RegexOptions.None : RegexOptions.IgnoreCase) | RegexOptions.IgnorePatternWhitespace);
+                // is always used. FindString goes to Regex escaped, so it matches as written.
+                var _Regex = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape(aData.FindString), (aData.ROpt == DomainEnum.EWordReplaceOpt.Case || aData.ROpt == DomainEnum.EWordReplaceOpt.Both ? RegexOptions.None : RegexOptions.IgnoreCase) | RegexOptions.IgnorePatternWhitespace);
                 Boolean _NeedRepeat = NeedRepeat(aData.Coloums);
                 List<String> _UpdateColumns = new List<String>();
                 // Only the columns chosen for the replace are written, plus LastUpdateTime. Other
