@@ -184,6 +184,7 @@ namespace Editor.BLL.ImportExport.Export
                                 MyTools.CountIncrement(ref _TaskCurrentCount); _TaskCommand.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         });
+                        if (_TaskCommand.IsCancel) return false;
 
                         // The clipboard is written on the application dispatcher after every
                         // chunk, not once at the end. It is rewritten with the whole text gathered
