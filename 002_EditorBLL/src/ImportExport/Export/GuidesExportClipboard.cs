@@ -184,8 +184,8 @@ namespace Editor.BLL.ImportExport.Export
                                 // without one. It is written before the cancel check, so a
                                 // cancelled read still adds one empty line.
                                 _ExportSB.AppendLine();
-                                // Cancelling ends only this batch's reader loop. Each later batch
-                                // still runs its query and stops at its first row.
+                                // Cancelling ends this batch's reader loop; the check after the
+                                // reader then ends the export.
                                 if (this._Comm.IsCancel) { break; }
 
                                 //先存入数据库字段
@@ -230,6 +230,7 @@ namespace Editor.BLL.ImportExport.Export
                                 this._Comm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         });
+                        if (this._Comm.IsCancel) { return false; }
 
                         // This runs after every batch with all the text built so far. Each call
                         // replaces the clipboard with a longer copy, so the last batch leaves the
