@@ -158,8 +158,8 @@ namespace Editor.BLL.ImportExport.Export
                                 // The line break comes before each row, so the header has no
                                 // trailing break and the text ends without one.
                                 _ExportSB.AppendLine();
-                                // Cancel ends only this page's reader. Later pages still run their
-                                // query.
+                                // Cancel ends this page's reader; the check after the reader then
+                                // ends the export.
                                 if (this._TaskCommand.IsCancel)
                                 {
                                     break;
@@ -215,6 +215,10 @@ namespace Editor.BLL.ImportExport.Export
                                 this._TaskCommand.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         });
+                        if (this._TaskCommand.IsCancel)
+                        {
+                            return false;
+                        }
                         // The clipboard is set on the UI dispatcher after each page, with all text
                         // so far. The last page's call leaves the full export.
                         InvokeHelper.Invoke(Application.Current, () =>
