@@ -213,6 +213,7 @@ namespace Editor.BLL.ImportExport.Export
                             }
 
                         });
+                        if (_TaskCommand.IsCancel) { return false; }
 
                         // The clipboard is set on the UI thread after every batch, each time with
                         // the whole text built so far. When several batches run, the last one to
