@@ -163,8 +163,8 @@ namespace Editor.BLL.ImportExport.Export
                                 // The line break goes before each row, so the header stays on the
                                 // first line and the text does not end with a break.
                                 _ExportSB.AppendLine();
-                                // Returning ends only this batch's read. The text gathered so far
-                                // is still copied below.
+                                // Returning ends only this batch's read; the check after the reader
+                                // then ends the export.
                                 if (this._Comm.IsCancel) { return; }
                                 MMobileShortSublinks m = new MMobileShortSublinks();
                                 BMobileShortSublinks.ReaderToModel(_Reader, m, _SublinkSelectColumn.ToArray());
@@ -218,6 +218,7 @@ namespace Editor.BLL.ImportExport.Export
                                 this._Comm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                             }
                         });
+                        if (this._Comm.IsCancel) { return false; }
                         //写入剪切板
                         InvokeHelper.Invoke(Application.Current, delegate ()
                         {
