@@ -197,9 +197,8 @@ namespace Editor.BLL.ImportExport.Export
                                 _ExportSB.AppendLine();
                                 if (_Comm.IsCancel)
                                 {
-                                    // This leaves only the reader callback. The rows gathered so
-                                    // far are still copied to the clipboard below, and later
-                                    // batches stop at their first row.
+                                    // This leaves only the reader callback; the check after the
+                                    // reader then ends the export.
                                     return;
                                 }
                                 var model = new MPCShortSublinks();
@@ -270,6 +269,10 @@ namespace Editor.BLL.ImportExport.Export
                                 _Comm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                             }
                         });
+                        if (_Comm.IsCancel)
+                        {
+                            return false;
+                        }
 
                         // 由于使用子线程访问剪切板可能会报错
                         // 将其放到UI主线程中执行
