@@ -202,7 +202,7 @@ namespace Editor.BLL.ImportExport.Export
                                 _ExportSB.AppendLine();
 
                                 // This return only leaves the reader callback for the current
-                                // batch, not the batch loop.
+                                // batch; the check after the reader ends the batch loop.
                                 if (command.IsCancel) { return; }
 
                                 #region 单行取值
@@ -283,6 +283,7 @@ namespace Editor.BLL.ImportExport.Export
                             }
 
                         });
+                        if (command.IsCancel) { return false; }
 
                         #endregion
 
