@@ -195,6 +195,10 @@ namespace Editor.BLL.ImportExport.Export
                                 this._TaskComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         });
+                        if (this._TaskComm.IsCancel)
+                        {
+                            return false;
+                        }
                         // The clipboard write is marshalled to the application's dispatcher. It
                         // runs after every page with the text so far, so the clipboard holds
                         // everything once the last page is done. With no pages the clipboard is
