@@ -328,27 +328,30 @@ namespace Editor.BLL.Factory
         {
             try
             {
-                if (!_TabKeywordIDs.ContainsKey(aTabUUID) || _TabKeywordIDs[aTabUUID] == null)
+                lock (_objLock)
                 {
-                    _TabKeywordIDs[aTabUUID] = new List<long>();
+                    if (!_TabKeywordIDs.ContainsKey(aTabUUID) || _TabKeywordIDs[aTabUUID] == null)
+                    {
+                        _TabKeywordIDs[aTabUUID] = new List<long>();
+                    }
+
+                    // Removing an ID that is absent is a no-op and writes nothing.
+                    if (!_TabKeywordIDs[aTabUUID].Contains(aKeywordID))
+                    {
+                        return;
+                    }
+
+                    _TabKeywordIDs[aTabUUID].Remove(aKeywordID);
+
+                    MTabs tmpTabs = new MTabs();
+                    // As in SaveNewKeywordID, an unknown UUID makes tmpTabs null and the update is
+                    // only logged.
+                    this.GetTabs(aTabUUID, out tmpTabs);
+                    tmpTabs.KeywordIDs = JsonHelper.SerializeObject(_TabKeywordIDs[aTabUUID]);
+                    _Tabs[tmpTabs.UUID] = tmpTabs;
+
+                    BTabs.Replace(aConn, new List<MTabs>() { tmpTabs });
                 }
-
-                // Removing an ID that is absent is a no-op and writes nothing.
-                if (!_TabKeywordIDs[aTabUUID].Contains(aKeywordID))
-                {
-                    return;
-                }
-
-                _TabKeywordIDs[aTabUUID].Remove(aKeywordID);
-
-                MTabs tmpTabs = new MTabs();
-                // As in SaveNewKeywordID, an unknown UUID makes tmpTabs null and the update is
-                // only logged.
-                this.GetTabs(aTabUUID, out tmpTabs);
-                tmpTabs.KeywordIDs = JsonHelper.SerializeObject(_TabKeywordIDs[aTabUUID]);
-                _Tabs[tmpTabs.UUID] = tmpTabs;
-
-                BTabs.Replace(aConn, new List<MTabs>() { tmpTabs });
             }
             catch (Exception ex)
             {
