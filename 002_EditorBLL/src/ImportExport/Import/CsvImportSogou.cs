@@ -2468,9 +2468,9 @@ namespace Editor.BLL.ImportExport.Import
                 }
 
 
-                // After a cancel nothing is queued, not even the null end marker; the consumer
-                // leaves on its own cancel check.
-                if (_Task.IsCancel == true) return;
+                // After a cancel only the null end marker is queued; the consumer may be
+                // blocked in Take and needs it to finish.
+                if (_Task.IsCancel == true && dataPackage != null) return;
                 _ImportOldData.Add(dataPackage);
             }
 
