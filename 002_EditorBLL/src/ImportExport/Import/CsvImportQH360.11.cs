@@ -442,7 +442,7 @@ namespace Editor.BLL.ImportExport.Import {
                     shortGuidesIn = null;
                 }
                 else {
-                    shortGuidesIn = BShortGuides.GetByRepeat(taskCommand.Key, mgParent.PlanUUID, mgParent.UUID, shortGuides.Repeat, new string[] { "UUID", "UUID", "Repeat" });
+                    shortGuidesIn = BShortGuides.GetByRepeat(taskCommand.Key, mgParent.PlanUUID, mgParent.UUID, shortGuides.Repeat, new string[] { "UUID", "Tag", "LocalStatus", "Repeat" });
                 }
 
                 if (shortGuidesIn != null && importSelectResult.Setting.FengwuOpt == FengwuOperat.Replace) {
