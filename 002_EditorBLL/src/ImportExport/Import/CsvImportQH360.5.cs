@@ -129,7 +129,7 @@ namespace Editor.BLL.ImportExport.Import
                 }
                 else
                 {
-                    oldsublink = BSublink.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, sublink.Repeat, new string[] { JW_Sublink.UUID, JW_Sublink.UUID, JW_Sublink.Tag });
+                    oldsublink = BSublink.GetByRepeat(taskCommand.Key, _parentmgroup.PlanUUID, _parentmgroup.UUID, sublink.Repeat, new string[] { JW_Sublink.UUID, JW_Sublink.LocalStatus, JW_Sublink.Tag });
                 }
                 if (oldsublink == null)
                 {
