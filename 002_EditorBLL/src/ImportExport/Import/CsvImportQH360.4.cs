@@ -64,7 +64,7 @@ namespace Editor.BLL.ImportExport.Import
 				{
 					_old_m = BIdea.GetByRepeat(taskCommand.Key, _mg.PlanUUID, _mg.UUID
 						, _imp_m.Repeat
-						, new string[] { JW_Idea.UUID, JW_Idea.PlanUUID, JW_Idea.GroupUUID });
+						, new string[] { JW_Idea.UUID, JW_Idea.PlanUUID, JW_Idea.GroupUUID, JW_Idea.Tag, JW_Idea.LocalStatus });
 				}
 				if (_old_m == null)
 				{//添加
@@ -433,7 +433,7 @@ namespace Editor.BLL.ImportExport.Import
 				{
 					_old_m = BPhone.GetByRepeat(taskCommand.Key, _mg.PlanUUID, _mg.UUID
 						, _imp_m.Repeat
-						, new string[] { JW_Phone.UUID, JW_Phone.PlanUUID, JW_Phone.GroupUUID });
+						, new string[] { JW_Phone.UUID, JW_Phone.PlanUUID, JW_Phone.GroupUUID, JW_Phone.Tag, JW_Phone.LocalStatus });
 				}
 				if (_old_m == null)
 				{//添加
