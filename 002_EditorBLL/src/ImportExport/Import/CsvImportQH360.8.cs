@@ -264,7 +264,7 @@ namespace Editor.BLL.ImportExport.Import
         }
         else
         {
-          s = BLinks.GetByRepeat(taskCommand.Key,o.PlanUUID, o.UUID, p.Repeat, "UUID", "PlanUUID", "GroupUUID");
+          s = BLinks.GetByRepeat(taskCommand.Key,o.PlanUUID, o.UUID, p.Repeat, "UUID", "PlanUUID", "GroupUUID", "Tag", "LocalStatus");
         }
 
         // A duplicate is merged only when the merge option is set. Otherwise it is inserted as a
