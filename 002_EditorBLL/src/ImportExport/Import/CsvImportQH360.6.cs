@@ -250,7 +250,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
             // guide is inserted.
             if (parentGroup.Tag != Domain.CommEnum.ETagType.Add)
             {
-                dbGuides = EditorDB.BGuides.GetByRepeat(taskCommand.Key, parentGroup.PlanUUID, parentGroup.UUID, importGuides.Repeat, "UUID", "Name", "Sales_Status");
+                dbGuides = EditorDB.BGuides.GetByRepeat(taskCommand.Key, parentGroup.PlanUUID, parentGroup.UUID, importGuides.Repeat, "UUID", "Name", "Sales_Status", "Tag", "LocalStatus");
             }
 
             // 数据库中存在相应户型
