@@ -101,13 +101,16 @@ namespace Editor.BLL.ImportExport.Import
         /// </summary>
         private void DataThreadFunc()
         {
-            var db = new DBHelper(_Comm.Key);
-            db.BeginTransaction();
-            var fixFac = new GridIndexFactory(_Comm.Key);
-            var planFac = new TreeNodeFactory(_Comm.Key);
-            var statusFac = new TreeEditStatusFactory(_Comm.Key);
+            DBHelper db = null;
+            bool inTransaction = false;
             try
             {
+                db = new DBHelper(_Comm.Key);
+                db.BeginTransaction();
+                inTransaction = true;
+                var fixFac = new GridIndexFactory(_Comm.Key);
+                var planFac = new TreeNodeFactory(_Comm.Key);
+                var statusFac = new TreeEditStatusFactory(_Comm.Key);
                 while (true)
                 {
                     // This is checked before Take, and again after it, because a cancel or a
@@ -180,14 +183,20 @@ namespace Editor.BLL.ImportExport.Import
                 // Any exception reaching here rolls back all rows, not only the failing one.
                 _Result.Result = false;
                 _Result.Message = exception.Message;
-                db.Rollback();
+                if (inTransaction)
+                {
+                    db.Rollback();
+                }
                 ServiceLocator.GetLogParent().Print.Error(exception);
             }
             finally
             {
                 // This runs on every exit path, so Import's wait loop always ends, even after a
                 // rollback.
-                db.ReleaseWriter();
+                if (db != null)
+                {
+                    db.ReleaseWriter();
+                }
                 _Complete = true;
             }
         }
