@@ -170,15 +170,18 @@ namespace Editor.BLL.ImportExport.Import
 
             // Every row of one import runs in this single transaction, so a cancel or an uncaught
             // error undoes the whole file, not just one row.
-            DBHelper bDbHelper = new DBHelper(_Task.Key);
-            bDbHelper.BeginTransaction();
-            // These factories collect grid, tree and tag changes in memory and apply them only
-            // after the database commit.
-            GridIndexFactory gridIndexFactory = new GridIndexFactory(_Task.Key);
-            TreeNodeFactory treeNodeFactory = new TreeNodeFactory(_Task.Key);
-            TreeEditStatusFactory treeEditStatusFactory = new TreeEditStatusFactory(_Task.Key);
+            DBHelper bDbHelper = null;
+            bool inTransaction = false;
             try
             {
+                bDbHelper = new DBHelper(_Task.Key);
+                bDbHelper.BeginTransaction();
+                inTransaction = true;
+                // These factories collect grid, tree and tag changes in memory and apply them only
+                // after the database commit.
+                GridIndexFactory gridIndexFactory = new GridIndexFactory(_Task.Key);
+                TreeNodeFactory treeNodeFactory = new TreeNodeFactory(_Task.Key);
+                TreeEditStatusFactory treeEditStatusFactory = new TreeEditStatusFactory(_Task.Key);
                 //获取前面检测的结果
                 while (true)
                 {
@@ -291,14 +294,20 @@ namespace Editor.BLL.ImportExport.Import
                 // Clearing Result also stops the Import reading loop at its next row.
                 _Inforesult.Result = false;
                 _Inforesult.Message = ex.Message;
-                bDbHelper.Rollback();
+                if (inTransaction)
+                {
+                    bDbHelper.Rollback();
+                }
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
             finally
             {
                 // Runs on every exit path. IsExecuteImportComplete is what the Import wait loop
                 // polls, so it must be set even after a rollback or exception.
-                bDbHelper.ReleaseWriter();
+                if (bDbHelper != null)
+                {
+                    bDbHelper.ReleaseWriter();
+                }
                 IsExecuteImportComplete = true;
             }
         }
