@@ -70,14 +70,17 @@ namespace Editor.BLL.ImportExport.Import
         /// </summary>
         void _sendData()
         {
-            DBHelper dh = new DBHelper(tmd.Key);
-            dh.BeginTransaction();
-            GridIndexFactory gif = new GridIndexFactory(tmd.Key);
-            TreeNodeFactory tnf = new TreeNodeFactory(tmd.Key);
-            TreeEditStatusFactory tef = new TreeEditStatusFactory(tmd.Key);
+            DBHelper dh = null;
+            bool inTransaction = false;
 
             try
             {
+                dh = new DBHelper(tmd.Key);
+                dh.BeginTransaction();
+                inTransaction = true;
+                GridIndexFactory gif = new GridIndexFactory(tmd.Key);
+                TreeNodeFactory tnf = new TreeNodeFactory(tmd.Key);
+                TreeEditStatusFactory tef = new TreeEditStatusFactory(tmd.Key);
                 while (true)
                 {
                     // This is checked both before and after Take, because Take may block for a
@@ -185,7 +188,10 @@ namespace Editor.BLL.ImportExport.Import
             {
                 ret.Result = false;
                 ret.Message = e.Message;
-                dh.Rollback();
+                if (inTransaction)
+                {
+                    dh.Rollback();
+                }
 
                 ServiceLocator.GetLogParent().Print.Error(e);
             }
@@ -193,7 +199,10 @@ namespace Editor.BLL.ImportExport.Import
             {
                 // ReleaseWriter runs on every path, and lastAdd is set last, after rollback or
                 // commit, so Import does not return while the transaction is still open.
-                dh.ReleaseWriter();
+                if (dh != null)
+                {
+                    dh.ReleaseWriter();
+                }
                 lastAdd = true;
             }
         }
