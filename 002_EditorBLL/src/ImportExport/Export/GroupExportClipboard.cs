@@ -197,6 +197,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (Exception ex)
                     {
                         ServiceLocator.GetLogParent().Print.Error(ex);
+                        return false;
                     }
                 }
 
