@@ -243,6 +243,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (Exception _Ex)
                     {
                         ServiceLocator.GetLogParent().Print.Error(_Ex);
+                        return false;
                     }
                 }
                 return true;
