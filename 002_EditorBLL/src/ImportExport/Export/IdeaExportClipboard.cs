@@ -133,8 +133,7 @@ namespace Editor.BLL.ImportExport.Export
                 }
                 #endregion
 
-                // A page that fails is logged and skipped. The pages after it are still exported,
-                // and the text gathered so far is kept.
+                // A page that fails is logged and the method returns false.
                 foreach (List<long> page in TaskSplitHelper<long>.SplitCollectionsByPer(this._SelectedUuid, EditorConfig.TaskCount))
                 {
                     try
@@ -229,6 +228,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (Exception ex)
                     {
                         ServiceLocator.GetLogParent().Print.Error(ex);
+                        return false;
                     }
                 }
                 return true;
