@@ -227,6 +227,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (Exception _Ex)
                     {
                         ServiceLocator.GetLogParent().Print.Error(_Ex);
+                        return false;
                     }
                 }
 
