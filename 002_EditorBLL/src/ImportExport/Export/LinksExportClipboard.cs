@@ -129,8 +129,8 @@ namespace Editor.BLL.ImportExport.Export
                 var split = TaskSplitHelper<long>.SplitCollectionsByPer(_SelectedItem, EditorConfig.TaskCount);
                 foreach (List<long> item in split)
                 {
-                    // The try is per chunk: a failing chunk is logged and skipped, and the
-                    // remaining chunks are still exported.
+                    // The try is per chunk: a failing chunk is logged and the method returns
+                    // false.
                     try
                     {
                         List<SqlWhere> wr = new List<SqlWhere>();
@@ -235,6 +235,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (Exception ex)
                     {
                         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                        return false;
                     }
                 }
                 return true;
