@@ -144,8 +144,8 @@ namespace Editor.BLL.ImportExport.Export
                 List<List<Int64>> _TaskGroups = TaskSplitHelper<Int64>.SplitCollectionsByPer(this._SelectedUuid, EditorConfig.TaskCount);
                 foreach (List<Int64> _Uuids in _TaskGroups)
                 {
-                    // Each group has its own catch, so a failing group is logged and later groups
-                    // still run.
+                    // Each group has its own catch, so a failing group is logged and the method
+                    // returns false.
                     try
                     {
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
@@ -244,6 +244,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (Exception ex)
                     {
                         ServiceLocator.GetLogParent().Print.Error(ex);
+                        return false;
                     }
                 }
                 return true;
