@@ -227,9 +227,9 @@ namespace Editor.BLL.ImportExport.Export
                     }
                     catch (Exception ex)
                     {
-                        // A failing batch is logged and skipped, and the remaining batches still
-                        // run.
+                        // A failing batch is logged and the method returns false.
                         ServiceLocator.GetLogParent().Print.Error(ex);
+                        return false;
                     }
                 }
 
