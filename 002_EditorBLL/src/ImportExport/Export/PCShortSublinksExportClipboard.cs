@@ -162,8 +162,7 @@ namespace Editor.BLL.ImportExport.Export
                 var _BosslinkId_Split = TaskSplitHelper<long>.SplitCollectionsByPer(bossSubLinkIDs, EditorConfig.TaskCount);
                 foreach (var one_BossIDs in _BosslinkId_Split)
                 {
-                    // A failing batch is logged and skipped, and later batches still run. Rows
-                    // already in _ExportSB reach the clipboard with the next successful update.
+                    // A failing batch is logged and the method returns false.
                     try
                     {
                         var temp_Wheres = new List<SqlWhere>();
@@ -284,6 +283,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (Exception ee)
                     {
                         ServiceLocator.GetLogParent().Print.Error(ee);
+                        return false;
                     }
                 }
 
