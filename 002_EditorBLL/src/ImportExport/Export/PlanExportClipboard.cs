@@ -126,8 +126,7 @@ namespace Editor.BLL.ImportExport.Export
                 var tasklist = TaskSplitHelper<long>.SplitCollectionsByPer(_SelectedUuid, EditorConfig.TaskCount);
                 foreach (List<long> TaskSelectedUuid in tasklist)
                 {
-                    // A failing batch is logged and skipped, so its plans are missing from the
-                    // output while later batches still run and the method still returns true.
+                    // A failing batch is logged and the method returns false.
                     try
                     {
                         List<SqlWhere> _WhereList = new List<SqlWhere>();
@@ -224,6 +223,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (Exception e)
                     {
                         ServiceLocator.GetLogParent().Print.Error(e);
+                        return false;
                     }
                 }
 
