@@ -302,6 +302,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch (Exception ex)
                     {
                         ServiceLocator.GetLogParent().Print.Error(ex);
+                        return false;
                     }
 
                 }
