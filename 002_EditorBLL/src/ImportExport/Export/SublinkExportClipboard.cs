@@ -141,8 +141,7 @@ namespace Editor.BLL.ImportExport.Export
                 var _collections_part = TaskSplitHelper<long>.SplitCollectionsByPer(_SelectedUuid, EditorConfig.TaskCount);
                 foreach (var _collections in _collections_part)
                 {
-                    // A failing slice is logged and skipped, so the export still returns true with
-                    // the remaining slices' rows.
+                    // A failing slice is logged and the export returns false.
                     try
                     {
                         List<SqlWhere> _Wheres = new List<SqlWhere>();
@@ -253,6 +252,7 @@ namespace Editor.BLL.ImportExport.Export
                     catch(Exception e)
                     {
                         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(e);
+                        return false;
                     }
                 }
 
