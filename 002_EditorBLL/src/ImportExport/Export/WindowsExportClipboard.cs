@@ -257,9 +257,9 @@ namespace Editor.BLL.ImportExport.Export
                     }
                     catch (Exception ex)
                     {
-                        // A failed batch is only logged; the loop goes on with the next batch and
-                        // the method still returns true.
+                        // A failed batch is logged and the method returns false.
                         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                        return false;
                     }
                 }
                 return true;
