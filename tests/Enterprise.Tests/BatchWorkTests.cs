@@ -157,5 +157,16 @@ namespace Enterprise.Tests
             Assert.Equal(0.8, Convert.ToDouble(_Row[2]));
             Assert.Equal(31010L, Convert.ToInt64(_Row[3]));
         }
+
+        [Fact]
+        public void CreativeLineWhoseTitleStartsWithAQuotedWord_KeepsTheWholeTitle()
+        {
+            BatchEditCheckResult _Result = this.Check(EDataType.Idea, 10, "\"Best\" shoes\td1\td2\thttp://a.com\tshow.a.com\r\n");
+            Assert.Single(_Result.DicCheckItem[EBatchDataType.IdeaAdd]);
+
+            Assert.True(new BatchWorkData(new TaskCommand() { Key = this._Key }, _Result).BatchWork());
+
+            Assert.Equal("\"Best\" shoes", this.Row("SELECT Title FROM JW_Idea WHERE GroupUUID = 10")[0]);
+        }
     }
 }
