@@ -128,5 +128,26 @@ namespace Enterprise.Tests
             this.AssertTheWriterIsFree("the import kept the account's writer");
             Assert.Empty(Rows("SELECT Name FROM JW_Plan"));
         }
+
+        [Fact]
+        public void Import_CancelledWhileTheWorkerWaits_ReturnsAndFreesTheAccount()
+        {
+            string _Path = Path.Combine(this._Dir, "import.csv");
+            File.WriteAllLines(_Path, new[] { "PName\tGName", "p1\tg1" }, new UTF8Encoding(true));
+            ImportSelectResult _Select = new ImportSelectResult() { CsvPath = _Path };
+            _Select.CsvColumns["PName"] = "PName";
+            _Select.CsvColumns["GName"] = "GName";
+            TaskCommand _Command = new TaskCommand() { Key = this._Key };
+            CsvImportBaidu _Import = new CsvImportBaidu(_Command, _Select);
+            // The constructor starts the worker, which takes the account's writer and waits for rows
+            Thread.Sleep(300);
+            _Command.IsCancel = true;
+            Task<ImportResult> _Run = Task.Run(() => _Import.Import());
+
+            Assert.True(_Run.Wait(TimeSpan.FromSeconds(30)), "the import did not return");
+            Assert.False(_Run.Result.Result);
+            this.AssertTheWriterIsFree("the import kept the account's writer");
+            Assert.Empty(Rows("SELECT Name FROM JW_Plan"));
+        }
     }
 }
