@@ -466,8 +466,8 @@ namespace Editor.BLL.EditorDB
                 var _TaskCurrentCount = 0;
                 var _TaskResult = true;
 
-                // Same chunked parallel loop as WordInsert. Only the per-row edit differs.
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), (items) =>
+                // Same chunked loop as WordInsert, one chunk at a time. Only the per-row edit differs.
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), new ParallelOptions() { MaxDegreeOfParallelism = 1 }, (items) =>
                 {
                     foreach (var item in items)
                     {
