@@ -69,9 +69,9 @@ namespace Editor.BLL.EditorDB
                 bool _TaskResult = true;
                 #region 编辑的代码
                 // SplitCollectionsByPer splits the ids into batches sized by
-                // EditorConfig.TaskCount, and each batch runs on its own thread. All threads share
+                // EditorConfig.TaskCount, and the batches run one at a time. All batches share
                 // _DBHelper.Conn and its single transaction.
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aList =>
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), new ParallelOptions() { MaxDegreeOfParallelism = 1 }, aList =>
                 {
                     // This flag belongs to the batch. Once it turns false, the rest of the batch
                     // is skipped, and this batch's failure makes the whole run roll back.
@@ -608,7 +608,7 @@ namespace Editor.BLL.EditorDB
                 bool _TaskResult = true;
 
                 #region 编辑的代码
-                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), aList =>
+                Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(aSelectedUuid, EditorConfig.TaskCount), new ParallelOptions() { MaxDegreeOfParallelism = 1 }, aList =>
                 {
                     bool _TaskSecResult = true;
                     foreach (var item in aList)
