@@ -196,6 +196,17 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void PCWordInsert_ARowGoneFromTheSelectionFailsTheRunAndKeepsTheOthersUnchanged()
+        {
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._Conn,
+                new MPCShortSublinks() { UUID = 50, ID = 24140, GroupUUID = 2, Tag = ETagType.Default, Text1 = "old" },
+                new MPCShortSublinks() { UUID = 52, ID = 24142, GroupUUID = 2, Tag = ETagType.Default, Text1 = "old" });
+
+            Assert.False(BPCShortSublinks.WordInsert(new TaskCommand(), this._Key, new List<long>() { 50, 51, 52 }, new WordInsertEditModel() { Coloums = new List<string>() { JW_PCShortSublinks.Text1 }, InsertString = "x", Post = EWordInsertPost.End }).Result);
+            Assert.Equal(new object[] { (long)ETagType.Default, "old" }, new[] { Row(JW_PCShortSublinks.TableName, 50)[0], Row(JW_PCShortSublinks.TableName, 50)[2] });
+        }
+
+        [Fact]
         public void PCWordReplace_ReplacesInTheChosenColumnsAndTagsDownloadedRowsModified()
         {
             TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._Conn, new MPCShortSublinks() { UUID = 49, ID = 24130, GroupUUID = 2, Tag = ETagType.Default, Text1 = "Old text" });
