@@ -63,6 +63,17 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ShortGuides_PasteCutIntoAGroupHoldingTheSameEntryMarksBothRepeated()
+        {
+            this.StoreShortGuide();
+            Scalar("UPDATE JW_ShortGuides SET Repeat = 'r' WHERE UUID = 200");
+            Scalar("INSERT INTO JW_ShortGuides (UUID, ID, PlanUUID, PlanID, GroupUUID, GroupID, Tag, Title1, Repeat) VALUES (201, 26005, 2, 26007, 11, 26006, 0, '短一', 'r')");
+
+            Assert.True(BShortGuides.Paste(new TaskCommand(), this._Key, new List<long>() { 11 }, new CopyCutPasteModel() { Indexs = new List<long>() { 200 }, EditType = CopyCutPasteType.Cut }));
+            Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM JW_ShortGuides WHERE GroupUUID = 11 AND RepeatStatus = 1"));
+        }
+
+        [Fact]
         public void EditDefaultAndPause_WriteTheColumnAndTagTheRowChanged()
         {
             Assert.True(BGuides.EditDefault(new TaskCommand(), this._Key, new List<long>() { 100 }, "改一", JW_Guides.Title1));
