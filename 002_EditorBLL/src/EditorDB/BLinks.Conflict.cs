@@ -9,7 +9,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 链接验冲突与默认标记（BLinks.5）所用的读取；关键词默认链接的冲突规则本库没有，调用时抛出并由调用方记日志
+    /// 链接验冲突与默认标记（BLinks.LookupValidConvert）所用的读取；关键词默认链接的冲突规则本库没有，调用时抛出并由调用方记日志
     /// </summary>
     public partial class BLinks
     {

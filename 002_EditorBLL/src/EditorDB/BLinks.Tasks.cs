@@ -7,7 +7,7 @@ using Editor.Domain.EditorDB;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// BLinks.14 的批量通用文字任务（LinkSyncJob）的共享状态，以及各任务清理旧校验状态所用的列匹配
+    /// BLinks.SyncJobs 的批量通用文字任务（LinkSyncJob）的共享状态，以及各任务清理旧校验状态所用的列匹配
     /// </summary>
     public partial class BLinks
     {
