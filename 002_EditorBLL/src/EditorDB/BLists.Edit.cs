@@ -16,7 +16,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 列表表：本地编辑（BLists、BLists.2 至 BLists.6）所用的读写
+    /// 列表表：本地编辑（BLists、BLists.DeleteReAddPaste、BLists.Pause、BLists.DefaultEditWorker、BLists.Optimize、BLists.DeleteCopyEditWorkers）所用的读写
     /// </summary>
     public partial class BLists
     {
@@ -109,7 +109,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 默认表头编辑一批的共用状态（BLists.4）
+        /// 默认表头编辑一批的共用状态（BLists.DefaultEditWorker）
         /// </summary>
         private sealed class DefaultEditContext
         {
@@ -132,7 +132,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 删除一批的共用状态（BLists.6）
+        /// 删除一批的共用状态（BLists.DeleteCopyEditWorkers）
         /// </summary>
         private sealed class DeleteContext
         {

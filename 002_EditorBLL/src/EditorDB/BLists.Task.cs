@@ -10,7 +10,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 列表的整理任务（BLists.5）：按计划分批取出各行的UUID
+    /// 列表的整理任务（BLists.Optimize）：按计划分批取出各行的UUID
     /// </summary>
     public partial class BLists
     {

@@ -7,7 +7,7 @@ using Editor.Domain.Config;
 namespace Editor.BLL.Factory
 {
     /// <summary>
-    /// 列表的批量任务：任务的各行（TaskCommand.Tasks）按 EditorConfig.TaskCount 分批，并行交给回调（BLists.3 调用）
+    /// 列表的批量任务：任务的各行（TaskCommand.Tasks）按 EditorConfig.TaskCount 分批，并行交给回调（BLists.Pause 调用）
     /// </summary>
     public class DBListsFactory
     {
