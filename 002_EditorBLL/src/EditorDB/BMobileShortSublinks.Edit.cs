@@ -12,7 +12,7 @@ using Pro.Common;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 移动短子链：新增与删除重建（BMobileShortSublinks.5）所用的单元读取、新行写入与校验状态
+    /// 移动短子链：新增与删除重建（BMobileShortSublinks.EditAddRestoreDelete）所用的单元读取、新行写入与校验状态
     /// </summary>
     public partial class BMobileShortSublinks
     {

@@ -11,7 +11,7 @@ namespace Editor.BLL.EditorDB
     public partial class BMobileShortSublinks
     {
         /// <summary>
-        /// InactiveSublink 所用的连接（BMobileShortSublinks.10 的另一半）
+        /// InactiveSublink 所用的连接（BMobileShortSublinks.PauseDefaultWorkers 的另一半）
         /// </summary>
         private sealed partial class InactiveSublinkContext
         {
@@ -19,7 +19,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 按查询条件模板成批修改的输入（BMobileShortSublinks.14 的 TemplateBatchWorker 所用）
+        /// 按查询条件模板成批修改的输入（BMobileShortSublinks.TemplateTrackByRow 的 TemplateBatchWorker 所用）
         /// </summary>
         private sealed class TemplateBatchContext
         {
@@ -57,7 +57,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 批量剪切的任务状态（BMobileShortSublinks.12 的 MoveGroupScope 所用）
+        /// 批量剪切的任务状态（BMobileShortSublinks.MoveCopyEditWorkers 的 MoveGroupScope 所用）
         /// </summary>
         private sealed class MoveGroupTask
         {
