@@ -21,7 +21,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 模板只改链接列：这些列的本地状态随重新校验替换（BPCShortSublinks.14）
+        /// 模板只改链接列：这些列的本地状态随重新校验替换（BPCShortSublinks.TemplateTrackByRow）
         /// </summary>
         private static readonly System.Collections.Generic.List<string> UrlColumns = new System.Collections.Generic.List<string>()
         {
@@ -30,7 +30,7 @@ namespace Editor.BLL.EditorDB
         };
 
         /// <summary>
-        /// 成批插入关键词的输入（BPCShortSublinks.13 的 WordInsertJob 所用）
+        /// 成批插入关键词的输入（BPCShortSublinks.WordBatchJobs 的 WordInsertJob 所用）
         /// </summary>
         private sealed class WordInsertContext
         {
