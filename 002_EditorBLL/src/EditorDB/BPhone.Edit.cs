@@ -12,7 +12,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 电话表：批量编辑（BPhone.3 至 BPhone.9）所用的按 UUID 读写
+    /// 电话表：批量编辑（BPhone 除 BPhone.ItemAndQueries 外的各片段）所用的按 UUID 读写
     /// </summary>
     public partial class BPhone
     {
@@ -106,7 +106,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 单元删除时删除其下的电话（BGroup 的删除调用）：即 BPhone.4 的按单元删除
+        /// 单元删除时删除其下的电话（BGroup 的删除调用）：即 BPhone.DeleteReplaceInsert 的按单元删除
         /// </summary>
         public static bool ParentDelete(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID)
         {

@@ -27,7 +27,7 @@ namespace Editor.BLL.EditorDB
     }
 
     /// <summary>
-    /// 电话批量任务（BPhone.6 至 BPhone.8 中按任务拆出的嵌套类）的另一半：片段里没有
+    /// 电话批量任务（BPhone.EditRestoreWorkers、BPhone.DeleteReplaceWorkers、BPhone.InsertDeleteCommonWorkers 中按任务拆出的嵌套类）的另一半：片段里没有
     /// </summary>
     public partial class BPhone
     {
