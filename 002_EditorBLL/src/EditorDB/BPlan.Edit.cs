@@ -14,7 +14,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 计划的本地编辑（BPlan.5–9）所用的按 UUID 修改
+    /// 计划的本地编辑（BPlan.ValidBudgetSchedule、BPlan.EditSettings、BPlan.NameNegativeAddRestore、BPlan.DeleteWordPaste、BPlan.PasteCopyCut）所用的按 UUID 修改
     /// </summary>
     public partial class BPlan
     {

@@ -7,7 +7,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// BPlan.10/BPlan.12 中预算、溢价系数批量任务类的字段，BPlan.17 中复制粘贴任务类的字段（各任务类的另一半）
+    /// BPlan.BudgetScheduleWorkers/BPlan.RatioPreciseWorkers 中预算、溢价系数批量任务类的字段，BPlan.PasteRowsWorker 中复制粘贴任务类的字段（各任务类的另一半）
     /// </summary>
     public partial class BPlan
     {
@@ -51,7 +51,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 复制粘贴计划（BPlan.17）：参数为 BPlan.14 的批量删除任务参数（同样的连接、键、表格、树与树状态）
+        /// 复制粘贴计划（BPlan.PasteRowsWorker）：参数为 BPlan.DeviceRestoreDeleteWorkers 的批量删除任务参数（同样的连接、键、表格、树与树状态）
         /// </summary>
         private sealed partial class PasteCutTaskState
         {

@@ -53,7 +53,7 @@ namespace Editor.BLL.EditorDB
                 var _TaskTotalCount = e.Indexs.Count;
                 var _TaskCurrentCount = 0;
                 var _TaskResult = true;
-                // The copies are made first (BPlan.17's PasteRows: each plan with its groups as new
+                // The copies are made first (BPlan.PasteRowsWorker's PasteRows: each plan with its groups as new
                 // rows); the recheck below runs over the source plans.
                 var _Copy = new PasteCutTaskState() { _TaskResult = true, _TaskTotalCount = _TaskTotalCount, DeleteContext = new DeleteTaskContext() { aComm = c, _DBHelper = _DBHelper, _GridAgent = _GridAgent, _TreeAgent = _TreeAgent, aKey = d, _TreeStatus = _TreeStatus } };
                 Parallel.ForEach(TaskSplitHelper<long>.SplitCollectionsByPer(e.Indexs, EditorConfig.TaskCount), _Copy.PasteRows);
@@ -322,7 +322,7 @@ namespace Editor.BLL.EditorDB
                 var _TaskTotalCount = e.Indexs.Count;
                 var _TaskCurrentCount = 0;
                 var _TaskResult = true;
-                // The plans are moved first (BPlan.16's LocalPasteDataRequest: each plan with its
+                // The plans are moved first (BPlan.WordModelLocalPaste's LocalPasteDataRequest: each plan with its
                 // groups copied as new rows, the source removed or tagged deleted).
                 _TaskResult = LocalPasteDataRequest(c, _DBHelper, d, e.Indexs, _GridAgent, _TreeAgent, _TreeStatus);
                 // Batches run concurrently against the shared helper and caches, as in the copy

@@ -633,7 +633,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 if (aComm.IsCancel) return false;
-                // Each chunk runs BPlan.14's restore worker: a new plan is removed with its
+                // Each chunk runs BPlan.DeviceRestoreDeleteWorkers's restore worker: a new plan is removed with its
                 // groups, any other gets its tag and columns back from the backups (its groups
                 // and their children too when _aRestoreSubset is set).
                 var _Worker = new RestoreTaskWorker()
