@@ -15,7 +15,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 短攻略表：本地编辑（BShortGuides.2 至 BShortGuides.6）所用的读取
+    /// 短攻略表：本地编辑（BShortGuides.EditAddRestoreDelete、BShortGuides.DeleteReAddPaste、BShortGuides.DefaultEditWorker、BShortGuides.AddRestoreDeleteWorkers、BShortGuides.ReAddPasteEditWorkers）所用的读取
     /// </summary>
     public partial class BShortGuides
     {
@@ -97,7 +97,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 默认表头编辑：选中各行的一列（标题、文字、链接，有备份列、上传所发的列）改为 aData，逐批由 BShortGuides.4 的
+        /// 默认表头编辑：选中各行的一列（标题、文字、链接，有备份列、上传所发的列）改为 aData，逐批由 BShortGuides.DefaultEditWorker 的
         /// EditDefaultTaskState 校验、标为修改；有一批失败或取消时全部回滚
         /// </summary>
         public static bool EditColumn(TaskCommand aComm, DBKey aKey, List<long> aSelectedUuid, string aData, string aColumn)
@@ -138,7 +138,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 默认表头编辑一批的共用状态（BShortGuides.4）
+        /// 默认表头编辑一批的共用状态（BShortGuides.DefaultEditWorker）
         /// </summary>
         private sealed class EditDefaultContext
         {
@@ -162,7 +162,7 @@ namespace Editor.BLL.EditorDB
     }
 
     /// <summary>
-    /// 短导航的标签分组（BShortGuides.2 升阶）
+    /// 短导航的标签分组（BShortGuides.EditAddRestoreDelete 升阶）
     /// </summary>
     internal static class TagMap
     {

@@ -97,7 +97,7 @@ namespace Editor.Domain.EditorDB
         public const string Url44Bak = "Url44Bak";
         public const string Cause = "Cause";
         public const string LastUpdateTime = "LastUpdateTime";
-        // 短导航的描述与视频列（BShortGuides.2 的默认表头编辑与升阶）
+        // 短导航的描述与视频列（BShortGuides.EditAddRestoreDelete 的默认表头编辑与升阶）
         public const string DescriptionTags = "DescriptionTags";
         public const string DescriptionAppend = "DescriptionAppend";
         public const string DescriptionExtension = "DescriptionExtension";
