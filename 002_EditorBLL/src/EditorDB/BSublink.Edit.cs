@@ -13,7 +13,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 数据表 sublink：批量编辑（BSublink.4）所用的按 UUID 读写与进度
+    /// 数据表 sublink：批量编辑（BSublink.LookupValidDesc）所用的按 UUID 读写与进度
     /// </summary>
     public partial class BSublink
     {
@@ -82,7 +82,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 文字统一设置（BSublink.10）写回的各列：标识、修改时间、本地状态、所选各列，需重算重复值（aNeedRepeat）或备份时加上重复值
+        /// 文字统一设置（BSublink.BatchUpdates）写回的各列：标识、修改时间、本地状态、所选各列，需重算重复值（aNeedRepeat）或备份时加上重复值
         /// </summary>
         private static List<string> SetUpdateColumns(WordCommonEditModel aData, ref bool aNeedRepeat)
         {

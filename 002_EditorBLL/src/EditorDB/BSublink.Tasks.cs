@@ -4,7 +4,7 @@ using Editor.Domain.EditorDB;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 子链批量任务（BSublink.8 至 BSublink.11 中按任务拆出的嵌套类）的另一半：片段里没有
+    /// 子链批量任务（BSublink.ValidDescPauseWorkers、BSublink.AddRestoreDeleteWorkers、BSublink.BatchUpdates、BSublink.TemplateTrackByRow 中按任务拆出的嵌套类）的另一半：片段里没有
     /// </summary>
     public partial class BSublink
     {

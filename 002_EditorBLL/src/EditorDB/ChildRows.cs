@@ -12,7 +12,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 子链与电话逐行粘贴（BSublink.7、BPhone.WordDeleteCommonPaste 的复制与剪切）：两表的键、标签列同名
+    /// 子链与电话逐行粘贴（BSublink.WordCommonPasteTrack、BPhone.WordDeleteCommonPaste 的复制与剪切）：两表的键、标签列同名
     /// </summary>
     internal static class ChildRows
     {
