@@ -12,7 +12,7 @@ using Editor.Domain.SQL.Model;
 
 namespace Editor.BLL.EditorDB
 {
-    // BWindows.4/.5 的分批任务（删除、删除重建、粘贴、恢复、暂停、新增）逐批调用的工作方法；
+    // BWindows.ConvertEditAddRestore/.DeleteReAddPaste 的分批任务（删除、删除重建、粘贴、恢复、暂停、新增）逐批调用的工作方法；
     // 都在调用方的连接与事务中执行，不提交也不回滚
     public partial class BWindows
     {
@@ -290,7 +290,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// BWindows.8 的默认标记重置所用的连接（其另一半类）
+        /// BWindows.PauseDefaultWorkers 的默认标记重置所用的连接（其另一半类）
         /// </summary>
         private sealed partial class DefaultTagState
         {
@@ -312,7 +312,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// BWindows.11 的查找替换各批共用的状态（其另一半类，与 InsertRun、DeleteRun 同形，另有替换用的正则）
+        /// BWindows.WordEditWorkers 的查找替换各批共用的状态（其另一半类，与 InsertRun、DeleteRun 同形，另有替换用的正则）
         /// </summary>
         private sealed partial class WordReplaceState
         {
