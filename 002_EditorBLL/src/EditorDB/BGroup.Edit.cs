@@ -15,7 +15,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 单元表：批量编辑（BGroup.5 至 BGroup.17）所用的按 UUID 读写
+    /// 单元表：批量编辑（BGroup 各片段）所用的按 UUID 读写
     /// </summary>
     public partial class BGroup
     {
@@ -55,7 +55,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 单元下各类数据随单元恢复或删除（BGroup.11 的 GroupRestoreItem 各类并行）；返回是否都成功
+        /// 单元下各类数据随单元恢复或删除（BGroup.RestoreRows 的 GroupRestoreItem 各类并行）；返回是否都成功
         /// </summary>
         private static bool RestoreChildren(TaskCommand aComm, DbConnection aConn, DBKey aKey, GridIndexFactory aGridAgent, TreeEditStatusFactory aTreeStatus, long aUUID, bool aFromHolder = false)
         {

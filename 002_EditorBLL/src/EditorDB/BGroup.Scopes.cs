@@ -12,7 +12,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 单元批量任务（BGroup.11 至 BGroup.17 中按任务拆出的嵌套类）共用的状态：这些类的另一半，片段里没有
+    /// 单元批量任务（BGroup 各 *Rows 片段中按任务拆出的嵌套类）共用的状态：这些类的另一半，片段里没有
     /// </summary>
     public partial class BGroup
     {
@@ -44,7 +44,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 单元复制到计划下的参数（BGroup.17 的 CopyBatchRow）
+        /// 单元复制到计划下的参数（BGroup.CopyBatchRows 的 CopyBatchRow）
         /// </summary>
         private sealed class CopyBatchArgs
         {
@@ -77,7 +77,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 剪切到计划下的一个单元：其余几类子数据随之粘贴（BGroup.15 的 GroupPasteItem 只写了前六类）
+        /// 剪切到计划下的一个单元：其余几类子数据随之粘贴（BGroup.SavePricePasteRows 的 GroupPasteItem 只写了前六类）
         /// </summary>
         private sealed partial class GroupPasteItem
         {
@@ -118,7 +118,7 @@ namespace Editor.BLL.EditorDB
             }
         }
 
-        #region 批量操作实现（BGroup.10 的实例方法）所用的任务状态
+        #region 批量操作实现（BGroup.BatchAddPause 的实例方法）所用的任务状态
 
         /// <summary>
         /// 一次批量操作的连接与事务

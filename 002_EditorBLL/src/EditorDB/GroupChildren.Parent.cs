@@ -5,7 +5,7 @@ using Editor.Domain.Common;
 
 namespace Editor.BLL.EditorDB
 {
-    // 单元删除时对子数据的调用（BGroup.12 调用）：BGuides 与 BMobileShortSublinks 的片段里没有 ParentDelete，交给 GroupChildren。
+    // 单元删除时对子数据的调用（BGroup.DeleteReAddRows 调用）：BGuides 与 BMobileShortSublinks 的片段里没有 ParentDelete，交给 GroupChildren。
     // 其余各类子数据的 ParentRestore/ParentDelete/ParentDeleteReAdd/ParentPaste 都在各自的片段里。
 
     public partial class BGuides
