@@ -20,7 +20,7 @@ using Pro.Common;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 攻略表：本地编辑（BGuides.2 至 BGuides.7）所用的读写
+    /// 攻略表：本地编辑（BGuides 各片段）所用的读写
     /// </summary>
     public partial class BGuides
     {
@@ -261,7 +261,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 一次批量编辑的共用状态（BGuides.7 的追踪网址编辑）
+        /// 一次批量编辑的共用状态（BGuides.TrackUrlRows 的追踪网址编辑）
         /// </summary>
         private sealed class GuideUpdateContext
         {

@@ -8,7 +8,7 @@ using Editor.Domain.SQL.Model;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 出口的分页任务（BGuides.5 的 TaskAdd/TaskDelete/TaskEdit/TaskChangeStatus）：任务行为 TaskCommand.Tasks，按UUID分页
+    /// 出口的分页任务（BGuides.TaskEdits 的 TaskAdd/TaskDelete/TaskEdit/TaskChangeStatus）：任务行为 TaskCommand.Tasks，按UUID分页
     /// </summary>
     public partial class BGuides
     {
