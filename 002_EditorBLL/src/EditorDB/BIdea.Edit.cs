@@ -19,7 +19,7 @@ using Pro.Common;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 创意的本地编辑（BIdea.5 至 BIdea.14）所用的按 UUID 读写
+    /// 创意的本地编辑（BIdea 各片段）所用的按 UUID 读写
     /// </summary>
     public static partial class BIdea
     {
@@ -270,7 +270,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 按模板写追踪链接（BIdea.14 的各批）共用的数据：命令、数据库键、模板、连接、树状态、结果与按模板列筛本地状态
+        /// 按模板写追踪链接（BIdea.TrackUrlByRow 的各批）共用的数据：命令、数据库键、模板、连接、树状态、结果与按模板列筛本地状态
         /// </summary>
         private sealed class TemplateFilterContext
         {

@@ -14,7 +14,7 @@ using Pro.Common;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 创意的本地编辑（BIdea.6）各批任务共用的数据与按列修改
+    /// 创意的本地编辑（BIdea.AddRestoreDelete）各批任务共用的数据与按列修改
     /// </summary>
     public static partial class BIdea
     {
@@ -190,7 +190,7 @@ namespace Editor.BLL.EditorDB
         }
 
         /// <summary>
-        /// 还原的一批（RunRestoreDelete 在 BIdea.12）
+        /// 还原的一批（RunRestoreDelete 在 BIdea.DeleteUrlWordRows）
         /// </summary>
         private sealed partial class ParentLinkTask
         {
