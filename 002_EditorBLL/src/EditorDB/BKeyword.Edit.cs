@@ -18,7 +18,7 @@ using Pro.Common;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// 关键词表：批量编辑（BKeyword.4 至 BKeyword.17）所用的按 UUID 读写。
+    /// 关键词表：批量编辑（BKeyword 各片段）所用的按 UUID 读写。
     /// 关键词自己的列按声明的列名直接读（ReaderToModel 的列名是隐藏字符串）
     /// </summary>
     public partial class BKeyword

@@ -7,7 +7,7 @@ using Editor.Domain.EditorDB;
 namespace Editor.BLL.EditorDB
 {
     /// <summary>
-    /// BKeyword.13 中按单元新增关键词的任务类（GroupInsertScope 的外层）的字段
+    /// BKeyword.InsertRestoreRepeatRows 中按单元新增关键词的任务类（GroupInsertScope 的外层）的字段
     /// </summary>
     public partial class BKeyword
     {

@@ -33,7 +33,7 @@ namespace Editor.Domain.CommEnum
         RptCtrLowest,
         [AttachBinderData("平均点击价格最低")]
         RptCpcLowest,
-        // 按前置词的匹配方式去重（BKeyword.7 的 SelectRepeatKeywords）
+        // 按前置词的匹配方式去重（BKeyword.DeleteUrlWordReplace 的 SelectRepeatKeywords）
         [AttachBinderData("前置精确,其他通配")]
         PrewordAccOtherblurred,
         [AttachBinderData("前置通配,其他通配")]

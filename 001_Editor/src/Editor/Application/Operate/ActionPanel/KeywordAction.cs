@@ -65,7 +65,7 @@ namespace Editor.Application.Operate.ActionPanel
     }
 
     /// <summary>
-    /// 关键词的操作（非界面）：BKeyword Paste、Add、Delete、Restore（Add 收词表；BKeyword.5 的 DeleteReAdd 在 #if KEYWORD_REDO_LOG 之后，不在构建中：删除后重新添加不做）
+    /// 关键词的操作（非界面）：BKeyword Paste、Add、Delete、Restore（Add 收词表；BKeyword.AddRestoreReAdd 的 DeleteReAdd 在 #if KEYWORD_REDO_LOG 之后，不在构建中：删除后重新添加不做）
     /// </summary>
     public class KeywordActionWork : GroupChildActionWork<MKeyword>
     {
