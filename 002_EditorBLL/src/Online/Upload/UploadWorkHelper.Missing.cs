@@ -20,12 +20,12 @@ namespace Editor.BLL.Online.Upload
     public partial class UploadWorkHelper
     {
         /// <summary>
-        /// 按一批任务UUID读库并处理（MUploadWorkHelper 各加载方法的回调）
+        /// 按一批任务UUID读库并处理（UploadWorkHelper.Load* 各加载方法的回调）
         /// </summary>
         private delegate void ExecuteSqlDataReader(List<long> taskUuid);
 
         /// <summary>
-        /// 把检查结果中该数据类型各标记的UUID按 EditorConfig.TaskCount 分批交给回调（MUploadWorkHelper 各加载方法的任务来源）
+        /// 把检查结果中该数据类型各标记的UUID按 EditorConfig.TaskCount 分批交给回调（UploadWorkHelper.Load* 各加载方法的任务来源）
         /// </summary>
         private void getTaskAndOperate(EUploadDataType aType, ExecuteSqlDataReader aOperate)
         {
