@@ -19,7 +19,7 @@ namespace Editor.Domain.Common
         public bool NeedBackup { get; set; }
 
         /// <summary>
-        /// 整表编辑的结果（EditorDB.Sublink.cs 的编辑写入）
+        /// 整表编辑的结果（BSublink.WordReplaceInsertDelete.cs 的编辑写入）
         /// </summary>
         public AdvEditResult EditResult { get; } = new AdvEditResult();
 
