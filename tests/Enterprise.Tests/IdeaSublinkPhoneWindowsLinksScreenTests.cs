@@ -26,14 +26,14 @@ namespace Enterprise.Tests
     /// pager over its B-class grid command, and each panel's work class on the chosen rows of an account database.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorScreensATests : TempDatabaseTests
+    public class IdeaSublinkPhoneWindowsLinksScreenTests : TempDatabaseTests
     {
         private readonly GridReportFilter _Report = new GridReportFilter() { IsShowReport = false };
 
         /// <summary>
         /// One plan (35001) with two groups: 35011 "g1" and 35012 "g2".
         /// </summary>
-        public EditorScreensATests()
+        public IdeaSublinkPhoneWindowsLinksScreenTests()
             : base("screensa", Guid.NewGuid().ToString("N"))
         {
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 35001, ID = 35101, Name = "p1" } });

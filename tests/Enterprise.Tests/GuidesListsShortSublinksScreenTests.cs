@@ -32,9 +32,9 @@ namespace Enterprise.Tests
     /// account databases under a temp folder.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorScreensBTests : TempDatabaseTests
+    public class GuidesListsShortSublinksScreenTests : TempDatabaseTests
     {
-        public EditorScreensBTests()
+        public GuidesListsShortSublinksScreenTests()
             : base("screensb", null)
         {
             APIConfig.StoreFolder = Path.Combine(this._Dir, "store");

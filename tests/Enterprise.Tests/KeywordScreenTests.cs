@@ -22,14 +22,14 @@ namespace Enterprise.Tests
     /// and GridLoadData, the screen's text search, and its edit panel's work class on the chosen rows.
     /// </summary>
     [Collection("EditorDb")]
-    public class EditorScreensCTests : TempDatabaseTests
+    public class KeywordScreenTests : TempDatabaseTests
     {
         private static readonly string[] Words = { "red rose", "white rose", "tulip", "rose garden", "lily" };
 
         /// <summary>
         /// One plan (38001 "p1"), groups 38011 "g1" and 38012 "g2", keywords 38201–38205 (the first three in g1)
         /// </summary>
-        public EditorScreensCTests()
+        public KeywordScreenTests()
             : base("screensc", Guid.NewGuid().ToString("N"))
         {
             BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 38001, ID = 38101, Name = "p1" } });
