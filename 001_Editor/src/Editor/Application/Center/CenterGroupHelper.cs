@@ -804,7 +804,7 @@ namespace Editor.Application.Center
                                         // ValueList and TextList index-aligned.
                                         if (p != null && p.Value != null)
                                         {
-                                            ((List<object>)bean.ValueList).Add(p.Value);
+                                            bean.ValueList.Add(p.Value);
                                             bean.TextList.Add(p.Text.ToString());
                                         }
                                     }
@@ -817,7 +817,7 @@ namespace Editor.Application.Center
                                         // missing, the label stays empty.
                                         case ESqlSearchSign.IsNull:
                                             {
-                                                if (((List<object>)bean.ValueList).Count >= 1)
+                                                if (bean.ValueList.Count >= 1)
                                                 {
                                                     nameStr = string.Format("{0}—{1}", tag, bean.TextList[0]);
                                                 }
@@ -825,7 +825,7 @@ namespace Editor.Application.Center
                                             break;
                                         case ESqlSearchSign.NotNull:
                                             {
-                                                if (((List<object>)bean.ValueList).Count >= 1)
+                                                if (bean.ValueList.Count >= 1)
                                                 {
                                                     nameStr = string.Format("{0}—{1}", tag, bean.TextList[0]);
                                                 }
@@ -833,7 +833,7 @@ namespace Editor.Application.Center
                                             break;
                                         case ESqlSearchSign.BetweenAnd:
                                             {
-                                                if (((List<object>)bean.ValueList).Count > 1)
+                                                if (bean.ValueList.Count > 1)
                                                 {
                                                     // A Between label shows the lower and upper text
                                                     // separated by a bar.
@@ -843,7 +843,7 @@ namespace Editor.Application.Center
                                             break;
                                         default:
                                             {
-                                                if (((List<object>)bean.ValueList).Count > 0)
+                                                if (bean.ValueList.Count > 0)
                                                 {
                                                     var testStr = string.Join("、", bean.TextList.ToArray());
                                                     nameStr = string.Format("{0}—{1}「{2}」", tag, SearchSign.GetAttachBinderData(), testStr);

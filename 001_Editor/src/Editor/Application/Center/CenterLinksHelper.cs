@@ -464,7 +464,7 @@ namespace Editor.Application.Center
         private void GridSelectCountChanged(int aSelectCount, int aRecordCount)
         {
             UpdateRecordCount(aSelectCount, aRecordCount);
-            ToSetAllCheckedState(aRecordCount == 0 || aSelectCount == 0 ? false : aSelectCount == aRecordCount ? true : (bool?)null);
+            ToSetAllCheckedState(aRecordCount == 0 || aSelectCount == 0 ? false : aSelectCount == aRecordCount ? true : null);
         }
 
         /// <summary>
@@ -510,7 +510,7 @@ namespace Editor.Application.Center
             }
             mDataGridHelper.ToBindingDataUpdate(mKey);
             mEdit.ToLoadData(mKey);
-            ToSetAllCheckedState(Complate ? true : (bool?)null);
+            ToSetAllCheckedState(Complate ? true : null);
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace Editor.Application.CustomControls
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             DateTime _Date;
-            return DateTime.TryParse(value as string, out _Date) ? (object)_Date : Binding.DoNothing;
+            return DateTime.TryParse(value as string, out _Date) ? _Date : Binding.DoNothing;
         }
     }
 

@@ -425,7 +425,7 @@ namespace Editor.Application.CustomControls.CustomDataGrid
         public static ListSortDirection? NextSort(DataGrid aGrid, DataGridColumn aColumn)
         {
             ListSortDirection? _Direction = aColumn.SortDirection == null ? ListSortDirection.Ascending
-                : aColumn.SortDirection == ListSortDirection.Ascending ? ListSortDirection.Descending : (ListSortDirection?)null;
+                : aColumn.SortDirection == ListSortDirection.Ascending ? ListSortDirection.Descending : null;
             foreach (DataGridColumn _Other in aGrid.Columns)
             {
                 _Other.SortDirection = null;
