@@ -351,11 +351,11 @@ namespace DownloadTasks
                         // picture. A null type throws and ends the loop.
                         if (item.type.Equals("block"))//图片类型 =block 色块 =pic 图片
                         {
-                            image.Type = (short)0;//图块类型色块
+                            image.Type = 0;//图块类型色块
                         }
                         else
                         {
-                            image.Type = (short)1;//图块类型图片
+                            image.Type = 1;//图块类型图片
                         }
 
                         Editor.Domain.CommEnum.EOnlineStatus OnlineStatus;

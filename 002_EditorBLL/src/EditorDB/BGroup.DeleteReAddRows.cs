@@ -85,7 +85,7 @@ namespace Editor.BLL.EditorDB
                     DbCommand cmdToMark = BGroup.groupDal.GetUpdateCommand(Shared._DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand cmdToDelete = BGroup.groupDal.GetDeleteCommand(Shared._DBHelper.Conn, 0);
 
-                    using (DbDataReader reader = ((IBasic)BGroup.groupDal).ExecuteReader(cmd))
+                    using (DbDataReader reader = BGroup.groupDal.ExecuteReader(cmd))
                     {
                         if (reader != null)
                         {
@@ -136,8 +136,8 @@ namespace Editor.BLL.EditorDB
                                         row.DeleteShortGuidesParent,
                                         row.DeleteSublinkParent);
 
-                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToDelete, JW_Group.UUID, row.model.UUID);
-                                    ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmdToDelete);
+                                    BGroup.groupDal.SetParameter(cmdToDelete, JW_Group.UUID, row.model.UUID);
+                                    BGroup.groupDal.ExecuteNonQuery(cmdToDelete);
                                 }
                                 else
                                 {
@@ -145,9 +145,9 @@ namespace Editor.BLL.EditorDB
                                     // _UpdateColumns are written back.
                                     row.model.Tag = ETagType.Delete;
                                     row.model.LastUpdateTime = DateTime.Now;
-                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToMark, JW_Group.UUID, row.model.UUID);
+                                    BGroup.groupDal.SetParameter(cmdToMark, JW_Group.UUID, row.model.UUID);
                                     BGroup.groupDal.SetParameter(cmdToMark, row.model, _UpdateColumns);
-                                    ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmdToMark);
+                                    BGroup.groupDal.ExecuteNonQuery(cmdToMark);
                                 }
 
                                 // Both kinds of row record their parent plan, so the plan's tree
@@ -454,7 +454,7 @@ namespace Editor.BLL.EditorDB
                     DbCommand cmdToMark = BGroup.groupDal.GetUpdateCommand(Args._DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand cmdToDelete = BGroup.groupDal.GetDeleteCommand(Args._DBHelper.Conn, 0);
 
-                    using (DbDataReader reader = ((IBasic)BGroup.groupDal).ExecuteReader(cmd))
+                    using (DbDataReader reader = BGroup.groupDal.ExecuteReader(cmd))
                     {
                         if (reader != null)
                         {
@@ -483,7 +483,7 @@ namespace Editor.BLL.EditorDB
                                 // This inserts the copy under the new UUID, in the same plan,
                                 // before any child is moved.
                                 DbCommand cmd1 = BGroup.groupDal.GetCopyCommand(Args._DBHelper.Conn, row.model.UUID, row.model.PlanUUID, row.model.PlanID, row._newGuid);
-                                ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmd1);
+                                BGroup.groupDal.ExecuteNonQuery(cmd1);
 
                                 // The new group is indexed and shown under the same plan with
                                 // pause state Normal, before its children are re-added in
@@ -514,16 +514,16 @@ namespace Editor.BLL.EditorDB
                                     Args._GridAgent.Delete(EDataType.Group, row.model.UUID);
                                     Args._TreeAgent.Remove(row.model.UUID);
 
-                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToDelete, JW_Group.UUID, row.model.UUID);
-                                    ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmdToDelete);
+                                    BGroup.groupDal.SetParameter(cmdToDelete, JW_Group.UUID, row.model.UUID);
+                                    BGroup.groupDal.ExecuteNonQuery(cmdToDelete);
                                 }
                                 else
                                 {
                                     row.model.Tag = ETagType.Delete;
                                     row.model.LastUpdateTime = DateTime.Now;
-                                    ((IBasic)BGroup.groupDal).SetParameter(cmdToMark, JW_Group.UUID, row.model.UUID);
+                                    BGroup.groupDal.SetParameter(cmdToMark, JW_Group.UUID, row.model.UUID);
                                     BGroup.groupDal.SetParameter(cmdToMark, row.model, _UpdateColumns);
-                                    ((IBasic)BGroup.groupDal).ExecuteNonQuery(cmdToMark);
+                                    BGroup.groupDal.ExecuteNonQuery(cmdToMark);
                                 }
 
                                 // Unlike ProcessGroupRows, no parent dictionary is kept here. Only

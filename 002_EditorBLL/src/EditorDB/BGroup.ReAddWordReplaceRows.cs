@@ -244,7 +244,7 @@ namespace Editor.BLL.EditorDB
 
                     List<SqlWhere> wheres = new List<SqlWhere>();
                     wheres.Add(groupDal.GetWhereContain(ESqlConnectionSign.And, global::StringTable.StringTable.GetString(12488), taskUuid));
-                    DbCommand selectCommand = groupDal.GetSelectCommand(Owner._DBHelper.Conn, wheres, (List<SqlSort>)null, (List<SqlGroup>)null, (SqlColumn[])null);
+                    DbCommand selectCommand = groupDal.GetSelectCommand(Owner._DBHelper.Conn, wheres, null, null, null);
 
                     // With a backup the edited row is saved as a new record through an insert, and
                     // the source row is left as it was. Without a backup only the columns in

@@ -249,7 +249,7 @@ namespace Editor.BLL.EditorDB
                     var lstModel = new List<MGroup>();
                     // No sort is given, so when several rows match, which one comes first depends
                     // on the database.
-                    var cmd = groupDal.GetSelectCommand(dbHelper.Conn, sqlWheres, (List<SqlSort>)null, (List<SqlGroup>)null, sqlColumns.ToArray());
+                    var cmd = groupDal.GetSelectCommand(dbHelper.Conn, sqlWheres, null, null, sqlColumns.ToArray());
 
                     using (DbDataReader dr = groupDal.ExecuteReader(cmd))
                     {

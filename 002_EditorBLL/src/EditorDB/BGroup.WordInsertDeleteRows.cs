@@ -62,7 +62,7 @@ namespace Editor.BLL.EditorDB
                     // Built once per batch and reused for every row; only its parameter is
                     // rebound.
                     DbCommand _TagCmd = groupDal.GetDefaultTagCommand(Owner._DBHelper.Conn, 0);
-                    using (DbDataReader _Reader = ((IBasic)groupDal).ExecuteReader(_SCmd))
+                    using (DbDataReader _Reader = groupDal.ExecuteReader(_SCmd))
                     {
                         // A null reader means nothing in this batch is processed or counted.
                         if (_Reader != null)
@@ -191,22 +191,22 @@ namespace Editor.BLL.EditorDB
                                     // The insert binds every field of the entity, including the
                                     // defaults and backup fields set above.
                                     groupDal.SetParameter(_UCmd, _Entity);
-                                    ((IBasic)groupDal).ExecuteNonQuery(_UCmd);
+                                    groupDal.ExecuteNonQuery(_UCmd);
                                 }
                                 else
                                 {
-                                    ((IBasic)groupDal).SetParameter(_UCmd, StringTable.StringTable.GetString(12488), _Entity.UUID);
+                                    groupDal.SetParameter(_UCmd, StringTable.StringTable.GetString(12488), _Entity.UUID);
                                     // The values are bound from the same _UpdateColumns the
                                     // command was built with. Keep the two in step.
                                     groupDal.SetParameter(_UCmd, _Entity, _UpdateColumns.ToArray());
-                                    ((IBasic)groupDal).ExecuteNonQuery(_UCmd);
+                                    groupDal.ExecuteNonQuery(_UCmd);
                                     // The separate tag command runs only on the in-place path and
                                     // only when IgnoreTagCheck is 0. A backup insert carries the
                                     // tag already set on the entity.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((IBasic)groupDal).SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Entity.UUID);
-                                        ((IBasic)groupDal).ExecuteNonQuery(_TagCmd);
+                                        groupDal.SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Entity.UUID);
+                                        groupDal.ExecuteNonQuery(_TagCmd);
                                     }
                                 }
                                 if (Owner.aData.NeedBackup)
@@ -325,7 +325,7 @@ namespace Editor.BLL.EditorDB
                         _UCmd = groupDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns.ToArray());
                     }
                     DbCommand _TagCmd = groupDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
-                    using (DbDataReader _Reader = ((IBasic)groupDal).ExecuteReader(_SCmd))
+                    using (DbDataReader _Reader = groupDal.ExecuteReader(_SCmd))
                     {
                         if (_Reader != null)
                         {
@@ -432,19 +432,19 @@ namespace Editor.BLL.EditorDB
                                 if (Context.aData.NeedBackup)
                                 {
                                     groupDal.SetParameter(_UCmd, _Entity);
-                                    ((IBasic)groupDal).ExecuteNonQuery(_UCmd);
+                                    groupDal.ExecuteNonQuery(_UCmd);
                                 }
                                 else
                                 {
-                                    ((IBasic)groupDal).SetParameter(_UCmd, StringTable.StringTable.GetString(12488), _Entity.UUID);
+                                    groupDal.SetParameter(_UCmd, StringTable.StringTable.GetString(12488), _Entity.UUID);
                                     groupDal.SetParameter(_UCmd, _Entity, _UpdateColumns.ToArray());
-                                    ((IBasic)groupDal).ExecuteNonQuery(_UCmd);
+                                    groupDal.ExecuteNonQuery(_UCmd);
                                     // The tag reset is written only for in-place updates and only
                                     // when IgnoreTagCheck is 0.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((IBasic)groupDal).SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Entity.UUID);
-                                        ((IBasic)groupDal).ExecuteNonQuery(_TagCmd);
+                                        groupDal.SetParameter(_TagCmd, StringTable.StringTable.GetString(12488), _Entity.UUID);
+                                        groupDal.ExecuteNonQuery(_TagCmd);
                                     }
                                 }
                                 if (Context.aData.NeedBackup)

@@ -44,7 +44,7 @@ namespace Editor.BLL.EditorDB
                     // never opens a reader.
                     if (Owner.aComm.IsCancel)
                     {
-                        Owner.aComm.Complate(default(System.Nullable<bool>), (object)null, StringTable.StringTable.GetString(41462), 0);
+                        Owner.aComm.Complate(default(System.Nullable<bool>), null, StringTable.StringTable.GetString(41462), 0);
                         return;
                     }
                     System.Collections.Generic.List<Editor.Domain.SQL.Model.SqlWhere> whereList = new System.Collections.Generic.List<Editor.Domain.SQL.Model.SqlWhere>();
@@ -59,7 +59,7 @@ namespace Editor.BLL.EditorDB
                     // parameter set matches the command.
                     System.Data.Common.DbCommand updateCommand = ExtendAdRows.UpdateCommand(guidesDal, Owner._DBHelper.Conn, _UpdateColumns.ToArray());
                     System.Data.Common.DbCommand tagCommand = DefaultTagCommand(Owner._DBHelper.Conn);
-                    using (System.Data.Common.DbDataReader reader = ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).ExecuteReader(selectCommand))
+                    using (System.Data.Common.DbDataReader reader = BGuides.guidesDal.ExecuteReader(selectCommand))
                     {
                         if (reader != null)
                         {
@@ -76,7 +76,7 @@ namespace Editor.BLL.EditorDB
                                 {
                                     // Completes with a null result and a count of 0 to signal a
                                     // cancel rather than success or failure.
-                                    Owner.aComm.Complate(default(System.Nullable<bool>), (object)null, StringTable.StringTable.GetString(41462), 0);
+                                    Owner.aComm.Complate(default(System.Nullable<bool>), null, StringTable.StringTable.GetString(41462), 0);
                                     return;
                                 }
                                 Editor.Domain.EditorDB.MGuides guide = new Editor.Domain.EditorDB.MGuides();
@@ -147,7 +147,7 @@ namespace Editor.BLL.EditorDB
                                             // column instead of piling up duplicates.
                                             localStatuses.RemoveAll((BGuides.ColumnFilterCache.ColumnFilterThirteen ?? (BGuides.ColumnFilterCache.ColumnFilterThirteen = new System.Predicate<Editor.Domain.Common.LocalStatusModel>(BGuides.ColumnFilterCache.Instance.MatchColumnThirteen))));
                                         }
-                                        localStatuses.AddRange((System.Collections.Generic.IEnumerable<Editor.Domain.Common.LocalStatusModel>)errorStatuses);
+                                        localStatuses.AddRange(errorStatuses);
                                     }
                                     else if (localStatuses != null)
                                     {
@@ -172,17 +172,17 @@ namespace Editor.BLL.EditorDB
                                         guide.Tag = Editor.Domain.CommEnum.ETagType.Update;
                                     }
                                     guide.LastUpdateTime = _UpdateTime;
-                                    ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).SetParameter(updateCommand, StringTable.StringTable.GetString(12488), guide.UUID);
+                                    BGuides.guidesDal.SetParameter(updateCommand, StringTable.StringTable.GetString(12488), guide.UUID);
                                     // The UUID parameter is set first, then the columns, on the
                                     // same reused command.
                                     BGuides.guidesDal.SetParameter(updateCommand, guide, _UpdateColumns.ToArray());
-                                    ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).ExecuteNonQuery(updateCommand);
+                                    BGuides.guidesDal.ExecuteNonQuery(updateCommand);
                                     // The default tag command runs only when tag checking is
                                     // enabled (IgnoreTagCheck == 0).
                                     if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).SetParameter(tagCommand, StringTable.StringTable.GetString(12488), guide.UUID);
-                                        ((Editor.DalInterface.Basic.IBasic)BGuides.guidesDal).ExecuteNonQuery(tagCommand);
+                                        BGuides.guidesDal.SetParameter(tagCommand, StringTable.StringTable.GetString(12488), guide.UUID);
+                                        BGuides.guidesDal.ExecuteNonQuery(tagCommand);
                                     }
                                     // Records the guide's group so its tree node status can be
                                     // refreshed after the batch.

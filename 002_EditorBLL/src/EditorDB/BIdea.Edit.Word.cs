@@ -214,7 +214,7 @@ namespace Editor.BLL.EditorDB
             }, out tTaskCurrentCount, out tTaskTotalCount);
             // Code 0 is returned even when a task logged an error; the outcome is carried by the
             // counts from GetResult.
-            return new advEditResultModel(0, _EditResult.GetResult(), (List<long>)tParentDic.Keys.ToList());
+            return new advEditResultModel(0, _EditResult.GetResult(), tParentDic.Keys.ToList());
         }
         /// <summary>
         /// 根据条件批量删除内容至数据
@@ -384,7 +384,7 @@ namespace Editor.BLL.EditorDB
                 _EditResult.FailCount = tTaskTotalCount - _EditResult.SuccessCount;
             }, out tTaskCurrentCount, out tTaskTotalCount);
             // Returns code 0 even after a logged task error.
-            return new advEditResultModel(0, _EditResult.GetResult(), (List<long>)tParentDic.Keys.ToList());
+            return new advEditResultModel(0, _EditResult.GetResult(), tParentDic.Keys.ToList());
         }
         /// <summary>
         /// 根据条件批量内容至替换
@@ -559,7 +559,7 @@ namespace Editor.BLL.EditorDB
                 _EditResult.FailCount = tTaskTotalCount - _EditResult.SuccessCount;
             }, out tTaskCurrentCount, out tTaskTotalCount);
             // Code 0 is returned whether or not a task failed; the counts carry the outcome.
-            return new advEditResultModel(0, _EditResult.GetResult(), (List<long>)tParentDic.Keys.ToList());
+            return new advEditResultModel(0, _EditResult.GetResult(), tParentDic.Keys.ToList());
         }
     }
 }

@@ -128,7 +128,7 @@ namespace Editor.BLL.EditorDB
                                 // success count grows.
                                 if (!BIdea.URLTrackFun(_Template, TemplateContext.aTemplate))
                                 {
-                                    TemplateContext.aComm.ReportValue((double)_TaskCurrentCount, (double)_TaskTotalCount, null);
+                                    TemplateContext.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                                     continue;
                                 }
 
@@ -218,7 +218,7 @@ namespace Editor.BLL.EditorDB
                                 // as done. CountIncrement takes the field by ref because batches
                                 // share these counters.
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
-                                TemplateContext.aComm.ReportValue((double)_TaskCurrentCount, (double)_TaskTotalCount, null);
+                                TemplateContext.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                                 MyTools.CountIncrement(ref TemplateContext._EditResult.SuccessCount);
                                 #endregion
                             }

@@ -471,7 +471,7 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> SqlWhereList = new List<SqlWhere>();
                 SqlWhere _SqlWhere = keywordDal.GetWhereEqual(ESqlConnectionSign.And, "GroupUUID", aUUID);
                 SqlWhereList.Add(_SqlWhere);
-                DbCommand _SelDbCommand = keywordDal.GetSelectCommand(aConn, SqlWhereList, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+                DbCommand _SelDbCommand = keywordDal.GetSelectCommand(aConn, SqlWhereList, null, null, _SelectColumns);
                 DbCommand _UpdDbCommand = keywordDal.GetUpdateCommand(aConn, 0L, _UpdateColumns);
                 DbCommand _DelDbCommand = keywordDal.GetDeleteCommand(aConn, 0L);
                 using (DbDataReader _Reader = keywordDal.ExecuteReader(_SelDbCommand))

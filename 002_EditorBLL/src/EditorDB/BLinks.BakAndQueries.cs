@@ -151,14 +151,14 @@ namespace Editor.BLL.EditorDB
           // position. For a request of [30, 10, 20], rows that come back as 10, 20, 30 end up as
           // 30, 10, 20. A row whose UUID is not in the map sorts as position 0. List.Sort is
           // unstable, so rows with equal positions have no fixed order.
-          list.Sort((Comparison<MLinks>) ((x, y) =>
+          list.Sort((x, y) =>
           {
             int num1 = 0;
             int num2 = 0;
             dicpost.TryGetValue(x.UUID, out num1);
             dicpost.TryGetValue(y.UUID, out num2);
             return num1.CompareTo(num2);
-          }));
+          });
           // The grid takes plain objects, so the typed rows are copied into the object list one by
           // one.
           foreach (object obj in list)
@@ -183,10 +183,10 @@ namespace Editor.BLL.EditorDB
       try
       {
         DBHelper dbHelper = new DBHelper(aKey);
-        return !aRecordReportFilter.IsShowReport ? BLinks.linksDal.GetSelectUnionCommand(dbHelper.Conn, aWheres, aSorts, (List<SqlGroup>) null, new SqlColumn[1]
+        return !aRecordReportFilter.IsShowReport ? BLinks.linksDal.GetSelectUnionCommand(dbHelper.Conn, aWheres, aSorts, null, new SqlColumn[1]
         {
           aIndexColumn
-        }) : BLinks.linksDal.GetSelectFullCommand(dbHelper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, (List<SqlGroup>) null, new SqlColumn[1]
+        }) : BLinks.linksDal.GetSelectFullCommand(dbHelper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, null, new SqlColumn[1]
         {
           aIndexColumn
         });
@@ -194,7 +194,7 @@ namespace Editor.BLL.EditorDB
       catch (Exception ex)
       {
         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-        return (DbCommand) null;
+        return null;
       }
     }
 
@@ -229,7 +229,7 @@ namespace Editor.BLL.EditorDB
       catch (Exception ex)
       {
         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-        return (List<MLinks>) null;
+        return null;
       }
     }
 
@@ -247,7 +247,7 @@ namespace Editor.BLL.EditorDB
         // One UUID uses an equality test. More than one uses a contain test on the same column.
         if (aUUIDs.Count == 1)
         {
-          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), (object) aUUIDs[0]);
+          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs[0]);
           wheres.Add(whereEqual);
         }
         else
@@ -255,12 +255,12 @@ namespace Editor.BLL.EditorDB
           SqlWhere whereContain = BLinks.linksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
           wheres.Add(whereContain);
         }
-        return BLinks.GetList(aKey, wheres, (List<SqlSort>) null, (List<SqlGroup>) null, aColumns);
+        return BLinks.GetList(aKey, wheres, null, null, aColumns);
       }
       catch (Exception ex)
       {
         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-        return (List<MLinks>) null;
+        return null;
       }
     }
 
@@ -305,7 +305,7 @@ namespace Editor.BLL.EditorDB
       catch (Exception ex)
       {
         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-        return (List<MLinks>) null;
+        return null;
       }
     }
 
@@ -321,7 +321,7 @@ namespace Editor.BLL.EditorDB
         List<SqlWhere> wheres = new List<SqlWhere>();
         if (aUUIDs.Count == 1)
         {
-          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), (object) aUUIDs[0]);
+          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs[0]);
           wheres.Add(whereEqual);
         }
         else
@@ -329,12 +329,12 @@ namespace Editor.BLL.EditorDB
           SqlWhere whereContain = BLinks.linksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
           wheres.Add(whereContain);
         }
-        return BLinks.GetListUnion(aKey, wheres, (List<SqlSort>) null, (List<SqlGroup>) null, aColumns);
+        return BLinks.GetListUnion(aKey, wheres, null, null, aColumns);
       }
       catch (Exception ex)
       {
         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-        return (List<MLinks>) null;
+        return null;
       }
     }
 
@@ -360,32 +360,32 @@ namespace Editor.BLL.EditorDB
               ReaderToModel(reader, aCache, aColumns);
               DbDataReader DbDataReader1 = reader;
               string name1 = StringTable.StringTable.GetString(18150);
-              object json1 = (object) DbDataReader1[name1];
+              object json1 = DbDataReader1[name1];
               if (json1 != DBNull.Value)
                 aCache.PName = json1.ToString();
               DbDataReader DbDataReader2 = reader;
               string name2 = StringTable.StringTable.GetString(102940);
-              object obj1 = (object) DbDataReader2[name2];
+              object obj1 = DbDataReader2[name2];
               if (obj1 != DBNull.Value)
                 aCache.PPause = (EPause) MyConvert.ToShort(obj1);
               DbDataReader DbDataReader3 = reader;
               string name3 = StringTable.StringTable.GetString(18136);
-              object json2 = (object) DbDataReader3[name3];
+              object json2 = DbDataReader3[name3];
               if (json2 != DBNull.Value)
                 aCache.GName = json2.ToString();
               DbDataReader DbDataReader4 = reader;
               string name4 = StringTable.StringTable.GetString(104702);
-              object obj2 = (object) DbDataReader4[name4];
+              object obj2 = DbDataReader4[name4];
               if (obj2 != DBNull.Value)
                 aCache.GPause = (EPause) MyConvert.ToShort(obj2);
               DbDataReader DbDataReader5 = reader;
               string name5 = StringTable.StringTable.GetString(40532);
-              object obj3 = (object) DbDataReader5[name5];
+              object obj3 = DbDataReader5[name5];
               if (obj3 != DBNull.Value)
                 aCache.RCtr = MyConvert.ToDouble(obj3);
               DbDataReader DbDataReader6 = reader;
               string name6 = StringTable.StringTable.GetString(40494);
-              object obj4 = (object) DbDataReader6[name6];
+              object obj4 = DbDataReader6[name6];
               // The value is unboxed straight to long, not passed through MyConvert. The column
               // must therefore come back as a 64-bit integer, because any other boxed type throws
               // InvalidCastException and makes the whole call return null.
@@ -393,18 +393,18 @@ namespace Editor.BLL.EditorDB
                 aCache.RImpression = (long) obj4;
               DbDataReader DbDataReader7 = reader;
               string name7 = StringTable.StringTable.GetString(40478);
-              object obj5 = (object) DbDataReader7[name7];
+              object obj5 = DbDataReader7[name7];
               // Same rule as RImpression: the value must be a boxed long.
               if (obj5 != DBNull.Value)
                 aCache.RClick = (long) obj5;
               DbDataReader DbDataReader8 = reader;
               string name8 = StringTable.StringTable.GetString(40520);
-              object obj6 = (object) DbDataReader8[name8];
+              object obj6 = DbDataReader8[name8];
               if (obj6 != DBNull.Value)
                 aCache.RCpc = MyConvert.ToDouble(obj6);
               DbDataReader DbDataReader9 = reader;
               string name9 = StringTable.StringTable.GetString(40464);
-              object obj7 = (object) DbDataReader9[name9];
+              object obj7 = DbDataReader9[name9];
               if (obj7 != DBNull.Value)
                 aCache.RCost = MyConvert.ToDouble(obj7);
               aCache.SetViewValue();
@@ -417,7 +417,7 @@ namespace Editor.BLL.EditorDB
       catch (Exception ex)
       {
         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-        return (List<MLinks>) null;
+        return null;
       }
     }
 
@@ -433,7 +433,7 @@ namespace Editor.BLL.EditorDB
         List<SqlWhere> wheres = new List<SqlWhere>();
         if (aUUIDs.Count == 1)
         {
-          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), (object) aUUIDs[0]);
+          SqlWhere whereEqual = BLinks.linksDal.GetWhereEqual(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs[0]);
           wheres.Add(whereEqual);
         }
         else
@@ -441,12 +441,12 @@ namespace Editor.BLL.EditorDB
           SqlWhere whereContain = BLinks.linksDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), aUUIDs);
           wheres.Add(whereContain);
         }
-        return BLinks.GetListFull(aKey, wheres, aRecordReportFilter, (List<SqlSort>) null, (List<SqlGroup>) null, aColumns);
+        return BLinks.GetListFull(aKey, wheres, aRecordReportFilter, null, null, aColumns);
       }
       catch (Exception ex)
       {
         Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
-        return (List<MLinks>) null;
+        return null;
       }
     }
 

@@ -254,7 +254,7 @@ namespace Editor.BLL.EditorDB
 
                                 // Progress is reported after each saved row against the overall
                                 // total, e.g. 5 of 20 reports 5.0 and 20.0.
-                                Owner.aComm.ReportValue((double)_TaskCurrentCount, (double)_TaskTotalCount, null);
+                                Owner.aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount, null);
                             }
                         }
                     }

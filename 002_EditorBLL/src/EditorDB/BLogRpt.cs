@@ -29,7 +29,7 @@ namespace Editor.BLL.EditorDB
                 foreach (MLogRpt iain in aList)
                 {
                     iRepository.SetParameter(iCmd, iain);
-                    iCount += ((IBasic)iRepository).ExecuteNonQuery(iCmd);
+                    iCount += iRepository.ExecuteNonQuery(iCmd);
                 }
                 return iCount;
             }
@@ -49,7 +49,7 @@ namespace Editor.BLL.EditorDB
             {
                 List<MLogRpt> iList = new List<MLogRpt>();
                 DbCommand iCmd = iRepository.GetSelectCommand(aConn, aWheres, null, null);
-                using (DbDataReader iReader = ((IBasic)iRepository).ExecuteReader(iCmd))
+                using (DbDataReader iReader = iRepository.ExecuteReader(iCmd))
                 {
                     while (iReader.Read())
                     {

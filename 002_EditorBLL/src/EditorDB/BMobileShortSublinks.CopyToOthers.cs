@@ -121,7 +121,7 @@ namespace Editor.BLL.EditorDB
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
                                 // Progress is reported against the range total taken before the
                                 // run. For example, 50 rows done out of 200 passes 50 and 200.
-                                aComm.ReportValue((double)_TaskCurrentCount, (double)_TaskTotalCount);
+                                aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         }
                     }, _ParentSelectColumns.ToArray());//获取结果集
@@ -246,7 +246,7 @@ namespace Editor.BLL.EditorDB
                                 _TreeStatus.Add(EDataType.MobileShortSublinks, _Model.GroupUUID);//按列表
                                 //重复性任务内
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
-                                aComm.ReportValue((double)_TaskCurrentCount, (double)_TaskTotalCount);
+                                aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         }
                     }
@@ -385,7 +385,7 @@ namespace Editor.BLL.EditorDB
                                 _TreeStatus.Add(EDataType.MobileShortSublinks, _Model.GroupUUID);//按列表
                                 //重复性任务内
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
-                                aComm.ReportValue((double)_TaskCurrentCount, (double)_TaskTotalCount);
+                                aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         }
                     }
@@ -500,7 +500,7 @@ namespace Editor.BLL.EditorDB
                                 _TreeStatus.Add(EDataType.MobileShortSublinks, _ModelNew.GroupUUID);//按列表
                                 //重复性任务内
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
-                                aComm.ReportValue((double)_TaskCurrentCount, (double)_TaskTotalCount);
+                                aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         }
                     }, _SelectColumns);//获取结果集
@@ -636,7 +636,7 @@ namespace Editor.BLL.EditorDB
                                 _TreeStatus.Add(EDataType.MobileShortSublinks, _Model.GroupUUID);//按列表
                                 //重复性任务内
                                 MyTools.CountIncrement(ref _TaskCurrentCount);
-                                aComm.ReportValue((double)_TaskCurrentCount, (double)_TaskTotalCount);
+                                aComm.ReportValue(_TaskCurrentCount, _TaskTotalCount);
                             }
                         }
                     }

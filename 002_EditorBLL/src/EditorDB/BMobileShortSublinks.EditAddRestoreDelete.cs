@@ -542,7 +542,7 @@ namespace Editor.BLL.EditorDB
                 DbCommand _DeleteCommand = MobileShortSublinksDal.GetDeleteCommand(aConn, 0);
                 // The reader stays open while delete and restore commands run on the same
                 // connection.
-                using (DbDataReader _DataReader = (DbDataReader)MobileShortSublinksDal.ExecuteReader(_SelectCommand))
+                using (DbDataReader _DataReader = MobileShortSublinksDal.ExecuteReader(_SelectCommand))
                 {
                     if (_DataReader != null)
                     {
@@ -640,7 +640,7 @@ namespace Editor.BLL.EditorDB
                             _SelectCommand = MobileShortSublinksDal.GetSelectCommand(_Conn, new List<SqlWhere> { MobileShortSublinksDal.GetWhereEqual(ESqlConnectionSign.And, Editor.Domain.EditorDB.JW_MobileShortSublinks.UUID, _UUID) }, null, null, _SelectColumns);
                             _UpdateCommand = MobileShortSublinksDal.GetUpdateCommand(_Conn, _UUID, _UpdateColumns);
                             _DeleteCommand = MobileShortSublinksDal.GetDeleteCommand(_Conn, _UUID);
-                            _DataReader = (DbDataReader)MobileShortSublinksDal.ExecuteReader(_SelectCommand);
+                            _DataReader = MobileShortSublinksDal.ExecuteReader(_SelectCommand);
                             if (_DataReader != null)
                             {
                                 if (_DataReader.Read())
@@ -759,7 +759,7 @@ namespace Editor.BLL.EditorDB
                 // The commands are built with UUID 0 and bound to each row's UUID inside the loop.
                 DbCommand _UpdateCommand = MobileShortSublinksDal.GetUpdateCommand(aConn, 0, _UpdateColumns);
                 DbCommand _DeleteCommand = MobileShortSublinksDal.GetDeleteCommand(aConn, 0);
-                using (DbDataReader _DataReader = (DbDataReader)MobileShortSublinksDal.ExecuteReader(_SelectCommand))
+                using (DbDataReader _DataReader = MobileShortSublinksDal.ExecuteReader(_SelectCommand))
                 {
                     if (_DataReader != null)
                     {

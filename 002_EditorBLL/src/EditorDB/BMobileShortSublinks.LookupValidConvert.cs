@@ -83,7 +83,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     List<MMobileShortSublinks> result = new List<MMobileShortSublinks>();
-                    var cmd = MobileShortSublinksDal.GetSelectCommand(helper.Conn, sqlWheres, (List<SqlSort>)null, (List<SqlGroup>)null, columnCollection.ToArray());
+                    var cmd = MobileShortSublinksDal.GetSelectCommand(helper.Conn, sqlWheres, null, null, columnCollection.ToArray());
                     using (var reader = MobileShortSublinksDal.ExecuteReader(cmd))
                     {
                         if (reader != null)

@@ -51,7 +51,7 @@ namespace Editor.BLL.EditorDB
                     whereContains.Add(where);
 
                     //过滤条件-连接查询
-                    DbCommand commSelect = MobileShortSublinksDal.GetSelectUnionCommand(Context._DBHelper.Conn, whereContains, (List<SqlSort>)null, (List<SqlGroup>)null, new SqlColumn[] { });
+                    DbCommand commSelect = MobileShortSublinksDal.GetSelectUnionCommand(Context._DBHelper.Conn, whereContains, null, null, new SqlColumn[] { });
 
                     //更新数据
                     DbCommand commUpdate = MobileShortSublinksDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
@@ -61,7 +61,7 @@ namespace Editor.BLL.EditorDB
 
                     // The select, update and tag commands are built once; each row only rebinds
                     // parameters.
-                    using (DbDataReader readerOutside = ((IBasic)MobileShortSublinksDal).ExecuteReader(commSelect))
+                    using (DbDataReader readerOutside = MobileShortSublinksDal.ExecuteReader(commSelect))
                     {
                         if (readerOutside != null)
                         {
@@ -184,16 +184,16 @@ namespace Editor.BLL.EditorDB
                                 // Every row in the batch gets the same _UpdateTime.
                                 model.LastUpdateTime = _UpdateTime;
 
-                                ((IBasic)MobileShortSublinksDal).SetParameter(commUpdate, JW_MobileShortSublinks.UUID, model.UUID);
+                                MobileShortSublinksDal.SetParameter(commUpdate, JW_MobileShortSublinks.UUID, model.UUID);
                                 MobileShortSublinksDal.SetParameter(commUpdate, model, _UpdateColumns.ToArray());
-                                ((IBasic)MobileShortSublinksDal).ExecuteNonQuery(commUpdate);
+                                MobileShortSublinksDal.ExecuteNonQuery(commUpdate);
 
                                 // The tag command runs after the main update, for the same UUID.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
                                     //更待标签
-                                    ((IBasic)MobileShortSublinksDal).SetParameter(commTagUpdate, JW_MobileShortSublinks.UUID, model.UUID);
-                                    ((IBasic)MobileShortSublinksDal).ExecuteNonQuery(commTagUpdate);
+                                    MobileShortSublinksDal.SetParameter(commTagUpdate, JW_MobileShortSublinks.UUID, model.UUID);
+                                    MobileShortSublinksDal.ExecuteNonQuery(commTagUpdate);
                                 }
 
                                 Context._TreeStatus.Add(EDataType.MobileShortSublinks, model.GroupUUID);

@@ -229,7 +229,7 @@ namespace Editor.BLL.EditorDB
                 DbCommand lCommand = dal.GetSelectCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns);
                 // The using block disposes the reader on every path, including when ReaderToModel
                 // throws.
-                using (DbDataReader lDataReader = ((IBasic)dal).ExecuteReader(lCommand))
+                using (DbDataReader lDataReader = dal.ExecuteReader(lCommand))
                 {
                     // A null reader yields an empty list, not null.
                     if (lDataReader != null)
@@ -302,7 +302,7 @@ namespace Editor.BLL.EditorDB
                 List<MPCShortSublinks> lResultModelList = new List<MPCShortSublinks>();
                 DBHelper lDBHelper = new DBHelper(aKey);
                 DbCommand lCommand = dal.GetSelectUnionCommand(lDBHelper.Conn, aWheres, aSorts, aGroups, aColumns);
-                using (DbDataReader lDataReader = ((IBasic)dal).ExecuteReader(lCommand))
+                using (DbDataReader lDataReader = dal.ExecuteReader(lCommand))
                 {
                     if (lDataReader != null)
                     {
@@ -400,7 +400,7 @@ namespace Editor.BLL.EditorDB
                 // The date range and device type come from aRecordReportFilter, which must not be
                 // null. Otherwise the call logs and returns null.
                 DbCommand lCommand = dal.GetSelectFullCommand(lDBHelper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, aGroups, aColumns);
-                using (DbDataReader lDataReader = ((IBasic)dal).ExecuteReader(lCommand))
+                using (DbDataReader lDataReader = dal.ExecuteReader(lCommand))
                 {
                     if (lDataReader != null)
                     {

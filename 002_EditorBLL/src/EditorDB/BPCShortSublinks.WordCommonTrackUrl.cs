@@ -42,288 +42,288 @@ namespace Editor.BLL.EditorDB
                             // With IsSkipNull set, null or empty values are left as they are.
                             // Without it, they are passed to the helper like any other value.
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text1))
+                                && string.IsNullOrEmpty(aSource.Text1))
                             {
                                 continue;
                             }
                             // Text columns use WordEditCommon. The Url columns further down use
                             // WordEditCommonHttp instead, so the two groups must not be merged.
-                            WordEditResult val1 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text1, aModel.CommonString);
+                            WordEditResult val1 = WordEditHelper.WordEditCommon(aSource.Text1, aModel.CommonString);
                             if (!val1.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text1 = val1.NewValue;
+                            aSource.Text1 = val1.NewValue;
                             // The cast requires aSource to be a JW_PCShortSublinks at run time.
                             // Otherwise the InvalidCastException is logged and false is returned.
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text2):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text2))
+                                && string.IsNullOrEmpty(aSource.Text2))
                             {
                                 continue;
                             }
-                            WordEditResult val2 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text2, aModel.CommonString);
+                            WordEditResult val2 = WordEditHelper.WordEditCommon(aSource.Text2, aModel.CommonString);
                             if (!val2.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text2 = val2.NewValue;
+                            aSource.Text2 = val2.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text3):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text3))
+                                && string.IsNullOrEmpty(aSource.Text3))
                             {
                                 continue;
                             }
-                            WordEditResult val3 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text3, aModel.CommonString);
+                            WordEditResult val3 = WordEditHelper.WordEditCommon(aSource.Text3, aModel.CommonString);
                             if (!val3.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text3 = val3.NewValue;
+                            aSource.Text3 = val3.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text4):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text4))
+                                && string.IsNullOrEmpty(aSource.Text4))
                             {
                                 continue;
                             }
-                            WordEditResult val4 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text4, aModel.CommonString);
+                            WordEditResult val4 = WordEditHelper.WordEditCommon(aSource.Text4, aModel.CommonString);
                             if (!val4.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text4 = val4.NewValue;
+                            aSource.Text4 = val4.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text5):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text5))
+                                && string.IsNullOrEmpty(aSource.Text5))
                             {
                                 continue;
                             }
-                            WordEditResult val5 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text5, aModel.CommonString);
+                            WordEditResult val5 = WordEditHelper.WordEditCommon(aSource.Text5, aModel.CommonString);
                             if (!val5.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text5 = val5.NewValue;
+                            aSource.Text5 = val5.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text6):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text6))
+                                && string.IsNullOrEmpty(aSource.Text6))
                             {
                                 continue;
                             }
-                            WordEditResult val6 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text6, aModel.CommonString);
+                            WordEditResult val6 = WordEditHelper.WordEditCommon(aSource.Text6, aModel.CommonString);
                             if (!val6.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text6 = val6.NewValue;
+                            aSource.Text6 = val6.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text7):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text7))
+                                && string.IsNullOrEmpty(aSource.Text7))
                             {
                                 continue;
                             }
-                            WordEditResult val7 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text7, aModel.CommonString);
+                            WordEditResult val7 = WordEditHelper.WordEditCommon(aSource.Text7, aModel.CommonString);
                             if (!val7.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text7 = val7.NewValue;
+                            aSource.Text7 = val7.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text8):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text8))
+                                && string.IsNullOrEmpty(aSource.Text8))
                             {
                                 continue;
                             }
-                            WordEditResult val8 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text8, aModel.CommonString);
+                            WordEditResult val8 = WordEditHelper.WordEditCommon(aSource.Text8, aModel.CommonString);
                             if (!val8.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text8 = val8.NewValue;
+                            aSource.Text8 = val8.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text9):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text9))
+                                && string.IsNullOrEmpty(aSource.Text9))
                             {
                                 continue;
                             }
-                            WordEditResult val9 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text9, aModel.CommonString);
+                            WordEditResult val9 = WordEditHelper.WordEditCommon(aSource.Text9, aModel.CommonString);
                             if (!val9.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text9 = val9.NewValue;
+                            aSource.Text9 = val9.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Text10):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Text10))
+                                && string.IsNullOrEmpty(aSource.Text10))
                             {
                                 continue;
                             }
-                            WordEditResult val10 = WordEditHelper.WordEditCommon(((MPCShortSublinks)aSource).Text10, aModel.CommonString);
+                            WordEditResult val10 = WordEditHelper.WordEditCommon(aSource.Text10, aModel.CommonString);
                             if (!val10.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Text10 = val10.NewValue;
+                            aSource.Text10 = val10.NewValue;
                             result = true;
                             break;
                         // Link columns go through the HTTP-aware helper rather than the plain text
                         // one.
                         case nameof(JW_PCShortSublinks.Url1):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url1))
+                                && string.IsNullOrEmpty(aSource.Url1))
                             {
                                 continue;
                             }
-                            WordEditResult val11 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url1, aModel.CommonString);
+                            WordEditResult val11 = WordEditHelper.WordEditCommonHttp(aSource.Url1, aModel.CommonString);
                             if (!val11.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url1 = val11.NewValue;
+                            aSource.Url1 = val11.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url2):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url2))
+                                && string.IsNullOrEmpty(aSource.Url2))
                             {
                                 continue;
                             }
-                            WordEditResult val12 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url2, aModel.CommonString);
+                            WordEditResult val12 = WordEditHelper.WordEditCommonHttp(aSource.Url2, aModel.CommonString);
                             if (!val12.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url2 = val12.NewValue;
+                            aSource.Url2 = val12.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url3):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url3))
+                                && string.IsNullOrEmpty(aSource.Url3))
                             {
                                 continue;
                             }
-                            WordEditResult val13 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url3, aModel.CommonString);
+                            WordEditResult val13 = WordEditHelper.WordEditCommonHttp(aSource.Url3, aModel.CommonString);
                             if (!val13.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url3 = val13.NewValue;
+                            aSource.Url3 = val13.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url4):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url4))
+                                && string.IsNullOrEmpty(aSource.Url4))
                             {
                                 continue;
                             }
-                            WordEditResult val14 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url4, aModel.CommonString);
+                            WordEditResult val14 = WordEditHelper.WordEditCommonHttp(aSource.Url4, aModel.CommonString);
                             if (!val14.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url4 = val14.NewValue;
+                            aSource.Url4 = val14.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url5):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url5))
+                                && string.IsNullOrEmpty(aSource.Url5))
                             {
                                 continue;
                             }
-                            WordEditResult val15 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url5, aModel.CommonString);
+                            WordEditResult val15 = WordEditHelper.WordEditCommonHttp(aSource.Url5, aModel.CommonString);
                             if (!val15.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url5 = val15.NewValue;
+                            aSource.Url5 = val15.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url6):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url6))
+                                && string.IsNullOrEmpty(aSource.Url6))
                             {
                                 continue;
                             }
-                            WordEditResult val16 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url6, aModel.CommonString);
+                            WordEditResult val16 = WordEditHelper.WordEditCommonHttp(aSource.Url6, aModel.CommonString);
                             if (!val16.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url6 = val16.NewValue;
+                            aSource.Url6 = val16.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url7):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url7))
+                                && string.IsNullOrEmpty(aSource.Url7))
                             {
                                 continue;
                             }
-                            WordEditResult val17 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url7, aModel.CommonString);
+                            WordEditResult val17 = WordEditHelper.WordEditCommonHttp(aSource.Url7, aModel.CommonString);
                             if (!val17.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url7 = val17.NewValue;
+                            aSource.Url7 = val17.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url8):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url8))
+                                && string.IsNullOrEmpty(aSource.Url8))
                             {
                                 continue;
                             }
-                            WordEditResult val18 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url8, aModel.CommonString);
+                            WordEditResult val18 = WordEditHelper.WordEditCommonHttp(aSource.Url8, aModel.CommonString);
                             if (!val18.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url8 = val18.NewValue;
+                            aSource.Url8 = val18.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url9):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url9))
+                                && string.IsNullOrEmpty(aSource.Url9))
                             {
                                 continue;
                             }
-                            WordEditResult val19 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url9, aModel.CommonString);
+                            WordEditResult val19 = WordEditHelper.WordEditCommonHttp(aSource.Url9, aModel.CommonString);
                             if (!val19.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url9 = val19.NewValue;
+                            aSource.Url9 = val19.NewValue;
                             result = true;
                             break;
                         case nameof(JW_PCShortSublinks.Url10):
                             if (aModel.IsSkipNull
-                                && string.IsNullOrEmpty(((MPCShortSublinks)aSource).Url10))
+                                && string.IsNullOrEmpty(aSource.Url10))
                             {
                                 continue;
                             }
-                            WordEditResult val20 = WordEditHelper.WordEditCommonHttp(((MPCShortSublinks)aSource).Url10, aModel.CommonString);
+                            WordEditResult val20 = WordEditHelper.WordEditCommonHttp(aSource.Url10, aModel.CommonString);
                             if (!val20.Result)
                             {
                                 continue;
                             }
-                            ((MPCShortSublinks)aSource).Url10 = val20.NewValue;
+                            aSource.Url10 = val20.NewValue;
                             result = true;
                             break;
                     }
@@ -429,7 +429,7 @@ namespace Editor.BLL.EditorDB
                             }
                             // Progress is the number of processed records over the total. For
                             // example, the 3rd of 40 records reports 0.075.
-                            aComm.Complate(((double)(++_TaskCurrentCount) / (double)_TaskTotalCount), null, string.Concat(StringTable.StringTable.GetString(30498), (_TaskCurrentCount).ToString(), StringTable.StringTable.GetString(17138), (_TaskTotalCount).ToString()));
+                            aComm.Complate((++_TaskCurrentCount / (double)_TaskTotalCount), null, string.Concat(StringTable.StringTable.GetString(30498), (_TaskCurrentCount).ToString(), StringTable.StringTable.GetString(17138), (_TaskTotalCount).ToString()));
                         }
                     }
                     catch (Exception ex)
@@ -500,7 +500,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val11 = URLEditHelper.URLEditHttp(aSource.Url1, aModel);
                             if (val11.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url1 = val11.NewValue;
+                                aSource.Url1 = val11.NewValue;
                                 result = true;
                             }
                             break;
@@ -508,7 +508,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val12 = URLEditHelper.URLEditHttp(aSource.Url2, aModel);
                             if (val12.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url2 = val12.NewValue;
+                                aSource.Url2 = val12.NewValue;
                                 result = true;
                             }
                             break;
@@ -516,7 +516,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val13 = URLEditHelper.URLEditHttp(aSource.Url3, aModel);
                             if (val13.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url3 = val13.NewValue;
+                                aSource.Url3 = val13.NewValue;
                                 result = true;
                             }
                             break;
@@ -524,7 +524,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val14 = URLEditHelper.URLEditHttp(aSource.Url4, aModel);
                             if (val14.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url4 = val14.NewValue;
+                                aSource.Url4 = val14.NewValue;
                                 result = true;
                             }
                             break;
@@ -532,7 +532,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val15 = URLEditHelper.URLEditHttp(aSource.Url5, aModel);
                             if (val15.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url5 = val15.NewValue;
+                                aSource.Url5 = val15.NewValue;
                                 result = true;
                             }
                             break;
@@ -540,7 +540,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val16 = URLEditHelper.URLEditHttp(aSource.Url6, aModel);
                             if (val16.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url6 = val16.NewValue;
+                                aSource.Url6 = val16.NewValue;
                                 result = true;
                             }
                             break;
@@ -548,7 +548,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val17 = URLEditHelper.URLEditHttp(aSource.Url7, aModel);
                             if (val17.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url7 = val17.NewValue;
+                                aSource.Url7 = val17.NewValue;
                                 result = true;
                             }
                             break;
@@ -556,7 +556,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val18 = URLEditHelper.URLEditHttp(aSource.Url8, aModel);
                             if (val18.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url8 = val18.NewValue;
+                                aSource.Url8 = val18.NewValue;
                                 result = true;
                             }
                             break;
@@ -564,7 +564,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val19 = URLEditHelper.URLEditHttp(aSource.Url9, aModel);
                             if (val19.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url9 = val19.NewValue;
+                                aSource.Url9 = val19.NewValue;
                                 result = true;
                             }
                             break;
@@ -572,7 +572,7 @@ namespace Editor.BLL.EditorDB
                             URLEditResult val20 = URLEditHelper.URLEditHttp(aSource.Url10, aModel);
                             if (val20.Result)
                             {
-                                ((MPCShortSublinks)aSource).Url10 = val20.NewValue;
+                                aSource.Url10 = val20.NewValue;
                                 result = true;
                             }
                             break;

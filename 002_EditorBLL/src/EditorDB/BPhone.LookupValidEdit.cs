@@ -160,7 +160,7 @@ namespace Editor.BLL.EditorDB
                     // The null arguments leave the query with no sorting and no grouping, so when
                     // several rows match, which one comes back is up to the database.
                     DbCommand _Command = phoneDal.GetSelectCommand(_DBHelper.Conn, _Wheres4, null, null, _Columns2.ToArray());
-                    using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
+                    using (DbDataReader _DataReader = phoneDal.ExecuteReader(_Command))
                     {
                         if (null != _DataReader)
                         {
@@ -388,7 +388,7 @@ namespace Editor.BLL.EditorDB
                 {
                     // Selects the phones whose GroupUUID equals the given group id.
                     DbCommand _Command = phoneDal.GetSelectCommand(aConn, new List<SqlWhere> { phoneDal.GetWhereEqual(ESqlConnectionSign.And, JW_Phone.GroupUUID, aUuid) }, null, null);
-                    using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
+                    using (DbDataReader _DataReader = phoneDal.ExecuteReader(_Command))
                     {
                         if (null != _DataReader)
                         {
@@ -437,7 +437,7 @@ namespace Editor.BLL.EditorDB
                                         _TypeFlag != EPhoneTypeFlags.excludePhone)
                                     {
                                         DbCommand _ParentCommand = Factory.DalFactory.EditorDB.Group.GetSelectCommand(aConn, new List<SqlWhere> { Factory.DalFactory.EditorDB.Group.GetWhereEqual(ESqlConnectionSign.And, JW_Group.UUID, _PhoneModel.GroupUUID) }, null, null);
-                                        using (DbDataReader _ParentUpdator = (Factory.DalFactory.EditorDB.Group as Editor.DalInterface.Basic.IBasic).ExecuteReader(_ParentCommand))
+                                        using (DbDataReader _ParentUpdator = Factory.DalFactory.EditorDB.Group.ExecuteReader(_ParentCommand))
                                         {
                                             if (null != _ParentUpdator)
                                             {
@@ -583,7 +583,7 @@ namespace Editor.BLL.EditorDB
                     };
 
                     DbCommand _Command = phoneDal.GetSelectCommand(aConn, _Wheres, null, null, _Columns);
-                    using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
+                    using (DbDataReader _DataReader = phoneDal.ExecuteReader(_Command))
                     {
                         if (null != _DataReader)
                         {
@@ -678,7 +678,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     DbCommand _Command = GetSelectCommand(_DBHelper.Conn, aSplit, _SelectColumns);
-                    using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
+                    using (DbDataReader _DataReader = phoneDal.ExecuteReader(_Command))
                     {
                         if (null != _DataReader)
                         {
@@ -822,7 +822,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     DbCommand _Command = GetSelectCommand(_DBHelper.Conn, aSplit, _SelectColumns);
-                    using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
+                    using (DbDataReader _DataReader = phoneDal.ExecuteReader(_Command))
                     {
                         if (null != _DataReader)
                         {
@@ -944,7 +944,7 @@ namespace Editor.BLL.EditorDB
 
                     // Selects the parent groups by id, in chunks.
                     DbCommand _GroupCommand = Factory.DalFactory.EditorDB.Group.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere> { Factory.DalFactory.EditorDB.Group.GetWhereContain(ESqlConnectionSign.And, JW_Group.UUID, aSplit) }, null, null, _ParentSelectColumns);
-                    using (DbDataReader _DataReader = (Factory.DalFactory.EditorDB.Group as Editor.DalInterface.Basic.IBasic).ExecuteReader(_GroupCommand))
+                    using (DbDataReader _DataReader = Factory.DalFactory.EditorDB.Group.ExecuteReader(_GroupCommand))
                     {
                         if (null != _DataReader)
                         {
@@ -1072,7 +1072,7 @@ namespace Editor.BLL.EditorDB
                     }
 
                     DbCommand _Command = GetSelectCommand(_DBHelper.Conn, aSplit, _SelectColumns);
-                    using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_Command))
+                    using (DbDataReader _DataReader = phoneDal.ExecuteReader(_Command))
                     {
                         if (null != _DataReader)
                         {
@@ -1186,7 +1186,7 @@ namespace Editor.BLL.EditorDB
                 // setting a new UUID parameter.
                 DbCommand _RestoreCommand = phoneDal.GetRestoreCommand(aConn, 0);
                 DbCommand _DeleteCommand = phoneDal.GetDeleteCommand(aConn, 0);
-                using (DbDataReader _DataReader = (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteReader(_QueryCommand))
+                using (DbDataReader _DataReader = phoneDal.ExecuteReader(_QueryCommand))
                 {
                     if (null != _DataReader)
                     {
@@ -1205,13 +1205,13 @@ namespace Editor.BLL.EditorDB
                             if (_Model.Tag == ETagType.Add)
                             {
                                 aGridAgent.Delete(EDataType.Phone, _Model.UUID);
-                                (phoneDal as Editor.DalInterface.Basic.IBasic).SetParameter(_DeleteCommand, JW_Phone.UUID, _Model.UUID);
-                                (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteNonQuery(_DeleteCommand);
+                                phoneDal.SetParameter(_DeleteCommand, JW_Phone.UUID, _Model.UUID);
+                                phoneDal.ExecuteNonQuery(_DeleteCommand);
                             }
                             else
                             {
-                                (phoneDal as Editor.DalInterface.Basic.IBasic).SetParameter(_RestoreCommand, JW_Phone.UUID, _Model.UUID);
-                                (phoneDal as Editor.DalInterface.Basic.IBasic).ExecuteNonQuery(_RestoreCommand);
+                                phoneDal.SetParameter(_RestoreCommand, JW_Phone.UUID, _Model.UUID);
+                                phoneDal.ExecuteNonQuery(_RestoreCommand);
                             }
 
 

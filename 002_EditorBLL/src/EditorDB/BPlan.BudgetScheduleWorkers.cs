@@ -47,7 +47,7 @@ namespace Editor.BLL.EditorDB
                     DbCommand updateComm = PlanDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand defaultTagComm = PlanDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
                     // 查找记录
-                    using (DbDataReader oReader = ((IBasic)PlanDal).ExecuteReader(selectComm))
+                    using (DbDataReader oReader = PlanDal.ExecuteReader(selectComm))
                     {
                         if (oReader != null)
                         {
@@ -97,14 +97,14 @@ namespace Editor.BLL.EditorDB
                                 modelExist.LastUpdateTime = _UpdateTime;
 
                                 // 执行修改
-                                ((IBasic)PlanDal).SetParameter(updateComm, JW_Plan.UUID, modelExist.UUID);
+                                PlanDal.SetParameter(updateComm, JW_Plan.UUID, modelExist.UUID);
                                 PlanDal.SetParameter(updateComm, modelExist, _UpdateColumns);
-                                ((IBasic)PlanDal).ExecuteNonQuery(updateComm);
+                                PlanDal.ExecuteNonQuery(updateComm);
                                 // The default tag is written only when tag checking is enabled.
                                 if (Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)PlanDal).SetParameter(defaultTagComm, JW_Plan.UUID, modelExist.UUID);
-                                    ((IBasic)PlanDal).ExecuteNonQuery(defaultTagComm);
+                                    PlanDal.SetParameter(defaultTagComm, JW_Plan.UUID, modelExist.UUID);
+                                    PlanDal.ExecuteNonQuery(defaultTagComm);
                                 }
                                 // The tree marks each plan as edited only after its update has
                                 // run.
@@ -196,7 +196,7 @@ namespace Editor.BLL.EditorDB
                     DbCommand updateComm = PlanDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand defaultTagComm = PlanDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
                     // 查找记录
-                    using (DbDataReader oReader = ((IBasic)PlanDal).ExecuteReader(selectComm))
+                    using (DbDataReader oReader = PlanDal.ExecuteReader(selectComm))
                     {
                         if (oReader != null)
                         {
@@ -375,17 +375,17 @@ namespace Editor.BLL.EditorDB
                                 modelExist.LastUpdateTime = _UpdateTime;
 
                                 // 执行修改
-                                ((IBasic)PlanDal).SetParameter(updateComm, JW_Plan.UUID, modelExist.UUID);
+                                PlanDal.SetParameter(updateComm, JW_Plan.UUID, modelExist.UUID);
                                 PlanDal.SetParameter(updateComm, modelExist, _UpdateColumns);
 
-                                ((IBasic)PlanDal).ExecuteNonQuery(updateComm);
+                                PlanDal.ExecuteNonQuery(updateComm);
                                 // The default-tag command runs only when tag checking is enabled
                                 // (IgnoreTagCheck is 0), and always after the main update for the
                                 // same UUID.
                                 if (Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)PlanDal).SetParameter(defaultTagComm, JW_Plan.UUID, modelExist.UUID);
-                                    ((IBasic)PlanDal).ExecuteNonQuery(defaultTagComm);
+                                    PlanDal.SetParameter(defaultTagComm, JW_Plan.UUID, modelExist.UUID);
+                                    PlanDal.ExecuteNonQuery(defaultTagComm);
                                 }
                                 Context._TreeStatus.Add(Domain.CommEnum.EDataType.Plan, modelExist.UUID);  //树添加编辑状态
 
@@ -524,7 +524,7 @@ namespace Editor.BLL.EditorDB
                     DbCommand updateComm = PlanDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand defaultTagComm = PlanDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
                     // 查找记录
-                    using (DbDataReader oReader = ((IBasic)PlanDal).ExecuteReader(selectComm))
+                    using (DbDataReader oReader = PlanDal.ExecuteReader(selectComm))
                     {
                         if (oReader != null)
                         {
@@ -574,13 +574,13 @@ namespace Editor.BLL.EditorDB
                                 modelExist.LastUpdateTime = _UpdateTime;
 
                                 // 执行修改
-                                ((IBasic)PlanDal).SetParameter(updateComm, JW_Plan.UUID, modelExist.UUID);
+                                PlanDal.SetParameter(updateComm, JW_Plan.UUID, modelExist.UUID);
                                 PlanDal.SetParameter(updateComm, modelExist, _UpdateColumns);
-                                ((IBasic)PlanDal).ExecuteNonQuery(updateComm);
+                                PlanDal.ExecuteNonQuery(updateComm);
                                 if (Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)PlanDal).SetParameter(defaultTagComm, JW_Plan.UUID, modelExist.UUID);
-                                    ((IBasic)PlanDal).ExecuteNonQuery(defaultTagComm);
+                                    PlanDal.SetParameter(defaultTagComm, JW_Plan.UUID, modelExist.UUID);
+                                    PlanDal.ExecuteNonQuery(defaultTagComm);
                                 }
                                 Context._TreeStatus.Add(Domain.CommEnum.EDataType.Plan, modelExist.UUID);  //树添加编辑状态
 

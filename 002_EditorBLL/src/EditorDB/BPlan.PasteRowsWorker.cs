@@ -41,7 +41,7 @@ namespace Editor.BLL.EditorDB
                     SqlWhere iWhere = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     iWhereList.Add(iWhere);
                     DbCommand iCmd = BPlan.PlanDal.GetSelectCommand(DeleteContext._DBHelper.Conn, iWhereList, null, null, _SelectColumns);
-                    using (DbDataReader iReader = ((IBasic)BPlan.PlanDal).ExecuteReader(iCmd))
+                    using (DbDataReader iReader = BPlan.PlanDal.ExecuteReader(iCmd))
                     {
                         if (iReader != null)
                         {
@@ -64,7 +64,7 @@ namespace Editor.BLL.EditorDB
                                 // the new plan.
                                 long iNewUuid = GuidFactory.GetGuid(DeleteContext.aKey);
                                 DbCommand iCopyCmd = BPlan.PlanDal.GetCopyCommand(DeleteContext._DBHelper.Conn, iPlan.UUID, iNewUuid);
-                                ((IBasic)BPlan.PlanDal).ExecuteNonQuery(iCopyCmd);
+                                BPlan.PlanDal.ExecuteNonQuery(iCopyCmd);
                                 DeleteContext._GridAgent.Add(EDataType.Plan, -1L, iNewUuid);
                                 DeleteContext._TreeAgent.Add(EDataType.Plan, -1L, iNewUuid, 0L, iPlan.Name, EPause.enable);
                                 // A failed group paste only marks the task failed. This plan is

@@ -41,7 +41,7 @@ namespace Editor.BLL.EditorDB
 
                 DBHelper helper = new DBHelper(aKey);
                 DbCommand cmd = PlanDal.GetSelectCommand(helper.Conn, aWheres, aSorts, aGroups, aColumns);
-                using (DbDataReader dr = (PlanDal as IBasic).ExecuteReader(cmd))
+                using (DbDataReader dr = PlanDal.ExecuteReader(cmd))
                 {
                     // A null reader counts as zero rows and yields an empty list.
                     if (dr != null)
@@ -82,12 +82,12 @@ namespace Editor.BLL.EditorDB
                 // Either way, only plans whose UUID is in the list are returned.
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs[0]);
+                    SqlWhere aWhere = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs[0]);
                     wheres.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs);
+                    SqlWhere aWhere = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs);
                     wheres.Add(aWhere);
                 }
                 // The inner overload logs its own errors and returns null. This catch only covers
@@ -114,12 +114,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 if (aIDs.Count == 1)
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, JW_Plan.ID, aIDs[0]);
+                    SqlWhere aWhere = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.ID, aIDs[0]);
                     wheres.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, JW_Plan.ID, aIDs);
+                    SqlWhere aWhere = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.ID, aIDs);
                     wheres.Add(aWhere);
                 }
                 List<long> ms = new List<long>();
@@ -129,7 +129,7 @@ namespace Editor.BLL.EditorDB
                 DbCommand cmd = PlanDal.GetSelectCommand(helper.Conn, wheres, null, null,
                     new SqlColumn() { ColumnName = JW_Plan.UUID, TableName = JW_Plan.TableName }
                     );
-                using (DbDataReader dr = (PlanDal as IBasic).ExecuteReader(cmd))
+                using (DbDataReader dr = PlanDal.ExecuteReader(cmd))
                 {
                     if (dr != null)
                     {
@@ -168,7 +168,7 @@ namespace Editor.BLL.EditorDB
 
                 DBHelper helper = new DBHelper(aKey);
                 DbCommand cmd = PlanDal.GetSelectUnionCommand(helper.Conn, aWheres, aSorts, aGroups, aColumns);
-                using (DbDataReader dr = (PlanDal as IBasic).ExecuteReader(cmd))
+                using (DbDataReader dr = PlanDal.ExecuteReader(cmd))
                 {
                     if (dr != null)
                     {
@@ -202,12 +202,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs[0]);
+                    SqlWhere aWhere = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs[0]);
                     wheres.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs);
+                    SqlWhere aWhere = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs);
                     wheres.Add(aWhere);
                 }
                 return GetListUnion(aKey, wheres, null, null, aColumns);
@@ -236,7 +236,7 @@ namespace Editor.BLL.EditorDB
                 // The filter must not be null because its dates and device type are read here. A
                 // null filter lands in the catch and the method returns null, not an empty list.
                 DbCommand cmd = PlanDal.GetSelectFullCommand(helper.Conn, aRecordReportFilter.StartDate, aRecordReportFilter.EndDate, aRecordReportFilter.DeviceType, aWheres, aSorts, aGroups, aColumns);
-                using (DbDataReader dr = (PlanDal as IBasic).ExecuteReader(cmd))
+                using (DbDataReader dr = PlanDal.ExecuteReader(cmd))
                 {
                     if (dr != null)
                     {
@@ -306,12 +306,12 @@ namespace Editor.BLL.EditorDB
                 List<SqlWhere> wheres = new List<SqlWhere>();
                 if (aUUIDs.Count == 1)
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs[0]);
+                    SqlWhere aWhere = PlanDal.GetWhereEqual(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs[0]);
                     wheres.Add(aWhere);
                 }
                 else
                 {
-                    SqlWhere aWhere = (PlanDal as IBasic).GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs);
+                    SqlWhere aWhere = PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, aUUIDs);
                     wheres.Add(aWhere);
                 }
                 return GetListFull(aKey, wheres, aRecordReportFilter, null, null, aColumns);

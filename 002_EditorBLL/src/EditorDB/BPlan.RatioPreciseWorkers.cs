@@ -41,7 +41,7 @@ namespace Editor.BLL.EditorDB
                     SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _Wheres.Add(_WhereUuid);
                     //执行查询
-                    DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(Context._DBHelper.Conn, _Wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+                    DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(Context._DBHelper.Conn, _Wheres, null, null, _SelectColumns);
                     //生成修改对象
                     DbCommand updateCommand = BPlan.PlanDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
                     // The select, update and default-tag commands are built once with placeholder
@@ -51,7 +51,7 @@ namespace Editor.BLL.EditorDB
 
                     // Updates run on the same connection while this reader is still open, so the
                     // provider has to allow a command to execute while a reader is active.
-                    using (DbDataReader reader = ((IBasic)BPlan.PlanDal).ExecuteReader(selectCommand))
+                    using (DbDataReader reader = BPlan.PlanDal.ExecuteReader(selectCommand))
                     {
                         if (reader != null)
                         {
@@ -115,17 +115,17 @@ namespace Editor.BLL.EditorDB
                                 // all of them show one edit time.
                                 _Model.LastUpdateTime = _UpdateTime;
                                 //修改数据
-                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
+                                BPlan.PlanDal.SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
                                 // The UUID parameter is set first and then the value columns; the
                                 // update touches only the columns listed in _UpdateColumns.
                                 BPlan.PlanDal.SetParameter(updateCommand, _Model, _UpdateColumns);
-                                ((IBasic)BPlan.PlanDal).ExecuteNonQuery(updateCommand);
+                                BPlan.PlanDal.ExecuteNonQuery(updateCommand);
 
                                 //重新读取状态(节点状态为已标记)
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
-                                    ((IBasic)BPlan.PlanDal).ExecuteNonQuery(defaultCommand);
+                                    BPlan.PlanDal.SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
+                                    BPlan.PlanDal.ExecuteNonQuery(defaultCommand);
                                 }
                                 // Records the plan as edited so the tree can show its changed
                                 // state once the batch ends.
@@ -209,12 +209,12 @@ namespace Editor.BLL.EditorDB
                     SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _Wheres.Add(_WhereUuid);
                     //执行查询
-                    DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(PreciseState._DBHelper.Conn, _Wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+                    DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(PreciseState._DBHelper.Conn, _Wheres, null, null, _SelectColumns);
                     //生成修改对象
                     DbCommand updateCommand = BPlan.PlanDal.GetUpdateCommand(PreciseState._DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand defaultCommand = BPlan.PlanDal.GetDefaultTagCommand(PreciseState._DBHelper.Conn, 0);
 
-                    using (DbDataReader reader = ((IBasic)BPlan.PlanDal).ExecuteReader(selectCommand))
+                    using (DbDataReader reader = BPlan.PlanDal.ExecuteReader(selectCommand))
                     {
                         if (reader != null)
                         {
@@ -236,15 +236,15 @@ namespace Editor.BLL.EditorDB
                                 _Model.Precise = PreciseState.aData;
                                 _Model.LastUpdateTime = _UpdateTime;
                                 //修改数据
-                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
+                                BPlan.PlanDal.SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
                                 BPlan.PlanDal.SetParameter(updateCommand, _Model, _UpdateColumns);
-                                ((IBasic)BPlan.PlanDal).ExecuteNonQuery(updateCommand);
+                                BPlan.PlanDal.ExecuteNonQuery(updateCommand);
 
                                 //重新读取状态(节点状态为已标记)
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
-                                    ((IBasic)BPlan.PlanDal).ExecuteNonQuery(defaultCommand);
+                                    BPlan.PlanDal.SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
+                                    BPlan.PlanDal.ExecuteNonQuery(defaultCommand);
                                 }
                                 PreciseState._TreeStatus.Add(EDataType.Plan, _Model.UUID);
 
@@ -304,12 +304,12 @@ namespace Editor.BLL.EditorDB
                     SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _Wheres.Add(_WhereUuid);
                     //执行查询
-                    DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(PauseState._DBHelper.Conn, _Wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+                    DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(PauseState._DBHelper.Conn, _Wheres, null, null, _SelectColumns);
                     //生成修改对象
                     DbCommand updateCommand = BPlan.PlanDal.GetUpdateCommand(PauseState._DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand defaultCommand = BPlan.PlanDal.GetDefaultTagCommand(PauseState._DBHelper.Conn, 0);
 
-                    using (DbDataReader reader = ((IBasic)BPlan.PlanDal).ExecuteReader(selectCommand))
+                    using (DbDataReader reader = BPlan.PlanDal.ExecuteReader(selectCommand))
                     {
                         if (reader != null)
                         {
@@ -331,15 +331,15 @@ namespace Editor.BLL.EditorDB
                                 _Model.Pause = PauseState.aData;
                                 _Model.LastUpdateTime = _UpdateTime;
                                 //修改数据
-                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
+                                BPlan.PlanDal.SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
                                 BPlan.PlanDal.SetParameter(updateCommand, _Model, _UpdateColumns);
-                                ((IBasic)BPlan.PlanDal).ExecuteNonQuery(updateCommand);
+                                BPlan.PlanDal.ExecuteNonQuery(updateCommand);
 
                                 //重新读取状态(节点状态为已标记)
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
-                                    ((IBasic)BPlan.PlanDal).ExecuteNonQuery(defaultCommand);
+                                    BPlan.PlanDal.SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
+                                    BPlan.PlanDal.ExecuteNonQuery(defaultCommand);
                                 }
                                 //重载暂停节点
                                 PauseState._TreeAgent.UpdatePause(_Model.UUID, _Model.Pause);
@@ -403,12 +403,12 @@ namespace Editor.BLL.EditorDB
                     SqlWhere _WhereUuid = BPlan.PlanDal.GetWhereContain(ESqlConnectionSign.And, JW_Plan.UUID, taskUuid);
                     _Wheres.Add(_WhereUuid);
                     //执行查询
-                    DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(SearchState._DBHelper.Conn, _Wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+                    DbCommand selectCommand = BPlan.PlanDal.GetSelectCommand(SearchState._DBHelper.Conn, _Wheres, null, null, _SelectColumns);
                     //生成修改对象
                     DbCommand updateCommand = BPlan.PlanDal.GetUpdateCommand(SearchState._DBHelper.Conn, 0, _UpdateColumns);
                     DbCommand defaultCommand = BPlan.PlanDal.GetDefaultTagCommand(SearchState._DBHelper.Conn, 0);
 
-                    using (DbDataReader reader = ((IBasic)BPlan.PlanDal).ExecuteReader(selectCommand))
+                    using (DbDataReader reader = BPlan.PlanDal.ExecuteReader(selectCommand))
                     { 
                         if (reader != null)
                         {
@@ -431,15 +431,15 @@ namespace Editor.BLL.EditorDB
                                 _Model.LastUpdateTime = _UpdateTime;
                                 
                                 //修改数据
-                                ((IBasic)BPlan.PlanDal).SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
+                                BPlan.PlanDal.SetParameter(updateCommand, JW_Plan.UUID, _Model.UUID);
                                 BPlan.PlanDal.SetParameter(updateCommand, _Model, _UpdateColumns);
-                                ((IBasic)BPlan.PlanDal).ExecuteNonQuery(updateCommand);
+                                BPlan.PlanDal.ExecuteNonQuery(updateCommand);
 
                                 //重新读取状态(节点状态为已标记)
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)BPlan.PlanDal).SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
-                                    ((IBasic)BPlan.PlanDal).ExecuteNonQuery(defaultCommand);
+                                    BPlan.PlanDal.SetParameter(defaultCommand, JW_Plan.UUID, _Model.UUID);
+                                    BPlan.PlanDal.ExecuteNonQuery(defaultCommand);
                                 }
                                 SearchState._TreeStatus.Add(EDataType.Plan, _Model.UUID);
 

@@ -81,7 +81,7 @@ namespace Editor.BLL.EditorDB
                         DbCommand updateCmd = PlanDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
                         DbCommand tagCmd = PlanDal.GetDefaultTagCommand(_DBHelper.Conn, 0L);
 
-                        using (DbDataReader dr = ((IBasic)PlanDal).ExecuteReader(selectCmd))
+                        using (DbDataReader dr = PlanDal.ExecuteReader(selectCmd))
                         {
                             if (dr != null)
                             {
@@ -224,18 +224,18 @@ namespace Editor.BLL.EditorDB
                                     model.Regions = strReplaceRegion;
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    ((IBasic)PlanDal).SetParameter(updateCmd, JW_Plan.UUID, model.UUID);
+                                    PlanDal.SetParameter(updateCmd, JW_Plan.UUID, model.UUID);
                                     // The values are written in the order of _UpdateColumns, so
                                     // this array and the model fields set above must stay in step.
                                     PlanDal.SetParameter(updateCmd, model, _UpdateColumns);
-                                    ((IBasic)PlanDal).ExecuteNonQuery(updateCmd);
+                                    PlanDal.ExecuteNonQuery(updateCmd);
 
                                     // The default tag command runs only when IgnoreTagCheck is 0;
                                     // any other value skips it.
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((IBasic)PlanDal).SetParameter(tagCmd, JW_Plan.UUID, model.UUID);
-                                        ((IBasic)PlanDal).ExecuteNonQuery(tagCmd);
+                                        PlanDal.SetParameter(tagCmd, JW_Plan.UUID, model.UUID);
+                                        PlanDal.ExecuteNonQuery(tagCmd);
                                     }
 
                                     //添加树状态
@@ -325,7 +325,7 @@ namespace Editor.BLL.EditorDB
                         DbCommand updateCmd = PlanDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
                         DbCommand tagCmd = PlanDal.GetDefaultTagCommand(_DBHelper.Conn, 0L);
 
-                        using (DbDataReader dr = ((IBasic)PlanDal).ExecuteReader(selectCmd))
+                        using (DbDataReader dr = PlanDal.ExecuteReader(selectCmd))
                         {
                             if (dr != null)
                             {
@@ -367,14 +367,14 @@ namespace Editor.BLL.EditorDB
                                     model.Regions = strReplaceRegion;
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    ((IBasic)PlanDal).SetParameter(updateCmd, JW_Plan.UUID, model.UUID);
+                                    PlanDal.SetParameter(updateCmd, JW_Plan.UUID, model.UUID);
                                     PlanDal.SetParameter(updateCmd, model, _UpdateColumns);
-                                    ((IBasic)PlanDal).ExecuteNonQuery(updateCmd);
+                                    PlanDal.ExecuteNonQuery(updateCmd);
 
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((IBasic)PlanDal).SetParameter(tagCmd, JW_Plan.UUID, model.UUID);
-                                        ((IBasic)PlanDal).ExecuteNonQuery(tagCmd);
+                                        PlanDal.SetParameter(tagCmd, JW_Plan.UUID, model.UUID);
+                                        PlanDal.ExecuteNonQuery(tagCmd);
                                     }
 
                                     //添加树状态
@@ -444,7 +444,7 @@ namespace Editor.BLL.EditorDB
                         DbCommand updateCmd = PlanDal.GetUpdateCommand(_DBHelper.Conn, 0L, _UpdateColumns);
                         DbCommand tagCmd = PlanDal.GetDefaultTagCommand(_DBHelper.Conn, 0L);
 
-                        using (DbDataReader dr = ((IBasic)PlanDal).ExecuteReader(selectCmd))
+                        using (DbDataReader dr = PlanDal.ExecuteReader(selectCmd))
                         {
                             if (dr != null)
                             {
@@ -500,14 +500,14 @@ namespace Editor.BLL.EditorDB
                                     model.StartDate = aData;
                                     model.LastUpdateTime = _UpdateTime;
 
-                                    ((IBasic)PlanDal).SetParameter(updateCmd, JW_Plan.UUID, model.UUID);
+                                    PlanDal.SetParameter(updateCmd, JW_Plan.UUID, model.UUID);
                                     PlanDal.SetParameter(updateCmd, model, _UpdateColumns);
-                                    ((IBasic)PlanDal).ExecuteNonQuery(updateCmd);
+                                    PlanDal.ExecuteNonQuery(updateCmd);
 
                                     if (EditorConfig.IgnoreTagCheck == 0)
                                     {
-                                        ((IBasic)PlanDal).SetParameter(tagCmd, JW_Plan.UUID, model.UUID);
-                                        ((IBasic)PlanDal).ExecuteNonQuery(tagCmd);
+                                        PlanDal.SetParameter(tagCmd, JW_Plan.UUID, model.UUID);
+                                        PlanDal.ExecuteNonQuery(tagCmd);
                                     }
 
                                     //添加树状态

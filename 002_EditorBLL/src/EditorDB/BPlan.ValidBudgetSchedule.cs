@@ -469,7 +469,7 @@ namespace Editor.BLL.EditorDB
                             {
                                 errormessage = Editor.Domain.Common.APIFailureHelper.GetFailureMessage(res.Failures);
                                 String strErrorMessage = Domain.Error.ErrorManager.GetErrorMessage(res.ResultCode);
-                                resultCode = (int)res.ResultCode;
+                                resultCode = res.ResultCode;
                                 ServiceLocator.GetLogParent().Print.Error(String.Format("Code:{0}  Message:{1}", resultCode, strErrorMessage));
                             }
                         }
@@ -485,7 +485,7 @@ namespace Editor.BLL.EditorDB
                     {
                         errormessage = Editor.Domain.Common.APIFailureHelper.GetFailureMessage(aResult.Failures);
                         String strErrorMessage = Domain.Error.ErrorManager.GetErrorMessage(aResult.ResultCode);
-                        resultCode = (int)aResult.ResultCode;
+                        resultCode = aResult.ResultCode;
                         ServiceLocator.GetLogParent().Print.Error(String.Format("Code:{0}  Message:{1}", resultCode, strErrorMessage));
                     }
                 }

@@ -38,7 +38,7 @@ namespace Editor.BLL.EditorDB
                 foreach (MPlanRpt iain in aList)
                 {
                     iRepository.SetParameter(iCmd, iain);
-                    int iRow = ((IBasic)iRepository).ExecuteNonQuery(iCmd);
+                    int iRow = iRepository.ExecuteNonQuery(iCmd);
                     iCount += iRow;
                 }
                 return iCount;
@@ -64,7 +64,7 @@ namespace Editor.BLL.EditorDB
                 foreach (MPlanRpt iain in aList)
                 {
                     iRepository.SetParameter(iCmd, iain);
-                    int iRow = ((IBasic)iRepository).ExecuteNonQuery(iCmd);
+                    int iRow = iRepository.ExecuteNonQuery(iCmd);
                     iCount += iRow;
                 }
                 return iCount;
@@ -86,7 +86,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 DbCommand iCmd = iRepository.GetDeleteCommand(aConn, aWheres);
-                return ((IBasic)iRepository).ExecuteNonQuery(iCmd);
+                return iRepository.ExecuteNonQuery(iCmd);
             }
             catch (Exception iex)
             {
@@ -110,7 +110,7 @@ namespace Editor.BLL.EditorDB
                 foreach (MPlanRpt iaVin in aValueList)
                 {
                     iRepository.SetParameter(iCmd, iaVin, aValueColumns);
-                    int iRow = ((IBasic)iRepository).ExecuteNonQuery(iCmd);
+                    int iRow = iRepository.ExecuteNonQuery(iCmd);
                     iCount += iRow;
                 }
                 return iCount;
@@ -132,8 +132,8 @@ namespace Editor.BLL.EditorDB
             try
             {
                 DbCommand iCmd = iRepository.GetUpdateCommand(aConn, aWheres, new string[] { aValueColumn });
-                ((IBasic)iRepository).SetParameter(iCmd, aValueColumn, aValue);
-                return ((IBasic)iRepository).ExecuteNonQuery(iCmd);
+                iRepository.SetParameter(iCmd, aValueColumn, aValue);
+                return iRepository.ExecuteNonQuery(iCmd);
             }
             catch (Exception iex)
             {
@@ -161,7 +161,7 @@ namespace Editor.BLL.EditorDB
 
                 List<MPlanRpt> iList = new List<MPlanRpt>();
                 DbCommand iCmd = iRepository.GetSelectCommand(aConn, iWhereList, null, null, aColumns);
-                using (DbDataReader iReader = ((IBasic)iRepository).ExecuteReader(iCmd))
+                using (DbDataReader iReader = iRepository.ExecuteReader(iCmd))
                 {
                     if (iReader != null)
                     {
@@ -202,7 +202,7 @@ namespace Editor.BLL.EditorDB
             {
                 DbCommand iCmd = iRepository.GetSelectCommand(aConn, aWheres, null, null,
                     new SqlColumn { ColumnName = "COUNT(1)" });
-                return MyConvert.ToInt(((IBasic)iRepository).ExecuteScalar(iCmd));
+                return MyConvert.ToInt(iRepository.ExecuteScalar(iCmd));
             }
             catch (Exception iex)
             {
@@ -222,7 +222,7 @@ namespace Editor.BLL.EditorDB
             {
                 List<MPlanRpt> iList = new List<MPlanRpt>();
                 DbCommand iCmd = iRepository.GetSelectCommand(aConn, aWheres, aSorts, aGroups, aColumns);
-                using (DbDataReader iReader = ((IBasic)iRepository).ExecuteReader(iCmd))
+                using (DbDataReader iReader = iRepository.ExecuteReader(iCmd))
                 {
                     if (iReader != null)
                     {
@@ -253,7 +253,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 DbCommand iCmd = iRepository.GetSelectCommand(aConn, aWheres, aSorts, aGroups, aColumns);
-                return ((IBasic)iRepository).ExecuteScalar(iCmd);
+                return iRepository.ExecuteScalar(iCmd);
             }
             catch (Exception iex)
             {
@@ -273,7 +273,7 @@ namespace Editor.BLL.EditorDB
             try
             {
                 DbCommand iCmd = iRepository.GetSelectCommand(aConn, aWheres, aSorts, aGroups, aColumns);
-                using (DbDataReader iReader = ((IBasic)iRepository).ExecuteReader(iCmd))
+                using (DbDataReader iReader = iRepository.ExecuteReader(iCmd))
                 {
                     if (iReader != null)
                     {
@@ -295,7 +295,7 @@ namespace Editor.BLL.EditorDB
         {
             try
             {
-                using (DbDataReader iReader = ((IBasic)iRepository).ExecuteReader(_Comm))
+                using (DbDataReader iReader = iRepository.ExecuteReader(_Comm))
                 {
                     if (iReader != null)
                     {

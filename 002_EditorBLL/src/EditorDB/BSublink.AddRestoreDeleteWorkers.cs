@@ -44,7 +44,7 @@ namespace Editor.BLL.EditorDB
                     _ReaderNode._InsertComm = sublinkDal.GetInsertCommand(Context._DBHelper.Conn);
                     // Rows are handled inside the callback while the reader is still open, so each
                     // insert runs on the same connection as the group read.
-                    BGroup.GetDataReader(Context._DBHelper.Conn, ListWhereNode, (List<SqlSort>)null, (List<SqlGroup>)null, new IDbDataReaderCallBack(_ReaderNode.ProcessGroupRows), _ParentSelectColumns.ToArray());
+                    BGroup.GetDataReader(Context._DBHelper.Conn, ListWhereNode, null, null, new IDbDataReaderCallBack(_ReaderNode.ProcessGroupRows), _ParentSelectColumns.ToArray());
                 }
                 catch (Exception ex)
                 {
@@ -138,7 +138,7 @@ namespace Editor.BLL.EditorDB
                         SqlWhere w = sublinkDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         ListWhereNode.Add(w);
                     }
-                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, ListWhereNode, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, ListWhereNode, null, null, _SelectColumns);
                     // Restore and delete commands are built once with a 0 placeholder; the real
                     // UUID is set on each one before it runs.
                     DbCommand _RestoreComm = sublinkDal.GetRestoreCommand(Context._DBHelper.Conn, 0L);
@@ -223,7 +223,7 @@ namespace Editor.BLL.EditorDB
                         SqlWhere w = sublinkDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         ListWhereNode.Add(w);
                     }
-                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, ListWhereNode, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, ListWhereNode, null, null, _SelectColumns);
                     // The update command writes only _UpdateColumns, so the tag and update-time
                     // columns must be in that list for the mark to be stored.
                     DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns);
@@ -307,7 +307,7 @@ namespace Editor.BLL.EditorDB
                         SqlWhere w = sublinkDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.GetString(12488), taskUuid);
                         ListWhereNode.Add(w);
                     }
-                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, ListWhereNode, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+                    DbCommand _SelectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, ListWhereNode, null, null, _SelectColumns);
                     DbCommand _UpdateComm = sublinkDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns);
                     DbCommand _DeleteComm = sublinkDal.GetDeleteCommand(Context._DBHelper.Conn, 0L);
                     using (DbDataReader _Reader = sublinkDal.ExecuteReader(_SelectComm))

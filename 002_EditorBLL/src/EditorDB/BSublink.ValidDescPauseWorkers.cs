@@ -230,7 +230,7 @@ namespace Editor.BLL.EditorDB
                // Only _SelectColumns are read into the model, and the model is then written back
                // through _UpdateColumns. Every update column must therefore also be a selected
                // column, or it would be written with the model's default value.
-               DbCommand selectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, sqlWheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+               DbCommand selectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, sqlWheres, null, null, _SelectColumns);
                DbCommand updateComm = sublinkDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
                DbCommand updateFileComm = sublinkDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
 
@@ -383,7 +383,7 @@ namespace Editor.BLL.EditorDB
                List<SqlWhere> sqlWheres = new List<SqlWhere>();
                SqlWhere taskUuidWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.OR, "UUID", taskUuid);
                sqlWheres.Add(taskUuidWhere);
-               DbCommand selectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, sqlWheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+               DbCommand selectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, sqlWheres, null, null, _SelectColumns);
                DbCommand updateComm = sublinkDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
                DbCommand updateFileComm = sublinkDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
 
@@ -500,7 +500,7 @@ namespace Editor.BLL.EditorDB
                List<SqlWhere> sqlWheres = new List<SqlWhere>();
                SqlWhere taskUuidWhere = sublinkDal.GetWhereContain(ESqlConnectionSign.OR, "UUID", taskUuid);
                sqlWheres.Add(taskUuidWhere);
-               DbCommand selectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, sqlWheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+               DbCommand selectComm = sublinkDal.GetSelectCommand(Context._DBHelper.Conn, sqlWheres, null, null, _SelectColumns);
                DbCommand updateComm = sublinkDal.GetUpdateCommand(Context._DBHelper.Conn, 0, _UpdateColumns);
                DbCommand updateFileComm = sublinkDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0);
 

@@ -91,7 +91,7 @@ namespace Editor.BLL.EditorDB
                             DbCommand _UpdateCommand = windowsDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
                             DbCommand _DeleteCommand = windowsDal.GetDeleteCommand(_DBHelper.Conn, 0);
 
-                            using (DbDataReader dr = ((IBasic)windowsDal).ExecuteReader(_SelectCommand))
+                            using (DbDataReader dr = windowsDal.ExecuteReader(_SelectCommand))
                             {
                                 if (dr != null) while (dr.Read())
                                     {
@@ -115,7 +115,7 @@ namespace Editor.BLL.EditorDB
                                         // retagged, because the copy command reads the source row
                                         // by its UUID.
                                         DbCommand cmd = windowsDal.GetCopyCommand(_DBHelper.Conn, _UUID, CopyValues(_ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, _NewUUID));
-                                        ((IBasic)windowsDal).ExecuteNonQuery(cmd);
+                                        windowsDal.ExecuteNonQuery(cmd);
 
                                         //通知MainGrid更新
                                         _GridAgent.Add(EDataType.Windows, _ParentGroup.UUID, _NewUUID);
@@ -137,19 +137,19 @@ namespace Editor.BLL.EditorDB
                                         {//仅包含独有记录，全部删除
                                          //通知删除
                                             _GridAgent.Delete(EDataType.Windows, _Model.UUID);
-                                            ((IBasic)windowsDal).SetParameter(_DeleteCommand, JW_Windows.UUID, _Model.UUID);
-                                            ((IBasic)windowsDal).ExecuteNonQuery(_DeleteCommand);
+                                            windowsDal.SetParameter(_DeleteCommand, JW_Windows.UUID, _Model.UUID);
+                                            windowsDal.ExecuteNonQuery(_DeleteCommand);
 
                                         }
                                         else
                                         {//包含互用记录，全部修改
                                             _Model.Tag = ETagType.Delete;
                                             _Model.LastUpdateTime = DateTime.Now;
-                                            ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
+                                            windowsDal.SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
                                             // Only Tag and LastUpdateTime are written. The rest of
                                             // the source row is left as it was.
                                             windowsDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns);
-                                            ((IBasic)windowsDal).ExecuteNonQuery(_UpdateCommand);
+                                            windowsDal.ExecuteNonQuery(_UpdateCommand);
                                         }
 
                                         //原父节点设置编辑状态
@@ -187,7 +187,7 @@ namespace Editor.BLL.EditorDB
 
                                 long _NewUUID = GuidFactory.GetGuid(aKey);
                                 DbCommand cmd = windowsDal.GetCopyCommand(_DBHelper.Conn, _UUID, CopyValues(_ParentGroup.PlanUUID, _ParentGroup.PlanID, _ParentGroup.UUID, _ParentGroup.ID, _NewUUID));
-                                ((IBasic)windowsDal).ExecuteNonQuery(cmd);
+                                windowsDal.ExecuteNonQuery(cmd);
 
                                 //通知MainGrid更新
                                 _GridAgent.Add(EDataType.Windows, _ParentGroup.UUID, _NewUUID);
@@ -249,7 +249,7 @@ namespace Editor.BLL.EditorDB
                 // An empty where list selects every record. Only the UUIDs are loaded first, so
                 // the full rows can then be read batch by batch.
                 DbCommand _UUIDCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere>(), null, null, _UUIDColumns);
-                using (DbDataReader dr = ((IBasic)windowsDal).ExecuteReader(_UUIDCommand))
+                using (DbDataReader dr = windowsDal.ExecuteReader(_UUIDCommand))
                 {
                     if (dr != null) while (dr.Read())
                         {
@@ -273,7 +273,7 @@ namespace Editor.BLL.EditorDB
                         DbCommand _SelectCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, null);
                         DbCommand _UpdateCommand = windowsDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                         DbCommand _DefaultTagCommand = windowsDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
-                        using (DbDataReader dr = ((IBasic)windowsDal).ExecuteReader(_SelectCommand))
+                        using (DbDataReader dr = windowsDal.ExecuteReader(_SelectCommand))
                         {
                             if (dr != null) while (dr.Read())
                                 {
@@ -338,18 +338,18 @@ namespace Editor.BLL.EditorDB
                                         if (_Model.Tag == ETagType.Default) _Model.Tag = ETagType.Update;
                                         _Model.LastUpdateTime = _UpdateTime;
 
-                                        ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
+                                        windowsDal.SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
                                         // The Tag, LastUpdateTime, URL and LocalStatus columns
                                         // listed above are all written in a single update.
                                         windowsDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
-                                        ((IBasic)windowsDal).ExecuteNonQuery(_UpdateCommand);
+                                        windowsDal.ExecuteNonQuery(_UpdateCommand);
 
                                         // When IgnoreTagCheck is 0, the default-tag command also
                                         // runs for the row after the update.
                                         if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                         {//目录结构变化
-                                            ((IBasic)windowsDal).SetParameter(_DefaultTagCommand, JW_Windows.UUID, _Model.UUID);
-                                            ((IBasic)windowsDal).ExecuteNonQuery(_DefaultTagCommand);
+                                            windowsDal.SetParameter(_DefaultTagCommand, JW_Windows.UUID, _Model.UUID);
+                                            windowsDal.ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         //TreeView状态
                                         _TreeStatus.Add(EDataType.Windows, _Model.GroupUUID);
@@ -409,7 +409,7 @@ namespace Editor.BLL.EditorDB
                 List<long> _UUIDS = new List<long>();
                 SqlColumn[] _UUIDColumns = new SqlColumn[] { new SqlColumn { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName } };
                 DbCommand _UUIDCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere>(), null, null, _UUIDColumns);
-                using (DbDataReader dr = ((IBasic)windowsDal).ExecuteReader(_UUIDCommand))
+                using (DbDataReader dr = windowsDal.ExecuteReader(_UUIDCommand))
                 {
                     if (dr != null) while (dr.Read())
                         {
@@ -433,7 +433,7 @@ namespace Editor.BLL.EditorDB
                         DbCommand _SelectCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, null);
                         DbCommand _UpdateCommand = windowsDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                         DbCommand _DefaultTagCommand = windowsDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
-                        using (DbDataReader dr = ((IBasic)windowsDal).ExecuteReader(_SelectCommand))
+                        using (DbDataReader dr = windowsDal.ExecuteReader(_SelectCommand))
                         {
                             if (dr != null) while (dr.Read())
                                 {
@@ -487,14 +487,14 @@ namespace Editor.BLL.EditorDB
                                         if (_Model.Tag == ETagType.Default) _Model.Tag = ETagType.Update;
                                         _Model.LastUpdateTime = _UpdateTime;
 
-                                        ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
+                                        windowsDal.SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
                                         windowsDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
-                                        ((IBasic)windowsDal).ExecuteNonQuery(_UpdateCommand);
+                                        windowsDal.ExecuteNonQuery(_UpdateCommand);
 
                                         if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                         {//目录结构变化
-                                            ((IBasic)windowsDal).SetParameter(_DefaultTagCommand, JW_Windows.UUID, _Model.UUID);
-                                            ((IBasic)windowsDal).ExecuteNonQuery(_DefaultTagCommand);
+                                            windowsDal.SetParameter(_DefaultTagCommand, JW_Windows.UUID, _Model.UUID);
+                                            windowsDal.ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         //TreeView状态
                                         _TreeStatus.Add(EDataType.Windows, _Model.GroupUUID);
@@ -561,7 +561,7 @@ namespace Editor.BLL.EditorDB
                 List<long> _UUIDS = new List<long>();
                 SqlColumn[] _UUIDColumns = new SqlColumn[] { new SqlColumn { ColumnName = JW_Windows.UUID, TableName = JW_Windows.TableName } };
                 DbCommand _UUIDCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, new List<SqlWhere>(), null, null, _UUIDColumns);
-                using (DbDataReader dr = ((IBasic)windowsDal).ExecuteReader(_UUIDCommand))
+                using (DbDataReader dr = windowsDal.ExecuteReader(_UUIDCommand))
                 {
                     if (dr != null) while (dr.Read())
                         {
@@ -604,7 +604,7 @@ namespace Editor.BLL.EditorDB
                         DbCommand _SelectCommand = windowsDal.GetSelectCommand(_DBHelper.Conn, _Wheres, null, null, _SelectList.ToArray());
                         DbCommand _UpdateCommand = windowsDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns.ToArray());
                         DbCommand _DefaultTagCommand = windowsDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
-                        using (DbDataReader dr = ((IBasic)windowsDal).ExecuteReader(_SelectCommand))
+                        using (DbDataReader dr = windowsDal.ExecuteReader(_SelectCommand))
                         {
                             if (dr != null) while (dr.Read())
                                 {
@@ -662,16 +662,16 @@ namespace Editor.BLL.EditorDB
                                         if (_Model.Tag == ETagType.Default) _Model.Tag = ETagType.Update;
                                         _Model.LastUpdateTime = _UpdateTime;
 
-                                        ((IBasic)windowsDal).SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
+                                        windowsDal.SetParameter(_UpdateCommand, JW_Windows.UUID, _Model.UUID);
                                         // Every column the replacement may touch is written back,
                                         // whether or not its value changed.
                                         windowsDal.SetParameter(_UpdateCommand, _Model, _UpdateColumns.ToArray());
-                                        ((IBasic)windowsDal).ExecuteNonQuery(_UpdateCommand);
+                                        windowsDal.ExecuteNonQuery(_UpdateCommand);
 
                                         if (Editor.Domain.Config.EditorConfig.IgnoreTagCheck == 0)
                                         {//目录结构变化
-                                            ((IBasic)windowsDal).SetParameter(_DefaultTagCommand, JW_Windows.UUID, _Model.UUID);
-                                            ((IBasic)windowsDal).ExecuteNonQuery(_DefaultTagCommand);
+                                            windowsDal.SetParameter(_DefaultTagCommand, JW_Windows.UUID, _Model.UUID);
+                                            windowsDal.ExecuteNonQuery(_DefaultTagCommand);
                                         }
                                         //TreeView状态
                                         _TreeStatus.Add(EDataType.Windows, _Model.GroupUUID);

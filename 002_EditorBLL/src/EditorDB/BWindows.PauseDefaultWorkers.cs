@@ -32,7 +32,7 @@ namespace Editor.BLL.EditorDB
                 try
                 {
                     DbCommand command = windowsDal.GetDefaultTagCommand(aConn, taskUuid);
-                    ((IBasic)windowsDal).ExecuteNonQuery(command);
+                    windowsDal.ExecuteNonQuery(command);
                 }
                 catch (Exception ex)
                 {
@@ -88,13 +88,13 @@ namespace Editor.BLL.EditorDB
                     // reaches GetWhereContain as it stands, with no check here.
                     SqlWhere where = windowsDal.GetWhereContain(ESqlConnectionSign.And, StringTable.StringTable.Get(12488), taskUuid);
                     wheres.Add(where);
-                    DbCommand selectCommand = windowsDal.GetSelectCommand(Context._DBHelper.Conn, wheres, (List<SqlSort>)null, (List<SqlGroup>)null, _SelectColumns);
+                    DbCommand selectCommand = windowsDal.GetSelectCommand(Context._DBHelper.Conn, wheres, null, null, _SelectColumns);
                     // The update and tag commands are built once with a placeholder key of 0.
                     // Inside the loop their key parameter is set again for each row, so one
                     // command object serves every row read.
                     DbCommand updateCommand = windowsDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns);
                     DbCommand tagCommand = windowsDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0L);
-                    using (DbDataReader reader = ((IBasic)windowsDal).ExecuteReader(selectCommand))
+                    using (DbDataReader reader = windowsDal.ExecuteReader(selectCommand))
                     {
                         if (reader != null)
                         {
@@ -122,16 +122,16 @@ namespace Editor.BLL.EditorDB
                                 }
                                 model.Pause = Context.aData;
                                 model.LastUpdateTime = _UpdateTime;
-                                ((IBasic)windowsDal).SetParameter(updateCommand, StringTable.StringTable.Get(12488), model.UUID);
+                                windowsDal.SetParameter(updateCommand, StringTable.StringTable.Get(12488), model.UUID);
                                 windowsDal.SetParameter(updateCommand, model, _UpdateColumns);
-                                ((IBasic)windowsDal).ExecuteNonQuery(updateCommand);
+                                windowsDal.ExecuteNonQuery(updateCommand);
                                 // The extra tag command runs only when IgnoreTagCheck is 0. Any
                                 // other value skips it, and only the Tag value in the update
                                 // itself is written.
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)windowsDal).SetParameter(tagCommand, StringTable.StringTable.Get(12488), model.UUID);
-                                    ((IBasic)windowsDal).ExecuteNonQuery(tagCommand);
+                                    windowsDal.SetParameter(tagCommand, StringTable.StringTable.Get(12488), model.UUID);
+                                    windowsDal.ExecuteNonQuery(tagCommand);
                                 }
                                 // Records the row's group so tree status can reflect the edit. The
                                 // same group may be added once per row.
@@ -200,10 +200,10 @@ namespace Editor.BLL.EditorDB
                     // _UpdateColumns. The model is then filled with null, so fields beyond the
                     // edited one come from the stored row, which the validation and write-back
                     // below rely on.
-                    DbCommand selectCommand = windowsDal.GetSelectCommand(Context._DBHelper.Conn, wheres, (List<SqlSort>)null, (List<SqlGroup>)null, (SqlColumn[])null);
+                    DbCommand selectCommand = windowsDal.GetSelectCommand(Context._DBHelper.Conn, wheres, null, null, null);
                     DbCommand updateCommand = windowsDal.GetUpdateCommand(Context._DBHelper.Conn, 0L, _UpdateColumns.ToArray());
                     DbCommand tagCommand = windowsDal.GetDefaultTagCommand(Context._DBHelper.Conn, 0L);
-                    using (DbDataReader reader = ((IBasic)windowsDal).ExecuteReader(selectCommand))
+                    using (DbDataReader reader = windowsDal.ExecuteReader(selectCommand))
                     {
                         if (reader != null)
                         {
@@ -350,13 +350,13 @@ namespace Editor.BLL.EditorDB
                                     model.Tag = ETagType.Update;
                                 }
                                 model.LastUpdateTime = _UpdateTime;
-                                ((IBasic)windowsDal).SetParameter(updateCommand, StringTable.StringTable.Get(12488), model.UUID);
+                                windowsDal.SetParameter(updateCommand, StringTable.StringTable.Get(12488), model.UUID);
                                 windowsDal.SetParameter(updateCommand, model, _UpdateColumns.ToArray());
-                                ((IBasic)windowsDal).ExecuteNonQuery(updateCommand);
+                                windowsDal.ExecuteNonQuery(updateCommand);
                                 if (EditorConfig.IgnoreTagCheck == 0)
                                 {
-                                    ((IBasic)windowsDal).SetParameter(tagCommand, StringTable.StringTable.Get(12488), model.UUID);
-                                    ((IBasic)windowsDal).ExecuteNonQuery(tagCommand);
+                                    windowsDal.SetParameter(tagCommand, StringTable.StringTable.Get(12488), model.UUID);
+                                    windowsDal.ExecuteNonQuery(tagCommand);
                                 }
                                 Context._TreeStatus.Add(EDataType.Windows, model.GroupUUID);
                                 MyTools.CountIncrement(ref _TaskCurrentCount);

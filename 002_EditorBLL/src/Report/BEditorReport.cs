@@ -813,7 +813,7 @@ namespace Editor.BLL.Report
             try
             {
                 MKeywordRpt result = new MKeywordRpt();
-                result.Click = (long)aKeywordItem.clicks;
+                result.Click = aKeywordItem.clicks;
                 result.Cost = aKeywordItem.totalCost;
                 result.Impression = aKeywordItem.views;
                 // A zero click count would divide by zero. Zero cost would give zero anyway. For
@@ -1311,7 +1311,7 @@ namespace Editor.BLL.Report
             try
             {
                 MIdeaRpt result = new MIdeaRpt();
-                result.Click = (long)aCreativeItem.clicks;
+                result.Click = aCreativeItem.clicks;
                 result.Cost = aCreativeItem.totalCost;
                 result.Impression = aCreativeItem.views;
                 if (aCreativeItem.clicks == 0 || aCreativeItem.totalCost == 0)
@@ -1736,7 +1736,7 @@ namespace Editor.BLL.Report
             {
                 MGroupRpt result = new MGroupRpt();
                 result.Impression = aGroupItem.views;
-                result.Click = (long)aGroupItem.clicks;
+                result.Click = aGroupItem.clicks;
                 result.Cost = aGroupItem.totalCost;
                 // Zero clicks gives Cpc 0 instead of a division by zero. For example, cost 30 over
                 // 12 clicks gives 2.5.
@@ -2164,7 +2164,7 @@ namespace Editor.BLL.Report
             {
                 MPlanRpt result = new MPlanRpt();
                 result.Impression = aCampaignItem.views;
-                result.Click = (long)aCampaignItem.clicks;
+                result.Click = aCampaignItem.clicks;
                 result.Cost = aCampaignItem.totalCost;
                 // Zero clicks gives Cpc 0 instead of a division by zero. For example, cost 8 over
                 // 4 clicks gives 2.
@@ -2601,7 +2601,7 @@ namespace Editor.BLL.Report
             {
                 MSublinkRpt result = new MSublinkRpt();
                 result.Impression = aSublinkItem.views;
-                result.Click = (long)aSublinkItem.clicks;
+                result.Click = aSublinkItem.clicks;
                 result.Cost = aSublinkItem.totalCost;
                 // Zero clicks gives Cpc 0 instead of a division by zero.
                 if (aSublinkItem.clicks == 0 || aSublinkItem.totalCost == 0)

@@ -277,7 +277,7 @@ namespace Editor.BLL.UpdateDB
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static Dictionary<string, IUpdateCommand> GetUpdateCommands(DBKey aDBKey)
         {
-            if ((object)aDBKey == null) throw new Exception("aDBKey错误");
+            if (aDBKey == null) throw new Exception("aDBKey错误");
             // Database types other than EditorDB and EditorReport get an empty set, so they are
             // never upgraded.
             switch (aDBKey.GetDBType())

@@ -51,7 +51,7 @@ namespace Editor.BLL.Validate
                 }
                 if (aValues == null || aValues.Count < 4)
                 {
-                    return ErrorManager.GetValidationResult((long)13005);
+                    return ErrorManager.GetValidationResult(13005);
                 }
                 List<string> allowDomains = AllowDomainFactory.GetPCAllowDomain(aKey);
 
@@ -64,7 +64,7 @@ namespace Editor.BLL.Validate
                     int byteCount = Encoding.Default.GetByteCount(title);
                     if (byteCount > 28 || byteCount < 2)
                     {
-                        result = ErrorManager.GetValidationResult((long)13001);
+                        result = ErrorManager.GetValidationResult(13001);
                         if (result.IsError)
                         {
                             result.Message = pre + result.Message;
@@ -78,7 +78,7 @@ namespace Editor.BLL.Validate
                         byteCount1 = Encoding.Default.GetByteCount(des.ToString());
                         if (byteCount1 > 12 || byteCount1 < 2)
                         {
-                            result = ErrorManager.GetValidationResult((long)13002);
+                            result = ErrorManager.GetValidationResult(13002);
                             if (result.IsError)
                             {
                                 result.Message = pre + result.Message;
@@ -90,7 +90,7 @@ namespace Editor.BLL.Validate
                     {
                         if (validateDes)
                         {
-                            result = ErrorManager.GetValidationResult((long)13002);
+                            result = ErrorManager.GetValidationResult(13002);
                             if (result.IsError)
                             {
                                 result.Message = pre + result.Message;

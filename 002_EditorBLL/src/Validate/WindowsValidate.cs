@@ -52,7 +52,7 @@ namespace Editor.BLL.Validate
                 }
                 if (aValues == null || aValues.Count < 4)
                 {
-                    return ErrorManager.GetValidationResult((long)11008);
+                    return ErrorManager.GetValidationResult(11008);
                 }
                 List<string> allowDomains = AllowDomainFactory.GetPCAllowDomain(aKey);
 
@@ -66,7 +66,7 @@ namespace Editor.BLL.Validate
                     string title = value.title ?? string.Empty;
                     if (titileDic.ContainsKey(title))
                     {
-                        result = ErrorManager.GetValidationResult((long)11006);
+                        result = ErrorManager.GetValidationResult(11006);
                         if (result.IsError)
                         {
                             result.Message = pre + result.Message;
@@ -77,7 +77,7 @@ namespace Editor.BLL.Validate
                     int byteCount = Encoding.Default.GetByteCount(title.ToString());
                     if (byteCount > 16 || byteCount < 2)
                     {
-                        result = ErrorManager.GetValidationResult((long)11001);
+                        result = ErrorManager.GetValidationResult(11001);
                         if (result.IsError)
                         {
                             result.Message = pre + result.Message;
@@ -89,7 +89,7 @@ namespace Editor.BLL.Validate
                     int byteCount1 = Encoding.Default.GetByteCount(des.ToString());
                     if (byteCount1 > 16 || byteCount1 < 2)
                     {
-                        result = ErrorManager.GetValidationResult((long)11002);
+                        result = ErrorManager.GetValidationResult(11002);
                         if (result.IsError)
                         {
                             result.Message = pre + result.Message;
@@ -100,7 +100,7 @@ namespace Editor.BLL.Validate
                     string url = value.url;
                     if (url == null || string.IsNullOrEmpty(url.Trim()))
                     {
-                        result = ErrorManager.GetValidationResult((long)11003);
+                        result = ErrorManager.GetValidationResult(11003);
                         if (result.IsError)
                         {
                             result.Message = pre + result.Message;
@@ -109,7 +109,7 @@ namespace Editor.BLL.Validate
                     }
                     if (allowDomains != null && allowDomains.Count > 0 && !MyTools.ValidateDomain(allowDomains, url))
                     {
-                        result = ErrorManager.GetValidationResult((long)11004);
+                        result = ErrorManager.GetValidationResult(11004);
                         if (result.IsError)
                         {
                             result.Message = pre + result.Message;
@@ -118,7 +118,7 @@ namespace Editor.BLL.Validate
                     }
                     if (string.IsNullOrEmpty(value.image))
                     {
-                        result = ErrorManager.GetValidationResult((long)11005);
+                        result = ErrorManager.GetValidationResult(11005);
                         if (result.IsError)
                         {
                             result.Message = pre + result.Message;

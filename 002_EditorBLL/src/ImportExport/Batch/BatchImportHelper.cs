@@ -52,7 +52,7 @@ namespace Editor.BLL.ImportExport.Batch
                     }
                     aSB.AppendLine(lineText);
                     MyTools.CountIncrement(ref lineIndex);
-                    aComm.ReportValue((double)lineIndex, (double)total, null);
+                    aComm.ReportValue(lineIndex, total, null);
                 }
 
                 if (aComm.IsCancel)

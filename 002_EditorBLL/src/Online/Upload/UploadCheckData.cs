@@ -322,7 +322,7 @@ namespace Editor.BLL.Online.Upload
                     new SqlColumn() { ColumnName  = "AdDimensionId" }
                 };
 
-                EditorBLL.BWindows.GetDataReader(taskCommand.Key, sqlWheres, (List<SqlSort>)null, (List<SqlGroup>)null, new IDbDataReaderCallBack(query.CheckWindowRows), query._SqlColumn);
+                EditorBLL.BWindows.GetDataReader(taskCommand.Key, sqlWheres, null, null, new IDbDataReaderCallBack(query.CheckWindowRows), query._SqlColumn);
             }
             catch (Exception ex)
             {
@@ -357,8 +357,8 @@ namespace Editor.BLL.Online.Upload
                 }
                 if (!flag && mWindows.RepeatStatus != 0)
                 {
-                    error.Code = (long)mWindows.RepeatStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)mWindows.RepeatStatus).Message);
+                    error.Code = mWindows.RepeatStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(mWindows.RepeatStatus).Message);
                     flag = true;
                 }
                 if (!flag && !string.IsNullOrEmpty(mWindows.LocalStatus))
@@ -487,7 +487,7 @@ namespace Editor.BLL.Online.Upload
                     new SqlColumn() { ColumnName  = "AdDimensionId" }
                 };
 
-                EditorBLL.BGuides.GetDataReader(taskCommand.Key, sqlWheres, (List<SqlSort>)null, (List<SqlGroup>)null, new IDbDataReaderCallBack(query.CheckGuideRows), query._SqlColumn);
+                EditorBLL.BGuides.GetDataReader(taskCommand.Key, sqlWheres, null, null, new IDbDataReaderCallBack(query.CheckGuideRows), query._SqlColumn);
             }
             catch (Exception ex)
             {
@@ -517,8 +517,8 @@ namespace Editor.BLL.Online.Upload
                 }
                 if (!flag && mGuides.RepeatStatus != 0)
                 {
-                    error.Code = (long)mGuides.RepeatStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)mGuides.RepeatStatus).Message);
+                    error.Code = mGuides.RepeatStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(mGuides.RepeatStatus).Message);
                     flag = true;
                 }
                 if (!flag && !string.IsNullOrEmpty(mGuides.LocalStatus))

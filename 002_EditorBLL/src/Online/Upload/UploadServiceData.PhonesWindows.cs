@@ -365,7 +365,7 @@ namespace Editor.BLL.Online.Upload
                                 // FailureItem. Its code is cast to long and its type goes into
                                 // desc.
                                 failureTemp.id = dataResult.failures[0].id;
-                                failureTemp.code = (long)dataResult.failures[0].code;
+                                failureTemp.code = dataResult.failures[0].code;
                                 failureTemp.desc = dataResult.failures[0].type;
                                 failureTemp.message = dataResult.failures[0].message;
                                 AddFailureItem(ref result, item.UUID, GetFWType(EUploadDataType.Windows), failureTemp);
@@ -599,7 +599,7 @@ namespace Editor.BLL.Online.Upload
                                 MWindows mWindows = mWindowsDict[failID];
                                 FailureItem failureItem = new FailureItem();
                                 failureItem.id = item.id;
-                                failureItem.code = (long)item.code;
+                                failureItem.code = item.code;
                                 failureItem.desc = item.type;
                                 failureItem.message = item.message;
 

@@ -691,7 +691,7 @@ namespace Editor.BLL.Online.Upload
                 // GetDataReader overload. Without the casts, a bare null could match more than one
                 // overload and fail to compile. This query uses GetDataReader, not
                 // GetDataReaderUnion as the other entity types here do.
-                Editor.BLL.EditorDB.BPlan.GetDataReader(taskCommand.Key, sqlWhereList, (List<SqlSort>)null, (List<SqlGroup>)null, EnqueuePlanRows); // 计划
+                Editor.BLL.EditorDB.BPlan.GetDataReader(taskCommand.Key, sqlWhereList, null, null, EnqueuePlanRows); // 计划
             }
             catch (Exception ex)
             {

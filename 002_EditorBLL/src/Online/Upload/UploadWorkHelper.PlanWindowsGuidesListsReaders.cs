@@ -74,7 +74,7 @@ namespace Editor.BLL.Online.Upload
                 //放到集合中
                 wh.Add(w);
                 //从本地数据库读出属于所有的数据
-                EditorDB.BPlan.GetDataReader(taskCommand.Key, wh, (List<SqlSort>)null, (List<SqlGroup>)null, new IDbDataReaderCallBack(this.ProcessPlanRows));
+                EditorDB.BPlan.GetDataReader(taskCommand.Key, wh, null, null, new IDbDataReaderCallBack(this.ProcessPlanRows));
             }
             catch (Exception ex)
             {
@@ -129,7 +129,7 @@ namespace Editor.BLL.Online.Upload
                 //放到集合中
                 wh.Add(w);
                 //从本地数据库读出属于所有的数据
-                EditorDB.BPlan.GetDataReader(taskCommand.Key, wh, (List<SqlSort>)null, (List<SqlGroup>)null, new IDbDataReaderCallBack(this.EnqueueUnionPlanRows));
+                EditorDB.BPlan.GetDataReader(taskCommand.Key, wh, null, null, new IDbDataReaderCallBack(this.EnqueueUnionPlanRows));
             }
             catch (Exception ex)
             {
