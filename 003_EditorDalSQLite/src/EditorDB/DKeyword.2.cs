@@ -70,8 +70,8 @@ namespace Editor.DalSQLite.EditorDB
             list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(2332), aPlanID));
             list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(3632), aGroupUUID));
             list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(2368), aGroupID));
-            list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(3214), (object)1));
-            list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(3770), (object)1));
+            list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(3214), 1));
+            list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(3770), 1));
             // The timestamp is taken when the command is built, not when it runs.
             list.Add(new SQLiteParameter(StringTable.SqlTextLookup.Get(1180), MyTools.CurrentDateTime()));
             DbCommand command = new SQLiteCommand {
