@@ -535,12 +535,12 @@ namespace Report.MainReport.Windows
             InsData.FileCreateTime = DateTime.Now;
             InsData.FileExtension = (byte) task.FileExtension;
             InsData.FileName = name;
-            InsData.FileStatus = (byte) 1;
+            InsData.FileStatus = 1;
             InsData.FileUuid = task.TaskUuid;
             InsData.ReportEndDate = defEnd;
             InsData.ReportStartDate = defStart;
             InsData.ReportDetails = task.ReportDetails;
-            InsData.ReportType = (int) 1; //固定为报告
+            InsData.ReportType = 1; //固定为报告
             
             if (!AddReportStatus(InsData))
             {
