@@ -392,7 +392,7 @@ internal partial class AppHelpers
 				MyLog.Log(StringTable.EncodedStrings.Get(3258) + text + StringTable.EncodedStrings.Get(3268), e);
 				// On failure this falls back to string.GetHashCode, which is not stable between
 				// runtimes or processes.
-				result = (long)text.GetHashCode();
+				result = text.GetHashCode();
 				return result;
 			}
 		}
@@ -1273,7 +1273,7 @@ internal partial class AppHelpers
 				case AppHelpers.SizeUnit.B:
 					// Byte sizes use 1024-based units. Example: 1,048,576 bytes converts to 1.0 in
 					// M.
-					result = (double)bytes;
+					result = bytes;
 					return result;
 				case AppHelpers.SizeUnit.K:
 					result = size / 1024.0;
@@ -1285,7 +1285,7 @@ internal partial class AppHelpers
 					result = size / 1024.0 / 1024.0 / 1024.0;
 					return result;
 				default:
-					result = (double)bytes;
+					result = bytes;
 					return result;
 				}
 			}
