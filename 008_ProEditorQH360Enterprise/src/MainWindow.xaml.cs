@@ -426,7 +426,7 @@ namespace Pro.EditorQH360Enterprise
                 {
                     // Login can run off the UI thread (LoadingLogin is handed to PlatLoading). The
                     // warning is therefore marshalled onto the application dispatcher.
-                    System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
+                    System.Windows.Application.Current.Dispatcher.Invoke(delegate
                     {
                         PopupWindow popupWindow = new MessageWindow();
                         popupWindow.Desc = UserManager.CurrrentUser.Mobile + "已有好互动在线，不可重复登录";
@@ -858,7 +858,7 @@ namespace Pro.EditorQH360Enterprise
         {
             try
             {
-                TrackingManager.ClickV2(EModuleCodeV2.后台, (long)1006000, "侧边导航栏：法律中心");
+                TrackingManager.ClickV2(EModuleCodeV2.后台, 1006000, "侧边导航栏：法律中心");
                 if (moduleLegal == null)
                 {
                     moduleLegal = new ModuleLegal();

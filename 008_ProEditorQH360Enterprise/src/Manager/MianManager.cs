@@ -1277,7 +1277,7 @@ namespace Pro.EditorQH360Enterprise.Manager
                         }
                         else
                         {
-                            aRptModel.RCtr = (Int64)(((double)aOnlyData.clicks / (double)aOnlyData.views) * MyTools.CtrMultiples);
+                            aRptModel.RCtr = (Int64)((aOnlyData.clicks / (double)aOnlyData.views) * MyTools.CtrMultiples);
                         }
                         // Zero clicks would divide by zero, so Cpc is forced to 0; zero cost would
                         // give 0 anyway.

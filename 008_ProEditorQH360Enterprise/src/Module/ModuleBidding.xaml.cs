@@ -210,7 +210,7 @@ namespace Pro.EditorQH360Enterprise.Module
             // back.
             if (checkResult.ResultType == LoginResultType.Success || checkResult.ResultType == LoginResultType.NonLogin)
             {
-                ResGetAccList loginInfo = checkResult.Data as ResGetAccList;
+                ResGetAccList loginInfo = checkResult.Data;
                 if (loginInfo == null || loginInfo.AccID <= 0)//没有账户
                 {
                     result.Status = ResultStaus.Failed;

@@ -299,7 +299,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                 {
                     for (int i = 0; i < aAllDatas.Count; i++)
                     {
-                        MyGridHelper.ToSetSelect((long)i);
+                        MyGridHelper.ToSetSelect(i);
                     }
                 }
                 MyGridHelper.ToBindingDataUpdate();
@@ -1700,7 +1700,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                                                                 // multiplied by MyTools.CtrMultiples and truncated
                                                                 // to long, which matches how RCtr is stored in
                                                                 // HeartbeatUpdateQH360DataReport.
-                                                                _ctr = (long)((double)_MAccountRpt.RClick / (double)_MAccountRpt.RImpression * Pro.Common.MyTools.CtrMultiples);
+                                                                _ctr = (long)(_MAccountRpt.RClick / (double)_MAccountRpt.RImpression * Pro.Common.MyTools.CtrMultiples);
                                                             }
 
                                                             string _value = "-";
@@ -2053,7 +2053,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                     {
                         // Clicks 30 and impressions 1200 give a ratio of 0.025. This is scaled by
                         // CtrMultiples and truncated, so the display code divides it back out.
-                        __model.RCtr = (long)((double)__model.RClick / (double)__model.RImpression * Pro.Common.MyTools.CtrMultiples);
+                        __model.RCtr = (long)(__model.RClick / (double)__model.RImpression * Pro.Common.MyTools.CtrMultiples);
                     }
 
                     if (__model.RClick == 0 || __model.RCost == 0)
@@ -2062,7 +2062,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                     }
                     else
                     {
-                        __model.RCpc = (double)__model.RCost / (double)__model.RClick;
+                        __model.RCpc = (double)__model.RCost / __model.RClick;
                     }
 
 
@@ -2086,7 +2086,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                     }
                     else
                     {
-                        __model.RCtrCompared = (long)((double)__model.RClickCompared / (double)__model.RImpressionCompared * Pro.Common.MyTools.CtrMultiples);
+                        __model.RCtrCompared = (long)(__model.RClickCompared / (double)__model.RImpressionCompared * Pro.Common.MyTools.CtrMultiples);
                     }
 
                     if (__model.RClickCompared == 0 || __model.RCostCompared == 0)
@@ -2095,7 +2095,7 @@ namespace Pro.EditorQH360Enterprise.Controls.Account
                     }
                     else
                     {
-                        __model.RCpcCompared = (double)__model.RCostCompared / (double)__model.RClickCompared;
+                        __model.RCpcCompared = (double)__model.RCostCompared / __model.RClickCompared;
                     }
 
                 }

@@ -448,14 +448,14 @@ namespace Pro.EditorQH360Enterprise.Module.AppStoreModule
 				long totalBytes = httpWebResponse.ContentLength;
 				InvokeHelper.Invoke(this, delegate
 				{
-					ProgressBar_DownLoad.Maximum = (double)totalBytes + (double)totalBytes * 0.1;
+					ProgressBar_DownLoad.Maximum = totalBytes + totalBytes * 0.1;
 				}, DispatcherPriority.Normal);
 				stream = httpWebResponse.GetResponseStream();
 				stream2 = new FileStream(downFileSavePath, FileMode.Create);
 				int num2 = stream.Read(array, 0, array.Length);
 				while (num2 > 0)
 				{
-					num = (long)num2 + num;
+					num = num2 + num;
 					stream2.Write(array, 0, num2);
 					SetDownProcess(num);
 					num2 = stream.Read(array, 0, array.Length);
