@@ -279,10 +279,10 @@ namespace Pro.ReportQH360Client
                 {
                     // The message box is marshalled to the dispatcher, so it can be shown
                     // whichever thread runs this logon step.
-                    Application.Current.Dispatcher.Invoke((System.Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         new MessageWindow { Desc = aUser.Mobile + "  已登录，无需重复打开!", WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen, Title = "提示", ButtonType = MessageBoxButton.OK }.ShowDialog();
-                    }));
+                    });
                     // The result carries the Exception status, so the loading dialog reports
                     // failure and the constructor exits the app.
                     return new Result<ResGetInfo>() { Status = EResutStatus.Error, Header = new ResutHeader { Falures = new ResutHeader.ResutFalure[] { new ResutHeader.ResutFalure { Mess = "该账户已被占用!" } } } };
