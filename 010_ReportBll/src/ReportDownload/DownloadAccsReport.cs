@@ -74,8 +74,8 @@ namespace Report.Bll.ReportDownload
                     {
                         MAccountRpt repModel = new MAccountRpt();
                         repModel.RDate = ty.date;
-                        repModel.RImpression = (long)ty.views;
-                        repModel.RClick = (long)ty.clicks;
+                        repModel.RImpression = ty.views;
+                        repModel.RClick = ty.clicks;
                         repModel.RCost = ty.totalCost;
                         // A zero in either count gives a CTR of 0, which also avoids dividing by
                         // zero views.
@@ -100,7 +100,7 @@ namespace Report.Bll.ReportDownload
                         {
                             // Average price per click, kept as a double: a cost of 300 over 4
                             // clicks gives 75.
-                            repModel.RCpc = (double)ty.totalCost / (double)ty.clicks;
+                            repModel.RCpc = (double)ty.totalCost / ty.clicks;
                         }
                         rlt.Add(repModel);
                     }

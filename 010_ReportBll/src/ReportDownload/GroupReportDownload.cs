@@ -646,7 +646,7 @@ namespace Report.Bll.ReportDownload
                 // CTR is stored as a scaled integer, clicks / views * CtrMultiples, cut off toward
                 // zero. For example, 3 clicks over 200 views gives 0.015 * CtrMultiples. It is 0
                 // when views is 0.
-                mPlan.RCtr = adata.views == 0 ? 0 : (long)(((decimal)adata.clicks) / ((decimal)adata.views) * (decimal)(Pro.Common.MyTools.CtrMultiples));
+                mPlan.RCtr = adata.views == 0 ? 0 : (long)(adata.clicks / ((decimal)adata.views) * Pro.Common.MyTools.CtrMultiples);
 
                 return mPlan;
             }

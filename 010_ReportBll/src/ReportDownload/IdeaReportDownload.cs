@@ -607,7 +607,7 @@ namespace Report.Bll.ReportDownload
                     RImpression = creativeItem.views,
                     RClick = creativeItem.clicks,
                     RCpc = creativeItem.clicks == 0 ? 0 : creativeItem.totalCost / creativeItem.clicks,
-                    RCtr = creativeItem.views == 0 ? 0 : (long)((decimal)creativeItem.clicks / creativeItem.views * (decimal)MyTools.CtrMultiples),
+                    RCtr = creativeItem.views == 0 ? 0 : (long)((decimal)creativeItem.clicks / creativeItem.views * MyTools.CtrMultiples),
                 };
                 return model;
             }

@@ -671,14 +671,14 @@ namespace Report.Bll.ReportDownload
                 }
                 aRegion.RType = (short)BCommons.BCommon.ConvertToDeviceType(item.type);
                 aRegion.RCost = item.totalCost;
-                aRegion.RImpression = (long)item.views;
-                aRegion.RClick = (long)item.clicks;
+                aRegion.RImpression = item.views;
+                aRegion.RClick = item.clicks;
                 // CPC is cost per click, with 0 when there are no clicks. Example: 12.5 cost and 5
                 // clicks gives 2.5.
                 aRegion.RCpc = item.clicks == 0 ? 0 : item.totalCost / item.clicks;
                 // CTR is stored as a long scaled by CtrMultiples and truncated. Example: 3 clicks
                 // over 200 views with a multiplier of 10000 gives 150.
-                aRegion.RCtr = item.views == 0 ? 0 : (long)((decimal)(item.clicks) / (decimal)(item.views) * (decimal)Pro.Common.MyTools.CtrMultiples);
+                aRegion.RCtr = item.views == 0 ? 0 : (long)(item.clicks / (decimal)(item.views) * Pro.Common.MyTools.CtrMultiples);
 
                 // Missing names are filled in from the local editor database by group ID; if no
                 // group is found, both names get the default text.

@@ -737,7 +737,7 @@ namespace Report.Bll.ReportDownload
                 // CTR is clicks divided by views, scaled by MyTools.CtrMultiples and then
                 // truncated to a whole number, so fractions below one unit are lost. It is 0 when
                 // there are no views. Example: 3 clicks in 200 views is 0.015 before scaling.
-                _MSublinkRpt.RCtr = aArgs.views == 0 ? 0 : (long)((aArgs.clicks * 1.0M / aArgs.views) * (decimal)MyTools.CtrMultiples);
+                _MSublinkRpt.RCtr = aArgs.views == 0 ? 0 : (long)((aArgs.clicks * 1.0M / aArgs.views) * MyTools.CtrMultiples);
                 _MSublinkRpt.Description = string.Empty;
                 return _MSublinkRpt;
             }

@@ -440,13 +440,13 @@ namespace Report.Bll.ReportDownload.Report
                 }
                 obj.RType = BCommon.ConvertToDeviceType(item.type);
                 obj.RCost = item.totalCost;
-                obj.RImpression = (long)item.views;
-                obj.RClick = (long)item.clicks;
+                obj.RImpression = item.views;
+                obj.RClick = item.clicks;
                 // Cost per click is 0 when there are no clicks, which avoids dividing by zero.
                 obj.RCpc = item.clicks == 0 ? 0 : item.totalCost / item.clicks;
                 // The click-through rate is kept as a scaled integer. Example: 5 clicks over 200
                 // views with a multiple of 10000 gives 250. Zero views gives 0.
-                obj.RCtr = (item.views == 0 ? 0 : (long)((decimal)item.clicks / (decimal)item.views * (decimal)MyTools.CtrMultiples));
+                obj.RCtr = (item.views == 0 ? 0 : (long)(item.clicks / (decimal)item.views * MyTools.CtrMultiples));
                 return obj;
             }
             catch (Exception ex)
@@ -490,7 +490,7 @@ namespace Report.Bll.ReportDownload.Report
                 };
 
                 //获取数据
-                List<MAccountRpt> existsAccountRptList = BAccountRpt.GetList(dbKey, whereList, null, (int?)null, new SqlColumn[]{
+                List<MAccountRpt> existsAccountRptList = BAccountRpt.GetList(dbKey, whereList, null, null, new SqlColumn[]{
                                                     new SqlColumn{ ColumnName = "RDate" },
                                                 });
                 if (existsAccountRptList != null && existsAccountRptList.Count > 0)

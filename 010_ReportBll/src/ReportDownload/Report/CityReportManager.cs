@@ -664,7 +664,7 @@ namespace Report.Bll.ReportDownload.Report
                 Info.RCpc = d.clicks == 0 ? 0 : d.totalCost / d.clicks;
                 // The ratio is computed in decimal, then scaled and truncated. For example, 3
                 // clicks over 200 views is 0.015, which gives 150 with a multiplier of 10000.
-                Info.RCtr = d.views == 0 ? 0 : (long)(((decimal)d.clicks / (decimal)d.views) * Pro.Common.MyTools.CtrMultiples);
+                Info.RCtr = d.views == 0 ? 0 : (long)((d.clicks / (decimal)d.views) * Pro.Common.MyTools.CtrMultiples);
                 return Info;
             }
             catch (Exception e)

@@ -701,7 +701,7 @@ namespace Report.Bll.ReportDownload.Report
                 // Decimal arithmetic keeps the fraction before scaling, and the result is
                 // truncated to a long. Example: 3 clicks on 200 views gives 0.015 times
                 // CtrMultiples. No views gives 0.
-                mk.RCtr = aItem.views == 0 ? 0 : (long)((decimal)aItem.clicks / (decimal)aItem.views * (decimal)MyTools.CtrMultiples);
+                mk.RCtr = aItem.views == 0 ? 0 : (long)(aItem.clicks / (decimal)aItem.views * MyTools.CtrMultiples);
                 // If either name is missing, both are replaced. They come from the group stored
                 // for this account and group id, or become the unlabeled marker when no group is
                 // found.

@@ -584,7 +584,7 @@ namespace Report.Bll.ReportDownload.Report
                 // CTR is kept as a scaled integer; the fraction is computed in decimal and then
                 // truncated, so for example 3 clicks on 200 views with a multiple of 10000 gives
                 // 150.
-                mPlan.RCtr = (aData.views == 0) ? 0 : (long)((((decimal)aData.clicks) / ((decimal)aData.views) * MyTools.CtrMultiples));
+                mPlan.RCtr = (aData.views == 0) ? 0 : (long)((aData.clicks / ((decimal)aData.views) * MyTools.CtrMultiples));
                 return mPlan;
             }
             catch (Exception ex)

@@ -462,7 +462,7 @@ namespace Report.Bll.ReportDownload.Report
                     RImpression = aItem.views,
                     RClick = aItem.clicks,
                     RCpc = aItem.clicks == 0 ? 0 : aItem.totalCost / aItem.clicks,
-                    RCtr = aItem.views == 0 ? 0 : (long)(((decimal)aItem.clicks / (decimal)aItem.views) * (decimal)MyTools.CtrMultiples) //ctr需要*1W的倍数（万次）
+                    RCtr = aItem.views == 0 ? 0 : (long)((aItem.clicks / (decimal)aItem.views) * MyTools.CtrMultiples) //ctr需要*1W的倍数（万次）
                 };
 
                 return model;

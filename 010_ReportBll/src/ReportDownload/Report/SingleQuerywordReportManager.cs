@@ -515,7 +515,7 @@ namespace Report.Bll.ReportDownload.Report
                     RImpression = aItem.views,
                     RClick = aItem.clicks,
                     RCpc = aItem.clicks == 0 ? 0 : (aItem.totalCost / aItem.clicks),
-                    RCtr = aItem.views == 0 ? 0 : (long)(((decimal)aItem.clicks / (decimal)aItem.views) * (decimal)Pro.Common.MyTools.CtrMultiples),
+                    RCtr = aItem.views == 0 ? 0 : (long)((aItem.clicks / (decimal)aItem.views) * Pro.Common.MyTools.CtrMultiples),
                 };
                 return _query;
             }
