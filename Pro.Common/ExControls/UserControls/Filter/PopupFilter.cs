@@ -98,7 +98,7 @@ namespace Pro.ExControls.UserControls.Filter
                         string _Group = Guid.NewGuid().ToString();
                         foreach (FilterItem _Item in FilterItemSource ?? new List<FilterItem>())
                         {
-                            ToggleButton _Check = aIsMulti ? (ToggleButton)new CheckBox() : new RadioButton { GroupName = _Group };
+                            ToggleButton _Check = aIsMulti ? new CheckBox() : new RadioButton { GroupName = _Group };
                             _Check.Content = _Item.Text;
                             _Check.Tag = _Item;
                             _Check.Margin = new Thickness(0, 2, 0, 2);
