@@ -37,7 +37,7 @@ namespace HttpHelpers
             for (int attempt = 1; attempt < attempts; attempt++)
             {
                 HttpResponse response = SendRequest(request);
-                if ((int)response.GetState() == 0 || response.GetState() == ResponseState.UnknownError) { return response; }
+                if (response.GetState() == ResponseState.HTTP_SUCCESS || response.GetState() == ResponseState.UnknownError) { return response; }
                 System.Threading.Thread.Sleep(2000); //останавливаем поток
             }
             return (SendRequest(request));
@@ -110,7 +110,7 @@ namespace HttpHelpers
             for (int attempt = 1; attempt < attempts; attempt++)
             {
                 HttpResponse response = DownloadBytes(request);
-                if ((int)response.GetState() == 0 || response.GetState() == ResponseState.UnknownError) { return response; }
+                if (response.GetState() == ResponseState.HTTP_SUCCESS || response.GetState() == ResponseState.UnknownError) { return response; }
                 System.Threading.Thread.Sleep(2000); //останавливаем поток
             }
             return (DownloadBytes(request));

@@ -196,7 +196,7 @@ namespace Privonex.Startup.BLL
                         // Only a status of 0 with a body counts as a server answer; any other
                         // status, or an exception, leaves that component out of the update without
                         // stopping the rest.
-                        if ((int)_ApiResult.Status == 0)
+                        if (_ApiResult.Status == MyEnum.EResultStatus.Success)
                         {
                             if (_ApiResult.Body != null)
                             {
