@@ -196,7 +196,7 @@ namespace Editor.BLL.EditorDB
 				aSource.LocalStatus = string.Empty;
 				aSource.OnlineStatus = Editor.Domain.CommEnum.EOnlineStatus.None;
 				aSource.RepeatStatus = 0;
-				aSource.ConflictsStatus = 0;
+				aSource.ConflictsStatus = Editor.Domain.CommEnum.EConflictsStatus.Default;
 				aSource.ChildStatus = Editor.Domain.CommEnum.EChildStatus.Default;
 				aSource.Tag = Editor.Domain.CommEnum.ETagType.Default;
 				aSource.TagBak = Editor.Domain.CommEnum.ETagType.Default;

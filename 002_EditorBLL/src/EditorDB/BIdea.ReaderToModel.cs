@@ -227,7 +227,7 @@ namespace Editor.BLL.EditorDB
                 // this key.
                 aSource.UUID = GuidFactory.GetGuid(aKey);
                 aSource.ID = 0;
-                aSource.ConflictsStatus = 0;
+                aSource.ConflictsStatus = EConflictsStatus.Default;
                 aSource.RepeatStatus = 0;
                 aSource.OnlineStatus = EOnlineStatus.None;
                 aSource.MobileOnlineStatus = EOnlineStatus.None;

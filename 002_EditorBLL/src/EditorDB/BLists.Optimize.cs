@@ -288,7 +288,7 @@ namespace Editor.BLL.EditorDB
 
                                 // A tag of 0 becomes Update so the edited row is picked up as
                                 // changed; any other existing tag is kept as it is.
-                                if (_ChildData.Tag == 0)
+                                if (_ChildData.Tag == ETagType.Default)
                                 {
                                     _ChildData.Tag = Editor.Domain.CommEnum.ETagType.Update;
                                 }
@@ -479,7 +479,7 @@ namespace Editor.BLL.EditorDB
 
                                 // A tag of 0 becomes Update so the edited row is picked up as
                                 // changed; any other existing tag is kept as it is.
-                                if (_ChildData.Tag == 0)
+                                if (_ChildData.Tag == ETagType.Default)
                                 {
                                     _ChildData.Tag = Editor.Domain.CommEnum.ETagType.Update;
                                 }

@@ -195,7 +195,7 @@ namespace Editor.BLL.EditorDB
 
                                         // An untagged record is given the Blue tag, so every saved
                                         // record carries a tag.
-                                        if (_UpdateItem.Tag == 0)
+                                        if (_UpdateItem.Tag == ETagType.Default)
                                         {
                                             _UpdateItem.Tag = ETagType.Update;
                                         }
@@ -389,7 +389,7 @@ namespace Editor.BLL.EditorDB
 
                                         // An untagged record is given the Blue tag before it is
                                         // written.
-                                        if (_UpdateItem.Tag == 0)
+                                        if (_UpdateItem.Tag == ETagType.Default)
                                         {
                                             _UpdateItem.Tag = ETagType.Update;
                                         }
@@ -594,7 +594,7 @@ namespace Editor.BLL.EditorDB
                                         {
                                             _UpdateItem.LocalStatus = JsonHelper.SerializeObject(_ExistLocalStatus);
                                         }
-                                        if (_UpdateItem.Tag == 0)
+                                        if (_UpdateItem.Tag == ETagType.Default)
                                         {
                                             _UpdateItem.Tag = ETagType.Update;
                                         }

@@ -539,7 +539,7 @@ namespace Editor.BLL.EditorDB
 				// Each new record gets a fresh UUID from the key's generator; ID is reset to 0.
 				aSource.UUID = GuidFactory.GetGuid(aKey);
 				aSource.ID = 0;
-				aSource.ConflictsStatus = 0;
+				aSource.ConflictsStatus = EConflictsStatus.Default;
 				aSource.RepeatStatus = 0;
 				aSource.OnlineStatus = EOnlineStatus.None;
 				aSource.LocalStatus = String.Empty;

@@ -88,7 +88,7 @@ namespace Editor.BLL.EditorDB
                                 else
                                     modelExist.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 //检查完成
-                                if (modelExist.Tag == 0)
+                                if (modelExist.Tag == Domain.CommEnum.ETagType.Default)
                                     modelExist.Tag = Domain.CommEnum.ETagType.Default;
 
                                 // Every selected plan gets the same budget value.
@@ -357,7 +357,7 @@ namespace Editor.BLL.EditorDB
                                 else
                                     modelExist.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 //检查完成
-                                if (modelExist.Tag == 0)
+                                if (modelExist.Tag == Domain.CommEnum.ETagType.Default)
                                     modelExist.Tag = Domain.CommEnum.ETagType.Default;
 
                                 string schedule = "";
@@ -564,7 +564,7 @@ namespace Editor.BLL.EditorDB
                                 else
                                     modelExist.LocalStatus = JsonHelper.SerializeObject(localStatus);
                                 //检查完成
-                                if (modelExist.Tag == 0)
+                                if (modelExist.Tag == Domain.CommEnum.ETagType.Default)
                                     modelExist.Tag = Domain.CommEnum.ETagType.Default;
 
                                 // The schedule is replaced whole and not merged with the stored

@@ -271,7 +271,7 @@ namespace Editor.BLL.EditorDB
                     aSource.LocalStatus = String.Empty;
                     aSource.OnlineStatus = EOnlineStatus.None;
                     aSource.RepeatStatus = 0;
-                    aSource.ConflictsStatus = 0;
+                    aSource.ConflictsStatus = EConflictsStatus.Default;
                     aSource.ChildStatus = EChildStatus.Default;
                     // Tag and TagBak, and Pause and PauseBak below, start equal, so a new plan's
                     // current and Bak values begin in agreement.

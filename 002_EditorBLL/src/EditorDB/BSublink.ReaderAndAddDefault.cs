@@ -189,7 +189,7 @@ namespace Editor.BLL.EditorDB
                 // source's UUID.
                 aSource.UUID = GuidFactory.GetGuid(aKey);
                 aSource.ID = 0;
-                aSource.ConflictsStatus = 0;
+                aSource.ConflictsStatus = EConflictsStatus.Default;
                 aSource.RepeatStatus = 0;
                 aSource.OnlineStatus = EOnlineStatus.None;
                 aSource.LocalStatus = string.Empty;

@@ -222,7 +222,7 @@ namespace Editor.BLL.EditorDB
                                     }
 
                                     //设置记录级编辑状态
-                                    if (_Model.Tag == 0) _Model.Tag = ETagType.Update;
+                                    if (_Model.Tag == ETagType.Default) _Model.Tag = ETagType.Update;
 
                                     //设置分组状态
                                     if (_NeedRepeat || aData.NeedBackup) _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
@@ -479,7 +479,7 @@ namespace Editor.BLL.EditorDB
                                     }
 
                                     //设置记录级编辑状态
-                                    if (_Model.Tag == 0) _Model.Tag = ETagType.Update;
+                                    if (_Model.Tag == ETagType.Default) _Model.Tag = ETagType.Update;
 
                                     //设置分组状态
                                     if (_NeedRepeat || aData.NeedBackup) _ParentDic[_Model.GroupUUID] = _Model.GroupUUID;
@@ -696,7 +696,7 @@ namespace Editor.BLL.EditorDB
                                     }
 
                                     //设置记录级编辑状态
-                                    if (_Model.Tag == 0) _Model.Tag = ETagType.Update;
+                                    if (_Model.Tag == ETagType.Default) _Model.Tag = ETagType.Update;
                                     // The key is bound here, ahead of the column values, and the
                                     // command is reused for every record of the batch.
                                     BSublink.sublinkDal.SetParameter(_UpdateCommand, StringTable.StringTable.GetString(12488), _Model.UUID);

@@ -98,7 +98,7 @@ namespace Editor.BLL.EditorDB
         {
             aSource.UUID = Factory.GuidFactory.GetGuid(aKey);
             aSource.ID = 0;
-            aSource.ConflictsStatus = 0;
+            aSource.ConflictsStatus = EConflictsStatus.Default;
             aSource.RepeatStatus = 0;
             aSource.OnlineStatus = EOnlineStatus.None;
             aSource.LocalStatus = string.Empty;

@@ -182,7 +182,7 @@ namespace Editor.BLL.ImportExport.Import { public partial class CsvImportQH360
             }
             // A record that already carries a tag keeps it, so only untagged records are marked
             // Update.
-            if (importwindows.Tag == 0)
+            if (importwindows.Tag == Domain.CommEnum.ETagType.Default)
             {
                 importwindows.Tag = Domain.CommEnum.ETagType.Update;
             }

@@ -55,7 +55,7 @@ namespace Editor.BLL.Online.Upload
                 // The checks run in a fixed order: conflicts, then duplicates, then local status.
                 // Only the first failure is recorded, and once hasError is set the later checks
                 // are not looked at.
-                if (!hasError && group.ConflictsStatus != (int)Editor.Domain.CommEnum.EConflictsStatus.Default)
+                if (!hasError && group.ConflictsStatus != Editor.Domain.CommEnum.EConflictsStatus.Default)
                 {
                     errorItem.Code = (long)group.ConflictsStatus;
                     errorItem.Desc = stringReference.GetReference(Editor.Domain.Error.ErrorManager.GetValidationResult((long)group.ConflictsStatus).Message);
@@ -182,7 +182,7 @@ namespace Editor.BLL.Online.Upload
                 errorItem = new Editor.Domain.Common.Upload.UploadCheckErrorItem();
                 errorItem.DataType = stringReference.GetReference(Pro.Common.AttachBinderDataExtension.GetAttachBinderData(dataType));
                 errorItem.Name = stringReference.GetReference(plan.Name);
-                if (!hasError && plan.ConflictsStatus != (int)Editor.Domain.CommEnum.EConflictsStatus.Default)
+                if (!hasError && plan.ConflictsStatus != Editor.Domain.CommEnum.EConflictsStatus.Default)
                 {
                     errorItem.Code = (long)plan.ConflictsStatus;
                     errorItem.Desc = stringReference.GetReference(Editor.Domain.Error.ErrorManager.GetValidationResult((long)plan.ConflictsStatus).Message);

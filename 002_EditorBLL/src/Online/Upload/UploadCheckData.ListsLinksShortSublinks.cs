@@ -160,7 +160,7 @@ namespace Editor.BLL.Online.Upload
                 // The checks run in priority order: conflict, then repeat, then local status. Only
                 // the first hit sets Code and Desc. For example, ConflictsStatus 3 with
                 // RepeatStatus 5 is reported as code 3 alone.
-                if (!_CanSet && m.ConflictsStatus != 0)
+                if (!_CanSet && m.ConflictsStatus != EConflictsStatus.Default)
                 {
                     _ErrorTip.Code = (long)m.ConflictsStatus;
                     _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult((long)m.ConflictsStatus).Message);
@@ -400,7 +400,7 @@ namespace Editor.BLL.Online.Upload
 
                 // The priority is conflict, then repeat, then the first LocalStatus entry. Only
                 // the first hit is reported.
-                if (!_CanSet && m.ConflictsStatus != 0)
+                if (!_CanSet && m.ConflictsStatus != EConflictsStatus.Default)
                 {
                     _ErrorTip.Code = (long)m.ConflictsStatus;
                     _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult((long)m.ConflictsStatus).Message);
@@ -627,7 +627,7 @@ namespace Editor.BLL.Online.Upload
 
                 // Same priority as the other validators: conflict, then repeat, then the first
                 // LocalStatus entry.
-                if (!_CanSet && m.ConflictsStatus != 0)
+                if (!_CanSet && m.ConflictsStatus != EConflictsStatus.Default)
                 {
                     _ErrorTip.Code = (long)m.ConflictsStatus;
                     _ErrorTip.Desc = stringReference.GetReference(Domain.Error.ErrorManager.GetValidationResult((long)m.ConflictsStatus).Message);

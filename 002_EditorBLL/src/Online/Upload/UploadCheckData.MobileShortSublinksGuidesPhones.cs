@@ -93,7 +93,7 @@ namespace Editor.BLL.Online.Upload
 
 				// exitFlag is still false at this point; the test keeps the same shape as the
 				// later checks, where it does matter.
-				if (!exitFlag && item.ConflictsStatus != 0)
+				if (!exitFlag && item.ConflictsStatus != EConflictsStatus.Default)
                 {
                     errorItem.Code = (long)item.ConflictsStatus;
                     errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)item.ConflictsStatus).Message);
@@ -325,7 +325,7 @@ namespace Editor.BLL.Online.Upload
                 errorItem.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
                 errorItem.Name = stringReference.GetReference(EUploadDataType.ShortGuides.GetAttachBinderData());
 
-				if (!exitFlag && item.ConflictsStatus != 0)
+				if (!exitFlag && item.ConflictsStatus != EConflictsStatus.Default)
                 {
                     errorItem.Code = (long)item.ConflictsStatus;
                     errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)item.ConflictsStatus).Message);
@@ -545,7 +545,7 @@ namespace Editor.BLL.Online.Upload
                 // GetReference returns for null.
                 errorItem.Name = stringReference.GetReference(item.Num);
 
-				if (!exitFlag && item.ConflictsStatus != 0)
+				if (!exitFlag && item.ConflictsStatus != EConflictsStatus.Default)
                 {
                     errorItem.Code = (long)item.ConflictsStatus;
                     errorItem.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)item.ConflictsStatus).Message);

@@ -76,7 +76,7 @@ namespace Editor.BLL.Online.Upload
                 error.Name = stringReference.GetReference(sublink.Desc);
                 // A non-zero status is itself the error code looked up in ErrorManager. Zero means
                 // no problem.
-                if (!hasError && sublink.ConflictsStatus != 0)
+                if (!hasError && sublink.ConflictsStatus != EConflictsStatus.Default)
                 {
                     error.Code = (long)sublink.ConflictsStatus;
                     error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)sublink.ConflictsStatus).Message);
@@ -243,7 +243,7 @@ namespace Editor.BLL.Online.Upload
                 error = new UploadCheckErrorItem();
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
                 error.Name = stringReference.GetReference(idea.Title);
-                if (!hasError && idea.ConflictsStatus != 0)
+                if (!hasError && idea.ConflictsStatus != EConflictsStatus.Default)
                 {
                     error.Code = (long)idea.ConflictsStatus;
                     error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)idea.ConflictsStatus).Message);
@@ -392,7 +392,7 @@ namespace Editor.BLL.Online.Upload
                 error = new UploadCheckErrorItem();
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
                 error.Name = stringReference.GetReference(keyword.Word);
-                if (!hasError && keyword.ConflictsStatus != 0)
+                if (!hasError && keyword.ConflictsStatus != EConflictsStatus.Default)
                 {
                     error.Code = (long)keyword.ConflictsStatus;
                     error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)keyword.ConflictsStatus).Message);

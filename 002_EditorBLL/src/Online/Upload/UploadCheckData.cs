@@ -349,7 +349,7 @@ namespace Editor.BLL.Online.Upload
                 // of each repeated text.
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
                 error.Name = stringReference.GetReference(EUploadDataType.Windows.GetAttachBinderData());
-                if (!flag && mWindows.ConflictsStatus != 0)
+                if (!flag && mWindows.ConflictsStatus != EConflictsStatus.Default)
                 {
                     error.Code = (long)mWindows.ConflictsStatus;
                     error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)mWindows.ConflictsStatus).Message);
@@ -509,7 +509,7 @@ namespace Editor.BLL.Online.Upload
                 error = new UploadCheckErrorItem();
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
                 error.Name = stringReference.GetReference(EUploadDataType.Guides.GetAttachBinderData());
-                if (!flag && mGuides.ConflictsStatus != 0)
+                if (!flag && mGuides.ConflictsStatus != EConflictsStatus.Default)
                 {
                     error.Code = (long)mGuides.ConflictsStatus;
                     error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)mGuides.ConflictsStatus).Message);
