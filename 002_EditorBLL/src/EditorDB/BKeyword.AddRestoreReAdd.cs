@@ -190,7 +190,7 @@ namespace Editor.BLL.EditorDB
                                 ((JW_Keyword)_Model).MobileBidPrice = _BidPriceVolumeModel.MobileBidPrice;
                             }
 
-                            ((JW_Keyword)_Model).Tag = (ETagType)1;
+                            ((JW_Keyword)_Model).Tag = ETagType.Add;
                             ((JW_Keyword)_Model).Version = _UpdateTime;
                             ((JW_Keyword)_Model).State = keywordDal.MaxCodeForEdit(((JW_Keyword)_Model).State, ConstCode.MKeyword.MobileBidPrice.Chaged);
                             // The mobile state is OK only when the stored mobile compete price
@@ -205,7 +205,7 @@ namespace Editor.BLL.EditorDB
                                 ((JW_Keyword)_Model).MobileState = ConstCode.MKeyword.MobileBidPrice.Unkown;
                             }
 
-                            _TreeStatus.Add((EDataType)5, ((JW_Keyword)_Model).GroupUUID);
+                            _TreeStatus.Add(EDataType.Keyword, ((JW_Keyword)_Model).GroupUUID);
                             if (_SqlWhere != null) { keywordDal.SetParameter(_SqlWhere.Command, JW_Keyword._.UUID, _Model.UUID); }
                             keywordDal.GenerateCommand(_DBHelper.Conn, _Model, _UpdateColumns, _SqlWhere);
                             // The general error, the mobile error and the mobile bid price error
@@ -347,7 +347,7 @@ namespace Editor.BLL.EditorDB
                             ((JW_Keyword)_Model).BidprepStartDate = null;
                         }       
                        
-                        ((JW_Keyword)_Model).Tag = (ETagType)1;
+                        ((JW_Keyword)_Model).Tag = ETagType.Add;
                         ((JW_Keyword)_Model).Version = _UpdateTime;
                         ((JW_Keyword)_Model).State = keywordDal.MaxCodeForEdit(((JW_Keyword)_Model).State, ConstCode.MKeyword.RankPosition.Chaged);
                         keywordDal.GenerateCommand(_DBHelper.Conn, _Model, _UpdateColumns, null);
@@ -533,11 +533,11 @@ namespace Editor.BLL.EditorDB
                             // The database, grid and tree each record the delete and re-add for
                             // this keyword and its group.
                             keywordDal.DeleteReAdd(_DBHelper.Conn, _UUID, _GroupUUID);
-                            _GridAgent.DeleteReAdd((EDataType)5, _UUID, _GroupUUID, _KeyModel.BusinessUUID);
+                            _GridAgent.DeleteReAdd(EDataType.Keyword, _UUID, _GroupUUID, _KeyModel.BusinessUUID);
                             //DEL-ADD
-                            _TreeStatus.DeleteReAdd((EDataType)5, _KeyModel.GroupUUID);
+                            _TreeStatus.DeleteReAdd(EDataType.Keyword, _KeyModel.GroupUUID);
                             //按父类聚拢，有利于其它类型的商业相同
-                            using (DbDataReader drs = _DalActionFactory.CreateIRpl(ERPLType.REDO).GetListKeys(_DBHelper.Conn, EActionType.Delete, (EDataType)5, _UUID, ERPLLimit.LIMIT_1))
+                            using (DbDataReader drs = _DalActionFactory.CreateIRpl(ERPLType.REDO).GetListKeys(_DBHelper.Conn, EActionType.Delete, EDataType.Keyword, _UUID, ERPLLimit.LIMIT_1))
                             {
                                 if (drs != null)
                                 {
@@ -549,7 +549,7 @@ namespace Editor.BLL.EditorDB
                                         // is not 5, is not added to the duplicate-name check.
                                         if (pModel != null)
                                         {
-                                            if (pModel._.DataType.Obj == (EDataType)5)
+                                            if (pModel._.DataType.Obj == EDataType.Keyword)
                                             {
                                                 if (!_ParentDic.ContainsKey(pModel.UUID))
                                                 {
@@ -585,7 +585,7 @@ namespace Editor.BLL.EditorDB
                             _TreeStatus.Add(EDataType.Keyword, _KeyModel.GroupUUID);
                             //按父类聚拢，有利于其它类型的商业相同
 #if KEYWORD_REDO_LOG
-                            using (DbDataReader drs = _DalActionFactory.CreateIRpl(ERPLType.REDO).GetListKeys(_DBHelper.Conn, EActionType.AddGroupChild, (EDataType)5, _KeyModel.ParentUUID, ERPLLimit.LIMIT_1))
+                            using (DbDataReader drs = _DalActionFactory.CreateIRpl(ERPLType.REDO).GetListKeys(_DBHelper.Conn, EActionType.AddGroupChild, EDataType.Keyword, _KeyModel.ParentUUID, ERPLLimit.LIMIT_1))
                             {
                                 if (drs != null)
                                 {
@@ -595,7 +595,7 @@ namespace Editor.BLL.EditorDB
                                         JW_Group pModel = keywordDal.GetGroups(_DBHelper.Conn, _ParentUUID, false);
                                         if (pModel != null)
                                         {
-                                            if (pModel._.DataType.Obj == (EDataType)5)
+                                            if (pModel._.DataType.Obj == EDataType.Keyword)
                                             {
                                                 if (!_ParentDic.ContainsKey(pModel.UUID))
                                                 {
@@ -770,12 +770,12 @@ namespace Editor.BLL.EditorDB
                                 while (drs.Read())
                                 {
                                     keywordDal.DeleteReAdd(_DBHelper.Conn, _Model.UUID, _Model.GroupUUID);
-                                    _GridAgent.DeleteReAdd((EDataType)5, _Model.UUID, _Model.GroupUUID, _Model.BusinessUUID);
+                                    _GridAgent.DeleteReAdd(EDataType.Keyword, _Model.UUID, _Model.GroupUUID, _Model.BusinessUUID);
                                     //DEL-ADD
-                                    _TreeStatus.DeleteReAdd((EDataType)5, ((JW_Keyword)_Model).GroupUUID);
+                                    _TreeStatus.DeleteReAdd(EDataType.Keyword, ((JW_Keyword)_Model).GroupUUID);
                                     // Tag 1 and the current time are set before the update, so the
                                     // re-added row is recorded as edited now.
-                                    _Model.Tag = (ETagType)1;
+                                    _Model.Tag = ETagType.Add;
                                     _Model.Version = DateTime.Now;
                                     if (_SqlWhere != null) { keywordDal.SetParameter(_SqlWhere.Command, JW_Keyword._.UUID, _Model.UUID); }
                                     keywordDal.GenerateCommand(_DBHelper.Conn, _Model, _UpdateColumns, _SqlWhere);
@@ -786,7 +786,7 @@ namespace Editor.BLL.EditorDB
                                     if (pModel != null)
                                     {
                                         //按父类聚拢，有利于其它类型的商业相同
-                                        if (pModel._.DataType.Obj == (EDataType)5)
+                                        if (pModel._.DataType.Obj == EDataType.Keyword)
                                         {
                                             // An insert happens only when the keyword does not
                                             // already exist. For parents of data type 5, SetToTop
@@ -794,7 +794,7 @@ namespace Editor.BLL.EditorDB
                                             // SetToTop returns false.
                                             if (!_Model.GenerateExisted(_DBHelper.Conn))
                                             {
-                                                if (!BKeywordHelper.SetToTop(aComm, _DBHelper.Conn, _Model, pModel, (EDataType)5))
+                                                if (!BKeywordHelper.SetToTop(aComm, _DBHelper.Conn, _Model, pModel, EDataType.Keyword))
                                                 {
                                                     _Model.GenerateInsert(_DBHelper.Conn);
                                                 }
