@@ -164,7 +164,7 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
-        /// The template: a system item clickid and the group name as typed, transcoding off
+        /// A template with a system item clickid and the group name as typed, transcoding off
         /// </summary>
         private static MConditionTemplate TrackTemplate(EURLEditOpt aOpt, string aTargetURL, string aColumn)
         {
