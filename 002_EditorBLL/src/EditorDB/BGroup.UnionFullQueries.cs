@@ -180,8 +180,7 @@ namespace Editor.BLL.EditorDB
                     {
                         while (reader.Read())
                         {
-                            long num = MyConvert.ToLong(reader[JW_Group.ID]);
-                            list.Add(num);
+                            list.Add(MyConvert.ToLong(reader[JW_Group.ID]));
                         }
                     }
                 }

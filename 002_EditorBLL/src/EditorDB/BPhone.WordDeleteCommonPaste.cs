@@ -407,8 +407,7 @@ namespace Editor.BLL.EditorDB
 								{
 									continue;
 								}
-								long value5 = Interlocked.Add(ref _TaskCurrentCount, 1);
-								aComm.ReportValue(value5, _TaskTotalCount);
+								aComm.ReportValue(Interlocked.Add(ref _TaskCurrentCount, 1), _TaskTotalCount);
 								// Moves the record into the new group: copied there as new, the
 								// source removed when new, else tagged deleted.
 								ChildRows.PasteRow(phoneDal, EDataType.Phone, dBHelper.Conn, aKey, _GridAgent, _TreeStatus, aData.EditType, allCondtion2.UUID, allCondtion2.GroupUUID, allCondtion2.Tag, _ParentGroup);

@@ -673,11 +673,9 @@ namespace Editor.BLL.Factory
                         ArrayList tempList = new ArrayList();
                         foreach (PropertyInfo pi in infos)
                         {
-                            object obj = pi.GetValue(varlist.ElementAt(i), null);
-                            tempList.Add(obj);
+                            tempList.Add(pi.GetValue(varlist.ElementAt(i), null));
                         }
-                        object[] array = tempList.ToArray();
-                        dtReturn.LoadDataRow(array, true);
+                        dtReturn.LoadDataRow(tempList.ToArray(), true);
                     }
                 }
                 return dtReturn;
