@@ -1046,8 +1046,7 @@ internal partial class AppHelpers
 			{
 				// This counts the digits after the point. Example: for "1.5" with digits 2 there
 				// is 1, so zeros are padded on and no rounding happens.
-				bool flag = valueText.Length - valueText.IndexOf(StringTable.EncodedStrings.Get(4138)) - 1 <= digits;
-				if (flag)
+				if (valueText.Length - valueText.IndexOf(StringTable.EncodedStrings.Get(4138)) - 1 <= digits)
 				{
 					rounded = System.Convert.ToDecimal(valueText + AppHelpers.PadZeros(digits - (valueText.Length - valueText.IndexOf(StringTable.EncodedStrings.Get(4138)) - 1)));
 					result = rounded;
