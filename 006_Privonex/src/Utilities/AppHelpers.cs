@@ -392,7 +392,7 @@ internal partial class AppHelpers
 				MyLog.Log(StringTable.EncodedStrings.Get(3258) + text + StringTable.EncodedStrings.Get(3268), e);
 				// On failure this falls back to string.GetHashCode, which is not stable between
 				// runtimes or processes.
-				result = (long)text.GetHashCode();
+				result = text.GetHashCode();
 				return result;
 			}
 		}
@@ -1046,8 +1046,7 @@ internal partial class AppHelpers
 			{
 				// This counts the digits after the point. Example: for "1.5" with digits 2 there
 				// is 1, so zeros are padded on and no rounding happens.
-				bool flag = valueText.Length - valueText.IndexOf(StringTable.EncodedStrings.Get(4138)) - 1 <= digits;
-				if (flag)
+				if (valueText.Length - valueText.IndexOf(StringTable.EncodedStrings.Get(4138)) - 1 <= digits)
 				{
 					rounded = System.Convert.ToDecimal(valueText + AppHelpers.PadZeros(digits - (valueText.Length - valueText.IndexOf(StringTable.EncodedStrings.Get(4138)) - 1)));
 					result = rounded;
@@ -1273,7 +1272,7 @@ internal partial class AppHelpers
 				case AppHelpers.SizeUnit.B:
 					// Byte sizes use 1024-based units. Example: 1,048,576 bytes converts to 1.0 in
 					// M.
-					result = (double)bytes;
+					result = bytes;
 					return result;
 				case AppHelpers.SizeUnit.K:
 					result = size / 1024.0;
@@ -1285,7 +1284,7 @@ internal partial class AppHelpers
 					result = size / 1024.0 / 1024.0 / 1024.0;
 					return result;
 				default:
-					result = (double)bytes;
+					result = bytes;
 					return result;
 				}
 			}

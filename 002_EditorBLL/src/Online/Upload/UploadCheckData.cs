@@ -322,7 +322,7 @@ namespace Editor.BLL.Online.Upload
                     new SqlColumn() { ColumnName  = "AdDimensionId" }
                 };
 
-                EditorBLL.BWindows.GetDataReader(taskCommand.Key, sqlWheres, (List<SqlSort>)null, (List<SqlGroup>)null, new IDbDataReaderCallBack(query.CheckWindowRows), query._SqlColumn);
+                EditorBLL.BWindows.GetDataReader(taskCommand.Key, sqlWheres, null, null, new IDbDataReaderCallBack(query.CheckWindowRows), query._SqlColumn);
             }
             catch (Exception ex)
             {
@@ -349,7 +349,7 @@ namespace Editor.BLL.Online.Upload
                 // of each repeated text.
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
                 error.Name = stringReference.GetReference(EUploadDataType.Windows.GetAttachBinderData());
-                if (!flag && mWindows.ConflictsStatus != 0)
+                if (!flag && mWindows.ConflictsStatus != EConflictsStatus.Default)
                 {
                     error.Code = (long)mWindows.ConflictsStatus;
                     error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)mWindows.ConflictsStatus).Message);
@@ -357,8 +357,8 @@ namespace Editor.BLL.Online.Upload
                 }
                 if (!flag && mWindows.RepeatStatus != 0)
                 {
-                    error.Code = (long)mWindows.RepeatStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)mWindows.RepeatStatus).Message);
+                    error.Code = mWindows.RepeatStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(mWindows.RepeatStatus).Message);
                     flag = true;
                 }
                 if (!flag && !string.IsNullOrEmpty(mWindows.LocalStatus))
@@ -487,7 +487,7 @@ namespace Editor.BLL.Online.Upload
                     new SqlColumn() { ColumnName  = "AdDimensionId" }
                 };
 
-                EditorBLL.BGuides.GetDataReader(taskCommand.Key, sqlWheres, (List<SqlSort>)null, (List<SqlGroup>)null, new IDbDataReaderCallBack(query.CheckGuideRows), query._SqlColumn);
+                EditorBLL.BGuides.GetDataReader(taskCommand.Key, sqlWheres, null, null, new IDbDataReaderCallBack(query.CheckGuideRows), query._SqlColumn);
             }
             catch (Exception ex)
             {
@@ -509,7 +509,7 @@ namespace Editor.BLL.Online.Upload
                 error = new UploadCheckErrorItem();
                 error.DataType = stringReference.GetReference(dataType.GetAttachBinderData());
                 error.Name = stringReference.GetReference(EUploadDataType.Guides.GetAttachBinderData());
-                if (!flag && mGuides.ConflictsStatus != 0)
+                if (!flag && mGuides.ConflictsStatus != EConflictsStatus.Default)
                 {
                     error.Code = (long)mGuides.ConflictsStatus;
                     error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)mGuides.ConflictsStatus).Message);
@@ -517,8 +517,8 @@ namespace Editor.BLL.Online.Upload
                 }
                 if (!flag && mGuides.RepeatStatus != 0)
                 {
-                    error.Code = (long)mGuides.RepeatStatus;
-                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult((long)mGuides.RepeatStatus).Message);
+                    error.Code = mGuides.RepeatStatus;
+                    error.Desc = stringReference.GetReference(ErrorManager.GetValidationResult(mGuides.RepeatStatus).Message);
                     flag = true;
                 }
                 if (!flag && !string.IsNullOrEmpty(mGuides.LocalStatus))
