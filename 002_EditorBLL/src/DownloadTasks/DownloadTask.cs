@@ -171,6 +171,12 @@ namespace DownloadTasks
                     }
                 }
 
+                // The last page's save is checked here, as no further pass of the loop sees it.
+                if (!DownResult)
+                {
+                    return DownResult;
+                }
+
                 #endregion
 
                 #region 保存图集与图片关系
