@@ -163,6 +163,26 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void SetMove_CopiesIntoTheTargetGroupAndMarksBothGroupsInTheTree()
+        {
+            List<Tuple<EDataType, long>> _Marked = new List<Tuple<EDataType, long>>();
+            TreeEditStatusFactory.TreeEditStatusFun = (aKey, aType, aIndex) => { if (aKey == this._Key) lock (_Marked) _Marked.Add(Tuple.Create(aType, aIndex)); };
+            try
+            {
+                BIdea.SetMove(this._Key, new TableCopy() { TaskItems = new List<TaskItem>() { new TaskItem() { TaskUuid = new List<long>() { 100 } } }, ParentGroup = BGroup.GetByIndex(this._Conn, 11) }, this.Task());
+            }
+            finally
+            {
+                TreeEditStatusFactory.TreeEditStatusFun = null;
+            }
+
+            Assert.Equal("Red {shoes}", this.Value(this.UUIDsOfGroup(11).Single(), JW_Idea.Title));
+            Assert.Equal((long)ETagType.Delete, this.Value(100, JW_Idea.Tag));
+            Assert.Contains(Tuple.Create(EDataType.Idea, 10L), _Marked);
+            Assert.Contains(Tuple.Create(EDataType.Idea, 11L), _Marked);
+        }
+
+        [Fact]
         public void WordEdits_ReplaceInsertClearAndSetTheChosenColumns()
         {
             Assert.True(BIdea.WordReplace(this.Task(), this._Key, new List<long>() { 100, 101 }, new WordReplaceEditModel() { Coloums = new List<string>() { JW_Idea.Desc1 }, FindString = "shoes", ReplaceString = "boots", ROpt = EWordReplaceOpt.None }).Result);

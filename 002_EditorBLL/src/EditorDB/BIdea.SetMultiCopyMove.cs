@@ -451,9 +451,9 @@ namespace Editor.BLL.EditorDB
                                 ideaDal.ExecuteNonQuery(_CopyCommand);
                                 _GridAgent.Add(EDataType.Idea, aData.ParentGroup.UUID, _NewUuid);
                                 _TreeStatus.Add(EDataType.Idea, aData.ParentGroup.UUID);
-                                // This entry is overwritten a few lines below with the source
-                                // group's own UUID, so the final map holds source groups only.
-                                _ParentDic[_Model.GroupUUID] = aData.ParentGroup.UUID;
+                                // The target group is recorded under its own key; the source
+                                // group is recorded a few lines below.
+                                _ParentDic[aData.ParentGroup.UUID] = aData.ParentGroup.UUID;
                                 // A row still tagged Add was never synced, so the source can be
                                 // removed outright; a synced row is kept and tagged Move so the
                                 // change can be synced later.

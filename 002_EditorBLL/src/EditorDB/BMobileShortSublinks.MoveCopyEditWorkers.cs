@@ -72,10 +72,9 @@ namespace Editor.BLL.EditorDB
                                 bmobileshortsublinks.ExecuteNonQuery(commInsert);
                                 Task.Context._GridAgent.Add(EDataType.MobileShortSublinks, _ParentGroup.UUID, selfHash);
                                 Task.Context._TreeStatus.Add(EDataType.MobileShortSublinks, _ParentGroup.UUID);
-                                // The source group is mapped to the target group here, then
-                                // overwritten to map to itself further down, so after each record
-                                // the entry for the source group points to the source group.
-                                Task._ParentDic[mData.GroupUUID] = _ParentGroup.UUID;
+                                // The target group is recorded here under its own key, and the
+                                // source group further down.
+                                Task._ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
 
                                 // A record still tagged New has never been synced, so it is
                                 // deleted outright; any other tag is kept as a Delete-tagged row

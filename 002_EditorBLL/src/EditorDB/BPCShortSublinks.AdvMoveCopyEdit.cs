@@ -104,7 +104,7 @@ namespace Editor.BLL.EditorDB
 
                                     _GridAgent.Add(DomainEnum.EDataType.PCShortSublinks, _ParentGroup.UUID, newGuid);
                                     _TreeStatus.Add(DomainEnum.EDataType.PCShortSublinks, _ParentGroup.UUID);
-                                    _ParentDic[_Data.GroupUUID] = _ParentGroup.UUID;
+                                    _ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
 
                                     // A new link only exists locally, so it is removed once the copy
                                     // is written. Any other link keeps its old row, tagged deleted,

@@ -105,9 +105,9 @@ namespace Editor.BLL.EditorDB
                                         phoneDal.ExecuteNonQuery(_CopyComm);
                                         _GridAgent.Add(EDataType.Phone, _ParentGroup.UUID, newUUID);
                                         _TreeStatus.Add(EDataType.Phone, _ParentGroup.UUID);
-                                        // This entry is overwritten at the end of the same row, so
-                                        // the value that remains maps the source group to itself.
-                                        _ParentDic[model.GroupUUID] = _ParentGroup.UUID;
+                                        // The target group is recorded under its own key, beside
+                                        // the source group recorded at the end of the row.
+                                        _ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
                                         // A Modify original is removed from both the grid index
                                         // and the table. Any other original stays in place and is
                                         // marked Copy with the current time.

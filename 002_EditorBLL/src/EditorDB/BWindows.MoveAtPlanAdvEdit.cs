@@ -122,7 +122,7 @@ namespace Editor.BLL.EditorDB
 
                                         //父节点设置编辑状态
                                         _TreeStatus.Add(EDataType.Windows, _ParentGroup.UUID);
-                                        _ParentDic[_Model.GroupUUID] = _ParentGroup.UUID;
+                                        _ParentDic[_ParentGroup.UUID] = _ParentGroup.UUID;
                                         #endregion
 
 
