@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.Domain.CommEnum;
@@ -189,6 +190,42 @@ namespace Enterprise.Tests
 
             Assert.Equal(ETagType.Delete, Row(1).Tag);
             Assert.Null(Row(2));
+        }
+
+        [Fact]
+        public void DeviceTypeWorker_WritesLivePlansAndSkipsDeletedOnes()
+        {
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 3, Name = "p3", Tag = ETagType.Delete, Pause = EPause.enable, PriceRatio = 100 } });
+            Type _ContextType = typeof(BPlan).GetNestedType("DeviceTypeContext", BindingFlags.NonPublic);
+            Type _WorkerType = typeof(BPlan).GetNestedType("TagUpdateWorker", BindingFlags.NonPublic);
+            DBHelper _DBHelper = new DBHelper(this._Key);
+            _DBHelper.BeginTransaction();
+            try
+            {
+                object _Context = Activator.CreateInstance(_ContextType, true);
+                _ContextType.GetField("aComm").SetValue(_Context, new TaskCommand());
+                _ContextType.GetField("_DBHelper").SetValue(_Context, _DBHelper);
+                _ContextType.GetField("aData").SetValue(_Context, EPlanDeviceType.Mobile);
+                _ContextType.GetField("_TreeStatus").SetValue(_Context, new TreeEditStatusFactory(this._Key));
+                object _Worker = Activator.CreateInstance(_WorkerType, true);
+                _WorkerType.GetField("_TaskResult").SetValue(_Worker, true);
+                _WorkerType.GetField("_SelectColumns").SetValue(_Worker, new[] { JW_Plan.UUID, JW_Plan.Tag, JW_Plan.DeviceType }.Select(aColumn => new SqlColumn() { ColumnName = aColumn, TableName = JW_Plan.TableName }).ToArray());
+                _WorkerType.GetField("_UpdateColumns").SetValue(_Worker, new[] { JW_Plan.DeviceType, JW_Plan.Tag, JW_Plan.LastUpdateTime });
+                _WorkerType.GetField("_TaskTotalCount").SetValue(_Worker, 3);
+                _WorkerType.GetField("_UpdateTime").SetValue(_Worker, DateTime.Now);
+                _WorkerType.GetField("Owner").SetValue(_Worker, _Context);
+                _WorkerType.GetMethod("ApplyTagUpdates", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_Worker, new object[] { new List<long>() { 1, 2, 3 } });
+                Assert.True((bool)_WorkerType.GetField("_TaskResult").GetValue(_Worker));
+                _DBHelper.Commit();
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+            }
+
+            Assert.Equal((EPlanDeviceType.Mobile, ETagType.Update), (Row(1).DeviceType, Row(1).Tag));
+            Assert.Equal((EPlanDeviceType.Mobile, ETagType.Add), (Row(2).DeviceType, Row(2).Tag));
+            Assert.Equal(EPlanDeviceType.All, Row(3).DeviceType);
         }
 
         [Fact]

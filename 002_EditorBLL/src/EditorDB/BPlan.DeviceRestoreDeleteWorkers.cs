@@ -193,9 +193,10 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 var model = new MPlan();
                                 ReaderToModel(reader, model, _SelectColumns);
-                                // Only rows whose tag is Add go on to the update; all other
-                                // rows are still counted, so progress reaches the total.
-                                if (model.Tag != ETagType.Add)
+                                // Rows tagged Delete are skipped; all other rows go on to the
+                                // update. Skipped rows are still counted, so progress reaches the
+                                // total.
+                                if (model.Tag == ETagType.Delete)
                                 {
                                     // The counter is advanced for skipped rows too, keeping
                                     // _TaskCurrentCount in line with _TaskTotalCount.
