@@ -479,11 +479,14 @@ namespace Editor.BLL.EditorDB
                             _Result = SublinkDescUrlValidate.Validate(aKey, aItem.DescUrl);
                             break;
                     }
-                    // ValidationResultList is a plain List that is appended to from parallel
-                    // iterations; only failed checks are kept.
+                    // ValidationResultList is a plain List appended to from parallel iterations,
+                    // so every add holds its lock; only failed checks are kept.
                     if (_Result != null && _Result.IsError)
                     {
-                        ValidationResultList.Add(_Result);
+                        lock (ValidationResultList)
+                        {
+                            ValidationResultList.Add(_Result);
+                        }
                     }
                     if (!aValidAll && ValidationResultList.Count > 0)
                     {
