@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
+using System.Reflection;
 using Editor.BLL.EditorDB;
 using Editor.BLL.Factory;
 using Editor.BLL.Validate;
@@ -82,6 +83,45 @@ namespace Enterprise.Tests
 
             Assert.True(BGuides.EditPause(new TaskCommand(), this._Key, new List<long>() { 100 }, EPause.pause));
             Assert.Equal((long)EPause.pause, Scalar("SELECT Pause FROM JW_Guides WHERE UUID = 100"));
+        }
+
+        [Fact]
+        public void DefaultEditWorker_ReplacesTheRowsValidationErrorOnEachEdit()
+        {
+            Type _ContextType = typeof(BGuides).GetNestedType("DefaultContext", BindingFlags.NonPublic);
+            Type _StateType = typeof(BGuides).GetNestedType("DefaultTaskState", BindingFlags.NonPublic);
+            foreach (string _Title in new[] { "改一", "改二" })
+            {
+                DBHelper _DBHelper = new DBHelper(this._Key);
+                _DBHelper.BeginTransaction();
+                try
+                {
+                    object _Context = Activator.CreateInstance(_ContextType, true);
+                    _ContextType.GetField("aComm").SetValue(_Context, new TaskCommand());
+                    _ContextType.GetField("_DBHelper").SetValue(_Context, _DBHelper);
+                    _ContextType.GetField("aColumn").SetValue(_Context, JW_Guides.Title1);
+                    _ContextType.GetField("aData").SetValue(_Context, _Title);
+                    _ContextType.GetField("aKey").SetValue(_Context, this._Key);
+                    _ContextType.GetField("_TreeStatus").SetValue(_Context, new TreeEditStatusFactory(this._Key));
+                    object _State = Activator.CreateInstance(_StateType, true);
+                    _StateType.GetField("_TaskResult").SetValue(_State, true);
+                    _StateType.GetField("_UpdateColumns").SetValue(_State, new List<string>() { JW_Guides.Title1, JW_Guides.LocalStatus, JW_Guides.Tag, JW_Guides.LastUpdateTime });
+                    _StateType.GetField("_TaskTotalCount").SetValue(_State, 1);
+                    _StateType.GetField("Context").SetValue(_State, _Context);
+                    _StateType.GetMethod("UpdateGuidesForTasks", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_State, new object[] { new List<long>() { 100 } });
+                    Assert.True((bool)_StateType.GetField("_TaskResult").GetValue(_State));
+                    _DBHelper.Commit();
+                }
+                finally
+                {
+                    _DBHelper.ReleaseWriter();
+                }
+            }
+
+            // the other titles still fail the title rule: one error entry for the row, not one per edit
+            Assert.Equal("改二", Scalar("SELECT Title1 FROM JW_Guides WHERE UUID = 100"));
+            List<LocalStatusModel> _Errors = JsonHelper.Deserialize<List<LocalStatusModel>>((string)Scalar("SELECT LocalStatus FROM JW_Guides WHERE UUID = 100"));
+            Assert.Equal(JW_Guides.TableName, Assert.Single(_Errors).ColumnName);
         }
 
         [Fact]

@@ -155,9 +155,9 @@ namespace Editor.BLL.EditorDB
                                 }
 
 
-                                // Stored errors are kept as JSON in LocalStatus; only entries for
-                                // the edited column are replaced, and errors recorded for other
-                                // columns survive.
+                                // Stored errors are kept as JSON in LocalStatus; only the entries
+                                // ToValid records (keyed by the guides table) are replaced, and
+                                // errors recorded for other columns survive.
                                 List<LocalStatusModel> localStatusList = JsonHelper.Deserialize<List<LocalStatusModel>>(jW_Guides.LocalStatus);
                                 if (localStatusModels != null && localStatusModels.Count > 0)
                                 {
@@ -166,18 +166,18 @@ namespace Editor.BLL.EditorDB
                                     if (localStatusList == null)
                                         localStatusList = new List<LocalStatusModel>();
                                     else
-                                        localStatusList.RemoveAll(delegate (LocalStatusModel t) { return t.ColumnName == Context.aColumn; });
+                                        localStatusList.RemoveAll(delegate (LocalStatusModel t) { return t.ColumnName == JW_Guides.TableName; });
 
-                                    // Example: stored [Title1:e1, Url11:e2], editing Title1 with
-                                    // new error e3 gives [Url11:e2, Title1:e3].
+                                    // Example: stored [JW_Guides:e1, Url11:e2], an edit with new
+                                    // error e3 gives [Url11:e2, JW_Guides:e3].
                                     localStatusList.AddRange(localStatusModels);
                                 }
                                 else
                                 {
-                                    // With no new errors the edited column's old errors are
-                                    // dropped, so a corrected value clears its error marks.
+                                    // With no new errors the old validation errors are dropped, so
+                                    // a corrected value clears its error marks.
                                     if (localStatusList != null)
-                                        localStatusList.RemoveAll(t => t.ColumnName == Context.aColumn);
+                                        localStatusList.RemoveAll(t => t.ColumnName == JW_Guides.TableName);
                                 }
 
                                 // An empty list is saved as an empty string rather than "[]", so
