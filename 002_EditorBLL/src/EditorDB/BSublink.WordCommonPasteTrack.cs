@@ -82,9 +82,13 @@ namespace Editor.BLL.EditorDB
 
                         var _Ret = EditRow(aComm, _DBHelper, _TreeStatus, _UUID
                              , _UpdateColumns, aM => ApplyCommonWordEdit(aM, aData), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime);
-                        // Each result overwrites the shared flag. A failure anywhere makes the
-                        // whole batch roll back below.
-                        _TaskResult = _Ret;
+                        // Only a failure writes the shared flag, so a later success in another
+                        // chunk cannot clear it. A failure anywhere makes the whole batch roll
+                        // back below.
+                        if (!_Ret)
+                        {
+                            _TaskResult = false;
+                        }
                         if (_TaskResult && _NeedRepeat)
                         {
                             _ParentDic[_UUID] = _UUID;
@@ -310,7 +314,10 @@ namespace Editor.BLL.EditorDB
                                  ChildRows.PasteRow(sublinkDal, EDataType.Sublink, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, CopyCutPasteType.Copy
                                  , _CopyModel.UUID, _CopyModel.GroupUUID, _CopyModel.Tag, _ParenGroup);
                                  var _Ret = true;
-                                 _TaskResult = _Ret;
+                                 if (!_Ret)
+                                 {
+                                     _TaskResult = false;
+                                 }
                              }
                              else
                              {
@@ -513,7 +520,10 @@ namespace Editor.BLL.EditorDB
                                 ChildRows.PasteRow(sublinkDal, EDataType.Sublink, _DBHelper.Conn, aKey, _GridAgent, _TreeStatus, CopyCutPasteType.Cut
                                 , _CopyModel.UUID, _CopyModel.GroupUUID, _CopyModel.Tag, _ParenGroup);
                                 var _Ret = true;
-                                _TaskResult = _Ret;
+                                if (!_Ret)
+                                {
+                                    _TaskResult = false;
+                                }
                             }
                             else
                             {
@@ -774,7 +784,10 @@ namespace Editor.BLL.EditorDB
 
                         var _Ret = EditRow(aComm, _DBHelper, _TreeStatus, _UUID
                            , _UpdateColumns, aM => URLTrackFun(aM, aTemplate), ref _TaskCurrentCount, _TaskTotalCount, _UpdateTime);
-                        _TaskResult = _Ret;
+                        if (!_Ret)
+                        {
+                            _TaskResult = false;
+                        }
                     }
                 });
 
