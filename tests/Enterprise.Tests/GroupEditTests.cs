@@ -135,6 +135,15 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void SearchWheres_OnlineStatusWithoutValue_AddsNoConditionAndKeepsTheOthers()
+        {
+            TreeViewSearchTask _Search = new TreeViewSearchTask();
+            _Search.Search[TreeViewSearchType.OnlineStatus] = null;
+            _Search.Search[TreeViewSearchType.Text] = "g1";
+            Assert.Equal(JW_Group.Name, Assert.Single(BGroup.GetGroupSearchWheres(_Search)).ColumnName);
+        }
+
+        [Fact]
         public void CancelMidTask_RollsTheWholeEditBack()
         {
             int _TaskCount = EditorConfig.TaskCount;

@@ -73,7 +73,8 @@ namespace Editor.BLL.EditorDB
                                 break;
                             case TreeViewSearchType.OnlineStatus:
                                 {
-                                    if ((EOnlineStatus)model.Search[searchType] != null)
+                                    // As in BPlan, any EOnlineStatus value filters on the effective status.
+                                    if (model.Search[searchType] as EOnlineStatus? != null)
                                     {
                                         EOnlineStatus eOnLine = EOnlineStatus.Group_Effective;
                                         SqlWhere where = groupDal.GetWhereEqual(ESqlConnectionSign.And, JW_Group.OnlineStatus, eOnLine);
