@@ -144,6 +144,21 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void BatchNegative_ReplaceOnOneSideAppendOnTheOther_KeepsTheAppendedWordsAndNewRowsTag()
+        {
+            BGroup.Update(this._Conn, 10, "[1]", JW_Group.ExactNegative);
+            DBHelper _DBHelper = new DBHelper(this._Key);
+            _DBHelper.BeginTransaction();
+            NegativeWordModel _Data = new NegativeWordModel() { EditType = PlanEditType.Replace, ReplaceNegative = new List<long>() { 5 }, ExactEditType = PlanEditType.Append, CommonExactNegativeAdd = new List<long>() { 3 }, TaskList = new List<long>() { 10, 12 } };
+            BGroup.BatchNegativeGroup(this.Task(), _DBHelper, _Data, this._Key, new TreeEditStatusFactory(this._Key));
+            _DBHelper.Commit();
+            _DBHelper.ReleaseWriter();
+
+            Assert.Equal(("[5]", "[1,3]"), (this.Row(10).Negative, this.Row(10).ExactNegative));
+            Assert.Equal(("[5]", "[3]", ETagType.Add), (this.Row(12).Negative, this.Row(12).ExactNegative, this.Row(12).Tag));
+        }
+
+        [Fact]
         public void CancelMidTask_RollsTheWholeEditBack()
         {
             int _TaskCount = EditorConfig.TaskCount;

@@ -27,13 +27,11 @@ namespace Editor.BLL.EditorDB
         public static void BatchNegativeGroup(TaskCommand aComm, DBHelper _DBHelper, NegativeWordModel aData, DBKey aKey, TreeEditStatusFactory _TreeStatus)
         {
             // Batch-edits the negative and exact-negative keyword lists of every keyword group
-            // whose UUID is in aData.TaskList. In replace mode all rows get the same prepared
-            // lists; otherwise each row's stored lists are merged with the add and delete lists. A
+            // whose UUID is in aData.TaskList. When both sides replace, all rows get the same prepared
+            // lists; otherwise each side is handled by its own edit type on each row's stored lists. A
             // failure on one task stops the loop; cancellation returns at once.
             bool _TaskResult = true;
-            // Tag is not in this select list, so ReaderToModel leaves group.Tag at the MGroup
-            // default, and the Tag check below sees that default rather than the stored value.
-            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.UUID, JW_Group.Negative, JW_Group.ExactNegative, JW_Group.PlanUUID, JW_Group.LocalStatus);
+            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.UUID, JW_Group.Negative, JW_Group.ExactNegative, JW_Group.PlanUUID, JW_Group.LocalStatus, JW_Group.Tag);
             // All eight input lists are replaced with empty lists when null, so later code can
             // read Count and call Contains without null checks. Note that this writes back into
             // the caller's aData.
@@ -106,7 +104,7 @@ namespace Editor.BLL.EditorDB
             {
                 #region 设置为替换
                 //设置为替换
-                if (aData.EditType == PlanEditType.Replace || aData.ExactEditType == PlanEditType.Replace)
+                if (aData.EditType == PlanEditType.Replace && aData.ExactEditType == PlanEditType.Replace)
                 {
                     LocalStatusModel _ErrorModel = null;
                     // Both lists were made non-null above, so this validation always runs in this
@@ -338,7 +336,7 @@ namespace Editor.BLL.EditorDB
                                         }
                                         // Deduplicates after the merge so a word that was already
                                         // stored and also added is counted once.
-                                        _OldNegative = _OldNegative.Distinct().ToList();
+                                        if (_OldNegative != null) _OldNegative = _OldNegative.Distinct().ToList();
                                         if (aData.ExactEditType == PlanEditType.Append)
                                         {
                                             if (_OldExactNegative == null)
@@ -362,7 +360,7 @@ namespace Editor.BLL.EditorDB
                                                 _OldExactNegative = aData.ReplaceExactNegative;
                                             }
                                         }
-                                        _OldExactNegative = _OldExactNegative.Distinct().ToList();
+                                        if (_OldExactNegative != null) _OldExactNegative = _OldExactNegative.Distinct().ToList();
                                         // Each row is validated against its own merged lists with
                                         // aKey. Any error is filed under the Negative column, even
                                         // when it comes from the exact list.
@@ -462,7 +460,7 @@ namespace Editor.BLL.EditorDB
             // Sets both the PC and mobile bid of every group in aComm.Tasks to aData and clears
             // their bid errors. No validation of the value is done here.
             bool _TaskResult = true;
-            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.UUID, JW_Group.PlanUUID, JW_Group.LocalStatus);
+            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.UUID, JW_Group.PlanUUID, JW_Group.LocalStatus, JW_Group.Tag);
 
             string[] _UpdateColumns = new string[] { JW_Group.UUID, JW_Group.Price, JW_Group.Tag, JW_Group.LocalStatus, JW_Group.LastUpdateTime };
             DateTime _UpdateTime = DateTime.Now;
@@ -564,7 +562,7 @@ namespace Editor.BLL.EditorDB
             // the batch, and each row's Name errors are replaced.
             bool _TaskResult = true;
             TreeNodeFactory _TreeAgent = new TreeNodeFactory(aComm.Key);
-            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.UUID, JW_Group.PlanUUID, JW_Group.LocalStatus);
+            SqlColumn[] _SelectColumns = GroupColumns(JW_Group.UUID, JW_Group.PlanUUID, JW_Group.LocalStatus, JW_Group.Tag);
             string[] _UpdateColumns = new string[] { JW_Group.UUID, JW_Group.Name, JW_Group.Tag, JW_Group.LocalStatus, JW_Group.LastUpdateTime };
             DateTime _UpdateTime = DateTime.Now;
             ConcurrentDictionary<long, long> _ParentDic = new ConcurrentDictionary<long, long>();
