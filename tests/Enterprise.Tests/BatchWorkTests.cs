@@ -143,6 +143,16 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ContainCheck_NewGroupLine_RecordsTheGroupsNameAndID()
+        {
+            BatchEditSelectInfo _Info = new BatchEditSelectInfo() { DataType = EDataType.Group, BatchType = EBatchEditSelectType.Contain, Document = new[] { "plan\tg20\t1.5" } };
+            BatchEditCheckResult _Result = new BatchCheckContain(new TaskCommand() { Key = this._Key }, new StringReference(), _Info).Check();
+            long _Group = Assert.Single(_Result.DicCheckItem[EBatchDataType.GroupAdd]).ItemIndex;
+            Assert.Equal("g20", _Result.DicGroupName[_Group]);
+            Assert.Equal(0L, _Result.DicGroupUuid[_Group]);
+        }
+
+        [Fact]
         public void KeywordLines_BecomeKeywordsOfTheChosenGroup()
         {
             BatchEditCheckResult _Result = this.Check(EDataType.Keyword, 10, "shoes\t短语\t0.8\r\n");

@@ -264,6 +264,8 @@ namespace Editor.BLL.ImportExport.Batch
                         AddCheckItem(aCheckItemGroup);
                         aResult.Add(EBatchDataType.GroupAdd);
                     }
+                    mDicGroupName[aGroup.UUID] = aGroup.Name;
+                    mDicGroupUuid[aGroup.UUID] = aGroup.ID;
                     mDicGroupCache[aPlan.UUID][aGroup.Repeat] = aGroup.UUID;
                 }
 
