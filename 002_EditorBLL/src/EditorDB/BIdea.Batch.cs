@@ -71,8 +71,8 @@ namespace Editor.BLL.EditorDB
                 foreach (var taskUuid in TaskSplitHelper<long>.SplitCollectionsByPer(aKey, EditorConfig.TaskCount))
                 {
                     // All chunk tasks share _DBHelper.Conn, _TaskResult, _TaskCurrentCount and
-                    // _ParentDic. A failure in any task clears _TaskResult, and the other tasks
-                    // then stop at their next check.
+                    // _ParentDic; they read and write on the connection in turn. A failure in any
+                    // task clears _TaskResult, and the other tasks then stop at their next check.
                     var t = Task.Factory.StartNew(() => {
                         try
                         {
@@ -91,6 +91,7 @@ namespace Editor.BLL.EditorDB
                             DbCommand selectComm = ideaDal.GetSelectCommand(_DBHelper.Conn, where, null, null, _SelectColumns);
                             DbCommand updateComm = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
                             DbCommand delComm = ideaDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            lock (_DBHelper.Conn)
                             using (DbDataReader reader = ideaDal.ExecuteReader(selectComm))
                             {
                                 if (reader == null) { return; }
@@ -251,6 +252,7 @@ namespace Editor.BLL.EditorDB
                             DbCommand selectComm = ideaDal.GetSelectCommand(_DBHelper.Conn, where, null, null, _SelectColumns);
                             DbCommand updateComm = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
                             DbCommand delComm = ideaDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            lock (_DBHelper.Conn)
                             using (DbDataReader reader = ideaDal.ExecuteReader(selectComm))
                             {
                                 if (reader == null) { return; }
@@ -372,6 +374,7 @@ namespace Editor.BLL.EditorDB
                             DbCommand selectComm = ideaDal.GetSelectCommand(_DBHelper.Conn, where, null, null, _SelectColumns);
                             DbCommand updateComm = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
                             DbCommand delComm = ideaDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            lock (_DBHelper.Conn)
                             using (DbDataReader reader = ideaDal.ExecuteReader(selectComm))
                             {
                                 if (reader == null) { return; }
@@ -483,6 +486,7 @@ namespace Editor.BLL.EditorDB
                             DbCommand selectComm = ideaDal.GetSelectCommand(_DBHelper.Conn, where, null, null, _SelectColumns);
                             DbCommand updateComm = ideaDal.GetUpdateCommand(_DBHelper.Conn, 0, _UpdateColumns);
                             DbCommand delComm = ideaDal.GetDefaultTagCommand(_DBHelper.Conn, 0);
+                            lock (_DBHelper.Conn)
                             using (DbDataReader reader = ideaDal.ExecuteReader(selectComm))
                             {
                                 if (reader == null) { return; }
