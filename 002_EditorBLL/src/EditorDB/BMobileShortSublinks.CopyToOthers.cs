@@ -54,6 +54,9 @@ namespace Editor.BLL.EditorDB
             var _ParentSelectColumns = new SqlColumn[]
                    {
                        new SqlColumn(JW_Group.UUID),
+                       new SqlColumn(JW_Group.ID),
+                       new SqlColumn(JW_Group.PlanUUID),
+                       new SqlColumn(JW_Group.PlanID),
                    };
             #region
 
