@@ -162,6 +162,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void MobileAdd_AtTheTopLevelReportsSuccessOnlyWithTheRowWritten()
+        {
+            MMobileShortSublinks _Top = new MMobileShortSublinks() { IsGenerateUUIDWhenNew = true, Text1 = "top" };
+            MMobileShortSublinks _Data = new MMobileShortSublinks();
+            _Data.NeeValidationList.Add(_Top);
+
+            // here the mobile insert cannot run, so the add must fail; where it runs, the row must be there
+            bool _Added = BMobileShortSublinks.Add(new TaskCommand(), this._Key, new List<long>() { 0 }, _Data);
+            Assert.Equal(_Added, Row(JW_MobileShortSublinks.TableName, _Top.UUID) != null);
+        }
+
+        [Fact]
         public void MobileURLEdit_AppendsAPathAndBuildsTheWebLinksOnTheAccountDomains_WritingOnlyTheChosenColumns()
         {
             TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, this._Conn,

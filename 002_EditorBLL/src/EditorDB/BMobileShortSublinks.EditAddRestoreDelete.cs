@@ -300,6 +300,7 @@ namespace Editor.BLL.EditorDB
                             // a group. No group row is read or updated for it.
                             if (_Uuid == 0)
                             {
+                                _Command = MobileShortSublinksDal.GetInsertCommand(_DBHelper.Conn);
                                 foreach (Editor.Domain.EditorDB.MMobileShortSublinks _Sub in _Data.NeeValidationList)
                                 {
                                     // The UUID is reset first so that items without
@@ -312,6 +313,8 @@ namespace Editor.BLL.EditorDB
                                     // Top-level items are stored with GroupUUID 0. The grid entry
                                     // is added with -1 as its last argument.
                                     _Sub.GroupUUID = 0;
+                                    MobileShortSublinksDal.SetParameter(_Command, _Sub);
+                                    MobileShortSublinksDal.ExecuteNonQuery(_Command);
                                     _GridAgent.Add(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, _Sub.GroupUUID, _Sub.UUID);//添加状态
                                     _TreeStatus.Add(Editor.Domain.CommEnum.EDataType.MobileShortSublinks, 0);
                                 }
