@@ -65,7 +65,7 @@ namespace Editor.BLL.EditorDB
                 aComm.ReportValue(0, _TaskTotalCount, null);
                 _TaskResult = true;
                 List<Task> tasks = new List<Task>();
-                // Keys are split into chunks of at most ConstGlobal.MAX_SELECT_IN so each chunk
+                // Keys are split into chunks of at most EditorConfig.TaskCount so each chunk
                 // fits one IN clause; each chunk gets its own task. For example, 2,500 keys with a
                 // limit of 1,000 give three tasks of 1,000, 1,000 and 500 rows.
                 foreach (var taskUuid in TaskSplitHelper<long>.SplitCollectionsByPer(aKey, EditorConfig.TaskCount))

@@ -310,8 +310,8 @@ namespace Editor.BLL.EditorDB
                                     _Sub.UUID = 0;
                                     if (_Sub.IsGenerateUUIDWhenNew) _Sub.UUID = GuidFactory.GetGuid(aKey);
                                     ValidateEntityProperty(aKey, _Sub);
-                                    // Top-level items are stored with GroupUUID 0. The grid entry
-                                    // is added with -1 as its last argument.
+                                    // Top-level items are inserted with GroupUUID 0, then get
+                                    // their grid entry.
                                     _Sub.GroupUUID = 0;
                                     MobileShortSublinksDal.SetParameter(_Command, _Sub);
                                     MobileShortSublinksDal.ExecuteNonQuery(_Command);
