@@ -213,5 +213,35 @@ namespace Enterprise.Tests
             Assert.Equal(new object[] { ETagType.Default, 950.0 }, new object[] { _Row.Tag, _Row.BudgetBak });
             Assert.Equal(EUploadDataType.Windows, Assert.Single(this._Reports, aItem => aItem != null && aItem.isError == true).DataType);
         }
+
+        [Fact]
+        public void TheOkLoadersSendEveryDeletedExtensionAdOfABatchShorterThanAChunk()
+        {
+            UploadServiceData _Service = this.NewService();
+            long _PlanId;
+            long _GroupId = this.OnlineGroup(_Service, out _PlanId);
+            MPCShortSublinks _Pc = new MPCShortSublinks() { UUID = 41, PlanUUID = 1, PlanID = _PlanId, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "a", Url1 = "http://x/a", Tag = ETagType.Delete };
+            MMobileShortSublinks _Mobile = new MMobileShortSublinks() { UUID = 42, PlanUUID = 1, PlanID = _PlanId, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "m", Url1 = "http://m/1", Tag = ETagType.Delete };
+            MLinks _Link = new MLinks() { UUID = 43, PlanUUID = 1, PlanID = _PlanId, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Tag = ETagType.Delete };
+            _Service.UploadShortSublinks2(new List<MPCShortSublinks>() { _Pc });
+            _Service.UploadMobileShortSublinks(new List<MMobileShortSublinks>() { _Mobile });
+            _Service.UploadAddLinks(new List<MLinks>() { _Link });
+            DbConnection _Conn = DalFactory.DBManager.DBConn.GetConn(this._Key);
+            TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, _Conn, _Pc);
+            TestRows.Insert(DalFactory.EditorDB.MobileShortSublinks, _Conn, _Mobile);
+            TestRows.Insert(DalFactory.EditorDB.Links, _Conn, _Link);
+            UploadWorkHelper _Helper = new UploadWorkHelper(new TaskCommand() { Key = this._Key }, this._Key, this._Check, new StringReference(), this.NewLog());
+            this.Checked(EUploadDataType.PCShortSublinks, ETagType.Delete, 41, 1, 2);
+            this.Checked(EUploadDataType.MobileShortSublinks, ETagType.Delete, 42, 1, 2);
+            this.Checked(EUploadDataType.Links, ETagType.Delete, 43, 1, 2);
+            // one row of each kind, fewer than a delete chunk (FengWuDeleteCount)
+            foreach (EUploadDataType _Type in new[] { EUploadDataType.PCShortSublinks, EUploadDataType.MobileShortSublinks, EUploadDataType.Links })
+            {
+                typeof(UploadWorkHelper).GetMethod("Upload" + _Type + "_LoadFromDataBase_Ok", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(_Helper, new object[] { _Type });
+            }
+
+            // each was sent with its status changed (a chunk left unsent stays "enable")
+            Assert.DoesNotContain("enable", new[] { _Pc.ID, _Mobile.ID, _Link.ID }.Select(aId => (string)this.Online(aId)["status"]));
+        }
     }
 }

@@ -141,7 +141,7 @@ namespace Editor.BLL.Online.Upload
                             _DataList.Add(_Links);
                             // Deletion runs synchronously in chunks of exactly FengWuDeleteCount;
                             // for example with a count of 100 and 250 rows, two chunks of 100 are
-                            // handed over here.
+                            // handed over here and the last 50 after the read.
                             if (_DataList.Count == Domain.Config.OnlineConfig.Upload.FengWuDeleteCount)
                             {
                                 List<MLinks> _LinksDataList = new List<MLinks>();
@@ -153,6 +153,10 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     });
+                    if (_DataList.Count > 0)
+                    {
+                        this.ProcessLinkDelete(_DataList);
+                    }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }
@@ -199,7 +203,7 @@ namespace Editor.BLL.Online.Upload
                             }
                             _DataList.Add(_Links);
                             // Chunk size comes from FengWuUpdateCount, which is configured apart
-                            // from the delete size.
+                            // from the delete size; a last partial chunk is queued after the read.
                             if (_DataList.Count == Domain.Config.OnlineConfig.Upload.FengWuUpdateCount)
                             {
                                 List<MLinks> _LinksDataList = new List<MLinks>();
@@ -209,6 +213,10 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     });
+                    if (_DataList.Count > 0)
+                    {
+                        uploadQueue.AsynAddTask(ProcessLinkUpdate, _DataList);
+                    }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }

@@ -127,7 +127,8 @@ namespace Editor.BLL.Online.Upload
                             }
                             _DataList.Add(_Links);
                             // Deletion works in exact chunks of FengWuDeleteCount; for example
-                            // with a count of 50 and 120 rows, two chunks of 50 are deleted here.
+                            // with a count of 50 and 120 rows, two chunks of 50 are deleted here
+                            // and the last 20 after the read.
                             if (_DataList.Count == Domain.Config.OnlineConfig.Upload.FengWuDeleteCount)
                             {
                                 List<MMobileShortSublinks> _LinksDataList = new List<MMobileShortSublinks>();
@@ -139,6 +140,10 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     });
+                    if (_DataList.Count > 0)
+                    {
+                        this.HandleDeleteResultsType17(_DataList);
+                    }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }
@@ -183,7 +188,8 @@ namespace Editor.BLL.Online.Upload
                                 _Links.GName = respVal.ToString();
                             }
                             _DataList.Add(_Links);
-                            // A full chunk is queued for async update and a new buffer is started.
+                            // A full chunk is queued for async update and a new buffer is started;
+                            // a last partial chunk is queued after the read.
                             if (_DataList.Count == Domain.Config.OnlineConfig.Upload.FengWuUpdateCount)
                             {
                                 List<MMobileShortSublinks> _LinksDataList = new List<MMobileShortSublinks>();
@@ -193,6 +199,10 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     });
+                    if (_DataList.Count > 0)
+                    {
+                        uploadQueue.AsynAddTask(RunSublinkUpload, _DataList);
+                    }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }

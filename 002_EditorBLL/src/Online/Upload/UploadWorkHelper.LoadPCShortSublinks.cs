@@ -130,7 +130,8 @@ namespace Editor.BLL.Online.Upload
                             }
                             _DataList.Add(_Links);
                             // When the buffer reaches FengWuDeleteCount rows, a copy is deleted
-                            // synchronously and the buffer starts empty again.
+                            // synchronously and the buffer starts empty again; the rows left at
+                            // the end of the read are deleted after it.
                             if (_DataList.Count == Domain.Config.OnlineConfig.Upload.FengWuDeleteCount)
                             {
                                 List<MPCShortSublinks> _LinksDataList = new List<MPCShortSublinks>();
@@ -142,6 +143,10 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     });
+                    if (_DataList.Count > 0)
+                    {
+                        this.HandleDeleteResults(_DataList);
+                    }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }
@@ -187,8 +192,8 @@ namespace Editor.BLL.Online.Upload
                                 _Links.GName = respVal.ToString();
                             }
                             _DataList.Add(_Links);
-                            // Each chunk of FengWuUpdateCount rows is queued as one async update
-                            // task on uploadQueue.
+                            // Each chunk of FengWuUpdateCount rows, and the last partial one after
+                            // the read, is queued as one async update task on uploadQueue.
                             if (_DataList.Count == Domain.Config.OnlineConfig.Upload.FengWuUpdateCount)
                             {
                                 List<MPCShortSublinks> _LinksDataList = new List<MPCShortSublinks>();
@@ -198,6 +203,10 @@ namespace Editor.BLL.Online.Upload
                             }
                         }
                     });
+                    if (_DataList.Count > 0)
+                    {
+                        uploadQueue.AsynAddTask(HandleUpdateResults2, _DataList);
+                    }
                 };
                 getTaskAndOperate(_UploadDataType, getdatareaderfun);
             }
