@@ -160,9 +160,9 @@ namespace Editor.BLL.Online.Upload
                 if (d.Items != null && d.Items.Count > 0)
                 {
                     var _GroupIDs = d.Items.Select(f => f.ID).ToList();
-                    // All eleven resets run at once against the same connection and the same ID
-                    // list. Each one catches and logs its own failure, so one failing column group
-                    // neither stops the others nor changes the true result below.
+                    // All eleven resets run at once with the same ID list and take turns on the
+                    // same connection. Each one catches and logs its own failure, so one failing
+                    // column group neither stops the others nor changes the true result below.
                     Parallel.Invoke(() => { RunUpdateChildBatches(c, _GroupIDs); },
                         () => { RunBatchStepTwo(c, _GroupIDs); },
                         () => { RunBatchStepThree(c, _GroupIDs); },
@@ -253,6 +253,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         string sql = string.Format("Update MGroup set C_PoiValue=-1 where C_GroupID in ({0})",
                             string.Join(",", ids));
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
@@ -287,6 +288,7 @@ namespace Editor.BLL.Online.Upload
                         string sql = string.Format("Update MGroup set C_DetailValue='-1' Where C_GroupID in( {0});",
                             string.Join(",", ids));
 
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
@@ -320,6 +322,7 @@ namespace Editor.BLL.Online.Upload
                         string sqlUpdate2 = string.Format("Update MGroup set C_UpdateDate='{1}' where C_GroupID in ({0});",
                             string.Join(",", ids), Pro.Common.MyDate.UnityTime);
 
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sqlUpdate2, null);
                     }
                 });
@@ -351,6 +354,7 @@ namespace Editor.BLL.Online.Upload
 
                         string sql = string.Format("Update MGroup set C_InfoValue=-1 where C_GroupID in ({0});",
                             string.Join(",", ids));
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
@@ -382,6 +386,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         string sql = string.Format("Update MGroup set C_LhValue=-1 where C_GroupID in ({0});",
                             string.Join(",", ids));
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
@@ -416,6 +421,7 @@ namespace Editor.BLL.Online.Upload
                         string sql = string.Format("Update MGroup set C_ConditionValue=-1 where C_GroupID in ({0});",
                             string.Join(",", ids));
 
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
@@ -447,6 +453,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         string sql = string.Format("Update MGroup set C_ContributeValue=-1 where C_GroupID in ({0});",
                             string.Join(",", ids));
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
@@ -478,6 +485,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         string sql = string.Format("Update MGroup set C_BusinessValue=-1 where C_GroupID in ({0});",
                              string.Join(",", ids));
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
@@ -507,6 +515,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         string sql = string.Format("Update MGroup set C_EditStepValue=-1 where C_GroupID in ({0});",
                             string.Join(",", ids));
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
@@ -542,6 +551,7 @@ namespace Editor.BLL.Online.Upload
                                       "Update MGroup set C_SdiTurnSchemaValue=-1,C_SdiTurnSchemaIDValue=-1,C_TurnSchemaValue=-1 where C_GroupID in ({0});",
                                        string.Join(",", ids));
 
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
@@ -573,6 +583,7 @@ namespace Editor.BLL.Online.Upload
                     {
                         string sql = string.Format("Update MGroup set C_AttachedValue=-1 where C_GroupID in ({0});",
                             string.Join(",", ids));
+                        lock (c)
                         DalFactory.EditorDB.Group.ExecuteScript(c, sql, null);
                     }
                 });
