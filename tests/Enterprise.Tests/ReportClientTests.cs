@@ -154,6 +154,25 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void AgentRelogin_GivesEachCustomerTheNewTokenFromTheAgentLogin()
+        {
+            AccountStore.Save(new AccountData() { uid = 27003, userName = "acc27003", accessToken = "tok27003" });
+            new UserService().Login("reporter", "secret");
+            Grants.AccountLimits[EPlatform.QH360] = 3;
+            UserAccComp.AddUserAccs(new UserAccAdds() { AgentName = "agent", AgentPwd = "apw", Platform = EPlatform.QH360, Accs = new List<UserAccAddItem>() { new UserAccAddItem() { AccID = 27003 } } });
+            Grants.AccountLimits.Clear();
+            Directory.CreateDirectory(Path.GetDirectoryName(Pro.QH360API.Services.ManagerService.ManagerFile("agent")));
+            File.WriteAllText(Pro.QH360API.Services.ManagerService.ManagerFile("agent"), "{\"password\":\"apw\",\"customers\":[27003]}");
+            this.SignIn();
+            ResGetAccList _Customer = UserManager.UserAccounts.Find(aAcc => aAcc.AccID == 27003);
+            _Customer.AccessToken = "expired";
+
+            typeof(LoginManager).GetMethod("ReLoadLoginStatusByAgentId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { 1 });
+            Assert.Equal("tok27003", _Customer.AccessToken);
+            Assert.True(LoginManager.GetLoginStatus(27003));
+        }
+
+        [Fact]
         public void AccountAnalysis_DownloadsBothRangesOfEachChosenAccount()
         {
             this.SignIn();

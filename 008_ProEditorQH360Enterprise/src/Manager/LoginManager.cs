@@ -1555,9 +1555,8 @@ namespace Pro.EditorQH360Enterprise.Manager
 
                             //将返回的ID列表进行比对
                             var _SyncData = new List<ResGetAccList>();
-                            // Only customers already in the local list are notified. No tokens are
-                            // taken from the login response here, so each entry keeps its current
-                            // token and is marked logged in.
+                            // Only customers already in the local list are notified. Each entry
+                            // takes its new token from the login response and is marked logged in.
                             foreach (var customerItem in _LoginData.customerList)
                             {
                                 var exist = UserManager.UserAccounts
@@ -1565,6 +1564,7 @@ namespace Pro.EditorQH360Enterprise.Manager
 
                                 if (exist != null)
                                 {
+                                    exist.AccessToken = customerItem.accessToken;
                                     _SyncData.Add(exist);
                                 }
                             }

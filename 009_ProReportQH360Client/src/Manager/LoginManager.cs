@@ -667,6 +667,7 @@ namespace Pro.ReportQH360Client.Manager
                                 var _Acc = UserManager.UserAccounts.Find(u => u.AccID == customerItem.uid);
                                 if (_Acc != null)
                                 {
+                                    _Acc.AccessToken = customerItem.accessToken;
                                     _AccountList.Add(_Acc);
                                 }
                             }
