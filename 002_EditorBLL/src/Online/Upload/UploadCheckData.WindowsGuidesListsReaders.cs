@@ -135,6 +135,7 @@ namespace Editor.BLL.Online.Upload
                 SqlWhere xDynamicValueEquals = DalFactory.EditorDB.Windows.GetWhereContain(ESqlConnectionSign.And, "GroupUUID", taskUuid);
                 SqlWhere xEnabledEquals = DalFactory.EditorDB.Windows.GetWhereEqual(ESqlConnectionSign.And, "Enabled", 1);
                 xDynamicValueList.Add(xDynamicValueEquals);
+                xDynamicValueList.Add(xEnabledEquals);
                 try
                 {
                     // The ?? assignment creates the callback delegate once and reuses it on later
