@@ -107,6 +107,28 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void AMobileShortSublinkBatchThatPausesOneAndResumesAnotherGivesEachItsOwnStatus()
+        {
+            UploadServiceData _Service = this.NewService();
+            long _PlanId;
+            long _GroupId = this.OnlineGroup(_Service, out _PlanId);
+            MMobileShortSublinks _ToPause = new MMobileShortSublinks() { UUID = 81, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.enable, Text1 = "a", Url1 = "http://m/a" };
+            MMobileShortSublinks _ToResume = new MMobileShortSublinks() { UUID = 82, GroupUUID = 2, GroupID = _GroupId, Pause = EPause.pause, Text1 = "b", Url1 = "http://m/b" };
+            _Service.UploadMobileShortSublinks(new List<MMobileShortSublinks>() { _ToPause, _ToResume });
+
+            foreach (MMobileShortSublinks _Item in new[] { _ToPause, _ToResume })
+            {
+                _Item.Text1Bak = _Item.Text1;
+                _Item.Url1Bak = _Item.Url1;
+                _Item.PauseBak = _Item.Pause;
+                _Item.Pause = _Item.Pause == EPause.pause ? EPause.enable : EPause.pause;
+            }
+            Assert.Equal(2, _Service.UploadShortSublinks(new List<MMobileShortSublinks>() { _ToPause, _ToResume }).SuccessItems.Count);
+            Assert.Equal("pause", (string)this.Online(_ToPause.ID)["status"]);
+            Assert.Equal("enable", (string)this.Online(_ToResume.ID)["status"]);
+        }
+
+        [Fact]
         public void AnExtensionAdForAGroupNotOnlineFailsWithThePlatformsCodeAndGetsNoId()
         {
             UploadServiceData _Service = this.NewService();
