@@ -13,6 +13,7 @@ using Editor.Domain.Common.Report;
 using Editor.Domain.EditorDB;
 using Newtonsoft.Json.Linq;
 using Privonex.MainSDK.Models;
+using Pro.Common;
 using Pro.QH360API.Common;
 using Pro.QH360API.Store;
 using Xunit;
@@ -173,6 +174,12 @@ namespace Enterprise.Tests
                 Assert.True(_Reader.Read());
                 Assert.Equal(("w", "plan", "group"), ((string)_Reader["Word"], (string)_Reader["PlanName"], (string)_Reader["GroupName"]));
             }
+        }
+
+        [Fact]
+        public void TriggerTypes_BroadAndSmartPhraseKeepTheirOwnLabels()
+        {
+            Assert.Equal(("广泛", "智能短语"), (ETriggerType.Broad.GetAttachBinderData(), ETriggerType.Phrase_intelligence.GetAttachBinderData()));
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Editor.Domain.CommEnum
     public enum ETriggerType
     {
         /// <summary>
-        /// Declaration order fixes the stored values; Broad is set explicitly to 3.
+        /// Broad is 3 and Phrase_intelligence 4, as in EMatchType.
         /// </summary>
         [AttachBinderData("高级精确")]
         AdvancedExact,
@@ -19,7 +19,7 @@ namespace Editor.Domain.CommEnum
         Phrase,
 
         [AttachBinderData("智能短语")]
-        Phrase_intelligence,
+        Phrase_intelligence = 4,
 
         [AttachBinderData("广泛")]
         Broad = 3,
@@ -27,7 +27,7 @@ namespace Editor.Domain.CommEnum
         /// <summary>
         /// 搜索词报告的触发来源
         /// </summary>
-        SearchEngine,
+        SearchEngine = 5,
         Compare,
         Browser,
         Other
