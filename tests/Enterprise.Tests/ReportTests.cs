@@ -199,6 +199,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void QuerywordReport_StoredRangeIsNotFetchedAgain()
+        {
+            DateTime _Day1 = DateTime.Today.AddDays(-5);
+            Seed((_Day1, "pc", 100, 1, 1));
+            new QuerywordReportManager(NewTask()).StartMission(_Day1, _Day1);
+            Seed((_Day1, "pc", 100, 9, 9));
+            new QuerywordReportManager(NewTask()).StartMission(_Day1, _Day1);
+
+            Assert.Equal(1L, Assert.Single(BReport<MQueryword>.GetList(this._Key, null, null, null)).RClick);
+        }
+
+        [Fact]
         public void KeywordReport_StartMission_StoresPcAndMobileApart()
         {
             DateTime _Day1 = DateTime.Today.AddDays(-5);

@@ -146,11 +146,24 @@ namespace Report.Bll.ReportDownload.Report
                 //开启事务
                 tracsaction = _Conn.BeginTransaction();
 
+                string delSql = "delete FROM queryword where (Rtype=@RType"
+                    + " and RStartDate=@RStartDate"
+                    + " and REndDate=@REndDate)";
+
                 foreach (KeyValuePair<DateTime, DateTime> item in aDicDate)
                 {
                     #region New
                     DateTime _StartDate = item.Key;
                     DateTime _EndDate = item.Value;
+
+                    // The range's rows of both devices are cleared in this transaction, so a
+                    // repeated range is stored once and a rolled-back download keeps them.
+                    foreach (DeviceType _Type in new DeviceType[] { DeviceType.PC, DeviceType.Mobile })
+                    {
+                        DbCommand cmd1 = BLLFactory.Queryword.GetCustomCommand(_Conn, delSql, null);
+                        SetQueryParameters(cmd1, _Type, _StartDate, _EndDate);
+                        BLLFactory.Queryword.ExecuteNonQuery(cmd1);
+                    }
 
                     // Parallel.Invoke blocks until both devices finish. Both device methods catch
                     // and log their own exceptions, so a failure on one device does not stop the
@@ -488,10 +501,6 @@ namespace Report.Bll.ReportDownload.Report
                 // value that GetModel stores in RType.
                 DeviceType aType = DeviceType.PC;
 
-                string delSql = "delete FROM queryword where (Rtype=@RType"
-                    + " and RStartDate=@RStartDate"
-                    + " and REndDate=@REndDate)";
-
                 string querySql = "SELECT RStartDate,REndDate FROM `queryword` where (Rtype=@RType"
                     + " and RStartDate=@RStartDate"
                     + " and REndDate=@REndDate"
@@ -499,13 +508,6 @@ namespace Report.Bll.ReportDownload.Report
                 // This connection is used outside the write lock and outside the download
                 // transaction.
                 System.Data.Common.DbConnection conn = BLLFactory.DBManager.DbCon.GetConn(_DBKey);
-                // The range's rows of both devices are cleared, so a repeated range is stored once.
-                foreach (DeviceType _Type in new DeviceType[] { DeviceType.PC, DeviceType.Mobile })
-                {
-                    System.Data.Common.DbCommand cmd1 = BLLFactory.Queryword.GetCustomCommand(conn, delSql, null);
-                    SetQueryParameters(cmd1, _Type, aStartDate, aEndDate);
-                    BLLFactory.Queryword.ExecuteNonQuery(cmd1);
-                }
                 //++执行脚本
                 System.Data.Common.DbCommand cmd2 = BLLFactory.Queryword.GetCustomCommand(conn, querySql, null);
                 SetQueryParameters(cmd2, aType, aStartDate, aEndDate);
