@@ -219,6 +219,21 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void PCReaderToModel_AReaderLackingAColumnFailsTheCopyInsteadOfReturningAPartModel()
+        {
+            InsertPC(53, ETagType.Default);
+            using (DbCommand _Comm = this._Conn.CreateCommand())
+            {
+                _Comm.CommandText = "SELECT UUID, ID FROM JW_PCShortSublinks WHERE UUID = 53";
+                using (DbDataReader _Reader = _Comm.ExecuteReader())
+                {
+                    Assert.True(_Reader.Read());
+                    Assert.ThrowsAny<Exception>(() => BPCShortSublinks.ReaderToModel(_Reader, new MPCShortSublinks()));
+                }
+            }
+        }
+
+        [Fact]
         public void PCWordReplace_ReplacesInTheChosenColumnsAndTagsDownloadedRowsModified()
         {
             TestRows.Insert(DalFactory.EditorDB.PCShortSublinks, this._Conn, new MPCShortSublinks() { UUID = 49, ID = 24130, GroupUUID = 2, Tag = ETagType.Default, Text1 = "Old text" });

@@ -23,8 +23,8 @@ namespace Editor.BLL.EditorDB
         public static void ReaderToModel(DbDataReader aReader, MIdea aTargetModel,
             params SqlColumn[] aColumns)
         {
-            // Any exception in this method is logged and swallowed. The caller gets no signal, and
-            // the model keeps whatever fields were set before the failure. Because DbDataReader's
+            // Any exception in this method is logged and rethrown. The model keeps whatever
+            // fields were set before the failure. Because DbDataReader's
             // indexer throws for an unknown column name, a missing column stops the copy partway
             // through.
             try
@@ -201,8 +201,9 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                // Logged only, not rethrown.
+                // Logged and rethrown.
                 ServiceLocator.GetLogParent().Print.Error(ex);
+                throw;
             }
         }
         #endregion
@@ -215,7 +216,7 @@ namespace Editor.BLL.EditorDB
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetAddDefaultBase(DBKey aKey, MIdea aSource)
         {
-            // Failures are logged and swallowed, just as in ReaderToModel, leaving the defaults
+            // Failures are logged and swallowed, leaving the defaults
             // partly applied.
             try
             {

@@ -295,10 +295,11 @@ namespace Editor.BLL.EditorDB
             catch (Exception ex)
             {
 
-                 // Every failure is caught here and only logged, so the caller cannot tell a
-                 // partial read from a full one. Fields set before the failing column keep their
-                 // new values, and the rest keep whatever the model held before.
+                 // Every failure is logged here and rethrown, so the caller can tell a partial
+                 // read from a full one. Fields set before the failing column keep their new
+                 // values, and the rest keep whatever the model held before.
                  ServiceLocator.GetLogParent().Print.Error(ex);
+                 throw;
             }
             
         }

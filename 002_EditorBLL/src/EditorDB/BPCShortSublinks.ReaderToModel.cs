@@ -20,9 +20,8 @@ namespace Editor.BLL.EditorDB
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void ReaderToModel( DbDataReader aReader , MPCShortSublinks aTargetModel , params SqlColumn[] aColumns ){
 			// Any failure inside, such as a column missing from the reader or a value a setter
-			// cannot take, is caught below and only logged. Setters that ran before the failure
-			// keep their values, so the model can be left partly filled while the caller sees a
-			// normal return.
+			// cannot take, is caught below, logged and rethrown. Setters that ran before the
+			// failure keep their values, so the model can be left partly filled.
 			try{
 				// Returns before touching the reader, so nothing is read or logged for a null
 				// model.
@@ -345,9 +344,10 @@ namespace Editor.BLL.EditorDB
 				}
 			}
 			catch( System.Exception ex ){
-				// The exception is not rethrown. Callers cannot tell a failed or partial copy from
-				// a complete one.
+				// The exception is logged and rethrown, so callers can tell a failed or partial
+				// copy from a complete one.
 				Bootstrap2.ServiceLocator.GetLogParent().Print.Error( ex ) ;
+				throw ;
 			}
 		}
 	#endregion

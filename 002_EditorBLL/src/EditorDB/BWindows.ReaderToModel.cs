@@ -14,9 +14,9 @@ namespace Editor.BLL.EditorDB
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void ReaderToModel(DbDataReader aReader, MWindows aTargetModel, params SqlColumn[] aColumns)
 		{
-			// Any exception from the reader or a setter is caught and logged here, never rethrown,
-			// so the caller gets no signal and the model may be left partly filled with the fields
-			// set before the failure.
+			// Any exception from the reader or a setter is caught, logged and rethrown, so the
+			// caller learns of it; the model may be left partly filled with the fields set before
+			// the failure.
 			try
 			{
 				// A null model returns quietly without touching the reader, so no row is consumed
@@ -259,9 +259,9 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception ex)
 			{
-				// This is the only trace of a failed fill; the method's caller sees a normal
-				// return.
+				// The failed fill is logged and rethrown to the caller.
 				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+				throw;
 			}
 		}
 
