@@ -159,6 +159,16 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void WordDelete_TellsTheTreeOnlyOfAnEditThatIsCommitted()
+        {
+            TaskCommand _Task = this.Task();
+            // the user cancels as the tree hears of the edit: if that is before the commit, the row rolls back
+            TreeEditStatusFactory.TreeEditStatusFun = (aKey, aType, aParent) => { _Task.IsCancel = true; this._TreeStatus.Add(Tuple.Create(aType, aParent)); };
+            BGroup.WordDelete(_Task, this._Key, new List<long>() { 10 }, new WordDeleteEditModel() { Coloums = new List<string>() { JW_Group.Name } });
+            Assert.Equal(this.Row(10).Name == "", this._TreeStatus.Count > 0);
+        }
+
+        [Fact]
         public void CancelMidTask_RollsTheWholeEditBack()
         {
             int _TaskCount = EditorConfig.TaskCount;

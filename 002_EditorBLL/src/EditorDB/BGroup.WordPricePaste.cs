@@ -129,13 +129,6 @@ namespace Editor.BLL.EditorDB
                         }
                     });
 
-                // Here the tree status commits before the repeat check and before the database
-                // commit or rollback.
-                if (EditorConfig.IgnoreTreeStatusUpdate == 0)
-                {
-                    _TreeStatus.Commit();
-                }
-
                 // Duplicates are checked only for the plans that had at least one edited group.
                 if (_NeedRepeat || aData.NeedBackup)
                 {
@@ -146,7 +139,7 @@ namespace Editor.BLL.EditorDB
                 }
 
                 // This runs after every chunk has finished. Any failed row or a cancel at any time
-                // undoes all rows, and the grid and tree changes are never committed.
+                // undoes all rows, and the grid, tree and tree status changes are never committed.
                 if (aComm.IsCancel || !_TaskResult)
                 {
                     _DBHelper.Rollback();
@@ -154,11 +147,15 @@ namespace Editor.BLL.EditorDB
                     return _EditResult;
                 }
 
-                // The database commits first. The grid and tree indexes commit only after it
-                // succeeds.
+                // The database commits first. The grid and tree indexes and the tree status
+                // commit only after it succeeds.
                 _DBHelper.Commit();
                 _GridAgent.Commit();
                 _TreeAgent.Commit();
+                if (EditorConfig.IgnoreTreeStatusUpdate == 0)
+                {
+                    _TreeStatus.Commit();
+                }
                 _EditResult.Result = true;
                 return _EditResult;
             }
@@ -297,7 +294,7 @@ namespace Editor.BLL.EditorDB
                     return _EditResult;
                 }
 
-                // Unlike WordDelete, tree status commits here only after the database commit
+                // As in WordDelete, tree status commits here only after the database commit
                 // succeeds.
                 _DBHelper.Commit();
                 _GridAgent.Commit();

@@ -691,12 +691,6 @@ namespace Editor.BLL.EditorDB
                         });
                     }
                 });
-                // In WordDelete the tree-status agent is committed before the outcome is known. It
-                // still runs on a later rollback, unless the config turns it off.
-                if (EditorConfig.IgnoreTreeStatusUpdate == 0)
-                {
-                    _TreeStatus.Commit();
-                }
                 if (_NeedRepeat || aData.NeedBackup)
                 {
                     if (EditorConfig.IgnoreRepeatCheck == 0)
@@ -713,6 +707,11 @@ namespace Editor.BLL.EditorDB
                 _DBHelper.Commit();
                 _GridAgent.Commit();
                 _TreeAgent.Commit();
+                // The tree status commits only after the database commit, unless the config turns it off.
+                if (EditorConfig.IgnoreTreeStatusUpdate == 0)
+                {
+                    _TreeStatus.Commit();
+                }
                 _EditResult.Result = true;
                 return _EditResult;
             }
