@@ -675,6 +675,7 @@ namespace Editor.BLL.EditorDB
 			catch (Exception ex)
 			{
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                throw;
 			}
 		}
 		#endregion

@@ -171,9 +171,10 @@ namespace Editor.BLL.EditorDB
 			}
 			catch (Exception exp)
 			{
-				// Errors are logged and never rethrown, so callers cannot tell a failed read from
-				// a full one, and the model may be partly filled.
+				// Errors are logged and rethrown, so callers can tell a failed read from a full
+				// one; the model may be partly filled.
 				Bootstrap2.ServiceLocator.GetLogParent().Print.Error(exp);
+				throw;
 			}
 		}
 

@@ -517,6 +517,7 @@ namespace Editor.BLL.EditorDB
 			catch (Exception e)
 			{
 				ServiceLocator.GetLogParent().Print.Error(e);
+				throw;
 			}
 		}
 

@@ -22,8 +22,8 @@ namespace Editor.BLL.EditorDB
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ReaderToModel(DbDataReader aReader, MPlan aTargetModel, params SqlColumn[] aColumns)
         {
-            // Any exception in the reads or setters is logged and swallowed, so the caller gets no
-            // signal and the model may be only partly filled. With all columns, a missing column
+            // Any exception in the reads or setters is logged and rethrown, and the model may be
+            // only partly filled. With all columns, a missing column
             // name leaves every field before it set and every field after it untouched.
             try
             {
@@ -238,8 +238,9 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception aExp)
             {
-                // Only the logging call can let an exception escape this method.
+                // Logged and rethrown, so the caller can tell a failed copy from a full one.
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(aExp);
+                throw;
             }
         }
 

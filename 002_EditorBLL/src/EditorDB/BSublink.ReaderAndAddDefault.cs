@@ -23,7 +23,7 @@ namespace Editor.BLL.EditorDB
         /// <summary>
         /// Fills aTargetModel from the reader's current row. A null or empty aColumns reads all 26
         /// sublink columns; otherwise only the listed ones are read. Any exception is logged and
-        /// swallowed, so the model may be left partly filled.
+        /// rethrown; the model may be left partly filled.
         /// </summary>
         public static void ReaderToModel(DbDataReader aReader, Editor.Domain.EditorDB.MSublink aTargetModel, params SqlColumn[] aColumns)
         {
@@ -168,9 +168,10 @@ namespace Editor.BLL.EditorDB
             }
             catch (Exception ex)
             {
-                // Not rethrown: the caller gets no signal, and fields set before the failure keep
-                // their new values.
+                // Rethrown, so the caller learns of it; fields set before the failure keep their
+                // new values.
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
+                throw;
             }
         }
         /// <summary>
