@@ -439,7 +439,8 @@ namespace Editor.BLL.Report
         private void SaveAccountDaily(EDeviceType aType, List<AccountDailyItem> aList)
         {
             // Runs on a worker thread and writes through the shared connection inside the open
-            // transaction.
+            // transaction, holding the connection's lock so parallel saves take turns.
+            lock (this.mDBHelper.Conn)
             try
             {
 
@@ -1004,7 +1005,8 @@ namespace Editor.BLL.Report
         private void SaveKeyword(EDeviceType aDeviceType, List<KeywordItem> aListKeyword)
         {
             // This can be called at the same time from several page tasks; each call makes its own
-            // command on the shared connection.
+            // command on the shared connection and holds its lock.
+            lock (this.mDBHelper.Conn)
             try
             {
 
@@ -1451,8 +1453,9 @@ namespace Editor.BLL.Report
         /// <param name="aListKeyword"></param>
         private void SaveQueryword(EDeviceType aDeviceType, DateTime aEndDate, List<QuerywordItem> aListQueryword)
         {
-            // May run on several threads at once; the report date is given by the caller because
-            // the items carry none.
+            // May be called on several threads at once (they take turns on the connection); the
+            // report date is given by the caller because the items carry none.
+            lock (this.mDBHelper.Conn)
             try
             {
 
@@ -1942,7 +1945,8 @@ namespace Editor.BLL.Report
         /// <param name="aListKeyword"></param>
         private void SaveRegion(EDeviceType aDeviceType, List<RegionItem> aListRegion)
         {
-            // May be called at the same time from several page tasks.
+            // May be called at the same time from several page tasks; they take turns on the connection.
+            lock (this.mDBHelper.Conn)
             try
             {
 

@@ -767,6 +767,7 @@ namespace Editor.BLL.Report
         /// </summary>
         private void Save_Keyword_List(EDeviceType aDeviceType, List<Pro.QH360API.Model.Response.ReportResponse.KeywordItem> aKeywordList)
         {
+            lock (m_db.Conn)
             try
             {
                 // Checked before preparing the command and again before every row. A cancel stops
@@ -866,6 +867,7 @@ namespace Editor.BLL.Report
         /// </summary>
         private void Delete_Day_Keyword()
         {
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -1271,6 +1273,7 @@ namespace Editor.BLL.Report
         /// </summary>
         private void Save_Creative_List(EDeviceType aDeviceType, List<Pro.QH360API.Model.Response.ReportResponse.CreativeItem> aCreativeList)
         {
+            lock (m_db.Conn)
             try
             {
                 if (task.IsCancel || task.IsComplate)
@@ -1357,6 +1360,7 @@ namespace Editor.BLL.Report
         /// </summary>
         private void Delete_Day_Idea()
         {
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -1693,6 +1697,7 @@ namespace Editor.BLL.Report
         {
             // Writes one page of ad group rows with a single reused replace command inside the
             // current transaction. It checks for cancel before every row.
+            lock (m_db.Conn)
             try
             {
                 if (task.IsCancel || task.IsComplate)
@@ -1784,6 +1789,7 @@ namespace Editor.BLL.Report
         private void Delete_Day_Group()
         {
             // Deletes ad group rows stored under 1900-1-1, the date used for today's live figures.
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -2121,6 +2127,7 @@ namespace Editor.BLL.Report
         {
             // Writes one page of campaign rows with a single reused replace command inside the
             // current transaction. It checks for cancel before every row.
+            lock (m_db.Conn)
             try
             {
                 if (task.IsCancel || task.IsComplate)
@@ -2212,6 +2219,7 @@ namespace Editor.BLL.Report
         private void Delete_Day_Plan()
         {
             // Deletes campaign rows stored under 1900-1-1, the date used for today's live figures.
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -2555,6 +2563,7 @@ namespace Editor.BLL.Report
         {
             // Writes one page of sitelink rows with a single reused replace command inside the
             // current transaction. It checks for cancel before every row.
+            lock (m_db.Conn)
             try
             {
                 if (task.IsCancel || task.IsComplate)
@@ -2641,6 +2650,7 @@ namespace Editor.BLL.Report
         private void Delete_Day_Sublink()
         {
             // Deletes sitelink rows stored under the 1900-1-1 date.
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -2665,8 +2675,8 @@ namespace Editor.BLL.Report
         /// </summary>
         private void DowloadNow()
         {
-            // Runs the five purges at the same time on the shared connection and waits for all of
-            // them. Each purge catches its own errors, so this outer catch only sees failures from
+            // Runs the five purges in parallel, taking turns on the shared connection, and waits for
+            // all of them. Each purge catches its own errors, so this outer catch only sees failures from
             // Parallel.Invoke itself.
             try
             {
