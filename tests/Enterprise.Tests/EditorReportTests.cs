@@ -150,6 +150,24 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Downloads_WhoseServiceCallsFail_KeepTheOldRowsAndLeaveTheDayUnlogged()
+        {
+            Seed((this._Day1, "pc", 200, 5, 10));
+            new BAccountReport(this.NewTask()).Download(this._Day1, this._Day1);
+            AccountData _Data = AccountStore.Load(AccountID);
+            _Data.accessToken = "other";
+            AccountStore.Save(_Data);
+
+            new BAccountReport(this.NewTask()).Download(this._Day1, this._Day1);
+            new BEditorReport(this.NewTask()).Download(this._Day1, this._Day1);
+            Assert.Equal(5L, Assert.Single(BAccountReport.GetDailyList(this._Key)).Click);
+
+            Seed((this._Day1, "pc", 200, 5, 10));
+            new BEditorReport(this.NewTask()).Download(this._Day1, this._Day1);
+            Assert.Equal(5L, this.PlanFigures(this._Day1, this._Day1, EDeviceType.PC).RClick);
+        }
+
+        [Fact]
         public void AccountReport_StoresDailyAndKeywordRowsInReportDatabase()
         {
             Seed((this._Day1, "pc", 200, 5, 10), (this._Day1, "mobile", 100, 2, 3));

@@ -94,6 +94,10 @@ namespace Editor.BLL.Report
         /// failures and early exits still count.
         /// </summary>
         private int TotleCount;
+        /// <summary>
+        /// Set when the credentials are missing, a service call fails or a save fails; the run is then rolled back.
+        /// </summary>
+        private volatile bool mFailed;
 
         #region 下载
         /// <summary>
@@ -202,6 +206,7 @@ namespace Editor.BLL.Report
                 // Reset per call. With several ranges, each round adds 8 more, so the count can go
                 // past Num.
                 this.TotleCount = 0;
+                this.mFailed = (mBase == null);
 
                 //根据时间，一个时间，再下载一次。避免因为数据量太大，下载失败
                 foreach (KeyValuePair<DateTime, DateTime> _DateTime in aDicDate)
@@ -265,9 +270,9 @@ namespace Editor.BLL.Report
                 // overwrites it.
                 BLogRpt.Replace(this.mDBHelper.Conn, new List<MLogRpt>() { _LogRpt });
 
-                // This check comes after all workers have finished. A cancel during the run can
-                // leave partial data, so it is discarded instead of committed.
-                if (mComm.IsCancel || mComm.IsComplate)
+                // This check comes after all workers have finished. A cancel or a failed worker can
+                // leave cleared or partial tables, so they are discarded instead of committed.
+                if (mComm.IsCancel || mComm.IsComplate || mFailed)
                 {
                     // 回滚事务
                     this.mDBHelper.Rollback();
@@ -294,6 +299,18 @@ namespace Editor.BLL.Report
                 mDBHelper.ReleaseWriter();
             }
 
+        }
+
+        /// <summary>
+        /// Whether a service call succeeded; a failed call marks the run failed.
+        /// </summary>
+        private bool Succeeded(APIResult aResult)
+        {
+            if (aResult.Status != QHResultCode.Success)
+            {
+                mFailed = true;
+            }
+            return aResult.Status == QHResultCode.Success;
         }
 
         /// <summary>
@@ -364,8 +381,8 @@ namespace Editor.BLL.Report
 
                 AccountDailyTypeResponse _Response;
                 // Saving happens only on a success status with a non-empty list. Any failure
-                // status is dropped without logging.
-                if (_Service.accountDaily(_Type, out _Response).Status == QHResultCode.Success && _Response != null && _Response.dailyList != null && _Response.dailyList.Count > 0)
+                // status marks the run failed, without logging.
+                if (Succeeded(_Service.accountDaily(_Type, out _Response)) && _Response != null && _Response.dailyList != null && _Response.dailyList.Count > 0)
                 {
                     //保存到数据库
                     SaveAccountDaily(EDeviceType.PC, _Response.dailyList);
@@ -413,7 +430,7 @@ namespace Editor.BLL.Report
                 _Type.type = ReportDeviceType.Mobile.ToString();
 
                 AccountDailyTypeResponse _Response;
-                if (_Service.accountDaily(_Type, out _Response).Status == QHResultCode.Success && _Response != null && _Response.dailyList != null && _Response.dailyList.Count > 0)
+                if (Succeeded(_Service.accountDaily(_Type, out _Response)) && _Response != null && _Response.dailyList != null && _Response.dailyList.Count > 0)
                 {
                     //保存到数据库
                     SaveAccountDaily(EDeviceType.Mobile, _Response.dailyList);
@@ -479,6 +496,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                mFailed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -574,7 +592,7 @@ namespace Editor.BLL.Report
                 ReportCountType _Response;
                 // A count result with no pages means no rows, so nothing is fetched. The count
                 // response is not checked for null here.
-                if (_Service.keywordCount(_Type, out _Response).Status == QHResultCode.Success && _Response.totalPage > 0)
+                if (Succeeded(_Service.keywordCount(_Type, out _Response)) && _Response.totalPage > 0)
                 {
                     //判断是一次获取还是分批获取
                     if (_Response.totalNumber < 10000)
@@ -636,7 +654,7 @@ namespace Editor.BLL.Report
                 _Type.level = ReportLevel.account.ToString();
 
                 ReportCountType _Response;
-                if (_Service.keywordCount(_Type, out _Response).Status == QHResultCode.Success && _Response.totalPage > 0)
+                if (Succeeded(_Service.keywordCount(_Type, out _Response)) && _Response.totalPage > 0)
                 {
                     //判断是一次获取还是分批获取
                     if (_Response.totalNumber < 10000)
@@ -693,7 +711,7 @@ namespace Editor.BLL.Report
                 ReportService _ReportService = new ReportService(mBase);
                 ReportCountType _response;
                 // This method has no finally block, so it never bumps the progress count.
-                if (_ReportService.keywordNowCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                if (Succeeded(_ReportService.keywordNowCount(_Count, out _response)) && _response.totalPage > 0)
                 {
 
                     //分批拉取
@@ -717,7 +735,7 @@ namespace Editor.BLL.Report
 
                             KeywordTypeResponse _KeywordResponse;
                             // An empty or failed page is skipped without logging.
-                            if (_ReportService.keywordNow(_Type, out _KeywordResponse).Status == QHResultCode.Success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
+                            if (Succeeded(_ReportService.keywordNow(_Type, out _KeywordResponse)) && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveKeyword(EDeviceType.PC, _KeywordResponse.keywordList);
@@ -764,7 +782,7 @@ namespace Editor.BLL.Report
                 _Count.level = ReportLevel.account.ToString();
                 ReportService _ReportService = new ReportService(mBase);
                 ReportCountType _response;
-                if (_ReportService.keywordNowCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                if (Succeeded(_ReportService.keywordNowCount(_Count, out _response)) && _response.totalPage > 0)
                 {
 
                     //分批拉取
@@ -783,7 +801,7 @@ namespace Editor.BLL.Report
                             _Type.page = _page;
 
                             KeywordTypeResponse _KeywordResponse;
-                            if (_ReportService.keywordNow(_Type, out _KeywordResponse).Status == QHResultCode.Success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
+                            if (Succeeded(_ReportService.keywordNow(_Type, out _KeywordResponse)) && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveKeyword(EDeviceType.Mobile, _KeywordResponse.keywordList);
@@ -847,7 +865,7 @@ namespace Editor.BLL.Report
 
                 ReportCountType _response;
                 // The page total comes from this fresh count rather than from the caller's count.
-                if (_Service.keywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                if (Succeeded(_Service.keywordCount(_Count, out _response)) && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -871,7 +889,7 @@ namespace Editor.BLL.Report
                             _Type.page = _page;
 
                             KeywordTypeResponse _KeywordResponse;
-                            if (_Service.keyword(_Type, out _KeywordResponse).Status == QHResultCode.Success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
+                            if (Succeeded(_Service.keyword(_Type, out _KeywordResponse)) && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveKeyword(aDeviceType, _KeywordResponse.keywordList);
@@ -953,7 +971,7 @@ namespace Editor.BLL.Report
                     // A new service instance is made for each day.
                     ReportService _Service = new ReportService(mBase);
                     ReportCountType _response;
-                    if (_Service.keywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                    if (Succeeded(_Service.keywordCount(_Count, out _response)) && _response.totalPage > 0)
                     {
                         // Pages are fetched one at a time in order, so this path makes one request
                         // at a time.
@@ -971,7 +989,7 @@ namespace Editor.BLL.Report
                                 _Type.page = _page;
 
                                 KeywordTypeResponse _KeywordResponse;
-                                if (_Service.keyword(_Type, out _KeywordResponse).Status == QHResultCode.Success && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
+                                if (Succeeded(_Service.keyword(_Type, out _KeywordResponse)) && _KeywordResponse != null && _KeywordResponse.keywordList != null && _KeywordResponse.keywordList.Count > 0)
                                 {
                                     //保存到数据库
                                     SaveKeyword(aDeviceType, _KeywordResponse.keywordList);
@@ -1042,6 +1060,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                mFailed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -1157,7 +1176,7 @@ namespace Editor.BLL.Report
                 _Type.type = ReportDeviceType.PC.ToString();
 
                 ReportCountType _Response;
-                if (_Service.querywordCount(_Type, out _Response).Status == QHResultCode.Success && _Response.totalPage > 0)
+                if (Succeeded(_Service.querywordCount(_Type, out _Response)) && _Response.totalPage > 0)
                 {
                     //判断是一次获取还是分批获取
                     if (_Response.totalNumber < 10000)
@@ -1213,7 +1232,7 @@ namespace Editor.BLL.Report
                 _Type.type = ReportDeviceType.Mobile.ToString();
 
                 ReportCountType _Response;
-                if (_Service.querywordCount(_Type, out _Response).Status == QHResultCode.Success && _Response.totalPage > 0)
+                if (Succeeded(_Service.querywordCount(_Type, out _Response)) && _Response.totalPage > 0)
                 {
                     //判断是一次获取还是分批获取
                     if (_Response.totalNumber < 10000)
@@ -1283,7 +1302,7 @@ namespace Editor.BLL.Report
                 ReportCountType _response;
                 // The count response is used without a null check; an exception here is caught and
                 // logged below.
-                if (_Service.querywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                if (Succeeded(_Service.querywordCount(_Count, out _response)) && _response.totalPage > 0)
                 {
 
                     //分批拉取
@@ -1304,7 +1323,7 @@ namespace Editor.BLL.Report
                             _Type.page = _page;
 
                             QuerywordTypeResponse _QuerywordResponse;
-                            if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.Success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
+                            if (Succeeded(_Service.queryword(_Type, out _QuerywordResponse)) && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveQueryword(aDeviceType, aEndDate, _QuerywordResponse.querywordList);
@@ -1370,7 +1389,7 @@ namespace Editor.BLL.Report
 
                 ReportService _Service = new ReportService(mBase);
                 ReportCountType _response;
-                if (_Service.querywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                if (Succeeded(_Service.querywordCount(_Count, out _response)) && _response.totalPage > 0)
                 {
                     // Both branches send the same requests; only the concurrency is different.
                     if (isParallel)
@@ -1392,7 +1411,7 @@ namespace Editor.BLL.Report
                                 _Type.page = _page;
 
                                 QuerywordTypeResponse _QuerywordResponse;
-                                if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.Success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
+                                if (Succeeded(_Service.queryword(_Type, out _QuerywordResponse)) && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
                                 {
                                     //保存到数据库
                                     SaveQueryword(aDeviceType, aEndDate, _QuerywordResponse.querywordList);
@@ -1419,7 +1438,7 @@ namespace Editor.BLL.Report
                                 _Type.page = _page;
 
                                 QuerywordTypeResponse _QuerywordResponse;
-                                if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.Success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
+                                if (Succeeded(_Service.queryword(_Type, out _QuerywordResponse)) && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
                                 {
                                     //保存到数据库
                                     SaveQueryword(aDeviceType, aEndDate, _QuerywordResponse.querywordList);
@@ -1491,6 +1510,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                mFailed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -1604,7 +1624,7 @@ namespace Editor.BLL.Report
                     // A new service instance is made for each day.
                     ReportService _Service = new ReportService(mBase);
                     ReportCountType _response;
-                    if (_Service.querywordCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                    if (Succeeded(_Service.querywordCount(_Count, out _response)) && _response.totalPage > 0)
                     {
                         // Sequential pages make only one request at a time for the large ranges.
                         for (int _page = 1; _page <= _response.totalPage; _page++)
@@ -1618,7 +1638,7 @@ namespace Editor.BLL.Report
                                 _Type.page = _page;
 
                                 QuerywordTypeResponse _QuerywordResponse;
-                                if (_Service.queryword(_Type, out _QuerywordResponse).Status == QHResultCode.Success && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
+                                if (Succeeded(_Service.queryword(_Type, out _QuerywordResponse)) && _QuerywordResponse != null && _QuerywordResponse.querywordList != null && _QuerywordResponse.querywordList.Count > 0)
                                 {
                                     //保存到数据库
                                     SaveQueryword(aDeviceType, _Date, _QuerywordResponse.querywordList);
@@ -1682,7 +1702,7 @@ namespace Editor.BLL.Report
                 ReportCountType _response;
                 // No pages means nothing is fetched; the worker still counts as done through the
                 // finally block.
-                if (_ReportService.regionCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                if (Succeeded(_ReportService.regionCount(_Count, out _response)) && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -1707,7 +1727,7 @@ namespace Editor.BLL.Report
 
                             RegionTypeResponse _RegionResponse;
                             // Failed or empty pages are skipped without logging.
-                            if (_ReportService.region(_Type, out _RegionResponse).Status == QHResultCode.Success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
+                            if (Succeeded(_ReportService.region(_Type, out _RegionResponse)) && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveRegion(EDeviceType.PC, _RegionResponse.regionList);
@@ -1762,7 +1782,7 @@ namespace Editor.BLL.Report
                 _Count.type = ReportDeviceType.Mobile.ToString();
                 _Count.level = ReportLevel.account.ToString();
                 ReportCountType _response;
-                if (_ReportService.regionCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                if (Succeeded(_ReportService.regionCount(_Count, out _response)) && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -1782,7 +1802,7 @@ namespace Editor.BLL.Report
                             _Type.page = _page;
 
                             RegionTypeResponse _RegionResponse;
-                            if (_ReportService.region(_Type, out _RegionResponse).Status == QHResultCode.Success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
+                            if (Succeeded(_ReportService.region(_Type, out _RegionResponse)) && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveRegion(EDeviceType.Mobile, _RegionResponse.regionList);
@@ -1834,7 +1854,7 @@ namespace Editor.BLL.Report
                 _Count.level = ReportLevel.account.ToString();
                 ReportCountType _response;
                 // The page total comes from the live count call.
-                if (_ReportService.regionNowCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                if (Succeeded(_ReportService.regionNowCount(_Count, out _response)) && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -1854,7 +1874,7 @@ namespace Editor.BLL.Report
                             _Type.page = _page;
 
                             RegionTypeResponse _RegionResponse;
-                            if (_ReportService.regionNow(_Type, out _RegionResponse).Status == QHResultCode.Success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
+                            if (Succeeded(_ReportService.regionNow(_Type, out _RegionResponse)) && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveRegion(EDeviceType.PC, _RegionResponse.regionList);
@@ -1870,7 +1890,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
-                // This only logs; the transaction is still committed unless a cancel is seen.
+                // This only logs and does not mark the run failed.
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error("拉取实时地域数据，所以的推广渠道的概览信息 出现异常：", ex);
             }
         }
@@ -1902,7 +1922,7 @@ namespace Editor.BLL.Report
                 _Count.type = ReportDeviceType.Mobile.ToString();
                 _Count.level = ReportLevel.account.ToString();
                 ReportCountType _response;
-                if (_ReportService.regionNowCount(_Count, out _response).Status == QHResultCode.Success && _response.totalPage > 0)
+                if (Succeeded(_ReportService.regionNowCount(_Count, out _response)) && _response.totalPage > 0)
                 {
                     //分批拉取
                     List<int> _listPages = new List<int>();
@@ -1920,7 +1940,7 @@ namespace Editor.BLL.Report
                             _Type.page = _page;
 
                             RegionTypeResponse _RegionResponse;
-                            if (_ReportService.regionNow(_Type, out _RegionResponse).Status == QHResultCode.Success && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
+                            if (Succeeded(_ReportService.regionNow(_Type, out _RegionResponse)) && _RegionResponse != null && _RegionResponse.regionList != null && _RegionResponse.regionList.Count > 0)
                             {
                                 //保存到数据库
                                 SaveRegion(EDeviceType.Mobile, _RegionResponse.regionList);
@@ -1980,6 +2000,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                mFailed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }

@@ -46,6 +46,11 @@ namespace Editor.BLL.Report
         /// 当前下载的进度
         /// </summary>
         int m_DownloadCount = 0;
+
+        /// <summary>
+        /// Set when the credentials are missing, a service call fails or a save fails; the batch is then rolled back
+        /// </summary>
+        volatile bool m_Failed;
         #endregion
 
         #region 下载入口
@@ -92,6 +97,7 @@ namespace Editor.BLL.Report
                 //统计需要下载的数量
                 m_TotalCount = 10;
                 m_DownloadCount = 0;
+                m_Failed = (m_APIAuthHeader == null);
 
 
 
@@ -174,9 +180,9 @@ namespace Editor.BLL.Report
                     BLogRpt.Replace(m_db.Conn, tmpList);
                 }
 
-                // A cancel during the downloads throws away everything written in this batch. The
+                // A cancel or a failed download throws away everything written in this batch. The
                 // dates stay unlogged and are fetched again next time.
-                if (task.IsCancel || task.IsComplate)
+                if (task.IsCancel || task.IsComplate || m_Failed)
                 {
                     this.m_db.Rollback();
                 }
@@ -188,8 +194,8 @@ namespace Editor.BLL.Report
             catch (Exception ex)
             {
                 // Any exception that escapes rolls back the whole batch. The per-page and per-save
-                // catch blocks below do not reach here; failures there are only logged, and the
-                // batch still commits.
+                // catch blocks below do not reach here; a failed service call or save sets
+                // m_Failed, and the batch is rolled back above instead.
                 m_db.Rollback();
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
@@ -303,7 +309,7 @@ namespace Editor.BLL.Report
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
                 // A failed count call, or a successful one reporting zero pages, skips the
                 // download but still raises progress in the finally block.
-                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -365,7 +371,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -417,7 +423,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -450,7 +456,7 @@ namespace Editor.BLL.Report
                                         // A page is saved only when the call succeeded and
                                         // returned a non-empty keyword list. An empty page is
                                         // skipped silently.
-                                        if (_ReportService.keywordNow(__KeywordType, out __Keyword).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.keywordNow(__KeywordType, out __Keyword))
                                           && null != __Keyword
                                             && null != __Keyword.keywordList
                                             && __Keyword.keywordList.Count > 0)
@@ -502,7 +508,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -524,7 +530,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
 
-                                        if (_ReportService.keywordNow(__KeywordType, out __Keyword).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.keywordNow(__KeywordType, out __Keyword))
                                             && null != __Keyword
                                             && null != __Keyword.keywordList
                                             && __Keyword.keywordList.Count > 0)
@@ -595,7 +601,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -622,7 +628,7 @@ namespace Editor.BLL.Report
                                         Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
 
 
-                                        if (_ReportService.keyword(__KeywordType, out __Keyword).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.keyword(__KeywordType, out __Keyword))
                                              && null != __Keyword
                                             && null != __Keyword.keywordList
                                             && __Keyword.keywordList.Count > 0)
@@ -710,7 +716,7 @@ namespace Editor.BLL.Report
 
 
                     Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                    if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                    if (Succeeded(_ReportService.keywordCount(__KeywordCountType, out __ReportCountType)))
                     {
                         if (__ReportCountType.totalPage > 0)
                         {
@@ -729,7 +735,7 @@ namespace Editor.BLL.Report
 
                                     Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
 
-                                    if (_ReportService.keyword(__KeywordType, out __Keyword).Status == ResultStatus.Success
+                                    if (Succeeded(_ReportService.keyword(__KeywordType, out __Keyword))
                                         && null != __Keyword
                                         && null != __Keyword.keywordList
                                         && __Keyword.keywordList.Count > 0)
@@ -801,6 +807,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -956,7 +963,7 @@ namespace Editor.BLL.Report
 
                     Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
 
-                    if (_ReportService.creativeCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
+                    if (Succeeded(_ReportService.creativeCount(__CreativeCountType, out __ReportCountType)))
                     {
                         if (__ReportCountType.totalPage > 0)
                         {
@@ -983,7 +990,7 @@ namespace Editor.BLL.Report
 
                                     Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
 
-                                    if (_ReportService.creative(__CreativeType, out __Creative).Status == ResultStatus.Success
+                                    if (Succeeded(_ReportService.creative(__CreativeType, out __Creative))
                                                  && null != __Creative
                                                     && null != __Creative.creativeList
                                                     && __Creative.creativeList.Count > 0)
@@ -1070,7 +1077,7 @@ namespace Editor.BLL.Report
 
 
                     Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                    if (_ReportService.creativeCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
+                    if (Succeeded(_ReportService.creativeCount(__CreativeCountType, out __ReportCountType)))
                     {
                         if (__ReportCountType.totalPage > 0)
                         {
@@ -1095,7 +1102,7 @@ namespace Editor.BLL.Report
 
                                     Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
 
-                                    if (_ReportService.creative(__CreativeType, out __Creative).Status == ResultStatus.Success
+                                    if (Succeeded(_ReportService.creative(__CreativeType, out __Creative))
                                                  && null != __Creative
                                                     && null != __Creative.creativeList
                                                     && __Creative.creativeList.Count > 0)
@@ -1152,7 +1159,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1173,7 +1180,7 @@ namespace Editor.BLL.Report
                                 __CreativeType.level = ReportLevel.keyword.ToString();
                                 __CreativeType.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
-                                if (_ReportService.creativeNow(__CreativeType, out __Creative).Status == ResultStatus.Success
+                                if (Succeeded(_ReportService.creativeNow(__CreativeType, out __Creative))
                                     && null != __Creative
                                     && null != __Creative.creativeList
                                     && __Creative.creativeList.Count > 0)
@@ -1222,7 +1229,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1243,7 +1250,7 @@ namespace Editor.BLL.Report
                                 __CreativeType.level = ReportLevel.keyword.ToString();
                                 __CreativeType.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
-                                if (_ReportService.creativeNow(__CreativeType, out __Creative).Status == ResultStatus.Success
+                                if (Succeeded(_ReportService.creativeNow(__CreativeType, out __Creative))
                                     && null != __Creative
                                     && null != __Creative.creativeList
                                     && __Creative.creativeList.Count > 0)
@@ -1301,6 +1308,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -1409,7 +1417,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupCount(__GroupCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.groupCount(__GroupCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1434,7 +1442,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
 
-                                        if (_ReportService.group(__GroupType, out __Group).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.group(__GroupType, out __Group))
                                                 && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1494,7 +1502,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupCount(__GroupCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.groupCount(__GroupCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1516,7 +1524,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
 
-                                        if (_ReportService.group(__GroupType, out __Group).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.group(__GroupType, out __Group))
                                                 && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1572,7 +1580,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1591,7 +1599,7 @@ namespace Editor.BLL.Report
                                         __GroupType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
-                                        if (_ReportService.groupNow(__GroupType, out __Group).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.groupNow(__GroupType, out __Group))
                                            && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1642,7 +1650,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1661,7 +1669,7 @@ namespace Editor.BLL.Report
                                         __GroupType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
-                                        if (_ReportService.groupNow(__GroupType, out __Group).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.groupNow(__GroupType, out __Group))
                                            && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1725,6 +1733,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -1839,7 +1848,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignCount(__CampaignCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.campaignCount(__CampaignCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1863,7 +1872,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaign(__CampaignType, out __Campaign).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.campaign(__CampaignType, out __Campaign))
                                                 && null != __Campaign
                                             && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -1922,7 +1931,7 @@ namespace Editor.BLL.Report
                 __CampaignCountType.type = ReportDeviceType.Mobile.ToString();
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignCount(__CampaignCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.campaignCount(__CampaignCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1944,7 +1953,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaign(__CampaignType, out __Campaign).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.campaign(__CampaignType, out __Campaign))
                                                 && null != __Campaign
                                             && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -2000,7 +2009,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2020,7 +2029,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaignNow(__CampaignType, out __Campaign).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.campaignNow(__CampaignType, out __Campaign))
                                                 && null != __Campaign
                                             && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -2071,7 +2080,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2091,7 +2100,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaignNow(__CampaignType, out __Campaign).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.campaignNow(__CampaignType, out __Campaign))
                                                 && null != __Campaign
                                               && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -2155,6 +2164,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -2268,7 +2278,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2293,7 +2303,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Account;
 
-                                        if (_ReportService.sublink(__AccountType, out __Account).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.sublink(__AccountType, out __Account))
                                                 && null != __Account
                                             && null != __Account.sublinkList
                                             && __Account.sublinkList.Count > 0)
@@ -2353,7 +2363,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2376,7 +2386,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Account;
 
-                                        if (_ReportService.sublink(__AccountType, out __Account).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.sublink(__AccountType, out __Account))
                                                 && null != __Account
                                             && null != __Account.sublinkList
                                             && __Account.sublinkList.Count > 0)
@@ -2433,7 +2443,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2454,7 +2464,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Sublink;
 
-                                        if (_ReportService.sublinkNow(__SublinkType, out __Sublink).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.sublinkNow(__SublinkType, out __Sublink))
                                                 && null != __Sublink
                                               && null != __Sublink.sublinkList
                                             && __Sublink.sublinkList.Count > 0)
@@ -2506,7 +2516,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2527,7 +2537,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Sublink;
 
-                                        if (_ReportService.sublinkNow(__SublinkType, out __Sublink).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.sublinkNow(__SublinkType, out __Sublink))
                                                 && null != __Sublink
                                               && null != __Sublink.sublinkList
                                             && __Sublink.sublinkList.Count > 0)
@@ -2591,6 +2601,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -2669,6 +2680,18 @@ namespace Editor.BLL.Report
         #endregion
 
         #region 公共方法
+
+        /// <summary>
+        /// Whether a service call succeeded; a failed call marks the batch failed.
+        /// </summary>
+        private bool Succeeded(APIResult aResult)
+        {
+            if (aResult.Status != ResultStatus.Success)
+            {
+                m_Failed = true;
+            }
+            return aResult.Status == ResultStatus.Success;
+        }
 
         /// <summary>
         /// 并行删除当日报表
