@@ -109,6 +109,21 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void DownloadOfToday_IsNotLoggedAsDone_SoALaterDownloadRefreshesIt()
+        {
+            Seed((DateTime.Today, "pc", 100, 1, 1));
+            new BEditorReport(this.NewTask()).Download(DateTime.Today, DateTime.Today);
+            Seed((DateTime.Today, "pc", 100, 9, 9));
+            new BEditorReport(this.NewTask()).Download(DateTime.Today, DateTime.Today);
+            using (DbCommand _Comm = DalFactory.EditorDB.KeywordRpt.GetSelectCommand(DalFactory.DBManager.DBConn.GetConn(this._Key), null, null, null))
+            using (DbDataReader _Reader = _Comm.ExecuteReader())
+            {
+                Assert.True(_Reader.Read());
+                Assert.Equal(9L, Convert.ToInt64(_Reader["Click"]));
+            }
+        }
+
+        [Fact]
         public void ReportFilterAfterDownload_PlanGridShowsFigures_WindowsGridLoadsItsRows()
         {
             Seed((this._Day1, "pc", 200, 5, 10));

@@ -136,6 +136,9 @@ namespace Editor.BLL.Report
                                         , () => DownloadSublinkNow_PC()
                                         , () => DownloadSublinkNow_Mobile()
                          );
+                        // Today's rows go under 1900-1-1 and change during the day, so today is not
+                        // logged as done; the next run fetches it again.
+                        continue;
                     }
                     else
                     {
@@ -159,7 +162,7 @@ namespace Editor.BLL.Report
 
                         );
                     }
-                    // Every calendar day of the range is logged with status 1, so GetDateList
+                    // Every calendar day of a dated range is logged with status 1, so GetDateList
                     // skips it on the next run. For example, the range 3-1..3-3 logs 3-1, 3-2 and
                     // 3-3. These rows go into the same transaction, so a rollback also forgets
                     // them.
