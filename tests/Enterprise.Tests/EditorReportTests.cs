@@ -110,6 +110,21 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void DownloadOfToday_IsNotLoggedAsDone_SoALaterDownloadRefreshesIt()
+        {
+            Seed((DateTime.Today, "pc", 100, 1, 1));
+            new BEditorReport(this.NewTask()).Download(DateTime.Today, DateTime.Today);
+            Seed((DateTime.Today, "pc", 100, 9, 9));
+            new BEditorReport(this.NewTask()).Download(DateTime.Today, DateTime.Today);
+            using (DbCommand _Comm = DalFactory.EditorDB.KeywordRpt.GetSelectCommand(DalFactory.DBManager.DBConn.GetConn(this._Key), null, null, null))
+            using (DbDataReader _Reader = _Comm.ExecuteReader())
+            {
+                Assert.True(_Reader.Read());
+                Assert.Equal(9L, Convert.ToInt64(_Reader["Click"]));
+            }
+        }
+
+        [Fact]
         public void ReportFilterAfterDownload_PlanGridShowsFigures_WindowsGridLoadsItsRows()
         {
             Seed((this._Day1, "pc", 200, 5, 10));
@@ -148,6 +163,24 @@ namespace Enterprise.Tests
                 _Filter.IsShowReport = false;
                 MainManager.F_Editor_DeleteAccount(new List<long>() { AccountID });
             }
+        }
+
+        [Fact]
+        public void Downloads_WhoseServiceCallsFail_KeepTheOldRowsAndLeaveTheDayUnlogged()
+        {
+            Seed((this._Day1, "pc", 200, 5, 10));
+            new BAccountReport(this.NewTask()).Download(this._Day1, this._Day1);
+            AccountData _Data = AccountStore.Load(AccountID);
+            _Data.accessToken = "other";
+            AccountStore.Save(_Data);
+
+            new BAccountReport(this.NewTask()).Download(this._Day1, this._Day1);
+            new BEditorReport(this.NewTask()).Download(this._Day1, this._Day1);
+            Assert.Equal(5L, Assert.Single(BAccountReport.GetDailyList(this._Key)).Click);
+
+            Seed((this._Day1, "pc", 200, 5, 10));
+            new BEditorReport(this.NewTask()).Download(this._Day1, this._Day1);
+            Assert.Equal(5L, this.PlanFigures(this._Day1, this._Day1, EDeviceType.PC).RClick);
         }
 
         [Fact]

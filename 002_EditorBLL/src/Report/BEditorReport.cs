@@ -46,6 +46,11 @@ namespace Editor.BLL.Report
         /// 当前下载的进度
         /// </summary>
         int m_DownloadCount = 0;
+
+        /// <summary>
+        /// Set when the credentials are missing, a service call fails or a save fails; the batch is then rolled back
+        /// </summary>
+        volatile bool m_Failed;
         #endregion
 
         #region 下载入口
@@ -92,6 +97,7 @@ namespace Editor.BLL.Report
                 //统计需要下载的数量
                 m_TotalCount = 10;
                 m_DownloadCount = 0;
+                m_Failed = (m_APIAuthHeader == null);
 
 
 
@@ -130,6 +136,9 @@ namespace Editor.BLL.Report
                                         , () => DownloadSublinkNow_PC()
                                         , () => DownloadSublinkNow_Mobile()
                          );
+                        // Today's rows go under 1900-1-1 and change during the day, so today is not
+                        // logged as done; the next run fetches it again.
+                        continue;
                     }
                     else
                     {
@@ -153,7 +162,7 @@ namespace Editor.BLL.Report
 
                         );
                     }
-                    // Every calendar day of the range is logged with status 1, so GetDateList
+                    // Every calendar day of a dated range is logged with status 1, so GetDateList
                     // skips it on the next run. For example, the range 3-1..3-3 logs 3-1, 3-2 and
                     // 3-3. These rows go into the same transaction, so a rollback also forgets
                     // them.
@@ -174,9 +183,9 @@ namespace Editor.BLL.Report
                     BLogRpt.Replace(m_db.Conn, tmpList);
                 }
 
-                // A cancel during the downloads throws away everything written in this batch. The
+                // A cancel or a failed download throws away everything written in this batch. The
                 // dates stay unlogged and are fetched again next time.
-                if (task.IsCancel || task.IsComplate)
+                if (task.IsCancel || task.IsComplate || m_Failed)
                 {
                     this.m_db.Rollback();
                 }
@@ -188,8 +197,8 @@ namespace Editor.BLL.Report
             catch (Exception ex)
             {
                 // Any exception that escapes rolls back the whole batch. The per-page and per-save
-                // catch blocks below do not reach here; failures there are only logged, and the
-                // batch still commits.
+                // catch blocks below do not reach here; a failed service call or save sets
+                // m_Failed, and the batch is rolled back above instead.
                 m_db.Rollback();
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
@@ -303,7 +312,7 @@ namespace Editor.BLL.Report
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
                 // A failed count call, or a successful one reporting zero pages, skips the
                 // download but still raises progress in the finally block.
-                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -365,7 +374,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -417,7 +426,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -450,7 +459,7 @@ namespace Editor.BLL.Report
                                         // A page is saved only when the call succeeded and
                                         // returned a non-empty keyword list. An empty page is
                                         // skipped silently.
-                                        if (_ReportService.keywordNow(__KeywordType, out __Keyword).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.keywordNow(__KeywordType, out __Keyword))
                                           && null != __Keyword
                                             && null != __Keyword.keywordList
                                             && __Keyword.keywordList.Count > 0)
@@ -502,7 +511,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordNowCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -524,7 +533,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
 
-                                        if (_ReportService.keywordNow(__KeywordType, out __Keyword).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.keywordNow(__KeywordType, out __Keyword))
                                             && null != __Keyword
                                             && null != __Keyword.keywordList
                                             && __Keyword.keywordList.Count > 0)
@@ -595,7 +604,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.keywordCount(__KeywordCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -622,7 +631,7 @@ namespace Editor.BLL.Report
                                         Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
 
 
-                                        if (_ReportService.keyword(__KeywordType, out __Keyword).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.keyword(__KeywordType, out __Keyword))
                                              && null != __Keyword
                                             && null != __Keyword.keywordList
                                             && __Keyword.keywordList.Count > 0)
@@ -710,7 +719,7 @@ namespace Editor.BLL.Report
 
 
                     Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                    if (_ReportService.keywordCount(__KeywordCountType, out __ReportCountType).Status == ResultStatus.Success)
+                    if (Succeeded(_ReportService.keywordCount(__KeywordCountType, out __ReportCountType)))
                     {
                         if (__ReportCountType.totalPage > 0)
                         {
@@ -729,7 +738,7 @@ namespace Editor.BLL.Report
 
                                     Pro.QH360API.Model.Response.ReportResponse.KeywordType __Keyword;
 
-                                    if (_ReportService.keyword(__KeywordType, out __Keyword).Status == ResultStatus.Success
+                                    if (Succeeded(_ReportService.keyword(__KeywordType, out __Keyword))
                                         && null != __Keyword
                                         && null != __Keyword.keywordList
                                         && __Keyword.keywordList.Count > 0)
@@ -767,6 +776,7 @@ namespace Editor.BLL.Report
         /// </summary>
         private void Save_Keyword_List(EDeviceType aDeviceType, List<Pro.QH360API.Model.Response.ReportResponse.KeywordItem> aKeywordList)
         {
+            lock (m_db.Conn)
             try
             {
                 // Checked before preparing the command and again before every row. A cancel stops
@@ -800,6 +810,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -866,6 +877,7 @@ namespace Editor.BLL.Report
         /// </summary>
         private void Delete_Day_Keyword()
         {
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -954,7 +966,7 @@ namespace Editor.BLL.Report
 
                     Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
 
-                    if (_ReportService.creativeCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
+                    if (Succeeded(_ReportService.creativeCount(__CreativeCountType, out __ReportCountType)))
                     {
                         if (__ReportCountType.totalPage > 0)
                         {
@@ -981,7 +993,7 @@ namespace Editor.BLL.Report
 
                                     Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
 
-                                    if (_ReportService.creative(__CreativeType, out __Creative).Status == ResultStatus.Success
+                                    if (Succeeded(_ReportService.creative(__CreativeType, out __Creative))
                                                  && null != __Creative
                                                     && null != __Creative.creativeList
                                                     && __Creative.creativeList.Count > 0)
@@ -1068,7 +1080,7 @@ namespace Editor.BLL.Report
 
 
                     Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                    if (_ReportService.creativeCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
+                    if (Succeeded(_ReportService.creativeCount(__CreativeCountType, out __ReportCountType)))
                     {
                         if (__ReportCountType.totalPage > 0)
                         {
@@ -1093,7 +1105,7 @@ namespace Editor.BLL.Report
 
                                     Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
 
-                                    if (_ReportService.creative(__CreativeType, out __Creative).Status == ResultStatus.Success
+                                    if (Succeeded(_ReportService.creative(__CreativeType, out __Creative))
                                                  && null != __Creative
                                                     && null != __Creative.creativeList
                                                     && __Creative.creativeList.Count > 0)
@@ -1150,7 +1162,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1171,7 +1183,7 @@ namespace Editor.BLL.Report
                                 __CreativeType.level = ReportLevel.keyword.ToString();
                                 __CreativeType.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
-                                if (_ReportService.creativeNow(__CreativeType, out __Creative).Status == ResultStatus.Success
+                                if (Succeeded(_ReportService.creativeNow(__CreativeType, out __Creative))
                                     && null != __Creative
                                     && null != __Creative.creativeList
                                     && __Creative.creativeList.Count > 0)
@@ -1220,7 +1232,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.creativeNowCount(__CreativeCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1241,7 +1253,7 @@ namespace Editor.BLL.Report
                                 __CreativeType.level = ReportLevel.keyword.ToString();
                                 __CreativeType.page = _page;
                                 Pro.QH360API.Model.Response.ReportResponse.CreativeType __Creative;
-                                if (_ReportService.creativeNow(__CreativeType, out __Creative).Status == ResultStatus.Success
+                                if (Succeeded(_ReportService.creativeNow(__CreativeType, out __Creative))
                                     && null != __Creative
                                     && null != __Creative.creativeList
                                     && __Creative.creativeList.Count > 0)
@@ -1271,6 +1283,7 @@ namespace Editor.BLL.Report
         /// </summary>
         private void Save_Creative_List(EDeviceType aDeviceType, List<Pro.QH360API.Model.Response.ReportResponse.CreativeItem> aCreativeList)
         {
+            lock (m_db.Conn)
             try
             {
                 if (task.IsCancel || task.IsComplate)
@@ -1298,6 +1311,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -1357,6 +1371,7 @@ namespace Editor.BLL.Report
         /// </summary>
         private void Delete_Day_Idea()
         {
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -1405,7 +1420,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupCount(__GroupCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.groupCount(__GroupCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1430,7 +1445,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
 
-                                        if (_ReportService.group(__GroupType, out __Group).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.group(__GroupType, out __Group))
                                                 && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1490,7 +1505,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupCount(__GroupCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.groupCount(__GroupCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1512,7 +1527,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
 
-                                        if (_ReportService.group(__GroupType, out __Group).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.group(__GroupType, out __Group))
                                                 && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1568,7 +1583,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1587,7 +1602,7 @@ namespace Editor.BLL.Report
                                         __GroupType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
-                                        if (_ReportService.groupNow(__GroupType, out __Group).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.groupNow(__GroupType, out __Group))
                                            && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1638,7 +1653,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.groupNowCount(__GroupNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1657,7 +1672,7 @@ namespace Editor.BLL.Report
                                         __GroupType.page = _page;
 
                                         Pro.QH360API.Model.Response.ReportResponse.GroupType __Group;
-                                        if (_ReportService.groupNow(__GroupType, out __Group).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.groupNow(__GroupType, out __Group))
                                            && null != __Group
                                             && null != __Group.groupList
                                             && __Group.groupList.Count > 0)
@@ -1693,6 +1708,7 @@ namespace Editor.BLL.Report
         {
             // Writes one page of ad group rows with a single reused replace command inside the
             // current transaction. It checks for cancel before every row.
+            lock (m_db.Conn)
             try
             {
                 if (task.IsCancel || task.IsComplate)
@@ -1720,6 +1736,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -1784,6 +1801,7 @@ namespace Editor.BLL.Report
         private void Delete_Day_Group()
         {
             // Deletes ad group rows stored under 1900-1-1, the date used for today's live figures.
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -1833,7 +1851,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignCount(__CampaignCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.campaignCount(__CampaignCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1857,7 +1875,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaign(__CampaignType, out __Campaign).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.campaign(__CampaignType, out __Campaign))
                                                 && null != __Campaign
                                             && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -1916,7 +1934,7 @@ namespace Editor.BLL.Report
                 __CampaignCountType.type = ReportDeviceType.Mobile.ToString();
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignCount(__CampaignCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.campaignCount(__CampaignCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -1938,7 +1956,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaign(__CampaignType, out __Campaign).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.campaign(__CampaignType, out __Campaign))
                                                 && null != __Campaign
                                             && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -1994,7 +2012,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2014,7 +2032,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaignNow(__CampaignType, out __Campaign).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.campaignNow(__CampaignType, out __Campaign))
                                                 && null != __Campaign
                                             && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -2065,7 +2083,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.campaignNowCount(__CampaignNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2085,7 +2103,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.CampaignType __Campaign;
 
-                                        if (_ReportService.campaignNow(__CampaignType, out __Campaign).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.campaignNow(__CampaignType, out __Campaign))
                                                 && null != __Campaign
                                               && null != __Campaign.campaignList
                                             && __Campaign.campaignList.Count > 0)
@@ -2121,6 +2139,7 @@ namespace Editor.BLL.Report
         {
             // Writes one page of campaign rows with a single reused replace command inside the
             // current transaction. It checks for cancel before every row.
+            lock (m_db.Conn)
             try
             {
                 if (task.IsCancel || task.IsComplate)
@@ -2148,6 +2167,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -2212,6 +2232,7 @@ namespace Editor.BLL.Report
         private void Delete_Day_Plan()
         {
             // Deletes campaign rows stored under 1900-1-1, the date used for today's live figures.
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -2260,7 +2281,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2285,7 +2306,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Account;
 
-                                        if (_ReportService.sublink(__AccountType, out __Account).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.sublink(__AccountType, out __Account))
                                                 && null != __Account
                                             && null != __Account.sublinkList
                                             && __Account.sublinkList.Count > 0)
@@ -2345,7 +2366,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.sublinkCount(__SublinkCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2368,7 +2389,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Account;
 
-                                        if (_ReportService.sublink(__AccountType, out __Account).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.sublink(__AccountType, out __Account))
                                                 && null != __Account
                                             && null != __Account.sublinkList
                                             && __Account.sublinkList.Count > 0)
@@ -2425,7 +2446,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2446,7 +2467,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Sublink;
 
-                                        if (_ReportService.sublinkNow(__SublinkType, out __Sublink).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.sublinkNow(__SublinkType, out __Sublink))
                                                 && null != __Sublink
                                               && null != __Sublink.sublinkList
                                             && __Sublink.sublinkList.Count > 0)
@@ -2498,7 +2519,7 @@ namespace Editor.BLL.Report
 
 
                 Pro.QH360API.Model.Response.ReportResponse.ReportCountType __ReportCountType;
-                if (_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType).Status == ResultStatus.Success)
+                if (Succeeded(_ReportService.sublinkNowCount(__SublinkNowCountType, out __ReportCountType)))
                 {
                     if (__ReportCountType.totalPage > 0)
                     {
@@ -2519,7 +2540,7 @@ namespace Editor.BLL.Report
 
                                         Pro.QH360API.Model.Response.ReportResponse.SublinkType __Sublink;
 
-                                        if (_ReportService.sublinkNow(__SublinkType, out __Sublink).Status == ResultStatus.Success
+                                        if (Succeeded(_ReportService.sublinkNow(__SublinkType, out __Sublink))
                                                 && null != __Sublink
                                               && null != __Sublink.sublinkList
                                             && __Sublink.sublinkList.Count > 0)
@@ -2555,6 +2576,7 @@ namespace Editor.BLL.Report
         {
             // Writes one page of sitelink rows with a single reused replace command inside the
             // current transaction. It checks for cancel before every row.
+            lock (m_db.Conn)
             try
             {
                 if (task.IsCancel || task.IsComplate)
@@ -2582,6 +2604,7 @@ namespace Editor.BLL.Report
             }
             catch (Exception ex)
             {
+                m_Failed = true;
                 Bootstrap2.ServiceLocator.GetLogParent().Print.Error(ex);
             }
         }
@@ -2641,6 +2664,7 @@ namespace Editor.BLL.Report
         private void Delete_Day_Sublink()
         {
             // Deletes sitelink rows stored under the 1900-1-1 date.
+            lock (m_db.Conn)
             try
             {
                 List<SqlWhere> wherelist = new List<SqlWhere>();
@@ -2661,12 +2685,24 @@ namespace Editor.BLL.Report
         #region 公共方法
 
         /// <summary>
+        /// Whether a service call succeeded; a failed call marks the batch failed.
+        /// </summary>
+        private bool Succeeded(APIResult aResult)
+        {
+            if (aResult.Status != ResultStatus.Success)
+            {
+                m_Failed = true;
+            }
+            return aResult.Status == ResultStatus.Success;
+        }
+
+        /// <summary>
         /// 并行删除当日报表
         /// </summary>
         private void DowloadNow()
         {
-            // Runs the five purges at the same time on the shared connection and waits for all of
-            // them. Each purge catches its own errors, so this outer catch only sees failures from
+            // Runs the five purges in parallel, taking turns on the shared connection, and waits for
+            // all of them. Each purge catches its own errors, so this outer catch only sees failures from
             // Parallel.Invoke itself.
             try
             {
