@@ -285,7 +285,7 @@ namespace Editor.BLL.EditorDB
                                                         //删除文本&境配匹配方式相同 
                                                         //如果是计划，只保留1个; 如果是单元/组，保留1个/或者一个都不保存
                                                         var tempUuids = newNePhrasetList.Select(p => p.UUID).ToList();
-                                                        listDelUuids.AddRange(tempUuids);
+                                                        lock (listDelUuids) { listDelUuids.AddRange(tempUuids); }
                                                     }
                                                 }
                                             },
@@ -309,7 +309,7 @@ namespace Editor.BLL.EditorDB
                                                         //删除文本&境配匹配方式相同 
                                                         //如果是计划，只保留1个; 如果是单元/组，保留1个/或者一个都不保存
                                                         var tempUuids = newPhrasetList.Select(p => p.UUID).ToList();
-                                                        listDelUuids.AddRange(tempUuids);
+                                                        lock (listDelUuids) { listDelUuids.AddRange(tempUuids); }
                                                     }
                                                 }
                                             }
@@ -424,7 +424,7 @@ namespace Editor.BLL.EditorDB
                                                         //删除文本&境配匹配方式相同 
                                                         //如果是计划，只保留1个; 如果是单元/组，保留1个/或者一个都不保存
                                                         var tempUuids = newList.Select(p => p.UUID).ToList();
-                                                        listDelUuids.AddRange(tempUuids);
+                                                        lock (listDelUuids) { listDelUuids.AddRange(tempUuids); }
                                                     }
                                                 }
                                             },
@@ -448,7 +448,7 @@ namespace Editor.BLL.EditorDB
                                                         //删除文本&境配匹配方式相同 
                                                         //如果是计划，只保留1个; 如果是单元/组，保留1个/或者一个都不保存
                                                         var tempUuids = newPhrasetList.Select(p => p.UUID).ToList();
-                                                        listDelUuids.AddRange(tempUuids);
+                                                        lock (listDelUuids) { listDelUuids.AddRange(tempUuids); }
                                                     }
                                                 }
                                             }
@@ -563,7 +563,7 @@ namespace Editor.BLL.EditorDB
                                                         //删除文本&境配匹配方式相同 
                                                         //如果是计划，只保留1个; 如果是单元/组，保留1个/或者一个都不保存
                                                         var tempUuids = newList.Select(p => p.UUID).ToList();
-                                                        listDelUuids.AddRange(tempUuids);
+                                                        lock (listDelUuids) { listDelUuids.AddRange(tempUuids); }
                                                     }
 
                                                 }
@@ -588,7 +588,7 @@ namespace Editor.BLL.EditorDB
                                                         //删除文本&境配匹配方式相同 
                                                         //如果是计划，只保留1个; 如果是单元/组，保留1个/或者一个都不保存
                                                         var tempUuids = newPhrasetList.Select(p => p.UUID).ToList();
-                                                        listDelUuids.AddRange(tempUuids);
+                                                        lock (listDelUuids) { listDelUuids.AddRange(tempUuids); }
                                                     }
                                                 }
                                             }

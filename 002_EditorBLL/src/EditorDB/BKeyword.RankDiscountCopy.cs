@@ -242,7 +242,7 @@ namespace Editor.BLL.EditorDB
                         new SqlColumn { ColumnName = JW_Keyword.Price, TableName = JW_Keyword.TableName }, 
                         new SqlColumn { ColumnName = JW_Keyword.Repeat, TableName = JW_Keyword.TableName },
                         new SqlColumn { ColumnName = JW_Keyword.Tag, TableName = JW_Keyword.TableName },
-                        new SqlColumn { ColumnName = JW_Keyword.Price, TableName = JW_Keyword.TableName },
+                        new SqlColumn { ColumnName = JW_Keyword.MobileLowestPrice, TableName = JW_Keyword.TableName },
                         new SqlColumn { ColumnName = JW_Keyword.Quality, TableName = JW_Keyword.TableName },
                         new SqlColumn { ColumnName = JW_Keyword.MobileQuality, TableName = JW_Keyword.TableName },
                         new SqlColumn { ColumnName = JW_Keyword.LastUpdateTime, TableName = JW_Keyword.TableName },//本地最后修改时间
