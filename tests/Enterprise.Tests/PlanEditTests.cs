@@ -229,6 +229,40 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void EndDateWorker_KeepsAStartDateErrorWhenTheEndDatePasses()
+        {
+            BPlan.Update(this._Conn, 1, JsonHelper.SerializeObject(new List<LocalStatusModel>() { new LocalStatusModel() { ColumnName = JW_Plan.StartDate, ErrorCode = 1010 } }), JW_Plan.LocalStatus);
+            Type _ContextType = typeof(BPlan).GetNestedType("PlanTaskOwner", BindingFlags.NonPublic);
+            Type _WorkerType = typeof(BPlan).GetNestedType("TimeUpdateTask", BindingFlags.NonPublic);
+            DBHelper _DBHelper = new DBHelper(this._Key);
+            _DBHelper.BeginTransaction();
+            try
+            {
+                object _Context = Activator.CreateInstance(_ContextType, true);
+                _ContextType.GetField("aComm").SetValue(_Context, new TaskCommand());
+                _ContextType.GetField("_DBHelper").SetValue(_Context, _DBHelper);
+                _ContextType.GetField("aData").SetValue(_Context, new DateTime(2030, 1, 1));
+                _ContextType.GetField("_TreeStatus").SetValue(_Context, new TreeEditStatusFactory(this._Key));
+                object _Worker = Activator.CreateInstance(_WorkerType, true);
+                _WorkerType.GetField("_TaskResult").SetValue(_Worker, true);
+                _WorkerType.GetField("_SelectColumns").SetValue(_Worker, new[] { JW_Plan.UUID, JW_Plan.Tag, JW_Plan.LocalStatus }.Select(aColumn => new SqlColumn() { ColumnName = aColumn, TableName = JW_Plan.TableName }).ToArray());
+                _WorkerType.GetField("_UpdateColumns").SetValue(_Worker, new[] { JW_Plan.EndDate, JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime });
+                _WorkerType.GetField("_UpdateTime").SetValue(_Worker, DateTime.Now);
+                _WorkerType.GetField("Context").SetValue(_Worker, _Context);
+                _WorkerType.GetMethod("UpdateValidatedPlans", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_Worker, new object[] { new List<long>() { 1 } });
+                Assert.True((bool)_WorkerType.GetField("_TaskResult").GetValue(_Worker));
+                _DBHelper.Commit();
+            }
+            finally
+            {
+                _DBHelper.ReleaseWriter();
+            }
+
+            Assert.Equal(new DateTime(2030, 1, 1), Row(1).EndDate);
+            Assert.Equal(JW_Plan.StartDate, Assert.Single(JsonHelper.Deserialize<List<LocalStatusModel>>(Row(1).LocalStatus)).ColumnName);
+        }
+
+        [Fact]
         public void WordReplace_ReplacesInNames_WholeWordOptionsKeepTheirCase()
         {
             BPlan.Update(this._Conn, 1, "Plan a", JW_Plan.Name);

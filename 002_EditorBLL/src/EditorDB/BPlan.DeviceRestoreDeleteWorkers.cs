@@ -66,9 +66,9 @@ namespace Editor.BLL.EditorDB
                                     return;
                                 var model = new MPlan();
                                 ReaderToModel(reader, model, _SelectColumns);
-                                // The error is recorded under the BeginDate column name, while the
-                                // value written below is EndDate.
-                                string ValidColumn = JW_Plan.StartDate;
+                                // The error is recorded under the EndDate column, the value
+                                // written below.
+                                string ValidColumn = JW_Plan.EndDate;
                                 // The same Context.aData value is validated for every row, so
                                 // within one call every plan gets the same result.
                                 var vResult = DateChecks.EndDateValidation.Validate(Context.aData);
