@@ -351,18 +351,20 @@ namespace Editor.BLL.EditorDB
                             continue;
                         foreach (MLinks links in linkss)
                         {
-                            // Only the link whose UUID equals the keyword's Default_Link is
-                            // written back with Default = 1. For that link the plan and group
-                            // modify state is also updated.
+                            // The link whose UUID equals the keyword's Default_Link is written
+                            // back with Default = 1, and for it the plan and group modify state
+                            // is also updated. Every other link of the group that no keyword of
+                            // the chunk names as its default is written back with Default = 0.
                             if (links.UUID == kwss.DefaultLink)
                             {
                                 links.Default = 1;
                                 BLinks.UpdateByColumns(aConn, links, JW_Links.Default);
                                 BOperate.UpdateModifyProperty(aConn, links.PlanUUID, links.GroupUUID);
                             }
-                            else
+                            else if (!keywordss.Any(k => k.DefaultLink == links.UUID))
                             {
                                 links.Default = 0;
+                                BLinks.UpdateByColumns(aConn, links, JW_Links.Default);
                             }
                         }
                     }
