@@ -192,12 +192,11 @@ namespace Enterprise.Tests
             Assert.Null(Row(2));
         }
 
-        [Fact]
-        public void DeviceTypeWorker_WritesLivePlansAndSkipsDeletedOnes()
+        /// <summary>Runs one batch of a nested BPlan worker (none is started by a public edit) in a transaction it commits.</summary>
+        private void RunWorker(string aContextType, object aData, string aWorkerType, string aOwnerField, string aMethod, string[] aSelectColumns, string[] aUpdateColumns, params long[] aUUIDs)
         {
-            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 3, Name = "p3", Tag = ETagType.Delete, Pause = EPause.enable, PriceRatio = 100 } });
-            Type _ContextType = typeof(BPlan).GetNestedType("DeviceTypeContext", BindingFlags.NonPublic);
-            Type _WorkerType = typeof(BPlan).GetNestedType("TagUpdateWorker", BindingFlags.NonPublic);
+            Type _ContextType = typeof(BPlan).GetNestedType(aContextType, BindingFlags.NonPublic);
+            Type _WorkerType = typeof(BPlan).GetNestedType(aWorkerType, BindingFlags.NonPublic);
             DBHelper _DBHelper = new DBHelper(this._Key);
             _DBHelper.BeginTransaction();
             try
@@ -205,16 +204,16 @@ namespace Enterprise.Tests
                 object _Context = Activator.CreateInstance(_ContextType, true);
                 _ContextType.GetField("aComm").SetValue(_Context, new TaskCommand());
                 _ContextType.GetField("_DBHelper").SetValue(_Context, _DBHelper);
-                _ContextType.GetField("aData").SetValue(_Context, EPlanDeviceType.Mobile);
+                _ContextType.GetField("aData").SetValue(_Context, aData);
                 _ContextType.GetField("_TreeStatus").SetValue(_Context, new TreeEditStatusFactory(this._Key));
                 object _Worker = Activator.CreateInstance(_WorkerType, true);
                 _WorkerType.GetField("_TaskResult").SetValue(_Worker, true);
-                _WorkerType.GetField("_SelectColumns").SetValue(_Worker, new[] { JW_Plan.UUID, JW_Plan.Tag, JW_Plan.DeviceType }.Select(aColumn => new SqlColumn() { ColumnName = aColumn, TableName = JW_Plan.TableName }).ToArray());
-                _WorkerType.GetField("_UpdateColumns").SetValue(_Worker, new[] { JW_Plan.DeviceType, JW_Plan.Tag, JW_Plan.LastUpdateTime });
-                _WorkerType.GetField("_TaskTotalCount").SetValue(_Worker, 3);
+                _WorkerType.GetField("_SelectColumns").SetValue(_Worker, aSelectColumns.Select(aColumn => new SqlColumn() { ColumnName = aColumn, TableName = JW_Plan.TableName }).ToArray());
+                _WorkerType.GetField("_UpdateColumns").SetValue(_Worker, aUpdateColumns);
+                _WorkerType.GetField("_TaskTotalCount").SetValue(_Worker, aUUIDs.Length);
                 _WorkerType.GetField("_UpdateTime").SetValue(_Worker, DateTime.Now);
-                _WorkerType.GetField("Owner").SetValue(_Worker, _Context);
-                _WorkerType.GetMethod("ApplyTagUpdates", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_Worker, new object[] { new List<long>() { 1, 2, 3 } });
+                _WorkerType.GetField(aOwnerField).SetValue(_Worker, _Context);
+                _WorkerType.GetMethod(aMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_Worker, new object[] { aUUIDs.ToList() });
                 Assert.True((bool)_WorkerType.GetField("_TaskResult").GetValue(_Worker));
                 _DBHelper.Commit();
             }
@@ -222,7 +221,13 @@ namespace Enterprise.Tests
             {
                 _DBHelper.ReleaseWriter();
             }
+        }
 
+        [Fact]
+        public void DeviceTypeWorker_WritesLivePlansAndSkipsDeletedOnes()
+        {
+            BPlan.Insert(this._Conn, new List<MPlan>() { new MPlan() { UUID = 3, Name = "p3", Tag = ETagType.Delete, Pause = EPause.enable, PriceRatio = 100 } });
+            RunWorker("DeviceTypeContext", EPlanDeviceType.Mobile, "TagUpdateWorker", "Owner", "ApplyTagUpdates", new[] { JW_Plan.UUID, JW_Plan.Tag, JW_Plan.DeviceType }, new[] { JW_Plan.DeviceType, JW_Plan.Tag, JW_Plan.LastUpdateTime }, 1, 2, 3);
             Assert.Equal((EPlanDeviceType.Mobile, ETagType.Update), (Row(1).DeviceType, Row(1).Tag));
             Assert.Equal((EPlanDeviceType.Mobile, ETagType.Add), (Row(2).DeviceType, Row(2).Tag));
             Assert.Equal(EPlanDeviceType.All, Row(3).DeviceType);
@@ -232,32 +237,7 @@ namespace Enterprise.Tests
         public void EndDateWorker_KeepsAStartDateErrorWhenTheEndDatePasses()
         {
             BPlan.Update(this._Conn, 1, JsonHelper.SerializeObject(new List<LocalStatusModel>() { new LocalStatusModel() { ColumnName = JW_Plan.StartDate, ErrorCode = 1010 } }), JW_Plan.LocalStatus);
-            Type _ContextType = typeof(BPlan).GetNestedType("PlanTaskOwner", BindingFlags.NonPublic);
-            Type _WorkerType = typeof(BPlan).GetNestedType("TimeUpdateTask", BindingFlags.NonPublic);
-            DBHelper _DBHelper = new DBHelper(this._Key);
-            _DBHelper.BeginTransaction();
-            try
-            {
-                object _Context = Activator.CreateInstance(_ContextType, true);
-                _ContextType.GetField("aComm").SetValue(_Context, new TaskCommand());
-                _ContextType.GetField("_DBHelper").SetValue(_Context, _DBHelper);
-                _ContextType.GetField("aData").SetValue(_Context, new DateTime(2030, 1, 1));
-                _ContextType.GetField("_TreeStatus").SetValue(_Context, new TreeEditStatusFactory(this._Key));
-                object _Worker = Activator.CreateInstance(_WorkerType, true);
-                _WorkerType.GetField("_TaskResult").SetValue(_Worker, true);
-                _WorkerType.GetField("_SelectColumns").SetValue(_Worker, new[] { JW_Plan.UUID, JW_Plan.Tag, JW_Plan.LocalStatus }.Select(aColumn => new SqlColumn() { ColumnName = aColumn, TableName = JW_Plan.TableName }).ToArray());
-                _WorkerType.GetField("_UpdateColumns").SetValue(_Worker, new[] { JW_Plan.EndDate, JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime });
-                _WorkerType.GetField("_UpdateTime").SetValue(_Worker, DateTime.Now);
-                _WorkerType.GetField("Context").SetValue(_Worker, _Context);
-                _WorkerType.GetMethod("UpdateValidatedPlans", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_Worker, new object[] { new List<long>() { 1 } });
-                Assert.True((bool)_WorkerType.GetField("_TaskResult").GetValue(_Worker));
-                _DBHelper.Commit();
-            }
-            finally
-            {
-                _DBHelper.ReleaseWriter();
-            }
-
+            RunWorker("PlanTaskOwner", new DateTime(2030, 1, 1), "TimeUpdateTask", "Context", "UpdateValidatedPlans", new[] { JW_Plan.UUID, JW_Plan.Tag, JW_Plan.LocalStatus }, new[] { JW_Plan.EndDate, JW_Plan.Tag, JW_Plan.LocalStatus, JW_Plan.LastUpdateTime }, 1);
             Assert.Equal(new DateTime(2030, 1, 1), Row(1).EndDate);
             Assert.Equal(JW_Plan.StartDate, Assert.Single(JsonHelper.Deserialize<List<LocalStatusModel>>(Row(1).LocalStatus)).ColumnName);
         }
